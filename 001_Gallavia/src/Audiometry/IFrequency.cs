@@ -1,0 +1,13 @@
+using System;
+
+namespace Gallavia.Audiometry
+{
+    public interface IFrequency
+    {
+        /// <summary>
+        /// The value actually used, which can differ from the nominal field name.
+        /// </summary>
+        float hz { get; }
+        String ToString();
+    }
+}

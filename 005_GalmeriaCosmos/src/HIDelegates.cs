@@ -1,0 +1,148 @@
+using System;
+
+namespace Galmeria.Cosmos
+{
+    public enum EExceptionCodes : int
+    {
+        NOT_SET = 0,
+
+        DEVICE_BUSY
+    }
+
+
+    public enum ConnectHIStatus : int
+    {
+        Success = 0,
+
+        PowerOff
+    }
+
+    public enum DisconnectHIStatus : int
+    {
+        Success = 0,
+
+        PowerOff
+    }
+
+    public enum EConnectStatus : int
+    {
+        Success = 0,
+        AlreadyConnected,
+        Failure
+    }
+
+    public enum EConnectionType : int
+    {
+        USB = 0,
+        BT
+    }
+    public enum EDeviceMode : int
+    {
+        MODE_BOOTLOADER = 0,
+        MODE_APPLICATION,
+        MODE_SERVICE,
+
+        /// <summary>
+        /// Never reported by the device; marks a mode that could not be determined.
+        /// </summary>
+        MODE_UNKNOWN = 255, // Used internally only - never returned from Nautilus.
+    }
+
+    public enum DeviceIntegrity : int
+    {
+        DEVICE_INTEGRITY_OK = 0,
+        DEVICE_INTEGRITY_ERROR
+    }
+    /// <summary>
+    /// Raw HCI event: the event code and its parameter bytes.
+    /// </summary>
+    public delegate void HciEvent(byte eventCode, byte[] parameters);
+
+    public delegate void HqCommand(ushort varId, ushort[] payload);
+
+    /// <summary>
+    /// Characteristic property bits; several may be set at once.
+    /// </summary>
+    [Flags]
+    public enum GattCharacteristicProperties : byte
+    {
+        Broadcast           = 0x01,
+        Read                = 0x02,
+        WriteWithoutResponse = 0x04,
+        Write               = 0x08,
+        Notify              = 0x10,
+        Indicate            = 0x20,
+        AuthWrites          = 0x40,
+        Extended            = 0x80,
+    }
+
+    /// <summary>
+    /// Value written to the client configuration descriptor. Both bits may be set.
+    /// </summary>
+    [Flags]
+    public enum GattClientConfiguration : ushort
+    {
+        Notification = 0x0001,
+        Indication   = 0x0002,
+    }
+
+    public enum DeveloperLogReadEntriesStatus : byte
+    {
+        /// <summary>
+        /// Zero means no entries, which is not a failure.
+        /// </summary>
+        READENTRIESSTATUS_EMPTY = 0,
+        READENTRIESSTATUS_OK,
+        READENTRIESSTATUS_DATALOST,
+        READENTRIESSTATUS_BADID
+    }
+
+    /// <summary>
+    /// Result of ConnectionKick: Disconnected and the failure codes are distinct from Success 0.
+    /// </summary>
+    public enum EConnectionKickStatus : int
+    {
+        Success = 0,
+        Disconnected,
+        NautilusCallFailed,
+        BadStatusValue
+    }
+
+    public class StringEventArgs : EventArgs
+    {
+        public string EventString { get; set; }
+
+        public StringEventArgs(string value)
+        {
+            this.EventString = value;
+        }
+    }
+
+    /// <summary>
+    /// Overall percentage plus per-section progress. CurrentSection is expected to count toward
+    /// TotalSections.
+    /// </summary>
+    public class FirmwareProgressEventArgs : EventArgs
+    {
+        public int Percentage;
+
+        public TimeSpan TimeRemaining;
+
+        public int CurrentSection;
+
+        public int CurrentSectionPercentage;
+
+        public int TotalSections;
+
+        public string CurrentDescription;
+    }
+
+    public class UpgradeFailedEventArgs : EventArgs
+    {
+        public Exception eException;
+        /// <summary>
+        /// Empty rather than null when no message is given.
+        /// </summary>
+        public string sErrorMessage = String.Empty;
+    }
+}

@@ -1,0 +1,10 @@
+namespace Galmeria.Cosmos
+{
+    public interface IOBLEMaster
+    {
+        /// <summary>
+        /// Replaces the broadcast key, after which existing listeners need the new key.
+        /// </summary>
+        bool GenerateNewRandomBroadcastKey();
+    }
+}

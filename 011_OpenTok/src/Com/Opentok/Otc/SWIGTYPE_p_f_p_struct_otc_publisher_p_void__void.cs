@@ -1,0 +1,122 @@
+using System;
+using Android.Runtime;
+
+namespace Com.Opentok.Otc;
+
+/// <summary>
+/// Binds this managed type to the Java class of the same name. DoNotGenerateAcw requires that class
+/// to exist in the bound library.
+/// </summary>
+[global::Android.Runtime.Register("com/opentok/otc/SWIGTYPE_p_f_p_struct_otc_publisher_p_void__void", DoNotGenerateAcw=true)]
+public class SWIGTYPE_p_f_p_struct_otc_publisher_p_void__void : global::Java.Lang.Object {
+		/// <summary>
+		/// This is the JNI class handle for this type, and it hides the base class_ref.
+		/// </summary>
+		internal new static nint class_ref {
+			get {
+				return _members.JniPeerType.PeerReference.Handle;
+			}
+		}
+
+		/// <summary>
+		/// This returns the shared static member table used by every JNI call here.
+		/// </summary>
+		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Trimming is disabled for Xamarin.Android")]
+		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("AOT", "IL3050:RequiresDynamicCode", Justification = "Trimming is disabled for Xamarin.Android")]
+		[global::System.Diagnostics.DebuggerBrowsable (global::System.Diagnostics.DebuggerBrowsableState.Never)]
+		[global::System.ComponentModel.EditorBrowsable (global::System.ComponentModel.EditorBrowsableState.Never)]
+		public override global::Java.Interop.JniPeerMembers JniPeerMembers {
+			get => _members;
+		}
+
+		/// <summary>
+		/// The runtime compares this handle with the peer's class to choose the call path.
+		/// </summary>
+		[global::System.Diagnostics.DebuggerBrowsable (global::System.Diagnostics.DebuggerBrowsableState.Never)]
+		[global::System.ComponentModel.EditorBrowsable (global::System.ComponentModel.EditorBrowsableState.Never)]
+		protected override nint ThresholdClass {
+			get { return _members.JniPeerType.PeerReference.Handle; }
+		}
+
+		/// <summary>
+		/// This is the managed type paired with ThresholdClass.
+		/// </summary>
+		[global::System.Diagnostics.DebuggerBrowsable (global::System.Diagnostics.DebuggerBrowsableState.Never)]
+		[global::System.ComponentModel.EditorBrowsable (global::System.ComponentModel.EditorBrowsableState.Never)]
+		protected override global::System.Type ThresholdType {
+			get { return _members.ManagedPeerType;	}
+		}
+
+		/// <summary>
+		/// This constructor wraps an existing Java object, and the transfer mode sets reference
+		/// ownership.
+		/// </summary>
+		protected SWIGTYPE_p_f_p_struct_otc_publisher_p_void__void (nint javaReference, global::Android.Runtime.JniHandleOwnership transfer) : base (javaReference, transfer) {}
+
+		/// <summary>
+		/// The Java class path must equal the Register attribute.
+		/// </summary>
+		static readonly global::Java.Interop.JniPeerMembers _members = new global::Android.Runtime.XAPeerMembers ("com/opentok/otc/SWIGTYPE_p_f_p_struct_otc_publisher_p_void__void", typeof (SWIGTYPE_p_f_p_struct_otc_publisher_p_void__void));
+
+		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.opentok.otc']/class[@name='SWIGTYPE_p_f_p_struct_otc_publisher_p_void__void']/constructor[@name='SWIGTYPE_p_f_p_struct_otc_publisher_p_void__void' and count(parameter)=0]"
+		[global::Android.Runtime.Register (".ctor", "()V", "")]
+		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Trimming is disabled for Xamarin.Android")]
+		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("AOT", "IL3050:RequiresDynamicCode", Justification = "Trimming is disabled for Xamarin.Android")]
+		protected unsafe SWIGTYPE_p_f_p_struct_otc_publisher_p_void__void () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+		{
+			// A non-zero handle means the runtime is wrapping an existing peer, so nothing is
+			// created.
+			if (Handle != IntPtr.Zero)
+				return;
+
+			// The start and finish steps bracket the Java constructor so that derived types can be
+			// registered before it runs.
+			global::Java.Interop.JniObjectReference reference = _members.InstanceMethods.StartCreateInstance ("()V", GetType (), null);
+			// TransferLocalRef gives the local reference to this wrapper.
+			SetHandle (reference.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+			_members.InstanceMethods.FinishCreateInstance ("()V", this, null);
+		}
+
+
+		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.opentok.otc']/class[@name='SWIGTYPE_p_f_p_struct_otc_publisher_p_void__void']/constructor[@name='SWIGTYPE_p_f_p_struct_otc_publisher_p_void__void' and count(parameter)=2 and parameter[1][@type='long'] and parameter[2][@type='boolean']]"
+		[global::Android.Runtime.Register (".ctor", "(JZ)V", "")]
+		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Trimming is disabled for Xamarin.Android")]
+		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("AOT", "IL3050:RequiresDynamicCode", Justification = "Trimming is disabled for Xamarin.Android")]
+		protected unsafe SWIGTYPE_p_f_p_struct_otc_publisher_p_void__void (long p0, bool p1) : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+		{
+			// This skips creation when a peer is already bound.
+			if (Handle != IntPtr.Zero)
+				return;
+
+			// (JZ)V is a long followed by a boolean.
+			const string __id = "(JZ)V";
+			var __jniArgs = stackalloc global::Java.Interop.JniArgumentValue[2];
+			__jniArgs [0] = new global::Java.Interop.JniArgumentValue (p0);
+			__jniArgs [1] = new global::Java.Interop.JniArgumentValue (p1);
+			var __r = _members.InstanceMethods.StartCreateInstance (__id, GetType (), __jniArgs);
+			SetHandle (__r.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
+			// The same argument block goes to both creation steps.
+			_members.InstanceMethods.FinishCreateInstance (__id, this, __jniArgs);
+		}
+
+		// Metadata.xml XPath method reference: path="/api/package[@name='com.opentok.otc']/class[@name='SWIGTYPE_p_f_p_struct_otc_publisher_p_void__void']/method[@name='a' and count(parameter)=1 and parameter[1][@type='com.opentok.otc.SWIGTYPE_p_f_p_struct_otc_publisher_p_void__void']]"
+		[global::Android.Runtime.Register ("a", "(Lcom/opentok/otc/SWIGTYPE_p_f_p_struct_otc_publisher_p_void__void;)J", "")]
+		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("Trimming", "IL2026:RequiresUnreferencedCode", Justification = "Trimming is disabled for Xamarin.Android")]
+		[global::System.Diagnostics.CodeAnalysis.SuppressMessage("AOT", "IL3050:RequiresDynamicCode", Justification = "Trimming is disabled for Xamarin.Android")]
+		protected static unsafe long GetCPtr (global::Com.Opentok.Otc.SWIGTYPE_p_f_p_struct_otc_publisher_p_void__void? p0)
+		{
+			// The static Java method "a" returns the native pointer of the given instance, as a
+			// long.
+			const string __id = "a.(Lcom/opentok/otc/SWIGTYPE_p_f_p_struct_otc_publisher_p_void__void;)J";
+			try {
+				var __jniArgs = stackalloc global::Java.Interop.JniArgumentValue [1];
+				// Null is sent as a null JNI reference.
+				__jniArgs [0] = new global::Java.Interop.JniArgumentValue ((p0 == null) ? IntPtr.Zero : ((global::Java.Lang.Object) p0).Handle);
+				var __rm = _members.StaticMethods.InvokeInt64Method (__id, __jniArgs);
+				return __rm;
+			} finally {
+				// This holds p0 alive until the JNI call has finished.
+				global::System.GC.KeepAlive (p0);
+			}
+		}
+}

@@ -1,0 +1,11 @@
+namespace Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Counters;
+
+/// <summary>
+/// Period over which usage counters are gathered.
+/// </summary>
+public enum SamplingType
+{
+    Daily = 0,
+    Monthly = 1,
+    LastFitting = 2
+}

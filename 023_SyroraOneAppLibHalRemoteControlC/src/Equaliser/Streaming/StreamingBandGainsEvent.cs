@@ -1,0 +1,11 @@
+using Syrora.OneApp.Lib.InternalFramework;
+
+namespace Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Equaliser.Streaming;
+
+/// <summary>
+/// The array is held by reference, not copied, so later changes to it show through BandGains.
+/// </summary>
+public sealed class StreamingBandGainsEvent(Side side, int[] bandGains) : HiEvent(side)
+{
+    public int[] BandGains { get; } = bandGains;
+}

@@ -1,0 +1,24 @@
+namespace Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming;
+
+/// <summary>
+/// Current streaming mode of the aids; Other covers every mode not listed here.
+/// </summary>
+public enum StreamingState
+{
+    Idle,
+
+    ObleSearching,
+    ObleStreaming,
+
+    AbleStreaming,
+    AshaStreaming,
+
+    EbleStreaming,
+
+    // Bis  State
+    EbleBisSearching,
+    EbleBisStreaming,
+
+    // Common Streaming State
+    Other
+}

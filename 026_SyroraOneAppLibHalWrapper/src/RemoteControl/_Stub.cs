@@ -1,0 +1,1 @@
+namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl;

@@ -1,0 +1,26 @@
+using System;
+using Syrora.OneApp.Lib.Hal.Wfu.Contracts.UpdateInfo;
+using DeviceUpdateStatus = Syrora.MpHal.DeviceUpdateManager.DeviceUpdateStatus;
+
+namespace Syrora.OneApp.Lib.Hal.Wrapper.Wfu.Infrastructure;
+
+internal static class Extensions
+{
+    /// <summary>
+    /// Maps each HAL device status to the contract status one to one.
+    /// </summary>
+    public static UpdateStatus ToUpdateStatus(this DeviceUpdateStatus status)
+    {
+        // Any status without a mapping throws, so a new HAL status value must be added here before
+        // it can be reported.
+        return status switch
+        {
+            DeviceUpdateStatus.Idle => UpdateStatus.Idle,
+            DeviceUpdateStatus.Success => UpdateStatus.Success,
+            DeviceUpdateStatus.Failed => UpdateStatus.Failed,
+            DeviceUpdateStatus.FirmwareTransferring => UpdateStatus.FirmwareTransferring,
+            DeviceUpdateStatus.Updating => UpdateStatus.Updating,
+            _ => throw new ArgumentOutOfRangeException(nameof(status), status, null)
+        };
+    }
+}

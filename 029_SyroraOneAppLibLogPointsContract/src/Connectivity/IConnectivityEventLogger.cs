@@ -1,0 +1,24 @@
+using Syrora.OneApp.Lib.LogPoints.Contracts.Features.Pairing.Models;
+using Syrora.OneApp.Lib.InternalFramework;
+
+namespace Syrora.OneApp.Lib.LogPoints.Contracts.Features.Connectivity;
+
+public interface IConnectivityEventLogger
+{
+    /// <summary>
+    /// A null duration allows a connection event that has no measured reconnection time.
+    /// </summary>
+    void LogHiConnectedEvent(Side side, TimeSpan? reconnectionDuration);
+
+    /// <summary>
+    /// Side is nullable, so a lost connection can be logged without naming a side.
+    /// </summary>
+    void LogHiConnectionLostEvent(Side? side);
+
+    /// <summary>
+    /// Takes one status for each side plus the total duration of the process.
+    /// </summary>
+    void LogConnectionProcessCompletedEvent(GodzillaHiStatus leftHiStatus, GodzillaHiStatus rightHiStatus, TimeSpan duration);
+
+    void LogDetectionProcessCompletedEvent(bool processResult, TimeSpan duration);
+}

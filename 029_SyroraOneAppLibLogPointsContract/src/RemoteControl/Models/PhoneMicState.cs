@@ -1,0 +1,16 @@
+namespace Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteControl.Models;
+
+/// <summary>
+/// Represents constant values, which indicates phone mic state.
+/// </summary>
+/// <remarks>
+/// Changing the name of enum constants can cause failure in other apps.
+/// </remarks>
+public enum PhoneMicState
+{
+    /// <summary>
+    /// Renaming members may break apps that consume the logged names.
+    /// </summary>
+    Enabled,
+    Disabled,
+}

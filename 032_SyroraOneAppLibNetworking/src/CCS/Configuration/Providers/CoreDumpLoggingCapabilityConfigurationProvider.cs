@@ -1,0 +1,36 @@
+using System;
+using Syrora.OneApp.Lib.Configuration.Contracts.Configuration;
+using Syrora.OneApp.Lib.Networking.CCS.Configuration.Providers;
+using Syrora.OneApp.Lib.Networking.Contracts.CCS.Model;
+
+namespace Syrora.OneApp.Lib.Networking.CCS.Configuration.Providers;
+
+/// <summary>
+/// Supplies the name and version of the core dump logging section, and uses the default request
+/// factory.
+/// </summary>
+internal sealed class
+    CoreDumpLoggingCapabilityConfigurationProvider : ICapabilityConfigurationProvider<
+        CoreDumpLoggingCapabilityDto>
+{
+    public CoreDumpLoggingCapabilityConfigurationProvider(
+        IAppConfiguration appConfiguration,
+        IDefaultRequestFactory defaultRequestFactory)
+    {
+        Name = appConfiguration.CoreDumpLoggingCapabilityName;
+        Version = appConfiguration.CoreDumpLoggingCapabilityVersion;
+        RequestFactory = defaultRequestFactory;
+    }
+
+    public string Name { get; }
+
+    public Version Version { get; }
+
+    /// <summary>
+    /// With TimeSpan.MaxValue the cached copy never expires, so a refresh comes only from the 16
+    /// hour default.
+    /// </summary>
+    public TimeSpan CacheTimeToLive { get; } = TimeSpan.MaxValue;
+
+    public ICcsRequestFactory RequestFactory { get; }
+}

@@ -1,0 +1,9 @@
+#pragma warning disable 1591
+
+namespace Syrora.OneApp.Lib.Networking {
+	public class Resource : global::_Microsoft.Android.Resource.Designer.Resource {
+        public Resource() {
+        }
+    }
+}
+#pragma warning restore 1591

@@ -1,0 +1,6 @@
+namespace Syrora.OneApp.Lib.UI
+{
+    public class Resource : _Microsoft.Android.Resource.Designer.Resource
+    {
+    }
+}

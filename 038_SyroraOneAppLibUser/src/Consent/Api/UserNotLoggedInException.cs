@@ -1,0 +1,4 @@
+namespace Syrora.OneApp.Lib.User.Consent.Api
+{
+    public sealed class UserNotLoggedInException : Exception;
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Threading.Tasks;
+
+namespace Syrora.OneApp.Module.Contracts.PairingFlow;
+
+/// <summary>
+///  Parameters needed for the return of pairing flow.
+/// </summary>
+public sealed record PairingFlowCallbacks(
+	Func<Task>? PairingFlowCompletionHandler,
+	bool RemovePairedDevices = false
+);

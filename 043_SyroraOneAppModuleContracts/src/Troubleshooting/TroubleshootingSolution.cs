@@ -1,0 +1,61 @@
+namespace Syrora.OneApp.Module.Contracts.Troubleshooting;
+
+/// <summary>
+/// Values are implicit, starting at 0 with RestartYourHearingAids, so inserting or reordering
+/// members shifts every later number. Platform variants are separate members, as with the iOS and
+/// Android pairing entries. Root comes last at 50.
+/// </summary>
+public enum TroubleshootingSolution
+{
+  RestartYourHearingAids,
+  RestartTheApp,
+  TurnBluetoothOffAndOn,
+  UnpairHearingAids,
+  ClearBluetoothCache,
+  PairAgainYourHearingAids_iOS,
+  PairAgainYourHearingAids_Android,
+  CheckTheBatteries,
+  ContactSupport,
+  TryWithoutHearingAids,
+  RestartYourMobileDevice,
+  Follow3Rules,
+  TurnOffAllOtherBluetoothDevices,
+  CheckForMobileDeviceUpdates,
+  TurnOffBluetoothInAllNearbyDevices,
+  TurnOffWiFi,
+  TurnOffBluetoothInOtherNearbyPhones,
+  PlaySound,
+  ConnectivityIssues,
+  ConnectToTvSet,
+  ConnectTvaToslink,
+  ConnectTvaRca,
+  ConnectTvaScart,
+  ConnectTvaMiniJack,
+  DisablePhoneSystemSounds,
+  CloseApp,
+  PairTvaWithHearingAids,
+  PairTvaWithHearingAidsAgain,
+  TvSoundTooLoud,
+  PutTvaCloserToHearingAids,
+  PutSilentMode,
+  ContactHcp,
+  BatteryHowToHandleNew,
+  BatteryHowToImproveReadings,
+  BatteryHowToExtendLife,
+  Use1HearingAid,
+  ReconnectHearingAids,
+  RemovePairingWithOtherDevices,
+  RemoveOtherBluetoothConnections,
+  RepeatingStreamingBreaks,
+  RepeatingStreamingBreaksWithBottomSheet,
+  OneHearingAidDisconnected,
+  OneHearingAidDisconnectedWithBottomSheet,
+  OneHearingAidNotStreaming,
+  GeneralConnectivityIssues,
+  PairingConnectivityIssues,
+  PhoneInterruptTv,
+  TvSoundsOffOn,
+  AppSwitchingPrograms,
+  HearingAidsDisconnectedIssues,
+  Root
+}

@@ -1,0 +1,21 @@
+using Syrora.OneApp.Lib.Hal.Session.Contracts;
+using Syrora.OneApp.Lib.LogPoints.Contracts.Features.HearingAids.Models;
+
+namespace Syrora.OneApp.Module.HearingAids.Core.DoubleTap;
+public static class HiDataExtensions
+{
+    /// <summary>
+    /// Order matters: both sides true must match before the single-side arms. Null or false on both
+    /// sides gives Disabled.
+    /// </summary>
+    public static TapCallControlState ToDoubleTapState(this HiData<bool?> data)
+    {
+        return data switch
+        {
+            { Left: true, Right: true } => TapCallControlState.Enabled,
+            { Left: true } => TapCallControlState.EnabledLeft,
+            { Right: true } => TapCallControlState.EnabledRight,
+            _ => TapCallControlState.Disabled
+        };
+    }
+}

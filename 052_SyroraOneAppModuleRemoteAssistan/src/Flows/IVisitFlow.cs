@@ -1,0 +1,31 @@
+using System;
+using System.Threading.Tasks;
+using Syrora.OneApp.Module.RemoteAssistance.Core.Models;
+
+namespace Syrora.OneApp.Module.RemoteAssistance.Core.Flows;
+
+public interface IVisitFlow
+{
+    Task StartAsync();
+
+    /// <summary>
+    /// Callers may pass shouldNotifyHcp; VisitFlow does not read it.
+    /// </summary>
+    Task GoNextAsync(bool shouldNotifyHcp = false);
+
+    Task GoBackAsync();
+
+    Task ShowUpdateAppAsync();
+
+    Task ShowSomethingWentWrongAsync(Action cleanUpAction);
+
+    Task ShowEuLostConnectionAsync(EuOfflineParameter parameter);
+
+    Task ShowHcpLostConnectionAsync(bool isInSituMode);
+
+    Task ClosePopupAsync();
+
+    Task GoToChatAsync();
+
+    Task ShowInSituAsync(bool isHiCorrupted);
+}

@@ -1,0 +1,11 @@
+namespace Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Communication.InSitu;
+
+/// <summary>
+/// In-situ state of a hearing instrument.
+/// </summary>
+public enum InSituHiState
+{
+    Ready,
+    InSitu,
+    Unsettled,
+}

@@ -1,0 +1,11 @@
+namespace Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Configuration
+{
+
+    using System;
+    using GALMERIA.RemoteAssistance.Common;
+
+    internal class BlRemoteVersionProvider : IBlRemoteVersionProvider
+    {
+        public Range<Version> SupportedVersions { get; } = new Range<Version>(new Version(2, 0, 0, 0), new Version(2, 1, 0, 0));
+    }
+}

@@ -1,0 +1,23 @@
+using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Equalizer;
+using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program;
+using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming;
+using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.State;
+
+namespace Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Streaming
+{
+    /// <summary>
+    /// Stores and loads equalizer band gains per streaming state and program.
+    /// </summary>
+    public interface IStreamingEqualizerDataRepository
+    {
+        /// <summary>
+        /// The streaming state may be null when it is stored.
+        /// </summary>
+        Task StoreEqualizerDataAsync(BandGains bandGains, StreamingState? streamingState, ProgramCategory programCategory);
+
+        /// <summary>
+        /// Loading needs the full program and the general streaming state.
+        /// </summary>
+        Task<BandGains> RetrieveEqualizerDataAsync(HearingAidProgram program, GeneralStreamingState streamingState);
+    }
+}

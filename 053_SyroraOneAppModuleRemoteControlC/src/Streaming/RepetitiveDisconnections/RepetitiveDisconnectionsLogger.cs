@@ -1,0 +1,53 @@
+using Syrora.OneApp.Lib.Diagnostics.Contracts;
+using Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices;
+using Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteControl;
+
+namespace Syrora.OneApp.Module.RemoteControl.Core.Streaming.RepetitiveDisconnections;
+
+internal sealed class RepetitiveDisconnectionsLogger : IAppReadyService
+{
+	private readonly IRepetitiveDisconnectionsSubscriber _repetitiveDisconnectionsSubscriber;
+	private readonly IAppLogger<RepetitiveDisconnectionsLogger> _appLogger;
+	private readonly IRemoteControlEventLogger _remoteControlEventLogger;
+	private IDisposable? _subscription;
+
+	public RepetitiveDisconnectionsLogger(IRepetitiveDisconnectionsSubscriber repetitiveDisconnectionsSubscriber, IAppLogger<RepetitiveDisconnectionsLogger> appLogger, IRemoteControlEventLogger remoteControlEventLogger)
+	{
+		_repetitiveDisconnectionsSubscriber = repetitiveDisconnectionsSubscriber;
+		_appLogger = appLogger;
+		_remoteControlEventLogger = remoteControlEventLogger;
+	}
+
+	public void Start()
+	{
+		_subscription = Run();
+	}
+
+	public void Dispose()
+	{
+		// Null when Start never ran, making Dispose a no-op.
+		_subscription?.Dispose();
+	}
+
+	/// <summary>
+	/// The filter is false when the merged rule state is null, so disconnections only count while
+	/// some side reports active streaming.
+	/// </summary>
+	private IDisposable Run()
+		=> _repetitiveDisconnectionsSubscriber.Subscribe(
+			streamingStateMergedModels => streamingStateMergedModels.ruleMergedState is not null && streamingStateMergedModels.ruleMergedState.IsAnyStreamingActiveOnAnySide(),
+			OnRepetitiveDisconnectionDetected
+		);
+
+	/// <summary>
+	/// Both calls are synchronous, so the handler returns an already completed task.
+	/// </summary>
+	private Task OnRepetitiveDisconnectionDetected(List<DateTimeOffset> disconnections)
+	{
+		_appLogger.Debug("Detected repetitive disconnections while streaming event has been sent.");
+
+		_remoteControlEventLogger.LogRepetitiveDisconnectionEvent(disconnections);
+
+		return Task.CompletedTask;
+	}
+}

@@ -1,0 +1,23 @@
+namespace Bindables.Maui;
+
+using System;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Graphics;
+
+/// <summary>
+/// Marks the field as an Attached BindableProperty and generates a property to wrap it.
+/// </summary>
+[System.CodeDom.Compiler.GeneratedCodeAttribute("Bindables.Maui.MauiPropertyGenerator", "1.4.1.0")]
+[System.AttributeUsage(System.AttributeTargets.Field)]
+internal class AttachedPropertyAttribute : System.Attribute
+{
+    public Type PropertyType { get; }
+    public string? OnPropertyChanged { get; set; }
+    public string? DefaultValueField { get; set; }
+    public BindingMode BindingMode { get; set; }
+
+    public AttachedPropertyAttribute(Type propertyType)
+    {
+        PropertyType = propertyType;
+    }
+}

@@ -1,0 +1,19 @@
+namespace Galmeria.Genesis.SoftwareUpdater.Common
+{
+    /// <summary>
+    /// Status values to set on DownloadJobInfo class.
+    /// </summary>
+    public enum DownloadJobStatus
+    {
+        /// <summary>
+        /// Explicit zero makes NotStarted the default value of an unset status.
+        /// </summary>
+        NotStarted = 0,
+        Started,
+        Completed,
+        Error,
+        Suspended,
+        Canceled,
+        Unknown
+    }
+}

@@ -1,0 +1,7 @@
+namespace GALMERIA.RemoteAssistance.SessionKeyAnonymization
+{
+    public interface ISessionKeyAnonymizer
+    {
+        string Anonymize(string sessionKey);
+    }
+}

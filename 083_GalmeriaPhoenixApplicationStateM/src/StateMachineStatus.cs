@@ -1,0 +1,16 @@
+namespace Galmeria.Phoenix.Application.StateMachineEngine
+{
+    /// <summary>
+    /// Lifecycle status of a state machine engine, as read from Status and reported through
+    /// StatusChanged.
+    /// </summary>
+    public enum StateMachineStatus
+    {
+        Created,
+        Initializing,
+        Ready,
+        Running,
+        Faulted,
+        Stopped  
+    }
+}

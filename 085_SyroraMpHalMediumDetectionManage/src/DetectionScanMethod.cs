@@ -1,0 +1,17 @@
+using System.Runtime.Serialization;
+
+namespace Syrora.MpHal.MediumDetectionManager;
+
+/// <summary>
+/// Explicit values keep the wire numbers stable if members are reordered.
+/// </summary>
+[DataContract]
+public enum DetectionScanMethod
+{
+    [EnumMember]
+    FullScan = 0,
+    [EnumMember]
+    OnlyOneOfEachDevice = 1,
+    [EnumMember]
+    QuickScan = 2
+}

@@ -1,0 +1,17 @@
+using System.Runtime.Serialization;
+
+namespace Syrora.MpHal.MediumDetectionManager;
+
+/// <summary>
+/// Failed ends an upgrade just as Completed does.
+/// </summary>
+[DataContract]
+public enum UpgradeStatus
+{
+    [EnumMember]
+    Started,
+    [EnumMember]
+    Completed,
+    [EnumMember]
+    Failed
+}

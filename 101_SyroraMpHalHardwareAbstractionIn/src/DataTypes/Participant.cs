@@ -1,0 +1,11 @@
+namespace Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes
+{
+    /// <summary>
+    /// Identifies which side is asking for versions.
+    /// </summary>
+    public enum Participant
+    {
+        Hcp,
+        EndUser
+    }
+}

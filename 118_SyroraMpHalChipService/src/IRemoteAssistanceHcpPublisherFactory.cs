@@ -1,0 +1,9 @@
+namespace Syrora.MpHal.ChipService;
+
+/// <summary>
+/// Creates a fresh publisher.
+/// </summary>
+public interface IRemoteAssistanceHcpPublisherFactory
+{
+    IRemoteAssistanceHcpPublisher Create();
+}

@@ -1,0 +1,9 @@
+namespace Syrora.MpHal.ChipService.RemoteAssistance.DTO.FunctionArguments
+{
+    /// <summary>
+    /// A wrapped version of PortScanModeDTO
+    /// </summary>
+    public class PortScanModeFunctionArgumentDTOv1 : FunctionArgumentDTOv1<PortScanModeDTOv1>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Syrora.MpHal.ChipService.RemoteAssistance.DTO
+{
+    /// <summary>
+    /// Which instrument application is addressed.
+    /// </summary>
+    public enum HiApplicationIdDTOv1
+    {
+        Primary,
+        Maintenance
+    }
+}

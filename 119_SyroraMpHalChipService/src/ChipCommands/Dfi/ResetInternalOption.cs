@@ -1,0 +1,17 @@
+using System.Runtime.Serialization;
+
+namespace Syrora.MpHal.ChipService.ChipCommands.Dfi
+{
+    /// <summary>
+    /// Only Backdoor has an explicit value; the others follow as 1, 2 and 3, so inserting a member
+    /// shifts every later value.
+    /// </summary>
+    [DataContract]
+    public enum ResetInternalOption
+    {
+        Backdoor = 0,
+        BootFromRam,
+        BootFromNvram,
+        BootIntoProgrammingMode
+    }
+}

@@ -1,0 +1,21 @@
+using System.Runtime.Serialization;
+
+namespace Syrora.MpHal.ChipService.ChipCommands
+{
+    /// <summary>
+    /// No explicit values, so members serialize by name but their numeric order is positional;
+    /// reordering changes their integer values.
+    /// </summary>
+    [DataContract]
+    public enum HIConfigurationPersistanceOption
+    {
+        [EnumMember]
+        AudibleAndBackgroundPersist,
+        [EnumMember]
+        AudibleAndInstantlyPersist,
+        [EnumMember]
+        AudibleOnly,
+        [EnumMember]
+        PersistOnly
+    }
+}

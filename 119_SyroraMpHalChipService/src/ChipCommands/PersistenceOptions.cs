@@ -1,0 +1,20 @@
+using System.Runtime.Serialization;
+
+namespace Syrora.MpHal.ChipService.ChipCommands
+{
+    /// <summary>
+    /// Flags enum; 0x0002 is unused and no member has the value 0, so "no options" is an unnamed
+    /// zero.
+    /// </summary>
+    [DataContract]
+    [System.Flags]
+    public enum PersistenceOptions
+    {
+        [EnumMember]
+        PerformChecks = 0x0001, // Deprecated
+        [EnumMember]
+        OptimizeWithCache = 0x0004,
+        [EnumMember]
+        ApplyToCache = 0x0008
+    }
+}

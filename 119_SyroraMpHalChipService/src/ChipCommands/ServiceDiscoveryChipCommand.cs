@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using System.Xml.Serialization;
+
+namespace Syrora.MpHal.ChipService.ChipCommands
+{
+    [DataContract]
+    [KnownType(typeof((uint, Version)))]
+    public class ServiceDiscoveryChipCommand : ChipCommand
+    {
+        public override string Name => "ServiceDiscoveryChipCommand";
+
+        public override bool IsInteractiveCommand => true;
+
+        public List<(uint Uid, Version Version)> Services { get; } = new List<(uint, Version)>(20);
+    }
+}
+#pragma warning restore 1591

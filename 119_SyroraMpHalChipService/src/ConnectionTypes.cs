@@ -1,0 +1,12 @@
+namespace Syrora.MpHal.ChipService
+{
+    /// <summary>
+    /// Starts at 1, so a default of 0 is not a named connection type.
+    /// </summary>
+    public enum ConnectionTypes
+    {
+        Normal = 1,
+        DeviceUpdate = 2,
+        DeviceInitialize = 3
+    }
+}

@@ -1,0 +1,16 @@
+using System.Runtime.Serialization;
+
+namespace Syrora.MpHal.ChipService
+{
+    [DataContract]
+    public enum ScanningType
+    {
+        /// <summary>
+        /// Deterministic is the default (0).
+        /// </summary>
+        [EnumMember]
+        Deterministic,
+        [EnumMember]
+        Timed
+    }
+}

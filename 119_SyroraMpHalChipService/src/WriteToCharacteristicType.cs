@@ -1,0 +1,16 @@
+using System.Runtime.Serialization;
+
+namespace Syrora.MpHal.ChipService
+{
+    [DataContract]
+    public enum WriteToCharacteristicType
+    {
+        /// <summary>
+        /// WithResponse is the default (0).
+        /// </summary>
+        [EnumMember]
+        WithResponse,
+        [EnumMember]
+        WithoutResponse
+    }
+}

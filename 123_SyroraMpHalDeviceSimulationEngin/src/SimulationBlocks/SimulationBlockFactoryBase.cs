@@ -1,0 +1,16 @@
+using System;
+
+namespace Syrora.MpHal.DeviceSimulationEngine.SimulationBlocks
+{
+    using SimulatorInterface.SimulationModel;
+
+    /// <summary>
+    /// Connects a factory to the settings type it handles by way of SettingsType.
+    /// </summary>
+    internal abstract class SimulationBlockFactoryBase<TSettingsType> : ISimulationBlockFactory
+    {
+        public abstract ISimulationBlock Create(Settings settings);
+
+        public Type SettingsType => typeof(TSettingsType);
+    }
+}

@@ -1,0 +1,16 @@
+namespace Syrora.MpHal.DeviceSimulationEngine.SimulationBlocks
+{
+    using SimulatorInterface.SimulationModel;
+
+    /// <summary>
+    /// Runs the same processing as FrontEndSimulationBlock but registers under its own settings
+    /// type.
+    /// </summary>
+    internal class TelecoilFrontEndSimulationBlock : FrontEndSimulationBlock
+    {
+        internal TelecoilFrontEndSimulationBlock(TelecoilFrontEndSettings settings)
+            : base(settings)
+        {
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using System.Runtime.Serialization;
+
+namespace Syrora.MpHal.DeviceSimulationManager
+{
+    [DataContract]
+    public class Inlets
+    {
+        [DataMember]
+        public PolarSpectrum? Front { get; set; }
+
+        [DataMember]
+        public PolarSpectrum? Rear { get; set; }
+    }
+
+    [DataContract]
+    public class PolarSpectrum
+    {
+        /// <summary>
+        /// Property names are the serialized member names, so renaming one breaks existing clients;
+        /// each array may arrive null.
+        /// </summary>
+        [DataMember]
+        public double[]? Frequencies { get; set; }
+
+        [DataMember]
+        public double[]? Magnitude { get; set; }
+
+        [DataMember]
+        public double[]? Phase { get; set; }
+    }
+    
+    [DataContract]
+    public enum SpectrumSignalType
+    {
+        [EnumMember]
+        Noise,
+
+        [EnumMember]
+        Sinusoid
+    }
+
+    [DataContract]
+    public enum OutputSignalUnit
+    {
+        /// <summary>
+        /// The Value strings fix the wire names, so renaming DBSPL or DBuN in code leaves
+        /// serialized messages unchanged.
+        /// </summary>
+        [EnumMember(Value = "DBSPL")]
+        DBSPL,
+        [EnumMember(Value = "DBuN")]
+        DBuN,
+    }
+
+    [DataContract]
+    public enum SoundIncidence
+    {
+        /// <summary>
+        /// Without an explicit Value these members serialize by their names, so renaming one
+        /// changes what clients send and receive.
+        /// </summary>
+        [EnumMember]
+        Angle0,
+        [EnumMember]
+        Angle45
+    }
+}

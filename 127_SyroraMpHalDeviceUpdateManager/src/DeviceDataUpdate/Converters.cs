@@ -1,0 +1,47 @@
+using System;
+using Syrora.MpHal.ChipService;
+
+namespace Syrora.MpHal.DeviceUpdateManager.DeviceDataUpdate
+{
+    /// <summary>
+    /// Maps enums between the interface and chip service namespaces. Any value without a mapping
+    /// throws rather than passing through silently.
+    /// </summary>
+    internal static class Converters
+    {
+        public static PackageCategory Convert(this Syrora.MpHal.DeviceUpdateManagerInterface.PackageCategory packageCategory)
+        {
+            // Only Nda is mapped, so any other category raises ArgumentOutOfRangeException.
+            switch (packageCategory)
+            {
+                case DeviceUpdateManagerInterface.PackageCategory.Nda:
+                    return PackageCategory.Nda;
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(packageCategory), packageCategory, null);
+            }
+        }
+
+        /// <summary>
+        /// Despite the parameter name, this converts an update status. A new chip status value must
+        /// be added here, or it will throw.
+        /// </summary>
+        public static DeviceUpdateManagerInterface.DeviceDataUpdateStatus Convert(this ChipService.DeviceDataUpdateStatus packageCategory)
+        {
+            switch (packageCategory)
+            {
+                case ChipService.DeviceDataUpdateStatus.Unknown:
+                    return DeviceUpdateManagerInterface.DeviceDataUpdateStatus.Unknown;
+                case ChipService.DeviceDataUpdateStatus.NotInUpdateMode:
+                    return DeviceUpdateManagerInterface.DeviceDataUpdateStatus.NotInUpdateMode;
+                case ChipService.DeviceDataUpdateStatus.UpdateReady:
+                    return DeviceUpdateManagerInterface.DeviceDataUpdateStatus.UpdateReady;
+                case ChipService.DeviceDataUpdateStatus.ProcessingUpdate:
+                    return DeviceUpdateManagerInterface.DeviceDataUpdateStatus.ProcessingUpdate;
+                case ChipService.DeviceDataUpdateStatus.Updated:
+                    return DeviceUpdateManagerInterface.DeviceDataUpdateStatus.Updated;
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(packageCategory), packageCategory, null);
+            }
+        }
+    }
+}

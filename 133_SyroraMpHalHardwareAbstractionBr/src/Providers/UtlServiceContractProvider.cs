@@ -1,0 +1,33 @@
+using Syrora.MpConfig;
+using Syrora.MpHal.HardwareAbstractionInterfaces;
+using Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes;
+using System;
+using System.Linq;
+using UtlServiceIdentification = Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes.UtlServiceIdentification;
+
+namespace Syrora.MpHal.HardwareAbstractionBridge.Providers;
+
+/// <summary>
+/// Maps the model's UTL service contracts into the interface type.
+/// </summary>
+internal class UtlServiceContractProvider(IQueryHardwareAbstractionModel hardwareAbstractionModelService) : IUtlServiceContractProvider
+{
+    private readonly IQueryHardwareAbstractionModel hardwareAbstractionModelService = hardwareAbstractionModelService ?? throw new ArgumentNullException(nameof(hardwareAbstractionModelService));
+
+    public UtlServiceContract GetCompatibleUtlServiceContract(uint serviceId, Version version)
+        => GetCompatibleUtlServiceContracts([(serviceId, version)]).SingleOrDefault();
+
+    public UtlServiceContract[] GetCompatibleUtlServiceContracts((uint ServiceId, Version Version)[] services)
+        => [.. hardwareAbstractionModelService.GetCompatibleUtlServiceContracts(services)
+            .Where(r => r.Identification.ServiceId.HasValue)
+            .Select(r => new UtlServiceContract
+            {
+                Identification = new UtlServiceIdentification
+                {
+                    ServiceId = r.Identification.ServiceId.Value,
+                    ServiceName = r.Identification.ServiceName,
+                    Version = r.Identification.Version
+                },
+                Document = r.Document != null ? new System.Xml.Linq.XElement(r.Document): null
+            })];
+}

@@ -1,0 +1,188 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Syrora.MpHal.HIConnectionManager
+{
+    /// <summary>
+    /// Kinds of device that can be bonded to an instrument; None is the default value zero.
+    /// </summary>
+    public enum BondedDeviceType
+    {
+        None,
+        HearingInstrument,
+        RemoteControl,
+        Tv,
+        NewtMicControl,
+        AudioClip,
+        FittingDongle,
+        IDevice,
+        NewtMicStreaming,
+        Asha,
+        Eble,
+        EbleDongle,
+        EbleDongleEpos,
+        EbleDongleNightOut
+    }
+
+	/// <summary>
+	/// Undefined is last, so it is not the default value; Implicit is.
+	/// </summary>
+	public enum BleReconnectionStrategy
+	{
+		Implicit,
+		Explicit,
+		Undefined
+	}
+
+	public enum BleConnectionState
+    {
+        Connected,
+        Disconnected
+    }
+
+    public enum HIAppStateValidationResult
+    {
+        Ready,
+        WrongApplicationType,
+        WrongBootState,
+        WrongUpdateStatus,
+        ActiveUpdate
+    }
+
+	public enum ReconnectType
+    {
+        Gatt,
+        UTL
+    }
+
+	/// <summary>
+	/// Ordered as bonding progresses from None through Bonding to Bonded.
+	/// </summary>
+	[DataContract]
+	public enum BondingState
+	{
+		[EnumMember]
+		None,
+		[EnumMember]
+		Bonding,
+		[EnumMember]
+		Bonded
+	}
+
+	/// <summary>
+	/// Each member is a distinct bit, so states combine; zero is None, and a value like 1 | 2 means
+	/// Ready and Busy together.
+	/// </summary>
+	[DataContract]
+	[Flags]
+	public enum CommunicationStates
+	{
+		[EnumMember]
+		None = 0,
+		[EnumMember]
+		Ready = 1 << 0,
+		[EnumMember]
+		Busy = 1 << 1,
+		[EnumMember]
+		AudibleSettingsUpdateStarted = 1 << 2,
+		[EnumMember]
+		AudibleSettingsUpdateCompleted = 1 << 3,
+		[EnumMember]
+		BackgroundOperationPending = 1 << 4,
+		[EnumMember]
+		BackgroundOperationStarted = 1 << 5,
+		[EnumMember]
+		BackgroundOperationStopped = 1 << 6,
+		[EnumMember]
+		BackgroundOperationCompleted = 1 << 7,
+		[EnumMember]
+		FlushPending = 1 << 8,
+		[EnumMember]
+		FlushStarted = 1 << 9,
+		[EnumMember]
+		FlushCompleted = 1 << 10,
+		[EnumMember]
+		FlushFailed = 1 << 11,
+		[EnumMember]
+		BackgroundOperationNotNecessary = 1 << 12
+	}
+
+	[DataContract]
+	public enum ConnectionOption
+	{
+		[EnumMember]
+		Exclusive,
+		[EnumMember]
+		Interactive
+	}
+
+	/// <summary>
+	/// Members are not in lifecycle order, so compare by name, never by numeric order.
+	/// </summary>
+	[DataContract]
+	public enum ConnectionState
+	{
+		[EnumMember]
+		Initialized,
+		[EnumMember]
+		Connected,
+		[EnumMember]
+		Disconnected,
+		[EnumMember]
+		Closed,
+		[EnumMember]
+		Error,
+		[EnumMember]
+		Disconnecting,
+		[EnumMember]
+		Closing,
+		[EnumMember]
+		Open,
+		[EnumMember]
+		InitializedWTaget,
+		[EnumMember]
+		DeviceUpdate
+	}
+
+	[DataContract]
+	public enum DetectionState
+	{
+		[EnumMember]
+		Started,
+		[EnumMember]
+		Completed,
+		[EnumMember]
+		Aborted
+	}
+
+	[DataContract]
+	public enum DisconnectOption
+	{
+		[EnumMember]
+		Default,
+		[EnumMember]
+		PowerOffToShelf,
+		[EnumMember]
+		None,
+		[EnumMember]
+		Reset,
+		[EnumMember]
+		SilentReset,
+		[EnumMember]
+		HardReset
+	}
+
+	/// <summary>
+	/// Numbers are explicit, so serialized values stay stable if members are reordered.
+	/// </summary>
+	[DataContract]
+	public enum InstrumentScanMode
+	{
+		[EnumMember]
+		DiscoverInstruments = 0,
+		[EnumMember]
+		AlreadyBondedInstruments = 1,
+		[EnumMember]
+		ConnectedInstruments = 2
+	}
+}

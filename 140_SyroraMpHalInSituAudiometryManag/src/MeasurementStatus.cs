@@ -1,0 +1,20 @@
+using System.Runtime.Serialization;
+
+namespace Syrora.MpHal.InSituAudiometryManager
+{
+    /// <summary>
+    /// DataContract with EnumMember keeps these values serializable for contract-based clients.
+    /// </summary>
+    [DataContract]
+    public enum MeasurementStatus
+    {
+        [EnumMember]
+        Ready,
+
+        [EnumMember]
+        Stopped,
+
+        [EnumMember]
+        TalkOver,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Syrora.MpHal.LoggingInterface
+{
+    /// <summary>
+    /// Selects which kind of sensor ISensorEnabling.IsEnabled is asked about.
+    /// </summary>
+    public enum SensorType
+    {
+        Sensor,
+        PerformanceSensor
+    }
+}

@@ -1,0 +1,62 @@
+#nullable enable annotations
+
+using System;
+
+namespace Syrora.MpHal.MediumService.Common.Android.BleAbstractions
+{
+    /// <summary>
+    /// Connection broadcast for one device; the states are raw integers, with 2 handled as
+    /// connected and 0 as disconnected.
+    /// </summary>
+    public class BluetoothBroadcastConnectedStateEventArgs : EventArgs
+    {
+        public enum EventStates
+        {
+            HaConnectionChanged,
+            AclConnected,
+            AclDisconnected
+
+        }
+
+        public EventStates EventState { get; }
+        public string DeviceAddress { get; }
+        /// <summary>
+        /// Not read by the status service; only CurrentState decides the outcome.
+        /// </summary>
+        public int PreviousState { get; }
+        public int CurrentState { get; }
+
+        public BluetoothBroadcastConnectedStateEventArgs(EventStates eventState, string deviceAddress, int previousState, int currentState)
+        {
+            EventState = eventState;
+            DeviceAddress = deviceAddress;
+            PreviousState = previousState;
+            CurrentState = currentState;
+        }
+    }
+
+    public class BluetoothBroadcastReceiverReceivedEventArgs : EventArgs
+    {
+        public BluetoothBroadcastReceiverReceivedAction Action { get; }
+        public string DeviceAddress { get; }
+        /// <summary>
+        /// Null when the broadcast does not concern bonding.
+        /// </summary>
+        public BluetoothBond? BondState { get; }
+        /// <summary>
+        /// Null unless the action is an adapter state change.
+        /// </summary>
+        public BluetoothState? BluetoothAdapterState { get; }
+
+        public BluetoothBroadcastReceiverReceivedEventArgs(BluetoothBroadcastReceiverReceivedAction action,
+                                                           string deviceAddress,
+                                                           BluetoothBond? bondState,
+                                                           BluetoothState? bluetoothAdapterState)
+        {
+            Action = action;
+            DeviceAddress = deviceAddress;
+            BondState = bondState;
+            BluetoothAdapterState = bluetoothAdapterState;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Syrora.MpHal.MediumServiceInterface;
+
+namespace Syrora.MpHal.MediumService.Common;
+
+/// <summary>
+/// Picks the controller factory that matches a medium name.
+/// </summary>
+public interface IMediumControllerFactoryResolver
+{
+    IMediumControllerFactory Resolve(string mediumName);
+}

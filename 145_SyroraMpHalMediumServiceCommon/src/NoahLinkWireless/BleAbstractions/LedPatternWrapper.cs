@@ -1,0 +1,18 @@
+namespace Syrora.MpHal.MediumService.Common.NoahLinkWireless.BleAbstractions;
+
+/// <summary>
+/// LED patterns a programmer can show.
+/// </summary>
+public enum LedPatternWrapper
+{
+    Connected,
+    DataTransfer,
+    FirmwareUpdate,
+    Launched,
+    LostConnection,
+    None,
+    NotConnected,
+    NotLaunched,
+    PowerOff,
+    TestRunning
+}

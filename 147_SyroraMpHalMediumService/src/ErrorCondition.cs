@@ -1,0 +1,26 @@
+using System.Runtime.Serialization;
+
+namespace Syrora.MpHal.MediumService
+{
+    /// <summary>
+    ///     Error conditions.
+    /// </summary>
+    [DataContract]
+    public enum ErrorCondition
+    {
+        /// <summary>
+        /// Member order fixes the numeric values, so new members must be appended at the end.
+        /// </summary>
+        [EnumMember] Undefined,
+
+        [EnumMember] ConnectionLinkNack,
+
+        [EnumMember] MediumNotAccessible,
+
+        [EnumMember] MediumConnectionKeyError,
+
+        [EnumMember] MediumConnectionTimeout,
+
+        [EnumMember] MediumConnectionCancelled
+    }
+}

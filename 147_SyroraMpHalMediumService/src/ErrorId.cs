@@ -1,0 +1,39 @@
+namespace Syrora.MpHal.MediumService
+{
+    /// <summary>
+    /// The numbers are part of the contract; errors are passed as strings to DetectError and
+    /// UpgradeError.
+    /// </summary>
+    public enum ErrorId
+    {
+        Undefined = 0,
+        MediumDriverTooOld = 1,
+        MediumFirmwareTooOld = 2,
+        /// <summary>
+        /// The ErrorIdContract resource names this member MediumDriverAndFirmwareTooOld, so a
+        /// name-based match will fail for this value.
+        /// </summary>
+        MediumDriverOrFirmwareTooOld = 3,
+        MediumUpgradeError = 4,
+        MediumDetectionError = 5,
+        AlretraMediumError = 6,
+        MediumPowerOff = 7,
+        MediumBatteryLow = 8,
+        ConnectionLinkNack = 9,
+        AlretraMediumBondingError = 10,
+        MediumNotAccessible = 11,
+        MediumNotOpen = 12,
+        PortNotConnected = 13,
+        GattDisconnectedByHearingAid = 14,
+        GattUndefinedDisconnectError = 15,
+        GattConnectionTimeout = 16,
+        GattConnectionFailed = 17,
+        GattOperationTimeout = 18,
+        KnownBleDevicesNotBonded = 19,
+        MediumConnectionKeyError = 20,
+        MediumConnectionTimeout = 21,
+        MediumConnectionCancelled = 22,
+        RemoteMediumDisconnected = 23,
+        RemoteMediumBluetoothOff = 24
+    }
+}

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace Syrora.MpHal.MediumService
+{
+    [DataContract]
+    public class GattMediumResponse
+    {
+        /// <summary>
+        /// The dictionary reference is kept as passed, and null is accepted. The properties cannot
+        /// be reassigned after construction.
+        /// </summary>
+        public GattMediumResponse(MediumResponseStatus status, string statusDescription, IReadOnlyDictionary<string, string> gattCharacteristics)
+        {
+            this.Status = status;
+            this.StatusDescription = statusDescription;
+            this.GattCharacteristics = gattCharacteristics;
+        }
+
+        [DataMember]
+        public MediumResponseStatus Status { get; }
+
+        [DataMember]
+        public string StatusDescription { get; }
+
+        [DataMember]
+        public IReadOnlyDictionary<string, string> GattCharacteristics { get; }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Runtime.Serialization;
+
+namespace Syrora.MpHal.MediumService
+{
+    /// <summary>
+    ///     BLE instrument scanning, can be set to discover and bond to new, otherwise only already bonded instruments will
+    ///     show
+    /// </summary>
+    [DataContract]
+    public enum InstrumentScanMode
+    {
+        /// <summary>
+        ///     Allows the medium service to send out Bluetooth advertisements
+        /// </summary>
+        [EnumMember] DiscoverInstruments,
+
+        /// <summary>
+        ///     Only scans for bonded instruments without advertising
+        /// </summary>
+        [EnumMember] AlreadyBondedInstruments
+    }
+}

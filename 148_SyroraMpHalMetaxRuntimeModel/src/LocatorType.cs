@@ -1,0 +1,29 @@
+namespace Syrora.MpHal.MetaxRuntimeModel
+{
+    /// <summary>
+    /// The numeric values are sorted into groups: 16 to 19 are NVRAM, 32 to 35 are RAM, and 48 to
+    /// 50 are core dump. The negative values stand for activation requests.
+    /// </summary>
+    public enum LocatorType
+    {
+        NoC = 0,
+        File = 1,
+        Diet = 2,
+        Raw = 3,
+        RawFlash = 4,
+        ActivateControlVector = -2,
+        ActivateRegion = -1,
+        ScopeRecordSelectionNvram = 16,
+        EffectStateSelectionNvram = 17,
+        EffectContentNvram = 18,
+        ActionNvram = 19,
+        Hiid = 20,
+        ScopeRecordSelectionRam = 32,
+        EffectStateSelectionRam = 33,
+        EffectContentRam = 34,
+        ActionRam = 35,
+        CoreDumpMeta = 48,
+        CoreDumpData = 49,
+        CoreDumpMetaData = 50
+    }
+}

@@ -1,0 +1,12 @@
+namespace Syrora.MpHal.MetaxRuntimeModel
+{
+    /// <summary>
+    /// Undefined is zero, so a default value does not name either memory.
+    /// </summary>
+    public enum RamLocation
+    {
+        Undefined = 0,
+        Ram = 1,
+        NvRam = 2
+    }
+}

@@ -1,0 +1,54 @@
+namespace Syrora.MpHal.MetaxRuntimeModel;
+
+using System;
+
+/// <summary>
+/// A key and value selection that also carries a path; two selections are equal only when all three
+/// match.
+/// </summary>
+public struct RegionActivationInfo : IEquatable<RegionActivationInfo>, IGenericValueElement
+{
+    public int? Key { get; set; }
+
+    public int Value { get; set; }
+
+    public string Path { get; set; }
+
+    public override bool Equals(object obj)
+    {
+        if (!(obj is RegionActivationInfo))
+        {
+            return false;
+        }
+
+        var regionKey = (RegionActivationInfo)obj;
+
+        return this.Key == regionKey.Key && this.Value == regionKey.Value && this.Path == regionKey.Path;
+    }
+
+    public override int GetHashCode()
+    {
+        var hash = this.Key.GetHashCode();
+        hash = (hash * 397) ^ this.Value;
+        // The hash ends up depending only on Path; equal values still give equal hashes, but a
+        // null Path throws.
+        hash = this.Path.GetHashCode();
+        return hash;
+    }
+
+    public static bool operator ==(RegionActivationInfo left, RegionActivationInfo right)
+    {
+        return left.Equals(right);
+    }
+
+    public static bool operator !=(RegionActivationInfo left, RegionActivationInfo right)
+    {
+        return !left.Equals(right);
+    }
+
+    public bool Equals(RegionActivationInfo other)
+    {
+        // Throws when this Path is null, whereas Equals(object) accepts null paths.
+        return this.Key == other.Key && this.Value == other.Value && this.Path.Equals(other.Path);
+    }
+}

@@ -1,0 +1,20 @@
+namespace Galmeria.Phoenix.Application.ApplicationCore
+{
+    public enum NoahEventType
+    {
+        /// <summary>
+        /// Zero is Undefined, so an unset value matches no real event.
+        /// </summary>
+        Undefined = 0,
+
+        AudiogramChanged = 1,
+
+        DisconnectRequested = 2,
+
+        SwitchPatientRequested = 3,
+
+        SwitchPatientCompleted = 4,
+
+        ClientChanged = 5
+    }
+}

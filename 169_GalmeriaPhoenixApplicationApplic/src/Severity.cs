@@ -1,0 +1,25 @@
+namespace Galmeria.Phoenix.Application.ApplicationCore
+{
+    /// <summary>
+    /// MedicalRisk must be used for issues with medical risk; the numeric values stay stable.
+    /// </summary>
+    public enum Severity
+    {
+        /// <summary>
+        /// Informative banner or dialog.
+        /// </summary>
+        Info = 0,
+        /// <summary>
+        /// Banner or dialog requiring attention for no medical risk.
+        /// </summary>
+        Attention = 1,
+        /// <summary>
+        /// Banner or dialog for issues with medical risk when interacting with the product.
+        /// </summary>
+        MedicalRisk = 2,
+        /// <summary>
+        /// Banner or dialog for informing about finished task.
+        /// </summary>
+        Success = 3,
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using Galmeria.Phoenix.Application.ApplicationCore;
+using Galmeria.Phoenix.BusinessLogic.MemoryDataManager;
+using Galmeria.Phoenix.BusinessLogic.SessionManager;
+using Galmeria.Phoenix.Composition;
+
+namespace Galmeria.Phoenix.Application.BusinessTierFacade.Conditions
+{
+    [Export(typeof(ICondition), IsSingleton = true)]
+    internal sealed class DataLoggingVolumeControlAvailableCondition : DataLoggingSubToolAvailableConditionBase
+    {
+        public override string Id { get; } = "DataLoggingVolumeControlAvailable";
+
+        /// <summary>
+        /// Shown only when the variability list contains VolumeControlTabId and the session has
+        /// selection data.
+        /// </summary>
+        public override string SubToolId { get; } = "VolumeControlTabId";
+
+        [ImportingConstructor]
+        public DataLoggingVolumeControlAvailableCondition(ConditionSupport conditionSupport, Lazy<IMemoryDataManager> memoryDataManager, Lazy<ISessionManager> sessionManager)
+            : base(conditionSupport, memoryDataManager, sessionManager)
+        {
+        }
+
+    }
+}

@@ -1,0 +1,28 @@
+namespace Galmeria.Phoenix.Application.BusinessTierFacade
+{
+    /// <summary>
+    /// This is just to prevent Noah safety messages popups. 
+    /// </summary>
+    public enum NoahEventAction
+    {
+        /// <summary>
+        /// Locks events from showing updates to Noah via WDHIPC
+        /// </summary>
+        Lock,
+
+        /// <summary>
+        /// Unlocks events from showing updates to Noah via WDHIPC
+        /// </summary>
+        Unlock,
+    
+        /// <summary>
+        /// Clears send cache after refreshing feature availability
+        /// </summary>
+        ClearCache,
+
+        /// <summary>
+        /// Process last exising cached event
+        /// </summary>
+        ProcessCachedEvent
+    }
+}

@@ -1,0 +1,33 @@
+namespace Galmeria.Phoenix.Application.BusinessTierFacade
+{
+    /// <summary>
+    /// Push button change direction defition.
+    /// </summary>
+    public enum PushButtonChangeDirection
+    {
+        /// <summary>
+        /// Change can not be done
+        /// </summary>
+        NotAvailable = 0,
+
+        /// <summary>
+        /// Change up
+        /// </summary>
+        Up = 1,
+
+        /// <summary>
+        /// Change down
+        /// </summary>
+        Down = 2,
+
+        /// <summary>
+        /// Change towards starting point
+        /// </summary>
+        TurnAround = 3,
+
+        /// <summary>
+        /// Both up and down available
+        /// </summary>
+        UpAndDown = 4
+    }
+}

@@ -1,0 +1,107 @@
+using Galmeria.Phoenix.BusinessLogic;
+
+namespace Galmeria.Phoenix.Application.BusinessTierFacade;
+
+public static class TrimmerPath
+{
+    /// <summary>
+    /// "*" in a path part means the part applies to every value, for example both sides.
+    /// </summary>
+    private const string Star = "*";
+
+    public static string Create(
+        SystemPart? systemPart,
+        StrictSide? side,
+        ProgramSlot? programSlot,
+        string unitName,
+        string trimmerName)
+    {
+        return TrimmerPathHelper.Create(systemPart, side, programSlot, unitName, trimmerName);
+    }
+
+    public static string Create(
+        SystemPart? systemPart,
+        StrictSide? side,
+        string unitName,
+        string trimmerName)
+    {
+        return TrimmerPathHelper.Create(systemPart, side, unitName, trimmerName);
+    }
+
+    public static string CreateBinaural(
+        SystemPart? systemPart,
+        ProgramSlot? programSlot,
+        string unitName,
+        string? trimmerName)
+    {
+        return TrimmerPathHelper.CreateBinaural(systemPart, programSlot, unitName, trimmerName);
+    }
+
+    public static string CreateBinaural(
+        SystemPart? systemPart,
+        string unitName,
+        string? trimmerName)
+    {
+        return TrimmerPathHelper.CreateBinaural(systemPart, unitName, trimmerName);
+    }
+
+    /// <summary>
+    /// The key enum's name is used as the part label. Renaming a TrimmerPathKey member changes
+    /// which part is read.
+    /// </summary>
+    public static string GetPart(string path, TrimmerPathKey pathKey)
+    {
+        return TrimmerPathHelper.GetPart(path, pathKey.ToString());
+    }
+
+    public static bool IsStar(string value)
+    {
+        return value == Star;
+    }
+
+    /// <summary>
+    /// The side must match exactly, so a "*" side does not match here. trimmerNames accepts several
+    /// alternative names. An empty list matches nothing.
+    /// </summary>
+    public static bool IsMatchingTrimmerPath(string trimmerPath, StrictSide side, ProgramSlot programSlot, string trimmerUnit, params string[] trimmerNames)
+    {
+        var trimmerName = GetPart(trimmerPath, TrimmerPathKey.Name);
+
+        return GetPart(trimmerPath, TrimmerPathKey.Side) == side.ToString() &&
+               GetPart(trimmerPath, TrimmerPathKey.ProgramSlot) == programSlot.ToString() &&
+               GetPart(trimmerPath, TrimmerPathKey.Unit) == trimmerUnit &&
+               trimmerNames.Contains(trimmerName);
+    }
+
+    public static bool IsMatchingTrimmerPath(string trimmerPath, StrictSide side, string trimmerUnit, params string[] trimmerNames)
+    {
+        var trimmerName = GetPart(trimmerPath, TrimmerPathKey.Name);
+
+        return GetPart(trimmerPath, TrimmerPathKey.Side) == side.ToString() &&
+               GetPart(trimmerPath, TrimmerPathKey.Unit) == trimmerUnit &&
+               trimmerNames.Contains(trimmerName);
+    }
+
+    /// <summary>
+    /// Checks only unit and name, so any side, program and system part are accepted.
+    /// </summary>
+    public static bool IsMatchingTrimmerPath(string trimmerPath, string trimmerUnit, params string[] trimmerNames)
+    {
+        var trimmerName = GetPart(trimmerPath, TrimmerPathKey.Name);
+
+        return GetPart(trimmerPath, TrimmerPathKey.Unit) == trimmerUnit &&
+               trimmerNames.Contains(trimmerName);
+    }
+
+    /// <summary>
+    /// Side is not checked, so trimmers for both sides and binaural ones can match.
+    /// </summary>
+    public static bool IsMatchingTrimmerPath(string trimmerPath, ProgramSlot programSlot, string trimmerUnit, params string[] trimmerNames)
+    {
+        var trimmerName = GetPart(trimmerPath, TrimmerPathKey.Name);
+
+        return GetPart(trimmerPath, TrimmerPathKey.Unit) == trimmerUnit &&
+               GetPart(trimmerPath, TrimmerPathKey.ProgramSlot) == programSlot.ToString() &&
+               trimmerNames.Contains(trimmerName);
+    }
+}

@@ -1,0 +1,33 @@
+namespace Galmeria.Phoenix.Application.BusinessTierFacade
+{
+    /// <summary>
+    /// Used for accessing trimmer path keys in array form
+    /// </summary>
+    public enum TrimmerPathKey
+    {
+        /// <summary>
+        /// System part 
+        /// </summary>
+        SystemPart = 0,
+
+        /// <summary>
+        /// Sideability 
+        /// </summary>
+        Side = 1,
+
+        /// <summary>
+        /// Program slot
+        /// </summary>
+        ProgramSlot = 2,
+
+        /// <summary>
+        /// Unit
+        /// </summary>
+        Unit = 3,
+
+        /// <summary>
+        /// Name 
+        /// </summary>
+        Name = 4
+    }
+}

@@ -1,0 +1,8 @@
+namespace Galmeria.Phoenix.CommonUI;
+
+/// <summary>
+/// Payload-free event published to signal application shutdown.
+/// </summary>
+public class ApplicationShutdownEvent : PhoenixEvent<ApplicationShutdownEvent>
+{
+}

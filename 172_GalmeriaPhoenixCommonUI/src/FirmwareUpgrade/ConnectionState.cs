@@ -1,0 +1,20 @@
+namespace Galmeria.Phoenix.CommonUI.FirmwareUpgrade;
+
+/// <summary>
+/// Describes the various states of an instrument connection.
+/// </summary>
+public enum ConnectionState
+{
+    /// <summary>
+    /// Instrument is not connected to firmware updater threads.
+    /// </summary>
+    NotConnected,
+    /// <summary>
+    /// Instrument is idle and can be used for FWU.
+    /// </summary>
+    Connected,
+    /// <summary>
+    /// Instrument communication is busy, can not be used for FWU.
+    /// </summary>
+    Busy
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Globalization;
+
+namespace Galmeria.Phoenix.CommonUI
+{
+    /// <summary>
+    /// Converts dates for display, in the shape of a WPF value converter with an extra includeTime
+    /// flag.
+    /// </summary>
+    public interface IDisplayDateTimeProvider
+    {
+        /// <summary>
+        /// includeTime selects whether the time is shown too.
+        /// </summary>
+        object Convert(object value, Type targetType, object parameter, CultureInfo culture, bool includeTime);
+
+        /// <summary>
+        /// Reverses Convert using the same includeTime flag.
+        /// </summary>
+        object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture, bool includeTime);
+
+        /// <summary>
+        /// Time is omitted by default.
+        /// </summary>
+        string ToShortDateString(DateTime value, bool includeTime = false);
+
+        /// <summary>
+        /// Returns only the time part.
+        /// </summary>
+        string ToTimeString(DateTime value);
+    }
+}

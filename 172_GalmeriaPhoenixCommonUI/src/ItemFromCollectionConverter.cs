@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Data;
+
+namespace Galmeria.Phoenix.CommonUI
+{
+    public enum CollectionOperation
+    {
+        First,
+        Last,
+        ByIndex
+    }
+
+    /// <summary>
+    /// Returns a single item of the bound collection: the first, the last
+    /// or the one at <see cref="Index"/>, depending on <see cref="CollectionOperation"/>.
+    /// </summary>
+    public class ItemFromCollectionConverter : IValueConverter
+    {
+        public CollectionOperation CollectionOperation { get; set; }
+        public int Index { get; set; }
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Only collections of reference types match IEnumerable<object> through covariance; a
+            // List<int>, for example, is rejected here.
+            if (value is IEnumerable<object>)
+            {
+                switch (this.CollectionOperation)
+                {
+                    case CollectionOperation.First:
+                        // First and Last throw on an empty collection, and ElementAt throws when
+                        // Index is out of range; none of them returns null.
+                        return ((IEnumerable<object>)value).First();
+                    case CollectionOperation.Last:
+                        return ((IEnumerable<object>)value).Last();
+                    case CollectionOperation.ByIndex:
+                        return ((IEnumerable<object>)value).ElementAt(Index);
+                    default:
+                        throw new ArgumentOutOfRangeException("value");
+                }
+            }
+            else
+            {
+                throw new ArgumentException("Not an IEnumerable", "value");
+            }
+
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Galmeria.Phoenix.CommonUI.Support.AcousticsPanel
+{
+    /// <summary>
+    /// Editable is 0, so an unset value means editable.
+    /// </summary>
+    public enum AcousticsType
+    {
+        Editable,
+        Fixed
+    }
+}

@@ -1,0 +1,11 @@
+namespace Galmeria.Phoenix.CommonUI.Support.AudiogramSupport
+{
+    /// <summary>
+    /// Records where the choice to include bone conduction came from.
+    /// </summary>
+    public enum BcInclusionSource
+    {
+        AudiogramTool,
+        ReprescriptionDialog
+    }
+}

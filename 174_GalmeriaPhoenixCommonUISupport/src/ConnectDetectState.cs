@@ -1,0 +1,10 @@
+namespace Galmeria.Phoenix.CommonUI.Support
+{
+    public enum ConnectDetectState
+    {
+        NotConnected,
+        Detecting,
+        Connecting,
+        Connected
+    }
+}

@@ -1,0 +1,11 @@
+namespace Galmeria.Phoenix.CommonUI.Support
+{
+    public enum ConnectDetectStatusType
+    {
+        None,
+        MedicalRisk,
+        BlockingWarning,
+        Warning,
+        ImportantNotBlocking
+    }
+}

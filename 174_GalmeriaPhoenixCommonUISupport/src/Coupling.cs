@@ -1,0 +1,8 @@
+namespace Galmeria.Phoenix.CommonUI.Support
+{
+    public enum Coupling
+    {
+        Absolute,
+        Relative
+    }
+}

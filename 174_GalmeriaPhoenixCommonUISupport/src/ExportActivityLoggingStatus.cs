@@ -1,0 +1,11 @@
+namespace Galmeria.Phoenix.CommonUI.Support
+{
+    public enum ExportActivityLoggingStatus
+    {
+        Ok,
+        PathIsTooLong,
+        SavingFailed,
+        UnauthorizedAccess,
+        UnknownError
+    }
+}

@@ -1,0 +1,11 @@
+namespace Galmeria.Phoenix.CommonUI.Support
+{
+    public enum FileFilter
+    {
+        Csv,
+        Noah4,
+        Text,
+        Pdf,
+        AllFiles
+    }
+}

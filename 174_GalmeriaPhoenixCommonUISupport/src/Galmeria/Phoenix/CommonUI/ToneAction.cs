@@ -1,0 +1,8 @@
+namespace Galmeria.Phoenix.CommonUI
+{
+    public enum ToneAction
+    {
+        Play,
+        Stop
+    }
+}

@@ -1,0 +1,32 @@
+namespace Galmeria.Phoenix.UsageLogging
+{
+    using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
+    using Galmeria.Phoenix.DataDictionary;
+
+    /// <summary>
+    /// Event with no payload beyond the session id; each instance records one opening within the
+    /// session.
+    /// </summary>
+    [AutoListedUsageLoggingEvent]
+    [DataDictionary(
+        Description = "Upload usage counter data to Godzilla",
+        Type = DataDictionaryValues.DataDictionaryClasses.Event,
+        Service = DataDictionaryValues.Services.Godzilla,
+        DataSensitivity = DataDictionaryValues.Sensitivity.LOW,
+        ValidFrom = "20.2"
+        )]
+    public sealed class PrintDialogPreferencesOpenedEvent : UsageLoggingSessionEventBase
+    {
+        public PrintDialogPreferencesOpenedEvent(string sessionId)
+            : base(sessionId)
+        {
+        }
+
+        /// <summary>
+        /// Without its own ValidFrom, this property's dictionary entry relies on the class-level
+        /// ValidFrom.
+        /// </summary>
+        [DataDictionary(Description = "Event version")]
+        public override System.Version EventVersion => new System.Version(1, 0, 0, 0);
+    }
+}

@@ -1,0 +1,19 @@
+namespace Galmeria.Phoenix.UsageLogging;
+
+/// <summary>
+/// Simulated is logged apart from Connected, so fittings without hardware can be told apart.
+/// </summary>
+public enum InstrumentStatus
+{
+    NoInstrument,
+    Simulated,
+    Connected
+}
+
+/// <summary>
+/// Fitting level change is the only reason that can be logged at present.
+/// </summary>
+public enum DisconnectionReason
+{
+    FittingLevelChanged
+}

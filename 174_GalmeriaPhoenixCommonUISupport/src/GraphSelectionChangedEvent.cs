@@ -1,0 +1,11 @@
+namespace Galmeria.Phoenix.CommonUI.Support
+{
+    using Application.ApplicationCore;
+
+    /// <summary>
+    /// Signal event with no payload.
+    /// </summary>
+    public class GraphSelectionChangedEvent : PhoenixEvent<GraphSelectionChangedEvent>
+    {
+    }
+}

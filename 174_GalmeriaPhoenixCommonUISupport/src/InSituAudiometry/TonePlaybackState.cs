@@ -1,0 +1,11 @@
+namespace Galmeria.Phoenix.CommonUI.Support.InSituAudiometry
+{
+  /// <summary>
+  /// Playing is zero, so a default-valued state reads as Playing, not Stopped.
+  /// </summary>
+  public enum TonePlaybackState
+  {
+    Playing,
+    Stopped
+  }
+}

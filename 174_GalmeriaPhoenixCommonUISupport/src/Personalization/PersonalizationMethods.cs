@@ -1,0 +1,11 @@
+namespace Galmeria.Phoenix.CommonUI.Support.Personalization
+{
+  /// <summary>
+  /// Questionnaire is zero and is the default for an unset method.
+  /// </summary>
+  public enum PersonalizationMethods
+  {
+    Questionnaire,
+    AudibleContrastThreshold
+  }
+}

@@ -1,0 +1,13 @@
+namespace Galmeria.Phoenix.CommonUI.Support;
+
+/// <summary>
+/// Correct means the template passed validation.
+/// </summary>
+public enum PrintTemplateValidationResult
+{
+    Correct,
+
+    TemplateNameNotFilled,
+
+    TemplateNameAlreadyExists
+}

@@ -1,0 +1,13 @@
+namespace Galmeria.Phoenix.CommonUI.Support;
+
+/// <summary>
+/// Cancel keeps the choice from going through.
+/// </summary>
+public enum ReprescribeSettingsConfirmationResult
+{
+    Represcribe,
+
+    KeepSettings,
+
+    Cancel
+}

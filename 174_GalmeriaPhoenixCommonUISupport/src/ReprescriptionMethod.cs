@@ -1,0 +1,28 @@
+namespace Galmeria.Phoenix.CommonUI.Support;
+
+/// <summary>
+/// Chooses how and when represcription is done.
+/// </summary>
+public enum ReprescriptionMethod
+{
+    /// <summary>Default represcription method</summary>
+    Default,
+
+    /// <summary>Represcribe should be driven by the represcription module and state machine</summary>
+    DrivenByStateMachine,
+
+    /// <summary>Represcribe will be triggered and all events ignored from represcription module API</summary>
+    DrivenByStateMachineIgnoreEvents,
+    
+    /// <summary>Silent represcription. Represcribes only if settings have been changed. </summary>
+    Silent,
+
+    /// <summary>Ask user when closing fitting session.</summary>
+    AskUserWhenClosing,
+
+    /// <summary>Ask user immediately.</summary>
+    AskUserImmediately,
+
+    /// <summary>Subscriber represcribes when closing</summary>
+    SubscriberReprescribesWhenClosing,
+}

@@ -1,0 +1,13 @@
+namespace Galmeria.Phoenix.CommonUI.Support;
+
+/// <summary>
+/// Tells which action the settings are saved before.
+/// </summary>
+public enum SaveSettingsMode
+{
+    BeforeQuit,
+
+    BeforeClientStep,
+
+    BeforeSwitchClient,
+}

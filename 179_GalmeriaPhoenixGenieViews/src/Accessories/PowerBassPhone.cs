@@ -1,0 +1,35 @@
+namespace Galmeria.Phoenix.GenieViews.Accessories
+{
+    using System;
+    using Galmeria.Phoenix.Application.ApplicationCore;
+    using Galmeria.Phoenix.BusinessLogic.ProgramManager;
+    using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
+    using Galmeria.Phoenix.BusinessLogic.UndoRedoManager;
+    using Galmeria.Phoenix.Composition;
+    using Galmeria.Phoenix.CommonUI;
+    using Galmeria.Phoenix.CommonUI.Support;
+
+    [Export(typeof(PowerBassPhone), IsSingleton = false)]
+    public class PowerBassPhone : PowerBassData
+    {
+        [ImportingConstructor]
+        public PowerBassPhone(
+            StrictSide side,
+            Lazy<ITrimmerManager> trimmerManager,
+            Lazy<IUndoRedoManager> undoRedoManager,
+            Lazy<IProgramManager> programManager,
+            Lazy<ISideCouplingManager> sideCouplingManager,
+            Lazy<IEventAggregator> eventAggregator,
+            Lazy<IFittingSupport> fittingSupport,
+            Lazy<ISelectionSupport> selectionSupport,
+            Lazy<ISortingService> sortingService)
+            : base(trimmerManager, undoRedoManager, programManager, sideCouplingManager, eventAggregator, fittingSupport, selectionSupport, sortingService, side)
+        {
+        }
+
+        protected override string TrimmerName => "PowerBassStreamerPhone";
+
+        [ImportingFactory]
+        public delegate PowerBassPhone Factory(StrictSide side);
+    }
+}

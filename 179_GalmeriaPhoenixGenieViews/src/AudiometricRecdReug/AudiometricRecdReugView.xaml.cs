@@ -1,0 +1,29 @@
+using System.Windows;
+using Galmeria.Phoenix.CommonUI;
+using Galmeria.Phoenix.CommonUI.Graphs;
+using Galmeria.Phoenix.Core.Utils;
+using Galmeria.Phoenix.GenieViews.AudiometricRecdReug.Presentation;
+using Galmeria.Phoenix.GenieViews.AudiometricRecdReug.ViewModel;
+using Galmeria.Phoenix.GenieViews.AudiometricRecdReug.ViewModel.GraphViewModels;
+using static Galmeria.Phoenix.ApplicationCore.Interfaces.Audiometry.Measurement.AudiometricExtendedRecruitmentContext;
+using static Galmeria.Phoenix.ApplicationCore.Interfaces.Audiometry.Measurement.RecruitmentTrialsPair;
+
+namespace Galmeria.Phoenix.GenieViews.AudiometricRecdReug
+{
+    /// <summary>
+    /// Interaction logic for AudiometricRecdReugView.xaml
+    /// </summary>
+    public partial class AudiometricRecdReugView : PhoenixTool
+    {
+        /// <summary>
+        /// Has the same layout as AudiometricRecdReugOldView, so a change to either screen's markup
+        /// may need matching in the other.
+        /// </summary>
+        public AudiometricRecdReugView()
+        {
+            // Named elements like RightGraph and LeftGrid stay null until InitializeComponent has
+            // loaded the markup.
+            this.InitializeComponent();
+        }
+    }
+}

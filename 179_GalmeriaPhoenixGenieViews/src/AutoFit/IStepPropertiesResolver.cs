@@ -1,0 +1,11 @@
+namespace Galmeria.Phoenix.GenieViews.AutoFit
+{
+    /// <summary>
+    /// Marked obsolete with the project's own attribute.
+    /// </summary>
+    [ZENTATRAObsolete]
+    public interface IStepPropertiesResolver
+    {
+        void ResolveProperties();
+    }
+}

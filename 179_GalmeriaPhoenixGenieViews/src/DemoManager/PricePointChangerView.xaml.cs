@@ -1,0 +1,15 @@
+namespace Galmeria.Phoenix.GenieViews.DemoManager
+{
+    using Galmeria.Phoenix.CommonUI;
+
+    public partial class PricePointChangerView : TabPanelViewBase
+    {
+        /// <summary>
+        /// Markup load must come first, before any element in this view is used.
+        /// </summary>
+        public PricePointChangerView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Galmeria.Phoenix.CommonUI;
+
+namespace Galmeria.Phoenix.GenieViews.FamilySelection
+{
+    public partial class FamilySelectionView : PhoenixTool
+    {
+        public FamilySelectionView()
+        {
+            // Loads this view's XAML layout; named elements stay null until this runs.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Galmeria.Phoenix.CommonUI.Support;
+
+namespace Galmeria.Phoenix.GenieViews
+{
+    public class RemoveUiCurveFromGraphRequestedEvent : UiCurvesModificationRequestedEvent<RemoveUiCurveFromGraphRequestedEvent>
+    {
+    }
+}

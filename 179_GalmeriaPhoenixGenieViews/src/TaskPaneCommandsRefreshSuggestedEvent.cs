@@ -1,0 +1,8 @@
+using Galmeria.Phoenix.Application.ApplicationCore;
+
+namespace Galmeria.Phoenix.GenieViews
+{
+    public class TaskPaneCommandsRefreshSuggestedEvent : PhoenixEvent<TaskPaneCommandsRefreshSuggestedEvent>
+    {
+    }
+}

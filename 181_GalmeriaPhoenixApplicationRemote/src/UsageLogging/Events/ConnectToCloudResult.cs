@@ -1,0 +1,10 @@
+namespace Galmeria.Phoenix.Application.RemoteAssistance.UsageLogging.Events;
+
+public enum ConnectToCloudResult
+{
+    /// <summary>
+    /// Outcome logged when a cloud connect completes.
+    /// </summary>
+    Ok,
+    Error
+}

@@ -1,0 +1,10 @@
+namespace Galmeria.Phoenix.Application.RemoteAssistance.UsageLogging.Events;
+
+public enum TextMessageDirection
+{
+    /// <summary>
+    /// Direction of a chat message.
+    /// </summary>
+    Sent,
+    Received
+}

@@ -1,0 +1,9 @@
+namespace Galmeria.Phoenix.Application.RemoteAssistance.VisibilityProvider;
+
+public interface IRemoteAssistanceVisibilityProvider
+{
+    /// <summary>
+    /// Current visibility of the remote assistance UI.
+    /// </summary>
+    bool IsVisible { get; }
+}

@@ -1,0 +1,14 @@
+namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
+{
+    public enum ProcessingMethod
+    {
+        /// <summary>
+        /// None leaves the spectrum unprocessed; Auto lets the engine choose.
+        /// </summary>
+        None,
+        Auto,
+        EriksholmSmoothing,
+        EriksholmSmoothingIfNeeded,
+        CosineInterpolation
+    }
+}

@@ -1,0 +1,61 @@
+namespace Galmeria.Phoenix.BusinessLogic.AutoFit
+{
+    /// <summary>
+    /// The two values for the AutoFit capabilities.
+    /// </summary>
+    public enum AutoFitCapabilityValue
+    {
+        /// <summary>
+        /// Not used or defined (no XML tag)
+        /// </summary>
+        Undefined = 0x00,
+
+        /// <summary>
+        /// Specific capability supports AutoFit.
+        /// </summary>
+        Supported = 0x01,
+
+        /// <summary>
+        /// AutoFit capability not supported.
+        /// </summary>
+        NotSupported = 0x02
+    }
+
+    /// <summary>
+    /// The available service capabilities that the AutoFit service providers supports.
+    /// </summary>
+    public enum AutoFitCapability
+    {
+        /// <summary>
+        /// The ability for the service provider to control the 18G/25mm tests (Max SPL)
+        /// </summary>
+        MaxSPL = 0x00,
+
+        /// <summary>
+        /// The ability to provide fitting data for MPO measurements.
+        /// </summary>
+        MPOMeasurement = 0x01,
+
+        /// <summary>
+        /// The ability to simultaneous perform binaural test box gain measurements.
+        /// </summary>
+        TestBoxSimultaneousBinauralMeasurement = 0x02,
+
+        /// <summary>
+        /// The ability to remotely start a verification module, for instance if the service provider is an
+        /// external measurement device.
+        /// </summary>
+        ExternalRemModuleLaunch = 0x03,
+
+        /// <summary>
+        /// The ability to apply a specific target curve.
+        /// </summary>
+        SetTargetCurve = 0x04,
+
+        /// <summary>
+        /// Indicates that the service provider is capable of guiding the probe placement as part of the AutoFit
+        /// procedure. If so, a probe guide strategy must be provided.
+        /// </summary>
+        ProbeGuide = 0x05
+    }
+}

@@ -1,0 +1,33 @@
+namespace Galmeria.Phoenix.BusinessLogic.AutoFit
+{
+    /// <summary>
+    /// Indicates whether a measurement has been initiated by Phoenix or based on an external source.
+    /// Provided to methods that require this information from the AutoFit service provider.
+    /// </summary>
+    public enum AutoFitTargetSource
+    {
+        /// <summary>
+        /// The target source is the manufacturer’s targets.
+        /// </summary>
+        Internal,
+        /// <summary>
+        /// The target source is from another or was set by another manufacturer.
+        /// </summary>
+        External
+    }
+
+    /// <summary>
+    /// Provide the AutoFit procedure target, i.e. probe positioning target and verification procedure.
+    /// </summary>
+    public enum RemProcedure
+    {
+        /// <summary>
+        /// Presentation of insertion gain procedure in SPL Level.
+        /// </summary>
+        InsertionGain,
+        /// <summary>
+        /// Presentation of insertion gain procedure with real speech procedure.
+        /// </summary>
+        Speechmapping
+    }
+}

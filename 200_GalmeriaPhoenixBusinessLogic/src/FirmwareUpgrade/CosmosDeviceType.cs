@@ -1,0 +1,39 @@
+using System.Runtime.Serialization;
+
+namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
+{
+    /// <summary>
+    /// Supported types of Cosmos device types
+    /// </summary>
+    [DataContract]
+    public enum CosmosDeviceType
+    {
+        /// <summary>
+        /// Battery Charger
+        /// </summary>
+        [EnumMember]
+        Enlil = 0,
+
+        /// <summary>
+        /// Remote Control
+        /// </summary>
+        [EnumMember]
+        Luna = 1
+    }
+
+    /// <summary>
+    /// Upgrade scope
+    /// </summary>
+    public enum UpgradeScope
+    {
+        /// <summary>
+        /// FW upgrade
+        /// </summary>
+        FirmwareUpgrade = 0,
+
+        /// <summary>
+        /// Price point change
+        /// </summary>
+        PricePointChange = 1
+    }
+}

@@ -1,0 +1,48 @@
+namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
+{
+    /// <summary>
+    /// Detection result code
+    /// </summary>
+    public enum DetectionResultCode
+    {
+        /// <summary>
+        /// Successful
+        /// </summary>
+        Successful = 0,
+
+        /// <summary>
+        /// Cloud Bad Request
+        /// </summary>
+        CloudBadRequest = 1,
+
+        /// <summary>
+        /// Cloud Bad Response
+        /// </summary>
+        CloudBadResponse = 2,
+
+        /// <summary>
+        /// Cloud Response NotFound
+        /// </summary>
+        CloudResponseNotFound = 3,
+
+        /// <summary>
+        /// Cloud Response Under Maintenance
+        /// </summary>
+        CloudResponseUnderMaintenance = 4,
+
+        /// <summary>
+        /// Cloud Response Failure
+        /// </summary>
+        CloudResponseFailure = 5,
+
+        /// <summary>
+        /// Cloud Response Timeout
+        /// </summary>
+        CloudResponseTimeout = 6,
+
+        /// <summary>
+        /// Instrument is Not Supported
+        /// </summary>
+        InstrumentNotSupported = 7
+    }
+}

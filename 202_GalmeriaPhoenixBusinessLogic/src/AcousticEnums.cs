@@ -1,0 +1,160 @@
+using System.Runtime.Serialization;
+
+namespace Galmeria.Phoenix.BusinessLogic
+{
+    /// <summary>
+    /// Enumeration of acoustical unit as used in libPhoenix
+    /// </summary>
+    [DataContract]
+    public enum AcousticalUnit
+    {
+        /// <summary>
+        /// The numeric values are part of the contract; changing them alters how stored or
+        /// exchanged values are read.
+        /// </summary>
+        [EnumMember]
+        Undefined = 0,
+
+        [EnumMember]
+        DBSPL = 1,
+
+        [EnumMember]
+        DBGain = 2,
+
+        [EnumMember]
+        DBHL = 3,
+
+        [EnumMember]
+        DBuN = 4
+    }
+
+    /// <summary>
+    /// Enumeration of acoustical transfer functions used in
+    /// Phoenix, not all are used for all instruments
+    /// </summary>
+    [DataContract]
+    public enum AcousticalTransferFunctionName
+    {
+        /// <summary>
+        /// Values run from 0 to 13 without gaps; append new names instead of renumbering.
+        /// </summary>
+        [EnumMember]
+        Undefined = 0,
+
+        [EnumMember]
+        HiGain711 = 1,
+
+        [EnumMember]
+        VentGain = 2,
+
+        [EnumMember]
+        UnaidedGain = 3,
+
+        [EnumMember]
+        AidedGain = 4,
+
+        [EnumMember]
+        InputGain = 5,
+
+        [EnumMember]
+        OutputGain = 6,
+
+        [EnumMember]
+        InsertionGain = 7,
+
+        [EnumMember]
+        RemReferenceGain = 8,
+
+        [EnumMember]
+        RemUnaidedMainGain = 9,
+
+        [EnumMember]
+        RemAidedMainGain = 10,
+
+        [EnumMember]
+        UnaidedReferenceGain = 11,
+
+        [EnumMember]
+        UnaidedMainGain = 12,
+
+        [EnumMember]
+        ModelCorrection = 13
+    }
+
+    /// <summary>
+    /// Enumeration of acoustical signals used in
+    /// Phoenix, not all are used for all instruments
+    /// </summary>
+    [DataContract]
+    public enum AcousticalSignalName
+    {
+        /// <summary>
+        /// Undefined is 0, so an unset field deserializes to Undefined.
+        /// </summary>
+        [EnumMember]
+        Undefined = 0,
+
+        [EnumMember]
+        Input = 1,
+
+        [EnumMember]
+        HiInput711 = 2,
+
+        [EnumMember]
+        HiOutput711 = 3,
+
+        [EnumMember]
+        OutputHi = 4,
+
+        [EnumMember]
+        OutputAided = 5,
+
+        [EnumMember]
+        OutputUnaided = 6,
+
+        [EnumMember]
+        OutputVent = 7,
+
+        [EnumMember]
+        RemReference = 8,
+
+        [EnumMember]
+        UnaidedReference = 9,
+
+        [EnumMember]
+        OutputCombined = 10
+    }
+
+    /// <summary>
+    /// Enumeration of acoustic types in connection with real ear measurements
+    /// </summary>
+    [DataContract]
+    public enum AcousticType
+    {
+        /// <summary>
+        /// Hook measurement of Hearing Instrument without earpiece
+        /// </summary>
+        [EnumMember]
+        Hook = 0,
+        /// <summary>
+        /// Measurement of Hearing Instrument with earpiece in customers ear
+        /// </summary>
+        [EnumMember]
+        Earpiece = 1,
+        /// <summary>
+        /// Measurement of Hearing Instrument with tubing in customers ear
+        /// </summary>
+        [EnumMember]
+        Tubing = 2,
+        /// <summary>
+        /// Measurement for vent
+        /// </summary>
+        [EnumMember]
+        Vent = 3,
+        /// <summary>
+        /// Measurement attachment method
+        /// </summary>
+        [EnumMember]
+        AttachmentMethod = 4,
+    }
+}

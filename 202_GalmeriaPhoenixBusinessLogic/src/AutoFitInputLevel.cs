@@ -1,0 +1,41 @@
+using System.Runtime.Serialization;
+
+namespace Galmeria.Phoenix.BusinessLogic
+{
+    /// <summary>
+    /// Enumeration of all inputlevels, that may be used for program autofit.
+    /// </summary>
+    [DataContract]
+    public enum AutoFitInputLevel
+    {
+        /// <summary>
+        /// Invalid Inputlevel.
+        /// </summary>
+        [EnumMember]
+        Undefined = 0,
+
+        /// <summary>
+        /// Inputlevel low (approx 55 dB).
+        /// </summary>
+        [EnumMember]
+        Low = 1,
+
+        /// <summary>
+        /// Inputlevel Normal (approx 65 dB).
+        /// </summary>
+        [EnumMember]
+        Normal = 2,
+
+        /// <summary>
+        /// Inputlevel Very high (approx 75 dB).
+        /// </summary>
+        [EnumMember]
+        High = 3,
+
+        /// <summary>
+        /// Mpo measurement
+        /// </summary>
+        [EnumMember]
+        Mpo = 4,
+    }
+}

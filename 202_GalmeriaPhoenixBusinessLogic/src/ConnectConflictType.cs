@@ -1,0 +1,103 @@
+using System.Runtime.Serialization;
+
+namespace Galmeria.Phoenix.BusinessLogic
+{
+    /// <summary>
+    /// Callers may depend on the numeric values, so add new conflict kinds at the end and never
+    /// renumber.
+    /// </summary>
+    [DataContract]
+    public enum ConnectConflictType
+    {
+        [EnumMember]
+        WrongInstrumentType = 0,
+        [EnumMember]
+        FactorySettings = 1,
+        [EnumMember]
+        WrongSide = 2,
+        [EnumMember]
+        DifferentSettings = 3,
+        [EnumMember]
+        PinCodeRequired = 4,
+        [EnumMember]
+        DifferentAcoustics = 5,
+        [EnumMember]
+        DifferentRemovableSpeaker = 6,
+        [EnumMember]
+        IncompleteFitting = 7,
+        [EnumMember]
+        DifferentSerialNumber = 8,
+        /// <summary>
+        /// Nothing was preventing the system to continue with the reason for "InTechnicalState"
+        /// removed.
+        /// </summary>
+        [EnumMember]
+        InTechnicalState = 9,
+        [EnumMember]
+        OutdatedFittingSoftware = 10,
+        [EnumMember]
+        InstrumentsIncompatible = 11,
+        /// <summary>
+        /// This conflict type exists for internal use by Connecting procedure only.
+        /// </summary>
+        [EnumMember]
+        OutdatedFittingSoftwareSettingsVersion = 12,
+        [EnumMember]
+        InstrumentUnsupportedInRemoteAssistance = 13,
+        /// <summary>
+        /// Is used for RemoteAssistance, to notify that the other side is missing in the pairing.
+        /// </summary>
+        [EnumMember]
+        OtherSideMissing = 14,
+        [EnumMember]
+        DifferentReleasePackageVersion = 15,
+        /// <summary>
+        /// Is used to notify backend that a firmware update is in process with the connecting instrument.
+        /// Uses iNavConnectabilityQueryUpdateReason.
+        /// Will block connecting with exception
+        /// </summary>
+        [EnumMember]
+        FirmwareUpdateProcessNotCompleted = 16,        
+
+        /// <summary>
+        /// Currently only used internally in phoenix (CheckForReleasePackageVersionNowaDays), but might be obsolete now in Phx sessions
+        /// </summary>
+        [EnumMember]
+        InstrumentFittingLevelMisalignment = 17,
+
+        /// <summary>
+        /// Currently only used internally in phoenix (CheckForReleasePackageVersionNowaDays), but might be obsolete now in Phx sessions
+        /// </summary>
+        [EnumMember]
+        SessionFittingLevelMisalignment = 18,
+        /// <summary>
+        /// There are Smart Speaker modules on both Instruments, but they are not on the same side
+        /// </summary>
+        [EnumMember]
+        SmartSpeakerModuleSideMismatch = 19,
+        /// <summary>
+        /// Signals that that Smart Speaker assessment module is not attached, but expected
+        /// </summary>
+        [EnumMember]
+        MissingSmartSpeaker = 20,
+        /// <summary>
+        /// Smart Speaker assessment module data of the instrument is corrupt
+        /// </summary>
+        [EnumMember]
+        FaultySmartSpeaker = 21,
+        /// <summary>
+        /// Smart speaker module is side agnostic and attached. To connect instruments, they
+        /// either need to be tagged, or they need to be connected through the opposite side.
+        /// e.g. if Instrument 1 has a speaker and detects Instrument 2 on LE, 2 must be connected on RE or IR 2 and IL 2 needed to be tagged
+        /// </summary>
+        [EnumMember]
+        InstrumentPortDifferentThanSmartSpeakerSide = 22,
+
+        /// <summary>
+        /// Specifically designed for connecting with a Matx instrument who should be replaced
+        /// by another one
+        /// </summary>
+        [EnumMember]
+        NonMatchingInstrument = 23
+    }
+}

@@ -1,0 +1,13 @@
+namespace Galmeria.Phoenix.BusinessLogic.DeviceDataUpdate
+{
+    /// <summary>
+    /// Device data update package categories
+    /// </summary>
+    public enum PackageCategory
+    {
+        /// <summary>
+        /// Spoken notifications package category
+        /// </summary>
+        SpokenNotifications
+    }
+}

@@ -1,0 +1,55 @@
+using System.Runtime.Serialization;
+
+namespace Galmeria.Phoenix.BusinessLogic.Fitting
+{
+    /// <summary>
+    /// Represents options for audible change handling.
+    /// </summary>
+    [DataContract]
+    public enum SetDeviceDataPersistanceOption
+    {
+        /// <summary>
+        /// Audible change and background persist - the instrument audible change is applied immediately,
+        /// while the permanent back ground instrument data update is asynchronousely planned for later.
+        /// </summary>
+        AudibleAndBackgroundPersist,
+
+        /// <summary>
+        /// Audible change and instant persist - the instrument setting is applied and the change is instantly persisted.
+        /// Scenarios: Remote control.
+        /// </summary>
+        AudibleAndInstantlyPersist,
+
+        /// <summary>
+        /// Audible change only (persist later) - Fasttrack scenario: trying different controls, finally store the instrument
+        /// setting. When should the data be actually persisted? A possible case would be that the session is finished, while
+        /// there is still pending data. Assumption: this setting is to be restored when session is restored... Is this session specific setting?
+        /// </summary>
+        AudibleOnly,
+
+        /// <summary>
+        /// Persist only (non audible change) - Your Hear assistant scenario: write the available aggregated parameters to the instrument non-audibly.
+        /// </summary>
+        PersistOnly,
+    }
+
+    /// <summary>
+    /// Represents options for audible change protocol execution.
+    /// </summary>
+    [DataContract]
+    public enum FlushDeviceDataPersistanceOption
+    {
+        /// <summary>
+        /// Audible change - the instrument audible change is applied immediately
+        /// </summary>
+        [EnumMember]
+        Audible,
+
+        /// <summary>
+        /// Audible change and instant persistance - the instrument setting is applied and the change is instantly persisted.
+        /// Scenariors: FireFly scenario: trying different controls, finally store the instrument setting using the 'Keep changes' button.
+        /// </summary>
+        [EnumMember]
+        AudibleAndPersisted
+    }
+}

@@ -1,0 +1,497 @@
+using System.Runtime.Serialization;
+using Galmeria.Phoenix;
+namespace Galmeria.Phoenix.BusinessLogic
+{
+    /// <summary>
+    /// Represents the connection status of an instrument.
+    /// </summary>
+    [DataContract]
+    public enum InstrumentConnectionStatus
+    {
+        /// <summary>
+        /// The communication to the instrument is down. Disconnected includes also cases where no instruments
+        /// are detected in the HIAL database.
+        /// </summary>
+        [EnumMember]
+        Disconnected,
+
+        /// <summary>
+        /// The instrument is connected and ready to communicate.
+        /// </summary>
+        [EnumMember]
+        Connected,
+
+        /// <summary>
+        /// The session model is currently invoking connection to the instrument. This typically
+        /// entails a scan and detection of instruments in the field and then a connection.
+        /// </summary>
+        [EnumMember]
+        Connecting,
+
+        /// <summary>
+        /// The communication to the instrument is down. Connection may be restored.
+        /// </summary>
+        [EnumMember]
+        ConnectionLost,
+
+        /// <summary>
+        /// The HIAL is scanning for instruments, and automatically sending a connect request when an instrument is found.
+        /// </summary>
+        [EnumMember]
+        DetectingWithAutoConnect
+    }
+
+    /// <summary>
+    /// Represents the Persistence Status of an instrument.
+    /// </summary>
+    [DataContract]
+    public enum InstrumentPersistenceStatus
+    {
+        /// <summary>
+        /// Indicates that the current persistence status of the instrument cannot be evaluated because 
+        /// we have not yet completed reading from the instrument (for example, because we have not read  
+        /// any service settings from it). 
+        /// </summary>
+        [EnumMember]
+        Unknown,
+
+        /// <summary>
+        /// Indicates that the instrument contains different content than what has been stored on PC. E.g. because a background 
+        /// process haven't had the time to update the instrument, or perhaps because settings haven't been transferred to the instrument.
+        /// </summary>
+        [EnumMember]
+        OutOfSync,
+
+        /// <summary>
+        /// Indicates that the content of the instrument is the same as the content of the PC, until further notice.
+        /// </summary>
+        [EnumMember]
+        InSync,
+
+        /// <summary>
+        ///  Indicates that settings are currently written to the instrument.
+        /// </summary>
+        [EnumMember]
+        WritingSettings,
+    }
+
+    /// <summary>
+    /// Enum used to signify in which state the device detection is performed.
+    /// </summary>
+    [DataContract]
+    public enum InstrumentDetectionStatus
+    {
+        /// <summary>
+        /// Indicates that the detection is ready to start.
+        /// </summary>
+        [EnumMember]
+        ReadyToDetect,
+
+        /// <summary>
+        /// Indicates that the detection is in progress.
+        /// </summary>
+        [EnumMember]
+        DetectingInstruments,
+
+        /// <summary>
+        /// Indicates that a detection error has occurred.
+        /// </summary>
+        [EnumMember]
+        DetectionError,
+
+        /// <summary>
+        /// The detection has been performed and at least one instument was detected.
+        /// </summary>
+        [EnumMember]
+        InstrumentsDetected
+    }
+
+    /// <summary>
+    /// Enum used to specify the hearing instrument type.
+    /// </summary>
+    [DataContract]
+    public enum DeviceType
+    {
+        /// <summary>
+        /// Specifies that the type is not known or needs to be added to this enum.
+        /// </summary>
+        [EnumMember]
+        Unknown = 0,
+
+        /// <summary>
+        ///  Specifies a hearing instrument.
+        /// </summary>
+        [EnumMember]
+        HearingInstrument = 1,
+
+        /// <summary>
+        /// Specifies a remote control.
+        /// </summary>
+        [EnumMember]
+        RemoteControl = 2,
+
+        /// <summary>
+        /// Specifies a tv box.
+        /// </summary>
+        [EnumMember]
+        TvBox = 3,
+
+        /// <summary>
+        /// Specifies a Microphone.
+        /// </summary>
+        [EnumMember]
+        Microphone = 4,
+
+        /// <summary>
+        /// Specifies an audioclip.
+        /// </summary>
+        [EnumMember]
+        Audioclip = 5,
+
+        /// <summary>
+        /// Specifies a fitting dongle.
+        /// </summary>
+        [EnumMember]
+        FittingDongle = 6,
+
+        /// <summary>
+        /// Specifies a simulated instrument within the Phoenix Studio test system.
+        /// </summary>
+        [EnumMember]
+        IDevice = 7,
+
+        /// <summary>
+        /// Specifies a bluetooth hearing instrument based on ASHA specification.
+        /// </summary>
+        [EnumMember]
+        ASHA = 9,
+
+        /// <summary>
+        /// Specifies a hearing instrument with eBLE interface.
+        /// </summary>
+        [EnumMember]
+        Eble = 10,
+
+        /// <summary>
+        /// Specifies a eBLE dongle.
+        /// </summary>
+        [EnumMember]
+        EbleDongle = 11,
+
+        /// <summary>
+        /// Specifies a eBLE EPOS (hearing protection) dongle.
+        /// </summary>
+        [EnumMember]
+        EbleDongleEpos = 12,
+
+        /// <summary>
+        /// Specifies a hearing night out (night terminator) dongle.
+        /// </summary>
+        [EnumMember]
+        EbleDongleNightOut = 13,
+    }
+
+    /// <summary>
+    /// Specifies the different input sources.
+    /// </summary>
+    [DataContract]
+    public enum InputSource
+    {
+        /// <summary>
+        /// Used when no deafult value can be defined. Occurs typically after an instrument
+        /// has been read from or if there is no communication with the instrument.
+        /// </summary>
+        [EnumMember]
+        None,
+
+        /// <summary>
+        /// Specifies whether the sound source is a microphone.
+        /// </summary>
+        [EnumMember]
+        Microphone,
+
+        /// <summary>
+        /// Specifies whether the sound source is a telecoil.
+        /// </summary>
+        [EnumMember]
+        Telecoil,
+
+        /// <summary>
+        /// Specifies whether the sound source is DAI (Direct Auido Input).
+        /// This is from for example TV boxes or FM receivers.
+        /// </summary>
+        [EnumMember]
+        Dai,
+    }
+
+    /// <summary>
+    /// Represents the programs used in the hearing instrument fitting session
+    /// </summary>
+    [DataContract]
+    public enum ProgramId
+    {
+        /// <summary>
+        /// User Program 1
+        /// </summary>
+        [EnumMember]
+        P1 = 0,
+        /// <summary>
+        /// User Program 2
+        /// </summary>
+        [EnumMember]
+        P2 = 1,
+        /// <summary>
+        /// User Program 3
+        /// </summary>
+        [EnumMember]
+        P3 = 2,
+        /// <summary>
+        /// User Program 4
+        /// </summary>
+        [EnumMember]
+        P4 = 3,
+        /// <summary>
+        /// Autophone Program
+        /// </summary>
+        [EnumMember]
+        Autophone = 4,
+        /// <summary>
+        /// Autophone Shadow - used during read-in, always equal to the P1 program instead of Autophone.
+        /// </summary>
+        [EnumMember]
+        AutophoneShadow = 5,
+        /// <summary>
+        /// TV Program
+        /// </summary>
+        [EnumMember]
+        TV = 6,
+        /// <summary>
+        /// Remote Mic Program
+        /// </summary>
+        [EnumMember]
+        RemoteMic1 = 7,
+        /// <summary>
+        /// DAI and Mic Program
+        /// </summary>
+        [EnumMember]
+        DAIAndMic = 8,
+        /// <summary>
+        /// DAI Program
+        /// </summary>
+        [EnumMember]
+        DAI = 9,
+        /// <summary>
+        /// DAI Shadow - used during read-in, always equal to the P1 program instead of DAI.
+        /// </summary>
+        [EnumMember]
+        DAIShadow = 10
+    }
+
+    /// <summary>
+    /// Enum used to specify the internal data object flush status.
+    /// </summary>
+    [DataContract]
+    public enum FlushStatus
+    {
+        /// <summary>
+        /// No internal data flush needed/pending/in progress/...
+        /// </summary>
+        [EnumMember]
+        NotNeeded,
+
+        /// <summary>
+        /// There are pending flush data but the flushing process is not started.
+        /// </summary>
+        [EnumMember]
+        Pending,
+
+        /// <summary>
+        /// Flushing process in progress.
+        /// </summary>
+        [EnumMember]
+        InProgress,
+
+        /// <summary>
+        /// There is flushing process in progress and new pending ones.
+        /// </summary>
+        [EnumMember]
+        InProgressAndPending
+    }
+
+    /// <summary>
+    /// Enum used to specify the different formats
+    /// </summary>
+    [DataContract]
+    public enum FastViewFormat
+    {
+        /// <summary>
+        /// No format
+        /// </summary>
+        [EnumMember]
+        Unknown,
+
+        /// <summary>
+        /// Pdf Format.
+        /// </summary>
+        [EnumMember]
+        Pdf,
+
+        /// <summary>
+        /// Rtf Format.
+        /// </summary>
+        [EnumMember]
+        Rtf,
+
+        /// <summary>
+        /// Jpg Format.
+        /// </summary>
+        [EnumMember]
+        Jpg
+    }
+
+    /// <summary>
+    /// Enum used to specify simulation type.
+    /// </summary>
+    [DataContract]
+    public enum SimulationEnvironmentType
+    {
+        /// <summary>
+        /// No simulation type defined
+        /// </summary>
+        [EnumMember]
+        Undefined,
+
+        /// <summary>
+        /// Testbox 711
+        /// </summary>
+        [EnumMember]
+        Testbox711,
+
+        /// <summary>
+        /// Testbox 2cc
+        /// </summary>
+        [EnumMember]
+        Testbox2cc,
+
+        /// <summary>
+        /// KEMAR 711
+        /// </summary>
+        [EnumMember]
+        Kemar711,
+
+        /// <summary>
+        /// Insitu
+        /// </summary>
+        [EnumMember]
+        Insitu,
+
+        /// <summary>
+        /// KEMAR 711 Occluded
+        /// </summary>
+        [EnumMember]
+        Kemar711Occluded,
+
+        /// <summary>
+        /// Audiometry Equivalent
+        /// </summary>
+        [EnumMember]
+        AudiometryEquivalentAdult,
+
+        /// <summary>
+        /// Skull Simulator
+        /// </summary>
+        [EnumMember]
+        SkullSimulator,
+
+        /// <summary>
+        /// Insitu Aided BC
+        /// </summary>
+        [EnumMember]
+        InsituAidedBC,
+
+        /// <summary>
+        /// Audiometry BC
+        /// </summary>
+        [EnumMember]
+        AudiometryBC,
+
+        /// <summary>
+        /// Insitu Internal
+        /// </summary>
+        [EnumMember]
+        InsituInternal
+    }
+
+    /// <summary>
+    /// Enum used to specify the participant.
+    /// </summary>
+    public enum Participant
+    {
+        /// <summary>
+        /// Hearing Care Professional
+        /// </summary>
+        Hcp,
+
+        /// <summary>
+        /// End User
+        /// </summary>
+        EndUser
+    }
+
+    /// <summary>
+    /// Enum used to specify the release package checking policy for the merging of FittingData and for the upgrade
+    /// </summary>
+    public enum ReleasePackageCheckPolicy
+    {
+        /// <summary>
+        /// equal: release packages should be the same
+        /// </summary>
+        Equal,
+
+        /// <summary>
+        /// ignore: release packages don't matter
+        /// </summary>
+        Ignore,
+
+        /// <summary>
+        /// Target in the the other selection is allowed to have higher version
+        /// </summary>
+        AllowHigherVersionInOtherSelection
+    }
+
+    /// <summary>
+    /// Enum used to specify the power category
+    /// </summary>
+    public enum PowerCategory
+    {
+        /// <summary>
+        /// Unknown power category
+        /// </summary>
+        Unknown,
+
+        /// <summary>
+        /// Non-power power category
+        /// </summary>
+        NonPower,
+
+        /// <summary>
+        /// Power power category
+        /// </summary>
+        Power,
+
+        /// <summary>
+        /// Power plus power category
+        /// </summary>
+        PowerPlus,
+
+        /// <summary>
+        /// Super power power category
+        /// </summary>
+        SuperPower,
+
+        /// <summary>
+        /// Ultra power power category
+        /// </summary>
+        UltraPower
+    }
+}

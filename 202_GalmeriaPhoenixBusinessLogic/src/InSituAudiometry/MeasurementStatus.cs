@@ -1,0 +1,27 @@
+using System.Runtime.Serialization;
+
+namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometry
+{
+    /// <summary>
+    /// Represents the current status of insituaudiometry measurement
+    /// </summary>
+    [DataContract]
+    public enum MeasurementStatus
+    {
+        /// <summary>
+        /// Indicates that the measurement is ready.
+        /// </summary>
+        [EnumMember]
+        Ready,
+        /// <summary>
+        /// Indicates that the measurement has stopped.
+        /// </summary>
+        [EnumMember]
+        Stopped,
+        /// <summary>
+        /// Indicates a talk over condition is detected.
+        /// </summary>
+        [EnumMember]
+        TalkOver
+    }
+}

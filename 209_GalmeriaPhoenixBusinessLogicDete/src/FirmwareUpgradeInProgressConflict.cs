@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using Galmeria.Phoenix.BusinessLogic.DetectedInstruments;
+
+namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
+{
+    /// <summary>
+    /// Stops the scan while the instrument is mid firmware update.
+    /// </summary>
+    class FirmwareUpgradeInProgressConflict : IDetectionConflict
+    {
+        private readonly PhoenixCompleteInstrument? phoenixInstrument;
+
+        public FirmwareUpgradeInProgressConflict(PhoenixCompleteInstrument? phoenixInstrument)
+        {
+            this.phoenixInstrument = phoenixInstrument;
+        }
+
+        public bool ConflictExists(out IEnumerable<ConnectConflictType> conflictsFound)
+        {
+            conflictsFound = new ConnectConflictType[] { ConnectConflictType.FirmwareUpgradeInProgress };
+
+            // Unlike the other checks, this does not guard against a missing instrument before
+            // reading it.
+            return phoenixInstrument.FirmwareUpgradeStatus.IsInstrumentInFirmwareUpdateProcess();
+        }
+
+        public bool ShouldProceed => false;
+    }
+}

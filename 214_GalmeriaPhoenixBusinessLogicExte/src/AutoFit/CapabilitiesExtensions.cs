@@ -1,0 +1,97 @@
+using System;
+using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.AutoFit;
+using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
+
+namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
+{
+    public static class CapabilitiesExtensions
+    {
+        /// <summary>
+        /// A capability missing from the array counts as NotSupported, not as an error; only a null
+        /// array throws.
+        /// </summary>
+        public static AutoFitCapabilityValue GetValueOf(this RemSystemCapability[] capabilities, AutoFitCapability capability)
+        {
+            if (capabilities == null)
+            {
+                throw new ArgumentNullException(nameof(capabilities));
+            }
+
+            // Array.Find returns the first match, so if a capability appears twice, later entries
+            // are ignored.
+            RemSystemCapability found = Array.Find(capabilities, pair => pair.Capability == capability.ToRemCapability());
+            if (found == null)
+            {
+                return AutoFitCapabilityValue.NotSupported;
+            }
+
+            return found.Value.ToAutoFitValue();
+        }
+
+        /// <summary>
+        /// The system's UnSupported and a missing entry in GetValueOf both map to NotSupported. Any
+        /// value without a case throws.
+        /// </summary>
+        public static AutoFitCapabilityValue ToAutoFitValue(this RemCapabilityValue value)
+        {
+            switch (value)
+            {
+                case RemCapabilityValue.Available:
+                    return AutoFitCapabilityValue.Available;
+                case RemCapabilityValue.NotAvailable:
+                    return AutoFitCapabilityValue.NotAvailable;
+                case RemCapabilityValue.UnSupported:
+                    return AutoFitCapabilityValue.NotSupported;
+                default:
+                    throw new NotSupportedException();
+            }
+        }
+
+        /// <summary>
+        /// The two capability mappings must stay exact inverses. MpoEnabled pairs with
+        /// MpoLimiterEnabled, the only pair whose names differ.
+        /// </summary>
+        public static RemCapability ToRemCapability(this AutoFitCapability capability)
+        {
+            switch (capability)
+            {
+                case AutoFitCapability.RemEnabled:
+                    return RemCapability.RemEnabled;
+                case AutoFitCapability.RposeEnabled:
+                    return RemCapability.RposeEnabled;
+                case AutoFitCapability.RecdEnabled:
+                    return RemCapability.RecdEnabled;
+                case AutoFitCapability.RECDMeasurement:
+                    return RemCapability.RECDMeasurement;
+                case AutoFitCapability.CalibrationMeasurement:
+                    return RemCapability.CalibrationMeasurement;
+                case AutoFitCapability.MpoEnabled:
+                    return RemCapability.MpoLimiterEnabled;
+                default:
+                    throw new NotSupportedException();
+            }
+        }
+
+        public static AutoFitCapability ToAutoFitCapability(this RemCapability capability)
+        {
+            switch (capability)
+            {
+                case RemCapability.RemEnabled:
+                    return AutoFitCapability.RemEnabled;
+                case RemCapability.RposeEnabled:
+                    return AutoFitCapability.RposeEnabled;
+                case RemCapability.RecdEnabled:
+                    return AutoFitCapability.RecdEnabled;
+                case RemCapability.RECDMeasurement:
+                    return AutoFitCapability.RECDMeasurement;
+                case RemCapability.CalibrationMeasurement:
+                    return AutoFitCapability.CalibrationMeasurement;
+                case RemCapability.MpoLimiterEnabled:
+                    return AutoFitCapability.MpoEnabled;
+                default:
+                    throw new NotSupportedException();
+            }
+        }
+    }
+}

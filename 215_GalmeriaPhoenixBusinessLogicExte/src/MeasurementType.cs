@@ -1,0 +1,18 @@
+namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
+{
+    /// <summary>
+    /// Specifies a measurement type
+    /// </summary>
+    public enum MeasurementType
+    {
+        /// <summary>
+        /// Automatic measurement
+        /// </summary>
+        Automatic,
+
+        /// <summary>
+        /// Manual measurement
+        /// </summary>
+        Manual,
+    }
+}

@@ -1,0 +1,23 @@
+namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
+{
+    /// <summary>
+    /// Supported venting type
+    /// </summary>
+    public enum SupportedVentings
+    {
+        /// <summary>
+        /// Unknown venting
+        /// </summary>
+        Unknown = 0,
+
+        /// <summary>
+        /// If supported only base is supported
+        /// </summary>
+        Base = 1,
+
+        /// <summary>
+        /// Extended means anything between min and max when supported and also base in addition
+        /// </summary>
+        Extended = 2,
+    }
+}

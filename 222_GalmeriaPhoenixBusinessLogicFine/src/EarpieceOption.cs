@@ -1,0 +1,11 @@
+namespace Galmeria.Phoenix.BusinessLogic.FineTuningAssistant
+{
+    /// <summary>
+    /// Earpiece kind per ear, used to filter complaints and solutions.
+    /// </summary>
+    internal enum EarpieceOption
+    {
+        Open,
+        Vented,
+    }
+}

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace Galmeria.Phoenix.BusinessLogic.FineTuningAssistant
+{
+    /// <summary>
+    /// Sets availability flags on the given side and returns the same complaints array.
+    /// </summary>
+    internal interface IActionValidationEngine
+    {
+        FineTuningAssistantComplaint[] Validate(FineTuningAssistantComplaint[] complaints, StrictSide side, Sideable<IDictionary<System.Type, IActionValidation>> validators);
+    }
+}

@@ -1,0 +1,19 @@
+using System.Runtime.Serialization;
+
+namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.DeviceUpgrade {
+    /// <summary>
+    /// Outcomes reported for an accessory device upgrade.
+    /// </summary>
+    [DataContract]
+    public enum DeviceUpgradeStatus {
+        [EnumMember]
+        Success,
+        [EnumMember]
+        NoInternetConnection,
+        [EnumMember]
+        UploadFailed,
+        [EnumMember]
+        NoDeviceFound
+    }
+
+}

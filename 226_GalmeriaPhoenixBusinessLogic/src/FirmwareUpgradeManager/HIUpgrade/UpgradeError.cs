@@ -1,0 +1,65 @@
+using System.Runtime.Serialization;
+using System.ServiceModel;
+using Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade;
+
+namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade {
+    /// <summary>
+    /// Values are serialized by name through EnumMember; renaming one breaks existing clients.
+    /// </summary>
+    [DataContract]
+    public enum UpgradeError {
+        [EnumMember]
+        Unknown,
+        [EnumMember]
+        CommunicationMediumIsNotAvailable,
+        [EnumMember]
+        WrongInstrument,
+        [EnumMember]
+        InstrumentIsNotAvailable,
+        /// <summary>
+        /// For non-rechargeable hearing instrument
+        /// </summary>
+        [EnumMember]
+        InstrumentLowBattery,
+        /// <summary>
+        /// User sent an illegal request to the cloud endpoint
+        /// </summary>
+        [EnumMember]
+        CloudRegisterStartBadRequest,
+        /// <summary>
+        /// The cloud response was meant to be parsed but either did not meet expectations (unlikely) or encountered something unexpected
+        /// </summary>
+        [EnumMember]
+        CloudRegisterStartBadResponse,
+        /// <summary>
+        /// Either the specific service is unavailable or the cloud is otherwise unavailable (i.e., innerMost webservice ID is unavailable)
+        /// </summary>
+        [EnumMember]
+        CloudRegisterStartUnderMaintenance,
+        /// <summary>
+        /// Much like the REJECTED_MAINTENANCE case, but somewhere within either the outer-most layers of service checking or the innerMost webservice check, something occured in the service responsible for this checking.
+        /// </summary>
+        [EnumMember]
+        CloudRegisterStartResponseFailure,
+        /// <summary>
+        /// The initial request that was successful and meant to be used using the WAIT_FOR_REQUEST response has timed out.
+        /// </summary>
+        [EnumMember]
+        CloudRegisterStartResponseTimeout,
+        /// <summary>
+        /// The WAIT_FOR_REQUEST headeridentifier is requesting a NotFound response from the cloud
+        /// </summary>
+        [EnumMember]
+        CloudRegisterStartResponseNotFound,
+        /// <summary>
+        /// For rechargeable hearing instrument which cannot be restored back to a working condition
+        /// </summary>
+        [EnumMember]
+        InstrumentLowBatteryRechargeable,
+        /// <summary>
+        /// For rechargeable hearing instrument where the upcoming upgrade can be performed, but some data may be lost if said upgrade cannot be restored by the end of the upcoming upgrade attempt
+        /// </summary>
+        [EnumMember]
+        InstrumentLowBatteryRechargeableSuggestion
+    }
+}

@@ -1,0 +1,11 @@
+using Galmeria.Phoenix.Composition;
+
+namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
+
+/// <summary>
+/// Singleton export, so all importers share one slot and see whichever provider was set last.
+/// </summary>
+[Export(typeof(IProviderStrategy<IDeviceUpdateManager>), IsSingleton = true)]
+internal class DeviceUpdateManagerProviderStrategy : BaseProviderStrategyImplementation<IDeviceUpdateManager>
+{
+}

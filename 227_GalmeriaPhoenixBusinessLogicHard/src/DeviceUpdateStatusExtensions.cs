@@ -1,0 +1,40 @@
+using Syrora.MpHal.DeviceUpdateManager;
+
+using Galmeria.Phoenix.BusinessLogic.DeviceUpdate;
+
+namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
+{
+    internal static class DeviceUpdateStatusExtensions
+    {
+        /// <summary>
+        /// Maps firmware update statuses one to one by name; any status not listed returns null
+        /// rather than throwing.
+        /// </summary>
+        internal static global::Galmeria.Phoenix.BusinessLogic.DeviceUpdate.DeviceUpdateStatus? ToPhoenixType(
+            this Syrora.MpHal.DeviceUpdateManager.DeviceUpdateStatus deviceUpdateStatus)
+        {
+            switch (deviceUpdateStatus)
+            {
+                case Syrora.MpHal.DeviceUpdateManager.DeviceUpdateStatus.Unknown:
+                    return global::Galmeria.Phoenix.BusinessLogic.DeviceUpdate.DeviceUpdateStatus.Unknown;
+
+                case Syrora.MpHal.DeviceUpdateManager.DeviceUpdateStatus.Ok:
+                    return global::Galmeria.Phoenix.BusinessLogic.DeviceUpdate.DeviceUpdateStatus.Ok;
+
+                case Syrora.MpHal.DeviceUpdateManager.DeviceUpdateStatus.UpdateInProgress:
+                    return global::Galmeria.Phoenix.BusinessLogic.DeviceUpdate.DeviceUpdateStatus.UpdateInProgress;
+
+                case Syrora.MpHal.DeviceUpdateManager.DeviceUpdateStatus.PrimaryUpdateChecksumInvalid:
+                    return global::Galmeria.Phoenix.BusinessLogic.DeviceUpdate.DeviceUpdateStatus
+                       .PrimaryUpdateChecksumInvalid;
+
+                case Syrora.MpHal.DeviceUpdateManager.DeviceUpdateStatus.MaintenanceUpdateChecksumInvalid:
+                    return global::Galmeria.Phoenix.BusinessLogic.DeviceUpdate.DeviceUpdateStatus
+                       .MaintenanceUpdateChecksumInvalid;
+
+                default:
+                    return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using Galmeria.Phoenix.BusinessLogic.HIConnection;
+
+namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
+
+/// <summary>
+/// Extensions for DisconnectOption conversion.
+/// </summary>
+internal static class DisconnectOptionExtensions
+{
+    /// <summary>
+    /// Convert from Phoenix enum to MPHAL enum.
+    /// </summary>
+    /// <param name="disconnectOption">Phoenix enum.</param>
+    /// <returns>HAL enum.</returns>
+    internal static global::Syrora.MpHal.HIConnectionManager.DisconnectOption? ToHalType(this DisconnectOption disconnectOption)
+    {
+        // Each Phoenix option maps to the hardware-layer option of the same name. An unlisted
+        // value becomes null, so a caller that goes on without checking could send no option at
+        // all.
+        return disconnectOption switch
+        {
+            DisconnectOption.Disconnect => global::Syrora.MpHal.HIConnectionManager.DisconnectOption.Disconnect,
+            DisconnectOption.EnterListenMode => global::Syrora.MpHal.HIConnectionManager.DisconnectOption.EnterListenMode,
+            DisconnectOption.CoreDump => global::Syrora.MpHal.HIConnectionManager.DisconnectOption.CoreDump,
+            DisconnectOption.Restart => global::Syrora.MpHal.HIConnectionManager.DisconnectOption.Restart,
+            DisconnectOption.RestartFactorySettingsRestore => global::Syrora.MpHal.HIConnectionManager.DisconnectOption.RestartFactorySettingsRestore,
+            DisconnectOption.RestartSoftReset => global::Syrora.MpHal.HIConnectionManager.DisconnectOption.RestartSoftReset,
+            _ => null
+        };
+    }
+}

@@ -1,0 +1,11 @@
+using Galmeria.Phoenix.Composition;
+
+namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
+
+/// <summary>
+/// Singleton export, so every importer shares the same provider slot and sees SetProvider changes.
+/// </summary>
+[Export(typeof(IProviderStrategy<IUtilityManager>), IsSingleton = true)]
+internal class UtilityManagerProviderStrategy : BaseProviderStrategyImplementation<IUtilityManager>
+{
+}

@@ -1,0 +1,40 @@
+namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
+{
+    using System.Runtime.Serialization;
+
+    /// <summary>
+    /// Update procedure state.
+    /// </summary>
+    public enum DeviceDataUpdateStatus
+    {
+        /// <summary>
+        /// None
+        /// </summary>
+        [EnumMember]
+        None,
+
+        /// <summary>
+        /// Update procedure started.
+        /// </summary>
+        [EnumMember]
+        Initial,
+
+        /// <summary>
+        /// Device data update package has been updated.
+        /// </summary>
+        [EnumMember]
+        UpdatedDeviceDataUpdatePackage,
+
+        /// <summary>
+        /// Currently updating device data update package.
+        /// </summary>
+        [EnumMember]
+        UpdatingDeviceDataUpdatePackage,
+
+        /// <summary>
+        /// Device data updating failed.
+        /// </summary>
+        [EnumMember]
+        UpdatingDeviceDataUpdatePackageFailed,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometryManager
+{
+	/// <summary>
+	/// Default is zero, the value an unset reason takes.
+	/// </summary>
+	public enum ExitInSituModeReason
+	{
+		Default,
+		InstrumentNotConnected,
+		EnabledNoiseLevelMeter
+	}
+}

@@ -1,0 +1,12 @@
+namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometryManager
+{
+	/// <summary>
+	/// Explicit values keep the numbers fixed if members are reordered.
+	/// </summary>
+	public enum InSituModeStatus
+	{
+		Disabled = 0,
+		Enabled = 1,
+		Faulted = 2
+	}
+}

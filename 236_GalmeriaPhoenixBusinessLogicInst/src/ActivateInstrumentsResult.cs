@@ -1,0 +1,25 @@
+namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
+{
+    /// <summary>
+    /// Outcome of trying to unlock instruments with a code.
+    /// </summary>
+    public enum ActivateInstrumentsResult
+    {
+        /// <summary>
+        /// The code was not valid.
+        /// </summary>
+        InvalidCode,
+        /// <summary>
+        /// The instruments were unlocked for the session and any previously unlocked instruments were locked back.
+        /// </summary>
+        InstrumentsUnlocked,
+        /// <summary>
+        /// The instruments are still locked for the session, but unlocking of instruments is still possible.
+        /// </summary>
+        InstrumentsLocked,
+        /// <summary>
+        /// The previously unlocked instruments could not be locked back.
+        /// </summary>
+        RemoveFailed
+    }
+}

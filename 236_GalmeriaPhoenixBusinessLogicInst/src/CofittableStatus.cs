@@ -1,0 +1,22 @@
+namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
+
+/// <summary>
+/// Whether two instrument keys can be fitted together, or the first reason they cannot.
+/// </summary>
+public enum CofittableStatus
+{
+    /// <summary>
+    /// The given Keys are cofittable.
+    /// </summary>
+    Cofittable,
+
+    /// <summary>
+    /// The given Keys have a different product model.
+    /// </summary>
+    DifferentProductModel,
+
+    /// <summary>
+    /// The given Keys have a different major version.
+    /// </summary>
+    DifferentMajorVersion
+}

@@ -1,0 +1,12 @@
+namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
+{
+    /// <summary>
+    /// The default in FittingRangeData is AC.
+    /// </summary>
+    public enum FittingRangeType
+    {
+        AC,
+        BC,
+        SSDAC
+    }
+}

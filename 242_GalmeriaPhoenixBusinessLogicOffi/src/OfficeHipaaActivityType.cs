@@ -1,0 +1,50 @@
+namespace Galmeria.Phoenix.BusinessLogic.Office
+{
+  /// <summary>
+  /// NotValid takes the implicit value zero, so a default value is invalid rather than a real
+  /// activity.
+  /// </summary>
+  public enum OfficeHipaaActivityType
+  {
+    /// <summary>
+    /// Not valid.
+    /// </summary>
+    NotValid,
+    // Summary:
+    //   The client data was created.
+    CreateClient,
+    // Summary:
+    //   The client data was updated.
+    UpdateClient,
+    // Summary:
+    //   The client data was deleted.
+    DeleteClient,
+    // Summary:
+    //   A session was deleted.
+    DeleteSession,
+    // Summary:
+    //   An audiogram was created.
+    CreateAudiogram,
+    // Summary:
+    //   An audiogram was updated.
+    UpdateAudiogram,
+    // Summary:
+    //   A hearing instrument was selected.
+    SelectHearingInstrument,
+    // Summary:
+    //   Client data was opened in the trimmer module.
+    TrimmerAction,
+    // Summary:
+    //   Client data was printed.
+    PrintClientData,
+    // Summary:
+    //   Client data was exported.
+    ExportClientData,
+    // Summary:
+    //   Database was exported.
+    ExportDatabase,
+    // Summary:
+    //   Logging state change or database created/loaded
+    Legacy,
+  }
+}

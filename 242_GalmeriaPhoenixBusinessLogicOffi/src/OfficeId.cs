@@ -1,0 +1,14 @@
+namespace Galmeria.Phoenix.BusinessLogic.Office
+{
+  /// <summary>
+  /// Standalone takes the next implicit value after Noah4, which is 4.
+  /// </summary>
+  public enum OfficeId
+  {
+    Mock = 0, //!< Mock office provides fake functionality for testing/demo purposes.
+    Nhax = 1,
+    Noah3 = 2, //!< Noah3 hosted interface.
+    Noah4 = 3, //!< Noah4 hosted interface.
+    Standalone
+  }
+}

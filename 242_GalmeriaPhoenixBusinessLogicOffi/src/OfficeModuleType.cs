@@ -1,0 +1,10 @@
+namespace Galmeria.Phoenix.BusinessLogic.Office
+{
+  public enum OfficeModuleType
+  {
+    /// <summary>
+    /// Single member at zero, so a default value selects it.
+    /// </summary>
+    Imc2RemModule = 0
+  }
+}

@@ -1,0 +1,17 @@
+namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine;
+
+/// <summary>
+/// Step of the prescription process.
+/// </summary>
+public enum AdaptationStep
+{
+    /// <summary>
+    /// Apply the prescribed amount.
+    /// </summary>
+    Prescribed = 0,
+
+    /// <summary>
+    /// End step in prescribed adaptation, mostly only used for tests.
+    /// </summary>
+    EndStep = 1,
+}

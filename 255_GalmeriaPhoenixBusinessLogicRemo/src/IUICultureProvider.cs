@@ -1,0 +1,7 @@
+namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager
+{
+    public interface IUICultureProvider
+    {
+        string Name { get; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Threading.Tasks;
+
+namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.Login
+{
+    public interface ILoginDelegate
+    {
+        Task LogOnWithRequestId(Guid requestId);
+    }
+}

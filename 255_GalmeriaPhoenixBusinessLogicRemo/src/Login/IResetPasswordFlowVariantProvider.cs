@@ -1,0 +1,7 @@
+namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.Login
+{
+    public interface IResetPasswordFlowVariantProvider
+    {
+        ResetPasswordFlowVariant ResetPasswordFlowVariant { get; }
+    }
+}

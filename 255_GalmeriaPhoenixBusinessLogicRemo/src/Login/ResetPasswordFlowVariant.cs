@@ -1,0 +1,8 @@
+namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.Login
+{
+    public enum ResetPasswordFlowVariant
+    {
+        B2C,
+        Customized
+    }
+}

@@ -1,0 +1,16 @@
+namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager {
+
+  /// <summary>
+  /// NotSet is the default value for any unset status.
+  /// </summary>
+  public enum ConnectionStatus {
+
+    NotSet,
+
+    Connected,
+
+    Disconnected,
+
+    Unstable
+  }
+}

@@ -1,0 +1,17 @@
+namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager {
+
+  /// <summary>
+  /// ValueNotSet is the default, meaning no region check has finished yet.
+  /// </summary>
+  public enum EndUserRegion {
+    ValueNotSet,
+
+    Match,
+
+    NoMatch,
+
+    NoRegionAssigned,
+
+    UserNotFound
+  }
+}

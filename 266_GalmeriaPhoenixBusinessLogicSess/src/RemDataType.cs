@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+
+namespace Galmeria.Phoenix.BusinessLogic.SessionManager;
+
+[DataContract]
+public enum RemDataType
+{
+    /// <summary>
+    /// Selects which ear measurements LoadREMDataByType loads.
+    /// </summary>
+    Recd,
+    Reud
+}

@@ -1,0 +1,24 @@
+namespace Galmeria.Phoenix.BusinessLogic.SessionManager;
+
+/// <summary>
+/// No DataContract, so values travel by member name; renaming a member breaks existing clients.
+/// </summary>
+public enum ValidationResult
+{
+    /// <summary>
+    /// NoErrors is zero, so a default LoadResult reads as NoErrors.
+    /// </summary>
+    NoErrors,
+
+    // if session data has been validated successfully according to
+    // IReadOnlyPhxOfficeSession.Validate(), these error indications are not in use anymore
+    // use the last error message passed to the app in this case, as the reason for failure
+    UnknownVersion,
+    InvalidDataFormat,
+
+    /// <summary>
+    /// Means that the application did not load the assembly for the PHX session's development model.
+    /// The application appears to be a DataHub or DataImpex application.
+    /// </summary>
+    UnsupportedDevelopmentModel,
+}

@@ -1,0 +1,9 @@
+using System.Xml.Serialization;
+
+namespace Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine
+{
+    public class Restriction {
+        [XmlAttribute]
+        public string Type { get; set; }
+    }
+}

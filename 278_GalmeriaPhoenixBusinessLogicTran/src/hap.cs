@@ -1,0 +1,3 @@
+namespace Galmeria.Phoenix.BusinessLogic.TransformationEngine
+{
+}

@@ -1,0 +1,12 @@
+namespace Galmeria.Phoenix.Configuration.PortfolioConfiguration
+{
+	public enum DecryptionResult
+	{
+		Success,
+		FailureVersionMismatch,
+		FailureActivationStateInvalid,
+		FailureChecksumError,
+		FailureContentError,
+		FailureContentLength
+	}
+}

@@ -1,0 +1,9 @@
+namespace Galmeria.Phoenix.Configuration.PortfolioConfiguration
+{
+	public enum EncryptionResult
+	{
+		Success,
+		FailureActivationStateInvalid,
+		FailureFeatureStringInvalid
+	}
+}

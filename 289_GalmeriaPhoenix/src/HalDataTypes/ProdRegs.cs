@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
+
+namespace Galmeria.Phoenix.HalDataTypes
+{
+    /// <summary>
+    /// Product Regulation settings
+    /// </summary>
+    [DataContract]
+    public class ProdRegs
+    {
+        /// <summary>
+        /// The Product Regulation database version.
+        /// </summary>
+        [DataMember]
+        public string Version { get; set; }
+
+        /// <summary>
+        /// Product Regulation units
+        /// </summary>
+        [DataMember]
+        public IEnumerable<Unit> Units { get; set; }
+
+        /// <summary>
+        /// Product Regulation programs
+        /// </summary>
+        [DataMember]
+        public IEnumerable<Program> Programs { get; set; }
+
+        /// <summary>
+        /// Units and Programs become lazy sequences, so each enumeration produces fresh copies of
+        /// the elements.
+        /// </summary>
+        public ProdRegs Copy()
+        {
+            return new ProdRegs
+            {
+                Version = Version,
+                Units = Units?.Select(x => x.Copy()),
+                Programs = Programs?.Select(x => x.Copy()),
+            };
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
+using Galmeria.Phoenix;
+
+namespace Galmeria.Phoenix.HalDataTypes {
+    [DataContract]
+    public class Unit
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Unit"/> class.
+        /// </summary>
+        public Unit(string name)
+        {
+            this.Name = name;
+        }
+
+        [DataMember]
+        public string Name { get; private set; }
+
+        [DataMember]
+        public IEnumerable<PropertyBase> Properties { get; set; }
+
+        public Unit Copy()
+        {
+            // Select is deferred, so each enumeration of the copy's Properties makes fresh copies.
+            // Null Properties stay null.
+            return new Unit(this.Name) { Properties = this.Properties?.Select(x => x.Copy()) };
+        }
+    }
+}

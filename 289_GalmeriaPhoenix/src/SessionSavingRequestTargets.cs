@@ -1,0 +1,25 @@
+using System;
+
+namespace Galmeria.Phoenix;
+
+/// <summary> 
+/// Targets for session saving requests.
+/// </summary>
+[Flags]
+public enum SessionSavingRequestTargets
+{
+    /// <summary>
+    /// No targets.
+    /// </summary>
+    None = 0,
+
+    /// <summary>
+    /// Database.
+    /// </summary>
+    DataBase = 1,
+
+    /// <summary>
+    /// HI.
+    /// </summary>
+    HI = 2,
+}

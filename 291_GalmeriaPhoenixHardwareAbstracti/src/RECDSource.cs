@@ -1,0 +1,12 @@
+namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
+{
+    /// <summary>
+    /// VerifitMeasured is 0 and the default when RECDSource is unset.
+    /// </summary>
+    public enum RECDSource
+    {
+        VerifitMeasured = 0,
+        VerifitPredicted = 1,
+        FittingApplication = 2
+    }
+}

@@ -1,0 +1,23 @@
+namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
+{
+    /// <summary>
+    /// Explicit numbers keep serialized values stable when members are added.
+    /// </summary>
+    public enum StimulusId
+    {
+        Undefined = 0,
+        SpeechWbCarrot = 1,
+        SpeechWbEar = 2,
+        SpeechIsts = 3,
+        SpeechFr = 4,
+        SpeechDe = 5,
+        SpeechEs = 6,
+        SpeechPtBr = 7,
+        SpeechCmn = 8,
+        SpeechYue = 9,
+        SpeechKo = 10,
+        Mpo = 11,
+        SpeechCarrot = 12,
+        SpeechEar = 13
+    }
+}

@@ -1,0 +1,6 @@
+namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
+public enum MeasurementEnvironment
+{
+    RealEar,
+    Coupler
+}

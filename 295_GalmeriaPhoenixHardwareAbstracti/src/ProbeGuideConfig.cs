@@ -1,0 +1,17 @@
+namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
+/// <summary>
+/// Returned by PrepareProbeGuide; ProbeGuideValue distances are read against these bounds.
+/// </summary>
+public class ProbeGuideConfig
+{
+    public double ProperPlacementThreshold { get; set; }
+    public double MinDistance { get; set; }
+    public double MaxDistance { get; set; }
+}
+
+public enum ProbeGuideStatus
+{
+    Stopped,
+    Started,
+    Faulted
+}

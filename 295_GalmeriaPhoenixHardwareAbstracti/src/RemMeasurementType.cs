@@ -1,0 +1,15 @@
+namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
+
+public enum RemMeasurementType
+{
+    REUR,
+    REOR,
+    REAR,
+    REUG,
+    REIG,
+    REAG,
+    MPO,
+    Occlusion,
+    RECDRER,
+    RECDCR
+}

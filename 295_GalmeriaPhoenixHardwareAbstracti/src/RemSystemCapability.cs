@@ -1,0 +1,38 @@
+namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
+
+/// <summary>
+/// Read-only pair; no parameterless constructor or setters, so a deserializer cannot build it from
+/// properties.
+/// </summary>
+public class RemSystemCapability
+{
+    public RemSystemCapability(RemCapability capability, RemCapabilityValue value)
+    {
+        this.Capability = capability;
+        this.Value = value;
+    }
+
+    public RemCapability Capability { get; }
+
+    public RemCapabilityValue Value { get; }
+}
+
+public enum RemCapability
+{
+    MaxSPL,
+    MPOMeasurement,
+    TestBoxSimultaneousBinauralMeasurement,
+    ExternalRemModuleLaunch,
+    SetTargetCurve,
+    ProbeGuide
+}
+
+/// <summary>
+/// Undefined means not yet reported; NotSupported is an explicit answer.
+/// </summary>
+public enum RemCapabilityValue
+{
+    Undefined,
+    Supported,
+    NotSupported,
+}

@@ -1,0 +1,10 @@
+namespace Galmeria.Phoenix.Office.NamedPipeImcProxy;
+
+/// <summary>
+/// Tells a processing loop whether to keep going after handling data.
+/// </summary>
+public enum ProcessDataResult
+{
+	ContinueRunning,
+	StopLoop,
+}

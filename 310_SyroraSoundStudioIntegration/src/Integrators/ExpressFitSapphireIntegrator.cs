@@ -1,0 +1,27 @@
+using Syrora.SoundStudio.Registration;
+
+namespace Syrora.SoundStudio.Integration.Integrators
+{
+    /// <summary>
+    /// An integrator class for the Express Fit Sapphire mode.
+    /// </summary>
+    /// <seealso cref="BaseIntegrator" />
+    [Component(Lifecycle.Transient, Ownership.Internal)]
+    internal class ExpressFitSapphireIntegrator : BaseIntegrator, IExpressFitSapphireIntegrator
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ExpressFitSapphireIntegrator"/> class.
+        /// </summary>
+        /// <param name="applicationState">State of the application.</param>
+        public ExpressFitSapphireIntegrator(IApplicationState applicationState)
+            : base(applicationState)
+        {
+        }
+
+        /// <summary>
+        /// A factory method used to create instances of this integrator class. Needed since it have no parameterless
+        /// constructor and must be resolved by DI container.
+        /// </summary>
+        public delegate ExpressFitSapphireIntegrator Factory();
+    }
+}

@@ -1,0 +1,34 @@
+namespace Syrora.SoundStudio.Model
+{
+    /// <summary>
+    /// Type of the beam used when playing a scene.
+    /// </summary>
+    public enum BeamType
+    {
+        /// <summary>
+        /// BeamType not set.
+        /// </summary>
+        Unspecified = 0,
+
+        /// <summary>
+        /// Do not change the beam after playing the scene.
+        /// </summary>
+        Nothing,
+
+        /// <summary>
+        /// Set the beam in the direction of the listener in the picture.
+        /// If there is no picture of the this scene, it defaults to <see cref="Scene"/>.
+        /// </summary>
+        Picture,
+
+        /// <summary>
+        /// Set the beam in the direction of the listener in the scene.
+        /// </summary>
+        Scene,
+
+        /// <summary>
+        /// Set the beam in the opposite direction of the listener in the scene.
+        /// </summary>
+        SceneReversed
+    }
+}

@@ -1,0 +1,48 @@
+namespace Syrora.SoundStudio.Model
+{
+    /// <summary>
+    /// Reverb types supported by Wwise.
+    /// </summary>
+    public enum Reverberation
+    {
+        /// <summary>
+        /// A Small Room.
+        /// </summary>
+        SmallRoom = 0,
+
+        /// <summary>
+        /// A Medium Room.
+        /// </summary>
+        MediumRoom,
+
+        /// <summary>
+        /// A Large Room.
+        /// </summary>
+        LargeRoom,
+
+        /// <summary>
+        /// A Small Chamber.
+        /// </summary>
+        SmallChamber,
+
+        /// <summary>
+        /// A Medium Chamber.
+        /// </summary>
+        MediumChamber,
+
+        /// <summary>
+        /// A Large Chamber.
+        /// </summary>
+        LargeChamber,
+
+        /// <summary>
+        /// A Hall.
+        /// </summary>
+        Hall,
+
+        /// <summary>
+        /// Open Space.
+        /// </summary>
+        OpenSpace
+    }
+}

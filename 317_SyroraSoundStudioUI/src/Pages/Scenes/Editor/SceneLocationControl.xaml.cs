@@ -1,0 +1,60 @@
+using System.CodeDom.Compiler;
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+
+namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
+{
+	[ExcludeFromCodeCoverage]
+	public partial class SceneLocationControl
+	{
+		public static readonly DependencyProperty ListenerDirectedUpProperty =
+			DependencyProperty.Register(nameof(ListenerDirectedUp),
+				typeof(bool),
+				typeof(SceneLocationControl), 
+				new PropertyMetadata(false));
+
+		public static readonly DependencyProperty ShowDraggedSoundProperty =
+			DependencyProperty.Register(nameof(ShowDraggedSound),
+				typeof(bool),
+				typeof(SceneLocationControl),
+				new PropertyMetadata(false));
+
+		public SceneLocationControl()
+		{
+			InitializeComponent();
+		}
+
+		public bool ListenerDirectedUp
+		{
+			get { return (bool)GetValue(ListenerDirectedUpProperty); }
+			set { SetValue(ListenerDirectedUpProperty, value); }
+		}
+
+		public bool ShowDraggedSound
+		{
+			get { return (bool)GetValue(ShowDraggedSoundProperty); }
+			set { SetValue(ShowDraggedSoundProperty, value); }
+		}
+
+		/// <summary>
+		/// A left click anywhere in the control that does not land on a list item clears the scene
+		/// selection.
+		/// </summary>
+		protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+		{
+			// Only an exact ListBoxItem hit counts; a click on a child element inside an item also
+			// clears the selection.
+			var mouseDownOnListItem = VisualTreeHelper.HitTest(this, e.GetPosition(this)).VisualHit.GetType() == typeof(ListBoxItem);
+			if (!mouseDownOnListItem && SoundScene.SelectedItem != null && SoundScene.SelectedItems.Count > 0)
+			{
+				SoundScene.UnselectAll();
+			}
+
+			// Runs after the check so the base handling still sees every click.
+			base.OnMouseLeftButtonDown(e);
+		}
+	}
+}

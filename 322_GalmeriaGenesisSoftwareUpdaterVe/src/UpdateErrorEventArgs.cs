@@ -1,0 +1,11 @@
+namespace Galmeria.Genesis.SoftwareUpdater.VersionManager
+{
+    using System;
+
+    /// <summary>
+    /// Represents an update error eventargs class
+    /// </summary>
+    public class UpdateErrorEventArgs : EventArgs
+    {
+    }
+}
