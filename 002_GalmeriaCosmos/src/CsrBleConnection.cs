@@ -4,9 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using Cosmos;
 using CosmosInterfaces;
-using Galmeria.Nautilus.Log;
 
 namespace Galmeria.Cosmos
 {
@@ -1240,13 +1238,13 @@ namespace Galmeria.Cosmos
                     if (Enum.IsDefined(typeof(AuthRequirements), AuthRequirements))
                         eventArgs.authenticationRequirements = (AuthRequirements)Enum.ToObject(typeof(AuthRequirements), AuthRequirements);
                     else
-                        eventArgs.authenticationRequirements = CosmosInterfaces.AuthRequirements.MITM_GENERAL_BONDING;
+                        eventArgs.authenticationRequirements = Galmeria.Cosmos.AuthRequirements.MITM_GENERAL_BONDING;
 
                     // An undefined raw value becomes IoCapability value 5.
                     if (Enum.IsDefined(typeof(IoCapability), IoCapability))
                         eventArgs.ioCapability = (IoCapability)Enum.ToObject(typeof(IoCapability), IoCapability);
                     else
-                        eventArgs.ioCapability = (CosmosInterfaces.IoCapability)5;
+                        eventArgs.ioCapability = (Galmeria.Cosmos.IoCapability)5;
 
                     // Any value other than OOB_NOT_PRESENT counts as present.
                     eventArgs.oobDataPresent = OobPresent != (byte)OobDataSetting.OOB_NOT_PRESENT;

@@ -5,8 +5,6 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
-using Nautilus.Stack.BleProfiles.GATT;
-using Nautilus.Timers;
 
 
 // ReSharper disable DelegateSubtraction

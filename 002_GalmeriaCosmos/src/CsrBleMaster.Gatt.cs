@@ -5,10 +5,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
-using Nautilus.Stack;
-using Nautilus.Stack.BleProfiles;
-using Nautilus.Stack.BleProfiles.GATT;
-using Nautilus.Timers;
 
 // ReSharper disable DelegateSubtraction
 

@@ -14,7 +14,7 @@ namespace Galmeria.Cosmos
 
 	[Export("BLEMaster", typeof(IBLEMaster2))]
 	[Export("BLEMaster", typeof(ITransportChanged))]
-	class CsrBleMaster : IBLEMaster2, ITransportChanged, IDisposable
+	partial class CsrBleMaster : IBLEMaster2, ITransportChanged, IDisposable
 	{
 		private delegate void SetScanParamsCfmEvent(byte Status);
 		private delegate void ConfigureLocalAddressCfmEvent(byte Status, BLELocalAddress localAddress);

@@ -62,5 +62,7 @@ namespace Galmeria.Cosmos {
     db_full = 0x7F7D,
     invalid_phandle = 0x7F7E,
     invalid_permissions = 0x7F7F,
+      // Names the callers use.
+      SUCCESS = success, TIMEOUT = timeout, UNKNOWN_REQUEST = request_not_supported, LL_CONNECTION_PENDING = 0x7F80,
   }
 }

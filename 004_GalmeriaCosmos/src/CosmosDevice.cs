@@ -15,7 +15,7 @@ namespace Galmeria.Cosmos
         protected DateTime? rebootTime = null;
 
         protected byte[] uniqueIdentifier;
-        protected ITransport transport;
+        protected INautilusTransport transport;
         protected IDeviceFilter deviceFilter;
         protected int? smartPidOem = null;
         protected String deviceLocation;

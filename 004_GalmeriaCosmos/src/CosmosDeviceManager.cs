@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 using System.Threading;
 using System.IO;
 using System.Globalization;
-using static UsbSmartPid;
+using static Galmeria.Cosmos.UsbSmartPid;
 using System.ComponentModel;
 
 namespace Galmeria.Cosmos

@@ -62,6 +62,21 @@ namespace Galmeria.Cosmos {
             ALWAYS,
             EXISTS,
             INITIALIZE,
+            // Names the device families use for the same conditions.
+            BASIC_SETTING = ALWAYS, AlwaysSet = ALWAYS, AllSettings = ALWAYS, Normal = ALWAYS, None = ALWAYS, eCOND_NONE = ALWAYS,
+            IfSet = EXISTS, IfExisting = EXISTS, ExistingOnly = EXISTS, OnlyInitIfSet = EXISTS, eCOND_INIT = EXISTS,
+            IfNotSet = INITIALIZE, IfNotExisting = INITIALIZE, OnlyInitIfNotSet = INITIALIZE, eCOND_INIT_IF_MISSING = INITIALIZE,
+            FwDependant,
+            RemainingToDefault,
+            SelectedSettings,
+         }
+
+         /// <summary>
+         /// Result byte of a device setting access; anything but SUCCESS is a failure code.
+         /// </summary>
+         public enum EAccessResult : byte
+         {
+            SUCCESS = 0,
          }
 
          public ECondition	m_eCondition;

@@ -13,6 +13,8 @@ namespace Galmeria.Cosmos
             Mandatory,
             Prohibited,
             Dontcare,
+            // Names the callers use.
+            First = Mandatory, HasMultipleInterfaces = Mandatory, MatchInterfaceId = Mandatory, MatchAlternateSetting = Mandatory, Exclusive = Prohibited, Any = Dontcare, IgnoreInterfaceId = Dontcare, SecondInterface = Dontcare, SecondUsageIfFirst = Dontcare, TargetedInterfaceNew = Dontcare,
         }
 
         private int[] vendorId;

@@ -12,5 +12,7 @@ namespace Galmeria.Cosmos
         GeneralBondingNoMitm    = 0x04,
         GeneralBondingMitm      = 0x05,
         Unknown                 = 0x06,
+        // Names the callers use.
+        MITM_GENERAL_BONDING = GeneralBondingMitm,
     }
 }

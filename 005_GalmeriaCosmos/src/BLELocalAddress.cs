@@ -10,6 +10,8 @@ namespace Galmeria.Cosmos
         GenerateStatic          = 0x01,
         GenerateNonresolvable   = 0x02,
         GenerateResolvable      = 0x03,
+        // Names the callers use.
+        Static = WriteStatic,
     }
 
     public struct BLELocalAddress

@@ -1,6 +1,5 @@
 namespace Galmeria.Cosmos
 {
-    public delegate void HqCommand(byte command, byte[] data);
 
     public delegate void LinkStatus(bool linkUp);
 

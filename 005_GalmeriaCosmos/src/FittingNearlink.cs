@@ -2,8 +2,6 @@ using System;
 
 namespace Galmeria.Cosmos
 {
-    public delegate void BatteryChanged(BatteryStatus status);
-    public delegate void ConnectionChanged(uint connErr);
     public delegate void NeckloopChanged(bool connected);
     public delegate void PowerChanged(bool isOn);
     public delegate void NearLinkConnectionChanged(NearLinkLinkStatus status);

@@ -46,6 +46,21 @@ namespace Galmeria.Cosmos
         /// Never reported by the device; marks a mode that could not be determined.
         /// </summary>
         MODE_UNKNOWN = 255, // Used internally only - never returned from Nautilus.
+
+        // Names the device families use for the same modes.
+        Bootloader = MODE_BOOTLOADER, Boot = MODE_BOOTLOADER, BootloaderMode = MODE_BOOTLOADER, DEVICEMODE_BOOTLOADER = MODE_BOOTLOADER, Loader = MODE_BOOTLOADER,
+        Application = MODE_APPLICATION, App = MODE_APPLICATION, APP = MODE_APPLICATION, ApplicationMode = MODE_APPLICATION, OperationalMode = MODE_APPLICATION, Normal = MODE_APPLICATION, Run = MODE_APPLICATION,
+        Service = MODE_SERVICE, ServiceMode = MODE_SERVICE, DEVICEMODE_SERVICE = MODE_SERVICE, Maintenance = MODE_SERVICE, Engineering = MODE_SERVICE,
+        Dfu = 3, DfuMode = Dfu, Upgrader = Dfu,
+        Developer = 4,
+        Feitian = 5,
+        BootLab = 6,
+        Button = 7,
+        DancePad = 8,
+        ueBridge = 9,
+        NJET = 10,
+        last = 11,
+        Unknown = MODE_UNKNOWN, UNKNOWN = MODE_UNKNOWN, Invalid = MODE_UNKNOWN,
     }
 
     public enum DeviceIntegrity : int
@@ -74,16 +89,6 @@ namespace Galmeria.Cosmos
         Indicate            = 0x20,
         AuthWrites          = 0x40,
         Extended            = 0x80,
-    }
-
-    /// <summary>
-    /// Value written to the client configuration descriptor. Both bits may be set.
-    /// </summary>
-    [Flags]
-    public enum GattClientConfiguration : ushort
-    {
-        Notification = 0x0001,
-        Indication   = 0x0002,
     }
 
     public enum DeveloperLogReadEntriesStatus : byte

@@ -34,7 +34,9 @@ namespace Galmeria.Cosmos
         Busy = 2,
         Timeout = 3,
         Noise = 4,
-        PowerOff = 5
+        PowerOff = 5,
+        // Names the callers use.
+        OK = Success, RADIO_NO_ERROR = Success, TimeOut = Timeout, RADIO_TIMEOUT = Timeout, TxError = 6, Error = 7, OtherError = Error, InvalidChecksum = 8, RADIO_CRC_ERROR = InvalidChecksum, NoData = 9, NoMoreRetries = 10, NoNearlink = 11, NoResponse = 12, RADIO_INCORRECT_ACKNOWLEDGE = 13, RADIO_SYNCH_COLLISION = 14, RADIO_UNEXPECTED_PREAMBLE = 15, Waiting = 16,
     }
 
     /// <summary>

@@ -23,7 +23,9 @@ namespace Galmeria.Cosmos
        {
            LinkKeyMissing = 0,
            Failed = 1,
-           HiBondingStateUnknown = 2
+           HiBondingStateUnknown = 2,
+           // Names the callers use.
+           SSP_LOW_IO_CAP = 3, SSP_MITM_ON_WITH_LOW_IO_CAP = 4,
        }
 
        #endregion // SecurityCause

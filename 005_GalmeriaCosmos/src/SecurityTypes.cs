@@ -14,7 +14,9 @@ namespace Galmeria.Cosmos
         KeyboardOnly = 2,
         NoIO = 3,
         KeyboardDisplay = 4,
-        Reject = 5
+        Reject = 5,
+        // Names the callers use.
+        NO_INPUT_NO_OUTPUT = NoIO,
     }
 
     /// <summary>
@@ -27,7 +29,9 @@ namespace Galmeria.Cosmos
         ResponderEncCentral = 0x0100,
         InitiatorEncCentral = 0x0001,
         ResponderID = 0x0200,
-        InitiatorID = 0x0002
+        InitiatorID = 0x0002,
+        // Names the callers use.
+        NONE = None,
     }
 
     /// <summary>
@@ -37,7 +41,9 @@ namespace Galmeria.Cosmos
     {
         NotRequired = 0,
         Required = 1,
-        Flexible = 2
+        Flexible = 2,
+        // Names the callers use.
+        MITM_NOT_REQUIRED = NotRequired,
     }
 
     /// <summary>
@@ -48,7 +54,9 @@ namespace Galmeria.Cosmos
     {
         None = 0,
         P192 = 1,
-        P256 = 2
+        P256 = 2,
+        // Names the callers use.
+        OOB_NOT_PRESENT = None,
     }
 
     public enum SecurityType : byte

@@ -18,7 +18,8 @@ namespace CosmosTranslators
 		[ XmlEnum( "decimal" ) ]
 		Decimal,
 		[ XmlEnum( "string" ) ]
-		String
+		String,
+		[ XmlIgnore ] Dec = Decimal
 	} ;
 	/// <summary>
 	/// The XML names are the C stdint type names; char maps to the member named character.
@@ -38,6 +39,9 @@ namespace CosmosTranslators
 		[ XmlEnum( "int32_t" ) ]
 		int32_t,
 		[ XmlEnum( "char" ) ]
-		character
+		character,
+		// Short names the decoders use.
+		[ XmlIgnore ] u8 = uint8_t, [ XmlIgnore ] s8 = int8_t, [ XmlIgnore ] u16 = uint16_t,
+		[ XmlIgnore ] s16 = int16_t, [ XmlIgnore ] u32 = uint32_t, [ XmlIgnore ] s32 = int32_t
 	} ;
 }

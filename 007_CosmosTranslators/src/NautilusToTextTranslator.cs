@@ -1,4 +1,3 @@
-using CosmosModules ;
 
 namespace CosmosTranslators
 {

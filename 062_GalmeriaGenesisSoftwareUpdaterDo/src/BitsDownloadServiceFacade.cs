@@ -32,6 +32,11 @@ namespace Galmeria.Genesis.SoftwareUpdater.DownloadServiceFacade
                 {
                     return true;
                 }
+                catch (NotImplementedException)
+                {
+                    // No service control manager to ask (Mono): the service is started by hand.
+                    return true;
+                }
             }
         }
 
@@ -44,7 +49,6 @@ namespace Galmeria.Genesis.SoftwareUpdater.DownloadServiceFacade
                     Configure();
                 }
 
-                RemotingConfiguration.RegisterWellKnownServiceType(typeof(DownloadServiceGateway), "DownloadServiceGateway.rem", WellKnownObjectMode.Singleton);
                 serviceGateway = new DownloadServiceGateway();
                 RemotingServices.Marshal(serviceGateway, "DownloadServiceGateway.rem");
                 bitsManager = new BitsManager();
@@ -212,6 +216,11 @@ namespace Galmeria.Genesis.SoftwareUpdater.DownloadServiceFacade
             catch (ServiceNotRunningException)
             {
                 return false;
+            }
+            catch (NotImplementedException)
+            {
+                // No service control manager to ask (Mono): the service is started by hand.
+                return true;
             }
         }
 

@@ -6,12 +6,10 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 
-using CommunicationBase;
 
 using EUsbVendorIDs = Galmeria.Cosmos.EnlilProtocol.EUsbVendorIDs;
 
 using DeviceInterface = NautilusSpecific.DeviceProtocol;
-using OBLEDeviceInterface = NautilusSpecific.OBLEProtocol;
 
 using Galmeria.Cosmos.UsbHid;
 

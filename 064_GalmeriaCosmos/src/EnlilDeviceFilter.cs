@@ -1,4 +1,6 @@
 using System.ComponentModel.Composition;
+using EUsbVendorIDs = Galmeria.Cosmos.EnlilProtocol.EUsbVendorIDs;
+using EUsbProductIDs = Galmeria.Cosmos.EnlilProtocol.EUsbProductIDs;
 
 
 namespace Galmeria.Cosmos

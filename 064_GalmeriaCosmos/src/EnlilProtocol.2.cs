@@ -1,7 +1,6 @@
 namespace Galmeria.Cosmos
 {
 	using System;
-	using Bang;
 	using Galmeria;
 
 	public partial class EnlilProtocol : NautilusProtocol

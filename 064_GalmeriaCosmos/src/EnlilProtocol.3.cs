@@ -2,7 +2,6 @@ using System;
 using System.IO.Ports;
 using System.ComponentModel.Composition;
 using CosmosInterfaces;
-using Nautilus;
 using Galmeria.Cosmos;
 
 namespace Galmeria.Cosmos

@@ -2,7 +2,6 @@ namespace Galmeria.Cosmos
 {
     using System.ComponentModel.Composition;
 
-    using Galmeria.Cosmos.Interfaces;
 
     public partial class EnlilProtocol : NautilusProtocol
     {

@@ -14,6 +14,7 @@ namespace Galmeria.Genesis.SoftwareUpdater.Common
         Error,
         Suspended,
         Canceled,
-        Unknown
+        Unknown,
+        Downloading
     }
 }

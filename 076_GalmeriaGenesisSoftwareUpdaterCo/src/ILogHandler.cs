@@ -15,5 +15,10 @@ namespace Galmeria.Genesis.SoftwareUpdater.Common
 		/// <param name="message">The message.</param>
 		/// <param name="exception">The exception.</param>
 		void AddError(LogLevel level, [Localizable(false)] string message, Exception exception);
+
+		/// <summary>Adds the error without an exception.</summary>
+		/// <param name="level">The level.</param>
+		/// <param name="message">The message.</param>
+		void AddError(LogLevel level, [Localizable(false)] string message);
 	}
 }

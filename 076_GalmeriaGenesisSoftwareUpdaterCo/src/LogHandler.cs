@@ -95,6 +95,16 @@ namespace Galmeria.Genesis.SoftwareUpdater.Common
         }
 
         /// <summary>
+        /// Writes the message to the log.
+        /// </summary>
+        /// <param name="level">The log level.</param>
+        /// <param name="message">The message.</param>
+        public void AddError(LogLevel level, string message)
+        {
+            Add(level, message, null);
+        }
+
+        /// <summary>
         /// Writes information to the log
         /// </summary>
         /// <param name="message">The message to write.</param>

@@ -11,6 +11,11 @@ namespace Galmeria.Phoenix.Application.StateMachineEngine
         Ready,
         Running,
         Faulted,
-        Stopped  
+        Stopped,
+
+        // Other names the callers use for the same values.
+        Inactive = Created,
+        Parsing = Initializing,
+        DISPOSED = Stopped
     }
 }

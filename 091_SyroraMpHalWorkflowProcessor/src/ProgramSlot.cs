@@ -22,6 +22,24 @@ namespace Syrora.MpHal.WorkflowProcessor
         [EnumMember]
         P7,
         [EnumMember]
-        P8
+        P8,
+        /// <summary>
+        /// The base program slot (slot number 0); P1..P7 are slots 1..7.
+        /// </summary>
+        [EnumMember]
+        P0 = 9,
+        Base = P0,
+        Slot1 = P1,
+        Slot2 = P2,
+        Slot3 = P3,
+        Slot4 = P4,
+        Slot5 = P5,
+        Slot6 = P6,
+        Slot7 = P7,
+        /// <summary>
+        /// No slot named: the slot in use.
+        /// </summary>
+        None = ActualSlot,
+        Default = ActualSlot
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Nautilus.Endpoints;
 
 namespace Galmeria.Cosmos
 {

@@ -6,7 +6,6 @@ using System.ComponentModel.Composition.Primitives;
 using System.Linq;
 using System.Reflection;
 using System.IO;
-using Galmeria.Tools.HIIDConfigurationXml;
 using Galmeria.Cosmos.UsbHid;
 using System.Text.RegularExpressions;
 

@@ -1,5 +1,4 @@
 using System;
-using UsbHidPort;
 
 namespace Galmeria.Cosmos {
     /// <summary>

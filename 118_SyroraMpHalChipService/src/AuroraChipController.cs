@@ -8,7 +8,6 @@ using Syrora.MpHal.ChipService.PreConnection;
 using Syrora.MpHal.ChipService.Queue;
 using Syrora.MpHal.ChipService.StateMachine;
 using Syrora.MpHal.HearingInstrumentCore;
-using Syrora.MpHal.HearingInstrumentCore.Protocols;
 using Syrora.MpHal.LoggingInterface;
 using Syrora.MpHal.MediumService;
 using Syrora.MpHal.MetaxRuntimeModel;

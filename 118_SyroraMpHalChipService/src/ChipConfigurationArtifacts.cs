@@ -95,7 +95,7 @@ public class ChipConfigurationArtifacts : IChipConfigurationArtifacts
     }
 
     /// <inheritdoc />
-    public IDictionary<string, IHICommandEventFactory> GetOrAddUtlServiceContractsFactories((uint ServiceUuid, Version Version)[] services)
+    public IDictionary<string, IHICommandEventFactory> GetOrAddUtlServiceContractsFactories((uint, Version)[] services)
     {
         Dictionary<string, IHICommandEventFactory> factories = new();
 

@@ -22,7 +22,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
-using Syrora.MpHal.ChipServiceInterface;
 
 namespace Syrora.MpHal.ChipService
 {
@@ -1029,7 +1028,7 @@ namespace Syrora.MpHal.ChipService
     /// <param name="commandName">Name of the command.</param>
     /// <param name="input">Optional input to pass to the command.</param>
     /// <returns>Marked task with output from the command, or null if command is unavailable.</returns>
-    public async Task<(bool SucceedAndHasOutput, IDictionary<string, object> Output)> TryExecuteHiCommandAsync(string commandName, IDictionary<string, object> input = null)
+    public async Task<(bool success, IDictionary<string, object> commandOutput)> TryExecuteHiCommandAsync(string commandName, IDictionary<string, object> input = null)
     {
       using (Logger?.CreatePerformanceSensor("ChipService", "TryExecuteHiCommandAsync: (" + commandName + ")"))
       {

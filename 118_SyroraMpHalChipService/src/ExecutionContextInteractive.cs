@@ -1,9 +1,6 @@
-using Syrora.MpHal.ChipService.LisaDeprecated;
-using Syrora.MpHal.ChipService.LisaDeprecated.ChipConfiguration;
 using Syrora.MpHal.Ninjago.Logical;
 using Syrora.MpHal.LoggingInterface;
 using Syrora.MpHal.MetaxRuntimeModel.CommandMap;
-using Syrora.MpHal.ChipService.ConnectivityHandling;
 
 namespace Syrora.MpHal.ChipService
 {

@@ -1,8 +1,5 @@
-using Syrora.MpHal.ChipService.LisaDeprecated.ChipConfiguration;
 using Syrora.MpHal.MetaxRuntimeModel.CommandMap;
 using Syrora.MpHal.Ninjago.Logical;
-using Syrora.MpHal.Ninjago.PublicApi;
-using Syrora.MpHal.ChipService.ConnectivityHandling;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -140,7 +137,7 @@ namespace Syrora.MpHal.ChipService
 
             return commandMapFactory?.TryCreateCommand(name, out command) ?? false;
         } 
-        public void InitializeServiceContracts((uint ServiceId, Version Version)[] services)
+        public void InitializeServiceContracts((uint serviceId, Version version)[] services)
         {
             utlServiceContractsFactory.InitializeServiceContracts(services);
         }

@@ -1,5 +1,3 @@
-using Syrora.MpHal.ChipService.RemoteAssistance.InstalledFittingSoftware;
-using Syrora.MpHal.ChipService.RemoteAssistance.InstalledFittingSoftware.Artifacts;
 using Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes;
 using Syrora.MpHal.MetaxRuntimeModel;
 using Syrora.MpHal.MetaxRuntimeModel.CommandMap;

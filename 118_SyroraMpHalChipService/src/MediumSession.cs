@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Syrora.MpHal.ChipServiceInterface;
 using Syrora.MpHal.ChipService.ChipCommands;
 using Syrora.MpHal.ChipService.StateMachine;
 using Syrora.MpHal.LoggingInterface;
@@ -13,7 +12,6 @@ using Syrora.MpHal.MediumService;
 using Syrora.MpHal.HardwareAbstractionInterfaces;
 using Syrora.MpHal.ChipService.Queue;
 using System.Runtime.CompilerServices;
-using StateChangedEventArgs = Syrora.MpHal.HardwareAbstractionInterfaces.StateChangedEventArgs;
 
 namespace Syrora.MpHal.ChipService
 {

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Syrora.MpHal.ChipService.RemoteAssistance;
-using Syrora.MpHal.ChipServiceInterface;
 using Syrora.MpHal.LoggingInterface;
 
 namespace Syrora.MpHal.ChipService;

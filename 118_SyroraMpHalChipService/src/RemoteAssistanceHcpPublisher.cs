@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Syrora.MpHal.ChipService.Diagnostics;
 using Syrora.MpHal.ChipService.RemoteAssistance;
-using Syrora.MpHal.ChipServiceInterface;
 using Syrora.MpHal.LoggingInterface;
 
 namespace Syrora.MpHal.ChipService;

@@ -1,5 +1,4 @@
 using Syrora.MpHal.ChipService.RemoteAssistance;
-using Syrora.MpHal.ChipServiceInterface;
 using Syrora.MpHal.LoggingInterface;
 
 namespace Syrora.MpHal.ChipService;

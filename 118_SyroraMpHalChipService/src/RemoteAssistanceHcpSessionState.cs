@@ -563,6 +563,30 @@ namespace Syrora.MpHal.ChipService
             return halFunctionPackage;
         }
 
+        /// <inheritdoc/>
+        public Task<MediumBondedDeviceInfo[]> GetMediumBondedDevicesAsync()
+        {
+            throw new InvalidOperationException("The method is not available in a remote assistance session.");
+        }
+
+        /// <inheritdoc/>
+        public BleReconnectionStrategy GetSupportedBleReconnectionStrategy()
+        {
+            throw new InvalidOperationException("The method is not available in a remote assistance session.");
+        }
+
+        /// <inheritdoc/>
+        public void StartBleReconnection(string[] ports, BleReconnectionStrategy bleReconnectionStrategy)
+        {
+            throw new InvalidOperationException("The method is not available in a remote assistance session.");
+        }
+
+        /// <inheritdoc/>
+        public void StopBleReconnection(string[] ports)
+        {
+            throw new InvalidOperationException("The method is not available in a remote assistance session.");
+        }
+
         public void Dispose()
         {
             Dispose(true);

@@ -1,8 +1,6 @@
 using Syrora.MpHal.ChipService.StateMachine;
 using Syrora.MpHal.ChipService.TransitionStrategy;
-using Syrora.MpHal.Ninjago.InstrumentChannels;
 using Syrora.MpHal.Ninjago.Logical;
-using Syrora.MpHal.Ninjago.Streaming;
 using Syrora.MpHal.LoggingInterface;
 using System;
 

@@ -33,7 +33,7 @@ namespace Syrora.MpHal.ChipService
         public IList<IHICommand> Commands { get; private set; } = new List<IHICommand>();
 
         /// <inheritdoc Cref="IUtlServiceContractsFactory.Events"/>
-        public IDictionary<(byte ServiceMapKey, int ServiceId), IHIEvent> Events { get; private set; } = new Dictionary<(byte ServiceMapKey, int ServiceId), IHIEvent>();
+        public IDictionary<(byte eventId, int serviceId), IHIEvent> Events { get; private set; } = new Dictionary<(byte eventId, int serviceId), IHIEvent>();
 
         /// <inheritdoc/>
         public IHICommand CreateCommand(string name)
@@ -69,7 +69,7 @@ namespace Syrora.MpHal.ChipService
         }
 
         /// <inheritdoc cref="IUtlServiceContractsFactory.InitializeServiceContracts"/>
-        public void InitializeServiceContracts((uint Id, Version Version)[] services)
+        public void InitializeServiceContracts((uint serviceId, Version version)[] services)
         {
             // Replaces the previous map wholesale, so contracts from an earlier initialisation do
             // not carry over.

@@ -1,5 +1,3 @@
-using Syrora.MpHal.ChipService.Internal;
-using Syrora.MpHal.MediumServiceInterface;
 using Syrora.MpHal.MetaxRuntimeModel;
 
 namespace Syrora.MpHal.ChipService;

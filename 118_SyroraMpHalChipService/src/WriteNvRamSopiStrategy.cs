@@ -1,4 +1,3 @@
-using Syrora.MpHal.MediumServiceInterface;
 using Syrora.MpHal.MetaxRuntimeModel;
 
 namespace Syrora.MpHal.ChipService;

@@ -1,5 +1,3 @@
-using Syrora.MpHal.ChipService.Internal;
-using Syrora.MpHal.MediumServiceInterface;
 
 namespace Syrora.MpHal.ChipService;
 

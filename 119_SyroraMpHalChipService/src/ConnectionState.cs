@@ -23,6 +23,11 @@ namespace Syrora.MpHal.ChipService
         [EnumMember]
         Disconnecting = 4,
         [EnumMember]
-        Closing = 5
+        Closing = 5,
+        /// <summary>
+        /// The connection was lost and is being tried again.
+        /// </summary>
+        [EnumMember]
+        TimeoutRetry = 6
     }
 }

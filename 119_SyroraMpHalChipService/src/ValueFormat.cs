@@ -19,6 +19,23 @@ namespace Syrora.MpHal.ChipService
         [EnumMember]
         Converted,
         [EnumMember]
-        Enumeration
+        Enumeration,
+        /// <summary>
+        /// No format asked for: the default, raw chip values.
+        /// </summary>
+        Undefined = Primitive,
+        /// <summary>
+        /// The value converted to its decimal (physical) form.
+        /// </summary>
+        Decimal = Converted,
+        Enum = Enumeration,
+        /// <summary>
+        /// A value in the chip's own (raw) form, as the effects engine hands it over.
+        /// </summary>
+        Native = Primitive,
+        /// <summary>
+        /// A value given by its text (enumeration) name.
+        /// </summary>
+        Literal = Enumeration
     }
 }

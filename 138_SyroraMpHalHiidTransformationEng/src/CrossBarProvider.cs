@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Syrora.MpHal.HearingInstrumentCore.Caching;
-using Syrora.MpHal.HiidTransformationEngineInterface;
 using Syrora.MpHal.LoggingInterface;
 using Syrora.MpHal.MetaxRuntimeModel.Uda;
 

@@ -192,7 +192,7 @@ internal class HiidTransformationEngine : IHiidTransformationEngine
             // dot makes the index throw.
             var itemVariables = m.Where(v => v.Path.Split('.')[1] == dietEntryName).ToArray();
             // Each XBLE entry must map to exactly one contiguous block, otherwise Single throws.
-            var memoryBlock= itemVariables.TransferLogicalToPhysical(simplifyBlocks: false, initialize: false).Single();
+            var memoryBlock= itemVariables.TransferLogicalToPhysical(transferValues: false, activate: false).Single();
             var byteArray = new byte[memoryBlock.Length];
             // Throws if the input is shorter than the sum of the block lengths; extra trailing
             // bytes are ignored.
@@ -242,9 +242,9 @@ internal class HiidTransformationEngine : IHiidTransformationEngine
         foreach (var dietEntryName in dietEntryNames)
         {
             var itemVariables = m.Where(v => v.Path.Split('.')[1] == dietEntryName).ToArray();
-            // Unlike reading, blocks are simplified here; each entry must still reduce to a single
+            // Unlike reading, the variable values are carried into the block; each entry must still reduce to a single
             // block.
-            var memoryBlock= itemVariables.TransferLogicalToPhysical(simplifyBlocks: true, initialize: false).Single();
+            var memoryBlock= itemVariables.TransferLogicalToPhysical(transferValues: true, activate: false).Single();
             var byteData = memoryBlock.Cells.Select(c => c.Value);
             fullMemory.AddRange(byteData);
         }

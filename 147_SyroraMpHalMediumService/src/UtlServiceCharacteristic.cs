@@ -24,6 +24,16 @@ namespace Syrora.MpHal.MediumService
         public const string Control = "43C8465E-BA80-451D-8098-57716B4FDBE5";
 
         /// <summary>
+        /// The UTL GATT service these characteristics belong to.
+        /// </summary>
+        public const string Service = GattServices.Utl;
+
+        /// <summary>
+        /// The characteristic read for the UTL version, followed by the GATT info.
+        /// </summary>
+        public const string Version = GattInfo;
+
+        /// <summary>
         /// Inputs, Outputs and ServerEventOutputs each hold channels 0 to 3 in order, so index n
         /// picks the constant ending in n.
         /// </summary>

@@ -110,5 +110,17 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         /// </summary>
         [XmlEnum(Name = @"buildtime_config_view")]
         BuildtimeConfigView = 28,
+
+        /// <summary>
+        /// Categories the region locators ask for (effect and system-effect regions, program cycle
+        /// definitions). They have no XML name in this schema, so the parsers never set them.
+        /// </summary>
+        Effect = 29,
+
+        SystemEffect = 30,
+
+        ProgramCycleConfigurationDefinition = 31,
+
+        ProgramCycleControlDefinition = 32,
     }
 }

@@ -1,3 +1,5 @@
+using Syrora.MpHal.MetaxRuntimeModel.CommandMap;
+
 namespace Syrora.MpHal.MetaxRuntimeModel
 {
     public class HICheckStatusCommand : InternalHICommand, IHICheckStatusCommand

@@ -44,8 +44,8 @@ namespace Syrora.MpHal.MetaxRuntimeModel
             // All raw locators of one kind compare as equal.
             if (Kind == LocatorType.Raw || Kind == LocatorType.RawFlash) return 0;
 
-            // Nvram is ordered by route, then by offset.
-            if (Kind == LocatorType.Nvram)
+            // NoC (NVRAM) locators are ordered by route, then by offset.
+            if (Kind == LocatorType.NoC)
             {
                 var routeCompare = this.Route.CompareTo(other.Route);
                 if (routeCompare == 0) return this.Offset - other.Offset;

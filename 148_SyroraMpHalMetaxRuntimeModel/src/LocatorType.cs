@@ -24,6 +24,19 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         ActionRam = 35,
         CoreDumpMeta = 48,
         CoreDumpData = 49,
-        CoreDumpMetaData = 50
+        CoreDumpMetaData = 50,
+
+        // Names the protocol layer uses for the same kinds.
+        ControlVector = ActivateControlVector,
+        Region = ActivateRegion,
+        Ram = NoC,
+        RamNoc = NoC,
+        Nvram = File,
+        NvramFile = File,
+        NVRAM = File,
+        NvramIndirect = Diet,
+        RawNvram = Raw,
+        ActionAudiogramNvram = ActionNvram,
+        ActionAudiogramRam = ActionRam
     }
 }

@@ -14,6 +14,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         Ram = 2,
         RamOnly = 3,
         NvRam = 4,
-        NvRamOnly = 5
+        NvRamOnly = 5,
+        RAM = Ram
     }
 }

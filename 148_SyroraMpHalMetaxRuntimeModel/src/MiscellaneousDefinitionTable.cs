@@ -8,7 +8,7 @@ internal class MiscellaneousDefinitionTable
     {
         // Keyed by the definition's path, or by its single instance's path when standalone;
         // duplicate paths throw, and Single throws unless exactly one instance exists.
-        this.miscellaneousDefinitions = miscellaneousDefinitions.ToDictionary(m => (m.Miscellaneous ?? m.MiscellaneousInstances.Single().Value).Path);
+        this.miscellaneousDefinitions = miscellaneousDefinitions.ToDictionary(m => ((Node)m.Miscellaneous ?? m.MiscellaneousInstances.Single().Value).Path);
     }
 
     internal Miscellaneous SelectMiscellaneous(string path)

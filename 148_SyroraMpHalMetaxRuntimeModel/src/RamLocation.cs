@@ -7,6 +7,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel
     {
         Undefined = 0,
         Ram = 1,
-        NvRam = 2
+        NvRam = 2,
+        Buffered = 3
     }
 }

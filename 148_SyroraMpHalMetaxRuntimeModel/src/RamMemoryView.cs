@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using BindingModel = Syrora.MpHal.MetaxModel.BindingModel;
 using Syrora.MpHal.MetaxRuntimeModel.Util;
 
 /// <summary>
@@ -48,7 +47,7 @@ internal class RamMemoryView : IRamMemoryView, ILogicalMemoryView, IEnumerable<I
 
             // The general "Fixed" scope must point at a boot record, which names the boot scope to
             // read next.
-            var controlVector0 = memoryMapContainer.Scope[BindingModel.Scoping.Static.ScopeTypes.General, "Fixed"].ControlVector;
+            var controlVector0 = memoryMapContainer.Scope[ScopeTypes.General, "Fixed"].ControlVector;
 
             if (!controlVector0.PointerValue.HasValue)
             {
@@ -57,7 +56,7 @@ internal class RamMemoryView : IRamMemoryView, ILogicalMemoryView, IEnumerable<I
 
             var bootRecordName = controlVector0.Pointer.PointerVariable.ToEnumValue();
 
-            var controlVector1 = memoryMapContainer.Scope[BindingModel.Scoping.Static.ScopeTypes.Boot, bootRecordName].ControlVector;
+            var controlVector1 = memoryMapContainer.Scope[ScopeTypes.Boot, bootRecordName].ControlVector;
 
             // The fixed and boot selections together decide which program cycle is active.
             var regionIndexes = controlVector0.Concat(controlVector1).ToList();
@@ -77,7 +76,7 @@ internal class RamMemoryView : IRamMemoryView, ILogicalMemoryView, IEnumerable<I
             this.CycleName = programCycle.Name;
             this.CycleSelectorValue = programTable.GetProgramControl(regionIndexes).CycleSelectorValue;
 
-            var controlVector2 = memoryMapContainer.Scope[BindingModel.Scoping.Static.ScopeTypes.Program, programRecordName].ControlVector;
+            var controlVector2 = memoryMapContainer.Scope[ScopeTypes.Program, programRecordName].ControlVector;
 
             // The program record must point at a group record, which supplies the fourth control
             // vector.
@@ -88,7 +87,7 @@ internal class RamMemoryView : IRamMemoryView, ILogicalMemoryView, IEnumerable<I
 
             var programGroupRecordName = controlVector2.Pointer.PointerVariable.ToEnumValue();
 
-            var controlVector3 = memoryMapContainer.Scope[BindingModel.Scoping.Static.ScopeTypes.Group, programGroupRecordName].ControlVector;
+            var controlVector3 = memoryMapContainer.Scope[ScopeTypes.Group, programGroupRecordName].ControlVector;
 
             // The order is fixed, running fixed, boot, program, then group; ToRam and
             // SelectVariable follow it.

@@ -3,7 +3,6 @@ namespace Syrora.MpHal.MetaxRuntimeModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BindingModel = Syrora.MpHal.MetaxModel.BindingModel;
 
 /// <summary>
 /// Memory region whose instances are told apart by a key and value pair.
@@ -14,7 +13,7 @@ internal class Region : Node, ISopiLocatorProvider
 
     public RegionContentType RegionType { get; private set; }
 
-    public BindingModel.Scoping.Static.ScopeTypes Scope { get; set; }
+    public ScopeTypes Scope { get; set; }
 
     public List<RegionInstance> Instances { get; set; }
 

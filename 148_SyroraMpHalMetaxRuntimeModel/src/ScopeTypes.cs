@@ -8,6 +8,12 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         General = 0,
         Boot = 1,
         Group = 2,
-        Program = 3
+        Program = 3,
+
+        // Earlier names of the same scopes, still used by the protocol layer's cache.
+        Session = General,
+        Runtime = Boot,
+        Identification = Group,
+        Record = Program
     }
 }

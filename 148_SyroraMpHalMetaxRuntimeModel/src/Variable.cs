@@ -10,7 +10,6 @@ using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Xml.Linq;
-using Syrora.MpHal.MetaxRuntimeModel.Encoder.PrimVal;
 using Syrora.MpHal.MetaxRuntimeModel.Json;
 using static System.Math;
 
@@ -542,7 +541,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel
             {
                 // The success flag is ignored here; an unset scalar is handled by the HasValue
                 // branches below.
-                this.storageCollection.TryGetStorageValue(this.definition, out var value);
+                this.storageCollection.TryGetStorageValue(this.definition, out var value, Array.Empty<int>());
                 options.Converters.Add(new VariableScalarConverter(valueFormat, Converter, definition.Name));
 
                 if (value.HasValue)

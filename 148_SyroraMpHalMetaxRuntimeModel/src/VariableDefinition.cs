@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Syrora.MpHal.MetaxRuntimeModel.DefinitionParsers;
-using Syrora.MpHal.MetaxRuntimeModel.EcuInfo;
 using Syrora.MpHal.MetaxRuntimeModel.Converter;
 using Syrora.MpHal.MetaxRuntimeModel.Util;
 

@@ -20,6 +20,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         ProgramCycleConfiguration = 32,
         CoreDumpData = 64,
         CoreDumpMeta = 128,
-        CoreDumpMetaData = 256
+        CoreDumpMetaData = 256,
+        State = 512
     }
 }

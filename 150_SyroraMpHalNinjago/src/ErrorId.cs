@@ -35,6 +35,7 @@ namespace Syrora.MpHal.Ninjago
         /// <summary>
         /// UtlClientError is the last member and has the value 23.
         /// </summary>
-        UtlClientError
+        UtlClientError,
+        InstrumentBatteryLowFail
     }
 }

@@ -8,6 +8,8 @@ using Syrora.MpHal.MetaxRuntimeModel.Physical;
 using Syrora.MpHal.Ninjago.Logical;
 using Syrora.MpHal.Ninjago.Protocol.Aurora;
 
+using Syrora.MpHal.Ninjago.Protocol;
+
 namespace Syrora.MpHal.Ninjago
 {
     /// <summary>

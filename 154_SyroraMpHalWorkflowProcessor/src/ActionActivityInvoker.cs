@@ -45,7 +45,7 @@ internal class ActionActivityInvoker : ActivityInvokerBase<ActionActivity, Actio
     /// <remarks>
     /// Give preference to explicit provided model when targeting a specific model, e.g., during copy scan, model transfer etc.
     /// </remarks>
-    public async Task<IReadOnlyDictionary<string, object>> InvokeActionAsync(ActionInfo actionInfo, IChipControllerProvider chipControllerProvider)
+    public async Task<IReadOnlyDictionary<string, object>> InvokeActionAsync(Syrora.MpHal.ChipService.ActionInfo actionInfo, IChipControllerProvider chipControllerProvider)
     {
         string sessionId = actionInfo.SessionId;
         string port = actionInfo.Port;

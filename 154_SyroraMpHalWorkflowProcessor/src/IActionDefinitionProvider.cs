@@ -1,5 +1,3 @@
-using Syrora.MpHal.HearingInstrumentContracts.Activity;
-using Syrora.MpHal.HearingInstrumentContracts.Activity.ActivityResults;
 
 namespace Syrora.MpHal.WorkflowProcessor
 {

@@ -1,6 +1,4 @@
 using Syrora.MpHal.HearingInstrumentContracts;
-using Syrora.MpHal.HearingInstrumentContracts.Activity;
-using Syrora.MpHal.HearingInstrumentContracts.Activity.ActivityResults;
 using System;
 using System.Threading.Tasks;
 

@@ -12,6 +12,7 @@ namespace Galmeria.RemoteAssistance.IdentityClientInterface
         SignUp,
         ResetPassword,
         EditProfile,
-        InvitationFlowPolicy
+        InvitationFlowPolicy,
+        Last
     }
 }

@@ -1,6 +1,5 @@
 using System;
 
-using Nautilus;
 
 namespace Galmeria.Cosmos {
  /// <summary>

@@ -10,7 +10,7 @@ using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.Application.ApplicationCore;
 
-[Export(contractTypes: typeof(ISupportFile), IsSingleton = true)]
+[Export(typeof(ISupportFile), IsSingleton = true)]
 internal class SupportFile : ISupportFile, ILoggable
 {
     private readonly Lazy<ILogging<SupportFile>>? logging;

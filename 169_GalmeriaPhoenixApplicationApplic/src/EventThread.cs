@@ -17,5 +17,14 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         /// The subscription should receive events on an exclusive background thread
         /// </summary>
         Background,
+
+        // Other names the callers use for the same three values.
+        UIThread = UI, UiThread = UI, MainThread = UI, Main = UI, Mainthread = UI, Dispatcher = UI, GUI = UI, GuiThread = UI,
+        CommonUi = UI, SimpleUI = UI, UiMessagePump = UI, UiObject = UI, UserInterface = UI, UserInterfaceThread = UI,
+        Application = UI, ApplicationThread = UI, FrameworkContext = UI, Posted = UI, CreatorThread = UI, UIThreadOrPublisher = UI,
+        PublisherThread = Publisher, CurrentThread = Publisher, Caller = Publisher, CallerThread = Publisher, CalledThread = Publisher,
+        CallingThread = Publisher, CallingThreadBlocking = Publisher, SameAsPublisher = Publisher, Synchronous = Publisher,
+        SynchronousSameThread = Publisher, Any = Publisher, CalledOnAnyThread = Publisher, Default = Publisher,
+        BackgroundThread = Background, ThreadPool = Background, Worker = Background, WorkerThread = Background, Other = Background,
     }
 }

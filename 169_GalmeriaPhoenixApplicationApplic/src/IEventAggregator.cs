@@ -12,7 +12,7 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         /// </summary>
         /// <param name="action">The action.</param>
         /// <param name="threadOption">The thread option.</param>
-        void SubscribeSystemEvent(System.Action<string> action, EventThread threadOption);
+        void SubscribeSystemEvent(System.Action<string> action, EventThread threadOption = EventThread.Publisher);
 
         /// <summary>
         /// Subscribes the specified action.

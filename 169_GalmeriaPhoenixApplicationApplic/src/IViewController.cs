@@ -62,7 +62,7 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         /// </summary>
         /// <param name="viewName"></param>
         /// <param name="applicationState"></param>
-        void ActivateView(string viewName, string[] applicationState, object state);
+        void ActivateView(string viewName, string[] applicationState, object state = null);
 
         /// <summary>
         /// Closes the specified view.

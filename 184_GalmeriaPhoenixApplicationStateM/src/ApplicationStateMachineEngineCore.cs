@@ -10,8 +10,8 @@ namespace Galmeria.Phoenix.Application.StateMachineEngine
     using System.Xml;
     using System.Xml.Linq;
     using Application.ApplicationCore;
-    using CoreContracts;
-    using CoreContracts.Breadcrumbs;
+    // using CoreContracts;
+    // using CoreContracts.Breadcrumbs;
     using Galmeria.Phoenix.ApplicationService.LoggingService;
     using Galmeria.Phoenix.Composition;
 

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Concurrent;
-using Galmeria.Phoenix.Application.ApplicationCoreInterface;
-using Galmeria.Phoenix.Application.StateMachineEngineInterface;
-using Galmeria.Phoenix.ApplicationService.LoggingServiceInterface;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.Application.ApplicationCoreInterface;
+// using Galmeria.Phoenix.Application.StateMachineEngineInterface;
+// using Galmeria.Phoenix.ApplicationService.LoggingServiceInterface;
+// using Galmeria.Phoenix.CoreContracts;
 
 namespace Galmeria.Phoenix.Application.StateMachineEngine
 {

@@ -1,7 +1,7 @@
 using System;
 using log4net;
 using Microsoft.Extensions.Logging;
-using Galmeria.Phoenix.ApplicationService.LoggingServiceInterface;
+// using Galmeria.Phoenix.ApplicationService.LoggingServiceInterface;
 
 namespace Galmeria.Phoenix.ApplicationService.LoggingService
 {

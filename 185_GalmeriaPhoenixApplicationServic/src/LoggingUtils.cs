@@ -82,7 +82,7 @@ internal static class LoggingUtils
             { Level.Fatal, LogLevel.Critical }
         };
 
-    internal static LogLevel GetLogLevelFromLevel(Level level)
+    internal static LogLevel GetLogLevelFromLevel(this Level level)
     {
         return LevelToLogLevel[level];
     }
@@ -110,7 +110,7 @@ internal static class LoggingUtils
     /// <summary>
     /// Despite the parameter name, the argument is a standard LogLevel.
     /// </summary>
-    internal static Level4Net GetL4NLevelFromLogLevel(LogLevel log4NetLevel)
+    internal static Level4Net GetL4NLevelFromLogLevel(this LogLevel log4NetLevel)
     {
         return LoggingLevelToL4NLevel[log4NetLevel];
     }

@@ -34,6 +34,17 @@ namespace Galmeria.Phoenix.ApplicationService.LoggingService
         /// SerializerType null.
         /// </summary>
         public Sensor() : base() { }
+
+        /// <summary>
+        /// Wraps the item; a type marked as a data contract is written with the DataContract
+        /// serializer, any other type with the XmlSerializer.
+        /// </summary>
+        public Sensor(T item, string sensorName, string description = null)
+            : base(typeof(T).Name, sensorName, description)
+        {
+            Item = item;
+            SerializerType = Attribute.IsDefined(typeof(T), typeof(DataContractAttribute)) ? DataContractSerializer : XmlSerializer;
+        }
         /// <summary>
         /// Serializes this instance.
         /// </summary>

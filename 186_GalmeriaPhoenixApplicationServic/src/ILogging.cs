@@ -29,25 +29,25 @@ namespace Galmeria.Phoenix.ApplicationService.LoggingService
 		void LogMessage(string loggerName, Level level, string format, Func<object>[] argsFuncs);
 		void Debug(string message);
 		void Debug(Func<string> messageFunc);
-		void Debug(string format, object[] args);
+		void Debug(string format, params object[] args);
 		/// <summary>
 		/// Each argument func is only needed when the level is enabled, sparing work for disabled
 		/// levels.
 		/// </summary>
 		void Debug(string format, params Func<object>[] argsFuncs);
 		void Error(string message);
-		void Error(string format, object[] args);
+		void Error(string format, params object[] args);
 		void Error(string message, Exception exception);
 		void Fatal(string message);
-		void Fatal(string format, object[] args);
+		void Fatal(string format, params object[] args);
 		void Fatal(string message, Exception exception);
 		void Info(string message);
 		void Info(Func<string> messageFunc);
-		void Info(string format, object[] args);
+		void Info(string format, params object[] args);
 		void Info(string format, params Func<object>[] argsFuncs);
 		void Warn(string message);
 		void Warn(Func<string> messageFunc);
-		void Warn(string format, object[] args);
+		void Warn(string format, params object[] args);
 		void Warn(string format, params Func<object>[] argsFuncs);
 		void Warn(string message, Exception exception);
 	}

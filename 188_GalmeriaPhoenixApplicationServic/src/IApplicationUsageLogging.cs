@@ -18,7 +18,10 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         MediaPlayerVersionIsNotValid,
         Represcription,
         FirmwareUpdate,
-        UsageLogging
+        UsageLogging,
+
+        // Other names the callers use for the same values.
+        NamedPipe = NoahProxy
     }
 
     /// <summary>
@@ -36,7 +39,8 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         UnknownPendingReprescriptionEvent = 7,
         CheckingIfFirmwareUpdateShouldBePossible = 8,
         InvalidDetectInformation = 9,
-        UsageLogging = 10
+        UsageLogging = 10,
+        PhoenixNoahProxyCommunication = 11
     }
 
     /// <summary>

@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 using Galmeria.Phoenix.DataDictionary;
-using Galmeria.Phoenix.LanguageExtensions;
+// using Galmeria.Phoenix.LanguageExtensions;
 
 namespace Galmeria.Phoenix;
 

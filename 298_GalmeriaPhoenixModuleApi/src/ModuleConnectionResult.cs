@@ -6,6 +6,8 @@ namespace Galmeria.Phoenix.ModuleApi
     public enum ModuleConnectionResult : int
     {
         Ok = 0,
-        Failure = 1
+        Failure = 1,
+        Success = Ok,
+        Connected = Ok
     }
 }

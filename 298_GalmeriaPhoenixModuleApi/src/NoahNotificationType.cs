@@ -15,5 +15,17 @@ namespace Galmeria.Phoenix.ModuleApi
         PatientUpdated = 7,
         CanSwitchPatientCanceled = 8,
         Other = 9,
+        SessionChanged = 10,
+        ViewActionRequest = 11,
+        UIActionVisibilityChanged = 12,
+        QuitApplication = 13,
+        RequestForSamples = 14,
+        Unknown = Other,
+        ActionDeleted = ActionRemoved,
+        ActionSaved = ActionUpdated,
+        ActionSavedAsNew = ActionAdded,
+        ConnectionLost = ModuleDisconnect,
+        ClientUpdated = PatientUpdated,
+        ClientSwitched = PatientChanged,
     }
 }

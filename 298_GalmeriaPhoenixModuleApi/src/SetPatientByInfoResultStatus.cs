@@ -6,6 +6,8 @@ namespace Galmeria.Phoenix.ModuleApi
     public enum SetPatientByInfoResultStatus : int
     {
         Ok = 0,
-        Error = 1
+        Error = 1,
+        Success = Ok,
+        PatientNotFound = Error
     }
 }

@@ -194,7 +194,7 @@ namespace Galmeria.Phoenix.Office.NamedPipeImcProxy
             {
                 CancellationToken = readLoopCancellation.Token
             });
-            var task = npc.RunReadLoop(stream, ProcessResponse, logger, readLoopCancellation.Token);
+            var task = npc.RunReadLoop<CommandDto>(stream, ProcessResponse, logger, readLoopCancellation.Token);
             // A heartbeat failure stops the proxy the same way KillNoahProxy does.
             var task2 = npc.RunHeartBeatLoop(logger, _ => StopProxy(), readLoopCancellation.Token);
             // Running completes as soon as any one of these ends; it does not wait for the others.

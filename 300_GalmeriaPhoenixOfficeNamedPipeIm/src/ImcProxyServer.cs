@@ -115,13 +115,13 @@ namespace Galmeria.Phoenix.Office.NamedPipeImcProxy
             });
             // The read loop's task is not kept; ReadLoopException is passed to the read loop
             // instead.
-            npc.RunReadLoop(stream, ProcessResponse, logger, readLoopCancellation.Token, ReadLoopException);
+            npc.RunReadLoop<CommandDto>(stream, ProcessResponse, logger, readLoopCancellation.Token, ReadLoopException);
             if (useHeartBeat)
             {
                 npc.RunHeartBeatLoop(
-                    logger: logger,
-                    failureReaction: HeartBeatFailedReaction,
-                    cancel: readLoopCancellation.Token);
+                    log: logger,
+                    noBeatReaction: HeartBeatFailedReaction,
+                    ct: readLoopCancellation.Token);
             }
         }
 

@@ -68,8 +68,14 @@ namespace Galmeria.Phoenix.Office.NamedPipeImcProxy
                 {
                     // Only one instance is allowed, so a retry can only bind once the previous
                     // server handle is gone.
+#if NETFRAMEWORK
+                    // .NET Framework has no PipeOptions.CurrentUserOnly.
+                    var server = new NamedPipeServerStream(pipeName, PipeDirection.InOut,
+                        1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+#else
                     var server = new NamedPipeServerStream(pipeName, PipeDirection.InOut,
                         1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous | PipeOptions.CurrentUserOnly);
+#endif
 
                     // The writer is bound before the client connects; every call path writes
                     // through it, so a retry replaces it with the new server's writer.
@@ -101,8 +107,13 @@ namespace Galmeria.Phoenix.Office.NamedPipeImcProxy
             {
                 try
                 {
+#if NETFRAMEWORK
+                    var clientStream = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut,
+                        PipeOptions.Asynchronous, System.Security.Principal.TokenImpersonationLevel.None);
+#else
                     var clientStream = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut,
                         PipeOptions.Asynchronous | PipeOptions.CurrentUserOnly, System.Security.Principal.TokenImpersonationLevel.None);
+#endif
                     noahLog.LogDebug($"StartClientStream: Connecting to Server: " + pipeName);
                     // Connect takes an int of milliseconds; the default of 60 seconds gives 60000,
                     // and the cast would overflow for spans above about 24 days.

@@ -9,6 +9,7 @@ namespace Galmeria.Phoenix.Office.NamedPipeImcProxy
         private static string ProxyApplicationName => Path.GetFileNameWithoutExtension(proxyApplicationPath);
         private static string proxyApplicationPath;
         private static Process ourProcess;
+        private static bool RunsOnWindows => System.Environment.OSVersion.Platform == System.PlatformID.Win32NT;
 
         /// <summary>
         /// Kills earlier instances of the same executable before starting, so only one helper
@@ -21,8 +22,9 @@ namespace Galmeria.Phoenix.Office.NamedPipeImcProxy
             ourProcess =  Process.Start(new ProcessStartInfo
             {
                 CreateNoWindow = true,
-                FileName = proxyApplicationPath,
-                Arguments = $"{pipeName} \"{pathToLog4NetConfiguration}\" {timeout} {heartbeat}",
+                // The proxies are .NET Framework programs: off Windows they run under Mono.
+                FileName = RunsOnWindows ? proxyApplicationPath : "mono",
+                Arguments = (RunsOnWindows ? "" : $"\"{proxyApplicationPath}\" ") + $"{pipeName} \"{pathToLog4NetConfiguration}\" {timeout} {heartbeat}",
                 WindowStyle = ProcessWindowStyle.Hidden
             });
         }

@@ -79,11 +79,8 @@ namespace Galmeria.Genesis.SoftwareUpdater.DownloadService
                 new IpcServerChannel(this.properties, this.serverProvider),
                 false);
 
-            // Expose an object for remote calls.
-            RemotingConfiguration.RegisterWellKnownServiceType(
-                this.downloadManager.GetType(),
-                "DownloadManager.rem",
-                WellKnownObjectMode.Singleton);
+            // Expose an object for remote calls: Marshal below publishes the instance as the singleton at
+            // this URI (a well-known service type registered first takes the URI on Mono, and Marshal then fails).
 
             // Register as an available service with the name DownloadManager.rem
             RemotingServices.Marshal(this.downloadManager as MarshalByRefObject, "DownloadManager.rem");

@@ -21,7 +21,7 @@ namespace Syrora.SoundStudio.Shell
     /// One shared instance for the whole app; the container does not dispose it, so whoever owns it
     /// handles its lifetime.
     /// </summary>
-    [Component(Lifecycle.SingleInstance, owner: Ownership.ExternallyOwned)]
+    [Component(Lifecycle.Singleton, ownership: Ownership.External)]
     internal class ApplicationState : IApplicationState
     {
         public ApplicationState(IEditedScenesManager editedSceneManager,

@@ -12,7 +12,7 @@ namespace Syrora.SoundStudio.Communication
     /// <summary>
     /// This is a component responsible for remote control of SoundStudio playback.
     /// </summary>
-    [Component(Lifecycle.Singleton, Ownership.Global)]
+    [Component(Lifecycle.Singleton, Ownership.Internal)]
     public class SoundStudioRemoteControl : ISoundStudioRemoteControl
     {
         private static readonly Logger<SoundStudioRemoteControl> Log = new NLogLogger<SoundStudioRemoteControl>();

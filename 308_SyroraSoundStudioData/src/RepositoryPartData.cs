@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Xml.Serialization;
+using Syrora.SoundStudio.Data.Package;
 using Syrora.SoundStudio.Logging;
 
 namespace Syrora.SoundStudio.Data

@@ -1,4 +1,3 @@
-using Syrora.SoundStudio.Core.ExportImport;
 using Syrora.SoundStudio.Integration.Integrators;
 using System;
 

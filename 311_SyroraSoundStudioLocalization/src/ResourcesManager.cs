@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
 
+using Syrora.SoundStudio.Localization.Resources;
 using Syrora.SoundStudio.Registration;
 
 namespace Syrora.SoundStudio.Localization
 {
-    [Component(Lifecycle.Singleton, Ownership.Container)]
+    [Component(Lifecycle.Singleton, Ownership.Internal)]
     public class ResourcesManager : IResourcesManager
     {
         private readonly ICurrentCultureManager cultures;

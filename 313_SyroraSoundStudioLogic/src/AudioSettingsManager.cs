@@ -7,7 +7,7 @@ namespace Syrora.SoundStudio.Logic
     using Data.Observables.Audio;
     using Syrora.SoundStudio.Registration;
 
-    [Component(Lifecycle.Singleton, Ownership.Owned)]
+    [Component(Lifecycle.Singleton, Ownership.Internal)]
     internal sealed class AudioSettingsManager : IAudioSettingsManager
     {
         private readonly IUnifiedDataRepository repository;

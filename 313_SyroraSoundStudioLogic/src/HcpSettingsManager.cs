@@ -9,7 +9,7 @@ using Syrora.SoundStudio.Logic.Contracts;
 
 namespace Syrora.SoundStudio.Logic
 {
-    [Component(Lifecycle.SingleInstancePerApp, Ownership.Internal)]
+    [Component(Lifecycle.Singleton, Ownership.Internal)]
     internal sealed class HcpSettingsManager : IHcpSettingsManager
     {
         #region Fields

@@ -1,4 +1,3 @@
-using Syrora.SoundStudio.Localization.UserLocales;
 using Syrora.SoundStudio.Registration;
 
 namespace Syrora.SoundStudio.Logic

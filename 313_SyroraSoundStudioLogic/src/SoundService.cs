@@ -63,7 +63,7 @@ namespace Syrora.SoundStudio.Logic
             // Uniqueness is checked before the lock, so two concurrent imports with the same title
             // can both receive the same numbered title.
             observableSound.Title = logic.GetUnique(sound.Title.Trim().ToConstantLocalized().ToEditable(), GetAllInfos());
-            observableSound.Symbol = SoundSymbol.SpeakerFull;
+            observableSound.Symbol = SoundSymbol.A0Custom;
             lock (storage)
             {
                 // Cancellation is checked inside the lock so an import cancelled while waiting for

@@ -7,7 +7,7 @@ using Syrora.SoundStudio.Registration;
 
 namespace Syrora.SoundStudio.Logic
 {
-    [Component(Lifecycle.Singleton, Ownership.ExternallyOwned)]
+    [Component(Lifecycle.Singleton, Ownership.External)]
     public class UniqueTitleLogic : IUniqueTitleLogic
     {
         private readonly ICurrentCultureManager currentCultureManager;

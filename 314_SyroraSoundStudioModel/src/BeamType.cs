@@ -29,6 +29,18 @@ namespace Syrora.SoundStudio.Model
         /// <summary>
         /// Set the beam in the opposite direction of the listener in the scene.
         /// </summary>
-        SceneReversed
+        SceneReversed,
+
+        /// <summary>
+        /// The beam modes of the customer view: a cardioid beam (default), a beam towards a sound, a directional
+        /// sound beam, a vibrating sensor, a sound locator, and the beam switched off or on.
+        /// </summary>
+        Cardioid,
+        Sound,
+        DirectionalSound,
+        VibrateSensor,
+        SoundLocator,
+        Off,
+        On
     }
 }

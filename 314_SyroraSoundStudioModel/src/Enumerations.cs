@@ -23,7 +23,22 @@ namespace Syrora.SoundStudio.Model
 		/// Indicates that a calibration was performed using a Sonometer
 		/// </summary>
 		[Description("S")]
-		Sonometer
+		Sonometer,
+
+		/// <summary>
+		/// Indicates that no calibration was performed
+		/// </summary>
+		None,
+
+		/// <summary>
+		/// Indicates that the speakers were calibrated by their distance to the listener
+		/// </summary>
+		Distance,
+
+		/// <summary>
+		/// Indicates that the speakers were calibrated by their measured volume
+		/// </summary>
+		Volume
 	}
 
 	/// <summary>

@@ -43,6 +43,23 @@ namespace Syrora.SoundStudio.Model
         /// <summary>
         /// Open Space.
         /// </summary>
-        OpenSpace
+        OpenSpace,
+
+        /// <summary>
+        /// No reverberation: a scene without background.
+        /// </summary>
+        Nothing,
+
+        /// <summary>
+        /// The player's reverb presets, from an empty room to a very large space, and a dry (muted) wet path.
+        /// </summary>
+        Empty,
+        VeryShort,
+        Short,
+        Generic,
+        OkCathedral,
+        GreatCathedral,
+        Veryhuge,
+        Dry
     }
 }

@@ -360,7 +360,7 @@ namespace Syrora.SoundStudio.Player.Internal {
                 // The background counts only if it is strictly longer. On a tie the foreground
                 // sound wins.
                 var longest = sounds.Any()
-                    ? sounds.MaxBy(s => s.Length)
+                    ? sounds.MaxBy(s => s.Length).First()
                     : null;
 
                 if (backgroundSound != null && (longest == null ||

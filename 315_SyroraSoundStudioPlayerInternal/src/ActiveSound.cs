@@ -12,7 +12,7 @@ namespace Syrora.SoundStudio.Player.Internal
     /// Created per dependency and owned by the caller, so whoever creates the sound must call
     /// Dispose to release voices, subscriptions and event handlers.
     /// </summary>
-    [Component(Lifecycle.InstancePerDependency, Ownership.ExternallyOwned)]
+    [Component(Lifecycle.Transient, Ownership.External)]
     class ActiveSound : PlayableSoundBase
     {
         private readonly ISoundWeightCalculator soundWeightCalculator;
@@ -78,7 +78,7 @@ namespace Syrora.SoundStudio.Player.Internal
         {
             switch (propertyChangedEventArgs.PropertyName)
             {
-                case nameof(IObservableSceneSound.Coordinates):
+                case nameof(IObservablePositionedSceneSound.Coordinates):
                 case nameof(IObservableSceneSound.ActualVolume):
                     UpdateDsp();
                     break;

@@ -14,7 +14,7 @@ namespace Syrora.SoundStudio.Player.Internal
     /// A single instance for the whole container; the container disposes it, which unhooks device
     /// notifications.
     /// </summary>
-    [Component(Lifecycle.SingleInstance, Ownership.ContainerOwned)]
+    [Component(Lifecycle.Singleton, Ownership.Internal)]
     sealed class AudioDeviceService : IAudioDeviceService, IDisposable
     {
         private static readonly Logger<AudioDeviceService> Log = new NLogLogger<AudioDeviceService>();

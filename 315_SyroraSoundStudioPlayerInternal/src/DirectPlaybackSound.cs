@@ -9,7 +9,7 @@ namespace Syrora.SoundStudio.Player.Internal
   /// <summary>
   /// Transient lifetime: each resolution creates a new instance, and disposal passes to the owner.
   /// </summary>
-  [Component(Lifecycle.Transient, Ownership.TransferDispose)]
+  [Component(Lifecycle.Transient, Ownership.External)]
   // ReSharper disable once ClassWithVirtualMembersNeverInherited.Global
   internal sealed class DirectPlaybackSound : PlayableSoundBase
   {

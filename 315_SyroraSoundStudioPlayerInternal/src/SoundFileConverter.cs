@@ -9,7 +9,7 @@ namespace Syrora.SoundStudio.Player.Internal
     using Syrora.SoundStudio.Registration;
     using System;
 
-    [Component(Lifecycle.Default, Ownership.Internal, new Type[0])]
+    [Component(Lifecycle.Transient, Ownership.Internal, new Type[0])]
     public class SoundFileConverter : ISoundFileConverter
     {
         private const double TargetMinAverageLevelDb = -37.0;

@@ -14,7 +14,7 @@ using CSCore.CoreAudioAPI;
 
 namespace Syrora.SoundStudio.Player.Internal
 {
-    [Component(Lifecycle.SingleInstance, defaultFor: new[] { typeof(IVolumeControl)})]
+    [Component(Lifecycle.Singleton, registeredAs: new[] { typeof(IVolumeControl)})]
     internal sealed class VolumeControl : IVolumeControl, INotifyPropertyChanged, IAudioSessionNotification, IDisposable
     {
         private readonly IAudioDeviceService deviceService;

@@ -7,7 +7,7 @@ namespace Syrora.SoundStudio.Player.Internal
     using System.Reactive.Linq;
     using System.Reactive.Subjects;
 
-    [Component(Lifecycle.Default, Ownership.Internal, new Type[0])]
+    [Component(Lifecycle.Transient, Ownership.Internal, new Type[0])]
     internal class VolumeSmoothingProvider : IVolumeSmoothingProvider
     {
         private const double UnMuteTime = 1.0;

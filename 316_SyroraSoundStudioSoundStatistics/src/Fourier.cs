@@ -9,7 +9,7 @@ using System.Numerics;
 
 namespace Syrora.SoundStudio.SoundStatistics
 {
-    [Registration.Component(Registration.Lifecycle.Singleton, Registration.Ownership.SharedWithinDependent,
+    [Registration.Component(Registration.Lifecycle.Singleton, Registration.Ownership.Internal,
         typeof (IFourier))]
     internal class Fourier : IFourier
     {

@@ -13,7 +13,7 @@ namespace Syrora.SoundStudio.SoundStatistics
     /// <summary>
     /// Sums the FFT energy of one chunk into the bands between consecutive edges in FrequencyBins.
     /// </summary>
-    [Registration.Component(Registration.Lifecycle.Singleton, Registration.Ownership.SharedWithinDependent,
+    [Registration.Component(Registration.Lifecycle.Singleton, Registration.Ownership.Internal,
         typeof (IFourierCalculator))]
     public class FourierCalculator : IFourierCalculator
     {

@@ -166,14 +166,14 @@ namespace Syrora.SoundStudio.SoundStatistics
             List<CalculationMetadata.Transformation> transformations = transforms.Select(s => s.Transformation).ToList();
             foreach (IStatisticsImpactingProperty change in propertyChanges)
             {
-                if (change.ChangeType == StatisitcsPropertyChangeType.Added)
+                if (change.ChangeType == StatisitcsPropertyChangeType.Add)
                 {
                     relatedObjects.Add(change.GetAs<object>());
                     transformations.Add(null);
                     variables.Add(this.CreateDefaultVariables(relatedObjects.Last()));
                 }
 
-                if (change.ChangeType == StatisitcsPropertyChangeType.Removed)
+                if (change.ChangeType == StatisitcsPropertyChangeType.Remove)
                 {
                     object sourceObject = change.GetAs<object>();
                     int removalIndex = relatedObjects.IndexOf(sourceObject);
@@ -188,7 +188,7 @@ namespace Syrora.SoundStudio.SoundStatistics
                     }
                 }
 
-                if (change.ChangeType == StatisitcsPropertyChangeType.ValueChanged)
+                if (change.ChangeType == StatisitcsPropertyChangeType.Change)
                 {
                     // The parent is matched by hash code. When no object matches, the change is
                     // ignored.

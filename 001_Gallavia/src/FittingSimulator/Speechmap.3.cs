@@ -1,9 +1,6 @@
 using Gallavia.Common;
 using System;
-using Gallavia.Utils;
-using OperatingSystem = Gallavia.OSUtils.OperatingSystem;
 using Gallavia.Speechmap;
-using Gallavia.FittingSimulator.Responses;
 using Newtonsoft.Json;
 using Gallavia.Audiometry;
 using System.Collections.Generic;

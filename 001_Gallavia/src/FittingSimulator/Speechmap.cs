@@ -1,5 +1,4 @@
 using Gallavia.Audiometry;
-using Gallavia.SelmeMexComponents;
 using Gallavia.Common;
 using Gallavia.Exceptions;
 using Gallavia.Speechmap;
@@ -10,7 +9,6 @@ using System.Globalization;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
-using static Gallavia.Speechmap.SpeechmapExtensionMethods;
 using ApplicationException = Gallavia.Exceptions.ApplicationException;
 
 namespace Gallavia.FittingSimulator

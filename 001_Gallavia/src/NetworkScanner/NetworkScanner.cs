@@ -1,4 +1,3 @@
-using Gallavia.AbstractInterfaces.Communication;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +9,6 @@ using System.Net.Http;
 using System.Net.Mime;
 using System.IO;
 using System.Threading;
-using Gallavia.AbstractInterfaces.Components;
 using Gallavia.Exceptions;
 using Gallavia.Common;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Gallavia.AbstractInterfaces.Components;
 using Gallavia.Speechmap;
 using Gallavia.FittingSystem;
 using System.Threading;

@@ -1,4 +1,3 @@
-using Gallavia.AbstractInterfaces.Components;
 using Newtonsoft.Json.Linq;
 using Gallavia.Exceptions;
 using Newtonsoft.Json;

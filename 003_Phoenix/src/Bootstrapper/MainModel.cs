@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using WixToolset.BootstrapperApplicationApi;
-using Phoenix.BrandBootstrapper.Configurationmodel;
 using Phoenix.Bootstrapper.Helper;
 using Phoenix.Mvvm;
 

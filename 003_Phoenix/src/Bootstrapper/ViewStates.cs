@@ -12,6 +12,7 @@ namespace Phoenix.Bootstrapper
         Options,
         Installing,
         ConfirmUninstall,
-        Result
+        Result,
+        Unknown
     }
 }

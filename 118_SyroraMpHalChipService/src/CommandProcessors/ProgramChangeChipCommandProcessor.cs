@@ -1,7 +1,5 @@
 using Syrora.MpHal.ChipService.ChipCommands;
-using Syrora.MpHal.ChipService.Extensions;
 using Syrora.MpHal.ChipService.InternalChipCommands;
-using Syrora.MpHal.ChipServiceInterface;
 using Syrora.MpHal.LoggingInterface;
 using Syrora.MpHal.MetaxRuntimeModel;
 using Syrora.MpHal.MetaxRuntimeModel.Util;

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Syrora.MpHal.MetaxRuntimeModel;
 using Syrora.MpHal.MetaxRuntimeModel.Physical;
 using Syrora.MpHal.Ninjago.Protocol;
-using ChipCommand = Syrora.MpHal.ChipService.ChipCommands.ChipCommand;
+using ChipCommand = Syrora.MpHal.ChipService.ChipCommand;
 using WriteImageDataFlashChipCommand = Syrora.MpHal.ChipService.ChipCommands.WriteImageDataFlashChipCommand;
 
 namespace Syrora.MpHal.ChipService.CommandProcessors

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Syrora.MpHal.MetaxRuntimeModel;
 using Syrora.MpHal.MetaxRuntimeModel.Physical;
-using ChipCommand = Syrora.MpHal.ChipService.ChipCommands.ChipCommand;
+using ChipCommand = Syrora.MpHal.ChipService.ChipCommand;
 using WriteNocChipCommand = Syrora.MpHal.ChipService.ChipCommands.WriteNocChipCommand;
 
 namespace Syrora.MpHal.ChipService.CommandProcessors

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Syrora.MpHal.HearingInstrumentContracts;
 using Syrora.MpHal.MetaxRuntimeModel;
 using Syrora.MpHal.MetaxRuntimeModel.Physical;
-using ChipCommand = Syrora.MpHal.ChipService.ChipCommands.ChipCommand;
+using ChipCommand = Syrora.MpHal.ChipService.ChipCommand;
 using WriteRawBinaryChipCommand = Syrora.MpHal.ChipService.ChipCommands.WriteRawBinaryChipCommand;
 
 namespace Syrora.MpHal.ChipService.CommandProcessors

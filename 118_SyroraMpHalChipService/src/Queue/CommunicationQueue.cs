@@ -8,8 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Syrora.MpHal.LoggingInterface;
 using Syrora.MpHal.ChipService.StateMachine;
-using Syrora.MpHal.ChipServiceInterface;
-using Syrora.MpHal.MediumServiceInterface;
 
 namespace Syrora.MpHal.ChipService.Queue
 {

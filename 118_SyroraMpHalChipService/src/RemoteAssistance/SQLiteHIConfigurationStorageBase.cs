@@ -5,7 +5,6 @@ using System.Reflection.Metadata;
 using System.Text;
 using System.Threading.Tasks;
 using Syrora.MpHal.LoggingInterface;
-using HiidTransformationEngine.Models;
 using Microsoft.Data.Sqlite;
 using Exception = System.Exception;
 

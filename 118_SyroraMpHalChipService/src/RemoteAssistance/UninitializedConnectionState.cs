@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Syrora.MpHal.Ninjago.Functions;
-using HiidTransformationEngine.Models;
-using HiidTransformationEngine.Setups.CommandRange;
 using Syrora.MpHal.LoggingInterface;
 
 namespace Syrora.MpHal.ChipService.RemoteAssistance

@@ -1,5 +1,3 @@
-using Syrora.MpHal.ChipService.Internal;
-using Syrora.MpHal.MediumServiceInterface;
 using Syrora.MpHal.LoggingInterface;
 using Syrora.MpHal.Ninjago.Logical;
 using Syrora.MpHal.Ninjago.Protocol;

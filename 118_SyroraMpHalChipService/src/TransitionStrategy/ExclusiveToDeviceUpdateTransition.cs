@@ -1,6 +1,4 @@
-using Syrora.MpHal.ChipService.Internal;
 using Syrora.MpHal.LoggingInterface;
-using Syrora.MpHal.MediumServiceInterface;
 
 namespace Syrora.MpHal.ChipService.TransitionStrategy;
 

@@ -1,6 +1,4 @@
-using Syrora.MpHal.ChipService.Internal;
 using Syrora.MpHal.LoggingInterface;
-using Syrora.MpHal.MediumServiceInterface;
 using Syrora.MpHal.Ninjago.Logical;
 
 namespace Syrora.MpHal.ChipService.TransitionStrategy;

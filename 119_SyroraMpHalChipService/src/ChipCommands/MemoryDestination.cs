@@ -15,6 +15,18 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         [EnumMember]
         Nvram,
         [EnumMember]
-        Both
+        Both,
+        /// <summary>
+        /// Only the RAM image of the NVRAM variables is written.
+        /// </summary>
+        [EnumMember]
+        VirtualRam,
+        Undefined = NotSpecified,
+        /// <summary>
+        /// Effect writes (with or without scope records) go to RAM and NVRAM alike.
+        /// </summary>
+        Clean = Both,
+        User = Both,
+        Mixed = Both
     }
 }

@@ -15,6 +15,16 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         [EnumMember]
         OptimizeWithCache = 0x0004,
         [EnumMember]
-        ApplyToCache = 0x0008
+        ApplyToCache = 0x0008,
+        /// <summary>
+        /// No option: the write goes to the instrument's memory and stays there.
+        /// </summary>
+        [EnumMember]
+        NonVolatile = 0x0000,
+        /// <summary>
+        /// Only the chip cache is set up; nothing is written to the instrument.
+        /// </summary>
+        [EnumMember]
+        CacheOnly = 0x0010
     }
 }

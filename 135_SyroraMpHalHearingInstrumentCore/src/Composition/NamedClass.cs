@@ -2,11 +2,13 @@ using System;
 
 namespace Syrora.MpHal.HearingInstrumentCore.Composition
 {
+#if false // duplicate of the public INamedClass<T> in INamedClass.cs, which is the one built
     internal interface INamedClass<T>
     {
         Lazy<T> Instance { get; }
         string Name { get; }
     }
+#endif
 
     /// <summary>
     /// The factory runs on the first read of Instance.Value, and the result is cached per

@@ -23,6 +23,12 @@ namespace Syrora.MpHal.Logging.Sensors
     {
     }
 
+    public Sensor(T item, string sensorName, string description = null)
+      : base(typeof(T).FullName, sensorName, description)
+    {
+      Item = item;
+    }
+
     public string Serialize()
     {
       string result;

@@ -3,6 +3,8 @@ using System.Xml.Linq;
 using Syrora.MpHal.LoggingInterface;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
+using NullLogger = Microsoft.Extensions.Logging.Abstractions.NullLogger;
 
 namespace Syrora.MpHal.Logging.Sensors
 {

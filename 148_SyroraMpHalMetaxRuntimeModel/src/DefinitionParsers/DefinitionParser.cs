@@ -2,7 +2,7 @@ using System.Xml.Linq;
 
 namespace Syrora.MpHal.MetaxRuntimeModel.DefinitionParsers;
 
-internal interface IDefinitionParser
+internal partial interface IDefinitionParser
 {
     Node Parse(XElement element, Node parent);
 }

@@ -5,7 +5,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel.DefinitionParsers
     /// <summary>
     /// Adds the parsed definitions as children of parent. It does not return them.
     /// </summary>
-    internal interface IDefinitionParser
+    internal partial interface IDefinitionParser
     {
         void ParseAndAddChildElements(XElement element, Node parent);
     }

@@ -1,6 +1,5 @@
 using System;
 using Syrora.MpHal.MetaxRuntimeModel.Exceptions;
-using Syrora.MpHal.MetaxRuntimeModel.Xml;
 
 namespace Syrora.MpHal.MetaxRuntimeModel.DefinitionParsers
 {

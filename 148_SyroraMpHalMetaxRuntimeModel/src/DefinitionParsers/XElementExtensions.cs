@@ -224,6 +224,16 @@ internal static class XElementExtensions
     }
 
     /// <summary>
+    /// Extract enumeration value from an optional attribute; a missing or unknown value gives the default.
+    /// </summary>
+    internal static TEnum ExtractEnumFromAttribute<TEnum>(this XElement element, string name, TEnum defaultValue, bool ignoreCase = false)
+        where TEnum : struct
+    {
+        var value = ExtractStringFromAttribute(element, name, throwIfNotExists: false);
+        return Enum.TryParse(value, ignoreCase, out TEnum enumVal) ? enumVal : defaultValue;
+    }
+
+    /// <summary>
     /// Lower-cases the whole string, then upper-cases the first letter of each space-separated
     /// word: "TOP RIGHT" becomes "Top Right".
     /// </summary>

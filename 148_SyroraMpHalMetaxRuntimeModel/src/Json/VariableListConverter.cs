@@ -22,7 +22,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Json {
         public override void Write(Utf8JsonWriter writer, List<double?> value, JsonSerializerOptions options) {
             // Primitive format writes only the bare number array under the definition name, with
             // no wrapping object.
-            if (this.valueFormat == ExportValueFormat.Primitive) {
+            if (this.valueFormat == ExportValueFormat.Simple) {
                 WriteArray(
                     writer,
                     value,

@@ -30,7 +30,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Json {
         {
             // Same layout as the list converter, but with three levels of nested arrays; a failure
             // in any table drops that form for the whole matrix.
-            if (this.valueFormat == ExportValueFormat.Primitive) {
+            if (this.valueFormat == ExportValueFormat.Simple) {
                 WriteMatrix(
                     writer,
                     value,

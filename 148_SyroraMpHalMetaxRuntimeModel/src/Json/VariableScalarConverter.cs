@@ -35,7 +35,7 @@ internal class VariableScalarConverter : JsonConverter<double?>
       double? converted = null;
       string? enumValue = null;
       // Basic writes the bare number, or null, with no wrapping object.
-      if (valueFormat == ExportValueFormat.Basic)
+      if (valueFormat == ExportValueFormat.Simple)
       {
         writer.WriteNumber(definitionName, v);
         return;
@@ -53,7 +53,7 @@ internal class VariableScalarConverter : JsonConverter<double?>
 
       // Uses the order of ExportValueFormat, so Enriched and EnrichedQueryable must stay above
       // Basic.
-      if (valueFormat > ExportValueFormat.Basic)
+      if (valueFormat > ExportValueFormat.Simple)
       {
         if (converted.HasValue)
         {
@@ -86,7 +86,7 @@ internal class VariableScalarConverter : JsonConverter<double?>
 
       writer.WriteEndObject();
     }
-    else if (valueFormat == ExportValueFormat.Basic)
+    else if (valueFormat == ExportValueFormat.Simple)
     {
       writer.WriteNull(definitionName);
     }

@@ -23,7 +23,7 @@ internal class VariableTableConverter : VariableBaseConverter<List<List<double?>
 
   public override void Write(Utf8JsonWriter writer, List<List<double?>> value, JsonSerializerOptions options)
   {
-    if (valueFormat == ExportValueFormat.Basic)
+    if (valueFormat == ExportValueFormat.Simple)
     {
       WriteTable(writer, value, definitionName);
       return;

@@ -229,7 +229,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Physical {
         {
             // Only Noc locators are restricted: blocks there merge when their widths match or when
             // neither width is 4.
-            return block1.Locator.Kind != LocatorKindValue.Noc ||
+            return block1.Locator.Kind != LocatorType.NoC ||
                 block1.Width == block2.Width ||
                 block1.Width != 4 &&
                 block2.Width != 4;
@@ -354,7 +354,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Physical {
 
                 PhysicalMemoryCell cell;
                 if (definition.Storage.Orientation ==
-                    ByteOrder.BigEndian)
+                    Endian.Big)
                 {
                     // Big-endian puts byte 0 (least significant) at the highest address of the
                     // element; little-endian puts it at the lowest.
@@ -489,7 +489,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Physical {
                 definition.Distances.Last() / 8 : 0;
             int address = definition.Address + addressOffset * index;
             PhysicalMemoryCell cell;
-            if (definition.Storage.Orientation == ByteOrder.BigEndian) {
+            if (definition.Storage.Orientation == Endian.Big) {
                 cell = memoryBlock.Cells[address - memoryBlock.Address + width - 1 - byteNumber];
             }
             else {

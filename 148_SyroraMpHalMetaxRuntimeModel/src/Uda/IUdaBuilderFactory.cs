@@ -1,4 +1,3 @@
-using Syrora.MpHal.MetaxRuntimeModel.Commands.Legacy;
 using Syrora.MpHal.MetaxRuntimeModel.Exceptions;
 using Syrora.MpHal.MetaxRuntimeModel.Uda.Xml;
 

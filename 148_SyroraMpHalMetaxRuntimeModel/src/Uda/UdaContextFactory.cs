@@ -6,4 +6,6 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Uda;
 /// </summary>
 internal class UdaContextFactory : IUdaContextFactory
 {
+    public IUdaContext Create(string workflowName, LoggingInterface.ILoggerProvider loggerProvider)
+        => new UdaContext(workflowName, loggerProvider);
 }

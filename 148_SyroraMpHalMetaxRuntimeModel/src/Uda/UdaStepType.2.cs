@@ -108,7 +108,12 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Uda
 		/// <summary>
 		/// Continue
 		/// </summary>
-		Continue
+		Continue,
+
+		/// <summary>
+		/// Function task, under the name the workflow processor uses.
+		/// </summary>
+		Function = FunctionTask
 	}
 
     /// <summary>

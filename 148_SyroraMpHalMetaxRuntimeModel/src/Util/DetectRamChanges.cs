@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Syrora.MpHal.IndependentServiceInterface.MemoryMap;
-using Syrora.MpHal.Mavis.ControlServices.MemoryAccess;
-using Syrora.MpHal.Mavis.ControlServices.MemoryMap;
 
 namespace Syrora.MpHal.MetaxRuntimeModel.Util;
 

@@ -1,5 +1,3 @@
-using Syrora.MpHal.Mavis.ControlServices.Connection;
-using Syrora.MpHal.Mavis.ControlServices.MemoryMap;
 using System;
 using System.Collections.Generic;
 using System.Linq;

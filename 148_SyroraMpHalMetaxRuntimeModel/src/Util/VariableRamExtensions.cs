@@ -13,7 +13,7 @@ public static class VariableRamExtensions
     /// Thin internal entry point over the private implementation; each control item is resolved
     /// into region copies or clears before the pointer copy is appended.
     /// </summary>
-    internal static IEnumerable<IVariable> CopyControlVectorToRam(IControlVector controlVectorNvRam, IMemoryMapContainer container)
+    internal static IEnumerable<IVariable> CopyControlVectorToRam(this IControlVector controlVectorNvRam, IMemoryMapContainer container)
     {
         return CopyControlVectorToRamInternal(controlVectorNvRam, container);
     }

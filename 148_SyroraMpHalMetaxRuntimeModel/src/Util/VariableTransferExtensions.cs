@@ -42,7 +42,7 @@ public static class VariableTransferExtensions
             var definition = variable.Definition;
             // A null locator means the variable has no physical placement; it is skipped here and
             // again in pass 3.
-            var locator = definition.GetLocator(record: null, activate: activate);
+            var locator = definition.GetLocator(entry: null, activate: activate);
 
             if (locator == null)
             {

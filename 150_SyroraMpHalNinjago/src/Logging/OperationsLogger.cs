@@ -80,7 +80,7 @@ namespace Syrora.MpHal.Ninjago.Logging
             // The header goes in last, because the count is known only after the loop.
             logMessage.Insert(0, preLine);
 
-            logger.Debug(logMessage.ToString(), nameof(LogInputUtlOperations));
+            logger.Debug(logMessage.ToString(), caller: nameof(LogInputUtlOperations));
         }
 
         public static void LogOperationsEnd(ILogger logger, string port, (IDictionary<int, ServiceInfo> serviceInfos, IHICommandEventFactoryProvider commandEventFactoryProvider)? eventDecoderInfo, params IOperation[] operations)
@@ -91,7 +91,7 @@ namespace Syrora.MpHal.Ninjago.Logging
 
                 if (auroraCommands.Any())
                 {
-                    logger.Debug(() => $"Done executing HI commands: {auroraCommands.Length}", nameof(LogOperationsEnd));
+                    logger.Debug(() => $"Done executing HI commands: {auroraCommands.Length}", caller: nameof(LogOperationsEnd));
                 }
 
                 IUtlOperation[] utlOperations = operations.OfType<IUtlOperation>().ToArray();
@@ -138,7 +138,7 @@ namespace Syrora.MpHal.Ninjago.Logging
                 }
             }
 
-            logger.Debug(logMessage.ToString(), nameof(LogOutputUtlOperations));
+            logger.Debug(logMessage.ToString(), caller: nameof(LogOutputUtlOperations));
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace Syrora.MpHal.Ninjago.Logging
                     var serviceInfo = eventDecoderInfo.Value.serviceInfos.Values.Single(s => s.Handle == eventInfo[i]);
                     // Single throws when no event, or more than one, matches; the catch below
                     // absorbs that.
-                    var hiEvent = ((IUtlServiceContractsFactory)eventDecoderInfo.Value.commandEventFactoryProvider).Events.Single(x => x.Key.CommandId == eventInfo[i + 1] && x.Key.ServiceId == serviceInfo.Id).Value;
+                    var hiEvent = ((IUtlServiceContractsFactory)eventDecoderInfo.Value.commandEventFactoryProvider).Events.Single(x => x.Key.eventId == eventInfo[i + 1] && x.Key.serviceId == serviceInfo.Id).Value;
                     gatheredEventInfo.Add(hiEvent.Name);
                 }
 
@@ -196,7 +196,7 @@ namespace Syrora.MpHal.Ninjago.Logging
                 LogHiCommandParameterValues(logMessage, command.Input, command.Name);
             }
 
-            logger.Debug(logMessage.ToString(), nameof(LogInputAuroraCommands));
+            logger.Debug(logMessage.ToString(), caller: nameof(LogInputAuroraCommands));
         }
 
         /// <summary>

@@ -1,9 +1,7 @@
 using Syrora.MpHal.LoggingInterface;
 using Syrora.MpHal.MetaxRuntimeModel;
 using Syrora.MpHal.MetaxRuntimeModel.Physical;
-using Syrora.MpHal.MetaxRuntimeModel.ProgrammingModel;
 using Syrora.MpHal.MetaxRuntimeModel.Util;
-using Syrora.MpHal.Ninjago.Communication;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -274,7 +272,7 @@ namespace Syrora.MpHal.Ninjago.Logical
                 try
                 {
                     // Pointer address goes from session to session, record to record.
-                    this.cacheContainer.RamView(sessionProgram: 0, recordName: controlledBootMode).ToRam(); 
+                    this.cacheContainer.RamView(slot: 0, bootScope: controlledBootMode).ToRam(); 
                 }
                 catch (Exception)
                 {

@@ -5,7 +5,6 @@ using System.Text.Json;
 
 using Syrora.MpHal.LoggingInterface;
 using Syrora.MpHal.MetaxRuntimeModel;
-using Syrora.MpHal.MediumServiceInterface;
 
 namespace Syrora.MpHal.Ninjago.Logical
 {

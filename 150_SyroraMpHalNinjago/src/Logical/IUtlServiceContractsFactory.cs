@@ -31,9 +31,9 @@ namespace Syrora.MpHal.Ninjago.Logical
 
         /// <summary>
         /// Gets a dictionary of HIC events.
-        /// Key: event id, event size
+        /// Key: event id, service id
         /// Value: event instance
         /// </summary>
-        IDictionary<(byte ServiceIdentifier, int EventSize), IHIEvent> Events { get; }
+        IDictionary<(byte eventId, int serviceId), IHIEvent> Events { get; }
     }
 }

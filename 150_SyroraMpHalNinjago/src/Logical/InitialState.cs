@@ -36,7 +36,7 @@ namespace Syrora.MpHal.Ninjago.Logical
             await PrepareAsync(variables).ConfigureAwait(false);
             // Cancellation is not passed on here; the write always runs with
             // CancellationToken.None.
-            await ProgrammingProtocol.WriteAsync(variables.TransferLogicalToPhysical(), null, CancellationToken.None, endUserSettings, null).ConfigureAwait(false);
+            await ProgrammingProtocol.WriteAsync(variables.TransferLogicalToPhysical(true), null, CancellationToken.None, endUserSettings, null).ConfigureAwait(false);
         }
 
         /// <summary>

@@ -108,7 +108,7 @@ namespace Syrora.MpHal.Ninjago.Logical
 
         public override Task WriteAsync(CancellationToken cancellationToken, IEnumerable<EndUserSettings> endUserSettings, params IVariable[] variables)
         {
-            return ProgrammingProtocol.WriteAsync(variables.TransferLogicalToPhysical(), commandEventFactory, cancellationToken, endUserSettings, GetNextTransactionId);
+            return ProgrammingProtocol.WriteAsync(variables.TransferLogicalToPhysical(true), commandEventFactory, cancellationToken, endUserSettings, GetNextTransactionId);
         }
 
         /// <summary>

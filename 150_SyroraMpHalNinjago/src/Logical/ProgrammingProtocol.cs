@@ -80,10 +80,9 @@ public abstract class ProgrammingProtocol : IDisposable
         IHICommandEventFactory commandEventFactory,
         IEnumerable<EndUserSettings> endUserSettings = null, Func<int> getNextTransactionId = null)
     {
-        // Writes from logical variables always request verification and a dummy write, unlike the
-        // read path, which passes false for both.
-        var physicalMemory = variables.TransferLogicalToPhysical(verificationNeeded: true,
-                dummyWriteNeeded: true);
+        // Writes from logical variables transfer their values, unlike the read path, which passes
+        // false.
+        var physicalMemory = variables.TransferLogicalToPhysical(transferValues: true);
         return WriteAsync(physicalMemory, commandEventFactory, cancellationToken, endUserSettings, getNextTransactionId);
     }
 

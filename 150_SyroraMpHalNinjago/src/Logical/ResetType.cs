@@ -36,6 +36,11 @@ namespace Syrora.MpHal.Ninjago.Logical
         ApplicationReady = 0x02,
         BatteryLevel = 0x04,
         /// <summary>
+        /// Names the chip service uses: verify the application, waiting for it up to a timeout.
+        /// </summary>
+        HiAppVerify = ApplicationReady,
+        Timeout = 0x08,
+        /// <summary>
         /// All is 0x07, the three checks together.
         /// </summary>
         All = FirmwareReady | ApplicationReady | BatteryLevel
@@ -69,6 +74,7 @@ namespace Syrora.MpHal.Ninjago.Logical
         /// Unknown is 0 and serves as the default value.
         /// </summary>
         Unknown,
+        None = Unknown,
         Aurora,
         Utl
     }
@@ -101,7 +107,15 @@ namespace Syrora.MpHal.Ninjago.Logical
         BootFromRam,
         BootFromNvram,
         BootIntoProgrammingMode,
-        Backdoor
+        Backdoor,
 
+        // Reset causes the instrument reports (power-on, supply and start-up resets).
+        FullBuck,
+        Buck,
+        Connect,
+        Boost,
+        Pore,
+        Startup,
+        Run
     }
 }

@@ -33,7 +33,17 @@ namespace Syrora.MpHal.Ninjago.Protocol
         /// <summary>
         /// Medium layer
         /// </summary>
-        Medium = 5
+        Medium = 5,
+
+        /// <summary>
+        /// Command layer (result of a check command).
+        /// </summary>
+        Command = 6,
+
+        /// <summary>
+        /// Remote function (UTL) layer.
+        /// </summary>
+        RemoteFunction = 7
     }
 
     /// <summary>

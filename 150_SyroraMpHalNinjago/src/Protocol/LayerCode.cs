@@ -1,4 +1,4 @@
-namespace Syrora.MpHal.Ninjago.Protocol
+namespace Syrora.MpHal.Ninjago.Protocol.StackLayer
 {
     /// <summary>
     /// Layer codes used to indicate the layer in the software or communication stack<br/>

@@ -68,7 +68,7 @@ namespace Syrora.MpHal.ProdRegsTransformationEngine.ProductRegistry
         {
             try
             {
-                var definitionKey = new ProdRegsMapKey(hiidProperties);
+                var definitionKey = new ProdRegsMapKey(hiidProperties, prodRegsVersion: null);
                 return CreateInternalProdRegs(definitionKey);
             }
             catch (Exception exception)

@@ -223,7 +223,7 @@ namespace Syrora.MpHal.ProdRegsTransformationEngine.Serialization
 
         private HiidData CollectHiidData(IReadOnlyDictionary<string, object> hipcConfiguration, Version hiidVersion)
         {
-            var hipcDict = this.hiidDataUpdater.GetHiidFromHipc(hiidVersion, configurationData: hipcConfiguration);
+            var hipcDict = this.hiidDataUpdater.GetHiidFromHipc(hiidVersion, hipcConfiguration: hipcConfiguration);
 
             return new HiidData()
             {

@@ -33,6 +33,16 @@ internal class ConnectionUdaContext : UdaContext, IDisposable
     private bool inTransaction;
     private bool disposed;
 
+    public ConnectionUdaContext(IChipControllerProvider chipControllerProvider, string port, ILoggerProvider loggerProvider, string actionName)
+        : base(actionName, loggerProvider)
+    {
+        this.chipControllerProvider = chipControllerProvider ?? throw new ArgumentNullException(nameof(chipControllerProvider));
+        this.port = port;
+        this.resultActions = new Dictionary<string, Action<object>>();
+        this.logger = loggerProvider?.GetLogger(this.GetType().ToString());
+        this.isDebugLoggingEnabled = this.logger?.IsDebugEnabled ?? false;
+    }
+
     /// <summary>
     /// Arguments are positional and cast without checks, so a missing argument throws
     /// IndexOutOfRangeException and a wrong type throws InvalidCastException.

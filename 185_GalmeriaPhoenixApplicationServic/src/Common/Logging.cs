@@ -11,7 +11,7 @@ using System.Xml;
 using System.Collections.Concurrent;
 using System.Xml.Linq;
 using Microsoft.Extensions.Logging;
-using Galmeria.Phoenix.ApplicationService.LoggingServiceContracts;
+// using Galmeria.Phoenix.ApplicationService.LoggingServiceContracts;
 
 namespace Galmeria.Phoenix.ApplicationService.LoggingService.Common
 {
@@ -45,7 +45,7 @@ namespace Galmeria.Phoenix.ApplicationService.LoggingService.Common
         /// <summary>
         /// Level.Trace has no case here and maps to Unknown.
         /// </summary>
-        internal static MobileLogLevel ToMobileLevel(Level level)
+        internal static MobileLogLevel ToMobileLevel(this Level level)
         {
             switch (level)
             {

@@ -6,7 +6,7 @@ using System.Xml.Linq;
 using Microsoft.Extensions.Logging;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.ApplicationService.LoggingService.Common;
-using Galmeria.Phoenix.ApplicationService.LoggingServiceInterface;
+// using Galmeria.Phoenix.ApplicationService.LoggingServiceInterface;
 
 namespace Galmeria.Phoenix.ApplicationService.LoggingService.Common
 {

@@ -1,11 +1,11 @@
 using System;
 using System.Diagnostics;
-using Galmeria.Phoenix.ApplicationService.LoggingServiceInterface;
+// using Galmeria.Phoenix.ApplicationService.LoggingServiceInterface;
 
 namespace Galmeria.Phoenix.ApplicationService.LoggingService.Common
 {
     /// <inheritdoc />
-    public class PerformanceSensor : IPerformanceSensor
+    public class PerformanceSensor : IPerformanceSensor, ISensorLoggingCapable
     {
         private readonly string description;
         private readonly bool isEnabled;

@@ -16,7 +16,7 @@ namespace Syrora.SoundStudio.Data.Observables {
     using Syrora.SoundStudio.Registration;
     using ReactiveUI;
 
-    [Component(Ownership = Ownership.Shared)]
+    [Component(Ownership = Ownership.Internal)]
     [DebuggerDisplay("Title = {Title.Value}, Id = {Id}")]
     [SuppressMessage("Microsoft.Design", "CA1001:TypesThatOwnDisposableFieldsShouldBeDisposable", Justification = "Subject does not free any resource in it's Dispose method.")]
     public sealed class ObservableScene : EditableObject, IDataRepositoryObject, ITitleModel, IStatisticsChangeSource {

@@ -10,7 +10,7 @@ namespace Syrora.SoundStudio.Data.Observables {
     using ReactiveUI;
     using Weakly;
 
-    [Component(Ownership = Ownership.Shared)]
+    [Component(Ownership = Ownership.Internal)]
     public sealed class ObservableSound : EditableObject, IDataRepositoryObject, ISoundInfoModel, ITitleModel {
         /// <summary>
         /// Fixed title used for background sounds.

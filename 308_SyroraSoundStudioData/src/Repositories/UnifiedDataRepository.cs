@@ -10,6 +10,7 @@ using Syrora.SoundStudio.Data.Observables.Hcp;
 using Syrora.SoundStudio.Data.Resources;
 using Syrora.SoundStudio.Data.Utils;
 using Syrora.SoundStudio.Helpers;
+using Syrora.SoundStudio.Data.Package;
 using Syrora.SoundStudio.Logging;
 using Syrora.SoundStudio.Model;
 using Syrora.SoundStudio.Model.Audio;
@@ -204,8 +205,8 @@ namespace Syrora.SoundStudio.Data.Repositories
 			if (null == uri)
 				return false;
 
-			// Separators are turned to backslashes so URI paths map onto Windows file paths.
-			var fileUri = this.fileSystemService.PathCombine(part.FullPath, UriHelpers.GetPath(uri)).Replace("/", "\\");
+			// Separators are turned to the platform's own so URI paths map onto file paths.
+			var fileUri = this.fileSystemService.PathCombine(part.FullPath, UriHelpers.GetPath(uri)).Replace('/', System.IO.Path.DirectorySeparatorChar);
 
 			return this.fileSystemService.FileExists(fileUri);
 		}
@@ -215,7 +216,7 @@ namespace Syrora.SoundStudio.Data.Repositories
 			if (null == uri)
 				return null;
 
-			var fileUri = this.fileSystemService.PathCombine(part.FullPath, UriHelpers.GetPath(uri)).Replace("/", "\\");
+			var fileUri = this.fileSystemService.PathCombine(part.FullPath, UriHelpers.GetPath(uri)).Replace('/', System.IO.Path.DirectorySeparatorChar);
 
 			if (!this.fileSystemService.FileExists(fileUri))
 				throw new FileNotFoundException($"File not found for stream {uri}", fileUri);
@@ -230,7 +231,7 @@ namespace Syrora.SoundStudio.Data.Repositories
 			if (null == uri)
 				throw new ArgumentException("URI cannot be null", nameof(uri));
 
-			var fileUri = this.fileSystemService.PathCombine(part.FullPath, UriHelpers.GetPath(uri)).Replace("/", "\\");
+			var fileUri = this.fileSystemService.PathCombine(part.FullPath, UriHelpers.GetPath(uri)).Replace('/', System.IO.Path.DirectorySeparatorChar);
 
 			this.fileSystemService.DirectoryEnsure(fileSystemService.PathDirectoryName(fileUri));
 			// FileMode.Create truncates any existing file, so a store replaces the resource

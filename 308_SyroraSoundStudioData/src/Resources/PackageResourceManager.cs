@@ -10,7 +10,7 @@ namespace Syrora.SoundStudio.Data.Resources
     /// One shared instance per container, so every list provider registers with the same weak
     /// collections and is refreshed by the same culture events.
     /// </summary>
-    [Component(Lifecycle.SingleInstance, Ownership.Contained, typeof(IPackageResourceManager), typeof(ILocalizedResourceProvider))]
+    [Component(Lifecycle.Singleton, Ownership.Internal, typeof(IPackageResourceManager), typeof(ILocalizedResourceProvider))]
     internal sealed class PackageResourceManager : ILocalizedResourceProvider, IPackageResourceManager
     {
         private readonly ICurrentCultureManager cultures;

@@ -7,7 +7,7 @@ using Syrora.SoundStudio.Registration;
 namespace Syrora.SoundStudio.Data.Storage
 {
 	[Component(
-		 RegistrationsOwnership = Ownership.Internal,
+		 Ownership = Ownership.Internal,
 		 RegisteredAs = new[] { typeof(IDataStorage) }
 	 )]
 	internal sealed class DataStorage : IDataStorage

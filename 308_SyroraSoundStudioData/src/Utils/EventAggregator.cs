@@ -7,7 +7,7 @@ using Syrora.SoundStudio.Registration;
 
 namespace Syrora.SoundStudio.Data.Utils
 {
-	[Component(RegistrationsOwnership = Ownership.Internal, RegisteredAs = new[] { typeof(IEventAggregator) })]
+	[Component(Ownership = Ownership.Internal, RegisteredAs = new[] { typeof(IEventAggregator) })]
 	public sealed class EventAggregator : IEventAggregator
 	{
 		// Handlers are kept per event type; dictionary keys act as a thread-safe set.

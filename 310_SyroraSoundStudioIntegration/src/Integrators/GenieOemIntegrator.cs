@@ -10,7 +10,7 @@ namespace Syrora.SoundStudio.Integration.Integrators
     /// Registered as a single instance, so every resolution and every Factory call shares one
     /// integrator and one socket client.
     /// </summary>
-    [Component(Lifecycle.SingleInstance)]
+    [Component(Lifecycle.Singleton)]
     internal class GenieOemIntegrator : LegacyGenieInterfaceIntegrator, IGenieOemIntegrator
     {
         /// <summary>

@@ -20,7 +20,7 @@ namespace Syrora.SoundStudio.UI.Containers
     /// <summary>
     /// A new instance per resolve; the container does not dispose it.
     /// </summary>
-    [Component(Lifecycle.InstancePerDependency, Ownership.ExternallyOwned)]
+    [Component(Lifecycle.Transient, Ownership.External)]
     public class ChangeDeviceVm : LifetimeAwareViewModel
     {
         private readonly RelayCommand chooseCommand;

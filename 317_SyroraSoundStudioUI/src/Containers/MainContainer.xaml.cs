@@ -16,7 +16,7 @@ namespace Syrora.SoundStudio.UI.Containers
 	/// <summary>
 	/// Interaction logic for MainContainer.xaml
 	/// </summary>
-    [Component(Lifecycle.Wpf, Ownership.External)]
+    [Component(Lifecycle.Transient, Ownership.External)]
     [ExcludeFromCodeCoverage]
 	public partial class MainContainer : UserControl, IViewFor<MainContainerVm>, IActivatable
     {

@@ -29,7 +29,7 @@ namespace Syrora.SoundStudio.UI.Containers
     #endregion
 
 
-    [Component(Lifecycle.Contextual, Ownership.Container)]
+    [Component(Lifecycle.Transient, Ownership.Internal)]
     public sealed class MainContainerVm: LifetimeAwareViewModel
     {
         public event EventHandler NavigationToPageProcessed;

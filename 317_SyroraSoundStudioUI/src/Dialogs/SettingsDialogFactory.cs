@@ -9,7 +9,7 @@ using Syrora.SoundStudio.UI.Services;
 
 namespace Syrora.SoundStudio.UI.Dialogs
 {
-    [Component(Lifecycle.Single, Ownership.User)]
+    [Component(Lifecycle.Singleton, Ownership.External)]
     public class SettingsDialogFactory : ISettingsDialogFactory
     {
         private readonly IMessageDialogService dialogs;

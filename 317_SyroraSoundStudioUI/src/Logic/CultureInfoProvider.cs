@@ -9,7 +9,7 @@ using Syrora.SoundStudio.Registration;
 
 namespace Syrora.SoundStudio.UI.Logic
 {
-    [Component(Lifecycle.Single, Ownership.User)]
+    [Component(Lifecycle.Singleton, Ownership.External)]
     public partial class CultureInfoProvider : ICultureInfoProvider
     {
         private static readonly Logger<CultureInfoProvider> Logger = new NLogLogger<CultureInfoProvider>();

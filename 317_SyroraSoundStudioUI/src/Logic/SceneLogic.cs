@@ -15,7 +15,7 @@ using Syrora.SoundStudio.UI.Services;
 
 namespace Syrora.SoundStudio.UI.Logic
 {
-    [Component(Lifecycle.Single, Ownership.Application)]
+    [Component(Lifecycle.Singleton, Ownership.Internal)]
     public class SceneLogic : ISceneLogic
     {
         private static readonly Logger<SceneLogic> Logger = new NLogLogger<SceneLogic>();

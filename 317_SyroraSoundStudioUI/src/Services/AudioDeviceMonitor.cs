@@ -16,7 +16,7 @@ using WinForms = System.Windows.Forms;
 
 namespace Syrora.SoundStudio.UI.Services
 {
-    [Component(Lifecycle.SingleInstance, Ownership.OwnedByLifetimeScope)]
+    [Component(Lifecycle.Singleton, Ownership.Internal)]
     public sealed class AudioDeviceMonitor : IAudioDeviceMonitor
     {
         private readonly Dispatcher dispatcher;

@@ -17,7 +17,7 @@ namespace Syrora.SoundStudio.UI.Services
     /// Externally owned, so the container never disposes it, and the DisplaySettingsChanged handler
     /// stays attached for the process lifetime.
     /// </summary>
-    [Component(Lifecycle.SingleInstance, Ownership.ExternallyOwned)]
+    [Component(Lifecycle.Singleton, Ownership.External)]
     class CustomerViewBeamer : ICustomerViewBeemer
     {
         private readonly List<CustomerViewWindow> customerViewWindows;

@@ -32,7 +32,7 @@ namespace Syrora.SoundStudio.UI.Services
         public T Content { get; }
     }
 
-    [Component(Lifecycle.Transient, Ownership.ExternallyOwned)]
+    [Component(Lifecycle.Transient, Ownership.External)]
     public sealed class MessageDialogService : IMessageDialogService
     {
         private readonly IDialogService dialogService;

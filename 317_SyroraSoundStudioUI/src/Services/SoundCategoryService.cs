@@ -14,7 +14,7 @@ namespace Syrora.SoundStudio.UI.Services
     /// Single instance, so categoryMap persists across calls and every call to
     /// GetCategorizedPresetSounds reuses the categories built by earlier calls.
     /// </summary>
-    [Syrora.SoundStudio.Registration.Component(Syrora.SoundStudio.Registration.Lifecycle.SingleInstance, Syrora.SoundStudio.Registration.Ownership.OwnedByLifetimeScope)]
+    [Syrora.SoundStudio.Registration.Component(Syrora.SoundStudio.Registration.Lifecycle.Singleton, Syrora.SoundStudio.Registration.Ownership.Internal)]
     public sealed class SoundCategoryService : ISoundCategoryService
     {
         private readonly Data.IUnifiedDataRepository dataRepository;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Syrora.MpHal.LoggingInterface;
 using Syrora.MpHal.MediumService;
-using ChipCommand = Syrora.MpHal.ChipService.ChipCommands.ChipCommand;
+using ChipCommand = Syrora.MpHal.ChipService.ChipCommand;
 
 namespace Syrora.MpHal.ChipService.CommandProcessors.LegacyRemoteControl
 {

@@ -12,6 +12,10 @@ namespace Syrora.MpHal.ChipService.ChipCommands.Dfi
         Backdoor = 0,
         BootFromRam,
         BootFromNvram,
-        BootIntoProgrammingMode
+        BootIntoProgrammingMode,
+        OpenBackdoor = Backdoor,
+        BootRam = BootFromRam,
+        LoadNvram = BootFromNvram,
+        BootProgrammingMode = BootIntoProgrammingMode
     }
 }

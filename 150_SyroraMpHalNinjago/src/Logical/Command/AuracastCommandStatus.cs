@@ -10,6 +10,8 @@ namespace Syrora.MpHal.Ninjago.Logical.Command
         AuracastErrorHiInCharger = 194,
         AuracastErrorOtherClientScanning = 195,
         AuracastErrorScanningAlreadyOngoing = 196,
-        AuracastErrorScanningNotOngoing = 197
+        AuracastErrorScanningNotOngoing = 197,
+        SyncInitiatedToUtlClientAlreadySyncAttempt = 198,
+        SyncReleasedToUtlClientConnectWithUsDisabled = 199
     }
 }

@@ -70,6 +70,14 @@ namespace Syrora.MpHal.Ninjago.Logical.Command
         /// <summary>
         /// Corrupt chunk data. Important note: When this status is returned from the Site server. it indicates a corrupted transfer over PIF2. It means the instrument should restart
         /// </summary>
-        DduServerDduChunkTransferError = 0xE2
+        DduServerDduChunkTransferError = 0xE2,
+
+        // Names the error mapping uses for the package and manifest rejections above.
+        InvalidSize = DduServerUnsupportedPackage,
+        WrongVersionField = DduServerIllegalManifestAppVersion,
+        InvalidStructure = DduServerIllegalManifestHwPlatConf,
+        WrongHashType = DduServerIllegalManifestWrongHashAlgo,
+        WrongChecksum = DduServerIllegalManifestSignature,
+        WrongFileName = DduServerIllegalManifestFwSetup
     }
 }

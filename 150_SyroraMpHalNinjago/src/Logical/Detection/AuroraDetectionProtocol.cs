@@ -181,7 +181,7 @@ internal class AuroraDetectionProtocol : DetectionProtocol, IDetectionProtocol
                 //converts the logical addresses into physical so that we can establish what physical memory that needs to be read.
                 //After the diet entry field has been read, the variables can be converted back to logical memory so that the variables themselves can be updated.
                 var physicalBlock = dietEntryHiidVariables
-                    .TransferLogicalToPhysical()
+                    .TransferLogicalToPhysical(false)
                     .Single();
 
                 //Reads all data and updates the memory block with that data.

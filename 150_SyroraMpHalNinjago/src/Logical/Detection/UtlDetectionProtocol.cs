@@ -80,12 +80,12 @@ namespace Syrora.MpHal.Ninjago.Logical.Detection
                 }
                 catch (NinjagoException ex)
                 {
-                    logger?.Debug(() => $"Detection failed with exception: {ex}", nameof(GetDetectInfoAsync));
+                    logger?.Debug(() => $"Detection failed with exception: {ex}", caller: nameof(GetDetectInfoAsync));
                     return new DetectInformation();
                 }
                 catch(MediumException ex) 
                 {
-                    logger?.Debug(() => $"Detection failed with exception: {ex}", nameof(GetDetectInfoAsync));
+                    logger?.Debug(() => $"Detection failed with exception: {ex}", caller: nameof(GetDetectInfoAsync));
                     return new DetectInformation();
                 }
 
@@ -152,7 +152,7 @@ namespace Syrora.MpHal.Ninjago.Logical.Detection
             var count = 0;
             while (count < retryCount)
             {
-                logger?.Debug(() => $"{nameof(ExecuteDetectHICommandAsync)}: attempt {count} out of {retryCount}", nameof(ExecuteDetectHICommandAsync));
+                logger?.Debug(() => $"{nameof(ExecuteDetectHICommandAsync)}: attempt {count} out of {retryCount}", caller: nameof(ExecuteDetectHICommandAsync));
                 try
                 {
                     // Cleared on each try so that a success after earlier failures never rethrows

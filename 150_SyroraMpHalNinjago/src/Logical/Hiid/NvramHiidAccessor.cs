@@ -88,7 +88,7 @@ namespace Syrora.MpHal.Ninjago.Logical.Hiid
             var block = new PhysicalMemoryBlock(locator, address, length, 1);
             physicalCollection.AddBlock(block);
 
-            await this.programmingProtocol.ReadAsync(physicalCollection).ConfigureAwait(false);
+            await this.programmingProtocol.ReadAsync(physicalCollection, null, getNextTransactionId: null).ConfigureAwait(false);
 
             var filledBlock = physicalCollection.GetMemoryBlock(locator, block.Address, length);
             var dataBuffer = new ByteBuffer(filledBlock.Cells.Select(c => c.Value));

@@ -1,4 +1,3 @@
-using Syrora.MpHal.Cache.Interfaces;
 using Syrora.MpHal.MetaxRuntimeModel.CommandMap;
 
 namespace Syrora.MpHal.Ninjago.Logical.Interceptor

@@ -1,5 +1,4 @@
 using Syrora.MpHal.MetaxRuntimeModel.CommandMap;
-using Syrora.MpHal.MetaxRuntimeModel.MessageResultView;
 
 namespace Syrora.MpHal.Ninjago.Protocol.Aurora
 {

@@ -40,7 +40,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.Aurora
             // The buffer sizes here are provisional. InitializeCommunicationParametersAsync
             // replaces them with values the instrument reports, so the scheduler can size requests
             // before that call is made.
-            BufferManager = new BufferManager(bufferSize: 1600, maxFwBufferSize: 1600, transportProtocol.OutgoingOverhead, transportProtocol.IngoingOverhead);
+            BufferManager = new BufferManager(1600, 1600, transportProtocol.OutgoingOverhead, transportProtocol.IngoingOverhead);
             // Only the medium packet limits are known at construction time. The firmware sizes
             // stay zero until InitializeCommunicationParametersAsync supplies them, and that later
             // call passes zero for the packet sizes.

@@ -17,5 +17,9 @@ namespace Syrora.MpHal.Ninjago.Protocol.Aurora
         SixteenTo32LeftAligned = 0x05,
         TwentyFourTo32LeftAligned = 0x06,
         ThirtyTwoTo32 = 0x07,
+        W1 = EightTo8,
+        W4 = ThirtyTwoTo32,
+        Width8 = EightTo8,
+        Width32 = ThirtyTwoTo32,
     }
 }

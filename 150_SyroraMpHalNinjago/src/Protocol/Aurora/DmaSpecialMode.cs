@@ -11,6 +11,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.Aurora
         Fill8Bit = 0x00,
         Fill32Bit = 0x01,
         ReadModifyWrite8Bit = 0x02,
-        ReadModifyWrite32Bit = 0x03
+        ReadModifyWrite32Bit = 0x03,
+        SwDebugFillPattern = Fill8Bit
     }
 }

@@ -9,6 +9,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.Aurora
         /// SpecialMode selects one of the DmaSpecialMode values.
         /// </summary>
         Normal = 0x00,
-        SpecialMode = 0x01
+        SpecialMode = 0x01,
+        NonShadowRam = Normal
     }
 }

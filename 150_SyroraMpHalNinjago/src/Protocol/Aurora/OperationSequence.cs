@@ -77,7 +77,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.Aurora
         /// </summary>
         public int TotalContributeSize => OpCodeSize + contributeWriteSize + contributeReadSize;
 
-        public SequenceStatus? Status { get; private set; }
+        public SequenceStatus Status { get; private set; }
 
         public ByteBuffer? Data { get; private set; }
 

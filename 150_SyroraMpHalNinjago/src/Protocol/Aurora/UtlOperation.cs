@@ -4,6 +4,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.Aurora;
 using Syrora.MpHal.LoggingInterface;
 using Syrora.MpHal.MetaxRuntimeModel.CommandMap;
 using Syrora.MpHal.Ninjago.Logical;
+using Syrora.MpHal.Ninjago.Protocol.UTL;
 
 
 /// UTL/HI implementation of Aurora Operation.

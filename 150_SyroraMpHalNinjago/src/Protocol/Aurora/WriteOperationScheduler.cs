@@ -107,7 +107,7 @@ internal class WriteOperationScheduler : OperationSchedulerBase
             var size = CalculateMaxBytesToWrite(physicalMemoryBlock.Length - offset,
                 BufferManager.MaxOutgoingDataSize, 7, 0, BufferManager);
 
-            var data = physicalMemoryBlock.GetWriteData(offset, size);
+            var data = physicalMemoryBlock.GetWriteData(offset, size, physicalMemoryBlock.Width);
 
             Logger?.Info(() => $"RawNvramWrite offset:{physicalMemoryBlock.Address + offset} length:{size}");
 
@@ -136,7 +136,7 @@ internal class WriteOperationScheduler : OperationSchedulerBase
             // Rounds down to a 16-byte boundary. For example, a capacity of 250 gives 240.
             size = size / byteAlignmentSize * byteAlignmentSize;
 
-            var data = physicalMemoryBlock.GetWriteData(offset, size);
+            var data = physicalMemoryBlock.GetWriteData(offset, size, physicalMemoryBlock.Width);
             var finalOffset = physicalMemoryBlock.Address + offset;
 
             Logger?.Info(() => $"RawNvramFlashWrite offset:{finalOffset} length:{size}");
@@ -205,7 +205,7 @@ internal class WriteOperationScheduler : OperationSchedulerBase
             var size = CalculateMaxBytesToWrite(physicalMemoryBlock.Length - offset,
                 BufferManager.MaxOutgoingDataSize, 9, 0, BufferManager);
 
-            var data = physicalMemoryBlock.GetWriteData(offset, size);
+            var data = physicalMemoryBlock.GetWriteData(offset, size, physicalMemoryBlock.Width);
             var addressOffset = physicalMemoryBlock.Address + offset;
 
             if (data.Length <= packetSize)
@@ -309,7 +309,7 @@ internal class WriteOperationScheduler : OperationSchedulerBase
             var chunkSize = chunk.Sum(block => block.Cells.Count);
             var chunkStartOffset = chunk.First().Address - physicalMemoryBlock.Address;
             
-            var data = physicalMemoryBlock.GetWriteData(chunkStartOffset, chunkSize);
+            var data = physicalMemoryBlock.GetWriteData(chunkStartOffset, chunkSize, physicalMemoryBlock.Width);
 
             if (chunk.Any(block => block.IsReadModifyWrite))
             {

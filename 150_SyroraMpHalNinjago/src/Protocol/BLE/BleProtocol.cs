@@ -66,7 +66,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.BLE
         async Task<OperationBleIdentification> DoIdentifyAsync()
         {
             var identification = new OperationBleIdentification();
-            MediumResponse response = await mediumService.ReadIdentificationAsync(this.connectionId, this.port).ConfigureAwait(false);
+            MediumResponse response = await mediumService.ReadIdentificationAsync(this.connectionId, this.port, 7).ConfigureAwait(false);
 
             switch (response.Status)
             {

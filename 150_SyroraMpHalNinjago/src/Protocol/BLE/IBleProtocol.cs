@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 using System.Collections.Generic;
-using Syrora.MpHal.Ninjago.Protocol.BLE.FirmwareLoader;using Syrora.MpHal.MetaxRuntimeModel.CommandMap;
+using Syrora.MpHal.MetaxRuntimeModel.CommandMap;
 using Syrora.MpHal.Ninjago.Protocol.Aurora;
 
 namespace Syrora.MpHal.Ninjago.Protocol.BLE

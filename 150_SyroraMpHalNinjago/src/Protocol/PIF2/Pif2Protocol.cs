@@ -5,6 +5,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.PIF2
     using System.Threading.Tasks;
     using LoggingInterface;
     using MediumService;
+    using ErrorId = Syrora.MpHal.Ninjago.ErrorId;
 
     /// <summary>
     /// Packs one or more PIF2 operations into a single medium transfer, checks the reply CRC and

@@ -7,6 +7,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.PIF2
     public enum Pif2StatusRead
     {
         Ok                              = 0x00,
+        NoError                         = Ok,
         StickyError                     = 0x80,
         CrcErrorHeader                  = 0x01,
         CrcErrorPayload                 = 0x02,

@@ -5,6 +5,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.SWD
     using System.Threading.Tasks;
     using LoggingInterface;
     using MediumService;
+    using ErrorId = Syrora.MpHal.Ninjago.ErrorId;
 
     /// <summary>
     /// SWD Protocol class.

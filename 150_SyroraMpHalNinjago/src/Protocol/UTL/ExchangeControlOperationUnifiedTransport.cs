@@ -31,7 +31,7 @@ internal class ExchangeControlOperationUnifiedTransport
         var controlTransportPart = new TransportPart(TransportFrameType.Control)
         {
             Flags = TransportFlags.Final,
-            OperationCode = (byte)TransportOperationCode.NegotiateMaximumTransferUnitCommand,
+            OperationCode = (byte)TransportOperationCode.NegotiateMaximumTransferUnitRequest,
             Identifier = 1,
             IsFirstOfMany = false,
             Payload = ByteBuffer.FromUInt16(Convert.ToUInt16(bufferSize)),

@@ -1,4 +1,3 @@
-using Syrora.MpHal.Metax.MetaxRuntimeModel;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -38,12 +38,19 @@ internal class OperationCollection
     /// Operations added under the same type are appended to that type's list, so later calls extend
     /// the transaction built for it.
     /// </summary>
-    public void AddOperation(string transactionType, IEnumerable<IOperation> operations, bool removeDuplicates = false)
+    public void AddOperation(string transactionType, IEnumerable<IOperation> operations, bool removeDuplicates = false, bool insertAtStart = false)
     {
         if (operationLists.TryGetValue(transactionType, out var operationList))
         {
             logger?.Debug(() => $@"Add operations to existing {transactionType} list");
-            operationList.AddRange(operations);
+            if (insertAtStart)
+            {
+                operationList.InsertRange(0, operations);
+            }
+            else
+            {
+                operationList.AddRange(operations);
+            }
         }
         else
         {

@@ -1,5 +1,4 @@
 using System;
-using Syrora.MpHal.Ninjago.Exceptions;
 using Syrora.MpHal.Ninjago.Protocol.Aurora;
 
 namespace Syrora.MpHal.Ninjago.Protocol.UTL;

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Syrora.MpHal.LoggingInterface;
 using Syrora.MpHal.MediumService;
-using Syrora.MpHal.Ninjago.Exceptions;
 using System.Timers;
 
 namespace Syrora.MpHal.Ninjago.Protocol.UTL;

@@ -5,6 +5,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
     using System.Threading;
     using System.Threading.Tasks;
     using Syrora.MpHal.MediumService;
+    using ErrorId = Syrora.MpHal.Ninjago.ErrorId;
 
     /// <summary>
     /// Open-channel state: it checks the sequence number of incoming messages, spends and gives

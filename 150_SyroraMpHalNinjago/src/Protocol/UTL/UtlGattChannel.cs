@@ -6,8 +6,8 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
     using System.Threading;
     using System.Threading.Tasks;
     using System.Threading.Tasks.Dataflow;
-    using Medium;
     using MpHal.MediumService;
+    using ErrorId = Syrora.MpHal.Ninjago.ErrorId;
     using Syrora.MpHal.LoggingInterface;
 
     /// <summary>

@@ -3,7 +3,6 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Core.Models;
 
     /// <summary>
     /// Decode Gatt UTL service Read Payload Data from Instrument.

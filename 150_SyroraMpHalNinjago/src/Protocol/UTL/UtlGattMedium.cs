@@ -2,7 +2,6 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
 {
     using System;
     using System.Threading.Tasks;
-    using Constants;
     using MpHal.MediumService;
 
     internal class UtlGattMedium : IUtlMedium, IDisposable

@@ -1,6 +1,5 @@
 namespace Syrora.MpHal.Ninjago.Protocol.UTL
 {
-    using PIF1;
     using PIF2;
 
     internal class UtlMediumFactory : IUtlMediumFactory
@@ -16,7 +15,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
             }
 
             var utlEmulatedProtocol =
-                new UtlEmulatedMedium(maxFrameLength: 128);
+                new UtlEmulatedMedium(defaultMtu: 128);
 
             return utlEmulatedProtocol;
         }

@@ -157,7 +157,7 @@ public class UtlMessageClient : IUtlMessageClient
             // callback, and the rest of this batch is not queued.
             if (part.MessageType == MessageType.Event)
             {
-                if (part.FrameType == UtlFrameType.Single)
+                if (part.FrameType == FrameType.Header && part.Flags.HasFlag(MessageFlags.EndMessage))
                 {
                     EventDataReceived?.Invoke(this, new UtlEventReceivedEventArgs(part.ServiceHandle, part.Code, part.Payload));
                 }

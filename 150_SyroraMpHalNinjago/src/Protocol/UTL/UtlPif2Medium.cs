@@ -217,7 +217,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL {
                 }
 
                 if (pollingThread.Status != TaskStatus.Running)
-                    throw new NinjagoException(ErrorId.UtlClientError, notifyClients: false, $"Failed starting polling task within {sw.TotalSeconds} sec. Current task state: {pollingThread.Status}.");
+                    throw new NinjagoException(ErrorId.UtlClientError, recoverable: false, $"Failed starting polling task within {sw.TotalSeconds} sec. Current task state: {pollingThread.Status}.");
 
                 logger?.Debug(() =>
                     $"Polling enabled. Polling interval: {pollInterval.TotalMilliseconds} ms.");
@@ -400,18 +400,18 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL {
                 if (firmwareReadOperation is null) {
                     if (writeOperation is { Result.Success: false })
                         throw new NinjagoException(writeOperation.Result.ErrorId,
-                            notifyClients: false,
+                            recoverable: false,
                             $"WriteRead operation failed. ErrorId: '{writeOperation?.Result.ErrorId}', Message: '{writeOperation?.Result.Message}'.");
 
-                    throw new NinjagoException(ErrorId.InstrumentCommunicationFailed, notifyClients: false,
+                    throw new NinjagoException(ErrorId.InstrumentCommunicationFailed, recoverable: false,
                         $"No read operation returned from the WriteRead operation.");
                 }
 
-                throw new NinjagoException(firmwareReadOperation.Result.ErrorId, notifyClients: false,
+                throw new NinjagoException(firmwareReadOperation.Result.ErrorId, recoverable: false,
                     $"WriteRead operation failed. ErrorId: '{firmwareReadOperation?.Result.ErrorId}', Message: '{firmwareReadOperation?.Result.Message}'.");
             }
 
-            throw new NinjagoException(ErrorId.InstrumentTimeout, notifyClients: false, "WriteReadTask did not complete within 10 sec.");
+            throw new NinjagoException(ErrorId.InstrumentTimeout, recoverable: false, "WriteReadTask did not complete within 10 sec.");
         }
 
         public async Task<bool> DisconnectAsync() {

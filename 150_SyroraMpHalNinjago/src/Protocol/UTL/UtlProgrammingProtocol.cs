@@ -8,6 +8,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL {
 
     using Syrora.MpHal.LoggingInterface;
     using Syrora.MpHal.MediumService;
+    using ErrorId = Syrora.MpHal.Ninjago.ErrorId;
     using Syrora.MpHal.MetaxRuntimeModel;
     using Syrora.MpHal.MetaxRuntimeModel.CommandMap;
     using Syrora.MpHal.MetaxRuntimeModel.Physical;

@@ -29,7 +29,7 @@ namespace Syrora.MpHal.ProdRegsTransformationEngine.Transformation.PlanFactory
             }
             else if (matchingProviders.Count < 1)
             {
-                throw new InvalidOperationException($"No {nameof(IProdRegsFunctionProvider)} was found that supports FunctionFormat: '{functionFormat}'");
+                throw new InvalidOperationException($"No {nameof(IFunctionExecutorProvider)} was found that supports FunctionFormat: '{functionFormat}'");
             }
             else
             {
@@ -37,7 +37,7 @@ namespace Syrora.MpHal.ProdRegsTransformationEngine.Transformation.PlanFactory
                 // A and B the text reads "B,\n A".
                 var allMatchingProviders = matchingProviders.Select(provider => provider.Value.ToString())
                     .Aggregate( (next, message) => $"{message},{Environment.NewLine} " + next);
-                throw new InvalidOperationException($"More than one {nameof(IProdRegsFunctionProvider)}"
+                throw new InvalidOperationException($"More than one {nameof(IFunctionExecutorProvider)}"
                     + $" was found for FunctionFormat: '{functionFormat}'. Providers found: '{allMatchingProviders}'");
             }
         }

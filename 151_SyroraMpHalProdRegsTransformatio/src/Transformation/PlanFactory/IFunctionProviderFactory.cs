@@ -1,5 +1,4 @@
 using Syrora.MpHal.LoggingInterface;
-using Syrora.MpHal.EffectsTransformationEngineInterface;
 using Syrora.MpHal.MetaxRuntimeModel;
 using Syrora.MpHal.HearingInstrumentContracts;
 using Syrora.MpHal.ProdRegsTransformationEngine.Definition;
@@ -13,7 +12,6 @@ using Microsoft.Extensions.DependencyInjection;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
 using Syrora.MpHal.HearingInstrumentCore;
-using FunctionLibraryInterfaces;
 
 
 namespace Syrora.MpHal.ProdRegsTransformationEngine.Transformation.PlanFactory

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Syrora.MpHal.EffectsTransformationEngineInterface;
 using Syrora.MpHal.HardwareAbstractionInterfaces;
 using Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes;
 using Syrora.MpHal.LoggingInterface;

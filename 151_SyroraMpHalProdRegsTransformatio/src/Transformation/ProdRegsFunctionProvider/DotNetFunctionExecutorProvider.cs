@@ -20,8 +20,8 @@ namespace Syrora.MpHal.ProdRegsTransformationEngine.Transformation.ProdRegsFunct
         /// </summary>
         private readonly ConcurrentCache<IReadOnlyDictionary<string, object>, List<IProdRegsFunctionV1>> functionLibraries =
             new ConcurrentCache<IReadOnlyDictionary<string, object>, List<IProdRegsFunctionV1>>(
-                numberOfCachedItems: 5,
-                keyByValueComparer: new GenericModelKeyComparer());
+                capacity: 5,
+                equalityComparer: new GenericModelKeyComparer());
 
         public DotNetFunctionExecutorProvider(ITransformationModelProvider transformationModelProvider)
         {

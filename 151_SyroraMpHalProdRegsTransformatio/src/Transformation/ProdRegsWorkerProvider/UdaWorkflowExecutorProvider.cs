@@ -27,8 +27,8 @@ namespace Syrora.MpHal.ProdRegsTransformationEngine.Transformation.ProdRegsWorke
         /// Executors are cached per device property set, at most five sets per worker type, keyed
         /// by content through GenericModelKeyComparer rather than by dictionary reference.
         /// </summary>
-        private readonly ConcurrentCache<IReadOnlyDictionary<string, object>, IReadOnlyDictionary<string, IFunctionExecutor>> prodRegsUdaExecutorCache = new ConcurrentCache<IReadOnlyDictionary<string, object>, IReadOnlyDictionary<string, IFunctionExecutor>>(cacheSize: 5, new GenericModelKeyComparer());
-        private readonly ConcurrentCache<IReadOnlyDictionary<string, object>, IReadOnlyDictionary<string, IFunctionExecutor>> hwUdaExecutorCache = new ConcurrentCache<IReadOnlyDictionary<string, object>, IReadOnlyDictionary<string, IFunctionExecutor>>(cacheSize: 5, new GenericModelKeyComparer());
+        private readonly ConcurrentCache<IReadOnlyDictionary<string, object>, IReadOnlyDictionary<string, IFunctionExecutor>> prodRegsUdaExecutorCache = new ConcurrentCache<IReadOnlyDictionary<string, object>, IReadOnlyDictionary<string, IFunctionExecutor>>(capacity: 5, new GenericModelKeyComparer());
+        private readonly ConcurrentCache<IReadOnlyDictionary<string, object>, IReadOnlyDictionary<string, IFunctionExecutor>> hwUdaExecutorCache = new ConcurrentCache<IReadOnlyDictionary<string, object>, IReadOnlyDictionary<string, IFunctionExecutor>>(capacity: 5, new GenericModelKeyComparer());
 
         /// <summary>
         /// All factories and the model provider are required; the logger provider may be null and

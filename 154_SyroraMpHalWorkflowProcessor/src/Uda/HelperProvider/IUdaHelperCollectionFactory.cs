@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Syrora.MpHal.ChipService.UdaImplementation;
 using Syrora.MpHal.LoggingInterface;
 using Syrora.MpHal.MetaxRuntimeModel.Uda;
 

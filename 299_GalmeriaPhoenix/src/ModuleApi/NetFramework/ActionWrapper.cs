@@ -9,7 +9,7 @@ namespace Galmeria.Phoenix.ModuleApi.NetFramework
     /// Adapts a Noah module-API action to the connector's INewAction contract, so other wrappers
     /// can cast back to it and reach the wrapped action.
     /// </summary>
-    public sealed class ActionWrapper : INewAction
+    public sealed class ActionWrapper : INewAction, IAction
     {
         private readonly Action action;
         private readonly DataTypeWrapper dataTypeWrapper;

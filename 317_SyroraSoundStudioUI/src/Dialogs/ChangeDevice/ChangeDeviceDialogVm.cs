@@ -14,7 +14,7 @@ namespace Syrora.SoundStudio.UI.Dialogs.ChangeDevice
     /// Dialog shell around a shared device picker; the chosen device is only applied to the audio
     /// service when a calibrate command runs.
     /// </summary>
-    [Component(Lifecycle.PerDependency, Ownership.External)]
+    [Component(Lifecycle.Transient, Ownership.External)]
     public sealed class ChangeDeviceDialogVm : DialogViewModel
     {
         private readonly RelayCommand calibrateNowCommand;

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 namespace Syrora.SoundStudio.UI.Dialogs.ChooseImage
 {
-    [Component(Lifecycle.Transient, Ownership.Shared)]
+    [Component(Lifecycle.Transient, Ownership.Internal)]
     public sealed class ChooseImageDialogVm : PictureSelectorBaseVm
     {
         private readonly RelayCommand chooseImageCommand;

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 namespace Syrora.SoundStudio.UI.Dialogs.ResetScene
 {
-    [Component(Lifecycle.Transient, Ownership.Shared)]
+    [Component(Lifecycle.Transient, Ownership.Internal)]
     public sealed class ResetSceneDialogVm : DialogViewModel
     {
         public ResetSceneDialogVm(ILocalized<string> title)

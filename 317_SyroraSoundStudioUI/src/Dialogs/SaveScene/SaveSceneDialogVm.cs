@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 namespace Syrora.SoundStudio.UI.Dialogs.SaveScene
 {
-    [Component(Lifecycle.Transient, Ownership.Shared)]
+    [Component(Lifecycle.Transient, Ownership.Internal)]
     public sealed class SaveSceneDialogVm : PictureSelectorBaseVm
     {
         private readonly RelayCommand saveSceneCommand;

@@ -6,7 +6,7 @@ using Syrora.SoundStudio.UI.Services;
 
 namespace Syrora.SoundStudio.UI.Dialogs.Scene
 {
-    [Component(Lifecycle.Singleton, Ownership.Shared)]
+    [Component(Lifecycle.Singleton, Ownership.Internal)]
     public class SceneDialogFactory : ISceneDialogFactory
     {
         private readonly IMessageDialogService dialogs;

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 namespace Syrora.SoundStudio.UI.Dialogs.Setup
 {
-    [Component(Lifecycle.Transient, Ownership.Shared)]
+    [Component(Lifecycle.Transient, Ownership.Internal)]
     public sealed class SetupDialogVm : DialogViewModel
     {
         private readonly IHcpSettingsManager settingsManager;

@@ -19,7 +19,7 @@ namespace Syrora.SoundStudio.UI.Infrastructure.Dialogs
     /// Registered as a single shared instance, so one host and at most one open dialog exist for
     /// the whole application.
     /// </summary>
-    [Component(Lifecycle.Singleton, Ownership.ExternallyOwned, new Type[] { })]
+    [Component(Lifecycle.Singleton, Ownership.External, new Type[] { })]
     public sealed class DialogService : IDialogService
     {
         #region Fields

@@ -7,7 +7,7 @@ using Syrora.SoundStudio.Registration;
 
 namespace Syrora.SoundStudio.UI.Infrastructure.Navigation
 {
-    [Component(Lifecycle.Instance, Ownership.ContainerOwned)]
+    [Component(Lifecycle.Singleton, Ownership.Internal)]
     public class NavigationService : INavigationService
     {
         /// <summary>

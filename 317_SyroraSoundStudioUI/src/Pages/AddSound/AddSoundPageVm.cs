@@ -11,7 +11,7 @@ using Syrora.SoundStudio.UI.Infrastructure;
 
 namespace Syrora.SoundStudio.UI.Pages.AddSound
 {
-    [Component(Lifecycle.InstancePerRequest, Ownership.ContainerOwned)]
+    [Component(Lifecycle.Transient, Ownership.Internal)]
     public sealed class AddSoundPageVm : LifetimeAwareViewModel
     {
         private readonly NewSoundsPartVm newSoundsPartVm;

@@ -21,7 +21,7 @@ using System.Windows.Forms;
 
 namespace Syrora.SoundStudio.UI.Pages.AddSound
 {
-    [Component(Lifecycle.InstancePerDependency, Ownership.OwnedByLifetimeScope)]
+    [Component(Lifecycle.Transient, Ownership.Internal)]
     public sealed class EditSoundsPartVm : LifetimeAwareViewModel, IDisposable
     {
         private readonly IDispatcher dispatcher;
@@ -328,7 +328,7 @@ namespace Syrora.SoundStudio.UI.Pages.AddSound
                 case SoundSortingMode.Name:
                     // Titles are ordered by name through a culture-aware comparer built from the
                     // UI culture.
-                    var comparer = new CustomStringComparer(currentCultureManager.UiCulture, sortDescending: true, clothingValueFirst: false);
+                    var comparer = new CustomStringComparer(currentCultureManager.UiCulture, ignoreCase: true, ignoreSoftHyphen: false);
                     // Sorting builds a new list and assigns it through the property so the view is
                     // notified of the change.
                     UserSounds = userSounds.OrderBy(x => x.Title, comparer).ToList();

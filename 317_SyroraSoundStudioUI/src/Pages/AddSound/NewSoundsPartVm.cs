@@ -17,7 +17,7 @@ using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace Syrora.SoundStudio.UI.Pages.AddSound
 {
-    [Component(Lifecycle.InstancePerRequest, Ownership.ContainerOwned)]
+    [Component(Lifecycle.Transient, Ownership.Internal)]
     [System.Diagnostics.CodeAnalysis.SuppressMessage(
         "Microsoft.Design",
         "CA1001:TypesThatOwnDisposableFieldsShouldBeDisposable",

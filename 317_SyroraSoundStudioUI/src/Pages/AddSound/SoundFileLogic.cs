@@ -15,7 +15,7 @@ using System.Windows;
 
 namespace Syrora.SoundStudio.UI.Pages.AddSound
 {
-    [Component(Lifecycle.InstancePerRequest, Ownership.ContainerOwned)]
+    [Component(Lifecycle.Transient, Ownership.Internal)]
     public sealed class SoundFileLogic : ReactiveObject, ISoundFileVm, ISoundFileDm
     {
         private static readonly Logger<SoundFileLogic> Logger = new NLogLogger<SoundFileLogic>();

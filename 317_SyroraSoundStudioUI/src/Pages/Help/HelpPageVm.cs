@@ -10,7 +10,7 @@ namespace Syrora.SoundStudio.UI.Pages.Help
     /// <summary>
     /// Help page with no state of its own; everything comes from the lifetime base class.
     /// </summary>
-    [Component(Lifecycle.PerDependency, Ownership.External)]
+    [Component(Lifecycle.Transient, Ownership.External)]
     public sealed class HelpPageVm : LifetimeAwareViewModel
     {
         public HelpPageVm()

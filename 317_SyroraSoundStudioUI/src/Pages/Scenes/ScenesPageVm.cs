@@ -15,7 +15,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes
     /// <summary>
     /// Shared per owner, so the editor/library mode survives while the page is closed and reopened.
     /// </summary>
-    [Component(Lifecycle.PerOwner, Ownership.External)]
+    [Component(Lifecycle.Transient, Ownership.External)]
     public sealed class ScenesPageVm : LifetimeAwareViewModel
     {
         private static readonly Logger<ScenesPageVm> Logger = new NLogLogger<ScenesPageVm>();

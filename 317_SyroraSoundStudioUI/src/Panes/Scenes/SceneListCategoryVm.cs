@@ -6,7 +6,7 @@ using ReactiveUI;
 
 namespace Syrora.SoundStudio.UI.Panes.Scenes
 {
-    [Component(owner: Ownership.External)]
+    [Component(ownership: Ownership.External)]
     public class SceneListCategoryVm : ReactiveObject
     {
         private bool isExpanded;

@@ -8,7 +8,7 @@ using ReactiveUI;
 
 namespace Syrora.SoundStudio.UI.Windows.WelcomeScreen
 {
-    [Component(owner : Ownership.External)]
+    [Component(ownership: Ownership.External)]
     public sealed class SlideshowVm : ViewModel
     {
         private SlideVm currentSlide;

@@ -6,7 +6,7 @@ using ReactiveUI;
 
 namespace Syrora.SoundStudio.UI.Windows.WelcomeScreen
 {
-    [Component(owner: Ownership.External)]
+    [Component(ownership: Ownership.External)]
     public class WelcomeScreenVm : ReactiveObject
     {
         private readonly IHcpSettingsManager settingsManager;

@@ -47,7 +47,7 @@ namespace Galmeria.RemoteAssistance.IdentityClient.Identity
                     return ResetPasswordPolicy;
                 case Policy.EditProfile:
                     return EditProfilePolicy;
-                case Policy.InvitationFlow:
+                case Policy.InvitationFlowPolicy:
                     return InvitationFlowPolicy;
                 default: throw new ArgumentOutOfRangeException(nameof(policy), $"Policy type {policy} is not supported");
             }

@@ -6,6 +6,7 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Runtime.Serialization.Formatters;
 using Himsa.Noah.IMC;
+using Microsoft.Extensions.Logging;
 using Galmeria.Phoenix.Office.NamedPipeImcProxy;
 
 namespace Galmeria.Phoenix.HardwareAbstarction.IMCProxy.Console

@@ -18,7 +18,7 @@ using Math = System.Math;
 
 namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
 {
-    [Component(Lifecycle.Instance, Ownership.ValueOwned)]
+    [Component(Lifecycle.Transient, Ownership.Internal)]
     public sealed class SceneLocationVm : ReactiveObject, IDisposable
     {
         private const double SlotSize = 0.3;

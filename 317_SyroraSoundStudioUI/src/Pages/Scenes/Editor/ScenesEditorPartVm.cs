@@ -15,7 +15,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
     using Syrora.SoundStudio.UI.Services;
     using ReactiveUI;
 
-    [Component(Lifecycle.ByBackgroundUI)]
+    [Component(Lifecycle.Transient)]
     public sealed class ScenesEditorPartVm : LifetimeAwareViewModel
     {
 		private static readonly Logger<ScenesEditorPartVm> Log = new NLogLogger<ScenesEditorPartVm>();

@@ -12,7 +12,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
     using Syrora.SoundStudio.Registration;
     using ReactiveUI;
 
-    [Component(Lifecycle.BySession)]
+    [Component(Lifecycle.Transient)]
     public sealed class SoundLocationVm : ReactiveObject, IDisposable
     {
 	    private static readonly Logger<SoundLocationVm> Logger = new NLogLogger<SoundLocationVm>();

@@ -9,7 +9,7 @@ using Syrora.SoundStudio.Registration;
 
 namespace Syrora.SoundStudio.UI.Pages.Scenes.Library
 {
-    [Component(Lifecycle.PerDependency, Ownership.External)]
+    [Component(Lifecycle.Transient, Ownership.External)]
     public sealed class NewSceneTilePartVm : ISceneTilePartVm
     {
         private readonly INavigationService navigationService;

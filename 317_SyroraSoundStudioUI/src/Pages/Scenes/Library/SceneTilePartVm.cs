@@ -22,7 +22,7 @@ using Syrora.SoundStudio.Contracts;
 
 namespace Syrora.SoundStudio.UI.Pages.Scenes.Library
 {
-    [Component(Lifecycle.InstancePerDependency, Ownership.Internal)]
+    [Component(Lifecycle.Transient, Ownership.Internal)]
     public sealed class SceneTilePartVm : ViewModel, IDisposable, ISceneTilePartVm
     {
         private static readonly Logger<SceneTilePartVm> Logger = new NLogLogger<SceneTilePartVm>();

@@ -8,7 +8,7 @@ using System.Windows.Media;
 
 namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor.BackgroundSelector
 {
-    [Component(Lifecycle.InstancePerDependency, Ownership.OwnedByLifetimeScope)]
+    [Component(Lifecycle.Transient, Ownership.Internal)]
     public class BackgroundSelectorVm: ReactiveObject
     {
         public delegate BackgroundSelectorVm Factory(ObservableBackground background);

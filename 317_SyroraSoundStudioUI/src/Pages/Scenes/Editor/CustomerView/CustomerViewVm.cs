@@ -27,7 +27,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor.CustomerView
     /// One view model per scene editor; it subscribes to the beamer, the scene and a settings
     /// observable, so Dispose must run to release them.
     /// </summary>
-    [Component(Lifecycle.Unique, Ownership.External)]
+    [Component(Lifecycle.Singleton, Ownership.External)]
     public sealed class CustomerViewVm : ReactiveObject, IDisposable
     {
         private readonly IHcpSettingsManager settingsManager;

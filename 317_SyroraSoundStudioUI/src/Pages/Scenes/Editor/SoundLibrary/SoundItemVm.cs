@@ -17,7 +17,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor.SoundLibrary
     /// <summary>
     /// Holds a single sound entry to display in the sound library.
     /// </summary>
-    [Component(Lifecycle.InstancePerDependency, Ownership.OwnedByLifetimeScope)]
+    [Component(Lifecycle.Transient, Ownership.Internal)]
     public sealed class SoundItemVm : ReactiveObject, IDisposable
     {
         /// <summary>

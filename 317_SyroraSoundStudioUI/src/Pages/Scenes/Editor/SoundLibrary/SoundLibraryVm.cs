@@ -19,7 +19,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor.SoundLibrary
     /// Transient, owned by its component; Dispose disposes every sound item reachable through the
     /// categories.
     /// </summary>
-    [Component(Lifecycle.Transient, Ownership.InComponent)]
+    [Component(Lifecycle.Transient, Ownership.Internal)]
     public sealed class SoundLibraryVm : LifetimeAwareViewModel, IDisposable
     {
         private readonly ISoundCategoryService soundCategoryService;

@@ -14,7 +14,7 @@ using Audio = Syrora.SoundStudio.Data.Observables.Audio;
 namespace Syrora.SoundStudio.UI.Pages.Settings.Calibration.Steps
 {
     [SuppressMessage("ReSharper", "InconsistentNaming")]
-    [Component(Lifecycle.Singleton, owner: Ownership.ThirdParty)]
+    [Component(Lifecycle.Singleton, ownership: Ownership.External)]
     public partial class DeviceSelectStepVm : CalibrationStepVm
     {
         private readonly IUnifiedDataRepository dataRepository;

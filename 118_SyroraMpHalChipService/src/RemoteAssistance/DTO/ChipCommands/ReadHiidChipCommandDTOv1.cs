@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace Syrora.MpHal.ChipService.RemoteAssistance.DTO.ChipCommands
+{
+    /// <summary>
+    /// Transfer form of the ReadHiidChipCommand sent to and from a remote-assistance peer.
+    /// </summary>
+    public class ReadHiidChipCommandDTOv1 : ChipCommandDTOv1
+    {
+        public string[] HiidVariableNames { get; set; }
+        public Dictionary<string, object> HiidVariableValues { get; set; }
+    }
+}

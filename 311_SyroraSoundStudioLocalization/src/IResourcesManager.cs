@@ -1,0 +1,9 @@
+namespace Syrora.SoundStudio.Localization
+{
+    /// <summary>
+    /// Keeps every resource set on the current UI culture; resolving it once starts that.
+    /// </summary>
+    public interface IResourcesManager
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace GALMERIA.RemoteAssistance.Client.Util
+{
+    public enum LogLevel
+    {
+        Verbose,
+        Debug,
+        Info,
+        Warning,
+        Error,
+        Fatal,
+        None
+    }
+}

@@ -1,0 +1,154 @@
+// Stand-in for the Windows host's device layer: a virtual USB bus whose devices show up in setupapi enumeration, device-change notifications and kernel32 device files.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+namespace Win32Api
+{
+    /// <summary>
+    /// A device plugged into the virtual bus. A HID device gets output reports through
+    /// OnOutputReport and answers with SendInputReport; reports keep their boundaries.
+    /// </summary>
+    public abstract class VirtualDevice
+    {
+        private int devSide = -1;
+        private Thread reader;
+
+        protected VirtualDevice(Guid interfaceClass, string devicePath, string location)
+        {
+            InterfaceClass = interfaceClass;
+            DevicePath = devicePath.ToLowerInvariant();
+            Location = location;
+        }
+
+        public Guid InterfaceClass { get; }
+        public string DevicePath { get; }
+        public string Location { get; }
+        public virtual ushort InputReportByteLength => 64;
+        public virtual ushort OutputReportByteLength => 64;
+        public virtual ushort FeatureReportByteLength => 0;
+        public bool IsOpen => devSide >= 0;
+
+        /// <summary>Called for every output report (or block) the host writes to the device file.</summary>
+        protected abstract void OnOutputReport(byte[] report);
+
+        /// <summary>Queues an input report for the host's next read of the device file.</summary>
+        protected void SendInputReport(byte[] report)
+        {
+            int fd = devSide;
+            if (fd < 0)
+                return;
+            byte[] r = report;
+            if (r.Length < InputReportByteLength)
+                Array.Resize(ref r, InputReportByteLength);
+            LibC.write(fd, r, (IntPtr)r.Length);
+        }
+
+        internal IntPtr Open()
+        {
+            if (devSide >= 0)
+                return IntPtr.Zero;
+            int[] sv = new int[2];
+            if (LibC.socketpair(1 /* AF_UNIX */, 5 /* SOCK_SEQPACKET */, 0, sv) != 0)
+                return IntPtr.Zero;
+            devSide = sv[1];
+            int fd = sv[1];
+            reader = new Thread(() =>
+            {
+                byte[] buffer = new byte[Math.Max(OutputReportByteLength, (ushort)4096)];
+                while (true)
+                {
+                    long n = (long)LibC.read(fd, buffer, (IntPtr)buffer.Length);
+                    if (n <= 0)
+                        break;
+                    try
+                    {
+                        OnOutputReport(buffer.Take((int)n).ToArray());
+                    }
+                    catch
+                    {
+                    }
+                }
+                Close();
+            }) { IsBackground = true, Name = "VirtualDevice " + DevicePath };
+            reader.Start();
+            return new IntPtr(sv[0]);
+        }
+
+        internal void Close()
+        {
+            int fd = Interlocked.Exchange(ref devSide, -1);
+            if (fd >= 0)
+            {
+                LibC.shutdown(fd, 2);
+                LibC.close(fd);
+            }
+        }
+
+        internal bool Owns(IntPtr handle) => handles.Contains(handle);
+
+        internal readonly List<IntPtr> handles = new List<IntPtr>();
+    }
+
+    /// <summary>
+    /// The virtual bus: plugging a device raises DBT_DEVICEARRIVAL, unplugging raises
+    /// DBT_DEVICEREMOVECOMPLETE and breaks any open device file.
+    /// </summary>
+    public static class DeviceBus
+    {
+        private static readonly List<VirtualDevice> devices = new List<VirtualDevice>();
+
+        public static void Plug(VirtualDevice device)
+        {
+            lock (devices)
+                devices.Add(device);
+            User32.BroadcastDeviceChange(User32.DBT_DEVICEARRIVAL, device.InterfaceClass, device.DevicePath);
+        }
+
+        public static void Unplug(VirtualDevice device)
+        {
+            lock (devices)
+                devices.Remove(device);
+            device.Close();
+            User32.BroadcastDeviceChange(User32.DBT_DEVICEREMOVECOMPLETE, device.InterfaceClass, device.DevicePath);
+        }
+
+        internal static VirtualDevice Find(string devicePath)
+        {
+            lock (devices)
+                return devices.FirstOrDefault(d => string.Equals(d.DevicePath, devicePath, StringComparison.OrdinalIgnoreCase));
+        }
+
+        internal static VirtualDevice FindByHandle(IntPtr handle)
+        {
+            lock (devices)
+                return devices.FirstOrDefault(d => d.Owns(handle));
+        }
+
+        internal static VirtualDevice[] Devices(Guid interfaceClass)
+        {
+            lock (devices)
+                return devices.Where(d => d.InterfaceClass == interfaceClass).ToArray();
+        }
+    }
+
+    internal static class LibC
+    {
+        [DllImport("libc", SetLastError = true)]
+        internal static extern int socketpair(int domain, int type, int protocol, int[] sv);
+
+        [DllImport("libc", SetLastError = true)]
+        internal static extern IntPtr read(int fd, byte[] buffer, IntPtr count);
+
+        [DllImport("libc", SetLastError = true)]
+        internal static extern IntPtr write(int fd, byte[] buffer, IntPtr count);
+
+        [DllImport("libc", SetLastError = true)]
+        internal static extern int shutdown(int fd, int how);
+
+        [DllImport("libc", SetLastError = true)]
+        internal static extern int close(int fd);
+    }
+}
