@@ -30,5 +30,21 @@ namespace Galmeria.Cosmos
                 crc = table[(crc ^ data[i]) & 0xFF] ^ (crc >> 8);
             return crc ^ 0xFFFFFFFF;
         }
+
+        /// <summary>
+        /// The CRC-32 the CSR tools put in their images: the same polynomial processed most
+        /// significant bit first (0x04C11DB7), initial value and final XOR 0xFFFFFFFF.
+        /// </summary>
+        public UInt32 Crc32_CheckSumCsrStyle(Byte[] data, UInt32 length)
+        {
+            UInt32 crc = 0xFFFFFFFF;
+            for (UInt32 i = 0; i < length; i++)
+            {
+                crc ^= (UInt32)data[i] << 24;
+                for (int k = 0; k < 8; k++)
+                    crc = (crc & 0x80000000) != 0 ? (crc << 1) ^ 0x04C11DB7 : crc << 1;
+            }
+            return crc ^ 0xFFFFFFFF;
+        }
     }
 }

@@ -742,7 +742,9 @@ namespace Galmeria.Cosmos
         /// </summary>
         public enum EOBLEContent
         {
-            FM, Telecoil, Line_Input, Phone_NB = 8, Wide_Band_Speech, A2DP, TV_Stereo = 16, TV_Mono, TV_Surrond, Remote_Mic_Partner = 24, Remote_Mic_Table
+            FM, Telecoil, Line_Input, Phone_NB = 8, Wide_Band_Speech, A2DP, TV_Stereo = 16, TV_Mono, TV_Surrond, Remote_Mic_Partner = 24, Remote_Mic_Table,
+            // Names the callers use.
+            [XmlIgnore] OBLE_CONTENT_A2DP = A2DP, [XmlIgnore] BIDIRECTIONAL = Phone_NB, [XmlIgnore] BASIC_AUDIO = Line_Input, [XmlIgnore] NOT_USED = 0xFF,
         }
     }
 
@@ -768,7 +770,9 @@ namespace Galmeria.Cosmos
 
         public enum EOBLECodec
         {
-            None, G722, CELT
+            None, G722, CELT,
+            // Names the callers use.
+            [XmlIgnore] OBLE_CODEC_G722 = G722, [XmlIgnore] SBC = 3, [XmlIgnore] CVSDOUT = 4, [XmlIgnore] ULAW = 5,
         }
     }
     
@@ -823,7 +827,9 @@ namespace Galmeria.Cosmos
         /// </summary>
         public enum EOBLEChannels
         {
-            Mono = 1, Stereo = 2
+            Mono = 1, Stereo = 2,
+            // Names the callers use.
+            [XmlIgnore] MONO = Mono, [XmlIgnore] TWO = Stereo, [XmlIgnore] STEREO = Stereo, [XmlIgnore] OBLE_CHANNELS_STEREO = Stereo,
         }
     }
 
@@ -916,7 +922,9 @@ namespace Galmeria.Cosmos
 
         public enum ESRateConvMode
         {
-            Synchronous, Asynchronous
+            Synchronous, Asynchronous,
+            // Names the callers use.
+            [XmlIgnore] ASYNC = Asynchronous, [XmlIgnore] SAMPLE_RATE_CONVERSION_ASYNCHRONOUS = Asynchronous, [XmlIgnore] HIGH = 2, [XmlIgnore] SMALL_ROOM_CODECS_ONLY = 3,
         }
     }
 

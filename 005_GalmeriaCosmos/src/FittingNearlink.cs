@@ -17,7 +17,9 @@ namespace Galmeria.Cosmos
         Success = 0,
         BadID = 1,
         PowerOff = 2,
-        Failed = 3
+        Failed = 3,
+        // Names the callers use.
+        OK = Success, Error = Failed, Busy = 4, QueueFull = 5, AsyncInProgress = 6, NoNearlink = 7,
     }
 
     /// <summary>

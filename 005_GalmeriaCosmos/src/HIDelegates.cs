@@ -14,21 +14,27 @@ namespace Galmeria.Cosmos
     {
         Success = 0,
 
-        PowerOff
+        PowerOff,
+        // Names the callers use.
+        Fail = 2, NoNearlink = 3,
     }
 
     public enum DisconnectHIStatus : int
     {
         Success = 0,
 
-        PowerOff
+        PowerOff,
+        // Names the callers use.
+        NotConnected = 2, NoNearlink = 3,
     }
 
     public enum EConnectStatus : int
     {
         Success = 0,
         AlreadyConnected,
-        Failure
+        Failure,
+        // Names the callers use.
+        Successful = Success, Connected = Success, Executed = Success, Failed = Failure, Error = Failure, NotConnected = 3, Refused = 4, NotSupported = 5,
     }
 
     public enum EConnectionType : int
@@ -66,7 +72,9 @@ namespace Galmeria.Cosmos
     public enum DeviceIntegrity : int
     {
         DEVICE_INTEGRITY_OK = 0,
-        DEVICE_INTEGRITY_ERROR
+        DEVICE_INTEGRITY_ERROR,
+        // Names the callers use.
+        Ok = DEVICE_INTEGRITY_OK, Available = DEVICE_INTEGRITY_OK, Good = DEVICE_INTEGRITY_OK, Integrety_Good = DEVICE_INTEGRITY_OK, Pass = DEVICE_INTEGRITY_OK, BootOsOk = DEVICE_INTEGRITY_OK, Corrupt = DEVICE_INTEGRITY_ERROR, NotAvailable = DEVICE_INTEGRITY_ERROR, Bad = DEVICE_INTEGRITY_ERROR, Integrety_Unsafe_To_Update = DEVICE_INTEGRITY_ERROR, MustBoot = DEVICE_INTEGRITY_ERROR, RebootedInWrongMode = DEVICE_INTEGRITY_ERROR,
     }
     /// <summary>
     /// Raw HCI event: the event code and its parameter bytes.
@@ -110,7 +118,9 @@ namespace Galmeria.Cosmos
         Success = 0,
         Disconnected,
         NautilusCallFailed,
-        BadStatusValue
+        BadStatusValue,
+        // Names the callers use.
+        Successfully = Success, Executed = Success, Failed = NautilusCallFailed, UnableToKick = BadStatusValue, Blocked = 4, NotSupported = 5, Unknown = 6,
     }
 
     public class StringEventArgs : EventArgs

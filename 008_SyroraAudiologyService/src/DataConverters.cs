@@ -7,7 +7,7 @@ using System.Xml.Linq;
 using Syrora.AudiologyService.TransformationEngine;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.HalDataTypes;
-using Galmeria.Phoenix.Sessions;
+// using Galmeria.Phoenix.Sessions;
 
 
 namespace Syrora.AudiologyService

@@ -6,7 +6,7 @@ using Galmeria.Phoenix.Composition;
 namespace Syrora.AudiologyService.ProgramService
 {
 	[Export(
-		exportedTypes: new Type[] { typeof(IProgramInfoHandler) },
+		new Type[] { typeof(IProgramInfoHandler) },
 		IsSingleton = true)]
 	internal class ProgramInfoHandler : IProgramInfoHandler
 	{

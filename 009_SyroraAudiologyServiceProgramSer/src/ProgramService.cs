@@ -5,7 +5,7 @@ using Galmeria.Phoenix.Composition;
 namespace Syrora.AudiologyService.ProgramService
 {
 	[Export(
-		exportedTypes: new Type[] { typeof(IProgramService) },
+		new Type[] { typeof(IProgramService) },
 		IsSingleton = true)]
 	internal class ProgramService : IProgramService
 	{

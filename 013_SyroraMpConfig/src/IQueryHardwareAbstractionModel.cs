@@ -150,7 +150,7 @@ namespace Syrora.MpConfig
         /// </summary>
         /// <param name="services">A tuple of a service UIDs and a service version to check for</param>
         /// <returns>A tuple of the identification and service contract XML for each of the found contracts</returns>
-        (UtlServiceIdentification, XElement)[] GetCompatibleUtlServiceContracts((uint, Version)[] services);
+        (UtlServiceIdentification identification, XElement contractInterface)[] GetCompatibleUtlServiceContracts((uint, Version)[] services);
 
         /// <summary>
         /// Gets multiple service contracts in one call by service name

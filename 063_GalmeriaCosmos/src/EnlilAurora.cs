@@ -1,4 +1,3 @@
-using Galmeria.Cosmos.Enlil.CosmosDevice;
 using System.ComponentModel.Composition;
 
 namespace Galmeria.Cosmos

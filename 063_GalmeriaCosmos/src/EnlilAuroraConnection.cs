@@ -1,4 +1,3 @@
-using Galmeria.Cosmos.Enlil.CosmosDevice;
 
 namespace Galmeria.Cosmos
 {

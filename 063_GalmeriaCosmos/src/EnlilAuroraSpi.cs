@@ -1,5 +1,4 @@
 using System.ComponentModel.Composition;
-using Galmeria.Cosmos.Enlil.CosmosDevice;
 using System.IO;
 
 namespace Galmeria.Cosmos

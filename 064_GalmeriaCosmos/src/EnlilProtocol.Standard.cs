@@ -579,5 +579,245 @@ namespace Galmeria.Cosmos
             }
             return true;
         }
-	}
+	
+        public virtual bool Pif2ControlCommand(byte Command, byte Boot, out byte Status)
+        {
+            Status = 0;
+            byte[] opCode = Opcodes_Pif2ControlCommand;
+            int retLen = 1;
+
+            ByteStream sendBytes = new ByteStream(opCode);
+            sendBytes.Put(Command);
+            sendBytes.Put(Boot);
+
+            ByteStream retBytes;
+            if (false == SendAndReceive(sendBytes, out retBytes, opCode, retLen))
+            {
+                return false;
+            }
+
+            try
+            {
+                Status = retBytes.GetByte();
+            }
+            catch
+            {
+                return false;
+            }
+            return true;
+        }
+
+        public virtual bool Pif2GetId(out byte Status, out byte[] Data)
+        {
+            Status = 0;
+            Data = null;
+            byte[] opCode = Opcodes_Pif2GetId;
+            int retLen = 12;
+
+            ByteStream sendBytes = new ByteStream(opCode);
+
+            ByteStream retBytes;
+            if (false == SendAndReceive(sendBytes, out retBytes, opCode, retLen))
+            {
+                return false;
+            }
+
+            try
+            {
+                Status = retBytes.GetByte();
+                Data = retBytes.GetByte(11);
+            }
+            catch
+            {
+                return false;
+            }
+            return true;
+        }
+
+        public virtual bool Pif2Open(out byte Status)
+        {
+            Status = 0;
+            byte[] opCode = Opcodes_Pif2Open;
+            int retLen = 1;
+
+            ByteStream sendBytes = new ByteStream(opCode);
+
+            ByteStream retBytes;
+            if (false == SendAndReceive(sendBytes, out retBytes, opCode, retLen))
+            {
+                return false;
+            }
+
+            try
+            {
+                Status = retBytes.GetByte();
+            }
+            catch
+            {
+                return false;
+            }
+            return true;
+        }
+
+        public virtual bool Pif2Close()
+        {
+            byte[] opCode = Opcodes_Pif2Close;
+            int retLen = 0;
+
+            ByteStream sendBytes = new ByteStream(opCode);
+
+            ByteStream retBytes;
+            if (false == SendAndReceive(sendBytes, out retBytes, opCode, retLen))
+            {
+                return false;
+            }
+            return true;
+        }
+  public virtual bool ExternalFlashPageInfo(uint Page, out uint PageSize, out uint SegmentCount, out uint SegmentSize) {
+
+   PageSize = 0;
+   SegmentCount = 0;
+   SegmentSize = 0;
+   byte[] opcodes = Opcodes_ExternalFlashPageInfo;
+   int lenRecv = LengthRecv_ExternalFlashPageInfo;
+   var msgSend = new ByteStream(opcodes);
+
+
+    msgSend.Put(Page);
+  
+   ByteStream msgRecv;
+   if (!SendAndReceive(msgSend, out msgRecv, opcodes, lenRecv)) {
+    return false;
+   }
+
+   try {
+    PageSize = msgRecv.GetUInt();
+    SegmentCount = msgRecv.GetUInt();
+    SegmentSize = msgRecv.GetUInt();
+   } catch {
+    return false;
+   }
+   return true;
+  }
+
+  public virtual bool ExternalFlashGetPageCrc(uint Page, out uint Crc, out byte Status) {
+
+   Crc = 0;
+   Status = 0;
+   byte[] opcodes = Opcodes_ExternalFlashGetPageCrc;
+   int lenRecv = LengthRecv_ExternalFlashGetPageCrc;
+   var msgSend = new ByteStream(opcodes);
+
+
+    msgSend.Put(Page);
+  
+   ByteStream msgRecv;
+   if (!SendAndReceive(msgSend, out msgRecv, opcodes, lenRecv)) {
+    return false;
+   }
+
+   try {
+    Crc = msgRecv.GetUInt();
+    Status = msgRecv.GetByte();
+   } catch {
+    return false;
+   }
+   return true;
+  }
+
+  public virtual bool ExternalFlashErasePage(uint Page, out byte Status) {
+
+   Status = 0;
+   byte[] opcodes = Opcodes_ExternalFlashErasePage;
+   int lenRecv = LengthRecv_ExternalFlashErasePage;
+   var msgSend = new ByteStream(opcodes);
+
+
+    msgSend.Put(Page);
+  
+   ByteStream msgRecv;
+   if (!SendAndReceive(msgSend, out msgRecv, opcodes, lenRecv)) {
+    return false;
+   }
+
+   try {
+    Status = msgRecv.GetByte();
+   } catch {
+    return false;
+   }
+   return true;
+  }
+
+  public virtual bool ExternalFlashWrite(uint Page, uint Segment, uint Size, byte[] Data, out byte Status) {
+
+   Status = 0;
+   byte[] opcodes = Opcodes_ExternalFlashWrite;
+   int lenRecv = LengthRecv_ExternalFlashWrite;
+   var msgSend = new ByteStream(opcodes);
+
+
+    msgSend.Put(Page);
+    msgSend.Put(Segment);
+    msgSend.Put(Size);
+    msgSend.Put(Data, 256);
+  
+   ByteStream msgRecv;
+   if (!SendAndReceive(msgSend, out msgRecv, opcodes, lenRecv)) {
+    return false;
+   }
+
+   try {
+    Status = msgRecv.GetByte();
+   } catch {
+    return false;
+   }
+   return true;
+  }
+
+
+        public virtual bool FlashWrite(uint Page, uint Segment, byte[] Data, out byte Status) {
+            Status = 0;
+            byte[] opcode = EnlilProtocol.Opcodes_FlashWrite;
+            int expectedDataOut = EnlilProtocol.LengthRecv_FlashWrite;
+            ByteStream send = new ByteStream(opcode);
+            send.Put(Page);
+            send.Put(Segment);
+            send.Put(Data, EnlilProtocol.LengthRecv_FsmActiveStateNames);
+            ByteStream receive;
+
+            if(base.SendAndReceive(send, out receive, opcode, expectedDataOut) == false) {
+                return false;
+            }
+
+            try {
+                Status = receive.GetByte();
+            }
+            catch {
+                return false;
+            }
+            return true;
+        }
+
+        public virtual bool FlashErasePage(uint Page, out byte Status) {
+            Status = 0;
+            byte[] opcode = EnlilProtocol.Opcodes_FlashErasePage;
+            int expectedDataOut = EnlilProtocol.LengthRecv_FlashErasePage;
+            ByteStream send = new ByteStream(opcode);
+            send.Put(Page);
+            ByteStream receive;
+
+            if(base.SendAndReceive(send, out receive, opcode, expectedDataOut) == false) {
+                return false;
+            }
+
+            try {
+                Status = receive.GetByte();
+            }
+            catch {
+                return false;
+            }
+            return true;
+        }
+
+}
 }

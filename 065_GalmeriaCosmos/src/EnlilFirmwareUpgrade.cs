@@ -5,14 +5,13 @@ using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
 using System.Text;
-using CosmosBase;
 using Galmeria.Cosmos;
 using System.Diagnostics;
 
 namespace Galmeria.Cosmos
 {
     [Export("Enlil",typeof(IFirmwareUpgrade))]
-    class EnlilFirmwareUpgrade : IFirmwareUpgrade
+    partial class EnlilFirmwareUpgrade : IFirmwareUpgrade
     {
         // Percentages of overall time used in block verification
         private const int VERIFY_PERCENTAGE_DSP = 10;

@@ -8,7 +8,7 @@ namespace Galmeria.Cosmos
     /// returns false when the exchange fails or the reply cannot be parsed. Out values keep their
     /// defaults (0 or null) on failure.
     /// </summary>
-    public class LeylineProtocol : NautilusProtocol
+    public partial class LeylineProtocol : NautilusProtocol
     {
         public LeylineProtocol(ProtocolEndpoint e)
             : base(e)

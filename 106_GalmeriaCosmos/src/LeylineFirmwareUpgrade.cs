@@ -13,7 +13,7 @@ namespace Galmeria.Cosmos
     /// IFirmwareUpgrade with that name.
     /// </summary>
     [Export("Leyline", typeof(IFirmwareUpgrade))]
-    class LeylineFirmwareUpgrade : IFirmwareUpgrade
+    partial class LeylineFirmwareUpgrade : IFirmwareUpgrade
     {
 
         /// <summary>
@@ -460,7 +460,7 @@ namespace Galmeria.Cosmos
 
                     byte position_status = 0;
 
-                    if (!m_DeviceProtocol.FlashRead(iPhysicalPage, iOffset, ref position_status, ref Data))
+                    if (!m_DeviceProtocol.FlashRead(iPhysicalPage, iOffset, out position_status, out Data))
                     {
                         LogError("FlashRead failed");
                         return false;

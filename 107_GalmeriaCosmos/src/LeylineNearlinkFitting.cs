@@ -280,7 +280,7 @@ namespace Galmeria.Cosmos
                 return false;
             }
             NLCS.connected = (connected == 0x01);
-            NLCS.linkQuality = (int)quality;
+            NLCS.linkQuality = quality;
             return true;
         }
 

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
-using Galmeria.Cosmos.Contracts.Versions;
 
 namespace Galmeria.Cosmos
 {
@@ -23,7 +22,7 @@ namespace Galmeria.Cosmos
     /// Thin adapter that forwards usage-log calls to the device's current protocol, so it follows
     /// protocol replacement after a path update.
     /// </summary>
-    class LunaUsageLog : IUsageLog
+    partial class LunaUsageLog : IUsageLog
     {
         private readonly LunaDevice m_Device;
 

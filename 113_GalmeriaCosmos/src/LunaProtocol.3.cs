@@ -20,7 +20,7 @@ namespace Galmeria.Cosmos
             // Status must be assigned on every path because it is an out parameter. Zero is also
             // what callers see on failure, so check the return value before trusting Status.
             Status = 0;
-            var request = this.Opcodes_ToneGeneratorCSRConfigI2S;
+            var request = LunaProtocol.Opcodes_ToneGeneratorCSRConfigI2S;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             requestBS.Put( SYNC_RATE );
@@ -61,7 +61,7 @@ namespace Galmeria.Cosmos
         public virtual bool ToneGeneratorCSRWaveformSineStart( byte OutputInterface, byte Frequency, byte Amplitude, out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_ToneGeneratorCSRWaveformSineStart;
+            var request = LunaProtocol.Opcodes_ToneGeneratorCSRWaveformSineStart;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             requestBS.Put( OutputInterface );
@@ -88,7 +88,7 @@ namespace Galmeria.Cosmos
         public virtual bool ToneGeneratorCSRWaveformSineStop( out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_ToneGeneratorCSRWaveformSineStop;
+            var request = LunaProtocol.Opcodes_ToneGeneratorCSRWaveformSineStop;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -112,7 +112,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool ApplicationCsrTestMode( byte Enable, byte Reboot )
         {
-            var request = this.Opcodes_ApplicationCsrTestMode;
+            var request = LunaProtocol.Opcodes_ApplicationCsrTestMode;
             // A block size of zero means no reply payload is parsed after the exchange.
             int responseBlockSize = 0;
             var requestBS = new ByteStream( request );
@@ -131,7 +131,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool ApplicationAuroraTestMode( byte Enable, byte Reboot )
         {
-            var request = this.Opcodes_ApplicationAuroraTestMode;
+            var request = LunaProtocol.Opcodes_ApplicationAuroraTestMode;
             int responseBlockSize = 0;
             var requestBS = new ByteStream( request );
             requestBS.Put( Enable );
@@ -148,7 +148,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool ApplicationCsrSelfTest( byte Type )
         {
-            var request = this.Opcodes_ApplicationCsrSelfTest;
+            var request = LunaProtocol.Opcodes_ApplicationCsrSelfTest;
             int responseBlockSize = 0;
             var requestBS = new ByteStream( request );
             requestBS.Put( Type );
@@ -166,7 +166,7 @@ namespace Galmeria.Cosmos
         public virtual bool ApplicationGetButtonEventCounts( out byte[] EventCounts )
         {
             EventCounts = null;
-            var request = this.Opcodes_ApplicationGetButtonEventCounts;
+            var request = LunaProtocol.Opcodes_ApplicationGetButtonEventCounts;
             // This size must match the count passed to GetByte below. If it is changed in only one
             // place, the expected size and the bytes read disagree.
             int responseBlockSize = 10;
@@ -192,7 +192,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool ApplicationClearButtonEventCounts()
         {
-            var request = this.Opcodes_ApplicationClearButtonEventCounts;
+            var request = LunaProtocol.Opcodes_ApplicationClearButtonEventCounts;
             int responseBlockSize = 0;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -211,7 +211,7 @@ namespace Galmeria.Cosmos
         {
             NumEventTimes = 0;
             EventTimes = null;
-            var request = this.Opcodes_ApplicationReadEventTimes;
+            var request = LunaProtocol.Opcodes_ApplicationReadEventTimes;
             // The 257 bytes are 1 count byte plus 64 × 4-byte uint values, which is 1 + 256. If
             // the array length or element type changes, this number must change with it.
             int responseBlockSize = 257;
@@ -241,7 +241,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool ApplicationResetEventTimes()
         {
-            var request = this.Opcodes_ApplicationResetEventTimes;
+            var request = LunaProtocol.Opcodes_ApplicationResetEventTimes;
             int responseBlockSize = 0;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -257,7 +257,7 @@ namespace Galmeria.Cosmos
         public virtual bool TestModuleGetBatteryChargingStatus( out byte ChargingStatus )
         {
             ChargingStatus = 0;
-            var request = this.Opcodes_TestModuleGetBatteryChargingStatus;
+            var request = LunaProtocol.Opcodes_TestModuleGetBatteryChargingStatus;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -282,7 +282,7 @@ namespace Galmeria.Cosmos
         public virtual bool TestModuleGetBatteryPercentage( out byte Level )
         {
             Level = 0;
-            var request = this.Opcodes_TestModuleGetBatteryPercentage;
+            var request = LunaProtocol.Opcodes_TestModuleGetBatteryPercentage;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -306,7 +306,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool TestModuleSetBatteryChargerControl( byte Status )
         {
-            var request = this.Opcodes_TestModuleSetBatteryChargerControl;
+            var request = LunaProtocol.Opcodes_TestModuleSetBatteryChargerControl;
             int responseBlockSize = 0;
             var requestBS = new ByteStream( request );
             requestBS.Put( Status );
@@ -322,7 +322,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool TestModuleBluecoreFillPs()
         {
-            var request = this.Opcodes_TestModuleBluecoreFillPs;
+            var request = LunaProtocol.Opcodes_TestModuleBluecoreFillPs;
             int responseBlockSize = 0;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -337,7 +337,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool TestModuleSetProfiling( byte Enable )
         {
-            var request = this.Opcodes_TestModuleSetProfiling;
+            var request = LunaProtocol.Opcodes_TestModuleSetProfiling;
             int responseBlockSize = 0;
             var requestBS = new ByteStream( request );
             requestBS.Put( Enable );
@@ -354,7 +354,7 @@ namespace Galmeria.Cosmos
         public virtual bool TestModuleGetNoOfConnectedHIs( out byte Count )
         {
             Count = 0;
-            var request = this.Opcodes_TestModuleGetNoOfConnectedHIs;
+            var request = LunaProtocol.Opcodes_TestModuleGetNoOfConnectedHIs;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -377,7 +377,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool TestModuleLastNumberRedial()
         {
-            var request = this.Opcodes_TestModuleLastNumberRedial;
+            var request = LunaProtocol.Opcodes_TestModuleLastNumberRedial;
             int responseBlockSize = 0;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -394,7 +394,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraAudioInfoVersion( byte Version, out object handle )
         {
-            var request = this.Opcodes_AuroraAudioInfoVersion;
+            var request = LunaProtocol.Opcodes_AuroraAudioInfoVersion;
             var requestBS = new ByteStream( request );
             requestBS.Put( Version );
             // handle is assigned by Send. Whatever Send sets is passed to the caller unchanged,
@@ -410,7 +410,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraAudioInfoCompatibility( byte Version, out object handle )
         {
-            var request = this.Opcodes_AuroraAudioInfoCompatibility;
+            var request = LunaProtocol.Opcodes_AuroraAudioInfoCompatibility;
             var requestBS = new ByteStream( request );
             requestBS.Put( Version );
             if( !Send( requestBS, out handle ) )
@@ -424,7 +424,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraAudioAudioReset( out object handle )
         {
-            var request = this.Opcodes_AuroraAudioAudioReset;
+            var request = LunaProtocol.Opcodes_AuroraAudioAudioReset;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -438,7 +438,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraAudioAudioSetupAudioInput( byte I2SConfig, byte I2SWidth, byte I2SOffset, byte TelecoilConfig, byte MicConfig, out object handle )
         {
-            var request = this.Opcodes_AuroraAudioAudioSetupAudioInput;
+            var request = LunaProtocol.Opcodes_AuroraAudioAudioSetupAudioInput;
             var requestBS = new ByteStream( request );
             requestBS.Put( I2SConfig );
             requestBS.Put( I2SWidth );
@@ -453,7 +453,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool AuroraAudioAudioClearAudioInput( out object handle )
         {
-            var request = this.Opcodes_AuroraAudioAudioClearAudioInput;
+            var request = LunaProtocol.Opcodes_AuroraAudioAudioClearAudioInput;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -467,7 +467,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraAudioAudioMixerOutConfig( byte MixerOutput, uint InGain0, uint InGain1, uint InGain2, uint InGain3, uint SideToneGain, out object handle )
         {
-            var request = this.Opcodes_AuroraAudioAudioMixerOutConfig;
+            var request = LunaProtocol.Opcodes_AuroraAudioAudioMixerOutConfig;
             var requestBS = new ByteStream( request );
             requestBS.Put( MixerOutput );
             requestBS.Put( InGain0 );
@@ -483,7 +483,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool AuroraAudioAudioPlay( out object handle )
         {
-            var request = this.Opcodes_AuroraAudioAudioPlay;
+            var request = LunaProtocol.Opcodes_AuroraAudioAudioPlay;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -493,7 +493,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool AuroraAudioAudioMute( out object handle )
         {
-            var request = this.Opcodes_AuroraAudioAudioMute;
+            var request = LunaProtocol.Opcodes_AuroraAudioAudioMute;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -507,7 +507,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraAudioAudioStartOutputI2S( byte I2SConfig, byte I2SWidth, byte I2SOffset, out object handle )
         {
-            var request = this.Opcodes_AuroraAudioAudioStartOutputI2S;
+            var request = LunaProtocol.Opcodes_AuroraAudioAudioStartOutputI2S;
             var requestBS = new ByteStream( request );
             requestBS.Put( I2SConfig );
             requestBS.Put( I2SWidth );
@@ -520,7 +520,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool AuroraAudioAudioStopOutputI2S( out object handle )
         {
-            var request = this.Opcodes_AuroraAudioAudioStopOutputI2S;
+            var request = LunaProtocol.Opcodes_AuroraAudioAudioStopOutputI2S;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -533,7 +533,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraAudioAudioStartOutputOBLE( byte Content, byte Codec, byte Rate, byte Channels, out object handle )
         {
-            var request = this.Opcodes_AuroraAudioAudioStartOutputOBLE;
+            var request = LunaProtocol.Opcodes_AuroraAudioAudioStartOutputOBLE;
             var requestBS = new ByteStream( request );
             requestBS.Put( Content );
             requestBS.Put( Codec );
@@ -547,7 +547,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool AuroraAudioAudioStopOutputOBLE( out object handle )
         {
-            var request = this.Opcodes_AuroraAudioAudioStopOutputOBLE;
+            var request = LunaProtocol.Opcodes_AuroraAudioAudioStopOutputOBLE;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -557,7 +557,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool AuroraAudioAudioStartOutputDDC( out object handle )
         {
-            var request = this.Opcodes_AuroraAudioAudioStartOutputDDC;
+            var request = LunaProtocol.Opcodes_AuroraAudioAudioStartOutputDDC;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -567,7 +567,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool AuroraAudioAudioStopOutputDDC( out object handle )
         {
-            var request = this.Opcodes_AuroraAudioAudioStopOutputDDC;
+            var request = LunaProtocol.Opcodes_AuroraAudioAudioStopOutputDDC;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -581,7 +581,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraAudioAudioSetSampleRate( ushort SampleRate, byte Mode, out object handle )
         {
-            var request = this.Opcodes_AuroraAudioAudioSetSampleRate;
+            var request = LunaProtocol.Opcodes_AuroraAudioAudioSetSampleRate;
             var requestBS = new ByteStream( request );
             requestBS.Put( SampleRate );
             requestBS.Put( Mode );
@@ -599,7 +599,7 @@ namespace Galmeria.Cosmos
         {
             ErrorCode = 0;
             Status = 0;
-            var request = this.Opcodes_AuroraAudioAudioGetErrorEventCode;
+            var request = LunaProtocol.Opcodes_AuroraAudioAudioGetErrorEventCode;
             // Two bytes, matching the two GetByte calls below.
             int responseBlockSize = 2;
             var requestBS = new ByteStream( request );
@@ -627,7 +627,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraAudioAudioSetOutputContent( ushort Content, out object handle )
         {
-            var request = this.Opcodes_AuroraAudioAudioSetOutputContent;
+            var request = LunaProtocol.Opcodes_AuroraAudioAudioSetOutputContent;
             var requestBS = new ByteStream( request );
             requestBS.Put( Content );
             if( !Send( requestBS, out handle ) )
@@ -642,7 +642,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraAudioDebugOutput( byte Enable )
         {
-            var request = this.Opcodes_AuroraAudioDebugOutput;
+            var request = LunaProtocol.Opcodes_AuroraAudioDebugOutput;
             int responseBlockSize = 0;
             var requestBS = new ByteStream( request );
             requestBS.Put( Enable );
@@ -659,7 +659,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraConnectionMicVolChange( byte Volume, out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraConnectionMicVolChange;
+            var request = LunaProtocol.Opcodes_AuroraConnectionMicVolChange;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             requestBS.Put( Volume );
@@ -685,7 +685,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraConnectionMicVolChangeRel( short Volume, out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraConnectionMicVolChangeRel;
+            var request = LunaProtocol.Opcodes_AuroraConnectionMicVolChangeRel;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             requestBS.Put( Volume );
@@ -710,7 +710,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraConnectionMasterStart( out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraConnectionMasterStart;
+            var request = LunaProtocol.Opcodes_AuroraConnectionMasterStart;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -734,7 +734,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraConnectionLinksBLEStart( out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraConnectionLinksBLEStart;
+            var request = LunaProtocol.Opcodes_AuroraConnectionLinksBLEStart;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -758,7 +758,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraConnectionLinksBLEStop( out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraConnectionLinksBLEStop;
+            var request = LunaProtocol.Opcodes_AuroraConnectionLinksBLEStop;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -781,7 +781,7 @@ namespace Galmeria.Cosmos
         {
             // Status stays zero if the exchange fails.
             Status = 0;
-            var request = this.Opcodes_AuroraConnectionLinksBLEPairingEnable;
+            var request = LunaProtocol.Opcodes_AuroraConnectionLinksBLEPairingEnable;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             // The size byte is sent as given, and it is not checked against the length of
@@ -811,7 +811,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraConnectionLinksBLEPairingClear( out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraConnectionLinksBLEPairingClear;
+            var request = LunaProtocol.Opcodes_AuroraConnectionLinksBLEPairingClear;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -835,7 +835,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraConnectionLinksBLESystemModeChange( byte Mode, out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraConnectionLinksBLESystemModeChange;
+            var request = LunaProtocol.Opcodes_AuroraConnectionLinksBLESystemModeChange;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             requestBS.Put( Mode );
@@ -861,7 +861,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraConnectionHISendBasicControlCommand( byte CommandID, byte CommandParameter, out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraConnectionHISendBasicControlCommand;
+            var request = LunaProtocol.Opcodes_AuroraConnectionHISendBasicControlCommand;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             requestBS.Put( CommandID );
@@ -887,7 +887,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraConnectionInfoAuroraFWVersion( out object handle )
         {
-            var request = this.Opcodes_AuroraConnectionInfoAuroraFWVersion;
+            var request = LunaProtocol.Opcodes_AuroraConnectionInfoAuroraFWVersion;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -901,7 +901,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraConnectionDebugOutput( byte Enable )
         {
-            var request = this.Opcodes_AuroraConnectionDebugOutput;
+            var request = LunaProtocol.Opcodes_AuroraConnectionDebugOutput;
             int responseBlockSize = 0;
             var requestBS = new ByteStream( request );
             requestBS.Put( Enable );
@@ -917,7 +917,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsInfoVersion( byte Version, out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsInfoVersion;
+            var request = LunaProtocol.Opcodes_AuroraSettingsInfoVersion;
             var requestBS = new ByteStream( request );
             requestBS.Put( Version );
             if( !Send( requestBS, out handle ) )
@@ -931,7 +931,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsStartI2sLoopBack( byte I2sWidth, out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsStartI2sLoopBack;
+            var request = LunaProtocol.Opcodes_AuroraSettingsStartI2sLoopBack;
             var requestBS = new ByteStream( request );
             requestBS.Put( I2sWidth );
             if( !Send( requestBS, out handle ) )
@@ -942,7 +942,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool AuroraSettingsStopI2sLoopBack( out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsStopI2sLoopBack;
+            var request = LunaProtocol.Opcodes_AuroraSettingsStopI2sLoopBack;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -952,7 +952,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool AuroraSettingsStart( out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsStart;
+            var request = LunaProtocol.Opcodes_AuroraSettingsStart;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -962,7 +962,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool AuroraSettingsStop( out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsStop;
+            var request = LunaProtocol.Opcodes_AuroraSettingsStop;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -975,7 +975,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsWriteBdAddr( byte[] BdAddr, out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsWriteBdAddr;
+            var request = LunaProtocol.Opcodes_AuroraSettingsWriteBdAddr;
             var requestBS = new ByteStream( request );
             requestBS.Put( BdAddr, 6 );
             if( !Send( requestBS, out handle ) )
@@ -990,7 +990,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsPreReadBdAddr( out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsPreReadBdAddr;
+            var request = LunaProtocol.Opcodes_AuroraSettingsPreReadBdAddr;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -1000,7 +1000,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool AuroraSettingsReadBdAddr( out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsReadBdAddr;
+            var request = LunaProtocol.Opcodes_AuroraSettingsReadBdAddr;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -1014,7 +1014,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsCommitRF3FrequencyTrim( int frefcal, byte fref_tx, byte fref_external, out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsCommitRF3FrequencyTrim;
+            var request = LunaProtocol.Opcodes_AuroraSettingsCommitRF3FrequencyTrim;
             var requestBS = new ByteStream( request );
             requestBS.Put( frefcal );
             requestBS.Put( fref_tx );
@@ -1030,7 +1030,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsCommitDtmAutoTest( byte[] DtmAutoTest, out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsCommitDtmAutoTest;
+            var request = LunaProtocol.Opcodes_AuroraSettingsCommitDtmAutoTest;
             var requestBS = new ByteStream( request );
             requestBS.Put( DtmAutoTest, 4 );
             if( !Send( requestBS, out handle ) )
@@ -1044,7 +1044,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsEnableContinuousTx( out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsEnableContinuousTx;
+            var request = LunaProtocol.Opcodes_AuroraSettingsEnableContinuousTx;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -1054,7 +1054,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool AuroraSettingsDisableContinuousTx( out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsDisableContinuousTx;
+            var request = LunaProtocol.Opcodes_AuroraSettingsDisableContinuousTx;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -1067,7 +1067,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsStartMicMatchCalibration( out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsStartMicMatchCalibration;
+            var request = LunaProtocol.Opcodes_AuroraSettingsStartMicMatchCalibration;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -1080,7 +1080,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsStopMicCalibrationAndCommit( byte LastBand, out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsStopMicCalibrationAndCommit;
+            var request = LunaProtocol.Opcodes_AuroraSettingsStopMicCalibrationAndCommit;
             var requestBS = new ByteStream( request );
             requestBS.Put( LastBand );
             if( !Send( requestBS, out handle ) )
@@ -1095,7 +1095,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsEnableBoundaryScan( byte[] CoexValues, out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsEnableBoundaryScan;
+            var request = LunaProtocol.Opcodes_AuroraSettingsEnableBoundaryScan;
             var requestBS = new ByteStream( request );
             requestBS.Put( CoexValues, 2 );
             if( !Send( requestBS, out handle ) )
@@ -1109,7 +1109,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsSetGeckoDefaultParameters( byte[] GeckoValues, out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsSetGeckoDefaultParameters;
+            var request = LunaProtocol.Opcodes_AuroraSettingsSetGeckoDefaultParameters;
             var requestBS = new ByteStream( request );
             requestBS.Put( GeckoValues, 13 );
             if( !Send( requestBS, out handle ) )
@@ -1124,7 +1124,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsUpdatePaRegister( byte PaSettings, byte[] PinSetup, byte Direction, byte Value, out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsUpdatePaRegister;
+            var request = LunaProtocol.Opcodes_AuroraSettingsUpdatePaRegister;
             var requestBS = new ByteStream( request );
             requestBS.Put( PaSettings );
             requestBS.Put( PinSetup, 2 );
@@ -1143,7 +1143,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsStartMICtoI2S( byte I2sWidth, byte I2sSampleRate, byte I2sOffset, byte MicChannel, out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsStartMICtoI2S;
+            var request = LunaProtocol.Opcodes_AuroraSettingsStartMICtoI2S;
             var requestBS = new ByteStream( request );
             requestBS.Put( I2sWidth );
             requestBS.Put( I2sSampleRate );
@@ -1157,7 +1157,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool AuroraSettingsStopMICtoI2S( out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsStopMICtoI2S;
+            var request = LunaProtocol.Opcodes_AuroraSettingsStopMICtoI2S;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -1170,7 +1170,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsStartMicLevelCalibration( uint TargetValue, out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsStartMicLevelCalibration;
+            var request = LunaProtocol.Opcodes_AuroraSettingsStartMicLevelCalibration;
             var requestBS = new ByteStream( request );
             requestBS.Put( TargetValue );
             if( !Send( requestBS, out handle ) )
@@ -1181,7 +1181,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool AuroraSettingsStopMicLevelCalibrationAndCommit( out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsStopMicLevelCalibrationAndCommit;
+            var request = LunaProtocol.Opcodes_AuroraSettingsStopMicLevelCalibrationAndCommit;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -1195,7 +1195,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsConfigureAudioSPI( byte MicConfig, byte OutputDriver, byte[] Gain, out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsConfigureAudioSPI;
+            var request = LunaProtocol.Opcodes_AuroraSettingsConfigureAudioSPI;
             var requestBS = new ByteStream( request );
             requestBS.Put( MicConfig );
             requestBS.Put( OutputDriver );
@@ -1211,7 +1211,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsControlCoexPins( byte CoexDirections, byte CoexValues, out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsControlCoexPins;
+            var request = LunaProtocol.Opcodes_AuroraSettingsControlCoexPins;
             var requestBS = new ByteStream( request );
             requestBS.Put( CoexDirections );
             requestBS.Put( CoexValues );
@@ -1226,7 +1226,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsReadMicMatchBandXCalibResult( byte Band, out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsReadMicMatchBandXCalibResult;
+            var request = LunaProtocol.Opcodes_AuroraSettingsReadMicMatchBandXCalibResult;
             var requestBS = new ByteStream( request );
             requestBS.Put( Band );
             if( !Send( requestBS, out handle ) )
@@ -1237,7 +1237,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool AuroraSettingsReadMicLevelCalibResult( out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsReadMicLevelCalibResult;
+            var request = LunaProtocol.Opcodes_AuroraSettingsReadMicLevelCalibResult;
             var requestBS = new ByteStream( request );
             if( !Send( requestBS, out handle ) )
                 return false;
@@ -1250,7 +1250,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraSettingsReadMicLevelIDXCalibResult( byte IDX, out object handle )
         {
-            var request = this.Opcodes_AuroraSettingsReadMicLevelIDXCalibResult;
+            var request = LunaProtocol.Opcodes_AuroraSettingsReadMicLevelIDXCalibResult;
             var requestBS = new ByteStream( request );
             requestBS.Put( IDX );
             if( !Send( requestBS, out handle ) )
@@ -1266,7 +1266,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraControlFSMOpen( out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraControlFSMOpen;
+            var request = LunaProtocol.Opcodes_AuroraControlFSMOpen;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -1287,7 +1287,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraControlFSMClose( out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraControlFSMClose;
+            var request = LunaProtocol.Opcodes_AuroraControlFSMClose;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -1312,7 +1312,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraControlFSMRequestBoot( out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraControlFSMRequestBoot;
+            var request = LunaProtocol.Opcodes_AuroraControlFSMRequestBoot;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -1333,7 +1333,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraControlFSMIsReady( out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraControlFSMIsReady;
+            var request = LunaProtocol.Opcodes_AuroraControlFSMIsReady;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -1357,7 +1357,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraControlFSMRequestConnectHI( out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraControlFSMRequestConnectHI;
+            var request = LunaProtocol.Opcodes_AuroraControlFSMRequestConnectHI;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -1378,7 +1378,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraControlFSMIsConnected( out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraControlFSMIsConnected;
+            var request = LunaProtocol.Opcodes_AuroraControlFSMIsConnected;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -1402,7 +1402,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraControlFSMRequestOff( out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraControlFSMRequestOff;
+            var request = LunaProtocol.Opcodes_AuroraControlFSMRequestOff;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -1423,7 +1423,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraControlFSMIsOff( out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraControlFSMIsOff;
+            var request = LunaProtocol.Opcodes_AuroraControlFSMIsOff;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -1444,7 +1444,7 @@ namespace Galmeria.Cosmos
         public virtual bool AuroraControlFSMIsOpen( out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_AuroraControlFSMIsOpen;
+            var request = LunaProtocol.Opcodes_AuroraControlFSMIsOpen;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -1468,7 +1468,7 @@ namespace Galmeria.Cosmos
         public virtual bool BtControlFSMOpen( out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_BtControlFSMOpen;
+            var request = LunaProtocol.Opcodes_BtControlFSMOpen;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;
@@ -1489,7 +1489,7 @@ namespace Galmeria.Cosmos
         public virtual bool BtControlFSMClose( out byte Status )
         {
             Status = 0;
-            var request = this.Opcodes_BtControlFSMClose;
+            var request = LunaProtocol.Opcodes_BtControlFSMClose;
             int responseBlockSize = 1;
             var requestBS = new ByteStream( request );
             ByteStream responsetBS;

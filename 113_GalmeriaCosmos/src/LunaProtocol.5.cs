@@ -1,14 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using Galmeria.Cosmos.Application.Utilities;
-using Galmeria.Cosmos.Devices;
-using Galmeria.Cosmos.Devices.Differentiators;
-using Galmeria.Cosmos.Devices.Interfaces;
-using Galmeria.Cosmos.Devices.Streams;
-using Galmeria.Cosmos.Plugins;
-using Galmeria.Cosmos.Plugins.Attributes;
-using Galmeria.Cosmos.Protocols;
-using Galmeria.Cosmos.Protocols.Sensing;
 
 namespace Galmeria.Cosmos
 {

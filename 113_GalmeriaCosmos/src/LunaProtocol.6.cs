@@ -26,7 +26,7 @@ namespace Galmeria.Cosmos
             Device = 0;
 
 
-            byte[] opcodes = this.Opcodes_CsrDfuUpload;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrDfuUpload;
             // This must equal the bytes decoded below. If the reply layout changes, both have to
             // change together.
             int LengthRecv = 16;
@@ -73,8 +73,8 @@ namespace Galmeria.Cosmos
             TransferSize = 0;
 
 
-            byte[] opcodes = this.Opcodes_CsrDfuDownload;
-            int LengthRecv = this.LengthRecv_CsrDfuDownload;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrDfuDownload;
+            int LengthRecv = LunaProtocol.LengthRecv_CsrDfuDownload;
 
 
             ByteStream SendStream = new ByteStream(opcodes);
@@ -108,7 +108,7 @@ namespace Galmeria.Cosmos
             Written = 0;
 
 
-            byte[] opcodes = this.Opcodes_CsrDfuWrite;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrDfuWrite;
             int LengthRecv = 4;
 
 
@@ -139,7 +139,7 @@ namespace Galmeria.Cosmos
             Read = 0;
 
 
-            byte[] opcodes = this.Opcodes_CsrDfuRead;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrDfuRead;
             int LengthRecv = 260;
 
 
@@ -169,7 +169,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_CsrDfuClose;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrDfuClose;
             int LengthRecv = 1;
 
 
@@ -196,7 +196,7 @@ namespace Galmeria.Cosmos
             Total = 0;
 
 
-            byte[] opcodes = this.Opcodes_CsrDfuProgress;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrDfuProgress;
             int LengthRecv = 8;
 
 
@@ -224,7 +224,7 @@ namespace Galmeria.Cosmos
             CsrVersion = null;
 
 
-            byte[] opcodes = this.Opcodes_CsrDfuGetCsrVersion;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrDfuGetCsrVersion;
             int LengthRecv = 16;
 
 
@@ -250,7 +250,7 @@ namespace Galmeria.Cosmos
             Mode = 0;
 
 
-            byte[] opcodes = this.Opcodes_CsrPsGetStatus;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrPsGetStatus;
             int LengthRecv = 1;
 
 
@@ -276,7 +276,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_CsrPsOpen;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrPsOpen;
             int LengthRecv = 1;
 
 
@@ -302,7 +302,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_CsrPsClose;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrPsClose;
             int LengthRecv = 1;
 
 
@@ -330,7 +330,7 @@ namespace Galmeria.Cosmos
             BccmdStatus = 0;
 
 
-            byte[] opcodes = this.Opcodes_CsrPsSet;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrPsSet;
             int LengthRecv = 3;
 
 
@@ -364,8 +364,8 @@ namespace Galmeria.Cosmos
             BccmdStatus = 0;
 
 
-            byte[] opcodes = this.Opcodes_CsrPsGet;
-            int LengthRecv = this.LengthRecv_CsrPsGet;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrPsGet;
+            int LengthRecv = LunaProtocol.LengthRecv_CsrPsGet;
 
 
             ByteStream SendStream = new ByteStream(opcodes);
@@ -393,7 +393,7 @@ namespace Galmeria.Cosmos
         public virtual bool CsrBcspOpen()
         {
 
-            byte[] opcodes = this.Opcodes_CsrBcspOpen;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrBcspOpen;
             // With zero expected bytes nothing is decoded, so there is no try/catch.
             int LengthRecv = 0;
 
@@ -413,7 +413,7 @@ namespace Galmeria.Cosmos
         public virtual bool CsrBcspClose()
         {
 
-            byte[] opcodes = this.Opcodes_CsrBcspClose;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrBcspClose;
             int LengthRecv = 0;
 
 
@@ -434,7 +434,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_CsrBcspGetLinkStatus;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrBcspGetLinkStatus;
             int LengthRecv = 1;
 
 
@@ -466,7 +466,7 @@ namespace Galmeria.Cosmos
             ParamsOut = null;
 
 
-            byte[] opcodes = this.Opcodes_CsrBcspHciCmd;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrBcspHciCmd;
             int LengthRecv = 258;
 
 
@@ -505,7 +505,7 @@ namespace Galmeria.Cosmos
             ParamsOut = null;
 
 
-            byte[] opcodes = this.Opcodes_CsrBcspHciGetEvent;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrBcspHciGetEvent;
             int LengthRecv = 257;
 
 
@@ -543,8 +543,8 @@ namespace Galmeria.Cosmos
             PayloadOut = null;
 
 
-            byte[] opcodes = this.Opcodes_CsrBcspBcCmd;
-            int LengthRecv = this.LengthRecv_CsrBcspBcCmd;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrBcspBcCmd;
+            int LengthRecv = LunaProtocol.LengthRecv_CsrBcspBcCmd;
 
 
             ByteStream SendStream = new ByteStream(opcodes);
@@ -581,7 +581,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_CsrBcspVmSendMsg;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrBcspVmSendMsg;
             int LengthRecv = 1;
 
 
@@ -612,7 +612,7 @@ namespace Galmeria.Cosmos
             Data = null;
 
 
-            byte[] opcodes = this.Opcodes_CsrBcspVmGetMsg;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrBcspVmGetMsg;
             int LengthRecv = 260;
 
 
@@ -647,8 +647,8 @@ namespace Galmeria.Cosmos
             Payload = null;
 
 
-            byte[] opcodes = this.Opcodes_CsrBcspHqGetCmd;
-            int LengthRecv = this.LengthRecv_CsrBcspHqGetCmd;
+            byte[] opcodes = LunaProtocol.Opcodes_CsrBcspHqGetCmd;
+            int LengthRecv = LunaProtocol.LengthRecv_CsrBcspHqGetCmd;
 
 
             ByteStream SendStream = new ByteStream(opcodes);
@@ -679,7 +679,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_Pif2Open;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2Open;
             int LengthRecv = 1;
 
 
@@ -703,7 +703,7 @@ namespace Galmeria.Cosmos
         public virtual bool Pif2Close()
         {
 
-            byte[] opcodes = this.Opcodes_Pif2Close;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2Close;
             int LengthRecv = 0;
 
 
@@ -724,7 +724,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_Pif2ControlCommand;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2ControlCommand;
             int LengthRecv = 1;
 
 
@@ -753,7 +753,7 @@ namespace Galmeria.Cosmos
             Data = null;
 
 
-            byte[] opcodes = this.Opcodes_Pif2GetId;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2GetId;
             int LengthRecv = 12;
 
 
@@ -781,7 +781,7 @@ namespace Galmeria.Cosmos
             Pif2Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_Pif2GetStatus;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2GetStatus;
             int LengthRecv = 2;
 
 
@@ -810,7 +810,7 @@ namespace Galmeria.Cosmos
             Data = null;
 
 
-            byte[] opcodes = this.Opcodes_Pif2ReadNvramRaw;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2ReadNvramRaw;
             int LengthRecv = 257;
 
 
@@ -840,7 +840,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_Pif2WriteNvramRaw;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2WriteNvramRaw;
             int LengthRecv = 1;
 
 
@@ -869,7 +869,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_Pif2WriteFileData;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2WriteFileData;
             int LengthRecv = 1;
 
 
@@ -900,7 +900,7 @@ namespace Galmeria.Cosmos
             Data = null;
 
 
-            byte[] opcodes = this.Opcodes_Pif2ReadFileData;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2ReadFileData;
             int LengthRecv = 257;
 
 
@@ -931,7 +931,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_Pif2WriteRamData;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2WriteRamData;
             int LengthRecv = 1;
 
 
@@ -964,7 +964,7 @@ namespace Galmeria.Cosmos
             Data = null;
 
 
-            byte[] opcodes = this.Opcodes_Pif2ReadRamData;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2ReadRamData;
             int LengthRecv = 257;
 
 
@@ -995,7 +995,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_Pif2WriteProtect;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2WriteProtect;
             int LengthRecv = 1;
 
 
@@ -1022,7 +1022,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_Pif2CheckFileCrc;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2CheckFileCrc;
             int LengthRecv = 1;
 
 
@@ -1052,7 +1052,7 @@ namespace Galmeria.Cosmos
             Address = 0;
 
 
-            byte[] opcodes = this.Opcodes_Pif2GetFileInfo;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2GetFileInfo;
             int LengthRecv = 8;
 
 
@@ -1088,7 +1088,7 @@ namespace Galmeria.Cosmos
             PageSize = 0;
 
 
-            byte[] opcodes = this.Opcodes_Pif2GetFileSystemInfo;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2GetFileSystemInfo;
             int LengthRecv = 7;
 
 
@@ -1125,7 +1125,7 @@ namespace Galmeria.Cosmos
             RxBufferSize = 0;
 
 
-            byte[] opcodes = this.Opcodes_Pif2GetTargetParams;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2GetTargetParams;
             int LengthRecv = 10;
 
 
@@ -1156,7 +1156,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_Pif2ClearOpQueue;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2ClearOpQueue;
             int LengthRecv = 1;
 
 
@@ -1182,7 +1182,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_Pif2GetLastFwOpStatus;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2GetLastFwOpStatus;
             int LengthRecv = 1;
 
 
@@ -1210,7 +1210,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_Pif2I2CRead;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2I2CRead;
             int LengthRecv = 257;
 
 
@@ -1238,7 +1238,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_Pif2I2CWrite;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2I2CWrite;
             int LengthRecv = 1;
 
 
@@ -1268,7 +1268,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_Pif2I2CWriteRead;
+            byte[] opcodes = LunaProtocol.Opcodes_Pif2I2CWriteRead;
             int LengthRecv = 257;
 
 
@@ -1296,7 +1296,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraDTMTestStartTxTest(byte fref_tx, byte payload_length, byte payload_pattern, out object handle)
         {
-            ByteStream SendStream = new ByteStream(this.Opcodes_AuroraDTMTestStartTxTest);
+            ByteStream SendStream = new ByteStream(LunaProtocol.Opcodes_AuroraDTMTestStartTxTest);
 
             SendStream.Put(fref_tx);
             SendStream.Put(payload_length);
@@ -1313,7 +1313,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraDTMTestStartRxTest(byte fref_rx, out object handle)
         {
-            ByteStream SendStream = new ByteStream(this.Opcodes_AuroraDTMTestStartRxTest);
+            ByteStream SendStream = new ByteStream(LunaProtocol.Opcodes_AuroraDTMTestStartRxTest);
 
             SendStream.Put(fref_rx);
             // send command and get reply
@@ -1328,7 +1328,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraDTMTestEndTest(out object handle)
         {
-            ByteStream SendStream = new ByteStream(this.Opcodes_AuroraDTMTestEndTest);
+            ByteStream SendStream = new ByteStream(LunaProtocol.Opcodes_AuroraDTMTestEndTest);
 
             // send command and get reply
             if (false == this.Send(SendStream, out handle)) { return false; }
@@ -1347,7 +1347,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_AuroraDTMTestSetGeckoParameters;
+            byte[] opcodes = LunaProtocol.Opcodes_AuroraDTMTestSetGeckoParameters;
             int LengthRecv = 1;
 
 
@@ -1380,7 +1380,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraDTMTestStart(out object handle)
         {
-            ByteStream SendStream = new ByteStream(this.Opcodes_AuroraDTMTestStart);
+            ByteStream SendStream = new ByteStream(LunaProtocol.Opcodes_AuroraDTMTestStart);
 
             // send command and get reply
             if (false == this.Send(SendStream, out handle)) { return false; }
@@ -1394,7 +1394,7 @@ namespace Galmeria.Cosmos
         /// </summary>
         public virtual bool AuroraDTMTestStop(out object handle)
         {
-            ByteStream SendStream = new ByteStream(this.Opcodes_AuroraDTMTestStop);
+            ByteStream SendStream = new ByteStream(LunaProtocol.Opcodes_AuroraDTMTestStop);
 
             // send command and get reply
             if (false == this.Send(SendStream, out handle)) { return false; }
@@ -1411,7 +1411,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_CpldOpen;
+            byte[] opcodes = LunaProtocol.Opcodes_CpldOpen;
             int LengthRecv = 1;
 
 
@@ -1435,7 +1435,7 @@ namespace Galmeria.Cosmos
         public virtual bool CpldClose()
         {
 
-            byte[] opcodes = this.Opcodes_CpldClose;
+            byte[] opcodes = LunaProtocol.Opcodes_CpldClose;
             int LengthRecv = 0;
 
 
@@ -1456,7 +1456,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_CpldGetErrorType;
+            byte[] opcodes = LunaProtocol.Opcodes_CpldGetErrorType;
             int LengthRecv = 1;
 
 
@@ -1483,7 +1483,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_CpldWriteFlashRaw;
+            byte[] opcodes = LunaProtocol.Opcodes_CpldWriteFlashRaw;
             int LengthRecv = 1;
 
 
@@ -1511,7 +1511,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_CpldEnableInterface;
+            byte[] opcodes = LunaProtocol.Opcodes_CpldEnableInterface;
             int LengthRecv = 1;
 
 
@@ -1534,7 +1534,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_CpldResetFeatureRow;
+            byte[] opcodes = LunaProtocol.Opcodes_CpldResetFeatureRow;
             int LengthRecv = 1;
 
 
@@ -1557,7 +1557,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_CpldWriteFeatureRow;
+            byte[] opcodes = LunaProtocol.Opcodes_CpldWriteFeatureRow;
             int LengthRecv = 1;
 
 
@@ -1580,7 +1580,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_CpldEraseSram;
+            byte[] opcodes = LunaProtocol.Opcodes_CpldEraseSram;
             int LengthRecv = 1;
 
 
@@ -1603,7 +1603,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_CpldDisableInterface;
+            byte[] opcodes = LunaProtocol.Opcodes_CpldDisableInterface;
             int LengthRecv = 1;
 
 
@@ -1626,7 +1626,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_CpldBypass;
+            byte[] opcodes = LunaProtocol.Opcodes_CpldBypass;
             int LengthRecv = 1;
 
 
@@ -1649,7 +1649,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_CpldFlashPreCommands;
+            byte[] opcodes = LunaProtocol.Opcodes_CpldFlashPreCommands;
             int LengthRecv = 1;
 
 
@@ -1672,7 +1672,7 @@ namespace Galmeria.Cosmos
             Status = 0;
 
 
-            byte[] opcodes = this.Opcodes_CpldFlashPostCommands;
+            byte[] opcodes = LunaProtocol.Opcodes_CpldFlashPostCommands;
             int LengthRecv = 1;
 
 

@@ -2,8 +2,6 @@ using System;
 
 
 
-using Galmeria.Common;
-using Galmeria.Common.UI;
 
 // Disable XML comment warning for this file.
 #pragma warning disable 1591

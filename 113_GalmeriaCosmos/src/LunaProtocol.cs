@@ -1,5 +1,4 @@
 using Galmeria.Cosmos;
-using Galmeria.Normalisation;
 
 namespace Galmeria.Cosmos
 {

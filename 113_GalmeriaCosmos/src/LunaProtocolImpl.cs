@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Nautilus;
 
 namespace Galmeria.Cosmos
 {
@@ -266,181 +265,122 @@ namespace Galmeria.Cosmos
         }
         #endregion
         #region Response handling
-        public delegate void ServiceGetPairedDeviceListResponse(char[] DeviceList, object handle);
         public event ServiceGetPairedDeviceListResponse ServiceGetPairedDeviceListRsp;
 
-        public delegate void ServiceGetLocalAddrResponse(char[] LocalDevAddr, object handle);
         public event ServiceGetLocalAddrResponse ServiceGetLocalAddrRsp;
 
-        public delegate void AuroraSystemInfoVersionResponse(byte MajVersion, byte MinVersion, object handle);
         public event AuroraSystemInfoVersionResponse AuroraSystemInfoVersionRsp;
 
-        public delegate void AuroraSystemTestEchoResponse(byte Length, byte[] String, byte Result, object handle);
         public event AuroraSystemTestEchoResponse AuroraSystemTestEchoRsp;
 
-        public delegate void AudioManagerResetResponse(byte Result, object handle);
         public event AudioManagerResetResponse AudioManagerResetRsp;
 
-        public delegate void AudioManagerStartResponse(byte Result, object handle);
         public event AudioManagerStartResponse AudioManagerStartRsp;
 
-        public delegate void AudioManagerStopResponse(byte Result, object handle);
         public event AudioManagerStopResponse AudioManagerStopRsp;
 
-        public delegate void AudioManagerConfigureResponse(byte Result, object handle);
         public event AudioManagerConfigureResponse AudioManagerConfigureRsp;
 
-        public delegate void AudioManagerOpenResponse(byte Result, object handle);
         public event AudioManagerOpenResponse AudioManagerOpenRsp;
 
-        public delegate void AudioManagerCloseResponse(byte Result, object handle);
         public event AudioManagerCloseResponse AudioManagerCloseRsp;
 
-        public delegate void AudioManagerRequestResponse(byte Result, object handle);
         public event AudioManagerRequestResponse AudioManagerRequestRsp;
 
-        public delegate void AuroraAudioInfoVersionResponse(byte MajVersion, byte MinVersion, object handle);
         public event AuroraAudioInfoVersionResponse AuroraAudioInfoVersionRsp;
 
-        public delegate void AuroraAudioInfoCompatibilityResponse(byte StackPresent, byte ColorMatches, byte Compatible, object handle);
         public event AuroraAudioInfoCompatibilityResponse AuroraAudioInfoCompatibilityRsp;
 
-        public delegate void AuroraAudioAudioResetResponse(byte Result, object handle);
         public event AuroraAudioAudioResetResponse AuroraAudioAudioResetRsp;
 
-        public delegate void AuroraAudioAudioSetupAudioInputResponse(byte Result, byte Id, object handle);
         public event AuroraAudioAudioSetupAudioInputResponse AuroraAudioAudioSetupAudioInputRsp;
 
-        public delegate void AuroraAudioAudioClearAudioInputResponse(byte Result, object handle);
         public event AuroraAudioAudioClearAudioInputResponse AuroraAudioAudioClearAudioInputRsp;
 
-        public delegate void AuroraAudioAudioMixerOutConfigResponse(byte Result, byte Id, object handle);
         public event AuroraAudioAudioMixerOutConfigResponse AuroraAudioAudioMixerOutConfigRsp;
 
-        public delegate void AuroraAudioAudioPlayResponse(byte Result, object handle);
         public event AuroraAudioAudioPlayResponse AuroraAudioAudioPlayRsp;
 
-        public delegate void AuroraAudioAudioMuteResponse(byte Result, object handle);
         public event AuroraAudioAudioMuteResponse AuroraAudioAudioMuteRsp;
 
-        public delegate void AuroraAudioAudioStartOutputI2SResponse(byte Result, byte Id, object handle);
         public event AuroraAudioAudioStartOutputI2SResponse AuroraAudioAudioStartOutputI2SRsp;
 
-        public delegate void AuroraAudioAudioStopOutputI2SResponse(byte Result, object handle);
         public event AuroraAudioAudioStopOutputI2SResponse AuroraAudioAudioStopOutputI2SRsp;
 
-        public delegate void AuroraAudioAudioStartOutputOBLEResponse(byte Result, byte Id, object handle);
         public event AuroraAudioAudioStartOutputOBLEResponse AuroraAudioAudioStartOutputOBLERsp;
 
-        public delegate void AuroraAudioAudioStopOutputOBLEResponse(byte Result, object handle);
         public event AuroraAudioAudioStopOutputOBLEResponse AuroraAudioAudioStopOutputOBLERsp;
 
-        public delegate void AuroraAudioAudioStartOutputDDCResponse(byte Result, byte Id, object handle);
         public event AuroraAudioAudioStartOutputDDCResponse AuroraAudioAudioStartOutputDDCRsp;
 
-        public delegate void AuroraAudioAudioStopOutputDDCResponse(byte Result, object handle);
         public event AuroraAudioAudioStopOutputDDCResponse AuroraAudioAudioStopOutputDDCRsp;
 
-        public delegate void AuroraAudioAudioSetSampleRateResponse(byte Result, byte Id, object handle);
         public event AuroraAudioAudioSetSampleRateResponse AuroraAudioAudioSetSampleRateRsp;
 
-        public delegate void AuroraAudioAudioSetOutputContentResponse(byte Result, object handle);
         public event AuroraAudioAudioSetOutputContentResponse AuroraAudioAudioSetOutputContentRsp;
 
-        public delegate void AuroraConnectionInfoAuroraFWVersionResponse(byte BrVersion, byte BrBuild, byte EdrVersion, byte EdrBuild, object handle);
         public event AuroraConnectionInfoAuroraFWVersionResponse AuroraConnectionInfoAuroraFWVersionRsp;
 
-        public delegate void AuroraSettingsInfoVersionResponse(byte MajVersion, byte MinVersion, object handle);
         public event AuroraSettingsInfoVersionResponse AuroraSettingsInfoVersionRsp;
 
-        public delegate void AuroraSettingsStartI2sLoopBackResponse(byte Result, object handle);
         public event AuroraSettingsStartI2sLoopBackResponse AuroraSettingsStartI2sLoopBackRsp;
 
-        public delegate void AuroraSettingsStopI2sLoopBackResponse(byte Result, object handle);
         public event AuroraSettingsStopI2sLoopBackResponse AuroraSettingsStopI2sLoopBackRsp;
 
-        public delegate void AuroraSettingsStartResponse(byte Result, object handle);
         public event AuroraSettingsStartResponse AuroraSettingsStartRsp;
 
-        public delegate void AuroraSettingsStopResponse(byte Result, object handle);
         public event AuroraSettingsStopResponse AuroraSettingsStopRsp;
 
-        public delegate void AuroraSettingsWriteBdAddrResponse(byte Result, object handle);
         public event AuroraSettingsWriteBdAddrResponse AuroraSettingsWriteBdAddrRsp;
 
-        public delegate void AuroraSettingsPreReadBdAddrResponse(byte Result, object handle);
         public event AuroraSettingsPreReadBdAddrResponse AuroraSettingsPreReadBdAddrRsp;
 
-        public delegate void AuroraSettingsReadBdAddrResponse(byte[] Addr, byte Result, object handle);
         public event AuroraSettingsReadBdAddrResponse AuroraSettingsReadBdAddrRsp;
 
-        public delegate void AuroraSettingsCommitRF3FrequencyTrimResponse(byte Result, object handle);
         public event AuroraSettingsCommitRF3FrequencyTrimResponse AuroraSettingsCommitRF3FrequencyTrimRsp;
 
-        public delegate void AuroraSettingsCommitDtmAutoTestResponse(byte Result, object handle);
         public event AuroraSettingsCommitDtmAutoTestResponse AuroraSettingsCommitDtmAutoTestRsp;
 
-        public delegate void AuroraSettingsEnableContinuousTxResponse(byte Result, object handle);
         public event AuroraSettingsEnableContinuousTxResponse AuroraSettingsEnableContinuousTxRsp;
 
-        public delegate void AuroraSettingsDisableContinuousTxResponse(byte Result, object handle);
         public event AuroraSettingsDisableContinuousTxResponse AuroraSettingsDisableContinuousTxRsp;
 
-        public delegate void AuroraSettingsStartMicMatchCalibrationResponse(byte Result, object handle);
         public event AuroraSettingsStartMicMatchCalibrationResponse AuroraSettingsStartMicMatchCalibrationRsp;
 
-        public delegate void AuroraSettingsStopMicCalibrationAndCommitResponse(byte Result, object handle);
         public event AuroraSettingsStopMicCalibrationAndCommitResponse AuroraSettingsStopMicCalibrationAndCommitRsp;
 
-        public delegate void AuroraSettingsEnableBoundaryScanResponse(byte Result, object handle);
         public event AuroraSettingsEnableBoundaryScanResponse AuroraSettingsEnableBoundaryScanRsp;
 
-        public delegate void AuroraSettingsSetGeckoDefaultParametersResponse(byte Result, object handle);
         public event AuroraSettingsSetGeckoDefaultParametersResponse AuroraSettingsSetGeckoDefaultParametersRsp;
 
-        public delegate void AuroraSettingsUpdatePaRegisterResponse(byte Result, object handle);
         public event AuroraSettingsUpdatePaRegisterResponse AuroraSettingsUpdatePaRegisterRsp;
 
-        public delegate void AuroraSettingsStartMICtoI2SResponse(byte Result, object handle);
         public event AuroraSettingsStartMICtoI2SResponse AuroraSettingsStartMICtoI2SRsp;
 
-        public delegate void AuroraSettingsStopMICtoI2SResponse(byte Result, object handle);
         public event AuroraSettingsStopMICtoI2SResponse AuroraSettingsStopMICtoI2SRsp;
 
-        public delegate void AuroraSettingsStartMicLevelCalibrationResponse(byte Result, object handle);
         public event AuroraSettingsStartMicLevelCalibrationResponse AuroraSettingsStartMicLevelCalibrationRsp;
 
-        public delegate void AuroraSettingsStopMicLevelCalibrationAndCommitResponse(byte Result, object handle);
         public event AuroraSettingsStopMicLevelCalibrationAndCommitResponse AuroraSettingsStopMicLevelCalibrationAndCommitRsp;
 
-        public delegate void AuroraSettingsConfigureAudioSPIResponse(byte Result, object handle);
         public event AuroraSettingsConfigureAudioSPIResponse AuroraSettingsConfigureAudioSPIRsp;
 
-        public delegate void AuroraSettingsControlCoexPinsResponse(byte Result, byte Status, object handle);
         public event AuroraSettingsControlCoexPinsResponse AuroraSettingsControlCoexPinsRsp;
 
-        public delegate void AuroraSettingsReadMicMatchBandXCalibResultResponse(byte Channel, byte[] Data, byte Result, object handle);
         public event AuroraSettingsReadMicMatchBandXCalibResultResponse AuroraSettingsReadMicMatchBandXCalibResultRsp;
 
-        public delegate void AuroraSettingsReadMicLevelCalibResultResponse(byte Channel, byte[] Data, byte Result, object handle);
         public event AuroraSettingsReadMicLevelCalibResultResponse AuroraSettingsReadMicLevelCalibResultRsp;
 
-        public delegate void AuroraSettingsReadMicLevelIDXCalibResultResponse(byte[] Data, byte Result, object handle);
         public event AuroraSettingsReadMicLevelIDXCalibResultResponse AuroraSettingsReadMicLevelIDXCalibResultRsp;
 
-        public delegate void AuroraDTMTestStartTxTestResponse(byte Result, object handle);
         public event AuroraDTMTestStartTxTestResponse AuroraDTMTestStartTxTestRsp;
 
-        public delegate void AuroraDTMTestStartRxTestResponse(byte Result, object handle);
         public event AuroraDTMTestStartRxTestResponse AuroraDTMTestStartRxTestRsp;
 
-        public delegate void AuroraDTMTestEndTestResponse(byte[] Bondinfo, byte[] BdAddr, byte Result, object handle);
         public event AuroraDTMTestEndTestResponse AuroraDTMTestEndTestRsp;
 
-        public delegate void AuroraDTMTestStartResponse(byte Result, object handle);
         public event AuroraDTMTestStartResponse AuroraDTMTestStartRsp;
 
-        public delegate void AuroraDTMTestStopResponse(byte Result, object handle);
         public event AuroraDTMTestStopResponse AuroraDTMTestStopRsp;
 
         /// <summary>
@@ -1053,19 +993,14 @@ namespace Galmeria.Cosmos
         }
         #endregion
         #region Event handling
-        public delegate void MfiRequestAuthentificationChallengeResponseEventEvent(byte CpRevision, byte[] Challenge, ushort ResponseLengthMax, uint TimeoutInMsSinceAuthRequest);
         public event MfiRequestAuthentificationChallengeResponseEventEvent MfiRequestAuthentificationChallengeResponseEvent;
 
-        public delegate void CsrBcspLinkStatusEvent(byte LinkStatus);
         public event CsrBcspLinkStatusEvent CsrBcspLinkStatus; // 25.04
 
-        public delegate void CsrBcspHciEventEvent(byte Channel, byte HciDataLength, byte[] HciData);
         public event CsrBcspHciEventEvent CsrBcspHciEvent; // 25.07
 
-        public delegate void CsrBcspVmMsgEvent(ushort DataLength, ushort H5Channel, ushort[] Data);
         public event CsrBcspVmMsgEvent CsrBcspVmMsg; // 25.11
 
-        public delegate void CsrBcspHqCmdEvent(ushort Cmd, ushort Param, ushort DataLength, ushort H5Channel, ushort RspTransId, ushort[] Data);
         public event CsrBcspHqCmdEvent CsrBcspHqCmd; // 25.13
 
         /// <summary>

@@ -19,6 +19,14 @@ namespace Galmeria.Cosmos
     }
 
     /// <summary>
+    /// Status byte of the settings interface commands, as the settings plug-in names it.
+    /// </summary>
+    public enum SettingsInterface : byte
+    {
+        StatusSuccess = SETTINGINTERFACE_STATUS.DONE,
+    }
+
+    /// <summary>
     /// Product number carried in the smart PID of the device.
     /// </summary>
     public enum EDeviceType : ushort

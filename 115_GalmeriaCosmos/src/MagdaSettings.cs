@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using CosmosCore;
 using Galmeria.Cosmos;
 using CosmosInterfaces;
 
@@ -82,7 +81,7 @@ namespace Galmeria.Cosmos
             Value = 0;
             Status = 0;
 
-            if (m_Device.GetProtocol().SettingsInterfaceRead(Setting.GetTarget(), Setting.GetCollection(), Setting.GetKey(), ref Value, ref Status) == false)
+            if (m_Device.GetProtocol().SettingsInterfaceRead(Setting.GetTarget(), Setting.GetCollection(), Setting.GetKey(), out Value, out Status) == false)
             {
                 Error("Communication failed");
                 return false;
@@ -102,7 +101,7 @@ namespace Galmeria.Cosmos
 
             // Offset and Count must fit in 16 bits. The cast keeps only the low 16 bits, so an
             // Offset of 65536 is sent as 0.
-            if (m_Device.GetProtocol().SettingsInterfaceReadArray(Setting.GetTarget(), Setting.GetCollection(), Setting.GetKey(), (UInt16)Offset, (UInt16)Count, ref Value, ref Status) == false)
+            if (m_Device.GetProtocol().SettingsInterfaceReadArray(Setting.GetTarget(), Setting.GetCollection(), Setting.GetKey(), (UInt16)Offset, (UInt16)Count, out Value, out Status) == false)
             {
                 Error("Communication failed");
                 return false;

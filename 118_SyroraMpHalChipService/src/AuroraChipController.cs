@@ -270,7 +270,7 @@ namespace Syrora.MpHal.ChipService
             // A UTL client error is logged only. It neither faults the state nor gets stored as a
             // background exception.
             if (exception is NinjagoException ninjagoException &&
-                ninjagoException.CommunicationErrorId == ErrorId.UtlClientError)
+                ninjagoException.CommunicationErrorId == global::Syrora.MpHal.Ninjago.ErrorId.UtlClientError)
             {
                 logger?.Error($"{nameof(ErrorId.UtlClientError)} occured on port {Port}, sessionId {mediumSession.SessionId}, exception: {exception}");
                 return exceptionHandled;

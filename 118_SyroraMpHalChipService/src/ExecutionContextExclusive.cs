@@ -157,7 +157,7 @@ namespace Syrora.MpHal.ChipService
                 Logger?.Info(FormattableString.Invariant($"Write RAM scope change variables to HI connected to port: {Port}\r\n{VariableToStringConverter.Convert(Logger, writeTransaction.ScopeChanges)}"), nameof(WriteRamAsync));
                 Logger?.Info(FormattableString.Invariant($"Write RAM state change variables to HI connected to port: {Port}\r\n{VariableToStringConverter.Convert(Logger, writeTransaction.StateChanges)}"), nameof(WriteRamAsync));
                 Logger?.Info(FormattableString.Invariant($"Write RAM variables to HI connected to port: {Port}\r\n{VariableToStringConverter.Convert(Logger, writeTransaction.Variables)}"), nameof(WriteRamAsync));
-                await MemoryChipAccessor.WriteAsync(writeTransaction, endUserSettings).ConfigureAwait(false);                
+                await MemoryChipAccessor.WriteAsync(writeTransaction, endUserSettings, CancellationToken.None).ConfigureAwait(false);                
             }
             // The slot changes and the event is raised only after the write has finished. If the
             // write throws, ActualSlot keeps its old value.
@@ -168,6 +168,20 @@ namespace Syrora.MpHal.ChipService
         /// Will set the slot and raise the state change event
         /// </summary>
         /// <param name="programSlot">Program slot to be activated</param>
+        /// <summary>
+        /// Reads into the cache the NVRAM variables that the RAM view of the new slot (change detection)
+        /// and the program name lookup need and that the cache does not hold yet; the variables to write
+        /// are RAM variables and need nothing read.
+        /// </summary>
+        private async Task EnsureSufficientProgramSetupAsync(int newSlot, IVariable[] variables, IMemoryMapContainer cache)
+        {
+            var missingVariables = DetectRamChanges.GetNvRamVariablesMissingForRamView(cache, newSlot).ToArray();
+            if (missingVariables.Length > 0)
+            {
+                await ReadAsync(missingVariables).ConfigureAwait(false);
+            }
+        }
+
         private async Task SetSlotAndRaiseEvent(int programSlot)
         {
             // An unchanged slot raises no event, so listeners see only real program switches.

@@ -312,7 +312,7 @@ namespace Syrora.MpHal.ChipService
     /// </summary>
     /// <param name="resetType">Type of the reset.</param>
     /// <param name="waitForInstrumentReady">Whether or not to wait for instrument ready after reset</param>
-    public async Task ResetInstrumentAsync(ResetType resetType, bool waitForInstrumentReady = true)
+    public async Task ResetInstrumentAsync(ResetType resetType = ResetType.SoftReset, bool waitForInstrumentReady = true)
     {
       try
       {
@@ -383,7 +383,7 @@ namespace Syrora.MpHal.ChipService
       using (Logger?.CreatePerformanceSensor("ChipService", "WriteRawAsync"))
       {
         await MemoryChipAccessor.WriteRawAsync(physicalMemory).ConfigureAwait(false);
-        Logger?.Info("WriteRaw physical to HI connected to port: {0:N0}\r\n{1}", Port, physicalMemory.Count());
+        Logger?.Info("WriteRaw physical to HI connected to port: {0:N0}\r\n{1}", new object[] { Port, physicalMemory.Count() });
       }
     }
 
@@ -681,8 +681,7 @@ namespace Syrora.MpHal.ChipService
       // instruments are not checked.
       if (actualFittingStateFromChipValue == chipFittingStateValueCompleted && instrumentDetails.GetFittingId() != fittingId)
       {
-        Logger?.Debug(() => string.Invariant($"FittingID_tracking: detectinfo = {instrumentDetails.GetFittingId()}, " +
-          $"NVRAM = {fittingId}"));
+        Logger?.Debug(() => string.Invariant($"FittingID_tracking: detectinfo = {instrumentDetails.GetFittingId()}, NVRAM = {fittingId}"));
         throw new ChipServiceException(ErrorId.FittingIdMismatchDueToProdSetAfterHIIDrop,
              /*internal*/false,
              "The HIID data is not in sync with NVRAM, reboot the instrument by flipping battery drawer");
@@ -785,7 +784,7 @@ namespace Syrora.MpHal.ChipService
       AuroraChipControllerState.CurrentSessionType = connectionOptions.KeepSopiSession ? SessionType.SopiMaster : SessionType.NoSession;
     }
 
-    public Task EnterHighSpeedProgrammingModeAsync(bool disableStreaming, bool disconnectOthers)
+    public Task EnterHighSpeedProgrammingModeAsync(bool disableStreaming, bool disconnectOthers = false)
     {
       var parameters = new Dictionary<string, object>
       {
@@ -985,7 +984,7 @@ namespace Syrora.MpHal.ChipService
     /// <param name="input">The input.</param>
     /// <param name="hintPaths">Optional hint paths to search the command within.</param>
     /// <returns>A task representing the asynchronous operation.</returns>
-    public async Task<IDictionary<string, object>> ExecuteHiCommandAsync(string commandName, IDictionary<string, object> input, params string[] hintPaths)
+    public async Task<IDictionary<string, object>> ExecuteHiCommandAsync(string commandName, IDictionary<string, object> input = null, params string[] hintPaths)
     {
       // hintPaths must not be null here, because its Length is read for the sensor name before the
       // null-safe check below.

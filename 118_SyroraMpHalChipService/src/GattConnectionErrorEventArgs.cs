@@ -8,7 +8,7 @@ namespace Syrora.MpHal.ChipService
     /// </summary>
     class GattConnectionErrorEventArgs
     {
-        public GattConnectionErrorEventArgs(string port, int gattStatusCode, string gattErrorDescription, ErrorId errorId, string context)
+        public GattConnectionErrorEventArgs(string port, int gattStatusCode, string gattErrorDescription, MediumService.ErrorId errorId, string context)
         {
             Port = port;
             GattStatusCode = gattStatusCode;
@@ -23,7 +23,7 @@ namespace Syrora.MpHal.ChipService
 
         public string GattErrorDescription { get; set; }
 
-        public ErrorId ErrorId { get; set; }
+        public MediumService.ErrorId ErrorId { get; set; }
 
         public string Context { get; set; }
     }

@@ -44,7 +44,7 @@ internal interface IExecutionContextGeneral
     /// <summary>
     /// Waits for the instrument to be ready after reset unless told not to.
     /// </summary>
-    Task ResetInstrumentAsync(ResetType resetType, bool waitForInstrumentReady = true);
+    Task ResetInstrumentAsync(ResetType resetType = ResetType.SoftReset, bool waitForInstrumentReady = true);
 
     /// <summary>
     /// By default this verifies the application with a timeout and throws if the instrument is not
@@ -81,7 +81,7 @@ internal interface IExecutionContextGeneral
     /// The flags choose whether streaming is stopped and other connections dropped while in fast
     /// programming mode.
     /// </summary>
-    Task EnterHighSpeedProgrammingModeAsync(bool disableStreaming, bool disconnectOthers);
+    Task EnterHighSpeedProgrammingModeAsync(bool disableStreaming, bool disconnectOthers = false);
     Task ExitHighSpeedProgrammingModeAsync();
     /// <summary>
     /// Uninitialize is synchronous, unlike the other state transitions.
@@ -119,7 +119,7 @@ internal interface IExecutionContextGeneral
     /// </summary>
     Task<IDictionary<string, object>> ExecuteHiCommandAsync(
         string commandName,
-        IDictionary<string, object> input,
+        IDictionary<string, object> input = null,
         params string[] hintPaths);
 
     Task<IEnumerable<HIChipCommand>> ExecuteHiCommandsAsync(

@@ -555,7 +555,7 @@ namespace Syrora.MpHal.ChipService
             var attMediumException = new AttMediumException(eventArgs.ErrorId, eventArgs.GattStatusCode, eventArgs.GattErrorDescription, eventArgs.Context, false, "An error occurred in bluetooth communication");
             // The result is discarded on purpose. Resolution runs without the event waiting for
             // it.
-            _= iac.TryResolveGattError(attMediumException);
+            iac.TryResolveGattError(attMediumException);
         }
 
         private void SubscribeRemoteMediumErrors()

@@ -6,6 +6,7 @@ namespace Syrora.MpHal.ChipService
     public enum ParticipantMode
     {
         Hcp,
-        EndUser
+        EndUser,
+        HcpHost = 2,
     }
 }

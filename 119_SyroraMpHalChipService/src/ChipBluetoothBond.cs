@@ -11,5 +11,7 @@ namespace Syrora.MpHal.ChipService
         None = 10,
         Bonding = 11,
         Bonded = 12,
+        NoBond = 13,
+        NewBond = 14,
     }
 }

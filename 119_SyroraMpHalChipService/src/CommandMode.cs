@@ -20,6 +20,11 @@ namespace Syrora.MpHal.ChipService
         /// <summary>
         /// Mode is set by service while running background command. In this mode, no other HI commands can be sent, GetHIID is allowed to give correct information about system 6500.TCE 111 717 298
         /// </summary>
-        BackgroundOperation = 3
+        BackgroundOperation = 3,
+        NoTransport = 4,
+        Background = 5,
+        BackgroundPersist = 6,
+        BackgroundEnqueueIfBusy = 7,
+        ParallelCancelableDependingOnError = 8,
     }
 }

@@ -15,6 +15,8 @@ namespace Syrora.MpHal.ChipService
         /// Used when other sessions needs information from hi via file system interactive session request
         /// </summary>
         Interactive = 1,
+        EnterLocked = 2,
+        EnterStartupMode = 3,
     }
 
 }

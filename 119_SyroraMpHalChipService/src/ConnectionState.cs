@@ -28,6 +28,7 @@ namespace Syrora.MpHal.ChipService
         /// The connection was lost and is being tried again.
         /// </summary>
         [EnumMember]
-        TimeoutRetry = 6
+        TimeoutRetry = 6,
+        Unused = 7,
     }
 }

@@ -7,6 +7,13 @@ namespace Syrora.MpHal.ChipService
     {
         Normal = 1,
         DeviceUpdate = 2,
-        DeviceInitialize = 3
+        DeviceInitialize = 3,
+        /// <summary>
+        /// The names the chip controller states check with HasFlag: the normal connection, the device-update
+        /// connection and the device-initialize (DFI) connection.
+        /// </summary>
+        Standard = Normal,
+        Critical = DeviceUpdate,
+        Miscellaneous = DeviceInitialize
     }
 }

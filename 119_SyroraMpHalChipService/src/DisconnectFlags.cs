@@ -16,6 +16,20 @@ namespace Syrora.MpHal.ChipService
         PowerOffToShelfMode = 8,
         Reset = 16,
         SilentReset = 32,
-        HardReset = 64
+        HardReset = 64,
+        NoError = 128,
+        ClientRequested = 256,
+        DisconnectNow = 512,
+        TransmitNow = 1024,
+        ResetShortGuardTimeout = 2048,
+        ResetLongGuardTimeout = 4096,
+        AclPacketTimeout = 8192,
+        RuntimeClose = 16384,
+        UpdateComplete = 32768,
+        ClearInstrument = 65536,
+        CleanReinit = 131072,
+        CleanRfInit = 262144,
+        ExitControlledState = 524288,
+        ExitHighSpeedMode = 1048576,
     }
 }

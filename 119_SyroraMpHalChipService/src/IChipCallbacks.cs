@@ -24,7 +24,7 @@ namespace Syrora.MpHal.ChipService
             string errorId,
             string infoMessage,
             bool recoverable,
-            AdditionalErrorInformation additionalErrorInformation);
+            AdditionalErrorInformation additionalErrorInformation = null);
 
         /// <summary>
         /// Receives the combined flag value, not one change at a time.

@@ -22,6 +22,9 @@ namespace Syrora.MpHal.ChipService
         /// Performs the scanning only on already connected devices (e.g. usb connected)
         /// </summary>
         [EnumMember]
-        ConnectedInstruments
+        ConnectedInstruments,
+        ScanForPorts = 3,
+        ScanForNewPorts = 4,
+        DetectStoredPorts = 5,
     }
 }

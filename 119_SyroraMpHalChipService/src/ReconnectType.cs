@@ -7,6 +7,8 @@ namespace Syrora.MpHal.ChipService
         /// </summary>
         None = 0,
         Gatt = 1,
-        UTL = 2
+        UTL = 2,
+        DeviceUpdate = 3,
+        CriticalUpdate = 4,
     }
 }

@@ -11,6 +11,7 @@ namespace Syrora.MpHal.ChipService
         [EnumMember]
         Deterministic,
         [EnumMember]
-        Timed
+        Timed,
+        None = 2,
     }
 }

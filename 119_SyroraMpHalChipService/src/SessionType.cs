@@ -26,6 +26,31 @@ namespace Syrora.MpHal.ChipService
         [EnumMember]
         Dfi,
         [EnumMember]
-        FirmwareImageWrite
+        FirmwareImageWrite,
+        /// <summary>
+        /// Interactive session limited to the core (firmware-level) services.
+        /// </summary>
+        [EnumMember]
+        CoreInteractive,
+        /// <summary>
+        /// The older name of the interactive session.
+        /// </summary>
+        Shared = Interactive,
+        /// <summary>
+        /// No session: the instrument is not connected.
+        /// </summary>
+        Uninitialized = None,
+        NotConnected = None,
+        General = 9,
+        DfuServerUpdateSession = 10,
+        SopiMaster = 11,
+        NoSession = 12,
+        Main = 13,
+        Startup = 14,
+        FittingCloudSession = 15,
+        ConnectedUnsecured = 16,
+        FittingSession = 17,
+        ConnectedSecured = 18,
+        ExclusiveProgramming = 19,
     }
 }

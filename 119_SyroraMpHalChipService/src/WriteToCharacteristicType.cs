@@ -11,6 +11,7 @@ namespace Syrora.MpHal.ChipService
         [EnumMember]
         WithResponse,
         [EnumMember]
-        WithoutResponse
+        WithoutResponse,
+        WriteCommandWithResponse = 2,
     }
 }

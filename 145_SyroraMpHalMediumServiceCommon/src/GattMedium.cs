@@ -117,31 +117,31 @@ namespace Syrora.MpHal.MediumService.Common
                 portLocked = await MediumService.WaitPortAsync(connectionId, port).ConfigureAwait(false);
                 if (!portLocked)
                 {
-                    throw new MediumException(ErrorId.DiagnosticDeviceNotFound, isSent: false, "No media logged in on " + connectionId);
+                    throw new MediumException(ErrorId.DiagnosticDeviceNotFound, recoverable: false, "No media logged in on " + connectionId);
                 }
 
                 if (!MediumService.TryGetMediumController(connectionId, out IMediumController? mediumController))
                 {
-                    throw new MediumException(ErrorId.DiagnosticDeviceNotFound, isSent: false, "No media logged in on " + connectionId);
+                    throw new MediumException(ErrorId.DiagnosticDeviceNotFound, recoverable: false, "No media logged in on " + connectionId);
                 }
 
                 var isOpen = await mediumController.GetIsOpenAsync().ConfigureAwait(false);
                 if (!isOpen)
                 {
-                    throw new MediumException(ErrorId.DiagnosticDeviceNotFound, isSent: false, "No media logged in on " + connectionId);
+                    throw new MediumException(ErrorId.DiagnosticDeviceNotFound, recoverable: false, "No media logged in on " + connectionId);
                 }
 
                 var isConnected = await mediumController.IsConnectedAsync(port).ConfigureAwait(false);
                 if (!isConnected)
                 {
-                    throw new MediumException(ErrorId.DiagnosticDeviceNotConnected, isSent: false, $"No instrument available on port {port} on {connectionId}");
+                    throw new MediumException(ErrorId.DiagnosticDeviceNotConnected, recoverable: false, $"No instrument available on port {port} on {connectionId}");
                 }
 
                 return await func(mediumController).ConfigureAwait(false);
             }
             catch (Exception ex) when (ex is not MediumException)
             {
-                throw new MediumException(ErrorId.MediumUnknownError, isSent: false, "Medium error for " + connectionId, ex);
+                throw new MediumException(ErrorId.MediumUnknownError, recoverable: false, "Medium error for " + connectionId, ex);
             }
             finally
             {

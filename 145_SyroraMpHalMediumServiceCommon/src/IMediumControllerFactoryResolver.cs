@@ -1,4 +1,3 @@
-using Syrora.MpHal.MediumServiceInterface;
 
 namespace Syrora.MpHal.MediumService.Common;
 

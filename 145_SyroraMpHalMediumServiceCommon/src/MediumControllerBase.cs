@@ -64,6 +64,19 @@ namespace Syrora.MpHal.MediumService.Common
             return Task.FromResult(false);
         }
 
+        /// <summary>
+        /// Bonding is changed by the port controller of the port; an unknown port cannot be bonded.
+        /// </summary>
+        public Task UpdateBondingAsync(string port, BondingOption bondingOption)
+        {
+            if (this.portControllers.TryGetValue(port, out var portController))
+            {
+                return portController.UpdateBondingAsync(bondingOption);
+            }
+
+            throw new InvalidOperationException($"No port controller for port {port}.");
+        }
+
         public async Task<bool> ConnectAsync(string port, ConnectOptions connectOptions = null)
         {
             // A port that is already tracked keeps its port controller. It is reconnected in place

@@ -7,6 +7,8 @@ namespace Syrora.MpHal.MediumService
     {
         Implicit,
         Explicit,
-        Undefined
+        Undefined,
+        AutoReconnect = Implicit,
+        None = Undefined,
     }
 }

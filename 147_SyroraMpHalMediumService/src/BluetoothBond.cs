@@ -29,6 +29,8 @@ namespace Syrora.MpHal.MediumService
         ///     for providing link keys, but dynamically negotiated link keys
         ///     are also supported.
         /// </summary>
-        Bonded = 12
+        Bonded = 12,
+        NoBond = 13,
+        NewBond = 14,
     }
 }

@@ -21,6 +21,17 @@ namespace Syrora.MpHal.MediumService
 
         [EnumMember] MediumConnectionTimeout,
 
-        [EnumMember] MediumConnectionCancelled
+        [EnumMember] MediumConnectionCancelled,
+        BluetoothNotEnabled = 6,
+        BluetoothNoPermission = 7,
+        BluetoothMediumDisabled = 8,
+        BluetoothMediumLocationNoPermission = 9,
+
+        // Names the medium service uses for the conditions above.
+        AdapterNotPresent = MediumNotAccessible,
+        AdapterMissingPresentOrComPortLocked = MediumNotAccessible,
+        ConnectionKeyMissingOrHasInvalidValues = MediumConnectionKeyError,
+        OpenTimeout = MediumConnectionTimeout,
+        Cancelled = MediumConnectionCancelled,
     }
 }

@@ -34,6 +34,30 @@ namespace Syrora.MpHal.MediumService
         MediumConnectionTimeout = 21,
         MediumConnectionCancelled = 22,
         RemoteMediumDisconnected = 23,
-        RemoteMediumBluetoothOff = 24
+        RemoteMediumBluetoothOff = 24,
+        RemoteMediumConnectionLost = 25,
+        OperationCancelled = 26,
+        DetectionTimeout = 27,
+        BondRemoved = 28,
+
+        // Errors the medium controllers report.
+        OpenFailed = 29,
+        DiagnosticDeviceNotFound = 30,
+        DiagnosticDeviceNotConnected = 31,
+        MediumUnknownError = 32,
+        HiProDriverVersionTooOld = 33,
+        HiProFirmwareVersionTooOld = 34,
+        HiProFaultyVersionInfo = 35,
+        HiProOpenOperationFailed = 36,
+        HiProReceiveTimeOut = 37,
+        HiProCommunicationFailed = 38,
+        General = 39,
+        MessagingFailure = 40,
+        MediumNotAvailable = 41,
+        MediumInstrumentNotFound = 42,
+        MediumOperationCanceled = 43,
+        MediumKeyNotFoundOrHasInvalidValue = 44,
+        MediumTimeout = 45,
+        MediumDetectionFailed = 46,
     }
 }

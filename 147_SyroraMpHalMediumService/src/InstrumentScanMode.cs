@@ -17,6 +17,14 @@ namespace Syrora.MpHal.MediumService
         /// <summary>
         ///     Only scans for bonded instruments without advertising
         /// </summary>
-        [EnumMember] AlreadyBondedInstruments
+        [EnumMember] AlreadyBondedInstruments,
+        ScanForNewInstruments = 2,
+        ScanForAllInstrument = 3,
+
+        // Names the medium controllers use.
+        Default = DiscoverInstruments,
+        DiscoverDevices = DiscoverInstruments,
+        CommunicationInterface = DiscoverInstruments,
+        ScanAll = ScanForAllInstrument,
     }
 }

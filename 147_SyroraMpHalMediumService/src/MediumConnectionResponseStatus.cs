@@ -13,6 +13,11 @@ namespace Syrora.MpHal.MediumService
         /// </summary>
         [EnumMember] ConnectionOk,
 
-        [EnumMember] ConnectionError
+        [EnumMember] ConnectionError,
+        Failure = 2,
+
+        OK = ConnectionOk,
+
+        ResponseError = ConnectionError,
     }
 }

@@ -24,6 +24,14 @@ namespace Syrora.MpHal.MediumService
             this.IsReadOnly = readOnly;
         }
 
+        /// <summary>
+        /// A property whose value can be changed later.
+        /// </summary>
+        public MediumProperty(string name, Type type, object value)
+            : this(name, type, value, false)
+        {
+        }
+
         public string Name { get; }
 
         public Type ValueType { get; }

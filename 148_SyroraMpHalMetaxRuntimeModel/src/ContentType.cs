@@ -11,5 +11,6 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         Undefined = 0,
         BuildTime = 1,
         Runtime = 2,
+        Data = 3,
     }
 }

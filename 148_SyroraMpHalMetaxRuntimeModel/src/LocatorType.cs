@@ -37,6 +37,12 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         NvramIndirect = Diet,
         RawNvram = Raw,
         ActionAudiogramNvram = ActionNvram,
-        ActionAudiogramRam = ActionRam
+        ActionAudiogramRam = ActionRam,
+        Flash = 51,
+        MemoryMapAddress = 52,
+        DataFlash = 53,
+        NVM = 54,
+        MetaxRam = 55,
+        System = 56,
     }
 }

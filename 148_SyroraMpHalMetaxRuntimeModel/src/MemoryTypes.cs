@@ -15,6 +15,9 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         RamOnly = 3,
         NvRam = 4,
         NvRamOnly = 5,
-        RAM = Ram
+        RAM = Ram,
+        Default = 8,
+        RamSpi = 16,
+        Nvram = 32,
     }
 }

@@ -8,6 +8,9 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         Undefined = 0,
         Ram = 1,
         NvRam = 2,
-        Buffered = 3
+        Buffered = 3,
+        DspRam = 4,
+        NvramRam = 5,
+        InVap = 6,
     }
 }

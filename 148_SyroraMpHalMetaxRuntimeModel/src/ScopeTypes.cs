@@ -14,6 +14,15 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         Session = General,
         Runtime = Boot,
         Identification = Group,
-        Record = Program
+        Record = Program,
+        NvRam = 4,
+        Ram = 5,
+        Undefined = 6,
+        Shadow = 7,
+        Live = 8,
+        User = 9,
+        Conditional = 10,
+        Diagnostic = 11,
+        Version = 12,
     }
 }

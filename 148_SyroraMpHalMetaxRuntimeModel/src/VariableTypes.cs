@@ -21,6 +21,9 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         CoreDumpData = 64,
         CoreDumpMeta = 128,
         CoreDumpMetaData = 256,
-        State = 512
+        State = 512,
+        ChipTypeDependent = 1024,
+        ChipTypeUniqueReset = 2048,
+        UniqueReset = 4096,
     }
 }

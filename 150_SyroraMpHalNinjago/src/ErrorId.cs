@@ -36,6 +36,10 @@ namespace Syrora.MpHal.Ninjago
         /// UtlClientError is the last member and has the value 23.
         /// </summary>
         UtlClientError,
-        InstrumentBatteryLowFail
+        InstrumentBatteryLowFail,
+        ConnectionLost = 25,
+        DeviceReset = 26,
+        HiBadSessionState = 27,
+        InvalidPricePoint = 28,
     }
 }

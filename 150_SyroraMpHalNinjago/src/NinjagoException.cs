@@ -51,6 +51,11 @@ namespace Syrora.MpHal.Ninjago
         public ErrorId CommunicationErrorId { get; private set; }
 
         /// <summary>
+        /// The legacy error code the instrument answered with, when it answered with one.
+        /// </summary>
+        public LegacyErrorId LegacyError { get; init; }
+
+        /// <summary>
         /// Gets the business error identifier that matches the communication error identifier.
         /// </summary>
         public string? BusinessErrorId => ErrorIdMapping.Instance().GetBusinessErrorId(CommunicationErrorId);

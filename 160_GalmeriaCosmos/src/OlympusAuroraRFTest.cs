@@ -6,7 +6,7 @@ namespace Galmeria.Cosmos
     /// <summary>
     /// Olympus Rf test
     /// </summary>
-    public class OlympusAuroraRFTest : IDeveloperAuroraRFTest
+    public partial class OlympusAuroraRFTest : IDeveloperAuroraRFTest
     {
         /// <summary>
         /// Check on command status

@@ -1,6 +1,5 @@
 using System;
 using Galmeria.Cosmos.UsbHid;
-using Nautilus;
 
 namespace Galmeria.Cosmos
 {

@@ -1,5 +1,4 @@
 using System;
-using Galmeria.NvApi;
 namespace Galmeria.Cosmos
 {
     public partial class OlympusProtocol : NautilusProtocol // Olympus class
@@ -24,10 +23,10 @@ namespace Galmeria.Cosmos
             StateCount = 0x0;
             TransitionCount = 0x0;
             TriggerCount = 0x0;
-            byte[] Opcodes_FsmInfo = this.Opcodes_FsmInfo;
+            byte[] Opcodes_FsmInfo = OlympusProtocol.Opcodes_FsmInfo;
             // The expected reply is 32 name characters plus three 2-byte counts, so this field
             // needs to be at least 38 for every read below to succeed.
-            int LengthRecv = this.LengthRecv_FsmInfo;
+            int LengthRecv = OlympusProtocol.LengthRecv_FsmInfo;
             ByteStream sStream = new ByteStream(Opcodes_FsmInfo);
             sStream.Put(Id);
             ByteStream rStream;
@@ -69,7 +68,7 @@ namespace Galmeria.Cosmos
             Parent = 0x0;
             Sibling = 0x0;
             Parallel = 0x0;
-            byte[] Opcodes_FsmStateInfo = this.Opcodes_FsmStateInfo;
+            byte[] Opcodes_FsmStateInfo = OlympusProtocol.Opcodes_FsmStateInfo;
             // 64 name characters + three 2-byte fields + 1 byte = 71 bytes, the exact reply size.
             int LengthRecv = 71;
             ByteStream sStream = new ByteStream(Opcodes_FsmStateInfo);
@@ -102,8 +101,8 @@ namespace Galmeria.Cosmos
         out char[] Name)
         {
             Name = null;
-            byte[] Opcodes_FsmActiveStateNames = this.Opcodes_FsmActiveStateNames;
-            int LengthRecv = this.LengthRecv_FsmActiveStateNames;
+            byte[] Opcodes_FsmActiveStateNames = OlympusProtocol.Opcodes_FsmActiveStateNames;
+            int LengthRecv = OlympusProtocol.LengthRecv_FsmActiveStateNames;
             ByteStream sStream = new ByteStream(Opcodes_FsmActiveStateNames);
             sStream.Put(Id);
             ByteStream rStream;
@@ -129,7 +128,7 @@ namespace Galmeria.Cosmos
         out byte[] States)
         {
             States = null;
-            byte[] Opcodes_FsmActiveStates = this.Opcodes_FsmActiveStates;
+            byte[] Opcodes_FsmActiveStates = OlympusProtocol.Opcodes_FsmActiveStates;
             int LengthRecv = 64;
             ByteStream sStream = new ByteStream(Opcodes_FsmActiveStates);
             sStream.Put(Id);
@@ -160,7 +159,7 @@ namespace Galmeria.Cosmos
             Status = 0x0;
             Entries = 0x0;
             Data = null;
-            byte[] Opcodes_FsmReadLog = this.Opcodes_FsmReadLog;
+            byte[] Opcodes_FsmReadLog = OlympusProtocol.Opcodes_FsmReadLog;
             // 1 status byte + 1 entries byte + the data block.
             int LengthRecv = 258;
             ByteStream sStream = new ByteStream(Opcodes_FsmReadLog);
@@ -192,7 +191,7 @@ namespace Galmeria.Cosmos
         public virtual bool DebugLoggerCount(out byte Count)
         {
             Count = 0x0;
-            byte[] Opcodes_DebugLoggerCount = this.Opcodes_DebugLoggerCount;
+            byte[] Opcodes_DebugLoggerCount = OlympusProtocol.Opcodes_DebugLoggerCount;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_DebugLoggerCount);
             ByteStream rStream;
@@ -216,7 +215,7 @@ namespace Galmeria.Cosmos
         out char[] Descriptor)
         {
             Descriptor = null;
-            byte[] Opcodes_DebugLoggerInfo = this.Opcodes_DebugLoggerInfo;
+            byte[] Opcodes_DebugLoggerInfo = OlympusProtocol.Opcodes_DebugLoggerInfo;
             // The descriptor fills the whole 32-byte reply.
             int LengthRecv = 32;
             ByteStream sStream = new ByteStream(Opcodes_DebugLoggerInfo);
@@ -242,7 +241,7 @@ namespace Galmeria.Cosmos
         out byte SourceCount)
         {
             SourceCount = 0x0;
-            byte[] Opcodes_DebugLoggerSourceCount = this.Opcodes_DebugLoggerSourceCount;
+            byte[] Opcodes_DebugLoggerSourceCount = OlympusProtocol.Opcodes_DebugLoggerSourceCount;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_DebugLoggerSourceCount);
             sStream.Put(Id);
@@ -268,7 +267,7 @@ namespace Galmeria.Cosmos
         out char[] Descriptor)
         {
             Descriptor = null;
-            byte[] Opcodes_DebugLoggerSourceInfo = this.Opcodes_DebugLoggerSourceInfo;
+            byte[] Opcodes_DebugLoggerSourceInfo = OlympusProtocol.Opcodes_DebugLoggerSourceInfo;
             // The source descriptor fills the whole 32-byte reply.
             int LengthRecv = 32;
             ByteStream sStream = new ByteStream(Opcodes_DebugLoggerSourceInfo);
@@ -295,7 +294,7 @@ namespace Galmeria.Cosmos
         out uint TicksPerSecond)
         {
             TicksPerSecond = 0x00000000;
-            byte[] Opcodes_DebugLoggerTimeResolution = this.Opcodes_DebugLoggerTimeResolution;
+            byte[] Opcodes_DebugLoggerTimeResolution = OlympusProtocol.Opcodes_DebugLoggerTimeResolution;
             int LengthRecv = 4;
             ByteStream sStream = new ByteStream(Opcodes_DebugLoggerTimeResolution);
             sStream.Put(Id);
@@ -324,7 +323,7 @@ namespace Galmeria.Cosmos
             Data = null;
             Entries = 0x0;
             Status = 0x0;
-            byte[] Opcodes_DebugLoggerReadEntries = this.Opcodes_DebugLoggerReadEntries;
+            byte[] Opcodes_DebugLoggerReadEntries = OlympusProtocol.Opcodes_DebugLoggerReadEntries;
             // The same 258-byte size as FsmReadLog, but with a different field order, shown below.
             int LengthRecv = 258;
             ByteStream sStream = new ByteStream(Opcodes_DebugLoggerReadEntries);
@@ -355,7 +354,7 @@ namespace Galmeria.Cosmos
         out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_DebugLoggerDeleteEntry = this.Opcodes_DebugLoggerDeleteEntry;
+            byte[] Opcodes_DebugLoggerDeleteEntry = OlympusProtocol.Opcodes_DebugLoggerDeleteEntry;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_DebugLoggerDeleteEntry);
             sStream.Put(Id);
@@ -380,7 +379,7 @@ namespace Galmeria.Cosmos
         out uint Time)
         {
             Time = 0x00000000;
-            byte[] Opcodes_DebugLoggerTime = this.Opcodes_DebugLoggerTime;
+            byte[] Opcodes_DebugLoggerTime = OlympusProtocol.Opcodes_DebugLoggerTime;
             int LengthRecv = 4;
             ByteStream sStream = new ByteStream(Opcodes_DebugLoggerTime);
             sStream.Put(Id);
@@ -405,7 +404,7 @@ namespace Galmeria.Cosmos
         out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_FlashOpen = this.Opcodes_FlashOpen;
+            byte[] Opcodes_FlashOpen = OlympusProtocol.Opcodes_FlashOpen;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_FlashOpen);
             // The password is sent as exactly 12 characters, so longer passwords are cut and
@@ -431,7 +430,7 @@ namespace Galmeria.Cosmos
         public virtual bool FlashPageCount(out uint Pages)
         {
             Pages = 0x00000000;
-            byte[] Opcodes_FlashPageCount = this.Opcodes_FlashPageCount;
+            byte[] Opcodes_FlashPageCount = OlympusProtocol.Opcodes_FlashPageCount;
             int LengthRecv = 4;
             ByteStream sStream = new ByteStream(Opcodes_FlashPageCount);
             ByteStream rStream;
@@ -459,7 +458,7 @@ namespace Galmeria.Cosmos
             PageSize = 0x00000000;
             SegmentCount = 0x00000000;
             SegmentSize = 0x00000000;
-            byte[] Opcodes_FlashPageInfo = this.Opcodes_FlashPageInfo;
+            byte[] Opcodes_FlashPageInfo = OlympusProtocol.Opcodes_FlashPageInfo;
             // Three 4-byte unsigned fields make 12 bytes.
             int LengthRecv = 12;
             ByteStream sStream = new ByteStream(Opcodes_FlashPageInfo);
@@ -489,7 +488,7 @@ namespace Galmeria.Cosmos
         out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_FlashWrite = this.Opcodes_FlashWrite;
+            byte[] Opcodes_FlashWrite = OlympusProtocol.Opcodes_FlashWrite;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_FlashWrite);
             sStream.Put(Page);
@@ -521,7 +520,7 @@ namespace Galmeria.Cosmos
         {
             Status = 0x0;
             Data = null;
-            byte[] Opcodes_FlashRead = this.Opcodes_FlashRead;
+            byte[] Opcodes_FlashRead = OlympusProtocol.Opcodes_FlashRead;
             // 257 = 1 status byte + the data block.
             int LengthRecv = 257;
             ByteStream sStream = new ByteStream(Opcodes_FlashRead);
@@ -551,7 +550,7 @@ namespace Galmeria.Cosmos
         out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_FlashErasePage = this.Opcodes_FlashErasePage;
+            byte[] Opcodes_FlashErasePage = OlympusProtocol.Opcodes_FlashErasePage;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_FlashErasePage);
             sStream.Put(Page);
@@ -582,7 +581,7 @@ namespace Galmeria.Cosmos
             Segment = 0x00000000;
             Offset = 0x00000000;
             Status = 0x0;
-            byte[] Opcodes_FlashAddressInfo = this.Opcodes_FlashAddressInfo;
+            byte[] Opcodes_FlashAddressInfo = OlympusProtocol.Opcodes_FlashAddressInfo;
             // Three 4-byte fields plus a 1-byte status add up to 13 bytes.
             int LengthRecv = 13;
             ByteStream sStream = new ByteStream(Opcodes_FlashAddressInfo);
@@ -610,7 +609,7 @@ namespace Galmeria.Cosmos
         public virtual bool InputOutputAnalogOutputCount(out uint Count)
         {
             Count = 0x00000000;
-            byte[] Opcodes_InputOutputAnalogOutputCount = this.Opcodes_InputOutputAnalogOutputCount;
+            byte[] Opcodes_InputOutputAnalogOutputCount = OlympusProtocol.Opcodes_InputOutputAnalogOutputCount;
             int LengthRecv = 4;
             ByteStream sStream = new ByteStream(Opcodes_InputOutputAnalogOutputCount);
             ByteStream rStream;
@@ -644,10 +643,10 @@ namespace Galmeria.Cosmos
             Type = 0x0;
             State = 0x0;
             Descriptor = null;
-            byte[] Opcodes_InputOutputAnalogOutputGet = this.Opcodes_InputOutputAnalogOutputGet;
+            byte[] Opcodes_InputOutputAnalogOutputGet = OlympusProtocol.Opcodes_InputOutputAnalogOutputGet;
             // 3 four-byte ints + 2 bytes + 16 descriptor characters give 30 bytes, the minimum
             // this field must hold.
-            int LengthRecv = this.LengthRecv_InputOutputAnalogOutputGet;
+            int LengthRecv = OlympusProtocol.LengthRecv_InputOutputAnalogOutputGet;
             ByteStream sStream = new ByteStream(Opcodes_InputOutputAnalogOutputGet);
             sStream.Put(Id);
             ByteStream rStream;
@@ -679,7 +678,7 @@ namespace Galmeria.Cosmos
         out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_InputOutputAnalogOutputSet = this.Opcodes_InputOutputAnalogOutputSet;
+            byte[] Opcodes_InputOutputAnalogOutputSet = OlympusProtocol.Opcodes_InputOutputAnalogOutputSet;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_InputOutputAnalogOutputSet);
             sStream.Put(Id);
@@ -706,7 +705,7 @@ namespace Galmeria.Cosmos
         out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_InputOutputAnalogOutputEnable = this.Opcodes_InputOutputAnalogOutputEnable;
+            byte[] Opcodes_InputOutputAnalogOutputEnable = OlympusProtocol.Opcodes_InputOutputAnalogOutputEnable;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_InputOutputAnalogOutputEnable);
             sStream.Put(Id);
@@ -731,7 +730,7 @@ namespace Galmeria.Cosmos
         public virtual bool InputOutputAnalogInputCount(out uint Count)
         {
             Count = 0x00000000;
-            byte[] Opcodes_InputOutputAnalogInputCount = this.Opcodes_InputOutputAnalogInputCount;
+            byte[] Opcodes_InputOutputAnalogInputCount = OlympusProtocol.Opcodes_InputOutputAnalogInputCount;
             int LengthRecv = 4;
             ByteStream sStream = new ByteStream(Opcodes_InputOutputAnalogInputCount);
             ByteStream rStream;
@@ -763,10 +762,10 @@ namespace Galmeria.Cosmos
             Type = 0x0;
             State = 0x0;
             Descriptor = null;
-            byte[] Opcodes_InputOutputAnalogInputInfo = this.Opcodes_InputOutputAnalogInputInfo;
+            byte[] Opcodes_InputOutputAnalogInputInfo = OlympusProtocol.Opcodes_InputOutputAnalogInputInfo;
             // 2 four-byte ints + 2 bytes + 16 descriptor characters give 26 bytes, the minimum
             // this field must hold.
-            int LengthRecv = this.LengthRecv_InputOutputAnalogInputInfo;
+            int LengthRecv = OlympusProtocol.LengthRecv_InputOutputAnalogInputInfo;
             ByteStream sStream = new ByteStream(Opcodes_InputOutputAnalogInputInfo);
             sStream.Put(Id);
             ByteStream rStream;
@@ -798,7 +797,7 @@ namespace Galmeria.Cosmos
         {
             Value = 0x0;
             Status = 0x0;
-            byte[] Opcodes_InputOutputAnalogInputGet = this.Opcodes_InputOutputAnalogInputGet;
+            byte[] Opcodes_InputOutputAnalogInputGet = OlympusProtocol.Opcodes_InputOutputAnalogInputGet;
             // A 4-byte signed value plus a status byte make 5 bytes.
             int LengthRecv = 5;
             ByteStream sStream = new ByteStream(Opcodes_InputOutputAnalogInputGet);
@@ -826,7 +825,7 @@ namespace Galmeria.Cosmos
         out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_InputOutputAnalogInputEnable = this.Opcodes_InputOutputAnalogInputEnable;
+            byte[] Opcodes_InputOutputAnalogInputEnable = OlympusProtocol.Opcodes_InputOutputAnalogInputEnable;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_InputOutputAnalogInputEnable);
             sStream.Put(Id);
@@ -854,7 +853,7 @@ namespace Galmeria.Cosmos
         {
             Scaling = 0x00;
             Status = 0x0;
-            byte[] Opcodes_InputOutputAnalogOutputScalingGet = this.Opcodes_InputOutputAnalogOutputScalingGet;
+            byte[] Opcodes_InputOutputAnalogOutputScalingGet = OlympusProtocol.Opcodes_InputOutputAnalogOutputScalingGet;
             // A 2-byte scaling value plus a status byte make 3 bytes.
             int LengthRecv = 3;
             ByteStream sStream = new ByteStream(Opcodes_InputOutputAnalogOutputScalingGet);
@@ -882,7 +881,7 @@ namespace Galmeria.Cosmos
         out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_InputOutputAnalogOutputScalingSet = this.Opcodes_InputOutputAnalogOutputScalingSet;
+            byte[] Opcodes_InputOutputAnalogOutputScalingSet = OlympusProtocol.Opcodes_InputOutputAnalogOutputScalingSet;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_InputOutputAnalogOutputScalingSet);
             sStream.Put(Id);
@@ -907,7 +906,7 @@ namespace Galmeria.Cosmos
         public virtual bool NautilusGPIOGetPorts(out byte Ports)
         {
             Ports = 0x0;
-            byte[] Opcodes_NautilusGPIOGetPorts = this.Opcodes_NautilusGPIOGetPorts;
+            byte[] Opcodes_NautilusGPIOGetPorts = OlympusProtocol.Opcodes_NautilusGPIOGetPorts;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_NautilusGPIOGetPorts);
             ByteStream rStream;
@@ -931,7 +930,7 @@ namespace Galmeria.Cosmos
         out byte Pins)
         {
             Pins = 0x0;
-            byte[] Opcodes_NautilusGPIOGetPins = this.Opcodes_NautilusGPIOGetPins;
+            byte[] Opcodes_NautilusGPIOGetPins = OlympusProtocol.Opcodes_NautilusGPIOGetPins;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_NautilusGPIOGetPins);
             sStream.Put(Port);
@@ -957,7 +956,7 @@ namespace Galmeria.Cosmos
         out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_NautilusGPIOClearOutputPin = this.Opcodes_NautilusGPIOClearOutputPin;
+            byte[] Opcodes_NautilusGPIOClearOutputPin = OlympusProtocol.Opcodes_NautilusGPIOClearOutputPin;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_NautilusGPIOClearOutputPin);
             sStream.Put(Port);
@@ -984,7 +983,7 @@ namespace Galmeria.Cosmos
         out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_NautilusGPIOSetOutputPin = this.Opcodes_NautilusGPIOSetOutputPin;
+            byte[] Opcodes_NautilusGPIOSetOutputPin = OlympusProtocol.Opcodes_NautilusGPIOSetOutputPin;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_NautilusGPIOSetOutputPin);
             sStream.Put(Port);
@@ -1013,7 +1012,7 @@ namespace Galmeria.Cosmos
         {
             Status = 0x0;
             Value = 0x0;
-            byte[] Opcodes_NautilusGPIOReadPin = this.Opcodes_NautilusGPIOReadPin;
+            byte[] Opcodes_NautilusGPIOReadPin = OlympusProtocol.Opcodes_NautilusGPIOReadPin;
             int LengthRecv = 2;
             ByteStream sStream = new ByteStream(Opcodes_NautilusGPIOReadPin);
             sStream.Put(Port);
@@ -1043,7 +1042,7 @@ namespace Galmeria.Cosmos
         {
             Status = null;
             Value = null;
-            byte[] Opcodes_NautilusGPIOReadPort = this.Opcodes_NautilusGPIOReadPort;
+            byte[] Opcodes_NautilusGPIOReadPort = OlympusProtocol.Opcodes_NautilusGPIOReadPort;
             // 64 = 32 status bytes + 32 value bytes.
             int LengthRecv = 64;
             ByteStream sStream = new ByteStream(Opcodes_NautilusGPIOReadPort);
@@ -1074,7 +1073,7 @@ namespace Galmeria.Cosmos
         out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_NautilusGPIOConfigurePin = this.Opcodes_NautilusGPIOConfigurePin;
+            byte[] Opcodes_NautilusGPIOConfigurePin = OlympusProtocol.Opcodes_NautilusGPIOConfigurePin;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_NautilusGPIOConfigurePin);
             sStream.Put(Port);
@@ -1104,7 +1103,7 @@ namespace Galmeria.Cosmos
         {
             Status = 0x0;
             Config = 0x0;
-            byte[] Opcodes_NautilusGPIOReadPinConfig = this.Opcodes_NautilusGPIOReadPinConfig;
+            byte[] Opcodes_NautilusGPIOReadPinConfig = OlympusProtocol.Opcodes_NautilusGPIOReadPinConfig;
             int LengthRecv = 2;
             ByteStream sStream = new ByteStream(Opcodes_NautilusGPIOReadPinConfig);
             sStream.Put(Port);
@@ -1133,7 +1132,7 @@ namespace Galmeria.Cosmos
         {
             Status = null;
             Config = null;
-            byte[] Opcodes_NautilusGPIOReadPortConfig = this.Opcodes_NautilusGPIOReadPortConfig;
+            byte[] Opcodes_NautilusGPIOReadPortConfig = OlympusProtocol.Opcodes_NautilusGPIOReadPortConfig;
             int LengthRecv = 64;
             ByteStream sStream = new ByteStream(Opcodes_NautilusGPIOReadPortConfig);
             sStream.Put(Port);
@@ -1163,7 +1162,7 @@ namespace Galmeria.Cosmos
         out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_NautilusGPIOConfigurePinPeriph = this.Opcodes_NautilusGPIOConfigurePinPeriph;
+            byte[] Opcodes_NautilusGPIOConfigurePinPeriph = OlympusProtocol.Opcodes_NautilusGPIOConfigurePinPeriph;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_NautilusGPIOConfigurePinPeriph);
             sStream.Put(Port);
@@ -1193,7 +1192,7 @@ namespace Galmeria.Cosmos
         {
             Status = 0x0;
             Config = 0x0;
-            byte[] Opcodes_NautilusGPIOReadPinPeriph = this.Opcodes_NautilusGPIOReadPinPeriph;
+            byte[] Opcodes_NautilusGPIOReadPinPeriph = OlympusProtocol.Opcodes_NautilusGPIOReadPinPeriph;
             int LengthRecv = 2;
             ByteStream sStream = new ByteStream(Opcodes_NautilusGPIOReadPinPeriph);
             sStream.Put(Port);
@@ -1222,7 +1221,7 @@ namespace Galmeria.Cosmos
         {
             Status = null;
             Config = null;
-            byte[] Opcodes_NautilusGPIOReadPortPeriph = this.Opcodes_NautilusGPIOReadPortPeriph;
+            byte[] Opcodes_NautilusGPIOReadPortPeriph = OlympusProtocol.Opcodes_NautilusGPIOReadPortPeriph;
             int LengthRecv = 64;
             ByteStream sStream = new ByteStream(Opcodes_NautilusGPIOReadPortPeriph);
             sStream.Put(Port);
@@ -1253,7 +1252,7 @@ namespace Galmeria.Cosmos
         {
             Value = 0x0;
             Status = 0x0;
-            byte[] Opcodes_CodecControlRead = this.Opcodes_CodecControlRead;
+            byte[] Opcodes_CodecControlRead = OlympusProtocol.Opcodes_CodecControlRead;
             int LengthRecv = 2;
             ByteStream sStream = new ByteStream(Opcodes_CodecControlRead);
             sStream.Put(Page);
@@ -1283,7 +1282,7 @@ namespace Galmeria.Cosmos
         out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_CodecControlWrite = this.Opcodes_CodecControlWrite;
+            byte[] Opcodes_CodecControlWrite = OlympusProtocol.Opcodes_CodecControlWrite;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_CodecControlWrite);
             sStream.Put(Page);
@@ -1314,7 +1313,7 @@ namespace Galmeria.Cosmos
         {
             Value = null;
             Status = 0x0;
-            byte[] Opcodes_CodecControlReadArray = this.Opcodes_CodecControlReadArray;
+            byte[] Opcodes_CodecControlReadArray = OlympusProtocol.Opcodes_CodecControlReadArray;
             // 17 = 16 value bytes + 1 status byte.
             int LengthRecv = 17;
             ByteStream sStream = new ByteStream(Opcodes_CodecControlReadArray);
@@ -1348,7 +1347,7 @@ namespace Galmeria.Cosmos
         out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_CodecControlWriteArray = this.Opcodes_CodecControlWriteArray;
+            byte[] Opcodes_CodecControlWriteArray = OlympusProtocol.Opcodes_CodecControlWriteArray;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_CodecControlWriteArray);
             sStream.Put(Page);
@@ -1377,7 +1376,7 @@ namespace Galmeria.Cosmos
         public virtual bool CodecControlReset(out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_CodecControlReset = this.Opcodes_CodecControlReset;
+            byte[] Opcodes_CodecControlReset = OlympusProtocol.Opcodes_CodecControlReset;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_CodecControlReset);
             ByteStream rStream;
@@ -1404,7 +1403,7 @@ namespace Galmeria.Cosmos
             Timeout = 0x00000000;
             Delta = 0x00000000;
             State = 0x0;
-            byte[] Opcodes_SelfTestWatchdogInfo = this.Opcodes_SelfTestWatchdogInfo;
+            byte[] Opcodes_SelfTestWatchdogInfo = OlympusProtocol.Opcodes_SelfTestWatchdogInfo;
             // Two 4-byte fields plus a state byte make 9 bytes.
             int LengthRecv = 9;
             ByteStream sStream = new ByteStream(Opcodes_SelfTestWatchdogInfo);
@@ -1429,7 +1428,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool SelfTestWatchdogTest(uint Duration)
         {
-            byte[] Opcodes_SelfTestWatchdogTest = this.Opcodes_SelfTestWatchdogTest;
+            byte[] Opcodes_SelfTestWatchdogTest = OlympusProtocol.Opcodes_SelfTestWatchdogTest;
             // No reply is expected, so success only means the send and receive exchange completed.
             // The watchdog outcome has to be checked separately, for example with
             // SelfTestWatchdogInfo.
@@ -1450,7 +1449,7 @@ namespace Galmeria.Cosmos
         {
             State = 0x0;
             Cause = null;
-            byte[] Opcodes_SelfTestSafeModeInfo = this.Opcodes_SelfTestSafeModeInfo;
+            byte[] Opcodes_SelfTestSafeModeInfo = OlympusProtocol.Opcodes_SelfTestSafeModeInfo;
             // 81 = 1 State byte + the Cause characters.
             int LengthRecv = 81;
             ByteStream sStream = new ByteStream(Opcodes_SelfTestSafeModeInfo);
@@ -1476,7 +1475,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool SelfTestSafeModeTest()
         {
-            byte[] Opcodes_SelfTestSafeModeTest = this.Opcodes_SelfTestSafeModeTest;
+            byte[] Opcodes_SelfTestSafeModeTest = OlympusProtocol.Opcodes_SelfTestSafeModeTest;
             // This returns after the exchange with no payload, so nothing about the resulting
             // safe-mode state is reported here. SelfTestSafeModeInfo reads it.
             int LengthRecv = 0;
@@ -1493,7 +1492,7 @@ namespace Galmeria.Cosmos
         public virtual bool SelfTestDeviceLastResetType(out char[] Type)
         {
             Type = null;
-            byte[] Opcodes_SelfTestDeviceLastResetType = this.Opcodes_SelfTestDeviceLastResetType;
+            byte[] Opcodes_SelfTestDeviceLastResetType = OlympusProtocol.Opcodes_SelfTestDeviceLastResetType;
             int LengthRecv = LengthRecv_SelfTestDeviceLastResetType;
             ByteStream sStream = new ByteStream(Opcodes_SelfTestDeviceLastResetType);
             ByteStream rStream;
@@ -1523,7 +1522,7 @@ namespace Galmeria.Cosmos
             Name = null;
             Version = null;
             Status = 0x0;
-            byte[] Opcodes_SelfTestDeviceFirmwareVersion = this.Opcodes_SelfTestDeviceFirmwareVersion;
+            byte[] Opcodes_SelfTestDeviceFirmwareVersion = OlympusProtocol.Opcodes_SelfTestDeviceFirmwareVersion;
             // This reply must hold two 32-character fields and a status byte, so
             // LengthRecv_SelfTestDeviceFirmwareVersion needs to be at least 65 for the reads below
             // to succeed.
@@ -1554,7 +1553,7 @@ namespace Galmeria.Cosmos
         public virtual bool SelfTestDeviceIntegrity(out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_SelfTestDeviceIntegrity = this.Opcodes_SelfTestDeviceIntegrity;
+            byte[] Opcodes_SelfTestDeviceIntegrity = OlympusProtocol.Opcodes_SelfTestDeviceIntegrity;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_SelfTestDeviceIntegrity);
             ByteStream rStream;
@@ -1579,7 +1578,7 @@ namespace Galmeria.Cosmos
         {
             State = 0x0;
             Cause = null;
-            byte[] Opcodes_SelfTestRunAwayTest = this.Opcodes_SelfTestRunAwayTest;
+            byte[] Opcodes_SelfTestRunAwayTest = OlympusProtocol.Opcodes_SelfTestRunAwayTest;
             // The same 81-byte layout as SelfTestSafeModeInfo.
             int LengthRecv = 81;
             ByteStream sStream = new ByteStream(Opcodes_SelfTestRunAwayTest);
@@ -1609,7 +1608,7 @@ namespace Galmeria.Cosmos
         out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_SpiOpen = this.Opcodes_SpiOpen;
+            byte[] Opcodes_SpiOpen = OlympusProtocol.Opcodes_SpiOpen;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_SpiOpen);
             // BitRate is sent as 4 bytes, then the Mode byte.
@@ -1634,7 +1633,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool SpiClose()
         {
-            byte[] Opcodes_SpiClose = this.Opcodes_SpiClose;
+            byte[] Opcodes_SpiClose = OlympusProtocol.Opcodes_SpiClose;
             // This command has no reply body, so true only reflects transport success.
             int LengthRecv = 0;
             ByteStream sStream = new ByteStream(Opcodes_SpiClose);
@@ -1650,7 +1649,7 @@ namespace Galmeria.Cosmos
         public virtual bool SpiIsOpen(out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_SpiIsOpen = this.Opcodes_SpiIsOpen;
+            byte[] Opcodes_SpiIsOpen = OlympusProtocol.Opcodes_SpiIsOpen;
             int LengthRecv = 1;
             ByteStream sStream = new ByteStream(Opcodes_SpiIsOpen);
             ByteStream rStream;
@@ -1678,7 +1677,7 @@ namespace Galmeria.Cosmos
         {
             DataRx = null;
             Status = 0x0;
-            byte[] Opcodes_SpiTransfer = this.Opcodes_SpiTransfer;
+            byte[] Opcodes_SpiTransfer = OlympusProtocol.Opcodes_SpiTransfer;
             // 257 = the receive block + 1 status byte at the end.
             int LengthRecv = 257;
             ByteStream sStream = new ByteStream(Opcodes_SpiTransfer);
@@ -1717,7 +1716,7 @@ namespace Galmeria.Cosmos
         out byte Status)
         {
             Status = 0x0;
-            byte[] Opcodes_SpiTransmit = this.Opcodes_SpiTransmit;
+            byte[] Opcodes_SpiTransmit = OlympusProtocol.Opcodes_SpiTransmit;
             int LengthRecv = 1; 
             ByteStream sStream = new ByteStream(Opcodes_SpiTransmit);
             sStream.Put(Length);
@@ -1747,7 +1746,7 @@ namespace Galmeria.Cosmos
         {
             DataRx = null;
             Status = 0x0;
-            byte[] Opcodes_SpiReceive = this.Opcodes_SpiReceive;
+            byte[] Opcodes_SpiReceive = OlympusProtocol.Opcodes_SpiReceive;
             // The same 257-byte layout as SpiTransfer: data first, status last.
             int LengthRecv = 257;
             ByteStream sStream = new ByteStream(Opcodes_SpiReceive);
@@ -1777,7 +1776,7 @@ namespace Galmeria.Cosmos
 
         public virtual bool SpiEndPartial()
         {
-            byte[] Opcodes_SpiEndPartial = this.Opcodes_SpiEndPartial;
+            byte[] Opcodes_SpiEndPartial = OlympusProtocol.Opcodes_SpiEndPartial;
             // There is no reply body. This is the command that closes a transfer begun with a
             // Partial flag on SpiTransfer, SpiTransmit or SpiReceive.
             int LengthRecv = 0;

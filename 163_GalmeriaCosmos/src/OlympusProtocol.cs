@@ -1,6 +1,5 @@
 namespace Galmeria.Cosmos
 {
-    using UsbHidTransport;
 
     public partial class OlympusProtocol : NautilusProtocol
     {

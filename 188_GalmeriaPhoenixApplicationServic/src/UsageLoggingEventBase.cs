@@ -1,6 +1,7 @@
 using Galmeria.DataDriven.Analytics.Base;
 using System;
 using Galmeria.Phoenix.DataDictionary;
+using Sensitivity = Galmeria.Phoenix.DataDictionary.Sensitivity;
 
 namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
 {

@@ -1,7 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Runtime.Serialization;
-using Phoenix.Core;
+// using Phoenix.Core;
 
 namespace Galmeria.Phoenix.BusinessLogic
 {

@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.Serialization;
-using Phoenix.Core;
+// using Phoenix.Core;
 using Galmeria.Phoenix.DataDictionary;
 
 namespace Galmeria.Phoenix.BusinessLogic

@@ -1,5 +1,5 @@
 using System.Runtime.Serialization;
-using Phoenix.BusinessLogic.Sides;
+// using Phoenix.BusinessLogic.Sides;
 
 namespace Galmeria.Phoenix.BusinessLogic
 {

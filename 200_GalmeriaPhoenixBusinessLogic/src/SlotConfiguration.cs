@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.Serialization;
-using Phoenix.Core;
+// using Phoenix.Core;
 
 namespace Galmeria.Phoenix.BusinessLogic
 {

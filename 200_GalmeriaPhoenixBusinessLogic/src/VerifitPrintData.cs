@@ -1,6 +1,6 @@
 using System;
-using Phoenix.BusinessLogic.MeasurementAidedVerification;
-using Phoenix.BusinessLogic.Sides;
+// using Phoenix.BusinessLogic.MeasurementAidedVerification;
+// using Phoenix.BusinessLogic.Sides;
 using Galmeria.Phoenix.DataDictionary;
 
 namespace Galmeria.Phoenix.BusinessLogic

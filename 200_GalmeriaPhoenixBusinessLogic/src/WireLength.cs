@@ -39,6 +39,10 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// <summary>
         /// Please refer the macros for exact mapping input- output
         /// </summary>
-        Five = 5
+        Five = 5,
+
+        // Other names the callers use for the same value.
+        Invalid = NotAvailable,
+        Inapplicable = NotAvailable
     }
 }

@@ -17,6 +17,19 @@ public abstract class ClientConsentBase : IDeepCopy
     // Changes to the value of Equals may affect the Equals and GetHashCode of derived classes
 
     /// <summary>
+    /// Each consent names its type; the text the client agreed to may be left out.
+    /// </summary>
+    protected ClientConsentBase(ClientConsentType consentType, string? consentText)
+    {
+        ConsentType = consentType;
+        ConsentText = consentText;
+    }
+
+    public ClientConsentType ConsentType { get; }
+
+    public string? ConsentText { get; }
+
+    /// <summary>
     /// Gets or sets whether the consent is given or not.
     /// </summary>
     [DataMember]

@@ -1,5 +1,5 @@
 using System.Runtime.Serialization;
-using Galmeria.Phoenix.BusinessLogic.DataComposer;
+// using Galmeria.Phoenix.BusinessLogic.DataComposer;
 
 namespace Galmeria.Phoenix.BusinessLogic
 {

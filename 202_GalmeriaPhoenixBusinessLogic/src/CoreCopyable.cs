@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
-using Galmeria.Phoenix.System.DataProcessing;
+// using Galmeria.Phoenix.System.DataProcessing;
 using Galmeria.Phoenix.DataDictionary;
 using Galmeria.Phoenix;
 
@@ -16,7 +16,7 @@ namespace Galmeria.Phoenix.BusinessLogic
     [DataContract, SessionDataContract]
     [DataDictionary
     (
-        Type = DataDictionary.Type.Data,
+        Type = DataDictionaryPurpose.Data,
         DataSensitivity = Sensitivity.Yellow,
         Service = Service.Godzilla,
         Comment = "This piece of data is anonymized before sending, i.e. deleted from sent data"
@@ -152,7 +152,7 @@ namespace Galmeria.Phoenix.BusinessLogic
     [DataContract, SessionDataContract]
     [DataDictionary
     (
-        Type = DataDictionary.Type.Data,
+        Type = DataDictionaryPurpose.Data,
         DataSensitivity = Sensitivity.Yellow,
         Service = Service.Godzilla,
         Comment = "This piece of data is anonymized before sending, i.e. deleted from sent data"
@@ -206,7 +206,7 @@ namespace Galmeria.Phoenix.BusinessLogic
     [DataContract, SessionDataContract]
     [DataDictionary
     (
-        Type = DataDictionary.Type.Data,
+        Type = DataDictionaryPurpose.Data,
         DataSensitivity = Sensitivity.Green,
         Service = Service.Godzilla
     )]
@@ -274,7 +274,7 @@ namespace Galmeria.Phoenix.BusinessLogic
     [DataContract, SessionDataContract]
     [DataDictionary
     (
-        Type = DataDictionary.Type.Data,
+        Type = DataDictionaryPurpose.Data,
         DataSensitivity = Sensitivity.Green,
         Service = Service.Godzilla
     )]

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
-using Galmeria.Phoenix.BusinessLogic.Executables;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.BusinessLogic.Executables;
+// using Galmeria.Phoenix.CoreContracts;
 
 namespace Galmeria.Phoenix.BusinessLogic
 {

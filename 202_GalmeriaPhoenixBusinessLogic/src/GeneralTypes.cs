@@ -284,7 +284,15 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// DAI Shadow - used during read-in, always equal to the P1 program instead of DAI.
         /// </summary>
         [EnumMember]
-        DAIShadow = 10
+        DAIShadow = 10,
+
+        // Other names the callers use for the same values.
+        Program1 = P1,
+        Program2 = P2,
+        Program3 = P3,
+        Program4 = P4,
+        Manual = P1,
+        _1 = P1
     }
 
     /// <summary>

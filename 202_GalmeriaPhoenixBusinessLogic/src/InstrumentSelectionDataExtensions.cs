@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix;
-using Galmeria.Phoenix.Types.Extensions;
+// using Galmeria.Phoenix.Types.Extensions;
 
 namespace Galmeria.Phoenix.BusinessLogic;
 

@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.BusinessLogic
 {
     using System.Collections.Generic;
-    using Galmeria.Phoenix.Acoustics;
+    // using Galmeria.Phoenix.Acoustics;
     using Galmeria.Phoenix.BusinessLogic.MemoryDataManager;
     using CoreDump;
 

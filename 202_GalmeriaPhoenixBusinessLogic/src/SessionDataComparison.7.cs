@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Galmeria.Phoenix.BusinessLogic.DataLogging.GosFile;
+// using Galmeria.Phoenix.BusinessLogic.DataLogging.GosFile;
 using Galmeria.Phoenix.BusinessLogic.MemoryDataManager;
-using Galmeria.Phoenix.Instrumentation;
+// using Galmeria.Phoenix.Instrumentation;
 
 namespace Galmeria.Phoenix.BusinessLogic
 {

@@ -1,6 +1,6 @@
 using System;
 using Galmeria.Phoenix.BusinessLogic.AutoFit;
-using Galmeria.Phoenix.BusinessLogic.UpgradeLogic;
+// using Galmeria.Phoenix.BusinessLogic.UpgradeLogic;
 
 namespace Galmeria.Phoenix.BusinessLogic.EventBroker
 {

@@ -1,15 +1,15 @@
-using Galmeria.Phoenix.BusinessLogic.Accessibility;
-using Galmeria.Phoenix.Server.NoahDatabaseTransfer;
+// using Galmeria.Phoenix.BusinessLogic.Accessibility;
+// using Galmeria.Phoenix.Server.NoahDatabaseTransfer;
 using System;
 using System.ServiceModel;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue; // not good practice but it's required for attribute [Priority]
 using Galmeria.Phoenix.BusinessLogic.AutoFit;
-using Galmeria.Phoenix.BusinessLogic.AutoFit.FittingSessionInterface;
-using Galmeria.Phoenix.BusinessLogic.DeviceOperations;
-using Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementInterfaces.AbstractionInterface;
-using Galmeria.Phoenix.BusinessLogic.FitAssist.Connectivity;
-using Galmeria.Phoenix.Events;
+// using Galmeria.Phoenix.BusinessLogic.AutoFit.FittingSessionInterface;
+// using Galmeria.Phoenix.BusinessLogic.DeviceOperations;
+// using Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementInterfaces.AbstractionInterface;
+// using Galmeria.Phoenix.BusinessLogic.FitAssist.Connectivity;
+// using Galmeria.Phoenix.Events;
 
 namespace Galmeria.Phoenix.BusinessLogic.EventBroker
 {

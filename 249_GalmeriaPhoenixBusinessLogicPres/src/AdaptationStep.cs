@@ -14,4 +14,6 @@ public enum AdaptationStep
     /// End step in prescribed adaptation, mostly only used for tests.
     /// </summary>
     EndStep = 1,
+
+    RestoreToFactory = 2,
 }

@@ -57,7 +57,7 @@ public class ActionWrapper : IAction
     {
         var command = new CommandDto
         {
-            Command = CommandType.GetArchivedActions,
+            Command = CommandType.ActionGetArchivedActions,
             Arguments = { ["actionId"] = this.Id }
         };
 
@@ -70,7 +70,7 @@ public class ActionWrapper : IAction
     {
         var command = new CommandDto
         {
-            Command = CommandType.GetFastView,
+            Command = CommandType.ActionGetFastView,
             Arguments = { ["actionId"] = this.Id }
         };
 
@@ -85,7 +85,7 @@ public class ActionWrapper : IAction
     {
         var command = new CommandDto
         {
-            Command = CommandType.GetPublicData,
+            Command = CommandType.ActionGetPublicData,
             Arguments = { ["actionId"] = this.Id }
         };
 
@@ -96,7 +96,7 @@ public class ActionWrapper : IAction
     {
         var command = new CommandDto
         {
-            Command = CommandType.GetPrivateData,
+            Command = CommandType.ActionGetPrivateData,
             Arguments = { ["actionId"] = this.Id }
         };
 

@@ -20,7 +20,7 @@ internal sealed class LaunchInfoWrapper : ILaunchInfo
 
     public async System.Threading.Tasks.Task<IAction> GetAction()
     {
-        var getAction = new CommandDto { Command = CommandType.GetAction };
+        var getAction = new CommandDto { Command = CommandType.LaunchInfoGetAction };
         // The proxy may answer with null instead of failing.
         var actionDto = await this.npc.CallThatReturnsObject<ActionDto>(getAction);
 
@@ -56,7 +56,7 @@ internal sealed class LaunchInfoWrapper : ILaunchInfo
         }
 
         // given that this fails, we will force fetch action here
-        var forceGetAction = new CommandDto { Command = CommandType.GetActionFromCommandLine };
+        var forceGetAction = new CommandDto { Command = CommandType.GetAction };
         // Uses the first action id found on the command line; later ones are ignored by the
         // parser.
         forceGetAction.Arguments.Add("actionId", noahArguments.ActionId.Value);

@@ -44,11 +44,11 @@ internal sealed class ModuleApiWrapper : ImcProxyServer, IModuleApi
     }
 
     /// <summary>
-    /// Always reports EndRead, whether the command was queued or passed to the base handler.
+    /// Always reports ContinueRunning, whether the command was queued or passed to the base handler.
     /// </summary>
     public override Task<ProcessDataResult> ProcessResponse(CommandDto command)
     {
-        if (command.Command == CommandType.NoahNotificationEvent)
+        if (command.Command == CommandType.NoahEvent)
         {
             //Note: The queue ensures that all events are processed in the order they were received
             //      This is important because... if we had a fast moving event (A ==> B) and a Phoenix module subscribes to it,
@@ -64,7 +64,7 @@ internal sealed class ModuleApiWrapper : ImcProxyServer, IModuleApi
             base.ProcessResponse(command);
         }
 
-        return Task.FromResult(ProcessDataResult.EndRead);
+        return Task.FromResult(ProcessDataResult.ContinueRunning);
     }
 
     private void ProcessNoahEvent(CommandDto command)
@@ -157,7 +157,7 @@ internal sealed class ModuleApiWrapper : ImcProxyServer, IModuleApi
 
     public async Task<ModuleConnectionResult> ConnectToNoah(int moduleId)
     {
-        var connect = new CommandDto { Command = CommandType.ConnectToNoah };
+        var connect = new CommandDto { Command = CommandType.Connect };
         connect.Arguments.Add("moduleId", moduleId);
         await this.ClientCallThatReturnsVoid(connect);
         // Always reports Connected; a failure shows up as an exception from the call above.
@@ -175,7 +175,7 @@ internal sealed class ModuleApiWrapper : ImcProxyServer, IModuleApi
 
     public async Task<IAction> GetAction(int actionId)
     {
-        var getAction = new CommandDto { Command = CommandType.GetActionFromCommandLine };
+        var getAction = new CommandDto { Command = CommandType.GetAction };
         getAction.Arguments.Add("actionId", actionId);
         // Unlike the launch path, a null DTO is passed straight into the wrapper constructor,
         // which reads its fields.
@@ -248,7 +248,7 @@ internal sealed class ModuleApiWrapper : ImcProxyServer, IModuleApi
     public Task<bool> LaunchIMC(IModule imcModule, object clientCallbackObject)
     {
         var imc = new IMCServerCallbacks((IIMCClient)clientCallbackObject);
-        var launchIMC = new CommandDto { Command = CommandType.LaunchIMC };
+        var launchIMC = new CommandDto { Command = CommandType.LaunchIMCModule };
         launchIMC.Arguments.Add("module", ModuleDto.ToDto(imcModule)); //only public members will be set
 
         // Blocks the calling thread on the pipe call; the Task returned below is always already
@@ -307,7 +307,7 @@ internal sealed class ModuleApiWrapper : ImcProxyServer, IModuleApi
 
     public async Task<IAction> ConvertAction(IAction action, short convertToFormat)
     {
-        var convert = new CommandDto { Command = CommandType.Convert };
+        var convert = new CommandDto { Command = CommandType.ConvertAction };
         convert.Arguments.Add("actionId", action.Id);
         convert.Arguments.Add("convertToFormat", convertToFormat);
         // The converted data comes back in this response, so the returned wrapper serves it

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.IO;
-using OlympusDeveloper;
 
 namespace Galmeria.Cosmos
 {

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel.Composition;
-using CosmosBase.Target;
 using CosmosInterfaces;
-using OlympusDeveloper;
-using SagaDevice.CosmosPlugin;
 
 namespace Galmeria.Cosmos
 {
@@ -14,7 +11,7 @@ namespace Galmeria.Cosmos
     /// the SagaDevice.
     /// </summary>
     [Export("Saga", typeof(ICosmosDeveloper))]
-    public class SagaDeveloper : OlympusDeveloper.OlympusDeveloper
+    public partial class SagaDeveloper : OlympusDeveloper
     {
         public class SagaNautilusGpio : IDeveloperNautilusGpio
         {
@@ -359,7 +356,7 @@ namespace Galmeria.Cosmos
             }
         }
 
-        private class SagaDebugLog : IDeveloperDebugLog
+        private partial class SagaDebugLog : IDeveloperDebugLog
         {
             public SagaDebugLog( SagaDevice device )
             {
@@ -467,7 +464,7 @@ namespace Galmeria.Cosmos
         {
             get
             {
-                if ( m_Device.DeviceMode == CosmosBase.Target.EDeviceMode.App )
+                if ( m_Device.DeviceMode == EDeviceMode.App )
                 {
                     return m_NautilusGpio;
                 }
@@ -482,7 +479,7 @@ namespace Galmeria.Cosmos
         {
             get
             {
-                if ( m_Device.DeviceMode == CosmosBase.Target.EDeviceMode.App )
+                if ( m_Device.DeviceMode == EDeviceMode.App )
                 {
                     return m_InputOutput;
                 }
@@ -508,8 +505,8 @@ namespace Galmeria.Cosmos
         {
             get
             {
-                if ( ( m_Device.DeviceMode == CosmosBase.Target.EDeviceMode.App ) ||
-                     ( m_Device.DeviceMode == CosmosBase.Target.EDeviceMode.Boot ) )
+                if ( ( m_Device.DeviceMode == EDeviceMode.App ) ||
+                     ( m_Device.DeviceMode == EDeviceMode.Boot ) )
                 {
                     return m_DebugLog;
                 }
@@ -524,7 +521,7 @@ namespace Galmeria.Cosmos
         {
             get
             {
-                if (m_Device.DeviceMode == CosmosBase.Target.EDeviceMode.App)
+                if (m_Device.DeviceMode == EDeviceMode.App)
                 {
                     return m_Diagnostics;
                 }

@@ -1,5 +1,3 @@
-using CosmosBase.Target;
-using OlympusDeveloper;
 
 namespace Galmeria.Cosmos
 {

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Text;
 using System.IO;
-using OlympusDeveloper;
 using System.Threading;
 
 namespace Galmeria.Cosmos

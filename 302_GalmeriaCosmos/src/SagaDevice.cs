@@ -25,7 +25,7 @@ namespace Galmeria.Cosmos
     /// The protocol is fetched from the device on every call, so a protocol rebuilt after a path
     /// change is picked up.
     /// </summary>
-    class SagaUsageLog : IUsageLog
+    partial class SagaUsageLog : IUsageLog
     {
         private readonly SagaDevice m_Device;
 

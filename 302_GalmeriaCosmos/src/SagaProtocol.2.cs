@@ -3,9 +3,6 @@ using System.Threading;
 
 using System.ComponentModel.Composition;
 
-using Cosmos;
-using Olympus;
-using Nautilus;
 
 namespace Galmeria.Cosmos
 {

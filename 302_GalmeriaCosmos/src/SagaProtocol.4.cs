@@ -5,7 +5,6 @@ namespace Galmeria.Cosmos
     using System.ComponentModel.Composition;
     using System.ComponentModel.Composition.Hosting;
     using CosmosInterfaces;
-    using Galmeria.Nautilus;
 
     public partial class SagaProtocol : NautilusProtocol
     {

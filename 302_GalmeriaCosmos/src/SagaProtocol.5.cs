@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel.Composition;
-using CosmosBase;
-using CosmosDevice;
 using CosmosInterfaces;
 
 namespace Galmeria.Cosmos

@@ -1,5 +1,4 @@
 using System;
-using Nautilus;
 
 namespace Galmeria.Cosmos 
 {

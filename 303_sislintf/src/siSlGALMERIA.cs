@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 namespace si_sl_intf {
-    public class SiSlGALMERIA: IDisposable {
+    public partial class SiSlGALMERIA: IDisposable {
 #region Constructors and Destructors
 
         public unsafe SiSlGALMERIA() {

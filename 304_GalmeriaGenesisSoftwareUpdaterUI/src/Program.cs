@@ -163,6 +163,10 @@ namespace Galmeria.Genesis.SoftwareUpdater.UI
                 LogHandler.Instance.AddError(LogLevel.ApplicationError, string.Format(CultureInfo.InvariantCulture, "Updater Service could not start."), ex);
                 return false;
             }
+            catch (NotImplementedException)
+            {
+                // No service control manager to wait for (Mono): the service is started by hand.
+            }
             finally
             {
                 if (serviceController != null)

@@ -11,22 +11,22 @@ namespace Syrora.SoundStudio.Shell
         /// </summary>
         public const string CloseLongName = "close";
 
-        [Option('x', CloseLongName, DefaultValue = false, Required = false)]
+        [Option('x', CloseLongName, Default = false, Required = false)]
         public bool Close { get; set; }
 
-        [Option('m', "integrationmode", DefaultValue = null, Required = false)]
+        [Option('m', "integrationmode", Default = null, Required = false)]
         public string IntegrationMode { get; set; }
 
-        [Option('l', "language", DefaultValue = null, Required = false)]
+        [Option('l', "language", Default = null, Required = false)]
         public string CultureName { get; set; }
 
-        [Option('g', "guid", DefaultValue = null, Required = false)]
+        [Option('g', "guid", Default = null, Required = false)]
         public string SceneOrSoundGuidText { get; set; }
         
-        [Option('a', "audiologicalverification", DefaultValue = false, Required = false)]
+        [Option('a', "audiologicalverification", Default = false, Required = false)]
         public bool AudiologicalVerification { get; set; }
         
-        [Option('s', "screenshots", DefaultValue = false, Required = false)]
+        [Option('s', "screenshots", Default = false, Required = false)]
         public bool Screenshots { get; set; }
 
         public Guid? SceneOrSoundGuid

@@ -47,5 +47,31 @@ namespace Syrora.SoundStudio.Data
 		{
 			return File.Open(path, open, read, share);
 		}
+	
+
+		public Stream OpenRead(string path)
+		{
+			return File.OpenRead(path);
+		}
+
+		public bool DirectoryExists(string path)
+		{
+			return Directory.Exists(path);
+		}
+
+		public string GetTempFileName()
+		{
+			return Path.GetTempFileName();
+		}
+
+		public string GetFileName(string path)
+		{
+			return Path.GetFileName(path);
+		}
+
+		public string GetFileNameWithoutExtension(string path)
+		{
+			return Path.GetFileNameWithoutExtension(path);
+		}
 	}
 }

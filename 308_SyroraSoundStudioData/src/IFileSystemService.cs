@@ -19,5 +19,15 @@ namespace Syrora.SoundStudio.Data
         /// </summary>
         Stream FileOpen(string path, FileMode open, FileAccess read);
         Stream FileOpen(string path, FileMode open, FileAccess read, FileShare share);
+
+        Stream OpenRead(string path);
+
+        bool DirectoryExists(string path);
+
+        string GetTempFileName();
+
+        string GetFileName(string path);
+
+        string GetFileNameWithoutExtension(string path);
     }
 }

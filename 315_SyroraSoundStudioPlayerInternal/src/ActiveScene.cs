@@ -19,7 +19,7 @@ namespace Syrora.SoundStudio.Player.Internal {
     /// list, holds the optional background, and follows the longest sound so that progress, fades
     /// and end-of-stream handling come from that sound.
     /// </summary>
-    [Component]
+    [Component(Lifecycle.Transient, Ownership.External)]
     internal sealed class ActiveScene : IDisposable {
         /// <summary>
         /// Autofac fills in the remaining constructor arguments, but the factory's isAmbient

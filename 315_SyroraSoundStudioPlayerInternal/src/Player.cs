@@ -227,7 +227,6 @@ namespace Syrora.SoundStudio.Player.Internal
         {
             deviceService.CurrentDeviceChanged -= OnCurrentDeviceChanged;
             unmuteSubscription.Dispose();
-            (unmuteSmoother as IDisposable)?.Dispose();
             lock (gate)
             {
                 StopCurrentSound();

@@ -1,4 +1,5 @@
 using Autofac;
+using Syrora.SoundStudio.Data;
 using Syrora.SoundStudio.Logic.Contracts;
 using Syrora.SoundStudio.Player;
 using Syrora.SoundStudio.Registration;

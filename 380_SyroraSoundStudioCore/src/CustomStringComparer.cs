@@ -8,7 +8,7 @@ namespace Syrora.SoundStudio
     /// Compares titles the way the user reads them: by the rules of a culture, optionally ignoring case and
     /// soft hyphens (the hyphenation hints in long titles).
     /// </summary>
-    public sealed class CustomStringComparer : IComparer<string>, IEqualityComparer<string>
+    public sealed class CustomStringComparer : StringComparer
     {
         private const char SoftHyphen = '\u00AD';
         private readonly CompareInfo compareInfo;
@@ -22,17 +22,17 @@ namespace Syrora.SoundStudio
             this.ignoreSoftHyphen = ignoreSoftHyphen;
         }
 
-        public int Compare(string x, string y)
+        public override int Compare(string x, string y)
         {
             return compareInfo.Compare(Prepare(x), Prepare(y), options);
         }
 
-        public bool Equals(string x, string y)
+        public override bool Equals(string x, string y)
         {
             return Compare(x, y) == 0;
         }
 
-        public int GetHashCode(string obj)
+        public override int GetHashCode(string obj)
         {
             return compareInfo.GetSortKey(Prepare(obj) ?? string.Empty, options).GetHashCode();
         }

@@ -173,7 +173,7 @@ namespace Gallavia.FittingSystem
             catch (SocketException e)
             {
                 // Just in case something really bad happens, clear the queue.
-                _commands.Clear();
+                lock (_commands) _commands.Clear();
                 // A socket failure, including a send or receive timeout after 60 seconds, empties
                 // the whole list rather than only this command.
                 throw new ServerException(ErrorEnum.ConnectionUnavailable, "Transceiver.command", sendString, e.Message);
@@ -190,14 +190,14 @@ namespace Gallavia.FittingSystem
 
                 // This removal releases the next waiting caller, and it runs whether the exchange
                 // succeeded or threw.
-                _commands.Remove(myCommand);
+                lock (_commands) _commands.Remove(myCommand);
             }
             return reply;
         }
 
         internal void holdingPattern(Command myCommand)
         {
-            _commands.Add(myCommand);
+            lock (_commands) _commands.Add(myCommand);
 
             // Wait until this command is at the top of queue. The idea here is to maintain synchronization,
             // in that we shouldn't send new commands until previous ones have been completed. This is mainly
@@ -209,11 +209,18 @@ namespace Gallavia.FittingSystem
                 // Commands are matched by ID, so each caller polls every 100 ms until its own ID
                 // reaches the head of the list. The head moves on only when the caller ahead
                 // removes its entry in the finally block of command.
-                while (myCommand.ID != _commands[0].ID)
+                while (!atHead(myCommand))
                 {
                     Thread.Sleep(100);
                 }
             }
+        }
+
+        // The queue is shared by every caller thread, so it is read and changed under its lock. A
+        // queue emptied by a failed exchange lets the waiting command go.
+        private static bool atHead(Command myCommand)
+        {
+            lock (_commands) return _commands.Count == 0 || _commands[0].ID == myCommand.ID;
         }
 
         internal String generateCommand(String version, String method, String[] args)

@@ -78,7 +78,8 @@ namespace Phoenix.Bootstrapper
 
         public ConfigurationModel MyConfigurationModel { get; set; }
 
-        public static string SystemRootName => new DirectoryInfo(Environment.SystemDirectory).Root.ToString();
+        // Off Windows (Mono) there is no system directory; the root of the current directory stands for the system drive.
+        public static string SystemRootName => new DirectoryInfo(string.IsNullOrEmpty(Environment.SystemDirectory) ? Path.GetPathRoot(Environment.CurrentDirectory) : Environment.SystemDirectory).Root.ToString();
         public string InstallRootName => new DirectoryInfo(InstallLocation).Root.ToString();
         public bool InstallDriveIsSystem => SystemRootName.Equals(InstallRootName, StringComparison.InvariantCultureIgnoreCase);
 

@@ -6,6 +6,7 @@ namespace Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes
     public enum Participant
     {
         Hcp,
-        EndUser
+        EndUser,
+        EndUserAssistant = EndUser
     }
 }

@@ -68,7 +68,7 @@ namespace Syrora.MpHal.ChipService.CommandProcessors
             {
                 await context.ExecutionContextInteractive.OpenHiSessionAsync(sessionType).ConfigureAwait(false);
             }
-            catch (NinjagoException exception) when (exception.CommunicationErrorId == ErrorId.HiBadSessionState)
+            catch (NinjagoException exception) when (exception.CommunicationErrorId == global::Syrora.MpHal.Ninjago.ErrorId.HiBadSessionState)
             {
                 await context.ExecutionContextInteractive.CloseHiSessionAsync().ConfigureAwait(false);
                 await context.ExecutionContextInteractive.OpenHiSessionAsync(sessionType).ConfigureAwait(false);

@@ -225,8 +225,8 @@ internal class ProgramChangeChipCommandProcessor : OperationChipCommandProcessor
                 },
                 new ChipControllerProvider(
                     mediumSession: context.MediumSession,
-                    communicationQueue: context.CommunicationQueue,
-                    executionContext: context.ExecutionContext,
+                    queue: context.CommunicationQueue,
+                    executionContextExclusive: context.ExecutionContext,
                     commandProcessing: context.CommandProcessing,
                     cancellationToken: context.CancellationToken)
             )

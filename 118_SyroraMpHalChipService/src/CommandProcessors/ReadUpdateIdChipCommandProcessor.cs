@@ -110,7 +110,7 @@ namespace Syrora.MpHal.ChipService.CommandProcessors
             logger?.Debug(() => $"Detected instrument ChipFamily: {chipFamily}, ChipRevision: {chipRevision}");
             // The reset happens before the family check, so the instrument is reset even when its
             // family turns out to be unsupported.
-            await context.ExecutionContextUninitialized.ResetInstrumentAsync(ResetType.BootOnError, postResetStateReset: true).ConfigureAwait(false);
+            await context.ExecutionContextUninitialized.ResetInstrumentAsync(ResetType.BootOnError, waitForInstrumentReady: true).ConfigureAwait(false);
             // Only chip family 9 has drivers.
             if (chipFamily != 9)
             {
@@ -301,7 +301,7 @@ namespace Syrora.MpHal.ChipService.CommandProcessors
                 // The soft reset starts the driver that was just written; the wait then requires
                 // both startup and virus scan to pass before the update id is read.
                 await context.ExecutionContextUninitialized.ResetInstrumentAsync(ResetType.SoftReset,
-                    postResetStateReset: true).ConfigureAwait(false);
+                    waitForInstrumentReady: true).ConfigureAwait(false);
                 const VerifyInstrumentOptions options = VerifyInstrumentOptions.StartupOk |
                                                         VerifyInstrumentOptions.VirusScanOk;
                 await context.ExecutionContextUninitialized

@@ -22,13 +22,13 @@ namespace Syrora.MpHal.ChipService.CommandProcessors
             switch (command.ResetOption)
             {
                 case ResetOption.BootOnError:
-                    await commandParams.ExecutionContext.ResetInstrumentAsync(ResetType.BootOnError, postResetStateReset: true).ConfigureAwait(false);
+                    await commandParams.ExecutionContext.ResetInstrumentAsync(ResetType.BootOnError, waitForInstrumentReady: true).ConfigureAwait(false);
                     break;
                 case ResetOption.ResetPeripherals:
-                    await commandParams.ExecutionContext.ResetInstrumentAsync(ResetType.ResetPeripherals, postResetStateReset: true).ConfigureAwait(false);
+                    await commandParams.ExecutionContext.ResetInstrumentAsync(ResetType.ResetPeripherals, waitForInstrumentReady: true).ConfigureAwait(false);
                     break;
                 case ResetOption.SoftReset:
-                    await commandParams.ExecutionContext.ResetInstrumentAsync(ResetType.SoftReset, postResetStateReset: true).ConfigureAwait(false);
+                    await commandParams.ExecutionContext.ResetInstrumentAsync(ResetType.SoftReset, waitForInstrumentReady: true).ConfigureAwait(false);
                     break;
                 case ResetOption.NewConnection:
                     var technicalConfigurationPresent = await commandParams.ExecutionContext.ShouldTechnicalConfigurationBePreservedAsync().ConfigureAwait(false);

@@ -20,18 +20,18 @@ namespace Syrora.MpHal.ChipService.CommandProcessors
             switch (command.ResetOption)
             {
                 case ResetInternalOption.ClosingMpi:
-                    // These resets pass postResetStateReset: false, unlike the ResetChipCommand
+                    // These resets pass waitForInstrumentReady: false, unlike the ResetChipCommand
                     // processor, which passes true.
-                    resetTask = commandParams.ExecutionContext.ResetInstrumentAsync(ResetType.None, postResetStateReset: false);
+                    resetTask = commandParams.ExecutionContext.ResetInstrumentAsync(ResetType.None, waitForInstrumentReady: false);
                     break;
                 case ResetInternalOption.ForcingMpiSoftReset:
-                    resetTask = commandParams.ExecutionContext.ResetInstrumentAsync(ResetType.SoftReset, postResetStateReset: false);
+                    resetTask = commandParams.ExecutionContext.ResetInstrumentAsync(ResetType.SoftReset, waitForInstrumentReady: false);
                     break;
                 case ResetInternalOption.SelectingMpiPeripheralsReset:
-                    resetTask = commandParams.ExecutionContext.ResetInstrumentAsync(ResetType.ResetPeripherals, postResetStateReset: false);
+                    resetTask = commandParams.ExecutionContext.ResetInstrumentAsync(ResetType.ResetPeripherals, waitForInstrumentReady: false);
                     break;
                 case ResetInternalOption.SelectingMpiBootOnError:
-                    resetTask = commandParams.ExecutionContext.ResetInstrumentAsync(ResetType.BootOnError, postResetStateReset: false);
+                    resetTask = commandParams.ExecutionContext.ResetInstrumentAsync(ResetType.BootOnError, waitForInstrumentReady: false);
                     break;
             }
 #pragma warning restore 618

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using Syrora.MpHal.ChipService.ChipCommands;
 using Syrora.MpHal.MetaxRuntimeModel;
+using Syrora.MpHal.MetaxRuntimeModel.Util;
 
 namespace Syrora.MpHal.ChipService.CommandProcessors
 {

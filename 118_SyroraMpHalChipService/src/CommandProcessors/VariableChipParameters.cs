@@ -1,3 +1,4 @@
+using Syrora.MpHal.MetaxRuntimeModel.Util;
 using System.Collections.Generic;
 using Syrora.MpHal.MetaxRuntimeModel;
 

@@ -1,3 +1,4 @@
+using Syrora.MpHal.MetaxRuntimeModel.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;

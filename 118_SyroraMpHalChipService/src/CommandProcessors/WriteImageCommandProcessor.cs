@@ -320,7 +320,7 @@ namespace Syrora.MpHal.ChipService.CommandProcessors
             var placementOnChip = new Locator {Kind = LocatorType.Flash }; // update id flash location
             // Written at flash offset 0, the same place where WriteImageStartAsync later writes
             // its 18 bytes.
-            var memoryBlock = new PhysicalMemoryBlock(placementOnChip, 0x0, updateIdBytes!.Length);
+            var memoryBlock = new PhysicalMemoryBlock(placementOnChip, 0x0, updateIdBytes!.Length, width: 1);
 
             memoryBlock.InitializeDataBuffer(updateIdBytes);
             physicalMemory.AddBlock(memoryBlock);

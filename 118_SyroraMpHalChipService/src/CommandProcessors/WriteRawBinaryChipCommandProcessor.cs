@@ -23,7 +23,7 @@ namespace Syrora.MpHal.ChipService.CommandProcessors
             var physicalMemory = new PhysicalMemoryCollection();
 
             var memoryAddress = new Locator { Kind = LocatorType.Flash };
-            var memoryBlock = new PhysicalMemoryBlock(memoryAddress, command.Offset, command.RawData.Length);
+            var memoryBlock = new PhysicalMemoryBlock(memoryAddress, command.Offset, command.RawData.Length, width: 1);
 
             memoryBlock.InitializeDataBuffer(command.RawData);
             physicalMemory.AddBlock(memoryBlock);

@@ -15,7 +15,7 @@ namespace Syrora.MpHal.ChipService.Queue
     /// Holds one IPortQueue per port, created on first Enqueue for that port, and numbers work
     /// items with one counter shared by all ports of the session.
     /// </summary>
-    internal class CommunicationQueue : ICommunicationQueue
+    internal class CommunicationQueue : ICommunicationQueue, ICommunicationQueueEventTrigger
     {
         private readonly string sessionId;
         private readonly ILogger? logger;

@@ -17,7 +17,7 @@ internal class ExecuteChipCommandsFunctionExecuter : IFunctionExecuter<IRemoteAs
         this.logger = logger;
     }
 
-    public string FunctionName { get; } = nameof(IRemoteAssistanceEndUserTransport.ExecuteChipCommandsAsync);
+    public string FunctionName { get; } = "ExecuteChipCommandsAsync";
 
     public async Task<HalFunctionPackage?> ExecuteAsync(
         FunctionContext context,

@@ -19,9 +19,9 @@ internal class FaultedConnectionState : IConnectionState
     /// </summary>
     private readonly string[] validCommands =
         {
-            nameof(IRemoteAssistanceEndUserTransport.RetrieveMediumParameterAsync),
-            nameof(IRemoteAssistanceEndUserTransport.CloseAsync),
-            nameof(IRemoteAssistanceEndUserTransport.DisconnectAsync)
+            "RetrieveMediumParameterAsync",
+            "CloseAsync",
+            "DisconnectAsync"
         };
 
     /// <summary>
@@ -44,7 +44,7 @@ internal class FaultedConnectionState : IConnectionState
         try
         {
             using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(3));
-            await transport.ClearChannelsAsync(cts.Token, adjustLastActivity: false).ConfigureAwait(false);
+            await transport.ClearChannelsAsync(cts.Token, raiseEventOnError: false).ConfigureAwait(false);
         }
         catch (OperationCanceledException)
         {

@@ -35,7 +35,7 @@ internal class InitializedConnectionState : IConnectionState
             using var cts = new CancellationTokenSource(numSecondsToWait);
 
             // No matter what, we want to empty out all incoming channels before re-opening everything.
-            await transport.ClearChannelsAsync(cts.Token, adjustLastActivity: true).ConfigureAwait(false);
+            await transport.ClearChannelsAsync(cts.Token, raiseEventOnError: true).ConfigureAwait(false);
 
             // Control channels are opened before data channels, and the control message is sent
             // last.
@@ -82,7 +82,7 @@ internal class InitializedConnectionState : IConnectionState
             // The timeout value is in milliseconds.
             using var cts = new CancellationTokenSource(clearChannelsTimeout);
 
-            await transport.ClearChannelsAsync(cts.Token, adjustLastActivity: false).ConfigureAwait(false);
+            await transport.ClearChannelsAsync(cts.Token, raiseEventOnError: false).ConfigureAwait(false);
         }
         catch (OperationCanceledException)
         {

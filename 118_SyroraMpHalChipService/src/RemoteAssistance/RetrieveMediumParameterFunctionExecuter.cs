@@ -32,5 +32,5 @@ internal class RetrieveMediumParameterFunctionExecuter : IFunctionExecuter<IRemo
         return responseFunctionPackage;
     }
 
-    public string FunctionName { get; } = nameof(IInstrumentOperations.RetrieveMediumParameterAsync);
+    public string FunctionName { get; } = "RetrieveMediumParameterAsync";
 }

@@ -106,7 +106,7 @@ namespace Syrora.MpHal.ChipService.RemoteAssistance
         /// <inheritdoc />
         public bool StoreConfiguration(string serialNumber, HIConfigurationRecord configuration)
         {
-            Logger?.Debug(() => $"RemoteAssistance.SQLLiteConfigurationStorageBase.StoreConfiguration Started with thread id:{System.Threading.Tasks.TaskScheduler.Current.Id}", nameof(StoreConfiguration));
+            Logger?.Debug(() => $"RemoteAssistance.SQLLiteConfigurationStorageBase.StoreConfiguration Started with thread id:{System.Threading.Tasks.TaskScheduler.Current.Id}", caller: nameof(StoreConfiguration));
             if (!initialized)
             {
                 throw new ChipServiceException(ErrorId.NotSet, false, "Configuration storage is not initialized correctly");
@@ -176,7 +176,7 @@ namespace Syrora.MpHal.ChipService.RemoteAssistance
             }
             finally
             {
-                Logger?.Debug(() => $"RemoteAssistance.SQLLiteConfigurationStorageBase.StoreConfiguration Ended with thread id:{System.Threading.Tasks.TaskScheduler.Current.Id}", nameof(StoreConfiguration));
+                Logger?.Debug(() => $"RemoteAssistance.SQLLiteConfigurationStorageBase.StoreConfiguration Ended with thread id:{System.Threading.Tasks.TaskScheduler.Current.Id}", caller: nameof(StoreConfiguration));
             }
         }
 

@@ -17,8 +17,8 @@ namespace Syrora.MpHal.ChipService.RemoteAssistance
         // Can be called in case of a user not starting a session
         private readonly IReadOnlyCollection<string> ignoredCommands = new List<string>
         {
-            nameof(IRemoteAssistanceTransport.CloseAsync),
-            nameof(ICloudConnectionStateMachine.DisconnectAsync)
+            "CloseAsync",
+            "DisconnectAsync"
         };
 
         public UninitializedConnectionState(ICloudConnectionStateMachine cloudConnection, IRemoteAssistanceTransport transport)

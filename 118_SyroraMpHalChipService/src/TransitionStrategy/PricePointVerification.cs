@@ -26,7 +26,7 @@ internal class PricePointVerification : IPricePointVerification
             // triggers the rejection.
             if (bootError is object[] bootErrorList && bootErrorList.Contains(PricePointMismatch))
             {
-                throw new NinjagoException(ErrorId.InvalidPricePoint, false, "Invalid price point discovered for the instrument");
+                throw new NinjagoException(global::Syrora.MpHal.Ninjago.ErrorId.InvalidPricePoint, false, "Invalid price point discovered for the instrument");
             }
         }
     }

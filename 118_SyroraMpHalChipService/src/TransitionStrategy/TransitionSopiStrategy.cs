@@ -81,7 +81,7 @@ namespace Syrora.MpHal.ChipService.TransitionStrategy
                         if (isTransitionToExclusiveSopi)
                         {
                             await ExecutionContext.SetKeepAlivePeriodAsync(KeepAlivePeriod).ConfigureAwait(false);
-                            await ExecutionContext.OpenHiSessionAsync().ConfigureAwait(false);
+                            await ExecutionContext.OpenHiSessionAsync(SessionType).ConfigureAwait(false);
                             // A locked entry keeps the instrument registered, so unregistering is
                             // allowed only when the session is not locked.
                             var canUnregister = !ConnectionOptions.EnterLocked;
@@ -119,7 +119,7 @@ namespace Syrora.MpHal.ChipService.TransitionStrategy
                     }
                     else
                     {
-                        await ExecutionContext.OpenHiSessionAsync().ConfigureAwait(false);
+                        await ExecutionContext.OpenHiSessionAsync(SessionType).ConfigureAwait(false);
                     }
                     await ExecutionContext.ExitHighSpeedProgrammingModeAsync().ConfigureAwait(false);
                 }

@@ -16,6 +16,11 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         [EnumMember]
         AudibleOnly,
         [EnumMember]
-        PersistOnly
+        PersistOnly,
+        RamOnly = 4,
+        RamAndBackgroundNvram = 5,
+        RamAndNvram = 6,
+        Background = 7,
+        LoadToRuntimeMemoryOnly = 8,
     }
 }

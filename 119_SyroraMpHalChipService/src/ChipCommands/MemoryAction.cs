@@ -14,6 +14,7 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         [EnumMember]
         Write,
         [EnumMember]
-        ReadChipCache
+        ReadChipCache,
+        ReadCached = 3,
     }
 }

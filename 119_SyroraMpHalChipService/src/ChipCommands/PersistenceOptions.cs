@@ -25,6 +25,10 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         /// Only the chip cache is set up; nothing is written to the instrument.
         /// </summary>
         [EnumMember]
-        CacheOnly = 0x0010
+        CacheOnly = 0x0010,
+        IfRequired = 32,
+        Cache = 64,
+        Force = 128,
+        NoOptions = NonVolatile,
     }
 }

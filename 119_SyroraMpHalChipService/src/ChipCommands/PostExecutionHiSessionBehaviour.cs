@@ -8,6 +8,10 @@ namespace Syrora.MpHal.ChipService.ChipCommands
     {
         RestoreHiInteractiveSession,
         CloseHiSession,
-        KeepHiSession
+        KeepHiSession,
+        CloseSession = 3,
+        OpenSessionIfClosed = 4,
+        Persistent = 5,
+        RestoreToPrevious = 6,
     }
 }

@@ -15,6 +15,10 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         [EnumMember]
         Hard = 2,
         [EnumMember]
-        Reestablish = 3
+        Reestablish = 3,
+        BootOnError = 4,
+        ResetPeripherals = 5,
+        SoftReset = 6,
+        NewConnection = 7,
     }
 }

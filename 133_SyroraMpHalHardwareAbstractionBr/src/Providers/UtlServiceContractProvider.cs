@@ -17,17 +17,17 @@ internal class UtlServiceContractProvider(IQueryHardwareAbstractionModel hardwar
     public UtlServiceContract GetCompatibleUtlServiceContract(uint serviceId, Version version)
         => GetCompatibleUtlServiceContracts([(serviceId, version)]).SingleOrDefault();
 
-    public UtlServiceContract[] GetCompatibleUtlServiceContracts((uint ServiceId, Version Version)[] services)
+    public UtlServiceContract[] GetCompatibleUtlServiceContracts((uint serviceId, Version version)[] services)
         => [.. hardwareAbstractionModelService.GetCompatibleUtlServiceContracts(services)
-            .Where(r => r.Identification.ServiceId.HasValue)
+            .Where(r => r.identification.ServiceId.HasValue)
             .Select(r => new UtlServiceContract
             {
                 Identification = new UtlServiceIdentification
                 {
-                    ServiceId = r.Identification.ServiceId.Value,
-                    ServiceName = r.Identification.ServiceName,
-                    Version = r.Identification.Version
+                    ServiceId = r.identification.ServiceId.Value,
+                    ServiceName = r.identification.ServiceName,
+                    Version = r.identification.Version
                 },
-                Document = r.Document != null ? new System.Xml.Linq.XElement(r.Document): null
+                Document = r.contractInterface != null ? new System.Xml.Linq.XElement(r.contractInterface): null
             })];
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Syrora.MpHal.MediumServiceInterface;
 
 namespace Syrora.MpHal.MediumService.Common.MediumServiceProperties
 {

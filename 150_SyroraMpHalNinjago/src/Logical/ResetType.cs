@@ -43,7 +43,16 @@ namespace Syrora.MpHal.Ninjago.Logical
         /// <summary>
         /// All is 0x07, the three checks together.
         /// </summary>
-        All = FirmwareReady | ApplicationReady | BatteryLevel
+        All = FirmwareReady | ApplicationReady | BatteryLevel,
+        HI_ID = 16,
+        Disabled = 32,
+        OnlyCheckApplicationId = 64,
+        StartupOk = 128,
+        VirusScanOk = 256,
+        InstrumentType = 512,
+        DfiAllowed = 1024,
+        StatusAttachmentProgress = 2048,
+        ChipVersion = 4096,
     }
 
     /// <summary>
@@ -62,7 +71,9 @@ namespace Syrora.MpHal.Ninjago.Logical
         /// Ready is 0x1F, meaning every flag is set. Test it with an equality check, not HasFlag on
         /// a single bit.
         /// </summary>
-        Ready = InstrumentConnected | Known | FirmwareReady | ApplicationReady | BatteryLevelOk
+        Ready = InstrumentConnected | Known | FirmwareReady | ApplicationReady | BatteryLevelOk,
+        StartupOk = 32,
+        NoVirusDetected = 64,
     }
 
     /// <summary>
@@ -76,7 +87,8 @@ namespace Syrora.MpHal.Ninjago.Logical
         Unknown,
         None = Unknown,
         Aurora,
-        Utl
+        Utl,
+        Ninjago1 = 3,
     }
 
     /// <summary>
@@ -92,7 +104,8 @@ namespace Syrora.MpHal.Ninjago.Logical
         /// </summary>
         SkipPlayBeeps = 0b_0001,
         SkipProgramLedBlink = 0b_0010,
-        SkipUnmuteAfterChange = 0b_0100
+        SkipUnmuteAfterChange = 0b_0100,
+        SkipPlayingBeeps = 8,
     }
 
     /// <summary>
@@ -116,6 +129,14 @@ namespace Syrora.MpHal.Ninjago.Logical
         Boost,
         Pore,
         Startup,
-        Run
+        Run,
+        Power = 14,
+        UidCode = 15,
+        Muted = 16,
+        None = 17,
+        ResetPeripherals = 18,
+        BootOnError = 19,
+        Clean = 20,
+        CleanWithoutReinitializeRadio = 21,
     }
 }

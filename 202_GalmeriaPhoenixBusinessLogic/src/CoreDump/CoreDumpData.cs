@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix.BusinessLogic.ChipService;
-using Galmeria.Phoenix.ChipContracts;
+// using Galmeria.Phoenix.ChipContracts;
 
 namespace Galmeria.Phoenix.BusinessLogic.CoreDump
 {

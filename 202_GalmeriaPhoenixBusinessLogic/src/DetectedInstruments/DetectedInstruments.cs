@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Runtime.Serialization;
-using Galmeria.Phoenix.Communication;
+// using Galmeria.Phoenix.Communication;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectedInstruments
 {

@@ -39,6 +39,6 @@ namespace Galmeria.Phoenix.BusinessLogic.GenericCache
         /// Returns the keys of the items to evict.
         /// </summary>
         /// <param name="items">the cached items with their metadata</param>
-        IEnumerable<TKey> GetItemsToEvict<TKey>(IReadOnlyList<(TKey, TMetadata)> items);
+        IEnumerable<TKey> GetItemsToEvict<TKey>(IReadOnlyList<(TKey Key, TMetadata Metadata)> items);
     }
 }

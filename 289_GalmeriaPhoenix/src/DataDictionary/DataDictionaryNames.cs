@@ -16,3 +16,28 @@ public static class ServiceType
 {
     public const string Godzilla = "Godzilla";
 }
+
+/// <summary>
+/// The same service names, as some callers call the holder.
+/// </summary>
+public static class Service
+{
+    public const string Godzilla = ServiceType.Godzilla;
+}
+
+/// <summary>
+/// The same service names, as some callers call the holder.
+/// </summary>
+public static class ServiceName
+{
+    public const string Godzilla = ServiceType.Godzilla;
+}
+
+/// <summary>
+/// The releases a data item is valid from or to (<see cref="DataDictionaryAttribute.ValidFrom"/>).
+/// </summary>
+public static class Release
+{
+    public const string Version_20_2 = "20.2";
+    public const string Version_24_1 = "24.1";
+}

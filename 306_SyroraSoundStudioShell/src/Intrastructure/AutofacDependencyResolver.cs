@@ -10,7 +10,7 @@ namespace Syrora.SoundStudio.Shell.Intrastructure {
     /// <summary>
     /// Lets Splat resolve and register services through an existing Autofac container.
     /// </summary>
-    public sealed class AutofacDependencyResolver : IMutableDependencyResolver {
+    public sealed partial class AutofacDependencyResolver : IMutableDependencyResolver {
         private readonly IContainer container;
 
         public AutofacDependencyResolver(IContainer container) {

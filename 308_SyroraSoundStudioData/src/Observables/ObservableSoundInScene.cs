@@ -10,7 +10,7 @@ namespace Syrora.SoundStudio.Data.Observables
     /// <summary>
     /// A foreground sound placed in a scene: where it starts, how it moves and how loud it plays.
     /// </summary>
-    public sealed class ObservableSoundInScene : EditableObject, IObservablePositionedSceneSound, IStatisticsChangeSource
+    public sealed class ObservableSoundInScene : EditableObject, IObservablePositionedSceneSound, IStatisticsChangeSource, Models.ITitleModel
     {
         private const double VolumeTolerance = 0.01;
         private readonly Subject<IStatisticsImpactingProperty> changeSource = new Subject<IStatisticsImpactingProperty>();
@@ -32,6 +32,18 @@ namespace Syrora.SoundStudio.Data.Observables
             coordinates = startingCoordinates;
             movement = new ObservableEmptyMovement();
             sound?.RegisterPropertyChangedWeak(this, OnSoundPropertyChanged);
+        }
+
+        /// <summary>
+        /// A sound placed at <paramref name="distance"/> metres and <paramref name="angle"/> degrees, playing at <paramref name="volume"/>.
+        /// </summary>
+        public ObservableSoundInScene(ObservableSound sound, double volume, double distance, double angle)
+            : this(sound)
+        {
+            this.volume = volume;
+            startingCoordinates = new PolarHCPCoordinates2D(distance, angle);
+            coordinates = startingCoordinates;
+            title = sound?.Title;
         }
 
         public ObservableSound Sound { get; }

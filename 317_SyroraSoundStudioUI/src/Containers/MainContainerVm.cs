@@ -79,7 +79,7 @@ namespace Syrora.SoundStudio.UI.Containers
             this.navigationService.PageVm.Subscribe(OnNavigationServicePageVmChanged);
             this.navigationService.PaneVm.Subscribe(OnNavigationServicePaneVmChanged);
 
-            this.NavigateToScenesPageCommand = ReactiveCommand.Create();
+            this.NavigateToScenesPageCommand = ReactiveCommand<object>.Create();
             this.NavigateToScenesPageCommand.Subscribe(
                 _ =>
                     {
@@ -89,7 +89,7 @@ namespace Syrora.SoundStudio.UI.Containers
                         Logger.TraceUser(this.userInfo.UserId,"Menu","MyScenes", "UserActivity");
                     });
 
-            this.NavigateToSoundAddPageCommand = ReactiveCommand.Create();
+            this.NavigateToSoundAddPageCommand = ReactiveCommand<object>.Create();
             this.NavigateToSoundAddPageCommand.Subscribe(
                 _ =>
                     {
@@ -97,7 +97,7 @@ namespace Syrora.SoundStudio.UI.Containers
                         Logger.TraceUser(this.userInfo.UserId, "Menu", "Add sounds", "UserActivity");
                     });
 
-            this.NavigateToSceneAddPageCommand = ReactiveCommand.Create();
+            this.NavigateToSceneAddPageCommand = ReactiveCommand<object>.Create();
             this.NavigateToSceneAddPageCommand.Subscribe(
                 _ =>
                     {
@@ -105,7 +105,7 @@ namespace Syrora.SoundStudio.UI.Containers
                         Logger.TraceUser(this.userInfo.UserId, "Menu", "Add new scene", "UserActivity");
                     });
 
-            this.NavigateToSettingsPageCommand = ReactiveCommand.Create();
+            this.NavigateToSettingsPageCommand = ReactiveCommand<object>.Create();
             this.NavigateToSettingsPageCommand.Subscribe(
                 _ =>
                     {
@@ -113,7 +113,7 @@ namespace Syrora.SoundStudio.UI.Containers
                         Logger.TraceUser(this.userInfo.UserId, "Menu", "Settings", "UserActivity");
                     });
 
-            this.NavigateToSearchPaneCommand = ReactiveCommand.Create();
+            this.NavigateToSearchPaneCommand = ReactiveCommand<object>.Create();
             // Throttled by 10 ms so that rapid repeated invocations open or toggle the search pane
             // only once, for the last of them; the handler then runs on the timer's thread, not
             // the one that invoked the command.
@@ -127,7 +127,7 @@ namespace Syrora.SoundStudio.UI.Containers
                     Logger.TraceUser(this.userInfo.UserId, "Menu", "Search pane", "UserActivity");
                 });
 
-            this.NavigateToScenesPaneCommand = ReactiveCommand.Create();
+            this.NavigateToScenesPaneCommand = ReactiveCommand<object>.Create();
             this.NavigateToScenesPaneCommand.Subscribe(
                 _ =>
                     {
@@ -230,7 +230,7 @@ namespace Syrora.SoundStudio.UI.Containers
                     {
                         // askBeforeAction is false because the user already chose to save all
                         // scenes in the close dialog.
-                        bool success = await scene.SaveScene(askBeforeAction: false);
+                        bool success = await scene.SaveScene(withWarning: true);
                         if (!success)
                         {
                             // On the first failed save the close is abandoned, that scene is

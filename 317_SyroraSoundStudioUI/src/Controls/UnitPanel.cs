@@ -18,7 +18,7 @@ namespace Syrora.SoundStudio.UI.Controls
         /// </summary>
         public static readonly DependencyProperty CartesianRadiusProperty =
         DependencyProperty.RegisterAttached(
-        nameof(CartesianRadius),
+        "CartesianRadius",
             typeof(double),
             typeof(UnitPanel),
             new FrameworkPropertyMetadata(
@@ -32,7 +32,7 @@ namespace Syrora.SoundStudio.UI.Controls
         /// </summary>
         public static readonly DependencyProperty CartesianSizeProperty =
             DependencyProperty.RegisterAttached(
-                nameof(CartesianSize),
+                "CartesianSize",
                 typeof(Size),
                 typeof(UnitPanel),
                 new FrameworkPropertyMetadata(
@@ -46,7 +46,7 @@ namespace Syrora.SoundStudio.UI.Controls
         /// </summary>
         public static readonly DependencyProperty CartesianPositionProperty =
             DependencyProperty.RegisterAttached(
-                nameof(CartesianPosition),
+                "CartesianPosition",
                 typeof(Point),
                 typeof(UnitPanel),
                 new FrameworkPropertyMetadata(

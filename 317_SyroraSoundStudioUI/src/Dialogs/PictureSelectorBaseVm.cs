@@ -84,7 +84,7 @@ namespace Syrora.SoundStudio.UI.Dialogs
             // Select is lazy, so Take stops it after five tiles. Each tile is given the scene's
             // current ThumbPicture.
             return new ObservableCollection<PictureSelectorTileVm>(scenePicturesLogic.GetAllPictures(sceneToChooseTheImageFor)
-                                                                                .Select(picture => new PictureSelectorTileVm(picture, sceneToChooseTheImageFor.ThumbPicture))
+                                                                                .Select(picture => new PictureSelectorTileVm(picture, scenePicturesLogic.GetImageSourceFromPictureUri))
                                                                                 .Take(SuggestedPicturesCount)
                                                                                 .ToList());
         }
@@ -92,7 +92,7 @@ namespace Syrora.SoundStudio.UI.Dialogs
         private ObservableCollection<PictureSelectorTileVm> GetAllPictures()
         {
             return new ObservableCollection<PictureSelectorTileVm>(scenePicturesLogic.GetAllPictures(sceneToChooseTheImageFor)
-                                                                                .Select(picture => new PictureSelectorTileVm(picture, sceneToChooseTheImageFor.ThumbPicture))
+                                                                                .Select(picture => new PictureSelectorTileVm(picture, scenePicturesLogic.GetImageSourceFromPictureUri))
                                                                                 .ToList());
         }
 

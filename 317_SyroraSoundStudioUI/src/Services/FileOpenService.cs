@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using Syrora.SoundStudio.Localization;
+using Syrora.SoundStudio.Data;
 using Syrora.SoundStudio.Logging;
 using Syrora.SoundStudio.Logic.Contracts;
 using Syrora.SoundStudio.Player;
@@ -83,7 +84,7 @@ namespace Syrora.SoundStudio.UI.Services
         {
             // Falls back to the process working directory when the configured import folder is
             // missing.
-            if (!this.files.DirectoryExisits(this.settings.HcpData.DefaultImportSoundsPath))
+            if (!this.files.DirectoryExists(this.settings.HcpData.DefaultImportSoundsPath))
             {
                 return Directory.GetCurrentDirectory();
             }

@@ -31,6 +31,8 @@ namespace Syrora.SoundStudio.Data
 
         public double Angle { get; }
 
+        public AngleUnit AngleUnit => AngleUnit.Degrees;
+
         internal override double NormalX => Distance * Math.Sin(Angle * Math.PI / 180.0);
 
         internal override double NormalY => Distance * Math.Cos(Angle * Math.PI / 180.0);

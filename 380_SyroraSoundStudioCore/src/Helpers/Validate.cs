@@ -7,12 +7,22 @@ namespace Syrora.SoundStudio.Helpers
     /// </summary>
     public static class Validate
     {
-        public static void ArgumentIsNotNull(object argument, string argumentName)
+        public static void ArgumentIsNotNull(object argument, string argumentName, string message = null)
         {
             if (argument == null)
             {
-                throw new ArgumentNullException(argumentName);
+                throw message == null ? new ArgumentNullException(argumentName) : new ArgumentNullException(argumentName, message);
             }
+        }
+
+        public static string ArgumentIsNotNullOrWhiteSpace(string argument, string argumentName)
+        {
+            if (string.IsNullOrWhiteSpace(argument))
+            {
+                throw new ArgumentException("The value must not be empty.", argumentName);
+            }
+
+            return argument;
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for WixToolset.BootstrapperApplicationApi: the managed bootstrapper application base class and its host entry point.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace WixToolset.BootstrapperApplicationApi
@@ -110,6 +111,14 @@ namespace WixToolset.BootstrapperApplicationApi
         /// </summary>
         public static void Create(BootstrapperApplication application, Engine engine, IBootstrapperCommand command)
         {
+            // The engine lays the bootstrapper application data beside the application, where the
+            // application reads it (BootstrapperApplicationData's default file).
+            var laid = new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, engine.Data.BADataFile.Name));
+            if (!string.Equals(laid.FullName, engine.Data.BADataFile.FullName, StringComparison.Ordinal))
+            {
+                engine.Data.BADataFile.CopyTo(laid.FullName, true);
+            }
+
             engine.Attach(application);
             application.Create(new CreateEventArgs(engine, command));
         }

@@ -54,6 +54,12 @@ namespace WixToolset.BootstrapperApplicationApi
             SetVariableString("WixBundleOriginalSource", data.BADataFile.FullName, false);
             SetVariableString("WixBundleLog", Path.GetFullPath(logFile), false);
             SetVariableString("WixBundleInstalled", registry.IsRegistered(bundle) ? "1" : "0", false);
+            // The bundle's own variables; in a real bundle they come from the engine's manifest.
+            foreach (var variable in System.Xml.Linq.XDocument.Load(data.BADataFile.FullName).Root.Elements(BootstrapperApplicationData.Namespace + "Variable"))
+            {
+                SetVariableString((string)variable.Attribute("Id"), (string)variable.Attribute("Value"), BootstrapperApplicationData.YesNo(variable.Attribute("Formatted")));
+            }
+
             if (command.LayoutDirectory != null)
             {
                 SetVariableString("WixBundleLayoutDirectory", command.LayoutDirectory, false);
@@ -64,6 +70,8 @@ namespace WixToolset.BootstrapperApplicationApi
                 SetVariableString(variable.Key, variable.Value, false);
             }
         }
+
+        internal IBootstrapperApplicationData Data => data;
 
         public int ExitCode { get; private set; }
 
@@ -432,7 +440,7 @@ namespace WixToolset.BootstrapperApplicationApi
             }
             else
             {
-                registry.AddProduct(package);
+                registry.AddProduct(package, data.Bundle.Id);
             }
 
             var packageLog = GetVariableOrNull(logVariable + package.Id);

@@ -48,14 +48,34 @@ namespace WixToolset.BootstrapperApplicationApi
 
         public bool IsRegistered(IBundleInfo bundle) => Bundles.Any(b => b.Code == bundle.Id);
 
-        public void AddProduct(IPackageInfo package)
+        /// <summary>
+        /// Records the product and, as the engine does, registers the bundle as a dependent of it under
+        /// HKCR\Installer\Dependencies\{product code}\Dependents\{bundle provider key}.
+        /// </summary>
+        public void AddProduct(IPackageInfo package, string dependentBundle)
         {
             RemoveProduct(package);
             Write("Product", new Entry { Id = package.Id, Code = package.ProductCode, UpgradeCode = package.UpgradeCode, Version = package.Version }, null);
+            if (!string.IsNullOrEmpty(package.ProductCode))
+            {
+                using (var dependency = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(DependencyKey(package)))
+                {
+                    dependency.SetValue(null, package.ProductCode);
+                    dependency.CreateSubKey(@"Dependents\" + dependentBundle)?.Dispose();
+                }
+            }
         }
 
-        public void RemoveProduct(IPackageInfo package) =>
+        public void RemoveProduct(IPackageInfo package)
+        {
             Write("Product", null, p => string.IsNullOrEmpty(package.ProductCode) ? p.Id == package.Id : p.Code == package.ProductCode || (p.UpgradeCode == package.UpgradeCode && p.Id == package.Id));
+            if (!string.IsNullOrEmpty(package.ProductCode))
+            {
+                Microsoft.Win32.Registry.ClassesRoot.DeleteSubKeyTree(DependencyKey(package), false);
+            }
+        }
+
+        private static string DependencyKey(IPackageInfo package) => @"Installer\Dependencies\" + package.ProductCode;
 
         public void RegisterBundle(IBundleInfo bundle) =>
             Write("Bundle", new Entry { Id = bundle.Name, Code = bundle.Id, UpgradeCode = bundle.UpgradeCode, Version = bundle.Version }, b => b.Code == bundle.Id);

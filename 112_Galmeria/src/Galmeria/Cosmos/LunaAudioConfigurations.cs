@@ -5,7 +5,6 @@ using System.Text;
 using System.Runtime.InteropServices;
 using LibProtocolLib = LunaDevice;
 using LunaDevice;
-using LunaDevice.CosmosPlugin;
 using CosmosInterfaces;
 
 namespace Galmeria.Cosmos

@@ -10,7 +10,7 @@ namespace Galmeria.Cosmos
         /// Aurora DTM radio tests, BLE pairing and OBLE output. Most calls pass straight to the
         /// protocol, and responses arrive through the sinks given to Initialize.
         /// </summary>
-        private class LunaAuroraRFTest : IDeveloperAuroraRFTest
+        private partial class LunaAuroraRFTest : IDeveloperAuroraRFTest
         {
             #region Member Variables
             private LunaDevice m_Device = null;

@@ -7,7 +7,7 @@ namespace Galmeria.Cosmos
         /// Debug logger access in Button and ueBridge modes. Every method passes straight to the
         /// protocol, and logger and source ids are not checked here.
         /// </summary>
-        private class LunaDebugLog : IDeveloperDebugLog
+        private partial class LunaDebugLog : IDeveloperDebugLog
         {
             #region Member Variables
             private LunaDevice m_Device;

@@ -179,7 +179,7 @@ namespace Galmeria.Cosmos
             }
 
             output.WriteLine("Stopping the audio stream.");
-            uint statusA;
+            object statusA;
             result = m_LunaDevice.GetProtocol().AudioManagerStop(out statusA);
             // Any failure status goes through WaitAndCheckResponse, and shutdown and the restore
             // still follow.

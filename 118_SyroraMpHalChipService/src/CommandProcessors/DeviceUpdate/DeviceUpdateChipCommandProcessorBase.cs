@@ -95,8 +95,8 @@ abstract class DeviceUpdateChipCommandProcessorBase : OperationChipCommandProces
         {
             var shouldReopenUpdateSession = await TryToChangeHighSpeedProgrammingModeAsync(
                 executionContext.EnterHighSpeedProgrammingModeAsync(
-                    requestHighSpeedMode: true,
-                    executeAsyncly: true)).ConfigureAwait(false);
+                    disableStreaming: true,
+                    disconnectOthers: true)).ConfigureAwait(false);
 
             if (shouldReopenUpdateSession)
             {
@@ -107,8 +107,8 @@ abstract class DeviceUpdateChipCommandProcessorBase : OperationChipCommandProces
                     updateToken).ConfigureAwait(false);
 
                 await executionContext.EnterHighSpeedProgrammingModeAsync(
-                    requestHighSpeedMode: true,
-                    executeAsyncly: true).ConfigureAwait(false);
+                    disableStreaming: true,
+                    disconnectOthers: true).ConfigureAwait(false);
             }
         }
     }

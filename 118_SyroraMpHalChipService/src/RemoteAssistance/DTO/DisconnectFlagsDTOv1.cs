@@ -15,6 +15,13 @@ namespace Syrora.MpHal.ChipService.RemoteAssistance.DTO
         PowerOffToShelfMode = 8,
         Reset = 16,
         SilentReset = 32,
-        HardReset = 64
+        HardReset = 64,
+        NoError = 128,
+        ClientRequested = 256,
+        DisconnectNow = 512,
+        TransmitNow = 1024,
+        ResetShortGuardTimeout = 2048,
+        ResetLongGuardTimeout = 4096,
+        AclPacketTimeout = 8192,
     }
 }

@@ -10,6 +10,10 @@ namespace Syrora.MpHal.ChipService.RemoteAssistance.DTO
     {
         PerformChecks = 0x0001,
         OptimizeWithCache = 0x0004,
-        ApplyToCache = 0x0008
+        ApplyToCache = 0x0008,
+        IfRequired = 16,
+        Cache = 32,
+        Force = 64,
+        NoOptions = 0,
     }
 }

@@ -16,6 +16,10 @@ namespace Syrora.MpHal.ChipService.ChipCommands.Dfi
         OpenBackdoor = Backdoor,
         BootRam = BootFromRam,
         LoadNvram = BootFromNvram,
-        BootProgrammingMode = BootIntoProgrammingMode
+        BootProgrammingMode = BootIntoProgrammingMode,
+        ClosingMpi = 4,
+        ForcingMpiSoftReset = 5,
+        SelectingMpiPeripheralsReset = 6,
+        SelectingMpiBootOnError = 7,
     }
 }

@@ -1,3 +1,4 @@
+using Timer = System.Timers.Timer;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using Timer = System.Timers.Timer;
 using System.Timers;
 
 namespace Syrora.MpHal.MediumService.Common.Android.Detection

@@ -1,4 +1,5 @@
 using Galmeria.DataDriven.Analytics.Base;
+using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
 
 namespace Galmeria.DataDriven.Analytics
 {

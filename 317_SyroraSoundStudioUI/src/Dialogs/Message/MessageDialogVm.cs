@@ -18,7 +18,7 @@ namespace Syrora.SoundStudio.UI.Dialogs.Message
             this.Title = title;
             this.Instructions = instructions;
             this.Buttons = CreateButtonsVm(buttons);
-            this.ChooseButtonCommand = ReactiveCommand.Create();
+            this.ChooseButtonCommand = ReactiveCommand<object>.Create();
             this.ChooseButtonCommand.Subscribe((parameter) => OnChooseButtonCommand((MessageDialogButtonVm)parameter));
         }
 

@@ -40,7 +40,7 @@ namespace Syrora.SoundStudio.UI.Infrastructure.Dialogs
         /// </summary>
         protected DialogViewModel()
         {
-            CloseCommand = ReactiveCommand.Create();
+            CloseCommand = ReactiveCommand<object>.Create();
             CloseCommand.Subscribe(_ => RequestClose());
             resultOnTaskCompletionSourceAlreadySet = false;
         }

@@ -54,12 +54,12 @@ namespace Syrora.SoundStudio.UI.Pages.AddSound
 
             // Every command can always execute; the item it acts on comes in as the command
             // parameter.
-            UserSoundEditCommand = ReactiveCommand.CreateAsyncTask(Observable.Return(true), OnUserSoundEditCommand);
-            UserSoundDeleteCommand = ReactiveCommand.CreateAsyncTask(Observable.Return(true), OnUserSoundDeleteCommand);
-            UserSoundEditAcceptCommand = ReactiveCommand.CreateAsyncTask(Observable.Return(true), OnUserSoundEditAcceptCommand);
-            UserSoundEditCancelCommand = ReactiveCommand.CreateAsyncTask(Observable.Return(true), OnUserSoundEditCancelCommand);
-            UserSoundDeleteRestoreCommand = ReactiveCommand.CreateAsyncTask(Observable.Return(true), OnUserSoundDeleteRestoreCommand);
-            UserSoundPlaybackToggleCommand = ReactiveCommand.CreateAsyncTask(Observable.Return(true), OnUserSoundPlaybackToggleCommand);
+            UserSoundEditCommand = ReactiveCommand<Unit>.CreateAsyncTask(Observable.Return(true), OnUserSoundEditCommand);
+            UserSoundDeleteCommand = ReactiveCommand<Unit>.CreateAsyncTask(Observable.Return(true), OnUserSoundDeleteCommand);
+            UserSoundEditAcceptCommand = ReactiveCommand<Unit>.CreateAsyncTask(Observable.Return(true), OnUserSoundEditAcceptCommand);
+            UserSoundEditCancelCommand = ReactiveCommand<Unit>.CreateAsyncTask(Observable.Return(true), OnUserSoundEditCancelCommand);
+            UserSoundDeleteRestoreCommand = ReactiveCommand<Unit>.CreateAsyncTask(Observable.Return(true), OnUserSoundDeleteRestoreCommand);
+            UserSoundPlaybackToggleCommand = ReactiveCommand<Unit>.CreateAsyncTask(Observable.Return(true), OnUserSoundPlaybackToggleCommand);
             userSounds = new List<UserSoundVm>();
         }
 

@@ -45,19 +45,19 @@ namespace Syrora.SoundStudio.UI.Pages.AddSound
             this.logic = logic;
             this.dialogs = dialogs;
 
-            DropFileEnterCommand = ReactiveCommand.Create();
-            DropFileLeaveCommand = ReactiveCommand.Create();
+            DropFileEnterCommand = ReactiveCommand<object>.Create();
+            DropFileLeaveCommand = ReactiveCommand<object>.Create();
 
             CancelAddSoundFileCommand =
-                ReactiveCommand.Create(
+                ReactiveCommand<object>.Create(
                     Observable.Return(true));
             CancelAddSoundFileCommand.Subscribe(OnCancelAddSoundFileCommand);
 
-            DropFileCommand = ReactiveCommand.Create(Observable.Return(true));
+            DropFileCommand = ReactiveCommand<object>.Create(Observable.Return(true));
             DropFileCommand.Subscribe(OnDropFileCommand);
 
             BrowseNewSoundsCommand =
-                ReactiveCommand.Create(
+                ReactiveCommand<object>.Create(
                     Observable.Return(true));
             BrowseNewSoundsCommand.Subscribe(OnBrowseNewSoundsCommand);
 

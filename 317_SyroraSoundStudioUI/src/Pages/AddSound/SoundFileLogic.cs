@@ -1,4 +1,5 @@
 using Syrora.SoundStudio.Concurrent;
+using Syrora.SoundStudio.Data;
 using Syrora.SoundStudio.Data.Observables;
 using Syrora.SoundStudio.Helpers;
 using Syrora.SoundStudio.Localization;
@@ -36,7 +37,7 @@ namespace Syrora.SoundStudio.UI.Pages.AddSound
 
         public SoundFileLogic(string filePath, ISoundFileConverter converter, IFileSystemService files, ISoundService service)
         {
-            this.filePath = filePath.IsNullOrWhiteSpace("filePath");
+            this.filePath = Validate.ArgumentIsNotNullOrWhiteSpace(filePath, "filePath");
             this.files = files;
             this.converter = converter;
             this.service = service;
@@ -133,7 +134,7 @@ namespace Syrora.SoundStudio.UI.Pages.AddSound
         {
             if (!string.IsNullOrWhiteSpace(tempFilePath))
             {
-                files.Delete(tempFilePath);
+                files.FileDelete(tempFilePath);
             }
 
             IsDisposed = true;

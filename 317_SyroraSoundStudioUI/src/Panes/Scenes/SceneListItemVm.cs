@@ -10,7 +10,6 @@ using Syrora.SoundStudio.Registration;
 using Syrora.SoundStudio.UI.Infrastructure;
 using Syrora.SoundStudio.UI.Infrastructure.Navigation;
 using Syrora.SoundStudio.UI.Pages.Scenes;
-using Syrora.SoundStudio.UI.Properties;
 using Syrora.SoundStudio.UI.Services;
 using ReactiveUI;
 
@@ -118,7 +117,7 @@ namespace Syrora.SoundStudio.UI.Panes.Scenes
             // goes through the manager so that the scene is activated before it plays.
             if (this.IsPlaying)
             {
-                this.player.StopScene(waitFinishSound: true);
+                this.player.StopScene(informGenie: true);
             }
             else
             {

@@ -12,7 +12,6 @@ using Syrora.SoundStudio.Registration;
 using Syrora.SoundStudio.UI.Infrastructure;
 using Syrora.SoundStudio.UI.Infrastructure.Navigation;
 using Syrora.SoundStudio.UI.Pages.Scenes;
-using Syrora.SoundStudio.UI.Properties;
 using Syrora.SoundStudio.UI.Services;
 using ReactiveUI;
 

@@ -9,8 +9,8 @@ namespace Syrora.SoundStudio.UI.Views.Player
     using System.Reactive.Subjects;
     using System.Windows.Input;
     using System.Windows.Threading;
-    using Compatibility.WPF;
-    using Contracts;
+    using Syrora.SoundStudio.Contracts;
+    using System.Reactive;
     using Data.Observables;
     using Data.Utils;
     using Infrastructure;
@@ -18,9 +18,9 @@ namespace Syrora.SoundStudio.UI.Views.Player
     using Integration.Integrators;
     using Localization;
     using Logging;
-    using Logic.Contracts;
+    using Syrora.SoundStudio.Logic.Contracts;
     using Model;
-    using Player;
+    using Syrora.SoundStudio.Player;
     using ReactiveUI;
     using Registration;
     using SoundStatistics.Interfaces;
@@ -58,8 +58,8 @@ namespace Syrora.SoundStudio.UI.Views.Player
             this.settings = settings;
             this.statisticsManager = statisticsManager;
 
-            rewindCommand = ReactiveCommand.Create(canPlay);
-            playbackToggleCommand = ReactiveCommand.Create(canPlay);
+            rewindCommand = ReactiveCommand<object>.Create(canPlay);
+            playbackToggleCommand = ReactiveCommand<object>.Create(canPlay);
 
             // batch changes
             this.ObservableForProperty(p => p.MasterVolumeLevel).Throttle(TimeSpan.FromSeconds(1d))

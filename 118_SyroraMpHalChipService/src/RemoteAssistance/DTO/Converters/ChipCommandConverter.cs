@@ -266,7 +266,7 @@ static class ChipCommandConverter
         }
         return new ChipParameter
         {
-            Format = dto.Format.FromDto(),
+            Format = dto.Format.GetValueOrDefault().FromDto(),
             Path = dto.Path,
             Scope = dto.Scope,
             Value = dto.Value,
@@ -794,7 +794,7 @@ static class ChipCommandConverter
         {
             DetectInfo = dto.DetectInfo?.ToDictionary(k => k.Key, v => v.Value),
             HiidData = FunctionArgumentConverter.FromDto(dto.HiidData),
-            PersistanceOption = dto.PersistanceOption,
+            PersistanceOption = dto.PersistanceOption.FromDto(),
             ChipEffectInfo = dto.ChipEffectInfo?.Select(e => e.FromDto()).ToList(),
             FittingSystemDataInfo = dto.FittingSystemDataInfo,
             FittingSystemDataCheckSum = dto.FittingSystemDataCheckSum
@@ -812,7 +812,7 @@ static class ChipCommandConverter
         {
             DetectInfo = dto.DetectInfo?.ToDictionary(k => k.Key, v => v.Value),
             HiidData = FunctionArgumentConverter.FromDto(dto.HiidData),
-            PersistanceOption = dto.PersistanceOption,
+            PersistanceOption = dto.PersistanceOption.FromDto(),
             EndUserSettings = dto.EndUserSettings,
             ChipEffectInfo = dto.ChipEffectInfo?.Select(e => e.FromDto()).ToList(),
             FittingSystemDataInfo = dto.FittingSystemDataInfo,

@@ -8,7 +8,7 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         /// <summary>
         /// Events are listed by full type name with the exact version accepted.
         /// </summary>
-        public IEnumerable<(string FullName, Version Version)> GetWhitelistedEvents()
+        public IEnumerable<(string, Version)> GetWhitelistedEvents()
         {
             yield return (typeof(ExceptionOccuredEvent).FullName!, new Version(2, 0, 0, 0));
             // Keep in step with SuspiciousApplicationBehaviourEvent.EventVersion.

@@ -1,7 +1,7 @@
 using System.Configuration;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Utilities;
+// using Galmeria.Phoenix.Utilities;
 
 namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
 {

@@ -18,7 +18,6 @@ using Syrora.SoundStudio.Localization;
 using Syrora.SoundStudio.Logging;
 using Syrora.SoundStudio.Logic;
 using Syrora.SoundStudio.Logic.Contracts;
-using Syrora.SoundStudio.Player.Worker.Cloud.Workers.Contracts;
 using Syrora.SoundStudio.Registration;
 using Syrora.SoundStudio.UI.Dialogs.ResetScene;
 using Syrora.SoundStudio.UI.Dialogs.SaveScene;
@@ -113,7 +112,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
 
             // Favourites are stored outside the scene, so IsFavorite is re-raised whenever the id
             // list changes, including changes made from elsewhere.
-            this.favoritesChanged = repository.UserData.FavoriteScenes.IdList.Changed
+            this.favoritesChanged = settings.HcpData.FavoriteScenes.Changed
                 .SubscribeOnUi(OnFavoritesChanged);
             // Reset and save are only enabled while the scene is dirty.
             // InvalidateEverythingRelatedToSceneIsDirty requeries them whenever that state
@@ -127,18 +126,17 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
             CustomerView = customerView;
             CustomerView.Scene = scene;
 
-            SceneLocation = sceneLocationVmFactory(this.scene);
+            // Each scene sound gets its own SoundLocationVm, which is disposed when the sound
+            // leaves the collection.
+            SceneLocation = sceneLocationVmFactory(this.scene, ForegroundSounds = this.scene.Sounds.CreateDerivedCollection(s => soundLocationVmFactory(s), s => s.Dispose()));
             // An identity projection of SoundVms, so ItemChanged reports property changes on any
             // placed sound, such as selection or movement.
-            soundsDerivedList = SceneLocation.SoundVms.CreateDerivedCollection(x => x);
+            soundsDerivedList = SceneLocation.Sounds.CreateDerivedCollection(x => x);
             soundsDerivedList.ItemChanged.SubscribeOnUi(SoundVmsChanged);
 
             DuplicateCommand = new RelayCommand<SoundLocationVm>(OnDuplicateCommand);
             RemoveCommand = new RelayCommand<SoundLocationVm>(OnRemoveCommand);
 
-            // Each scene sound gets its own SoundLocationVm, which is disposed when the sound
-            // leaves the collection.
-            ForegroundSounds = this.scene.Sounds.CreateDerivedCollection(s => soundLocationVmFactory(s), s => s.Dispose());
 
             this.hcpSettingsChanged = settings.HcpData.ObservableForProperty(x => x.SceneListenerDirectedUp).ObserveOnDispatcher().Subscribe(OnListenerDirectionChanged);
 

@@ -445,7 +445,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
 
         private void HcpDataChanged(IReactivePropertyChangedEventArgs<IReactiveObject> reactivePropertyChangedEventArgs)
         {
-            if (reactivePropertyChangedEventArgs.PropertyName == nameof(HcpData.SceneUnits))
+            if (reactivePropertyChangedEventArgs.PropertyName == nameof(Syrora.SoundStudio.Data.Observables.Hcp.ObservableHcpData.SceneUnits))
             {
                 // A change in scene units refreshes the rings and their highlights.
                 this.RaisePropertyChanged(nameof(Guides));

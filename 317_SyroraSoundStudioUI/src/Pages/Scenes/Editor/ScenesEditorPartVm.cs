@@ -4,7 +4,6 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
     using System.ComponentModel;
     using System.Threading.Tasks;
     using System.Windows.Forms;
-    using Syrora.SoundStudio.Common;
     using Syrora.SoundStudio.Data.Observables;
     using Syrora.SoundStudio.Logging;
     using Syrora.SoundStudio.Localization;
@@ -109,7 +108,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
                 case DialogResult.OK:
                     // The tab is removed only when the save succeeds. A failed or cancelled save
                     // leaves it open.
-                    if (await sceneEditor.SaveScene(saveToPreset: true))
+                    if (await sceneEditor.SaveScene(withWarning: true))
                     {
                         this.manager.Remove(sceneEditor.Scene);
                     }

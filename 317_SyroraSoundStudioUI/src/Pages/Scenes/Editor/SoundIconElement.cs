@@ -16,7 +16,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
         /// Default icon is Mute and default IsMuted is false.
         /// </summary>
         public static readonly DependencyProperty IconProperty = DependencyProperty.Register(
-            "Icon", typeof(SoundSymbol), typeof(SoundIconElement), new FrameworkPropertyMetadata(SoundSymbol.Mute));
+            "Icon", typeof(SoundSymbol), typeof(SoundIconElement), new FrameworkPropertyMetadata(SoundSymbol.A0Mute));
 
         public static readonly DependencyProperty IsMutedProperty = DependencyProperty.Register(
             "IsMuted", typeof(bool), typeof(SoundIconElement), new FrameworkPropertyMetadata(false));

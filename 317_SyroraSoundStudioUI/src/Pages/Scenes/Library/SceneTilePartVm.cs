@@ -7,7 +7,6 @@ using System.Reactive.Subjects;
 using System.Windows;
 using Syrora.SoundStudio.Data.Observables;
 using Syrora.SoundStudio.Localization;
-using Syrora.SoundStudio.Localization.Extensions;
 using Syrora.SoundStudio.Logging;
 using Syrora.SoundStudio.Logic;
 using Syrora.SoundStudio.Logic.Contracts;
@@ -16,7 +15,6 @@ using Syrora.SoundStudio.UI.Helpers;
 using Syrora.SoundStudio.UI.Infrastructure;
 using Syrora.SoundStudio.UI.Infrastructure.Navigation;
 using Syrora.SoundStudio.UI.Services;
-using Syrora.SoundStudio.UI.Shell;
 using ReactiveUI;
 using Syrora.SoundStudio.Contracts;
 
@@ -94,7 +92,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Library
             }));
 
             // Undo can execute only while the undo flag is true.
-            DoUndoCommand = ReactiveCommand.Create(undoableSubject);
+            DoUndoCommand = ReactiveCommand<object>.Create(undoableSubject);
             DoUndoCommand.Subscribe(_ =>
             {
                 IsRemoving = false;
@@ -261,7 +259,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Library
             // Reference comparison, unlike the Id comparison used for State.
             if (arg && ReferenceEquals(player.CurrentScene, Scene))
             {
-                player.LoadScene(null, autoPlay: true);
+                player.LoadScene(null, informGenie: true);
             }
         }
     }

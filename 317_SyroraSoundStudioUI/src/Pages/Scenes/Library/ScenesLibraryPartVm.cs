@@ -57,17 +57,17 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Library
 
             isFavoritesFilterModeCurrent =
                 this.WhenAnyValue(v => v.CurrentFilterMode).Select(v => v == TileFilterMode.Favorites)
-                    .ToProperty(this, vm => vm.IsFavoritesFilterModeCurrent, false);
+                    .ToProperty(this, vm => vm.IsFavoritesFilterModeCurrent, initialValue: false);
 
             isRecentFilterModeCurrent =
                 this.WhenAnyValue(v => v.CurrentFilterMode).Select(v => v == TileFilterMode.Recent)
-                    .ToProperty(this, vm => vm.IsRecentFilterModeCurrent, false);
+                    .ToProperty(this, vm => vm.IsRecentFilterModeCurrent, initialValue: false);
 
             isCustomFilterModeCurrent =
                 this.WhenAnyValue(v => v.CurrentFilterMode).Select(v => v == TileFilterMode.Custom)
-                    .ToProperty(this, vm => vm.IsCustomFilterModeCurrent, false);
+                    .ToProperty(this, vm => vm.IsCustomFilterModeCurrent, initialValue: false);
 
-            ChangeFilterModeCommand = ReactiveCommand.Create();
+            ChangeFilterModeCommand = ReactiveCommand<object>.Create();
             ChangeFilterModeCommand.Subscribe(param => { CurrentFilterMode = (TileFilterMode) param; });
         }
 

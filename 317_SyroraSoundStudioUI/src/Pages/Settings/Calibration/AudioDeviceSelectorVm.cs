@@ -76,7 +76,7 @@ namespace Syrora.SoundStudio.UI.Pages.Settings.Calibration
             base.OnOpen();
             // Both device list and current device changes feed one stream, which raises the same
             // refresh.
-            devicesChangedSubscription = Observable.FromEventPattern<EventHandler>(eh =>
+            devicesChangedSubscription = Observable.FromEventPattern(eh =>
                                                                                    {
                                                                                        audioDeviceService.DevicesChanged += eh;
                                                                                        audioDeviceService.CurrentDeviceChanged += eh;

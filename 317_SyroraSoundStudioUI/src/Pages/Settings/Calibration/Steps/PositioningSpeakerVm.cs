@@ -141,9 +141,9 @@ namespace Syrora.SoundStudio.UI.Pages.Settings.Calibration.Steps
                 {
                     switch (hcpData.SceneUnits)
                     {
-                        case MeasurementUnits.Centimeters:
+                        case MeasurementUnits.Meters:
                             return $"{((PolarHCPCoordinates2D)Position).Distance * MaxSoundLevel:N0} cm";
-                        case MeasurementUnits.Inches:
+                        case MeasurementUnits.Feet:
                             // 1 m is about 39.37 in, so 2.5 m shows as "98 in".
                             return $"{((PolarHCPCoordinates2D)Position).Distance * MeterToInchesFactor:N0} in";
                         default:

@@ -1,0 +1,1 @@
+namespace Galmeria.Cosmos.Stream { internal class _TmpNs1 {} }

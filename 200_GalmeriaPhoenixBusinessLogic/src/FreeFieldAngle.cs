@@ -1,0 +1,31 @@
+namespace Galmeria.Phoenix.BusinessLogic;
+
+/// <summary>
+/// The loudspeaker angle of a free-field measurement.
+/// </summary>
+public enum FreeFieldAngle
+{
+    Angle0,
+    Angle45,
+    Angle90,
+    Azimuth0Degrees,
+    Azimuth45Degrees,
+    Azimuth90Degrees,
+    Deg0,
+    Degree0,
+    E0Deg,
+    F0,
+    FacingForward,
+    Forty5,
+    FreeField0,
+    FreeField0Deg,
+    FreeField45Deg,
+    FreeField90Degree,
+    Minus90Degree,
+    Ninety,
+    None4,
+    Plus90Degree,
+    Undefined,
+    Zero,
+    _0,
+}

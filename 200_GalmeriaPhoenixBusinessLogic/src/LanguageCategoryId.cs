@@ -1,0 +1,33 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Galmeria.Phoenix.BusinessLogic;
+
+/// <summary>
+/// The language category of the client, which the prescription depends on. One shared instance stands for each value, compared by name.
+/// </summary>
+[DataContract]
+public sealed class LanguageCategoryId : IEquatable<LanguageCategoryId>
+{
+    public static readonly LanguageCategoryId NotDefined = new(nameof(NotDefined));
+
+    private LanguageCategoryId(string name)
+    {
+        Name = name;
+    }
+
+    [DataMember]
+    public string Name { get; private set; }
+
+    public bool Equals(LanguageCategoryId other) => other is not null && string.Equals(Name, other.Name, StringComparison.Ordinal);
+
+    public override bool Equals(object obj) => Equals(obj as LanguageCategoryId);
+
+    public override int GetHashCode() => Name?.GetHashCode() ?? 0;
+
+    public override string ToString() => Name;
+
+    public static bool operator ==(LanguageCategoryId left, LanguageCategoryId right) => left is null ? right is null : left.Equals(right);
+
+    public static bool operator !=(LanguageCategoryId left, LanguageCategoryId right) => !(left == right);
+}

@@ -1,0 +1,45 @@
+namespace Galmeria.Phoenix.BusinessLogic;
+
+/// <summary>
+/// The kinds of response curve the fitting shows.
+/// </summary>
+public enum ResponseType
+{
+    Audiogram,
+    AudiologicalView,
+    AutoFitCalibration,
+    AutoFitUnaidedMeasurement,
+    BroadbandGain,
+    Category,
+    CouplerGainWhiteNoise,
+    CouplerInputOutputWhiteNoise,
+    CouplerOutput,
+    CouplerOutputWhiteNoise,
+    Custom,
+    CustomCategory,
+    FLogramLDL,
+    FaceplateOnly,
+    FinalOutput50dB,
+    FinalOutputISTS,
+    Gain,
+    GainAndFaceplate,
+    HeadGain,
+    HeadInputOutput,
+    HeadOutput,
+    InSituInputOutput,
+    InSituOutput,
+    InputGainAtFrequency,
+    InsertionGain,
+    Output,
+    ResponseEngineInputIg,
+    ResponseEngineInputSpl90,
+    ResponseLevel,
+    SkullGain,
+    SkullInputOutput,
+    SkullOutput,
+    SpeechAndIndicatorLDL,
+    SpeechAndIndicatorLDLOutput,
+    Speechmapping,
+    Undefined,
+    WhiteNoiseLDL,
+}

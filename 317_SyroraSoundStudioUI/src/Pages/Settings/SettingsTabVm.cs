@@ -1,0 +1,11 @@
+using Syrora.SoundStudio.UI.Infrastructure;
+
+namespace Syrora.SoundStudio.UI.Pages.Settings
+{
+    /// <summary>
+    /// A tab of the settings page.
+    /// </summary>
+    public abstract class SettingsTabVm : LifetimeAwareViewModel
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Syrora.SoundStudio.Data
+{
+    /// <summary>
+    /// The unit an angle is given in.
+    /// </summary>
+    public enum AngleUnit
+    {
+        Degrees,
+        Radians
+    }
+}

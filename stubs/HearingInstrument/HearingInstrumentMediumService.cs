@@ -1,0 +1,189 @@
+// Stand-in for a hearing instrument reached through a wired programming medium (no device here).
+using Syrora.MpHal.MediumService;
+
+namespace HearingInstrument.StandIn
+{
+    /// <summary>
+    /// A programming medium with one hearing instrument on it. Transfers sent with
+    /// <see cref="SendReceiveAsync"/> go to the instrument, which answers them from its own state;
+    /// the wireless (GATT, bonding, scanning) members are not offered by this wired medium.
+    /// </summary>
+    public sealed class HearingInstrumentMediumService : IMediumService
+    {
+        public const int MaximumPacketSize = 1024;
+
+        private readonly HashSet<string> openConnections = new();
+        private readonly HashSet<string> connectedPorts = new();
+        private readonly object sync = new();
+
+        public HearingInstrumentMediumService(HearingInstrumentDevice instrument, string port = "Left")
+        {
+            Instrument = instrument ?? throw new ArgumentNullException(nameof(instrument));
+            Port = port;
+        }
+
+        public HearingInstrumentDevice Instrument { get; }
+
+        public string Port { get; }
+
+        /// <summary>Number of transfers the instrument has answered.</summary>
+        public int TransferCount { get; private set; }
+
+        public IGattMedium Gatt => null;
+
+        public IRemoteMedium RemoteMedium => null;
+
+        public IGattServiceUtility GattServiceUtility => null;
+
+        public Task DetectMediumsAsync(string connectionId, IMediumDetectionCallbackHandler mediumDetectionCallbackHandler, ScanMethod scanMethod, params string[] mediums)
+        {
+            mediumDetectionCallbackHandler?.DetectStatusChanged(MediumDetectStatus.Completed);
+            return Task.CompletedTask;
+        }
+
+        public Task AbortDetectionAsync(string connectionId) => Task.CompletedTask;
+
+        public async Task StartPortScanningAsync(string connectionId, IPortEnumerationCallback callback, InstrumentScanMode scanMode = InstrumentScanMode.DiscoverInstruments, CancellationToken token = default, string[] knownBlePorts = null)
+        {
+            if (callback != null)
+            {
+                await callback.PortDetected(Port).ConfigureAwait(false);
+            }
+        }
+
+        public Task StopPortScanningAsync(string connectionId) => Task.CompletedTask;
+
+        public Task<MediumConnectionResponse> OpenAsync(string connectionId, string mediumConnectionString, int applicationId = -1, CancellationToken cancellationToken = default)
+        {
+            lock (sync)
+            {
+                openConnections.Add(connectionId);
+            }
+
+            return Task.FromResult(new MediumConnectionResponse(MediumConnectionResponseStatus.ConnectionOk, "Opened", connectionId));
+        }
+
+        public Task ReinitializeAsync(string connectionId, string mediumConnectionString) => Task.CompletedTask;
+
+        public Task CloseAsync(string connectionId)
+        {
+            lock (sync)
+            {
+                openConnections.Remove(connectionId);
+                connectedPorts.RemoveWhere(p => p.StartsWith(connectionId + "/", StringComparison.Ordinal));
+            }
+
+            return Task.CompletedTask;
+        }
+
+        public Task<bool> IsOpenAsync(string connectionId)
+        {
+            lock (sync)
+            {
+                return Task.FromResult(openConnections.Contains(connectionId));
+            }
+        }
+
+        public Task<bool> ConnectAsync(string connectionId, string port, ConnectOptions connectOptions = null)
+        {
+            bool known = port == Port;
+            if (known)
+            {
+                lock (sync)
+                {
+                    connectedPorts.Add(connectionId + "/" + port);
+                }
+            }
+
+            return Task.FromResult(known);
+        }
+
+        public Task<bool> DisconnectAsync(string connectionId, string port)
+        {
+            lock (sync)
+            {
+                return Task.FromResult(connectedPorts.Remove(connectionId + "/" + port));
+            }
+        }
+
+        public Task<bool> IsConnectedAsync(string connectionId, string port)
+        {
+            lock (sync)
+            {
+                return Task.FromResult(connectedPorts.Contains(connectionId + "/" + port));
+            }
+        }
+
+        public Task UpdateBondingAsync(string connectionId, string port, BondingOption bondingOption) => throw WirelessOnly(nameof(UpdateBondingAsync));
+
+        public Task<MediumResponse> ReadIdentificationAsync(string connectionId, string port, int readSize) => throw WirelessOnly(nameof(ReadIdentificationAsync));
+
+        public Task<MediumResponse> ReadHiidAsync(string connectionId, string port, byte[] payload = null) => throw WirelessOnly(nameof(ReadHiidAsync));
+
+        public Task<IReadOnlyDictionary<string, MediumProperty>> GetMediumPropertiesAsync(string connectionId, params string[] propertyNames)
+        {
+            var all = new Dictionary<string, MediumProperty>
+            {
+                ["MaximumTxPacketSize"] = new MediumProperty("MaximumTxPacketSize", typeof(int), MaximumPacketSize, true),
+                ["MaximumRxPacketSize"] = new MediumProperty("MaximumRxPacketSize", typeof(int), MaximumPacketSize, true),
+                ["Protocol"] = new MediumProperty("Protocol", typeof(string), "PIF2", true),
+            };
+            IReadOnlyDictionary<string, MediumProperty> result = propertyNames == null || propertyNames.Length == 0
+                ? all
+                : all.Where(p => propertyNames.Contains(p.Key)).ToDictionary(p => p.Key, p => p.Value);
+            return Task.FromResult(result);
+        }
+
+        public Task<T> WithDetectPropertiesAsync<T>(string connectionId, Func<Task<T>> asyncAction) => asyncAction();
+
+        public Task<MediumResponse> SendReceiveAsync(string connectionId, string port, byte[] writeData, int readSize)
+        {
+            bool connected;
+            lock (sync)
+            {
+                connected = port == Port && (connectedPorts.Contains(connectionId + "/" + port) || openConnections.Contains(connectionId));
+            }
+
+            if (!connected)
+            {
+                return Task.FromResult(new MediumResponse { Status = MediumResponseStatus.MediumError, StatusDescription = $"Port {port} is not connected on {connectionId}." });
+            }
+
+            byte[] reply = Instrument.Transfer(writeData, readSize);
+            TransferCount++;
+            return Task.FromResult(new MediumResponse { Status = MediumResponseStatus.Success, StatusDescription = "OK", Data = reply });
+        }
+
+        public Task UpgradeMediumAsync(IMediumUpgradeCallbackHandler mediumUpgradeCallbackHandler, string mediumConnectionString) => Task.CompletedTask;
+
+        public void StartMonitoringAvailableMediums(string connectionId, IMediumAvailabilityCallbackHandler mediumAvailabilityCallbackHandler)
+        {
+        }
+
+        public void StopMonitoringAvailableMediums(string connectionId)
+        {
+        }
+
+        public void BindSideToPort(string connectionId, string port, InstrumentSide side)
+        {
+        }
+
+        public Task<bool> IsInstrumentBondedAsync(string connectionId, string port) => Task.FromResult(false);
+
+        public Task<MediumBondedDeviceInfo[]> GetMediumBondedDevicesAsync(string connectionId) => Task.FromResult(Array.Empty<MediumBondedDeviceInfo>());
+
+        public BleReconnectionStrategy GetSupportedBleReconnectionStrategy(string connectionId) => default;
+
+        public void StartBleReconnection(string connectionId, string[] ports, BleReconnectionStrategy bleReconnectionStrategy) => throw WirelessOnly(nameof(StartBleReconnection));
+
+        public void StopBleReconnection(string connectionId, string[] ports)
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+
+        private static NotSupportedException WirelessOnly(string member) => new($"{member} needs a wireless medium; this stand-in is a wired programming medium.");
+    }
+}

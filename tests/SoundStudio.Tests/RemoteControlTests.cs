@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using System.Text;
+using System.Threading.Tasks;
+using Autofac;
+using Syrora.SoundStudio.Communication;
+using Syrora.SoundStudio.Communication.FaultContracts;
+using Syrora.SoundStudio.Integration;
+using Syrora.SoundStudio.Logic.Contracts;
+
+namespace SoundStudio.Tests
+{
+    public class RemoteControlTests
+    {
+        [Fact]
+        public void The_fitting_program_plays_a_scene_by_id_and_gets_faults_for_unknown_scenes()
+        {
+            var application = new FakeApplicationState();
+            using (var host = new SoundStudioHost(configure: b => b.RegisterInstance(application).As<IApplicationState>()))
+            {
+                var scene = ScenePlaybackTests.StoreScene(host, "Church", ScenePlaybackTests.StoreSound(host, "Bells", 2));
+                var remote = host.Resolve<ISoundStudioRemoteControl>();
+
+                Assert.Throws<FaultException<NoCurrentScene>>(() => remote.PlayCurrent());
+                Assert.Throws<FaultException<InvalidSceneId>>(() => remote.PlayScene(Guid.NewGuid()));
+                remote.PlayScene(scene.Id);
+
+                Assert.Same(scene, host.Resolve<IPlayerRemoteControl>().CurrentScene);
+                Assert.True(ScenePlaybackTests.WaitFor(() => scene.CurrentTime > 0.1));
+                remote.PauseCurrent();
+                Assert.False(scene.IsPlaying);
+            }
+        }
+
+        [Fact]
+        public void The_older_fitting_program_talks_to_the_player_over_the_loopback_sockets()
+        {
+            var application = new FakeApplicationState();
+            var genie = new TcpListener(IPAddress.Loopback, 8331);
+            genie.Start();
+            try
+            {
+                using (var host = new SoundStudioHost(configure: b => b.RegisterInstance(application).As<IApplicationState>()))
+                {
+                    var manager = host.Resolve<IIntegrationManager>();
+                    var accepted = genie.AcceptTcpClientAsync();
+
+                    manager.Integrate(true, "GenieGenesis", null, null);
+
+                    Assert.True(accepted.Wait(5000), "no connection to the fitting program");
+                    using (var fromSoundStudio = accepted.Result)
+                    {
+                        Assert.Equal("SoundStudioConnected", ReadMessage(fromSoundStudio.GetStream()));
+                        using (var toSoundStudio = Connect(8332))
+                        {
+                            var command = Encoding.ASCII.GetBytes("VolumeChanged#40*");
+                            toSoundStudio.GetStream().Write(command, 0, command.Length);
+                            Assert.True(ScenePlaybackTests.WaitFor(() => application.Calls.Contains("ChangeMasterVolume 0.4")));
+                        }
+
+                        manager.FinalizeIntegration();
+                        Assert.Equal("SoundStudioDisconnected", ReadMessage(fromSoundStudio.GetStream()));
+                    }
+                }
+            }
+            finally
+            {
+                genie.Stop();
+            }
+        }
+
+        private static TcpClient Connect(int port)
+        {
+            var client = new TcpClient();
+            Assert.True(ScenePlaybackTests.WaitFor(() =>
+            {
+                try
+                {
+                    client.Connect(IPAddress.Loopback, port);
+                    return true;
+                }
+                catch (SocketException)
+                {
+                    return false;
+                }
+            }));
+            return client;
+        }
+
+        private static string ReadMessage(Stream stream)
+        {
+            stream.ReadTimeout = 5000;
+            var message = new StringBuilder();
+            int b;
+            while ((b = stream.ReadByte()) >= 0 && b != '*')
+            {
+                message.Append((char)b);
+            }
+
+            return message.ToString();
+        }
+    }
+}
