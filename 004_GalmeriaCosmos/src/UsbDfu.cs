@@ -55,6 +55,8 @@ namespace Galmeria.Cosmos
   	        bitCanUpload             = 0x02,
   	        bitManifestationTolerant = 0x04,
   	        bitWillDetach            = 0x08,
+            // Names the callers use.
+            DFU_ATTR_CAN_DOWNLOAD = bitCanDnload, DFU_ATTR_CAN_UPLOAD = bitCanUpload, DFU_ATTR_MANIFESTATION_TOLERANT = bitManifestationTolerant, DFU_ATTR_CAN_DETACH = bitWillDetach,
         }
 
         // 6.1.2 DFU_GETSTATUS
@@ -114,7 +116,9 @@ namespace Galmeria.Cosmos
 	        // Something went wrong, but the device does not know what it was.
   	        errUNKNOWN,
 	        // Device stalled an unexpected request.
-  	        errSTALLEDPKT
+  	        errSTALLEDPKT,
+            // Names the callers use.
+            dfuOK = OK,
         }
 
 
@@ -135,7 +139,9 @@ namespace Galmeria.Cosmos
   	    dfuMANIFEST,
   	    dfuMANIFEST_WAIT_RESET,
   	    dfuUPLOAD_IDLE,
-  	    dfuERROR
+  	    dfuERROR,
+             // Names the callers use.
+             dfuMANIFESTsync = dfuMANIFEST_SYNC, dfuMANIFESTWAITReset = dfuMANIFEST_WAIT_RESET,
          }
 
 

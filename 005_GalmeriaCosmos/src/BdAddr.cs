@@ -10,6 +10,8 @@ namespace Galmeria.Cosmos
     {
         Public  = 0x00,
         Random  = 0x01,
+        // Names the callers use.
+        PUBLIC = Public, RANDOM = Random,
     }
 
     /// <summary>

@@ -9,7 +9,9 @@ namespace Galmeria.Cosmos
     public enum Side
     {
         Left = 0,
-        Right = 1
+        Right = 1,
+        // Names the callers use.
+        LEFT_SIDE = Left, RIGHT_SIDE = Right,
     }
 
     public enum SendReceiveAsyncStatus

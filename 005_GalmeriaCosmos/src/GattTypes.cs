@@ -26,7 +26,9 @@ namespace Galmeria.Cosmos
         /// <summary>
         ///     Indications.
         /// </summary>
-        Indication = 2
+        Indication = 2,
+        // Names the callers use.
+        NONE = None, NOTIFICATION = Notification, INDICATION = Indication,
     }
 
     /// <summary>

@@ -34,7 +34,7 @@ namespace Galmeria.Cosmos
         AlreadyConnected,
         Failure,
         // Names the callers use.
-        Successful = Success, Connected = Success, Executed = Success, Failed = Failure, Error = Failure, NotConnected = 3, Refused = 4, NotSupported = 5,
+        Successful = Success, Connected = AlreadyConnected, Executed = Success, Failed = Failure, Error = Failure, NotConnected = 3, Refused = 4, NotSupported = 5,
     }
 
     public enum EConnectionType : int

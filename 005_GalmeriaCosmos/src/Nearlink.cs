@@ -13,7 +13,9 @@ namespace Galmeria.Cosmos
         NA = 0,
         CRC8 = 1,
         CCITT = 2,
-        CRC32 = 3
+        CRC32 = 3,
+        // Names the callers use.
+        Crc32 = CRC32,
     }
 
     public enum NearlinkProtocol
@@ -21,7 +23,9 @@ namespace Galmeria.Cosmos
         ACK = 0,
         AUDIO = 1,
         DATA = 2,
-        EXTENDED = 3
+        EXTENDED = 3,
+        // Names the callers use.
+        Isolated = 4,
     }
 
     /// <summary>

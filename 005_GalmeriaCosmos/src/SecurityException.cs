@@ -26,6 +26,8 @@ namespace Galmeria.Cosmos
            HiBondingStateUnknown = 2,
            // Names the callers use.
            SSP_LOW_IO_CAP = 3, SSP_MITM_ON_WITH_LOW_IO_CAP = 4,
+           // Names the callers use.
+           PAIRING_NOT_SUPPORTED = 5, CRYPTOGRAPHIC_MISMATCH = 6,
        }
 
        #endregion // SecurityCause

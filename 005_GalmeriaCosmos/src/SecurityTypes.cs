@@ -17,6 +17,8 @@ namespace Galmeria.Cosmos
         Reject = 5,
         // Names the callers use.
         NO_INPUT_NO_OUTPUT = NoIO,
+        // Names the callers use.
+        IO_NONE = NoIO,
     }
 
     /// <summary>
@@ -32,6 +34,8 @@ namespace Galmeria.Cosmos
         InitiatorID = 0x0002,
         // Names the callers use.
         NONE = None,
+        // Names the callers use.
+        DEFAULT = InitiatorEncCentral | ResponderEncCentral | InitiatorID | ResponderID, SIGNING = 0x0404, TEAMMATE = 0x0808,
     }
 
     /// <summary>
@@ -44,6 +48,8 @@ namespace Galmeria.Cosmos
         Flexible = 2,
         // Names the callers use.
         MITM_NOT_REQUIRED = NotRequired,
+        // Names the callers use.
+        PREFER_NO = NotRequired,
     }
 
     /// <summary>
@@ -57,6 +63,8 @@ namespace Galmeria.Cosmos
         P256 = 2,
         // Names the callers use.
         OOB_NOT_PRESENT = None,
+        // Names the callers use.
+        DISABLE = None,
     }
 
     public enum SecurityType : byte
@@ -65,6 +73,8 @@ namespace Galmeria.Cosmos
         EncryptedBonded = 1,
         Authenticated = 2,
         AuthenticatedBonded = 3,
-        RefreshEncryption = 4
+        RefreshEncryption = 4,
+        // Names the callers use.
+        BONDING = EncryptedBonded, MITM_BONDING = AuthenticatedBonded,
     }
 }

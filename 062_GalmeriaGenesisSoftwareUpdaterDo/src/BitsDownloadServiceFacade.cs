@@ -74,7 +74,9 @@ namespace Galmeria.Genesis.SoftwareUpdater.DownloadServiceFacade
             {
                 var serverProvider = new BinaryServerFormatterSinkProvider();
                 serverProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
-                ChannelServices.RegisterChannel(new IpcServerChannel(clientChannelConfig, serverProvider), false);
+                // One channel both serves the gateway and calls the service: Mono names every IPC channel
+                // "unix" and refuses to register the separate client channel a call would need.
+                ChannelServices.RegisterChannel(new IpcChannel(clientChannelConfig, null, serverProvider), false);
                 RemotingConfiguration.RegisterWellKnownClientType(typeof(BitsManager), string.Format(CultureInfo.InvariantCulture, @"ipc://{0}/DownloadManager.rem", Config.DownloaderServerPortName));
                 configured = true;
             }

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.Composition;
-using Galmeria.Cosmos.Stream;
 using Galmeria.Cosmos.Nautilus;
 using Galmeria.Cosmos;
 
@@ -795,7 +794,7 @@ namespace Galmeria.Cosmos
     const int LengthRecv_CsrGattClientReadLongCharacteristicOffset = 0;
     const int LengthRecv_CsrGattClientIsReady = 2;
     const int LengthRecv_CsrLedLedConfigure = 1;
-    public LeylineProxyProtocolCore(Stream.ProtocolEndpoint e) : base(e)
+    public LeylineProxyProtocolCore(ProtocolEndpoint e) : base(e)
     {
     }
     /// <summary>
@@ -821,9 +820,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_InfoPing;
       var r_len = LengthRecv_InfoPing;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -840,9 +839,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_InfoVendor;
       var r_len = LengthRecv_InfoVendor;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -867,9 +866,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_InfoProduct;
       var r_len = LengthRecv_InfoProduct;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -896,9 +895,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_InfoVersion;
       var r_len = LengthRecv_InfoVersion;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -925,9 +924,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_InfoBoard;
       var r_len = LengthRecv_InfoBoard;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -952,9 +951,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_InfoReadUniqueId;
       var r_len = LengthRecv_InfoReadUniqueId;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -978,11 +977,11 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_InfoWriteUniqueId;
       var r_len = LengthRecv_InfoWriteUniqueId;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       // The Id is written as a fixed 16-byte field.
       m.Put(Id, 16);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1006,9 +1005,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_InfoName;
       var r_len = LengthRecv_InfoName;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1038,9 +1037,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_InfoProtocolVersion;
       var r_len = LengthRecv_InfoProtocolVersion;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1066,9 +1065,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlGetDeviceStatus;
       var r_len = LengthRecv_BtControlGetDeviceStatus;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1093,9 +1092,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlGetLinkStatus;
       var r_len = LengthRecv_BtControlGetLinkStatus;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1120,9 +1119,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlGetBdAddr;
       var r_len = LengthRecv_BtControlGetBdAddr;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1146,12 +1145,12 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlStartPairing;
       var r_len = LengthRecv_BtControlStartPairing;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(Type);
       // The address is written as a fixed 6-byte field after the type byte.
       m.Put(BdAddr, 6);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1175,9 +1174,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlCancelPairing;
       var r_len = LengthRecv_BtControlCancelPairing;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1201,9 +1200,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlClearPairings;
       var r_len = LengthRecv_BtControlClearPairings;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1233,9 +1232,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlIsPaired;
       var r_len = LengthRecv_BtControlIsPaired;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1263,9 +1262,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlConnect;
       var r_len = LengthRecv_BtControlConnect;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1291,9 +1290,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlDisconnect;
       var r_len = LengthRecv_BtControlDisconnect;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1309,9 +1308,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlDfu;
       var r_len = LengthRecv_BtControlDfu;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1334,9 +1333,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlReadLocalOOBData;
       var r_len = LengthRecv_BtControlReadLocalOOBData;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1351,12 +1350,12 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlWriteRemoteOOBData;
       var r_len = LengthRecv_BtControlWriteRemoteOOBData;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       // Two fixed 16-byte fields: the hash comes first, then the randomizer.
       m.Put(HashC, 16);
       m.Put(RandomizerR, 16);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1371,9 +1370,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlDut;
       var r_len = LengthRecv_BtControlDut;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1388,10 +1387,10 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlWriteRemoteSerialNumber;
       var r_len = LengthRecv_BtControlWriteRemoteSerialNumber;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(SerialNumber);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1407,10 +1406,10 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlSilent;
       var r_len = LengthRecv_BtControlSilent;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(Silence);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1434,10 +1433,10 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlDebugControl;
       var r_len = LengthRecv_BtControlDebugControl;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(DebugLevel);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1461,10 +1460,10 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_BtControlTestVector;
       var r_len = LengthRecv_BtControlTestVector;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(TestVector);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1488,10 +1487,10 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_ApplicationButtonEventFilter;
       var r_len = LengthRecv_ApplicationButtonEventFilter;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(Mode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1515,14 +1514,14 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_ApplicationCryptoGenerate;
       var r_len = LengthRecv_ApplicationCryptoGenerate;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       // The order is the key index, then the two 16-byte challenges. The reply is a 16-byte
       // response.
       m.Put(KeyIndex);
       m.Put(ClientChallenge, 16);
       m.Put(ServerChallenge, 16);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1546,7 +1545,7 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_ApplicationCryptoCompare;
       var r_len = LengthRecv_ApplicationCryptoCompare;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       // Same layout as CryptoGenerate, followed by the 16-byte server response. Matches uses the
       // Application_CryptoCompare_Matches_* values, where 1 means a match.
       m.Put(KeyIndex);
@@ -1554,7 +1553,7 @@ namespace Galmeria.Cosmos
       m.Put(ServerChallenge, 16);
       m.Put(ServerResponse, 16);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1578,10 +1577,10 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_ApplicationPsFreeCount;
       var r_len = LengthRecv_ApplicationPsFreeCount;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(Size);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1604,9 +1603,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_ApplicationPsFlood;
       var r_len = LengthRecv_ApplicationPsFlood;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1622,9 +1621,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_DebugLoggerCount;
       var r_len = LengthRecv_DebugLoggerCount;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1648,10 +1647,10 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_DebugLoggerInfo;
       var r_len = LengthRecv_DebugLoggerInfo;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(Id);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1675,10 +1674,10 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_DebugLoggerSourceCount;
       var r_len = LengthRecv_DebugLoggerSourceCount;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(Id);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1702,11 +1701,11 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_DebugLoggerSourceInfo;
       var r_len = LengthRecv_DebugLoggerSourceInfo;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(Id);
       m.Put(SourceId);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1730,10 +1729,10 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_DebugLoggerTimeResolution;
       var r_len = LengthRecv_DebugLoggerTimeResolution;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(Id);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1764,10 +1763,10 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_DebugLoggerReadEntries;
       var r_len = LengthRecv_DebugLoggerReadEntries;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(Id);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1794,10 +1793,10 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_DebugLoggerDeleteEntry;
       var r_len = LengthRecv_DebugLoggerDeleteEntry;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(Id);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1821,10 +1820,10 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_DebugLoggerTime;
       var r_len = LengthRecv_DebugLoggerTime;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(Id);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1847,10 +1846,10 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_CsrBleConnectionScanEnable;
       var r_len = LengthRecv_CsrBleConnectionScanEnable;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(Enable);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1869,7 +1868,7 @@ namespace Galmeria.Cosmos
     {
       // The field order below is the wire layout. Reordering the Put calls changes the message the
       // device receives.
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrBleConnectionSetScanParametersReq);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrBleConnectionSetScanParametersReq);
       m.Put(ActiveEnabled);
       m.Put(RandomOwnAddress);
       m.Put(WhiteListOnly);
@@ -1888,7 +1887,7 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_CsrBleConnectionAddAdvertisingReportFilter;
       var r_len = LengthRecv_CsrBleConnectionAddAdvertisingReportFilter;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(AdType);
       m.Put(Interval);
       // The length prefix and the bytes sent use the same capped value, so they always agree. A
@@ -1897,7 +1896,7 @@ namespace Galmeria.Cosmos
       m.Put((byte)System.Math.Min(Pattern.Length, 31));
       m.Put(Pattern, System.Math.Min(Pattern.Length, 31));
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1920,9 +1919,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_CsrBleConnectionClearAdvertisingReportFilter;
       var r_len = LengthRecv_CsrBleConnectionClearAdvertisingReportFilter;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -1938,7 +1937,7 @@ namespace Galmeria.Cosmos
     /// </summary>
     public virtual bool CsrBleConnectionSetConnectionParametersReq(UInt16 ScanInterval, UInt16 ScanWindow, UInt16 ConnIntervalMin, UInt16 ConnIntervalMax, UInt16 ConnLatency, UInt16 SupervisionTimeout, UInt16 ConnAttemptTimeout, UInt16 ConnLatencyMax, UInt16 SupervisionTimeoutMin, UInt16 SupervisionTimeoutMax, byte OwnAddressType)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrBleConnectionSetConnectionParametersReq);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrBleConnectionSetConnectionParametersReq);
       m.Put(ScanInterval);
       m.Put(ScanWindow);
       m.Put(ConnIntervalMin);
@@ -1959,7 +1958,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrBleConnectionBleSecurityReq(byte BdAddrType, byte[] BdAddr, byte Security, byte ConnType)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrBleConnectionBleSecurityReq);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrBleConnectionBleSecurityReq);
       m.Put(BdAddrType);
       m.Put(BdAddr, 6);
       m.Put(Security);
@@ -1973,7 +1972,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrBleConnectionConnectionParametersUpdateRsp(byte AcceptUpdate, byte BdAddrType, byte[] BdAddr, UInt16 Id, UInt16 ConnIntervalMin, UInt16 ConnIntervalMax, UInt16 ConnLatency, UInt16 SupervisionTimeout)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrBleConnectionConnectionParametersUpdateRsp);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrBleConnectionConnectionParametersUpdateRsp);
       m.Put(AcceptUpdate);
       m.Put(BdAddrType);
       m.Put(BdAddr, 6);
@@ -1991,7 +1990,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrBleConnectionIoCapabilityRsp(byte BdAddrType, byte[] BdAddr, byte IoCapability, byte Mitm, byte Bonding, UInt16 KeyDistribution, byte OobData, byte[] OobHashC, byte[] OobRandR)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrBleConnectionIoCapabilityRsp);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrBleConnectionIoCapabilityRsp);
       m.Put(BdAddrType);
       m.Put(BdAddr, 6);
       m.Put(IoCapability);
@@ -2014,7 +2013,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrBleConnectionConfigureLocalAddrReq(byte AddrType, byte BdAddrType, byte[] BdAddr)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrBleConnectionConfigureLocalAddrReq);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrBleConnectionConfigureLocalAddrReq);
       m.Put(AddrType);
       m.Put(BdAddrType);
       m.Put(BdAddr, 6);
@@ -2031,11 +2030,11 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_CsrBleConnectionDeleteBonding;
       var r_len = LengthRecv_CsrBleConnectionDeleteBonding;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(BdAddrType);
       m.Put(BdAddr, 6);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -2055,7 +2054,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrBleConnectionConnectionParametersUpdateReq(byte BdAddrType, byte[] BdAddr, UInt16 ConnIntervalMin, UInt16 ConnIntervalMax, UInt16 ConnLatency, UInt16 SupervisionTimeout, UInt16 ConnEventMin, UInt16 ConnEventMax)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrBleConnectionConnectionParametersUpdateReq);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrBleConnectionConnectionParametersUpdateReq);
       m.Put(BdAddrType);
       m.Put(BdAddr, 6);
       m.Put(ConnIntervalMin);
@@ -2073,7 +2072,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrBleConnectionConnectionReadRssi(byte BdAddrType, byte[] BdAddr)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrBleConnectionConnectionReadRssi);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrBleConnectionConnectionReadRssi);
       m.Put(BdAddrType);
       m.Put(BdAddr, 6);
 
@@ -2089,9 +2088,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_CsrBleConnectionGetBdAddr;
       var r_len = LengthRecv_CsrBleConnectionGetBdAddr;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -2120,10 +2119,10 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_CsrBleConnectionGetBdAddrFromCid;
       var r_len = LengthRecv_CsrBleConnectionGetBdAddrFromCid;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(Cid);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -2153,10 +2152,10 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_CsrBleConnectionGetPublicAddress;
       var r_len = LengthRecv_CsrBleConnectionGetPublicAddress;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(RandomBdAddr, 6);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -2181,7 +2180,7 @@ namespace Galmeria.Cosmos
     /// </summary>
     public virtual bool CsrGattClientConnect(byte BdAddrType, byte[] BdAddr, byte Type, byte Timeout)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientConnect);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientConnect);
       m.Put(BdAddrType);
       m.Put(BdAddr, 6);
       m.Put(Type);
@@ -2195,7 +2194,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientDisconnect(UInt16 Cid)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientDisconnect);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientDisconnect);
       m.Put(Cid);
 
       if (!Send(m))
@@ -2206,7 +2205,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientExchangeMtuReq(UInt16 Cid, UInt16 Mtu)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientExchangeMtuReq);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientExchangeMtuReq);
       m.Put(Cid);
       m.Put(Mtu);
 
@@ -2218,7 +2217,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientDiscoverAllPrimaryServices(UInt16 Cid)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientDiscoverAllPrimaryServices);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientDiscoverAllPrimaryServices);
       m.Put(Cid);
 
       if (!Send(m))
@@ -2229,7 +2228,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientDiscoverPrimaryServicesByUuid(UInt16 Cid, byte[] Uuid)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientDiscoverPrimaryServicesByUuid);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientDiscoverPrimaryServicesByUuid);
       m.Put(Cid);
       // A UUID longer than 16 bytes is cut to 16, and the prefix matches what is sent. For
       // example, a 2-byte UUID is sent as prefix 0x02 followed by 2 bytes.
@@ -2244,7 +2243,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientFindIncludedServices(UInt16 Cid, UInt16 StartHandle, UInt16 EndHandle)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientFindIncludedServices);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientFindIncludedServices);
       m.Put(Cid);
       m.Put(StartHandle);
       m.Put(EndHandle);
@@ -2257,7 +2256,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientDiscoverAllCharacteristics(UInt16 Cid, UInt16 StartHandle, UInt16 EndHandle)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientDiscoverAllCharacteristics);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientDiscoverAllCharacteristics);
       m.Put(Cid);
       m.Put(StartHandle);
       m.Put(EndHandle);
@@ -2270,7 +2269,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientDiscoverCharacteristicsByUuid(UInt16 Cid, UInt16 StartHandle, UInt16 EndHandle, byte[] Uuid)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientDiscoverCharacteristicsByUuid);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientDiscoverCharacteristicsByUuid);
       m.Put(Cid);
       m.Put(StartHandle);
       m.Put(EndHandle);
@@ -2286,7 +2285,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientDiscoverAllCharacteristicDescriptors(UInt16 Cid, UInt16 StartHandle, UInt16 EndHandle)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientDiscoverAllCharacteristicDescriptors);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientDiscoverAllCharacteristicDescriptors);
       m.Put(Cid);
       m.Put(StartHandle);
       m.Put(EndHandle);
@@ -2299,7 +2298,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientReadCharacteristic(UInt16 Cid, UInt16 Handle)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientReadCharacteristic);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientReadCharacteristic);
       m.Put(Cid);
       m.Put(Handle);
 
@@ -2311,7 +2310,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientReadCharacteristicByUuid(UInt16 Cid, UInt16 StartHandle, UInt16 EndHandle, byte[] Uuid)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientReadCharacteristicByUuid);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientReadCharacteristicByUuid);
       m.Put(Cid);
       m.Put(StartHandle);
       m.Put(EndHandle);
@@ -2327,7 +2326,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientReadLongCharacteristic(UInt16 Cid, UInt16 Handle)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientReadLongCharacteristic);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientReadLongCharacteristic);
       m.Put(Cid);
       m.Put(Handle);
 
@@ -2339,7 +2338,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientReadMultipleCharacteristic(UInt16 Cid, UInt16[] Handles)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientReadMultipleCharacteristic);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientReadMultipleCharacteristic);
       m.Put(Cid);
       // The prefix counts handles, not bytes. At most 128 UInt16 handles are sent. For example, 3
       // handles give prefix 0x03 followed by 6 bytes.
@@ -2354,7 +2353,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientWriteCharacteristic(UInt16 Cid, UInt16 Handle, byte[] Value)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientWriteCharacteristic);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientWriteCharacteristic);
       m.Put(Cid);
       m.Put(Handle);
       // The value is capped at 255 bytes so the length fits in one byte. Longer data is cut off
@@ -2370,7 +2369,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientWriteLongCharacteristic(UInt16 Cid, UInt16 Handle, byte[] Value)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientWriteLongCharacteristic);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientWriteLongCharacteristic);
       m.Put(Cid);
       m.Put(Handle);
       // The long write has the same 255-byte cap as a plain write, because the length prefix is a
@@ -2386,7 +2385,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientWriteWithoutResponse(UInt16 Cid, UInt16 Handle, byte[] Value)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientWriteWithoutResponse);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientWriteWithoutResponse);
       m.Put(Cid);
       m.Put(Handle);
       // The value is capped at 255 bytes to fit the one-byte length.
@@ -2401,7 +2400,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientSignedWriteWithoutResponse(UInt16 Cid, UInt16 Handle, byte[] Value)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientSignedWriteWithoutResponse);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientSignedWriteWithoutResponse);
       m.Put(Cid);
       m.Put(Handle);
       // The value is capped at 255 bytes to fit the one-byte length.
@@ -2416,7 +2415,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientReliableWritePrepare(UInt16 Cid, UInt16 Handle, UInt16 Offset, byte[] Value)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientReliableWritePrepare);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientReliableWritePrepare);
       m.Put(Cid);
       m.Put(Handle);
       m.Put(Offset);
@@ -2432,7 +2431,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientReliableWriteExecute(UInt16 Cid, byte Execute)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientReliableWriteExecute);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientReliableWriteExecute);
       m.Put(Cid);
       m.Put(Execute);
 
@@ -2451,9 +2450,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_CsrGattClientGetConnections;
       var r_len = LengthRecv_CsrGattClientGetConnections;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -2483,9 +2482,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_CsrGattClientGetCapabilities;
       var r_len = LengthRecv_CsrGattClientGetCapabilities;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -2506,7 +2505,7 @@ namespace Galmeria.Cosmos
     }
     public virtual bool CsrGattClientReadLongCharacteristicOffset(UInt16 Cid, UInt16 Handle, UInt16 Offset)
     {
-      var m = new Galmeria.Cosmos.Stream.ByteStream(Opcodes_CsrGattClientReadLongCharacteristicOffset);
+      var m = new Galmeria.Cosmos.ByteStream(Opcodes_CsrGattClientReadLongCharacteristicOffset);
       m.Put(Cid);
       m.Put(Handle);
       m.Put(Offset);
@@ -2523,9 +2522,9 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_CsrGattClientIsReady;
       var r_len = LengthRecv_CsrGattClientIsReady;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -2552,12 +2551,12 @@ namespace Galmeria.Cosmos
       var Opcode = Opcodes_CsrLedLedConfigure;
       var r_len = LengthRecv_CsrLedLedConfigure;
 
-      var m = new Stream.ByteStream(Opcode);
+      var m = new ByteStream(Opcode);
       m.Put(Led);
       m.Put(Key);
       m.Put(Value);
 
-      Stream.ByteStream r;
+      ByteStream r;
       if (!SendAndReceive(m, out r, Opcode, r_len))
       {
         return false;
@@ -2579,7 +2578,7 @@ namespace Galmeria.Cosmos
     /// Responses to requests are read through SendAndReceive. This override only takes the two
     /// opcode bytes off the message and does nothing else with it.
     /// </summary>
-    protected override void OnNautilusResponse(Stream.ByteStream message, object handle)
+    protected override void OnNautilusResponse(ByteStream message, object handle)
     {
       byte opcode = message.GetByte();
       byte opcode_sub = message.GetByte();
@@ -2645,9 +2644,9 @@ namespace Galmeria.Cosmos
     /// handled here also returns just the echoed header. Handlers run on the thread that calls this
     /// method, before the reply is built.
     /// </summary>
-    protected override Stream.ByteStream OnNautilusEvent(Stream.ByteStream message)
+    protected override ByteStream OnNautilusEvent(ByteStream message)
     {
-      Galmeria.Cosmos.Stream.ByteStream r = new Galmeria.Cosmos.Stream.ByteStream();
+      Galmeria.Cosmos.ByteStream r = new Galmeria.Cosmos.ByteStream();
       byte opcode = message.GetByte();
       byte opcode_sub = message.GetByte();
       // The header is echoed first so that any reply fields land after it. Data written by the

@@ -8,6 +8,7 @@ namespace Syrora.MpHal.MediumService
         Implicit,
         Explicit,
         Undefined,
+        UTL,
         AutoReconnect = Implicit,
         None = Undefined,
     }

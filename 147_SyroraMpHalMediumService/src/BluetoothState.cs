@@ -13,5 +13,12 @@ namespace Syrora.MpHal.MediumService
         On,
         TurningOff,
         TurningOn,
+
+        // Adapter states reported only while Bluetooth LE alone is on, and the platform's names.
+        BleTurningOn,
+        BleOn,
+        BleTurningOff,
+        STATE_ON = On,
+        STATE_TURNING_ON = TurningOn,
     }
 }

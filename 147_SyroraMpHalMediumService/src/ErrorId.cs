@@ -59,5 +59,6 @@ namespace Syrora.MpHal.MediumService
         MediumKeyNotFoundOrHasInvalidValue = 44,
         MediumTimeout = 45,
         MediumDetectionFailed = 46,
+        WindowsBluetoothLEUnavaliable = 47,
     }
 }

@@ -26,5 +26,6 @@ namespace Syrora.MpHal.MediumService
         DiscoverDevices = DiscoverInstruments,
         CommunicationInterface = DiscoverInstruments,
         ScanAll = ScanForAllInstrument,
+        FastAndAll = ScanForAllInstrument,
     }
 }

@@ -25,7 +25,9 @@ namespace Galmeria.Cosmos
       none = 0x00,
       runLength = 0x01,
       reserved_a = 0x02,
-      reserved_b = 0x04
+      reserved_b = 0x04,
+        // Names the callers use.
+        COMPRESSED = runLength, RLE = runLength, Uncompressed = none,
     }
 
     private byte source;

@@ -16,7 +16,7 @@ namespace Galmeria.Phoenix.ApplicationService.LoggingService
         Lazy<ISensorManager> SensorManager { get; set; }
 
         [ImportingConstructor]
-        public SensorManagerImplementation(ILoggerFactory loggerFactory, [Instance(IsOptional = true)] string sensorEnablingFileName = null)
+        public SensorManagerImplementation(Microsoft.Extensions.Logging.ILoggerFactory loggerFactory, [Instance(IsOptional = true)] string sensorEnablingFileName = null)
         {
             var logger = loggerFactory.CreateLogger(nameof(SensorManagerImplementation));
             this.SensorManager = new Lazy<ISensorManager>(() => new SensorManager(logger, sensorEnablingFileName ?? SensorFileName));

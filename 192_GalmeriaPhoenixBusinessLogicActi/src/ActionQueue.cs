@@ -277,6 +277,12 @@ public sealed class ActionQueue : IActionQueue, IAwaitableActionQueue, IActionQu
 
 	private void OnActionCompleted(object sender, ActionCompletedEventArgs e)
 	{
+		// The failure is reported before the context goes on with its next action.
+		if (e.Exception != null)
+		{
+			UnhandledException(e.Action.Context, e.Exception.InnerExceptions.Count == 1 ? e.Exception.InnerException : e.Exception);
+		}
+
 		lock (syncRoot)
 		{
 			if (contexts.TryGetValue(e.Action.Context, out var queue) && queue.Running == e.Action)
@@ -284,11 +290,6 @@ public sealed class ActionQueue : IActionQueue, IAwaitableActionQueue, IActionQu
 				queue.Running = null;
 				StartNext(queue);
 			}
-		}
-
-		if (e.Exception != null)
-		{
-			UnhandledException(e.Action.Context, e.Exception.InnerExceptions.Count == 1 ? e.Exception.InnerException : e.Exception);
 		}
 	}
 

@@ -2,6 +2,7 @@ using System;
 using Microsoft.Extensions.DependencyInjection;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
+using Galmeria.DataDriven.Analytics;
 
 namespace Galmeria.Phoenix.Common.Composition.Windows
 {        

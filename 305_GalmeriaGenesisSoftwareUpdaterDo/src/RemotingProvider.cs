@@ -74,9 +74,10 @@ namespace Galmeria.Genesis.SoftwareUpdater.DownloadService
         /// </summary>
         public void RegisterChannel()
         {
-            // Register the server channel
+            // Register the server channel; it also carries the callbacks to the client's gateway, as Mono
+            // names every IPC channel "unix" and refuses to register a separate client channel.
             ChannelServices.RegisterChannel(
-                new IpcServerChannel(this.properties, this.serverProvider),
+                new IpcChannel(this.properties, null, this.serverProvider),
                 false);
 
             // Expose an object for remote calls: Marshal below publishes the instance as the singleton at

@@ -123,7 +123,7 @@ namespace Syrora.SoundStudio.Shell
         public void OpenNewScene()
         {
             Logger.Debug("OpenNewScene");
-            editedSceneManager.EditNewScene();
+            editedSceneManager.EditNewScene(SceneEditOptions.Activate);
             ((ScenesPageVm) navigationService.NavigateToPage<ScenesPageVm>().Result.NewViewModel).IsEditor = true;
         }
 
@@ -186,7 +186,7 @@ namespace Syrora.SoundStudio.Shell
                 {
 
                     Logger.Debug("PlaySoundOrScene", "Sound found.");
-                    ObservableScene newScene = editedSceneManager.EditNewScene();
+                    ObservableScene newScene = editedSceneManager.EditNewScene(SceneEditOptions.Activate);
                     // The sound goes into a fresh scene with 0.5, 0.5 and 0 as its constructor
                     // arguments.
                     newScene.Sounds.Add(new ObservableSoundInScene(sound, 0.5, 0.5, 0));
@@ -196,7 +196,7 @@ namespace Syrora.SoundStudio.Shell
                             if (task.Result.Succeded)
                                 ((ScenesPageVm)task.Result.NewViewModel).IsEditor = true;
                         });
-                    editedSceneManager.Edit(newScene);
+                    editedSceneManager.Edit(newScene, SceneEditOptions.Activate);
                 }
                 else
                 {

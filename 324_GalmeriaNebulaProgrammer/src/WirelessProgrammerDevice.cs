@@ -92,7 +92,7 @@ namespace Galmeria.Nebula.Programmer
         {
             this.serial = serial;
 
-            IReadOnlyCollection<ICosmosDevice> devices = WirelessProgrammerManager.Instance.GetDevices(serial);
+            IEnumerable<ICosmosDevice> devices = WirelessProgrammerManager.Instance.GetDevices(serial);
             foreach (ICosmosDevice device in devices)
             {
                 device.Open();

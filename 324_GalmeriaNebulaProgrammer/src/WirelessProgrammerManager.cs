@@ -41,19 +41,19 @@ namespace Galmeria.Nebula.Programmer
         [System.Diagnostics.Conditional("TRACE")]
         private static void TraceInfo(string format, params object[] args)
         {
-            Galmeria.Cosmos.TraceService.Get("Galmeria.Nebula.Programmer.WirelessProgrammerManager").Information(0u, format, args);
+            Galmeria.Cosmos.TraceService.Get("Galmeria.Nebula.Programmer.WirelessProgrammerManager").Information(0, format, args);
         }
 
         [System.Diagnostics.Conditional("TRACE")]
         private static void TraceWarn(string message)
         {
-            Galmeria.Cosmos.TraceService.Get("Galmeria.Nebula.Programmer.WirelessProgrammerManager").Warning(0u, message);
+            Galmeria.Cosmos.TraceService.Get("Galmeria.Nebula.Programmer.WirelessProgrammerManager").Warning(0, message);
         }
 
         [System.Diagnostics.Conditional("TRACE")]
         private static void TraceError(string message)
         {
-            Galmeria.Cosmos.TraceService.Get("Galmeria.Nebula.Programmer.WirelessProgrammerManager").Error(0u, message);
+            Galmeria.Cosmos.TraceService.Get("Galmeria.Nebula.Programmer.WirelessProgrammerManager").Error(0, message);
         }
 
         private static Galmeria.Cosmos.TraceActivity TraceActivity(string message)

@@ -34,6 +34,12 @@ namespace Win32Api
         /// <summary>Called for every output report (or block) the host writes to the device file.</summary>
         protected abstract void OnOutputReport(byte[] report);
 
+        /// <summary>
+        /// Answers a DeviceIoControl request on the device file; null means the device does not
+        /// support the control code.
+        /// </summary>
+        protected internal virtual byte[] OnIoControl(uint controlCode, byte[] input) => null;
+
         /// <summary>Queues an input report for the host's next read of the device file.</summary>
         protected void SendInputReport(byte[] report)
         {

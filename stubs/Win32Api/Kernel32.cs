@@ -36,6 +36,36 @@ namespace Win32Api
         }
     }
 
+    public static class DeviceIo
+    {
+        public const int ERROR_INVALID_FUNCTION = 1;
+        public const int ERROR_INSUFFICIENT_BUFFER = 122;
+
+        /// <summary>
+        /// Sends a control code with its input to the device behind the handle and copies its
+        /// answer into output.
+        /// </summary>
+        public static bool DeviceIoControl(IntPtr handle, uint controlCode, byte[] input, byte[] output, out int bytesReturned)
+        {
+            bytesReturned = 0;
+            VirtualDevice device = DeviceBus.FindByHandle(handle);
+            byte[] answer = device?.OnIoControl(controlCode, input ?? new byte[0]);
+            if (answer == null)
+            {
+                Marshal.SetLastPInvokeError(ERROR_INVALID_FUNCTION);
+                return false;
+            }
+            if (output == null || answer.Length > output.Length)
+            {
+                Marshal.SetLastPInvokeError(ERROR_INSUFFICIENT_BUFFER);
+                return false;
+            }
+            Array.Copy(answer, output, answer.Length);
+            bytesReturned = answer.Length;
+            return true;
+        }
+    }
+
     public static class SetupApi
     {
         /// <summary>Device paths of the present devices of an interface class.</summary>

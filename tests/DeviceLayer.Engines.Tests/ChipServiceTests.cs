@@ -1,6 +1,8 @@
+using System.Xml.Linq;
 using HearingInstrument.StandIn;
 using Microsoft.Extensions.DependencyInjection;
 using Syrora.MpHal.ChipService;
+using Syrora.MpHal.ChipService.ChipCommands;
 using Syrora.MpHal.HardwareAbstractionInterfaces;
 using Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes;
 using Syrora.MpHal.MediumService;
@@ -12,47 +14,75 @@ namespace DeviceLayer.Engines.Tests;
 
 public class ChipServiceTests
 {
-    [Fact]
-    public async Task Chip_service_opens_and_closes_a_session_on_the_instrument_medium()
+    private static (IChipService, HearingInstrumentMediumService) Create()
     {
         var medium = new HearingInstrumentMediumService(new HearingInstrumentDevice(), "Left");
         var services = new ServiceCollection();
         new Syrora.MpHal.Logging.Composition.ContainerConfiguration().Configure(services);
+        new Syrora.MpHal.MetaxRuntimeModel.Composition.ContainerConfiguration().Configure(services);
+        new Syrora.MpHal.EffectsTransformationEngine.Composition.ContainerConfiguration().Configure(services);
+        new Syrora.MpHal.HiidTransformationEngine.Composition.ContainerConfiguration().Configure(services);
+        new Syrora.MpHal.WorkflowProcessor.Composition.ContainerConfiguration().Configure(services);
         new Syrora.MpHal.ChipService.Composition.ContainerConfiguration().Configure(services);
         var model = TransformationEngineTests.CreateModel();
         services.AddSingleton<IMediumService>(medium);
+        services.AddSingleton<ITransformationModelProvider>(model);
+        services.AddSingleton<IActionModelProvider>(model);
         services.AddSingleton<IRuntimeModelProvider>(model);
         services.AddSingleton<IHiidModelProvider>(model);
         services.AddSingleton<ICborSerializer>(new CborSerializer());
         services.AddSingleton<IUtlServiceContractProvider, HostServices>();
         services.AddSingleton<IRemoteNegotiatedVersionProvider, HostServices>();
         services.AddSingleton<IRemoteAssistanceCloudProxy, HostServices>();
-        services.AddSingleton<IChipAccessorFactory, HostServices>();
-        var chipService = services.BuildServiceProvider().GetRequiredService<IChipService>();
+        return (services.BuildServiceProvider().GetRequiredService<IChipService>(), medium);
+    }
 
+    [Fact]
+    public async Task Chip_service_opens_a_session_and_runs_a_command_through_its_queue_on_the_instrument()
+    {
+        var (chipService, medium) = Create();
         chipService.CreateSession("session", new SessionData { ApplicationId = 1 });
         await chipService.AssignMediumAsync("session", "Name=Wired;SerialNo=7", CancellationToken.None);
-        var openAfterAssign = await medium.IsOpenAsync("session");
-        await chipService.CloseSessionAsync("session");
+        var openedOnMedium = await medium.IsOpenAsync("session");
+        await chipService.AddOrUpdateDetectedInstrumentAsync("session", medium.Port, new InstrumentDetails());
 
-        Assert.True(openAfterAssign);
+        var result = await chipService.ExecuteChipCommandAsync("session", medium.Port, new DetectInfoServiceVersionChipCommand());
+
+        Assert.True(openedOnMedium);
+        Assert.IsType<DetectInfoServiceVersionChipCommand>(result);
+        Assert.True(await medium.IsConnectedAsync("session", medium.Port));
+        await chipService.CloseSessionAsync("session");
         Assert.False(await medium.IsOpenAsync("session"));
     }
 
-    /// <summary>
-    /// Host services a session open does not use (cloud, negotiated version, service contracts, chip accessors).
-    /// </summary>
-    private sealed class HostServices : IUtlServiceContractProvider, IRemoteNegotiatedVersionProvider, IRemoteAssistanceCloudProxy, IChipAccessorFactory
+    [Fact]
+    public async Task Session_command_is_refused_before_the_instrument_is_connected()
     {
-        public UtlServiceContract[] GetCompatibleUtlServiceContracts((uint serviceId, Version version)[] services) => throw new NotSupportedException();
-        public UtlServiceContract GetCompatibleUtlServiceContract(uint serviceId, Version version) => throw new NotSupportedException();
+        var (chipService, medium) = Create();
+        chipService.CreateSession("session", new SessionData { ApplicationId = 1 });
+        await chipService.AssignMediumAsync("session", "Name=Wired;SerialNo=7", CancellationToken.None);
+
+        await Assert.ThrowsAsync<InvalidOperationException>(() => chipService.ExecuteChipCommandAsync("session", medium.Port, new ReadRawBinaryChipCommand()));
+
+        Assert.False(await medium.IsConnectedAsync("session", medium.Port));
+    }
+
+    /// <summary>
+    /// Host services: the service contracts the configuration model holds (an empty detect-info contract); the cloud is not used.
+    /// </summary>
+    private sealed class HostServices : IUtlServiceContractProvider, IRemoteNegotiatedVersionProvider, IRemoteAssistanceCloudProxy
+    {
+        public UtlServiceContract[] GetCompatibleUtlServiceContracts((uint serviceId, Version version)[] services) => [];
+        public UtlServiceContract GetCompatibleUtlServiceContract(uint serviceId, Version version) => new()
+        {
+            Identification = new UtlServiceIdentification { ServiceName = "detect_info", ServiceId = serviceId, Version = version },
+            Document = XElement.Parse($"<contract><service serviceId=\"{serviceId}\" /></contract>"),
+        };
         public Version GetNegotiatedVersion() => new(24, 2);
         public Task OpenChannelAsync(string remoteAssistanceId, string channelId, IRemoteAssistanceCloudProxyCallback callback) => throw new NotSupportedException();
         public Task OpenChannelAsync(string remoteAssistanceId, string channelId, IRemoteAssistanceCloudProxyCallback callback, TimeSpan faultTimeout) => throw new NotSupportedException();
         public Task<MessageResponse> SendMessageAsync(string remoteAssistanceId, string channelId, MessageRequest message) => throw new NotSupportedException();
         public Task CloseChannelAsync(string remoteAssistanceId, string channelId) => throw new NotSupportedException();
         public Task ClearChannelAsync(string remoteAssistanceId, string channelId, CancellationToken cancellationToken) => throw new NotSupportedException();
-        public Task<ICoreChipAccessor> Create(IMediumService mediumService, IHICommandEventFactoryProvider commandEventFactoryProvider, IUtlMetadataHandlerSwitch utlMetadataHandlerSwitch, string mediumSessionId, string port) => throw new NotSupportedException();
-        public IMemoryChipAccessor Create(ICoreChipAccessor coreChipAccessor) => throw new NotSupportedException();
     }
 }

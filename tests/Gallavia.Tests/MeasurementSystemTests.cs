@@ -93,6 +93,34 @@ namespace Gallavia.Tests
         }
 
         [Fact]
+        public void ScanWithAnotherServiceFilterReportsNothing()
+        {
+            var scanner = new NetworkScanner.NetworkScanner();
+            var done = false;
+            scanner.onDone += (s, e) => done = true;
+
+            scanner.onStart(equipment.Address, equipment.Address, "noah");
+
+            Assert.True(done);
+            Assert.Empty(scanner.getServerList());
+        }
+
+        [Fact]
+        public void LegacyEquipmentGetsPlainCommandsAndNoMaxTmsplChoices()
+        {
+            using var legacy = new EquipmentServer.EquipmentServer(equipment.Address, 0, -1, "vf2", "3.1.0");
+            legacy.Start();
+
+            var fittingSystem = Connect(equipment.Address, legacy.CommandPort);
+            var configurations = Wait.For<IConfigurations>(h => fittingSystem.onGetConfiguration += h, () => fittingSystem.GetConfiguration());
+            var speechmap = fittingSystem.getSpeechmap();
+            var configs = Wait.For<ISpeechmapConfigs>(h => speechmap.onSpeechmapConfigs += h, () => speechmap.getAppConfigurations(false));
+
+            Assert.Empty(configurations.maxtmspl);
+            Assert.Contains(configs.modes, m => m.key == "srem");
+        }
+
+        [Fact]
         public void ProbeGuideNeedsEquipmentVersion3_3_21962()
         {
             using var older = new EquipmentServer.EquipmentServer(equipment.Address, 0, -1, "vf2", "3.3.21000");

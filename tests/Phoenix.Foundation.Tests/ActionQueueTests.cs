@@ -21,4 +21,26 @@ public class ActionQueueTests
         Assert.Equal(new[] { "first", "priority", "second" }, order);
         Assert.True(queue.IsQueueEmpty("session"));
     }
+
+    private sealed class RecordingCallback : IActionQueueCallback
+    {
+        public List<(string Context, Exception Exception)> Received { get; } = new();
+        public void UnhandledException(string context, Exception exception) { lock (Received) Received.Add((context, exception)); }
+    }
+
+    [Fact]
+    public void AFailingActionIsReportedAndTheContextGoesOn()
+    {
+        var queue = new ActionQueue(new AsyncCausalityTracer());
+        var callback = new RecordingCallback();
+        queue.Register(callback);
+
+        var failing = queue.QueueAction("session", () => throw new InvalidOperationException("broken"));
+        var next = queue.QueueFunction("session", () => "ran");
+
+        Assert.Equal("ran", next.Result);
+        Assert.True(failing.IsFaulted);
+        queue.WaitForPendingActions("session");
+        Assert.Contains(callback.Received, r => r.Context == "session" && r.Exception is InvalidOperationException);
+    }
 }

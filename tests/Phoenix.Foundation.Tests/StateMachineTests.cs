@@ -89,7 +89,7 @@ public class StateMachineTests
             Assert.Equal("BasicFitting", stateMachine.CurrentStateId);
 
             stateMachine.RequestEnterState("End");
-            WaitFor(() => stateMachine.CurrentStateId == "End");
+            WaitFor(() => stateMachine.CurrentStateId == "End" && views.Activated.Contains("EndView"));
             Assert.Equal(new[] { "ClientView", "InstrumentSelectionView", "BasicFittingView", "EndView" }, views.Activated);
         }
         finally

@@ -23,8 +23,7 @@ namespace Syrora.MpHal.ChipService.Composition;
 /// Registers the chip service and the parts it is built from. The host container supplies the medium
 /// service, the configuration model providers (runtime model, HIID model, UTL service contracts), the
 /// negotiated remote version, the remote-assistance cloud proxy, the action provider (workflow
-/// processor), the HIID transformation engine, the CBOR serializer, the chip accessor factory and the
-/// logging; a controlled-state timeout provider is optional, and the HI configuration storage (for example
+/// processor), the HIID transformation engine, the CBOR serializer and the logging; a controlled-state timeout provider is optional, and the HI configuration storage (for example
 /// SQLiteHIConfigurationStorage in the application's documents folder) is needed only by remote assistance.
 /// </summary>
 public sealed class ContainerConfiguration
@@ -71,6 +70,8 @@ public sealed class ContainerConfiguration
             provider.GetRequiredService<IExecutionContextFactory>(),
             provider.GetRequiredService<IStateFactory>(),
             provider.GetRequiredService<IUtlMetadataHandlerSwitchFactory>()));
+        serviceCollection.AddSingleton<IChipAccessorFactory>(provider => new ChipAccessorFactory(provider.GetRequiredService<Ninjago.Logical.IHiidFactory>()));
+        serviceCollection.AddSingleton<Ninjago.Logical.IHiidFactory>(provider => new HiidFactory(provider.GetRequiredService<IChipConfigurationArtifacts>()));
         serviceCollection.AddSingleton<IUtlMetadataHandlerSwitchFactory>(provider => new UtlMetadataHandlerSwitchFactory(
             provider.GetRequiredService<IRemoteNegotiatedVersionProvider>()));
         serviceCollection.AddSingleton<IChipConfigurationArtifacts>(provider => new ChipConfigurationArtifacts(

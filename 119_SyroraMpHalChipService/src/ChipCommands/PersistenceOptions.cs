@@ -16,19 +16,17 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         OptimizeWithCache = 0x0004,
         [EnumMember]
         ApplyToCache = 0x0008,
+        IfRequired = 0x0010,
+        Cache = 0x0020,
+        Force = 0x0040,
+        NoOptions = 0,
         /// <summary>
-        /// No option: the write goes to the instrument's memory and stays there.
+        /// The write goes to the instrument's memory (non-volatile where needed): the usual write.
         /// </summary>
-        [EnumMember]
-        NonVolatile = 0x0000,
+        NonVolatile = IfRequired,
         /// <summary>
         /// Only the chip cache is set up; nothing is written to the instrument.
         /// </summary>
-        [EnumMember]
-        CacheOnly = 0x0010,
-        IfRequired = 32,
-        Cache = 64,
-        Force = 128,
-        NoOptions = NonVolatile,
+        CacheOnly = Cache,
     }
 }

@@ -14,7 +14,8 @@ using Syrora.MpHal.MediumService.Common.iOS.BleAbstractions;
 using Syrora.MpHal.MediumService.Common.iOS.BleAbstractions.Entities;
 using Syrora.MpHal.MediumService.Common.iOS.BleAbstractions.EventHandlers;
 
-using static Syrora.MpHal.MediumService.Common.iOS.BleAbstractions.Enums;
+using Syrora.MpHal.MediumService.Common.iOS.BleAbstractions.Enums;
+using CharacteristicEventArgs = Syrora.MpHal.MediumService.Common.iOS.BleAbstractions.EventHandlers.CharacteristicEventArgs;
 
 #pragma warning disable MEN005
 

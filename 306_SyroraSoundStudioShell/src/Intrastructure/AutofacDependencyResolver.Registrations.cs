@@ -1,8 +1,13 @@
 using System;
 using Autofac;
+using Splat;
 
 namespace Syrora.SoundStudio.Shell.Intrastructure {
-    public sealed partial class AutofacDependencyResolver {
+    public sealed partial class AutofacDependencyResolver : IDependencyResolver {
+        // Autofac containers are immutable once built: what is registered afterwards (ReactiveUI's own services)
+        // is kept here and found after the container.
+        private readonly ModernDependencyResolver registeredAfterBuild = new ModernDependencyResolver();
+
         public bool HasRegistration(Type serviceType, string contract = null) {
             return string.IsNullOrEmpty(contract) ? container.IsRegistered(serviceType) : container.IsRegisteredWithName(contract, serviceType);
         }

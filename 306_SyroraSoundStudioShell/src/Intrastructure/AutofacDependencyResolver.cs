@@ -25,8 +25,8 @@ namespace Syrora.SoundStudio.Shell.Intrastructure {
                 // resolves the named one.
                 return string.IsNullOrEmpty(contract) ? container.Resolve(serviceType) : container.ResolveNamed(contract, serviceType);
             } catch (DependencyResolutionException) {
-            	// Resolution failures return null instead of throwing, as Splat callers expect.
-            	return null;
+            	// Resolution failures fall back to what was registered after the build, else null, as Splat callers expect.
+            	return registeredAfterBuild.GetService(serviceType, contract);
             }
         }
 
@@ -35,21 +35,17 @@ namespace Syrora.SoundStudio.Shell.Intrastructure {
                 var enumerableType = typeof(IEnumerable<>).MakeGenericType(serviceType);
                 // Resolving IEnumerable of the type returns every registration, or an empty list
                 // when there are none.
-                return (string.IsNullOrEmpty(contract) ? (IEnumerable) container.Resolve(enumerableType) : (IEnumerable) container.ResolveNamed(contract, enumerableType)).Cast<object>();
+                return (string.IsNullOrEmpty(contract) ? (IEnumerable) container.Resolve(enumerableType) : (IEnumerable) container.ResolveNamed(contract, enumerableType)).Cast<object>()
+                    .Concat(registeredAfterBuild.GetServices(serviceType, contract) ?? Enumerable.Empty<object>());
             } catch (DependencyResolutionException) {
                 return null;
             }
         }
 
         public void Register(Func<object> factory, Type serviceType, string contract = null) {
-            // Each call builds a separate builder and merges it into the live container, so later
+            // The built container cannot take new registrations, so they are kept beside it; later
             // registrations of a type win for single resolves.
-            var builder = new ContainerBuilder();
-            if (string.IsNullOrEmpty(contract))
-                builder.Register(x => factory()).As(serviceType).AsImplementedInterfaces();
-            else
-                builder.Register(x => factory()).Named(contract, serviceType).AsImplementedInterfaces();
-            builder.Update(container);
+            registeredAfterBuild.Register(factory, serviceType, contract);
         }
 
         public IDisposable ServiceRegistrationCallback(Type serviceType, string contract, Action<IDisposable> callback) {

@@ -19,7 +19,7 @@ using ReactiveUI;
 
 namespace Syrora.SoundStudio.UI.Services
 {
-    [Component(Lifecycle.Transient, Ownership.Internal)]
+    [Component(Lifecycle.Singleton, Ownership.Internal)]
     public sealed class EditedScenesManager : ReactiveObject, IEditedScenesManager
     {
         private static readonly Logger<EditedScenesManager> Logger = new NLogLogger<EditedScenesManager>();

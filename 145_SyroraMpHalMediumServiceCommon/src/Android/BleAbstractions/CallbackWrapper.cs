@@ -18,6 +18,18 @@ namespace Syrora.MpHal.MediumService.Common.Android.BleAbstractions
 
         }
 
+        /// <summary>
+        /// Values of <see cref="PreviousState"/> and <see cref="CurrentState"/> (the platform's profile connection states).
+        /// </summary>
+        public static class ConnectedState
+        {
+            public const int Disconnected = 0;
+            public const int DisConnected = Disconnected;
+            public const int Connecting = 1;
+            public const int Connected = 2;
+            public const int Disconnecting = 3;
+        }
+
         public EventStates EventState { get; }
         public string DeviceAddress { get; }
         /// <summary>

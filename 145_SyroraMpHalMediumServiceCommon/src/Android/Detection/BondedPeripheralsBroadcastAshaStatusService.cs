@@ -50,7 +50,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
 
         public void StartMonitoringPorts(string[] ports)
         {
-            logger?.Debug($"StartMonitoringPorts: {string.Join(",", ports)}", nameof(StartMonitoringPorts));
+            logger?.Debug($"StartMonitoringPorts: {string.Join(",", ports)}", caller: nameof(StartMonitoringPorts));
             lock (locker)
             {
                 // Adding a port that is already monitored has no effect. A device that is already
@@ -61,7 +61,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
 
         public void StopMonitoringPorts(string[] ports)
         {
-            logger?.Debug($"StopMonitoringPorts: {string.Join(",", ports)}", nameof(StopMonitoringPorts));
+            logger?.Debug($"StopMonitoringPorts: {string.Join(",", ports)}", caller: nameof(StopMonitoringPorts));
             lock (locker)
             {
                 // Removing an address does not clear it from connectedDevices, so a later
@@ -84,7 +84,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
                         {
                             lock (locker)
                             {
-                                logger?.Debug(() => $"Bluetooth state changed: {e.BluetoothAdapterState.Value}, clearing connected devices", nameof(bluetoothBroadcastReceiverOnReceived));
+                                logger?.Debug(() => $"Bluetooth state changed: {e.BluetoothAdapterState.Value}, clearing connected devices", caller: nameof(bluetoothBroadcastReceiverOnReceived));
                                 foreach (var portToMonitor in portsToMonitor)
                                 {
                                     HandleNewlyDisconnected(portToMonitor);
@@ -107,7 +107,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
                     case BluetoothBroadcastConnectedStateEventArgs.EventStates.HaConnectionChanged:
                         if (args.CurrentState == BluetoothBroadcastConnectedStateEventArgs.ConnectedState.Connected)
                         {
-                            logger?.Debug("Peripheral stateChange " + args.DeviceAddress + ": ASHA Connected", nameof(BluetoothBroadcastReceiverOnConnectionStateChanged));
+                            logger?.Debug("Peripheral stateChange " + args.DeviceAddress + ": ASHA Connected", caller: nameof(BluetoothBroadcastReceiverOnConnectionStateChanged));
                             // An ASHA connect cancels the pending delayed connect, so the timer
                             // does not report it a second time.
                             if (delayedConnections.Contains(args.DeviceAddress))
@@ -118,17 +118,17 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
                         }
                         else if (args.CurrentState == BluetoothBroadcastConnectedStateEventArgs.ConnectedState.DisConnected)
                         {
-                            logger?.Debug("Peripheral stateChange " + args.DeviceAddress + ": ASHA Disconnected", nameof(BluetoothBroadcastReceiverOnConnectionStateChanged));
+                            logger?.Debug("Peripheral stateChange " + args.DeviceAddress + ": ASHA Disconnected", caller: nameof(BluetoothBroadcastReceiverOnConnectionStateChanged));
                             HandleNewlyDisconnected(args.DeviceAddress);
                         }
                         break;
                     // AclConnected is a hack, connection without ASHA status updated is signalled with delayed connect, targeted scenarios
                     case BluetoothBroadcastConnectedStateEventArgs.EventStates.AclConnected:
-                        logger?.Debug("Peripheral stateChange " + args.DeviceAddress + ": Acl-Connected", nameof(BluetoothBroadcastReceiverOnConnectionStateChanged));
+                        logger?.Debug("Peripheral stateChange " + args.DeviceAddress + ": Acl-Connected", caller: nameof(BluetoothBroadcastReceiverOnConnectionStateChanged));
                         StartDelayedConnectForConnectionsWithoutAsha(args.DeviceAddress);
                         break;
                     case BluetoothBroadcastConnectedStateEventArgs.EventStates.AclDisconnected:
-                        logger?.Debug("Peripheral stateChange " + args.DeviceAddress + ": Acl-Disconnected", nameof(BluetoothBroadcastReceiverOnConnectionStateChanged));
+                        logger?.Debug("Peripheral stateChange " + args.DeviceAddress + ": Acl-Disconnected", caller: nameof(BluetoothBroadcastReceiverOnConnectionStateChanged));
                         // Removing the address stops a pending delayed connect from reporting a
                         // device that has already gone.
                         delayedConnections.Remove(args.DeviceAddress);
@@ -157,7 +157,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
                 if (delayedConnections.Contains(deviceAddress))
                 {
                     delayedConnections.Remove(deviceAddress);
-                    logger?.Debug("Peripheral stateChange " + deviceAddress + ": Delayed Connected", nameof(DelayedConnect));
+                    logger?.Debug("Peripheral stateChange " + deviceAddress + ": Delayed Connected", caller: nameof(DelayedConnect));
                     HandleNewlyConnected(deviceAddress);
                 }
             }
@@ -172,7 +172,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
             // Notify by callback
             if (portsToMonitor.Contains(deviceAddress) && !connectedDevices.Contains(deviceAddress))
             {
-                logger?.Debug("Notify stateChange " + deviceAddress + " Connected", nameof(HandleNewlyConnected));
+                logger?.Debug("Notify stateChange " + deviceAddress + " Connected", caller: nameof(HandleNewlyConnected));
                 BleStateChangeCallback?.BleDeviceConnected(deviceAddress, "");
                 connectedDevices.Add(deviceAddress);
             }
@@ -183,7 +183,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
             // Notify by callback, only for monitored and connected devices
             if (portsToMonitor.Contains(deviceAddress) && connectedDevices.Contains(deviceAddress))
             {
-                logger?.Debug("Notify stateChange " + deviceAddress + " Disconnected", nameof(HandleNewlyDisconnected));
+                logger?.Debug("Notify stateChange " + deviceAddress + " Disconnected", caller: nameof(HandleNewlyDisconnected));
                 BleStateChangeCallback?.BleDeviceDisconnected(deviceAddress, "");
                 connectedDevices.Remove(deviceAddress);
             }
@@ -196,7 +196,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
 
             if (disposing)
             {
-                logger?.Debug("Stopping Monitoring", nameof(Dispose));
+                logger?.Debug("Stopping Monitoring", caller: nameof(Dispose));
                 bluetoothBroadcastReceiver.OnConnectionStateChanged -= BluetoothBroadcastReceiverOnConnectionStateChanged;
                 bluetoothBroadcastReceiver.OnReceived -= bluetoothBroadcastReceiverOnReceived;
                 // Clearing pending connects makes any timer that fires later find nothing to

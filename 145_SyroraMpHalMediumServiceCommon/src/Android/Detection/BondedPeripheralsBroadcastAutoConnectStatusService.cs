@@ -50,7 +50,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
 
         public void StartMonitoringPorts(string[] ports)
         {
-            logger?.Debug($"StartMonitoringPorts: {string.Join(",", ports)}", nameof(StartMonitoringPorts));
+            logger?.Debug($"StartMonitoringPorts: {string.Join(",", ports)}", caller: nameof(StartMonitoringPorts));
             lock (locker)
             {
                 portsToMonitor.UnionWith(ports);
@@ -64,7 +64,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
 
         public void StopMonitoringPorts(string[] ports)
         {
-            logger?.Debug($"StopMonitoringPorts: {string.Join(",", ports)}", nameof(StopMonitoringPorts));
+            logger?.Debug($"StopMonitoringPorts: {string.Join(",", ports)}", caller: nameof(StopMonitoringPorts));
             lock (locker)
             {
                 portsToMonitor.RemoveWhere(p => ports.Contains(p));
@@ -90,7 +90,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
                         {
                             lock (locker)
                             {
-                                logger?.Debug(() => $"Bluetooth stateChange: {e.BluetoothAdapterState.Value}, auto connect to bonded devices", nameof(bluetoothBroadcastReceiverOnReceived));
+                                logger?.Debug(() => $"Bluetooth stateChange: {e.BluetoothAdapterState.Value}, auto connect to bonded devices", caller: nameof(bluetoothBroadcastReceiverOnReceived));
                                 foreach (var portToMonitor in portsToMonitor)
                                 {
                                     SetupAutoConnectOnDisconnected(portToMonitor, true);
@@ -109,20 +109,20 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
                 switch (args.EventState)
                 {
                     case BluetoothBroadcastConnectedStateEventArgs.EventStates.AclConnected:
-                        logger?.Debug("Peripheral stateChange " + args.DeviceAddress + ": Acl-Connected", nameof(bluetoothBroadcastReceiverOnConnectionStateChanged));
+                        logger?.Debug("Peripheral stateChange " + args.DeviceAddress + ": Acl-Connected", caller: nameof(bluetoothBroadcastReceiverOnConnectionStateChanged));
                         if (portsToMonitor.Contains(args.DeviceAddress))
                         {
                             HandleNewlyConnected(args.DeviceAddress);
                         }
                         break;
                     case BluetoothBroadcastConnectedStateEventArgs.EventStates.AclDisconnected:
-                        logger?.Debug("Peripheral stateChange " + args.DeviceAddress + ": Acl-Disconnected", nameof(bluetoothBroadcastReceiverOnConnectionStateChanged));
+                        logger?.Debug("Peripheral stateChange " + args.DeviceAddress + ": Acl-Disconnected", caller: nameof(bluetoothBroadcastReceiverOnConnectionStateChanged));
                         if (portsToMonitor.Contains(args.DeviceAddress))
                         {
                             // First tries a direct connect (false). If that GATT attempt fails,
                             // Device_GattConnectionStateChange falls back to an auto-connect.
                             SetupAutoConnectOnDisconnected(args.DeviceAddress, false);
-                            logger?.Debug("Notify stateChange " + args.DeviceAddress + " Disconnected", nameof(bluetoothBroadcastReceiverOnConnectionStateChanged));
+                            logger?.Debug("Notify stateChange " + args.DeviceAddress + " Disconnected", caller: nameof(bluetoothBroadcastReceiverOnConnectionStateChanged));
                             BleStateChangeCallback?.BleDeviceDisconnected(args.DeviceAddress, "");
                         }
                         break;
@@ -135,7 +135,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
             // A connect ends the current refresh cycle. The next delayed connect starts a fresh
             // one.
             StopAndRemoveRefreshTimer(deviceAddress);
-            logger?.Debug("Notify stateChange " + deviceAddress + " Connected", nameof(HandleNewlyConnected));
+            logger?.Debug("Notify stateChange " + deviceAddress + " Connected", caller: nameof(HandleNewlyConnected));
             BleStateChangeCallback?.BleDeviceConnected(deviceAddress, "");
         }
 
@@ -159,7 +159,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
                 // including a switch from autoConnect=false to true.
                 if (!delayedConnectTimers.ContainsKey(deviceAddress))
                 {
-                    logger?.Debug($"Schedule auto connect delayed {remoteDevice.Address}, AutoConnect: {autoConnect}, Delay: {DelayedAutoConnectTimerMs}", nameof(SetupAutoConnectOnDisconnected));
+                    logger?.Debug($"Schedule auto connect delayed {remoteDevice.Address}, AutoConnect: {autoConnect}, Delay: {DelayedAutoConnectTimerMs}", caller: nameof(SetupAutoConnectOnDisconnected));
                     var timer = ScheduleTimerLogic.Schedule((_, _) => DelayedAutoConnect(remoteDevice, autoConnect), DelayedAutoConnectTimerMs);
                     delayedConnectTimers.Add(deviceAddress, timer);
                 }
@@ -179,12 +179,12 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
                 StopAndRemoveRefreshTimer(device.Address);
                 SetupRefreshTimer(device);
                 delayedConnectTimers.Remove(device.Address);
-                logger?.Debug($"Execute auto connect {device.Address}, AutoConnect: {autoConnect}", nameof(DelayedAutoConnect));
+                logger?.Debug($"Execute auto connect {device.Address}, AutoConnect: {autoConnect}", caller: nameof(DelayedAutoConnect));
                 // The handler is attached only for a direct connect, so the fallback to
                 // auto-connect can follow a failed attempt.
                 if (!autoConnect && !device.IsConnected)
                 {
-                    logger?.Debug(() => "Attach to IBleDevice.GattConnectionStateChange: " + device.Address, nameof(DelayedAutoConnect));
+                    logger?.Debug(() => "Attach to IBleDevice.GattConnectionStateChange: " + device.Address, caller: nameof(DelayedAutoConnect));
                     device.GattConnectionStateChange += Device_GattConnectionStateChange;
                 }
                 device.Connect(autoConnect);
@@ -194,17 +194,17 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
         private void Device_GattConnectionStateChange(object sender, BluetoothProfileState bluetoothProfileState)
         {
             var device = sender as IBleDevice;
-            logger?.Debug(() => $"Device_GattConnectionStateChange {device.Address}, BluetoothProfileState: {bluetoothProfileState}", nameof(Device_GattConnectionStateChange));
+            logger?.Debug(() => $"Device_GattConnectionStateChange {device.Address}, BluetoothProfileState: {bluetoothProfileState}", caller: nameof(Device_GattConnectionStateChange));
             if (bluetoothProfileState == BluetoothProfileState.Connected)
             {
-                logger?.Debug(() => "Detach from IBleDevice.GattConnectionStateChange: " + device.Address, nameof(Device_GattConnectionStateChange));
+                logger?.Debug(() => "Detach from IBleDevice.GattConnectionStateChange: " + device.Address, caller: nameof(Device_GattConnectionStateChange));
                 device.GattConnectionStateChange -= Device_GattConnectionStateChange;
             }
             else if (bluetoothProfileState == BluetoothProfileState.Disconnected)
             {
-                logger?.Debug(() => "Detach from IBleDevice.GattConnectionStateChange: " + device.Address, nameof(Device_GattConnectionStateChange));
+                logger?.Debug(() => "Detach from IBleDevice.GattConnectionStateChange: " + device.Address, caller: nameof(Device_GattConnectionStateChange));
                 device.GattConnectionStateChange -= Device_GattConnectionStateChange;
-                logger?.Debug("Direct connect failed, try again with AutoConnect.", nameof(Device_GattConnectionStateChange));
+                logger?.Debug("Direct connect failed, try again with AutoConnect.", caller: nameof(Device_GattConnectionStateChange));
                 // Runs on the device's event thread without taking the lock, even though it
                 // changes delayedConnectTimers.
                 SetupAutoConnectOnDisconnected(device.Address, true);
@@ -231,7 +231,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
             lock (locker)
             {
                 StopAndRemoveRefreshTimer(device.Address);
-                logger?.Debug("Auto connect reconnect " + device.Address, nameof(RefreshAutoConnect));
+                logger?.Debug("Auto connect reconnect " + device.Address, caller: nameof(RefreshAutoConnect));
                 // Reconnects with auto-connect every 12 hours, then re-arms the timer so the cycle
                 // repeats until the device connects or is no longer monitored.
                 device.Reconnect(true);
@@ -246,7 +246,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
 
             if (disposing)
             {
-                logger?.Debug("Stopping Monitoring", nameof(Dispose));
+                logger?.Debug("Stopping Monitoring", caller: nameof(Dispose));
                 bluetoothBroadcastReceiverDecorator.OnConnectionStateChanged -= bluetoothBroadcastReceiverOnConnectionStateChanged;
                 bluetoothBroadcastReceiverDecorator.OnReceived -= bluetoothBroadcastReceiverOnReceived;
                 // Only addresses with a refresh timer get their GATT handler detached. Pending
@@ -259,7 +259,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
                         var remoteDevice = bluetoothAdapter.GetRemoteDeviceAsync(refreshTimer.Key).GetAwaiter().GetResult();
                         if (remoteDevice != null)
                         {
-                            logger?.Debug(() => "Detach from IBleDevice.GattConnectionStateChange: " + remoteDevice.Address, nameof(Dispose));
+                            logger?.Debug(() => "Detach from IBleDevice.GattConnectionStateChange: " + remoteDevice.Address, caller: nameof(Dispose));
                             remoteDevice.GattConnectionStateChange -= Device_GattConnectionStateChange;
                         }
                     }
@@ -267,7 +267,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
                     {
                         // A failed lookup for one port is logged and skipped, so the rest are
                         // still cleaned up.
-                        logger?.Debug("Exception for port: " + refreshTimer.Key, e.Message);
+                        logger?.Debug("Exception for port: " + refreshTimer.Key + ": " + e.Message);
                     }
                 }
                 refreshTimers.Clear();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Syrora.MpHal.LoggingInterface;
 using Syrora.MpHal.MediumService.Common.Android.ActionBlockAdapter;
+using Syrora.MpHal.MediumService.Common.Android.BleAbstractions;
 using Syrora.MpHal.MediumService.Common.Android.OperationExecutor.CommandResponseFilters;
 using Syrora.MpHal.MediumService.Common.Android.OperationExecutor.Messages;
 using Syrora.MpHal.MediumService.Common.Android.OperationExecutor.Messages.Commands;
@@ -87,7 +88,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.OperationExecutor
                 {
                     // Post returns false once the block has stopped accepting input, so the
                     // command is failed here to keep its task from staying incomplete.
-                    disposeCommand.Fail(FailureReason.Other);
+                    disposeCommand.Fail(FailureReason.Other, BluetoothGattStatus.None);
                     logger?.Error($"[SerialOperationExecutor] DisposeCommand call on already disposed instance.");
                 }
             }
@@ -106,7 +107,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.OperationExecutor
                 logger?.Debug(() => $"[SerialOperationExecutor] command {command.GetType().Name} call on already disposed instance.");
                 // A rejected command is failed at once, so the caller's task still completes
                 // rather than hanging.
-                command.Fail(FailureReason.Other);
+                command.Fail(FailureReason.Other, BluetoothGattStatus.None);
             }
 
             return command.ResultTask;

@@ -1,6 +1,7 @@
 using Syrora.MpHal.MediumService.Common.iOS.BleAbstractions.Entities;
 using Syrora.MpHal.MediumService.Common.iOS.BleAbstractions.Enums;
 using Syrora.MpHal.MediumService.Common.iOS.BleAbstractions.EventHandlers;
+using ErrorEventArgs = Syrora.MpHal.MediumService.Common.iOS.BleAbstractions.EventHandlers.ErrorEventArgs;
 
 namespace Syrora.MpHal.MediumService.Common.iOS.BleAbstractions;
 /// <summary>

@@ -1,4 +1,5 @@
 using Syrora.MpHal.MediumService.Common.iOS.BleAbstractions.EventHandlers;
+using ErrorEventArgs = Syrora.MpHal.MediumService.Common.iOS.BleAbstractions.EventHandlers.ErrorEventArgs;
 using Syrora.MpHal.MediumService.Common.iOS.BleAbstractions.Entities;
 using Syrora.MpHal.MediumService.Common.iOS.BleAbstractions.Enums;
 using System;

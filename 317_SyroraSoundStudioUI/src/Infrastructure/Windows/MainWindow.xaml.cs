@@ -29,7 +29,7 @@ namespace Syrora.SoundStudio.UI.Infrastructure.Windows
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
-    [Component(lifeCycle: Lifecycle.Transient, ownership: Ownership.External)]
+    [Component(lifeCycle: Lifecycle.Singleton, ownership: Ownership.External)]
     [ExcludeFromCodeCoverage]
     public partial class MainWindow : IViewFor<MainWindowVm>
     {

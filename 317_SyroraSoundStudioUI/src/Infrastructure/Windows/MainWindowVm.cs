@@ -7,7 +7,7 @@ namespace Syrora.SoundStudio.UI.Infrastructure.Windows
     /// <summary>
     /// Holds view model used by the <see cref="MainWindow" />
     /// </summary>
-    [Component(lifeCycle: Lifecycle.Transient, ownership: Ownership.External)]
+    [Component(lifeCycle: Lifecycle.Singleton, ownership: Ownership.External)]
     public sealed class MainWindowVm : ReactiveObject
     {
         /// <summary>

@@ -124,7 +124,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.OperationExecutor.CommandRes
             var device = deviceConnectionMap.Keys.FirstOrDefault();
             if (device != null)
             {
-                var command = new DisconnectCommand(device, isCloseOnComplete: true)
+                var command = new DisconnectCommand(device, forceExecute: true)
                 {
                     Connection = deviceConnectionMap[device]
                 };

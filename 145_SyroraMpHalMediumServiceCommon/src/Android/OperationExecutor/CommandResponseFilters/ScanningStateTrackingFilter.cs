@@ -262,7 +262,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.OperationExecutor.CommandRes
 
             public (Alternative<BluetoothCommand>, ScannerState) OnResponse(IBluetoothResponse response)
             {
-                if (response is ConnectionStateChangeResponse { ProfileState: ProfileState.Connected } connectResponse)
+                if (response is ConnectionStateChangeResponse { ProfileState: BluetoothProfileState.Connected } connectResponse)
                 {
                     // Removing an address that is not in the set does nothing.
                     this.devicesToWaitFor.TryRemove(connectResponse.GattConnection.Device.Address, out _);

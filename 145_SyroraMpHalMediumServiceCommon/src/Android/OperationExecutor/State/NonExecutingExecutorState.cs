@@ -42,7 +42,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.OperationExecutor.State
             ArgumentNullException.ThrowIfNull(executeAction, nameof(executeAction));
 
             pendingCommands.InsertRange(0, executeAction.RemainingCommands);
-            return executeAction.FirstCommand.Match(command =>
+            return executeAction.FirstCommand.Match<ExecutorState>(command =>
             {
                 var executionStatus = command.Execute();
                 // A command that finished synchronously needs no timeout; only a completed

@@ -1,1 +1,0 @@
-namespace Galmeria.Cosmos.Stream { internal class _TmpNs1 {} }

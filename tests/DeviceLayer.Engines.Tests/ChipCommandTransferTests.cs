@@ -1,0 +1,58 @@
+using Syrora.MpHal.ChipService;
+using Syrora.MpHal.ChipService.ChipCommands;
+using Syrora.MpHal.ChipService.RemoteAssistance;
+using Syrora.MpHal.ChipService.RemoteAssistance.Serialization;
+using Syrora.MpHal.HardwareAbstractionInterfaces;
+
+namespace DeviceLayer.Engines.Tests;
+
+public class ChipCommandTransferTests
+{
+    private sealed class NegotiatedVersion(Version version) : IRemoteNegotiatedVersionProvider
+    {
+        public Version GetNegotiatedVersion() => version;
+    }
+
+    private static HalFunctionPackage Package(ChipCommand command) => new()
+    {
+        Name = "ExecuteChipCommandsAsync",
+        Port = "Left",
+        Arguments = [new ChipCommandFunctionArgument { Value = command }],
+    };
+
+    [Fact]
+    public void Chip_command_package_travels_to_a_remote_peer_and_back()
+    {
+        var serializer = new HalDataSerializer(new NegotiatedVersion(new Version(24, 2)));
+        var command = new ChipParameterChipCommand
+        {
+            Action = MemoryAction.Write,
+            Destination = MemoryDestination.Both,
+            Persistence = PersistenceOptions.NonVolatile,
+            Slot = Syrora.MpHal.ChipService.ProgramSlot.P2,
+            ChipParameters = [new ChipParameter { Path = "Led.LedControl", ParameterType = "Control", Value = 1, Format = ValueFormat.Primitive }],
+        };
+
+        var received = serializer.Deserialize<HalFunctionPackage>(serializer.Serialize(Package(command)));
+
+        var argument = Assert.IsType<ChipCommandFunctionArgument>(Assert.Single(received.Arguments));
+        var copy = Assert.IsType<ChipParameterChipCommand>(argument.Value);
+        Assert.Equal((MemoryAction.Write, MemoryDestination.Both, Syrora.MpHal.ChipService.ProgramSlot.P2), (copy.Action, copy.Destination, copy.Slot));
+        var parameter = Assert.Single(copy.ChipParameters);
+        Assert.Equal(("Led.LedControl", "Control"), (parameter.Path, parameter.ParameterType));
+        Assert.Equal("Left", received.Port);
+    }
+
+    [Fact]
+    public void Older_peer_gets_the_first_version_of_an_hi_command()
+    {
+        var command = new HIChipCommand(false, true) { CommandName = "session.open_session", Input = new Dictionary<string, object> { ["session_type"] = 3 } };
+
+        var json = new HalDataSerializer(new NegotiatedVersion(new Version(23, 4))).Serialize(Package(command));
+        var received = new HalDataSerializer(new NegotiatedVersion(new Version(23, 4))).Deserialize<HalFunctionPackage>(json);
+
+        Assert.Contains("HIChipCommandDTOv1", json);
+        var copy = Assert.IsType<HIChipCommand>(((ChipCommandFunctionArgument)Assert.Single(received.Arguments)).Value);
+        Assert.Equal("session.open_session", copy.CommandName);
+    }
+}
