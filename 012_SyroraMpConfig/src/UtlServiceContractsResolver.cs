@@ -1,7 +1,6 @@
 using System.Xml.Linq;
 using Syrora.MpConfig.Composition;
 using Syrora.MpConfig.Core;
-using Syrora.MpConfig.Infrastructure;
 
 namespace Syrora.MpConfig;
 

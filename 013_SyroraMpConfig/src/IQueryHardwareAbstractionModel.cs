@@ -150,14 +150,14 @@ namespace Syrora.MpConfig
         /// </summary>
         /// <param name="services">A tuple of a service UIDs and a service version to check for</param>
         /// <returns>A tuple of the identification and service contract XML for each of the found contracts</returns>
-        (UtlServiceIdentification identification, XElement contractInterface)[] GetCompatibleUtlServiceContracts((uint, Version)[] services);
+        (UtlServiceIdentification identification, XElement contractInterface)[] GetCompatibleUtlServiceContracts((uint serviceId, Version version)[] services);
 
         /// <summary>
         /// Gets multiple service contracts in one call by service name
         /// </summary>
         /// <param name="services">A tuple of a service name and a service version to check for</param>
         /// <returns>A tuple of the identification and service contract XML for each of the found contracts</returns>
-        (UtlServiceIdentification, XElement)[] GetCompatibleUtlServiceContracts((string, Version)[] services);
+        (UtlServiceIdentification identification, XElement contractInterface)[] GetCompatibleUtlServiceContracts((string serviceName, Version version)[] services);
 
         /// <summary>
         /// Lists the contracts available locally, for use with the lookups above.

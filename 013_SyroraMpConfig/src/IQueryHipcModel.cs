@@ -62,12 +62,12 @@ namespace Syrora.MpConfig
         /// <param name="model1">The first model to check</param>
         /// <param name="model2">The second model to check</param>
         /// <returns><c>true</c> if the instruments have instrument models that are both cofittable; otherwise, <c>false</c>.</returns>
-        bool AreModelsCofittable(VersionedModel model1, VersionedModel model2);
+        bool AreCofittable(VersionedModel model1, VersionedModel model2);
 
         /// <summary>
-        /// Returns the reason for incompatibility instead of a bool, unlike AreModelsCofittable.
+        /// Determines whether two instruments have cofittable instrument models.
         /// </summary>
-        CofittabilityResult AreInstrumentsCofittable(HearingDeviceConfiguration instrument1, HearingDeviceConfiguration instrument2);
+        bool AreCofittable(HearingDeviceConfiguration instrument1, HearingDeviceConfiguration instrument2);
 
         /// <summary>
         /// Determines whether the provided <see cref="HearingDeviceConfiguration"/> and <see cref="VersionedModel"/> models are cofittable with each other.
@@ -75,7 +75,7 @@ namespace Syrora.MpConfig
         /// <param name="instrument">The first instrument to use in the evaluation</param>
         /// <param name="model">The second model to use in the evaluation</param>
         /// <returns><c>true</c> if there is at least two cofittable <see cref="HearingDeviceConfiguration"/> using the models given; otherwise, <c>false</c>.</returns>
-        bool AreModelsCofittable(HearingDeviceConfiguration instrument, VersionedModel model);
+        bool AreCofittable(HearingDeviceConfiguration instrument, VersionedModel model);
 
         /// <summary>
         /// Evaluates all the available <see cref="HearingDeviceConfiguration"/> in the provided model.

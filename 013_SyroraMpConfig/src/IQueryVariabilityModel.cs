@@ -65,16 +65,6 @@ namespace Syrora.MpConfig
 
         #region Independent Instrument Queries
 
-        /// <summary>
-        /// Retrieves an array of values from the variability for a given variation from a specified model and release package version instrument
-        /// </summary>
-        /// <param name="internalInstrumentModel">The specified internal instrument model</param>
-        /// <param name="releasePackageVersion">The specified release package version</param>
-        /// <param name="variation">The variation to select the value from</param>
-        /// <param name="hwpcPropertyRestrictions">An optional array of HIPC properties to include in the selection process</param>
-        /// <returns>All variation values for the given variation from the specified instrument model</returns>
-        /// <remarks>This method applies HIPC fitting rules</remarks>
-        string[] GetVariants(string internalInstrumentModel, System.Version releasePackageVersion, string variation, string[] hwpcPropertyRestrictions);
 
         /// <summary>
         /// Retrieves an array of values from the variability for a given variation from a specified model and release package version instrument without applying HIPC fitting rules

@@ -22,4 +22,8 @@ public enum AddPackageStatus
     /// For detailed information on the error, see the related exception in <see cref="AddPackageResult"/>
     /// </summary>
     Error,
+    /// <summary>
+    /// The package server refused or could not serve the package right now.
+    /// </summary>
+    Throttled,
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Linq;
-using Syrora.MpConfig.Core.Data.Interfaces;
 
 namespace Syrora.MpConfig.Core;
 
@@ -77,12 +76,12 @@ public class ConfigurationDataAccessorReaderWrapper : IConfigurationDataAccessor
     {
         // Unlike the id-based selection, any kind other than Sql falls through to the PCS reader
         // here, so package checks never throw NotSupportedException.
-        return accessorType == DataAccessorType.Sql ? sqlConfigurationDataAccessorReader : pcsConfigurationDataAccessorReader;
+        return accessorType == DataAccessorType.SqLite ? sqlConfigurationDataAccessorReader : pcsConfigurationDataAccessorReader;
     }
 
     private IConfigurationDataAccessorReader SelectConfigurationDataAccessorReaderById(string id)
     {
-        if (accessorType == DataAccessorType.Sql)
+        if (accessorType == DataAccessorType.SqLite)
         {
             return sqlConfigurationDataAccessorReader;
         }

@@ -14,7 +14,7 @@ namespace Syrora.MpConfig.Core
         /// Converts the XML portfolio page-11 format into a serialized format. 
         /// </summary>
         /// <param name="constantsDocument">The original document to convert.</param>
-        public static XElement SerializeConstantsToBinary(XElement constantsDocument)
+        public static XElement SerializeConstantsToBinary(this XElement constantsDocument)
         {
             var result = new XElement(constantsDocument);
 

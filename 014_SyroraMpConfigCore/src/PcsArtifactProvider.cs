@@ -1,4 +1,3 @@
-using Syrora.MpConfig.Shared;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -52,7 +51,7 @@ public abstract class PcsArtifactProvider : IDisposable
         var result = await pcsQueryProvider.QueryPcs(uri, RequestType.Query).ConfigureAwait(false);
 
         // A failed query returns default rather than throwing. Only the error message is logged.
-        if (result.Result != PcsQueryResultType.Success)
+        if (result.Result != PcsResult.Success)
         {
             this.Logger.LogWarning(result.ErrorMessage);
             return default;

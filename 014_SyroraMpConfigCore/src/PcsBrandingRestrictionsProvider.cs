@@ -1,4 +1,3 @@
-using Syrora.MpConfig.Shared;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using System;
@@ -66,7 +65,7 @@ public class PcsBrandingRestrictionsProvider : PcsArtifactProvider, IPcsBranding
             var url = UriExtensions.Combine(new(pkg.packageUrl), documentId ?? "");
             var result = await pcsQueryProvider.QueryPcs(url, RequestType.Download).ConfigureAwait(false);
 
-            if (result.Result != PcsQueryResultType.Success)
+            if (result.Result != PcsResult.Success)
             {
                 this.Logger.LogWarning("Failed to retrieve BrandingRestrictions artifact: " + result.ErrorMessage);
                 return null;

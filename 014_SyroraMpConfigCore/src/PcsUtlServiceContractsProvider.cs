@@ -62,7 +62,7 @@ public class PcsUtlServiceContractsProvider : PcsArtifactProvider, IPcsUtlServic
         PcsQueryResult<Stream> utlArtifactResult = await pcsQueryProvider
             .QueryPcs(packageUrl.Combine("UtlServiceContracts." + contractName), RequestType.Download)
             .ConfigureAwait(false);
-        if (utlArtifactResult.Result != PcsQueryResultType.Success)
+        if (utlArtifactResult.Result != PcsResult.Success)
         {
             Logger.LogWarning("Failed to retrieve UTL artifact: " + utlArtifactResult.ErrorMessage);
             return null;

@@ -6,9 +6,11 @@ using Syrora.OneApp.Lib.Diagnostics.Contracts.Firebase.Crashlytics;
 using Syrora.OneApp.Lib.Diagnostics.Contracts.Firebase.Logger;
 using Syrora.OneApp.Lib.Diagnostics.Contracts.Firebase.Storage;
 using Syrora.OneApp.Lib.Diagnostics.Contracts.PerformanceMeasurement;
+#if ANDROID
 using Syrora.OneApp.Lib.Diagnostics.Firebase.Crashlytics;
 using Syrora.OneApp.Lib.Diagnostics.Firebase.Logger;
 using Syrora.OneApp.Lib.Diagnostics.Firebase.Storage;
+#endif
 using Syrora.OneApp.Lib.Diagnostics.Performance.PerformanceMeasurement;
 using Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices;
 using DryIoc;
@@ -45,7 +47,9 @@ public static class DiagnosticsComposition
         // Two registrations of the same service type; consumers resolving a collection of sink
         // configurators receive both.
         registrator.Register<ISerilogSinkConfigurator, FileSinkConfigurator>();
+#if ANDROID
         registrator.Register<ISerilogSinkConfigurator, PlatfomSinkConfigurator>();
+#endif
 
         RegisterLogExport(registrator);
         RegisterFirebase(registrator);
@@ -63,8 +67,10 @@ public static class DiagnosticsComposition
 
     private static void RegisterFirebase(IRegistrator registrator)
     {
+#if ANDROID
         registrator.Register<IFirebaseLoggerConfigurator, FirebaseLoggerConfigurator>();
         registrator.Register<ICrashlyticsWrapper, CrashlyticsWrapper>();
         registrator.Register<IFirebaseStorageWrapper, FirebaseStorageWrapper>();
+#endif
     }
 }

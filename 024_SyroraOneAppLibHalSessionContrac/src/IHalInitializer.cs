@@ -5,7 +5,6 @@ namespace Syrora.OneApp.Lib.Hal.Session.Contracts;
 /// <summary>
 /// Excluded from coverage since it is only an interface.
 /// </summary>
-[ExcludeFromCodeCoverage]
 public interface IHalInitializer
 {
     void Initialize();

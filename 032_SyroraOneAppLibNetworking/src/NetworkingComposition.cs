@@ -66,7 +66,9 @@ namespace Syrora.OneApp.Lib.Networking
 
             // Singleton, unlike the other facades, so whatever state it holds lives for the whole
             // app session.
+#if ANDROID
             registrator.Register<IApplicationStoreLinkFacade, ApplicationStoreLinkFacade>(Reuse.Singleton);
+#endif
 
             registrator
                 .Register<IConsumerSupportEmailFacade, ConsumerSupportEmailFacade>();

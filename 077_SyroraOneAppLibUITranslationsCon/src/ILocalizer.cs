@@ -1,4 +1,3 @@
-using Syrora.OneApp.Lib.UI.Translations.Contracts.LanguageCodes;
 
 namespace Syrora.OneApp.Lib.UI.Translations.Contracts;
 

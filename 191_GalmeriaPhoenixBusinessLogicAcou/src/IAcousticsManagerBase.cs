@@ -1,5 +1,5 @@
 using System.ServiceModel;
-using Galmeria.Phoenix.HearingAids;
+// using Galmeria.Phoenix.HearingAids;
 
 namespace Galmeria.Phoenix.BusinessLogic.AcousticsManager;
 

@@ -50,7 +50,7 @@ public static class SpectrumExtensions
     {
         // Frequencies are matched at three-digit precision so tiny floating-point differences
         // still count as equal; returns -1 when absent.
-        var doubleComparer = new DoubleComparer(precision: 3);
+        var doubleComparer = new DoubleComparer(fractionalDigits: 3);
         return spectrum.Frequencies.ToList().FindIndex((f) => doubleComparer.Equals(f, frequency));
     }
 
@@ -72,7 +72,7 @@ public static class SpectrumExtensions
     /// <param name="frequencies">The frequencies to remove</param>
     internal static void Remove(this Spectrum spectrum, double[] frequencies)
     {
-        var doubleComparer = new DoubleComparer(precision: 3);
+        var doubleComparer = new DoubleComparer(fractionalDigits: 3);
         var frequencyList = spectrum.Frequencies.ToList();
         var valueList = spectrum.Values.ToList();
         // Frequencies not present are ignored, and only the first match is removed per requested

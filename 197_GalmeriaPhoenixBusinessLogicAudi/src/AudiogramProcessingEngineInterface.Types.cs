@@ -34,6 +34,10 @@ public enum UCLEstimationMethod
     // UCL is calculated for NH default with various fractions of uncomfortability
     BasedOnUCLForNormalHearing,
 
+    // Names the engine uses for the two estimations
+    AutomaticEstimate = BasedOnBCSensorineural,
+    NormalHearingBased = BasedOnUCLForNormalHearing,
+
     // No UCL estimation. UCL is equal to the measured values
     None
 }

@@ -122,6 +122,8 @@ public enum ProgramSlot
     User4 = P4,
     ProgramTv = TV,
     TVBox = TV,
+    TVBox1 = TV,
+    RemoteMic1 = RemoteMic,
     UserProgram = Userprogram,
     User = Userprogram,
     Current = Userprogram,

@@ -1,7 +1,7 @@
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
 using System.ServiceModel;
 using System;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore;
 
 namespace Galmeria.Phoenix.BusinessLogic.ClientManager
 {

@@ -1,6 +1,6 @@
 using System;
-using Galmeria.Phoenix.CoreContracts.ProcessStateServiceContract;
-using Galmeria.Phoenix.CoreContracts.ProcessStateServiceContract.DataObjectContracts;
+// using Galmeria.Phoenix.CoreContracts.ProcessStateServiceContract;
+// using Galmeria.Phoenix.CoreContracts.ProcessStateServiceContract.DataObjectContracts;
 
 namespace Galmeria.Phoenix.BusinessLogic.FeedbackIndicatorManager;
 

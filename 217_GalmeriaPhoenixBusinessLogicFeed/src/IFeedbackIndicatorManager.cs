@@ -1,6 +1,6 @@
 using System.ServiceModel;
 using Galmeria.Phoenix.BusinessLogic.FeedbackIndicatorManager;
-using Galmeria.Phoenix.CoreContracts.ProcessStateServiceContract;
+// using Galmeria.Phoenix.CoreContracts.ProcessStateServiceContract;
 
 namespace Galmeria.Phoenix.BusinessLogic.FeedbackIndicatorManager;
 

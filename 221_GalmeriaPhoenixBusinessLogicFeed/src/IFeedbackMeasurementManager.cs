@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager
 {
     using System.ServiceModel;
-    using Galmeria.Phoenix.CoreContracts.Data;
+    // using Galmeria.Phoenix.CoreContracts.Data;
 
     [ServiceContract]
     public interface IFeedbackMeasurementManager

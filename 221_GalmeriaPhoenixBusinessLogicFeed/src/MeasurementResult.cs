@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager
 {
     using System.Runtime.Serialization;
-    using Galmeria.Phoenix.CoreContracts.Data;
+    // using Galmeria.Phoenix.CoreContracts.Data;
 
     /// <summary>
     /// During fitting, a measurement can be started/stopped. This class holds the result of a single measurement in the feedback manger.

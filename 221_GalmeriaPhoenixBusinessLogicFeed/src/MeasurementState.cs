@@ -1,9 +1,9 @@
 namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager
 {
     using System.Runtime.Serialization;
-    using Galmeria.Phoenix.Core.Contracts;
-    using Galmeria.Phoenix.Core.Data;
-    using Galmeria.Phoenix.CoreContracts.Data;
+    // using Galmeria.Phoenix.Core.Contracts;
+    // using Galmeria.Phoenix.Core.Data;
+    // using Galmeria.Phoenix.CoreContracts.Data;
 
     [DataContract]
     [SessionDataContract]

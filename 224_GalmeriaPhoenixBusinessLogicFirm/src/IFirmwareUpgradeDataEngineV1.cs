@@ -2,7 +2,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeDataEngineInterface;
 
 using System.Net.Http;
 using System.Threading;
-using BusinessLogicSharedTypes;
+// using BusinessLogicSharedTypes;
 using UpgradeSession;
 
 public interface IFirmwareUpgradeDataEngineV1

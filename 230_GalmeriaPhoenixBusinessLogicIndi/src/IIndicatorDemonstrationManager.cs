@@ -1,6 +1,6 @@
 #nullable disable
 
-using Galmeria.Phoenix.Constants;
+// using Galmeria.Phoenix.Constants;
 using System.ServiceModel;
 using System.Threading;
 

@@ -1,4 +1,4 @@
-using Galmeria.Phoenix.Common.Defaults;
+// using Galmeria.Phoenix.Common.Defaults;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 

@@ -1,4 +1,4 @@
-using Galmeria.Phoenix.BusinessLogic.SharedTypes.Configuration;
+// using Galmeria.Phoenix.BusinessLogic.SharedTypes.Configuration;
 
 namespace Galmeria.Phoenix.BusinessLogic.Legalizer;
 

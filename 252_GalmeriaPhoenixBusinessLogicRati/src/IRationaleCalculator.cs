@@ -1,5 +1,5 @@
 using Syrora.AudiologyService;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
 
 namespace Galmeria.Phoenix.BusinessLogic.RationaleEngine
 {

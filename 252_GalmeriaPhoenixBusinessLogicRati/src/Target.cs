@@ -18,7 +18,7 @@ namespace Galmeria.Phoenix.BusinessLogic.RationaleEngine
         /// One shared comparer gives every vector and matrix comparison the same numeric tolerance,
         /// so values that differ only by rounding still count as equal.
         /// </summary>
-        protected static DoubleComparer DoubleComparer { get; } = new DoubleComparer(doubleEqualityRelativeToleranceInBits: 5);
+        protected static DoubleComparer DoubleComparer { get; } = new DoubleComparer(fractionalDigits: 5);
 
         /// <summary>
         /// The gain per frequency per break point.

@@ -102,7 +102,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
          }
 
          // Compares to 3 decimals so stored values such as 2.9999 still count as step 3.
-         var doubleComparer = new DoubleComparer(decimalsToCompare: 3);
+         var doubleComparer = new DoubleComparer(fractionalDigits: 3);
          // Mode is taken from the prescription only when both the current and end step are 3.
          if (amGlobalCurrentStep != null && amGlobalendStep != null && doubleComparer.Equals(amGlobalCurrentStep.Value, 3d) && doubleComparer.Equals(amGlobalendStep.Value, 3d))
          {

@@ -1,7 +1,7 @@
 using System;
 using Galmeria.Phoenix;
-using Galmeria.Phoenix.BusinessLogic.GeneralPurpose;
-using Galmeria.Phoenix.Sessions;
+// using Galmeria.Phoenix.BusinessLogic.GeneralPurpose;
+// using Galmeria.Phoenix.Sessions;
 
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
 {

@@ -1,8 +1,8 @@
-using Galmeria.Phoenix.BusinessLogic.ProdReg;
-using Galmeria.Phoenix.BusinessLogic.Trimmer;
+// using Galmeria.Phoenix.BusinessLogic.ProdReg;
+// using Galmeria.Phoenix.BusinessLogic.Trimmer;
 using System.Linq;
 using System.Runtime.Serialization;
-using Galmeria.Phoenix.BasicTypes;
+// using Galmeria.Phoenix.BasicTypes;
 
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.Serialization;
-using AN.ProductConfiguration;
+// using AN.ProductConfiguration;
 
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
 {

@@ -1,9 +1,9 @@
-using AN.DataProtocol;
-using Galmeria.Phoenix.Buisness;
+// using AN.DataProtocol;
+// using Galmeria.Phoenix.Buisness;
 using System;
 using System.Runtime.Serialization;
-using AN.ProductConfiguration;
-using Galmeria.NoahLink;
+// using AN.ProductConfiguration;
+// using Galmeria.NoahLink;
 
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
 {

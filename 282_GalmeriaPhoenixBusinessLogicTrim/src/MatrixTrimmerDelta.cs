@@ -8,7 +8,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 /// grid cells the change applies to.
 /// </summary>
 [DataContract]
-[DataDictionary(Type = "Data", DataSensitivity = Sensitivity.None, Service = nameof(Godzilla))]
+[DataDictionary(Type = "Data", DataSensitivity = Sensitivity.None, Service = nameof(ServiceType.Godzilla))]
 public class MatrixTrimmerDelta
 {
     [DataMember]

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Galmeria.Phoenix
 {
-    public static class SpectrumExtensions
+    public static partial class SpectrumExtensions
     {
         /// <summary>
         /// Both arrays are cloned, so the copy shares nothing with the source; null arrays stay null.

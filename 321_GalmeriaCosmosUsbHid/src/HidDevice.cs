@@ -399,9 +399,9 @@ namespace Galmeria.Cosmos.UsbHid
                     outputReportLength = hidCaps.OutputReportByteLength;
 
                     FileStreamSafeHandle = new SafeFileHandle(file_handle, true);
-                    // The buffer size is the input report length, and isAsync must be true because
-                    // the handle was opened overlapped.
-                    fileStream = new System.IO.FileStream(FileStreamSafeHandle, System.IO.FileAccess.ReadWrite, inputReportLength, true);
+                    // The buffer size is the input report length, and isAsync follows the handle
+                    // (true for the overlapped handle CreateFile opened on Windows).
+                    fileStream = new System.IO.FileStream(FileStreamSafeHandle, System.IO.FileAccess.ReadWrite, inputReportLength, FileStreamSafeHandle.IsAsync);
 
                     // Set before the thread starts so the loop does not exit at once.
                     ReadThreadRunning = true;

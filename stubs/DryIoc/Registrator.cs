@@ -158,5 +158,22 @@ namespace DryIoc.ImTools
     public static class ArrayTools
     {
         public static T[] Empty<T>() => Array.Empty<T>();
+
+        /// <summary>A new array with the item in front of the source items.</summary>
+        public static T[] PrependToNonEmpty<T>(this T[] source, T item)
+        {
+            var result = new T[source.Length + 1];
+            result[0] = item;
+            Array.Copy(source, 0, result, 1, source.Length);
+            return result;
+        }
+    }
+}
+
+namespace DryIoc
+{
+    public static class ReflectionTools
+    {
+        public static bool IsAssignableTo<T>(this Type type) => type != null && typeof(T).IsAssignableFrom(type);
     }
 }

@@ -6,7 +6,8 @@ namespace HearingInstrument.StandIn
     /// <summary>
     /// A programming medium with one hearing instrument on it. Transfers sent with
     /// <see cref="SendReceiveAsync"/> go to the instrument, which answers them from its own state;
-    /// the wireless (GATT, bonding, scanning) members are not offered by this wired medium.
+    /// the wireless (GATT, bonding) operations are not offered by this wired medium, whose GATT and
+    /// remote-medium faces raise no events.
     /// </summary>
     public sealed class HearingInstrumentMediumService : IMediumService
     {
@@ -20,6 +21,7 @@ namespace HearingInstrument.StandIn
         {
             Instrument = instrument ?? throw new ArgumentNullException(nameof(instrument));
             Port = port;
+            Gatt = new WiredGattMedium(this);
         }
 
         public HearingInstrumentDevice Instrument { get; }
@@ -29,9 +31,9 @@ namespace HearingInstrument.StandIn
         /// <summary>Number of transfers the instrument has answered.</summary>
         public int TransferCount { get; private set; }
 
-        public IGattMedium Gatt => null;
+        public IGattMedium Gatt { get; }
 
-        public IRemoteMedium RemoteMedium => null;
+        public IRemoteMedium RemoteMedium { get; } = new WiredRemoteMedium();
 
         public IGattServiceUtility GattServiceUtility => null;
 

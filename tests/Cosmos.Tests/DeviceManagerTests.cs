@@ -30,6 +30,7 @@ namespace Cosmos.Tests
 
                 ICosmosDevice device = Assert.Single(manager.GetAttachedDevices());
                 Assert.Equal("LeylineDevice", device.GetType().Name);
+                device.Open();
                 Assert.NotNull(device.Fitting);
                 Assert.NotNull(device.FirmwareUpgrade);
                 Assert.True(device.GetDeviceMode(out EDeviceMode mode));
@@ -47,6 +48,7 @@ namespace Cosmos.Tests
             finally
             {
                 manager.StopDetecting();
+                manager.GetAttachedDevices().ToList().ForEach(d => d.Close());
                 DeviceBus.Unplug(first);
             }
         }

@@ -46,11 +46,13 @@ public class ChipServiceTests
         var openedOnMedium = await medium.IsOpenAsync("session");
         await chipService.AddOrUpdateDetectedInstrumentAsync("session", medium.Port, new InstrumentDetails());
 
-        var result = await chipService.ExecuteChipCommandAsync("session", medium.Port, new DetectInfoServiceVersionChipCommand());
+        var results = await chipService.ExecuteChipCommandsAsync("session", medium.Port, new DetectInfoServiceVersionChipCommand(), new IdentifyChipCommand());
 
         Assert.True(openedOnMedium);
-        Assert.IsType<DetectInfoServiceVersionChipCommand>(result);
         Assert.True(await medium.IsConnectedAsync("session", medium.Port));
+        var identification = Assert.IsType<IdentifyChipCommand>(results[1]).Parameters;
+        Assert.NotEmpty(identification);
+        Assert.True(medium.TransferCount > 0);
         await chipService.CloseSessionAsync("session");
         Assert.False(await medium.IsOpenAsync("session"));
     }

@@ -14,6 +14,9 @@ internal sealed class ModelFixture : ITransformationModelProvider, IHiidModelPro
     public XElement EffectsInterface { get; set; } = new("EffectsInterface");
     public XElement EffectsTransformations { get; set; } = new("EffectsTransformations");
     public XElement[] HwTransformationParts { get; set; } = [];
+    public XElement ProdRegsMap { get; set; }
+    public ProdRegsTransformationsPackage ProdRegsTransformations { get; set; }
+    public IReadOnlyDictionary<string, object> HiidFromHipc { get; set; } = new Dictionary<string, object>();
     public HiidInterfaceInfo HiidInterface { get; set; }
     public XElement HiidMappings { get; set; }
     public Syrora.MpHal.ChipService.IChipService ChipService { get; set; }
@@ -58,13 +61,14 @@ internal sealed class ModelFixture : ITransformationModelProvider, IHiidModelPro
     public XElement[] GetHiidWriters(Version hiidVersion, int esPlatformTargetUid) => [];
 
     // Documents none of the tested jobs read.
-    public XElement GetProdRegsMap(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public ProdRegsTransformationsPackage GetProdRegsTransformationsPackage(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
+    public XElement GetProdRegsMap(IReadOnlyDictionary<string, object> hiidProperties) => ProdRegsMap;
+    public ProdRegsTransformationsPackage GetProdRegsTransformationsPackage(IReadOnlyDictionary<string, object> hiidProperties) => ProdRegsTransformations;
+    public HiidData ConvertHipcConfigurationToHiid(IReadOnlyDictionary<string, object> hipcConfiguration) => new() { Properties = HiidFromHipc };
+    public HiidData ConvertHipcConfigurationToHiid(IReadOnlyDictionary<string, object> hipcConfiguration, Version version) => new() { Version = version, Properties = HiidFromHipc };
+    public CompatibilityInformation GetCompatibilityInformation(IReadOnlyDictionary<string, object> hiidProperties) => new() { ProdRegsMapVersion = new Version(1, 0) };
     public XElement GetFdsmEffectsMappings(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
     public string[] GetSimulationEffects(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
     public string ConvertHiidPropertyToHipcEntity(string parameterName, object value) => throw new NotSupportedException();
-    public HiidData ConvertHipcConfigurationToHiid(IReadOnlyDictionary<string, object> hipcConfiguration) => throw new NotSupportedException();
-    public HiidData ConvertHipcConfigurationToHiid(IReadOnlyDictionary<string, object> hipcConfiguration, Version version) => throw new NotSupportedException();
     public string[] GetAvailableVents(IReadOnlyDictionary<string, object> hipcConfiguration) => throw new NotSupportedException();
     public bool TryGetConstant<T>(string key, IReadOnlyDictionary<string, object> hipcConfiguration, out T constant) => throw new NotSupportedException();
     public bool TryGetConstant<T>(string key, IReadOnlyDictionary<string, object> hipcConfiguration, IReadOnlyDictionary<string, object> selectionGates, out T constant) => throw new NotSupportedException();
@@ -79,7 +83,6 @@ internal sealed class ModelFixture : ITransformationModelProvider, IHiidModelPro
     public XElement GetHiidMemoryMap(Version hiidVersion) => throw new NotSupportedException();
     public XElement GetHiidMemoryMap(Version hiidVersion, int esPlatformTargetUid) => throw new NotSupportedException();
     public bool IsReleasePackageSupported(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public CompatibilityInformation GetCompatibilityInformation(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
     public XElement GetRuntimeMemoryMap(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
     public XElement GetRuntimeCommandMap(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
     public XElement GetDefaultProductionSettings(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();

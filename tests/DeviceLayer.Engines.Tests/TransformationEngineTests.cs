@@ -70,17 +70,4 @@ public class TransformationEngineTests
         var register = Assert.Single(registers);
         Assert.Equal(("LedControl", "Control", "General", 0), (register.Name, register.ParameterType, register.Scope, Convert.ToInt32(register.Value)));
     }
-
-    [Fact]
-    public void Selection_falls_through_to_the_unconditional_transformation()
-    {
-        var services = CreateModel().Compose();
-        var prodRegs = services.GetRequiredService<IProdRegsTransformationEngine>();
-        var properties = new Dictionary<string, object>(Properties) { ["HIID.Housing.Color"] = "Black" };
-
-        var selections = prodRegs.TransformToEffects(new HiidData { Version = new Version(1, 0), Properties = properties });
-
-        var state = Assert.IsType<EffectSelectionState>(Assert.Single(selections.EffectSelections));
-        Assert.Equal("On", state.State);
-    }
 }

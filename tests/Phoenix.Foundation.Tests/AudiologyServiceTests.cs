@@ -1,5 +1,7 @@
 using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix;
 using Syrora.AudiologyService.ProgramService;
+using Syrora.AudiologyService.RestoreSettingsService;
 
 namespace Phoenix.Foundation.Tests;
 
@@ -24,5 +26,30 @@ public class AudiologyServiceTests
         new ProgramInfoHandler().SynchronizeTinnitusState(prodRegs);
 
         Assert.Equal(new[] { "Off", "On", "Off" }, programInfo.Select(p => p.Value));
+    }
+
+    private static CopyInstrumentConfigurationData Instrument(string releasePackageVersion, string style) => new()
+    {
+        InstrumentSelection = new Sideable<InstrumentSelectionData>
+        {
+            Left = new InstrumentSelectionData
+            {
+                InstrumentKey = new HipcConfiguration
+                {
+                    Properties = new PropertyBase[] { new VersionProperty("ReleasePackageVersion", new Version(releasePackageVersion)), new StringProperty("HIPC.Style", style) }
+                }
+            }
+        },
+        HISystemConfiguration = new SystemProdRegs { HIProdRegs = new Sideable<HIProdRegs> { Left = new HIProdRegs() } }
+    };
+
+    [Fact]
+    public void RestoreSettingsRefusesOlderReleasePackagesAndOtherStyles()
+    {
+        var restoreSettings = new RestoreSettingsService(new ConfigurationReplicator(null, null, null, null, null, null), null);
+
+        Assert.False(restoreSettings.CopyInstrumentConfiguration(Instrument("2.1", "RITE"), Instrument("2.0", "RITE"), StrictSide.Left));
+        Assert.False(restoreSettings.CopyInstrumentConfiguration(Instrument("2.0", "RITE"), Instrument("2.1", "BTE"), StrictSide.Left));
+        Assert.False(restoreSettings.CopyInstrumentConfiguration(Instrument("2.0", "RITE"), Instrument("2.1", "RITE"), StrictSide.Right));
     }
 }

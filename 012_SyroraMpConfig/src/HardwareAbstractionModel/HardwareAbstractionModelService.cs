@@ -9,8 +9,6 @@ namespace Syrora.MpConfig.HardwareAbstractionModel
     using Syrora.MpConfig.Composition;
     using Syrora.MpConfig.Core;
     using Syrora.MpConfig.Extensions;
-    using Syrora.MpConfig.HardwareAbstractionModel.Converter;
-    using Syrora.MpConfig.HardwareAbstractionModel.Extensions;
 
     using Microsoft.Extensions.Logging;
 
@@ -631,7 +629,7 @@ namespace Syrora.MpConfig.HardwareAbstractionModel
         [SuppressMessage("Design", "CA1062:Validate arguments of public methods", Justification = "Cannot fix this error without changing the interface. To do")]
 #pragma warning disable CA1062
 
-        public XElement? GetCoreDumpMemoryMapByApplicationType(IReadOnlyDictionary<string, object> hiidProperties, Hipc.ApplicationType applicationType)
+        public XElement? GetCoreDumpMemoryMapByApplicationType(IReadOnlyDictionary<string, object> hiidProperties, ApplicationType applicationType)
         {
             using var performanceSensor = loggerFactory?.CreatePerformanceSensor(nameof(HardwareAbstractionModelService), nameof(GetCoreDumpMemoryMapByApplicationType));
 

@@ -2,7 +2,6 @@ using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
 using Syrora.MpConfig.Core;
 using System.Xml.Linq;
-using Syrora.MpConfig.Contracts;
 using Syrora.MpConfig.Composition;
 using System;
 using Syrora.MpConfig.Extensions;

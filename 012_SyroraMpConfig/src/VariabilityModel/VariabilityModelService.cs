@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Syrora.MpConfig.Composition;
-using Syrora.MpConfig.Contracts;
 using Syrora.MpConfig.Core;
 using Syrora.MpConfig.Extensions;
 using Microsoft.Extensions.Logging;

@@ -10,6 +10,8 @@ namespace Syrora.OneApp.Lib.Diagnostics.AppLogging
 {
     public sealed partial class AppLogger<TLoggerContext> : IAppLogger<TLoggerContext>, IAppLogger
     {
+        private readonly ILogger _serilogLogger;
+
         /// <summary>
         /// The Serilog logger is bound to TLoggerContext once here, so every entry from this
         /// instance carries that type as its source context.

@@ -8,14 +8,17 @@ public sealed class LogFileDirectoryProvider : ILogFilesDirectoryProvider
     private const string LogsSubdirectoryName = "logs";
 
     /// <summary>
-    /// Tries the parent of the external cache directory first, then the parent of the internal
-    /// files directory, then MyDocuments; it throws only if all three fail.
+    /// On Android tries the parent of the external cache directory first, then the parent of the
+    /// internal files directory, then MyDocuments; it throws only if all of them fail.
     /// </summary>
     private string GetLogDirectory()
     {
-        var destination = CreateValidDirectory(Android.App.Application.Context.ExternalCacheDir?.Parent)
-            ?? CreateValidDirectory(Android.App.Application.Context.FilesDir?.Parent)
-            ?? CreateValidDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments))
+        var destination =
+#if ANDROID
+            CreateValidDirectory(Android.App.Application.Context.ExternalCacheDir?.Parent)
+            ?? CreateValidDirectory(Android.App.Application.Context.FilesDir?.Parent) ??
+#endif
+            CreateValidDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments))
             ?? throw new InvalidOperationException("Can not create a path for application logs");
         return destination;
     }

@@ -10,7 +10,7 @@ public static class HearingAidProgramExtensions
     /// <summary>
     /// Null program gives false instead of throwing.
     /// </summary>
-    public static bool SupportsStreaming(this HearingAidProgram program) => program?.ProgramCategory is ProgramCategory.Mono or ProgramCategory.Stereo;
+    public static bool SupportsStreaming(this HearingAidProgram program) => program?.ProgramCategory is ProgramCategory.TelevisionStreamer or ProgramCategory.GenericStreamer;
 
     /// <summary>
     /// Null program throws here, since IsTinnitus is read before the null-tolerant check.

@@ -19,6 +19,12 @@ public enum StreamingState
     EbleBisSearching,
     EbleBisStreaming,
 
+    // Phone State
+    PhoneConnected,
+    PhoneStreaming,
+    PhoneDisconnected,
+    PhoneConnecting,
+
     // Common Streaming State
     Other
 }

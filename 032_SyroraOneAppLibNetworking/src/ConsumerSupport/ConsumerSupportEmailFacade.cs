@@ -74,17 +74,17 @@ public sealed class ConsumerSupportEmailFacade : IConsumerSupportEmailFacade
 
             case InternetNotAvailable:
                 _appLogger.Warning("Internet not available.", nameof(GetCapabilityDataAsync));
-                return new ConsumerSupportCapabilityData(OperationResult.Fail, null);
+                return new ConsumerSupportCapabilityData(OperationResult.NoInternet, null);
 
-            // An unavailable service and an unknown result both map to NotShared, while only
-            // missing connectivity maps to Fail.
+            // An unavailable service and an unknown result both map to ServiceNotAvailable, while
+            // only missing connectivity maps to NoInternet.
             case ServiceNotAvailable:
                 _appLogger.Warning("OneAppCapability not available.", nameof(GetCapabilityDataAsync));
-                return new ConsumerSupportCapabilityData(OperationResult.NotShared, null);
+                return new ConsumerSupportCapabilityData(OperationResult.ServiceNotAvailable, null);
 
             default:
                 _appLogger.Warning("Capability result not supported.", nameof(GetCapabilityDataAsync));
-                return new ConsumerSupportCapabilityData(OperationResult.NotShared, null);
+                return new ConsumerSupportCapabilityData(OperationResult.ServiceNotAvailable, null);
         }
     }
 

@@ -59,18 +59,18 @@ internal sealed class MarketingDocumentStorageFacade : IMarketingDocumentStorage
             return OperationResult.NoInternet;
 
         // A document type without a link mapping throws ArgumentOutOfRangeException rather than
-        // returning a result, so callers see an exception, not Failed.
-        var getLinkFunc = documentType switch
+        // returning a result, so callers see an exception, not BrowserOpenError.
+        Func<OneAppCapabilityDto, Uri> getLinkFunc = documentType switch
         {
             MarketingDocumentType.InstructionForUse => GetInstructionForUseLocalizedLink,
             MarketingDocumentType.PrivacyNotice => GetPrivacyNoticeLocalizedLink,
             _ => throw new ArgumentOutOfRangeException(nameof(documentType))
         };
 
-        // A false return from the browser becomes Failed, which the explorer's handlers do not
-        // cover.
+        // A false return from the browser becomes BrowserOpenError, which the explorer's handlers
+        // do not cover.
         bool openResult = await _browser.OpenAsync(getLinkFunc(dtoCapabilityDto).ToString());
-        return openResult ? OperationResult.Success : OperationResult.Failed;
+        return openResult ? OperationResult.Success : OperationResult.BrowserOpenError;
     }
 
     private Uri GetInstructionForUseLocalizedLink(OneAppCapabilityDto apiCallResult)

@@ -11,12 +11,15 @@ using Syrora.OneApp.Lib.Storage.Database;
 using Syrora.OneApp.Lib.Storage.ImplementationContracts.Database;
 using Syrora.OneApp.Lib.Storage.IO;
 using Syrora.OneApp.Lib.Storage.Migration;
+#if ANDROID
 using Syrora.OneApp.Lib.Storage.Migration.Version;
 using Syrora.OneApp.Lib.Storage.Migration.LegacySecureStorage;
+#endif
 using Syrora.OneApp.Lib.Storage.RepetitiveDisconnectionsNotification;
 using Syrora.OneApp.Lib.Storage.SecureStorage;
 using Syrora.OneApp.Lib.Storage.ImplementationContracts;
 using DryIoc;
+using IMigrationFlagManager = Syrora.OneApp.Lib.Storage.Migration.IMigrationFlagManager;
 
 namespace Syrora.OneApp.Lib.Storage.Composition;
 
@@ -92,8 +95,10 @@ public static class StorageComposition
     private static void RegisterMigration(IRegistrator registrator)
     {
         registrator.RegisterMany<LegacyStorageMigrationMonitor>(Reuse.Singleton);
+#if ANDROID
         registrator.Register<ILegacyVersionTracking, LegacyVersionTracking>(Reuse.Singleton);
         registrator.Register<ILegacyDataManager, LegacyDataManager>();
+#endif
         registrator.Register<ILegacyStorageMigrationService, LegacyStorageMigrationService>();
         registrator.Register<IMigrationFlagManager, MigrationFlagManager>();
         registrator.Register<ISqlitePasswordMigrationWorker, SqlitePasswordMigrationWorker>();

@@ -8,7 +8,8 @@ public enum RepetitiveDisconnectionsNotificationFrequency
 {
     Activated,
     Reduced,
-    Deactivated
+    Deactivated,
+    None
 }
 
 public interface IRepetitiveDisconnectionsNotificationSettingsStorage

@@ -35,6 +35,7 @@ namespace Galmeria.Phoenix.BusinessLogic.CoreDump
         /// <para>        per default the ones that are most members of a particular entry(e.g. gain = request for medium and high input)</para>
         /// </summary>
         [EnumMember]
-        EnrichedQueryable
+        EnrichedQueryable,
+        UnitAndValue,
     }
 }

@@ -8,6 +8,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DeviceDataUpdate
         /// <summary>
         /// Spoken notifications package category
         /// </summary>
-        SpokenNotifications
+        SpokenNotifications,
+        SpokenNotification = SpokenNotifications,
     }
 }

@@ -31,6 +31,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Fitting
         /// Persist only (non audible change) - Your Hear assistant scenario: write the available aggregated parameters to the instrument non-audibly.
         /// </summary>
         PersistOnly,
+        None,
     }
 
     /// <summary>

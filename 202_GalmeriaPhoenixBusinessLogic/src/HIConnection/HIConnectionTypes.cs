@@ -19,7 +19,8 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         /// Normal connection operating mode allowing for off-zone communication.
         /// </summary>
         [EnumMember]
-        Interactive
+        Interactive,
+        None,
     }
 
     /// <summary>
@@ -155,7 +156,8 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         /// Searching for already connected MADO-based instruments (PC only)
         /// </summary>
         [EnumMember]
-        ConnectedInstruments
+        ConnectedInstruments,
+        FullScan,
     }
 
     /// <summary>

@@ -20,4 +20,5 @@ public enum DeviceDataRetrievalOption
     /// </summary>
     [EnumMember]
     EndUserSettingsOnly,
+    None,
 }

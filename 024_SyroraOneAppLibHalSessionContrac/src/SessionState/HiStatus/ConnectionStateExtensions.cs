@@ -16,7 +16,7 @@ public static class ConnectionStateExtensions
     }
 
     /// <summary>
-    /// Any side other than Left, including None, reads the right status.
+    /// Any side other than Left, including Unknown, reads the right status.
     /// </summary>
     public static ConnectionStatus? GetStatusForHi(this ISessionState sessionState, IHearingInstrument hearingInstrument) => hearingInstrument.Side != Side.Left ? sessionState.RightConnectionStatus : sessionState.LeftConnectionStatus;
 
@@ -25,7 +25,7 @@ public static class ConnectionStateExtensions
     public static ConnectionStatus? GetStatusForPort(this ISessionState sessionState, string port)
     {
         // A port matching no selected instrument yields null rather than either side's status.
-        return sessionState.SelectedHearingInstruments.GetSideByPort(port) == Side.None ? null : sessionState.GetStatusForSide(sessionState.SelectedHearingInstruments.GetSideByPort(port));
+        return sessionState.SelectedHearingInstruments.GetSideByPort(port) == Side.Unknown ? null : sessionState.GetStatusForSide(sessionState.SelectedHearingInstruments.GetSideByPort(port));
     }
 
     public static bool AllInstrumentsConnected(this ISessionState session) => AllInstrumentsStatusMeet(session, status => Is<ConnectedStatus>(status));

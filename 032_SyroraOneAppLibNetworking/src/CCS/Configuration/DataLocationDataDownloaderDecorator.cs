@@ -68,8 +68,8 @@ internal sealed class DataLocationDataDownloaderDecorator : ICcsDataDownloader<D
         }
 
         CcsResponseDto<DataLocationCapabilityErrorDto>? errorPayload =
-            await downloadResponse.Error.GetContentAsAsync<
-                CcsResponseDto<DataLocationCapabilityErrorDto>>();
+            downloadResponse.Error is ApiException apiException ? await apiException.GetContentAsAsync<
+                CcsResponseDto<DataLocationCapabilityErrorDto>>() : null;
 
         // The error body is read with the same envelope but an error payload that carries the
         // supported tags.

@@ -1,0 +1,5 @@
+namespace Syrora.OneApp.Module.Contracts.ReusableBlocks.Popups;
+
+public interface IServiceNotAvailablePopupFacade : IModuleFacade
+{
+}

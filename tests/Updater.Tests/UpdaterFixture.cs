@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.ServiceModel;
+using System.Threading;
+using System.Xml.Linq;
+using Galmeria.Genesis.SoftwareUpdater.Common;
+using Galmeria.Genesis.SoftwareUpdater.DownloadService;
+using Galmeria.Genesis.SoftwareUpdater.DownloadServiceFacade;
+using Galmeria.Genesis.SoftwareUpdater.VersionManager;
+using UpdateWebService;
+using Xunit;
+
+/// <summary>
+/// One company data folder (from FittingDataDir in App.config), the update web server stand-in on
+/// loopback, the download service (305) on its IPC port in this process and one download facade
+/// (062): Remoting allows one of each per process.
+/// </summary>
+public sealed class UpdaterFixture : IDisposable
+{
+    public const string ServerPrefix = "http://127.0.0.1:8731/";
+    public const string FilesUri = ServerPrefix + "files/update/";
+    public static readonly string Root = "/tmp/Updater.Tests";
+    public static readonly string DataFolder = Path.Combine(Root, "data");
+    public static readonly string ServerFolder = Path.Combine(Root, "server");
+    public static readonly string ManifestFile = Path.Combine(ServerFolder, "manifest.xml");
+
+    private readonly UpdateWebServiceHost server;
+
+    public UpdaterFixture()
+    {
+        if (Directory.Exists(Root))
+        {
+            Directory.Delete(Root, true);
+        }
+        // Config reads the manufacturer file once, so the data folder is filled before anything touches it.
+        WriteCompanyData(DataFolder, "UpdaterTests");
+        Directory.CreateDirectory(Path.Combine(ServerFolder, "files", "update"));
+        File.WriteAllText(Path.Combine(ServerFolder, "files", "update", "data.bin"), new string('x', 200000));
+        File.WriteAllText(Path.Combine(ServerFolder, "files", "update", "setup.sh"), "#!/bin/sh\nexit 0\n");
+        File.WriteAllText(ManifestFile, Manifest("1.1.0.0", "data.bin", "setup.sh"));
+
+        server = new UpdateWebServiceHost(ServerPrefix, ManifestFile, Path.Combine(ServerFolder, "files"));
+        server.Start();
+        new RemotingProvider(new BitsManager()).RegisterChannel();
+        DownloadService = new BitsDownloadServiceFacade();
+    }
+
+    public IDownloadServiceFacade DownloadService { get; }
+
+    /// <summary>The version manager with the real WCF proxy, pointed at the stand-in by the endpoint in App.config.</summary>
+    public static VersionManager CreateVersionManager()
+    {
+        var proxy = new UpdateServiceProxy();
+        var configuredAddress = proxy.Endpoint.Address;
+        var versionManager = new VersionManager(proxy, LogHandler.Instance);
+        proxy.Endpoint.Address = configuredAddress;
+        return versionManager;
+    }
+
+    public static void WriteCompanyData(string folder, string brand)
+    {
+        Directory.CreateDirectory(Path.Combine(folder, "FittingData"));
+        Directory.CreateDirectory(Path.Combine(folder, "Common"));
+        new XDocument(new XElement("ManufacturerInfo",
+            new XElement("Brand", brand), new XElement("MarketName", "GB"), new XElement("SelectedLanguage", "en-GB")))
+            .Save(Path.Combine(folder, "Common", "ManufacturerInfo.xml"));
+        Directory.CreateDirectory(Path.Combine(folder, "Fitting"));
+        new XDocument(new XElement("ApplicationVersion", new XElement("ProductVersion",
+            new XElement("Major", 1), new XElement("Minor", 0), new XElement("Build", 0), new XElement("Revision", 0))))
+            .Save(Path.Combine(folder, "Fitting", Config.ApplicationVersionFileName));
+    }
+
+    /// <summary>An update of the "Fitting" product (installed 1.0.0.0) whose last file is the setup program.</summary>
+    public static string Manifest(string version, params string[] files)
+    {
+        var sign = new byte[] { 1, 2, 3, 4 };
+        var jobFiles = new List<DownloadJobFile>();
+        foreach (var file in files)
+        {
+            jobFiles.Add(new DownloadJobFile(file, 0, null, sign));
+        }
+        var manifest = new UpdateManifest(version, "1.0.0.0", "Fitting", "UpdaterTests", "All",
+            new[] { new Description("en-GB", "Test update") }, new Message[0], 1000,
+            new DownloadJob(null, jobFiles.ToArray(), FilesUri), new FileInstallationJob(files[files.Length - 1], sign),
+            new List<BlockingApplication>()) { Algorithm = "SHA512" };
+        return UpdateManifest.UpdateManifestToXmlDocument(manifest).ToString();
+    }
+
+    public static void WaitFor(Func<bool> condition, string what)
+    {
+        var end = DateTime.Now.AddSeconds(30);
+        while (!condition())
+        {
+            if (DateTime.Now > end)
+            {
+                throw new TimeoutException("Timed out waiting for " + what);
+            }
+            Thread.Sleep(50);
+        }
+    }
+
+    public void Dispose()
+    {
+        server.Dispose();
+    }
+}
+
+[CollectionDefinition("Updater")]
+public class UpdaterCollection : ICollectionFixture<UpdaterFixture>
+{
+}
