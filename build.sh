@@ -15,4 +15,11 @@ fi
 export DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1 MONO_IOMAP=all
 dotnet restore Build.slnx
 dotnet build Build.slnx --no-restore -c Release -nologo -clp:ErrorsOnly -m
-dotnet test Build.slnx --no-build -c Release -nologo
+log=$(mktemp)
+set +e
+dotnet test Build.slnx --no-build -c Release -nologo 2>&1 | tee "$log"
+rc=${PIPESTATUS[0]}
+set -e
+grep -E '^(Passed|Failed)!' "$log" | awk -F'[:,]' '{f+=$2; p+=$4; s+=$6} END {printf "Tests: %d passed, %d failed, %d skipped\n", p, f, s}'
+rm -f "$log"
+exit $rc

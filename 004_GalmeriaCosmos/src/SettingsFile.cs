@@ -76,7 +76,7 @@ namespace Galmeria.Cosmos {
          /// </summary>
          public enum EAccessResult : byte
          {
-            SUCCESS = 0,
+            SUCCESS = 1,
          }
 
          public ECondition	m_eCondition;

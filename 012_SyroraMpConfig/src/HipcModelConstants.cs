@@ -33,5 +33,25 @@ namespace Syrora.MpConfig
             { "HIPC.Style", 31 }
         };
 
+        internal const string ReleasePackageVersion = "ReleasePackageVersion";
+        internal const string HardwarePlatformValueProperty = "HIPC.HardwarePlatform";
+        internal const string StyleValueProperty = "HIPC.Style";
+        internal const string StyleCategory = "HIPC.StyleCategory";
+        internal const string FittingLevelVariation = "HIPC.FittingLevel";
+        internal const string TelecoilValueProperty = "HIPC.Telecoil";
+        internal const string RemovableSpeakerYes = "HIPC.RemovableSpeaker.Yes";
+
+        internal const string EarpieceValueProperty = "HIPC.Earpiece";
+        internal const string HookValueProperty = "HIPC.Hook";
+        internal const string VentValueProperty = "HIPC.Vent";
+        internal const string TubingValueProperty = "HIPC.Tubing";
+        internal const string AttachmentMethodValueProperty = "HIPC.AttachmentMethod";
+
+        internal const string NoneEarpiece = "HIPC.Earpiece.None";
+        internal const string NoneHook = "HIPC.Hook.None";
+        internal const string NoneVent = "HIPC.Vent.None";
+        internal const string NoneTube = "HIPC.Tubing.None";
+        internal const string NoneAttachmentMethod = "HIPC.AttachmentMethod.None";
+
     }
 }

@@ -7,7 +7,7 @@ namespace Syrora.MpConfig
         /// <summary>
         /// Old capability names paired with the variant each one implies.
         /// </summary>
-        public static readonly (string, string)[] HardwareCapabilitiesToHipcVariants =
+        public static readonly (string legacyCapability, string hipcVariant)[] HardwareCapabilitiesToHipcVariants =
         {
             ("HIPC.HardwareCapability.WirelessNL4", "HIPC.NearlinkRadio.NL4"),
             ("HIPC.HardwareCapability.WirelessRF", "HIPC.WirelessRF.Yes"),
@@ -24,7 +24,7 @@ namespace Syrora.MpConfig
         /// <summary>
         /// The variant assumed for each variation when none is given.
         /// </summary>
-        public static readonly (string, string)[] HipcVariationDefaults =
+        public static readonly (string hipcVariation, string defaultVariant)[] HipcVariationDefaults =
         {
             ("HIPC.EarSidePhysical", "HIPC.EarSidePhysical.UniSide"),
             ("HIPC.AccelerationDetection", "HIPC.AccelerationDetection.No"),
@@ -43,7 +43,7 @@ namespace Syrora.MpConfig
         /// <summary>
         /// Pairs a major.minor release with a full three-part version, e.g. 2.9 maps to 2.9.97.
         /// </summary>
-        public static readonly (Version, Version)[] ReleasePackageVersionTranslation =
+        public static readonly (Version legacy, Version version)[] ReleasePackageVersionTranslation =
 {
             (new Version(1, 10), new Version(1, 10, 97)),
             (new Version(2, 9), new Version(2, 9, 97)),
@@ -56,7 +56,7 @@ namespace Syrora.MpConfig
         /// effect), and current style. MiniRITE appears twice, so a lookup by legacy name alone is
         /// ambiguous; lookups must use the third field.
         /// </summary>
-        public static readonly (string, string, string)[] LegacyStyleToStyle =
+        public static readonly (string legacyStyle, string requiredTelecoil, string style)[] LegacyStyleToStyle =
         {
             ("HIPC.Style.BTE", null, "HIPC.Style.BTE13PP"),
             ("HIPC.Style.MiniRITE", "HIPC.Telecoil.Yes", "HIPC.Style.MiniRiteT"),

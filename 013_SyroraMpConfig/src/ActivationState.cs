@@ -8,6 +8,10 @@ namespace Syrora.MpConfig
         Selectable,
         Detectable,
         DelayedActivated,
-        Disabled
+        Disabled,
+        /// <summary>
+        /// No portfolio service is there to tell the state.
+        /// </summary>
+        Unknown
     }
 }

@@ -7,6 +7,10 @@ namespace Syrora.MpConfig
     {
         Primary,
         Maintenance,
-        Uninitialized
+        Uninitialized,
+        /// <summary>
+        /// The runtime application image (the hardware abstraction model's name for <see cref="Primary"/>).
+        /// </summary>
+        Runtime = Primary
     }
 }

@@ -16,6 +16,26 @@ namespace Syrora.MpConfig
         /// <summary>
         /// Downloaded update package was invalid.
         /// </summary>
-        InstallationError
+        InstallationError,
+        /// <summary>
+        /// The package is installed in the configuration database (the updaters' name for <see cref="Available"/>).
+        /// </summary>
+        Installed = Available,
+        /// <summary>
+        /// The package was found and is present (the UTL contracts updater's name for <see cref="Available"/>).
+        /// </summary>
+        Found = Available,
+        /// <summary>
+        /// The package was downloaded but could not be recorded.
+        /// </summary>
+        Error,
+        /// <summary>
+        /// Installing the package failed for a reason not covered by the other values.
+        /// </summary>
+        UnkownError,
+        /// <summary>
+        /// The package server reported an error.
+        /// </summary>
+        RemoteServerError
     }
 }

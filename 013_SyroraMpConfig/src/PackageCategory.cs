@@ -5,6 +5,7 @@ namespace Syrora.MpConfig
         /// <summary>
         /// Explicit zero keeps this the default value of PackageCategory.
         /// </summary>
-        SpoNo = 0
+        SpoNo = 0,
+        SpeakerLanguage = SpoNo,
     }
 }

@@ -10,6 +10,27 @@ namespace Syrora.MpConfig
         HttpError,
         AuthorizationError,
         PcsConfigurationError,
-        DduPackageNotFound
+        DduPackageNotFound,
+        /// <summary>
+        /// The query failed (the package updaters' name for <see cref="Exception"/>).
+        /// </summary>
+        Failed = Exception,
+        /// <summary>
+        /// The server gave no valid response (the package updaters' name for <see cref="HttpError"/>).
+        /// </summary>
+        NoValidResponse = HttpError,
+        /// <summary>
+        /// The requested package is not in the listing (the package updaters' name for <see cref="DduPackageNotFound"/>).
+        /// </summary>
+        NoMatchFound = DduPackageNotFound,
+        /// <summary>
+        /// No connection to the package server.
+        /// </summary>
+        NoInternetConnection,
+        /// <summary>
+        /// A failure of unknown kind.
+        /// </summary>
+        UnknownFailure,
+        Ok = Success,
     }
 }

@@ -26,4 +26,18 @@ public enum AddPackageStatus
     /// The package server refused or could not serve the package right now.
     /// </summary>
     Throttled,
+    /// <summary>The package updaters' name for <see cref="Success"/>.</summary>
+    Ok = Success,
+    /// <summary>The package updaters' name for <see cref="Success"/>.</summary>
+    Added = Success,
+    /// <summary>The package updaters' name for <see cref="AlreadyExists"/>.</summary>
+    PackageAlreadyExist = AlreadyExists,
+    /// <summary>The package updaters' name for <see cref="NotFound"/>.</summary>
+    Missing = NotFound,
+    /// <summary>The package updaters' name for <see cref="NotFound"/>.</summary>
+    UnableToDownload = NotFound,
+    /// <summary>The package updaters' name for <see cref="Error"/>.</summary>
+    Failed = Error,
+    /// <summary>The package updaters' name for <see cref="Error"/>.</summary>
+    UnknownError = Error,
 }

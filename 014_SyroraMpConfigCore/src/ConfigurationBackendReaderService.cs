@@ -300,7 +300,7 @@ namespace Syrora.MpConfig.Core
         /// Returns null instead of reading the backend when the accessor does not report the
         /// document as existing. An override is returned even if the backend has no such document.
         /// </summary>
-        public XElement? TryRetrieveDocument(string documentId, Version version)
+        public XElement? TryRetrieveDocument(string documentId, Version version = null)
         {
             using var performanceSensor = loggerFactory?.CreatePerformanceSensor(nameof(ConfigurationBackendReaderService), $"{nameof(TryRetrieveDocument)}({documentId},{version})");
 

@@ -15,7 +15,7 @@ public static class Extractor
     /// <param name="value">The element that we want to convert to a type</param>
     /// <param name="converter">The conversion method</param>
     /// <returns>The converted value as T</returns>
-    public static T Extract<T>(string value, Func<string, IFormatProvider, T> converter)
+    public static T Extract<T>(this string value, Func<string, IFormatProvider, T> converter)
     {
         // The invariant culture makes "1.5" parse the same way on every machine locale.
         return converter(value, CultureInfo.InvariantCulture);
@@ -29,7 +29,7 @@ public static class Extractor
     /// <param name="rows">The number of rows in the matrix</param>
     /// <param name="columns">The number of columns in the matrix</param>
     /// <returns>The transposed matrix</returns>
-    public static T[][] Transpose<T>(T[][] matrix, int rows, int columns)
+    public static T[][] Transpose<T>(this T[][] matrix, int rows, int columns)
     {
         // The result has rows arrays of columns values. The input needs at least columns rows of
         // at least rows values. Example: a 3x2 input with rows = 2 and columns = 3 gives a 2x3
@@ -56,7 +56,7 @@ public static class Extractor
     /// Extracts a collection of matrices of complex values (pairs of doubles), each
     /// enclosed in '[' and ']'.
     /// </summary>
-    public static double[][][] ExtractMatrixComplex(string value, int rows, int columns)
+    public static double[][][] ExtractMatrixComplex(this string value, int rows, int columns)
     {
         // The result holds columns entries. Each entry is a rows x 2 matrix of (real, imaginary)
         // pairs, read one after another from the text.
@@ -92,7 +92,7 @@ public static class Extractor
     /// <param name="rows">The number of rows in the expected return value</param>
     /// <param name="columns">The number of columns in the expected return value</param>
     /// <returns>The converted matrix as a 2D array</returns>
-    public static T[][] ExtractMatrix<T>(string value, Func<string, IFormatProvider, T> converter, int rows, int columns)
+    public static T[][] ExtractMatrix<T>(this string value, Func<string, IFormatProvider, T> converter, int rows, int columns)
     {
         var position = 0;
         var start = 0;
@@ -137,7 +137,7 @@ public static class Extractor
     /// <param name="converter">The function that will convert the substring to a value of T</param>
     /// <param name="columns">The number of columns in the expected return value</param>
     /// <returns>The converted vector as a 1D array</returns>
-    public static T[] ExtractVector<T>(string value, Func<string, IFormatProvider, T> converter, int columns)
+    public static T[] ExtractVector<T>(this string value, Func<string, IFormatProvider, T> converter, int columns)
     {
         var position = 0;
         int start = 0;

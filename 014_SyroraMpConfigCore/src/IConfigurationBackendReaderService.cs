@@ -56,7 +56,7 @@ public interface IConfigurationBackendReaderService
     /// Thrown when the document requested is not 
     /// found in production.
     /// </exception>
-    XElement TryRetrieveDocument(string documentId, Version version);
+    XElement TryRetrieveDocument(string documentId, Version version = null);
     
     /// <summary>
     /// Retrieves a blob / binary element from the backend.

@@ -29,6 +29,26 @@ namespace Syrora.MpConfig.Core
         /// <summary>
         /// Wrong URL supplied or configuration error server side
         /// </summary>
-        PcsConfigurationError
+        PcsConfigurationError,
+
+        /// <summary>
+        /// The query failed (the package updaters' name for <see cref="Exception"/>)
+        /// </summary>
+        Failed = Exception,
+
+        /// <summary>
+        /// No valid response (the package updaters' name for <see cref="HttpError"/>)
+        /// </summary>
+        NoValidResponse = HttpError,
+
+        /// <summary>
+        /// No connection to the server
+        /// </summary>
+        NoInternetConnection,
+
+        /// <summary>
+        /// Failure of unknown kind
+        /// </summary>
+        UnknownFailure
     }
 }

@@ -6,6 +6,16 @@ namespace Syrora.MpConfig.Core
         /// Whether a call only asks the service for information or downloads content.
         /// </summary>
         Query,
-        Download
+        Download,
+
+        /// <summary>
+        /// A device data update package download (the package providers' name for <see cref="Download"/>).
+        /// </summary>
+        Ddu = Download,
+
+        /// <summary>
+        /// A package document download (the package updaters' name for <see cref="Download"/>).
+        /// </summary>
+        Package = Download
     }
 }

@@ -7,7 +7,7 @@ namespace Galmeria.Cosmos
     {
         internal enum RESPONSE_STATUS : byte
         {
-            STATUS_OK = 0,
+            STATUS_OK = 1,
         }
     }
 }

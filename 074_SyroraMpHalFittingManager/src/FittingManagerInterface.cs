@@ -70,7 +70,9 @@ namespace Syrora.MpHal.FittingManager
         [EnumMember]
         All,
         [EnumMember]
-        EndUserSettingsOnly
+        EndUserSettingsOnly,
+        Default,
+        BypassFittingStateCheck,
 
     }
 
@@ -86,7 +88,11 @@ namespace Syrora.MpHal.FittingManager
         AudibleAndBackgroundPersist,
         AudibleAndInstantlyPersist,
         AudibleOnly,
-        PersistOnly
+        PersistOnly,
+        None,
+        DefaultIsi,
+        TargetIsi,
+        UserMemory,
     }
 
     /// <summary>
@@ -99,7 +105,9 @@ namespace Syrora.MpHal.FittingManager
         [EnumMember]
         Audible,
         [EnumMember]
-        AudibleAndPersisted
+        AudibleAndPersisted,
+        None,
+        DefaultIsi,
     }
 
     /// <summary>

@@ -12,5 +12,7 @@ public enum FrequencyUpdateMode
     Low = 0,
 
     [EnumMember]
-    High = 1
+    High = 1,
+    PerSecond = 2,
+    PerEvent = 3,
 }

@@ -22,5 +22,7 @@ public enum LegacyRemoteControlFeatureType
     StreamingEqualizerSettings,
 
     [EnumMember]
-    TinnitusEqualizerSettings
+    TinnitusEqualizerSettings,
+    StreamingEqualizer,
+    TinnitusEqualizer,
 }

@@ -8,5 +8,7 @@ public enum SoundScape
     Quiet,
     Noise,
     Speech,
-    SpeechInNoise
+    SpeechInNoise,
+    Both = SpeechInNoise,
+    NoNoiseNoSpeech = Quiet,
 }

@@ -16,7 +16,12 @@ public enum VolumeSource
     Streaming,
 
     [EnumMember]
-    Tinnitus
+    Tinnitus,
+    User,
+    Physician,
+    TotalVolume = Main,
+    StreamingVolume = Streaming,
+    TinnitusVolume = Tinnitus,
 }
 
 [DataContract]

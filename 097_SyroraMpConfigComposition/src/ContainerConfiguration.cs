@@ -15,10 +15,10 @@ namespace Syrora.MpConfig.Composition
     public static class ContainerConfiguration
     {
         /// <summary>
-        /// Defaults to the in-memory cache accessor when the caller passes no accessor type. The
-        /// value is passed on unchanged to the core configuration.
+        /// Defaults to the SQLite accessor (the store the core configuration registers) when the
+        /// caller passes no accessor type. The value is passed on unchanged to the core configuration.
         /// </summary>
-        public static void Configure(IServiceCollection serviceCollection, DataAccessorType accessorType = DataAccessorType.CacheInMemory)
+        public static void Configure(IServiceCollection serviceCollection, DataAccessorType accessorType = DataAccessorType.SqLite)
         {
             // Every instance-bound dependency below is resolved with this same name. Changing it
             // here without changing the core registration makes those resolves fail at runtime.

@@ -13,4 +13,6 @@ public interface IMfDServiceOperation
 
     IDictionary<string, object> Output { get; }
 
+    OperationKind OperationKind { get; }
+
 }

@@ -19,4 +19,8 @@ public enum SessionType
 
     [EnumMember]
     Exclusive,
+    Session,
+    NoSession,
+    PairingSession,
+    PermanentPairingSession,
 }

@@ -15,7 +15,7 @@ namespace Galmeria.Cosmos
     /// </summary>
     public enum SETTINGINTERFACE_STATUS : byte
     {
-        DONE = 0,
+        DONE = 1,
     }
 
     /// <summary>

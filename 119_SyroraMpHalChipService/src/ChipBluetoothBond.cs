@@ -13,5 +13,6 @@ namespace Syrora.MpHal.ChipService
         Bonded = 12,
         NoBond = 13,
         NewBond = 14,
+        BondNone = None,
     }
 }

@@ -30,5 +30,9 @@ namespace Syrora.MpHal.ChipService
         [EnumMember]
         TimeoutRetry = 6,
         Unused = 7,
+        Disconnected = 8,
+        Connecting = 9,
+        Ready = 10,
+        Failed = 11,
     }
 }

@@ -14,6 +14,8 @@ namespace Syrora.MpHal.ChipService
         /// </summary>
         Standard = Normal,
         Critical = DeviceUpdate,
-        Miscellaneous = DeviceInitialize
+        Miscellaneous = DeviceInitialize,
+        Debugger,
+        Bluetooth = 5,
     }
 }

@@ -37,6 +37,15 @@ namespace Syrora.MpHal.ChipService
         /// The final state in a successful run of the business logic.
         /// </summary>
         [EnumMember]
-        UpdatedDeviceDataUpdatePackage = 4
+        UpdatedDeviceDataUpdatePackage = 4,
+        Unknown,
+        NotInUpdateMode,
+        UpdateReady,
+        ProcessingUpdate,
+        Updated,
+        Validating,
+        Installing,
+        Applying,
+        Failed,
     }
 }

@@ -31,5 +31,10 @@ namespace Syrora.MpHal.ChipService
         CleanRfInit = 262144,
         ExitControlledState = 524288,
         ExitHighSpeedMode = 1048576,
+        AutoReconnect = 2097152,
+        Force = 4194304,
+        IncomingDisconnect = 8388608,
+        AirTransport = 16777216,
+        OcclusionControl = 33554432,
     }
 }

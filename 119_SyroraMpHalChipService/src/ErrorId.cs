@@ -76,5 +76,7 @@ namespace Syrora.MpHal.ChipService
         RemoteAssistanceGenericCommunicationFailure = 42,
         InvalidPricePoint = 43,
         NotSet = 44,
+        ServiceCrashed,
+        FinalVerificationFailed,
     }
 }

@@ -5,6 +5,7 @@ namespace Syrora.MpHal.ChipService
     /// </summary>
     public enum PackageCategory
     {
-        SpokenNotifications = 2
+        SpokenNotifications = 2,
+        Nda,
     }
 }

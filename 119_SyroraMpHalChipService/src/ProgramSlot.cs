@@ -44,6 +44,7 @@ namespace Syrora.MpHal.ChipService
         /// No slot named: the slot in use.
         /// </summary>
         None = ActualSlot,
-        Default = ActualSlot
+        Default = ActualSlot,
+        Initial = ActualSlot,
     }
 }

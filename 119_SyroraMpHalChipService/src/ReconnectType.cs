@@ -10,5 +10,7 @@ namespace Syrora.MpHal.ChipService
         UTL = 2,
         DeviceUpdate = 3,
         CriticalUpdate = 4,
+        Verify = 5,
+        Restore = 6,
     }
 }

@@ -13,5 +13,6 @@ namespace Syrora.MpHal.ChipService
         [EnumMember]
         Timed,
         None = 2,
+        SingleShot = 3,
     }
 }

@@ -52,5 +52,15 @@ namespace Syrora.MpHal.ChipService
         FittingSession = 17,
         ConnectedSecured = 18,
         ExclusiveProgramming = 19,
+        Status,
+        DFIMpFactory,
+        DFIDutFactory,
+        Maintenance,
+        One,
+        HiEstablished,
+        HearingInstrumentSession,
+        NoHearingInstrumentSession,
+        HearingInstrumentPairingSession,
+        HearingInstrumentPermanentPairingSession,
     }
 }

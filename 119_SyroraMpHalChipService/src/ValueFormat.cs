@@ -36,6 +36,8 @@ namespace Syrora.MpHal.ChipService
         /// <summary>
         /// A value given by its text (enumeration) name.
         /// </summary>
-        Literal = Enumeration
+        Literal = Enumeration,
+        ASCII = 3,
+        Default = Primitive,
     }
 }

@@ -13,5 +13,8 @@ namespace Syrora.MpHal.ChipService
         [EnumMember]
         WithoutResponse,
         WriteCommandWithResponse = 2,
+        NoResponse = WithoutResponse,
+        Response = WithResponse,
+        WriteWithoutResponse = WithoutResponse,
     }
 }

@@ -17,7 +17,22 @@ namespace Syrora.MpHal.DeviceSimulationEngine
         [EnumMember]
         Sinusoid,
         [EnumMember]
-        Noise
+        Noise,
+        // Names the simulation blocks use for the two stationary test signals.
+        Tone = Sinusoid,
+        PureToneComplex = Sinusoid,
+        Acoustical = Sinusoid,
+        Broadband = Noise,
+        WhiteNoiseComplex = Noise,
+        // Streaming (auxiliary) input alone, and mixed with the microphone input.
+        [EnumMember]
+        Audio,
+        [EnumMember]
+        Mixed,
+        // The device simulation manager's names: a level spectrum (tone sweep) and a noise
+        // spectrum given by its coefficients.
+        Level = Sinusoid,
+        Coefficient = Noise
     }
     #endregion
 

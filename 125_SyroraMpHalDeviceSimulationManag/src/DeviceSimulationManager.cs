@@ -1,8 +1,6 @@
 namespace Syrora.MpHal.DeviceSimulationManager
 {
     using Syrora.MpHal.DeviceSimulationEngine;
-    using Syrora.MpHal.DeviceSimulationEngineInterface;
-    using Syrora.MpHal.DeviceSimulationManagerInterface;
     using Syrora.MpHal.HearingInstrumentContracts;
     using Syrora.MpHal.HearingInstrumentCore.Extensions.Spectrum;
     using Syrora.MpHal.LoggingInterface;

@@ -455,7 +455,7 @@ internal class SimulationBlockSetupProvider
         };
     }
 
-    internal ReceiverSettings GetReceiverSettings(IReadOnlyDictionary<string, object> hipcConfiguration, string[] probeNames)
+    internal ReceiverSettings GetReceiverSettings(IReadOnlyDictionary<string, object> hipcConfiguration, string[] probeNames = null)
     {
         return new ReceiverSettings
         {
@@ -467,7 +467,7 @@ internal class SimulationBlockSetupProvider
         };
     }
 
-    internal MicrophoneSettings GetMicrophoneSettings(IReadOnlyDictionary<string, object> hipcConfiguration, string[] probeNames)
+    internal MicrophoneSettings GetMicrophoneSettings(IReadOnlyDictionary<string, object> hipcConfiguration, string[] probeNames = null)
     {
         var standardSpecificationFrequencies = this.valueProvider.TransformationModelProvider.GetConstant<double[]>("ASTHI.StandardSpecificationFrequencies", hipcConfiguration);
         var microphoneSensitivityFront = this.valueProvider.TransformationModelProvider.GetConstant<double[]>("HWIP.MicrophoneSensitivityFront", hipcConfiguration);
@@ -489,7 +489,7 @@ internal class SimulationBlockSetupProvider
         return returnValue;
     }
 
-    internal FrontEndSettings GetFrontEndSettings(IReadOnlyDictionary<string, object> hipcConfiguration, string[] probeNames)
+    internal FrontEndSettings GetFrontEndSettings(IReadOnlyDictionary<string, object> hipcConfiguration, string[] probeNames = null)
     {
         var returnValue = new FrontEndSettings
         {
@@ -554,7 +554,7 @@ internal class SimulationBlockSetupProvider
         return returnValue;
     }
 
-    internal TelecoilFrontEndSettings GetFrontEndTelecoilSettings(IReadOnlyDictionary<string, object> instrument, string[] probeNames)
+    internal TelecoilFrontEndSettings GetFrontEndTelecoilSettings(IReadOnlyDictionary<string, object> instrument, string[] probeNames = null)
     {
         var returnValue = new TelecoilFrontEndSettings
         {

@@ -36,7 +36,12 @@ namespace Syrora.MpHal.DeviceSimulationManager
         Noise,
 
         [EnumMember]
-        Sinusoid
+        Sinusoid,
+
+        // The simulation manager's names: a level spectrum (tone sweep) and a noise spectrum
+        // given by its coefficients.
+        Level = Sinusoid,
+        Coefficient = Noise
     }
 
     [DataContract]
@@ -50,6 +55,11 @@ namespace Syrora.MpHal.DeviceSimulationManager
         DBSPL,
         [EnumMember(Value = "DBuN")]
         DBuN,
+
+        // The simulation manager's names: dB SPL for air conduction, dB re 1 µN for bone
+        // anchored devices.
+        dBSPL = DBSPL,
+        dBreV = DBuN,
     }
 
     [DataContract]

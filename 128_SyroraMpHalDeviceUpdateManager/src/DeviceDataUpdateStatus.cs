@@ -17,4 +17,13 @@ public enum DeviceDataUpdateStatus
     [EnumMember] UpdatingDeviceDataUpdatePackage = 2,
     [EnumMember] UpdatingDeviceDataUpdatePackageFailed = 3,
     [EnumMember] UpdatedDeviceDataUpdatePackage = 4,
+    Unknown,
+    NotInUpdateMode,
+    UpdateReady,
+    ProcessingUpdate,
+    Updated,
+    Validating,
+    Installing,
+    Applying,
+    Failed,
 }

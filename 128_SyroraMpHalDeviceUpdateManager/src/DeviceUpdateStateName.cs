@@ -15,5 +15,8 @@ public enum DeviceUpdateStateName
     UpdatingMaintenanceFailed = 4,
     UpdatingPrimary = 5,
     UpdatedPrimary = 6,
-    UpdatingPrimaryFailed = 7
+    UpdatingPrimaryFailed = 7,
+    FailedMaintenance,
+    FailedPrimary,
+    Uninitialized,
 }

@@ -18,5 +18,10 @@ public enum DeviceUpdateStatus
     /// <summary>
     /// Failed keeps the value 4 even though it comes after Finalized.
     /// </summary>
-    [EnumMember] Failed = 4
+    [EnumMember] Failed = 4,
+    ReadyForUpdate,
+    IllegalState,
+    UpdateFinished,
+    UpdateInProgress,
+    TerminatingUpdate,
 }

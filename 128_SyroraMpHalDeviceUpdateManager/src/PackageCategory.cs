@@ -8,5 +8,6 @@ public enum PackageCategory
     /// <summary>
     ///     Package categoy SpokenNotifications.
     /// </summary>
-    SpokenNotifications = 2
+    SpokenNotifications = 2,
+    Nda,
 }

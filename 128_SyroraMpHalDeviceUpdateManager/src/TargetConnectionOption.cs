@@ -18,5 +18,7 @@ public enum TargetConnectionOption
     /// <summary>
     ///     Updater will proceed to the DISCONNECTED-state once completing the update process
     /// </summary>
-    KeepUtlConnection = 2
+    KeepUtlConnection = 2,
+    None,
+    WithSopi,
 }

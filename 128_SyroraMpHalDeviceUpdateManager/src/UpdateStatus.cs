@@ -14,5 +14,7 @@ public enum UpdateStatus
     /// </summary>
     [EnumMember] Started = 0,
     [EnumMember] Completed = 1,
-    [EnumMember] Failed = 2
+    [EnumMember] Failed = 2,
+    Successful,
+    InProgress,
 }

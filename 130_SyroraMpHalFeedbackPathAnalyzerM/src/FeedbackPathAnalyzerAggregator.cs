@@ -129,7 +129,7 @@ namespace Syrora.MpHal.FeedbackPathAnalyzerManager
 
                     this.AnalyzeResult(measurement);
 
-                    this.logger?.Debug(() => FormattableString.Invariant($"AnalyzeResult from BlockingCollection: Port: {measurement.Port}, ElapsedTime: {measurement.ElapsedTime}"), nameof(this.ProcessPendingMeasurements));
+                    this.logger?.Debug(() => FormattableString.Invariant($"AnalyzeResult from BlockingCollection: Port: {measurement.Port}, ElapsedTime: {measurement.ElapsedTime}"), caller: nameof(this.ProcessPendingMeasurements));
                 }
             }
             finally
@@ -158,7 +158,7 @@ namespace Syrora.MpHal.FeedbackPathAnalyzerManager
             }
 
             this.pendingMeasurements.Add(new RawMeasurement(port, setting, measurement, backgroundNoiseLevels, elapsedTime, remainingTime));
-            this.logger?.Debug(() => FormattableString.Invariant($"Measurement added to BlockingCollection: Port: {port}"), nameof(this.AddMeasurementToQueue));
+            this.logger?.Debug(() => FormattableString.Invariant($"Measurement added to BlockingCollection: Port: {port}"), caller: nameof(this.AddMeasurementToQueue));
         }
 
         private void AnalyzeResult(RawMeasurement measurement)
@@ -215,7 +215,7 @@ namespace Syrora.MpHal.FeedbackPathAnalyzerManager
                 var good = selectedMeasurements.Where(m => m.MeasurementQuality == MeasurementQuality.Good).ToArray().Length;
                 var poor = selectedMeasurements.Where(m => m.MeasurementQuality == MeasurementQuality.Poor).ToArray().Length;
                 var error = HelperMethods.GetAllErrorMeasurements(port, this.measurements).ToArray().Length;
-                this.logger?.Debug(() => FormattableString.Invariant($"Port: {port}, Calculations based on {good} Good and {poor} Poor measurements. Number of erroneous measurements: {error}"), nameof(this.CalculateResult));
+                this.logger?.Debug(() => FormattableString.Invariant($"Port: {port}, Calculations based on {good} Good and {poor} Poor measurements. Number of erroneous measurements: {error}"), caller: nameof(this.CalculateResult));
             }
 
             // Still possible after the fallback when the port itself has no stored measurements,

@@ -65,7 +65,7 @@ namespace Syrora.MpHal.FeedbackPathAnalyzerManager
         public async Task StartMeasurementAsync(AnalyzerSettings[] settings)
         {
             var ports = string.Join("', '", settings.Select(s => s.Port));
-            this.logger?.Debug(() => $"{nameof(StartMeasurementAsync)} - Settings count '{settings.Length}', ports '{ports}'", nameof(StartMeasurementAsync));
+            this.logger?.Debug(() => $"{nameof(StartMeasurementAsync)} - Settings count '{settings.Length}', ports '{ports}'", caller: nameof(StartMeasurementAsync));
             using MeasuringToken token = new MeasuringToken(settings);
             // Only one measurement runs per controller. A second caller finds the slot taken and
             // returns at once, without status events. The using still disposes its own token,
@@ -103,7 +103,7 @@ namespace Syrora.MpHal.FeedbackPathAnalyzerManager
 
         public async Task StopMeasurementAsync()
         {
-            this.logger?.Debug(() => $"{nameof(StopMeasurementAsync)}", nameof(StopMeasurementAsync));
+            this.logger?.Debug(() => $"{nameof(StopMeasurementAsync)}", caller: nameof(StopMeasurementAsync));
             try
             {
                 // RequestStop ORs the results of every port and does not short-circuit, so each
@@ -220,7 +220,7 @@ namespace Syrora.MpHal.FeedbackPathAnalyzerManager
 
         private async Task<(string, string)> InitializeFpaLoopTask(AnalyzerSettings setting, ErrorTracker errorTracker)
         {
-            this.logger?.Debug(() => FormattableString.Invariant($"StartFeedbackPathAnalysis port '{setting.Port}'"), nameof(InitializeFpaLoopTask));
+            this.logger?.Debug(() => FormattableString.Invariant($"StartFeedbackPathAnalysis port '{setting.Port}'"), caller: nameof(InitializeFpaLoopTask));
             if (!CheckAction(t => t.RequestInitializing(setting.Port), out var token))
             {
                 return (setting.Port, string.Empty);
@@ -509,7 +509,7 @@ namespace Syrora.MpHal.FeedbackPathAnalyzerManager
                             break;
                         }
 
-                        this.logger?.Debug(() => FormattableString.Invariant($"Set StepSize port '{port}', time '{this.configuration.GetStepSizeChangeTime(instrument)[stepSizeIndex]}', step size index '{stepSizeIndex}'"), nameof(MeasurementAsync));
+                        this.logger?.Debug(() => FormattableString.Invariant($"Set StepSize port '{port}', time '{this.configuration.GetStepSizeChangeTime(instrument)[stepSizeIndex]}', step size index '{stepSizeIndex}'"), caller: nameof(MeasurementAsync));
                         await performStepSizeAsync(port, instrument, stepSizeIndex).ConfigureAwait(false);
                     }
 
@@ -522,14 +522,14 @@ namespace Syrora.MpHal.FeedbackPathAnalyzerManager
                     // measurement, and it is the one stored with the sample.
                     TimeSpan elapsedTime = aggregator.ElapsedTime;
 
-                    this.logger?.Debug(() => FormattableString.Invariant($"BackgroundNoiseLevelMeasurement port '{port}'"), nameof(MeasurementAsync));
+                    this.logger?.Debug(() => FormattableString.Invariant($"BackgroundNoiseLevelMeasurement port '{port}'"), caller: nameof(MeasurementAsync));
                     double[] backGroundNoiseLevel = await PerformBackgroundNoiseLevelMeasurementAsync(port, token).ConfigureAwait(false);
                     if (StopRequested(port) || errorTracker.HasError)
                     {
                         break;
                     }
 
-                    this.logger?.Debug(() => FormattableString.Invariant($"Measurement port '{port}'"), nameof(MeasurementAsync));
+                    this.logger?.Debug(() => FormattableString.Invariant($"Measurement port '{port}'"), caller: nameof(MeasurementAsync));
                     var coefficients = await PerformMeasurementAsync(port).ConfigureAwait(false);
                     if (StopRequested(port) || errorTracker.HasError)
                     {
@@ -540,7 +540,7 @@ namespace Syrora.MpHal.FeedbackPathAnalyzerManager
                     count++;
                     TimeSpan localTimeSpan = aggregator.ElapsedTime;
                     double elapsed = localTimeSpan.TotalSeconds;
-                    this.logger?.Debug(() => FormattableString.Invariant($"Measurement count '{count}', elapsed '{elapsed}' sec. port '{port}'"), nameof(MeasurementAsync));
+                    this.logger?.Debug(() => FormattableString.Invariant($"Measurement count '{count}', elapsed '{elapsed}' sec. port '{port}'"), caller: nameof(MeasurementAsync));
                 }
                 catch (OperationCanceledException ex)
                 {
@@ -672,7 +672,7 @@ namespace Syrora.MpHal.FeedbackPathAnalyzerManager
 
             try
             {
-                this.logger?.Debug(() => FormattableString.Invariant($"{nameof(this.ExitFpaTask)} port '{setting.Port}'"), nameof(this.ExitFpaTask));
+                this.logger?.Debug(() => FormattableString.Invariant($"{nameof(this.ExitFpaTask)} port '{setting.Port}'"), caller: nameof(this.ExitFpaTask));
                 const string programName = "ProgramChange";
 
 

@@ -24,7 +24,9 @@ public enum MeasurementQuality
     /// There was a measurement error.
     /// </summary>
     [EnumMember]
-    ErrorInMeasurement
+    ErrorInMeasurement,
+    Error = ErrorInMeasurement,
+    NoMeasurement,
 }
 
 /// <summary>
@@ -61,7 +63,11 @@ public enum MeasurementStatus
     /// Fault during measure, causing the current measurement to be lost.
     /// </summary>
     [EnumMember]
-    Faulted
+    Faulted,
+    Starting = Initializing,
+    InProgress = EmittingNoise,
+    Done = Stopped,
+    Failed = Faulted,
 }
 
 /// <summary>

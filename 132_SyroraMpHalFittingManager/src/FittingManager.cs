@@ -19,7 +19,8 @@ using Syrora.MpHal.HiidTransformationEngine;
 using Syrora.MpHal.ProdRegsTransformationEngine;
 using Syrora.MpHal.HardwareAbstractionInterfaces;
 using Syrora.MpHal.LoggingInterface;
-using Syrora.MpHal.LoggingInterface.Attributes;
+using ChipEffectResult = Syrora.MpHal.ChipService.ChipEffectResult;
+using ProgramSlot = Syrora.MpHal.ChipService.ProgramSlot;
 using Syrora.MpHal.WorkflowProcessor;
 
 namespace Syrora.MpHal.FittingManager
@@ -597,7 +598,7 @@ namespace Syrora.MpHal.FittingManager
 
         public string TransformDeviceDataToRuntimeEffects(DeviceData deviceData)
         {
-            using (logger?.SetScopedContext(new LoggingScope("IFittingManager.TransformDeviceDataToRuntimeEffects", null), false))
+            using (logger?.SetScopedContext(new LoggingScope("IFittingManager.TransformDeviceDataToRuntimeEffects", (string)null), false))
             {
                 ArgumentNullException.ThrowIfNull(deviceData, nameof(deviceData));
 

@@ -12,7 +12,7 @@ using Syrora.MpHal.HardwareAbstractionInterfaces;
 using Syrora.MpHal.HearingInstrumentCore.ExternalCallbacksWrapper;
 using Syrora.MpHal.HearingInstrumentCore.Extensions;
 using Syrora.MpHal.HIConnectionManager.HIStateValidation;
-using Syrora.MpHal.HIConnectionManagerInterface;
+using Syrora.MpHal.HIConnectionManager;
 using Syrora.MpHal.LoggingInterface;
 using Syrora.MpHal.MediumService;
 using Syrora.MpHal.MetaxRuntimeModel.CommandMap;

@@ -67,7 +67,7 @@ namespace Syrora.MpHal.HIConnectionManager
 
                 // The message is built inside a lambda, so the interpolation only runs if the
                 // logger evaluates it; the log line is written after subscribers have returned.
-                logger?.Debug(() => FormattableString.Invariant($"ConnectionStateChanged sent to client at sessionId: {sessionId}, port: {port}, state: {connectionState}"), identifier: "ConnectionStateChanged");
+                logger?.Debug(() => FormattableString.Invariant($"ConnectionStateChanged sent to client at sessionId: {sessionId}, port: {port}, state: {connectionState}"), caller: "ConnectionStateChanged");
             }, null);
         }
 
@@ -81,7 +81,7 @@ namespace Syrora.MpHal.HIConnectionManager
 
                 // additionalErrorInformation may be null; the null-conditional call prints an
                 // empty value instead of throwing.
-                logger?.Debug(() => FormattableString.Invariant($"CommunicationError sent to client at sessionId: {sessionId}, port: {port}, errorId: {errorId}, infoMessage: {infoMessage}, recoverable: {recoverable}, additional info: {additionalErrorInformation?.ToString()}"), identifier: "CommunicationError");
+                logger?.Debug(() => FormattableString.Invariant($"CommunicationError sent to client at sessionId: {sessionId}, port: {port}, errorId: {errorId}, infoMessage: {infoMessage}, recoverable: {recoverable}, additional info: {additionalErrorInformation?.ToString()}"), caller: "CommunicationError");
             }, null);
         }
 
@@ -105,7 +105,7 @@ namespace Syrora.MpHal.HIConnectionManager
                 var programArgs = new ProgramChangedEventArgs(sessionId, port, program);
                 HiConnectionProgramChanged?.Invoke(this, programArgs);
 
-                logger?.Debug(() => FormattableString.Invariant($"ProgramChanged sent to client at sessionId: {sessionId}, port: {port}, program: {program}"), identifier: "ProgramChanged");
+                logger?.Debug(() => FormattableString.Invariant($"ProgramChanged sent to client at sessionId: {sessionId}, port: {port}, program: {program}"), caller: "ProgramChanged");
             }, null);
         }
 
@@ -117,7 +117,7 @@ namespace Syrora.MpHal.HIConnectionManager
                 var connectionStateArgs = new BleConnectionStateChangedEventArgs(sessionId, port, bleConnectionState);
                 HiBleConnectionStateChanged?.Invoke(this, connectionStateArgs);
 
-                logger?.Debug(() => FormattableString.Invariant($"BleConnectionStateChanged sent to client at sessionId: {sessionId}, port: {port}, New state: {bleConnectionState}"), identifier: "BleConnectionStateChanged");
+                logger?.Debug(() => FormattableString.Invariant($"BleConnectionStateChanged sent to client at sessionId: {sessionId}, port: {port}, New state: {bleConnectionState}"), caller: "BleConnectionStateChanged");
             }, null);
         }
 
@@ -129,7 +129,7 @@ namespace Syrora.MpHal.HIConnectionManager
                 var bondingStateArgs = new BleBondingStateChangedEventArgs(sessionId, port, bondingState);
                 HiBleBondingStateChanged?.Invoke(this, bondingStateArgs);
 
-                logger?.Debug(() => FormattableString.Invariant($"BleBondingStateChanged sent to client at sessionId: {sessionId}, port: {port}, New bonding state: {bondingState}"), identifier: "BleBondingStateChanged");
+                logger?.Debug(() => FormattableString.Invariant($"BleBondingStateChanged sent to client at sessionId: {sessionId}, port: {port}, New bonding state: {bondingState}"), caller: "BleBondingStateChanged");
             }, null);
         }
     }

@@ -1,4 +1,3 @@
-using Syrora.MpHal.ChipService.Identification;
 using Syrora.MpHal.HearingInstrumentCore.ExternalCallbacksWrapper;
 using System;
 using System.Threading.Tasks;

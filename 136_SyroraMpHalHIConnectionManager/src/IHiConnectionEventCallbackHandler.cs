@@ -1,4 +1,3 @@
-using Syrora.MpHal.ChipService.Notification;
 using Syrora.MpHal.HearingInstrumentCore.ExternalCallbacksWrapper;
 using System;
 

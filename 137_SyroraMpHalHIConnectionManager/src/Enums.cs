@@ -46,13 +46,22 @@ namespace Syrora.MpHal.HIConnectionManager
         WrongApplicationType,
         WrongBootState,
         WrongUpdateStatus,
-        ActiveUpdate
+        ActiveUpdate,
+        Success = Ready,
+        AppTypeValidationFailed = WrongApplicationType,
+        BootStateValidationFailed = WrongBootState,
+        DfuUpdateStatusValidationFailed = WrongUpdateStatus,
+        DfuActiveUpdateValidationFailed = ActiveUpdate,
     }
 
 	public enum ReconnectType
     {
         Gatt,
-        UTL
+        UTL,
+        Verify,
+        Restore,
+        Memory,
+        FittingId,
     }
 
 	/// <summary>
@@ -113,7 +122,9 @@ namespace Syrora.MpHal.HIConnectionManager
 		[EnumMember]
 		Exclusive,
 		[EnumMember]
-		Interactive
+		Interactive,
+		Maintenance = Exclusive,
+		DetectAndConnect = Interactive,
 	}
 
 	/// <summary>
@@ -141,7 +152,10 @@ namespace Syrora.MpHal.HIConnectionManager
 		[EnumMember]
 		InitializedWTaget,
 		[EnumMember]
-		DeviceUpdate
+		DeviceUpdate,
+		Connecting,
+		Ready,
+		Failed,
 	}
 
 	[DataContract]
@@ -152,7 +166,8 @@ namespace Syrora.MpHal.HIConnectionManager
 		[EnumMember]
 		Completed,
 		[EnumMember]
-		Aborted
+		Aborted,
+		Failed,
 	}
 
 	[DataContract]
@@ -169,7 +184,13 @@ namespace Syrora.MpHal.HIConnectionManager
 		[EnumMember]
 		SilentReset,
 		[EnumMember]
-		HardReset
+		HardReset,
+		NoReset = None,
+		AutoReconnect,
+		Force,
+		IncomingDisconnect,
+		AirTransport,
+		OcclusionControl,
 	}
 
 	/// <summary>
@@ -183,6 +204,14 @@ namespace Syrora.MpHal.HIConnectionManager
 		[EnumMember]
 		AlreadyBondedInstruments = 1,
 		[EnumMember]
-		ConnectedInstruments = 2
+		ConnectedInstruments = 2,
+		Undefined = 3,
+		IndexedSearch,
+		HearingInstrument,
+		Default = DiscoverInstruments,
+		Broadcaster,
+		AllKnownDevices,
+		DiscoverableOnly,
+		Specific,
 	}
 }

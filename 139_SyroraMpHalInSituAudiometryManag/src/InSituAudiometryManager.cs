@@ -2,7 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Threading;
 using System.Threading.Tasks;
-using Syrora.MpHal.InSituAudiometryManagerInterface;
+using Syrora.MpHal.InSituAudiometryManager;
 using Syrora.MpHal.LoggingInterface;
 using static System.FormattableString;
 

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Syrora.MpHal.ChipService;
 using Syrora.MpHal.ChipService.ChipCommands;
-using Syrora.MpHal.InSituAudiometryManagerInterface;
+using Syrora.MpHal.InSituAudiometryManager;
 using Syrora.MpHal.LoggingInterface;
 using Syrora.MpHal.WorkflowProcessor;
 
@@ -72,7 +72,7 @@ namespace Syrora.MpHal.InSituAudiometryManager
                 // Listeners are notified only after the state has changed; the handler queues the
                 // event, so this call does not wait for listeners.
                 inSituEventCallbackHandler.RaiseStatusChange(
-                    InSituAudiometryManagerInterface.MeasurementStatus.MeasurementIdle, 
+                    MeasurementStatus.MeasurementIdle, 
                     sessionId, 
                     port);
             }
@@ -100,7 +100,7 @@ namespace Syrora.MpHal.InSituAudiometryManager
                 State = new DeactivatedInSituState(State);
 
                 inSituEventCallbackHandler.RaiseStatusChange(
-                    InSituAudiometryManagerInterface.MeasurementStatus.MeasurementCompleted, 
+                    MeasurementStatus.MeasurementCompleted, 
                     sessionId, 
                     port);
             }
@@ -233,7 +233,7 @@ namespace Syrora.MpHal.InSituAudiometryManager
 
                 // Talk-over is reported to listeners as a measurement in progress.
                 inSituEventCallbackHandler.RaiseStatusChange(
-                    InSituAudiometryManagerInterface.MeasurementStatus.MeasurementInProgress, 
+                    MeasurementStatus.MeasurementInProgress, 
                     sessionId, 
                     port);
             }
@@ -259,7 +259,7 @@ namespace Syrora.MpHal.InSituAudiometryManager
                 State = new ActivatedInSituState(State);
 
                 inSituEventCallbackHandler.RaiseStatusChange(
-                    InSituAudiometryManagerInterface.MeasurementStatus.MeasurementIdle, 
+                    MeasurementStatus.MeasurementIdle, 
                     sessionId, 
                     port);
             }

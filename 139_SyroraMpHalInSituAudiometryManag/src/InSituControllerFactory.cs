@@ -1,6 +1,6 @@
 using System;
 using Syrora.MpHal.ChipService;
-using Syrora.MpHal.InSituAudiometryManagerInterface;
+using Syrora.MpHal.InSituAudiometryManager;
 using Syrora.MpHal.LoggingInterface;
 using Syrora.MpHal.WorkflowProcessor;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks.Dataflow;
-using Syrora.MpHal.InSituAudiometryManagerInterface;
+using Syrora.MpHal.InSituAudiometryManager;
 using Syrora.MpHal.LoggingInterface;
 
 namespace Syrora.MpHal.InSituAudiometryManager

@@ -16,5 +16,8 @@ namespace Syrora.MpHal.InSituAudiometryManager
 
         [EnumMember]
         TalkOver,
+        MeasurementIdle = Ready,
+        MeasurementCompleted = Stopped,
+        MeasurementInProgress = TalkOver,
     }
 }

@@ -83,7 +83,7 @@ internal class BatteryServiceClient : IBatteryServiceClient
         }
         else
         {
-            logger?.Debug(() => $"Could not subscribe callbacks for session {sessionId} and port {port}", nameof(SubscribeAsync));
+            logger?.Debug(() => $"Could not subscribe callbacks for session {sessionId} and port {port}", caller: nameof(SubscribeAsync));
         }
 
         // Runs even when TryAdd failed, so a repeat subscribe still re-sends the enable command.
@@ -100,7 +100,7 @@ internal class BatteryServiceClient : IBatteryServiceClient
         }
         else
         {
-            logger?.Debug(() => $"Could not unsubscribe callbacks for session {sessionId} and port {port}", nameof(UnsubscribeAsync));
+            logger?.Debug(() => $"Could not unsubscribe callbacks for session {sessionId} and port {port}", caller: nameof(UnsubscribeAsync));
         }
 
         return this.SetNotificationsAtCharacteristicsAsync(sessionId, port, false);

@@ -1,5 +1,5 @@
 using Syrora.MpHal.ChipService;
-using Syrora.MpHal.LegacyRemoteControlManagerInterface;
+using Syrora.MpHal.LegacyRemoteControlManager;
 
 namespace Syrora.MpHal.LegacyRemoteControlManager;
 

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
-using Syrora.MpHal.ChipServiceInterface;
-using Syrora.MpHal.LegacyRemoteControlManagerInterface;
+using Syrora.MpHal.ChipService;
+using Syrora.MpHal.LegacyRemoteControlManager;
 
 namespace Syrora.MpHal.LegacyRemoteControlManager;
 

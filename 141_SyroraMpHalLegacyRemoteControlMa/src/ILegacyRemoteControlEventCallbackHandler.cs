@@ -1,6 +1,5 @@
 using System;
-using Syrora.MpHal.ChipServiceInterface;
-using Syrora.MpHal.LegacyRemoteControlManagerInterface.Notification;
+using Syrora.MpHal.ChipService;
 
 namespace Syrora.MpHal.LegacyRemoteControlManager;
 

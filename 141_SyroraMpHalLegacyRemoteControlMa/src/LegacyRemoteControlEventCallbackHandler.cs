@@ -1,6 +1,6 @@
 using Syrora.MpHal.ChipService;
 using Syrora.MpHal.HearingInstrumentCore.ExternalCallbacksWrapper;
-using Syrora.MpHal.LegacyRemoteControlManagerInterface;
+using Syrora.MpHal.LegacyRemoteControlManager;
 using System;
 using System.Linq;
 using Syrora.MpHal.LoggingInterface;

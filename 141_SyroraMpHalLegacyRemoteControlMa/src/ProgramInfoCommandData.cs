@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Text;
-using Syrora.MpHal.LegacyRemoteControlManagerInterface;
+using Syrora.MpHal.LegacyRemoteControlManager;
 
 namespace Syrora.MpHal.LegacyRemoteControlManager;
 

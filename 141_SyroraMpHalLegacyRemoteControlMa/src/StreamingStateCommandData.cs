@@ -1,5 +1,5 @@
 using System.Collections;
-using Syrora.MpHal.LegacyRemoteControlManagerInterface;
+using Syrora.MpHal.LegacyRemoteControlManager;
 
 namespace Syrora.MpHal.LegacyRemoteControlManager;
 

@@ -1,4 +1,4 @@
-using Syrora.MpHal.LegacyRemoteControlManagerInterface;
+using Syrora.MpHal.LegacyRemoteControlManager;
 
 namespace Syrora.MpHal.LegacyRemoteControlManager;
 

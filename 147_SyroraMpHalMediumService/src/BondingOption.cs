@@ -35,6 +35,7 @@ namespace Syrora.MpHal.MediumService
 
         Bond = Create,
 
-        UnBond = Remove
+        UnBond = Remove,
+        Disabled = BondingDisabled,
     }
 }

@@ -22,7 +22,7 @@ public sealed class MfDServiceManager : IMfDServiceManager, IDisposable
   /// All three dictionaries share the same (sessionId, port) key.
   /// </summary>
   private readonly ConcurrentDictionary<(string sessionId, string port), MfdEventChipCallbacks> mfDEventChipCallbacks = new();
-  private readonly ConcurrentDictionary<(string sessionId, string port), MfdServiceState> mfDServiceState = new();
+  private readonly ConcurrentDictionary<(string sessionId, string port), MfdServiceState.MfdServiceState> mfDServiceState = new();
   /// <summary>
   /// One semaphore per key, so activations and deactivations of the same session and port never
   /// overlap, while different keys run in parallel.
@@ -185,7 +185,7 @@ public sealed class MfDServiceManager : IMfDServiceManager, IDisposable
   /// Check and insert are separate steps; on a race, TryAdd keeps the first entry and this call may
   /// return a state that was not stored.
   /// </summary>
-  private MfdServiceState GetState(string sessionId, string port)
+  private MfdServiceState.MfdServiceState GetState(string sessionId, string port)
   {
     if (this.mfDServiceState.ContainsKey((sessionId, port)))
     {
@@ -207,7 +207,7 @@ public sealed class MfDServiceManager : IMfDServiceManager, IDisposable
     return state;
   }
 
-  private void UpdateState(string sessionId, string port, MfdServiceState state)
+  private void UpdateState(string sessionId, string port, MfdServiceState.MfdServiceState state)
   {
     this.mfDServiceState.AddOrUpdate((sessionId, port), state, (_, __) => state);
   }
@@ -229,6 +229,30 @@ public sealed class MfDServiceManager : IMfDServiceManager, IDisposable
         await this.DeactivateAsync(state.Key.sessionId, state.Key.port).ConfigureAwait(false);
       }
     }
+  }
+
+  public Task SubscribeEventAsync(string sessionId, string port, params IMfDEventDeclaration[] eventDeclarations)
+  {
+    var builder = (MfDServiceOperationPackageBuilder)this.CreateServiceOperationPackageBuilder(sessionId, port);
+    return this.ExecuteAsync(sessionId, port, builder.AddSubscribeEventOperations(eventDeclarations).Build());
+  }
+
+  public Task UnsubscribeEventAsync(string sessionId, string port, params IMfDEventDeclaration[] eventDeclarations)
+  {
+    var builder = (MfDServiceOperationPackageBuilder)this.CreateServiceOperationPackageBuilder(sessionId, port);
+    return this.ExecuteAsync(sessionId, port, builder.AddUnsubscribeEventOperations(eventDeclarations).Build());
+  }
+
+  public Task SubscribeEventAsync(string sessionId, string port, params string[] eventNames)
+  {
+    var catalog = this.GetServiceCatalog(sessionId, port);
+    return this.SubscribeEventAsync(sessionId, port, eventNames.Select(catalog.FindEventWithPath).ToArray());
+  }
+
+  public Task UnsubscribeEventAsync(string sessionId, string port, params string[] eventNames)
+  {
+    var catalog = this.GetServiceCatalog(sessionId, port);
+    return this.UnsubscribeEventAsync(sessionId, port, eventNames.Select(catalog.FindEventWithPath).ToArray());
   }
 
   /// <inheritdoc/>

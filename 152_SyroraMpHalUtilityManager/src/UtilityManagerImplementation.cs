@@ -331,7 +331,7 @@ namespace Syrora.MpHal.UtilityManager
                 string muteState = mute ? "Mute" : "Unmute";
                 try
                 {
-                    logger?.Debug("called from client", "SetMuteStateAsync");
+                    logger?.Debug("called from client", caller: "SetMuteStateAsync");
                     var muteHIActivity = new ActionActivity { Name = "MuteHI" };
                     muteHIActivity.Input.Add("State", muteState);
                     await workflowProcessor.ExecuteActionActivityAsync(sessionId, port, muteHIActivity).ConfigureAwait(false);
@@ -366,7 +366,7 @@ namespace Syrora.MpHal.UtilityManager
                 string muteState = mute ? "Muted" : "NotMuted";
                 try
                 {
-                    logger?.Debug("called from client", "SetTinnitusMuteStateAsync");
+                    logger?.Debug("called from client", caller: "SetTinnitusMuteStateAsync");
                     var setTinnitusMuteStateActivity = new ActionActivity { Name = "SetTinnitusMuteState" };
                     setTinnitusMuteStateActivity.Input.Add("mute_state", muteState);
                     await workflowProcessor.ExecuteActionActivityAsync(sessionId, port, setTinnitusMuteStateActivity).ConfigureAwait(false);
@@ -386,7 +386,7 @@ namespace Syrora.MpHal.UtilityManager
             {
                 try
                 {
-                    logger?.Debug("called from client", "IsTinnitusMutedAsync");
+                    logger?.Debug("called from client", caller: "IsTinnitusMutedAsync");
                     var getTinnitusMuteStateActivity = new ActionActivity { Name = "GetTinnitusMuteState" };
                     var result = await workflowProcessor.ExecuteActionActivityAsync(sessionId, port, getTinnitusMuteStateActivity).ConfigureAwait(false);
                     // Only the value "Muted", ignoring case, counts as muted. Any other value,
@@ -470,7 +470,7 @@ namespace Syrora.MpHal.UtilityManager
             switch (status)
             {
                 case 0:
-                    logger?.Debug(()=>FormattableString.Invariant($"RestoreBondingListAsync succeeded for sessionId: {sessionId}, port: {port}"), "PerformRestoreBondingAsync");
+                    logger?.Debug(()=>FormattableString.Invariant($"RestoreBondingListAsync succeeded for sessionId: {sessionId}, port: {port}"), caller: "PerformRestoreBondingAsync");
                     return true;
                 case 1:
                     logger?.Warn(string.Format(CultureInfo.InvariantCulture, "RestoreBondingListAsync failed for sessionId: {0}, port: {1}. Input FormatVersion not as expected.", sessionId, port), "PerformRestoreBondingAsync");

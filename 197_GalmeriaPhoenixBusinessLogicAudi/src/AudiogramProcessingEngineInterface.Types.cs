@@ -20,7 +20,13 @@ public enum ProcessingFlags : int
     ApplyOnlyABRCorrection = 1 << 1,
 
     // Ignore the case where the In-Situ audiogram is used for reliable thresholds at certain frequencies
-    IgnoreUseInSituAudiogram = 1 << 2
+    IgnoreUseInSituAudiogram = 1 << 2,
+
+    // Apply the ear canal (real-ear) correction to the audiogram
+    UseEarCanalCorrection = 1 << 3,
+
+    // Use the In-Situ audiogram where it is used instead of the AC audiogram
+    UseInSituIfUsedInsteadOfAC = 1 << 4
 }
 
 /// <summary>
@@ -34,12 +40,13 @@ public enum UCLEstimationMethod
     // UCL is calculated for NH default with various fractions of uncomfortability
     BasedOnUCLForNormalHearing,
 
-    // Names the engine uses for the two estimations
+    // No UCL estimation. UCL is equal to the measured values
+    None,
+
+    // Names the callers use for the two estimations
     AutomaticEstimate = BasedOnBCSensorineural,
     NormalHearingBased = BasedOnUCLForNormalHearing,
-
-    // No UCL estimation. UCL is equal to the measured values
-    None
+    EstimatedFromThresholds = BasedOnBCSensorineural
 }
 
 /// <summary>

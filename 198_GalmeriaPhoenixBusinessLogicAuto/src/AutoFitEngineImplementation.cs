@@ -3,16 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using Syrora.MpConfig;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.BusinessLogic.AutoFitEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.AutoFitEngineInterface;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Core;
-using Galmeria.Phoenix.Infrastructure.ApplicationInterface;
+// using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Infrastructure.ApplicationInterface;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore;
-using Galmeria.Phoenix.BusinessLogic.TrimmerEngineInterface;
-using Galmeria.Phoenix.Functional.Language;
-using AutoFitAidedCurveType = Galmeria.Phoenix.BusinessLogic.AutoFitEngineInterface.AutoFitAidedCurveType;
-using AutoFitCurveDefinition = Galmeria.Phoenix.BusinessLogic.AutoFitEngineInterface.AutoFitCurveDefinition;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore;
+// using Galmeria.Phoenix.BusinessLogic.TrimmerEngineInterface;
+// using Galmeria.Phoenix.Functional.Language;
+using AutoFitAidedCurveType = Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitAidedCurveType;
+using AutoFitCurveDefinition = Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitCurveDefinition;
 
 namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
 {

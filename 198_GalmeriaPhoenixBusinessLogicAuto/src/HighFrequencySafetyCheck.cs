@@ -63,6 +63,6 @@ public class HighFrequencySafetyCheck : IHighFrequencySafetyCheck
         var trimmerParameter = new TrimmerParameter(sessionData);
         var locator = TrimmerLocator.Parse($"SystemPart=HearingInstrument\\Side={side.ToString()}\\ProgramSlot=Program1\\Unit=Gain\\Name=GainStigLimitedToFeedback");
 
-        return this.trimmerEngine.GetMatrixTrimmers(trimmerParameter, locator).FirstOrDefault();
+        return this.trimmerEngine.GetMatrixTrimmers(trimmerParameter, new[] { locator }).FirstOrDefault();
     }
 }

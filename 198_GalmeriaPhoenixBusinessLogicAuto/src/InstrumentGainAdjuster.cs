@@ -345,7 +345,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
             var trimmerLocator = TrimmerLocator.Parse(Invariant($"SystemPart=HearingInstrument\\Side={side}\\ProgramSlot=Program1\\Unit=Gain\\Name=GainStigLimitedToFeedback"));
             // Returns null when the engine has no GainStigLimitedToFeedback trimmer for Program1
             // on this side. The caller then skips that side.
-            var gainTrimmer = trimmerEngine.GetMatrixTrimmers(trimmerParameter, trimmerLocator).FirstOrDefault();
+            var gainTrimmer = trimmerEngine.GetMatrixTrimmers(trimmerParameter, new[] { trimmerLocator }).FirstOrDefault();
 
             return gainTrimmer;
         }

@@ -18,5 +18,17 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
         VerificationPercentile99,
         Target,
         RemTarget,
+        // Names other callers use
+        BeforeAdjustment,
+        AfterAdjustment,
+        Manual,
+        SpeechmappingBeforeAdjustmentOutputList,
+        RealTimeOutputList,
+        AidedReagOutputList,
+        SpeechmappingAfterAdjustmentOutputList,
+        AdjustedRealTimeOutputList,
+        AIdedReagAfterOutputList,
+        RemTargets,
+        Unaided
     }
 }

@@ -9,6 +9,12 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
         Auto,
         EriksholmSmoothing,
         EriksholmSmoothingIfNeeded,
-        CosineInterpolation
+        CosineInterpolation,
+        // Names other callers use
+        CosineInterpolationAndSmoothing,
+        SmoothingIfSpectrumLengthIsAboveThreshold,
+        InterpolateAndSmooth,
+        CosineInterpolationOnly,
+        InterpolateSmoothing
     }
 }

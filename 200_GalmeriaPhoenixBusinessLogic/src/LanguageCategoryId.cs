@@ -10,6 +10,8 @@ namespace Galmeria.Phoenix.BusinessLogic;
 public sealed class LanguageCategoryId : IEquatable<LanguageCategoryId>
 {
     public static readonly LanguageCategoryId NotDefined = new(nameof(NotDefined));
+    public static readonly LanguageCategoryId Tonal = new(nameof(Tonal));
+    public static readonly LanguageCategoryId NonTonal = new(nameof(NonTonal));
 
     private LanguageCategoryId(string name)
     {

@@ -8,7 +8,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// Maps the model's noise suppression control string to a variant based on device
         /// generation; unknown strings throw ArgumentException.
         /// </summary>
-        public static NoiseSuppressionVariant GetSupportedNoiseSuppressionVariantFromModelData(Version generationVersion, string noiseSuppressionControl)
+        public static NoiseSuppressionVariant GetSupportedNoiseSuppressionVariantFromModelData(this Version generationVersion, string noiseSuppressionControl)
         {
             return GetSupportedNoiseSuppressionVariant(generationVersion, noiseSuppressionControl);
         }

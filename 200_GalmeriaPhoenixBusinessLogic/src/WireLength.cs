@@ -43,6 +43,8 @@ namespace Galmeria.Phoenix.BusinessLogic
 
         // Other names the callers use for the same value.
         Invalid = NotAvailable,
-        Inapplicable = NotAvailable
+        Inapplicable = NotAvailable,
+        // Names other callers use
+        Undefined = NotAvailable
     }
 }

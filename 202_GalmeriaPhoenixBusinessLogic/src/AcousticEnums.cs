@@ -25,7 +25,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         DBHL = 3,
 
         [EnumMember]
-        DBuN = 4
+        DBuN = 4,
+        // Names other callers use
+        DecibelsSoundPressureLevel = DBSPL,
+        Linear = 5,
+        DbFsPc = 6
     }
 
     /// <summary>
@@ -78,7 +82,9 @@ namespace Galmeria.Phoenix.BusinessLogic
         UnaidedMainGain = 12,
 
         [EnumMember]
-        ModelCorrection = 13
+        ModelCorrection = 13,
+        // Names other callers use
+        ReverseUnaidedMeasuredSpeechReception
     }
 
     /// <summary>
@@ -122,7 +128,13 @@ namespace Galmeria.Phoenix.BusinessLogic
         UnaidedReference = 9,
 
         [EnumMember]
-        OutputCombined = 10
+        OutputCombined = 10,
+        // Names other callers use
+        RemTarget,
+        RealTimeOutputUsedForSpeechmapping,
+        RealEarInputMainSpeechReceptionHearingAid,
+        RealEarUnaidedMeasuredSpeechReceptionNoHeadphone,
+        PostGainMicSignal
     }
 
     /// <summary>
@@ -156,5 +168,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// </summary>
         [EnumMember]
         AttachmentMethod = 4,
+        // Names other callers use
+        Sound = Tubing
     }
 }

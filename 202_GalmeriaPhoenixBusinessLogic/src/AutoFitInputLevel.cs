@@ -37,5 +37,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// </summary>
         [EnumMember]
         Mpo = 4,
+        // Names other callers use
+        Medium = Normal
     }
 }

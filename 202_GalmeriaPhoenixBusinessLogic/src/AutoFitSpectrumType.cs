@@ -49,5 +49,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// The uncomfortable listening level
         /// </summary>
         Ucl = 8,
+        // Names other callers use
+        RealTimeOutput,
+        RealEarAidedGain,
+        Rem,
+        REAG,
+        REAR
     }
 }

@@ -28,7 +28,12 @@ public class BrightnessRuleState : PersonalizationRuleState
         Standard = 1,
 
         [EnumMember]
-        Increased = 2
+        Increased = 2,
+        // Names other callers use
+        Soft = Reduced,
+        Normal = Standard,
+        Medium = Standard,
+        Bright = Increased
     }
 
     public BrightnessRuleState Copy()

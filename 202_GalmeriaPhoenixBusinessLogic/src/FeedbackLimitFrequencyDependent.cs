@@ -73,7 +73,8 @@ namespace Galmeria.Phoenix.BusinessLogic
             [EnumMember]
             None,
             [EnumMember]
-            ReduceGainCanTrimToOriginalGain
+            ReduceGainCanTrimToOriginalGain,
+            SameFitting = ReduceGainCanTrimToOriginalGain,
         }
 
         [DataMember]

@@ -38,7 +38,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// The HIAL is scanning for instruments, and automatically sending a connect request when an instrument is found.
         /// </summary>
         [EnumMember]
-        DetectingWithAutoConnect
+        DetectingWithAutoConnect,
+        InstrumentConnected = Connected,
     }
 
     /// <summary>
@@ -73,6 +74,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// </summary>
         [EnumMember]
         WritingSettings,
+        Persisted = InSync,
+        PersistenceOk = InSync,
     }
 
     /// <summary>
@@ -222,6 +225,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// </summary>
         [EnumMember]
         Dai,
+        // Names other callers use
+        Internal = Microphone
     }
 
     /// <summary>
@@ -292,7 +297,25 @@ namespace Galmeria.Phoenix.BusinessLogic
         Program3 = P3,
         Program4 = P4,
         Manual = P1,
-        _1 = P1
+        _1 = P1,
+        A = P1,
+        // Names other callers use
+        P0 = P1,
+        HiProg1 = P1,
+        HiProg2 = P2,
+        HiProg3 = P3,
+        HiProg4 = P4,
+        ProgramOne = P1,
+        ProgramTwo = P2,
+        ProgramThree = P3,
+        NormalPresumed = P4,
+        X1 = P1,
+        X2 = P2,
+        X3 = P3,
+        X4 = P4,
+        // Names other callers use
+        ProgramA = P1,
+        Normal = P1
     }
 
     /// <summary>
@@ -427,7 +450,10 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// Insitu Internal
         /// </summary>
         [EnumMember]
-        InsituInternal
+        InsituInternal,
+        // Names other callers use
+        Field,
+        Coupler
     }
 
     /// <summary>

@@ -34,7 +34,12 @@ public class HelpRuleState : PersonalizationRuleState
         Low = 3,
 
         [EnumMember]
-        VeryLow = 4
+        VeryLow = 4,
+        // Names other callers use
+        ExtraHelp = VeryHigh,
+        MoreHelp = High,
+        On = Moderate,
+        LessHelp = Low
     }
 
     public HelpRuleState Copy()

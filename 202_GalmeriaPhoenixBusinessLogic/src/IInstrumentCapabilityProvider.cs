@@ -40,7 +40,13 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// <summary>
         /// Maximum
         /// </summary>
-        Maximum
+        Maximum,
+        // Names other callers use
+        Neutral = Off,
+        PositiveSmall = Minimum,
+        PositiveMedium = Medium,
+        PositiveMaximum = Maximum,
+        On = Medium
     }
 
     /// <summary>
@@ -59,7 +65,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// <summary>
         /// High
         /// </summary>
-        High
+        High,
+        // Names other callers use
+        Light = Low,
+        Strong = High,
+        Off
     }
 
 }

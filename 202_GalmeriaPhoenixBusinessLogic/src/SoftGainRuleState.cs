@@ -59,7 +59,12 @@ namespace Galmeria.Phoenix.BusinessLogic
             Neutral,
 
             [EnumMember]
-            Raised
+            Raised,
+            // Names other callers use
+            Off = Lowered,
+            Normal = Neutral,
+            Medium = Neutral,
+            On = Raised
         }
     }
 }

@@ -247,11 +247,11 @@ public partial class ClinicalDataEngine : IClinicalDataEngine, ILoggable
                 // A change to personalization rules affects all slots, so the prescription engine is
                 // asked once and its output is applied to every side.
                 var result = prescriptionEngine.Value
-                    .PrescribeAcoustics(clinicalPatient: sessionData.ClientData is { } clientData
+                    .PrescribeAcoustics(clientData: sessionData.ClientData is { } clientData
                                             ? DataConverters.ToClinicalPatientData(clientData.ClinicalPatient)
                                             : null,
-                                        instrumentSelection: sessionData.InstrumentSelection,
-                                        hcpPreference: sessionData.HcpPreferences);
+                                        instrumentSelections: sessionData.InstrumentSelection,
+                                        hcpPreferenceData: sessionData.HcpPreferences);
 
                 // Only strict sides are updated, so a result side with no instrument is never
                 // read.

@@ -9,7 +9,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackIndicatorManager
     using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
     using Galmeria.Phoenix.BusinessLogic.SessionStorage;
     using Galmeria.Phoenix.Composition;
-    using Galmeria.Phoenix.Core;
+    // using Galmeria.Phoenix.Core;
 
     [Export(typeof(ICommunicationState), IsSingleton = true)]
     internal class CommunicationState : ICommunicationState, IHIConnectionCallbacks, ILoggable

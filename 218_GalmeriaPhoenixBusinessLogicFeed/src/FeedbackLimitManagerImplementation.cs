@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Syrora.AudiologyService.Contracts;
+// using Syrora.AudiologyService.Contracts;
 using Syrora.MpConfig;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;

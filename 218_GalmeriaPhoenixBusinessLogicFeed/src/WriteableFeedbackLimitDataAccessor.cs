@@ -145,7 +145,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
                 tx.Commit();
                 // The completion event fires only when something was committed; callerMemberName
                 // names the calling member by default.
-                callback?.FeedbackMeasurementOperationCompleted(SessionId, callerMemberName);
+                callback?.FeedbackMeasurementOperationCompleted(SessionId, callerMemberName, tx.Session.InstrumentSelection?.StrictSides().ToArray() ?? Array.Empty<StrictSide>());
             }
             else
             {
@@ -190,7 +190,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
                                                                               tx.Session.InstrumentSelection,
                                                                               tx.Session.HcpPreferences,
                                                                               adaptationStep: AdaptationStep.GeneralSettings,
-                                                                              externalInfoPerSide: null);
+                                                                              externalInfo: null);
 
             // The configured locator is a format string with the side as placeholder {0};
             // formatted with the current culture.

@@ -5,6 +5,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
         /// <summary>
         /// Only strategy defined, so every trim request uses this value.
         /// </summary>
-        ReduceGainTrimToOriginalGain
+        ReduceGainTrimToOriginalGain,
+        SameFitting = ReduceGainTrimToOriginalGain,
     }
 }

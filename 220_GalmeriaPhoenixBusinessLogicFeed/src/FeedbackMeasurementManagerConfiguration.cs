@@ -6,7 +6,7 @@ using System.Xml.Linq;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.ComponentConfiguration;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 
 namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager
 {

@@ -14,6 +14,7 @@ using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.BusinessLogic.TrimmerEngine;
 using Galmeria.Phoenix.Composition;
 using Syrora.AudiologyService;
+using Phoenix.Serialize;
 
 namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager {
     [Export("Implementation", new[] { typeof(IFeedbackMeasurementManager) }, IsSingleton = true)]
@@ -281,7 +282,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager {
                 FeedbackMeasurementSystemData fmsd = this.GetFeedbackMeasurementSystemData(transaction.Session);
                 // Passing false keeps results that were already accepted. Only unaccepted results
                 // of the running sides are cleared.
-                this.ClearMeasurement(transaction, fmsd, false);
+                ClearMeasurement(transaction, fmsd, false);
                 // StopRequested makes a later transition to Ready count as an abort rather than a
                 // finish, and it tells FeedbackPathMeasuredAction to discard incoming results.
                 fmsd.StopRequested = true;

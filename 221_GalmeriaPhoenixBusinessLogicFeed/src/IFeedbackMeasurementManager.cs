@@ -106,6 +106,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager
         /// Measurement result for everything that is not Good or Fair.
         /// </summary>
         Poor,
+        Low,
     }
 
     /// <summary>
@@ -130,6 +131,11 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager
         /// measurement is qualified as Poor
         /// </summary>
         Poor,
+        Ok,
+        TooNoisy,
+        TooMuchNoise,
+        TooLittleNoise,
+        NotPerformed,
     }
 
     /// <summary>
@@ -142,5 +148,8 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager
         ConnectionMediumNotFound,
 
         InstrumentPersistenceIsOutOfSync,
+        SessionNotFound = MissingSession,
+        NoConnection = ConnectionMediumNotFound,
+        InstrumentSettingsUnsaved = InstrumentPersistenceIsOutOfSync,
     }
 }

@@ -27,5 +27,11 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager
         Measuring,
 
         Stopping,
+        Idle,
+        InProgress,
+        Completed,
+        NotMeasurable,
+        Done,
+        Error,
     }
 }

@@ -36,5 +36,10 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// </summary>
         [EnumMember]
         UpdatingDeviceDataUpdatePackageFailed,
+        Fatal,
+        Start = UpdatingDeviceDataUpdatePackage,
+        Success = UpdatedDeviceDataUpdatePackage,
+        UpdateOk = UpdatedDeviceDataUpdatePackage,
+        Fail = UpdatingDeviceDataUpdatePackageFailed,
     }
 }

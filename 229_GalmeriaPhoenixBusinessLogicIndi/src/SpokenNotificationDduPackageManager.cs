@@ -288,6 +288,46 @@ namespace Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager
             }
         }
 
+        /// <summary>
+        /// Writes the given language package to the instrument on each of the given sides; the
+        /// progress and the end of the update are reported through the device data update callbacks.
+        /// </summary>
+        public void UpdateSpokenNotificationPackages(SessionData sessionData, CommunicationMedium communicationMedium, bool isHighSpeed, StrictSide[] sides, Sideable<string> language, Sideable<string> speakerType)
+        {
+            var connectedSides = GetConnectedSides(sessionData);
+            if (connectedSides == null)
+            {
+                return;
+            }
+
+            var mediumSession = connectedSides.Value.Item2;
+            var ports = new Sideable<string>();
+            foreach (var side in sides.Intersect(connectedSides.Value.Item1))
+            {
+                ports.Assign(side, mediumSession.ConnectionState.Value(side).CommunicationPort);
+            }
+
+            if (!ports.StrictSides().Any() || !AllInstrumentsPresent(ports, mediumSession.MediumConnectionId))
+            {
+                this.Log().Warn("\nSPONO: Language package update not started: instrument not present.");
+                return;
+            }
+
+            deviceDataUpdateCallbacks?.Dispose();
+            deviceDataUpdateCallbacks = deviceDataUpdateCallbacksFactory(
+                new DeviceDataUpdateCallbacksTargetInformation(sessionData.SessionId, mediumSession.MediumConnectionId, mediumSession.MediumConnectionString, ports),
+                communicationMedium,
+                isHighSpeed);
+
+            foreach (var side in ports.StrictSides())
+            {
+                if (!spokenNotificationEngine.UpdateLanguagePackage(sessionData, mediumSession, deviceDataUpdateCallbacks, side, language.Value(side), speakerType.Value(side)))
+                {
+                    deviceDataUpdateCallbacks.NotifyUpdateFailedToStart(ports.Value(side));
+                }
+            }
+        }
+
         private bool AllInstrumentsPresent(Sideable<string> ports, string mediumId)
         {
             try

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngineInterface;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager

@@ -79,6 +79,9 @@ namespace Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager {
         Invalid,
         Voice,
         Tonal,
-        Visual
+        Visual,
+        Spoken = Voice,
+        Beep = Tonal,
+        None = Invalid,
     }
 }

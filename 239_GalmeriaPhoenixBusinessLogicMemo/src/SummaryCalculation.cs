@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Assist;
+// using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Assist;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.MemoryDataManager

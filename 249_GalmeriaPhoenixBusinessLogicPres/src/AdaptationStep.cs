@@ -16,4 +16,6 @@ public enum AdaptationStep
     EndStep = 1,
 
     RestoreToFactory = 2,
+    GeneralSettings = 3,
+    Prescribe = Prescribed,
 }

@@ -136,7 +136,7 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
                     throw new ArgumentOutOfRangeException(nameof(measurementSetup), measurementSetup, null);
             }
 
-            var result = nativeRationaleApi.RecdPredictedNALNL2(new RecdPredictedNalnl2Params(ageInMonths, bteMould, gender, isInterpolated));
+            var result = nativeRationaleApi.RecdPredictedNALNL2(new RecdPredictedNalnl2Params(ageInMonths, bteMould, gender.ToNative(), isInterpolated));
             var predictedRECD = new Spectrum {Frequencies =  result.Frequencies, Values = result.Values};
 
             if (isMouldToAddCorrection)

@@ -331,7 +331,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine
             if (spokenNotificationPackageInfo != null)
             {
                 FetchDataResult<DduPackageIdentification[]> fetchDataResult = await deviceDataUpdatePackageProvider.QueryCompatiblePackagesAsync(
-                    Syrora.MpConfig.PackageCategory.SpeakerLanguage, (int)spokenNotificationPackageInfo.KeyId, spokenNotificationPackageInfo.DduPackageVersion).ConfigureAwait(false);
+                    Syrora.MpConfig.PackageCategory.SpeakerLanguage, (byte)spokenNotificationPackageInfo.KeyId, spokenNotificationPackageInfo.DduPackageVersion).ConfigureAwait(false);
 
                 // A failed query is only logged. No ear gets a NewVersion, and reading continues.
                 if (fetchDataResult.Result == Result.Ok)

@@ -1,6 +1,6 @@
 using System.Linq;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.SpokenNotifications;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.SpokenNotifications;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine;

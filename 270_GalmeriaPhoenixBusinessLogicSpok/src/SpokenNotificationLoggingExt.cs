@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Syrora.MpConfig;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.SpokenNotifications;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.SpokenNotifications;
 
 namespace Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine;
 

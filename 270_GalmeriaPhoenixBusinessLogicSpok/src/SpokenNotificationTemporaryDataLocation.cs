@@ -1,6 +1,6 @@
 using System;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.SpokenNotifications;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.SpokenNotifications;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine;
@@ -25,5 +25,6 @@ internal static class SpoNoTemporaryDataLocationExtension
 internal enum SpoNoTemporaryDataLocation
 {
     Regular,
-    FirmwareUpgrade
+    FirmwareUpgrade,
+    FwUpgrade = FirmwareUpgrade,
 }

@@ -24,5 +24,11 @@ public enum SpokenNotificationConflictId
     /// <summary>
     ///     Bei der Prüfung des Sprach-Paketes wurde festgestellt, dass dieses korrupt (fehlerhaft) ist.
     /// </summary>
-    LanguagePackageCorrupt = 4
+    LanguagePackageCorrupt = 4,
+    CorruptLanguage = LanguagePackageCorrupt,
+    SpokenNotificationUpdateAvailable = NewPackageAvailable,
+    BinauralLanguageMismatch = 5,
+    SpokenNotificationMustBeUpdated = 6,
+    TooManySpokenNotificationFilesOnDevice = 7,
+    UnsupportedSubscriptionAndDevice = 8,
 }

@@ -11,14 +11,14 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
     /// </summary>
     public interface ITrimmerEngine
     {
-        TrimmerLocator[] QueryTrimmerLocator(TrimmerParameter trimmerParameter, String[] query);
+        TrimmerLocator[] QueryTrimmerLocator(TrimmerParameter trimmerParameter, params String[] query);
         TrimmerLocator[] GetInvalidTrimmerLocators(TrimmerParameter trimmerParameter);
         Trimmer[] GetTrimmers(TrimmerParameter trimmerParameter, TrimmerLocator[] trimmerLocator);
         MatrixTrimmer[] GetMatrixTrimmers(TrimmerParameter trimmerParameter, TrimmerLocator[] trimmerLocator);
         MatrixTrimmer<T>[] GetMatrixTrimmers<T>(TrimmerParameter trimmerParameter, TrimmerLocator[] trimmerLocator) 
             where T : TrimmerPropertiesBase;
-        TrimmerActionResult Execute(TrimmerParameter trimmerParameter, TrimmerAction[] actions);
-        TrimmerActionResult Execute(TrimmerParameter trimmerParameter, MatrixTrimmerAction[] actions);
+        TrimmerActionResult Execute(TrimmerParameter trimmerParameter, params TrimmerAction[] actions);
+        TrimmerActionResult Execute(TrimmerParameter trimmerParameter, params MatrixTrimmerAction[] actions);
 
         TrimmerMetaData[] GetTrimmerMetaData(TrimmerParameter trimmerParameter, TrimmerLocator[] trimmerLocator);
 

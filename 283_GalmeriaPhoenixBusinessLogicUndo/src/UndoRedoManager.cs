@@ -88,6 +88,34 @@ namespace Galmeria.Phoenix.BusinessLogic.UndoRedoManager
             }
         }
 
+        public void Undo(string fittingSessionId, int numberOfActions)
+        {
+            using (var tx = sessionStorage.GetSessionForWrite(fittingSessionId))
+            {
+                UndoRedo(tx, numberOfActions, undoRedoStorage.UndoActions);
+            }
+        }
+
+        public void Redo(string fittingSessionId, int numberOfActions)
+        {
+            using (var tx = sessionStorage.GetSessionForWrite(fittingSessionId))
+            {
+                UndoRedo(tx, numberOfActions, undoRedoStorage.RedoActions);
+            }
+        }
+
+        public string[] GetUndoActions(string fittingSessionId) => GetUndoRedoActions(fittingSessionId, undoRedoStorage.GetUndoActionNames);
+
+        public string[] GetRedoActions(string fittingSessionId) => GetUndoRedoActions(fittingSessionId, undoRedoStorage.GetRedoActionNames);
+
+        public int GetUndoActionsCapacity(string fittingSessionId) => GetUndoRedoActionsCapacity(fittingSessionId, undoRedoStorage.GetUndoActionsCapacity);
+
+        public void SetUndoActionsCapacity(string fittingSessionId, int capacity) => SetUndoRedoActionsCapacity(fittingSessionId, capacity, undoRedoStorage.SetUndoActionsCapacity);
+
+        public int GetRedoActionsCapacity(string fittingSessionId) => GetUndoRedoActionsCapacity(fittingSessionId, undoRedoStorage.GetRedoActionsCapacity);
+
+        public void SetRedoActionsCapacity(string fittingSessionId, int capacity) => SetUndoRedoActionsCapacity(fittingSessionId, capacity, undoRedoStorage.SetRedoActionsCapacity);
+
         // The caller's name is put into the exception text, so the failing public method can be
         // seen.
         private SessionData GetSessionForRead(string fittingSessionId, [CallerMemberName] string callerMemberName = null)
@@ -116,7 +144,7 @@ namespace Galmeria.Phoenix.BusinessLogic.UndoRedoManager
         // The four copy steps run in this order on every snapshot and every restore, and each
         // writes a separate part of the session, so adding or removing one changes what undo and
         // redo cover.
-        private readonly static UndoRedoSessionDataCopyDelegate CopyUndoRedoSessionData = CopyFittingControlState
+        private readonly static UndoRedoSessionDataCopyDelegate CopyUndoRedoSessionData = (UndoRedoSessionDataCopyDelegate)CopyFittingControlState
                                         + CopyProgramConfiguration
                                         + CopySystemConfiguration
                                         + CopyTemporarySession;

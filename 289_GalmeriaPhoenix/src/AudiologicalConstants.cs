@@ -27,5 +27,25 @@ namespace Galmeria.Phoenix
         /// Default nHL-to-eHL corrections (dB) for ABR thresholds, on <see cref="AudFrequencies"/>.
         /// </summary>
         public static double[] ABRCorrections => new double[] { 20, 20, 15, 15, 10, 10, 10, 5, 5, 5, 5 };
+            /// <summary>
+        /// The correction (dB) of a tubing relative to the standard 2 mm sound tube the coupler data
+        /// is given for, on <see cref="StandardSpecificationFrequencies"/>. No tubing and the
+        /// standard tube correct nothing; other tubings have no known correction.
+        /// </summary>
+        public static Spectrum GetTubingCorrection(string tubing)
+        {
+            switch (tubing)
+            {
+                case null:
+                case "":
+                case "HIPC.Tubing.None":
+                case "HIPC.Tubing.Undefined":
+                case "HIPC.Tubing.Tube2mm":
+                    var frequencies = StandardSpecificationFrequencies;
+                    return new Spectrum { Frequencies = frequencies, Values = new double[frequencies.Length] };
+                default:
+                    throw new System.ArgumentOutOfRangeException(nameof(tubing), tubing, "No tubing correction known for this tubing");
+            }
+        }
     }
 }

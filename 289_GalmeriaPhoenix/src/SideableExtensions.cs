@@ -8,7 +8,7 @@ namespace Galmeria.Phoenix
     /// Side-wise access to a <see cref="Sideable{T}"/>. A side counts as present when its value is
     /// not null, so for value types both sides are always present.
     /// </summary>
-    public static class SideableExtensions
+    public static partial class SideableExtensions
     {
         public static T Value<T>(this Sideable<T> sideable, StrictSide side)
         {
@@ -51,6 +51,11 @@ namespace Galmeria.Phoenix
         public static bool HasBoth<T>(this Sideable<T> sideable)
         {
             return sideable.Left != null && sideable.Right != null;
+        }
+
+        public static bool HasOne<T>(this Sideable<T> sideable)
+        {
+            return (sideable.Left != null) != (sideable.Right != null);
         }
 
         public static StrictSide Flip(this StrictSide side)

@@ -45,6 +45,14 @@ namespace Galmeria.Phoenix
         }
 
         /// <summary>
+        /// A missing spectrum or one without frequencies or values.
+        /// </summary>
+        public static bool IsNullOrEmpty(this Spectrum spectrum)
+        {
+            return spectrum == null || spectrum.IsEmpty();
+        }
+
+        /// <summary>
         /// The value at a frequency: the point's value, else interpolated between the neighbours, else
         /// extrapolated outside the range.
         /// </summary>
@@ -120,6 +128,28 @@ namespace Galmeria.Phoenix
         public static double[][] ToJaggedArray(this Spectrum spectrum)
         {
             return new[] { spectrum.Frequencies, spectrum.Values };
+        }
+
+        /// <summary>
+        /// Adds the delta in place at the spectrum's frequencies (the delta is interpolated there).
+        /// </summary>
+        public static void Add(this Spectrum spectrum, Spectrum delta)
+        {
+            for (var i = 0; i < spectrum.Frequencies.Length; i++)
+            {
+                spectrum.Values[i] += delta.GetValue(spectrum.Frequencies[i]);
+            }
+        }
+
+        /// <summary>
+        /// Subtracts the delta in place at the spectrum's frequencies (the delta is interpolated there).
+        /// </summary>
+        public static void Subtract(this Spectrum spectrum, Spectrum delta)
+        {
+            for (var i = 0; i < spectrum.Frequencies.Length; i++)
+            {
+                spectrum.Values[i] -= delta.GetValue(spectrum.Frequencies[i]);
+            }
         }
 
         private static double Interpolate(double x0, double y0, double x1, double y1, double x, bool logAxis)

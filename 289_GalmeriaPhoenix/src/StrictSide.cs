@@ -17,4 +17,10 @@ public enum StrictSide
     /// Describes that lock is requested on the 'Right' side
     /// </summary> 
     Right,
+
+    // Names other callers use
+    One = Left,
+    Two = Right,
+    LeftOrFirst = Left,
+    RightOrSecond = Right,
 }

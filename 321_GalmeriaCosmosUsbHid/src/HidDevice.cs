@@ -204,7 +204,13 @@ namespace Galmeria.Cosmos.UsbHid
                 {
                     // Blocks until a full input report arrives; TryToDisconnect interrupts the
                     // thread to get out of this wait.
-                    fileStream.Read(report.Buffer, 0, report.Buffer.Length);
+                    if (fileStream.Read(report.Buffer, 0, report.Buffer.Length) == 0)
+                    {
+                        // End of stream: the device file is gone, handled like ERROR_DEVICE_NOT_CONNECTED.
+                        ReadThreadRunning = false;
+                        OnReportReceived(null);
+                        continue;
+                    }
                     OnReportReceived(report);
 
                     lock (DebugLogger)

@@ -297,6 +297,7 @@ namespace Galmeria.Genesis.SoftwareUpdater.Common
 
         private void Transfer()
         {
+            Console.Error.WriteLine("T1");
             state = BG_JOB_STATE.BG_JOB_STATE_CONNECTING;
             foreach (var file in files.Where(f => !f.Completed).ToList())
             {
@@ -318,7 +319,7 @@ namespace Galmeria.Genesis.SoftwareUpdater.Common
                     }
                     if ((notifyFlags & (uint)BG_JOB_NOTIFICATION_TYPE.BG_NOTIFY_JOB_ERROR) != 0)
                     {
-                        (notifyInterface as IBackgroundCopyCallback)?.JobError(this, error);
+                        Notify(callback => callback.JobError(this, error));
                     }
                     return;
                 }
@@ -330,13 +331,15 @@ namespace Galmeria.Genesis.SoftwareUpdater.Common
             state = BG_JOB_STATE.BG_JOB_STATE_TRANSFERRED;
             if ((notifyFlags & (uint)BG_JOB_NOTIFICATION_TYPE.BG_NOTIFY_JOB_TRANSFERRED) != 0)
             {
-                (notifyInterface as IBackgroundCopyCallback)?.JobTransferred(this);
+                Notify(callback => callback.JobTransferred(this));
             }
         }
 
         private void Download(CopyFile file)
         {
+            Console.Error.WriteLine("D1 " + file.RemoteName);
             var request = WebRequest.Create(new Uri(file.RemoteName));
+            Console.Error.WriteLine("D2");
             using (var response = request.GetResponse())
             using (var input = response.GetResponseStream())
             using (var output = new FileStream(file.LocalName + TempSuffix, FileMode.Create, FileAccess.Write))
@@ -371,11 +374,33 @@ namespace Galmeria.Genesis.SoftwareUpdater.Common
             }
         }
 
+        /// <summary>
+        /// Calls the job's callback; as with a COM callback, its failure goes back to the service
+        /// (here: the trace) and never ends the transfer thread.
+        /// </summary>
+        private void Notify(Action<IBackgroundCopyCallback> call)
+        {
+            if (!(notifyInterface is IBackgroundCopyCallback callback))
+            {
+                return;
+            }
+            Console.Error.WriteLine("N1");
+            try
+            {
+                call(callback);
+                Console.Error.WriteLine("N2");
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine("BITS stand-in: callback failed: " + ex);
+            }
+        }
+
         private void NotifyModification()
         {
             if ((notifyFlags & (uint)BG_JOB_NOTIFICATION_TYPE.BG_NOTIFY_JOB_MODIFICATION) != 0)
             {
-                (notifyInterface as IBackgroundCopyCallback)?.JobModification(this, 0);
+                Notify(callback => callback.JobModification(this, 0));
             }
         }
 

@@ -26,7 +26,11 @@ namespace Cosmos.Tests
             try
             {
                 Assert.True(manager.SetDeviceAcceptanceFilter(new ushort[] { 0x1A17 }, CompanyKey, null, null));
-                manager.StartDetecting();
+                // The manager's message pump is a BackgroundWorker; started off the test's
+                // synchronization context, it is not counted as an operation the test waits for.
+                var starter = new Thread(manager.StartDetecting);
+                starter.Start();
+                starter.Join();
 
                 ICosmosDevice device = Assert.Single(manager.GetAttachedDevices());
                 Assert.Equal("LeylineDevice", device.GetType().Name);

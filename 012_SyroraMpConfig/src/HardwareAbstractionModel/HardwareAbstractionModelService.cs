@@ -134,7 +134,7 @@ namespace Syrora.MpConfig.HardwareAbstractionModel
                 genericModel,
                 releasePackageVersion,
                 hardwarePlatform,
-                Hipc.ApplicationType.Runtime);
+                ApplicationType.Runtime);
 
             return this.documentRetrieval.RetrieveActionsBindings(
                 genericModel,
@@ -168,7 +168,7 @@ namespace Syrora.MpConfig.HardwareAbstractionModel
                 genericModel,
                 releasePackageVersion,
                 hardwarePlatform,
-                Hipc.ApplicationType.Runtime);
+                ApplicationType.Runtime);
 
             return this.documentRetrieval.RetrieveActionsHelpers(
                 genericModel,
@@ -200,7 +200,7 @@ namespace Syrora.MpConfig.HardwareAbstractionModel
                 genericModel,
                 releasePackageVersion,
                 hardwarePlatform,
-                Hipc.ApplicationType.Runtime);
+                ApplicationType.Runtime);
 
             return documentRetrieval.RetrieveActionWorkflow(
                 genericModel,
@@ -248,7 +248,7 @@ namespace Syrora.MpConfig.HardwareAbstractionModel
                 genericModel,
                 releasePackageVersion,
                 hardwarePlatform,
-                Hipc.ApplicationType.Runtime);
+                ApplicationType.Runtime);
 
             return this.documentRetrieval.RetrieveEffectsTransformations(
                 genericModel,
@@ -282,7 +282,7 @@ namespace Syrora.MpConfig.HardwareAbstractionModel
                 genericModel,
                 releasePackageVersion,
                 hardwarePlatform,
-                Hipc.ApplicationType.Runtime);
+                ApplicationType.Runtime);
 
             return documentRetrieval.RetrieveEffectsDataflows(
                 genericModel,
@@ -311,7 +311,7 @@ namespace Syrora.MpConfig.HardwareAbstractionModel
                 genericModel,
                 releasePackageVersion,
                 hardwarePlatform,
-                Hipc.ApplicationType.Runtime);
+                ApplicationType.Runtime);
 
             return this.documentRetrieval.RetrieveEffectsWorkers(genericModel, releasePackageVersion, esPlatformTarget);
         }
@@ -472,7 +472,7 @@ namespace Syrora.MpConfig.HardwareAbstractionModel
                 genericModel,
                 releasePackageVersion,
                 hardwarePlatform,
-                Hipc.ApplicationType.Runtime);
+                ApplicationType.Runtime);
 
             return this.documentRetrieval.RetrieveRuntimeMemoryMap(
                 genericModel,
@@ -501,7 +501,7 @@ namespace Syrora.MpConfig.HardwareAbstractionModel
                 genericModel,
                 releasePackageVersion,
                 hardwarePlatform,
-                Hipc.ApplicationType.Runtime);
+                ApplicationType.Runtime);
 
             return this.documentRetrieval.RetrieveRuntimeCommandMap(
                 genericModel,
@@ -577,7 +577,7 @@ namespace Syrora.MpConfig.HardwareAbstractionModel
                 genericModel,
                 releasePackageVersion,
                 hardwarePlatform,
-                Hipc.ApplicationType.Runtime);
+                ApplicationType.Runtime);
 
             return this.documentRetrieval.RetrieveFdsmEffectsMappings(
                 genericModel,
@@ -690,7 +690,7 @@ namespace Syrora.MpConfig.HardwareAbstractionModel
                 genericModel,
                 releasePackageVersion,
                 hardwarePlatform,
-                Hipc.ApplicationType.Runtime);
+                ApplicationType.Runtime);
 
             // We ignore the value if it is 0 (default - unset)
             if (esPlatformTargetUid > 0)

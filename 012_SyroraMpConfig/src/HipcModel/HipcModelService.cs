@@ -1662,8 +1662,8 @@ namespace Syrora.MpConfig.HipcModel
 
             // Supplied brand and generic model values take precedence over the portfolio's.
             // ResolveStringProperty only takes them when they are strings.
-            propertyDictionary.Add(this.ResolveStringProperty(properties, "HIPC.InternalInstrumentBrand", instrumentModelNode.Element(HipcXml.InternalInstrumentBrandXName).Attribute(HipcXml.IdXName).Value));
-            var genericModelProperty = this.ResolveStringProperty(properties, "HIPC.GenericModel", instrumentModelNode.Parent.Attribute(HipcXml.IdXName).Value);
+            propertyDictionary.Add(ResolveStringProperty(properties, "HIPC.InternalInstrumentBrand", instrumentModelNode.Element(HipcXml.InternalInstrumentBrandXName).Attribute(HipcXml.IdXName).Value));
+            var genericModelProperty = ResolveStringProperty(properties, "HIPC.GenericModel", instrumentModelNode.Parent.Attribute(HipcXml.IdXName).Value);
             propertyDictionary.Add(genericModelProperty);
 
             // Checksums are attached only for development models while checks are enabled. They
@@ -1687,7 +1687,7 @@ namespace Syrora.MpConfig.HipcModel
             }
 
             string hardwarePlatform = foundPlatformVariationMapping.Key;
-            propertyDictionary.Add(this.ResolveStringProperty(properties, HipcModelConstants.HardwarePlatformValueProperty, hardwarePlatform));
+            propertyDictionary.Add(ResolveStringProperty(properties, HipcModelConstants.HardwarePlatformValueProperty, hardwarePlatform));
 
             var incompleteVariations = new Dictionary<string, string[]>();
             foreach (var x in foundPlatformVariationMapping.Value)
@@ -2854,7 +2854,7 @@ namespace Syrora.MpConfig.HipcModel
 
                 return new ActivationResult
                 {
-                    ActivationKind = entitlementActivationResult.ActivationKind,
+                    ActivationKind = (ActivationResult.Kind)entitlementActivationResult.ActivationKind,
                     PortfolioModified = entitlementActivationResult.PortfolioModified,
                     PortfolioSaved = entitlementActivationResult.PortfolioSaved,
                     ValidCode = entitlementActivationResult.ValidCode

@@ -135,7 +135,7 @@ public class PhoenixAccessSupport : IPhoenixAccessSupport
 
         // Find hw restrictions based on platform and updated instrument model
         var hardwarePlatformDoc = genericModelDoc.Element("HardwarePlatforms").Elements("HardwarePlatform").Single(platform => platform.Attribute("Id").Value == hardwarePlatform);
-        var instrumentFeaturesSupportedByHardwarePlatform = hardwarePlatformResolver.MapInstrumentToHardwarePlatform(convertedPropertiesSupportedByGenericModelDoc, hardwarePlatformDoc, isCrossConflictResolutionRequired: false);
+        var instrumentFeaturesSupportedByHardwarePlatform = hardwarePlatformResolver.MapInstrumentToHardwarePlatform(convertedPropertiesSupportedByGenericModelDoc, hardwarePlatformDoc, useStrictMatching: false);
         // Any non-conforming feature rejects the whole device.
         if (instrumentFeaturesSupportedByHardwarePlatform.Any(x => !x.Conforming))
         {

@@ -9,7 +9,7 @@ public interface IRemotePackageProvider
     /// Each call returns its packages together with the configuration and any error, so callers
     /// should check errorInformation before trusting packages.
     /// </summary>
-    Task<(IEnumerable<(PackageDescriptionInternal packageDescription, BrandingInformation[] Brandings)> packages, PcsConfiguration pcsConfiguration, ErrorInformation errorInformation)> GetAllReleasePackages();
+    Task<(IEnumerable<(PackageDescriptionInternal packageInfo, BrandingInformation[] brandingInfo)> packages, PcsConfiguration pcsConfiguration, ErrorInformation errorInformation)> GetAllReleasePackages();
 
     Task<(IEnumerable<PackageDescriptionInternal> packages, PcsConfiguration pcsConfiguration, ErrorInformation errorInformation)> GetAllHiidPackages();
     

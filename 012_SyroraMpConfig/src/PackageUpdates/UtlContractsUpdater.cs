@@ -465,7 +465,7 @@ public class UtlContractsUpdater : IUtlContractsUpdater
             return (Array.Empty<PackageDescriptionInternal>(), errorInformation);
         
         var (descriptionInternal, brandingInformation) = packages
-            .FirstOrDefault(x => x.description.Uid == genericModelUid && x.description.Version.MajorMinorEquals(releasePackageVersion));
+            .FirstOrDefault(x => x.packageInfo.Uid == genericModelUid && x.packageInfo.Version.MajorMinorEquals(releasePackageVersion));
         // Both parts of the tuple are null only when no package matched, as FirstOrDefault then
         // returns the default tuple.
         if (descriptionInternal == null && brandingInformation == null)

@@ -11,8 +11,8 @@ using Syrora.OneApp.Lib.Storage.Database;
 using Syrora.OneApp.Lib.Storage.ImplementationContracts.Database;
 using Syrora.OneApp.Lib.Storage.IO;
 using Syrora.OneApp.Lib.Storage.Migration;
-#if ANDROID
 using Syrora.OneApp.Lib.Storage.Migration.Version;
+#if ANDROID
 using Syrora.OneApp.Lib.Storage.Migration.LegacySecureStorage;
 #endif
 using Syrora.OneApp.Lib.Storage.RepetitiveDisconnectionsNotification;
@@ -95,8 +95,8 @@ public static class StorageComposition
     private static void RegisterMigration(IRegistrator registrator)
     {
         registrator.RegisterMany<LegacyStorageMigrationMonitor>(Reuse.Singleton);
-#if ANDROID
         registrator.Register<ILegacyVersionTracking, LegacyVersionTracking>(Reuse.Singleton);
+#if ANDROID
         registrator.Register<ILegacyDataManager, LegacyDataManager>();
 #endif
         registrator.Register<ILegacyStorageMigrationService, LegacyStorageMigrationService>();

@@ -15,5 +15,11 @@ namespace Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes
         Maintenance,
         [EnumMember]
         Uninitialized,
+        [EnumMember]
+        Production,
+        [EnumMember]
+        Test,
+        [EnumMember]
+        Service,
     }
 }

@@ -22,5 +22,9 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         RamAndNvram = 6,
         Background = 7,
         LoadToRuntimeMemoryOnly = 8,
+        None = 9,
+        DefaultIsi = 10,
+        TargetIsi = 11,
+        UserMemory = 12,
     }
 }

@@ -13,5 +13,7 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         Primary,
         [EnumMember]
         Maintenance,
+        HA1,
+        HA1Maintenance,
     }
 }

@@ -27,6 +27,7 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         /// </summary>
         Clean = Both,
         User = Both,
-        Mixed = Both
+        Mixed = Both,
+        Cfg = 8,
     }
 }

@@ -28,5 +28,7 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         /// Only the chip cache is set up; nothing is written to the instrument.
         /// </summary>
         CacheOnly = Cache,
+        ReadWrite = 0x0080,
+        WriteOnly = 0x0100,
     }
 }

@@ -13,5 +13,8 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         OpenSessionIfClosed = 4,
         Persistent = 5,
         RestoreToPrevious = 6,
+        PointerToHiSession = 7,
+        ReleaseSession = 8,
+        KeepSession = KeepHiSession,
     }
 }

@@ -4,7 +4,6 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace Syrora.MpHal.DeviceSimulationEngine.Composition
 {
-    using SimulatorInterface.SimulationModel;
 
     /// <summary>
     /// Registers the simulation engine and every block factory in the container, all as singletons.

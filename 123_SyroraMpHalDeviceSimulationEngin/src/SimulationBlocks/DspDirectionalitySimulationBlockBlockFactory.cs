@@ -1,4 +1,3 @@
-using Syrora.MpHal.DeviceSimulationEngine.SimulationBlocks.DspDirectionality;
 
 namespace Syrora.MpHal.DeviceSimulationEngine.SimulationBlocks
 {

@@ -4,7 +4,6 @@ using System.Linq;
 
 namespace Syrora.MpHal.DeviceSimulationEngine.SimulationBlocks
 {
-    using SimulatorInterface.SimulationModel;
 
     /// <summary>
     /// Turns a single-channel level spectrum into front and rear complex spectra by applying each

@@ -5,7 +5,6 @@ using System.Numerics;
 
 namespace Syrora.MpHal.DeviceSimulationEngine.SimulationBlocks
 {
-    using SimulatorInterface.SimulationModel;
 
     /// <summary>
     /// Applies normalization and sensitivity per channel, and keeps the input's channel count in

@@ -2,7 +2,6 @@ using Syrora.MpHal.DeviceSimulationEngine.SimulationBlocks;
 
 namespace Syrora.MpHal.DeviceSimulationEngine.SimulationBlocks
 {
-    using SimulatorInterface.SimulationModel;
 
     /// <summary>
     /// Builds a MicrophoneSimulationBlock; settings of any other type arrive in the block as null.

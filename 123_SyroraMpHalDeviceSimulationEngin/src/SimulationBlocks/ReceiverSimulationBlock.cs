@@ -1,6 +1,5 @@
 namespace Syrora.MpHal.DeviceSimulationEngine.SimulationBlocks
 {
-    using SimulatorInterface.SimulationModel;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -2,7 +2,6 @@ using System;
 
 namespace Syrora.MpHal.DeviceSimulationEngine.SimulationBlocks
 {
-    using SimulatorInterface.SimulationModel;
 
     /// <summary>
     /// Connects a factory to the settings type it handles by way of SettingsType.

@@ -1,6 +1,5 @@
 namespace Syrora.MpHal.DeviceSimulationEngine.SimulationBlocks
 {
-    using SimulatorInterface.SimulationModel;
 
     /// <summary>
     /// Runs the same processing as FrontEndSimulationBlock but registers under its own settings

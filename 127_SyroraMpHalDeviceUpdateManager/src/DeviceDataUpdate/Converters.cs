@@ -9,13 +9,13 @@ namespace Syrora.MpHal.DeviceUpdateManager.DeviceDataUpdate
     /// </summary>
     internal static class Converters
     {
-        public static PackageCategory Convert(this Syrora.MpHal.DeviceUpdateManagerInterface.PackageCategory packageCategory)
+        public static ChipService.PackageCategory Convert(this Syrora.MpHal.DeviceUpdateManager.PackageCategory packageCategory)
         {
             // Only Nda is mapped, so any other category raises ArgumentOutOfRangeException.
             switch (packageCategory)
             {
-                case DeviceUpdateManagerInterface.PackageCategory.Nda:
-                    return PackageCategory.Nda;
+                case DeviceUpdateManager.PackageCategory.Nda:
+                    return ChipService.PackageCategory.Nda;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(packageCategory), packageCategory, null);
             }
@@ -25,20 +25,20 @@ namespace Syrora.MpHal.DeviceUpdateManager.DeviceDataUpdate
         /// Despite the parameter name, this converts an update status. A new chip status value must
         /// be added here, or it will throw.
         /// </summary>
-        public static DeviceUpdateManagerInterface.DeviceDataUpdateStatus Convert(this ChipService.DeviceDataUpdateStatus packageCategory)
+        public static DeviceUpdateManager.DeviceDataUpdateStatus Convert(this ChipService.DeviceDataUpdateStatus packageCategory)
         {
             switch (packageCategory)
             {
                 case ChipService.DeviceDataUpdateStatus.Unknown:
-                    return DeviceUpdateManagerInterface.DeviceDataUpdateStatus.Unknown;
+                    return DeviceUpdateManager.DeviceDataUpdateStatus.Unknown;
                 case ChipService.DeviceDataUpdateStatus.NotInUpdateMode:
-                    return DeviceUpdateManagerInterface.DeviceDataUpdateStatus.NotInUpdateMode;
+                    return DeviceUpdateManager.DeviceDataUpdateStatus.NotInUpdateMode;
                 case ChipService.DeviceDataUpdateStatus.UpdateReady:
-                    return DeviceUpdateManagerInterface.DeviceDataUpdateStatus.UpdateReady;
+                    return DeviceUpdateManager.DeviceDataUpdateStatus.UpdateReady;
                 case ChipService.DeviceDataUpdateStatus.ProcessingUpdate:
-                    return DeviceUpdateManagerInterface.DeviceDataUpdateStatus.ProcessingUpdate;
+                    return DeviceUpdateManager.DeviceDataUpdateStatus.ProcessingUpdate;
                 case ChipService.DeviceDataUpdateStatus.Updated:
-                    return DeviceUpdateManagerInterface.DeviceDataUpdateStatus.Updated;
+                    return DeviceUpdateManager.DeviceDataUpdateStatus.Updated;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(packageCategory), packageCategory, null);
             }

@@ -84,7 +84,7 @@ namespace Syrora.MpHal.DeviceUpdateManager.DeviceDataUpdate
 
         public async Task<IReadOnlyDictionary<string, object>> GetCurrentDeviceDataUpdatePackageAsync(PackageCategory packageCategory)
         {
-            this.logger?.Debug(message: nameof(this.GetCurrentDeviceDataUpdatePackageAsync));
+            this.logger?.Debug(logMessage: nameof(this.GetCurrentDeviceDataUpdatePackageAsync));
 
             try
             {
@@ -111,7 +111,7 @@ namespace Syrora.MpHal.DeviceUpdateManager.DeviceDataUpdate
 
         public async Task<DeviceDataStatus> GetDeviceDataUpdateStatusAsync()
         {
-            this.logger?.Debug(message: nameof(this.GetDeviceDataUpdateStatusAsync));
+            this.logger?.Debug(logMessage: nameof(this.GetDeviceDataUpdateStatusAsync));
 
             try
             {
@@ -139,7 +139,7 @@ namespace Syrora.MpHal.DeviceUpdateManager.DeviceDataUpdate
 
         public async Task ApplyDeviceDataUpdatePackageAsync(Guid updateToken, DeviceDataUpdatePackage updatePackage, PackageCategory packageCategory)
         {
-            this.logger?.Debug(message: nameof(this.ApplyDeviceDataUpdatePackageAsync));
+            this.logger?.Debug(logMessage: nameof(this.ApplyDeviceDataUpdatePackageAsync));
 
             try
             {
@@ -180,7 +180,7 @@ namespace Syrora.MpHal.DeviceUpdateManager.DeviceDataUpdate
 
         public async Task<int> GetKeyIdAsync()
         {
-            this.logger?.Debug(message: nameof(this.GetKeyIdAsync));
+            this.logger?.Debug(logMessage: nameof(this.GetKeyIdAsync));
             try
             {
                 var chipCommand = new GetKeyIdChipCommand();

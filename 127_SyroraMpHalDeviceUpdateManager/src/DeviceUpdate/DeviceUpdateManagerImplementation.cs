@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;
 using System.Threading.Tasks;
-using Syrora.MpHal.DeviceUpdateManagerInterface;
+using Syrora.MpHal.DeviceUpdateManager;
 using Syrora.MpHal.ChipService;
 using Syrora.MpHal.LoggingInterface;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Syrora.MpHal.ChipService;
-using Syrora.MpHal.DeviceUpdateManagerInterface;
+using Syrora.MpHal.DeviceUpdateManager;
 
 namespace Syrora.MpHal.DeviceUpdateManager.DeviceUpdate
 {

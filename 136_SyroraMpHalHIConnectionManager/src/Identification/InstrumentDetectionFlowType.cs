@@ -9,6 +9,7 @@ namespace Syrora.MpHal.HIConnectionManager.Identification
         Cosmic,
         Phoenix,
         Fusion,
-        Legacy
+        Legacy,
+        PhoenixPartial,
     }
 }

@@ -63,7 +63,7 @@ namespace Syrora.MpHal.HIConnectionManager.Identification
                     default:
                         // Any other family stops detection with an exception instead of falling
                         // back to Legacy.
-                        throw new ChipServiceException(ErrorId.Undefined, false, $"The ChipFamily '{chipFamily}' of the connected instrument is not supported in this version.");
+                        throw new ChipServiceException(ChipService.ErrorId.Undefined, false, $"The ChipFamily '{chipFamily}' of the connected instrument is not supported in this version.");
                 }
                 cancellationToken.ThrowIfCancellationRequested();
 

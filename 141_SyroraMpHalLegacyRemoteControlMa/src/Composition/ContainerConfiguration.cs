@@ -1,4 +1,4 @@
-using Syrora.MpHal.LegacyRemoteControlManagerInterface;
+using Syrora.MpHal.LegacyRemoteControlManager;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Syrora.MpHal.LegacyRemoteControlManager.Composition;

@@ -1,5 +1,5 @@
 using Syrora.MpHal.ChipService;
-using Syrora.MpHal.LegacyRemoteControlManagerInterface;
+using Syrora.MpHal.LegacyRemoteControlManager;
 using Syrora.MpHal.LoggingInterface;
 
 namespace Syrora.MpHal.LegacyRemoteControlManager.LegacyRemoteControlState;

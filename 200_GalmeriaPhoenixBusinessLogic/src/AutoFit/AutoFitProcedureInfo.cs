@@ -28,6 +28,8 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         /// <summary>
         /// Presentation of insertion gain procedure with real speech procedure.
         /// </summary>
-        Speechmapping
+        Speechmapping,
+        // Names other callers use
+        AutoFit
     }
 }

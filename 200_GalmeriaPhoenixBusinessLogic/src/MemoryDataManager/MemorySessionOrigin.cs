@@ -12,6 +12,8 @@ namespace Galmeria.Phoenix.BusinessLogic.MemoryDataManager
         /// <summary>
         /// Session came from hearing instrument.
         /// </summary>
-        HearingInstrument
+        HearingInstrument,
+        Unknown,
+        Merge,
     }
 }

@@ -10,5 +10,6 @@ namespace Galmeria.Phoenix.BusinessLogic.DeviceDataUpdate
         /// </summary>
         SpokenNotifications,
         SpokenNotification = SpokenNotifications,
+        SpeakerLanguage = SpokenNotifications,
     }
 }

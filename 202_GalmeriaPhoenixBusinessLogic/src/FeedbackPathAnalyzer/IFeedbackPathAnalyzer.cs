@@ -49,7 +49,10 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackPathAnalyzer
         /// The criteria are bad, re take FPA must be done
         /// </summary>
         [EnumMember]
-        ErrorInMeasurement
+        ErrorInMeasurement,
+        Bad,
+        StimulusTooLoud,
+        StimulusTooWeak,
     }
 
     /// <summary>
@@ -86,6 +89,11 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackPathAnalyzer
         /// One or more instruments has raised a fault
         /// </summary>
         [EnumMember]
-        Faulted
+        Faulted,
+        Done,
+        Failure,
+        NotYetMeasured,
+        Succeeded,
+        Idle,
     }
 }

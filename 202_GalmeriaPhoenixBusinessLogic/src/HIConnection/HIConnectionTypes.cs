@@ -82,7 +82,8 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         /// <para>This is done automatically during corresponding Phoenix update steps (MUTP 5040).</para>
         /// </summary>
         [EnumMember]
-        DeviceUpdate
+        DeviceUpdate,
+        Aborted,
 
     }
 
@@ -285,6 +286,12 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         /// background operation is needed.
         /// </summary>
         [EnumMember]
-        BackgroundOperationNotNecessary = 4096
+        BackgroundOperationNotNecessary = 4096,
+        CheckingSettings = 8192,
+        UploadingSettings = 16384,
+        DownloadingSettings = 32768,
+        MeasurementActive = 65536,
+        WaitingForBackgroundOperation = 131072,
+        BackgroundOperationActive = 262144,
     }
 }

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine;
-using Galmeria.Phoenix.BusinessLogic.AudiologicalContracts;
+// using Galmeria.Phoenix.BusinessLogic.AudiologicalContracts;
 using Galmeria.Phoenix.BusinessLogic.AutoFitEngine;
 using Galmeria.Phoenix.BusinessLogic.ClientEngine;
 using Galmeria.Phoenix.BusinessLogic.ClientManager.Util;
@@ -22,7 +22,7 @@ using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.ComponentConfiguration;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
 using Syrora.AudiologyService;
-using Syrora.AudiologyService.Contracts;
+// using Syrora.AudiologyService.Contracts;
 using Syrora.MpConfig;
 using AudiologyService = Syrora.AudiologyService;
 

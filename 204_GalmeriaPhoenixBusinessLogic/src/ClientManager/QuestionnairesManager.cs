@@ -7,10 +7,10 @@ using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.BusinessLogic.ClientManager.Util;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Configuration.Export;
+// using Galmeria.Phoenix.Configuration.Export;
 using System;
 using System.Collections.Generic;
-using Galmeria.Phoenix.BusinessLogic.ClinicalPatient;
+// using Galmeria.Phoenix.BusinessLogic.ClinicalPatient;
 using Syrora.MpConfig;
 
 namespace Galmeria.Phoenix.BusinessLogic.ClientManager

@@ -15,7 +15,9 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionStorage
     /// </summary>
     [Export(typeof(ISessionStorage), typeof(IMediumConnectionStorage), typeof(IRemConnectionStorage), typeof(IHiUpgradeSessionStorage),
             typeof(IDeviceUpgradeSessionStorage), typeof(IRemoteAssistanceStorage), IsSingleton = true)]
-    public sealed class Storage : ILoggable, ISessionStorage, IMediumConnectionStorage, IRemConnectionStorage, IDeviceUpgradeSessionStorage, IRemoteAssistanceStorage, IHiUpgradeSessionStorage
+    public sealed partial class Storage : ILoggable, ISessionStorage, IMediumConnectionStorage, IRemConnectionStorage, IDeviceUpgradeSessionStorage, IRemoteAssistanceStorage, IHiUpgradeSessionStorage,
+        IAwareAsyncStoreTransaction<SessionData, CommitSessionDataTransactionSettings>, IAwareAsyncStoreTransaction<MediumConnectionSession, UnitType>, IAwareAsyncStoreTransaction<RemConnectionSession, UnitType>,
+        IAwareAsyncStoreTransaction<DeviceUpgradeSession, UnitType>, IAwareAsyncStoreTransaction<HiUpgradeSession, UnitType>
     {
         /// <summary>
         /// Only the medium connection, REM connection and fitting session handlers use this. They

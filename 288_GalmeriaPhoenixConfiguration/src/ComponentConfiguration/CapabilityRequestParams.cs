@@ -1,5 +1,5 @@
 using System.Globalization;
-using Galmeria.Phoenix.Configuration.ActivationCodes;
+// using Galmeria.Phoenix.Configuration.ActivationCodes;
 using Newtonsoft.Json;
 using System;
 

@@ -4,7 +4,7 @@ using Syrora.MpConfig.Composition;
 using Syrora.MpConfig.Core;
 using Microsoft.Extensions.Logging;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
-using Galmeria.Phoenix.Configuration.WebSockets;
+// using Galmeria.Phoenix.Configuration.WebSockets;
 using ILogger = Microsoft.Extensions.Logging.ILogger;
 
 namespace Galmeria.Phoenix.Configuration.ComponentConfiguration
@@ -83,7 +83,7 @@ namespace Galmeria.Phoenix.Configuration.ComponentConfiguration
             // for a missing document.
             var document = throwExceptionIfNotFound
                 ? BackendReaderService.RetrieveDocument(name)
-                : BackendReaderService.TryRetrieveDocument(name);
+                : BackendReaderService.TryRetrieveDocument(name, null);
 
             // A missing document skips toggle processing and returns null, so callers of the Try
             // method must check for null.

@@ -138,7 +138,7 @@ namespace Galmeria.Phoenix.Configuration.ComponentConfiguration
                 return null;
             }
 
-            var document = BackendReaderService.TryRetrieveDocument("FirmwareUpdates.UpdatePackageMetadata." + iimUid + "." + hwpcUid);
+            var document = BackendReaderService.TryRetrieveDocument("FirmwareUpdates.UpdatePackageMetadata." + iimUid + "." + hwpcUid, null);
 
             if (document == null)
             {

@@ -35,7 +35,7 @@ namespace Galmeria.Phoenix.Configuration.LegacyHandling
             if (backendReaderService == null)
             {
                 var exception = new ArgumentException("ConfigurationBackend Service can't be null", nameof(backendReaderService));
-                Logger?.LogError(exception.GetDetailedException(verbose: true));
+                Logger?.LogError(exception.GetDetailedException(printStackTrace: true));
                 throw exception;
             }
         }

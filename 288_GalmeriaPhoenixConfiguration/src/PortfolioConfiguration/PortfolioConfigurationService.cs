@@ -4,7 +4,7 @@ using System.Xml.Linq;
 using Syrora.MpConfig.Composition;
 using Syrora.MpConfig.Core;
 using Microsoft.Extensions.Logging;
-using Galmeria.Phoenix.Configuration.PortfolioConfiguration.ActivationCodes;
+// using Galmeria.Phoenix.Configuration.PortfolioConfiguration.ActivationCodes;
 
 namespace Galmeria.Phoenix.Configuration.PortfolioConfiguration;
 

@@ -4,7 +4,6 @@ using System.Numerics;
 
 namespace Syrora.MpHal.DeviceSimulationEngine.SimulationBlocks.DspGainPath
 {
-	using SimulatorInterface.SimulationModel;
 
 	/// <summary>
 	/// Derives per-band compressor gain from input levels using calibration, mapping and kneepoint

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Syrora.MpHal.ChipService;
 using Syrora.MpHal.ChipService.ChipCommands;
 using Syrora.MpHal.ChipService.ChipCommands.DeviceUpdate;
-using Syrora.MpHal.DeviceUpdateManagerInterface;
+using Syrora.MpHal.DeviceUpdateManager;
 using ChipCommands = Syrora.MpHal.ChipService.ChipCommands;
 
 namespace Syrora.MpHal.DeviceUpdateManager.DeviceUpdate.States

@@ -1,6 +1,6 @@
 using Syrora.MpHal.ChipService;
 using Syrora.MpHal.ChipService.ChipCommands;
-using Syrora.MpHal.DeviceUpdateManagerInterface;
+using Syrora.MpHal.DeviceUpdateManager;
 
 namespace Syrora.MpHal.DeviceUpdateManager.DeviceUpdate.States
 {

@@ -28,13 +28,15 @@ namespace Syrora.MpHal.HearingInstrumentCore.Extensions.Spectrum
         {
             Flat,
             Log10,
-            Linear
+            Linear,
+            Overall = Linear,
         }
 
         public enum InterpolationMethod
         {
             Log10,
-            Linear
+            Linear,
+            PiecewiseLinear = Linear,
         }
 
         /// <summary>

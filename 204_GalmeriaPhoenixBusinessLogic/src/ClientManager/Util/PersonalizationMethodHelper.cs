@@ -1,13 +1,13 @@
 using System;
-using Galmeria.Phoenix.BusinessLogic.ClinicalPatient;
+// using Galmeria.Phoenix.BusinessLogic.ClinicalPatient;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Syrora.AudiologyService;
 using System.Linq;
-using Galmeria.Phoenix.BusinessLogic.FittingDbCommon;
-using Galmeria.Phoenix.BusinessLogic.Util;
-using Galmeria.Phoenix.HearingCare.Logic.ClientEngine.Infrastructure;
+// using Galmeria.Phoenix.BusinessLogic.FittingDbCommon;
+// using Galmeria.Phoenix.BusinessLogic.Util;
+// using Galmeria.Phoenix.HearingCare.Logic.ClientEngine.Infrastructure;
 
 namespace Galmeria.Phoenix.BusinessLogic.ClientManager.Util
 {

@@ -1,0 +1,29 @@
+namespace Galmeria.Phoenix
+{
+    /// <summary>
+    /// The value of one side of a <see cref="Sideable{T}"/>, together with its side.
+    /// </summary>
+    public sealed class SidedValue<T>
+    {
+        public SidedValue(StrictSide side, T value)
+        {
+            this.Side = side;
+            this.Value = value;
+        }
+
+        public StrictSide Side { get; }
+
+        public T Value { get; }
+    }
+
+    public static partial class SideableExtensions
+    {
+        /// <summary>
+        /// The values of <paramref name="sideable"/> on the sides that <paramref name="sides"/> holds.
+        /// </summary>
+        public static IEnumerable<SidedValue<T>> SidedValuesForSides<T, TSides>(this Sideable<T> sideable, Sideable<TSides> sides)
+        {
+            return sides.StrictSides().Select(side => new SidedValue<T>(side, sideable.Value(side))).ToList();
+        }
+    }
+}

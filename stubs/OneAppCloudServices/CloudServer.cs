@@ -1,0 +1,196 @@
+// Plain stand-in for the app's cloud services (not reachable here), served on loopback:
+//  - the cloud configuration service: POST /{capabilityName}/{capabilityVersion} answers the capability
+//    given to it, wrapped as {"version","message","data"}, with an ETag; the caller's If-None-Match
+//    equal to it gets 304; a wrong Authorization header gets 401; an unknown capability 404.
+//  - the core dump logging service: POST {prefix}/GetLastStoredCoreDump answers the highest stored
+//    core dump id of the serial number (or null), POST {prefix}/LogCoreDumpData stores the items;
+//    a wrong Ocp-Apim-Subscription-Key gets 401.
+// A service can be set to be unavailable (503) for its next requests.
+using System.Collections.Concurrent;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace OneAppCloudServices
+{
+    public sealed class CloudServer : IDisposable
+    {
+        private readonly HttpListener _listener = new();
+        private readonly ConcurrentDictionary<string, string> _capabilities = new(StringComparer.OrdinalIgnoreCase);
+        private readonly ConcurrentDictionary<string, SortedSet<long>> _coreDumps = new();
+        private readonly string _authorizationKey;
+        private readonly string _coreDumpSubscriptionKey;
+        private int _unavailableRequests;
+        private readonly CancellationTokenSource _stop = new();
+
+        public CloudServer(int port, string authorizationKey, string coreDumpSubscriptionKey)
+        {
+            _authorizationKey = authorizationKey;
+            _coreDumpSubscriptionKey = coreDumpSubscriptionKey;
+            BaseAddress = $"http://127.0.0.1:{port}/";
+            _listener.Prefixes.Add(BaseAddress);
+            _listener.Start();
+            _ = Task.Run(ServeAsync);
+        }
+
+        public string BaseAddress { get; }
+
+        public string CoreDumpEndpoint => BaseAddress + "coredumps";
+
+        /// <summary>Number of requests received, all services together.</summary>
+        public int RequestCount;
+
+        /// <summary>Answers the capability with this JSON (the "data" part).</summary>
+        public void SetCapability(string name, string dataJson) => _capabilities[name] = dataJson;
+
+        /// <summary>The next <paramref name="count"/> requests get 503 Service Unavailable.</summary>
+        public void MakeUnavailableFor(int count) => Interlocked.Exchange(ref _unavailableRequests, count);
+
+        public IReadOnlyCollection<long> StoredCoreDumpIds(string serialNumber) =>
+            _coreDumps.TryGetValue(serialNumber, out var ids) ? ids.ToArray() : Array.Empty<long>();
+
+        private async Task ServeAsync()
+        {
+            while (!_stop.IsCancellationRequested)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = await _listener.GetContextAsync();
+                }
+                catch (Exception) when (_stop.IsCancellationRequested || !_listener.IsListening)
+                {
+                    return;
+                }
+
+                _ = Task.Run(() => Handle(context));
+            }
+        }
+
+        private void Handle(HttpListenerContext context)
+        {
+            var response = context.Response;
+            try
+            {
+                Interlocked.Increment(ref RequestCount);
+                if (Interlocked.Decrement(ref _unavailableRequests) >= 0)
+                {
+                    Reply(response, HttpStatusCode.ServiceUnavailable, null);
+                    return;
+                }
+
+                var path = context.Request.Url!.AbsolutePath.Trim('/');
+                var body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                if (context.Request.HttpMethod != "POST")
+                    Reply(response, HttpStatusCode.MethodNotAllowed, null);
+                else if (path.StartsWith("coredumps/", StringComparison.OrdinalIgnoreCase))
+                    HandleCoreDumps(context, path.Substring("coredumps/".Length), body);
+                else
+                    HandleCapability(context, path);
+            }
+            catch (Exception e)
+            {
+                Reply(response, HttpStatusCode.InternalServerError, JsonSerializer.Serialize(new { error = e.Message }));
+            }
+        }
+
+        private void HandleCapability(HttpListenerContext context, string path)
+        {
+            var parts = path.Split('/');
+            if (context.Request.Headers["Authorization"] != _authorizationKey)
+            {
+                Reply(context.Response, HttpStatusCode.Unauthorized, null);
+                return;
+            }
+
+            if (parts.Length != 2 || !_capabilities.TryGetValue(parts[0], out var data))
+            {
+                Reply(context.Response, HttpStatusCode.NotFound, null);
+                return;
+            }
+
+            var eTag = "\"" + Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(data)))[..16] + "\"";
+            context.Response.Headers["ETag"] = eTag;
+            if (context.Request.Headers["If-None-Match"] == eTag)
+            {
+                Reply(context.Response, HttpStatusCode.NotModified, null);
+                return;
+            }
+
+            var envelope = new JsonObject
+            {
+                ["version"] = parts[1],
+                ["message"] = "OK",
+                ["data"] = JsonNode.Parse(data)
+            };
+            Reply(context.Response, HttpStatusCode.OK, envelope.ToJsonString());
+        }
+
+        private void HandleCoreDumps(HttpListenerContext context, string operation, string body)
+        {
+            if (context.Request.Headers["Ocp-Apim-Subscription-Key"] != _coreDumpSubscriptionKey)
+            {
+                Reply(context.Response, HttpStatusCode.Unauthorized, null);
+                return;
+            }
+
+            var request = JsonNode.Parse(body)!.AsObject();
+            switch (operation)
+            {
+                case "GetLastStoredCoreDump":
+                {
+                    var serial = (string?)Property(request, "serialNumber") ?? string.Empty;
+                    var last = _coreDumps.TryGetValue(serial, out var ids) && ids.Count > 0 ? ids.Max : (long?)null;
+                    Reply(context.Response, HttpStatusCode.OK, last?.ToString() ?? "null");
+                    return;
+                }
+                case "LogCoreDumpData":
+                {
+                    var serial = (string?)Property(Property(request, "hiid")!.AsObject(), "SerialNumber") ?? string.Empty;
+                    var ids = _coreDumps.GetOrAdd(serial, _ => new SortedSet<long>());
+                    lock (ids)
+                    {
+                        foreach (var item in Property(request, "items")!.AsArray())
+                        {
+                            var id = Property(item!.AsObject(), "CoreDumpId");
+                            if (id != null)
+                                ids.Add((long)id);
+                        }
+                    }
+
+                    Reply(context.Response, HttpStatusCode.OK, null);
+                    return;
+                }
+                default:
+                    Reply(context.Response, HttpStatusCode.NotFound, null);
+                    return;
+            }
+        }
+
+        private static JsonNode? Property(JsonObject node, string name) =>
+            node.FirstOrDefault(p => string.Equals(p.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
+
+        private static void Reply(HttpListenerResponse response, HttpStatusCode status, string? json)
+        {
+            response.StatusCode = (int)status;
+            if (json != null)
+            {
+                var bytes = Encoding.UTF8.GetBytes(json);
+                response.ContentType = "application/json";
+                response.ContentLength64 = bytes.Length;
+                response.OutputStream.Write(bytes);
+            }
+
+            response.Close();
+        }
+
+        public void Dispose()
+        {
+            _stop.Cancel();
+            _listener.Stop();
+            _listener.Close();
+        }
+    }
+}

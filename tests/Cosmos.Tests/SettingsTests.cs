@@ -1,0 +1,47 @@
+using System.IO;
+using CosmosDevices;
+using Galmeria.Cosmos;
+
+namespace Cosmos.Tests
+{
+    [Collection("DeviceBus")]
+    public class SettingsTests
+    {
+        private const string Definition = @"<NEBULA>
+  <SETTINGSDEFS device=""Enlil"" version=""2.0"">
+    <TARGET id=""FILE"" key=""0"">
+      <COLLECTION id=""AUDIO"" key=""3"">
+        <SETTING id=""VOLUME"" key=""7"" type=""uint8"" min=""0"" max=""20"" />
+      </COLLECTION>
+    </TARGET>
+  </SETTINGSDEFS>
+</NEBULA>";
+
+        [Fact]
+        public void WritesAndReadsSettingThroughDefinitionFile()
+        {
+            var hid = new NautilusHidDevice(@"\\?\hid#vid_1a17&pid_ffff#8&3c&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}", "Port_#0003.Hub_#0001");
+            ICosmosDevice device = CosmosBus.Attach(hid, 0x1A17);
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(file, Definition);
+                ISettings settings = device.Settings;
+                Assert.NotNull(settings);
+                Assert.True(settings.LoadDefinition(file, "Enlil"), settings.GetLastError());
+
+                Assert.True(settings.WriteSetting("FILE.AUDIO.VOLUME", "12"), settings.GetLastError());
+                Assert.Equal(12, hid.ReadSetting(0, 3, 7));
+
+                hid.StoreSetting(0, 3, 7, 9);
+                Assert.True(settings.ReadSetting("FILE.AUDIO.VOLUME", out string value), settings.GetLastError());
+                Assert.Equal("9", value);
+            }
+            finally
+            {
+                File.Delete(file);
+                CosmosBus.Detach(device, hid);
+            }
+        }
+    }
+}
