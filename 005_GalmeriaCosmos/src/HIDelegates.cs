@@ -54,18 +54,13 @@ namespace Galmeria.Cosmos
         MODE_UNKNOWN = 255, // Used internally only - never returned from Nautilus.
 
         // Names the device families use for the same modes.
-        Bootloader = MODE_BOOTLOADER, Boot = MODE_BOOTLOADER, BootloaderMode = MODE_BOOTLOADER, DEVICEMODE_BOOTLOADER = MODE_BOOTLOADER, Loader = MODE_BOOTLOADER,
-        Application = MODE_APPLICATION, App = MODE_APPLICATION, APP = MODE_APPLICATION, ApplicationMode = MODE_APPLICATION, OperationalMode = MODE_APPLICATION, Normal = MODE_APPLICATION, Run = MODE_APPLICATION,
-        Service = MODE_SERVICE, ServiceMode = MODE_SERVICE, DEVICEMODE_SERVICE = MODE_SERVICE, Maintenance = MODE_SERVICE, Engineering = MODE_SERVICE,
+        // Luna runs image 0/1/2 as DancePad/Button/ueBridge (LunaBoot.SetDeviceMode); Enlil's
+        // application task is its developer (WSPAD) image; the Aurora is reached in service mode.
+        Bootloader = MODE_BOOTLOADER, Boot = MODE_BOOTLOADER, BootloaderMode = MODE_BOOTLOADER, DEVICEMODE_BOOTLOADER = MODE_BOOTLOADER, Loader = MODE_BOOTLOADER, DancePad = MODE_BOOTLOADER,
+        Application = MODE_APPLICATION, App = MODE_APPLICATION, APP = MODE_APPLICATION, ApplicationMode = MODE_APPLICATION, OperationalMode = MODE_APPLICATION, Normal = MODE_APPLICATION, Run = MODE_APPLICATION, Button = MODE_APPLICATION, Developer = MODE_APPLICATION,
+        Service = MODE_SERVICE, ServiceMode = MODE_SERVICE, DEVICEMODE_SERVICE = MODE_SERVICE, Maintenance = MODE_SERVICE, Engineering = MODE_SERVICE, ueBridge = MODE_SERVICE, Feitian = MODE_SERVICE, BootLab = MODE_SERVICE, NJET = MODE_SERVICE,
         Dfu = 3, DfuMode = Dfu, Upgrader = Dfu,
-        Developer = 4,
-        Feitian = 5,
-        BootLab = 6,
-        Button = 7,
-        DancePad = 8,
-        ueBridge = 9,
-        NJET = 10,
-        last = 11,
+        last = 4,
         Unknown = MODE_UNKNOWN, UNKNOWN = MODE_UNKNOWN, Invalid = MODE_UNKNOWN,
     }
 

@@ -1,14 +1,11 @@
 namespace Syrora.OneApp.Lib.User
 {
-    using global::Syrora.OneApp.Lib.InternalFramework.ApplicationConfiguration;
     using global::Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices;
-    using global::Syrora.OneApp.Lib.InternalFramework.ApplicationConfiguration.BackendDefinition;
     using global::Syrora.OneApp.Lib.User.Authentication;
     using global::Syrora.OneApp.Lib.User.Authentication.Identity.CapabilityApi;
     using global::Syrora.OneApp.Lib.User.Authentication.Msal;
     using global::Syrora.OneApp.Lib.User.Authentication.OneCustomer;
     using global::Syrora.OneApp.Lib.User.Authentication.Token;
-    using global::Syrora.OneApp.Lib.User.Consent.Health;
     using global::Syrora.OneApp.Lib.User.Consent.Cache;
     using global::DryIoc;
     using global::Syrora.OneApp.Lib.User.Consent.Cache.TimeMeasure;

@@ -11,5 +11,6 @@ public enum MediumDetectStatus
     [EnumMember]
     Started,
     [EnumMember]
-    Completed
+    Completed,
+    Aborted,
 }

@@ -76,7 +76,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Dsl
 				// For ABR transducers, when the air-conduction audiogram's unit field matches nHL,
 				// the stored ABR corrections are passed in place of the UCL data, so UCL is
 				// ignored for that case.
-				if (*(int*)((byte*)audiogramAC + 4) == dsl_nHL_unit())
+				if (audiogramAC->unit == dsl_nHL_unit())
 				{
 					ptr = abrCorrections;
 				}

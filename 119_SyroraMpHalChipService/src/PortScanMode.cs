@@ -26,10 +26,10 @@ namespace Syrora.MpHal.ChipService
         ScanForPorts = 3,
         ScanForNewPorts = 4,
         DetectStoredPorts = 5,
-        Free = 6,
-        Broadcaster = 7,
-        AllKnownDevices = 8,
-        DiscoverableOnly = 9,
-        All = 10,
+        Free = ScanForPorts,
+        Broadcaster = ScanForPorts,
+        AllKnownDevices = ScanForPorts,
+        DiscoverableOnly = ScanForNewPorts,
+        All = ScanForPorts,
     }
 }

@@ -39,6 +39,15 @@ namespace Syrora.MpHal.LoggingInterface
         /// </summary>
         void Debug(string logMessage, Func<object>[] argsFuncs, [CallerLineNumber]int lineNumber = 0, [CallerMemberName] string caller = "");
 
+        /// <summary>
+        /// Forms that name the caller explicitly (the Windows media pass nameof of the method); no line number.
+        /// </summary>
+        void Debug(string logMessage, string caller) => Debug(logMessage, 0, caller);
+
+        void Debug(Func<string> logMessageFunc, string caller) => Debug(logMessageFunc, 0, caller);
+
+        void Debug(string logMessage, object[] args, string caller) => Debug(logMessage, args, 0, caller);
+
         void Error(string logMessage, [CallerMemberName] string caller = "");
 
         void Error(string logMessage, object[] args, [CallerMemberName] string caller = "");

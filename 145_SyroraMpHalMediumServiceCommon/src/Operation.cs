@@ -70,4 +70,8 @@ public enum Operation
     ///     Reset
     /// </summary>
     Reset = 0x13,
+
+    // The ExpressLink port controller's names: identification and a raw send-and-receive.
+    IDENTIFY = Identification,
+    READ_WRITE_EEPROM = RawSendAndReceive,
 }

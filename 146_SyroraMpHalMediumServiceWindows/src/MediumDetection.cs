@@ -60,7 +60,7 @@ namespace Syrora.MpHal.MediumService.Windows
         /// <param name="mediumDetectionCallbackHandler">IMediumDetectionCallbackHandler.</param>
         /// <param name="scanMethod">The type of scan to be same.</param>
         /// <param name="cts">The CTS.</param>
-        public Task DetectMediums(IMediumDetectionCallbackHandler mediumDetectionCallbackHandler, ScanMethod scanMethod, CancellationTokenSource cts, params string[] mediums)
+        public Task DetectMediumsAsync(IMediumDetectionCallbackHandler mediumDetectionCallbackHandler, ScanMethod scanMethod, CancellationTokenSource cts, params string[] mediums)
         {
             // With no handler there is nowhere to report progress or results, so no scan runs and
             // the returned task completes at once.
@@ -70,7 +70,7 @@ namespace Syrora.MpHal.MediumService.Windows
                 return Task.CompletedTask;
             }
 
-            logger?.Debug(() => FormattableString.Invariant($"Start medium scanning of type: {Enum.GetName(typeof(ScanMethod), scanMethod)}."), nameof(DetectMediums));
+            logger?.Debug(() => FormattableString.Invariant($"Start medium scanning of type: {Enum.GetName(typeof(ScanMethod), scanMethod)}."), nameof(DetectMediumsAsync));
 
             switch (scanMethod)
             {
@@ -646,7 +646,7 @@ namespace Syrora.MpHal.MediumService.Windows
             {
                 // Without properties from the caller, the device is detected again and the first
                 // entry is used. If nothing is detected, the medium keeps only its basic fields.
-                ICollection<IDictionary<string, string>> availableMediums = await mediumController.DetectProgrammingDeviceAsync(true).ConfigureAwait(false);
+                ICollection<IDictionary<string, string>> availableMediums = await mediumController.DetectProgrammingDeviceAsync(true, CancellationToken.None).ConfigureAwait(false);
                 mediumProperties = availableMediums.FirstOrDefault();
             }
             else

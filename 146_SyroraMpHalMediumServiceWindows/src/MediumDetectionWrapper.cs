@@ -30,7 +30,7 @@ internal class MediumDetectionWrapper : IMediumDetection
     private bool disposedValue;
 
     public Task DetectMediumsAsync(IMediumDetectionCallbackHandler mediumDetectionCallbackHandler,
-        ScanMethod scanMethod, CancellationTokenSource cancellationTokenSource, params string[] mediums) => mediumDetection.Value.DetectMediums(mediumDetectionCallbackHandler, scanMethod, cancellationTokenSource, mediums);
+        ScanMethod scanMethod, CancellationTokenSource cancellationTokenSource, params string[] mediums) => mediumDetection.Value.DetectMediumsAsync(mediumDetectionCallbackHandler, scanMethod, cancellationTokenSource, mediums);
 
     public void StartMonitoringAvailableMediums(IMediumAvailabilityCallbackHandler mediumAvailabilityCallbackHandler)
     {

@@ -155,8 +155,9 @@ internal class UsbEventHandle : IUsbEventHandle
 
         // The result is discarded, so a failure to relax the message filter does not stop USB
         // listening.
-        _ = win32Native.ChangeWindowMessageFilterEx(invisibleWindowHandle, 0x4A /* WM_COPYDATA */,
-    Win32Native.ChangeWindowMessageFilterExAction.Allow, out Win32Native.Changefilterstruct _);
+        var changeFilter = new Win32Native.Changefilterstruct { cbSize = (uint)Marshal.SizeOf<Win32Native.Changefilterstruct>() };
+        win32Native.ChangeWindowMessageFilterEx(invisibleWindowHandle, 0x4A /* WM_COPYDATA */,
+    Win32Native.ChangeWindowMessageFilterExAction.Allow, ref changeFilter);
         return invisibleWindowHandle;
     }
 

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Management;
 using System.Text.RegularExpressions;
 using Syrora.MpHal.LoggingInterface;
-using Syrora.MpHal.MediumService.Common.Exceptions;
-using Syrora.MpHal.MediumServiceInterface;
 
 namespace Syrora.MpHal.MediumService.Windows
 {

@@ -60,5 +60,11 @@ namespace Syrora.MpHal.MediumService
         MediumTimeout = 45,
         MediumDetectionFailed = 46,
         WindowsBluetoothLEUnavaliable = 47,
+
+        // Names the Windows media use for existing values.
+        MediumFirmwareVersionTooOld = MediumFirmwareTooOld,
+        MediumError = MediumDetectionError,
+        Unknown = Undefined,
+        E500_IS_UNKNOWN_ERROR = Undefined,
     }
 }

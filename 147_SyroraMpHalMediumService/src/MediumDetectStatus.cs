@@ -15,6 +15,10 @@ namespace Syrora.MpHal.MediumService
 
         [EnumMember] Aborted,
 
-        [EnumMember] Completed
+        [EnumMember] Completed,
+
+        // The Windows medium detection's names for Aborted and Completed.
+        Cancelled = Aborted,
+        Finished = Completed
     }
 }

@@ -18,7 +18,13 @@ namespace Syrora.MpHal.MediumService
         /// <summary>
         ///     Performs a short scan without reading gatt services
         /// </summary>
-        QuickScan = 2
+        QuickScan = 2,
+        /// <summary>
+        ///     The Windows medium detection's names: a full scan, a scan reporting each device once, a short scan
+        /// </summary>
+        Thorough = FullScan,
+        RemoveDuplicates = OnlyOneOfEachDevice,
+        Quick = QuickScan
 
     }
 }

@@ -54,6 +54,14 @@ namespace Galmeria.Phoenix.ApplicationService.LoggingService
 		}
 
 		/// <summary>
+		/// The logging itself, or a dummy when there is none (an optional logger left unset).
+		/// </summary>
+		public static ILogging Log(this ILogging logging)
+		{
+			return logging ?? CreateDummy<object>();
+		}
+
+		/// <summary>
 		/// Each call without StaticLogger allocates a new dummy, so cache the result in hot paths.
 		/// </summary>
 		public static ILogging Log()

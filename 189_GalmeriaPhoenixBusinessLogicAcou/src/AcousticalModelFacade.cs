@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Syrora.AudiologyService;
-using Galmeria.Phoenix.BusinessLogic.AcousticalTransformation.Calculators;
+// using Galmeria.Phoenix.BusinessLogic.AcousticalTransformation.Calculators;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation

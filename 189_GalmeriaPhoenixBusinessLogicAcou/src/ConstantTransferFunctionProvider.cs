@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Numerics;
 using Syrora.MpConfig;
-using Galmeria.Phoenix.BusinessLogic.PluginApi;
+// using Galmeria.Phoenix.BusinessLogic.PluginApi;
 
 namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
 {

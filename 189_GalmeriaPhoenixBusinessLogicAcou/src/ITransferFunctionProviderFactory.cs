@@ -1,4 +1,4 @@
-using Galmeria.Phoenix.BusinessLogic.InstrumentConfigurationEngine;
+// using Galmeria.Phoenix.BusinessLogic.InstrumentConfigurationEngine;
 
 namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Globalization;
-using Galmeria.Phoenix.BusinessLogic.NfaAndRer;
+// using Galmeria.Phoenix.BusinessLogic.NfaAndRer;
 
 namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
 {

@@ -1,4 +1,4 @@
-using Galmeria.Phoenix.BusinessLogic.InstrumentConfigurationEngine;
+// using Galmeria.Phoenix.BusinessLogic.InstrumentConfigurationEngine;
 using ATE = Galmeria.Phoenix.BusinessLogic.AcousticalTransformation;
 
 namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation

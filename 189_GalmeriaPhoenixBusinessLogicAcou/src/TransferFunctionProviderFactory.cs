@@ -1,8 +1,8 @@
 using System;
 using Syrora.MpConfig;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.BusinessLogic.Hipc.PluginApi;
-using Galmeria.Phoenix.BusinessLogic.PluginApi;
+// using Galmeria.Phoenix.BusinessLogic.Hipc.PluginApi;
+// using Galmeria.Phoenix.BusinessLogic.PluginApi;
 using Galmeria.Phoenix.BusinessLogic.RealEarEngine;
 using Galmeria.Phoenix.Composition;
 

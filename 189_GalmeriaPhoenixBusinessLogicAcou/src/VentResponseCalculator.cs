@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Syrora.MpConfig;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.PluginApi;
+// using Galmeria.Phoenix.BusinessLogic.PluginApi;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation

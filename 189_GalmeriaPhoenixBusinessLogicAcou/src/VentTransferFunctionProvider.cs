@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Syrora.MpConfig;
-using Galmeria.Phoenix.BusinessLogic.PluginApi;
+// using Galmeria.Phoenix.BusinessLogic.PluginApi;
 
 namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
 {

@@ -25,6 +25,8 @@ public enum AudiometryTransducer
     OnHeadMouthSimulatorCO11,
     OpenEarSpeaker,
     Other,
-    PTA,
     Tdh39,
+
+    // The pure-tone audiometry default of the audiogram processing: headphones (CrossPhones)
+    PTA = CrossPhones,
 }

@@ -21,7 +21,10 @@ public class BeepsRuleState : PersonalizationRuleState
         OnlyJingleOn = 0,
 
         [EnumMember]
-        AllBeepsOn = 1
+        AllBeepsOn = 1,
+        // Names other callers use
+        SpaceSD = OnlyJingleOn,
+        RCuser = AllBeepsOn
     }
 
     public BeepsRuleState Copy()

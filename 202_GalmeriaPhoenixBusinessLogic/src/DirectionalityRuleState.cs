@@ -24,7 +24,11 @@ public class DirectionalityRuleState : PersonalizationRuleState
         FullDirectional = 1,
 
         [EnumMember]
-        PinnaOmni = 2
+        PinnaOmni = 2,
+        // Names other callers use
+        DirectionalAdapt = OpenAutomatic,
+        Directional = FullDirectional,
+        Omni = PinnaOmni
     }
 
     public DirectionalityRuleState Copy()

@@ -40,6 +40,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         [EnumMember]
         DetectingWithAutoConnect,
         InstrumentConnected = Connected,
+        // Names other callers use
+        Online = Connected
     }
 
     /// <summary>
@@ -315,7 +317,18 @@ namespace Galmeria.Phoenix.BusinessLogic
         X4 = P4,
         // Names other callers use
         ProgramA = P1,
-        Normal = P1
+        Normal = P1,
+        RemoteMic = RemoteMic1,
+        Tv = TV,
+        TVBox = TV,
+        // Names other callers use
+        General = P1,
+        ProgramTv = TV,
+        OneTouch = RemoteMic1,
+        PT5 = 11,
+        PT6 = 12,
+        Shadow = 13,
+        None = -1
     }
 
     /// <summary>

@@ -39,7 +39,13 @@ public class HelpRuleState : PersonalizationRuleState
         ExtraHelp = VeryHigh,
         MoreHelp = High,
         On = Moderate,
-        LessHelp = Low
+        LessHelp = Low,
+        // Names other callers use
+        NarrowFocus = VeryHigh,
+        MidFocus = High,
+        WideFocus = Moderate,
+        ForwardFocus = Low,
+        OmniDirectionalOnly = VeryLow
     }
 
     public HelpRuleState Copy()

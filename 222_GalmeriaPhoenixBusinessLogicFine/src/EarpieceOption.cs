@@ -7,5 +7,6 @@ namespace Galmeria.Phoenix.BusinessLogic.FineTuningAssistant
     {
         Open,
         Vented,
+        Closed,
     }
 }

@@ -1,5 +1,5 @@
 using System.Linq;
-using Galmeria.Phoenix.BusinessLogic.FineTuningAssistant.GeneratedComplaintsSolutions;
+// using Galmeria.Phoenix.BusinessLogic.FineTuningAssistant.GeneratedComplaintsSolutions;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.FineTuningAssistant

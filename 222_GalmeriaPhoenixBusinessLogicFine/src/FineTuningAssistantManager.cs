@@ -48,8 +48,8 @@ internal class FineTuningAssistantManager
                 validatorsByActionType: validators);
 
             FineTuningAssistantUtility.RemoveUnavailableSolutions(
-                data: defaultData,
-                instrumentSide: instrumentSide);
+                fineTuningAssistantComplaints: defaultData,
+                side: instrumentSide);
         }
 
         return FineTuningAssistantUtility.ConvertToCategory(defaultData);
@@ -101,9 +101,9 @@ internal class FineTuningAssistantManager
             = action is null
                 ? null
                 : FineTuningAssistantUtility.PrepareActionInformation(
-                    action: action,
+                    fineTuningAssistantAction: action,
                     sessionData: sessionData,
-                    trimmerServiceProxy: this.trimmerServiceProxy);
+                    trimmerProxy: this.trimmerServiceProxy);
 
         if (preparedAction is null)
         {

@@ -7,6 +7,6 @@ namespace Galmeria.Phoenix.BusinessLogic.FineTuningAssistant
     /// </summary>
     internal interface IActionValidationEngine
     {
-        FineTuningAssistantComplaint[] Validate(FineTuningAssistantComplaint[] complaints, StrictSide side, Sideable<IDictionary<System.Type, IActionValidation>> validators);
+        FineTuningAssistantComplaint[] Validate(FineTuningAssistantComplaint[] data, StrictSide instrumentSide, Sideable<IDictionary<System.Type, IActionValidation>> validatorsByActionType);
     }
 }

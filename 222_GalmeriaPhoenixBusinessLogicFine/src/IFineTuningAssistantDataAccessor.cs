@@ -5,9 +5,9 @@ namespace Galmeria.Phoenix.BusinessLogic.FineTuningAssistant
     /// </summary>
     internal interface IFineTuningAssistantDataAccessor
     {
-        FineTuningAssistantComplaint[] GetFineTuningData(SessionData sessionData, FineTuningAssistantDataSource fineTuningAssistantDataSource = FineTuningAssistantDataSource.Default);
+        FineTuningAssistantComplaint[] GetFineTuningData(SessionData sessionData, FineTuningAssistantDataSource dataSource = FineTuningAssistantDataSource.Default);
 
-        FineTuningAssistantAction GetSolutionAction(string solutionId, SessionData sessionData, FineTuningAssistantDataSource fineTuningAssistantDataSource = FineTuningAssistantDataSource.Default);
+        FineTuningAssistantAction GetSolutionAction(string solutionId, SessionData sessionData, FineTuningAssistantDataSource dataSource = FineTuningAssistantDataSource.Default);
 
         /// <summary>
         /// Returns false when no text is defined for the alias and index; callers then skip that

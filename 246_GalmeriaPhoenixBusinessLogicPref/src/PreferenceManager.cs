@@ -6,7 +6,7 @@ using Configuration.ComponentConfiguration;
 using Syrora.MpConfig;
 
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.BusinessLogic.PreferenceManagerInterface;
+// using Galmeria.Phoenix.BusinessLogic.PreferenceManagerInterface;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.Composition;
 

@@ -18,7 +18,10 @@ namespace Galmeria.Phoenix.BusinessLogic.PreferenceManager
         public enum PossibleStates
         {
             OnlyJingleOn,
-            AllBeepsOn
+            AllBeepsOn,
+            // Names other callers use
+            SpaceSD = OnlyJingleOn,
+            RCuser = AllBeepsOn
         };
 
         [DataMember(Order = 10)]

@@ -19,7 +19,11 @@ namespace Galmeria.Phoenix.BusinessLogic.PreferenceManager
         {
             OpenAutomatic,
             FullDirectional,
-            PinnaOmni
+            PinnaOmni,
+            // Names other callers use
+            DirectionalAdapt = OpenAutomatic,
+            Directional = FullDirectional,
+            Omni = PinnaOmni
         };
 
         [DataMember(Order = 10)]

@@ -18,4 +18,5 @@ public enum AdaptationStep
     RestoreToFactory = 2,
     GeneralSettings = 3,
     Prescribe = Prescribed,
+    FirstFit = Prescribed,
 }

@@ -1,5 +1,5 @@
 using System;
-using Phoenix.ApplicationService.LoggingServiceInterface;
+// using Phoenix.ApplicationService.LoggingServiceInterface;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 

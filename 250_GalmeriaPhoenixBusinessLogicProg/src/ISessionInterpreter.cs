@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Syrora.MpConfig.Contracts;
+// using Syrora.MpConfig.Contracts;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 

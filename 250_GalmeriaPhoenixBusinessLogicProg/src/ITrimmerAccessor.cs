@@ -1,5 +1,5 @@
-using Syrora.AudiologyService.Contracts;
-using Syrora.MpConfig.Contracts;
+// using Syrora.AudiologyService.Contracts;
+// using Syrora.MpConfig.Contracts;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 

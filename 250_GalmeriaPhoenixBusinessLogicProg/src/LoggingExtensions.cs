@@ -21,7 +21,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
             logging.Warn(CreateLoggingMessage(warnMsg, sessionId, instrumentKey));
         }
 
-        public static void LogWarn(this ILogging logging, string warnMsg, string sessionId)
+        public static void LogWarn(this ILogging logging, string warnMsg, string sessionId = null)
         {
             if (logging == null)
             {

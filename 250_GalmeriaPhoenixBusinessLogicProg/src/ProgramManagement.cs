@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Galmeria.Phoenix.BusinessLogic.SettingsValidationEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.SettingsValidationEngineInterface;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine

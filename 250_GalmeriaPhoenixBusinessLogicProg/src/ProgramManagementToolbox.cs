@@ -53,7 +53,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
         /// </summary>
         /// <param name="slot"></param>
         /// <returns></returns>
-        public static int SlotToIndex(ProgramSlot slot)
+        public static int SlotToIndex(this ProgramSlot slot)
         {
             // Unknown slots give -2, not -1, so a bounds check against the count alone does not
             // catch them.
@@ -65,7 +65,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
         /// </summary>
         /// <param name="slot"></param>
         /// <returns></returns>
-        public static int SlotToProgramNumber(ProgramSlot slot)
+        public static int SlotToProgramNumber(this ProgramSlot slot)
         {
             switch (slot)
             {
@@ -104,7 +104,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
         /// </summary>
         /// <param name="configString"></param>
         /// <returns></returns>
-        public static ProgramSlot ConfigurationStringToProgramSlot(string configString)
+        public static ProgramSlot ConfigurationStringToProgramSlot(this string configString)
         {
             // Matching is exact and case sensitive. Null or any other string counts as an empty
             // slot.
@@ -286,7 +286,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
         /// </summary>
         /// <param name="programTemplate"></param>
         /// <returns></returns>
-        public static bool IsProgramTemplateGeneral(string programTemplate)
+        public static bool IsProgramTemplateGeneral(this string programTemplate)
         {
             return ProgramManagerConstants.GeneralPrograms.Contains(programTemplate);
         }

@@ -337,7 +337,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
         /// <summary>
         /// Synchronize prod regs with program setups
         /// </summary>
-        private static void SynchronizeProgramId(SessionData data, StrictSide side)
+        private void SynchronizeProgramId(SessionData data, StrictSide side)
         {
             ProgramConfiguration programConfig = data.InstrumentSelection.Value(side).Programs;
             HIProdRegs currentSideProdRegs = data.HISystemConfiguration.HIProdRegs.Value(side);

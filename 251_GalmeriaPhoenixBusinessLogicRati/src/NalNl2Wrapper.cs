@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Diwma.Definitions.Predefined;
+// using Diwma.Definitions.Predefined;
 using JetBrains.Annotations;
 
 namespace Galmeria.Phoenix.BusinessLogic.RationaleEngine.Native

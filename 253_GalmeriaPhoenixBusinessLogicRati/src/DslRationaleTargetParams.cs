@@ -11,12 +11,12 @@ public class DslRationaleTargetParams
     /// Six-part tuple of two flags, two jagged arrays and two strings. Swapping same-typed items
     /// compiles silently, so keep the order fixed.
     /// </summary>
-    public (bool, bool, double[][], string, double[][], string) RealEarData { get; }
+    public (bool setRecd, bool setReug, double[][] recdRationaleDeviceParameters, string recdRationaleTransformProcedure, double[][] v62_630, string free90) RealEarData { get; }
     /// <summary>
     /// Flag paired with its data; the array may matter only when the flag is set, as decided by the
     /// consumer.
     /// </summary>
-    public (bool, double[][]) CorrectionForReig { get; }
+    public (bool shouldApplyCorrection, double[][] iec711CorrectionFor9cm) CorrectionForReig { get; }
     public double[][] AcAudiogram { get; }
     public double[][] BcAudiogram { get; }
     public double[][] UclAudiogram { get; }

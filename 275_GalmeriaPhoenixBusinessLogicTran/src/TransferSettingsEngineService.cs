@@ -4,7 +4,7 @@ using System.Linq;
 using Syrora.AudiologyService;
 using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine;
 using Galmeria.Phoenix.BusinessLogic.ProgramEngine;
-using Galmeria.Phoenix.BusinessLogic.Serialization.TransferSettings;
+// using Galmeria.Phoenix.BusinessLogic.Serialization.TransferSettings;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Interfaces;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Interfaces.Preservers;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers;

@@ -6,6 +6,7 @@ using Syrora.AudiologyService.TransformationEngine;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.HalDataTypes;
+using Phoenix.Serialize;
 
 namespace Galmeria.Phoenix.BusinessLogic.TransformationEngine
 {

@@ -3,7 +3,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
     using System;
     using System.Linq;
     using Syrora.MpConfig;
-    using CoreContracts.Extension;
+    // using CoreContracts.Extension;
 
     /// <summary>
     /// Class with general trimmer specific extension methods.

@@ -1,5 +1,5 @@
 using System;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Strategies;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Strategies;
 
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
 {

@@ -1,11 +1,11 @@
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine;
 
 #if RELEASE
-using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacadeInterface;
-using Galmeria.Phoenix.BusinessLogic.ProgramEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacadeInterface;
+// using Galmeria.Phoenix.BusinessLogic.ProgramEngineInterface;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.CoreContracts;
-using Galmeria.Phoenix.Portability;
+// using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.Portability;
 
 public partial class ModuleInstaller : IModuleInstaller
 {

@@ -3,9 +3,9 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Composition;
-    using TinnitusEngine;
-    using TrimmerValidation;
+    // using Composition;
+    // using TinnitusEngine;
+    // using TrimmerValidation;
 
     /// <summary>
     /// Main class for handling tinnitus local volume control per program approach.

@@ -411,6 +411,31 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerManager
 			return trimmers;
 		}
 
+		/// <summary>
+		/// The trimmers of each side that do not go together with the other side, as the binaural
+		/// settings validation finds them; each side's values are read as the other side would get them.
+		/// </summary>
+		public Sideable<Trimmer[]> GetIncompatibleTrimmers(string fittingSessionId)
+		{
+			return GetIncompatibleTrimmers<Trimmer, Engine.Trimmer>(
+				fittingSessionId,
+				sessionData => this.binauralSettingsValidationEngine.Value.GetIncompatibleBinauralTrimmers(sessionData),
+				(trimmerParameter, locators) => this.trimmerEngine.Value.GetTrimmers(trimmerParameter, locators),
+				Convert);
+		}
+
+		/// <summary>
+		/// The matrix trimmers of each side that do not go together with the other side.
+		/// </summary>
+		public Sideable<MatrixTrimmer[]> GetIncompatibleMatrixTrimmers(string fittingSessionId)
+		{
+			return GetIncompatibleTrimmers<MatrixTrimmer, Engine.MatrixTrimmer>(
+				fittingSessionId,
+				sessionData => this.binauralSettingsValidationEngine.Value.GetIncompatibleBinauralMatrixTrimmers(sessionData),
+				(trimmerParameter, locators) => this.trimmerEngine.Value.GetMatrixTrimmers(trimmerParameter, locators),
+				Convert);
+		}
+
 		private Sideable<T1[]> GetIncompatibleTrimmers<T1, T2>(string fittingSessionId, Func<SessionData, string[]> getIncompatibleTrimmerPaths, Func<TrimmerParameter, TrimmerLocator[], T2[]> getTrimmers, Func<T2, T1> convert)
 		{
 			Sideable<T1[]> sideableTrimmers = new Sideable<T1[]>()

@@ -19,5 +19,24 @@ namespace Galmeria.Phoenix
         [DataMember]
         [DataDictionary(Description = "Right side", Comment = "Right")]
         public T Right { get; set; }
+
+        /// <summary>
+        /// The value of one side.
+        /// </summary>
+        public T this[StrictSide side]
+        {
+            get => side == StrictSide.Left ? Left : Right;
+            set
+            {
+                if (side == StrictSide.Left)
+                {
+                    Left = value;
+                }
+                else
+                {
+                    Right = value;
+                }
+            }
+        }
     }
 }

@@ -25,5 +25,19 @@ namespace Galmeria.Phoenix
         {
             return sides.StrictSides().Select(side => new SidedValue<T>(side, sideable.Value(side))).ToList();
         }
+
+        /// <summary>
+        /// Projects each present side, passing the side along with its value.
+        /// </summary>
+        public static Sideable<TResult> Select<T, TResult>(this Sideable<T> sideable, Func<StrictSide, T, TResult> selector)
+        {
+            var result = new Sideable<TResult>();
+            foreach (var side in sideable.StrictSides())
+            {
+                result.Assign(side, selector(side, sideable.Value(side)));
+            }
+
+            return result;
+        }
     }
 }

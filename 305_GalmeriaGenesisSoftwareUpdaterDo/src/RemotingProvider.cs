@@ -126,7 +126,8 @@ namespace Galmeria.Genesis.SoftwareUpdater.DownloadService
                 }
 
                 // Reports back the error
-                new DownloadServiceGateway().DownloadManagerError(args);
+                var gateway = new DownloadServiceGateway(); // a call straight on 'new' skips Mono's proxy check
+                gateway.DownloadManagerError(args);
             }
             catch (RemotingException error)
             {
@@ -158,7 +159,8 @@ namespace Galmeria.Genesis.SoftwareUpdater.DownloadService
                 }
 
                 // Callback so the client application knows.
-                new DownloadServiceGateway().DownloadingComplete(e);
+                var gateway = new DownloadServiceGateway(); // a call straight on 'new' skips Mono's proxy check
+                gateway.DownloadingComplete(e);
             }
             catch (RemotingException error)
             {

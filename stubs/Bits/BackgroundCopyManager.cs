@@ -297,7 +297,6 @@ namespace Galmeria.Genesis.SoftwareUpdater.Common
 
         private void Transfer()
         {
-            Console.Error.WriteLine("T1");
             state = BG_JOB_STATE.BG_JOB_STATE_CONNECTING;
             foreach (var file in files.Where(f => !f.Completed).ToList())
             {
@@ -337,9 +336,7 @@ namespace Galmeria.Genesis.SoftwareUpdater.Common
 
         private void Download(CopyFile file)
         {
-            Console.Error.WriteLine("D1 " + file.RemoteName);
             var request = WebRequest.Create(new Uri(file.RemoteName));
-            Console.Error.WriteLine("D2");
             using (var response = request.GetResponse())
             using (var input = response.GetResponseStream())
             using (var output = new FileStream(file.LocalName + TempSuffix, FileMode.Create, FileAccess.Write))
@@ -384,11 +381,9 @@ namespace Galmeria.Genesis.SoftwareUpdater.Common
             {
                 return;
             }
-            Console.Error.WriteLine("N1");
             try
             {
                 call(callback);
-                Console.Error.WriteLine("N2");
             }
             catch (Exception ex)
             {

@@ -59,6 +59,7 @@ namespace DryIoc
         private readonly object _singletonLock = new object();
         private bool _hasSingleton;
         private object _singleton;
+        private readonly ConcurrentDictionary<Type, object> _closedSingletons = new ConcurrentDictionary<Type, object>();
 
         protected Factory(IReuse reuse, Setup setup)
         {
@@ -76,6 +77,16 @@ namespace DryIoc
 
         internal object GetOrCreate(Container container, Type serviceType, object decorated)
         {
+            if (Reuse is SingletonReuse && ImplementationType != null && ImplementationType.IsGenericTypeDefinition)
+            {
+                // An open generic registration has one singleton per closed service type.
+                return _closedSingletons.GetOrAdd(serviceType, _ =>
+                {
+                    var created = CreateCore(container.Root, serviceType, decorated);
+                    container.Root.TrackDisposable(created);
+                    return created;
+                });
+            }
             if (Reuse is SingletonReuse)
             {
                 if (_hasSingleton)

@@ -279,6 +279,7 @@ namespace HearingInstrument.StandIn
                             break;
                         }
                     case 0x05: // read NVRAM file
+                    case 0x17: // read NVRAM file and check its CRC (the stand-in's files are always consistent)
                         {
                             int index = ReadUInt16(body, ref position);
                             int offset = ReadUInt16(body, ref position);
@@ -288,6 +289,7 @@ namespace HearingInstrument.StandIn
                             break;
                         }
                     case 0x06: // write NVRAM file
+                    case 0x18: // write NVRAM file and update its CRC
                         {
                             int index = ReadUInt16(body, ref position);
                             int offset = ReadUInt16(body, ref position);

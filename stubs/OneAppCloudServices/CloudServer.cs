@@ -5,7 +5,7 @@
 //  - the core dump logging service: POST {prefix}/GetLastStoredCoreDump answers the highest stored
 //    core dump id of the serial number (or null), POST {prefix}/LogCoreDumpData stores the items;
 //    a wrong Ocp-Apim-Subscription-Key gets 401.
-// A service can be set to be unavailable (503) for its next requests.
+// The core dump logging service can be set to be unavailable (503) for its next requests.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Security.Cryptography;
@@ -23,6 +23,7 @@ namespace OneAppCloudServices
         private readonly string _authorizationKey;
         private readonly string _coreDumpSubscriptionKey;
         private int _unavailableRequests;
+        private int _coreDumpRequests;
         private readonly CancellationTokenSource _stop = new();
 
         public CloudServer(int port, string authorizationKey, string coreDumpSubscriptionKey)
@@ -39,14 +40,11 @@ namespace OneAppCloudServices
 
         public string CoreDumpEndpoint => BaseAddress + "coredumps";
 
-        /// <summary>Number of requests received, all services together.</summary>
-        public int RequestCount;
-
         /// <summary>Answers the capability with this JSON (the "data" part).</summary>
         public void SetCapability(string name, string dataJson) => _capabilities[name] = dataJson;
 
-        /// <summary>The next <paramref name="count"/> requests get 503 Service Unavailable.</summary>
-        public void MakeUnavailableFor(int count) => Interlocked.Exchange(ref _unavailableRequests, count);
+        /// <summary>The next <paramref name="count"/> core dump requests get 503 Service Unavailable.</summary>
+        public void MakeCoreDumpServiceUnavailableFor(int count) => Interlocked.Exchange(ref _unavailableRequests, count);
 
         public IReadOnlyCollection<long> StoredCoreDumpIds(string serialNumber) =>
             _coreDumps.TryGetValue(serialNumber, out var ids) ? ids.ToArray() : Array.Empty<long>();
@@ -74,14 +72,15 @@ namespace OneAppCloudServices
             var response = context.Response;
             try
             {
-                Interlocked.Increment(ref RequestCount);
-                if (Interlocked.Decrement(ref _unavailableRequests) >= 0)
+                var path = context.Request.Url!.AbsolutePath.Trim('/');
+                if (path.StartsWith("coredumps/", StringComparison.OrdinalIgnoreCase))
+                    Interlocked.Increment(ref _coreDumpRequests);
+                if (path.StartsWith("coredumps/", StringComparison.OrdinalIgnoreCase) && Interlocked.Decrement(ref _unavailableRequests) >= 0)
                 {
                     Reply(response, HttpStatusCode.ServiceUnavailable, null);
                     return;
                 }
 
-                var path = context.Request.Url!.AbsolutePath.Trim('/');
                 var body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
                 if (context.Request.HttpMethod != "POST")
                     Reply(response, HttpStatusCode.MethodNotAllowed, null);
@@ -127,6 +126,9 @@ namespace OneAppCloudServices
             };
             Reply(context.Response, HttpStatusCode.OK, envelope.ToJsonString());
         }
+
+        /// <summary>Number of core dump requests received, unavailable answers included.</summary>
+        public int CoreDumpRequestCount => _coreDumpRequests;
 
         private void HandleCoreDumps(HttpListenerContext context, string operation, string body)
         {

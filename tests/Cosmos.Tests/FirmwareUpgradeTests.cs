@@ -55,14 +55,17 @@ namespace Cosmos.Tests
                 bool succeeded = false;
                 upgrade.UploadSucceeded += (_, __) => { succeeded = true; done.Set(); };
                 upgrade.UploadFailed += (_, __) => done.Set();
+                int progress = -1;
+                upgrade.ProgressChanged += (_, e) => progress = e.Percentage;
                 // The upgrade runs on a BackgroundWorker: started on its own thread, off the test's
                 // synchronization context.
                 var starter = new Thread(() => upgrade.ProgramFirmware(Path.Combine(dir, "package.xml")));
                 starter.Start();
                 starter.Join();
 
-                Assert.True(done.Wait(60000));
+                Assert.True(done.Wait(30000), "no outcome: " + upgrade.ErrorMessage());
                 Assert.True(succeeded, upgrade.ErrorMessage());
+                Assert.Equal(100, progress);
                 Assert.True(hid.Restarts >= 1);
                 Assert.Equal(image, hid.ReadFlashBytes(0x2000 / 1024, image.Length));
             }

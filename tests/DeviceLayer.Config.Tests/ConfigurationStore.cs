@@ -48,11 +48,15 @@ internal sealed class ConfigurationStore : IDisposable
     /// documents, one entry per document.
     /// </summary>
     public static byte[] Package(string name, string version, params (string id, string version, XElement document)[] documents)
+        => Package(name, null, version, documents);
+
+    public static byte[] Package(string name, string category, string version, params (string id, string version, XElement document)[] documents)
     {
         using var stream = new MemoryStream();
         using (var zip = new ZipArchive(stream, ZipArchiveMode.Create))
         {
             var index = new XElement("Index", new XAttribute("PackageName", name), new XAttribute("PackageVersion", version),
+                category == null ? null : new XAttribute("PackageCategory", category),
                 new XElement("ReferencedDocuments", documents.Select(d =>
                 {
                     var element = new XElement("Document", d.id + ".xml", new XAttribute("Id", d.id));

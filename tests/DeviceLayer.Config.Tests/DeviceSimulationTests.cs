@@ -48,10 +48,38 @@ public class DeviceSimulationTests
         var response = Assert.Single(Engine().Simulate(new Signal[] { input }, OutputStage()));
 
         var output = Assert.IsType<SingleChannelDoubleVectorSignal>(response.Signal);
-        // 500 Hz: 0.1 * 1 * 0.5 * 2 V = 0.1 V -> 100 Pa/V * 0.1 V; 750 Hz lies halfway on both curves;
-        // 2000 Hz: 0.1 * 0.5 * 1 * 2 = 0.1 V -> 400 * 0.1.
-        Assert.Equal(new[] { 10.0, 0.1 * 0.75 * 2 * 150, 40.0 }, output.Values.Select(v => Math.Round(v, 6)).ToArray());
+        // 500 Hz: 0.1 * 1 * 0.5 * 2 = 0.1 V -> 100 Pa/V * 0.1 V; 2000 Hz: 0.1 * 0.5 * 1 * 2 = 0.1 V -> 400 * 0.1.
+        // 750 Hz: the back end interpolates linearly (DC cut 0.75), the receiver sensitivity on a log-frequency axis.
+        var sensitivity750 = 100 + 100 * Math.Log(750.0 / 500) / Math.Log(1000.0 / 500);
+        Assert.Equal(new[] { 10.0, Math.Round(0.1 * 0.75 * 2 * sensitivity750, 6), 40.0 }, output.Values.Select(v => Math.Round(v, 6)).ToArray());
         Assert.Equal(new[] { 0.1, 0.1, 0.1 }, input.Values);
+    }
+
+    [Fact]
+    public void Tinnitus_shaping_curve_is_the_same_for_every_signal_of_a_call()
+    {
+        var settings = new DspTinnitusShapingSettings
+        {
+            Generation = new Version(3, 0),
+            TinnitusShapingGain = new[] { 6.0, -6.0 },
+            CtrlpathMap = new[] { 0, 0, 1, 1 },
+        };
+        SingleChannelComplexMatrixSignal Noise() => new()
+        {
+            Frequencies = Frequencies,
+            SignalType = SignalType.Broadband,
+            Values = Enumerable.Range(0, 4).Select(_ => Enumerable.Repeat(System.Numerics.Complex.One, 3).ToArray()).ToArray(),
+        };
+
+        var responses = Engine().Simulate(new Signal[] { Noise(), Noise() }, new Settings[] { settings });
+
+        var expected = new[] { 6.0, 6.0, -6.0, -6.0 };
+        foreach (var response in responses)
+        {
+            var rows = ((SingleChannelComplexMatrixSignal)response.Signal).Values;
+            Assert.Equal(expected, rows.Select(row => Math.Round(20 * Math.Log10(row[0].Magnitude), 9)).ToArray());
+        }
+        Assert.Equal(new[] { 6.0, -6.0 }, settings.TinnitusShapingGain);
     }
 
     [Fact]

@@ -26,7 +26,8 @@ public sealed class PackageUpdateTests : IDisposable
         var basePackage = ConfigurationStore.Package("HearingSystemConfiguration", "1.0",
             ("FullPortfolio", "", new XElement("FullPortfolio")),
             ("HardwareValues", "", new XElement("HardwareValues")),
-            ("HiidInterfaceVersions", "", new XElement("HiidInterfaceVersions", new XElement("HiidInterfaceVersion", new XAttribute("Version", "1.0")))));
+            ("HiidInterfaceVersions", "", new XElement("HiidInterfaceVersions", new XElement("HiidInterfaceVersion", new XAttribute("Version", "1.0")))),
+            ("UtlServiceContracts.InstalledContracts", "", new XElement("UtlServiceContracts")));
         Assert.Equal(AddPackageStatus.Success, updater.AddPackage(new ZipArchive(new MemoryStream(basePackage))).Status);
         return store;
     }
@@ -82,6 +83,27 @@ public sealed class PackageUpdateTests : IDisposable
         var reader = store.Get<IConfigurationBackendReaderService>("MpConfig");
         Assert.Equal("2.3", reader.RetrieveDocument("Hiid.HiidInterface", new Version(2, 3)).Attribute("Version").Value);
         Assert.Contains(reader.RetrieveDocument("Hiid.HiidInterfaceVersions").Elements(), e => e.Attribute("Version").Value == "2.3");
+    }
+
+    [Fact]
+    public async Task Utl_contract_update_installs_the_contract_and_records_it_as_installed()
+    {
+        var contract = ConfigurationStore.Package("FittingService", "UtlServiceContracts", "1.2",
+            ("UtlServiceContracts.FittingService", null, new XElement("Contract", new XAttribute("Name", "FittingService"))));
+        server.Publish("utlservicecontractsconfigurations", "FittingService", "1.2", contract,
+            new Dictionary<string, string> { ["PackageUidBase16"] = "1A" });
+        var store = NewStore();
+        var updater = store.Get<IUtlContractsUpdater>();
+
+        var result = await updater.EnsureUtlContractAvailability(0x1Au, new Version(1, 2));
+        var again = await updater.EnsureUtlContractAvailability(0x1Au, new Version(1, 2));
+
+        Assert.True(result.Succeeded);
+        Assert.True(result.Result.PackageInstalled);
+        var installed = store.Get<IConfigurationBackendReaderService>("MpConfig").RetrieveDocument("UtlServiceContracts.InstalledContracts");
+        var service = Assert.Single(installed.Elements("Service"));
+        Assert.Equal(("FittingService", "1.2"), (service.Attribute("Name").Value, service.Element("Version").Value));
+        Assert.Equal((true, false), (again.Succeeded, again.Result.PackageInstalled));
     }
 
     [Fact]

@@ -12,6 +12,7 @@ using Syrora.OneApp.Lib.Storage.Composition;
 using Syrora.OneApp.Lib.InternalFramework.Location;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.Location;
 using Syrora.OneApp.Lib.UI.Translations.Contracts;
+using Syrora.OneApp.Lib.User;
 
 namespace OneApp.Libs.Tests;
 
@@ -23,11 +24,9 @@ internal sealed class AppHost : IDisposable
 {
     public const string CcsAuthorizationKey = "ccs-test-key";
     public const string CoreDumpSubscriptionKey = "coredump-test-key";
-    private static readonly object PlatformLock = new();
 
     public AppHost()
     {
-        Monitor.Enter(PlatformLock);
         Root = Directory.CreateTempSubdirectory("oneapp-").FullName;
         PhonePlatform.Install(Root);
         PhonePlatform.Network.NetworkAccess = Microsoft.Maui.Networking.NetworkAccess.Internet;
@@ -42,6 +41,7 @@ internal sealed class AppHost : IDisposable
         StorageComposition.Configure(Container);
         AppMessagingComposition.Configure(Container);
         NetworkingComposition.Configure(Container);
+        UserComposition.Configure(Container);
         // The localizer lives in Lib.UI (036), which is not in the build yet.
         Container.RegisterInstance<ILocalizer>(new FixedLocalizer());
         // The device country comes from the phone's telephony service (030, Android only).
@@ -67,7 +67,6 @@ internal sealed class AppHost : IDisposable
     {
         Container.Dispose();
         Cloud.Dispose();
-        Monitor.Exit(PlatformLock);
     }
 
     private static int FreePort()
@@ -103,6 +102,14 @@ internal sealed class AppHost : IDisposable
             <add key="CoreDumpLogging_CapabilityName" value="CoreDumpLogging" />
             <add key="CoreDumpLogging_CapabilityVersion" value="1.0" />
             <add key="FeatureToggle_AreLogsAttachedToCustomerSupportEmail" value="true" />
+            <add key="Identity_CapabilityName" value="Identity" />
+            <add key="Identity_CapabilityVersion" value="1.0" />
+            <add key="DataLocation_CapabilityName" value="DataLocation" />
+            <add key="DataLocation_CapabilityVersion" value="1.0" />
+            <add key="Consent_CapabilityName" value="Consent" />
+            <add key="Consent_CapabilityVersion" value="1.0" />
+            <add key="ConsentDefinitionId_AnonymousData" value="6c1d1b7e-3f55-4a5e-9b0e-2d3c4b5a6f70" />
+            <add key="ConsentDefinitionVersion_AnonymousData" value="1.0" />
           </appSettings>
         </configuration>
         """;

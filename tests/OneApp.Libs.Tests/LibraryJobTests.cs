@@ -8,6 +8,9 @@ using Syrora.OneApp.Lib.Diagnostics.Contracts.AppLogExport;
 using Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices;
 using Syrora.OneApp.Lib.Networking.Contracts.CoreDumps;
 using Syrora.OneApp.Lib.Storage.Contracts.Database;
+using Syrora.OneApp.Lib.User.Contracts.Authentication.Token;
+using Syrora.OneApp.Lib.User.Contracts.Consent;
+using Syrora.OneApp.Lib.User.Contracts.DataLocation;
 
 namespace OneApp.Libs.Tests;
 
@@ -34,6 +37,7 @@ public sealed class LibraryJobTests
         using var rsa = RSA.Create(2048);
         var modulus = Convert.ToBase64String(rsa.ExportParameters(false).Modulus!);
         host.Cloud.SetCapability("OneApp", "{\"consumer_emails\":{\"encryption_public_key\":{\"key\":\"" + modulus + "\"}}}");
+        host.StartServices();
         host.Resolve<IAppLoggerConfigurator>().EnsureLoggerConfigured();
         var start = DateTime.Now;
 
@@ -79,12 +83,31 @@ public sealed class LibraryJobTests
             "{\"api\":{\"endpoint\":\"" + host.Cloud.CoreDumpEndpoint + "\",\"Ocp-Apim-Subscription-Key\":\"" + AppHost.CoreDumpSubscriptionKey + "\"}}");
         var dumps = new CoreDumpsDto(new Version(1, 0), "SN-1", new Version(2, 3, 4), 7, "{}", DateTimeOffset.UtcNow,
             new[] { new CoreDumpItem(5, "blob-5"), new CoreDumpItem(6, "blob-6") });
-        host.Cloud.MakeUnavailableFor(1);
+        host.StartServices();
+        host.Cloud.MakeCoreDumpServiceUnavailableFor(1);
 
         var results = await host.Resolve<ICoreDumpsService>().UploadCoreDumpsAsync(new[] { dumps });
 
         Assert.True(results.Single().IsSuccess);
         Assert.Equal(new long[] { 5, 6 }, host.Cloud.StoredCoreDumpIds("SN-1"));
+        Assert.Equal(3, host.Cloud.CoreDumpRequestCount);
+    }
+
+    [Fact]
+    public async Task SignedOutUserKeepsAnonymousConsentAndGetsThePredictedDataLocation()
+    {
+        using var host = new AppHost();
+        host.Cloud.SetCapability("Identity", "{\"client_id\":\"oneapp-client\",\"tenant_name\":\"tenant.example\",\"aad_instance\":\"https://login.example/\",\"policies\":{\"sign_in\":\"B2C_1_signin\"},\"fallback_country\":\"DE\"}");
+        host.Cloud.SetCapability("DataLocation", "{\"countries\":[{\"code\":\"DE\",\"name\":\"Germany\"},{\"code\":\"GB\",\"name\":\"United Kingdom\"}]}");
+        host.StartServices();
+        var consents = host.Resolve<IConsentDefinitionProvider>();
+        var consentStorage = host.Resolve<IConsentStorage>();
+
+        await consentStorage.GrantAsync(consents.AnonymousDataConsent);
+
+        Assert.False(await host.Resolve<ITokenProvider>().IsUserLoggedInAsync());
+        Assert.Equal(ConsentStatus.Granted, await consentStorage.IsGrantedAsync(consents.AnonymousDataConsent));
+        Assert.Equal("GB", (await host.Resolve<IPredictedDataResidencyProvider>().GetPredictedResidencyAsync()).Code.CodeIsoAlpha2);
     }
 
     private static string ReadEntry(ZipFile zip, string name)

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.ServiceModel;
 using System.Threading;
 using System.Xml.Linq;
 using Galmeria.Genesis.SoftwareUpdater.Common;
-using Galmeria.Genesis.SoftwareUpdater.DownloadService;
 using Galmeria.Genesis.SoftwareUpdater.DownloadServiceFacade;
 using Galmeria.Genesis.SoftwareUpdater.VersionManager;
 using UpdateWebService;
@@ -26,6 +26,7 @@ public sealed class UpdaterFixture : IDisposable
     public static readonly string ManifestFile = Path.Combine(ServerFolder, "manifest.xml");
 
     private readonly UpdateWebServiceHost server;
+    private readonly Process service;
 
     public UpdaterFixture()
     {
@@ -42,7 +43,7 @@ public sealed class UpdaterFixture : IDisposable
 
         server = new UpdateWebServiceHost(ServerPrefix, ManifestFile, Path.Combine(ServerFolder, "files"));
         server.Start();
-        new RemotingProvider(new BitsManager()).RegisterChannel();
+        service = StartDownloadService(Path.Combine(Root, "service"), DataFolder);
         DownloadService = new BitsDownloadServiceFacade();
     }
 
@@ -56,6 +57,33 @@ public sealed class UpdaterFixture : IDisposable
         var versionManager = new VersionManager(proxy, LogHandler.Instance);
         proxy.Endpoint.Address = configuredAddress;
         return versionManager;
+    }
+
+    /// <summary>
+    /// Starts the download service (305) the way the README does, under mono-service, from a copy
+    /// whose configuration points at the given company data folder; returns once its IPC port is open.
+    /// </summary>
+    public static Process StartDownloadService(string folder, string companyFolder)
+    {
+        const string exe = "Galmeria.Genesis.SoftwareUpdater.DownloadService.exe";
+        var binFolder = AppDomain.CurrentDomain.BaseDirectory;
+        Directory.CreateDirectory(folder);
+        foreach (var file in new[] { exe, "Galmeria.Genesis.SoftwareUpdater.Common.dll" })
+        {
+            File.Copy(Path.Combine(binFolder, file), Path.Combine(folder, file), true);
+        }
+        File.WriteAllText(Path.Combine(folder, exe + ".config"), File.ReadAllText(Path.Combine(binFolder, exe + ".config"))
+            .Replace("/var/tmp/SoftwareUpdater/FittingData", Path.Combine(companyFolder, "FittingData")));
+        var brand = XDocument.Load(Path.Combine(companyFolder, "Common", "ManufacturerInfo.xml")).Root.Element("Brand").Value;
+        var port = Path.Combine(Path.GetTempPath(), brand + "_downloader_service");
+        File.Delete(port);
+        var process = Process.Start(new ProcessStartInfo("mono",
+            "/usr/lib/mono/4.5/mono-service.exe -d:" + folder + " -l:" + Path.Combine(folder, "service.lock") + " " + Path.Combine(folder, exe))
+        {
+            UseShellExecute = false
+        });
+        WaitFor(() => File.Exists(port), "the download service's IPC port");
+        return process;
     }
 
     public static void WriteCompanyData(string folder, string brand)
@@ -103,6 +131,10 @@ public sealed class UpdaterFixture : IDisposable
     public void Dispose()
     {
         server.Dispose();
+        if (!service.HasExited)
+        {
+            service.Kill();
+        }
     }
 }
 

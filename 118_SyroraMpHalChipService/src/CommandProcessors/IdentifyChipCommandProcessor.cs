@@ -21,7 +21,7 @@ namespace Syrora.MpHal.ChipService.CommandProcessors
         /// <returns> ChipCommand</returns>
         internal override async Task<ChipCommand> ProcessCommandAsync(CommandProcessorParamsControl commandParams, ChipCommand chipCommand)
         {
-            var identifyResult = await commandParams.ExecutionContextUninitialized.IdentifyAsync().ConfigureAwait(false);
+            var identifyResult = await commandParams.ExecutionContextUninitialized.ChipChannel.ExecuteOnConnectedAsync(() => commandParams.ExecutionContextUninitialized.IdentifyAsync()).ConfigureAwait(false);
             return new IdentifyChipCommand {Parameters = identifyResult};
         }
     }

@@ -63,7 +63,7 @@ internal class DspTinnitusShapingSimulationBlock : ISimulationBlock
         }
         else
         {
-            double[] tinnitusGainDb = settings.TinnitusShapingGain;
+            double[] tinnitusGainDb = settings.TinnitusShapingGain.ToArray();
             // The conversion runs in place on the settings array, so every call converts it to
             // linear again.
             MathLibrary.FromDbToLinearInPlace(tinnitusGainDb);

@@ -2,6 +2,7 @@ using Syrora.MpHal.LoggingInterface;
 using Microsoft.Extensions.Configuration;
 using System;
 using System.Configuration;
+using ConfigurationManager = System.Configuration.ConfigurationManager;
 namespace Syrora.MpHal.MediumService.Windows.Configuration
 {
     public class LegacyConfigurationProvider : ConfigurationProvider, IConfigurationSource

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using Syrora.MpHal.MediumService.Common;
-using Syrora.MpHal.MediumService.Windows.WinUsb;
 
 namespace Syrora.MpHal.MediumService.Windows.ExpressLink
 {
@@ -105,7 +104,7 @@ namespace Syrora.MpHal.MediumService.Windows.ExpressLink
 
         public Task<bool> IsConnectedAsync() => Task.FromResult(this.expressLinkDriver.IsOpen && this.connected);
 
-        public Task<bool> ConnectAsync()
+        public Task<bool> ConnectAsync(ConnectOptions connectionOptions = null)
         {
             // Fail fast if medium is not available:
             if (!this.controller.IsMediumAvailable)

@@ -11,8 +11,8 @@ public class HiproWrapper : HiproWrapperBase
     /// Windows build of the HiPro wrapper; messageHandleProvider supplies the window handle the
     /// native interface needs.
     /// </summary>
-    public HiproWrapper(ISafeNativeMethods safeNativeMethods, ILoginHandlerFactory loginHandlerFactory, IMessageHandleProvider messageHandleProvider, IPortsProvider portsProvider, ILoggerProvider loggerProvider) 
-        : base(safeNativeMethods, loginHandlerFactory, messageHandleProvider, portsProvider, loggerProvider)
+    public HiproWrapper(ISafeNativeMethods safeNativeMethods, ISafeFtd2xxNativeMethods safeFtd2xxNativeMethods, ILoginHandlerFactory loginHandlerFactory, IMessageHandleProvider messageHandleProvider, IPortsProvider portsProvider, ILoggerProvider loggerProvider) 
+        : base(safeNativeMethods, safeFtd2xxNativeMethods, loginHandlerFactory, messageHandleProvider, portsProvider, loggerProvider)
     {
         
     }

@@ -12,6 +12,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Composition
             serviceCollection.AddTransient<IUdaWorkflowFactory>(_ => new UdaWorkflowFactory());
             serviceCollection.AddTransient<IUdaFunctionExecutorFactory>(_ => new UdaFunctionExecutorFactory());
             serviceCollection.AddTransient<IUdaContextFactory>(_ => new UdaContextFactory());
+            serviceCollection.AddSingleton<Cbor.ICborSerializer>(_ => new Cbor.CborSerializer());
         }
     }
 }

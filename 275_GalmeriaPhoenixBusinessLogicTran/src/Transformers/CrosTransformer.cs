@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
-using Galmeria.Phoenix.BusinessLogic.CROSEngine;
+// using Galmeria.Phoenix.BusinessLogic.CROSEngine;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Interfaces;
 using Galmeria.Phoenix.BusinessLogic.TrimmerEngine;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 
 namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
 {

@@ -7,7 +7,7 @@ using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Interfaces;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Interfaces.Transformers;
 using Galmeria.Phoenix.BusinessLogic.TrimmerEngine;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 
 namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
 {

@@ -3,7 +3,7 @@
 using System;
 using System.Linq;
 using Syrora.MpConfig;
-using Tooling.Dsl;
+// using Tooling.Dsl;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Interfaces;
 using Galmeria.Phoenix.Composition;
 

@@ -1,5 +1,5 @@
 using System;
-using Galmeria.Phoenix.BusinessLogic.SessionFeatures.InstrumentSelection;
+// using Galmeria.Phoenix.BusinessLogic.SessionFeatures.InstrumentSelection;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Interfaces;
 using Galmeria.Phoenix.BusinessLogic.TrimmerEngine;
 using Galmeria.Phoenix.Composition;

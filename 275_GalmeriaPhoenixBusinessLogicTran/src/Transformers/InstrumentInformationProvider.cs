@@ -1,6 +1,6 @@
 using System;
 using Syrora.MpConfig;
-using Galmeria.Phoenix.BusinessLogic.SessionFeatures.InstrumentSelection;
+// using Galmeria.Phoenix.BusinessLogic.SessionFeatures.InstrumentSelection;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Interfaces;
 using Galmeria.Phoenix.Composition;
 

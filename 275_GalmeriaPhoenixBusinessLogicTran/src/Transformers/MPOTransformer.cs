@@ -2,10 +2,10 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
 {
     using System;
     using System.Linq;
-    using BusinessLogicCore;
+    // using BusinessLogicCore;
     using global::Phoenix.CoreContracts.Extensions;
     using Interfaces;
-    using ProgramEngineInterface;
+    // using ProgramEngineInterface;
 
     using Syrora.MpConfig;
 

@@ -1,5 +1,5 @@
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Entities;
-using Galmeria.Phoenix.BusinessLogic.ProgramEngineInterface.Entities;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Entities;
+// using Galmeria.Phoenix.BusinessLogic.ProgramEngineInterface.Entities;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Interfaces;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Interfaces.Transformers;
 using Galmeria.Phoenix.Composition;

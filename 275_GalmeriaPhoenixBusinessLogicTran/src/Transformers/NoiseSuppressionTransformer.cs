@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
 {
     using System;
-    using BusinessLogicCore;
+    // using BusinessLogicCore;
     using Interfaces;
     using Interfaces.Transformers;
 

@@ -4,7 +4,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
     using System.Linq;
     using global::Phoenix.CoreContracts.Extensions;
     using Composition;
-    using BusinessLogicCore;
+    // using BusinessLogicCore;
     using Interfaces;
     using ReprescribeEngine;
 

@@ -2,22 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Syrora.MpConfig;
-using Generated.Config.AcousticalTransformation;
-using Generated.Config.FrequencyPlan;
-using Generated.Config.HardwarePlatform;
-using Generated.Config.LegalizationPlan;
-using Generated.Config.OptimizationLogic;
-using Generated.Config.PartsMaster;
-using Generated.Config.ProgramBasis;
-using Generated.Config.ProtocolLoader;
-using Generated.Config.TimingDispatcher;
-using Generated.Config.Trimmers;
-using Generated.Config.Other;
+// using Generated.Config.AcousticalTransformation;
+// using Generated.Config.FrequencyPlan;
+// using Generated.Config.HardwarePlatform;
+// using Generated.Config.LegalizationPlan;
+// using Generated.Config.OptimizationLogic;
+// using Generated.Config.PartsMaster;
+// using Generated.Config.ProgramBasis;
+// using Generated.Config.ProtocolLoader;
+// using Generated.Config.TimingDispatcher;
+// using Generated.Config.Trimmers;
+// using Generated.Config.Other;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.BusinessLogic.InstrumentSelection;
+// using Galmeria.Phoenix.BusinessLogic.InstrumentSelection;
 using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Config.PossibleValuesSelectors;
 using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerRestrictions;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Config
 {

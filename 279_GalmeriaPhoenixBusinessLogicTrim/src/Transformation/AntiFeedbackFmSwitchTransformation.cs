@@ -3,7 +3,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
 	using System.Linq;
 	using Syrora.MpConfig;
 	using Galmeria.Phoenix.ApplicationService.LoggingService;
-	using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Interface.Contracts;
+	// using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Interface.Contracts;
 	using Galmeria.Phoenix.Composition;
 
 	[Export(typeof(ITrimmerTransformation), IsSingleton = true)]

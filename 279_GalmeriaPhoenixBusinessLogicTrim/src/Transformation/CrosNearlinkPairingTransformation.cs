@@ -1,10 +1,10 @@
 using System.Linq;
 using Syrora.MpConfig;
-using Syrora.MpConfig.Contracts;
+// using Syrora.MpConfig.Contracts;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Config.Contracts.Model;
+// using Galmeria.Phoenix.Config.Contracts.Model;
 
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
 {

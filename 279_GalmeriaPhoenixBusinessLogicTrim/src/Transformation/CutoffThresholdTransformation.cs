@@ -1,5 +1,5 @@
 using System.Globalization;
-using Syrora.MpConfig.Contracts;
+// using Syrora.MpConfig.Contracts;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation.Helpers;
 using Galmeria.Phoenix.Composition;

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Syrora.MpConfig.Contracts;
+// using Syrora.MpConfig.Contracts;
 using JetBrains.Annotations;
 using Galmeria.Phoenix.BusinessLogic.Legalizer;
 using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation;

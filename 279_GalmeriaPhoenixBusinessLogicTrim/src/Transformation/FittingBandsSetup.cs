@@ -3,11 +3,11 @@ using System;
 using System.Collections.Generic;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.Config;
+// using Galmeria.Phoenix.BusinessLogic.Config;
 using Galmeria.Phoenix.BusinessLogic.Legalizer;
-using Galmeria.Phoenix.Configuration.Common;
+// using Galmeria.Phoenix.Configuration.Common;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Exceptions;
+// using Galmeria.Phoenix.Exceptions;
 
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
 {

@@ -1,12 +1,12 @@
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.AcousticalTransformation;
-using Galmeria.Phoenix.BusinessLogic.Hearings;
-using Galmeria.Phoenix.BusinessLogic.Hearings.SequenceHelpers;
+// using Galmeria.Phoenix.BusinessLogic.Hearings;
+// using Galmeria.Phoenix.BusinessLogic.Hearings.SequenceHelpers;
 using Galmeria.Phoenix.BusinessLogic.Legalizer;
 using Galmeria.Phoenix.BusinessLogic.ProgramEngine;
 using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation.Helpers;
 using Syrora.MpConfig;
-using Galmeria.Phoenix.BusinessLogic.HearingData;
+// using Galmeria.Phoenix.BusinessLogic.HearingData;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation;

@@ -6,7 +6,7 @@ using Galmeria.Phoenix;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.Legalizer;
-using Galmeria.Phoenix.BusinessLogic.ProdRegsAccessService;
+// using Galmeria.Phoenix.BusinessLogic.ProdRegsAccessService;
 using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Config;
 using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation.Helpers;
 using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerValidation.Tinnitus;

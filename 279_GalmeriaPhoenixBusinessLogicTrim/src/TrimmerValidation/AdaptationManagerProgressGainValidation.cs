@@ -4,7 +4,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerValidation
     using System.Linq;
     using System.Collections.Generic;
     using Galmeria.Phoenix.Composition;
-    using Galmeria.Phoenix.BusinessLogic.Gains;
+    // using Galmeria.Phoenix.BusinessLogic.Gains;
     using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine;
 
     /// <summary>

@@ -5,7 +5,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerValidation
     using Galmeria.Phoenix.Composition;
     using Galmeria.Phoenix.ApplicationService.LoggingService;
     using System.Collections.Generic;
-    using Galmeria.Phoenix.BusinessLogic.Gains;
+    // using Galmeria.Phoenix.BusinessLogic.Gains;
 
     /// <summary>
     /// Validation class to update the CurrentStep of Adaptation Manager based on the updated StartStep parameter

@@ -2,7 +2,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerValidation
 {
     using System.Collections.Generic;
     using Galmeria.Phoenix.ApplicationService.LoggingService;
-    using Galmeria.Phoenix.BusinessLogic.Gains;
+    // using Galmeria.Phoenix.BusinessLogic.Gains;
     using Galmeria.Phoenix.Composition;
 
     [Export(typeof(ITrimmersValidation), IsSingleton = true)]

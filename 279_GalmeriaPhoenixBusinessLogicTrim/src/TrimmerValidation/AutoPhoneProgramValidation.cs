@@ -1,6 +1,6 @@
 using System.Linq;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.BusinessLogic.Gains;
+// using Galmeria.Phoenix.BusinessLogic.Gains;
 using Galmeria.Phoenix.Composition;
 using System.Collections.Generic;
 

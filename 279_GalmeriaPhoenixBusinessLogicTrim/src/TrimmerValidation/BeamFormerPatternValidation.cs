@@ -1,5 +1,5 @@
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.BusinessLogic.Gains;
+// using Galmeria.Phoenix.BusinessLogic.Gains;
 using Galmeria.Phoenix.Composition;
 using System.Collections.Generic;
 

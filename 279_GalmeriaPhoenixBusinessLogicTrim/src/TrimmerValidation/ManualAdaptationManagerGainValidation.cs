@@ -5,7 +5,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerValidation
     using System.Collections.Generic;
     using Galmeria.Phoenix.Composition;
     using Galmeria.Phoenix.ApplicationService.LoggingService;
-    using Galmeria.Phoenix.BusinessLogic.Gains;
+    // using Galmeria.Phoenix.BusinessLogic.Gains;
 
     /// <summary>
     /// Validation class to when Manaul control can be used to all or single Adaptation Manager sides

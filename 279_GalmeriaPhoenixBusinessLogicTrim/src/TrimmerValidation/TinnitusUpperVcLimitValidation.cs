@@ -5,8 +5,8 @@ using Galmeria.Phoenix.BusinessLogic.ProgramEngine;
 using Galmeria.Phoenix.BusinessLogic.TinnitusEngine;
 using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerValidation.Tinnitus;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.BusinessLogic.ProdRegsOld;
-using Galmeria.Phoenix.Sides;
+// using Galmeria.Phoenix.BusinessLogic.ProdRegsOld;
+// using Galmeria.Phoenix.Sides;
 
 #nullable enable
 

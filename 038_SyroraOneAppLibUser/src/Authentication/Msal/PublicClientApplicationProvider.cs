@@ -1,6 +1,8 @@
+#if ANDROID
 using Android.Content;
 using Android.Content.PM;
 using Android.Net;
+#endif
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.Networking.Contracts.CCS.Model;
 using Syrora.OneApp.Lib.User.Authentication.Identity;
@@ -11,7 +13,9 @@ using Microsoft.Identity.Client;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Platform;
 
+#if ANDROID
 using Application = Android.App.Application;
+#endif
 namespace Syrora.OneApp.Lib.User.Authentication.Msal;
 
 /// <summary>
@@ -34,10 +38,11 @@ internal sealed class PublicClientApplicationProvider : IPublicClientApplication
 
     /// <summary>
     /// Any failure while querying the package manager counts as no support, which falls back to the
-    /// embedded web view.
+    /// embedded web view; off Android there is no custom-tab browser to query.
     /// </summary>
     private bool IsDefaultBrowserSupportingCustomTabFeature()
     {
+#if ANDROID
         try
         {
             var context = Application.Context;
@@ -63,6 +68,7 @@ internal sealed class PublicClientApplicationProvider : IPublicClientApplication
         {
             return false;
         }
+#endif
 
         return false;
     }
@@ -233,7 +239,11 @@ internal sealed class PublicClientApplicationProvider : IPublicClientApplication
 
     private object? GetNativeWindow()
     {
+#if ANDROID
         return Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
+#else
+        return null;
+#endif
     }
 
     private bool ShouldUseEmbeddedWebView()

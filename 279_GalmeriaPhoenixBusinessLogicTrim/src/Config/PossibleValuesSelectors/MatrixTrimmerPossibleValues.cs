@@ -1,6 +1,6 @@
 using System;
 
-using Galmeria.Phoenix.BusinessLogic.TrimmerEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.TrimmerEngineInterface;
 
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Config.PossibleValuesSelectors
 {

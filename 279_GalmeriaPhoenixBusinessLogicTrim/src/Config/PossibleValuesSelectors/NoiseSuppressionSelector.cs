@@ -2,7 +2,7 @@ using System.Linq;
 
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.BusinessLogic.TrimmerEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.TrimmerEngineInterface;
 
 using Syrora.MpConfig;
 

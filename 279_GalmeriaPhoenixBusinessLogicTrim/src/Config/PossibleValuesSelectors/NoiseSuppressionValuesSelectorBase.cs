@@ -4,7 +4,7 @@ using System.Linq;
 
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.BusinessLogic.TrimmerEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.TrimmerEngineInterface;
 
 using Syrora.MpConfig;
 

@@ -1,6 +1,6 @@
 using System.Linq;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Core.BusinessLogic;
+// using Galmeria.Phoenix.Core.BusinessLogic;
 
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation.AdaptationManager
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix.BusinessLogic.Legalizer;
-using Galmeria.Phoenix.Core.BusinessLogic;
+// using Galmeria.Phoenix.Core.BusinessLogic;
 
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation.Helpers
 {

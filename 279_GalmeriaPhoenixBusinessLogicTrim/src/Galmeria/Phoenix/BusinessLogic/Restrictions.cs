@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacadeInterface;
+// using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacadeInterface;
 
 namespace Galmeria.Phoenix.BusinessLogic
 {

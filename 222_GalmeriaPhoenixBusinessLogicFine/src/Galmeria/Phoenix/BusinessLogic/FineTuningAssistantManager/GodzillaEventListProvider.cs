@@ -16,7 +16,7 @@ public class GodzillaEventListProvider : IListKnownGodzillaEvents
     /// The type names are full namespace-qualified strings, so renaming or moving an event class
     /// needs the matching string changed here too.
     /// </summary>
-    public IEnumerable<(string EventTypeName, Version EventVersion)> GetWhitelistedEvents()
+    public IEnumerable<(string, Version)> GetWhitelistedEvents()
     {
         yield return (
             "Galmeria.Phoenix.BusinessLogic.FineTuningAssistant.FineTuningAssistantManagerSolutionMatrixActionsEvent",
