@@ -2,6 +2,7 @@ using Syrora.OneApp.Lib.AppMessaging.Contracts;
 using Syrora.OneApp.Lib.AppMessaging.Contracts.Messages;
 using Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices;
 using Syrora.OneApp.Lib.LogPoints.Contracts.Telemetry;
+#if ANDROID
 using Syrora.OneApp.Lib.MobileDevice.Android;
 using Syrora.OneApp.Lib.MobileDevice.Android.Background;
 using Syrora.OneApp.Lib.MobileDevice.Android.Battery;
@@ -15,6 +16,7 @@ using Syrora.OneApp.Lib.MobileDevice.Android.DeviceSettings;
 using Syrora.OneApp.Lib.MobileDevice.Android.Location;
 using Syrora.OneApp.Lib.MobileDevice.Android.Notifications;
 using Syrora.OneApp.Lib.MobileDevice.Android.Watch;
+#endif
 using Syrora.OneApp.Lib.MobileDevice.Contracts;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.AudioVideo;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.Background;
@@ -58,7 +60,9 @@ public static class MobileDeviceComposition
     /// </summary>
     public static void Configure(IRegistrator registrator)
     {
+#if ANDROID
         ConfigurePlatformServices(registrator);
+#endif
 
         registrator.Register<IBatteryInfo, BatteryInfo>();
         registrator.Register<IPermissionHandler, PermissionHandler>();
@@ -84,6 +88,7 @@ public static class MobileDeviceComposition
         registrator.Register<IMauiPreferenceMigrationWorker, BackgroundLifeTimeMigrationWorker>();
     }
 
+#if ANDROID
     private static void ConfigurePlatformServices(IRegistrator registrator)
     {
         registrator.Register<IDeviceInfo, DeviceInfoAndroid>();
@@ -152,4 +157,5 @@ public static class MobileDeviceComposition
         // The background tasks scheduler is a singleton that runs as an IAppReadyService.
         registrator.Register<IAppReadyService, AndroidBackgroundTasksScheduler>(Reuse.Singleton);
     }
+#endif
 }

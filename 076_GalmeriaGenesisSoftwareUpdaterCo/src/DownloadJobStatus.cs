@@ -15,6 +15,9 @@ namespace Galmeria.Genesis.SoftwareUpdater.Common
         Suspended,
         Canceled,
         Unknown,
-        Downloading
+        /// <summary>
+        /// A started job is downloading: BITS reports no other state for it.
+        /// </summary>
+        Downloading = Started
     }
 }

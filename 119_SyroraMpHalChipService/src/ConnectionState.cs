@@ -30,9 +30,9 @@ namespace Syrora.MpHal.ChipService
         [EnumMember]
         TimeoutRetry = 6,
         Unused = 7,
-        Disconnected = 8,
+        Disconnected = Uninitialized,
         Connecting = 9,
-        Ready = 10,
-        Failed = 11,
+        Ready = Interactive,
+        Failed = Error,
     }
 }

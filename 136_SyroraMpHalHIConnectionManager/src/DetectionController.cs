@@ -55,8 +55,7 @@ internal class DetectionController : IDetectionController
         }
 
 
-        // Stays Failed unless a cancellation path sets Aborted; nothing sets it otherwise, so
-        // success also ends as Failed.
+        // Stays Failed unless the detection completes or a cancellation path sets Aborted.
         var detectStatus = DetectionState.Failed;
 
         try
@@ -87,6 +86,8 @@ internal class DetectionController : IDetectionController
                     throw new TaskCanceledException(
                         $"{nameof(DetectionController)}->{nameof(DetectAsync)} Aborting detection requested by user.");
                 }
+
+                detectStatus = DetectionState.Completed;
             }
             catch (OperationCanceledException e)
             {

@@ -60,11 +60,17 @@ namespace Syrora.MpHal.MediumService
         MediumTimeout = 45,
         MediumDetectionFailed = 46,
         WindowsBluetoothLEUnavaliable = 47,
+        MC_INVALID_ARGUMENT = 48,
+        MEDIUM_USB_NOT_CONNECTED = 49,
+        IOREGISTRY_MATCHING_FAILED = 50,
+        NoNoahLinkWirelessFoundException = 51,
 
         // Names the Windows media use for existing values.
         MediumFirmwareVersionTooOld = MediumFirmwareTooOld,
         MediumError = MediumDetectionError,
         Unknown = Undefined,
         E500_IS_UNKNOWN_ERROR = Undefined,
+        MEDIUM_BOND_LOST = BondRemoved,
+        NoAcknowledgeFromDevice = ConnectionLinkNack,
     }
 }

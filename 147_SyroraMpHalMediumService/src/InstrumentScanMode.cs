@@ -20,6 +20,7 @@ namespace Syrora.MpHal.MediumService
         [EnumMember] AlreadyBondedInstruments,
         ScanForNewInstruments = 2,
         ScanForAllInstrument = 3,
+        BleSingleScan = 4,
 
         // Names the medium controllers use.
         Default = DiscoverInstruments,

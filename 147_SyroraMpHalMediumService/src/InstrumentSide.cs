@@ -19,6 +19,10 @@ namespace Syrora.MpHal.MediumService
         /// <summary>
         ///     Only the right side instrument
         /// </summary>
-        [EnumMember] Right
+        [EnumMember] Right,
+        /// <summary>
+        ///     No side bound (indicator lights of both sides)
+        /// </summary>
+        [EnumMember] NotSpecified
     }
 }

@@ -465,8 +465,10 @@ namespace Galmeria.Cosmos
                     else
                         throw new InvalidOperationException("More than one outstanding command not supported on Nautilus 1 connections.");
                 }
+                // Set before the lock is released: the caller's handle (often a field its
+                // response handler compares with) must be in place when the response is delivered.
+                handle = sendDatagram;
             }
-            handle = sendDatagram;
             return true;
         }
 

@@ -29,7 +29,9 @@ namespace Galmeria.Phoenix.BusinessLogic
         // Names other callers use
         DecibelsSoundPressureLevel = DBSPL,
         Linear = 5,
-        DbFsPc = 6
+        DbFsPc = 6,
+        // Names other callers use
+        dBSPL = DBSPL
     }
 
     /// <summary>
@@ -134,7 +136,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         RealTimeOutputUsedForSpeechmapping,
         RealEarInputMainSpeechReceptionHearingAid,
         RealEarUnaidedMeasuredSpeechReceptionNoHeadphone,
-        PostGainMicSignal
+        PostGainMicSignal,
+        // Names other callers use
+        HiEarOutput = 16,
+        EarOutput2cc = 17,
+        DesiredMainSignal = 18,
+        TinnitusSignal = 19
     }
 
     /// <summary>

@@ -75,6 +75,7 @@ namespace Galmeria.Phoenix.BusinessLogic
             [EnumMember]
             ReduceGainCanTrimToOriginalGain,
             SameFitting = ReduceGainCanTrimToOriginalGain,
+            Legacy = None,
         }
 
         [DataMember]

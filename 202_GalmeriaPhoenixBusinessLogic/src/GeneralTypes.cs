@@ -228,7 +228,9 @@ namespace Galmeria.Phoenix.BusinessLogic
         [EnumMember]
         Dai,
         // Names other callers use
-        Internal = Microphone
+        Internal = Microphone,
+        // Names other callers use
+        Undefined = None
     }
 
     /// <summary>
@@ -328,7 +330,17 @@ namespace Galmeria.Phoenix.BusinessLogic
         PT5 = 11,
         PT6 = 12,
         Shadow = 13,
-        None = -1
+        None = -1,
+        // Names other callers use
+        P5 = PT5,
+        P6 = PT6,
+        P7 = 14,
+        P8 = 15,
+        One = P1,
+        Four = P4,
+        Fm = 16,
+        AutoPhoneSlot = 17,
+        D = P4,
     }
 
     /// <summary>
@@ -466,7 +478,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         InsituInternal,
         // Names other callers use
         Field,
-        Coupler
+        Coupler,
+        // Names other callers use
+        EarMold = 13,
+        Coupler2cc = Testbox2cc,
+        InsituConstantsHigh = 14
     }
 
     /// <summary>

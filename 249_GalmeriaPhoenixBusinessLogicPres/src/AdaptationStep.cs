@@ -19,4 +19,7 @@ public enum AdaptationStep
     GeneralSettings = 3,
     Prescribe = Prescribed,
     FirstFit = Prescribed,
+    // Names other callers use
+    FirstStep = Prescribed,
+    Initial = Prescribed,
 }

@@ -9,7 +9,7 @@ using Galmeria.Phoenix;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.TrimmerEngine;
-using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Matrix;
+// using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Matrix;
 using Galmeria.Phoenix.BusinessLogic.TinnitusEngine;
 using GalmeriaBl = Galmeria.Phoenix.BusinessLogic;
 

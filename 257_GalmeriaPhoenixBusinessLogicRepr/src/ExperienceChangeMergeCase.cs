@@ -1,4 +1,4 @@
-using Syrora.MpConfig.Contracts.Model;
+// using Syrora.MpConfig.Contracts.Model;
 using System;
 using Unit = Syrora.MpConfig.Contracts.Model.Unit;
 

@@ -1,6 +1,6 @@
 using System;
 using Syrora.AudiologyService;
-using Syrora.AudiologyService.AudioCalcContracts;
+// using Syrora.AudiologyService.AudioCalcContracts;
 using Syrora.AudiologyService.RestoreSettingsService;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.Composition;

@@ -1,5 +1,5 @@
 using Syrora.AudiologyService;
-using Syrora.AudiologyService.AudioCalcContracts;
+// using Syrora.AudiologyService.AudioCalcContracts;
 using Syrora.AudiologyService.RestoreSettingsService;
 using Syrora.MpConfig;
 using System;

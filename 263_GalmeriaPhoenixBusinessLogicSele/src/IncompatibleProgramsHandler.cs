@@ -1,7 +1,7 @@
 using System;
 using Syrora.AudiologyService.RestoreSettingsService;
 using Galmeria.Phoenix.Composition;
-using IncompatibleProgramsData = Galmeria.Phoenix.BusinessLogic.IncompatibleProgramsData;
+using IncompatibleProgramsData = Galmeria.Phoenix.BusinessLogic.SelectionEngine.IncompatibleProgramsData;
 
 namespace Galmeria.Phoenix.BusinessLogic.SelectionEngine
 {

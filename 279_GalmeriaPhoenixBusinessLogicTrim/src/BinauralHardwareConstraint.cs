@@ -8,6 +8,8 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine {
 
         WLWithMasterDisabled,
 
-        NoWL
+        NoWL,
+        NoWLWithBroadcasting,
+        None,
     }
 }

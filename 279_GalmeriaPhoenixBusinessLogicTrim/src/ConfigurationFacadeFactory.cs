@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine;
 
 using Syrora.MpConfig;
-// using Phoenix.ApplicationService.LoggingService;
+using Phoenix.ApplicationService.LoggingService;
 
 /// <summary>
 /// Configuration facade factory.

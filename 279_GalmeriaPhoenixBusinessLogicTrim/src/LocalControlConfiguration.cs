@@ -5,6 +5,10 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
 {
     public static class LocalControlConfiguration
     {
+        public const string EnableOption = "Enable";
+
+        public const string DisableOption = "Disable";
+
         public static readonly string LocatorForInvalidatingResult = "SystemPart=HearingInstrument\\Side=*\\Unit=BinauralCoordination\\Name=BinauralMasterControl";
 
         private static readonly HiProdRegsLocator BinauralCoordinationLeftLocator = 

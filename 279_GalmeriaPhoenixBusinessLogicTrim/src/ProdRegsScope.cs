@@ -7,6 +7,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
 	{
 		General,
 		Program,
-		Binaural
+		Binaural,
+		Sideable,
 	}
 }

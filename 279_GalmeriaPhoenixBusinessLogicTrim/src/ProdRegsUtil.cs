@@ -242,7 +242,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
         /// <summary>
         /// Only the four program slots have a program id; any other slot throws ArgumentException.
         /// </summary>
-        public static ProgramId ProgramSlotToProgramId(ProgramSlot programSlot)
+        public static ProgramId ProgramSlotToProgramId(this ProgramSlot programSlot)
         {
             switch (programSlot)
             {
@@ -262,7 +262,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
         /// <summary>
         /// A null slot maps to null, which callers use to mean general units rather than a program.
         /// </summary>
-        public static ProgramId? ProgramSlotToProgramId(ProgramSlot? programSlot)
+        public static ProgramId? ProgramSlotToProgramId(this ProgramSlot? programSlot)
         {
             if (programSlot.HasValue)
             {

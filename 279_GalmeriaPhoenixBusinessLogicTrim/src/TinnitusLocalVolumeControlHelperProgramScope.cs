@@ -3,9 +3,9 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    // using Composition;
-    // using TinnitusEngine;
-    // using TrimmerValidation;
+    using Composition;
+    using TinnitusEngine;
+    using TrimmerValidation;
 
     /// <summary>
     /// Main class for handling tinnitus local volume control per program approach.
@@ -152,7 +152,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
             Transformation.TrimmerTransformationArguments arguments,
             StrictSide side)
         {
-            return arguments.GetProdReg<StringProdRegs>("TinnitusLocalVolumeControlEnable", sd: side);
+            return arguments.GetProdReg<StringProdRegs>("TinnitusLocalVolumeControlEnable", side: side);
         }
 
         public StringProdRegs TinnitusLocalVolumeControlProdRegs(
@@ -278,11 +278,11 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
         {
             var tinnitusLocalVolumeControlEnable = arguments.AccessibleProdRegs.GetProdRegs<StringProdRegs>(
                 "TinnitusLocalVolumeControlEnable",
-                sd: side);
+                side: side);
 
             var tinnitusState = arguments.ReadOnlyProdRegs.GetProdRegs<StringProdRegs>(
                 "SignalGeneratorOn",
-                sd: side);
+                side: side);
 
             // Left outer join on program id: every local volume control entry is kept, with a null
             // generator state when none matches. Several matches for one program would yield that

@@ -85,7 +85,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
 
         public Trimmer[] GetTrimmers(TrimmerParameter trimmerParameter, TrimmerLocator[] trimmerLocator)
         {
-            TrimmerState[] trimmerStates = trimmerStateAccessor.GetTrimmerStates(trimmerParameter, trimmerLocator);
+            TrimmerState[] trimmerStates = trimmerStateAccessor.GetTrimmerStates(trimmerParameter, trimmerLocator).ToArray();
 
             IEnumerable<Trimmer> trimmers = trimmerStates.Select(state => state.TrimmerValue);
             return trimmers.ToArray();
@@ -93,10 +93,26 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
 
         public MatrixTrimmer[] GetMatrixTrimmers(TrimmerParameter trimmerParameter, TrimmerLocator[] trimmerLocator)
         {
-            TrimmerState[] trimmerStates = trimmerStateAccessor.GetTrimmerStates(trimmerParameter, trimmerLocator);
+            TrimmerState[] trimmerStates = trimmerStateAccessor.GetTrimmerStates(trimmerParameter, trimmerLocator).ToArray();
 
             IEnumerable<MatrixTrimmer> trimmers = trimmerStates.Select(state => state.MatrixTrimmerValue);
             return trimmers.ToArray();
+        }
+
+        /// <summary>
+        /// The matrix trimmers together with the trimmer properties of type <typeparamref name="T"/>
+        /// their states hold (null where a state holds none of that type).
+        /// </summary>
+        public MatrixTrimmer<T>[] GetMatrixTrimmers<T>(TrimmerParameter trimmerParameter, TrimmerLocator[] trimmerLocator)
+            where T : TrimmerPropertiesBase
+        {
+            TrimmerState[] trimmerStates = trimmerStateAccessor.GetTrimmerStates(trimmerParameter, trimmerLocator).ToArray();
+
+            return trimmerStates
+                .Select(state => state.MatrixTrimmerValue == null
+                    ? null
+                    : new MatrixTrimmer<T>(state.MatrixTrimmerValue) { TrimmerProperties = state.TrimmerProperty as T })
+                .ToArray();
         }
 
         /// <summary>

@@ -237,7 +237,7 @@ public sealed class TrimmerLocator : Locator<ProgramSlot, TrimmerLocator>
    /// out. Unit and name are passed through unchanged; any null handling belongs to the base
    /// constructor.
    /// </summary>
-   public TrimmerLocator(SystemPart? systemPart, StrictSide? side, ProgramSlot? programSlot, string unit, string name)
+   public TrimmerLocator(SystemPart? systemPart, StrictSide? side, ProgramSlot? programSlot = null, string unit = null, string name = null)
       : base(systemPart, side, programSlot, unit, name)
    {
    }

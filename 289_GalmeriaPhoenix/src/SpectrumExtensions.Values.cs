@@ -29,6 +29,7 @@ namespace Galmeria.Phoenix
             Constant = Flat,
             FirstLast = Flat,
             PreserveFirstLast = Flat,
+            None = Flat,
             Log10,
             Linear,
             FirstOrder = Linear

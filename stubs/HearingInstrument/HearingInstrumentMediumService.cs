@@ -116,7 +116,10 @@ namespace HearingInstrument.StandIn
             }
         }
 
-        public Task UpdateBondingAsync(string connectionId, string port, BondingOption bondingOption) => throw WirelessOnly(nameof(UpdateBondingAsync));
+        /// <summary>
+        /// Bonding has no meaning on a wired link (as on the HI-PRO port controller), so this completes at once.
+        /// </summary>
+        public Task UpdateBondingAsync(string connectionId, string port, BondingOption bondingOption) => Task.CompletedTask;
 
         public Task<MediumResponse> ReadIdentificationAsync(string connectionId, string port, int readSize) => throw WirelessOnly(nameof(ReadIdentificationAsync));
 

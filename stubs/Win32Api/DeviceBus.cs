@@ -77,7 +77,11 @@ namespace Win32Api
                     {
                     }
                 }
-                Close();
+                // The host closed its end: close this end, unless the device was opened again since.
+                if (Interlocked.CompareExchange(ref devSide, -1, fd) == fd)
+                {
+                    LibC.close(fd);
+                }
             }) { IsBackground = true, Name = "VirtualDevice " + DevicePath };
             reader.Start();
             return new IntPtr(sv[0]);

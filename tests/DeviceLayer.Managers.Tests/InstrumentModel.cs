@@ -5,7 +5,7 @@ using Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes;
 namespace DeviceLayer.Managers.Tests;
 
 /// <summary>
-/// Test data of one instrument model: its HIID interface 2.1 (one DIET entry, "Housing", in NVRAM file 5)
+/// Test data of one instrument model: its HIID interface 2.1 (one DIET entry, "SerialNumbers", in NVRAM file 5)
 /// and the HIID that the instrument stores.
 /// </summary>
 internal static class InstrumentModel
@@ -17,11 +17,8 @@ internal static class InstrumentModel
         Version = HiidVersion,
         Document = XElement.Parse("""
             <HIIDInterface>
-              <XBLEEntry Link="Housing" />
-              <DIETEntry Name="Housing" Key="K1" Fixed="true" Resident="false" />
-              <HIIDEntry Name="Housing" Group="Looks">
-                <Property Name="Serial" Type="UInt" KeyRef="K1" />
-              </HIIDEntry>
+              <XBLEEntry Link="SerialNumbers" />
+              <DIETEntry Name="SerialNumbers" Key="K1" Fixed="true" Resident="false" />
               <HIIDEntry Name="SerialNumbers" Group="Identity">
                 <Property Name="serial_number" Type="String" KeyRef="K1" />
               </HIIDEntry>
@@ -52,9 +49,9 @@ internal static class InstrumentModel
           <views>
             <view name="hiid">
               <views>
-                <view name="Housing">
+                <view name="SerialNumbers">
                   <variables>
-                    <variable name="Serial" kind="primitive" varInfo="#p.u32" convInfo="#p.same" locInfo="#p.housing" address="0" extent="32" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="serial_number" kind="primitive" varInfo="#p.u32" convInfo="#p.same" locInfo="#p.housing" address="0" extent="32" dimensions="" distances="" extents="" prototype="" />
                   </variables>
                 </view>
               </views>
@@ -77,8 +74,13 @@ internal static class InstrumentModel
         <HIIDMappings Version="2.1">
           <ContentMappingFrame>
             <Variables>
-              <Variable Register="hiid.Housing.Serial" LinkValue="Serial" />
-              <Variable Register="hiid.SerialNumbers.serial_number" LinkValue="serial_number" />
+              <!-- The model names the serial numbers it knows. -->
+              <Variable Register="hiid.SerialNumbers.serial_number" LinkValue="serial_number">
+                <Enumerations>
+                  <Enumeration ID="4711" Value="4711" />
+                  <Enumeration ID="4712" Value="4712" />
+                </Enumerations>
+              </Variable>
               <Variable Register="hiid.ApplicationStagingInfo.ApplicationId" LinkValue="ApplicationId">
                 <Enumerations>
                   <Enumeration ID="Fitting" Value="1" />

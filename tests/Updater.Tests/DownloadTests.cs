@@ -18,24 +18,15 @@ public class DownloadTests
     {
         var destination = Path.Combine(UpdaterFixture.Root, "download");
         var job = DownloadJobFactory.CreateDownloadJob(UpdaterFixture.FilesUri, destination, new[] { "data.bin", "setup.sh" });
-        DownloadJob completed = default(DownloadJob);
-        var done = new ManualResetEventSlim();
-        System.EventHandler<DownloadCompleteEventArgs> handler = (s, e) => { completed = e.DownloadJob; done.Set(); };
-        fixture.DownloadService.DownloadComplete += handler;
-        try
-        {
-            var started = fixture.DownloadService.StartNewJob(job);
 
-            Assert.True(done.Wait(30000), "no DownloadComplete");
-            Assert.Equal(started.JobId, completed.JobId);
-            Assert.Equal(DownloadJobStatus.Completed, completed.Status);
-            Assert.Equal(200000, new FileInfo(Path.Combine(destination, "data.bin")).Length);
-            Assert.True(File.Exists(Path.Combine(destination, "setup.sh")));
-        }
-        finally
-        {
-            fixture.DownloadService.DownloadComplete -= handler;
-        }
+        var started = fixture.DownloadService.StartNewJob(job);
+        // Polled through the service rather than awaited by event: a controller of another test may
+        // also listen to the facade's events.
+        UpdaterFixture.WaitFor(() => fixture.DownloadService.UpdateJob(started).Status == DownloadJobStatus.Completed, "the download");
+
+        Assert.Equal(100, fixture.DownloadService.GetDownloadProgress(started));
+        Assert.Equal(200000, new FileInfo(Path.Combine(destination, "data.bin")).Length);
+        Assert.True(File.Exists(Path.Combine(destination, "setup.sh")));
     }
 
     [Fact]

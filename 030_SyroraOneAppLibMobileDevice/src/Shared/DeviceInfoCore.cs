@@ -31,7 +31,7 @@ public abstract class DeviceInfoCore : Syrora.OneApp.Lib.MobileDevice.Contracts.
         if (platform == DevicePlatform.Android)
             return Syrora.OneApp.Lib.MobileDevice.Contracts.Platform.Android;
         if (platform == DevicePlatform.iOS)
-            return Syrora.OneApp.Lib.MobileDevice.Contracts.Platform.iOS;
+            return Syrora.OneApp.Lib.MobileDevice.Contracts.Platform.Ios;
 
         throw new ArgumentOutOfRangeException(nameof(platform), "Unknown platform.");
     }

@@ -97,7 +97,7 @@ public sealed class ThemeSelectionController : IThemeSelectionController, IRunti
         {
             // case where user is selecting theme Unspecified means using System Theme
 
-            if (deviceInfo.GetPlatform() == Platform.IOS)
+            if (deviceInfo.GetPlatform() == Platform.Ios)
             {
                 // The applied theme changes twice, first to the opposite of the system theme and
                 // then, 100 ms later, to the system theme itself.

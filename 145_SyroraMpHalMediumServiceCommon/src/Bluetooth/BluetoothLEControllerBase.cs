@@ -34,6 +34,30 @@ namespace Syrora.MpHal.MediumService.Common.Bluetooth
 		public override bool SupportsHighSpeed => true;
 
 		/// <summary>
+		/// Where the running scan reports the ports it finds; null when no scan runs.
+		/// </summary>
+		protected IPortEnumerationCallback DetectionCallback { get; set; }
+
+		/// <summary>
+		/// Registers this controller for the USB attach/detach events of its medium type.
+		/// </summary>
+		protected void SubscribeUsbDetectEvent()
+		{
+			if (this is IExtendedMediumController mediumController)
+			{
+				MediumDetectionBase.SubscribeUsbDetectEvent(mediumController);
+			}
+		}
+
+		protected void UnsubscribeUsbDetectEvent()
+		{
+			if (this is IExtendedMediumController mediumController)
+			{
+				MediumDetectionBase.UnsubscribeUsbDetectEvent(mediumController);
+			}
+		}
+
+		/// <summary>
 		/// Stores the medium's properties; subclasses then set up their platform.
 		/// </summary>
 		public override Task InitializeAsync(MediumConnection mediumConnection, IEnumerable<MediumProperty> properties, CancellationToken cancellationToken = default)

@@ -208,7 +208,7 @@ namespace Syrora.MpHal.MediumService.Common.NoahLinkWireless
                         // The driver is force-closed before the non-retryable error is raised, so
                         // the retry loop stops at once.
                         await driverFacade.ForceCloseDeviceAsync(true).ConfigureAwait(false);
-                        throw new MediumException(ErrorId.MEDIUM_USB_NOT_CONNECTED, retryable: false, message: errorMessage, ie);
+                        throw new MediumException(ErrorId.MEDIUM_USB_NOT_CONNECTED, recoverable: false, message: errorMessage, ie);
                     }
                     catch (WrappedCPDException cpde)
                     {
@@ -225,7 +225,7 @@ namespace Syrora.MpHal.MediumService.Common.NoahLinkWireless
                         // before it can connect again.
                         bondingManager.RemoveBondedDevice(this.currentPeripheral.ActualAddress, driverFacade.ResolvedIdentities);
                         await currentPeripheral.ClearIdentityAsync().ConfigureAwait(false);
-                        throw new MediumException(ErrorId.MEDIUM_BOND_LOST, retryable: false, message: "Need to open the battery door for device on port (bonding is lost) " + this.currentPeripheral.Address);
+                        throw new MediumException(ErrorId.MEDIUM_BOND_LOST, recoverable: false, message: "Need to open the battery door for device on port (bonding is lost) " + this.currentPeripheral.Address);
                     }
                 });
         }

@@ -289,14 +289,14 @@ namespace Syrora.MpHal.MediumService.Common.NoahLinkWireless
                 return; // Already processed this device, skip it now
             }
 
-            using (logger?.SetScopedContext(new LoggingScope(nameof(NoahLinkWirelessDriverFacadeBase) + "." + nameof(DeviceOnScannedDevicesUpdatesAsync), e.BleDevice.Address), fullScope: false))
+            using (logger?.SetScopedContext(new LoggingScope(nameof(NoahLinkWirelessDriverFacadeBase) + "." + nameof(DeviceOnScannedDevicesUpdatesAsync), e.BleDevice.Address), logMethodStart: false))
             {
                 try
                 {
                     // option 1: It is a device we know and has a resolvable id
                     if (await TryResolveIdentityAsync(bleDevice).ConfigureAwait(false))
                     {
-                        logger?.Debug("Known device found  : {0,-20}, RSSI: {1,4}", bleDevice.Address, rssi);
+                        logger?.Debug("Known device found  : {0,-20}, RSSI: {1,4}", new object[] { bleDevice.Address, rssi });
                         InstrumentDetected(this, new InstrumentDetectedEventArgs(bleDevice));
                         detectedDevices.Add(bleDevice.Address);
                         return;
@@ -312,7 +312,7 @@ namespace Syrora.MpHal.MediumService.Common.NoahLinkWireless
                     // reported on a later update.
                     if (isSyroraDevice && isClass2Service)
                     {
-                        logger?.Debug("Device found  : {0,-20}, RSSI: {1,4}", bleDevice.Address, rssi);
+                        logger?.Debug("Device found  : {0,-20}, RSSI: {1,4}", new object[] { bleDevice.Address, rssi });
                         InstrumentDetected(this, new InstrumentDetectedEventArgs(bleDevice));
                         detectedDevices.Add(bleDevice.Address);
                     }

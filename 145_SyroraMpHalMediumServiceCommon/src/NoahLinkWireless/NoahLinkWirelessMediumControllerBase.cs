@@ -267,7 +267,8 @@ namespace Syrora.MpHal.MediumService.Common.NoahLinkWireless
 
             await this.noahLinkWirelessDriverFacade.StartScanningAsync(scanMode,
                                                                        this.bondingManager.DeviceIdentities.ToArray(),
-                                                                       token: token).ConfigureAwait(false);
+                                                                       NoahlinkWirelessMediumPropertiesConfiguration.DefaultScanningTimeoutMs / 1000,
+                                                                       token).ConfigureAwait(false);
         }
 
         private void InstrumentDetected(object sender, InstrumentDetectedEventArgs e)

@@ -108,6 +108,7 @@ public sealed class ContainerConfiguration
         serviceCollection.AddSingleton<IHiProVersionInfo>(_ => new HiproVersionInfoImpl(), "Hipro");
         serviceCollection.AddSingleton<IHiproWrapper>(provider => new HiproWrapper(
             provider.GetRequiredService<ISafeNativeMethods>("Hipro"),
+            provider.GetRequiredService<ISafeFtd2xxNativeMethods>("Hipro"),
             provider.GetRequiredService<ILoginHandlerFactory>(),
             provider.GetRequiredService<IMessageHandleProvider>("Hipro"),
             provider.GetRequiredService<IPortsProvider>("Hipro"),
@@ -115,8 +116,9 @@ public sealed class ContainerConfiguration
         serviceCollection.AddSingleton<IMessageHandleProvider>(_ => new MessageHandleProvider(), "Hipro");
         serviceCollection.AddSingleton<IPortsProvider>(_ => new PortsProvider(), "Hipro");
         serviceCollection.AddSingleton<ISafeNativeMethods>(_ => new SafeNativeMethodsImpl(), "Hipro");
+        serviceCollection.AddSingleton<ISafeFtd2xxNativeMethods>(_ => new SafeFtd2xxNativeMethodsImpl(), "Hipro");
 
-        serviceCollection.AddSingleton<IExpressLinkDriverFacade>(_ => new ExpressLinkDriverFacade());
+        serviceCollection.AddSingleton<IExpressLinkDriverFacade>(provider => new ExpressLinkDriverFacade(() => provider.GetService<IExpressLinkDriver>() ?? new SiSlGALMERIAWrapper()));
         // "ExpressLink" and "ExpressLink3" both use the one unkeyed singleton driver facade.
         serviceCollection.AddTransient<IExtendedMediumController>(provider => new ExpressLinkMediumController(
             provider.GetRequiredService<IExpressLinkDriverFacade>(),

@@ -111,10 +111,10 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
 					// gain limits rather than the current program's.
 					var limitArguments = GainLegalizationArgumentsFactory.CreateLimitsArguments(arguments, side, programId, true);
 					var gainLimits = this.gainLegalizer.GetGainLimits(limitArguments);
-					var gainProdReg = arguments.GetProdReg<MatrixDoubleProdRegs>("Map", side: side, program2: ps.ProgramId);
+					var gainProdReg = arguments.GetProdReg<MatrixDoubleProdRegs>("Map", side: side, program: ps.ProgramId);
 
-					var localMaxVolumeControlProdReg = arguments.GetProdReg<DoubleProdRegs>("VolumeControlMaxLimitLocal", side: side, program2: ps.ProgramId);
-					var localMinVolumeControlProdReg = arguments.GetProdReg<DoubleProdRegs>("VolumeControlMinLimitLocal", side: side, program2: ps.ProgramId);
+					var localMaxVolumeControlProdReg = arguments.GetProdReg<DoubleProdRegs>("VolumeControlMaxLimitLocal", side: side, program: ps.ProgramId);
+					var localMinVolumeControlProdReg = arguments.GetProdReg<DoubleProdRegs>("VolumeControlMinLimitLocal", side: side, program: ps.ProgramId);
 
 					// The same side-wide HCP limits are used for every program, with index 1 as
 					// the maximum and index 0 as the minimum.

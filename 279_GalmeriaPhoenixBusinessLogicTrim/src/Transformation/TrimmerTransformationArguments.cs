@@ -180,6 +180,27 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
             return prodReg != null;
         }
 
+        /// <summary>
+        /// The register of the trimmer itself (named as the trimmer) on the locator's side and program.
+        /// </summary>
+        public TProdReg? GetProdReg<TProdReg>()
+            where TProdReg : ProdRegsValue
+        {
+            return GetProdReg<TProdReg>(this.TrimmerLocator.Name);
+        }
+
+        public bool TryGetProdReg<TProdReg>(out TProdReg? prodReg)
+            where TProdReg : ProdRegsValue
+        {
+            return TryGetProdReg(out prodReg, this.TrimmerLocator.Name);
+        }
+
+        public bool TryGetProdReg<TProdReg>(string name, out TProdReg? prodReg)
+            where TProdReg : ProdRegsValue
+        {
+            return TryGetProdReg(out prodReg, name);
+        }
+
         public TProdReg? GetProdReg<TProdReg>(
             string name,
             string? unit = null,

@@ -34,7 +34,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
         {
             // Only the first ReserveGain register is shown. When there is none, a null value is
             // passed on to the default trimmer.
-            var reserveGainProdRegs = arguments.GetProdRegs<StringProdRegs>(prodRegsId: "ReserveGain")
+            var reserveGainProdRegs = arguments.GetProdRegs<StringProdRegs>(name: "ReserveGain")
                 .FirstOrDefault();
 
             return arguments.CreateDefaultStringTrimmer(reserveGainProdRegs?.Value);
@@ -48,7 +48,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
         {
             bool changed = false;
 
-            foreach (var reserveGain in arguments.GetProdRegs<StringProdRegs>(prodRegsId: "ReserveGain"))
+            foreach (var reserveGain in arguments.GetProdRegs<StringProdRegs>(name: "ReserveGain"))
             {
                 // The comparison must come before the assignment so it sees the old value. Because
                 // of |=, one differing register keeps the result true even if later registers

@@ -45,7 +45,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
 
             // Type is read from the first side only, so the step size assumes both sides share the
             // same Type.
-            StringProdRegs typeProdRegs = arguments.GetProdRegs<StringProdRegs>(prodRegsId: "Type",
+            StringProdRegs typeProdRegs = arguments.GetProdRegs<StringProdRegs>(name: "Type",
                 side: strictSides.First()).First();
 
             var volumeControlMaxLimitLocalRaws = new List<double>();
@@ -96,11 +96,11 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
         private double GetVolumeControlMaxLimitLocalRaw(TrimmerGetArguments arguments, StrictSide side)
         {
             var reserveGainProdRegs = arguments
-                .GetProdRegs<StringProdRegs>(prodRegsId: "ReserveGain", side: side)
+                .GetProdRegs<StringProdRegs>(name: "ReserveGain", side: side)
                 .First();
-            var typeProdRegs = arguments.GetProdRegs<StringProdRegs>(prodRegsId: "Type", side: side)
+            var typeProdRegs = arguments.GetProdRegs<StringProdRegs>(name: "Type", side: side)
                 .First();
-            var softGainProdRegs = arguments.GetProdRegs<MatrixDoubleProdRegs>(prodRegsId: "Map", side: side)
+            var softGainProdRegs = arguments.GetProdRegs<MatrixDoubleProdRegs>(name: "Map", side: side)
                 .First();
             var prodRegsList = arguments.GetProdRegs<ProdRegsValue>(side: side).ToList();
             // The gain limits are computed from all of this side's registers, with feedback mode
@@ -121,9 +121,9 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
                 SoftGain = softGainProdRegs.Value[0],
                 MaxGainLimit = gainLimits.MaximumGain,
                 LinearVentCompensation = argumentsWithSupportedProdRegs
-                    .GetProdRegs<MatrixDoubleProdRegs>(prodRegsId: "AppliedLinear", side: side).First().Value[0],
+                    .GetProdRegs<MatrixDoubleProdRegs>(name: "AppliedLinear", side: side).First().Value[0],
                 NonLinearVentCompensation = argumentsWithSupportedProdRegs
-                    .GetProdRegs<MatrixDoubleProdRegs>(prodRegsId: "AppliedNonLinear", side: side).First().Value[0]
+                    .GetProdRegs<MatrixDoubleProdRegs>(name: "AppliedNonLinear", side: side).First().Value[0]
             };
 
             double volumeControlMaxLimitLocalRaw = volumeControlLimitCalculator.GetVolumeControlMaxLimitLocalRaw(

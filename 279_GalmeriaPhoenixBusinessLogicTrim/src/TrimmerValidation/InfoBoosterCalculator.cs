@@ -88,7 +88,7 @@ public class InfoBoosterCalculator
 
     private bool HasInfoBoosterProdRegs(List<ProdRegsValue> accessibleProdRegs, StrictSide side)
     {
-        var infoBoosterProdRegs = ProdRegsUtil.GetProdRegs<StringProdRegs>(accessibleProdRegs, null, unitName: ProgramInfoUnitName, side);
+        var infoBoosterProdRegs = ProdRegsUtil.GetProdRegs<StringProdRegs>(accessibleProdRegs, null, unit: ProgramInfoUnitName, side);
 
         // Only the first entry (P1) is checked, so this depends on the dictionary's insertion
         // order staying Program1 first.

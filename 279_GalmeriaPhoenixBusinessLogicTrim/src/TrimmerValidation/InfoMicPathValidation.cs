@@ -112,7 +112,7 @@ internal sealed class InfoMicPathValidation : ITrimmersValidation
         // The program argument is null here, so the lookup relies on the per-program register name
         // alone. A missing register is skipped without error.
         var infoMicProdReg = ProdRegsUtil.GetProdRegIfPossible<StringProdRegs>(arguments.AccessibleProdRegs, programToProdRegsMapping[programId],
-            prodRegsCache: null,
+            unit: null,
             side, null, false);
         if (infoMicProdReg != null)
         {
@@ -122,7 +122,7 @@ internal sealed class InfoMicPathValidation : ITrimmersValidation
 
     private static StringProdRegs GetProdRegs(TrimmerValidateArguments arguments, string prodRegsValueName, StrictSide? side, ProgramId programId)
     {
-        return ProdRegsUtil.GetProdRegIfPossible<StringProdRegs>(arguments.AccessibleProdRegs, prodRegsValueName, prodRegsCache: null, side, programId,
+        return ProdRegsUtil.GetProdRegIfPossible<StringProdRegs>(arguments.AccessibleProdRegs, prodRegsValueName, unit: null, side, programId,
             false);
     }
 }

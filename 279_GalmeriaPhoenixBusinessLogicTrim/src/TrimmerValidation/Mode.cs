@@ -7,6 +7,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerValidation
 	{
 		Auto,
 		Manual,
-		Pause
+		Pause,
+		Automatic = Auto,
 	}
 }

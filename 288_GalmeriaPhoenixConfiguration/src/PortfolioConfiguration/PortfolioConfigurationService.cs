@@ -167,7 +167,7 @@ public class PortfolioConfigurationService : IFilterPortfolio
 	public ActivationResultInternal TryActivateInstruments(string activationCode, VersionedModelInternal[] models)
 	{
 		using var activationLogger = this.loggerFactory?.CreatePerformanceSensor(nameof(PortfolioConfigurationService), $"{nameof(this.TryActivateInstruments)}(activationCode)");
-		var result = new ActivationResultInternal { ValidCode = false, PortfolioModified = false, PortfolioSaved = false, ActivationKind = ActivationResultInternal.KindInternal.Invalid };
+		var result = new ActivationResultInternal { ValidCode = false, PortfolioModified = false, PortfolioSaved = false, ActivationKind = ActivationResultInternal.KindInternal.None };
 
 		// With the full portfolio on, every instrument is already selectable, so a code is refused
 		// before decryption and the result stays Invalid with nothing saved.
@@ -214,8 +214,8 @@ public class PortfolioConfigurationService : IFilterPortfolio
 		}
 
 		var activationKind = decryptedActivationCode.Action == ActivationAction.Activate
-			? ActivationResultInternal.KindInternal.TryActivate
-			: ActivationResultInternal.KindInternal.TryDeactivate;
+			? ActivationResultInternal.KindInternal.Activation
+			: ActivationResultInternal.KindInternal.Deactivation;
 		// ValidCode and PortfolioModified are set before saving; PortfolioSaved alone reports
 		// whether the changes reached the stored file.
 		return new ActivationResultInternal {
@@ -231,7 +231,7 @@ public class PortfolioConfigurationService : IFilterPortfolio
 		using var sensor = this.loggerFactory?.CreatePerformanceSensor(nameof(PortfolioConfigurationService), nameof(this.TryDelayedActivate));
 		// Delayed activation only applies to instruments whose features are all either selectable
 		// or delayed-activatable for the market.
-		if (this.GetActivationState(instrument) == ActivationStateInternal.CanBeExplicitlyActivated)
+		if (this.GetActivationState(instrument) == ActivationStateInternal.DelayedActivated)
 		{
 			var iim = instrument.TryGetValue<string>("HIPC.InternalInstrumentModel", out var value) ? value : null;
 			var marketConfiguration = new MarketConfiguration(iim, this.MarketConfigurationDocument);
@@ -480,13 +480,13 @@ public class PortfolioConfigurationService : IFilterPortfolio
 	{
 		if(this.FullPortfolioEnabled)
 		{
-			return ActivationStateInternal.Distributed;
+			return ActivationStateInternal.Selectable;
 		}
 
 		var iim = instrument.TryGetValue<string>("HIPC.InternalInstrumentModel", out var value) ? value : null;
 
 		if(this.IsDevelopmentModel(iim)) {
-			return ActivationStateInternal.Distributed;
+			return ActivationStateInternal.Selectable;
 		}
 
 		var style = instrument.TryGetValue<string>("HIPC.Style", out var content) ? content : null;
@@ -497,7 +497,7 @@ public class PortfolioConfigurationService : IFilterPortfolio
 
 		if (portfolioResolver.IsStyleDisabled(style))
 		{
-			return ActivationStateInternal.NotAvailable;
+			return ActivationStateInternal.Disabled;
 		}
 
 		IEnumerable<string> configurableFeatures;
@@ -520,7 +520,7 @@ public class PortfolioConfigurationService : IFilterPortfolio
 			// An instrument that lacks any configurable feature counts as not available rather
 			// than being judged on partial data.
 			if(!instrument.TryGetValue(feature, out var value1)) {
-				return ActivationStateInternal.NotAvailable;
+				return ActivationStateInternal.Disabled;
 			}
 
 			currentInstrumentVariations.Add((string)value1);
@@ -529,12 +529,12 @@ public class PortfolioConfigurationService : IFilterPortfolio
 		// The checks run from most to least available: Distributed, then CanBeExplicitlyActivated,
 		// then Detectable. A disabled style has already returned NotAvailable above.
 		if(currentInstrumentVariations.All(variation => portfolioResolver.IsFeatureSelectable(style, variation))) {
-			return ActivationStateInternal.Distributed;
+			return ActivationStateInternal.Selectable;
 		}
 
 		if (currentInstrumentVariations.All(variation => marketDelayedActivate.Contains(variation) || portfolioResolver.IsFeatureSelectable(style, variation)))
 		{
-			return ActivationStateInternal.CanBeExplicitlyActivated;
+			return ActivationStateInternal.DelayedActivated;
 		}
 
 		if (marketConfiguration.IsDetectable(style))
@@ -542,6 +542,6 @@ public class PortfolioConfigurationService : IFilterPortfolio
 			return ActivationStateInternal.Detectable;
 		}
 
-		return ActivationStateInternal.NotAvailable;
+		return ActivationStateInternal.Disabled;
 	}
 }

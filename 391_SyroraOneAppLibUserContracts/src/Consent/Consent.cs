@@ -10,6 +10,7 @@ public enum ConsentStatus
     Empty,
     Granted,
     Agreed = Granted,
+    Accepted = Granted,
     Rejected,
     Withdrawn,
     Invalid,

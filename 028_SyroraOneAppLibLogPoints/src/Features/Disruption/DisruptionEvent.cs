@@ -13,7 +13,7 @@ namespace Syrora.OneApp.Lib.LogPoints.Features.Disruption;
 internal sealed class DisruptionEvent : AnonymousDataEvent
 {
     public DisruptionEvent(IAnonymousConsentDefinition consentDefinition, DisruptionType disruptionType, DisruptionState disruptionState, EventTriggeredBy eventTriggeredBy)
-        : base(EventName.Disruption, consentDefinition)
+        : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.Disruption, consentDefinition)
     {
         DisruptionType = disruptionType;
         DisruptionState = disruptionState;

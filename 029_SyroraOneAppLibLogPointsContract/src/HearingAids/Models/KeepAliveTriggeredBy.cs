@@ -13,4 +13,5 @@ public enum KeepAliveTriggeredBy
     /// </summary>
     AppLaunched,
     StateChanged,
+    DataCollectionSettings,
 }

@@ -126,7 +126,8 @@ public sealed class BackgroundLifeTimeLogger : IAppStartService, IDisposable
                 _batteryInfo.CurrentChargeState.ChargeLevel!.Value,
                 _batteryInfo.EnergySaverStatus,
                 _deviceInfo.Bucket,
-                await _deviceInfo.CheckIfBackgroundRefreshIsEnabled());
+                await _deviceInfo.CheckIfBackgroundRefreshIsEnabled(),
+                false);
 
             var backgroundLifeTimeStoreable = await GetBackgroundLifeTimeStoreable();
             if(backgroundLifeTimeStoreable.LifeTime > 0)

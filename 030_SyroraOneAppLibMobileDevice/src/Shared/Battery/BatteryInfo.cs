@@ -1,5 +1,4 @@
 using System.Reactive.Linq;
-using Syrora.OneApp.Lib.InternalFramework.Contracts.Helpers;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.Battery;
 using Microsoft.Maui.Devices;
 

@@ -3,7 +3,6 @@ using Syrora.OneApp.Lib.AppMessaging.Contracts;
 using Syrora.OneApp.Lib.AppMessaging.Contracts.Messages;
 using Syrora.OneApp.Lib.Diagnostics.Contracts.PerformanceMeasurement;
 using Syrora.OneApp.Lib.Diagnostics.Contracts.Sensors;
-using Syrora.OneApp.Lib.InternalFramework.Contracts.Helpers;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth;
 
 namespace Syrora.OneApp.Lib.MobileDevice.Shared.Bluetooth;

@@ -1,7 +1,6 @@
 using Syrora.OneApp.Lib.AppMessaging.Contracts;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.LogPoints.Contracts.Features.Notifications;
-using Syrora.OneApp.Lib.LogPoints.Contracts.Features.Notifications.EventLogParameters;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.Deeplink;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.Deeplink.Parameter;
 

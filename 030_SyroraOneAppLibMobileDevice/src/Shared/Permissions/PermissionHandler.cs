@@ -31,7 +31,7 @@ public sealed class PermissionHandler(
         // On iOS a Denied status means the system won't prompt again; when Android says a
         // rationale should be shown, the user is also sent to settings instead.
         if (
-            (status == PermissionStatus.Denied && _deviceInfo.GetPlatform() == Syrora.OneApp.Lib.MobileDevice.Contracts.Platform.iOS)
+            (status == PermissionStatus.Denied && _deviceInfo.GetPlatform() == Syrora.OneApp.Lib.MobileDevice.Contracts.Platform.Ios)
             || Microsoft.Maui.ApplicationModel.Permissions.ShouldShowRationale<T>()
         )
         {

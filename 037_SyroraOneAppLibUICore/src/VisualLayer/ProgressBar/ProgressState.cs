@@ -1,9 +1,7 @@
 using System.Reactive;
 using System.Reactive.Linq;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
-using Syrora.OneApp.Lib.UI.Core.Exceptions;
 using Syrora.OneApp.Lib.UI.Core.ViewModels;
-using Syrora.OneApp.Lib.UI.Core.Views;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 

@@ -49,7 +49,7 @@ namespace Syrora.MpHal.MediumService.Windows.NoahLinkWireless.NativeImpl
             nativeBleDevice.CpDevice.OnUSBDisconnect += OnUSBDisconnectEventHandler;
         }
 
-        public bool IsEncrypted => nativeBleDevice.SecurityManager.IsEncrypted;
+        public bool IsBondingEstablished => nativeBleDevice.SecurityManager.IsEncrypted;
 
         public string Address => nativeBleDevice.Address;
         /// <summary>
@@ -331,9 +331,10 @@ namespace Syrora.MpHal.MediumService.Windows.NoahLinkWireless.NativeImpl
             });
         }
 
-        public void ClearIdentity()
+        public Task ClearIdentityAsync()
         {
             nativeBleDevice.SecurityManager.ClearIdentity();
+            return Task.CompletedTask;
         }
 
         public void ForgetServices()

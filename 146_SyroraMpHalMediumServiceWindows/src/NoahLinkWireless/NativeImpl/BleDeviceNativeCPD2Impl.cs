@@ -45,7 +45,7 @@ namespace Syrora.MpHal.MediumService.Windows.NoahLinkWireless.NativeImpl
             Initialization = Initialize();
         }
 
-        public bool IsEncrypted => this.nativeBleDevice.SecurityManager.IsEncrypted;
+        public bool IsBondingEstablished => this.nativeBleDevice.SecurityManager.IsEncrypted;
 
         public string Address => this.GetAddress();
 
@@ -375,9 +375,10 @@ namespace Syrora.MpHal.MediumService.Windows.NoahLinkWireless.NativeImpl
             return this.nativeBleDevice.SecurityManager.ResolveDeviceIdentityAsync(deviceIdentitiesToResolve.Select(x => (x as DeviceIdentityNativeCPD2Impl).DeviceIdentity).ToArray());
         }
 
-        public void ClearIdentity()
+        public Task ClearIdentityAsync()
         {
             this.nativeBleDevice.SecurityManager.ClearIdentity();
+            return Task.CompletedTask;
         }
 
         public void ForgetServices()

@@ -6,8 +6,8 @@ using Galmeria.Phoenix.Composition;
 
 using Syrora.MpConfig;
 
-using UsRange = Galmeria.Phoenix.BusinessLogic.TrimmerEngineInterface.RangeTrimmerConfig.PossibleRangeSet;
-using UsValues = Galmeria.Phoenix.BusinessLogic.TrimmerEngineInterface.StringTrimmerConfig.PossibleValuesSet;
+using UsRange = Galmeria.Phoenix.BusinessLogic.TrimmerEngine.PossibleRangeSet;
+using UsValues = Galmeria.Phoenix.BusinessLogic.TrimmerEngine.PossibleValuesSet;
 
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Config.PossibleValuesSelectors
 {

@@ -4,7 +4,7 @@ using Galmeria.Phoenix;
 
 using Syrora.MpConfig;
 
-using UsMatrixSet = Galmeria.Phoenix.BusinessLogic.TrimmerEngineInterface.MatrixTrimmerConfig.PossibleMatrixSet;
+using UsMatrixSet = Galmeria.Phoenix.BusinessLogic.TrimmerEngine.PossibleMatrixSet;
 
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Config.PossibleValuesSelectors
 {

@@ -166,12 +166,12 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation.Helpers
          var allProdRegsArray = allProdRegs.ToArray();
          // Min and Max throw on an empty sequence, so each program needs at least one local limit
          // prod reg.
-         var volumeControlMinLimitLocalMinimum = allProdRegsArray.GetProdRegs<DoubleProdRegs>("VolumeControlMinLimitLocal", programId: programId).Min(p => p.Value);
-         var volumeControlMaxLimitLocalMaximum = allProdRegsArray.GetProdRegs<DoubleProdRegs>("VolumeControlMaxLimitLocal", programId: programId).Max(p => p.Value);
+         var volumeControlMinLimitLocalMinimum = allProdRegsArray.GetProdRegs<DoubleProdRegs>("VolumeControlMinLimitLocal", program: programId).Min(p => p.Value);
+         var volumeControlMaxLimitLocalMaximum = allProdRegsArray.GetProdRegs<DoubleProdRegs>("VolumeControlMaxLimitLocal", program: programId).Max(p => p.Value);
          // The global range is the union of the local ranges: the lowest local minimum and the
          // highest local maximum over all sides.
-         allProdRegsArray.GetProdRegs<DoubleProdRegs>("VolumeControlMinLimitGlobal", programId: programId).ForEach(p => p.Value = volumeControlMinLimitLocalMinimum);
-         allProdRegsArray.GetProdRegs<DoubleProdRegs>("VolumeControlMaxLimitGlobal", programId: programId).ForEach(p => p.Value = volumeControlMaxLimitLocalMaximum);
+         allProdRegsArray.GetProdRegs<DoubleProdRegs>("VolumeControlMinLimitGlobal", program: programId).ForEach(p => p.Value = volumeControlMinLimitLocalMinimum);
+         allProdRegsArray.GetProdRegs<DoubleProdRegs>("VolumeControlMaxLimitGlobal", program: programId).ForEach(p => p.Value = volumeControlMaxLimitLocalMaximum);
       }
 
       public static double GetStepSize(string stepSize)

@@ -39,7 +39,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation.Tinnitus
 
             // Every matching register in the program is overwritten. modified records whether any
             // of them actually differed.
-            foreach (var prodReg in arguments.GetProdRegs<StringProdRegs>("SignalGeneratorOn", programId: arguments.TrimmerLocator.ProgramSlot.Value.ToProgramId()))
+            foreach (var prodReg in arguments.GetProdRegs<StringProdRegs>("SignalGeneratorOn", program: arguments.TrimmerLocator.ProgramSlot.Value.ToProgramId()))
             {
                 modified |= prodReg.Value != signalGeneratorMonauralOn;
                 prodReg.Value = signalGeneratorMonauralOn;
@@ -69,7 +69,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation.Tinnitus
         {
             // Both sides are expected to agree. GetUniqueValue resolves the reading across the
             // registers.
-            var value = ProdRegsUtil.GetUniqueValue(arguments.GetProdRegs<StringProdRegs>("SignalGeneratorOn", programId: arguments.TrimmerLocator.ProgramSlot.Value.ToProgramId()));
+            var value = ProdRegsUtil.GetUniqueValue(arguments.GetProdRegs<StringProdRegs>("SignalGeneratorOn", program: arguments.TrimmerLocator.ProgramSlot.Value.ToProgramId()));
 
             return arguments.CreateDefaultStringTrimmer(value);
         }

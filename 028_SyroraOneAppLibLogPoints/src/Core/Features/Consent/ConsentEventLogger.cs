@@ -2,6 +2,7 @@ using Syrora.OneApp.Lib.LogPoints.Contracts.Features.Consent;
 using Syrora.OneApp.Lib.LogPoints.Contracts.Features.Consent.Models;
 using Syrora.OneApp.Lib.LogPoints.Core.Features.Consent.Models;
 using Syrora.OneApp.Lib.User.Contracts.Consent;
+using ConsentStatus = Syrora.OneApp.Lib.LogPoints.Contracts.Features.Consent.Models.ConsentStatus;
 
 namespace Syrora.OneApp.Lib.LogPoints.Core.Features.Consent;
 

@@ -42,19 +42,19 @@ internal sealed class DisruptionEventLogger : IAppStartService, IDisposable
         // from the subscriptions below.
         SendDisruptionsOnStartup(AppMessageId.BluetoothOff, DisruptionType.BluetoothOff);
         SendDisruptionsOnStartup(AppMessageId.NetworkDisconnected, DisruptionType.NetworkDisconnected);
-        SendDisruptionsOnStartup(AppMessageId.AppInBackground, DisruptionType.AppInBackground);
-        SendDisruptionsOnStartup(AppMessageId.BluetoothPermissionOff, DisruptionType.BluetoothPermissionOff);
+        SendDisruptionsOnStartup(AppMessageId.AppSentToBackground, DisruptionType.AppInBackground);
+        SendDisruptionsOnStartup(AppMessageId.NoBluetoothPermission, DisruptionType.BluetoothPermissionOff);
 
         _subscriptions.Add(
             SubscribeWithAppMessageId(AppMessageId.NetworkDisconnected, DisruptionType.NetworkDisconnected));
         _subscriptions.Add(
-            SubscribeWithAppMessageId(AppMessageId.BluetoothPermissionOff, DisruptionType.BluetoothPermissionOff));
+            SubscribeWithAppMessageId(AppMessageId.NoBluetoothPermission, DisruptionType.BluetoothPermissionOff));
         _subscriptions.Add(
-            SubscribeWithAppMessageId(AppMessageId.AppInBackground, DisruptionType.AppInBackground));
+            SubscribeWithAppMessageId(AppMessageId.AppSentToBackground, DisruptionType.AppInBackground));
         _subscriptions.Add(
             SubscribeWithAppMessageId(AppMessageId.BluetoothOff, DisruptionType.BluetoothOff));
         _subscriptions.Add(
-            SubscribeWithAppMessageId(AppMessageId.HCPNetworkDisconnected, DisruptionType.HCPNetworkDisconnected));
+            SubscribeWithAppMessageId(AppMessageId.HcpNetworkDisconnected, DisruptionType.HCPNetworkDisconnected));
         // Set only after every subscription exists. The subscription filter relies on this flag.
         _isInitialized = true;
     }

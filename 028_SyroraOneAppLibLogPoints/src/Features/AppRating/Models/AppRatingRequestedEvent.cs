@@ -9,7 +9,7 @@ internal sealed class AppRatingRequestedEvent : AnonymousDataEvent
     /// <summary>
     /// This event carries nothing beyond its name and consent.
     /// </summary>
-    public AppRatingRequestedEvent(IAnonymousConsentDefinition consentDefinition) : base(EventName.AppRatingPromptRequested, consentDefinition)
+    public AppRatingRequestedEvent(IAnonymousConsentDefinition consentDefinition) : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.AppRatingPromptRequested, consentDefinition)
     {
     }
 }

@@ -14,7 +14,7 @@ internal sealed class TapCallControlStateEvent : AnonymousDataEvent
     private TapCallControlState _tapCallControlState;
 
     public TapCallControlStateEvent(IAnonymousConsentDefinition consentDefinition, bool compatibleEndUserDevice, TapCallControlState tapCallControlState) :
-        base(EventName.TapCallControlState, consentDefinition)
+        base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.TapCallControlState, consentDefinition)
     {
         this._compatibleEndUserDevice = compatibleEndUserDevice;
         this._tapCallControlState = tapCallControlState;

@@ -13,7 +13,7 @@ internal sealed class HearingFitnessWearTimeGoalEvent : AnonymousDataEvent
     /// set before.
     /// </summary>
     public HearingFitnessWearTimeGoalEvent(IAnonymousConsentDefinition consentDefinition, UnsignedDouble previousDailyGoal, UnsignedDouble currentDailyGoal) :
-        base(EventName.HearingFitnessWearTimeGoal, consentDefinition)
+        base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.HearingFitnessWearTimeGoal, consentDefinition)
     {
         // The previous goal stays null when there was none, so the value is left out of the event
         // instead of being sent as 0.

@@ -13,7 +13,7 @@ internal sealed class ApplicationPerformanceEvent : AnonymousDataEvent
     /// the intermediate steps that make up that time.
     /// </summary>
     public ApplicationPerformanceEvent(IAnonymousConsentDefinition consentDefinition, string actionType, double elapsedMilliseconds, PerformanceStep[] steps) :
-        base(EventName.ApplicationPerformance, consentDefinition)
+        base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.ApplicationPerformance, consentDefinition)
     {
         ActionType = actionType;
         ElapsedMilliseconds = elapsedMilliseconds;

@@ -13,7 +13,7 @@ internal sealed class SystemNotificationClickedEvent : AnonymousDataEvent
     /// recorded, passed through unchanged.
     /// </summary>
     public SystemNotificationClickedEvent(IAnonymousConsentDefinition consentDefinition, string notificationType) :
-        base(EventName.SystemNotificationClicked, consentDefinition)
+        base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.SystemNotificationClicked, consentDefinition)
     {
         NotificationType = notificationType;
     }

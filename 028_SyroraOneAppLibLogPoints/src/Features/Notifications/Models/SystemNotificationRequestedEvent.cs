@@ -13,7 +13,7 @@ internal sealed class SystemNotificationRequestedEvent : AnonymousDataEvent
     /// and the kind, for example local or badge.
     /// </summary>
     public SystemNotificationRequestedEvent(IAnonymousConsentDefinition consentDefinition, string notificationType, NotificationKind notificationKind) :
-        base(EventName.NotificationRequested, consentDefinition)
+        base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.NotificationRequested, consentDefinition)
     {
         NotificationType = notificationType;
         NotificationKind = notificationKind;

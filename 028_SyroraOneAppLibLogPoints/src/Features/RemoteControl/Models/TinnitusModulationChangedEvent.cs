@@ -17,7 +17,7 @@ internal sealed class TinnitusModulationChangedEvent :
     AnonymousDataEvent
 {
     public TinnitusModulationChangedEvent(IAnonymousConsentDefinition consentDefinition,
-        TinnitusModulationType modulationType) : base(EventName.TinnitusModulationChanged, consentDefinition)
+        TinnitusModulationType modulationType) : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.TinnitusModulationChanged, consentDefinition)
     {
         CurrentModulation = modulationType;
     }

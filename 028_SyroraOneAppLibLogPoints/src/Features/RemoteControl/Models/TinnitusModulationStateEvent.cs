@@ -17,7 +17,7 @@ internal sealed class TinnitusModulationStateEvent :
     /// All values are captured once at construction; the event is immutable after that.
     /// </summary>
     public TinnitusModulationStateEvent(IAnonymousConsentDefinition consentDefinition, int programId,
-        bool modulationEnabled, TinnitusModulationType modulationType) : base(EventName.TinnitusModulationState,
+        bool modulationEnabled, TinnitusModulationType modulationType) : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.TinnitusModulationState,
         consentDefinition)
     {
         ProgramId = programId;

@@ -30,7 +30,7 @@ internal sealed class WatchAvailableEvent :
     /// </summary>
     public override Version EventVersion { get; } = new Version(2, 0, 0, 0);
 
-    public WatchAvailableEvent(IAnonymousConsentDefinition consentDefinition) : base(EventName.WatchAvailable,
+    public WatchAvailableEvent(IAnonymousConsentDefinition consentDefinition) : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.WatchAvailable,
         consentDefinition, WatchManufacturer, WatchOperatingSystem)
     {
 

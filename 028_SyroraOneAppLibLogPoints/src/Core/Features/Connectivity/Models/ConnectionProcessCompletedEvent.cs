@@ -18,7 +18,7 @@ internal sealed class ConnectionProcessCompletedEvent(
     IAnonymousConsentDefinition consentDefinition,
     GodzillaHiStatus leftHiStatus, GodzillaHiStatus rightHiStatus, TimeSpan duration
 )
-    : AnonymousDataEvent(EventName.ConnectionProcessCompleted, consentDefinition)
+    : AnonymousDataEvent(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.ConnectionProcessCompleted, consentDefinition)
 {
     /// <summary>
     /// Both sides are taken as given; the rule that at least one side is not None is not checked

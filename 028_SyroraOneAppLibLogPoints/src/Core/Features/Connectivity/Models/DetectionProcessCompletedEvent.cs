@@ -18,7 +18,7 @@ internal sealed class DetectionProcessCompletedEvent(
     IAnonymousConsentDefinition consentDefinition,
     bool processResult, TimeSpan duration
 )
-    : AnonymousDataEvent(EventName.DetectionProcessCompleted, consentDefinition)
+    : AnonymousDataEvent(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.DetectionProcessCompleted, consentDefinition)
 {
     /// <summary>
     /// The boolean maps straight to Success or Failed, so no third outcome can be reported from

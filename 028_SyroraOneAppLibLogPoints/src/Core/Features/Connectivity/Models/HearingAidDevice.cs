@@ -9,7 +9,7 @@ namespace Syrora.OneApp.Lib.LogPoints.Core.Features.Connectivity.Models;
 /// firmware data. Every property is set once in the constructor and never changes afterwards.
 /// </summary>
 [GodzillaDataDictionary(DataSensitivity = Sensitivity.NonPersonal, ValidFrom = "23H1")]
-internal sealed class HearingAidDevice : HIDevice
+internal sealed partial class HearingAidDevice : HIDevice
 {
     /// <summary>Initializes a new instance of the <see cref="HearingAidDevice"/> class.</summary>
     /// <param name="fittingState">The supplied <paramref name="fittingState"/> is mandatory according to the data dictionary.</param>

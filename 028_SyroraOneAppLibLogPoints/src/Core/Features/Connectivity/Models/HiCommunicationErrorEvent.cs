@@ -25,7 +25,7 @@ internal sealed class HiCommunicationErrorEvent : AnonymousHiEvent
         string errorId,
         string infoMessage,
         bool isRecoverable
-    ) : base(side, EventName.HiCommunicationError, consentDefinition)
+    ) : base(side, global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.HiCommunicationError, consentDefinition)
     {
         // The error id is stored unchanged, so its value set follows the listed reasons, including
         // "Unknown".

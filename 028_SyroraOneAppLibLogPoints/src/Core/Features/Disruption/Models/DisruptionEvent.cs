@@ -16,7 +16,7 @@ internal class DisruptionEvent : AnonymousDataEvent
         DisruptionType disruptionType,
         DisruptionState disruptionState,
         EventTriggeredBy eventTriggeredBy)
-        : base(EventName.Disruption, consentDefinition)
+        : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.Disruption, consentDefinition)
     {
         DisruptionType = disruptionType;
         DisruptionState = disruptionState;

@@ -15,7 +15,7 @@ sealed class HearingFitnessInaccurateDataEvent : AnonymousDataEvent
 {
     public HearingFitnessInaccurateDataEvent(IAnonymousConsentDefinition consentDefinition, ViewType viewType,
         HFSection hfSection)
-        : base(EventName.HearingFitnessInaccurateData, consentDefinition)
+        : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.HearingFitnessInaccurateData, consentDefinition)
     {
         // Lowercased so the logged value matches the documented list; a member named Week is
         // logged as "week". Renaming a ViewType member changes the logged value.

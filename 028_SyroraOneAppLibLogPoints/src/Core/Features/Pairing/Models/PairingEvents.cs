@@ -2,8 +2,6 @@ namespace Syrora.OneApp.Lib.LogPoints.Core.Features.Pairing.Models;
 
 using Galmeria.DataDriven.Analytics;
 
-using Syrora.OneApp.Lib.LogPoints.Contracts.Transfer;
-using Syrora.OneApp.Lib.LogPoints.Contracts.Interfaces;
 using Syrora.OneApp.Lib.LogPoints.Core.BaseEvents;
 using Syrora.OneApp.Lib.Networking.Contracts;
 using Syrora.OneApp.Lib.Storage.Contracts;
@@ -20,7 +18,7 @@ internal sealed class PairingSessionStartedEvent : AnonymousDataEvent
     /// <param name="consentDefinition">Anonymous consent definition for whether the app is allowed to generate log events for this device.</param>
     public PairingSessionStartedEvent(
         IAnonymousConsentDefinition consentDefinition)
-        : base(EventName.PairingSessionStarted, consentDefinition)
+        : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.PairingSessionStarted, consentDefinition)
     {
     }
 }
@@ -36,7 +34,7 @@ internal sealed class PairingSessionResumedEvent : AnonymousDataEvent
     /// <param name="consentDefinition">Anonymous consent definition for whether the app is allowed to generate log events for this device.</param>
     public PairingSessionResumedEvent(
         IAnonymousConsentDefinition consentDefinition)
-        : base(EventName.PairingSessionResumed, consentDefinition)
+        : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.PairingSessionResumed, consentDefinition)
     {
     }
 }

@@ -2,12 +2,10 @@ namespace Syrora.OneApp.Lib.LogPoints.Core.Features.RemoteAssistance.Models;
 
 using Galmeria.DataDriven.Analytics;
 
-using Syrora.OneApp.Lib.LogPoints.Contracts.Transfer;
 using Syrora.OneApp.Lib.LogPoints.Core.BaseEvents;
 using Syrora.OneApp.Lib.Networking.Contracts;
 using Syrora.OneApp.Lib.Storage.Contracts;
 using Syrora.OneApp.Lib.User.Contracts.Consent;
-using Syrora.OneApp.Lib.LogPoints.Contracts.Interfaces;
 
 /// <summary>
 /// Model for a Remote Visit in-Situ Entered event.
@@ -20,7 +18,7 @@ internal sealed class RemoteVisitInSituEnteredEvent : AnonymousDataEvent
     /// <param name="consentDefinition">Anonymous consent definition for whether the app is allowed to generate log events for this device.</param>
     public RemoteVisitInSituEnteredEvent(
         IAnonymousConsentDefinition consentDefinition)
-        : base(EventName.RemoteVisitInSituEntered, consentDefinition)
+        : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.RemoteVisitInSituEntered, consentDefinition)
     {
     }
 }
@@ -36,7 +34,7 @@ internal sealed class RemoteVisitStartedEvent : AnonymousDataEvent
     /// <param name="consentDefinition">Anonymous consent definition for whether the app is allowed to generate log events for this device.</param>
     public RemoteVisitStartedEvent(
         IAnonymousConsentDefinition consentDefinition)
-        : base(EventName.RemoteVisitStarted, consentDefinition)
+        : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.RemoteVisitStarted, consentDefinition)
     {
     }
 }

@@ -14,7 +14,7 @@ internal class ActiveTvaOrEduMicChangedEvent : AnonymousDataEvent
     public ActiveTvaOrEduMicChangedEvent(
         IAnonymousConsentDefinition consentDefinition,
         ActiveTvaOrEduMicChangedEventSource triggerSource)
-        : base(EventName.ActiveTVAOrEduMicChanged, consentDefinition)
+        : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.ActiveTVAOrEduMicChanged, consentDefinition)
     {
         // Stored as the enum member name, so renaming an enum member changes the value that gets
         // reported.

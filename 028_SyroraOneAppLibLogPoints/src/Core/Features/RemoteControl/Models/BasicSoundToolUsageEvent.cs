@@ -18,7 +18,7 @@ internal sealed class BasicSoundToolUsageEvent : AnonymousDataEvent
     public BasicSoundToolUsageEvent(
         IAnonymousConsentDefinition consentDefinition,
         BasicSoundToolUsageEventData eventData)
-        : base(EventName.BasicSoundToolsUsage, consentDefinition)
+        : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.BasicSoundToolsUsage, consentDefinition)
     {
         // Nullable, so a missing program id is passed through as null and is not rejected here.
         ProgramId = eventData.ProgramId;

@@ -23,7 +23,7 @@ internal sealed class BoosterStateEvent : AnonymousDataEvent
         IAnonymousConsentDefinition consentDefinition,
         BoosterState state,
         int? programId)
-        : base(EventName.BoosterState, consentDefinition)
+        : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.BoosterState, consentDefinition)
     {
         // This stores the enum member name as text, so renaming a BoosterState member changes the
         // value sent. The documented values are "Enabled" and "Disabled".

@@ -19,7 +19,7 @@ internal sealed class DisconnectedVolumeSliderTappedEvent : AnonymousDataEvent
         bool leftDisconnected,
         bool rightDisconnected,
         IAnonymousConsentDefinition consentDefinition)
-        : base(EventName.DisconnectedVolumeSliderTapped, consentDefinition) => DisconnectedSide = GetDisconnectedSide(leftDisconnected, rightDisconnected);
+        : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.DisconnectedVolumeSliderTapped, consentDefinition) => DisconnectedSide = GetDisconnectedSide(leftDisconnected, rightDisconnected);
 
     /// <summary>
     ///  Gets which volume slider is tapped.

@@ -25,7 +25,7 @@ internal sealed class MicrophoneEqualiserValuesChangedEvent : EqualiserValuesCha
         BandsLevels exitBandsLevel,
         int? programId,
         IAnonymousConsentDefinition consentDefinition)
-        : base(restoreUsed, entryBandsLevel, exitBandsLevel, programId, EventName.MicrophoneEqualizerUsage, consentDefinition)
+        : base(restoreUsed, entryBandsLevel, exitBandsLevel, programId, global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.MicrophoneEqualizerUsage, consentDefinition)
     {
     }
 }

@@ -19,7 +19,7 @@ internal sealed class MultipleTvaOrEduMicListEvent : AnonymousDataEvent
     /// consent.
     /// </summary>
     public MultipleTvaOrEduMicListEvent(IAnonymousConsentDefinition consentDefinition, int numberOfDevicesPaired)
-        : base(EventName.MultipleTVAOrEduMicList, consentDefinition)
+        : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.MultipleTVAOrEduMicList, consentDefinition)
     {
         // The count is stored exactly as given. Zero or any other value is reported without a
         // range check.

@@ -20,7 +20,7 @@ internal sealed class PersistentVolumeControlChangedEvent : AnonymousDataEvent
         IAnonymousConsentDefinition consentDefinition,
         bool isEnabled,
         PersistentVolumeControlChangedTriggeredBy triggerSource)
-        : base(EventName.PersistentVolumeControlChanged, consentDefinition)
+        : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.PersistentVolumeControlChanged, consentDefinition)
     {
         // This records the toggle's new state after the change, not the state it had before.
         IsEnabled = isEnabled;

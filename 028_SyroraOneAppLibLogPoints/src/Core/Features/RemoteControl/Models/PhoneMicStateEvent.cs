@@ -23,7 +23,7 @@ internal sealed class PhoneMicStateEvent : AnonymousDataEvent
         IAnonymousConsentDefinition consentDefinition,
         PhoneMicState state,
         int? programId)
-        : base(EventName.iPhoneMicState, consentDefinition)
+        : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.iPhoneMicState, consentDefinition)
     {
         // This sends the PhoneMicState member name as text, with "Enabled" and "Disabled"
         // documented. Renaming a member changes the value sent.

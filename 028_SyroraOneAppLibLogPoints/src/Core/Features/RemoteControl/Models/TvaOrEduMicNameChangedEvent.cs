@@ -12,5 +12,5 @@ internal class TvaOrEduMicNameChangedEvent : AnonymousDataEvent
     /// The event name alone identifies this event. No device name is included.
     /// </summary>
     public TvaOrEduMicNameChangedEvent(IAnonymousConsentDefinition consentDefinition)
-        : base(EventName.TVAOrEduMicNameChanged, consentDefinition) { }
+        : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.TVAOrEduMicNameChanged, consentDefinition) { }
 }

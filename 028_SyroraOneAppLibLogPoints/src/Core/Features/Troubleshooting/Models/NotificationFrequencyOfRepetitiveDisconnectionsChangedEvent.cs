@@ -15,7 +15,7 @@ internal sealed class NotificationFrequencyOfRepetitiveDisconnectionsChangedEven
     /// Enum values are stored unchecked; both the launch report and a user change go through this
     /// same constructor.
     /// </summary>
-    public NotificationFrequencyOfRepetitiveDisconnectionsChangedEvent(IAnonymousConsentDefinition consentDefinition, RepetitiveDisconnectionsNotificationFrequency frequency, NotificationFrequencyOfRepetitiveDisconnectionsTriggerSource source) : base(EventName.NotificationFrequencyOfRepetitiveDisconnectionsChanged, consentDefinition)
+    public NotificationFrequencyOfRepetitiveDisconnectionsChangedEvent(IAnonymousConsentDefinition consentDefinition, RepetitiveDisconnectionsNotificationFrequency frequency, NotificationFrequencyOfRepetitiveDisconnectionsTriggerSource source) : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.NotificationFrequencyOfRepetitiveDisconnectionsChanged, consentDefinition)
     {
         Frequency = frequency;
         EventTriggeredBy = source;

@@ -12,7 +12,7 @@ internal sealed class ScreenEntranceEvent : AnonymousDataEvent
     /// <summary>
     /// Only type names are stored, never screen instances or their data.
     /// </summary>
-    public ScreenEntranceEvent(IAnonymousConsentDefinition consentDefinition, Type currentScreenType, Type? previousScreenType, int screenEntranceCounter) : base(EventName.ScreenEntrance, consentDefinition)
+    public ScreenEntranceEvent(IAnonymousConsentDefinition consentDefinition, Type currentScreenType, Type? previousScreenType, int screenEntranceCounter) : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.ScreenEntrance, consentDefinition)
     {
         ScreenName = currentScreenType.Name;
         // FullName is stripped of the OneApp namespace text wherever it appears, e.g.

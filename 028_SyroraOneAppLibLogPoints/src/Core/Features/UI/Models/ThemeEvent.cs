@@ -13,7 +13,7 @@ internal sealed class ThemeEvent : AnonymousDataEvent
     /// <summary>
     /// Stores the enum values as given; the data dictionary lists the values expected for each one.
     /// </summary>
-    public ThemeEvent(IAnonymousConsentDefinition consentDefinition, AppThemeType appThemeType, OsThemeType osThemeType, ThemeEventTriggerSource themeEventTriggeredBy) : base(EventName.Theme, consentDefinition)
+    public ThemeEvent(IAnonymousConsentDefinition consentDefinition, AppThemeType appThemeType, OsThemeType osThemeType, ThemeEventTriggerSource themeEventTriggeredBy) : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.Theme, consentDefinition)
     {
         AppThemeName = appThemeType;
         OSThemeName = osThemeType;

@@ -11,7 +11,7 @@ namespace Syrora.OneApp.Lib.LogPoints.Core.Features.User.Models;
 [GodzillaDataDictionary(DataSensitivity = Sensitivity.Low, Purpose = "App performance monitoring", ValidFrom = "23H1+")]
 internal sealed class ConsumerSupportEmailClickedEvent : AnonymousDataEvent
 {
-    public ConsumerSupportEmailClickedEvent(IAnonymousConsentDefinition consentDefinition, bool logsAttached) : base(EventName.ConsumerSupportEmailClicked, consentDefinition)
+    public ConsumerSupportEmailClickedEvent(IAnonymousConsentDefinition consentDefinition, bool logsAttached) : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.ConsumerSupportEmailClicked, consentDefinition)
     {
         LogsAttached = logsAttached;
     }

@@ -15,7 +15,7 @@ namespace Syrora.OneApp.Lib.LogPoints.Core.Features.User.Models
         /// <summary>
         /// The flag is reported as passed in, so a false value still produces an event.
         /// </summary>
-        public UserLoggedInEvent(IAnonymousConsentDefinition consentDefinition, bool userLoggedIn) : base(EventName.UserLoggedIn, consentDefinition)
+        public UserLoggedInEvent(IAnonymousConsentDefinition consentDefinition, bool userLoggedIn) : base(global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.UserLoggedIn, consentDefinition)
         {
             UserLoggedIn = userLoggedIn;
         }

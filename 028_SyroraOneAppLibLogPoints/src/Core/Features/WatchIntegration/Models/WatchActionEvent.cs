@@ -18,7 +18,7 @@ internal sealed class WatchActionEvent : WatchEvent
     /// <summary>
     /// Fully qualified because this constant's name hides the enum type of the same name.
     /// </summary>
-    private const WatchOperatingSystem WatchOperatingSystem = Contracts.Features.WatchIntegration.Models.WatchOperatingSystem.WatchOS;
+    private const WatchOperatingSystem WatchOperatingSystem = Contracts.Features.WatchIntegration.Models.WatchOperatingSystem.WatchOs;
 
     public WatchActionEvent(IAnonymousConsentDefinition consentDefinition, string actionType)
         : base(

@@ -15,7 +15,7 @@ internal sealed class WatchAppInstalledEvent : WatchEvent
     /// report the same watch.
     /// </summary>
     private const string WatchManufacturer = "Apple";
-    private const WatchOperatingSystem WatchOperatingSystem = Contracts.Features.WatchIntegration.Models.WatchOperatingSystem.WatchOS;
+    private const WatchOperatingSystem WatchOperatingSystem = Contracts.Features.WatchIntegration.Models.WatchOperatingSystem.WatchOs;
 
     /// <summary>
     /// Carries no payload beyond the event name and the device.

@@ -15,4 +15,5 @@ public enum GodzillaModulesKey
     HearingAids,
     MenuMore,
     HearingFitness,
+    Unknown,
 }

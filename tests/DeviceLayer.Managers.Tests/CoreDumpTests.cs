@@ -1,0 +1,48 @@
+using Microsoft.Extensions.DependencyInjection;
+using Syrora.MpHal.CoreDumpManager;
+using Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes;
+
+namespace DeviceLayer.Managers.Tests;
+
+public class CoreDumpTests
+{
+    /// <summary>
+    /// An on-device core dump header (format 1.0) of a test application, followed by its CRC-32/BZIP2.
+    /// </summary>
+    private static byte[] Header(CoreDumpMetaDataParser parser, byte applicationType)
+    {
+        byte[] header =
+        [
+            0x8B, 0xAD, 0xF0, 0x0D, 1, 0, 43,
+            0, 0, 0x12, 0x34, 0, 0, 0, 7, applicationType,
+            0, 0, 0, 3, 2, 5, 1,
+            0, 0, 0, 1, 0, 0, 0, 2, 0, 0, 0, 3, 0, 0, 1, 0,
+        ];
+        var crc = parser.CalculateCrc32(header);
+        return [.. header, (byte)(crc >> 24), (byte)(crc >> 16), (byte)(crc >> 8), (byte)crc, 0xAA];
+    }
+
+    [Fact]
+    public void Core_dump_header_gives_the_application_and_package_that_wrote_it()
+    {
+        var parser = new Host().Services.GetRequiredService<CoreDumpMetaDataParser>();
+        var dump = Header(parser, 0x01);
+
+        var metaData = parser.ExtractMetaDataFromCoreDump(dump);
+
+        Assert.True(parser.CoreDumpHasMetaData(dump));
+        Assert.Equal((ApplicationType.Test, PackageType.ProductSoftwarePackage, new Version(2, 5, 1), 0x1234u, 256u),
+            (metaData.ApplicationType, metaData.PackageUid, metaData.ReleasePackageVersion, metaData.GenericModelUid, metaData.EncodedCoreDumpDataLength));
+    }
+
+    [Fact]
+    public void Core_dump_header_with_a_wrong_crc_or_application_is_refused()
+    {
+        var parser = new Host().Services.GetRequiredService<CoreDumpMetaDataParser>();
+        var corrupted = Header(parser, 0x00);
+        corrupted[10] ^= 0x01;
+
+        Assert.Contains("CRC", Assert.Throws<InvalidOperationException>(() => parser.ExtractMetaDataFromCoreDump(corrupted)).Message);
+        Assert.Contains("application type", Assert.Throws<InvalidOperationException>(() => parser.ExtractMetaDataFromCoreDump(Header(parser, 0x05))).Message);
+    }
+}
