@@ -6,6 +6,8 @@ cd "$(dirname "$0")"
 need=()
 command -v mono >/dev/null 2>&1 || need+=(mono-complete)
 command -v xvfb-run >/dev/null 2>&1 || need+=(xvfb)
+command -v setsid >/dev/null 2>&1 || need+=(util-linux)
+command -v cc >/dev/null 2>&1 || need+=(gcc)
 if [ ${#need[@]} -gt 0 ]; then
   export DEBIAN_FRONTEND=noninteractive
   apt-get update -qq

@@ -1,7 +1,9 @@
 using DryIoc;
 using Microsoft.Maui.Controls.Compatibility;
 using Syrora.OneApp.Lib.UI.AppLifetime;
+#if ANDROID
 using Syrora.OneApp.Lib.UI.AppThemes;
+#endif
 using Syrora.OneApp.Lib.UI.Core;
 using Syrora.OneApp.Lib.UI.Core.AppThemes;
 using Syrora.OneApp.Lib.UI.Core.Services;
@@ -10,7 +12,9 @@ using Syrora.OneApp.Lib.UI.Navigation.Composition;
 using Syrora.OneApp.Lib.UI.Translations;
 using Syrora.OneApp.Lib.UI.Translations.Contracts;
 using Syrora.OneApp.Lib.UI.VisualLayer.Controls;
+#if ANDROID
 using Syrora.OneApp.Lib.UI.VisualLayer.Controls.Handlers;
+#endif
 using Syrora.OneApp.Lib.UI.VisualLayer.DarkModeSupport;
 using Syrora.OneApp.Lib.UI.VisualLayer.Page;
 using Microsoft.Maui.Hosting;
@@ -31,7 +35,9 @@ public static class UiComposition
 {
     private static void RegisterPlatformDependencies(IRegistrator registrator)
     {
+#if ANDROID
         registrator.RegisterMany<LocalNotificationService>(Reuse.Singleton);
+#endif
         registrator.Register<ITextConverter, TextConverter>(Reuse.Singleton);
     }
 
@@ -50,7 +56,9 @@ public static class UiComposition
         registrator.Register<ILocalizer, Localizer>();
         registrator.Register<IThemeResourceIdentifierTransformer, ThemeResourceIdentifierTransformer>();
         registrator.Register<IAlertBarUiDescriptionMap, AlertBarUiDescriptionMap>(Reuse.Singleton);
+#if ANDROID
         registrator.Register<IThemeUpdater, ThemeUpdater>();
+#endif
     }
 
     /// <summary>
@@ -59,10 +67,12 @@ public static class UiComposition
     /// </summary>
     private static void ConfigurePlatformEffects(IEffectsBuilder effects)
     {
+#if ANDROID
         effects.Add<EditorBorderlessEffect, EntryBorderlessPlatformEffect>();
         effects.Add<EntryBorderlessEffect, EntryBorderlessPlatformEffect>();
         effects.Add<EntryCursorColorEffect, EntryCursorColorPlatformEffect>();
         effects.Add<EntryNoUnderlineEffect, EntryNoUnderlinePlatformEffect>();
+#endif
     }
 
     /// <summary>
@@ -75,10 +85,12 @@ public static class UiComposition
 
     private static void ConfigurePlatformHandlers(IMauiHandlersCollection handlers)
     {
+#if ANDROID
         handlers.AddHandler<ManageableScrollView, ManageableScrollViewHandler>();
         handlers.AddHandler<ChatInputTextField, ChatTextInputFieldHandler>();
         // Registered by Type rather than generically, so every ContentPage uses this handler.
         handlers.AddHandler(typeof(ContentPage), typeof(ContentPageHandler));
+#endif
     }
 
     /// <summary>

@@ -71,6 +71,7 @@ namespace Syrora.MpHal.MediumService
         Unknown = Undefined,
         E500_IS_UNKNOWN_ERROR = Undefined,
         MEDIUM_BOND_LOST = BondRemoved,
+        InvalidDfuState = MediumUpgradeError,
         NoAcknowledgeFromDevice = ConnectionLinkNack,
     }
 }

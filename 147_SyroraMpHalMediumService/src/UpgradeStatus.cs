@@ -15,6 +15,11 @@ namespace Syrora.MpHal.MediumService
 
         [EnumMember] Completed,
 
-        [EnumMember] Failed
+        [EnumMember] Failed,
+
+        // Names the NoahLink Wireless upgrades use.
+        Loading = Started,
+        Loaded = Completed,
+        LoadFailed = Failed,
     }
 }

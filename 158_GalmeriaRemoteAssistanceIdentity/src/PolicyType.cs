@@ -13,6 +13,7 @@ namespace Galmeria.RemoteAssistance.IdentityClientInterface
         ResetPassword,
         EditProfile,
         InvitationFlowPolicy,
+        B2BC2C,
         Last
     }
 }

@@ -19,6 +19,8 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         Represcription,
         FirmwareUpdate,
         UsageLogging,
+        UnintendedUseOfSystem,
+        CompromisedApplicationIntegrity,
 
         // Other names the callers use for the same values.
         NamedPipe = NoahProxy
@@ -40,7 +42,11 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         CheckingIfFirmwareUpdateShouldBePossible = 8,
         InvalidDetectInformation = 9,
         UsageLogging = 10,
-        PhoenixNoahProxyCommunication = 11
+        PhoenixNoahProxyCommunication = 11,
+        ReadingHiDiagnosticsData = 12,
+
+        // Other names the callers use for the same values.
+        CoreDumpFlowFailed = CoreDumpFlow
     }
 
     /// <summary>

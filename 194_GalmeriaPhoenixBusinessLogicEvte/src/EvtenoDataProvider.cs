@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.BusinessLogic.EvtenoDataProvider
 {
-    using EVTENO.GENIE.DTO;
-    using EVTENO.GENIE.DTO.Extended;
+    // using EVTENO.GENIE.DTO;
+    // using EVTENO.GENIE.DTO.Extended;
     using Syrora.MpConfig;
     using ApplicationService.LoggingService;
     using System;

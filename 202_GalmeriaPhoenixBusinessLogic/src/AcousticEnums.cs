@@ -31,7 +31,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         Linear = 5,
         DbFsPc = 6,
         // Names other callers use
-        dBSPL = DBSPL
+        dBSPL = DBSPL,
+        dBuN = DBuN,
+        DbHl = DBHL,
+        Dbspl = DBSPL,
+        dB = DBGain,
+        Dbfs = 40,
     }
 
     /// <summary>
@@ -141,7 +146,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         HiEarOutput = 16,
         EarOutput2cc = 17,
         DesiredMainSignal = 18,
-        TinnitusSignal = 19
+        TinnitusSignal = 19,
+        TransducerPressure = 40,
+        HIInputLevel = 41,
+        HIExternalSoundPressureOrForceLevel = 42,
+        HearingLevel = 43,
+        EarInputPressure = 44,
     }
 
     /// <summary>

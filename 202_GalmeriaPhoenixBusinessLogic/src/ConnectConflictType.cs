@@ -98,6 +98,10 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// by another one
         /// </summary>
         [EnumMember]
-        NonMatchingInstrument = 23
+        NonMatchingInstrument = 23,
+        [EnumMember]
+        Sideload = 24,
+        [EnumMember]
+        HardwareError = 25
     }
 }

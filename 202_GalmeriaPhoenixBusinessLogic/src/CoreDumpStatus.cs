@@ -37,5 +37,9 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// </summary>
         [EnumMember]
         CoreDumpsReadyForUploadToCloud = 4,
+
+        // Other names the callers use for the same values.
+        Disabled = Abandoned,
+        NotReadingCores = ReadyToStartReadingCoreDumps,
     }
 }

@@ -230,7 +230,10 @@ namespace Galmeria.Phoenix.BusinessLogic
         // Names other callers use
         Internal = Microphone,
         // Names other callers use
-        Undefined = None
+        Undefined = None,
+        InputSignalMicrophone = Microphone,
+        Main = Microphone,
+        Silence = 40,
     }
 
     /// <summary>
@@ -304,7 +307,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         _1 = P1,
         A = P1,
         // Names other callers use
-        P0 = P1,
+        P0 = 22,
         HiProg1 = P1,
         HiProg2 = P2,
         HiProg3 = P3,
@@ -341,6 +344,17 @@ namespace Galmeria.Phoenix.BusinessLogic
         Fm = 16,
         AutoPhoneSlot = 17,
         D = P4,
+        // Names other callers use
+        Program5 = P5,
+        Program7 = P7,
+        Program8 = P8,
+        Program9 = 18,
+        Program10 = 19,
+        ProgramNoneP1 = P0,
+        Program6 = P6,
+        P9 = Program9,
+        P10 = Program10,
+        MainProgram = P1,
     }
 
     /// <summary>
@@ -482,7 +496,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         // Names other callers use
         EarMold = 13,
         Coupler2cc = Testbox2cc,
-        InsituConstantsHigh = 14
+        InsituConstantsHigh = 14,
+        Free = Field,
+        FreeFieldDefaultDistance = 40,
+        Ear = Insitu,
+        Booth = 41,
     }
 
     /// <summary>
@@ -498,7 +516,10 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// <summary>
         /// End User
         /// </summary>
-        EndUser
+        EndUser,
+
+        // Another name the callers use for the same value (the end user's side of remote assistance).
+        Hal = EndUser
     }
 
     /// <summary>

@@ -15,7 +15,7 @@ namespace Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingEngineInterface
         /// Raising an event's EventVersion without updating its entry here leaves the two versions
         /// out of step.
         /// </summary>
-        public IEnumerable<(string typeName, Version version)> GetWhitelistedEvents()
+        public IEnumerable<(string, Version)> GetWhitelistedEvents()
         {
             yield return (typeof(CoreDumpFlowEndedWithExceptionEvent).FullName, new Version(1, 0, 0));
             yield return (typeof(CoreDumpFlowEndedWithExceptionOnTheCloudSideEvent).FullName, new Version(1, 0, 0));

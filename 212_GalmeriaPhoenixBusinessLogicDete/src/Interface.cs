@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Galmeria.Phoenix.DataDictionary;
 using Galmeria.Phoenix;
 using System.Diagnostics.CodeAnalysis;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore;
+using Syrora.AudiologyService; // BinauralSettingsType (was: using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore)
 
 // ReSharper disable once CheckNamespace
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
@@ -267,6 +267,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		ConnectionLost
 	}
 	
+#if DUPLICATE_OF_202 // built once: Galmeria.Phoenix.BusinessLogic.ConnectConflictType (202) has the same values, numbered
 	[DataContract]
 	public enum ConnectConflictType
 	{
@@ -295,6 +296,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		InstrumentPortDifferentThanSmartSpeakerSide,
 		NonMatchingInstrument
 	}
+#endif
 	
 	[DataContract]
 	public enum BinauralPairingState

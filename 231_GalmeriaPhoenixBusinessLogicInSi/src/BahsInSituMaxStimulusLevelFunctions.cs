@@ -89,7 +89,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngine
 
             // Simulates the same slot that was just raised; changing one slot without the other
             // measures unmodified gain.
-            var maxOutputlSignal = this.deviceSimulation.Value.Simulate(testSession, hearingInstrumentInputSignal, side, ProgramSlot.Program2).Cast<AcousticalSignal>().Single();
+            var maxOutputlSignal = this.deviceSimulation.Value.Simulate(testSession, new[] { hearingInstrumentInputSignal }, side, ProgramSlot.Program2).Cast<AcousticalSignal>().Single();
 
             return maxOutputlSignal;
         }
@@ -120,7 +120,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngine
         {
             // A one-element array with a null entry is passed as driver levels, one slot matching
             // the single acoustical signal.
-            return this.acousticalTransformation.Value.ConvertOutput(simulationEnvironment, clinicalPatient, instrumentDriverLevels: new InputSignal[1], acousticalSignals: new AcousticalSignal[] { acousticalSignal }, newAcousitcalName: AcousticalSignalName.TransducerPressure).Single();
+            return this.acousticalTransformation.Value.ConvertOutput(simulationEnvironment, clinicalPatient, inputSignals: new InputSignal[1], sourceOutput: new AcousticalSignal[] { acousticalSignal }, destOutputName: AcousticalSignalName.TransducerPressure).Single();
         }
 
         public AcousticalSignal ConvertdBuNTodBHL(AcousticalSignal acousticalSignal, SessionData sessionData, StrictSide side)
@@ -138,7 +138,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngine
                 AcousticsVerified = instrumentData.AcousticsVerified
             };
 
-            return this.acousticalTransformation.Value.ConvertHearingLoss(simulationEnvironment, sessionData.ClientData.ClinicalPatient.ToClinicalPatientData(), acousticalSignal).Single();
+            return this.acousticalTransformation.Value.ConvertHearingLoss(simulationEnvironment, sessionData.ClientData.ClinicalPatient.ToClinicalPatientData(), new[] { acousticalSignal }).Single();
         }
     }
 }

@@ -53,9 +53,9 @@ namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngine
             var newOutputSignal = this.acousticalTransformation.Value.ConvertOutput(
                                                                                     environment, 
                                                                                     patient,
-                                                                                    instrumentDriverLevels: new InputSignal[1], 
-                                                                                    acousticalSignals: new AcousticalSignal[] { outputSignal }, 
-                                                                                    newAcousitcalName: AcousticalSignalName.TransducerPressure
+                                                                                    inputSignals: new InputSignal[1], 
+                                                                                    sourceOutput: new AcousticalSignal[] { outputSignal }, 
+                                                                                    destOutputName: AcousticalSignalName.TransducerPressure
                                                                                     ).Single();
 
             return newOutputSignal;

@@ -1,4 +1,4 @@
-using Galmeria.Phoenix.BusinessLogic.CommonGain;
+// using Galmeria.Phoenix.BusinessLogic.CommonGain;
 
 namespace Galmeria.Phoenix.BusinessLogic.Legalizer
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Xml.Linq;
 using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.BusinessLogic.TechnicalSupervision;
+// using Galmeria.Phoenix.BusinessLogic.TechnicalSupervision;
 using System.Xml.Serialization;
 using System.Runtime.Serialization;
 using Galmeria.Phoenix;

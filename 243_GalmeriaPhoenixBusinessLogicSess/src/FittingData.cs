@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.BusinessLogic.TechnicalSupervision;
+// using Galmeria.Phoenix.BusinessLogic.TechnicalSupervision;
 
 namespace Galmeria.Phoenix.BusinessLogic.SessionManager
 {

@@ -5,7 +5,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
     using System.Linq;
     using System.Xml.Linq;
     using Syrora.MpConfig;
-    using Syrora.MpConfig.Contracts;
+    // using Syrora.MpConfig.Contracts;
     using Galmeria.Phoenix.BusinessLogic;
     using Galmeria.Phoenix.BusinessLogic.MemoryDataManager;
     using Galmeria.Phoenix.BusinessLogic.Office;

@@ -10,8 +10,8 @@ using Syrora.MpConfig;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.MemoryDataManager;
 using Galmeria.Phoenix.BusinessLogic.Office;
-using Galmeria.Phoenix.BusinessLogic.OfficeLoggingManager;
-using Galmeria.Phoenix.BusinessLogic.Validation;
+// using Galmeria.Phoenix.BusinessLogic.OfficeLoggingManager;
+// using Galmeria.Phoenix.BusinessLogic.Validation;
 using Galmeria.Phoenix.Composition;
 
 using ClassVersion = Galmeria.Phoenix.BusinessLogic.ClassVersion;

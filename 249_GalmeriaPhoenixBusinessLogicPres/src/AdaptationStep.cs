@@ -22,4 +22,6 @@ public enum AdaptationStep
     // Names other callers use
     FirstStep = Prescribed,
     Initial = Prescribed,
+    // Names other callers use
+    Fitting = Prescribed
 }

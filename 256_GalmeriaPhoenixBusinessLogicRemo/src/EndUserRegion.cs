@@ -12,6 +12,9 @@ namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager {
 
     NoRegionAssigned,
 
-    UserNotFound
+    UserNotFound,
+
+    // Another name the callers use for the same value.
+    Undefined = ValueNotSet
   }
 }

@@ -15,7 +15,18 @@ namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager {
     UserForgotPassword,
     ServiceNotAvailable,
     RegionMissing,
-    UserNotFound
+    UserNotFound,
+    B2CProblem,
+    Error,
+    Fail,
+    Busy,
+    NotAllowed,
+
+    // Other names the callers use for the same values.
+    NoInternet = InternetConnectionError,
+    NoRole = RequiredRoleNotAssigned,
+    UserCancelled = UserCancelledLogIn,
+    ResetPasswordRequired = UserForgotPassword
   }
 
   [DataContract]

@@ -1,7 +1,7 @@
 using System;
 using System.ServiceModel;
-using Galmeria.Phoenix.BusinessLogic.Infrastructure;
-using Galmeria.Phoenix.BusinessLogic.Infrastructure.Models;
+// using Galmeria.Phoenix.BusinessLogic.Infrastructure;
+// using Galmeria.Phoenix.BusinessLogic.Infrastructure.Models;
 using Galmeria.RemoteAssistance.CloudSessionInterface;
 
 namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager {

@@ -6,6 +6,12 @@ namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager {
     Ok,
     InvalidEmail,
     ServiceNotAvailable,
-    UnknownError
+    UnknownError,
+
+    // Other names the callers use for the same values.
+    success = Ok,
+    inValidEmailOrFormat = InvalidEmail,
+    connectionError = ServiceNotAvailable,
+    backendError = UnknownError
   }
 }

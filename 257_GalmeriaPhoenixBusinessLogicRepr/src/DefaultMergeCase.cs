@@ -135,7 +135,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
         /// Returns a tuple with:
         /// The merged ProgramProdRegs collection as an IEnumerable&lt ProdRegsUnit&gt and an IEnumerable of <see cref="TransferLog"/>, which may be empty, but never <c> null </c>
         /// </returns>
-        protected virtual (IEnumerable<ProdRegsUnit>, IEnumerable<TransferLog>) TransferGeneralProdRegs(ReprescriptionCause represcriptionCause, IReadOnlyList<ProdRegsUnit> fittedGeneralUnits,
+        protected virtual (IEnumerable<ProdRegsUnit> ProdRegsUnit, IEnumerable<TransferLog> Logs) TransferGeneralProdRegs(ReprescriptionCause represcriptionCause, IReadOnlyList<ProdRegsUnit> fittedGeneralUnits,
                                                                                                       IReadOnlyList<ProdRegsUnit> prescribedGeneralUnits, ISessionDataWrapper sessionData, StrictSide side)
         {
             return TransferGeneralFromRetainList(represcriptionCause, sessionData, fittedGeneralUnits, prescribedGeneralUnits);
@@ -159,7 +159,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
         /// <returns>
         /// Returns a tuple with: The merged ProgramProdRegs collection as an IEnumerable&lt ProdRegsUnit&gt and an IEnumerable of <see cref="TransferLog"/>, which may be empty, but never <c> null </c>
         /// </returns>
-        protected virtual (IEnumerable<ProdRegsUnit>, IEnumerable<TransferLog>) TransferProgramProdRegs(HIProdRegs fittedProdRegs, HIProdRegs prescribedProdRegs, ISessionDataWrapper sessionData,
+        protected virtual (IEnumerable<ProdRegsUnit> ProdRegsUnit, IEnumerable<TransferLog> Logs) TransferProgramProdRegs(HIProdRegs fittedProdRegs, HIProdRegs prescribedProdRegs, ISessionDataWrapper sessionData,
                                                                                                       ISideProgramInfo programInfo, StrictSide side, ProgramId programId)
         {
             return TransferProgramFromRetainList(sessionData, fittedProdRegs, prescribedProdRegs, programInfo, side, programId);

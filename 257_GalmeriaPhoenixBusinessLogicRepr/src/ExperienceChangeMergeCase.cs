@@ -1,6 +1,6 @@
 // using Syrora.MpConfig.Contracts.Model;
 using System;
-using Unit = Syrora.MpConfig.Contracts.Model.Unit;
+// using Unit = Syrora.MpConfig.Contracts.Model.Unit;
 
 namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
 {
@@ -8,7 +8,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
    /// Merge case for a change of adaptation experience; it also decides whether the program-level
    /// pass is skipped, which PostProcessGeneral must set first.
    /// </summary>
-   internal class ExperienceChangeMergeCase : DefaultMergeCase
+   internal partial class ExperienceChangeMergeCase : DefaultMergeCase
    {
       private bool? skipReprescription;
 

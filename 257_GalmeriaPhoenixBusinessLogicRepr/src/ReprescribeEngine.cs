@@ -144,11 +144,11 @@ namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
                 sessionData.InstrumentSelection,
                 (PreferenceData)sessionData.HcpPreferences,
                 AdaptationStep.Initial,
-                externalInfo).HIProdRegs;
+                externalInfo);
 
             // Every side to be merged needs a prescribed value; one missing side cancels the whole
             // run.
-            if (!ArePrescribedProdRegsConsistent(newProdRegs, sidesToReprescribe, sessionData.SessionId))
+            if (!ArePrescribedProdRegsConsistent(newProdRegs.HIProdRegs, sidesToReprescribe, sessionData.SessionId))
             {
                 return result;
             }
@@ -546,7 +546,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
                     trimmerAction.Value = actionValue;
                 }
 
-                var trimmers = trimmerEngine.GetTrimmers(trimmerParameter, trimmerAction.Locator);
+                var trimmers = trimmerEngine.GetTrimmers(trimmerParameter, new[] { trimmerAction.Locator });
                 // An action is dropped if its target has no trimmers or any read-only trimmer.
                 if (trimmers != null && !trimmers.Any(t => t.IsReadOnly))
                 {

@@ -41,7 +41,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
       /// <summary>
       /// Arrays are compared to 6 decimals, so rounding noise does not mark an entry as changed.
       /// </summary>
-      private static readonly DoubleComparer DoubleComparer = new(decimalsToCompare: 6);
+      private static readonly DoubleComparer DoubleComparer = new(fractionalDigits: 6);
 
       public override string ToString()
       {

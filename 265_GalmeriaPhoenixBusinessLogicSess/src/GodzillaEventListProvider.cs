@@ -1,15 +1,15 @@
 namespace Galmeria.Phoenix.BusinessLogic.SessionManager;
 
 using Composition;
-using Galmeria.Phoenix.BusinessLogic.EvtenoDataProviderInterface;
+// using Galmeria.Phoenix.BusinessLogic.EvtenoDataProviderInterface;
 using Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine;
-using Galmeria.Phoenix.BusinessLogic.AutoFitEngineInterface;
-using Galmeria.Phoenix.BusinessLogic.ClientEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.AutoFitEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.ClientEngineInterface;
 using Galmeria.Phoenix.BusinessLogic.Office;
-using Galmeria.Phoenix.BusinessLogic.PediatricFittingModeEngineInterface;
-using Galmeria.Phoenix.BusinessLogic.PersonalizationEngineInterface;
-using Galmeria.Phoenix.BusinessLogic.SessionStorageInterface;
-using Galmeria.Phoenix.ValueTypes;
+// using Galmeria.Phoenix.BusinessLogic.PediatricFittingModeEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.PersonalizationEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.SessionStorageInterface;
+// using Galmeria.Phoenix.ValueTypes;
 using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
 
 /// <summary>

@@ -1,9 +1,9 @@
 namespace Galmeria.Phoenix.BusinessLogic.SessionManager
 {
     using Galmeria.Phoenix.BusinessLogic.ClientEngine;
-    using Galmeria.Phoenix.BusinessLogic.ClientEngineInterface;
+    // using Galmeria.Phoenix.BusinessLogic.ClientEngineInterface;
     using Galmeria.Phoenix.Composition;
-    using Galmeria.Phoenix.ValueTypes;
+    // using Galmeria.Phoenix.ValueTypes;
 
     #region Types
 

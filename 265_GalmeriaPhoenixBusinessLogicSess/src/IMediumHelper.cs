@@ -1,6 +1,6 @@
 namespace Galmeria.Phoenix.BusinessLogic.SessionManager
 {
-    using Galmeria.Phoenix.BusinessLogic.Instrument;
+    // using Galmeria.Phoenix.BusinessLogic.Instrument;
     using Galmeria.Phoenix.Composition;
 
     /// <summary>

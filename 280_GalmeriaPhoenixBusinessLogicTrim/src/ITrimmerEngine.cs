@@ -13,8 +13,8 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
     {
         TrimmerLocator[] QueryTrimmerLocator(TrimmerParameter trimmerParameter, params String[] query);
         TrimmerLocator[] GetInvalidTrimmerLocators(TrimmerParameter trimmerParameter);
-        Trimmer[] GetTrimmers(TrimmerParameter trimmerParameter, TrimmerLocator[] trimmerLocator);
-        MatrixTrimmer[] GetMatrixTrimmers(TrimmerParameter trimmerParameter, TrimmerLocator[] trimmerLocator);
+        Trimmer[] GetTrimmers(TrimmerParameter trimmerParameter, params TrimmerLocator[] trimmerLocator);
+        MatrixTrimmer[] GetMatrixTrimmers(TrimmerParameter trimmerParameter, params TrimmerLocator[] trimmerLocator);
         MatrixTrimmer<T>[] GetMatrixTrimmers<T>(TrimmerParameter trimmerParameter, TrimmerLocator[] trimmerLocator) 
             where T : TrimmerPropertiesBase;
         TrimmerActionResult Execute(TrimmerParameter trimmerParameter, params TrimmerAction[] actions);

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Gallavia.Speechmap;
-using Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.Speechmap;
+// using Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.Speechmap;
 
 namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 {

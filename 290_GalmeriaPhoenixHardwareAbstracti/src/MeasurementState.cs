@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Gallavia.Speechmap;
-using Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.Speechmap;
+// using Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.Speechmap;
 using MethodBase = System.Reflection.MethodBase;
 
 namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager

@@ -1,3 +1,4 @@
+using Gallavia.Speechmap;
 using Gallavia.FittingSystem;
 
 namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager

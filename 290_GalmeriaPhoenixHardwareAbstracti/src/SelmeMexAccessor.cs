@@ -7,7 +7,7 @@ using Gallavia.FittingSystem;
 using Gallavia.ProbeGUIDE;
 using Gallavia.Speechmap;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.SelmeMexActions;
+// using Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.SelmeMexActions;
 
 namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 {

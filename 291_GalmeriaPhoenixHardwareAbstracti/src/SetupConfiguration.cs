@@ -34,7 +34,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         /// </summary>
         public override string ToString()
         {
-            return Invariant(
+            return string.Create(System.Globalization.CultureInfo.InvariantCulture,
                 $"SetupConfiguration: [{nameof(AudiometryUnit)}: {AudiometryUnit}], [{nameof(AudiometryMethod)}: {AudiometryMethod}], " +
                 $"[{nameof(Transducer)} : {Transducer}], [{nameof(LanguageTonality)}: {LanguageTonality}], [{nameof(ClientAgeInMonths)}: {ClientAgeInMonths}], " +
                 $"[{nameof(AbrCorrections)}: {AbrCorrections}] , [{nameof(ClientAudiogram)} left : {ClientAudiogram?.Left}], " +

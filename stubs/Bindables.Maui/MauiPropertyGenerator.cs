@@ -36,6 +36,23 @@ namespace Bindables.Maui
 
         public BindingMode BindingMode { get; set; }
     }
+
+    /// <summary>The attributed static BindableProperty field gets an attached property with static Get/Set methods generated.</summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    internal sealed class AttachedPropertyAttribute : Attribute
+    {
+        public AttachedPropertyAttribute(Type propertyType) { PropertyType = propertyType; }
+
+        public Type PropertyType { get; }
+
+        /// <summary>Static method (bindable, oldValue, newValue) invoked when the property changes.</summary>
+        public string? OnPropertyChanged { get; set; }
+
+        /// <summary>Name of the static field or constant holding the default value.</summary>
+        public string? DefaultValueField { get; set; }
+
+        public BindingMode BindingMode { get; set; }
+    }
 }
 ";
 
@@ -48,6 +65,10 @@ namespace Bindables.Maui
             public string DefaultValueField;
             public string BindingMode;
             public bool PropertyExists;
+            public bool IsAttached;
+            public bool IsKey;
+            public string KeyAccessibility;
+            public bool StaticChangedHandler;
             public bool HasStaticConstructor;
             public INamedTypeSymbol Type;
             public string Usings;
@@ -62,7 +83,12 @@ namespace Bindables.Maui
                 (node, _) => node is VariableDeclaratorSyntax,
                 (ctx, _) => Describe(ctx)).Where(f => f != null);
 
-            context.RegisterSourceOutput(fields.Collect(), Generate);
+            var attached = context.SyntaxProvider.ForAttributeWithMetadataName(
+                "Bindables.Maui.AttachedPropertyAttribute",
+                (node, _) => node is VariableDeclaratorSyntax,
+                (ctx, _) => Describe(ctx)).Where(f => f != null);
+
+            context.RegisterSourceOutput(fields.Collect().Combine(attached.Collect()), (c, all) => Generate(c, all.Left.AddRange(all.Right)));
         }
 
         private static FieldInfo Describe(GeneratorAttributeSyntaxContext ctx)
@@ -72,7 +98,9 @@ namespace Bindables.Maui
             if (attribute.ConstructorArguments.Length != 1 || !(attribute.ConstructorArguments[0].Value is ITypeSymbol propertyType))
                 return null;
 
-            var name = field.Name.EndsWith("Property") ? field.Name.Substring(0, field.Name.Length - "Property".Length) : field.Name;
+            var isKey = field.Type.Name == "BindablePropertyKey";
+            var name = isKey && field.Name.EndsWith("PropertyKey") ? field.Name.Substring(0, field.Name.Length - "PropertyKey".Length)
+                : field.Name.EndsWith("Property") ? field.Name.Substring(0, field.Name.Length - "Property".Length) : field.Name;
             var info = new FieldInfo
             {
                 FieldName = field.Name,
@@ -80,7 +108,10 @@ namespace Bindables.Maui
                 PropertyType = propertyType.ToDisplayString(SymbolDisplayFormat.FullyQualifiedFormat.WithMiscellaneousOptions(
                     SymbolDisplayMiscellaneousOptions.IncludeNullableReferenceTypeModifier | SymbolDisplayMiscellaneousOptions.UseSpecialTypes)),
                 Type = field.ContainingType,
-                PropertyExists = field.ContainingType.GetMembers(name).Any(),
+                IsAttached = attribute.AttributeClass?.Name == "AttachedPropertyAttribute",
+                IsKey = isKey,
+                KeyAccessibility = field.DeclaredAccessibility == Accessibility.Private ? "private" : field.DeclaredAccessibility == Accessibility.Protected ? "protected" : "internal",
+                PropertyExists = field.ContainingType.GetMembers(name).Any() || field.ContainingType.GetMembers("Get" + name).Any(),
                 HasStaticConstructor = field.ContainingType.StaticConstructors.Any(c => !c.IsImplicitlyDeclared),
                 Usings = string.Join("\n", ctx.TargetNode.SyntaxTree.GetCompilationUnitRoot().Usings.Select(u => u.ToString()))
             };
@@ -91,6 +122,8 @@ namespace Bindables.Maui
                 {
                     case "OnPropertyChanged":
                         info.OnPropertyChanged = argument.Value.Value as string;
+                        info.StaticChangedHandler = field.ContainingType.GetMembers(info.OnPropertyChanged ?? "")
+                            .OfType<IMethodSymbol>().Any(m => m.IsStatic && m.Parameters.Length == 3);
                         break;
                     case "DefaultValueField":
                         info.DefaultValueField = argument.Value.Value as string;
@@ -145,12 +178,29 @@ namespace Bindables.Maui
                     var mode = f.BindingMode ?? "global::Microsoft.Maui.Controls.BindingMode.OneWay";
                     var changed = string.IsNullOrEmpty(f.OnPropertyChanged)
                         ? "null"
+                        : f.StaticChangedHandler ? $"(bindable, oldValue, newValue) => {f.OnPropertyChanged}(bindable, oldValue, newValue)"
                         : $"static (bindable, _, newValue) => (({self})bindable).{f.OnPropertyChanged}(({f.PropertyType})newValue!)";
-                    text.AppendLine($"        {f.FieldName} = global::Microsoft.Maui.Controls.BindableProperty.Create(\"{f.PropertyName}\", typeof({f.PropertyType}), typeof({self}), {defaultValue}, {mode}, propertyChanged: {changed});");
+                    if (f.IsKey)
+                    {
+                        text.AppendLine($"        {f.FieldName} = global::Microsoft.Maui.Controls.BindableProperty.CreateReadOnly(\"{f.PropertyName}\", typeof({f.PropertyType}), typeof({self}), {(string.IsNullOrEmpty(f.DefaultValueField) ? $"default({f.PropertyType})" : f.DefaultValueField)}, {mode}, propertyChanged: {changed});");
+                        text.AppendLine($"        {f.PropertyName}Property = {f.FieldName}.BindableProperty;");
+                        continue;
+                    }
+                    text.AppendLine($"        {f.FieldName} = global::Microsoft.Maui.Controls.BindableProperty.{(f.IsAttached ? "CreateAttached" : "Create")}(\"{f.PropertyName}\", typeof({f.PropertyType}), typeof({self}), {defaultValue}, {mode}, propertyChanged: {changed});");
                 }
 
                 text.AppendLine("    }");
-                foreach (var f in items)
+                foreach (var f in items.Where(i => i.IsAttached))
+                {
+                    text.AppendLine($"\n    public static {f.PropertyType} Get{f.PropertyName}(global::Microsoft.Maui.Controls.BindableObject bindable) => ({f.PropertyType})bindable.GetValue({f.FieldName})!;");
+                    text.AppendLine($"\n    public static void Set{f.PropertyName}(global::Microsoft.Maui.Controls.BindableObject bindable, {f.PropertyType} value) => bindable.SetValue({f.FieldName}, value);");
+                }
+                foreach (var f in items.Where(i => i.IsKey))
+                {
+                    text.AppendLine($"\n    public static readonly global::Microsoft.Maui.Controls.BindableProperty {f.PropertyName}Property;");
+                    text.AppendLine($"\n    public {f.PropertyType} {f.PropertyName}\n    {{\n        get => ({f.PropertyType})GetValue({f.PropertyName}Property)!;\n        {f.KeyAccessibility} set => SetValue({f.FieldName}, value);\n    }}");
+                }
+                foreach (var f in items.Where(i => !i.IsAttached && !i.IsKey))
                 {
                     text.AppendLine($"\n    public {f.PropertyType} {f.PropertyName}\n    {{\n        get => ({f.PropertyType})GetValue({f.FieldName})!;\n        set => SetValue({f.FieldName}, value);\n    }}");
                 }

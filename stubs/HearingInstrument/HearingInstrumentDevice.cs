@@ -33,6 +33,9 @@ namespace HearingInstrument.StandIn
         public byte PifCompatibility { get; set; } = 1;
         public byte ChipFamily { get; set; } = 9;
         public byte ChipRevision { get; set; } = 3;
+        /// <summary>The instrument's Bluetooth LE attribute table (empty until services are added).</summary>
+        public HearingInstrumentGatt Gatt { get; } = new();
+
         public byte NvramFileNumber { get; set; } = 4;
         public byte Pif2FwVersion { get; set; } = 2;
         public byte Pif2State { get; set; } = 1;

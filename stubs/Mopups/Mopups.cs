@@ -22,7 +22,13 @@ namespace Mopups.Pages
             set => SetValue(BackgroundInputTransparentProperty, value);
         }
 
-        public Mopups.Interfaces.IPopupAnimation? Animation { get; set; }
+        public static readonly BindableProperty AnimationProperty = BindableProperty.Create(nameof(Animation), typeof(Mopups.Animations.Base.IPopupAnimation), typeof(PopupPage));
+
+        public Mopups.Animations.Base.IPopupAnimation? Animation
+        {
+            get => (Mopups.Animations.Base.IPopupAnimation?)GetValue(AnimationProperty);
+            set => SetValue(AnimationProperty, value);
+        }
 
         /// <summary>The back button while the popup is shown; true keeps the popup.</summary>
         protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
@@ -33,13 +39,130 @@ namespace Mopups.Pages
     }
 }
 
-namespace Mopups.Interfaces
+namespace Mopups.Animations.Base
 {
     using Mopups.Pages;
 
+    /// <summary>Runs a popup's appearing and disappearing animations.</summary>
     public interface IPopupAnimation
     {
+        void Preparing(View content, PopupPage page);
+
+        void Disposing(View content, PopupPage page);
+
+        Task Appearing(View content, PopupPage page);
+
+        Task Disappearing(View content, PopupPage page);
     }
+}
+
+namespace Mopups.Animations
+{
+    using Mopups.Animations.Base;
+    using Mopups.Pages;
+
+    public enum MoveAnimationOptions
+    {
+        Center,
+        Left,
+        Right,
+        Top,
+        Bottom
+    }
+
+    /// <summary>Moves the popup's content in from and out to a side.</summary>
+    public class MoveAnimation : IPopupAnimation
+    {
+        public uint DurationIn { get; set; } = 300;
+
+        public uint DurationOut { get; set; } = 300;
+
+        public Easing EasingIn { get; set; } = Easing.SinOut;
+
+        public Easing EasingOut { get; set; } = Easing.SinIn;
+
+        public bool HasBackgroundAnimation { get; set; } = true;
+
+        public MoveAnimationOptions PositionIn { get; set; } = MoveAnimationOptions.Bottom;
+
+        public MoveAnimationOptions PositionOut { get; set; } = MoveAnimationOptions.Bottom;
+
+        public void Preparing(View content, PopupPage page)
+        {
+        }
+
+        public void Disposing(View content, PopupPage page)
+        {
+        }
+
+        public Task Appearing(View content, PopupPage page) =>
+            content.TranslateTo(0, 0, DurationIn, EasingIn);
+
+        public Task Disappearing(View content, PopupPage page)
+        {
+            var (x, y) = PositionOut switch
+            {
+                MoveAnimationOptions.Left => (-page.Width, 0d),
+                MoveAnimationOptions.Right => (page.Width, 0d),
+                MoveAnimationOptions.Top => (0d, -page.Height),
+                MoveAnimationOptions.Bottom => (0d, page.Height),
+                _ => (0d, 0d)
+            };
+            return content.TranslateTo(x, y, DurationOut, EasingOut);
+        }
+    }
+
+    /// <summary>Scales the popup's content in and out.</summary>
+    public class ScaleAnimation : IPopupAnimation
+    {
+        public uint DurationIn { get; set; } = 200;
+
+        public uint DurationOut { get; set; } = 200;
+
+        public Easing EasingIn { get; set; } = Easing.SinOut;
+
+        public Easing EasingOut { get; set; } = Easing.SinIn;
+
+        public double ScaleIn { get; set; } = 0.8;
+
+        public double ScaleOut { get; set; } = 0.8;
+
+        public bool HasBackgroundAnimation { get; set; } = true;
+
+        public void Preparing(View content, PopupPage page) => content.Scale = ScaleIn;
+
+        public void Disposing(View content, PopupPage page)
+        {
+        }
+
+        public Task Appearing(View content, PopupPage page) => content.ScaleTo(1, DurationIn, EasingIn);
+
+        public Task Disappearing(View content, PopupPage page) => content.ScaleTo(ScaleOut, DurationOut, EasingOut);
+    }
+}
+
+namespace Mopups.Events
+{
+    using Mopups.Pages;
+
+    public sealed class PopupNavigationEventArgs : EventArgs
+    {
+        public PopupNavigationEventArgs(PopupPage page, bool isAnimated)
+        {
+            Page = page;
+            IsAnimated = isAnimated;
+        }
+
+        public PopupPage Page { get; }
+
+        public bool IsAnimated { get; }
+    }
+}
+
+namespace Mopups.Interfaces
+{
+    using Mopups.Events;
+    using Mopups.Pages;
 
     /// <summary>The stack of shown popups, the last one on top.</summary>
     public interface IPopupNavigation
@@ -53,11 +176,20 @@ namespace Mopups.Interfaces
         Task PopAllAsync(bool animate = true);
 
         Task RemovePageAsync(PopupPage page, bool animate = true);
+
+        event EventHandler<PopupNavigationEventArgs> Pushing;
+
+        event EventHandler<PopupNavigationEventArgs> Pushed;
+
+        event EventHandler<PopupNavigationEventArgs> Popping;
+
+        event EventHandler<PopupNavigationEventArgs> Popped;
     }
 }
 
 namespace Mopups.Services
 {
+    using Mopups.Events;
     using Mopups.Interfaces;
     using Mopups.Pages;
 
@@ -77,17 +209,33 @@ namespace Mopups.Services
             }
         }
 
-        public Task PushAsync(PopupPage page, bool animate = true)
+        public event EventHandler<PopupNavigationEventArgs>? Pushing;
+
+        public event EventHandler<PopupNavigationEventArgs>? Pushed;
+
+        public event EventHandler<PopupNavigationEventArgs>? Popping;
+
+        public event EventHandler<PopupNavigationEventArgs>? Popped;
+
+        public async Task PushAsync(PopupPage page, bool animate = true)
         {
             lock (_stack)
             {
                 if (_stack.Contains(page))
                     throw new InvalidOperationException("The popup is already shown.");
-                _stack.Add(page);
             }
 
+            Pushing?.Invoke(this, new PopupNavigationEventArgs(page, animate));
+            lock (_stack)
+                _stack.Add(page);
             page.RaiseAppearing();
-            return Task.CompletedTask;
+            if (animate && page.Animation != null && page.Content != null)
+            {
+                page.Animation.Preparing(page.Content, page);
+                await page.Animation.Appearing(page.Content, page);
+            }
+
+            Pushed?.Invoke(this, new PopupNavigationEventArgs(page, animate));
         }
 
         public Task PopAsync(bool animate = true)
@@ -109,16 +257,25 @@ namespace Mopups.Services
                 await RemovePageAsync(page, animate);
         }
 
-        public Task RemovePageAsync(PopupPage page, bool animate = true)
+        public async Task RemovePageAsync(PopupPage page, bool animate = true)
         {
             lock (_stack)
             {
-                if (!_stack.Remove(page))
+                if (!_stack.Contains(page))
                     throw new InvalidOperationException("The popup is not shown.");
             }
 
+            Popping?.Invoke(this, new PopupNavigationEventArgs(page, animate));
+            if (animate && page.Animation != null && page.Content != null)
+            {
+                await page.Animation.Disappearing(page.Content, page);
+                page.Animation.Disposing(page.Content, page);
+            }
+
+            lock (_stack)
+                _stack.Remove(page);
             page.RaiseDisappearing();
-            return Task.CompletedTask;
+            Popped?.Invoke(this, new PopupNavigationEventArgs(page, animate));
         }
     }
 }

@@ -11,18 +11,32 @@ using Nibelung.Domain;
 
 namespace Nibelung.CPD
 {
+    /// <summary>
+    /// The programmer's indicator patterns: the connection states first, then the named
+    /// patterns.
+    /// </summary>
     public enum LedPattern
     {
-        Off = 0,
-        Pairing = 1,
-        Firmware = 2,
-        Success = 3,
-        Charging = 4,
-        Demo = 5,
-        NoPowerLed = 6,
-        Uv = 7,
-        Success2 = 8,
-        Chime = 9,
+        Connected,
+        DataTransfer,
+        FirmwareUpdate,
+        Launched,
+        LostConnection,
+        None,
+        NotConnected,
+        NotLaunched,
+        PowerOff,
+        TestRunning,
+        Pairing,
+        Firmware,
+        Success,
+        Charging,
+        Demo,
+        NoPowerLed,
+        Uv,
+        Success2,
+        Off,
+        Chime,
     }
 
     public delegate void UpdateProgressCallback(int percentage, int code);
@@ -141,9 +155,10 @@ namespace Nibelung.CPD.Device
 {
     public enum UsbDisconnectReason
     {
-        Unknown = 0,
-        BluetoothConnectRequest = 1,
-        OtaConnectRequest = 2,
+        BusDisconnect,
+        PowerSaveMode,
+        BluetoothConnectRequest,
+        OtaConnectRequest,
     }
 
     public class USBDisconnectEventArgs : EventArgs
@@ -158,14 +173,14 @@ namespace Nibelung.CPD.Device
 
     public class DisconnectEventArgs : EventArgs
     {
-        public DisconnectEventArgs(int reason, string reasonText, string deviceAddress)
+        public DisconnectEventArgs(byte reason, string reasonText, string deviceAddress)
         {
             Reason = reason;
             ReasonText = reasonText;
             DeviceAddress = deviceAddress;
         }
 
-        public int Reason { get; }
+        public byte Reason { get; }
         public string ReasonText { get; }
         public string DeviceAddress { get; }
     }

@@ -231,18 +231,32 @@ namespace Nibelung2.Communication.Base.SMP
 
 namespace Nibelung2.CPD
 {
+    /// <summary>
+    /// The programmer's indicator patterns: the connection states first, then the named
+    /// patterns.
+    /// </summary>
     public enum LedPattern
     {
-        Off = 0,
-        Pairing = 1,
-        Firmware = 2,
-        Success = 3,
-        Charging = 4,
-        Demo = 5,
-        NoPowerLed = 6,
-        Uv = 7,
-        Success2 = 8,
-        Chime = 9,
+        Connected,
+        DataTransfer,
+        FirmwareUpdate,
+        Launched,
+        LostConnection,
+        None,
+        NotConnected,
+        NotLaunched,
+        PowerOff,
+        TestRunning,
+        Pairing,
+        Firmware,
+        Success,
+        Charging,
+        Demo,
+        NoPowerLed,
+        Uv,
+        Success2,
+        Off,
+        Chime,
     }
 
     public delegate Task UpdateProgressCallbackAsync(int percentage, int code, CancellationToken cancellationToken);
@@ -326,6 +340,26 @@ namespace Nibelung2.CPD
         }
     }
 
+    public static class FirmwareHelpers
+    {
+        /// <summary>
+        /// The version of a programmer update file named "name.major.minor[.build].upd"; null when
+        /// the file is missing or its name carries no version.
+        /// </summary>
+        public static Version VerifyGetUpdateVersion(string updateFile)
+        {
+            if (string.IsNullOrEmpty(updateFile) || !System.IO.File.Exists(updateFile)
+                || !updateFile.EndsWith(".upd", StringComparison.OrdinalIgnoreCase))
+            {
+                return null;
+            }
+
+            var name = System.IO.Path.GetFileNameWithoutExtension(updateFile);
+            var start = name.IndexOf('.');
+            return start >= 0 && Version.TryParse(name.Substring(start + 1), out var version) ? version : null;
+        }
+    }
+
     public static class CPDevice
     {
         /// <summary>
@@ -361,9 +395,10 @@ namespace Nibelung2.CPD.Device
 {
     public enum UsbDisconnectReason
     {
-        Unknown = 0,
-        BluetoothConnectRequest = 1,
-        OtaConnectRequest = 2,
+        BusDisconnect,
+        PowerSaveMode,
+        BluetoothConnectRequest,
+        OtaConnectRequest,
     }
 
     public class USBDisconnectEventArgs : EventArgs
@@ -378,14 +413,14 @@ namespace Nibelung2.CPD.Device
 
     public class DisconnectEventArgs : EventArgs
     {
-        public DisconnectEventArgs(int reason, string reasonText, string deviceAddress)
+        public DisconnectEventArgs(byte reason, string reasonText, string deviceAddress)
         {
             Reason = reason;
             ReasonText = reasonText;
             DeviceAddress = deviceAddress;
         }
 
-        public int Reason { get; }
+        public byte Reason { get; }
         public string ReasonText { get; }
         public string DeviceAddress { get; }
     }

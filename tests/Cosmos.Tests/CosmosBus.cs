@@ -33,15 +33,28 @@ namespace Cosmos.Tests
             var starter = new Thread(manager.StartDetecting);
             starter.Start();
             starter.Join();
-            DeviceBus.Plug(device);
+            // Handlers run in subscription order, so this one runs after every listener that was
+            // there before (such as the programmer manager, which opens and closes new devices).
             ICosmosDevice found = null;
-            for (int i = 0; i < 100 && found == null; i++)
+            var arrived = new ManualResetEventSlim();
+            System.EventHandler<EventArgs<ICosmosDevice>> handler = (_, e) =>
             {
-                found = manager.GetAttachedDevices().ToList().FirstOrDefault(d => d.GetDevicePath(out string p) && p == device.DevicePath);
-                if (found == null)
-                    Thread.Sleep(50);
+                if (e.Item.GetDevicePath(out string p) && p == device.DevicePath)
+                {
+                    found = e.Item;
+                    arrived.Set();
+                }
+            };
+            manager.DeviceArrived += handler;
+            try
+            {
+                DeviceBus.Plug(device);
+                Assert.True(arrived.Wait(10000));
             }
-            Assert.NotNull(found);
+            finally
+            {
+                manager.DeviceArrived -= handler;
+            }
             found.Open();
             return found;
         }

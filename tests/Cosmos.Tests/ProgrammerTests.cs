@@ -14,7 +14,7 @@ namespace Cosmos.Tests
         public void DetectsProgrammerAndConnectsToIt()
         {
             // The USB programmer keeps its serial number in setting 0/0/0.
-            var hid = new NautilusHidDevice(@"\\?\hid#vid_1a17&pid_6004#7&7a&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}", "Port_#0007.Hub_#0001") { Product = "Nebula" };
+            var hid = new NautilusHidDevice(@"\\?\hid#vid_1a17&pid_6004#7&7a&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}", "Port_#0007.Hub_#0001") { Product = "Nebula", ProtocolVersion = (1, 2, 11) };
             hid.StoreSetting(0, 0, 0, 4711);
             WirelessProgrammerManager manager = null;
             // The manager starts device detection (a BackgroundWorker): on its own thread it stays
@@ -34,9 +34,11 @@ namespace Cosmos.Tests
                 Assert.True(examined.Wait(10000));
                 IWirelessProgrammerDevice programmer = Assert.Single(manager.DetectConnectedDevices());
                 programmer.Connect();
+                Assert.True(hid.HostConnected);
                 Assert.Equal("USB", programmer.GetTransportName());
                 Assert.Equal("Nebula", programmer.ReadProductName());
                 programmer.Disconnect();
+                Assert.False(hid.HostConnected);
             }
             finally
             {

@@ -18,7 +18,8 @@ internal sealed class Host : ITransformationModelProvider, IHiidModelProvider, I
 {
     public Host(Action<IServiceCollection> configure = null)
     {
-        Medium = new HearingInstrumentMediumService(new HearingInstrumentDevice().WithHiid(4711), "Left");
+        Device = new HearingInstrumentDevice().WithHiid(4711);
+        Medium = new HearingInstrumentMediumService(Device, "Left");
         var services = new ServiceCollection();
         new Syrora.MpHal.Composition.Common.ContainerConfiguration().Configure(services);
         new Syrora.MpHal.Composition.Extensions.ContainerConfiguration().Configure(services);
@@ -44,6 +45,23 @@ internal sealed class Host : ITransformationModelProvider, IHiidModelProvider, I
 
     public HearingInstrumentMediumService Medium { get; }
 
+    public HearingInstrumentDevice Device { get; }
+
+    /// <summary>
+    /// Detects the instrument of the wired medium and connects it (a fitting session: exclusive) in session "session"; gives its port.
+    /// </summary>
+    public async Task<string> ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption option = Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive)
+    {
+        var connectionManager = Get<Syrora.MpHal.HIConnectionManager.IHIConnectionManager>();
+        string port = null;
+        connectionManager.InstrumentDetected += (_, e) => port = e.Instrument.Port;
+        connectionManager.CreateSession("session", new Syrora.MpHal.HIConnectionManager.SessionInfo { ApplicationId = 1 });
+        await connectionManager.AssignMediumAsync("session", "Name=Wired;SerialNo=7");
+        await connectionManager.DetectAsync("session");
+        await connectionManager.ConnectAsync("session", port, "4711", option);
+        return port;
+    }
+
     /// <summary>
     /// The host fits instruments of every brand.
     /// </summary>
@@ -58,8 +76,10 @@ internal sealed class Host : ITransformationModelProvider, IHiidModelProvider, I
 
     public XElement EffectsInterface { get; set; } = new("EffectsInterface");
     public XElement EffectsTransformations { get; set; } = new("EffectsTransformations");
-    public XElement ActionModel { get; set; } = new("Actions");
-    public XElement RuntimeMemoryMap { get; set; }
+    public XElement ActionModel { get; set; } = InstrumentModel.ActionsInterface;
+    public XElement ActionBindings { get; set; } = InstrumentModel.ActionsBindings;
+    public Dictionary<string, XElement> ActionWorkflows { get; } = InstrumentModel.ActionWorkflows;
+    public XElement RuntimeMemoryMap { get; set; } = InstrumentModel.RuntimeMemoryMap;
     public XElement CommandMap { get; set; }
 
     public XElement GetEffectsInterface(IReadOnlyDictionary<string, object> hiidProperties) => EffectsInterface;
@@ -102,9 +122,9 @@ internal sealed class Host : ITransformationModelProvider, IHiidModelProvider, I
     public XElement GetRuntimeCommandMap(IReadOnlyDictionary<string, object> hiidProperties) => CommandMap ?? throw new NotSupportedException();
     public XElement GetDefaultProductionSettings(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
     public XElement GetActionInterface(IReadOnlyDictionary<string, object> hiidProperties) => ActionModel;
-    public XElement GetActionBindings(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
+    public XElement GetActionBindings(IReadOnlyDictionary<string, object> hiidProperties) => ActionBindings;
     public XElement[] GetActionHelpers(IReadOnlyDictionary<string, object> hiidProperties) => [];
-    public XElement GetActionWorkflow(IReadOnlyDictionary<string, object> hiidProperties, string actionName) => throw new NotSupportedException();
+    public XElement GetActionWorkflow(IReadOnlyDictionary<string, object> hiidProperties, string actionName) => ActionWorkflows[actionName];
 
     public UtlServiceContract[] GetCompatibleUtlServiceContracts((uint serviceId, Version version)[] services) => [];
     public UtlServiceContract GetCompatibleUtlServiceContract(uint serviceId, Version version) => new()

@@ -8,7 +8,7 @@ namespace DeviceLayer.Managers.Tests;
 /// Test data of one instrument model: its HIID interface 2.1 (one DIET entry, "SerialNumbers", in NVRAM file 5)
 /// and the HIID that the instrument stores.
 /// </summary>
-internal static class InstrumentModel
+internal static partial class InstrumentModel
 {
     public static readonly Version HiidVersion = new(2, 1);
 

@@ -65,4 +65,39 @@ public class UndoRedoTests
         Assert.Equal(new[] { "Gain +3" }, broker.UndoRedoChanges.Last().Undo);
         Assert.Equal(new[] { SessionId, SessionId }, broker.RequeriedSessions);
     }
+
+    [Fact]
+    public void TheUndoHistoryKeepsTheNewestStepsAndANewChangeDropsTheRedoHistory()
+    {
+        var broker = new RecordingEventBroker();
+        using var provider = Composition.FittingBusinessLogic(broker);
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        var undoRedo = provider.GetRequiredService<IUndoRedoManager>();
+        Assert.True(storage.TryGetOrCreateSessionForWrite(SessionId, out var create));
+        using (create)
+        {
+            create.Session.SessionId = SessionId;
+            create.Session.HISystemConfiguration = Settings("0");
+            create.Commit();
+        }
+
+        undoRedo.SetUndoActionsCapacity(SessionId, 2);
+        undoRedo.SetUndoActionsCapacity(SessionId, -1);
+        foreach (var gain in new[] { "1", "2", "3" })
+        {
+            undoRedo.CreateUndoAction(SessionId, "Gain " + gain);
+            FineTune(storage, gain);
+        }
+
+        Assert.Equal(2, undoRedo.GetUndoActionsCapacity(SessionId));
+        Assert.Equal(new[] { "Gain 3", "Gain 2" }, undoRedo.GetUndoActions(SessionId));
+
+        undoRedo.Undo(SessionId, 2);
+        Assert.Equal("1", Gain(storage));
+        Assert.Equal(2, undoRedo.GetRedoActions(SessionId).Length);
+
+        undoRedo.CreateUndoAction(SessionId, "Gain 5");
+        Assert.Empty(undoRedo.GetRedoActions(SessionId));
+        Assert.Empty(undoRedo.GetUndoActions("unknown session"));
+    }
 }

@@ -23,5 +23,6 @@ public enum AppMessageId
     BluetoothOff,
     NetworkDisconnected,
     HcpNetworkDisconnected,
-    RemoteVisitInProgress
+    RemoteVisitInProgress,
+    AlertBar_UpdateAppRecommended
 }

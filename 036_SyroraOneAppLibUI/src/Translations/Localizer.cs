@@ -26,7 +26,7 @@ public sealed class Localizer : ILocalizer
         if (lastSeparatorIndex < 0)
         {
             // simple code case, e.g. "en"
-            return new LanguageCode(code);
+            return new LanguageCode(code, null);
         }
         string languageCode = code.Substring(0, lastSeparatorIndex);
         string countryCode = code.Substring(lastSeparatorIndex + 1, code.Length - lastSeparatorIndex - 1);

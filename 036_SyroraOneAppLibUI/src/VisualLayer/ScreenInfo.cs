@@ -1,7 +1,9 @@
 namespace Syrora.OneApp.Lib.UI.VisualLayer
 {
+#if ANDROID
     using global::Android.Runtime;
     using global::Android.Views;
+#endif
     using Microsoft.Maui;
     using Microsoft.Maui.ApplicationModel;
 
@@ -19,6 +21,7 @@ namespace Syrora.OneApp.Lib.UI.VisualLayer
         public static int GetStatusBarHeight()
         {
             var result = 0;
+#if ANDROID
             if (Platform.CurrentActivity?.Resources != null)
             {
                 var resourceId = Platform.CurrentActivity.Resources.GetIdentifier("status_bar_height", "dimen", "android");
@@ -30,6 +33,7 @@ namespace Syrora.OneApp.Lib.UI.VisualLayer
                     result = (int) dpHeight;
                 }
             }
+#endif
             return result;
         }
 
@@ -39,6 +43,10 @@ namespace Syrora.OneApp.Lib.UI.VisualLayer
         /// </summary>
         private static SystemNavigationType CheckNativeNavigationType()
         {
+#if !ANDROID
+            // No Android activity or resources: the documented fallback.
+            return SystemNavigationType.NavigationBar;
+#else
             var hasBackKey = KeyCharacterMap.DeviceHasKey(Keycode.Back);
             var hasHomeKey = KeyCharacterMap.DeviceHasKey(Keycode.Home);
 #pragma warning disable CA1416
@@ -72,6 +80,7 @@ namespace Syrora.OneApp.Lib.UI.VisualLayer
                 0 => SystemNavigationType.NavigationBar,
                 _ => SystemNavigationType.NavigationBar
             };
+#endif
         }
 
         private static readonly Lazy<SystemNavigationType> BottomNavType = new Lazy<SystemNavigationType>(CheckNativeNavigationType);
@@ -96,6 +105,7 @@ namespace Syrora.OneApp.Lib.UI.VisualLayer
 
         public static bool HasNotch()
         {
+#if ANDROID
 #pragma warning disable CA1416 // Validate platform compatibility
 
             // Display cutout insets exist from API 28; earlier versions always report no notch.
@@ -105,6 +115,7 @@ namespace Syrora.OneApp.Lib.UI.VisualLayer
                 return displayCutout != null && displayCutout.SafeInsetTop > 0;
             }
 #pragma warning restore CA1416 // Validate platform compatibility
+#endif
             return false;
         }
     }

@@ -38,7 +38,7 @@ public sealed class AboutTheAppFacade : IAboutTheAppFacade, IAboutTheAppFlow
     /// <summary>
     /// Defines the _featureKey
     /// </summary>
-    private readonly string _featureKey = GodzillaModulesKey.Settings.ToString();
+    private readonly string _featureKey = GodzillaModulesKey.AboutTheApp.ToString();
 
     /// <summary>
     /// Defines the _tag

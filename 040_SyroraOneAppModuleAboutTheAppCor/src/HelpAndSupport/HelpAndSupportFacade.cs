@@ -23,7 +23,7 @@ public sealed class HelpAndSupportFacade : IHelpAndSupportFacade, IHelpAndSuppor
     private readonly IModuleIdentifyChangeNotifier _moduleIdentifyChangeNotifier;
 
     private readonly string _featureKey =
-        GodzillaModulesKey.UserSupport.ToString();
+        GodzillaModulesKey.HelpAndSupport.ToString();
 
     private readonly NavigationTag _tag = new(nameof(HelpAndSupportFacade));
 
@@ -86,9 +86,9 @@ public sealed class HelpAndSupportFacade : IHelpAndSupportFacade, IHelpAndSuppor
     public Task GoToTroubleshooting()
     {
         var param = new TroubleshootingParameter(
-            Notification: null,
-            TroubleshootingSolution.MainScreen,
-            IsRequired: true);
+            notifications: null,
+            TroubleshootingSolution.Root,
+            shouldShowConnectionMessagesAlertBar: true);
 
         return _troubleshootingFacade.Start(param);
     }

@@ -3,7 +3,7 @@ using System.Reactive;
 using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Syrora.OneApp.Lib.InternalFramework.Async;
+//using Syrora.OneApp.Lib.InternalFramework.Async;
 using Syrora.OneApp.Lib.Networking.Contracts.ConsumerSupport;
 using Syrora.OneApp.Lib.Networking.Contracts.MarketingDocument;
 using Syrora.OneApp.Lib.UI.Core.Utils;
@@ -195,9 +195,9 @@ public sealed class HelpAndSupportViewModel : OneAppViewModel, IContainBackButto
         var goToSupportAsync =
             consumerSupportFacadeParameter.OperationResult switch
             {
-                OperationResult.Failed =>
+                OperationResult.NoInternet =>
                     _flow.NotifyNoInternet(),
-                OperationResult.Succeeded =>
+                OperationResult.Success =>
                     _flow.GoToConsumerSupport(consumerSupportFacadeParameter.ConsumerSupportEmail),
                 _ =>
                     _flow.NotifyServiceUnavailable()
@@ -214,7 +214,7 @@ public sealed class HelpAndSupportViewModel : OneAppViewModel, IContainBackButto
     /// <returns>The <see cref="Task"/>.</returns>
     private Task OpenIfu() =>
         _marketingDocumentExplorer.Open(
-            MarketingDocumentType.Ifu,
+            MarketingDocumentType.InstructionForUse,
             _flow.NotifyNoInternet,
             _flow.NotifyServiceUnavailable);
 

@@ -52,13 +52,13 @@ public sealed class NotificationSettingsEventLogger : IAppReadyService, IDisposa
         ConsentStatus hfProgressSummaryConsentStatus = await _consentStorage.IsGrantedAsync(_consentDefinitionProvider.HfProgressSummaryNotificationConsent);
         ConsentStatus hfConnectionReminderConsentStatus = await _consentStorage.IsGrantedAsync(_consentDefinitionProvider.HfConnectionReminderNotificationConsent);
 
-        bool hasOnlyUsageReminder = hfGoalAchievedConsentStatus is ConsentStatus.Granted or ConsentStatus.NotGranted;
+        bool hasOnlyUsageReminder = hfGoalAchievedConsentStatus is ConsentStatus.Granted or ConsentStatus.Rejected;
 
         bool hasProgressSummary = hfProgressSummaryConsentStatus == ConsentStatus.Granted ||
-                                  hfGoalAchievedConsentStatus == ConsentStatus.NotGranted;
+                                  hfGoalAchievedConsentStatus == ConsentStatus.Rejected;
 
         bool hasGoalReached = hfConnectionReminderConsentStatus == ConsentStatus.Granted ||
-                              hfGoalAchievedConsentStatus == ConsentStatus.NotGranted;
+                              hfGoalAchievedConsentStatus == ConsentStatus.Rejected;
 
         _eventLogger.LogNotificationSettingsEvent(hasOnlyUsageReminder, hasProgressSummary, hasGoalReached);
     }

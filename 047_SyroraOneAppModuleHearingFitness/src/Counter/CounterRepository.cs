@@ -183,7 +183,7 @@ internal sealed class CounterRepository : ICounterRepository
         {
             var builder = new CounterQueryCommandBuilder(command, m_aliasProvider);
             var result = builder.IncludeSessionable()
-                                .WithSamplingType(SamplingType.DEV_OFF_CASE)
+                                .WithSamplingType(SamplingType.Daily)
                                 .WithSerialNumber(serialNumber)
                                 .WithSessionIncrementalIds()
                                 .WithFinalSessionEndComparison(dateTimeOffset, false)
@@ -212,7 +212,7 @@ internal sealed class CounterRepository : ICounterRepository
         {
             var builder = new CounterQueryCommandBuilder(command, m_aliasProvider);
             var result = builder.IncludeSessionable()
-                                .WithSamplingType(SamplingType.DEV_OFF_CASE)
+                                .WithSamplingType(SamplingType.Daily)
                                 .WithSerialNumber(serialNumber)
                                 .WithSessionIncrementalIds()
                                 .WithFinalSessionEndComparison(dateTimeOffset, true)
@@ -241,7 +241,7 @@ internal sealed class CounterRepository : ICounterRepository
         {
             var builder = new CounterQueryCommandBuilder(command, m_aliasProvider);
             var result = builder.IncludeSessionable()
-                                .WithSamplingType(SamplingType.DEV_OFF_CASE)
+                                .WithSamplingType(SamplingType.Daily)
                                 .WithSerialNumber(serialNumber)
                                 .WithSessionIncrementalIdComparison(id, true)
                                 .OrderBySessionCounter(true)
@@ -263,7 +263,7 @@ internal sealed class CounterRepository : ICounterRepository
     /// GetAsync, reading stops at the first row that ReadCounter returns null for.
     /// </summary>
     public Task<IEnumerable<Contracts.Counter.Counter>> GetCountersBySessionIncrementalIdAscending(string serialNumber,
-        SamplingType samplingType = SamplingType.DEV_OFF_CASE,
+        SamplingType samplingType = SamplingType.Daily,
         CancellationToken token = new CancellationToken(),
         params long[] ids)
     {
@@ -305,7 +305,7 @@ internal sealed class CounterRepository : ICounterRepository
         {
             var builder = new CounterQueryCommandBuilder(command, m_aliasProvider);
             var result = builder.IncludeSessionable()
-                                .WithSamplingType(SamplingType.DEV_OFF_CASE)
+                                .WithSamplingType(SamplingType.Daily)
                                 .WithSerialNumber(serialNumber)
                                 .WithSessionIncrementalIds(ids)
                                 .OrderBySessionCounter(false)

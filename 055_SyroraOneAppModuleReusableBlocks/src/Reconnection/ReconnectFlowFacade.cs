@@ -54,6 +54,6 @@ public sealed class ReconnectFlowFacade(INavigationService navService,
     {
         // Opens troubleshooting with the prevent-instrument-search solution as the displayed
         // error.
-        return troubleshootingFacade.Start(new TroubleshootingParameter(DisplayedError: TroubleshootingSolution.PreventInstrumentSearch));
+        return troubleshootingFacade.Start(new TroubleshootingParameter(solution: TroubleshootingSolution.HearingAidsDisconnectedIssues));
     }
 }

@@ -76,7 +76,7 @@ namespace Syrora.MpHal.MediumService.Common.NoahLinkWireless
                                                     IDataTransferStrategyFactory dataTransferStrategyFactory,
                                                     IMediumUpgradeFactory mediumUpgradeFactory,
                                                     ILoggerProvider loggerProvider,
-                                                    IMediumConfiguration mediumConfiguration) : base(loggerProvider)
+                                                    IMediumConfiguration mediumConfiguration = null) : base(loggerProvider)
         {
             this.noahLinkWirelessDriverFacade = noahLinkWirelessDriverFacade;
             this._ledController = ledController;

@@ -13,6 +13,11 @@ namespace Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingEngineInterface.UsageLog
         /// <summary>
         /// This is the only cause that signals a successful upload.
         /// </summary>
-        CoreDumpsWereSuccessfullySent = 4
+        CoreDumpsWereSuccessfullySent = 4,
+
+        // Other names the callers use for the same values.
+        NoNewCoreDumpsFoundOnHIForThisHearingInstrument = NoNewCoreDumpsOnHearingInstrument,
+        ParseHiidPropertiesFailed = HiidFormatConversionFailed,
+        CoreDumpDataLoggedOnCloud = CoreDumpsWereSuccessfullySent
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
-using Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.Options;
+// using Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.Options;
 using Galmeria.Phoenix.Composition;
 using Galmeria.UserAccountLoginWrapper;
 using Galmeria.RemoteAssistance.IdentityClient;

@@ -41,3 +41,41 @@ public static class Release
     public const string Version_20_2 = "20.2";
     public const string Version_24_1 = "24.1";
 }
+
+/// <summary>
+/// The values of <see cref="DataDictionaryAttribute.Type"/> under the name other callers use.
+/// </summary>
+public static class DataDictionaryTypes
+{
+    public const string Data = DataDictionaryPurpose.Data;
+    public const string Event = DataDictionaryPurpose.Event;
+    public const string Service = "Service";
+}
+
+/// <summary>
+/// The same service names, as some callers call the holder.
+/// </summary>
+public static class DataDictionaryServices
+{
+    public const string Godzilla = ServiceType.Godzilla;
+}
+
+/// <summary>
+/// Marks an enum as a table of the data dictionary.
+/// </summary>
+[System.AttributeUsage(System.AttributeTargets.Enum | System.AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
+public class DataDictionaryTableAttribute : System.Attribute
+{
+    public string Type { get; set; }
+
+    public string Service { get; set; } = ServiceType.Godzilla;
+}
+
+/// <summary>
+/// The value a data dictionary table gives an enum member.
+/// </summary>
+[System.AttributeUsage(System.AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+public class EnumValueAttribute : System.Attribute
+{
+    public int Value { get; set; }
+}

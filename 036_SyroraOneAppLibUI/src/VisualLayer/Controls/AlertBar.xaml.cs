@@ -194,7 +194,7 @@ public sealed partial class AlertBar : INavigationAware, IDisposable
         double verticalPadding = 0;
         
         // Use the current height if available, otherwise measure the natural height
-        var markerHeight = Marker.Height > 0 ? Marker.Height : Marker.Measure(double.PositiveInfinity, double.PositiveInfinity).Request.Height;
+        var markerHeight = Marker.Height > 0 ? Marker.Height : Marker.Measure(double.PositiveInfinity, double.PositiveInfinity).Height;
         var markerHeightWithMargins = Marker.Margin.VerticalThickness + markerHeight;
         var toggleHeight = AlertToggle.HeightRequest;
         

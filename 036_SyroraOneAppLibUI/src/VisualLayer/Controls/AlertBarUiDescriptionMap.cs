@@ -47,16 +47,16 @@ public sealed class AlertBarUiDescriptionMap : IAlertBarUiDescriptionMap
         new()
         {
             {
-                AppMessageId.BluetoothStateOff,
+                AppMessageId.BluetoothOff,
                 CreateDescriptionForPlatform(
                     "AlertBar_BluetoothOff",
                     AlertBarVisualStatesDefinitions.DangerToggle,
                     AlertBarVisualStatesDefinitions.DangerChevron)
             },
-            { AppMessageId.BluetoothPermissionDenied, CreateDescription(Translations.Strings.Common_AllowBluetoothUse, AlertBarVisualStatesDefinitions.DangerChevron) },
-            { AppMessageId.HasUnpaired, CreateDescription("AlertBar_HIsUnpaired", AlertBarVisualStatesDefinitions.DangerChevron) },
+            { AppMessageId.NoBluetoothPermission, CreateDescription(Translations.Strings.Common_AllowBluetoothUse, AlertBarVisualStatesDefinitions.DangerChevron) },
+            { AppMessageId.HIsUnpaired, CreateDescription("AlertBar_HIsUnpaired", AlertBarVisualStatesDefinitions.DangerChevron) },
             {
-                AppMessageId.Disconnected,
+                AppMessageId.HIsDisconnected,
                 CreateShortDescriptionForHis(
                     "AlertBar_LeftHIDisconnected",
                     "AlertBar_RightHIDisconnected",
@@ -64,7 +64,7 @@ public sealed class AlertBarUiDescriptionMap : IAlertBarUiDescriptionMap
                     AlertBarVisualStatesDefinitions.WarningChevron)
             },
             {
-                AppMessageId.Charging,
+                AppMessageId.HIsCharging,
                 CreateShortDescriptionForHis(
                     "AlertBar_LeftHICharging",
                     "AlertBar_RightHICharging",
@@ -72,7 +72,7 @@ public sealed class AlertBarUiDescriptionMap : IAlertBarUiDescriptionMap
                     AlertBarVisualStatesDefinitions.InfoBattery)
             },
             {
-                AppMessageId.Charged,
+                AppMessageId.HIsCharged,
                 CreateShortDescriptionForHis(
                     "AlertBar_LeftHICharged",
                     "AlertBar_RightHICharged",
@@ -80,7 +80,7 @@ public sealed class AlertBarUiDescriptionMap : IAlertBarUiDescriptionMap
                     AlertBarVisualStatesDefinitions.Success)
             },
             {
-                AppMessageId.Connecting,
+                AppMessageId.HIsConnecting,
                 CreateShortDescriptionForHis(
                     "AlertBar_LeftHIConnecting",
                     "AlertBar_RightHIConnecting",
@@ -88,7 +88,7 @@ public sealed class AlertBarUiDescriptionMap : IAlertBarUiDescriptionMap
                     AlertBarVisualStatesDefinitions.WarningProgress)
             },
             {
-                AppMessageId.Detecting,
+                AppMessageId.HIsDetecting,
                 CreateShortDescriptionForHis(
                     "AlertBar_LeftHIConnecting",
                     "AlertBar_RightHIConnecting",
@@ -96,7 +96,7 @@ public sealed class AlertBarUiDescriptionMap : IAlertBarUiDescriptionMap
                     AlertBarVisualStatesDefinitions.WarningProgress)
             },
             {
-                AppMessageId.DetectingSlow,
+                AppMessageId.HIsDetectingLongRunning,
                 CreateShortDescriptionForHis(
                     "AlertBar_LeftHIConnecting",
                     "AlertBar_RightHIConnecting",
@@ -104,7 +104,7 @@ public sealed class AlertBarUiDescriptionMap : IAlertBarUiDescriptionMap
                     AlertBarVisualStatesDefinitions.WarningProgress)
             },
             {
-                AppMessageId.Connected,
+                AppMessageId.HIsConnected,
                 CreateShortDescriptionForHis(
                     "AlertBar_LeftHIConnected",
                     "AlertBar_RightHIConnected",
@@ -114,11 +114,11 @@ public sealed class AlertBarUiDescriptionMap : IAlertBarUiDescriptionMap
                     isStandaloneAlert: false)
             },
             {
-                AppMessageId.ForceUpdateApp,
+                AppMessageId.IncompatibleUtl,
                 CreateDescription("Common_UpdateApp", AlertBarVisualStatesDefinitions.DangerChevron)
             },
             {
-                AppMessageId.HisFittingRecovery,
+                AppMessageId.HIsFittingRecovery,
                 CreateShortDescriptionForHis(
                     "AlertBar_LeftHIFittingRecovery",
                     "AlertBar_RightHIFittingRecovery",
@@ -126,7 +126,7 @@ public sealed class AlertBarUiDescriptionMap : IAlertBarUiDescriptionMap
                     AlertBarVisualStatesDefinitions.DangerChevron)
             },
             {
-                AppMessageId.HisUpdateNeeded,
+                AppMessageId.FwUpdateUnfinished,
                 CreateShortDescriptionForHis(
                     "AlertBar_LeftHIUpdateRecovery",
                     "AlertBar_RightHIUpdateRecovery",
@@ -134,7 +134,7 @@ public sealed class AlertBarUiDescriptionMap : IAlertBarUiDescriptionMap
                     AlertBarVisualStatesDefinitions.DangerChevron)
             },
             {
-                AppMessageId.NoInternet,
+                AppMessageId.NetworkDisconnected,
                 CreateDescription("AlertBar_TurnInternetAccessOn", AlertBarVisualStatesDefinitions.DangerNoIcon)
             },
         };
@@ -159,7 +159,7 @@ public sealed class AlertBarUiDescriptionMap : IAlertBarUiDescriptionMap
         _ =>
         {
             // Any platform other than Android gets the iOS style.
-            AlertBarVisualState visualState = _deviceInfo.GetPlatform() == Platform.Android ? visualStateAndroid : visualStateIos;
+            AlertBarVisualState visualState = _deviceInfo.GetPlatform() == Syrora.OneApp.Lib.MobileDevice.Contracts.Platform.Android ? visualStateAndroid : visualStateIos;
             return new AlertBarUiDescription(
                 GetMessage(translationId),
                 visualState,

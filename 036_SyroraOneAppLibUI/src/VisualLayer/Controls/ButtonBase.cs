@@ -171,8 +171,7 @@ namespace Syrora.OneApp.Lib.UI.VisualLayer.Controls
 
                 case TouchType.Released:
                 case TouchType.Cancelled:
-                // Dragging off the button returns it to idle even though the finger is still down.
-                case TouchType.DragExit:
+                // Dragging off the button returns it to idle even though the finger is still down (Cancelled).
                     SetIdleState();
                     break;
             }

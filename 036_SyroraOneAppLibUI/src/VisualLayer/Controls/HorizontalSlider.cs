@@ -1,3 +1,4 @@
+using Microsoft.Maui.Devices;
 using System;
 using System.Diagnostics;
 using System.Reactive.Disposables;

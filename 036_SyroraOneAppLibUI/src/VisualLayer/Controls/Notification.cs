@@ -1,3 +1,4 @@
+using Microsoft.Maui.Controls.Shapes;
 using Syrora.OneApp.Lib.UI.VisualLayer.DarkModeSupport;
 using System.Windows.Input;
 using Bindables.Maui;
@@ -49,7 +50,7 @@ public sealed partial class Notification : Border
         this.MinimumHeightRequest = 24;
         this.Padding = new Thickness(8.0d, 0d);
         this.VerticalOptions = LayoutOptions.Center;
-        this.SetAppThemeBackgroundColor(darkColorResourceKey: "Error_03_Dark_Color", lightColorResourceKey: "Error_03_Light_Color");
+        this.SetAppThemeBackgroundColor(darkResource: "Error_03_Dark_Color", lightResource: "Error_03_Light_Color");
     }
 
     private void OnSizeChanged(object? sender, EventArgs e)
@@ -69,7 +70,7 @@ public sealed partial class Notification : Border
             Style = Application.Current.GetResource<Style>("Text_Label_Strong")
         };
 
-        labelControl.SetAppThemeTextColor(darkColorResourceKey: "Theme_06_Dark_Color", lightColorResourceKey: "Theme_06_Light_Color");
+        labelControl.SetAppThemeTextColor(darkResource: "Theme_06_Dark_Color", lightResource: "Theme_06_Light_Color");
         
         return labelControl;
     }

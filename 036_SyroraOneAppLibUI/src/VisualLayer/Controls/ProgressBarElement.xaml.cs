@@ -15,11 +15,11 @@ public sealed partial class ProgressBarElement
     public ProgressBarElement()
     {
         InitializeComponent();
-        SetVisualState(ProgressState.Off);
+        SetVisualState(ProgressState.None);
         // The visual state follows Status, and WhenAnyValue also applies its current value on
         // subscribe.
         this.WhenAnyValue(x => x.Status).Subscribe(SetVisualState);
-        UpdateFieldAnimation(ProgressState.Off);
+        UpdateFieldAnimation(ProgressState.None);
     }
 
     [BindableProperty(typeof(ProgressState), DefaultValueField = nameof(ProgressStateDefault), OnPropertyChanged = nameof(OnStatusChanged))] public static readonly BindableProperty StatusProperty;

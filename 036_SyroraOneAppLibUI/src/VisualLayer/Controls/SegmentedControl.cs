@@ -274,6 +274,20 @@ public sealed partial class SegmentedControl : Grid
       .Subscribe(t => UpdatePointer(pointer, t.SelectedSegment, t.PointerWidth, t.SegmentsSource, t.TotalWidth));
   }
   
+  // The pointer is one segment wide and sits over the selected segment; with no selected segment it is hidden.
+  private static void UpdatePointer(VisualElement pointer, object? selectedSegment, double pointerWidth, IEnumerable? segmentsSource, double totalWidth)
+  {
+    var index = GetSegmentsSourceAsList(segmentsSource).FindIndex(i => i.Equals(selectedSegment));
+    if (index < 0)
+    {
+      HidePointer(pointer);
+      return;
+    }
+
+    ShowPointer(pointer);
+    TranslatePointerTo(pointer, index * pointerWidth, totalWidth);
+  }
+
   // Adjust (translate) the pointer position to the specified newTranslationX, also performing a proportional animation based on any displacement
   private static void TranslatePointerTo(VisualElement pointer, double newTranslationX, double totalWidth)
   {
@@ -521,12 +535,12 @@ public sealed partial class SegmentedControl : Grid
       var segment = CreateSegment(null, i);
       segment.Opacity = 0;
       _segments.Add(segment);
-      Add(segment, i, 0);
+      this.Add((View)segment, i, 0);
     }
     
     // The border and the gesture layer span every column, including hidden pre-created ones.
-    SetColumnSpan(OuterBorder, _segments.Count);
-    SetColumnSpan(GesturesLayer, _segments.Count);
+    SetColumnSpan((BindableObject)OuterBorder, _segments.Count);
+    SetColumnSpan((BindableObject)GesturesLayer, _segments.Count);
   }
   
   // Invoked whenever the segments source changes, update the visible _segments in this SegmentedControl to match the given segments source
@@ -555,8 +569,8 @@ public sealed partial class SegmentedControl : Grid
     RemoveNotNeededSegments(segments);
 
     // 5) Store new outer border columnspan
-    SetColumnSpan(OuterBorder, _segments.Count);
-    SetColumnSpan(GesturesLayer, _segments.Count);
+    SetColumnSpan((BindableObject)OuterBorder, _segments.Count);
+    SetColumnSpan((BindableObject)GesturesLayer, _segments.Count);
     
     // 6) Enable gestures
     EnableGestures();
@@ -586,7 +600,7 @@ public sealed partial class SegmentedControl : Grid
       var segment = CreateSegment(context, i);
       _segments.Add(segment);
       _visibleSegmentsCount++;
-      Add(segment, i, 0);
+      this.Add((View)segment, i, 0);
     }
   }
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Bindables.Maui;
 using CommunityToolkit.Maui.Core.Extensions;
-using Syrora.OneApp.Lib.UI.Core.Extensions;
 using Syrora.OneApp.Lib.UI.Core.VisualLayer.ProgressBar;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
@@ -94,7 +93,7 @@ public sealed partial class StepProgressBarControl : Grid
 
     private void UpdateProgressGridWithNewBarField(ProgressBarElement barField, int i)
     {
-        SetColumn(barField, i);
+        SetColumn((BindableObject)barField, i);
         Add(barField);
     }
 

@@ -160,11 +160,11 @@ public sealed partial class TileControl
     {
         switch (e.TouchType)
         {
-            case TouchType.TouchDown:
+            case TouchType.Pressed:
                 VisualStateManager.GoToState(this, "Pressed");
                 break;
-            case TouchType.TouchCancel:
-            case TouchType.TouchUp:
+            case TouchType.Cancelled:
+            case TouchType.Released:
                 VisualStateManager.GoToState(this, "Normal");
                 break;
         }

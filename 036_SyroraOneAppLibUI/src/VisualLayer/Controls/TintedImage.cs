@@ -7,7 +7,7 @@ using Bindables.Maui;
 namespace Syrora.OneApp.Lib.UI.VisualLayer.Controls;
 
 [Open]
-public class TintedImage : Image
+public partial class TintedImage : Image
 {
     /// <summary>
     /// Only non-null Color values reach the behavior; clearing the property leaves the last tint in

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Microsoft.Maui.Controls;
-using Syrora.OneApp.Lib.UI.Core.VisualLayer.Controls;
 
 namespace Syrora.OneApp.Lib.UI.VisualLayer.Controls;
 

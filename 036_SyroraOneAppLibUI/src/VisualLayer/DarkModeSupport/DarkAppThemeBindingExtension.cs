@@ -90,6 +90,20 @@ public static class DarkThemeSupport
             (FileImageSource)darkThemeImage);
     }
 
+    public static void SetAppThemeImage(
+        this Controls.Badge badgeElement,
+        string resourceKey)
+    {
+        string resourceValue = Application.Current!.GetResource<string>(resourceKey);
+        string lightThemeImage = DarkAppThemeBindingExtension.GetLightString(resourceValue);
+        string darkThemeImage = DarkAppThemeBindingExtension.GetDarkString(resourceValue);
+
+        badgeElement.SetAppTheme(
+            Controls.Badge.IconSourceProperty,
+            (FileImageSource)lightThemeImage,
+            (FileImageSource)darkThemeImage);
+    }
+
     /// <summary>
     /// Both colours are looked up once here. Later changes to the resource dictionary are not
     /// picked up.

@@ -1,6 +1,8 @@
 using Bindables.Maui;
 using Syrora.OneApp.Lib.MobileDevice.Contracts;
+#if ANDROID
 using Syrora.OneApp.Lib.UI.VisualLayer.Page.SystemBars;
+#endif
 using Microsoft.Maui.Controls.PlatformConfiguration;
 using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
 using Microsoft.Maui.Controls.Shapes;
@@ -8,7 +10,6 @@ using Microsoft.Maui.Devices;
 using ReactiveUI;
 using Mopups.Pages;
 using Splat;
-using Syrora.OneApp.Lib.UI.VisualLayer.Shadow;
 using IDeviceInfo = Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceInfo;
 using Platform = Syrora.OneApp.Lib.MobileDevice.Contracts.Platform;
 
@@ -73,7 +74,7 @@ public abstract partial class OneAppBasePopupPage: ReactivePopupPage<ReactiveObj
         UpdateBottomSafeArea();
         // Assigning the radius runs OnCornerRadiusChanged, which rebuilds the border's stroke
         // shape; this needs ContentBorder, so it must come after InitializeComponent.
-        ContentCornerRadius = Application.Current.GetResource<CornerRadius>(nameof(ResourceKeys.CornerRadius_ContentArea));
+        ContentCornerRadius = Microsoft.Maui.Controls.Application.Current.GetResource<CornerRadius>(nameof(ResourceKeys.CornerRadius_ContentArea));
     }
 
     private static void OnCornerRadiusChanged(BindableObject bindable, object oldValue, object newValue)
@@ -130,7 +131,11 @@ public abstract partial class OneAppBasePopupPage: ReactivePopupPage<ReactiveObj
         // safe area and system padding.
         ContentBorder.Margin = this.IsFullScreen
             ? new Thickness(0, 0, 0, 0)
+#if ANDROID
             : new Thickness(0, SystemBars.SystemBars.GetStatusBarHeight(), 0, 0);
+#else
+            : new Thickness(0, 0, 0, 0); // the status bar (and its height) is Android's
+#endif
 
         // In full screen the close button moves down 40 instead, so it does not sit under the
         // status bar.

@@ -15,6 +15,7 @@ using ReactiveUI;
 using Splat;
 using Grid = Microsoft.Maui.Controls.Grid;
 using Rx = ReactiveUI.Maui;
+using Platform = Syrora.OneApp.Lib.MobileDevice.Contracts.Platform;
 #endregion
 namespace Syrora.OneApp.Lib.UI.VisualLayer.Page;
 /// <summary>
@@ -247,7 +248,7 @@ public partial class OneAppContentPage : Rx.ReactiveContentPage<ReactiveObject>
             _deviceInfo.GetPlatform() switch {
                 Platform.Android => ScreenInfo.GetNavigationType() == SystemNavigationType.PhysicalButtons ? 
                     AndroidPhysicalButtonBottomSpacing : AndroidFullTouchScreenBottomSpacing,
-                Platform.iOS => ScreenInfo.GetNavigationType() == SystemNavigationType.PhysicalButtons ? 
+                Platform.Ios => ScreenInfo.GetNavigationType() == SystemNavigationType.PhysicalButtons ? 
                     IosPhysicalButtonBottomSpacing : IosFullTouchScreenBottomSpacing,
                 _ => 0,
             }

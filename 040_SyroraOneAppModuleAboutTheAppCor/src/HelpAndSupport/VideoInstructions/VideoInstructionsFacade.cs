@@ -92,7 +92,7 @@ public sealed class VideoInstructionsFacade : IVideoInstructionsFacade
         {
             // Only a Failed result, meaning the network was unreachable, triggers the callback; a
             // browser that reports false is ignored here.
-            if (result == OperationResult.Failed)
+            if (result == OperationResult.NoInternet)
                 await onNoInternet.Invoke();
         }
     }
@@ -102,15 +102,15 @@ public sealed class VideoInstructionsFacade : IVideoInstructionsFacade
         // Connectivity is checked before the browser is called, so when offline the result is
         // Failed and the browser is never asked to open the link.
         if (!_networkStateProvider.IsInternetReachable)
-            return OperationResult.Failed;
+            return OperationResult.NoInternet;
 
         var browserResult = await _browser.OpenAsync(link);
 
         // A false result from the browser maps to UnmappedResponse, which Open does not treat as
         // no internet.
         return browserResult
-            ? OperationResult.Succeeded
-            : OperationResult.UnmappedResponse;
+            ? OperationResult.Success
+            : OperationResult.BrowserOpenError;
     }
 
     /// <summary>

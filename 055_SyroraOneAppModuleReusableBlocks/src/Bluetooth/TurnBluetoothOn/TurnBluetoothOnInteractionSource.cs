@@ -26,7 +26,7 @@ public class TurnBluetoothOnInteractionSource : IAlertBarInteractionSource
         // from this source.
         Interactions = new Dictionary<AppMessageId, Func<Task>>
         {
-            [AppMessageId.TurnOnBluetoothRequested] = TurnOnBluetoothInteraction
+            [AppMessageId.BluetoothOff] = TurnOnBluetoothInteraction
         };
     }
 

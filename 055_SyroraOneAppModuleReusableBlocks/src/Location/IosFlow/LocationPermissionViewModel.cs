@@ -28,7 +28,7 @@ public sealed class LocationPermissionViewModel : LocationViewModel
         // Network and service failures while loading the document are routed back to the flow,
         // which shows the matching popup.
         OpenPrivacyNoticeCommand = ReactiveCommand.CreateFromTask(() =>
-            marketingDocumentExplorer.Open(PrivacyPolicy,
+            marketingDocumentExplorer.Open(PrivacyNotice,
                 flow.NotifyNoInternetAsync,
                 flow.NotifyServiceUnavailableAsync,
                 () => privacyNoticeEventLogger.LogPrivacyEventAcknowledgedEvent(false)));

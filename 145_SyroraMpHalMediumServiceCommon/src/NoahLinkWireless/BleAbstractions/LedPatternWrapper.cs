@@ -14,5 +14,17 @@ public enum LedPatternWrapper
     NotConnected,
     NotLaunched,
     PowerOff,
-    TestRunning
+    TestRunning,
+
+    // Names the Windows programmer libraries map.
+    Ack,
+    Failure,
+    Pairing,
+    PairDefined,
+    PairUndefined,
+    SolidBlueLed,
+    Usb,
+    ClearPairs,
+    NoPower,
+    SolidBlue
 }

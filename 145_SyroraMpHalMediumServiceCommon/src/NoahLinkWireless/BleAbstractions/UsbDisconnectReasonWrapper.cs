@@ -6,5 +6,7 @@ namespace Syrora.MpHal.MediumService.Common.NoahLinkWireless.BleAbstractions;
 public enum UsbDisconnectReasonWrapper
 {
     BusDisconnect,
-    PowerSaveMode
+    PowerSaveMode,
+    BluetoothConnectRequest,
+    OtaConnectRequest
 }

@@ -172,19 +172,19 @@ namespace Syrora.MpHal.MediumService.Windows.NoahLinkWireless.NativeImpl
                 }
                 catch (CPDTimeoutException ex)
                 {
-                    throw new WrappedCPDTimeoutException(message: ex.Message, inner: ex);
+                    throw new WrappedCPDTimeoutException(message: ex.Message, innerException: ex);
                 }
                 catch (ConnectException ex)
                 {
-                    throw new WrappedConnectException(message: ex.Message, inner: ex);
+                    throw new WrappedConnectException(message: ex.Message, innerException: ex);
                 }
                 catch (AlreadyConnectedException ex)
                 {
-                    throw new WrappedAlreadyConnectedException(message: ex.Message, inner: ex);
+                    throw new WrappedAlreadyConnectedException(message: ex.Message, innerException: ex);
                 }
                 catch (UsbNotConnectedException ex)
                 {
-                    throw new WrappedUsbNotConnectedException(message: ex.Message, inner: ex);
+                    throw new WrappedUsbNotConnectedException(message: ex.Message, innerException: ex);
                 }
                 catch (CPDException ex)
                 {
@@ -216,17 +216,17 @@ namespace Syrora.MpHal.MediumService.Windows.NoahLinkWireless.NativeImpl
                             {
                                 var logString = string.Format(CultureInfo.InvariantCulture, $"SmpDeviceException: Connect FAILED after {maxAttempts} attempts due to LMP Error Transaction Collision");
                                 logger?.Error($"{logString}", nameof(ConnectAsync));
-                                throw new WrappedSmpDeviceException(message: xxSmpDeviceException.Message, inner: xxSmpDeviceException);
+                                throw new WrappedSmpDeviceException(message: xxSmpDeviceException.Message, innerException: xxSmpDeviceException);
                             }
                         }
                         else
                         {
-                            throw new WrappedSmpDeviceException(message: xxSmpDeviceException.Message, inner: xxSmpDeviceException);
+                            throw new WrappedSmpDeviceException(message: xxSmpDeviceException.Message, innerException: xxSmpDeviceException);
                         }
                     }
                     else
                     {
-                        throw new WrappedCPDException(message: ex.Message, inner: ex);
+                        throw new WrappedCPDException(message: ex.Message, innerException: ex);
                     }
                 }
 
@@ -287,7 +287,7 @@ namespace Syrora.MpHal.MediumService.Windows.NoahLinkWireless.NativeImpl
 
         public Task<int> NegotiateMTUAsync()
         {
-            return Task.Run(action: () =>
+            return Task.Run(function: () =>
             {
                 try
                 {
@@ -295,7 +295,7 @@ namespace Syrora.MpHal.MediumService.Windows.NoahLinkWireless.NativeImpl
                 }
                 catch (CPDTimeoutException ex)
                 {
-                    throw new WrappedCPDTimeoutException(message: ex.Message, inner: ex);
+                    throw new WrappedCPDTimeoutException(message: ex.Message, innerException: ex);
                 }
                 catch (CPDException ex)
                 {

@@ -31,7 +31,13 @@ namespace Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingEngine.Models.Requests
         /// Enum AC for value: AC
         /// </summary>
         [EnumMember(Value = "AC")]
-        AC = 3
+        AC = 3,
+
+        /// <summary>
+        /// Enum PlusC for value: PlusC
+        /// </summary>
+        [EnumMember(Value = "PlusC")]
+        PlusC = 4
     }
  
     /// <summary>

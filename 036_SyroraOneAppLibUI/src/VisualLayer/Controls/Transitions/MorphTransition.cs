@@ -35,8 +35,8 @@ internal sealed class MorphTransition : Transition
                 AlertBar.AlertLabel.Opacity = d;
                 AlertBar.RightContainer.Opacity = d;
             },
-            startValue: 1,
-            endValue: 0.4,
+            start: 1,
+            end: 0.4,
             easing: Easing.SinOut,
             finished: () =>
             {
@@ -50,8 +50,8 @@ internal sealed class MorphTransition : Transition
                 AlertBar.AlertLabel.Opacity = d;
                 AlertBar.RightContainer.Opacity = d;
             },
-            startValue: 0.4,
-            endValue: 1,
+            start: 0.4,
+            end: 1,
             easing: Easing.SinOut);
 
         // The bounds are captured once so each frame only changes the height, keeping X, Y and

@@ -1,3 +1,4 @@
+using Microsoft.Maui.Devices;
 using Syrora.OneApp.Lib.UI.VisualLayer.Animations;
 using Syrora.OneApp.Lib.UI.VisualLayer.DarkModeSupport;
 using Microsoft.Maui.Graphics;
@@ -160,7 +161,7 @@ internal abstract class Transition
         AlertBar.AlertContent.Add(_ghostLabel, 0, 0);
 
         double widthConstraint = CalculateLabelWidthConstraint(state);
-        double height = _ghostLabel.Measure(widthConstraint, double.PositiveInfinity).Request.Height;
+        double height = _ghostLabel.Measure(widthConstraint, double.PositiveInfinity).Height;
         AlertBar.AlertContent.Remove(_ghostLabel);
 
         return height;
@@ -218,7 +219,7 @@ internal abstract class Transition
             height = rightElement.Measure(
                 rightContainerWidth + AlertBar.RightContainer.Margin.HorizontalThickness,
                 double.PositiveInfinity
-            ).Request.Height;
+            ).Height;
         }
         return height + rightElement.Margin.VerticalThickness;
     }

@@ -1,0 +1,5 @@
+namespace Syrora.OneApp.Module.Contracts.AboutTheApp;
+
+public interface IAboutTheAppFacade : IModuleFacade
+{
+}

@@ -1,0 +1,5 @@
+namespace Syrora.OneApp.Module.Contracts.ReusableBlocks;
+
+public interface ITurnBluetoothOnFacade : IModuleFacade<TurnBluetoothOnParameter>
+{
+}

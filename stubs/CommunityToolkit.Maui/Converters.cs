@@ -1,0 +1,101 @@
+// Stand-in for CommunityToolkit.Maui (not served): value converters.
+using System.Globalization;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
+
+namespace CommunityToolkit.Maui.Converters;
+
+public interface ICommunityToolkitValueConverter : IValueConverter
+{
+    Type FromType { get; }
+    Type ToType { get; }
+    object? DefaultConvertReturnValue { get; }
+    object? DefaultConvertBackReturnValue { get; }
+}
+
+public abstract class BaseConverterOneWay<TFrom, TTo> : BaseConverter<TFrom, TTo>
+{
+    public override TFrom DefaultConvertBackReturnValue { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+    public override TFrom ConvertBackTo(TTo value, CultureInfo? culture) => throw new NotSupportedException($"{GetType()} converts one way only.");
+}
+
+/// <summary>Converter with typed Convert/ConvertBack; a value of another type gives the default return value.</summary>
+public abstract class BaseConverter<TFrom, TTo> : ValueConverterExtension, ICommunityToolkitValueConverter
+{
+    public abstract TTo DefaultConvertReturnValue { get; set; }
+    public abstract TFrom DefaultConvertBackReturnValue { get; set; }
+
+    public Type FromType => typeof(TFrom);
+    public Type ToType => typeof(TTo);
+    object? ICommunityToolkitValueConverter.DefaultConvertReturnValue => DefaultConvertReturnValue;
+    object? ICommunityToolkitValueConverter.DefaultConvertBackReturnValue => DefaultConvertBackReturnValue;
+
+    public abstract TTo ConvertFrom(TFrom value, CultureInfo? culture);
+    public abstract TFrom ConvertBackTo(TTo value, CultureInfo? culture);
+
+    object? IValueConverter.Convert(object? value, Type targetType, object? parameter, CultureInfo? culture)
+    {
+        if (value is TFrom typed || (value is null && default(TFrom) is null))
+        {
+            return ConvertFrom((TFrom)value!, culture);
+        }
+        return DefaultConvertReturnValue;
+    }
+
+    object? IValueConverter.ConvertBack(object? value, Type targetType, object? parameter, CultureInfo? culture)
+    {
+        if (value is TTo || (value is null && default(TTo) is null))
+        {
+            return ConvertBackTo((TTo)value!, culture);
+        }
+        return DefaultConvertBackReturnValue;
+    }
+}
+
+/// <summary>A converter usable as a XAML markup extension (returns itself).</summary>
+public abstract class ValueConverterExtension : BindableObject, IMarkupExtension<ICommunityToolkitValueConverter>
+{
+    ICommunityToolkitValueConverter IMarkupExtension<ICommunityToolkitValueConverter>.ProvideValue(IServiceProvider serviceProvider) => (ICommunityToolkitValueConverter)this;
+    object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => this;
+}
+
+public class InvertedBoolConverter : BaseConverter<bool, bool>
+{
+    public override bool DefaultConvertReturnValue { get; set; }
+    public override bool DefaultConvertBackReturnValue { get; set; }
+    public override bool ConvertFrom(bool value, CultureInfo? culture = null) => !value;
+    public override bool ConvertBackTo(bool value, CultureInfo? culture = null) => !value;
+}
+
+public class IsStringNotNullOrEmptyConverter : BaseConverterOneWay<string?, bool>
+{
+    public override bool DefaultConvertReturnValue { get; set; }
+    public override bool ConvertFrom(string? value, CultureInfo? culture = null) => !string.IsNullOrEmpty(value);
+}
+
+public class IsStringNotNullOrWhiteSpaceConverter : BaseConverterOneWay<string?, bool>
+{
+    public override bool DefaultConvertReturnValue { get; set; }
+    public override bool ConvertFrom(string? value, CultureInfo? culture = null) => !string.IsNullOrWhiteSpace(value);
+}
+
+public class IsNullConverter : BaseConverterOneWay<object?, bool>
+{
+    public override bool DefaultConvertReturnValue { get; set; }
+    public override bool ConvertFrom(object? value, CultureInfo? culture = null) => value is null;
+}
+
+/// <summary>True when the bound value equals the converter parameter.</summary>
+public class IsEqualConverter : ValueConverterExtension, ICommunityToolkitValueConverter
+{
+    public Type FromType => typeof(object);
+    public Type ToType => typeof(bool);
+    public object? DefaultConvertReturnValue { get; set; } = false;
+    public object? DefaultConvertBackReturnValue => null;
+
+    public object? Convert(object? value, Type targetType, object? parameter, CultureInfo? culture)
+        => (value != null && value.Equals(parameter)) || (value == null && parameter == null);
+
+    public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo? culture)
+        => throw new NotSupportedException($"{GetType()} converts one way only.");
+}

@@ -1,0 +1,193 @@
+using System.Xml.Linq;
+using Microsoft.Extensions.DependencyInjection;
+using Syrora.MpHal.DeviceSimulationManager;
+using Syrora.MpHal.HardwareAbstractionInterfaces;
+using Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes;
+using Syrora.MpHal.HearingInstrumentContracts;
+
+namespace DeviceLayer.Config.Tests;
+
+/// <summary>
+/// Device simulation from device data through the simulation manager as the device-layer composition
+/// (120 common + 087 extensions) joins it: the production registers of the instrument select effect
+/// states, the manager reads the platform, hardware and effect-state constants of the instrument model
+/// and the engine computes the curve.
+/// </summary>
+public class DeviceDataSimulationTests
+{
+    private static readonly double[] Frequencies = { 500, 1000, 2000, 4000 };
+
+    private static readonly string[] GeneralEffects =
+    {
+        "PowerLevelVariant", "OutputCorrectionAcousticsAndVent", "OutputCorrectionEarAnatomy",
+        "InputAmpGainFrontMic", "InputAmpGainRearMic", "InputChannelHighPassFront", "InputChannelHighPassRear",
+        "InputChannelLowPassFront", "InputChannelLowPassRear",
+    };
+
+    private static double[] Bands => new[] { 0.0, 1, 2, 3 };
+
+    private static double[] Zeros => Filled(0);
+
+    private static double[] Filled(double value) => Enumerable.Repeat(value, 4).ToArray();
+
+    private static SimulationModel Model()
+    {
+        var model = new SimulationModel
+        {
+            SimulationEffects = new[] { "TinnitusShapingLevel", "MPOClient", "PowerLevelVariant", "OutputCorrectionAcousticsAndVent", "OutputCorrectionEarAnatomy" },
+            HiidFromHipc = new Dictionary<string, object> { ["HIID.EIMGenericModelKey.GenericModel"] = 7u },
+            EffectsInterface = new XElement("EffectsInterface",
+                new XElement("Effect", new XAttribute("Name", "TinnitusShapingLevel"), new XAttribute("Scope", "Program"),
+                    new XElement("State", new XAttribute("Name", "Level1"), new XAttribute("Content", ""), new XAttribute("Selection", "Standard")),
+                    new XElement("State", new XAttribute("Name", "Level2"), new XAttribute("Content", ""), new XAttribute("Selection", "Standard"))),
+                new XElement("Effect", new XAttribute("Name", "MPOClient"), new XAttribute("Scope", "Program"),
+                    new XElement("State", new XAttribute("Name", "Default"), new XAttribute("Content", ""), new XAttribute("Selection", "Standard"))),
+                GeneralEffects.Select(name => new XElement("Effect", new XAttribute("Name", name), new XAttribute("Scope", "General"),
+                    new XElement("State", new XAttribute("Name", "Default"), new XAttribute("Content", ""), new XAttribute("Selection", "Standard"))))),
+            DefaultProductionEffects = new XElement("DefaultProductionEffects",
+                new XElement("SelectionSetup", new XAttribute("Link", "Program.Standard1"),
+                    new XElement("Variable", new XAttribute("Link", "TinnitusShapingLevel"), new XAttribute("TextValue", "Level1")),
+                    new XElement("Variable", new XAttribute("Link", "MPOClient"), new XAttribute("TextValue", "Default"))),
+                new XElement("SelectionSetup", new XAttribute("Link", "General.Fixed"),
+                    GeneralEffects.Select(name => new XElement("Variable", new XAttribute("Link", name), new XAttribute("TextValue", "Default"))))),
+            ProdRegsMap = XElement.Parse("""
+                <ProdRegsMap xmlns="http://www.hearing-vendor.example/Impact" Version="1.0" SchemaVersion="1.0">
+                  <RestrictedVariableTypes xmlns=""><VariableType Type="Int" /><VariableType Type="String" /></RestrictedVariableTypes>
+                  <ProdRegsScopes xmlns=""><ProdRegsScope Name="General" /><ProdRegsScope Name="Program" /></ProdRegsScopes>
+                  <Units xmlns="">
+                    <Unit Name="Tinnitus" ProdRegsScope="Program">
+                      <Properties><Property Name="ShapingLevel" Type="Int" MinValue="1" MaxValue="2" /></Properties>
+                    </Unit>
+                  </Units>
+                  <ProdRegsProgramSlots xmlns=""><ProdRegsProgramSlot Name="P1" /></ProdRegsProgramSlots>
+                  <ProgramTemplateGroups xmlns="">
+                    <ProgramTemplateGroup Name="Relief">
+                      <ProgramTemplates><ProgramTemplate Name="Tinnitus" /></ProgramTemplates>
+                      <Units><Unit Link="Tinnitus" /></Units>
+                    </ProgramTemplateGroup>
+                  </ProgramTemplateGroups>
+                  <ProdRegsProgramProperties xmlns="">
+                    <ProdRegsProgramProperty Name="ProgramSlot" Type="String"><Restrictions><Restriction Value="P1" /></Restrictions></ProdRegsProgramProperty>
+                    <ProdRegsProgramProperty Name="ProgramTemplate" Type="String"><Restrictions><Restriction Value="Tinnitus" /></Restrictions></ProdRegsProgramProperty>
+                  </ProdRegsProgramProperties>
+                </ProdRegsMap>
+                """),
+            ProdRegsTransformations = new ProdRegsTransformationsPackage
+            {
+                PackageVersion = new Version(4, 0),
+                ScopeTranslation = XElement.Parse("""
+                    <ProdRegsProgramSlot2RecordTable>
+                      <ProgramSlot Name="P1"><Record Scope="Program" Name="Standard1" /></ProgramSlot>
+                    </ProdRegsProgramSlot2RecordTable>
+                    """),
+                TransformationParts =
+                [
+                    XElement.Parse("""
+                        <TransformationPart Name="Tinnitus">
+                          <SelectionTransformers>
+                            <SelectionTransformer Scope="Program">
+                              <Parameters><Parameter Name="Level" Link="ProdRegs.Program.Tinnitus.ShapingLevel" /></Parameters>
+                              <Transformations>
+                                <Transformation>
+                                  <Conditions><Condition Parameter="Level"><Include Value="2" /></Condition></Conditions>
+                                  <Results><Result Name="TinnitusShapingLevel" Value="Level2" /></Results>
+                                </Transformation>
+                                <Transformation>
+                                  <Results><Result Name="TinnitusShapingLevel" Value="Level1" /></Results>
+                                </Transformation>
+                              </Transformations>
+                            </SelectionTransformer>
+                          </SelectionTransformers>
+                        </TransformationPart>
+                        """),
+                ],
+            },
+        };
+
+        // Platform: 16 kHz, a 4-channel filterbank (FFT size 8) with a Hann prototype filter; one control and MPO band per channel.
+        var prototype = Enumerable.Range(0, 8).Select(n => 0.25 * (1 - Math.Cos(2 * Math.PI * n / 8))).ToArray();
+        var es = new Dictionary<string, object>
+        {
+            ["samplingFrequency"] = 16000.0, ["tinnitusVolumeBias"] = 0.0,
+            ["filterbankFftsize"] = 8.0, ["filterbankNumchan"] = 4.0, ["filterbankDownsampling"] = 1.0,
+            ["filterbankPrototypefilterAnalysis"] = prototype, ["filterbankDelayAnalysis"] = 0.0,
+            ["filterbankPrototypefilterSynthesis"] = prototype, ["filterbankDelaySynthesis"] = 0.0, ["ddcMultiplier"] = 1.0,
+            ["ctrlpathMap"] = Bands, ["gainpathMap"] = Bands, ["gainpathAlpha"] = Zeros,
+            ["mpoMap"] = Bands, ["mpoBsMap"] = Bands, ["mpoOsStartIdx"] = Bands, ["mpoOsStopIdx"] = Bands,
+            ["mpoLeAtkCoef"] = Filled(0.5), ["mpoLeRelCoef"] = Filled(0.5), ["mpoOgleRelMinval"] = Zeros,
+            ["mpoOgleCalibValue"] = Filled(100), ["sndEnhaBandwidthReduction"] = Zeros,
+            ["safetyMpoLeAtkCoef"] = 0.5, ["safetyMpoLeRelCoef"] = 0.5, ["safetyMpoCalibValue"] = 100.0,
+            ["safetyMpoUserValueOffset"] = 0.0, ["safetyMpoNonuserValueOffset"] = 0.0,
+        };
+        foreach (var (name, value) in es)
+        {
+            model.Constants["ESPlatform." + name] = value;
+        }
+
+        // Hardware: flat D/A converter; receiver 10 Pa/V up to its measured 100 V (where it saturates).
+        model.Constants["ASTHI.StandardSpecificationFrequencies"] = new[] { 250.0, 500, 1000, 2000, 4000, 8000 };
+        model.Constants["HWIP.OutputChannelInterpolationFilterResponse"] = Enumerable.Repeat(1.0, 6).ToArray();
+        model.Constants["HWIP.OutputChannelDigitalDCCutResponse"] = Enumerable.Repeat(1.0, 6).ToArray();
+        model.Constants["HWIP.DigitalToAnalogConverterSensitivity"] = Enumerable.Repeat(1.0, 6).ToArray();
+        model.Constants["ASTHI.RecSensInputLevels"] = new[] { 100.0 };
+        model.Constants["HWIP.RecSens"] = new[] { Enumerable.Repeat(1000.0, 6).ToArray() };
+
+        // Effect states: tinnitus shaping per level; MPO and output corrections far from limiting.
+        void State(string parameter, string effect, string state, double[] value) => model.Constants[$"FDSM.{parameter}@Effects.{effect}.{state}"] = value;
+        State("tinnitusShapingGain", "TinnitusShapingLevel", "Level1", Zeros);
+        State("tinnitusShapingGain", "TinnitusShapingLevel", "Level2", Filled(6));
+        State("mpoValue", "MPOClient", "Default", Filled(200));
+        State("mpoTechValue", "PowerLevelVariant", "Default", Filled(200));
+        State("calibOutputCorrectionReceiverSpeaker", "PowerLevelVariant", "Default", Zeros);
+        State("calibOutputCorrectionAcousticsAndVent", "OutputCorrectionAcousticsAndVent", "Default", Zeros);
+        State("calibOutputCorrectionEarAnatomy", "OutputCorrectionEarAnatomy", "Default", Zeros);
+        return model;
+    }
+
+    private static IDeviceSimulationManager Manager(SimulationModel model)
+    {
+        var services = new ServiceCollection();
+        new Syrora.MpHal.Composition.Common.ContainerConfiguration().Configure(services);
+        new Syrora.MpHal.Composition.Extensions.ContainerConfiguration().Configure(services);
+        services.AddSingleton<ITransformationModelProvider>(model);
+        services.AddSingleton<IHiidModelProvider>(model);
+        services.AddSingleton<IRuntimeModelProvider>(model);
+        services.AddSingleton<IActionModelProvider>(model);
+        return services.BuildServiceProvider().GetRequiredService<IDeviceSimulationManager>();
+    }
+
+    private static DeviceData Device(int tinnitusShapingLevel) => new()
+    {
+        HipcConfiguration = new Dictionary<string, object>(),
+        HiidSelection = new HiidData { Version = new Version(1, 0), Properties = new Dictionary<string, object> { ["HIID.EIMGenericModelKey.GenericModel"] = 7u } },
+        ProdRegs = new ProdRegs
+        {
+            Version = "1.0",
+            Units = [],
+            Programs =
+            [
+                new Syrora.MpHal.HearingInstrumentContracts.Program
+                {
+                    ProgramSlot = "P1",
+                    ProgramTemplate = "Tinnitus",
+                    Units = [new Unit("Tinnitus") { Properties = new Dictionary<string, object> { ["ShapingLevel"] = tinnitusShapingLevel } }],
+                },
+            ],
+        },
+    };
+
+    [Fact]
+    public void Tinnitus_curve_follows_the_shaping_level_the_production_registers_select()
+    {
+        var model = Model();
+        var manager = Manager(model);
+
+        var level1 = manager.SimulateTinnitus(Frequencies, "P1", Device(1));
+        var level2 = manager.SimulateTinnitus(Frequencies, "P1", Device(2));
+
+        Assert.Equal(Frequencies, level1.Frequencies);
+        Assert.All(level1.Values, v => Assert.True(double.IsFinite(v)));
+        // Level 2's shaping gain is 6 dB above level 1's in every band; nothing limits, so the curve moves by 6 dB.
+        Assert.Equal(Enumerable.Repeat(6.0, Frequencies.Length), level2.Values.Zip(level1.Values, (b, a) => Math.Round(b - a, 6)));
+    }
+}

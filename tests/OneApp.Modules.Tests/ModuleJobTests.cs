@@ -1,0 +1,56 @@
+using System.Windows.Input;
+using ICSharpCode.SharpZipLib.Zip;
+using Syrora.OneApp.Lib.Diagnostics.Contracts;
+using Syrora.OneApp.Module.Contracts.ReusableBlocks;
+using Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter;
+using Syrora.OneApp.Module.ReusableBlocks.Core.ConsumerSupport;
+
+namespace OneApp.Modules.Tests;
+
+public sealed class ModuleJobTests
+{
+    [Fact]
+    public async Task HearingFitnessCountersAreStoredInSqliteAndTheLatestSessionIsReadBack()
+    {
+        using var host = new AppHost();
+        host.StartServices();
+        var repository = host.Resolve<ICounterRepository>();
+        var now = DateTimeOffset.Now;
+
+        await repository.InsertAsync(Counter("SN-7", 11, TimeSpan.FromHours(5), now.AddDays(-1)));
+        await repository.InsertAsync(Counter("SN-7", 12, TimeSpan.FromHours(7), now));
+
+        var last = await repository.GetLastCounterFor("SN-7", SamplingType.Daily);
+        Assert.Equal(12, last.SessionIncrementalId);
+        Assert.Equal(TimeSpan.FromHours(7), last.WearTime);
+        Assert.Equal(now.ToUnixTimeSeconds(), last.NativeSessionEnd!.Value.ToUnixTimeSeconds());
+    }
+
+    [Fact]
+    public async Task SupportMailIsComposedToTheSupportAddressWithTheAppLogsPackage()
+    {
+        using var host = new AppHost();
+        host.StartServices();
+        host.Resolve<IAppLoggerConfigurator>().EnsureLoggerConfigured();
+        host.Resolve<IAppLogger<ModuleJobTests>>().Information("Hearing aids paired: {Count}", 2);
+        Serilog.Log.CloseAndFlush();
+
+        await host.Resolve<IConsumerSupportFacade>().Start(new ConsumerSupportNavigationParameter(true, "support@example.test"));
+        var viewModel = Assert.IsType<ConsumerSupportViewModel>(host.Navigation.Current);
+        await ((ReactiveUI.IReactiveCommand)viewModel.OpenEmailCommand).Execute(null);
+
+        var mail = Assert.Single(host.Mail.Outbox);
+        Assert.Equal(new[] { "support@example.test" }, mail.To);
+        Assert.False(viewModel.IsEmailCannotCompose);
+        var attachment = Assert.Single(mail.Attachments!);
+        using var package = new ZipFile(Path.Combine(host.Root, "outbox", Path.GetFileName(attachment.FullPath)));
+        Assert.NotNull(package.GetEntry("AppLogs.zip"));
+    }
+
+    private static Counter Counter(string serialNumber, long session, TimeSpan wearTime, DateTimeOffset sessionEnd) =>
+        new(Guid.NewGuid(), serialNumber, sessionEnd, SamplingType.Daily, session,
+            null, null, null, wearTime, null,
+            null, null, null, null, null, null, null,
+            sessionEnd, null, null, wearTime, null,
+            sessionEnd, sessionEnd, TimeSpan.Zero, TimeSpan.FromMinutes(5), null, false, false);
+}

@@ -1,0 +1,64 @@
+using DryIoc;
+using Syrora.OneApp.Lib.UI.Core.Navigation;
+
+namespace OneApp.Modules.Tests;
+
+/// <summary>
+/// Navigation as the app's navigation service does it, without pages (Lib.UI, which shows them, is not in the
+/// build yet): the view model is created from the container, given its parameter, and kept on a stack per tag.
+/// </summary>
+internal sealed class ViewModelNavigation(IResolver resolver) : INavigationService
+{
+    private readonly List<(NavigationTag Tag, object ViewModel)> _stack = new();
+
+    public object? Current => _stack.Count == 0 ? null : _stack[^1].ViewModel;
+
+    public Task ExecuteActionAsync(INavigationActionAsync navigationAction, NavigationTag tag) =>
+        navigationAction.ExecuteAsync(tag);
+
+    public Task ExecuteActionAsync<T>(INavigationActionAsync<T> navigationAction, NavigationTag tag, T param) =>
+        navigationAction.ExecuteAsync(tag, param);
+
+    public Task NavigateToAsync<TViewModel>(NavigationTag tag, bool animated = true)
+    {
+        Push(tag, resolver.Resolve<TViewModel>()!);
+        return Task.CompletedTask;
+    }
+
+    public Task NavigateToAsync<TViewModel, TParam>(NavigationTag tag, TParam parameter) where TViewModel : INavigationAware<TParam>
+    {
+        var viewModel = resolver.Resolve<TViewModel>();
+        viewModel.HandleInputParameter(parameter);
+        Push(tag, viewModel);
+        return Task.CompletedTask;
+    }
+
+    public Task RemovePagesAsync(NavigationTag tag)
+    {
+        _stack.RemoveAll(entry => entry.Tag.Equals(tag));
+        return Task.CompletedTask;
+    }
+
+    public Task GoBackAsync(NavigationTag tag)
+    {
+        var index = _stack.FindLastIndex(entry => entry.Tag.Equals(tag));
+        if (index >= 0)
+            _stack.RemoveAt(index);
+        return Task.CompletedTask;
+    }
+
+    public Task GoBackAsync<T>(T param, NavigationTag tag) => GoBackAsync(tag);
+
+    public Task GoBackToAsync<TViewModel>(NavigationTag tag)
+    {
+        while (_stack.Count > 0 && _stack[^1].ViewModel is not TViewModel)
+            _stack.RemoveAt(_stack.Count - 1);
+        return Task.CompletedTask;
+    }
+
+    private void Push(NavigationTag tag, object viewModel)
+    {
+        (viewModel as INavigationAware)?.OnNavigatedTo();
+        _stack.Add((tag, viewModel));
+    }
+}

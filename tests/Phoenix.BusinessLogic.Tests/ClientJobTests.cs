@@ -1,0 +1,110 @@
+using System.Xml.Linq;
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.ClientManager;
+using Galmeria.Phoenix.BusinessLogic.EventBroker;
+using Galmeria.Phoenix.BusinessLogic.SessionStorage;
+using Galmeria.Phoenix.Configuration.ComponentConfiguration;
+using Galmeria.Phoenix.BusinessLogic.RealEarEngine;
+using Microsoft.Extensions.DependencyInjection;
+using Syrora.MpConfig;
+
+namespace Phoenix.BusinessLogic.Tests;
+
+public class ClientJobTests
+{
+    internal sealed class RecordingEventBroker : AbstractEventBroker
+    {
+        internal List<string> QuestionnaireChanges { get; } = new();
+
+        public override void QuestionnaireChanged(string fittingSessionId, string questionnaireElementId)
+        {
+            QuestionnaireChanges.Add(questionnaireElementId);
+        }
+    }
+
+    /// <summary>The hearing-instrument save steps belong to the hardware facade, which is not in the build.</summary>
+    private sealed class NoInstrumentSavePipelineItem : ISaveSessionPipelineItem
+    {
+        public void Process(SessionData storedSessionData, SessionData processedSessionData)
+        {
+        }
+
+        public Task ProcessAsync(SessionData storedSessionData, SessionData processedSessionData, CommitSessionDataTransactionSettings commitSettings) => Task.CompletedTask;
+    }
+
+    internal static ServiceProvider ComposeClientManagement(RecordingEventBroker broker) =>
+        ExportComposition.Compose(
+            services =>
+            {
+                services.AddSingleton<IQueryConstantsModel>(new ConstantsModel(new Dictionary<string, object>()));
+                services.AddSingleton<IQueryVariabilityModel>(new VariabilityModel(new Dictionary<string, string[]>
+                {
+                    ["FSVM.FittingRationaleAssignment"] = new[] { "FSVM.FittingRationaleAssignment.RationalePerProgram" },
+                }));
+                services.AddSingleton<IQueryComponentConfiguration>(new ComponentConfiguration(new Dictionary<(string, string), XElement>
+                {
+                    [("Shared", "LanguageConfiguration")] = XElement.Parse(
+                        "<LanguageConfiguration><Languages><Language InternalName='English' IsoCode='en-GB' LanguageCategory='NonTonal'/>" +
+                        "<Language InternalName='Japanese' IsoCode='ja-JP' LanguageCategory='Tonal'/></Languages></LanguageConfiguration>"),
+                    [("PediatricFittingModeEngine", "PediatricInstruments")] = XElement.Parse(
+                        "<PediatricInstruments><PediatricInstrument Id='HIPC.ProductModel.Kid'/></PediatricInstruments>"),
+                }));
+                services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
+                services.AddSingleton<IFittingEngineEventBroker>(broker);
+                services.AddSingleton<ISaveSessionPipelineItem, NoInstrumentSavePipelineItem>();
+            },
+            typeof(ClinicalDataManager).Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.ClientEngine.IClinicalDataEngine).Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.PersonalizationEngine.IPersonalizationEngine).Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.PediatricFittingModeEngine.PediatricFittingModeEngineImplementation).Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine.IAudiogramCategorization).Assembly,
+            typeof(IRealEarCalculator).Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.RationaleEngine.Native.NativeRationaleApi).Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitPrintCurve).Assembly,
+            Type.GetType("Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitEngineImplementation, Galmeria.Phoenix.BusinessLogic.AutoFitEngine")!.Assembly,
+            typeof(Storage).Assembly,
+            Type.GetType("Galmeria.Phoenix.BusinessLogic.EventBroker.FittingEngineEventBrokerSuspensionSupport, Galmeria.Phoenix.BusinessLogic.EventBroker")!.Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.ActionQueue.ActionQueue).Assembly);
+
+    [Fact]
+    public void NewClientProfileIsStoredAndEditedThroughTheClinicalDataManager()
+    {
+        var broker = new RecordingEventBroker();
+        using var provider = ComposeClientManagement(broker);
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        Assert.True(storage.TryGetOrCreateSessionForWrite("session-1", out var transaction));
+        using (transaction)
+        {
+            transaction.Session.ClientData = new ClientData
+            {
+                ClinicalPatient = new ClinicalPatient
+                {
+                    Gender = GenderId.Undefined,
+                    LanguageCategory = LanguageCategoryId.NotDefined,
+                    SelectedPersonalizationMethod = PersonalizationMethod.AudiogramAndFittingDetails,
+                },
+                SocialClient = new SocialClient(),
+            };
+            transaction.Commit();
+        }
+
+        var manager = provider.GetRequiredService<IClinicalDataManager>();
+        manager.SetBasicPersonalProfile("session-1", new BasicPersonalProfile
+        {
+            AgeInMonths = 540,
+            Gender = GenderId.Female,
+            LanguageCode = "Japanese",
+            FittingRationale = "FVM.FittingRationale.NALNL2",
+            Experience = new Sideable<ClientExperience>(),
+        });
+
+        var profile = manager.GetBasicPersonalProfile("session-1");
+        var patient = storage.GetSessionForRead("session-1").ClientData.ClinicalPatient;
+        Assert.Equal(540, profile.AgeInMonths);
+        Assert.Equal(GenderId.Female, profile.Gender);
+        Assert.Equal(LanguageCategoryId.Tonal, patient.LanguageCategory);
+        Assert.NotEmpty(patient.PersonalizationRules);
+        Assert.Contains("Root", broker.QuestionnaireChanges);
+    }
+}

@@ -1,0 +1,38 @@
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.CoreDump;
+using Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingEngineInterface;
+using Galmeria.Phoenix.Configuration.ComponentConfiguration;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Phoenix.Managers.Tests;
+
+public class CoreDumpLoggingTests
+{
+    private static ServiceProvider Compose(CoreDumpCloud cloud)
+    {
+        var services = Composition.Services(typeof(Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingEngine.CoreDumpLoggingService).Assembly);
+        services.AddSingleton<ICapabilitiesService>(new CapabilitiesServiceStandIn(new Dictionary<string, string>
+        {
+            ["coredumplogging"] = "{\"api\":{\"endpoint\":\"http://127.0.0.1:" + cloud.Port + "\",\"Ocp-Apim-Subscription-Key\":\"key-1\"}}",
+        }));
+        return services.BuildServiceProvider();
+    }
+
+    [Fact]
+    public async Task OnlyCoreDumpsNewerThanTheCloudsLastOneAreUploaded()
+    {
+        using var cloud = new CoreDumpCloud(lastStoredId: 3);
+        using var provider = Compose(cloud);
+        var service = provider.GetRequiredService<ICoreDumpLoggingService>();
+        var info = new CoreDumpInstrumentInfo("SN123", 5, new Version(2, 1), new Version(24, 1, 0));
+        var dumps = new CoreDumpData(new[] { new RawCoreDump(2, new byte[] { 1 }), new RawCoreDump(4, new byte[] { 2 }), new RawCoreDump(5, new byte[] { 3 }) }, 7, "{\"Model\":\"X\"}");
+
+        await service.UploadCoreDumpsToCloud("session", StrictSide.Left, info, dumps, true);
+
+        Assert.Equal(new[] { "/GetLastStoredCoreDump", "/LogCoreDumpData" }, cloud.Requests.Select(r => r.Path));
+        Assert.All(cloud.Requests, r => Assert.Equal("key-1", r.Key));
+        var logged = Newtonsoft.Json.Linq.JObject.Parse(cloud.Requests[1].Body);
+        Assert.Equal(new[] { 4, 5 }, logged["Items"]!.Select(i => (int)i["CoreDumpId"]!));
+    }
+}
