@@ -19,7 +19,7 @@ dotnet restore Build.slnx
 dotnet build Build.slnx --no-restore -c Release -nologo -clp:ErrorsOnly -m
 log=$(mktemp)
 set +e
-dotnet test Build.slnx --no-build -c Release -nologo 2>&1 | tee "$log"
+dotnet test Build.slnx --no-build -c Release -nologo -m:1 --blame-hang-timeout 10m --blame-hang-dump-type none 2>&1 | tee "$log"
 rc=${PIPESTATUS[0]}
 set -e
 grep -E '^(Passed|Failed)!' "$log" | awk -F'[:,]' '{f+=$2; p+=$4; s+=$6} END {printf "Tests: %d passed, %d failed, %d skipped\n", p, f, s}'

@@ -14,7 +14,7 @@ namespace Galmeria.Cosmos
             Prohibited,
             Dontcare,
             // Names the callers use.
-            First = Mandatory, HasMultipleInterfaces = Mandatory, MatchInterfaceId = Mandatory, MatchAlternateSetting = Mandatory, Exclusive = Prohibited, Any = Dontcare, IgnoreInterfaceId = Dontcare, SecondInterface = Dontcare, SecondUsageIfFirst = Dontcare, TargetedInterfaceNew = Dontcare,
+            First = Mandatory, HasMultipleInterfaces = Mandatory, MatchInterfaceId = Mandatory, MatchAlternateSetting = Mandatory, Exclusive = Prohibited, Any = Dontcare, IgnoreInterfaceId = Dontcare, SecondInterface = Dontcare, SecondUsageIfFirst = Prohibited, TargetedInterfaceNew = Dontcare,
         }
 
         private int[] vendorId;

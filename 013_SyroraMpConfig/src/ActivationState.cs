@@ -12,6 +12,9 @@ namespace Syrora.MpConfig
         /// <summary>
         /// No portfolio service is there to tell the state.
         /// </summary>
-        Unknown
+        Unknown,
+        Activated = Selectable,
+        Enabled = Detectable,
+        ToBeActivated = DelayedActivated
     }
 }

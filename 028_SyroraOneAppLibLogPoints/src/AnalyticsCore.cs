@@ -14,7 +14,7 @@ namespace Syrora.OneApp.Lib.LogPoints;
 /// Buffers events and country changes until the analytics wrapper is initialized, then forwards
 /// them in arrival order.
 /// </summary>
-internal sealed class AnalyticsCore : IAnalyticsCore
+internal sealed class AnalyticsCore : IAnalyticsCore, IDataEventAnalytics
 {
     private readonly IAnalyticsConfigurationProvider _configurationProvider;
     private readonly ILogger _analyticsLogger;

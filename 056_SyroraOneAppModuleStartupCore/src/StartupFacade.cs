@@ -1,4 +1,5 @@
 using Syrora.OneApp.Lib.AppMessaging.Contracts.Messages;
+using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices;
 using Syrora.OneApp.Lib.Storage.Contracts;
 using Syrora.OneApp.Lib.Storage.Contracts.Migration;
@@ -83,7 +84,7 @@ internal sealed class StartupFacade : IStartupFacade, IModuleFacade, IAlertBarIn
         // close callback.
         Interactions = new Dictionary<AppMessageId, Func<Task>>
         {
-            [AppMessageId.AP4NoAnswerOrNoAvailability] = () => _pairingFlowFacade.Value.Start(new PairingFlowCallbacks(onClose: null, isForcePairingViaSupportFlow: true))
+            [AppMessageId.AP4NoAnswerOrNoAvailability] = () => _pairingFlowFacade.Value.Start(new PairingFlowCallbacks(PairingFlowCompletionHandler: null, IsForcePairingViaSupportFlow: true))
         };
     }
 
@@ -145,7 +146,7 @@ internal sealed class StartupFacade : IStartupFacade, IModuleFacade, IAlertBarIn
     }
 
     private Task RunPairingFlowAsync() =>
-        _pairingFlowFacade.Value.Start(new PairingFlowCallbacks(ShowAppAsync, isForcePairingViaSupportFlow: false));
+        _pairingFlowFacade.Value.Start(new PairingFlowCallbacks(ShowAppAsync, IsForcePairingViaSupportFlow: false));
 
     /// <summary>
     /// Ready services are queued before navigating home. The initialization page is removed only

@@ -113,7 +113,11 @@ namespace Syrora.MpHal.HIConnectionManager
 		[EnumMember]
 		FlushFailed = 1 << 11,
 		[EnumMember]
-		BackgroundOperationNotNecessary = 1 << 12
+		BackgroundOperationNotNecessary = 1 << 12,
+		// States the hardware-abstraction facade maps to Phoenix (h10b).
+		NotReady = 1 << 19, Closed = 1 << 20, Closing = 1 << 21, Faulted = 1 << 22, Opened = 1 << 23, Opening = 1 << 24,
+		FaultedModulesSkipped = 1 << 25, Faulting = 1 << 26, SimulationReady = 1 << 27, OtaStarted = 1 << 28, OtaFailed = 1 << 29,
+		OtaFinished = 1 << 30, ReadyForSessionStart = 1 << 31
 	}
 
 	[DataContract]

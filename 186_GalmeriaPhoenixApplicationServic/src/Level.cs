@@ -10,6 +10,7 @@ namespace Galmeria.Phoenix.ApplicationService.LoggingService
 		Debug,
 		Warn,
 		Error,
-		Fatal
+		Fatal,
+		Verbose = Trace
 	}
 }

@@ -60,7 +60,8 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         RenderView = 13,
         FirmwarePackageDownloaded = 14,
         FirmwarePackageProgrammed = 15,
-        ApplicationProcessCreationTime = 16
+        ApplicationProcessCreationTime = 16,
+        HiFirmwareUpgrade = 17
     }
 
     [DataDictionary(Description = "Upload usage counter data to Godzilla", Purpose = DataDictionaryPurpose.Event,

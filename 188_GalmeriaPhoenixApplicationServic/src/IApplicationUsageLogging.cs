@@ -23,7 +23,8 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         CompromisedApplicationIntegrity,
 
         // Other names the callers use for the same values.
-        NamedPipe = NoahProxy
+        NamedPipe = NoahProxy,
+        HalReportedInvalidHiid = 12
     }
 
     /// <summary>
@@ -46,7 +47,9 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         ReadingHiDiagnosticsData = 12,
 
         // Other names the callers use for the same values.
-        CoreDumpFlowFailed = CoreDumpFlow
+        CoreDumpFlowFailed = CoreDumpFlow,
+        GetHiidData = 13,
+        HipcConfigurationError = HipcConfigurationNull
     }
 
     /// <summary>

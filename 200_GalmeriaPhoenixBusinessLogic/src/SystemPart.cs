@@ -8,7 +8,6 @@ public enum SystemPart
     HearingInstrument,
     Binaural,
     WholeSystem,
-    Program,
     A,
     Accessories,
     Active,
@@ -73,6 +72,8 @@ public enum SystemPart
     BinauralSystem = Binaural,
     System = WholeSystem,
     PhoenixSystem = WholeSystem,
+    // A program of an instrument is addressed on the instrument (locators write "HearingInstrument").
+    Program = HearingInstrument,
     HearingInstrumentProgram = Program,
     Programs = Program,
 }

@@ -45,6 +45,13 @@ namespace Galmeria.Phoenix.BusinessLogic
         Invalid = NotAvailable,
         Inapplicable = NotAvailable,
         // Names other callers use
-        Undefined = NotAvailable
+        Undefined = NotAvailable,
+        None = Zero,
+        Short = One,
+        Medium = Two,
+        Long = Three,
+        CrossFit = Four,
+        Bolt = Five,
+        NotSupported = NotAvailable
     }
 }

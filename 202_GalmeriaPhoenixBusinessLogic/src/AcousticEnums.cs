@@ -37,6 +37,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         Dbspl = DBSPL,
         dB = DBGain,
         Dbfs = 40,
+        SoundPressureLevel = DBSPL,
     }
 
     /// <summary>

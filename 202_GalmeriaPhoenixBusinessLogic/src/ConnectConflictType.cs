@@ -102,6 +102,20 @@ namespace Galmeria.Phoenix.BusinessLogic
         [EnumMember]
         Sideload = 24,
         [EnumMember]
-        HardwareError = 25
+        HardwareError = 25,
+        SmartSpeakerFittingLevelValueMisalignment = 26,
+        SmartSpeakerFittingLevelStateMisalignment = 27,
+        SameInstrumentType = 28,
+        FactorySettingsWhenDoingCustomFitting = 29,
+        IncorrectFittingSoftwareVersion = OutdatedFittingSoftware,
+        OutdatedSettingsVersion = OutdatedFittingSoftwareSettingsVersion,
+        InstrumentIncompatibleWithSelection = WrongInstrumentType,
+        RemoteAssistanceNotSupported = InstrumentUnsupportedInRemoteAssistance,
+        PortDifferentThanSmartSpeakerSide = InstrumentPortDifferentThanSmartSpeakerSide,
+        PinCodeRequiredConflict = PinCodeRequired,
+        InternalSsmSideConflict = SmartSpeakerModuleSideMismatch,
+        FirmwareUpgradeInProgress = FirmwareUpdateProcessNotCompleted,
+        CustomInstrumentOnWrongSide = 30,
+        DifferentSpeaker = DifferentRemovableSpeaker
     }
 }

@@ -12,6 +12,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         [EnumMember]
         Default,
         [EnumMember]
-        ConnectToSelected
+        ConnectToSelected,
+        FirstTimeConnect,
+        Connect = Default
     }
 }

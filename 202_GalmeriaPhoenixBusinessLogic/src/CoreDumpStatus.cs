@@ -41,5 +41,13 @@ namespace Galmeria.Phoenix.BusinessLogic
         // Other names the callers use for the same values.
         Disabled = Abandoned,
         NotReadingCores = ReadyToStartReadingCoreDumps,
+        CoreDumpsAreReady = CoreDumpsReadyForUploadToCloud,
+        ReadyToBeUploaded = CoreDumpsReadyForUploadToCloud,
+        FailedReadingCoreDump = 5,
+        Inconclusive = 6,
+        InvalidCoreDump = 7,
+        ReadCoreDump = 8,
+        ReadingCoreDumpsSucceeded = 9,
+        UpdateCoreDumpOrLogStatusFailed = 10
     }
 }

@@ -41,7 +41,10 @@ namespace Galmeria.Phoenix.BusinessLogic
         DetectingWithAutoConnect,
         InstrumentConnected = Connected,
         // Names other callers use
-        Online = Connected
+        Online = Connected,
+        Failed = 5,
+        Attempting_To_Restore_Connection = Connecting,
+        Lost_Not_Connecting = ConnectionLost
     }
 
     /// <summary>
@@ -78,6 +81,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         WritingSettings,
         Persisted = InSync,
         PersistenceOk = InSync,
+        NotPersisted = OutOfSync,
+        None = Unknown
     }
 
     /// <summary>
@@ -108,7 +113,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// The detection has been performed and at least one instument was detected.
         /// </summary>
         [EnumMember]
-        InstrumentsDetected
+        InstrumentsDetected,
+        Disconnected
     }
 
     /// <summary>
@@ -501,6 +507,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         FreeFieldDefaultDistance = 40,
         Ear = Insitu,
         Booth = 41,
+        LongTimeAveragedHoldingChamberOutput = Testbox2cc,
     }
 
     /// <summary>
@@ -540,7 +547,9 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// <summary>
         /// Target in the the other selection is allowed to have higher version
         /// </summary>
-        AllowHigherVersionInOtherSelection
+        AllowHigherVersionInOtherSelection,
+        IgnoreReleasePackage = Ignore,
+        RemovableSpeakerAsUmbrella = Equal
     }
 
     /// <summary>

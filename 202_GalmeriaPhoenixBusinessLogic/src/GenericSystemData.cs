@@ -234,6 +234,15 @@ namespace Galmeria.Phoenix.BusinessLogic
         }
 
         /// <summary>
+        /// Extract a specific binaural value as the type the caller stored.
+        /// </summary>
+        /// <returns>The value of the tag if present in <paramref name="data"/> and of type <typeparamref name="T"/>, otherwise <c>null</c>.</returns>
+        public static T GetBinauralValue<T>(this GenericSystemData data, string name, string path = null) where T : class
+        {
+            return data.GetBinauralValue(name, path) as T;
+        }
+
+        /// <summary>
         /// Extract a specific general hi-side value.
         /// </summary>
         /// <param name="data">The generic data object to extract a value from.</param>

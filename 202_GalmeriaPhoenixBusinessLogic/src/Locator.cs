@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
 using Galmeria.Phoenix.DataDictionary;
@@ -374,6 +375,29 @@ namespace Galmeria.Phoenix.BusinessLogic
         }
 
         /// <summary>
+        /// Enums that carry other names for the same value are written with the first name that
+        /// Parse reads back (ToString may pick any of the names).
+        /// </summary>
+        private static string NameParsedBack<T>(T value, Func<string, T?> parse) where T : struct
+        {
+            foreach (string name in Enum.GetNames(typeof(T)).Where(name => Enum.Parse(typeof(T), name).Equals(value)))
+            {
+                try
+                {
+                    if (parse(name).Equals(value))
+                    {
+                        return name;
+                    }
+                }
+                catch (ArgumentException)
+                {
+                }
+            }
+
+            return value.ToString();
+        }
+
+        /// <summary>
         /// Parts are written in a fixed order and only when set, so parsing the output gives an
         /// equal locator, apart from "*" inputs, which are not written back.
         /// </summary>
@@ -386,19 +410,19 @@ namespace Galmeria.Phoenix.BusinessLogic
 
             if (scope.HasValue)
             {
-                Append(locator, SystemPartTag, scope.ToString());
+                Append(locator, SystemPartTag, NameParsedBack(scope.Value, GetSystemPart));
                 firstKey = false;
             }
 
             if (side.HasValue)
             {
-                Append(locator, SideTag, side.Value.ToString(), firstKey);
+                Append(locator, SideTag, NameParsedBack(side.Value, GetStrictSide), firstKey);
                 firstKey = false;
             }
 
             if (program.HasValue)
             {
-                Append(locator, ProgramTag, program?.ToString(), firstKey);
+                Append(locator, ProgramTag, NameParsedBack(program.Value, GetProgram), firstKey);
                 firstKey = false;
             }
 

@@ -5,11 +5,11 @@ using System.Threading.Tasks;
 using Syrora.MpConfig;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.DetectedInstruments;
-using Galmeria.Phoenix.BusinessLogic.GenericSystemDataValues;
+// using Galmeria.Phoenix.BusinessLogic.GenericSystemDataValues;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.HIConnection;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Core.Utilities;
+// using Galmeria.Phoenix.Core.Utilities;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
 {

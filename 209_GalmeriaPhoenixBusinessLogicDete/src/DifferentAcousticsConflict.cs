@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix.BusinessLogic.DetectedInstruments;
-using Galmeria.Phoenix.BusinessLogic.GenericSystemDataValues;
-using Galmeria.Phoenix.Core.Utilities;
+// using Galmeria.Phoenix.BusinessLogic.GenericSystemDataValues;
+// using Galmeria.Phoenix.Core.Utilities;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Galmeria.Phoenix.BusinessLogic.DetectedInstruments;
-using Galmeria.Phoenix.BusinessLogic.GenericSystemDataValues;
-using Galmeria.Phoenix.Core.Utilities;
+// using Galmeria.Phoenix.BusinessLogic.GenericSystemDataValues;
+// using Galmeria.Phoenix.Core.Utilities;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
 {

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.DetectedInstruments;
-using Galmeria.Phoenix.BusinessLogic.GenericSystemDataValues;
-using Galmeria.Phoenix.Core.Utilities;
+// using Galmeria.Phoenix.BusinessLogic.GenericSystemDataValues;
+// using Galmeria.Phoenix.Core.Utilities;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
 {

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using Syrora.MpConfig;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.DetectedInstruments;
-using Galmeria.Phoenix.BusinessLogic.GenericSystemDataValues;
-using Galmeria.Phoenix.Core.Utilities;
+// using Galmeria.Phoenix.BusinessLogic.GenericSystemDataValues;
+// using Galmeria.Phoenix.Core.Utilities;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
 {

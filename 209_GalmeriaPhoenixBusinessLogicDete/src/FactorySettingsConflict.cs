@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Galmeria.Phoenix.BusinessLogic.DetectedInstruments;
-using Galmeria.Phoenix.BusinessLogic.GenericSystemDataValues;
+// using Galmeria.Phoenix.BusinessLogic.GenericSystemDataValues;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
 {

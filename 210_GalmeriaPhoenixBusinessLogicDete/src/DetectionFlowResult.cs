@@ -11,6 +11,9 @@ public class DetectionFlowResult
         FoundSome,
         FoundNone,
         Error,
+        Success = FoundAll,
+        SomeNotDetected = FoundSome,
+        NoDetection = FoundNone
     }
 
     /// <summary>

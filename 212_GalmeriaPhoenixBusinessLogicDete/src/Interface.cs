@@ -258,6 +258,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		public InstrumentFlushStatus FlushStatus { get; set; }
 	}
 	
+#if DUPLICATE_OF_202 // built once: 202's InstrumentConnectionStatus has these values and more
 	[DataContract]
 	public enum InstrumentConnectionStatus
 	{
@@ -266,6 +267,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		Connecting,
 		ConnectionLost
 	}
+#endif
 	
 #if DUPLICATE_OF_202 // built once: Galmeria.Phoenix.BusinessLogic.ConnectConflictType (202) has the same values, numbered
 	[DataContract]
@@ -360,6 +362,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
         CorruptedInstrumentData
     }
 
+#if DUPLICATE_OF_202 // built once: 202's InstrumentPersistenceStatus has these values and more
 	[DataContract]
 	public enum InstrumentPersistenceStatus
 	{
@@ -375,6 +378,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		[EnumMember, EnumValue(Value = 3)]
 		WritingSettings
 	}
+#endif
 
 	[DataContract]
 	public class DetectInformation

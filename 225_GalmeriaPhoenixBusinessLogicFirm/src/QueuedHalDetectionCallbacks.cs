@@ -5,6 +5,7 @@ using Galmeria.Phoenix.BusinessLogic.DetectConnectEngine;
 using Galmeria.Phoenix.BusinessLogic.DetectedInstruments;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.HIConnection;
+using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.HalDataTypes;
 

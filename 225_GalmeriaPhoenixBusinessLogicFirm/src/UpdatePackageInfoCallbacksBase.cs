@@ -2,7 +2,7 @@ using System;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeDataEngineInterface;
 using Galmeria.Phoenix.BusinessLogic.UpgradeSession;
-using Galmeria.Phoenix.CloudServices;
+// using Galmeria.Phoenix.CloudServices;
 
 namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager
 {

@@ -5,7 +5,7 @@ using Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade;
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.BusinessLogic.UpgradeSession;
-using Galmeria.Phoenix.CloudServices;
+// using Galmeria.Phoenix.CloudServices;
 
 namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager
 {

@@ -5,7 +5,7 @@ using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.BusinessLogic.UpgradeSession;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.NonAbi.InstrumentMetadata;
+// using Galmeria.Phoenix.NonAbi.InstrumentMetadata;
 
 namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager
 {

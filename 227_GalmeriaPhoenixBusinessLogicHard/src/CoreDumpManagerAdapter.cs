@@ -54,8 +54,8 @@ internal class CoreDumpManagerAdapter : ICoreDumpManager
         return coreDumpManager.GetHiidDataAsJson(sessionId, port);
     }
 
-    public (string translatedCoreDump, string timestamp) TranslateCoreDump(string hiidJson,
-        int esPlatformTargetUid, byte[] coreDumpData, ValueFormat valueFormat = ValueFormat.Decimal,
+    public (string translatedCoreDumpJson, string translatedCoreDumpWarnings) TranslateCoreDump(string hiidJson,
+        int esPlatformTargetUid, byte[] coreDumpData, ValueFormat valueFormat = ValueFormat.UnitAndValue,
         bool indented = false)
     {
         // The null-forgiving .Value assumes every ValueFormat member has a HAL counterpart.

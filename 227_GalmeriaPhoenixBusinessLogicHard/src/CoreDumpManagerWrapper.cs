@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
-using Syrora.MpHal.CoreDumpManagerInterface;
+// using Syrora.MpHal.CoreDumpManagerInterface;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.CoreDump;
@@ -62,7 +62,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             return Service.TranslateHiidData(hiidVersion, esPlatformTargetUid, hiidData, indented);
         }
 
-        public (string Texts, string Values) TranslateCoreDump(string hiidJson, int esPlatformTargetUid, byte[] coreDumpData, ValueFormat valueFormat = ValueFormat.Auto, bool indented = false)
+        public (string translatedCoreDumpJson, string translatedCoreDumpWarnings) TranslateCoreDump(string hiidJson, int esPlatformTargetUid, byte[] coreDumpData, ValueFormat valueFormat = ValueFormat.UnitAndValue, bool indented = false)
         {
             return Service.TranslateCoreDump(hiidJson, esPlatformTargetUid, coreDumpData, valueFormat, indented);
         }

@@ -137,7 +137,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             {
                 Logging.Debug($"Reading DemoFlex usage counter at side {side}");
                 var actionResponse = await genericActionManager.InvokeActionAsync(mediumConnectionId, communicationPort, new GetDemoCounterAction()).ConfigureAwait(false);
-                var userCounter = actionResponse.UserCounter;
+                var userCounter = ((GetDemoCounterResponse)actionResponse).UserCounter;
                 Logging.Debug($"Reading DemoFlex usage counter at side {side}: got {userCounter}");
                 return userCounter;
             }

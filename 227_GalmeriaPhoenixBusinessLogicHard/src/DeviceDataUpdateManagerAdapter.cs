@@ -47,7 +47,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             return deviceDataUpdateManager.GetCurrentDeviceDataUpdatePackageAsync(mediumSessionId, port, packageCategory.ToHalType());
         }
 
-        public Task<BusinessLogic.DeviceDataUpdate.DeviceDataUpdateStatusInformation> GetDeviceDataUpdateStatusAsync(string mediumSessionId, string port)
+        public Task<BusinessLogic.HardwareAbstractionFacade.DeviceDataUpdateStatusInformation> GetDeviceDataUpdateStatusAsync(string mediumSessionId, string port)
         {
             // The status is awaited and converted on a thread-pool thread, so the conversion does
             // not run on the caller's context.

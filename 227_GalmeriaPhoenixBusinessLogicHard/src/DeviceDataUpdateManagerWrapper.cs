@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Communication.Auth;
-using Communication.DataTypes;
-using Syrora.MpHal.DeviceUpdateManagerInterface;
+// using Communication.Auth;
+// using Communication.DataTypes;
+// using Syrora.MpHal.DeviceUpdateManagerInterface;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.DeviceDataUpdate;

@@ -2,16 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Syrora.AudiologyService;
-using Syrora.AudiologyService.QueryHelpers;
+// using Syrora.AudiologyService.QueryHelpers;
 using Syrora.AudiologyService.TransformationEngine;
 using Syrora.MpConfig;
-using Syrora.MpHal.DeviceSimulation;
+// using Syrora.MpHal.DeviceSimulation;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.DeviceSimulation;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Debug.Performance;
+// using Galmeria.Phoenix.Debug.Performance;
 using Galmeria.Phoenix.HalDataTypes;
 
 namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
@@ -31,7 +31,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         private readonly IQueryConstantsModel constantsModel;
 
         private const AcousticalSignalName InputSignalName = AcousticalSignalName.Input;
-        private const AcousticalSignalName OutputSignalName = AcousticalSignalName.Output;
+        private const AcousticalSignalName OutputSignalName = AcousticalSignalName.OutputHi;
         private const string SensorName = "DeviceSimulationManagerFacade";
 
         /// <summary>

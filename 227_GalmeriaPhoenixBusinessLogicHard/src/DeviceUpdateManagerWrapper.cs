@@ -1,6 +1,6 @@
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
-using Syrora.MpHal.DeviceUpdateManagerInterface;
+// using Syrora.MpHal.DeviceUpdateManagerInterface;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.DeviceUpdate;

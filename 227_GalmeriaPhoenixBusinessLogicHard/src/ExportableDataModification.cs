@@ -1,5 +1,5 @@
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.DataTransferObjects;
+// using Galmeria.Phoenix.DataTransferObjects;
 
 namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 {

@@ -5,11 +5,11 @@ using Syrora.AudiologyService.TransformationEngine;
 using Syrora.MpConfig;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.FeedbackPathAnalyzer;
-using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacadeInterface;
-using Galmeria.Phoenix.BusinessLogic.SessionStorageInterface;
+// using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacadeInterface;
+// using Galmeria.Phoenix.BusinessLogic.SessionStorageInterface;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.ComponentConfiguration;
-using Galmeria.Phoenix.FeatureFlags;
+// using Galmeria.Phoenix.FeatureFlags;
 
 namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 

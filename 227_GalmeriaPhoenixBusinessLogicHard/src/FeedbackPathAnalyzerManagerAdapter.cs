@@ -10,13 +10,13 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
     [Export("HalManagerAdapter", typeof (IFeedbackPathAnalyzerManager), IsSingleton = true)]
     internal class FeedbackPathAnalyzerManagerAdapter : IFeedbackPathAnalyzerManager
     {
-        private readonly WrappedCallbackStorage<(string sessionId, BusinessLogic.FeedbackPathAnalyzer.IFeedbackPathAnalyzerCallbacks callbacks), FeedbackPathAnalyzerCallbacksWrapper> wrappedFeedbackPathAnalyzerCallbacks;
+        private readonly WrappedCallbackStorage<(string sessionId, BusinessLogic.HardwareAbstractionFacade.IFeedbackPathAnalyzerCallbacks callbacks), FeedbackPathAnalyzerCallbacksWrapper> wrappedFeedbackPathAnalyzerCallbacks;
         private readonly Syrora.MpHal.FeedbackPathAnalyzerManager.IFeedbackPathAnalyzerManager feedbackPathAnalyzerManager;
 
         [ImportingConstructor]
         public FeedbackPathAnalyzerManagerAdapter(Syrora.MpHal.FeedbackPathAnalyzerManager.IFeedbackPathAnalyzerManager feedbackPathAnalyzerManager)
         {
-            this.wrappedFeedbackPathAnalyzerCallbacks = new WrappedCallbackStorage<(string sessionId, BusinessLogic.FeedbackPathAnalyzer.IFeedbackPathAnalyzerCallbacks callbacks), FeedbackPathAnalyzerCallbacksWrapper>();
+            this.wrappedFeedbackPathAnalyzerCallbacks = new WrappedCallbackStorage<(string sessionId, BusinessLogic.HardwareAbstractionFacade.IFeedbackPathAnalyzerCallbacks callbacks), FeedbackPathAnalyzerCallbacksWrapper>();
             this.feedbackPathAnalyzerManager = feedbackPathAnalyzerManager;
         }
 
@@ -30,7 +30,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             return feedbackPathAnalyzerManager.GetFeedbackRiskIndicationAsync(sessionId, ports);
         }
 
-        public async Task StartAsync(string sessionId, AnalyzerSettings[] settings, BusinessLogic.FeedbackPathAnalyzer.IFeedbackPathAnalyzerCallbacks callbacks)
+        public async Task StartAsync(string sessionId, AnalyzerSettings[] settings, BusinessLogic.HardwareAbstractionFacade.IFeedbackPathAnalyzerCallbacks callbacks)
         {
             // With null callbacks the analysis runs with no event forwarding.
             var nativeCallback = callbacks != null ? wrappedFeedbackPathAnalyzerCallbacks.GetOrAddHalWrappedCallback((sessionId, callbacks), callbacks.ApplyHalWrapping()) : null;

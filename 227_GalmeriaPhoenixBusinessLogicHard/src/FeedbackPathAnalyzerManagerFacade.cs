@@ -3,8 +3,8 @@ using System.Linq;
 using Syrora.AudiologyService.TransformationEngine;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.FeedbackPathAnalyzer;
-using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacadeInterface;
-using Galmeria.Phoenix.BusinessLogic.SessionStorageInterface;
+// using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacadeInterface;
+// using Galmeria.Phoenix.BusinessLogic.SessionStorageInterface;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;

@@ -1,4 +1,4 @@
-using Syrora.MpHal.FeedbackPathAnalyzerManagerInterface;
+// using Syrora.MpHal.FeedbackPathAnalyzerManagerInterface;
 using Newtonsoft.Json;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.ApplicationService.LoggingService;

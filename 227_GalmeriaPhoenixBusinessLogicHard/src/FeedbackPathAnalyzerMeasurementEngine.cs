@@ -8,6 +8,7 @@ using Galmeria.Phoenix.BusinessLogic.FeedbackPathAnalyzer;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.SoundEnvironmentUtlService;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.Composition;
+using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 {
 [Export(typeof(IFeedbackPathAnalyzerMeasurementEngine), IsSingleton = true)]

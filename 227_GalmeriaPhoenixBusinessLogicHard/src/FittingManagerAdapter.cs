@@ -48,7 +48,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             return adaptionCounter?.ToPhoenixType();
         }
 
-        public async Task<DeviceData> GetDeviceDataAsync(string sessionId, string port, IReadOnlyDictionary<string, object> hipcConfiguration, string[] scopes = null, DeviceDataRetrievalOption retrievalOption = DeviceDataRetrievalOption.Full)
+        public async Task<DeviceData> GetDeviceDataAsync(string sessionId, string port, IReadOnlyDictionary<string, object> hipcConfiguration, string[] scopes = null, DeviceDataRetrievalOption retrievalOption = DeviceDataRetrievalOption.None)
         {
             try
             {

@@ -19,6 +19,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
     using Galmeria.Phoenix.BusinessLogic.SessionStorage;
     using Galmeria.Phoenix.Composition;
     using Galmeria.Phoenix.HalDataTypes;
+    using global::Phoenix.Serialize;
 
     [Export(new[] { typeof(IFittingManagerFacade) }, IsSingleton = true)]
     public class FittingManagerFacade : IFittingManagerFacade, ILoggable

@@ -1,10 +1,11 @@
-using Syrora.MpHal.FittingManagerInterface;
+// using Syrora.MpHal.FittingManagerInterface;
 using Newtonsoft.Json;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.Fitting;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.HalDataTypes;
+using global::Phoenix.Serialize;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -62,13 +63,10 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         {
             string methodName = this.LogCall(nameof(GetDeviceDataAsync), sessionId, port);
 
-            // Reads pass shouldAbortOnFailedConnection as false, while writes use the base class
-            // default.
             return this.RunFunctionAsync(
             () => { return Service.GetDeviceDataAsync(sessionId, port, hipcConfiguration, scopes, retrievalOption); },
             PortContext(sessionId, port),
-            methodName,
-            shouldAbortOnFailedConnection: false);
+            methodName);
         }
 
         public Task<LoggedUsageData> GetLoggedUsageDataAsync(string sessionId, string port)
@@ -78,8 +76,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             return this.RunFunctionAsync(
             () => { return Service.GetLoggedUsageDataAsync(sessionId, port); },
             PortContext(sessionId, port),
-            methodName,
-            shouldAbortOnFailedConnection: false);
+            methodName);
         }
 
         public Task<LoggedVCData> GetAllLoggedVCDataAsync(string sessionId, string port)
@@ -89,8 +86,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             return this.RunFunctionAsync(
             () => { return Service.GetAllLoggedVCDataAsync(sessionId, port); },
             PortContext(sessionId, port),
-            methodName,
-            shouldAbortOnFailedConnection: false);
+            methodName);
         }
 
         public Task<AdaptationProgressData> GetAutoAdaptationCounterAsync(string sessionId, string port)
@@ -100,8 +96,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             return this.RunFunctionAsync(
             () => { return Service.GetAutoAdaptationCounterAsync(sessionId, port); },
             PortContext(sessionId, port),
-            methodName,
-            shouldAbortOnFailedConnection: false);
+            methodName);
         }
 
         public Task FlushDeviceDataAsync(string sessionId, string port, FlushDeviceDataPersistanceOption persistenceOption)
@@ -140,8 +135,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             return this.RunFunctionAsync(
             () => { return Service.GetProgramAsync(sessionId, port); },
             PortContext(sessionId, port),
-            methodName,
-            shouldAbortOnFailedConnection: false);
+            methodName);
         }
 
         public Task SetProgramAsync(string sessionId, string port, string program)
@@ -183,8 +177,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             return this.RunFunctionAsync(
                 () => { return Service.GetHiidDataAsync(sessionId, port, hiidPropertyNames); },
                 PortContext(sessionId, port),
-                methodName,
-                shouldAbortOnFailedConnection: false);
+                methodName);
         }
     }
 }

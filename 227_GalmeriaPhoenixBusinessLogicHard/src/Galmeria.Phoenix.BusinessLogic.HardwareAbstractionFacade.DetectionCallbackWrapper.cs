@@ -1,8 +1,8 @@
-using Syrora.MpHal.HardwareAbstractionInterfaces.Services;
+// using Syrora.MpHal.HardwareAbstractionInterfaces.Services;
 using Syrora.MpHal.HIConnectionManager;
-using Syrora.MpHal.WorkflowProcessorInterface;
+// using Syrora.MpHal.WorkflowProcessorInterface;
 
-using Galmeria.Phoenix.BusinessLogic.StateMachines.UsingDetection;
+// using Galmeria.Phoenix.BusinessLogic.StateMachines.UsingDetection;
 using DetectionState = Galmeria.Phoenix.BusinessLogic.HIConnection.DetectionState;
 
 namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
@@ -91,7 +91,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// </summary>
         /// <param name="hiConnectionManager">The HIConnectionManager.</param>
         /// <param name="sessionId">The session id to listen for.</param>
-        public void SubscribeToEvents(IHIConnectionManager hiConnectionManager, string sessionId)
+        public void SubscribeToEvents(global::Syrora.MpHal.HIConnectionManager.IHIConnectionManager hiConnectionManager, string sessionId)
         {
             // Sets the sessionId to be used for filtering
             this.sessionId = sessionId;
@@ -109,7 +109,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// Un-subscribes to underlying HAL events.
         /// </summary>
         /// <param name="hiConnectionManager">The HIConnectionManager.</param>
-        public void UnsubscribeFromEvents(IHIConnectionManager hiConnectionManager)
+        public void UnsubscribeFromEvents(global::Syrora.MpHal.HIConnectionManager.IHIConnectionManager hiConnectionManager)
         {
             // Un-subscribes to the relevant events.
             hiConnectionManager.DetectError -= this.OnDetectError;

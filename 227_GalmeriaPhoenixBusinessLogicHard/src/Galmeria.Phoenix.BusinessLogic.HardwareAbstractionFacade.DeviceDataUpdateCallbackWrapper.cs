@@ -69,7 +69,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// </summary>
         /// <param name="deviceDataUpdateManager">The <see cref="IDeviceDataUpdateManager"/>.</param>
         /// <param name="sessionId">The medium session id to listen for.</param>
-        public void SubscribeToEvents(IDeviceDataUpdateManager deviceDataUpdateManager, string sessionId)
+        public void SubscribeToEvents(global::Syrora.MpHal.DeviceUpdateManager.IDeviceDataUpdateManager deviceDataUpdateManager, string sessionId)
         {
             // Sets the session id to be used for filtering
             this.sessionId = sessionId;
@@ -87,7 +87,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// Un-subscribes to underlying HAL events.
         /// </summary>
         /// <param name="deviceDataUpdateManager">The <see cref="IDeviceDataUpdateManager"/>.</param>
-        public void UnsubscribeFromEvents(IDeviceDataUpdateManager deviceDataUpdateManager)
+        public void UnsubscribeFromEvents(global::Syrora.MpHal.DeviceUpdateManager.IDeviceDataUpdateManager deviceDataUpdateManager)
         {
             this.IsSubscribed = false;
             // Un-subscribes to the relevant events.

@@ -41,7 +41,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// <summary>
         /// Stores the DeviceUpdateManager for unsubscribing from events, once a session is finished
         /// </summary>
-        private IDeviceUpdateManager deviceUpdateManager;
+        private global::Syrora.MpHal.DeviceUpdateManager.IDeviceUpdateManager deviceUpdateManager;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="DeviceUpdateCallbacksWrapper"/> class.
@@ -58,7 +58,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// <param name="deviceUpdateManager">The <see cref="IDeviceUpdateManager"/>.</param>
         /// <param name="port">The port identifier where the session is claimed against upon.</param>
         /// <param name="mediumSessionId">The medium session id to listen for.</param>
-        public void SubscribeToEvents(IDeviceUpdateManager deviceUpdateManager, string mediumSessionId, string port)
+        public void SubscribeToEvents(global::Syrora.MpHal.DeviceUpdateManager.IDeviceUpdateManager deviceUpdateManager, string mediumSessionId, string port)
         {
             // The manager is kept so the status handler can unsubscribe by itself once an update
             // completes.
@@ -80,7 +80,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// Un-subscribes to underlying HAL events.
         /// </summary>
         /// <param name="deviceUpdateManager">The <see cref="IDeviceUpdateManager"/>.</param>
-        public void UnsubscribeFromEvents(IDeviceUpdateManager deviceUpdateManager)
+        public void UnsubscribeFromEvents(global::Syrora.MpHal.DeviceUpdateManager.IDeviceUpdateManager deviceUpdateManager)
         {
             // Un-subscribes to the relevant events.
             deviceUpdateManager.DeviceUpdateError -= this.OnDeviceUpdateError;

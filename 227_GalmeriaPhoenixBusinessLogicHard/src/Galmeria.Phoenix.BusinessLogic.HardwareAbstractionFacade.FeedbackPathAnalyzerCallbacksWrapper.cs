@@ -50,7 +50,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// </summary>
         /// <param name="feedbackPathAnalyzerManager">The FeedbackPathAnalyzerManager.</param>
         /// <param name="sessionId">The session id to listen for.</param>
-        public void SubscribeToEvents(IFeedbackPathAnalyzerManager feedbackPathAnalyzerManager, string sessionId)
+        public void SubscribeToEvents(global::Syrora.MpHal.FeedbackPathAnalyzerManager.IFeedbackPathAnalyzerManager feedbackPathAnalyzerManager, string sessionId)
         {
             // Any event carrying a different session id is dropped after this point.
             this.sessionId = sessionId;
@@ -65,7 +65,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// Unsubscribes to underlying HAL events.
         /// </summary>
         /// <param name="feedbackPathAnalyzerManager">The FeedbackPathAnalyzerManager.</param>
-        public void UnsubscribeFromEvents(IFeedbackPathAnalyzerManager feedbackPathAnalyzerManager)
+        public void UnsubscribeFromEvents(global::Syrora.MpHal.FeedbackPathAnalyzerManager.IFeedbackPathAnalyzerManager feedbackPathAnalyzerManager)
         {
             // Unsubscribes to the relevant events.
             feedbackPathAnalyzerManager.FeedbackPathMeasured -= this.OnFeedbackPathMeasured;

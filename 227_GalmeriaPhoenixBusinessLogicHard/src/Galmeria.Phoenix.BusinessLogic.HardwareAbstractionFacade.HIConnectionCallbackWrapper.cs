@@ -1,5 +1,5 @@
 using Syrora.MpHal.HIConnectionManager;
-using Galmeria.Phoenix.BusinessLogic.StateMachines.UsingDetection;
+// using Galmeria.Phoenix.BusinessLogic.StateMachines.UsingDetection;
 
 namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Galmeria.Phoenix.BusinessLogic.ActionQueueContracts;
-using Galmeria.Phoenix.BusinessLogic.ActionQueueInterface;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.HardwareAbstractionTypes;
+// using Galmeria.Phoenix.BusinessLogic.ActionQueueContracts;
+// using Galmeria.Phoenix.BusinessLogic.ActionQueueInterface;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.HardwareAbstractionTypes;
 
 namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 {
@@ -9,7 +9,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
     using System.Threading.Tasks;
     using System;
     using Composition;
-    using HardwareAbstractionFacadeInterface;
+    // using HardwareAbstractionFacadeInterface;
 
     /// <summary>
     /// Registered as a singleton, so one instance serves every session and port.

@@ -1,4 +1,4 @@
-using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacadeInterface;
+// using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacadeInterface;
 
 namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 {

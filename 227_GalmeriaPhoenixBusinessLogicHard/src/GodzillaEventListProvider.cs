@@ -10,7 +10,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 [Export(typeof(IListKnownGodzillaEvents))]
 public class GodzillaEventListProvider : IListKnownGodzillaEvents
 {
-    public IEnumerable<(string EventType, Version Version)> GetWhitelistedEvents()
+    public IEnumerable<(string, Version)> GetWhitelistedEvents()
     {
         // Type names are full namespace-qualified strings, so renaming or moving the event classes
         // breaks the match unless these are updated.

@@ -22,7 +22,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// Handlers are instance-method delegates, so UnsubscribeFromEvents must receive the same
         /// manager to detach them; subscribing twice delivers each event twice.
         /// </summary>
-        public void SubscribeToEvents(IHIConnectionManager hiConnectionManager)
+        public void SubscribeToEvents(global::Syrora.MpHal.HIConnectionManager.IHIConnectionManager hiConnectionManager)
         {
             hiConnectionManager.CommunicationStateChanged += this.OnCommunicationStateChanged;
             hiConnectionManager.ConnectionStateChanged += this.OnConnectionStateChanged;
@@ -32,7 +32,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             hiConnectionManager.BleBondingStateChanged += this.OnBleBondingStateChanged;
         }
 
-        public void UnsubscribeFromEvents(IHIConnectionManager hiConnectionManager)
+        public void UnsubscribeFromEvents(global::Syrora.MpHal.HIConnectionManager.IHIConnectionManager hiConnectionManager)
         {
             hiConnectionManager.CommunicationStateChanged -= this.OnCommunicationStateChanged;
             hiConnectionManager.ConnectionStateChanged -= this.OnConnectionStateChanged;

@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Syrora.MpHal.HearingInstrumentContracts;
-using Syrora.MpHal.HIConnectionManagerInterface;
+// using Syrora.MpHal.HIConnectionManagerInterface;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.Common;
@@ -9,7 +9,7 @@ using Galmeria.Phoenix.BusinessLogic.HIConnection;
 using Galmeria.Phoenix.Composition;
 using DetectCommand = Galmeria.Phoenix.BusinessLogic.HIConnection.DetectCommand;
 using DetectCatalog = Galmeria.Phoenix.BusinessLogic.HIConnection.DetectCatalog;
-using IDetectCommandBuilder = Galmeria.Phoenix.BusinessLogic.HIConnection.IDetectCommandBuilder;
+using IDetectCommandBuilder = Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IDetectCommandBuilder;
 
 namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 {
@@ -35,7 +35,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// detection finishes or whether it failed.
         /// </summary>
         public Task DetectAsync(string sessionId, IDetectionCallbacks callbacks,
-            InstrumentScanMode scanMode = InstrumentScanMode.Default)
+            InstrumentScanMode scanMode = InstrumentScanMode.FullScan)
         {
             string methodName = Utils.LogCall(this, nameof(DetectAsync), sessionId);
 
@@ -54,7 +54,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             string sessionId,
             IDetectionCallbacks callbacks,
             string[] knownBlePorts,
-            InstrumentScanMode scanMode = InstrumentScanMode.Default)
+            InstrumentScanMode scanMode = InstrumentScanMode.FullScan)
         {
             string methodName = Utils.LogCall(this, nameof(DetectAsync), sessionId);
 
@@ -171,7 +171,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             return Service.AbortAssignMediumAsync(sessionId);
         }
 
-        public Task ConnectAsync(string sessionId, string port, string serialNumber, ConnectionOption connectionOption = ConnectionOption.Default)
+        public Task ConnectAsync(string sessionId, string port, string serialNumber, ConnectionOption connectionOption = ConnectionOption.None)
         {
             string methodName = Utils.LogCall(this, nameof(ConnectAsync), sessionId, port);
 
@@ -302,10 +302,6 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             return Service.CreateDetectCommandBuilderAsync(sessionId, port);
         }
 
-        /// <summary>
-        /// queueInOrder is false, so this read is not forced behind earlier queued actions on the
-        /// port.
-        /// </summary>
         public Task<BondedDeviceInfo[]> GetBondedStreamingDevicesAsync(string sessionId, string port)
         {
             string methodName = Utils.LogCall(this, nameof(GetBondedStreamingDevicesAsync), sessionId, port);
@@ -313,8 +309,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             return RunFunctionAsync(
                 () => Service.GetBondedStreamingDevicesAsync(sessionId, port),
                 PortContext(sessionId, port),
-                methodName,
-                queueInOrder : false
+                methodName
                 );
         }
 
@@ -341,8 +336,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             return RunFunctionAsync(
                 () => Service.GetRssiAsync(sessionId, port),
                 PortContext(sessionId, port),
-                methodName,
-                queueInOrder: false
+                methodName
                 );
         }
     }

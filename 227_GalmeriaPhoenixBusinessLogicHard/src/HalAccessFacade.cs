@@ -1,22 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
 using Galmeria.Phoenix.BusinessLogic.CoreDump;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.AutoAdaptation;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.AutoAdaptation;
 using Galmeria.Phoenix.BusinessLogic.DeviceDataUpdate;
 using Galmeria.Phoenix.BusinessLogic.DeviceSimulation;
 using Galmeria.Phoenix.BusinessLogic.DeviceUpdate;
 using Galmeria.Phoenix.BusinessLogic.FeedbackPathAnalyzer;
 using Galmeria.Phoenix.BusinessLogic.Fitting;
-using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacadeInterface;
+// using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacadeInterface;
 using Galmeria.Phoenix.BusinessLogic.HIConnection;
 using Galmeria.Phoenix.BusinessLogic.InSituAudiometry;
 using Galmeria.Phoenix.BusinessLogic.MediumDetection;
 using Galmeria.Phoenix.BusinessLogic.Utility;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.HalDataTypes;
-using BondingInfo = Galmeria.Phoenix.BusinessLogic.Utility.BondingInfo;
+// using BondingInfo = Galmeria.Phoenix.BusinessLogic.Utility.BondingInfo;
 using BondingPreservationInformation = Galmeria.Phoenix.BusinessLogic.Utility.BondingPreservationInformation;
 
 namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
@@ -186,10 +186,10 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         // Default values on this facade apply only when the caller's static type is this class. C#
         // binds optional arguments at compile time, so calls through an interface use that
         // interface's defaults, which may differ.
-        public Task SetDeviceDataAsync(string sessionId, string port, DeviceData data, SetDeviceDataPersistanceOption persistanceOption = SetDeviceDataPersistanceOption.Persist) => fittingManagerProvider.Provider.SetDeviceDataAsync(sessionId, port, data, persistanceOption);
+        public Task SetDeviceDataAsync(string sessionId, string port, DeviceData data, SetDeviceDataPersistanceOption persistanceOption = SetDeviceDataPersistanceOption.None) => fittingManagerProvider.Provider.SetDeviceDataAsync(sessionId, port, data, persistanceOption);
         // Null for scopes is passed through as given; this facade does not substitute a value for
         // it.
-        public Task<DeviceData> GetDeviceDataAsync(string sessionId, string port, IReadOnlyDictionary<string, object> hipcConfiguration, string[] scopes = null, DeviceDataRetrievalOption retrievalOption = DeviceDataRetrievalOption.Verified) => fittingManagerProvider.Provider.GetDeviceDataAsync(sessionId, port, hipcConfiguration, scopes, retrievalOption);
+        public Task<DeviceData> GetDeviceDataAsync(string sessionId, string port, IReadOnlyDictionary<string, object> hipcConfiguration, string[] scopes = null, DeviceDataRetrievalOption retrievalOption = DeviceDataRetrievalOption.None) => fittingManagerProvider.Provider.GetDeviceDataAsync(sessionId, port, hipcConfiguration, scopes, retrievalOption);
         public Task<LoggedUsageData> GetLoggedUsageDataAsync(string sessionId, string port) => fittingManagerProvider.Provider.GetLoggedUsageDataAsync(sessionId, port);
         public Task<LoggedVCData> GetAllLoggedVCDataAsync(string sessionId, string port) => fittingManagerProvider.Provider.GetAllLoggedVCDataAsync(sessionId, port);
         public Task<AdaptationProgressData> GetAutoAdaptationCounterAsync(string sessionId, string port) => fittingManagerProvider.Provider.GetAutoAdaptationCounterAsync(sessionId, port);
@@ -237,12 +237,12 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         public Task DetectAsync(
             string sessionId,
             IDetectionCallbacks callbacks,
-            InstrumentScanMode scanMode = InstrumentScanMode.HighPower) => hiConnectionManagerProvider.Provider.DetectAsync(sessionId, callbacks, scanMode);
+            InstrumentScanMode scanMode = InstrumentScanMode.FullScan) => hiConnectionManagerProvider.Provider.DetectAsync(sessionId, callbacks, scanMode);
         public Task DetectAsync(
             string sessionId,
             IDetectionCallbacks callbacks,
             string[] knownBlePorts,
-            InstrumentScanMode scanMode = InstrumentScanMode.HighPower) => hiConnectionManagerProvider.Provider.DetectAsync(sessionId, callbacks, knownBlePorts, scanMode);
+            InstrumentScanMode scanMode = InstrumentScanMode.FullScan) => hiConnectionManagerProvider.Provider.DetectAsync(sessionId, callbacks, knownBlePorts, scanMode);
         public Task AbortAsync(string sessionId) => hiConnectionManagerProvider.Provider.AbortAsync(sessionId);
         public Task PlaySideRecognitionBeepsAsync(string sessionId, string port, int volume) => hiConnectionManagerProvider.Provider.PlaySideRecognitionBeepsAsync(sessionId, port, volume);
         // CreateSession and Subscribe/Unsubscribe are synchronous and go to whichever connection
@@ -254,7 +254,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         public Task AbortAssignMediumAsync(string sessionId) => hiConnectionManagerProvider.Provider.AbortAssignMediumAsync(sessionId);
         // PreserveHIP is the default only for callers typed as this class; see the note on default
         // values above.
-        public Task ConnectAsync(string sessionId, string port, string serialNumber, ConnectionOption connectionOption = ConnectionOption.PreserveHIP) => hiConnectionManagerProvider.Provider.ConnectAsync(sessionId, port, serialNumber, connectionOption);
+        public Task ConnectAsync(string sessionId, string port, string serialNumber, ConnectionOption connectionOption = ConnectionOption.None) => hiConnectionManagerProvider.Provider.ConnectAsync(sessionId, port, serialNumber, connectionOption);
         public Task CloseAsync(string sessionId, string port) => hiConnectionManagerProvider.Provider.CloseAsync(sessionId, port);
         public Task DisconnectAsync(string sessionId, string port, DisconnectOption disconnectOption = DisconnectOption.None) => hiConnectionManagerProvider.Provider.DisconnectAsync(sessionId, port, disconnectOption);
         public Task<HeartbeatResult> HeartbeatAsync(string sessionId, string port) => hiConnectionManagerProvider.Provider.HeartbeatAsync(sessionId, port);
@@ -352,7 +352,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         public string GetHiidDataAsJson(string sessionId, string port) => coreDumpManagerProvider.Provider.GetHiidDataAsJson(sessionId, port);
         // The defaults for valueFormat and indented apply only through this class's static type;
         // see the note on default values above.
-        public (string hiidJson, string translatedCoreDump) TranslateCoreDump(string hiidJson, int esPlatformTargetUid, byte[] coreDumpData, ValueFormat valueFormat = ValueFormat.Dotnet, bool indented = false) => coreDumpManagerProvider.Provider.TranslateCoreDump(hiidJson, esPlatformTargetUid, coreDumpData, valueFormat, indented);
+        public (string translatedCoreDumpJson, string translatedCoreDumpWarnings) TranslateCoreDump(string hiidJson, int esPlatformTargetUid, byte[] coreDumpData, ValueFormat valueFormat = ValueFormat.UnitAndValue, bool indented = false) => coreDumpManagerProvider.Provider.TranslateCoreDump(hiidJson, esPlatformTargetUid, coreDumpData, valueFormat, indented);
         public string TranslateHiidData(Version hiidVersion, int esPlatformTargetUid, byte[] hiidData, bool indented = false) => coreDumpManagerProvider.Provider.TranslateHiidData(hiidVersion, esPlatformTargetUid, hiidData, indented);
 
         #endregion

@@ -9,7 +9,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 /// <summary>
 /// Session storage
 /// </summary>
-[Export(typeof(ISaveSessionPipelineItem), "HearingInstrument", IsSingleton = true)]
+[Export("HearingInstrument", typeof(ISaveSessionPipelineItem), IsSingleton = true)]
 public class HearingInstrumentSaveSessionPipelineItem : ISaveSessionPipelineItem, ILoggable
 {
     private readonly IHearingInstrumentSessionPersistor hearingInstrumentSessionPersistor;

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Syrora.AudiologyService;
 using Syrora.AudiologyService.TransformationEngine;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.Comparison;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.Composition;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Syrora.MpConfig;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.Composition;
 using Constants = Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.HiStateUtlServiceConstants;
@@ -126,11 +126,11 @@ public class HiStateUtlService: IHiStateUtlService, ILoggable
         }
 
         var (pathExists, infoFileExists) = await this.mfDServiceManager.HasOperationWithPath(
-            context: MfDServiceFeatureContext.DemoFlex,
-            operation: Constants.GetDemoPeriodOperation,
-            mediumConnectionSession: mediumConnectionSession,
+            featureContext: MfDServiceFeatureContext.DemoFlex,
+            operationPath: Constants.GetDemoPeriodOperation,
+            mediumConnection: mediumConnectionSession,
             side: side,
-            serviceCallbacks: this.serviceCallbacks)
+            callbacks: this.serviceCallbacks)
             .ConfigureAwait(false);
 
         // Both the operation path and its info file must exist for the counter to count as

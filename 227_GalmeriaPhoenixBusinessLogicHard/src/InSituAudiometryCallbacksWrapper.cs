@@ -18,7 +18,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             this.inSituAudiometryCallbacks = inSituAudiometryCallbacks;
         }
 
-        public void SubscribeToEvents(IInSituAudiometryManager inSituAudiometryManager, String sessionId, String port)
+        public void SubscribeToEvents(global::Syrora.MpHal.InSituAudiometryManager.IInSituAudiometryManager inSituAudiometryManager, String sessionId, String port)
         {
             this.sessionId = sessionId;
             this.port = port;
@@ -26,7 +26,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             inSituAudiometryManager.InSituStatusChanged += this.OnInSituStatusChanged;
         }
 
-        public void UnsubscribeFromEvents(IInSituAudiometryManager inSituAudiometryManager)
+        public void UnsubscribeFromEvents(global::Syrora.MpHal.InSituAudiometryManager.IInSituAudiometryManager inSituAudiometryManager)
         {
             inSituAudiometryManager.InSituStatusChanged -= this.OnInSituStatusChanged;
         }

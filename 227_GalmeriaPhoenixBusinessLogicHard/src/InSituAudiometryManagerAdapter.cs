@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.HardwareAbstractionTypes;
-using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacadeInterface;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.HardwareAbstractionTypes;
+// using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacadeInterface;
 using Galmeria.Phoenix.Composition;
 using System;
 using ErrorId = Galmeria.Phoenix.BusinessLogic.ChipService.ErrorId;

@@ -194,7 +194,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
                     {
                         // With throwException false, a failing HAL task is not rethrown here, so a
                         // faulted task still counts as completed in the next check.
-                        await WaitTask(this, realTask, methodName, throwException: false);
+                        await WaitTask(this, realTask, methodName);
 
                         if (realTask.IsCompleted)
                         {

@@ -21,7 +21,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         {
         }
         
-        public void SubscribeToEvents(IMediumDetectionManager mediumDetectionManager, String sessionId)
+        public void SubscribeToEvents(global::Syrora.MpHal.MediumDetectionManager.IMediumDetectionManager mediumDetectionManager, String sessionId)
         {
             // The session id is stored before attaching so the first delivered event is already
             // filtered correctly.
@@ -29,7 +29,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             mediumDetectionManager.MediumAvailabilityChanged += this.OnMediumAvailabilityChanged;
         }
         
-        public void UnsubscribeFromEvents(IMediumDetectionManager mediumDetectionManager)
+        public void UnsubscribeFromEvents(global::Syrora.MpHal.MediumDetectionManager.IMediumDetectionManager mediumDetectionManager)
         {
             mediumDetectionManager.MediumAvailabilityChanged -= OnMediumAvailabilityChanged;
         }

@@ -17,7 +17,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             this.mediumDetectionCallbacks = mediumDetectionCallbacks;
         }
 
-        public void SubscribeToEvents(IMediumDetectionManager mediumDetectionManager, String sessionId)
+        public void SubscribeToEvents(global::Syrora.MpHal.MediumDetectionManager.IMediumDetectionManager mediumDetectionManager, String sessionId)
         {
             // Resubscribing with another session overwrites the filter, and handlers already
             // attached stay attached.
@@ -28,7 +28,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             mediumDetectionManager.MediumDetected += this.OnMediumDetected;
         }
 
-        public void UnsubscribeFromEvents(IMediumDetectionManager mediumDetectionManager)
+        public void UnsubscribeFromEvents(global::Syrora.MpHal.MediumDetectionManager.IMediumDetectionManager mediumDetectionManager)
         {
             mediumDetectionManager.DetectError -= this.OnDetectError;
             mediumDetectionManager.DetectStatusChanged -= this.OnDetectStatusChanged;

@@ -3,7 +3,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
     using System;
     using System.Threading.Tasks;
     using Composition;
-    using HardwareAbstractionFacadeInterface;
+    // using HardwareAbstractionFacadeInterface;
 
     /// <summary>
     /// Disposing this singleton also disposes the shared lower-layer manager.

@@ -18,14 +18,14 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         }
 
 
-        public void SubscribeToEvents(IMediumDetectionManager mediumDetectionManager, String sessionId)
+        public void SubscribeToEvents(global::Syrora.MpHal.MediumDetectionManager.IMediumDetectionManager mediumDetectionManager, String sessionId)
         {
             this.sessionId = sessionId;
             mediumDetectionManager.UpgradeError += this.OnUpgradeError;
             mediumDetectionManager.UpgradeStatusChanged += this.OnUpgradeStatusChanged;
         }
         
-        public void UnsubscribeFromEvents(IMediumDetectionManager mediumDetectionManager)
+        public void UnsubscribeFromEvents(global::Syrora.MpHal.MediumDetectionManager.IMediumDetectionManager mediumDetectionManager)
         {
             mediumDetectionManager.UpgradeError -= this.OnUpgradeError;
             mediumDetectionManager.UpgradeStatusChanged -= this.OnUpgradeStatusChanged;

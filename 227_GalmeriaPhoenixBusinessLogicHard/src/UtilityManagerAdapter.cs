@@ -6,7 +6,7 @@ using global::Galmeria.Phoenix.BusinessLogic.Utility;
 using Galmeria.Phoenix.Composition;
 
 using HalUtilityManager = global::Syrora.MpHal.UtilityManager.IUtilityManager;
-using IUtilityManager = global::Galmeria.Phoenix.BusinessLogic.Abstraction.Utility.IUtilityManager;
+// using IUtilityManager = global::Galmeria.Phoenix.BusinessLogic.Abstraction.Utility.IUtilityManager;
 
 /// <summary>
 /// Registered as a singleton, so one instance serves every session and port; it holds no per-call

@@ -182,7 +182,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             return (queryHipcModel.GetVersionInformation(hipcConfiguration.ToHearingDeviceConfiguration())?.Generation ?? new Version(1, 0)) >= compareToVersion;
         }
 
-        public static AcousticalUnit ToAcousticalUnit(BusinessLogic.DeviceSimulation.OutputSignalUnit outputSignalUnit)
+        public static AcousticalUnit ToAcousticalUnit(this BusinessLogic.DeviceSimulation.OutputSignalUnit outputSignalUnit)
         {
             return outputSignalUnit switch
             {
@@ -205,7 +205,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// UserDefined1 maps to whatever program is currently active, while slots 2 to 5 map to
         /// User1 to User4, one position lower.
         /// </summary>
-        internal static string ToHalProgram(ProgramSlot program, FittingControlState fittingControlState)
+        internal static string ToHalProgram(this ProgramSlot program, FittingControlState fittingControlState)
         {
             var programId = program switch
             {

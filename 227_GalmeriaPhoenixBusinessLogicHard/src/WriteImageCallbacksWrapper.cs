@@ -15,14 +15,14 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 
         private String port;
         
-        private IWriteImageManager writeImageManager;
+        private global::Syrora.MpHal.DeviceUpdateManager.IWriteImageManager writeImageManager;
 
         public WriteImageCallbacksWrapper(IWriteImageCallbacks phoenixWriteImageCallbacks)
         {
             this.phoenixWriteImageCallbacks = phoenixWriteImageCallbacks;
         }
 
-        public void SubscribeToEvents(IWriteImageManager writeImageManager, String sessionId, String port)
+        public void SubscribeToEvents(global::Syrora.MpHal.DeviceUpdateManager.IWriteImageManager writeImageManager, String sessionId, String port)
         {
             // The manager is kept so the handlers can detach from it when the write ends.
             this.writeImageManager = writeImageManager;
@@ -34,7 +34,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             writeImageManager.WriteImageStatusChanged += this.OnWriteImageStatusChanged;            
         }
         
-        public void UnsubscribeFromEvents(IWriteImageManager writeImageManager)
+        public void UnsubscribeFromEvents(global::Syrora.MpHal.DeviceUpdateManager.IWriteImageManager writeImageManager)
         {
             writeImageManager.WriteImageError -= this.OnWriteImageError;
             writeImageManager.WriteImageProgressChanged -= this.OnWriteImageProgressChanged;

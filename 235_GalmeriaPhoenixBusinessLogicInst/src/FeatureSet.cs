@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix;
-using DS = Syrora.AudiologyService.Contracts;
+// using DS = Syrora.AudiologyService.Contracts;
 
 namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
 {

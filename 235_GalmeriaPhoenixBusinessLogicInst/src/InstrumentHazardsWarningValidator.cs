@@ -6,7 +6,7 @@ using Galmeria.Phoenix.Composition;
 using CoreTypes = Galmeria.Phoenix;
 using GalmeriaPhoenix = Galmeria.Phoenix;
 using GalmeriaPhoenixBusinessLogic = Galmeria.Phoenix.BusinessLogic;
-using DS = Syrora.AudiologyService.Contracts;
+// using DS = Syrora.AudiologyService.Contracts;
 using HazardWarning = Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.HighPowerHazardWarning;
 
 namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager

@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
-using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManagerInterface;
+// using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManagerInterface;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager

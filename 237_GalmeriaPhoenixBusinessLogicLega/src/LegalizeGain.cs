@@ -118,11 +118,11 @@ namespace Galmeria.Phoenix.BusinessLogic.Legalizer
         /// </param>
         protected void CalculateGainLimits(double[][] gainMap, int level, LegalizeDirection direction)
         {
-            MaximumGainLimit = Galmeria.Phoenix.DoubleArrayExtensions.Copy(GainLimits.MaximumGain);
+            MaximumGainLimit = Galmeria.Phoenix.CopyableExtensions.Copy(GainLimits.MaximumGain);
             switch (level)
             {
                 case 0:
-                    MinimumGainLimit = Galmeria.Phoenix.DoubleArrayExtensions.Copy(GainLimits.MinimumGainSoft);
+                    MinimumGainLimit = Galmeria.Phoenix.CopyableExtensions.Copy(GainLimits.MinimumGainSoft);
                     break;
                 case 1:
                     {

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using Galmeria.Phoenix;
 
 namespace Galmeria.Phoenix.BusinessLogic.Office
 {
@@ -26,9 +27,102 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     {
     }
 
+    /// <summary>
+    /// An audiogram record of the office: both sides' audiogram sets with the record's id, module and date.
+    /// </summary>
     [DataContract]
     public class OfficeAudiogramData
     {
+        [DataMember]
+        public string Id { get; set; }
+
+        [DataMember]
+        public int ModuleId { get; set; }
+
+        [DataMember]
+        public DateTime CreationDate { get; set; }
+
+        [DataMember]
+        public double? AudibleContrastThreshold { get; set; }
+
+        [DataMember]
+        public bool HasIgnoredAidedMeasurementPoints { get; set; }
+
+        [DataMember]
+        public Sideable<OfficeAudiogramSet> Audiogram { get; set; }
+    }
+
+    /// <summary>
+    /// The air-conduction, bone-conduction and UCL audiograms of one side.
+    /// </summary>
+    [DataContract]
+    public class OfficeAudiogramSet
+    {
+        [DataMember]
+        public OfficeAudiogram ACAudiogram { get; set; }
+
+        [DataMember]
+        public OfficeAudiogram BCAudiogram { get; set; }
+
+        [DataMember]
+        public OfficeAudiogram UCLAudiogram { get; set; }
+
+        [DataMember]
+        public OfficeAudiometryData AudiometryData { get; set; }
+    }
+
+    /// <summary>
+    /// One audiogram: values at frequencies, with the tags of the points that carry one.
+    /// </summary>
+    [DataContract]
+    public class OfficeAudiogram : IEquatable<OfficeAudiogram>
+    {
+        [DataMember]
+        public double[] Frequencies { get; set; }
+
+        [DataMember]
+        public double[] Values { get; set; }
+
+        [DataMember]
+        public OfficeMeasurementPointTag[] MeasurementPointTags { get; set; }
+
+        public bool Equals(OfficeAudiogram other)
+        {
+            if (other == null)
+            {
+                return false;
+            }
+
+            return Same(Frequencies, other.Frequencies) && Same(Values, other.Values) && Same(MeasurementPointTags, other.MeasurementPointTags);
+        }
+
+        public override bool Equals(object obj) => Equals(obj as OfficeAudiogram);
+
+        public override int GetHashCode() => HashCode.Combine(Frequencies?.Length ?? 0, Values?.Length ?? 0);
+
+        private static bool Same<T>(T[] one, T[] other)
+        {
+            return (one ?? Array.Empty<T>()).AsSpan().SequenceEqual(other ?? Array.Empty<T>());
+        }
+    }
+
+    /// <summary>
+    /// The tag of one measured point of an audiogram.
+    /// </summary>
+    [DataContract]
+    public class OfficeMeasurementPointTag : IEquatable<OfficeMeasurementPointTag>
+    {
+        [DataMember]
+        public double Frequency { get; set; }
+
+        [DataMember]
+        public OfficeAudiogramMeasurementTag MeasurementTag { get; set; }
+
+        public bool Equals(OfficeMeasurementPointTag other) => other != null && Frequency.Equals(other.Frequency) && MeasurementTag == other.MeasurementTag;
+
+        public override bool Equals(object obj) => Equals(obj as OfficeMeasurementPointTag);
+
+        public override int GetHashCode() => HashCode.Combine(Frequency, MeasurementTag);
     }
 
     [DataContract]

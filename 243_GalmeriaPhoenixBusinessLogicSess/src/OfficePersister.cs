@@ -14,7 +14,7 @@ using Galmeria.Phoenix.BusinessLogic.Office;
 // using Galmeria.Phoenix.BusinessLogic.Validation;
 using Galmeria.Phoenix.Composition;
 
-using ClassVersion = Galmeria.Phoenix.BusinessLogic.ClassVersion;
+// using ClassVersion = Galmeria.Phoenix.BusinessLogic.ClassVersion;
 
 namespace Galmeria.Phoenix.BusinessLogic.SessionManager
 {

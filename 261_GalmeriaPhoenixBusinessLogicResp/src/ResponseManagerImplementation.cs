@@ -287,11 +287,11 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseManager
                     // the gain response.
                     if (simData.ResponseType == ResponseType.FinalOutput50dB || simData.ResponseType == ResponseType.FinalOutputISTS)
                     {
-                        curvesOfLinearSystem = responseEngine.GetGainResponse(session, stimuli.ToArray(), simData.CurveType, simData.SimulationEnvironment.EnvironmentType, simData.BroadbandGrid, simData.Side, simData.Program, includeIil: true, applySmoothing);
+                        curvesOfLinearSystem = responseEngine.GetGainResponse(session, stimuli.ToArray(), simData.CurveType, simData.SimulationEnvironment.EnvironmentType, simData.BroadbandGrid, simData.Side, simData.Program, isInsertionGain: true, applySmoothing);
                     }
                     else
                     {
-                        curvesOfLinearSystem = responseEngine.GetGainResponse(session, stimuli.ToArray(), simData.CurveType, simData.SimulationEnvironment.EnvironmentType, simData.BroadbandGrid, simData.Side, simData.Program, includeIil: false, applySmoothing);
+                        curvesOfLinearSystem = responseEngine.GetGainResponse(session, stimuli.ToArray(), simData.CurveType, simData.SimulationEnvironment.EnvironmentType, simData.BroadbandGrid, simData.Side, simData.Program, isInsertionGain: false, applySmoothing);
                     }
                 }
                 else if (simData.ResponseMetaType == ResponseMetaType.Output)

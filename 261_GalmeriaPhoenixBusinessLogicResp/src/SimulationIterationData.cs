@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Galmeria.Phoenix.BusinessLogic.ResponseEngine;
 
 namespace Galmeria.Phoenix.BusinessLogic.ResponseManager
 {

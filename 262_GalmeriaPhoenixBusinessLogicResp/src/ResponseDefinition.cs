@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using Galmeria.Phoenix.BusinessLogic.ResponseManager;
+using Galmeria.Phoenix.BusinessLogic.ResponseEngine;
 
 namespace Galmeria.Phoenix.BusinessLogic.ResponseManager
 {

@@ -11,6 +11,22 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
     public static class GeneralExtensions
     {
         /// <summary>
+        /// Turns a wildcard pattern ('*' any text, '?' one character) into a whole-string regex.
+        /// </summary>
+        public static string WildcardToRegex(this string pattern)
+        {
+            return "^" + System.Text.RegularExpressions.Regex.Escape(pattern).Replace("\\*", ".*").Replace("\\?", ".") + "$";
+        }
+
+        /// <summary>
+        /// Value of a "Key=Value" segment of a backslash-separated locator; null for a null locator.
+        /// </summary>
+        public static string GetPart(this string locator, string key)
+        {
+            return locator == null ? null : TrimmerPathHelper.GetPart(locator, key);
+        }
+
+        /// <summary>
         /// Gets the TEC for the assigned instrument.
         /// </summary>
         /// <param name="instrumentId">Instrument id.</param>

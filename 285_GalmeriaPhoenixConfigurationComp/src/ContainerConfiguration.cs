@@ -23,9 +23,9 @@ public sealed class ContainerConfiguration
     {
         // Must run first: it registers the keyed "PhoenixConfig" backend services that later
         // factories resolve with GetRequiredService, which throws if they are missing.
-        new Syrora.MpConfig.Core.Composition.ContainerConfiguration().Configure(
+        Syrora.MpConfig.Core.Composition.ContainerConfiguration.Configure(
             serviceCollection,
-            "PhoenixConfig");
+            "PhoenixConfig", DataAccessorType.SqLite);
 
         // Factory order does not matter here; ICcsConfigurationProvider is resolved lazily when
         // the capabilities service is first requested. The HTTP handler is optional and may be

@@ -37,6 +37,7 @@ public enum CloudResponseStatus
     OK = Success,
     Successful = Success,
     Maintenance = UnderMaintenance,
+    Cloud = 26
 }
 
 /// <summary>

@@ -53,6 +53,11 @@ namespace Galmeria.Phoenix
             return sideable.Left != null && sideable.Right != null;
         }
 
+        public static IEnumerable<T> ValuesForSides<T>(this Sideable<T> sideable, IEnumerable<StrictSide> sides)
+        {
+            return sides.Select(side => sideable.Value(side));
+        }
+
         public static bool HasOne<T>(this Sideable<T> sideable)
         {
             return (sideable.Left != null) != (sideable.Right != null);

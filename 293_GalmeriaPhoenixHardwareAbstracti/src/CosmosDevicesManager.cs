@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Galmeria.Cosmos;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.HardwareAbstraction.CosmosDevicesManagerInterface;
+// using Galmeria.Phoenix.HardwareAbstraction.CosmosDevicesManagerInterface;
 
 namespace Galmeria.Phoenix.HardwareAbstraction.CosmosDevicesManager
 {

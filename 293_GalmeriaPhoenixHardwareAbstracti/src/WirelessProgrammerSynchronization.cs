@@ -36,7 +36,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.CosmosDevicesManager
                 // once.
                 if (!initialized)
                 {
-                    WirelessProgrammerManager.Instance.SetDeviceAcceptanceFilter(VendorId, CompanyKey);
+                    WirelessProgrammerManager.Instance.SetDeviceAcceptanceFilter(VendorId, CompanyKey, null, null);
 
                     // Set only after the filter call returns, so an exception leaves the flag
                     // false and a later call retries.

@@ -1,18 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Himsa.IMC.DataDefinitions.DataResults;
+// using Himsa.IMC.DataDefinitions.DataResults;
 using Himsa.IMC2.DataDefinitions;
-using Galmeria.HiMeasure.Framework.Logging;
+// using Galmeria.HiMeasure.Framework.Logging;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2;
-using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.Logging;
-using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemCommunication.Sender;
+// using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.Logging;
+// using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemCommunication.Sender;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemServiceAccessor;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemSessionStorage;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.Support;
-using Galmeria.Phoenix.Logging;
+// using Galmeria.Phoenix.Logging;
 
 namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager
 {

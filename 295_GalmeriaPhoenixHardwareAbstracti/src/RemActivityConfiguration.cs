@@ -45,5 +45,6 @@ public enum VocalEffort
     Soft,
     Moderate,
     Raised,
-    Loud
+    Loud,
+    Normal = Moderate
 }

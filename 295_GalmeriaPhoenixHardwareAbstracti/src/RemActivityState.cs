@@ -35,7 +35,8 @@ public enum RemActivityStatus
     RemActivitySkipped,
 
     [EnumMember]
-    RemActivityStopped
+    RemActivityStopped,
+    Error = RemActivityFailed
 }
 
 [DataContract]

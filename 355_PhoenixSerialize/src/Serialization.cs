@@ -21,6 +21,12 @@ namespace Phoenix.Serialize
             return (T)new DataContractSerializer(typeof(T)).ReadObject(reader);
         }
 
+        public static T FromXml<T>(this Stream stream, SerializationOptions options = null)
+        {
+            using var reader = XmlReader.Create(stream);
+            return FromXml<T>(reader, options);
+        }
+
         /// <summary>
         /// An empty or null text gives the default of <typeparamref name="T"/>.
         /// </summary>

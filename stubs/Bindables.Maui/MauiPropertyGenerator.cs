@@ -111,7 +111,9 @@ namespace Bindables.Maui
                 IsAttached = attribute.AttributeClass?.Name == "AttachedPropertyAttribute",
                 IsKey = isKey,
                 KeyAccessibility = field.DeclaredAccessibility == Accessibility.Private ? "private" : field.DeclaredAccessibility == Accessibility.Protected ? "protected" : "internal",
-                PropertyExists = field.ContainingType.GetMembers(name).Any() || field.ContainingType.GetMembers("Get" + name).Any(),
+                PropertyExists = attribute.AttributeClass?.Name == "AttachedPropertyAttribute"
+                    ? field.ContainingType.GetMembers("Get" + name).Any()
+                    : field.ContainingType.GetMembers(name).Any(),
                 HasStaticConstructor = field.ContainingType.StaticConstructors.Any(c => !c.IsImplicitlyDeclared),
                 Usings = string.Join("\n", ctx.TargetNode.SyntaxTree.GetCompilationUnitRoot().Usings.Select(u => u.ToString()))
             };

@@ -22,6 +22,16 @@ namespace Mopups.Pages
             set => SetValue(BackgroundInputTransparentProperty, value);
         }
 
+        /// <summary>Whether the popup's padding takes in the system bars; this stand-in draws under none.</summary>
+        public static readonly BindableProperty HasSystemPaddingProperty =
+            BindableProperty.Create(nameof(HasSystemPadding), typeof(bool), typeof(PopupPage), true);
+
+        public bool HasSystemPadding
+        {
+            get => (bool)GetValue(HasSystemPaddingProperty);
+            set => SetValue(HasSystemPaddingProperty, value);
+        }
+
         public static readonly BindableProperty AnimationProperty = BindableProperty.Create(nameof(Animation), typeof(Mopups.Animations.Base.IPopupAnimation), typeof(PopupPage));
 
         public Mopups.Animations.Base.IPopupAnimation? Animation
@@ -77,9 +87,9 @@ namespace Mopups.Animations
 
         public uint DurationOut { get; set; } = 300;
 
-        public Easing EasingIn { get; set; } = Easing.SinOut;
+                public Easing EasingIn { get; set; } = Easing.SinOut;
 
-        public Easing EasingOut { get; set; } = Easing.SinIn;
+                public Easing EasingOut { get; set; } = Easing.SinIn;
 
         public bool HasBackgroundAnimation { get; set; } = true;
 
@@ -119,9 +129,9 @@ namespace Mopups.Animations
 
         public uint DurationOut { get; set; } = 200;
 
-        public Easing EasingIn { get; set; } = Easing.SinOut;
+                public Easing EasingIn { get; set; } = Easing.SinOut;
 
-        public Easing EasingOut { get; set; } = Easing.SinIn;
+                public Easing EasingOut { get; set; } = Easing.SinIn;
 
         public double ScaleIn { get; set; } = 0.8;
 

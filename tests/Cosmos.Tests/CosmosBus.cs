@@ -24,7 +24,7 @@ namespace Cosmos.Tests
         /// Plugs the device, makes sure detection runs and returns the manager's device object
         /// for it, opened.
         /// </summary>
-        internal static ICosmosDevice Attach(NautilusHidDevice device, ushort vendor)
+        internal static ICosmosDevice Attach(Win32Api.VirtualDevice device, ushort vendor)
         {
             var manager = CosmosDeviceManager.Instance;
             manager.SetDeviceAcceptanceFilter(new ushort[] { vendor }, CompanyKey, null, null);
@@ -59,7 +59,7 @@ namespace Cosmos.Tests
             return found;
         }
 
-        internal static void Detach(ICosmosDevice cosmosDevice, NautilusHidDevice device)
+        internal static void Detach(ICosmosDevice cosmosDevice, Win32Api.VirtualDevice device)
         {
             cosmosDevice.Close();
             DeviceBus.Unplug(device);

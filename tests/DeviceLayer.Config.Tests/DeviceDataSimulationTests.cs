@@ -22,6 +22,9 @@ public class DeviceDataSimulationTests
         "PowerLevelVariant", "OutputCorrectionAcousticsAndVent", "OutputCorrectionEarAnatomy",
         "InputAmpGainFrontMic", "InputAmpGainRearMic", "InputChannelHighPassFront", "InputChannelHighPassRear",
         "InputChannelLowPassFront", "InputChannelLowPassRear",
+        "MicPathVentGain", "AutoAdaptationMap", "GainControlReferenceTest", "CompressionConcept", "FullOnGainReduction",
+        "GainControlFullOn", "MicPathMaxGain", "BeamformerDirectionalityPattern", "AntiFeedbackIgMax", "InputCorrectionMicPath",
+        "ExtendedDynamicRangeControl",
     };
 
     private static double[] Bands => new[] { 0.0, 1, 2, 3 };
@@ -34,12 +37,15 @@ public class DeviceDataSimulationTests
     {
         var model = new SimulationModel
         {
-            SimulationEffects = new[] { "TinnitusShapingLevel", "MPOClient", "PowerLevelVariant", "OutputCorrectionAcousticsAndVent", "OutputCorrectionEarAnatomy" },
+            SimulationEffects = new[] { "TinnitusShapingLevel", "CompressionMap", "MPOClient" }.Concat(GeneralEffects.Where(name => !name.StartsWith("InputAmp", StringComparison.Ordinal) && !name.StartsWith("InputChannel", StringComparison.Ordinal))).ToArray(),
             HiidFromHipc = new Dictionary<string, object> { ["HIID.EIMGenericModelKey.GenericModel"] = 7u },
             EffectsInterface = new XElement("EffectsInterface",
                 new XElement("Effect", new XAttribute("Name", "TinnitusShapingLevel"), new XAttribute("Scope", "Program"),
                     new XElement("State", new XAttribute("Name", "Level1"), new XAttribute("Content", ""), new XAttribute("Selection", "Standard")),
                     new XElement("State", new XAttribute("Name", "Level2"), new XAttribute("Content", ""), new XAttribute("Selection", "Standard"))),
+                new XElement("Effect", new XAttribute("Name", "CompressionMap"), new XAttribute("Scope", "Program"),
+                    new XElement("State", new XAttribute("Name", "Step1"), new XAttribute("Content", ""), new XAttribute("Selection", "Standard")),
+                    new XElement("State", new XAttribute("Name", "Step2"), new XAttribute("Content", ""), new XAttribute("Selection", "Standard"))),
                 new XElement("Effect", new XAttribute("Name", "MPOClient"), new XAttribute("Scope", "Program"),
                     new XElement("State", new XAttribute("Name", "Default"), new XAttribute("Content", ""), new XAttribute("Selection", "Standard"))),
                 GeneralEffects.Select(name => new XElement("Effect", new XAttribute("Name", name), new XAttribute("Scope", "General"),
@@ -47,7 +53,8 @@ public class DeviceDataSimulationTests
             DefaultProductionEffects = new XElement("DefaultProductionEffects",
                 new XElement("SelectionSetup", new XAttribute("Link", "Program.Standard1"),
                     new XElement("Variable", new XAttribute("Link", "TinnitusShapingLevel"), new XAttribute("TextValue", "Level1")),
-                    new XElement("Variable", new XAttribute("Link", "MPOClient"), new XAttribute("TextValue", "Default"))),
+                    new XElement("Variable", new XAttribute("Link", "MPOClient"), new XAttribute("TextValue", "Default")),
+                    new XElement("Variable", new XAttribute("Link", "CompressionMap"), new XAttribute("TextValue", "Step1"))),
                 new XElement("SelectionSetup", new XAttribute("Link", "General.Fixed"),
                     GeneralEffects.Select(name => new XElement("Variable", new XAttribute("Link", name), new XAttribute("TextValue", "Default"))))),
             ProdRegsMap = XElement.Parse("""
@@ -58,12 +65,18 @@ public class DeviceDataSimulationTests
                     <Unit Name="Tinnitus" ProdRegsScope="Program">
                       <Properties><Property Name="ShapingLevel" Type="Int" MinValue="1" MaxValue="2" /></Properties>
                     </Unit>
+                    <Unit Name="AdaptationManagerGlobal" ProdRegsScope="General">
+                      <Properties><Property Name="Mode" Type="String"><Restrictions><Restriction Value="Manual" /><Restriction Value="Automatic" /></Restrictions></Property></Properties>
+                    </Unit>
+                    <Unit Name="Compression" ProdRegsScope="Program">
+                      <Properties><Property Name="GainStep" Type="Int" MinValue="1" MaxValue="2" /></Properties>
+                    </Unit>
                   </Units>
                   <ProdRegsProgramSlots xmlns=""><ProdRegsProgramSlot Name="P1" /></ProdRegsProgramSlots>
                   <ProgramTemplateGroups xmlns="">
                     <ProgramTemplateGroup Name="Relief">
                       <ProgramTemplates><ProgramTemplate Name="Tinnitus" /></ProgramTemplates>
-                      <Units><Unit Link="Tinnitus" /></Units>
+                      <Units><Unit Link="Tinnitus" /><Unit Link="Compression" /></Units>
                     </ProgramTemplateGroup>
                   </ProgramTemplateGroups>
                   <ProdRegsProgramProperties xmlns="">
@@ -100,6 +113,24 @@ public class DeviceDataSimulationTests
                           </SelectionTransformers>
                         </TransformationPart>
                         """),
+                    XElement.Parse("""
+                        <TransformationPart Name="Compression">
+                          <SelectionTransformers>
+                            <SelectionTransformer Scope="Program">
+                              <Parameters><Parameter Name="Step" Link="ProdRegs.Program.Compression.GainStep" /></Parameters>
+                              <Transformations>
+                                <Transformation>
+                                  <Conditions><Condition Parameter="Step"><Include Value="2" /></Condition></Conditions>
+                                  <Results><Result Name="CompressionMap" Value="Step2" /></Results>
+                                </Transformation>
+                                <Transformation>
+                                  <Results><Result Name="CompressionMap" Value="Step1" /></Results>
+                                </Transformation>
+                              </Transformations>
+                            </SelectionTransformer>
+                          </SelectionTransformers>
+                        </TransformationPart>
+                        """),
                 ],
             },
         };
@@ -119,6 +150,9 @@ public class DeviceDataSimulationTests
             ["safetyMpoLeAtkCoef"] = 0.5, ["safetyMpoLeRelCoef"] = 0.5, ["safetyMpoCalibValue"] = 100.0,
             ["safetyMpoUserValueOffset"] = 0.0, ["safetyMpoNonuserValueOffset"] = 0.0,
         };
+        es["fogMinCorrection"] = 0.0;
+        es["compressorWsMapmtx"] = Enumerable.Range(0, 4).Select(row => Enumerable.Range(0, 4).Select(col => row == col ? 1.0 : 0.0).ToArray()).ToArray();
+        es["compressorMap"] = Bands;
         foreach (var (name, value) in es)
         {
             model.Constants["ESPlatform." + name] = value;
@@ -131,6 +165,52 @@ public class DeviceDataSimulationTests
         model.Constants["HWIP.DigitalToAnalogConverterSensitivity"] = Enumerable.Repeat(1.0, 6).ToArray();
         model.Constants["ASTHI.RecSensInputLevels"] = new[] { 100.0 };
         model.Constants["HWIP.RecSens"] = new[] { Enumerable.Repeat(1000.0, 6).ToArray() };
+
+        // Front end: flat microphones (1 V/Pa), A/D converter and input filters; the input AGC far above the test levels.
+        model.Constants["HWIP.MicrophoneSensitivityFront"] = Enumerable.Repeat(1.0, 6).ToArray();
+        model.Constants["HWIP.MicrophoneSensitivityRear"] = Enumerable.Repeat(1.0, 6).ToArray();
+        model.Constants["HWIP.MicrophoneNormalizationFront"] = 1.0;
+        model.Constants["HWIP.MicrophoneNormalizationRear"] = 1.0;
+        model.Constants["HWIP.InputAGCAttackLevel"] = 200.0;
+        model.Constants["HWIP.AnalogToDigitalConverterSensitivity"] = Enumerable.Repeat(1.0, 6).ToArray();
+        model.Constants["HWIP.ProgrammableGainAmplifierResponse"] = Enumerable.Repeat(1.0, 6).ToArray();
+        model.Constants["HWIP.InputChannelLowpassResponse"] = Enumerable.Repeat(1.0, 6).ToArray();
+        model.Constants["HWIP.InputChannelDigitalDCCutResponse"] = Enumerable.Repeat(1.0, 6).ToArray();
+
+        // Gain path: a linear compressor (the same gain at both kneepoints) of 20 dB (step 1) or 26 dB (step 2);
+        // no adaptation, reference-test, full-on or feedback limit in the way.
+        void Constant(string parameter, string effect, object value) => model.Constants[$"FDSM.{parameter}@Effects.{effect}.Default"] = value;
+        double[][] Table(double value) => new[] { Filled(value), Filled(value) };
+        foreach (var (step, gain) in new[] { ("Step1", 20.0), ("Step2", 26.0) })
+        {
+            model.Constants[$"FDSM.compressorGainKneepoints@Effects.CompressionMap.{step}"] = new[] { Filled(0), Filled(120) };
+            model.Constants[$"FDSM.compressorGainValues@Effects.CompressionMap.{step}"] = Table(gain);
+            model.Constants[$"FDSM.compressorGainMinval@Effects.CompressionMap.{step}"] = Filled(-100);
+            model.Constants[$"FDSM.compressorGainMaxval@Effects.CompressionMap.{step}"] = Filled(100);
+        }
+        Constant("compressorAamGainKneepoints", "AutoAdaptationMap", new[] { Filled(0), Filled(120) });
+        Constant("compressorAamGainValues", "AutoAdaptationMap", Table(0));
+        Constant("compressorAamGainMinval", "AutoAdaptationMap", Filled(-100));
+        Constant("compressorAamGainMaxval", "AutoAdaptationMap", Filled(100));
+        Constant("internalMicOutputCorrection", "MicPathVentGain", Zeros);
+        Constant("fogReferenceTestGain", "GainControlReferenceTest", 0.0);
+        Constant("compressorAbssqr", "CompressionConcept", "off");
+        Constant("compressorOgleAtkMinval", "CompressionConcept", Zeros);
+        Constant("compressorOgleRelMinval", "CompressionConcept", Zeros);
+        Constant("compressorAudiologicalCalib", "CompressionConcept", Zeros);
+        Constant("compressorOgleCalibValue", "CompressionConcept", Filled(100));
+        Constant("compressorLeAtkCoef", "CompressionConcept", Filled(0.5));
+        Constant("compressorLeRelCoef", "CompressionConcept", Filled(0.5));
+        Constant("hybridCalibration", "CompressionConcept", Filled(100));
+        Constant("fogBuildToHearingLossGain", "FullOnGainReduction", 0.0);
+        Constant("fogFullOnGain", "GainControlFullOn", Zeros);
+        Constant("fogMicPathMaxGain", "MicPathMaxGain", Filled(100));
+        Constant("fogCorrectionEnable", "BeamformerDirectionalityPattern", 0.0);
+        Constant("igmax", "AntiFeedbackIgMax", Filled(100));
+        Constant("calibInputCorrectionFront", "InputCorrectionMicPath", Filled(1));
+        Constant("calibInputCorrectionRear", "InputCorrectionMicPath", Filled(1));
+        Constant("SlowIagcEnable", "ExtendedDynamicRangeControl", 0.0);
+        Constant("SlowGainLimit", "ExtendedDynamicRangeControl", 0.0);
 
         // Effect states: tinnitus shaping per level; MPO and output corrections far from limiting.
         void State(string parameter, string effect, string state, double[] value) => model.Constants[$"FDSM.{parameter}@Effects.{effect}.{state}"] = value;
@@ -156,21 +236,25 @@ public class DeviceDataSimulationTests
         return services.BuildServiceProvider().GetRequiredService<IDeviceSimulationManager>();
     }
 
-    private static DeviceData Device(int tinnitusShapingLevel) => new()
+    private static DeviceData Device(int tinnitusShapingLevel, int compressionStep = 1) => new()
     {
         HipcConfiguration = new Dictionary<string, object>(),
         HiidSelection = new HiidData { Version = new Version(1, 0), Properties = new Dictionary<string, object> { ["HIID.EIMGenericModelKey.GenericModel"] = 7u } },
         ProdRegs = new ProdRegs
         {
             Version = "1.0",
-            Units = [],
+            Units = [new Unit("AdaptationManagerGlobal") { Properties = new Dictionary<string, object> { ["Mode"] = "Manual" } }],
             Programs =
             [
                 new Syrora.MpHal.HearingInstrumentContracts.Program
                 {
                     ProgramSlot = "P1",
                     ProgramTemplate = "Tinnitus",
-                    Units = [new Unit("Tinnitus") { Properties = new Dictionary<string, object> { ["ShapingLevel"] = tinnitusShapingLevel } }],
+                    Units =
+                    [
+                        new Unit("Tinnitus") { Properties = new Dictionary<string, object> { ["ShapingLevel"] = tinnitusShapingLevel } },
+                        new Unit("Compression") { Properties = new Dictionary<string, object> { ["GainStep"] = compressionStep } },
+                    ],
                 },
             ],
         },
@@ -189,5 +273,50 @@ public class DeviceDataSimulationTests
         Assert.All(level1.Values, v => Assert.True(double.IsFinite(v)));
         // Level 2's shaping gain is 6 dB above level 1's in every band; nothing limits, so the curve moves by 6 dB.
         Assert.Equal(Enumerable.Repeat(6.0, Frequencies.Length), level2.Values.Zip(level1.Values, (b, a) => Math.Round(b - a, 6)));
+    }
+
+    [Fact]
+    public void The_client_MPO_caps_the_curve_whatever_the_shaping_gain()
+    {
+        var model = Model();
+        var unlimited = Manager(model).SimulateTinnitus(Frequencies, "P1", Device(2));
+        model.Constants["FDSM.mpoValue@Effects.MPOClient.Default"] = Filled(0);
+        var manager = Manager(model);
+
+        var level1 = manager.SimulateTinnitus(Frequencies, "P1", Device(1));
+        var level2 = manager.SimulateTinnitus(Frequencies, "P1", Device(2));
+
+        Assert.All(level2.Values.Zip(unlimited.Values), pair => Assert.True(pair.First < pair.Second - 6));
+        Assert.Equal(level1.Values.Select(v => Math.Round(v, 6)), level2.Values.Select(v => Math.Round(v, 6)));
+    }
+
+    [Fact]
+    public void Gain_curve_follows_the_compression_step_the_production_registers_select()
+    {
+        var manager = Manager(Model());
+        var tone = new Inlets { Front = new PolarSpectrum { Frequencies = Frequencies, Magnitude = Enumerable.Repeat(60.0, Frequencies.Length).ToArray() } };
+
+        var step1 = Assert.Single(manager.SimulateAcousticInputs(new[] { tone }, SpectrumSignalType.Level, "P1", Device(1, 1)));
+        var step2 = Assert.Single(manager.SimulateAcousticInputs(new[] { tone }, SpectrumSignalType.Level, "P1", Device(1, 2)));
+
+        Assert.All(step1.Values, v => Assert.True(double.IsFinite(v)));
+        // Step 2's compressor gain is 6 dB above step 1's in every band; nothing limits, so the curve moves by 6 dB.
+        Assert.Equal(Enumerable.Repeat(6.0, Frequencies.Length), step2.Values.Zip(step1.Values, (b, a) => Math.Round(b - a, 6)));
+    }
+
+    [Fact]
+    public void MPO_curve_holds_the_output_of_loud_tones_at_the_client_MPO()
+    {
+        var model = Model();
+        Inlets Tone(double level) => new() { Front = new PolarSpectrum { Frequencies = Frequencies, Magnitude = Enumerable.Repeat(level, Frequencies.Length).ToArray() } };
+        var unlimited = Assert.Single(Manager(model).SimulateAcousticInputs(new[] { Tone(100) }, SpectrumSignalType.Level, "P1", Device(1)));
+        model.Constants["FDSM.mpoValue@Effects.MPOClient.Default"] = Filled(0);
+        var manager = Manager(model);
+
+        var at80 = Assert.Single(manager.SimulateAcousticInputs(new[] { Tone(80) }, SpectrumSignalType.Level, "P1", Device(1)));
+        var at100 = Assert.Single(manager.SimulateAcousticInputs(new[] { Tone(100) }, SpectrumSignalType.Level, "P1", Device(1)));
+
+        Assert.All(at100.Values.Zip(unlimited.Values), pair => Assert.True(pair.First < pair.Second - 20));
+        Assert.Equal(at80.Values.Select(v => Math.Round(v, 6)), at100.Values.Select(v => Math.Round(v, 6)));
     }
 }

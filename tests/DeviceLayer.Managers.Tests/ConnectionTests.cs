@@ -43,20 +43,3 @@ public class ConnectionTests
         Assert.Contains("No instrument detected on port Left", error.Message);
     }
 }
-
-public class DetectErrorTests
-{
-    [Fact]
-    public async Task Probe()
-    {
-        var host = new Host();
-        var connectionManager = host.Get<IHIConnectionManager>();
-        var errors = new List<string>();
-        connectionManager.CommunicationError += (_, e) => errors.Add(e.ToString());
-        connectionManager.CreateSession("session", new SessionInfo { ApplicationId = 1 });
-        await connectionManager.AssignMediumAsync("session", "Name=Wired;SerialNo=7");
-        await connectionManager.DetectAsync("session");
-        var failure = await Record.ExceptionAsync(() => connectionManager.ConnectAsync("session", "Left", "4712", ConnectionOption.Interactive));
-        Assert.Equal("", failure?.ToString() + (failure as Syrora.MpHal.ChipService.ChipServiceException)?.BusinessErrorId + string.Join("|", errors));
-    }
-}

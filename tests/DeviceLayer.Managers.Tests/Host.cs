@@ -48,9 +48,9 @@ internal sealed class Host : ITransformationModelProvider, IHiidModelProvider, I
     public HearingInstrumentDevice Device { get; }
 
     /// <summary>
-    /// Detects the instrument of the wired medium and connects it (a fitting session: exclusive) in session "session"; gives its port.
+    /// Detects the instrument of the wired medium and connects it with the given option in session "session"; gives its port.
     /// </summary>
-    public async Task<string> ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption option = Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive)
+    public async Task<string> ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption option)
     {
         var connectionManager = Get<Syrora.MpHal.HIConnectionManager.IHIConnectionManager>();
         string port = null;

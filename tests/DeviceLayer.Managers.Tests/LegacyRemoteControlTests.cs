@@ -22,8 +22,8 @@ public class LegacyRemoteControlTests
         host.Device.Gatt.SetCharacteristic(Service, Status, [1, 7, 0b01]);
         var port = await host.ConnectAsync(ConnectionOption.Interactive);
         var remoteControl = host.Get<ILegacyRemoteControlManager>();
-        var programChanges = new List<int>();
-        remoteControl.ProgramChangedEvent += (_, e) => programChanges.Add(e.ProgramId);
+        var programChanged = new TaskCompletionSource<int>(TaskCreationOptions.RunContinuationsAsynchronously);
+        remoteControl.ProgramChangedEvent += (_, e) => { if (e.ProgramId != 2) programChanged.TrySetResult(e.ProgramId); };
 
         await remoteControl.ActivateAsync("session", port);
         await remoteControl.SetProgramAsync("session", port, 2);
@@ -32,12 +32,32 @@ public class LegacyRemoteControlTests
         var volume = await remoteControl.GetVolumeAsync("session", port, VolumeSource.TotalVolume);
         var battery = await remoteControl.GetBatteryInfoAsync("session", port);
         var streaming = await remoteControl.GetStreamingStateAsync("session", port);
+        // The user changes the program on the instrument: it notifies the new program.
         host.Device.Gatt.SetCharacteristic(Service, Program, [3]);
+        var changedTo = await programChanged.Task.WaitAsync(TimeSpan.FromSeconds(10));
         await remoteControl.DeactivateAsync("session", port);
 
         Assert.Equal((2, -3, true), (program, volume.Volume, volume.Muted));
         Assert.Equal(((byte)80, (byte)12, (byte)20), ((byte)battery.Level, (byte)battery.LifeSpan, (byte)battery.Threshold));
         Assert.Equal((7, true, false), ((int)streaming.AppId, streaming.RemoteMicAllowed, streaming.RemoteMicRequested));
-        Assert.Contains(3, programChanges);
+        Assert.Equal(3, changedTo);
+    }
+
+    [Fact]
+    public async Task Battery_comes_from_the_standard_battery_service_when_the_instrument_service_has_no_level()
+    {
+        var host = new Host();
+        host.Device.Gatt.SetCharacteristic(Service, Battery, [255, 0, 0]);
+        host.Device.Gatt.SetCharacteristic("180F", "2A19", [64]);
+        var port = await host.ConnectAsync(ConnectionOption.Interactive);
+        var remoteControl = host.Get<ILegacyRemoteControlManager>();
+        var levelChanged = new TaskCompletionSource<int>(TaskCreationOptions.RunContinuationsAsynchronously);
+        remoteControl.BatteryInfoChangedEvent += (_, e) => levelChanged.TrySetResult(e.BatteryInfo.Level);
+
+        await remoteControl.ActivateAsync("session", port);
+        var battery = await remoteControl.GetBatteryInfoAsync("session", port);
+        host.Device.Gatt.SetCharacteristic("180F", "2A19", [63]);
+
+        Assert.Equal((64, 63), ((int)battery.Level, await levelChanged.Task.WaitAsync(TimeSpan.FromSeconds(10))));
     }
 }

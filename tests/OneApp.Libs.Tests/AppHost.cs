@@ -13,6 +13,7 @@ using Syrora.OneApp.Lib.InternalFramework.Location;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.Location;
 using Syrora.OneApp.Lib.UI.Translations.Contracts;
 using Syrora.OneApp.Lib.User;
+using Syrora.OneApp.Lib.LogPoints.Composition;
 
 namespace OneApp.Libs.Tests;
 
@@ -42,10 +43,13 @@ internal sealed class AppHost : IDisposable
         AppMessagingComposition.Configure(Container);
         NetworkingComposition.Configure(Container);
         UserComposition.Configure(Container);
-        // The localizer lives in Lib.UI (036), which is not in the build yet.
+        LogPointsComposition.Configure(Container);
+        // Lib.UI's localizer (036) reads the app's string resources, which were not shipped.
         Container.RegisterInstance<ILocalizer>(new FixedLocalizer());
         // The device country comes from the phone's telephony service (030, Android only).
         Container.RegisterInstance<IDeviceCountryProvider>(new FixedDeviceCountry());
+        // The phone's device info is 030's Android implementation.
+        Container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceInfo>(new FixedDeviceInfo());
     }
 
     public string Root { get; }
@@ -110,6 +114,13 @@ internal sealed class AppHost : IDisposable
             <add key="Consent_CapabilityVersion" value="1.0" />
             <add key="ConsentDefinitionId_AnonymousData" value="6c1d1b7e-3f55-4a5e-9b0e-2d3c4b5a6f70" />
             <add key="ConsentDefinitionVersion_AnonymousData" value="1.0" />
+            <add key="Godzilla_CapabilityName" value="EventDataCatalog" />
+            <add key="Godzilla_CapabilityVersion" value="1.0" />
+            <add key="Godzilla_LogLevel" value="Debug" />
+            <add key="Godzilla_Environment" value="dev" />
+            <add key="Godzilla_TestIdentifier" value="test" />
+            <add key="Godzilla_InstrumentationKey" value="analytics-test-key" />
+            <add key="Godzilla_BrandSuffix" value="" />
           </appSettings>
         </configuration>
         """;
@@ -117,6 +128,23 @@ internal sealed class AppHost : IDisposable
     private sealed class FixedDeviceCountry : IDeviceCountryProvider
     {
         public CountryCode GetDeviceCountryCode() => new("GB");
+    }
+
+    private sealed class FixedDeviceInfo : Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceInfo
+    {
+        public Version OsVersion { get; } = new(14, 0);
+
+        public string DeviceModel => "Phone";
+
+        public string DeviceManufacturer => "Maker";
+
+        public string Bucket => "Active";
+
+        public Syrora.OneApp.Lib.MobileDevice.Contracts.Platform GetPlatform() => Syrora.OneApp.Lib.MobileDevice.Contracts.Platform.Android;
+
+        public string GetSecurityPatch() => "2026-01-01";
+
+        public Task<bool> CheckIfBackgroundRefreshIsEnabled() => Task.FromResult(true);
     }
 
     private sealed class FixedLocalizer : ILocalizer

@@ -115,4 +115,25 @@ public sealed class LibraryJobTests
         using var reader = new StreamReader(zip.GetInputStream(zip.GetEntry(name)));
         return reader.ReadToEnd();
     }
+
+    [Fact]
+    public async Task LogPointsAreRecordedAsAnalyticsEvents()
+    {
+        using var host = new AppHost();
+        host.StartServices();
+        host.Resolve<Syrora.OneApp.Lib.LogPoints.Contracts.Features.UI.IUIEventLogger>().LogThemeEvent(
+            Syrora.OneApp.Lib.LogPoints.Contracts.Features.UI.Models.AppThemeType.Dark,
+            Syrora.OneApp.Lib.LogPoints.Contracts.Features.UI.Models.OsThemeType.Light,
+            Syrora.OneApp.Lib.LogPoints.Contracts.Features.UI.Models.ThemeEventTriggerSource.AppStart);
+        string recorded = null;
+        for (var i = 0; i < 100 && recorded == null; i++)
+        {
+            await Task.Delay(100);
+            recorded = Directory.GetFiles(host.Root, "*", SearchOption.AllDirectories)
+                .Where(f => f.Contains("Analytics"))
+                .Select(File.ReadAllText)
+                .FirstOrDefault(text => text.Contains("Syrora.OneApp.Theme"));
+        }
+        Assert.NotNull(recorded);
+    }
 }

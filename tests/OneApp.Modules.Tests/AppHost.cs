@@ -117,6 +117,8 @@ internal sealed class AppHost : IDisposable
             <add key="CoreDumpLogging_CapabilityName" value="CoreDumpLogging" />
             <add key="CoreDumpLogging_CapabilityVersion" value="1.0" />
             <add key="FeatureToggle_AreLogsAttachedToCustomerSupportEmail" value="true" />
+            <add key="Killswitch_CapabilityName" value="Killswitch" />
+            <add key="Killswitch_CapabilityVersion" value="1.0" />
             <add key="Identity_CapabilityName" value="Identity" />
             <add key="Identity_CapabilityVersion" value="1.0" />
             <add key="DataLocation_CapabilityName" value="DataLocation" />

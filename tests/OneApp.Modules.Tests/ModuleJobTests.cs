@@ -1,9 +1,11 @@
-using System.Windows.Input;
+using System.Reactive;
+using System.Reactive.Linq;
 using ICSharpCode.SharpZipLib.Zip;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Module.Contracts.ReusableBlocks;
 using Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter;
 using Syrora.OneApp.Module.ReusableBlocks.Core.ConsumerSupport;
+using Syrora.OneApp.Module.Startup.Core.Killswitch;
 
 namespace OneApp.Modules.Tests;
 
@@ -30,6 +32,9 @@ public sealed class ModuleJobTests
     public async Task SupportMailIsComposedToTheSupportAddressWithTheAppLogsPackage()
     {
         using var host = new AppHost();
+        using var rsa = System.Security.Cryptography.RSA.Create(2048);
+        var modulus = Convert.ToBase64String(rsa.ExportParameters(false).Modulus!);
+        host.Cloud.SetCapability("OneApp", "{\"consumer_emails\":{\"encryption_public_key\":{\"key\":\"" + modulus + "\"}}}");
         host.StartServices();
         host.Resolve<IAppLoggerConfigurator>().EnsureLoggerConfigured();
         host.Resolve<IAppLogger<ModuleJobTests>>().Information("Hearing aids paired: {Count}", 2);
@@ -37,7 +42,7 @@ public sealed class ModuleJobTests
 
         await host.Resolve<IConsumerSupportFacade>().Start(new ConsumerSupportNavigationParameter(true, "support@example.test"));
         var viewModel = Assert.IsType<ConsumerSupportViewModel>(host.Navigation.Current);
-        await ((ReactiveUI.IReactiveCommand)viewModel.OpenEmailCommand).Execute(null);
+        await ((ReactiveUI.ReactiveCommand<Unit, Unit>)viewModel.OpenEmailCommand).Execute();
 
         var mail = Assert.Single(host.Mail.Outbox);
         Assert.Equal(new[] { "support@example.test" }, mail.To);
@@ -45,6 +50,26 @@ public sealed class ModuleJobTests
         var attachment = Assert.Single(mail.Attachments!);
         using var package = new ZipFile(Path.Combine(host.Root, "outbox", Path.GetFileName(attachment.FullPath)));
         Assert.NotNull(package.GetEntry("AppLogs.zip"));
+        // The app-start database migration runs on; the host is disposed only after it.
+        await host.Resolve<ICounterRepository>().GetLastCounterFor("none", SamplingType.Daily);
+    }
+
+    [Fact]
+    public async Task KillSwitchFromTheServerIsReportedAndKeptForTheNextLaunch()
+    {
+        using var host = new AppHost();
+        host.Cloud.SetCapability("Killswitch", "{\"application_deactivated\":true,\"redirect_url\":\"https://example.test/new-app\"}");
+        host.StartServices();
+        Syrora.OneApp.Module.Startup.Core.StartupCoreComposition.Configure(host.Container);
+
+        var fromServer = await host.Resolve<IKillswitchCapabilityProvider>().KillswitchCapability.FirstAsync();
+        Assert.True(fromServer.ApplicationDeactivated);
+        Assert.Equal("https://example.test/new-app", fromServer.RedirectUrl);
+
+        host.Cloud.SetCapability("Killswitch", "{\"application_deactivated\":false}");
+        var cached = await host.Resolve<IKillswitchCapabilityProvider>().KillswitchCapability.FirstAsync();
+        Assert.True(cached.ApplicationDeactivated);
+        await host.Resolve<ICounterRepository>().GetLastCounterFor("none", SamplingType.Daily);
     }
 
     private static Counter Counter(string serialNumber, long session, TimeSpan wearTime, DateTimeOffset sessionEnd) =>

@@ -5,9 +5,10 @@ namespace OneApp.Modules.Tests;
 
 /// <summary>
 /// Navigation as the app's navigation service does it, without pages (Lib.UI, which shows them, is not in the
-/// build yet): the view model is created from the container, given its parameter, and kept on a stack per tag.
+/// build yet, and with it the UI compositions that register the view models with their pages): the view model is
+/// created from the container, given its parameter, and kept on a stack per tag.
 /// </summary>
-internal sealed class ViewModelNavigation(IResolver resolver) : INavigationService
+internal sealed class ViewModelNavigation(DryIoc.IContainer container) : INavigationService
 {
     private readonly List<(NavigationTag Tag, object ViewModel)> _stack = new();
 
@@ -21,13 +22,13 @@ internal sealed class ViewModelNavigation(IResolver resolver) : INavigationServi
 
     public Task NavigateToAsync<TViewModel>(NavigationTag tag, bool animated = true)
     {
-        Push(tag, resolver.Resolve<TViewModel>()!);
+        Push(tag, Create<TViewModel>()!);
         return Task.CompletedTask;
     }
 
     public Task NavigateToAsync<TViewModel, TParam>(NavigationTag tag, TParam parameter) where TViewModel : INavigationAware<TParam>
     {
-        var viewModel = resolver.Resolve<TViewModel>();
+        var viewModel = Create<TViewModel>();
         viewModel.HandleInputParameter(parameter);
         Push(tag, viewModel);
         return Task.CompletedTask;
@@ -54,6 +55,13 @@ internal sealed class ViewModelNavigation(IResolver resolver) : INavigationServi
         while (_stack.Count > 0 && _stack[^1].ViewModel is not TViewModel)
             _stack.RemoveAt(_stack.Count - 1);
         return Task.CompletedTask;
+    }
+
+    private T Create<T>()
+    {
+        if (!container.IsRegistered<T>())
+            container.Register<T>();
+        return container.Resolve<T>();
     }
 
     private void Push(NavigationTag tag, object viewModel)

@@ -18,13 +18,15 @@ public class CompositionTests
         }
     }
 
-    internal static ServiceProvider ComposeLogging()
+    internal static ServiceCollection ComposeLoggingServices()
     {
         var services = new ServiceCollection();
         services.AddTransient(typeof(Lazy<>), typeof(LazyService<>));
         new ContainerConfiguration().Configure(services);
-        return services.BuildServiceProvider();
+        return services;
     }
+
+    internal static ServiceProvider ComposeLogging() => ComposeLoggingServices().BuildServiceProvider();
 
     [Fact]
     public void ExportedLoggingAndUsageLoggingAreCreatedByTheContainerConfiguration()

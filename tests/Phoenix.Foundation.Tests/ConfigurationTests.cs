@@ -10,15 +10,9 @@ using ILoggerFactory = Microsoft.Extensions.Logging.ILoggerFactory;
 
 namespace Phoenix.Foundation.Tests;
 
+[Collection("AppSettings")]
 public class ConfigurationTests
 {
-    /// <summary>The host's configuration data address: only the folder of documents read from files.</summary>
-    private sealed class OverrideFolder(string path) : IConfigurationDataAddressProvider
-    {
-        public string ConfigurationDataAddress => null;
-        public string ConfigurationDataOverridePath { get; } = path;
-    }
-
     [Fact]
     public void FeatureTogglesAndComponentConfigurationAreReadFromTheirFiles()
     {
@@ -26,13 +20,14 @@ public class ConfigurationTests
         File.WriteAllText(togglesFile, "<FeatureToggles><FeatureToggle Name=\"RemTurboMode\" Enabled=\"true\" /><FeatureToggle Name=\"Locator\" Enabled=\"false\" /></FeatureToggles>");
         try
         {
-            using var logging = CompositionTests.ComposeLogging();
-            var loggerFactory = logging.GetRequiredService<ILoggerFactory>();
-            var togglesFileProvider = new FeatureTogglesXmlFileProvider(loggerFactory);
-            var featureToggles = new FeatureTogglesService(new EmbeddedResourceFsvmNameMappingSource(), togglesFileProvider, togglesFileProvider,
-                new Lazy<IQueryVariabilityModel>(() => null), loggerFactory);
-            var documents = new ConfigurationBackendReaderService(null, loggerFactory, new OverrideFolder(Path.Combine(AppContext.BaseDirectory, "ConfigurationData")));
-            var componentConfiguration = new ComponentConfigurationService(documents, featureToggles, loggerFactory);
+            // The program composes the logging (284) and the configuration (285); the documents come from the
+            // override folder its "ConfigurationDataOverridePath" setting names.
+            AppSettings.Set("ConfigurationDataOverridePath", Path.Combine(AppContext.BaseDirectory, "ConfigurationData"));
+            var services = CompositionTests.ComposeLoggingServices();
+            new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
+            using var provider = services.BuildServiceProvider();
+            var featureToggles = provider.GetRequiredService<IQueryFeatureTogglesConfiguration>();
+            var componentConfiguration = provider.GetRequiredService<IQueryComponentConfiguration>();
 
             var definition = componentConfiguration.GetConfigurationDocument("StateMachineEngine", "StandardFittingStateMachineDefinition");
 
@@ -48,9 +43,19 @@ public class ConfigurationTests
         }
     }
 
-    private sealed class MarketSetting(string market) : IPortfolioConfigurationServiceProvider
+    /// <summary>
+    /// The portfolio filter as the program composes it (285): the installed market comes from the manufacturer
+    /// info file the "ManufacturerInfoLocation" setting names, the documents from the override folder.
+    /// </summary>
+    private static IFilterPortfolio ComposedPortfolio(string folder, string market)
     {
-        public string InstalledMarket { get; } = market;
+        var manufacturerInfo = Path.Combine(folder, $"ManufacturerInfo.{market}.xml");
+        File.WriteAllText(manufacturerInfo, $"<ManufacturerInfo><MarketName>{market}</MarketName></ManufacturerInfo>");
+        AppSettings.Set("ConfigurationDataOverridePath", folder);
+        AppSettings.Set("ManufacturerInfoLocation", manufacturerInfo);
+        var services = new ServiceCollection();
+        new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
+        return services.BuildServiceProvider().GetRequiredService<IFilterPortfolio>();
     }
 
     [Fact]
@@ -63,16 +68,15 @@ public class ConfigurationTests
         File.WriteAllText(Path.Combine(folder, "PortfolioConfiguration.MarketPortfolioConfiguration.US.xml"), "<MarketPortfolioConfiguration><ConfigurableFeatures>HIPC.Style</ConfigurableFeatures></MarketPortfolioConfiguration>");
         try
         {
-            var documents = new ConfigurationBackendReaderService(null, null, new OverrideFolder(folder));
             var models = new[] { new VersionedModelInternal { InternalInstrumentModel = "Model1" } };
             var code = ActivationCodeEncryption.EncryptFeatureStringToActivationCode("1;2", ActivationAction.Activate).ActivationCode;
             var alteredCode = code.Substring(0, code.Length - 1) + (code[^1] == 'X' ? 'F' : 'X');
 
-            var fullPortfolioMarket = new PortfolioConfigurationService(documents, new OverrideFolder(folder), new MarketSetting("DK"), null, null, null, null);
-            var filteredMarket = new PortfolioConfigurationService(documents, new OverrideFolder(folder), new MarketSetting("US"), null, null, null, null);
-
+            var fullPortfolioMarket = ComposedPortfolio(folder, "DK");
             Assert.Equal(models, fullPortfolioMarket.FilterPortfolio(models));
             Assert.False(fullPortfolioMarket.TryActivateInstruments(code, models).ValidCode);
+
+            var filteredMarket = ComposedPortfolio(folder, "US");
             Assert.False(filteredMarket.TryActivateInstruments(alteredCode, models).ValidCode);
         }
         finally

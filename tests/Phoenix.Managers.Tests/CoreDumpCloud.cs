@@ -14,10 +14,12 @@ internal sealed class CoreDumpCloud : IDisposable
 {
     private readonly HttpListener listener = new HttpListener();
     private readonly long lastStoredId;
+    private readonly int statusCode;
 
-    public CoreDumpCloud(long lastStoredId)
+    public CoreDumpCloud(long lastStoredId, int statusCode = 200)
     {
         this.lastStoredId = lastStoredId;
+        this.statusCode = statusCode;
         var socket = new TcpListener(IPAddress.Loopback, 0);
         socket.Start();
         Port = ((IPEndPoint)socket.LocalEndpoint).Port;
@@ -54,7 +56,7 @@ internal sealed class CoreDumpCloud : IDisposable
 
             var answer = context.Request.Url.AbsolutePath.EndsWith("/GetLastStoredCoreDump") ? lastStoredId.ToString() : string.Empty;
             var bytes = Encoding.UTF8.GetBytes(answer);
-            context.Response.StatusCode = 200;
+            context.Response.StatusCode = statusCode;
             await context.Response.OutputStream.WriteAsync(bytes);
             context.Response.Close();
         }

@@ -35,4 +35,32 @@ public class CoreDumpLoggingTests
         var logged = Newtonsoft.Json.Linq.JObject.Parse(cloud.Requests[1].Body);
         Assert.Equal(new[] { 4, 5 }, logged["Items"]!.Select(i => (int)i["CoreDumpId"]!));
     }
+
+    [Fact]
+    public async Task NothingIsLoggedWhenTheCloudCannotTellItsLastCoreDump()
+    {
+        using var cloud = new CoreDumpCloud(lastStoredId: 0, statusCode: 503);
+        using var provider = Compose(cloud);
+        var service = provider.GetRequiredService<ICoreDumpLoggingService>();
+        var info = new CoreDumpInstrumentInfo("SN123", 1, new Version(2, 1), new Version(24, 1, 0));
+        var dumps = new CoreDumpData(new[] { new RawCoreDump(1, new byte[] { 1 }) }, 7, "{}");
+
+        await service.UploadCoreDumpsToCloud("session", StrictSide.Right, info, dumps, true);
+
+        Assert.Equal(new[] { "/GetLastStoredCoreDump" }, cloud.Requests.Select(r => r.Path));
+    }
+
+    [Fact]
+    public async Task NothingIsLoggedWhenTheCloudKnowsEveryCoreDump()
+    {
+        using var cloud = new CoreDumpCloud(lastStoredId: 9);
+        using var provider = Compose(cloud);
+        var service = provider.GetRequiredService<ICoreDumpLoggingService>();
+        var info = new CoreDumpInstrumentInfo("SN123", 9, new Version(2, 1), new Version(24, 1, 0));
+        var dumps = new CoreDumpData(new[] { new RawCoreDump(8, new byte[] { 1 }), new RawCoreDump(9, new byte[] { 2 }) }, 7, "{}");
+
+        await service.UploadCoreDumpsToCloud("session", StrictSide.Left, info, dumps, true);
+
+        Assert.Single(cloud.Requests);
+    }
 }

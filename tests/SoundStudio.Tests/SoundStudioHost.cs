@@ -12,6 +12,9 @@ using Syrora.SoundStudio.Player;
 using Syrora.SoundStudio.Registration;
 using Syrora.SoundStudio.SoundStatistics;
 
+// Mono can crash when several test classes load assemblies at once: run the classes one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SoundStudio.Tests
 {
     /// <summary>

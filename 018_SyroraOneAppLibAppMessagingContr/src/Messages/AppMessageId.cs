@@ -24,5 +24,6 @@ public enum AppMessageId
     NetworkDisconnected,
     HcpNetworkDisconnected,
     RemoteVisitInProgress,
-    AlertBar_UpdateAppRecommended
+    AlertBar_UpdateAppRecommended,
+    AP4NoAnswerOrNoAvailability
 }

@@ -32,7 +32,13 @@ namespace Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.UserInterfaceConfigurati
             FlightMode,
             Mute,
             Standard,
-            Turnaround
+            Turnaround,
+            Unset,
+            Enabled,
+            Disabled,
+            Tap,
+            TapToLdWithWindNoice,
+            Tap_NToldWithWindNoice
         }
 
         public enum UserInterfaceCase
@@ -44,7 +50,17 @@ namespace Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.UserInterfaceConfigurati
             Streaming,
             Tinnitus,
             Auracast,
-            TinnitusVolumeControlSetting
+            TinnitusVolumeControlSetting,
+            TapCall,
+            IncomingContactCall,
+            Tap,
+            MainDoubleTap,
+            StreamingTapControl,
+            AuraCastTapControl,
+            IncomingCallAnswering,
+            OngoingCallSoundAdjustments,
+        TinnitusTapControl,
+        TinnitusVolumeControl
         }
     }
 }

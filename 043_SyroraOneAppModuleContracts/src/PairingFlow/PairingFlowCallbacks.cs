@@ -8,5 +8,6 @@ namespace Syrora.OneApp.Module.Contracts.PairingFlow;
 /// </summary>
 public sealed record PairingFlowCallbacks(
 	Func<Task>? PairingFlowCompletionHandler,
-	bool RemovePairedDevices = false
+	bool RemovePairedDevices = false,
+	bool IsForcePairingViaSupportFlow = false
 );

@@ -3,7 +3,7 @@ namespace Syrora.OneApp.Module.Contracts.Startup;
 public interface IStartupFacade : IModuleFacade
 {
   /// <summary>
-  /// Restart sits beside the inherited Start; both return a Task.
+  /// Restart sits beside the inherited Start; it returns at once (the restart runs on the next foreground).
   /// </summary>
-  Task Restart();
+  void Restart();
 }

@@ -1,6 +1,7 @@
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
 using Syrora.OneApp.Lib.Configuration.Contracts;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.UserInterfaceConfiguration;
@@ -116,7 +117,7 @@ public sealed class DoubleTapStateHandler(
 
         // FirstAsync gives one read per pass through this branch: once all instruments are
         // activated, the state is stored and the stream switches to watching for changes.
-        var readFromHearingAids = sessionStateTracker.WhenAllInstrumentsStateIs<HiStatus.ActivatedStatus>()
+        var readFromHearingAids = sessionStateTracker.WhenAllInstrumentsStateIs<ActivatedStatus>()
             .FirstAsync()
             .Do(state => logger.Debug(
                     "Reading double tap state from HIs, left status: {LeftConnectionStatus} right status: {RightConnectionStatus}",

@@ -8,14 +8,14 @@ public static class HiDataExtensions
     /// Order matters: both sides true must match before the single-side arms. Null or false on both
     /// sides gives Disabled.
     /// </summary>
-    public static TapCallControlState ToDoubleTapState(this HiData<bool?> data)
+    public static TapCallControlState ToTapCallControlState(this HiData<bool?> data)
     {
         return data switch
         {
-            { Left: true, Right: true } => TapCallControlState.Enabled,
-            { Left: true } => TapCallControlState.EnabledLeft,
-            { Right: true } => TapCallControlState.EnabledRight,
-            _ => TapCallControlState.Disabled
+            { Left: true, Right: true } => TapCallControlState.Both,
+            { Left: true } => TapCallControlState.Left,
+            { Right: true } => TapCallControlState.Right,
+            _ => TapCallControlState.None
         };
     }
 }

@@ -42,10 +42,10 @@ public sealed class TapCallControlEventLogger : IAppReadyService, IDisposable
         {
             // When two-way audio is unavailable, an extra NotAvailable event is logged before the
             // actual double-tap state, so that case produces two events.
-            _hearingAidsEventLogger.LogTapCallControlStateEvent(isTwoWayAudioAvailable, TapCallControlState.NotAvailable);
+            _hearingAidsEventLogger.LogTapCallControlStateEvent(isTwoWayAudioAvailable, TapCallControlState.NotSupportedByPhone);
         }
 
-        var doubleTapEnabled = new HiData<bool?>(tapCallControlEnabled.Left, tapCallControlEnabled.Right).ToDoubleTapState();
+        var doubleTapEnabled = new HiData<bool?>(tapCallControlEnabled.Left, tapCallControlEnabled.Right).ToTapCallControlState();
         _hearingAidsEventLogger.LogTapCallControlStateEvent(isTwoWayAudioAvailable, doubleTapEnabled);
     }
 

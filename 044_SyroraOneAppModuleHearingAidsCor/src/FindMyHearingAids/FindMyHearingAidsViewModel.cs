@@ -7,6 +7,7 @@ using System.Reactive.Subjects;
 using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
 using Syrora.OneApp.Lib.AppMessaging.Contracts;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.Hal.Pairing.Contracts;
@@ -62,7 +63,7 @@ public sealed class FindMyHearingAidsViewModel
     public int? RightRssi { get; private set; }
 
     [Reactive]
-    public Location? LastKnownLocation { get; private set; }
+    public Microsoft.Maui.Devices.Sensors.Location? LastKnownLocation { get; private set; }
 
     public IAlertBarViewModel AlertBarViewModel { get; }
 
@@ -90,7 +91,7 @@ public sealed class FindMyHearingAidsViewModel
 
         return new HiDetails(
             side,
-            isConnected ? HAOnMapConnectionState.Connected : HAOnMapConnectionState.NotConnected,
+            isConnected ? HAOnMapConnectionState.Connected : HAOnMapConnectionState.Disconnected,
             sideDetails.GeoLocation.Longitude,
             sideDetails.GeoLocation.Latitude,
             sideDetails.Timestamp
@@ -191,11 +192,11 @@ public sealed class FindMyHearingAidsViewModel
             .Merge(
                 // CONNECTED
                 _sessionStateTracker
-                    .Select(status => status.LeftConnectionStatus is HiStatus.ConnectedStatus)
+                    .Select(status => status.LeftConnectionStatus is ConnectedStatus)
                     .DistinctUntilChanged()
                     .DoAsync(_ => RefreshLeftHi()),
                 _sessionStateTracker
-                    .Select(status => status.RightConnectionStatus is HiStatus.ConnectedStatus)
+                    .Select(status => status.RightConnectionStatus is ConnectedStatus)
                     .DistinctUntilChanged()
                     .DoAsync(_ => RefreshRightHi())
             )
@@ -212,7 +213,7 @@ public sealed class FindMyHearingAidsViewModel
         // The connected flag is set before the await so the stored details are built with the
         // state read at this moment.
         RightIsConnected =
-            _sessionStateTracker.CurrentState.RightConnectionStatus is HiStatus.ConnectedStatus;
+            _sessionStateTracker.CurrentState.RightConnectionStatus is ConnectedStatus;
         // Null when nothing is stored for this side, which clears any pin shown before.
         RightHiDetails = await CalculateInitialHiDetailsValue(Side.Right, RightIsConnected);
     }
@@ -223,7 +224,7 @@ public sealed class FindMyHearingAidsViewModel
     private async Task RefreshLeftHi()
     {
         LeftIsConnected =
-            _sessionStateTracker.CurrentState.LeftConnectionStatus is HiStatus.ConnectedStatus;
+            _sessionStateTracker.CurrentState.LeftConnectionStatus is ConnectedStatus;
         LeftHiDetails = await CalculateInitialHiDetailsValue(Side.Left, LeftIsConnected);
     }
 
@@ -262,7 +263,7 @@ public sealed class FindMyHearingAidsViewModel
         );
     }
 
-    private void SetLastKnownLocation(Location location)
+    private void SetLastKnownLocation(Microsoft.Maui.Devices.Sensors.Location location)
     {
         LastKnownLocation = location;
     }

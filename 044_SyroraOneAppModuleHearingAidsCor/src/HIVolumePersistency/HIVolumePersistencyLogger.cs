@@ -55,13 +55,13 @@ public sealed class HIVolumePersistencyLogger : IHIVolumePersistencyLogger, IApp
             .Subscribe(data => SendLog(data.Item2, data.Item1));
 
     /// <summary>
-    /// Only Cic and HiVersionInfo changes have a trigger. Every other change type maps to null.
+    /// Only new-pairing and new-fitting changes have a trigger. Every other change type maps to null.
     /// </summary>
     private static PersistentVolumeControlChangedTriggeredBy? MapToLogChangeType(HiChangeType hiChangeType) =>
         hiChangeType switch
         {
-            HiChangeType.Cic => PersistentVolumeControlChangedTriggeredBy.Hi,
-            HiChangeType.HiVersionInfo => PersistentVolumeControlChangedTriggeredBy.HiFwUpdate,
+            HiChangeType.NewPairing => PersistentVolumeControlChangedTriggeredBy.HIPairedWithApp,
+            HiChangeType.NewFitting => PersistentVolumeControlChangedTriggeredBy.HIRefitted,
             _ => null
         };
 }

@@ -39,7 +39,7 @@ public sealed class HIVolumePersistencyStatusController : IHIVolumePersistencySt
         var succeed = await _volumePersistencyManager.SetVolumePersistenceAsync(status, token);
         
         if (succeed)
-            _hiVolumePersistencyLogger.SendLog(status, PersistentVolumeControlChangedTriggeredBy.Toggle);
+            _hiVolumePersistencyLogger.SendLog(status, PersistentVolumeControlChangedTriggeredBy.App);
         
         _appLogger.Debug("Setting PVC state: {Status} with succeed: {Succeed}", status, succeed);
         

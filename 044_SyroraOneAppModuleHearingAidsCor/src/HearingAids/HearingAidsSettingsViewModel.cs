@@ -42,7 +42,7 @@ public sealed class HearingAidsSettingsViewModel : OneAppViewModel, IContainBack
             .Build();
 
         Subscriptions.Add(ConsentToggles.ActOnEveryObject(
-            onNext: ctw => ctw.Restart(),
+            onAdd: ctw => ctw.Restart(),
             onRemove: _ => { }));
 
         // HasAnyHi is read when the command runs, not when the view model is built, so it reflects

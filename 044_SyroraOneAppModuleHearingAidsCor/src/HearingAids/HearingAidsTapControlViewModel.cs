@@ -300,7 +300,7 @@ public sealed class HearingAidsTapControlViewModel : OneAppViewModel, IContainBa
 
     private static bool IsProgramFunction(UserInterfaceAction action)
     {
-        return action is UserInterfaceAction.ProgramNext or UserInterfaceAction.ProgramPrevious;
+        return action is UserInterfaceAction.ProgramUp or UserInterfaceAction.ProgramDown;
     }
 
     private static bool IsVolumeFunction(UserInterfaceAction action)

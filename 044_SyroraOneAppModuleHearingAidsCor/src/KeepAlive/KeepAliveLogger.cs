@@ -50,8 +50,8 @@ public sealed class KeepAliveLogger : IKeepAliveLogger, IAppReadyService
             .FirstAsync()
             .Subscribe(_ =>
             {
-                // Nothing user-driven caused this log, so the trigger is Unknown.
-                LogKeepAliveStateEvent(_keepAliveManager.Enabled, KeepAliveTriggeredBy.Unknown);
+                // Nothing user-driven caused this log, so the trigger is a state change.
+                LogKeepAliveStateEvent(_keepAliveManager.Enabled, KeepAliveTriggeredBy.StateChanged);
             });
     }
 

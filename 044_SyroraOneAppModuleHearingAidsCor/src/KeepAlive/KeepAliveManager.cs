@@ -33,7 +33,7 @@ public sealed class KeepAliveManager : IKeepAliveManager
     public void SetEnabled(bool enabled)
     {
         Enabled = enabled;
-        // Logged after storing, always attributed to the user.
-        _hearingAidsEventLogger.LogKeepConnectionAliveStateEvent(enabled, KeepAliveTriggeredBy.User);
+        // Logged after storing, always attributed to the user's settings toggle.
+        _hearingAidsEventLogger.LogKeepConnectionAliveStateEvent(enabled, KeepAliveTriggeredBy.DataCollectionSettings);
     }
 }

@@ -10,4 +10,14 @@ public sealed class AppMinimizer : IAppMinimizer
         Platform.CurrentActivity?.MoveTaskToBack(true);
     }
 }
+#else
+namespace Syrora.OneApp.Module.Startup.Core.AppMinimization;
+
+public sealed class AppMinimizer : IAppMinimizer
+{
+    // No phone task to send to the back on this host.
+    public void MinimizeApp()
+    {
+    }
+}
 #endif

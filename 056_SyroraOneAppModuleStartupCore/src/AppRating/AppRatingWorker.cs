@@ -9,6 +9,7 @@ using Syrora.OneApp.Lib.UI.Core.Services;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.InternalFramework.DateTime;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
+using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
 using Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices;
 
 namespace Syrora.OneApp.Module.Startup.Core.AppRating;
@@ -37,7 +38,7 @@ public sealed class AppRatingWorker(
             .DoAsync(_ => appUsageRepository.SaveUsage())
             .ObserveOn(RxApp.TaskpoolScheduler)
             .SelectMany(_ => LoadParametersWithDelay())
-            .WithValue(async parameters => await
+            .WithValue().SelectMany(async parameters => await
                 Task.WhenAll(appRatingConditions.Select(condition => condition.IsMet(parameters))))
             .Where(results => results.All(result => result))
             .Do(_ => appRatingRequester.RequestAppRating());

@@ -44,7 +44,7 @@ public class AnonymousDataConsentFacade : IAnonymousDataConsentFacade
         var status = await _consentStorage.IsGrantedAsync(_consentDefinition);
         // A status with no decision maps to null, so callers can tell "never asked" from
         // "declined".
-        return status.ToNullableBool();
+        return status switch { ConsentStatus.Granted => true, ConsentStatus.Rejected => false, _ => null };
     }
 
     public async Task GrantAsync()
@@ -55,7 +55,7 @@ public class AnonymousDataConsentFacade : IAnonymousDataConsentFacade
         if (status == ConsentStatus.Granted)
         {
             UpdateFirebaseStatus(status);
-            _eventLogger.LogLocalConsentChangeEvent(_consentDefinitionProvider.GetConsentName(_consentDefinition), LogConsentStatus.Allowed);
+            _eventLogger.LogLocalConsentChangeEvent(_consentDefinitionProvider.GetConsentName(_consentDefinition), LogConsentStatus.Granted);
             // A stored flag means a privacy notice acknowledgement is pending; it is logged once
             // and then cleared, so a later grant does not log it again.
             if (_preferencesWrapper.Get(nameof(IPrivacyNoticeEventLogger), false))

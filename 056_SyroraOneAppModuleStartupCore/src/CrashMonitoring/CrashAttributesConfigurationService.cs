@@ -11,6 +11,8 @@ namespace Syrora.OneApp.Module.Startup.Core.CrashMonitoring;
 
 public sealed partial class CrashAttributesConfigurationService : IAppStartService, IDisposable
 {
+    private const string LeftCorrelationIdKey = "left_correlation_id";
+    private const string RightCorrelationIdKey = "right_correlation_id";
     private readonly IAppConfiguration appConfiguration;
     private readonly ISessionStateTracker sessionStateTracker;
     private readonly ICrashlyticsWrapper crashlytics;
@@ -48,7 +50,7 @@ public sealed partial class CrashAttributesConfigurationService : IAppStartServi
 
         // Only the first activated status counts; if not all instruments are activated at that
         // point, correlation ids are never set.
-        _subscription = sessionStateTracker.WhenStatusChangesTo<HiStatus.ActivatedStatus>()
+        _subscription = sessionStateTracker.WhenStatusChangesTo<ActivatedStatus>()
             .FirstAsync()
             .Where(s => s.AllInstrumentsActivated())
             .Do(SetCorrelationIds)

@@ -108,7 +108,7 @@ namespace Syrora.OneApp.Module.Startup.Core.CrashMonitoring
                 var zippedLogs = string.Empty;
                 try
                 {
-                    var settings = new LogExportRequest(AppLogsFileName, startTime, _offset, true);
+                    var settings = new LogExportRequest(startTime, _offset, AppLogsFileName, true);
                     zippedLogs = await _logsPackageExporter
                         .ExportLogPackage(settings)
                         .ConfigureAwait(false);

@@ -21,6 +21,17 @@ internal sealed class DisruptionEventLogger : IAppStartService, IDisposable
         this.disruptionsLogger = disruptionsLogger;
     }
 
+    public void Start()
+    {
+        _subscription ??= Observable.Merge(
+                ListenToDisruption(Lib.AppMessaging.Contracts.Messages.AppMessageId.BluetoothOff, DisruptionType.BluetoothOff),
+                ListenToDisruption(Lib.AppMessaging.Contracts.Messages.AppMessageId.AppSentToBackground, DisruptionType.AppInBackground),
+                ListenToDisruption(Lib.AppMessaging.Contracts.Messages.AppMessageId.NetworkDisconnected, DisruptionType.NetworkDisconnected),
+                ListenToDisruption(Lib.AppMessaging.Contracts.Messages.AppMessageId.NoBluetoothPermission, DisruptionType.BluetoothPermissionOff),
+                ListenToDisruption(Lib.AppMessaging.Contracts.Messages.AppMessageId.HcpNetworkDisconnected, DisruptionType.HCPNetworkDisconnected))
+            .Subscribe(disruptionsLogger.LogDisruption);
+    }
+
     public void Dispose()
     {
         _subscription?.Dispose();
@@ -37,15 +48,15 @@ internal sealed class DisruptionEventLogger : IAppStartService, IDisposable
             .Filter(message => message.Id == appMessageId)
             .Select(_ =>
                 appMessagingCenter.HasMessageWithId(appMessageId)
-                    ? DisruptionState.Detected
-                    : DisruptionState.Resolved)
-            .Select(state => new DisruptionData(disruptionType, state, EventTriggeredBy.Server));
+                    ? DisruptionState.Appear
+                    : DisruptionState.Disappear)
+            .Select(state => new DisruptionData(disruptionType, state, EventTriggeredBy.StateChanged));
 
         // HasMessageWithId is read when this method is called, not when the result is subscribed
         // to.
         var initialCheckObservable = Observable.Return(appMessagingCenter.HasMessageWithId(appMessageId))
             .Where(hasMessage => hasMessage)
-            .Select(_ => new DisruptionData(disruptionType, DisruptionState.Detected, EventTriggeredBy.App));
+            .Select(_ => new DisruptionData(disruptionType, DisruptionState.Appear, EventTriggeredBy.AppStart));
 
         // Concat keeps the initial App-triggered check ahead of any Server-triggered change.
         return initialCheckObservable.Concat(startEventObservable);

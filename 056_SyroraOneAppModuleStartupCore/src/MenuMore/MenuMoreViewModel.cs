@@ -157,6 +157,12 @@ namespace Syrora.OneApp.Module.Startup.Core.MenuMore
                 });
         }
 
+        private IDisposable RefreshInAppNotificationsVisibility()
+        {
+            return Observable.FromAsync(_featureToggleService.IsNotificationsFeatureEnabled)
+                .Subscribe(RefreshInAppNotificationsVisibility);
+        }
+
         private void RefreshInAppNotificationsVisibility(bool isEnabled)
         {
             ShowInAppNotificationsCommand = isEnabled

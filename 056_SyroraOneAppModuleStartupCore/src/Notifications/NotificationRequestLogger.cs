@@ -33,7 +33,7 @@ public sealed class NotificationRequestLogger : IAppStartService, IDisposable
             .Subscribe(notificationType =>
                 _notificationEventLogger.LogSystemNotificationRequestedEvent(
                     notificationType,
-                    NotificationKind.Temporary)
+                    NotificationKind.Local)
                 )
             .DisposeWith(_compositeDisposable);
     }

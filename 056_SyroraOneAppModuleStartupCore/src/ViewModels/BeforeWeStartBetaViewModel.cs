@@ -33,7 +33,7 @@ public sealed class BeforeWeStartBetaViewModel : ReactiveObject, INavigationAwar
         _privacyNoticeEventLogger = privacyNoticeEventLogger;
         // Default no-op handler so the commands work even if navigation never supplies a
         // parameter.
-        _beforeWeStartCompletionHandler = new CompletionHandler(successHandler: () => Task.CompletedTask);
+        _beforeWeStartCompletionHandler = new CompletionHandler(SuccessHandler: () => Task.CompletedTask);
         GrantAnonymousAnalyticsConsentCommand = ReactiveCommand.CreateFromTask(AllowForConsent);
         OpenPrivacyNoticeCommand = ReactiveCommand.CreateFromTask(ShowPrivacyNoticeAsync);
     }
@@ -72,7 +72,7 @@ public sealed class BeforeWeStartBetaViewModel : ReactiveObject, INavigationAwar
     private Task ShowPrivacyNoticeAsync()
     {
         return _marketingDocumentExplorer.Open(
-            MarketingDocumentType.Privacy,
+            MarketingDocumentType.PrivacyNotice,
             _popupFacade.NoInternet.Start, 
             _popupFacade.ServiceNotAvailable.Start,
             () => _privacyNoticeEventLogger.LogPrivacyEventAcknowledgedEvent(false));

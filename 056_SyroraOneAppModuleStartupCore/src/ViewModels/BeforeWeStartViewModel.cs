@@ -33,7 +33,7 @@ public sealed class BeforeWeStartViewModel : ReactiveObject, INavigationAware<Co
         _privacyNoticeEventLogger = privacyNoticeEventLogger;
         // No-op default keeps both commands safe to run before HandleInputParameter supplies the
         // real handler.
-        _beforeWeStartCompletionHandler = new CompletionHandler(successHandler: () => Task.CompletedTask);
+        _beforeWeStartCompletionHandler = new CompletionHandler(SuccessHandler: () => Task.CompletedTask);
         GrantAnonymousAnalyticsConsentCommand = ReactiveCommand.CreateFromTask(AllowForConsent);
         // "Not now" only completes the view and never calls the consent facade.
         NotNowCommand = ReactiveCommand.CreateFromTask(FinishViewAsync);
@@ -71,7 +71,7 @@ public sealed class BeforeWeStartViewModel : ReactiveObject, INavigationAware<Co
     private Task ShowPrivacyNoticeAsync()
     {
         return _marketingDocumentExplorer.Open(
-            MarketingDocumentType.Privacy,
+            MarketingDocumentType.PrivacyNotice,
             _popupFacade.NoInternet.Start, 
             _popupFacade.ServiceNotAvailable.Start,
             () => _privacyNoticeEventLogger.LogPrivacyEventAcknowledgedEvent(false));

@@ -87,9 +87,9 @@ public sealed class HomeViewModel : OneAppViewModel, IContainBackButton
     {
         var tabModuleKey = tabModule switch
         {
-            TabModule.SoundControl => GodzillaModulesKey.Hub.ToString(),
+            TabModule.SoundControl => GodzillaModulesKey.SoundControl.ToString(),
             TabModule.HearingAids => GodzillaModulesKey.HearingAids.ToString(),
-            TabModule.MenuMore => GodzillaModulesKey.Menu.ToString(),
+            TabModule.MenuMore => GodzillaModulesKey.MenuMore.ToString(),
             _ => string.Empty
         };
 

@@ -64,8 +64,7 @@ internal class DspTinnitusShapingSimulationBlock : ISimulationBlock
         else
         {
             double[] tinnitusGainDb = settings.TinnitusShapingGain.ToArray();
-            // The conversion runs in place on the settings array, so every call converts it to
-            // linear again.
+            // A copy is converted, so the settings keep their dB values for the next signal.
             MathLibrary.FromDbToLinearInPlace(tinnitusGainDb);
             gainChannelBased = MathLibrary.SelectUsingMap(tinnitusGainDb, settings.CtrlpathMap);
         }

@@ -23,6 +23,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex
         /// <summary>
         ///     The trial period duration has been set due to patient change.
         /// </summary>
-        PatientChanged
+        PatientChanged,
+        User = Manual
     }
 }

@@ -18,6 +18,8 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex
         /// <summary>
         ///     The connected HI does not support the DemoFlex Timer or is not in the correct state (production / wearing)
         /// </summary>
-        NotSupported
+        NotSupported,
+        Error = 3,
+        Failure = 4
     }
 }

@@ -34,6 +34,12 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         /// <summary>
         /// Price point change
         /// </summary>
-        PricePointChange = 1
+        PricePointChange = 1,
+        AllApps = 2,
+        RecoveryOnly = 3,
+        SameFirmware = 4,
+        TwsGateway = 5,
+        TwsHiHi = 6,
+        UpgradeAndPricePointChange = 7
     }
 }

@@ -43,6 +43,13 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         /// <summary>
         /// Instrument is Not Supported
         /// </summary>
-        InstrumentNotSupported = 7
+        InstrumentNotSupported = 7,
+        Success = Successful,
+        BadRequest = CloudBadRequest,
+        BadResponse = CloudBadResponse,
+        NotFound = CloudResponseNotFound,
+        UnderMaintenance = CloudResponseUnderMaintenance,
+        Failure = CloudResponseFailure,
+        Timeout = CloudResponseTimeout
     }
 }

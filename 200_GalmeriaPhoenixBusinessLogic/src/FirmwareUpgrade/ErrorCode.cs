@@ -61,5 +61,15 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         /// </summary>
         [EnumMember]
         CloudError,
+        Success = Successful,
+        Ok = Successful,
+        CloudLatency = CloudResponseLatency,
+        Failed = 9,
+        ClientIntegrationGuidelinesError = 10,
+        CloudInternalServerError = 11,
+        CloudRequestError = 12,
+        CloudServerNotAvailable = 13,
+        FirmwareNotAvailable = 14,
+        ServerIntegrationGuidelinesError = 15
     }
 }

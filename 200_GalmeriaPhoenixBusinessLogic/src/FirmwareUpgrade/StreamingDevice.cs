@@ -32,13 +32,13 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         public bool IsInSafeMode { get; set; }
 
         [DataMember]
-        public string OemId { get; set; }
+        public int OemId { get; set; }
 
         [DataMember]
         public string PackageId { get; set; }
 
         [DataMember]
-        public string SerialNumber { get; set; }
+        public int SerialNumber { get; set; }
 
         [DataMember]
         public string ReleaseNotes { get; set; }

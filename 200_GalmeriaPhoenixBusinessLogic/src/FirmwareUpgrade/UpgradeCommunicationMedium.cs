@@ -36,6 +36,24 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         /// <summary>
         /// Hipro2 Emulator
         /// </summary>
-        Hipro2Emulator = 7
+        Hipro2Emulator = 7,
+        Unknown = 8,
+        USB = 9,
+        Usb = USB,
+        USBTest = 10,
+        ComPort = 11,
+        ConnectLink = 12,
+        ConnectLink3 = 13,
+        DualLink = 14,
+        HighSpeedUsb = 15,
+        InfraRed = 16,
+        Serial = 17,
+        Serial2 = 18,
+        Wireless = NoahLinkWireless,
+        WirelessCapableDongle = 19,
+        HiPro2Emulator = Hipro2Emulator,
+        HiPro_USB = HiproUsb,
+        HiPro_ComPort = Hipro,
+        HiPro_HighSpeed = Hipro2
     }
 }

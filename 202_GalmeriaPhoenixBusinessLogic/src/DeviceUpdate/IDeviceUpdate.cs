@@ -36,7 +36,11 @@ namespace Galmeria.Phoenix.BusinessLogic.DeviceUpdate
         /// Represents device update was failed.
         /// </summary>
         [EnumMember]
-        Failed
+        Failed,
+        OperationFailed = Failed,
+        ApplyUpdateSucceeded = 5,
+        BeginSucceeded = 6,
+        EndSucceeded = 7
     }
 
     /// <summary>

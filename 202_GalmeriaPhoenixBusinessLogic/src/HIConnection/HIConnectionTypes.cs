@@ -21,6 +21,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         [EnumMember]
         Interactive,
         None,
+        DisableCustomDspVerification = 3
     }
 
     /// <summary>
@@ -132,7 +133,12 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         /// Performs a hardware reset/reboot of the instrument during the disconnection process (PC only)
         /// </summary>
         [EnumMember]
-        HardReset
+        HardReset,
+        [EnumMember]
+        Soft,
+        BatteryProtection,
+        KillCommunication,
+        RebootDetected = 9
     }
 
     /// <summary>
@@ -159,6 +165,8 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         [EnumMember]
         ConnectedInstruments,
         FullScan,
+        RescanChangesOnly = 4,
+        UpgradeRestore = 5
     }
 
     /// <summary>
@@ -183,14 +191,16 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         /// Indicates that the instrument detection was aborted.
         /// </summary>
         [EnumMember]
-        Aborted
+        Aborted,
+        NoInstrumentFound,
+        LastInstrumentDetected
     }
 
     /// <summary>
     /// Represents the available communication states.
     /// </summary>
     [DataContract, Flags]
-    public enum CommunicationStates
+    public enum CommunicationStates : long
     {
         /// <summary>
         /// <para>No target access has been performed since selecting the current instrument.</para>
@@ -293,5 +303,9 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         MeasurementActive = 65536,
         WaitingForBackgroundOperation = 131072,
         BackgroundOperationActive = 262144,
+        // States the hardware-abstraction facade maps from the HAL (h10b).
+        NotReady = 1L << 19, Closed = 1L << 20, Closing = 1L << 21, Faulted = 1L << 22, Opened = 1L << 23, Opening = 1L << 24,
+        FaultedModulesSkipped = 1L << 25, Faulting = 1L << 26, SimulationReady = 1L << 27, OtaStarted = 1L << 28, OtaFailed = 1L << 29,
+        OtaFinished = 1L << 30, ReadyForSessionStart = 1L << 31, ApplicationIdle = 1L << 32,
     }
 }

@@ -18,6 +18,8 @@ namespace Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingEngineInterface.UsageLog
         // Other names the callers use for the same values.
         NoNewCoreDumpsFoundOnHIForThisHearingInstrument = NoNewCoreDumpsOnHearingInstrument,
         ParseHiidPropertiesFailed = HiidFormatConversionFailed,
-        CoreDumpDataLoggedOnCloud = CoreDumpsWereSuccessfullySent
+        CoreDumpDataLoggedOnCloud = CoreDumpsWereSuccessfullySent,
+        CoreDumpFlowEndedNormally = 5,
+        ErrorWhileReadingCoreDumpFromHI = 6
     }
 }

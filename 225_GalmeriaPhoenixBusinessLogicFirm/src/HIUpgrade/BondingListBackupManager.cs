@@ -11,7 +11,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade
   using Galmeria.Phoenix.BusinessLogic.DetectConnectEngine;
   using Galmeria.Phoenix.BusinessLogic.DetectedInstruments;
   using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.Callbacks;
-  using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManagerInterface;
+  // using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManagerInterface;
   using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
   using Galmeria.Phoenix.BusinessLogic.HIConnection;
   using Galmeria.Phoenix.BusinessLogic.SessionStorage;

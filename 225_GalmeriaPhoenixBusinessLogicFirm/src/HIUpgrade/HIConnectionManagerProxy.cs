@@ -3,7 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectEngine;
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade;
-using Galmeria.Phoenix.BusinessLogic.HardwareAbstraction;
+// using Galmeria.Phoenix.BusinessLogic.HardwareAbstraction;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.HIConnection;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;

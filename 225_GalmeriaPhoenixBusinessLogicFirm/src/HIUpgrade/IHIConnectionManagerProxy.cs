@@ -16,6 +16,6 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade
         /// <param name="medium">Medium to open.</param>
         /// <param name="applicationVersion">Version of application running, to get hardwareversion for mcua.</param>
         /// <returns>HWVersion from HAL. (item1 = string.empty if not supported for medium) and (item2 = true if success, false otherwise).</returns>
-        Task<(string, bool)> OpenMediumSession(string upgradeSessionId, UpgradeCommunicationMedium medium, string applicationVersion);
+        Task<(string MediumSessionId, bool IsMediumAssigned)> OpenMediumSession(string upgradeSessionId, UpgradeCommunicationMedium medium, string applicationVersion);
     }
 }

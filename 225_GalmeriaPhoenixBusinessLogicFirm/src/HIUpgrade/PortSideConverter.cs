@@ -19,7 +19,7 @@ internal static class PortSideConverter {
         /// <summary>
         /// Only "0" and "1" are accepted; any other string, including null, throws.
         /// </summary>
-        public static StrictSide PortToStrictSide(string port) {
+        public static StrictSide PortToStrictSide(this string port) {
             switch (port) {
                 case "0":
                     return StrictSide.Left;

@@ -8,7 +8,7 @@ using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Diagnostics;
+// using Galmeria.Phoenix.Diagnostics;
 
 namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade
 {

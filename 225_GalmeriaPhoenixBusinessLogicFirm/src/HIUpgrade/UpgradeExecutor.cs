@@ -15,6 +15,7 @@ using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.BusinessLogic.UpgradeSession;
 using Galmeria.Phoenix.Composition;
+using UpdatePackageIdentificationData = Galmeria.Phoenix.BusinessLogic.UpgradeSession.UpdatePackageIdentificationData;
 
 namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade
 {

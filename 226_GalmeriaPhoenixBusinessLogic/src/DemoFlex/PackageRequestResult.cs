@@ -7,6 +7,13 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex {
         Success,
         ServerError,
         NoInternet,
-        CancelledByUser
+        CancelledByUser,
+        Successful = Success,
+        Failed = 5,
+        BadResponse = 6,
+        InvalidPackage = 7,
+        Latency = 8,
+        Maintenance = 9,
+        NoSuitablePackage = 10
     }
 }

@@ -6,6 +6,7 @@ using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.DataDictionary;
 using Side = Galmeria.DataDriven.Analytics.Base.Side;
+using Sensitivity = Galmeria.Phoenix.DataDictionary.Sensitivity;
 
 namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.ApplicationUsageLogging
 {

@@ -26,8 +26,7 @@ internal class GenericActionManagerWrapper : NewConnectServiceWrapperBase<IGener
         return RunFunctionAsync(
             () => Service.InvokeActionAsync(mediumSessionId, port, action),
             PortContext(mediumSessionId, port),
-            logArg,
-            isRead: true);
+            logArg);
     }
 
     /// <inheritdoc/>
@@ -39,7 +38,6 @@ internal class GenericActionManagerWrapper : NewConnectServiceWrapperBase<IGener
         return RunFunctionAsync(
             () => Service.InvokeActionsAsync(mediumSessionId, port, actions),
             PortContext(mediumSessionId, port),
-            logArg,
-            isRead: true);
+            logArg);
     }
 }

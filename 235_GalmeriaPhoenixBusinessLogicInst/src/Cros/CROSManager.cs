@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Syrora.AudiologyService;
-using Syrora.AudiologyService.Contracts;
+// using Syrora.AudiologyService.Contracts;
 using Galmeria.Phoenix.BusinessLogic.CROSEngine;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine;

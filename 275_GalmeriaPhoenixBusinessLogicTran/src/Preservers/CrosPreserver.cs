@@ -1,7 +1,7 @@
 using System;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.BusinessLogic;
-// using Galmeria.Phoenix.BusinessLogic.CROSEngine;
+using Galmeria.Phoenix.BusinessLogic.CROSEngine;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Interfaces;
 
 namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Preservers

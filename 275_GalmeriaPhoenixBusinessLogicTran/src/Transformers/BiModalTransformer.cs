@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-// using Galmeria.Phoenix.BusinessLogic.CROSEngine;
+using Galmeria.Phoenix.BusinessLogic.CROSEngine;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Interfaces;
 using Galmeria.Phoenix.Composition;
 

@@ -29,11 +29,14 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
 
 		/// <summary>
 		/// Legalizes the whole gain map against fresh limits, then always recomputes local
-		/// volume-control limits; it always returns true, changed or not.
+		/// volume-control limits; it always returns true, changed or not. With
+		/// limitGainByPreviousGainState the legalized gain is also kept at or below the gain the map
+		/// held before, so the gain can only go down.
 		/// </summary>
-		public bool LegalizeGainAndVolumeControl(TrimmerTransformationArguments arguments, bool useFeedbackLimitAsMaxLimit)
+		public bool LegalizeGainAndVolumeControl(TrimmerTransformationArguments arguments, bool useFeedbackLimitAsMaxLimit = true, bool limitGainByPreviousGainState = false)
 		{
 			var mapProdReg = arguments.GetProdReg<MatrixDoubleProdRegs>("Map");
+			var previousGain = mapProdReg.Value.Copy();
 			
 			LegalizerGainLimits gainLimits;
 			// Soft gain is an all-ones matrix with the same shape as the map, for example 4 rows
@@ -54,6 +57,11 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
 			using (var legalizeSensor = this.Log().CreatePerformanceSensor(FeedbackGainLegalizerSensorName, "LegalizeGain"))
 			{
 				mapProdReg.Value = this.gainLegalizer.GetLegalizedGain(legalizationArgruments);
+			}
+
+			if (limitGainByPreviousGainState)
+			{
+				mapProdReg.Value = mapProdReg.Value.Select((row, i) => row.Select((gain, j) => Math.Min(gain, previousGain[i][j])).ToArray()).ToArray();
 			}
 
 			this.LegalizeVolumeControl(arguments);

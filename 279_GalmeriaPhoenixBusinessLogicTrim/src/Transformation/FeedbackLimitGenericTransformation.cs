@@ -174,7 +174,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
             FeedbackLimitGenericTransformation.HandlerForTrimmers handler = (FeedbackLimitGenericTransformation.HandlerForTrimmers)Enum.Parse(typeof(FeedbackLimitGenericTransformation.HandlerForTrimmers), trimmerName);
             if (handler == FeedbackLimitGenericTransformation.HandlerForTrimmers.LimitModifier || handler == FeedbackLimitGenericTransformation.HandlerForTrimmers.AntiFeedbackFMSwitch)
             {
-                double num = FeedbackHelper.CalculateFeedbackLimit(this.gainLegalizer, arguments);
+                double[] num = FeedbackHelper.CalculateFeedbackLimit(this.gainLegalizer, arguments);
                 FeedbackHelper.SetFeedbackLimit(num, arguments);
             }
             switch (handler)
@@ -328,7 +328,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
                         if (hiData.MeasuredLimitModified != null && hiData.MeasuredLimitModified.Values.Any())
                         {
                             FeedbackHelper.SetGainLimitFor0dBLoopgain(hiData.MeasuredLimitModified, arg);
-                            double feedbackLimit = FeedbackHelper.CalculateFeedbackLimit(this.gainLegalizer, arg);
+                            double[] feedbackLimit = FeedbackHelper.CalculateFeedbackLimit(this.gainLegalizer, arg);
                             FeedbackHelper.SetFeedbackLimit(feedbackLimit, arg);
                             this.feedbackGainLegalizer.LegalizeGain(arg);
                             FeedbackHelper.SetGainLimitFor0dBLoopgain(originalTsiDataGain, arg);

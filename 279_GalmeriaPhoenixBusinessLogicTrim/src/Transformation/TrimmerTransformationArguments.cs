@@ -79,6 +79,11 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
         public virtual bool IsValid(out string? message) => this.ValidateSides(this.TrimmerLocator, out message);
 
         /// <summary>
+        /// True when exactly one instrument (left or right) is selected.
+        /// </summary>
+        public bool HasOneInstrument() => this.InstrumentSelectionData?.HasOne() == true;
+
+        /// <summary>
         /// Read-only trimmer with no values, used when a trimmer cannot be shown for the current
         /// state.
         /// </summary>

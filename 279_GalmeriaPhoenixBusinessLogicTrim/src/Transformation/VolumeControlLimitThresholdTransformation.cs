@@ -103,10 +103,10 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
             var softGainProdRegs = arguments.GetProdRegs<MatrixDoubleProdRegs>(name: "Map", side: side)
                 .First();
             var prodRegsList = arguments.GetProdRegs<ProdRegsValue>(side: side).ToList();
-            // The gain limits are computed from all of this side's registers, with feedback mode
-            // enabled.
+            // The gain limits are computed from all of this side's registers, with the feedback limit
+            // as the maximum limit.
             var argumentsWithSupportedProdRegs = new TrimmerGetArguments(arguments, prodRegsList);
-            var getGainLimitsArguments = HelpersNamespace.GainLegalizationArgumentsFactory.CreateLimitsArguments(argumentsWithSupportedProdRegs, isFeedbackMode: true);
+            var getGainLimitsArguments = HelpersNamespace.GainLegalizationArgumentsFactory.CreateLimitsArguments(argumentsWithSupportedProdRegs, useFeedbackLimitAsMaxLimit: true);
             LegalizerGainLimits gainLimits = gainLegalizer.GetGainLimits(getGainLimitsArguments);
 
             var volumeControlLimitsReserveGainArguments = new HelpersNamespace.VolumeControlLimitReserveGainArguments()

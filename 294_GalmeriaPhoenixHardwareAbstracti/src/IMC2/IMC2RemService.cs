@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using Himsa.IMC2.DataDefinitions;
 using Himsa.Noah.IMC;
 using Galmeria.Phoenix.ApplicationService.LoggingService;

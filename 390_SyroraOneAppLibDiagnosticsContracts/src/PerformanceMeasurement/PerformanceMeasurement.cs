@@ -15,7 +15,7 @@ public interface IPerformanceMeasurementService
 /// <summary>
 /// A running measurement: steps are recorded until it is finished.
 /// </summary>
-public interface IPerformanceSensor
+public interface IPerformanceSensor : IDisposable
 {
     Guid Id { get; }
 
@@ -54,7 +54,8 @@ public interface IFinishedPerformanceSensorTracker : IObservable<IFinishedPerfor
 public enum SensorExecutionMode
 {
     Sequential,
-    Parallel
+    Parallel,
+    Concurrent
 }
 
 /// <param name="Name">The step's name.</param>

@@ -8,4 +8,7 @@ public enum ExecutionMode
     Normal,
     WaitingForAnimation,
     WaitingForInteraction,
+    Sequential,
+    Parallel,
+    Concurrent,
 }

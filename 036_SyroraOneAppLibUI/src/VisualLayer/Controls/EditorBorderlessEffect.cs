@@ -1,6 +1,8 @@
+#if ANDROID
 using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Widget;
+#endif
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Platform;
 using MicrosoftEditorBorderlessEffect = Microsoft.Maui.Controls.RoutingEffect;
@@ -14,6 +16,7 @@ public sealed class EditorBorderlessEffect : MicrosoftEditorBorderlessEffect
     }
 }
 
+#if ANDROID
 /// <summary>
 /// Strips the background drawable, which carries the platform underline and border, from the native
 /// EditText while attached.
@@ -44,3 +47,4 @@ public sealed class EditorBorderlessPlatformEffect : PlatformEffect
         }
     }
 }
+#endif

@@ -38,7 +38,7 @@ public sealed class BatteryNotificationsLogger : IBatteryNotificationsLogger, IA
     {
         // Fire-and-forget startup log with trigger None; the subscription is kept so Dispose can
         // drop it if it is still running.
-        _initializationOperation = Observable.FromAsync(() => LogBatteryNotificationsChangedEventAsync(BatteryNotificationsTriggeredBy.None))
+        _initializationOperation = Observable.FromAsync(() => LogBatteryNotificationsChangedEventAsync(BatteryNotificationsTriggeredBy.AppLaunched))
                                              .Subscribe();
     }
 

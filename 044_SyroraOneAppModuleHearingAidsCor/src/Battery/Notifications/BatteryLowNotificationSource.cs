@@ -14,7 +14,7 @@ namespace Syrora.OneApp.Module.HearingAids.Core.Battery.Notifications;
 /// </summary>
 public sealed class BatteryLowNotificationSource : IBadgeNotificationSource
 {
-    public TabModule Module => TabModule.Module;
+    public TabModule Module => TabModule.HearingAids;
 
     private readonly IBatteryLevelsTracker _batteryLevelsTracker;
     private readonly IObservable<int> _zeroValue = Observable.Return(0);

@@ -16,8 +16,8 @@ public sealed record BatteryNotificationModel(Side? Side, BatteryNotificationTyp
     /// </summary>
     public Guid NotificationId => Side switch
     {
-        Side.Left => LeftHiBatteryNotificationId,
-        Side.Right => RightHiBatteryNotificationId,
+        Lib.InternalFramework.Side.Left => LeftHiBatteryNotificationId,
+        Lib.InternalFramework.Side.Right => RightHiBatteryNotificationId,
         _ => Guid.Empty,
     };
     public string LogPointNotificationIdentifier => NotificationLoggingTypes.BatteryNotification;

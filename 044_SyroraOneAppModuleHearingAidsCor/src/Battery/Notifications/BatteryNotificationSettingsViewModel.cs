@@ -38,7 +38,7 @@ public sealed class BatteryNotificationSettingsViewModel : OneAppViewModel, ICon
 
         // Gatt aids use the ten percent alert and other aids use the low flag, so the toggle for
         // the alert that does not apply is the one picked out here.
-        var consentType = sessionStateTracker.CurrentState.SelectedHearingInstruments.GetHearingAidProtocol() == HearingAidProtocol.Gatt ? typeof(LowBatteryNotificationToggleConsent) : typeof(TenPercentBatteryNotificationToggleConsent);
+        var consentType = sessionStateTracker.CurrentState.SelectedHearingInstruments.GetHearingAidProtocol() == HearingAidProtocol.GATT ? typeof(LowBatteryNotificationToggleConsent) : typeof(TenPercentBatteryNotificationToggleConsent);
 
         ConsentToggles = toggleConsentBuilder
             .WithViabilities(Lib.User.Contracts.Consent.Toggle.ToggleViabilities.Battery)
@@ -48,8 +48,8 @@ public sealed class BatteryNotificationSettingsViewModel : OneAppViewModel, ICon
         // Toggles added to the collection later are restarted as well, so they load their current
         // state like the initial ones.
         _restartSubscription = ConsentToggles.ActOnEveryObject(
-            itemIsAddedAction: ctw => ctw.Restart(),
-            itemIsRemovedAction: _ => { }
+            onAdd: ctw => ctw.Restart(),
+            onRemove: _ => { }
             );
         _lifetimeEventsSource = lifetimeEventsSource;
     }

@@ -112,7 +112,7 @@ public sealed class BatteryNotificationTrigger : IAppReadyService
 
     private bool CheckIfIsGatt()
     {
-         return _sessionStateTracker.CurrentState.SelectedHearingInstruments.GetHearingAidProtocol() == HearingAidProtocol.Gatt;
+         return _sessionStateTracker.CurrentState.SelectedHearingInstruments.GetHearingAidProtocol() == HearingAidProtocol.GATT;
     }
 
     private bool CheckIfBatteryIsLow(BatteryLevel? batteryLevel)

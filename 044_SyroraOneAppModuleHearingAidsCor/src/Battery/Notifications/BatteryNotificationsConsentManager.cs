@@ -91,7 +91,7 @@ public sealed class BatteryNotificationsConsentManager : IBatteryNotificationCon
         if (isPermissionGranted)
         {
             await _consentStorage.GrantAsync(consentDefinition);
-            await _batteryNotificationsLogger.Value.LogBatteryNotificationsChangedEventAsync(triggeredBy: BatteryNotificationsTriggeredBy.App);
+            await _batteryNotificationsLogger.Value.LogBatteryNotificationsChangedEventAsync(batteryNotificationsTriggeredBy: BatteryNotificationsTriggeredBy.StateChanged);
         }
         else
         {
@@ -102,7 +102,7 @@ public sealed class BatteryNotificationsConsentManager : IBatteryNotificationCon
     public async Task DisableAsync(BatteryNotificationType notificationType)
     {
         await _consentStorage.WithdrawAsync(GetConsentDefinition(notificationType));
-        await _batteryNotificationsLogger.Value.LogBatteryNotificationsChangedEventAsync(triggeredBy: BatteryNotificationsTriggeredBy.App);
+        await _batteryNotificationsLogger.Value.LogBatteryNotificationsChangedEventAsync(batteryNotificationsTriggeredBy: BatteryNotificationsTriggeredBy.StateChanged);
     }
 
     private Task<bool> IsNotificationPermissionGranted()
@@ -144,7 +144,7 @@ public sealed class BatteryNotificationsConsentManager : IBatteryNotificationCon
         // comes back.
         _chosenToggle = null;
         
-        await _batteryNotificationsLogger.Value.LogBatteryNotificationsChangedEventAsync(triggeredBy: BatteryNotificationsTriggeredBy.App);
+        await _batteryNotificationsLogger.Value.LogBatteryNotificationsChangedEventAsync(batteryNotificationsTriggeredBy: BatteryNotificationsTriggeredBy.StateChanged);
     }
 
     private async Task TurnOnConsentsAfterNotificationsPermissionGranted()
@@ -159,7 +159,7 @@ public sealed class BatteryNotificationsConsentManager : IBatteryNotificationCon
             await _consentStorage.GrantAsync(_chosenToggle);
         }
         
-        await _batteryNotificationsLogger.Value.LogBatteryNotificationsChangedEventAsync(triggeredBy: BatteryNotificationsTriggeredBy.App);
+        await _batteryNotificationsLogger.Value.LogBatteryNotificationsChangedEventAsync(batteryNotificationsTriggeredBy: BatteryNotificationsTriggeredBy.StateChanged);
     }
     
     /// <summary>

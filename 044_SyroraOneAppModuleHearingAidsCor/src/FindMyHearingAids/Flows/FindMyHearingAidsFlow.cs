@@ -4,7 +4,7 @@ using Syrora.OneApp.Lib.Diagnostics.Contracts.PerformanceMeasurement;
 using Syrora.OneApp.Lib.MobileDevice.Contracts;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.Location;
 using Syrora.OneApp.Lib.UI.Core.Navigation;
-using Syrora.OneApp.Module.HearingAids.Core.FindMyHearingAids.Screens.Map;
+// using Syrora.OneApp.Module.HearingAids.Core.FindMyHearingAids.Screens.Map; (unused; no such namespace)
 
 namespace Syrora.OneApp.Module.HearingAids.Core.FindMyHearingAids.Flows;
 

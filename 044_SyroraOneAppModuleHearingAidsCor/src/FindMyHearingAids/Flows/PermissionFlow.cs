@@ -107,7 +107,7 @@ public class PermissionFlow : IPermissionFlow
     private Task CheckLocationState()
     {
         return _requestLocationFacade.Start(new RequestLocationParameter(
-            LocationRequestSource.Map,
+            LocationRequestSource.FindMyHearingAids,
             GoNext, null, GoBack, Redirected));
     }
 

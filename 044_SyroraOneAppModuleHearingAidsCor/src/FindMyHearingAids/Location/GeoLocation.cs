@@ -14,6 +14,6 @@ public sealed record GeoLocation(double Latitude, double Longitude, double? Accu
     /// Accuracy passes through as reported and stays null when the platform gives no accuracy
     /// value.
     /// </summary>
-    public static GeoLocation FromMauiLocation(Location location) =>
+    public static GeoLocation FromMauiLocation(Microsoft.Maui.Devices.Sensors.Location location) =>
         new(location.Latitude, location.Longitude, location.Accuracy);
 }

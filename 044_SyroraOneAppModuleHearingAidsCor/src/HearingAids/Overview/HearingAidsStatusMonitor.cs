@@ -108,7 +108,7 @@ namespace Syrora.OneApp.Module.HearingAids.Core.HearingAids.Overview
             hearingAidBindable.State = connectionStatus switch
             {
                 null => HiState.Unpaired,
-                InChargerStatus s => s.ChargingDone ? HiState.ChargedInReadiness : HiState.Charging,
+                InChargerStatus s => s.ChargingDone ? HiState.FullyCharged : HiState.Charging,
                 ActivatedStatus => HiState.Activated,
                 IncompatibleStatus => HiState.Incompatible,
                 _ => HiState.Disconnected

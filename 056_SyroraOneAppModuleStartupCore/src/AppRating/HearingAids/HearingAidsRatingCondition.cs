@@ -76,7 +76,7 @@ public sealed class HearingAidsRatingCondition : IAppRatingCondition
             return false;
         }
 
-        if (parameters.NoTvaRequired && programs.Any(x => x.ProgramCategory == ProgramCategory.ThreeSixty))
+        if (parameters.NoTvaRequired && programs.Any(x => x.ProgramCategory == ProgramCategory.TelevisionStreamer))
         {
             return false;
         }

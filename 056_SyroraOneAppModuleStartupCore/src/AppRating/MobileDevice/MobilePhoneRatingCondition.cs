@@ -1,7 +1,9 @@
+#if ANDROID
 using Android.App;
 using Android.Content;
 using Android.Runtime;
 using Android.Views;
+#endif
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.MobileDevice.Contracts;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.KeepAppAlive;
@@ -85,6 +87,9 @@ public sealed class MobilePhoneRatingCondition : IAppRatingCondition
     // https://github.com/xamarin/xamarin-android/issues/2240
     private static double GetScreenSize()
     {
+#if !ANDROID
+        return 0;
+#else
         var context = Application.Context;
         var displayMetrics = context.Resources?.DisplayMetrics;
 
@@ -110,16 +115,21 @@ public sealed class MobilePhoneRatingCondition : IAppRatingCondition
         }
 
         return 0;
+#endif
     }
 
     private static long GetMemorySize()
     {
+#if !ANDROID
+        return 0;
+#else
         var activityManager = Application.Context.GetSystemService(Context.ActivityService) as ActivityManager;
         var mi = new ActivityManager.MemoryInfo();
         // If the activity service is unavailable, TotalMem stays at its default, so the memory
         // check fails for any positive requirement.
         activityManager?.GetMemoryInfo(mi);
         return mi.TotalMem;
+#endif
     }
 
     private long GetRequiredMemorySize(AppRatingParameters parameters)

@@ -94,7 +94,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.DeviceUpgrade.Fa
                     CloseDevice(device);
                     return;
                 }
-                device.GetProduct(out var product);
+                device.GetProduct(out string product);
                 this.Log().Debug($"Cosmos DeviceArrived: Product {product} OEM {oemId}");
 
                 // Throws if the product string is not a CosmosDeviceType member; the catch below

@@ -1,22 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Galmeria.Phoenix.Aop;
+// using Galmeria.Phoenix.Aop;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectEngine;
 using Galmeria.Phoenix.BusinessLogic.DetectedInstruments;
 using Galmeria.Phoenix.BusinessLogic.DeviceUpdate;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.HiUpgradeActionQueue;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.HiUpgradeActionQueue;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.BusinessLogic.UpgradeSession;
-using Galmeria.Phoenix.CoreContracts;
-using Galmeria.Phoenix.CoreContracts.Components.LoggingService;
-using Galmeria.Phoenix.Patterns;
+// using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.CoreContracts.Components.LoggingService;
+// using Galmeria.Phoenix.Patterns;
 using Syrora.MpConfig;
-using Phoenix.ApplicationService.CosmosDevicesManagerInterface.Contracts;
+// using Phoenix.ApplicationService.CosmosDevicesManagerInterface.Contracts;
 
 namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.Callbacks
 {
@@ -100,7 +100,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.Callba
             using (hiUpgradeSessionTransaction)
             {
                 hiUpgradeSessionTransaction.Session.HasHalDetectionFailed = true;
-                this.uiCallbacks.RaiseInstrumentDetectionStatusChanged(this.hiUpgradeSessionId, this.detectId, ErrorCodeConverter.ConvertToDetectErrorCode(errorId), (Instrument[]) null);
+                this.uiCallbacks.RaiseInstrumentDetectionStatusChanged(this.hiUpgradeSessionId, this.detectId, ErrorCodeConverter.ConvertToDetectErrorCode(errorId), null);
                 this.DetectStatusChangedToCompleted(hiUpgradeSessionTransaction);
                 hiUpgradeSessionTransaction.Commit();
             }
@@ -143,7 +143,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.Callba
                     {
                         this.Log().Error(IgnoredCallMessage, "DetectStatusChanged", this.hiUpgradeSessionId);
                     }
-                    this.uiCallbacks.RaiseInstrumentDetectionStatusChanged(this.hiUpgradeSessionId, this.detectId, DetectionStatus.NotDetected, (Instrument[]) null);
+                    this.uiCallbacks.RaiseInstrumentDetectionStatusChanged(this.hiUpgradeSessionId, this.detectId, DetectionStatus.NotDetected, null);
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(status), status, null);

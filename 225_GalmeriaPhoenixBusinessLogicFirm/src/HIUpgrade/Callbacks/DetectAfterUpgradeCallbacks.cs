@@ -1,15 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Galmeria.Phoenix.Aop;
+// using Galmeria.Phoenix.Aop;
+using Galmeria.Phoenix.ApplicationService.LoggingService; // ClassLogFilter
 using Galmeria.Phoenix.BusinessLogic.DetectConnectEngine;
 using Galmeria.Phoenix.BusinessLogic.DetectedInstruments;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.BusinessLogic.UpgradeSession;
-using Galmeria.Phoenix.CoreContracts;
-using Galmeria.Phoenix.Patterns;
-using Phoenix.ApplicationService.CosmosDevicesManagerInterface.Contracts;
+// using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.Patterns;
+// using Phoenix.ApplicationService.CosmosDevicesManagerInterface.Contracts;
 
 namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.Callbacks
 {

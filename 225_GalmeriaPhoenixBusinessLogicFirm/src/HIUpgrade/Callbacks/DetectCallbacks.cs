@@ -8,7 +8,7 @@ using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.BusinessLogic.UpgradeSession;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.CoreContracts.Utilities.Carrier;
+// using Galmeria.Phoenix.CoreContracts.Utilities.Carrier;
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager;
 
 namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.Callbacks;

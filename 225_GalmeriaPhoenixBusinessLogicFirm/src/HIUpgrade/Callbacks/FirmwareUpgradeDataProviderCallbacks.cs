@@ -180,7 +180,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.Callba
                     Side,
                     RequestQueue,
                     this.Log().CreateLogging<RegisterUpgradeEndedFailedHandler>(),
-                    logEntry: null);
+                    requestRetryManager: null);
 
             ReQueueHandleCloudResponse(status, cloudResponseHandler);
         }

@@ -17,7 +17,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.Callba
     /// medium session and port. Only one operation may be pending at a time, and error callbacks
     /// are held in a queue until Close.
     /// </summary>
-    public sealed class HalHermetizationWrapper : IDeviceUpdateCallbacks, IHalHermetizationWrapper
+    public sealed partial class HalHermetizationWrapper : IDeviceUpdateCallbacks, IHalHermetizationWrapper
     {
         private readonly IDeviceUpdateCallbacks callbacks;
         private readonly IDeviceUpdateManager halManager;

@@ -44,7 +44,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.Callba
         /// <param name="previousCoreDumpFlowStatus"> The CoreDump flow status</param>
         /// <param name="mediumSessionId">Id of the medium the instrument is connected on</param>
         /// <param name="port">Connected port</param>
-        Task<(CoreDumpData, CoreDumpReadingStatus)> ReadCoreDumpsAsync(CoreDumpReadingStatus previousCoreDumpFlowStatus, string mediumSessionId, string port);
+        Task<(CoreDumpData coreDumpData, CoreDumpReadingStatus status)> ReadCoreDumpsAsync(CoreDumpReadingStatus previousCoreDumpFlowStatus, string mediumSessionId, string port);
 
         /// <summary>
         /// Updates the core dump status

@@ -59,7 +59,7 @@ internal class QueuedHalWriteImageCallbacks : UpgradeCallbacksBase, IWriteImageC
 
     public void WriteImageStatusChanged(string sessionId, string port, UpdateStatus status)
     {
-        string message = FormattableString.Invariant(
+        string message = string.Create(System.Globalization.CultureInfo.InvariantCulture,
             $"HAL callback: event->{nameof(IWriteImageCallbacks)}.{nameof(IWriteImageCallbacks.WriteImageStatusChanged)}, " +
             $"mediumConnectionId->{sessionId}, " +
             $"status->{status}");

@@ -55,7 +55,7 @@ internal abstract class UpgradeCallbacksBase : QueuedHalCallbacksBase
 
     public void UpdateError(string mediumSessionId, string port, string errorId, string infoMessage)
     {
-        string message = FormattableString.Invariant(
+        string message = string.Create(System.Globalization.CultureInfo.InvariantCulture,
             $"HAL callback: event-> {nameof(QueuedHalWriteImageCallbacks.UpdateError)}, " +
             $"mediumSessionId->{mediumSessionId}, " +
             $"errorId->{errorId}, " +

@@ -51,7 +51,7 @@ internal class WirelessUpgradeCallbacks : UpgradeCallbacksBase, IDeviceUpdateCal
 
     public void UpdateStatusChanged(string mediumSessionId, string port, DeviceUpdateStatus status)
     {
-        string message = FormattableString.Invariant(
+        string message = string.Create(System.Globalization.CultureInfo.InvariantCulture,
             $"HAL callback: event->{nameof(IDeviceUpdateCallbacks)}.{nameof(IDeviceUpdateCallbacks.UpdateStatusChanged)}, " +
             $"mediumSessionId->{mediumSessionId}, " +
             $"updateStatus->{status}");

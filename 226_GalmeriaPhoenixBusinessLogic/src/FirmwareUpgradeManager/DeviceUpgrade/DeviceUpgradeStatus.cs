@@ -13,7 +13,11 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.DeviceUpgrade {
         [EnumMember]
         UploadFailed,
         [EnumMember]
-        NoDeviceFound
+        NoDeviceFound,
+        Ok = Success,
+        UploadToDeviceFailed = UploadFailed,
+        DeviceAlreadyRemoved = 4,
+        StartServerCommunicationError = 5
     }
 
 }

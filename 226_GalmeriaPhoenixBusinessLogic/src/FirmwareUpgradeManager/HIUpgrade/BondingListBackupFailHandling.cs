@@ -10,5 +10,6 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade {
         Abort,
         [EnumMember]
         ContinueToUpgrade,
+        ContinueWithoutRestore = 2
     }
 }

@@ -15,6 +15,10 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade {
         [EnumMember]
         NoBondingList,
         [EnumMember]
-        InstrumentNotDetected
+        InstrumentNotDetected,
+        Success = Succeeded,
+        NothingToRestore = NoBondingList,
+        NotReconnected = 4,
+        NotStarted = 5
     }
 }

@@ -15,5 +15,9 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade {
         CloudResponseLatency,
         [EnumMember]
         Completed,
+        Default = 4,
+        Failed = 5,
+        FetchingHiInformationFromCloud = 6,
+        NotDetected = 7
     }
 }

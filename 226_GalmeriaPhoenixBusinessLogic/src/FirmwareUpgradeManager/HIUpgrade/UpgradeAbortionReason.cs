@@ -7,7 +7,8 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade {
     [DataContract]
     public enum UpgradeAbortionReason {
         [EnumMember]
-        DecisionMaker
+        DecisionMaker,
+        Manual = 1
 
     }
 

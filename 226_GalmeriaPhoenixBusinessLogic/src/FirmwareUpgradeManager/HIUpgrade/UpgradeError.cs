@@ -60,6 +60,28 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade {
         /// For rechargeable hearing instrument where the upcoming upgrade can be performed, but some data may be lost if said upgrade cannot be restored by the end of the upcoming upgrade attempt
         /// </summary>
         [EnumMember]
-        InstrumentLowBatteryRechargeableSuggestion
+        InstrumentLowBatteryRechargeableSuggestion,
+        Undefined = Unknown,
+        BatteryLevelTooLow = InstrumentLowBattery,
+        BadResponseOnPackageInformationFetch = 13,
+        ClientErrorOnPackageInformationFetch = 14,
+        CloudErrorOnPackageInformationFetch = 15,
+        CloudIsUnderMaintenance = 16,
+        CloudTimeOutOnPackageInformationFetch = 17,
+        CommunicationLost = 18,
+        CouldNotDetect = 19,
+        MediumUndefined = 20,
+        PackageNotFound = 21,
+        RetryFailedRechargeableAirWearMaster = 22,
+        RetryFailedRechargeableNotAirWearMaster = 23,
+        Unexpected = 24,
+        Unspecified = 25,
+        UpdateAborted = 26,
+        UpdateApiCloudError = 27,
+        UpdateApiConnectionError = 28,
+        UpdateApiNotAuthorizedError = 29,
+        UpdateApiServiceCertificateError = 30,
+        UpdateApiTimeoutError = 31,
+        UpdateApiTokenExpiredError = 32
     }
 }

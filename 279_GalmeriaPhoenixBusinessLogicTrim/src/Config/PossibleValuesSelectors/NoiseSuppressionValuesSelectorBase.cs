@@ -35,6 +35,14 @@ internal class NoiseSuppressionValuesSelectorBase : IPossibleStringValuesSelecto
     }
 
     /// <summary>
+    /// Selectors with only the new FVM/PTM variations (no old variations).
+    /// </summary>
+    protected NoiseSuppressionValuesSelectorBase(Lazy<IQueryVariabilityModel> queryVariabilityModel, ILogging logging, string name, string vmSchemaVar, string ptmSchemaVar)
+        : this(queryVariabilityModel, logging, name, null, null, vmSchemaVar, ptmSchemaVar)
+    {
+    }
+
+    /// <summary>
     /// These hooks let subclasses rename values between old PTM, old FVM and product names. By
     /// default they pass values through unchanged.
     /// </summary>

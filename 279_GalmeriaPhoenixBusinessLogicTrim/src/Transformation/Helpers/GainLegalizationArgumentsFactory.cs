@@ -152,7 +152,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation.Helpers
         /// KpMedium and then reads KpLoud and KpVeryLoud, so the three must be present or absent
         /// together.
         /// </summary>
-        public static GetLegalizedGainArguments CreateLegalizationArguments(TrimmerArgumentsBase arguments, LegalizerGainLimits gainLimits, double[][] priority)
+        public static GetLegalizedGainArguments CreateLegalizationArguments(TrimmerArgumentsBase arguments, LegalizerGainLimits gainLimits, double[][] priority = null)
         {
             VectorDoubleProdRegs kpProdReg = ProdRegsUtil.GetProdReg<VectorDoubleProdRegs>(arguments.AccessibleProdRegs, "KP");
             VectorDoubleProdRegs kpMedium = ProdRegsUtil.GetProdRegIfPossible<VectorDoubleProdRegs>(
@@ -174,7 +174,8 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation.Helpers
                        KpMedium = kpMedium,
                        KpLoud = kpLoud,
                        KpVeryLoud = kpVeryLoud,
-                       Priority = priority,
+                       // Without a priority every level and frequency gets the same priority (1).
+                       Priority = priority ?? map.Value.Select(row => row.Select(_ => 1d).ToArray()).ToArray(),
                        Map = map.Value.Copy(),
                        LinearVentCompensation = linearVentCompensation,
                        NonLinearVentCompensation = nonLinearVentCompensation,

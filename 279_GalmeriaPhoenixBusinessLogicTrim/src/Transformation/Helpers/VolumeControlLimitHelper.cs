@@ -154,7 +154,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation.Helpers
          IGainLegalizer gainLegalizer,
          MatrixDoubleProdRegs gainProdRegs)
       {
-         var limitsArguments = GainLegalizationArgumentsFactory.CreateLimitsArguments(localArguments, returnOldLegalization: true);
+         var limitsArguments = GainLegalizationArgumentsFactory.CreateLimitsArguments(localArguments, useFeedbackLimitAsMaxLimit: true);
 
          var gainLimits = gainLegalizer.GetGainLimits(limitsArguments);
 

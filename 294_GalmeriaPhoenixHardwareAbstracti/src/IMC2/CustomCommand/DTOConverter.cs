@@ -4,7 +4,7 @@ using System.Linq;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2.CustomCommand.ProbeGuide;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemServiceAccessor;
-using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.Utilities;
+// using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.Utilities;
 
 namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2.CustomCommand
 {

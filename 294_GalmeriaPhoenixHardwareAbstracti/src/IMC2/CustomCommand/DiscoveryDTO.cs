@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2.CustomCommand.ProbeGuide;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemServiceAccessor;
-using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.Utilities;
+// using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.Utilities;
 
 namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2.CustomCommand
 {

@@ -41,6 +41,8 @@ public class FiftyPercentBatteryNotificationToggleConsent : IToggleConsent
     /// <summary>
     /// Null means the consent state is unknown; the trigger treats that as disabled.
     /// </summary>
+    public Task<bool> IsFeatureSupported() => Task.FromResult(true);
+
     public Task<bool?> IsGrantedAsync() => _batteryNotificationConsentManager.IsEnabledAsync(BatteryNotificationType.FiftyPercent);
 
     public Task StartGrantFlowAsync() => _batteryNotificationConsentManager.EnableAsync(BatteryNotificationType.FiftyPercent);

@@ -42,6 +42,8 @@ public sealed class LowBatteryNotificationToggleConsent : IToggleConsent
     /// <summary>
     /// Null means the consent state is unknown; the trigger treats that as disabled.
     /// </summary>
+    public Task<bool> IsFeatureSupported() => Task.FromResult(true);
+
     public Task<bool?> IsGrantedAsync() => _batteryNotificationConsentManager.IsEnabledAsync(BatteryNotificationType.LowBattery);
     
     public Task StartGrantFlowAsync() => _batteryNotificationConsentManager.EnableAsync(BatteryNotificationType.LowBattery);

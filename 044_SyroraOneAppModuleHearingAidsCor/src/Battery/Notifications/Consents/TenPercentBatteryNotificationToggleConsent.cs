@@ -39,6 +39,8 @@ public class TenPercentBatteryNotificationToggleConsent : IToggleConsent
     /// <summary>
     /// Null means the consent state is unknown; the trigger treats that as disabled.
     /// </summary>
+    public Task<bool> IsFeatureSupported() => Task.FromResult(true);
+
     public Task<bool?> IsGrantedAsync() => _batteryNotificationConsentManager.IsEnabledAsync(BatteryNotificationType.TenPercent);
 
     public Task StartGrantFlowAsync() => _batteryNotificationConsentManager.EnableAsync(BatteryNotificationType.TenPercent);

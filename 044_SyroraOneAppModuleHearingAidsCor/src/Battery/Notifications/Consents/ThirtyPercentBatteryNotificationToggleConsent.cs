@@ -42,6 +42,8 @@ public class ThirtyPercentBatteryNotificationToggleConsent : IToggleConsent
     /// <summary>
     /// Null means the consent state is unknown; the trigger treats that as disabled.
     /// </summary>
+    public Task<bool> IsFeatureSupported() => Task.FromResult(true);
+
     public Task<bool?> IsGrantedAsync() => _batteryNotificationConsentManager.IsEnabledAsync(BatteryNotificationType.ThirtyPercent);
 
     public Task StartGrantFlowAsync() => _batteryNotificationConsentManager.EnableAsync(BatteryNotificationType.ThirtyPercent);

@@ -33,6 +33,8 @@ public class TwentyPercentBatteryNotificationToggleConsent : IToggleConsent
     /// </summary>
     public ToggleViabilities Viabilities => ToggleViabilities.Settings;
 
+    public Task<bool> IsFeatureSupported() => Task.FromResult(true);
+
     public Task<bool?> IsGrantedAsync()
         => _batteryNotificationConsentManager.IsEnabledAsync(BatteryNotificationType.TwentyPercent);
 

@@ -14,7 +14,7 @@ using Galmeria.Phoenix.Composition;
 namespace Galmeria.Phoenix.BusinessLogic.DemoFlex
 {
     [Export("Implementation", typeof(IDemoFlexManager), IsSingleton = true)]
-    internal class DemoFlexManager: IDemoFlexManager, ILoggable
+    internal partial class DemoFlexManager: IDemoFlexManager, ILoggable
     {
         private readonly IUpgradeControllerFactory upgradeControllerFactory;
         private readonly IUpgraderConfiguration upgraderConfiguration;

@@ -1,0 +1,5 @@
+namespace Syrora.OneApp.Module.Contracts.Authentication;
+
+public interface IMyProfileFacade : IModuleFacade
+{
+}

@@ -1,0 +1,5 @@
+namespace Syrora.OneApp.Module.Contracts.InAppNotifications;
+
+public interface IInAppNotificationsFacade : IModuleFacade
+{
+}

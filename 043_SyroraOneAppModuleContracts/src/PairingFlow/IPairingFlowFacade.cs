@@ -1,0 +1,5 @@
+namespace Syrora.OneApp.Module.Contracts.PairingFlow;
+
+public interface IPairingFlowFacade : IModuleFacade<PairingFlowCallbacks>
+{
+}

@@ -1,0 +1,5 @@
+namespace Syrora.OneApp.Module.Contracts.RemoteAssistance;
+
+public interface IRemoteAssistanceFacade : IModuleFacade
+{
+}

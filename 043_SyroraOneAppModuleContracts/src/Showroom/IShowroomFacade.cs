@@ -1,0 +1,5 @@
+namespace Syrora.OneApp.Module.Contracts.Showroom;
+
+public interface IShowroomFacade : IModuleFacade
+{
+}

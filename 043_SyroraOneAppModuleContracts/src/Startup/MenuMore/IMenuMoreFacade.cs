@@ -1,0 +1,5 @@
+namespace Syrora.OneApp.Module.Contracts.Startup.MenuMore;
+
+public interface IMenuMoreFacade : IModuleFacade
+{
+}
