@@ -73,6 +73,8 @@ namespace Syrora.MpHal.FittingManager
         EndUserSettingsOnly,
         Default,
         BypassFittingStateCheck,
+        // Options the hardware-abstraction facade maps from Phoenix (h10b).
+        Cached = 4, FromDevice = 5,
 
     }
 
@@ -93,6 +95,8 @@ namespace Syrora.MpHal.FittingManager
         DefaultIsi,
         TargetIsi,
         UserMemory,
+        // Options the hardware-abstraction facade maps to and from Phoenix (h10b).
+        ToCachedAndQuickSyncImage = 8, ToCachedImage = 9, ToHi = 10, ToQuickSyncImage = 11,
     }
 
     /// <summary>
@@ -108,6 +112,8 @@ namespace Syrora.MpHal.FittingManager
         AudibleAndPersisted,
         None,
         DefaultIsi,
+        // Options the hardware-abstraction facade maps from Phoenix (h10b).
+        FromCachedImage = 4, FromQuickSyncImage = 5,
     }
 
     /// <summary>

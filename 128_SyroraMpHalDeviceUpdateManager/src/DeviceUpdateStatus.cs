@@ -24,4 +24,6 @@ public enum DeviceUpdateStatus
     UpdateFinished,
     UpdateInProgress,
     TerminatingUpdate,
+    // States the hardware-abstraction facade maps to Phoenix (h10b).
+    Unknown = 5, Ok = 6, PrimaryUpdateChecksumInvalid = 7, MaintenanceUpdateChecksumInvalid = 8,
 }

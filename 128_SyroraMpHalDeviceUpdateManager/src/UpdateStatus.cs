@@ -17,4 +17,6 @@ public enum UpdateStatus
     [EnumMember] Failed = 2,
     Successful,
     InProgress,
+    // States the hardware-abstraction facade maps to Phoenix (h10b).
+    Idle = 2, Aborted = 3, Finished = 4, DFU_Finished = 5,
 }

@@ -160,6 +160,9 @@ namespace Syrora.MpHal.HIConnectionManager
 		Connecting,
 		Ready,
 		Failed,
+		// States the hardware-abstraction facade maps to Phoenix (h10b).
+		OK = 13, InstrumentCommunicationFailure = 14, NotListeningForInstrument = 15, InstrumentNotPresent = 16, OnlyPartialInstrumentPresent = 17,
+		IncompatibleInstrument = 18, ConnectionFailed = 19, NotConnected = 20, CommunicationFaulted = 21, CommunicationModuleFaulted = 22,
 	}
 
 	[DataContract]
@@ -172,6 +175,8 @@ namespace Syrora.MpHal.HIConnectionManager
 		[EnumMember]
 		Aborted,
 		Failed,
+		// Detection loop states the hardware-abstraction facade maps to Phoenix (h10b).
+		NoDetectionLoopRunning = 4, DetectionLoopRunning = 5, DetectionLoopPaused = 6,
 	}
 
 	[DataContract]
@@ -195,6 +200,8 @@ namespace Syrora.MpHal.HIConnectionManager
 		IncomingDisconnect,
 		AirTransport,
 		OcclusionControl,
+		// Options the hardware-abstraction facade maps from Phoenix (h10b).
+		Disconnect = 11, EnterListenMode = 12, CoreDump = 13, Restart = 14, RestartFactorySettingsRestore = 15, RestartSoftReset = 16,
 	}
 
 	/// <summary>

@@ -1,4 +1,5 @@
 using System.Reactive;
+using DryIoc;
 using System.Reactive.Linq;
 using ICSharpCode.SharpZipLib.Zip;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
@@ -70,6 +71,30 @@ public sealed class ModuleJobTests
         var cached = await host.Resolve<IKillswitchCapabilityProvider>().KillswitchCapability.FirstAsync();
         Assert.True(cached.ApplicationDeactivated);
         await host.Resolve<ICounterRepository>().GetLastCounterFor("none", SamplingType.Daily);
+    }
+
+    [Fact]
+    public async Task BatteryTimeLeftIsShownPessimisticAndRoundedToTheDisplaySteps()
+    {
+        using var host = new AppHost();
+        Syrora.OneApp.Module.HearingAids.Core.HearingAidsCoreComposition.Configure(host.Container);
+        // The instruments' battery estimate comes through the HAL wrapper (026, not built): a plain instrument stand-in.
+        host.Container.RegisterInstance<Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery.IBatteryTimeTracker>(
+            new InstrumentBatteryTime(new(TimeSpan.FromMinutes(100), null)));
+
+        var shown = await host.Resolve<Syrora.OneApp.Module.HearingAids.Core.Battery.IBatteryDisplayTimeTracker>().FirstAsync();
+
+        Assert.Equal(TimeSpan.FromMinutes(90), shown.Left);
+        Assert.Null(shown.Right);
+    }
+
+    private sealed class InstrumentBatteryTime(Syrora.OneApp.Lib.Hal.Session.Contracts.HiData<TimeSpan?> estimate)
+        : Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery.IBatteryTimeTracker
+    {
+        public bool IsSupported() => true;
+
+        public IDisposable Subscribe(IObserver<Syrora.OneApp.Lib.Hal.Session.Contracts.HiData<TimeSpan?>> observer) =>
+            Observable.Return(estimate).Subscribe(observer);
     }
 
     private static Counter Counter(string serialNumber, long session, TimeSpan wearTime, DateTimeOffset sessionEnd) =>

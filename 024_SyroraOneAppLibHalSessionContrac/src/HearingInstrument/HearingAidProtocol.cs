@@ -9,5 +9,6 @@ namespace Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument
         GATT = 0,
         UTL = 1,
         UTL2 = 2,
+        CrosCommon = 3,
     }
 }

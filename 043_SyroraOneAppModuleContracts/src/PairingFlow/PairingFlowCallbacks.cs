@@ -9,5 +9,6 @@ namespace Syrora.OneApp.Module.Contracts.PairingFlow;
 public sealed record PairingFlowCallbacks(
 	Func<Task>? PairingFlowCompletionHandler,
 	bool RemovePairedDevices = false,
-	bool IsForcePairingViaSupportFlow = false
+	bool IsForcePairingViaSupportFlow = false,
+	bool IsEntryPointFlow = false
 );

@@ -21,7 +21,7 @@ namespace Syrora.OneApp.Module.HearingAids.Core.FindMyHearingAids
             // IsEntryPointFlow marks the pairing as started from the entry point.
             PairCommand = ReactiveCommand.CreateFromTask(async () =>
             {
-                await entryPointNavigationFlow.GoToPairingFlow(new PairingFlowCallbacks(IsEntryPointFlow: true));
+                await entryPointNavigationFlow.GoToPairingFlow(new PairingFlowCallbacks(PairingFlowCompletionHandler: null, IsEntryPointFlow: true));
                 await findMyHearingAidsFlow.FinishFlow();
             });
         }

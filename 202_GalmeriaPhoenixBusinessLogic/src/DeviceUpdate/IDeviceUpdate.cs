@@ -40,7 +40,9 @@ namespace Galmeria.Phoenix.BusinessLogic.DeviceUpdate
         OperationFailed = Failed,
         ApplyUpdateSucceeded = 5,
         BeginSucceeded = 6,
-        EndSucceeded = 7
+        EndSucceeded = 7,
+        // States the hardware-abstraction facade maps from the HAL (h10b).
+        Unknown = 8, Ok = 9, UpdateInProgress = 10, PrimaryUpdateChecksumInvalid = 11, MaintenanceUpdateChecksumInvalid = 12
     }
 
     /// <summary>
@@ -65,6 +67,8 @@ namespace Galmeria.Phoenix.BusinessLogic.DeviceUpdate
         /// Represents device update was failed.
         /// </summary>
         [EnumMember]
-        Failed
+        Failed,
+        // States the hardware-abstraction facade maps from the HAL (h10b).
+        NotStarted = 3, Aborted = 4
     }
 }

@@ -32,6 +32,8 @@ namespace Galmeria.Phoenix.BusinessLogic.Fitting
         /// </summary>
         PersistOnly,
         None,
+        // Options the hardware-abstraction facade maps to and from the HAL (h10b).
+        ToCachedAndQuickSyncImage = 5, ToCachedImage = 6, ToHi = 7, ToQuickSyncImage = 8,
     }
 
     /// <summary>
@@ -51,6 +53,8 @@ namespace Galmeria.Phoenix.BusinessLogic.Fitting
         /// Scenariors: FireFly scenario: trying different controls, finally store the instrument setting using the 'Keep changes' button.
         /// </summary>
         [EnumMember]
-        AudibleAndPersisted
+        AudibleAndPersisted,
+        // Options the hardware-abstraction facade maps to the HAL (h10b).
+        FromCachedImage = 2, FromQuickSyncImage = 3, Immediately = 4, WaitForDataProcessing = 5
     }
 }

@@ -85,6 +85,9 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         [EnumMember]
         DeviceUpdate,
         Aborted,
+        // States the hardware-abstraction facade maps from the HAL (h10b).
+        OK = 11, InstrumentCommunicationFailure = 12, NotListeningForInstrument = 13, InstrumentNotPresent = 14, OnlyPartialInstrumentPresent = 15,
+        IncompatibleInstrument = 16, ConnectionFailed = 17, NotConnected = 18, CommunicationFaulted = 19, CommunicationModuleFaulted = 20, Hello = 21,
 
     }
 
@@ -138,7 +141,9 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         Soft,
         BatteryProtection,
         KillCommunication,
-        RebootDetected = 9
+        RebootDetected = 9,
+        // Options the hardware-abstraction facade maps to the HAL (h10b).
+        Disconnect = 10, EnterListenMode = 11, CoreDump = 12, Restart = 13, RestartFactorySettingsRestore = 14, RestartSoftReset = 15
     }
 
     /// <summary>
@@ -193,7 +198,9 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         [EnumMember]
         Aborted,
         NoInstrumentFound,
-        LastInstrumentDetected
+        LastInstrumentDetected,
+        // Detection loop states the hardware-abstraction facade maps from the HAL (h10b).
+        NoDetectionLoopRunning = 5, DetectionLoopRunning = 6, DetectionLoopPaused = 7
     }
 
     /// <summary>

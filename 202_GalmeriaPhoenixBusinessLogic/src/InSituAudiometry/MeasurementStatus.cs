@@ -22,6 +22,8 @@ namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometry
         /// Indicates a talk over condition is detected.
         /// </summary>
         [EnumMember]
-        TalkOver
+        TalkOver,
+        // Other names the hardware-abstraction facade uses for the same values (h10b).
+        NotStarted = Ready, Done = Stopped, InProgress = TalkOver
     }
 }

@@ -21,4 +21,6 @@ public enum DeviceDataRetrievalOption
     [EnumMember]
     EndUserSettingsOnly,
     None,
+    // Options the hardware-abstraction facade maps to the HAL (h10b).
+    Cached = 3, FromDevice = 4,
 }

@@ -193,7 +193,7 @@ public sealed class BatteryNotificationsConsentManager : IBatteryNotificationCon
     private async Task EnableIfNeverSet(ILocalSettingConsentDefinition consentDefinition)
     {
         var status = await _consentStorage.IsGrantedAsync(consentDefinition);
-        if (status == ConsentStatus.NeverSet)
+        if (status == ConsentStatus.NotShowed)
         {
             await _consentStorage.GrantAsync(consentDefinition);
         }
@@ -207,7 +207,7 @@ public sealed class BatteryNotificationsConsentManager : IBatteryNotificationCon
     {
         return Observable
             .FromAsync(() => _consentStorage.IsGrantedAsync(consentDefinition))
-            .Where(status => status == ConsentStatus.NeverSet)
+            .Where(status => status == ConsentStatus.NotShowed)
             .DoAsync(_ => _consentStorage.GrantAsync(consentDefinition));
     }
 }

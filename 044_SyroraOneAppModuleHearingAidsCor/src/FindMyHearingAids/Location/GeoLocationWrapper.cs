@@ -34,7 +34,7 @@ public class GeoLocationWrapper : IGeoLocationWrapper
         // from here.
         try
         {
-            logger.LogOperationStarted(context: nameof(GetLocationAsync));
+            logger.LogOperationStarted(caller: nameof(GetLocationAsync));
             var request = new GeolocationRequest(Accuracy, GeolocationRequestTimeout);
             // A null reading from the platform also ends in a null result, without a failure log.
             if (await geolocation.GetLocationAsync(request) is var location && location is not null)
@@ -46,7 +46,7 @@ public class GeoLocationWrapper : IGeoLocationWrapper
         }
         catch (Exception ex)
         {
-            logger.LogOperationFailed(ex, context: nameof(GetLocationAsync));
+            logger.LogOperationFailed(ex, caller: nameof(GetLocationAsync));
         }
 
         return null;

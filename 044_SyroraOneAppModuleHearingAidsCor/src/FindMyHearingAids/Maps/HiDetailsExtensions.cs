@@ -15,6 +15,6 @@ public static class HiDetailsExtensions
     /// </summary>
     public static HiDetails CreateWithNewPosition(this HiDetails hiDetails, double newLongitude, double newLatitude)
     {
-        return hiDetails with { Longitude = newLongitude, Latitude = newLatitude };
+        return hiDetails with { Location = new Microsoft.Maui.Devices.Sensors.Location(newLatitude, newLongitude) };
     }
 }
