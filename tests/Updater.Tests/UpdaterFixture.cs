@@ -11,6 +11,9 @@ using Galmeria.Genesis.SoftwareUpdater.VersionManager;
 using UpdateWebService;
 using Xunit;
 
+// Mono can crash when several test classes load assemblies at once: run the classes one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// One company data folder (from FittingDataDir in App.config), the update web server stand-in on
 /// loopback, the download service (305) on its IPC port in this process and one download facade
