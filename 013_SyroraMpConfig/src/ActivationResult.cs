@@ -23,7 +23,11 @@ public class ActivationResult
         /// <summary>
         /// No operation done
         /// </summary>
-        None
+        None,
+        // Names callers use (h8c)
+        Activated = Activation,
+        Deactivated = Deactivation,
+        AlreadyActivatedOrDeactivated = 3,
     }
 
     /// <summary>

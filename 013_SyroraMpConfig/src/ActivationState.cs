@@ -15,6 +15,16 @@ namespace Syrora.MpConfig
         Unknown,
         Activated = Selectable,
         Enabled = Detectable,
-        ToBeActivated = DelayedActivated
+        ToBeActivated = DelayedActivated,
+        // Names callers use (h8c)
+        Active = Selectable,
+        DelayedActivation = DelayedActivated,
+        Undetectable = 8,
+        // Names callers use (h8c)
+        Hidden = 9,
+        Authorized = Selectable,
+        Unauthorized = Disabled,
+        Delayed = DelayedActivated,
+        AutoActivated = 10
     }
 }

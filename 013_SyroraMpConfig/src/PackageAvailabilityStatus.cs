@@ -25,6 +25,7 @@ namespace Syrora.MpConfig
         /// The package was found and is present (the UTL contracts updater's name for <see cref="Available"/>).
         /// </summary>
         Found = Available,
+        Ok = Available,
         /// <summary>
         /// The package was downloaded but could not be recorded.
         /// </summary>

@@ -2,7 +2,9 @@ namespace Syrora.OneApp.Lib.Hal.Pairing.Contracts;
 
 public interface IBleDevicesManager
 {
-    Task SubscribeToBleEvents();
+    Task SubscribeToBleEvents(string[] ports = null);
+
+    void UnsubscribeFromBleEvents(string port);
 
     Task<string[]> GetBleConnectedPortsAsync();
     

@@ -23,6 +23,7 @@ public interface IPairingManager
     Task<bool> UnpairHearingInstrumentsAsync();
     Task<InstrumentsGroup> LoadSessionFromCacheAsync();
     Task<bool> AnyBleConnectedDevicesMatchCached();
+    Task<bool> ShouldUnpairHearingAidsAsync();
     Task RestoreHearingInstrumentsFromCacheAsync(InstrumentsGroup instrumentsGroup);
     Task SubscribeToBleEvents();
 }

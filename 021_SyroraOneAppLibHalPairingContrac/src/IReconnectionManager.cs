@@ -5,7 +5,11 @@ namespace Syrora.OneApp.Lib.Hal.Pairing.Contracts;
 public interface IReconnectionManager
 {
     /// <summary>
-    /// The Unit result signals completion only; no data comes back.
+    /// Completion only; no data comes back. withDetection detects the instruments again before connecting.
     /// </summary>
-    Task<Unit> ReconnectAsync(string[] bleConnectedDevicesPorts, CancellationToken cancellationToken);
+    Task ReconnectAsync(string[] bleConnectedDevicesPorts, bool withDetection = false, CancellationToken cancellationToken = default);
+
+    Task ForceReconnectAsync(string port);
+
+    void CancelActiveTasks();
 }

@@ -1,5 +1,8 @@
 using DryIoc;
+using DryIoc.Microsoft.DependencyInjection;
+#if ANDROID
 using Syrora.MpHal.Composition.Android;
+#endif
 using Microsoft.Extensions.DependencyInjection;
 
 // ReSharper disable once CheckNamespace
@@ -21,8 +24,15 @@ public static class HalWrapperComposition
         // Android platform registrations go into the collection before the MpConfig ones, so where
         // both register the same service the container resolves whichever its Populate rules pick
         // from this order.
+#if ANDROID
         new ContainerConfiguration().Configure(halServices);
         MpConfig.Composition.ContainerConfiguration.Configure(halServices, MpConfig.Core.DataAccessorType.Android);
+#else
+        // Elsewhere the host supplies the medium (IMediumService, IMediumDetection); the rest is the common composition.
+        new Syrora.MpHal.Composition.Common.ContainerConfiguration().Configure(halServices);
+        new Syrora.MpHal.MediumDetectionManager.Composition.ContainerConfiguration().Configure(halServices);
+        MpConfig.Composition.ContainerConfiguration.Configure(halServices);
+#endif
         // Populate needs the collection fully built; registrations added to halServices after this
         // line never reach the container.
         container.Populate(halServices);

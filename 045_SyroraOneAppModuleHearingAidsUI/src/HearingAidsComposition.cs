@@ -1,4 +1,4 @@
-using CommunityToolkit.Maui.Views;
+// using CommunityToolkit.Maui.Views; (no such namespace; nothing used from it)
 using Syrora.OneApp.Lib.UI.Navigation.Extensions;
 using Syrora.OneApp.Lib.UI.Notifications;
 using Syrora.OneApp.Module.HearingAids.Core;

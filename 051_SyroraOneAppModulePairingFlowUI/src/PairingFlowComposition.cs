@@ -1,6 +1,6 @@
 using Syrora.OneApp.Lib.UI.Navigation.Extensions;
 using Syrora.OneApp.Module.PairingFlow.Core;
-using Syrora.OneApp.Module.PairingFlow.Core.Context.Flow;
+// using Syrora.OneApp.Module.PairingFlow.Core.Context.Flow; (no such namespace; nothing used from it)
 using Syrora.OneApp.Module.PairingFlow.Core.Flow.AndroidFlow;
 using Syrora.OneApp.Module.PairingFlow.Core.Flow.SharedFlow;
 using Syrora.OneApp.Module.PairingFlow.UI.Views;

@@ -1,7 +1,7 @@
 using Syrora.OneApp.Module.WatchIntegration.Core.Encoding;
 using Syrora.OneApp.Module.WatchIntegration.Core.StateTracking;
 using Syrora.OneApp.Module.WatchIntegration.Core.StateTracking.Data;
-using Syrora.OneApp.Module.WatchIntegration.Core.StateTracking.Providers;
+// using Syrora.OneApp.Module.WatchIntegration.Core.StateTracking.Providers; (no such namespace; nothing used from it)
 using Syrora.OneApp.Module.WatchIntegration.Core.StateTracking.Trackers;
 using Syrora.OneApp.Module.WatchIntegration.Core.WatchIntents;
 using Syrora.OneApp.Lib.WatchIntegration.Contracts;

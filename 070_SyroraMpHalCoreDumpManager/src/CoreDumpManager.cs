@@ -108,7 +108,10 @@ namespace Syrora.MpHal.CoreDumpManager
         /// dotted paths, as in "Input.Foo".
         /// </summary>
         [EnumMember]            
-        EnrichedQueryable
+        EnrichedQueryable,
+        Text = 3,
+        Integer = 4,
+        Float = 5
     }
 
     /// <summary>

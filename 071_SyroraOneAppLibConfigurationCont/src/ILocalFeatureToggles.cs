@@ -18,6 +18,7 @@ public interface ILocalFeatureToggles
     bool IsTextBatteryNotificationEnabled { get; }
     bool IsWfuEnabled { get; }
     bool IsRemoteAssistanceEnabled { get; }
+    bool IsMarketingConsentEnabled { get; }
     bool IsAccountCreationEnabled { get; }
     bool IsMicEqualiserEnabled { get; }
     bool AreLogsAttachedToCustomerSupportEmail { get; }

@@ -16,6 +16,8 @@ namespace Galmeria.Phoenix.Application.StateMachineEngine
         // Other names the callers use for the same values.
         Inactive = Created,
         Parsing = Initializing,
-        DISPOSED = Stopped
+        DISPOSED = Stopped,
+        WaitingForMainWindowShow = Ready,
+        Done = Stopped
     }
 }

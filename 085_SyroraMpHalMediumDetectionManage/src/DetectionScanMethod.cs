@@ -13,5 +13,13 @@ public enum DetectionScanMethod
     [EnumMember]
     OnlyOneOfEachDevice = 1,
     [EnumMember]
-    QuickScan = 2
+    QuickScan = 2,
+    Normal = 3,
+    Wireless = 4,
+    Wired = 5,
+    MfD = 6,
+    Full = FullScan,
+    Quick = QuickScan,
+    NormalScan = Normal,
+    Medium = 7
 }

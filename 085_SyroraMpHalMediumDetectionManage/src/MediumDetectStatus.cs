@@ -13,4 +13,6 @@ public enum MediumDetectStatus
     [EnumMember]
     Completed,
     Aborted,
+    MediumInStandby = 3,
+    SearchingForMedium = 4
 }

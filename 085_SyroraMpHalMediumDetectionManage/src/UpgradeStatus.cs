@@ -13,5 +13,8 @@ public enum UpgradeStatus
     [EnumMember]
     Completed,
     [EnumMember]
-    Failed
+    Failed,
+    FirmwareIsUpToDate = 3,
+    DownloadingFirmware = 4,
+    UpgradePerformed = 5
 }

@@ -1,7 +1,7 @@
 using DryIoc;
 using Syrora.OneApp.Module.Contracts.PairingFlow;
-using Syrora.OneApp.Module.PairingFlow.Core.Enums;
-using Syrora.OneApp.Lib.UI.Core.Composition;
+// using Syrora.OneApp.Module.PairingFlow.Core.Enums; (no such namespace; nothing used from it)
+// using Syrora.OneApp.Lib.UI.Core.Composition; (no such namespace; nothing used from it)
 using Syrora.OneApp.Lib.InternalFramework;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts;
@@ -11,16 +11,16 @@ using Syrora.OneApp.Lib.UI.Core.VisualLayer.HearingAidsProcessIndicator;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.UI.Core.Utils.Progress;
 using System.Reactive.Linq;
-using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument.HiService;
+// using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument.HiService; (no such namespace; nothing used from it)
 using Syrora.OneApp.Module.PairingFlow.Core.LogPoints;
 using Syrora.OneApp.Lib.LogPoints.Contracts;
-using Syrora.OneApp.Lib.Storage.Contracts.Store;
+// using Syrora.OneApp.Lib.Storage.Contracts.Store; (no such namespace; nothing used from it)
 using Syrora.OneApp.Lib.Storage.Contracts.Migration;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument.HiGroup;
 using Syrora.OneApp.Lib.Storage.Contracts.Database;
 using Syrora.OneApp.Lib.MobileDevice.Contracts;
 using Syrora.OneApp.Lib.Hal.Pcs.Contracts;
-using Syrora.OneApp.Lib.Configuration.Contracts.Cache;
+// using Syrora.OneApp.Lib.Configuration.Contracts.Cache; (no such namespace; nothing used from it)
 using Syrora.OneApp.Module.PairingFlow.Core.Flow;
 using Syrora.OneApp.Module.PairingFlow.Core.Flow.SharedFlow;
 using Syrora.OneApp.Module.PairingFlow.Core.Flow.AndroidFlow;

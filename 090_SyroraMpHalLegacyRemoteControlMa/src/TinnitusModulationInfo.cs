@@ -25,7 +25,12 @@ public enum TinnitusModulationType
     /// ordered types.
     /// </summary>
     [EnumMember]
-    Restore = 255
+    Restore = 255,
+    AlternatingMelody = 257,
+    BandNoise = 258,
+    ConstantTone = 259,
+    PeriodicMelody = 262,
+    PeriodicMelodyReverse = 263
 }
 
 /// <summary>

@@ -24,5 +24,15 @@ public interface IMfDServiceOperationPackageBuilder
         Dictionary<string, object>? input,
         out IMfDServiceOperation serviceOperation);
 
+    /// <summary>
+    /// Adds one subscribe operation per event declaration.
+    /// </summary>
+    IMfDServiceOperationPackageBuilder AddSubscribeEventOperations(params IMfDEventDeclaration[] operationDeclarations);
+
+    /// <summary>
+    /// Adds one unsubscribe operation per event declaration.
+    /// </summary>
+    IMfDServiceOperationPackageBuilder AddUnsubscribeEventOperations(params IMfDEventDeclaration[] operationDeclarations);
+
     IMfDServiceOperationPackage Build();
 }

@@ -13,18 +13,15 @@ using System.Windows.Threading;
 using System.Xml.Linq;
 using Syrora.MpConfig;
 using DryIoc;
-using Phoenix.Application.Genie.Composition.DependencyInjection.Adapters;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.Application.StateMachineEngine;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.Office;
-using Galmeria.Phoenix.BusinessLogic.OfficeInterface;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
 using Galmeria.Phoenix.Configuration.ComponentConfiguration;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
-using Galmeria.Phoenix.BusinessIntegration.DomainData;
 using ApplicationSettings = Galmeria.Phoenix.Application.ApplicationCore.Settings;
 
 namespace Galmeria.Phoenix.Application.Bootstrapper

@@ -21,6 +21,12 @@ namespace EVTENO.GENIE.DTO
         AutoPhone,
 
         [EnumMember]
-        RemoteControl
+        RemoteControl,
+        // Names callers use (h8c)
+        Mobile = 6,
+        Tablet = 7,
+        TeleCoil = 8,
+        Tv = 9,
+        Other = 10,
     }
 }

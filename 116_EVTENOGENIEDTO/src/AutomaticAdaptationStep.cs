@@ -13,6 +13,10 @@ namespace EVTENO.GENIE.DTO
         [EnumMember]
         Two,
         [EnumMember]
-        Three
+        Three,
+        // Names callers use (h8c)
+        Initial = One,
+        Refining = Two,
+        Ready = Three,
     }
 }

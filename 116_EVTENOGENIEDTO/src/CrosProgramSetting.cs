@@ -18,6 +18,11 @@ namespace EVTENO.GENIE.DTO
         Cros = 2,
 
         [EnumMember]
-        CrosAndBiCrosDisabled = 3
+        CrosAndBiCrosDisabled = 3,
+        // Names callers use (h8c)
+        NotAssociated = None,
+        MicAndStream = BiCros,
+        StreamOnly = Cros,
+        MicOnly = CrosAndBiCrosDisabled,
     }
 }

@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Syrora.MpHal.MediumService;
 using Syrora.MpHal.Ninjago.Logical;
+using Syrora.MpHal.Ninjago.Logical.Interceptor;
 using Syrora.MpHal.Ninjago.Protocol.UTL;
 
 namespace Syrora.MpHal.ChipService;
@@ -14,6 +15,16 @@ internal sealed class ChipAccessorFactory : IChipAccessorFactory
     private const string ProtocolProperty = "Protocol";
 
     private readonly IHiidFactory hiidFactory;
+
+    /// <summary>
+    /// The interceptors that keep a memory accessor's cache in line with the commands run on the instrument.
+    /// </summary>
+    private readonly IHICommandInterceptorProvider interceptorProvider = new HiCommandInterceptorProvider(
+    [
+        new EnterControlledStateHiCommandInterceptor(), new EnterControlledStateWithSessionEstablishedHiCommandInterceptor(),
+        new ExitControlledStateHiCommandInterceptor(), new OpenSopiSessionHiCommandInterceptor(), new CloseSopiSessionHiCommandInterceptor(),
+        new OpenUpdateSessionHiCommandInterceptor(), new CloseUpdateSessionHiCommandInterceptor(),
+    ]);
 
     public ChipAccessorFactory(IHiidFactory hiidFactory)
     {
@@ -35,6 +46,6 @@ internal sealed class ChipAccessorFactory : IChipAccessorFactory
 
     public IMemoryChipAccessor Create(ICoreChipAccessor coreChipAccessor)
     {
-        return new MemoryChipAccessor(coreChipAccessor);
+        return new MemoryChipAccessor(coreChipAccessor, interceptorProvider);
     }
 }

@@ -38,12 +38,13 @@ namespace Syrora.MpHal.ChipService
         /// </summary>
         [EnumMember]
         UpdatedDeviceDataUpdatePackage = 4,
-        Unknown,
-        NotInUpdateMode,
-        UpdateReady,
-        ProcessingUpdate,
-        Updated,
-        Validating,
+        // The names the update manager reads the instrument's status under (the instrument reports the values above).
+        Unknown = None,
+        NotInUpdateMode = Initial,
+        UpdateReady = 7,
+        ProcessingUpdate = UpdatingDeviceDataUpdatePackage,
+        Updated = UpdatedDeviceDataUpdatePackage,
+        Validating = 10,
         Installing,
         Applying,
         Failed,

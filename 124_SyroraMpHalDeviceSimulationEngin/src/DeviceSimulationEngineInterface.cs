@@ -24,11 +24,10 @@ namespace Syrora.MpHal.DeviceSimulationEngine
         Acoustical = Sinusoid,
         Broadband = Noise,
         WhiteNoiseComplex = Noise,
-        // Streaming (auxiliary) input alone, and mixed with the microphone input.
-        [EnumMember]
-        Audio,
-        [EnumMember]
-        Mixed,
+        // The auxiliary (telecoil/streaming) gain path's names for the same two signals: as the acoustic gain path does
+        // for Tone and Broadband, it gains a Mixed signal column by column and an Audio signal with one gain for all.
+        Audio = Noise,
+        Mixed = Sinusoid,
         // The device simulation manager's names: a level spectrum (tone sweep) and a noise
         // spectrum given by its coefficients.
         Level = Sinusoid,

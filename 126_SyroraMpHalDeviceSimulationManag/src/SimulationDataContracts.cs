@@ -41,7 +41,9 @@ namespace Syrora.MpHal.DeviceSimulationManager
         // The simulation manager's names: a level spectrum (tone sweep) and a noise spectrum
         // given by its coefficients.
         Level = Sinusoid,
-        Coefficient = Noise
+        Coefficient = Noise,
+        White = 2,
+        Pink = 3
     }
 
     [DataContract]
@@ -60,6 +62,8 @@ namespace Syrora.MpHal.DeviceSimulationManager
         // anchored devices.
         dBSPL = DBSPL,
         dBreV = DBuN,
+        GainAtTm1 = DBSPL,
+        VoltageAfterHa = 2
     }
 
     [DataContract]

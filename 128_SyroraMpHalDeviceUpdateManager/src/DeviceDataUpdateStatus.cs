@@ -26,4 +26,9 @@ public enum DeviceDataUpdateStatus
     Installing,
     Applying,
     Failed,
+    Ok = 14,
+    Pending = 15,
+    UpdateInProgress = 16,
+    OperationInProgress = 17,
+    OldDeviceData = 18
 }

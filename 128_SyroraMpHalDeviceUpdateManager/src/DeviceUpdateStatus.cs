@@ -25,5 +25,6 @@ public enum DeviceUpdateStatus
     UpdateInProgress,
     TerminatingUpdate,
     // States the hardware-abstraction facade maps to Phoenix (h10b).
-    Unknown = 5, Ok = 6, PrimaryUpdateChecksumInvalid = 7, MaintenanceUpdateChecksumInvalid = 8,
+    Unknown = 10, Ok = 11, PrimaryUpdateChecksumInvalid = 12, MaintenanceUpdateChecksumInvalid = 13,
+    FirmwareTransferring = 14
 }

@@ -10,4 +10,6 @@ public enum PackageCategory
     /// </summary>
     SpokenNotifications = 2,
     Nda,
+    DeviceData = 4,
+    External = 5
 }

@@ -21,4 +21,5 @@ public enum TargetConnectionOption
     KeepUtlConnection = 2,
     None,
     WithSopi,
+    ReconnectToHi = 5
 }

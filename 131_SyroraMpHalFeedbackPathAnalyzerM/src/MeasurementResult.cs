@@ -27,6 +27,9 @@ public enum MeasurementQuality
     ErrorInMeasurement,
     Error = ErrorInMeasurement,
     NoMeasurement,
+    FeedbackPathNotExamined = 4,
+    FeedbackPathEstimateConfident = 5,
+    FeedbackPathEstimateNotConfident = 6
 }
 
 /// <summary>
@@ -68,6 +71,9 @@ public enum MeasurementStatus
     InProgress = EmittingNoise,
     Done = Stopped,
     Failed = Faulted,
+    Restarting = 5,
+    Stabilizing = 6,
+    Running = 7
 }
 
 /// <summary>

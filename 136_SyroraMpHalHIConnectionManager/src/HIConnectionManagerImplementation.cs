@@ -578,10 +578,10 @@ namespace Syrora.MpHal.HIConnectionManager
             {
                 logger?.Debug("Called from client");
 
-                // Sends the bonding command with the Disabled bonding option.
+                // Sends the bonding command with the Bond option (the BLE port controller accepts only Bond and UnBond).
                 var chipCommand = new UpdateBondingChipCommand
                 {
-                    BondingOption = BondingOption.Disabled
+                    BondingOption = BondingOption.Bond
                 };
 
                 await this.chipService.ExecuteChipCommandAsync(sessionId, port, chipCommand).ConfigureAwait(false);

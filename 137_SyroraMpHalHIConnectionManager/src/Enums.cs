@@ -21,7 +21,35 @@ namespace Syrora.MpHal.HIConnectionManager
         Eble,
         EbleDongle,
         EbleDongleEpos,
-        EbleDongleNightOut
+        EbleDongleNightOut,
+        Unknown = 14,
+        Mobile = 15,
+        TwoLeftHIs = 16,
+        TwoRightHIs = 17,
+        LeftHI = 18,
+        RightHI = 19,
+        LeftEarbud = 20,
+        RightEarbud = 21,
+        LeftHiAndRightEarbud = 22,
+        LeftEarbudAndRightHi = 23,
+        TwoHIs = 24,
+        TwoEarbuds = 25,
+        Unclassified = 26,
+        ExternalDevice = 27,
+        BondedDeviceTypeA2DP = 28,
+        BondedDeviceTypeAAPBLE = 29,
+        BondedDeviceTypeAGFP = 30,
+        BondedDeviceTypeAGFPAndAAPPreferAap = 31,
+        BondedDeviceTypeAGFPAndAAPPreferEfp = 32,
+        BondedDeviceTypeAGFPAndMFiPreferEfp = 33,
+        BondedDeviceTypeAGFPAndMFiPreferMfi = 34,
+        BondedDeviceTypeASAiAP = 35,
+        BondedDeviceTypeDFUBLE = 36,
+        BondedDeviceTypeEncryptedHA = 37,
+        BondedDeviceTypeHA = 38,
+        BondedDeviceTypeIAP = 39,
+        BondedDeviceTypeMFi = 40,
+        BondedDeviceTypePsKey = 41
     }
 
 	/// <summary>
@@ -37,7 +65,9 @@ namespace Syrora.MpHal.HIConnectionManager
 	public enum BleConnectionState
     {
         Connected,
-        Disconnected
+        Disconnected,
+        BleConnected = Connected,
+        BleDisconnected = Disconnected
     }
 
     public enum HIAppStateValidationResult
@@ -52,6 +82,7 @@ namespace Syrora.MpHal.HIConnectionManager
         BootStateValidationFailed = WrongBootState,
         DfuUpdateStatusValidationFailed = WrongUpdateStatus,
         DfuActiveUpdateValidationFailed = ActiveUpdate,
+        NoApp = 5,
     }
 
 	public enum ReconnectType
@@ -62,6 +93,8 @@ namespace Syrora.MpHal.HIConnectionManager
         Restore,
         Memory,
         FittingId,
+        Standard = 6,
+        Online = 7
     }
 
 	/// <summary>
@@ -75,7 +108,10 @@ namespace Syrora.MpHal.HIConnectionManager
 		[EnumMember]
 		Bonding,
 		[EnumMember]
-		Bonded
+		Bonded,
+		NotStarted = None,
+		Initialized = 3,
+		Completed = Bonded
 	}
 
 	/// <summary>
@@ -129,6 +165,10 @@ namespace Syrora.MpHal.HIConnectionManager
 		Interactive,
 		Maintenance = Exclusive,
 		DetectAndConnect = Interactive,
+		Normal = Interactive,
+		ResetToFactorySettings = 2,
+		BleAuthenticateFirst = Interactive,
+		Reboot = 4
 	}
 
 	/// <summary>
@@ -202,6 +242,7 @@ namespace Syrora.MpHal.HIConnectionManager
 		OcclusionControl,
 		// Options the hardware-abstraction facade maps from Phoenix (h10b).
 		Disconnect = 11, EnterListenMode = 12, CoreDump = 13, Restart = 14, RestartFactorySettingsRestore = 15, RestartSoftReset = 16,
+		Stop = 17
 	}
 
 	/// <summary>
@@ -224,5 +265,9 @@ namespace Syrora.MpHal.HIConnectionManager
 		AllKnownDevices,
 		DiscoverableOnly,
 		Specific,
+		AU = 6,
+		BLE = 7,
+		HID = 8,
+		ScanWithRetries = 10
 	}
 }

@@ -43,6 +43,8 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         DataFlash = 53,
         NVM = 54,
         MetaxRam = 55,
-        System = 56,
+        // The raw binary read of the instrument's memory (ReadRawBinaryChipCommand): on the Aurora protocol the raw
+        // NVRAM read, its only raw read.
+        System = Raw,
     }
 }

@@ -15,14 +15,17 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         Runtime = Boot,
         Identification = Group,
         Record = Program,
-        NvRam = 4,
-        Ram = 5,
+        // The chip service's names of the general scope and the boot scope below it (NvRam / Ram, Shadow / Live,
+        // General / User, General / Conditional) and of the program scope and the group scope below it
+        // (Version / Diagnostic).
+        NvRam = General,
+        Ram = Boot,
         Undefined = 6,
-        Shadow = 7,
-        Live = 8,
-        User = 9,
-        Conditional = 10,
-        Diagnostic = 11,
-        Version = 12,
+        Shadow = General,
+        Live = Boot,
+        User = Boot,
+        Conditional = Boot,
+        Diagnostic = Group,
+        Version = Program,
     }
 }

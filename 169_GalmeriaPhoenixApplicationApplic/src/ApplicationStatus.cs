@@ -9,6 +9,12 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         Initializing,
         Running,
         Faulted,
-        Stopped
+        Stopped,
+
+        // Names the start (103) uses: the same values, and the closing of the application.
+        Closing,
+        Starting = Initializing,
+        Started = Running,
+        Closed = Stopped
     }
 }

@@ -18,7 +18,7 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         /// Subscribes the specified action.
         /// </summary>
         /// <param name="action">The action.</param>
-        void Subscribe<TEventType>(System.Action<TEventType> action, EventThread threadOption) where TEventType : PhoenixEvent<TEventType>, new();
+        void Subscribe<TEventType>(System.Action<TEventType> action, EventThread threadOption = EventThread.Publisher) where TEventType : PhoenixEvent<TEventType>, new();
 
         /// <summary>
         /// Subscribes the specified action.

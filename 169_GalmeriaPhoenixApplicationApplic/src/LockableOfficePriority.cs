@@ -11,6 +11,10 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         Low = 3,
         Medium = 2,
         High = 1,
-        Override = 0
+        Override = 0,
+        Normal = Low,
+        MEDIUM = Medium,
+        Higher = High,
+        OverridePriorityHandler = Override,
     }
 }

@@ -13,6 +13,7 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
 		/// <summary>
 		/// The NavigationFlow has been cancelled.
 		/// </summary>
-		Cancelled
+		Cancelled,
+		Success = Executed,
 	}
 }

@@ -15,6 +15,10 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
 
         SwitchPatientCompleted = 4,
 
-        ClientChanged = 5
+        ClientChanged = 5,
+        NewAudiogramAvailable = AudiogramChanged,
+        DisconnectRequest = DisconnectRequested,
+        SwitchPatientRequest = SwitchPatientRequested,
+        OfficeClientChanged = ClientChanged,
     }
 }

@@ -21,5 +21,10 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         /// Banner or dialog for informing about finished task.
         /// </summary>
         Success = 3,
+        Warning = 4,
+        Error = 5,
+        Plausibility = 6,
+        // Other names the callers use for the same value.
+        Information = Info,
     }
 }

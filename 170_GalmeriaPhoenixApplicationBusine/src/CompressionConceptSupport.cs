@@ -34,7 +34,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade {
       }
 
       // An exact string match; any other variant, or a missing one, gives false.
-      return this.variabilityModel.Value.GetVariant<string>(currentFeInstrument.InstrumentId.ToHearingDeviceConfiguration(), "FVM.CompressionConcept") == "FVM.CompressionConcept.Hybrid_1And24";
+      return this.variabilityModel.Value.GetVariant(currentFeInstrument.InstrumentId.ToHearingDeviceConfiguration(), "FVM.CompressionConcept") == "FVM.CompressionConcept.Hybrid_1And24";
     }
   }
 

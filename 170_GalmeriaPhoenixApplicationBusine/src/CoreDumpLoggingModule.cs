@@ -2,7 +2,7 @@ using System;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingManager;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.RemoteAssistance.Api;
+// using Galmeria.Phoenix.RemoteAssistance.Api;
 
 
 namespace Galmeria.Phoenix.Application.BusinessTierFacade

@@ -2,7 +2,7 @@ using System;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Core.Logging;
+// using Galmeria.Phoenix.Core.Logging;
 
 namespace Galmeria.Phoenix.Application.BusinessTierFacade
 {

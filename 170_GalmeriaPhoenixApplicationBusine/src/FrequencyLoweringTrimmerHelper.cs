@@ -15,7 +15,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
     {
         public bool IsFrequencyLoweringSupported(string sessionId, ITrimmerManager trimmerManager)
         {
-            var queryTrimmerPath = TrimmerPath.Create(SystemPart.Instrument, part4: "FrequencyLowering", part5: "FrequencyLoweringEnable");
+            var queryTrimmerPath = TrimmerPath.Create(SystemPart.Instrument, side: null, programSlot: null, unitName: "FrequencyLowering", trimmerName: "FrequencyLoweringEnable");
 
             var trimmerPaths = trimmerManager.QueryTrimmerPaths(sessionId, queryTrimmerPath);
 
@@ -34,7 +34,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
                 return programSlots;
             }
 
-            var queryTrimmerPath = TrimmerPath.Create(SystemPart.Instrument, part4: "FrequencyLowering", part5: "FrequencyLoweringEnable");
+            var queryTrimmerPath = TrimmerPath.Create(SystemPart.Instrument, side: null, programSlot: null, unitName: "FrequencyLowering", trimmerName: "FrequencyLoweringEnable");
             var trimmerPaths = trimmerManager.QueryTrimmerPaths(sessionId, queryTrimmerPath);
             var trimmers = trimmerManager.GetTrimmers(sessionId, trimmerPaths);
 
@@ -49,8 +49,8 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
                 // NotProgram.
                 programSlotList.AddRange(
                     trimmers.Where(t => t.Value == "On")
-                    .Where(t=>TrimmerPath.GetPart(t.Path, TrimmerPathKey.ClassifierSet) == side.ToString())
-                    .Select(trimmer=> ToProgramSlot(TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.Program))));
+                    .Where(t=>TrimmerPath.GetPart(t.Path, TrimmerPathKey.Side) == side.ToString())
+                    .Select(trimmer=> ToProgramSlot(TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.ProgramSlot))));
                 // Sorted so the slot order does not depend on the order the trimmers were returned
                 // in.
                 programSlotList.Sort();
@@ -64,10 +64,10 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
             // Passing a null side or slot widens the query. With both null, a single "On" trimmer
             // anywhere makes the result true.
             var queryTrimmerPath = TrimmerPath.Create(SystemPart.Instrument, 
-                                                      classifierSet: side, 
-                                                      program: slot, 
-                                                      part4: "FrequencyLowering",
-                                                      part5: "FrequencyLoweringEnable");
+                                                      side: side, 
+                                                      programSlot: slot, 
+                                                      unitName: "FrequencyLowering",
+                                                      trimmerName: "FrequencyLoweringEnable");
             var trimmerPaths = trimmerManager.QueryTrimmerPaths(sessionId, queryTrimmerPath);
             if (trimmerPaths.Length == 0)
             {
@@ -80,10 +80,10 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         public bool IsFrequencyLoweringEnabled(string sessionId, ITrimmerManager trimmerManager, StrictSide? side = null, ProgramSlot? slot = null)
         {
             var queryTrimmerPath = TrimmerPath.Create(SystemPart.Instrument,
-                                                      classifierSet: side,
-                                                      program: slot,
-                                                      part4: "FrequencyLowering",
-                                                      part5: "FrequencyLoweringEnable");
+                                                      side: side,
+                                                      programSlot: slot,
+                                                      unitName: "FrequencyLowering",
+                                                      trimmerName: "FrequencyLoweringEnable");
             var trimmerPaths = trimmerManager.QueryTrimmerPaths(sessionId, queryTrimmerPath);
             if (trimmerPaths.Length == 0)
             {
@@ -101,18 +101,18 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
             // Comparisons are exact, case-sensitive string matches on each path part. An empty
             // array returns false.
             return trimmerPath.Any(p =>
-                TrimmerPath.GetPart(p, TrimmerPathKey.Part4) == "FrequencyLowering"
-                && TrimmerPath.GetPart(p, TrimmerPathKey.Program) == activeProgramSlot
-                && TrimmerPath.GetPart(p, TrimmerPathKey.ClassifierSet) == side
-                && TrimmerPath.GetPart(p, TrimmerPathKey.Part5) == "FrequencyLoweringEnable");
+                TrimmerPath.GetPart(p, TrimmerPathKey.Unit) == "FrequencyLowering"
+                && TrimmerPath.GetPart(p, TrimmerPathKey.ProgramSlot) == activeProgramSlot
+                && TrimmerPath.GetPart(p, TrimmerPathKey.Side) == side
+                && TrimmerPath.GetPart(p, TrimmerPathKey.Name) == "FrequencyLoweringEnable");
         }
 
         public bool ContainsFrequencyLoweringTrimmer(string[] trimmerPath, string side, string trimmerName)
         {
             return trimmerPath.Any(p =>
-                TrimmerPath.GetPart(p, TrimmerPathKey.Part4) == "FrequencyLowering"
-                && TrimmerPath.GetPart(p, TrimmerPathKey.ClassifierSet) == side
-                && TrimmerPath.GetPart(p, TrimmerPathKey.Part5) == trimmerName);
+                TrimmerPath.GetPart(p, TrimmerPathKey.Unit) == "FrequencyLowering"
+                && TrimmerPath.GetPart(p, TrimmerPathKey.Side) == side
+                && TrimmerPath.GetPart(p, TrimmerPathKey.Name) == trimmerName);
         }
         public bool ContainsBinauralFrequencyLoweringTrimmer(string[] trimmerPath, ProgramSlot programSlot)
         {

@@ -56,7 +56,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
                 return false; // not blocked in standalone mode
             }
 
-            return !conditionCatalog.IsTrue("NoahDataLoaded");
+            return !conditionCatalog.IsTrue("NoahDataLoaded", null);
         }
 
         private bool IsStandalone()

@@ -1,6 +1,6 @@
 using System;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.RemoteAssistance.Api;
+// using Galmeria.Phoenix.RemoteAssistance.Api;
 
 namespace Galmeria.Phoenix.Application.BusinessTierFacade
 {

@@ -4,7 +4,7 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.RemoteAssistance.Api;
+// using Galmeria.Phoenix.RemoteAssistance.Api;
 
 namespace Galmeria.Phoenix.Application.BusinessTierFacade
 {

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
-using Galmeria.Phoenix.BusinessLogic.TrimmerManager.TrimmerUnits;
+// using Galmeria.Phoenix.BusinessLogic.TrimmerManager.TrimmerUnits;
 
 namespace Galmeria.Phoenix.Application.BusinessTierFacade
 {

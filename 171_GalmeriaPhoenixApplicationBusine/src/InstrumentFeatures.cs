@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Galmeria.Phoenix.Application.ApplicationCore.Domain.Instrument.Enum;
+// using Galmeria.Phoenix.Application.ApplicationCore.Domain.Instrument.Enum;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 
 namespace Galmeria.Phoenix.Application.BusinessTierFacade
@@ -186,7 +186,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         /// Only a present push-button value other than None counts. A null instrument, a null id or
         /// a missing value gives false.
         /// </summary>
-        public static bool HasAnyPushButton(InstrumentKey instrument)
+        public static bool HasAnyPushButton(this InstrumentKey instrument)
         {
             var pushButton = instrument?.InstrumentId?.PushButton();
             return pushButton != null && pushButton != NoPushButtonCapability;
@@ -240,7 +240,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         /// <summary>
         /// A missing control-wheel value gives false, the same as an explicit None.
         /// </summary>
-        public static bool HasControlWheel(InstrumentKey instrument)
+        public static bool HasControlWheel(this InstrumentKey instrument)
         {
             var controlWheel = instrument?.InstrumentId?.ControlWheel();
             return controlWheel != null && controlWheel != "HIPC.ControlWheel.None";
@@ -374,7 +374,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
             return instrument?.InstrumentId?.RemovableSpeaker() == RemovableSpeakerCapability;
         }
 
-        public static bool IsRechargeable(InstrumentKey instrument)
+        public static bool IsRechargeable(this InstrumentKey instrument)
         {
             return instrument?.InstrumentId?.BatteryType() == "HIPC.BatteryType.LiIon";
         }
@@ -391,7 +391,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
 
         public static string MagnetDetectorFeatureName => MagnetDetectorCapability;
 
-        public static bool HasWirelessRF(InstrumentKey instrument)
+        public static bool HasWirelessRF(this InstrumentKey instrument)
         {
             return instrument?.InstrumentId?.WirelessRF() == WirelessRFCapability;
         }

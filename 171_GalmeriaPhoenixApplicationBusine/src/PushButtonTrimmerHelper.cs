@@ -1,4 +1,5 @@
 using Galmeria.Phoenix.BusinessLogic;
+using TrimmerManager = Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 
 namespace Galmeria.Phoenix.Application.BusinessTierFacade;
 

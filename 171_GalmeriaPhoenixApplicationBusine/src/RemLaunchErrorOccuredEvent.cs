@@ -1,5 +1,5 @@
 using Galmeria.Phoenix.Application.ApplicationCore;
-using PhoenixCommonUtils = Galmeria.Phoenix.Core.Common.Utility;
+// using PhoenixCommonUtils = Galmeria.Phoenix.Core.Common.Utility;
 
 
 namespace Galmeria.Phoenix.Application.BusinessTierFacade

@@ -1,7 +1,7 @@
 using System.Linq;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using BusinessLogic = Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.Core.Common.Utility;
+// using Galmeria.Phoenix.Core.Common.Utility;
 
 
 namespace Galmeria.Phoenix.Application.BusinessTierFacade

@@ -28,6 +28,14 @@ public static class TrimmerPath
         return TrimmerPathHelper.Create(systemPart, side, unitName, trimmerName);
     }
 
+    /// <summary>
+    /// A trimmer of every side that is not program specific.
+    /// </summary>
+    public static string Create(SystemPart? systemPart, string unit, string name)
+    {
+        return TrimmerPathHelper.Create(systemPart, null, unit, name);
+    }
+
     public static string CreateBinaural(
         SystemPart? systemPart,
         ProgramSlot? programSlot,

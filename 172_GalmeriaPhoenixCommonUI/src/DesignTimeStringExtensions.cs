@@ -65,7 +65,7 @@ namespace Galmeria.Phoenix.CommonUI {
         /// </summary>
         /// <param name="locale">Locale to evaluate</param>
         /// <returns>True if specified <paramref name="locale" /> is a design time locale; false othervise</returns>
-        public static bool IsDesignTimeLocale(string locale) {
+        public static bool IsDesignTimeLocale(this string locale) {
             // A null or empty locale is never a design-time locale, so callers can pass an unset
             // locale without a check.
             if (string.IsNullOrEmpty(locale)) {

@@ -51,6 +51,9 @@ namespace Galmeria.Phoenix.CommonUI
         public static ILogging Logger<T>(this object o) =>
             GetLoggingService<T>();
 
+        public static ILogging Logger<T>(this T o) =>
+            GetLoggingService<T>();
+
         public static ILogging Logger<T>() => GetLoggingService<T>();
         
         public static ILogging Logger(Type type) => CreateLoggingInstance(type);

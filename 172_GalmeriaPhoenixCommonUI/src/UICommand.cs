@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 
-using Prism.Common;
+// using Prism.Common;
 
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.ApplicationService.LoggingService;

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using Galmeria.Phoenix.ApplicationCore;
+// using Galmeria.Phoenix.ApplicationCore;
 
 namespace Galmeria.Phoenix.CommonUI.Core {
     public class NotifyPropertyChanged : INotifyPropertyChanged {

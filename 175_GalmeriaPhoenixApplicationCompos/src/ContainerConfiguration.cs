@@ -951,7 +951,7 @@ namespace Galmeria.Phoenix.Application.Composition
                 DelegateFactory.Of(
                     delegate(IResolverContext r)
                     {
-                        return new Galmeria.Phoenix.Application.BusinessTierFacade.GodzillaEventListProvider();
+                        return new Galmeria.Phoenix.Application.BusinessTierFacade.UsageLogging.GodzillaEventListProvider();
                     },
                     Reuse.Transient
                 )

@@ -43,7 +43,7 @@ namespace Galmeria.Phoenix.Application.Bootstrapper
                         .Configure(registrator)),
                 Stopper("Common.Composition.Windows", () => new Galmeria.Phoenix.Common.Composition.Windows.ContainerConfiguration().Configure(serviceCollection)),
                 Stopper("Configuration.Composition", () => new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(serviceCollection)),
-                Stopper("Syrora.MpConfig.Composition", () => new Syrora.MpConfig.Composition.ContainerConfiguration().Configure(serviceCollection)),
+                Stopper("Syrora.MpConfig.Composition", () => Syrora.MpConfig.Composition.ContainerConfiguration.Configure(serviceCollection)),
                 Stopper("BusinessLogic.Composition", () => new Galmeria.Phoenix.BusinessLogic.Composition.ContainerConfiguration().Configure(registrator)),
                 Stopper("BusinessLogic.Composition.CloudTransportExportsProvider", () => new Galmeria.Phoenix.BusinessLogic.Composition.CloudTransportExportsProvider().RegisterExports(registrator)),
                 Stopper("Galmeria.Phoenix.HardwareAbstraction.Composition", () => new Galmeria.Phoenix.HardwareAbstraction.Composition.ContainerConfiguration().Configure(registrator)),
@@ -68,9 +68,9 @@ namespace Galmeria.Phoenix.Application.Bootstrapper
             {
                 foreach (var stat in startupStats)
                 {
-                    // The value passed as ms is raw Stopwatch ticks, not milliseconds. At a 10 MHz
+                    // The value passed is raw Stopwatch ticks, not milliseconds. At a 10 MHz
                     // frequency, 10,000 ticks is 1 ms.
-                    setContainerInitializationPerformanceLog.LogMeasuredTime(ms: stat.elapsedTicks, name: stat.componentName);
+                    setContainerInitializationPerformanceLog.LogMeasuredTime(elapsedTicks: stat.elapsedTicks, stepDescription: stat.componentName);
                 }
             }
             var instrumentFilterProvider = new AllInstrumentFilterProvider();

@@ -2,6 +2,7 @@ using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
+using RemServiceAccessor = Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemServiceAccessor;
 using System;
 
 namespace Galmeria.Phoenix.Application.Bootstrapper

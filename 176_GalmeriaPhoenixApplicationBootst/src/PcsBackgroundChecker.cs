@@ -109,7 +109,7 @@ namespace Galmeria.Phoenix.Application.Bootstrapper
             // Packages that were neither installed nor attempted are skipped, so only real install
             // outcomes are logged.
             var packageResultLoggingEvents = packageResults.Result
-                .Where(x => x.PackageInstalled || x.Status != PackageResultStatus.PackageUpdateNotAttempted)
+                .Where(x => x.PackageInstalled || x.Status != PackageAvailabilityStatus.NotFound)
                 .Select(result => new PcsPackageInstallationEvent
                 {
                     QueryInformation =

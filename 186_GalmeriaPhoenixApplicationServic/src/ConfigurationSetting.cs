@@ -8,6 +8,8 @@ namespace Galmeria.Phoenix.ApplicationService.LoggingService
         Level,
         MaximumFileSize,
         ShouldSynchronizeWithPreferences,
-        ComplexLoggingExpiryDate
+        ComplexLoggingExpiryDate,
+        // Other names the callers use for the same settings.
+        DefaultLoggingLevel = Level, LogFileSize = MaximumFileSize, FileAppenderEnabled = ShouldSynchronizeWithPreferences, ExpirationDate = ComplexLoggingExpiryDate
     }
 }

@@ -11,6 +11,7 @@ namespace Galmeria.Phoenix.ApplicationService.LoggingService
 		Warn,
 		Error,
 		Fatal,
-		Verbose = Trace
+		Verbose = Trace,
+		Warning = Warn
 	}
 }

@@ -61,7 +61,9 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         FirmwarePackageDownloaded = 14,
         FirmwarePackageProgrammed = 15,
         ApplicationProcessCreationTime = 16,
-        HiFirmwareUpgrade = 17
+        HiFirmwareUpgrade = 17,
+        F5_SessionManager_LoadFittingSessionDataAsync = 18,
+        ApplicationInitializationTime = 19,
     }
 
     [DataDictionary(Description = "Upload usage counter data to Godzilla", Purpose = DataDictionaryPurpose.Event,

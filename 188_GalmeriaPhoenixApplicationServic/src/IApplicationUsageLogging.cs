@@ -24,7 +24,8 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
 
         // Other names the callers use for the same values.
         NamedPipe = NoahProxy,
-        HalReportedInvalidHiid = 12
+        HalReportedInvalidHiid = 12,
+        SuspiciousStartup = 13
     }
 
     /// <summary>
@@ -49,7 +50,8 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         // Other names the callers use for the same values.
         CoreDumpFlowFailed = CoreDumpFlow,
         GetHiidData = 13,
-        HipcConfigurationError = HipcConfigurationNull
+        HipcConfigurationError = HipcConfigurationNull,
+        ApplicationStartup = Startup
     }
 
     /// <summary>

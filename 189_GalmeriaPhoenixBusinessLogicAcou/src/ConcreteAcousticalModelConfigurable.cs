@@ -188,7 +188,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
 
             var concreteAcousticalModelElem = AcousticalModel.ConcreteAcousticalModel.FirstOrDefault(model =>
             {
-                if (model.Name == concreteAcousticalModelName && model.SimulationEnvironmentType == acousticalModelCacheKey.SimulationEnvironment.EnvironmentType.ToString())
+                if (model.Name == concreteAcousticalModelName && Enum.TryParse(model.SimulationEnvironmentType, out SimulationEnvironmentType modelType) && modelType == acousticalModelCacheKey.SimulationEnvironment.EnvironmentType)
                 {
                     // Models with no ClosedVent value are skipped in this pass and only found by
                     // the fallback below.
@@ -202,7 +202,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
             if (concreteAcousticalModelElem == null)
             {
                 concreteAcousticalModelElem = AcousticalModel.ConcreteAcousticalModel.FirstOrDefault(
-                    model => model.Name == concreteAcousticalModelName && model.SimulationEnvironmentType == acousticalModelCacheKey.SimulationEnvironment.EnvironmentType.ToString());
+                    model => model.Name == concreteAcousticalModelName && Enum.TryParse(model.SimulationEnvironmentType, out SimulationEnvironmentType modelType) && modelType == acousticalModelCacheKey.SimulationEnvironment.EnvironmentType);
             }
 
             if (concreteAcousticalModelElem == null)

@@ -224,7 +224,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticsManager
 
 			// The key is written before the trimmer and notification steps below, which read the
 			// updated acoustics from the session.
-			instrumentKey.SetAcoustics(hipcModel, prescribedAcoustics);
+			instrumentSelection.Value(side).SetAcoustics(hipcModel, prescribedAcoustics);
 
 			var sidesThatHaveChanged = new Sideable<bool>
 			{
@@ -596,7 +596,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticsManager
 							{
 								Value = "ResetMeasurement",
 								Locator = Locator<ProgramSlot, TrimmerLocator>.Parse(
-									$"SystemPart=HearingInstrument\\Side={side}\\ProgramSlot={programSetup}\\Unit=AntiFeedback\\Name={limitAction}")
+									$"SystemPart=HearingInstrument\\Side={side}\\ProgramSlot={programSetup.ToLocatorName()}\\Unit=AntiFeedback\\Name={limitAction}")
 							});
 
 						trimmerActions.Add(
@@ -604,7 +604,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticsManager
 							{
 								Value = "RecalculateVolumeControl",
 								Locator = Locator<ProgramSlot, TrimmerLocator>.Parse(
-									$"SystemPart=HearingInstrument\\Side={side}\\ProgramSlot={programSetup}\\Unit=AntiFeedback\\Name={limitProgram}")
+									$"SystemPart=HearingInstrument\\Side={side}\\ProgramSlot={programSetup.ToLocatorName()}\\Unit=AntiFeedback\\Name={limitProgram}")
 							});
 					}
 
@@ -868,7 +868,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticsManager
 				AcousticOptions = acousticsConfiguration?.Acoustics.Where(a => a.AcousticType != AcousticType.FittingLevel).Select(Utilities.Convert).ToArray()
 			};
 
-			instrument.InstrumentKey.SetAcoustics(hipcModel, newAcoustics);
+			instrument.SetAcoustics(hipcModel, newAcoustics);
 		}
 
 		private IEnumerable<StrictSide> HandleSidesWhereAcousticsChanged(SessionData session, Sideable<AcousticsConfiguration> newAcoustics, AcousticsChange	acousticsChange)

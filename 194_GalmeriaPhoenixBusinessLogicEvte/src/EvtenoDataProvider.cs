@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.BusinessLogic.EvtenoDataProvider
 {
-    // using EVTENO.GENIE.DTO;
-    // using EVTENO.GENIE.DTO.Extended;
+    using EVTENO.GENIE.DTO;
+    using EVTENO.GENIE.DTO.Extended;
     using Syrora.MpConfig;
     using ApplicationService.LoggingService;
     using System;
@@ -210,7 +210,7 @@ namespace Galmeria.Phoenix.BusinessLogic.EvtenoDataProvider
             evtenoData.Patient.PatientNo = officeClientSummary?.ClientNumber;
             if (officeClientSummary?.LatestSessionSummary?.CreationDate != null)
             {
-                evtenoData.NoahInformation.LastActionDate = officeClientSummary?.LatestSessionSummary?.CreationDate;
+                evtenoData.NoahInformation.LastActionDate = officeClientSummary.LatestSessionSummary.CreationDate;
             }
 
             evtenoData.Patient.FirstName = officeClientSummary?.FirstName;

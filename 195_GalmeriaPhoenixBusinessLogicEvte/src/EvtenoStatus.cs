@@ -12,4 +12,12 @@ public enum EvtenoStatus
     ServerUnreachable,
     Sent,
     InvalidCertHashInConfiguration,
+    // Names callers use (h8c)
+    DataSentToEvtenoServer = Sent,
+    DataNotSentNoahLanguageNotSupported = InvalidLanguage,
+    DataNotSentCommunicationError = ServerUnreachable,
+    DataNotSentCertificateError = InvalidCertHashInConfiguration,
+    DataNotSentNoahDidNotLoadEvtenoConfiguration = InvalidConfiguration,
+    DataHasBeenSent = 20,
+    DataNotSentHearingDeviceNotSupported = 21,
 }

@@ -26,7 +26,15 @@ public enum ProcessingFlags : int
     UseEarCanalCorrection = 1 << 3,
 
     // Use the In-Situ audiogram where it is used instead of the AC audiogram
-    UseInSituIfUsedInsteadOfAC = 1 << 4
+    UseInSituIfUsedInsteadOfAC = 1 << 4,
+    // Names callers use (h8c)
+    KeepMissingDataAsMissingData = 1 << 5,
+    UsePureToneFrequenciesOnly = 1 << 6,
+    PlainToneEquivalence = 1 << 7,
+    IncludeSwitches = 1 << 8,
+    FittingLimitsApplied = 1 << 9,
+    // Names callers use (h8c)
+    NoCorrection = None,
 }
 
 /// <summary>

@@ -29,6 +29,17 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
         AdjustedRealTimeOutputList,
         AIdedReagAfterOutputList,
         RemTargets,
-        Unaided
+        Unaided,
+        // Names callers use (h8c)
+        None = Undefined,
+        PreTargetMatchingGain = BeforeAdjustment,
+        PostTargetMatchingGain = AfterAdjustment,
+        PreTargetMatchingPreampGain = 40,
+        SpeechmappingOwn = 41,
+        SpeechmappingVeryLoud = 42,
+        SpeechmappingLoud = 43,
+        SpeechmappingMedium = 44,
+        SpeechmappingSoft = 45,
+        SpeechmappingMpo = 46,
     }
 }

@@ -39,4 +39,8 @@ public enum CommunicationMedium
     WifiProgrammer,
     Wireless,
     WirelessMediumDirectConnection,
+    WiredSerial = 34,
+    WirelessPairing = 35,
+    WirelessReconnect = 36,
+    WirelessRemoteAssistance = 37
 }

@@ -29,4 +29,5 @@ public enum FittingMode
     SpeedFit,
     User,
     Verification,
+    Test,
 }

@@ -34,4 +34,11 @@ public sealed class GenderId : IEquatable<GenderId>
     public static bool operator ==(GenderId left, GenderId right) => left is null ? right is null : left.Equals(right);
 
     public static bool operator !=(GenderId left, GenderId right) => !(left == right);
+
+    // The office and Noah keep the gender as a number: 0 none given, 1 male, 2 female.
+    private static readonly GenderId[] ByNumber = { None, Male, Female };
+
+    public static bool IsDefined(int value) => value >= 0 && value < ByNumber.Length;
+
+    public static explicit operator GenderId(int value) => IsDefined(value) ? ByNumber[value] : throw new InvalidCastException($"No gender has the number {value}");
 }

@@ -109,4 +109,5 @@ public enum ReprescriptionCause
     TuningChange,
     UnknownChanges,
     UserProfileMigrated,
+    ActHasChanged,
 }

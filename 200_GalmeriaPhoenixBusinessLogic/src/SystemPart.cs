@@ -20,7 +20,6 @@ public enum SystemPart
     Box,
     Classic,
     Common,
-    Core,
     FITTING_RELATED,
     Fitting,
     FittingSoftware,
@@ -72,6 +71,8 @@ public enum SystemPart
     BinauralSystem = Binaural,
     System = WholeSystem,
     PhoenixSystem = WholeSystem,
+    // System-wide settings (no side), e.g. the end-user settings; the locators write "WholeSystem".
+    Core = WholeSystem,
     // A program of an instrument is addressed on the instrument (locators write "HearingInstrument").
     Program = HearingInstrument,
     HearingInstrumentProgram = Program,

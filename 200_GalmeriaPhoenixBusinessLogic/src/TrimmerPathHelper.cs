@@ -21,6 +21,25 @@ namespace Galmeria.Phoenix.BusinessLogic
         private const string Star = "*";
 
         /// <summary>
+        /// The enums carry other names for the same values and ToString may write any of them; paths are
+        /// written with the names the locators read back.
+        /// </summary>
+        private static readonly string[] ProgramSlotNames = { "Program1", "Program2", "Program3", "Program4", "TVBox1", "RemoteMic1", "DAIAndMic", "DAI", "ActiveProgram", "Unspecified" };
+
+        private static string NameRead<T>(T? value, params string[] namesRead) where T : struct, Enum
+        {
+            return value == null ? Star : namesRead.FirstOrDefault(name => Enum.Parse<T>(name).Equals(value.Value)) ?? value.ToString();
+        }
+
+        /// <summary>
+        /// The name the locators read for the slot, for callers that write a slot into a locator text themselves.
+        /// </summary>
+        public static string ToLocatorName(this ProgramSlot programSlot)
+        {
+            return NameRead<ProgramSlot>(programSlot, ProgramSlotNames);
+        }
+
+        /// <summary>
         /// Example: (null, Left, null, "U", "") gives
         /// SystemPart=*\Side=Left\ProgramSlot=*\Unit=U\Name=* when the enum names format that way.
         /// </summary>
@@ -28,9 +47,9 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             // InvariantCulture keeps the path text independent of the current culture.
             return string.Format(CultureInfo.InvariantCulture, ProgramSpecificTrimmerPathFormat,
-                systemPart?.ToString() ?? Star,
-                side?.ToString() ?? Star,
-                programSlot?.ToString() ?? Star,
+                NameRead(systemPart, "HearingInstrument", "WholeSystem", "RemoteControl"),
+                NameRead(side, "Left", "Right"),
+                NameRead(programSlot, ProgramSlotNames),
                 string.IsNullOrEmpty(unitName) ? Star : unitName,
                 string.IsNullOrEmpty(trimmerName) ? Star : trimmerName);
         }
@@ -38,8 +57,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         public static string Create(SystemPart? systemPart, StrictSide? side, string unitName, string trimmerName)
         {
             return string.Format(CultureInfo.InvariantCulture, GeneralTrimmerPathFormat,
-                systemPart?.ToString() ?? Star,
-                side?.ToString() ?? Star,
+                NameRead(systemPart, "HearingInstrument", "WholeSystem", "RemoteControl"),
+                NameRead(side, "Left", "Right"),
                 string.IsNullOrEmpty(unitName) ? Star : unitName,
                 string.IsNullOrEmpty(trimmerName) ? Star : trimmerName);
         }
@@ -50,8 +69,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         public static string CreateBinaural(SystemPart? systemPart, ProgramSlot? programSlot, string unitName, string trimmerName)
         {
             return string.Format(CultureInfo.InvariantCulture, ProgramSpecificBinauralTrimmerPathFormat,
-                systemPart?.ToString() ?? Star,
-                programSlot?.ToString() ?? Star,
+                NameRead(systemPart, "HearingInstrument", "WholeSystem", "RemoteControl"),
+                NameRead(programSlot, ProgramSlotNames),
                 string.IsNullOrEmpty(unitName) ? Star : unitName,
                 string.IsNullOrEmpty(trimmerName) ? Star : trimmerName);
         }
@@ -59,7 +78,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         public static string CreateBinaural(SystemPart? systemPart, string unitName, string trimmerName)
         {
             return string.Format(CultureInfo.InvariantCulture, BinauralTrimmerPathFormat,
-                systemPart?.ToString() ?? Star,
+                NameRead(systemPart, "HearingInstrument", "WholeSystem", "RemoteControl"),
                 string.IsNullOrEmpty(unitName) ? Star : unitName,
                 string.IsNullOrEmpty(trimmerName) ? Star : trimmerName);
         }

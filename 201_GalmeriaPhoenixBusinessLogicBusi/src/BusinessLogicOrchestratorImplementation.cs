@@ -47,8 +47,8 @@ namespace Galmeria.Phoenix.BusinessLogic.BusinessLogicOrchestrator {
             // Only sides present in the receiver map get a coupling option; sides missing from it
             // keep their current receiver.
             foreach (var side in selectedReceivers.StrictSides()) {
-                acousticsManager.Value.SetAcousticOption(fittingSessionId, side, new AcousticOption{
-                    AcousticType = AcousticType.ReceiverPhysicalCouplingType, Value = selectedReceivers.Value(side)
+                acousticsManager.Value.SetAcousticOption(fittingSessionId, side, new AcousticsManager.AcousticOption{
+                    AcousticType = AcousticsManager.AcousticType.ReceiverPhysicalCouplingType, Value = selectedReceivers.Value(side)
                 });
             }
 

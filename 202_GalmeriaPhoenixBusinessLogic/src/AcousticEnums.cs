@@ -38,6 +38,22 @@ namespace Galmeria.Phoenix.BusinessLogic
         dB = DBGain,
         Dbfs = 40,
         SoundPressureLevel = DBSPL,
+        Dbvs = 41,
+        // Names callers use (h8c)
+        DbHL = DBHL,
+        DbSpl = DBSPL,
+        dB_SPL = DBSPL,
+        ft66 = 42,
+        // Names callers use (h8c)
+        Db = DBGain,
+        DecibelGain = DBGain,
+        Decibel = DBGain,
+        Spl = DBSPL,
+        DecibelSpl = DBSPL,
+        // Names callers use (h8c)
+        IEC = 100,
+        DB_HL_Fid = 101,
+        DB_HL_FidNeutral = 102,
     }
 
     /// <summary>
@@ -92,7 +108,27 @@ namespace Galmeria.Phoenix.BusinessLogic
         [EnumMember]
         ModelCorrection = 13,
         // Names other callers use
-        ReverseUnaidedMeasuredSpeechReception
+        ReverseUnaidedMeasuredSpeechReception,
+        // Names callers use (h8c)
+        Gain = 60,
+        InsituToIlm = 61,
+        // Names callers use (h8c)
+        UndefinedName = Undefined,
+        InsGain = InsertionGain,
+        RealEarUnaidedGain = 62,
+        ReGain = 63,
+        // Names callers use (h8c)
+        Aided = AidedGain,
+        Insertion = InsertionGain,
+        Vent = VentGain,
+        Unaided = UnaidedGain,
+        Out = OutputGain,
+        RemReferenceTransferFunction = RemReferenceGain,
+        TransferTo711 = 100,
+        TransferToHi = 101,
+        RemUnaidedMainRemReference = 102,
+        RemAidedMainRemReference = 103,
+        SPLSourceOutputGain = 104,
     }
 
     /// <summary>
@@ -153,6 +189,31 @@ namespace Galmeria.Phoenix.BusinessLogic
         HIExternalSoundPressureOrForceLevel = 42,
         HearingLevel = 43,
         EarInputPressure = 44,
+        // Names callers use (h8c)
+        Spectrum = 60,
+        TotalOutputComponent = 61,
+        GainplusLoss = 62,
+        HearingThreshold = 63,
+        // Names callers use (h8c)
+        UndefinedName = Undefined,
+        Unaided = OutputUnaided,
+        SoundPressureAtHearingInstrumentInput = HIInputLevel,
+        OutputAcousticalDomain = 64,
+        RealEarInsertionGainForTargetMatching = 65,
+        InsituStimulus = 66,
+        Dynamic = 67,
+        SoundPressureAtEardrum = 68,
+        KsOutput = 69,
+        // Names callers use (h8c)
+        Output711 = HiOutput711,
+        REMReference = RemReference,
+        InputUnaided = 100,
+        InputHi = 101,
+        Output1 = 102,
+        VentChannelResponse = 103,
+        Input2C = 104,
+        Input2D = 105,
+        AidedOutput2EarDrum = 106,
     }
 
     /// <summary>
@@ -187,6 +248,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         [EnumMember]
         AttachmentMethod = 4,
         // Names other callers use
-        Sound = Tubing
+        Sound = Tubing,
+        Receiver = 5
     }
 }

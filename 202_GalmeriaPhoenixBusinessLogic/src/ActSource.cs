@@ -8,5 +8,6 @@ namespace Galmeria.Phoenix.BusinessLogic
         Unknown = 0,
         Office = 1,
         Session = 2,
+        Fitting = Session
     }
 }

@@ -38,6 +38,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         [EnumMember]
         Mpo = 4,
         // Names other callers use
-        Medium = Normal
+        Medium = Normal,
+        LInputNoise = 5,
+        L50 = 6,
+        L65 = 7,
+        L80 = 8,
+        L90 = 9
     }
 }

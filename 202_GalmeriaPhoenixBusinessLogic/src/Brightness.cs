@@ -33,7 +33,11 @@ public class BrightnessRuleState : PersonalizationRuleState
         Soft = Reduced,
         Normal = Standard,
         Medium = Standard,
-        Bright = Increased
+        Bright = Increased,
+        // Names callers use (h8c)
+        Off = Reduced,
+        On = Standard,
+        Active = Increased,
     }
 
     public BrightnessRuleState Copy()

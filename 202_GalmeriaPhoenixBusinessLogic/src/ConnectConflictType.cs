@@ -116,6 +116,15 @@ namespace Galmeria.Phoenix.BusinessLogic
         InternalSsmSideConflict = SmartSpeakerModuleSideMismatch,
         FirmwareUpgradeInProgress = FirmwareUpdateProcessNotCompleted,
         CustomInstrumentOnWrongSide = 30,
-        DifferentSpeaker = DifferentRemovableSpeaker
+        DifferentSpeaker = DifferentRemovableSpeaker,
+        DspMissMatch = 31,
+        ReleasePackageVersionMismatch = DifferentReleasePackageVersion,
+        NewInstrument = 32,
+        VersionMigration = 33,
+        OffsetMisalignment = 34,
+        ReleasePackageMismatch = 35,
+        SessionHasDetachedSide = 36,
+        UseInSituAudiogram = 37,
+        AdvancedTinnitusRelief = 38
     }
 }

@@ -14,6 +14,9 @@ namespace Galmeria.Phoenix.BusinessLogic
         [EnumMember]
         ConnectToSelected,
         FirstTimeConnect,
-        Connect = Default
+        Connect = Default,
+        UpdateOrCreate = Default,
+        ConnectToSelectedInstruments = ConnectToSelected,
+        Upgrade = 3
     }
 }

@@ -28,7 +28,9 @@ public class DirectionalityRuleState : PersonalizationRuleState
         // Names other callers use
         DirectionalAdapt = OpenAutomatic,
         Directional = FullDirectional,
-        Omni = PinnaOmni
+        Omni = PinnaOmni,
+        // Names callers use (h8c)
+        NoRestrictions = OpenAutomatic,
     }
 
     public DirectionalityRuleState Copy()

@@ -44,7 +44,26 @@ namespace Galmeria.Phoenix.BusinessLogic
         Online = Connected,
         Failed = 5,
         Attempting_To_Restore_Connection = Connecting,
-        Lost_Not_Connecting = ConnectionLost
+        Lost_Not_Connecting = ConnectionLost,
+        MainCommunicationConnection = Connected,
+        PresentConnectable = 6,
+        PresentTemporarilyUnconnectable = 7,
+        InstrumentNotConnected = Disconnected,
+        CONNECTED = Connected,
+        NotConnected = Disconnected,
+        Error = Failed,
+        Unknown = 8,
+        MediumDisconnect = 9,
+        InstrumentDisconnected = 10,
+        ConnectingAndInspecting = 11,
+        ConnectionEstablishing = 12,
+        InstrumentConnecting = 13,
+        PendingConnection = 14,
+        Detecting = 15,
+        InDetect = 16,
+        InstrumentReconnecting = 17,
+        LinkLost = 18,
+        Active = 19
     }
 
     /// <summary>
@@ -82,7 +101,16 @@ namespace Galmeria.Phoenix.BusinessLogic
         Persisted = InSync,
         PersistenceOk = InSync,
         NotPersisted = OutOfSync,
-        None = Unknown
+        None = Unknown,
+        PersistenceRequired = OutOfSync,
+        Available = 4,
+        Unavailable = 5,
+        Pending = 6,
+        Done = 7,
+        Failed = 8,
+        PersistenceFailed = Failed,
+        OverwriteWarning = 9,
+        PersistenceDisallowed = 10
     }
 
     /// <summary>
@@ -114,7 +142,13 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// </summary>
         [EnumMember]
         InstrumentsDetected,
-        Disconnected
+        Disconnected,
+        Ready = ReadyToDetect,
+        InProgress = DetectingInstruments,
+        Error = DetectionError,
+        Busy = 5,
+        NotStarted = 6,
+        NotCompleted = 7
     }
 
     /// <summary>
@@ -200,6 +234,16 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// </summary>
         [EnumMember]
         EbleDongleNightOut = 13,
+        // Names callers use (h8c)
+        StreamingTv = TvBox,
+        SmartPhone = 40,
+        Tablet = 41,
+        TelecoilRepeater = 42,
+        HearingAid = HearingInstrument,
+        CrosReceiver = 43,
+        CrosTransmitter = 44,
+        LocalCrosMaster = 45,
+        DEVICE_IRONWOOD = 46
     }
 
     /// <summary>
@@ -240,6 +284,18 @@ namespace Galmeria.Phoenix.BusinessLogic
         InputSignalMicrophone = Microphone,
         Main = Microphone,
         Silence = 40,
+        MicrophoneFree = 41,
+        // Names callers use (h8c)
+        Spectrum = 42,
+        // Names callers use (h8c)
+        Ch1 = Microphone,
+        InSitu = 43,
+        Shoe = 44,
+        // Names callers use (h8c)
+        NoSource = None,
+        NoInputSource = None,
+        EarDrum = 100,
+        EarCanal = 101,
     }
 
     /// <summary>
@@ -361,6 +417,46 @@ namespace Galmeria.Phoenix.BusinessLogic
         P9 = Program9,
         P10 = Program10,
         MainProgram = P1,
+        User1 = 23,
+        User2 = 24,
+        User3 = 25,
+        User4 = 26,
+        // Names the transfer settings engine (275) uses: the master program is P1, the user programs follow it.
+        MasterProgram = P1,
+        UserProgram = P2,
+        UserProgram2 = P3,
+        UserProgram3 = P4,
+        AutoPhone = Autophone,
+        // The autophone base trimmer's value when no phone program is assigned; the program-cycle Off entry; no program (side-wide settings).
+        Universal = 27,
+        Off = 28,
+        NoProgram = 29,
+        // Names callers use (h8c)
+        AllSounds = P1,
+        NormalProgram = P1,
+        InitialProgram = P1,
+        Auditorium = P2,
+        Phone = Autophone,
+        ShadowInherit = AutophoneShadow,
+        DAIShadowInherit = DAIShadow,
+        Quiet = 30,
+        // Names callers use (h8c)
+        ProgramPhone = Autophone,
+        ProgramP2 = 50,
+        ProgramP3 = 51,
+        ProgramP4 = 52,
+        ProgramMusic = 53,
+        ProgramTinnitus = 54,
+        ProgramFocus = 55,
+        autophone = Autophone,
+        shadow_autophone = AutophoneShadow,
+        Program0 = P0,
+        P0_Normal = P0,
+        P1_Tinnitus = 56,
+        P2_Optional = 57,
+        P3_Optional = 58,
+        Home = 59,
+        Default = P1
     }
 
     /// <summary>
@@ -391,7 +487,16 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// There is flushing process in progress and new pending ones.
         /// </summary>
         [EnumMember]
-        InProgressAndPending
+        InProgressAndPending,
+        FlushNone = NotNeeded,
+        FlushToDevice = Pending,
+        FlushOngoing = InProgress,
+        FlushAgain = InProgressAndPending,
+        FlushingDone = 4,
+        FlushingInProgress = 5,
+        FlushingNotStarted = 6,
+        NotConnected = 7,
+        Unknown = 8
     }
 
     /// <summary>
@@ -422,7 +527,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// Jpg Format.
         /// </summary>
         [EnumMember]
-        Jpg
+        Jpg,
+        CsvLF = 4
     }
 
     /// <summary>
@@ -508,6 +614,24 @@ namespace Galmeria.Phoenix.BusinessLogic
         Ear = Insitu,
         Booth = 41,
         LongTimeAveragedHoldingChamberOutput = Testbox2cc,
+        MicrophoneInletToHAReceiver = 42,
+        // Names callers use (h8c)
+        EstimatedInsitu = Insitu,
+        AudiometricZero = 43,
+        SpectacleReal = 44,
+        WorldHeadAnechoicSimple = 45,
+        _0sizeCylinderOpenNotch = 46,
+        // Names callers use (h8c)
+        FreeField = Field,
+        EarSimulator = Kemar711,
+        Aided = 47,
+        Unaided = 48,
+        Ig = 49,
+        Core = 50,
+        // Names callers use (h8c)
+        Neutral_OneLevel = 100,
+        FieldStudy = 101,
+        ZC_Mic = 102,
     }
 
     /// <summary>
@@ -549,7 +673,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// </summary>
         AllowHigherVersionInOtherSelection,
         IgnoreReleasePackage = Ignore,
-        RemovableSpeakerAsUmbrella = Equal
+        RemovableSpeakerAsUmbrella = Equal,
+        // Names callers use (h8c)
+        MajorAndMinor = Equal,
+        OnlyMajor = 10,
+        DoNotCheckReleasePackage = Ignore
     }
 
     /// <summary>
@@ -585,6 +713,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// <summary>
         /// Ultra power power category
         /// </summary>
-        UltraPower
+        UltraPower,
+        // Names callers use (h8c)
+        LessOrEqual70dB = NonPower,
+        GreaterThan70dB_UpTo85dB = Power,
+        GreaterThan85dB = PowerPlus,
+        P1 = NonPower,
     }
 }

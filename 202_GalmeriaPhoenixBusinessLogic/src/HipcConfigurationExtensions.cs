@@ -543,6 +543,8 @@ public static class HipcConfigurationExtensions
             ReleasePackageCheckPolicy.Equal => VersionEquals(properties1, properties2,
                 "ReleasePackageVersion"),
             ReleasePackageCheckPolicy.Ignore => true,
+            ReleasePackageCheckPolicy.OnlyMajor => (Array.Find(properties1, p => p.Name == "ReleasePackageVersion") as VersionProperty)?.Value.Major
+                == (Array.Find(properties2, p => p.Name == "ReleasePackageVersion") as VersionProperty)?.Value.Major,
             ReleasePackageCheckPolicy.AllowHigherVersionInOtherSelection => HasHigherOrEqualVersion(properties2,
                 properties1, "ReleasePackageVersion"),
             _ => throw new ArgumentOutOfRangeException(nameof(policy),
@@ -671,7 +673,7 @@ public static class HipcConfigurationExtensions
         return result.ToArray();
     }
 
-    public static void SetAcousticOptions(this HipcConfiguration configuration, AcousticOption[] acoustics)
+    public static void SetAcousticOptions(this HipcConfiguration configuration, params AcousticOption[] acoustics)
     {
         // A null array changes nothing, and this check comes before the null configuration check,
         // so a null configuration with null acoustics does not throw.

@@ -363,6 +363,13 @@ namespace Galmeria.Phoenix.BusinessLogic
         public string? BrandedInstrumentStyleName { get; set; }
 
         /// <summary>
+        /// Whether the user may save this instrument's fitting; the connect flow sets it for connected sides.
+        /// </summary>
+        [IgnoreDataMember]
+        [DataDictionaryValidateIgnore("Infrastructure property")]
+        public bool SavableByUser { get; set; }
+
+        /// <summary>
         /// Creates a copy (a deep copy) of this
         /// </summary>
         /// <returns></returns>
@@ -408,6 +415,7 @@ namespace Galmeria.Phoenix.BusinessLogic
             returnObject.SetIdentityResolvingKey = (byte[]?)this.SetIdentityResolvingKey?.Clone();
             returnObject.InstrumentGeneration = this.InstrumentGeneration;
             returnObject.BrandedInstrumentStyleName = this.BrandedInstrumentStyleName;
+            returnObject.SavableByUser = this.SavableByUser;
             
             // copy members that are arrays and possibly null
             // BlePairedDevices

@@ -88,6 +88,20 @@ namespace Galmeria.Phoenix.BusinessLogic
         [DataDictionaryValidateIgnore("Infrastructure property")]
         public bool IsCompleted { get; set; }
 
+        /// <summary>
+        /// The medium connection this session was last connected through; set by the connect flow.
+        /// </summary>
+        [IgnoreDataMember]
+        [DataDictionaryValidateIgnore("Infrastructure property")]
+        public string MediumConnectionSessionId { get; set; }
+
+        /// <summary>
+        /// Whether the session is new or edits a fitting that exists (set once instruments are connected).
+        /// </summary>
+        [IgnoreDataMember]
+        [DataDictionaryValidateIgnore("Infrastructure property")]
+        public SessionMode SessionMode { get; set; }
+
         #endregion
 
         /// <summary>
@@ -111,6 +125,8 @@ namespace Galmeria.Phoenix.BusinessLogic
             destination.SessionId = SessionId;
             destination.IsSaved = IsSaved;
             destination.IsCompleted = IsCompleted;
+            destination.MediumConnectionSessionId = MediumConnectionSessionId;
+            destination.SessionMode = SessionMode;
             destination.CommunicationMediumDetectionData = CommunicationMediumDetectionData;
 
             destination.ClientData = ClientData?.Copy();

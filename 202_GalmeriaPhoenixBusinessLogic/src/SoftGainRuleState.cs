@@ -64,7 +64,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             Off = Lowered,
             Normal = Neutral,
             Medium = Neutral,
-            On = Raised
+            On = Raised,
+            // Names callers use (h8c)
+            Lower = Lowered,
+            Higher = Raised,
         }
     }
 }

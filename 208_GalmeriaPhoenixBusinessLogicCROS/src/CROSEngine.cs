@@ -228,7 +228,7 @@ namespace Galmeria.Phoenix.BusinessLogic.CROSEngine
             // shows enough loss on this side. Otherwise only the stream is heard.
             var newCrosValue = this.ShouldEnableMic(sessionData, side) ? MicAndStreamValue : StreamOnlyValue;
 
-            var query = $"SystemPart=HearingInstrument\\Side={side}\\ProgramSlot={programSlot}\\Unit=Cros\\Name=CrosSourceMixing";
+            var query = $"SystemPart=HearingInstrument\\Side={side}\\ProgramSlot={programSlot.ToLocatorName()}\\Unit=Cros\\Name=CrosSourceMixing";
 
             var trimmerParameter = new TrimmerParameter(sessionData);
             

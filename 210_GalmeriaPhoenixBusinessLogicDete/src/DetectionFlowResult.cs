@@ -13,7 +13,11 @@ public class DetectionFlowResult
         Error,
         Success = FoundAll,
         SomeNotDetected = FoundSome,
-        NoDetection = FoundNone
+        NoDetection = FoundNone,
+        DetectionComplete = FoundAll,
+        DetectionIncomplete = FoundSome,
+        DetectionError = Error,
+        TryAgainLater = 4
     }
 
     /// <summary>

@@ -12,7 +12,7 @@ internal static class BleConnectivityDeviceExtension
     /// <returns>The device object</returns>
     internal static BleConnectivityDevice Convert(this BleConnectivityDevice deviceUI, BlePairedDevice deviceBL)
     {
-        deviceUI.DeviceType = deviceBL.DeviceType;
+        deviceUI.DeviceType = deviceBL.DeviceType.ToDetectConnectDeviceType();
         deviceUI.BluetoothAddress = deviceBL.BluetoothAddress;
 
         // Use only the side field as input, ignore other values here.

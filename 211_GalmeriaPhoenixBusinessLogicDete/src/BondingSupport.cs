@@ -160,7 +160,7 @@ internal class BondingSupport : IBondingSupport, ILoggable
                 {
                     Side = side,
                     Index = bondingIndexList[i],
-                    DeviceType = deviceType,
+                    DeviceType = deviceType.ToBusinessLogicDeviceType(),
                     BluetoothAddress = addressArray[i]
                 };
 

@@ -1,4 +1,4 @@
-using Galmeria.Phoenix.ApplicationService.PhoenixException;
+// using Galmeria.Phoenix.ApplicationService.PhoenixException;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 {

@@ -1,3 +1,4 @@
+using Phoenix.Serialize;
 using System;
 using System.Linq;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
@@ -5,7 +6,7 @@ using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.MediumDetection;
-using Galmeria.Phoenix.BusinessLogic.Migration;
+// using Galmeria.Phoenix.BusinessLogic.Migration;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;

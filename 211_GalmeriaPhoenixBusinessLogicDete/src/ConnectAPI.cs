@@ -1,14 +1,14 @@
 using System.Runtime.Versioning;
 using System.Threading.Tasks;
-using Syrora.AudiologyService.Contracts;
+// using Syrora.AudiologyService.Contracts;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.DetectedInstruments;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
-using Galmeria.Phoenix.BusinessLogic.HalDevice;
+// using Galmeria.Phoenix.BusinessLogic.HalDevice;
 using Galmeria.Phoenix.BusinessLogic.HIConnection;
-using Galmeria.Phoenix.BusinessLogic.Logging;
+// using Galmeria.Phoenix.BusinessLogic.Logging;
 using Galmeria.Phoenix.HalDataTypes;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
@@ -190,7 +190,8 @@ internal enum SideAction
 
     None,
 
-    Connect
+    Connect,
+    Skip = 3
 }
 
 internal enum UpgradeErrorType
@@ -367,6 +368,11 @@ public interface ILoggingSupport<TType>
     /// Dispose the returned scope to close the logged method call, typically with a using block.
     /// </summary>
     IDisposable MethodCallScope(string sessionId, string kind, string method);
+
+    /// <summary>
+    /// As above for the calling method of TType.
+    /// </summary>
+    IDisposable MethodCallScope(string sessionId, [System.Runtime.CompilerServices.CallerMemberName] string method = null);
 
     void UiEventSent(string sessionId, string payload);
 }

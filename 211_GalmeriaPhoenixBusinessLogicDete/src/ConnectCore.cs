@@ -119,12 +119,12 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 							: tx.Session.InstrumentSelection.StrictSides().ToArray();
 
 						await fittingManagerFacade
-							.FlushDeviceDataAsync(tx.Session, mcTx.Session, instruments)
+							.FlushDeviceDataAsync(tx.Session, mcTx.Session, instruments, requiresSynchronization: true)
 							.ConfigureAwait(false);
 
 						// The commit receives the medium session so the session data is stored
 						// together with the connection it was flushed from.
-						await tx.CommitAsync(new CommitSessionDataTransactionSettings(mcTx.Session)).ConfigureAwait(false);
+						await tx.CommitAsync(new CommitSessionDataTransactionSettings(mcTx.Session, new Sideable<bool> { Left = false, Right = false })).ConfigureAwait(false);
 					}
 				}
 

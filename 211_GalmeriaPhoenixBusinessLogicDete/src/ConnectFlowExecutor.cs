@@ -1,5 +1,6 @@
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 {
+    using global::Phoenix.Serialize;
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;
@@ -327,7 +328,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
                 // fixed from the requested actions before any HAL connection is tried.
                 var successfullyConnectedSides = sideActions
                     .StrictSides()
-                    .Where(side => sideActions.Value(side) == SideAction.Connect && !mediumConnection.ConnectionState.Value(side).IsPaired)
+                    .Where(side => sideActions.Value(side) == SideAction.Connect && mediumConnection.ConnectionState.Value(side).ConnectionStatus != InstrumentConnectionStatus.Connected)
                     .ToArray();
 
                 // A side with no decision counts as using instrument data, as does Undefined.
@@ -360,23 +361,25 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 
                     tx.Session.MediumConnectionSessionId = mcTx.MediumConnectionSessionId;
 
-                    this.lastSerialNumbersUpdater.Update(tx.Session);
+                    this.lastSerialNumbersUpdater.Subscribe(tx.Session, mcTx.Session, successfullyConnectedSides);
 
                     // Covers every side that has an action, not only the connected ones.
-                    this.CopyInstrumentInformation(tx.Session, mcTx.Session, sideActions.StrictSides());
+                    this.CopyInstrumentInformation(tx.Session, mcTx.Session, sideActions.StrictSides().ToArray());
                     await this.HandleTrialPeriodDataAsync(tx.Session, mcTx.Session, conflictResolutionResult, successfullyConnectedSides);
                     await this.ReadAdditionalInstrumentDataAsync(tx.Session, mcTx.Session, successfullyConnectedSides);
                     // Backups use the device data read from the instruments during the HAL
                     // connection.
                     this.CreateBackups(mcTx.Session, successfullyConnectedSides, readDeviceDataFromHi);
                     this.MakeUpdatesToApplicationStateNecessaryForConnection(tx.Session, mcTx.Session.ConnectionState, successfullyConnectedSides);
-                    this.HandleEndUserSettings(tx, mcTx, mcTx.Session.EndUserSettings, conflictResolutionResult, successfullyConnectedSides);
-                    await this.ClearEndUserSettings(tx, sidesToClearEus, mcTx, mcTx.Session.EndUserSettings).ConfigureAwait(false);
+                    // The end-user settings read from the instruments come with the device data of the HAL connection.
+                    var readEndUserSettings = readDeviceDataFromHi.Select(deviceData => deviceData?.EndUserSettings);
+                    this.HandleEndUserSettings(tx, mcTx, readEndUserSettings, conflictResolutionResult, successfullyConnectedSides);
+                    await this.ClearEndUserSettings(tx, sidesToClearEus, mcTx, readEndUserSettings).ConfigureAwait(false);
                     // Update personalization rules post EUS reading as change in situation may impact rules
                     this.UpdatePersonalizationRules(tx.Session);
 
                     tx.Session.SessionMode = SessionMode.EditExisting;
-                    tx.CommittingToSession();
+                    // tx.CommittingToSession(): the storage runs its committing step (OnTransactionCommittingAsync) inside tx.CommitAsync below.
 
                     var connectionState = mcTx.Session.ConnectionState;
                     // Computed before the communication status is set below. The session is ready
@@ -386,20 +389,20 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 
                     // Communication status follows the requested action, not whether the HAL
                     // connection or the later reads succeeded.
-                    connectionState.Left.CommunicationStatus = sideActions.Value(StrictSide.Left) == SideAction.Connect ? CommunicationStatus.Connected : CommunicationStatus.Disconnected;
-                    connectionState.Right.CommunicationStatus = sideActions.Value(StrictSide.Right) == SideAction.Connect ? CommunicationStatus.Connected : CommunicationStatus.Disconnected;
+                    connectionState.Left.ConnectionStatus = sideActions.Value(StrictSide.Left) == SideAction.Connect ? InstrumentConnectionStatus.Connected : InstrumentConnectionStatus.Disconnected;
+                    connectionState.Right.ConnectionStatus = sideActions.Value(StrictSide.Right) == SideAction.Connect ? InstrumentConnectionStatus.Connected : InstrumentConnectionStatus.Disconnected;
                     mcTx.MakeConnectlistCopy();
 
                     this.telririaProgrammerManager.UpdateTelririaProgrammerPropsConnectionLog(tx.Session);
                     // The session commits before the medium connection, and only then may the
                     // session be written to file.
-                    await tx.CommitAsync(new CommitSessionDataTransactionSettings(mcTx.Session, wasReadFromSessionFile: null, isSessionReadyToSave));
+                    await tx.CommitAsync(new CommitSessionDataTransactionSettings(mcTx.Session, new Sideable<bool> { Left = false, Right = false }, isSessionReadyToSave));
                     mcTx.Commit();
                     this.SaveToFileIfCacheInvalidated(tx);
 
                     // UI events, including the queued post events, are raised only when binaural
                     // prod regs exist.
-                    if (tx.Session.HISystemConfiguration.HIProdRegs.HasAnyBinaural())
+                    if (tx.Session.HISystemConfiguration.BinauralUnits?.Any() == true)
                     {
                         this.RaiseUiEvents(tx.Session, conflictResolutionResult.Results, sidesThatUseInstrumentData);
                     }
@@ -550,7 +553,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
                 using (var tx = this.sessionStorage.GetSessionForWrite(exclusivityContext.Context))
                 {
                     originalProgram = this.programEngine.GetActiveProgram(tx.Session);
-                    this.programEngine.SetActiveProgram(tx.Session, ProgramSlot.Program1, forceSendToHi: false);
+                    this.programEngine.SetActiveProgram(tx.Session, ProgramSlot.Program1, persistToInstruments: false);
                     tx.Commit();
                 }
 
@@ -567,7 +570,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
                     // decision, so conflicts it resolved are not asked about again.
                     remainingBinauralConflicts = this.LegalizeSessionData(tx.Session, importDeviceDataConflicts).BinauralConflicts;
 
-                    this.programEngine.SetActiveProgram(tx.Session, originalProgram, forceSendToHi: false);
+                    this.programEngine.SetActiveProgram(tx.Session, originalProgram, persistToInstruments: false);
                     tx.Commit();
                 }
             }
@@ -1276,7 +1279,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
                     foreach (StrictSide side in sidesToUpdate)
                     {
                         SpokenNotificationPackageInformation recordedSideData = spoNoPackagesInfoFromFwUpgradeTemporaryData.Value(side);
-                        this.spokenNotificationEngine.UpdateLanguagePackage(sessionData, mediumConnectionSession, updateCallbacks, side, recordedSideData.Language, recordedSideData.SpeakerType, forceSendToHi: true);
+                        this.spokenNotificationEngine.UpdateLanguagePackage(sessionData, mediumConnectionSession, updateCallbacks, side, recordedSideData.Language, recordedSideData.SpeakerType);
                     }
 
                     // Waits until the update callbacks complete the source, then reads the

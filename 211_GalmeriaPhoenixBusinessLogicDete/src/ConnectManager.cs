@@ -762,7 +762,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
             {
                 // Without quick connect, instruments are disconnected without custom cleanup, then
                 // Retry runs a normal detection.
-                await connectCore.Disconnect(exclusivityContext, customCleanup: false).ConfigureAwait(false);
+                await connectCore.Disconnect(exclusivityContext).ConfigureAwait(false);
                 Retry(fittingSessionId);
             }
         }
@@ -843,7 +843,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
                 // closed before the error is reported.
                 callbacks.RaiseDetectionCompleted(fittingSessionId, true);
                 // If there were any previously connected instruments, it's time to disconnect'em beforehand
-                await connectCore.Disconnect(exclusivityContext, customCleanup: false).ConfigureAwait(false);
+                await connectCore.Disconnect(exclusivityContext).ConfigureAwait(false);
             }
             return shouldDisconnect;
         }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Syrora.AudiologyService;
-using Syrora.AudiologyService.Contracts;
+// using Syrora.AudiologyService.Contracts;
 using Syrora.MpConfig;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.AutoFitEngine;
@@ -14,7 +14,7 @@ using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine;
 using Galmeria.Phoenix.BusinessLogic.SelectionEngine;
 using Galmeria.Phoenix.BusinessLogic.TrimmerEngine;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Config.TrimmerSupport;
+// using Galmeria.Phoenix.Config.TrimmerSupport;
 using Galmeria.Phoenix.HalDataTypes;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager

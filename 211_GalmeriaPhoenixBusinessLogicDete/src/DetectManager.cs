@@ -3,6 +3,7 @@ using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManagerInterface;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
+using Galmeria.Phoenix.BusinessLogic.DetectedInstruments;
 using Galmeria.Phoenix.BusinessLogic.MediumDetection;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.Composition;

@@ -2,15 +2,15 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Security;
-using Syrora.AudiologyService.Contracts;
-using Syrora.AudiologyService.Contracts.Types;
+// using Syrora.AudiologyService.Contracts;
+// using Syrora.AudiologyService.Contracts.Types;
 using Syrora.MpConfig;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.DetectedInstruments;
-using Galmeria.Phoenix.BusinessLogic.HardwareAbstraction;
-using Galmeria.Phoenix.BusinessLogic.Persistence.Core;
+// using Galmeria.Phoenix.BusinessLogic.HardwareAbstraction;
+// using Galmeria.Phoenix.BusinessLogic.Persistence.Core;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
-using Galmeria.Phoenix.Logging;
+// using Galmeria.Phoenix.Logging;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 {

@@ -10,36 +10,36 @@ using System.Reflection;
 using System.Resources;
 using System.Runtime.CompilerServices;
 using System.Runtime.Versioning;
-using Syrora.AudiologyService.Contracts;
-using Syrora.MpConfig.Contracts;
+// using Syrora.AudiologyService.Contracts;
+// using Syrora.MpConfig.Contracts;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.ActionQueueInterface;
-using Galmeria.Phoenix.BusinessLogic.AutoFitEngineInterface;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
+// using Galmeria.Phoenix.BusinessLogic.ActionQueueInterface;
+// using Galmeria.Phoenix.BusinessLogic.AutoFitEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
 using Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingEngineInterface;
-using Galmeria.Phoenix.BusinessLogic.DetectConnectEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.DetectConnectEngineInterface;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManagerInterface;
 using Galmeria.Phoenix.BusinessLogic.DetectedInstruments;
-using Galmeria.Phoenix.BusinessLogic.EventBrokerInterface;
-using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacadeInterface;
-using Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngineInterface;
-using Galmeria.Phoenix.BusinessLogic.PersonalizationEngineInterface;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngineInterface;
-using Galmeria.Phoenix.BusinessLogic.ProgramEngineInterface;
-using Galmeria.Phoenix.BusinessLogic.ReprescribeEngineInterface;
-using Galmeria.Phoenix.BusinessLogic.SelectionEngineInterface;
-using Galmeria.Phoenix.BusinessLogic.SessionStorageInterface;
-using Galmeria.Phoenix.BusinessLogic.SettingsValidationEngineInterface;
-using Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngineInterface;
-using Galmeria.Phoenix.BusinessLogic.TrimmerEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.EventBrokerInterface;
+// using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacadeInterface;
+// using Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.PersonalizationEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.ProgramEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.ReprescribeEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.SelectionEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.SessionStorageInterface;
+// using Galmeria.Phoenix.BusinessLogic.SettingsValidationEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.TrimmerEngineInterface;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Config.Contracts;
-using Galmeria.Phoenix.Core;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.Config.Contracts;
+// using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.CoreContracts;
 using Galmeria.Phoenix.DataDictionary;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using InstrumentConnectionState = Galmeria.Phoenix.BusinessLogic.InstrumentConnectionState;
@@ -49,7 +49,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 {
     public static class Utils
     {
-        public static Sideable<PhoenixCompleteInstrument> GetDetectedInstruments(MediumConnectionSession mediumConnection)
+        public static Sideable<PhoenixCompleteInstrument> GetDetectedInstruments(this MediumConnectionSession mediumConnection)
         {
             Sideable<PhoenixCompleteInstrument> result = new Sideable<PhoenixCompleteInstrument>();
             if (mediumConnection?.DetectedInstruments == null)
@@ -217,7 +217,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
         /// the smart speaker's side only if the speaker is attached and working, then the side the
         /// instrument was fitted on.
         /// </summary>
-        public static StrictSide? InstrumentToSide(PhoenixCompleteInstrument instrument)
+        public static StrictSide? InstrumentToSide(this PhoenixCompleteInstrument instrument)
         {
             StrictSide? physicalSide = instrument.HipcConfiguration.TryGetPhysicalSide();
             if (physicalSide == null && instrument.SmartSpeakerModuleData?.State.IsSmartSpeakerAttachedAndWorking() == true)
@@ -235,7 +235,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
             {
                 return null;
             }
-            switch (instrument.FittedOnSide)
+            switch ((FittedOnSide)instrument.FittedOnSide)
             {
                 case FittedOnSide.Left:
                     side = StrictSide.Left;
@@ -252,7 +252,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
         /// Matches by serial number against the session selection, checking left before right, so
         /// an instrument whose serial appears on both sides resolves to left.
         /// </summary>
-        public static StrictSide? GetFittedOnSideFromSession(PhoenixCompleteInstrument instrument, Sideable<InstrumentSelectionData> instrumentSelection)
+        public static StrictSide? GetFittedOnSideFromSession(this PhoenixCompleteInstrument instrument, Sideable<InstrumentSelectionData> instrumentSelection)
         {
             if (instrument == null)
             {
@@ -438,7 +438,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
         /// Lists each usage event type with the version it may be sent under; the versions here
         /// should match each event's EventVersion.
         /// </summary>
-        public IEnumerable<(string EventType, Version Version)> GetWhitelistedEvents()
+        public IEnumerable<(string, Version)> GetWhitelistedEvents()
         {
             yield return ("Galmeria.Phoenix.UsageLogging.DemoUsersCountChangedEvent", new Version(1, 0, 0, 0));
 

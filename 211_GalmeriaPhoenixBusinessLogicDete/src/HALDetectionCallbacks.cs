@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
-using Syrora.AudiologyService.Contracts;
+// using Syrora.AudiologyService.Contracts;
 using Syrora.MpConfig;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectEngine;
@@ -346,7 +346,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
         private static InstrumentConnectionState[] GetConnectionInstruments(MediumConnectionSession mediumConnectionSession, SessionData sessionData)
         {
             // A null state or an empty port on a side does not count as a connection instrument.
-            return mediumConnectionSession.ConnectionState.ValuesForSides(sessionData.InstrumentSelection)
+            return mediumConnectionSession.ConnectionState.ValuesForSides(sessionData.InstrumentSelection.StrictSides())
                 .Where(cs => !string.IsNullOrEmpty(cs?.CommunicationPort))
                 .ToArray();
         }
@@ -362,7 +362,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 
             // Null connection states are not filtered here, unlike in GetConnectionInstruments.
             return partialInstrumentSerials.Any() && mediumConnectionSession.ConnectionState
-                .ValuesForSides(sessionData.InstrumentSelection)
+                .ValuesForSides(sessionData.InstrumentSelection.StrictSides())
                 .Any(connectionState => partialInstrumentSerials.Contains(connectionState.CommunicationPort));
         }
 

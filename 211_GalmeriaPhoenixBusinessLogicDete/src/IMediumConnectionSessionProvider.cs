@@ -1,5 +1,5 @@
-using Galmeria.Phoenix.BusinessLogic.HalDevice;
-using Galmeria.Phoenix.BusinessLogic.Logging;
+// using Galmeria.Phoenix.BusinessLogic.HalDevice;
+// using Galmeria.Phoenix.BusinessLogic.Logging;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 

@@ -1,4 +1,4 @@
-using Galmeria.Phoenix.BusinessLogic.Logging;
+// using Galmeria.Phoenix.BusinessLogic.Logging;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 

@@ -112,6 +112,11 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		    return new DisposableAction(() => StopSensor(sessionId, sensor));
         }
 
+		public IDisposable MethodCallScope(string sessionId, [CallerMemberName] string method = null)
+		{
+			return MethodCallScope(sessionId, typeof(TType).Name, method);
+		}
+
 		public void UiEventSent(string sessionId, string payload)
         {
             LogThisEvent();

@@ -1,8 +1,9 @@
+using Phoenix.Serialize;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.MediumDetection;
-using Galmeria.Phoenix.BusinessLogic.Migration;
+// using Galmeria.Phoenix.BusinessLogic.Migration;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
@@ -52,7 +53,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
             programmingMedium.LogMedium("device availability changed", Logging);
 
             var serializedDevice = programmingMediumDevice.ToXmlString();
-            _fittingEngineEventBroker?.RequestAvailableMediumsCompleted(_fittingSessionId, serializedDevice);
+            _fittingEngineEventBroker?.RequestAvailableMediumsCompleted(_fittingSessionId, new[] { serializedDevice });
         }
     }
 }

@@ -1,9 +1,10 @@
+using Phoenix.Serialize;
 using System.Collections.Generic;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.MediumDetection;
-using Galmeria.Phoenix.BusinessLogic.Migration;
+// using Galmeria.Phoenix.BusinessLogic.Migration;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
 

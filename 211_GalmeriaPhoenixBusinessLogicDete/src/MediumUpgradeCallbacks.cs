@@ -1,10 +1,11 @@
+using Phoenix.Serialize;
 using System;
 using System.Collections.Generic;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.MediumDetection;
-using Galmeria.Phoenix.BusinessLogic.Migration;
+// using Galmeria.Phoenix.BusinessLogic.Migration;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 {

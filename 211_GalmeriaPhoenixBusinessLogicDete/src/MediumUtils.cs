@@ -52,7 +52,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
         /// <summary>
         /// Port "0" is left and "1" is right; any other value gives null.
         /// </summary>
-        public static StrictSide? WiredMediumPortToSide(string port)
+        public static StrictSide? WiredMediumPortToSide(this string port)
         {
             switch (port)
             {

@@ -113,7 +113,7 @@ internal class PersonalDataCleaner : IPersonalDataCleaner, ILoggable
                 // Devices of type DEVICE_IRONWOOD are skipped, so their bondings stay. Each
                 // remaining bonding is deleted with a call scoped to this side alone, carrying its
                 // own index in a fresh Sideable.
-                foreach (var paired in instrumentSelectionForSide.Value(side).BlePairedDevices.Where(x => x.DeviceType != DeviceType.DEVICE_IRONWOOD))
+                foreach (var paired in instrumentSelectionForSide.Value(side).BlePairedDevices.Where(x => x.DeviceType.ToDetectConnectDeviceType() != DeviceType.DEVICE_IRONWOOD))
                 {
                     var index = new Sideable<int>();
                     index.Assign(side, paired.Index);

@@ -1,3 +1,4 @@
+using Syrora.AudiologyService;
 using System.Collections.Generic;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager

@@ -211,7 +211,8 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
                                                        sessionData.ClientData?.ClinicalPatient.ToClinicalPatientData(),
                                                        sessionData.InstrumentSelection,
                                                        sessionData.HcpPreferences,
-                                                       unitName);
+                                                       unitName,
+                                                       programId: null);
                     // This changes the end-user setting objects held in
                     // sessionData.EndUserSettings in place through the inner property references.
                     // Production registers are not touched here.

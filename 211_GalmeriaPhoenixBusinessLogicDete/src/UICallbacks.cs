@@ -1,3 +1,4 @@
+using Phoenix.Serialize;
 using System;
 using System.Threading.Tasks;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
@@ -131,7 +132,7 @@ internal sealed class UICallbacks : IUICallbacks, IDetectConnectEngineCallbacks,
     /// <inheritdoc/>
     public void RaiseProgramManagerStateChanged(string fittingSessionId)
     {
-        callback.ProgramManagerStateChanged(fittingSessionId);
+        callback.ProgramManagerStateChanged(fittingSessionId, null);
     }
 
     /// <inheritdoc/>

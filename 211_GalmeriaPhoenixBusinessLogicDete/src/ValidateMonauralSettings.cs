@@ -73,7 +73,7 @@ internal class ValidateMonauralSettings : IValidateMonauralSettings, ILoggable
         isUpdated |= AutophoneShadow.AddAutophoneShadow(sessionData, this.prescriptionEngine);
 
         // With one instrument selected, the first strict side is the fitted side.
-        var side = instrumentSelectionData.StrictSides().AsEnumerable().First();
+        var side = sessionData.InstrumentSelection.StrictSides().AsEnumerable().First();
         isUpdated |= InfoMicPathValidator.ValidateInfoMicPathSettings(sessionData, side);
         isUpdated |= InfoProgramTemplateValidator.ValidateProgramTemplateSettings(sessionData, side);
         isUpdated |= ValidateRealEarData(side, sessionData.ClientData.ClinicalPatient.RealEarData);

@@ -230,14 +230,20 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		/// </summary>
 		ASHA = 9,
 		Eble = 10,
-		EbleDongle = 11
+		EbleDongle = 11,
+		HearingAid = HearingInstrument,
+		CrosReceiver = 12,
+		CrosTransmitter = 13,
+		LocalCrosMaster = 14,
+		DEVICE_IRONWOOD = 15
 	}
 
 	[DataContract]
 	public enum BatteryCondition
 	{
 		Good,
-		Bad
+		Bad,
+		Replace = 2
 	}
 
 	[DataContract]
@@ -304,7 +310,9 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 	public enum BinauralPairingState
 	{
 		Normal,
-		DeviceOnlyPairedInOneSide
+		DeviceOnlyPairedInOneSide,
+		Alone = 2,
+		Paired = 3
 	}
 	
 	[DataContract]
@@ -313,7 +321,11 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		InSync,
 		RequiresFlush,
 		FlushInProgress,
-		FlushInProgressAnotherPending
+		FlushInProgressAnotherPending,
+		FlushingInProgress = FlushInProgress,
+		FlushingDone = 4,
+		FlushingNotStarted = 5,
+		NotConnected = 6
 	}
 
 	[DataContract]
@@ -359,7 +371,22 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
         [DataMember, EnumValue(Value = 18)]
         RemoteMediumBluetoothOff,
         [DataMember, EnumValue(Value = 19)]
-        CorruptedInstrumentData
+        CorruptedInstrumentData,
+		Ok = 20,
+		BatteryFailure = 21,
+		CommunicationFailure = 22,
+		CommunicationTerminated = 23,
+		ConnectError = 24,
+		CouldNotDetectDevice = 25,
+		DetectError = 26,
+		InstrumentError = 27,
+		InstrumentSwapped = 28,
+		InternalError = 29,
+		MediumConnectionKeyError = 30,
+		MediumError = 31,
+		MpMustBeRestartedCannotContactServer = 32,
+		UnknownCannotContactServer = 33,
+		WirelessBondError = 34
     }
 
 #if DUPLICATE_OF_202 // built once: 202's InstrumentPersistenceStatus has these values and more
@@ -564,6 +591,11 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		UnableToAccessMedium,
 		[EnumValue(Value = 4)]
 		FailedToBondWithInstrument,
+		MediumUndefinedError = Undefined,
+		MediumOutdatedDriver = MediumOutdated,
+		MediumDetectionError = GenericError,
+		MediumNotAccessible = UnableToAccessMedium,
+		AlretraMediumBondingError = FailedToBondWithInstrument
 	}
 
 	[DataContract]
@@ -576,7 +608,15 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		UseInstrumentSetting,
 		UseSessionSettings,
 		StartNewFitting,
-		TransferSettings
+		TransferSettings,
+		Undefined = Default,
+		Instrument = UseInstrumentSetting,
+		Session = UseSessionSettings,
+		None = 5,
+		AllSessions = 6,
+		PresetSessionSettings = 7,
+		SelectSessionSettings = 8,
+		UseSelectedInstrument = 9
 	}
 
 	[DataContract]
@@ -671,6 +711,11 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		[OperationContract]
 		[SkipQueue]
 		string GetTransportLayerType();
+
+		/// <summary>
+		/// Records the programmer's properties for the connection of the given session.
+		/// </summary>
+		void UpdateTelririaProgrammerPropsConnectionLog(Galmeria.Phoenix.BusinessLogic.SessionData sessionData);
 	}
 	
 	public interface IKnowCorrelationId

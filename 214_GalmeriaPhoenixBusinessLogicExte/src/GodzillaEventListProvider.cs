@@ -14,7 +14,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager
     {
         // Each entry pairs a full event type name with the event version that may be reported. An
         // event whose name or version matches no pair here is treated as not whitelisted.
-        public IEnumerable<(string Name, Version Version)> GetWhitelistedEvents()
+        public IEnumerable<(string, Version)> GetWhitelistedEvents()
         {
             yield return ("Galmeria.Phoenix.UsageLogging.AutoFitClosedEvent", new Version(1, 0, 0, 0));
             yield return ("Galmeria.Phoenix.UsageLogging.AutoFitDataCollectedEvent", new Version(1, 0, 0, 0));

@@ -14,5 +14,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
         /// Manual measurement
         /// </summary>
         Manual,
+        Full = 2,
+        Continue = 3
     }
 }

@@ -18,6 +18,10 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
         /// <summary>
         /// Selected from fitting application
         /// </summary>
-        FittingApplication
+        FittingApplication,
+        Verifit = VerifitMeasured,
+        PhoenixLiveMeasurement = FittingApplication,
+        ClientMeasurement = 3,
+        NotApplicable = 4
     }
 }

@@ -19,5 +19,9 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
         /// Extended means anything between min and max when supported and also base in addition
         /// </summary>
         Extended = 2,
+        Multi = Extended,
+        None = 3,
+        Closed = 4,
+        Open = 5
     }
 }

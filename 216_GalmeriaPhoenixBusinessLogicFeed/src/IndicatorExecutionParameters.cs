@@ -82,7 +82,7 @@ internal class IndicatorExecutionParameters : IIndicatorExecutionParameters
 		}
 
 		var programSlot = session.FittingControlState.ActiveProgram.ToProgramSlot();
-		var trimmerLocatorString = $@"SystemPart=HearingInstrument\ProgramSlot={programSlot}\Unit=AntiFeedback\Name=AntiFeedbackFMSwitch";
+		var trimmerLocatorString = $@"SystemPart=HearingInstrument\ProgramSlot={programSlot.ToLocatorName()}\Unit=AntiFeedback\Name=AntiFeedbackFMSwitch";
 		var trimmerParameter = new TrimmerParameter(session);
 
 		var locators = TrimmerEngine.Value.QueryTrimmerLocator(trimmerParameter, new[] { trimmerLocatorString });
@@ -104,7 +104,7 @@ internal class IndicatorExecutionParameters : IIndicatorExecutionParameters
 		}
 
 		var programSlot = session.FittingControlState.ActiveProgram.ToProgramSlot();
-		var trimmerLocatorString = $@"SystemPart=HearingInstrument\ProgramSlot={programSlot}\Unit=AntiFeedback\Name=AntiFeedbackLimitGainMode";
+		var trimmerLocatorString = $@"SystemPart=HearingInstrument\ProgramSlot={programSlot.ToLocatorName()}\Unit=AntiFeedback\Name=AntiFeedbackLimitGainMode";
 		var trimmerParameter = new TrimmerParameter(session);
 
 		var locators = TrimmerEngine.Value.QueryTrimmerLocator(trimmerParameter, new[] { trimmerLocatorString });
@@ -125,7 +125,7 @@ internal class IndicatorExecutionParameters : IIndicatorExecutionParameters
 		}
 
 		var programSlot = session.FittingControlState.ActiveProgram.ToProgramSlot();
-		var trimmerLocatorString = $@"SystemPart=WholeSystem\ProgramSlot={programSlot}\Unit=Tinnitus\Name=MuteMicrophone";
+		var trimmerLocatorString = $@"SystemPart=WholeSystem\ProgramSlot={programSlot.ToLocatorName()}\Unit=Tinnitus\Name=MuteMicrophone";
 		var trimmerParameter = new TrimmerParameter(session);
 
 		var locators = TrimmerEngine.Value.QueryTrimmerLocator(trimmerParameter, new[] { trimmerLocatorString });

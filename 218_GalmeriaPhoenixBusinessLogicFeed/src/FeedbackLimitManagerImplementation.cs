@@ -139,7 +139,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
                                                                  .Select(setup => new { ps = setup, progSlot = setup.ProgramId.ToStandardProgramSlot() })
                                                                  .Where(f => f.progSlot != ProgramSlot.None)
                                                                  .Select(f => f.progSlot)
-                                         select new { ps = p, ta = new TrimmerAction { Value = map[feedbackLimitSource], Locator = Locator<ProgramSlot, TrimmerLocator>.Parse(string.Format(CultureInfo.InvariantCulture, this.configuration.LimitActionHiLocator, side, p)) } };
+                                         select new { ps = p, ta = new TrimmerAction { Value = map[feedbackLimitSource], Locator = Locator<ProgramSlot, TrimmerLocator>.Parse(string.Format(CultureInfo.InvariantCulture, this.configuration.LimitActionHiLocator, side, p.ToLocatorName())) } };
                     // All program actions for the side go to the trimmer engine in one call, so a
                     // single result carries the combined production registers, modified trimmers
                     // and curves.
@@ -238,7 +238,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
                             var trimmerAction = new TrimmerAction
                             {
                                 Value = actionValue,
-                                Locator = Locator<ProgramSlot, TrimmerLocator>.Parse(string.Format(CultureInfo.CurrentCulture, this.configuration.LimitActionProgramLocator, side, progSlot)),
+                                Locator = Locator<ProgramSlot, TrimmerLocator>.Parse(string.Format(CultureInfo.CurrentCulture, this.configuration.LimitActionProgramLocator, side, progSlot.ToLocatorName())),
                             };
                             var result = this.trimmerEngine.Execute(parameter, trimmerAction);
                             this.HandleExecuteResult(accessor, result, side);
@@ -343,7 +343,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
                             var trimmerAction = new TrimmerAction
                             {
                                 Value = ActStartTrim,
-                                Locator = Locator<ProgramSlot, TrimmerLocator>.Parse(string.Format(CultureInfo.InvariantCulture, this.configuration.LimitActionProgramLocator, side, progSlot)),
+                                Locator = Locator<ProgramSlot, TrimmerLocator>.Parse(string.Format(CultureInfo.InvariantCulture, this.configuration.LimitActionProgramLocator, side, progSlot.ToLocatorName())),
                             };
                             var result = this.trimmerEngine.Execute(parameter, trimmerAction);
                             this.HandleExecuteResult(accessor, result, side);
@@ -382,7 +382,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
                                     var trimmerAction = new TrimmerAction
                                     {
                                         Value = ActAcceptTrim,
-                                        Locator = Locator<ProgramSlot, TrimmerLocator>.Parse(string.Format(CultureInfo.InvariantCulture, this.configuration.LimitActionProgramLocator, side, progSlot)),
+                                        Locator = Locator<ProgramSlot, TrimmerLocator>.Parse(string.Format(CultureInfo.InvariantCulture, this.configuration.LimitActionProgramLocator, side, progSlot.ToLocatorName())),
                                     };
                                     var result = this.trimmerEngine.Execute(parameter, trimmerAction);
                                     this.HandleExecuteResult(accessor, result, side);
@@ -492,7 +492,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
                                                                 .Select(setup => new { ps = setup, progSlot = setup.ProgramId.ToStandardProgramSlot() })
                                                                 .Where(f => f.progSlot != ProgramSlot.None)
                                                                 .Select(f => f.progSlot)
-                                             select new { ps = p, ta = new TrimmerAction { Value = type == MeasuredLimitType.Original ? ActResetMeasurementOriginal : ActResetMeasurementTrimmed, Locator = Locator<ProgramSlot, TrimmerLocator>.Parse(string.Format(CultureInfo.InvariantCulture, this.configuration.LimitActionHiLocator, side, p)) } };
+                                             select new { ps = p, ta = new TrimmerAction { Value = type == MeasuredLimitType.Original ? ActResetMeasurementOriginal : ActResetMeasurementTrimmed, Locator = Locator<ProgramSlot, TrimmerLocator>.Parse(string.Format(CultureInfo.InvariantCulture, this.configuration.LimitActionHiLocator, side, p.ToLocatorName())) } };
                             var result = this.trimmerEngine.Execute(parameter, trimmerActions.Select(f => f.ta).ToArray());
 
                             this.HandleExecuteResult(accessor, result, side);
@@ -600,7 +600,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
                         {
                             GenerateLogWithContext(() => this.Log().IsInfoEnabled, (s) => this.Log().Info(s), fittingSessionId, side, progSlot, ActRestoreOriginalGain);
                             var parameter = new TrimmerParameter(accessor.Session);
-                            var trimLoc = Locator<ProgramSlot, TrimmerLocator>.Parse(string.Format(CultureInfo.InvariantCulture, this.configuration.LimitActionProgramLocator, side, progSlot));
+                            var trimLoc = Locator<ProgramSlot, TrimmerLocator>.Parse(string.Format(CultureInfo.InvariantCulture, this.configuration.LimitActionProgramLocator, side, progSlot.ToLocatorName()));
                             var action = new TrimmerAction { Value = ActRestoreOriginalGain, Locator = trimLoc };
                             var result = this.trimmerEngine.Execute(parameter, action);
                             HandleExecuteResult(accessor, result, side);
@@ -943,7 +943,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
                     var trimmerAction = new TrimmerAction
                     {
                         Value = ActCancelTrim,
-                        Locator = Locator<ProgramSlot, TrimmerLocator>.Parse(string.Format(CultureInfo.InvariantCulture, this.configuration.LimitActionProgramLocator, side, progSlot)),
+                        Locator = Locator<ProgramSlot, TrimmerLocator>.Parse(string.Format(CultureInfo.InvariantCulture, this.configuration.LimitActionProgramLocator, side, progSlot.ToLocatorName())),
                     };
                     var result = this.trimmerEngine.Execute(parameter, trimmerAction);
                     this.HandleExecuteResult(accessor, result, side);

@@ -6,7 +6,7 @@ using Galmeria.Phoenix.ApplicationService.LoggingService;
 // using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.Composition;
-using Constants = Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.HiStateUtlServiceConstants;
+using HiStateConstants = Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.HiStateUtlServiceConstants;
 
 namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 
@@ -51,16 +51,16 @@ public class HiStateUtlService: IHiStateUtlService, ILoggable
         StrictSide side,
         int counter)
     {
-        // The counter is sent under the Constants.Counter key, the same key the getter reads from
+        // The counter is sent under the HiStateConstants.Counter key, the same key the getter reads from
         // Output.
         Dictionary<string, object> input = new()
         {
-            { Constants.Counter, counter },
+            { HiStateConstants.Counter, counter },
         };
 
         var mfDInformation = await this.mfDServiceManager.ExecuteMethodAsync(
             MfDServiceFeatureContext.DemoFlex,
-            Constants.SetDemoPeriodOperation,
+            HiStateConstants.SetDemoPeriodOperation,
             mediumConnectionSession,
             side,
             this.serviceCallbacks,
@@ -87,7 +87,7 @@ public class HiStateUtlService: IHiStateUtlService, ILoggable
     {
         var mfdInformation = await this.mfDServiceManager.ExecuteMethodAsync(
             MfDServiceFeatureContext.DemoFlex,
-            Constants.GetDemoPeriodOperation,
+            HiStateConstants.GetDemoPeriodOperation,
             mediumConnectionSession,
             side,
             this.serviceCallbacks,
@@ -101,7 +101,7 @@ public class HiStateUtlService: IHiStateUtlService, ILoggable
 
         // Throws if Output lacks the Counter key or holds a non-int boxed value; a direct cast
         // does not convert from other numeric types.
-        var getCounter = (int)mfdInformation.Output[Constants.Counter];
+        var getCounter = (int)mfdInformation.Output[HiStateConstants.Counter];
 
         return getCounter;
     }
@@ -120,14 +120,14 @@ public class HiStateUtlService: IHiStateUtlService, ILoggable
         
         // The generation gate runs before querying the instrument so older models fail fast
         // without a device round trip.
-        if (!Utils.IsGenerationOrLater(this.queryHipcModel, instrument.HipcConfiguration, Constants.MinSupportedGeneration))
+        if (!Utils.IsGenerationOrLater(this.queryHipcModel, instrument.HipcConfiguration, HiStateConstants.MinSupportedGeneration))
         {
             return false;
         }
 
         var (pathExists, infoFileExists) = await this.mfDServiceManager.HasOperationWithPath(
             featureContext: MfDServiceFeatureContext.DemoFlex,
-            operationPath: Constants.GetDemoPeriodOperation,
+            operationPath: HiStateConstants.GetDemoPeriodOperation,
             mediumConnection: mediumConnectionSession,
             side: side,
             callbacks: this.serviceCallbacks)

@@ -3,7 +3,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
     internal static class ParticipantExtensions
     {
         /// <summary>
-        /// Returns null for any value other than Left or Right, so callers must handle the nullable
+        /// Returns null for any value other than Hcp or EndUser, so callers must handle the nullable
         /// result.
         /// </summary>
         internal static Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes.Participant? ToHalType(
@@ -11,10 +11,10 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         {
             switch (participant)
             {
-                case Participant.Left:
-                    return Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes.Participant.Left;
-                case Participant.Right:
-                    return Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes.Participant.Right;
+                case Participant.Hcp:
+                    return Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes.Participant.Hcp;
+                case Participant.EndUser:
+                    return Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes.Participant.EndUser;
                 default:
                     break;
             }

@@ -41,5 +41,12 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         Success = UpdatedDeviceDataUpdatePackage,
         UpdateOk = UpdatedDeviceDataUpdatePackage,
         Fail = UpdatingDeviceDataUpdatePackageFailed,
+        Ok = 6,
+        Pending = 7,
+        PackageConsumptionStarted = 8,
+        OperationInProgress = 9,
+        OldDeviceData = 10,
+        Completed = UpdatedDeviceDataUpdatePackage,
+        Failed = UpdatingDeviceDataUpdatePackageFailed
     }
 }

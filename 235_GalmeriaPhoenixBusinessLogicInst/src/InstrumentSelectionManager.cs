@@ -201,7 +201,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
             }
             if (sessionChanges.ProgramChanged)
             {
-                callback.ProgramManagerStateChanged(sessionId);
+                callback.ProgramManagerStateChanged(sessionId, null);
             }
             if (sessionChanges.SingleSidedDeafnessChanged)
             {
@@ -211,7 +211,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
             // one of SelectionChanged or SelectionChangeFailed with its requestId.
             if (sessionChanges.SelectionChanged.Any())
             {
-                callback.SelectionChanged(sessionId, sessionChanges.SelectionChanged.SidesWhere(true).ToArray(), requestId);
+                callback.SelectionChanged(sessionId, sessionChanges.SelectionChanged.SidesWhere(selectionChanged => selectionChanged).ToArray(), requestId);
             }
             else
             {
@@ -377,7 +377,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
         // transaction has committed.
         internal void CopyInstrumentConfigurationCallback(string sessionId)
         {
-            callback?.ProgramManagerStateChanged(sessionId);
+            callback?.ProgramManagerStateChanged(sessionId, null);
             callback?.InstrumentSettingsRequerySuggested(sessionId);
         }
 

@@ -20,6 +20,11 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
         /// <summary>
         /// The previously unlocked instruments could not be locked back.
         /// </summary>
-        RemoveFailed
+        RemoveFailed,
+        // Names callers use (h8c)
+        Invalid = InvalidCode,
+        Activated = InstrumentsUnlocked,
+        Deactivated = InstrumentsLocked,
+        Error = 10,
     }
 }

@@ -18,5 +18,7 @@ public enum CofittableStatus
     /// <summary>
     /// The given Keys have a different major version.
     /// </summary>
-    DifferentMajorVersion
+    DifferentMajorVersion,
+    // Names callers use (h8c)
+    DifferentMinorVersion = 10,
 }

@@ -7,6 +7,9 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
     {
         AC,
         BC,
-        SSDAC
+        SSDAC,
+        // Names callers use (h8c)
+        Normal = AC,
+        NH = 10,
     }
 }

@@ -40,6 +40,10 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
     {
         None,
         Warning711,
-        Warning2cc
+        Warning2cc,
+        // Names callers use (h8c)
+        NotApplicable = None,
+        HighPowerHazard = 10,
+        HighPowerHazardStyleSpecificWarningTextEarPairs = 11,
     }
 }

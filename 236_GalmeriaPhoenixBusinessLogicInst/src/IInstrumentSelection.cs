@@ -167,6 +167,11 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
         FamilyGroupMismatch = 2,
         UnfixablePricePointMismatch = 3,
         FixablePricePointMismatch = 4,
-        PricePointsAligned = 5
+        PricePointsAligned = 5,
+        // Names callers use (h8c)
+        Same = PricePointsAligned,
+        Compatible = FixablePricePointMismatch,
+        DifferentFamilyGroup = FamilyGroupMismatch,
+        Different = UnfixablePricePointMismatch,
     }
 }

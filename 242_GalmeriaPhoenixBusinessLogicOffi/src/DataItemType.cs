@@ -12,6 +12,17 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     FittingData,
     RemoteControl,
     DataLogging,
-    InSituRECDMeasurement
+    InSituRECDMeasurement,
+    Selection = SelectionData,
+    LoggingData = DataLogging,
+    RealEarMeasurement = InSituRECDMeasurement,
+    None = 7,
+    FittingParadigm = 8,
+    LowFrequencyFit = 9,
+    InstrumentLoggingData = 10,
+    InstrumentLogging = InstrumentLoggingData,
+    PropertyList = 11,
+    LatestPropertyListStatus = 12,
+    SubjectAudiogramStatusReason = 13
   }
 }

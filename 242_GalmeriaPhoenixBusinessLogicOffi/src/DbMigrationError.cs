@@ -10,6 +10,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     /// Unspecified.
     /// </summary>
     InsufficientDiskSpace = 0,
-    Unspecified
+    Unspecified,
+    DataPersistence
   }
 }

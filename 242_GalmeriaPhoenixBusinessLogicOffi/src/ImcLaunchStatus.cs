@@ -8,6 +8,14 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     Unknown = 0, //!< Launch status yet to be determined.
     Successful, //!< Application successfully launched.
     AlreadyRunning, //!< Another instance of the application appears to be running.
-    Error //!< Error occured while attempting to launch application.
+    Error, //!< Error occured while attempting to launch application.
+    Launched = Successful, //!< The name the bootstrapper's OfficeToRemAdapter reads.
+    Blocked = AlreadyRunning, //!< The name the bootstrapper's OfficeToRemAdapter reads.
+    // The names the office's IMC launchers use (h10e).
+    OK = Successful,
+    NotYetInitialized = Unknown,
+    ErrorDuringProcessStart = Error,
+    ModuleNotResolved = 4,
+    NoSuitableModuleFound = 5
   }
 }

@@ -12,6 +12,21 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     NoStatus,
     AlwaysResponse,
     CouldNotTest,
-    DidNotTest
+    DidNotTest,
+    HTL = 11,
+    HATL = 12,
+    HAHL = 13,
+    HADL = 14,
+    MCL = 15,
+    Discomfort = 16,
+    NoResponse = 17,
+    Lab3 = 18,
+    Lab4 = 19,
+    HathThreshold = 20,
+    HathResult = 21,
+    // The office conversion's names for the masked/unmeasurable tags (h10e).
+    MaskedNoStatus = Masked,
+    MaskedNotMeasurable = MaskedUnmeasurable,
+    NotMeasurable = UnmaskedUnmeasurable
   }
 }

@@ -15,6 +15,14 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
 
     ByLeftInstrumentName,
 
-    ByRightInstrumentName
+    ByRightInstrumentName,
+
+    // The names the office client manager and summary comparer use (h10e).
+    Unsorted = None,
+    BirthDate = ByBirthDate,
+    FirstName = ByFirstName,
+    LastName = ByLastName,
+    Left = ByLeftInstrumentName,
+    Right = ByRightInstrumentName
   }
 }

@@ -16,6 +16,12 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     ConnectionFailed,
     DataProviderNotSupported,
     SqlServerTimeout,
-    DatabaseDoesNotExist
+    DatabaseDoesNotExist,
+    Success = ModuleConnected,
+    Failure = ConnectionFailed,
+    ModuleNotConnect = ModuleNotConnected,
+    Unknown = 12,
+    MobileApp = 13,
+    Connected = ModuleConnected
   }
 }

@@ -9,5 +9,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     Pdf,
     Rtf,
     Jpg,
+    Invalid = 4,
+    Png = 5
   }
 }

@@ -46,5 +46,8 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     // Summary:
     //   Logging state change or database created/loaded
     Legacy,
+    // The office logging manager's names (h10e).
+    Unknown = NotValid,
+    NewClient = CreateClient,
   }
 }

@@ -9,6 +9,13 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     Nhax = 1,
     Noah3 = 2, //!< Noah3 hosted interface.
     Noah4 = 3, //!< Noah4 hosted interface.
-    Standalone
+    Standalone,
+    // Names callers use (h8c)
+    Hiprom = 5,
+    // Launchers the office system manager reports (h10e)
+    Noah = Noah4,
+    Generic = 6,
+    OneOffice = 7,
+    StandAlone = Standalone,
   }
 }

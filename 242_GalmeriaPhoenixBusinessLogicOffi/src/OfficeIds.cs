@@ -1,19 +1,17 @@
 using System;
 using System.Runtime.Serialization;
+using Phoenix.Serialize;
 
 namespace Galmeria.Phoenix.BusinessLogic.Office
 {
     /// <summary>
-    /// The identifiers the office services pass around: an opaque text value, compared by value;
-    /// Parse and ToString go between an id and its text.
+    /// An office id: its serialized form (<see cref="ToString"/>) is its XML, which <see cref="Parse"/> reads back.
+    /// Two ids are equal when their serialized forms are.
     /// </summary>
     [DataContract]
     public abstract class OfficeIdBase<TId> : IEquatable<TId>
         where TId : OfficeIdBase<TId>, new()
     {
-        [DataMember]
-        public string Value { get; set; }
-
         public static TId Parse(string value)
         {
             if (string.IsNullOrEmpty(value))
@@ -21,40 +19,74 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
                 throw new ArgumentException("An office id needs a value.", nameof(value));
             }
 
-            return new TId { Value = value };
+            return value.FromXmlString<TId>();
         }
 
-        public bool Equals(TId other) => other is not null && string.Equals(Value, other.Value, StringComparison.Ordinal);
+        public bool Equals(TId other) => other is not null && string.Equals(ToString(), other.ToString(), StringComparison.Ordinal);
 
         public override bool Equals(object obj) => Equals(obj as TId);
 
-        public override int GetHashCode() => Value?.GetHashCode() ?? 0;
+        public override int GetHashCode() => ToString().GetHashCode();
 
-        public override string ToString() => Value;
+        public override string ToString() => ((TId)this).ToXmlString();
+    }
+
+    /// <summary>
+    /// The key of an office connection: the connection's data, its module and its status.
+    /// </summary>
+    [DataContract]
+    public sealed class OfficeConnectionKey : OfficeIdBase<OfficeConnectionKey>
+    {
+        [DataMember]
+        public string ConnectionData { get; set; }
+
+        [DataMember]
+        public int ModuleId { get; set; }
+
+        [DataMember]
+        public OfficeConnectionStatus ConnectionStatus { get; set; }
     }
 
     [DataContract]
     public sealed class OfficeClientId : OfficeIdBase<OfficeClientId>
     {
-    }
+        [DataMember]
+        public string Id { get; set; }
 
-    [DataContract]
-    public sealed class OfficeConnectionKey : OfficeIdBase<OfficeConnectionKey>
-    {
+        [DataMember]
+        public OfficeConnectionKey ConnectionKey { get; set; }
     }
 
     [DataContract]
     public sealed class OfficeSessionId : OfficeIdBase<OfficeSessionId>
     {
+        [DataMember]
+        public string Id { get; set; }
+
+        [DataMember]
+        public OfficeClientId ClientId { get; set; }
     }
 
     [DataContract]
     public sealed class OfficeUserId : OfficeIdBase<OfficeUserId>
     {
+        [DataMember]
+        public string Id { get; set; }
+
+        [DataMember]
+        public OfficeConnectionKey ConnectionKey { get; set; }
     }
 
     [DataContract]
     public sealed class OfficeMigratorId : OfficeIdBase<OfficeMigratorId>
     {
+        [DataMember]
+        public OfficeConnectionKey Source { get; set; }
+
+        [DataMember]
+        public OfficeConnectionKey Destination { get; set; }
+
+        [DataMember]
+        public string MigratorGuid { get; set; }
     }
 }

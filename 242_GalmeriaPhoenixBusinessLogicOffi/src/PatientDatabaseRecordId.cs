@@ -23,4 +23,20 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
       RecordId = recordId;
     }
   }
+
+  /// <summary>
+  /// A client record in a Noah database, the database named by its aliases (h10e).
+  /// </summary>
+  public sealed class NoahDatabaseRecordId : PatientDatabaseRecordId
+  {
+    public System.Collections.Generic.IReadOnlyList<string> DatabaseAliases { get; }
+
+    public int RecordId { get; }
+
+    public NoahDatabaseRecordId(System.Collections.Generic.IReadOnlyList<string> databaseAliases, int recordId)
+    {
+      DatabaseAliases = databaseAliases;
+      RecordId = recordId;
+    }
+  }
 }

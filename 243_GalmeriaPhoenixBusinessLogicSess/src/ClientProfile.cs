@@ -356,7 +356,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
                         // configuration element are skipped.
                         var acousticElement = realEarData.Element("RECDMeasurementAcousticsConfiguration")?.Element("AcousticOptions")
                             ?.Elements()
-                            .FirstOrDefault(a => a.Element("AcousticType")?.Value == nameof(RECDMeasurementAcousticType.SpeakerUnit));
+                            .FirstOrDefault(a => a.Element("AcousticType")?.Value == nameof(AcousticType.SpeakerUnit));
                         if (acousticElement == null)
                         {
                             continue;

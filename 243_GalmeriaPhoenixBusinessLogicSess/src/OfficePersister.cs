@@ -13,6 +13,7 @@ using Galmeria.Phoenix.BusinessLogic.Office;
 // using Galmeria.Phoenix.BusinessLogic.OfficeLoggingManager;
 // using Galmeria.Phoenix.BusinessLogic.Validation;
 using Galmeria.Phoenix.Composition;
+using Phoenix.Serialize;
 
 // using ClassVersion = Galmeria.Phoenix.BusinessLogic.ClassVersion;
 
@@ -316,10 +317,10 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
                 {
                     // SingleOrDefault throws if a side carries more than one Receiver option or
                     // more than one Vent option.
-                    var receiverOption = acousticOptions.SingleOrDefault(a => a.AcousticType == AcousticType.Receiver);
+                    var receiverOption = acousticOptions.SingleOrDefault(a => a.AcousticType == BusinessLogic.AcousticType.Receiver);
                     if (receiverOption != null)
                     {
-                        var ventOption = acousticOptions.SingleOrDefault(v => v.AcousticType == AcousticType.Vent);
+                        var ventOption = acousticOptions.SingleOrDefault(v => v.AcousticType == BusinessLogic.AcousticType.Vent);
                         // Only configurations that have a receiver but no vent are repaired. An
                         // existing vent is never replaced.
                         if (ventOption == null)
@@ -341,9 +342,9 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
                                     // Array.Resize allocates a new array that the configuration
                                     // does not yet reference.
                                     Array.Resize(ref acousticOptions, acousticOptions.Length + 1);
-                                    acousticOptions[acousticOptions.Length - 1] = new AcousticOption
+                                    acousticOptions[acousticOptions.Length - 1] = new BusinessLogic.AcousticOption
                                     {
-                                        AcousticType = AcousticType.Vent,
+                                        AcousticType = BusinessLogic.AcousticType.Vent,
                                         Value = HipcStringvent2
                                     };
                                     realEarDatas.Value(side).RECDMeasurementAcousticsConfiguration.AcousticOptions =
@@ -380,7 +381,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
             var patient = sessionData.ClientData.ClinicalPatient;
 
             // An undefined or None gender value leaves the patient's existing gender unchanged.
-            if (Enum.IsDefined(typeof (GenderId), officeClientData.Gender))
+            if (GenderId.IsDefined(officeClientData.Gender))
             {
                 var gender = (GenderId) officeClientData.Gender;
 
@@ -1059,7 +1060,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
                     case nameof(RemoteControl):
                         break;
 
-                    case nameof(MeasurementData):
+                    case "MeasurementData":
                         break;
 
                     case nameof(ClientProfile):
@@ -1110,7 +1111,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
                             break;
                         }
 
-                    case nameof(InSituRECDMeasurement):
+                    case "InSituRECDMeasurement":
                         // Types not listed here throw rather than being silently dropped.
                         throw new NotImplementedException();
 
@@ -1361,9 +1362,9 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
                 // Classes not handled in current version...
                 case nameof(RemoteControl):
                     // Fall-through...
-                case nameof(InSituRECDMeasurement):
+                case "InSituRECDMeasurement":
                     // Fall-through...
-                case nameof(MeasurementData):
+                case "MeasurementData":
                     // These roots leave the target at Int32.MinValue, so any stored item of these
                     // types is reported Incompatible.
                     break;

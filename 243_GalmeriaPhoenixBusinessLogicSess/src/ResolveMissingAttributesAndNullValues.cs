@@ -76,7 +76,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
             // The new elements are only added under
             // HcpPreferenceDataWithVersion/HcpPreferenceData. Without that root, the user data is
             // returned unchanged.
-            var element = originalUserData.Element($"{nameof(HcpPreferenceData.HcpPreferenceDataWithVersion)}")?.Element(nameof(HcpPreferenceData));
+            var element = originalUserData.Element($"{nameof(HcpPreferenceDataWithVersion)}")?.Element(nameof(HcpPreferenceData));
             if (element is not null)
             {
                 AddNewElements(extraDefaultElements, existingNoahDocElements, element);

@@ -53,7 +53,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
             {
                 // This is reassigned for every group, so the check after the loop sees only the
                 // last factory group.
-                pediatricDnnPreferencesExist = newPediatricGroup.Element($"{nameof(HcpPreferenceData.DnnPreferences)}")?.Elements().Any() ?? false;
+                pediatricDnnPreferencesExist = newPediatricGroup.Element($"{nameof(PediatricAgeGroup.DnnPreferences)}")?.Elements().Any() ?? false;
                 var defaults = pediatricDnnPreferencesExist ? defaultDictionaries2 : defaultDictionaries;
                 
                 string ageGroupIndex = newPediatricGroup?.Element("AgeGroupIndex")?.Value;

@@ -27,21 +27,21 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
                      nonPediatricDefaultPediatricAgeGroups)
             {
                 // The group is matched by index. A user group missing for a factory index throws.
-                string? ageGroupIndex = nonPediatricDefaultPediatricAgeGroup.Element(nameof(HcpPreferenceData.PediatricAgeGroup.AgeGroupIndex))?.Value;
+                string? ageGroupIndex = nonPediatricDefaultPediatricAgeGroup.Element(nameof(PediatricAgeGroup.AgeGroupIndex))?.Value;
 
                 XElement storedUserPreferencePediatricAgeGroup =
                     originalUserData.Descendants(nameof(HcpPreferenceData))
                                     .Elements().Elements(nameof(HcpPreferenceData.PediatricAgeGroup))
-                                    .SingleOrDefault(g => g.Element(nameof(HcpPreferenceData.PediatricAgeGroup.AgeGroupIndex))?.Value == ageGroupIndex) ??
+                                    .SingleOrDefault(g => g.Element(nameof(PediatricAgeGroup.AgeGroupIndex))?.Value == ageGroupIndex) ??
                     throw new InvalidOperationException($"No pediatric group found with index {ageGroupIndex}");
 
                 var nonPediatricDefaultPediatricAgeGroupDnnPreferencesHeaderElements =
-                    nonPediatricDefaultPediatricAgeGroup.Element(nameof(HcpPreferenceData.DnnPreferences))?.Elements() ?? [];
+                    nonPediatricDefaultPediatricAgeGroup.Element(nameof(PediatricAgeGroup.DnnPreferences))?.Elements() ?? [];
                 var pediatricDnnPreferencesExist = nonPediatricDefaultPediatricAgeGroupDnnPreferencesHeaderElements.Any();
 
                 var nonPediatricDefaultPediatricAgeGroupOsnPreferencesHeaderElements =
-                    nonPediatricDefaultPediatricAgeGroup.Element(nameof(HcpPreferenceData.OsnPreferences))?.Elements() ?? [];
-                var storedUserPreferencePediatricAgeGroupOsnPreferencesHeaderElement = new XElement(nameof(HcpPreferenceData.OsnPreferences));
+                    nonPediatricDefaultPediatricAgeGroup.Element(nameof(PediatricAgeGroup.OsnPreferences))?.Elements() ?? [];
+                var storedUserPreferencePediatricAgeGroupOsnPreferencesHeaderElement = new XElement(nameof(PediatricAgeGroup.OsnPreferences));
                 foreach (
                     XElement oldOsnPreferenceItem in                                                               
                     nonPediatricDefaultPediatricAgeGroupOsnPreferencesHeaderElements)
@@ -62,7 +62,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
 
                 if (pediatricDnnPreferencesExist)
                 {
-                    var storedUserPreferencePediatricAgeGroupDnnPreferencesHeaderElement = new XElement(nameof(HcpPreferenceData.DnnPreferences));
+                    var storedUserPreferencePediatricAgeGroupDnnPreferencesHeaderElement = new XElement(nameof(PediatricAgeGroup.DnnPreferences));
                     foreach
                         (XElement dnnPrefProperty in
                          nonPediatricDefaultPediatricAgeGroupDnnPreferencesHeaderElements)

@@ -43,8 +43,8 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 
             var globalSettings = prescribeContext.PrescribeUnit("AdaptationManagerGlobal", PrescriptionProperty.Standard);
             // Both step values are truncated to int before they are compared.
-            var finalStep = (int)globalSettings.DoubleValue("EndStep");
-            var currentStep = (int)globalSettings.DoubleValue("CurrentStep");
+            var finalStep = (int)ProdRegsUnitValues.DoubleValue(globalSettings, "EndStep");
+            var currentStep = (int)ProdRegsUnitValues.DoubleValue(globalSettings, "CurrentStep");
 
             if (currentStep == finalStep)
             {

@@ -15,7 +15,7 @@ using ExtrapolationMethod = Galmeria.Phoenix.SpectrumExtensions.ExtrapolationMet
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {
 	[Export(typeof(IFrequencyLoweringPrescriptionMethod), IsSingleton = true)]
-	internal class AidedSpectrumBasedMethod : IFrequencyLoweringPrescriptionMethod, ILoggable
+	internal partial class AidedSpectrumBasedMethod : IFrequencyLoweringPrescriptionMethod, ILoggable
 	{
 		public string FrequencyLoweringPrescription => "FSVM.FrequencyLoweringPrescription.AidedSpectrumBased";
 

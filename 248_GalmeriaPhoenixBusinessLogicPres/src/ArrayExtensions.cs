@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
-using Galmeria.Phoenix.BusinessLogic.Core;
-using Galmeria.Phoenix.BusinessLogic.Artefacts;
+// using Galmeria.Phoenix.BusinessLogic.Core;
+// using Galmeria.Phoenix.BusinessLogic.Artefacts;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {
@@ -91,7 +91,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
         /// </summary>
         public static double[][] Add(this double[][] a, double[][] b)
         {
-            var result = DoubleMatrixExtensions.Copy(a);
+            var result = CopyableExtensions.Copy(a);
             result.ForEach((x, y) =>
             {
                 result[x][y] = a[x][y] + b[x][y];
@@ -137,7 +137,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 
         public static double[][] Subtract(this double[][] a, double[][] b)
         {
-            var result = DoubleMatrixExtensions.Copy(a);
+            var result = CopyableExtensions.Copy(a);
             result.ForEach((x, y) =>
             {
                 result[x][y] = a[x][y] - b[x][y];
@@ -151,7 +151,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
         /// </summary>
         public static double[][] Subtract(this double[][] a, double[] b)
         {
-            var result = DoubleMatrixExtensions.Copy(a);
+            var result = CopyableExtensions.Copy(a);
             result.ForEach((x, y) =>
             {
                 result[x][y] = a[x][y] - b[y];
@@ -193,7 +193,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 
         public static double[][] Multiply(this double[][] a, double constant)
         {
-            var result = DoubleMatrixExtensions.Copy(a);
+            var result = CopyableExtensions.Copy(a);
             result.ForEach((x, y) =>
             {
                 result[x][y] = a[x][y] * constant;
@@ -241,7 +241,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
         /// </summary>
         public static double[][] ApplyOperation(this double[][] a, double[][] b, Func<double, double, double> operation)
         {
-            var result = DoubleMatrixExtensions.Copy(a);
+            var result = CopyableExtensions.Copy(a);
             result.ForEach((x, y) =>
             {
                 result[x][y] = operation(result[x][y], b[x][y]);
@@ -251,7 +251,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 
         public static double[][] ApplyOperation(this double[][] a, Func<double, double> operation)
         {
-            var result = DoubleMatrixExtensions.Copy(a);
+            var result = CopyableExtensions.Copy(a);
             result.ForEach((x, y) =>
             {
                 result[x][y] = operation(result[x][y]);

@@ -1,5 +1,5 @@
 using Syrora.AudiologyService;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {
@@ -17,6 +17,8 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
     {
         Standard,
         Pediatric,
+        // Names callers use (h8c)
+        NonPediatric = Standard,
     }
 
     /// <summary>

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using Syrora.MpConfig;
-using Galmeria.Phoenix.BusinessLogic.Core;
-using Galmeria.Phoenix.BusinessLogic.FittingModel;
-using Galmeria.Phoenix.BusinessLogic.Artefacts;
+// using Galmeria.Phoenix.BusinessLogic.Core;
+// using Galmeria.Phoenix.BusinessLogic.FittingModel;
+// using Galmeria.Phoenix.BusinessLogic.Artefacts;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

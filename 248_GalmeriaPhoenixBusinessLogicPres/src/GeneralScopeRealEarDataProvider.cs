@@ -3,7 +3,7 @@ using Syrora.MpConfig;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.RealEarEngine;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.CoreContracts;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

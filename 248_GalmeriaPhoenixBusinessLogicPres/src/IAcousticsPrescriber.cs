@@ -1,8 +1,8 @@
 using Syrora.AudiologyService;
 using Syrora.MpConfig;
-using Phoenix.ApplicationService.LoggingServiceInterface;
-using Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
-using Phoenix.BusinessLogic.RationaleEngine;
+// using Phoenix.ApplicationService.LoggingServiceInterface;
+// using Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
+// using Phoenix.BusinessLogic.RationaleEngine;
 using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription;
 using Galmeria.Phoenix.BusinessLogic.RationaleEngine;
 

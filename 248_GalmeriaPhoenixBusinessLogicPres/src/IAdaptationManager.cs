@@ -1,7 +1,7 @@
-using Galmeria.Phoenix.BusinessLogic.LegalizerEngine.Core;
-using Galmeria.Phoenix.BusinessLogic.LegalizerEngineInterface;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
+// using Galmeria.Phoenix.BusinessLogic.LegalizerEngine.Core;
+// using Galmeria.Phoenix.BusinessLogic.LegalizerEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

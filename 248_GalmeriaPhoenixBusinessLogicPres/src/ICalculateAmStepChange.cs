@@ -1,6 +1,6 @@
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Arrays;
-using Galmeria.PrescriptionEngine.PrescriptionTable.EngineHelpers;
-using Galmeria.PrescriptionEngine.PrescriptionTable.EngineHelpers.PersonGainRules;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Arrays;
+// using Galmeria.PrescriptionEngine.PrescriptionTable.EngineHelpers;
+// using Galmeria.PrescriptionEngine.PrescriptionTable.EngineHelpers.PersonGainRules;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

@@ -1,5 +1,5 @@
 using Syrora.AudiologyService;
-using Galmeria.Phoenix.BusinessLogic.RationaleEngine.Exceptions;
+// using Galmeria.Phoenix.BusinessLogic.RationaleEngine.Exceptions;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

@@ -1,5 +1,5 @@
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

@@ -1,10 +1,10 @@
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Prescription;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Extensions;
-using Galmeria.PrescriptionEngine.PrescriptionTable.EngineHelpers.PersonGainRules;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Prescription;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Extensions;
+// using Galmeria.PrescriptionEngine.PrescriptionTable.EngineHelpers.PersonGainRules;
 using Galmeria.Phoenix.BusinessLogic.RationaleEngine;
-using Galmeria.Phoenix.BusinessLogic.RationaleEngine.Exceptions;
-using Galmeria.Phoenix.BusinessLogic.FrequencyLoweringEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.RationaleEngine.Exceptions;
+// using Galmeria.Phoenix.BusinessLogic.FrequencyLoweringEngineInterface;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

@@ -1,9 +1,9 @@
 using Syrora.AudiologyService;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.EarpieceDeviceDatabaseCore;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.EarpieceDeviceDatabaseCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
 using Galmeria.Phoenix.BusinessLogic.RationaleEngine;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine

@@ -1,13 +1,13 @@
 using Syrora.AudiologyService;
 using Syrora.MpConfig;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Audiograms;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Extensions;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Audiograms;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Extensions;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base;
 using Galmeria.Phoenix.BusinessLogic.RationaleEngine;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
-using Galmeria.Phoenix.BusinessLogic.LegalizerEngineInterface;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
+// using Galmeria.Phoenix.BusinessLogic.LegalizerEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

@@ -1,9 +1,9 @@
 using Syrora.AudiologyService;
 using Syrora.MpConfig;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
 using Galmeria.Phoenix.BusinessLogic.RationaleEngine;
-using Galmeria.PrescriptionEngine.PrescriptionTable.EngineHelpers.PersonGainRules;
-using CommonResources = Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.CommonResources;
+// using Galmeria.PrescriptionEngine.PrescriptionTable.EngineHelpers.PersonGainRules;
+// using CommonResources = Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.CommonResources;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

@@ -1,6 +1,6 @@
-using Phoenix.ApplicationService.LoggingServiceInterface;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
+// using Phoenix.ApplicationService.LoggingServiceInterface;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

@@ -1,9 +1,9 @@
 using Syrora.AudiologyService;
-using Syrora.CastingGroups.SemioCast;
-using Syrora.CastingGroups.SemioCast.Interfaces;
-using Syrora.CastingGroups.SemioCast.Model;
-using Phoenix.ApplicationService.LoggingServiceInterface;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
+// using Syrora.CastingGroups.SemioCast;
+// using Syrora.CastingGroups.SemioCast.Interfaces;
+// using Syrora.CastingGroups.SemioCast.Model;
+// using Phoenix.ApplicationService.LoggingServiceInterface;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

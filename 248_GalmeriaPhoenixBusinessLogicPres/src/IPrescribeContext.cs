@@ -1,13 +1,13 @@
 using Syrora.AudiologyService;
 using Syrora.MpConfig;
 using System.Collections.Generic;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
-using DigitalReceiverSlopeTable = Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Targets.DigitalReceiverSlopeTable;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
+// using DigitalReceiverSlopeTable = Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Targets.DigitalReceiverSlopeTable;
 using Galmeria.Phoenix.BusinessLogic.RealEarEngine;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

@@ -1,16 +1,16 @@
 using Syrora.AudiologyService;
 using Syrora.MpConfig;
-using Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Audiograms;
+// using Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Audiograms;
 using System.Linq;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Extensions;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base;
-using Galmeria.PrescriptionEngine.PrescriptionTable.EngineHelpers.PersonGainRules;
-using ILogger = Phoenix.ApplicationService.LoggingServiceInterface.ILogger;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Extensions;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base;
+// using Galmeria.PrescriptionEngine.PrescriptionTable.EngineHelpers.PersonGainRules;
+// using ILogger = Phoenix.ApplicationService.LoggingServiceInterface.ILogger;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

@@ -1,7 +1,7 @@
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
 using Syrora.AudiologyService;
 using Syrora.MpConfig;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

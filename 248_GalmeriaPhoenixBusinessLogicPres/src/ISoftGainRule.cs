@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using Galmeria.PrescriptionEngine.PrescriptionTable.EngineHelpers;
-using Galmeria.PrescriptionEngine.PrescriptionTable.EngineHelpers.PersonGainRules;
+// using Galmeria.PrescriptionEngine.PrescriptionTable.EngineHelpers;
+// using Galmeria.PrescriptionEngine.PrescriptionTable.EngineHelpers.PersonGainRules;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

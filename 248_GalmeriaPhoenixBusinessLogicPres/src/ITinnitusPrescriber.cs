@@ -1,11 +1,11 @@
 using Syrora.AudiologyService;
-using Syrora.CastingGroups.SemioCast.Model;
+// using Syrora.CastingGroups.SemioCast.Model;
 using Syrora.MpConfig;
-using Phoenix.ApplicationService.LoggingServiceInterface;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base;
+// using Phoenix.ApplicationService.LoggingServiceInterface;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

@@ -1,10 +1,10 @@
 using Syrora.AudiologyService;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.EarpieceDeviceDatabaseCore;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.EarpieceDeviceDatabaseCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
 using Galmeria.Phoenix.BusinessLogic.RationaleEngine;
-using Galmeria.Phoenix.BusinessLogic.RationaleEngine.Exceptions;
+// using Galmeria.Phoenix.BusinessLogic.RationaleEngine.Exceptions;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

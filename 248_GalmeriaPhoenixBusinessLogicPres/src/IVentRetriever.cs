@@ -1,9 +1,9 @@
 using System.Linq;
 using Syrora.MpConfig;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.EarpieceDeviceDatabaseCore;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.EarPieceDtos;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.EarpieceDeviceDatabaseCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.EarPieceDtos;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

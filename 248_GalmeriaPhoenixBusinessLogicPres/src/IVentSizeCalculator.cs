@@ -2,19 +2,19 @@ using System.Collections.Generic;
 using System.Linq;
 using Syrora.AudiologyService;
 using Syrora.MpConfig;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Audiograms;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.EarpieceDeviceDatabaseCore;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.VentDiameterCalculations;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.EarPieceDtos;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Audiograms;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.EarpieceDeviceDatabaseCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.VentDiameterCalculations;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.EarPieceDtos;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base;
 using Galmeria.Phoenix.BusinessLogic.RationaleEngine;
-using Galmeria.Phoenix.BusinessLogic.RationaleEngine.Exceptions;
+// using Galmeria.Phoenix.BusinessLogic.RationaleEngine.Exceptions;
 using Galmeria.Phoenix.BusinessLogic.RealEarEngine;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

@@ -1,17 +1,17 @@
 using Syrora.AudiologyService;
 using Syrora.MpConfig;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore.Utilities;
-using Galmeria.Phoenix.BusinessLogic.RationaleEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.EngineCore.Utilities;
+// using Galmeria.Phoenix.BusinessLogic.RationaleEngineInterface;
 using Galmeria.Phoenix.BusinessLogic.RationaleEngine;
 using System.Collections.Generic;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
-using Galmeria.Phoenix.BusinessLogic.RationaleEngine.AcousticTransformationEngine.AdjustVolume;
-using Galmeria.Phoenix.BusinessLogic.RationaleEngine.Exceptions;
-using Galmeria.PrescriptionEngine.PrescriptionTable.EngineHelpers.PersonGainRules;
-using RationaleAudiogramUtility = Galmeria.Phoenix.BusinessLogic.RationaleEngine.AudiogramUtility;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore.Utilities.Variabilities;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes.Constants;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
+// using Galmeria.Phoenix.BusinessLogic.RationaleEngine.AcousticTransformationEngine.AdjustVolume;
+// using Galmeria.Phoenix.BusinessLogic.RationaleEngine.Exceptions;
+// using Galmeria.PrescriptionEngine.PrescriptionTable.EngineHelpers.PersonGainRules;
+// using RationaleAudiogramUtility = Galmeria.Phoenix.BusinessLogic.RationaleEngine.AudiogramUtility;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {

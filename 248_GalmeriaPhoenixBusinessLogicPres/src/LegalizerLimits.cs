@@ -3,7 +3,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Common.Contracts.Audiogram;
+// using Common.Contracts.Audiogram;
 using Composition;
 using Legalizer;
 using RealEarEngine;
@@ -107,10 +107,10 @@ internal class LegalizerLimits : ILegalizerLimits
     }
 
     private static string GetAntiFeedbackMode(ProdRegsUnit antiFeedbackUnit) =>
-        antiFeedbackUnit.StringValue("Mode");
+        ProdRegsUnitValues.StringValue(antiFeedbackUnit, "Mode");
 
     private static string GetAntiFeedbackOn(ProdRegsUnit antiFeedbackUnit) =>
-        antiFeedbackUnit.StringValue("On");
+        ProdRegsUnitValues.StringValue(antiFeedbackUnit, "On");
 
     // Null when the unit has no vector list or no vector named FeedbackLimit; SingleOrDefault
     // throws if that name appears more than once.

@@ -48,6 +48,9 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 		/// <summary>
 		/// Value must follow the Soft Gain Rule.
 		/// </summary>
-		FollowSoftGainRule
-    }
+		FollowSoftGainRule,
+		// Names callers use (h8c)
+		SingleValue,
+		SoftGainPrescription,
+}
 }

@@ -21,7 +21,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
         /// <summary>
         /// A name that does not parse as a PTMProperty maps to None instead of throwing.
         /// </summary>
-        internal static PTMProperty GetProperty(string value)
+        internal static PTMProperty GetProperty(this string value)
         {
             return Enum.TryParse(FormatPTMProperty(value), out PTMProperty enumValue)
                 ? enumValue

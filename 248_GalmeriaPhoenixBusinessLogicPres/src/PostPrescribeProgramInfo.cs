@@ -4,7 +4,7 @@ using Syrora.MpConfig;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.CoreContracts;
 using ExportAttribute = Galmeria.Phoenix.Composition.ExportAttribute;
 using ImportingConstructorAttribute = Galmeria.Phoenix.Composition.ImportingConstructorAttribute;
 
@@ -150,9 +150,9 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
             }
 
             ProdRegsUnit ptmPrescribedNoiseSuppression = hiProdRegs[programSetup.ProgramId].GetUnit("NoiseSuppression");
-            string noiseSuppressionControl = ptmPrescribedNoiseSuppression.StringValue("NoiseReductionControl");
-            string beamFormerPattern = ptmPrescribedNoiseSuppression.StringValue("BeamFormerPattern");
-            string beamFormerAndNoiseReductionTransition = ptmPrescribedNoiseSuppression.StringValue("BeamFormerAndNoiseReductionTransition");
+            string noiseSuppressionControl = ProdRegsUnitValues.StringValue(ptmPrescribedNoiseSuppression, "NoiseReductionControl");
+            string beamFormerPattern = ProdRegsUnitValues.StringValue(ptmPrescribedNoiseSuppression, "BeamFormerPattern");
+            string beamFormerAndNoiseReductionTransition = ProdRegsUnitValues.StringValue(ptmPrescribedNoiseSuppression, "BeamFormerAndNoiseReductionTransition");
 
             // Only the NoiseReductionControl comparison ignores case. The transition and pattern
             // values must match exactly.
@@ -182,7 +182,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
             }
 
             ProdRegsUnit ptmPrescribedInputSource = hiProdRegs[programSetup.ProgramId].GetUnit("InputSource");
-            string microphoneInput = ptmPrescribedInputSource.StringValue("MicrophoneInput");
+            string microphoneInput = ProdRegsUnitValues.StringValue(ptmPrescribedInputSource, "MicrophoneInput");
 
             return microphoneInput.Equals(OffValue, StringComparison.InvariantCultureIgnoreCase)
                 ? OffValue

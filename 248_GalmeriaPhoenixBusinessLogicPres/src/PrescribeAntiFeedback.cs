@@ -136,7 +136,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
             }
             else
             {
-                return (false, prescribeContext.PrescribeUnit("FeedbackLimit").VectorDoubleValue("GainLimitFor0dBLoopgain"));
+                return (false, prescribeContext.PrescribeUnit("FeedbackLimit", PrescriptionProperty.Standard).VectorDoubleValue("GainLimitFor0dBLoopgain"));
             }
         }
 

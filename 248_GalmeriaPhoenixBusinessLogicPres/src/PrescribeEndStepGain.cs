@@ -78,10 +78,10 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
                 // change the knee points stored on the target.
                 var kneepointLevels = platformTarget.KneePointLevels.Copy();
                 
-                commonUnit["KP", readOnly: false] = kneepointLevels[0];
-                commonUnit["KpMedium", readOnly: true] = kneepointLevels[1];
-                commonUnit["KpLoud", readOnly: true] = kneepointLevels[2];
-                commonUnit["KpVeryLoud", readOnly: true] = kneepointLevels[3];
+                commonUnit["KP", false] = kneepointLevels[0];
+                commonUnit["KpMedium", true] = kneepointLevels[1];
+                commonUnit["KpLoud", true] = kneepointLevels[2];
+                commonUnit["KpVeryLoud", true] = kneepointLevels[3];
 
                 var unLegalizedGain = platformTarget.Gain.Copy();
                 var legalizerGainLimits = legalizerLimits.CreateLegalizerGainLimits(prescribeContext);
@@ -92,10 +92,10 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
                 unLegalizedGain = unLegalizedGain.Round(MidpointRounding.AwayFromZero);
 
 
-                commonUnit["Map", readOnly: false] = unLegalizedGain;
+                commonUnit["Map", false] = unLegalizedGain;
                 // The first gain row is cloned, so later edits to the Map entry do not change the
                 // stored soft gain.
-                commonUnit["PrescribedSoftGain", readOnly: false] = unLegalizedGain[0].Clone() as double[];
+                commonUnit["PrescribedSoftGain", false] = unLegalizedGain[0].Clone() as double[];
                 
                 var mpo = platformTarget.Mpo.Clone() as double[];
 
@@ -105,13 +105,13 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 
                 var limitMpo = LegalizerMpoLimits(prescribeContext, kneepointLevels, instrumentId);
 
-                commonUnit["Mpo", readOnly: false] = LegalizeMpo(limitMpo, mpo);
+                commonUnit["Mpo", false] = LegalizeMpo(limitMpo, mpo);
 
                 // This edits the stored Mpo array in place through the reference returned by
                 // Value, so it has to run after Mpo is set.
                 LimitMpoForLargeAcoustics(prescribeContext.Generation(), instrumentId, commonUnit.Value<double[]>("Mpo"));
 
-                commonUnit["CompressionSpeed", readOnly: true] = commonUnit.IsPropertySupported("CompressionSpeed")
+                commonUnit["CompressionSpeed", true] = commonUnit.IsPropertySupported("CompressionSpeed")
                     ? GetCompressionSpeed(prescribeContext)
                     : null;
             }

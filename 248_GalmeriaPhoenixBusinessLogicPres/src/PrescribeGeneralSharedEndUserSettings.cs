@@ -3,7 +3,7 @@ using Syrora.MpConfig;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.CoreContracts;
 using ExportAttribute = Galmeria.Phoenix.Composition.ExportAttribute;
 using ImportingConstructorAttribute = Galmeria.Phoenix.Composition.ImportingConstructorAttribute;
 

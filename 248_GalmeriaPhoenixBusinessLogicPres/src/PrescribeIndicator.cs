@@ -27,41 +27,41 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
             var commonUnit = new ProdRegsUnitWrapper(prescribeContext.UnitSpecs[ProdRegsUnitName]);
             var (instrumentId, hearingDevice, indicatorTones) = SetupPrescriptionArguments(prescribeContext);
 
-            commonUnit["IndicatorLevel", readOnly: false] = Medium;
-            commonUnit["IndicatorFrequency", readOnly: false] = Medium;
-            commonUnit["BatteryFinalWarningBeep", readOnly: false] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesBatteryEndofLife);
-            commonUnit["BatteryPreWarningBeep", readOnly: false] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesLowBatteryWarning);
-            commonUnit["ProgramChangeBeep", readOnly: false] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesProgramChange);
-            commonUnit["StartupBeep", readOnly: false] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesStartUp);
+            commonUnit["IndicatorLevel", false] = Medium;
+            commonUnit["IndicatorFrequency", false] = Medium;
+            commonUnit["BatteryFinalWarningBeep", false] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesBatteryEndofLife);
+            commonUnit["BatteryPreWarningBeep", false] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesLowBatteryWarning);
+            commonUnit["ProgramChangeBeep", false] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesProgramChange);
+            commonUnit["StartupBeep", false] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesStartUp);
 
             var incomingCallBeep = AnyIndicatorToneEnabled(instrumentId, indicatorTones, new [] {FvmIndicatorTonesSoundgateIncomingCall, FvmIndicatorTonesIncomingCall});
-            commonUnit["IncomingCallBeep", readOnly: false] = incomingCallBeep;
+            commonUnit["IncomingCallBeep", false] = incomingCallBeep;
             // The landline and VoIP call beeps always mirror the general incoming-call beep.
-            commonUnit["IncomingCallBeepLandLine", readOnly: true] = incomingCallBeep;
-            commonUnit["IncomingCallBeepVoIP", readOnly: true] = incomingCallBeep;
-            commonUnit["VolumeControlClick", readOnly: false] = AnyIndicatorToneEnabled(instrumentId, indicatorTones, new [] {FvmIndicatorTonesVolumeChange, FvmIndicatorTonesVolumeControlClicks});
-            commonUnit["VolumeControlLimit", readOnly: false] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesVolumeControlLimits);
-            commonUnit["PreferredVolumeControl", readOnly: false] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesPreferredVolume);
-            commonUnit["FlightModeNotification", readOnly: false] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesFlighMode);
-            commonUnit["ErrorModeNotification", readOnly: false] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesErrorMode);
-            commonUnit["Mute", readOnly: true] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesMute);
+            commonUnit["IncomingCallBeepLandLine", true] = incomingCallBeep;
+            commonUnit["IncomingCallBeepVoIP", true] = incomingCallBeep;
+            commonUnit["VolumeControlClick", false] = AnyIndicatorToneEnabled(instrumentId, indicatorTones, new [] {FvmIndicatorTonesVolumeChange, FvmIndicatorTonesVolumeControlClicks});
+            commonUnit["VolumeControlLimit", false] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesVolumeControlLimits);
+            commonUnit["PreferredVolumeControl", false] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesPreferredVolume);
+            commonUnit["FlightModeNotification", false] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesFlighMode);
+            commonUnit["ErrorModeNotification", false] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesErrorMode);
+            commonUnit["Mute", true] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesMute);
 
             // Single throws unless the device reports exactly one tinnitus treatment variant.
             var tinnitusAvailable = QueryVariabilityModel.GetVariants(hearingDevice, FvmTinnitusTreatment).Single() == FvmTinnitusTreatmentAvailable;
             // Tinnitus entries copy the values already written above, so they must be assigned
             // after VolumeControlClick and VolumeControlLimit.
-            commonUnit["TinnitusVolumeControlClick", readOnly: true] = tinnitusAvailable ? commonUnit.Value<string>("VolumeControlClick") : Disable;
-            commonUnit["TinnitusVolumeControlLimit", readOnly: true] = tinnitusAvailable ? commonUnit.Value<string>("VolumeControlLimit") : Disable;
-            commonUnit["TinnitusPreferredVolumeControl", readOnly: true] = Disable;
+            commonUnit["TinnitusVolumeControlClick", true] = tinnitusAvailable ? commonUnit.Value<string>("VolumeControlClick") : Disable;
+            commonUnit["TinnitusVolumeControlLimit", true] = tinnitusAvailable ? commonUnit.Value<string>("VolumeControlLimit") : Disable;
+            commonUnit["TinnitusPreferredVolumeControl", true] = Disable;
 
             // The shutdown check reads the device variants directly, so the pediatric reduced list
             // does not affect it. Both battery support and a rechargeable device are still
             // required.
             var shutdownBeepSupportedByUnit = QueryVariabilityModel.GetVariants(hearingDevice, FvmIndicatorTones).Contains(FvmIndicatorTonesShutdown);
-            commonUnit["ShutdownBeep", readOnly: true] = instrumentId.IsRechargeable() && shutdownBeepSupportedByUnit ? Enable : Disable;
+            commonUnit["ShutdownBeep", true] = instrumentId.IsRechargeable() && shutdownBeepSupportedByUnit ? Enable : Disable;
 
-            commonUnit["AnswerCallControl", readOnly: true] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesAnswerCall);
-            commonUnit["RejectOrEndCallControl", readOnly: true] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesRejectOrEndCall);
+            commonUnit["AnswerCallControl", true] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesAnswerCall);
+            commonUnit["RejectOrEndCallControl", true] = IndicatorToneEnabled(instrumentId, indicatorTones, FvmIndicatorTonesRejectOrEndCall);
             return commonUnit.ToProdRegsUnit();
         }
     }

@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine;
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngineInterface;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngineInterface;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine;
 
@@ -76,21 +76,21 @@ internal abstract class PrescribeNoiseSuppressionBase : IPrescribeUnit
         // Entries written with replaceExisting false keep a value already present in the unit,
         // while the ones written with true overwrite it; swapping the flag changes which source
         // wins.
-        unit["TransientNoiseReductionControl", replaceExisting: false] = GetTransientNoiseReductionControlRule(instrumentId, prescribeContext.ClinicalPatient, prescribeContext.Side, currentProgram, firstProgram);
-        unit["SilencerControl", replaceExisting: false] = GetSilencerControl(instrumentId, currentProgram);
-        unit["WindNoiseReductionControl", replaceExisting: false] = GetWindNoiseReductionControl(instrumentId, currentProgram);
+        unit["TransientNoiseReductionControl", false] = GetTransientNoiseReductionControlRule(instrumentId, prescribeContext.ClinicalPatient, prescribeContext.Side, currentProgram, firstProgram);
+        unit["SilencerControl", false] = GetSilencerControl(instrumentId, currentProgram);
+        unit["WindNoiseReductionControl", false] = GetWindNoiseReductionControl(instrumentId, currentProgram);
         // Some getters return null when the instrument offers no such variation, so the unit can
         // get null entries for the aux control, omni patterns, adaptation performance and loss
         // compensation.
-        unit["NoiseReductionAuxControl", replaceExisting: true] = GetNoiseReductionAuxControl(instrumentId, currentProgram);
-        unit["NoiseReductionControl", replaceExisting: false] = GetNoiseReductionControl(clientData, instrumentId, currentProgram, prescribeContext.PreferenceData);
-        unit["BeamFormerPattern", replaceExisting:false] = GetBeamFormerPattern(clientData, instrumentId, currentProgram, firstProgram, prescribeContext.PreferenceData);
-        unit["BeamFormerAndNoiseReductionTransition", replaceExisting: false] = GetBeamFormerAndNoiseReductionTransitionRule(clientData, instrumentId, currentProgram, firstProgram, prescribeContext.PreferenceData);
-        unit["NoiseReductionAttenuationInSimple", replaceExisting: false] = GetNoiseReductionSimpleVariation(clientData, instrument, currentProgram, firstProgram, prescribeContext.PreferenceData);
-        unit["NoiseReductionAttenuationInComplex", replaceExisting: false] = GetNoiseReductionComplexVariation(clientData, instrument, currentProgram, firstProgram, prescribeContext.PreferenceData);
-        unit["OmniDirectionalityPatterns", replaceExisting:true] = GetOmniDirectionalityPatterns(clientData, instrumentId, currentProgram, firstProgram);
-        unit["BeamformerAdaptationPerformance", replaceExisting: true] = GetBeamformerAdaptationPerformance(clientData, instrumentId, currentProgram);
-        unit["DynamicTargetLossCompensation", replaceExisting: true] = GetDynamicTargetLossCompensation(clientData, instrumentId, currentProgram, firstProgram);
+        unit["NoiseReductionAuxControl", true] = GetNoiseReductionAuxControl(instrumentId, currentProgram);
+        unit["NoiseReductionControl", false] = GetNoiseReductionControl(clientData, instrumentId, currentProgram, prescribeContext.PreferenceData);
+        unit["BeamFormerPattern", false] = GetBeamFormerPattern(clientData, instrumentId, currentProgram, firstProgram, prescribeContext.PreferenceData);
+        unit["BeamFormerAndNoiseReductionTransition", false] = GetBeamFormerAndNoiseReductionTransitionRule(clientData, instrumentId, currentProgram, firstProgram, prescribeContext.PreferenceData);
+        unit["NoiseReductionAttenuationInSimple", false] = GetNoiseReductionSimpleVariation(clientData, instrument, currentProgram, firstProgram, prescribeContext.PreferenceData);
+        unit["NoiseReductionAttenuationInComplex", false] = GetNoiseReductionComplexVariation(clientData, instrument, currentProgram, firstProgram, prescribeContext.PreferenceData);
+        unit["OmniDirectionalityPatterns", true] = GetOmniDirectionalityPatterns(clientData, instrumentId, currentProgram, firstProgram);
+        unit["BeamformerAdaptationPerformance", true] = GetBeamformerAdaptationPerformance(clientData, instrumentId, currentProgram);
+        unit["DynamicTargetLossCompensation", true] = GetDynamicTargetLossCompensation(clientData, instrumentId, currentProgram, firstProgram);
 
         return unit.ToProdRegsUnit();
     }

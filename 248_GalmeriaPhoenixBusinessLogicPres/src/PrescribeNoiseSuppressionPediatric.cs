@@ -1,12 +1,12 @@
-using AuditorySceneAnalyzer.Utility;
+// using AuditorySceneAnalyzer.Utility;
 using Syrora.AudiologyService;
 using Syrora.MpConfig;
-using Phoenix.ApplicationService.LoggingServiceInterface;
+// using Phoenix.ApplicationService.LoggingServiceInterface;
 using System;
 using System.Linq;
 using Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Composition.Utilities;
+// using Galmeria.Phoenix.Composition.Utilities;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {
@@ -22,7 +22,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 
         // Mapping tables are read from the pediatric NoiseSuppressionMappings.xml and hold
         // age-group rules, ordered fallback values and preference-to-variant lookups.
-        private PrescriptionUnitMapping PediatricUnitMapping { get; } = new PrescriptionUnitMapping(FittingMode.Pediatric, $"{nameof(NoiseSuppressionMappings)}.xml");
+        private PrescriptionUnitMapping PediatricUnitMapping { get; } = new PrescriptionUnitMapping(FittingMode.Pediatric, XmlFilename);
 
         public PrescriptionProperty PrescriptionProperty { get; } = PrescriptionProperty.Pediatric;
 

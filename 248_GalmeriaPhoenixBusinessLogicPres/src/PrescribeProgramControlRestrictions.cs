@@ -1,4 +1,4 @@
-using AuditorySceneAnalyzer.Utility;
+// using AuditorySceneAnalyzer.Utility;
 using Syrora.AudiologyService;
 using Galmeria.Phoenix.Composition;
 

@@ -2,7 +2,7 @@ using System;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.CoreContracts;
 using ExportAttribute = Galmeria.Phoenix.Composition.ExportAttribute;
 using ImportingConstructorAttribute = Galmeria.Phoenix.Composition.ImportingConstructorAttribute;
 using StringComparison = System.StringComparison;

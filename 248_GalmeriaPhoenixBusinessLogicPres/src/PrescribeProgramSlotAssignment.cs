@@ -1,7 +1,7 @@
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.CoreContracts;
 using ExportAttribute = Galmeria.Phoenix.Composition.ExportAttribute;
 using StringComparison = System.StringComparison;
 using Syrora.MpConfig;

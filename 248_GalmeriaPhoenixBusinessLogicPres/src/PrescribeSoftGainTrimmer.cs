@@ -5,7 +5,7 @@ using Syrora.AudiologyService;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.CoreContracts;
 using ImportingConstructorAttribute = Galmeria.Phoenix.Composition.ImportingConstructorAttribute;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine

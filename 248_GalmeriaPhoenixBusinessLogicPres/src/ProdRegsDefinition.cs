@@ -74,7 +74,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
         /// <summary>
         /// All units, e.g. general and all programs
         /// </summary>
-        internal static UnitSpec[] AllProgramUnits(IQueryHardwareAbstractionModel hardwareAbstractionModel, HipcConfiguration hipcConfiguration)
+        internal static UnitSpec[] AllProgramUnits(this IQueryHardwareAbstractionModel hardwareAbstractionModel, HipcConfiguration hipcConfiguration)
         {
             var prodrRegsRoot = hardwareAbstractionModel.GetProdRegsMap(hipcConfiguration.ToHearingDeviceConfiguration());
             if (prodrRegsRoot == null)

@@ -11,6 +11,8 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
         Shaped,
         White,
         Pink,
-        Red
+        Red,
+        // Names callers use (h8c)
+        None,
     }
 }

@@ -23,5 +23,17 @@ public enum AdaptationStep
     FirstStep = Prescribed,
     Initial = Prescribed,
     // Names other callers use
-    Fitting = Prescribed
+    Fitting = Prescribed,
+    // Names the prescription engine uses
+    Standard = Prescribed,
+    NotSet = -1,
+    Fine = 4,
+    OrientationRegulationInSituGain = 5,
+    // Names callers use (h8c)
+    TrimmerDisablingForChange = 6,
+    // Names callers use (h8c)
+    Default = Prescribed,
+    InitialFit = Prescribed,
+    Fit = 7,
+    Step1 = 8
 }

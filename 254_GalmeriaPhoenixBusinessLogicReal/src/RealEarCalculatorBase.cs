@@ -72,6 +72,7 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
                     return recd;
                 }
 
+                case RealEarDataOrigin.Predicted:
                 case RealEarDataOrigin.DefaultTable:
                 {                   
                     var headerTest = "model: " + hipcConfiguration.GenericModel() + ", rationale: " + rationaleName;
@@ -425,6 +426,7 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
 
                     return reug;
 
+                case RealEarDataOrigin.Predicted:
                 case RealEarDataOrigin.DefaultTable:
                     {
                         var predicted = GetPredictedREUG(hipcConfiguration, ageInMonths, rationaleName, FreeFieldAngle.Zero);
@@ -622,6 +624,7 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
                     return shiftedReug;
                 }
 
+                case RealEarDataOrigin.Predicted:
                 case RealEarDataOrigin.DefaultTable:
                     return GetPredictedREUGShifted(ageInMonths);
 

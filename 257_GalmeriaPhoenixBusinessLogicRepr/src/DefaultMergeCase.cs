@@ -712,7 +712,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
                 // Do not transfer trimmer value when program is unknown.
                 return false;
             }
-            var trimmerLocator = TrimmerLocatorString(side, standardProgramSlot.ToString(), unitName, propertyName);
+            var trimmerLocator = TrimmerLocatorString(side, standardProgramSlot.ToLocatorName(), unitName, propertyName);
             return ExecuteTrimmer(oldTrimmerParameter, newTrimmerParameter, trimmerLocator);
         }
 

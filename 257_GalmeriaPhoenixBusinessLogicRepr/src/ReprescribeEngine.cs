@@ -343,7 +343,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
                     actions.Add(new TrimmerAction
                     {
                         Value = "LegalizeWithFoigLimit",
-                        Locator = Locator<ProgramSlot, TrimmerLocator>.Parse($"SystemPart=HearingInstrument\\Side={side}\\ProgramSlot={program}" +
+                        Locator = Locator<ProgramSlot, TrimmerLocator>.Parse($"SystemPart=HearingInstrument\\Side={side}\\ProgramSlot={program.ToLocatorName()}" +
                             "\\Unit=AntiFeedback\\Name=LimitActionProgram")
                     });
                 }
@@ -520,7 +520,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
             ProgramSlot programSlot,
             string trimmerQuery)
         {
-            var query = FormattableString.Invariant($"ProgramSlot={programSlot}\\{trimmerQuery}");
+            var query = FormattableString.Invariant($"ProgramSlot={programSlot.ToLocatorName()}\\{trimmerQuery}");
             return GetMatrixTrimmers(trimmerParameter, query);
         }
 

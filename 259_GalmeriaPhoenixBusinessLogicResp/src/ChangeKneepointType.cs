@@ -6,6 +6,9 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
     internal enum ChangeKneepointType
     {
         NoChange,
-        UseOverallLevel
+        UseOverallLevel,
+        // Names callers use (h8c)
+        LeaveAsIs = NoChange,
+        UseChannelLevel = 2,
     }
 }

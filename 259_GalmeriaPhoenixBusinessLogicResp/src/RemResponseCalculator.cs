@@ -359,7 +359,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
             var curves = simData.SignalDefinitions
                 .SelectMany(a => autofitEngine.GetRemTargets(session, simData.Side, (int)a.Stimulus))
                 .Where(a => a?.RemOutput != null)
-                .Select(a => a.RemOutput).ToList();
+                .Select(a => a.RemOutput).ToList<AcousticalCurve>();
 
             if (!curves.Any())
             {

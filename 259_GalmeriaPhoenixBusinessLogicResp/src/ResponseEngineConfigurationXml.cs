@@ -668,9 +668,9 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
                        (depGroup?.Item4 == null && tuple.Item4 == null ||
                        Regex.Match(tuple.Item4 ?? "", depGroup?.Item4 ?? "").Success)))
                     {
-                        FormattableString BaseString = $"FrequencyRange match for {depGroup.Item1}-{depGroup.Item2}-{depGroup.Item3}-{depGroup.Item4}" +
+                        string BaseString = $"FrequencyRange match for {depGroup.Item1}-{depGroup.Item2}-{depGroup.Item3}-{depGroup.Item4}" +
                         $" with min{(FrequencyRangeCollection.FrequencyRange==null ? "set to automatic" : FrequencyRangeCollection.FrequencyRange.LowerLimit.ToString(CultureInfo.InvariantCulture))}/ max{(FrequencyRangeCollection.FrequencyRange==null ? "set to automatic" : FrequencyRangeCollection.FrequencyRange.UpperLimit.ToString(CultureInfo.InvariantCulture))}";
-                        this.Log().Info(FormattableString.Invariant(BaseString));
+                        this.Log().Info(BaseString);
                         // Null here means "automatic". It comes from an AutomaticFrequencyRange
                         // entry and is a different case from "no match", which is only logged.
                         return FrequencyRangeCollection.FrequencyRange;

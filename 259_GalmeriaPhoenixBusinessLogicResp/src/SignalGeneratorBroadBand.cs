@@ -36,7 +36,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
             // Check if the signals have been not been set already
             if (!pSpec_broadBand.Frequencies.SequenceEqual(this.configuration.DefaultFrequencies, new DoubleComparer()))
             {
-                pSpec_broadBand = pSpec_broadBand.ToFrequencies(this.configuration.DefaultFrequencies.ToArray());
+                pSpec_broadBand = new PhaseSpectrum(pSpec_broadBand.ToFrequencies(this.configuration.DefaultFrequencies.ToArray()));
             }
 
             // Setting Phase Spectrum =0 as per confluence page analysis

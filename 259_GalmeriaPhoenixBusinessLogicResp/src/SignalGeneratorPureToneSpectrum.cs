@@ -55,11 +55,11 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
             {
                 // Only the mismatched-grid path carries the level-shifted values onto the default
                 // frequencies.
-                pSpec_broadBand = new PhaseSpectrum()
+                pSpec_broadBand = new PhaseSpectrum(new PhaseSpectrum()
                 {
                     Frequencies = pSpec_broadBand.Frequencies,
                     Values = broadbandSignal_values
-                }.ToFrequencies(this.configuration.DefaultFrequencies.ToArray());
+                }.ToFrequencies(this.configuration.DefaultFrequencies.ToArray()));
             }
 
             // Setting Phase Spectrum =0 as per confluence page analysis

@@ -45,6 +45,16 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
         protected virtual SimulationEnvironmentType SimulationEnvironmentTypeForTargetCalculation { get { return SimulationEnvironmentType.Ig; } }
         #endregion
 
+        protected TargetResponseCalculatorBase(IRationaleCalculator rationaleCalculator, ResponseEngineConfigurationFactory configurationFactory,
+            IAcousticalTransformation acousticalTransformation, IQueryConstantsModel constantsModel, ILogging logging)
+        {
+            this.rationaleCalculator = rationaleCalculator;
+            this.configuration = configurationFactory.Configuration;
+            this.acousticalTransformation = acousticalTransformation;
+            this.constantsModel = constantsModel;
+            Logging = logging;
+        }
+
         /// <inheritdoc/>
         public List<AcousticalCurve> CalculateCurve(SessionData session, CurveSpecificData simData, CurveCalculatorInjectedFunctions fcns)
         {

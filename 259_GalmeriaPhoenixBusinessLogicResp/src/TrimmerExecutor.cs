@@ -31,7 +31,7 @@ internal class TrimmerExecutor
         // instead of failing, which keeps optional settings from stopping the remaining changes.
         foreach (TrimmerLocator trimmerLocator in createLocator(side, programId.ToStandardProgramSlot()))
         {
-            Trimmer[] gainTrimmers = this.trimmerEngine.GetTrimmers(trimmerParameter, locators: [trimmerLocator]);
+            Trimmer[] gainTrimmers = this.trimmerEngine.GetTrimmers(trimmerParameter, trimmerLocator: [trimmerLocator]);
             // Skipping here also keeps the action providers' sanity checks, which throw on empty
             // arrays, from being reached with no trimmers.
             if (gainTrimmers.Length == 0)
@@ -53,7 +53,7 @@ internal class TrimmerExecutor
     {
         foreach (TrimmerLocator trimmerLocator in createLocator(side, programId.ToStandardProgramSlot()))
         {
-            MatrixTrimmer[] gainTrimmers = this.trimmerEngine.GetMatrixTrimmers(trimmerParameter, locators: [trimmerLocator]);
+            MatrixTrimmer[] gainTrimmers = this.trimmerEngine.GetMatrixTrimmers(trimmerParameter, trimmerLocator: [trimmerLocator]);
             if (gainTrimmers.Length == 0)
             {
                 continue;

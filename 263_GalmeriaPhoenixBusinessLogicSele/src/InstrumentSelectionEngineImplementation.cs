@@ -377,7 +377,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SelectionEngine
 
             // When both sides match, programs and per-side data are left as they are. Only a
             // difference in serial number is reported, as a selection change.
-            if (selectionMatch.All())
+            if (selectionMatch.All(match => match))
             {
                 if (isSerialNumberInSessionDifferent.Any())
                 {

@@ -1,3 +1,4 @@
+using Phoenix.Serialize;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine;
 using Galmeria.Phoenix.BusinessLogic.AutoFitEngine;

@@ -1,3 +1,4 @@
+using Phoenix.Serialize;
 using Galmeria.Phoenix.DataDictionary;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
@@ -96,7 +97,7 @@ internal class FireEventHelper : IFireEventHelper, ILoggable
             // Both sides share the same array instance; a listener changing one side's array
             // changes the other's.
             Sideable<ChangedResponseCurve[]> changedResponses = new Sideable<ChangedResponseCurve[]> { Left = changedResponseCurve, Right = changedResponseCurve };
-            this.callback.AudiogramChanged(fittingSessionId, StrictSide.Left, StrictSide.Right);
+            this.callback.AudiogramChanged(fittingSessionId, new[] { StrictSide.Left, StrictSide.Right });
             this.callback.ResponseChanged(fittingSessionId, changedResponses);
             this.callback.QuestionnaireChanged(fittingSessionId, "Root");
         }

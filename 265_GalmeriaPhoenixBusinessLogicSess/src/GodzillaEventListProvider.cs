@@ -23,7 +23,7 @@ public class GodzillaEventListProvider : IListKnownGodzillaEvents
     /// Lazily yields each allowed event with the lowest version accepted; an event type missing
     /// from this list is not reported as known.
     /// </summary>
-    public IEnumerable<(string EventName, Version Version)> GetWhitelistedEvents()
+    public IEnumerable<(string, Version)> GetWhitelistedEvents()
     {
         // The key is the full type name from Type.ToString, so renaming or moving an event class
         // changes its key and drops it from the list.

@@ -22,7 +22,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
     using Galmeria.Phoenix.BusinessLogic.TinnitusEngine;
     // using Galmeria.Phoenix.BusinessLogic.TinnitusEngineInterface;
     // using Galmeria.Phoenix.ValueTypes;
-    using Galmeria.Phoenix.BusinessLogic.Audiogram;
+    // using Galmeria.Phoenix.BusinessLogic.Audiogram;
     // using Galmeria.Phoenix.ModelValidation;
     using Galmeria.Phoenix.ApplicationService.UsageLoggingServiceInterface;
     using Galmeria.Phoenix.Composition;
@@ -30,7 +30,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
     using Galmeria.Phoenix.ApplicationService.LoggingService;
     // using Galmeria.Phoenix.ApplicationService.LoggingService.Instrumentation;
     // using Galmeria.Phoenix.ApplicationService.LoggingService.TelemetryData;
-    using NF = Galmeria.Phoenix.BusinessLogic.NoahFormat.API;
+    // using NF = Galmeria.Phoenix.BusinessLogic.NoahFormat.API;
     using System.Threading.Tasks.Dataflow;
     // using Galmeria.Phoenix.BusinessLogic.SessionManagerInterface;
 

@@ -44,7 +44,7 @@ public class MediumHelper : IMediumHelper, ILoggable
 
         try
         {
-            await connectEngine.DisconnectInstruments(mediumConnectionSession!, makeRecoverable: false)
+            await connectEngine.DisconnectInstruments(mediumConnectionSession!)
                 .ConfigureAwait(false);
             await connectEngine.ReleaseMedium(mediumConnectionSession!)
                 .ConfigureAwait(false);
@@ -120,8 +120,7 @@ public class MediumHelper : IMediumHelper, ILoggable
                 {
                     // Blocks on the asynchronous disconnect so the commit only happens after it
                     // has finished; nothing is committed when no side needs disconnecting.
-                    connectEngine.DisconnectInstruments(mcTx.Session, sidesToDisconnect.ToArray(),
-                        makeRecoverable: false).Wait();
+                    connectEngine.DisconnectInstruments(mcTx.Session, sidesToDisconnect.ToArray()).Wait();
                     mcTx.Commit();
                 }
             }

@@ -1,3 +1,4 @@
+using Phoenix.Serialize;
 using System;
 using System.Globalization;
 using System.Linq;

@@ -12,4 +12,7 @@ public enum EvtenoStatus
     ServerUnreachable,
     Sent,
     InvalidCertHashInConfiguration,
+    Success = 7,
+    Ok = Success,
+    IgnoredDueToBimodal = 8,
 }

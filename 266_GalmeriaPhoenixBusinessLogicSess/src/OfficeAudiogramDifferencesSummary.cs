@@ -14,7 +14,11 @@ public enum OfficeAudiogramDifferencesSummary
     /// <summary>
     /// Values are powers of two so that differences combine, e.g. Audiogram | ACT = 5.
     /// </summary>
-    ACT = 4
+    ACT = 4,
+    Act = ACT,
+    Spectrums = Audiogram,
+    MeasurementDate = 8,
+    ActChanged = ACT,
 }
 
 public static class OfficeAudiogramDifferencesSummaryExtensions

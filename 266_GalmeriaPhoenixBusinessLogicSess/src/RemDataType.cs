@@ -9,5 +9,9 @@ public enum RemDataType
     /// Selects which ear measurements LoadREMDataByType loads.
     /// </summary>
     Recd,
-    Reud
+    Reud,
+    RECD = Recd,
+    REURGain = Reud,
+    Rtube = 2,
+    Fttgm = 3
 }

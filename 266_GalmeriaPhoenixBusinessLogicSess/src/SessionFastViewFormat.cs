@@ -15,5 +15,6 @@ public enum SessionFastViewFormat
     [EnumMember]
     Rtf,
     [EnumMember]
-    Jpg
+    Jpg,
+    Png = 4
 }

@@ -21,4 +21,21 @@ public enum ValidationResult
     /// The application appears to be a DataHub or DataImpex application.
     /// </summary>
     UnsupportedDevelopmentModel,
+    OK = NoErrors,
+    IsValid = NoErrors,
+    NoWarnings = NoErrors,
+    Success = NoErrors,
+    Current = NoErrors,
+    RequiresSetting = 4,
+    Incompatible = 5,
+    NotLoadable = 6,
+    Upgraded = 7,
+    InvalidReuseDevelopmentModel = 8,
+    InvalidAcoustics = 9,
+    NoError = NoErrors,
+    Valid = NoErrors,
+    VersionNotSupported = 10,
+    ModelRemoved = 11,
+    ValidationFailed = 12,
+    Invalid = 13
 }

@@ -14,6 +14,19 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine
         /// </summary>
         AlwaysPossible,
         NotAlwaysPossible,
-        NeverPossible
+        NeverPossible,
+
+        // Names the transformers (275) use for the same values.
+        TransferPossible = AlwaysPossible,
+        Transferable = AlwaysPossible,
+        Transferrable = AlwaysPossible,
+        Possible = AlwaysPossible,
+        CanTransfer = AlwaysPossible,
+        TransferPossibleBetweenVariabilities = NotAlwaysPossible,
+        NotPossible = NeverPossible,
+        TransferIsNotPossible = NeverPossible,
+        NotAvailable = NeverPossible,
+        NotFoundInSource = NeverPossible,
+        ProgramNotActive = NeverPossible
     }
 }

@@ -8,7 +8,7 @@ public static class DoubleMatrixExtensions
     /// <summary>
     /// A matrix of the given size with every cell set to <paramref name="value"/>.
     /// </summary>
-    public static double[][] Create(this int rows, int columns, double value)
+    public static double[][] Create(this int rows, int columns, double value = 0)
     {
         var matrix = new double[rows][];
         for (int row = 0; row < rows; row++)

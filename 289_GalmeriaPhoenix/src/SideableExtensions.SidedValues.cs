@@ -39,5 +39,13 @@ namespace Galmeria.Phoenix
 
             return result;
         }
+
+        /// <summary>
+        /// True when both hold values on exactly the same sides.
+        /// </summary>
+        public static bool SidesMatch<T, TOther>(this Sideable<T> sideable, Sideable<TOther> other)
+        {
+            return sideable.StrictSides().SequenceEqual(other.StrictSides());
+        }
     }
 }

@@ -16,7 +16,9 @@ namespace Galmeria.Phoenix
             Logarithmic = Log10,
             Linear,
             linear = Linear,
-            PiecewiseLinear = Linear
+            PiecewiseLinear = Linear,
+            // Names callers use (h8c)
+            Nearest,
         }
 
         /// <summary>
@@ -32,7 +34,9 @@ namespace Galmeria.Phoenix
             None = Flat,
             Log10,
             Linear,
-            FirstOrder = Linear
+            FirstOrder = Linear,
+            // Names callers use (h8c)
+            LinearToZero,
         }
 
         private static readonly DoubleComparer FrequencyComparer = new DoubleComparer(5);
@@ -86,6 +90,14 @@ namespace Galmeria.Phoenix
                 }
 
                 var logAxis = extrapolationMethod == ExtrapolationMethod.Log10;
+                if (extrapolationMethod == ExtrapolationMethod.LinearToZero)
+                {
+                    // Linear extrapolation that does not go below zero.
+                    return Math.Max(0.0, frequency < frequencies[0]
+                        ? Interpolate(frequencies[0], values[0], frequencies[1], values[1], frequency, false)
+                        : Interpolate(frequencies[length - 2], values[length - 2], frequencies[length - 1], values[length - 1], frequency, false));
+                }
+
                 return frequency < frequencies[0]
                     ? Interpolate(frequencies[0], values[0], frequencies[1], values[1], frequency, logAxis)
                     : Interpolate(frequencies[length - 2], values[length - 2], frequencies[length - 1], values[length - 1], frequency, logAxis);
@@ -98,6 +110,11 @@ namespace Galmeria.Phoenix
             }
 
             index = ~index - 1;
+            if (interpolationMethod == InterpolationMethod.Nearest)
+            {
+                return frequency - frequencies[index] <= frequencies[index + 1] - frequency ? values[index] : values[index + 1];
+            }
+
             return Interpolate(frequencies[index], values[index], frequencies[index + 1], values[index + 1], frequency,
                 interpolationMethod == InterpolationMethod.Log10);
         }

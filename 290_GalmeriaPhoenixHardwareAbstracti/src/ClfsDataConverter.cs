@@ -436,7 +436,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 			return new Gallavia.Speechmap.RECD(ToRecdType(recdMeasurementSetupKey, speechmapMode.recdtypes), recdEarpiece, recdData.ToPoints());
 		}
 
-		internal static string ToTestNumberKey(LevelId levelId)
+		internal static string ToTestNumberKey(this LevelId levelId)
 		{
 			if (LevelTestNumberMapping.ContainsKey(levelId))
 			{
@@ -446,7 +446,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 			return string.Empty;
 		}
 
-		internal static int ToTestNumber(LevelId levelId)
+		internal static int ToTestNumber(this LevelId levelId)
 		{
 			if (LevelTestNumberMapping.ContainsKey(levelId))
 			{
@@ -701,7 +701,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 			return "none";
 		}
 
-		public static string ToLevelKey(LevelId levelId)
+		public static string ToLevelKey(this LevelId levelId)
 		{
 			if (LevelsMapping.ContainsKey(levelId))
 			{
@@ -710,7 +710,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 			return string.Empty;
 		}
 
-		public static string ToStimulusKey(StimulusId stimulusId)
+		public static string ToStimulusKey(this StimulusId stimulusId)
 		{
 			if (StimulusMapping.ContainsKey(stimulusId))
 			{
@@ -749,7 +749,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 			return array;
 		}
 
-		public static Level ToLevel(ILevel level)
+		public static Level ToLevel(this ILevel level)
 		{
 			// Reverse lookup by instrument key. An unknown key yields default(LevelId), so it
 			// cannot be told apart from whichever level has that default value.
@@ -971,7 +971,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 			};
 		}
 
-		internal static RECD ToDeviceRecd(Gallavia.Speechmap.RECD verifitRecd, RECDSource recdSource)
+		internal static RECD ToDeviceRecd(this Gallavia.Speechmap.RECD verifitRecd, RECDSource recdSource)
 		{
 			if (verifitRecd == null)
 			{
@@ -986,7 +986,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 			};
 		}
 
-		internal static Gallavia.Speechmap.RECD ToSpeechmapRecd(RECD deviceRecd, IMode speechmapMode)
+		internal static Gallavia.Speechmap.RECD ToSpeechmapRecd(this RECD deviceRecd, IMode speechmapMode)
 		{
 			if (deviceRecd == null || speechmapMode == null)
 			{
@@ -996,7 +996,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 			return new Gallavia.Speechmap.RECD(speechmapMode.recdtypes.FirstOrDefault((IRECDType x) => x.key == deviceRecd.RecdType), speechmapMode.recdearpieces.FirstOrDefault((IRECDEarpiece x) => x.key == deviceRecd.Earpiece), deviceRecd.Spectrum.ToPoints());
 		}
 
-		internal static Gallavia.Speechmap.RECD ToSpeechmapRecd(Spectrum spectrum, string measurementSetupKey, IMode speechmapMode)
+		internal static Gallavia.Speechmap.RECD ToSpeechmapRecd(this Spectrum spectrum, string measurementSetupKey, IMode speechmapMode)
 		{
 			IRECDEarpiece recdEarpiece = ToRecdEarpiece(measurementSetupKey, speechmapMode.recdearpieces);
 			return new Gallavia.Speechmap.RECD(ToRecdType(measurementSetupKey, speechmapMode.recdtypes), recdEarpiece, spectrum.ToPoints());

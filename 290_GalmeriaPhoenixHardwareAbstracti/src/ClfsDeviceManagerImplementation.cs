@@ -106,10 +106,10 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
                     var isConnected = session.ApiWrapper.Connect(launchConfig);
                     if (isConnected)
                     {
-                        this.Log().Info(Invariant($"{nameof(SetMaxSPL)} with clfs session id: {clfsSessionId}"));
+                        this.Log().Info(Invariant($"{nameof(MaxSPLSetter.SetMaxSPL)} with clfs session id: {clfsSessionId}"));
                         // The maximum SPL is only set after a successful connect, before Connected
                         // is reported.
-                        using (Sensor(nameof(SetMaxSPL)))
+                        using (Sensor(nameof(MaxSPLSetter.SetMaxSPL)))
                         {
                             var maxSPLSetter = new MaxSPLSetter(session.ApiWrapper);
                             maxSPLSetter.SetMaxSPL(launchConfig.MaxSPL);

@@ -117,7 +117,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         /// Returns null when no instrument style is set for the side, and for the VerifitMeasured
         /// and unrecognised sources.
         /// </summary>
-        public override RECD GetRecdDataForSelectedSource(StrictSide side, RECDSource recdSource)
+        public override Gallavia.Speechmap.RECD GetRecdDataForSelectedSource(StrictSide side, RECDSource recdSource)
         {
             if (context.SetupConfiguration.InstrumentStyle.Value(side) is null)
             {

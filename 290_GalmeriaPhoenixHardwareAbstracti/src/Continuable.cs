@@ -6,6 +6,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
     public enum Continuable
     {
         CanContinue,
-        ShouldStop
+        ShouldStop,
+        Ok = CanContinue
     }
 }

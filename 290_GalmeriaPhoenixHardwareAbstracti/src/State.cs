@@ -262,7 +262,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         /// <param name="side">The side to retrieve RECD from</param>
         /// <param name="source">The measurement that will be used</param>
         /// <returns>List of spectrum values</returns>
-        public virtual RECD GetRecdDataForSelectedSource(StrictSide side, RECDSource source) => null;
+        public virtual Gallavia.Speechmap.RECD GetRecdDataForSelectedSource(StrictSide side, RECDSource source) => null;
 
         private Sideable<RECD> GetRECDFromVerifitClientData()
         {
@@ -278,7 +278,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
             {
                 foreach (var side in new[] { StrictSide.Left, StrictSide.Right })
                 {
-                    RECD doesItExist = ClfsDataConverter.GetAudiometrySide(prescription.assessment, side)?.recd;
+                    Gallavia.Speechmap.RECD doesItExist = ClfsDataConverter.GetAudiometrySide(prescription.assessment, side)?.recd;
 
                     // Type and earpiece are overwritten with null when the side has no RECD, while
                     // the spectrum is set only when it is present and not empty.
@@ -381,7 +381,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
             if (deviceClient == null)
                 return false;
 
-            var recd = new Sideable<RECD>
+            var recd = new Sideable<Gallavia.Speechmap.RECD>
             {
                 Left = GetRecdDataForSelectedSource(StrictSide.Left, context.SelectionCache.RECDSource),
                 Right = GetRecdDataForSelectedSource(StrictSide.Right, context.SelectionCache.RECDSource)
@@ -738,7 +738,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 
             Logging?.Info("Sending audiological data.");
 
-            var recd = new Sideable<RECD>
+            var recd = new Sideable<Gallavia.Speechmap.RECD>
             {
                 Left = GetRecdDataForSelectedSource(StrictSide.Left, context.SelectionCache.RECDSource),
                 Right = GetRecdDataForSelectedSource(StrictSide.Right, context.SelectionCache.RECDSource)

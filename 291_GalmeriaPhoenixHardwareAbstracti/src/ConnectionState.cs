@@ -17,6 +17,8 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         [EnumMember]
         Disconnecting = 3,
         [EnumMember]
-        ConnectionLost = 4
+        ConnectionLost = 4,
+        Failed = 5,
+        Lost = ConnectionLost
     }
 }

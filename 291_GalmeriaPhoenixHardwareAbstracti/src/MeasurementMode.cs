@@ -6,6 +6,12 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
     public enum MeasurementMode
     {
         OnEar,
-        TestBox
+        TestBox,
+        OnSimulatedRealEar = TestBox,
+        TestBoxes = TestBox,
+        HIFit = OnEar,
+        RECD = 2,
+        Manual = 3,
+        CarboMapping = 4
     }
 }

@@ -7,6 +7,10 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
     {
         VerifitMeasured = 0,
         VerifitPredicted = 1,
-        FittingApplication = 2
+        FittingApplication = 2,
+        Measured = VerifitMeasured,
+        Standard = VerifitPredicted,
+        DeviceMeasured = 3,
+        MeasuredWithVenting = 4
     }
 }

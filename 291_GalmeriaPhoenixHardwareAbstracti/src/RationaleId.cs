@@ -12,6 +12,18 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         NalNl1 = 4,
         CamfitEq = 5,
         CamfitRest = 6,
-        None = 7
+        None = 7,
+        REM_DSL_ADULT = DslAdult,
+        REM_DSL_CHILD = DslChild,
+        REM_NAL_NL1 = NalNl1,
+        REM_NAL_NL2 = NalNl2,
+        SREM_CAM_REST = CamfitRest,
+        SREM_CAM_EQ = CamfitEq,
+        NoRationale = None,
+        MpoRationale1 = 8,
+        MpoRationale2 = 9,
+        MpoRationale3 = 10,
+        MpoRationale4 = 11,
+        MpoRationale5 = 12
     }
 }

@@ -18,6 +18,21 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         SpeechKo = 10,
         Mpo = 11,
         SpeechCarrot = 12,
-        SpeechEar = 13
+        SpeechEar = 13,
+        Carrots = SpeechWbCarrot,
+        EAR = SpeechWbEar,
+        ISTS = SpeechIsts,
+        French = SpeechFr,
+        German = SpeechDe,
+        Spanish = SpeechEs,
+        Portuguese = SpeechPtBr,
+        SimplifiedMandarin = SpeechCmn,
+        TraditionalCantonese = SpeechYue,
+        Korean = SpeechKo,
+        MPO = Mpo,
+        KairaCarrots = SpeechCarrot,
+        KairaEAR = SpeechEar,
+        Noise = 14,
+        InternallyGeneratedSpeechShapedNoise = 15
     }
 }

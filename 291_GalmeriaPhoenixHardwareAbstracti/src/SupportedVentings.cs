@@ -7,6 +7,11 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
     {
         Unknown = 0,
         Base = 1,
-        Extended = 2
+        Extended = 2,
+        Basic = Base,
+        None = 3,
+        Multi = Extended,
+        Closed = 4,
+        Open = 5
     }
 }

@@ -88,7 +88,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager
             // Order matters: the controller is created from the session first, then its RemService
             // and the launch configuration are stored on the session, and only then is the module
             // activated, which can rely on all three.
-            session.ModuleController = moduleControllerFactory.Create(session, remLaunchConfig.IsStandalone);
+            session.ModuleController = moduleControllerFactory.Create(session, remLaunchConfig.IsStandalone, RemShowMode.NoUI);
             session.RemService = session.ModuleController.RemService;
             session.RemLaunchConfiguration = remLaunchConfig;
             session.ActivateModule();

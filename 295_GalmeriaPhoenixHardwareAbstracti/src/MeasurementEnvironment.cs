@@ -2,5 +2,9 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
 public enum MeasurementEnvironment
 {
     RealEar,
-    Coupler
+    Coupler,
+    Ear = RealEar,
+    Advanced = 2,
+    Clinical = 3,
+    SoundBooth = 4
 }

@@ -13,5 +13,11 @@ public enum ProbeGuideStatus
 {
     Stopped,
     Started,
-    Faulted
+    Faulted,
+    Active = 3,
+    Idle = 4,
+    Inactive = 5,
+    Prepared = 6,
+    Running = 7,
+    Unknown = 8
 }

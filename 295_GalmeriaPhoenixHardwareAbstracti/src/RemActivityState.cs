@@ -36,7 +36,13 @@ public enum RemActivityStatus
 
     [EnumMember]
     RemActivityStopped,
-    Error = RemActivityFailed
+    Error = RemActivityFailed,
+    Aborted = 5,
+    Active = 6,
+    Completed = 7,
+    NotActive = 8,
+    Running = 9,
+    Stopped = 10
 }
 
 [DataContract]
@@ -61,5 +67,21 @@ public enum RemActivityType
     CustomCommunication,
 
     [EnumMember]
-    ProbeGuideMeasurement
+    ProbeGuideMeasurement,
+    Advanced = 7,
+    Aided = 8,
+    CustomMeasurement = 9,
+    EqualizerAlignment = 10,
+    GetTarget = 11,
+    Ig90Confirmation = 12,
+    NoiseMapping = 13,
+    ProbeGuide = 14,
+    Quick = 15,
+    Reference = 16,
+    SpeechIntelligibilityIndex = 17,
+    SpeechMapping = 18,
+    TargetIg90 = 19,
+    TargetInsertionGain = 20,
+    TargetResponse = 21,
+    TubeCalibration = 22
 }

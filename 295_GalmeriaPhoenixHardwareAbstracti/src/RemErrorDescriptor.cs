@@ -54,5 +54,21 @@ public enum RemErrorCategory
     RecoverableConnectionLoss,
 
     [EnumMember]
-    Other
+    Other,
+    BadCableConfigNSPMeas = 12,
+    BadReference = 13,
+    EmptyResultError = 14,
+    ExternalSpeakerNotConnectedError = 15,
+    GetTarget_NoCalibrationAvailable = 16,
+    ModuleBusy = 17,
+    NSP_ServiceErrorBuzzToneError = 18,
+    NSP_ServiceErrorNoToneError = 19,
+    NSP_SystemNotCalibratedError = 20,
+    NotEnoughTimeForRecordingError = 21,
+    PrecheckFailed = 22,
+    SystemError = 23,
+    TargetLimitError = 24,
+    TransducerError = 25,
+    TubeCalibration_NotPlugged = 26,
+    UnableToStartNSPMeas = 27
 }

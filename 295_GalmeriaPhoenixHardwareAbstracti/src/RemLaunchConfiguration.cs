@@ -26,5 +26,7 @@ public class RemLaunchConfiguration
 public enum RemShowMode
 {
     NoUI,
-    FullUI
+    FullUI,
+    UI = FullUI,
+    Patient = 2
 }

@@ -11,5 +11,6 @@ public enum RemMeasurementType
     MPO,
     Occlusion,
     RECDRER,
-    RECDCR
+    RECDCR,
+    CALIBRATE_SPEECH_MD = 10
 }

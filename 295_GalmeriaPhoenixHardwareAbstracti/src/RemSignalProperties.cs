@@ -42,4 +42,9 @@ public enum SignalType
 
     [EnumMember]
     MPO,
+    Unknown = None,
+    Noise = PinkNoise,
+    Mpo = MPO,
+    Chirp = 4,
+    Tone = 5
 }

@@ -24,7 +24,14 @@ public enum RemCapability
     TestBoxSimultaneousBinauralMeasurement,
     ExternalRemModuleLaunch,
     SetTargetCurve,
-    ProbeGuide
+    ProbeGuide,
+    CalibrationSpeechMd = 6,
+    CalibrationTube = 7,
+    FullUI = 8,
+    MaxSoundLevel = 9,
+    Mpo = 10,
+    SetCustomTargetCurve = 11,
+    SetTargetCurveFromImHwa = 12
 }
 
 /// <summary>
@@ -35,4 +42,10 @@ public enum RemCapabilityValue
     Undefined,
     Supported,
     NotSupported,
+    Unknown = Undefined,
+    Enabled = Supported,
+    Unsupported = NotSupported,
+    NotAvailable = 3,
+    NOT_AVAILABLE = NotAvailable,
+    Disabled = 4
 }

@@ -34,5 +34,17 @@ public enum RemConnectionStatus
     AlreadyRunning,
 
     [EnumMember]
-    Activated
+    Activated,
+    CONNECTING = Connecting,
+    DISCONNECTED = Disconnected,
+    DISCONNECTING = Disconnecting,
+    REM_CONNECTED = Connected,
+    REM_LOST_CONNECTION = ConnectionLost,
+    REM_ACTIVE = Activated,
+    REM_FAILED = 7,
+    REM_INACTIVE = 8,
+    Error = 9,
+    Lost = 10,
+    Mode1 = 11,
+    NotConnected = 12
 }

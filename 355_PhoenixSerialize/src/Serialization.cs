@@ -11,7 +11,7 @@ namespace Phoenix.Serialize
     /// </summary>
     public static class Serialization
     {
-        public static T FromXml<T>(XmlReader reader, SerializationOptions options = null)
+        public static T FromXml<T>(this XmlReader reader, SerializationOptions options = null)
         {
             if (options?.UseXmlSerializer == true)
             {

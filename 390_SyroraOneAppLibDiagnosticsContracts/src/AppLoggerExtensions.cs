@@ -87,6 +87,14 @@ public static class AppLoggerExtensions
         logger.Debug(format, new object[] { propertyValue0, propertyValue1, propertyValue2, propertyValue3 }, callerMemberName);
 
     [OverloadResolutionPriority(1)]
+    public static void Debug<T0, T1, T2, T3, T4, T5, T6>(this IAppLogger logger, string format, T0 propertyValue0, T1 propertyValue1, T2 propertyValue2, T3 propertyValue3, T4 propertyValue4, T5 propertyValue5, T6 propertyValue6, [CallerMemberName] string callerMemberName = "") =>
+        logger.Debug(format, new object[] { propertyValue0, propertyValue1, propertyValue2, propertyValue3, propertyValue4, propertyValue5, propertyValue6 }, callerMemberName);
+
+    [OverloadResolutionPriority(1)]
+    public static void Information<T0, T1, T2, T3, T4, T5>(this IAppLogger logger, string format, T0 propertyValue0, T1 propertyValue1, T2 propertyValue2, T3 propertyValue3, T4 propertyValue4, T5 propertyValue5, [CallerMemberName] string callerMemberName = "") =>
+        logger.Information(format, new object[] { propertyValue0, propertyValue1, propertyValue2, propertyValue3, propertyValue4, propertyValue5 }, callerMemberName);
+
+    [OverloadResolutionPriority(1)]
     public static void Information<T0, T1>(this IAppLogger logger, string format, T0 propertyValue0, T1 propertyValue1, [CallerMemberName] string callerMemberName = "") =>
         logger.Information(format, new object[] { propertyValue0, propertyValue1 }, callerMemberName);
 

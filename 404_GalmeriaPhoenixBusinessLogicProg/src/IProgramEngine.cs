@@ -10,7 +10,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
 
 		void EnforceTrimmerRules(SessionData originalData, SessionData data);
 
-		void Add(SessionData data, Sideable<SlotConfiguration> configuration, ProgramSlot baseProgram, bool skipProgramSwitchEnabling);
+		void Add(SessionData data, Sideable<SlotConfiguration> configuration, ProgramSlot baseProgram = ProgramSlot.None, bool skipProgramSwitchEnabling = false);
 
 		bool Edit(SessionData data, Sideable<SlotConfiguration> configuration, ProgramSlot slotId, out ReprescriptionCases represcriptionCases,
 			ProgramSlot? baseProgram = null);

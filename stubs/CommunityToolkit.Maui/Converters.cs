@@ -85,6 +85,22 @@ public class IsNullConverter : BaseConverterOneWay<object?, bool>
     public override bool ConvertFrom(object? value, CultureInfo? culture = null) => value is null;
 }
 
+/// <summary>TrueObject for true, FalseObject for false.</summary>
+public class BoolToObjectConverter : BaseConverterOneWay<bool, object?>
+{
+    public object? TrueObject { get; set; }
+    public object? FalseObject { get; set; }
+    public override object? DefaultConvertReturnValue { get; set; }
+    public override object? ConvertFrom(bool value, CultureInfo? culture = null) => value ? TrueObject : FalseObject;
+}
+
+/// <summary>True when the bound value is not null.</summary>
+public class IsNotNullConverter : BaseConverterOneWay<object?, bool>
+{
+    public override bool DefaultConvertReturnValue { get; set; }
+    public override bool ConvertFrom(object? value, CultureInfo? culture = null) => value is not null;
+}
+
 /// <summary>True when the bound value equals the converter parameter.</summary>
 public class IsEqualConverter : ValueConverterExtension, ICommunityToolkitValueConverter
 {
@@ -98,4 +114,42 @@ public class IsEqualConverter : ValueConverterExtension, ICommunityToolkitValueC
 
     public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo? culture)
         => throw new NotSupportedException($"{GetType()} converts one way only.");
+}
+
+public enum MultiBindingCondition
+{
+    None,
+    All,
+    Any,
+    Exact,
+    GreaterThan,
+    LessThan
+}
+
+/// <summary>True when the bound booleans meet the condition (all, any, none, or a count of true values).</summary>
+public class VariableMultiValueConverter : IMultiValueConverter
+{
+    public MultiBindingCondition ConditionType { get; set; }
+
+    public int Count { get; set; }
+
+    public object? Convert(object?[]? values, Type targetType, object? parameter, CultureInfo culture)
+    {
+        if (values is null || values.Length == 0)
+            return false;
+        var trueCount = values.Count(value => value is true);
+        return ConditionType switch
+        {
+            MultiBindingCondition.All => trueCount == values.Length,
+            MultiBindingCondition.Any => trueCount > 0,
+            MultiBindingCondition.None => trueCount == 0,
+            MultiBindingCondition.Exact => trueCount == Count,
+            MultiBindingCondition.GreaterThan => trueCount > Count,
+            MultiBindingCondition.LessThan => trueCount < Count,
+            _ => false
+        };
+    }
+
+    public object?[]? ConvertBack(object? value, Type[] targetTypes, object? parameter, CultureInfo culture) =>
+        throw new NotSupportedException();
 }

@@ -247,6 +247,8 @@ namespace DryIoc
     public interface IResolverContext : IResolver, IDisposable
     {
         IResolverContext OpenScope(object name = null);
+
+        bool IsDisposed { get; }
     }
 
     public interface IRegistrator
@@ -272,6 +274,8 @@ namespace DryIoc
 
         private sealed class Registry
         {
+            /// <summary>Set by the Microsoft DI adapter: a single resolve of a service registered several times takes the last registration.</summary>
+            public bool SelectLastRegisteredFactory;
             public readonly object Lock = new object();
             public readonly Dictionary<Type, List<Registration>> Services = new Dictionary<Type, List<Registration>>();
             public readonly Dictionary<Type, List<Factory>> Decorators = new Dictionary<Type, List<Factory>>();
@@ -283,6 +287,8 @@ namespace DryIoc
         [ThreadStatic] private static HashSet<Type> _resolving;
         private bool _disposed;
 
+        public bool IsDisposed => _disposed;
+
         public Container() : this(Rules.Default) { }
 
         public Container(Rules rules)
@@ -293,6 +299,9 @@ namespace DryIoc
         }
 
         public Container(Func<Rules, Rules> configure) : this(configure(Rules.Default)) { }
+
+        /// <summary>The Microsoft DI rule: the last registration of a service wins a single resolve.</summary>
+        internal void UseLastRegisteredFactory() => _registry.SelectLastRegisteredFactory = true;
 
         private Container(Container parent, object scopeName)
         {
@@ -429,9 +438,9 @@ namespace DryIoc
             service = null;
             error = null;
             var registrations = GetFactories(serviceType, serviceKey, all: false);
-            if (registrations.Count == 1)
+            if (registrations.Count == 1 || (registrations.Count > 1 && _registry.SelectLastRegisteredFactory))
             {
-                service = Create(registrations[0].Factory, serviceType);
+                service = Create(registrations[registrations.Count - 1].Factory, serviceType);
                 return true;
             }
             if (registrations.Count > 1)

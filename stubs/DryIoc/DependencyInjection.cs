@@ -11,6 +11,7 @@ namespace DryIoc.Microsoft.DependencyInjection
         /// <summary>Makes the container answer the Microsoft DI abstractions and adds the given descriptors.</summary>
         public static IContainer WithDependencyInjectionAdapter(this IContainer container, IEnumerable<ServiceDescriptor> descriptors = null)
         {
+            (container as Container)?.UseLastRegisteredFactory();
             container.RegisterDelegate<IServiceScopeFactory>(r => new DryIocServiceScopeFactory(r), Reuse.Transient, ifAlreadyRegistered: IfAlreadyRegistered.Replace);
             container.RegisterDelegate<IServiceProvider>(r => r, Reuse.Transient, ifAlreadyRegistered: IfAlreadyRegistered.Replace);
             if (descriptors != null)

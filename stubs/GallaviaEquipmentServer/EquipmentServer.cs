@@ -247,6 +247,10 @@ namespace Gallavia.EquipmentServer
                     return new JObject { { "left", Flag(equalized.left) }, { "right", Flag(equalized.right) }, { "binaural", Flag(equalized.binaural) } };
                 case "calculateTargets":
                     return CalculateTargets(args);
+                case "setClientData":
+                    return SetClientData(args);
+                case "getClientData":
+                    return ClientData(Await<Prescription>(h => speechmap.onGetClientData += h, h => speechmap.onGetClientData -= h, () => speechmap.getClientData()));
                 case "getTestResults":
                     var results = Await<IMeasurementResults>(h => speechmap.onMeasurementResults += h, h => speechmap.onMeasurementResults -= h,
                         () => speechmap.getTestResults(Mode(Arg(args, 0)), SpeechmapSide(Arg(args, 1)), TestNumber(Arg(args, 2))));
@@ -377,6 +381,124 @@ namespace Gallavia.EquipmentServer
             return Results(Await<IMeasurementResults>(h => speechmap.onCalculateTargets += h, h => speechmap.onCalculateTargets -= h, () => speechmap.calculateTargets(stimulus, level, side)));
         }
         #endregion
+
+        /// <summary>
+        /// "setClientData mode -target k -languagetype k -transducer k -leftinstrument k ... -lefthl { 20.0 _ 30.0 ... }":
+        /// the prescription text is read back into the simulator's Prescription, keys looked up in the mode's tables.
+        /// </summary>
+        private JToken SetClientData(string[] args)
+        {
+            var mode = Mode(Arg(args, 0));
+            var named = new Dictionary<string, List<string>>();
+            for (var i = 1; i < args.Length; i++)
+            {
+                if (!args[i].StartsWith("-", StringComparison.Ordinal) || i + 1 >= args.Length)
+                {
+                    continue;
+                }
+
+                var values = new List<string>();
+                if (args[i + 1] == "{")
+                {
+                    var end = Array.IndexOf(args, "}", i + 2);
+                    if (end < 0)
+                    {
+                        throw new CommandException(-32602, "Unterminated list: " + args[i]);
+                    }
+
+                    values.AddRange(args.Skip(i + 2).Take(end - i - 2));
+                    named[args[i].Substring(1)] = values;
+                    i = end;
+                }
+                else
+                {
+                    values.Add(args[i + 1]);
+                    named[args[i].Substring(1)] = values;
+                    i++;
+                }
+            }
+
+            string Key(string name) => named.TryGetValue(name, out var v) ? v[0] : null;
+            T Find<T>(IEnumerable<T> items, Func<T, string> key, string name) where T : class
+            {
+                var wanted = Key(name);
+                return wanted == null || items == null ? null : items.FirstOrDefault(x => key(x) == wanted) ?? throw new CommandException(-32602, "Unknown " + name + ": " + wanted);
+            }
+
+            ICurve Curve(string name) => named.TryGetValue(name, out var v) ? Audiogram.fromLevelStrings(v) : null;
+
+            var target = Find(mode.targets, t => t.key, "target");
+            var leftInstrument = Find(mode.instruments, x => x.key, "leftinstrument");
+            var rightInstrument = Find(mode.instruments, x => x.key, "rightinstrument");
+            var fitting = new Fitting(
+                Find(target?.transducers, x => x.key, "transducer"),
+                leftInstrument,
+                Find(leftInstrument?.ventings, x => x.key, "leftventing"),
+                rightInstrument,
+                Find(rightInstrument?.ventings, x => x.key, "rightventing"),
+                Find(target?.binaural, x => x.key, "binaural"));
+
+            Gallavia.Speechmap.Audiometry Ear(string side)
+            {
+                var hl = Curve(side + "hl");
+                if (hl == null)
+                {
+                    return null;
+                }
+
+                var recdType = Find(mode.recdtypes, x => x.key, side + "recdtype");
+                var recdEarpiece = Find(mode.recdearpieces, x => x.key, side + "recdearpiece");
+                var recdData = Curve(side + "recddata");
+                var recd = recdType == null || recdEarpiece == null || recdData == null ? null : new RECD(recdType, recdEarpiece, recdData.points);
+                return new Gallavia.Speechmap.Audiometry(hl, Curve(side + "bc"), Curve(side + "ucl"), recd, Curve("nhlehl"));
+            }
+
+            var age = Key("age") == null ? null : Assessment.Age.Months(int.Parse(Key("age"), CultureInfo.InvariantCulture));
+            var prescription = new Prescription(target, Find(target?.languagetypes, x => x.key, "languagetype"), fitting, new Assessment(age, Ear("left"), Ear("right")), Configs().sides);
+            return Flag(Await<bool>(h => speechmap.onSetClientData += h, h => speechmap.onSetClientData -= h, () => speechmap.setClientData(mode, prescription)));
+        }
+
+        /// <summary>
+        /// The simulator's prescription as the keyed reply the client reads; parts the prescription does not expose
+        /// (language type, transducer, ventings, binaural) and missing ears are left out, which the client reads as null.
+        /// </summary>
+        private static JToken ClientData(Prescription prescription)
+        {
+            var reply = new JObject();
+            void Keyed(string name, string key, string title)
+            {
+                if (key != null)
+                {
+                    reply.Add(name, new JObject { { "key", key }, { "title", title } });
+                }
+            }
+
+            void Curve(string name, ICurve curve)
+            {
+                if (curve != null)
+                {
+                    reply.Add(name, Levels(curve, curve is AudiogramWide ? AudiogramWide.FREQUENCIES_WIDE : Audiogram.FREQUENCIES));
+                }
+            }
+
+            Keyed("target", prescription.target?.key, prescription.target?.title);
+            Keyed("leftinstrument", prescription.fitting?.LeftInstrument?.key, prescription.fitting?.LeftInstrument?.title);
+            Keyed("rightinstrument", prescription.fitting?.RightInstrument?.key, prescription.fitting?.RightInstrument?.title);
+            var age = prescription.assessment?.ClientAge;
+            if (age != null)
+            {
+                reply.Add("age", int.Parse(age.generate(), CultureInfo.InvariantCulture));
+            }
+
+            foreach (var ear in new[] { Tuple.Create("left", prescription.assessment?.LeftAudiometry), Tuple.Create("right", prescription.assessment?.RightAudiometry) })
+            {
+                Curve(ear.Item1 + "hl", ear.Item2?.hl);
+                Curve(ear.Item1 + "bc", ear.Item2?.bc);
+                Curve(ear.Item1 + "ucl", ear.Item2?.ucl);
+            }
+
+            return reply;
+        }
 
         #region Speechmap configuration as the server's JSON tables
         private ISpeechmapConfigs Configs()

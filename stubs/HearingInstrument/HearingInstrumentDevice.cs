@@ -20,9 +20,11 @@ namespace HearingInstrument.StandIn
         private const byte InvalidHeader = 0x04;
         private const byte OperationOk = 0x00;
         private const byte OperationUnknown = 0xFE;
+        private const byte CommandRefused = 0x01;
 
         private readonly Dictionary<string, byte[]> ram = new();
         private readonly Dictionary<int, byte[]> nvramFiles = new();
+        private readonly Dictionary<int, int> nvramFileLengths = new();
         private readonly Dictionary<int, List<byte>> postedResults = new();
         private readonly object sync = new();
         private byte[] pendingFirmwareReply = Array.Empty<byte>();
@@ -35,6 +37,16 @@ namespace HearingInstrument.StandIn
         public byte ChipRevision { get; set; } = 3;
         /// <summary>The instrument's Bluetooth LE attribute table (empty until services are added).</summary>
         public HearingInstrumentGatt Gatt { get; } = new();
+
+        /// <summary>Route of the application's RAM, where the fitting-support commands activate records.</summary>
+        public byte[] ApplicationRamRoute { get; set; } = [0x01, 0x02];
+
+        /// <summary>
+        /// Where the application keeps its boot scope pointer and boot scope vector in RAM: entering the controlled state
+        /// boots the record named (its NVRAM file into the vector, its number into the pointer). Unset: no boot.
+        /// </summary>
+        public int? BootScopePointerAddress { get; set; }
+        public int? BootVectorAddress { get; set; }
 
         public byte NvramFileNumber { get; set; } = 4;
         public byte Pif2FwVersion { get; set; } = 2;
@@ -54,6 +66,28 @@ namespace HearingInstrument.StandIn
 
         /// <summary>Size of every NVRAM file of the instrument's file system.</summary>
         public int NvramFileSize { get; set; } = 4096;
+
+        /// <summary>The serial number the instrument's application checks fitting-session commands against.</summary>
+        public int SerialNumber { get; set; }
+
+        /// <summary>Whether a fitting program holds the instrument in the controlled state, and the boot record it named.</summary>
+        public bool ControlledState { get; private set; }
+        public int BootRecord { get; private set; }
+
+        /// <summary>The last demo notification the application played (0 stops, 1 to 8 are the program beeps).</summary>
+        public byte Notification { get; private set; }
+
+        /// <summary>
+        /// Device data update: status (1 initial, 2 updating, 3 failed, 4 updated), the session's update token, the
+        /// package category, the manifest (the SHA-256 of the package data: the stand-in checks only the data's
+        /// integrity, it holds no key to authenticate a package) and the data received; the last installed package.
+        /// </summary>
+        public byte DeviceDataUpdateStatus { get; private set; } = 1;
+        public byte[] DeviceDataUpdateToken { get; private set; } = new byte[16];
+        public byte[] InstalledDeviceDataPackage { get; private set; }
+        private byte[] deviceDataUpdateManifest;
+        private readonly List<byte> deviceDataUpdateData = new();
+        private const int DeviceDataUpdateChunkSize = 64;
 
         /// <summary>Number of Aurora operations the instrument has executed.</summary>
         public int ExecutedOperations { get; private set; }
@@ -91,6 +125,7 @@ namespace HearingInstrument.StandIn
             lock (sync)
             {
                 data.CopyTo(NvramFileOf(index), offset);
+                Written(index, offset + data.Length);
             }
         }
 
@@ -292,14 +327,58 @@ namespace HearingInstrument.StandIn
                             break;
                         }
                     case 0x06: // write NVRAM file
-                    case 0x18: // write NVRAM file and update its CRC
                         {
                             int index = ReadUInt16(body, ref position);
                             int offset = ReadUInt16(body, ref position);
                             int length = ReadUInt16(body, ref position);
                             Array.Copy(body, position, NvramFileOf(index), offset, length);
+                            Written(index, offset + length);
                             position += length;
                             results.Add(OperationOk);
+                            break;
+                        }
+                    case 0x18: // write NVRAM file and update its CRC: index, mode, offset, length, data as the mode says
+                        {
+                            int index = ReadUInt16(body, ref position);
+                            byte mode = body[position++];
+                            int offset = ReadUInt16(body, ref position);
+                            int length = ReadUInt16(body, ref position);
+                            byte[] file = NvramFileOf(index);
+                            switch (mode & 0x7F)
+                            {
+                                case 0x01: // fill with one byte
+                                    file.AsSpan(offset, length).Fill(body[position++]);
+                                    break;
+                                case 0x02: // read-modify-write: mask and data bytes alternate
+                                    for (int i = 0; i < length / 2; i++)
+                                    {
+                                        byte mask = body[position++];
+                                        file[offset + i] = (byte)(file[offset + i] & ~mask | body[position++] & mask);
+                                    }
+
+                                    break;
+                                default:
+                                    Array.Copy(body, position, file, offset, length);
+                                    position += length;
+                                    break;
+                            }
+
+                            Written(index, offset + ((mode & 0x7F) == 0x02 ? length / 2 : length));
+
+                            results.Add(OperationOk);
+                            break;
+                        }
+                    case 0x0b: // read raw NVRAM: the files one after another (24-bit address, 16-bit length)
+                        {
+                            int address = body[position] << 16 | body[position + 1] << 8 | body[position + 2];
+                            position += 3;
+                            int length = ReadUInt16(body, ref position);
+                            results.Add(OperationOk);
+                            for (int i = address; i < address + length; i++)
+                            {
+                                results.Add(NvramFileOf(i / NvramFileSize)[i % NvramFileSize]);
+                            }
+
                             break;
                         }
                     case 0x03: // read RAM (DMA)
@@ -315,6 +394,126 @@ namespace HearingInstrument.StandIn
                             results.Add(WriteDma(dma, body, ref position));
                             break;
                         }
+                    case 0x70: // application command: verify instrument (serial number 32 bits, controlled state required 1 bit, 7 bits)
+                        {
+                            bool serialMatches = ReadInt32(body, ref position) == SerialNumber;
+                            bool controlledStateRequired = (body[position++] & 0x80) != 0;
+                            results.Add(serialMatches && (ControlledState || !controlledStateRequired) ? OperationOk : CommandRefused);
+                            break;
+                        }
+                    case 0x71: // application command: enter controlled state (boot record 8 bits, serial number 32 bits)
+                        {
+                            int bootRecord = body[position++];
+                            bool serialMatches = ReadInt32(body, ref position) == SerialNumber;
+                            if (serialMatches)
+                            {
+                                ControlledState = true;
+                                BootRecord = bootRecord;
+                                if (BootScopePointerAddress is int pointerAddress && BootVectorAddress is int vectorAddress)
+                                {
+                                    byte[] ram = RamOf(ApplicationRamRoute);
+                                    Array.Copy(NvramFileOf(bootRecord), 0, ram, vectorAddress, nvramFileLengths.GetValueOrDefault(bootRecord));
+                                    ram[pointerAddress] = (byte)bootRecord;
+                                }
+                            }
+
+                            results.Add(serialMatches ? OperationOk : CommandRefused);
+                            break;
+                        }
+                    case 0x72: // application command: set controlled state timeout (seconds, 16 bits)
+                        ReadUInt16(body, ref position);
+                        results.Add(OperationOk);
+                        break;
+                    case 0x73: // application command: exit controlled state
+                        ControlledState = false;
+                        results.Add(OperationOk);
+                        break;
+                    case 0x7A: // application command: activate control vector (RAM vector address, NVRAM file of the record, RAM pointer address, 16 bits each)
+                        {
+                            int vectorAddress = ReadUInt16(body, ref position);
+                            int file = ReadUInt16(body, ref position);
+                            int pointerAddress = ReadUInt16(body, ref position);
+                            // The record's file is the vector's RAM image; the parent scope's pointer names the record.
+                            byte[] ram = RamOf(ApplicationRamRoute);
+                            Array.Copy(NvramFileOf(file), 0, ram, vectorAddress, nvramFileLengths.GetValueOrDefault(file));
+                            if (pointerAddress != 0xFFFF)
+                            {
+                                ram[pointerAddress] = (byte)file;
+                            }
+
+                            results.Add(OperationOk);
+                            break;
+                        }
+                    case 0x7B: // application command: activate region (RAM control address, NVRAM file of the region instance, 16 bits each)
+                        {
+                            int controlAddress = ReadUInt16(body, ref position);
+                            RamOf(ApplicationRamRoute)[controlAddress] = (byte)ReadUInt16(body, ref position);
+                            results.Add(OperationOk);
+                            break;
+                        }
+                    case 0x7C: // application command: demo notification (notification 8 bits)
+                        Notification = body[position++];
+                        results.Add(OperationOk);
+                        break;
+                    case 0x74: // device data update: open session (update token 16 bytes, package category 8 bits)
+                        DeviceDataUpdateToken = body.AsSpan(position, 16).ToArray();
+                        position += 17;
+                        DeviceDataUpdateStatus = 2;
+                        deviceDataUpdateData.Clear();
+                        results.Add(OperationOk);
+                        break;
+                    case 0x75: // device data update: start transfer (update token, manifest length 16 bits, manifest); answers the chunk size
+                        {
+                            bool tokenMatches = body.AsSpan(position, 16).SequenceEqual(DeviceDataUpdateToken);
+                            position += 16;
+                            int length = ReadUInt16(body, ref position);
+                            deviceDataUpdateManifest = body.AsSpan(position, length).ToArray();
+                            position += length;
+                            if (!tokenMatches || DeviceDataUpdateStatus != 2)
+                            {
+                                results.Add(CommandRefused);
+                                break;
+                            }
+
+                            results.Add(OperationOk);
+                            AddUInt16(results, DeviceDataUpdateChunkSize);
+                            break;
+                        }
+                    case 0x76: // device data update: package chunk (length 16 bits, data)
+                        {
+                            int length = ReadUInt16(body, ref position);
+                            deviceDataUpdateData.AddRange(body.AsSpan(position, length).ToArray());
+                            position += length;
+                            results.Add(DeviceDataUpdateStatus == 2 ? OperationOk : CommandRefused);
+                            break;
+                        }
+                    case 0x77: // device data update: end transfer (update token): the data must match the manifest
+                        {
+                            bool tokenMatches = body.AsSpan(position, 16).SequenceEqual(DeviceDataUpdateToken);
+                            position += 16;
+                            byte[] data = deviceDataUpdateData.ToArray();
+                            bool intact = tokenMatches && deviceDataUpdateManifest != null && System.Security.Cryptography.SHA256.HashData(data).AsSpan().SequenceEqual(deviceDataUpdateManifest);
+                            if (intact)
+                            {
+                                InstalledDeviceDataPackage = data;
+                            }
+
+                            DeviceDataUpdateStatus = intact ? (byte)4 : (byte)3;
+                            results.Add(intact ? OperationOk : CommandRefused);
+                            break;
+                        }
+                    case 0x78: // device data update: close session (update token)
+                        {
+                            bool tokenMatches = body.AsSpan(position, 16).SequenceEqual(DeviceDataUpdateToken);
+                            position += 16;
+                            results.Add(tokenMatches ? OperationOk : CommandRefused);
+                            break;
+                        }
+                    case 0x79: // device data update: status (8 bits) and update token
+                        results.Add(OperationOk);
+                        results.Add(DeviceDataUpdateStatus);
+                        results.AddRange(DeviceDataUpdateToken);
+                        break;
                     default:
                         // Not an operation this instrument knows: it cannot tell where the next one starts.
                         results.Add(OperationUnknown);
@@ -384,6 +583,9 @@ namespace HearingInstrument.StandIn
             return memory;
         }
 
+        /// <summary>Files have the length of what was written into them.</summary>
+        private void Written(int index, int end) => nvramFileLengths[index] = Math.Max(nvramFileLengths.GetValueOrDefault(index), end);
+
         private byte[] NvramFileOf(int index)
         {
             if (!nvramFiles.TryGetValue(index, out var file))
@@ -393,6 +595,13 @@ namespace HearingInstrument.StandIn
             }
 
             return file;
+        }
+
+        private static int ReadInt32(byte[] body, ref int position)
+        {
+            int value = body[position] << 24 | body[position + 1] << 16 | body[position + 2] << 8 | body[position + 3];
+            position += 4;
+            return value;
         }
 
         private static int ReadUInt16(byte[] body, ref int position)

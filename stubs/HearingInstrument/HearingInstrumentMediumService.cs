@@ -15,6 +15,8 @@ namespace HearingInstrument.StandIn
 
         private readonly HashSet<string> openConnections = new();
         private readonly HashSet<string> connectedPorts = new();
+        private readonly HashSet<string> bondedPorts = new();
+        private readonly Dictionary<string, BleReconnectionStrategy> reconnectingPorts = new();
         private readonly object sync = new();
 
         public HearingInstrumentMediumService(HearingInstrumentDevice instrument, string port = "Left")
@@ -117,9 +119,37 @@ namespace HearingInstrument.StandIn
         }
 
         /// <summary>
-        /// Bonding has no meaning on a wired link (as on the HI-PRO port controller), so this completes at once.
+        /// The phone's bond with the instrument: created or removed at once (the link is already there); the other
+        /// options leave it as it is.
         /// </summary>
-        public Task UpdateBondingAsync(string connectionId, string port, BondingOption bondingOption) => Task.CompletedTask;
+        public Task UpdateBondingAsync(string connectionId, string port, BondingOption bondingOption)
+        {
+            lock (sync)
+            {
+                if (bondingOption == BondingOption.Create && port == Port)
+                {
+                    bondedPorts.Add(port);
+                }
+                else if (bondingOption == BondingOption.Remove)
+                {
+                    bondedPorts.Remove(port);
+                }
+            }
+
+            return Task.CompletedTask;
+        }
+
+        /// <summary>Ports whose reconnection the phone watches, with the strategy it was started with.</summary>
+        public IReadOnlyDictionary<string, BleReconnectionStrategy> ReconnectingPorts
+        {
+            get
+            {
+                lock (sync)
+                {
+                    return new Dictionary<string, BleReconnectionStrategy>(reconnectingPorts);
+                }
+            }
+        }
 
         public Task<MediumResponse> ReadIdentificationAsync(string connectionId, string port, int readSize) => throw WirelessOnly(nameof(ReadIdentificationAsync));
 
@@ -173,16 +203,52 @@ namespace HearingInstrument.StandIn
         {
         }
 
-        public Task<bool> IsInstrumentBondedAsync(string connectionId, string port) => Task.FromResult(false);
+        public Task<bool> IsInstrumentBondedAsync(string connectionId, string port)
+        {
+            lock (sync)
+            {
+                return Task.FromResult(bondedPorts.Contains(port));
+            }
+        }
 
-        public Task<MediumBondedDeviceInfo[]> GetMediumBondedDevicesAsync(string connectionId) => Task.FromResult(Array.Empty<MediumBondedDeviceInfo>());
+        public Task<MediumBondedDeviceInfo[]> GetMediumBondedDevicesAsync(string connectionId)
+        {
+            lock (sync)
+            {
+                return Task.FromResult(bondedPorts.Select(port => new MediumBondedDeviceInfo { Port = port }).ToArray());
+            }
+        }
 
         public BleReconnectionStrategy GetSupportedBleReconnectionStrategy(string connectionId) => default;
 
-        public void StartBleReconnection(string connectionId, string[] ports, BleReconnectionStrategy bleReconnectionStrategy) => throw WirelessOnly(nameof(StartBleReconnection));
+        /// <summary>
+        /// Watches the bonded ports for reconnection; the instrument stays in reach, so the watch only records them.
+        /// </summary>
+        public void StartBleReconnection(string connectionId, string[] ports, BleReconnectionStrategy bleReconnectionStrategy)
+        {
+            lock (sync)
+            {
+                foreach (var port in ports ?? Array.Empty<string>())
+                {
+                    if (!bondedPorts.Contains(port))
+                    {
+                        throw new InvalidOperationException($"Port {port} is not bonded; it can not be reconnected.");
+                    }
+
+                    reconnectingPorts[port] = bleReconnectionStrategy;
+                }
+            }
+        }
 
         public void StopBleReconnection(string connectionId, string[] ports)
         {
+            lock (sync)
+            {
+                foreach (var port in ports ?? Array.Empty<string>())
+                {
+                    reconnectingPorts.Remove(port);
+                }
+            }
         }
 
         public void Dispose()

@@ -1,5 +1,6 @@
 // Plain stand-in for the phone's platform storage (no phone here): MAUI Essentials' Preferences,
-// SecureStorage and FileSystem get file-backed implementations under one root directory.
+// SecureStorage and FileSystem get file-backed implementations under one root directory; the network state,
+// app identity and battery are settable stand-ins.
 using System.Collections.Concurrent;
 using System.Reflection;
 using System.Text.Json;
@@ -21,7 +22,11 @@ namespace MauiPlatformStandIn
             SetInternal(typeof(FileSystem), "SetCurrent", new DirectoryFileSystem(rootDirectory));
             SetInternal(typeof(Microsoft.Maui.Networking.Connectivity), "SetCurrent", Network);
             SetInternal(typeof(Microsoft.Maui.ApplicationModel.AppInfo), "SetCurrent", App);
+            SetInternal(typeof(Microsoft.Maui.Devices.Battery), "SetDefault", PhoneBattery);
         }
+
+        /// <summary>The phone's battery; full, on battery power, until changed.</summary>
+        public static StandInBattery PhoneBattery { get; } = new();
 
         /// <summary>The installed app's identity; set its package name and version before starting it.</summary>
         public static StandInAppInfo App { get; } = new();
@@ -191,6 +196,22 @@ namespace MauiPlatformStandIn
         }
 
         public event EventHandler<Microsoft.Maui.Networking.ConnectivityChangedEventArgs>? ConnectivityChanged;
+    }
+
+    /// <summary>The phone's battery state as MAUI Essentials reports it.</summary>
+    public sealed class StandInBattery : Microsoft.Maui.Devices.IBattery
+    {
+        public double ChargeLevel { get; set; } = 1d;
+
+        public Microsoft.Maui.Devices.BatteryState State { get; set; } = Microsoft.Maui.Devices.BatteryState.Discharging;
+
+        public Microsoft.Maui.Devices.BatteryPowerSource PowerSource { get; set; } = Microsoft.Maui.Devices.BatteryPowerSource.Battery;
+
+        public Microsoft.Maui.Devices.EnergySaverStatus EnergySaverStatus { get; set; } = Microsoft.Maui.Devices.EnergySaverStatus.Off;
+
+        public event EventHandler<Microsoft.Maui.Devices.BatteryInfoChangedEventArgs>? BatteryInfoChanged;
+
+        public event EventHandler<Microsoft.Maui.Devices.EnergySaverStatusChangedEventArgs>? EnergySaverStatusChanged;
     }
 
     /// <summary>The installed app's identity as the phone reports it.</summary>

@@ -24,7 +24,7 @@ public class DeviceDataSimulationTests
         "InputChannelLowPassFront", "InputChannelLowPassRear",
         "MicPathVentGain", "AutoAdaptationMap", "GainControlReferenceTest", "CompressionConcept", "FullOnGainReduction",
         "GainControlFullOn", "MicPathMaxGain", "BeamformerDirectionalityPattern", "AntiFeedbackIgMax", "InputCorrectionMicPath",
-        "ExtendedDynamicRangeControl",
+        "ExtendedDynamicRangeControl", "InputCorrectionTelecoilShoe", "AuxPathVentGain", "BassBoost", "AuxPathMaxGain",
     };
 
     private static double[] Bands => new[] { 0.0, 1, 2, 3 };
@@ -318,5 +318,33 @@ public class DeviceDataSimulationTests
 
         Assert.All(at100.Values.Zip(unlimited.Values), pair => Assert.True(pair.First < pair.Second - 20));
         Assert.Equal(at80.Values.Select(v => Math.Round(v, 6)), at100.Values.Select(v => Math.Round(v, 6)));
+    }
+
+    [Fact]
+    public void Telecoil_curve_follows_the_compression_step_the_production_registers_select()
+    {
+        var model = Model();
+        // Telecoil front end: flat telecoil and amplifier, input filters measured for the telecoil state; no shoe correction.
+        model.Constants["HWIP.TelecoilAndAmplifierResponse"] = Enumerable.Repeat(1.0, 6).ToArray();
+        model.SelectionFrames["HWIP.InputChannelLowpassFrontMicrophoneState"] = "Telecoil";
+        model.SelectionFrames["HWIP.InputChannelDigitalDCCutTelecoilState"] = "Telecoil";
+        model.Constants["HWIP.InputChannelLowpassResponse2@HWIP.InputChannelLowpassState.Telecoil"] = Enumerable.Repeat(1.0, 6).ToArray();
+        model.Constants["HWIP.InputChannelDigitalDCCutResponse2@HWIP.InputChannelDigitalDCCutState.Telecoil"] = Enumerable.Repeat(1.0, 6).ToArray();
+        model.Constants["FDSM.auxIir1Enable@Effects.InputCorrectionTelecoilShoe.Default"] = 0.0;
+        model.Constants["FDSM.auxIir1BiquadCoeffs1@Effects.InputCorrectionTelecoilShoe.Default"] = new[] { 1.0, 0, 0, 0, 0 };
+        model.Constants["FDSM.auxIir1BiquadCoeffs2@Effects.InputCorrectionTelecoilShoe.Default"] = new[] { 1.0, 0, 0, 0, 0 };
+        // Auxiliary gain path: no output correction or bass boost, its maximum gain far above the test gains.
+        model.Constants["FDSM.auxOutputCorrection@Effects.AuxPathVentGain.Default"] = Zeros;
+        model.Constants["FDSM.auxBassBoost@Effects.BassBoost.Default"] = Zeros;
+        model.Constants["FDSM.auxPathMaxGain@Effects.AuxPathMaxGain.Default"] = Filled(100);
+        var manager = Manager(model);
+        double[][][] tone = [[Frequencies, Enumerable.Repeat(60.0, Frequencies.Length).ToArray()]];
+
+        var step1 = Assert.Single(manager.SimulateTelecoil(tone, SpectrumSignalType.Level, "P1", Device(1, 1)));
+        var step2 = Assert.Single(manager.SimulateTelecoil(tone, SpectrumSignalType.Level, "P1", Device(1, 2)));
+
+        Assert.All(step1.Values, v => Assert.True(double.IsFinite(v)));
+        // The telecoil path shares the compressor: step 2's gain is 6 dB above step 1's, so the curve moves by 6 dB.
+        Assert.Equal(Enumerable.Repeat(6.0, Frequencies.Length), step2.Values.Zip(step1.Values, (b, a) => Math.Round(b - a, 6)));
     }
 }

@@ -22,6 +22,10 @@ internal sealed class SimulationModel : ITransformationModelProvider, IHiidModel
     public XElement DefaultProductionEffects { get; set; }
     public string[] SimulationEffects { get; set; } = [];
     public Dictionary<string, object> Constants { get; } = new();
+    /// <summary>
+    /// The instrument's selection frames (e.g. which hardware variant a front-end response is measured for).
+    /// </summary>
+    public Dictionary<string, object> SelectionFrames { get; } = new();
     public IReadOnlyDictionary<string, object> HiidFromHipc { get; set; } = new Dictionary<string, object>();
     public HiidInterfaceInfo HiidInterface { get; set; }
     public XElement HiidMappings { get; set; }
@@ -66,7 +70,8 @@ internal sealed class SimulationModel : ITransformationModelProvider, IHiidModel
         constant = default;
         return false;
     }
-    public T GetSelectionFrame<T>(string key, IReadOnlyDictionary<string, object> hipcConfiguration) => throw new NotSupportedException();
+    public T GetSelectionFrame<T>(string key, IReadOnlyDictionary<string, object> hipcConfiguration)
+        => SelectionFrames.TryGetValue(key, out var value) ? (T)value : throw new KeyNotFoundException("No selection frame " + key);
     public T GetConstant<T>(string key, IReadOnlyDictionary<string, object> hipcConfiguration) => GetConstant<T>(key, hipcConfiguration, null);
     public T GetConstant<T>(string key, IReadOnlyDictionary<string, object> hipcConfiguration, IReadOnlyDictionary<string, object> selections)
         => TryGetConstant<T>(key, hipcConfiguration, selections, out var constant) ? constant : throw new KeyNotFoundException("No constant " + key);

@@ -1,4 +1,3 @@
-using System.Xml.Linq;
 using HearingInstrument.StandIn;
 using Microsoft.Extensions.DependencyInjection;
 using Syrora.MpHal.ChipService;
@@ -17,24 +16,14 @@ public class ChipServiceTests
     private static (IChipService, HearingInstrumentMediumService) Create()
     {
         var medium = new HearingInstrumentMediumService(new HearingInstrumentDevice(), "Left");
-        var services = new ServiceCollection();
-        new Syrora.MpHal.Logging.Composition.ContainerConfiguration().Configure(services);
-        new Syrora.MpHal.MetaxRuntimeModel.Composition.ContainerConfiguration().Configure(services);
-        new Syrora.MpHal.EffectsTransformationEngine.Composition.ContainerConfiguration().Configure(services);
-        new Syrora.MpHal.HiidTransformationEngine.Composition.ContainerConfiguration().Configure(services);
-        new Syrora.MpHal.WorkflowProcessor.Composition.ContainerConfiguration().Configure(services);
-        new Syrora.MpHal.ChipService.Composition.ContainerConfiguration().Configure(services);
         var model = TransformationEngineTests.CreateModel();
-        services.AddSingleton<IMediumService>(medium);
-        services.AddSingleton<ITransformationModelProvider>(model);
-        services.AddSingleton<IActionModelProvider>(model);
-        services.AddSingleton<IRuntimeModelProvider>(model);
-        services.AddSingleton<IHiidModelProvider>(model);
-        services.AddSingleton<ICborSerializer>(new CborSerializer());
-        services.AddSingleton<IUtlServiceContractProvider, HostServices>();
-        services.AddSingleton<IRemoteNegotiatedVersionProvider, HostServices>();
-        services.AddSingleton<IRemoteAssistanceCloudProxy, HostServices>();
-        return (services.BuildServiceProvider().GetRequiredService<IChipService>(), medium);
+        model.Host = services =>
+        {
+            services.AddSingleton<IMediumService>(medium);
+            services.AddSingleton<IRemoteNegotiatedVersionProvider, HostServices>();
+            services.AddSingleton<IRemoteAssistanceCloudProxy, HostServices>();
+        };
+        return (model.Compose().GetRequiredService<IChipService>(), medium);
     }
 
     [Fact]
@@ -70,16 +59,10 @@ public class ChipServiceTests
     }
 
     /// <summary>
-    /// Host services: the service contracts the configuration model holds (an empty detect-info contract); the cloud is not used.
+    /// Host services: the negotiated remote version; the cloud is not used.
     /// </summary>
-    private sealed class HostServices : IUtlServiceContractProvider, IRemoteNegotiatedVersionProvider, IRemoteAssistanceCloudProxy
+    internal sealed class HostServices : IRemoteNegotiatedVersionProvider, IRemoteAssistanceCloudProxy
     {
-        public UtlServiceContract[] GetCompatibleUtlServiceContracts((uint serviceId, Version version)[] services) => [];
-        public UtlServiceContract GetCompatibleUtlServiceContract(uint serviceId, Version version) => new()
-        {
-            Identification = new UtlServiceIdentification { ServiceName = "detect_info", ServiceId = serviceId, Version = version },
-            Document = XElement.Parse($"<contract><service serviceId=\"{serviceId}\" /></contract>"),
-        };
         public Version GetNegotiatedVersion() => new(24, 2);
         public Task OpenChannelAsync(string remoteAssistanceId, string channelId, IRemoteAssistanceCloudProxyCallback callback) => throw new NotSupportedException();
         public Task OpenChannelAsync(string remoteAssistanceId, string channelId, IRemoteAssistanceCloudProxyCallback callback, TimeSpan faultTimeout) => throw new NotSupportedException();

@@ -1,93 +1,256 @@
+using System.IO.Compression;
+using System.Security.Cryptography;
 using System.Xml.Linq;
 using Microsoft.Extensions.DependencyInjection;
-using Syrora.MpHal.HardwareAbstractionInterfaces;
+using Syrora.MpConfig.Composition;
+using Syrora.MpConfig.Core;
 using Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes;
-using Syrora.MpHal.HearingInstrumentContracts;
 
 namespace DeviceLayer.Engines.Tests;
 
 /// <summary>
-/// Small hand-made instrument model: the documents the engines read from the configuration model.
+/// Small hand-made instrument model, written into a configuration database (MpConfig) in a
+/// temporary folder through MpConfig's own package writer, and the device layer composed over it
+/// the way the programs compose it (MpConfig composition, 120 common + 087 extensions): the engines
+/// read the model through the bridge providers (133). The product's document key is not shipped,
+/// so the store is written and read with a key made for the test run.
 /// </summary>
-internal sealed class ModelFixture : ITransformationModelProvider, IHiidModelProvider, IRuntimeModelProvider, IActionModelProvider
+internal sealed class ModelFixture
 {
+    public const uint GenericModelUid = 7;
+    public const uint InternalInstrumentModelUid = 101;
+    public const uint HardwarePlatformUid = 3;
+    public static readonly Version ReleasePackageVersion = new(1, 2);
+
+    private const string GenericModel = "HIPC.GenericModel.GM7";
+    private const string EsPlatformTarget = "ES1";
+
+    /// <summary>
+    /// The HIID properties that name this model's release package, hardware platform and instrument model.
+    /// </summary>
+    public static Dictionary<string, object> Identity() => new()
+    {
+        ["HIID.EIMGenericModelKey.GenericModel"] = GenericModelUid,
+        ["HIID.PlatformVersionInfo.ReleasePackageVersion"] = ReleasePackageVersion,
+        ["HIID.EIMProductModelKey.InternalInstrumentModel"] = InternalInstrumentModelUid,
+        ["HIID.EIMHardwarePlatformConfigurationKey.HardwarePlatformConfiguration"] = HardwarePlatformUid,
+    };
+
     public XElement EffectsInterface { get; set; } = new("EffectsInterface");
     public XElement EffectsTransformations { get; set; } = new("EffectsTransformations");
     public XElement[] HwTransformationParts { get; set; } = [];
     public XElement ProdRegsMap { get; set; }
     public ProdRegsTransformationsPackage ProdRegsTransformations { get; set; }
-    public IReadOnlyDictionary<string, object> HiidFromHipc { get; set; } = new Dictionary<string, object>();
     public HiidInterfaceInfo HiidInterface { get; set; }
     public XElement HiidMappings { get; set; }
-    public Syrora.MpHal.ChipService.IChipService ChipService { get; set; }
+    public XElement RuntimeMemoryMap { get; set; }
+    public XElement RuntimeCommandMap { get; set; }
+    public XElement DefaultProductionSettings { get; set; }
+    public Version RuntimeCommandMapVersion { get; set; } = new(1, 0);
+    public XElement ActionsInterface { get; set; }
+    public XElement ActionsBindings { get; set; }
+    public XElement[] ActionWorkflows { get; set; } = [];
+    public XElement HiidMemoryMap { get; set; }
+    public XElement DefaultProductionEffects { get; set; }
+    public XElement[] HiidReaders { get; set; } = [];
+    public Action<IServiceCollection> Host { get; set; }
 
     /// <summary>
-    /// Composes the engines the way the program's containers register them.
+    /// Writes the model into a new configuration database and composes the device layer over it.
     /// </summary>
     public IServiceProvider Compose()
     {
-        var services = new ServiceCollection();
-        new Syrora.MpHal.Logging.Composition.ContainerConfiguration().Configure(services);
-        new Syrora.MpHal.MetaxRuntimeModel.Composition.ContainerConfiguration().Configure(services);
-        new Syrora.MpHal.EffectsTransformationEngine.Composition.ContainerConfiguration().Configure(services);
-        new Syrora.MpHal.HiidTransformationEngine.Composition.ContainerConfiguration().Configure(services);
-        new Syrora.MpHal.ProdRegsTransformationEngine.Composition.ContainerConfiguration().Configure(services);
-        new Syrora.MpHal.WorkflowProcessor.Composition.ContainerConfiguration().Configure(services);
-        services.AddSingleton<ITransformationModelProvider>(this);
-        services.AddSingleton<IHiidModelProvider>(this);
-        services.AddSingleton<IRuntimeModelProvider>(this);
-        services.AddSingleton<IActionModelProvider>(this);
-        if (ChipService != null)
+        var folder = Directory.CreateTempSubdirectory("mpconfig").FullName;
+        AppDomain.CurrentDomain.ProcessExit += (_, _) =>
         {
-            services.AddSingleton(ChipService);
+            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+            try { Directory.Delete(folder, true); } catch (IOException) { }
+        };
+        var services = new ServiceCollection();
+        services.AddSingleton<IServiceConfigurationProvider>(new Settings(folder));
+        Syrora.MpConfig.Composition.ContainerConfiguration.Configure(services);
+        services.AddOrReplaceSingleton<IDecrypter>(_ => new TestDecrypter(), "MpConfig");
+        new Syrora.MpHal.Composition.Common.ContainerConfiguration().Configure(services);
+        new Syrora.MpHal.Composition.Extensions.ContainerConfiguration().Configure(services);
+        Host?.Invoke(services);
+        var provider = services.BuildServiceProvider();
+
+        var writer = provider.GetRequiredService<IConfigurationBackendUpdaterService>("MpConfig");
+        foreach (var package in Packages())
+        {
+            var result = writer.AddPackage(new ZipArchive(new MemoryStream(package)));
+            if (result.Status != AddPackageStatus.Success)
+            {
+                throw new InvalidOperationException($"Package not added: {result.Status} {result.Message} {result.RelatedException}");
+            }
         }
-        return services.BuildServiceProvider();
+        return provider;
     }
 
-    public XElement GetEffectsInterface(IReadOnlyDictionary<string, object> hiidProperties) => EffectsInterface;
-    public XElement GetEffectsTransformations(IReadOnlyDictionary<string, object> hiidProperties) => EffectsTransformations;
-    public XElement[] GetEffectsDataFlows(IReadOnlyDictionary<string, object> hiidProperties) => [];
-    public XElement[] GetEffectsWorkers(IReadOnlyDictionary<string, object> hiidProperties) => [];
-    public HwTransformationsPackage GetHwTransformationsPackage(IReadOnlyDictionary<string, object> hiidProperties)
-        => new() { TransformationParts = HwTransformationParts, PackageVersion = new Version(5, 0) };
-    public XElement[] GetHwTransformationWorkers(IReadOnlyDictionary<string, object> hiidProperties) => [];
+    /// <summary>
+    /// The base configuration (portfolio, hardware values, HIID interface versions, the installed
+    /// service contracts: the instrument's detect-info service 0x02000004 1.0), the release package
+    /// of the generic model and the HIID package.
+    /// </summary>
+    private IEnumerable<byte[]> Packages()
+    {
+        yield return Package("HearingSystemConfiguration", null, "1.0",
+            Document("FullPortfolio", "", new XElement("FullPortfolio",
+                new XElement("GenericModel", new XAttribute("Id", GenericModel),
+                    new XElement("InternalInstrumentModel", new XAttribute("Id", "HIPC.InternalInstrumentModel.Alpha"), new XAttribute("Uid", InternalInstrumentModelUid),
+                        new XElement("ReleasePackage", new XAttribute("ReleasePackageVersion", ReleasePackageVersion)))))),
+            Document("HardwareValues", "", new XElement("HardwareValues",
+                new XElement("HIPC.GenericModel", new XAttribute("Id", GenericModel), new XAttribute("Uid", GenericModelUid)),
+                new XElement("HIPC.HardwarePlatform", new XAttribute("Id", "HIPC.HardwarePlatform.HP1"), new XAttribute("Uid", HardwarePlatformUid)))),
+            Document("HiidInterfaceVersions", "", new XElement("HiidInterfaceVersions",
+                HiidInterface == null ? null : new XElement("HiidInterfaceVersion", new XAttribute("Version", HiidInterface.Version)))),
+            Document("UtlServiceContracts.InstalledContracts", "", new XElement("UtlServiceContracts",
+                new XElement("Service", new XAttribute("Name", "detect_info"), new XAttribute("Id", "02000004"), new XElement("Version", "1.0")))),
+            Document("UtlServiceContracts.detect_info", "1.0", XElement.Parse("<contract><service serviceId=\"33554436\" /></contract>")));
 
-    public HiidInterfaceInfo GetCompatibleHiidInterface(Version hiidVersion) => HiidInterface;
-    public XElement GetHiidMappings(Version hiidVersion) => HiidMappings;
-    public XElement GetHiidMappings(Version hiidVersion, int esPlatformTargetUid) => HiidMappings;
-    public XElement[] GetHiidReaders(Version hiidVersion) => [];
-    public XElement[] GetHiidReaders(Version hiidVersion, int esPlatformTargetUid) => [];
-    public XElement[] GetHiidWriters(Version hiidVersion) => [];
-    public XElement[] GetHiidWriters(Version hiidVersion, int esPlatformTargetUid) => [];
+        var release = new List<(XElement, IEnumerable<(string, XElement)>)>
+        {
+            Document("GenericModel", null, Model(new XElement("GenericModel", new XAttribute("Id", GenericModel), new XAttribute("Uid", GenericModelUid), new XAttribute("Version", "1"),
+                new XElement("DocumentVersions",
+                    new XElement("HiidInterface", new XAttribute("Version", HiidInterface?.Version ?? new Version(1, 0))),
+                    new XElement("ProdRegsMap", new XAttribute("Version", "1.0")),
+                    new XElement("RuntimeMemoryMap", new XAttribute("HardwarePlatform", "HIPC.HardwarePlatform.HP1"), new XAttribute("Version", RuntimeMemoryMap?.Attribute("version")?.Value ?? "1.0")),
+                    new XElement("RuntimeCommandMap", new XAttribute("HardwarePlatform", "HIPC.HardwarePlatform.HP1"), new XAttribute("Version", RuntimeCommandMapVersion))),
+                new XElement("HardwarePlatforms",
+                    new XElement("HardwarePlatform", new XAttribute("Id", "HIPC.HardwarePlatform.HP1"), new XAttribute("Uid", HardwarePlatformUid), new XAttribute("Version", "1"),
+                        new XElement("EsPlatformTarget", new XAttribute("Id", EsPlatformTarget)),
+                        new XElement("SecondaryEsPlatformTargets",
+                            new XElement("SecondaryEsPlatformTarget", new XAttribute("Id", EsPlatformTarget), new XAttribute("ApplicationType", "Runtime"))))),
+                new XElement("OptionalConceptsSupported", new XElement("HWTransformationsPackage"))))),
+            Document("EffectsInterface", null, Model(EffectsInterface)),
+            Document("EffectsTransformations." + EsPlatformTarget, null, Model(EffectsTransformations)),
+            Collection("EffectsDataflows." + EsPlatformTarget),
+            Collection("EffectsWorkers." + EsPlatformTarget),
+            Collection("HWTransformationsPackage",
+                [new XElement("HWTransformationPackage", new XAttribute("Version", "5.0"), Metadata()),
+                 .. HwTransformationParts.Select(p => Renamed(p, "HWTransformationPart"))]),
+        };
+        if (RuntimeMemoryMap != null)
+        {
+            release.Add(Document("RuntimeMemoryMap." + EsPlatformTarget, null, Model(RuntimeMemoryMap)));
+            release.Add(Document("RuntimeCommandMap." + EsPlatformTarget, null, Model(RuntimeCommandMap)));
+            release.Add(Document("DefaultProductionSettings.HP1", null, Model(DefaultProductionSettings)));
+        }
+        if (DefaultProductionEffects != null)
+        {
+            release.Add(Document("DefaultProductionEffectsConfiguration.HP1", null, Model(DefaultProductionEffects)));
+        }
+        if (ActionsInterface != null)
+        {
+            release.Add(Document("ActionsInterface", null, Model(ActionsInterface)));
+            release.Add(Document("ActionsBindings." + EsPlatformTarget, null, Model(ActionsBindings)));
+            release.Add(Collection("ActionsHelpers." + EsPlatformTarget));
+            release.Add(Collection("ActionsWorkflows." + EsPlatformTarget, [.. ActionWorkflows.Select(Model)]));
+        }
+        if (ProdRegsMap != null)
+        {
+            release.Add(Document("ProdRegsMap", null, Model(ProdRegsMap)));
+        }
+        if (ProdRegsTransformations != null)
+        {
+            release.Add(Document("ProdRegsTransformations", null, Model(new XElement("ProdRegsTransformations",
+                    new XElement("TransformationParts", new XAttribute("PackageVersion", ProdRegsTransformations.PackageVersion),
+                        ProdRegsTransformations.TransformationParts.Select(p => new XElement("TransformationPart", p.Attribute("Name"))))))));
+            release.Add(Collection("ProdRegsTransformationsPackage",
+                [ProdRegsTransformations.ScopeTranslation, .. ProdRegsTransformations.TransformationParts.Select(p => Renamed(p, "ProdRegsTransformationPart"))]));
+        }
+        yield return Package("GM7", null, ReleasePackageVersion.ToString(), [.. release]);
 
-    // Documents none of the tested jobs read.
-    public XElement GetProdRegsMap(IReadOnlyDictionary<string, object> hiidProperties) => ProdRegsMap;
-    public ProdRegsTransformationsPackage GetProdRegsTransformationsPackage(IReadOnlyDictionary<string, object> hiidProperties) => ProdRegsTransformations;
-    public HiidData ConvertHipcConfigurationToHiid(IReadOnlyDictionary<string, object> hipcConfiguration) => new() { Properties = HiidFromHipc };
-    public HiidData ConvertHipcConfigurationToHiid(IReadOnlyDictionary<string, object> hipcConfiguration, Version version) => new() { Version = version, Properties = HiidFromHipc };
-    public CompatibilityInformation GetCompatibilityInformation(IReadOnlyDictionary<string, object> hiidProperties) => new() { ProdRegsMapVersion = new Version(1, 0) };
-    public XElement GetFdsmEffectsMappings(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public string[] GetSimulationEffects(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public string ConvertHiidPropertyToHipcEntity(string parameterName, object value) => throw new NotSupportedException();
-    public string[] GetAvailableVents(IReadOnlyDictionary<string, object> hipcConfiguration) => throw new NotSupportedException();
-    public bool TryGetConstant<T>(string key, IReadOnlyDictionary<string, object> hipcConfiguration, out T constant) => throw new NotSupportedException();
-    public bool TryGetConstant<T>(string key, IReadOnlyDictionary<string, object> hipcConfiguration, IReadOnlyDictionary<string, object> selectionGates, out T constant) => throw new NotSupportedException();
-    public T GetSelectionFrame<T>(string key, IReadOnlyDictionary<string, object> hipcConfiguration) => throw new NotSupportedException();
-    public T GetConstant<T>(string key, IReadOnlyDictionary<string, object> hipcConfiguration) => throw new NotSupportedException();
-    public T GetConstant<T>(string key, IReadOnlyDictionary<string, object> hipcConfiguration, IReadOnlyDictionary<string, object> selections) => throw new NotSupportedException();
-    public string GetVariant(IReadOnlyDictionary<string, object> hipcConfiguration, string variant) => throw new NotSupportedException();
-    public string GetVariant(IReadOnlyDictionary<string, object> hipcConfiguration, string programTemplate, string variant) => throw new NotSupportedException();
-    public XElement GetDefaultProductionEffectsConfiguration(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement[] GetProdRegsWorkers(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public byte[] GetProdRegsFunctionsLibrary(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement GetHiidMemoryMap(Version hiidVersion) => throw new NotSupportedException();
-    public XElement GetHiidMemoryMap(Version hiidVersion, int esPlatformTargetUid) => throw new NotSupportedException();
-    public bool IsReleasePackageSupported(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement GetRuntimeMemoryMap(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement GetRuntimeCommandMap(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement GetDefaultProductionSettings(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement GetActionInterface(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement GetActionBindings(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement[] GetActionHelpers(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement GetActionWorkflow(IReadOnlyDictionary<string, object> hiidProperties, string actionName) => throw new NotSupportedException();
+        if (HiidInterface != null)
+        {
+            yield return Package("HiidPackage", null, HiidInterface.Version.ToString(),
+            [
+                Document("HiidInterface", null, HiidInterface.Document),
+                Document("ESPlatformTargets", null, new XElement("ESPlatformTargets",
+                    new XElement("ESPlatformTarget", new XAttribute("Id", EsPlatformTarget), new XAttribute("Uid", 0)))),
+                Document("HiidMappings." + EsPlatformTarget, null, HiidMappings),
+                .. HiidMemoryMap == null ? [] : new[] { Document("HiidMemoryMap." + EsPlatformTarget, null, HiidMemoryMap) },
+                Collection("HiidReaders." + EsPlatformTarget, HiidReaders),
+                Collection("HiidWriters." + EsPlatformTarget),
+            ]);
+        }
+    }
+
+    private static XElement Metadata() => new("Configuration.Metadata",
+        new XElement("GenericModel", GenericModel), new XElement("ReleasePackageVersion", ReleasePackageVersion));
+
+    /// <summary>A document of the release package carries the model and release it belongs to.</summary>
+    private static XElement Model(XElement document)
+    {
+        var copy = new XElement(document);
+        copy.AddFirst(Metadata());
+        return copy;
+    }
+
+    private static XElement Renamed(XElement document, string name) => new(document) { Name = name };
+
+    private static (XElement index, IEnumerable<(string, XElement)> entries) Document(string id, string version, XElement document)
+        => (new XElement("Document", id + ".xml", new XAttribute("Id", id), version == null ? null : new XAttribute("Version", version)), [(id + ".xml", document)]);
+
+    private static (XElement index, IEnumerable<(string, XElement)> entries) Collection(string id, params XElement[] documents)
+        => (new XElement("DocumentCollection", id, new XAttribute("Id", id)), documents.Select((d, i) => ($"{id}/{i}.xml", d)));
+
+    /// <summary>
+    /// A package archive as the package server ships it: index.xml naming the package and its
+    /// documents, one entry per document.
+    /// </summary>
+    private static byte[] Package(string name, string category, string version, params (XElement index, IEnumerable<(string, XElement)> entries)[] artifacts)
+    {
+        using var stream = new MemoryStream();
+        using (var zip = new ZipArchive(stream, ZipArchiveMode.Create))
+        {
+            Write(zip, "index.xml", new XElement("Index", new XAttribute("PackageName", name), new XAttribute("PackageVersion", version),
+                category == null ? null : new XAttribute("PackageCategory", category),
+                new XElement("ReferencedDocuments", artifacts.Select(a => a.index))));
+            foreach (var (entry, document) in artifacts.SelectMany(a => a.entries))
+            {
+                Write(zip, entry, document);
+            }
+        }
+        return stream.ToArray();
+    }
+
+    private static void Write(ZipArchive zip, string name, XElement document)
+    {
+        using var entry = zip.CreateEntry(name).Open();
+        document.Save(entry);
+    }
+
+    private sealed class Settings(string folder) : IServiceConfigurationProvider
+    {
+        public string LookupValue(string key) => key == "ConfigurationDataPath" ? folder : null;
+    }
+
+    /// <summary>AES-CBC with the IV in front, as the product's decrypter lays documents out.</summary>
+    private sealed class TestDecrypter : IDecrypter
+    {
+        private static readonly byte[] Key = RandomNumberGenerator.GetBytes(32);
+
+        public Stream Decrypt(Stream encrypted)
+        {
+            using var ms = new MemoryStream();
+            encrypted.CopyTo(ms);
+            return new MemoryStream(Decrypt(ms.ToArray()));
+        }
+
+        public byte[] Decrypt(byte[] encrypted)
+        {
+            using var aes = Aes.Create();
+            aes.Key = Key;
+            return aes.DecryptCbc(encrypted.AsSpan(16), encrypted.AsSpan(0, 16));
+        }
+
+        public byte[] Encrypt(byte[] plain)
+        {
+            using var aes = Aes.Create();
+            aes.Key = Key;
+            aes.GenerateIV();
+            return aes.IV.Concat(aes.EncryptCbc(plain, aes.IV)).ToArray();
+        }
+    }
 }

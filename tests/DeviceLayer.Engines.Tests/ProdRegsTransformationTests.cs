@@ -80,7 +80,7 @@ public class ProdRegsTransformationTests
     private static DeviceData Device(params Syrora.MpHal.HearingInstrumentContracts.Program[] programs) => new()
     {
         HipcConfiguration = new Dictionary<string, object>(),
-        HiidSelection = new HiidData { Version = new Version(1, 0), Properties = new Dictionary<string, object> { ["HIID.EIMGenericModelKey.GenericModel"] = 7u } },
+        HiidSelection = new HiidData { Version = new Version(1, 0), Properties = ModelFixture.Identity() },
         ProdRegs = new ProdRegs { Version = "1.0", Units = [], Programs = programs },
     };
 

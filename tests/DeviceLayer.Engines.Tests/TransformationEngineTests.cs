@@ -8,9 +8,8 @@ namespace DeviceLayer.Engines.Tests;
 
 public class TransformationEngineTests
 {
-    private static readonly Dictionary<string, object> Properties = new()
+    private static readonly Dictionary<string, object> Properties = new(ModelFixture.Identity())
     {
-        ["HIID.EIMGenericModelKey.GenericModel"] = 7u,
         ["HIID.Housing.Color"] = "Beige",
     };
 
@@ -27,8 +26,8 @@ public class TransformationEngineTests
         EffectsTransformations = XElement.Parse("""
             <EffectsTransformations>
               <SelectionTransformationFrame Link="HousingLed">
-                <Decision TextValue="On"><Variable RegionInstance="Led" Register="LedControl" PrimValue="1" /></Decision>
-                <Decision TextValue="Off"><Variable RegionInstance="Led" Register="LedControl" PrimValue="0" /></Decision>
+                <Decision TextValue="On"><Variable RegionInstance="Led" Register="Led.mode" PrimValue="1" /></Decision>
+                <Decision TextValue="Off"><Variable RegionInstance="Led" Register="Led.mode" PrimValue="0" /></Decision>
               </SelectionTransformationFrame>
             </EffectsTransformations>
             """),
@@ -68,6 +67,17 @@ public class TransformationEngineTests
         var state = Assert.IsType<EffectSelectionState>(Assert.Single(selections.EffectSelections));
         Assert.Equal(("HousingLed", "Off"), (state.EffectName, state.State));
         var register = Assert.Single(registers);
-        Assert.Equal(("LedControl", "Control", "General", 0), (register.Name, register.ParameterType, register.Scope, Convert.ToInt32(register.Value)));
+        Assert.Equal(("Led.mode", "Control", "General", 0), (register.Name, register.ParameterType, register.Scope, Convert.ToInt32(register.Value)));
+    }
+
+    [Fact]
+    public void Device_data_naming_another_generic_model_than_the_instrument_model_belongs_to_is_refused()
+    {
+        var prodRegs = CreateModel().Compose().GetRequiredService<IProdRegsTransformationEngine>();
+        var properties = new Dictionary<string, object>(Properties) { ["HIID.EIMGenericModelKey.GenericModel"] = 8u };
+
+        var error = Assert.Throws<ProdRegsTransformationException>(() => prodRegs.TransformToEffects(new HiidData { Version = new Version(1, 0), Properties = properties }));
+
+        Assert.Contains("does not match generic model", error.ToString());
     }
 }

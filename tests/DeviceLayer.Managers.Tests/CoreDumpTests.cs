@@ -1,4 +1,6 @@
+using HearingInstrument.StandIn;
 using Microsoft.Extensions.DependencyInjection;
+using Syrora.MpHal.HIConnectionManager;
 using Syrora.MpHal.CoreDumpManager;
 using Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes;
 
@@ -44,5 +46,25 @@ public class CoreDumpTests
 
         Assert.Contains("CRC", Assert.Throws<InvalidOperationException>(() => parser.ExtractMetaDataFromCoreDump(corrupted)).Message);
         Assert.Contains("application type", Assert.Throws<InvalidOperationException>(() => parser.ExtractMetaDataFromCoreDump(Header(parser, 0x05))).Message);
+    }
+
+    [Fact]
+    public async Task Core_dumps_the_instrument_holds_are_listed_and_read()
+    {
+        var host = new Host();
+        var parser = host.Services.GetRequiredService<CoreDumpMetaDataParser>();
+        byte[] dump = [.. Header(parser, 0x01), .. Enumerable.Range(0, 20).Select(i => (byte)i)];
+        // Dump 1 (the latest; 0 is held as well) in NVRAM file 12, the directory in the runtime NVRAM file.
+        int address = 12 * host.Device.NvramFileSize;
+        host.Device.WriteNvramFile(12, 0, dump);
+        host.Device.WriteNvramFile(InstrumentModel.RuntimeNvramFile, 24, [1, 0b11, 0, (byte)dump.Length, 0, 0, (byte)(address >> 8), (byte)address]);
+        var port = await host.ConnectAsync(ConnectionOption.Exclusive);
+        var coreDumpManager = host.Get<ICoreDumpManager>();
+
+        var info = await coreDumpManager.GetCoreDumpInfoAsync("session", port);
+        var read = Assert.Single(await coreDumpManager.GetCoreDumpDataAsync("session", port, 1));
+
+        Assert.Equal([0, 1], info.CoreDumpIds);
+        Assert.Equal(dump, read.Data);
     }
 }

@@ -5,7 +5,8 @@ using Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes;
 namespace DeviceLayer.Managers.Tests;
 
 /// <summary>
-/// Test data of one instrument model: its HIID interface 2.1 (one DIET entry, "SerialNumbers", in NVRAM file 5)
+/// Test data of one instrument model: its HIID interface 2.1 (DIET entries SerialNumbers, PlatformVersionInfo,
+/// ProductionStagingInfo and ModelKeys in NVRAM files 5, 7, 9 and 11)
 /// and the HIID that the instrument stores.
 /// </summary>
 internal static partial class InstrumentModel
@@ -18,9 +19,32 @@ internal static partial class InstrumentModel
         Document = XElement.Parse("""
             <HIIDInterface>
               <XBLEEntry Link="SerialNumbers" />
+              <XBLEEntry Link="PlatformVersionInfo" />
+              <XBLEEntry Link="ProductionStagingInfo" />
+              <XBLEEntry Link="ModelKeys" />
               <DIETEntry Name="SerialNumbers" Key="K1" Fixed="true" Resident="false" />
               <HIIDEntry Name="SerialNumbers" Group="Identity">
                 <Property Name="serial_number" Type="String" KeyRef="K1" />
+              </HIIDEntry>
+              <DIETEntry Name="PlatformVersionInfo" Key="K2" Fixed="true" Resident="false" />
+              <HIIDEntry Name="PlatformVersionInfo" Group="Platform">
+                <Property Name="ReleasePackageVersion" Type="Version" KeyRef="K2" Dimensions="[3]" />
+                <Property Name="RunTimeMemoryMapVersion" Type="Version" KeyRef="K2" Dimensions="[2]" />
+                <Property Name="RuntimeCommandMapVersion" Type="Version" KeyRef="K2" Dimensions="[2]" />
+              </HIIDEntry>
+              <DIETEntry Name="ProductionStagingInfo" Key="K3" Fixed="false" Resident="false" />
+              <HIIDEntry Name="ProductionStagingInfo" Group="Production">
+                <Property Name="FittingState" Type="String" KeyRef="K3" />
+              </HIIDEntry>
+              <DIETEntry Name="ModelKeys" Key="K4" Fixed="true" Resident="false" />
+              <HIIDEntry Name="EIMGenericModelKey" Group="Identity">
+                <Property Name="GenericModel" Type="UInt" KeyRef="K4" />
+              </HIIDEntry>
+              <HIIDEntry Name="EIMProductModelKey" Group="Identity">
+                <Property Name="InternalInstrumentModel" Type="UInt" KeyRef="K4" />
+              </HIIDEntry>
+              <HIIDEntry Name="EIMHardwarePlatformConfigurationKey" Group="Identity">
+                <Property Name="HardwarePlatformConfiguration" Type="UInt" KeyRef="K4" />
               </HIIDEntry>
               <HIIDEntry Name="ApplicationStagingInfo" Group="Application">
                 <Property Name="ApplicationId" Type="String" KeyRef="K1" />
@@ -42,6 +66,9 @@ internal static partial class InstrumentModel
               </convInfos>
               <locInfos>
                 <locInfo name="housing"><locator kind="nvram_diet" index="1" /></locInfo>
+                <locInfo name="platform"><locator kind="nvram_diet" index="2" /></locInfo>
+                <locInfo name="production"><locator kind="nvram_diet" index="3" /></locInfo>
+                <locInfo name="model"><locator kind="nvram_diet" index="4" /></locInfo>
                 <locInfo name="wireless"><locator kind="nvram_fs" index="6" /></locInfo>
               </locInfos>
             </pool>
@@ -52,6 +79,31 @@ internal static partial class InstrumentModel
                 <view name="SerialNumbers">
                   <variables>
                     <variable name="serial_number" kind="primitive" varInfo="#p.u32" convInfo="#p.same" locInfo="#p.housing" address="0" extent="32" dimensions="" distances="" extents="" prototype="" />
+                  </variables>
+                </view>
+                <view name="PlatformVersionInfo">
+                  <variables>
+                    <variable name="release_package_major" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.platform" address="0" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="release_package_minor" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.platform" address="1" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="release_package_revision" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.platform" address="2" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="runtime_memory_map_major" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.platform" address="3" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="runtime_memory_map_minor" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.platform" address="4" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="runtime_memory_map_revision" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.platform" address="5" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="runtime_command_map_major" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.platform" address="6" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="runtime_command_map_minor" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.platform" address="7" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="runtime_command_map_revision" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.platform" address="8" extent="8" dimensions="" distances="" extents="" prototype="" />
+                  </variables>
+                </view>
+                <view name="ProductionStagingInfo">
+                  <variables>
+                    <variable name="fitting_state" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.production" address="0" extent="8" dimensions="" distances="" extents="" prototype="" />
+                  </variables>
+                </view>
+                <view name="ModelKeys">
+                  <variables>
+                    <variable name="generic_model" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.model" address="0" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="internal_instrument_model" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.model" address="1" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="hardware_platform" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.model" address="2" extent="8" dimensions="" distances="" extents="" prototype="" />
                   </variables>
                 </view>
               </views>
@@ -77,28 +129,131 @@ internal static partial class InstrumentModel
               <!-- The model names the serial numbers it knows. -->
               <Variable Register="hiid.SerialNumbers.serial_number" LinkValue="serial_number">
                 <Enumerations>
-                  <Enumeration ID="4711" Value="4711" />
-                  <Enumeration ID="4712" Value="4712" />
+                  <Enumeration ID="20264711" Value="20264711" />
+                  <Enumeration ID="20264712" Value="20264712" />
                 </Enumerations>
               </Variable>
+              <Variable Register="hiid.ProductionStagingInfo.fitting_state" LinkValue="FittingState">
+                <Enumerations>
+                  <Enumeration ID="New" Value="0" />
+                  <Enumeration ID="Incomplete" Value="1" />
+                  <Enumeration ID="Completed" Value="2" />
+                </Enumerations>
+              </Variable>
+              <!-- The instrument names its model: generic model, internal instrument model and hardware platform. -->
+              <Variable Register="hiid.ModelKeys.generic_model" LinkValue="GenericModel" />
+              <Variable Register="hiid.ModelKeys.internal_instrument_model" LinkValue="InternalInstrumentModel" />
+              <Variable Register="hiid.ModelKeys.hardware_platform" LinkValue="HardwarePlatformConfiguration" />
               <Variable Register="hiid.ApplicationStagingInfo.ApplicationId" LinkValue="ApplicationId">
                 <Enumerations>
                   <Enumeration ID="Fitting" Value="1" />
                 </Enumerations>
               </Variable>
             </Variables>
+            <Functions>
+              <Function Name="ReleasePackageVersion" ReaderName="ReadVersion">
+                <Inputs><Input LinkValue="ReleasePackageVersion" /></Inputs>
+                <Outputs>
+                  <Output Register="hiid.PlatformVersionInfo.release_package_major" Name="major" />
+                  <Output Register="hiid.PlatformVersionInfo.release_package_minor" Name="minor" />
+                  <Output Register="hiid.PlatformVersionInfo.release_package_revision" Name="revision" />
+                </Outputs>
+              </Function>
+              <Function Name="RunTimeMemoryMapVersion" ReaderName="ReadVersion">
+                <Inputs><Input LinkValue="RunTimeMemoryMapVersion" /></Inputs>
+                <Outputs>
+                  <Output Register="hiid.PlatformVersionInfo.runtime_memory_map_major" Name="major" />
+                  <Output Register="hiid.PlatformVersionInfo.runtime_memory_map_minor" Name="minor" />
+                  <Output Register="hiid.PlatformVersionInfo.runtime_memory_map_revision" Name="revision" />
+                </Outputs>
+              </Function>
+              <Function Name="RuntimeCommandMapVersion" ReaderName="ReadVersion">
+                <Inputs><Input LinkValue="RuntimeCommandMapVersion" /></Inputs>
+                <Outputs>
+                  <Output Register="hiid.PlatformVersionInfo.runtime_command_map_major" Name="major" />
+                  <Output Register="hiid.PlatformVersionInfo.runtime_command_map_minor" Name="minor" />
+                  <Output Register="hiid.PlatformVersionInfo.runtime_command_map_revision" Name="revision" />
+                </Outputs>
+              </Function>
+            </Functions>
           </ContentMappingFrame>
         </HIIDMappings>
         """);
+
+    /// <summary>
+    /// The HIID reader that makes a version property of its three register values.
+    /// </summary>
+    public static readonly XElement VersionReader = XElement.Parse("""
+        <function xmlns="http://www.syrora.com/Corona" name="ReadVersion" firstStep="make">
+          <input xmlns="" slotName="major" valueType="Int" />
+          <input xmlns="" slotName="minor" valueType="Int" />
+          <input xmlns="" slotName="revision" valueType="Int" />
+          <output xmlns="" slotName="hiid_if_var" valueType="Version" />
+          <step xmlns="" stepName="make" action="opVersion" targetSlot="hiid_if_var">
+            <argument inlet="major" sourceSlot="major" />
+            <argument inlet="minor" sourceSlot="minor" />
+            <argument inlet="revision" sourceSlot="revision" />
+          </step>
+        </function>
+        """);
+
+    /// <summary>
+    /// The versions the instrument reports: release package 1.2.3, runtime memory map 4.1, runtime command map 2.0.
+    /// </summary>
+    public static readonly Version ReleasePackageVersion = new(1, 2, 3);
+    public static readonly Version RuntimeMemoryMapVersion = new(4, 1);
+    public static readonly Version RuntimeCommandMapVersion = new(2, 0);
 
     /// <summary>
     /// Stores the HIID on the instrument: version and DIET table in its HIID file, serial in the entry's file.
     /// </summary>
     public static HearingInstrumentDevice WithHiid(this HearingInstrumentDevice instrument, uint serial)
     {
-        instrument.WriteNvramFile(instrument.NvramFileNumber, 50, [(byte)HiidVersion.Major, (byte)HiidVersion.Minor, 0, 1]);
-        instrument.WriteNvramFile(instrument.NvramFileNumber, 56, [0, 1, 0, 5, 0, 4]);
+        instrument.WriteNvramFile(instrument.NvramFileNumber, 50, [(byte)HiidVersion.Major, (byte)HiidVersion.Minor, 0, 4]);
+        instrument.WriteNvramFile(instrument.NvramFileNumber, 56, [0, 1, 0, 5, 0, 4, 0, 2, 0, 7, 0, 9, 0, 3, 0, 9, 0, 1, 0, 4, 0, 11, 0, 3]);
+        // The model keys: generic model 7, internal instrument model 101, hardware platform 3.
+        instrument.WriteNvramFile(11, 0, [7, 101, 3]);
+        instrument.WriteNvramFile(7, 0, [1, 2, 3, 4, 1, 0, 2, 0, 0]);
+        // Fitting state Incomplete, in the HIID and in the runtime NVRAM (boot scope User).
+        instrument.WriteNvramFile(9, 0, [1]);
+        instrument.WriteNvramFile(RuntimeNvramFile, 0, [16, 0, 0, 1, .. new byte[18]]);
+        // The boot scope records' program cycles and program tables: User UseCase, NonUser ShutDown, Connected LockedStandard
+        // (table Standard), Utility LockedUtility (table Utility).
+        instrument.WriteNvramFile(16, 0, [2, 41]);
+        instrument.WriteNvramFile(17, 0, [0, 41]);
+        instrument.WriteNvramFile(18, 0, [3, 41]);
+        instrument.WriteNvramFile(19, 0, [4, 42]);
+        // The program table Standard (41): program cycle UseCase (Program1 to Program3; default Program1); the table
+        // Utility (42): program cycle LockedUtility (Program1 to Program3); the programs in the group Common (26); the
+        // program records' settings.
+        instrument.WriteNvramFile(RuntimeNvramFile, 20, [26, 26, 26]);
+        instrument.WriteNvramFile(RuntimeNvramFile, 32, [24, 25, 24, 2, 0, 0, 28]);
+        instrument.WriteNvramFile(42, 0, [4, 1, 24, 25, 28, 28]);
+        instrument.WriteNvramFile(24, 0, [11]);
+        instrument.WriteNvramFile(25, 0, [12]);
+        instrument.WriteNvramFile(28, 0, [13]);
+        // Running program: P1 (boot scope User, program cycle UseCase, Program1 in Common, program table Standard); the
+        // application boots the boot scope record named when it enters the controlled state; its current slot (1-based).
+        instrument.BootScopePointerAddress = 16;
+        instrument.BootVectorAddress = 17;
+        instrument.WriteRam([1, 2], 38, [1]);
+        instrument.WriteRam([1, 2], 16, [16, 2, 41]);
+        instrument.WriteRam([1, 2], 20, [26, 11, 2, 0]);
+        instrument.WriteRam([1, 2], 26, [24, 25, 28, 24]);
+        // The application keeps the serial number with its format (8 digits) in the top bit.
+        instrument.SerialNumber = unchecked((int)(serial | 0x80000000));
         instrument.WriteNvramFile(5, 0, [(byte)(serial >> 24), (byte)(serial >> 16), (byte)(serial >> 8), (byte)serial]);
+        return instrument;
+    }
+
+    /// <summary>
+    /// Makes the instrument a new one (fitting state New in the HIID and in the runtime NVRAM): on connect the chip
+    /// service takes its settings to be the production defaults.
+    /// </summary>
+    public static HearingInstrumentDevice AsNew(this HearingInstrumentDevice instrument)
+    {
+        instrument.WriteNvramFile(9, 0, [0]);
+        instrument.WriteNvramFile(RuntimeNvramFile, 3, [0]);
         return instrument;
     }
 }

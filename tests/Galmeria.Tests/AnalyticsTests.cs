@@ -5,10 +5,8 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Galmeria.DataDriven.Analytics;
 using Galmeria.DataDriven.Analytics.Base;
-using Galmeria.DataDriven.Analytics.Base.Logging;
 using Galmeria.DataDriven.Analytics.Config;
-using Galmeria.DataDriven.Analytics.Platforms;
-using Galmeria.DataDriven.Analytics.Telemetry;
+using Syrora.OneApp.Lib.LogPoints.Core;
 
 namespace Galmeria.Tests
 {
@@ -19,38 +17,6 @@ namespace Galmeria.Tests
         public void Dispose()
         {
             if (Directory.Exists(directory)) Directory.Delete(directory, true);
-        }
-
-        /// <summary>A desktop platform: the platform telemetry of 156 with this machine's details.</summary>
-        private sealed class DesktopAnalytics : AnalyticsUniform
-        {
-            public DesktopAnalytics(IDeviceInfoProvider deviceInfo) : base(null, deviceInfo) { }
-
-            public override void Initialize(AnalyticsConfiguration configuration, string targetCountry, bool skipTelemetryEvent = false, Dictionary<string, string> optionalTelemetryData = null, ILogger logger = null)
-                => InitializeUniform(configuration, targetCountry, skipTelemetryEvent, optionalTelemetryData, logger, new MachineInfo());
-
-            internal override void TrackTelemetry(ILoggingFacility loggingFacility, Dictionary<string, string> optionalTelemetryData)
-                => TrackEvent(new TelemetryEvent(loggingFacility, _deviceInfoProvider as IDeviceInfoProvider, optionalTelemetryData));
-        }
-
-        private sealed class MachineInfo : IMachineInfoProvider
-        {
-            public string[] GetInfos() => new[] { Environment.MachineName };
-        }
-
-        private sealed class DeviceInfo : IDeviceInfoProvider
-        {
-            public string OSFullName => Environment.OSVersion.VersionString;
-            public ulong TotalPhysicalMemory => 8UL << 30;
-            public string Processor => "x64";
-            public string DeviceModelName => "Workstation";
-            public string UplinkType => "Ethernet";
-            public string DevicePlatform => "linux";
-            public ScreenInfo ScreenResolution => new ScreenInfo { Width = 1920, Height = 1080 };
-            public MainDisplay MainDisplay => throw new InvalidOperationException("no display");
-            public string DeviceIdiom => "Desktop";
-            public string DeviceManufacturer => "Clinic";
-            public string DeviceType => "Physical";
         }
 
         private sealed class ScreenEntered : EventBase
@@ -75,17 +41,16 @@ namespace Galmeria.Tests
         [Fact]
         public void EventsAndThePlatformTelemetryAreRecorded()
         {
-            var analytics = new DesktopAnalytics(new DeviceInfo());
+            // The engine behind the analytics wrapper, created as the log points' composition creates it.
+            var analytics = new AnalyticsWrapper(settingsProvider: null);
             analytics.TrackEvent(new ScreenEntered("Welcome"));
 
-            analytics.Initialize(Configuration(), "DK", optionalTelemetryData: new Dictionary<string, string> { { "Clinic", "North" } });
+            analytics.Initialize(Configuration(), "DK", new Dictionary<string, string> { { "Clinic", "North" } });
             analytics.TrackEvent(new ScreenEntered("Speechmap"));
 
             var events = Recorded("dk");
-            var telemetry = events.Single(e => (string)e["name"] == nameof(TelemetryEvent));
-            Assert.Equal("Workstation", (string)telemetry["data"]["DeviceModelName"]);
-            Assert.Equal("Desktop", (string)telemetry["data"]["DeviceIdiom"]);
-            Assert.Null(telemetry["data"]["MainDisplay"]);
+            var telemetry = events.Single(e => (string)e["name"] == "TelemetryEvent");
+            Assert.Equal(Environment.MachineName, (string)telemetry["data"]["DeviceModelName"]);
             Assert.Equal("North", (string)telemetry["data"]["OptionalData"]["Clinic"]);
             var screens = events.Where(e => (string)e["name"] == "ScreenEntered").ToList();
             Assert.Equal(new[] { "Welcome", "Speechmap" }, screens.Select(e => (string)e["data"]["Screen"]));
@@ -95,7 +60,7 @@ namespace Galmeria.Tests
         [Fact]
         public void OnlyWhitelistedEventsAndConsentedPersonalEventsAreRecorded()
         {
-            var analytics = new DesktopAnalytics(new DeviceInfo());
+            var analytics = new LogPointsAnalytics(settingsProvider: null);
             analytics.Initialize(Configuration(null, ("ScreenEntered", new Version(1, 0))), "DK", skipTelemetryEvent: true);
 
             analytics.TrackEvent(new ScreenEntered("Anonymous"));

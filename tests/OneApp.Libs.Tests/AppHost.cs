@@ -87,6 +87,8 @@ internal sealed class AppHost : IDisposable
           <appSettings>
             <add key="AppInfo_ApplicationType" value="OneApp" />
             <add key="AppInfo_Brand" value="TestBrand" />
+            <add key="HAL_ApplicationHiidReleaseType" value="Final" />
+            <add key="HAL_SupportedHearingInstruments" value="*" />
             <add key="Version_Major" value="1" />
             <add key="Version_Minor" value="2" />
             <add key="Version_Patch" value="3" />

@@ -19,6 +19,9 @@ using Syrora.OneApp.Module.AboutTheApp.Core;
 using Syrora.OneApp.Lib.UI.Core.Navigation;
 using PhoneMailStandIn;
 
+// The hosts install process-wide stand-ins (phone platform, app settings), so the test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace OneApp.Modules.Tests;
 
 /// <summary>
@@ -30,7 +33,10 @@ internal sealed class AppHost : IDisposable
     public const string CcsAuthorizationKey = "ccs-test-key";
     public const string CoreDumpSubscriptionKey = "coredump-test-key";
 
-    public AppHost()
+    /// <param name="withModuleUi">
+    /// The module UI compositions are added by the test (they add their cores, the app's navigation and localizer).
+    /// </param>
+    public AppHost(bool withModuleUi = false)
     {
         Root = Directory.CreateTempSubdirectory("oneapp-").FullName;
         PhonePlatform.Install(Root);
@@ -48,13 +54,16 @@ internal sealed class AppHost : IDisposable
         NetworkingComposition.Configure(Container);
         UserComposition.Configure(Container);
         HearingFitnessStorageComposition.Configure(Container);
-        ReusableBlocksCoreComposition.Configure(Container);
-        AboutTheAppCoreComposition.Configure(Container);
         Mail = PhoneMail.Install(Path.Combine(Root, "outbox"));
         Navigation = new ViewModelNavigation(Container);
-        Container.RegisterInstance<INavigationService>(Navigation);
-        // The localizer lives in Lib.UI (036), which is not in the build yet.
-        Container.RegisterInstance<ILocalizer>(new FixedLocalizer());
+        if (!withModuleUi)
+        {
+            ReusableBlocksCoreComposition.Configure(Container);
+            AboutTheAppCoreComposition.Configure(Container);
+            Container.RegisterInstance<INavigationService>(Navigation);
+            // Without Lib.UI (036) composed: a localizer that answers the keys.
+            Container.RegisterInstance<ILocalizer>(new FixedLocalizer());
+        }
         // The device country comes from the phone's telephony service (030, Android only).
         Container.RegisterInstance<IDeviceCountryProvider>(new FixedDeviceCountry());
     }
@@ -84,7 +93,7 @@ internal sealed class AppHost : IDisposable
         Cloud.Dispose();
     }
 
-    private static int FreePort()
+    public static int FreePort()
     {
         var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
         listener.Start();
@@ -127,6 +136,41 @@ internal sealed class AppHost : IDisposable
             <add key="Consent_CapabilityVersion" value="1.0" />
             <add key="ConsentDefinitionId_AnonymousData" value="6c1d1b7e-3f55-4a5e-9b0e-2d3c4b5a6f70" />
             <add key="ConsentDefinitionVersion_AnonymousData" value="1.0" />
+            <add key="InAppNotifications_CapabilityName" value="InAppNotifications" />
+            <add key="InAppNotifications_CapabilityVersion" value="1.0" />
+            <add key="Wfu_EswCapabilityName" value="Wfu" />
+            <add key="Wfu_EswCapabilityVersion" value="1.0" />
+            <add key="Wfu_UpdateType" value="Standard" />
+            <add key="Wfu_UpdateCheckIntervalInMinutes" value="60" />
+            <add key="FeatureToggle_WfuEnabled" value="true" />
+            <add key="FeatureToggle_IsAccountCreationEnabled" value="true" />
+            <add key="FeatureToggle_IsMarketingConsentEnabled" value="false" />
+            <add key="ConsentDefinitionId_Wfu" value="0b8e6f2a-4c1d-4e5f-9a7b-3c2d1e0f9a8b" />
+            <add key="ConsentDefinitionVersion_Wfu" value="1.0" />
+            <add key="ConsentDefinitionId_FiftyPercentBatteryNotification" value="de9cf0e8-c97e-5301-ae55-ad877f38268c" />
+            <add key="ConsentDefinitionVersion_FiftyPercentBatteryNotification" value="1.0" />
+            <add key="ConsentDefinitionId_HfConnectionReminder" value="0b786834-b946-5168-9bda-6edde3eb43cc" />
+            <add key="ConsentDefinitionVersion_HfConnectionReminder" value="1.0" />
+            <add key="ConsentDefinitionId_HfGoalAchieved" value="f568363d-54cf-5de0-b726-84d84ac747cd" />
+            <add key="ConsentDefinitionVersion_HfGoalAchieved" value="1.0" />
+            <add key="ConsentDefinitionId_HfProgressSummary" value="b79353b8-6c4b-5ae2-a4ce-ae10925208f6" />
+            <add key="ConsentDefinitionVersion_HfProgressSummary" value="1.0" />
+            <add key="ConsentDefinitionId_LowBatteryNotification" value="28a82ae0-fe90-5f0c-a255-6a536b879323" />
+            <add key="ConsentDefinitionVersion_LowBatteryNotification" value="1.0" />
+            <add key="ConsentDefinitionId_NewsNotifications" value="ee966714-2318-507a-b515-314ddcbcf7ec" />
+            <add key="ConsentDefinitionVersion_NewsNotifications" value="1.0" />
+            <add key="ConsentDefinitionId_RedirectToTroubleshooting" value="82ea4f23-0cbb-5a58-b442-c2341cf6d5c6" />
+            <add key="ConsentDefinitionVersion_RedirectToTroubleshooting" value="1.0" />
+            <add key="ConsentDefinitionId_RemoteFitting" value="0a3c97f3-0c91-57ca-af81-35b7d39d70e5" />
+            <add key="ConsentDefinitionVersion_RemoteFitting" value="1.0" />
+            <add key="ConsentDefinitionId_Marketing" value="5b0e8a52-8f36-5c55-9a53-3c1a4b7e9d21" />
+            <add key="ConsentDefinitionVersion_Marketing" value="1.0" />
+            <add key="ConsentDefinitionId_TenPercentBatteryNotification" value="dc731e62-8137-5bcc-ae8b-d2026b2a6c8a" />
+            <add key="ConsentDefinitionVersion_TenPercentBatteryNotification" value="1.0" />
+            <add key="ConsentDefinitionId_ThirtyPercentBatteryNotification" value="841c35e7-c862-5af3-937a-d96f29f68e5c" />
+            <add key="ConsentDefinitionVersion_ThirtyPercentBatteryNotification" value="1.0" />
+            <add key="ConsentDefinitionId_TwentyPercentBatteryNotification" value="ea374819-cb44-56b0-a23f-13bc6fd418bb" />
+            <add key="ConsentDefinitionVersion_TwentyPercentBatteryNotification" value="1.0" />
           </appSettings>
         </configuration>
         """;

@@ -50,8 +50,11 @@ internal sealed class ViewModelNavigation(DryIoc.IContainer container) : INaviga
 
     public Task GoBackAsync<T>(T param, NavigationTag tag) => GoBackAsync(tag);
 
+    /// <summary>As the app's go-back-to: back to the view model's page when it is on the stack, else onto it.</summary>
     public Task GoBackToAsync<TViewModel>(NavigationTag tag)
     {
+        if (_stack.All(entry => entry.ViewModel is not TViewModel))
+            return NavigateToAsync<TViewModel>(tag);
         while (_stack.Count > 0 && _stack[^1].ViewModel is not TViewModel)
             _stack.RemoveAt(_stack.Count - 1);
         return Task.CompletedTask;
@@ -66,7 +69,8 @@ internal sealed class ViewModelNavigation(DryIoc.IContainer container) : INaviga
 
     private void Push(NavigationTag tag, object viewModel)
     {
-        (viewModel as INavigationAware)?.OnNavigatedTo();
+        // As the app: the page is on the stack when its view model hears it was navigated to.
         _stack.Add((tag, viewModel));
+        (viewModel as INavigationAware)?.OnNavigatedTo();
     }
 }

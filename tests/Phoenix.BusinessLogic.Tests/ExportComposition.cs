@@ -32,14 +32,23 @@ internal static class ExportComposition
             {
                 if (export.IsSingleton)
                 {
-                    services.AddSingleton(type);
+                    services.AddSingleton(type, provider => Create(provider, type));
                 }
                 else
                 {
-                    services.AddTransient(type);
+                    services.AddTransient(type, provider => Create(provider, type));
                 }
 
-                foreach (var serviceType in export.ServiceTypes)
+                if (export.ServiceName != null)
+                {
+                    foreach (var serviceType in export.ServiceTypes)
+                    {
+                        services.Add(new ServiceDescriptor(serviceType, export.ServiceName, (provider, _) => provider.GetRequiredService(type),
+                            export.IsSingleton ? ServiceLifetime.Singleton : ServiceLifetime.Transient));
+                    }
+                }
+
+                foreach (var serviceType in export.ServiceTypes.Where(serviceType => serviceType != type))
                 {
                     services.Add(new ServiceDescriptor(serviceType, provider => provider.GetRequiredService(type),
                         export.IsSingleton ? ServiceLifetime.Singleton : ServiceLifetime.Transient));
@@ -50,6 +59,24 @@ internal static class ExportComposition
 
         foreach (var serviceType in serviceTypes)
         {
+            // Lazy<T>[]: one Lazy per export of T, each built only when its Value is read.
+            var lazyType = typeof(Lazy<>).MakeGenericType(serviceType);
+            var exporters = assemblies.SelectMany(a => a.GetTypes())
+                .Where(t => t.IsClass && !t.IsAbstract && t.GetCustomAttributes<ExportAttribute>().Any(e => e.ServiceTypes.Contains(serviceType)))
+                .ToArray();
+            services.AddTransient(lazyType.MakeArrayType(), provider =>
+            {
+                var lazies = Array.CreateInstance(lazyType, exporters.Length);
+                for (var i = 0; i < exporters.Length; i++)
+                {
+                    var exporter = exporters[i];
+                    var factory = typeof(ExportComposition).GetMethod(nameof(LazyOf), BindingFlags.NonPublic | BindingFlags.Static)!.MakeGenericMethod(serviceType);
+                    lazies.SetValue(factory.Invoke(null, new object[] { provider, exporter }), i);
+                }
+
+                return lazies;
+            });
+
             var arrayType = serviceType.MakeArrayType();
             services.AddTransient(arrayType, provider =>
             {
@@ -62,5 +89,33 @@ internal static class ExportComposition
 
         outside(services);
         return services.BuildServiceProvider();
+    }
+
+    /// <summary>
+    /// Builds an exported class through its [ImportingConstructor] (which may be internal), else its widest public
+    /// constructor: an optional parameter ([Instance(IsOptional = true)] or a default value) takes null when nothing
+    /// is registered.
+    /// </summary>
+    private static Lazy<T> LazyOf<T>(IServiceProvider provider, Type exporter) => new(() => (T)provider.GetRequiredService(exporter));
+
+    private static object Create(IServiceProvider provider, Type type)
+    {
+        var constructors = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        var constructor = constructors.SingleOrDefault(c => c.GetCustomAttribute<ImportingConstructorAttribute>() != null)
+            ?? constructors.Where(c => c.IsPublic).OrderByDescending(c => c.GetParameters().Length).First();
+        var arguments = constructor.GetParameters().Select(parameter =>
+        {
+            var instance = parameter.GetCustomAttribute<InstanceAttribute>();
+            if (instance?.ServiceName != null && ((IKeyedServiceProvider)provider).GetKeyedService(parameter.ParameterType, instance.ServiceName) is { } named)
+            {
+                return named;
+            }
+
+            bool optional = parameter.HasDefaultValue || instance?.IsOptional == true;
+            return optional
+                ? provider.GetService(parameter.ParameterType) ?? (parameter.HasDefaultValue ? parameter.DefaultValue : null)
+                : provider.GetRequiredService(parameter.ParameterType);
+        }).ToArray();
+        return constructor.Invoke(arguments);
     }
 }

@@ -26,6 +26,17 @@ internal static class Composition
     internal static ServiceCollection Services(params Assembly[] assemblies)
     {
         var services = new ServiceCollection();
+        Register(services, assemblies);
+        return services;
+    }
+
+    /// <summary>
+    /// Adds the business logic of the given assemblies to a service collection (which may already hold the
+    /// device layer); an export with a name ([Export("Name", ...)]) is registered under that name, which an
+    /// [Instance("Name")] parameter asks for.
+    /// </summary>
+    internal static void Register(IServiceCollection services, params Assembly[] assemblies)
+    {
         services.AddTransient(typeof(Lazy<>), typeof(LazyService<>));
         new ContainerConfiguration().Configure(services);
         foreach (var type in assemblies.SelectMany(a => a.GetTypes()).Where(t => t.IsClass && !t.IsAbstract))
@@ -46,6 +57,16 @@ internal static class Composition
                 services.AddTransient(type, provider => Create(provider, type));
             }
 
+            foreach (var named in exports.Where(e => e.ServiceName != null))
+            {
+                var implementation = type;
+                foreach (var serviceType in named.ServiceTypes)
+                {
+                    services.AddKeyedTransient(serviceType, named.ServiceName, (provider, _) => provider.GetRequiredService(implementation));
+                }
+            }
+
+            // Named exports stay reachable without their name too (the service host asks for "Implementation").
             foreach (var serviceType in exports.SelectMany(e => e.ServiceTypes).Distinct().Where(s => s != type))
             {
                 var implementation = type;
@@ -60,8 +81,6 @@ internal static class Composition
                 }
             }
         }
-
-        return services;
     }
 
     /// <summary>
@@ -105,11 +124,29 @@ internal static class Composition
                 return array;
             }
 
+            // A named instance where one is registered under the name (a Lazy of it is built when its Value is
+            // read); else, as before, the service registered without a name.
+            var name = parameter.GetCustomAttribute<InstanceAttribute>()?.ServiceName;
+            var lazyOf = parameterType.IsGenericType && parameterType.GetGenericTypeDefinition() == typeof(Lazy<>) ? parameterType.GetGenericArguments()[0] : null;
+            var isKeyed = provider.GetService<IServiceProviderIsKeyedService>();
+            if (name != null && isKeyed != null && isKeyed.IsKeyedService(lazyOf ?? parameterType, name))
+            {
+                if (lazyOf != null)
+                {
+                    var factory = typeof(Composition).GetMethod(nameof(LazyNamed), BindingFlags.NonPublic | BindingFlags.Static)!.MakeGenericMethod(lazyOf);
+                    return factory.Invoke(null, new object[] { provider, name });
+                }
+
+                return provider.GetRequiredKeyedService(parameterType, name);
+            }
+
             bool optional = parameter.HasDefaultValue || parameter.GetCustomAttribute<InstanceAttribute>()?.IsOptional == true;
             return optional ? provider.GetService(parameterType) ?? (parameter.HasDefaultValue ? parameter.DefaultValue : null) : provider.GetRequiredService(parameterType);
         }).ToArray();
         return constructor.Invoke(arguments);
     }
+
+    private static Lazy<T> LazyNamed<T>(IServiceProvider provider, string name) => new Lazy<T>(() => provider.GetRequiredKeyedService<T>(name));
 
     private static Lazy<T> LazyOf<T>(IServiceProvider provider, Type exporter) => new Lazy<T>(() => (T)provider.GetRequiredService(exporter));
 
@@ -139,14 +176,19 @@ internal static class Composition
     /// </summary>
     internal static ServiceProvider TrimmerBusinessLogic(RecordingEventBroker broker)
     {
-        var services = Services(
+        return TrimmerServices(broker).BuildServiceProvider();
+    }
+
+    private static ServiceCollection TrimmerServices(RecordingEventBroker broker, params Assembly[] more)
+    {
+        var services = Services(new[] {
             typeof(Galmeria.Phoenix.BusinessLogic.ActionQueue.ActionQueue).Assembly,
             typeof(IEventBrokerSuspensionSupport).Assembly,
             Type.GetType("Galmeria.Phoenix.BusinessLogic.EventBroker.FittingEngineEventBrokerSuspensionSupport, Galmeria.Phoenix.BusinessLogic.EventBroker")!.Assembly,
             typeof(Galmeria.Phoenix.BusinessLogic.SessionStorage.SessionDataTransaction).Assembly,
             Type.GetType("Galmeria.Phoenix.BusinessLogic.UndoRedoManager.UndoRedoManager, Galmeria.Phoenix.BusinessLogic.UndoRedoManager")!.Assembly,
             typeof(Galmeria.Phoenix.BusinessLogic.TrimmerEngine.ConfigurationFacadeFactory).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.TrimmerManager.TrimmerManager).Assembly);
+            typeof(Galmeria.Phoenix.BusinessLogic.TrimmerManager.TrimmerManager).Assembly }.Concat(more).ToArray());
         services.AddSingleton<IFittingEngineEventBroker>(broker);
         services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IFittingManagerFacade>.Create());
         services.AddSingleton<Galmeria.Phoenix.BusinessLogic.SessionStorage.ISaveSessionPipelineItem, NoInstrumentSavePipelineItem>();
@@ -156,7 +198,135 @@ internal static class Composition
         services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.Legalizer.ILegalizerEngine>.Create());
         services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.Legalizer.ILegalizerLimitsFactory>.Create());
         services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IBinauralPairing>.Create());
+        return services;
+    }
+
+    /// <summary>
+    /// The trimmer business logic with data logging (memory data manager, 239) joined to it.
+    /// </summary>
+    internal static ServiceProvider DataLoggingBusinessLogic(RecordingEventBroker broker, params Assembly[] more)
+    {
+        return TrimmerServices(broker, more.Append(Type.GetType("Galmeria.Phoenix.BusinessLogic.MemoryDataManager.MemoryDataManager, Galmeria.Phoenix.BusinessLogic.MemoryDataManager")!.Assembly).ToArray()).BuildServiceProvider();
+    }
+
+    /// <summary>
+    /// The spoken notification engine (270) with the fitting business logic; the instrument's
+    /// update manager and the package provider are not reached when conflicts are discovered.
+    /// </summary>
+    internal static ServiceProvider SpokenNotificationBusinessLogic(RecordingEventBroker broker)
+    {
+        var services = TrimmerServices(broker, Type.GetType("Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine.SpokenNotificationEngine, Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine")!.Assembly);
+        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IDeviceDataUpdateManager>.Create());
+        services.AddSingleton(NotLanded<Syrora.MpConfig.IDeviceDataUpdatePackageProvider>.Create());
         return services.BuildServiceProvider();
+    }
+
+    /// <summary>
+    /// The indicator demonstration manager (229) with the fitting business logic; the instrument is
+    /// reached through the given utility facade (part 227 is not in the build).
+    /// </summary>
+    internal static ServiceProvider IndicatorDemonstrationBusinessLogic(RecordingEventBroker broker, Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IUtilityManagerFacade instrument, Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration configuration)
+    {
+        var services = TrimmerServices(broker, Type.GetType("Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager.IndicatorDemonstrationManagerImplementation, Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager")!.Assembly);
+        services.AddSingleton(instrument);
+        services.AddSingleton(configuration);
+        return services.BuildServiceProvider();
+    }
+
+    /// <summary>
+    /// The transfer settings engine (275) with the trimmer business logic; the prescription and
+    /// program engines are not reached when single settings are transferred.
+    /// </summary>
+    internal static ServiceProvider TransferSettingsBusinessLogic(RecordingEventBroker broker, Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration configuration, Dictionary<string, string[]> variants = null)
+    {
+        var services = TrimmerServices(broker, typeof(Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.TransferSettingsEngineService).Assembly, typeof(Galmeria.Phoenix.BusinessLogic.TransferSettingsManager.TransferSettingsManager).Assembly);
+        services.AddSingleton(configuration);
+        if (variants != null)
+        {
+            services.AddSingleton<Syrora.MpConfig.IQueryVariabilityModel>(new VariabilityModel(variants));
+        }
+
+        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.IPrescriptionEngine>.Create());
+        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.ProgramEngine.IProgramEngine>.Create());
+        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.CROSEngine.ICROSEngine>.Create());
+        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.ReprescribeEngine.IReprescribeEngine>.Create());
+        services.AddSingleton<Galmeria.Phoenix.Configuration.FeatureToggles.IQueryFeatureTogglesConfiguration>(new FeatureToggles());
+        return services.BuildServiceProvider();
+    }
+
+    /// <summary>
+    /// The settings validation engine (269) with the trimmer business logic; the prescription engine
+    /// is reached only when invalid trimmers are re-prescribed.
+    /// </summary>
+    internal static ServiceProvider SettingsValidationBusinessLogic(RecordingEventBroker broker, Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration configuration)
+    {
+        var services = TrimmerServices(broker, Type.GetType("Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine.SettingsValidationEngine, Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine")!.Assembly);
+        services.AddSingleton(configuration);
+        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.IPrescriptionEngine>.Create());
+        return services.BuildServiceProvider();
+    }
+
+    /// <summary>
+    /// The trimmer business logic with the hardware-abstraction facade (227) joined to the device layer in one
+    /// container: the device layer as its programs compose it (120 + 087) on the wired hearing-instrument
+    /// stand-in (see tests/DeviceLayer.Managers.Tests), the facade's managers reach the instrument through it.
+    /// </summary>
+    internal static DeviceLayer.Managers.Tests.Host DeviceBusinessLogic(RecordingEventBroker broker, Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration configuration, params Assembly[] more)
+    {
+        return new DeviceLayer.Managers.Tests.Host(services =>
+        {
+            Register(services, new[] {
+                typeof(Galmeria.Phoenix.BusinessLogic.ActionQueue.ActionQueue).Assembly,
+                typeof(IEventBrokerSuspensionSupport).Assembly,
+                Type.GetType("Galmeria.Phoenix.BusinessLogic.EventBroker.FittingEngineEventBrokerSuspensionSupport, Galmeria.Phoenix.BusinessLogic.EventBroker")!.Assembly,
+                typeof(Galmeria.Phoenix.BusinessLogic.SessionStorage.SessionDataTransaction).Assembly,
+                Type.GetType("Galmeria.Phoenix.BusinessLogic.UndoRedoManager.UndoRedoManager, Galmeria.Phoenix.BusinessLogic.UndoRedoManager")!.Assembly,
+                typeof(Galmeria.Phoenix.BusinessLogic.TrimmerEngine.ConfigurationFacadeFactory).Assembly,
+                typeof(Galmeria.Phoenix.BusinessLogic.TrimmerManager.TrimmerManager).Assembly,
+                typeof(Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.UtilityManagerFacade).Assembly,
+                Type.GetType("Galmeria.Phoenix.BusinessLogic.TransformationEngine.TransformationEngine, Galmeria.Phoenix.BusinessLogic.TransformationEngine")!.Assembly }.Concat(more).ToArray());
+            services.AddSingleton<IFittingEngineEventBroker>(broker);
+            services.AddSingleton(configuration);
+            services.AddSingleton<Syrora.MpConfig.IQueryVariabilityModel>(new VariabilityModel(new Dictionary<string, string[]>()));
+            services.AddSingleton<Syrora.MpConfig.IQueryConstantsModel>(new ConstantsModel(new Dictionary<string, object>()));
+            services.AddSingleton(NotLanded<Syrora.MpConfig.IQueryHipcModel>.Create());
+            // As the configuration composition (285) registers it.
+            services.AddSingleton<Galmeria.Phoenix.Configuration.FeatureToggles.IQueryFeatureTogglesConfiguration>(new FeatureToggles());
+            services.AddSingleton<Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryEndUserSettings, Galmeria.Phoenix.Configuration.ComponentConfiguration.QueryEndUserSettings>();
+            services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.Legalizer.ILegalizerEngine>.Create());
+            services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.Legalizer.ILegalizerLimitsFactory>.Create());
+        });
+    }
+
+    /// <summary>
+    /// The business logic joined to the device layer, with a fitting session whose left instrument is connected
+    /// (exclusive connect) in the medium connection "session" and its settings saved.
+    /// </summary>
+    internal static async Task<DeviceLayer.Managers.Tests.Host> ConnectedFittingSessionAsync(string sessionId, Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration configuration, params Assembly[] parts)
+    {
+        var host = DeviceBusinessLogic(new RecordingEventBroker(), configuration, parts);
+        var port = await host.ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive);
+        Assert.True(host.Get<Galmeria.Phoenix.BusinessLogic.SessionStorage.ISessionStorage>().TryGetOrCreateSessionForWrite(sessionId, out var create));
+        using (create)
+        {
+            create.Session.SessionId = sessionId;
+            create.Session.InstrumentSelection = new Sideable<InstrumentSelectionData> { Left = new InstrumentSelectionData() };
+            create.Commit();
+        }
+
+        Assert.True(host.Get<Galmeria.Phoenix.BusinessLogic.SessionStorage.IMediumConnectionStorage>().TryGetOrCreateMediumConnectionForWrite("session", out var medium));
+        using (medium)
+        {
+            medium.Session.MediumConnectionId = "session";
+            medium.Session.FittingSessionId = sessionId;
+            medium.Session.ConnectionState = new Sideable<InstrumentConnectionState> { Left = new InstrumentConnectionState
+            {
+                CommunicationPort = port, ConnectionStatus = InstrumentConnectionStatus.Connected, PersistenceStatus = InstrumentPersistenceStatus.Persisted,
+            } };
+            medium.Commit();
+        }
+
+        return host;
     }
 
     /// <summary>
@@ -194,6 +364,18 @@ internal sealed class RecordingEventBroker : AbstractEventBroker
     }
 
     internal List<(StrictSide Side, TechnicalMode Mode)> TechnicalModesInitialized { get; } = new();
+
+    internal List<(string IndicatorId, string State)> IndicatorDemos { get; } = new();
+
+    public override void IndicatorDemoStarted(string fittingSessionId, StrictSide side, string indicatorId, bool isVisual)
+    {
+        IndicatorDemos.Add((indicatorId, "started"));
+    }
+
+    public override void IndicatorDemoCompleted(string fittingSessionId, StrictSide side, string indicatorId, bool isVisual)
+    {
+        IndicatorDemos.Add((indicatorId, "completed"));
+    }
 
     public override void TechnicalMeasurementInitialized(string fittingSessionId, StrictSide side, TechnicalMode mode)
     {

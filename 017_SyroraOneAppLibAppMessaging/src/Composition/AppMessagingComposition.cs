@@ -13,5 +13,7 @@ public static class AppMessagingComposition
         registrator.RegisterMany<AppMessagingCenter>(Reuse.Singleton);
         // Registered without reuse, so each resolve builds its own controller and subscription.
         registrator.Register<IUninterruptibleProcessController, UninterruptibleProcessController>();
+        // One list of the running uninterruptible processes (firmware update, remote visit) for the whole app.
+        registrator.Register<IUninterruptibleProcesses, UninterruptibleProcesses>(Reuse.Singleton);
     }
 }

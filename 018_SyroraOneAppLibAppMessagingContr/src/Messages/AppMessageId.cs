@@ -25,5 +25,13 @@ public enum AppMessageId
     HcpNetworkDisconnected,
     RemoteVisitInProgress,
     AlertBar_UpdateAppRecommended,
-    AP4NoAnswerOrNoAvailability
+    AP4NoAnswerOrNoAvailability,
+    HiReconnectionError = 20,
+    // Firmware update (061): the alert bar's open-update interaction, the mute warnings and a hearing aid on the wrong side.
+    ControlMessageAppOpenUpdate,
+    HIsOnMuteWarning,
+    HIsOnMuteWarningTomorrow,
+    HiAtWrongSideOrder,
+    // Troubleshooting (058): the pair-again step's start-pairing call to action.
+    StartPairingDirect_CallToAction
 }

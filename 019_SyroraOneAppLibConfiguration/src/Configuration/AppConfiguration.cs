@@ -133,6 +133,7 @@ namespace Syrora.OneApp.Lib.Configuration.Configuration
 		public bool IsMicEqualiserEnabled => GetBool("FeatureToggle_MicEqualiserEnabled");
 		public bool IsAccountCreationEnabled => GetBool("FeatureToggle_IsAccountCreationEnabled");
 		public bool IsRemoteAssistanceEnabled => GetBool("FeatureToggle_IsRemoteAssistanceEnabled");
+		public bool IsMarketingConsentEnabled => GetBool("FeatureToggle_IsMarketingConsentEnabled");
 		public bool HfNotificationsEnabled => GetBool("FeatureToggle_HfNotificationsEnabled");
 		public bool DoubleTapControlEnabled => GetBool("FeatureToggle_DoubleTapControlEnabled");
 		public bool IsDrunkBrotherEnabled => GetBool("FeatureToggle_DrunkBrotherEnabled");
@@ -176,6 +177,8 @@ namespace Syrora.OneApp.Lib.Configuration.Configuration
 
 		public Guid ConsentDefinitionIdRemoteFitting => GetGuid("ConsentDefinitionId_RemoteFitting");
 		public Version ConsentDefinitionVersionRemoteFitting => GetVersion("ConsentDefinitionVersion_RemoteFitting");
+		public Guid ConsentDefinitionIdMarketing => GetGuid("ConsentDefinitionId_Marketing");
+		public Version ConsentDefinitionVersionMarketing => GetVersion("ConsentDefinitionVersion_Marketing");
 
 		public Guid ConsentDefinitionFiftyPercentBatteryNotification => GetGuid("ConsentDefinitionId_FiftyPercentBatteryNotification");
 		public Version ConsentDefinitionVersionFiftyPercentBatteryNotification => GetVersion("ConsentDefinitionVersion_FiftyPercentBatteryNotification");

@@ -10,5 +10,6 @@ public enum AuracastState
     Connecting = 2,
     Reconnecting = 3,
     Connected = 4,
-    Paused = 5
+    Paused = 5,
+    ConnectedOnOtherSide = 6
 }

@@ -13,6 +13,13 @@ public abstract class RawCounter
         RawData = rawData;
     }
 
+    /// <summary>
+    /// The "value" entry of the counter stored under key, when it is a T; otherwise null.
+    /// </summary>
+    protected T? GetInnerValue<T>(string key) where T : struct =>
+        RawData.TryGetValue(key, out var entry) && entry is IDictionary<string, object> counter &&
+        counter.TryGetValue("value", out var value) && value is T typed ? typed : null;
+
     public abstract SamplingType SamplingType { get; }
     /// <summary>
     /// SessionsFromNow and SamplingType are the only non-nullable scalars, so every subclass must

@@ -7,5 +7,10 @@ public enum SamplingType
 {
     Daily = 0,
     Monthly = 1,
-    LastFitting = 2
+    LastFitting = 2,
+    Total = 3,
+    SessionLevel = 4,
+    DailyLevel = 5,
+    Hourly = 6,
+    Weekly = 7
 }

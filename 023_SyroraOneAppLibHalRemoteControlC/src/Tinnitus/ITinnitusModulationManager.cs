@@ -67,4 +67,16 @@ public enum TinnitusModulationType
     /// Ocean.
     /// </summary>
     Ocean,
+    Mask = 6,
+    MaskWithReducedEffect = 7,
+    MusicModulation = 8,
+    Pink3Db = 9,
+    SoftGongs = 10,
+    WhiteNoise = 11,
+    ConstantTone = 12,
+    AlternatingLowToHigh = 13,
+    BandNoise = 14,
+    PeriodicHighBeep = 15,
+    PeriodicLowBeep = 16,
+    Undefined = 17
 }

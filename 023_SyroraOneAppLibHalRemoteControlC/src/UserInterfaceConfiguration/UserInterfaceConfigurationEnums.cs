@@ -60,7 +60,14 @@ namespace Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.UserInterfaceConfigurati
             IncomingCallAnswering,
             OngoingCallSoundAdjustments,
         TinnitusTapControl,
-        TinnitusVolumeControl
+        TinnitusVolumeControl,
+            DoubleTapLcuc1 = 18,
+            DoubleTapLcuc2 = 19,
+            DoubleTapLcuc3 = 20,
+            DoubleTapLcuc4 = 21,
+            DoubleTapLcuc5 = 22,
+            DoubleTapLcuc6 = 23,
+            TsgVcConfig = 24
         }
     }
 }

@@ -13,7 +13,10 @@ namespace Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument
         New = 0,                 ///No fitting yet (as a string: "New")
         Incomplete = 1,          ///Fitting is incomplete (as a string: "Incomplete")
         Completed = 2,           ///Fitting complete (as a string: "Completed")
-        Unknown = 3
+        Unknown = 3,
+        NotFitted = 4,
+        Verified = 5,
+        Locked = 6
     }
 
     public interface IHearingInstrument

@@ -145,7 +145,10 @@ namespace Syrora.OneApp.Lib.Hal.Session.Contracts.UtlServices
             /// <value>
             /// Data is to be sampled for the session at the last Fitting
             /// </value>
-            LastFittingSession                     
+            LastFittingSession,
+            TotalCounter = 3,
+            SessionLevelCounter = 4,
+            DailyLevelCounter = 5                     
         }
     }
     
@@ -531,7 +534,10 @@ namespace Syrora.OneApp.Lib.Hal.Session.Contracts.UtlServices
             /// <value>
             /// Data is to be sampled for the session at the last Fitting
             /// </value>
-            LastFittingSession                     
+            LastFittingSession,
+            Hourly = 3,
+            Daily = 4,
+            Weekly = 5                     
         }
     }
     
@@ -995,7 +1001,10 @@ namespace Syrora.OneApp.Lib.Hal.Session.Contracts.UtlServices
             /// <value>
             /// Data is to be sampled for the session at the last Fitting
             /// </value>
-            LastFittingSession                     
+            LastFittingSession,
+            Daily = 3,
+            Weekly = 4,
+            Monthly = 5                     
         }
     }
 }

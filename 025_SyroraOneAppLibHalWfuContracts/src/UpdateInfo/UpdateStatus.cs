@@ -9,5 +9,6 @@ public enum UpdateStatus
     Started,
     Completed,
     Finalized,
-    Failed
+    Failed,
+    FirmwareTransferring = 5
 }

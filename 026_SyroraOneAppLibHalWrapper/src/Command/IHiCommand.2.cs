@@ -6,12 +6,7 @@ using JetBrains.Annotations;
 namespace Syrora.OneApp.Lib.Hal.Wrapper.Command
 {
     [MeansImplicitUse]
-    public interface IHiCommand<in TParam>:IHiCommandBase
+    public interface IHiCommand<in TParam>:IHiCommand<TParam, System.Reactive.Unit>
     {
-        /// <summary>
-        /// Takes a parameter; 'in' lets a command for a base parameter type serve as one for a
-        /// derived type.
-        /// </summary>
-        Task ExecuteAsync( ISessionState currentSessionState, TParam parameter, CancellationToken token );
     }
 }

@@ -6,11 +6,7 @@ using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 namespace Syrora.OneApp.Lib.Hal.Wrapper.Command
 {
     [MeansImplicitUse]
-    public interface IHiCommand:IHiCommandBase
+    public interface IHiCommand:IHiCommand<System.Reactive.Unit, System.Reactive.Unit>
     {
-        /// <summary>
-        /// Runs against the current session state; the token can cancel it.
-        /// </summary>
-        Task ExecuteAsync( ISessionState currentSessionState, CancellationToken token );
     }
 }

@@ -10,14 +10,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.Command
     /// just completion.
     /// </summary>
     [MeansImplicitUse]
-    public interface IStateChangingCommand: IHiCommandBase
+    public interface IStateChangingCommand: IStateChangingCommand<System.Reactive.Unit>
     {
-        /// <summary>
-        /// Executes the command asynchronously.
-        /// </summary>
-        /// <param name="previousSessionState">Current session state before the command has been executed.</param>
-        /// <param name="token">Cancellation token which should be observed.</param>
-        /// <returns>Updated session state after the command has been executed.</returns>
-        Task<ISessionState> ExecuteAsync( ISessionState previousSessionState, CancellationToken token );
     }
 }

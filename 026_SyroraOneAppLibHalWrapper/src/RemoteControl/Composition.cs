@@ -71,11 +71,11 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl;
 public static class Composition
 {
     /// <summary>
-    /// GATT commands are keyed by HearingAidProtocol.Ble, not by a value named Gatt. A new GATT
+    /// GATT commands are keyed by HearingAidProtocol.GATT. A new GATT
     /// command must use this constant so it lands under the same key as the existing ones.
     /// </summary>
-    private const HearingAidProtocol GattProtocol = HearingAidProtocol.Ble;
-    private const HearingAidProtocol UtlProtocol = HearingAidProtocol.Utl;
+    private const HearingAidProtocol GattProtocol = HearingAidProtocol.GATT;
+    private const HearingAidProtocol UtlProtocol = HearingAidProtocol.UTL;
 
     public static void Register(IRegistrator registrator)
     {

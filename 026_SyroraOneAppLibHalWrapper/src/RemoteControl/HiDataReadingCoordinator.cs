@@ -1,3 +1,4 @@
+using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
 using System;
 using System.Reactive;
 using System.Reactive.Linq;
@@ -71,8 +72,8 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl
             _subscription = _sessionStateTracker
                 .Select(state =>
                     new HiData<bool>(
-                        state.LeftConnectionStatus is HiStatus.ActivatedStatus,
-                        state.RightConnectionStatus is HiStatus.ActivatedStatus))
+                        state.LeftConnectionStatus is ActivatedStatus,
+                        state.RightConnectionStatus is ActivatedStatus))
                 .DistinctUntilAnyChanged()
                 .PairWithPrevious()
                 .Where(data => data.Item2 != null)
@@ -118,7 +119,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl
             // The protocol is read from the state at the time of the refresh, not from the state
             // that triggered it.
             var protocol = _sessionStateTracker.CurrentState.SelectedHearingInstruments.GetHearingAidProtocol();
-            if (protocol == HearingAidProtocol.Utl)
+            if (protocol == HearingAidProtocol.UTL)
             {
                 await RunUtlReconnectionTasks();
             }

@@ -33,7 +33,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.Session;
 /// Switches the app between session modes, serialising every change through one gate, and keeps
 /// connection and reconnection services in step with the active mode.
 /// </summary>
-internal sealed class SessionManager : ISessionManager
+internal sealed partial class SessionManager : ISessionManager
 {
     private IAppLogger<SessionManager> _logger;
     private ISessionStateTracker _sessionStateTracker;

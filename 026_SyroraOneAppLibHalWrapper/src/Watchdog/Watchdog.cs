@@ -153,7 +153,7 @@ public sealed class Watchdog : IWatchdog, IRunInForeground
         return _bluetoothStateTracker.BluetoothStateObservable
                 .Skip(1) //first event that contains the state when the reconnection was started
                 .PairWithPrevious()
-                .Where(x => x is { Previous: false, Current: true })
+                .Where(x => x is { previous: false, current: true })
                 .Throttle(TimeSpan.FromMilliseconds(3000))
                 .Where(_ => !_reconnecting)
                 .Do(_ => _logger.Debug("Reconnection was triggered from Bluetooth ON Observable"))

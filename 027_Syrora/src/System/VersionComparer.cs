@@ -7,7 +7,7 @@ public static class VersionComparer
     /// <summary>
     /// A null version always counts as lower, so null returns true whatever the bound.
     /// </summary>
-    public static bool IsNullOrLowerThan(Version version, Version lowerThan)
+    public static bool IsNullOrLowerThan(this Version version, Version lowerThan)
     {
         return version == null || version < lowerThan;
     }

@@ -44,6 +44,7 @@ public static class LogPointsComposition
         registrator.RegisterMany<UIEventLogger>(Reuse.Singleton);
         registrator.RegisterMany<TroubleshootingEventLogger>(Reuse.Singleton);
         registrator.RegisterMany<ConnectivityEventLogger>(Reuse.Singleton);
+        registrator.RegisterMany<Syrora.OneApp.Lib.LogPoints.Core.Features.Pairing.PairingEventLogger>(Reuse.Singleton);
         registrator.RegisterMany<UserEventLogger>(Reuse.Singleton);
         registrator.RegisterMany<PrivacyNoticeEventLogger>(Reuse.Singleton);
         registrator.RegisterMany<NotificationEventLogger>(Reuse.Singleton);

@@ -21,4 +21,9 @@ public interface IConnectivityEventLogger
     void LogConnectionProcessCompletedEvent(GodzillaHiStatus leftHiStatus, GodzillaHiStatus rightHiStatus, TimeSpan duration);
 
     void LogDetectionProcessCompletedEvent(bool processResult, TimeSpan duration);
+
+    /// <summary>
+    /// A communication error the HAL reported for an instrument (side null when it is not known).
+    /// </summary>
+    void LogHiCommunicationErrorEvent(Side? side, string? errorId, string? infoMessage, bool isRecoverable);
 }

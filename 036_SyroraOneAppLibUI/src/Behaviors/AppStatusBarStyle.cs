@@ -7,5 +7,7 @@ public enum AppStatusBarStyle
 {
     Default,
     DarkStatusBar,
-    SplashScreen
+    SplashScreen,
+    // The page's own StatusBarColor/StatusBarStyle, as the behavior holds them (the splash and QR scan pages).
+    Custom
 }

@@ -16,6 +16,7 @@ namespace Syrora.OneApp.Lib.User.Consent
         private readonly Lazy<AnonymousConsentDefinition> _newsNotificationsConsent;
         private readonly Lazy<AnonymousConsentDefinition> _wfuConsent;
         private readonly Lazy<PersonalConsentDefinition> _remoteFittingConsent;
+        private readonly Lazy<PersonalConsentDefinition> _marketingConsent;
         private readonly Lazy<LocalSettingConsentDefinition> _fiftyPercentBatteryNotificationConsent;
         private readonly Lazy<LocalSettingConsentDefinition> _thirtyPercentBatteryNotificationConsent;
         private readonly Lazy<LocalSettingConsentDefinition> _twentyPercentBatteryNotificationConsent;
@@ -47,6 +48,9 @@ namespace Syrora.OneApp.Lib.User.Consent
             _remoteFittingConsent = new Lazy<PersonalConsentDefinition>(() => new PersonalConsentDefinition(
                 appConfiguration.ConsentDefinitionIdRemoteFitting,
                 appConfiguration.ConsentDefinitionVersionRemoteFitting), LazyThreadSafetyMode.PublicationOnly);
+            _marketingConsent = new Lazy<PersonalConsentDefinition>(() => new PersonalConsentDefinition(
+                appConfiguration.ConsentDefinitionIdMarketing,
+                appConfiguration.ConsentDefinitionVersionMarketing), LazyThreadSafetyMode.PublicationOnly);
             // The battery, progress and troubleshooting consents use
             // LocalSettingConsentDefinition. Only the remote fitting consent uses
             // PersonalConsentDefinition, and the first three use AnonymousConsentDefinition.
@@ -96,6 +100,7 @@ namespace Syrora.OneApp.Lib.User.Consent
         public IAnonymousConsentDefinition NewsNotificationsConsent => _newsNotificationsConsent.Value;
         public IAnonymousConsentDefinition WfuConsent => _wfuConsent.Value;
         public IPersonalConsentDefinition RemoteFittingConsent => _remoteFittingConsent.Value;
+        public IPersonalConsentDefinition MarketingConsent => _marketingConsent.Value;
         public ILocalSettingConsentDefinition FiftyPercentBatteryNotificationConsent => _fiftyPercentBatteryNotificationConsent.Value;
         public ILocalSettingConsentDefinition ThirtyPercentBatteryNotificationConsent => _thirtyPercentBatteryNotificationConsent.Value;
         public ILocalSettingConsentDefinition TwentyPercentBatteryNotificationConsent => _twentyPercentBatteryNotificationConsent.Value;
@@ -119,6 +124,7 @@ namespace Syrora.OneApp.Lib.User.Consent
                 _ when consentDefinition?.ConsentId == NewsNotificationsConsent.ConsentId => nameof(NewsNotificationsConsent),
                 _ when consentDefinition?.ConsentId == WfuConsent.ConsentId => nameof(WfuConsent),
                 _ when consentDefinition?.ConsentId == RemoteFittingConsent.ConsentId => nameof(RemoteFittingConsent),
+                _ when consentDefinition?.ConsentId == MarketingConsent.ConsentId => nameof(MarketingConsent),
                 _ => throw new ArgumentOutOfRangeException(nameof(consentDefinition))
             };
     }

@@ -84,7 +84,7 @@ public class MarketingConsentToggle : IToggleConsent, IMarketingConsentTrigger
         var marketingConsent = await _consentStorage.IsGrantedAsync(_consentDefinitionProvider.MarketingConsent);
         // Only an undecided consent starts the flow; granted, rejected or withdrawn consents never
         // prompt again.
-        if (marketingConsent == ConsentStatus.NotDefined)
+        if (marketingConsent == ConsentStatus.Undefined)
         {
             await StartGrantFlowAsync();
         }

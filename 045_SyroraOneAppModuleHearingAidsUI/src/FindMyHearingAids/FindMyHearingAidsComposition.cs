@@ -9,6 +9,8 @@ public static class FindMyHearingAidsComposition
     {
         // Every FindMyHearingAidMap is rendered through CustomMapHandler instead of the default
         // map handler.
+#if ANDROID
         handlersCollection.AddHandler<FindMyHearingAidMap, CustomMapHandler>();
+#endif
     }
 }

@@ -1,10 +1,10 @@
 using CommunityToolkit.Maui.Converters;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.UserInterfaceConfiguration;
-using Syrora.OneApp.Lib.InternalFramework.Configuration;
-using Syrora.OneApp.Lib.UI.VisualLayer.Template;
+// using Syrora.OneApp.Lib.InternalFramework.Configuration; (no such namespace; nothing used from it)
+// using Syrora.OneApp.Lib.UI.VisualLayer.Template; (no such namespace; nothing used from it)
 using Syrora.OneApp.Module.HearingAids.Core.HearingAids;
-using Syrora.OneApp.Module.HearingAids.UI.ColorMapping;
+// using Syrora.OneApp.Module.HearingAids.UI.ColorMapping; (no such namespace; nothing used from it)
 using ReactiveUI;
 using ReactiveUI.Maui;
 using System;

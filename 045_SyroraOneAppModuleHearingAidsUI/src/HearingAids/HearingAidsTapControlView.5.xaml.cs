@@ -7,14 +7,14 @@ using ReactiveUI;
 using ReactiveUI.Maui;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
-using Syrora.OneApp.Lib.InternalFramework.Models;
-using Syrora.OneApp.Lib.InternalFramework.Services;
+// using Syrora.OneApp.Lib.InternalFramework.Models; (no such namespace; nothing used from it)
+// using Syrora.OneApp.Lib.InternalFramework.Services; (no such namespace; nothing used from it)
 using Syrora.OneApp.Lib.UI.VisualLayer.Page;
-using Syrora.OneApp.Lib.UI.VisualLayer.Templates;
-using Syrora.OneApp.Module.HearingAids.Core.Interfaces;
-using Syrora.OneApp.Module.HearingAids.Core.ViewModel.TapControl;
-using Syrora.OneApp.Module.HearingAids.UI.Resources;
-using Syrora.OneApp.Module.HearingAids.UI.Settings;
+// using Syrora.OneApp.Lib.UI.VisualLayer.Templates; (no such namespace; nothing used from it)
+// using Syrora.OneApp.Module.HearingAids.Core.Interfaces; (no such namespace; nothing used from it)
+// using Syrora.OneApp.Module.HearingAids.Core.ViewModel.TapControl; (no such namespace; nothing used from it)
+// using Syrora.OneApp.Module.HearingAids.UI.Resources; (no such namespace; nothing used from it)
+// using Syrora.OneApp.Module.HearingAids.UI.Settings; (no such namespace; nothing used from it)
 
 namespace Syrora.OneApp.Module.HearingAids.UI.HearingAids
 {

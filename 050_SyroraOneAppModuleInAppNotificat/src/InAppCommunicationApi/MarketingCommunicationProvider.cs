@@ -118,7 +118,7 @@ public class MarketingCommunicationProvider(
         return _apiCallExecutor.ExecuteWithDefaultPolicyAsync(
             () =>
                 inAppCommunicationApi.GetNotifications(configuration.ApiKey!, eTag, requestData),
-            caller: nameof(SendApiRequest));
+            operationName: nameof(SendApiRequest));
     }
 
     /// <summary>

@@ -27,7 +27,7 @@ public partial class DetectingHearingAidsPage : OneAppContentPage
 
     private void ControlAnimationPlayback(ProgressState state)
     {
-        // Only Disconnected stops the radar; every other state keeps it playing.
-        animationView.IsAnimationEnabled = !(state is ProgressState.Disconnected);
+        // Only Failed stops the radar; every other state keeps it playing.
+        animationView.IsAnimationEnabled = !(state is ProgressState.Failed);
     }
 }

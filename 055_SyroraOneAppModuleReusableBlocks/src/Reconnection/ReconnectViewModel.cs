@@ -2,6 +2,7 @@ using System;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
 using Syrora.OneApp.Lib.UI.Core.ViewModels;
@@ -35,6 +36,12 @@ public sealed class ReconnectViewModel : ReactiveObject, IContainBackButton
     public ICommand GoToTroubleshootingCommand { get; }
 
     public ICommand GoBackCommand { get; }
+
+    /// <summary>
+    /// The selected instruments' battery type (the page shows charger or battery-change instructions); null without
+    /// instruments.
+    /// </summary>
+    public BatteryType? BatteryType => _sessionStateTracker.CurrentState.SelectedHearingInstruments.GetBatteryType();
 
     public bool IsConnecting
     {

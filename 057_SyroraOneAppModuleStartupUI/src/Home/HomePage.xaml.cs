@@ -5,8 +5,8 @@ using Syrora.OneApp.Lib.Diagnostics.Contracts.PerformanceMeasurement;
 using Syrora.OneApp.Lib.MobileDevice.Contracts;
 using Syrora.OneApp.Lib.UI.Navigation;
 using Syrora.OneApp.Lib.UI.Navigation.Extensions;
-using Syrora.OneApp.Lib.UI.Page;
-using Syrora.OneApp.Lib.UI.ReactiveUIHelper;
+// using Syrora.OneApp.Lib.UI.Page; (no such namespace; nothing used from it)
+// using Syrora.OneApp.Lib.UI.ReactiveUIHelper; (GetTab is Navigation.Extensions.RegistratorViewExtensions.GetTab)
 using Syrora.OneApp.Lib.UI.VisualLayer;
 using Syrora.OneApp.Lib.UI.VisualLayer.Controls;
 using Syrora.OneApp.Module.Contracts.Startup.Tabs;
@@ -117,7 +117,7 @@ public partial class HomePage : INavigationAware
     private void AdjustTabViewHeight()
     {
         // Taller sizes (104/72 instead of 72/48) only on iOS with a non-default navigation type.
-        var isIos = ScreenInfo.GetNavigationType() != SystemNavigationType.Default && _deviceInfo.GetPlatform() == Platform.iOS;
+        var isIos = ScreenInfo.GetNavigationType() != SystemNavigationType.NavigationBar && _deviceInfo.GetPlatform() == Syrora.OneApp.Lib.MobileDevice.Contracts.Platform.Ios;
         var tabViewHeight = isIos ? TabViewIosNoHomeButtonHeight : TabViewStandardHeight;
         var tabViewItemHeight = isIos ? TabItemIosNoHomeButtonHeight : TabItemStandardHeight;
 

@@ -39,7 +39,7 @@ public sealed class ThemeEventAnalyticsLogger : IAppStartService, IDisposable
     {
         // The initial event is sent before subscribing, so startup reports the theme once as
         // Initial and later changes as Os.
-        this.SendThemeChangedEvent(ThemeEventTriggerSource.Initial);
+        this.SendThemeChangedEvent(ThemeEventTriggerSource.AppStart);
         this.SubscribeOnThemeChanges();
     }
 
@@ -51,7 +51,7 @@ public sealed class ThemeEventAnalyticsLogger : IAppStartService, IDisposable
         }
     }
 
-    private void CurrentOnRequestedThemeChanged(object sender, AppThemeChangedEventArgs e) => this.SendThemeChangedEvent(ThemeEventTriggerSource.Os);
+    private void CurrentOnRequestedThemeChanged(object sender, AppThemeChangedEventArgs e) => this.SendThemeChangedEvent(ThemeEventTriggerSource.ThemeChanged);
 
     private void SendThemeChangedEvent(ThemeEventTriggerSource triggerSource)
     {
@@ -90,10 +90,10 @@ public sealed class ThemeEventAnalyticsLogger : IAppStartService, IDisposable
         // every theme maps to Unknown, and Unspecified is always Unknown.
         return osAppTheme switch
         {
-            AppTheme.Unspecified when !isDarkModeSupported => AppThemeType.Unknown,
+            AppTheme.Unspecified when !isDarkModeSupported => AppThemeType.Default,
             AppTheme.Dark when isDarkModeSupported => AppThemeType.Dark,
             AppTheme.Light when isDarkModeSupported => AppThemeType.Light,
-            _ => AppThemeType.Unknown
+            _ => AppThemeType.Default
         };
     }
 }

@@ -44,7 +44,7 @@ public sealed class PairAgainHearingAidsToDeviceFlow : IPairAgainHearingAidsToDe
     {
         // Display BottomSheet informing user of the unexpected unpairing
 
-        return _navigationService.NavigateToAsync<PairAgainHearingAidsToDeviceBottomSheetViewModel>(_rootTag, addToNavigationHierarchy: true);
+        return _navigationService.NavigateToAsync<PairAgainHearingAidsToDeviceBottomSheetViewModel>(_rootTag, animated: true);
     }
 
     public async Task GoToPairing()
@@ -63,6 +63,6 @@ public sealed class PairAgainHearingAidsToDeviceFlow : IPairAgainHearingAidsToDe
     private Task NavigateToPlatformPage()
     {
         return _navigationService
-            .NavigateToAsync<PairAgainHearingAidsToDeviceViewModel>(_rootTag, addToNavigationHierarchy: true);
+            .NavigateToAsync<PairAgainHearingAidsToDeviceViewModel>(_rootTag, animated: true);
     }
 }

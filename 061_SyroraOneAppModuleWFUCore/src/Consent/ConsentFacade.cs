@@ -37,7 +37,7 @@ namespace Syrora.OneApp.Module.WFU.Core.Consent
             var result = await _consentStorage.GrantAsync(_consentDefinition);
             // The event is logged only when storage reports a change, so granting an already
             // granted consent writes no log entry.
-            if (result == ConsentStatus.Updated)
+            if (result == ConsentStatus.Granted)
             {
                 _eventLogger.LogLocalConsentChangeEvent(_consentDefinitionProvider.GetConsentName(_consentDefinition), Lib.LogPoints.Contracts.Features.Consent.Models.ConsentStatus.Granted);
             }

@@ -42,7 +42,7 @@ namespace Syrora.OneApp.Module.WFU.Core.Consent
             OpenPrivacyNoticeCommand = ReactiveCommand.CreateFromTask(ShowPrivacyNoticeAsync);
 
             AlertBarViewModel = alertBarBuilder
-                .WithCustomPriorities(WfuAlertPriorities.WfuPriorities())
+                .WithCustomPriorities(AlertPriorities.WfuPriorities)
                 .Build();
         }
 

@@ -16,6 +16,7 @@ public sealed class WfuToggleConsent : IToggleConsent
     private readonly IConsentFlow _consentFlow;
     private readonly ILocalizer _localizer;
     private readonly INoInternetPopupFacade _noInternetPopup;
+    private readonly bool _isSupported;
 
     public WfuToggleConsent(
         IConsentFacade consentFacade,
@@ -30,6 +31,7 @@ public sealed class WfuToggleConsent : IToggleConsent
         _noInternetPopup = noInternetPopup;
         // The support check is read once at construction; the toggle shows only when updates are
         // supported.
+        _isSupported = wfuFacade.IsSupported;
         Viabilities = wfuFacade.IsSupported ?  ToggleViabilities.Visible | ToggleViabilities.Error : ToggleViabilities.NotVisible;
     }
 
@@ -40,6 +42,8 @@ public sealed class WfuToggleConsent : IToggleConsent
     public ToggleViabilities Viabilities { get; }
 
     public Guid OrderingKey => ToggleConsentsOrderingIds.WfuConsentOrderId;
+
+    public Task<bool> IsFeatureSupported() => Task.FromResult(_isSupported);
 
     public Task<bool?> IsGrantedAsync()
     {

@@ -3,6 +3,7 @@ using Syrora.OneApp.Lib.AppMessaging.Contracts.Messages;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
 using Syrora.OneApp.Lib.Hal.Wfu.Contracts;
+using Syrora.OneApp.Lib.UI.Core.ViewModels.AlertBar.Interactions;
 using Syrora.OneApp.Module.Contracts.Wfu;
 using Syrora.OneApp.Module.WFU.Core.UpdateAvailability;
 using Syrora.OneApp.Module.WFU.Core.UpdateAvailability.Notifications;
@@ -13,7 +14,7 @@ namespace Syrora.OneApp.Module.WFU.Core.Navigation;
 /// Connects app messages to the update flow and merges the instrument state with the availability
 /// state into a single WfuState stream.
 /// </summary>
-internal class WfuFacade : IWfuFacade
+internal class WfuFacade : IWfuFacade, IAlertBarInteractionSource
 {
     /// <summary>
     /// Lazy, so the flow is resolved only when Start runs for the first time.
@@ -58,10 +59,10 @@ internal class WfuFacade : IWfuFacade
     /// </summary>
     private static WfuState ToWfuState(bool unfinished, bool availableReady, bool available)
         => unfinished
-            ? WfuState.UpdateUnfinished
+            ? WfuState.Unfinished
             : availableReady
-                ? WfuState.UpdateAvailableReady
+                ? WfuState.AvailableReady
                 : available
-                    ? WfuState.UpdateAvailable
-                    : WfuState.NotAvailable;
+                    ? WfuState.Available
+                    : WfuState.UpToDate;
 }

@@ -270,11 +270,11 @@ internal sealed class WfuFlow(
         return consentFlow.StartAsync(handlers, true);
     }
 
-    private bool BluetoothPermissionMissing() => messagingCenter.HasMessageWithId(AppMessageId.BluetoothMissingPermission);
+    private bool BluetoothPermissionMissing() => messagingCenter.HasMessageWithId(AppMessageId.NoBluetoothPermission);
 
     private bool BluetoothOff() => messagingCenter.HasMessageWithId(AppMessageId.BluetoothOff);
 
-    private bool InternetOff() => messagingCenter.HasMessageWithId(AppMessageId.NoInternet);
+    private bool InternetOff() => messagingCenter.HasMessageWithId(AppMessageId.NetworkDisconnected);
 
     /// <summary>
     /// A hearing aid left with an unfinished update counts as connected here, so recovery is not

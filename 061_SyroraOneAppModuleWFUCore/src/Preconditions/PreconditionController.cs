@@ -1,3 +1,4 @@
+using HiStatus = Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
 using System.Reactive;
 using System.Reactive.Linq;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;

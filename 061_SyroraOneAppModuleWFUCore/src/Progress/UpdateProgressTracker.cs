@@ -22,12 +22,12 @@ namespace Syrora.OneApp.Module.WFU.Core.Progress
         /// </summary>
         protected override Dictionary<HiUpdateStep, StepProgress> StateToProgressLut { get; } = new()
         {
-            { HiUpdateStep.Started, new StepProgress(start: 1, end: 3) },
-            { HiUpdateStep.WaitingForDeviceToSwitchToUpdateMode, new StepProgress(start: 3, end: 5) },
-            { HiUpdateStep.SendingFileToUpdateDevice, new StepProgress(start: 5, end: 90) },
-            { HiUpdateStep.UpdateCompleting, new StepProgress(start: 90, end: 98) },
-            { HiUpdateStep.Finished, new StepProgress(start: 98, end: 99) },
-            { HiUpdateStep.Succeeded, new StepProgress(start: 100, end: 100)}
+            { HiUpdateStep.Initializing, new StepProgress(initial: 1, limit: 3) },
+            { HiUpdateStep.BeginningUpdateSession, new StepProgress(initial: 3, limit: 5) },
+            { HiUpdateStep.ApplyingUpdatePackage, new StepProgress(initial: 5, limit: 90) },
+            { HiUpdateStep.RestoringFittingData, new StepProgress(initial: 90, limit: 98) },
+            { HiUpdateStep.EndingUpdateSession, new StepProgress(initial: 98, limit: 99) },
+            { HiUpdateStep.Succeed, new StepProgress(initial: 100, limit: 100)}
         };
 
     }

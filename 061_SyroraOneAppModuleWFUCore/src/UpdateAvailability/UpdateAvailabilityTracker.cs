@@ -7,7 +7,7 @@ using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.ChangeDetection;
 using Syrora.OneApp.Lib.Hal.Wfu.Contracts;
 using Syrora.OneApp.Lib.InternalFramework;
-using Syrora.OneApp.Lib.InternalFramework.Extensions;
+// using Syrora.OneApp.Lib.InternalFramework.Extensions; (no such namespace; nothing used from it)
 using Syrora.OneApp.Lib.MobileDevice.Contracts;
 using Syrora.OneApp.Lib.Networking.Contracts;
 using Syrora.OneApp.Lib.Networking.Contracts.Tools;
@@ -52,7 +52,7 @@ public class UpdateAvailabilityTracker : IUpdateAvailabilityTracker
         // comes through the Merge below, independently of any pending check.
         var connectionAvailabilityChanged = hiChangeDetector
             .Where(data =>
-                data is HiChangeType.HearingInstrumentPaired or HiChangeType.DeviceReset)
+                data is HiChangeType.NewPairing or HiChangeType.NewFitting)
             .Do(_ => updateAvailabilityDataHolder.ClearData())
             .Do(_ => _logger.Debug("Update data have been cleared due to new pairing/fitting detection"))
             .Select(_ => false);

@@ -45,7 +45,7 @@ public sealed class UpdateSessionCleaner : IUpdateSessionCleaner
     {
         return Observable.Return(finalState)
             .WithValue()
-            .Where(result => result is { Step: HiUpdateStep.DoneSuccessfully })
+            .Where(result => result is { Step: HiUpdateStep.Succeed })
             .Do(_ => resetData())
             .DoAsync(ClearData)
             .Select(_ => Unit.Default)

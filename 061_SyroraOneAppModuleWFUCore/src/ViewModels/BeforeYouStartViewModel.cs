@@ -1,3 +1,4 @@
+using HiStatus = Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
 using System;
 using System.Reactive;
 using System.Reactive.Linq;
@@ -38,7 +39,7 @@ public sealed class BeforeYouStartViewModel : ReactiveObject, IContainBackButton
         GoBackCommand = ReactiveCommand.CreateFromTask(wfuFlow.GoBackAsync);
         
         AlertBarViewModel = alertBarViewModelBuilder
-            .WithCustomPriorities(WfuAlertPriorities.WfuPriorities())
+            .WithCustomPriorities(AlertPriorities.WfuPriorities)
             .Build();
     }
 

@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Syrora.OneApp.Lib.UI.Core.ViewModels;
-using Syrora.OneApp.Lib.UI.Core.ViewModels.Dialogs;
+// using Syrora.OneApp.Lib.UI.Core.ViewModels.Dialogs; (no such namespace; nothing used from it)
 using Syrora.OneApp.Module.WFU.Core.Navigation;
 using Syrora.OneApp.Module.WFU.Core.Navigation.Context;
 using ReactiveUI;

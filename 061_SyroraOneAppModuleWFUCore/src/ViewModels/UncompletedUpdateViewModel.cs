@@ -1,3 +1,4 @@
+using HiStatus = Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
 using System;
 using System.Windows.Input;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;

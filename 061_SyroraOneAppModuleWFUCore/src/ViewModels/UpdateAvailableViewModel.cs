@@ -29,7 +29,7 @@ public sealed class UpdateAvailableViewModel : ReactiveObject, IContainBackButto
         GoBackCommand = ReactiveCommand.CreateFromTask(wfuFlow.GoBackAsync);
         // WFU priorities are applied so that alerts shown during the update flow rank by this
         // module's own order.
-        AlertBarViewModel = alertBarViewModelBuilder.WithCustomPriorities(WfuAlertPriorities.WfuPriorities()).Build();
+        AlertBarViewModel = alertBarViewModelBuilder.WithCustomPriorities(AlertPriorities.WfuPriorities).Build();
     }
 
     public string HearingAidUpdateVersion { get; }

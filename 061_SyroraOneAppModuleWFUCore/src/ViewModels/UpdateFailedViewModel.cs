@@ -20,7 +20,7 @@ public class UpdateFailedViewModel : ReactiveObject, IContainAlertBar
         LeaveUpdateCommand = ReactiveCommand.CreateFromTask(wfuFlow.GoBackAsync);
         // Try again moves forward in the flow, while leaving goes back.
         TryAgainCommand = ReactiveCommand.CreateFromTask(wfuFlow.GoNextAsync);
-        AlertBarViewModel = alertBarViewModelBuilder.WithCustomPriorities(WfuAlertPriorities.WfuPriorities()).Build();
+        AlertBarViewModel = alertBarViewModelBuilder.WithCustomPriorities(AlertPriorities.WfuPriorities).Build();
     }
 
     public ICommand TryAgainCommand { get; }

@@ -142,7 +142,7 @@ public sealed class UpdateInProgressViewModel : ReactiveObject, INavigationAware
         // The result is written to the context first, because the next screen reads it in its
         // constructor.
         _wfuFlow.Context.Result = result;
-        if (result.FailedDuringApply())
+        if (((UpdateResult?)result).FailedDuringApply())
         {
             // A failure during apply can leave firmware half written, so the flow is marked for
             // recovery.

@@ -98,6 +98,8 @@ public interface IAppConfiguration
     Version ConsentDefinitionVersionWfu { get; }
     Guid ConsentDefinitionIdRemoteFitting { get; }
     Version ConsentDefinitionVersionRemoteFitting { get; }
+    Guid ConsentDefinitionIdMarketing { get; }
+    Version ConsentDefinitionVersionMarketing { get; }
     Guid ConsentDefinitionFiftyPercentBatteryNotification { get; }
     Version ConsentDefinitionVersionFiftyPercentBatteryNotification { get; }
     Guid ConsentDefinitionThirtyPercentBatteryNotification { get; }

@@ -2,7 +2,7 @@ using Syrora.OneApp.Lib.UI.Behaviors;
 using Syrora.OneApp.Lib.UI.Translations;
 using Syrora.OneApp.Lib.UI.VisualLayer.Page;
 using Syrora.OneApp.Module.WFU.Core.ViewModels;
-using Resource = Syrora.OneApp.Lib.UI.VisualLayer.Resource;
+// using Resource = Syrora.OneApp.Lib.UI.VisualLayer.Resource; (no such type; the alias is not used)
 
 namespace Syrora.OneApp.Module.WFU.UI.Views;
 

@@ -7,7 +7,7 @@ using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionMode;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.InternalFramework.Nullable;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Permission;
-using Syrora.OneApp.Lib.UI.Core.Extensions;
+// using Syrora.OneApp.Lib.UI.Core.Extensions; (no such namespace; nothing used from it)
 using Syrora.OneApp.Lib.UI.Core.Services;
 using Syrora.OneApp.Module.Contracts.PairingFlow;
 using Syrora.OneApp.Module.PairingFlow.Core.LogPoints;
@@ -128,7 +128,7 @@ internal sealed class PairingFlowFacade : IPairingFlowFacade
 
         var ids = await _pairingManager.GetBleConnectedPorts();
         _appLogger.LogOperationStarted($"Trying to connect with {ids.Length} device/devices, with ports: {string.Join(',', ids)}");
-        await _reconnectionManager.ReconnectAsync(ids, CancellationToken.None);
+        await _reconnectionManager.ReconnectAsync(ids, cancellationToken: CancellationToken.None);
         _appLogger.LogOperationEnded();
     }
 

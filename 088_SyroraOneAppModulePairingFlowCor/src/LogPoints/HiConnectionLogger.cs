@@ -84,7 +84,7 @@ public sealed class HiConnectionLogger : IAppStartService, IDisposable
         _sessionStateTracker
             .Where(state => state.AnyStatusIsExactly(typeof(ConnectedStatus)))
             .Do(_ => _performanceMeasurementService.StartOrContinueMeasurement(ConnectivityPerformanceSensor.SensorName, ConnectivityPerformanceSensor.SensorId)
-                .RecordStep("HAL Connected", SensorExecutionMode.Main))
+                .RecordStep("HAL Connected", SensorExecutionMode.Sequential))
             .Subscribe();
 
     /// <summary>
@@ -98,7 +98,7 @@ public sealed class HiConnectionLogger : IAppStartService, IDisposable
             .Where(state => (state.previous != null) && state.previous.AnyStatusIsExactly(typeof(ConnectedStatus))
                                          && (state.current != null) && state.current.AnyStatusIsExactly(typeof(ActivatedStatus)))
             .Do(_ => _performanceMeasurementService.StartOrContinueMeasurement(ConnectivityPerformanceSensor.SensorName, ConnectivityPerformanceSensor.SensorId)
-                .RecordStep("HAL Activated", SensorExecutionMode.Main))
+                .RecordStep("HAL Activated", SensorExecutionMode.Sequential))
             .Subscribe();
 
     /// <summary>
@@ -280,19 +280,20 @@ internal static class HiConnectionLoggerHelper
     internal static BondedDeviceType? MapToBondedDevice(StreamingDeviceType deviceType) =>
         deviceType switch
         {
-            StreamingDeviceType.Tv => BondedDeviceType.Tv,
-            StreamingDeviceType.LegacyStreamer => BondedDeviceType.LegacyStreamer,
-            StreamingDeviceType.MobilePhone => BondedDeviceType.MobilePhone,
-            StreamingDeviceType.BluetoothDevice => BondedDeviceType.BluetoothDevice,
-            StreamingDeviceType.Tablet => BondedDeviceType.Tablet,
-            StreamingDeviceType.Laptop => BondedDeviceType.Laptop,
-            StreamingDeviceType.MacOs => BondedDeviceType.MacOs,
-            StreamingDeviceType.MusicSystem => BondedDeviceType.MusicSystem,
-            StreamingDeviceType.AppleDevice => BondedDeviceType.AppleDevice,
-            StreamingDeviceType.StreamingAd => BondedDeviceType.StreamingAd,
-            StreamingDeviceType.StreamingAdPlus => BondedDeviceType.StreamingAdPlus,
-            StreamingDeviceType.OneApp => BondedDeviceType.OneApp,
-            StreamingDeviceType.StreamingMic => BondedDeviceType.StreamingMic,
+            // The bonded device types as the contracts declare them (the HAL's device type codes 1-13).
+            StreamingDeviceType.HearingInstrument => BondedDeviceType.HearingInstrument,
+            StreamingDeviceType.RemoteControl => BondedDeviceType.RemoteControl,
+            StreamingDeviceType.Tv => BondedDeviceType.Tva,
+            StreamingDeviceType.NewtMicControl => BondedDeviceType.NewtMicControl,
+            StreamingDeviceType.AudioClip => BondedDeviceType.ConnectClip,
+            StreamingDeviceType.FittingDongle => BondedDeviceType.FittingDongle,
+            StreamingDeviceType.IDevice => BondedDeviceType.IphoneOrIpad,
+            StreamingDeviceType.NewtMicStreaming => BondedDeviceType.EduMic,
+            StreamingDeviceType.Asha => BondedDeviceType.Asha,
+            StreamingDeviceType.Eble => BondedDeviceType.Eble,
+            StreamingDeviceType.EbleDongle => BondedDeviceType.EbleDongle,
+            StreamingDeviceType.EbleDongleEpos => BondedDeviceType.EbleDongleEpos,
+            StreamingDeviceType.EbleDongleNightOut => BondedDeviceType.EbleDongleNightOut,
             _ => null
         };
 }

@@ -1,3 +1,4 @@
+using HiStatus = Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.LogPoints.Contracts.Features.Pairing.Models;
@@ -15,11 +16,11 @@ public static class SessionStateExtensions
     {
         return sessionState.RightConnectionStatus switch
         {
-            HiStatus.ConnectedStatus => GodzillaHiStatus.Connected,
+            HiStatus.ConnectedStatus => GodzillaHiStatus.Success,
             null => sessionState.SelectedHearingInstruments.Left?.HasCompanion() == true
-                ? GodzillaHiStatus.NoConnectionRetry
-                : GodzillaHiStatus.NoConnection,
-            _ => GodzillaHiStatus.NoConnectionRetry
+                ? GodzillaHiStatus.Failed
+                : GodzillaHiStatus.None,
+            _ => GodzillaHiStatus.Failed
         };
     }
 
@@ -31,11 +32,11 @@ public static class SessionStateExtensions
     {
         return sessionState.LeftConnectionStatus switch
         {
-            HiStatus.ConnectedStatus => GodzillaHiStatus.Connected,
+            HiStatus.ConnectedStatus => GodzillaHiStatus.Success,
             null => sessionState.SelectedHearingInstruments.Right?.HasCompanion() == true
-                ? GodzillaHiStatus.NoConnectionRetry
-                : GodzillaHiStatus.NoConnection,
-            _ => GodzillaHiStatus.NoConnectionRetry
+                ? GodzillaHiStatus.Failed
+                : GodzillaHiStatus.None,
+            _ => GodzillaHiStatus.Failed
         };
     }
 }

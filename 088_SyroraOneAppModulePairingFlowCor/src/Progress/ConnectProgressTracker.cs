@@ -19,10 +19,10 @@ namespace Syrora.OneApp.Module.PairingFlow.Core.Progress
         /// </summary>
         protected override Dictionary<HearingAidProcessIndicatorState, StepProgress> StateToProgressLut { get; }
             = new Dictionary<HearingAidProcessIndicatorState, StepProgress>() {
-            { HearingAidProcessIndicatorState.Connecting, new StepProgress(1, 99) },
-            { HearingAidProcessIndicatorState.Successful, new StepProgress(100, 100) },
+            { HearingAidProcessIndicatorState.InProgress, new StepProgress(1, 99) },
+            { HearingAidProcessIndicatorState.Success, new StepProgress(100, 100) },
             { HearingAidProcessIndicatorState.Failed, new StepProgress(100, 100) },
-            { HearingAidProcessIndicatorState.Default, new StepProgress(0, 0) },
+            { HearingAidProcessIndicatorState.None, new StepProgress(0, 0) },
         };
     }
 }

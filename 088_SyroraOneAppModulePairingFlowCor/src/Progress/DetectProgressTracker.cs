@@ -18,7 +18,7 @@ namespace Syrora.OneApp.Module.PairingFlow.Core.Progress
         /// </summary>
         protected override Dictionary<ProgressState, StepProgress> StateToProgressLut { get; }
             = new Dictionary<ProgressState, StepProgress>() {
-            { ProgressState.Starting, new StepProgress(1, 100) },
+            { ProgressState.Active, new StepProgress(1, 100) },
         };
     }
 }

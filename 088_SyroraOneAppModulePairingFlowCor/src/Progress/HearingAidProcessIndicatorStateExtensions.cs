@@ -18,11 +18,11 @@ namespace Syrora.OneApp.Module.PairingFlow.Core.Progress
         static private HearingAidProcessIndicatorState GetHearingAidProcessIndicatorStateFromConnectionStatus(this ConnectionStatus connectionStatus) =>
             connectionStatus switch
             {
-                { } when connectionStatus.IsStatusExactly<ConnectingStatus>() => HearingAidProcessIndicatorState.Connecting,
-                { } when connectionStatus.IsStatusExactly<FwUpdateUnfinished>() => HearingAidProcessIndicatorState.Connecting,
+                { } when connectionStatus.IsStatusExactly<ConnectingStatus>() => HearingAidProcessIndicatorState.InProgress,
+                { } when connectionStatus.IsStatusExactly<FwUpdateUnfinished>() => HearingAidProcessIndicatorState.InProgress,
                 { } when connectionStatus.IsStatusExactly<DisconnectedStatus>() => HearingAidProcessIndicatorState.Failed,
-                ConnectedStatus => HearingAidProcessIndicatorState.Successful,
-                _ => HearingAidProcessIndicatorState.Default,
+                ConnectedStatus => HearingAidProcessIndicatorState.Success,
+                _ => HearingAidProcessIndicatorState.None,
             };
         /// <summary>
         /// Returns the indicator state for one side. A missing companion instrument counts as
@@ -42,7 +42,7 @@ namespace Syrora.OneApp.Module.PairingFlow.Core.Progress
             // A side with no status yet shows the neutral Default state instead of failing.
             if (currentStatus is null)
             {
-                return HearingAidProcessIndicatorState.Default;
+                return HearingAidProcessIndicatorState.None;
             }
 
             return GetHearingAidProcessIndicatorStateFromConnectionStatus(currentStatus);

@@ -7,6 +7,7 @@ namespace Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes
     {
         Hcp,
         EndUser,
-        EndUserAssistant = EndUser
+        EndUserAssistant = EndUser,
+        Remote = 2
     }
 }

@@ -125,7 +125,7 @@ internal class ProgramChangeChipCommandProcessor : OperationChipCommandProcessor
         // leaves listeners unnotified.
         async Task WriteBootScopeToRamAsync()
         {
-            var pointerVariable = context.MemoryMapContainer.Scope[ScopeTypes.User].ControlVector.Pointer.PointerVariable;
+            var pointerVariable = context.MemoryMapContainer.Scope[ScopeTypes.General].ControlVector.Pointer.PointerVariable;
             pointerVariable.SetEnumValue(bootScope);
             await context.ExecutionContext.WriteRamAsync(newProgramInfo.ProgramSlot, pointerVariable).ConfigureAwait(false);
 
@@ -305,13 +305,13 @@ internal class ProgramChangeChipCommandProcessor : OperationChipCommandProcessor
     }
 
     /// <summary>
-    /// The NVRAM write uses the "Fixed" user scope; reads use the default user scope.
+    /// The NVRAM write uses the "Fixed" general scope record; reads use the general scope.
     /// </summary>
     private static IVariable GetBootScopePointerVariable(IMemoryMapContainer container, bool nvram = false)
     {
         var bootScopeScope = nvram
-            ? container.Scope[ScopeTypes.User, "Fixed"]
-            : container.Scope[ScopeTypes.User];
+            ? container.Scope[ScopeTypes.General, "Fixed"]
+            : container.Scope[ScopeTypes.General];
 
         return bootScopeScope.ControlVector.Pointer.PointerVariable;
     }

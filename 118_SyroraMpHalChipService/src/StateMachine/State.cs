@@ -134,6 +134,14 @@ internal abstract class State
     protected Task ConnectInternalAsync(string serialNumber, SessionType sessionType, ConnectionOptions? connectionOptions)
     {
         Logger?.Debug(() => FormattableString.Invariant($"Connecting instrument {serialNumber} on port {Port} to session {sessionType} from state {GetType().Name}"));
+        // A caller that names the instrument connects only that one; callers that do not care pass no serial number.
+        if (!string.IsNullOrEmpty(serialNumber) && mediumSession.SessionData.DetectedInstruments.TryGetValue(Port, out var instrumentDetails)
+            && instrumentDetails.HiidData?.Properties?.TryGetValue("HIID.SerialNumbers.serial_number", out var detectedSerialNumber) == true
+            && !string.Equals(serialNumber, detectedSerialNumber?.ToString(), StringComparison.Ordinal))
+        {
+            throw new InvalidOperationException(FormattableString.Invariant($"Instrument {serialNumber} is not the one detected on port {Port} ({detectedSerialNumber})"));
+        }
+
         return TransitionAsync(sessionType, connectionOptions, null);
     }
 

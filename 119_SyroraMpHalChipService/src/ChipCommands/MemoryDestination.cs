@@ -21,7 +21,11 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         /// </summary>
         [EnumMember]
         VirtualRam,
-        Undefined = NotSpecified,
+        /// <summary>
+        /// The workflows' variable writes name no destination: each variable goes where it lives (runtime variables to
+        /// RAM, the others to NVRAM), as a RAM write does.
+        /// </summary>
+        Undefined = Ram,
         /// <summary>
         /// Effect writes (with or without scope records) go to RAM and NVRAM alike.
         /// </summary>

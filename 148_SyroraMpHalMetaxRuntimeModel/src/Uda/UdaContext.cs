@@ -40,6 +40,28 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Uda
                 return;
             }
 
+            // The HIID readers build a Version property from its register values (major, minor, revision), each an int,
+            // or one int vector; the register converter of a Version property gives either form.
+            if (string.Equals("opVersion", methodName, StringComparison.OrdinalIgnoreCase))
+            {
+                var parts = arguments.Length == 1 && arguments[0] is int[] vector ? vector : Array.ConvertAll(arguments, Convert.ToInt32);
+                handleAction(parts.Length switch
+                {
+                    1 => new Version(parts[0], 0),
+                    2 => new Version(parts[0], parts[1]),
+                    _ => new Version(parts[0], parts[1], parts[2]),
+                });
+                return;
+            }
+
+            // The HIID readers build a DateTime property from its register vector (year, month, day).
+            if (string.Equals("opDateTime", methodName, StringComparison.OrdinalIgnoreCase))
+            {
+                var parts = arguments.Length == 1 && arguments[0] is int[] date ? date : Array.ConvertAll(arguments, Convert.ToInt32);
+                handleAction(new DateTime(parts[0], parts[1], parts[2]));
+                return;
+            }
+
             throw new NotSupportedException($"The action '{methodName}' of step '{stepName}' (workflow '{WorkflowName}') is not known in this context.");
         }
 

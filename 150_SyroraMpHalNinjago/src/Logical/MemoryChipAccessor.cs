@@ -6,6 +6,8 @@ using System.Threading.Tasks;
 using Syrora.MpHal.MetaxRuntimeModel;
 using Syrora.MpHal.MetaxRuntimeModel.CommandMap;
 using Syrora.MpHal.MetaxRuntimeModel.Physical;
+using Syrora.MpHal.MetaxRuntimeModel.Util;
+using Syrora.MpHal.Ninjago.Logical.Interceptor;
 using Syrora.MpHal.Ninjago.Protocol;
 
 namespace Syrora.MpHal.Ninjago.Logical
@@ -19,11 +21,13 @@ namespace Syrora.MpHal.Ninjago.Logical
     {
         private readonly ICoreChipAccessor core;
         private readonly IEusCache eusCache = new EusCache();
+        private readonly IHICommandInterceptorProvider interceptorProvider;
         private ChipCache cache;
 
-        public MemoryChipAccessor(ICoreChipAccessor coreChipAccessor)
+        public MemoryChipAccessor(ICoreChipAccessor coreChipAccessor, IHICommandInterceptorProvider interceptorProvider = null)
         {
             core = coreChipAccessor ?? throw new ArgumentNullException(nameof(coreChipAccessor));
+            this.interceptorProvider = interceptorProvider;
         }
 
         /// <summary>Null until <see cref="InitializeAsync(IMemoryMapContainer)"/> has run.</summary>
@@ -108,7 +112,22 @@ namespace Syrora.MpHal.Ninjago.Logical
 
         public Task InitializeMinimalAsync() => core.InitializeMinimalAsync();
 
-        public Task ExecuteHICommandsAsync(params IHICommand[] commands) => core.ExecuteHICommandsAsync(commands);
+        /// <summary>
+        /// After the instrument ran the commands, the cache-aware interceptors of the commands bring the cache (once
+        /// there is one) in line with what the commands changed on the instrument (controlled state, sessions).
+        /// </summary>
+        public async Task ExecuteHICommandsAsync(params IHICommand[] commands)
+        {
+            await core.ExecuteHICommandsAsync(commands).ConfigureAwait(false);
+            var interceptors = cache == null ? [] : interceptorProvider?.GetHICommandInterceptors().OfType<IHICommandCacheAwareInterceptor>().ToArray() ?? [];
+            foreach (var command in commands)
+            {
+                foreach (var interceptor in interceptors.Where(i => i.CommandName == command.Name))
+                {
+                    interceptor.Execute(command, cache);
+                }
+            }
+        }
 
         public Task<bool> ResetInstrumentAsync(ResetType resetType = ResetType.SoftReset, bool waitForInstrumentReady = true)
             => core.ResetInstrumentAsync(resetType, waitForInstrumentReady);
@@ -154,7 +173,10 @@ namespace Syrora.MpHal.Ninjago.Logical
                 eusCache.AddOrUpdate(changedSettings);
             }
 
-            cache?.Apply(transactionVariables);
+            // Scope activations are commands to the instrument, not values of the memory map: the cache takes what they
+            // selected (the activated record's vector and the parent scope's pointer).
+            cache?.Apply(transactionVariables.Where(v => v is not ScopeSelectionVariable).ToArray());
+            cache?.UpdateAfterActivateControlVectors(transactionVariables.OfType<ScopeSelectionVariable>().Select(v => v.ToControlVectorActivationInfo()).ToArray());
         }
 
         public Task ReadAsync(params IVariable[] variables) => ReadAsync(null, variables);

@@ -36,9 +36,9 @@ internal class ResponseManagerCached : CachedServiceBase<IResponseManager>, IRes
 
 		if (cache.GetCachedData(
 				fittingSessionId: fittingSessionId,
-				definitions: responseDefinition,
+				responseDefinition: responseDefinition,
 				cachedData: out ResponseCurve[] cachedResponseCurves,
-				missingDefinitions: out var missingResponseDefinitions))
+				missingData: out var missingResponseDefinitions))
 		{
 			return cachedResponseCurves;
 		}

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 namespace Galmeria.Phoenix.Application.BusinessTierFacade.ApplicationCache
 {
     using Galmeria.Phoenix.BusinessLogic.SessionManager;
-    using Composition;
+    using Galmeria.Phoenix.Composition;
     using SessionManager = Galmeria.Phoenix.BusinessLogic.SessionManager.ISessionManager;
 
     /// <summary>
@@ -22,7 +22,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade.ApplicationCache
         /// </summary>
         [ImportingConstructor]
         public SessionManagerCached(
-            [Instance(key: "ServiceWrapperForCache")] Lazy<SessionManager> service,
+            [Instance("ServiceWrapperForCache")] Lazy<SessionManager> service,
             IApplicationCacheController cacheController)
             : base(service)
         {

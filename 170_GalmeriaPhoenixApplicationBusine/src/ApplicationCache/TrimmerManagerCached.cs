@@ -30,7 +30,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade.ApplicationCache
         [ImportingConstructor]
         public TrimmerManagerCached(
             IProgramManager programManager,
-            [Instance(key: "ServiceWrapperForCache")] Lazy<ITrimmerManager> service,
+            [Instance("ServiceWrapperForCache")] Lazy<ITrimmerManager> service,
             ITrimmerManagerCacheDataAccessor trimmerCache,
             [Instance(IsOptional = true)] ILogging<TrimmerManagerCached> logging = null
             )
@@ -73,7 +73,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade.ApplicationCache
             var newQueries = ReplaceActiveProgram(sessionId, queries);
             // A true return means every query was served from cache; otherwise cachedData holds
             // the partial hits and missingData the queries still to fetch.
-            if (trimmerCache.GetCacheData(sessionId, newQueries, out var cachedData, out var missingData))
+            if (trimmerCache.GetCacheData(sessionId, newQueries, out Trimmer[] cachedData, out var missingData))
             {
                 LogGetFromCache(queries);
                 return cachedData;
@@ -90,7 +90,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade.ApplicationCache
         public MatrixTrimmer[] GetMatrixTrimmers(string sessionId, string[] queries)
         {
             var newQueries = ReplaceActiveProgram(sessionId, queries);
-            if (trimmerCache.GetCacheData(sessionId, newQueries, out var cachedData, out var missingData))
+            if (trimmerCache.GetCacheData(sessionId, newQueries, out MatrixTrimmer[] cachedData, out var missingData))
             {
                 LogGetFromCache(queries);
                 return cachedData;
@@ -140,7 +140,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade.ApplicationCache
         public Trimmer[] GetPrescribedTrimmers(string sessionId, string[] queries)
         {
             var newQueries = ReplaceActiveProgram(sessionId, queries);
-            if (trimmerCache.GetCachePrescribedData(sessionId, newQueries, out var cachedData, out var missingData))
+            if (trimmerCache.GetCachePrescribedData(sessionId, newQueries, out Trimmer[] cachedData, out var missingData))
             {
                 LogGetFromCache(queries);
                 return cachedData;
@@ -153,7 +153,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade.ApplicationCache
         public MatrixTrimmer[] GetPrescribedMatrixTrimmers(string sessionId, string[] queries)
         {
             var newQueries = ReplaceActiveProgram(sessionId, queries);
-            if (trimmerCache.GetCachePrescribedData(sessionId, newQueries, out var cachedData, out var missingData))
+            if (trimmerCache.GetCachePrescribedData(sessionId, newQueries, out MatrixTrimmer[] cachedData, out var missingData))
             {
                 LogGetFromCache(queries);
                 return cachedData;

@@ -4,7 +4,7 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.BusinessLogic.MemoryDataManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.CoreContracts;
 
 namespace Galmeria.Phoenix.Application.BusinessTierFacade.Conditions
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Galmeria.Phoenix.Application.BusinessTierFacade.Fitting.Audiometry.AcsAudiometry;
+// using Galmeria.Phoenix.Application.BusinessTierFacade.Fitting.Audiometry.AcsAudiometry;
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.BusinessLogic.Office;

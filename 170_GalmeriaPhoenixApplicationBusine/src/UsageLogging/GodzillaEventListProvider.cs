@@ -13,7 +13,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade.UsageLogging
         /// Each name must be a full type name and each version must equal that event's
         /// EventVersion, or the two will not line up.
         /// </summary>
-        public IEnumerable<(string name, Version version)> GetWhitelistedEvents()
+        public IEnumerable<(string, Version)> GetWhitelistedEvents()
         {
             yield return ("Galmeria.Phoenix.Application.BusinessTierFacade.UsageLogging.NoahAudiogramDataChangedEvent", new Version(1, 0));
             yield return ("Galmeria.Phoenix.Application.BusinessTierFacade.UsageLogging.NoahClientDataChangedEvent", new Version(1, 0));

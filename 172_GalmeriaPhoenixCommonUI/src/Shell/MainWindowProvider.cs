@@ -10,6 +10,6 @@ namespace Galmeria.Phoenix.CommonUI.Shell
         /// A null main window gives null. A main window that is not an IPhoenixWindow throws
         /// InvalidCastException.
         /// </summary>
-        public IPhoenixWindow? MainWindow => (IPhoenixWindow)Application.Current.MainWindow;
+        public IPhoenixWindow? MainWindow => (IPhoenixWindow)System.Windows.Application.Current.MainWindow;
     }
 }

@@ -3,10 +3,12 @@ using System.Windows;
 using DryIoc;
 using Prism.Modularity;
 using Prism.Events;
+using IEventAggregator = Prism.Events.IEventAggregator;
 using Prism.Ioc;
 using Prism.Regions;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.FittingSoftware;
+using GodzillaEventListProvider = Galmeria.Phoenix.Application.FittingSoftware.GodzillaEventListProvider;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
 using Galmeria.Phoenix.BusinessLogic.Office;
@@ -175,10 +177,12 @@ public sealed class ContainerConfiguration
         new Prism.Regions.Behaviors.DelayedRegionCreationBehavior(r.Resolve<RegionAdapterMappings>()),
       Reuse.Transient);
 
+#if WINDOWS
     builder.RegisterDelegate<IApplicationResourcesProvider>(
       r =>
         new ApplicationResourcesProvider(r.Resolve<Lazy<ILogging<ApplicationResourcesProvider>>>()),
       Reuse.Singleton);
+#endif
 
     builder.RegisterDelegate(
       r =>

@@ -3,7 +3,7 @@ using System.Configuration;
 using System.Xml.Linq;
 using Syrora.MpConfig.Core;
 using Microsoft.Extensions.Logging;
-using Galmeria.Phoenix.Application.ApplicationCore.Augmentations;
+// using Galmeria.Phoenix.Application.ApplicationCore.Augmentations;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration;
 using Galmeria.Phoenix.Configuration.ComponentConfiguration;

@@ -14,6 +14,8 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         /// <summary>
         /// Indicates that gain adjustments are presented because of possible effect of real ears vs. 2cc coupler)
         /// </summary>
-        HighFrequencyHighGainAdjustment
+        HighFrequencyHighGainAdjustment,
+        HighFrequencyIssues = HighFrequencyHighGainAdjustment,
+        Occurred = 2
     }
 }

@@ -33,6 +33,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex
         /// <summary>
         ///     Eight weeks.
         /// </summary>
-        EightWeeks = 56
+        EightWeeks = 56,
+        Unlimited = 0
     }
 }

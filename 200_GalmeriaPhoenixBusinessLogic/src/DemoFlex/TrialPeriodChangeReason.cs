@@ -24,6 +24,9 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex
         ///     The trial period duration has been set due to patient change.
         /// </summary>
         PatientChanged,
-        User = Manual
+        User = Manual,
+        NewInstrumentConnect = 4,
+        NegativeTrialPeriodOnConnect = 5,
+        DifferentDemoUser = 6
     }
 }

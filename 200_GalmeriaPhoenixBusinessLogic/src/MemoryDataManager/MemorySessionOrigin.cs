@@ -15,5 +15,8 @@ namespace Galmeria.Phoenix.BusinessLogic.MemoryDataManager
         HearingInstrument,
         Unknown,
         Merge,
+        DataLogging = 4,
+        Logging = 5,
+        Download = 6
     }
 }

@@ -37,5 +37,8 @@ namespace Galmeria.Phoenix.BusinessLogic.CoreDump
         [EnumMember]
         EnrichedQueryable,
         UnitAndValue,
+        Text = 4,
+        Integer = 5,
+        Float = 6
     }
 }

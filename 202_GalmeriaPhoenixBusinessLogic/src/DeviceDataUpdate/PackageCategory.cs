@@ -11,5 +11,6 @@ namespace Galmeria.Phoenix.BusinessLogic.DeviceDataUpdate
         SpokenNotifications,
         SpokenNotification = SpokenNotifications,
         SpeakerLanguage = SpokenNotifications,
+        DeviceData = 1
     }
 }

@@ -39,7 +39,11 @@ namespace Galmeria.Phoenix.BusinessLogic.DeviceSimulation
         /// Unit for measuring the Just Noticeable Difference for Intensity (dB uN)
         /// </summary>
         [EnumMember(Value = "DBuN")]
-        DBuN
+        DBuN,
+        SoundPressureLevel = DBSPL,
+        Dbspl = DBSPL,
+        VoltageAfterHa = 2,
+        DbVs = 3
     }
 
     /// <summary>
@@ -58,6 +62,10 @@ namespace Galmeria.Phoenix.BusinessLogic.DeviceSimulation
         /// Sound signal
         /// </summary>
         [EnumMember]
-        Sinusoid
+        Sinusoid,
+        White = 2,
+        Pink = 3,
+        Inter = 4,
+        Intra = 5
     }
 }

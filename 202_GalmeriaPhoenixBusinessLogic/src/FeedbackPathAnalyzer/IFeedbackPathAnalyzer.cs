@@ -18,7 +18,8 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackPathAnalyzer
         /// The noise level is too high.
         /// </summary>
         [EnumMember]
-        TooHigh
+        TooHigh,
+        Quiet = 2
     }
 
     /// <summary>
@@ -53,6 +54,11 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackPathAnalyzer
         Bad,
         StimulusTooLoud,
         StimulusTooWeak,
+        FeedbackPathNotExamined = 7,
+        FeedbackPathEstimateConfident = 8,
+        FeedbackPathEstimateNotConfident = 9,
+        Accepted = 10,
+        Warning = 11
     }
 
     /// <summary>
@@ -95,5 +101,12 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackPathAnalyzer
         NotYetMeasured,
         Succeeded,
         Idle,
+        Failed = Failure,
+        Restarting = 10,
+        Stabilizing = 11,
+        Running = 12,
+        NotStarted = 13,
+        InProgress = 14,
+        Success = 15
     }
 }

@@ -34,6 +34,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Fitting
         None,
         // Options the hardware-abstraction facade maps to and from the HAL (h10b).
         ToCachedAndQuickSyncImage = 5, ToCachedImage = 6, ToHi = 7, ToQuickSyncImage = 8,
+        WithDeviceDataCacheSave = 9
     }
 
     /// <summary>

@@ -21,7 +21,9 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         [EnumMember]
         Interactive,
         None,
-        DisableCustomDspVerification = 3
+        DisableCustomDspVerification = 3,
+        Normal = Interactive,
+        ResetToFactorySettings = 4
     }
 
     /// <summary>
@@ -171,7 +173,16 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         ConnectedInstruments,
         FullScan,
         RescanChangesOnly = 4,
-        UpgradeRestore = 5
+        UpgradeRestore = 5,
+        AU = 6,
+        BLE = 7,
+        HID = 8,
+        Connect = 9,
+        Pair = 10,
+        FastMode = 11,
+        StandardMode = 12,
+        RemoteAssistance = 13,
+        UpdateCalibration = 14
     }
 
     /// <summary>
@@ -200,7 +211,9 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         NoInstrumentFound,
         LastInstrumentDetected,
         // Detection loop states the hardware-abstraction facade maps from the HAL (h10b).
-        NoDetectionLoopRunning = 5, DetectionLoopRunning = 6, DetectionLoopPaused = 7
+        NoDetectionLoopRunning = 5, DetectionLoopRunning = 6, DetectionLoopPaused = 7,
+        DetectionComplete = 8,
+        Ongoing = 9
     }
 
     /// <summary>
@@ -314,5 +327,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         NotReady = 1L << 19, Closed = 1L << 20, Closing = 1L << 21, Faulted = 1L << 22, Opened = 1L << 23, Opening = 1L << 24,
         FaultedModulesSkipped = 1L << 25, Faulting = 1L << 26, SimulationReady = 1L << 27, OtaStarted = 1L << 28, OtaFailed = 1L << 29,
         OtaFinished = 1L << 30, ReadyForSessionStart = 1L << 31, ApplicationIdle = 1L << 32,
+        // Flag names 211 uses (h10c).
+        BackgroundOperationsCompleted = 1L << 33, Flush1 = 1L << 34, Flush17 = 1L << 35, Flushed = 1L << 36, FlushedConfirmed = 1L << 37, FlushedThenParametersChangedThenFlushedAgain = 1L << 38, FlushingToDevice = 1L << 39, IsPaired = 1L << 40, LeakageLinkFaulty = 1L << 41, LinkStatus = 1L << 42, Linked = 1L << 43, NecLinkFaulty = 1L << 44, NotLinked = 1L << 45, PairFlush = 1L << 46, PairFlush17 = 1L << 47, PairStatus = 1L << 48, Unpaired = 1L << 49,
     }
 }

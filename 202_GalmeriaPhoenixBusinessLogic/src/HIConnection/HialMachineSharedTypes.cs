@@ -27,7 +27,10 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         /// This mode can only be used in the wireless scan command.
         /// </summary>
         [EnumMember]
-        Bonded
+        Bonded,
+        NotStarted = None,
+        Initialized = 3,
+        Completed = Bonded
     }
 
     /// <summary>
@@ -43,7 +46,9 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         /// <summary>
         /// The BLE device is disconnected.
         /// </summary>
-        Disconnected
+        Disconnected,
+        BleConnected = Connected,
+        BleDisconnected = Disconnected
     }
 
     /// <summary>
@@ -119,6 +124,20 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         /// <summary>
         /// (0x0D) Dongle  night out eBLE type.
         /// </summary>
-        EbleDongleNightOut = 0x0D
+        EbleDongleNightOut = 0x0D,
+        Unknown = 14,
+        Mobile = 15,
+        TwoLeftHIs = 16,
+        TwoRightHIs = 17,
+        LeftHI = 18,
+        RightHI = 19,
+        LeftEarbud = 20,
+        RightEarbud = 21,
+        LeftHiAndRightEarbud = 22,
+        LeftEarbudAndRightHi = 23,
+        TwoHIs = 24,
+        TwoEarbuds = 25,
+        Unclassified = 26,
+        ExternalDevice = 27
     }
 }

@@ -30,6 +30,13 @@ namespace Galmeria.Phoenix.BusinessLogic.MediumDetection
         /// </summary>
         [EnumMember]
         QuickScan,
+        Normal = 3,
+        Wireless = 4,
+        Wired = 5,
+        Full = FullScan,
+        Quick = QuickScan,
+        NormalScan = Normal,
+        Medium = 6
     }
 
     /// <summary>
@@ -54,7 +61,11 @@ namespace Galmeria.Phoenix.BusinessLogic.MediumDetection
         /// Event fired when the upgrade process fails.
         /// </summary>
         [EnumMember]
-        Failed
+        Failed,
+        FirmwareIsUpToDate = 3,
+        DownloadingFirmware = 4,
+        UpgradePerformed = 5,
+        Progress = 6
     }
 
     /// <summary>

@@ -21,5 +21,10 @@ namespace Galmeria.Phoenix.BusinessLogic.MediumDetection
         /// </summary>
         [EnumMember]
         Completed,
+        MediumInStandby = 2,
+        SearchingForMedium = 3,
+        Finished = Completed,
+        InProgress = Started,
+        NoConnection = 4
     }
 }

@@ -1,3 +1,4 @@
+using Syrora.AudiologyService;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager.BinauralConflicts

@@ -1,8 +1,8 @@
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.DetectConnectManagement;
+// using Galmeria.Phoenix.BusinessLogic.DetectConnectManagement;
 using Galmeria.Phoenix.BusinessLogic.UndoRedoStorage;
-using Galmeria.Phoenix.BusinessLogic.UndoRedoStorage.UndoRedoCommand;
+// using Galmeria.Phoenix.BusinessLogic.UndoRedoStorage.UndoRedoCommand;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager.SettingSelectionHandlers

@@ -163,7 +163,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager.SettingSelectionHa
 
             if (sessionChanges.SelectionChanged.Any(x => x))
             {
-                uiEvents.AddPostEvent(() => this.UiCallbacks.RaiseSelectionChanged(session.SessionId, sessionChanges.SelectionChanged.SidesWhere(true).ToArray()));
+                uiEvents.AddPostEvent(() => this.UiCallbacks.RaiseSelectionChanged(session.SessionId, sessionChanges.SelectionChanged.SidesWhere(changed => changed).ToArray()));
             }
         }
 

@@ -3,7 +3,7 @@ using System.Linq;
 
 using Galmeria.Phoenix.Composition;
 
-using Galmeria.Phoenix.BusinessLogic.MetaData;
+// using Galmeria.Phoenix.BusinessLogic.MetaData;
 using Galmeria.Phoenix.BusinessLogic.SelectionEngine;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.BusinessLogic.UndoRedoStorage;

@@ -11,7 +11,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.RealEarMeasu
 	using BusinessLogic.HardwareAbstractionFacade;
 	using BusinessLogic.HIConnection;
 	using BusinessLogic.SessionStorage;
-	using Phoenix.Core;
+	// using Phoenix.Core;
 	using Galmeria.Phoenix.BusinessLogic.EventBroker;
 
 	/// <summary>

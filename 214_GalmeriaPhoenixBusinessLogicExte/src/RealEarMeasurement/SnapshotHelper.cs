@@ -4,7 +4,7 @@ using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.RealEarMeasurement;
 using Galmeria.Phoenix.BusinessLogic.TrimmerEngine;
-using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.CompensationModeHandling;
+// using Galmeria.Phoenix.BusinessLogic.TrimmerEngine.CompensationModeHandling;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.RealEarMeasurement;

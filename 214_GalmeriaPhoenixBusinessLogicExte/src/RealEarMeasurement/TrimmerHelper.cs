@@ -74,11 +74,11 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.RealEarMeasu
             
             string programSlotString = string.Empty;
             // Only program-scoped trimmers get a program segment. ProgramSlot.HI stands for all
-            // programs and becomes the wildcard; any other slot uses its enum name.
+            // programs and becomes the wildcard; any other slot uses the name the locators read.
             if (remTrimmer.TrimmerScope == "Program")
             {
                 programSlotString = prefix;
-                programSlotString += programSlot == ProgramSlot.HI ? "*" : programSlot.ToString(); //All programs
+                programSlotString += programSlot == ProgramSlot.HI ? "*" : programSlot.ToLocatorName(); //All programs
             }
             return programSlotString;
         }

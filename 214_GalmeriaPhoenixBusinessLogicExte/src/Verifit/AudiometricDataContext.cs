@@ -1,5 +1,5 @@
 using System.Linq;
-using Syrora.AudiologyService.Contracts;
+// using Syrora.AudiologyService.Contracts;
 using Syrora.MpConfig;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.RealEarEngine;

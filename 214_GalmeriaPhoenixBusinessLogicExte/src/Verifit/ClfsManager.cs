@@ -12,7 +12,7 @@ using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using static Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit.Converters.VerifitConverter;
 using Level = Galmeria.Phoenix.BusinessLogic.Level;

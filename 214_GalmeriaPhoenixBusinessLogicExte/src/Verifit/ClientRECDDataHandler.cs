@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Syrora.MpConfig.Contracts;
+// using Syrora.MpConfig.Contracts;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
+using Phoenix.Serialize;
 using Galmeria.Phoenix.BusinessLogic.MeasurementDataEngine;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.Composition;

@@ -2,13 +2,14 @@ using System;
 using System.Linq;
 using System.Net;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
+using Phoenix.Serialize;
 using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
 using Galmeria.Phoenix.BusinessLogic.AutoFit;
 using Galmeria.Phoenix.BusinessLogic.AutoFitEngine;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Diagnostics;
+// using Galmeria.Phoenix.Diagnostics;
 using Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager;
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit

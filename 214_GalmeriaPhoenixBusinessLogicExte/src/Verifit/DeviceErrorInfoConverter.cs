@@ -1,3 +1,4 @@
+using Phoenix.Serialize;
 using Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager;
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit

@@ -18,7 +18,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
     /// gets its own context.
     /// </summary>
     [Export(new[] { typeof(SessionDataContext) }, IsSingleton = false)]
-    internal class SessionDataContext : SessionDataContextBase, ISessionDataContext
+    internal partial class SessionDataContext : SessionDataContextBase, ISessionDataContext
     {
         private readonly IFittingManagerFacade fittingManagerFacade;
         private readonly IInstrumentPrintDataProvider instrumentPrintDataProvider;

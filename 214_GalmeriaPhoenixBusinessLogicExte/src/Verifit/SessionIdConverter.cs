@@ -4,7 +4,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
     {
         const string ClfsSessionPrefix = "Clfs.";
 
-        public static string GetClfsSessionId(string fittingSessionId) => ClfsSessionPrefix + fittingSessionId;
+        public static string GetClfsSessionId(this string fittingSessionId) => ClfsSessionPrefix + fittingSessionId;
 
         public static string GetFittingSessionId(string clfsSessionId)
         {

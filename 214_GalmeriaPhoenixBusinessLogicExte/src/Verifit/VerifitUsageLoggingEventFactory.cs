@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit;
-using Galmeria.Phoenix.BusinessLogic.ExternalTrimmerManager;
+// using Galmeria.Phoenix.BusinessLogic.ExternalTrimmerManager;
 using Galmeria.Phoenix.BusinessLogic.RealEarEngine;
 using Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager;
 
@@ -12,7 +12,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
     /// Builds usage-logging events for the real-ear measurement link from configuration, applied
     /// sides and session data.
     /// </summary>
-    public static class VerifitUsageLoggingEventFactory
+    public static partial class VerifitUsageLoggingEventFactory
     {
         public static UsageLoggingEventBase CreateMeasurementEvent(
             string sessionId,

@@ -11,6 +11,10 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex
 
         public string SerialNumber { get; set; }
 
+        public bool PackageAvailable { get; set; }
+
+        public bool OneSideUpdatePossible { get; set; }
+
         public string SoftwareRevisionString { get; set; }
 
         public List<TechLevelFeatureDetail> TechLevelDetails { get; set; }

@@ -1,4 +1,4 @@
-using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
+// using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription.Base.Exceptions;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription
 {

@@ -1,5 +1,5 @@
 using System;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription
 {

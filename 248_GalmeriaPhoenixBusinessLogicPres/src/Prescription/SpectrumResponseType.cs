@@ -10,6 +10,8 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription
         /// </summary>
         Spectrum,
         PSD,
-        Gain
+        Gain,
+        // Names callers use (h8c)
+        Linear,
     }
 }

@@ -1,8 +1,8 @@
-using Syrora.AudiologyService.Contracts;
+// using Syrora.AudiologyService.Contracts;
 using Syrora.MpConfig;
 using System.Collections.Generic;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription
 {

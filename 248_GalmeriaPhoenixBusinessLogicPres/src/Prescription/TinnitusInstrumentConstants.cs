@@ -1,6 +1,6 @@
 using Syrora.MpConfig;
 using System;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicSharedTypes;
 using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription

@@ -87,7 +87,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
                 TransferredTrimmer.NewTrimmer = trimmerPathMapping.Target;
                 TransferredTrimmer.OldFeatureName = featureName;
                 TransferredTrimmer.NewFeatureName = featureName;
-                TransferInternal(sourceSessionData, targetSessionData, side, programScope: programScope);
+                TransferInternal(sourceSessionData, targetSessionData, side, programScope);
             }
         }
 

@@ -21,7 +21,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
         {
             // The default is a single transfer using whatever TransferredTrimmer holds. Subclasses
             // that set it once in their constructor need nothing more.
-            TransferInternal(sourceSessionData, targetSessionData, side, programScope: programScope);
+            TransferInternal(sourceSessionData, targetSessionData, side, programScope);
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
             TrimmerLocator[] locators = GetElementLocators(sessionData, explicitTrimmerPath, programId, side);
 
             TrimmerParameter trimmerParameter = new TrimmerParameter(sessionData);
-            TrimmerQueryResult result = trimmerEngine.GetTrimmers(trimmerParameter, locators);
+            Trimmer[] result = trimmerEngine.GetTrimmers(trimmerParameter, locators);
 
             return result.FirstOrDefault();
         }
@@ -400,7 +400,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
         private MatrixTrimmer? GetMatrixTrimmer(SessionData sessionData, TrimmerLocator[] locators)
         {
             TrimmerParameter parameter = new TrimmerParameter(sessionData);
-            MatrixTrimmerQueryResult result = trimmerEngine.GetMatrixTrimmers(parameter, locators);
+            MatrixTrimmer[] result = trimmerEngine.GetMatrixTrimmers(parameter, locators);
             return result.FirstOrDefault();
         }
     }

@@ -3,7 +3,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
     using System;
     using System.Linq;
     // using BusinessLogicCore;
-    using global::Phoenix.CoreContracts.Extensions;
+    // using global::Phoenix.CoreContracts.Extensions;
     using Interfaces;
     // using ProgramEngineInterface;
 

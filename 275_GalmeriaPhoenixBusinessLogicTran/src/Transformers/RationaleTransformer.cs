@@ -2,7 +2,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
 {
     using System;
     using System.Linq;
-    using global::Phoenix.CoreContracts.Extensions;
+    // using global::Phoenix.CoreContracts.Extensions;
     using Composition;
     // using BusinessLogicCore;
     using Interfaces;

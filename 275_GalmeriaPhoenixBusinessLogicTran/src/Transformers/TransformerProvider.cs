@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-// using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Configuration;
+using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Configuration;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.CustomExceptions;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Interfaces;
 using Galmeria.Phoenix.Composition;

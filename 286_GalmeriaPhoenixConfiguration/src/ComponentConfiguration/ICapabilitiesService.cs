@@ -13,7 +13,7 @@ namespace Galmeria.Phoenix.Configuration.ComponentConfiguration
 		/// </summary>
 		Task<ServiceResponse<T>> GetCapability<T>(string capability, object additionalParams = null) where T : class;
 
-		Task RegisterCapability(string capability, System.Version version, object additionalParams = null);
+		Task RegisterCapability(string id, System.Version version, object parameters = null);
 
 		Task SetDefaultCountry(string country);
 

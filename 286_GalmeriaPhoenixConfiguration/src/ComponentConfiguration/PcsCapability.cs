@@ -9,6 +9,11 @@ namespace Galmeria.Phoenix.Configuration.ComponentConfiguration
 	/// </summary>
 	public class PcsCapability
 	{
+		/// <summary>
+		/// The name the capability is registered and fetched under.
+		/// </summary>
+		public const string CapabilityName = "ProductConfigurationService";
+
 		public string baseUrl;
 		public string clientSecret;
 	}

@@ -23,13 +23,27 @@ public class ExportAttribute : Attribute
     /// <summary>
     /// Gets the services types, the target service will be exported as.
     /// </summary>
-    public Type[] ServiceTypes { get; }
+    public Type[] ServiceTypes { get; private set; }
+
+    /// <summary>
+    /// Gets or sets the service types the target class is exported as (the named-argument form).
+    /// </summary>
+    public Type[] Implements { get => ServiceTypes; set => ServiceTypes = value; }
 
     /// <summary>
     /// Gets or sets a value indicating whether the service type is a singleton service.
     /// If <see cref="IsSingleton"/> is false, the service instance is transient.
     /// </summary>
     public bool IsSingleton { get; set; } = false;
+
+    /// <summary>
+    /// Create an instance whose service types are given by <see cref="Implements"/>; without them the class is
+    /// exported as itself only.
+    /// </summary>
+    public ExportAttribute()
+    {
+        ServiceTypes = Array.Empty<Type>();
+    }
 
     /// <summary>
     /// Create an instance of the <see cref="ExportAttribute"/> class with the <paramref name="serviceTypes"/> param.

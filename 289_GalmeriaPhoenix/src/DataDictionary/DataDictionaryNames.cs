@@ -12,6 +12,12 @@ public static class DataDictionaryPurpose
 /// <summary>
 /// The values of <see cref="DataDictionaryAttribute.Service"/>: the service the data is sent to.
 /// </summary>
+public static class DataInterfaceType
+{
+    public const string Data = DataDictionaryPurpose.Data;
+    public const string Event = DataDictionaryPurpose.Event;
+}
+
 public static class ServiceType
 {
     public const string Godzilla = "Godzilla";

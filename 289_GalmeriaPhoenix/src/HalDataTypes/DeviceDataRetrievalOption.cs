@@ -23,4 +23,6 @@ public enum DeviceDataRetrievalOption
     None,
     // Options the hardware-abstraction facade maps to the HAL (h10b).
     Cached = 3, FromDevice = 4,
+    ForceFromHi = FromDevice,
+    ForceFromCache = Cached
 }

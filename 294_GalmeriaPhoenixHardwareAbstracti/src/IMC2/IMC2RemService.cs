@@ -528,6 +528,18 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2
                 .ToArray();
         }
 
+        public RemCouplerType[] GetCCouplerCodes()
+        {
+            if (remServiceCallback == null)
+            {
+                return [];
+            }
+
+            // As the measurement types: the module reports its coupler codes as numbers of RemCouplerType.
+            imc2Service.GetCCouplerCodes(out object couplerCodes);
+            return (couplerCodes as CouplerCodes?)?.Codes?.Select(c => (RemCouplerType)c).ToArray();
+        }
+
         public RemMeasurementType[] GetCMeasTypes()
         {
             if (remServiceCallback == null)

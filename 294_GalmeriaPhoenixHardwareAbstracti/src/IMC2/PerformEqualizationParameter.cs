@@ -9,6 +9,8 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2
     public enum PerformEqualizationParameter
     {
         PerformInSituCalibrationIsEnabled,
-        PerformInSituCalibrationIsDisabled
+        PerformInSituCalibrationIsDisabled,
+        EqualizationNormal = PerformInSituCalibrationIsEnabled,
+        EqualizationSuppressed = PerformInSituCalibrationIsDisabled
     }
 }

@@ -8,5 +8,15 @@ public enum ModuleActivationStatus
     Deactivated,
     Activated,
     ModuleIsAlreadyRunning,
-    ErrorOccurred
+    ErrorOccurred,
+    AlreadyRunning = ModuleIsAlreadyRunning,
+    MODULE_ALREADY_RUNNING = ModuleIsAlreadyRunning,
+    Error = ErrorOccurred,
+    MODULE_ERRORED = ErrorOccurred,
+    ActivationError = 4,
+    AlreadyActive = 5,
+    MODULE_ACTIVE_ALREADY = AlreadyActive,
+    // The names the bootstrapper's OfficeToRemAdapter returns for a launched / an already running IMC module.
+    Success = Activated,
+    AlreadyBlocked = ModuleIsAlreadyRunning
 }

@@ -55,7 +55,8 @@ public enum SensorExecutionMode
 {
     Sequential,
     Parallel,
-    Concurrent
+    Concurrent,
+    OneOff
 }
 
 /// <param name="Name">The step's name.</param>

@@ -81,6 +81,8 @@ public interface IConsentDefinitionProvider
 
     IPersonalConsentDefinition RemoteFittingConsent { get; }
 
+    IPersonalConsentDefinition MarketingConsent { get; }
+
     ILocalSettingConsentDefinition FiftyPercentBatteryNotificationConsent { get; }
 
     ILocalSettingConsentDefinition ThirtyPercentBatteryNotificationConsent { get; }

@@ -38,6 +38,18 @@ namespace ReactiveUI.Fody.Helpers
             return result;
         }
 
+        /// <summary>
+        /// The form without an initial value (the property starts at default).
+        /// </summary>
+        public static ObservableAsPropertyHelper<TRet> ToPropertyEx<TObj, TRet>(
+            this IObservable<TRet> item,
+            TObj source,
+            Expression<Func<TObj, TRet>> property,
+            bool deferSubscription,
+            IScheduler? scheduler = null)
+            where TObj : ReactiveObject
+            => item.ToPropertyEx(source, property, default!, deferSubscription, scheduler);
+
         private static FieldInfo FindHelperField(Type type, string propertyName)
         {
             for (var current = type; current != null; current = current.BaseType)

@@ -18,5 +18,19 @@ public enum StreamingDeviceType
     Eble = 10,
     EbleDongle = 11,
     EbleDongleEpos = 12,
-    EbleDongleNightOut = 13
+    EbleDongleNightOut = 13,
+    A2DP = 14,
+    AAPBLE = 15,
+    AGFP = 16,
+    AGFPAndAAPPreferAAP = 17,
+    AGFPAndAAPPreferEFP = 18,
+    AGFPAndMFiPreferEFP = 19,
+    AGFPAndMFiPreferMFI = 20,
+    ASAiAP = 21,
+    DFUBLE = 22,
+    HashBasedBondingEncrypted = 23,
+    HashBasedBondingUnencrypted = 24,
+    IAP = 25,
+    MFi = 26,
+    PsKey = 27
 }

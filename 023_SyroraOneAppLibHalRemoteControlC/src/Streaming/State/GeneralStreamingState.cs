@@ -35,6 +35,11 @@ public sealed record GeneralStreamingState(StreamingState? Left, StreamingState?
 public static class GeneralStreamingStateExtensions
 {
     /// <summary>
+    /// A disconnected side has no state (null).
+    /// </summary>
+    public static bool AtLeastOneSideIsConnected(this GeneralStreamingState state) => state.Left != null || state.Right != null;
+
+    /// <summary>
     /// Idle states count as active here, so AudioIdle on one ear makes this true.
     /// </summary>
     public static bool IsAnyStreamingActiveOnAnySide(this GeneralStreamingState model) =>

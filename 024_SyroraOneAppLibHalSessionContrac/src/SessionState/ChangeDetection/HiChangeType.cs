@@ -8,5 +8,6 @@ public enum HiChangeType
     None,
     Unpaired,
     NewPairing,
-    NewFitting
+    NewFitting,
+    Connection = 4
 }

@@ -7,6 +7,10 @@ namespace Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus
         /// </summary>
         Detecting = 0,
         DetectingLongRunning = 1,
-        Connecting = 2
+        Connecting = 2,
+        NotStarted = 3,
+        WaitingToPair = 4,
+        Automatic = 5,
+        ConnectingLeftAndRight = 6
     }
 }

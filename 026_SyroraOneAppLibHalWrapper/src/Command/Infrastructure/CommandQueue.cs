@@ -117,12 +117,12 @@ internal sealed class CommandQueue : ICommandQueue, IAsyncDisposable
         using var sensor = _performanceMeasurementService.StartMeasurement($"Tech.HALCommand.{wrappedCommand.CommandName}");
         try
         {
-            _appLogger.LogOperationStarted(commandName: wrappedCommand.CommandName);
+            _appLogger.LogOperationStarted(caller: wrappedCommand.CommandName);
 
             await wrappedCommand.ExecuteAsync().ConfigureAwait(false);
 
             wrappedCommand.SetCompleted();
-            _appLogger.LogOperationSucceeded(commandName: wrappedCommand.CommandName);
+            _appLogger.LogOperationSucceeded(caller: wrappedCommand.CommandName);
             sensor.Finish();
         }
         catch (Exception e)
@@ -130,7 +130,7 @@ internal sealed class CommandQueue : ICommandQueue, IAsyncDisposable
             // Exceptions never escape, so one failing command in a bundle does not fault
             // Task.WhenAll for the others.
             wrappedCommand.SetFailed(e);
-            _appLogger.LogOperationFailed(e, commandName: wrappedCommand.CommandName);
+            _appLogger.LogOperationFailed(e, caller: wrappedCommand.CommandName);
         }
     }
 }

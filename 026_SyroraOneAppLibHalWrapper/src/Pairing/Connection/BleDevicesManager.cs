@@ -58,7 +58,7 @@ public sealed class BleDevicesManager : IBleDevicesManager
 
     public void UnsubscribeFromBleEvents(string port)
     {
-        _connectionManager.StopBleReconnection(_sessionStateTracker.CurrentState.SessionId, port);
+        _connectionManager.StopBleReconnection(_sessionStateTracker.CurrentState.SessionId, [port]);
     }
 
     public async Task<string[]> GetBleConnectedPortsAsync()
@@ -132,7 +132,7 @@ public sealed class BleDevicesManager : IBleDevicesManager
     private BleReconnectionStrategy GetInstrumentBleReconnectionStrategy(IHearingInstrument hearingInstrument)
     {
         var result = GetBleReconnectionStrategy();
-        if (result == BleReconnectionStrategy.UndecidedDuringSearch || result == BleReconnectionStrategy.Explicit)
+        if (result == BleReconnectionStrategy.Undefined || result == BleReconnectionStrategy.Explicit)
         {
             var instrumentStrategy = _bleStrategyStorage.GetInstrumentBleReconnectionStrategy(hearingInstrument);
             if (instrumentStrategy != result)

@@ -26,7 +26,7 @@ public sealed class BleReconnectionStrategyStorage : IBleReconnectionStrategySto
         // returns the state to undecided. Parsing ignores case.
         if (!Enum.TryParse(strategyString, ignoreCase: true, out BleReconnectionStrategy result))
         {
-            result = BleReconnectionStrategy.UndecidedDuringSearch;
+            result = BleReconnectionStrategy.Undefined;
         }
 
         return result;

@@ -182,7 +182,7 @@ internal sealed class HiConnectionMonitor : IConnectionMonitor
         {
             BondingState.Bonded => new HiBondedEvent(session, port),
             BondingState.Bonding => new HiBondingEvent(session, port),
-            BondingState.NotBonded => new HiNotBondedEvent(session, port),
+            BondingState.None => new HiNotBondedEvent(session, port),
             _ => null
         };
     }

@@ -98,7 +98,7 @@ internal sealed class PairingManager(
 
     public Task ReinitializeSessionAsync()
     {
-        return executor.ExecuteStateChangingCommand<Session.Infrastructure.Commands.IReinitializeSessionCommand>();
+        return executor.ExecuteStateChangingCommand<Session.Infrastructure.Commands.IReinitializeSessionCommand, System.Reactive.Unit>(System.Reactive.Unit.Default);
     }
 
     public Task<InstrumentsGroup> LoadSessionFromCacheAsync()
@@ -141,7 +141,7 @@ internal sealed class PairingManager(
     /// An empty cache counts as no match, so with permission granted and a session id set, the
     /// caller is told to unpair.
     /// </summary>
-    private async Task<bool> AnyBleConnectedDevicesMatchCached()
+    public async Task<bool> AnyBleConnectedDevicesMatchCached()
     {
         var cachedDevices = await LoadSessionFromCacheAsync();
         if (cachedDevices.HasAnyHi is false)

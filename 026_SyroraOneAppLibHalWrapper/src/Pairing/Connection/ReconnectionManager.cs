@@ -1,3 +1,4 @@
+using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.Hal.Pairing.Contracts;
 using Syrora.OneApp.Lib.Hal.Pairing.Contracts.HiValidation;
@@ -314,7 +315,7 @@ internal sealed class ReconnectionManager : IReconnectionManager
         var isHdGen5OrAbove = firstInstrument.FirmwareData.HdGenerationVersion != null &&
             firstInstrument.FirmwareData.HdGenerationVersion >= _utlHdGenerationVersion;
 
-        return isHdGen5OrAbove ? HearingAidProtocol.Gaia : HearingAidProtocol.Utl;
+        return isHdGen5OrAbove ? HearingAidProtocol.Gaia : HearingAidProtocol.UTL;
     }
 
     private async Task DetectAndReconnectRemainingPortsAsync(
@@ -436,7 +437,7 @@ internal sealed class ReconnectionManager : IReconnectionManager
         // the session or the cache also blocks the connection.
         if(ValidateBrandAndGeneration(mergedGroup))
         {
-            await UpdateConnectingStateAsync(connectableInstruments.GetHiPorts(), HiStatus.ConnectingProgress.Connecting);
+            await UpdateConnectingStateAsync(connectableInstruments.GetHiPorts(), ConnectingProgress.Connecting);
             await SaveAndSelectInstrumentsAsync(mergedGroup);
             await _pairingManager.ReconnectHearingInstrumentsAsync(connectableInstruments, cancellationToken);
         }
@@ -452,7 +453,7 @@ internal sealed class ReconnectionManager : IReconnectionManager
 
         if (ValidateBrandAndGeneration(mergedGroup))
         {
-            await UpdateConnectingStateAsync(connectableInstruments.GetHiPorts(), HiStatus.ConnectingProgress.Connecting);
+            await UpdateConnectingStateAsync(connectableInstruments.GetHiPorts(), ConnectingProgress.Connecting);
             await SaveAndSelectInstrumentsAsync(mergedGroup);
             await _reconnectionStrategy.SetReconnectedStateAsync(connectableInstruments, cancellationToken);
         }
@@ -482,7 +483,7 @@ internal sealed class ReconnectionManager : IReconnectionManager
         string[] ports,
         CancellationToken cancellationToken)
     {
-        await UpdateConnectingStateAsync(ports, HiStatus.ConnectingProgress.Detecting);
+        await UpdateConnectingStateAsync(ports, ConnectingProgress.Detecting);
 
         // The delay only decides when to show extended progress and never stops the work. With the
         // default 5 seconds, a detection that takes 7 seconds moves the ports from Detecting to
@@ -496,7 +497,7 @@ internal sealed class ReconnectionManager : IReconnectionManager
         // progress is not reported for work that is already done.
         if (completedTask == delayTask && !workTask.IsCompleted)
         {
-            await UpdateConnectingStateAsync(ports, HiStatus.ConnectingProgress.DetectingExtended);
+            await UpdateConnectingStateAsync(ports, ConnectingProgress.DetectingLongRunning);
         }
 
         // A cancelled token completes the delay as cancelled, so this throws before awaiting work
@@ -523,7 +524,7 @@ internal sealed class ReconnectionManager : IReconnectionManager
         return connectableInstruments;
     }
 
-    private Task UpdateConnectingStateAsync(string[] ports, HiStatus.ConnectingProgress progress)
+    private Task UpdateConnectingStateAsync(string[] ports, ConnectingProgress progress)
     {
         return _reconnectionStrategy.SetConnectingStateAsync(ports, progress);
     }
@@ -537,10 +538,10 @@ internal sealed class ReconnectionManager : IReconnectionManager
     private async Task<InstrumentsGroup> MergeWithSessionAndCachedInstrumentGroupAsync(
         InstrumentsGroup detectedInstruments)
     {
-        var sessionLeft = _sessionStateTracker.CurrentState.LeftConnectionStatus.Is<HiStatus.ConnectedStatus>()
+        var sessionLeft = _sessionStateTracker.CurrentState.LeftConnectionStatus.Is<ConnectedStatus>()
             ? _sessionStateTracker.CurrentState.SelectedHearingInstruments.Left : null;
 
-        var sessionRight = _sessionStateTracker.CurrentState.RightConnectionStatus.Is<HiStatus.ConnectedStatus>()
+        var sessionRight = _sessionStateTracker.CurrentState.RightConnectionStatus.Is<ConnectedStatus>()
             ? _sessionStateTracker.CurrentState.SelectedHearingInstruments.Right : null;
 
         var cachedInstrumentsGroup = await _pairingManager.LoadSessionFromCacheAsync();

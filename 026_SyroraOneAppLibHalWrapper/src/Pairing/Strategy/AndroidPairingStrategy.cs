@@ -35,7 +35,7 @@ internal sealed class AndroidPairingStrategy : PairingStrategyBase
         var detectResult = await _executor.ExecuteAsync<IDetectCommand, System.Reactive.Unit, InstrumentsGroup>(System.Reactive.Unit.Default, cancellationToken);
 
         // Any result type other than Finished, including a cancelled one, is reported as null.
-        return detectResult.ResultType == CommandResult<InstrumentsGroup>.Type.Finished ? detectResult.Result : null;
+        return detectResult.ResultType == ResultType.Success ? detectResult.Result : null;
     }
 
     public override async Task ConnectHearingInstrumentsAsync(InstrumentsGroup? detectedInstruments, CancellationToken cancellationToken)

@@ -48,7 +48,7 @@ public sealed partial class IosPairingStrategy : PairingStrategyBase
         var result = await _executor.ExecuteAsync<IDirectDetectCommand, DirectDetectCommandParameters, IEnumerable<InstrumentsGroup>>(directDetectCommandParameters, cancellationToken);
 
         // Any result type other than Success is treated as nothing detected.
-        return result.ResultType == CommandResultType.Success ? result.Result : null;
+        return result.ResultType == ResultType.Success ? result.Result : null;
     }
 
     public override async Task ConnectHearingInstrumentsAsync(

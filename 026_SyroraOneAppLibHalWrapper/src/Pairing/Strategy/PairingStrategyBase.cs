@@ -63,10 +63,14 @@ public abstract class PairingStrategyBase(
         return _bleDevicesManager.SubscribeToBleEvents(null);
     }
 
-    public abstract bool IsAnyBleConnectedDevicesCached(
+    /// <summary>
+    /// True when any port in bleConnectedDevices belongs to the cached group, so reconnection can
+    /// use the cache.
+    /// </summary>
+    public virtual bool IsAnyBleConnectedDevicesCached(
         InstrumentsGroup cachedDevices,
         string[] bleConnectedDevices
-    );
+    ) => cachedDevices is not null && cachedDevices.GetHiPorts().Intersect(bleConnectedDevices).Any();
 
     protected Task<string[]> GetBleConnectedPorts()
     {

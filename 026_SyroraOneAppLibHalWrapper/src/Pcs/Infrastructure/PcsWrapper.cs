@@ -28,6 +28,12 @@ internal sealed class PcsWrapper : IPcsWrapper
         _logger = logger;
     }
     
+    public Task<bool> DownloadHiidPackage()
+    {
+        return RunOperation(() => _hiidPackageUpdater.CheckForHiidPackageUpdates(),
+            result => result.Result.All(package => package.Status == PackageAvailabilityStatus.Ok));
+    }
+
     public Task<bool> DownloadReleasePackage(uint genericModelUid, Version releasePackageVersion)
     {
         return RunOperation(() =>

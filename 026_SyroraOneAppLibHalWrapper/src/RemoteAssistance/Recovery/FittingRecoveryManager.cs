@@ -89,9 +89,9 @@ public sealed class FittingRecoveryManager : IFittingRecoveryManager
         {
             _logger.Debug("Starting recovery process for instrument with port {Port} and side: {Side}", hi.Port, hi.Side);
             var recoveryResult = await _commandExecutor.ExecuteAsync<IFittingRecoveryCommand, IHearingInstrument>(hi);
-            var recoveryState = recoveryResult.ResultType == CommandResultType.Success 
-                ? HiRecoveryState.RecoverySucceeded 
-                : HiRecoveryState.RecoveryFailed;
+            var recoveryState = recoveryResult.ResultType == ResultType.Success 
+                ? HiRecoveryState.Success 
+                : HiRecoveryState.Fail;
             
             _logger.Debug("Recovery result: {ResultType} for {Side} HI with port: {Port}", recoveryResult.ResultType.ToString(), hi.Side, hi.Port);
             UpdateRecoveryState(recoveryState, hi.Side);
@@ -101,7 +101,7 @@ public sealed class FittingRecoveryManager : IFittingRecoveryManager
     private void UpdateRecoveryState(HiRecoveryState state, InternalFramework.Side side)
     {
         // Any side that is not LEFT is written as the right side.
-        if (side == InternalFramework.Side.LEFT)
+        if (side == InternalFramework.Side.Left)
         {
             _currentRecoveryState.LeftHiRecoveryState = state;
         }
@@ -124,13 +124,13 @@ public sealed class FittingRecoveryManager : IFittingRecoveryManager
 
         var instruments = instrumentsToRecovery.ToList();
 
-        _currentRecoveryState.LeftHiRecoveryState = instruments.Exists(x => x.Side == InternalFramework.Side.LEFT) 
-            ? HiRecoveryState.RecoveryStarted 
-            : HiRecoveryState.NotApplicableForRecovery;
+        _currentRecoveryState.LeftHiRecoveryState = instruments.Exists(x => x.Side == InternalFramework.Side.Left) 
+            ? HiRecoveryState.InProgress 
+            : HiRecoveryState.None;
 
-        _currentRecoveryState.RightHiRecoveryState = instruments.Exists(x => x.Side == InternalFramework.Side.RIGHT) 
-            ? HiRecoveryState.RecoveryStarted 
-            : HiRecoveryState.NotApplicableForRecovery;
+        _currentRecoveryState.RightHiRecoveryState = instruments.Exists(x => x.Side == InternalFramework.Side.Right) 
+            ? HiRecoveryState.InProgress 
+            : HiRecoveryState.None;
 
         HandleInitialState();
         NotifyAboutNewState();
@@ -179,26 +179,26 @@ public sealed class FittingRecoveryManager : IFittingRecoveryManager
     
     private void ResetRecoveryStateInProgressToFailed()
     {
-        if (_currentRecoveryState.LeftHiRecoveryState == HiRecoveryState.RecoveryStarted)
+        if (_currentRecoveryState.LeftHiRecoveryState == HiRecoveryState.InProgress)
         {
-            _currentRecoveryState.LeftHiRecoveryState = HiRecoveryState.RecoveryFailed;
+            _currentRecoveryState.LeftHiRecoveryState = HiRecoveryState.Fail;
         }
-        if (_currentRecoveryState.RightHiRecoveryState == HiRecoveryState.RecoveryStarted)
+        if (_currentRecoveryState.RightHiRecoveryState == HiRecoveryState.InProgress)
         {
-            _currentRecoveryState.RightHiRecoveryState = HiRecoveryState.RecoveryFailed;
+            _currentRecoveryState.RightHiRecoveryState = HiRecoveryState.Fail;
         }
     }
     
     private void RemoveSuccessfulRecoveryInstrumentsFromUnfinishedState()
     {
-        if (_currentRecoveryState.LeftHiRecoveryState == HiRecoveryState.RecoverySucceeded)
+        if (_currentRecoveryState.LeftHiRecoveryState == HiRecoveryState.Success)
         {
-            _unfinishedRecoveryState.LeftHiRecoveryState = HiRecoveryState.NotApplicableForRecovery;
+            _unfinishedRecoveryState.LeftHiRecoveryState = HiRecoveryState.None;
         }
 
-        if (_currentRecoveryState.RightHiRecoveryState == HiRecoveryState.RecoverySucceeded)
+        if (_currentRecoveryState.RightHiRecoveryState == HiRecoveryState.Success)
         {
-            _unfinishedRecoveryState.RightHiRecoveryState = HiRecoveryState.NotApplicableForRecovery;
+            _unfinishedRecoveryState.RightHiRecoveryState = HiRecoveryState.None;
         }
     }
     

@@ -69,7 +69,7 @@ public sealed class RemoteControlActivator : IRemoteControlWorker
 
     private static void ThrowOnFailedExecution(CommandResult result)
     {
-        if (result.ResultType is not CommandResultType.Success)
+        if (result.ResultType is not ResultType.Success)
         {
             var message = $"Failed to activated remote control with result type: {result.ResultType}";
             // Prefers the exception carried by the result.

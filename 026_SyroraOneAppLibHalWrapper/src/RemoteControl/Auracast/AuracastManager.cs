@@ -11,6 +11,7 @@ using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Auracast;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.State;
+using StreamingState = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.State.StreamingState;
 using Syrora.OneApp.Lib.Hal.Session.Contracts;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument.HiGroup;
@@ -96,13 +97,13 @@ public sealed class AuracastManager : IAuracastManager, IRefreshAuracastManager
         var onAuracastErrorEventStream = eventNotifier
             .OfType<AuracastErrorEvent>()
             .Where(ev => ev.ErrorCode is
-                AuracastErrorCode.AuracastStreamNotSynced or
+                AuracastErrorCode.Source_Sync_Failed_Timeout or
                 AuracastErrorCode.AuracastUnknownError)
-            .Select(ev => UpdateAuracastState(CurrentAuracastState, ev.Side, AuracastState.Idle));
+            .Select(ev => UpdateAuracastState(CurrentAuracastState, ev.Side, AuracastState.Disconnected));
 
         var onAuracastScanningStoppedEventStream = eventNotifier
             .OfType<AuracastScanningStoppedEvent>()
-            .Select(ev => UpdateAuracastState(CurrentAuracastState, ev.Side, AuracastState.Idle));
+            .Select(ev => UpdateAuracastState(CurrentAuracastState, ev.Side, AuracastState.Disconnected));
 
         var onAuracastScanningStateChangedStream = _auracastScanningStateSubject
             .Merge(onAuracastScanningStoppedEventStream);
@@ -171,7 +172,7 @@ public sealed class AuracastManager : IAuracastManager, IRefreshAuracastManager
                 })
                 .Select(side =>
                 {
-                    var next = UpdateAuracastState(CurrentAuracastState, side, AuracastState.Idle);
+                    var next = UpdateAuracastState(CurrentAuracastState, side, AuracastState.Disconnected);
                     _auracastScanningStateSubject.OnNext(next);
                     return SetAuracastScanningStateAsync(RequestedScanningState.Stopped, side);
                 })
@@ -211,13 +212,13 @@ public sealed class AuracastManager : IAuracastManager, IRefreshAuracastManager
             _logger.Debug("Left side scanning stopped due to disconnection");
             // The Idle state is built from the combined value received here, not from
             // CurrentAuracastState.
-            _auracastScanningStateSubject.OnNext(UpdateAuracastState(auracast, Side.Left, AuracastState.Idle));
+            _auracastScanningStateSubject.OnNext(UpdateAuracastState(auracast, Side.Left, AuracastState.Disconnected));
         }
 
         if (auracast.Right == AuracastState.Scanning && !session.RightConnectionStatus.IsStatusExactly<ActivatedStatus>())
         {
             _logger.Debug("Right side scanning stopped due to disconnection");
-            _auracastScanningStateSubject.OnNext(UpdateAuracastState(auracast, Side.Right, AuracastState.Idle));
+            _auracastScanningStateSubject.OnNext(UpdateAuracastState(auracast, Side.Right, AuracastState.Disconnected));
         }
 
         if (!auracast.IsAuracastScanningOnAnySide())
@@ -297,7 +298,7 @@ public sealed class AuracastManager : IAuracastManager, IRefreshAuracastManager
         if (streamingState?.IsAuracastActiveOnAnySide() != true)
         {
             if (currentAuracastSource == null)
-                return new GeneralAuracastState(AuracastState.Idle, AuracastState.Idle);
+                return new GeneralAuracastState(AuracastState.Disconnected, AuracastState.Disconnected);
         }
 
         // True when there is no previous source, it has no address, or its address differs from
@@ -319,10 +320,10 @@ public sealed class AuracastManager : IAuracastManager, IRefreshAuracastManager
 
         return streamingState switch
         {
-            StreamingState.AuracastReceivingSource when isNewAuracastSource => AuracastState.Connecting,
-            StreamingState.AuracastReceivingSource => AuracastState.Connected,
-            StreamingState.AuracastScanning => AuracastState.Searching,
-            _ => AuracastState.Idle
+            StreamingState.Auracast when isNewAuracastSource => AuracastState.Connecting,
+            StreamingState.Auracast => AuracastState.Connected,
+            StreamingState.AuracastSearching => AuracastState.Scanning,
+            _ => AuracastState.Disconnected
         };
     }
 

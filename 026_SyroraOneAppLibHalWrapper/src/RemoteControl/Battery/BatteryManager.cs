@@ -100,7 +100,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Battery
             return Observable.Create<HiData<BatteryRawData>>(async observer =>
             {
                 var readResult = await _commandExecutor.ExecuteAsync<IGetBatteryDataCommand, Unit, HiData<BatteryRawData>>(Unit.Default);
-                if (readResult is { ResultType: CommandResultType.Completed, Result: not null })
+                if (readResult is { ResultType: ResultType.Success, Result: not null })
                 {
                     observer.OnNext(readResult.Result);
                 }

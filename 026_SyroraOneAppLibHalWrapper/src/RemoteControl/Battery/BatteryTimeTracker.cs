@@ -72,7 +72,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Battery
             // Dependent on if tracking is supported on instrument, instrument state, and toggle.
             var isSupported = _featureToggles.BatteryTimeCalculationEnabled
                               && _sessionStateTracker.CurrentState.SelectedHearingInstruments.GetHearingAidProtocol() == HearingAidProtocol.Remote
-                              && _sessionStateTracker.CurrentState.SelectedHearingInstruments.GetBatteryType() == BatteryType.Battery;
+                              && _sessionStateTracker.CurrentState.SelectedHearingInstruments.GetBatteryType() == BatteryType.Disposable;
             return isSupported;
         }
         

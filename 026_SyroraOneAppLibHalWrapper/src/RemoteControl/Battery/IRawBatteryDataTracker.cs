@@ -1,4 +1,5 @@
 using Syrora.OneApp.Lib.Hal.Session.Contracts;
+using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery;
 
 namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Battery;
 

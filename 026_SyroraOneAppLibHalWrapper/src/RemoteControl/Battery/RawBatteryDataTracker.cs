@@ -100,7 +100,7 @@ internal sealed class RawBatteryDataTracker : IRawBatteryDataTracker
     {
         return _hiEventNotifier.OfType<BatteryStateEvent>()
             .OfSide(side)
-            .Select(x => new BatteryRawData(x.Level, x.RemainingCharge, x.CurrentDraw, x.BatteryLow, x.IsDischarging, x.ChargingDone))
+            .Select(x => new BatteryRawData(x.Level, x.RemainingCharge, x.CurrentDraw, x.BatteryLow, !x.IsDischarging, x.ChargingDone))
             .Do(data => LogBatteryData(data, side));
     }
 
@@ -126,7 +126,7 @@ internal sealed class RawBatteryDataTracker : IRawBatteryDataTracker
             var result = await _commandExecutor.ExecuteAsync<IGetBatteryDataCommand, Unit, HiData<BatteryRawData>>(Unit.Default);
             // Successful data is emitted even when it turns out corrupted, so subscribers see it
             // before the retry.
-            if (result is { ResultType: CommandResultType.Success, Result: not null })
+            if (result is { ResultType: ResultType.Success, Result: not null })
             {
                 observer.OnNext(result.Result);
             }

@@ -23,12 +23,12 @@ internal sealed class CoreDumpsProvider(IHiCommandExecutor commandExecutor, IApp
         await _semaphoreGetCoreDumpsData.WaitAsync();
         try
         {
-            logger.LogOperationStarted(methodName: nameof(GetCoreDumpsDataAsync));
+            logger.LogOperationStarted(caller: nameof(GetCoreDumpsDataAsync));
 
-            CommandResult<IDictionary<string, IEnumerable<int>>> coreDumpIdsOnDeviceResult = await commandExecutor.ExecuteAsync<IGetCoreDumpIdsCommand, Unit,IDictionary<string, IEnumerable<int>>>();
-            if (coreDumpIdsOnDeviceResult is not { ResultType: CommandResultType.Ok, Result: not null })
+            CommandResult<IDictionary<string, IEnumerable<int>>> coreDumpIdsOnDeviceResult = await commandExecutor.ExecuteAsync<IGetCoreDumpIdsCommand, Unit,IDictionary<string, IEnumerable<int>>>(Unit.Default);
+            if (coreDumpIdsOnDeviceResult is not { ResultType: ResultType.Success, Result: not null })
             {
-                logger.LogOperationFailed(coreDumpIdsOnDeviceResult.Exception?.ToString() ?? "Executing command result is null", methodName: nameof(GetCoreDumpsDataAsync));
+                logger.LogOperationFailed(coreDumpIdsOnDeviceResult.Exception?.ToString() ?? "Executing command result is null", caller: nameof(GetCoreDumpsDataAsync));
                 return new List<RawCoreDumpsData>();
             }
 
@@ -38,7 +38,7 @@ internal sealed class CoreDumpsProvider(IHiCommandExecutor commandExecutor, IApp
             // instrument has anything newer than the last read.
             if (coreDumpsToGet.All(coreDumpWithSerialNumber => !coreDumpWithSerialNumber.Value.Any()))
             {
-                logger.LogOperationEnded(methodName: nameof(GetCoreDumpsDataAsync));
+                logger.LogOperationEnded(caller: nameof(GetCoreDumpsDataAsync));
                 return new List<RawCoreDumpsData>();
             }
 
@@ -63,15 +63,15 @@ internal sealed class CoreDumpsProvider(IHiCommandExecutor commandExecutor, IApp
             }
 
             CommandResult<IEnumerable<RawCoreDumpsData>> coreDumpsOnDeviceResult = await commandExecutor.ExecuteAsync<IGetCoreDumpsCommand, IDictionary<string, IEnumerable<int>>, IEnumerable<RawCoreDumpsData>>(coreDumpsToGet);
-            if (coreDumpsOnDeviceResult is not { ResultType: CommandResultType.Ok, Result: not null })
+            if (coreDumpsOnDeviceResult is not { ResultType: ResultType.Success, Result: not null })
             {
-                logger.LogOperationFailed(coreDumpsOnDeviceResult.Exception?.ToString() ?? "Executing command result is null", methodName: nameof(GetCoreDumpsDataAsync));
+                logger.LogOperationFailed(coreDumpsOnDeviceResult.Exception?.ToString() ?? "Executing command result is null", caller: nameof(GetCoreDumpsDataAsync));
                 // On a failed fetch the cached part is still returned, so the result can cover
                 // fewer instruments than were asked for.
                 return cachedData;
             }
 
-            logger.LogOperationEnded(methodName: nameof(GetCoreDumpsDataAsync));
+            logger.LogOperationEnded(caller: nameof(GetCoreDumpsDataAsync));
 
             // Each returned record replaces the cached record for its serial, so the cache keeps
             // only the latest fetch per instrument.

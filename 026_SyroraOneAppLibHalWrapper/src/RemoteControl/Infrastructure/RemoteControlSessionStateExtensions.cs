@@ -37,7 +37,7 @@ public static class RemoteControlSessionStateExtensions
     }
 
     public static Task ExecuteParallelOnActivatedUtlAsync(this ISessionState sessionState, string serviceName,
-        Func<string, IHearingInstrument, Session.Contracts.UtlServices.UtlService, Task> operation)
+        Func<string, IHearingInstrument, Hal.Session.Contracts.UtlServices.UtlService, Task> operation)
     {
         // Instruments whose status has no service under serviceName are dropped before the
         // operation runs, so it receives only a non-null service. If none has it, the operation is
@@ -49,7 +49,7 @@ public static class RemoteControlSessionStateExtensions
     }
 
     public static Task ExecuteParallelOnExactlyActivatedUtlAsync(this ISessionState sessionState, string serviceName,
-        Func<string, IHearingInstrument, Session.Contracts.UtlServices.UtlService, Task> operation)
+        Func<string, IHearingInstrument, Hal.Session.Contracts.UtlServices.UtlService, Task> operation)
     {
         // Same as the general UTL variant, but instruments in the charger are left out before the
         // service lookup.
@@ -60,7 +60,7 @@ public static class RemoteControlSessionStateExtensions
     }
     
     public static Task<T[]> ExecuteParallelOnActivatedUtlAsync<T>(this ISessionState sessionState, string serviceName,
-        Func<string, IHearingInstrument, Session.Contracts.UtlServices.UtlService, Task<T>> operation)
+        Func<string, IHearingInstrument, Hal.Session.Contracts.UtlServices.UtlService, Task<T>> operation)
     {
         return sessionState.GetActivatedInstruments()
             .Select(hi => (hi, service: sessionState.TryGetActivatedStatus(hi).GetService(serviceName)))
@@ -73,7 +73,7 @@ public static class RemoteControlSessionStateExtensions
     /// shorter than the activated set.
     /// </summary>
     public static Task<T[]> ExecuteParallelOnActivatedAndNotInChargerUtlAsync<T>(this ISessionState sessionState,
-        string serviceName, Func<string, IHearingInstrument, Session.Contracts.UtlServices.UtlService, Task<T>> operation)
+        string serviceName, Func<string, IHearingInstrument, Hal.Session.Contracts.UtlServices.UtlService, Task<T>> operation)
     {
         return sessionState.GetActivatedNotInChargerInstruments()
             .Select(hi => (hi, service: sessionState.TryGetActivatedStatus(hi).GetService(serviceName)))
@@ -85,9 +85,9 @@ public static class RemoteControlSessionStateExtensions
     /// Yields null when the instrument's status is anything other than ActivatedStatus, so callers
     /// cannot assume a value.
     /// </summary>
-    private static Session.Contracts.SessionState.HiStatus.ActivatedStatus? TryGetActivatedStatus(
+    private static Hal.Session.Contracts.SessionState.HiStatus.ActivatedStatus? TryGetActivatedStatus(
         this ISessionState sessionState, IHearingInstrument hearingInstrument)
     {
-        return sessionState.GetStatusForHi(hearingInstrument) as Session.Contracts.SessionState.HiStatus.ActivatedStatus;
+        return sessionState.GetStatusForHi(hearingInstrument) as Hal.Session.Contracts.SessionState.HiStatus.ActivatedStatus;
     }
 }

@@ -1,7 +1,7 @@
+using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.ChangeDetection;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
-using Syrora.OneApp.Lib.InternalFramework.Extensions;
 using Syrora.OneApp.Lib.Storage.Contracts;
 using Syrora.OneApp.Lib.Storage.Contracts.Database;
 using DynamicData.Kernel;
@@ -86,9 +86,9 @@ public sealed class UtlSupportController : IUtlSupportController
         //  Through the “Connected” state of the TWS – this is the preferred approach because this is quicker
         //  However, this requires “dice” connection so this is not possible in all cases.
         var fromHearingInstruments = _sessionStateTracker
-            .WhenStatusChangesTo<HiStatus.ActivatedStatus>()
+            .WhenStatusChangesTo<ActivatedStatus>()
             .FirstAsync()
-            .Select(s => s.LeftConnectionStatus as HiStatus.ActivatedStatus ?? s.RightConnectionStatus as HiStatus.ActivatedStatus)
+            .Select(s => s.LeftConnectionStatus as ActivatedStatus ?? s.RightConnectionStatus as ActivatedStatus)
             .Do(_ => _logger.Debug("Reading UTL services from Hearing Aids"))
             .Select(status => status?.CompatibleServices?.ToDictionary(s => s.Name, s => s.Version))
             .Do(SaveToStorage)
@@ -105,7 +105,7 @@ public sealed class UtlSupportController : IUtlSupportController
 
         // Combine both options to get most responsive: Connected event translation-layer data (1), HI data (2) or No services at all due reset event.
         var aggregatedSource = _hiChangeDetector
-            .Select(state => state != HiChangeType.NoChange)
+            .Select(state => state != HiChangeType.None)
             .SwitchStream(s => s, fromStorage);
 
         // Supported Utl services from storage only after the app launches / restores for the first time

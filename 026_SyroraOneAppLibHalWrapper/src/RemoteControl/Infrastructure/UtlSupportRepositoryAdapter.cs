@@ -1,6 +1,5 @@
 using System.Text.Json;
 using Syrora.OneApp.Lib.InternalFramework.Json;
-using Syrora.OneApp.Lib.InternalFramework.Extensions;
 using Syrora.OneApp.Lib.Storage.Contracts.Database;
 
 namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Infrastructure;

@@ -33,7 +33,7 @@ internal sealed class NearlinkStatusProvider : INearlinkStatusProvider
         }
     }
 
-    public async Task<(Side Side, bool isPaired)[]> GetCompanionStatuses()
+    public async Task<(Side side, bool isConnected)[]> GetCompanionStatuses()
     {
         var result = await _commandExecutor
             .ExecuteAsync<IGetCompanionStatusCommand, Unit, (Side Side, bool isPaired)[]>(Unit.Default);

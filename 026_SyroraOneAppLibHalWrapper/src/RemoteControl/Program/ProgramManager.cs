@@ -58,7 +58,7 @@ public sealed class ProgramManager : IProgramManager, IRefreshProgramManager
             .OfType<SelectedProgramEvent>()
             .Merge(_programChangeTrigger)
             .Where(ev => CanUpdateProgram(_sessionStateTracker.CurrentState, ev.Side))
-            .Select(newProgram => (ProgramState vmm) => UpdateProgramStateWithEvent(vmm, newProgram));
+            .Select(newProgram => (Func<ProgramState, ProgramState>)((ProgramState vmm) => UpdateProgramStateWithEvent(vmm, newProgram)));
 
         var onDisconnectLeft = GetOnHiNotActiveStream(Side.Left);
         var onDisconnectRight = GetOnHiNotActiveStream(Side.Right);
@@ -250,7 +250,7 @@ public sealed class ProgramManager : IProgramManager, IRefreshProgramManager
             .Select(s => !CanUpdateProgram(s, side))
             .DistinctUntilChanged()
             .Where(isDisconnected => isDisconnected)
-            .Select(_ => (ProgramState vmm) => UpdateProgramStateWithDisconnected(vmm, side));
+            .Select(_ => (Func<ProgramState, ProgramState>)((ProgramState vmm) => UpdateProgramStateWithDisconnected(vmm, side)));
     }
 
     private ProgramState UpdateProgramStateWithEvent(ProgramState state, SelectedProgramEvent newProgram)

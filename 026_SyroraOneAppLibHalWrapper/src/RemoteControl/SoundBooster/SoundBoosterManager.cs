@@ -89,7 +89,7 @@ public sealed class SoundBoosterManager : ISoundBoosterManager, IRefreshSoundBoo
     {
         // Supported if the selected instruments use the OtbRoundRobin protocol or expose the
         // "mcesystemcontrol" service.
-        return (_sessionStateTracker.CurrentState.SelectedHearingInstruments.GetHearingAidProtocol() == HearingInstrument.HearingAidProtocol.OtbRoundRobin) ||
+        return (_sessionStateTracker.CurrentState.SelectedHearingInstruments.GetHearingAidProtocol() == Hal.Session.Contracts.HearingInstrument.HearingAidProtocol.OtbRoundRobin) ||
                (_utlSupportController.ServiceSupported("mcesystemcontrol"));
     }
 
@@ -98,7 +98,7 @@ public sealed class SoundBoosterManager : ISoundBoosterManager, IRefreshSoundBoo
     /// keep clearing its state.
     /// </summary>
     private IObservable<BoosterStateEventData> GetDisconnectStream(Side side) =>
-        _sessionStateTracker.Select(s => s.GetStatusForSide(side) is HiStatus.DisconnectedStatus)
+        _sessionStateTracker.Select(s => s.GetStatusForSide(side) is DisconnectedStatus)
             .DistinctUntilChanged()
             .Where(isDisconnected => isDisconnected)
             .Select(_ => new BoosterStateEventData(side, null));
@@ -126,12 +126,12 @@ public sealed class SoundBoosterManager : ISoundBoosterManager, IRefreshSoundBoo
         bool? left,
         bool? right)
     {
-        if (left is not null && _sessionStateTracker.CurrentState.LeftConnectionStatus is HiStatus.ActivatedStatus)
+        if (left is not null && _sessionStateTracker.CurrentState.LeftConnectionStatus is ActivatedStatus)
         {
             _changeTrigger.OnNext(new BoosterStateEventData(Side.Left, left.Value));
         }
 
-        if (right is not null && _sessionStateTracker.CurrentState.RightConnectionStatus is HiStatus.ActivatedStatus)
+        if (right is not null && _sessionStateTracker.CurrentState.RightConnectionStatus is ActivatedStatus)
         {
             _changeTrigger.OnNext(new BoosterStateEventData(Side.Right, right.Value));
         }

@@ -30,7 +30,7 @@ public static class TinnitusModulationExtensions
     /// Returns null for null input. A disabled modulation keeps the first flag but carries the
     /// default type.
     /// </summary>
-    public static Hal.RemoteControl.Contracts.Tinnitus.TinnitusModulation? FromGattModulationInfo(TinnitusModulationInfo tinnitusModulationInfo)
+    public static Hal.RemoteControl.Contracts.Tinnitus.TinnitusModulation? FromGattModulationInfo(this TinnitusModulationInfo tinnitusModulationInfo)
     {
         if (tinnitusModulationInfo is null)
         {

@@ -96,7 +96,7 @@ public sealed class TinnitusModulationManager : ITinnitusModulationManager, IRef
         HiData<TinnitusModulation> modulation = getModulationResult.Result ?? DefaultHiData;
         // Only one value is published for both ears: left wins, right is used when left is null.
         var mod = modulation.Left ?? modulation.Right ?? new DefaultModulation();
-        _modulationChangedSubject.OnNext(new TinnitusModulationChangeEvent(Side.Undefined, mod.ModulationType, mod.IsChangeable));
+        _modulationChangedSubject.OnNext(new TinnitusModulationChangeEvent(Side.Unknown, mod.ModulationType, mod.IsChangeable));
     }
 
     private void TriggerCurrentModulation(TinnitusModulationType modulation)

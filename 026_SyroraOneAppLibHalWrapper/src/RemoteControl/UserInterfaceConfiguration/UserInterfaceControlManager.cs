@@ -1,3 +1,4 @@
+using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,7 +48,7 @@ internal sealed class UserInterfaceControlManager : IUserInterfaceControlManager
         // Reloads the configuration when the session reports an activated device. Identical
         // consecutive session states do not trigger another load.
         sessionStateTracker
-            .Where(x => x.HasPairedHi() && x.LeftConnectionStatus is HiStatus.ActivatedStatus || x.RightConnectionStatus is HiStatus.ActivatedStatus)
+            .Where(x => x.HasPairedHi() && x.LeftConnectionStatus is ActivatedStatus || x.RightConnectionStatus is ActivatedStatus)
             .DistinctUntilChanged()
             .DoAsync(_ => InitializeAsync())
             .Subscribe();

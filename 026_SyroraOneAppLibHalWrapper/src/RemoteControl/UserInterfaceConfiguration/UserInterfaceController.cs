@@ -6,13 +6,7 @@ using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument.HiGroup;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Wrapper.Command;
-using Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Tinnitus.Command;
 using Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.UserInterfaceConfiguration.Command;
-using Syrora.OneApp.Lib.InternalFramework.Diagnostics;
-using Syrora.OneApp.Lib.InternalFramework.Disposable;
-using Syrora.OneApp.Lib.InternalFramework.Networking;
-using Syrora.OneApp.Lib.InternalFramework.Plibs.Hal.Diagnostics;
-using Syrora.OneApp.Lib.InternalFramework.Result;
 using System;
 using System.Reactive;
 using System.Threading;
@@ -60,7 +54,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.UserInterfaceConfiguration
                 return false;
             }
 
-            var result = await _commandExecutor.ExecuteAsync<ISetConfigurationCommand, HiData<ConfigurationData>>(updatedState, token);
+            var result = await _commandExecutor.ExecuteAsync<ISetConfigurationCommand, HiData<ConfigurationData>, Unit>(updatedState, token);
 
             return result.ResultType == ResultType.Success;
         }

@@ -166,7 +166,7 @@ public sealed class VolumeManager : Syrora.OneApp.Lib.Hal.RemoteControl.Contract
     public async Task Refresh()
     {
         var result = await _commandExecutor.ExecuteAsync<IGetVolumeDataCommand, Unit, HiData<CombinedVolumeData>>(Unit.Default);
-        if (result.ResultType == CommandResultType.Success && result.Result is not null)
+        if (result.ResultType == ResultType.Success && result.Result is not null)
         {
             _refreshSubject.OnNext(result.Result);
         }
@@ -191,7 +191,7 @@ public sealed class VolumeManager : Syrora.OneApp.Lib.Hal.RemoteControl.Contract
     public async Task SendVolumeChangeAsync(VolumeChangeRequest request)
     {
         var commandResult = await _commandExecutor.ExecuteAsync<ISendVolumeCommand, VolumeChangeRequest>(request);
-        if (commandResult.ResultType == CommandResultType.Success)
+        if (commandResult.ResultType == ResultType.Success)
         {
             PropagateVolumeChange(request);
         }

@@ -46,7 +46,7 @@ public sealed class VolumePersistencyManager : IVolumePersistencyManager, IRefre
         PersistencyStream = _persistencyChangeTrigger.Do(state => PersistencyEnabled = state).Do(state =>
         {
             _appLogger.Debug("Persistency Enabled: {PersistencyEnabled}", PersistencyEnabled);
-        }).Replay(replayBufferSize: 1).AutoConnect(0);
+        }).Replay(bufferSize: 1).AutoConnect(0);
     }
 
     public async Task Refresh()

@@ -15,11 +15,11 @@ internal static class Extensions
         // it can be reported.
         return status switch
         {
-            DeviceUpdateStatus.Idle => UpdateStatus.Idle,
-            DeviceUpdateStatus.Success => UpdateStatus.Success,
+            DeviceUpdateStatus.Initial => UpdateStatus.Initial,
+            DeviceUpdateStatus.Completed => UpdateStatus.Completed,
             DeviceUpdateStatus.Failed => UpdateStatus.Failed,
             DeviceUpdateStatus.FirmwareTransferring => UpdateStatus.FirmwareTransferring,
-            DeviceUpdateStatus.Updating => UpdateStatus.Updating,
+            DeviceUpdateStatus.UpdateInProgress => UpdateStatus.Started,
             _ => throw new ArgumentOutOfRangeException(nameof(status), status, null)
         };
     }

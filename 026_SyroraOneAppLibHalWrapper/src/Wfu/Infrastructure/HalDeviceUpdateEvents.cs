@@ -77,15 +77,15 @@ internal sealed class HalDeviceUpdateEvents : IHalDeviceUpdateEvents
                            string     message = $"ErrorId: {e.EventArgs.ErrorId}, Message: {e.EventArgs.InfoMessage}, " +
                                                 $"BT details: {e.EventArgs.ErrorDetails ?? "none"}, Recoverable: {e.EventArgs.Recoverable}, " +
                                                 $"LastState: {e.EventArgs.UpdateStateName}, Time from entering last state: {DateTime.UtcNow - e.EventArgs.UpdateStateEntryTime}";
-                           bool recoverable = e.EventArgs.Recoverable;
-                           return new UpdateErrorInfo( mediumSessionId: mediumSessionId,
-                                                       port: port,
-                                                       updateToken: updateToken,
-                                                       updateState: updateState,
-                                                       stateEntryTime: stateEntryTime,
-                                                       errorId: error,
-                                                       message: message,
-                                                       recoverable: recoverable );
+                           bool? recoverable = e.EventArgs.Recoverable;
+                           return new UpdateErrorInfo( MediumSessionId: mediumSessionId,
+                                                       Port: port,
+                                                       UpdateToken: updateToken,
+                                                       UpdateStateName: updateState,
+                                                       UpdateStateEntryTime: stateEntryTime,
+                                                       ErrorMessage: message,
+                                                       ErrorDetails: error,
+                                                       Recoverable: recoverable );
                        } );
     }
 }

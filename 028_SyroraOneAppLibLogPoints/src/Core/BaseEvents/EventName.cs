@@ -43,5 +43,6 @@ internal enum EventName
     WatchAction,
     WatchAppInstalled,
     WatchAvailable,
-    iPhoneMicState
+    iPhoneMicState,
+    PairingSessionCompleted,
 }

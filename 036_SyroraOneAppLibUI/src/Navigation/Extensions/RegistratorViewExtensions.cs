@@ -48,7 +48,7 @@ public static class RegistratorViewExtensions
         }
     }
     
-    public static View GetTab(string tabKey)
+    public static View GetTab(this string tabKey)
     {
         if (TabMappings.TryGetValue(tabKey, out var viewType))
         {

@@ -22,7 +22,7 @@ using Syrora.OneApp.Module.Authentication.Core.Flows.SignUp.Models;
 using Syrora.OneApp.Module.Authentication.Core.Flows.SignUp.Navigation;
 using Syrora.OneApp.Module.Authentication.Core.Models;
 using Syrora.OneApp.Module.Contracts.Authentication;
-using Syrora.OneApp.Module.Contracts.ReusableBlocks.Navigation;
+// using Syrora.OneApp.Module.Contracts.ReusableBlocks.Navigation;
 using Syrora.OneApp.Module.Contracts.ReusableBlocks.Popups;
 using global::Syrora.OneApp.Lib.User.Contracts.DataLocation;
 using global::Syrora.OneApp.Module.Authentication.Core.Flows.SignIn.Models;
@@ -50,7 +50,7 @@ public sealed class MyProfileFacade(
     /// Key under which this module reports identity changes; derived once from the AUTH enum member
     /// name.
     /// </summary>
-    private readonly string _featureKey = GodzillaModulesKey.AUTH.ToString();
+    private readonly string _featureKey = GodzillaModulesKey.MyProfile.ToString();
 
     private readonly NavigationTag _tag = new("MyProfileFacade");
 
@@ -71,11 +71,11 @@ public sealed class MyProfileFacade(
         var isUserLoggedIn = await tokenProvider.IsUserLoggedInAsync();
         if (isUserLoggedIn)
         {
-            await navigationService.NavigateToAsync<MyProfileSignedInViewModel>(_tag, replaceIfRedudantPush: true);
+            await navigationService.NavigateToAsync<MyProfileSignedInViewModel>(_tag);
         }
         else
         {
-            await navigationService.NavigateToAsync<MyProfileViewModel>(_tag, replaceIfRedudantPush: true);
+            await navigationService.NavigateToAsync<MyProfileViewModel>(_tag);
         }
     }
 
@@ -199,7 +199,7 @@ public sealed class MyProfileFacade(
         }
         else
         {
-            await navigationService.NavigateToAsync<MyProfileSignedInViewModel>(_tag, replaceIfRedudantPush: true);
+            await navigationService.NavigateToAsync<MyProfileSignedInViewModel>(_tag);
 
             // The consent prompt runs only after the signed-in page is shown.
             await marketingConsentTrigger.TryExecuteTriggerAsync();
@@ -243,7 +243,7 @@ public sealed class MyProfileFacade(
         if (createAccountFlowResult == CreateAccountFlowResult.AccountCreatedWithSocialMedia)
         {
             marketingConsentTrigger.TryExecuteTriggerAsync();
-            navigationService.NavigateToAsync<MyProfileSignedInViewModel>(_tag, replaceIfRedudantPush: true);
+            navigationService.NavigateToAsync<MyProfileSignedInViewModel>(_tag);
         }
 
         return Task.CompletedTask;

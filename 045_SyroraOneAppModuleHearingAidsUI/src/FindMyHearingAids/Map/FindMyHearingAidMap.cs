@@ -137,10 +137,12 @@ public partial class FindMyHearingAidMap : Microsoft.Maui.Controls.Maps.Map
 
     private void OnRequestedAppThemeChanged(object? sender, AppThemeChangedEventArgs e)
     {
+#if ANDROID
         if (Handler is CustomMapHandler mapHandler)
         {
             mapHandler.RefreshMapTheme();
         }
+#endif
 
         // Refresh pins to get the correct localization badge for the new theme
         if (LeftHiDetails != null)

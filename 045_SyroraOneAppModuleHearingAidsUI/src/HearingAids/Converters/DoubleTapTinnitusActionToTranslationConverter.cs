@@ -1,6 +1,6 @@
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.UserInterfaceConfiguration;
 using Syrora.OneApp.Lib.UI.Translations;
-using Syrora.OneApp.Module.HearingAids.Core.HearingAids.Tinnitus;
+// using Syrora.OneApp.Module.HearingAids.Core.HearingAids.Tinnitus; (no such namespace; nothing used from it)
 using Microsoft.Maui.Controls;
 using System;
 

@@ -132,18 +132,17 @@ public class HiParamsProvider : IHiParamsProvider
             return new(false, -1, -1);
         }
 
-        var availablePrograms = await _programManager.GetProgramsAsync();
+        var availablePrograms = await Task.FromResult(_programManager.CurrentProgramList);
 
         var hasTva = availablePrograms.Any(p =>
-            p.ProgramCategory == ProgramCategory.Tinnitus);
+            p.ProgramCategory == ProgramCategory.TelevisionStreamer);
 
         // Tinnitus programs are excluded here so a program is not counted both as generic and as
         // tinnitus.
         var genericProgramCount = availablePrograms.Count(p =>
-            p.ProgramCategory == ProgramCategory.Sound && !p.IsTinnitus);
+            p.ProgramCategory == ProgramCategory.General && !p.IsTinnitus);
 
-        // Counts every tinnitus program regardless of category, so it can overlap with hasTva
-        // being true.
+        // Counts every tinnitus program regardless of category.
         var tsgChannelCount = availablePrograms.Count(p =>
             p.IsTinnitus);
 

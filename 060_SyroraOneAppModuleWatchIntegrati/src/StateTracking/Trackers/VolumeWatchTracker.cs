@@ -2,6 +2,7 @@ using System;
 using System.Reactive.Linq;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume;
 using Syrora.OneApp.Lib.WatchIntegration.Contracts.Trackers;
+using Syrora.OneApp.Lib.WatchIntegration.Contracts.Volume;
 using Syrora.OneApp.Module.WatchIntegration.Core.StateTracking.Data;
 
 namespace Syrora.OneApp.Module.WatchIntegration.Core.StateTracking.Trackers;

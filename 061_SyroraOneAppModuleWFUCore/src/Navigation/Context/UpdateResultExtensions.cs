@@ -15,12 +15,12 @@ public static class UpdateResultExtensions
     {
         return (result.Left?.Step, result.Right?.Step) switch
         {
-            (HiUpdateStep.Failed, _) or (_, HiUpdateStep.Failed) => UpdateResult.FailedBeforeApply,
-            (HiUpdateStep.Completed, HiUpdateStep.Completed or null) or (null, HiUpdateStep.Completed) => UpdateResult.Success,
-            (HiUpdateStep.Completed, HiUpdateStep.Rollback) => UpdateResult.RightFailedDuringApply,
-            (HiUpdateStep.Rollback, HiUpdateStep.Completed) => UpdateResult.LeftFailedDuringApply,
-            (HiUpdateStep.Rollback, null) when isBinaural => UpdateResult.LeftFailedDuringApply,
-            (null, HiUpdateStep.Rollback) when isBinaural => UpdateResult.RightFailedDuringApply,
+            (HiUpdateStep.FailedNotMuted, _) or (_, HiUpdateStep.FailedNotMuted) => UpdateResult.FailedBeforeApply,
+            (HiUpdateStep.Succeed, HiUpdateStep.Succeed or null) or (null, HiUpdateStep.Succeed) => UpdateResult.Success,
+            (HiUpdateStep.Succeed, HiUpdateStep.FailedMuted) => UpdateResult.RightFailedDuringApply,
+            (HiUpdateStep.FailedMuted, HiUpdateStep.Succeed) => UpdateResult.LeftFailedDuringApply,
+            (HiUpdateStep.FailedMuted, null) when isBinaural => UpdateResult.LeftFailedDuringApply,
+            (null, HiUpdateStep.FailedMuted) when isBinaural => UpdateResult.RightFailedDuringApply,
             _ => UpdateResult.AllFailedDuringApply
         };
     }

@@ -25,7 +25,7 @@ public class AvailabilityBadgeNotificationSource : IBadgeNotificationSource
         _dataEventLogger = dataEventLogger;
     }
 
-    public TabModule Module => TabModule.WFU;
+    public TabModule Module => TabModule.HearingAids;
 
     public IDisposable Subscribe(IObserver<int> observer)
     {
@@ -47,7 +47,7 @@ public class AvailabilityBadgeNotificationSource : IBadgeNotificationSource
         if (notificationNumber == 1)
         {
             _dataEventLogger.LogSystemNotificationRequestedEvent(NotificationLoggingTypes.WfuUpdateAvailable,
-                NotificationKind.AppStatusBadge);
+                NotificationKind.Badge);
         }
     }
 }

@@ -19,10 +19,8 @@ internal class AvailabilityDeepLinkAction : IDeepLinkAction
     /// </summary>
     public async Task<bool> ExecuteIfApplicable(DeepLinkParameter parameters)
     {
-        if (parameters is NotificationIdDeepLinkParameter
-            {
-                Id: WfuNotificationId.WfuUpdateAvailableNotificationId
-            })
+        if (parameters is NotificationIdDeepLinkParameter notificationParameter
+            && notificationParameter.Id == WfuNotificationId.WfuUpdateAvailableNotificationId)
         {
             // Starts the update flow with no arguments, the same as opening it from the tab.
             await _wfuFacade.Start(null);

@@ -4,7 +4,7 @@ using Syrora.OneApp.Lib.AppMessaging.Contracts.Messages;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.Diagnostics.Contracts.PerformanceMeasurement;
 using Syrora.OneApp.Lib.Diagnostics.Contracts.Sensors;
-using Syrora.OneApp.Lib.Hal.Session.Contracts.Extensions;
+// using Syrora.OneApp.Lib.Hal.Session.Contracts.Extensions; (no such namespace; nothing used from it)
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument.HiGroup;
 
 using Syrora.OneApp.Lib.UI.Core.Navigation;
@@ -279,7 +279,7 @@ internal class AndroidRoutingStrategy : IRoutingStrategy
         _performanceMeasurementService
             .StartOrContinueMeasurement(ConnectivityPerformanceSensor.SensorName,
                 ConnectivityPerformanceSensor.SensorId)
-            .RecordStep("Starting pairing flow", SensorExecutionMode.Sync);
+            .RecordStep("Starting pairing flow", SensorExecutionMode.Sequential);
         // Back-navigation can return to Initial after the state check subscribed, so watching
         // stops until that check runs again.
         _bluetoothOffSubscriber.UnSubscribe(_bluetoothSubscriptionId);
@@ -345,7 +345,7 @@ internal class AndroidRoutingStrategy : IRoutingStrategy
         // The GoNextAsync callback continues from LocationCheckBeforePairing, so a granted
         // location moves on to the permission check.
         var requestLocationParameter = new RequestLocationParameter(
-            LocationRequestSource.PairingFlow,
+            LocationRequestSource.Pairing,
             GoNextAsync,
             FinishFlowAsync,
             RestartFlowAsync);
@@ -488,7 +488,7 @@ internal class AndroidRoutingStrategy : IRoutingStrategy
 
         return _troubleshootingFacade.Start(new TroubleshootingParameter(
             notifications,
-            TroubleshootingSolution.Paring
+            TroubleshootingSolution.PairingConnectivityIssues
         ));
     }
 

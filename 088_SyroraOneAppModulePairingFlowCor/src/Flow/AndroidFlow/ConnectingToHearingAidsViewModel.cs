@@ -152,13 +152,13 @@ public sealed class ConnectingToHearingAidsViewModel : OneAppViewModel, INavigat
                 HearingAidProcessIndicatorState.InProgress) // So no stale state affects the animation
             {
                 // Setting the state directly is better for performance here, because otherwise it would be in animation forever.
-                RightHearingAidProcessIndicatorState = HearingAidProcessIndicatorState.CompletedBeforeStateChangeAnimation;
+                RightHearingAidProcessIndicatorState = HearingAidProcessIndicatorState.Success;
             }
 
             if (LeftHearingAidProcessIndicatorState ==
                 HearingAidProcessIndicatorState.InProgress) // So no stale state affects the animation
             {
-                LeftHearingAidProcessIndicatorState = HearingAidProcessIndicatorState.CompletedBeforeStateChangeAnimation;
+                LeftHearingAidProcessIndicatorState = HearingAidProcessIndicatorState.Success;
             }
         });
     }
@@ -176,8 +176,8 @@ public sealed class ConnectingToHearingAidsViewModel : OneAppViewModel, INavigat
         } 
         
         return _selectedInstrumentsGroup.IsHearingInstrumentNotPresentAndIsACompanion(side)
-                ? HearingAidProcessIndicatorState.CompletedBeforeStateChangeAnimation
-                : HearingAidProcessIndicatorState.NotStarted;
+                ? HearingAidProcessIndicatorState.Success
+                : HearingAidProcessIndicatorState.None;
     }
 
     private async Task ConnectAsync(CancellationTokenSource cancellationTokenSource)

@@ -88,7 +88,7 @@ public sealed class DetectingHearingAidsViewModel : OneAppViewModel, INavigation
     public string DetectionStateDescription { get; }
 
     [Reactive]
-    public ProgressState ProgressStatus { get; private set; } = ProgressState.Downloading;
+    public ProgressState ProgressStatus { get; private set; } = ProgressState.Active;
 
     [ObservableAsProperty]
     public int PercentProgress { get; set; }

@@ -226,7 +226,7 @@ public sealed class SelectHearingAidsViewModel : OneAppViewModel, INavigationAwa
                 group.InstrumentsGroup = item;
             } else
             {
-                DetectedInstrumentsGroupList.Add(new HearingAidsGroup(item));
+                DetectedInstrumentsGroupList.Add(new HearingAidsGroup { InstrumentsGroup = item });
             }
         }
     }

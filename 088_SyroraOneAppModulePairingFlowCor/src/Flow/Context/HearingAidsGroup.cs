@@ -3,7 +3,7 @@ namespace Syrora.OneApp.Module.PairingFlow.Core.Flow.Context;
 using System.Reactive;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument.HiGroup;
-using Syrora.OneApp.Lib.InternalFramework.Extensions;
+// using Syrora.OneApp.Lib.InternalFramework.Extensions; (no such namespace; nothing used from it)
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 

@@ -11,7 +11,7 @@ using Syrora.OneApp.Module.Contracts;
 using Syrora.OneApp.Module.Contracts.ReusableBlocks;
 using Syrora.OneApp.Module.Contracts.Troubleshooting;
 using Syrora.OneApp.Module.PairingFlow.Core.Flow.Context;
-using Syrora.OneApp.Module.PairingFlow.Core.Flow.ErrorHandling.BLE;
+// using Syrora.OneApp.Module.PairingFlow.Core.Flow.ErrorHandling.BLE; (no such namespace; nothing used from it)
 using Syrora.OneApp.Module.PairingFlow.Core.Flow.Exceptions;
 using Syrora.OneApp.Module.PairingFlow.Core.Flow.SharedFlow;
 using Syrora.OneApp.Module.PairingFlow.Core.LogPoints;
@@ -265,16 +265,16 @@ public class IosRoutingStrategy : IRoutingStrategy
     private Task CheckLocationPermissionsAsync()
     {
         var locationParameter = new RequestLocationParameter(
-            LocationRequestSource.PairingFlow,
-            nextCallback: FinishFlowAsync,
-            cancelCallback: FinishFlowAsync);
+            LocationRequestSource.Pairing,
+            onLocationGiven: FinishFlowAsync,
+            onBackRequested: FinishFlowAsync);
 
         return _requestLocationFacade.Start(locationParameter);
     }
 
     private async Task CheckBluetoothPermissionAsync()
     {
-        if (_appMessagingCenter.HasMessageWithId(AppMessageId.NoBluetoothConnectedHearingInstruments))
+        if (_appMessagingCenter.HasMessageWithId(AppMessageId.NoBluetoothPermission))
         {
             // The first callback continues to the Bluetooth state check and the second restarts
             // the whole flow.
@@ -318,7 +318,7 @@ public class IosRoutingStrategy : IRoutingStrategy
         {
             var navigationParameters = new TurnBluetoothOnParameter(BluetoothTurnedOnCallback,
                 FinishFlowAsync,
-                navigateBackCallback: GoBackToAsync);
+                OnBackRequested: GoBackToAsync);
             await _turnBluetoothOnFacade.Start(navigationParameters);
         }
         catch (BluetoothInitializationException ex)
@@ -390,7 +390,7 @@ public class IosRoutingStrategy : IRoutingStrategy
 
     private Task ShowPairingView()
     {
-        _performanceMeasurementService.StartOrContinueMeasurement(ConnectivityPerformanceSensor.SensorName, ConnectivityPerformanceSensor.SensorId).RecordStep("Starting pairing flow", SensorExecutionMode.Real);
+        _performanceMeasurementService.StartOrContinueMeasurement(ConnectivityPerformanceSensor.SensorName, ConnectivityPerformanceSensor.SensorId).RecordStep("Starting pairing flow", SensorExecutionMode.Sequential);
         return _navigationService.NavigateToAsync<PairingToHearingAidsViewModel>(_navigationTag);
     }
 
@@ -497,9 +497,9 @@ public class IosRoutingStrategy : IRoutingStrategy
     {
         // Every exit from this troubleshooting path restarts the flow from Initial with a fresh
         // context.
-        var notifications = new TroubleshootingNotifications(BackToRestartHAView: RestartFlowAsync, BackToConnectivityIssuesView: RestartFlowAsync, GetHelp: RestartFlowAsync);
+        var notifications = new TroubleshootingNotifications(OnFinishedWithNoAction: RestartFlowAsync, OnFinishedWithRestartHIsAction: RestartFlowAsync, OnFinishedWithTryWithoutHIsAction: RestartFlowAsync);
         return _troubleshootingFacade.Start(
-            new TroubleshootingParameter(notifications, TroubleshootingSolution.ConnectivityAfterFirstPair));
+            new TroubleshootingParameter(notifications, TroubleshootingSolution.PairingConnectivityIssues));
     }
 
     private void DisposeMfiConnectionSubscription() 

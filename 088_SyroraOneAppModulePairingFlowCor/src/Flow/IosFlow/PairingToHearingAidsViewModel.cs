@@ -165,7 +165,7 @@ public sealed class PairingToHearingAidsViewModel : ReactiveObject, INavigationA
 
     private void Initialize()
     {
-        SetHearingInstrumentsState(HearingAidProcessIndicatorState.Indeterminate);
+        SetHearingInstrumentsState(HearingAidProcessIndicatorState.InProgress);
         SetNameLabelText(_selectedInstrumentsGroup);
         // Progress subscriptions are added on every navigation in and cleared on every navigation
         // out, so each visit has exactly one pair.
@@ -194,12 +194,12 @@ public sealed class PairingToHearingAidsViewModel : ReactiveObject, INavigationA
 
             // A side still Indeterminate after restoring has no ongoing attempt behind it, so it
             // is shown as Error rather than as endless progress.
-            LeftHearingAidProcessIndicatorState = LeftHearingAidProcessIndicatorState == HearingAidProcessIndicatorState.Indeterminate
-                ? HearingAidProcessIndicatorState.Error
+            LeftHearingAidProcessIndicatorState = LeftHearingAidProcessIndicatorState == HearingAidProcessIndicatorState.InProgress
+                ? HearingAidProcessIndicatorState.Failed
                 : LeftHearingAidProcessIndicatorState;
 
-            RightHearingAidProcessIndicatorState = RightHearingAidProcessIndicatorState == HearingAidProcessIndicatorState.Indeterminate
-                ? HearingAidProcessIndicatorState.Error
+            RightHearingAidProcessIndicatorState = RightHearingAidProcessIndicatorState == HearingAidProcessIndicatorState.InProgress
+                ? HearingAidProcessIndicatorState.Failed
                 : RightHearingAidProcessIndicatorState;
         });
     }
@@ -257,7 +257,7 @@ public sealed class PairingToHearingAidsViewModel : ReactiveObject, INavigationA
         }
         else
         {
-            SetHearingInstrumentsState(HearingAidProcessIndicatorState.Error);
+            SetHearingInstrumentsState(HearingAidProcessIndicatorState.Failed);
             PairingResult = PairingResult.Failed;
         }
 
@@ -296,10 +296,10 @@ public sealed class PairingToHearingAidsViewModel : ReactiveObject, INavigationA
             {
                 case BondedHearingInstruments.Left:
                     LeftHearingAidProcessIndicatorState = hearingAidProcessIndicatorState;
-                    RightHearingAidProcessIndicatorState = HearingAidProcessIndicatorState.Default;
+                    RightHearingAidProcessIndicatorState = HearingAidProcessIndicatorState.None;
                     break;
                 case BondedHearingInstruments.Right:
-                    LeftHearingAidProcessIndicatorState = HearingAidProcessIndicatorState.Default;
+                    LeftHearingAidProcessIndicatorState = HearingAidProcessIndicatorState.None;
                     RightHearingAidProcessIndicatorState = hearingAidProcessIndicatorState;
                     break;
                 default:

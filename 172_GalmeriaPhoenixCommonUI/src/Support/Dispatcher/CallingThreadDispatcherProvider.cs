@@ -16,7 +16,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Dispatcher
         public System.Windows.Threading.Dispatcher? UnderlyingDispatcher =>
             Thread.CurrentThread.GetApartmentState() == ApartmentState.STA
                 ? System.Windows.Threading.Dispatcher.FromThread(Thread.CurrentThread)
-                    ?? Application.Current.Dispatcher
-                : Application.Current.Dispatcher;
+                    ?? System.Windows.Application.Current.Dispatcher
+                : System.Windows.Application.Current.Dispatcher;
     }
 }

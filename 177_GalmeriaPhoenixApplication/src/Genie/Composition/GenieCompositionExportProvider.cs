@@ -1,4 +1,5 @@
 using System;
+using DryIoc;
 using Microsoft.Extensions.Logging;
 using Galmeria.Phoenix.Application.Composition;
 using Galmeria.Phoenix.Application.ApplicationCore;

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.BusinessLogic.DetectConnectManager.MpMediumCommands;
+// using Galmeria.Phoenix.BusinessLogic.DetectConnectManager.MpMediumCommands;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
 using Galmeria.Phoenix.UsageLogging;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using Galmeria.Office.Properties;
+// using Galmeria.Office.Properties;
 
 namespace Galmeria.Office.DataProvider
 {

@@ -92,7 +92,7 @@ namespace Galmeria.Office.DataProvider
         public ConnectionHandle ConnectionHandle { get; set; }
         public int Id { get; set; }
         public bool IsNew { get { return Id < 0; } }
-        public object AdditionalData { get; set; }
+        public dynamic AdditionalData { get; set; }
 
         #endregion
 

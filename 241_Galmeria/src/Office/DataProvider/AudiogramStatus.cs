@@ -11,6 +11,7 @@ namespace Galmeria.Office.DataProvider
         AlwaysResponse = 2,
         NoResponse = 3,
         NotMeasurable = 4,
+        NonMeasured = NotMeasurable,
         DidNotTest = 5,
         CouldNotTest = 6,
         /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Xml.Serialization;
 
 using Galmeria.Phoenix.BusinessLogic.OasDataProvider;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.CoreContracts;
 
 namespace Galmeria.Office.DataProvider
 {

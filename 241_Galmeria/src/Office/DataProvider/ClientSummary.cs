@@ -1,7 +1,7 @@
 using System;
 
 using Galmeria.Phoenix.BusinessLogic.OasDataProvider;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.CoreContracts;
 
 namespace Galmeria.Office.DataProvider
 {

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 
-using Galmeria.Office.Properties;
+// using Galmeria.Office.Properties;
 
 namespace Galmeria.Office.DataProvider
 {

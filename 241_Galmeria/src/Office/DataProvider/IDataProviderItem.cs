@@ -5,7 +5,7 @@ namespace Galmeria.Office.DataProvider
     /// <summary>
     /// This is one stored data blob. DataFormatVersion tells the reader how to parse Data.
     /// </summary>
-    public interface IDataProviderItem
+    public interface IDataProviderItem : IPersistentData
     {
         string Data { get; }
         DataItemId DataId { get; }

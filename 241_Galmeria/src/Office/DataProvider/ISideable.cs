@@ -36,9 +36,9 @@ namespace Galmeria.Office.DataProvider
     }
 
     /// <summary>
-    /// This is the writable form. T must be a class so that a missing side can be null.
+    /// This is the writable form. A missing side reads as default(T).
     /// </summary>
-    public interface ISideable<T> : ISideableReadOnly<T> where T : class
+    public interface ISideable<T> : ISideableReadOnly<T>
     {
         new T Left { get; set; }
         new T Right { get; set; }

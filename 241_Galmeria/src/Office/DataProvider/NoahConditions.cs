@@ -59,7 +59,8 @@ namespace Galmeria.Office.DataProvider
             /// </summary>
             User1 = 21,
             User2 = 22,
-            User3 = 23
+            User3 = 23,
+            Induldata = 24 // h10e: the condition the measurement conditions validator accepts; number new
         }
 
         #endregion

@@ -1,4 +1,4 @@
-using Galmeria.Office.OfficeConnection.NoahSoftware;
+// using Galmeria.Office.OfficeConnection.NoahSoftware;
 using static Galmeria.Office.DataProvider.NoahConditions;
 
 namespace Galmeria.Office.DataProvider

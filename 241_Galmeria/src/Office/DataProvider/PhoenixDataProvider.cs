@@ -1,5 +1,5 @@
-using Galmeria.Phoenix.ClinicalData;
-using Oas.Phoenix.SignalCalculation;
+// using Galmeria.Phoenix.ClinicalData;
+// using Oas.Phoenix.SignalCalculation;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.OasDataProvider;
 

@@ -5,7 +5,7 @@ namespace Galmeria.Office.DataProvider
     using System.Linq;
     using Galmeria.Phoenix.BusinessLogic.OasDataProvider;
 
-    public class SessionData : ISessionData
+    public class SessionData : ISessionData, IPersistentData
     {
         #region Attributes
 

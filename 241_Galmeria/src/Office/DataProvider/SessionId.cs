@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using Phoenix.Serialize;
 using Galmeria.Phoenix;
 
 namespace Galmeria.Office.DataProvider

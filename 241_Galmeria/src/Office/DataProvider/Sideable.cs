@@ -183,7 +183,7 @@ namespace Galmeria.Office.DataProvider
             {
                 switch (side)
                 {
-                    case StrictSide.Left: return this.Left;
+                    case var _ when side == StrictSide.Left: return this.Left;
                     // Any side other than Left, including an out-of-range enum value, maps to
                     // Right.
                     default: return this.Right;

@@ -4,7 +4,7 @@ using System.IO;
 using Xceed.Compression;
 using Xceed.Compression.Formats;
 
-using Galmeria.Office.Properties;
+// using Galmeria.Office.Properties;
 
 namespace Galmeria.Office.DataProvider
 {

@@ -58,6 +58,10 @@ namespace Galmeria.Office.NhaFileCommonDataAccessor
         /// <summary>
         /// Phoenix LanmeRix.
         /// </summary>
-        PhoenixLanmeRix
+        PhoenixLanmeRix,
+
+        // The legacy GenieNet data format versions NhaFileHelpers tells apart (h10e).
+        GenieNet300 = GenieNet,
+        GenieNet400 = 100
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Galmeria.Office.DataProvider;
+using Galmeria.Office.NhaFileCommon;
 
 namespace Galmeria.Office.NhaFileCommonDataAccessor
 {
@@ -8,16 +9,23 @@ namespace Galmeria.Office.NhaFileCommonDataAccessor
     /// Container class for wrapping client information and keep it alive until 
     /// the client is written to file where after it should be removed.
     /// </summary>
-    internal class ClientInformation
+    public class ClientInformation
     {
-        public ClientInformation(int clientCode, DataDirectory clientDetails)
+        public ClientInformation()
+        {
+        }
+
+        public ClientInformation(int clientCode, ClientDetails clientDetails)
         {
             ClientCode = clientCode;
             Details = clientDetails;
         }
 
-        public DataDirectory Details { get; set; }
+        public ClientDetails Details { get; set; }
         public int ClientCode { get; set; }
+        public IClientSummary ClientSummary { get; set; }
+        public IClientDirectoryEntry ClientDirectoryEntry { get; set; }
+        public int? IdOfFirstSession { get; set; }
     }
 
     /// <summary>
@@ -57,7 +65,11 @@ namespace Galmeria.Office.NhaFileCommonDataAccessor
         /// are not yet in the list.
         /// </summary>
         public List<int> Dependecies { get; set; }
-        public IDataProviderItem dataItem { get; set; }
+        public IPersistentData dataItem { get; set; }
+        /// <summary>
+        /// The key of the item this one was copied from when it came from another connection.
+        /// </summary>
+        public IPersistentDataKey SourceDataItemKey { get; set; }
         public Side side { get; set; }
         public ModuleId ModuleId { get; set; }
         public DateTime ActionGroup { get; set; }

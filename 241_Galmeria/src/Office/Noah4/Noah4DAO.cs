@@ -10,11 +10,12 @@ using System.Xml.Linq;
 using Galmeria.Office.DataProvider;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.BusinessLogic.Office.DataAccessor.Noah4DataAccessor;
+// using Galmeria.Phoenix.BusinessLogic.Office.DataAccessor.Noah4DataAccessor;
 
 using Galmeria.Phoenix.ModuleApi;
 using Galmeria.Phoenix.BusinessLogic.OasDataProvider;
 using RealEarMeasurement = Galmeria.Office.DataProvider.RealEarMeasurement;
+using StrictSide = Galmeria.Office.DataProvider.StrictSide;
 
 namespace Galmeria.Office.Noah4
 {
@@ -655,7 +656,7 @@ namespace Galmeria.Office.Noah4
 
                 foreach (IGrouping<DateTime, IAction> linkedActions in linkedActionsGroups)
                 {
-                    var selection = new Sideable<IAction>();
+                    var selection = new Galmeria.Office.DataProvider.Sideable<IAction>();
 
                     foreach (StrictSide side in StrictSide.Sides)
                     {
@@ -701,7 +702,7 @@ namespace Galmeria.Office.Noah4
                                     action.DataType.Code == Noah4DAOHelper.ClientProfileActionType() &&
                                     IsValidModuleId(action.ModuleId)).GroupBy(action => action.ActionGroup.TruncateMilliseconds()))
                     {
-                        var selection = new Sideable<IAction>();
+                        var selection = new Galmeria.Office.DataProvider.Sideable<IAction>();
 
                         short dataTypeCode = Noah4DAOHelper.ClientProfileActionType();
 
@@ -1405,7 +1406,7 @@ namespace Galmeria.Office.Noah4
                 throw new ArgumentNullException(nameof(sessionData));
             }
 
-            var mainActions = new Sideable<IAction>();
+            var mainActions = new Galmeria.Office.DataProvider.Sideable<IAction>();
             foreach (StrictSide side in StrictSide.Sides)
             {
                 mainActions[side] =
@@ -2728,6 +2729,23 @@ namespace Galmeria.Office.Noah4
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// The Noah host reached through the module API offers no print handler, so there is
+        /// nothing to initialize for the module.
+        /// </summary>
+        public void InitPrintHandlerForModule(int moduleId)
+        {
+            this.LoggingService.Debug(string.Format(CultureInfo.InvariantCulture, "No print handler offered by the Noah host for module {0}", moduleId));
+        }
+
+        /// <summary>
+        /// The Noah host reached through the module API offers no module server interface.
+        /// </summary>
+        public object RetrieveModuleServerInterface()
+        {
+            return null;
         }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using Galmeria.Office.DataProvider;
 using System.Collections.Generic;
-using Galmeria.Phoenix.BusinessLogic.Office.DataAccessor.Noah4DataAccessor;
+// using Galmeria.Phoenix.BusinessLogic.Office.DataAccessor.Noah4DataAccessor;
 using Galmeria.Phoenix.ModuleApi;
 
 namespace Galmeria.Office.Noah4

@@ -12,6 +12,7 @@ namespace Galmeria.Office.Noah4DataAccessor
   using Galmeria.Phoenix.BusinessLogic.Office;
 
   using Galmeria.Phoenix.ApplicationService.LoggingService;
+  using IUser = Galmeria.Office.DataProvider.IUser;
 
   /// <summary>
   /// Data accessor implementing the IDataAccessor interface for Noah4.

@@ -10,7 +10,7 @@ namespace Galmeria.Office.Standalone
     using System.Linq;
     using System.Xml.Linq;
     using System.Globalization;
-    using Galmeria.Office.DataProvider.Interfaces;
+    // using Galmeria.Office.DataProvider.Interfaces;
     using Galmeria.Phoenix.ApplicationService.LoggingService;
 
     using OasConnectionStatus = Galmeria.Office.DataProvider.OasConnectionStatus;
@@ -743,6 +743,23 @@ namespace Galmeria.Office.Standalone
             catch (Exception exception)
             {
                 throw new StandAloneDaoException("Error retrieving all client records", exception, StandAloneErrorType.Failed);
+            }
+        }
+
+        /// <summary>
+        /// Retrieves the ids of all clients in the database.
+        /// </summary>
+        public IList<int> RetrieveAllClientIds()
+        {
+            try
+            {
+                this.CheckConnection();
+                var clientDao = new ClientDAO(this.connection, null);
+                return clientDao.RetrieveAllClientIds();
+            }
+            catch (Exception exception)
+            {
+                throw new StandAloneDaoException("Error retrieving all client ids", exception, StandAloneErrorType.Failed);
             }
         }
 

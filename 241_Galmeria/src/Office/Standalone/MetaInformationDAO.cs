@@ -4,11 +4,11 @@ using System.Data;
 using System.Data.Common;
 using System.Globalization;
 using System.Linq;
-using Galmeria.Office.ApplicationService.Services;
-using Galmeria.Office.BusinessLogic;
-using Galmeria.Office.BusinessLogic.Common;
-using Galmeria.Office.BusinessLogic.Standalone;
-using Galmeria.Office.DataCollections;
+// using Galmeria.Office.ApplicationService.Services;
+// using Galmeria.Office.BusinessLogic;
+// using Galmeria.Office.BusinessLogic.Common;
+// using Galmeria.Office.BusinessLogic.Standalone;
+// using Galmeria.Office.DataCollections;
 using Galmeria.Office.DataProvider;
 
 namespace Galmeria.Office.Standalone

@@ -2,11 +2,11 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Globalization;
-using Galmeria.Office.ApplicationService.Services;
-using Galmeria.Office.BusinessLogic;
-using Galmeria.Office.BusinessLogic.Common;
-using Galmeria.Office.BusinessLogic.Standalone;
-using Galmeria.Office.DataCollections;
+// using Galmeria.Office.ApplicationService.Services;
+// using Galmeria.Office.BusinessLogic;
+// using Galmeria.Office.BusinessLogic.Common;
+// using Galmeria.Office.BusinessLogic.Standalone;
+// using Galmeria.Office.DataCollections;
 using Galmeria.Office.DataProvider;
 
 namespace Galmeria.Office.Standalone

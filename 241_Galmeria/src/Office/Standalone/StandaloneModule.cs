@@ -49,6 +49,20 @@ namespace Galmeria.Office.Standalone
 
         public bool IsSaveDialogHandledByModule { get { return false; } }
 
+        // A standalone module runs without an office host, so there is nobody to ask to activate,
+        // close or store; the requests have no effect.
+        public void RequestActivateModule()
+        {
+        }
+
+        public void RequestCloseModule()
+        {
+        }
+
+        public void RequestStoreData()
+        {
+        }
+
         #endregion
     }
 }

@@ -2,9 +2,9 @@ using System;
 using System.Globalization;
 using System.Data.Common;
 using System.Collections.Generic;
-using Phoenix.SharedBinaries;
-using Phoenix.DataAccess;
-using Galmeria.Office.DataAccessSupport;
+// using Phoenix.SharedBinaries;
+// using Phoenix.DataAccess;
+// using Galmeria.Office.DataAccessSupport;
 using Galmeria.Office.StandaloneDataAccessor;
 
 namespace Galmeria.Office.Standalone

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Phoenix.BusinessLogicContracts;
-using Phoenix.DataAccess;
-using Phoenix.SharedBinaries;
+// using Phoenix.BusinessLogicContracts;
+// using Phoenix.DataAccess;
+// using Phoenix.SharedBinaries;
 using Galmeria.Office.DataProvider;
 using Galmeria.Office.Standalone;
 using System.Linq;
-using Phoenix.BusinessLogic;
+// using Phoenix.BusinessLogic;
 
 namespace Galmeria.Office.StandaloneDataAccessor
 {

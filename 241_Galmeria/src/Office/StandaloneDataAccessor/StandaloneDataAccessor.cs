@@ -866,7 +866,7 @@ namespace Galmeria.Office.StandaloneDataAccessor
             this.standaloneDao = new Standalone.DataAccessFacade(logging.CreateLogger<Galmeria.Office.Standalone.DataAccessFacade>());
 
             OasConnectionStatus connectionStatus = this.standaloneDao.Initialize(this.ConnectionKey.ConnectionString, this.ConnectionKey.UserName,
-                                                                            ApplicationVersion.MajorVersion, ApplicationVersion.MinorVersion, this.ConnectionKey.ModuleId, true);
+                                                                            ApplicationVersion.Major, ApplicationVersion.Minor, this.ConnectionKey.ModuleId, true);
             if (connectionStatus == OasConnectionStatus.ModuleConnected)
             {
                 IStandaloneUser user = this.standaloneDao.ReadUserData();

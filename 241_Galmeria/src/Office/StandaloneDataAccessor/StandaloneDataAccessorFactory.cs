@@ -2,15 +2,15 @@ using System;
 
 using Microsoft.Win32;
 using System.IO.Compression;
-using Xceed.Compression;
+// using Xceed.Compression;
 
 using Galmeria.Office.DataProvider;
-using Galmeria.Office.OfficeUtilities;
+// using Galmeria.Office.OfficeUtilities;
 using Galmeria.Office.Standalone;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using ALogging = Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 
 namespace Galmeria.Office.StandaloneDataAccessor
 {

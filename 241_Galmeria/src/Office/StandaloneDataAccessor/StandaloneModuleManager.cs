@@ -6,7 +6,7 @@ using System.Security.Principal;
 using Microsoft.Win32;
 
 using Galmeria.Office.DataProvider;
-using Galmeria.Office.OfficeUtilities;
+// using Galmeria.Office.OfficeUtilities;
 using Galmeria.Office.Standalone;
 
 namespace Galmeria.Office.StandaloneDataAccessor

@@ -47,7 +47,7 @@ namespace Galmeria.Office.StandaloneDataAccessor
 		/// Fills a standalone session from session data; dirty flags tell the persistence layer
 		/// which parts need writing.
 		/// </summary>
-		public static void PrepareStandaloneSession( SessionData sessionData, ISession standaloneSessionData )
+		public static void PrepareStandaloneSession( this SessionData sessionData, ISession standaloneSessionData )
 		{
 			standaloneSessionData.CreationDate = sessionData.SessionSummary.CreationDate;
 			standaloneSessionData.ModuleId = sessionData.SessionSummary.ModuleId;
@@ -410,7 +410,7 @@ namespace Galmeria.Office.StandaloneDataAccessor
 			return dateAudiogram.Left > dateAudiogram.Right ? dateAudiogram.Left : dateAudiogram.Right;
 		}
 
-		public static string ToEmptyIfNull( string val )
+		public static string ToEmptyIfNull( this string val )
 		{
 			return (val == null) ? string.Empty : val;
 		}

@@ -10,7 +10,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2.StandaloneM
 ///     This is the implementation for the Standalone REM module in order to control
 ///     the start of the HC executable in Imc.
 /// </summary>
-internal class StandaloneModule : IModuleController
+internal class StandaloneModule : IModuleController, ILoggable
 {
     /// <summary>
     /// One Process object is reused for each start and is only disposed in Dispose.

@@ -4,43 +4,83 @@ using System;
 namespace Himsa.IMC2.DataDefinitions
 {
     [Serializable]
-    public class ShowModuleEX
+    public struct ShowModuleEX
     {
+        public ShowMode ShowMode;
+        public IntPtr ClientWindowHandle;
     }
 
     [Serializable]
-    public class SignalProperty
+    public struct SignalProperty
     {
+        public string SignalName;
+        public TSignalType SignalType;
+        public int FrequencyMin;
+        public int FrequencyMax;
+        public int LevelSplMin;
+        public int LevelSplMax;
+        public int RMSValue;
+        public MeasurementPoint[] FrequencySpectrum;
     }
 
     [Serializable]
-    public class MeasurementConditions
+    public struct MeasurementConditions
     {
+        public int AveragingTime;
+        public TAveragingType AveragingType;
+        public TCouplerAdapter CouplerAdapter;
+        public TCouplerType CouplerType;
+        public TEarPiece EarPiece;
+        public int FreeFieldAngle;
+        public TMeasurementIdentification MeasurementIdentification;
+        public TMLECorrection MLECorrection;
+        public int[] Percentiles;
+        public TReferenceMicrophonePosition ReferenceMicrophonePostion;
+        public TSide Side;
+        public int SignalDuration;
+        public int[] SignalFrequencyRange;
+        public int SignalLevel;
+        public TSignalType SignalType;
+        public string TransducerId;
+        public TTransducerType TransducerType;
+        public TVocalEffort VocalEffort;
+        public TMeasurementResolution MeasurementResolution;
     }
 
     [Serializable]
-    public class TargetConditions
+    public struct TargetConditions
     {
+        public int CurveIndex;
+        public TSide Side;
+        public TFittingRule CalculationRule;
+        public TCurveTypeCode CurveTypeCode;
     }
 
     [Serializable]
-    public class TargetCurve
+    public struct TargetCurve
     {
+        public TargetConditions TargetConditions;
+        public TargetPoint[] TargetPoints;
     }
 
     [Serializable]
-    public class MeasurementTypes
+    public struct MeasurementTypes
     {
+        public int[] MeasTypes;
     }
 
     [Serializable]
-    public class ProbeCalibration
+    public struct ProbeCalibration
     {
+        public TSide Side;
+        public ShowMode UIStatus;
     }
 
     [Serializable]
-    public class PrepareSystem
+    public struct PrepareSystem
     {
+        public SubSystemPrepareSystem SubSystem;
+        public ShowModePrepareSystem UIStatus;
     }
 
     [Serializable]
@@ -49,13 +89,19 @@ namespace Himsa.IMC2.DataDefinitions
     }
 
     [Serializable]
-    public class SoundLevel
+    public struct SoundLevel
     {
+        public TSide Side;
+        public MeasurementPoint[] MeasurePoints;
     }
 
     [Serializable]
-    public class DataReady
+    public struct DataReady
     {
+        public DataReadyType Status;
+        public string StatusText;
+        public TSide Side;
+        public MeasurementPoint[] Data;
     }
 
     [Serializable]
@@ -64,18 +110,32 @@ namespace Himsa.IMC2.DataDefinitions
     }
 
     [Serializable]
-    public class ErrorInfo
+    public struct ErrorInfo
     {
+        public IMCErrorType ErrorType;
+        public string StatusText;
     }
 
     [Serializable]
-    public class TargetPoint
+    public struct TargetPoint
     {
+        public int Frequency;
+        public decimal Stimulus;
+        public decimal Response;
+        public decimal InsertionGain;
     }
 
     [Serializable]
-    public class MeasurementPoint
+    public struct MeasurementPoint
     {
+        public int Frequency;
+        public decimal Input;
+        public decimal Output;
+        public decimal InsertionGain;
+        public decimal Percentile1;
+        public decimal Percentile2;
+        public decimal Percentile3;
+        public TPointStatus Status;
     }
 
     [Serializable]
@@ -84,12 +144,14 @@ namespace Himsa.IMC2.DataDefinitions
     }
 
     [Serializable]
-    public class CouplerCodes
+    public struct CouplerCodes
     {
+        public int[] Codes;
     }
 
     [Serializable]
     public class SignalProperties
     {
+        public SignalProperty[] Properties;
     }
 }

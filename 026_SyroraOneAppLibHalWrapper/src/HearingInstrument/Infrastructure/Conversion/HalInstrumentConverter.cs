@@ -154,7 +154,7 @@ internal sealed class HalInstrumentConverter : IHalInstrumentConverter
         {
             _ when fittedSide.Equals(LeftSideName, StringComparison.InvariantCultureIgnoreCase) => Side.Left,
             _ when fittedSide.Equals(RightSideName, StringComparison.InvariantCultureIgnoreCase) => Side.Right,
-            _ => Side.NotDefined,
+            _ => Side.Unknown,
         };
     }
 
@@ -169,7 +169,7 @@ internal sealed class HalInstrumentConverter : IHalInstrumentConverter
             _ when fittingState.Equals(FittingState.NotFitted.ToString(), StringComparison.InvariantCultureIgnoreCase) => FittingState.NotFitted,
             _ when fittingState.Equals(FittingState.Verified.ToString(), StringComparison.InvariantCultureIgnoreCase) => FittingState.Verified,
             _ when fittingState.Equals(FittingState.Locked.ToString(), StringComparison.InvariantCultureIgnoreCase) => FittingState.Locked,
-            _ => FittingState.NotDefined,
+            _ => FittingState.Unknown,
         };
     }
 

@@ -156,7 +156,7 @@ internal sealed class DetectionEvents : IDetectionEvents
             
             // An instrument with no side fills the left slot first. It is stamped with the side it
             // is given.
-            case Side.None:
+            case Side.Unknown:
                 if (leftInstrument is null)
                 {
                     leftInstrument = _cacheStorageUtilities.FillSideForHearingInstrument(detectedHi, Side.Left);

@@ -151,7 +151,7 @@ public sealed class CacheStorageUtilities : ICacheStorageUtilities
         var name = detectedHearingInstrument.Name == string.Empty
             ? hearingInstrumentCache.Name
             : detectedHearingInstrument.Name;
-        var side = detectedHearingInstrument.Side == InternalFramework.Side.NoSide
+        var side = detectedHearingInstrument.Side == InternalFramework.Side.Unknown
             ? hearingInstrumentCache.Side
             : detectedHearingInstrument.Side;
         var firmwareData = detectedHearingInstrument.FirmwareData;

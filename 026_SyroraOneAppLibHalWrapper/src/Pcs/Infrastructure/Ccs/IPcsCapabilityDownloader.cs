@@ -19,5 +19,5 @@ internal interface IPcsCapabilityDownloader
     /// <summary>
     /// Get the Hal and Instrument Configuration file paths for the latest downloaded Capability.
     /// </summary>
-    (string halCfg, string iaCfg) GetData();
+    (string Url, string Secret) GetData();
 }

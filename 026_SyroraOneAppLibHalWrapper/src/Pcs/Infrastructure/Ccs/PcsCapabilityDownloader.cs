@@ -42,7 +42,7 @@ internal sealed class PcsCapabilityDownloader : IPcsCapabilityDownloader
     /// <summary>
     /// Callers must have received true from EnsureDataDownloaded first. Until then this throws.
     /// </summary>
-    public (string baseUrl, string clientSecret) GetData()
+    public (string Url, string Secret) GetData()
     {
         if (_baseUrl == null || _clientSecret == null)
         {

@@ -56,7 +56,7 @@ internal sealed class CloudTransportLogger : GALMERIA.RemoteAssistance.Common.IL
     /// <summary>
     /// Info has no matching write method here; only its enabled check is forwarded.
     /// </summary>
-    public bool IsWarnEnabled => _logger.IsLevelEnabled(LogLevel.Warn);
+    public bool IsWarnEnabled => _logger.IsLevelEnabled(LogLevel.Warning);
 
     public bool IsInfoEnabled => _logger.IsLevelEnabled(LogLevel.Info);
 }

@@ -7,5 +7,6 @@ public enum AuracastErrorCode
 {
     Invalid_LTV_Sequence = 1,
     Source_Sync_Failed_Timeout = 2,
-    Scanning_Not_Allowed_While_Streaming = 3
+    Scanning_Not_Allowed_While_Streaming = 3,
+    AuracastUnknownError = 4
 }

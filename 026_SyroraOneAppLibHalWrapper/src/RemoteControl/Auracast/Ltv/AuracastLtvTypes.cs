@@ -18,5 +18,7 @@ public enum AuracastLtvTypes : byte
     AssistedListeningStream = 0x0A,
     Base = 0x0B,
     Encrypted = 0x0C,
-    BisIndex = 0x0D
+    BisIndex = 0x0D,
+    IsSelectedSource = 14,
+    BroadcastAudioSourceEndpoint = 15
 }

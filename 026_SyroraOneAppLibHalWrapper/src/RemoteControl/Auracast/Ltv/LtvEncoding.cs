@@ -32,7 +32,7 @@ public sealed class LtvEncoding : ILtvEncoding
             { AuracastLtvTypes.BisIndex, ltvItem => ValidateEqualLength(ltvItem.Value.Length, 1) },
             { AuracastLtvTypes.Language, ltvItem => ValidateEqualLength(ltvItem.Value.Length, 3) },
             { AuracastLtvTypes.ParentalRating, ltvItem => ValidateEqualLength(ltvItem.Value.Length, 1) },
-            { AuracastLtvTypes.AssistedListening, ltvItem => ValidateEqualLength(ltvItem.Value.Length, 1) },
+            { AuracastLtvTypes.AssistedListeningStream, ltvItem => ValidateEqualLength(ltvItem.Value.Length, 1) },
             { AuracastLtvTypes.Base, ltvItem => ValidateRangeLength(ltvItem.Value.Length, 0, 252) },
             { AuracastLtvTypes.Encrypted, ltvItem => ValidateEqualLength(ltvItem.Value.Length, 1) },
             { AuracastLtvTypes.IsSelectedSource, ltvItem => ValidateEqualLength(ltvItem.Value.Length, 1) }
@@ -188,7 +188,7 @@ public sealed class LtvEncoding : ILtvEncoding
         AddLtvIfNotNull(result, AuracastLtvTypes.BisIndex, subgroup.Index, ConvertToBytes);
         AddLtvIfNotNull(result, AuracastLtvTypes.Language, subgroup.Language, Encoding.UTF8.GetBytes);
         AddLtvIfNotNull(result, AuracastLtvTypes.ParentalRating, subgroup.ParentalRating?.Value, ConvertToBytes);
-        AddLtvIfNotNull(result, AuracastLtvTypes.AssistedListening, subgroup.AssistedListening, ConvertToBytes);
+        AddLtvIfNotNull(result, AuracastLtvTypes.AssistedListeningStream, subgroup.AssistedListening, ConvertToBytes);
         
         return result;
     }

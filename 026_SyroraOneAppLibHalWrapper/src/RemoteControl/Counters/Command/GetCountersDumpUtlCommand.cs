@@ -157,7 +157,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Counters.Command
             {
                 operationPackageBuilder.AddOperation(countersDeclaration, new()
                 {
-                    [HiLogsServiceV1V0.CountersKeys.SamplingType] = HiLogsServiceV1V0.SamplingType.FittingSession,
+                    [HiLogsServiceV1V0.CountersKeys.SamplingType] = HiLogsServiceV1V0.SamplingType.LastFittingSession,
                     [HiLogsServiceV1V0.CountersKeys.SessionsFromNow] = 0
                 }, out countersOperation);
             }
@@ -167,7 +167,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Counters.Command
             {
                 operationPackageBuilder.AddOperation(countersDeclaration, new()
                 {
-                    [HiLogsServiceV1V0.CountersKeys.SamplingType] = HiLogsServiceV1V0.SamplingType.DailySession,
+                    [HiLogsServiceV1V0.CountersKeys.SamplingType] = HiLogsServiceV1V0.SamplingType.DailySessionSampling,
                     [HiLogsServiceV1V0.CountersKeys.SessionsFromNow] = i
                 }, out countersOperation);
             }
@@ -178,7 +178,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Counters.Command
             {
                 operationPackageBuilder.AddOperation(countersDeclaration, new()
                 {
-                    [HiLogsServiceV1V0.CountersKeys.SamplingType] = HiLogsServiceV1V0.SamplingType.MonthlySession,
+                    [HiLogsServiceV1V0.CountersKeys.SamplingType] = HiLogsServiceV1V0.SamplingType.MonthlySessionSampling,
                     [HiLogsServiceV1V0.CountersKeys.SessionsFromNow] = i
                 }, out countersOperation);
 
@@ -253,7 +253,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Counters.Command
             {
                 operationPackageBuilder.AddOperation(countersDeclaration, new()
                 {
-                    [HiLogsServiceV2V0.CountersKeys.SamplingType] = HiLogsServiceV2V0.SamplingType.FittingSession,
+                    [HiLogsServiceV2V0.CountersKeys.SamplingType] = HiLogsServiceV2V0.SamplingType.LastFittingSession,
                     [HiLogsServiceV2V0.CountersKeys.SessionsFromNow] = 0
                 }, out countersOperation);
             }
@@ -261,7 +261,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Counters.Command
             {
                 operationPackageBuilder.AddOperation(countersDeclaration, new()
                 {
-                    [HiLogsServiceV2V0.CountersKeys.SamplingType] = HiLogsServiceV2V0.SamplingType.DailySession,
+                    [HiLogsServiceV2V0.CountersKeys.SamplingType] = HiLogsServiceV2V0.SamplingType.DailySessionSampling,
                     [HiLogsServiceV2V0.CountersKeys.SessionsFromNow] = i
                 }, out countersOperation);
             }
@@ -269,7 +269,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Counters.Command
             {
                 operationPackageBuilder.AddOperation(countersDeclaration, new()
                 {
-                    [HiLogsServiceV2V0.CountersKeys.SamplingType] = HiLogsServiceV2V0.SamplingType.MonthlySession,
+                    [HiLogsServiceV2V0.CountersKeys.SamplingType] = HiLogsServiceV2V0.SamplingType.MonthlySessionSampling,
                     [HiLogsServiceV2V0.CountersKeys.SessionsFromNow] = i
                 }, out countersOperation);
             }
@@ -328,7 +328,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Counters.Command
             {
                 operationPackageBuilder.AddOperation(countersDeclaration, new()
                 {
-                    [HiLogsServiceV2V1.CountersKeys.SamplingType] = HiLogsServiceV2V1.SamplingType.FittingSession,
+                    [HiLogsServiceV2V1.CountersKeys.SamplingType] = HiLogsServiceV2V1.SamplingType.LastFittingSession,
                     [HiLogsServiceV2V1.CountersKeys.SessionsFromNow] = 0
                 }, out countersOperation);
             }
@@ -336,7 +336,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Counters.Command
             {
                 operationPackageBuilder.AddOperation(countersDeclaration, new()
                 {
-                    [HiLogsServiceV2V1.CountersKeys.SamplingType] = HiLogsServiceV2V1.SamplingType.DailySession,
+                    [HiLogsServiceV2V1.CountersKeys.SamplingType] = HiLogsServiceV2V1.SamplingType.DailySessionSampling,
                     [HiLogsServiceV2V1.CountersKeys.SessionsFromNow] = i
                 }, out countersOperation);
             }
@@ -344,7 +344,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Counters.Command
             {
                 operationPackageBuilder.AddOperation(countersDeclaration, new()
                 {
-                    [HiLogsServiceV2V1.CountersKeys.SamplingType] = HiLogsServiceV2V1.SamplingType.MonthlySession,
+                    [HiLogsServiceV2V1.CountersKeys.SamplingType] = HiLogsServiceV2V1.SamplingType.MonthlySessionSampling,
                     [HiLogsServiceV2V1.CountersKeys.SessionsFromNow] = i
                 }, out countersOperation);
 

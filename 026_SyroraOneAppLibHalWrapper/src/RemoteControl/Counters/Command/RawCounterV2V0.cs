@@ -1,5 +1,5 @@
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Counters;
-using Syrora.OneApp.Lib.Hal.Session.Contracts.UtlServices.HiLogsServiceV2V0;
+using static Syrora.OneApp.Lib.Hal.Session.Contracts.UtlServices.HiLogsServiceV2V0;
 using System.Collections.Generic;
 using SamplingType = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Counters.SamplingType;
 using CountersKeys = Syrora.OneApp.Lib.Hal.Session.Contracts.UtlServices.HiLogsServiceV2V0.CountersKeys;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Counters;
-using Syrora.OneApp.Lib.Hal.Session.Contracts.UtlServices.HiLogsServiceV2V1;
+using static Syrora.OneApp.Lib.Hal.Session.Contracts.UtlServices.HiLogsServiceV2V1;
 using SamplingType = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Counters.SamplingType;
 using HiLogsSamplingType = Syrora.OneApp.Lib.Hal.Session.Contracts.UtlServices.HiLogsServiceV2V1.SamplingType;
 

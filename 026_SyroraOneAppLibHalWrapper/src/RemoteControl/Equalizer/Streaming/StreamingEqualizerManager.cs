@@ -12,7 +12,6 @@ using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument.HiGroup;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Wrapper.Command;
 using Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Infrastructure;
-using Syrora.OneApp.Lib.InternalFramework.Extensions;
 
 namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Equalizer.Streaming;
 
@@ -93,7 +92,7 @@ internal sealed class StreamingEqualizerManager : IStreamingEqualizerManager
         var currentProtocol = _sessionStateTracker.CurrentState.SelectedHearingInstruments.GetHearingAidProtocol();
         return currentProtocol switch
         {
-            HearingAidProtocol.Gatt => GattInstrumentIsNewEnough(),
+            HearingAidProtocol.GATT => GattInstrumentIsNewEnough(),
             _                       => UtlInstrumentSupportsEqualizer()
         };
     }

@@ -18,9 +18,9 @@ internal sealed class UtlServiceContractOverrideProvider : IUtlServiceContractPr
         return contract ?? _utlServiceContractProvider.GetCompatibleUtlServiceContract(serviceId, version);
     }
 
-    public UtlServiceContract[] GetCompatibleUtlServiceContracts((uint Id, Version Version)[] services)
+    public UtlServiceContract[] GetCompatibleUtlServiceContracts((uint serviceId, Version version)[] services)
     {
         // Keeps the order and length of the input; entries with no match are null.
-        return services.Select(s => GetCompatibleUtlServiceContract(s.Id, s.Version)).ToArray();
+        return services.Select(s => GetCompatibleUtlServiceContract(s.serviceId, s.version)).ToArray();
     }
 }

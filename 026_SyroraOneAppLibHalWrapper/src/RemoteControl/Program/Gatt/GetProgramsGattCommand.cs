@@ -89,7 +89,7 @@ public sealed class GetProgramsGattCommand : IGetProgramsCommand
         // throwing.
         var category = Enum.TryParse(programInfo.Category.ToString(), out GattProgramCategory categoryParsed)
             ? categoryParsed
-            : GattProgramCategory.ProgramOne;
+            : GattProgramCategory.Default;
         return new HearingAidProgram(
             programInfo.Id,
             programInfo.Label,

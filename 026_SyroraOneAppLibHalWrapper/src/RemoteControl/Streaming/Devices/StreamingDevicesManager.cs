@@ -108,7 +108,7 @@ internal sealed class StreamingDevicesManager : IStreamingDevicesManager, IRefre
 
         var result = await _commandExecutor.ExecuteAsync<ISelectStreamingDeviceCommand, SelectStreamingDeviceCommandParameter>(parameter);
 
-        if (result.ResultType == CommandResultType.Success)
+        if (result.ResultType == ResultType.Success)
         {
             // The same MAC is applied to both sides. Each side is only published if its hearing
             // aid is currently activated.
@@ -142,7 +142,7 @@ internal sealed class StreamingDevicesManager : IStreamingDevicesManager, IRefre
             await _commandExecutor.ExecuteAsync<IGetLastStreamingDeviceCommand, Unit, HiData<byte[]>>(Unit.Default);
 
         // Unlike the list refresh, a failed query leaves the last selection untouched.
-        if (getLastStreamingDeviceCommandResult.ResultType != CommandResultType.Success)
+        if (getLastStreamingDeviceCommandResult.ResultType != ResultType.Success)
         {
             return;
         }
@@ -192,7 +192,7 @@ internal sealed class StreamingDevicesManager : IStreamingDevicesManager, IRefre
         var result = await _commandExecutor.ExecuteAsync<IRemoveBondedDeviceCommand, RemoveBondedDeviceCommandParameter>(
             new RemoveBondedDeviceCommandParameter(side, deviceHandle));
 
-        if(result.ResultType == CommandResultType.Success)
+        if(result.ResultType == ResultType.Success)
         {
             // The list is updated locally only after the device confirms the removal.
             _removeSelectedTrigger.OnNext(new RemovedDeviceEvent(side, deviceHandle));

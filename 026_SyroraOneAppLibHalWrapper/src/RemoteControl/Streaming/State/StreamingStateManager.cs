@@ -4,6 +4,7 @@ using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.State;
+using StreamingState = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.StreamingState;
 using Syrora.OneApp.Lib.Hal.Session.Contracts;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
@@ -37,8 +38,8 @@ internal sealed class StreamingStateManager : IStreamingStateManager, IRefreshSt
             hiEventNotifier.OfType<StreamingStateEvent>()
                            .Select(state => new StreamingStateEventData(state.Side, state.State))
                            .Merge(_refreshTrigger)
-                           .Merge(GetDisconnectStream(Side.LEFT))
-                           .Merge(GetDisconnectStream(Side.RIGHT))
+                           .Merge(GetDisconnectStream(Side.Left))
+                           .Merge(GetDisconnectStream(Side.Right))
                            .Scan(GeneralStreamingState.None, UpdateStreamingState)
                            .DistinctUntilChanged()
                            .Do(state => CurrentState = state)
@@ -68,12 +69,12 @@ internal sealed class StreamingStateManager : IStreamingStateManager, IRefreshSt
         var isBinaural = _sessionStateTracker.CurrentState.IsBinaural();
 
         // Any side other than LEFT is written to Right.
-        if (changedEvent.Side != Side.LEFT)
+        if (changedEvent.Side != Side.Left)
         {
-            return currentState with { Right = changedEvent.State, IsSessionBinaural = isBinaural };
+            return currentState with { Right = changedEvent.State.ToGeneralStreamingState(), IsSessionBinaural = isBinaural };
         }
 
-        return currentState with { Left = changedEvent.State, IsSessionBinaural = isBinaural };
+        return currentState with { Left = changedEvent.State.ToGeneralStreamingState(), IsSessionBinaural = isBinaural };
     }
 
     private sealed record StreamingStateEventData(
@@ -98,12 +99,12 @@ internal sealed class StreamingStateManager : IStreamingStateManager, IRefreshSt
         // restore state for a hearing aid that has just disconnected.
         if (left != null && _sessionStateTracker.CurrentState.LeftConnectionStatus.Is<ActivatedStatus>())
         {
-            _refreshTrigger.OnNext(new StreamingStateEventData(Side.LEFT, left.State));
+            _refreshTrigger.OnNext(new StreamingStateEventData(Side.Left, left.State));
         }
 
         if (right != null && _sessionStateTracker.CurrentState.RightConnectionStatus.Is<ActivatedStatus>())
         {
-            _refreshTrigger.OnNext(new StreamingStateEventData(Side.RIGHT, right.State));
+            _refreshTrigger.OnNext(new StreamingStateEventData(Side.Right, right.State));
         }
     }
 

@@ -23,8 +23,8 @@ public sealed class GetTinnitusModulationGattCommand(ILegacyRemoteControlManager
 
         // A side with no activated hearing aid yields a default tuple, so its Modulation is the
         // type's default; SingleOrDefault throws if one side appears twice.
-        var leftModulation = modulationPerSide.SingleOrDefault(tuple => tuple.Side == Side.LEFT).Modulation;
-        var rightModulation = modulationPerSide.SingleOrDefault(tuple => tuple.Side == Side.RIGHT).Modulation;
+        var leftModulation = modulationPerSide.SingleOrDefault(tuple => tuple.Side == Side.Left).Modulation;
+        var rightModulation = modulationPerSide.SingleOrDefault(tuple => tuple.Side == Side.Right).Modulation;
 
         return new HiData<TinnitusModulation>(
             leftModulation.FromGattModulationInfo(),
@@ -34,7 +34,7 @@ public sealed class GetTinnitusModulationGattCommand(ILegacyRemoteControlManager
 
     private async Task<(Side Side, TinnitusModulationInfo Modulation)> GetModulation(
         string sessionId,
-        HearingInstrument.IHearingInstrument hi)
+        Hal.Session.Contracts.HearingInstrument.IHearingInstrument hi)
     {
         var modulation = await legacyRemoteControlManager.GetTinnitusModulationAsync(sessionId, hi.Port);
 

@@ -7,6 +7,7 @@ using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
 using Syrora.OneApp.Lib.Hal.Wrapper.Command;
 using Syrora.OneApp.Lib.InternalFramework;
+using TinnitusModulationType = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Tinnitus.TinnitusModulationType;
 
 namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Tinnitus.Gatt;
 
@@ -26,8 +27,8 @@ public sealed class SetTinnitusModulationGattCommand(ILegacyRemoteControlManager
 
         // Both sides start together; a side with no activated hearing aid completes at once, and a
         // failure on either side surfaces from WhenAll.
-        var leftTask = SendModulationAsync(currentSessionState, Side.LEFT, parameter);
-        var rightTask = SendModulationAsync(currentSessionState, Side.RIGHT, parameter);
+        var leftTask = SendModulationAsync(currentSessionState, Side.Left, parameter);
+        var rightTask = SendModulationAsync(currentSessionState, Side.Right, parameter);
 
         await Task.WhenAll(leftTask, rightTask);
 
@@ -46,7 +47,7 @@ public sealed class SetTinnitusModulationGattCommand(ILegacyRemoteControlManager
             await legacyRemoteControlManager.SetTinnitusModulationAsync(
                 currentSessionState.SessionId,
                 hi.Port,
-                parameter != TinnitusModulationType.None,
+                parameter != TinnitusModulationType.Off,
                 parameter.ToGattModulationType()
             );
         }

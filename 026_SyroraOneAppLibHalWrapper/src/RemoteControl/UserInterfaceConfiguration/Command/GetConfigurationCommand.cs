@@ -1,6 +1,5 @@
 using System.Reactive;
 using Syrora.MpHal.MfDServiceManager;
-using Syrora.MpHal.MfDServiceManagerInterface.Contracts;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.UserInterfaceConfiguration;
 using Syrora.OneApp.Lib.Hal.Session.Contracts;
@@ -208,7 +207,7 @@ public sealed class GetConfigurationCommand(IMfDServiceManager serviceManager, I
             "flight_mode" => UserInterfaceConfigurationEnums.UserInterfaceAction.FlightMode,
             "standard" => UserInterfaceConfigurationEnums.UserInterfaceAction.Standard,
             "turnaround" => UserInterfaceConfigurationEnums.UserInterfaceAction.Turnaround,
-            _ => UserInterfaceConfigurationEnums.UserInterfaceAction.Unknown
+            _ => UserInterfaceConfigurationEnums.UserInterfaceAction.Undefined
         };
     }
 
@@ -220,13 +219,13 @@ public sealed class GetConfigurationCommand(IMfDServiceManager serviceManager, I
         return action switch
         {
             "tap_call_control" => UserInterfaceConfigurationEnums.UserInterfaceCase.TapCallControl,
-            "double_tap_LCUC2" => UserInterfaceConfigurationEnums.UserInterfaceCase.DoubleTapLCUC2,
-            "double_tap_LCUC3" => UserInterfaceConfigurationEnums.UserInterfaceCase.DoubleTapLCUC3,
-            "double_tap_LCUC1" => UserInterfaceConfigurationEnums.UserInterfaceCase.DoubleTapLCUC1,
-            "double_tap_LCUC4" => UserInterfaceConfigurationEnums.UserInterfaceCase.DoubleTapLCUC4,
-            "double_tap_LCUC5" => UserInterfaceConfigurationEnums.UserInterfaceCase.DoubleTapLCUC5,
-            "double_tap_LCUC6" => UserInterfaceConfigurationEnums.UserInterfaceCase.DoubleTapLCUC6,
-            "tsg_vc_config" => UserInterfaceConfigurationEnums.UserInterfaceCase.TsgVcLcuc3Ui,
+            "double_tap_LCUC2" => UserInterfaceConfigurationEnums.UserInterfaceCase.DoubleTapLcuc2,
+            "double_tap_LCUC3" => UserInterfaceConfigurationEnums.UserInterfaceCase.DoubleTapLcuc3,
+            "double_tap_LCUC1" => UserInterfaceConfigurationEnums.UserInterfaceCase.DoubleTapLcuc1,
+            "double_tap_LCUC4" => UserInterfaceConfigurationEnums.UserInterfaceCase.DoubleTapLcuc4,
+            "double_tap_LCUC5" => UserInterfaceConfigurationEnums.UserInterfaceCase.DoubleTapLcuc5,
+            "double_tap_LCUC6" => UserInterfaceConfigurationEnums.UserInterfaceCase.DoubleTapLcuc6,
+            "tsg_vc_config" => UserInterfaceConfigurationEnums.UserInterfaceCase.TsgVcConfig,
             _ => null
         };
     }

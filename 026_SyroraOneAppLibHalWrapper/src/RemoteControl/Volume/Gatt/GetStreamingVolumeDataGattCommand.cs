@@ -3,18 +3,12 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Syrora.MpHal.LegacyRemoteControlManager;
-using Syrora.OneApp.Lib.Configuration.Contracts.Models.Internal;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume;
 using Syrora.OneApp.Lib.Hal.Session.Contracts;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Wrapper.Command;
 using Syrora.OneApp.Lib.InternalFramework;
-using Syrora.OneApp.Lib.InternalFramework.Diagnostics;
-using Syrora.OneApp.Lib.InternalFramework.Disposable;
-using Syrora.OneApp.Lib.InternalFramework.Networking;
-using Syrora.OneApp.Lib.InternalFramework.Plibs.Hal.Diagnostics;
-using Syrora.OneApp.Lib.InternalFramework.Result;
 using VolumeSource = Syrora.MpHal.LegacyRemoteControlManager.VolumeSource;
 
 namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Volume.Gatt

@@ -1,4 +1,3 @@
-using Syrora.OneApp.Lib.Configuration.Contracts.Models.Internal;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume;
 using Syrora.OneApp.Lib.Hal.Session.Contracts;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument;
@@ -6,11 +5,6 @@ using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Wrapper.Command;
 using Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Infrastructure;
 using Syrora.OneApp.Lib.InternalFramework;
-using Syrora.OneApp.Lib.InternalFramework.Diagnostics;
-using Syrora.OneApp.Lib.InternalFramework.Disposable;
-using Syrora.OneApp.Lib.InternalFramework.Networking;
-using Syrora.OneApp.Lib.InternalFramework.Plibs.Hal.Diagnostics;
-using Syrora.OneApp.Lib.InternalFramework.Result;
 using System;
 using System.Linq;
 using System.Threading;

@@ -1,7 +1,4 @@
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume;
-using Syrora.OneApp.Lib.InternalFramework.Networking;
-using Syrora.OneApp.Lib.InternalFramework.Plibs.Hal.Diagnostics;
-using Syrora.OneApp.Lib.InternalFramework.Result;
 using System;
 using System.Linq;
 using System.Reactive;
@@ -13,11 +10,8 @@ using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument.HiGroup;
 using Syrora.OneApp.Lib.InternalFramework;
-using Syrora.OneApp.Lib.InternalFramework.Diagnostics;
-using Syrora.OneApp.Lib.InternalFramework.Disposable;
 using Syrora.OneApp.Lib.Hal.Wrapper.Command;
 using Syrora.MpHal.LegacyRemoteControlManager;
-using Syrora.OneApp.Lib.Configuration.Contracts.Models.Internal;
 using VolumeSource = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume.VolumeSource;
 
 namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Volume.Gatt

@@ -9,11 +9,6 @@ using Syrora.OneApp.Lib.Hal.Session.Contracts.UtlServices;
 using Syrora.OneApp.Lib.Hal.Wrapper.Command;
 using Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Infrastructure;
 using Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Volume;
-using Syrora.OneApp.Lib.InternalFramework.Diagnostics;
-using Syrora.OneApp.Lib.InternalFramework.Disposable;
-using Syrora.OneApp.Lib.InternalFramework.Networking;
-using Syrora.OneApp.Lib.InternalFramework.Plibs.Hal.Diagnostics;
-using Syrora.OneApp.Lib.InternalFramework.Result;
 using System.Reactive;
 using System.Reactive.Linq;
 

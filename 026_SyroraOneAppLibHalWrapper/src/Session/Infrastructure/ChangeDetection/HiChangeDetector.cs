@@ -17,7 +17,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.Session.Infrastructure.ChangeDetection;
 /// Emits Connection once, then Pairing, Fitting and Unpairing events derived from session state
 /// changes.
 /// </summary>
-public sealed class HiChangeDetector : IHiChangeDetector
+public sealed class HiChangeDetector : IHiChangeDetector, Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices.IAppReadyService
 {
     /// <summary>
     /// These ids must match the ones used by the migration workers so migrated values are found.
@@ -75,7 +75,7 @@ public sealed class HiChangeDetector : IHiChangeDetector
               .SelectAsync(HasPairingSessionIdChanged)
               .Where(detected => detected)
               .Do(_ => _logger.Debug("New pairing has been detected"))
-              .Select(_ => HiChangeType.Pairing);
+              .Select(_ => HiChangeType.NewPairing);
     }
 
     /// <summary>
@@ -115,7 +115,7 @@ public sealed class HiChangeDetector : IHiChangeDetector
               .SelectAsync(HasFittingDateChanged)
               .Where(hasFittingDateChanged => hasFittingDateChanged)
               .Do(_ => _logger.Debug("New fitting has been detected"))
-              .Select(_ => HiChangeType.Fitting);
+              .Select(_ => HiChangeType.NewFitting);
     }
 
     private static DateTime? GetFittingDate(ISessionState sessionState)
@@ -163,6 +163,6 @@ public sealed class HiChangeDetector : IHiChangeDetector
               .PairWithPrevious()
               .Where(state => state is (true, false))
               .Do(_ => DeleteSavedValues())
-              .Select(_ => HiChangeType.Unpairing);
+              .Select(_ => HiChangeType.Unpaired);
     }
 }

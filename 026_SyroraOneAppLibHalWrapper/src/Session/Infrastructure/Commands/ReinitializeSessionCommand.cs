@@ -1,12 +1,10 @@
 using System.Reactive;
-using Syrora.MpHal.HearingInstrumentContracts.CommonEnumerations;
 using Syrora.MpHal.HIConnectionManager;
 using Syrora.MpHal.MediumDetectionManager;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument.HiGroup;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Wrapper.Command;
-using Syrora.OneApp.Lib.Hal.Wrapper.Session.Infrastructure.Commands.Exceptions;
 using Syrora.OneApp.Lib.Hal.Wrapper.Session.Infrastructure.State;
 
 namespace Syrora.OneApp.Lib.Hal.Wrapper.Session.Infrastructure.Commands;

@@ -1,4 +1,6 @@
+#if ANDROID
 using Android.Content.Res;
+#endif
 using Syrora.MpConfig.Core;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.Hal.Session.Contracts;
@@ -15,7 +17,11 @@ public sealed class HalInitializer : IHalInitializer
     private readonly string _configurationDataAddress;
     private readonly string _currentConfigVersionFilePath;
 
+#if ANDROID
     private AssetManager AssetManager => Android.App.Application.Context.Assets;
+#else
+    private BundledAssets AssetManager => BundledAssets.Instance;
+#endif
 
     public HalInitializer(
         IConfigurationDataAddressProvider configurationPathProvider,

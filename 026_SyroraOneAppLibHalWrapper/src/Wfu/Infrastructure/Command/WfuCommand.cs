@@ -1,3 +1,4 @@
+using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument.HiGroup;
 using Syrora.MpHal.DeviceUpdateManager;
 using Syrora.MpHal.HIConnectionManager;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
@@ -105,7 +106,7 @@ internal sealed class WfuCommand(
             instruments.ForEach(hi =>
             {
                 SetNewHalState(hi, HalDfuManagerState.Failed);
-                NotifyStateChanged(progressObserver, hi, HiUpdateStep.PreparationFailed);
+                NotifyStateChanged(progressObserver, hi, HiUpdateStep.FailedNotMuted);
             });
             throw;
         }
@@ -143,7 +144,7 @@ internal sealed class WfuCommand(
             {
                 _logger.Error(e, "Failed during open session.");
                 SetNewHalState(hi, HalDfuManagerState.Failed);
-                NotifyStateChanged(progressObserver, hi, HiUpdateStep.PreparationFailed);
+                NotifyStateChanged(progressObserver, hi, HiUpdateStep.FailedNotMuted);
                 throw;
             }
         });
@@ -169,7 +170,7 @@ internal sealed class WfuCommand(
                 await TryApplyUpdatePackageAsync(sessionId, hi, packages, progressObserver);
                 await TryRestoreFittingDataBackupAsync(sessionId, hi, progressObserver);
                 await TryEndUpdateSessionAsync(sessionId, hi, progressObserver);
-                NotifyStateChanged(progressObserver, hi, HiUpdateStep.UpdateFinished);
+                NotifyStateChanged(progressObserver, hi, HiUpdateStep.Succeed);
             }
             catch (Exception e)
             {
@@ -178,7 +179,7 @@ internal sealed class WfuCommand(
                 // exception nor send a ClosingSession notification.
                 await CleanupErrorsAsync(sessionId, [hi], progressObserver);
                 SetNewHalState(hi, HalDfuManagerState.Failed);
-                NotifyStateChanged(progressObserver, hi, HiUpdateStep.UpdateFailed);
+                NotifyStateChanged(progressObserver, hi, HiUpdateStep.FailedMuted);
                 throw;
             }
         });
@@ -209,7 +210,7 @@ internal sealed class WfuCommand(
                 SetNewHalState(instrument, HalDfuManagerState.OpenedSession);
             },
             instrument,
-            HiUpdateStep.OpeningSession,
+            HiUpdateStep.BeginningUpdateSession,
             progressObserver);
     }
 
@@ -236,7 +237,7 @@ internal sealed class WfuCommand(
         return TryExecuteStepAsync(
             () => _deviceUpdateManager.ApplyUpdateAsync(sessionId, instrument.Port, GetUpdateToken(instrument), packages[instrument.GetSerialNumber()]),
             instrument,
-            HiUpdateStep.ApplyingPackages,
+            HiUpdateStep.ApplyingUpdatePackage,
             progressObserver);
     }
 
@@ -262,11 +263,11 @@ internal sealed class WfuCommand(
         return TryExecuteStepAsync(async () =>
             {
                 await ExecuteWithPolicy(() =>
-                    _deviceUpdateManager.EndUpdateSessionAsync(sessionId, instrument.Port, GetUpdateToken(instrument), TargetConnectionOption.Default), 5);
+                    _deviceUpdateManager.EndUpdateSessionAsync(sessionId, instrument.Port, GetUpdateToken(instrument), TargetConnectionOption.Disconnect), 5);
                 SetNewHalState(instrument, HalDfuManagerState.ClosedSession);
             },
             instrument,
-            HiUpdateStep.ClosingSession,
+            HiUpdateStep.EndingUpdateSession,
             progressObserver,
             shouldNotify,
             shouldRethrow);

@@ -43,7 +43,7 @@ internal sealed class FittingDataBackupRepository : IFittingDataBackupRepository
         string port = hearingInstrument.Port;
         string serialNumber = hearingInstrument.IdentificationData.SerialNumber;
         IReadOnlyDictionary<string, object> parameters = GetHipcConfiguration( hearingInstrument );
-        DeviceData dataBackup = await _fittingManager.GetDeviceDataAsync( sessionId: sessionId, port: port, parameters: parameters );
+        DeviceData dataBackup = await _fittingManager.GetDeviceDataAsync( sessionId: sessionId, port: port, hipcConfiguration: parameters );
         await StoreFittingData( updateToken, serialNumber, dataBackup );
     }
 

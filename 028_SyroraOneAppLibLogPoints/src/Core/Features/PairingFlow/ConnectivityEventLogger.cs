@@ -60,4 +60,10 @@ internal sealed class ConnectivityEventLogger : IConnectivityEventLogger
         var connectionProcessCompletedEvent = new ConnectionProcessCompletedEvent(_consentProvider.AnonymousDataConsent, leftHiStatus, rightHiStatus, duration);
         _godzillaAnalytics.TrackEvent(connectionProcessCompletedEvent);
     }
+
+    public void LogHiCommunicationErrorEvent(Side? side, string? errorId, string? infoMessage, bool isRecoverable)
+    {
+        var hiCommunicationErrorEvent = new HiCommunicationErrorEvent(_consentProvider.AnonymousDataConsent, side?.MapToGodzilla(), errorId ?? "Unknown", infoMessage ?? string.Empty, isRecoverable);
+        _godzillaAnalytics.TrackEvent(hiCommunicationErrorEvent);
+    }
 }

@@ -11,7 +11,7 @@ using Syrora.OneApp.Lib.User.Contracts.Consent;
 using Syrora.OneApp.Module.Authentication.Core.Consents;
 using Syrora.OneApp.Module.Authentication.Core.Flows.MarketingConsent.Models;
 using Syrora.OneApp.Module.Authentication.Core.Flows.MarketingConsent.ViewModels;
-using Syrora.OneApp.Module.Authentication.Core.Flows.Shared.Navigation.Models;
+// using Syrora.OneApp.Module.Authentication.Core.Flows.Shared.Navigation.Models;
 using Syrora.OneApp.Module.Authentication.Core.Models;
 using Syrora.OneApp.Module.Contracts.ReusableBlocks.Popups;
 
@@ -90,7 +90,7 @@ public class MarketingConsentFlow : IMarketingConsentFlow
                     MarketingDocumentType.PrivacyNotice,
                     () => Task.CompletedTask,
                     GoToServiceUnavailable,
-                    onOpenPopupAcknowledgedAsync: () => _privacyNoticeEventLogger.LogPrivacyEventAcknowledgedEvent(false)),
+                    onSuccess: () => _privacyNoticeEventLogger.LogPrivacyEventAcknowledgedEvent(false)),
 
                 Back => GoBack(),
 
@@ -110,7 +110,7 @@ public class MarketingConsentFlow : IMarketingConsentFlow
                     var result = await _marketingToggleRequest.Grant.Invoke(firstName, lastName);
 
                     // Any status other than CurrentStatusPerformed counts as failure.
-                    if (result == ConsentStatus.CurrentStatusPerformed)
+                    if (result == ConsentStatus.Granted)
                     {
                         await GoBack();
                     }

@@ -18,6 +18,8 @@ namespace Syrora.OneApp.Module.Authentication.Core.Flows.Shared.Models
         /// <summary>
         /// For cases when we need to check Forgot Password Mail.
         /// </summary>
-        Reset = 2
+        Reset = 2,
+
+        AlreadyRegistered = 3
     }
 }

@@ -134,7 +134,7 @@ public class CreateAccountFlow : ICreateAccountFlow
         var result = await _authenticationManager.ResetPasswordAsync(navigationParameter.Email);
         switch (result)
         {
-            case AccountFlowResult.PasswordReset:
+            case AccountFlowResult.Success:
                 // Navigate first, then report, so observers see PasswordResetSend only after the
                 // check-email page is shown.
                 await NavigateTo<CheckEmailViewModel, CheckEmailNavigationParameter>(navigationParameter);
@@ -164,7 +164,7 @@ public class CreateAccountFlow : ICreateAccountFlow
         return _popups.NoInternet.RunIfInternetAvailable(() => navigationParameter switch
         {
             { Type: CheckEmailType.None } => _marketingDocumentExplorer.Open(
-                MarketingDocumentType.PrivacyPolicy,
+                MarketingDocumentType.PrivacyNotice,
                 () => Task.CompletedTask,
                 GoToServiceUnavailable,
                 () => _privacyNoticeEventLogger.LogPrivacyEventAcknowledgedEvent(false)),
@@ -229,7 +229,7 @@ public class CreateAccountFlow : ICreateAccountFlow
         var result = await _authenticationManager.SignUpAsync(navigationParameter.Email);
         switch (result)
         {
-            case AccountFlowResult.AccountCreated:
+            case AccountFlowResult.Success:
                 // The callback is passed on so the check-email page can report through the same
                 // handler.
                 await NavigateTo<CheckEmailViewModel, CheckEmailNavigationParameter>(new CheckEmailNavigationParameter(navigationParameter
@@ -243,7 +243,7 @@ public class CreateAccountFlow : ICreateAccountFlow
                 // callback.
                 _createAccountSubject?.OnNext(CreateAccountFlowResult.InvalidEmail);
                 break;
-            case AccountFlowResult.AccountExists:
+            case AccountFlowResult.UserAlreadyExists:
                 navigationParameter.OnFlowResult(CreateAccountFlowResult.AccountExist);
                 _createAccountSubject?.OnNext(CreateAccountFlowResult.AccountExist);
                 break;

@@ -40,7 +40,7 @@ namespace Microsoft.Maui.Controls
 					throw new ArgumentException($"Element must implement {nameof(ITextStyle)}", nameof(element));
 				}
 
-				textStyle.TextColor ??= Colors.Transparent;
+				element.TextColor ??= Colors.Transparent;
 
             var animationCompletionSource = new TaskCompletionSource<bool>();
 

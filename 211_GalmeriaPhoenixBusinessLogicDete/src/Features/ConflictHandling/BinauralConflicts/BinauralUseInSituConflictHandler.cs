@@ -1,3 +1,4 @@
+using Syrora.AudiologyService;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.BusinessLogic.SelectionEngine;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;

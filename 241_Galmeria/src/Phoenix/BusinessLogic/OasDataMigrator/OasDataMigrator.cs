@@ -881,7 +881,7 @@ namespace Galmeria.Phoenix.BusinessLogic.OasDataMigrator
                         "remove data and common data on session " +
                         sourceSessionData.SessionSummary.SessionId.Id.ToString());
                     sourceSessionData.ClearCommonData();
-                    foreach (StrictSide side in StrictSide.Sides)
+                    foreach (Galmeria.Office.DataProvider.StrictSide side in Galmeria.Office.DataProvider.StrictSide.Sides)
                     {
                         sourceSessionData.ClearData(side);
                     }

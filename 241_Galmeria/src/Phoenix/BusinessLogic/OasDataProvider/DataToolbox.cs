@@ -7,6 +7,12 @@ using Galmeria.Office.DataProvider;
 
 namespace Galmeria.Phoenix.BusinessLogic.OasDataProvider
 {
+	// The office data types; the same names in Galmeria.Phoenix(.BusinessLogic) would bind first.
+	using ClientData = Galmeria.Office.DataProvider.ClientData;
+	using SessionData = Galmeria.Office.DataProvider.SessionData;
+	using StrictSide = Galmeria.Office.DataProvider.StrictSide;
+	using Side = Galmeria.Office.DataProvider.Side;
+
 	public static class DataToolbox
 	{
 		private const double TimeDelta = 1.0; // in seconds
@@ -369,7 +375,7 @@ namespace Galmeria.Phoenix.BusinessLogic.OasDataProvider
 
 			// Records which sides have selection data, for the remote control check after the
 			// loop.
-			var selectionDataExists = new Sideable<bool>();
+			var selectionDataExists = new Galmeria.Office.DataProvider.Sideable<bool>();
 			foreach (var side in StrictSide.Sides)
 			{
 				var selectionData = sessionData.GetItem(side, DataItemId.SelectionData);
@@ -709,7 +715,7 @@ namespace Galmeria.Phoenix.BusinessLogic.OasDataProvider
             return valid;
         }
 
-        public static void ValidateClientSummary(ClientSummary summary)
+        public static void ValidateClientSummary(this ClientSummary summary)
         {
             if (summary == null)
             {
@@ -723,7 +729,7 @@ namespace Galmeria.Phoenix.BusinessLogic.OasDataProvider
         /// The client is also passed as a ClientSummary, so names are trimmed too. Every listed
         /// field ends up non-null.
         /// </summary>
-        public static void ValidateClient(ClientData clientData)
+        public static void ValidateClient(this ClientData clientData)
         {
             if (clientData == null)
             {

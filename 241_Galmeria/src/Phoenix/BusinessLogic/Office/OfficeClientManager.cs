@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using Galmeria.Office.DataProvider;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Config;
+// using Galmeria.Phoenix.Config;
 
 /// <summary>
 /// Registered as a singleton, so every caller shares this instance and the data provider's active
@@ -344,7 +344,7 @@ public class OfficeClientManager : IOfficeClientManager, ILoggable
             var audiogramData = officeConvert.ToAudiogramData(dataProviderAudiogramData);
             if (audiogramData != null)
             {
-                this.Log().Sensor(audiogramData, "OfficeAudiogram", category: "latest audiogram");
+                this.Log().Sensor(audiogramData, "OfficeAudiogram", description: "latest audiogram");
             }
 
             return audiogramData;

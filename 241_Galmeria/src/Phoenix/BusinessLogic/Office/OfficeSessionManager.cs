@@ -87,7 +87,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
             {
                 IDataProviderSessionSummary dataProviderSessionSummary = sessionManager.LoadSessionSummary(sessionId);
                 OfficeSessionSummary sessionSummary = OfficeConvert.ToSessionSummary(officeConvert.ToSessionId(clientId, sessionId), dataProviderSessionSummary);
-                IDataProviderSessionData dataProviderSessionData = sessionManager.LoadSessionData(sessionId);
+                ISessionData dataProviderSessionData = sessionManager.LoadSessionData(sessionId);
                 OfficeSessionData sessionData = officeConvert.ToSessionData(sessionSummary, dataProviderSessionData);
                 result.Add(sessionData);
             }

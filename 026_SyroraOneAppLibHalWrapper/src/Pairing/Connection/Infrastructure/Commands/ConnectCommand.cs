@@ -128,7 +128,7 @@ internal sealed class ConnectCommand :
         // If the port is already connected, it is dropped first so that ConnectAsync starts from a
         // clean link.
         var connectionState = _connectionManager.GetConnectionState(sessionId!, hearingInstrument.Port!);
-        if (connectionState == ConnectionState.CONNECTED)
+        if (connectionState == ConnectionState.Connected)
         {
             // A failed disconnect is only logged, and the connect attempt still goes ahead.
             await TryDisconnectAsync(sessionId, hearingInstrument.Port!);

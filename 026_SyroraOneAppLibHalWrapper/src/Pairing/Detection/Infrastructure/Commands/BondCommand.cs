@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Reactive;
 using System.Threading;
 using System.Threading.Tasks;
-using Syrora.OneApp.Lib.Hal.Pairing.Contracts.Pairing.Detection.Infrastructure.Commands;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Wrapper.Command;
@@ -47,13 +46,13 @@ internal sealed class BondCommand : IBondCommand
         var availableInstruments = new List<IHearingInstrument>();
 
         var leftHi = session.SelectedHearingInstruments.Left;
-        if (leftHi is not null && session.LeftConnectionStatus is not Session.Contracts.SessionState.HiStatus.ConnectedStatus)
+        if (leftHi is not null && session.LeftConnectionStatus is not Hal.Session.Contracts.SessionState.HiStatus.ConnectedStatus)
         {
             availableInstruments.Add(leftHi);
         }
 
         var rightHi = session.SelectedHearingInstruments.Right;
-        if (rightHi is not null && session.RightConnectionStatus is not Session.Contracts.SessionState.HiStatus.ConnectedStatus)
+        if (rightHi is not null && session.RightConnectionStatus is not Hal.Session.Contracts.SessionState.HiStatus.ConnectedStatus)
         {
             availableInstruments.Add(rightHi);
         }

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.Hal.Pairing.Contracts.HiConnection;
 using Syrora.OneApp.Lib.Hal.Pairing.Contracts.HiConnection.Events;
-using Syrora.OneApp.Lib.Hal.Pairing.Contracts.Pairing.Detection.Infrastructure.Commands;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument.HiGroup;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Wrapper.Command;

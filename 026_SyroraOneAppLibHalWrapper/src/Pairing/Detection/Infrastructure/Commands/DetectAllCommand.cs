@@ -4,7 +4,6 @@ using System.Reactive;
 using System.Threading;
 using System.Threading.Tasks;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
-using Syrora.OneApp.Lib.Hal.Pairing.Contracts.Pairing.Detection.Infrastructure.Commands;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument.HiGroup;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Wrapper.Command;
@@ -44,7 +43,7 @@ internal sealed class DetectAllCommand : IDetectAllCommand
             {
                 // Detection results stream to the caller's observer only while DetectAsync runs.
                 // Disposing the subscription stops forwarding.
-                await _connectionManager.DetectAsync(currentSessionState.SessionId, InstrumentScanMode.StandardScanMode, token).ConfigureAwait(false);
+                await _connectionManager.DetectAsync(currentSessionState.SessionId, InstrumentScanMode.Default, token).ConfigureAwait(false);
             }
         }
         catch (OperationCanceledException)

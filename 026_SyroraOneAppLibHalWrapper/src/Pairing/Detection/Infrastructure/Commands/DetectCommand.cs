@@ -58,7 +58,7 @@ internal sealed class DetectCommand : IDetectCommand
 
             // Cancellation from either source ends up in the catch below, so an early stop is
             // treated as normal completion rather than an error.
-            await _connectionManager.DetectAsync(currentSessionState.SessionId, InstrumentScanMode.AnyInstrument, linkedCts.Token)
+            await _connectionManager.DetectAsync(currentSessionState.SessionId, InstrumentScanMode.DiscoverInstruments, linkedCts.Token)
                           .ConfigureAwait(false);
         }
         catch (OperationCanceledException)

@@ -9,6 +9,7 @@ using System.Reactive;
 using System.Reactive.Subjects;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Tinnitus;
 
+using VolumeRanges = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume.VolumeRanges;
 namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Activation.Callbacks.Gatt;
 
 // ReSharper disable once InconsistentNaming
@@ -184,7 +185,7 @@ public sealed class LegacyEvents : ILegacyEventSource, IHalEventAggregator
         }
         else
         {
-            _streamingStateSubject.OnNext(new HalStreamingState(e.Port, StreamingState.Unknown));
+            _streamingStateSubject.OnNext(new HalStreamingState(e.Port, Hal.RemoteControl.Contracts.Streaming.StreamingState.Other));
         }
         // The streaming device is emitted on every streaming state change, even when the state
         // could not be converted.

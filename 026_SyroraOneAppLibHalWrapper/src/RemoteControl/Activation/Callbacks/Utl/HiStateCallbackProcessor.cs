@@ -131,7 +131,7 @@ internal sealed class HiStateCallbackProcessor : IHiStateCallbackProcessor
             _streamingStateSubject.OnNext(
                 Enum.TryParse(audioType, out UtlStreamingState parsedState)
                     ? new HalStreamingState(port, parsedState.MapToStreamingState())
-                    : new HalStreamingState(port, StreamingState.Unknown)
+                    : new HalStreamingState(port, StreamingState.Other)
             );
         }
     }

@@ -10,7 +10,6 @@ using Syrora.OneApp.Lib.Hal.Session.Contracts.UtlServices;
 using Syrora.OneApp.Lib.Hal.Wrapper.Command;
 using Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Infrastructure;
 using Syrora.OneApp.Lib.InternalFramework;
-using Syrora.OneApp.Lib.InternalFramework.Extensions;
 
 namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Equalizer.Streaming.Utl;
 
@@ -37,8 +36,8 @@ public sealed class GetStreamingBandGainsUtlCommand : IGetStreamingBandGainsComm
         var result = await currentSessionState.ExecuteParallelOnActivatedUtlAsync("equalizer", DispatchData);
 
         // SingleOrDefault throws if one side shows up twice. A missing side gives null data.
-        var leftData = result.SingleOrDefault(tuple => tuple.side == Side.LEFT).data;
-        var rightData = result.SingleOrDefault(tuple => tuple.side == Side.RIGHT).data;
+        var leftData = result.SingleOrDefault(tuple => tuple.side == Side.Left).data;
+        var rightData = result.SingleOrDefault(tuple => tuple.side == Side.Right).data;
 
         return GetNonDefaultBands(leftData, rightData);
     }

@@ -8,7 +8,6 @@ using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.UtlServices;
 using Syrora.OneApp.Lib.Hal.Wrapper.Command;
 using Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Infrastructure;
-using Syrora.OneApp.Lib.InternalFramework.Extensions;
 
 namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Equalizer.Streaming.Utl;
 

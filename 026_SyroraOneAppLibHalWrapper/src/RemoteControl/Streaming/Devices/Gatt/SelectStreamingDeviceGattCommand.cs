@@ -39,7 +39,7 @@ public sealed class SelectStreamingDeviceGattCommand : ISelectStreamingDeviceCom
     
     private Task SelectStreamingDeviceAsync(
         string sessionId,
-        Session.Contracts.HearingInstrument.IHearingInstrument hi,
+        Hal.Session.Contracts.HearingInstrument.IHearingInstrument hi,
         SelectStreamingDeviceCommandParameter param)
     {
         // Each instrument takes its own handle from the parameter; a side other than left or right

@@ -20,16 +20,16 @@ public static class Extensions
     /// Maps the legacy channel's coarser states onto the shared list. Searching here is the generic
     /// Searching, not AuracastSearching, which only the device-service path reports.
     /// </summary>
-    public static RemoteControl.Contracts.Streaming.StreamingState MapToStreamingState(this GattStreamingState state)
+    public static Hal.RemoteControl.Contracts.Streaming.StreamingState MapToStreamingState(this GattStreamingState state)
     {
         return state switch
         {
-            GattStreamingState.ObleSearching => RemoteControl.Contracts.Streaming.StreamingState.Searching,
-            GattStreamingState.ObleStreaming => RemoteControl.Contracts.Streaming.StreamingState.Oble,
-            GattStreamingState.AbleStreaming => RemoteControl.Contracts.Streaming.StreamingState.Able,
-            GattStreamingState.AshaStreaming => RemoteControl.Contracts.Streaming.StreamingState.Asha,
-            GattStreamingState.Idle => RemoteControl.Contracts.Streaming.StreamingState.Idle,
-            _ => RemoteControl.Contracts.Streaming.StreamingState.Unknown
+            GattStreamingState.ObleSearching => Hal.RemoteControl.Contracts.Streaming.StreamingState.ObleSearching,
+            GattStreamingState.ObleStreaming => Hal.RemoteControl.Contracts.Streaming.StreamingState.ObleStreaming,
+            GattStreamingState.AbleStreaming => Hal.RemoteControl.Contracts.Streaming.StreamingState.AbleStreaming,
+            GattStreamingState.AshaStreaming => Hal.RemoteControl.Contracts.Streaming.StreamingState.AshaStreaming,
+            GattStreamingState.Idle => Hal.RemoteControl.Contracts.Streaming.StreamingState.Idle,
+            _ => Hal.RemoteControl.Contracts.Streaming.StreamingState.Other
         };
     }
 }
@@ -65,6 +65,6 @@ public sealed class GetStreamingStateGattCommand(ILegacyRemoteControlManager leg
             return (hi.Side, new HalStreamingState(hi.Port, state.MapToStreamingState()));
         }
 
-        return (hi.Side, new HalStreamingState(hi.Port, RemoteControl.Contracts.Streaming.StreamingState.Unknown));
+        return (hi.Side, new HalStreamingState(hi.Port, Hal.RemoteControl.Contracts.Streaming.StreamingState.Other));
     }
 }

@@ -80,7 +80,7 @@ public sealed class GetStreamingStateUtlCommand(IMfDServiceManager serviceManage
             return (hi.Side, new HalStreamingState(hi.Port, state.MapToStreamingState()));
         }
 
-        return (hi.Side, new HalStreamingState(hi.Port, RemoteControl.Contracts.Streaming.StreamingState.Unknown));
+        return (hi.Side, new HalStreamingState(hi.Port, Hal.RemoteControl.Contracts.Streaming.StreamingState.Other));
     }
 }
 
@@ -93,7 +93,7 @@ public static class Extensions
     /// Every 1WAY/2WAY and content-type variant of a family maps to the same shared state. Values
     /// not listed, including ones added to the enum later, map to Unknown.
     /// </summary>
-    public static RemoteControl.Contracts.Streaming.StreamingState MapToStreamingState(this UtlStreamingState state)
+    public static Hal.RemoteControl.Contracts.Streaming.StreamingState MapToStreamingState(this UtlStreamingState state)
     {
         return state switch
         {
@@ -108,11 +108,11 @@ public static class Extensions
             UtlStreamingState.Oble_TV_Surround or
             UtlStreamingState.Oble_MIC_Partner or
             UtlStreamingState.Oble_MIC_Table
-            => RemoteControl.Contracts.Streaming.StreamingState.Oble,
+            => Hal.RemoteControl.Contracts.Streaming.StreamingState.ObleStreaming,
             UtlStreamingState.ABLE_1WAY_Device or
             UtlStreamingState.ABLE_2WAY_Device
-            => RemoteControl.Contracts.Streaming.StreamingState.Able,
-            UtlStreamingState.ASHA_Device => RemoteControl.Contracts.Streaming.StreamingState.Asha,
+            => Hal.RemoteControl.Contracts.Streaming.StreamingState.AbleStreaming,
+            UtlStreamingState.ASHA_Device => Hal.RemoteControl.Contracts.Streaming.StreamingState.AshaStreaming,
             UtlStreamingState.EBLE_Unspecified_1WAY or
             UtlStreamingState.EBLE_Unspecified_2WAY or
             UtlStreamingState.EBLE_Conversational_1WAY or
@@ -137,7 +137,7 @@ public static class Extensions
             UtlStreamingState.EBLE_ALerts_2WAY or
             UtlStreamingState.EBLE_Emergency_Alarm_1WAY or
             UtlStreamingState.EBLE_Emergency_Alarm_2WAY
-            => RemoteControl.Contracts.Streaming.StreamingState.Eble,
+            => Hal.RemoteControl.Contracts.Streaming.StreamingState.EbleStreaming,
             UtlStreamingState.EBLE_BIS_Unspecified or
             UtlStreamingState.EBLE_BIS_Conversational or
             UtlStreamingState.EBLE_BIS_Media or
@@ -150,10 +150,10 @@ public static class Extensions
             UtlStreamingState.EBLE_BIS_Ringtone or
             UtlStreamingState.EBLE_BIS_Alerts or
             UtlStreamingState.EBLE_BIS_Emergency_Alarm
-            => RemoteControl.Contracts.Streaming.StreamingState.Auracast,
-            UtlStreamingState.EBLE_BIS_Searching => RemoteControl.Contracts.Streaming.StreamingState.AuracastSearching,
-            UtlStreamingState.None => RemoteControl.Contracts.Streaming.StreamingState.Idle,
-            _ => RemoteControl.Contracts.Streaming.StreamingState.Unknown
+            => Hal.RemoteControl.Contracts.Streaming.StreamingState.EbleBisStreaming,
+            UtlStreamingState.EBLE_BIS_Searching => Hal.RemoteControl.Contracts.Streaming.StreamingState.EbleBisSearching,
+            UtlStreamingState.None => Hal.RemoteControl.Contracts.Streaming.StreamingState.Idle,
+            _ => Hal.RemoteControl.Contracts.Streaming.StreamingState.Other
         };
     }
 }

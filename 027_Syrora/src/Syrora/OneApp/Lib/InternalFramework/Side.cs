@@ -18,5 +18,6 @@ public enum Side
     /// <summary>
     /// The side is Unknown.
     /// </summary>
-    Unknown
+    Unknown,
+    All = 3
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Galmeria.Phoenix.BusinessLogic.DemoFlex
 {
@@ -7,11 +8,12 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex
     {
         /// <summary>
         /// The trial periods an instrument can be set to, shortest first. Setting one still goes
-        /// through SetTrialPeriod and the instrument's DemoFlex service.
+        /// through SetTrialPeriod and the instrument's DemoFlex service. Unlimited (0, what a new
+        /// instrument is switched to on connect) is not one to choose.
         /// </summary>
         public IEnumerable<TrialPeriod> GetAvailableTrialPeriods()
         {
-            return Enum.GetValues<TrialPeriod>();
+            return Enum.GetValues<TrialPeriod>().Where(period => period != TrialPeriod.Unlimited);
         }
     }
 }

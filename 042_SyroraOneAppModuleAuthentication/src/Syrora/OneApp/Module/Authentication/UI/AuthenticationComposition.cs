@@ -1,6 +1,6 @@
 using CommunityToolkit.Maui;
 using Syrora.OneApp.Lib.UI.Navigation.Extensions;
-using Syrora.OneApp.Lib.UI.Resources.TextsManager.Extensions;
+// using Syrora.OneApp.Lib.UI.Resources.TextsManager.Extensions;
 using Syrora.OneApp.Module.Authentication.Core;
 using Syrora.OneApp.Module.Authentication.Core.Flows.SignOut.Navigation;
 using Syrora.OneApp.Module.Authentication.UI.Flows.DataLocation.Views;

@@ -12,7 +12,7 @@ public class LocationSkipButtonVisibleConverter : IValueConverter, IMarkupExtens
   public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
   {
     // Null, any other source or a value that is not a LocationRequestSource hides the button.
-    if (value is LocationRequestSource obj && obj == LocationRequestSource.UserAction)
+    if (value is LocationRequestSource obj && obj == LocationRequestSource.FindMyHearingAids)
       return true;
     return false;
   }

@@ -11,7 +11,7 @@ public class IsOnFindMyHearingAidsToTextIosConverter : IValueConverter, IMarkupE
     
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        return value is LocationRequestSource source && source == LocationRequestSource.FromPairingFlow
+        return value is LocationRequestSource source && source == LocationRequestSource.Pairing
             ? FindMyHearingAidText
             : PairingFlowText;
     }

@@ -1,0 +1,8 @@
+namespace Syrora.OneApp.Lib.Hal.Wrapper.Pcs;
+
+/// <summary>
+/// Installs the release package an instrument reports missing.
+/// </summary>
+internal interface IReleasePackageRefresher
+{
+}

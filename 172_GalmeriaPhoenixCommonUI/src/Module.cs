@@ -1,0 +1,89 @@
+using System.Windows.Threading;
+using Galmeria.Phoenix.Application.ApplicationCore;
+using Galmeria.Phoenix.CommonUI.Core;
+using Galmeria.Phoenix.Configuration.FeatureToggles;
+
+namespace Galmeria.Phoenix.CommonUI;
+
+/// <summary>
+/// Base of the UI modules: registers commands, conditions and view factories in the application's catalogs and
+/// subscribes to and publishes events through the application's event aggregator.
+/// </summary>
+public abstract class Module : IPhoenixModule
+{
+	protected Module(IModuleSupport moduleSupport)
+	{
+		ModuleSupport = moduleSupport;
+	}
+
+	protected IModuleSupport ModuleSupport { get; }
+
+	protected IUiSynchronizationContext UiSynchronizationContext => ModuleSupport.ProvideUiSynchronizationContext.SynchronizationContext;
+
+	protected IEventAggregator EventAggregator => ModuleSupport.EventAggregator.Value;
+
+	protected IQueryFeatureTogglesConfiguration FeatureToggles => ModuleSupport.FeatureToggle.Value;
+
+	public abstract void Initialize();
+
+	protected bool IsFeatureEnabled(FeatureName featureName)
+	{
+		return FeatureToggles.IsEnabled(featureName);
+	}
+
+	protected void RegisterCommand(IPhoenixCommand command)
+	{
+		ModuleSupport.CommandCatalog.Value.RegisterCommand(command);
+	}
+
+	protected IPhoenixCommand GetCommand(string commandId)
+	{
+		return ModuleSupport.CommandCatalog.Value.GetCommand(commandId);
+	}
+
+	protected void RegisterCondition(string conditionId, Func<object, bool> condition)
+	{
+		ModuleSupport.ConditionCatalog.Value.RegisterCondition(conditionId, condition);
+	}
+
+	protected void SubscribeToEvent<TEvent>(Action<TEvent> action, EventThread threadOption = EventThread.Publisher) where TEvent : PhoenixEvent<TEvent>, new()
+	{
+		EventAggregator.Subscribe(action, threadOption);
+	}
+
+	protected void UnsubscribeFromEvent<TEvent>(Action<TEvent> action) where TEvent : PhoenixEvent<TEvent>, new()
+	{
+		EventAggregator.Unsubscribe(action);
+	}
+
+	protected void PublishEvent<TEvent>(TEvent eventToPublish) where TEvent : PhoenixEvent<TEvent>, new()
+	{
+		EventAggregator.Publish(eventToPublish);
+	}
+
+	/// <summary>
+	/// Runs <paramref name="action"/> later on the UI thread.
+	/// </summary>
+	protected void BeginInvoke(Action action, DispatcherPriority priority = DispatcherPriority.Normal)
+	{
+		UiSynchronizationContext.Post(action, priority);
+	}
+
+	/// <summary>
+	/// Registers the view named <paramref name="viewName"/>: the view model is resolved, set up by
+	/// <paramref name="configure"/> and put into a new <typeparamref name="TView"/> shown in <paramref name="regionId"/>.
+	/// </summary>
+	protected IViewFactory RegisterViewFactory<TView, TViewModel>(string viewName, string regionId, Action<TViewModel> configure = null)
+		where TView : IView, new()
+		where TViewModel : IViewModel
+	{
+		var factory = new ViewFactory((name, state, locale) =>
+		{
+			var viewModel = ModuleSupport.ViewModelResolver.Value.Resolve<TViewModel>();
+			configure?.Invoke(viewModel);
+			return ModuleSupport.ViewCreator.Value.Create<TView>(viewModel, name);
+		}, regionId);
+		ModuleSupport.ViewFactoryCatalog.Value.Add(viewName, factory);
+		return factory;
+	}
+}

@@ -1,0 +1,53 @@
+using System;
+using Galmeria.Phoenix.Application.ApplicationCore;
+
+namespace Galmeria.Phoenix.CommonUI
+{
+    /// <summary>
+    /// A left and a right value that notify their changes (the observable form of Sideable&lt;T&gt;).
+    /// </summary>
+    public class ObservableSideable<T> : PhoenixLanguageAwareBase
+    {
+        public ObservableSideable()
+        {
+        }
+
+        public ObservableSideable(Lazy<IEventAggregator> eventAggregator) : base(eventAggregator)
+        {
+        }
+
+        public ObservableSideable(T left, T right)
+        {
+            Left = left;
+            Right = right;
+        }
+
+        public T Left
+        {
+            get => GetBackingValue<T>();
+            set => SetBackingValue(value);
+        }
+
+        public T Right
+        {
+            get => GetBackingValue<T>();
+            set => SetBackingValue(value);
+        }
+
+        public T this[StrictSide side]
+        {
+            get => side == StrictSide.Left ? Left : Right;
+            set
+            {
+                if (side == StrictSide.Left)
+                {
+                    Left = value;
+                }
+                else
+                {
+                    Right = value;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using Galmeria.Phoenix.CommonUI.Core;
+
+namespace Galmeria.Phoenix.CommonUI
+{
+    /// <summary>
+    /// Base of the views: a user control whose data context is its view model; it tells when it becomes active and
+    /// hands closing questions and cleanup to the view model.
+    /// </summary>
+    public class PhoenixViewBase : UserControl, IView, IRenderPerformanceMeasurable, IViewLifetimeManagement, Prism.IActiveAware
+    {
+        public static readonly DependencyProperty TitleProperty =
+            DependencyProperty.Register(nameof(Title), typeof(string), typeof(PhoenixViewBase), new PropertyMetadata(null, OnTitleChanged));
+
+        public static readonly DependencyProperty IsActiveProperty =
+            DependencyProperty.Register(nameof(IsActive), typeof(bool), typeof(PhoenixViewBase), new PropertyMetadata(false, OnIsActiveChanged));
+
+        public event EventHandler IsActiveChanged;
+
+        public event EventHandler TitleChanged;
+
+        public string Title
+        {
+            get => (string)GetValue(TitleProperty);
+            set => SetValue(TitleProperty, value);
+        }
+
+        public virtual bool IsActive
+        {
+            get => (bool)GetValue(IsActiveProperty);
+            set => SetValue(IsActiveProperty, value);
+        }
+
+        public IViewModel ViewModel
+        {
+            get => DataContext as IViewModel;
+            set => DataContext = value;
+        }
+
+        public bool LogicalChildrenHidden { get; set; }
+
+        public virtual bool IsBusy()
+        {
+            return ViewModel?.IsBusy() ?? false;
+        }
+
+        public virtual bool CanClose(string[] statesToEnter)
+        {
+            return ViewModel?.CanClose(statesToEnter) ?? true;
+        }
+
+        public virtual void CleanupAfterClosing()
+        {
+            ViewModel?.CleanupAfterClosing();
+        }
+
+        private static void OnTitleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var view = (PhoenixViewBase)d;
+            view.TitleChanged?.Invoke(view, EventArgs.Empty);
+        }
+
+        private static void OnIsActiveChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var view = (PhoenixViewBase)d;
+            view.IsActiveChanged?.Invoke(view, EventArgs.Empty);
+        }
+    }
+}

@@ -1,0 +1,196 @@
+using System;
+using System.Linq;
+using Galmeria.Phoenix.Application.ApplicationCore;
+using Galmeria.Phoenix.CommonUI.Core;
+using Galmeria.Phoenix.Configuration.FeatureToggles;
+
+namespace Galmeria.Phoenix.CommonUI
+{
+    /// <summary>
+    /// Base of the view models: initialization (commands, conditions, event subscriptions), closing, localized strings
+    /// and access to the application's command and condition catalogs and event aggregator.
+    /// </summary>
+    public abstract class PhoenixViewModelBase : PhoenixLanguageAwareBase, IViewModel, IHelpIdProvider
+    {
+        protected PhoenixViewModelBase(IViewModelSupport viewModelSupport) : base(viewModelSupport?.EventAggregator)
+        {
+            ViewModelSupport = viewModelSupport;
+            Commands = new UICollection<IUICommand>();
+        }
+
+        protected PhoenixViewModelBase()
+        {
+            Commands = new UICollection<IUICommand>();
+        }
+
+        public event EventHandler Closed;
+
+        protected IViewModelSupport ViewModelSupport { get; }
+
+        public UICollection<IUICommand> Commands { get; }
+
+        public virtual string Title
+        {
+            get => GetBackingValue<string>();
+            set => SetBackingValue(value);
+        }
+
+        public string ParentViewName { get; set; }
+
+        /// <summary>
+        /// The result a dialog view closes with (null while open).
+        /// </summary>
+        public bool? DialogResult
+        {
+            get => GetBackingValue<bool?>();
+            set => SetBackingValue(value);
+        }
+
+        public IInlineBanner InlineBanner
+        {
+            get => GetBackingValue<IInlineBanner>();
+            set => SetBackingValue(value);
+        }
+
+        public IInlineBanner BottomInlineBanner
+        {
+            get => GetBackingValue<IInlineBanner>();
+            set => SetBackingValue(value);
+        }
+
+        public virtual string HelpId => null;
+
+        public string Locale { get; private set; }
+
+        public virtual void Initialize(object state, string locale)
+        {
+            Locale = locale;
+            Initialize(state);
+        }
+
+        public virtual void Initialize(object state)
+        {
+            Initialize();
+        }
+
+        /// <summary>
+        /// Registers the commands and conditions, adds the view's commands and subscribes to the events.
+        /// </summary>
+        public virtual void Initialize()
+        {
+            RegisterCommands();
+            RegisterConditions();
+            AddCommands();
+            SubscribeToEvents();
+        }
+
+        protected virtual void RegisterCommands()
+        {
+        }
+
+        protected virtual void RegisterConditions()
+        {
+        }
+
+        protected virtual void AddCommands()
+        {
+        }
+
+        protected virtual void SubscribeToEvents()
+        {
+        }
+
+        protected virtual void UnsubscribeFromEvents()
+        {
+        }
+
+        protected virtual void CleanupCommands()
+        {
+            foreach (var command in Commands.OfType<UIDataItem>())
+            {
+                command.Cleanup();
+            }
+
+            Commands.Clear();
+        }
+
+        public virtual bool IsBusy()
+        {
+            return false;
+        }
+
+        public virtual bool ConfirmClosing()
+        {
+            return true;
+        }
+
+        public virtual bool ConfirmClosing(string[] statesToEnter)
+        {
+            return ConfirmClosing();
+        }
+
+        public bool CanClose(string[] statesToEnter = null)
+        {
+            return !IsBusy() && ConfirmClosing(statesToEnter ?? Array.Empty<string>());
+        }
+
+        /// <summary>
+        /// Closes the view model when it is not busy and agrees to close.
+        /// </summary>
+        public virtual bool TryClose()
+        {
+            if (!CanClose())
+            {
+                return false;
+            }
+
+            CleanupAfterClosing();
+            return true;
+        }
+
+        public virtual void CleanupAfterClosing()
+        {
+            UnsubscribeFromEvents();
+            CleanupCommands();
+            Closed?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected void PublishEvent<TEvent>(TEvent eventToPublish) where TEvent : PhoenixEvent<TEvent>, new()
+        {
+            EventAggregator?.Publish(eventToPublish);
+        }
+
+        protected bool IsFeatureEnabled(FeatureName featureName)
+        {
+            return ViewModelSupport?.FeatureToggles.Value.IsEnabled(featureName) ?? false;
+        }
+
+        protected IPhoenixCommand GetCommand(string commandId)
+        {
+            return ViewModelSupport.CommandCatalog.Value.GetCommand(commandId);
+        }
+
+        protected void RegisterCommand(IPhoenixCommand command)
+        {
+            ViewModelSupport.CommandCatalog.Value.RegisterCommand(command);
+        }
+
+        protected void RegisterCondition(string conditionId, Func<object, bool> condition)
+        {
+            ViewModelSupport.ConditionCatalog.Value.RegisterCondition(conditionId, condition);
+        }
+
+        protected bool EvaluateCondition(string conditionId, object parameter = null)
+        {
+            return ViewModelSupport.ConditionCatalog.Value.IsTrue(conditionId, parameter);
+        }
+
+        /// <summary>
+        /// The string of <paramref name="resourceKey"/> in the view model's locale.
+        /// </summary>
+        protected string GetLocalizedString(string resourceKey)
+        {
+            return resourceKey.GetString(Locale);
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using DryIoc;
+using Galmeria.Phoenix.Application.ApplicationCore;
+using Galmeria.Phoenix.Application.Composition;
+using Galmeria.Phoenix.Application.RemoteAssistance.ToggleLock.Predicates;
+using Galmeria.Phoenix.Application.RemoteAssistance.VisibilityProvider;
+using Galmeria.Phoenix.BrandViews;
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.Configuration.ComponentConfiguration;
+using Microsoft.Extensions.Logging;
+using Galmeria.Phoenix.CommonUI.Support;
+using Syrora.MpConfig;
+using Syrora.MpConfig.Core;
+
+namespace Galmeria.Phoenix.Application.Genie.Composition
+{
+    /// <summary>
+    /// The brand's registrations: every [Export] of the brand's parts that are in the build (the providers of
+    /// this part, the brand's remote-assistance predicates of Galmeria.Phoenix.BrandViews), in the form the
+    /// application's ContainerConfiguration uses.
+    /// </summary>
+    public sealed partial class ContainerConfiguration
+    {
+        public void Configure(IRegistrator builder)
+        {
+            builder.Register(typeof(IPcsConfigurationProvider),
+                DelegateFactory.Of(
+                    delegate(IResolverContext r)
+                    {
+                        return new FittingSoftwarePcsConfigurationProvider(r.Resolve<ICapabilitiesService>(), r.Resolve<ILoggerFactory>(IfUnresolved.ReturnDefaultIfNotRegistered));
+                    },
+                    Reuse.Singleton
+                )
+            );
+            builder.Register(typeof(IDduPackageCacheConfiguration),
+                DelegateFactory.Of(
+                    delegate(IResolverContext r)
+                    {
+                        return new DduPackageCacheConfigurationProvider(r.Resolve<IConfigurationDataAddressProvider>());
+                    },
+                    Reuse.Singleton
+                )
+            );
+            builder.Register(typeof(IOrganizerStepBasedRemoteAssistanceVisibilityProvider),
+                DelegateFactory.Of(
+                    delegate(IResolverContext r)
+                    {
+                        return new RemoteAssistanceVisibilityProvider();
+                    },
+                    Reuse.Singleton
+                )
+            );
+            builder.Register(typeof(IRemoteAssistanceToggleLockPredicate),
+                DelegateFactory.Of(
+                    delegate(IResolverContext r)
+                    {
+                        return new NavigationStepTogglePredicate(r.Resolve<Lazy<IEventAggregator>>(), r.Resolve<Lazy<INavigationControl>>());
+                    },
+                    Reuse.Transient
+                )
+            );
+        }
+    }
+}

@@ -1,0 +1,72 @@
+// Own code (h8c): the kneepoint, soft-gain and vent-size-calculator providers the prescription units import and
+// nothing implemented, written from their callers.
+using System.Linq;
+using Galmeria.Phoenix.BusinessLogic.Legalizer;
+using Galmeria.Phoenix.BusinessLogic.RationaleEngine;
+using Galmeria.Phoenix.BusinessLogic.RealEarEngine;
+using Galmeria.Phoenix.Composition;
+
+namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
+{
+    /// <summary>
+    /// The kneepoint levels a prescribed gain unit carries: KP, then KpMedium, KpLoud and KpVeryLoud where the
+    /// unit has them (the end-step gain prescription writes them there).
+    /// </summary>
+    [Export(typeof(IKneepointLevelsProvider), IsSingleton = true)]
+    internal sealed class KneepointLevelsProvider : IKneepointLevelsProvider
+    {
+        private static readonly string[] KneepointNames = { "KP", "KpMedium", "KpLoud", "KpVeryLoud" };
+
+        public double[][] GetKPLevels(IPrescribeContext prescribeContext, ProdRegsUnit gainUnit) =>
+            KneepointNames
+                .Select(name => gainUnit.VectorDouble?.FirstOrDefault(vector => vector.Name == name)?.Value)
+                .Where(levels => levels != null)
+                .ToArray();
+    }
+
+    /// <summary>
+    /// The vent size calculator whose rationales hold the rationale.
+    /// </summary>
+    [Export(typeof(IVentSizeCalculatorFactory), IsSingleton = true)]
+    internal sealed class VentSizeCalculatorFactory : IVentSizeCalculatorFactory
+    {
+        private readonly IVentSizeCalculator[] ventSizeCalculators;
+
+        [ImportingConstructor]
+        public VentSizeCalculatorFactory(IVentSizeCalculator[] ventSizeCalculators)
+        {
+            this.ventSizeCalculators = ventSizeCalculators;
+        }
+
+        public IVentSizeCalculator GetVentSizeCalculator(string rationaleName) =>
+            ventSizeCalculators.Single(calculator => calculator.FittingRationale.Contains(rationaleName));
+    }
+
+    /// <summary>
+    /// Soft gain for the vent prescription: the rationale's soft-speech insertion gain target and the full-on
+    /// insertion gain of the instrument on the same bands.
+    /// </summary>
+    [Export(typeof(IVentSoftGainCalculator), IsSingleton = true)]
+    internal sealed class VentSoftGainCalculator : IVentSoftGainCalculator
+    {
+        private readonly IRationaleCalculator rationaleCalculator;
+        private readonly ILegalizerLimitsFactory legalizerLimitsFactory;
+        private readonly IRealEarEngine realEarEngine;
+
+        [ImportingConstructor]
+        public VentSoftGainCalculator(IRationaleCalculator rationaleCalculator, ILegalizerLimitsFactory legalizerLimitsFactory, IRealEarEngine realEarEngine)
+        {
+            this.rationaleCalculator = rationaleCalculator;
+            this.legalizerLimitsFactory = legalizerLimitsFactory;
+            this.realEarEngine = realEarEngine;
+        }
+
+        public SoftGainInfo GetModifiedSoftIg(IPrescribeContext prescribeContext, ClinicalPatientData clientData, Sideable<InstrumentSelectionData> instrumentSelections, StrictSide side)
+        {
+            var target = rationaleCalculator.CalculateVentPrescriptionTarget(clientData, instrumentSelections, side);
+            var instrumentKey = instrumentSelections.Value(side).InstrumentKey;
+            var foig = legalizerLimitsFactory.CalculateFullOnInsertionGain(instrumentKey, prescribeContext.CorrectedRecdd(realEarEngine));
+            return new SoftGainInfo(target.Gain[0], foig.ToFrequencies(target.Frequencies).Values);
+        }
+    }
+}

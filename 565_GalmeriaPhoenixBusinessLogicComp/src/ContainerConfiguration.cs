@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using DryIoc;
+using Galmeria.Phoenix.Composition;
+
+namespace Galmeria.Phoenix.BusinessLogic.Composition
+{
+    /// <summary>
+    /// Registration class for the business logic: every class of the business-logic assemblies next to the program that
+    /// carries [Export] is registered for its exported service types (under the export's name, singleton when the export
+    /// says so) and built through its [ImportingConstructor], else its widest public constructor.
+    /// </summary>
+    public sealed class ContainerConfiguration
+    {
+        /// <summary>The file names of the business-logic assemblies.</summary>
+        private const string AssemblyPattern = "Galmeria.Phoenix.BusinessLogic.*.dll";
+
+        /// <summary>
+        /// Configures the specified builder.
+        /// </summary>
+        /// <param name="builder">The builder.</param>
+        public void Configure(IRegistrator builder)
+        {
+            var own = typeof(ContainerConfiguration).Assembly;
+            var folder = Path.GetDirectoryName(own.Location);
+            var assemblies = Directory.GetFiles(folder, AssemblyPattern).OrderBy(f => f, StringComparer.OrdinalIgnoreCase)
+                .Select(AssemblyName.GetAssemblyName)
+                .Where(name => name.Name != own.GetName().Name)
+                .Select(Assembly.Load);
+            RegisterExports(builder, assemblies);
+        }
+
+        /// <summary>Registers the [Export]-marked classes of the assemblies.</summary>
+        internal static void RegisterExports(IRegistrator builder, IEnumerable<Assembly> assemblies)
+        {
+            var unnamed = new HashSet<Type>();
+            var named = new List<(Type ServiceType, Factory Factory)>();
+            foreach (var type in assemblies.SelectMany(TypesOf).Where(t => t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters))
+            {
+                foreach (var export in type.GetCustomAttributes<ExportAttribute>())
+                {
+                    // One factory per export: a singleton export gives the same instance for each of its service types.
+                    var implementation = type;
+                    var factory = DelegateFactory.Of(r => Create(r, implementation), export.IsSingleton ? Reuse.Singleton : Reuse.Transient);
+                    var serviceTypes = export.ServiceTypes.Length == 0 ? new[] { type } : export.ServiceTypes;
+                    foreach (var serviceType in serviceTypes)
+                    {
+                        builder.Register(factory, serviceType, export.ServiceName, null, false);
+                        if (export.ServiceName == null)
+                        {
+                            unnamed.Add(serviceType);
+                        }
+                        else
+                        {
+                            named.Add((serviceType, factory));
+                        }
+                    }
+                }
+            }
+
+            // A service exported under names only stays reachable without a name (the facade asks for the service itself).
+            foreach (var (serviceType, factory) in named)
+            {
+                if (unnamed.Add(serviceType))
+                {
+                    builder.Register(factory, serviceType, null, null, false);
+                }
+            }
+        }
+
+        private static IEnumerable<Type> TypesOf(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException exception)
+            {
+                return exception.Types.Where(t => t != null);
+            }
+        }
+
+        /// <summary>
+        /// Builds an exported class: a parameter marked [Instance("name")] takes the service registered under that name;
+        /// an optional one ([Instance(IsOptional = true)] or a default value) takes its default when nothing is registered.
+        /// </summary>
+        private static object Create(IResolverContext resolver, Type type)
+        {
+            var constructors = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            var constructor = constructors.SingleOrDefault(c => c.GetCustomAttribute<ImportingConstructorAttribute>() != null)
+                ?? constructors.Where(c => c.IsPublic).OrderByDescending(c => c.GetParameters().Length).First();
+            var arguments = constructor.GetParameters().Select(parameter =>
+            {
+                var instance = parameter.GetCustomAttribute<InstanceAttribute>();
+                var optional = parameter.HasDefaultValue || instance?.IsOptional == true;
+                var parameterType = parameter.ParameterType;
+                if (parameterType.IsArray && parameterType.GetElementType().IsGenericType
+                    && parameterType.GetElementType().GetGenericTypeDefinition() == typeof(Lazy<>))
+                {
+                    // Lazy<T>[]: one Lazy per export of T.
+                    return LazyArray(resolver, parameterType.GetElementType());
+                }
+
+                // A name no export carries (the service wrapper of a service) is the service itself.
+                var key = instance?.ServiceName != null && IsRegistered(resolver, parameterType, instance.ServiceName)
+                    ? instance.ServiceName
+                    : null;
+                var service = resolver.Resolve(parameterType, key,
+                    optional ? IfUnresolved.ReturnDefaultIfNotRegistered : IfUnresolved.Throw);
+                return service ?? (parameter.HasDefaultValue ? parameter.DefaultValue : null);
+            }).ToArray();
+            return constructor.Invoke(arguments);
+        }
+
+        private static bool IsRegistered(IResolverContext resolver, Type serviceType, string serviceKey)
+        {
+            var lazy = serviceType.IsGenericType && serviceType.GetGenericTypeDefinition() == typeof(Lazy<>);
+            return resolver is IRegistrator registrator && registrator.IsRegistered(lazy ? serviceType.GetGenericArguments()[0] : serviceType, serviceKey);
+        }
+
+        private static Array LazyArray(IResolverContext resolver, Type lazyType)
+        {
+            var services = resolver.ResolveMany(lazyType.GetGenericArguments()[0]).ToArray();
+            var lazies = Array.CreateInstance(lazyType, services.Length);
+            for (var i = 0; i < services.Length; i++)
+            {
+                lazies.SetValue(typeof(ContainerConfiguration).GetMethod(nameof(LazyOf), BindingFlags.NonPublic | BindingFlags.Static)
+                    .MakeGenericMethod(lazyType.GetGenericArguments()[0]).Invoke(null, new[] { services[i] }), i);
+            }
+
+            return lazies;
+        }
+
+        private static Lazy<T> LazyOf<T>(object service) => new Lazy<T>(() => (T)service);
+    }
+}

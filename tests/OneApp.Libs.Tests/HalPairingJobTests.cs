@@ -1,0 +1,69 @@
+using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
+using Syrora.OneApp.Lib.Hal.Pairing.Contracts;
+using Syrora.OneApp.Lib.Hal.Session.Contracts;
+using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument;
+using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
+using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
+using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument.HiGroup;
+using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionMode;
+using Syrora.OneApp.Lib.Hal.Wfu.Contracts;
+using Syrora.OneApp.Lib.Hal.Wfu.Contracts.UpdatePackage;
+using Syrora.OneApp.Lib.Hal.Wfu.Contracts.UpdateStates;
+using Syrora.OneApp.Lib.InternalFramework;
+
+namespace OneApp.Libs.Tests;
+
+public class HalPairingJobTests
+{
+    private static async Task<HalHost> StartAsync()
+    {
+        var host = new HalHost();
+        host.StartDatabase();
+        host.Resolve<ISessionManager>().Initialize();
+        await host.Resolve<ISessionStateTracker>().Select(s => s.SessionId).FirstAsync(id => !string.IsNullOrEmpty(id)).ToTask().WaitAsync(TimeSpan.FromSeconds(20));
+        return host;
+    }
+
+    private static async Task<InstrumentsGroup> PairAsync(HalHost host)
+    {
+        var pairing = host.Resolve<IPairingManager>();
+        var group = await pairing.DetectHearingInstrumentsAsync(CancellationToken.None).WaitAsync(TimeSpan.FromSeconds(30));
+        await pairing.SelectHearingInstrumentsAsync(group);
+        await pairing.ConnectHearingInstrumentsAsync(group, CancellationToken.None).WaitAsync(TimeSpan.FromSeconds(30));
+        return group;
+    }
+
+    [Fact]
+    public async Task DetectFindsTheInstrumentAndPairingConnectsIt()
+    {
+        using var host = await StartAsync();
+
+        var group = await PairAsync(host);
+
+        Assert.Equal((Side.Left, HalInstrumentModel.GapDeviceName, "20264711"), (group.Left.Side, group.Left.Name, group.Left.IdentificationData.SerialNumber));
+        Assert.IsType<ConnectedStatus>(host.Resolve<ISessionStateTracker>().CurrentState.LeftConnectionStatus);
+        // Bonded on the phone's medium, which now watches the port for reconnection.
+        Assert.True(await host.Models.Medium.IsInstrumentBondedAsync(null, group.Left.Port));
+        Assert.Contains(group.Left.Port, host.Models.Medium.ReconnectingPorts.Keys);
+    }
+
+    /// <summary>
+    /// The firmware update runs through the WFU manager and command up to the HAL's device update session, which the
+    /// chip service does not open on this wired (Aurora protocol) instrument: the update ends failed, not muted, and the
+    /// session goes back to interactive.
+    /// </summary>
+    [Fact]
+    public async Task FirmwareUpdateStopsWhereTheWiredInstrumentRefusesTheUpdateSession()
+    {
+        using var host = await StartAsync();
+        var group = await PairAsync(host);
+        var package = new FirmwareUpdatePackage(group.Left.IdentificationData.SerialNumber, new FirmwarePackageContent("{}", "{}"),
+            new FirmwarePackageData("HI", 2, 101, 1, 7, 1, 3, 1, "1.0.0", "9.1.0", "1.2.3", HalInstrumentModel.SoftwareRevision));
+
+        var results = await host.Resolve<IWfuManager>().UpdateHiAsync([package]).WaitAsync(TimeSpan.FromSeconds(60));
+
+        Assert.Equal((Side.Left, HiUpdateStep.FailedNotMuted), (results.Left.Side, results.Left.Step));
+        Assert.IsType<InteractiveSessionMode>(host.Resolve<ISessionManager>().CurrentSessionMode);
+    }
+}

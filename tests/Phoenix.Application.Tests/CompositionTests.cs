@@ -1,0 +1,151 @@
+using System.Reflection;
+using DryIoc;
+using DryIoc.Microsoft.DependencyInjection;
+using Galmeria.Phoenix.Application.ApplicationCore;
+using Galmeria.Phoenix.Application.BusinessTierFacade;
+using Galmeria.Phoenix.Application.Composition;
+using Galmeria.Phoenix.Application.Genie.Composition;
+using Galmeria.Phoenix.BusinessLogic.EventBroker;
+using Microsoft.Extensions.DependencyInjection;
+using Syrora.MpConfig.Core;
+
+namespace Phoenix.Application.Tests;
+
+/// <summary>Shares the program-wide service locator and log files with the other start tests: they run one at a time.</summary>
+[Collection("Start")]
+public class CompositionTests
+{
+    /// <summary>
+    /// A service the start's container gets from outside the application layer and its registrations: the
+    /// business-logic service (its composition is held by no part), the configuration database (product data, not
+    /// shipped) and the WPF user interface (not built here). Not connected: any call fails.
+    /// </summary>
+    public class NotConnected : DispatchProxy
+    {
+        protected override object Invoke(MethodInfo targetMethod, object[] args) =>
+            throw new InvalidOperationException(targetMethod.DeclaringType!.Name + "." + targetMethod.Name + " is not connected");
+    }
+
+    private static readonly Type[] Outside =
+    {
+        typeof(Syrora.MpConfig.IQueryVariabilityModel),
+        typeof(Syrora.MpConfig.IQueryHipcModel),
+        typeof(Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.IInstrumentSelectionManager),
+        typeof(Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.Cros.ICROSManager),
+        typeof(Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager.IFeedbackMeasurementManager),
+        typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.ITelririaProgrammerManager),
+        typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.ICommunicationMediumDetectionManager),
+        typeof(Galmeria.Phoenix.BusinessLogic.TinnitusManager.ITinnitusManager),
+        typeof(Galmeria.Phoenix.BusinessLogic.Office.IOfficeSessionManager),
+        typeof(Galmeria.Phoenix.BusinessLogic.Office.IOfficeClientManager),
+        typeof(Galmeria.Phoenix.BusinessLogic.MemoryDataManager.IMemoryDataManager),
+        typeof(Galmeria.Phoenix.BusinessLogic.ActionQueue.IActionQueue),
+        typeof(Galmeria.Phoenix.BusinessLogic.ClientManager.IClinicalDataManager),
+        typeof(Galmeria.Phoenix.BusinessLogic.BusinessLogicOrchestrator.IBusinessLogicOrchestrator),
+        typeof(Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingManager.ICoreDumpFlowProcessor),
+        typeof(ILocalizationTextProvider),
+        typeof(IAudiogramConfirmationService),
+        typeof(IOfficeEventHandler),
+        typeof(IViewController),
+        typeof(IInsituConfirmationService),
+        typeof(Galmeria.Phoenix.BusinessLogic.Office.IOfficeSystemManager),
+    };
+
+    private static object NotConnectedOf(Type type) =>
+        typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!.MakeGenericMethod(type, typeof(NotConnected)).Invoke(null, null)!;
+
+    /// <summary>The start's registrations with the outside services not connected, and the service locator set.</summary>
+    private static IContainer Compose()
+    {
+        // The registrations ContainerBuilder runs, in its order: the bootstrapper's (Prism, bootstrapper services), the
+        // configuration's, the application's, the brand's; then the service collection is populated into the container.
+        var container = new Container().WithDependencyInjectionAdapter();
+        var registrator = (IRegistrator)container;
+        var serviceCollection = new ServiceCollection();
+        new Galmeria.Phoenix.Application.Bootstrapper.Composition.ContainerConfiguration().Configure(registrator);
+        new Galmeria.Phoenix.Common.Composition.Windows.ContainerConfiguration().Configure(serviceCollection);
+        new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(serviceCollection);
+        Syrora.MpConfig.Composition.ContainerConfiguration.Configure(serviceCollection);
+        new Galmeria.Phoenix.BusinessLogic.Composition.ContainerConfiguration().Configure(registrator);
+        new Galmeria.Phoenix.BusinessLogic.Composition.CloudTransportExportsProvider().RegisterExports(registrator);
+        new Galmeria.Phoenix.Application.Composition.ContainerConfiguration().Configure(registrator);
+        new GenieCompositionExportProvider().RegisterExports(registrator);
+        container.Populate(serviceCollection);
+        foreach (var type in Outside)
+        {
+            if (!container.IsRegistered(type)) { Console.Error.WriteLine("H11C notreg " + type.Name); }
+            else { try { container.Resolve(type); Console.Error.WriteLine("H11C OK " + type.Name); } catch (Exception e) { Console.Error.WriteLine("H11C FAIL " + type.Name + " " + e.Message.Substring(0, Math.Min(300, e.Message.Length))); } }
+            container.RegisterInstance(type, NotConnectedOf(type), IfAlreadyRegistered.Replace);
+        }
+        container.RegisterInstance(typeof(Galmeria.Phoenix.BusinessLogic.SessionManager.ISessionManager),
+            NotConnectedOf(typeof(Galmeria.Phoenix.BusinessLogic.SessionManager.ISessionManager)), serviceKey: "ServiceWrapperForCache");
+        // As DryIocBootstrapper.ConfigureServiceLocator.
+        var serviceLocator = container.Resolve<IServiceLocator>();
+        ServiceLocator.SetLocatorProvider(() => serviceLocator);
+        return container;
+    }
+
+    [Fact]
+    public void TheStartsRegistrationComposesTheBusinessTierFacadeWhoseModuleRegistersTheBusinessCommands()
+    {
+        var container = Compose();
+        try
+        {
+
+            var modules = container.Resolve<IEnumerable<IPhoenixModule>>().ToList();
+
+            Assert.Equal(new[] { "BusinessTierFacadeModule", "CoreDumpLoggingModule", "MediumWatcher" }, modules.Select(m => m.GetType().Name).OrderBy(n => n));
+            var facadeModule = modules.OfType<BusinessTierFacadeModule>().Single();
+            Assert.Same(facadeModule, container.Resolve<ICacheBroker>("BusinessTierFacadeCache"));
+            facadeModule.Initialize();
+            var commands = container.Resolve<ICommandCatalog>();
+            foreach (var id in new[] { CommandNames.LoadStandaloneDataCommand, "LoadNoahDataCommand", "ReprescribeAndSwitchToTuning",
+                         "UnloadCurrentSessionCommand", "CheckNewAudiogramAvailableCommand", "VerifyAcousticsCommand", "VerifyAcousticsAfterConnection",
+                         CommandNames.EnsureAcousticsAreVerified, "CheckSuggestReevaluateMeasuredRecdCommand", "CheckOfficeConnectionCommand",
+                         "MuteTinnitus", "BrandsUnloadCurrentSessionCommand", "CloseDefaultRegionView", "ConversationActivityConsentNotificationCommand",
+                         "ConversationActivityConsentNotificationNavigationCommand", "ConversationActivityConsentNotificationSummaryNavigationCommand",
+                         "NotificationCenterCloseCommand", CommandNames.WaitForPendingActionsInActionQueue, CommandNames.WaitForPendingEventsInActionQueue })
+            {
+                Assert.True(commands.TryGetCommand(id, out _), id);
+            }
+
+            // A registered business command runs through the application's event aggregator: the consent message reaches
+            // the notification center's subscribers.
+            DataLoggingConsentEvent consent = null;
+            container.Resolve<IEventAggregator>().Subscribe<DataLoggingConsentEvent>(e => consent = e);
+            commands.GetCommand("ConversationActivityConsentNotificationCommand").Execute(null);
+            Assert.Equal(NotificationCenterMessageConstants.ConversationActivityConsentMissingMessageId, consent?.NotificationId);
+
+            // The brand's registrations replace the shared ones: its PCS provider reads the embedded PCS configuration.
+            var pcs = container.Resolve<IPcsConfigurationProvider>();
+            Assert.IsType<FittingSoftwarePcsConfigurationProvider>(pcs);
+            Assert.Equal(string.Empty, pcs.ConfigurationUpdateLevel);
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+        }
+    }
+
+    [Fact]
+    public void TheOfficeConnectionCheckReportsAnOfficeThatNoLongerAnswersAsDisconnected()
+    {
+        var container = Compose();
+        try
+        {
+            container.Resolve<IEnumerable<IPhoenixModule>>().OfType<BusinessTierFacadeModule>().Single().Initialize();
+            var office = new Galmeria.Phoenix.BusinessLogic.Office.OfficeConnectionKey { ConnectionData = "office" };
+            container.Resolve<IFittingContextController>().SetNewContext(new FittingContext(office, null, null));
+            OfficeDisconnectedEvent disconnected = null;
+            container.Resolve<IEventAggregator>().Subscribe<OfficeDisconnectedEvent>(e => disconnected = e);
+
+            container.Resolve<ICommandCatalog>().GetCommand("CheckOfficeConnectionCommand").Execute(null);
+
+            Assert.Same(office, disconnected?.Connection);
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.AcousticsManager;
+using AcousticType = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticType;
+using Galmeria.Phoenix.BusinessLogic.CROSEngine;
+using Microsoft.Extensions.DependencyInjection;
+using Syrora.MpConfig;
+
+namespace Phoenix.BusinessLogic.Tests;
+
+public class AcousticsJobTests
+{
+    private static HipcConfiguration Key() => new()
+    {
+        Properties = new PropertyBase[]
+        {
+            new StringProperty { Name = "HIPC.InternalInstrumentModel", Value = "HIPC.InternalInstrumentModel.Model1" },
+            new StringProperty { Name = "HIPC.Style", Value = "HIPC.Style.MiniRITE" },
+            new StringProperty { Name = "HIPC.FittingLevel", Value = "HIPC.FittingLevel.Level85" },
+            new StringProperty { Name = "HIPC.Earpiece", Value = "HIPC.Earpiece.Mould" },
+            new StringProperty { Name = "HIPC.Vent", Value = "HIPC.Vent.1mm" },
+            new StringProperty { Name = "HIPC.RemovableSpeaker", Value = "HIPC.RemovableSpeaker.Yes" },
+            new VersionProperty { Name = "ReleasePackageVersion", Value = Version.Parse("2.1.0") },
+        },
+    };
+
+    [Fact]
+    public void TheSelectedInstrumentOffersTheAcousticsOfItsModelAndCrosWhereItsVariantAllowsIt()
+    {
+        var mould = new EarpieceRelation
+        {
+            Earpiece = "HIPC.Earpiece.Mould",
+            AvailableHooks = new[] { "HIPC.Hook.None" },
+            AvailableTubings = new[] { "HIPC.Tubing.None" },
+            AvailableVents = new[] { "HIPC.Vent.1mm", "HIPC.Vent.2mm" },
+        };
+        var dome = new EarpieceRelation
+        {
+            Earpiece = "HIPC.Earpiece.OpenDome",
+            AvailableHooks = new[] { "HIPC.Hook.None" },
+            AvailableTubings = new[] { "HIPC.Tubing.None" },
+            AvailableVents = new[] { "HIPC.Vent.None" },
+        };
+        using var provider = PrescriptionComposition.Compose(new System.Xml.Linq.XElement("ProdRegs"), new Dictionary<string, string[]>
+            {
+                ["FVM.CrosReception"] = new[] { "FVM.CrosReception.Available" },
+            },
+            services => services.AddSingleton<Galmeria.Phoenix.BusinessLogic.EventBroker.IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker())
+                .AddSingleton(OutsideHost<IQueryHipcModel>.Create(new()
+            {
+                ["GetLatestModelVersion"] = _ => new VersionedModel { InternalInstrumentModel = "HIPC.InternalInstrumentModel.Model1", ReleasePackageVersion = new Version(2, 1, 0) },
+                ["GetAvailableInstruments"] = _ => new InstrumentsTree
+                {
+                    AvailableStyles = new[]
+                    {
+                        new StyleRelations
+                        {
+                            Style = "HIPC.Style.MiniRITE",
+                            HardwarePlatforms = new[] { new HardwarePlatformRelations { AvailableVariations = new[] { new HipcVariation { Variation = "HIPC.FittingLevel", AvailableVariants = new[] { "HIPC.FittingLevel.Level85", "HIPC.FittingLevel.Level100" } } } } },
+                        },
+                    },
+                },
+                ["GetAvailableFittingLevels"] = _ => new[] { "HIPC.FittingLevel.Level85" },
+                ["GetAvailableAcoustics"] = _ => new AcousticsTree { AvailableEarpieces = new[] { mould, dome } },
+                ["GetAvailableAttachmentMethods"] = _ => new[] { "HIPC.AttachmentMethod.None" },
+            })),
+            typeof(AcousticsManager).Assembly,
+            typeof(ICROSEngine).Assembly,
+            Type.GetType("Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngine.InSituAudiometryEngineImplementation, Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngine")!.Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.SelectionEngine.IInstrumentSelectionEngine).Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.SelectionEngine.InstrumentSelectionEngineImplementation).Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.TrimmerEngine.ConfigurationFacadeFactory).Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.ClientEngine.IClinicalDataEngine).Assembly,
+            Type.GetType("Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitEngineImplementation, Galmeria.Phoenix.BusinessLogic.AutoFitEngine")!.Assembly,
+            Type.GetType("Galmeria.Phoenix.BusinessLogic.EventBroker.FittingEngineEventBrokerSuspensionSupport, Galmeria.Phoenix.BusinessLogic.EventBroker")!.Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.ActionQueue.ActionQueue).Assembly);
+
+        var possible = provider.GetRequiredService<AcousticsManager>().GetPossibleAcoustics(Key());
+
+        Assert.Contains(possible, option => option.AcousticType == AcousticType.Vent && option.Value == "HIPC.Vent.2mm");
+        Assert.Contains(possible, option => option.AcousticType == AcousticType.Earpiece && option.Value == "HIPC.Earpiece.OpenDome");
+        Assert.True(provider.GetRequiredService<ICROSEngine>().InstrumentSupportsCROS(Key()));
+    }
+}

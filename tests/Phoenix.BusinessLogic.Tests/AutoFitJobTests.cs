@@ -1,0 +1,38 @@
+using System.Xml.Linq;
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.AutoFitEngine;
+using Microsoft.Extensions.DependencyInjection;
+using Syrora.MpConfig;
+
+namespace Phoenix.BusinessLogic.Tests;
+
+public class AutoFitJobTests
+{
+    [Fact]
+    public void WithoutAnUnaidedSpeechmappingTheAutoFitShowsTheClientsMeasuredRealEarUnaidedGain()
+    {
+        using var provider = ExportComposition.Compose(
+            services => services.AddSingleton<IQueryConstantsModel>(new ConstantsModel(new Dictionary<string, object>())),
+            typeof(AutoFitPrintCurve).Assembly,
+            Type.GetType("Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitEngineImplementation, Galmeria.Phoenix.BusinessLogic.AutoFitEngine")!.Assembly);
+        var measured = new Spectrum { Frequencies = new double[] { 500, 1000, 2000, 4000 }, Values = new double[] { 1.1, 1.4, 3.9, 4.5 } };
+        var session = new SessionData
+        {
+            SessionId = "session-a",
+            TemporaryData = new GenericSystemData(),
+            ClientData = new ClientData
+            {
+                ClinicalPatient = new ClinicalPatient
+                {
+                    RealEarData = new Sideable<RealEarData> { Left = new RealEarData { DataOriginREUG = RealEarDataOrigin.ManualMeasurement, MeasuredREUG = measured } },
+                },
+            },
+        };
+
+        var unaided = provider.GetRequiredService<IAutoFitEngine>().GetUnaidedCurve(session, StrictSide.Left);
+
+        Assert.Equal(AutoFitAidedCurveType.Unaided, unaided.AidedCurveType);
+        Assert.Equal(measured.Values, unaided.RemGain.Values.Values);
+    }
+}

@@ -1,0 +1,48 @@
+using System.Xml.Linq;
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine;
+using Microsoft.Extensions.DependencyInjection;
+using Syrora.AudiologyService;
+
+namespace Phoenix.BusinessLogic.Tests;
+
+public class PrescriptionJobTests
+{
+    private static readonly XElement ProdRegsMap = XElement.Parse(
+        "<ProdRegs><Units>" +
+        "<Unit Name='FeedbackLimit' ProdRegsScope='Program'><Properties><Property Name='GainLimitFor0dBLoopgain' Type='VectorDouble'/>" +
+        "<Property Name='LimitHasBeenMeasured' Type='Boolean'/></Properties></Unit>" +
+        "<Unit Name='AntiFeedback' ProdRegsScope='Program'><Properties><Property Name='On' Type='String'/><Property Name='Mode' Type='String'/>" +
+        "<Property Name='FeedbackLimit' Type='VectorDouble'/></Properties></Unit>" +
+        "</Units><ProgramTemplateGroups><ProgramTemplateGroup><ProgramTemplate Name='PTM.Template.General'/><Units><Unit Link='FeedbackLimit'/><Unit Link='AntiFeedback'/></Units>" +
+        "</ProgramTemplateGroup></ProgramTemplateGroups></ProdRegs>");
+
+    [Fact]
+    public void FirstFitPrescribesProgramsAndFeedbackLimitsThroughThePrescriptionEngine()
+    {
+        using var provider = PrescriptionComposition.Compose(ProdRegsMap, new Dictionary<string, string[]>
+        {
+            ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
+            ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
+        });
+        var engine = provider.GetRequiredService<IPrescriptionEngine>();
+        var client = FirstFitJobTests.Client();
+        var preferences = new PreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" };
+        var instruments = FirstFitJobTests.LeftInstrument();
+
+        var programs = engine.PrescribePrograms(client, preferences, new Sideable<HipcConfiguration> { Left = instruments.Left.InstrumentKey });
+        instruments.Left.Programs = programs.Left;
+        var prodRegs = engine.PrescribeProdRegs(client, instruments, preferences);
+
+        Assert.Equal("FVM.FittingRationale.NALNL2", programs.Left.ProgramSetups.Single(p => p.ProgramId == ProgramId.P1).RationaleName);
+        var units = prodRegs.HIProdRegs.Left.ProgramUnits.Single(p => p.ProgramId == ProgramId.P1).ProgramUnits;
+        var predicted = units.Single(u => u.Name == "FeedbackLimit").VectorDouble.Single(v => v.Name == "GainLimitFor0dBLoopgain").Value;
+        var antiFeedback = units.Single(u => u.Name == "AntiFeedback");
+        Assert.Equal("false", antiFeedback.StringValue.Single(v => v.Name == "On").Value);
+        // The legalizer's feedback limit: the predicted limit, never above the full-on insertion gain.
+        var limit = antiFeedback.VectorDouble.Single(v => v.Name == "FeedbackLimit").Value;
+        Assert.Equal(PrescriptionComposition.Bands.Length, limit.Length);
+        Assert.All(limit.Zip(predicted), pair => Assert.True(pair.First <= pair.Second));
+    }
+}

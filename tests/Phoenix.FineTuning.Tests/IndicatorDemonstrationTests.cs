@@ -1,0 +1,58 @@
+using System.Xml.Linq;
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager;
+using Galmeria.Phoenix.BusinessLogic.SessionStorage;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Phoenix.FineTuning.Tests;
+
+public class IndicatorDemonstrationTests
+{
+    private const string SessionId = "fitting-demo";
+
+    [Fact]
+    public async Task AnIndicatorIsDemonstratedOnTheConnectedInstrument()
+    {
+        var broker = new RecordingEventBroker();
+        var host = Composition.DeviceBusinessLogic(broker,
+            new ComponentConfiguration(new()
+            {
+                [("IndicatorDemonstrationManager", "Configuration")] = XElement.Parse(
+                    "<Configuration><IndicatorDataMapping><Indicator Id=\"LowBattery\" HalIndicatorName=\"Chime\" Time=\"1\" IsVisual=\"false\" /></IndicatorDataMapping></Configuration>"),
+                [("IndicatorDemonstrationManager", "SpokenNotificationLanguages")] = XElement.Parse(
+                    "<SpokenNotificationLanguages><SpokeNotificationConfigurationData><Item Language=\"English\" LanguageCode=\"en-GB\" /></SpokeNotificationConfigurationData></SpokenNotificationLanguages>"),
+            }),
+            Type.GetType("Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager.IndicatorDemonstrationManagerImplementation, Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager")!.Assembly);
+        var port = await host.ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive);
+        var storage = host.Get<ISessionStorage>();
+        var mediumStorage = host.Get<IMediumConnectionStorage>();
+        var manager = host.Get<IIndicatorDemonstrationManager>();
+        Assert.True(storage.TryGetOrCreateSessionForWrite(SessionId, out var create));
+        using (create)
+        {
+            create.Session.SessionId = SessionId;
+            create.Session.InstrumentSelection = new Sideable<InstrumentSelectionData> { Left = new InstrumentSelectionData
+            {
+                InstrumentKey = new HipcConfiguration { Properties = new PropertyBase[] { new StringProperty("HIPC.LED", "HIPC.LED.None") } },
+            } };
+            create.Commit();
+        }
+
+        Assert.True(mediumStorage.TryGetOrCreateMediumConnectionForWrite("session", out var medium));
+        using (medium)
+        {
+            medium.Session.MediumConnectionId = "session";
+            medium.Session.FittingSessionId = SessionId;
+            medium.Session.ConnectionState = new Sideable<InstrumentConnectionState> { Left = new InstrumentConnectionState { CommunicationPort = port, ConnectionStatus = InstrumentConnectionStatus.MainCommunicationConnection } };
+            medium.Commit();
+        }
+
+        manager.StartDemo(SessionId, StrictSide.Left, "LowBattery", CancellationToken.None);
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => host.Device.ReadRam([1, 2], 32, 1)[0] == 2);
+
+        // The instrument's indicator-demonstration variable holds Chime (2) while it plays.
+        Assert.Equal(2, host.Device.ReadRam([1, 2], 32, 1)[0]);
+        Assert.Equal(new[] { ("LowBattery", "started"), ("LowBattery", "completed") }, broker.IndicatorDemos);
+    }
+}

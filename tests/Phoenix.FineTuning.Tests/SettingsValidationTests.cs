@@ -1,0 +1,60 @@
+using System.Xml.Linq;
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine;
+using Microsoft.Extensions.DependencyInjection;
+using Syrora.AudiologyService;
+
+namespace Phoenix.FineTuning.Tests;
+
+public class SettingsValidationTests
+{
+    private const string PowerBassPath = "SystemPart=HearingInstrument\\Side=*\\ProgramSlot=Program1\\Unit=PowerBass\\Name=PowerBass";
+
+    private static readonly XElement ValidationData = XElement.Parse(
+        "<SettingsValidationData><ProdRegsScopes><ProgramScope><ProdRegsUnitWrappers>" +
+        "<ProdRegsUnitWrapper Name=\"PowerBass\"><ProdRegsWrappers><StringProdRegsWrapper Name=\"PowerBass\"><TrimmerWrappers>" +
+        "<TrimmerWrapper Path=\"" + PowerBassPath + "\" TrimmerType=\"String\" />" +
+        "</TrimmerWrappers></StringProdRegsWrapper></ProdRegsWrappers></ProdRegsUnitWrapper>" +
+        "</ProdRegsUnitWrappers></ProgramScope></ProdRegsScopes></SettingsValidationData>");
+
+    private static InstrumentSelectionData Selection() => new InstrumentSelectionData
+    {
+        Programs = new ProgramConfiguration { ProgramSetups = new[] { new ProgramSetup { ProgramId = ProgramId.P1, ProgramTemplate = "PTM.ProgramTemplate.General", RationaleName = "FVM.FittingRationale.VACPlus" } } },
+    };
+
+    private static HIProdRegs Settings(string powerBass) => new HIProdRegs
+    {
+        GeneralUnits = Array.Empty<ProdRegsUnit>(),
+        ProgramUnits = new[] { new ProgramProdRegs
+        {
+            ProgramId = ProgramId.P1,
+            ProgramUnits = new[] { new ProdRegsUnit { Name = "PowerBass", StringValue = new[] { new StringProdRegs { Name = "PowerBass", Value = powerBass } } } },
+        } },
+    };
+
+    [Fact]
+    public void ABinauralSettingThatDiffersBetweenTheInstrumentsIsReportedAsInvalid()
+    {
+        using var provider = Composition.SettingsValidationBusinessLogic(new RecordingEventBroker(),
+            new ComponentConfiguration(new() { [("BinauralSettingsValidationEngine", "SettingsValidationData")] = ValidationData }));
+        var validation = provider.GetRequiredService<IBinauralSettingsValidationEngine>();
+        var session = new SessionData
+        {
+            ClientData = new ClientData { ClinicalPatient = new ClinicalPatient() },
+            InstrumentSelection = new Sideable<InstrumentSelectionData> { Left = Selection(), Right = Selection() },
+            HISystemConfiguration = new SystemProdRegs
+            {
+                BinauralUnits = Array.Empty<ProdRegsUnit>(),
+                HIProdRegs = new Sideable<HIProdRegs> { Left = Settings("On"), Right = Settings("Off") },
+            }.GenerateLocators(),
+        };
+
+        Assert.Equal(new[] { BinauralSettingsType.StringTrimmer }, validation.ValidateBinauralSettings(session));
+        Assert.Equal(new[] { PowerBassPath }, validation.GetIncompatibleBinauralTrimmers(session));
+
+        validation.FixIncompatibleBinauralTrimmers(session, new[] { PowerBassPath }, StrictSide.Left);
+
+        Assert.Empty(validation.ValidateBinauralSettings(session));
+    }
+}

@@ -1,0 +1,33 @@
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Phoenix.FineTuning.Tests;
+
+public class SpokenNotificationTests
+{
+    [Fact]
+    public void InstrumentsSpeakingDifferentLanguagesAreReportedAsABinauralConflict()
+    {
+        using var provider = Composition.SpokenNotificationBusinessLogic(new RecordingEventBroker());
+        var engine = provider.GetRequiredService<ISpokenNotificationEngine>();
+        var packages = new SpokenNotificationPackages
+        {
+            Left = new SpokenNotificationPackageInformation { Language = "en-GB", SpeakerType = "Female" },
+            Right = new SpokenNotificationPackageInformation { Language = "de-DE", SpeakerType = "Female" },
+        };
+        var session = new SessionData
+        {
+            IsSaved = true,
+            TemporaryData = new GenericSystemData { BinauralValues = new[] { new GenericDataValue { Name = "SpokenNotificationPackages", Data = packages } } },
+        };
+
+        engine.DiscoverSpokenNotificationConflicts(session);
+
+        var conflict = Assert.Single(packages.SpokenNotificationConflicts!);
+        Assert.Equal(SpokenNotificationConflictId.BinauralLanguageMismatch, conflict.Left);
+        Assert.Equal(SpokenNotificationConflictId.BinauralLanguageMismatch, conflict.Right);
+        Assert.False(session.IsSaved);
+    }
+}

@@ -1,0 +1,82 @@
+using Galmeria.Office.DataProvider;
+using Galmeria.Phoenix.BusinessLogic.Office;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Phoenix.Office.Tests;
+
+public class OfficeDatabaseTests
+{
+    private static ServiceProvider Compose() => ExportComposition.Compose(_ => { }, typeof(IOfficeSystem).Assembly, typeof(Galmeria.Phoenix.ModuleApi.ModuleApiFactory).Assembly);
+
+    private static IOfficeSystem Connect(ServiceProvider provider, string databasePath, DataProviderId dataProvider = DataProviderId.Standalone)
+    {
+        var officeSystem = provider.GetRequiredService<IOasDataProviderFactory>().CreateOfficeSystem();
+        var connectionKey = new ConnectionKey
+        {
+            Provider = dataProvider,
+            ConnectionString = databasePath,
+            UserName = "Fitter",
+            ModuleId = 1,
+            ApplicationGuid = Guid.NewGuid().ToString(),
+        };
+        officeSystem.Connect(connectionKey);
+        Assert.Equal(OasConnectionStatus.ModuleConnected, connectionKey.OasConnectionStatus);
+        return officeSystem;
+    }
+
+    [Fact]
+    public void FittingSessionSavedInTheStandaloneDatabaseLoadsAgainAfterReconnecting()
+    {
+        string databasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
+        using var provider = Compose();
+        provider.GetRequiredService<IDbInitialization>().InitializeStandaloneDatabase(
+            new StandaloneDatabaseConfiguration { SqliteDatabasePath = databasePath }, new OfficeConfiguration());
+
+        var factory = provider.GetRequiredService<IOasDataProviderFactory>();
+        var officeSystem = Connect(provider, databasePath);
+        IClientManager clientManager = officeSystem.DataProvider.GetClientManager();
+        IClientData client = clientManager.CreateClient();
+        client.FirstName = "Ada";
+        client.LastName = "Lovelace";
+        client = clientManager.SaveClientData(client);
+        clientManager.SetActiveClient(client.ClientId);
+
+        IFittingSession fittingSession = officeSystem.DataProvider.GetActiveClient().GetActiveFittingSession();
+        fittingSession.LoadActiveSession();
+        fittingSession.ActiveSession.SetItem(StrictSide.Left, factory.CreateDataItem(DataItemId.SelectionData, "left selection", 3, "selection"));
+        fittingSession.ActiveSession.SetItem(StrictSide.Left, factory.CreateDataItem(DataItemId.FittingData, "left fitting", 3, "fitting"));
+        fittingSession.ActiveSession.SessionSummary.SelectedInstruments[StrictSide.Left] = factory.CreateInstrumentSummary("Instrument", "1234");
+        fittingSession.SaveActiveSession();
+        officeSystem.Disconnect();
+
+        var reconnected = Connect(provider, databasePath);
+        IClientManager reconnectedClients = reconnected.DataProvider.GetClientManager();
+        ISessionManager sessionManager = reconnectedClients.GetSessionManager(reconnectedClients.GetClientIds().Single());
+        ISessionData loaded = sessionManager.LoadSessionData(sessionManager.GetSessionIds().Single());
+        reconnected.Disconnect();
+
+        Assert.Equal("left fitting", loaded.GetItem(StrictSide.Left, DataItemId.FittingData).Data);
+    }
+
+    [Fact]
+    public void ClientExportedToAnNhaxFileIsImportedAgain()
+    {
+        string filePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".nhax");
+        using var provider = Compose();
+
+        var export = Connect(provider, $"FilePath=\"{filePath}\" AccessMode=\"SequentialWriteOnly\"", DataProviderId.Nhax);
+        IClientManager exportClients = export.DataProvider.GetClientManager();
+        IClientData client = exportClients.CreateClient();
+        client.FirstName = "Ada";
+        client.LastName = "Lovelace";
+        exportClients.SaveClientData(client);
+        export.Disconnect();
+
+        var import = Connect(provider, $"FilePath=\"{filePath}\" AccessMode=\"ReadOnly\"", DataProviderId.Nhax);
+        IClientManager importClients = import.DataProvider.GetClientManager();
+        IClientData imported = importClients.LoadClientData(importClients.GetClientIds().Single());
+        import.Disconnect();
+
+        Assert.Equal(("Ada", "Lovelace"), (imported.FirstName, imported.LastName));
+    }
+}
