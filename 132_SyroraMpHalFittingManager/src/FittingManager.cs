@@ -321,6 +321,13 @@ namespace Syrora.MpHal.FittingManager
                             case SetDeviceDataPersistanceOption.UserMemory:
                                 writeHiidCommand.PersistanceOption = HIConfigurationPersistanceOption.UserMemory;
                                 break;
+                            // The four audible/persist options carry the same names and values in both enums.
+                            case SetDeviceDataPersistanceOption.AudibleAndBackgroundPersist:
+                            case SetDeviceDataPersistanceOption.AudibleAndInstantlyPersist:
+                            case SetDeviceDataPersistanceOption.AudibleOnly:
+                            case SetDeviceDataPersistanceOption.PersistOnly:
+                                writeHiidCommand.PersistanceOption = (HIConfigurationPersistanceOption)persistanceOption;
+                                break;
                             default:
                                 throw new ArgumentOutOfRangeException(nameof(persistanceOption), persistanceOption, null);
                         }

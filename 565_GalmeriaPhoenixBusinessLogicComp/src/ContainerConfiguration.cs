@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using DryIoc;
+using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.Composition
@@ -31,6 +32,11 @@ namespace Galmeria.Phoenix.BusinessLogic.Composition
                 .Where(name => name.Name != own.GetName().Name)
                 .Select(Assembly.Load);
             RegisterExports(builder, assemblies);
+
+            // The business logic reports to the application through its event broker: the head of the application's
+            // broker chain (aggregating -> cache support -> callback), which the application composition keys.
+            builder.Register(typeof(IFittingEngineEventBroker),
+                DelegateFactory.Of(r => r.Resolve(typeof(IFittingEngineEventBroker), "FittingEngineAggregating", IfUnresolved.Throw)), null, null);
         }
 
         /// <summary>Registers the [Export]-marked classes of the assemblies.</summary>

@@ -53,6 +53,7 @@ internal sealed class ModelFixture
     public XElement HiidMemoryMap { get; set; }
     public XElement DefaultProductionEffects { get; set; }
     public XElement[] HiidReaders { get; set; } = [];
+    public XElement[] HiidWriters { get; set; } = [];
     public Action<IServiceCollection> Host { get; set; }
 
     /// <summary>
@@ -171,7 +172,7 @@ internal sealed class ModelFixture
                 Document("HiidMappings." + EsPlatformTarget, null, HiidMappings),
                 .. HiidMemoryMap == null ? [] : new[] { Document("HiidMemoryMap." + EsPlatformTarget, null, HiidMemoryMap) },
                 Collection("HiidReaders." + EsPlatformTarget, HiidReaders),
-                Collection("HiidWriters." + EsPlatformTarget),
+                Collection("HiidWriters." + EsPlatformTarget, HiidWriters),
             ]);
         }
     }

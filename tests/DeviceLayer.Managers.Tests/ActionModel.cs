@@ -30,6 +30,7 @@ internal static partial class InstrumentModel
               <varInfos>
                 <varInfo name="u8"><primitive wl="8" iwl="8" ewl="0" sign="us" /><storage endian="big" /></varInfo>
                 <varInfo name="u16"><primitive wl="16" iwl="16" ewl="0" sign="us" /><storage endian="big" /></varInfo>
+                <varInfo name="u32"><primitive wl="32" iwl="32" ewl="0" sign="us" /><storage endian="big" /></varInfo>
               </varInfos>
               <convInfos>
                 <convInfo name="same"><converter prim2conv="x" conv2prim="x" /></convInfo>
@@ -94,10 +95,45 @@ internal static partial class InstrumentModel
                 <locInfo name="program2"><locator kind="nvram_fs" index="25" /></locInfo>
                 <locInfo name="program3"><locator kind="nvram_fs" index="28" /></locInfo>
                 <locInfo name="utilityTable"><locator kind="nvram_fs" index="42" /></locInfo>
+                <locInfo name="fitting"><locator kind="nvram_fs" index="12" /></locInfo>
               </locInfos>
             </pool>
           </pools>
           <views>
+            <!-- The fitting system data (the serialized device data) the HIID names. -->
+            <view name="hiid">
+              <views>
+                <view name="ApplicationStagingInfo">
+                  <variables>
+                    <variable name="ApplicationId" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="310" extent="8" dimensions="" distances="" extents="" prototype="" />
+                  </variables>
+                </view>
+                <view name="PlatformVersionInfo">
+                  <variables>
+                    <variable name="release_package_major" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="311" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="release_package_minor" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="312" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="release_package_revision" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="313" extent="8" dimensions="" distances="" extents="" prototype="" />
+                  </variables>
+                </view>
+                <view name="ModelKeys">
+                  <variables>
+                    <variable name="generic_model" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="314" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="internal_instrument_model" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="315" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="hardware_platform" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="316" extent="8" dimensions="" distances="" extents="" prototype="" />
+                  </variables>
+                </view>
+                    <view name="FittingSystemData">
+                      <variables>
+                        <variable name="version_major" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="0" extent="8" dimensions="" distances="" extents="" prototype="" />
+                        <variable name="version_minor" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="1" extent="8" dimensions="" distances="" extents="" prototype="" />
+                        <variable name="version_revision" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="2" extent="8" dimensions="" distances="" extents="" prototype="" />
+                        <variable name="size" kind="primitive" varInfo="#p.u32" convInfo="#p.same" locInfo="#p.fitting" address="4" extent="32" dimensions="" distances="" extents="" prototype="" />
+                        <variable name="checksum" kind="primitive" varInfo="#p.u32" convInfo="#p.same" locInfo="#p.fitting" address="8" extent="32" dimensions="" distances="" extents="" prototype="" />
+                        <variable name="data" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="12" extent="2048" dimensions="256" distances="8" extents="8" prototype="" />
+                      </variables>
+                    </view>
+              </views>
+            </view>
             <view name="scopes">
               <views>
                 <view name="General" category="scope_vector_view">
@@ -220,6 +256,16 @@ internal static partial class InstrumentModel
                   <variables>
                     <variable name="FittedHIState" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.nvram" address="2" extent="8" dimensions="" distances="" extents="" prototype="" />
                     <variable name="FittingID" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.nvram" address="4" extent="128" dimensions="16" distances="8" extents="8" prototype="" />
+                    <variable name="FittedSide" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="305" extent="8" dimensions="" distances="" extents="" prototype="" />
+                  </variables>
+                </view>
+                <view name="eim_data_xble">
+                  <variables>
+                    <variable name="EarPiece" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="300" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="Hook" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="301" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="Vent" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="302" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="Tubing" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="303" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="FittingLevelAcoustics" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="304" extent="8" dimensions="" distances="" extents="" prototype="" />
                   </variables>
                 </view>
                 <view name="production_staging_xble">

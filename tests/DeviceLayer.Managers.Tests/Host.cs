@@ -28,6 +28,7 @@ internal sealed class Host : ITransformationModelProvider, IHiidModelProvider, I
             HiidMappings = InstrumentModel.HiidMappings,
             HiidMemoryMap = InstrumentModel.HiidMemoryMap,
             HiidReaders = [InstrumentModel.VersionReader],
+            HiidWriters = [InstrumentModel.VersionWriter],
             RuntimeMemoryMap = new(InstrumentModel.RuntimeMemoryMap),
             RuntimeCommandMap = new(InstrumentModel.RuntimeCommandMap),
             RuntimeCommandMapVersion = InstrumentModel.RuntimeCommandMapVersion,
@@ -72,7 +73,7 @@ internal sealed class Host : ITransformationModelProvider, IHiidModelProvider, I
         var connectionManager = Get<Syrora.MpHal.HIConnectionManager.IHIConnectionManager>();
         string port = null;
         connectionManager.InstrumentDetected += (_, e) => port = e.Instrument.Port;
-        connectionManager.CreateSession("session", new Syrora.MpHal.HIConnectionManager.SessionInfo { ApplicationId = 1 });
+        connectionManager.CreateSession("session", new Syrora.MpHal.HIConnectionManager.SessionInfo { ApplicationId = 1, ApplicationVersion = new Version(1, 0) });
         await connectionManager.AssignMediumAsync("session", "Name=Wired;SerialNo=7");
         await connectionManager.DetectAsync("session");
         await WaitUntilAsync(() => port != null);

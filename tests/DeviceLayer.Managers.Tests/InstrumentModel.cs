@@ -46,6 +46,24 @@ internal static partial class InstrumentModel
               <HIIDEntry Name="EIMHardwarePlatformConfigurationKey" Group="Identity">
                 <Property Name="HardwarePlatformConfiguration" Type="UInt" KeyRef="K4" />
               </HIIDEntry>
+              <HIIDEntry Name="FittingSystemData" Group="Fitting">
+                <Property Name="FittingDataVersion" Type="Version" KeyRef="K3" Dimensions="[3]" />
+                <Property Name="FittingDataSize" Type="UInt" KeyRef="K3" />
+                <Property Name="FittingDataChecksum" Type="UInt" KeyRef="K3" />
+                <Property Name="FittingData" Type="Int" KeyRef="K3" Dimensions="[256]" />
+              </HIIDEntry>
+              <!-- The acoustics the HIPC configuration names (HIPC.EarPiece.A ...), as MpConfig's HIPC conversion reads them. -->
+              <HIIDEntries>
+                <HIIDEntry Name="EIMAcousticalModelKey" Group="Identity">
+                  <Properties>
+                      <Property Name="EarPiece" Type="String" KeyRef="K4" Link="HIPC.EarPiece"><Restrictions><Restriction Value="A" /><Restriction Value="B" /></Restrictions></Property>
+                      <Property Name="Hook" Type="String" KeyRef="K4" Link="HIPC.Hook"><Restrictions><Restriction Value="A" /><Restriction Value="B" /></Restrictions></Property>
+                      <Property Name="Vent" Type="String" KeyRef="K4" Link="HIPC.Vent"><Restrictions><Restriction Value="A" /><Restriction Value="B" /></Restrictions></Property>
+                      <Property Name="Tubing" Type="String" KeyRef="K4" Link="HIPC.Tubing"><Restrictions><Restriction Value="A" /><Restriction Value="B" /></Restrictions></Property>
+                      <Property Name="FittingLevelAcoustics" Type="String" KeyRef="K4" Link="HIPC.FittingLevelAcoustics"><Restrictions><Restriction Value="A" /><Restriction Value="B" /></Restrictions></Property>
+                  </Properties>
+                </HIIDEntry>
+              </HIIDEntries>
               <HIIDEntry Name="ApplicationStagingInfo" Group="Application">
                 <Property Name="ApplicationId" Type="String" KeyRef="K1" />
               </HIIDEntry>
@@ -133,6 +151,10 @@ internal static partial class InstrumentModel
                   <Enumeration ID="20264712" Value="20264712" />
                 </Enumerations>
               </Variable>
+              <!-- The fitting system data (the serialized device data) and its size and checksum. -->
+              <Variable Register="hiid.FittingSystemData.size" LinkValue="FittingDataSize" />
+              <Variable Register="hiid.FittingSystemData.checksum" LinkValue="FittingDataChecksum" />
+              <Variable Register="hiid.FittingSystemData.data" LinkValue="FittingData" />
               <Variable Register="hiid.ProductionStagingInfo.fitting_state" LinkValue="FittingState">
                 <Enumerations>
                   <Enumeration ID="New" Value="0" />
@@ -144,6 +166,12 @@ internal static partial class InstrumentModel
               <Variable Register="hiid.ModelKeys.generic_model" LinkValue="GenericModel" />
               <Variable Register="hiid.ModelKeys.internal_instrument_model" LinkValue="InternalInstrumentModel" />
               <Variable Register="hiid.ModelKeys.hardware_platform" LinkValue="HardwarePlatformConfiguration" />
+              <!-- The acoustics the device data carries. -->
+              <Variable Register="hiid_pack.eim_data_xble.EarPiece" LinkValue="EarPiece"><Enumerations><Enumeration ID="A" Value="1" /><Enumeration ID="B" Value="2" /></Enumerations></Variable>
+              <Variable Register="hiid_pack.eim_data_xble.Hook" LinkValue="Hook"><Enumerations><Enumeration ID="A" Value="1" /><Enumeration ID="B" Value="2" /></Enumerations></Variable>
+              <Variable Register="hiid_pack.eim_data_xble.Vent" LinkValue="Vent"><Enumerations><Enumeration ID="A" Value="1" /><Enumeration ID="B" Value="2" /></Enumerations></Variable>
+              <Variable Register="hiid_pack.eim_data_xble.Tubing" LinkValue="Tubing"><Enumerations><Enumeration ID="A" Value="1" /><Enumeration ID="B" Value="2" /></Enumerations></Variable>
+              <Variable Register="hiid_pack.eim_data_xble.FittingLevelAcoustics" LinkValue="FittingLevelAcoustics"><Enumerations><Enumeration ID="A" Value="1" /><Enumeration ID="B" Value="2" /></Enumerations></Variable>
               <Variable Register="hiid.ApplicationStagingInfo.ApplicationId" LinkValue="ApplicationId">
                 <Enumerations>
                   <Enumeration ID="Fitting" Value="1" />
@@ -151,12 +179,20 @@ internal static partial class InstrumentModel
               </Variable>
             </Variables>
             <Functions>
-              <Function Name="ReleasePackageVersion" ReaderName="ReadVersion">
+              <Function Name="ReleasePackageVersion" ReaderName="ReadVersion" WriterName="WriteVersion">
                 <Inputs><Input LinkValue="ReleasePackageVersion" /></Inputs>
                 <Outputs>
                   <Output Register="hiid.PlatformVersionInfo.release_package_major" Name="major" />
                   <Output Register="hiid.PlatformVersionInfo.release_package_minor" Name="minor" />
                   <Output Register="hiid.PlatformVersionInfo.release_package_revision" Name="revision" />
+                </Outputs>
+              </Function>
+              <Function Name="FittingDataVersion" ReaderName="ReadVersion" WriterName="WriteVersion">
+                <Inputs><Input LinkValue="FittingDataVersion" /></Inputs>
+                <Outputs>
+                  <Output Register="hiid.FittingSystemData.version_major" Name="major" />
+                  <Output Register="hiid.FittingSystemData.version_minor" Name="minor" />
+                  <Output Register="hiid.FittingSystemData.version_revision" Name="revision" />
                 </Outputs>
               </Function>
               <Function Name="RunTimeMemoryMapVersion" ReaderName="ReadVersion">
@@ -193,6 +229,30 @@ internal static partial class InstrumentModel
             <argument inlet="major" sourceSlot="major" />
             <argument inlet="minor" sourceSlot="minor" />
             <argument inlet="revision" sourceSlot="revision" />
+          </step>
+        </function>
+        """);
+
+    /// <summary>
+    /// The HIID writer that splits a version property into its three register values.
+    /// </summary>
+    public static readonly XElement VersionWriter = XElement.Parse("""
+        <function xmlns="http://www.syrora.com/Corona" name="WriteVersion" firstStep="major">
+          <input xmlns="" slotName="hiid_if_var" valueType="Version" />
+          <output xmlns="" slotName="major" valueType="Int" />
+          <output xmlns="" slotName="minor" valueType="Int" />
+          <output xmlns="" slotName="revision" valueType="Int" />
+          <step xmlns="" stepName="major" action="opVersionPart" targetSlot="major" nextStep="minor">
+            <argument inlet="version" sourceSlot="hiid_if_var" />
+            <argument inlet="part" valueType="Int" value="0" />
+          </step>
+          <step xmlns="" stepName="minor" action="opVersionPart" targetSlot="minor" nextStep="revision">
+            <argument inlet="version" sourceSlot="hiid_if_var" />
+            <argument inlet="part" valueType="Int" value="1" />
+          </step>
+          <step xmlns="" stepName="revision" action="opVersionPart" targetSlot="revision">
+            <argument inlet="version" sourceSlot="hiid_if_var" />
+            <argument inlet="part" valueType="Int" value="2" />
           </step>
         </function>
         """);

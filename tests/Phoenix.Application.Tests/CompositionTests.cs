@@ -16,9 +16,11 @@ namespace Phoenix.Application.Tests;
 public class CompositionTests
 {
     /// <summary>
-    /// A service the start's container gets from outside the application layer and its registrations: the
-    /// business-logic service (its composition is held by no part), the configuration database (product data, not
-    /// shipped) and the WPF user interface (not built here). Not connected: any call fails.
+    /// A service the start's container gets from outside the application layer and the compositions this test runs: the
+    /// business-logic managers the business-logic composition cannot build here (their parts or imports are not in the
+    /// build: the detect/connect manager, the measurement data engine, the office; the device layer's Windows composition),
+    /// the configuration database (product data, not shipped) and the WPF user interface (not built here). Not connected:
+    /// any call fails.
     /// </summary>
     public class NotConnected : DispatchProxy
     {
@@ -31,15 +33,12 @@ public class CompositionTests
         typeof(Syrora.MpConfig.IQueryVariabilityModel),
         typeof(Syrora.MpConfig.IQueryHipcModel),
         typeof(Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.IInstrumentSelectionManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.Cros.ICROSManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager.IFeedbackMeasurementManager),
         typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.ITelririaProgrammerManager),
         typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.ICommunicationMediumDetectionManager),
         typeof(Galmeria.Phoenix.BusinessLogic.TinnitusManager.ITinnitusManager),
         typeof(Galmeria.Phoenix.BusinessLogic.Office.IOfficeSessionManager),
         typeof(Galmeria.Phoenix.BusinessLogic.Office.IOfficeClientManager),
         typeof(Galmeria.Phoenix.BusinessLogic.MemoryDataManager.IMemoryDataManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.ActionQueue.IActionQueue),
         typeof(Galmeria.Phoenix.BusinessLogic.ClientManager.IClinicalDataManager),
         typeof(Galmeria.Phoenix.BusinessLogic.BusinessLogicOrchestrator.IBusinessLogicOrchestrator),
         typeof(Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingManager.ICoreDumpFlowProcessor),
@@ -58,7 +57,9 @@ public class CompositionTests
     private static IContainer Compose()
     {
         // The registrations ContainerBuilder runs, in its order: the bootstrapper's (Prism, bootstrapper services), the
-        // configuration's, the application's, the brand's; then the service collection is populated into the container.
+        // configuration's, the business logic's (its [Export]s and the cloud transport), the hardware abstraction's, the
+        // device layer's (its shared part; the Windows parts are not in this net10.0 test), the emulation and extension
+        // compositions, the application's, the brand's; then the service collection is populated into the container.
         var container = new Container().WithDependencyInjectionAdapter();
         var registrator = (IRegistrator)container;
         var serviceCollection = new ServiceCollection();
@@ -68,13 +69,16 @@ public class CompositionTests
         Syrora.MpConfig.Composition.ContainerConfiguration.Configure(serviceCollection);
         new Galmeria.Phoenix.BusinessLogic.Composition.ContainerConfiguration().Configure(registrator);
         new Galmeria.Phoenix.BusinessLogic.Composition.CloudTransportExportsProvider().RegisterExports(registrator);
+        new Galmeria.Phoenix.HardwareAbstraction.Composition.ContainerConfiguration().Configure(registrator);
+        // The device layer's Windows composition runs its Windows parts, then this shared one.
+        new Syrora.MpHal.Composition.Common.ContainerConfiguration().Configure(serviceCollection);
+        Syrora.MpHal.Composition.Common.Extensions.EmulationComposition.Composition.Configure(serviceCollection);
+        new Syrora.MpHal.Composition.Extensions.ContainerConfiguration().Configure(serviceCollection);
         new Galmeria.Phoenix.Application.Composition.ContainerConfiguration().Configure(registrator);
         new GenieCompositionExportProvider().RegisterExports(registrator);
         container.Populate(serviceCollection);
         foreach (var type in Outside)
         {
-            if (!container.IsRegistered(type)) { Console.Error.WriteLine("H11C notreg " + type.Name); }
-            else { try { container.Resolve(type); Console.Error.WriteLine("H11C OK " + type.Name); } catch (Exception e) { Console.Error.WriteLine("H11C FAIL " + type.Name + " " + e.Message.Substring(0, Math.Min(300, e.Message.Length))); } }
             container.RegisterInstance(type, NotConnectedOf(type), IfAlreadyRegistered.Replace);
         }
         container.RegisterInstance(typeof(Galmeria.Phoenix.BusinessLogic.SessionManager.ISessionManager),
@@ -96,6 +100,11 @@ public class CompositionTests
 
             Assert.Equal(new[] { "BusinessTierFacadeModule", "CoreDumpLoggingModule", "MediumWatcher" }, modules.Select(m => m.GetType().Name).OrderBy(n => n));
             var facadeModule = modules.OfType<BusinessTierFacadeModule>().Single();
+            // The business-logic composition supplies the managers of the business-logic parts in the build, built with
+            // their imports (the action queue, the application's event broker chain).
+            Assert.IsNotAssignableFrom<NotConnected>(container.Resolve<Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.Cros.ICROSManager>());
+            Assert.IsNotAssignableFrom<NotConnected>(container.Resolve<Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager.IFeedbackMeasurementManager>());
+            Assert.IsNotAssignableFrom<NotConnected>(container.Resolve<Galmeria.Phoenix.BusinessLogic.ActionQueue.IActionQueue>());
             Assert.Same(facadeModule, container.Resolve<ICacheBroker>("BusinessTierFacadeCache"));
             facadeModule.Initialize();
             var commands = container.Resolve<ICommandCatalog>();

@@ -54,6 +54,7 @@ public class OfficeDatabaseTests
         ISessionManager sessionManager = reconnectedClients.GetSessionManager(reconnectedClients.GetClientIds().Single());
         ISessionData loaded = sessionManager.LoadSessionData(sessionManager.GetSessionIds().Single());
         reconnected.Disconnect();
+        File.Delete(databasePath);
 
         Assert.Equal("left fitting", loaded.GetItem(StrictSide.Left, DataItemId.FittingData).Data);
     }
@@ -76,6 +77,7 @@ public class OfficeDatabaseTests
         IClientManager importClients = import.DataProvider.GetClientManager();
         IClientData imported = importClients.LoadClientData(importClients.GetClientIds().Single());
         import.Disconnect();
+        File.Delete(filePath);
 
         Assert.Equal(("Ada", "Lovelace"), (imported.FirstName, imported.LastName));
     }

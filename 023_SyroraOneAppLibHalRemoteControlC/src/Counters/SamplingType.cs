@@ -12,5 +12,7 @@ public enum SamplingType
     SessionLevel = 4,
     DailyLevel = 5,
     Hourly = 6,
-    Weekly = 7
+    Weekly = 7,
+    Session = 8,
+    Inbetween = 9
 }

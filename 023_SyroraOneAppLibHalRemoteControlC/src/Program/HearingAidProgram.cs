@@ -2,7 +2,7 @@ using Syrora.OneApp.Lib.InternalFramework;
 
 namespace Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program;
 
-public sealed record HearingAidProgram(int Id, string Name, ProgramCategory ProgramCategory, bool IsBoostable, bool IsTinnitus,
+public record HearingAidProgram(int Id, string Name, ProgramCategory ProgramCategory, bool IsBoostable, bool IsTinnitus,
     bool? IsMicInput, ProgramPresence ProgramPresence);
 
 public static class HearingAidProgramExtensions

@@ -21,7 +21,17 @@ public enum ProgramCategory
 {
     General = 0,
     TelevisionStreamer = 1,
-    GenericStreamer = 2
+    GenericStreamer = 2,
+    StreamingChangeOnly,
+    ConnectClip,
+    Flexible,
+    Personal,
+    PersonalizedHearing,
+    Sound360,
+    PersonalSoundProfile,
+    NoStreaming,
+    OnlyStreaming,
+    StreamingAndMic
 }
 
 /// <summary>

@@ -46,6 +46,11 @@ public interface IVolumeManager
     Task SendVolumeChangeAsync(VolumeChangeRequest request);
 
     /// <summary>
+    /// Reads the main and tinnitus volume from the instruments again.
+    /// </summary>
+    Task Refresh();
+
+    /// <summary>
     /// Refreshes the streaming volume.
     /// </summary>
     /// <param name="includeLeft">Include left ear.</param>

@@ -20,6 +20,8 @@ namespace Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume
         /// </summary>
         public bool AllMuted => BothMuted() || MonauralMuted();
 
+        public bool HasBinauralData => Left != null && Right != null;
+
         /// <summary>
         /// Returns volume data of specified side. If not found – empty volume data is returned.
         /// </summary>

@@ -8,5 +8,6 @@ public enum DateRangeType
     Day = 0,
     Week,
     Month,
-    Year
+    Year,
+    Invalid
 }

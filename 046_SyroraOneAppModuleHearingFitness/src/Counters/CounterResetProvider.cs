@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Syrora.OneApp.Lib.Storage.Contracts.Database;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Counters;
 using Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter;
+using SamplingType = Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter.SamplingType;
 using Syrora.OneApp.Module.HearingFitness.Storage.Contracts.CounterReset;
 
 namespace Syrora.OneApp.Module.HearingFitness.Core.Counters;

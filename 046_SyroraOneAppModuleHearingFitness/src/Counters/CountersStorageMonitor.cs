@@ -6,6 +6,7 @@ using Syrora.OneApp.Lib.InternalFramework.DateTime;
 using Syrora.OneApp.Lib.InternalFramework.Numbers;
 using Syrora.OneApp.Module.HearingFitness.Core.Services;
 using Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter;
+using SamplingType = Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter.SamplingType;
 using Syrora.OneApp.Module.HearingFitness.Storage.Contracts.CounterReset;
 using System.Reactive.Linq;
 

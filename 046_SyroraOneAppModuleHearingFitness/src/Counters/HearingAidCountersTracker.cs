@@ -111,7 +111,7 @@ namespace Syrora.OneApp.Module.HearingFitness.Core.Counters
             var lastKnownMonthlyId = await GetLastKnownIncrementalId(SamplingType.Monthly);
 
             //Get last fits session increment
-            var lastKnownFittingId = await GetLastKnownIncrementalId(SamplingType.LastFitting);
+            var lastKnownFittingId = await GetLastKnownIncrementalId(SamplingType.Fitting);
 
             //Filter out counters sessions which are not newly added
             var trimmedCounters = rawDump.Counters.Where(x =>

@@ -40,37 +40,38 @@ public static class RawCounterExtensions
 
         // Each call creates a new id and reads the current offset time from the provider, so
         // mapping the same raw counter twice yields two distinct records. Any raw field that is
-        // null stays null in the record. The stored fields hearingIndexAt, maxReadDelay,
-        // resetOffset and mergedAfterSync are never taken from the raw counter.
+        // null stays null in the record. The stored fields NativeSessionEnd, CalculatedSessionEnd,
+        // ReadTimeErrorRestriction, OffsetApplied and InterruptedByFittingSession are never taken from the raw counter.
         return new Counter(
-            id: Guid.NewGuid(),
-            serialNumber: serialNumber,
-            collectedAt: dateTimeProvider.GetOffsetCurrentUtc(),
-            samplingType: samplingType,
-            sessionCounters: rawCounter.SessionCounters?.ToInt64(),
-            chargeTime: rawCounter.ChargeTime?.AsMinutes(),
-            chargeTimeRecovery: rawCounter.ChargeTimeRecovery?.AsMinutes(),
-            powerOffCounter: rawCounter.PowerOffCounter?.ToInt64(),
-            onTime: rawCounter.OnTime?.AsSeconds(),
-            chargeTimeIdle: rawCounter.ChargeTimeIdle?.AsMinutes(),
-            ownVoice: rawCounter.OwnVoice?.ToOwnVoice(),
-            environment: rawCounter.Environment?.ToEnvironment(),
-            usageDurations: rawCounter.UsageDurations?.ToStorageModel(),
-            volumeOffset: rawCounter.VolumeOffset?.ToVolumeOffset(),
-            streamingUsage: rawCounter.StreamingUsage?.ToStorageModel(),
-            programUsage: rawCounter.ProgramUsage?.ToProgramUsage(),
-            ofbmAttenuation: rawCounter.OfbmAttenuation?.ToStorageModel(),
-            sessionTimestamp: rawCounter.SessionTimestamp?.ToHearingInstrumentTimeSeconds() == 0 ? null : rawCounter.SessionTimestamp,
-            powerMgtStatus: rawCounter.PowerMgtStatus?.ToStorageModel(),
-            sensorFusedAudiology: rawCounter.SensorFusedAudiology?.ToStorageModel(),
-            wearTime: rawCounter.WearTime?.AsSeconds(),
-            primaryAppVersion: rawCounter.PrimaryAppVersion?.ToStorageModel(),
-            hearingIndexAt: null,
-            maxReadTimeError: rawCounter.MaxReadTimeError,
-            maxReadDelay: TimeSpan.Zero,
-            offset: offsetCounter?.Id,
-            resetOffset: false,
-            mergedAfterSync: false);
+            Id: Guid.NewGuid(),
+            SerialNumber: serialNumber,
+            RetrievalDate: dateTimeProvider.GetOffsetCurrentUtc(),
+            SamplingType: samplingType,
+            SessionIncrementalId: rawCounter.SessionCounters?.ToInt64(),
+            ChargeTime: rawCounter.ChargeTime?.AsMinutes(),
+            ChargeTimeRecovery: rawCounter.ChargeTimeRecovery?.AsMinutes(),
+            PowerOffCounter: rawCounter.PowerOffCounter?.ToInt64(),
+            OnTime: rawCounter.OnTime?.AsSeconds(),
+            ChargeTimeIdle: rawCounter.ChargeTimeIdle?.AsMinutes(),
+            OwnVoice: rawCounter.OwnVoice?.ToOwnVoice(),
+            Environment: rawCounter.Environment?.ToEnvironment(),
+            UsageDurations: rawCounter.UsageDurations?.ToStorageModel(),
+            VolumeOffset: rawCounter.VolumeOffset?.ToVolumeOffset(),
+            StreamingUsage: rawCounter.StreamingUsage?.ToStorageModel(),
+            ProgramUsage: rawCounter.ProgramUsage?.ToProgramUsage(),
+            OfbmAttenuation: rawCounter.OfbmAttenuation?.ToStorageModel(),
+            SessionTimestamp: rawCounter.SessionTimestamp?.ToHearingInstrumentTimeSeconds() == 0 ? null : rawCounter.SessionTimestamp,
+            PowerMgtStatus: rawCounter.PowerMgtStatus?.ToStorageModel(),
+            SensorFusedAudiology: rawCounter.SensorFusedAudiology?.ToStorageModel(),
+            WearTime: rawCounter.WearTime?.AsSeconds(),
+            PrimaryAppVersion: rawCounter.PrimaryAppVersion?.ToStorageModel(),
+            NativeSessionEnd: null,
+            CalculatedSessionEnd: null,
+            MaxReadTimeError: rawCounter.MaxReadTimeError,
+            ReadTimeErrorRestriction: TimeSpan.Zero,
+            OffsetCounterId: offsetCounter?.Id,
+            OffsetApplied: false,
+            InterruptedByFittingSession: false);
     }
 
     /// <summary>
@@ -158,9 +159,9 @@ public static class RawCounterExtensions
     private static global::Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter.OwnVoice ToOwnVoice(this InputLevels inputLevels)
     {
         return new global::Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter.OwnVoice(
-            niveau1: inputLevels.LevelLow?.ToOwnVoiceLevel(),
-            niveau2: inputLevels.LevelMedium?.ToOwnVoiceLevel(),
-            niveau3: inputLevels.LevelHigh?.ToOwnVoiceLevel());
+            levelLow: inputLevels.LevelLow?.ToOwnVoiceLevel(),
+            levelMedium: inputLevels.LevelMedium?.ToOwnVoiceLevel(),
+            levelHigh: inputLevels.LevelHigh?.ToOwnVoiceLevel());
     }
 
     /// <summary>
@@ -170,9 +171,9 @@ public static class RawCounterExtensions
     private static global::Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter.Environment ToEnvironment(this InputLevels inputLevels)
     {
         return new global::Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter.Environment(
-            level1: inputLevels.LevelLow?.ToEnvironmentLevel(),
-            level2: inputLevels.LevelMedium?.ToEnvironmentLevel(),
-            level3: inputLevels.LevelHigh?.ToEnvironmentLevel());
+            levelLow: inputLevels.LevelLow?.ToEnvironmentLevel(),
+            levelMedium: inputLevels.LevelMedium?.ToEnvironmentLevel(),
+            levelHigh: inputLevels.LevelHigh?.ToEnvironmentLevel());
     }
 
     /// <summary>
@@ -181,9 +182,9 @@ public static class RawCounterExtensions
     private static OwnVoiceLevel ToOwnVoiceLevel(this InputLevel inputLevel)
     {
         return new OwnVoiceLevel(
-            niveau1: inputLevel.SignalNoiseLow?.AsSeconds(),
-            niveau2: inputLevel.SignalNoiseMedium?.AsSeconds(),
-            niveau3: inputLevel.SignalNoiseHigh?.AsSeconds());
+            signalNoiseLow: inputLevel.SignalNoiseLow?.AsSeconds(),
+            signalNoiseMedium: inputLevel.SignalNoiseMedium?.AsSeconds(),
+            signalNoiseHigh: inputLevel.SignalNoiseHigh?.AsSeconds());
     }
 
     /// <summary>
@@ -192,9 +193,9 @@ public static class RawCounterExtensions
     private static EnvironmentLevel ToEnvironmentLevel(this InputLevel inputLevel)
     {
         return new EnvironmentLevel(
-            level1: inputLevel.SignalNoiseLow?.AsSeconds(),
-            level2: inputLevel.SignalNoiseMedium?.AsSeconds(),
-            level3: inputLevel.SignalNoiseHigh?.AsSeconds());
+            signalNoiseLow: inputLevel.SignalNoiseLow?.AsSeconds(),
+            signalNoiseMedium: inputLevel.SignalNoiseMedium?.AsSeconds(),
+            signalNoiseHigh: inputLevel.SignalNoiseHigh?.AsSeconds());
     }
 
     /// <summary>
@@ -204,18 +205,18 @@ public static class RawCounterExtensions
     private static VolumeOffset ToVolumeOffset(this ProgramValues programValues)
     {
         return new VolumeOffset(
-            programOmni: programValues.Program1?.ToVolumeOffsetProgram(),
-            programDirectional: programValues.Program2?.ToVolumeOffsetProgram(),
-            programSpeech: programValues.Program3?.ToVolumeOffsetProgram(),
-            programOther: programValues.Program4?.ToVolumeOffsetProgram());
+            program1: programValues.Program1?.ToVolumeOffsetProgram(),
+            program2: programValues.Program2?.ToVolumeOffsetProgram(),
+            program3: programValues.Program3?.ToVolumeOffsetProgram(),
+            program4: programValues.Program4?.ToVolumeOffsetProgram());
     }
 
     private static VolumeOffsetProgram ToVolumeOffsetProgram(this ProgramValue programValue)
     {
         return new VolumeOffsetProgram(
-            niveau1: programValue.LevelLow?.AsSeconds() * 10,
-            niveau2: programValue.LevelMedium?.AsSeconds() * 10,
-            niveau3: programValue.LevelHigh?.AsSeconds() * 10);
+            levelLow: programValue.LevelLow?.AsSeconds() * 10,
+            levelMedium: programValue.LevelMedium?.AsSeconds() * 10,
+            levelHigh: programValue.LevelHigh?.AsSeconds() * 10);
     }
 
     /// <summary>
@@ -225,10 +226,10 @@ public static class RawCounterExtensions
     private static ProgramUsage ToProgramUsage(this ProgramValues programValues)
     {
         return new ProgramUsage(
-            programOmni: programValues.Program1?.ToProgramUsageProgram(),
-            programDirectional: programValues.Program2?.ToProgramUsageProgram(),
-            programSpeech: programValues.Program3?.ToProgramUsageProgram(),
-            programOther: programValues.Program4?.ToProgramUsageProgram());
+            program1: programValues.Program1?.ToProgramUsageProgram(),
+            program2: programValues.Program2?.ToProgramUsageProgram(),
+            program3: programValues.Program3?.ToProgramUsageProgram(),
+            program4: programValues.Program4?.ToProgramUsageProgram());
     }
 
     private static ProgramUsageProgram ToProgramUsageProgram(this ProgramValue programValue)
@@ -236,8 +237,8 @@ public static class RawCounterExtensions
         // Scaled exactly as the volume offset levels: raw seconds times 10, so a raw value of 7 is
         // stored as 70. A missing level stays null.
         return new ProgramUsageProgram(
-            niveau1: programValue.LevelLow?.AsSeconds() * 10,
-            niveau2: programValue.LevelMedium?.AsSeconds() * 10,
-            niveau3: programValue.LevelHigh?.AsSeconds() * 10);
+            levelLow: programValue.LevelLow?.AsSeconds() * 10,
+            levelMedium: programValue.LevelMedium?.AsSeconds() * 10,
+            levelHigh: programValue.LevelHigh?.AsSeconds() * 10);
     }
 }

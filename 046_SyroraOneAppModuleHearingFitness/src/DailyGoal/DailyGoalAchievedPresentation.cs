@@ -1,6 +1,6 @@
 using System;
 using Syrora.OneApp.Lib.InternalFramework.DateTime;
-using Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Dnd;
+// using Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Dnd;
 
 namespace Syrora.OneApp.Module.HearingFitness.Core.DailyGoal;
 

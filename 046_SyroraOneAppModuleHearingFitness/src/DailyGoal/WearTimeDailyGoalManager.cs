@@ -102,9 +102,10 @@ namespace Syrora.OneApp.Module.HearingFitness.Core.DailyGoal
         /// Sorting here is what the day lookup depends on.
         /// </summary>
         private void InitializeCache() =>
-            _goalRepository.GetAll()
+            Observable.FromAsync(_goalRepository.GetAllAsync)
                 .Select(v => v.OrderBy(x => x.Day).ToList())
                 .Do(value => _goalCache = value)
-                .SelectMany(_ => InitializeCurrentDailyGoalAsync());
+                .SelectMany(_ => Observable.FromAsync(InitializeCurrentDailyGoalAsync))
+                .Subscribe();
     }
 }

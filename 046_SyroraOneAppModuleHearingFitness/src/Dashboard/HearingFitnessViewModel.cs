@@ -3,6 +3,7 @@ using System.Collections.Immutable;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reactive;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Windows.Input;
@@ -21,7 +22,7 @@ using Syrora.OneApp.Module.HearingFitness.Core.Features;
 using Syrora.OneApp.Module.HearingFitness.Core.Metrics;
 using Syrora.OneApp.Module.HearingFitness.Core.Notifications.Services;
 using Syrora.OneApp.Module.HearingFitness.Core.Services;
-using Syrora.OneApp.Module.HearingFitness.Core.Metrics.Contracts;
+// using Syrora.OneApp.Module.HearingFitness.Core.Metrics.Contracts;
 using Syrora.OneApp.Module.HearingFitness.Core.Navigation.Models;
 using Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter;
 using DynamicData;
@@ -56,7 +57,6 @@ public sealed class HearingFitnessViewModel : OneAppViewModel, INavigationAware 
     private readonly DateTime? _lastRunWhen;
 
     public HearingFitnessViewModel(
-        IHearingFitnessWearTimeAchievementQuery hearingFitnessWearTimeAchievementQuery,
         IWearTimeQuery wearTimeQuery,
         IDateTimeProvider dateTimeProvider,
         IDailyGoalAchievedPresentation dailyGoalAchievedPresentation,

@@ -21,7 +21,7 @@ public class ConnectToAppReminderDeepLinkAction : IDeepLinkAction
     {
         // Only this notification id is handled. Returning false lets the deep link go on to other
         // actions.
-        if (parameters is NotificationIdDeepLinkParameter { Id: HearingFitnessNotificationId.ConnectToAppReminderId })
+        if (parameters is NotificationIdDeepLinkParameter notificationParameter && (notificationParameter.Id == HearingFitnessNotificationId.ConnectToAppReminderId))
         {
             await _hearingFitnessFlow.StartAsync();
             return true;

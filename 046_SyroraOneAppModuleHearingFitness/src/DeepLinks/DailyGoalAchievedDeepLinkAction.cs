@@ -20,7 +20,7 @@ internal class DailyGoalAchievedDeepLinkAction : IDeepLinkAction
     public async Task<bool> ExecuteIfApplicable(DeepLinkParameter parameters)
     {
         // Any other parameter returns false, so another action can claim it.
-        if (parameters is NotificationIdDeepLinkParameter { Id: HearingFitnessNotificationId.DailyGoalAchievedId })
+        if (parameters is NotificationIdDeepLinkParameter notificationParameter && (notificationParameter.Id == HearingFitnessNotificationId.DailyGoalAchievedId))
         {
             await _hearingFitnessFlow.StartAsync();
             return true;

@@ -20,7 +20,7 @@ internal class DailyGoalNotAchievedDeepLinkAction : IDeepLinkAction
 
     public async Task<bool> ExecuteIfApplicable(DeepLinkParameter parameters)
     {
-        if (parameters is NotificationIdDeepLinkParameter { Id: HearingFitnessNotificationId.DailyGoalNotAchieved3DaysInRowId or HearingFitnessNotificationId.DailyGoalNotAchieved6DaysInRowId })
+        if (parameters is NotificationIdDeepLinkParameter notificationParameter && (notificationParameter.Id == HearingFitnessNotificationId.DailyGoalNotAchieved3DaysInRowId || notificationParameter.Id == HearingFitnessNotificationId.DailyGoalNotAchieved6DaysInRowId))
         {
             // Passing null starts the flow without a preset argument.
             await _dailyGoalFlow.StartAsync(null);

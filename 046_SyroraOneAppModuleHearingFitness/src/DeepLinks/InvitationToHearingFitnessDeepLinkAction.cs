@@ -22,7 +22,7 @@ internal class InvitationToHearingFitnessDeepLinkAction : IDeepLinkAction
     {
         // StartIfNeededAsync may do nothing when onboarding is not needed. The link is still
         // reported as handled.
-        if (parameters is NotificationIdDeepLinkParameter { Id: HearingFitnessNotificationId.InvitationToHFId })
+        if (parameters is NotificationIdDeepLinkParameter notificationParameter && (notificationParameter.Id == HearingFitnessNotificationId.InvitationToHFId))
         {
             await _onboardingFlow.StartIfNeededAsync(new CompletionHandler());
             return true;

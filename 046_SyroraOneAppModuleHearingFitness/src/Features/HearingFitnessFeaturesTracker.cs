@@ -48,16 +48,22 @@ internal sealed class HearingFitnessFeaturesTracker : IAppStartService, IHearing
         return _connectable.Subscribe(observer);
     }
 
+    public void MeasurementDataPresented() => _logger.Information("Hearing Fitness wear time data presented", Array.Empty<object>(), nameof(MeasurementDataPresented));
+
+    public void LearnMorePresented() => _logger.Information("Hearing Fitness learn more presented", Array.Empty<object>(), nameof(LearnMorePresented));
+
     private IConnectableObservable<HearingFitnessSupportedFeatures> CreateFeaturesObservable()
     {
         // Replay(1) lets the pairwise stream and the main stream share one upstream subscription,
         // and it hands the latest state to both.
-        var sharedSessionStateObservable = _sessionStateTracker.ObservableState().Replay(1);
+        var sharedSessionStateObservable = _sessionStateTracker.AsObservable().Replay(1);
         var sateChanges = sharedSessionStateObservable.Pairwise();
 
         async Task<HearingFitnessSupportedFeatures> FeaturesFactory(ISessionState? state)
         {
             var features = state != null ? EvaluateFeatureSupport(state) : await GetFeaturesFromStorage();
+            // What the instruments support is kept for the wear time queries, which read it from storage.
+            if (state != null) await _repository.PutAsync(features);
             LogSupportedFeatures(features);
             return features;
         }
@@ -78,7 +84,7 @@ internal sealed class HearingFitnessFeaturesTracker : IAppStartService, IHearing
             .DistinctUntilChanged()
             .Select(FeaturesFactory)
             .Merge(_sessionStateTracker
-                .ObservableState()
+                .AsObservable()
                 .Where(state => state is null)
                 .Select(_ => FeaturesFactoryFromStorage()))
             .Concat()

@@ -1,7 +1,7 @@
-using Syrora.OneApp.Lib.InternalFramework;
+using Numbers = Syrora.OneApp.Lib.InternalFramework.Numbers;
 using Syrora.OneApp.Lib.InternalFramework.DateTime;
 using Syrora.OneApp.Module.HearingFitness.Core.DailyGoal;
-using Syrora.OneApp.Module.HearingFitness.Core.Extensions;
+// using Syrora.OneApp.Module.HearingFitness.Core.Extensions;
 using Syrora.OneApp.Module.HearingFitness.Core.Metrics;
 
 namespace Syrora.OneApp.Module.HearingFitness.Core.Notifications;

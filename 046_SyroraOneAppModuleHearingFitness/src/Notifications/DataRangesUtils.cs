@@ -10,7 +10,7 @@ internal static class DataRangesUtils
     /// Splits a chart period into sub-ranges plus one neighbouring range before and after it.
     /// </summary>
     public static DataRangesUtilsResult TransformPerRangeType(
-        Range<DateTimeOffset> period,
+        this Range<DateTimeOffset> period,
         DateRangeType dateRangeType)
     {
         var currentPeriods = new List<Range<DateTimeOffset>>();

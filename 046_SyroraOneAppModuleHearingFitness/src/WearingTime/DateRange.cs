@@ -31,10 +31,10 @@ namespace Syrora.OneApp.Module.HearingFitness.Core.WearingTime
             // boundaries. An unknown range type returns this unchanged.
             DateRange newRange = DateRangeType switch
             {
-                DateRangeType.DayRange => new DateRange(DateRangeType, Range.From.AddDays(moveBy), _firstDayOfWeekNumber),
-                DateRangeType.WeekRange => new DateRange(DateRangeType, Range.From.AddDays(7 * moveBy), _firstDayOfWeekNumber),
-                DateRangeType.MonthRange => new DateRange(DateRangeType, Range.From.AddMonths(moveBy), _firstDayOfWeekNumber),
-                DateRangeType.YearRange => new DateRange(DateRangeType, Range.From.AddYears(moveBy), _firstDayOfWeekNumber),
+                DateRangeType.Day => new DateRange(DateRangeType, Range.From.AddDays(moveBy), _firstDayOfWeekNumber),
+                DateRangeType.Week => new DateRange(DateRangeType, Range.From.AddDays(7 * moveBy), _firstDayOfWeekNumber),
+                DateRangeType.Month => new DateRange(DateRangeType, Range.From.AddMonths(moveBy), _firstDayOfWeekNumber),
+                DateRangeType.Year => new DateRange(DateRangeType, Range.From.AddYears(moveBy), _firstDayOfWeekNumber),
                 _ => this
             };
 
@@ -47,23 +47,23 @@ namespace Syrora.OneApp.Module.HearingFitness.Core.WearingTime
             DateTimeOffset to = default;
             switch (rangeType)
             {
-                case DateRangeType.DayRange:
+                case DateRangeType.Day:
                     from = referenceTime.StartOfDay();
                     to = referenceTime.EndOfDay();
                     break;
-                case DateRangeType.WeekRange:
+                case DateRangeType.Week:
                     // A null first day of the week falls back to 0. The range covers 7 calendar
                     // days, ending at EndOfDay of the sixth day after From.
                     from = referenceTime.FirstDayOfWeek(firstDayOfWeekNumber ?? 0).StartOfDay();
                     to = from.AddDays(6).EndOfDay();
                     break;
-                case DateRangeType.MonthRange:
+                case DateRangeType.Month:
                     // Subtracting Day - 1 days reaches the 1st; for example, 17 March minus 16
                     // days is 1 March. Then 1 April minus one day gives 31 March as the end.
                     from = referenceTime.AddDays(-(referenceTime.Day - 1)).StartOfDay();
                     to = from.AddMonths(1).AddDays(-1).EndOfDay();
                     break;
-                case DateRangeType.YearRange:
+                case DateRangeType.Year:
                     // The year range ends at midnight on 1 January of the next year, an exclusive
                     // end, unlike the other ranges, which end at EndOfDay. For an unknown type,
                     // both ends stay default.

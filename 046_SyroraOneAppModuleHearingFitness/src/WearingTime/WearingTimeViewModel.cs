@@ -197,9 +197,9 @@ public sealed class WearingTimeViewModel
             var inaccurate = times[i] is InaccurateResult<UnsignedDouble>;
             // Any result that is not a Result<UnsignedDouble> plots as zero hours with zero
             // accuracy, and a goal that is not a DefinedGoal plots as zero.
-            var timeValue = (times[i] as Result<UnsignedDouble>)?.Value ?? 0;
-            var accuracy = (times[i] as Result<UnsignedDouble>)?.Accuracy ?? 0;
-            var goal = (goals[i] as DefinedGoal)?.Hours ?? 0;
+            var timeValue = (times[i] as Result<UnsignedDouble>)?.Value ?? UnsignedDouble.Zero;
+            var accuracy = (times[i] as Result<UnsignedDouble>)?.Accuracy ?? UnsignedDouble.Zero;
+            var goal = (goals[i] as DefinedGoal)?.Hours ?? UnsignedDouble.Zero;
             var dataPoint = new ChartDataPoint(timeValue, accuracy, goal, inaccurate, dateRanges[i]);
             chartDataPointsOnSuccess.Add(dataPoint);
         }
@@ -378,15 +378,15 @@ public sealed class WearingTimeViewModel
             _ => throw new InvalidCastException("Mapping for DateRangeType and ViewType not found")
         };
 
-        var chartType = LogChartType.None;
+        var chartType = LogChartType.Empty;
         if (DateRangeType != DateRangeType.Day)
         {
-            chartType = ChartType == ChartType.Linear ? LogChartType.Linear : LogChartType.Column;
+            chartType = ChartType == ChartType.Linear ? LogChartType.LineChart : LogChartType.BarChart;
         }
 
         var triggerSource = DateRangeType == DateRangeType.Day && isEntering
-            ? HearingFitnessViewTypeTriggerSource.ActionOpen
-            : HearingFitnessViewTypeTriggerSource.ActionButton;
+            ? HearingFitnessViewTypeTriggerSource.EnteringHF
+            : HearingFitnessViewTypeTriggerSource.Tap;
 
         _analyticsLogger.LogViewTypeEvent(chartType, viewType, triggerSource);
     }

@@ -13,7 +13,7 @@ namespace Syrora.OneApp.Module.HearingFitness.Storage.Counter;
 /// the shared storage semaphore, so calls here are serialized against other users of that
 /// semaphore.
 /// </summary>
-internal sealed class CounterRepository : ICounterRepository
+internal sealed partial class CounterRepository : ICounterRepository
 {
     private readonly ISqliteConnectionProvider m_connectionProvider;
     private readonly IAliasProvider m_aliasProvider;
@@ -97,7 +97,7 @@ internal sealed class CounterRepository : ICounterRepository
             }
 
             return value;
-        }, m_semaphore);
+        }, m_semaphore).ContinueWith(NotifyChanged, TaskScheduler.Default);
     }
 
     /// <summary>
@@ -128,6 +128,7 @@ internal sealed class CounterRepository : ICounterRepository
 
             return value;
         }, m_semaphore);
+        m_changed.OnNext(System.Reactive.Unit.Default);
         return result;
     }
 
@@ -138,7 +139,7 @@ internal sealed class CounterRepository : ICounterRepository
             var builder = new CounterDeleteCommandBuilder(command);
             builder.Build(id)
                    .ExecuteNonQuery();
-        }, m_semaphore);
+        }, m_semaphore).ContinueWith(delete => { delete.GetAwaiter().GetResult(); m_changed.OnNext(System.Reactive.Unit.Default); }, TaskScheduler.Default);
     }
 
     /// <summary>

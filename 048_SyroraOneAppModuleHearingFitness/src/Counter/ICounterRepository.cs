@@ -9,6 +9,11 @@ namespace Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter;
 public interface ICounterRepository : IRepository<Counter>
 {
     /// <summary>
+    /// All stored counters: once on subscription and again after each write.
+    /// </summary>
+    IObservable<IEnumerable<Counter>> AllAsync { get; }
+
+    /// <summary>
     /// Latest counter for a device at the given sampling granularity.
     /// </summary>
     Task<Counter> GetLastCounterFor(string serialNumber, SamplingType samplingType, CancellationToken token = default);

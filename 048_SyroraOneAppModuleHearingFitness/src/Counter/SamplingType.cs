@@ -7,5 +7,10 @@ public enum SamplingType
 {
     Daily,
     Monthly,
-    Fitting
+    Fitting,
+    Weekly,
+    SamplingCounter,
+    Session,
+    Inbetween,
+    Past = Session
 }

@@ -210,7 +210,7 @@ public sealed class AuracastViewModel : OneAppViewModel, INavigationAware<Unit>,
             return Side.Right;
         }
 
-        return Side.NeitherOrBoth;
+        return Side.Unknown;
     }
 
     /// <summary>

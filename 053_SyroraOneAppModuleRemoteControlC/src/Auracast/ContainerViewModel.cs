@@ -78,10 +78,10 @@ public sealed class ContainerViewModel : OneAppViewModel, INavigationAware, ICon
         {
             (_, { } x) when x.IsAuracastStatusOnAnySide(AuracastState.Connected) => AuracastUiState.Connected,
             (_, { } x2) when x2.IsAuracastStatusOnAnySide(AuracastState.Connecting) => AuracastUiState.Connecting,
-            (_, { } x3) when x3.IsAuracastStatusOnAnySide(AuracastState.Lost) => AuracastUiState.Reconnecting,
-            ({ } x4, { } x5) when x4.IsAuracastStatusOnAnySide(AuracastState.Connecting) && x5.IsAuracastStatusOnBothSides(AuracastState.Undefined) => AuracastUiState.FailedToJoin,
+            (_, { } x3) when x3.IsAuracastStatusOnAnySide(AuracastState.Reconnecting) => AuracastUiState.Reconnecting,
+            ({ } x4, { } x5) when x4.IsAuracastStatusOnAnySide(AuracastState.Connecting) && x5.IsAuracastStatusOnBothSides(AuracastState.Disconnected) => AuracastUiState.FailedToJoin,
             (_, { } x6) when x6.IsAuracastStatusOnAnySide(AuracastState.Paused) => AuracastUiState.Paused,
-            (_, { } x7) when x7.IsAuracastStatusOnBothSides(AuracastState.Undefined) => AuracastUiState.FailedToReconnect,
+            (_, { } x7) when x7.IsAuracastStatusOnBothSides(AuracastState.Disconnected) => AuracastUiState.FailedToReconnect,
             _ => null,
         };
     }

@@ -5,6 +5,8 @@ using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume;
 using Syrora.OneApp.Lib.InternalFramework;
 using System.Collections.Generic;
 using Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteControl.Models;
+using VolumeSource = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume.VolumeSource;
+using ProgramCategory = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program.ProgramCategory;
 
 namespace Syrora.OneApp.Module.RemoteControl.Core.Logpoints;
 

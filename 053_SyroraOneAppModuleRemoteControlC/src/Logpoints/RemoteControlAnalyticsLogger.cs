@@ -3,7 +3,7 @@ using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume;
 using Syrora.OneApp.Lib.InternalFramework;
 using Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteControl;
 using Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteControl.Models;
-using Syrora.OneApp.Module.RemoteControl.Core.Equaliser.Streaming.ConditionController;
+using Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Streaming.ConditionController;
 using Syrora.OneApp.Module.RemoteControl.Core.Logpoints.Events.MutedStateChanged;
 using Syrora.OneApp.Module.RemoteControl.Core.Logpoints.Helpers;
 using Syrora.OneApp.Module.RemoteControl.Core.Logpoints.TriggerSource;
@@ -13,6 +13,8 @@ using LogTriggerSource = Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteCo
 using ProgramChangedEventDescriptionLogPoints =
     Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteControl.Models.ProgramChangedEventDescription;
 using ProgramLogDataLogPoints = Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteControl.Models.ProgramLogData;
+using VolumeSource = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume.VolumeSource;
+using ProgramCategory = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program.ProgramCategory;
 
 namespace Syrora.OneApp.Module.RemoteControl.Core.Logpoints;
 

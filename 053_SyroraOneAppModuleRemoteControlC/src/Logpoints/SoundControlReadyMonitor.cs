@@ -33,7 +33,7 @@ internal sealed class SoundControlReadyMonitor : ISoundControlReadyMonitor
         _performanceService
             .StartOrContinueMeasurement(
                 ConnectivityPerformanceSensor.SensorName, ConnectivityPerformanceSensor.SensorId)?
-            .RecordStep($"Sound Control activated", SensorExecutionMode.Sync)?
+            .RecordStep($"Sound Control activated", SensorExecutionMode.Sequential)?
             .Finish();
     }
 }

@@ -6,7 +6,7 @@ namespace Syrora.OneApp.Module.RemoteControl.Core.Program;
 /// Copies every field of the given program into a new instance, so later changes to the source
 /// program are not reflected here.
 /// </summary>
-public class HearingAidProgramUiModel(HearingAidProgram program)
+public record HearingAidProgramUiModel(HearingAidProgram program)
     : HearingAidProgram(program.Id, program.Name, program.ProgramCategory, program.IsBoostable, program.IsTinnitus, program.IsMicInput,
         program.ProgramPresence)
 {

@@ -66,7 +66,7 @@ public sealed class SoundControlLoadedTracker : ISoundControlLoadedTracker
             .Unitify();
         // The streaming condition is not per side, so one connected state satisfies both sides.
         var streamingState = _streamingStateManager.StreamingStateStream
-            .Where(s => s.IsHiConnectedToStreaming())
+            .Where(s => s.AtLeastOneSideIsConnected())
             .Unitify();
 
         // Emits true only after each of the three has produced at least once; it never emits false

@@ -66,7 +66,7 @@ internal class SoundControlStatusMonitor : ISoundControlStatusMonitor, IDisposab
     private readonly IVolumeTracker _volumeTracker;
     private readonly IPerformanceMeasurementService _performanceMeasurementService;
 
-    private bool IsUtl => _sessionStateTracker.CurrentState.SelectedHearingInstruments.GetHearingAidProtocol() == Lib.Hal.Session.Contracts.HearingInstrument.HearingAidProtocol.Utl;
+    private bool IsUtl => _sessionStateTracker.CurrentState.SelectedHearingInstruments.GetHearingAidProtocol() == Lib.Hal.Session.Contracts.HearingInstrument.HearingAidProtocol.UTL;
 
     private bool IsBinaural => _sessionStateTracker.CurrentState.SelectedHearingInstruments.GetHiQuantity() == 2;
 
@@ -257,7 +257,7 @@ internal class SoundControlStatusMonitor : ISoundControlStatusMonitor, IDisposab
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .DistinctUntilChanged(static desyncState => desyncState.State)
                 .Do(v => { SoundControlBindable.IsProgramDesynchronized = v.State != SynchronizationState.Unknown; })
-                .Where(v => v.Side != Side.ANY && v.State == SynchronizationState.Desynchronized)
+                .Where(v => v.Side != Side.All && v.State == SynchronizationState.Desynchronized)
                 .DoAsync(async v =>
                 {
                     // When the target ID is not in Programs, or Programs is null, the selection
@@ -312,7 +312,7 @@ internal class SoundControlStatusMonitor : ISoundControlStatusMonitor, IDisposab
                 });
 
         _subscriptions.Add(
-            _volumePersistencyManager.PersistencyEnableChanged
+            _volumePersistencyManager.PersistencyStream
                 .Where(isEnabled => !isEnabled)
                 .DoAsync(async _ =>
                 {
@@ -401,7 +401,7 @@ internal class SoundControlStatusMonitor : ISoundControlStatusMonitor, IDisposab
         return $"model has following data: Source {source}, Left: {PrepareVolume(model.Left)} Right: {PrepareVolume(model.Right)}, Last updated side was {model.LastUpdatedSide}";
     }
     
-    private string PrepareVolume(Volume.Volume volume)
+    private string PrepareVolume(VolumeData volume)
     {
         if(volume is null)
         {
@@ -568,7 +568,7 @@ internal class SoundControlStatusMonitor : ISoundControlStatusMonitor, IDisposab
     {
         // Only the side that last changed is refreshed, and only if device streaming is active on
         // that side. Without a last updated side nothing is refreshed.
-        if (streamingState.LastUpdatedSide != null && Lib.Hal.RemoteControl.Contracts.Streaming.StreamingStateExtensions.IsDeviceStreamingActive(streamingState.LastUpdatedSide == Side.LEFT ? streamingState.Left : streamingState.Right))
+        if (streamingState.LastUpdatedSide != null && Lib.Hal.RemoteControl.Contracts.Streaming.StreamingStateExtensions.IsDeviceStreamingActive(streamingState.LastUpdatedSide == Side.Left ? streamingState.Left : streamingState.Right))
         {
             // The cast is safe because LastUpdatedSide was checked for null above.
             await _volumeTracker.RefreshStreaming((Side)streamingState.LastUpdatedSide);
@@ -608,7 +608,7 @@ internal class SoundControlStatusMonitor : ISoundControlStatusMonitor, IDisposab
         }
         else
         {
-            Volume.Volume? sideless = model.Left ?? model.Right;
+            VolumeData? sideless = model.Left ?? model.Right;
 
             SoundControlBindable.Left.Update(sideless);
             SoundControlBindable.Right.Update(sideless);
@@ -623,7 +623,7 @@ internal class SoundControlStatusMonitor : ISoundControlStatusMonitor, IDisposab
         // or a last side, the calculator merges the two plainly.
         if (model.LastUpdatedSide != null && model.HasBinauralData)
         {
-            return model.LastUpdatedSide == Side.LEFT ?
+            return model.LastUpdatedSide == Side.Left ?
                 VolumeCalculator.GetMergedVolume(model.Left, model.Right, model.Left.Value, model.Left.IsMuted) :
                 VolumeCalculator.GetMergedVolume(model.Left, model.Right, model.Right.Value, model.Right.IsMuted);
         }

@@ -1,6 +1,7 @@
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.Devices;
 using Syrora.OneApp.Lib.Storage.Contracts.Database;
 using Syrora.OneApp.Module.RemoteControl.Core.Streaming.Devices;
+using StreamingDevice = Syrora.OneApp.Module.RemoteControl.Core.Streaming.Devices.StreamingDevice;
 
 namespace Syrora.OneApp.Module.RemoteControl.Core.Streaming;
 

@@ -6,7 +6,7 @@ using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program;
-using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Session;
+// using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Session;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume;
 using Syrora.OneApp.Module.RemoteControl.Core.Equaliser;
@@ -152,7 +152,7 @@ internal class ToolboxActionDispatcher : IToolboxActionDispatcher
         }
     }
 
-    private async Task SetVolumeData(Volume.Volume? left, Volume.Volume? right, VolumeSource source)
+    private async Task SetVolumeData(VolumeData? left, VolumeData? right, VolumeSource source)
     {
         // One value from both sides is sent to both sides. A missing side is passed as null.
         var value = VolumeCalculator.CalculateMin(left?.Value, right?.Value);
@@ -179,8 +179,8 @@ internal class ToolboxActionDispatcher : IToolboxActionDispatcher
         if (program is not null)
         {
             // A tinnitus program opens the tinnitus equaliser. Any other program opens emphasis.
-            var type = program.IsTinnitus ? EqualiserType.TinnitusEqualiser : EqualiserType.Emphasis;
-            var input = new StreamingEqualiserViewModelInput(currentState.GetValueOrDefault(), program.ProgramCategory, type);
+            var type = program.IsTinnitus ? Equalizer.EqualizerType.Masker : Equalizer.EqualizerType.Streaming;
+            var input = new Equalizer.Streaming.StreamingEqualizerViewModelInput(currentState.GetValueOrDefault(), program.ProgramCategory, type);
             await _remoteControlEntryFlow.StartStreamingEqualiserFlowAsync(input);
         }
     }

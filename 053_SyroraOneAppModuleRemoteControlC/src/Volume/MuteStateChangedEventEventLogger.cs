@@ -4,6 +4,7 @@ using Syrora.OneApp.Module.RemoteControl.Core.Logpoints;
 using Syrora.OneApp.Module.RemoteControl.Core.Logpoints.Events.MutedStateChanged;
 using Syrora.OneApp.Module.RemoteControl.Core.Logpoints.TriggerSource;
 using Syrora.OneApp.Module.RemoteControl.Core.Program;
+using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume;
 
 namespace Syrora.OneApp.Module.RemoteControl.Core.Volume

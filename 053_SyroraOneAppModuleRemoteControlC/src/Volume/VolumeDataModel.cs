@@ -1,5 +1,6 @@
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
+using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume;
 
 namespace Syrora.OneApp.Module.RemoteControl.Core.Volume;
 
@@ -29,7 +30,7 @@ public class VolumeDataModel: ReactiveObject
         IsMuted = newData.IsMuted;
     }
 
-    public void Update(Volume volume)
+    public void Update(VolumeData volume)
     {
         // A null volume leaves the current values unchanged.
         if (volume != null)

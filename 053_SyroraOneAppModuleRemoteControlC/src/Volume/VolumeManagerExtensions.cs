@@ -12,7 +12,7 @@ public static class VolumeManagerExtensions
         source switch
         {
             VolumeSource.Streaming => volumeTracker.CurrentStreaming,
-            VolumeSource.TinnitusVolume => volumeTracker.CurrentTinnitus,
+            VolumeSource.Tinnitus => volumeTracker.CurrentTinnitus,
             _ => volumeTracker.CurrentMain
         };
 }

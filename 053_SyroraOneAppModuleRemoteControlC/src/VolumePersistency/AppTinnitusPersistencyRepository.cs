@@ -47,7 +47,7 @@ public sealed class AppTinnitusPersistencyRepository : IAppTinnitusPersistencyRe
         // Switching to a different paired setup deletes all remembered values, since program ids
         // may not match the new devices.
         hiChangeDetector
-            .Where(changeType => changeType is HiChangeType.PairedToSingeHi or HiChangeType.PairedTo2Hl)
+            .Where(changeType => changeType is HiChangeType.NewPairing)
             .Do(_ => ClearStoredData())
             .Subscribe();
     }
@@ -83,7 +83,7 @@ public sealed class AppTinnitusPersistencyRepository : IAppTinnitusPersistencyRe
 
         if (storedVolume != null)
         {
-            var request = new VolumeChangeRequest.Builder(VolumeSource.Application)
+            var request = new VolumeChangeRequest.Builder(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume.VolumeSource.Tinnitus)
                 .WithLeftVolumeRequest(storedVolume.LeftVolume.GetValueOrDefault())
                 .WithRightVolumeRequest(storedVolume.RightVolume.GetValueOrDefault())
                 .WithLeftMuteRequest(storedVolume.LeftMuted.GetValueOrDefault())

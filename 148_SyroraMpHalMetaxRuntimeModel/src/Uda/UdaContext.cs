@@ -54,6 +54,20 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Uda
                 return;
             }
 
+            // The HIID writers split a Version property into its register values: the part (0 major, 1 minor, 2 revision)
+            // named by the second argument; a revision not given is 0.
+            if (string.Equals("opVersionPart", methodName, StringComparison.OrdinalIgnoreCase))
+            {
+                var version = (Version)arguments[0];
+                handleAction(Convert.ToInt32(arguments[1]) switch
+                {
+                    0 => version.Major,
+                    1 => version.Minor,
+                    _ => Math.Max(version.Build, 0),
+                });
+                return;
+            }
+
             // The HIID readers build a DateTime property from its register vector (year, month, day).
             if (string.Equals("opDateTime", methodName, StringComparison.OrdinalIgnoreCase))
             {

@@ -55,6 +55,11 @@ public static class ConnectionStateExtensions
     /// </summary>
     public static bool AnyStatusIsExactly(this ISessionState state, Type type) => state.LeftConnectionStatus?.GetType() == type || state.RightConnectionStatus?.GetType() == type;
 
+    /// <summary>
+    /// True when any side's status is exactly one of the given types.
+    /// </summary>
+    public static bool AnyStatusIsExactly(this ISessionState state, Type[] types) => Array.Exists(types, type => state.AnyStatusIsExactly(type));
+
     public static bool AnyStatusIs<T>(this ISessionState state) where T : ConnectionStatus => state.LeftConnectionStatus is T || state.RightConnectionStatus is T;
 
     public static IReadOnlyCollection<IHearingInstrument> GetInstruments(this ISessionState session) => session.SelectedHearingInstruments.GetHearingInstruments();

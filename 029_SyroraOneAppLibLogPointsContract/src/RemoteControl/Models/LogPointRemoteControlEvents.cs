@@ -11,7 +11,8 @@ public enum TriggerSource
     External,
     StoredValue ,
     Wearable,
-    AndroidNotificationBar
+    AndroidNotificationBar,
+    TinnitusReminder
 }
 
 /// <summary>
@@ -20,7 +21,8 @@ public enum TriggerSource
 public enum ActiveTvaOrEduMicChangedEventSource
 {
     DeviceList,
-    External
+    External,
+    Unknown
 }
 
 public enum PhoneMicChangedTriggerSource
@@ -50,8 +52,9 @@ public enum BoosterChangedTriggerSource
 {
      App,
      HiConnectToApp,
-     Wearable
- }
+     Wearable,
+    ProgramSlider
+}
 
 public enum ProgramChangeTriggerSource
 {
@@ -59,7 +62,8 @@ public enum ProgramChangeTriggerSource
      AppList,
      AppArrows,
      Wearable,
-     AndroidNotificationBar
+     AndroidNotificationBar,
+    UserInteraction
 }
 
 /// <summary>
@@ -79,5 +83,6 @@ public enum MuteTriggerSource
      External,
      QuickMute,
      Wearable,
-     AndroidNotificationBar
+     AndroidNotificationBar,
+    Unknown
 }

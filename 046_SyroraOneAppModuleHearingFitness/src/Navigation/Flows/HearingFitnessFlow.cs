@@ -58,7 +58,7 @@ internal class HearingFitnessFlow : IHearingFitnessFlow
         _logger.Information("Started loading Wearing Time screen");
 
         // Wearing time always opens on the last seven days with no period shift.
-        var parameter = new WearTimeInitializationParameter(DateRangeType.LastSevenDays, 0);
+        var parameter = new WearTimeInitializationParameter(DateRangeType.Week, 0);
         return _wearingTimeFlow.StartAsync(parameter);
     }
 

@@ -38,6 +38,9 @@ namespace Syrora.OneApp.Module.HearingFitness.Core.Notifications.Consents
 
         public ToggleViabilities Viabilities => ToggleViabilities.HfOnboardingOrJustListed;
 
+
+        public Task<bool> IsFeatureSupported() => Task.FromResult(true);
+
         public async Task<bool?> IsGrantedAsync()
         {
             var isGrantedStatus = await _consentStorage.IsGrantedAsync(_consentDefinition.HfGoalAchievedNotificationConsent);

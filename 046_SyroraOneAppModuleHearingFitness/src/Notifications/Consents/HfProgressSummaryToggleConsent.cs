@@ -38,6 +38,9 @@ public class HfProgressSummaryToggleConsent : IToggleConsent
     
     public ToggleViabilities Viabilities => ToggleViabilities.Push;
 
+    
+    public Task<bool> IsFeatureSupported() => Task.FromResult(true);
+
     public async Task<bool?> IsGrantedAsync()
     {
         var isGranted = await _consentStorage.IsGrantedAsync(_consentDefinition.HfProgressSummaryNotificationConsent);
@@ -56,11 +59,11 @@ public class HfProgressSummaryToggleConsent : IToggleConsent
     
     private void InitializeToggleGranted(ILocalSettingConsentDefinition consentDefinitionProvider)
     {
-        // Grants only when the stored status is NotGranted; any other status is left as it is. The
+        // Grants only when the stored status is Unknown; any other status is left as it is. The
         // subscription is not kept, so it cannot be cancelled.
         Observable
             .FromAsync(() => _consentStorage.IsGrantedAsync(consentDefinitionProvider))
-            .Where(status => status == ConsentStatus.NotGranted)
+            .Where(status => status == ConsentStatus.Unknown)
             .DoAsync(_ => _consentStorage.GrantAsync(consentDefinitionProvider))
             .Subscribe();
     }

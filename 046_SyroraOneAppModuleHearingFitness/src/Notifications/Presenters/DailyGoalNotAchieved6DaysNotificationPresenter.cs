@@ -58,8 +58,8 @@ internal sealed class DailyGoalNotAchieved6DaysNotificationPresenter : IHearingF
             return; //return and leave old users
         // Repeats the user type gate for the new and active user types on top of
         // IsNewOrActiveUser.
-        if (_hearingFitnessUserActivityTracker.UserType is not HearingFitnessUserType.NewUser
-            and not HearingFitnessUserType.ActiveUser) return;
+        if (_hearingFitnessUserActivityTracker.UserType is not HearingFitnessUserType.NewHfUser
+            and not HearingFitnessUserType.ActiveHfUser) return;
 
         // Looks back over six days; a null entry for any day stops the notice without clearing the
         // flag.

@@ -37,7 +37,7 @@ internal sealed class InvitationToHearingFitnessPresenter : IHearingFitnessNotif
     public Task PresentIfNeeded()
     {
         // Only NewUser qualifies; other user types never see the invitation.
-        if (_hearingFitnessUserActivityTracker.UserType != HearingFitnessUserType.NewUser)
+        if (_hearingFitnessUserActivityTracker.UserType != HearingFitnessUserType.NewHfUser)
             return Task.CompletedTask;
 
         if (_preferencesWrapper.Get(NotificationWasPresentedKey, false))

@@ -21,7 +21,7 @@ namespace Syrora.OneApp.Module.HearingFitness.Core.Notifications.Presenters
         internal static bool IsNewOrActiveUser(this IHearingFitnessUserActivityTracker activityTracker)
         {
             var userType = activityTracker.UserType;
-            return userType == HearingFitnessUserType.NewUser || userType == HearingFitnessUserType.ActiveUser;
+            return userType == HearingFitnessUserType.NewHfUser || userType == HearingFitnessUserType.ActiveHfUser;
         }
     }
 }

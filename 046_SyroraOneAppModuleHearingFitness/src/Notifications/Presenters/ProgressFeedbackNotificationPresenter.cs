@@ -7,9 +7,9 @@ using Syrora.OneApp.Lib.InternalFramework.Numbers;
 using Syrora.OneApp.Lib.Storage.Contracts.AppPreferences;
 using Syrora.OneApp.Lib.UI.Core.Notifications;
 using Syrora.OneApp.Lib.User.Contracts.Consent;
-using Syrora.OneApp.Module.HearingFitness.Core.LogPoints;
+// using Syrora.OneApp.Module.HearingFitness.Core.LogPoints;
 using Syrora.OneApp.Module.HearingFitness.Core.Metrics;
-using Syrora.OneApp.Module.HearingFitness.Core.Notifications.Models;
+// using Syrora.OneApp.Module.HearingFitness.Core.Notifications.Models;
 using Syrora.OneApp.Module.HearingFitness.Core.Services;
 using System.Linq;
 

@@ -5,9 +5,9 @@ using Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings;
 using Syrora.OneApp.Lib.Storage.Contracts.AppPreferences;
 using Syrora.OneApp.Lib.UI.Core.Notifications;
 using Syrora.OneApp.Lib.User.Contracts.Consent;
-using Syrora.OneApp.Module.HearingFitness.Core.LogPoints;
+// using Syrora.OneApp.Module.HearingFitness.Core.LogPoints;
 using Syrora.OneApp.Module.HearingFitness.Core.Metrics;
-using Syrora.OneApp.Module.HearingFitness.Core.Notifications.Models;
+// using Syrora.OneApp.Module.HearingFitness.Core.Notifications.Models;
 using Syrora.OneApp.Module.HearingFitness.Core.Services;
 
 namespace Syrora.OneApp.Module.HearingFitness.Core.Notifications.Presenters

@@ -5,7 +5,7 @@ using System.Reactive.Threading.Tasks;
 using Syrora.OneApp.Lib.Configuration.Contracts.Configuration;
 using Syrora.OneApp.Lib.Configuration.Contracts;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
-using Syrora.OneApp.Lib.Diagnostics.Contracts.Static;
+// using Syrora.OneApp.Lib.Diagnostics.Contracts.Static;
 using Syrora.OneApp.Lib.InternalFramework;
 using Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices;
 using Syrora.OneApp.Lib.InternalFramework.DateTime;

@@ -1,5 +1,5 @@
 using Syrora.OneApp.Lib.Storage.Contracts.Database;
-using Syrora.OneApp.Lib.Storage.Contracts.Database.FileDataBase;
+// using Syrora.OneApp.Lib.Storage.Contracts.Database.FileDataBase;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.Storage.Contracts.Migration;
-using Syrora.OneApp.Lib.WatchIntegration.Contracts.Devices;
+// using Syrora.OneApp.Lib.WatchIntegration.Contracts.Devices;
 using System;
 using System.Collections.Generic;
 using System.Text.Json;

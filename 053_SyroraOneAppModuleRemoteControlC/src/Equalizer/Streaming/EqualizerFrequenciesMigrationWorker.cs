@@ -1,5 +1,5 @@
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program;
-using Syrora.OneApp.Lib.Networking.Contracts.InternetStatus;
+// using Syrora.OneApp.Lib.Networking.Contracts.InternetStatus;
 using Syrora.OneApp.Lib.Storage.Contracts.Database;
 using Syrora.OneApp.Lib.Storage.Contracts.Migration;
 using Syrora.OneApp.Module.RemoteControl.Core.Equaliser.Streaming;

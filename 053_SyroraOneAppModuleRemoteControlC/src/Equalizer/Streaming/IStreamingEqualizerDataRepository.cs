@@ -2,6 +2,7 @@ using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Equalizer;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.State;
+using StreamingState = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.StreamingState;
 
 namespace Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Streaming
 {

@@ -14,6 +14,7 @@ using Syrora.OneApp.Lib.UI.Core.ViewModels;
 using Syrora.OneApp.Module.RemoteControl.Core.Logpoints.Helpers;
 using JetBrains.Annotations;
 using ReactiveUI;
+using ProgramCategory = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program.ProgramCategory;
 
 namespace Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Streaming;
 

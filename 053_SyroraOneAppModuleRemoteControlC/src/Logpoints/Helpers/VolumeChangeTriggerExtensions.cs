@@ -15,8 +15,8 @@ public static class VolumeChangeTriggerExtensions
         {
             VolumeChangeTrigger.AppSlide => MuteTriggerSource.AppSlide,
             VolumeChangeTrigger.AppTap => MuteTriggerSource.AppTap,
-            VolumeChangeTrigger.QuickMute => MuteTriggerSource.Notificationtile,
-            VolumeChangeTrigger.AppLongPress => MuteTriggerSource.AppLongTap,
+            VolumeChangeTrigger.QuickMute => MuteTriggerSource.AndroidNotificationBar,
+            VolumeChangeTrigger.AppLongPress => MuteTriggerSource.AppLongPress,
             _ => throw new ArgumentOutOfRangeException(nameof(volumeChangeTrigger), volumeChangeTrigger, null)
         };
     }

@@ -2,6 +2,7 @@ using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
 using Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteControl.Models;
 using Syrora.OneApp.Module.RemoteControl.Core.Program;
+using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program;
 using Syrora.OneApp.Module.RemoteControl.Core.Streaming;
 using Syrora.OneApp.Module.RemoteControl.Core.Volume;
 using Syrora.OneApp.Module.RemoteControl.Core.Volume.Source;
@@ -60,13 +61,13 @@ public class VolumeChangedLogpointProxy(
 
     private VolumeType? ResolveCurrentVolumeType()
     {
-        // Any source not listed, including future ones, is reported as RemoteControl.
+        // Any source not listed, including future ones, is reported as Undefined.
         return volumeSourceTracker.Current switch
         {
-            HalVolumeSource.AirStreaming => VolumeType.StreamingBlackTooth,
-            HalVolumeSource.Phone => VolumeType.Phone,
-            HalVolumeSource.RemoteMic => VolumeType.RemoteMic,
-            _ => VolumeType.RemoteControl
+            HalVolumeSource.Streaming => VolumeType.Streaming,
+            HalVolumeSource.Tinnitus => VolumeType.TinnitusMasker,
+            HalVolumeSource.Main => VolumeType.Surroundings,
+            _ => VolumeType.Undefined
         };
     }
 }

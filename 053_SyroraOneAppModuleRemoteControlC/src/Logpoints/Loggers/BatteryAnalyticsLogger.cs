@@ -64,12 +64,12 @@ internal sealed class BatteryAnalyticsLogger : ISoundControlTelemetryLogger
     private static BatteryStateChangedEventData CreateBatteryChangeEvent(Side side,
         BatteryRawData data, TimeSpan? timeLeft = null) =>
         new(
-            Side: side,
-            Battery: data.Level,
-            RemainingCharge: data.RemainingCharge,
-            BatteryLow: data.BatteryLow,
-            LeftCharger: data.Charging is { } c ? !c : null,
-            CurrentDraw: data.CurrentDraw,
-            TimeLeft: timeLeft
+            side: side,
+            batteryLevel: data.Level,
+            remainCharge: data.RemainingCharge,
+            batteryLow: data.BatteryLow,
+            discharging: data.Charging is { } c ? !c : null,
+            fastAvgCurrentDraw: data.CurrentDraw,
+            calculatedRemainingTime: timeLeft
         );
 }

@@ -7,7 +7,7 @@ namespace Syrora.OneApp.Module.RemoteControl.Core.Logpoints.TriggerSource;
 /// </summary>
 public class RemoteMicChangeTriggerKeeper : ITriggerSourceKeeper<PhoneMicChangedTriggerSource>
 {
-    public PhoneMicChangedTriggerSource Default => PhoneMicChangedTriggerSource.UserInteraction;
+    public PhoneMicChangedTriggerSource Default => PhoneMicChangedTriggerSource.App;
     public PhoneMicChangedTriggerSource Current { get; set; }
 
     public void ResetToDefault()

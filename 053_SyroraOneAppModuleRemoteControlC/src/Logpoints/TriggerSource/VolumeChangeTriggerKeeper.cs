@@ -8,7 +8,7 @@ namespace Syrora.OneApp.Module.RemoteControl.Core.Logpoints.TriggerSource;
 /// </summary>
 public class VolumeChangeTriggerKeeper : ITriggerSourceKeeper<LogTriggerSource>
 {
-    public LogTriggerSource Default => LogTriggerSource.Unknown;
+    public LogTriggerSource Default => LogTriggerSource.NotDescribed;
     public LogTriggerSource Current { get; set; }
 
     public void ResetToDefault()

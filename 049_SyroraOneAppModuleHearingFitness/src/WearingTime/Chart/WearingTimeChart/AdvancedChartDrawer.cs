@@ -1,6 +1,6 @@
 using Bindables.Maui;
 using CommunityToolkit.Maui.Core.Extensions;
-using CommunityToolkit.Maui.Core.Primitives;
+// using CommunityToolkit.Maui.Core.Primitives;
 using Syrora.OneApp.Module.HearingFitness.Core.WearingTime.Chart.ChartBase;
 using Syrora.OneApp.Module.HearingFitness.UI.WearingTime.Chart.ChartBase;
 using Microsoft.Maui.Graphics;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Bindables.Maui;
-using Syrora.OneApp.Module.HearingFitness.Core.WearingTime.Chart.WearingTimeChart;
+// using Syrora.OneApp.Module.HearingFitness.Core.WearingTime.Chart.WearingTimeChart;
 using Syrora.OneApp.Module.HearingFitness.UI.WearingTime.Chart.ChartBase;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Bindables.Maui;
-using Syrora.OneApp.Module.HearingFitness.Core.WearingTime.Chart.WearingTimeChart;
+// using Syrora.OneApp.Module.HearingFitness.Core.WearingTime.Chart.WearingTimeChart;
 using Syrora.OneApp.Module.HearingFitness.UI.WearingTime.Chart.ChartBase;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Syrora.OneApp.Module.HearingFitness.Core.WearingTime.Chart.ChartBase;
-using Syrora.OneApp.Module.HearingFitness.Core.WearingTime.Chart.WearingTimeChart;
+// using Syrora.OneApp.Module.HearingFitness.Core.WearingTime.Chart.WearingTimeChart;
 using Syrora.OneApp.Module.HearingFitness.UI.WearingTime.Chart.ChartBase;
 using Syrora.OneApp.Lib.UI.Core.Enums;
 

@@ -3,7 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Drawing;
+using Point = Microsoft.Maui.Graphics.Point;
 using System.Globalization;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;

@@ -1,7 +1,7 @@
 using Syrora.OneApp.Lib.Configuration.Contracts;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Equalizer.Microphone;
-using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.HearingInstrumentLocalStates;
+// using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.HearingInstrumentLocalStates;
 
 namespace Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Microphone.ConditionController;
 

@@ -1,7 +1,7 @@
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Equalizer.Streaming;
-using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.HearingInstrumentLocalStates;
+// using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.HearingInstrumentLocalStates;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.State;
 using Syrora.OneApp.Lib.MobileDevice.Contracts;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.BluetoothConnectedDevices;

@@ -1,5 +1,6 @@
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume;
 using Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteControl.Models;
+using VolumeSource = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume.VolumeSource;
 
 namespace Syrora.OneApp.Module.RemoteControl.Core.Logpoints.Events.MutedStateChanged;
 

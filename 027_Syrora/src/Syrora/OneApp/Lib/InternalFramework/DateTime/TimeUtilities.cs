@@ -2,12 +2,12 @@ namespace Syrora.OneApp.Lib.InternalFramework.DateTime;
 
 public static class TimeUtilities
 {
-    public static TimeSpan Min(TimeSpan first, TimeSpan second)
+    public static TimeSpan Min(this TimeSpan first, TimeSpan second)
     {
         return first < second ? first : second;
     }
 
-    public static TimeSpan Max(TimeSpan first, TimeSpan second)
+    public static TimeSpan Max(this TimeSpan first, TimeSpan second)
     {
         return first > second ? first : second;
     }
@@ -24,12 +24,12 @@ public static class TimeUtilities
     /// DateTimeOffset compares instants in UTC, so equal instants with different offsets tie; Min
     /// then returns first and Max returns second.
     /// </summary>
-    public static DateTimeOffset Min(DateTimeOffset first, DateTimeOffset second)
+    public static DateTimeOffset Min(this DateTimeOffset first, DateTimeOffset second)
     {
         return first <= second ? first : second;
     }
 
-    public static DateTimeOffset Max(DateTimeOffset first, DateTimeOffset second)
+    public static DateTimeOffset Max(this DateTimeOffset first, DateTimeOffset second)
     {
         return first > second ? first : second;
     }
@@ -37,7 +37,7 @@ public static class TimeUtilities
     /// <summary>
     /// Keeps date and offset and drops the time, e.g. 14:30 at +02:00 becomes 00:00 at +02:00.
     /// </summary>
-    public static DateTimeOffset StartOfDay(DateTimeOffset date)
+    public static DateTimeOffset StartOfDay(this DateTimeOffset date)
     {
         return new DateTimeOffset(date.Year, date.Month, date.Day, 0, 0, 0, date.Offset);
     }
@@ -45,7 +45,7 @@ public static class TimeUtilities
     /// <summary>
     /// Returns midnight starting the next day, an exclusive bound, not the last moment of this day.
     /// </summary>
-    public static DateTimeOffset EndOfDay(DateTimeOffset date)
+    public static DateTimeOffset EndOfDay(this DateTimeOffset date)
     {
         return StartOfDay(date.AddDays(1));
     }
@@ -56,7 +56,7 @@ public static class TimeUtilities
     /// <param name="date">The daye to calculate the first of a week for.</param>
     /// <param name="firstDayNumber">The first day of a week as a number, where Sunday is 0.</param>
     /// <returns>The first day of a week containing the <paramref name="date"/>.</returns>
-    public static DateTimeOffset FirstDayOfWeek(DateTimeOffset date, int firstDayNumber)
+    public static DateTimeOffset FirstDayOfWeek(this DateTimeOffset date, int firstDayNumber)
     {
         // Adding 7 keeps the dividend non-negative, since C# % keeps the sign of its left operand.
         // E.g. Wednesday (3) with Monday (1) first gives (7+3-1)%7 = 2 days back; Sunday (0) gives

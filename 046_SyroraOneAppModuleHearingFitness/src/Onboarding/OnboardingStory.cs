@@ -1,0 +1,7 @@
+namespace Syrora.OneApp.Module.HearingFitness.Core.Onboarding;
+
+public enum OnboardingStory
+{
+    HearingHealth,
+    WearTime
+}

@@ -1,0 +1,9 @@
+namespace Syrora.OneApp.Module.HearingFitness.Core.Services;
+
+public enum HearingFitnessUserType
+{
+    NonHfUser,
+    NewHfUser,
+    ActiveHfUser,
+    InactiveHfUser
+}
