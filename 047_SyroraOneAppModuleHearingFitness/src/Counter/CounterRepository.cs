@@ -184,7 +184,7 @@ internal sealed partial class CounterRepository : ICounterRepository
         {
             var builder = new CounterQueryCommandBuilder(command, m_aliasProvider);
             var result = builder.IncludeSessionable()
-                                .WithSamplingType(SamplingType.Daily)
+                                .WithSamplingType(SamplingType.Past)
                                 .WithSerialNumber(serialNumber)
                                 .WithSessionIncrementalIds()
                                 .WithFinalSessionEndComparison(dateTimeOffset, false)
@@ -213,7 +213,7 @@ internal sealed partial class CounterRepository : ICounterRepository
         {
             var builder = new CounterQueryCommandBuilder(command, m_aliasProvider);
             var result = builder.IncludeSessionable()
-                                .WithSamplingType(SamplingType.Daily)
+                                .WithSamplingType(SamplingType.Past)
                                 .WithSerialNumber(serialNumber)
                                 .WithSessionIncrementalIds()
                                 .WithFinalSessionEndComparison(dateTimeOffset, true)
@@ -242,7 +242,7 @@ internal sealed partial class CounterRepository : ICounterRepository
         {
             var builder = new CounterQueryCommandBuilder(command, m_aliasProvider);
             var result = builder.IncludeSessionable()
-                                .WithSamplingType(SamplingType.Daily)
+                                .WithSamplingType(SamplingType.Past)
                                 .WithSerialNumber(serialNumber)
                                 .WithSessionIncrementalIdComparison(id, true)
                                 .OrderBySessionCounter(true)
@@ -306,7 +306,7 @@ internal sealed partial class CounterRepository : ICounterRepository
         {
             var builder = new CounterQueryCommandBuilder(command, m_aliasProvider);
             var result = builder.IncludeSessionable()
-                                .WithSamplingType(SamplingType.Daily)
+                                .WithSamplingType(SamplingType.Past)
                                 .WithSerialNumber(serialNumber)
                                 .WithSessionIncrementalIds(ids)
                                 .OrderBySessionCounter(false)

@@ -1,0 +1,45 @@
+using DryIoc;
+using Syrora.OneApp.Lib.InternalFramework.Numbers;
+using Syrora.OneApp.Lib.Storage.Contracts.Database;
+using Syrora.OneApp.Module.HearingFitness.Core;
+using Syrora.OneApp.Module.HearingFitness.Core.DailyGoal;
+using Syrora.OneApp.Module.HearingFitness.Core.Features;
+using Syrora.OneApp.Module.HearingFitness.Core.Metrics;
+using Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter;
+
+namespace OneApp.Modules.Tests;
+
+public sealed class HearingFitnessJobTests
+{
+    [Fact(Timeout = 30000)]
+    public async Task WearTimeComesFromTheStoredCountersAndTheDailyGoalIsKept()
+    {
+        using var host = new AppHost();
+        // The database opens when the storage start service runs.
+        host.StartServices();
+        HearingFitnessCoreComposition.Configure(host.Container);
+        var day = new DateTimeOffset(2026, 3, 10, 0, 0, 0, TimeSpan.Zero);
+        // The instruments' support as the features tracker keeps it, and two session counters of the left aid:
+        // 5 hours worn between the two reads.
+        await host.Resolve<IRepository<HearingFitnessSupportedFeatures>>().PutAsync(new HearingFitnessSupportedFeatures(true, "SN-L", null));
+        var counters = host.Resolve<ICounterRepository>();
+        await counters.InsertAsync(SessionCounter(1, TimeSpan.Zero, day.AddHours(7)));
+        await counters.InsertAsync(SessionCounter(2, TimeSpan.FromHours(5), day.AddHours(12)));
+
+        var wearTime = await host.Resolve<IWearTimeQuery>().QueryTimeAsync([new Range<DateTimeOffset>(day, day.AddDays(1))]);
+
+        var hours = Assert.IsAssignableFrom<Result<UnsignedDouble>>(Assert.Single(wearTime).Time);
+        Assert.Equal(5, (double)hours.Value, 1);
+
+        var goals = host.Resolve<IWearTimeDailyGoalManager>();
+        await goals.SetGoalAsync(8D.AsUnsignedSaturating());
+        var today = DateTime.Today;
+        var goal = Assert.Single(await goals.QueryGoalsAsync([today]));
+        Assert.Equal(8, (double)goal.Hours, 1);
+    }
+
+    private static Counter SessionCounter(long sessionId, TimeSpan onTime, DateTimeOffset sessionEnd) => new(
+        Guid.NewGuid(), "SN-L", sessionEnd, SamplingType.Session, sessionId, TimeSpan.Zero, TimeSpan.Zero, 0, onTime,
+        TimeSpan.Zero, null, null, null, null, null, null, null, null, null, null, onTime, null, sessionEnd, null,
+        TimeSpan.Zero, TimeSpan.Zero, null, false, false);
+}
