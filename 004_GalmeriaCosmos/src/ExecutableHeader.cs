@@ -234,7 +234,7 @@ namespace Galmeria.Cosmos {
             m_TargetName  = targetNode.Value,
             m_TypeName    = typeNode.Value,
             m_VersionName = versionNode.Value,
-            m_FileName    = m_DirectoryPath + @"\" + fileNode.Value,
+            m_FileName    = Path.Combine(m_DirectoryPath, fileNode.Value),
             m_Address     = (UInt32) iAddress,
          };
       }
@@ -257,11 +257,11 @@ namespace Galmeria.Cosmos {
          XmlNode DefinitionNode = node.Attributes.GetNamedItem ( "definition" );
 
          if ( DefinitionNode != null ) {
-            DefinitionPath = m_DirectoryPath + @"\" + DefinitionNode.Value;
+            DefinitionPath = Path.Combine(m_DirectoryPath, DefinitionNode.Value);
          }
 
          return new FirmwareSettings {
-            m_FileName = m_DirectoryPath + @"\" + FileNode.Value,
+            m_FileName = Path.Combine(m_DirectoryPath, FileNode.Value),
             m_DefinitionName = DefinitionPath,
          };
       }

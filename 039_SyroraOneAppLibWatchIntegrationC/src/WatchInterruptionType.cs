@@ -6,6 +6,8 @@ namespace Syrora.OneApp.Lib.WatchIntegration.Contracts
 	public enum WatchInterruptionType
 	{
 		SearchingForExternalDevice,
-		Occupied
+		Occupied,
+		Tinnitus,
+		Streaming
 	}
 }

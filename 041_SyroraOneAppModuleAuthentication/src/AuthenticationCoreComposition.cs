@@ -24,6 +24,7 @@ public static class AuthenticationCoreComposition
     {
         registrator.RegisterMany(new[] { typeof(IMyProfileFacade), typeof(IMyProfileFlow) }, typeof(MyProfileFacade), Reuse.Singleton);
         registrator.Register<ISignInFacade, SignInFacade>(Reuse.Singleton);
+        registrator.Register<ISignUpFacade, Flows.SignUp.SignUpFacade>(Reuse.Singleton);
         registrator.Register<ISignInFlow, SignInFlow>(Reuse.Singleton);
         registrator.Register<ICreateAccountFlow, CreateAccountFlow>(Reuse.Singleton);
         registrator.Register<IDeleteAccountFlow, DeleteAccountFlow>(Reuse.Singleton);

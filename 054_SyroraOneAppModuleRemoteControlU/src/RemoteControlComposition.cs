@@ -16,7 +16,7 @@ using Syrora.OneApp.Module.RemoteControl.Core.Streaming.RepetitiveDisconnections
 using Syrora.OneApp.Module.RemoteControl.Core.Tinnitus;
 using Syrora.OneApp.Module.RemoteControl.Core.Toolbox;
 using Syrora.OneApp.Module.RemoteControl.UI.Equaliser.Microphone;
-using Syrora.OneApp.Module.RemoteControl.UI.Equaliser.Streaming;
+// using Syrora.OneApp.Module.RemoteControl.UI.Equaliser.Streaming;
 using Syrora.OneApp.Module.RemoteControl.UI.RemoteMicrophone;
 using Syrora.OneApp.Module.RemoteControl.UI.Root;
 using Syrora.OneApp.Module.RemoteControl.UI.Recovery;
@@ -44,10 +44,11 @@ public static class RemoteControlComposition
         RemoteControlCoreComposition.Configure(registrator);
         // The tab key is the enum member's name from ToString, so renaming TabModule.RemoteControl
         // changes the key the tab is registered under.
-        registrator.RegisterTab<RemoteControlView, RemoteControlViewModel>(TabModule.RemoteControl.ToString());
+        registrator.RegisterTab<RemoteControlView, RemoteControlViewModel>(TabModule.SoundControl.ToString());
         registrator.RegisterView<SoundControlView, SoundControlViewModel>();
-        registrator.RegisterPage<StreamingEqualiserBottomSheet, StreamingEqualiserViewModel>();
-        registrator.RegisterPage<StreamingEqualiserInstruction, StreamingEqualiserInstructionViewModel>();
+        // The streaming equaliser sheet and its instruction are not built (see the csproj).
+        // registrator.RegisterPage<StreamingEqualiserBottomSheet, StreamingEqualiserViewModel>();
+        // registrator.RegisterPage<StreamingEqualiserInstruction, StreamingEqualiserInstructionViewModel>();
         registrator.RegisterPage<MicEqualiserBottomSheet, MicEqualiserViewModel>();
         registrator.RegisterPage<MicEqualiserInstruction, MicEqualiserInstructionViewModel>();
         registrator.RegisterPage<SoundBoosterBottomSheet, SoundBoosterViewModel>();
@@ -68,7 +69,21 @@ public static class RemoteControlComposition
         // own registration helper.
         registrator.RegisterNotification<RepetitiveDisconnectionsNotification, RepetitiveDisconnectionsNotificationModel>();
         registrator.Register<IRemoteControlViewFactory, RemoteControlViewFactory>();
+        ConfigureAuracast(registrator);
         ConfigureDesynchronized(registrator);
+    }
+
+    /// <summary>
+    /// The broadcast audio (Auracast) join pages and the page showing the joined broadcast's state.
+    /// </summary>
+    private static void ConfigureAuracast(IRegistrator registrator)
+    {
+        registrator.RegisterPage<Auracast.AuracastPage, Core.Auracast.AuracastViewModel>();
+        registrator.RegisterPage<Auracast.AuracastQrScanPage, Core.Auracast.AuracastQrScanViewModel>();
+        registrator.RegisterPage<Auracast.AuracastJoinBottomSheet, Core.Auracast.AuracastJoinViewModel>();
+        registrator.RegisterPage<Auracast.AuracastInvalidCodeBottomSheet, Core.Auracast.AuracastInvalidCodeViewModel>();
+        registrator.RegisterPage<Auracast.AuracastTurnOffSounds, Core.Auracast.AuracastTurnOffSoundsViewModel>();
+        registrator.RegisterPage<Auracast.StateViews.ContainerPage, Core.Auracast.ContainerViewModel>();
     }
 
     /// <summary>

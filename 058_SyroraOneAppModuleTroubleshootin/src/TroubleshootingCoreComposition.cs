@@ -14,5 +14,6 @@ public static class TroubleshootingCoreComposition
             new[] { typeof(ITroubleshootingFlow), typeof(ITroubleshootingFacade), typeof(ITroubleshootingAlertBarRunMode) },
             typeof(TroubleshootingFlow), Reuse.Singleton);
         registrator.Register<IPairAgainHearingAidsToDeviceFlow, PairAgainHearingAidsToDeviceFlow>(Reuse.Singleton);
+        registrator.Register<TroubleshootingSolutionDecorators>();
     }
 }

@@ -55,6 +55,7 @@ public static class WatchIntegrationComposition
         registrator.Register<IWatchTracker<WatchProgram>, ProgramWatchTracker>(Reuse.Singleton);
         registrator.Register<IWatchTracker<WatchRemoteMic>, RemoteMicWatchTracker>(Reuse.Singleton);
         registrator.Register<IWatchTracker<WatchSoundBooster>, SoundBoosterWatchTracker>(Reuse.Singleton);
+        registrator.Register<IWatchTracker<WatchBatteryLevel>, BatteryWatchTracker>(Reuse.Singleton);
         // Unlike the other specialized trackers, this one takes the default reuse, not a
         // singleton.
         registrator.Register<IWatchTracker<WatchInstrumentsState>, HearingInstrumentsWatchTracker>();

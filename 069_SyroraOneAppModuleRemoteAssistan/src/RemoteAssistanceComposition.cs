@@ -2,7 +2,9 @@ using DryIoc;
 using Syrora.OneApp.Lib.UI.Navigation.Extensions;
 using Syrora.OneApp.Module.RemoteAssistance.Core;
 using Syrora.OneApp.Lib.UI.Notifications;
+#if ANDROID
 using Syrora.OneApp.Module.RemoteAssistance.UI.Handlers;
+#endif
 using Syrora.OneApp.Module.RemoteAssistance.UI.OnBoarding;
 using Syrora.OneApp.Module.RemoteAssistance.UI.OnBoarding.LowBattery;
 using Syrora.OneApp.Module.RemoteAssistance.UI.Visit;
@@ -39,8 +41,10 @@ public static class RemoteAssistanceComposition
     /// </summary>
     public static void ConfigurePlatformHandlers(IMauiHandlersCollection handlersCollection)
     {
+#if ANDROID
         handlersCollection.AddHandler<VonagePublisherView, VonagePublisherViewHandler>();
         handlersCollection.AddHandler<VonageSubscriberView, VonageSubscriberViewHandler>();
+#endif
     }
 
     private static void RegisterPages(IRegistrator registrator)

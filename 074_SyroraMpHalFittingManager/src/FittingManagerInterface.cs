@@ -71,10 +71,11 @@ namespace Syrora.MpHal.FittingManager
         All,
         [EnumMember]
         EndUserSettingsOnly,
-        Default,
-        BypassFittingStateCheck,
-        // Options the hardware-abstraction facade maps from Phoenix (h10b).
-        Cached = 4, FromDevice = 5,
+        // The fitting manager (132) names the full read "Default".
+        Default = All,
+        BypassFittingStateCheck = 3,
+        // Options the hardware-abstraction facade maps from Phoenix (h10b); a read from the device is the full read.
+        Cached = 4, FromDevice = All,
 
     }
 

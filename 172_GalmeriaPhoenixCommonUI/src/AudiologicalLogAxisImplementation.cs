@@ -3,7 +3,7 @@ namespace Galmeria.Phoenix.CommonUI
     using System;
     using System.Collections.Generic;
 
-    using Galmeria.Phoenix.CommonUI.Controls.Graphs;
+    // using Galmeria.Phoenix.CommonUI.Controls.Graphs; (h12c: dead using, no part holds this namespace)
 
     using global::OxyPlot;
     using global::OxyPlot.Axes;
@@ -138,11 +138,11 @@ namespace Galmeria.Phoenix.CommonUI
         /// <param name="pass">
         /// The pass.
         /// </param>
-        public override void Render(IRenderContext rc, PlotModel model, AxisLayer axisLayer, int pass)
+        public override void Render(IRenderContext rc, int pass) // h12c: OxyPlot 2.0 form (the plot model is this.PlotModel)
         {
             // Rendering goes through the shared renderer, so the custom title position, angle and
             // alignment settings are honoured.
-            var axisRenderer = new HorizontalAndVerticalAxisRenderer(rc, model);
+            var axisRenderer = new HorizontalAndVerticalAxisRenderer(rc, this.PlotModel);
             axisRenderer.Render(this, pass);
         }
 

@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.CommonUI
 {
     using System;
-    using Galmeria.Phoenix.CommonUI.Controls.Graphs;
+    // using Galmeria.Phoenix.CommonUI.Controls.Graphs; (h12c: dead using, no part holds this namespace)
 
     using global::OxyPlot;
     using global::OxyPlot.Axes;
@@ -30,8 +30,8 @@ namespace Galmeria.Phoenix.CommonUI
             {
                 if (axis.IsVertical())
                 {
-                    size.Width -= axis.AxisTitleDistance;
-                    size.Width -= titleSize.Height;
+                    size = new OxySize(size.Width - axis.AxisTitleDistance, size.Height); // h12c: OxySize is immutable in OxyPlot 2.0
+                    size = new OxySize(size.Width - titleSize.Height, size.Height);
 
                     // Only the first output is used. On the audiological axis it receives the
                     // label values, which are empty when ShowAxis is false.
@@ -49,22 +49,22 @@ namespace Galmeria.Phoenix.CommonUI
                                 var labelSize = renderContext.MeasureText(label, font, fontSize, fontWeight);
                                 if (labelSize.Width > maximumLabelSize.Width)
                                 {
-                                    maximumLabelSize.Width = labelSize.Width;
+                                    maximumLabelSize = new OxySize(labelSize.Width, maximumLabelSize.Height);
                                 }
 
                                 if (labelSize.Height > maximumLabelSize.Height)
                                 {
-                                    maximumLabelSize.Height = labelSize.Height;
+                                    maximumLabelSize = new OxySize(maximumLabelSize.Width, labelSize.Height);
                                 }
                             });
 
                     // The width becomes whichever is wider: the widest label or the title text.
-                    size.Width = Math.Max(maximumLabelSize.Width, titleSize.Width);
+                    size = new OxySize(Math.Max(maximumLabelSize.Width, titleSize.Width), size.Height);
                 }
                 else
                 {
-                    size.Height -= axis.AxisTitleDistance;
-                    size.Height -= titleSize.Height;
+                    size = new OxySize(size.Width, size.Height - axis.AxisTitleDistance);
+                    size = new OxySize(size.Width, size.Height - titleSize.Height);
                 }
             }
 
@@ -72,7 +72,7 @@ namespace Galmeria.Phoenix.CommonUI
             {
                 // The minimum width applies to vertical axes whether or not the title is placed
                 // Inside.
-                size.Width = Math.Max(size.Width, minWidth);
+                size = new OxySize(Math.Max(size.Width, minWidth), size.Height);
             }
 
             return new OxySize(size.Width, size.Height);

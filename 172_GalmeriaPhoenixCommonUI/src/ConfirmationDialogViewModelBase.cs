@@ -21,6 +21,17 @@ namespace Galmeria.Phoenix.CommonUI
         // help or a link can open while it stays visible.
         private readonly string[] commandsWhichShouldNotCloseDialog = { "OpenUrl", "Help" };
 
+        public ConfirmationDialogViewModelBase()
+        {
+        }
+
+        /// <summary>
+        /// A confirmation whose view model reaches the application's catalogs, event aggregator and strings.
+        /// </summary>
+        public ConfirmationDialogViewModelBase(IViewModelSupport viewModelSupport) : base(viewModelSupport)
+        {
+        }
+
         /// <summary>
         /// Determines whether specific button should be recognized as cancel button
         /// </summary>

@@ -69,6 +69,16 @@ namespace Galmeria.Phoenix.CommonUI
 
         public bool ContainsErrorGroup(string propertyName) => errorGroups.ContainsKey(propertyName);
 
+        /// <summary>
+        /// Adds the (empty) error group of a property; errors can be added to it afterwards.
+        /// </summary>
+        public void AddErrorGroup(string propertyName)
+        {
+            var errors = new UICollection<string>();
+            errors.CollectionChanged += ConstraintErrorsContainerErrorsChanged;
+            errorGroups.Add(propertyName, errors);
+        }
+
         private void ConstraintErrorsContainerErrorsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             // Maps a changed collection back to its group name by reference. First throws if the

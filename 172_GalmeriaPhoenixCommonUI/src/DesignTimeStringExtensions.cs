@@ -160,7 +160,7 @@ namespace Galmeria.Phoenix.CommonUI {
         /// <summary>
         /// Translates design locale to one appropriate for LocalizationManager in case of UI related ones.
         /// </summary>
-        public static string CoerceDesignTimeLocaleToLoad(string locale) {
+        public static string CoerceDesignTimeLocaleToLoad(this string locale) {
             // The length and key-only variants all load the same DesignTimeLocaleName resources.
             // They differ only when a string is built.
             if (locale == DesignTimeKeyOnlyLocaleId ||

@@ -33,7 +33,7 @@ namespace Galmeria.Phoenix.CommonUI
 			element.SetValue(ForceReverseButtonsOrderProperty, value);
 		}
 
-		public static bool GetForceReverseButtonsOrder(DependencyObject element)
+		public static bool GetForceReverseButtonsOrder(this DependencyObject element)
 		{
 			return (bool)element.GetValue(ForceReverseButtonsOrderProperty);
 		}

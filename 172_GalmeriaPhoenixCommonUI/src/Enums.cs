@@ -22,14 +22,26 @@ namespace Galmeria.Phoenix.CommonUI
         /// A preference modification is only triggered when the preferences panel loses input focus.
         /// This way, changed preference values will not take effect until the user is done modifying them.
         /// </summary>
-        WhenUserFinishesInput
+        WhenUserFinishesInput,
+        Post = 3
     }
     public enum AxisType
     {
         Default,
         AudiologicalLogarithmic,
         Category,
-        Linear
+        Linear,
+        // h12b: the kinds of axis the graph view models set (172, 174, 179)
+        Logarithmic,
+        Categorical,
+        Decibel,
+        Frequency,
+        GenericValues,
+        Numeric,
+        NumericDecibel,
+        SensationLevel,
+        StringLabels,
+        Y
     }
     public enum ButtonAlignment
     {

@@ -1,3 +1,5 @@
+using System.Windows;
+using System.Windows.Data;
 using System.Windows.Markup;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
 

@@ -34,7 +34,8 @@ namespace Galmeria.Phoenix.CommonUI
 			}
 			set
 			{
-				dataPoint.X = value;
+				// h12b: OxyPlot 2's DataPoint is immutable
+				dataPoint = new DataPoint(value, dataPoint.Y);
 			}
 		}
 
@@ -46,7 +47,7 @@ namespace Galmeria.Phoenix.CommonUI
 			}
 			set
 			{
-				dataPoint.Y = value;
+				dataPoint = new DataPoint(dataPoint.X, value);
 			}
 		}
 

@@ -18,7 +18,7 @@ namespace Galmeria.Phoenix.CommonUI
         /// <param name="labelResolver">The function to resolve the label used in comparison.</param>
         /// <param name="ignoreCase">Boolean flag to indicate if case of strings should be ignored.</param>
         /// <returns>Returns an always sorted list. Null or empty list in case of null or empty input.</returns>
-        IEnumerable<T> Sort<T>(string context, IEnumerable<T> items, Func<T, string> idResolver, Func<T, string> labelResolver, bool ignoreCase = false);
+        IEnumerable<T> Sort<T>(string context, IEnumerable<T> items, Func<T, string> idResolver = null, Func<T, string> labelResolver = null, bool ignoreCase = false);
 
         /// <summary>
         /// Registers a sorting strategy for a given context.

@@ -6,12 +6,13 @@ using System.Windows.Data;
 
 namespace Galmeria.Phoenix.CommonUI
 {
-    public enum CollectionOperation
-    {
-        First,
-        Last,
-        ByIndex
-    }
+    // h12b: CollectionOperation stands twice; the copy in Enums.cs (same members) is built.
+    // public enum CollectionOperation
+    // {
+    //     First,
+    //     Last,
+    //     ByIndex
+    // }
 
     /// <summary>
     /// Returns a single item of the bound collection: the first, the last

@@ -104,22 +104,23 @@ namespace Galmeria.Phoenix.CommonUI
 
                 // Order is unsmoothed points below the span, then smoothed points, then unsmoothed
                 // points above it. Union also drops exact duplicates.
-                SmoothedPoints = 
+                var merged = // h12c: SmoothedPoints has no setter in OxyPlot 2.0: its list is refilled
                     ActualPoints.Where(point => point.X < minSmoothedX)
                     .Union(SmoothedPoints)
                     .Union(ActualPoints.Where(point => point.X > maxSmoothedX))
                         .ToList();
+                SmoothedPoints.Clear(); SmoothedPoints.AddRange(merged);
             }
             else
             {
                 // Nothing was smoothed - just preserve the linear points.
-                SmoothedPoints = new List<OxyPlot.DataPoint>(ActualPoints);
+                SmoothedPoints.Clear(); SmoothedPoints.AddRange(ActualPoints);
             }
         }
 
-        public override void Render(OxyPlot.IRenderContext rc, OxyPlot.PlotModel model)
+        public override void Render(OxyPlot.IRenderContext rc) // h12c: OxyPlot 2.0 form
         {
-            base.Render(rc, model);
+            base.Render(rc);
 
             // Drawn after the base line so the selected range sits on top. Nothing is drawn for an
             // empty range or a zero thickness.
@@ -137,7 +138,8 @@ namespace Galmeria.Phoenix.CommonUI
                                    SelectedRangeColor,
                                    SelectedRangeStrokeThickness,
                                    Array.Empty<double>(),
-                                   LineJoin);
+                                   LineJoin,
+                                   false); // h12c: OxyPlot 2.0 form (aliased)
             }
         }
 

@@ -96,9 +96,9 @@ namespace Galmeria.Phoenix.CommonUI
         public double? LabelMaximum { get; set; }
         public double? LabelStep { get; set; }
 
-        public override void Render(IRenderContext rc, PlotModel model, AxisLayer axisLayer, int pass)
+        public override void Render(IRenderContext rc, int pass) // h12c: OxyPlot 2.0 form (the plot model is this.PlotModel)
         {
-            var axisRenderer = new HorizontalAndVerticalAxisRenderer(rc, model);
+            var axisRenderer = new HorizontalAndVerticalAxisRenderer(rc, this.PlotModel);
 
             axisRenderer.Render(this, pass);
         }

@@ -99,10 +99,10 @@ public class MarkerSeriesImplementation : LineSeriesImplementation
     /// </summary>
     /// <param name="rc">The RenderContext on which to draw.</param>
     /// <param name="model">The PlotModel containing the series.</param>
-    public override void Render(IRenderContext rc, PlotModel model)
+    public override void Render(IRenderContext rc) // h12c: OxyPlot 2.0 form
     {
         // The line is drawn first so the markers paint on top of it.
-        base.Render(rc, model);
+        base.Render(rc);
 
         if (this.DisplayMarkers)
         {

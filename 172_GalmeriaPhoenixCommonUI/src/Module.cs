@@ -70,6 +70,14 @@ public abstract class Module : IPhoenixModule
 	}
 
 	/// <summary>
+	/// Runs <paramref name="action"/> on the UI thread and returns when it has run (h12b: NotificationRequestDispatcher calls it).
+	/// </summary>
+	protected void Invoke(Action action, DispatcherPriority priority = DispatcherPriority.Normal)
+	{
+		UiSynchronizationContext.Send(action, priority);
+	}
+
+	/// <summary>
 	/// Registers the view named <paramref name="viewName"/>: the view model is resolved, set up by
 	/// <paramref name="configure"/> and put into a new <typeparamref name="TView"/> shown in <paramref name="regionId"/>.
 	/// </summary>
@@ -85,5 +93,23 @@ public abstract class Module : IPhoenixModule
 		}, regionId);
 		ModuleSupport.ViewFactoryCatalog.Value.Add(viewName, factory);
 		return factory;
+	}
+
+	/// <summary>
+	/// A view factory whose view is shown in a window of its own: <paramref name="hostViewName"/> names the window
+	/// (an IPhoenixWindow export) that hosts the region.
+	/// </summary>
+	protected IViewFactory RegisterViewFactory<TView, TViewModel>(string viewName, string regionId, Action<TViewModel> configure, string hostViewName)
+		where TView : IView, new()
+		where TViewModel : IViewModel
+	{
+		var factory = (ViewFactory)RegisterViewFactory<TView, TViewModel>(viewName, regionId, configure);
+		factory.HostViewName = hostViewName;
+		return factory;
+	}
+
+	protected bool EvaluateCondition(string conditionId, object parameter = null)
+	{
+		return ModuleSupport.ConditionCatalog.Value.IsTrue(conditionId, parameter);
 	}
 }

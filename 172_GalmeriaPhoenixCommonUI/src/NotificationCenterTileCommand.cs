@@ -11,6 +11,12 @@ namespace Galmeria.Phoenix.CommonUI
     {
         private bool isAnyNotificationAvailable;
 
+        // h12b: the form the notification center creates it in; the availability follows the notifications
+        public NotificationCenterTileCommand(System.Windows.Input.ICommand command, System.Lazy<IEventAggregator> eventAggregator) : base(command, eventAggregator)
+        {
+            Subcommands.CollectionChanged += SubCommandsCollectionChanged;
+        }
+
         /// <summary>
         /// Gets a value indicating whether any notification is avilable. <c>true</c> if any notification
         /// is available, <c>false</c> otherwise.

@@ -2,7 +2,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
-using Galmeria.Phoenix.CommonUI.Controls.CustomFrame;
+// h12b: no part holds this namespace: using Galmeria.Phoenix.CommonUI.Controls.CustomFrame;
 
 namespace Galmeria.Phoenix.CommonUI
 {

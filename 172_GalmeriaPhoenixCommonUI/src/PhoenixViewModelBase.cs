@@ -16,6 +16,21 @@ namespace Galmeria.Phoenix.CommonUI
         {
             ViewModelSupport = viewModelSupport;
             Commands = new UICollection<IUICommand>();
+            SubscribeToEvent<InstrumentSettingsRequerySuggestedEvent>(OnInstrumentSettingsRequerySuggested, EventThread.UIThread);
+        }
+
+        /// <summary>
+        /// The fitting session the view model works on: the application's current session unless a view model
+        /// works on another one (e.g. a temporary session).
+        /// </summary>
+        protected virtual string ActiveFittingSessionId => ViewModelSupport?.ProvideFittingSession?.Value?.SessionId;
+
+        /// <summary>
+        /// Called on the UI thread when the instrument settings of a session may have changed; view models showing
+        /// them read them again.
+        /// </summary>
+        protected virtual void OnInstrumentSettingsRequerySuggested(InstrumentSettingsRequerySuggestedEvent e)
+        {
         }
 
         protected PhoenixViewModelBase()
@@ -150,6 +165,7 @@ namespace Galmeria.Phoenix.CommonUI
 
         public virtual void CleanupAfterClosing()
         {
+            UnsubscribeFromEvent<InstrumentSettingsRequerySuggestedEvent>(OnInstrumentSettingsRequerySuggested);
             UnsubscribeFromEvents();
             CleanupCommands();
             Closed?.Invoke(this, EventArgs.Empty);

@@ -44,10 +44,15 @@ namespace Galmeria.Phoenix.CommonUI
         /// </summary>
         public static string GetBrandedString(this string resourceKey)
         {
+            resourceKey.TryGetBrandedString(out var result);
+            return result;
+        }
+
+        public static bool TryGetBrandedString(this string resourceKey, out string result)
+        {
             var resourceManager = GetResourceManager();
             var resources = resourceManager?.GetMergedResourceDictionary(brand: resourceManager.CurrentBrand?.Id);
-            TryGetString(resourceKey, null, resources, out var result);
-            return result;
+            return TryGetString(resourceKey, null, resources, out result);
         }
 
         private static bool TryGetString(string resourceKey, string locale, ResourceDictionary resources, out string result)

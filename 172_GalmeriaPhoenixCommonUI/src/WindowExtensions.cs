@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using Phoenix.Application.CommonUI.Core.Enums;
+// h12b: no part holds this namespace: using Phoenix.Application.CommonUI.Core.Enums;
 
 namespace Galmeria.Phoenix.CommonUI
 {
@@ -49,7 +49,7 @@ namespace Galmeria.Phoenix.CommonUI
             {
                 // The cast throws if the main window is not a PhoenixWindow. If it is null,
                 // nothing is subscribed and the flag stays set without any effect.
-                window = VisualTreeUtilities.FindVisualParent<PhoenixWindow>(uiElement) ?? (PhoenixWindow)Application.Current.MainWindow;
+                window = VisualTreeUtilities.FindVisualParent<PhoenixWindow>(uiElement) ?? (PhoenixWindow)System.Windows.Application.Current.MainWindow;
                 if (window == null)
                 {
                     return;

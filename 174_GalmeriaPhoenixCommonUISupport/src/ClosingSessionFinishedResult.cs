@@ -3,6 +3,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
     public enum ClosingSessionFinishedResult
     {
         Saved,
-        Canceled
+        Canceled,
+        Closed = 2
     }
 }

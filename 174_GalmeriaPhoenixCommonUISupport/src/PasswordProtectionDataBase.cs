@@ -46,7 +46,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
 
         private readonly Lazy<ISelectionSupport> selectionSupport;
         private readonly Lazy<IDisplayDateTimeProvider> displayDateTimeProvider;
-        private readonly Lazy<Preferences.IPreferenceManager> preferenceManager;
+        private readonly Lazy<CommonUI.Preferences.IPreferenceManager> preferenceManager;
         private int protectionStatusDaysPreference;
         private Sideable<DateTime> dueDate = new Sideable<DateTime>();
         private Sideable<DateTime> initialInstrumentDueDate = new Sideable<DateTime>();
@@ -72,7 +72,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
             IViewModelSupport viewModelSupport,
             Lazy<ISelectionSupport> selectionSupport,
             IPhoenixStringResolver phoenixStringResolver,
-            Lazy<Preferences.IPreferenceManager> preferenceManager)
+            Lazy<CommonUI.Preferences.IPreferenceManager> preferenceManager)
             : base(viewModelSupport)
         {
             passwordManager = passwordManagerFactory.Value.CreatePasswordManager();

@@ -10,4 +10,6 @@ public enum SaveSettingsMode
     BeforeClientStep,
 
     BeforeSwitchClient,
+    Disconnect = 3,
+    PatientChange = 4
 }

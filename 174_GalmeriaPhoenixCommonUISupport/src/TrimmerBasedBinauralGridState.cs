@@ -1,5 +1,6 @@
 using System;
 using Galmeria.Phoenix.Application.ApplicationCore;
+using Galmeria.Phoenix.CommonUI.Preferences;
 
 namespace Galmeria.Phoenix.CommonUI.Support;
 

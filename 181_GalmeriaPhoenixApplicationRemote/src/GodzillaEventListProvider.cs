@@ -15,7 +15,7 @@ public class GodzillaEventListProvider : IListKnownGodzillaEvents
     /// Each entry pairs an event's full type name with the highest event version known; only the
     /// turn on/off event is at 1.1, the rest at 1.0, and the fourth component is zero.
     /// </summary>
-    public IEnumerable<(string EventName, Version MaxKnownEventVersion)> GetWhitelistedEvents()
+    public IEnumerable<(string, Version)> GetWhitelistedEvents()
     {
         yield return ("Galmeria.Phoenix.Application.RemoteAssistance.UsageLogging.Events.CloudStatusChangedEvent", new Version(1, 0, 0, default));
         yield return ("Galmeria.Phoenix.Application.RemoteAssistance.UsageLogging.Events.ConnectToCloudCompletedEvent", new Version(1, 0, 0, default));

@@ -1,6 +1,6 @@
 namespace Galmeria.Phoenix.Application.RemoteAssistance;
 
-using Composition;
+using Galmeria.Phoenix.Composition;
 using Video;
 using ApplicationCore;
 using Galmeria.Phoenix.CommonUI;

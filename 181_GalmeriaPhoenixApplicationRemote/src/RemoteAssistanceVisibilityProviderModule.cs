@@ -2,11 +2,11 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance;
 
 using System;
 using ApplicationCore;
-using BusinessLogic.RemoteAssistanceManager;
-using CommonUI;
-using CommonUI.Preferences;
-using CommonUI.Support;
-using Composition;
+using Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager;
+using Galmeria.Phoenix.CommonUI;
+using Galmeria.Phoenix.CommonUI.Preferences;
+using Galmeria.Phoenix.CommonUI.Support;
+using Galmeria.Phoenix.Composition;
 using VisibilityProvider;
 
 /// <summary>

@@ -4,8 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using ApplicationCore;
-using CommonUI;
-using Composition;
+using Galmeria.Phoenix.CommonUI;
+using Galmeria.Phoenix.Composition;
 using ConnectErrorMessageBuilder;
 using HcpMissingRegion;
 using ResetPassword;
@@ -13,7 +13,7 @@ using StateController;
 using StateController.States;
 using VisibilityProvider;
 using Window;
-using CommonUI.Support;
+using Galmeria.Phoenix.CommonUI.Support;
 using global::Galmeria.Phoenix.Application.RemoteAssistance.Toggle;
 using global::Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager;
 
@@ -226,7 +226,8 @@ public class UiFlowModule : Module
                 },
             },
             stringResolver,
-            () => this.remoteAssistanceConnectErrorMessageBuilder.Value.Build(errorCode, false));
+            () => this.remoteAssistanceConnectErrorMessageBuilder.Value.Build(errorCode, false),
+            Severity.Error);
     }
 
     private void ShowVersionNegotiationMismatchPopup(VersionNegotiationErrorState versionNegotiationErrorState)

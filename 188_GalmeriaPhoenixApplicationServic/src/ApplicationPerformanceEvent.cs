@@ -64,6 +64,15 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         HiFirmwareUpgrade = 17,
         F5_SessionManager_LoadFittingSessionDataAsync = 18,
         ApplicationInitializationTime = 19,
+        // h12b: the performance areas the UI sensors measure (172 UiPerformanceSensorGodzillaAdapterFactory)
+        ChangingStep = 20,
+        ChangingTool = 21,
+        Detection = 22,
+        ConnectFlow = 23,
+        UI_ActivateView = 24,
+        UI_RemoveViewFromRegion = 25,
+        UI_ConflatedRenderView = 26,
+        DetailedSaveFittingSession = 27,
     }
 
     [DataDictionary(Description = "Upload usage counter data to Godzilla", Purpose = DataDictionaryPurpose.Event,

@@ -25,7 +25,9 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         // Other names the callers use for the same values.
         NamedPipe = NoahProxy,
         HalReportedInvalidHiid = 12,
-        SuspiciousStartup = 13
+        SuspiciousStartup = 13,
+        // h12b: a failure in onboarding code (172 OnboardingSafeExecutor)
+        System = 14
     }
 
     /// <summary>
@@ -51,7 +53,9 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         CoreDumpFlowFailed = CoreDumpFlow,
         GetHiidData = 13,
         HipcConfigurationError = HipcConfigurationNull,
-        ApplicationStartup = Startup
+        ApplicationStartup = Startup,
+        // h12b: a failure in onboarding code (172 OnboardingSafeExecutor)
+        OnboardingFunctionTrace = 14
     }
 
     /// <summary>

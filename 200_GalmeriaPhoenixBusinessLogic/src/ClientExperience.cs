@@ -20,8 +20,13 @@ public sealed class ClientExperience : IEquatable<ClientExperience>
         Name = name;
     }
 
+    // The XML serializer (the session's saved client profile) builds an empty instance and sets its name.
+    private ClientExperience()
+    {
+    }
+
     [DataMember]
-    public string Name { get; private set; }
+    public string Name { get; set; }
 
     public bool Equals(ClientExperience other) => other is not null && string.Equals(Name, other.Name, StringComparison.Ordinal);
 

@@ -42,5 +42,6 @@ public enum CommunicationMedium
     WiredSerial = 34,
     WirelessPairing = 35,
     WirelessReconnect = 36,
-    WirelessRemoteAssistance = 37
+    WirelessRemoteAssistance = 37,
+    RemoteAssistance = WirelessRemoteAssistance
 }

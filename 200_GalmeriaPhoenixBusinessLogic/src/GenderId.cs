@@ -20,8 +20,13 @@ public sealed class GenderId : IEquatable<GenderId>
         Name = name;
     }
 
+    // The XML serializer (the session's saved client profile) builds an empty instance and sets its name.
+    private GenderId()
+    {
+    }
+
     [DataMember]
-    public string Name { get; private set; }
+    public string Name { get; set; }
 
     public bool Equals(GenderId other) => other is not null && string.Equals(Name, other.Name, StringComparison.Ordinal);
 

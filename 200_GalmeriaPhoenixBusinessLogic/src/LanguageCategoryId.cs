@@ -18,8 +18,13 @@ public sealed class LanguageCategoryId : IEquatable<LanguageCategoryId>
         Name = name;
     }
 
+    // The XML serializer (the session's saved client profile) builds an empty instance and sets its name.
+    private LanguageCategoryId()
+    {
+    }
+
     [DataMember]
-    public string Name { get; private set; }
+    public string Name { get; set; }
 
     public bool Equals(LanguageCategoryId other) => other is not null && string.Equals(Name, other.Name, StringComparison.Ordinal);
 

@@ -54,13 +54,15 @@ namespace Galmeria.Phoenix.BusinessLogic
         Error = Failed,
         Unknown = 8,
         MediumDisconnect = 9,
-        InstrumentDisconnected = 10,
-        ConnectingAndInspecting = 11,
-        ConnectionEstablishing = 12,
-        InstrumentConnecting = 13,
+        // The names the connect manager (211) gives the disconnected and connecting states.
+        InstrumentDisconnected = Disconnected,
+        ConnectingAndInspecting = Connecting,
+        ConnectionEstablishing = Connecting,
+        InstrumentConnecting = Connecting,
         PendingConnection = 14,
-        Detecting = 15,
-        InDetect = 16,
+        // The connect manager sets sides it detects with auto-connect to InDetect and reads them as Detecting.
+        Detecting = DetectingWithAutoConnect,
+        InDetect = DetectingWithAutoConnect,
         InstrumentReconnecting = 17,
         LinkLost = 18,
         Active = 19
@@ -103,14 +105,15 @@ namespace Galmeria.Phoenix.BusinessLogic
         NotPersisted = OutOfSync,
         None = Unknown,
         PersistenceRequired = OutOfSync,
-        Available = 4,
-        Unavailable = 5,
-        Pending = 6,
-        Done = 7,
-        Failed = 8,
+        // The statuses the managers set go to the UI serialized: each carries [EnumMember].
+        [EnumMember] Available = 4,
+        [EnumMember] Unavailable = 5,
+        [EnumMember] Pending = 6,
+        [EnumMember] Done = 7,
+        [EnumMember] Failed = 8,
         PersistenceFailed = Failed,
-        OverwriteWarning = 9,
-        PersistenceDisallowed = 10
+        [EnumMember] OverwriteWarning = 9,
+        [EnumMember] PersistenceDisallowed = 10
     }
 
     /// <summary>
@@ -146,7 +149,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         Ready = ReadyToDetect,
         InProgress = DetectingInstruments,
         Error = DetectionError,
-        Busy = 5,
+        Busy = DetectingInstruments,
         NotStarted = 6,
         NotCompleted = 7
     }
@@ -492,11 +495,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         FlushToDevice = Pending,
         FlushOngoing = InProgress,
         FlushAgain = InProgressAndPending,
-        FlushingDone = 4,
-        FlushingInProgress = 5,
-        FlushingNotStarted = 6,
-        NotConnected = 7,
-        Unknown = 8
+        // The names the connect status (211) reads the flush states by; a side whose connection was reset is not connected.
+        FlushingDone = NotNeeded,
+        FlushingInProgress = InProgress,
+        FlushingNotStarted = Pending,
+        NotConnected = 4,
+        Unknown = NotConnected
     }
 
     /// <summary>

@@ -555,6 +555,90 @@ public static partial class SessionDataComparison
             && x.Value == y.Value;
     }
 
+    private static bool AreEqualCore(VersionProperty x, VersionProperty y)
+    {
+        if (x is null || y is null) return ReferenceEquals(x, y);
+        return ((PropertyBase)x).Name == ((PropertyBase)y).Name
+            && Equals(x.Value, y.Value);
+    }
+
+    private static bool AreEqualCore(BooleanProperty x, BooleanProperty y)
+    {
+        if (x is null || y is null) return ReferenceEquals(x, y);
+        return ((PropertyBase)x).Name == ((PropertyBase)y).Name
+            && x.Value == y.Value;
+    }
+
+    private static bool AreEqualCore(DateTimeProperty x, DateTimeProperty y)
+    {
+        if (x is null || y is null) return ReferenceEquals(x, y);
+        return ((PropertyBase)x).Name == ((PropertyBase)y).Name
+            && x.Value == y.Value;
+    }
+
+    private static bool AreEqualCore(DoubleProperty x, DoubleProperty y)
+    {
+        if (x is null || y is null) return ReferenceEquals(x, y);
+        return ((PropertyBase)x).Name == ((PropertyBase)y).Name
+            && x.Value.Equals(y.Value);
+    }
+
+    private static bool AreEqualCore(IntProperty x, IntProperty y)
+    {
+        if (x is null || y is null) return ReferenceEquals(x, y);
+        return ((PropertyBase)x).Name == ((PropertyBase)y).Name
+            && x.Value == y.Value;
+    }
+
+    private static bool AreEqualCore(UIntProperty x, UIntProperty y)
+    {
+        if (x is null || y is null) return ReferenceEquals(x, y);
+        return ((PropertyBase)x).Name == ((PropertyBase)y).Name
+            && x.Value == y.Value;
+    }
+
+    private static bool AreEqualCore(MatrixDoubleProperty x, MatrixDoubleProperty y)
+    {
+        if (x is null || y is null) return ReferenceEquals(x, y);
+        return ((PropertyBase)x).Name == ((PropertyBase)y).Name
+            && AreEqualCore(x.Value, y.Value);
+    }
+
+    private static bool AreEqualCore(MatrixIntProperty x, MatrixIntProperty y)
+    {
+        if (x is null || y is null) return ReferenceEquals(x, y);
+        return ((PropertyBase)x).Name == ((PropertyBase)y).Name
+            && AreEqualCore(x.Value, y.Value);
+    }
+
+    private static bool AreEqualCore(SpectrumProperty x, SpectrumProperty y)
+    {
+        if (x is null || y is null) return ReferenceEquals(x, y);
+        return ((PropertyBase)x).Name == ((PropertyBase)y).Name
+            && AreEqualCore(x.Value, y.Value);
+    }
+
+    private static bool AreEqualCore(VectorDoubleProperty x, VectorDoubleProperty y)
+    {
+        if (x is null || y is null) return ReferenceEquals(x, y);
+        return ((PropertyBase)x).Name == ((PropertyBase)y).Name
+            && AreEqualCore(x.Value, y.Value);
+    }
+
+    private static bool AreEqualCore(VectorIntProperty x, VectorIntProperty y)
+    {
+        if (x is null || y is null) return ReferenceEquals(x, y);
+        return ((PropertyBase)x).Name == ((PropertyBase)y).Name
+            && AreEqualCore(x.Value, y.Value);
+    }
+
+    private static bool AreEqualCore(VectorStringProperty x, VectorStringProperty y)
+    {
+        if (x is null || y is null) return ReferenceEquals(x, y);
+        return ((PropertyBase)x).Name == ((PropertyBase)y).Name
+            && AreEqualCore(x.Value, y.Value);
+    }
+
     private static bool AreEqualCore(PrintRemFeature x, PrintRemFeature y)
     {
         if (x is null || y is null) return ReferenceEquals(x, y);

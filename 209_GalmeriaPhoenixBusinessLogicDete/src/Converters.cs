@@ -75,10 +75,10 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
             }
             catch (Exception ex) //log exception avoid blocking application start up
             {
-                // Logs only the inner exception, which is null when the failure was not wrapped,
+                // Logs the inner exception, or the exception itself when the failure was not wrapped,
                 // for example a missing key or bad cast while reading DetectInformation directly.
-                logging?.Error("Ignore the HIs because the read data is in an incorrect format", ex.InnerException);
-                applicationUsageLogging.TrackSuspiciousException(SuspiciousApplicationBehaviourCategory.HalReportedInvalidHiid, SuspiciousApplicationBehaviourUseCase.GetHiidData, ex.InnerException);
+                logging?.Error("Ignore the HIs because the read data is in an incorrect format", ex.InnerException ?? ex);
+                applicationUsageLogging.TrackSuspiciousException(SuspiciousApplicationBehaviourCategory.HalReportedInvalidHiid, SuspiciousApplicationBehaviourUseCase.GetHiidData, ex.InnerException ?? ex);
                 // Every failure ends as null so that one malformed instrument cannot stop
                 // application start-up.
                 return null;

@@ -48,6 +48,8 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
             // throws.
             foreach (AcousticType acousticType in Enum.GetValues(typeof(AcousticType)))
             {
+                // The receiver is no acoustic option of the instrument's configuration (as the partial fitting prescriber skips it).
+                if (acousticType == AcousticType.Receiver) continue;
                 AcousticOption? acousticOption = null;
 
                 if (sessionAcoustics != null)

@@ -852,6 +852,8 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
                 var connectionConflicts = connectionState.Value(sideToEstablishConnectionWith).ConnectConflicts;
                 var communicationPort = mediumConnectionSessionReadOnlyCopy.ConnectionState.Value(sideToEstablishConnectionWith).CommunicationPort;
 
+                // The HAL connection to the side's instrument (exclusive: it is programmed), before its device data is read.
+                await this.hiConnectionManager.ConnectAsync(mediumConnectionId, communicationPort, detectedInstrument.Serial, HIConnection.ConnectionOption.Exclusive).ConfigureAwait(false);
                 result = await this.TryGetDeviceDataAsync(mediumConnectionId, communicationPort, detectedInstrument, mediumConnectionSessionReadOnlyCopy, sideToEstablishConnectionWith, sessionData, conflictDecision).ConfigureAwait(false);
 
                 return result;
@@ -1091,7 +1093,8 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
         {
             var fittingSessionId = mediumConnectionSessionReadOnly.FittingSessionId;
             var mediumConnectionId = mediumConnectionSessionReadOnly.MediumConnectionId;
-            var halProgramToBeSet = activeProgram.ToString();
+            // The program's own name (the [EnumMember] one: ProgramId's other names are aliases of the same values).
+            var halProgramToBeSet = typeof(ProgramId).GetFields().First(f => f.IsLiteral && f.IsDefined(typeof(System.Runtime.Serialization.EnumMemberAttribute), false) && activeProgram.Equals(f.GetValue(null))).Name;
             foreach (var side in successfullyConnectedSidesArray)
             {
                 try

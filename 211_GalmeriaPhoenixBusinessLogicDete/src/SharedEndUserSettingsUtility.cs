@@ -5,14 +5,15 @@ using System.Linq;
 using System.Xml.Serialization;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine;
+using Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine;
 using Galmeria.Phoenix.BusinessLogic.SharedEndUserSettings;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.ComponentConfiguration;
 
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 {
-    [Export(typeof(ISharedEndUserSettingsUtility), IsSingleton = true)]
-    internal sealed class SharedEndUserSettingsUtility : ILoggable, ISharedEndUserSettingsUtility
+    [Export(new[] { typeof(ISharedEndUserSettingsUtility), typeof(ISharedEndUserSettingsValidator) }, IsSingleton = true)]
+    internal sealed class SharedEndUserSettingsUtility : ILoggable, ISharedEndUserSettingsUtility, ISharedEndUserSettingsValidator
     {
         private const string SEUS_SCOPE_GENERAL = "General";
         private const char PROPERTY_SPLIT_CHAR = '/';
@@ -133,6 +134,36 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 
                     yield return new ChangedEndUserSetting(side, prodRegsPropertyName, newValue, unitName);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The settings validation's form of <see cref="ValidateSharedEndUserSettings"/>: a session without end-user
+        /// settings shares none.
+        /// </summary>
+        public void EnforceValidationOfSharedEndUserSettings(SessionData sessionData)
+        {
+            if (sessionData.EndUserSettings != null)
+            {
+                ValidateSharedEndUserSettings(sessionData);
+            }
+        }
+
+        /// <summary>
+        /// The units of the shared end-user settings map of the session's instrument (the left one first, as
+        /// <see cref="ValidateSharedEndUserSettings"/> reads it); null without an instrument that shares settings.
+        /// </summary>
+        public SEUSUnit[] GetSharedEndUserSettingsUnits(SessionData sessionData)
+        {
+            var key = sessionData.InstrumentSelection?.AsEnumerable().FirstOrDefault(instrument => instrument != null)?.InstrumentKey;
+            if (key == null || !queryEndUserSettings.IsAnySharedEndUserSettingsSupported(key))
+            {
+                return null;
+            }
+
+            using (var reader = queryEndUserSettings.GetSharedEndUserSettingsMap(key).CreateReader())
+            {
+                return ((SharedEndUserSettingsMap)new XmlSerializer(typeof(SharedEndUserSettingsMap)).Deserialize(reader))?.Units;
             }
         }
 

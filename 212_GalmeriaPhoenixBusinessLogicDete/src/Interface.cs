@@ -318,14 +318,26 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 	[DataContract]
 	public enum InstrumentFlushStatus
 	{
+		[EnumMember]
 		InSync,
+		[EnumMember]
 		RequiresFlush,
+		[EnumMember]
 		FlushInProgress,
+		[EnumMember]
 		FlushInProgressAnotherPending,
+		// The connect status (211) converts the medium connection's flush states (202) by these names, value for value.
 		FlushingInProgress = FlushInProgress,
-		FlushingDone = 4,
-		FlushingNotStarted = 5,
-		NotConnected = 6
+		FlushingDone = InSync,
+		FlushingNotStarted = RequiresFlush,
+		[EnumMember]
+		NotConnected = 4,
+		NotStarted = FlushingNotStarted,
+		Flushing = FlushingInProgress,
+		InProgress = FlushInProgress,
+		Pending = RequiresFlush,
+		Stopped = 7,
+		RequestedAbortion = 8
 	}
 
 	[DataContract]

@@ -18,6 +18,7 @@ internal static class ConnectionOptionExtensions
         // instead of throwing. Callers must handle null.
         return connectionOption switch
         {
+            global::Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive => ConnectionOption.Exclusive,
             global::Syrora.MpHal.HIConnectionManager.ConnectionOption.Normal => ConnectionOption.Normal,
             global::Syrora.MpHal.HIConnectionManager.ConnectionOption.ResetToFactorySettings => ConnectionOption.ResetToFactorySettings,
             _ => null
@@ -35,6 +36,7 @@ internal static class ConnectionOptionExtensions
         // round-trip. An unnamed Phoenix value becomes null.
         return connectionOption switch
         {
+            ConnectionOption.Exclusive => global::Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive,
             ConnectionOption.Normal => global::Syrora.MpHal.HIConnectionManager.ConnectionOption.Normal,
             ConnectionOption.ResetToFactorySettings => global::Syrora.MpHal.HIConnectionManager.ConnectionOption.ResetToFactorySettings,
             _ => null

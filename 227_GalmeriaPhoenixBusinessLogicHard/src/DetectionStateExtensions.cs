@@ -15,10 +15,13 @@ internal static class DetectionStateExtensions
     /// <returns>HAL enum.</returns>
     internal static global::Syrora.MpHal.HIConnectionManager.DetectionState? ToHalType(this DetectionState detectionState)
     {
-        // The three loop states map by name. Any other Phoenix value becomes null, and the caller
-        // decides how to handle it.
+        // The detection states and the three loop states map by name. Any other Phoenix value becomes
+        // null, and the caller decides how to handle it.
         return detectionState switch
         {
+            DetectionState.Started => global::Syrora.MpHal.HIConnectionManager.DetectionState.Started,
+            DetectionState.Completed => global::Syrora.MpHal.HIConnectionManager.DetectionState.Completed,
+            DetectionState.Aborted => global::Syrora.MpHal.HIConnectionManager.DetectionState.Aborted,
             DetectionState.NoDetectionLoopRunning => global::Syrora.MpHal.HIConnectionManager.DetectionState.NoDetectionLoopRunning,
             DetectionState.DetectionLoopRunning => global::Syrora.MpHal.HIConnectionManager.DetectionState.DetectionLoopRunning,
             DetectionState.DetectionLoopPaused => global::Syrora.MpHal.HIConnectionManager.DetectionState.DetectionLoopPaused,
@@ -37,6 +40,9 @@ internal static class DetectionStateExtensions
         // hardware-layer state becomes null instead of throwing.
         return detectionState switch
         {
+            global::Syrora.MpHal.HIConnectionManager.DetectionState.Started => DetectionState.Started,
+            global::Syrora.MpHal.HIConnectionManager.DetectionState.Completed => DetectionState.Completed,
+            global::Syrora.MpHal.HIConnectionManager.DetectionState.Aborted => DetectionState.Aborted,
             global::Syrora.MpHal.HIConnectionManager.DetectionState.NoDetectionLoopRunning => DetectionState.NoDetectionLoopRunning,
             global::Syrora.MpHal.HIConnectionManager.DetectionState.DetectionLoopRunning => DetectionState.DetectionLoopRunning,
             global::Syrora.MpHal.HIConnectionManager.DetectionState.DetectionLoopPaused => DetectionState.DetectionLoopPaused,

@@ -15,13 +15,15 @@ internal static class InstrumentScanModeExtensions
     /// <returns>HAL enum.</returns>
     internal static global::Syrora.MpHal.HIConnectionManager.InstrumentScanMode? ToHalType(this InstrumentScanMode instrumentScanMode)
     {
-        // Only AU, BLE and HID are mapped. Any other scan mode, such as combined flag values,
-        // becomes null.
+        // AU, BLE, HID and the detect managers' Connect/Pair are mapped. Any other scan mode, such as
+        // combined flag values, becomes null.
         return instrumentScanMode switch
         {
             InstrumentScanMode.AU => global::Syrora.MpHal.HIConnectionManager.InstrumentScanMode.AU,
             InstrumentScanMode.BLE => global::Syrora.MpHal.HIConnectionManager.InstrumentScanMode.BLE,
             InstrumentScanMode.HID => global::Syrora.MpHal.HIConnectionManager.InstrumentScanMode.HID,
+            InstrumentScanMode.Connect => global::Syrora.MpHal.HIConnectionManager.InstrumentScanMode.HearingInstrument,
+            InstrumentScanMode.Pair => global::Syrora.MpHal.HIConnectionManager.InstrumentScanMode.DiscoverableOnly,
             _ => null
         };
     }

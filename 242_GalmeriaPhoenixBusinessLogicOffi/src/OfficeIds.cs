@@ -35,8 +35,16 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     /// The key of an office connection: the connection's data, its module and its status.
     /// </summary>
     [DataContract]
-    public sealed class OfficeConnectionKey : OfficeIdBase<OfficeConnectionKey>
+    public sealed class OfficeConnectionKey : OfficeIdBase<OfficeConnectionKey>, IEquatable<OfficeConnectionKey>
     {
+        // A connection is the same connection whatever its status: the office registers its key before it connects and
+        // sets the status the connect gives.
+        public new bool Equals(OfficeConnectionKey other) => other is not null && ConnectionData == other.ConnectionData && ModuleId == other.ModuleId;
+
+        public override bool Equals(object obj) => Equals(obj as OfficeConnectionKey);
+
+        public override int GetHashCode() => HashCode.Combine(ConnectionData, ModuleId);
+
         [DataMember]
         public string ConnectionData { get; set; }
 

@@ -11,6 +11,9 @@ namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager {
 
     Disconnected,
 
-    Unstable
+    Unstable,
+    NotStarted = NotSet,
+    Online = Connected,
+    Connecting = 4
   }
 }

@@ -10,6 +10,12 @@ namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager {
 
     DetectionFailed,
 
-    IncompleteInstruments
+    IncompleteInstruments,
+
+    Periodic,
+
+    NoAction,
+
+    Completed
   }
 }

@@ -15,6 +15,9 @@ namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager {
     UserNotFound,
 
     // Another name the callers use for the same value.
-    Undefined = ValueNotSet
+    Undefined = ValueNotSet,
+    NotMatch = NoMatch,
+    MissingRegion = NoRegionAssigned,
+    UserForgotPassword = 5
   }
 }

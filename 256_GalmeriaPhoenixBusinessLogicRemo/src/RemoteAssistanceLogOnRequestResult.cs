@@ -26,7 +26,22 @@ namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager {
     NoInternet = InternetConnectionError,
     NoRole = RequiredRoleNotAssigned,
     UserCancelled = UserCancelledLogIn,
-    ResetPasswordRequired = UserForgotPassword
+    ResetPasswordRequired = UserForgotPassword,
+    Ok = Success,
+    UserCanceledLogOn = UserCancelledLogIn,
+    EndUserForgotPassword = UserForgotPassword,
+    NoConnection = InternetConnectionError,
+    GuestRegionMissing = RegionMissing,
+    GuestUserNotFound = UserNotFound,
+    RemoteAssistanceCloudHcpRoleNotAssigned = RequiredRoleNotAssigned,
+    UnknownError = Error,
+    ConnectionError = 13,
+    Timeout = 14,
+    NoUserRegion = 15,
+    UserReady = 16,
+    GuestUserJoined = 17,
+    RemoteAssistanceCloudAvailability = 18,
+    RemoteAssistanceCloudNotLoggedIn = 19
   }
 
   [DataContract]

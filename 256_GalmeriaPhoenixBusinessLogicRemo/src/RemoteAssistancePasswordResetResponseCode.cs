@@ -12,6 +12,10 @@ namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager {
     success = Ok,
     inValidEmailOrFormat = InvalidEmail,
     connectionError = ServiceNotAvailable,
-    backendError = UnknownError
+    backendError = UnknownError,
+    Success = Ok,
+    EmailNotFound = 4,
+    ExceededRequestLimit = 5,
+    InvalidBaseUri = 6
   }
 }

@@ -23,4 +23,7 @@ public enum StrictSide
     Two = Right,
     LeftOrFirst = Left,
     RightOrSecond = Right,
+
+    // h12b: the side of an indicator not (yet) bound to an instrument (178 HiIndicator's default)
+    Unknown,
 }

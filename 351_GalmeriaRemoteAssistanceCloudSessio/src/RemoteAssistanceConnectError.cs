@@ -3,8 +3,8 @@ namespace Galmeria.RemoteAssistance.CloudSessionInterface
     public enum RemoteAssistanceConnectError
     {
         None,
-        Success,
-        UnknownError,
+        Success = None,
+        UnknownError = 2,
         UserCancelled,
         AuthFailed,
         AccessTokenMissing,

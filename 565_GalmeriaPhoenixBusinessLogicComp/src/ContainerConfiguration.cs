@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using DryIoc;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
+using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.BusinessLogic.Composition
@@ -19,6 +20,15 @@ namespace Galmeria.Phoenix.BusinessLogic.Composition
         /// <summary>The file names of the business-logic assemblies.</summary>
         private const string AssemblyPattern = "Galmeria.Phoenix.BusinessLogic.*.dll";
 
+        /// <summary>The file names of the audiology service's assemblies (its program and restore-settings services export to the business logic).</summary>
+        private const string AudiologyServicePattern = "Syrora.AudiologyService*.dll";
+
+        /// <summary>
+        /// The business logic's shared assembly (the pattern does not match it), the office (its business logic and data
+        /// providers) and the Noah module API its Noah office uses.
+        /// </summary>
+        private static readonly string[] MoreAssemblies = { "Galmeria.Phoenix.BusinessLogic.dll", "Galmeria.dll", "Galmeria.Phoenix.ModuleApi.NoahProxy.dll" };
+
         /// <summary>
         /// Configures the specified builder.
         /// </summary>
@@ -27,7 +37,8 @@ namespace Galmeria.Phoenix.BusinessLogic.Composition
         {
             var own = typeof(ContainerConfiguration).Assembly;
             var folder = Path.GetDirectoryName(own.Location);
-            var assemblies = Directory.GetFiles(folder, AssemblyPattern).OrderBy(f => f, StringComparer.OrdinalIgnoreCase)
+            var assemblies = Directory.GetFiles(folder, AssemblyPattern).Concat(Directory.GetFiles(folder, AudiologyServicePattern)).OrderBy(f => f, StringComparer.OrdinalIgnoreCase)
+                .Concat(MoreAssemblies.Select(file => Path.Combine(folder, file)).Where(File.Exists))
                 .Select(AssemblyName.GetAssemblyName)
                 .Where(name => name.Name != own.GetName().Name)
                 .Select(Assembly.Load);
@@ -37,13 +48,17 @@ namespace Galmeria.Phoenix.BusinessLogic.Composition
             // broker chain (aggregating -> cache support -> callback), which the application composition keys.
             builder.Register(typeof(IFittingEngineEventBroker),
                 DelegateFactory.Of(r => r.Resolve(typeof(IFittingEngineEventBroker), "FittingEngineAggregating", IfUnresolved.Throw)), null, null);
+
+            // The office reports to the application through its callback, which the application composition keys.
+            builder.Register(typeof(IOfficeSystemCallback),
+                DelegateFactory.Of(r => r.Resolve(typeof(IOfficeSystemCallback), "OfficeCallback", IfUnresolved.Throw)), null, null);
         }
 
         /// <summary>Registers the [Export]-marked classes of the assemblies.</summary>
-        internal static void RegisterExports(IRegistrator builder, IEnumerable<Assembly> assemblies)
+        public static void RegisterExports(IRegistrator builder, IEnumerable<Assembly> assemblies)
         {
             var unnamed = new HashSet<Type>();
-            var named = new List<(Type ServiceType, Factory Factory)>();
+            var named = new List<(Type ServiceType, Factory Factory, string Name)>();
             foreach (var type in assemblies.SelectMany(TypesOf).Where(t => t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters))
             {
                 foreach (var export in type.GetCustomAttributes<ExportAttribute>())
@@ -61,14 +76,15 @@ namespace Galmeria.Phoenix.BusinessLogic.Composition
                         }
                         else
                         {
-                            named.Add((serviceType, factory));
+                            named.Add((serviceType, factory, export.ServiceName));
                         }
                     }
                 }
             }
 
-            // A service exported under names only stays reachable without a name (the facade asks for the service itself).
-            foreach (var (serviceType, factory) in named)
+            // A service exported under names only stays reachable without a name (the facade asks for the service itself):
+            // its "Implementation" export first (the outer layer, e.g. the office managers' error-handling wrappers).
+            foreach (var (serviceType, factory, _) in named.OrderBy(n => n.Name != "Implementation"))
             {
                 if (unnamed.Add(serviceType))
                 {

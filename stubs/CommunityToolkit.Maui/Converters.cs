@@ -153,3 +153,28 @@ public class VariableMultiValueConverter : IMultiValueConverter
     public object?[]? ConvertBack(object? value, Type[] targetTypes, object? parameter, CultureInfo culture) =>
         throw new NotSupportedException();
 }
+
+/// <summary>Converters run one after another, each on the previous one's result.</summary>
+public class MultiConverter : List<ICommunityToolkitValueConverter>, IValueConverter
+{
+    public object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture) =>
+        this.Aggregate(value, (current, converter) => converter.Convert(current, converter.ToType, parameter, culture));
+
+    public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture) =>
+        Enumerable.Reverse(this).Aggregate(value, (current, converter) => converter.ConvertBack(current, converter.FromType, parameter, culture));
+}
+
+/// <summary>True when the value lies between MinValue and MaxValue (both included; an unset bound does not limit).</summary>
+public class IsInRangeConverter : BaseConverterOneWay<IComparable, bool>
+{
+    public override bool DefaultConvertReturnValue { get; set; }
+
+    public IComparable? MinValue { get; set; }
+
+    public IComparable? MaxValue { get; set; }
+
+    public override bool ConvertFrom(IComparable value, CultureInfo? culture = null) =>
+        value is not null
+        && (MinValue is null || value.CompareTo(System.Convert.ChangeType(MinValue, value.GetType(), culture)) >= 0)
+        && (MaxValue is null || value.CompareTo(System.Convert.ChangeType(MaxValue, value.GetType(), culture)) <= 0);
+}

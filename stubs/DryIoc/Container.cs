@@ -258,9 +258,26 @@ namespace DryIoc
         void Unregister(Type serviceType, object serviceKey, FactoryType factoryType, Func<Factory, bool> condition);
     }
 
+    /// <summary>One registration of the container: service type, its key and the factory.</summary>
+    public readonly struct ServiceRegistrationInfo
+    {
+        public ServiceRegistrationInfo(Factory factory, Type serviceType, object optionalServiceKey)
+        {
+            Factory = factory;
+            ServiceType = serviceType;
+            OptionalServiceKey = optionalServiceKey;
+        }
+
+        public Factory Factory { get; }
+        public Type ServiceType { get; }
+        public object OptionalServiceKey { get; }
+    }
+
     public interface IContainer : IRegistrator, IResolverContext
     {
         Rules Rules { get; }
+
+        IEnumerable<ServiceRegistrationInfo> GetServiceRegistrations();
     }
 
     public class Container : IContainer
@@ -394,6 +411,13 @@ namespace DryIoc
             }
         }
 
+        public IEnumerable<ServiceRegistrationInfo> GetServiceRegistrations()
+        {
+            lock (_registry.Lock)
+                return _registry.Services.SelectMany(service => service.Value.Select(registration =>
+                    new ServiceRegistrationInfo(registration.Factory, service.Key, registration.ServiceKey))).ToList();
+        }
+
         // ---- resolution ----
 
         public object GetService(Type serviceType) => Resolve(serviceType, null, IfUnresolved.ReturnDefaultIfNotRegistered);
@@ -414,8 +438,17 @@ namespace DryIoc
         public IEnumerable<object> ResolveMany(Type serviceType)
         {
             var factories = GetFactories(serviceType, null, all: true);
+            if (factories.Count == 0 && serviceType.IsGenericType && serviceType.GetGenericTypeDefinition() == typeof(Lazy<>))
+            {
+                // Lazy<T>[]: one Lazy per registration of T, created when its Value is read.
+                var itemType = serviceType.GetGenericArguments()[0];
+                var method = typeof(Container).GetMethod(nameof(CreateLazyOf), BindingFlags.NonPublic | BindingFlags.Instance).MakeGenericMethod(itemType);
+                return GetFactories(itemType, null, all: true).Select(f => method.Invoke(this, new object[] { f.Factory })).ToList();
+            }
             return factories.Select(f => Create(f.Factory, serviceType)).ToList();
         }
+
+        private Lazy<T> CreateLazyOf<T>(Factory factory) => new Lazy<T>(() => (T)Create(factory, typeof(T)));
 
         private const string NotRegistered = "no registration";
 

@@ -23,10 +23,14 @@ namespace MauiPlatformStandIn
             SetInternal(typeof(Microsoft.Maui.Networking.Connectivity), "SetCurrent", Network);
             SetInternal(typeof(Microsoft.Maui.ApplicationModel.AppInfo), "SetCurrent", App);
             SetInternal(typeof(Microsoft.Maui.Devices.Battery), "SetDefault", PhoneBattery);
+            SetInternal(typeof(Microsoft.Maui.Devices.DeviceDisplay), "SetCurrent", Display);
         }
 
         /// <summary>The phone's battery; full, on battery power, until changed.</summary>
         public static StandInBattery PhoneBattery { get; } = new();
+
+        /// <summary>The phone's screen: 1080x2400 at density 2.75, portrait, 60 Hz.</summary>
+        public static StandInDisplay Display { get; } = new();
 
         /// <summary>The installed app's identity; set its package name and version before starting it.</summary>
         public static StandInAppInfo App { get; } = new();
@@ -199,6 +203,17 @@ namespace MauiPlatformStandIn
     }
 
     /// <summary>The phone's battery state as MAUI Essentials reports it.</summary>
+    /// <summary>The phone's main display; its screen stays on when asked.</summary>
+    public sealed class StandInDisplay : Microsoft.Maui.Devices.IDeviceDisplay
+    {
+        public bool KeepScreenOn { get; set; }
+
+        public Microsoft.Maui.Devices.DisplayInfo MainDisplayInfo { get; } = new(1080, 2400, 2.75,
+            Microsoft.Maui.Devices.DisplayOrientation.Portrait, Microsoft.Maui.Devices.DisplayRotation.Rotation0, 60);
+
+        public event EventHandler<Microsoft.Maui.Devices.DisplayInfoChangedEventArgs> MainDisplayInfoChanged { add { } remove { } }
+    }
+
     public sealed class StandInBattery : Microsoft.Maui.Devices.IBattery
     {
         public double ChargeLevel { get; set; } = 1d;

@@ -43,6 +43,31 @@ namespace Mopups.Pages
         /// <summary>The back button while the popup is shown; true keeps the popup.</summary>
         protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
 
+        /// <summary>Called as the appearing animation starts and ends (also without an animation).</summary>
+        protected virtual void OnAppearingAnimationBegin()
+        {
+        }
+
+        protected virtual void OnAppearingAnimationEnd()
+        {
+        }
+
+        protected virtual Task OnAppearingAnimationBeginAsync() => Task.CompletedTask;
+
+        protected virtual Task OnAppearingAnimationEndAsync() => Task.CompletedTask;
+
+        internal async Task RaiseAppearingAnimationBeginAsync()
+        {
+            OnAppearingAnimationBegin();
+            await OnAppearingAnimationBeginAsync();
+        }
+
+        internal async Task RaiseAppearingAnimationEndAsync()
+        {
+            OnAppearingAnimationEnd();
+            await OnAppearingAnimationEndAsync();
+        }
+
         internal void RaiseAppearing() => OnAppearing();
 
         internal void RaiseDisappearing() => OnDisappearing();
@@ -239,11 +264,14 @@ namespace Mopups.Services
             lock (_stack)
                 _stack.Add(page);
             page.RaiseAppearing();
+            await page.RaiseAppearingAnimationBeginAsync();
             if (animate && page.Animation != null && page.Content != null)
             {
                 page.Animation.Preparing(page.Content, page);
                 await page.Animation.Appearing(page.Content, page);
             }
+
+            await page.RaiseAppearingAnimationEndAsync();
 
             Pushed?.Invoke(this, new PopupNavigationEventArgs(page, animate));
         }

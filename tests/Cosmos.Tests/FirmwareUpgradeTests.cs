@@ -35,8 +35,8 @@ namespace Cosmos.Tests
             string dir = Path.Combine(Path.GetTempPath(), "pkg" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             byte[] image = McuImage("ENLIL-B2", 0x2000, 1500);
-            // The package names its files relative to its folder with a Windows separator.
-            string imageFile = dir + "\\app.bin";
+            // The package names its files relative to its folder.
+            string imageFile = Path.Combine(dir, "app.bin");
             try
             {
                 File.WriteAllBytes(imageFile, image);

@@ -20,6 +20,8 @@ internal sealed class ModelFixture
     public const uint GenericModelUid = 7;
     public const uint InternalInstrumentModelUid = 101;
     public const uint HardwarePlatformUid = 3;
+    public const uint InternalInstrumentBrandUid = 2;
+    public const uint StyleUid = 501;
     public static readonly Version ReleasePackageVersion = new(1, 2);
 
     private const string GenericModel = "HIPC.GenericModel.GM7";
@@ -54,6 +56,53 @@ internal sealed class ModelFixture
     public XElement DefaultProductionEffects { get; set; }
     public XElement[] HiidReaders { get; set; } = [];
     public XElement[] HiidWriters { get; set; } = [];
+
+    /// <summary>
+    /// Further documents of the release package, by document id (e.g. "ASTHI", "CACP.HP1", "FVM", "PTM": the constants,
+    /// variability and program-template models).
+    /// </summary>
+    public Dictionary<string, XElement> ReleaseDocuments { get; } = new();
+
+    /// <summary>The platform constants (package FSPlatformConstants 1.0, which the generic model names), if any.</summary>
+    public XElement FsPlatformConstants { get; set; }
+
+    /// <summary>
+    /// Documents of further packages, by package name and document id, without version (e.g. the brand information and
+    /// the brand's system variability model, FSVM).
+    /// </summary>
+    public List<(string Package, string Id, XElement Document)> PackageDocuments { get; } = new();
+
+    /// <summary>
+    /// The variations of the model's hardware platform HP1 in its generic model document (by default those of
+    /// <see cref="RemovableSpeakerVariations"/>).
+    /// </summary>
+    public XElement[] HardwarePlatformVariations { get; set; } = RemovableSpeakerVariations();
+
+    /// <summary>Hardware-platform variations of a removable speaker with one fitting level.</summary>
+    public static XElement[] RemovableSpeakerVariations() =>
+    [
+        Variation("HIPC.RemovableSpeaker", "HIPC.RemovableSpeaker.Yes"),
+        Variation("HIPC.FittingLevel", "HIPC.FittingLevel.Level85"),
+    ];
+
+    /// <summary>
+    /// The model's acoustical model, a document of the release package: its audiological styles and their style categories,
+    /// and the earpieces of a style at a fitting level (one dome, no hook, vent or tubing to choose).
+    /// </summary>
+    public XElement AcousticalModel { get; set; } = new("AcousticalModel",
+        new XElement("StyleRelations", new XElement("AudiologicalStyle", new XAttribute("Id", "HIPC.AudiologicalStyle.RIC"), new XAttribute("StyleCategory", "HIPC.StyleCategory.Standard"))),
+        new XElement("HookRelations", new XElement("HookRelation",
+            new XElement("Dependency", new XAttribute("AudiologicalStyleId", "HIPC.AudiologicalStyle.RIC"), new XAttribute("FittingLevelId", "HIPC.FittingLevel.Level85")),
+            new XElement("Earpiece", new XAttribute("Id", "HIPC.Earpiece.Dome")))),
+        new XElement("VentRelations"),
+        new XElement("TubingRelations"));
+
+    /// <summary>The styles (package StyleRelations): an audiological style on the hardware platforms it is made on.</summary>
+    public XElement StyleRelations { get; set; } = new("StyleRelations",
+        new XElement("Style", new XAttribute("Id", "HIPC.Style.RIC"), new XAttribute("Uid", StyleUid),
+            new XElement("AudiologicalStyle", new XAttribute("Id", "HIPC.AudiologicalStyle.RIC"),
+                new XElement("HardwarePlatform", new XAttribute("Id", "HIPC.HardwarePlatform.HP1"), new XAttribute("Uid", HardwarePlatformUid)))));
+
     public Action<IServiceCollection> Host { get; set; }
 
     /// <summary>
@@ -61,19 +110,24 @@ internal sealed class ModelFixture
     /// </summary>
     public IServiceProvider Compose()
     {
-        var folder = Directory.CreateTempSubdirectory("mpconfig").FullName;
+        // The database lies in the "ConfigurationData" folder of the common application data folder, where the
+        // fitting software's address provider (285) looks for it too.
+        var common = Directory.CreateTempSubdirectory("mpconfig").FullName;
+        var folder = Directory.CreateDirectory(Path.Combine(common, "ConfigurationData")).FullName;
         AppDomain.CurrentDomain.ProcessExit += (_, _) =>
         {
             Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-            try { Directory.Delete(folder, true); } catch (IOException) { }
+            try { Directory.Delete(common, true); } catch (IOException) { }
         };
         var services = new ServiceCollection();
-        services.AddSingleton<IServiceConfigurationProvider>(new Settings(folder));
+        services.AddSingleton<IServiceConfigurationProvider>(new Settings(common, folder));
         Syrora.MpConfig.Composition.ContainerConfiguration.Configure(services);
         services.AddOrReplaceSingleton<IDecrypter>(_ => new TestDecrypter(), "MpConfig");
         new Syrora.MpHal.Composition.Common.ContainerConfiguration().Configure(services);
         new Syrora.MpHal.Composition.Extensions.ContainerConfiguration().Configure(services);
         Host?.Invoke(services);
+        // The fitting software's configuration (285) reads the same database as its "PhoenixConfig" instance.
+        services.AddOrReplaceSingleton<IDecrypter>(_ => new TestDecrypter(), "PhoenixConfig");
         var provider = services.BuildServiceProvider();
 
         var writer = provider.GetRequiredService<IConfigurationBackendUpdaterService>("MpConfig");
@@ -97,8 +151,10 @@ internal sealed class ModelFixture
     {
         yield return Package("HearingSystemConfiguration", null, "1.0",
             Document("FullPortfolio", "", new XElement("FullPortfolio",
-                new XElement("GenericModel", new XAttribute("Id", GenericModel),
+                new XElement("GenericModel", new XAttribute("Id", GenericModel), new XAttribute("HearingDeviceType", "HI"),
                     new XElement("InternalInstrumentModel", new XAttribute("Id", "HIPC.InternalInstrumentModel.Alpha"), new XAttribute("Uid", InternalInstrumentModelUid),
+                        new XElement("InternalInstrumentFamily", new XAttribute("Id", "HIPC.InternalInstrumentFamily.Alpha")),
+                        new XElement("InternalInstrumentBrand", new XAttribute("Id", "HIPC.InternalInstrumentBrand.Beta"), new XAttribute("Uid", InternalInstrumentBrandUid)),
                         new XElement("ReleasePackage", new XAttribute("ReleasePackageVersion", ReleasePackageVersion)))))),
             Document("HardwareValues", "", new XElement("HardwareValues",
                 new XElement("HIPC.GenericModel", new XAttribute("Id", GenericModel), new XAttribute("Uid", GenericModelUid)),
@@ -116,12 +172,14 @@ internal sealed class ModelFixture
                     new XElement("HiidInterface", new XAttribute("Version", HiidInterface?.Version ?? new Version(1, 0))),
                     new XElement("ProdRegsMap", new XAttribute("Version", "1.0")),
                     new XElement("RuntimeMemoryMap", new XAttribute("HardwarePlatform", "HIPC.HardwarePlatform.HP1"), new XAttribute("Version", RuntimeMemoryMap?.Attribute("version")?.Value ?? "1.0")),
-                    new XElement("RuntimeCommandMap", new XAttribute("HardwarePlatform", "HIPC.HardwarePlatform.HP1"), new XAttribute("Version", RuntimeCommandMapVersion))),
+                    new XElement("RuntimeCommandMap", new XAttribute("HardwarePlatform", "HIPC.HardwarePlatform.HP1"), new XAttribute("Version", RuntimeCommandMapVersion)),
+                    FsPlatformConstants == null ? null : new XElement("FSPlatformConstants", new XAttribute("Version", "1.0"))),
                 new XElement("HardwarePlatforms",
                     new XElement("HardwarePlatform", new XAttribute("Id", "HIPC.HardwarePlatform.HP1"), new XAttribute("Uid", HardwarePlatformUid), new XAttribute("Version", "1"),
                         new XElement("EsPlatformTarget", new XAttribute("Id", EsPlatformTarget)),
                         new XElement("SecondaryEsPlatformTargets",
-                            new XElement("SecondaryEsPlatformTarget", new XAttribute("Id", EsPlatformTarget), new XAttribute("ApplicationType", "Runtime"))))),
+                            new XElement("SecondaryEsPlatformTarget", new XAttribute("Id", EsPlatformTarget), new XAttribute("ApplicationType", "Runtime"))),
+                        HardwarePlatformVariations)),
                 new XElement("OptionalConceptsSupported", new XElement("HWTransformationsPackage"))))),
             Document("EffectsInterface", null, Model(EffectsInterface)),
             Document("EffectsTransformations." + EsPlatformTarget, null, Model(EffectsTransformations)),
@@ -160,7 +218,24 @@ internal sealed class ModelFixture
             release.Add(Collection("ProdRegsTransformationsPackage",
                 [ProdRegsTransformations.ScopeTranslation, .. ProdRegsTransformations.TransformationParts.Select(p => Renamed(p, "ProdRegsTransformationPart"))]));
         }
+        if (AcousticalModel != null)
+        {
+            release.Add(Document("AcousticalModel", null, Model(AcousticalModel)));
+        }
+        release.AddRange(ReleaseDocuments.Select(d => Document(d.Key, null, Model(d.Value))));
         yield return Package("GM7", null, ReleasePackageVersion.ToString(), [.. release]);
+        if (StyleRelations != null)
+        {
+            yield return Package("StyleRelations", null, "1.0", Document("StyleRelations", "", StyleRelations));
+        }
+        if (FsPlatformConstants != null)
+        {
+            yield return Package("FSPlatformConstants", null, "1.0", Document("FSPlatformConstants", null, FsPlatformConstants));
+        }
+        foreach (var package in PackageDocuments.GroupBy(d => d.Package))
+        {
+            yield return Package(package.Key, null, "1.0", [.. package.Select(d => Document(d.Id, "", d.Document))]);
+        }
 
         if (HiidInterface != null)
         {
@@ -176,6 +251,9 @@ internal sealed class ModelFixture
             ]);
         }
     }
+
+    private static XElement Variation(string id, params string[] variants) =>
+        new("Variation", new XAttribute("Id", id), new XElement("Variants", variants.Select(v => new XElement("Variant", new XAttribute("Id", v)))));
 
     private static XElement Metadata() => new("Configuration.Metadata",
         new XElement("GenericModel", GenericModel), new XElement("ReleasePackageVersion", ReleasePackageVersion));
@@ -222,9 +300,9 @@ internal sealed class ModelFixture
         document.Save(entry);
     }
 
-    private sealed class Settings(string folder) : IServiceConfigurationProvider
+    private sealed class Settings(string common, string folder) : IServiceConfigurationProvider
     {
-        public string LookupValue(string key) => key == "ConfigurationDataPath" ? folder : null;
+        public string LookupValue(string key) => key switch { "ConfigurationDataPath" => folder, "CommonApplicationData" => common, _ => null };
     }
 
     /// <summary>AES-CBC with the IV in front, as the product's decrypter lays documents out.</summary>

@@ -12,7 +12,7 @@ internal static partial class InstrumentModel
 
     /// <summary>
     /// Runtime variables of the instrument: in RAM (route 01 02) the scope vectors (General: boot scope pointer; Boot:
-    /// program cycle selector and program table; Program: group pointer and program settings; Group), the program table
+    /// program cycle selector and program table; Program: group pointer and program settings; Group: group settings), the program table
     /// region (program cycle control, cycles UseCase and LockedUtility), the running slot, the indicator being
     /// demonstrated, mute, the in-situ audiometry tone generator, the compressor's input level per band and the
     /// anti-feedback risk indication; in NVRAM file 8 the General/Fixed scope record (boot scope), the program records'
@@ -79,6 +79,11 @@ internal static partial class InstrumentModel
                   <converter primValue="1" enumValue="Medium" />
                   <converter primValue="2" enumValue="High" />
                 </convInfo>
+                <convInfo name="fittingStates">
+                  <converter primValue="0" enumValue="New" />
+                  <converter primValue="1" enumValue="Incomplete" />
+                  <converter primValue="2" enumValue="Completed" />
+                </convInfo>
                 <convInfo name="tone">
                   <converter primValue="0" enumValue="Off" />
                   <converter primValue="1" enumValue="On" />
@@ -94,6 +99,7 @@ internal static partial class InstrumentModel
                 <locInfo name="program1"><locator kind="nvram_fs" index="24" /></locInfo>
                 <locInfo name="program2"><locator kind="nvram_fs" index="25" /></locInfo>
                 <locInfo name="program3"><locator kind="nvram_fs" index="28" /></locInfo>
+                <locInfo name="common"><locator kind="nvram_fs" index="26" /></locInfo>
                 <locInfo name="utilityTable"><locator kind="nvram_fs" index="42" /></locInfo>
                 <locInfo name="fitting"><locator kind="nvram_fs" index="12" /></locInfo>
               </locInfos>
@@ -173,7 +179,15 @@ internal static partial class InstrumentModel
                     </view>
                   </views>
                 </view>
-                <view name="Group" category="scope_vector_view" />
+                <view name="Group" category="scope_vector_view">
+                  <views>
+                    <view name="GroupSettings" category="runtime_control_view">
+                      <variables>
+                        <variable name="instance" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.ram" address="24" extent="8" dimensions="" distances="" extents="" prototype="" />
+                      </variables>
+                    </view>
+                  </views>
+                </view>
               </views>
             </view>
             <view name="programTable" category="runtime_region_view">
@@ -270,7 +284,7 @@ internal static partial class InstrumentModel
                 </view>
                 <view name="production_staging_xble">
                   <variables>
-                    <variable name="FittingState" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.nvram" address="3" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="FittingState" kind="primitive" varInfo="#p.u8" convInfo="#p.fittingStates" locInfo="#p.nvram" address="3" extent="8" dimensions="" distances="" extents="" prototype="" />
                   </variables>
                 </view>
               </views>
@@ -400,7 +414,15 @@ internal static partial class InstrumentModel
                 </pack>
                 <pack name="Group" category="scope_vector_instance_pack">
                   <packs>
-                    <pack name="Common" category="runtime_vector_instance_pack" index="26" prototype="#scopes.Group" />
+                    <pack name="Common" category="runtime_vector_instance_pack" index="26" prototype="#scopes.Group">
+                      <packs>
+                        <pack name="GroupSettings" category="runtime_control_view">
+                          <variables>
+                            <variable name="instance" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.common" address="0" extent="8" dimensions="" distances="" extents="" prototype="#scopes.Group.GroupSettings.instance" />
+                          </variables>
+                        </pack>
+                      </packs>
+                    </pack>
                   </packs>
                 </pack>
               </packs>
@@ -466,6 +488,7 @@ internal static partial class InstrumentModel
             <variable link="records.Boot.Utility.ProgramTable.instance" primValue="42" />
             <variable link="records.Program.Program3.ProgramSettings.instance" primValue="13" />
             <variable link="records.Program.Program3.GroupRecord.index" primValue="26" />
+            <variable link="records.Group.Common.GroupSettings.instance" primValue="21" />
             <variable link="programTables.Utility.ProgramControl.cycleSelector" primValue="4" />
             <variable link="programTables.Utility.ProgramControl.lockCycleSelection" primValue="1" />
             <variable link="programTables.Utility.LockedUtility.slot1" primValue="24" />

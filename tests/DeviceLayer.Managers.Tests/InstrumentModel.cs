@@ -6,7 +6,7 @@ namespace DeviceLayer.Managers.Tests;
 
 /// <summary>
 /// Test data of one instrument model: its HIID interface 2.1 (DIET entries SerialNumbers, PlatformVersionInfo,
-/// ProductionStagingInfo and ModelKeys in NVRAM files 5, 7, 9 and 11)
+/// ProductionStagingInfo, ModelKeys and FittingIdentity in NVRAM files 5, 7, 9, 11 and 13, the wireless names in file 6)
 /// and the HIID that the instrument stores.
 /// </summary>
 internal static partial class InstrumentModel
@@ -22,38 +22,53 @@ internal static partial class InstrumentModel
               <XBLEEntry Link="PlatformVersionInfo" />
               <XBLEEntry Link="ProductionStagingInfo" />
               <XBLEEntry Link="ModelKeys" />
+              <XBLEEntry Link="FittingIdentity" />
+              <XBLEEntry Link="application_staging_xble" />
               <DIETEntry Name="SerialNumbers" Key="K1" Fixed="true" Resident="false" />
               <HIIDEntry Name="SerialNumbers" Group="Identity">
                 <Property Name="serial_number" Type="String" KeyRef="K1" />
+                <Property Name="companion_serial_number" Type="String" KeyRef="K5" />
               </HIIDEntry>
               <DIETEntry Name="PlatformVersionInfo" Key="K2" Fixed="true" Resident="false" />
               <HIIDEntry Name="PlatformVersionInfo" Group="Platform">
                 <Property Name="ReleasePackageVersion" Type="Version" KeyRef="K2" Dimensions="[3]" />
                 <Property Name="RunTimeMemoryMapVersion" Type="Version" KeyRef="K2" Dimensions="[2]" />
                 <Property Name="RuntimeCommandMapVersion" Type="Version" KeyRef="K2" Dimensions="[2]" />
+                <Property Name="FinalImageVersion" Type="Version" KeyRef="K5" Dimensions="[3]" />
               </HIIDEntry>
               <DIETEntry Name="ProductionStagingInfo" Key="K3" Fixed="false" Resident="false" />
               <HIIDEntry Name="ProductionStagingInfo" Group="Production">
                 <Property Name="FittingState" Type="String" KeyRef="K3" />
               </HIIDEntry>
               <DIETEntry Name="ModelKeys" Key="K4" Fixed="true" Resident="false" />
+              <DIETEntry Name="FittingIdentity" Key="K5" Fixed="false" Resident="false" />
               <HIIDEntry Name="EIMGenericModelKey" Group="Identity">
                 <Property Name="GenericModel" Type="UInt" KeyRef="K4" />
-              </HIIDEntry>
-              <HIIDEntry Name="EIMProductModelKey" Group="Identity">
-                <Property Name="InternalInstrumentModel" Type="UInt" KeyRef="K4" />
-              </HIIDEntry>
-              <HIIDEntry Name="EIMHardwarePlatformConfigurationKey" Group="Identity">
-                <Property Name="HardwarePlatformConfiguration" Type="UInt" KeyRef="K4" />
               </HIIDEntry>
               <HIIDEntry Name="FittingSystemData" Group="Fitting">
                 <Property Name="FittingDataVersion" Type="Version" KeyRef="K3" Dimensions="[3]" />
                 <Property Name="FittingDataSize" Type="UInt" KeyRef="K3" />
                 <Property Name="FittingDataChecksum" Type="UInt" KeyRef="K3" />
-                <Property Name="FittingData" Type="Int" KeyRef="K3" Dimensions="[256]" />
+                <Property Name="FittingData" Type="VectorInt" KeyRef="K3" Dimensions="[256]" />
               </HIIDEntry>
-              <!-- The acoustics the HIPC configuration names (HIPC.EarPiece.A ...), as MpConfig's HIPC conversion reads them. -->
+              <!-- The product model key (brand, model), the hardware platform configuration (removable speaker, audiological
+                   style) and the acoustics the HIPC configuration names (HIPC.EarPiece.A ...), as MpConfig's HIPC conversion reads them. -->
               <HIIDEntries>
+                <HIIDEntry Name="EIMProductModelKey" Group="Identity">
+                  <Properties>
+                      <Property Name="InternalInstrumentModel" Type="UInt" KeyRef="K4" />
+                      <Property Name="InternalInstrumentBrand" Type="UInt" KeyRef="K5" />
+                      <Property Name="BrandedProductModelVersion" Type="Version" KeyRef="K5" Dimensions="[3]" />
+                      <Property Name="GainReduction" Type="Int" KeyRef="K5" />
+                  </Properties>
+                </HIIDEntry>
+                <HIIDEntry Name="EIMHardwarePlatformConfigurationKey" Group="Identity">
+                  <Properties>
+                      <Property Name="HardwarePlatformConfiguration" Type="UInt" KeyRef="K4" />
+                      <Property Name="RemovableSpeaker" Type="String" KeyRef="K5" Link="HIPC.RemovableSpeaker"><Restrictions><Restriction Value="Yes" /><Restriction Value="No" /></Restrictions></Property>
+                      <Property Name="AudiologicalStyle" Type="String" KeyRef="K5" Link="HIPC.AudiologicalStyle"><Restrictions><Restriction Value="RIC" /></Restrictions></Property>
+                  </Properties>
+                </HIIDEntry>
                 <HIIDEntry Name="EIMAcousticalModelKey" Group="Identity">
                   <Properties>
                       <Property Name="EarPiece" Type="String" KeyRef="K4" Link="HIPC.EarPiece"><Restrictions><Restriction Value="A" /><Restriction Value="B" /></Restrictions></Property>
@@ -66,6 +81,17 @@ internal static partial class InstrumentModel
               </HIIDEntries>
               <HIIDEntry Name="ApplicationStagingInfo" Group="Application">
                 <Property Name="ApplicationId" Type="String" KeyRef="K1" />
+                <Property Name="FittedSide" Type="String" KeyRef="K5" />
+                <Property Name="FittingApplicationVersion" Type="Version" KeyRef="K5" Dimensions="[3]" />
+                <Property Name="FittingApplicationMinimumVersion" Type="Version" KeyRef="K5" Dimensions="[3]" />
+                <Property Name="FittingID" Type="VectorInt" KeyRef="K5" Dimensions="[16]" />
+                <Property Name="FittedHIState" Type="String" KeyRef="K5" />
+                <Property Name="FittingPassword" Type="String" KeyRef="K5" />
+                <Property Name="FittingPasswordExpiryDate" Type="DateTime" KeyRef="K5" Dimensions="[3]" />
+              </HIIDEntry>
+              <HIIDEntry Name="Wireless" Group="Wireless">
+                <Property Name="gap_device_name" Type="String" KeyRef="K1" />
+                <Property Name="software_revision_string" Type="String" KeyRef="K1" />
               </HIIDEntry>
             </HIIDInterface>
             """),
@@ -78,6 +104,7 @@ internal static partial class InstrumentModel
               <varInfos>
                 <varInfo name="u32"><primitive wl="32" iwl="32" ewl="0" sign="us" /><storage endian="big" /></varInfo>
                 <varInfo name="u8"><primitive wl="8" iwl="8" ewl="0" sign="us" /><storage endian="big" /></varInfo>
+                <varInfo name="u16"><primitive wl="16" iwl="16" ewl="0" sign="us" /><storage endian="big" /></varInfo>
               </varInfos>
               <convInfos>
                 <convInfo name="same"><converter prim2conv="x" conv2prim="x" /></convInfo>
@@ -87,7 +114,10 @@ internal static partial class InstrumentModel
                 <locInfo name="platform"><locator kind="nvram_diet" index="2" /></locInfo>
                 <locInfo name="production"><locator kind="nvram_diet" index="3" /></locInfo>
                 <locInfo name="model"><locator kind="nvram_diet" index="4" /></locInfo>
+                <locInfo name="identity"><locator kind="nvram_diet" index="5" /></locInfo>
                 <locInfo name="wireless"><locator kind="nvram_fs" index="6" /></locInfo>
+                <locInfo name="runtime"><locator kind="nvram_fs" index="8" /></locInfo>
+                <locInfo name="fitting"><locator kind="nvram_fs" index="12" /></locInfo>
               </locInfos>
             </pool>
           </pools>
@@ -112,9 +142,10 @@ internal static partial class InstrumentModel
                     <variable name="runtime_command_map_revision" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.platform" address="8" extent="8" dimensions="" distances="" extents="" prototype="" />
                   </variables>
                 </view>
+                <!-- The fitting state where the runtime memory map has it (runtime NVRAM), so the state the chip service persists is detected again. -->
                 <view name="ProductionStagingInfo">
                   <variables>
-                    <variable name="fitting_state" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.production" address="0" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="fitting_state" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.runtime" address="3" extent="8" dimensions="" distances="" extents="" prototype="" />
                   </variables>
                 </view>
                 <view name="ModelKeys">
@@ -122,6 +153,33 @@ internal static partial class InstrumentModel
                     <variable name="generic_model" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.model" address="0" extent="8" dimensions="" distances="" extents="" prototype="" />
                     <variable name="internal_instrument_model" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.model" address="1" extent="8" dimensions="" distances="" extents="" prototype="" />
                     <variable name="hardware_platform" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.model" address="2" extent="8" dimensions="" distances="" extents="" prototype="" />
+                  </variables>
+                </view>
+                <view name="FittingIdentity">
+                  <variables>
+                    <variable name="product_model_version" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.identity" address="4" extent="8" dimensions="3" distances="8" extents="8" prototype="" />
+                    <variable name="fitting_application_version" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.identity" address="13" extent="8" dimensions="3" distances="8" extents="8" prototype="" />
+                    <variable name="fitting_application_minimum_version" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.identity" address="28" extent="8" dimensions="3" distances="8" extents="8" prototype="" />
+                    <variable name="fitting_password" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.identity" address="32" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="fitting_password_expiry_date" kind="primitive" varInfo="#p.u16" convInfo="#p.same" locInfo="#p.identity" address="33" extent="16" dimensions="3" distances="16" extents="16" prototype="" />
+                    <variable name="gain_reduction" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.identity" address="39" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="companion_serial_number" kind="primitive" varInfo="#p.u32" convInfo="#p.same" locInfo="#p.identity" address="40" extent="32" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="final_image_version" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.identity" address="44" extent="8" dimensions="3" distances="8" extents="8" prototype="" />
+                    <variable name="brand" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.identity" address="3" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="audiological_style" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.identity" address="10" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="removable_speaker" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.identity" address="11" extent="8" dimensions="" distances="" extents="" prototype="" />
+                  </variables>
+                </view>
+              </views>
+            </view>
+            <!-- The application staging registers where the runtime memory map has them (runtime NVRAM, fitting system data). -->
+            <view name="hiid_pack">
+              <views>
+                <view name="application_staging_xble">
+                  <variables>
+                    <variable name="FittedHIState" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.runtime" address="2" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="FittingID" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.runtime" address="4" extent="128" dimensions="16" distances="8" extents="8" prototype="" />
+                    <variable name="FittedSide" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="305" extent="8" dimensions="" distances="" extents="" prototype="" />
                   </variables>
                 </view>
               </views>
@@ -166,6 +224,14 @@ internal static partial class InstrumentModel
               <Variable Register="hiid.ModelKeys.generic_model" LinkValue="GenericModel" />
               <Variable Register="hiid.ModelKeys.internal_instrument_model" LinkValue="InternalInstrumentModel" />
               <Variable Register="hiid.ModelKeys.hardware_platform" LinkValue="HardwarePlatformConfiguration" />
+              <!-- Its brand and hardware platform configuration: brand 2, removable speaker, audiological style RIC. -->
+              <Variable Register="hiid.FittingIdentity.brand" LinkValue="InternalInstrumentBrand" />
+              <Variable Register="hiid.FittingIdentity.removable_speaker" LinkValue="RemovableSpeaker">
+                <Enumerations><Enumeration ID="No" Value="0" /><Enumeration ID="Yes" Value="1" /></Enumerations>
+              </Variable>
+              <Variable Register="hiid.FittingIdentity.audiological_style" LinkValue="AudiologicalStyle">
+                <Enumerations><Enumeration ID="RIC" Value="1" /></Enumerations>
+              </Variable>
               <!-- The acoustics the device data carries. -->
               <Variable Register="hiid_pack.eim_data_xble.EarPiece" LinkValue="EarPiece"><Enumerations><Enumeration ID="A" Value="1" /><Enumeration ID="B" Value="2" /></Enumerations></Variable>
               <Variable Register="hiid_pack.eim_data_xble.Hook" LinkValue="Hook"><Enumerations><Enumeration ID="A" Value="1" /><Enumeration ID="B" Value="2" /></Enumerations></Variable>
@@ -176,6 +242,28 @@ internal static partial class InstrumentModel
                 <Enumerations>
                   <Enumeration ID="Fitting" Value="1" />
                 </Enumerations>
+              </Variable>
+              <!-- The fitting identity: side, state, PIN code (0000: none), gain reduction, companion serial number, fitting id. -->
+              <Variable Register="hiid_pack.application_staging_xble.FittedSide" LinkValue="FittedSide">
+                <Enumerations><Enumeration ID="None" Value="0" /><Enumeration ID="Left" Value="1" /><Enumeration ID="Right" Value="2" /></Enumerations>
+              </Variable>
+              <Variable Register="hiid_pack.application_staging_xble.FittedHIState" LinkValue="FittedHIState">
+                <Enumerations><Enumeration ID="Normal" Value="0" /><Enumeration ID="Technical" Value="1" /></Enumerations>
+              </Variable>
+              <Variable Register="hiid.FittingIdentity.fitting_password" LinkValue="FittingPassword">
+                <Enumerations><Enumeration ID="0000" Value="0" /></Enumerations>
+              </Variable>
+              <Variable Register="hiid.FittingIdentity.gain_reduction" LinkValue="GainReduction" />
+              <Variable Register="hiid.FittingIdentity.companion_serial_number" LinkValue="companion_serial_number">
+                <Enumerations><Enumeration ID="20264712" Value="20264712" /></Enumerations>
+              </Variable>
+              <Variable Register="hiid_pack.application_staging_xble.FittingID" LinkValue="FittingID" />
+              <!-- The wireless names the instrument keeps (device name, software revision). -->
+              <Variable Register="aufw_pack.rf3_hiid_wireless.gap_device_name" LinkValue="gap_device_name">
+                <Enumerations><Enumeration ID="Stand-in HI" Value="1" /></Enumerations>
+              </Variable>
+              <Variable Register="aufw_pack.rf3_hiid_wireless.software_revision_string" LinkValue="software_revision_string">
+                <Enumerations><Enumeration ID="1.2.3" Value="1" /></Enumerations>
               </Variable>
             </Variables>
             <Functions>
@@ -202,6 +290,26 @@ internal static partial class InstrumentModel
                   <Output Register="hiid.PlatformVersionInfo.runtime_memory_map_minor" Name="minor" />
                   <Output Register="hiid.PlatformVersionInfo.runtime_memory_map_revision" Name="revision" />
                 </Outputs>
+              </Function>
+              <Function Name="BrandedProductModelVersion" ReaderName="ReadVersionVector">
+                <Inputs><Input LinkValue="BrandedProductModelVersion" /></Inputs>
+                <Outputs><Output Register="hiid.FittingIdentity.product_model_version" Name="version" /></Outputs>
+              </Function>
+              <Function Name="FittingApplicationVersion" ReaderName="ReadVersionVector" WriterName="WriteVersionVector">
+                <Inputs><Input LinkValue="FittingApplicationVersion" /></Inputs>
+                <Outputs><Output Register="hiid.FittingIdentity.fitting_application_version" Name="version" /></Outputs>
+              </Function>
+              <Function Name="FittingApplicationMinimumVersion" ReaderName="ReadVersionVector" WriterName="WriteVersionVector">
+                <Inputs><Input LinkValue="FittingApplicationMinimumVersion" /></Inputs>
+                <Outputs><Output Register="hiid.FittingIdentity.fitting_application_minimum_version" Name="version" /></Outputs>
+              </Function>
+              <Function Name="FinalImageVersion" ReaderName="ReadVersionVector">
+                <Inputs><Input LinkValue="FinalImageVersion" /></Inputs>
+                <Outputs><Output Register="hiid.FittingIdentity.final_image_version" Name="version" /></Outputs>
+              </Function>
+              <Function Name="FittingPasswordExpiryDate" ReaderName="ReadDate" WriterName="WriteDate">
+                <Inputs><Input LinkValue="FittingPasswordExpiryDate" /></Inputs>
+                <Outputs><Output Register="hiid.FittingIdentity.fitting_password_expiry_date" Name="date" /></Outputs>
               </Function>
               <Function Name="RuntimeCommandMapVersion" ReaderName="ReadVersion">
                 <Inputs><Input LinkValue="RuntimeCommandMapVersion" /></Inputs>
@@ -232,6 +340,60 @@ internal static partial class InstrumentModel
           </step>
         </function>
         """);
+
+    /// <summary>
+    /// The HIID reader that makes a version property of one register vector (major, minor, revision).
+    /// </summary>
+    public static readonly XElement VersionVectorReader = XElement.Parse("""
+        <function xmlns="http://www.syrora.com/Corona" name="ReadVersionVector" firstStep="make">
+          <input xmlns="" slotName="version" valueType="VectorInt" />
+          <output xmlns="" slotName="hiid_if_var" valueType="Version" />
+          <step xmlns="" stepName="make" action="opVersion" targetSlot="hiid_if_var">
+            <argument inlet="version" sourceSlot="version" />
+          </step>
+        </function>
+        """);
+
+    /// <summary>
+    /// The HIID reader that makes a date property of its register vector (year, month, day).
+    /// </summary>
+    public static readonly XElement DateReader = XElement.Parse("""
+        <function xmlns="http://www.syrora.com/Corona" name="ReadDate" firstStep="make">
+          <input xmlns="" slotName="date" valueType="VectorInt" />
+          <output xmlns="" slotName="hiid_if_var" valueType="DateTime" />
+          <step xmlns="" stepName="make" action="opDateTime" targetSlot="hiid_if_var">
+            <argument inlet="date" sourceSlot="date" />
+          </step>
+        </function>
+        """);
+
+    /// <summary>
+    /// The HIID writers that make the register vector of a version property (major, minor, revision) and of a date
+    /// property (year, month, day).
+    /// </summary>
+    public static readonly XElement VersionVectorWriter = XElement.Parse("""
+        <function xmlns="http://www.syrora.com/Corona" name="WriteVersionVector" firstStep="make">
+          <input xmlns="" slotName="hiid_if_var" valueType="Version" />
+          <output xmlns="" slotName="version" valueType="VectorInt" />
+          <step xmlns="" stepName="make" action="opVersionVector" targetSlot="version">
+            <argument inlet="version" sourceSlot="hiid_if_var" />
+          </step>
+        </function>
+        """);
+
+    public static readonly XElement DateWriter = XElement.Parse("""
+        <function xmlns="http://www.syrora.com/Corona" name="WriteDate" firstStep="make">
+          <input xmlns="" slotName="hiid_if_var" valueType="DateTime" />
+          <output xmlns="" slotName="date" valueType="VectorInt" />
+          <step xmlns="" stepName="make" action="opDateTimeVector" targetSlot="date">
+            <argument inlet="date" sourceSlot="hiid_if_var" />
+          </step>
+        </function>
+        """);
+
+    /// <summary>The wireless names the instrument stores.</summary>
+    public const string GapDeviceName = "Stand-in HI";
+    public const string SoftwareRevision = "1.2.3";
 
     /// <summary>
     /// The HIID writer that splits a version property into its three register values.
@@ -269,8 +431,18 @@ internal static partial class InstrumentModel
     /// </summary>
     public static HearingInstrumentDevice WithHiid(this HearingInstrumentDevice instrument, uint serial)
     {
-        instrument.WriteNvramFile(instrument.NvramFileNumber, 50, [(byte)HiidVersion.Major, (byte)HiidVersion.Minor, 0, 4]);
-        instrument.WriteNvramFile(instrument.NvramFileNumber, 56, [0, 1, 0, 5, 0, 4, 0, 2, 0, 7, 0, 9, 0, 3, 0, 9, 0, 1, 0, 4, 0, 11, 0, 3]);
+        instrument.WriteNvramFile(instrument.NvramFileNumber, 50, [(byte)HiidVersion.Major, (byte)HiidVersion.Minor, 0, 5]);
+        instrument.WriteNvramFile(instrument.NvramFileNumber, 56, [0, 1, 0, 5, 0, 4, 0, 2, 0, 7, 0, 9, 0, 3, 0, 9, 0, 1, 0, 4, 0, 11, 0, 3, 0, 5, 0, 13, 0, 47]);
+        // The fitting identity (file 13): product model version 1.0.0, fitting application 3.1.0 (minimum 1.0.0), no PIN
+        // code (expired 2020-01-01), no gain reduction, companion serial number, final image 1.0.0; fitted on the left (in
+        // the fitting system data, file 12; state Normal and fitting id in the runtime NVRAM); the wireless names (file 6).
+        // Brand 2, audiological style RIC, removable speaker.
+        instrument.WriteNvramFile(13, 3, [2, 1, 0, 0]);
+        instrument.WriteNvramFile(13, 10, [1, 1]);
+        instrument.WriteNvramFile(13, 13, [3, 1, 0]);
+        instrument.WriteNvramFile(13, 28, [1, 0, 0, 0, 0, 0x07, 0xE4, 0, 1, 0, 1, 0, .. BitConverter.GetBytes(serial + 1).Reverse(), 1, 0, 0]);
+        instrument.WriteNvramFile(12, 305, [1]);
+        instrument.WriteNvramFile(6, 0, [1, 0, 0, 0, 0, 0, 0, 0, 1]);
         // The model keys: generic model 7, internal instrument model 101, hardware platform 3.
         instrument.WriteNvramFile(11, 0, [7, 101, 3]);
         instrument.WriteNvramFile(7, 0, [1, 2, 3, 4, 1, 0, 2, 0, 0]);

@@ -23,7 +23,6 @@ internal sealed class HalHost : IDisposable
         // The instrument model with the HIID properties the wrapper reads of a detected instrument.
         Models = new DeviceLayer.Managers.Tests.Host(model: HalInstrumentModel.Apply);
         Models.Device.WithWrapperHiid();
-        HalInstrumentModel.WriteStyleRelations(Models);
         var container = App.Container;
         // As the app's container (155 ContainerConfiguration): the Microsoft DI adapter's rules.
         container.WithDependencyInjectionAdapter();

@@ -1,5 +1,4 @@
 using System.Xml.Linq;
-using Syrora.MpConfig.Composition;
 using HearingInstrument.StandIn;
 using Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes;
 using InstrumentModel = DeviceLayer.Managers.Tests.InstrumentModel;
@@ -9,44 +8,31 @@ namespace OneApp.Libs.Tests;
 /// <summary>
 /// Test data: the device-layer tests' instrument model (<see cref="InstrumentModel"/>) with the HIID properties the HAL
 /// wrapper reads from a detected instrument (side, brand, model key versions, fitting application, styles and the
-/// wireless names): one more DIET entry "WrapperIdentity" (key 5, NVRAM file 13) and the wireless file (6).
+/// wireless names): the wrapper's properties of the fitting identity DIET entry (key 5, NVRAM file 13); side, brand, style,
+/// product model and fitting application versions and the wireless names are the instrument model's own.
 /// </summary>
 internal static class HalInstrumentModel
 {
     private const int WrapperIdentityFile = 13;
-    private const int WirelessFile = 6;
 
     public static HiidInterfaceInfo HiidInterface { get; } = new()
     {
         Version = InstrumentModel.HiidVersion,
         Document = Extend(InstrumentModel.HiidInterface.Document, """
             <HIIDInterface>
-              <XBLEEntry Link="WrapperIdentity" />
-              <DIETEntry Name="WrapperIdentity" Key="K5" Fixed="true" Resident="false" />
               <HIIDEntry Name="EIMGenericModelKey" Group="Identity">
                 <Property Name="GenericModelVersion" Type="Version" KeyRef="K5" Dimensions="[3]" />
               </HIIDEntry>
-              <HIIDEntry Name="EIMProductModelKey" Group="Identity">
-                <Property Name="InternalInstrumentBrand" Type="UInt" KeyRef="K5" />
-                <Property Name="BrandedProductModelVersion" Type="Version" KeyRef="K5" Dimensions="[3]" />
-              </HIIDEntry>
               <HIIDEntry Name="EIMHardwarePlatformConfigurationKey" Group="Identity">
                 <Property Name="HardwarePlatformConfigurationVersion" Type="Version" KeyRef="K5" Dimensions="[3]" />
-                <Property Name="AudiologicalStyle" Type="String" KeyRef="K5" />
               </HIIDEntry>
               <HIIDEntry Name="ApplicationStagingInfo" Group="Application">
-                <Property Name="FittedSide" Type="String" KeyRef="K5" />
                 <Property Name="FittingApplicationId" Type="String" KeyRef="K5" />
-                <Property Name="FittingApplicationVersion" Type="Version" KeyRef="K5" Dimensions="[3]" />
                 <Property Name="ApplicationLastUpdate" Type="DateTime" KeyRef="K5" Dimensions="[3]" />
               </HIIDEntry>
               <HIIDEntry Name="PlatformVersionInfo" Group="Platform">
                 <Property Name="PrimaryAppVersion" Type="Version" KeyRef="K5" Dimensions="[3]" />
                 <Property Name="MaintenanceAppVersion" Type="Version" KeyRef="K5" Dimensions="[3]" />
-              </HIIDEntry>
-              <HIIDEntry Name="Wireless" Group="Wireless">
-                <Property Name="gap_device_name" Type="String" KeyRef="K1" />
-                <Property Name="software_revision_string" Type="String" KeyRef="K1" />
               </HIIDEntry>
             </HIIDInterface>
             """),
@@ -56,35 +42,9 @@ internal static class HalInstrumentModel
 
     public static XElement HiidMappings { get; } = ExtendMappings();
 
-    /// <summary>
-    /// The HIID reader that makes a version property of one register vector (major, minor, revision).
-    /// </summary>
-    public static readonly XElement VersionVectorReader = XElement.Parse("""
-        <function xmlns="http://www.syrora.com/Corona" name="ReadVersionVector" firstStep="make">
-          <input xmlns="" slotName="version" valueType="VectorInt" />
-          <output xmlns="" slotName="hiid_if_var" valueType="Version" />
-          <step xmlns="" stepName="make" action="opVersion" targetSlot="hiid_if_var">
-            <argument inlet="version" sourceSlot="version" />
-          </step>
-        </function>
-        """);
-
-    /// <summary>
-    /// The HIID reader that makes a date property of its register vector (year, month, day).
-    /// </summary>
-    public static readonly XElement DateReader = XElement.Parse("""
-        <function xmlns="http://www.syrora.com/Corona" name="ReadDate" firstStep="make">
-          <input xmlns="" slotName="date" valueType="VectorInt" />
-          <output xmlns="" slotName="hiid_if_var" valueType="DateTime" />
-          <step xmlns="" stepName="make" action="opDateTime" targetSlot="hiid_if_var">
-            <argument inlet="date" sourceSlot="date" />
-          </step>
-        </function>
-        """);
-
     /// <summary>The names the model gives the values the instrument stores.</summary>
-    public const string GapDeviceName = "Stand-in HI";
-    public const string SoftwareRevision = "1.2.3";
+    public const string GapDeviceName = InstrumentModel.GapDeviceName;
+    public const string SoftwareRevision = InstrumentModel.SoftwareRevision;
     public static readonly DateTime LastUpdate = new(2026, 5, 4);
 
     /// <summary>
@@ -95,43 +55,21 @@ internal static class HalInstrumentModel
         model.HiidInterface = HiidInterface;
         model.HiidMemoryMap = HiidMemoryMap;
         model.HiidMappings = HiidMappings;
-        model.HiidReaders = [.. model.HiidReaders, VersionVectorReader, DateReader];
     }
 
     /// <summary>
-    /// The model's style relations (style 501: an audiological style on the hardware platform 3), written into the host's
-    /// configuration database through MpConfig's own document writer.
-    /// </summary>
-    public static void WriteStyleRelations(DeviceLayer.Managers.Tests.Host models)
-    {
-        var writer = models.Services.GetRequiredService<Syrora.MpConfig.Core.IConfigurationBackendUpdaterService>("MpConfig");
-        var result = writer.InsertDocument("StyleRelations.StyleRelations", XElement.Parse($"""
-            <StyleRelations>
-              <Style Uid="{StyleUid}"><AudiologicalStyle Id="RIC"><HardwarePlatform Uid="{DeviceLayer.Engines.Tests.ModelFixture.HardwarePlatformUid}" /></AudiologicalStyle></Style>
-            </StyleRelations>
-            """)).GetAwaiter().GetResult();
-        if (!result.Success)
-        {
-            throw new InvalidOperationException("Style relations not written.", result.RelatedException);
-        }
-    }
-
-    public const uint StyleUid = 501;
-
-    /// <summary>
-    /// Stores the wrapper's HIID entry on the instrument (left side, brand 2, style RIC, fitting application 3.1.0,
-    /// last updated 2026-05-04, all model key versions 1.0.0, firmware: primary application 9.0.0 (no known
-    /// hearing-device generation, so the wrapper keeps to the GATT path), maintenance application 1.0.0) and its wireless names.
+    /// Stores the wrapper's HIID properties on the instrument (brand 2, style RIC, fitting application id,
+    /// last updated 2026-05-04, generic model and hardware platform versions 1.0.0, firmware: primary application 9.0.0 (no known
+    /// hearing-device generation, so the wrapper keeps to the GATT path), maintenance application 1.0.0).
     /// </summary>
     public static HearingInstrumentDevice WithWrapperHiid(this HearingInstrumentDevice instrument)
     {
-        // Five DIET entries now: the fifth, key 5 in NVRAM file 13 (28 bytes).
-        instrument.WriteNvramFile(instrument.NvramFileNumber, 50, [(byte)InstrumentModel.HiidVersion.Major, (byte)InstrumentModel.HiidVersion.Minor, 0, 5]);
-        instrument.WriteNvramFile(instrument.NvramFileNumber, 80, [0, 5, 0, WrapperIdentityFile, 0, 28]);
-        instrument.WriteNvramFile(WrapperIdentityFile, 0, [1, 0, 0, 2, 1, 0, 0, 1, 0, 0, 1, 1, 1, 3, 1, 0]);
+        // The fifth DIET entry, key 5 in NVRAM file 13, is the instrument model's fitting identity.
+        instrument.WriteNvramFile(WrapperIdentityFile, 0, [1, 0, 0, 2]);
+        instrument.WriteNvramFile(WrapperIdentityFile, 7, [1, 0, 0, 1]);
+        instrument.WriteNvramFile(WrapperIdentityFile, 12, [1]);
         instrument.WriteNvramFile(WrapperIdentityFile, 16, [(byte)(LastUpdate.Year >> 8), (byte)LastUpdate.Year, 0, (byte)LastUpdate.Month, 0, (byte)LastUpdate.Day]);
         instrument.WriteNvramFile(WrapperIdentityFile, 22, [9, 0, 0, 1, 0, 0]);
-        instrument.WriteNvramFile(WirelessFile, 0, [1, 0, 0, 0, 0, 0, 0, 0, 1]);
         return instrument;
     }
 
@@ -142,7 +80,7 @@ internal static class HalInstrumentModel
         foreach (var element in XElement.Parse(additions).Elements())
         {
             var entry = element.Name == "HIIDEntry"
-                ? result.Elements("HIIDEntry").FirstOrDefault(e => (string)e.Attribute("Name") == (string)element.Attribute("Name"))
+                ? result.Descendants("HIIDEntry").FirstOrDefault(e => (string)e.Attribute("Name") == (string)element.Attribute("Name"))
                 : null;
             if (entry is null)
             {
@@ -150,7 +88,7 @@ internal static class HalInstrumentModel
             }
             else
             {
-                entry.Add(element.Elements());
+                (entry.Element("Properties") ?? entry).Add(element.Elements());
             }
         }
 
@@ -160,27 +98,18 @@ internal static class HalInstrumentModel
     private static XElement ExtendMemoryMap()
     {
         var map = new XElement(InstrumentModel.HiidMemoryMap);
-        var pool = map.Element("pools").Element("pool");
-        pool.Element("varInfos").Add(XElement.Parse("""<varInfo name="u16"><primitive wl="16" iwl="16" ewl="0" sign="us" /><storage endian="big" /></varInfo>"""));
-        pool.Element("locInfos").Add(XElement.Parse("""<locInfo name="wrapper"><locator kind="nvram_diet" index="5" /></locInfo>"""));
         var hiid = map.Element("views").Elements("view").Single(v => (string)v.Attribute("name") == "hiid");
-        hiid.Element("views").Add(XElement.Parse("""
-            <view name="WrapperIdentity">
+        // The wrapper's registers in the instrument model's fitting identity entry.
+        hiid.Element("views").Elements("view").Single(v => (string)v.Attribute("name") == "FittingIdentity").Element("variables").Add(XElement.Parse("""
               <variables>
-                <variable name="generic_model_version" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.wrapper" address="0" extent="8" dimensions="3" distances="8" extents="8" prototype="" />
-                <variable name="brand" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.wrapper" address="3" extent="8" dimensions="" distances="" extents="" prototype="" />
-                <variable name="product_model_version" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.wrapper" address="4" extent="8" dimensions="3" distances="8" extents="8" prototype="" />
-                <variable name="hardware_platform_version" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.wrapper" address="7" extent="8" dimensions="3" distances="8" extents="8" prototype="" />
-                <variable name="audiological_style" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.wrapper" address="10" extent="8" dimensions="" distances="" extents="" prototype="" />
-                <variable name="fitted_side" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.wrapper" address="11" extent="8" dimensions="" distances="" extents="" prototype="" />
-                <variable name="fitting_application_id" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.wrapper" address="12" extent="8" dimensions="" distances="" extents="" prototype="" />
-                <variable name="fitting_application_version" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.wrapper" address="13" extent="8" dimensions="3" distances="8" extents="8" prototype="" />
-                <variable name="primary_app_version" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.wrapper" address="22" extent="8" dimensions="3" distances="8" extents="8" prototype="" />
-                <variable name="maintenance_app_version" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.wrapper" address="25" extent="8" dimensions="3" distances="8" extents="8" prototype="" />
-                <variable name="last_update" kind="primitive" varInfo="#p.u16" convInfo="#p.same" locInfo="#p.wrapper" address="16" extent="16" dimensions="3" distances="16" extents="16" prototype="" />
+                <variable name="generic_model_version" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.identity" address="0" extent="8" dimensions="3" distances="8" extents="8" prototype="" />
+                <variable name="hardware_platform_version" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.identity" address="7" extent="8" dimensions="3" distances="8" extents="8" prototype="" />
+                <variable name="fitting_application_id" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.identity" address="12" extent="8" dimensions="" distances="" extents="" prototype="" />
+                <variable name="primary_app_version" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.identity" address="22" extent="8" dimensions="3" distances="8" extents="8" prototype="" />
+                <variable name="maintenance_app_version" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.identity" address="25" extent="8" dimensions="3" distances="8" extents="8" prototype="" />
+                <variable name="last_update" kind="primitive" varInfo="#p.u16" convInfo="#p.same" locInfo="#p.identity" address="16" extent="16" dimensions="3" distances="16" extents="16" prototype="" />
               </variables>
-            </view>
-            """));
+            """).Elements());
         return map;
     }
 
@@ -193,35 +122,20 @@ internal static class HalInstrumentModel
             .Element("Enumerations").Add(XElement.Parse("""<Enumeration ID="App" Value="3" />"""));
         frame.Element("Variables").Add(XElement.Parse($"""
             <Variables>
-              <Variable Register="hiid.WrapperIdentity.brand" LinkValue="InternalInstrumentBrand" />
-              <Variable Register="hiid.WrapperIdentity.audiological_style" LinkValue="AudiologicalStyle">
-                <Enumerations><Enumeration ID="RIC" Value="1" /></Enumerations>
-              </Variable>
-              <Variable Register="hiid.WrapperIdentity.fitted_side" LinkValue="FittedSide">
-                <Enumerations><Enumeration ID="Left" Value="1" /><Enumeration ID="Right" Value="2" /></Enumerations>
-              </Variable>
-              <Variable Register="hiid.WrapperIdentity.fitting_application_id" LinkValue="FittingApplicationId">
+              <Variable Register="hiid.FittingIdentity.fitting_application_id" LinkValue="FittingApplicationId">
                 <Enumerations><Enumeration ID="Fitting" Value="1" /></Enumerations>
-              </Variable>
-              <Variable Register="aufw_pack.rf3_hiid_wireless.gap_device_name" LinkValue="gap_device_name">
-                <Enumerations><Enumeration ID="{GapDeviceName}" Value="1" /></Enumerations>
-              </Variable>
-              <Variable Register="aufw_pack.rf3_hiid_wireless.software_revision_string" LinkValue="software_revision_string">
-                <Enumerations><Enumeration ID="{SoftwareRevision}" Value="1" /></Enumerations>
               </Variable>
             </Variables>
             """).Elements());
         frame.Element("Functions").Add(
             VersionFunction("GenericModelVersion", "generic_model_version"),
-            VersionFunction("BrandedProductModelVersion", "product_model_version"),
             VersionFunction("HardwarePlatformConfigurationVersion", "hardware_platform_version"),
-            VersionFunction("FittingApplicationVersion", "fitting_application_version"),
             VersionFunction("PrimaryAppVersion", "primary_app_version"),
             VersionFunction("MaintenanceAppVersion", "maintenance_app_version"),
             XElement.Parse("""
                 <Function Name="ApplicationLastUpdate" ReaderName="ReadDate">
                   <Inputs><Input LinkValue="ApplicationLastUpdate" /></Inputs>
-                  <Outputs><Output Register="hiid.WrapperIdentity.last_update" Name="date" /></Outputs>
+                  <Outputs><Output Register="hiid.FittingIdentity.last_update" Name="date" /></Outputs>
                 </Function>
                 """));
         return mappings;
@@ -230,7 +144,7 @@ internal static class HalInstrumentModel
     private static XElement VersionFunction(string property, string register) => XElement.Parse($"""
         <Function Name="{property}" ReaderName="ReadVersionVector">
           <Inputs><Input LinkValue="{property}" /></Inputs>
-          <Outputs><Output Register="hiid.WrapperIdentity.{register}" Name="version" /></Outputs>
+          <Outputs><Output Register="hiid.FittingIdentity.{register}" Name="version" /></Outputs>
         </Function>
         """);
 }

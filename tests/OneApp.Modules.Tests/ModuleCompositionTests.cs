@@ -59,8 +59,6 @@ public sealed class ModuleCompositionTests
         typeof(Syrora.OneApp.Lib.UI.Core.Notifications.ILocalNotificationService),
         typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Services.ILeAudioFeatureDetector),
         typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.UserInterfaceConfiguration.IUserInterfaceControlManager),
-        typeof(Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteControl.IRemoteControlEventLogger),
-        typeof(Syrora.OneApp.Lib.LogPoints.Contracts.Features.HearingAids.IHearingAidsEventLogger),
         typeof(Syrora.OneApp.Lib.Hal.Pcs.Contracts.IHiidPackageInstaller),
         typeof(Syrora.OneApp.Lib.Storage.Contracts.Migration.ILegacyDataManager),
         typeof(Syrora.OneApp.Lib.MobileDevice.Shared.Bluetooth.IBluetoothAdapter),

@@ -48,13 +48,20 @@ public class CompositionTests
         typeof(IViewController),
         typeof(IInsituConfirmationService),
         typeof(Galmeria.Phoenix.BusinessLogic.Office.IOfficeSystemManager),
+        // The WPF side of the application's modules (174's fitting support, 172's app configuration, 181's connection status,
+        // installation id and tinnitus acknowledgement: their net10.0-windows builds).
+        typeof(Galmeria.Phoenix.CommonUI.IProvideFittingSession),
+        typeof(Galmeria.Phoenix.CommonUI.Shell.IAppConfiguration),
+        typeof(Galmeria.Phoenix.Application.RemoteAssistance.ConnectionStatus.IRemoteAssistanceConnectionStatus),
+        typeof(Galmeria.Phoenix.Application.RemoteAssistance.InstallationId.IRemoteAssistanceInstallationIdProvider),
+        typeof(Galmeria.Phoenix.Application.RemoteAssistance.Acknowledgements.IRemoteAssistanceTinnitusAcknowledgement),
     };
 
-    private static object NotConnectedOf(Type type) =>
+    internal static object NotConnectedOf(Type type) =>
         typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!.MakeGenericMethod(type, typeof(NotConnected)).Invoke(null, null)!;
 
     /// <summary>The start's registrations with the outside services not connected, and the service locator set.</summary>
-    private static IContainer Compose()
+    internal static IContainer Compose()
     {
         // The registrations ContainerBuilder runs, in its order: the bootstrapper's (Prism, bootstrapper services), the
         // configuration's, the business logic's (its [Export]s and the cloud transport), the hardware abstraction's, the
@@ -98,7 +105,14 @@ public class CompositionTests
 
             var modules = container.Resolve<IEnumerable<IPhoenixModule>>().ToList();
 
-            Assert.Equal(new[] { "BusinessTierFacadeModule", "CoreDumpLoggingModule", "MediumWatcher" }, modules.Select(m => m.GetType().Name).OrderBy(n => n));
+            // The application's modules, and the remote-assistance modules the brand composition registers from the
+            // remote-assistance part's exports (its plain build: the state controller and the fitting session id).
+            Assert.Equal(new[] { "BusinessTierFacadeModule", "CoreDumpLoggingModule", "MediumWatcher", "RemoteAssistanceFittingSessionIdModule",
+                "RemoteAssistanceStateControllerModule" }, modules.Select(m => m.GetType().Name).OrderBy(n => n));
+            // One export is one instance for each service it exports: the module the start initializes is the state
+            // controller the remote-assistance views drive.
+            Assert.Same(modules.OfType<Galmeria.Phoenix.Application.RemoteAssistance.StateController.RemoteAssistanceStateControllerModule>().Single(),
+                container.Resolve<Galmeria.Phoenix.Application.RemoteAssistance.StateController.IRemoteAssistanceStateController>());
             var facadeModule = modules.OfType<BusinessTierFacadeModule>().Single();
             // The business-logic composition supplies the managers of the business-logic parts in the build, built with
             // their imports (the action queue, the application's event broker chain).

@@ -26,10 +26,11 @@ public class AcousticalTransformationJobTests
     public void AidedGainConvertsToInsertionGainOverTheClientsRealEarUnaidedGain()
     {
         using var provider = PrescriptionComposition.Compose(new XElement("ProdRegs"), new Dictionary<string, string[]>(),
-            services => services.AddSingleton<IQueryComponentConfiguration>(new ComponentConfiguration(new Dictionary<(string, string), XElement>
+            new Dictionary<(string, string), XElement>
             {
                 [("AcousticalTransformation", "AcousticalModel")] = AcousticalModelDocument,
-            })));
+            },
+            _ => { });
         var frequencies = new double[] { 500, 1000, 2000, 4000 };
         var patient = new ClinicalPatientData
         {
@@ -52,9 +53,9 @@ public class AcousticalTransformationJobTests
             FittingRationaleName = "FVM.FittingRationale.NALNL2",
             InstrumentKey = new HipcConfiguration { Properties = new PropertyBase[]
             {
-                new StringProperty { Name = "HIPC.InternalInstrumentModel", Value = "HIPC.InternalInstrumentModel.Model1" },
+                new StringProperty { Name = "HIPC.InternalInstrumentModel", Value = ProductModels.InternalInstrumentModel },
                 new StringProperty { Name = "HIPC.ProductModel", Value = "HIPC.ProductModel.Model1" },
-                new VersionProperty { Name = "ReleasePackageVersion", Value = Version.Parse("2.1.0") },
+                new VersionProperty { Name = "ReleasePackageVersion", Value = ProductModels.ReleasePackageVersion },
             } },
         };
         var aided = new AcousticalTransferFunction

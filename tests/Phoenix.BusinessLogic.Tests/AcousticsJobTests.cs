@@ -14,13 +14,13 @@ public class AcousticsJobTests
     {
         Properties = new PropertyBase[]
         {
-            new StringProperty { Name = "HIPC.InternalInstrumentModel", Value = "HIPC.InternalInstrumentModel.Model1" },
+            new StringProperty { Name = "HIPC.InternalInstrumentModel", Value = ProductModels.InternalInstrumentModel },
             new StringProperty { Name = "HIPC.Style", Value = "HIPC.Style.MiniRITE" },
             new StringProperty { Name = "HIPC.FittingLevel", Value = "HIPC.FittingLevel.Level85" },
             new StringProperty { Name = "HIPC.Earpiece", Value = "HIPC.Earpiece.Mould" },
             new StringProperty { Name = "HIPC.Vent", Value = "HIPC.Vent.1mm" },
             new StringProperty { Name = "HIPC.RemovableSpeaker", Value = "HIPC.RemovableSpeaker.Yes" },
-            new VersionProperty { Name = "ReleasePackageVersion", Value = Version.Parse("2.1.0") },
+            new VersionProperty { Name = "ReleasePackageVersion", Value = ProductModels.ReleasePackageVersion },
         },
     };
 
@@ -48,7 +48,7 @@ public class AcousticsJobTests
             services => services.AddSingleton<Galmeria.Phoenix.BusinessLogic.EventBroker.IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker())
                 .AddSingleton(OutsideHost<IQueryHipcModel>.Create(new()
             {
-                ["GetLatestModelVersion"] = _ => new VersionedModel { InternalInstrumentModel = "HIPC.InternalInstrumentModel.Model1", ReleasePackageVersion = new Version(2, 1, 0) },
+                ["GetLatestModelVersion"] = _ => new VersionedModel { InternalInstrumentModel = ProductModels.InternalInstrumentModel, ReleasePackageVersion = ProductModels.ReleasePackageVersion },
                 ["GetAvailableInstruments"] = _ => new InstrumentsTree
                 {
                     AvailableStyles = new[]

@@ -15,7 +15,7 @@ public class AudiogramJobTests
         ExportComposition.Compose(
             services =>
             {
-                services.AddSingleton<IQueryConstantsModel>(new ConstantsModel(new Dictionary<string, object>()));
+                services.AddProductModels(new Dictionary<string, object>(), new Dictionary<string, string[]>());
                 services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
             },
             typeof(IAudiogramCategorization).Assembly,

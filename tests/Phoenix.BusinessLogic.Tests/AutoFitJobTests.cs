@@ -13,7 +13,7 @@ public class AutoFitJobTests
     public void WithoutAnUnaidedSpeechmappingTheAutoFitShowsTheClientsMeasuredRealEarUnaidedGain()
     {
         using var provider = ExportComposition.Compose(
-            services => services.AddSingleton<IQueryConstantsModel>(new ConstantsModel(new Dictionary<string, object>())),
+            services => services.AddProductModels(new Dictionary<string, object>(), new Dictionary<string, string[]>()),
             typeof(AutoFitPrintCurve).Assembly,
             Type.GetType("Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitEngineImplementation, Galmeria.Phoenix.BusinessLogic.AutoFitEngine")!.Assembly);
         var measured = new Spectrum { Frequencies = new double[] { 500, 1000, 2000, 4000 }, Values = new double[] { 1.1, 1.4, 3.9, 4.5 } };

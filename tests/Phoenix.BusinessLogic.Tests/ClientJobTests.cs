@@ -37,19 +37,17 @@ public class ClientJobTests
         ExportComposition.Compose(
             services =>
             {
-                services.AddSingleton<IQueryConstantsModel>(new ConstantsModel(new Dictionary<string, object>()));
-                services.AddSingleton<IQueryVariabilityModel>(new VariabilityModel(new Dictionary<string, string[]>
+                services.AddProductModels(new Dictionary<string, object>(), new Dictionary<string, string[]>
                 {
                     ["FSVM.FittingRationaleAssignment"] = new[] { "FSVM.FittingRationaleAssignment.RationalePerProgram" },
-                }));
-                services.AddSingleton<IQueryComponentConfiguration>(new ComponentConfiguration(new Dictionary<(string, string), XElement>
+                }, new Dictionary<(string, string), XElement>
                 {
                     [("Shared", "LanguageConfiguration")] = XElement.Parse(
                         "<LanguageConfiguration><Languages><Language InternalName='English' IsoCode='en-GB' LanguageCategory='NonTonal'/>" +
                         "<Language InternalName='Japanese' IsoCode='ja-JP' LanguageCategory='Tonal'/></Languages></LanguageConfiguration>"),
                     [("PediatricFittingModeEngine", "PediatricInstruments")] = XElement.Parse(
                         "<PediatricInstruments><PediatricInstrument Id='HIPC.ProductModel.Kid'/></PediatricInstruments>"),
-                }));
+                });
                 services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
                 services.AddSingleton<IFittingEngineEventBroker>(broker);
                 services.AddSingleton<ISaveSessionPipelineItem, NoInstrumentSavePipelineItem>();

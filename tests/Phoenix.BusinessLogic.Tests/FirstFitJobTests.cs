@@ -39,6 +39,8 @@ public class FirstFitJobTests
                     new StringProperty { Name = "HIPC.HearingDeviceType", Value = "HIPC.HearingDeviceType.HI" },
                     new StringProperty { Name = "HIPC.Earpiece", Value = "HIPC.Earpiece.Mould" },
                     new StringProperty { Name = "HIPC.Vent", Value = "HIPC.Vent.Vent1Point8mm" },
+                    new StringProperty { Name = "HIPC.InternalInstrumentModel", Value = ProductModels.InternalInstrumentModel },
+                    new VersionProperty { Name = "ReleasePackageVersion", Value = ProductModels.ReleasePackageVersion },
                 },
             },
             Programs = new ProgramConfiguration
@@ -54,7 +56,7 @@ public class FirstFitJobTests
         using var provider = ExportComposition.Compose(
             services =>
             {
-                services.AddSingleton<IQueryConstantsModel>(new ConstantsModel(new Dictionary<string, object> { ["ASTHI.GainMPOInterfaceCenterFrequencies"] = Bands }));
+                services.AddProductModels(new Dictionary<string, object> { ["ASTHI.GainMPOInterfaceCenterFrequencies"] = Bands }, new Dictionary<string, string[]>());
                 services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
             },
             typeof(IAudiogramCategorization).Assembly,

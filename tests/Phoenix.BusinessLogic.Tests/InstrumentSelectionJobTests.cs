@@ -63,14 +63,6 @@ public class InstrumentSelectionJobTests
             },
             services => services.AddSingleton<IFittingEngineEventBroker>(broker).AddSingleton<Galmeria.Phoenix.BusinessLogic.SessionStorage.ISaveSessionPipelineItem>(new NoInstrumentSaveItem())
                 .AddSingleton(OutsideHost<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IDeviceSimulationManagerFacade>.Create(new()))
-                .AddSingleton<IQueryConstantsModel>(new ConstantsModel(new Dictionary<string, object>
-                {
-                    ["ASTHI.GainMPOInterfaceCenterFrequencies"] = PrescriptionComposition.Bands,
-                    ["ASTHI.IGMaxInterfaceCenterFrequencies"] = PrescriptionComposition.Bands,
-                    ["CACP.PredictedFeedbackLimit2"] = Enumerable.Repeat(45.0, PrescriptionComposition.Bands.Length).ToArray(),
-                    ["FSPlatform.MinStIGSoft"] = 0.0,
-                    ["FSPlatform.LFDelta"] = 0.0,
-                }))
                 .AddSingleton(OutsideHost<IQueryHipcModel>.Create(new()
                 {
                     ["GetAvailablePortfolio"] = _ => Array.Empty<VersionedModel>(),
@@ -96,16 +88,14 @@ public class InstrumentSelectionJobTests
         var key = FirstFitJobTests.LeftInstrument().Left.InstrumentKey;
         key.Properties = key.Properties.Concat(new PropertyBase[]
         {
-            new StringProperty { Name = "HIPC.InternalInstrumentModel", Value = "HIPC.InternalInstrumentModel.Model1" },
             new StringProperty { Name = "HIPC.Style", Value = "HIPC.Style.MiniRITE" },
-            new VersionProperty { Name = "ReleasePackageVersion", Value = Version.Parse("2.1.0") },
         }).ToArray();
 
         provider.GetRequiredService<InstrumentSelectionManager>().SelectInstruments(session,
             new Sideable<InstrumentKey> { Left = new InstrumentKey { InstrumentId = key, InstrumentGeneration = "1.0" } }, null, "request-1");
 
         Assert.Equal(new[] { StrictSide.Left }, broker.SelectedSides);
-        Assert.Equal("HIPC.InternalInstrumentModel.Model1", session.InstrumentSelection.Left.InstrumentKey.ProductModel());
+        Assert.Equal(ProductModels.InternalInstrumentModel, session.InstrumentSelection.Left.InstrumentKey.ProductModel());
         Assert.NotNull(session.HISystemConfiguration.HIProdRegs.Left);
     }
 }

@@ -25,15 +25,14 @@ public class PediatricJobTests
         using var provider = ExportComposition.Compose(
             services =>
             {
-                services.AddSingleton<IQueryVariabilityModel>(new VariabilityModel(new Dictionary<string, string[]>
+                services.AddProductModels(new Dictionary<string, object>(), new Dictionary<string, string[]>
                 {
                     ["FSVM.PediatricFittingMode"] = new[] { "FSVM.PediatricFittingMode.Available" },
-                }));
-                services.AddSingleton<IQueryComponentConfiguration>(new ComponentConfiguration(new Dictionary<(string, string), XElement>
+                }, new Dictionary<(string, string), XElement>
                 {
                     [("PediatricFittingModeEngine", "PediatricInstruments")] = XElement.Parse(
                         "<PediatricInstruments><PediatricInstrument Id='HIPC.ProductModel.Kid'/></PediatricInstruments>"),
-                }));
+                });
                 services.AddSingleton<IFittingEngineEventBroker>(broker);
             },
             typeof(PediatricFittingModeEngineImplementation).Assembly);

@@ -16,12 +16,10 @@ public class PreferencesJobTests
         using var provider = ExportComposition.Compose(
             services =>
             {
-                services.AddSingleton<IQueryConstantsModel>(new ConstantsModel(new Dictionary<string, object>()));
-                services.AddSingleton<IQueryVariabilityModel>(new VariabilityModel(new Dictionary<string, string[]>
+                services.AddProductModels(new Dictionary<string, object>(), new Dictionary<string, string[]>
                 {
                     ["FSVM.FittingRationale"] = new[] { "FVM.FittingRationale.NALNL2", "FVM.FittingRationale.DSL50aPaed", "FVM.FittingRationale.DSL50aAdult" },
-                }));
-                services.AddSingleton<IQueryComponentConfiguration>(new ComponentConfiguration(new Dictionary<(string, string), XElement>()));
+                });
                 services.AddSingleton<Galmeria.Phoenix.BusinessLogic.EventBroker.IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker());
                 services.AddSingleton<ISaveSessionPipelineItem>(new PassThroughSaveItem());
             },

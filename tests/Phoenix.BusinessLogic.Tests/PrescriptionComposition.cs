@@ -11,53 +11,48 @@ namespace Phoenix.BusinessLogic.Tests;
 
 /// <summary>
 /// The prescription engine (248) joined with the engines it uses, as the program composes them. The installed
-/// product models are given as tables: constants, variants, the instrument model's property values and the
-/// hardware abstraction model's production-register map (the units the tests' instrument has).
+/// product models are given as tables: constants and variants (written into the configuration database MpConfig's
+/// services read, see <see cref="ProductModels"/>), the instrument model's property values and the hardware abstraction
+/// model's production-register map (the units the tests' instrument has).
 /// </summary>
 internal static class PrescriptionComposition
 {
     internal static readonly double[] Bands = FirstFitJobTests.Bands;
 
+    /// <summary>The constants of the tests' instrument.</summary>
+    internal static Dictionary<string, object> Constants() => new()
+    {
+        ["ASTHI.GainMPOInterfaceCenterFrequencies"] = Bands,
+        ["ASTHI.IGMaxInterfaceCenterFrequencies"] = Bands,
+        ["CACP.PredictedFeedbackLimit2"] = Enumerable.Repeat(45.0, Bands.Length).ToArray(),
+        ["FSPlatform.MinStIGSoft"] = 0.0,
+        ["FSPlatform.LFDelta"] = 0.0,
+    };
+
+    /// <summary>
+    /// The instrument model's property values of the tests' instruments (moulds with 1 mm and 1.8 mm vents, level 85), by
+    /// HIPC entity.
+    /// </summary>
+    internal static Dictionary<string, Dictionary<string, string>> HipcProperties() => new()
+    {
+        ["HIPC.Vent.1mm"] = new() { ["EquivalentDiameter"] = "1" },
+        ["HIPC.Vent.Vent1Point8mm"] = new() { ["EquivalentDiameter"] = "1.8" },
+        ["HIPC.FittingLevel.Level85"] = new() { ["Level"] = "85" },
+        ["HIPC.Earpiece.Mould"] = new() { ["Type"] = "Mould" },
+    };
+
     internal static ServiceProvider Compose(XElement prodRegsMap, Dictionary<string, string[]> variants) =>
         Compose(prodRegsMap, variants, _ => { });
 
     internal static ServiceProvider Compose(XElement prodRegsMap, Dictionary<string, string[]> variants, Action<IServiceCollection> more, params System.Reflection.Assembly[] moreAssemblies) =>
+        Compose(prodRegsMap, variants, null, more, moreAssemblies);
+
+    internal static ServiceProvider Compose(XElement prodRegsMap, Dictionary<string, string[]> variants, Dictionary<(string, string), XElement> components, Action<IServiceCollection> more, params System.Reflection.Assembly[] moreAssemblies) =>
         ExportComposition.Compose(
             services =>
             {
-                services.AddSingleton<IQueryConstantsModel>(new ConstantsModel(new Dictionary<string, object>
-                {
-                    ["ASTHI.GainMPOInterfaceCenterFrequencies"] = Bands,
-                    ["ASTHI.IGMaxInterfaceCenterFrequencies"] = Bands,
-                    ["CACP.PredictedFeedbackLimit2"] = Enumerable.Repeat(45.0, Bands.Length).ToArray(),
-                    ["FSPlatform.MinStIGSoft"] = 0.0,
-                }));
-                services.AddSingleton<IQueryVariabilityModel>(new VariabilityModel(variants));
+                services.AddProductModels(Constants(), variants, components, prodRegsMap, HipcProperties());
                 services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
-                services.AddSingleton<IQueryComponentConfiguration>(new ComponentConfiguration(new Dictionary<(string, string), XElement>()));
-                services.AddSingleton(OutsideHost<IQueryHardwareAbstractionModel>.Create(new()
-                {
-                    ["GetProdRegsMap"] = _ => prodRegsMap,
-                }));
-                services.AddSingleton(OutsideHost<IQueryEndUserSettings>.Create(new()
-                {
-                    ["IsAnySharedEndUserSettingsSupported"] = _ => false,
-                }));
-                // The instrument model's property values of the tests' instrument (a mould with a 1 mm vent, level 85).
-                services.AddSingleton(OutsideHost<IQueryHipcModel>.Create(new()
-                {
-                    ["GetHipcPropertyValue"] = arguments => (string)arguments[2] switch
-                    {
-                        "HIPC.Vent.EquivalentDiameter" => 1.0,
-                        "HIPC.FittingLevel.Level" => 85.0,
-                        "HIPC.Earpiece.Type" => "HIPC.Earpiece.Type.Mould",
-                        _ => throw new KeyNotFoundException((string)arguments[2]),
-                    },
-                }));
-                services.AddSingleton(OutsideHost<Galmeria.Phoenix.Configuration.FeatureToggles.IQueryFeatureTogglesConfiguration>.Create(new()
-                {
-                    ["IsEnabled"] = _ => false,
-                }));
                 // Added last: a test's own tables replace the ones above.
                 more(services);
             },

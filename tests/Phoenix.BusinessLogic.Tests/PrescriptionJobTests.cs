@@ -25,6 +25,7 @@ public class PrescriptionJobTests
         {
             ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
             ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
+            ["PTM.MicPathInputGain"] = new[] { "PTM.MicPathInputGain.On" },
         });
         var engine = provider.GetRequiredService<IPrescriptionEngine>();
         var client = FirstFitJobTests.Client();

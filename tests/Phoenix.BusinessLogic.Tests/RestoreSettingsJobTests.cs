@@ -21,13 +21,13 @@ public class RestoreSettingsJobTests
         "</Units><ProgramTemplateGroups><ProgramTemplateGroup><ProgramTemplate Name='PTM.Template.General'/><Units><Unit Link='FeedbackLimit'/></Units>" +
         "</ProgramTemplateGroup></ProgramTemplateGroups></ProdRegs>");
 
-    private static CopyInstrumentConfigurationData Fitting(IPrescriptionEngine engine, string releasePackage)
+    private static CopyInstrumentConfigurationData Fitting(IPrescriptionEngine engine, string color)
     {
         var instruments = FirstFitJobTests.LeftInstrument();
         instruments.Left.InstrumentGeneration = "7.0";
         var key = instruments.Left.InstrumentKey;
         key.Properties = key.Properties.Append(new StringProperty { Name = "HIPC.Style", Value = "HIPC.Style.MiniRITE" })
-            .Append(new VersionProperty { Name = "ReleasePackageVersion", Value = Version.Parse(releasePackage) }).ToArray();
+            .Append(new StringProperty { Name = "HIPC.Color", Value = color }).ToArray();
         var client = FirstFitJobTests.Client();
         var preferences = new PreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" };
         return new CopyInstrumentConfigurationData
@@ -52,8 +52,10 @@ public class RestoreSettingsJobTests
             Type.GetType("Syrora.AudiologyService.RestoreSettingsService.RestoreSettingsService, Syrora.AudiologyService.RestoreSettingsService")!.Assembly,
             Type.GetType("Syrora.AudiologyService.ProgramService.ProgramInfoHandler, Syrora.AudiologyService.ProgramService")!.Assembly);
         var engine = provider.GetRequiredService<IPrescriptionEngine>();
-        var oldInstrument = Fitting(engine, "2.1.0");
-        var newInstrument = Fitting(engine, "2.2.0");
+        // The new instrument: the same model and release package as the old one (the product models hold one), another colour.
+        var oldInstrument = Fitting(engine, "HIPC.Color.Beige");
+        var newInstrument = Fitting(engine, "HIPC.Color.Black");
+        Assert.NotSame(oldInstrument.HISystemConfiguration, newInstrument.HISystemConfiguration);
         // The HCP's measured feedback limit of the old instrument.
         var measured = oldInstrument.HISystemConfiguration.HIProdRegs.Left.ProgramUnits[0].ProgramUnits.Single(u => u.Name == "FeedbackLimit")
             .VectorDouble.Single(v => v.Name == "GainLimitFor0dBLoopgain");

@@ -70,7 +70,10 @@ internal static class Composition
             foreach (var serviceType in exports.SelectMany(e => e.ServiceTypes).Distinct().Where(s => s != type))
             {
                 var implementation = type;
-                Exporters.GetOrAdd(serviceType, _ => new List<Type>()).Add(implementation);
+                lock (Exporters)
+                {
+                    Exporters.GetOrAdd(serviceType, _ => new List<Type>()).Add(implementation);
+                }
                 if (singleton)
                 {
                     services.AddSingleton(serviceType, provider => provider.GetRequiredService(implementation));
@@ -104,7 +107,11 @@ internal static class Composition
                 // One Lazy per export, each built only when its Value is read.
                 var lazyType = parameterType.GetElementType()!;
                 var serviceType = lazyType.GetGenericArguments()[0];
-                var exporters = Exporters.TryGetValue(serviceType, out var list) ? list : new List<Type>();
+                List<Type> exporters;
+                lock (Exporters)
+                {
+                    exporters = Exporters.TryGetValue(serviceType, out var list) ? list.ToList() : new List<Type>();
+                }
                 var lazies = Array.CreateInstance(lazyType, exporters.Count);
                 for (int i = 0; i < exporters.Count; i++)
                 {
@@ -152,7 +159,7 @@ internal static class Composition
 
     /// <summary>
     /// The fitting business logic of issue 9 with the session storage it runs on; the instrument
-    /// side (hardware-abstraction facade, part 227) is not in the build yet.
+    /// side (hardware-abstraction facade, part 227, over the device layer) is not composed here.
     /// </summary>
     internal static ServiceProvider FittingBusinessLogic(RecordingEventBroker broker)
     {
@@ -171,15 +178,22 @@ internal static class Composition
 
     /// <summary>
     /// The fitting business logic with the trimmer engine (279) and trimmer manager (281); the
-    /// installed configuration model is given as tables (no variants, no constants), and the
-    /// instrument model (IQueryHipcModel) is not reached on these paths.
+    /// installed configuration model is written from tables (no variants, no constants) into a configuration
+    /// database the product model services read.
     /// </summary>
     internal static ServiceProvider TrimmerBusinessLogic(RecordingEventBroker broker)
     {
         return TrimmerServices(broker).BuildServiceProvider();
     }
 
-    private static ServiceCollection TrimmerServices(RecordingEventBroker broker, params Assembly[] more)
+    private static ServiceCollection TrimmerServices(RecordingEventBroker broker, params Assembly[] more) => TrimmerServices(broker, null, null, more);
+
+    /// <summary>
+    /// The trimmer business logic over the installed product models and the fitting software's configuration, as the
+    /// program composes them (MpConfig 097, configuration 285), written from the given component configuration documents
+    /// and variants (see Phoenix.BusinessLogic.Tests' ProductModels).
+    /// </summary>
+    private static ServiceCollection TrimmerServices(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants, params Assembly[] more)
     {
         var services = Services(new[] {
             typeof(Galmeria.Phoenix.BusinessLogic.ActionQueue.ActionQueue).Assembly,
@@ -188,15 +202,12 @@ internal static class Composition
             typeof(Galmeria.Phoenix.BusinessLogic.SessionStorage.SessionDataTransaction).Assembly,
             Type.GetType("Galmeria.Phoenix.BusinessLogic.UndoRedoManager.UndoRedoManager, Galmeria.Phoenix.BusinessLogic.UndoRedoManager")!.Assembly,
             typeof(Galmeria.Phoenix.BusinessLogic.TrimmerEngine.ConfigurationFacadeFactory).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.TrimmerManager.TrimmerManager).Assembly }.Concat(more).ToArray());
+            typeof(Galmeria.Phoenix.BusinessLogic.TrimmerManager.TrimmerManager).Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.Legalizer.LegalizerLimitsFactory).Assembly }.Concat(more).ToArray());
         services.AddSingleton<IFittingEngineEventBroker>(broker);
         services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IFittingManagerFacade>.Create());
         services.AddSingleton<Galmeria.Phoenix.BusinessLogic.SessionStorage.ISaveSessionPipelineItem, NoInstrumentSavePipelineItem>();
-        services.AddSingleton<Syrora.MpConfig.IQueryVariabilityModel>(new VariabilityModel(new Dictionary<string, string[]>()));
-        services.AddSingleton<Syrora.MpConfig.IQueryConstantsModel>(new ConstantsModel(new Dictionary<string, object>()));
-        services.AddSingleton(NotLanded<Syrora.MpConfig.IQueryHipcModel>.Create());
-        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.Legalizer.ILegalizerEngine>.Create());
-        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.Legalizer.ILegalizerLimitsFactory>.Create());
+        global::Phoenix.BusinessLogic.Tests.ProductModels.AddProductModels(services, new Dictionary<string, object>(), variants ?? new Dictionary<string, string[]>(), components);
         services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IBinauralPairing>.Create());
         return services;
     }
@@ -210,59 +221,74 @@ internal static class Composition
     }
 
     /// <summary>
-    /// The spoken notification engine (270) with the fitting business logic; the instrument's
-    /// update manager and the package provider are not reached when conflicts are discovered.
+    /// The spoken notification engine (270) with the fitting business logic and MpConfig's package provider; the
+    /// instrument's update manager (227's, over the device layer) is not reached when conflicts are discovered.
     /// </summary>
     internal static ServiceProvider SpokenNotificationBusinessLogic(RecordingEventBroker broker)
     {
         var services = TrimmerServices(broker, Type.GetType("Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine.SpokenNotificationEngine, Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine")!.Assembly);
         services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IDeviceDataUpdateManager>.Create());
-        services.AddSingleton(NotLanded<Syrora.MpConfig.IDeviceDataUpdatePackageProvider>.Create());
         return services.BuildServiceProvider();
     }
 
     /// <summary>
     /// The indicator demonstration manager (229) with the fitting business logic; the instrument is
-    /// reached through the given utility facade (part 227 is not in the build).
+    /// reached through the given utility facade (227's, over the device layer, is not composed here).
     /// </summary>
-    internal static ServiceProvider IndicatorDemonstrationBusinessLogic(RecordingEventBroker broker, Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IUtilityManagerFacade instrument, Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration configuration)
+    internal static ServiceProvider IndicatorDemonstrationBusinessLogic(RecordingEventBroker broker, Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IUtilityManagerFacade instrument, Dictionary<(string, string), System.Xml.Linq.XElement> components)
     {
-        var services = TrimmerServices(broker, Type.GetType("Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager.IndicatorDemonstrationManagerImplementation, Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager")!.Assembly);
+        var services = TrimmerServices(broker, components, null, Type.GetType("Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager.IndicatorDemonstrationManagerImplementation, Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager")!.Assembly);
         services.AddSingleton(instrument);
-        services.AddSingleton(configuration);
         return services.BuildServiceProvider();
     }
 
     /// <summary>
-    /// The transfer settings engine (275) with the trimmer business logic; the prescription and
-    /// program engines are not reached when single settings are transferred.
+    /// The transfer settings engine (275) with the trimmer business logic and the prescription, program, CROS and
+    /// represcribe engines it calls.
     /// </summary>
-    internal static ServiceProvider TransferSettingsBusinessLogic(RecordingEventBroker broker, Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration configuration, Dictionary<string, string[]> variants = null)
+    internal static ServiceProvider TransferSettingsBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants = null)
     {
-        var services = TrimmerServices(broker, typeof(Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.TransferSettingsEngineService).Assembly, typeof(Galmeria.Phoenix.BusinessLogic.TransferSettingsManager.TransferSettingsManager).Assembly);
-        services.AddSingleton(configuration);
-        if (variants != null)
-        {
-            services.AddSingleton<Syrora.MpConfig.IQueryVariabilityModel>(new VariabilityModel(variants));
-        }
-
-        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.IPrescriptionEngine>.Create());
-        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.ProgramEngine.IProgramEngine>.Create());
-        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.CROSEngine.ICROSEngine>.Create());
-        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.ReprescribeEngine.IReprescribeEngine>.Create());
-        services.AddSingleton<Galmeria.Phoenix.Configuration.FeatureToggles.IQueryFeatureTogglesConfiguration>(new FeatureToggles());
+        var services = TrimmerServices(broker, components, variants, PrescriptionAssemblies.Concat(new[] {
+            typeof(Galmeria.Phoenix.BusinessLogic.ProgramEngine.IProgramEngine).Assembly,
+            Type.GetType("Galmeria.Phoenix.BusinessLogic.ProgramEngine.ProgramInfoHandler, Galmeria.Phoenix.BusinessLogic.ProgramEngine")!.Assembly,
+            Type.GetType("Syrora.AudiologyService.ProgramService.ProgramInfoHandler, Syrora.AudiologyService.ProgramService")!.Assembly,
+            Type.GetType("Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine.ValidateLocalControls, Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine")!.Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.ClientEngine.IClinicalDataEngine).Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.TinnitusEngine.TinnitusEngineImplementation).Assembly,
+            Type.GetType("Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitEngineImplementation, Galmeria.Phoenix.BusinessLogic.AutoFitEngine")!.Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.CROSEngine.ICROSEngine).Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.ReprescribeEngine.IReprescribeEngine).Assembly,
+            Type.GetType("Galmeria.Phoenix.BusinessLogic.ReprescribeEngine.ReprescribeEngine, Galmeria.Phoenix.BusinessLogic.ReprescribeEngine")!.Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.TransferSettingsEngineService).Assembly, typeof(Galmeria.Phoenix.BusinessLogic.TransferSettingsManager.TransferSettingsManager).Assembly }).ToArray());
+        services.AddSingleton<IEnumerable<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>>(Array.Empty<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>());
+        // The device simulation (227's facade over the device layer's managers) is not composed here; a transfer does not reach it.
+        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IDeviceSimulationManagerFacade>.Create());
         return services.BuildServiceProvider();
     }
+
+    /// <summary>
+    /// The prescription engine (248) with the engines it uses, as the business-logic tests compose it.
+    /// </summary>
+    private static readonly Assembly[] PrescriptionAssemblies =
+    {
+        typeof(Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine.IAudiogramCategorization).Assembly,
+        typeof(Galmeria.Phoenix.BusinessLogic.RealEarEngine.IRealEarCalculator).Assembly,
+        typeof(Galmeria.Phoenix.BusinessLogic.RationaleEngine.RationaleCalculator).Assembly,
+        typeof(Galmeria.Phoenix.BusinessLogic.RationaleEngine.Native.NativeRationaleApi).Assembly,
+        typeof(Galmeria.Phoenix.BusinessLogic.AcousticalTransformation.AcousticalModelSerializer).Assembly,
+        typeof(Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.PrescriptionService).Assembly,
+        typeof(Galmeria.Phoenix.BusinessLogic.PowerCategoryProvider).Assembly,
+    };
 
     /// <summary>
     /// The settings validation engine (269) with the trimmer business logic; the prescription engine
     /// is reached only when invalid trimmers are re-prescribed.
     /// </summary>
-    internal static ServiceProvider SettingsValidationBusinessLogic(RecordingEventBroker broker, Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration configuration)
+    internal static ServiceProvider SettingsValidationBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components)
     {
-        var services = TrimmerServices(broker, Type.GetType("Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine.SettingsValidationEngine, Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine")!.Assembly);
-        services.AddSingleton(configuration);
-        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.IPrescriptionEngine>.Create());
+        var services = TrimmerServices(broker, components, null, PrescriptionAssemblies.Append(
+            Type.GetType("Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine.SettingsValidationEngine, Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine")!.Assembly).ToArray());
+        services.AddSingleton<IEnumerable<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>>(Array.Empty<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>());
         return services.BuildServiceProvider();
     }
 
@@ -271,7 +297,7 @@ internal static class Composition
     /// container: the device layer as its programs compose it (120 + 087) on the wired hearing-instrument
     /// stand-in (see tests/DeviceLayer.Managers.Tests), the facade's managers reach the instrument through it.
     /// </summary>
-    internal static DeviceLayer.Managers.Tests.Host DeviceBusinessLogic(RecordingEventBroker broker, Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration configuration, params Assembly[] more)
+    internal static DeviceLayer.Managers.Tests.Host DeviceBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, params Assembly[] more)
     {
         return new DeviceLayer.Managers.Tests.Host(services =>
         {
@@ -284,27 +310,22 @@ internal static class Composition
                 typeof(Galmeria.Phoenix.BusinessLogic.TrimmerEngine.ConfigurationFacadeFactory).Assembly,
                 typeof(Galmeria.Phoenix.BusinessLogic.TrimmerManager.TrimmerManager).Assembly,
                 typeof(Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.UtilityManagerFacade).Assembly,
-                Type.GetType("Galmeria.Phoenix.BusinessLogic.TransformationEngine.TransformationEngine, Galmeria.Phoenix.BusinessLogic.TransformationEngine")!.Assembly }.Concat(more).ToArray());
+                Type.GetType("Galmeria.Phoenix.BusinessLogic.TransformationEngine.TransformationEngine, Galmeria.Phoenix.BusinessLogic.TransformationEngine")!.Assembly,
+                typeof(Galmeria.Phoenix.BusinessLogic.Legalizer.LegalizerLimitsFactory).Assembly }.Concat(more).ToArray());
             services.AddSingleton<IFittingEngineEventBroker>(broker);
-            services.AddSingleton(configuration);
-            services.AddSingleton<Syrora.MpConfig.IQueryVariabilityModel>(new VariabilityModel(new Dictionary<string, string[]>()));
-            services.AddSingleton<Syrora.MpConfig.IQueryConstantsModel>(new ConstantsModel(new Dictionary<string, object>()));
-            services.AddSingleton(NotLanded<Syrora.MpConfig.IQueryHipcModel>.Create());
-            // As the configuration composition (285) registers it.
-            services.AddSingleton<Galmeria.Phoenix.Configuration.FeatureToggles.IQueryFeatureTogglesConfiguration>(new FeatureToggles());
-            services.AddSingleton<Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryEndUserSettings, Galmeria.Phoenix.Configuration.ComponentConfiguration.QueryEndUserSettings>();
-            services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.Legalizer.ILegalizerEngine>.Create());
-            services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.Legalizer.ILegalizerLimitsFactory>.Create());
-        });
+            // The fitting software's configuration (285) over the device layer's configuration database, which also holds
+            // the product models (MpConfig's services, 097) and the given component configuration documents.
+            new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
+        }, model => global::Phoenix.BusinessLogic.Tests.ProductModels.Describe(model, new Dictionary<string, object>(), new Dictionary<string, string[]>(), components));
     }
 
     /// <summary>
     /// The business logic joined to the device layer, with a fitting session whose left instrument is connected
     /// (exclusive connect) in the medium connection "session" and its settings saved.
     /// </summary>
-    internal static async Task<DeviceLayer.Managers.Tests.Host> ConnectedFittingSessionAsync(string sessionId, Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration configuration, params Assembly[] parts)
+    internal static async Task<DeviceLayer.Managers.Tests.Host> ConnectedFittingSessionAsync(string sessionId, Dictionary<(string, string), System.Xml.Linq.XElement> components, params Assembly[] parts)
     {
-        var host = DeviceBusinessLogic(new RecordingEventBroker(), configuration, parts);
+        var host = DeviceBusinessLogic(new RecordingEventBroker(), components, parts);
         var port = await host.ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive);
         Assert.True(host.Get<Galmeria.Phoenix.BusinessLogic.SessionStorage.ISessionStorage>().TryGetOrCreateSessionForWrite(sessionId, out var create));
         using (create)
@@ -330,8 +351,9 @@ internal static class Composition
     }
 
     /// <summary>
-    /// Stands for a part that is not in the build yet (the hardware-abstraction facade, issue 10):
-    /// any call into it fails, so a test passes only on paths that never reach the instrument.
+    /// Stands for the hardware-abstraction facade's services (227) where a composition has no device layer
+    /// (DeviceBusinessLogic composes the real ones over it): any call into it fails, so a test passes only on
+    /// paths that never reach the instrument.
     /// </summary>
     internal class NotLanded<T> : DispatchProxy
     {
@@ -384,8 +406,8 @@ internal sealed class RecordingEventBroker : AbstractEventBroker
 }
 
 /// <summary>
-/// Takes the place of the save-pipeline items of the hardware-abstraction facade (part 227, not in
-/// the build yet) for sessions with no instrument connected: nothing is written to a device.
+/// Takes the place of the save-pipeline items of the hardware-abstraction facade (227's, over the device
+/// layer, not composed here) for sessions with no instrument connected: nothing is written to a device.
 /// </summary>
 internal sealed class NoInstrumentSavePipelineItem : Galmeria.Phoenix.BusinessLogic.SessionStorage.ISaveSessionPipelineItem
 {

@@ -19,7 +19,7 @@ public class FeedbackTests
     [Fact]
     public async Task TheBackgroundNoiseIsMeasuredOnTheInstrumentBeforeAFeedbackMeasurement()
     {
-        var host = await Composition.ConnectedFittingSessionAsync(SessionId, new ComponentConfiguration(new() { [("FeedbackMeasurementManager", "FeedbackMeasurementManager")] = MeasurementConfiguration }), typeof(DateTimeProvider).Assembly);
+        var host = await Composition.ConnectedFittingSessionAsync(SessionId, new Dictionary<(string, string), XElement>() { [("FeedbackMeasurementManager", "FeedbackMeasurementManager")] = MeasurementConfiguration }, typeof(DateTimeProvider).Assembly);
         var manager = host.Get<IFeedbackMeasurementManager>();
         // The compressor's input level per band, as the instrument measures it.
         host.Device.WriteRam([1, 2], 48, [30, 42, 36, 28]);

@@ -16,13 +16,13 @@ public class IndicatorDemonstrationTests
     {
         var broker = new RecordingEventBroker();
         var host = Composition.DeviceBusinessLogic(broker,
-            new ComponentConfiguration(new()
+            new Dictionary<(string, string), XElement>()
             {
                 [("IndicatorDemonstrationManager", "Configuration")] = XElement.Parse(
                     "<Configuration><IndicatorDataMapping><Indicator Id=\"LowBattery\" HalIndicatorName=\"Chime\" Time=\"1\" IsVisual=\"false\" /></IndicatorDataMapping></Configuration>"),
                 [("IndicatorDemonstrationManager", "SpokenNotificationLanguages")] = XElement.Parse(
                     "<SpokenNotificationLanguages><SpokeNotificationConfigurationData><Item Language=\"English\" LanguageCode=\"en-GB\" /></SpokeNotificationConfigurationData></SpokenNotificationLanguages>"),
-            }),
+            },
             Type.GetType("Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager.IndicatorDemonstrationManagerImplementation, Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager")!.Assembly);
         var port = await host.ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive);
         var storage = host.Get<ISessionStorage>();

@@ -37,7 +37,7 @@ public class SettingsValidationTests
     public void ABinauralSettingThatDiffersBetweenTheInstrumentsIsReportedAsInvalid()
     {
         using var provider = Composition.SettingsValidationBusinessLogic(new RecordingEventBroker(),
-            new ComponentConfiguration(new() { [("BinauralSettingsValidationEngine", "SettingsValidationData")] = ValidationData }));
+            new Dictionary<(string, string), XElement>() { [("BinauralSettingsValidationEngine", "SettingsValidationData")] = ValidationData });
         var validation = provider.GetRequiredService<IBinauralSettingsValidationEngine>();
         var session = new SessionData
         {

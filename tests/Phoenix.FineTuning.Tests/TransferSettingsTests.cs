@@ -44,7 +44,7 @@ public class TransferSettingsTests
     public void AConfiguredSettingIsTransferredFromTheSourceInstrumentsProgramToTheTargets()
     {
         using var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(),
-            new ComponentConfiguration(new() { [("TransferSettingsEngine", "TransferSettingsEngineConfigurationShared")] = Configuration }));
+            new Dictionary<(string, string), XElement>() { [("TransferSettingsEngine", "TransferSettingsEngineConfigurationShared")] = Configuration });
         var engine = provider.GetRequiredService<ITransferSettingsEngine>();
         var transformers = provider.GetRequiredService<ITransformerProvider>();
         var source = Instrument("On");
@@ -63,7 +63,7 @@ public class TransferSettingsTests
     [Fact]
     public void ATransferIsRefusedWhenTheTargetInstrumentsLackASideOrTheSourceRationale()
     {
-        using var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new ComponentConfiguration(new()),
+        using var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>(),
             new Dictionary<string, string[]> { ["FSVM.FittingRationale"] = new[] { "FVM.FittingRationale.NAL-NL2" } });
         var storage = provider.GetRequiredService<ISessionStorage>();
         var manager = provider.GetRequiredService<ITransferSettingsManager>();

@@ -1,13 +1,19 @@
 using System.Xml.Linq;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.StateMachineEngine;
+using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
+using Galmeria.Phoenix.BusinessLogic.ActionQueue;
+using Galmeria.Phoenix.CommonUI;
 
 namespace Phoenix.Foundation.Tests;
 
 public class StateMachineTests
 {
-    /// <summary>Records the views the state machine asks the UI host to show.</summary>
+    /// <summary>
+    /// Records the views the state machine asks the UI host to show. The view controller is the WPF program's user
+    /// interface, handed in from outside; no part of the project implements it.
+    /// </summary>
     private sealed class RecordingViewController : IViewController
     {
         public List<string> Activated { get; } = new();
@@ -28,21 +34,6 @@ public class StateMachineTests
         public bool IsAnyPopupActive() => false;
         public void BlockView(string viewName, string[] statesToEnter) { }
         public void UnblockView(string viewName, string[] statesToEnter) { }
-    }
-
-    private sealed class NoBusyWatcher : IActiveViewBusyWatcher
-    {
-        public void Start() { }
-        public void Dispose() { }
-    }
-
-    private sealed class WaitForPendingActionsCommand : IPhoenixCommand
-    {
-        public string Id => "WaitForPendingActionsInActionQueue";
-        public bool IsAvailable() => true;
-        public bool CanExecute(object parameter) => true;
-        public void Execute(object parameter) { }
-        public event EventHandler CanExecuteChanged { add { } remove { } }
     }
 
     private static void WaitFor(Func<bool> condition)
@@ -67,12 +58,14 @@ public class StateMachineTests
             var eventAggregator = new EventAggregatorWrapper(new Lazy<Prism.Events.IEventAggregator>(() => new Prism.Events.EventAggregator()));
             var statusController = new ApplicationStatusController(eventAggregator);
             var commandCatalog = new CommandCatalog();
-            commandCatalog.RegisterCommand(new WaitForPendingActionsCommand());
+            // The command the state machine runs when it leaves a view, over the action queue, as the facade (170) registers it.
+            commandCatalog.RegisterCommand(new ExecutePendingActionsCommand(new PendingActionExecutor(new ActionQueue(new AsyncCausalityTracer())),
+                new FittingContextController(eventAggregator)));
             var views = new RecordingViewController();
             var core = new ApplicationStateMachineEngineCore(commandCatalog, new GuardEvaluator(new ConditionCatalog()), statusController,
                 new Lazy<IViewController>(() => views), new Lazy<INavigationFlowController>(() => null), Log<ApplicationStateMachineEngineCore>());
             using var stateMachine = new ApplicationStateMachine(core, new TaskQueue(statusController, Log<TaskQueue>()), eventAggregator,
-                new NoBusyWatcher(), Log<ApplicationStateMachine>());
+                new ActiveViewBusyNotifier(views, eventAggregator), Log<ApplicationStateMachine>());
 
             var definition = XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData",
                 "PlatformConfiguration.ComponentConfiguration.StateMachineEngine.StandardFittingStateMachineDefinition.xml"));

@@ -38,7 +38,11 @@ namespace Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.UserInterfaceConfigurati
             Disabled,
             Tap,
             TapToLdWithWindNoice,
-            Tap_NToldWithWindNoice
+            Tap_NToldWithWindNoice,
+            AnsweringCalls,
+            AdjustSupportModuleVolume,
+            AdjustTinnitusReliefSetVolume,
+            AdjustTinnitusVolume
         }
 
         public enum UserInterfaceCase

@@ -48,6 +48,13 @@ public static class LogPointsComposition
         registrator.RegisterMany<UserEventLogger>(Reuse.Singleton);
         registrator.RegisterMany<PrivacyNoticeEventLogger>(Reuse.Singleton);
         registrator.RegisterMany<NotificationEventLogger>(Reuse.Singleton);
+        registrator.RegisterMany<MobileDeviceEventLogger>(Reuse.Singleton);
+        registrator.RegisterMany<Syrora.OneApp.Lib.LogPoints.Core.Features.RemoteControl.RemoteControlEventLogger>(Reuse.Singleton);
+        registrator.RegisterMany<Syrora.OneApp.Lib.LogPoints.Core.Features.RemoteAssistance.RemoteAssistanceEventLogger>(Reuse.Singleton);
+        registrator.RegisterMany<Syrora.OneApp.Lib.LogPoints.Features.HearingFitness.HearingFitnessEventLogger>(Reuse.Singleton);
+        registrator.RegisterMany<Syrora.OneApp.Lib.LogPoints.Features.HearingAids.HearingAidsEventLogger>(Reuse.Singleton);
+        registrator.RegisterMany<Syrora.OneApp.Lib.LogPoints.Features.InAppNotification.InAppNotificationEventLogger>(Reuse.Singleton);
         registrator.Register<IAppStartService, DisruptionEventLogger>(Reuse.Singleton);
+        registrator.Register<Syrora.OneApp.Lib.LogPoints.Contracts.Features.Disruptions.IDisruptionsLogger, DisruptionsLogger>(Reuse.Singleton);
     }
 }

@@ -23,7 +23,7 @@ using UserInterfaceCase = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.UserInte
 
 namespace Syrora.OneApp.Module.HearingAids.Core.HearingAids;
 
-public sealed class HearingAidsTapControlViewModel : OneAppViewModel, IContainBackButton, INavigationAware, IContainAlertBar
+public sealed partial class HearingAidsTapControlViewModel : OneAppViewModel, IContainBackButton, INavigationAware, IContainAlertBar
 {
     private readonly IProgramManager _programManager;
     private readonly IUserInterfaceControlManager _userInterfaceControlManager;
@@ -74,8 +74,10 @@ public sealed class HearingAidsTapControlViewModel : OneAppViewModel, IContainBa
         IAlertBarViewModelBuilder alertBarViewModelBuilder,
         IProgramManager programManager,
         IToggleConsentBuilder toggleConsentBuilder,
-        ISessionStateTracker sessionStateTracker)
+        ISessionStateTracker sessionStateTracker,
+        Syrora.OneApp.Lib.UI.Translations.Contracts.ILocalizer localizer)
     {
+        _localizer = localizer;
         _userInterfaceControlManager = userInterfaceControlManager;
         _programManager = programManager;
         _tapCallControlManager = tapCallControlManager;

@@ -20,16 +20,16 @@ namespace Syrora.OneApp.Module.HearingAids.UI.Battery {
 				// null included, gets the right-ear text. A null model or unlisted kind gives an
 				// empty title.
 				return _textConverter.ConvertForBoldText(Model?.BatteryNotificationTypeForMessage switch {
-					BatteryNotificationTypeForMessage.FiftyPercentInBothHiHi when Model?.Side == Side.Left => Strings.BatteryNotification_FiftyPercentLeftInLeftHi,
-					BatteryNotificationTypeForMessage.FiftyPercentInBothHiHi => Strings.BatteryNotification_FiftyPercentLeftInRightHi,
-					BatteryNotificationTypeForMessage.ThirtyPercentInBothHiHi when Model?.Side == Side.Left => Strings.BatteryNotification_ThirtyPercentLeftInLeftHi,
-					BatteryNotificationTypeForMessage.ThirtyPercentInBothHiHi => Strings.BatteryNotification_ThirtyPercentLeftInRightHi,
-					BatteryNotificationTypeForMessage.TwentyPercentInBothHiHi when Model?.Side == Side.Left => Strings.BatteryNotification_TwentyPercentLeftInLeftHi,
-					BatteryNotificationTypeForMessage.TwentyPercentInBothHiHi => Strings.BatteryNotification_TwentyPercentLeftInRightHi,
-					BatteryNotificationTypeForMessage.TenPercentInBothHiHi when Model?.Side == Side.Left => Strings.BatteryNotification_TenPercentLeftInLeftHi,
-					BatteryNotificationTypeForMessage.TenPercentInBothHiHi => Strings.BatteryNotification_TenPercentLeftInRightHi,
-					BatteryNotificationTypeForMessage.DisposableDead when Model?.Side == Side.Left => Strings.BatteryNotification_LowBatteryInLeftHiHeader,
-					BatteryNotificationTypeForMessage.DisposableDead => Strings.BatteryNotification_LowBatteryInRightHiHeader,
+					BatteryNotificationTypeForMessage.FiftyPercent when Model?.Side == Side.Left => Strings.BatteryNotification_FiftyPercentLeftInLeftHi,
+					BatteryNotificationTypeForMessage.FiftyPercent => Strings.BatteryNotification_FiftyPercentLeftInRightHi,
+					BatteryNotificationTypeForMessage.ThirtyPercent when Model?.Side == Side.Left => Strings.BatteryNotification_ThirtyPercentLeftInLeftHi,
+					BatteryNotificationTypeForMessage.ThirtyPercent => Strings.BatteryNotification_ThirtyPercentLeftInRightHi,
+					BatteryNotificationTypeForMessage.TwentyPercent when Model?.Side == Side.Left => Strings.BatteryNotification_TwentyPercentLeftInLeftHi,
+					BatteryNotificationTypeForMessage.TwentyPercent => Strings.BatteryNotification_TwentyPercentLeftInRightHi,
+					BatteryNotificationTypeForMessage.TenPercent when Model?.Side == Side.Left => Strings.BatteryNotification_TenPercentLeftInLeftHi,
+					BatteryNotificationTypeForMessage.TenPercent => Strings.BatteryNotification_TenPercentLeftInRightHi,
+					BatteryNotificationTypeForMessage.LowBattery when Model?.Side == Side.Left => Strings.BatteryNotification_LowBatteryInLeftHiHeader,
+					BatteryNotificationTypeForMessage.LowBattery => Strings.BatteryNotification_LowBatteryInRightHiHeader,
 					_ => string.Empty,
 				});
 			}
@@ -43,14 +43,14 @@ namespace Syrora.OneApp.Module.HearingAids.UI.Battery {
 			// A dead battery is worded by battery kind rather than by ear; an unknown battery kind
 			// yields null.
 			return Model?.BatteryNotificationTypeForMessage switch {
-				BatteryNotificationTypeForMessage.FiftyPercentInBothHiHi when Model?.Side == Side.Left => Strings.BatteryNotification_FiftyPercentLeftInLeftHiDescription,
-				BatteryNotificationTypeForMessage.FiftyPercentInBothHiHi => Strings.BatteryNotification_FiftyPercentLeftInRightHiDescription,
-				BatteryNotificationTypeForMessage.ThirtyPercentInBothHiHi when Model?.Side == Side.Left=> Strings.BatteryNotification_ThirtyPercentLeftInLeftHiDescription,
-				BatteryNotificationTypeForMessage.ThirtyPercentInBothHiHi => Strings.BatteryNotification_ThirtyPercentLeftInRightHiDescription,
-				BatteryNotificationTypeForMessage.TwentyPercentInBothHiHi when Model?.Side == Side.Left => Strings.BatteryNotification_TwentyPercentLeftInLeftHiDescription,
-				BatteryNotificationTypeForMessage.TwentyPercentInBothHiHi => Strings.BatteryNotification_TwentyPercentLeftInRightHiDescription,
-				BatteryNotificationTypeForMessage.TenPercentInBothHiHi => null,
-				BatteryNotificationTypeForMessage.DisposableDead => Model?.BatteryType switch {
+				BatteryNotificationTypeForMessage.FiftyPercent when Model?.Side == Side.Left => Strings.BatteryNotification_FiftyPercentLeftInLeftHiDescription,
+				BatteryNotificationTypeForMessage.FiftyPercent => Strings.BatteryNotification_FiftyPercentLeftInRightHiDescription,
+				BatteryNotificationTypeForMessage.ThirtyPercent when Model?.Side == Side.Left=> Strings.BatteryNotification_ThirtyPercentLeftInLeftHiDescription,
+				BatteryNotificationTypeForMessage.ThirtyPercent => Strings.BatteryNotification_ThirtyPercentLeftInRightHiDescription,
+				BatteryNotificationTypeForMessage.TwentyPercent when Model?.Side == Side.Left => Strings.BatteryNotification_TwentyPercentLeftInLeftHiDescription,
+				BatteryNotificationTypeForMessage.TwentyPercent => Strings.BatteryNotification_TwentyPercentLeftInRightHiDescription,
+				BatteryNotificationTypeForMessage.TenPercent => null,
+				BatteryNotificationTypeForMessage.LowBattery => Model?.BatteryType switch {
 					BatteryType.Disposable => Strings.BatteryNotification_LowBatteryDisposableDescription,
 					BatteryType.Rechargeable => Strings.BatteryNotification_LowBatteryRechargeableDescription,
 					_ => null,

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using Microsoft.Maui.Devices;
 using Bindables.Maui;
 using CommunityToolkit.Maui.Converters;
 using Microsoft.Maui.Layouts;

@@ -8,6 +8,7 @@ using Syrora.OneApp.Module.HearingAids.Core.HearingAids;
 using ReactiveUI;
 using ReactiveUI.Maui;
 using System;
+using Microsoft.Maui.Devices;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 
@@ -15,7 +16,7 @@ namespace Syrora.OneApp.Module.HearingAids.UI.HearingAids;
 
 public sealed partial class HearingAidsTapControlView : Lib.UI.VisualLayer.Page.OneAppContentPage
 {
-    public HearingAidsTapControlView()
+    public HearingAidsTapControlView(HearingAidsTapControlViewModel viewModel) : base(viewModel)
     {
         // Named elements from the XAML are only assigned here, so every binding below must come
         // after this call.

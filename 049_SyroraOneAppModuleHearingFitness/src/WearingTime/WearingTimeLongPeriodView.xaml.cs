@@ -1,6 +1,5 @@
 namespace Syrora.OneApp.Module.HearingFitness.UI.WearingTime;
 
-[Microsoft.Maui.Controls.Xaml.XamlFilePath("WearingTime/WearingTimeLongPeriodView.xaml")]
 public partial class WearingTimeLongPeriodView : Microsoft.Maui.Controls.VerticalStackLayout
 {
     /// <summary>

@@ -30,6 +30,6 @@ public partial class WearingTimeView : OneAppContentPage
     {
         // Only Daily shows the day view; any other range type shows the long-period view, and both
         // instances are reused across switches.
-        DateRangeContent.Content = dateRangeType == DateRangeType.Daily ? _dayView : _longPeriodView.Value;
+        DateRangeContent.Content = dateRangeType == DateRangeType.Day ? _dayView : _longPeriodView.Value;
     }
 }

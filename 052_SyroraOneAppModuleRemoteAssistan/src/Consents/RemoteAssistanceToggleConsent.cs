@@ -35,6 +35,8 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.Consents
 
         public Guid OrderingKey => ToggleConsentsOrderingIds.RemoteFittingConsentOrderId;
 
+        public Task<bool> IsFeatureSupported() => Task.FromResult(true);
+
         public async Task<bool?> IsGrantedAsync()
         {
             var isGranted = await _consentFacade.IsGrantedAsync();

@@ -201,7 +201,7 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.Flows
         {
             // A pending pair-hearing-aid message marks the aids as not yet paired. Without it,
             // pairing is skipped.
-            bool hadPairingMessage = _appMessagingCenter.HasMessageWithId(AppMessageId.PairHi);
+            bool hadPairingMessage = _appMessagingCenter.HasMessageWithId(AppMessageId.HIsUnpaired);
 
             if (!hadPairingMessage)
             {
@@ -226,7 +226,7 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.Flows
                 is not null and var isConnectedMessage
                 && AlertFilters.ForAllInstruments.Filter(isConnectedMessage);
 
-            bool hadPairingMessage = _appMessagingCenter.HasMessageWithId(AppMessageId.PairHi);
+            bool hadPairingMessage = _appMessagingCenter.HasMessageWithId(AppMessageId.HIsUnpaired);
 
             // A pending pairing message also lets the connection check pass.
             if (isHiConnected || hadPairingMessage)
@@ -242,7 +242,7 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.Flows
             }
 
             return _navigationService.NavigateToAsync<ConnectHearingAidsViewModel>(NavigationTags.OnboardingTag,
-                animatedNavigation: true);
+                animated: true);
         }
 
         private async Task CheckBatteryAsync()
@@ -274,8 +274,6 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.Flows
         {
             var currentLevel = _batteryLevelsTracker.CurrentLevels;
 
-            // The battery type, not the measured sides, decides which sides are flagged. For
-            // example, left at 30 and right at 80 with type Both flags both sides.
             if (IsHiBatteryOk(currentLevel.Left) && IsHiBatteryOk(currentLevel.Right))
             {
                 return (false, false);
@@ -285,14 +283,14 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.Flows
 
             if (batteryType.HasValue)
             {
+                // The HAL's battery types (disposable, rechargeable, mixed) name no side: the measured
+                // sides are flagged.
                 switch (batteryType.Value)
                 {
-                    case BatteryType.Left:
-                        return (true, false);
-                    case BatteryType.Right:
-                        return (false, true);
-                    case BatteryType.Both:
-                        return (true, true);
+                    case BatteryType.Disposable:
+                    case BatteryType.Rechargeable:
+                    case BatteryType.Mixed:
+                        return (!IsHiBatteryOk(currentLevel.Left), !IsHiBatteryOk(currentLevel.Right));
                     default:
                         return (false, false);
                 }

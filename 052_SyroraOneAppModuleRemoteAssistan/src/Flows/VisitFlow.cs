@@ -142,7 +142,7 @@ internal class VisitFlow : IVisitFlow
     public async Task GoToChatAsync()
     {
         _currentVm = nameof(VisitChatViewModel);
-        await _navigationService.NavigateToAsync<VisitChatViewModel>(NavigationTags.VisitTag, isRootPage: true);
+        await _navigationService.NavigateToAsync<VisitChatViewModel>(NavigationTags.VisitTag);
     }
 
     public Task ShowInSituAsync(bool isHiCorrupted)
@@ -160,7 +160,7 @@ internal class VisitFlow : IVisitFlow
         _remoteVisitInProgressMessageInvoker.MarkVisitModuleAsEnabled();
 
         _currentVm = nameof(VisitViewModel);
-        await _navigationService.NavigateToAsync<VisitViewModel>(NavigationTags.VisitTag, isRootPage: true);
+        await _navigationService.NavigateToAsync<VisitViewModel>(NavigationTags.VisitTag);
     }
 
     /// <summary>
@@ -175,7 +175,7 @@ internal class VisitFlow : IVisitFlow
 
         await _navigationService.RemovePagesAsync(NavigationTags.PopupNavigationTag);
         _isPopupOpen = false;
-        await _navigationService.NavigateToAsync<EndVisitViewModel>(NavigationTags.EndVisitTag, isRootPage: true);
+        await _navigationService.NavigateToAsync<EndVisitViewModel>(NavigationTags.EndVisitTag);
         await _navigationService.RemovePagesAsync(NavigationTags.VisitTag);
     }
 
@@ -210,7 +210,7 @@ internal class VisitFlow : IVisitFlow
         }
 
         _isPopupOpen = true;
-        await _navigationService.NavigateToAsync<T>(NavigationTags.PopupNavigationTag, isRootPage: true);
+        await _navigationService.NavigateToAsync<T>(NavigationTags.PopupNavigationTag);
     }
 
     private async Task ShowPopupAsync<T, TParam>(TParam param)

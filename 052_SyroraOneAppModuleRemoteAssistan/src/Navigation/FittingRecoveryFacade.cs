@@ -23,7 +23,7 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.Navigation
             // Only this message id has an interaction. Other ids get no entry.
             Interactions = new Dictionary<AppMessageId, Func<Task>>
             {
-                { AppMessageId.RemoteAssistanceFittingRecoveryNeeded, Start}
+                { AppMessageId.HIsFittingRecovery, Start}
             };
         }
         

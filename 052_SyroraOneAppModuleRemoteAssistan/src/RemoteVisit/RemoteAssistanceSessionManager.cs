@@ -118,7 +118,7 @@ internal sealed class RemoteAssistanceSessionManager : IRemoteAssistanceSessionM
             .AddStep(_downloadCcsCapability)
             .AddStep(_notifyUninterruptedProcessStarted, _notifyUninterruptedProcessEnded)
             .AddStep(_downloadPcs)
-            .AddStep(_getSessionId, sessionId => _openSessionId = sessionId)
+            .AddStep(_getSessionId, onSuccess: sessionId => _openSessionId = sessionId)
             .AddParallelPipelines(
                 PipelineBuilder.Create(_startSessionDisposeSubject)
                     .AddStep(_connectToCloud, () => _openSessionId!, _disconnectFromCloud, () => _openSessionId!)

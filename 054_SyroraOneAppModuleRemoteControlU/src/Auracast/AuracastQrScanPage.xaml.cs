@@ -3,7 +3,9 @@ using ReactiveUI.Maui;
 using System.Diagnostics.CodeAnalysis;
 using Syrora.OneApp.Module.RemoteControl.Core.Auracast;
 using Syrora.OneApp.Lib.UI.VisualLayer;
+#if ANDROID
 using Syrora.OneApp.Lib.UI.VisualLayer.Page.SystemBars;
+#endif
 using Syrora.OneApp.Lib.UI.Translations;
 namespace Syrora.OneApp.Module.RemoteControl.UI.Auracast;
 
@@ -36,7 +38,11 @@ public sealed partial class AuracastQrScanPage : ReactiveContentPage<AuracastQrS
     /// </summary>
     private void UpdateSafeArea()
     {
+#if ANDROID
         int topInset = SystemBars.GetStatusBarHeight();
+#else
+        int topInset = 0; // the status bar (and its height) is Android's
+#endif
         double bottomInset = ScreenInfo.GetSafeArea().Bottom;
 
         Text.Margin = new Thickness(0, topInset, 0, 0);

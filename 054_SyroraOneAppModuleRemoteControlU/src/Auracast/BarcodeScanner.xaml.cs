@@ -7,7 +7,6 @@ using Bindables.Maui;
 using Syrora.OneApp.Lib.UI.Core.Utils;
 using Microsoft.Maui.Controls;
 
-[XamlFilePath("Auracast/BarcodeScanner.xaml")]
 public sealed partial class BarcodeScanner : ContentView
 {
     [BindableProperty(typeof(ICommand))]

@@ -10,7 +10,7 @@ namespace Syrora.OneApp.Module.RemoteControl.UI.Equaliser
 {
     internal static class EqualiserCalculationExtensions
     {
-        public static float ValueToSnappedPixel(Range<int> frequency, double value, RectF bounds)
+        public static float ValueToSnappedPixel(this Range<int> frequency, double value, RectF bounds)
         {
             // Example: From -6, To 6 gives 12 steps; value 3 gives offset 9 and step 3. With Top 0
             // and Bottom 120 that is 30.
@@ -22,7 +22,7 @@ namespace Syrora.OneApp.Module.RemoteControl.UI.Equaliser
             return CalculateVerticalPointPosition(bounds.Top, bounds.Bottom, step, amountOfSteps);
         }
 
-        public static float ValueToPixel(Range<int> frequency, double value, RectF bounds)
+        public static float ValueToPixel(this Range<int> frequency, double value, RectF bounds)
         {
             // Unsnapped, unlike ValueToSnappedPixel; the int cast drops the fraction.
             return (int)(((float)value).MapToRange(
@@ -50,7 +50,7 @@ namespace Syrora.OneApp.Module.RemoteControl.UI.Equaliser
             return boxesPositions;
         }
 
-        public static int PixelToValue(float pointY, Range<int> frequency, RectF bounds)
+        public static int PixelToValue(this float pointY, Range<int> frequency, RectF bounds)
         {
             var lowestDistance = 0f;
             var result = -1;
@@ -87,7 +87,7 @@ namespace Syrora.OneApp.Module.RemoteControl.UI.Equaliser
             return result;
         }
 
-        public static bool IsKnobTouched(Knob knob, PointF touchPoint)
+        public static bool IsKnobTouched(this Knob knob, PointF touchPoint)
         {
             // Squared distances avoid a square root. The hit circle is 1.5 times radius plus
             // handicap: radius 10 and handicap 4 give 21.

@@ -114,7 +114,7 @@ public sealed partial class SoundControlView : ReactiveContentView<SoundControlV
                 {
                     // Makes possible to cancel the previous animation we cannot wait for this semaphore because 
                     // we need to be able to cancel the previous animation immediately
-                    AbortAnimation(ProgramChangeAnimationHandler);
+                    this.AbortAnimation(ProgramChangeAnimationHandler);
 
                     // Only one program-change transition runs at a time, so an Off and an On never
                     // change the same properties at once.

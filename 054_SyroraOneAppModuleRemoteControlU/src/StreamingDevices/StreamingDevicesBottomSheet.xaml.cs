@@ -1,4 +1,4 @@
-using CommunityToolkit.Maui.Views;
+// using CommunityToolkit.Maui.Views;
 using Syrora.OneApp.Lib.UI.VisualLayer.Page;
 using Syrora.OneApp.Module.RemoteControl.Core.Streaming.Devices.Flow;
 using Syrora.OneApp.Lib.Diagnostics.Contracts.PerformanceMeasurement;
@@ -20,6 +20,7 @@ public partial class StreamingDevicesBottomSheet : OneAppBottomSheetPopup
         _performanceMeasurementService = performanceMeasurementService;
 
         InitializeComponent();
+        StreamingDevicesList.ItemTemplate = new DataTemplate(CreateStreamingDeviceItem);
 
         viewModel.WhenAnyValue(x => x.IsLoading);
     }

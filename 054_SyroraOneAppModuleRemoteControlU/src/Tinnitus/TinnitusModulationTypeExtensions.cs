@@ -13,11 +13,11 @@ public static class TinnitusModulationTypeExtensions
     public static (string automationId, string icon) Details(this TinnitusModulationItem self) =>
         self.Type switch
         {
-            TinnitusModulationType.TinnitusMaskingGeneratorModulationTypeOff => ("RemoteControl_TinnitusBottomSheet_ModulationOff_IconButton", "icon_tinnitus_modulation_off_SVG"),
-            TinnitusModulationType.TinnitusMaskingGeneratorModulationTypeTranquil => ("RemoteControl_TinnitusBottomSheet_ModulationTranquil_IconButton", "icon_tinnitus_modulation_tranquil_SVG"),
-            TinnitusModulationType.TinnitusMaskingGeneratorModulationTypeMild => ("RemoteControl_TinnitusBottomSheet_ModulationMild_IconButton", "icon_tinnitus_modulation_mild_SVG"),
-            TinnitusModulationType.TinnitusMaskingGeneratorModulationTypeSpirited => ("RemoteControl_TinnitusBottomSheet_ModulationSpirited_IconButton", "icon_tinnitus_modulation_spirited_SVG"),
-            TinnitusModulationType.TinnitusMaskingGeneratorModulationTypeBustling => ("RemoteControl_TinnitusBottomSheet_ModulationBustling_IconButton", "icon_tinnitus_modulation_busting_SVG"),
+            TinnitusModulationType.Off => ("RemoteControl_TinnitusBottomSheet_ModulationOff_IconButton", "icon_tinnitus_modulation_off_SVG"),
+            TinnitusModulationType.Tranquil => ("RemoteControl_TinnitusBottomSheet_ModulationTranquil_IconButton", "icon_tinnitus_modulation_tranquil_SVG"),
+            TinnitusModulationType.Mild => ("RemoteControl_TinnitusBottomSheet_ModulationMild_IconButton", "icon_tinnitus_modulation_mild_SVG"),
+            TinnitusModulationType.Spirited => ("RemoteControl_TinnitusBottomSheet_ModulationSpirited_IconButton", "icon_tinnitus_modulation_spirited_SVG"),
+            TinnitusModulationType.Bustling => ("RemoteControl_TinnitusBottomSheet_ModulationBustling_IconButton", "icon_tinnitus_modulation_busting_SVG"),
             _ => throw new InvalidOperationException($"Unexpected {nameof(self.Type)}: {self.Type}")
         };
 }

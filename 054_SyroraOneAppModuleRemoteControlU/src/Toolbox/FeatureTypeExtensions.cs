@@ -32,7 +32,7 @@ namespace Syrora.OneApp.Module.RemoteControl.UI.Toolbox
         /// </summary>
         private static string GetMuteName(VolumeSource? volumeSource) => volumeSource switch
         {
-            VolumeSource.Surroundings => string.Format(Strings.RemoteControl_ToolboxItem_Mute, Strings.RemoteControl_ToolboxItemMute_SurroundingsType),
+            VolumeSource.Main => string.Format(Strings.RemoteControl_ToolboxItem_Mute, Strings.RemoteControl_ToolboxItemMute_SurroundingsType),
             VolumeSource.Streaming => string.Format(Strings.RemoteControl_ToolboxItem_Mute, Strings.RemoteControl_ToolboxItemMute_StreamingType),
             VolumeSource.Tinnitus => string.Format(Strings.RemoteControl_ToolboxItem_Mute, Strings.RemoteControl_ToolboxItemMute_TinnitusType),
             _ => string.Empty

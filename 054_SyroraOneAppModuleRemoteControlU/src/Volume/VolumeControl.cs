@@ -5,9 +5,9 @@ using Bindables.Maui;
 using CommunityToolkit.Maui.Core;
 using Syrora.OneApp.Lib.Diagnostics.Contracts.PerformanceMeasurement;
 using Syrora.OneApp.Lib.InternalFramework;
-using Syrora.OneApp.Lib.UI.Extensions.FontAttributes;
+// using Syrora.OneApp.Lib.UI.Extensions.FontAttributes;
 using Syrora.OneApp.Lib.UI.VisualLayer.Animations;
-using Syrora.OneApp.Lib.UI.VisualLayer.Controls.ToolControl;
+// using Syrora.OneApp.Lib.UI.VisualLayer.Controls.ToolControl;
 using Syrora.OneApp.Lib.UI.VisualLayer.Extensions;
 using Syrora.OneApp.Module.RemoteControl.Core.SoundControl;
 using ReactiveUI;
@@ -206,7 +206,7 @@ public sealed partial class VolumeControl
             return;
         }
 
-        AbortAnimation(DisconnectedStateAnimationHandle);
+        this.AbortAnimation(DisconnectedStateAnimationHandle);
 
         if (!TouchBehavior.IsEnabled)
         {
@@ -275,7 +275,7 @@ public sealed partial class VolumeControl
 
     private void OnBackgroundContentPanGestureUpdated(object sender, PanUpdatedEventArgs e)
     {
-        if (State != VolumeControlState.Connected)
+        if (State != VolumeControlState.Ready)
         {
             return;
         }
@@ -351,7 +351,7 @@ public sealed partial class VolumeControl
     }
 
     public (Animation animation, uint lenght) CreateHideComponentsAnimation(bool isSideLabelVisible,
-        bool isDisappearingAnimation)
+        bool isDisappearingAnimation = false)
     {
         var startScale = ValueSlider.BarScale;
         var startTranslation = TopButton.TranslationY;
@@ -376,7 +376,7 @@ public sealed partial class VolumeControl
     }
 
     public (Animation animation, uint lenght) CreateShowComponentsAnimation(bool isSideLabelVisible,
-        bool isDisappearingAnimation)
+        bool isDisappearingAnimation = false)
     {
         var length = ComponentsVisibilityAnimationDuration;
         var animation = CreateComponentsVisibilityAnimation(
@@ -453,7 +453,7 @@ public sealed partial class VolumeControl
         var animatedDarkColor = Application.Current.GetResource<Color>("Secondary_02_Dark_Color");
         var animationRate = DeviceDisplay.Current.MainDisplayInfo.GetAnimationRate();
 
-        AbortAnimation(DisconnectedStateAnimationHandle);
+        this.AbortAnimation(DisconnectedStateAnimationHandle);
         if (status == TouchInteractionStatus.Started)
         {
             // When pressed, the bar shrinks by a fixed 24 units whatever its size; on a 240-unit
@@ -474,7 +474,7 @@ public sealed partial class VolumeControl
         }
         else
         {
-            AbortAnimation(DisconnectedStateAnimationHandle);
+            this.AbortAnimation(DisconnectedStateAnimationHandle);
             var releasedAnimation = CreateDisconnectedTapAnimation((ValueSlider.ScaleY, 1),
                 theme ? animatedDarkColor : animatedLightColor, theme ? regularDarkColor : regularLightColor);
             releasedAnimation.Commit(this, DisconnectedStateAnimationHandle, animationRate,

@@ -10,14 +10,14 @@ public class VolumeControlSideLabelColorConverter : global::Microsoft.Maui.Contr
     {
         // Any missing, extra or wrongly typed input yields null rather than a bool, so bindings on
         // this converter must tolerate null.
-        if (values == null || values.Length != 3 || !(values[0] is double availableWidth) || !(values[1] is double labelWidth) || !(values[2] is global::Syrora.OneApp.Module.RemoteControl.Core.SoundControl.VolumeControlState controlState))
+        if (values == null || values.Length != 3 || !(values[0] is double availableWidth) || !(values[1] is double labelWidth) || !(values[2] is global::Syrora.OneApp.Module.RemoteControl.Core.Volume.VolumeControlState controlState))
         {
             return null;
         }
 
-        // True only for an Active state whose label takes more than half the width; for example,
+        // True only for a Ready state whose label takes more than half the width; for example,
         // width 100 with label 60 gives true, and label 50 gives false.
-        return controlState == global::Syrora.OneApp.Module.RemoteControl.Core.SoundControl.VolumeControlState.Active && 2 * labelWidth > availableWidth;
+        return controlState == global::Syrora.OneApp.Module.RemoteControl.Core.Volume.VolumeControlState.Ready && 2 * labelWidth > availableWidth;
     }
 
     public object[] ConvertBack(object value, global::System.Type[] targetTypes, object parameter, global::System.Globalization.CultureInfo culture)

@@ -37,7 +37,7 @@ public partial class VolumeControlsContainer : Grid
         ColumnDefinitions = new ColumnDefinitionCollection(
             new ColumnDefinition(GridLength.Star),
             new ColumnDefinition(GridLength.Star));
-        Padding = (Thickness)FindResource("Spacing_m");
+        Padding = (double)FindResource("Spacing_m");
         HorizontalOptions = LayoutOptions.Fill;
         VerticalOptions = LayoutOptions.FillAndExpand;
 
@@ -129,7 +129,7 @@ public partial class VolumeControlsContainer : Grid
         trigger.Conditions.Add(new BindingCondition
         {
             Binding = new Binding($"{side}.State", source: this),
-            Value = VolumeControlState.Connected,
+            Value = VolumeControlState.Ready,
         });
         trigger.Setters.Add(new Setter
         {

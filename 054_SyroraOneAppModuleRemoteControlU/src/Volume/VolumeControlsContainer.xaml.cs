@@ -1,6 +1,6 @@
 using Bindables.Maui;
 using CommunityToolkit.Maui.Core.Extensions;
-using Syrora.OneApp.Extensions;
+// using Syrora.OneApp.Extensions;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume;
 using Syrora.OneApp.Lib.UI.VisualLayer.Animations;
 using Syrora.OneApp.Module.RemoteControl.Core.SoundControl;
@@ -336,8 +336,8 @@ public partial class VolumeControlsContainer : Grid
         // Merging from 28 also gives 100 ms.
         double currentTranslationX = VolumeControlRight.TranslationX;
         (Animation slideAnimation, uint slideDurationMs) = isSplit
-            ? new(new Animation(UpdateTranslation, currentTranslationX, UnmergedDistance, Easing.SinOut), (uint)((double)MergeAnimationDuration * (UnmergedDistance - currentTranslationX) / UnmergedDistance))
-            : new(new Animation(UpdateTranslation, currentTranslationX, 0, Easing.SinOut), (uint)((double)MergeAnimationDuration * currentTranslationX / UnmergedDistance));
+            ? (new Animation(UpdateTranslation, currentTranslationX, UnmergedDistance, Easing.SinOut), (uint)((double)MergeAnimationDuration * (UnmergedDistance - currentTranslationX) / UnmergedDistance))
+            : (new Animation(UpdateTranslation, currentTranslationX, 0, Easing.SinOut), (uint)((double)MergeAnimationDuration * currentTranslationX / UnmergedDistance));
         if (!isSplit)
         {
             // When merging, the right control is hidden only after it has slid back under the left
@@ -455,11 +455,11 @@ public partial class VolumeControlsContainer : Grid
         });
         // These bindings use the inherited binding context rather than Root, so the commands are
         // taken from the VolumeSource context.
-        VolumeControlLeft.SetBinding(VolumeControl.MuteStateChangedCommandProperty, nameof(VolumeSource.ChangeMuteMergedCommand));
-        VolumeControlLeft.SetBinding(VolumeControl.VolumeStateChangedCommandProperty, nameof(VolumeSource.ChangeVolumeMergedCommand));
+        VolumeControlLeft.SetBinding(VolumeControl.MuteStateChangedCommandProperty, nameof(SoundControlViewModel.ChangeMuteMergedCommand));
+        VolumeControlLeft.SetBinding(VolumeControl.VolumeStateChangedCommandProperty, nameof(SoundControlViewModel.ChangeVolumeMergedCommand));
         // In the merged configuration, the left control stands for both ears and shows no side
         // mark.
-        VolumeControlLeft.Side = Lib.InternalFramework.Side.Both;
+        VolumeControlLeft.Side = Lib.InternalFramework.Side.All;
         VolumeControlLeft.Text = "";
     }
 
@@ -490,9 +490,9 @@ public partial class VolumeControlsContainer : Grid
             Source = Root,
             Path = nameof(Left) + '.' + nameof(Left.Volume)
         });
-        VolumeControlLeft.SetBinding(VolumeControl.MuteStateChangedCommandProperty, nameof(VolumeSource.ChangeMuteCommand));
-        VolumeControlLeft.SetBinding(VolumeControl.VolumeStateChangedCommandProperty, nameof(VolumeSource.ChangeVolumeCommand));
-        VolumeControlLeft.Side = Lib.InternalFramework.Side.L;
+        VolumeControlLeft.SetBinding(VolumeControl.MuteStateChangedCommandProperty, nameof(SoundControlViewModel.ChangeMuteCommand));
+        VolumeControlLeft.SetBinding(VolumeControl.VolumeStateChangedCommandProperty, nameof(SoundControlViewModel.ChangeVolumeCommand));
+        VolumeControlLeft.Side = Lib.InternalFramework.Side.Left;
         VolumeControlLeft.Text = Lib.UI.Translations.Strings.Common_LeftHearingAidMark;
     }
 

@@ -17,9 +17,9 @@ public class VolumeSourceTypeToStyleConverter : global::Microsoft.Maui.Controls.
         // never set also yields null, so the target falls back to its default style.
         return value switch
         {
-            global::Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume.VolumeSource.Surroundings => SurroundingsStyle,
+            global::Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume.VolumeSource.Main => SurroundingsStyle,
             global::Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume.VolumeSource.Streaming => StreamingStyle,
-            global::Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume.VolumeSource.Masker => MaskerStyle,
+            global::Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume.VolumeSource.Tinnitus => MaskerStyle,
             _ => null,
         };
     }

@@ -92,7 +92,7 @@ public sealed partial class ConnectivityBottomSheet : Syrora.OneApp.Lib.UI.Visua
         });
         HiIndicators.RowSpacing = (double)FindResource("Spacing_m");
         HiIndicators.Style = (Style)FindResource("MonoVisualStateStyle");
-        HiIndicators.RowDefinitions.Add(new RowDefinition { Height = (GridLength)FindResource("BigIconBottomSheet_Size") });
+        HiIndicators.RowDefinitions.Add(new RowDefinition { Height = (double)FindResource("BigIconBottomSheet_Size") });
         HiIndicators.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
         HiIndicators.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 

@@ -9,7 +9,7 @@ public sealed class TroubleshootingSolutionItemisationToVisibilityConverter : IV
     /// True only for MissingGlobalStreamingSourceHandling. Null or any other solution gives false.
     /// </summary>
     public object Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
-        => (TroubleshootingSolution?)value is TroubleshootingSolution.MissingGlobalStreamingSourceHandling;
+        => (TroubleshootingSolution?)value is TroubleshootingSolution.Follow3Rules;
 
     public object ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)
         => throw new NotSupportedException("One way converter");

@@ -1,4 +1,5 @@
 using System.Globalization;
+using Syrora.OneApp.Lib.UI.AutomationIds;
 using Syrora.OneApp.Module.Contracts.Troubleshooting;
 
 namespace Syrora.OneApp.Module.Troubleshooting.UI.Converters;
@@ -24,31 +25,31 @@ public class TroubleshootingSolutionToAutomationIdConverter : IValueConverter
         // renaming a member does not rename its id.
         string automationId = ((TroubleshootingSolution?)value) switch
         {
-            TroubleshootingSolution.ClearBluetoothCache => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_ClearBluetoothCache_ArrowListElement,
-            TroubleshootingSolution.PairAgainHearingAidsIos => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_PairAgainYourHearingAids_IosArrowListElement,
-            TroubleshootingSolution.PairAgainHearingAidsAndroid => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_PairAgainYourHearingAids_AndroidArrowListElement,
-            TroubleshootingSolution.CheckTheBatteries => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_CheckTheBatteries_ArrowListElement,
-            TroubleshootingSolution.ContactSupport => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_ContactSupport_ArrowListElement,
-            TroubleshootingSolution.TryWithoutHearingAids => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_TryWithoutHearingAids_ArrowListElement,
-            TroubleshootingSolution.Follow3rules => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_Follow3Rules_ArrowListElement,
-            TroubleshootingSolution.TurnOffWiFi => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_TurnOffWiFi_ArrowListElement,
-            TroubleshootingSolution.CheckPhoneUpdates => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_CheckForMobileDeviceUpdates_ArrowListElement,
-            TroubleshootingSolution.RestartHearingAids => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_RestartYourHearingAids_ArrowListElement,
-            TroubleshootingSolution.RestartTheApp => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_RestartTheApp_ArrowListElement,
-            TroubleshootingSolution.RestartMobileDevice => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_RestartYourMobileDevice_ArrowListElement,
-            TroubleshootingSolution.TurnOffAllOtherBluetoothDevices => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_TurnOffAllOtherBluetoothDevices_ArrowListElement,
-            TroubleshootingSolution.TurnOffBluetoothInAllNearbyDevices => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_TurnOffBluetoothInAllNearbyDevices_ArrowListElement,
-            TroubleshootingSolution.TurnOffBluetoothInOtherNearbyPhones => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_TurnOffBluetoothInOtherNearbyPhones_ArrowListElement,
-            TroubleshootingSolution.PlaySound => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_PlaySound_ArrowListElement,
-            TroubleshootingSolution.DisablePhoneSystemSounds => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_DisablePhoneSystemSounds_ArrowListElement,
-            TroubleshootingSolution.PutTvaCloserToHearingAids => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_PutTvaCloserToHearingAids_ArrowListElement,
-            TroubleshootingSolution.CloseApp => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_CloseAppArrow_ListElement,
-            TroubleshootingSolution.PairTvaAgain => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_PairTvaWithHearingAidsAgain_ArrowListElement,
-            TroubleshootingSolution.PutSilentMode => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_PutSilentMode_ArrowListElement,
-            TroubleshootingSolution.ReconnectHearingAids => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_ReconnectHearingAids_ArrowListElement,
-            TroubleshootingSolution.RemovePairingWithOtherDevices => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_RemovePairingWithOtherDevices_ArrowListElement,
-            TroubleshootingSolution.TroubleshootShowOtherBluetoothConnections => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_RemoveOtherBluetoothConnections_ArrowListElement,
-            TroubleshootingSolution.Use1HearingAid => AutomationIdsString.Troubleshooting_TroubleshootingSolutionsGroupPage_Use1HearingAid_ArrowListElement,
+            TroubleshootingSolution.ClearBluetoothCache => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageClearBluetoothCacheArrowListElement,
+            TroubleshootingSolution.PairAgainYourHearingAids_iOS => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPagePairAgainYourHearingAidsIosArrowListElement,
+            TroubleshootingSolution.PairAgainYourHearingAids_Android => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPagePairAgainYourHearingAidsAndroidArrowListElement,
+            TroubleshootingSolution.CheckTheBatteries => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageCheckTheBatteriesArrowListElement,
+            TroubleshootingSolution.ContactSupport => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageContactSupportArrowListElement,
+            TroubleshootingSolution.TryWithoutHearingAids => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageTryWithoutHearingAidsArrowListElement,
+            TroubleshootingSolution.Follow3Rules => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageFollow3RulesArrowListElement,
+            TroubleshootingSolution.TurnOffWiFi => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageTurnOffWiFiArrowListElement,
+            TroubleshootingSolution.CheckForMobileDeviceUpdates => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageCheckForMobileDeviceUpdatesArrowListElement,
+            TroubleshootingSolution.RestartYourHearingAids => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageRestartYourHearingAidsArrowListElement,
+            TroubleshootingSolution.RestartTheApp => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageRestartTheAppArrowListElement,
+            TroubleshootingSolution.RestartYourMobileDevice => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageRestartYourMobileDeviceArrowListElement,
+            TroubleshootingSolution.TurnOffAllOtherBluetoothDevices => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageTurnOffAllOtherBluetoothDevicesArrowListElement,
+            TroubleshootingSolution.TurnOffBluetoothInAllNearbyDevices => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageTurnOffBluetoothInAllNearbyDevicesArrowListElement,
+            TroubleshootingSolution.TurnOffBluetoothInOtherNearbyPhones => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageTurnOffBluetoothInOtherNearbyPhonesArrowListElement,
+            TroubleshootingSolution.PlaySound => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPagePlaySoundArrowListElement,
+            TroubleshootingSolution.DisablePhoneSystemSounds => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageDisablePhoneSystemSoundsArrowListElement,
+            TroubleshootingSolution.PutTvaCloserToHearingAids => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPagePutTvaCloserToHearingAidsArrowListElement,
+            TroubleshootingSolution.CloseApp => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageCloseAppArrowListElement,
+            TroubleshootingSolution.PairTvaWithHearingAidsAgain => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPagePairTvaWithHearingAidsAgainArrowListElement,
+            TroubleshootingSolution.PutSilentMode => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPagePutSilentModeArrowListElement,
+            TroubleshootingSolution.ReconnectHearingAids => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageReconnectHearingAidsArrowListElement,
+            TroubleshootingSolution.RemovePairingWithOtherDevices => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageRemovePairingWithOtherDevicesArrowListElement,
+            TroubleshootingSolution.RemoveOtherBluetoothConnections => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageRemoveOtherBluetoothConnectionsArrowListElement,
+            TroubleshootingSolution.Use1HearingAid => AutomationId.TroubleshootingTroubleshootingSolutionsGroupPageUse1HearingAidArrowListElement,
             _ => throw new ArgumentOutOfRangeException(nameof(value), value, null)
         };
         

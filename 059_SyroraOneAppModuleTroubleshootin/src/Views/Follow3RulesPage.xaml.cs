@@ -9,7 +9,7 @@ public partial class Follow3RulesPage : OneAppContentPage
     /// <summary>
     /// The base page receives the view model before InitializeComponent builds the XAML content.
     /// </summary>
-    public Follow3RulesPage(RestartTheAppViewModel viewModel) : base(viewModel)
+    public Follow3RulesPage(Follow3RulesViewModel viewModel) : base(viewModel)
     {
         InitializeComponent();
     }

@@ -70,7 +70,7 @@ public partial class PairTvaWithHearingAidsPage : OneAppContentPage
         rechargeableAnimation.SetBinding(SKLottieView.SourceProperty, CreateLottieBinding("battery_charge"));
         rechargeableAnimation.Style = (Style)FindResource("HalfScreenAnimationWidthStyle");
         rechargeableAnimation.IsVisible = false;
-        rechargeableAnimation.RepeatConfiguration = AnimationRepeatConfiguration.Infinite;
+        rechargeableAnimation.RepeatConfiguration = AnimationRepeatConfiguration.InfiniteWithRestart;
         rechargeableAnimation.Triggers.Add(CreateBatteryTypeTrigger(typeof(OneAppAnimationView), BatteryType.Rechargeable));
 
         var stepRestartDisposable = new NumberedBodyPoint
@@ -135,7 +135,7 @@ public partial class PairTvaWithHearingAidsPage : OneAppContentPage
             IsVisible = false,
             OrderNumber = "2",
         };
-        stepRestartHearingAids.Triggers.Add(CreateBatteryTypeTrigger(typeof(NumberedBodyPoint), BatteryType.Unknown));
+        stepRestartHearingAids.Triggers.Add(CreateBatteryTypeTrigger(typeof(NumberedBodyPoint), BatteryType.Mixed));
         stepRestartHearingAids.InnerContent = restartContent;
 
         var secondDivider = CreateDivider();
@@ -228,7 +228,7 @@ public partial class PairTvaWithHearingAidsPage : OneAppContentPage
         var animationView = new OneAppAnimationView
         {
             AutomationId = automationId,
-            RepeatConfiguration = AnimationRepeatConfiguration.Infinite,
+            RepeatConfiguration = AnimationRepeatConfiguration.InfiniteWithRestart,
         };
         animationView.SetBinding(SKLottieView.SourceProperty, CreateLottieBinding(lottieSource));
         return animationView;

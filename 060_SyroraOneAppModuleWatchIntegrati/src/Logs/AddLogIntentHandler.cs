@@ -39,9 +39,9 @@ public sealed class AddLogIntentHandler : WatchIntentHandlerBase<AddLogRequest>
             
         switch (requestData.Level)
         {
-            // Verbose falls through to Debug, so verbose messages from the watch are written at
+            // Notice (the lowest level) falls through to Debug, so those messages from the watch are written at
             // debug level.
-            case LogLevel.Verbose:
+            case LogLevel.Notice:
             case LogLevel.Debug: _logger.Debug(LogFormat, messageWithTag);
                 break;
             case LogLevel.Information: _logger.Information(LogFormat, messageWithTag);

@@ -223,7 +223,7 @@ public static class ToWatchStateConverters
             type = WatchProgramType.Tinnitus;
         }
 
-        if (program.ProgramCategory is Lib.Hal.RemoteControl.Contracts.Program.ProgramCategory.Speech or Lib.Hal.RemoteControl.Contracts.Program.ProgramCategory.TVThea)
+        if (program.ProgramCategory is Lib.Hal.RemoteControl.Contracts.Program.ProgramCategory.GenericStreamer or Lib.Hal.RemoteControl.Contracts.Program.ProgramCategory.TelevisionStreamer)
         {
             type = WatchProgramType.Streaming;
         }

@@ -91,7 +91,7 @@ public sealed class WatchIntentDispatcher : IWatchIntentDispatcher
             case IntentType.DisableRemoteMic:
                 var disableRemoteMicIntent = new DisableRemoteMicRequest();
                 return this.upToDisableRemoteMicHandler.TryHandle(disableRemoteMicIntent);
-            case IntentType.RefreshWatchAppState:
+            case IntentType.RequestRefresh:
                 var request = new RefreshWatchAppStateRequest();
                 return this.upToRefreshWatchAppStateHandler.TryHandle(request);
             case IntentType.AddLog:

@@ -1,3 +1,4 @@
+using Syrora.OneApp.Lib.WatchIntegration.Contracts;
 using Syrora.OneApp.Lib.WatchIntegration.Contracts.Volume;
 using Syrora.OneApp.Module.WatchIntegration.Core.Logs;
 using Syrora.OneApp.Module.WatchIntegration.Core.Program;
@@ -17,10 +18,10 @@ namespace Syrora.OneApp.Module.WatchIntegration.Core.WatchIntents
             var programIdParsed = int.TryParse(watchIntent.ProgramId, out var programId);
             if (!programIdParsed)
             {
-                return new ChangeProgramRequest(null);
+                return new ChangeProgramRequest(null, RequestSource.Wearable);
             }
 
-            return new ChangeProgramRequest(programId);
+            return new ChangeProgramRequest(programId, RequestSource.Wearable);
         }
 
         /// <summary>
@@ -42,7 +43,8 @@ namespace Syrora.OneApp.Module.WatchIntegration.Core.WatchIntents
                 watchIntent.ProgramId,
                 watchIntent.VolumeSource,
                 watchIntent.Side,
-                watchIntent.IsMuted
+                watchIntent.IsMuted,
+                RequestSource.Wearable
             );
         }
 

@@ -7,6 +7,7 @@ using Syrora.OneApp.Module.RemoteAssistance.Core.ViewModels;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.PlatformConfiguration;
 using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
+using Application = Microsoft.Maui.Controls.Application;
 
 namespace Syrora.OneApp.Module.RemoteAssistance.UI.Visit;
 

@@ -1,4 +1,4 @@
-using Syrora.OneApp.Lib.UI.Contracts.LogOutHelper;
+// using Syrora.OneApp.Lib.UI.Contracts.LogOutHelper; (unresolvable, unused)
 using Syrora.OneApp.Lib.UI.Core;
 using Syrora.OneApp.Lib.UI.Core.Navigation;
 using Syrora.OneApp.Lib.UI.Core.VisualLayer;

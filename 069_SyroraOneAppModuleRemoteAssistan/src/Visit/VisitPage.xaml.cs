@@ -5,11 +5,16 @@ using System.Runtime.Versioning;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using Syrora.OneApp.Lib.MobileDevice.Contracts;
+using Platform = Syrora.OneApp.Lib.MobileDevice.Contracts.Platform;
+using Application = Microsoft.Maui.Controls.Application;
+using IDeviceInfo = Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceInfo;
 using Syrora.OneApp.Lib.UI.Core.Navigation;
 using Syrora.OneApp.Lib.UI.VisualLayer;
 using Syrora.OneApp.Lib.UI.VisualLayer.Controls;
 using Syrora.OneApp.Lib.UI.VisualLayer.Page;
+#if ANDROID
 using Syrora.OneApp.Lib.UI.VisualLayer.Page.SystemBars;
+#endif
 using Syrora.OneApp.Module.RemoteAssistance.Core.ViewModels;
 using Microsoft.Maui;
 using Microsoft.Maui.ApplicationModel;
@@ -70,7 +75,11 @@ public partial class VisitPage : ReactiveContentPage<VisitViewModel>, INavigatio
 
     if (deviceInfo.GetPlatform() == Platform.Android)
     {
+#if ANDROID
       var statusBarHeight = SystemBars.GetStatusBarHeight();
+#else
+      var statusBarHeight = 0; // the status bar (and its height) is Android's
+#endif
       // Android adds the status bar height plus Spacing_xxl to the top, e.g. 24 + 32 = 56, and
       // Spacing_xxl to the bottom.
       mainLayout.Margin = new Thickness(mainLayout.Margin.Left,
@@ -88,7 +97,7 @@ public partial class VisitPage : ReactiveContentPage<VisitViewModel>, INavigatio
     var navigationType = ScreenInfo.GetNavigationType();
     // Button navigation bars take screen space, so the buttons bar and notifications get extra
     // bottom margin.
-    if (navigationType is SystemNavigationType.ThreeButtonNavigation or SystemNavigationType.TwoButtonNavigation)
+    if (navigationType is SystemNavigationType.NavigationBar)
     {
       buttonsBar.Margin = new Thickness(buttonsBar.Margin.Left,
         buttonsBar.Margin.Top,

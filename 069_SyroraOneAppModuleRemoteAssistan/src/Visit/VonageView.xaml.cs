@@ -1,7 +1,7 @@
 using System;
 using Bindables.Maui;
 using CommunityToolkit.Maui.Core;
-using CommunityToolkit.Maui.Core.Primitives;
+// using CommunityToolkit.Maui.Core.Primitives; (unresolvable, unused)
 using Syrora.OneApp.Lib.InternalFramework;
 using Syrora.OneApp.Lib.UI;
 using Microsoft.Maui.Controls;

@@ -32,6 +32,9 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         Clean = Both,
         User = Both,
         Mixed = Both,
-        Cfg = 8,
+        /// <summary>
+        /// The instrument's configuration (NVRAM): the fitting manager writes effects to "Ram | Cfg", which is Both.
+        /// </summary>
+        Cfg = Nvram,
     }
 }

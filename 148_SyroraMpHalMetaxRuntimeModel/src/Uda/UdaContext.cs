@@ -68,6 +68,22 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Uda
                 return;
             }
 
+            // The HIID writers of a Version property kept in one register vector: (major, minor, revision).
+            if (string.Equals("opVersionVector", methodName, StringComparison.OrdinalIgnoreCase))
+            {
+                var version = (Version)arguments[0];
+                handleAction(new[] { version.Major, version.Minor, Math.Max(version.Build, 0) });
+                return;
+            }
+
+            // The HIID writers of a DateTime property kept in one register vector: (year, month, day).
+            if (string.Equals("opDateTimeVector", methodName, StringComparison.OrdinalIgnoreCase))
+            {
+                var date = (DateTime)arguments[0];
+                handleAction(new[] { date.Year, date.Month, date.Day });
+                return;
+            }
+
             // The HIID readers build a DateTime property from its register vector (year, month, day).
             if (string.Equals("opDateTime", methodName, StringComparison.OrdinalIgnoreCase))
             {

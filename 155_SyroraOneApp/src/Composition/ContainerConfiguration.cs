@@ -5,7 +5,7 @@ using Syrora.OneApp.Lib.Hal.Wrapper;
 using Syrora.OneApp.Lib.InternalFramework.Composition;
 using Syrora.OneApp.Lib.LogPoints.Composition;
 using Syrora.OneApp.Lib.MobileDevice;
-using Syrora.OneApp.Lib.MobileDevice.Composition;
+// using Syrora.OneApp.Lib.MobileDevice.Composition; (no such namespace: MobileDeviceComposition is in Lib.MobileDevice)
 using Syrora.OneApp.Lib.Networking;
 using Syrora.OneApp.Lib.Storage.Composition;
 using Syrora.OneApp.Lib.UI;
@@ -24,16 +24,21 @@ using Syrora.OneApp.Module.Startup.UI;
 using Syrora.OneApp.Module.Troubleshooting.UI;
 using Syrora.OneApp.Module.WFU.UI.Composition;
 using Syrora.OneApp.Module.WatchIntegration.Core;
+#if ANDROID
 using Syrora.OneApp.Platforms.Android.Foreground;
 using Syrora.OneApp.Platforms.Android.Widget.AppState;
 using Syrora.OneApp.Platforms.Android.Widget;
+#endif
 using DryIoc;
 using DryIoc.Microsoft.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.ApplicationModel;
 using Splat;
 using Splat.DryIoc;
+using IContainer = DryIoc.IContainer;
+#if ANDROID
 using Context = Android.Content.Context;
+#endif
 
 namespace Syrora.OneApp.Composition;
 
@@ -43,6 +48,7 @@ namespace Syrora.OneApp.Composition;
 /// </summary>
 public static class ContainerConfiguration
 {
+#if ANDROID
     private static void RegisterForegroundService(IRegistrator registrator)
     {
         // Singleton so its retry subscriptions persist across calls.
@@ -58,6 +64,7 @@ public static class ContainerConfiguration
         registrator.Register<IWidgetStateTracker, WidgetStateTracker>(Reuse.Singleton);
         registrator.Register<IWidgetAppStateDispatcher, WidgetAppStateDispatcher>(Reuse.Singleton);
     }
+#endif
 
     public static DryIocServiceProviderFactory Setup()
     {
@@ -95,9 +102,11 @@ public static class ContainerConfiguration
 
     private static void RegisterPlatformDependencies(IRegistrator registrator)
     {
+#if ANDROID
         RegisterForegroundService(registrator);
         // Context resolves to the application context, never an activity.
         registrator.RegisterDelegate<Context>(() => Platform.AppContext);
+#endif
     }
     
     private static void RegisterLibraries(IRegistrator registrator)

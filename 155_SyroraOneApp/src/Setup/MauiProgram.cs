@@ -29,7 +29,7 @@ using Application = Android.App.Application;
 
 namespace Syrora.OneApp.Setup;
 
-public static class MauiProgram
+public static partial class MauiProgram
 {
     private static IServiceProvider? RegisteredServices => Microsoft.Maui.Controls.Application.Current?.Handler?.MauiContext?.Services;
 

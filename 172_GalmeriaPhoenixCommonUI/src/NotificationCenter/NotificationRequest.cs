@@ -1,6 +1,6 @@
 namespace Galmeria.Phoenix.CommonUI.NotificationCenter
 {
-	using Galmeria.Phoenix.CommonUI.UserMessages;
+	// h12b: no part holds this namespace: using Galmeria.Phoenix.CommonUI.UserMessages;
 
 	public class NotificationRequest
 	{

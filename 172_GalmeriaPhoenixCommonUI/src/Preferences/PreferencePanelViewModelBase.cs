@@ -6,15 +6,15 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Controls;
-using Galmeria.Phoenix.Application.CommonUI.Core.Common;
+// h12b: no part holds this namespace: using Galmeria.Phoenix.Application.CommonUI.Core.Common;
 using Galmeria.Phoenix.Application.ApplicationCore;
-using Galmeria.Phoenix.CommonUI.Themes;
-using Galmeria.Phoenix.CommonUI.UserInterface;
-using Galmeria.Phoenix.CommonUI.Utility;
-using Galmeria.Phoenix.Core.Commands;
-using Galmeria.Phoenix.Core.Services;
-using Galmeria.Phoenix.Config.Contracts;
-using Galmeria.Phoenix.ServiceLocation;
+// h12b: no part holds this namespace: using Galmeria.Phoenix.CommonUI.Themes;
+// h12b: no part holds this namespace: using Galmeria.Phoenix.CommonUI.UserInterface;
+// h12b: no part holds this namespace: using Galmeria.Phoenix.CommonUI.Utility;
+// h12b: no part holds this namespace: using Galmeria.Phoenix.Core.Commands;
+// h12b: no part holds this namespace: using Galmeria.Phoenix.Core.Services;
+// h12b: no part holds this namespace: using Galmeria.Phoenix.Config.Contracts;
+// h12b: no part holds this namespace: using Galmeria.Phoenix.ServiceLocation;
 
 namespace Galmeria.Phoenix.CommonUI.Preferences
 {

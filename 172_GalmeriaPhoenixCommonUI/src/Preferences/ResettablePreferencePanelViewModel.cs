@@ -124,7 +124,7 @@ namespace Galmeria.Phoenix.CommonUI.Preferences
             // Looks up CurrentSettings by each default's key; a key missing from CurrentSettings
             // throws KeyNotFoundException.
             this.IsDifferentFromFactoryDefault = this.FactoryDefaultSettings
-                .Any(c => !this.AreEqual(this.CurrentSettings[c.Key], (dynamic)c.Value));
+                .Any(c => !AreEqual(this.CurrentSettings[c.Key], (dynamic)c.Value));
         }
     }
 }

@@ -15,5 +15,7 @@ public enum StorageScope
     FittingSession,
     HCP,
     Mocks,
-    Custom
+    Custom,
+    User = HCP,
+    Session = FittingSession
 }

@@ -4,6 +4,7 @@ using System.Windows.Threading;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Composition;
+using ITimer = Galmeria.Phoenix.CommonUI.Support.ITimer;
 
 namespace Galmeria.Phoenix.CommonUI.Shell
 {

@@ -37,7 +37,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
 
         private void ValidateDispatcherThread()
         {
-            if (Dispatcher.FromThread(System.Threading.Thread.CurrentThread) == null)
+            if (System.Windows.Threading.Dispatcher.FromThread(System.Threading.Thread.CurrentThread) == null)
             {
                 throw new InvalidOperationException($"There is no Dispatcher for thread {nameof(System.Threading.Thread.CurrentThread.ManagedThreadId)}" +
                     $"='{System.Threading.Thread.CurrentThread.ManagedThreadId}'. Probably this is not UI thread.");

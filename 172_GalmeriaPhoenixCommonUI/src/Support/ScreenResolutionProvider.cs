@@ -27,10 +27,10 @@ namespace Galmeria.Phoenix.CommonUI.Support
         /// Returns the first item MonitorHelper reports for the centre point of the main window.
         /// Returns null when there is no main window yet or the reported size is empty.
         /// </summary>
-        public (int width, int height)? GetScreenResolution()
+        public (int Horizontal, int Vertical)? GetScreenResolution()
         {
             Logging.Info("Getting screen resolution");
-            var window = Application.Current.MainWindow;
+            var window = System.Windows.Application.Current.MainWindow;
 
             if (window == null)
             {
@@ -58,14 +58,14 @@ namespace Galmeria.Phoenix.CommonUI.Support
         /// Divides the resolution by the device scale. For example, 3840 x 2160 at scale 1.5 gives
         /// 2560 x 1440, and 1366 at scale 1.25 gives 1092.8, which truncates to 1092.
         /// </summary>
-        public (int width, int height)? GetEffectiveScreenResolution()
+        public (int Horizontal, int Vertical)? GetEffectiveScreenResolution()
         {
             var screenResolution = GetScreenResolution();
             if (screenResolution == null) return null;
 
             var scaleFactor = GetScreenScale();
-            var width = screenResolution.Value.width / scaleFactor;
-            var height = screenResolution.Value.height / scaleFactor;
+            var width = screenResolution.Value.Horizontal / scaleFactor;
+            var height = screenResolution.Value.Vertical / scaleFactor;
 
             return ((int)width, (int)height);
         }
@@ -74,7 +74,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         {
             Logging?.Info("Getting screen scale");
 
-            var window = Application.Current.MainWindow;
+            var window = System.Windows.Application.Current.MainWindow;
 
             if (window == null)
             {

@@ -14,6 +14,7 @@ using Prism.Events;
 
 namespace Galmeria.Phoenix.Application.RemoteAssistance.SessionFinalization
 {
+    using ToggleState = Galmeria.Phoenix.Application.RemoteAssistance.Toggle.RemoteAssistanceToggleState;
 	/// <summary>
 	/// A new instance is made for each dialog (not a singleton), so the closing lock and state
 	/// belong to one closing.

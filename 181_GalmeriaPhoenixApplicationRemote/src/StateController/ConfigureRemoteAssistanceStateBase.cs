@@ -91,7 +91,7 @@ public abstract class ConfigureRemoteAssistanceStateBase<TState> : IConfigureRem
       RemoteAssistanceStateBase s,
       BusinessTierFacade.RemoteAssistanceConnectionChangedEvent e,
       RemoteAssistanceSessionContext sessionContext,
-      bool isInVisit)
+      bool isInVisit = false)
    {
       if (e.Status.Status == RemoteAssistanceConnectionStatus.HCPReconnecting)
       {

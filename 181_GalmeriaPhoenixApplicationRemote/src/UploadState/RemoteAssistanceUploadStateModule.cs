@@ -243,7 +243,7 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance.UploadState
 
             confirmationService.Value.RequestConfirmation(
                     nameof(SettingsUploadConfirmationView),
-                    options, title, message, isSettingProperty: true, severity: severity);
+                    options, title, message, severity: severity);
         }
 
         private void ClearRemoteAssistanceUploadConfirmationDialogStatus(object? obj)

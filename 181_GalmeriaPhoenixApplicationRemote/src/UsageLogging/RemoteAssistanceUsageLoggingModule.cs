@@ -3,13 +3,14 @@ using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.Application.RemoteAssistance.CloudConnectionStatus;
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
 using Galmeria.Phoenix.Application.RemoteAssistance.UsageLogging.Events;
-using Galmeria.Phoenix.Application.RemoteAssistanceInterface;
+// using Galmeria.Phoenix.Application.RemoteAssistanceInterface; (h11d: no part holds this namespace; nothing used from it)
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Preferences;
 
 namespace Galmeria.Phoenix.Application.RemoteAssistance.UsageLogging
 {
+    using States = Galmeria.Phoenix.Application.RemoteAssistance.StateController.States;
     /// <summary>
     /// Exported as a singleton, so the waiting-room and connect-attempt flags below live for the
     /// whole application run and are shared across all state changes.
@@ -77,7 +78,7 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance.UsageLogging
             bool isTurnedOn = !e.IsRemoteAssistanceOff;
             // Blur is read from preferences at the moment of switching, so the event records the
             // setting in force then, not when the session began.
-            bool isBlurOn = preferenceManager.Value.GetPreference(RemoteAssistanceConstants.FullPathVideoBackgroundBlurEnabled, typeof(bool));
+            bool isBlurOn = (bool)preferenceManager.Value.GetPreference(RemoteAssistanceConstants.FullPathVideoBackgroundBlurEnabled, typeof(bool));
             usageLogging.Value.LogRemoteAssistanceTurnOnOffEvent(isTurnedOn, isBlurOn);
         }
 

@@ -13,7 +13,7 @@ public interface IAvMediaProvider
     ///     This method returns the default communications audio device id and the
     ///     corresponding device name (used in 'Select speakers' dropdown)
     /// </summary>
-    (string Name, string Id) GetDefaultAudioCommunicationDevice();
+    (string DeviceId, string DeviceName) GetDefaultAudioCommunicationDevice();
 
     /// <summary>
     ///     Returns available endpoints with Console/Comms role

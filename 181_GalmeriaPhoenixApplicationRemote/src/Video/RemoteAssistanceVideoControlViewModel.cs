@@ -11,6 +11,7 @@ using Galmeria.Phoenix.CommonUI;
 using Galmeria.RemoteAssistance.CloudSessionInterface;
 
 namespace Galmeria.Phoenix.Application.RemoteAssistance.Video;
+using ConnectionStatus = Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.ConnectionStatus;
 
 [Export(typeof(RemoteAssistanceVideoControlViewModel), IsSingleton = false)]
 public sealed class RemoteAssistanceVideoControlViewModel : NewUiThreadViewModelBase, ILoggable
@@ -193,7 +194,7 @@ public sealed class RemoteAssistanceVideoControlViewModel : NewUiThreadViewModel
             // credentials stay unchanged on error.
             if (!remoteAssistanceStatus.Value.IsOff)
             {
-                notificationService.Value.RequestNotification(null, "String.Ra.Communicator.ConnectionIssue.Video");
+                notificationService.Value.RequestNotification(null, "String.Ra.Communicator.ConnectionIssue.Video", Severity.Warning);
             }
 
             return;

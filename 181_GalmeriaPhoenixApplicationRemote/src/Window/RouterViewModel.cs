@@ -142,7 +142,7 @@ public class RouterViewModel : NewUiThreadViewModelBase
 
     private void ActivateView(string viewName, object viewModelParameters)
     {
-        viewController.Value.ActivateView(viewName, initialViewModelParameters: viewModelParameters);
+        viewController.Value.ActivateView(viewName, null, viewModelParameters);
         lastActivatedView = viewName;
     }
 

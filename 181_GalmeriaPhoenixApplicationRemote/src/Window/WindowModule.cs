@@ -50,7 +50,7 @@ public class WindowModule : Module, IRemoteAssistanceWindowController
     {
         // The state given here reaches RouterViewModel.Initialize, which picks the first screen
         // from it, so it must not be null.
-        viewController.Value.ActivateView(CommunicatorWindowViewName, initialViewModelParameters: remoteAssistanceStateBase);
+        viewController.Value.ActivateView(CommunicatorWindowViewName, null, remoteAssistanceStateBase);
     }
 
     public void Close()

@@ -23,6 +23,10 @@ public enum AzureConnectionStatus
     Connecting = 2,
     Reconnecting = 3,
     Disconnected = 4,
+    Unknown = NotSet,
+    DisconnectingOrNotStarted = 5,
+    RequestedAndFailed = 6,
+    Unstable = 7
 }
 
 /// <summary>
@@ -37,4 +41,7 @@ public enum PhoneConnectionStatus
     Connected = 1,
     Unstable = 2,
     Disconnected = 3,
+    Unknown = NotSet,
+    CommunicationOn = Connected,
+    Connecting = 4
 }

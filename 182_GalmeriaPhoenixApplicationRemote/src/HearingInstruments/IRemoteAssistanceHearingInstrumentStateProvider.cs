@@ -24,4 +24,9 @@ public enum RemoteAssistanceHiConnectionStatus
     Connected,
     NotDetected,
     NotSet,
+    Unknown = NotSet,
+    None = NotSet,
+    Accessible = 3,
+    Inaccessible = 4,
+    Unpaired = 5
 }

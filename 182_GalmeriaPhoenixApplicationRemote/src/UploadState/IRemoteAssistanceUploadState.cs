@@ -37,4 +37,7 @@ public enum UploadRequestStatus
     Accepted,
     Dismissed,
     NotNeeded,
+    Confirmed = Accepted,
+    Canceled = Dismissed,
+    Waiting = 3
 }

@@ -7,4 +7,6 @@ public enum InstrumentConnectionStatusForLogging
 {
     Connected,
     Disconnected,
+    Paired = 2,
+    Unpaired = 3
 }

@@ -60,6 +60,13 @@ namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager
         /// Represents the state of unexpected disconnect from the fitting server.
         /// </summary>
         [EnumMember]
-        ConnectionLost
+        ConnectionLost,
+        HiConnecting = Connecting,
+        NotConnected = Disconnected,
+        NotPresent = NotDetected,
+        ErrorConnect = Error,
+        FittingSystemUpload = Uploading,
+        Synced = 9,
+        NoChange = 10
     }
 }

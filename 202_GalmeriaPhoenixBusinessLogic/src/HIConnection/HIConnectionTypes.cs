@@ -212,8 +212,9 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         LastInstrumentDetected,
         // Detection loop states the hardware-abstraction facade maps from the HAL (h10b).
         NoDetectionLoopRunning = 5, DetectionLoopRunning = 6, DetectionLoopPaused = 7,
-        DetectionComplete = 8,
-        Ongoing = 9
+        // The names the detect manager (211) reads the started and completed states by.
+        DetectionComplete = Completed,
+        Ongoing = Started
     }
 
     /// <summary>

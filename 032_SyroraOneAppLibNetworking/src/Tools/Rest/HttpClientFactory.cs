@@ -14,7 +14,9 @@ internal sealed class HttpClientFactory : IHttpClientFactory
     {
         // The URL string is compared against the client's Uri. SingleOrDefault throws if two
         // cached clients ever match the same address.
-        return _allClients.SingleOrDefault(client => client.BaseAddress != null && client.BaseAddress.Equals(apiUrl) ) ?? CreateHttpClient(apiUrl);
+        // One lookup-or-create at a time: services created on several threads ask for the same address.
+        lock (_allClients)
+            return _allClients.SingleOrDefault(client => client.BaseAddress != null && client.BaseAddress.Equals(apiUrl) ) ?? CreateHttpClient(apiUrl);
         
     }
     

@@ -14,6 +14,13 @@ public sealed partial class BulletBody : Grid
     [BindableProperty(typeof(string), OnPropertyChanged = nameof(OnTextPropertyChanged))]
     public static readonly BindableProperty TextProperty;
 
+    /// <summary>The text as a format (bold parts marked), as BoldFormattedLabel reads it; the same as Text.</summary>
+    [BindableProperty(typeof(string), OnPropertyChanged = nameof(OnTextPropertyChanged))]
+    public static readonly BindableProperty FormatProperty;
+
+    [BindableProperty(typeof(Style), OnPropertyChanged = nameof(OnFormatStylePropertyChanged))]
+    public static readonly BindableProperty FormatStyleProperty;
+
     public BulletBody()
     {
         ColumnDefinitions = new ColumnDefinitionCollection(new ColumnDefinition(GridLength.Auto), new ColumnDefinition(GridLength.Star));
@@ -45,6 +52,14 @@ public sealed partial class BulletBody : Grid
         if (bindable is BulletBody bulletBody && newValue is string text)
         {
             bulletBody._textContent.Format = text;
+        }
+    }
+
+    static void OnFormatStylePropertyChanged(BindableObject bindable, object oldValue, object newValue)
+    {
+        if (bindable is BulletBody bulletBody && newValue is Style style)
+        {
+            bulletBody._textContent.FormatStyle = style;
         }
     }
 }

@@ -41,7 +41,7 @@ public static class AssetNameSelector
 
         // The theme is read at call time, so callers must request the name again after a theme
         // change to get the matching icon.
-        string theme = Application.Current?.RequestedTheme == AppTheme.Dark ? baseName.GetDarkString() : baseName.GetLightString();
+        string theme = Application.Current?.RequestedTheme == AppTheme.Dark ? DarkAppThemeBindingExtension.GetDarkString(baseName) : DarkAppThemeBindingExtension.GetLightString(baseName);
         return $"{theme}{FileExtension}";
     }
 }

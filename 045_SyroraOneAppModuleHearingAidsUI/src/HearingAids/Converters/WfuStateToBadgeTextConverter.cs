@@ -12,9 +12,9 @@ public sealed class WfuStateToBadgeTextConverter : IValueConverter, IMarkupExten
 {
 	public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 	{
-		// Both UpdateIsAvailable and OneUpdateFormat count as an available update.
+		// Both Available and AvailableReady count as an available update.
 		bool hasUpdateAvailable = value is WfuState updateState
-			&& (updateState == WfuState.UpdateIsAvailable || updateState == WfuState.OneUpdateFormat);
+			&& (updateState == WfuState.Available || updateState == WfuState.AvailableReady);
 
 		// The badge shows a fixed count of "1", and an empty string means no badge text.
 		return hasUpdateAvailable ? "1" : string.Empty;

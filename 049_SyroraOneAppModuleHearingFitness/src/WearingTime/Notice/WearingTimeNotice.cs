@@ -58,7 +58,7 @@ public partial class WearingTimeNotice : Lib.UI.VisualLayer.Controls.Notice
     {
         // Only the daily view rewards an increase with the trophy; every longer period uses the
         // success icon. Decreasing and None both fall back to the info icon.
-        if (dateRangeType == DateRangeType.Daily)
+        if (dateRangeType == DateRangeType.Day)
         {
             return noticeType == HearingFitnessNoticeType.Increasing
                 ? TrophyIcon
@@ -77,7 +77,7 @@ public partial class WearingTimeNotice : Lib.UI.VisualLayer.Controls.Notice
         return noticeType switch
         {
             HearingFitnessNoticeType.Increasing => NoticeState.Success,
-            _ => NoticeState.Default,
+            _ => NoticeState.Neutral,
         };
     }
 
@@ -89,28 +89,28 @@ public partial class WearingTimeNotice : Lib.UI.VisualLayer.Controls.Notice
     {
         return dateRangeType switch
         {
-            DateRangeType.Daily => noticeType switch
+            DateRangeType.Day => noticeType switch
             {
                 HearingFitnessNoticeType.None => Strings.HearingFitness_WearTimeNotice_DailyProgressNone,
                 HearingFitnessNoticeType.Decreasing => Strings.HearingFitness_WearTimeNotice_DailyProgressDecreased,
                 HearingFitnessNoticeType.Increasing => Strings.HearingFitness_WearTimeNotice_DailyProgressIncreased,
                 _ => string.Empty
             },
-            DateRangeType.Weekly => noticeType switch
+            DateRangeType.Week => noticeType switch
             {
                 HearingFitnessNoticeType.None => Strings.HearingFitness_WearTimeNotice_WeeklyProgressNone,
                 HearingFitnessNoticeType.Decreasing => Strings.HearingFitness_WearTimeNotice_WeeklyProgressDecreased,
                 HearingFitnessNoticeType.Increasing => Strings.HearingFitness_WearTimeNotice_WeeklyProgressIncreased,
                 _ => string.Empty
             },
-            DateRangeType.Monthly => noticeType switch
+            DateRangeType.Month => noticeType switch
             {
                 HearingFitnessNoticeType.None => Strings.HearingFitness_WearTimeNotice_MonthlyProgressNone,
                 HearingFitnessNoticeType.Decreasing => Strings.HearingFitness_WearTimeNotice_MonthlyProgressDecreased,
                 HearingFitnessNoticeType.Increasing => Strings.HearingFitness_WearTimeNotice_MonthlyProgressIncreased,
                 _ => string.Empty
             },
-            DateRangeType.Yearly => noticeType switch
+            DateRangeType.Year => noticeType switch
             {
                 HearingFitnessNoticeType.None => Strings.HearingFitness_WearTimeNotice_YearlyProgressNone,
                 HearingFitnessNoticeType.Decreasing => Strings.HearingFitness_WearTimeNotice_YearlyProgressDecreased,

@@ -9,7 +9,7 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.AppMessages.HcpLostConnecti
 /// </summary>
 public class HcpNetworkDisconnectedMessage : AppMessage
 {
-    public override AppMessageId Id => AppMessageId.RemoteVisitHcpLostConnection;
+    public override AppMessageId Id => AppMessageId.HcpNetworkDisconnected;
 
     protected override IEnumerable<object> EqualityComponents => DefaultEqualityComponents;
 }

@@ -53,7 +53,7 @@ public sealed class ConsentFlow : IConsentFlow
         }
         else
         {
-            await _navigationService.NavigateToAsync<ConsentViewModel>(NavigationTags.OnboardingTag, isRootPage: true);
+            await _navigationService.NavigateToAsync<ConsentViewModel>(NavigationTags.OnboardingTag);
         }
     }
 

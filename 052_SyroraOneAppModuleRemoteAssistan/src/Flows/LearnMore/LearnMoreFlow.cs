@@ -20,7 +20,7 @@ public sealed class LearnMoreFlow : ILearnMoreFlow
 
     public Task StartAsync()
     {
-        return _navigationService.NavigateToAsync<LearnMoreViewModel>(NavigationTags.LearnMoreTag, isRootPage: true);
+        return _navigationService.NavigateToAsync<LearnMoreViewModel>(NavigationTags.LearnMoreTag);
     }
 
     public Task CloseAsync()

@@ -19,7 +19,7 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.Recovery.Flow
         /// </summary>
         public Task StartAsync()
         {
-            return _navigationService.NavigateToAsync<FittingRecoveryViewModel>(NavigationTags.RecoveryTag, animatedNavigation: true);
+            return _navigationService.NavigateToAsync<FittingRecoveryViewModel>(NavigationTags.RecoveryTag, animated: true);
         }
 
         /// <summary>

@@ -62,10 +62,10 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.RemoteVisit.HiIndicators
             // a change into Unavailable logs no connection event.
             HiConnectionStatus? connectingState = previous switch
             {
-                HIStatusIndicatorMode.ConnectingWithSound when current == HIStatusIndicatorMode.Connected=>
-                    HiConnectionStatus.Connecting,
-                HIStatusIndicatorMode.ConnectingWithSound when current == HIStatusIndicatorMode.Disconnected=>
-                    HiConnectionStatus.FailedConnection,
+                HIStatusIndicatorMode.WarningBlinking when current == HIStatusIndicatorMode.Success=>
+                    HiConnectionStatus.Connected,
+                HIStatusIndicatorMode.WarningBlinking when current == HIStatusIndicatorMode.Disabled=>
+                    HiConnectionStatus.Failed,
                 _ => null
             };
 
@@ -73,9 +73,9 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.RemoteVisit.HiIndicators
             // Unavailable count as failure, and any other next state logs nothing.
             HiUploadStatus? uploadResult = (previous, current) switch
             {
-                (HIStatusIndicatorMode.Syncing, HIStatusIndicatorMode.Connected) => HiUploadStatus.Success,
-                (HIStatusIndicatorMode.Syncing, HIStatusIndicatorMode.Disconnected) or
-                    (HIStatusIndicatorMode.Syncing, HIStatusIndicatorMode.Unavailable) => HiUploadStatus.Failure,
+                (HIStatusIndicatorMode.SuccessBlinking, HIStatusIndicatorMode.Success) => HiUploadStatus.Uploaded,
+                (HIStatusIndicatorMode.SuccessBlinking, HIStatusIndicatorMode.Disabled) or
+                    (HIStatusIndicatorMode.SuccessBlinking, HIStatusIndicatorMode.Error) => HiUploadStatus.Failed,
                 _ => null
             };
 

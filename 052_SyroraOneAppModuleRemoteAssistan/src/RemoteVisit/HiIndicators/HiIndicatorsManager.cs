@@ -4,11 +4,11 @@ using System.Reactive.Subjects;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.Hal.Pairing.Contracts.HiConnection;
 using Syrora.OneApp.Lib.Hal.Pairing.Contracts.HiConnection.Events;
-using Syrora.OneApp.Lib.Hal.RemoteAssistance.Contracts.SessionAggregator;
+// using Syrora.OneApp.Lib.Hal.RemoteAssistance.Contracts.SessionAggregator; (unresolvable, unused)
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.LogPoints.Contracts;
 using Syrora.OneApp.Lib.UI.Core.VisualLayer.HearingAidsStatus;
-using Syrora.OneApp.Module.RemoteAssistance.Core.Factories;
+// using Syrora.OneApp.Module.RemoteAssistance.Core.Factories; (unresolvable, unused)
 using Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Contracts;
 using Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Contracts.ChannelCommunicationEvents.AudiologistConnectionStatus;
 using Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Contracts.ChannelCommunicationEvents.SelectedHearingInstruments;
@@ -26,8 +26,8 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.RemoteVisit.HiIndicators;
 /// </summary>
 internal class HiIndicatorsManager : IHiIndicatorsManager, IDisposable
 {
-  private readonly ISubject<HIStatusIndicatorMode> _leftStateSubject = new BehaviorSubject<HIStatusIndicatorMode>(HIStatusIndicatorMode.Idle);
-  private readonly ISubject<HIStatusIndicatorMode> _rightStateSubject = new BehaviorSubject<HIStatusIndicatorMode>(HIStatusIndicatorMode.Idle);
+  private readonly ISubject<HIStatusIndicatorMode> _leftStateSubject = new BehaviorSubject<HIStatusIndicatorMode>(HIStatusIndicatorMode.Disabled);
+  private readonly ISubject<HIStatusIndicatorMode> _rightStateSubject = new BehaviorSubject<HIStatusIndicatorMode>(HIStatusIndicatorMode.Disabled);
 
   private readonly ICloudCommunicationTracker<SelectedHearingInstrumentsEventData> _cloudHiSessionTracker;
   private readonly IConnectionMonitor _cloudHiConnectionTracker;
@@ -40,8 +40,8 @@ internal class HiIndicatorsManager : IHiIndicatorsManager, IDisposable
   private bool _hasConnectionWithHcp;
   private bool _isBluetoothTurnedOff;
 
-  private HIStatusIndicatorMode _leftStatusByCloud = HIStatusIndicatorMode.Idle;
-  private HIStatusIndicatorMode _rightStatusByCloud = HIStatusIndicatorMode.Idle;
+  private HIStatusIndicatorMode _leftStatusByCloud = HIStatusIndicatorMode.Disabled;
+  private HIStatusIndicatorMode _rightStatusByCloud = HIStatusIndicatorMode.Disabled;
 
   private IDisposable? _cloudHiSessionSubscription;
   private IDisposable? _cloudHiConnectionSubscription;
@@ -85,8 +85,8 @@ internal class HiIndicatorsManager : IHiIndicatorsManager, IDisposable
 
     _bluetoothStateSubscription = _appMessagingCenter.AllMessages
       .Connect()
-      .Filter(message => message.Id == AppMessageId.BluetoothTurnedOff)
-      .Select(_ => _appMessagingCenter.HasMessageWithId(AppMessageId.BluetoothTurnedOff))
+      .Filter(message => message.Id == AppMessageId.BluetoothOff)
+      .Select(_ => _appMessagingCenter.HasMessageWithId(AppMessageId.BluetoothOff))
       .ObserveOn(RxApp.MainThreadScheduler)
       .Subscribe(OnBluetoothStateChanged);
 
@@ -118,8 +118,8 @@ internal class HiIndicatorsManager : IHiIndicatorsManager, IDisposable
   {
     // Idle is pushed before unsubscribing and the subjects are never completed, so later
     // subscribers still get Idle. _isInitialized is reset, which lets Initialize subscribe again.
-    _leftStateSubject.OnNext(HIStatusIndicatorMode.Idle);
-    _rightStateSubject.OnNext(HIStatusIndicatorMode.Idle);
+    _leftStateSubject.OnNext(HIStatusIndicatorMode.Disabled);
+    _rightStateSubject.OnNext(HIStatusIndicatorMode.Disabled);
     _bluetoothStateSubscription?.Dispose();
     _cloudHiSessionSubscription?.Dispose();
     _cloudHiConnectionSubscription?.Dispose();
@@ -135,15 +135,15 @@ internal class HiIndicatorsManager : IHiIndicatorsManager, IDisposable
     
     // While the cloud reports neither side, both sides stay Idle even with Bluetooth off or the
     // professional gone, so Error never shows before any aid is known.
-    if (_leftStatusByCloud == HIStatusIndicatorMode.Idle && _rightStatusByCloud == HIStatusIndicatorMode.Idle)
+    if (_leftStatusByCloud == HIStatusIndicatorMode.Disabled && _rightStatusByCloud == HIStatusIndicatorMode.Disabled)
     {
       _leftStateSubject.OnNext(_leftStatusByCloud);
       _rightStateSubject.OnNext(_rightStatusByCloud);
     }
     else if (!_hasConnectionWithHcp)
     {
-      _leftStateSubject.OnNext(HIStatusIndicatorMode.Idle);
-      _rightStateSubject.OnNext(HIStatusIndicatorMode.Idle);
+      _leftStateSubject.OnNext(HIStatusIndicatorMode.Disabled);
+      _rightStateSubject.OnNext(HIStatusIndicatorMode.Disabled);
     }
     else if (_isBluetoothTurnedOff)
     {
@@ -206,19 +206,19 @@ internal class HiIndicatorsManager : IHiIndicatorsManager, IDisposable
   {
     return programmingState switch
     {
-      Services.Shared.Cloud.Contracts.HearingInstruments.HearingInstrumentProgrammingState.Connected => HIStatusIndicatorMode.Connected,
-      Services.Shared.Cloud.Contracts.HearingInstruments.HearingInstrumentProgrammingState.Connecting => HIStatusIndicatorMode.Connecting,
+      Services.Shared.Cloud.Contracts.HearingInstruments.HearingInstrumentProgrammingState.Connected => HIStatusIndicatorMode.Success,
+      Services.Shared.Cloud.Contracts.HearingInstruments.HearingInstrumentProgrammingState.Connecting => HIStatusIndicatorMode.WarningBlinking,
 
-      Services.Shared.Cloud.Contracts.HearingInstruments.HearingInstrumentProgrammingState.NotDetected => HIStatusIndicatorMode.Idle,
+      Services.Shared.Cloud.Contracts.HearingInstruments.HearingInstrumentProgrammingState.NotDetected => HIStatusIndicatorMode.Disabled,
 
       Services.Shared.Cloud.Contracts.HearingInstruments.HearingInstrumentProgrammingState.Uploading or 
-        Services.Shared.Cloud.Contracts.HearingInstruments.HearingInstrumentProgrammingState.Syncing => HIStatusIndicatorMode.Updating,
+        Services.Shared.Cloud.Contracts.HearingInstruments.HearingInstrumentProgrammingState.Syncing => HIStatusIndicatorMode.SuccessBlinking,
       
       // mapping to UI related states
       Services.Shared.Cloud.Contracts.HearingInstruments.HearingInstrumentProgrammingState.ConnectionLost or 
         Services.Shared.Cloud.Contracts.HearingInstruments.HearingInstrumentProgrammingState.Error => HIStatusIndicatorMode.Error,
-      Services.Shared.Cloud.Contracts.HearingInstruments.HearingInstrumentProgrammingState.Disconnecting => HIStatusIndicatorMode.Connecting,
-      Services.Shared.Cloud.Contracts.HearingInstruments.HearingInstrumentProgrammingState.Disconnected => HIStatusIndicatorMode.Idle,
+      Services.Shared.Cloud.Contracts.HearingInstruments.HearingInstrumentProgrammingState.Disconnecting => HIStatusIndicatorMode.WarningBlinking,
+      Services.Shared.Cloud.Contracts.HearingInstruments.HearingInstrumentProgrammingState.Disconnected => HIStatusIndicatorMode.Disabled,
       _ => null
     };
   }
@@ -231,8 +231,8 @@ internal class HiIndicatorsManager : IHiIndicatorsManager, IDisposable
   {
     return connectionState switch
     {
-      HiDisconnectingEvent => HIStatusIndicatorMode.Connecting,
-      HiDisconnectedEvent => HIStatusIndicatorMode.Idle,
+      HiDisconnectingEvent => HIStatusIndicatorMode.WarningBlinking,
+      HiDisconnectedEvent => HIStatusIndicatorMode.Disabled,
       _ => null
     };
   }

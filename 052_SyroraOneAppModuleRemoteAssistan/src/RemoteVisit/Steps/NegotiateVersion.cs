@@ -28,8 +28,8 @@ internal class NegotiateVersion : INegotiateVersion
         var versionMismatchAsError = _tracker
             .OfType<VersionMismatch>()
             .Select(mismatch => OperationResult<SessionError, VersionNegotiated>.Error(mismatch.HcpHasGreaterVersion
-                ? SessionError.ClientIsTooOld
-                : SessionError.HearingCenterIsTooOld));
+                ? SessionError.MismatchHcpHasGreaterVersion
+                : SessionError.MismatchEuHasGreaterVersion));
 
         var negotiationFailedAsError = _tracker
             .OfType<NegotiationFailed>()

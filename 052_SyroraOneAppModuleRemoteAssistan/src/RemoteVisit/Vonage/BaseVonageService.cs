@@ -10,6 +10,7 @@ using System.Reactive.Threading.Tasks;
 using System.Threading;
 using System.Threading.Tasks;
 using ReactiveUI;
+using Syrora.OneApp.Lib.Diagnostics.Contracts;
 
 namespace Syrora.OneApp.Module.RemoteAssistance.Core.RemoteVisit.Vonage;
 

@@ -3,7 +3,8 @@ using System.Net.NetworkInformation;
 namespace Syrora.OneApp.Module.RemoteControl.Core.Streaming.Devices;
 
 /// <summary>
-/// A streaming device known to both instruments, with the name the user gave it.
+/// A streaming device known to the instruments (a handle per instrument, NoHandle where one does not know it),
+/// with the name the user gave it.
 /// </summary>
 public sealed record StreamingDevice(
     string Name,
@@ -11,4 +12,10 @@ public sealed record StreamingDevice(
     int LeftHiHandle,
     int RightHiHandle,
     bool IsSelected,
-    bool IsLeSupported);
+    bool IsLeSupported)
+{
+    public const int NoHandle = -1;
+
+    /// <summary>Only one instrument of the pair knows the device.</summary>
+    public bool ExistsInOneFromPair => LeftHiHandle == NoHandle || RightHiHandle == NoHandle;
+}

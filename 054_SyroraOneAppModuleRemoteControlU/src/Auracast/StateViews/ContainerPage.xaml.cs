@@ -52,10 +52,10 @@ public sealed partial class ContainerPage : OneAppContentPage, INavigationAware
         return state switch
         {
             AuracastUiState.Connected => new AuracastControlsView(),
-            AuracastUiState.FailedToConnect => new FailedToConnectView(),
+            AuracastUiState.FailedToJoin => new FailedToConnectView(),
             AuracastUiState.Reconnecting => new ReconnectingView(),
-            AuracastUiState.Joining => new JoiningView(),
-            AuracastUiState.BroadcastMuted => new BroadcastMutedView(),
+            AuracastUiState.Connecting => new JoiningView(),
+            AuracastUiState.Paused => new BroadcastMutedView(),
             AuracastUiState.FailedToReconnect => new FailedToReconnectView(),
             _ => new ContentView()
         };

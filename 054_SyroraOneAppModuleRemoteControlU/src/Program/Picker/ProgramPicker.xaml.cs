@@ -5,7 +5,7 @@ using Bindables.Maui;
 using Syrora.OneApp.Lib.Diagnostics.Contracts.PerformanceMeasurement;
 using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program;
 using Syrora.OneApp.Lib.UI.VisualLayer.Animations;
-using Syrora.OneApp.Module.RemoteControl.UI.Program.Picker.Popup;
+// using Syrora.OneApp.Module.RemoteControl.UI.Program.Picker.Popup;
 using Microsoft.Maui.Devices;
 using Mopups.Services;
 using ReactiveUI;
@@ -369,7 +369,7 @@ public partial class ProgramPicker : Grid
         // use the full span.
         translationAnimation.Add(0, 0.6, programNameAnimation);
 
-        AbortAnimation("VisibilityAnimation");
+        this.AbortAnimation("VisibilityAnimation");
         translationAnimation.Commit(
             this,
             "VisibilityAnimation",

@@ -22,6 +22,9 @@ namespace Syrora.OneApp.Module.RemoteControl.UI.Program.Picker;
 /// </summary>
 public sealed partial class ProgramPickerPopup : ReactivePopupPage<ReactiveObject>
 {
+    /// <summary>Opacity of a program row before the appearing animation fades it in.</summary>
+    public const double UnchosenProgramOpacity = 0;
+
     #region Fields
     private const uint OpenCloseAnimationDuration = 600;
 
@@ -160,7 +163,7 @@ public sealed partial class ProgramPickerPopup : ReactivePopupPage<ReactiveObjec
     {
         // Records the start of the appearing animation. Nothing is recorded when no sensor was
         // passed.
-        _displayListSensor?.RecordStep("Popup appearing animation started", SensorExecutionMode.RunAsIs);
+        _displayListSensor?.RecordStep("Popup appearing animation started", SensorExecutionMode.Sequential);
         return base.OnAppearingAnimationBeginAsync();
     }
 
@@ -232,8 +235,8 @@ public sealed partial class ProgramPickerPopup : ReactivePopupPage<ReactiveObjec
                 // Animate item's Opacity from 0 to 1
                 // Each item gets its index proportion of the animation
                 animationContainer.Add(
-                    start: p * i + FrameAppearingAnimationEndPoint,
-                    end: FrameAppearingAnimationEndPoint + p * (i + 1),
+                    beginAt: p * i + FrameAppearingAnimationEndPoint,
+                    finishAt: FrameAppearingAnimationEndPoint + p * (i + 1),
                     animation: new Animation(v => itemToAnimate.Opacity = v, 0, 1));
             }
         }
@@ -283,8 +286,8 @@ public sealed partial class ProgramPickerPopup : ReactivePopupPage<ReactiveObjec
                 // Animate item's Opacity from 1 to 0
                 // Each item gets its index proportion of the animation
                 animationContainer.Add(
-                    start: FrameDisappearingAnimationStartPoint - i * p,
-                    end: FrameDisappearingAnimationStartPoint - (i - 1) * p,
+                    beginAt: FrameDisappearingAnimationStartPoint - i * p,
+                    finishAt: FrameDisappearingAnimationStartPoint - (i - 1) * p,
                     animation: new Animation(v => itemToAnimate.Opacity = v, 1, 0));
             }
         }

@@ -59,7 +59,7 @@ public sealed partial class ProgramPickerTile
         
         switch (e.TouchType)
         {
-            case TouchType.Down:
+            case TouchType.Pressed:
                 // The pressed look is shown only when the command would run. This way a tile whose
                 // change cannot run never looks pressed.
                 if (ChangeProgramCommand?.CanExecute(HearingAidProgram) == true)
@@ -67,7 +67,7 @@ public sealed partial class ProgramPickerTile
                     VisualStateManager.GoToState(this, "Pressed");
                 }
                 break;
-            case TouchType.Up:
+            case TouchType.Released:
                 if (ChangeProgramCommand?.CanExecute(HearingAidProgram) == true)
                 {
                     // The command runs on release, not on touch-down. A touch that ends in Cancel
@@ -77,7 +77,7 @@ public sealed partial class ProgramPickerTile
                 break;
             // Cancel and any other touch type drop the pressed look. They go back to Enabled, the
             // same state the trigger sets for an unselected tile.
-            case TouchType.Cancel:
+            case TouchType.Cancelled:
             default:
                 VisualStateManager.GoToState(this, "Enabled");
                 break; 

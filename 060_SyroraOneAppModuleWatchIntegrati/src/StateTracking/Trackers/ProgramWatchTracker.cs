@@ -64,7 +64,7 @@ public sealed class ProgramWatchTracker : IWatchTracker<WatchProgram>
                 programCategory: model.ProgramCategory,
                 isBoostable: model.IsBoostable,
                 isTinnitus: model.IsTinnitus,
-                programPresence: model.ProgramPresence,
+                presence: model.ProgramPresence,
                 supportsRemoteMic: IsRemoteMicSupported(model));
 
     /// <summary>

@@ -19,10 +19,10 @@ public class ToSingleHiStateConverter : IValueConverter, IMarkupExtension
             {
                 HiRecoveryState.InProgress => HearingAidProcessIndicatorState.InProgress,
                 HiRecoveryState.Success => HearingAidProcessIndicatorState.Success,
-                HiRecoveryState.Error => HearingAidProcessIndicatorState.Error,
-                _ => HearingAidProcessIndicatorState.OnIdle
+                HiRecoveryState.Fail => HearingAidProcessIndicatorState.Failed,
+                _ => HearingAidProcessIndicatorState.None
             }
-            : HearingAidProcessIndicatorState.OnIdle;
+            : HearingAidProcessIndicatorState.None;
     }
 
 

@@ -14,10 +14,10 @@ namespace Syrora.OneApp.Module.RemoteAssistance.UI.Recovery.Models
             // succeeded falls through to success.
             if (state.LeftHiRecoveryState == HiRecoveryState.InProgress ||
                 state.RightHiRecoveryState == HiRecoveryState.InProgress ||
-                state.LeftHiRecoveryState == HiRecoveryState.OnIdle && state.RightHiRecoveryState == HiRecoveryState.OnIdle)
+                state.LeftHiRecoveryState == HiRecoveryState.None && state.RightHiRecoveryState == HiRecoveryState.None)
                 return RecoveryCombinedState.InProgress;
-            if (state.LeftHiRecoveryState == HiRecoveryState.Error ||
-                state.RightHiRecoveryState == HiRecoveryState.Error)
+            if (state.LeftHiRecoveryState == HiRecoveryState.Fail ||
+                state.RightHiRecoveryState == HiRecoveryState.Fail)
                 return RecoveryCombinedState.Fail;
             return RecoveryCombinedState.Success;
         }

@@ -17,12 +17,18 @@ namespace Galmeria.Phoenix.Application.Genie.Composition
     /// <summary>
     /// The brand's registrations: every [Export] of the brand's parts that are in the build (the providers of
     /// this part, the brand's remote-assistance predicates of Galmeria.Phoenix.BrandViews), in the form the
-    /// application's ContainerConfiguration uses.
+    /// application's ContainerConfiguration uses; and the [Export]s of the application's UI assemblies next to the
+    /// program (the common UI and its support, the remote-assistance module), as the business-logic composition registers its own.
     /// </summary>
     public sealed partial class ContainerConfiguration
     {
+        private static readonly string[] ApplicationAssemblies = { "Phoenix.Application.CommonUI*.dll", "Galmeria.Phoenix.Application.RemoteAssistance.dll" };
+
         public void Configure(IRegistrator builder)
         {
+            var folder = System.IO.Path.GetDirectoryName(typeof(ContainerConfiguration).Assembly.Location);
+            Galmeria.Phoenix.BusinessLogic.Composition.ContainerConfiguration.RegisterExports(builder, ApplicationAssemblies
+                .SelectMany(pattern => System.IO.Directory.GetFiles(folder, pattern)).Select(file => System.Reflection.Assembly.Load(System.Reflection.AssemblyName.GetAssemblyName(file))));
             builder.Register(typeof(IPcsConfigurationProvider),
                 DelegateFactory.Of(
                     delegate(IResolverContext r)

@@ -4,6 +4,7 @@ using Galmeria.RemoteAssistance.CloudSessionInterface;
 
 namespace Galmeria.Phoenix.Application.RemoteAssistance.StateController.States
 {
+    using ConnectionStatus = Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.ConnectionStatus;
     public sealed class BeforeVisitState : RemoteAssistanceStateBase
     {
         /// <summary>

@@ -14,7 +14,7 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance.StateController.States
         /// <param name="disconnectStatus">indicates whether we need to disconnect or we have already started to disconnect.</param>
         /// <param name="uiCleanupStatus">indicates status of the UI cleanup</param>
         /// <param name="disconnectGuid">disconnect guid</param>
-        public CleanupState(RemoteServiceDisconnectStatus disconnectStatus, UICleanupStatus uiCleanupStatus, Guid disconnectGuid)
+        public CleanupState(RemoteServiceDisconnectStatus disconnectStatus, UICleanupStatus uiCleanupStatus, Guid disconnectGuid = default)
         {
             // The disconnect status and the UI cleanup status are tracked separately. OffState is
             // reached only when both sides report done, in whichever order the events arrive.

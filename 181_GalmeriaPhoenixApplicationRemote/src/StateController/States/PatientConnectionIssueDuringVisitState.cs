@@ -7,6 +7,7 @@ using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.Application.RemoteAssistance.StateController.States
 {
+    using ConnectionStatus = Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.ConnectionStatus;
     /// <summary>
     /// State entered when the patient's connection drops during a visit; it keeps the session
     /// context so a reconnect can return to VisitState with the same context.

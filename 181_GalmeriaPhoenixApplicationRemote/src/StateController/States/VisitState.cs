@@ -8,6 +8,7 @@ using Galmeria.RemoteAssistance.CloudSessionInterface;
 
 namespace Galmeria.Phoenix.Application.RemoteAssistance.StateController.States
 {
+    using ConnectionStatus = Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.ConnectionStatus;
     /// <summary>
     /// The running visit; a patient who is not Connected moves it to
     /// PatientConnectionIssueDuringVisitState with the same context.

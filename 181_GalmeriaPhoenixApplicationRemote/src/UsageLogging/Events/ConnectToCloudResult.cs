@@ -6,5 +6,7 @@ public enum ConnectToCloudResult
     /// Outcome logged when a cloud connect completes.
     /// </summary>
     Ok,
-    Error
+    Error,
+    Success = Ok,
+    Failure = Error
 }

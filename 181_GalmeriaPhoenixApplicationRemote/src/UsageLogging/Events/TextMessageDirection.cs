@@ -6,5 +6,7 @@ public enum TextMessageDirection
     /// Direction of a chat message.
     /// </summary>
     Sent,
-    Received
+    Received,
+    Outgoing = Sent,
+    Incoming = Received
 }

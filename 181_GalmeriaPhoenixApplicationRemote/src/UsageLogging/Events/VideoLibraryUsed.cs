@@ -6,5 +6,6 @@ public enum VideoLibraryUsed
     /// Which video library was found to be used.
     /// </summary>
     SupportedLibraryNotFound,
-    WebView2
+    WebView2,
+    WindowsMediaPlayer = 2
 }

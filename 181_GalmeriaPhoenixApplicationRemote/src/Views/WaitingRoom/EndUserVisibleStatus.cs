@@ -7,5 +7,7 @@ public enum EndUserVisibleStatus
     /// <summary>
     /// RegionMismatch is shown separately from not connected.
     /// </summary>
-    RegionMismatch
+    RegionMismatch,
+    Online = Connected,
+    Offline = NotConnected
 }

@@ -99,7 +99,7 @@ public sealed class ChartDataSource : IDisposable
         // A null or empty result, or a cancelled load, adds no chunk.
         if (list is { Count: > 0 } && !tokenSource.Token.IsCancellationRequested)
         {
-            var referencePosition = GetReferencePosition(dateRange.DateRangeType, list.Min(x => x.Range.From));
+            var referencePosition = GetReferencePosition(dateRange.DateRangeType, list.Min(x => x.TimeRange.From));
 
             var dataRange = new DataChunk(list, dateRange.Range, dateRange.DateRangeType, referencePosition);
             _chunks.Add(dataRange);

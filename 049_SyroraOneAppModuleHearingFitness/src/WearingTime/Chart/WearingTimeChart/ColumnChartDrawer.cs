@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Bindables.Maui;
-// using Syrora.OneApp.Module.HearingFitness.Core.WearingTime.Chart.WearingTimeChart;
+using Syrora.OneApp.Module.HearingFitness.Core.WearingTime.Chart.ChartBase;
 using Syrora.OneApp.Module.HearingFitness.UI.WearingTime.Chart.ChartBase;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
@@ -21,7 +21,7 @@ public partial class ColumnChartDrawer : Microsoft.Maui.Controls.Element
     {
         foreach (var renderPoint in renderPoints)
         {
-            var wearingTimeDataPoint = renderPoint.DataPoint as WearingTimeChartDataPoint;
+            var wearingTimeDataPoint = renderPoint.DataPoint as ChartDataPoint;
             var xPosition = renderPoint.XPosition.ToChartXPosition(bounds.Width, position);
 
             var yValue = renderPoint.YValue * bounds.Height / topValue;
@@ -42,7 +42,7 @@ public partial class ColumnChartDrawer : Microsoft.Maui.Controls.Element
             canvas.StrokeLineCap = LineCap.Round;
             // Without a wearing-time data point the comparison is false, so the column uses the
             // under-goal colour.
-            canvas.StrokeColor = renderPoint.YValue >= wearingTimeDataPoint?.DailyGoal ? OverGoalColor : UnderGoalColor;
+            canvas.StrokeColor = renderPoint.YValue >= wearingTimeDataPoint?.Goal ? OverGoalColor : UnderGoalColor;
             var y = bounds.Height + bounds.Y;
             // The top is lowered by half the column width so the round cap ends at the value
             // height.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Bindables.Maui;
-// using Syrora.OneApp.Module.HearingFitness.Core.WearingTime.Chart.WearingTimeChart;
+using Syrora.OneApp.Module.HearingFitness.Core.WearingTime.Chart.ChartBase;
 using Syrora.OneApp.Module.HearingFitness.UI.WearingTime.Chart.ChartBase;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
@@ -72,6 +72,6 @@ public partial class DailyGoalLineDrawer : Microsoft.Maui.Controls.Element
     private static double GetDailyGoal(RenderPoint renderPoint)
     {
         // A point that is not a wearing-time data point counts as a goal of 0.
-        return (renderPoint.DataPoint as WearingTimeChartDataPoint)?.DailyGoal ?? 0;
+        return (renderPoint.DataPoint as ChartDataPoint)?.Goal ?? 0;
     }
 }

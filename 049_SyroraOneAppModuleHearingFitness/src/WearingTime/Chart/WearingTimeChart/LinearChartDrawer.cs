@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Bindables.Maui;
-// using Syrora.OneApp.Module.HearingFitness.Core.WearingTime.Chart.WearingTimeChart;
+using Syrora.OneApp.Module.HearingFitness.Core.WearingTime.Chart.ChartBase;
 using Syrora.OneApp.Module.HearingFitness.UI.WearingTime.Chart.ChartBase;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
@@ -34,7 +34,7 @@ public partial class LinearChartDrawer : Microsoft.Maui.Controls.Element
 
         // Points that are not wearing-time data points also drop out here, since the check needs
         // false, not null.
-        var validRenderPoints = renderPoints.Where(x => (x.DataPoint as WearingTimeChartDataPoint)?.Inaccurate == false);
+        var validRenderPoints = renderPoints.Where(x => (x.DataPoint as ChartDataPoint)?.Inaccurate == false);
 
         foreach (var renderPoint in validRenderPoints.OrderBy(x => x.XPosition))
         {

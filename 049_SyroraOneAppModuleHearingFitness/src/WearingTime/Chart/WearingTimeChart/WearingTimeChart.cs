@@ -76,7 +76,7 @@ namespace Syrora.OneApp.Module.HearingFitness.UI.WearingTime.Chart.WearingTimeCh
                 ColumnChartDrawer?.Draw(canvas, bounds, renderPoints, xPosition, topValue);
                 // The daily goal line is drawn only for a one-week range in column mode. Other
                 // ranges show columns without it.
-                if (dateRangeType == DateRangeType.OneWeek)
+                if (dateRangeType == DateRangeType.Week)
                 {
                     DailyGoalLineDrawer?.Draw(canvas, bounds, renderPoints, xPosition, topValue);
                 }

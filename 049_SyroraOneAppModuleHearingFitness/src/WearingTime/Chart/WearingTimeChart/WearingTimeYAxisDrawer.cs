@@ -16,16 +16,16 @@ public class WearingTimeYAxisDrawer :  YAxisDrawer
     /// </summary>
     protected override double GetMaxValue(List<RenderPoint> renderPoints, ChartType chartType, DateRangeType dateRangeType)
     {
-        if (chartType == ChartType.WearingTime && dateRangeType == DateRangeType.Day)
+        if (chartType == ChartType.Column && dateRangeType == DateRangeType.Day)
         {
             var dataPoints = renderPoints
                 .Select(x => x.DataPoint)
-                .OfType<WearingTimeChartDataPoint>()
+                .OfType<ChartDataPoint>()
                 .ToList();
 
             // With no wearing-time points it falls back to the base scale.
             if (dataPoints.Count > 0)
-                return dataPoints.Max(x => Math.Max(x.Value, x.DailyGoal));
+                return dataPoints.Max(x => Math.Max(x.Value, x.Goal));
         }
 
         return base.GetMaxValue(renderPoints, chartType, dateRangeType);

@@ -3,7 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Point = Microsoft.Maui.Graphics.Point;
+using Point = System.Drawing.Point;
 using System.Globalization;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
@@ -11,6 +11,7 @@ using System.Reactive.Subjects;
 using Bindables.Maui;
 using Syrora.OneApp.Lib.Diagnostics.Contracts.PerformanceMeasurement;
 using Syrora.OneApp.Lib.InternalFramework.DateTime;
+using Syrora.OneApp.Module.HearingFitness.Core;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Layouts;

@@ -29,7 +29,7 @@ public class DaysOfTheWeekHeader : CalendarGrid
             // Rotates the list to start on the locale's first day; with Monday (1), column 0 shows
             // Monday and column 6 wraps to Sunday.
             var actualDay = (i + startDay) % DaysInWeek;
-            Add(new Label
+            this.Add(new Label
             {
                 Text = _days[actualDay],
                 HorizontalOptions = LayoutOptions.Center,

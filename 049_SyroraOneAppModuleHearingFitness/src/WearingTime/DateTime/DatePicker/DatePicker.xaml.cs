@@ -7,6 +7,8 @@ using System.Collections.Immutable;
 using System.Globalization;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
+using Microsoft.Maui.Devices;
+using Microsoft.Maui.Layouts;
 
 namespace Syrora.OneApp.Module.HearingFitness.UI.WearingTime.DateTime.DatePicker;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Reactive.Disposables;
+using System.Reactive.Linq;
 using Syrora.OneApp.Lib.UI.Core.Notifications;
 using Syrora.OneApp.Lib.UI.Core.Services;
 
@@ -21,6 +22,30 @@ internal sealed class OngoingVisitNotificationManager : IOngoingVisitNotificatio
         // Kept so Dispose can detach it; removes the notification whenever the app terminates.
         _terminateSubscription =
             appLifetimeEventsSource.Terminated.Subscribe(_ => RemoveNotification());
+    }
+
+    /// <summary>
+    /// Shows the notification with the wearer's current audio state and updates its action whenever
+    /// that state changes, until the notification is removed.
+    /// </summary>
+    public void DisplayNotification(IObservable<bool> euHasAudioObservable)
+    {
+        _audioStateSubscription?.Dispose();
+        var isDisplayed = false;
+        _audioStateSubscription = euHasAudioObservable
+            .DistinctUntilChanged()
+            .Subscribe(euHasAudio =>
+            {
+                var model = new OngoingVisitNotificationModel(euHasAudio);
+                if (isDisplayed)
+                {
+                    _localNotificationService.UpdateNotification(model);
+                    return;
+                }
+
+                _localNotificationService.DisplayNotification(model);
+                isDisplayed = true;
+            });
     }
 
     public void RemoveNotification()

@@ -70,7 +70,7 @@ public partial class HearingAidStatusIndicator : Border
     private void ReloadStyles()
     {
         // Blinks only while changing or searching; every other mode stops it.
-        BlinkingBehavior.IsBlinking = Mode == HIStatusIndicatorMode.Change || Mode == HIStatusIndicatorMode.Searching;
+        BlinkingBehavior.IsBlinking = Mode == HIStatusIndicatorMode.SuccessBlinking || Mode == HIStatusIndicatorMode.WarningBlinking;
 
         SetHidingBehavior();
     }

@@ -2,6 +2,7 @@ using Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteControl.Models;
 using Syrora.OneApp.Lib.LogPoints.Core.BaseEvents;
 using Galmeria.DataDriven.Analytics;
 using Galmeria.DataDriven.Analytics.Base;
+using Syrora.OneApp.Lib.User.Contracts.Consent;
 
 namespace Syrora.OneApp.Lib.LogPoints.Core.Features.RemoteControl.Models;
 
@@ -15,6 +16,16 @@ namespace Syrora.OneApp.Lib.LogPoints.Core.Features.RemoteControl.Models;
 internal sealed class MutedStateChangedEvent : AnonymousHiEvent
 {
     /// <inheritdoc />
+    public MutedStateChangedEvent(IAnonymousConsentDefinition consentDefinition, Side? side, int programId, VolumeType volumeType, bool isMuted,
+        bool isSplitted, bool isBinaural)
+        : base(side, global::Syrora.OneApp.Lib.LogPoints.Core.BaseEvents.EventName.MutedStateChanged, consentDefinition)
+    {
+        IsMerged = GetIsMergedData(isSplitted, isBinaural);
+        ProgramId = programId;
+        IsMuted = isMuted;
+        VolumeType = volumeType;
+    }
+
     public override Version EventVersion => new(2, 0, 0, 0);
 
     /// <summary>

@@ -11,7 +11,7 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Commu
 /// Receives messages for one channel, rejects ones not meant for it, and hands accepted ones to the
 /// subclass.
 /// </summary>
-internal abstract class CloudCommunicationTracker<TCommunicationEventData> : IRemoteAssistanceCloudTransportCallbacks<TCommunicationEventData> where TCommunicationEventData : IChannelEventData
+internal abstract class CloudCommunicationTracker<TCommunicationEventData> : IRemoteAssistanceCloudTransportCallbacks<TCommunicationEventData>, ICloudCommunicationTracker<TCommunicationEventData> where TCommunicationEventData : IChannelEventData
 {
     private readonly ITokenProvider _tokenProvider;
     private readonly string _channelName;

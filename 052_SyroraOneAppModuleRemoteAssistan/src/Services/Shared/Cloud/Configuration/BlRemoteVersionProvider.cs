@@ -6,6 +6,6 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Confi
 
     internal class BlRemoteVersionProvider : IBlRemoteVersionProvider
     {
-        public Range<Version> SupportedVersions { get; } = new Range<Version>(new Version(2, 0, 0, 0), new Version(2, 1, 0, 0));
+        public GALMERIA.RemoteAssistance.Common.Range<Version> SupportedVersions { get; } = new GALMERIA.RemoteAssistance.Common.Range<Version>(new Version(2, 0, 0, 0), new Version(2, 1, 0, 0));
     }
 }

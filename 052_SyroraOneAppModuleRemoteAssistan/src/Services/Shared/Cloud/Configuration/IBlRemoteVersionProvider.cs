@@ -1,5 +1,5 @@
 using System;
-using Galmeria.RemoteAssistance.Common;
+using GALMERIA.RemoteAssistance.Common;
 
 namespace Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Configuration;
 
@@ -8,5 +8,5 @@ internal interface IBlRemoteVersionProvider
     /// <summary>
     /// Range of remote versions accepted.
     /// </summary>
-    Range<Version> SupportedVersions { get; }
+    GALMERIA.RemoteAssistance.Common.Range<Version> SupportedVersions { get; }
 }

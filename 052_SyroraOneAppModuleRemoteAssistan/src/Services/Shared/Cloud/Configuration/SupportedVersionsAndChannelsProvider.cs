@@ -34,15 +34,15 @@ internal class SupportedVersionsAndChannelsProvider : ISupportedVersionsAndChann
     /// </summary>
     /// <param name="providedVersions">Provided version range, may be null.</param>
     /// <returns>Version range.</returns>
-    private Range<Version> MapVersionRange(Lib.InternalFramework.Range<Version>? providedVersions)
+    private GALMERIA.RemoteAssistance.Common.Range<Version> MapVersionRange(System.Range<Version>? providedVersions)
     {
         // A missing HAL range is advertised as an empty range instead of failing construction.
         if (providedVersions == null)
         {
-            return Range<Version>.Empty;
+            return GALMERIA.RemoteAssistance.Common.Range<Version>.Empty;
         }
 
         // From and To are copied as given, with no check that From is not above To.
-        return new Range<Version>(providedVersions.Value.From, providedVersions.Value.To);
+        return new GALMERIA.RemoteAssistance.Common.Range<Version>(providedVersions.Value.From, providedVersions.Value.To);
     }
 }

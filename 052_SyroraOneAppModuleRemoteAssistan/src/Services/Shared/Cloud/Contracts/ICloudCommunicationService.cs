@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 using Syrora.OneApp.Lib.Hal.RemoteAssistance.Contracts.RemoteVisit;
-using Galmeria.RemoteAssistance.Common.Commands;
+// using Galmeria.RemoteAssistance.Common.Commands; (unresolvable, unused)
 
 namespace Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Contracts;
 

@@ -8,7 +8,7 @@ namespace Syrora.OneApp.Module.RemoteAssistance.UI.Visit.Controls.HearingAidsSta
 /// Blinks the attached view's opacity while IsBlinking is true; when IsBlinking is false the view
 /// is left fully opaque.
 /// </summary>
-public class BlinkingBehavior : Behavior<View>
+public partial class BlinkingBehavior : Behavior<View>
 {
     private const int BlinkDurationTime = 1100;
     private const string AnimationKey = "BlinkingAnimation";

@@ -2,6 +2,7 @@ using Syrora.OneApp.Lib.InternalFramework;
 using Microsoft.Maui.Controls;
 using System;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using Microsoft.Maui.ApplicationModel;
 using Math = System.Math;
 

@@ -82,6 +82,10 @@ public static class TimeUtilities
         return result;
     }
 
+    /// <summary>The first day of the week containing <paramref name="date"/>, as the culture starts its weeks.</summary>
+    public static DateOnly FirstDayOfWeek(this DateOnly date, System.Globalization.CultureInfo cultureInfo) =>
+        FirstDayOfWeek(date, (int)cultureInfo.DateTimeFormat.FirstDayOfWeek);
+
     /// <summary>
     /// Calculates the first day of a month containing a given day.
     /// </summary>

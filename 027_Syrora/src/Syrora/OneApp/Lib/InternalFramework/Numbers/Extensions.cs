@@ -53,4 +53,17 @@ public static class Extensions
         // value matches.
         return Comparer<T>.Default.Compare(value, from) >= 0 && Comparer<T>.Default.Compare(value, to) <= 0;
     }
+
+    /// <summary>
+    /// Maps a value linearly from the range from..to onto mapFrom..mapTo.
+    /// </summary>
+    public static float MapToRange(this float value, float from, float to, float mapFrom, float mapTo)
+    {
+        return mapFrom + (value - from) * (mapTo - mapFrom) / (to - from);
+    }
+
+    public static double MapToRange(this double value, double from, double to, double mapFrom, double mapTo)
+    {
+        return mapFrom + (value - from) * (mapTo - mapFrom) / (to - from);
+    }
 }

@@ -30,12 +30,12 @@ internal class
     /// </summary>
     public async Task SendLocalDetectionResultAsync(LocalDetectionResult detectionResult)
     {
-        _logger.LogOperationStarted($"Sending local detection result {detectionResult}",
+        Logger.LogOperationStarted($"Sending local detection result {detectionResult}",
             nameof(SendLocalDetectionResultAsync));
         await SendBlMessage(new RemoteMessage(PayloadTypes.SendHearingInstrumentsDetectionResult,
-            detectionResult.ToString()));
+            detectionResult.ToString()), CancellationToken.None);
         // Reached only when the await completes without throwing.
-        _logger.LogOperationSucceeded("Local detection result has been successfully sent",
+        Logger.LogOperationSucceeded("Local detection result has been successfully sent",
             nameof(SendLocalDetectionResultAsync));
     }
 }

@@ -28,7 +28,7 @@ internal class TextChatService : CloudCommunicationServiceBase, ITextChatMesseng
 
     void OnNext(TextChatEventData obj)
     {
-        this.ChatHistory.Add(new ChatMessage(obj.Message));
+        this.ChatHistory.Add(new ChatMessage(obj.Message, ChatMessageType.Incoming));
     }
     
     public string Draft { get; set; } = string.Empty;
@@ -51,7 +51,7 @@ internal class TextChatService : CloudCommunicationServiceBase, ITextChatMesseng
             await SendBlMessage(new FS.RemoteMessage(PayloadTypes.SendTextChatMessage, message), CancellationToken.None);
             // Own messages are added to the history only after the send completes, so unsent
             // messages never appear.
-            this.ChatHistory.Add(new ChatMessage(message, ChatMessageType.Self));
+            this.ChatHistory.Add(new ChatMessage(message, ChatMessageType.Outgoing));
         }
         catch (OperationCanceledException cancellationException)
         {

@@ -3,7 +3,7 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Contr
 /// <summary>
 /// Common base for every message received over a communication channel.
 /// </summary>
-public abstract class CloudCommunicationEventData
+public abstract class CloudCommunicationEventData : IChannelEventData
 {
     protected CloudCommunicationEventData() { }
 }

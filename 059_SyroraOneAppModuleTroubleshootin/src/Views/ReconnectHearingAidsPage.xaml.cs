@@ -1,0 +1,12 @@
+using Syrora.OneApp.Lib.UI.VisualLayer.Page;
+using Syrora.OneApp.Module.Troubleshooting.Core.ViewModels;
+
+namespace Syrora.OneApp.Module.Troubleshooting.UI.Views;
+
+public partial class ReconnectHearingAidsPage : OneAppContentPage
+{
+    public ReconnectHearingAidsPage(ReconnectHearingAidsViewModel viewModel) : base(viewModel)
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,12 @@
+using Syrora.OneApp.Lib.UI.VisualLayer.Page;
+using Syrora.OneApp.Module.Troubleshooting.Core.ViewModels;
+
+namespace Syrora.OneApp.Module.Troubleshooting.UI.Views;
+
+public partial class UnpairHearingAidsPage : OneAppContentPage
+{
+    public UnpairHearingAidsPage(UnpairHearingAidsViewModel viewModel) : base(viewModel)
+    {
+        InitializeComponent();
+    }
+}

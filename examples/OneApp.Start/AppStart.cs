@@ -1,0 +1,133 @@
+using DryIoc;
+using HearingInstrument.StandIn;
+using MauiPlatformStandIn;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Dispatching;
+using Microsoft.Maui.Hosting;
+using OneAppCloudServices;
+using PhoneBluetoothStandIn;
+using Syrora.MpHal.HardwareAbstractionInterfaces;
+using Syrora.MpHal.MediumService;
+using Syrora.OneApp.Lib.Hal.Session.Contracts;
+using Syrora.OneApp.Setup;
+
+namespace OneApp.Start;
+
+/// <summary>
+/// Starts the app as its host does: MauiProgram.CreateMauiApp(), the host's platform services (here the stand-in
+/// phone: files, Bluetooth, the main thread; the hearing instrument stand-in on a wired medium; the loopback cloud of
+/// app.config), then the App and its window; the window's creation starts the app (OnStart: the startup flow).
+/// </summary>
+public sealed class AppStart : IDisposable
+{
+    /// <summary>The loopback port of app.config's cloud endpoint.</summary>
+    public const int CloudPort = 18417;
+
+    private readonly PhoneDispatcher _mainThread = new();
+
+    public AppStart(string phoneDirectory)
+    {
+        PhonePlatform.Install(phoneDirectory);
+        Environment.SetEnvironmentVariable("HOME", phoneDirectory);
+        // The app writes its log files under the phone's documents folder.
+        Directory.CreateDirectory(Path.Combine(phoneDirectory, "Documents"));
+        DispatcherProvider.SetCurrent(_mainThread);
+        Cloud = new CloudServer(CloudPort, "ccs-example-key", "coredump-example-key");
+        Instrument = new HearingInstrumentDevice();
+
+        MauiApp = MauiProgram.CreateMauiApp();
+        var container = (DryIoc.IContainer)MauiApp.Services;
+        // What the platform composition (Android: 068, 030) gives the app: the phone's Bluetooth, the medium with the
+        // instrument on it and its detection, the stored instrument settings in the app's data folder.
+        Bluetooth = PhoneBluetooth.Install(container);
+        Medium = new HearingInstrumentMediumService(Instrument, "Left");
+        container.RegisterInstance<IMediumService>(Medium, IfAlreadyRegistered.Replace);
+        container.RegisterInstance<IMediumDetection>(new WiredMediumDetection(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.UI.Core.AppThemes.IThemeUpdater>(new PhoneTheme(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceInfo>(new PhoneInfo(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings.IDeviceCalendarSettings>(new PhoneCalendar(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.Diagnostics.Contracts.Firebase.Crashlytics.ICrashlyticsWrapper>(new PhoneCrashReports(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.UI.Core.Notifications.ILocalNotificationService>(NotificationShade, IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.UI.Core.Notifications.ILocalNotificationRequestTracker>(NotificationShade, IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.Diagnostics.Contracts.Firebase.Logger.IFirebaseLoggerConfigurator>(new PhoneAnalytics(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Location.IDeviceCountryProvider>(new PhoneCountry(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.Storage.Contracts.Migration.ILegacyDataManager>(new PhoneLegacyStorage(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Notifications.INotificationPermission>(Notifications, IfAlreadyRegistered.Replace);
+        var settingsApp = new PhoneSettingsApp();
+        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings.IDeviceSettingsLauncher>(settingsApp, IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceSettingsLauncher>(settingsApp, IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationInfo>(new PhoneLocation(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.Networking.Contracts.ExternalLinks.WebLink.IApplicationStoreLinkFacade>(new PhoneAppStore(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.RemoteMicrophone.IRemoteMicrophoneManager>(new PhoneRemoteMicrophone(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Watch.IAppleWatchSessionManager>(new PhoneWatchSession(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Services.ILeAudioFeatureDetector>(new PhoneLeAudio(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.IKeyboardTracker>(new PhoneKeyboard(), IfAlreadyRegistered.Replace);
+        // The remote-assistance cloud hub (in process, stubs/RemoteAssistanceCloudSession) and the phone's video call SDK
+        // (stubs/VonageVideoStandIn), which the platform composition gives the app.
+        container.RegisterMany<Galmeria.RemoteAssistance.CloudSession.RemoteAssistanceCloudSessionImplementation>(Reuse.Singleton);
+        VonageVideoStandIn.VideoStandIn.Register(container);
+        var dataFolder = Path.Combine(phoneDirectory, "hal");
+        Directory.CreateDirectory(dataFolder);
+        container.RegisterDelegate<Syrora.MpHal.ChipService.RemoteAssistance.IHIConfigurationStorage>(r => new Syrora.MpHal.ChipService.RemoteAssistance.SQLiteHIConfigurationStorage(
+            dataFolder, r.Resolve<Syrora.MpHal.LoggingInterface.ILogger<Syrora.MpHal.ChipService.RemoteAssistance.SQLiteHIConfigurationStorage>>()), Reuse.Transient, ifAlreadyRegistered: IfAlreadyRegistered.Replace);
+    }
+
+    public MauiApp MauiApp { get; }
+
+    public CloudServer Cloud { get; }
+
+    public PhoneBluetooth Bluetooth { get; }
+
+    public HearingInstrumentDevice Instrument { get; }
+
+    public HearingInstrumentMediumService Medium { get; }
+
+    internal PhoneNotifications Notifications { get; } = new();
+
+    internal PhoneNotificationShade NotificationShade { get; } = new();
+
+    public Application App { get; private set; }
+
+    public Window Window { get; private set; }
+
+    public ISessionManager SessionManager => MauiApp.Services.GetRequiredService<ISessionManager>();
+
+    /// <summary>Creates the App and its window on the main thread; the window's creation starts the app.</summary>
+    public Task StartAsync() => _mainThread.InvokeAsync(() =>
+    {
+        var mauiContext = new MauiContext(MauiApp.Services);
+        App = (Application)MauiApp.Services.GetRequiredService<IApplication>();
+        App.Handler = new HostApplicationHandler(mauiContext);
+        Window = (Window)((IApplication)App).CreateWindow(new ActivationState(mauiContext));
+        ((IWindow)Window).Created();
+        ((IWindow)Window).Activated();
+        return true;
+    });
+
+    /// <summary>The page on top of the window's navigation stack (read on the main thread).</summary>
+    public Task<Page> CurrentPageAsync() => _mainThread.InvokeAsync(() =>
+        Window.Page is NavigationPage navigation ? navigation.Navigation.NavigationStack.LastOrDefault() : Window.Page);
+
+    /// <summary>Waits until the startup flow has shown a page other than the splash screen; gives it.</summary>
+    public async Task<Page> WaitForFirstPageAsync(TimeSpan timeout)
+    {
+        var until = DateTime.UtcNow + timeout;
+        while (true)
+        {
+            var page = await CurrentPageAsync();
+            if (page != null && page.GetType().Name != "SplashScreenPage")
+                return page;
+            if (DateTime.UtcNow > until)
+                throw new TimeoutException($"The startup flow showed no page after the splash screen within {timeout} (top page: {page?.GetType().Name ?? "none"}).");
+            await Task.Delay(100);
+        }
+    }
+
+    public void Dispose()
+    {
+        (MauiApp.Services as IDisposable)?.Dispose();
+        Cloud.Dispose();
+    }
+}

@@ -1,0 +1,296 @@
+using System.Collections.Concurrent;
+using System.Reactive.Linq;
+using System.Reflection;
+using System.Windows.Input;
+using DryIoc;
+using Galmeria.RemoteAssistance.CloudSession;
+using Galmeria.RemoteAssistance.CloudSessionInterface;
+using Galmeria.RemoteAssistance.CloudTransport;
+using Galmeria.RemoteAssistance.CloudTransportInterface;
+using Galmeria.RemoteAssistance.CloudTransportInterface.Exceptions;
+using Syrora.MpHal.HardwareAbstractionInterfaces;
+using Syrora.OneApp.Lib.UI.Core.VisualLayer.Chat;
+using Mobile.BuildTools.Configuration;
+using Syrora.OneApp.Lib.Hal.Pcs.Contracts;
+using Syrora.OneApp.Lib.Hal.Session.Contracts;
+using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument;
+using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
+using Syrora.OneApp.Lib.InternalFramework;
+using Syrora.OneApp.Lib.UI.Navigation.Extensions;
+using Syrora.OneApp.Lib.User.Contracts.Authentication;
+using Syrora.OneApp.Lib.User.Contracts.Authentication.Token;
+using Syrora.OneApp.Module.RemoteAssistance.Core.Flows;
+using Syrora.OneApp.Module.RemoteAssistance.Core.ViewModels;
+using Syrora.OneApp.Module.RemoteAssistance.UI;
+using VonageVideoStandIn;
+
+namespace OneApp.Modules.Tests;
+
+/// <summary>
+/// Remote assistance (052 core, 069 UI) as its composition joins it, with the HAL wrapper's remote-assistance part (026),
+/// on the in-process cloud stand-ins (session hub, channel relay) and the video call stand-in.
+/// </summary>
+public sealed class RemoteAssistanceJobTests
+{
+    private const string User = "wearer@example.invalid";
+
+    /// <summary>
+    /// Services of parts that cannot run here: the HAL session and its hearing aids' services (026 needs an instrument
+    /// connection), the phone's camera, microphone, battery, notifications and store link (030/036, Android only), the
+    /// remote assistance analytics logger (no implementation in 028) and the modules' entry points. Given as absent
+    /// services (no instrument, no events).
+    /// </summary>
+    private static readonly Type[] NotBuildableHere =
+    {
+        typeof(ISessionManager),
+        typeof(Syrora.OneApp.Lib.Hal.Wrapper.Session.Infrastructure.Setup.IHalSessionConfiguration),
+        typeof(Syrora.OneApp.Lib.Hal.Pairing.Contracts.HiConnection.IConnectionMonitor),
+        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery.IBatteryLevelsTracker),
+        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Battery.IBatteryInfo),
+        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.AudioVideo.ICameraInfo),
+        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.AudioVideo.IMicrophoneInfo),
+        typeof(Syrora.OneApp.Lib.UI.Core.Notifications.ILocalNotificationService),
+        typeof(Syrora.OneApp.Lib.UI.Core.Services.IAppLifetimeEventsSource),
+        typeof(Syrora.OneApp.Lib.Networking.Contracts.ExternalLinks.WebLink.IApplicationStoreLinkFacade),
+        typeof(Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteAssistance.IRemoteAssistanceEventLogger),
+        typeof(Syrora.OneApp.Lib.LogPoints.Contracts.IPrivacyNoticeEventLogger),
+        typeof(Syrora.OneApp.Lib.Hal.RemoteAssistance.Contracts.Recovery.IFittingRecoveryManager),
+        typeof(Syrora.OneApp.Module.Contracts.PairingFlow.IPairingFlowFacade),
+        typeof(Syrora.OneApp.Module.Contracts.Authentication.ISignInFacade),
+        typeof(Syrora.OneApp.Module.Contracts.Authentication.ISignUpFacade),
+        typeof(Syrora.OneApp.Module.Contracts.Troubleshooting.ITroubleshootingFacade),
+        typeof(Syrora.OneApp.Lib.UI.Core.ViewModels.AlertBar.IAlertBarViewModelBuilder),
+    };
+
+    [Fact]
+    public void CompositionRegistersTheRemoteAssistanceScreensWithViewModelsThatResolve()
+    {
+        using var host = new AppHost();
+        Compose(host);
+        var uiAssembly = typeof(RemoteAssistanceComposition).Assembly;
+        var mappings = (ConcurrentDictionary<Type, Type>)typeof(RegistratorViewExtensions)
+            .GetField("ViewViewModelMappings", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
+        var viewModels = mappings.Where(mapping => mapping.Value.Assembly == uiAssembly).Select(mapping => mapping.Key).ToList();
+        try
+        {
+            var failures = new List<string>();
+            foreach (var viewModel in viewModels)
+            {
+                try
+                {
+                    host.Container.Resolve(viewModel);
+                }
+                catch (Exception e)
+                {
+                    failures.Add(viewModel.Name + ": " + e.GetBaseException().Message.Split('\n')[0]);
+                }
+            }
+
+            Assert.True(failures.Count == 0, string.Join("\n", failures));
+            // Welcome, consent, low battery, connect hearing aids, visit, end, chat, four sheets, learn more, recovery.
+            Assert.Equal(13, viewModels.Count);
+        }
+        finally
+        {
+            // The mappings are process-wide: other tests resolve every registered view model in their own container.
+            foreach (var viewModel in viewModels)
+                mappings.TryRemove(viewModel, out _);
+        }
+    }
+
+    [Fact]
+    public async Task WearerJoinsTheVisitAndChatsWithTheProfessional()
+    {
+        using var host = new AppHost();
+        Compose(host);
+        try
+        {
+            await RunVisit(host);
+        }
+        finally
+        {
+            // The view/view model mappings are process-wide: other tests resolve every registered view model.
+            var mappings = (ConcurrentDictionary<Type, Type>)typeof(RegistratorViewExtensions)
+                .GetField("ViewViewModelMappings", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
+            foreach (var viewModel in mappings.Where(m => m.Value.Assembly == typeof(RemoteAssistanceComposition).Assembly).Select(m => m.Key).ToList())
+                mappings.TryRemove(viewModel, out _);
+        }
+    }
+
+    private static async Task RunVisit(AppHost host)
+    {
+        host.StartServices();
+        var clinic = new Clinic();
+        await clinic.JoinAsync(User);
+
+        // The wearer opens the waiting room: the remote session is set up (capability, session id, cloud, versions,
+        // video, remote HAL, channels) and the professional starts the visit once the app's channels answer.
+        await host.Resolve<IVisitFlow>().StartAsync();
+        var visit = Assert.IsType<VisitViewModel>(host.Navigation.Current);
+        await clinic.SendWhenAnsweredAsync("VisitStatus", "ManageVisit", "Started");
+        Assert.Equal(new Version(2, 1), clinic.Negotiated!.BLVersion);
+        Assert.True(visit.IsVisitStarted);
+
+        await clinic.SendWhenAnsweredAsync("TextMessages", "SendTextChatMessage", "Hello, can you hear me?");
+        visit.GoToChatCommand.Execute(null);
+        var chat = Assert.IsType<VisitChatViewModel>(host.Navigation.Current);
+        chat.MessageText = "Yes, loud and clear";
+        chat.SendMessageCommand.Execute(null);
+
+        await Until(() => clinic.Received.Count == 1);
+        Assert.Equal("Yes, loud and clear", clinic.Received.Single());
+        Assert.Equal(new[] { ("Hello, can you hear me?", ChatMessageType.Incoming), ("Yes, loud and clear", ChatMessageType.Outgoing) },
+            chat.Messages.Select(message => (message.Text, message.Type)));
+    }
+
+    private static async Task Until(Func<bool> condition)
+    {
+        for (var i = 0; i < 200 && !condition(); i++)
+            await Task.Delay(50);
+    }
+
+    private static void Compose(AppHost host)
+    {
+        var settings = ((ConfigurationManager)ConfigurationManager.Current).AppSettings;
+        settings["RemoteAssistance_CapabilityName"] = "RemoteAssistance";
+        settings["RemoteAssistance_CapabilityVersion"] = "1.0";
+        settings["HAL_SupportedHearingInstruments"] = "*";
+        host.Cloud.SetCapability("RemoteAssistance",
+            "{\"cloud_url\":\"http://127.0.0.1:1/hub\",\"geodistribution_service_uri\":\"http://127.0.0.1:1/geo\"}");
+
+        RemoteAssistanceComposition.Configure(host.Container);
+        Syrora.OneApp.Lib.Hal.Wrapper.RemoteAssistance.Composition.Register(host.Container);
+        host.Container.RegisterInstance<IHalVersionsProvider>(new ShippedHalVersions());
+        host.Container.RegisterMany<RemoteAssistanceCloudSessionImplementation>(Reuse.Singleton);
+        VideoStandIn.Register(host.Container);
+        host.Container.RegisterInstance<ISessionStateTracker>(new InstrumentSession());
+        host.Container.RegisterInstance<ITokenProvider>(new SignedInWearer(), IfAlreadyRegistered.Replace);
+        host.Container.RegisterInstance<IReleasePackageInstaller>(new InstalledReleasePackages());
+        foreach (var service in NotBuildableHere)
+            host.Container.RegisterInstance(service, AbsentService.Create(service), IfAlreadyRegistered.Replace);
+    }
+
+    /// <summary>
+    /// The professional's side of the visit: joins the session in the cloud as the fitting software does and talks on
+    /// the visit's channels.
+    /// </summary>
+    private sealed class Clinic : IRemoteAssistanceCloudSessionCallbacks, IRemoteAssistanceCloudTransportCallbacks, GALMERIA.RemoteAssistance.Common.ILogger
+    {
+        /// <summary>The visit's channels the fitting software opens.</summary>
+        private static readonly string[] Channels = { "TextMessages", "HearingInstrumentsInfo", "VisitStatus", "DetectedInstruments", "VideoControl", "ConnectionStatus" };
+
+        private readonly RemoteAssistanceCloudSessionImplementation _session = new();
+        private readonly RemoteAssistanceCloudTransportImplementation _transport;
+        private string _sessionId = string.Empty;
+
+        public Clinic() => _transport = new RemoteAssistanceCloudTransportImplementation(this);
+
+        public RemoteAssistanceNegotiatedVersion? Negotiated { get; private set; }
+
+        public ConcurrentQueue<string> Received { get; } = new();
+
+        public async Task JoinAsync(string sessionId)
+        {
+            _sessionId = sessionId;
+            await _session.ConnectAsync(sessionId, Participant.HCP, this,
+                new SupportedVersionsAndChannels(new GALMERIA.RemoteAssistance.Common.Range<Version>(new Version(2, 0), new Version(2, 1)),
+                    new GALMERIA.RemoteAssistance.Common.Range<Version>(new Version(7, 0), new Version(8, 0)),
+                    Channels.Where(channel => channel != "ConnectionStatus").ToList(), new List<string>(), new List<string> { "ConnectionStatus" }, new List<string>(), "FittingSoftware"),
+                "clinic");
+            foreach (var channel in Channels)
+                await _transport.OpenChannelAsync(sessionId, channel, this);
+        }
+
+        /// <summary>Sends once the app's end of the channel is open (the relay refuses while it is not).</summary>
+        public async Task SendWhenAnsweredAsync(string channel, string payloadType, string payload)
+        {
+            for (var attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    await _transport.SendBLMessageAsync(_sessionId, channel, new RemoteMessage(payloadType, payload));
+                    return;
+                }
+                catch (RemoteAssistanceTransportException) when (attempt < 200)
+                {
+                    await Task.Delay(50);
+                }
+            }
+        }
+
+        public Task<RemoteResponse> ReceiveAsync(string remoteAssistanceId, string channelId, RemoteMessage message)
+        {
+            if (channelId == "TextMessages")
+                Received.Enqueue(message.Payload);
+            return Task.FromResult(new RemoteResponse(message.PayloadType, string.Empty));
+        }
+
+        public void ConnectCompleted(string remoteAssistanceId, RemoteAssistanceConnectInfo connectCompleteInfo) { }
+
+        public void ConnectionStateChanged(string remoteAssistanceId, RemoteAssistanceConnectionInfo connectionState) { }
+
+        public void NegotiatedVersionChanged(string remoteAssistanceId, RemoteAssistanceNegotiatedVersion negotiatedVersion) => Negotiated = negotiatedVersion;
+
+        public void MessageSendRespondedWithError(string remoteAssistanceId, SendMessageResponseErrorType errorType) { }
+
+        public void Debug(string message) { }
+
+        public void Error(string message) { }
+
+        public void Error(string message, Exception exception) { }
+
+        public void Fatal(string message) { }
+
+        public void Warn(string message) { }
+
+        public void Warn(string message, Exception exception) { }
+
+        public bool IsDebugEnabled => false;
+
+        public bool IsErrorEnabled => false;
+
+        public bool IsFatalEnabled => false;
+
+        public bool IsWarnEnabled => false;
+
+        public bool IsInfoEnabled => false;
+    }
+
+    /// <summary>
+    /// The HAL's remoting versions as a release carries them (this build stamps no assembly versions, from which the
+    /// HAL reads its own).
+    /// </summary>
+    private sealed class ShippedHalVersions : IHalVersionsProvider
+    {
+        public Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes.HalRemotingVersions GetVersions(Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes.Participant current) =>
+            new() { CurrentVersion = new Version(8, 0), MinimumSupportedRemoteVersion = new Version(6, 0) };
+    }
+
+    /// <summary>The wearer is signed in (the sign-in service, B2C, is not reachable here).</summary>
+    private sealed class SignedInWearer : ITokenProvider
+    {
+        private readonly LoggedUser _user = new(User, "Wearer", "GB");
+
+        public Task<LoggedUser> GetLoggedUserAsync() => Task.FromResult(_user);
+
+        public Task<AuthToken> GetTokenAsync() => Task.FromResult(new AuthToken("token"));
+
+        public Task<bool> IsUserLoggedInAsync() => Task.FromResult(true);
+
+        public Task<UserIdentity> GetUserIdentityAsync() => Task.FromResult<UserIdentity>(null!);
+
+        public Task<string> GetOidAsync() => Task.FromResult("wearer-oid");
+
+        public System.Net.Http.Headers.AuthenticationHeaderValue CreateAuthenticationHeaderValue(AuthToken authToken) => new("Bearer", authToken.Value);
+
+        public LoggedUser GetLoggedUserDetails(AuthToken authToken) => _user;
+
+        public Task RefreshAccessTokenSilently() => Task.CompletedTask;
+    }
+
+    /// <summary>The hearing aids' fitting packages are on the phone (the package service runs in the HAL wrapper).</summary>
+    private sealed class InstalledReleasePackages : IReleasePackageInstaller
+    {
+        public Task<bool> EnsureReleasePackageInstalled(IHearingInstrument hearingInstrument) => Task.FromResult(true);
+    }
+}

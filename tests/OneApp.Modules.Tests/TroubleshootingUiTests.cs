@@ -1,0 +1,139 @@
+using System.Collections.Concurrent;
+using System.Reactive.Threading.Tasks;
+using System.Reflection;
+using System.Windows.Input;
+using DryIoc;
+using Syrora.OneApp.Lib.Hal.Pairing.Contracts;
+using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument.HiGroup;
+using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
+using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.ChangeDetection;
+using Syrora.OneApp.Lib.InternalFramework;
+using Syrora.OneApp.Lib.MobileDevice.Contracts;
+using Syrora.OneApp.Lib.UI.Navigation.Extensions;
+using Syrora.OneApp.Module.Contracts.Troubleshooting;
+using Syrora.OneApp.Module.Troubleshooting.Core;
+using Syrora.OneApp.Module.Troubleshooting.Core.Models;
+using Syrora.OneApp.Module.Troubleshooting.Core.ViewModels;
+using Syrora.OneApp.Module.Troubleshooting.UI;
+
+namespace OneApp.Modules.Tests;
+
+public sealed class TroubleshootingUiTests
+{
+    /// <summary>Services of parts that do not run here: the Android platform (settings, Bluetooth), local notifications.</summary>
+    private static readonly Type[] NotRunningHere =
+    {
+        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Services.ITurnOnBluetoothService),
+        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Permission.IBluetoothPermissionSource),
+        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings.IDeviceSettingsLauncher),
+        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceSettingsLauncher),
+        typeof(Syrora.OneApp.Lib.MobileDevice.Shared.Bluetooth.IBluetoothAdapter),
+        typeof(Syrora.OneApp.Lib.UI.Core.Notifications.ILocalNotificationService),
+    };
+
+    [Fact]
+    public async Task GuidedTroubleshootingLeadsFromTheTopicToItsMostLikelySolutionAndReportsTheRestart()
+    {
+        using var host = TroubleshootingHost(out _);
+        var restarted = false;
+
+        await host.Resolve<ITroubleshootingFacade>().Start(new TroubleshootingParameter(
+            new TroubleshootingNotifications(OnFinishedWithRestartHIsAction: () =>
+            {
+                restarted = true;
+                return Task.CompletedTask;
+            }),
+            TroubleshootingSolution.Root));
+        await Run(Assert.IsType<RootTroubleshootingViewModel>(host.Navigation.Current).GeneralConnectivityCommand);
+        var issue = Assert.IsType<TroubleshootingSolutionsGroupViewModel>(host.Navigation.Current);
+        Assert.Equal(TroubleshootingSolutionsGroup.GeneralConnectivityIssues, issue.IssueDescription);
+        Assert.Equal(TroubleshootingSolution.RestartYourHearingAids, issue.MostLikelySolution!.Solution);
+        Assert.Contains(issue.Solutions!.OtherSolutions, s => s.Solution == TroubleshootingSolution.PairAgainYourHearingAids_Android);
+        await Run(issue.MostLikelySolution.Command);
+        await Run(Assert.IsType<RestartHearingAidsViewModel>(host.Navigation.Current).RestartedCommand);
+
+        Assert.True(restarted);
+        Assert.Null(host.Navigation.Current);
+    }
+
+    [Fact]
+    public async Task GoingBackReturnsToThePreviousStepAndFromTheFirstEndsWithNoAction()
+    {
+        using var host = TroubleshootingHost(out _);
+        var endedWithoutAction = false;
+
+        await host.Resolve<ITroubleshootingFacade>().Start(new TroubleshootingParameter(
+            new TroubleshootingNotifications(OnFinishedWithNoAction: () =>
+            {
+                endedWithoutAction = true;
+                return Task.CompletedTask;
+            }),
+            TroubleshootingSolution.Root));
+        await Run(Assert.IsType<RootTroubleshootingViewModel>(host.Navigation.Current).TvSoundsOffOnCommand);
+        await Run(Assert.IsType<TroubleshootingSolutionsGroupViewModel>(host.Navigation.Current).GoBackCommand);
+
+        Assert.False(endedWithoutAction);
+        await Run(Assert.IsType<RootTroubleshootingViewModel>(host.Navigation.Current).GoBackCommand);
+        Assert.True(endedWithoutAction);
+        Assert.Null(host.Navigation.Current);
+    }
+
+    [Fact]
+    public void TroubleshootingUiCompositionRegistersViewModelsThatResolveFromTheContainer()
+    {
+        using var host = new AppHost(withModuleUi: true);
+        var session = new InstrumentSession(new Instrument(Side.Left, "port-L", new Identification("SN-100", 5, 21), new Firmware(new Version(3, 1))));
+        Syrora.OneApp.Lib.UI.UiComposition.Configure(host.Container);
+        Syrora.OneApp.Lib.MobileDevice.MobileDeviceComposition.Configure(host.Container);
+        Syrora.OneApp.Module.ReusableBlocks.Core.ReusableBlocksCoreComposition.Configure(host.Container);
+        TroubleshootingComposition.Configure(host.Container);
+        host.Container.RegisterInstance<ISessionStateTracker>(session);
+        host.Container.RegisterInstance<IHiChangeDetector>(session);
+        host.Container.RegisterInstance<IDeviceInfo>(new PhoneDeviceInfo());
+        host.Container.RegisterInstance<IPairingManager>(new PairingDevice(session, new InstrumentsGroup(null, null)));
+        foreach (var service in NotRunningHere)
+            host.Container.RegisterInstance(service, AbsentService.Create(service));
+
+        var mappings = (ConcurrentDictionary<Type, Type>)typeof(RegistratorViewExtensions)
+            .GetField("ViewViewModelMappings", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
+        var viewModels = mappings
+            .Where(mapping => mapping.Value.Assembly == typeof(TroubleshootingComposition).Assembly)
+            .Select(mapping => mapping.Key)
+            .ToList();
+        // The page map is process-wide: the other composition tests must not meet these pages in their containers.
+        foreach (var viewModel in viewModels)
+            mappings.TryRemove(viewModel, out _);
+        var failures = new List<string>();
+        foreach (var viewModel in viewModels)
+        {
+            try
+            {
+                Assert.NotNull(host.Container.Resolve(viewModel));
+            }
+            catch (Exception e)
+            {
+                failures.Add(viewModel.Name + ": " + e.GetBaseException().Message.Split('\n')[0]);
+            }
+        }
+
+        Assert.True(failures.Count == 0, string.Join("\n", failures));
+        Assert.Equal(39, viewModels.Count);
+    }
+
+    /// <summary>The troubleshooting core on the app's services, the phone and the paired aid as stand-ins.</summary>
+    private static AppHost TroubleshootingHost(out InstrumentSession session)
+    {
+        var host = new AppHost();
+        session = new InstrumentSession(new Instrument(Side.Left, "port-L", new Identification("SN-100", 5, 21), new Firmware(new Version(3, 1))));
+        Syrora.OneApp.Lib.UI.Core.UICoreComposition.Configure(host.Container);
+        TroubleshootingCoreComposition.Configure(host.Container);
+        host.Container.RegisterInstance<ISessionStateTracker>(session);
+        host.Container.RegisterInstance<IDeviceInfo>(new PhoneDeviceInfo());
+        foreach (var service in NotRunningHere)
+            host.Container.RegisterInstance(service, AbsentService.Create(service));
+        return host;
+    }
+
+    private static Task Run(ICommand command) =>
+        ((ReactiveUI.ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit>)command).Execute().ToTask();
+}

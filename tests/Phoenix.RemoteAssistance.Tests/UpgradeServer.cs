@@ -1,0 +1,102 @@
+using System.Collections.Concurrent;
+using System.IO.Compression;
+using System.Net;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Phoenix.RemoteAssistance.Tests;
+
+/// <summary>
+/// Stand-in for the firmware update service (a server that can't be had here), on loopback: answers the data engine's
+/// POST {base}/{request} with the one package it holds for any device (its info, its zip: a firmware zip with the package
+/// files inside), registers started/ended/failed updates under an update id.
+/// </summary>
+internal sealed class UpgradeServer : IDisposable
+{
+    private readonly HttpListener listener = new HttpListener();
+    private readonly string packageId;
+    private readonly string version;
+    private readonly Dictionary<string, byte[]> files;
+
+    public UpgradeServer(string prefix, string packageId, string version, Dictionary<string, byte[]> files)
+    {
+        this.packageId = packageId;
+        this.version = version;
+        this.files = files;
+        listener.Prefixes.Add(prefix);
+        listener.Start();
+        _ = Task.Run(Serve);
+    }
+
+    /// <summary>The requests in order with the serial number they named.</summary>
+    public ConcurrentQueue<(string Request, string SerialNumber)> Requests { get; } = new();
+
+    private async Task Serve()
+    {
+        while (listener.IsListening)
+        {
+            HttpListenerContext context;
+            try
+            {
+                context = await listener.GetContextAsync();
+            }
+            catch (Exception) when (!listener.IsListening)
+            {
+                return;
+            }
+
+            var request = context.Request.Url!.AbsolutePath.Trim('/').Split('/').Last();
+            var query = JObject.Parse(new StreamReader(context.Request.InputStream).ReadToEnd());
+            Requests.Enqueue((request, (string)query["SerialNumber"]));
+            object answer = request switch
+            {
+                "packageinfo" => new { UpdatePackageUid = packageId, FinalImageVersion = version },
+                "package" => new { UpdatePackageIdentificationData = new { UpdatePackageUid = packageId, FinalImageVersion = version, ReleaseNote = "Fixes" }, ZipData = Zip() },
+                "updatestarted" or "updateended" or "updatefailed" => "update-1",
+                _ => null,
+            };
+            var response = context.Response;
+            if (answer == null)
+            {
+                response.StatusCode = 404;
+            }
+            else
+            {
+                var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer));
+                response.ContentType = "application/json";
+                response.OutputStream.Write(bytes, 0, bytes.Length);
+            }
+
+            response.Close();
+        }
+    }
+
+    private byte[] Zip()
+    {
+        var inner = new MemoryStream();
+        using (var firmware = new ZipArchive(inner, ZipArchiveMode.Create, true))
+        {
+            foreach (var (name, content) in files)
+            {
+                using var stream = firmware.CreateEntry(name).Open();
+                stream.Write(content, 0, content.Length);
+            }
+        }
+
+        var outer = new MemoryStream();
+        using (var package = new ZipArchive(outer, ZipArchiveMode.Create, true))
+        {
+            using var stream = package.CreateEntry(packageId + ".zip").Open();
+            stream.Write(inner.ToArray(), 0, (int)inner.Length);
+        }
+
+        return outer.ToArray();
+    }
+
+    public void Dispose()
+    {
+        listener.Stop();
+        listener.Close();
+    }
+}
