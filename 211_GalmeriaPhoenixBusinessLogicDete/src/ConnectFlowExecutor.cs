@@ -389,8 +389,8 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 
                     // Communication status follows the requested action, not whether the HAL
                     // connection or the later reads succeeded.
-                    connectionState.Left.ConnectionStatus = sideActions.Value(StrictSide.Left) == SideAction.Connect ? InstrumentConnectionStatus.Connected : InstrumentConnectionStatus.Disconnected;
-                    connectionState.Right.ConnectionStatus = sideActions.Value(StrictSide.Right) == SideAction.Connect ? InstrumentConnectionStatus.Connected : InstrumentConnectionStatus.Disconnected;
+                    connectionState.Left?.ConnectionStatus = sideActions.Value(StrictSide.Left) == SideAction.Connect ? InstrumentConnectionStatus.Connected : InstrumentConnectionStatus.Disconnected;
+                    connectionState.Right?.ConnectionStatus = sideActions.Value(StrictSide.Right) == SideAction.Connect ? InstrumentConnectionStatus.Connected : InstrumentConnectionStatus.Disconnected;
                     mcTx.MakeConnectlistCopy();
 
                     this.telririaProgrammerManager.UpdateTelririaProgrammerPropsConnectionLog(tx.Session);

@@ -70,6 +70,11 @@ namespace Galmeria.Phoenix.BusinessLogic.Composition
                     foreach (var serviceType in serviceTypes)
                     {
                         builder.Register(factory, serviceType, export.ServiceName, null, false);
+                        if (export.ServiceName == "Implementation")
+                        {
+                            // The application's cached layers (175) wrap a business service through its "ServiceWrapperForCache" key.
+                            builder.Register(factory, serviceType, "ServiceWrapperForCache", null, false);
+                        }
                         if (export.ServiceName == null)
                         {
                             unnamed.Add(serviceType);

@@ -111,21 +111,21 @@ internal static partial class InstrumentModel
               <views>
                 <view name="ApplicationStagingInfo">
                   <variables>
-                    <variable name="ApplicationId" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="310" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="ApplicationId" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="4060" extent="8" dimensions="" distances="" extents="" prototype="" />
                   </variables>
                 </view>
                 <view name="PlatformVersionInfo">
                   <variables>
-                    <variable name="release_package_major" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="311" extent="8" dimensions="" distances="" extents="" prototype="" />
-                    <variable name="release_package_minor" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="312" extent="8" dimensions="" distances="" extents="" prototype="" />
-                    <variable name="release_package_revision" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="313" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="release_package_major" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="4061" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="release_package_minor" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="4062" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="release_package_revision" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="4063" extent="8" dimensions="" distances="" extents="" prototype="" />
                   </variables>
                 </view>
                 <view name="ModelKeys">
                   <variables>
-                    <variable name="generic_model" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="314" extent="8" dimensions="" distances="" extents="" prototype="" />
-                    <variable name="internal_instrument_model" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="315" extent="8" dimensions="" distances="" extents="" prototype="" />
-                    <variable name="hardware_platform" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="316" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="generic_model" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="4064" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="internal_instrument_model" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="4065" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="hardware_platform" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="4066" extent="8" dimensions="" distances="" extents="" prototype="" />
                   </variables>
                 </view>
                     <view name="FittingSystemData">
@@ -135,7 +135,7 @@ internal static partial class InstrumentModel
                         <variable name="version_revision" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="2" extent="8" dimensions="" distances="" extents="" prototype="" />
                         <variable name="size" kind="primitive" varInfo="#p.u32" convInfo="#p.same" locInfo="#p.fitting" address="4" extent="32" dimensions="" distances="" extents="" prototype="" />
                         <variable name="checksum" kind="primitive" varInfo="#p.u32" convInfo="#p.same" locInfo="#p.fitting" address="8" extent="32" dimensions="" distances="" extents="" prototype="" />
-                        <variable name="data" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="12" extent="2048" dimensions="256" distances="8" extents="8" prototype="" />
+                        <variable name="data" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="12" extent="32000" dimensions="4000" distances="8" extents="8" prototype="" />
                       </variables>
                     </view>
               </views>
@@ -270,16 +270,16 @@ internal static partial class InstrumentModel
                   <variables>
                     <variable name="FittedHIState" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.nvram" address="2" extent="8" dimensions="" distances="" extents="" prototype="" />
                     <variable name="FittingID" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.nvram" address="4" extent="128" dimensions="16" distances="8" extents="8" prototype="" />
-                    <variable name="FittedSide" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="305" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="FittedSide" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="4055" extent="8" dimensions="" distances="" extents="" prototype="" />
                   </variables>
                 </view>
                 <view name="eim_data_xble">
                   <variables>
-                    <variable name="EarPiece" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="300" extent="8" dimensions="" distances="" extents="" prototype="" />
-                    <variable name="Hook" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="301" extent="8" dimensions="" distances="" extents="" prototype="" />
-                    <variable name="Vent" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="302" extent="8" dimensions="" distances="" extents="" prototype="" />
-                    <variable name="Tubing" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="303" extent="8" dimensions="" distances="" extents="" prototype="" />
-                    <variable name="FittingLevelAcoustics" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="304" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="EarPiece" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="4050" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="Hook" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="4051" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="Vent" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="4052" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="Tubing" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="4053" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="FittingLevelAcoustics" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="4054" extent="8" dimensions="" distances="" extents="" prototype="" />
                   </variables>
                 </view>
                 <view name="production_staging_xble">

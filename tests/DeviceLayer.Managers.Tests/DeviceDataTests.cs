@@ -87,10 +87,10 @@ public class DeviceDataTests
 
         // NVRAM file 12: the serialized device data (fitting id first) with its size, and the acoustics from the HIPC
         // configuration (ear piece A, hook B, vent A, tubing B, fitting level A).
-        var file = host.Device.ReadNvramFile(12, 0, 306);
+        var file = host.Device.ReadNvramFile(12, 0, 4056);
         Assert.Equal(data.FittingId.ToByteArray(), file[12..28]);
         Assert.True(file[7] > 28);
-        Assert.Equal(new byte[] { 1, 2, 1, 2, 1, 1 }, file[300..306]);
+        Assert.Equal(new byte[] { 1, 2, 1, 2, 1, 1 }, file[4050..4056]);
         // The fitting is completed (runtime NVRAM fitting state 2) and the device data read back.
         Assert.Equal(2, host.Device.ReadNvramFile(InstrumentModel.RuntimeNvramFile, 3, 1)[0]);
         Assert.Equal(data.FittingId, read.FittingId);

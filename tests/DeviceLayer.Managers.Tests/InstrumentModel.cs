@@ -49,7 +49,7 @@ internal static partial class InstrumentModel
                 <Property Name="FittingDataVersion" Type="Version" KeyRef="K3" Dimensions="[3]" />
                 <Property Name="FittingDataSize" Type="UInt" KeyRef="K3" />
                 <Property Name="FittingDataChecksum" Type="UInt" KeyRef="K3" />
-                <Property Name="FittingData" Type="VectorInt" KeyRef="K3" Dimensions="[256]" />
+                <Property Name="FittingData" Type="VectorInt" KeyRef="K3" Dimensions="[4000]" />
               </HIIDEntry>
               <!-- The product model key (brand, model), the hardware platform configuration (removable speaker, audiological
                    style) and the acoustics the HIPC configuration names (HIPC.EarPiece.A ...), as MpConfig's HIPC conversion reads them. -->
@@ -179,7 +179,7 @@ internal static partial class InstrumentModel
                   <variables>
                     <variable name="FittedHIState" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.runtime" address="2" extent="8" dimensions="" distances="" extents="" prototype="" />
                     <variable name="FittingID" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.runtime" address="4" extent="128" dimensions="16" distances="8" extents="8" prototype="" />
-                    <variable name="FittedSide" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="305" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="FittedSide" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="4055" extent="8" dimensions="" distances="" extents="" prototype="" />
                   </variables>
                 </view>
               </views>
@@ -441,7 +441,7 @@ internal static partial class InstrumentModel
         instrument.WriteNvramFile(13, 10, [1, 1]);
         instrument.WriteNvramFile(13, 13, [3, 1, 0]);
         instrument.WriteNvramFile(13, 28, [1, 0, 0, 0, 0, 0x07, 0xE4, 0, 1, 0, 1, 0, .. BitConverter.GetBytes(serial + 1).Reverse(), 1, 0, 0]);
-        instrument.WriteNvramFile(12, 305, [1]);
+        instrument.WriteNvramFile(12, 4055, [1]);
         instrument.WriteNvramFile(6, 0, [1, 0, 0, 0, 0, 0, 0, 0, 1]);
         // The model keys: generic model 7, internal instrument model 101, hardware platform 3.
         instrument.WriteNvramFile(11, 0, [7, 101, 3]);

@@ -74,4 +74,40 @@ public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
 
         Assert.True(failures.Count == 0, $"{viewModels.Count - failures.Count} of {viewModels.Count} view models resolve:\n{string.Join("\n", failures)}");
     }
+
+    /// <summary>The pages of <see cref="InsideARunningFirmwareUpdate"/>: each builds its view model from the running update's flow context.</summary>
+    private static readonly string[] PagesInsideARunningFirmwareUpdate =
+    {
+        "Syrora.OneApp.Module.WFU.UI.Views.UpdateAvailablePage",
+        "Syrora.OneApp.Module.WFU.UI.Views.UpdateSuccessPage",
+    };
+
+    [Fact]
+    public async Task EveryPageTheModulesRegisterResolves()
+    {
+        await app.Start.WaitForFirstPageAsync(TimeSpan.FromSeconds(60));
+        var container = (DryIoc.IContainer)app.Start.MauiApp.Services;
+        var pages = container.GetServiceRegistrations().Select(r => r.ServiceType)
+            .Where(t => typeof(Microsoft.Maui.Controls.VisualElement).IsAssignableFrom(t) && t.Namespace!.StartsWith("Syrora.OneApp.Module.") && !PagesInsideARunningFirmwareUpdate.Contains(t.FullName))
+            .Distinct().ToList();
+        // pages are built on the main thread, as the app's navigation builds them
+        var failures = await app.Start.App.Dispatcher.DispatchAsync(() =>
+        {
+            var failed = new List<string>();
+            foreach (var page in pages)
+            {
+                try
+                {
+                    Assert.IsType(page, container.Resolve(page, DryIoc.IfUnresolved.Throw));
+                }
+                catch (Exception e)
+                {
+                    failed.Add($"{page.FullName}: {e.GetBaseException().Message}\n{e.GetBaseException().StackTrace}");
+                }
+            }
+            return failed;
+        });
+
+        Assert.True(failures.Count == 0, $"{pages.Count - failures.Count} of {pages.Count} pages resolve:\n{string.Join("\n", failures)}");
+    }
 }

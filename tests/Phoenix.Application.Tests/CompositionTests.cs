@@ -15,91 +15,10 @@ namespace Phoenix.Application.Tests;
 [Collection("Start")]
 public class CompositionTests
 {
-    /// <summary>
-    /// A service the start's container gets from outside the application layer and the compositions this test runs: the
-    /// business-logic managers the business-logic composition cannot build here (their parts or imports are not in the
-    /// build: the detect/connect manager, the measurement data engine, the office; the device layer's Windows composition),
-    /// the configuration database (product data, not shipped) and the WPF user interface (not built here). Not connected:
-    /// any call fails.
-    /// </summary>
-    public class NotConnected : DispatchProxy
-    {
-        protected override object Invoke(MethodInfo targetMethod, object[] args) =>
-            throw new InvalidOperationException(targetMethod.DeclaringType!.Name + "." + targetMethod.Name + " is not connected");
-    }
-
-    private static readonly Type[] Outside =
-    {
-        typeof(Syrora.MpConfig.IQueryVariabilityModel),
-        typeof(Syrora.MpConfig.IQueryHipcModel),
-        typeof(Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.IInstrumentSelectionManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.ITelririaProgrammerManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.ICommunicationMediumDetectionManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.TinnitusManager.ITinnitusManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.Office.IOfficeSessionManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.Office.IOfficeClientManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.MemoryDataManager.IMemoryDataManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.ClientManager.IClinicalDataManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.BusinessLogicOrchestrator.IBusinessLogicOrchestrator),
-        typeof(Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingManager.ICoreDumpFlowProcessor),
-        typeof(ILocalizationTextProvider),
-        typeof(IAudiogramConfirmationService),
-        typeof(IOfficeEventHandler),
-        typeof(IViewController),
-        typeof(IInsituConfirmationService),
-        typeof(Galmeria.Phoenix.BusinessLogic.Office.IOfficeSystemManager),
-        // The WPF side of the application's modules (174's fitting support, 172's app configuration, 181's connection status,
-        // installation id and tinnitus acknowledgement: their net10.0-windows builds).
-        typeof(Galmeria.Phoenix.CommonUI.IProvideFittingSession),
-        typeof(Galmeria.Phoenix.CommonUI.Shell.IAppConfiguration),
-        typeof(Galmeria.Phoenix.Application.RemoteAssistance.ConnectionStatus.IRemoteAssistanceConnectionStatus),
-        typeof(Galmeria.Phoenix.Application.RemoteAssistance.InstallationId.IRemoteAssistanceInstallationIdProvider),
-        typeof(Galmeria.Phoenix.Application.RemoteAssistance.Acknowledgements.IRemoteAssistanceTinnitusAcknowledgement),
-    };
-
-    internal static object NotConnectedOf(Type type) =>
-        typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!.MakeGenericMethod(type, typeof(NotConnected)).Invoke(null, null)!;
-
-    /// <summary>The start's registrations with the outside services not connected, and the service locator set.</summary>
-    internal static IContainer Compose()
-    {
-        // The registrations ContainerBuilder runs, in its order: the bootstrapper's (Prism, bootstrapper services), the
-        // configuration's, the business logic's (its [Export]s and the cloud transport), the hardware abstraction's, the
-        // device layer's (its shared part; the Windows parts are not in this net10.0 test), the emulation and extension
-        // compositions, the application's, the brand's; then the service collection is populated into the container.
-        var container = new Container().WithDependencyInjectionAdapter();
-        var registrator = (IRegistrator)container;
-        var serviceCollection = new ServiceCollection();
-        new Galmeria.Phoenix.Application.Bootstrapper.Composition.ContainerConfiguration().Configure(registrator);
-        new Galmeria.Phoenix.Common.Composition.Windows.ContainerConfiguration().Configure(serviceCollection);
-        new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(serviceCollection);
-        Syrora.MpConfig.Composition.ContainerConfiguration.Configure(serviceCollection);
-        new Galmeria.Phoenix.BusinessLogic.Composition.ContainerConfiguration().Configure(registrator);
-        new Galmeria.Phoenix.BusinessLogic.Composition.CloudTransportExportsProvider().RegisterExports(registrator);
-        new Galmeria.Phoenix.HardwareAbstraction.Composition.ContainerConfiguration().Configure(registrator);
-        // The device layer's Windows composition runs its Windows parts, then this shared one.
-        new Syrora.MpHal.Composition.Common.ContainerConfiguration().Configure(serviceCollection);
-        Syrora.MpHal.Composition.Common.Extensions.EmulationComposition.Composition.Configure(serviceCollection);
-        new Syrora.MpHal.Composition.Extensions.ContainerConfiguration().Configure(serviceCollection);
-        new Galmeria.Phoenix.Application.Composition.ContainerConfiguration().Configure(registrator);
-        new GenieCompositionExportProvider().RegisterExports(registrator);
-        container.Populate(serviceCollection);
-        foreach (var type in Outside)
-        {
-            container.RegisterInstance(type, NotConnectedOf(type), IfAlreadyRegistered.Replace);
-        }
-        container.RegisterInstance(typeof(Galmeria.Phoenix.BusinessLogic.SessionManager.ISessionManager),
-            NotConnectedOf(typeof(Galmeria.Phoenix.BusinessLogic.SessionManager.ISessionManager)), serviceKey: "ServiceWrapperForCache");
-        // As DryIocBootstrapper.ConfigureServiceLocator.
-        var serviceLocator = container.Resolve<IServiceLocator>();
-        ServiceLocator.SetLocatorProvider(() => serviceLocator);
-        return container;
-    }
-
     [Fact]
     public void TheStartsRegistrationComposesTheBusinessTierFacadeWhoseModuleRegistersTheBusinessCommands()
     {
-        var container = Compose();
+        var container = StartComposition.Compose();
         try
         {
 
@@ -116,9 +35,9 @@ public class CompositionTests
             var facadeModule = modules.OfType<BusinessTierFacadeModule>().Single();
             // The business-logic composition supplies the managers of the business-logic parts in the build, built with
             // their imports (the action queue, the application's event broker chain).
-            Assert.IsNotAssignableFrom<NotConnected>(container.Resolve<Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.Cros.ICROSManager>());
-            Assert.IsNotAssignableFrom<NotConnected>(container.Resolve<Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager.IFeedbackMeasurementManager>());
-            Assert.IsNotAssignableFrom<NotConnected>(container.Resolve<Galmeria.Phoenix.BusinessLogic.ActionQueue.IActionQueue>());
+            Assert.IsNotAssignableFrom<StartComposition.NotConnected>(container.Resolve<Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.Cros.ICROSManager>());
+            Assert.IsNotAssignableFrom<StartComposition.NotConnected>(container.Resolve<Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager.IFeedbackMeasurementManager>());
+            Assert.IsNotAssignableFrom<StartComposition.NotConnected>(container.Resolve<Galmeria.Phoenix.BusinessLogic.ActionQueue.IActionQueue>());
             Assert.Same(facadeModule, container.Resolve<ICacheBroker>("BusinessTierFacadeCache"));
             facadeModule.Initialize();
             var commands = container.Resolve<ICommandCatalog>();
@@ -153,7 +72,7 @@ public class CompositionTests
     [Fact]
     public void TheOfficeConnectionCheckReportsAnOfficeThatNoLongerAnswersAsDisconnected()
     {
-        var container = Compose();
+        var container = StartComposition.Compose();
         try
         {
             container.Resolve<IEnumerable<IPhoenixModule>>().OfType<BusinessTierFacadeModule>().Single().Initialize();

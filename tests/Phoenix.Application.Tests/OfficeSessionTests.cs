@@ -55,7 +55,7 @@ public class OfficeSessionTests
 
     private static object NotConnectedOf(Type type) =>
         typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!
-            .MakeGenericMethod(type, typeof(CompositionTests.NotConnected)).Invoke(null, null)!;
+            .MakeGenericMethod(type, typeof(StartComposition.NotConnected)).Invoke(null, null)!;
 
     /// <summary>The start's registrations (ContainerBuilder's order), the outside services not connected.</summary>
     private static IContainer Compose()
@@ -112,10 +112,10 @@ public class OfficeSessionTests
             var client = container.Resolve<IOfficeClientManager>().AddClient(connection,
                 new OfficeClientData { Summary = new OfficeClientSummary { FirstName = "Ada", LastName = "Lovelace", BirthDate = new DateTime(1960, 12, 10) } });
 
-            // The business logic's session manager, as its composition exports it: a fitting session for the client (its
+            // The program's session manager (175's cached layer over the business logic's): a fitting session for the client (its
             // clinical data as the client's loading leaves them), saved to the office, and loaded into a new fitting
             // session from the office session it was saved as.
-            var sessionManager = container.Resolve<ISessionManager>("Implementation");
+            var sessionManager = container.Resolve<ISessionManager>();
             var sessionStorage = container.Resolve<ISessionStorage>();
             sessionManager.StartFittingSession("fitting", connection.ToString(), "1.0.0");
             using (var transaction = sessionStorage.GetSessionForWrite("fitting"))

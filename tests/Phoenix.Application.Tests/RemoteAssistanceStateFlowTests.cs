@@ -98,7 +98,7 @@ public class RemoteAssistanceStateFlowTests
         }
         configuration.Save(ConfigurationSaveMode.Modified);
         ConfigurationManager.RefreshSection("appSettings");
-        var container = CompositionTests.Compose();
+        var container = StartComposition.Compose();
         var address = container.Resolve<ICcsConfigurationProvider>().GetCcsEnvironmentConfiguration().Element("Url")!.Value;
         using var ccs = Serve(address);
         using var signIn = new SignInService(IPAddress.Loopback, User, Password, "['HCP']");

@@ -25,6 +25,103 @@ public class DetectConnectTests
         Assert.NotNull(instrument.HipcConfiguration);
     }
 
+    [Fact]
+    public async Task TheDetectedHearingAidIsConnectedThroughTheConnectManager()
+    {
+        var host = Compose();
+        // The instrument was fitted before (its fitting completed, the fitting software's data stored on it).
+        await FitAsync(host);
+        var instrument = await DetectAsync(host);
+        Assert.NotNull(instrument.HipcConfiguration);
+        // The user takes the detected instrument on the side it is fitted on (left).
+        Assert.True(host.Get<ISessionStorage>().TryGetSessionForWrite(SessionId, out var select));
+        using (select)
+        {
+            select.Session.InstrumentSelection.Assign(StrictSide.Left, new InstrumentSelectionData { SerialNumber = instrument.Serial, InstrumentKey = instrument.HipcConfiguration, InstrumentGeneration = "1.0" });
+            select.Commit();
+        }
+
+        var connectManager = host.Services.GetRequiredKeyedService<IConnectManagerBase<IQueueExclusivityContext, Task>>("Implementation");
+        var queue = host.Get<IActionQueue>();
+        queue.QueueYieldableAsyncAction(SessionId, context => connectManager.Connect(context, CommunicationMedium.WiredSerial, false));
+        await queue.WaitForPendingActionsAsync(SessionId);
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => ConnectionStatus(host) == InstrumentConnectionStatus.MainCommunicationConnection);
+
+        Assert.Equal(InstrumentConnectionStatus.MainCommunicationConnection, ConnectionStatus(host));
+    }
+
+    private static async Task FitAsync(DeviceLayer.Managers.Tests.Host host)
+    {
+        DeviceLayer.Managers.Tests.InstrumentModel.AsNew(host.Device);
+        var port = await host.ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive);
+        var fitting = host.Get<Syrora.MpHal.FittingManager.IFittingManager>();
+        var data = new Syrora.MpHal.HearingInstrumentContracts.DeviceData
+        {
+            FittingId = Guid.NewGuid(),
+            HipcConfiguration = new Dictionary<string, object>
+            {
+                ["GenericModel"] = "HIPC.GenericModel.GM7",
+                ["InternalInstrumentModel"] = "HIPC.InternalInstrumentModel.Alpha",
+                ["HardwarePlatform"] = "HIPC.HardwarePlatform.HP1",
+                ["ReleasePackageVersion"] = DeviceLayer.Managers.Tests.InstrumentModel.ReleasePackageVersion,
+                ["EarPiece"] = "HIPC.EarPiece.A",
+                ["Hook"] = "HIPC.Hook.B",
+                ["Vent"] = "HIPC.Vent.A",
+                ["Tubing"] = "HIPC.Tubing.B",
+                ["FittingLevelAcoustics"] = "HIPC.FittingLevelAcoustics.A",
+            },
+            HiidSelection = new Syrora.MpHal.HearingInstrumentContracts.HiidData { Version = DeviceLayer.Managers.Tests.InstrumentModel.HiidVersion, Properties = new Dictionary<string, object>
+            {
+                ["HIID.ApplicationStagingInfo.FittedSide"] = "Left",
+                ["HIID.ApplicationStagingInfo.FittingPassword"] = "0000",
+                ["HIID.ApplicationStagingInfo.FittingPasswordExpiryDate"] = new DateTime(2027, 1, 1),
+                ["HIID.EIMProductModelKey.GainReduction"] = 0,
+                ["HIID.SerialNumbers.companion_serial_number"] = "20264712",
+                ["HIID.ApplicationStagingInfo.FittingApplicationMinimumVersion"] = new Version(1, 0, 0),
+                ["HIID.Wireless.gap_device_name"] = DeviceLayer.Managers.Tests.InstrumentModel.GapDeviceName,
+                ["HIID.SerialNumbers.this_device_companion_id"] = "1",
+                ["HIID.SerialNumbers.other_device_companion_id"] = "2",
+            } },
+            ProdRegs = new Syrora.MpHal.HearingInstrumentContracts.ProdRegs { Units = [new Syrora.MpHal.HearingInstrumentContracts.Unit("AdaptationManagerGlobal") { Properties = new Dictionary<string, object> { ["Mode"] = "Manual" } }, new Syrora.MpHal.HearingInstrumentContracts.Unit("LoggingAndLearning") { Properties = new Dictionary<string, object> { ["Config"] = "Off" } }], Programs = [] },
+            BusinessData = Galmeria.Phoenix.BusinessLogic.TransformationEngine.BusinessLogicDataConverter.Serialize(new InstrumentSelectionData { SerialNumber = "20264711", InstrumentGeneration = "1.0" }, new Syrora.AudiologyService.ClinicalPatientData(), new SoftwareVersion { MajorVersion = 1 }, StrictSide.Left),
+        };
+        await fitting.SetDeviceDataAsync("session", port, data);
+        await fitting.FlushDeviceDataAsync("session", port, Syrora.MpHal.FittingManager.FlushDeviceDataPersistanceOption.None);
+        var connectionManager = host.Get<Syrora.MpHal.HIConnectionManager.IHIConnectionManager>();
+        await connectionManager.DisconnectAsync("session", port);
+        await connectionManager.CloseSessionAsync("session");
+    }
+
+    /// <summary>
+    /// The user of the connect flow (the UI's decision collector): keeps the instrument's settings on both sides,
+    /// keeps the binaural conflicts as they are.
+    /// </summary>
+    private sealed class User : IConnectFlowDecisionMaker, IConnectionFlowWatcher
+    {
+        public Task<BinauralConflictDecision[]> GetBinauralConflictsDecisions(string fittingSessionId, Syrora.AudiologyService.BinauralSettingsType[] conflicts) =>
+            Task.FromResult(conflicts.Select(c => new BinauralConflictDecision { Conflict = c }).ToArray());
+
+        public Task<ConflictDecision> GetConflictDecision(string fittingSessionId, ConnectionConflicts conflicts)
+        {
+            var decision = new ConflictDecision();
+            foreach (var side in new[] { StrictSide.Left, StrictSide.Right })
+            {
+                decision.SideDecisions.Assign(side, new SideDecision { Source = SettingSelection.UseInstrumentSetting });
+            }
+
+            return Task.FromResult(decision);
+        }
+
+        public Task NotifyConnectionFlowStarted(string fittingSessionId, Sideable<ConnectInfo> info) => Task.CompletedTask;
+
+        public Task NotifyConnectionFlowEnded(string fittingSessionId) => Task.CompletedTask;
+    }
+
+    private static InstrumentConnectionStatus? ConnectionStatus(DeviceLayer.Managers.Tests.Host host) =>
+        host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForRead(SessionId, out var medium) && medium.ConnectionState?.HasSide(StrictSide.Left) == true
+            ? medium.ConnectionState.Value(StrictSide.Left)?.ConnectionStatus
+            : null;
+
     /// <summary>
     /// The business logic (192 093 267 227 278 209 211) composed on the device layer with the wired hearing-instrument stand-in.
     /// </summary>
@@ -40,7 +137,15 @@ public class DetectConnectTests
                 typeof(Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.UtilityManagerFacade).Assembly,
                 Type.GetType("Galmeria.Phoenix.BusinessLogic.TransformationEngine.TransformationEngine, Galmeria.Phoenix.BusinessLogic.TransformationEngine")!.Assembly,
                 typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectEngine.Converters).Assembly,
-                typeof(Utils).Assembly);
+                typeof(Utils).Assembly,
+                typeof(Galmeria.Phoenix.BusinessLogic.TrimmerEngine.ConfigurationFacadeFactory).Assembly,
+                typeof(Galmeria.Phoenix.BusinessLogic.Legalizer.LegalizerLimitsFactory).Assembly,
+                typeof(Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingEngine.CoreDumpLoggingService).Assembly,
+                typeof(Galmeria.Phoenix.BusinessLogic.PersonalizationEngine.PersonalizationEngine).Assembly,
+                typeof(Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine.AudiogramProcessingEngineService).Assembly,
+                typeof(Galmeria.Phoenix.BusinessLogic.RealEarEngine.RealEarEngineImplementation).Assembly,
+                typeof(Galmeria.Phoenix.BusinessLogic.RationaleEngine.Native.NativeRationaleApi).Assembly);
+            services.AddSingleton<IEnumerable<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>>(Array.Empty<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>());
             // Open generic exports (211's LoggingSupport<T>) are registered as open generics, as the program's container resolves them.
             foreach (var open in services.Where(d => d.ServiceType.IsGenericTypeDefinition && d.ImplementationFactory != null).ToList())
             {
@@ -55,9 +160,9 @@ public class DetectConnectTests
             // Engines the detection does not reach (they serve the connect flow's settings work).
             services.AddSingleton(FineTuning.Tests.Composition.NotLanded<Galmeria.Phoenix.BusinessLogic.SelectionEngine.ISelectionEngine>.Create());
             services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.Configuration.LegacyHandling.ILegacyHandling>.Create());
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingEngineInterface.ICoreDumpLoggingReader>.Create());
+            // The capabilities service (a sign-in service) names no core dump logging endpoint.
+            services.AddSingleton<Galmeria.Phoenix.Configuration.ComponentConfiguration.ICapabilitiesService>(new CapabilitiesServiceStandIn(new Dictionary<string, string>()));
             services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.IPrescriptionEngine>.Create());
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.TrimmerEngine.ITrimmerEngine>.Create());
             services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.ProgramEngine.IProgramEngine>.Create());
             services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.DetectConnectManager.IKnowCorrelationId>.Create());
             services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.SelectionEngine.IInstrumentSelectionEngine>.Create());
@@ -86,14 +191,47 @@ public class DetectConnectTests
                 });
             }
 
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.PersonalizationEngine.IPersonalizationEngine>.Create());
             // The serial programming medium as the detect manager names it.
             services.AddSingleton<Syrora.MpHal.MediumService.IMediumDetection>(new HearingInstrument.StandIn.WiredMediumDetection("Serial", "name=Serial;serialNo=0;"));
+            // The user deciding the connect flow's conflicts, under the name the connect manager asks for.
+            var user = new User();
+            services.AddKeyedSingleton<IConnectFlowDecisionMaker>("StandardConnectFlowCollector", user);
+            services.AddKeyedSingleton<IConnectionFlowWatcher>("StandardConnectFlowCollector", user);
         }, model =>
         {
-            global::Phoenix.BusinessLogic.Tests.ProductModels.Describe(model, new Dictionary<string, object>(), new Dictionary<string, string[]>());
+            global::Phoenix.BusinessLogic.Tests.ProductModels.Describe(model, new Dictionary<string, object>(), new Dictionary<string, string[]>(), new Dictionary<(string, string), System.Xml.Linq.XElement>
+            {
+                // The personalization engine's default questionnaire answers (the client has no questionnaires).
+                [("PersonalizationEngine", "Questionnaires")] = System.Xml.Linq.XElement.Parse("""<Questionnaires><QuestionnaireElement Id="Defaults" /></Questionnaires>"""),
+            });
             // The instrument's hardware platform: a removable speaker with its fitting level.
             model.HardwarePlatformVariations = DeviceLayer.Engines.Tests.ModelFixture.RemovableSpeakerVariations();
+            // The fitting identity and wireless names in the runtime memory map, and the product registers (adaptation manager,
+            // logging and learning) the fitting software stores, so the instrument can be fitted through the device layer.
+            {
+                var pool = model.RuntimeMemoryMap.Element("pools").Element("pool");
+                pool.Element("locInfos").Add(
+                    System.Xml.Linq.XElement.Parse("""<locInfo name="identity"><locator kind="nvram_fs" index="13" /></locInfo>"""),
+                    System.Xml.Linq.XElement.Parse("""<locInfo name="wireless"><locator kind="nvram_fs" index="6" /></locInfo>"""));
+                var hiidViews = DeviceLayer.Managers.Tests.InstrumentModel.HiidMemoryMap.Element("views").Elements("view");
+                model.RuntimeMemoryMap.Element("views").Elements("view").Single(v => (string)v.Attribute("name") == "hiid").Element("views").Add(
+                    new System.Xml.Linq.XElement(hiidViews.Single(v => (string)v.Attribute("name") == "hiid").Element("views").Elements("view").Single(v => (string)v.Attribute("name") == "FittingIdentity")));
+                model.RuntimeMemoryMap.Element("views").Add(new System.Xml.Linq.XElement(hiidViews.Single(v => (string)v.Attribute("name") == "aufw_pack")));
+                model.ProdRegsMap = System.Xml.Linq.XElement.Parse("""
+                    <ProdRegsMap xmlns="http://www.hearing-vendor.example/Impact" Version="1.0" SchemaVersion="1.0">
+                      <RestrictedVariableTypes xmlns=""><VariableType Type="String" /></RestrictedVariableTypes><ProdRegsScopes xmlns=""><ProdRegsScope Name="General" /></ProdRegsScopes>
+                      <Units xmlns=""><Unit Name="AdaptationManagerGlobal" ProdRegsScope="General"><Properties><Property Name="Mode" Type="String"><Restrictions><Restriction Value="Manual" /><Restriction Value="Auto" /><Restriction Value="Pause" /></Restrictions></Property></Properties></Unit><Unit Name="LoggingAndLearning" ProdRegsScope="General"><Properties><Property Name="Config" Type="String"><Restrictions><Restriction Value="Off" /><Restriction Value="On" /></Restrictions></Property></Properties></Unit></Units>
+                      <ProdRegsProgramSlots xmlns="" /><ProgramTemplateGroups xmlns="" /><ProdRegsProgramProperties xmlns="" />
+                    </ProdRegsMap>
+                    """);
+                model.ProdRegsTransformations = new Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes.ProdRegsTransformationsPackage
+                {
+                    PackageVersion = new Version(4, 0),
+                    ScopeTranslation = new System.Xml.Linq.XElement("ProdRegsProgramSlot2RecordTable"),
+                    TransformationParts = [],
+                };
+                model.DefaultProductionEffects = new System.Xml.Linq.XElement("DefaultProductionEffects");
+            }
         });
     }
 
@@ -107,6 +245,9 @@ public class DetectConnectTests
         {
             create.Session.SessionId = SessionId;
             create.Session.InstrumentSelection = new Sideable<InstrumentSelectionData>();
+            // The preferences and temporary data a session is opened with (the office persister's defaults).
+            create.Session.HcpPreferences = new HcpPreferenceData();
+            create.Session.TemporaryData ??= new GenericSystemData();
             create.Commit();
         }
 

@@ -70,7 +70,7 @@ public class CosmosFirmwareUpgradeTests
         configuration.Save(ConfigurationSaveMode.Modified);
         ConfigurationManager.RefreshSection("appSettings");
 
-        var container = Composition.Compose();
+        var container = StartComposition.Compose();
         var address = container.Resolve<ICcsConfigurationProvider>().GetCcsEnvironmentConfiguration().Element("Url")!.Value;
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();

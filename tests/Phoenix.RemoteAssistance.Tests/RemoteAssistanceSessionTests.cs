@@ -96,7 +96,7 @@ public class RemoteAssistanceSessionTests
         configuration.AppSettings.Settings.Add("CcsEnvironment", "Local");
         configuration.Save(ConfigurationSaveMode.Modified);
         ConfigurationManager.RefreshSection("appSettings");
-        var container = Composition.Compose();
+        var container = StartComposition.Compose();
         var address = container.Resolve<ICcsConfigurationProvider>().GetCcsEnvironmentConfiguration().Element("Url")!.Value;
         using var ccs = new CapabilityServer(address);
         try
@@ -123,7 +123,7 @@ public class RemoteAssistanceSessionTests
             container.RegisterInstance(typeof(IRemoteAssistanceCloudConfiguration), cloudSession, IfAlreadyRegistered.Replace);
             // The fitter's sign-in (the identity client's provider) is not part of this job: not connected, as in the state-flow test.
             container.RegisterInstance(typeof(Galmeria.RemoteAssistance.IdentityClientInterface.IIdentityProvider),
-                Composition.NotConnectedOf(typeof(Galmeria.RemoteAssistance.IdentityClientInterface.IIdentityProvider)), IfAlreadyRegistered.Replace);
+                StartComposition.NotConnectedOf(typeof(Galmeria.RemoteAssistance.IdentityClientInterface.IIdentityProvider)), IfAlreadyRegistered.Replace);
             container.Resolve<IEnumerable<IPhoenixModule>>().OfType<BusinessTierFacadeModule>().Single().Initialize();
             var events = container.Resolve<IEventAggregator>();
             var configured = new ConcurrentQueue<RemoteAssistanceUpdateConfigurationCompletedEvent>();

@@ -67,7 +67,7 @@ public partial class PairTvaWithHearingAidsPage : OneAppContentPage
         {
             HorizontalOptions = LayoutOptions.Center,
         };
-        rechargeableAnimation.SetBinding(SKLottieView.SourceProperty, CreateLottieBinding("battery_charge"));
+        rechargeableAnimation.SetBinding(SKLottieView.SourceProperty, CreateLottieBinding("battery_charge", rechargeableAnimation));
         rechargeableAnimation.Style = (Style)FindResource("HalfScreenAnimationWidthStyle");
         rechargeableAnimation.IsVisible = false;
         rechargeableAnimation.RepeatConfiguration = AnimationRepeatConfiguration.InfiniteWithRestart;
@@ -214,11 +214,14 @@ public partial class PairTvaWithHearingAidsPage : OneAppContentPage
     private static object FindResource(string key) => Application.Current!.Resources[key];
 
     /// <summary>
-    /// The markup extension is evaluated with no service provider, so EmbeddedLottie must not need
-    /// one.
+    /// The markup extension is evaluated for the target's Lottie source, as XAML would evaluate it.
     /// </summary>
-    private static BindingBase CreateLottieBinding(string source) =>
-        ((IMarkupExtension<BindingBase>)new EmbeddedLottie { Source = source }).ProvideValue(null!);
+    private static BindingBase CreateLottieBinding(string source, BindableObject target)
+    {
+        var serviceProvider = new Microsoft.Maui.Controls.Xaml.Internals.XamlServiceProvider();
+        serviceProvider.Add(typeof(IProvideValueTarget), new Microsoft.Maui.Controls.Xaml.Internals.SimpleValueTargetProvider(new object[] { target }, SKLottieView.SourceProperty, null, false));
+        return ((IMarkupExtension<BindingBase>)new EmbeddedLottie { Source = source }).ProvideValue(serviceProvider);
+    }
 
     /// <summary>
     /// Every animation built here loops forever.
@@ -230,7 +233,7 @@ public partial class PairTvaWithHearingAidsPage : OneAppContentPage
             AutomationId = automationId,
             RepeatConfiguration = AnimationRepeatConfiguration.InfiniteWithRestart,
         };
-        animationView.SetBinding(SKLottieView.SourceProperty, CreateLottieBinding(lottieSource));
+        animationView.SetBinding(SKLottieView.SourceProperty, CreateLottieBinding(lottieSource, animationView));
         return animationView;
     }
 

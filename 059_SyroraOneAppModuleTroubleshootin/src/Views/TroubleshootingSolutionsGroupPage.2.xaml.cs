@@ -58,7 +58,9 @@ public partial class TroubleshootingSolutionsGroupPage : OneAppContentPage
         warningNotice.SetBinding(Notice.TextProperty, new Binding("IssueDescription", converter: new TroubleshootingSolutionsGroupToNoticeTextConverter()));
         warningNotice.SetBinding(VisualElement.IsVisibleProperty, new Binding("IssueDescription", converter: (IValueConverter)Resources["NoticeVisibleConverter"]));
         var warningIcon = new DarkAppThemeBindingExtension { ResourceId = (string)FindStaticResource("icon_warning_SVG") };
-        warningNotice.SetBinding(Notice.IconSourceProperty, ((IMarkupExtension<BindingBase>)warningIcon).ProvideValue(null));
+        var warningIconTarget = new Microsoft.Maui.Controls.Xaml.Internals.XamlServiceProvider();
+        warningIconTarget.Add(typeof(IProvideValueTarget), new Microsoft.Maui.Controls.Xaml.Internals.SimpleValueTargetProvider(new object[] { warningNotice }, Notice.IconSourceProperty, null, false));
+        warningNotice.SetBinding(Notice.IconSourceProperty, ((IMarkupExtension<BindingBase>)warningIcon).ProvideValue(warningIconTarget));
         warningNotice.SetValue(Notice.NoticeStateProperty, NoticeState.Warning);
         layout.Children.Add(warningNotice);
 

@@ -8,14 +8,10 @@ using Galmeria.Phoenix.Application.Genie.Composition;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Microsoft.Extensions.DependencyInjection;
 using Syrora.MpConfig.Core;
+namespace Phoenix.Application.Tests;
 
-namespace Phoenix.RemoteAssistance.Tests;
-
-/// <summary>
-/// The start's registrations (a copy of tests/Phoenix.Application.Tests CompositionTests.Compose: that file also holds
-/// tests, so it is not linked here).
-/// </summary>
-public static class Composition
+/// <summary>The start's registrations (ContainerBuilder's order) with the services from outside not connected.</summary>
+public static class StartComposition
 {
     /// <summary>
     /// A service the start's container gets from outside the application layer and the compositions this test runs: the
@@ -59,11 +55,11 @@ public static class Composition
         typeof(Galmeria.Phoenix.Application.RemoteAssistance.Acknowledgements.IRemoteAssistanceTinnitusAcknowledgement),
     };
 
-    internal static object NotConnectedOf(Type type) =>
+    public static object NotConnectedOf(Type type) =>
         typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!.MakeGenericMethod(type, typeof(NotConnected)).Invoke(null, null)!;
 
     /// <summary>The start's registrations with the outside services not connected, and the service locator set.</summary>
-    internal static IContainer Compose()
+    public static IContainer Compose()
     {
         // The registrations ContainerBuilder runs, in its order: the bootstrapper's (Prism, bootstrapper services), the
         // configuration's, the business logic's (its [Export]s and the cloud transport), the hardware abstraction's, the
@@ -90,8 +86,6 @@ public static class Composition
         {
             container.RegisterInstance(type, NotConnectedOf(type), IfAlreadyRegistered.Replace);
         }
-        container.RegisterInstance(typeof(Galmeria.Phoenix.BusinessLogic.SessionManager.ISessionManager),
-            NotConnectedOf(typeof(Galmeria.Phoenix.BusinessLogic.SessionManager.ISessionManager)), serviceKey: "ServiceWrapperForCache");
         // As DryIocBootstrapper.ConfigureServiceLocator.
         var serviceLocator = container.Resolve<IServiceLocator>();
         ServiceLocator.SetLocatorProvider(() => serviceLocator);
