@@ -10,6 +10,9 @@ using Syrora.OneApp.Module.Authentication.Core;
 using Syrora.OneApp.Module.Authentication.Core.Flows.MyProfile.ViewModels;
 using Syrora.OneApp.Module.Authentication.Core.Flows.Shared.Navigation;
 using Syrora.OneApp.Module.Authentication.Core.Flows.SignOut.Navigation;
+using Syrora.OneApp.Module.Authentication.Core.Flows.DeleteAccount.ViewModels;
+using Syrora.OneApp.Module.Authentication.Core.Flows.Shared.ViewModels;
+using Syrora.OneApp.Module.Authentication.Core.Flows.SignUp.ViewModels;
 using Syrora.OneApp.Module.Contracts.Authentication;
 
 namespace OneApp.Modules.Tests;
@@ -21,16 +24,7 @@ public sealed class AccountJobTests
     {
         using var host = new AppHost();
         var signIn = new SignInService();
-        Syrora.OneApp.Lib.UI.Core.UICoreComposition.Configure(host.Container);
-        Syrora.OneApp.Lib.LogPoints.Composition.LogPointsComposition.Configure(host.Container);
-        AuthenticationCoreComposition.Configure(host.Container);
-        host.Container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceInfo>(new PhoneDeviceInfo());
-        host.Container.RegisterInstance<IAuthenticationManager>(signIn, IfAlreadyRegistered.Replace);
-        host.Container.RegisterInstance<ITokenProvider>(signIn, IfAlreadyRegistered.Replace);
-        host.Container.RegisterInstance<IGoBackToMyProfilePageNavigationAction>(new BackToProfile(host.Navigation));
-        host.Container.RegisterInstance<IReplaceMyProfileSignedInPageWithMyProfilePageNavigationAction>(new BackToProfile(host.Navigation));
-        foreach (var service in NotRunningHere)
-            host.Container.RegisterInstance(service, AbsentService.Create(service));
+        Compose(host, signIn);
 
         await host.Resolve<IMyProfileFacade>().Start();
         await Run(Assert.IsType<MyProfileViewModel>(host.Navigation.Current).SignInCommand);
@@ -41,6 +35,61 @@ public sealed class AccountJobTests
         Assert.True(wasSignedIn);
         Assert.False(await signIn.IsUserLoggedInAsync());
         Assert.IsType<MyProfileViewModel>(host.Navigation.Current);
+    }
+
+    [Fact]
+    public async Task UserCreatesAnAccountFromTheEmailStepAndSignsInWithIt()
+    {
+        using var host = new AppHost();
+        var signIn = new SignInService();
+        Compose(host, signIn);
+        var closed = new TaskCompletionSource();
+
+        await host.Resolve<ISignUpFacade>().Start(new SignUpCallback(() => { closed.TrySetResult(); return Task.CompletedTask; }));
+        var createAccount = Assert.IsType<CreateAccountViewModel>(host.Navigation.Current);
+        createAccount.Email.Value = " new.user@example.invalid ";
+        await Run(createAccount.ContinueCommand);
+        var checkEmail = Assert.IsType<CheckEmailViewModel>(host.Navigation.Current);
+        await closed.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        await Run(checkEmail.CompleteCommand);
+        await host.Resolve<IMyProfileFacade>().Start();
+        await Run(Assert.IsType<MyProfileViewModel>(host.Navigation.Current).SignInCommand);
+
+        Assert.IsType<MyProfileSignedInViewModel>(host.Navigation.Current);
+        Assert.Equal("new.user@example.invalid", (await signIn.GetLoggedUserAsync()).Email);
+    }
+
+    [Fact]
+    public async Task SignedInUserDeletesTheAccountFromTheProfile()
+    {
+        using var host = new AppHost();
+        var signIn = new SignInService();
+        Compose(host, signIn);
+        await host.Resolve<IMyProfileFacade>().Start();
+        await Run(Assert.IsType<MyProfileViewModel>(host.Navigation.Current).SignInCommand);
+
+        await Run(Assert.IsType<MyProfileSignedInViewModel>(host.Navigation.Current).DeleteAccountCommand);
+        await Run(Assert.IsType<DeleteAccountConfirmViewModel>(host.Navigation.Current).ConfirmCommand);
+        await Run(Assert.IsType<DeleteAccountSuccessViewModel>(host.Navigation.Current).GoBackCommand);
+
+        Assert.Empty(signIn.Accounts);
+        Assert.False(await signIn.IsUserLoggedInAsync());
+        Assert.IsType<MyProfileViewModel>(host.Navigation.Current);
+    }
+
+    /// <summary>041's composition as the app joins it, with the sign-in stand-in.</summary>
+    private static void Compose(AppHost host, SignInService signIn)
+    {
+        Syrora.OneApp.Lib.UI.Core.UICoreComposition.Configure(host.Container);
+        Syrora.OneApp.Lib.LogPoints.Composition.LogPointsComposition.Configure(host.Container);
+        AuthenticationCoreComposition.Configure(host.Container);
+        host.Container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceInfo>(new PhoneDeviceInfo());
+        host.Container.RegisterInstance<IAuthenticationManager>(signIn, IfAlreadyRegistered.Replace);
+        host.Container.RegisterInstance<ITokenProvider>(signIn, IfAlreadyRegistered.Replace);
+        host.Container.RegisterInstance<IGoBackToMyProfilePageNavigationAction>(new BackToProfile(host.Navigation));
+        host.Container.RegisterInstance<IReplaceMyProfileSignedInPageWithMyProfilePageNavigationAction>(new BackToProfile(host.Navigation));
+        foreach (var service in NotRunningHere)
+            host.Container.RegisterInstance(service, AbsentService.Create(service));
     }
 
     /// <summary>Services of parts that do not run here: the Android platform (the alert bar's interactions).</summary>
@@ -62,17 +111,22 @@ public sealed class AccountJobTests
         public Task ExecuteAsync(NavigationTag tag, bool animated = true) => navigation.GoBackToAsync<MyProfileViewModel>(tag);
     }
 
-    /// <summary>Plain stand-in for the sign-in service (B2C, not reachable here): the user signs in and out.</summary>
+    /// <summary>Plain stand-in for the sign-in service (B2C, not reachable here): accounts are created (the invitation
+    /// accepted at once) and deleted; the user signs in to the newest account and out.</summary>
     private sealed class SignInService : IAuthenticationManager, ITokenProvider
     {
         private readonly Subject<bool> _userChange = new();
         private LoggedUser? _user;
 
+        public List<string> Accounts { get; } = new() { "user@example.invalid" };
+
         public IObservable<bool> UserChangeObservable => _userChange;
 
         public Task<AuthToken> SignInAsync(Dictionary<string, string> parameters = null)
         {
-            _user = new LoggedUser("user@example.invalid", "User", "GB");
+            if (Accounts.Count == 0)
+                return Task.FromResult<AuthToken>(null!);
+            _user = new LoggedUser(Accounts[^1], "User", "GB");
             _userChange.OnNext(true);
             return Task.FromResult(Token());
         }
@@ -103,9 +157,24 @@ public sealed class AccountJobTests
                 Part($"{{\"emails\":\"{_user!.Email}\",\"name\":\"{_user.Name}\",\"extension_user_country\":\"{_user.Country}\",\"oid\":\"stand-in\"}}") + ".");
         }
 
-        public Task<AccountFlowResult> SignUpAsync(string mailAddress) => Task.FromResult(AccountFlowResult.Failure);
+        public Task<AccountFlowResult> SignUpAsync(string mailAddress)
+        {
+            if (Accounts.Contains(mailAddress))
+                return Task.FromResult(AccountFlowResult.UserAlreadyExists);
+            Accounts.Add(mailAddress);
+            return Task.FromResult(AccountFlowResult.Success);
+        }
+
         public Task<AuthToken> SignUpAsync(SocialMediaType socialMediaType) => Task.FromResult<AuthToken>(null!);
         public Task<AccountFlowResult> ResetPasswordAsync(string mailAddress) => Task.FromResult(AccountFlowResult.Failure);
-        public Task<AccountFlowResult> DeleteAccountAsync() => Task.FromResult(AccountFlowResult.Failure);
+        /// <summary>As the service: the signed-in account is deleted and the user signed out.</summary>
+        public async Task<AccountFlowResult> DeleteAccountAsync()
+        {
+            if (_user == null)
+                return AccountFlowResult.Failure;
+            Accounts.Remove(_user.Email);
+            await SignOutAsync();
+            return AccountFlowResult.Success;
+        }
     }
 }

@@ -21,12 +21,12 @@ public sealed class DeleteAccountFlow(
     IPopupFacade popups) : IDeleteAccountFlow
 {
     private readonly NavigationTag _tag = new(nameof(DeleteAccountFlow));
-    private Subject<FlowProgress<bool>> _subject = new();
+    private ReplaySubject<FlowProgress<bool>> _subject = new();
     private bool _isDeleted;
 
     public IObservable<FlowProgress<bool>> Start()
     {
-        _subject = new Subject<FlowProgress<bool>>();
+        _subject = new ReplaySubject<FlowProgress<bool>>();
         _isDeleted = false;
         Observable.FromAsync(() => navigationService.NavigateToAsync<DeleteAccountConfirmViewModel>(_tag))
             .Subscribe(_ => _subject.OnNext(new FlowStarted<bool>()));

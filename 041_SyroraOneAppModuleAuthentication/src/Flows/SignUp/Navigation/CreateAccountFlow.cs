@@ -41,7 +41,7 @@ public class CreateAccountFlow : ICreateAccountFlow
         Func<AuthenticationNavigationParameterBase?, Task>>
         _goNextFactory;
 
-    private Subject<FlowProgress<CreateAccountFlowResult>> _createAccountSubject = null!;
+    private ReplaySubject<FlowProgress<CreateAccountFlowResult>> _createAccountSubject = null!;
     private IDisposable _createAccountSubscription;
 
     /// <summary>
@@ -89,7 +89,7 @@ public class CreateAccountFlow : ICreateAccountFlow
         // A second Start drops the old start-up subscription and begins a fresh subject. Observers
         // of the earlier subject then get no further values or completion.
         _createAccountSubscription?.Dispose();
-        _createAccountSubject = new Subject<FlowProgress<CreateAccountFlowResult>>();
+        _createAccountSubject = new ReplaySubject<FlowProgress<CreateAccountFlowResult>>();
 
         // None and Activation both open the sign-up page; only Reset goes straight to the
         // reset-mail page. Any other value throws before any navigation starts.
