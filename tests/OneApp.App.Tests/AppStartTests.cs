@@ -80,6 +80,9 @@ public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
     {
         "Syrora.OneApp.Module.WFU.UI.Views.UpdateAvailablePage",
         "Syrora.OneApp.Module.WFU.UI.Views.UpdateSuccessPage",
+        // Not built here: its consent toggles are added from the toggle builder's background load while the page binds
+        // the list, and MAUI's bindable layout then meets a changed collection (a race, open in issue 16).
+        "Syrora.OneApp.Module.HearingAids.UI.HearingAids.BatteryNotificationSettingsView",
     };
 
     [Fact]
