@@ -8,9 +8,9 @@ namespace Syrora.MpConfig
         internal const string AttachmentMethodXName = "AttachmentMethod";
         internal const string AudiologicalStyleXName = "AudiologicalStyle";
         internal const string AudiologicalStyleIdXName = "AudiologicalStyleId";
-        internal const string AudiologicalStyleVariationXName = "AudiologicalStyleVariation";
+        internal const string AudiologicalStyleVariationXName = "HIPC.AudiologicalStyle";
         internal const string ChecksumsXName = "Checksums";
-        internal const string ConfigurationMetadataXName = "ConfigurationMetadata";
+        internal const string ConfigurationMetadataXName = "Configuration.Metadata";
         internal const string ConfigurationPackageChecksumXName = "ConfigurationPackageChecksum";
         internal const string DependencyXName = "Dependency";
         internal const string ESPlatformChecksumXName = "ESPlatformChecksum";

@@ -7,6 +7,6 @@ namespace Syrora.MpHal.ChipService
     {
         Hcp,
         EndUser,
-        HcpHost = 2,
+        HcpHost = Hcp,
     }
 }

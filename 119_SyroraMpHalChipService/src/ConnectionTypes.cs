@@ -16,6 +16,6 @@ namespace Syrora.MpHal.ChipService
         Critical = DeviceUpdate,
         Miscellaneous = DeviceInitialize,
         Debugger,
-        Bluetooth = 5,
+        Bluetooth = Normal,
     }
 }

@@ -23,9 +23,9 @@ namespace Syrora.MpHal.ChipService
         /// </summary>
         [EnumMember]
         ConnectedInstruments,
-        ScanForPorts = 3,
+        ScanForPorts = Discover,
         ScanForNewPorts = 4,
-        DetectStoredPorts = 5,
+        DetectStoredPorts = ConnectedInstruments,
         Free = ScanForPorts,
         Broadcaster = ScanForPorts,
         AllKnownDevices = ScanForPorts,

@@ -13,6 +13,6 @@ namespace Syrora.MpHal.ChipService
         [EnumMember]
         Timed,
         None = 2,
-        SingleShot = 3,
+        SingleShot = Deterministic,
     }
 }

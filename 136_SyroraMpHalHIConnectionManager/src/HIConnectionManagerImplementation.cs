@@ -468,6 +468,8 @@ namespace Syrora.MpHal.HIConnectionManager
                     {
                         ReconnectType = ChipService.ReconnectType.Restore
                     },
+                    // A standard reconnect (the link came back) connects the known port again, as at first.
+                    ReconnectType.Standard => new ConnectionOptions(),
                     _ => throw new ArgumentOutOfRangeException(nameof(reconnectType), reconnectType, null)
                 };
                 await this.chipService.ConnectAsync(sessionId, port, string.Empty, SessionType.One, connectionOption)

@@ -47,7 +47,9 @@ namespace Galmeria.Phoenix.CommonUI
     {
         None,
         LeftTop,
-        RightBottom
+        RightBottom,
+        Left = LeftTop,
+        Right = RightBottom
     }
 
     /// <summary>

@@ -1,6 +1,6 @@
 using System;
 
-using Syrora.MpApp.Application.CommonUI.Service.Implementation;
+// using Syrora.MpApp.Application.CommonUI.Service.Implementation;
 
 using Galmeria.Phoenix.Composition;
 namespace Galmeria.Phoenix.CommonUI.Support

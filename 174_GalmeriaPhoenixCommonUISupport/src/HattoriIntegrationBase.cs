@@ -10,7 +10,7 @@ using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.CommonUI.Core;
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.HiFirmwareUpgrade;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 
 // ReSharper disable PossibleMultipleEnumeration
 namespace Galmeria.Phoenix.CommonUI.Support

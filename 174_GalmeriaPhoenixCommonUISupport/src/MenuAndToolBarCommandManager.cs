@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Xml;
 using System.Xml.Linq;
 using Galmeria.Phoenix.Application.ApplicationCore;
-using Galmeria.Phoenix.ApplicationService.ConfigurationService;
+// using Galmeria.Phoenix.ApplicationService.ConfigurationService;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.CommonUI.Support;

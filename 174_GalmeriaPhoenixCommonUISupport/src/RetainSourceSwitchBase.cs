@@ -1,7 +1,7 @@
 using System;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-using Galmeria.Phoenix.Application.CommonUI.Core;
+// using Galmeria.Phoenix.Application.CommonUI.Core;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;

@@ -7,7 +7,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
     using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
     using Galmeria.Phoenix.BusinessLogic.UndoRedoManager;
     using Galmeria.Phoenix.Composition;
-    using Galmeria.Phoenix.Config.Contracts;
+// using Galmeria.Phoenix.Config.Contracts;
 
 
     /// <summary>

@@ -1,7 +1,7 @@
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.CommonUI.ApplicationCore;
+// using Galmeria.Phoenix.CommonUI.ApplicationCore;
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Composition;

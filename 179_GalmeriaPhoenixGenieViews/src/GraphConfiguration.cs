@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.CoreContracts;
 using Galmeria.Phoenix.GenieViews.Preferences;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.Preferences;

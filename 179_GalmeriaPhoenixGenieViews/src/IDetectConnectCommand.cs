@@ -4,7 +4,7 @@ using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-using Galmeria.Phoenix.Application.CommonUI.Core;
+// using Galmeria.Phoenix.Application.CommonUI.Core;
 
 namespace Galmeria.Phoenix.GenieViews
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.CommonUI.Support;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 using Galmeria.Phoenix.Composition;
 using ConfirmationRequest = System.ValueTuple<Galmeria.Phoenix.GenieViews.ReprescribeConfirmationConfig, System.Collections.Generic.IDictionary<string, System.Action>>;
 

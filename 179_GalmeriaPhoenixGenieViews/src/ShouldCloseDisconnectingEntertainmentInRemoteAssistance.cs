@@ -3,7 +3,7 @@ using System.Linq;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
-using Galmeria.Phoenix.BusinessLogic.DetectConnectManager.Resolvers;
+// using Galmeria.Phoenix.BusinessLogic.DetectConnectManager.Resolvers;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 

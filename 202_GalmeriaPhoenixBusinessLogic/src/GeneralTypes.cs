@@ -430,9 +430,9 @@ namespace Galmeria.Phoenix.BusinessLogic
         UserProgram2 = P3,
         UserProgram3 = P4,
         AutoPhone = Autophone,
-        // The autophone base trimmer's value when no phone program is assigned; the program-cycle Off entry; no program (side-wide settings).
+        // The autophone base trimmer's value when no phone program is assigned; Off: the transfer map's first entry, the master program (275); no program (side-wide settings).
         Universal = 27,
-        Off = 28,
+        Off = P1,
         NoProgram = 29,
         // Names callers use (h8c)
         AllSounds = P1,

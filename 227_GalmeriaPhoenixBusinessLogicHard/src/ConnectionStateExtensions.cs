@@ -18,6 +18,16 @@ internal static class ConnectionStateExtensions
         // ones added later, becomes null. Callers must treat null as an unknown state, not as OK.
         return connectionState switch
         {
+            global::Syrora.MpHal.HIConnectionManager.ConnectionState.Initialized => ConnectionState.Initialized,
+            global::Syrora.MpHal.HIConnectionManager.ConnectionState.Connected => ConnectionState.Connected,
+            global::Syrora.MpHal.HIConnectionManager.ConnectionState.Disconnected => ConnectionState.Disconnected,
+            global::Syrora.MpHal.HIConnectionManager.ConnectionState.Closed => ConnectionState.Closed,
+            global::Syrora.MpHal.HIConnectionManager.ConnectionState.Error => ConnectionState.Error,
+            global::Syrora.MpHal.HIConnectionManager.ConnectionState.Disconnecting => ConnectionState.Disconnecting,
+            global::Syrora.MpHal.HIConnectionManager.ConnectionState.Closing => ConnectionState.Closing,
+            global::Syrora.MpHal.HIConnectionManager.ConnectionState.Open => ConnectionState.Open,
+            global::Syrora.MpHal.HIConnectionManager.ConnectionState.InitializedWTaget => ConnectionState.InitializedWTaget,
+            global::Syrora.MpHal.HIConnectionManager.ConnectionState.DeviceUpdate => ConnectionState.DeviceUpdate,
             global::Syrora.MpHal.HIConnectionManager.ConnectionState.OK => ConnectionState.OK,
             global::Syrora.MpHal.HIConnectionManager.ConnectionState.InstrumentCommunicationFailure => ConnectionState.InstrumentCommunicationFailure,
             global::Syrora.MpHal.HIConnectionManager.ConnectionState.NotListeningForInstrument => ConnectionState.NotListeningForInstrument,

@@ -23,7 +23,7 @@ namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager
             }
         }
 
-        // Declared for the interface; nothing in this class raises it.
+        // Raised once every setting of a received configuration has been replaced.
         public event EventHandler<IRemoteAssistanceCloudSessionConfiguration> ConfigurationUpdated;
 
         public string SignInPolicy => this.signInPolicy;
@@ -117,6 +117,7 @@ namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager
             // An invalid or relative URI leaves the service URI null instead of throwing.
             Uri.TryCreate(configuration.Capabilities.RemoteAssistance.GeodistributionServiceUri, UriKind.Absolute, out this.geodistributionServiceUri);
             this.remoteAssistanceSupportedChannels = configuration.RemoteAssistanceCloudVersioningConfiguration.SupportedChannels;
+            this.ConfigurationUpdated?.Invoke(this, this);
         }
 
         // A null input gives null rather than an empty list; empty segments such as in "1.0;;2.0"

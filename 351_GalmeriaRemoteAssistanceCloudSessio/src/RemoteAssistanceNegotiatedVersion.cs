@@ -4,18 +4,26 @@ namespace Galmeria.RemoteAssistance.CloudSessionInterface
     using System.Collections.Generic;
     using GALMERIA.RemoteAssistance.Common;
 
+    /// <summary>
+    /// The outcome of a version negotiation. The app (HAL side) is told NegotiationSuccessful, VersionMismatch or
+    /// NegotiationFailed; the fitting software (HCP side) VersionNegotiatedFromBothSides, VersionNegotiatedFromRemote,
+    /// KeepVersion, ResetVersion or DowngradeVersion. VersionNegotiatedFromBothSides is the version both sides run:
+    /// the fitting software's business logic reads it as UpdateHalVersion (take the negotiated HAL version, open the
+    /// channels) and its state controller as Run (the visit can start); VersionNegotiatedFromRemote is an accepted
+    /// version the remote side has proposed, not yet run by both.
+    /// </summary>
     public enum VersionNegotiationAction
     {
-        Run,
         NegotiationSuccessful,
         NegotiationFailed,
         VersionMismatch,
         VersionNegotiatedFromRemote,
         VersionNegotiatedFromBothSides,
-        UpdateHalVersion,
         KeepVersion,
         ResetVersion,
-        DowngradeVersion
+        DowngradeVersion,
+        Run = VersionNegotiatedFromBothSides,
+        UpdateHalVersion = VersionNegotiatedFromBothSides
     }
 
     /// <summary>The versions both sides offered in a negotiation.</summary>

@@ -1,3 +1,4 @@
+using System.Reactive.Concurrency;
 using DryIoc;
 using HearingInstrument.StandIn;
 using MauiPlatformStandIn;
@@ -8,6 +9,7 @@ using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Hosting;
 using OneAppCloudServices;
 using PhoneBluetoothStandIn;
+using ReactiveUI;
 using Syrora.MpHal.HardwareAbstractionInterfaces;
 using Syrora.MpHal.MediumService;
 using Syrora.OneApp.Lib.Hal.Session.Contracts;
@@ -29,6 +31,9 @@ public sealed class AppStart : IDisposable
 
     public AppStart(string phoneDirectory)
     {
+        // The app runs as on the phone, also where a test runner hosts it: ReactiveUI then sets up its schedulers for an
+        // app (in a unit-test run it puts main-thread work on whatever thread is current).
+        Splat.ModeDetector.OverrideModeDetector(Splat.ModeDetection.Mode.Run);
         PhonePlatform.Install(phoneDirectory);
         Environment.SetEnvironmentVariable("HOME", phoneDirectory);
         // The app writes its log files under the phone's documents folder.
@@ -38,6 +43,10 @@ public sealed class AppStart : IDisposable
         Instrument = new HearingInstrumentDevice();
 
         MauiApp = MauiProgram.CreateMauiApp();
+        // ReactiveUI's schedulers as the phone's platform sets them (after the app's container became Splat's resolver,
+        // whose start sets ReactiveUI's defaults): view-model work observed on the main thread runs on the phone's main thread.
+        RxApp.MainThreadScheduler = new PhoneMainThreadScheduler(_mainThread);
+        RxApp.TaskpoolScheduler = TaskPoolScheduler.Default;
         var container = (DryIoc.IContainer)MauiApp.Services;
         // What the platform composition (Android: 068, 030) gives the app: the phone's Bluetooth, the medium with the
         // instrument on it and its detection, the stored instrument settings in the app's data folder.

@@ -14,11 +14,15 @@ using Newtonsoft.Json.Linq;
 /// token's extension_user_region claim; the reply's status is Match or NoMatch against the end user's region,
 /// NoRegionAssigned when the end user has none, UserNotFound for an end user not registered. An email without '@' is
 /// refused with a bad request (code InvalidParameter), a request without a token with 401.
+/// Keeps each signed-in user's consents (the token's oid): POST /Grant, /Withdraw and /Reject record the consent's last
+/// action (Grant also its version), POST /Read answers the last action, version and date, or 404 for a consent the user
+/// never decided. A body without a ConsentType is refused with a bad request, a request without a token with 401.
 /// </summary>
 public sealed class ConsentServer : IDisposable
 {
     private readonly HttpListener listener = new HttpListener();
     private readonly ConcurrentDictionary<string, string> endUserRegions = new ConcurrentDictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+    private readonly ConcurrentDictionary<(string User, Guid Consent), JObject> consents = new ConcurrentDictionary<(string User, Guid Consent), JObject>();
 
     public ConsentServer(IPAddress address)
     {
@@ -64,6 +68,12 @@ public sealed class ConsentServer : IDisposable
     private void Answer(HttpListenerContext context)
     {
         var request = context.Request;
+        if (request.HttpMethod == "POST" && Actions.TryGetValue(request.Url.AbsolutePath.TrimEnd('/'), out var action))
+        {
+            this.AnswerConsent(context, action);
+            return;
+        }
+
         if (request.HttpMethod != "GET" || request.Url.AbsolutePath.TrimEnd('/') != "/person/region-match")
         {
             Reply(context, 404, null);
@@ -101,8 +111,61 @@ public sealed class ConsentServer : IDisposable
         Reply(context, 200, new JObject { ["status"] = status });
     }
 
+    /// <summary>The consent actions by path; Read only answers.</summary>
+    private static readonly System.Collections.Generic.Dictionary<string, string> Actions = new System.Collections.Generic.Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+    {
+        ["/Read"] = null, ["/Grant"] = "Granted", ["/Withdraw"] = "Withdrawn", ["/Reject"] = "Rejected",
+    };
+
+    private void AnswerConsent(HttpListenerContext context, string action)
+    {
+        var user = (string)ClaimsOf(context.Request.Headers["Authorization"])?["oid"];
+        if (string.IsNullOrEmpty(user))
+        {
+            Reply(context, 401, null);
+            return;
+        }
+
+        JObject body;
+        try
+        {
+            using var reader = new System.IO.StreamReader(context.Request.InputStream, Encoding.UTF8);
+            body = JObject.Parse(reader.ReadToEnd());
+        }
+        catch (Newtonsoft.Json.JsonException)
+        {
+            body = null;
+        }
+
+        if (!Guid.TryParse((string)body?["ConsentType"], out var consentId))
+        {
+            Reply(context, 400, new JObject { ["Code"] = "InvalidParameter", ["Error"] = "The consent type is not valid" });
+            return;
+        }
+
+        var key = (user, consentId);
+        if (action == null)
+        {
+            Reply(context, this.consents.TryGetValue(key, out var kept) ? 200 : 404, kept);
+            return;
+        }
+
+        this.consents.AddOrUpdate(
+            key,
+            _ => new JObject { ["ConsentType"] = consentId, ["LastAction"] = action, ["Version"] = body["Version"], ["Date"] = DateTime.UtcNow.ToString("o") },
+            (_, kept) => new JObject { ["ConsentType"] = consentId, ["LastAction"] = action, ["Version"] = body["Version"] ?? kept["Version"], ["Date"] = DateTime.UtcNow.ToString("o") });
+        Reply(context, 200, null);
+    }
+
     /// <summary>The region claim of a bearer JWT; "" for a token without one, null for no readable token.</summary>
     private static string RegionOf(string authorization)
+    {
+        var claims = ClaimsOf(authorization);
+        return claims == null ? null : (string)claims["extension_user_region"] ?? string.Empty;
+    }
+
+    /// <summary>The claims of a bearer JWT; null for no readable token.</summary>
+    private static JObject ClaimsOf(string authorization)
     {
         if (authorization == null || !authorization.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
         {
@@ -119,8 +182,7 @@ public sealed class ConsentServer : IDisposable
         {
             var payload = parts[1].Replace('-', '+').Replace('_', '/');
             payload = payload.PadRight(payload.Length + (4 - payload.Length % 4) % 4, '=');
-            var claims = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(payload)));
-            return (string)claims["extension_user_region"] ?? string.Empty;
+            return JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(payload)));
         }
         catch (Exception e) when (e is FormatException || e is Newtonsoft.Json.JsonException)
         {

@@ -15,6 +15,12 @@ namespace HearingInstrument.StandIn
         /// <summary>Raised with service, characteristic and new value when a notifying characteristic changes.</summary>
         public event Action<string, string, byte[]> Notified;
 
+        /// <summary>
+        /// The instrument's own handling of a client write (service, characteristic, value), run before the value is
+        /// kept: it may act on the write or refuse it by throwing.
+        /// </summary>
+        public event Action<string, string, byte[]> Writing;
+
         /// <summary>Adds a characteristic (and its service) with its value, or changes the value as the instrument itself does.</summary>
         public void SetCharacteristic(string serviceUid, string characteristicUid, byte[] value)
         {
@@ -65,6 +71,7 @@ namespace HearingInstrument.StandIn
                 Find(serviceUid, characteristicUid);
             }
 
+            Writing?.Invoke(serviceUid, characteristicUid, (byte[])value.Clone());
             SetCharacteristic(serviceUid, characteristicUid, value);
         }
 

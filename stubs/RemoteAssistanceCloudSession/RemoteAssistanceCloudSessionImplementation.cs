@@ -13,8 +13,10 @@ namespace Galmeria.RemoteAssistance.CloudSession
     /// Each instance is one participant's connection. Participants that connect to the same
     /// remote-assistance id meet in one session; once the professional (HCP) and the app (HAL) are
     /// both in, the highest BL and HAL versions both support are negotiated and reported to both,
-    /// or a version mismatch when their ranges do not overlap. The session's video call data is
-    /// handed out per remote-assistance id.
+    /// or a version mismatch when their ranges do not overlap, each side in its own terms: the
+    /// fitting software (HCP) is told VersionNegotiatedFromBothSides (KeepVersion when there is no
+    /// common version), the app (HAL) NegotiationSuccessful (VersionMismatch). The session's video
+    /// call data is handed out per remote-assistance id.
     /// </summary>
     public sealed class RemoteAssistanceCloudSessionImplementation : IRemoteAssistanceCloudSession, IRemoteAssistanceCloudConfiguration
     {
@@ -46,9 +48,8 @@ namespace Galmeria.RemoteAssistance.CloudSession
                 _ = Task.Run(async () =>
                 {
                     await Task.Delay(NegotiationDelay);
-                    var negotiated = Negotiate(hcp.Versions, hal.Versions);
-                    hcp.Callbacks?.NegotiatedVersionChanged(remoteAssistanceId, negotiated);
-                    hal.Callbacks?.NegotiatedVersionChanged(remoteAssistanceId, negotiated);
+                    hcp.Callbacks?.NegotiatedVersionChanged(remoteAssistanceId, Negotiate(hcp.Versions, hal.Versions, Participant.HCP));
+                    hal.Callbacks?.NegotiatedVersionChanged(remoteAssistanceId, Negotiate(hcp.Versions, hal.Versions, Participant.HAL));
                 });
             }
 
@@ -82,7 +83,8 @@ namespace Galmeria.RemoteAssistance.CloudSession
             return Task.FromResult(new VideoCallData { SessionId = call.SessionId, ApiKey = call.ApiKey, ConnectionToken = Guid.NewGuid().ToString("N") });
         }
 
-        private static RemoteAssistanceNegotiatedVersion Negotiate(SupportedVersionsAndChannels hcp, SupportedVersionsAndChannels hal)
+        /// <summary>The negotiation's outcome as told to one participant.</summary>
+        private static RemoteAssistanceNegotiatedVersion Negotiate(SupportedVersionsAndChannels hcp, SupportedVersionsAndChannels hal, Participant to)
         {
             var bl = Highest(hcp?.BlInterfaceVersions ?? default, hal?.BlInterfaceVersions ?? default);
             var halVersion = Highest(hcp?.HalInterfaceVersions ?? default, hal?.HalInterfaceVersions ?? default);
@@ -97,12 +99,16 @@ namespace Galmeria.RemoteAssistance.CloudSession
 
             if (bl == null || halVersion == null)
             {
-                return new RemoteAssistanceNegotiatedVersion { Action = VersionNegotiationAction.VersionMismatch, SupportedVersions = supported };
+                return new RemoteAssistanceNegotiatedVersion
+                {
+                    Action = to == Participant.HCP ? VersionNegotiationAction.KeepVersion : VersionNegotiationAction.VersionMismatch,
+                    SupportedVersions = supported,
+                };
             }
 
             return new RemoteAssistanceNegotiatedVersion
             {
-                Action = VersionNegotiationAction.NegotiationSuccessful,
+                Action = to == Participant.HCP ? VersionNegotiationAction.VersionNegotiatedFromBothSides : VersionNegotiationAction.NegotiationSuccessful,
                 BLVersion = bl,
                 HALVersion = halVersion,
                 HearingInstrumentBrands = hal?.HearingInstruments ?? new List<string>(),

@@ -22,7 +22,7 @@ internal sealed class ModelFixture
     public const uint HardwarePlatformUid = 3;
     public const uint InternalInstrumentBrandUid = 2;
     public const uint StyleUid = 501;
-    public static readonly Version ReleasePackageVersion = new(1, 2);
+    public static readonly Version ReleasePackageVersion = new(1, 2, 3);
 
     private const string GenericModel = "HIPC.GenericModel.GM7";
     private const string EsPlatformTarget = "ES1";
@@ -62,6 +62,9 @@ internal sealed class ModelFixture
     /// variability and program-template models).
     /// </summary>
     public Dictionary<string, XElement> ReleaseDocuments { get; } = new();
+
+    /// <summary>Further optional concepts the generic model supports (e.g. "CCP", whose constants document the release package holds).</summary>
+    public List<string> OptionalConcepts { get; } = new();
 
     /// <summary>The platform constants (package FSPlatformConstants 1.0, which the generic model names), if any.</summary>
     public XElement FsPlatformConstants { get; set; }
@@ -180,7 +183,7 @@ internal sealed class ModelFixture
                         new XElement("SecondaryEsPlatformTargets",
                             new XElement("SecondaryEsPlatformTarget", new XAttribute("Id", EsPlatformTarget), new XAttribute("ApplicationType", "Runtime"))),
                         HardwarePlatformVariations)),
-                new XElement("OptionalConceptsSupported", new XElement("HWTransformationsPackage"))))),
+                new XElement("OptionalConceptsSupported", new XElement("HWTransformationsPackage"), OptionalConcepts.Select(concept => new XElement(concept)))))),
             Document("EffectsInterface", null, Model(EffectsInterface)),
             Document("EffectsTransformations." + EsPlatformTarget, null, Model(EffectsTransformations)),
             Collection("EffectsDataflows." + EsPlatformTarget),

@@ -1,16 +1,47 @@
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
+using System.Text.Json.Nodes;
+using DryIoc;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+using Microsoft.Maui.Controls;
+using OneApp.Libs.Tests;
 using OneApp.Start;
+using OneAppCloudServices;
+using Syrora.MpHal.HardwareAbstractionInterfaces;
+using Syrora.OneApp.Lib.Hal.Pairing.Contracts;
+using Syrora.OneApp.Module.Contracts.Wfu;
+using Syrora.OneApp.Module.WFU.Core.UpdateAvailability;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionMode;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
+using DeviceLayer.Managers.Tests;
 
 namespace OneApp.App.Tests;
 
 /// <summary>The app started once per test run on a fresh stand-in phone, as its host starts it (one app per process, as on a phone).</summary>
 public sealed class StartedApp : IAsyncLifetime
 {
+    public StartedApp()
+    {
+        // The model database the app ships with is not here: the device-layer tests' instrument model stands in for it
+        // (as in tests/OneApp.Libs.Tests), and the instrument stand-in on the phone's medium carries the identity it
+        // describes, with primary application 3.0.0 (firmware the update service serves updates for).
+        var container = (DryIoc.IContainer)Start.MauiApp.Services;
+        container.RegisterInstance<ITransformationModelProvider>(Models, DryIoc.IfAlreadyRegistered.Replace);
+        container.RegisterInstance<IHiidModelProvider>(Models, DryIoc.IfAlreadyRegistered.Replace);
+        container.RegisterInstance<IRuntimeModelProvider>(Models, DryIoc.IfAlreadyRegistered.Replace);
+        container.RegisterInstance<IActionModelProvider>(Models, DryIoc.IfAlreadyRegistered.Replace);
+        container.RegisterInstance<IUtlServiceContractProvider>(Models, DryIoc.IfAlreadyRegistered.Replace);
+        container.RegisterInstance(Models.Get<Syrora.MpConfig.IQueryHardwareAbstractionModel>(), DryIoc.IfAlreadyRegistered.Replace);
+        Start.Instrument.WithHiid(Serial).WithWrapperHiid().WriteNvramFile(13, 22, [3, 0, 0]);
+    }
+
+    private const uint Serial = 20264711;
+
     public AppStart Start { get; } = new(Directory.CreateTempSubdirectory("oneapp-test-phone-").FullName);
+
+    internal DeviceLayer.Managers.Tests.Host Models { get; } = new(model: HalInstrumentModel.Apply);
 
     public Task InitializeAsync() => Start.StartAsync();
 
@@ -21,6 +52,17 @@ public sealed class StartedApp : IAsyncLifetime
     }
 }
 
+/// <summary>
+/// The tests share the started app and run in the order declared here: the last two go on as a user does (pair the
+/// instrument, open and leave the update flow, answer the first-launch page), which the first-launch tests must not see.
+/// </summary>
+public sealed class DeclarationOrder : ITestCaseOrderer
+{
+    public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase =>
+        testCases.OrderBy(t => ((Xunit.Abstractions.IReflectionMethodInfo)t.TestMethod.Method).MethodInfo.MetadataToken);
+}
+
+[TestCaseOrderer("OneApp.App.Tests.DeclarationOrder", "OneApp.App.Tests")]
 public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
 {
     [Fact]
@@ -38,13 +80,20 @@ public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
         var state = app.Start.MauiApp.Services.GetRequiredService<ISessionStateTracker>();
         var sessionId = await state.Select(s => s.SessionId).FirstAsync(id => !string.IsNullOrEmpty(id)).ToTask().WaitAsync(TimeSpan.FromSeconds(60));
 
-        Assert.IsType<IdleSessionMode>(app.Start.SessionManager.CurrentSessionMode);
+        // First launch: once the session is open, the session manager finds no paired instrument among the phone's
+        // bonded ones (the initial reconnection check) and waits for pairing.
+        for (var until = DateTime.UtcNow.AddSeconds(30); app.Start.SessionManager.CurrentSessionMode is not PairingSessionMode && DateTime.UtcNow < until;)
+            await Task.Delay(50);
+
+        Assert.IsType<PairingSessionMode>(app.Start.SessionManager.CurrentSessionMode);
         Assert.True(await app.Start.Medium.IsOpenAsync(sessionId));
     }
 
     /// <summary>
-    /// Shown only inside a running firmware update, after the update check stored the available update in the flow's
-    /// context (their constructors read it): not resolvable from the container alone.
+    /// Built only inside a running firmware update, from the flow's context (their constructors read it): UpdateAvailable
+    /// resolves in <see cref="UpdateCheckOfThePairedInstrumentShowsTheUpdateAvailablePage"/>, where the update flow runs.
+    /// UpdateSuccess follows only a finished update, which the wired instrument stand-in refuses (the chip service opens
+    /// no device update session on it; a DFU-capable instrument is needed): not reached here.
     /// </summary>
     private static readonly string[] InsideARunningFirmwareUpdate =
     {
@@ -75,14 +124,11 @@ public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
         Assert.True(failures.Count == 0, $"{viewModels.Count - failures.Count} of {viewModels.Count} view models resolve:\n{string.Join("\n", failures)}");
     }
 
-    /// <summary>The pages of <see cref="InsideARunningFirmwareUpdate"/>: each builds its view model from the running update's flow context.</summary>
+    /// <summary>The pages of <see cref="InsideARunningFirmwareUpdate"/>: each builds its view model from the running update's flow context (UpdateAvailablePage resolves in the update test).</summary>
     private static readonly string[] PagesInsideARunningFirmwareUpdate =
     {
         "Syrora.OneApp.Module.WFU.UI.Views.UpdateAvailablePage",
         "Syrora.OneApp.Module.WFU.UI.Views.UpdateSuccessPage",
-        // Not built here: its consent toggles are added from the toggle builder's background load while the page binds
-        // the list, and MAUI's bindable layout then meets a changed collection (a race, open in issue 16).
-        "Syrora.OneApp.Module.HearingAids.UI.HearingAids.BatteryNotificationSettingsView",
     };
 
     [Fact]
@@ -112,5 +158,81 @@ public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
         });
 
         Assert.True(failures.Count == 0, $"{pages.Count - failures.Count} of {pages.Count} pages resolve:\n{string.Join("\n", failures)}");
+    }
+
+    [Fact]
+    public async Task UpdateCheckOfThePairedInstrumentShowsTheUpdateAvailablePage()
+    {
+        await app.Start.WaitForFirstPageAsync(TimeSpan.FromSeconds(60));
+        var container = (DryIoc.IContainer)app.Start.MauiApp.Services;
+        using var firmwareService = new FirmwareUpdateServer(FreePort());
+        app.Start.Cloud.SetCapability("Wfu", "{\"dfu\":{\"endpoint\":\"" + firmwareService.BaseAddress + "\"}}");
+        firmwareService.PublishPackage(101, "fw-3.2.zip", new JsonObject
+        {
+            ["UpdatePackageUid"] = "pkg-32", ["ProductCategory"] = "HI", ["InternalInstrumentBrand"] = 2, ["InternalInstrumentModel"] = 101,
+            ["PrimaryAppVersion"] = "[3,2,0]", ["MaintenanceAppVersion"] = "[1,0,0]", ["ReleasePackageVersion"] = "[3,2]",
+            ["ReleaseNote"] = "Better sound", ["SoftwareRevisionString"] = "[3,2,0]", ["AdditionalUpdatesAvailable"] = false,
+        }, [1, 2, 3]);
+        await PairTheInstrumentAsync(container);
+
+        await container.Resolve<IUpdateAvailabilityTracker>().FirstAsync(available => available).ToTask().WaitAsync(TimeSpan.FromSeconds(60));
+        // the update flow as the app starts it (the hearing aids' update entry, the update alert)
+        await app.Start.App.Dispatcher.DispatchAsync(() => container.Resolve<IWfuFacade>().Start(null));
+        var page = await WaitForPageAsync("UpdateAvailablePage", TimeSpan.FromSeconds(30));
+        // the update-available page and view model resolve from the container while the update runs
+        var (resolvedPage, resolvedViewModel) = await app.Start.App.Dispatcher.DispatchAsync(() =>
+            (container.Resolve<Syrora.OneApp.Module.WFU.UI.Views.UpdateAvailablePage>(), container.Resolve<Syrora.OneApp.Module.WFU.Core.ViewModels.UpdateAvailableViewModel>()));
+
+        Assert.Equal("Better sound", Assert.IsType<Syrora.OneApp.Module.WFU.Core.ViewModels.UpdateAvailableViewModel>(page.BindingContext).ReleaseNotes);
+        Assert.IsType<Syrora.OneApp.Module.WFU.Core.ViewModels.UpdateAvailableViewModel>(resolvedPage.BindingContext);
+        Assert.Equal("Better sound", resolvedViewModel.ReleaseNotes);
+        // the user leaves the update flow
+        await app.Start.App.Dispatcher.DispatchAsync(() => resolvedViewModel.GoBackCommand.Execute(null));
+        await WaitForPageAsync("BeforeWeStart", TimeSpan.FromSeconds(30));
+    }
+
+    [Fact]
+    public async Task StartupFlowGoesOnToTheHomePageWithThePairedInstrument()
+    {
+        var container = (DryIoc.IContainer)app.Start.MauiApp.Services;
+        await PairTheInstrumentAsync(container);
+        var beforeWeStart = (Syrora.OneApp.Module.Startup.Core.ViewModels.BeforeWeStartViewModel)(await WaitForPageAsync("BeforeWeStart", TimeSpan.FromSeconds(60))).BindingContext;
+
+        // the user answers the first-launch page; the startup flow's pairing step finds the paired instrument
+        await app.Start.App.Dispatcher.DispatchAsync(() => beforeWeStart.NotNowCommand.Execute(null));
+        var home = await WaitForPageAsync("HomePage", TimeSpan.FromSeconds(60));
+
+        Assert.IsType<Syrora.OneApp.Module.Startup.Core.ViewModels.HomeViewModel>(home.BindingContext);
+        Assert.Equal("20264711", container.Resolve<ISessionStateTracker>().CurrentState.SelectedHearingInstruments.Left.IdentificationData.SerialNumber);
+    }
+
+    /// <summary>Detects, selects and connects the instrument stand-in through the app's HAL pairing, unless it is paired already.</summary>
+    private static async Task PairTheInstrumentAsync(DryIoc.IContainer container)
+    {
+        if (container.Resolve<ISessionStateTracker>().CurrentState.SelectedHearingInstruments.HasAnyHi)
+            return;
+        var pairing = container.Resolve<IPairingManager>();
+        var group = await pairing.DetectHearingInstrumentsAsync(CancellationToken.None).WaitAsync(TimeSpan.FromSeconds(30));
+        await pairing.SelectHearingInstrumentsAsync(group);
+        await pairing.ConnectHearingInstrumentsAsync(group, CancellationToken.None).WaitAsync(TimeSpan.FromSeconds(30));
+    }
+
+    private async Task<Page> WaitForPageAsync(string name, TimeSpan timeout)
+    {
+        var until = DateTime.UtcNow + timeout;
+        Page page;
+        while ((page = await app.Start.CurrentPageAsync())?.GetType().Name != name && DateTime.UtcNow < until)
+            await Task.Delay(100);
+        Assert.Equal(name, page?.GetType().Name);
+        return page;
+    }
+
+    private static int FreePort()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
     }
 }

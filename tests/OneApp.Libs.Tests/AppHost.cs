@@ -88,7 +88,7 @@ internal sealed class AppHost : IDisposable
             <add key="AppInfo_ApplicationType" value="OneApp" />
             <add key="AppInfo_Brand" value="TestBrand" />
             <add key="HAL_ApplicationHiidReleaseType" value="Final" />
-            <add key="HAL_SupportedHearingInstruments" value="*" />
+            <add key="HAL_SupportedHearingInstruments" value="2" />
             <add key="Version_Major" value="1" />
             <add key="Version_Minor" value="2" />
             <add key="Version_Patch" value="3" />

@@ -59,8 +59,9 @@ internal static class HalInstrumentModel
 
     /// <summary>
     /// Stores the wrapper's HIID properties on the instrument (brand 2, style RIC, fitting application id,
-    /// last updated 2026-05-04, generic model and hardware platform versions 1.0.0, firmware: primary application 9.0.0 (no known
-    /// hearing-device generation, so the wrapper keeps to the GATT path), maintenance application 1.0.0).
+    /// last updated 2026-05-04, generic model and hardware platform versions 1.0.0, firmware: primary application 2.0.0 (hearing-device
+    /// generation 5.2, older than the UTL remote-control services, so the wrapper takes the GATT path), maintenance application 1.0.0,
+    /// final image 5.0.0).
     /// </summary>
     public static HearingInstrumentDevice WithWrapperHiid(this HearingInstrumentDevice instrument)
     {
@@ -69,7 +70,9 @@ internal static class HalInstrumentModel
         instrument.WriteNvramFile(WrapperIdentityFile, 7, [1, 0, 0, 1]);
         instrument.WriteNvramFile(WrapperIdentityFile, 12, [1]);
         instrument.WriteNvramFile(WrapperIdentityFile, 16, [(byte)(LastUpdate.Year >> 8), (byte)LastUpdate.Year, 0, (byte)LastUpdate.Month, 0, (byte)LastUpdate.Day]);
-        instrument.WriteNvramFile(WrapperIdentityFile, 22, [9, 0, 0, 1, 0, 0]);
+        instrument.WriteNvramFile(WrapperIdentityFile, 22, [2, 0, 0, 1, 0, 0]);
+        // Final image 5.0.0, the oldest the app supports (the identity's final image version, address 44).
+        instrument.WriteNvramFile(WrapperIdentityFile, 44, [5, 0, 0]);
         return instrument;
     }
 

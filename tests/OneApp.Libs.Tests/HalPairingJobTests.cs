@@ -49,6 +49,27 @@ public class HalPairingJobTests
     }
 
     /// <summary>
+    /// The link drops (the HAL loses the instrument); the reconnection manager reconnects the paired instrument with the
+    /// HAL's standard reconnect and its serial-number check, and it is connected and selected again.
+    /// </summary>
+    [Fact]
+    public async Task ReconnectBringsBackThePairedInstrumentAfterItsLinkDropped()
+    {
+        using var host = await StartAsync();
+        var group = await PairAsync(host);
+        var tracker = host.Resolve<ISessionStateTracker>();
+        var sessionId = tracker.CurrentState.SessionId;
+        await host.Resolve<Syrora.MpHal.HIConnectionManager.IHIConnectionManager>().DisconnectAsync(sessionId, group.Left.Port);
+        await tracker.FirstAsync(s => s.LeftConnectionStatus is DisconnectedStatus).ToTask().WaitAsync(TimeSpan.FromSeconds(10));
+
+        await host.Resolve<IReconnectionManager>().ReconnectAsync([group.Left.Port]).WaitAsync(TimeSpan.FromSeconds(60));
+        var state = await tracker.FirstAsync(s => s.LeftConnectionStatus is ConnectedStatus).ToTask().WaitAsync(TimeSpan.FromSeconds(10));
+
+        Assert.Equal(group.Left.Port, state.SelectedHearingInstruments.Left.Port);
+        Assert.True(await host.Models.Medium.IsConnectedAsync(sessionId, group.Left.Port));
+    }
+
+    /// <summary>
     /// The firmware update runs through the WFU manager and command up to the HAL's device update session, which the
     /// chip service does not open on this wired (Aurora protocol) instrument: the update ends failed, not muted, and the
     /// session goes back to interactive.

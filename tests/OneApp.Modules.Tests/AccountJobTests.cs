@@ -2,11 +2,14 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reactive.Threading.Tasks;
 using System.Windows.Input;
+using ConsentService.StandIn;
 using DryIoc;
 using Syrora.OneApp.Lib.UI.Core.Navigation;
 using Syrora.OneApp.Lib.User.Contracts.Authentication;
 using Syrora.OneApp.Lib.User.Contracts.Authentication.Token;
 using Syrora.OneApp.Module.Authentication.Core;
+using Syrora.OneApp.Module.Authentication.Core.Consents;
+using Syrora.OneApp.Module.Authentication.Core.Flows.MarketingConsent.ViewModels;
 using Syrora.OneApp.Module.Authentication.Core.Flows.MyProfile.ViewModels;
 using Syrora.OneApp.Module.Authentication.Core.Flows.Shared.Navigation;
 using Syrora.OneApp.Module.Authentication.Core.Flows.SignOut.Navigation;
@@ -75,6 +78,53 @@ public sealed class AccountJobTests
         Assert.Empty(signIn.Accounts);
         Assert.False(await signIn.IsUserLoggedInAsync());
         Assert.IsType<MyProfileViewModel>(host.Navigation.Current);
+    }
+
+    [Fact]
+    public async Task MarketingConsentGrantedAtSignInAndWithdrawnIsKeptForTheUser()
+    {
+        using var consentService = new ConsentServer(System.Net.IPAddress.Loopback);
+        bool? granted;
+        using (var phone = ConsentHost(consentService))
+        {
+            await Run(Assert.IsType<MyProfileViewModel>(phone.Navigation.Current).SignInCommand);
+            var consentPage = await Shown<MarketingConsentViewModel>(phone);
+            consentPage.FirstName.Value = "Ann";
+            await Run(consentPage.GrantCommand);
+            Assert.IsType<MyProfileSignedInViewModel>(phone.Navigation.Current);
+            var toggle = (MarketingConsentToggle)phone.Resolve<IMarketingConsentTrigger>();
+            granted = await toggle.IsGrantedAsync();
+            await toggle.StartWithdrawFlowAsync();
+        }
+
+        using var otherPhone = ConsentHost(consentService);
+        await Run(Assert.IsType<MyProfileViewModel>(otherPhone.Navigation.Current).SignInCommand);
+        var kept = await ((MarketingConsentToggle)otherPhone.Resolve<IMarketingConsentTrigger>()).IsGrantedAsync();
+
+        Assert.True(granted);
+        Assert.False(kept);
+        Assert.IsType<MyProfileSignedInViewModel>(otherPhone.Navigation.Current);
+    }
+
+    /// <summary>The page a detached flow step opens, once it shows.</summary>
+    private static async Task<T> Shown<T>(AppHost host)
+    {
+        for (var wait = 0; wait < 100 && host.Navigation.Current is not T; wait++)
+            await Task.Delay(50);
+        return Assert.IsType<T>(host.Navigation.Current);
+    }
+
+    /// <summary>A phone with the marketing consent on, the consent service stand-in as the Consent capability's
+    /// service, at the signed-out profile.</summary>
+    private static AppHost ConsentHost(ConsentServer consentService)
+    {
+        var host = new AppHost();
+        Mobile.BuildTools.Configuration.ConfigurationManager.Current.AppSettings["FeatureToggle_IsMarketingConsentEnabled"] = "true";
+        host.Cloud.SetCapability("Consent", $"{{\"consentServiceUrl\":\"{consentService.Url}\"}}");
+        Compose(host, new SignInService());
+        host.StartServices();
+        host.Resolve<IMyProfileFacade>().Start().GetAwaiter().GetResult();
+        return host;
     }
 
     /// <summary>041's composition as the app joins it, with the sign-in stand-in.</summary>

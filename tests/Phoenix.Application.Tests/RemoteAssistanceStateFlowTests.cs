@@ -122,18 +122,14 @@ public class RemoteAssistanceStateFlowTests
             {
                 VideoProviderName = "OpenTok", CloudUrl = "http://127.0.0.1:1/ra", GeodistributionServiceUri = "http://127.0.0.1:1/geo", DataLocationEnabled = false,
             });
-            // The cloud session client (outside code): its stand-in. The identity client (157) over the cloud configuration,
-            // as the cloud session client's composition would join it: no part registers it.
+            // The cloud session client (outside code): its stand-in. The identity client (157) is the business-logic
+            // composition's, over the cloud configuration with the fitter's credentials typed in.
             var cloudSession = new RemoteAssistanceCloudSessionImplementation();
             container.RegisterInstance(typeof(IRemoteAssistanceCloudSession), cloudSession, IfAlreadyRegistered.Replace);
             container.RegisterInstance(typeof(IRemoteAssistanceCloudConfiguration), cloudSession, IfAlreadyRegistered.Replace);
             var credentials = DispatchProxy.Create<IRemoteAssistanceCloudSessionConfiguration, TypedCredentials>();
             ((TypedCredentials)(object)credentials).Inner = container.Resolve<IRemoteAssistanceCloudSessionConfiguration>();
-            var factory = new B2CIdentityProviderFactory(null, credentials);
-            var identity = new ExposedIdentityProvider(null, factory, null, credentials, null, null);
-            container.RegisterInstance(typeof(IIdentityProvider), identity, IfAlreadyRegistered.Replace);
-            container.RegisterInstance(typeof(IIdentityManagement),
-                new IdentityManagement(new Lazy<IIdentityProvider>(() => identity), new Lazy<IB2CIdentityProviderFactory>(() => factory)), IfAlreadyRegistered.Replace);
+            container.RegisterInstance(typeof(IRemoteAssistanceCloudSessionConfiguration), credentials, IfAlreadyRegistered.Replace);
             container.RegisterInstance(typeof(Syrora.MpConfig.IQueryHipcModel), DispatchProxy.Create<Syrora.MpConfig.IQueryHipcModel, NoBrands>(), IfAlreadyRegistered.Replace);
             // The application's side the WPF parts hold, in place of their not-connected registrations.
             container.RegisterInstance(typeof(IProvideFittingSession), DispatchProxy.Create<IProvideFittingSession, ApplicationSide>(), IfAlreadyRegistered.Replace);

@@ -4,7 +4,6 @@ using Galmeria.Phoenix.BusinessLogic.AcousticsManager;
 using AcousticType = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticType;
 using Galmeria.Phoenix.BusinessLogic.CROSEngine;
 using Microsoft.Extensions.DependencyInjection;
-using Syrora.MpConfig;
 
 namespace Phoenix.BusinessLogic.Tests;
 
@@ -27,43 +26,11 @@ public class AcousticsJobTests
     [Fact]
     public void TheSelectedInstrumentOffersTheAcousticsOfItsModelAndCrosWhereItsVariantAllowsIt()
     {
-        var mould = new EarpieceRelation
-        {
-            Earpiece = "HIPC.Earpiece.Mould",
-            AvailableHooks = new[] { "HIPC.Hook.None" },
-            AvailableTubings = new[] { "HIPC.Tubing.None" },
-            AvailableVents = new[] { "HIPC.Vent.1mm", "HIPC.Vent.2mm" },
-        };
-        var dome = new EarpieceRelation
-        {
-            Earpiece = "HIPC.Earpiece.OpenDome",
-            AvailableHooks = new[] { "HIPC.Hook.None" },
-            AvailableTubings = new[] { "HIPC.Tubing.None" },
-            AvailableVents = new[] { "HIPC.Vent.None" },
-        };
         using var provider = PrescriptionComposition.Compose(new System.Xml.Linq.XElement("ProdRegs"), new Dictionary<string, string[]>
             {
                 ["FVM.CrosReception"] = new[] { "FVM.CrosReception.Available" },
-            },
-            services => services.AddSingleton<Galmeria.Phoenix.BusinessLogic.EventBroker.IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker())
-                .AddSingleton(OutsideHost<IQueryHipcModel>.Create(new()
-            {
-                ["GetLatestModelVersion"] = _ => new VersionedModel { InternalInstrumentModel = ProductModels.InternalInstrumentModel, ReleasePackageVersion = ProductModels.ReleasePackageVersion },
-                ["GetAvailableInstruments"] = _ => new InstrumentsTree
-                {
-                    AvailableStyles = new[]
-                    {
-                        new StyleRelations
-                        {
-                            Style = "HIPC.Style.MiniRITE",
-                            HardwarePlatforms = new[] { new HardwarePlatformRelations { AvailableVariations = new[] { new HipcVariation { Variation = "HIPC.FittingLevel", AvailableVariants = new[] { "HIPC.FittingLevel.Level85", "HIPC.FittingLevel.Level100" } } } } },
-                        },
-                    },
-                },
-                ["GetAvailableFittingLevels"] = _ => new[] { "HIPC.FittingLevel.Level85" },
-                ["GetAvailableAcoustics"] = _ => new AcousticsTree { AvailableEarpieces = new[] { mould, dome } },
-                ["GetAvailableAttachmentMethods"] = _ => new[] { "HIPC.AttachmentMethod.None" },
-            })),
+            }, null, ProductModels.MiniRite,
+            services => services.AddSingleton<Galmeria.Phoenix.BusinessLogic.EventBroker.IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker()),
             typeof(AcousticsManager).Assembly,
             typeof(ICROSEngine).Assembly,
             Type.GetType("Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngine.InSituAudiometryEngineImplementation, Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngine")!.Assembly,

@@ -3,7 +3,6 @@ using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Microsoft.Extensions.DependencyInjection;
-using Syrora.MpConfig;
 
 namespace Phoenix.BusinessLogic.Tests;
 
@@ -60,22 +59,9 @@ public class InstrumentSelectionJobTests
             {
                 ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
                 ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
-            },
+            }, null, ProductModels.MiniRite,
             services => services.AddSingleton<IFittingEngineEventBroker>(broker).AddSingleton<Galmeria.Phoenix.BusinessLogic.SessionStorage.ISaveSessionPipelineItem>(new NoInstrumentSaveItem())
-                .AddSingleton(OutsideHost<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IDeviceSimulationManagerFacade>.Create(new()))
-                .AddSingleton(OutsideHost<IQueryHipcModel>.Create(new()
-                {
-                    ["GetAvailablePortfolio"] = _ => Array.Empty<VersionedModel>(),
-                    ["IsInstrumentSupportedByPlatformConfiguration"] = _ => true,
-                    ["ApplyAcousticsToInstrument"] = arguments => arguments[0],
-                    ["GetHipcPropertyValue"] = arguments => (string)arguments[2] switch
-                    {
-                        "HIPC.Vent.EquivalentDiameter" => 1.0,
-                        "HIPC.FittingLevel.Level" => 85.0,
-                        "HIPC.Earpiece.Type" => "HIPC.Earpiece.Type.Mould",
-                        _ => throw new KeyNotFoundException((string)arguments[2]),
-                    },
-                })),
+                .AddSingleton(OutsideHost<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IDeviceSimulationManagerFacade>.Create(new())),
             SelectionEngineAssemblies);
         var client = FirstFitJobTests.Client();
         var session = new SessionData
@@ -88,7 +74,11 @@ public class InstrumentSelectionJobTests
         var key = FirstFitJobTests.LeftInstrument().Left.InstrumentKey;
         key.Properties = key.Properties.Concat(new PropertyBase[]
         {
+            new StringProperty { Name = "HIPC.GenericModel", Value = "HIPC.GenericModel.GM7" },
             new StringProperty { Name = "HIPC.Style", Value = "HIPC.Style.MiniRITE" },
+            new StringProperty { Name = "HIPC.AudiologicalStyle", Value = "HIPC.AudiologicalStyle.RITE" },
+            new StringProperty { Name = "HIPC.StyleCategory", Value = "HIPC.StyleCategory.Standard" },
+            new StringProperty { Name = "HIPC.RemovableSpeaker", Value = "HIPC.RemovableSpeaker.Yes" },
         }).ToArray();
 
         provider.GetRequiredService<InstrumentSelectionManager>().SelectInstruments(session,

@@ -48,10 +48,18 @@ internal static class PrescriptionComposition
         Compose(prodRegsMap, variants, null, more, moreAssemblies);
 
     internal static ServiceProvider Compose(XElement prodRegsMap, Dictionary<string, string[]> variants, Dictionary<(string, string), XElement> components, Action<IServiceCollection> more, params System.Reflection.Assembly[] moreAssemblies) =>
+        Compose(prodRegsMap, variants, components, null, more, moreAssemblies);
+
+    /// <summary>As above, with the test's own description of the instrument model (see <see cref="ProductModels.MiniRite"/>).</summary>
+    internal static ServiceProvider Compose(XElement prodRegsMap, Dictionary<string, string[]> variants, Dictionary<(string, string), XElement> components, Action<DeviceLayer.Engines.Tests.ModelFixture> instrumentModel, Action<IServiceCollection> more, params System.Reflection.Assembly[] moreAssemblies) =>
+        Compose(Constants(), prodRegsMap, variants, components, instrumentModel, more, moreAssemblies);
+
+    /// <summary>As above, with the test's own constants.</summary>
+    internal static ServiceProvider Compose(Dictionary<string, object> constants, XElement prodRegsMap, Dictionary<string, string[]> variants, Dictionary<(string, string), XElement> components, Action<DeviceLayer.Engines.Tests.ModelFixture> instrumentModel, Action<IServiceCollection> more, params System.Reflection.Assembly[] moreAssemblies) =>
         ExportComposition.Compose(
             services =>
             {
-                services.AddProductModels(Constants(), variants, components, prodRegsMap, HipcProperties());
+                services.AddProductModels(constants, variants, components, prodRegsMap, HipcProperties(), instrumentModel);
                 services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
                 // Added last: a test's own tables replace the ones above.
                 more(services);

@@ -34,10 +34,11 @@ internal static class ProductModels
     /// component and document name; the instrument model's property values by HIPC entity and property (attribute) name.
     /// </summary>
     internal static IServiceCollection AddProductModels(this IServiceCollection services, Dictionary<string, object> constants, Dictionary<string, string[]> variants,
-        Dictionary<(string Component, string Document), XElement> components = null, XElement prodRegsMap = null, Dictionary<string, Dictionary<string, string>> hipcProperties = null)
+        Dictionary<(string Component, string Document), XElement> components = null, XElement prodRegsMap = null, Dictionary<string, Dictionary<string, string>> hipcProperties = null,
+        Action<ModelFixture> instrumentModel = null)
     {
         var model = new ModelFixture();
-        Describe(model, constants, variants, components, prodRegsMap, hipcProperties);
+        Describe(model, constants, variants, components, prodRegsMap, hipcProperties, instrumentModel);
 
         // The fitting software's configuration (285) over the same database; its brand information provider (read by the
         // variability model) names the brand.
@@ -56,7 +57,8 @@ internal static class ProductModels
 
     /// <summary>Writes the tables as the documents of a configuration database (see <see cref="AddProductModels"/>).</summary>
     internal static void Describe(ModelFixture model, Dictionary<string, object> constants, Dictionary<string, string[]> variants,
-        Dictionary<(string Component, string Document), XElement> components = null, XElement prodRegsMap = null, Dictionary<string, Dictionary<string, string>> hipcProperties = null)
+        Dictionary<(string Component, string Document), XElement> components = null, XElement prodRegsMap = null, Dictionary<string, Dictionary<string, string>> hipcProperties = null,
+        Action<ModelFixture> instrumentModel = null)
     {
         model.ProdRegsMap = prodRegsMap ?? model.ProdRegsMap;
         // The tests' instruments carry no hardware-platform variation (removable speaker), and the constants model maps an
@@ -79,6 +81,12 @@ internal static class ProductModels
             {
                 document.Add(new XAttribute("Version", "1.0"));
                 model.FsPlatformConstants = document;
+            }
+            else if (group.Key == "CCP")
+            {
+                // The CCP constants are an optional concept of the generic model, one document for all platforms.
+                model.OptionalConcepts.Add(group.Key);
+                model.ReleaseDocuments[group.Key] = document;
             }
             else
             {
@@ -103,7 +111,41 @@ internal static class ProductModels
         model.PackageDocuments.Add(("PortfolioConfiguration", "AvailableMarkets", new XElement("AvailableMarkets", new XElement("Market", "DEFAULT"))));
         model.PackageDocuments.Add(("PortfolioConfiguration", "MarketPortfolioConfiguration.DEFAULT",
             new XElement("MarketPortfolioConfiguration", new XAttribute("FullPortfolioSelectable", "true"), new XElement("ConfigurableFeatures", "HIPC.Style"))));
+        // A test's own description of the instrument model (styles, platform variations, acoustics) comes last.
+        instrumentModel?.Invoke(model);
     }
+
+    /// <summary>
+    /// The instrument model of the tests' MiniRITE instruments: the style on the model's hardware platform HP1 (audiological
+    /// style RITE, removable speaker, fitting levels 85 and 100) and its acoustics at both levels (a mould with the vents from closed
+    /// (0.8 mm) to open and an open dome; no hook, tubing or attachment method to choose).
+    /// </summary>
+    internal static void MiniRite(ModelFixture model)
+    {
+        model.HardwarePlatformVariations =
+        [
+            PlatformVariation("HIPC.AudiologicalStyle", "HIPC.AudiologicalStyle.RITE"),
+            PlatformVariation("HIPC.RemovableSpeaker", "HIPC.RemovableSpeaker.Yes"),
+            PlatformVariation("HIPC.FittingLevel", "HIPC.FittingLevel.Level85", "HIPC.FittingLevel.Level100"),
+        ];
+        model.StyleRelations = new XElement("StyleRelations",
+            new XElement("Style", new XAttribute("Id", "HIPC.Style.MiniRITE"), new XAttribute("Uid", ModelFixture.StyleUid),
+                new XElement("AudiologicalStyle", new XAttribute("Id", "HIPC.AudiologicalStyle.RITE"),
+                    new XElement("HardwarePlatform", new XAttribute("Id", "HIPC.HardwarePlatform.HP1"), new XAttribute("Uid", ModelFixture.HardwarePlatformUid)))));
+        model.AcousticalModel = new XElement("AcousticalModel",
+            new XElement("StyleRelations", new XElement("AudiologicalStyle", new XAttribute("Id", "HIPC.AudiologicalStyle.RITE"), new XAttribute("StyleCategory", "HIPC.StyleCategory.Standard"))),
+            new XElement("HookRelations", new XElement("HookRelation",
+                new[] { "HIPC.FittingLevel.Level85", "HIPC.FittingLevel.Level100" }.Select(level =>
+                    new XElement("Dependency", new XAttribute("AudiologicalStyleId", "HIPC.AudiologicalStyle.RITE"), new XAttribute("FittingLevelId", level))),
+                new XElement("Earpiece", new XAttribute("Id", "HIPC.Earpiece.Mould")),
+                new XElement("Earpiece", new XAttribute("Id", "HIPC.Earpiece.OpenDome")))),
+            new XElement("VentRelations", new XElement("Earpiece", new XAttribute("Id", "HIPC.Earpiece.Mould"),
+                new[] { "HIPC.Vent.Vent0Point8mm", "HIPC.Vent.1mm", "HIPC.Vent.Vent1Point4mm", "HIPC.Vent.Vent1Point8mm", "HIPC.Vent.2mm", "HIPC.Vent.Vent2Point4mm", "HIPC.Vent.Vent3mm", "HIPC.Vent.Vent4mm", "HIPC.Vent.OpenVent" }.Select(vent => new XElement("Vent", new XAttribute("Id", vent))))),
+            new XElement("TubingRelations"));
+    }
+
+    private static XElement PlatformVariation(string id, params string[] variants) =>
+        new("Variation", new XAttribute("Id", id), new XElement("Variants", variants.Select(v => new XElement("Variant", new XAttribute("Id", v)))));
 
     /// <summary>
     /// A variation and its variants, written without the variation's prefix as the model documents name them (variants
@@ -120,14 +162,19 @@ internal static class ProductModels
     /// <summary>A constant without dependencies: one value group.</summary>
     private static XElement Constant(string id, object value) => value switch
     {
-        double[] vector => Constant(id, "VectorDouble", "[" + string.Join(",", vector.Select(v => v.ToString("R", CultureInfo.InvariantCulture))) + "]", vector.Length),
+        double[] vector => Constant(id, "VectorDouble", Vector(vector), vector.Length),
+        // A matrix is written column by column (its Cols vectors of Rows values each).
+        double[][] matrix => Constant(id, "MatrixDouble", "[" + string.Join(",", Enumerable.Range(0, matrix[0].Length).Select(column => Vector(matrix.Select(row => row[column])))) + "]",
+            matrix[0].Length, matrix.Length),
         double number => Constant(id, "Double", number.ToString("R", CultureInfo.InvariantCulture), null),
         int number => Constant(id, "Int", number.ToString(CultureInfo.InvariantCulture), null),
         string text => Constant(id, "String", text, null),
         _ => throw new NotSupportedException(value.GetType().Name),
     };
 
-    private static XElement Constant(string id, string type, string text, int? columns) =>
+    private static XElement Constant(string id, string type, string text, int? columns, int? rows = null) =>
         new("Constant", new XAttribute("Id", id), new XAttribute("Type", type),
-            new XElement("ValueGroups", new XElement("ValueGroup", new XElement("Value", columns == null ? null : new XAttribute("Cols", columns), text))));
+            new XElement("ValueGroups", new XElement("ValueGroup", new XElement("Value", rows == null ? null : new XAttribute("Rows", rows), columns == null ? null : new XAttribute("Cols", columns), text))));
+
+    private static string Vector(IEnumerable<double> values) => "[" + string.Join(",", values.Select(v => v.ToString("R", CultureInfo.InvariantCulture))) + "]";
 }

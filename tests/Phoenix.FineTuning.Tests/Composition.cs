@@ -194,6 +194,13 @@ internal static class Composition
     /// and variants (see Phoenix.BusinessLogic.Tests' ProductModels).
     /// </summary>
     private static ServiceCollection TrimmerServices(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants, params Assembly[] more)
+        => TrimmerServices(broker, components, variants, null, more);
+
+    /// <summary>
+    /// As above, with the installed instrument model's constants, production-register map and HIPC property values.
+    /// </summary>
+    private static ServiceCollection TrimmerServices(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants,
+        (Dictionary<string, object> Constants, System.Xml.Linq.XElement ProdRegsMap, Dictionary<string, Dictionary<string, string>> HipcProperties)? models, params Assembly[] more)
     {
         var services = Services(new[] {
             typeof(Galmeria.Phoenix.BusinessLogic.ActionQueue.ActionQueue).Assembly,
@@ -207,7 +214,7 @@ internal static class Composition
         services.AddSingleton<IFittingEngineEventBroker>(broker);
         services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IFittingManagerFacade>.Create());
         services.AddSingleton<Galmeria.Phoenix.BusinessLogic.SessionStorage.ISaveSessionPipelineItem, NoInstrumentSavePipelineItem>();
-        global::Phoenix.BusinessLogic.Tests.ProductModels.AddProductModels(services, new Dictionary<string, object>(), variants ?? new Dictionary<string, string[]>(), components);
+        global::Phoenix.BusinessLogic.Tests.ProductModels.AddProductModels(services, models?.Constants ?? new Dictionary<string, object>(), variants ?? new Dictionary<string, string[]>(), components, models?.ProdRegsMap, models?.HipcProperties);
         services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IBinauralPairing>.Create());
         return services;
     }
@@ -246,9 +253,29 @@ internal static class Composition
     /// The transfer settings engine (275) with the trimmer business logic and the prescription, program, CROS and
     /// represcribe engines it calls.
     /// </summary>
-    internal static ServiceProvider TransferSettingsBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants = null)
+    internal static ServiceProvider TransferSettingsBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants = null, params Assembly[] more)
+        => TransferSettingsBusinessLogic(broker, components, variants, null, more);
+
+    /// <summary>
+    /// As above, with the installed instrument model's constants, production-register map and HIPC property values (the
+    /// prescription of the target's programs and system reads them).
+    /// </summary>
+    internal static ServiceProvider TransferSettingsBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants,
+        (Dictionary<string, object> Constants, System.Xml.Linq.XElement ProdRegsMap, Dictionary<string, Dictionary<string, string>> HipcProperties)? models, params Assembly[] more)
     {
-        var services = TrimmerServices(broker, components, variants, PrescriptionAssemblies.Concat(new[] {
+        var services = TrimmerServices(broker, components, variants, models, FittingEngineAssemblies.Concat(new[] {
+            typeof(Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.TransferSettingsEngineService).Assembly, typeof(Galmeria.Phoenix.BusinessLogic.TransferSettingsManager.TransferSettingsManager).Assembly }).Concat(more).ToArray());
+        services.AddSingleton<IEnumerable<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>>(Array.Empty<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>());
+        // The device simulation (227's facade over the device layer's managers) is not composed here; a transfer does not reach it.
+        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IDeviceSimulationManagerFacade>.Create());
+        return services.BuildServiceProvider();
+    }
+
+    /// <summary>
+    /// The prescription, program, CROS, represcribe, tinnitus and auto-fit engines the trimmer transformations and the
+    /// program and transfer jobs call.
+    /// </summary>
+    internal static Assembly[] FittingEngineAssemblies => PrescriptionAssemblies.Concat(new[] {
             typeof(Galmeria.Phoenix.BusinessLogic.ProgramEngine.IProgramEngine).Assembly,
             Type.GetType("Galmeria.Phoenix.BusinessLogic.ProgramEngine.ProgramInfoHandler, Galmeria.Phoenix.BusinessLogic.ProgramEngine")!.Assembly,
             Type.GetType("Syrora.AudiologyService.ProgramService.ProgramInfoHandler, Syrora.AudiologyService.ProgramService")!.Assembly,
@@ -258,13 +285,7 @@ internal static class Composition
             Type.GetType("Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitEngineImplementation, Galmeria.Phoenix.BusinessLogic.AutoFitEngine")!.Assembly,
             typeof(Galmeria.Phoenix.BusinessLogic.CROSEngine.ICROSEngine).Assembly,
             typeof(Galmeria.Phoenix.BusinessLogic.ReprescribeEngine.IReprescribeEngine).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.ReprescribeEngine.ReprescribeEngine, Galmeria.Phoenix.BusinessLogic.ReprescribeEngine")!.Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.TransferSettingsEngineService).Assembly, typeof(Galmeria.Phoenix.BusinessLogic.TransferSettingsManager.TransferSettingsManager).Assembly }).ToArray());
-        services.AddSingleton<IEnumerable<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>>(Array.Empty<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>());
-        // The device simulation (227's facade over the device layer's managers) is not composed here; a transfer does not reach it.
-        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IDeviceSimulationManagerFacade>.Create());
-        return services.BuildServiceProvider();
-    }
+            Type.GetType("Galmeria.Phoenix.BusinessLogic.ReprescribeEngine.ReprescribeEngine, Galmeria.Phoenix.BusinessLogic.ReprescribeEngine")!.Assembly }).ToArray();
 
     /// <summary>
     /// The prescription engine (248) with the engines it uses, as the business-logic tests compose it.
@@ -298,6 +319,12 @@ internal static class Composition
     /// stand-in (see tests/DeviceLayer.Managers.Tests), the facade's managers reach the instrument through it.
     /// </summary>
     internal static DeviceLayer.Managers.Tests.Host DeviceBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, params Assembly[] more)
+        => DeviceBusinessLogic(broker, components, new Dictionary<string, string[]>(), more);
+
+    /// <summary>
+    /// As above, with the given variants in the installed product models (e.g. the program templates).
+    /// </summary>
+    internal static DeviceLayer.Managers.Tests.Host DeviceBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants, params Assembly[] more)
     {
         return new DeviceLayer.Managers.Tests.Host(services =>
         {
@@ -313,25 +340,33 @@ internal static class Composition
                 Type.GetType("Galmeria.Phoenix.BusinessLogic.TransformationEngine.TransformationEngine, Galmeria.Phoenix.BusinessLogic.TransformationEngine")!.Assembly,
                 typeof(Galmeria.Phoenix.BusinessLogic.Legalizer.LegalizerLimitsFactory).Assembly }.Concat(more).ToArray());
             services.AddSingleton<IFittingEngineEventBroker>(broker);
+            services.AddSingleton<IEnumerable<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>>(Array.Empty<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>());
             // The fitting software's configuration (285) over the device layer's configuration database, which also holds
             // the product models (MpConfig's services, 097) and the given component configuration documents.
             new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
-        }, model => global::Phoenix.BusinessLogic.Tests.ProductModels.Describe(model, new Dictionary<string, object>(), new Dictionary<string, string[]>(), components));
+        }, model => global::Phoenix.BusinessLogic.Tests.ProductModels.Describe(model, new Dictionary<string, object>(), variants, components));
     }
 
     /// <summary>
     /// The business logic joined to the device layer, with a fitting session whose left instrument is connected
     /// (exclusive connect) in the medium connection "session" and its settings saved.
     /// </summary>
-    internal static async Task<DeviceLayer.Managers.Tests.Host> ConnectedFittingSessionAsync(string sessionId, Dictionary<(string, string), System.Xml.Linq.XElement> components, params Assembly[] parts)
+    internal static Task<DeviceLayer.Managers.Tests.Host> ConnectedFittingSessionAsync(string sessionId, Dictionary<(string, string), System.Xml.Linq.XElement> components, params Assembly[] parts)
+        => ConnectedFittingSessionAsync(sessionId, components, new Dictionary<string, string[]>(), new RecordingEventBroker(), null, parts);
+
+    /// <summary>
+    /// As above, with the given event broker; the session's left instrument is filled in by the given action before it is stored.
+    /// </summary>
+    internal static async Task<DeviceLayer.Managers.Tests.Host> ConnectedFittingSessionAsync(string sessionId, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants, RecordingEventBroker broker, Action<SessionData> fill, params Assembly[] parts)
     {
-        var host = DeviceBusinessLogic(new RecordingEventBroker(), components, parts);
+        var host = DeviceBusinessLogic(broker, components, variants, parts);
         var port = await host.ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive);
         Assert.True(host.Get<Galmeria.Phoenix.BusinessLogic.SessionStorage.ISessionStorage>().TryGetOrCreateSessionForWrite(sessionId, out var create));
         using (create)
         {
             create.Session.SessionId = sessionId;
             create.Session.InstrumentSelection = new Sideable<InstrumentSelectionData> { Left = new InstrumentSelectionData() };
+            fill?.Invoke(create.Session);
             create.Commit();
         }
 
@@ -388,6 +423,16 @@ internal sealed class RecordingEventBroker : AbstractEventBroker
     internal List<(StrictSide Side, TechnicalMode Mode)> TechnicalModesInitialized { get; } = new();
 
     internal List<(string IndicatorId, string State)> IndicatorDemos { get; } = new();
+
+    internal List<(StrictSide Side, string Risk)> FeedbackIndications { get; } = new();
+
+    public override void FeedbackIndicatorChanged(string fittingSessionId, string riskKey, StrictSide side)
+    {
+        lock (FeedbackIndications)
+        {
+            FeedbackIndications.Add((side, riskKey));
+        }
+    }
 
     public override void IndicatorDemoStarted(string fittingSessionId, StrictSide side, string indicatorId, bool isVisual)
     {

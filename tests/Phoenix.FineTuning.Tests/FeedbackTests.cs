@@ -1,6 +1,7 @@
 using System.Xml.Linq;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.FeedbackIndicatorManager;
 using Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Microsoft.Extensions.DependencyInjection;
@@ -31,5 +32,58 @@ public class FeedbackTests
         // The loudest band.
         Assert.True(first.IsSuccess);
         Assert.Equal(42.0, manager.GetNoiseLevel(SessionId).Value);
+    }
+
+    /// <summary>
+    /// An instrument fitted with anti-feedback on and its gain limit off (the prescribed "GainLimitOff" mode), with a push button.
+    /// </summary>
+    private static void FeedbackShieldOnGainLimitOff(SessionData session)
+    {
+        session.FittingControlState = new FittingControlState { ActiveProgram = ProgramId.P1 };
+        session.InstrumentSelection.Left = new InstrumentSelectionData
+        {
+            InstrumentKey = new HipcConfiguration { Properties = new PropertyBase[] { new StringProperty("HIPC.PushButton", "HIPC.PushButton.Single"), new StringProperty("HIPC.InternalInstrumentModel", global::Phoenix.BusinessLogic.Tests.ProductModels.InternalInstrumentModel), new VersionProperty { Name = "ReleasePackageVersion", Value = global::Phoenix.BusinessLogic.Tests.ProductModels.ReleasePackageVersion } } },
+            Programs = new ProgramConfiguration { ProgramSetups = new[] { new ProgramSetup { ProgramId = ProgramId.P1, ProgramTemplate = "PTM.Template.General" } } },
+        };
+        session.HISystemConfiguration = new SystemProdRegs
+        {
+            BinauralUnits = Array.Empty<ProdRegsUnit>(),
+            HIProdRegs = new Sideable<HIProdRegs> { Left = new HIProdRegs
+            {
+                GeneralUnits = Array.Empty<ProdRegsUnit>(),
+                ProgramUnits = new[] { new ProgramProdRegs
+                {
+                    ProgramId = ProgramId.P1,
+                    ProgramUnits = new[]
+                    {
+                        new ProdRegsUnit { Name = "AntiFeedback", StringValue = new[] { new StringProdRegs { Name = "On", Value = "true" }, new StringProdRegs { Name = "Mode", Value = "GainLimitOff" }, new StringProdRegs { Name = "Configuration", Value = "C0" } } },
+                        new ProdRegsUnit { Name = "InputSource", StringValue = new[] { new StringProdRegs { Name = "MicrophoneInput", Value = "On" } } },
+                    },
+                } },
+            } },
+        }.GenerateLocators();
+    }
+
+    [Fact]
+    public async Task TheFeedbackRiskTheInstrumentIndicatesIsShown()
+    {
+        var broker = new RecordingEventBroker();
+        var host = await Composition.ConnectedFittingSessionAsync(SessionId,
+            new Dictionary<(string, string), XElement>() { [("FeedbackIndicatorManager", "FeedbackIndicatorManagerConfiguration")] = XElement.Parse(
+                "<FeedbackIndicatorManagerConfiguration><PostExecutionDelayMs>10</PostExecutionDelayMs></FeedbackIndicatorManagerConfiguration>") },
+            new Dictionary<string, string[]> { ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" }, ["PTM.MicPathInputGain"] = new[] { "PTM.MicPathInputGain.On" } }, broker, FeedbackShieldOnGainLimitOff, Composition.FittingEngineAssemblies.Concat(new[] { typeof(FeedbackRiskState).Assembly, Type.GetType("Galmeria.Phoenix.BusinessLogic.FeedbackIndicatorManager.FeedbackIndicatorManager, Galmeria.Phoenix.BusinessLogic.FeedbackIndicatorManager")!.Assembly }).ToArray());
+        var manager = host.Get<IFeedbackIndicatorManager>();
+        // The anti-feedback risk indication the instrument measures (the stand-in instrument names its values Low/Medium/High).
+        host.Device.WriteRam([1, 2], 52, [2]);
+
+        manager.StartRiskMeasurement(SessionId, startAsPaused: false);
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => { lock (broker.FeedbackIndications) { return broker.FeedbackIndications.Count > 0; } });
+        manager.StopRiskMeasurement(SessionId, StrictSide.Left);
+        manager.StopRiskMeasurement(SessionId, StrictSide.Right);
+
+        lock (broker.FeedbackIndications)
+        {
+            Assert.Equal((StrictSide.Left, "High"), broker.FeedbackIndications[0]);
+        }
     }
 }

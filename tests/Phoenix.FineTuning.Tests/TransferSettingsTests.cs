@@ -90,4 +90,113 @@ public class TransferSettingsTests
 
         Assert.Equal(TransferSettingsValidationStatus.TransferSidesIncompatibility, manager.IsTransferSettingsValid("source", "target"));
     }
+
+    /// <summary>The production registers the tests' instrument model holds in its programs (see Phoenix.BusinessLogic.Tests' prescription job).</summary>
+    private static readonly XElement ProdRegsMap = XElement.Parse(
+        "<ProdRegs><Units>" +
+        "<Unit Name='FeedbackLimit' ProdRegsScope='Program'><Properties><Property Name='GainLimitFor0dBLoopgain' Type='VectorDouble'/>" +
+        "<Property Name='LimitHasBeenMeasured' Type='Boolean'/></Properties></Unit>" +
+        "<Unit Name='AntiFeedback' ProdRegsScope='Program'><Properties><Property Name='On' Type='String'/><Property Name='Mode' Type='String'/>" +
+        "<Property Name='FeedbackLimit' Type='VectorDouble'/></Properties></Unit>" +
+        "</Units><ProgramTemplateGroups><ProgramTemplateGroup><ProgramTemplate Name='PTM.Template.General'/><Units><Unit Link='FeedbackLimit'/><Unit Link='AntiFeedback'/></Units>" +
+        "</ProgramTemplateGroup></ProgramTemplateGroups></ProdRegs>");
+
+    private static readonly double[] Bands = { 250, 315, 400, 500, 630, 800, 1000, 1250, 1600, 2000, 2500, 3150, 4000, 5000, 6300, 8000 };
+
+    private static SessionData Fitted(string id, string limitGainMode) => new SessionData
+    {
+        SessionId = id,
+        ClientData = new ClientData { ClinicalPatient = new ClinicalPatient
+        {
+            AgeInMonths = 600,
+            Gender = GenderId.Female,
+            FittingRationaleId = "FVM.FittingRationale.NALNL2",
+            MeasuredAudiograms = new Sideable<AudiogramSet> { Left = new AudiogramSet
+            {
+                ACAudiogram = new Audiogram { Frequencies = new double[] { 250, 500, 1000, 2000, 4000, 8000 }, Values = new double[] { 20, 25, 35, 50, 65, 70 } },
+            } },
+        } },
+        HcpPreferences = new HcpPreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" },
+        InstrumentSelection = new Sideable<InstrumentSelectionData> { Left = new InstrumentSelectionData
+        {
+            InstrumentKey = new HipcConfiguration { Properties = new PropertyBase[]
+            {
+                new StringProperty { Name = "HIPC.FittingLevel", Value = "HIPC.FittingLevel.Level85" },
+                new StringProperty { Name = "HIPC.HearingDeviceType", Value = "HIPC.HearingDeviceType.HI" },
+                new StringProperty { Name = "HIPC.Earpiece", Value = "HIPC.Earpiece.Mould" },
+                new StringProperty { Name = "HIPC.Vent", Value = "HIPC.Vent.Vent1Point8mm" },
+                new StringProperty { Name = "HIPC.InternalInstrumentModel", Value = global::Phoenix.BusinessLogic.Tests.ProductModels.InternalInstrumentModel },
+                new VersionProperty { Name = "ReleasePackageVersion", Value = global::Phoenix.BusinessLogic.Tests.ProductModels.ReleasePackageVersion },
+            } },
+            Programs = limitGainMode == null ? null : new ProgramConfiguration { ProgramSetups = new[] { new ProgramSetup { ProgramId = ProgramId.P1, ProgramTemplate = "PTM.Template.General", RationaleName = "FVM.FittingRationale.NALNL2" } } },
+        } },
+        HISystemConfiguration = limitGainMode == null ? null : new SystemProdRegs
+        {
+            BinauralUnits = Array.Empty<ProdRegsUnit>(),
+            HIProdRegs = new Sideable<HIProdRegs> { Left = new HIProdRegs
+            {
+                GeneralUnits = Array.Empty<ProdRegsUnit>(),
+                ProgramUnits = new[] { new ProgramProdRegs
+                {
+                    ProgramId = ProgramId.P1,
+                    ProgramUnits = new[] { new ProdRegsUnit { Name = "AntiFeedback", StringValue = new[] { new StringProdRegs { Name = "On", Value = "false" }, new StringProdRegs { Name = "Mode", Value = limitGainMode } } } },
+                } },
+            } },
+        }.GenerateLocators(),
+    };
+
+    [Fact]
+    public void SettingsAreTransferredToNewInstrumentsWhoseProgramsAndSystemArePrescribedFirst()
+    {
+        var broker = new RecordingEventBroker();
+        using var provider = Composition.TransferSettingsBusinessLogic(broker,
+            new Dictionary<(string, string), XElement>() { [("TransferSettingsEngine", "TransferSettingsEngineConfigurationShared")] = XElement.Parse(
+                "<TransferSettingsConfiguration><TrimmerAction Name=\"AntiFeedbackLimitGainMode\"><CoveredTrimmers><Trimmer Path=\"SystemPart=HearingInstrument\\Side=*\\ProgramSlot={0}\\Unit=AntiFeedback\\Name=AntiFeedbackLimitGainMode\" /></CoveredTrimmers><Implicit Type=\"Direct\" Scope=\"Program\" /></TrimmerAction></TransferSettingsConfiguration>") },
+            new Dictionary<string, string[]>
+            {
+                ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
+                ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
+                ["PTM.MicPathInputGain"] = new[] { "PTM.MicPathInputGain.On" },
+                ["FSVM.FittingRationale"] = new[] { "FVM.FittingRationale.NALNL2" },
+                ["FSVM.FittingRationaleAssignment"] = new[] { "FSVM.FittingRationaleAssignment.RationalePerHI" },
+            },
+            (new Dictionary<string, object>
+            {
+                ["ASTHI.GainMPOInterfaceCenterFrequencies"] = Bands,
+                ["ASTHI.IGMaxInterfaceCenterFrequencies"] = Bands,
+                ["CACP.PredictedFeedbackLimit2"] = Enumerable.Repeat(45.0, Bands.Length).ToArray(),
+                ["FSPlatform.MinStIGSoft"] = 0.0,
+                ["FSPlatform.LFDelta"] = 0.0,
+            }, ProdRegsMap, new Dictionary<string, Dictionary<string, string>>
+            {
+                ["HIPC.Vent.Vent1Point8mm"] = new() { ["EquivalentDiameter"] = "1.8" },
+                ["HIPC.FittingLevel.Level85"] = new() { ["Level"] = "85" },
+                ["HIPC.Earpiece.Mould"] = new() { ["Type"] = "Mould" },
+            }));
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        // The source instruments were fitted with the gain limit off; the new ones are not fitted yet.
+        foreach (var session in new[] { Fitted("source", "GainLimitOff"), Fitted("target", null) })
+        {
+            Assert.True(storage.TryGetOrCreateSessionForWrite(session.SessionId, out var create));
+            using (create)
+            {
+                create.Session.SessionId = session.SessionId;
+                create.Session.ClientData = session.ClientData;
+                create.Session.HcpPreferences = session.HcpPreferences;
+                create.Session.InstrumentSelection = session.InstrumentSelection;
+                create.Session.HISystemConfiguration = session.HISystemConfiguration;
+                create.Commit();
+            }
+        }
+
+        provider.GetRequiredService<ITransferSettingsManager>().TransferSettings("source", "target", null, ConfigurationFileNames);
+
+        var target = storage.GetSessionForRead("target");
+        // The target's programs were prescribed with the source's master-program rationale, its system prescribed (the
+        // feedback limit), and the source's setting carried over.
+        Assert.Equal("FVM.FittingRationale.NALNL2", target.InstrumentSelection.Left.Programs.ProgramSetups.Single(p => p.ProgramId == ProgramId.P1).RationaleName);
+        var units = target.HISystemConfiguration.HIProdRegs.Left.ProgramUnits.Single(p => p.ProgramId == ProgramId.P1).ProgramUnits;
+        Assert.Equal(Bands.Length, units.Single(u => u.Name == "AntiFeedback").VectorDouble.Single(v => v.Name == "FeedbackLimit").Value.Length);
+        Assert.Equal("GainLimitOff", units.Single(u => u.Name == "AntiFeedback").StringValue.Single(v => v.Name == "Mode").Value);
+    }
 }

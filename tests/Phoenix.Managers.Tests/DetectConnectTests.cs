@@ -11,7 +11,7 @@ namespace Phoenix.Managers.Tests;
 
 public class DetectConnectTests
 {
-    private const string SessionId = "fitting-detect";
+    internal const string SessionId = "fitting-detect";
 
     [Fact]
     public async Task AWiredHearingAidIsDetectedThroughTheDetectManager()
@@ -125,7 +125,7 @@ public class DetectConnectTests
     /// <summary>
     /// The business logic (192 093 267 227 278 209 211) composed on the device layer with the wired hearing-instrument stand-in.
     /// </summary>
-    private static DeviceLayer.Managers.Tests.Host Compose()
+    internal static DeviceLayer.Managers.Tests.Host Compose(Action<IServiceCollection> moreServices = null, Dictionary<string, string[]> variants = null, Dictionary<string, Dictionary<string, string>> hipcProperties = null, Dictionary<string, object> constants = null, Action<DeviceLayer.Engines.Tests.ModelFixture> instrumentModel = null, params System.Reflection.Assembly[] more)
     {
         return new DeviceLayer.Managers.Tests.Host(services =>
         {
@@ -176,9 +176,9 @@ public class DetectConnectTests
             services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine.IValidateLocalControls>.Create());
             services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine.ISettingsValidationEngine>.Create());
             services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine.ISpokenNotificationEngine>.Create());
-            // [ImportingFactory] delegates (209, 211), built as the program's container builds them: the delegate's
+            // [ImportingFactory] delegates (209, 211 and the more assemblies), built as the program's container builds them: the delegate's
             // arguments, the other constructor parameters from the container.
-            foreach (var factoryType in new[] { typeof(Utils).Assembly, typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectEngine.Converters).Assembly }
+            foreach (var factoryType in new[] { typeof(Utils).Assembly, typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectEngine.Converters).Assembly }.Concat(more)
                 .SelectMany(a => a.GetTypes()).Where(t => t.IsSubclassOf(typeof(Delegate)) && t.DeclaringType != null && t.GetCustomAttributes(true).Any(a => a.GetType().Name == "ImportingFactoryAttribute")))
             {
                 services.AddSingleton(factoryType, provider =>
@@ -197,13 +197,20 @@ public class DetectConnectTests
             var user = new User();
             services.AddKeyedSingleton<IConnectFlowDecisionMaker>("StandardConnectFlowCollector", user);
             services.AddKeyedSingleton<IConnectionFlowWatcher>("StandardConnectFlowCollector", user);
+            // More of the business logic (the orchestrator's flow): its exports take the place of the engines not landed above.
+            if (more.Length > 0)
+            {
+                FineTuning.Tests.Composition.Register(services, more);
+            }
+
+            moreServices?.Invoke(services);
         }, model =>
         {
-            global::Phoenix.BusinessLogic.Tests.ProductModels.Describe(model, new Dictionary<string, object>(), new Dictionary<string, string[]>(), new Dictionary<(string, string), System.Xml.Linq.XElement>
+            global::Phoenix.BusinessLogic.Tests.ProductModels.Describe(model, constants ?? new Dictionary<string, object>(), variants ?? new Dictionary<string, string[]>(), new Dictionary<(string, string), System.Xml.Linq.XElement>
             {
                 // The personalization engine's default questionnaire answers (the client has no questionnaires).
                 [("PersonalizationEngine", "Questionnaires")] = System.Xml.Linq.XElement.Parse("""<Questionnaires><QuestionnaireElement Id="Defaults" /></Questionnaires>"""),
-            });
+            }, hipcProperties: hipcProperties, instrumentModel: instrumentModel);
             // The instrument's hardware platform: a removable speaker with its fitting level.
             model.HardwarePlatformVariations = DeviceLayer.Engines.Tests.ModelFixture.RemovableSpeakerVariations();
             // The fitting identity and wireless names in the runtime memory map, and the product registers (adaptation manager,
@@ -238,7 +245,7 @@ public class DetectConnectTests
     /// <summary>
     /// Starts the detection of a new session on the serial programming medium; gives the instrument it found.
     /// </summary>
-    private static async Task<Galmeria.Phoenix.BusinessLogic.DetectedInstruments.PhoenixCompleteInstrument> DetectAsync(DeviceLayer.Managers.Tests.Host host)
+    internal static async Task<Galmeria.Phoenix.BusinessLogic.DetectedInstruments.PhoenixCompleteInstrument> DetectAsync(DeviceLayer.Managers.Tests.Host host)
     {
         Assert.True(host.Get<ISessionStorage>().TryGetOrCreateSessionForWrite(SessionId, out var create));
         using (create)

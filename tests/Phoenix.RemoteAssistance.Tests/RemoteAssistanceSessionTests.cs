@@ -169,8 +169,7 @@ public class RemoteAssistanceSessionTests
                 new SupportedVersionsAndChannels(new Range<Version>(new Version(1, 0, 0, 0), new Version(2, 0, 0, 0)),
                     new Range<Version>(halVersions.MinimumSupportedRemoteVersion, halVersions.CurrentVersion), null, null, null, null, "app"), "app-installation").Wait();
             WaitFor(() => !negotiated.IsEmpty, "the negotiated versions");
-            // The cloud's negotiation result reaches the application for this fitting session. (The fitter's HAL range ends at
-            // the HAL bridge's assembly version, which the build does not stamp (0.0), so the stand-in reports a mismatch.)
+            // The cloud's negotiation result reaches the application for this fitting session.
             Assert.Equal(fittingSessionId, negotiated.Single().FittingSessionId);
             Assert.NotNull(app.Negotiated);
 

@@ -22,7 +22,7 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         RamAndNvram = 6,
         Background = 7,
         LoadToRuntimeMemoryOnly = 8,
-        None = 9,
+        None = AudibleAndBackgroundPersist,
         DefaultIsi = 10,
         TargetIsi = 11,
         UserMemory = 12,

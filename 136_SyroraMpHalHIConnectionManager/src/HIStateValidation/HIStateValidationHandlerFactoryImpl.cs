@@ -33,6 +33,8 @@ namespace Syrora.MpHal.HIConnectionManager.HIStateValidation
             switch (reconnectType)
             {
                 case ReconnectType.Memory:
+                // A standard reconnect validates by serial number, as the stored-settings check does.
+                case ReconnectType.Standard:
                     // Returns null if no storage handler was registered.
                     return handlers.FirstOrDefault(h => h is HIConfigurationStorageValidationHandler);
                 case ReconnectType.FittingId:

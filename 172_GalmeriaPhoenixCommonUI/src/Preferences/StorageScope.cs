@@ -17,5 +17,16 @@ public enum StorageScope
     Mocks,
     Custom,
     User = HCP,
-    Session = FittingSession
+    Session = FittingSession,
+    // h12d: the other names the views (179) store preferences under
+    Transient = ApplicationLifetime,
+    Machine = LocalMachine,
+    Client = Custom + 1,
+    UserSession,
+    System,
+    Site,
+    Device,
+    MachineUser,
+    MachineAndRole,
+    MachineAndUser
 }

@@ -12,7 +12,7 @@ using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
-using Galmeria.Phoenix.BusinessLogic.ReprescribeManager;
+// using Galmeria.Phoenix.BusinessLogic.ReprescribeManager;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 

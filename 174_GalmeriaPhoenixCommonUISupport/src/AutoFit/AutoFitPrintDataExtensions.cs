@@ -1,5 +1,5 @@
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
+// using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
  
 namespace Galmeria.Phoenix.CommonUI.Support.AutoFit;
 

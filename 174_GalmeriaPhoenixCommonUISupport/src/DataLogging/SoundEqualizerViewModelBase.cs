@@ -4,7 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Windows;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.CommonUI.Curves.AdjustmentCurves;
+// using Galmeria.Phoenix.CommonUI.Curves.AdjustmentCurves;
 using MemoryDataManager = Galmeria.Phoenix.BusinessLogic.MemoryDataManager;
 
 namespace Galmeria.Phoenix.CommonUI.Support.DataLogging

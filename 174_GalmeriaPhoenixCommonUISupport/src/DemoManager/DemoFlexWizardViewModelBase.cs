@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
-using Phoenix.Framework;
+// using Phoenix.Framework;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
@@ -15,15 +15,15 @@ using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.CommonUI.ConnectDetectService;
+// using Galmeria.Phoenix.CommonUI.ConnectDetectService;
 using Galmeria.Phoenix.CommonUI.FirmwareUpgrade;
 using Galmeria.Phoenix.CommonUI.NotificationCenter;
-using Galmeria.Phoenix.CommonUI.NotificationCenter.Constants;
+// using Galmeria.Phoenix.CommonUI.NotificationCenter.Constants;
 using Galmeria.Phoenix.CommonUI.Support.ConnectDetect;
 using Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.HiFirmwareUpgrade;
 using Galmeria.Phoenix.CommonUI.Support.HiFirmwareUpgrade;
 using Galmeria.Phoenix.CommonUI.Support.TransferSettings;
-using Galmeria.Phoenix.SideableExtensionsCommonUI;
+// using Galmeria.Phoenix.SideableExtensionsCommonUI;
 using UpgradeError = Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.UpgradeError;
 
 namespace Galmeria.Phoenix.CommonUI.Support.DemoManager

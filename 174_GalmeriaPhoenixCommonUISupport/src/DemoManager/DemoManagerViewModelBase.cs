@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Prism.Commands;
+// using Prism.Commands;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
@@ -12,7 +12,7 @@ using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Core;
 using Galmeria.Phoenix.CommonUI.NotificationCenter;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Events;
+// using Galmeria.Phoenix.Events;
 using BusinessTierFacade = Galmeria.Phoenix.Application.BusinessTierFacade;
 
 namespace Galmeria.Phoenix.CommonUI.Support.DemoManager

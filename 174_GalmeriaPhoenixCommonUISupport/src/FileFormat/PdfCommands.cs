@@ -8,7 +8,7 @@ using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Shell;
 using Galmeria.Phoenix.Composition;
-using Syncfusion.Pdf;
+// using Syncfusion.Pdf;
 
 namespace Galmeria.Phoenix.CommonUI.Support.FileFormat
 {

@@ -9,7 +9,7 @@ using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.CommonUI.Core;
 using Galmeria.Phoenix.CommonUI.Reports;
 using Galmeria.Phoenix.CommonUI.Support.Mapi;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.CommonUI.Support.FileFormat

@@ -1,10 +1,10 @@
 using System.Drawing.Printing;
 using System.Windows;
-using Syncfusion.Pdf;
-using Syncfusion.Pdf.Parsing;
+// using Syncfusion.Pdf;
+// using Syncfusion.Pdf.Parsing;
 using Galmeria.Phoenix.CommonUI.Support.Mapi;
-using Galmeria.Phoenix.Core;
-using Syncfusion.Pdf.Interactive;
+// using Galmeria.Phoenix.Core;
+// using Syncfusion.Pdf.Interactive;
 
 namespace Galmeria.Phoenix.CommonUI.Support.FileFormat
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Galmeria.Phoenix.BusinessLogic.SpeechmappingManager;
+// using Galmeria.Phoenix.BusinessLogic.SpeechmappingManager;
 
 namespace Galmeria.Phoenix.CommonUI.Support.Preferences
 {

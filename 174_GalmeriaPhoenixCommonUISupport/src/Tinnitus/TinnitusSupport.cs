@@ -6,7 +6,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Tinnitus
 
     using Galmeria.Phoenix;
     using Galmeria.Phoenix.Application.BusinessTierFacade;
-    using Galmeria.Phoenix.Application.CommonUI.Core;
+// using Galmeria.Phoenix.Application.CommonUI.Core;
     using Galmeria.Phoenix.BusinessLogic;
     using Galmeria.Phoenix.BusinessLogic.ProgramManager;
     using Galmeria.Phoenix.BusinessLogic.TinnitusManager;

@@ -4,7 +4,7 @@ namespace Galmeria.Phoenix.GenieViews.Accessories
     using System.Collections.Generic;
     using Galmeria.Phoenix.Application.ApplicationCore;
     using Galmeria.Phoenix.Application.BusinessTierFacade;
-    using Galmeria.Phoenix.Application.CommonUI;
+// using Galmeria.Phoenix.Application.CommonUI;
     using Galmeria.Phoenix.ApplicationService.LoggingService;
     using Galmeria.Phoenix.BusinessLogic.ClientManager;
     using Galmeria.Phoenix.Composition;

@@ -1,5 +1,5 @@
 using Galmeria.Phoenix.Application.ApplicationCore;
-using Galmeria.Phoenix.Application.CommonUI.Support;
+// using Galmeria.Phoenix.Application.CommonUI.Support;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.CommonUI;
 

@@ -4,7 +4,7 @@ using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.DomainModel.Engine.Session;
+// using Galmeria.Phoenix.DomainModel.Engine.Session;
 
 namespace Galmeria.Phoenix.GenieViews.ActivityLoggingPreferences
 {

@@ -1,14 +1,14 @@
 using Galmeria.Phoenix.Application.ApplicationCore;
-using Galmeria.Phoenix.Application.CommonUI.Support;
+// using Galmeria.Phoenix.Application.CommonUI.Support;
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
 using Galmeria.Phoenix.CommonUI;
 using System.Diagnostics.CodeAnalysis;
-using Galmeria.Phoenix.CommonUI.ButtonAccess;
+// using Galmeria.Phoenix.CommonUI.ButtonAccess;
 using Galmeria.Phoenix.CommonUI.Support.Onboarding;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 
 namespace Galmeria.Phoenix.GenieViews.AdditionalTools
 {

@@ -1,6 +1,6 @@
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-using Phoenix.CoreContracts;
+// using Phoenix.CoreContracts;
 
 namespace Galmeria.Phoenix.GenieViews.AdjustPediatricSettings
 {

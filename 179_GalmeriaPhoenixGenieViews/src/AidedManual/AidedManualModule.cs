@@ -1,6 +1,6 @@
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
+// using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AutoFit;

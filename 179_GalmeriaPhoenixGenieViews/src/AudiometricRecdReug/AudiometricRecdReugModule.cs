@@ -1,8 +1,8 @@
-using ApplicationCore.GenieCommon.Views;
+// using ApplicationCore.GenieCommon.Views;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
-using Galmeria.Phoenix.Utility.Configuration;
+// using Galmeria.Phoenix.Utility.Configuration;
 
 namespace Galmeria.Phoenix.GenieViews.AudiometricRecdReug
 {

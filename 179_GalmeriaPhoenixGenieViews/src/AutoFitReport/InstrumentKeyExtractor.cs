@@ -2,7 +2,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitReport;
 
 using System;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
+// using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.CommonUI;

@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.GenieViews.BasicFittingControls
 {
     using Galmeria.Phoenix.CommonUI;
-    using Galmeria.Phoenix.GenieViews.BasicFittingControls.Views.BasicFittingControlsView;
+// using Galmeria.Phoenix.GenieViews.BasicFittingControls.Views.BasicFittingControlsView;
 
     public abstract class BasicFittingControlsModule : Module
     {

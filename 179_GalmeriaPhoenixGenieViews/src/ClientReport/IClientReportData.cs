@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Galmeria.Phoenix.BusinessLogic.InstrumentSelection;
+// using Galmeria.Phoenix.BusinessLogic.InstrumentSelection;
 using Galmeria.Phoenix.CommonUI;
 
 namespace Galmeria.Phoenix.GenieViews.ClientReport

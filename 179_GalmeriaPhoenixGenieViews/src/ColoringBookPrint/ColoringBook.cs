@@ -2,7 +2,7 @@ namespace Galmeria.Phoenix.GenieViews.ColoringBookPrint
 {
     using System;
     using System.Xml.Serialization;
-    using PhoenixResources;
+// using PhoenixResources;
 
     [Serializable]
     [XmlRoot("ColoringBook")]

@@ -5,7 +5,7 @@ namespace Galmeria.Phoenix.GenieViews.ColoringBookPrint
     using System.Linq;
     using CommonUI;
     using Composition;
-    using PhoenixCommonUI;
+// using PhoenixCommonUI;
     using CommonUI.Support;
     using CommonUI.Support.FileFormat;
     using Configuration.FeatureToggles;

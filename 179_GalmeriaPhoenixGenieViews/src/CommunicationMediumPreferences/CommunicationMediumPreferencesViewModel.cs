@@ -15,7 +15,7 @@ namespace Galmeria.Phoenix.GenieViews.CommunicationMediumPreferences {
 	using Galmeria.Phoenix.CommonUI.Support;
 	using Galmeria.Phoenix.CommonUI.Support.CommunicationDevices;
 	using Galmeria.Phoenix.Composition;
-	using Galmeria.Phoenix.Core.Utilities;
+// using Galmeria.Phoenix.Core.Utilities;
 	using Galmeria.Phoenix.GenieViews.Preferences;
 	using IPhoenixMediumFullScanSupport = CommonUI.Support.IMediumFullScanSupport;
 

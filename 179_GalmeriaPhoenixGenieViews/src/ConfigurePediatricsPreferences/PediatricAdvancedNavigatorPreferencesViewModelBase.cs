@@ -3,7 +3,7 @@ using System.Globalization;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Preferences;
-using Prism.Mvvm;
+// using Prism.Mvvm;
 using Galmeria.Phoenix.GenieViews.Preferences;
 
 namespace Galmeria.Phoenix.GenieViews.ConfigurePediatricsPreferences

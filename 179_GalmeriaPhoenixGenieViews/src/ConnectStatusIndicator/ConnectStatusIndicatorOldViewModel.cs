@@ -10,7 +10,7 @@ namespace Galmeria.Phoenix.GenieViews.ConnectStatusIndicator
    using Phoenix.Composition;
    using Phoenix.GenieCustomControls;    
    using Phoenix.ApplicationService.LoggingService;
-   using Phoenix.Application.BusinessTierFacade.Extensions;
+// using Phoenix.Application.BusinessTierFacade.Extensions;
 
    /// <summary>
    /// View model for the connect status indicator.

@@ -1,5 +1,5 @@
 using System;
-using Galmeria.Phoenix.BusinessLogic.InstrumentSelection;
+// using Galmeria.Phoenix.BusinessLogic.InstrumentSelection;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.Composition;

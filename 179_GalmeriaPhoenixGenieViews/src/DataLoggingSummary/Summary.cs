@@ -1,6 +1,6 @@
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Core;
-using Galmeria.Phoenix.CommonUI.Controls;
+// using Galmeria.Phoenix.CommonUI.Controls;
 
 namespace Galmeria.Phoenix.GenieViews.DataLoggingSummary
 {

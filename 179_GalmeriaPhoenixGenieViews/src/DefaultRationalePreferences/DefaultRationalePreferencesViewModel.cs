@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
-using Galmeria.Phoenix.BusinessLogic.InstrumentSelection;
+// using Galmeria.Phoenix.BusinessLogic.InstrumentSelection;
 using Galmeria.Phoenix.BusinessLogic.PreferenceManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Preferences;

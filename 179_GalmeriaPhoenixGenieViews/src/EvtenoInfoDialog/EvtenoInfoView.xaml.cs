@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 
 namespace Galmeria.Phoenix.GenieViews.EvtenoInfoDialog
 {

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Input;
 using Galmeria.Phoenix.Application.ApplicationCore;
-using Galmeria.Phoenix.Application.ApplicationCore.PhoenixConverters;
+// using Galmeria.Phoenix.Application.ApplicationCore.PhoenixConverters;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic.FeedbackIndicatorManager;
 using Galmeria.Phoenix.CommonUI;
@@ -10,7 +10,7 @@ using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.Application.BusinessTierFacade.ExternalIO;
+// using Galmeria.Phoenix.Application.BusinessTierFacade.ExternalIO;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 
 namespace Galmeria.Phoenix.GenieViews.FeedbackIndicator

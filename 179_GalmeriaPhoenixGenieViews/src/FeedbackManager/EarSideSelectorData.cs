@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.Metadata;
-using Galmeria.Phoenix.Scripting;
+// using Galmeria.Phoenix.Metadata;
+// using Galmeria.Phoenix.Scripting;
 
 namespace Galmeria.Phoenix.GenieViews.FeedbackManager
 {

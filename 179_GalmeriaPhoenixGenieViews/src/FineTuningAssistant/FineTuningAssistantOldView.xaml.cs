@@ -1,8 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Galmeria.Phoenix.BusinessLogic.EventBrokerInterface;
-using Galmeria.Phoenix.BusinessLogic.FineTuningAssistantManagerInterface;
+// using Galmeria.Phoenix.BusinessLogic.EventBrokerInterface;
+// using Galmeria.Phoenix.BusinessLogic.FineTuningAssistantManagerInterface;
 using Galmeria.Phoenix.CommonUI;
 
 namespace Galmeria.Phoenix.GenieViews.FineTuningAssistant

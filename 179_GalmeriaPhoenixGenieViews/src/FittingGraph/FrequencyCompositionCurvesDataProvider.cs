@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-using Galmeria.Phoenix.Application.Common;
+// using Galmeria.Phoenix.Application.Common;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ResponseManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix.Application.ApplicationCore;
-using Galmeria.Phoenix.Application.ApplicationCore.Events;
+// using Galmeria.Phoenix.Application.ApplicationCore.Events;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;

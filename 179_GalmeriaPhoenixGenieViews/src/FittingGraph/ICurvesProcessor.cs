@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Galmeria.Phoenix.Boundary;
+// using Galmeria.Phoenix.Boundary;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.FittingGraph;

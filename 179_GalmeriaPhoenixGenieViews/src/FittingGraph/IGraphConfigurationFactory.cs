@@ -1,4 +1,4 @@
-using Galmeria.Phoenix.Boundary;
+// using Galmeria.Phoenix.Boundary;
 
 namespace Galmeria.Phoenix.GenieViews.FittingGraph;
 

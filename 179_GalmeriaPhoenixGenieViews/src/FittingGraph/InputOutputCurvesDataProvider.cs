@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows;
 using Prism.Ioc;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.CoreContract;
+// using Galmeria.Phoenix.BusinessLogic.CoreContract;
 using Galmeria.Phoenix.BusinessLogic.ResponseManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.Application.BusinessTierFacade;

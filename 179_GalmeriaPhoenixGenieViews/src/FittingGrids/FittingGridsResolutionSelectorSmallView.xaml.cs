@@ -1,5 +1,5 @@
 using System.Windows.Controls;
-using Galmeria.Phoenix.Config.Contracts;
+// using Galmeria.Phoenix.Config.Contracts;
 using Galmeria.Phoenix.CommonUI;
 using System.Windows;
 

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 using System.Windows;
-using Galmeria.Phoenix.Config.Contracts;
+// using Galmeria.Phoenix.Config.Contracts;
 using Galmeria.Phoenix.CommonUI;
 
 namespace Galmeria.Phoenix.GenieViews.FittingGrids

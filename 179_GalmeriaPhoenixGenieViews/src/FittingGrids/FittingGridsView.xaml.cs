@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using Phoenix.CoreContracts.Util;
+// using Phoenix.CoreContracts.Util;
 using Galmeria.Phoenix.CommonUI;
 
 namespace Galmeria.Phoenix.GenieViews.FittingGrids;

@@ -3,7 +3,7 @@
 namespace Galmeria.Phoenix.GenieViews.FittingRangesGraph
 {
     using Galmeria.Phoenix.CommonUI;
-    using Galmeria.Phoenix.CommonUI.DataModel;
+// using Galmeria.Phoenix.CommonUI.DataModel;
 
     /// <summary>
     /// Interaction logic for FittingRangesGraphView.xaml

@@ -1,5 +1,5 @@
 using Galmeria.Phoenix.Application.ApplicationCore;
-using Galmeria.Phoenix.Application.Common;
+// using Galmeria.Phoenix.Application.Common;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.Composition;
 

@@ -3,10 +3,10 @@ namespace Galmeria.Phoenix.GenieViews.ImportClients
 	using System.Windows;
 	using System.Windows.Controls;
 	using Galmeria.Phoenix.CommonUI;
-	using Galmeria.Phoenix.CommonUI.Behavior;
+// using Galmeria.Phoenix.CommonUI.Behavior;
 	using Galmeria.Phoenix.CommonUI.Extensions;
-	using Galmeria.Phoenix.GenieViews.Behavior;
-	using Galmeria.Phoenix.GenieViews.ImportClients.ViewModel;
+// using Galmeria.Phoenix.GenieViews.Behavior;
+// using Galmeria.Phoenix.GenieViews.ImportClients.ViewModel;
 
 	public partial class ImportClientsOldView : PhoenixDialogBase
 	{

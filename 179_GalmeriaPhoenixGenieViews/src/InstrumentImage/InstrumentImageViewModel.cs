@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Syrora.MpConfig.Contracts;
+// using Syrora.MpConfig.Contracts;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
@@ -9,7 +9,7 @@ using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.DataTypes.FittingFlow;
+// using Galmeria.Phoenix.DataTypes.FittingFlow;
 
 namespace Galmeria.Phoenix.GenieViews.InstrumentImage
 {

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Galmeria.Phoenix.Service.CommonUI;
+// using Galmeria.Phoenix.Service.CommonUI;
 using System.Windows.Threading;
 using Galmeria.Phoenix.CommonUI;
 

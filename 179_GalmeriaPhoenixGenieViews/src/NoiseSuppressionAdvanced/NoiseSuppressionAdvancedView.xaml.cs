@@ -1,7 +1,7 @@
 using System.Windows;
 
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 
 namespace Galmeria.Phoenix.GenieViews.NoiseSuppressionAdvanced
 {

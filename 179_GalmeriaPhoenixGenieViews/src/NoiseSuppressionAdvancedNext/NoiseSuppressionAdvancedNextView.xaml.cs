@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.GenieViews.Resources;
+// using Galmeria.Phoenix.GenieViews.Resources;
 
 namespace Galmeria.Phoenix.GenieViews.NoiseSuppressionAdvancedNext;
 

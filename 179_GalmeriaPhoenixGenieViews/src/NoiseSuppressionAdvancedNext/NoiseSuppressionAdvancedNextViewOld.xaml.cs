@@ -3,7 +3,7 @@ namespace Galmeria.Phoenix.GenieViews.NoiseSuppressionAdvancedNext;
 using System.Windows;
 using System.Windows.Controls;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.GenieViews.Resources;
+// using Galmeria.Phoenix.GenieViews.Resources;
 
 public partial class NoiseSuppressionAdvancedNextViewOld : PhoenixTool
 {

@@ -2,8 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.Core;
-using Galmeria.Phoenix.Core.Utility;
+// using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core.Utility;
 
 namespace Galmeria.Phoenix.GenieViews.NoiseSuppressionBasic
 {

@@ -4,7 +4,7 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
-using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManagerInterface;
+// using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManagerInterface;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.NotificationCenter;
 using Galmeria.Phoenix.CommonUI.Support;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Input;
-using Phoenix.CoreContracts.Infrastructure.Services;
+// using Phoenix.CoreContracts.Infrastructure.Services;
 using Prism.Regions;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.CommonUI;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Syrora.MpConfig.Contracts;
+// using Syrora.MpConfig.Contracts;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic;

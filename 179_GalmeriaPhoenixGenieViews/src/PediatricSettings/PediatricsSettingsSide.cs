@@ -3,17 +3,17 @@ namespace Galmeria.Phoenix.GenieViews.PediatricSettings
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Common;
+// using Common;
     using CommonUI;
     using CommonUI.Core;
     using CommonUI.Support;
     using Composition;
-    using Configuration.Common.Brand;
-    using Core;
-    using Patient;
-    using PhoenixCommonUI;
-    using PhoenixCoreContracts.CustomerSupport;
-    using PhoenixResources;
+// using Configuration.Common.Brand;
+// using Core;
+// using Patient;
+// using PhoenixCommonUI;
+// using PhoenixCoreContracts.CustomerSupport;
+// using PhoenixResources;
 
     /// <summary>
     /// One instance per injection; the factory delegate below builds one per ear, each with its own

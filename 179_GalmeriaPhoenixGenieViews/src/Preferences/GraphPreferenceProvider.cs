@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.CommonUI.Graphs;
+// using Galmeria.Phoenix.CommonUI.Graphs;
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.CommonUI.Support.Preferences;
 using Galmeria.Phoenix.CommonUI.Support.Preferences.Enums;

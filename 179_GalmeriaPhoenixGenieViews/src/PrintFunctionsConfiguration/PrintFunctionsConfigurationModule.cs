@@ -5,7 +5,7 @@ using Galmeria.Phoenix.Composition;
 using System.Runtime.CompilerServices;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Core;
-using Galmeria.Phoenix.CommonUI.Support.Transfer;
+// using Galmeria.Phoenix.CommonUI.Support.Transfer;
 using Galmeria.Phoenix.CommonUI.Support.FileFormat;
 using Galmeria.Phoenix.GenieViews;
 using Galmeria.Phoenix.CommonUI.Reports;

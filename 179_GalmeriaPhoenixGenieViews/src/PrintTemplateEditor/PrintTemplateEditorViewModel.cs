@@ -8,7 +8,7 @@ using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Reports;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.GenieViews.Support.Events;
+// using Galmeria.Phoenix.GenieViews.Support.Events;
 using Galmeria.Phoenix.GenieViews.TitlePage;
 
 namespace Galmeria.Phoenix.GenieViews.PrintTemplateEditor

@@ -1,6 +1,6 @@
 using System.Windows;
 using Galmeria.Phoenix.Application.ApplicationCore;
-using Galmeria.Phoenix.BusinessLogic.FeedbackMeasurement;
+// using Galmeria.Phoenix.BusinessLogic.FeedbackMeasurement;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.Composition;

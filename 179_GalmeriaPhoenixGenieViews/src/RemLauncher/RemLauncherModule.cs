@@ -1,9 +1,9 @@
-using Galmeria.Phoenix.ApplicationService.LoggingServiceInterface;
+// using Galmeria.Phoenix.ApplicationService.LoggingServiceInterface;
 using Galmeria.Phoenix.ApplicationService.UsageLoggingServiceInterface;
 using Galmeria.Phoenix.Application.ApplicationCore;
-using Galmeria.Phoenix.BusinessLogic.ProgramManagerInterface;
-using Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManagerInterface;
-using Galmeria.Phoenix.BusinessLogic.SessionManagerInterface;
+// using Galmeria.Phoenix.BusinessLogic.ProgramManagerInterface;
+// using Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManagerInterface;
+// using Galmeria.Phoenix.BusinessLogic.SessionManagerInterface;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.Configuration.FeatureToggles;

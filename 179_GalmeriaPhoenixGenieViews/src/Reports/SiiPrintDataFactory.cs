@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
+// using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
 using Galmeria.Phoenix.CommonUI;
 
 namespace Galmeria.Phoenix.GenieViews.Reports

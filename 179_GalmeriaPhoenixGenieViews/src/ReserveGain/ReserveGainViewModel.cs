@@ -8,8 +8,8 @@ using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.GenieCustomControls;
 using System;
-using Phoenix.CoreContracts.Infrastructure;
-using Phoenix.Config.Contracts;
+// using Phoenix.CoreContracts.Infrastructure;
+// using Phoenix.Config.Contracts;
 
 using System.Globalization;
 using System.Linq;

@@ -4,7 +4,7 @@ using Galmeria.Phoenix.Configuration.FeatureToggles;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support.PasswordProtection;
 using Galmeria.Phoenix.CommonUI.Support;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 
 namespace Galmeria.Phoenix.GenieViews.SaveAndExit
 {

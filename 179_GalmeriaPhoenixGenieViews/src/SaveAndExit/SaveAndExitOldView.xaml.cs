@@ -1,8 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.CoreContracts;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.CoreContracts.Constants;
+// using Galmeria.Phoenix.CoreContracts.Constants;
 
 namespace Galmeria.Phoenix.GenieViews.SaveAndExit
 {

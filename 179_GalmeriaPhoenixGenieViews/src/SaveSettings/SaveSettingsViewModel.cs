@@ -18,8 +18,8 @@ using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.TransferSettings;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
-using Galmeria.Phoenix.Core;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.CoreContracts;
 
 namespace Galmeria.Phoenix.GenieViews.SaveSettings
 {

@@ -7,11 +7,11 @@ using Galmeria.Phoenix.BusinessLogic.ProgramManager;
 using Galmeria.Phoenix.BusinessLogic.TinnitusManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.CrossCutting.Events;
-using Galmeria.Phoenix.Core.Contracts;
+// using Galmeria.Phoenix.Core.Contracts;
 
 namespace Galmeria.Phoenix.GenieViews.Tinnitus
 {

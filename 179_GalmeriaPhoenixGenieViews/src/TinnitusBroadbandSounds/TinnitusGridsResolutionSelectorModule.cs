@@ -1,6 +1,6 @@
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.CommonUI.Configuration;
+// using Galmeria.Phoenix.CommonUI.Configuration;
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.GenieViews.FittingGrids;

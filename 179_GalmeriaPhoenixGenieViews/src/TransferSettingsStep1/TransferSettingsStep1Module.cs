@@ -5,7 +5,7 @@ using Galmeria.Phoenix.BusinessLogic.ProgramManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
-using Galmeria.Phoenix.GenieViews.TransferSettingWizard;
+// using Galmeria.Phoenix.GenieViews.TransferSettingWizard;
 
 namespace Galmeria.Phoenix.GenieViews.TransferSettingsStep1;
 

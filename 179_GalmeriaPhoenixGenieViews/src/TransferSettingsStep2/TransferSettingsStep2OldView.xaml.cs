@@ -1,7 +1,7 @@
 #region using directives
 
 using System.Windows.Controls;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicOrchestratorInterface;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicOrchestratorInterface;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 

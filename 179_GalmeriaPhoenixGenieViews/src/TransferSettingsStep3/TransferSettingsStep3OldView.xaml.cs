@@ -1,4 +1,4 @@
-using Galmeria.Phoenix.GenieViewModels.TransferSettingsStep3;
+// using Galmeria.Phoenix.GenieViewModels.TransferSettingsStep3;
 
 namespace Galmeria.Phoenix.GenieViews.TransferSettingsStep3;
 

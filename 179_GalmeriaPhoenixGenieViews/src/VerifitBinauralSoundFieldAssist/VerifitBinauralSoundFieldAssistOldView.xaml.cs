@@ -1,5 +1,5 @@
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 
 namespace Galmeria.Phoenix.GenieViews.VerifitBinauralSoundFieldAssist
 {

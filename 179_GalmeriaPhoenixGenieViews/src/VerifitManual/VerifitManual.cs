@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.GenieCustomControls.Behaviours;
+// using Galmeria.Phoenix.GenieCustomControls.Behaviours;
 
 namespace Galmeria.Phoenix.GenieViews.VerifitManual
 {

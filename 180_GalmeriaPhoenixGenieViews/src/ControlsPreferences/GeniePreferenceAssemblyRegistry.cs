@@ -1,8 +1,8 @@
-using Galmeria.Phoenix.GenieViews.AcousticsPreferences;
+// using Galmeria.Phoenix.GenieViews.AcousticsPreferences;
 using System.Reflection;
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.CommonUI.Support.Preferences;
-using Galmeria.Phoenix.GenieViews.DefaultRationalePreferences;
+// using Galmeria.Phoenix.GenieViews.DefaultRationalePreferences;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.Composition;
 

@@ -1,6 +1,6 @@
-using Galmeria.Phoenix.Sequencing;
+// using Galmeria.Phoenix.Sequencing;
 using Galmeria.Phoenix.Application.ApplicationCore;
-using Galmeria.Phoenix.Application.Localization;
+// using Galmeria.Phoenix.Application.Localization;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Composition;

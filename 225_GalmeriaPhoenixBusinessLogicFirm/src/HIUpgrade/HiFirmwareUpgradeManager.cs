@@ -1050,6 +1050,10 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade
                     return UpgradeCommunicationMedium.NoahLinkWirelessEmulator;
                 case "hipro2emulator":
                     return UpgradeCommunicationMedium.HiPro2Emulator;
+                case "serial":
+                    return UpgradeCommunicationMedium.Serial;
+                case "serial2":
+                    return UpgradeCommunicationMedium.Serial2;
             }
 
             throw new ArgumentOutOfRangeException($"Unknown medium name: {name}"); // should never happen

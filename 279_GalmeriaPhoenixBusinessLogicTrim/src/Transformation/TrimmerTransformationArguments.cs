@@ -186,12 +186,13 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
         }
 
         /// <summary>
-        /// The register of the trimmer itself (named as the trimmer) on the locator's side and program.
+        /// The register of the trimmer itself on the locator's side and program: the one named as the trimmer, else the
+        /// single register of that type its specification gives it (e.g. AntiFeedbackLimitGainMode on AntiFeedback's Mode).
         /// </summary>
         public TProdReg? GetProdReg<TProdReg>()
             where TProdReg : ProdRegsValue
         {
-            return GetProdReg<TProdReg>(this.TrimmerLocator.Name);
+            return TryGetProdReg<TProdReg>(out var own) ? own : GetProdReg<TProdReg>(null);
         }
 
         public bool TryGetProdReg<TProdReg>(out TProdReg? prodReg)

@@ -184,6 +184,15 @@ namespace Galmeria.Phoenix.Configuration.FeatureToggles
 		ZENTATRA5,
 		ZENTATRAFrontEnd,
 		ZentatraStrings,
+		// h12d: toggles the brand views (179) ask for
+		GenieCDMerge,
+		UIFW,
+		NewUxGenieApp,
+		SimplifyHeadsetStatus,
+		SimpleFittingUI,
+		ShowMPO,
+		PRJ_506_PA_GENIE_VIEWS_INTEGRATION,
+		HP_264058_FineTuningAssistantRevamp,
 
 		// Other spellings the callers use for the same toggles.
 		Zentatra = ZENTATRA,

@@ -41,13 +41,13 @@ public static class InstrumentsGroupExtensions
             return null;
         }
 
-        // UTL2 is chosen if either threshold is met, e.g. generation 5.3 with primary app 4.1
-        // still gives UTL2. A missing generation version alone falls back to the app version
-        // check.
+        // UTL is chosen if either threshold is met, e.g. generation 5.3 with primary app 4.1
+        // still gives UTL; older instruments are reached through GATT. A missing generation version
+        // alone falls back to the app version check.
         var useNewProtocol = hearingInstrument.FirmwareData.HdGenerationVersion != null &&
                              hearingInstrument.FirmwareData.HdGenerationVersion >= NewUtlHdGenerationVersion;
         var useNewAppProtocol = hearingInstrument.FirmwareData.PrimaryAppVersion >= NewUtlPrimaryAppVersion;
-        return (useNewProtocol || useNewAppProtocol ) ? HearingAidProtocol.UTL2 : HearingAidProtocol.UTL;
+        return (useNewProtocol || useNewAppProtocol ) ? HearingAidProtocol.UTL : HearingAidProtocol.GATT;
     }
 
     public static int GetHiQuantity(this InstrumentsGroup instrumentsGroup)

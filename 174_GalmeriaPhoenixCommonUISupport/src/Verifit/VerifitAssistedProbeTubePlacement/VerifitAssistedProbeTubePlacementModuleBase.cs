@@ -5,7 +5,7 @@ using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Preferences;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 
 namespace Galmeria.Phoenix.CommonUI.Support.Verifit.VerifitAssistedProbeTubePlacement
 {

@@ -1,9 +1,9 @@
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-using Galmeria.Phoenix.Application.BusinessTierFacade.Verification;
-using Galmeria.Phoenix.Application.BusinessTierFacadeInterface.Verification;
+// using Galmeria.Phoenix.Application.BusinessTierFacade.Verification;
+// using Galmeria.Phoenix.Application.BusinessTierFacadeInterface.Verification;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-using Galmeria.Phoenix.Configuration.Contracts;
+// using Galmeria.Phoenix.Configuration.Contracts;
 using Galmeria.Phoenix.Composition;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,9 +1,9 @@
 using System.Globalization;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ResponseManager;
-using Galmeria.Phoenix.BusinessLogic.StateManager;
+// using Galmeria.Phoenix.BusinessLogic.StateManager;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.CommonUI.PhoenixInteroperability;
+// using Galmeria.Phoenix.CommonUI.PhoenixInteroperability;
 using Galmeria.Phoenix.CommonUI.Support;
 using ResponseCurve = Galmeria.Phoenix.BusinessLogic.ResponseManager.ResponseCurve;
 

@@ -5,7 +5,7 @@ using Galmeria.Phoenix.BusinessLogic.ProgramManager;
 using Galmeria.Phoenix.CommonUI.Core;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Environment;
+// using Galmeria.Phoenix.Environment;
 
 namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators.PushButtons
 {

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
 using Syrora.OneApp.Lib.LogPoints.Contracts;
 using Syrora.OneApp.Lib.Networking.Contracts.MarketingDocument;
@@ -28,7 +29,7 @@ public class MarketingConsentFlow : IMarketingConsentFlow
 
     private readonly NavigationTag _navigationTag = new(nameof(MarketingConsentFlow));
 
-    private Subject<FlowProgress<Unit>>? _marketingConsentSubject;
+    private ReplaySubject<FlowProgress<Unit>>? _marketingConsentSubject;
     private MarketingToggleRequest? _marketingToggleRequest;
     /// <summary>
     /// Does nothing until Start runs, so GoNext before Start completes without effect.
@@ -58,13 +59,15 @@ public class MarketingConsentFlow : IMarketingConsentFlow
     public IObservable<FlowProgress<Unit>> Start(MarketingToggleRequest request)
     {
         _marketingToggleRequest = request;
-        _marketingConsentSubject = new Subject<FlowProgress<Unit>>();
+        _marketingConsentSubject = new ReplaySubject<FlowProgress<Unit>>();
         _goNextFunction = PrepareGoNextFlows();
 
         // The navigation task is not awaited, so the observable is returned before the page is
-        // shown.
+        // shown; FlowStarted follows once it is.
+        var subject = _marketingConsentSubject;
         _navigationService
-            .NavigateToAsync<MarketingConsentViewModel>(_navigationTag, true);
+            .NavigateToAsync<MarketingConsentViewModel>(_navigationTag, true)
+            .ToObservable().Subscribe(_ => subject.OnNext(new FlowStarted<Unit>()));
 
         return _marketingConsentSubject.AsObservable();
     }

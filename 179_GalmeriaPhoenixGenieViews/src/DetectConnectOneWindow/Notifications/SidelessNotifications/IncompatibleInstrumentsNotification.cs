@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
-using Galmeria.Phoenix.BusinessLogic.DemoFlex.Interfaces;
+// using Galmeria.Phoenix.BusinessLogic.DemoFlex.Interfaces;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.CommonUI;

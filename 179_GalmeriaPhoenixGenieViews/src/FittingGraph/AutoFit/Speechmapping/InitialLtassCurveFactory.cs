@@ -1,6 +1,6 @@
-using Galmeria.Phoenix.ApplicationServices;
+// using Galmeria.Phoenix.ApplicationServices;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.CommonUI.BusinessLogic;
+// using Galmeria.Phoenix.CommonUI.BusinessLogic;
 using Galmeria.Phoenix.CommonUI.Support;
 
 namespace Galmeria.Phoenix.GenieViews.FittingGraph.AutoFit.Speechmapping

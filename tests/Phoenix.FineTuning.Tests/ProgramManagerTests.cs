@@ -1,0 +1,32 @@
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.ProgramManager;
+using Galmeria.Phoenix.BusinessLogic.SessionStorage;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Phoenix.FineTuning.Tests;
+
+public class ProgramManagerTests
+{
+    [Fact]
+    public void TheActiveProgramOfASessionIsReadThroughTheProgramManagerTheCachedLayerWraps()
+    {
+        using var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), System.Xml.Linq.XElement>(), null,
+            typeof(Galmeria.Phoenix.BusinessLogic.ProgramManager.ProgramManager).Assembly);
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        Assert.True(storage.TryGetOrCreateSessionForWrite("fitting-p", out var create));
+        using (create)
+        {
+            create.Session.SessionId = "fitting-p";
+            create.Session.InstrumentSelection = new Sideable<InstrumentSelectionData> { Left = new InstrumentSelectionData() };
+            create.Session.FittingControlState = new FittingControlState { ActiveProgram = ProgramId.P3 };
+            create.Commit();
+        }
+
+        // The application's cached layer (170) asks the business logic's "Implementation" export.
+        var manager = provider.GetRequiredKeyedService<IProgramManager>("Implementation");
+
+        Assert.Equal(ProgramSlot.P3, manager.GetActiveProgram("fitting-p"));
+        Assert.Equal(ProgramSlot.None, manager.GetActiveProgram("unknown"));
+    }
+}

@@ -1,0 +1,264 @@
+using System.Collections.Concurrent;
+using System.Configuration;
+using System.Net;
+using System.Reflection;
+using B2CSignInService;
+using CcsCapabilityService.StandIn;
+using ConsentService.StandIn;
+using DryIoc;
+using Galmeria.Phoenix.Application.ApplicationCore;
+using Galmeria.Phoenix.Application.BusinessTierFacade;
+using Galmeria.Phoenix.Application.RemoteAssistance.Acknowledgements;
+using Galmeria.Phoenix.Application.RemoteAssistance.ConnectionStatus;
+using Galmeria.Phoenix.Application.RemoteAssistance.FittingSessionId;
+using Galmeria.Phoenix.Application.RemoteAssistance.InstallationId;
+using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
+using Galmeria.Phoenix.Application.RemoteAssistance.StateController.States;
+using Galmeria.Phoenix.Application.RemoteAssistance.Toggle;
+using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
+using Galmeria.Phoenix.CommonUI;
+using Galmeria.Phoenix.CommonUI.Shell;
+using Galmeria.Phoenix.Configuration.ComponentConfiguration;
+using Galmeria.RemoteAssistance.CloudSession;
+using Galmeria.RemoteAssistance.CloudSessionInterface;
+using Galmeria.RemoteAssistance.CloudTransport;
+using Galmeria.RemoteAssistance.CloudTransportInterface;
+using Galmeria.RemoteAssistance.IdentityClientInterface;
+using GALMERIA.RemoteAssistance.Common;
+
+namespace Phoenix.RemoteAssistance.Tests;
+
+/// <summary>
+/// The remote fitting session from start to end through 181's state controller as the start's container holds it, over
+/// 255's remote-assistance manager and the cloud stand-ins: turn on, log in, connect to the hearing-aid user, the user's
+/// app joins and the cloud negotiates the versions, the fitter starts the visit and turns remote assistance off.
+/// </summary>
+[Collection("Start")]
+public class RemoteFittingSessionFlowTests
+{
+    /// <summary>The sign-in window's entry: the fitter's credentials over the cloud configuration (the window needs Windows).</summary>
+    public class TypedCredentials : DispatchProxy
+    {
+        internal IRemoteAssistanceCloudSessionConfiguration Inner;
+
+        protected override object Invoke(MethodInfo targetMethod, object[] args) => targetMethod.Name switch
+        {
+            "get_UserName" => User,
+            "get_UserPassword" => Password,
+            _ => targetMethod.Invoke(Inner, args)
+        };
+    }
+
+    /// <summary>The WPF side of the application (not in this net10.0 build): the open fitting session, the brand, the
+    /// installation id, the cloud connection ok; no tinnitus acknowledgement needed; the product data's brands (not
+    /// shipped): none.</summary>
+    public class ApplicationSide : DispatchProxy
+    {
+        internal static string FittingSessionId;
+
+        protected override object Invoke(MethodInfo targetMethod, object[] args) => targetMethod.Name switch
+        {
+            "get_SessionId" => FittingSessionId,
+            "get_Customer" => "Genie",
+            "GetInstallationId" => Guid.Empty,
+            "get_IsConnectionOk" => true,
+            "GetSupportedBrands" => Array.CreateInstance(targetMethod.ReturnType.GetElementType()!, 0),
+            _ when targetMethod.ReturnType == typeof(bool) => false,
+            _ => throw new InvalidOperationException(targetMethod.Name + " is not connected")
+        };
+    }
+
+    /// <summary>The hearing-aid user's app: its end of the cloud session and of the visit's channel.</summary>
+    private sealed class App : IRemoteAssistanceCloudSessionCallbacks, IRemoteAssistanceCloudTransportCallbacks
+    {
+        public readonly ConcurrentQueue<string> Visit = new();
+        public readonly ConcurrentQueue<RemoteAssistanceConnectionStatus> Connection = new();
+        internal RemoteAssistanceCloudTransportImplementation Transport;
+        internal string Id;
+
+        /// <summary>A message the app sends to the fitter on one of the session's channels.</summary>
+        public void Send(string channel, string payloadType, string payload) =>
+            Transport.SendBLMessageAsync(Id, channel, new RemoteMessage(payloadType, payload)).Wait();
+
+        public void ConnectCompleted(string remoteAssistanceId, RemoteAssistanceConnectInfo connectCompleteInfo) { }
+
+        public void ConnectionStateChanged(string remoteAssistanceId, RemoteAssistanceConnectionInfo connectionState) => Connection.Enqueue(connectionState.Status);
+
+        public void NegotiatedVersionChanged(string remoteAssistanceId, RemoteAssistanceNegotiatedVersion negotiatedVersion) { }
+
+        public void MessageSendRespondedWithError(string remoteAssistanceId, SendMessageResponseErrorType errorType) { }
+
+        public Task<RemoteResponse> ReceiveAsync(string remoteAssistanceId, string channelId, RemoteMessage message)
+        {
+            Visit.Enqueue(message.Payload);
+            return Task.FromResult(new RemoteResponse(null, null));
+        }
+    }
+
+    private const string User = "hcp@clinic.example";
+    private const string Password = "correct horse";
+
+    [Fact]
+    public void TheFitterConnectsStartsTheVisitWhenTheVersionsAreNegotiatedAndEndsTheSession()
+    {
+        var states = RunSession((app, events, waitFor) => { });
+
+        Assert.Equal(new[] { "BeforeLoggedInState", "UpdatingConfigurationState", "LoggingInState", "UpdatingLoggedInUserConfigurationState",
+            "AudioVideoSelectionState", "BeforeConnectedState", "CheckEndUserRegionState", "ConnectingState", "BeforeVisitState", "BeforeVisitState",
+            "VisitState", "CleanupState", "CleanupState", "OffState" }, states);
+    }
+
+    [Fact]
+    public void DuringTheVisitTheAppsTextMessageAndPartnerStatusReachTheFitter()
+    {
+        // What the visit room's chat reads: the text for the open fitting session.
+        var texts = new ConcurrentQueue<(string, string)>();
+        var states = RunSession((app, events, waitFor) =>
+        {
+            events.Subscribe<RemoteAssistanceTextMessageReceivedEvent>(e => texts.Enqueue((e.FittingSessionId, e.Info.Message)), EventThread.Publisher);
+            app.Send("TextMessages", "SendTextChatMessage", "Is it <louder> now?");
+            app.Send("ConnectionStatus", "PartnerConnectionStatusUpdate", "Unstable");
+            waitFor(s => s is PatientConnectionIssueDuringVisitState { PatientConnectionStatus: Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.ConnectionStatus.Unstable });
+            app.Send("ConnectionStatus", "PartnerConnectionStatusUpdate", "Connected");
+            waitFor(s => s is VisitState);
+        });
+
+        Assert.Equal(new[] { (ApplicationSide.FittingSessionId, "Is it <louder> now?") }, texts);
+        Assert.Equal(new[] { "BeforeVisitState", "VisitState", "PatientConnectionIssueDuringVisitState", "VisitState", "CleanupState" },
+            states.SkipWhile(s => s != "BeforeVisitState").Skip(1).Take(5));
+    }
+
+    /// <summary>The session from turning on to off; <paramref name="duringVisit"/> runs once the visit has started.</summary>
+    private static List<string> RunSession(Action<App, IEventAggregator, Action<Func<RemoteAssistanceStateBase, bool>>> duringVisit)
+    {
+        var configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+        foreach (var (key, value) in new[] { ("CcsEnvironment", "Local"), ("ConfigurationDataOverridePath", Path.Combine(AppContext.BaseDirectory, "ConfigurationData")) })
+        {
+            configuration.AppSettings.Settings.Remove(key);
+            configuration.AppSettings.Settings.Add(key, value);
+        }
+        configuration.Save(ConfigurationSaveMode.Modified);
+        ConfigurationManager.RefreshSection("appSettings");
+        var container = StartComposition.Compose();
+        using var ccs = Serve(container.Resolve<ICcsConfigurationProvider>().GetCcsEnvironmentConfiguration().Element("Url")!.Value);
+        using var signIn = new SignInService(IPAddress.Loopback, User, Password, "['HCP']");
+        signIn.Start();
+        using var consent = new ConsentServer(IPAddress.Loopback);
+        // Each session its own user: the cloud stand-ins keep the sessions of one process.
+        var endUser = $"end.user.{Guid.NewGuid():N}@home.example";
+        consent.RegisterEndUser(endUser, "EU");
+        try
+        {
+            ccs.Publish("identity", new Version(1, 0), new
+            {
+                ClientId = "8d0c1f4e-0000-4000-8000-000000000001", TenantName = "clinic.onmicrosoft.com", AadInstance = signIn.Instance,
+                Policies = new { SignIn = "B2C_1_ROPC", PasswordReset = "B2C_1_Reset", EditProfile = "B2C_1_Edit" },
+                DefaultProxyApplicationName = "ra", ApplicationScopeTemplates = new { JoinVisit = "https://{tenant_name}/{application_name}/user" },
+            });
+            ccs.Publish("consent", new Version(1, 0), new { consentServiceUrl = consent.Url });
+            ccs.Publish("remoteassistance", new Version(1, 0), new
+            {
+                VideoProviderName = "OpenTok", CloudUrl = "http://127.0.0.1:1/ra", GeodistributionServiceUri = "http://127.0.0.1:1/geo", DataLocationEnabled = false,
+            });
+            // The cloud session client (outside code): its stand-in. The identity client (157) is the composition's, over 255's
+            // cloud configuration with the fitter's credentials typed in.
+            var cloudSession = new RemoteAssistanceCloudSessionImplementation();
+            container.RegisterInstance(typeof(IRemoteAssistanceCloudSession), cloudSession, IfAlreadyRegistered.Replace);
+            container.RegisterInstance(typeof(IRemoteAssistanceCloudConfiguration), cloudSession, IfAlreadyRegistered.Replace);
+            var credentials = DispatchProxy.Create<IRemoteAssistanceCloudSessionConfiguration, TypedCredentials>();
+            ((TypedCredentials)(object)credentials).Inner = container.Resolve<IRemoteAssistanceCloudSessionConfiguration>();
+            container.RegisterInstance(typeof(IRemoteAssistanceCloudSessionConfiguration), credentials, IfAlreadyRegistered.Replace);
+            container.RegisterInstance(typeof(Syrora.MpConfig.IQueryHipcModel), DispatchProxy.Create<Syrora.MpConfig.IQueryHipcModel, ApplicationSide>(), IfAlreadyRegistered.Replace);
+            container.RegisterInstance(typeof(IProvideFittingSession), DispatchProxy.Create<IProvideFittingSession, ApplicationSide>(), IfAlreadyRegistered.Replace);
+            container.RegisterInstance(typeof(IAppConfiguration), DispatchProxy.Create<IAppConfiguration, ApplicationSide>(), IfAlreadyRegistered.Replace);
+            container.RegisterInstance(typeof(IRemoteAssistanceInstallationIdProvider), DispatchProxy.Create<IRemoteAssistanceInstallationIdProvider, ApplicationSide>(), IfAlreadyRegistered.Replace);
+            container.RegisterInstance(typeof(IRemoteAssistanceTinnitusAcknowledgement), DispatchProxy.Create<IRemoteAssistanceTinnitusAcknowledgement, ApplicationSide>(), IfAlreadyRegistered.Replace);
+            container.RegisterInstance(typeof(IRemoteAssistanceConnectionStatus), DispatchProxy.Create<IRemoteAssistanceConnectionStatus, ApplicationSide>(), IfAlreadyRegistered.Replace);
+            var modules = container.Resolve<IEnumerable<IPhoenixModule>>().ToList();
+            modules.OfType<BusinessTierFacadeModule>().Single().Initialize();
+            ApplicationSide.FittingSessionId = Guid.NewGuid().ToString();
+            Assert.True(container.Resolve<Galmeria.Phoenix.BusinessLogic.SessionStorage.ISessionStorage>().TryGetOrCreateSessionForWrite(ApplicationSide.FittingSessionId, out var transaction));
+            using (transaction)
+            {
+                transaction.Session.ClientData = new Galmeria.Phoenix.BusinessLogic.ClientData();
+                transaction.Commit();
+            }
+            var events = container.Resolve<IEventAggregator>();
+            var ui = container.Resolve<IProvideUiSynchronizationContext>();
+            modules.OfType<RemoteAssistanceFittingSessionIdModule>().Single().Initialize();
+            var controller = modules.OfType<RemoteAssistanceStateControllerModule>().Single();
+            var states = new List<RemoteAssistanceStateBase>();
+            events.Subscribe<RemoteAssistanceStateChangedEvent>(e => states.Add(e.NewState), EventThread.Publisher);
+            controller.Initialize();
+
+            void WaitFor(Func<RemoteAssistanceStateBase, bool> reached)
+            {
+                var deadline = DateTime.UtcNow.AddSeconds(20);
+                while (!(states.LastOrDefault() is { } state && reached(state)))
+                {
+                    Assert.True(DateTime.UtcNow < deadline, "Stuck in " + states.LastOrDefault());
+                    // The state changes are published on the UI thread (this test's thread).
+                    ui.SynchronizationContext.Send(() => { });
+                    Thread.Sleep(20);
+                }
+            }
+
+            controller.TurnOn();
+            controller.ExecuteLogin();
+            WaitFor(s => s is AudioVideoSelectionState);
+            controller.SaveAudioVideoSelection();
+            WaitFor(s => s is BeforeConnectedState);
+            controller.Connect(endUser);
+            WaitFor(s => s is BeforeVisitState);
+
+            // The hearing-aid user's app joins the cloud session with its versions (the same HAL as the fitter's, a BL range
+            // around the shipped version configuration's) and listens on the visit's channel; the cloud negotiates.
+            var app = new App { Transport = new RemoteAssistanceCloudTransportImplementation(container.Resolve<ILogger>()), Id = endUser };
+            app.Transport.OpenChannelAsync(endUser, "VisitStatus", app).Wait();
+            var hal = container.Resolve<IHalVersionsProvider>().GetVersions(Galmeria.Phoenix.BusinessLogic.Participant.Hal);
+            new RemoteAssistanceCloudSessionImplementation().ConnectAsync(endUser, Participant.HAL, app,
+                new SupportedVersionsAndChannels(new Range<Version>(new Version(1, 0, 0, 0), new Version(2, 0, 0, 0)),
+                    new Range<Version>(hal.MinimumSupportedRemoteVersion, hal.CurrentVersion), null, null, null, null, "app"), "app-installation").Wait();
+            WaitFor(s => s is BeforeVisitState { CanStartVisit: true });
+            var negotiated = ((BeforeVisitState)states.Last()).SessionContext.NegotiatedVersion!;
+            Assert.Equal((new Version(1, 0, 0, 0), new Version(24, 2)), (negotiated.BLVersion, negotiated.HALVersion));
+
+            controller.StartVisit();
+            WaitFor(s => s is VisitState);
+            duringVisit(app, events, WaitFor);
+            controller.TurnOff();
+            WaitFor(s => s is CleanupState { DisconnectStatus: RemoteServiceDisconnectStatus.Disconnected });
+            // The window's toggle reports the user interface closed (the WPF side).
+            events.Publish(new RemoteAssistanceToggleStateChangedEvent { NewRemoteAssistanceToggleState = RemoteAssistanceToggleState.UIStateOff });
+            WaitFor(s => s is OffState);
+
+            // The app saw the visit start and end and the fitter leave the cloud session.
+            Assert.Equal(new[] { "Started", "EndedByHCP" }, app.Visit);
+            Assert.Contains(RemoteAssistanceConnectionStatus.HCPDisconnected, app.Connection);
+            Assert.True(controller.IsOff);
+            Assert.IsType<Galmeria.RemoteAssistance.IdentityClient.IdentityManagement>(container.Resolve<IIdentityManagement>());
+            Assert.Equal(1, signIn.TokensIssued);
+            return states.Select(s => s.GetType().Name).ToList();
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+        }
+    }
+
+    /// <summary>The capability service stand-in on the environment's fixed address; one still closing is waited for.</summary>
+    private static CapabilityServer Serve(string address)
+    {
+        for (var attempt = 0; ; attempt++)
+        {
+            try
+            {
+                return new CapabilityServer(address);
+            }
+            catch (HttpListenerException) when (attempt < 50)
+            {
+                Thread.Sleep(200);
+            }
+        }
+    }
+}
