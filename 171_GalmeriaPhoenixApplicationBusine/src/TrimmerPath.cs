@@ -19,6 +19,18 @@ public static class TrimmerPath
         return TrimmerPathHelper.Create(systemPart, side, programSlot, unitName, trimmerName);
     }
 
+    /// <summary>
+    /// Every trimmer of the unit in the program (the name part is "*").
+    /// </summary>
+    public static string Create(
+        SystemPart? systemPart,
+        StrictSide? side,
+        ProgramSlot? programSlot,
+        string unitName)
+    {
+        return TrimmerPathHelper.Create(systemPart, side, programSlot, unitName, null);
+    }
+
     public static string Create(
         SystemPart? systemPart,
         StrictSide? side,
@@ -54,12 +66,13 @@ public static class TrimmerPath
     }
 
     /// <summary>
-    /// The key enum's name is used as the part label. Renaming a TrimmerPathKey member changes
-    /// which part is read.
+    /// The part labels the paths are written with, by key value (the key enum has other names for the same values).
     /// </summary>
-    public static string GetPart(string path, TrimmerPathKey pathKey)
+    private static readonly string[] PartLabels = { "SystemPart", "Side", "ProgramSlot", "Unit", "Name" };
+
+    public static string GetPart(this string path, TrimmerPathKey pathKey)
     {
-        return TrimmerPathHelper.GetPart(path, pathKey.ToString());
+        return TrimmerPathHelper.GetPart(path, PartLabels[(int)pathKey]);
     }
 
     public static bool IsStar(string value)

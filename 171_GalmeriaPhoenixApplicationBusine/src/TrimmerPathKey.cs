@@ -28,6 +28,14 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         /// <summary>
         /// Name 
         /// </summary>
-        Name = 4
+        Name = 4,
+
+        // h12f: the other names the callers read the parts by
+        Device = Side,
+        Program = ProgramSlot,
+        UnitName = Unit,
+        TrimmerId = Unit,
+        TrimmerName = Name,
+        Trimmer = Name
     }
 }

@@ -46,6 +46,12 @@ namespace Galmeria.Phoenix.CommonUI
             set => SetBackingValue(value);
         }
 
+        public bool CanChangeSelection
+        {
+            get => GetBackingValue<bool>();
+            set => SetBackingValue(value);
+        }
+
         public override void Refresh()
         {
             // This item refreshes before its children, in collection order.

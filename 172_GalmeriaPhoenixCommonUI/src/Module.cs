@@ -31,7 +31,7 @@ public abstract class Module : IPhoenixModule
 		return FeatureToggles.IsEnabled(featureName);
 	}
 
-	protected void RegisterCommand(IPhoenixCommand command)
+	protected virtual void RegisterCommand(IPhoenixCommand command)
 	{
 		ModuleSupport.CommandCatalog.Value.RegisterCommand(command);
 	}
@@ -106,6 +106,13 @@ public abstract class Module : IPhoenixModule
 		var factory = (ViewFactory)RegisterViewFactory<TView, TViewModel>(viewName, regionId, configure);
 		factory.HostViewName = hostViewName;
 		return factory;
+	}
+
+	protected UICondition RegisterUICondition(string conditionId, Func<bool> condition)
+	{
+		var uiCondition = new UICondition(EventAggregator, conditionId, condition);
+		uiCondition.Register(ModuleSupport.ConditionCatalog.Value);
+		return uiCondition;
 	}
 
 	protected bool EvaluateCondition(string conditionId, object parameter = null)

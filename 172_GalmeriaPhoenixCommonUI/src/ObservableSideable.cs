@@ -34,6 +34,11 @@ namespace Galmeria.Phoenix.CommonUI
             set => SetBackingValue(value);
         }
 
+        /// <summary>
+        /// Both sides, right first.
+        /// </summary>
+        public StrictSide[] Sides => new[] { StrictSide.Right, StrictSide.Left };
+
         public T this[StrictSide side]
         {
             get => side == StrictSide.Left ? Left : Right;

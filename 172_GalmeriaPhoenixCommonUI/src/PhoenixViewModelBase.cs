@@ -196,6 +196,13 @@ namespace Galmeria.Phoenix.CommonUI
             ViewModelSupport.ConditionCatalog.Value.RegisterCondition(conditionId, condition);
         }
 
+        protected UICondition RegisterUICondition(string conditionId, Func<bool> condition)
+        {
+            var uiCondition = new UICondition(EventAggregator, conditionId, condition);
+            uiCondition.Register(ViewModelSupport.ConditionCatalog.Value);
+            return uiCondition;
+        }
+
         protected bool EvaluateCondition(string conditionId, object parameter = null)
         {
             return ViewModelSupport.ConditionCatalog.Value.IsTrue(conditionId, parameter);

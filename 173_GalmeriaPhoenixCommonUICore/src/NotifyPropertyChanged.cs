@@ -23,6 +23,16 @@ namespace Galmeria.Phoenix.CommonUI.Core {
         /// </summary>
         protected void RaisePropertyChanged(string propertyName = null, [CallerMemberName] string autoPropertyName = null) => this.Raise(PropertyChanged, propertyName ?? autoPropertyName);
 
+        /// <summary>
+        /// Raises the change of each property named by a member expression (() => this.Property); null entries are skipped.
+        /// </summary>
+        protected void RaisePropertyChanged(System.Linq.Expressions.Expression<Func<object>> property, params System.Linq.Expressions.Expression<Func<object>>[] moreProperties) {
+            foreach (var expression in new[] { property }.Concat(moreProperties).Where(e => e != null)) {
+                var body = expression.Body is System.Linq.Expressions.UnaryExpression unary ? unary.Operand : expression.Body;
+                this.RaisePropertyChanged(((System.Linq.Expressions.MemberExpression)body).Member.Name);
+            }
+        }
+
         protected bool SetBackingValue<TProperty>(TProperty value, [CallerMemberName] string autoPropertyName = null) {
             if (autoPropertyName == null) {
                 throw new ArgumentNullException(nameof(autoPropertyName));

@@ -6,7 +6,7 @@ using System.Windows.Input;
 using JetBrains.Annotations;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.CommonUI.CommonUIExtension;
+// using Galmeria.Phoenix.CommonUI.CommonUIExtension;
 
 namespace Galmeria.Phoenix.CommonUI.Support;
 

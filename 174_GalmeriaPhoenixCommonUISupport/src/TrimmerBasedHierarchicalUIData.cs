@@ -8,6 +8,7 @@ using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.BusinessLogic.UndoRedoManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
+using BaseUIData = Galmeria.Phoenix.CommonUI.HierarchicalUIData;
 
 namespace Galmeria.Phoenix.CommonUI.Support
 {

@@ -37,7 +37,6 @@ public enum SystemPart
     Master,
     MasterHearingInstrument,
     Monaural,
-    None,
     PSEUDO,
     PartInEarL,
     Patient,
@@ -51,7 +50,6 @@ public enum SystemPart
     Right,
     RightInstrument,
     RingL,
-    Sides,
     Signal,
     SignalProcessing,
     TP,
@@ -77,4 +75,7 @@ public enum SystemPart
     Program = HearingInstrument,
     HearingInstrumentProgram = Program,
     Programs = Program,
+    // A side's own instrument trimmer (the fine-tuning assistant takes its side trimmers by these names; locators write "HearingInstrument").
+    Sides = HearingInstrument,
+    None = HearingInstrument,
 }

@@ -114,7 +114,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FineTuningAssistant
                 var trimmerLocatorFound = true;
                 foreach (var formattedLocator in formattedLocators)
                 {
-                    var locator = string.Format(formattedLocator.Item2, program);
+                    var locator = string.Format(formattedLocator.Item2, program.ToLocatorName());
                     var trimmerLocators = this.QueryTrimmerLocator(trimmerParameter, locatorCache, locator);
                     // After one miss this flag stays false for the rest of the priority, so every
                     // later template index in that priority is also marked unavailable.

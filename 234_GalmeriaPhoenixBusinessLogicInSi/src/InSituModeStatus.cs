@@ -7,6 +7,10 @@ namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometryManager
 	{
 		Disabled = 0,
 		Enabled = 1,
-		Faulted = 2
+		Faulted = 2,
+		// The names the application reads for the same states (the in-situ manager reports them, h9f).
+		InSitu = Enabled,
+		Stopped = Disabled,
+		Error = Faulted
 	}
 }

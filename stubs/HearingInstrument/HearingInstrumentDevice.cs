@@ -48,6 +48,16 @@ namespace HearingInstrument.StandIn
         public int? BootScopePointerAddress { get; set; }
         public int? BootVectorAddress { get; set; }
 
+        /// <summary>
+        /// The feedback path analyzer of the application (RAM of <see cref="ApplicationRamRoute"/>): while the byte at
+        /// <see cref="FeedbackPathAnalysisAddress"/> is non-zero the anti-feedback filter adapts to the acoustic loop the
+        /// instrument sits in, <see cref="FeedbackPath"/> (its taps, front then rear), which a read then finds at
+        /// <see cref="FeedbackPathFilterAddress"/>. Unset: no analyzer.
+        /// </summary>
+        public int? FeedbackPathAnalysisAddress { get; set; }
+        public int FeedbackPathFilterAddress { get; set; }
+        public byte[] FeedbackPath { get; set; } = Array.Empty<byte>();
+
         public byte NvramFileNumber { get; set; } = 4;
         public byte Pif2FwVersion { get; set; } = 2;
         public byte Pif2State { get; set; } = 1;
@@ -384,6 +394,7 @@ namespace HearingInstrument.StandIn
                     case 0x03: // read RAM (DMA)
                         {
                             var dma = DmaHeader.Parse(body, ref position);
+                            AnalyzeFeedbackPath(dma.Route);
                             results.Add(OperationOk);
                             results.AddRange(RamOf(dma.Route).AsSpan(dma.ByteAddress, dma.Size));
                             break;
@@ -568,6 +579,16 @@ namespace HearingInstrument.StandIn
                     return OperationOk;
                 default:
                     return OperationUnknown;
+            }
+        }
+
+        /// <summary>While the analysis runs, the anti-feedback filter of the application holds the loop.</summary>
+        private void AnalyzeFeedbackPath(byte[] route)
+        {
+            byte[] memory = RamOf(route);
+            if (FeedbackPathAnalysisAddress is int analysis && route.AsSpan().SequenceEqual(ApplicationRamRoute) && memory[analysis] != 0)
+            {
+                FeedbackPath.CopyTo(memory, FeedbackPathFilterAddress);
             }
         }
 

@@ -33,6 +33,9 @@ namespace HearingInstrument.StandIn
         /// <summary>Number of transfers the instrument has answered.</summary>
         public int TransferCount { get; private set; }
 
+        /// <summary>The time a transfer takes on the wire (none unless set).</summary>
+        public TimeSpan TransferTime { get; set; }
+
         public IGattMedium Gatt { get; }
 
         public IRemoteMedium RemoteMedium { get; } = new WiredRemoteMedium();
@@ -186,7 +189,8 @@ namespace HearingInstrument.StandIn
 
             byte[] reply = Instrument.Transfer(writeData, readSize);
             TransferCount++;
-            return Task.FromResult(new MediumResponse { Status = MediumResponseStatus.Success, StatusDescription = "OK", Data = reply });
+            var response = new MediumResponse { Status = MediumResponseStatus.Success, StatusDescription = "OK", Data = reply };
+            return TransferTime > TimeSpan.Zero ? Task.Delay(TransferTime).ContinueWith(_ => response, TaskScheduler.Default) : Task.FromResult(response);
         }
 
         public Task UpgradeMediumAsync(IMediumUpgradeCallbackHandler mediumUpgradeCallbackHandler, string mediumConnectionString) => Task.CompletedTask;

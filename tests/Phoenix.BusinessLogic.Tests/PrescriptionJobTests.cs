@@ -9,19 +9,10 @@ namespace Phoenix.BusinessLogic.Tests;
 
 public class PrescriptionJobTests
 {
-    private static readonly XElement ProdRegsMap = XElement.Parse(
-        "<ProdRegs><Units>" +
-        "<Unit Name='FeedbackLimit' ProdRegsScope='Program'><Properties><Property Name='GainLimitFor0dBLoopgain' Type='VectorDouble'/>" +
-        "<Property Name='LimitHasBeenMeasured' Type='Boolean'/></Properties></Unit>" +
-        "<Unit Name='AntiFeedback' ProdRegsScope='Program'><Properties><Property Name='On' Type='String'/><Property Name='Mode' Type='String'/>" +
-        "<Property Name='FeedbackLimit' Type='VectorDouble'/></Properties></Unit>" +
-        "</Units><ProgramTemplateGroups><ProgramTemplateGroup><ProgramTemplate Name='PTM.Template.General'/><Units><Unit Link='FeedbackLimit'/><Unit Link='AntiFeedback'/></Units>" +
-        "</ProgramTemplateGroup></ProgramTemplateGroups></ProdRegs>");
-
     [Fact]
     public void FirstFitPrescribesProgramsAndFeedbackLimitsThroughThePrescriptionEngine()
     {
-        using var provider = PrescriptionComposition.Compose(ProdRegsMap, new Dictionary<string, string[]>
+        using var provider = PrescriptionComposition.Compose(ProductModels.ProdRegsMap, new Dictionary<string, string[]>
         {
             ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
             ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },

@@ -18,6 +18,16 @@ namespace Phoenix.BusinessLogic.Tests;
 /// </summary>
 internal static class ProductModels
 {
+    /// <summary>The production registers the tests' instrument model holds in its programs.</summary>
+    internal static readonly XElement ProdRegsMap = XElement.Parse(
+        "<ProdRegs><Units>" +
+        "<Unit Name='FeedbackLimit' ProdRegsScope='Program'><Properties><Property Name='GainLimitFor0dBLoopgain' Type='VectorDouble'/>" +
+        "<Property Name='LimitHasBeenMeasured' Type='Boolean'/></Properties></Unit>" +
+        "<Unit Name='AntiFeedback' ProdRegsScope='Program'><Properties><Property Name='On' Type='String'/><Property Name='Mode' Type='String'/>" +
+        "<Property Name='FeedbackLimit' Type='VectorDouble'/></Properties></Unit>" +
+        "</Units><ProgramTemplateGroups><ProgramTemplateGroup><ProgramTemplate Name='PTM.Template.General'/><Units><Unit Link='FeedbackLimit'/><Unit Link='AntiFeedback'/></Units>" +
+        "</ProgramTemplateGroup></ProgramTemplateGroups></ProdRegs>");
+
     /// <summary>The instrument model of the tests' instruments, which the configuration database holds.</summary>
     internal const string InternalInstrumentModel = "HIPC.InternalInstrumentModel.Alpha";
 

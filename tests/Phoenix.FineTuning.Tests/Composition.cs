@@ -357,9 +357,16 @@ internal static class Composition
     /// <summary>
     /// As above, with the given event broker; the session's left instrument is filled in by the given action before it is stored.
     /// </summary>
-    internal static async Task<DeviceLayer.Managers.Tests.Host> ConnectedFittingSessionAsync(string sessionId, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants, RecordingEventBroker broker, Action<SessionData> fill, params Assembly[] parts)
+    internal static Task<DeviceLayer.Managers.Tests.Host> ConnectedFittingSessionAsync(string sessionId, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants, RecordingEventBroker broker, Action<SessionData> fill, params Assembly[] parts)
+        => ConnectedFittingSessionAsync(sessionId, components, variants, broker, null, fill, parts);
+
+    /// <summary>
+    /// As above; the instrument is prepared by the given action before it is connected (e.g. made a new one).
+    /// </summary>
+    internal static async Task<DeviceLayer.Managers.Tests.Host> ConnectedFittingSessionAsync(string sessionId, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants, RecordingEventBroker broker, Action<DeviceLayer.Managers.Tests.Host> prepare, Action<SessionData> fill, params Assembly[] parts)
     {
         var host = DeviceBusinessLogic(broker, components, variants, parts);
+        prepare?.Invoke(host);
         var port = await host.ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive);
         Assert.True(host.Get<Galmeria.Phoenix.BusinessLogic.SessionStorage.ISessionStorage>().TryGetOrCreateSessionForWrite(sessionId, out var create));
         using (create)

@@ -86,4 +86,49 @@ public class FeedbackTests
             Assert.Equal((StrictSide.Left, "High"), broker.FeedbackIndications[0]);
         }
     }
+
+    /// <summary>
+    /// An instrument whose feedback limit was measured (above the predicted one) is set back to the predicted limit:
+    /// 218 SetSource -> LimitActionHi trimmer on each program (279 FeedbackLimitActionHITransformation) -> the instrument's
+    /// gain limit for 0 dB loop gain is the predicted one again, the source Predicted.
+    /// </summary>
+    [Fact]
+    public void TheFeedbackLimitIsSetBackFromTheMeasuredToThePredictedLimit()
+    {
+        using var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>(),
+            FineTuningAssistantTests.Variants(), (FineTuningAssistantTests.Constants(), null, FineTuningAssistantTests.HipcProperties()),
+            typeof(Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager.IFeedbackLimitManager).Assembly,
+            Type.GetType("Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager.FeedbackLimitManagerImplementation, Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager")!.Assembly);
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        var session = FineTuningAssistantTests.Fitted(SessionId);
+        var measured = Enumerable.Repeat(55.0, FineTuningAssistantTests.Bands.Length).ToArray();
+        var feedbackLimit = session.HISystemConfiguration.HIProdRegs.Left.GeneralUnits.Single(u => u.Name == "FeedbackLimit");
+        feedbackLimit.StringValue[0].Value = "True";
+        feedbackLimit.VectorDouble[0].Value = measured;
+        session.TemporaryData.HiData = new Sideable<GenericHiData> { Left = new GenericHiData { GeneralValues = new[] { new GenericDataValue { Name = "FeedbackLimitHIData", Data = new FeedbackLimitHIData
+        {
+            MeasuredLimitOriginal = new Spectrum { Frequencies = FineTuningAssistantTests.Bands, Values = measured },
+            PredictedLimit = new Spectrum { Frequencies = FineTuningAssistantTests.Bands, Values = Enumerable.Repeat(45.0, FineTuningAssistantTests.Bands.Length).ToArray() },
+        } } } } };
+        Assert.True(storage.TryGetOrCreateSessionForWrite(SessionId, out var create));
+        using (create)
+        {
+            create.Session.SessionId = SessionId;
+            create.Session.TemporaryData = session.TemporaryData;
+            create.Session.FittingControlState = session.FittingControlState;
+            create.Session.InstrumentSelection = session.InstrumentSelection;
+            create.Session.HISystemConfiguration = session.HISystemConfiguration;
+            create.Commit();
+        }
+
+        var manager = provider.GetRequiredKeyedService<Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager.IFeedbackLimitManager>("Implementation");
+        Assert.True(manager.CanSetSource(SessionId, Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager.FeedbackLimitSource.Predicted, StrictSide.Left));
+
+        manager.SetSource(SessionId, Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager.FeedbackLimitSource.Predicted, StrictSide.Left);
+
+        var limit = storage.GetSessionForRead(SessionId).HISystemConfiguration.HIProdRegs.Left.GeneralUnits.Single(u => u.Name == "FeedbackLimit");
+        Assert.Equal("False", limit.StringValue.Single(v => v.Name == "LimitHasBeenMeasured").Value);
+        Assert.Equal(45.0, limit.VectorDouble.Single(v => v.Name == "GainLimitFor0dBLoopgain").Value[0]);
+        Assert.Equal(Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager.FeedbackLimitSource.Predicted, manager.GetSource(SessionId, StrictSide.Left, ProgramSlot.P1));
+    }
 }

@@ -91,16 +91,6 @@ public class TransferSettingsTests
         Assert.Equal(TransferSettingsValidationStatus.TransferSidesIncompatibility, manager.IsTransferSettingsValid("source", "target"));
     }
 
-    /// <summary>The production registers the tests' instrument model holds in its programs (see Phoenix.BusinessLogic.Tests' prescription job).</summary>
-    private static readonly XElement ProdRegsMap = XElement.Parse(
-        "<ProdRegs><Units>" +
-        "<Unit Name='FeedbackLimit' ProdRegsScope='Program'><Properties><Property Name='GainLimitFor0dBLoopgain' Type='VectorDouble'/>" +
-        "<Property Name='LimitHasBeenMeasured' Type='Boolean'/></Properties></Unit>" +
-        "<Unit Name='AntiFeedback' ProdRegsScope='Program'><Properties><Property Name='On' Type='String'/><Property Name='Mode' Type='String'/>" +
-        "<Property Name='FeedbackLimit' Type='VectorDouble'/></Properties></Unit>" +
-        "</Units><ProgramTemplateGroups><ProgramTemplateGroup><ProgramTemplate Name='PTM.Template.General'/><Units><Unit Link='FeedbackLimit'/><Unit Link='AntiFeedback'/></Units>" +
-        "</ProgramTemplateGroup></ProgramTemplateGroups></ProdRegs>");
-
     private static readonly double[] Bands = { 250, 315, 400, 500, 630, 800, 1000, 1250, 1600, 2000, 2500, 3150, 4000, 5000, 6300, 8000 };
 
     private static SessionData Fitted(string id, string limitGainMode) => new SessionData
@@ -167,7 +157,7 @@ public class TransferSettingsTests
                 ["CACP.PredictedFeedbackLimit2"] = Enumerable.Repeat(45.0, Bands.Length).ToArray(),
                 ["FSPlatform.MinStIGSoft"] = 0.0,
                 ["FSPlatform.LFDelta"] = 0.0,
-            }, ProdRegsMap, new Dictionary<string, Dictionary<string, string>>
+            }, global::Phoenix.BusinessLogic.Tests.ProductModels.ProdRegsMap, new Dictionary<string, Dictionary<string, string>>
             {
                 ["HIPC.Vent.Vent1Point8mm"] = new() { ["EquivalentDiameter"] = "1.8" },
                 ["HIPC.FittingLevel.Level85"] = new() { ["Level"] = "85" },

@@ -210,6 +210,13 @@ public class RemoteFittingSessionFlowTests
             WaitFor(s => s is BeforeConnectedState);
             controller.Connect(endUser);
             WaitFor(s => s is BeforeVisitState);
+            // The business logic read the cloud configuration (the capabilities, then the shipped version configuration),
+            // read the signed-in user's configuration for the user's region, matched the end user's region at the consent
+            // service and opened the fitting session's cloud session.
+            Assert.Equal(endUser, container.Resolve<Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.IRemoteAssistanceManager>().GetRemoteAssistanceId(ApplicationSide.FittingSessionId));
+            Assert.Equal(new[] { "identity/1.0", "consent/1.0", "remoteassistance/1.0", "identity/1.0", "consent/1.0", "remoteassistance/1.0" },
+                ccs.Requests.Select(r => r.Capability));
+            Assert.Equal("EU", ccs.Requests.Last().Body["region"]!.ToString());
 
             // The hearing-aid user's app joins the cloud session with its versions (the same HAL as the fitter's, a BL range
             // around the shipped version configuration's) and listens on the visit's channel; the cloud negotiates.

@@ -8,7 +8,7 @@ using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using System;
 using Galmeria.Phoenix.Application.ApplicationCore;
-using Galmeria.Phoenix.CommonUI.Support.RemSettings;
+// using Galmeria.Phoenix.CommonUI.Support.RemSettings;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
 
 namespace Galmeria.Phoenix.GenieViews.RemSettings

@@ -85,3 +85,66 @@ public class EnumValueAttribute : System.Attribute
 {
     public int Value { get; set; }
 }
+
+/// <summary>
+/// The same type, service and sensitivity values, under the holder names the usage-logging events use (h12f).
+/// </summary>
+public static class DataDictionaryValues
+{
+    public static class DataDictionaryClasses
+    {
+        public const string Data = DataDictionaryPurpose.Data;
+        public const string Event = DataDictionaryPurpose.Event;
+    }
+
+    public static class Services
+    {
+        public const string Godzilla = ServiceType.Godzilla;
+    }
+
+    public static class Sensitivity
+    {
+        public const global::Galmeria.Phoenix.DataDictionary.Sensitivity LOW = global::Galmeria.Phoenix.DataDictionary.Sensitivity.LOW;
+    }
+}
+
+/// <summary>
+/// The same service names, as some callers call the holder.
+/// </summary>
+public static class FpDataDictionaryServices
+{
+    public const string Godzilla = ServiceType.Godzilla;
+}
+
+/// <summary>
+/// The values of <see cref="DataDictionaryAttribute.Type"/> under the name other callers use.
+/// </summary>
+public static class DataDictionaryCategory
+{
+    public const string Data = DataDictionaryPurpose.Data;
+}
+
+/// <summary>
+/// The values of <see cref="DataDictionaryAttribute.Type"/> under the name other callers use (h12f).
+/// </summary>
+public static class TypeValues
+{
+    public const string Data = DataDictionaryPurpose.Data;
+    public const string Event = DataDictionaryPurpose.Event;
+}
+
+/// <summary>
+/// The same service names, as some callers call the holder (h12f).
+/// </summary>
+public static class DataValues
+{
+    public const string Godzilla = ServiceType.Godzilla;
+}
+
+/// <summary>
+/// Marks a data-dictionary item as defined by the application's own development (not by an imported library) (h12f).
+/// </summary>
+[System.AttributeUsage(System.AttributeTargets.Class | System.AttributeTargets.Struct | System.AttributeTargets.Enum, Inherited = true, AllowMultiple = false)]
+public class PhoenixDevelopAttribute : System.Attribute
+{
+}

@@ -1,0 +1,46 @@
+using System.Xml.Linq;
+using DeviceLayer.Managers.Tests;
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.ClientManager;
+using Galmeria.Phoenix.BusinessLogic.InSituAudiometryManager;
+using Galmeria.Phoenix.BusinessLogic.SessionStorage;
+
+namespace Phoenix.FineTuning.Tests;
+
+public class InSituAudiometryTests
+{
+    private const string SessionId = "fitting-in-situ";
+
+    [Fact]
+    public async Task AThresholdIsMeasuredWithTonesThroughTheInstrumentAndStored()
+    {
+        var host = await Composition.ConnectedFittingSessionAsync(SessionId, new Dictionary<(string, string), XElement>(), new Dictionary<string, string[]>(), new RecordingEventBroker(), instrument => instrument.Device.AsNew(),
+            session => session.ClientData = new ClientData { ClinicalPatient = new ClinicalPatient() },
+            Composition.FittingEngineAssemblies.Concat(new[] { typeof(InSituState).Assembly, typeof(ClinicalDataManager).Assembly, typeof(Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager.DateTimeProvider).Assembly }).ToArray());
+        var inSitu = host.Get<IInSituAudiometryManager>();
+        // The instrument's tone generator: mute, stimulus, frequency (2 bytes), level, tone on.
+        byte[] ToneGenerator() => host.Device.ReadRam([1, 2], 40, 6);
+
+        // The instrument's state as it reports it back (IInSituAudiometryCallbackFacade), kept in the session.
+        InSituStatus? Status() => (host.Get<ISessionStorage>().GetSessionForRead(SessionId).TemporaryData?.GetBinauralValue("InSituState") as InSituState)?.Status.Left;
+
+        inSitu.EnterInSituMode(SessionId, StrictSide.Left, EnterInSituModeReason.Default);
+        await Host.WaitUntilAsync(() => Status() == InSituStatus.Activated);
+        var entered = Status();
+        inSitu.PlayTone(SessionId, StrictSide.Left, ToneType.Continuous, 1000, 45);
+        await Host.WaitUntilAsync(() => ToneGenerator()[5] == 1);
+        var playing = ToneGenerator();
+        inSitu.StopTone(SessionId);
+        // The threshold heard is stored as the in-situ audiogram (as the in-situ view stores it).
+        host.Get<IClinicalDataManager>().SetInSituAudiogram(SessionId, new Sideable<Audiogram> { Left = new Audiogram { Frequencies = [1000], Values = [45] } });
+        inSitu.ExitInSituMode(SessionId, StrictSide.Left, ExitInSituModeReason.Default);
+
+        // Muted, continuous 1000 Hz (03 E8) at 45 dB (no level mapping offset), on; afterwards unmuted and off.
+        Assert.Equal(InSituStatus.Activated, entered);
+        Assert.Equal(new byte[] { 1, 0, 0x03, 0xE8, 45, 1 }, playing);
+        await Host.WaitUntilAsync(() => Status() == InSituStatus.Deactivated);
+        Assert.Equal(new byte[] { 0, 0 }, new[] { ToneGenerator()[0], ToneGenerator()[5] });
+        Assert.Equal(new double[] { 45 }, host.Get<IClinicalDataManager>().GetInSituAudiogram(SessionId).Left.Values);
+    }
+}
