@@ -39,6 +39,22 @@ namespace Galmeria.Phoenix.CommonUI
         /// </summary>
         public StrictSide[] Sides => new[] { StrictSide.Right, StrictSide.Left };
 
+        /// <summary>
+        /// Whether the side holds a value (not the type's default, e.g. an instrument is selected on it).
+        /// </summary>
+        public bool HasLeft => !System.Collections.Generic.EqualityComparer<T>.Default.Equals(Left, default);
+
+        public bool HasRight => !System.Collections.Generic.EqualityComparer<T>.Default.Equals(Right, default);
+
+        public bool HasAny => HasLeft || HasRight;
+
+        public bool HasBoth => HasLeft && HasRight;
+
+        /// <summary>
+        /// The plain (not observable) copy of the two values.
+        /// </summary>
+        public Sideable<T> ToSideable => new Sideable<T> { Left = Left, Right = Right };
+
         public T this[StrictSide side]
         {
             get => side == StrictSide.Left ? Left : Right;

@@ -351,8 +351,8 @@ namespace Galmeria.Phoenix.CommonUI.Support
 
         private void LogHiConnectedSidesChangedToGodzilla(IEnumerable<StrictSide> connectedSides)
         {
-            UsageLogging.InstrumentStatus leftSide = GetInstrumentStatusForGodzilla(StrictSide.Left, connectedSides);
-            UsageLogging.InstrumentStatus rightSide = GetInstrumentStatusForGodzilla(StrictSide.Right, connectedSides);
+            Galmeria.Phoenix.UsageLogging.InstrumentStatus leftSide = GetInstrumentStatusForGodzilla(StrictSide.Left, connectedSides);
+            Galmeria.Phoenix.UsageLogging.InstrumentStatus rightSide = GetInstrumentStatusForGodzilla(StrictSide.Right, connectedSides);
             usageLoggingCommon.Value.LogHiConnectedSidesChanged(leftSide, rightSide);
         }
         /// <summary>
@@ -360,7 +360,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         /// NoInstrument otherwise. Selection is refreshed on each call, so it happens twice per log
         /// entry.
         /// </summary>
-        private UsageLogging.InstrumentStatus GetInstrumentStatusForGodzilla(StrictSide side, IEnumerable<StrictSide> connectedSides)
+        private Galmeria.Phoenix.UsageLogging.InstrumentStatus GetInstrumentStatusForGodzilla(StrictSide side, IEnumerable<StrictSide> connectedSides)
         {
             SelectionSupport.Refresh();
             var avaliableSides = SelectionSupport.AvailableSides;
@@ -368,14 +368,14 @@ namespace Galmeria.Phoenix.CommonUI.Support
             {
                 if (!avaliableSides.Contains(side))
                 {
-                    return UsageLogging.InstrumentStatus.NoInstrument;
+                    return Galmeria.Phoenix.UsageLogging.InstrumentStatus.NoInstrument;
                 }
                 else
                 {
-                    return UsageLogging.InstrumentStatus.Simulated;
+                    return Galmeria.Phoenix.UsageLogging.InstrumentStatus.Simulated;
                 }
             }
-            return UsageLogging.InstrumentStatus.Connected;
+            return Galmeria.Phoenix.UsageLogging.InstrumentStatus.Connected;
         }
 
         protected abstract void RemoveNotification(params Guid[] notificationId);

@@ -46,7 +46,7 @@ public interface IUsageLoggingCommon
 
     void LogDemoFlexWizardForceOpened();
 
-    void LogHiDisconnect(StrictSide[] sides, UsageLogging.DisconnectionReason reason);
+    void LogHiDisconnect(StrictSide[] sides, Galmeria.Phoenix.UsageLogging.DisconnectionReason reason);
 
     void LogDemoFlexPricePointMismatchDetected(InstrumentKey leftSelectInstrument, InstrumentKey rightSelectInstrument);
 
@@ -56,9 +56,9 @@ public interface IUsageLoggingCommon
 
     void LogDemoFlexIsInstrumentInFirmwareUpdateProcessDetected();
 
-    void LogCommandSelectFamilyInvoked(string family, string previousFamily, UsageLogging.HearingInstrumentStatus leftInstrumentStatus, UsageLogging.HearingInstrumentStatus rightInstrumentStatus);
+    void LogCommandSelectFamilyInvoked(string family, string previousFamily, Galmeria.Phoenix.UsageLogging.HearingInstrumentStatus leftInstrumentStatus, Galmeria.Phoenix.UsageLogging.HearingInstrumentStatus rightInstrumentStatus);
 
-    void LogHiConnectedSidesChanged(UsageLogging.InstrumentStatus leftInstrumentStatus, UsageLogging.InstrumentStatus rightInstrumentStatus);
+    void LogHiConnectedSidesChanged(Galmeria.Phoenix.UsageLogging.InstrumentStatus leftInstrumentStatus, Galmeria.Phoenix.UsageLogging.InstrumentStatus rightInstrumentStatus);
 
     void LogDemoFlexFirmwareVersionMismatch(Sideable<bool> areDemoFlexInstruments, Sideable<string> internalInstrumentModels, Sideable<string> firmwareVersions);
 

@@ -21,6 +21,7 @@ public enum StorageScope
     // h12d: the other names the views (179) store preferences under
     Transient = ApplicationLifetime,
     Machine = LocalMachine,
+    Local = LocalMachine, // h12f
     Client = Custom + 1,
     UserSession,
     System,

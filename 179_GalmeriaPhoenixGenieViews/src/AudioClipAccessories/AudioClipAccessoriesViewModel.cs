@@ -8,7 +8,7 @@ using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.CommonUI;
-// using Galmeria.Phoenix.CommonUI.Interactivity;
+using Galmeria.Phoenix.CommonUI.Interactivity;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.GenieViews.Accessories;

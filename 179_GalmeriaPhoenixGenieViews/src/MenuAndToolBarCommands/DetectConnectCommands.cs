@@ -5,11 +5,11 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.Application.RemoteAssistance;
-// using Galmeria.Phoenix.BusinessLogic.Instruments;
+using Galmeria.Phoenix.BusinessLogic.Instruments;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.CommonUI.Support;
-// using Galmeria.Phoenix.Core.EventArgs;
+using Galmeria.Phoenix.Core.EventArgs;
 
 namespace Galmeria.Phoenix.GenieViews.MenuAndToolBarCommands
 {

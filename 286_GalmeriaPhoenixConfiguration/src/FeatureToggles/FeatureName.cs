@@ -193,6 +193,9 @@ namespace Galmeria.Phoenix.Configuration.FeatureToggles
 		ShowMPO,
 		PRJ_506_PA_GENIE_VIEWS_INTEGRATION,
 		HP_264058_FineTuningAssistantRevamp,
+		// h12f: toggles the CommonUI support views (174) ask for
+		PmsRelatedContent,
+		DisclaimerVerifitLinkVentingAutoselectionDialog,
 
 		// Other spellings the callers use for the same toggles.
 		Zentatra = ZENTATRA,

@@ -148,3 +148,20 @@ public static class DataValues
 public class PhoenixDevelopAttribute : System.Attribute
 {
 }
+
+/// <summary>
+/// The values of <see cref="DataDictionaryAttribute.Type"/> under the name other callers use (h12f).
+/// </summary>
+public static class FpDataDictionaryTypes
+{
+    public const string Event = DataDictionaryPurpose.Event;
+}
+
+/// <summary>
+/// The releases a data item is valid from, under the name other callers use (h12f).
+/// </summary>
+public static class FpDataDictionaryValidFromDates
+{
+    public const string Version_21_2 = "21.2";
+    public const string Version_24_2 = "24.2";
+}
