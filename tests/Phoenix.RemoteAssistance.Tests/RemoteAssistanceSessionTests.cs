@@ -61,7 +61,7 @@ public class RemoteAssistanceSessionTests
     private sealed class App : IRemoteAssistanceCloudSessionCallbacks, IRemoteAssistanceCloudTransportCallbacks
     {
         public readonly ConcurrentQueue<(string Channel, RemoteMessage Message)> Received = new();
-        public RemoteAssistanceNegotiatedVersion Negotiated;
+        public volatile RemoteAssistanceNegotiatedVersion Negotiated;
 
         public void ConnectCompleted(string remoteAssistanceId, RemoteAssistanceConnectInfo connectCompleteInfo) { }
 
@@ -168,10 +168,9 @@ public class RemoteAssistanceSessionTests
             new RemoteAssistanceCloudSessionImplementation().ConnectAsync(remoteAssistanceId, Participant.HAL, app,
                 new SupportedVersionsAndChannels(new Range<Version>(new Version(1, 0, 0, 0), new Version(2, 0, 0, 0)),
                     new Range<Version>(halVersions.MinimumSupportedRemoteVersion, halVersions.CurrentVersion), null, null, null, null, "app"), "app-installation").Wait();
-            WaitFor(() => !negotiated.IsEmpty, "the negotiated versions");
-            // The cloud's negotiation result reaches the application for this fitting session.
+            // The cloud's negotiation result reaches the application for this fitting session and the app.
+            WaitFor(() => !negotiated.IsEmpty && app.Negotiated != null, "the negotiated versions");
             Assert.Equal(fittingSessionId, negotiated.Single().FittingSessionId);
-            Assert.NotNull(app.Negotiated);
 
             // The fitter's commands pass over the cloud transport to the app's channels.
             manager.StartVisit(fittingSessionId);
