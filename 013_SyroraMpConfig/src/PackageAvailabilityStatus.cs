@@ -29,11 +29,11 @@ namespace Syrora.MpConfig
         /// <summary>
         /// The package was downloaded but could not be recorded.
         /// </summary>
-        Error,
+        Error = 3,
         /// <summary>
         /// Installing the package failed for a reason not covered by the other values.
         /// </summary>
-        UnkownError,
+        UnkownError = 4,
         /// <summary>
         /// The package server reported an error.
         /// </summary>

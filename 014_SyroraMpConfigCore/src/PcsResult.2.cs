@@ -44,11 +44,11 @@ namespace Syrora.MpConfig.Core
         /// <summary>
         /// No connection to the server
         /// </summary>
-        NoInternetConnection,
+        NoInternetConnection = 5,
 
         /// <summary>
         /// Failure of unknown kind
         /// </summary>
-        UnknownFailure
+        UnknownFailure = 6
     }
 }

@@ -170,8 +170,9 @@ namespace Syrora.MpHal.ChipService
         /// <param name="programSlot">Program slot to be activated</param>
         /// <summary>
         /// Reads into the cache the NVRAM variables that the RAM view of the new slot (change detection)
-        /// and the program name lookup need and that the cache does not hold yet; the variables to write
-        /// are RAM variables and need nothing read.
+        /// and the program name lookup need and that the cache does not hold yet: the program control
+        /// variables and the control items of the scope records the new slot selects once the variables
+        /// are written (a written pointer makes the instrument load the selected record into RAM).
         /// </summary>
         private async Task EnsureSufficientProgramSetupAsync(int newSlot, IVariable[] variables, IMemoryMapContainer cache)
         {
@@ -179,6 +180,18 @@ namespace Syrora.MpHal.ChipService
             if (missingVariables.Length > 0)
             {
                 await ReadAsync(missingVariables).ConfigureAwait(false);
+            }
+
+            var newView = MemoryMapManager.CreateMemoryMapContainer();
+            newView.CopyFrom(cache, false);
+            variables.CopyTo(newView);
+            var missingRecordItems = newView.Ram(newSlot).ScopeSelections.Where(s => s.Record != null)
+                .SelectMany(s => cache.Scope[s.Scope, s.Record].ControlVector.ControlItems.Select(c => c.ControlVariable))
+                .Where(v => !v.HasAllValues())
+                .ToArray();
+            if (missingRecordItems.Length > 0)
+            {
+                await ReadAsync(missingRecordItems).ConfigureAwait(false);
             }
         }
 

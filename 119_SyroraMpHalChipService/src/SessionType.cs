@@ -57,10 +57,10 @@ namespace Syrora.MpHal.ChipService
         DFIDutFactory,
         Maintenance = Exclusive,
         One = Interactive,
-        HiEstablished,
-        HearingInstrumentSession,
-        NoHearingInstrumentSession,
-        HearingInstrumentPairingSession,
-        HearingInstrumentPermanentPairingSession,
+        HiEstablished = 23,
+        HearingInstrumentSession = 24,
+        NoHearingInstrumentSession = 25,
+        HearingInstrumentPairingSession = 26,
+        HearingInstrumentPermanentPairingSession = 27,
     }
 }

@@ -15,8 +15,8 @@ public enum UpdateStatus
     [EnumMember] Started = 0,
     [EnumMember] Completed = 1,
     [EnumMember] Failed = 2,
-    Successful,
-    InProgress,
+    Successful = Completed,
+    InProgress = Started,
     // States the hardware-abstraction facade maps to Phoenix (h10b).
-    Idle = 2, Aborted = 3, Finished = 4, DFU_Finished = 5,
+    Idle = 3, Aborted = 4, Finished = Completed, DFU_Finished = 5,
 }

@@ -51,16 +51,16 @@ public static class TrimmerPath
     public static string CreateBinaural(
         SystemPart? systemPart,
         ProgramSlot? programSlot,
-        string unitName,
-        string? trimmerName)
+        string unitName = null,
+        string? trimmerName = null)
     {
         return TrimmerPathHelper.CreateBinaural(systemPart, programSlot, unitName, trimmerName);
     }
 
     public static string CreateBinaural(
         SystemPart? systemPart,
-        string unitName,
-        string? trimmerName)
+        string unitName = null,
+        string? trimmerName = null)
     {
         return TrimmerPathHelper.CreateBinaural(systemPart, unitName, trimmerName);
     }

@@ -41,7 +41,7 @@ namespace Galmeria.Phoenix.CommonUI
 		public static readonly DependencyProperty TrackChildModalWindowsProperty =
 			DependencyProperty.RegisterAttached("TrackChildModalWindows", typeof(bool), typeof(DialogExtensions), new PropertyMetadata(false, OnTrackChildModalWindowsPropertyChanged));
 
-		public static void SetTrackChildModalWindows(DependencyObject element, bool value) {
+		public static void SetTrackChildModalWindows(this DependencyObject element, bool value) {
 			element.SetValue(TrackChildModalWindowsProperty, value);
 		}
 

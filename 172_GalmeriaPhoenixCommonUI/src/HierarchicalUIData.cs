@@ -46,6 +46,24 @@ namespace Galmeria.Phoenix.CommonUI
             set => SetBackingValue(value);
         }
 
+        /// <summary>
+        /// h12g: whether the data has an expandable part (e.g. a popup's details).
+        /// </summary>
+        public bool IsExpandable
+        {
+            get => GetBackingValue<bool>();
+            set => SetBackingValue(value);
+        }
+
+        /// <summary>
+        /// h12g: whether the data's expandable part (e.g. a popup's details) is shown.
+        /// </summary>
+        public bool IsExpanded
+        {
+            get => GetBackingValue<bool>();
+            set => SetBackingValue(value);
+        }
+
         public bool CanChangeSelection
         {
             get => GetBackingValue<bool>();

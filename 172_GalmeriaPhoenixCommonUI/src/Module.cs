@@ -22,13 +22,13 @@ public abstract class Module : IPhoenixModule
 
 	protected IEventAggregator EventAggregator => ModuleSupport.EventAggregator.Value;
 
-	protected IQueryFeatureTogglesConfiguration FeatureToggles => ModuleSupport.FeatureToggle.Value;
+	protected IQueryFeatureTogglesConfiguration FeatureTogglesConfiguration => ModuleSupport.FeatureToggle.Value;
 
 	public abstract void Initialize();
 
 	protected bool IsFeatureEnabled(FeatureName featureName)
 	{
-		return FeatureToggles.IsEnabled(featureName);
+		return FeatureTogglesConfiguration.IsEnabled(featureName);
 	}
 
 	protected virtual void RegisterCommand(IPhoenixCommand command)
@@ -81,7 +81,7 @@ public abstract class Module : IPhoenixModule
 	/// Registers the view named <paramref name="viewName"/>: the view model is resolved, set up by
 	/// <paramref name="configure"/> and put into a new <typeparamref name="TView"/> shown in <paramref name="regionId"/>.
 	/// </summary>
-	protected IViewFactory RegisterViewFactory<TView, TViewModel>(string viewName, string regionId, Action<TViewModel> configure = null)
+	protected IViewFactory RegisterViewFactory<TView, TViewModel>(string viewName, string regionId = null, Action<TViewModel> configure = null)
 		where TView : IView, new()
 		where TViewModel : IViewModel
 	{
@@ -118,5 +118,43 @@ public abstract class Module : IPhoenixModule
 	protected bool EvaluateCondition(string conditionId, object parameter = null)
 	{
 		return ModuleSupport.ConditionCatalog.Value.IsTrue(conditionId, parameter);
+	}
+
+	/// <summary>
+	/// h12g: evaluates the condition registered as <paramref name="conditionId"/>; <paramref name="defaultValue"/> when no such
+	/// condition is registered.
+	/// </summary>
+	protected bool EvaluateCondition(string conditionId, object parameter, bool defaultValue)
+	{
+		return TryEvaluateCondition(conditionId, parameter, out var result) ? result : defaultValue;
+	}
+
+	/// <summary>
+	/// h12g: evaluates the condition registered as <paramref name="conditionId"/>; false when no such condition is registered.
+	/// </summary>
+	protected bool TryEvaluateCondition(string conditionId, object parameter, out bool result)
+	{
+		result = false;
+		if (!ModuleSupport.ConditionCatalog.Value.TryGetCondition(conditionId, out var condition))
+		{
+			return false;
+		}
+
+		result = condition(parameter);
+		return true;
+	}
+
+	/// <summary>
+	/// h12g: executes the command registered as <paramref name="commandId"/> when it is registered and can execute; tells whether it ran.
+	/// </summary>
+	protected bool TryExecuteCommand(string commandId, object parameter = null)
+	{
+		if (!ModuleSupport.CommandCatalog.Value.TryGetCommand(commandId, out var command) || !command.CanExecute(parameter))
+		{
+			return false;
+		}
+
+		command.Execute(parameter);
+		return true;
 	}
 }

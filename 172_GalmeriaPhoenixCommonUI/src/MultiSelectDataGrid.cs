@@ -44,6 +44,34 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
+        /// Brings the selection in line with the grid's rules after code changed the selected items (e.g. a row
+        /// selector click): a single-selection grid keeps only the last selected item; the bound
+        /// <see cref="SelectedElements"/> then follow the selected rows.
+        /// </summary>
+        protected virtual void ModifySelectedItemsToBusinessLogicRules()
+        {
+            if (SelectionMode == DataGridSelectionMode.Single && SelectedItems.Count > 1)
+            {
+                SelectedItem = SelectedItems[SelectedItems.Count - 1];
+            }
+
+            if (isSynchronizingSelection)
+            {
+                return;
+            }
+
+            isSynchronizingSelection = true;
+            try
+            {
+                SelectedElements = SelectedItems.Cast<object>().ToList();
+            }
+            finally
+            {
+                isSynchronizingSelection = false;
+            }
+        }
+
+        /// <summary>
         /// Scrolls to the item <see cref="GetItemToScroll"/> picks from the selection, if any.
         /// </summary>
         protected void ScrollToSelectedItem(IList selection)

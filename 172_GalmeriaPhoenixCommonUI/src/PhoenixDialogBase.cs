@@ -183,6 +183,16 @@ namespace Galmeria.Phoenix.CommonUI
             set { SetValue(DialogSizeToContentProperty, value); }
         }
 
+        /// <summary>
+        /// h12g: the form the dialog pages write in markup (SizeToContent="WidthAndHeight"), the same value as
+        /// <see cref="DialogSizeToContent"/>.
+        /// </summary>
+        public SizeToContent SizeToContent
+        {
+            get { return DialogSizeToContent; }
+            set { DialogSizeToContent = value; }
+        }
+
         public bool CanCancel
         {
             get { return (bool)GetValue(CanCancelProperty); }

@@ -33,6 +33,11 @@ namespace Galmeria.Phoenix.CommonUI
             EventAggregator?.Unsubscribe(action);
         }
 
+        protected void PublishEvent<TEvent>(TEvent eventToPublish) where TEvent : PhoenixEvent<TEvent>, new()
+        {
+            EventAggregator?.Publish(eventToPublish);
+        }
+
         /// <summary>
         /// Stops the language refresh; the unsubscription runs on the UI thread when a context is given.
         /// </summary>

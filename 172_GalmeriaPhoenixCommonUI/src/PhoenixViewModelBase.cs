@@ -75,6 +75,11 @@ namespace Galmeria.Phoenix.CommonUI
 
         public virtual string HelpId => null;
 
+        /// <summary>
+        /// h12g: subtitle of the dialog that shows the view; null for none.
+        /// </summary>
+        public virtual string Subtitle => null;
+
         public string Locale { get; private set; }
 
         public virtual void Initialize(object state, string locale)
@@ -181,6 +186,14 @@ namespace Galmeria.Phoenix.CommonUI
             return ViewModelSupport?.FeatureToggles.Value.IsEnabled(featureName) ?? false;
         }
 
+        /// <summary>
+        /// Runs <paramref name="action"/> later on the UI thread (h12g: the form the view models call).
+        /// </summary>
+        protected void BeginInvoke(Action action, System.Windows.Threading.DispatcherPriority priority = System.Windows.Threading.DispatcherPriority.Normal)
+        {
+            ViewModelSupport.ProvideUiSynchronizationContext.SynchronizationContext.Post(action, priority);
+        }
+
         protected IPhoenixCommand GetCommand(string commandId)
         {
             return ViewModelSupport.CommandCatalog.Value.GetCommand(commandId);
@@ -196,6 +209,14 @@ namespace Galmeria.Phoenix.CommonUI
             ViewModelSupport.ConditionCatalog.Value.RegisterCondition(conditionId, condition);
         }
 
+        /// <summary>
+        /// h12g: the condition registered as <paramref name="conditionId"/>.
+        /// </summary>
+        protected Func<object, bool> GetCondition(string conditionId)
+        {
+            return ViewModelSupport.ConditionCatalog.Value.GetCondition(conditionId);
+        }
+
         protected UICondition RegisterUICondition(string conditionId, Func<bool> condition)
         {
             var uiCondition = new UICondition(EventAggregator, conditionId, condition);
@@ -206,6 +227,29 @@ namespace Galmeria.Phoenix.CommonUI
         protected bool EvaluateCondition(string conditionId, object parameter = null)
         {
             return ViewModelSupport.ConditionCatalog.Value.IsTrue(conditionId, parameter);
+        }
+
+        /// <summary>
+        /// h12g: executes the command registered as <paramref name="commandId"/> when it is registered and can execute;
+        /// tells whether it ran.
+        /// </summary>
+        protected bool TryExecuteCommand(string commandId, object parameter = null)
+        {
+            if (!ViewModelSupport.CommandCatalog.Value.TryGetCommand(commandId, out var command) || !command.CanExecute(parameter))
+            {
+                return false;
+            }
+
+            command.Execute(parameter);
+            return true;
+        }
+
+        /// <summary>
+        /// h12g: the branded string of <paramref name="resourceKey"/>.
+        /// </summary>
+        protected string GetBrandedString(string resourceKey)
+        {
+            return resourceKey.GetBrandedString();
         }
 
         /// <summary>

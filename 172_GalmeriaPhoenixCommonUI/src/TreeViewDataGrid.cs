@@ -1045,6 +1045,21 @@ namespace Galmeria.Phoenix.CommonUI
     }
 
     /// <summary>
+    /// Gets whether the DataGrid has a vertical scroll bar visible.
+    /// </summary>
+    /// <returns>True if there's a visible vertical scroll bar, otherwise false.</returns>
+    private static bool HasVerticalScrollVisible( DataGrid dg )
+    {
+      ScrollViewer scrollViewer = VisualTreeUtilities.FindVisualChild<ScrollViewer>(dg);
+      if ( scrollViewer == null )
+      {
+        return false;
+      }
+
+      return scrollViewer.ComputedVerticalScrollBarVisibility == Visibility.Visible;
+    }
+
+    /// <summary>
     /// Gets whether the DataGrid has a horizontal scroll bar visible.
     /// </summary>
     /// <returns>True if there's a visible horizontal scroll bar, otherwise false.</returns>

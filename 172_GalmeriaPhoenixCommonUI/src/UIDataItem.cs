@@ -232,5 +232,13 @@ namespace Galmeria.Phoenix.CommonUI
 			getLabel = null;
 			getDescription = null;
 		}
+
+		/// <summary>
+		/// h12g: this item as the derived item type <typeparamref name="T"/> it is (e.g. an item of a command list as its UICommand).
+		/// </summary>
+		public T As<T>() where T : UIDataItem
+		{
+			return (T)this;
+		}
 	}
 }

@@ -52,6 +52,21 @@ namespace Galmeria.Phoenix.CommonUI
             }
         }
 
+        /// <summary>
+        /// The element's visual children of type T: all descendants when recursive, else its direct children only.
+        /// </summary>
+        public static IEnumerable<T> FindVisualChildren<T>(this DependencyObject element, bool recursive) where T : DependencyObject
+        {
+            if (recursive)
+            {
+                return FindVisualChildren<T>(element);
+            }
+
+            return element == null
+                ? Enumerable.Empty<T>()
+                : Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(element)).Select(i => VisualTreeHelper.GetChild(element, i)).OfType<T>();
+        }
+
         public static IEnumerable<FrameworkElement> FindVisualChildren(this DependencyObject element, string name)
         {
             return FindVisualChildren<FrameworkElement>(element, name);

@@ -6,6 +6,12 @@ namespace Galmeria.Phoenix.CommonUI.Support
         MedicalRisk,
         BlockingWarning,
         Warning,
-        ImportantNotBlocking
+        ImportantNotBlocking,
+
+        // h12h, from the callers (179's detect-connect notifications): Error keeps the fitting from going on (the one-window
+        // view model lets no selection with an Error status continue); Info (also written Information) only informs.
+        Error,
+        Info,
+        Information = Info
     }
 }

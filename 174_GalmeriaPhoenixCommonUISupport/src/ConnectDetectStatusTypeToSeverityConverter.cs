@@ -21,11 +21,13 @@ namespace Galmeria.Phoenix.CommonUI.Support
 			{
 			case ConnectDetectStatusType.None:
 			case ConnectDetectStatusType.Warning:
+			case ConnectDetectStatusType.Info:
 				return Severity.Information;
 			case ConnectDetectStatusType.BlockingWarning:
 			case ConnectDetectStatusType.ImportantNotBlocking:
 				return Severity.Warning;
 			case ConnectDetectStatusType.MedicalRisk:
+			case ConnectDetectStatusType.Error:
 				return Severity.Error;
 			// Any newly added status type throws here until it is given a severity, so the mapping
 			// cannot silently fall through.

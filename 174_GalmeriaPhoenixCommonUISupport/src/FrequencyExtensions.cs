@@ -5,7 +5,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
 {
     public static class FrequencyExtensions
     {
-        public static FrequencyString GetFrequencyString(double frequency)
+        public static FrequencyString GetFrequencyString(this double frequency)
         {
             string value;
             string unit;

@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Galmeria.Phoenix.Application.BusinessTierFacade;
+// h12h: the namespace holds HipcConfiguration extensions that 202 holds as well (the calls are 202's); only this type is used from it
+using InstrumentFeatures = Galmeria.Phoenix.Application.BusinessTierFacade.InstrumentFeatures;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;

@@ -83,6 +83,8 @@ namespace Galmeria.Phoenix.Application.Bootstrapper
             // Prism's ContainerLocator must be set before the region adapters and behaviors below
             // are resolved through Prism.
             ContainerLocator.SetContainerExtension(() => containerExtension);
+            // Views that auto-wire their view model (Prism's ViewModelLocator) get it from the container.
+            Prism.Mvvm.ViewModelLocationProvider.SetDefaultViewModelFactory(type => this.Container.Resolve(type, IfUnresolved.Throw));
 
             this.ConfigureServiceLocator();            
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Galmeria.Phoenix.BusinessLogic.AutoFit;
 
 namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
 {

@@ -41,5 +41,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
         SpeechmappingMedium = 44,
         SpeechmappingSoft = 45,
         SpeechmappingMpo = 46,
+        // Names 214's AutoFit half uses (h8f).
+        InsertionGain = 200, Response = 201,
     }
 }

@@ -1,4 +1,4 @@
-namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
+namespace Galmeria.Phoenix.BusinessLogic.AutoFit
 {
     /// <summary>
     /// One curve of the AutoFit print-out: a target or measured response of one side at one input level.

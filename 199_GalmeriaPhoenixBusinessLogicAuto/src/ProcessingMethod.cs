@@ -15,6 +15,8 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
         SmoothingIfSpectrumLengthIsAboveThreshold,
         InterpolateAndSmooth,
         CosineInterpolationOnly,
-        InterpolateSmoothing
+        InterpolateSmoothing,
+        // Names 214's AutoFit half uses (h8f).
+        Interpolation = 200, LongTermAlgorithm = 201,
     }
 }

@@ -52,6 +52,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         Long = Three,
         CrossFit = Four,
         Bolt = Five,
-        NotSupported = NotAvailable
+        NotSupported = NotAvailable,
+        // Names 214's AutoFit half uses (h8f).
+        Unknown = 200,
     }
 }

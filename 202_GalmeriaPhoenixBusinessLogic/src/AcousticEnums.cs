@@ -54,6 +54,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         IEC = 100,
         DB_HL_Fid = 101,
         DB_HL_FidNeutral = 102,
+        // Names 214's AutoFit half uses (h8f).
+        DecibelSoundPressureLevel = DBSPL,
     }
 
     /// <summary>
@@ -129,6 +131,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         RemUnaidedMainRemReference = 102,
         RemAidedMainRemReference = 103,
         SPLSourceOutputGain = 104,
+        // Names 214's AutoFit half uses (h8f).
+        [EnumMember] IsolatedGain = 200,
     }
 
     /// <summary>
@@ -214,6 +218,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         Input2C = 104,
         Input2D = 105,
         AidedOutput2EarDrum = 106,
+        // Names 214's AutoFit half uses (h8f).
+        [EnumMember] RetrospectiveTarget = 200, [EnumMember] HearingInstrumentInput = 201,
     }
 
     /// <summary>

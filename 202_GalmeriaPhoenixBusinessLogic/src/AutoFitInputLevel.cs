@@ -43,6 +43,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         L50 = 6,
         L65 = 7,
         L80 = 8,
-        L90 = 9
+        L90 = 9,
+        // Names 214's AutoFit half uses (h8f).
+        [EnumMember] AboveNormal = 200, [EnumMember] Silence = 201, [EnumMember] Quiet = 202, [EnumMember] Speech = 203, [EnumMember] Voice = 204, [EnumMember] Adjustment = 205, [EnumMember] Loud = 206, [EnumMember] BelowNormal = 207,
     }
 }

@@ -24,7 +24,8 @@ public class BeepsRuleState : PersonalizationRuleState
         AllBeepsOn = 1,
         // Names other callers use
         SpaceSD = OnlyJingleOn,
-        RCuser = AllBeepsOn
+        RCuser = AllBeepsOn,
+        JingleBeepsOn = OnlyJingleOn
     }
 
     public BeepsRuleState Copy()

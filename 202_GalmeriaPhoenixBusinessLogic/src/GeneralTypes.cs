@@ -299,6 +299,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         NoInputSource = None,
         EarDrum = 100,
         EarCanal = 101,
+        // Names 214's AutoFit half uses (h8f).
+        [EnumMember] Acoustic = 200,
     }
 
     /// <summary>
@@ -459,7 +461,9 @@ namespace Galmeria.Phoenix.BusinessLogic
         P2_Optional = 57,
         P3_Optional = 58,
         Home = 59,
-        Default = P1
+        Default = P1,
+        // Names 214's AutoFit half uses (h8f).
+        [EnumMember] AutoFit = 200,
     }
 
     /// <summary>
@@ -636,6 +640,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         Neutral_OneLevel = 100,
         FieldStudy = 101,
         ZC_Mic = 102,
+        // Names 214's AutoFit half uses (h8f).
+        [EnumMember] Fitting = 200, [EnumMember] Reag = 201, [EnumMember] ReferenceEarSimulatorWithTransposition = 202,
     }
 
     /// <summary>

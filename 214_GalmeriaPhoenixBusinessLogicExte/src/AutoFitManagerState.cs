@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix.BusinessLogic.AutoFit;
 
-namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager
+namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 {
+    using AutoFitPrintData = Galmeria.Phoenix.BusinessLogic.AutoFitPrintData;
     /// <summary>
     /// Saved in session data store, contains data linked to the AutoFitProgram
     /// </summary>

@@ -14,15 +14,15 @@ public class RemConnectionSessionData
     public string? ErrorCategory { get; set; }
     public string? ErrorDescription { get; set; }
     /// <summary>
-    /// Every Sideable starts from a new instance built with false, so a fresh object never holds a
+    /// Every Sideable starts from a new instance, so a fresh object never holds a
     /// null container.
     /// </summary>
-    public Sideable<string?> Rationales { get; set; } = new Sideable<string?>(false);
-    public Sideable<string?> Programs { get; set; } = new Sideable<string?>(false);
-    public Sideable<string?> SerialNumbers { get; set; } = new Sideable<string?>(false);
-    public Sideable<string?> FamilyNames { get; set; } = new Sideable<string?>(false);
-    public Sideable<string?> Styles { get; set; } = new Sideable<string?>(false);
-    public Sideable<string?> FittingLevels { get; set; } = new Sideable<string?>(false);
-    public Sideable<string?> BatterySizes { get; set; } = new Sideable<string?>(false);
-    public Sideable<DateTime> MeasurementProgressTime { get; set; } = new Sideable<DateTime>(false);
+    public Sideable<string?> Rationales { get; set; } = new Sideable<string?>();
+    public Sideable<string?> Programs { get; set; } = new Sideable<string?>();
+    public Sideable<string?> SerialNumbers { get; set; } = new Sideable<string?>();
+    public Sideable<string?> FamilyNames { get; set; } = new Sideable<string?>();
+    public Sideable<string?> Styles { get; set; } = new Sideable<string?>();
+    public Sideable<string?> FittingLevels { get; set; } = new Sideable<string?>();
+    public Sideable<string?> BatterySizes { get; set; } = new Sideable<string?>();
+    public Sideable<DateTime> MeasurementProgressTime { get; set; } = new Sideable<DateTime>();
 }

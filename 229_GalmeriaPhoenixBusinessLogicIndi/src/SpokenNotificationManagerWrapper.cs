@@ -14,8 +14,8 @@ namespace Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager
     /// imported under a separate "ImplementationForWrapping" name, so callers resolve this wrapper
     /// rather than the inner service.
     /// </summary>
-    [Galmeria.Phoenix.Composition.Export("Implementation", typeof(ISpokenNotificationManagerBase<string, Task>), IsSingleton = true)]
-    public class SpokenNotificationManagerWrapper : ISpokenNotificationManagerBase<string, Task>, ILoggable
+    [Galmeria.Phoenix.Composition.Export("Implementation", typeof(ISpokenNotificationManagerBase<string, Task>), typeof(ISpokenNotificationManager), IsSingleton = true)]
+    public class SpokenNotificationManagerWrapper : ISpokenNotificationManager, ILoggable
     {
         public ILogging Logging => logging?.Value;
 

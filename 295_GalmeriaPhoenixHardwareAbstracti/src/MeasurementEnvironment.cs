@@ -6,5 +6,7 @@ public enum MeasurementEnvironment
     Ear = RealEar,
     Advanced = 2,
     Clinical = 3,
-    SoundBooth = 4
+    SoundBooth = 4,
+    // Names 214's AutoFit half uses (h8f).
+    AnechoicChamber = 200, Room = 201,
 }

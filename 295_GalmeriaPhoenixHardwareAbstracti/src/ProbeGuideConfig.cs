@@ -19,5 +19,7 @@ public enum ProbeGuideStatus
     Inactive = 5,
     Prepared = 6,
     Running = 7,
-    Unknown = 8
+    Unknown = 8,
+    // Names 214's AutoFit half uses (h8f).
+    InPosition = 200, ReadyForPrimeRef = 201,
 }

@@ -46,5 +46,7 @@ public enum VocalEffort
     Moderate,
     Raised,
     Loud,
-    Normal = Moderate
+    Normal = Moderate,
+    // Names 214's AutoFit half uses (h8f).
+    Default = 200, Low = 201,
 }

@@ -70,5 +70,7 @@ public enum RemErrorCategory
     TargetLimitError = 24,
     TransducerError = 25,
     TubeCalibration_NotPlugged = 26,
-    UnableToStartNSPMeas = 27
+    UnableToStartNSPMeas = 27,
+    // Names 214's AutoFit half uses (h8f).
+    MaxOutputLevelExceeded = MaximumLevelExceeded,
 }

@@ -46,5 +46,7 @@ public enum SignalType
     Noise = PinkNoise,
     Mpo = MPO,
     Chirp = 4,
-    Tone = 5
+    Tone = 5,
+    // Names 214's AutoFit half uses (h8f).
+    NONE = None, [EnumMember] SPEECH_LP1000MAX = 200, [EnumMember] Measurement = 201, [EnumMember] OnAid = 202, [EnumMember] SPEECH = 203,
 }

@@ -31,7 +31,9 @@ public enum RemCapability
     MaxSoundLevel = 9,
     Mpo = 10,
     SetCustomTargetCurve = 11,
-    SetTargetCurveFromImHwa = 12
+    SetTargetCurveFromImHwa = 12,
+    // Names 214's AutoFit half uses (h8f).
+    RemEnabled = 200, RposeEnabled = 201, RecdEnabled = 202, RECDMeasurement = 203, CalibrationMeasurement = 204, MpoLimiterEnabled = 205,
 }
 
 /// <summary>
@@ -47,5 +49,7 @@ public enum RemCapabilityValue
     Unsupported = NotSupported,
     NotAvailable = 3,
     NOT_AVAILABLE = NotAvailable,
-    Disabled = 4
+    Disabled = 4,
+    // Names 214's AutoFit half uses (h8f).
+    UnSupported = NotSupported, Available = 200,
 }

@@ -46,5 +46,7 @@ public enum RemConnectionStatus
     Error = 9,
     Lost = 10,
     Mode1 = 11,
-    NotConnected = 12
+    NotConnected = 12,
+    // Names 214's AutoFit half uses (h8f).
+    ModuleAlreadyRunning = AlreadyRunning, ModuleActivated = Activated, [EnumMember] ModuleIsBusy = 200, [EnumMember] CloseCompleted = 201, [EnumMember] ConnectionAborted = 202,
 }

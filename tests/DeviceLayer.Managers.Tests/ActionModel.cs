@@ -14,8 +14,9 @@ internal static partial class InstrumentModel
     /// Runtime variables of the instrument: in RAM (route 01 02) the scope vectors (General: boot scope pointer; Boot:
     /// program cycle selector and program table; Program: group pointer and program settings; Group: group settings), the program table
     /// region (program cycle control, cycles UseCase and LockedUtility), the running slot, the indicator being
-    /// demonstrated, mute, the in-situ audiometry tone generator, the compressor's input level per band and the
-    /// anti-feedback risk indication; in NVRAM file 8 the General/Fixed scope record (boot scope), the program records'
+    /// demonstrated, mute, the in-situ audiometry tone generator, the compressor's input level per band, the
+    /// anti-feedback risk indication and filter taps front and rear (8 fractional bits), the feedback path analysis and
+    /// the signal generator; in NVRAM file 8 the General/Fixed scope record (boot scope), the program records'
     /// group pointers, the program table Standard and the staging information. The boot scope records (16 to 19), the
     /// program records (24, 25, 28) and the program table Utility (42) each have an NVRAM file of their own whose number
     /// is the record's index and the value that selects it (the instrument activates a record by copying its file into
@@ -31,6 +32,7 @@ internal static partial class InstrumentModel
                 <varInfo name="u8"><primitive wl="8" iwl="8" ewl="0" sign="us" /><storage endian="big" /></varInfo>
                 <varInfo name="u16"><primitive wl="16" iwl="16" ewl="0" sign="us" /><storage endian="big" /></varInfo>
                 <varInfo name="u32"><primitive wl="32" iwl="32" ewl="0" sign="us" /><storage endian="big" /></varInfo>
+                <varInfo name="taps"><primitive wl="8" iwl="0" ewl="0" sign="us" /><storage endian="big" /></varInfo>
               </varInfos>
               <convInfos>
                 <convInfo name="same"><converter prim2conv="x" conv2prim="x" /></convInfo>
@@ -229,6 +231,21 @@ internal static partial class InstrumentModel
             <view name="antiFeedback" category="runtime_memory_view">
               <variables>
                 <variable name="riskIndication" kind="primitive" varInfo="#p.u8" convInfo="#p.risk" locInfo="#p.ram" address="52" extent="8" dimensions="" distances="" extents="" prototype="" />
+                <variable name="firCoef1" kind="primitive" varInfo="#p.taps" convInfo="#p.same" locInfo="#p.ram" address="64" extent="32" dimensions="4" distances="8" extents="8" prototype="" />
+                <variable name="firCoef2" kind="primitive" varInfo="#p.taps" convInfo="#p.same" locInfo="#p.ram" address="68" extent="32" dimensions="4" distances="8" extents="8" prototype="" />
+              </variables>
+            </view>
+            <view name="fpa" category="runtime_memory_view">
+              <variables>
+                <variable name="analysis" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.ram" address="56" extent="8" dimensions="" distances="" extents="" prototype="" />
+                <variable name="stepSizeOffset" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.ram" address="60" extent="8" dimensions="" distances="" extents="" prototype="" />
+              </variables>
+            </view>
+            <view name="signalGenerator" category="runtime_memory_view">
+              <variables>
+                <variable name="soundPattern" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.ram" address="57" extent="8" dimensions="" distances="" extents="" prototype="" />
+                <variable name="ramp" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.ram" address="58" extent="8" dimensions="" distances="" extents="" prototype="" />
+                <variable name="level" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.ram" address="59" extent="8" dimensions="" distances="" extents="" prototype="" />
               </variables>
             </view>
             <view name="mute" category="runtime_memory_view">
@@ -772,6 +789,15 @@ internal static partial class InstrumentModel
             <Action Name="getAntiFeedbackRiskIndication">
               <Outputs><Output Name="riskIndication" Type="String" /></Outputs>
             </Action>
+            <Action Name="StartFeedbackPathAnalysis" />
+            <Action Name="StopFeedbackPathAnalysis" />
+            <Action Name="ConfigureSignalGeneratorSoundPattern"><Inputs><Input Name="Index" Type="Int" /></Inputs></Action>
+            <Action Name="ConfigureSignalGeneratorRamp"><Inputs><Input Name="Index" Type="Int" /></Inputs></Action>
+            <Action Name="ConfigureSignalGeneratorLevel"><Inputs><Input Name="signalLevel" Type="Double" /></Inputs></Action>
+            <Action Name="SetFpaStepsizeOffset"><Inputs><Input Name="Index" Type="Int" /></Inputs></Action>
+            <Action Name="GetAntiFeedbackCoefficients">
+              <Outputs><Output Name="firCoef1" Type="VectorDouble" /><Output Name="firCoef2" Type="VectorDouble" /></Outputs>
+            </Action>
             <Action Name="GetCoreDumpInfo">
               <Outputs><Output Name="LatestCoreDumpId" Type="Int" /><Output Name="AvailableCoreDumps" Type="Int" /></Outputs>
             </Action>
@@ -866,6 +892,26 @@ internal static partial class InstrumentModel
               </step>
             </workflow>
             """),
+        // The feedback path analysis (on/off, step size offset), the signal generator it plays and the anti-feedback
+        // filter's taps front and rear.
+        ["StartFeedbackPathAnalysis"] = Set("StartFeedbackPathAnalysis", "fpa.analysis", "1"),
+        ["StopFeedbackPathAnalysis"] = Set("StopFeedbackPathAnalysis", "fpa.analysis", "0"),
+        ["ConfigureSignalGeneratorSoundPattern"] = Set("ConfigureSignalGeneratorSoundPattern", "signalGenerator.soundPattern", input: "Index"),
+        ["ConfigureSignalGeneratorRamp"] = Set("ConfigureSignalGeneratorRamp", "signalGenerator.ramp", input: "Index"),
+        ["ConfigureSignalGeneratorLevel"] = Set("ConfigureSignalGeneratorLevel", "signalGenerator.level", input: "signalLevel", type: "Double"),
+        ["SetFpaStepsizeOffset"] = Set("SetFpaStepsizeOffset", "fpa.stepSizeOffset", input: "Index"),
+        ["GetAntiFeedbackCoefficients"] = XElement.Parse($"""
+            <workflow xmlns="{Corona}" name="GetAntiFeedbackCoefficients" firstStep="front">
+              <output xmlns="" slotName="firCoef1" valueType="VectorDouble" />
+              <output xmlns="" slotName="firCoef2" valueType="VectorDouble" />
+              <step xmlns="" stepName="front" action="getPrimVectorDouble" targetSlot="firCoef1" nextStep="rear">
+                <argument inlet="item" valueType="String" value="antiFeedback.firCoef1" />
+              </step>
+              <step xmlns="" stepName="rear" action="getPrimVectorDouble" targetSlot="firCoef2">
+                <argument inlet="item" valueType="String" value="antiFeedback.firCoef2" />
+              </step>
+            </workflow>
+            """),
         // The core dump directory in NVRAM: latest id, bit mask of the dumps held, dump length and the raw NVRAM
         // address of each dump slot.
         ["GetCoreDumpInfo"] = XElement.Parse($"""
@@ -919,4 +965,14 @@ internal static partial class InstrumentModel
             </workflow>
             """),
     };
+
+    /// <summary>An action setting a runtime variable, to a given value or to its input.</summary>
+    private static XElement Set(string action, string item, string value = null, string input = null, string type = "Int") => new(XName.Get("workflow", Corona),
+        new XAttribute("name", action), new XAttribute("firstStep", "set"),
+        input == null ? null : new XElement("input", new XAttribute("slotName", input), new XAttribute("valueType", type)),
+        new XElement("step", new XAttribute("stepName", "set"), new XAttribute("action", type == "Double" ? "setPrimDouble" : "setPrimInt"),
+            new XElement("argument", new XAttribute("inlet", "item"), new XAttribute("valueType", "String"), new XAttribute("value", item)),
+            input == null
+                ? new XElement("argument", new XAttribute("inlet", "value"), new XAttribute("valueType", type), new XAttribute("value", value))
+                : new XElement("argument", new XAttribute("inlet", "value"), new XAttribute("sourceSlot", input))));
 }

@@ -4,6 +4,7 @@ using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.Application.BusinessTierFacade.ApplicationCache;
 using Galmeria.Phoenix.Application.StateMachineEngine;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
+using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.Office;
@@ -50,6 +51,25 @@ public class FacadeTests
     {
         public int Calls { get; private set; }
         public ProgramSlot GetActiveProgram(string fittingSessionId) { Calls++; return ProgramSlot.Program1; }
+        public void SetActiveProgram(string fittingSessionId, ProgramSlot slotId) { }
+        public Sideable<InstrumentPrograms> GetCurrentConfiguration(string fittingSessionId) { Calls++; return new Sideable<InstrumentPrograms>(); }
+        public ProgramConfig[] GetAvailablePrograms(string fittingSessionId) { Calls++; return Array.Empty<ProgramConfig>(); }
+        public bool GetProgramLinking(string fittingSessionId) => false;
+        public void SetProgramLinking(string fittingSessionId, bool linkPrograms) { }
+        public SlotDescription[] GetSlotDescriptions(string fittingSessionId, bool standardProgramsOnly = false) => Array.Empty<SlotDescription>();
+        public bool SetSlotDescriptions(string fittingSessionId, params SlotDescription[] slotDescriptions) => false;
+        public bool SetDefaultLabel(string fittingSessionId, string label) => false;
+        public Sideable<SlotDescription[]> GetProgramLabelMismatch(string fittingSessionId, bool standardProgramsOnly) => new();
+        public void Add(string fittingSessionId, Sideable<SlotConfiguration> configuration, ProgramSlot baseProgram = ProgramSlot.None) { }
+        public bool Edit(string fittingSessionId, Sideable<SlotConfiguration> configuration, ProgramSlot slotId, ProgramSlot? baseProgram = null) => false;
+        public bool Copy(string fittingSessionId, ProgramSlot source, ProgramSlot destination) => false;
+        public bool Delete(string fittingSessionId, ProgramSlot slotId) => false;
+        public bool Swap(string fittingSessionId, ProgramSlot source, ProgramSlot destination) => false;
+        public bool Move(string fittingSessionId, ProgramSlot source, ProgramSlot destination) => false;
+        public bool CanCopy(string fittingSessionId, ProgramSlot source, ProgramSlot destination) => false;
+        public bool CanDelete(string fittingSessionId, ProgramSlot slotId) => false;
+        public bool CanSwap(string fittingSessionId, ProgramSlot source, ProgramSlot destination) => false;
+        public bool CanMove(string fittingSessionId, ProgramSlot source, ProgramSlot destination) => false;
     }
 
     /// <summary>The business-logic tinnitus manager (no part ships one).</summary>
@@ -61,6 +81,15 @@ public class FacadeTests
         public bool IsTinnitusReadOnly(string fittingSessionId) => false;
         public bool IsTinnitusOn(string fittingSessionId) => Supported;
         public void SetTinnitusMutedState(string fittingSessionId, bool muted) { }
+        public bool IsTinnitusMuted(string fittingSessionId) => false;
+        public bool IsTinnitusSupportedInProgram(string fittingSessionId, ProgramSlot programSlot) => Supported;
+        public bool IsTinnitusSupportedOnSide(string fittingSessionId, StrictSide side) => Supported;
+        public bool DoesAnyInstrumentSupportTinnitus(string fittingSessionId) => Supported;
+        public Sideable<bool> IsSafetyLevelExceeded(string fittingSessionId, ProgramSlot programSlot, bool atMaxVolumeControl = false) => new();
+        public bool IsTinnitusFSVMReadOnly() => false;
+        public void PerformMandatoryTinnitusAdjustment(string fittingSessionId) { }
+        public string[] GetNatureSounds(string fittingSessionId) => Array.Empty<string>();
+        public string[] GetBroadbandSounds(string fittingSessionId) => Array.Empty<string>();
     }
 
     private static void WaitFor(Func<bool> condition)

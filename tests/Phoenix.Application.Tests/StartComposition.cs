@@ -29,7 +29,6 @@ public static class StartComposition
     private static readonly Type[] Outside =
     {
         typeof(Syrora.MpConfig.IQueryVariabilityModel),
-        typeof(Syrora.MpConfig.IQueryHipcModel),
         typeof(Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.IInstrumentSelectionManager),
         typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.ITelririaProgrammerManager),
         typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.ICommunicationMediumDetectionManager),
@@ -54,6 +53,14 @@ public static class StartComposition
         typeof(Galmeria.Phoenix.Application.RemoteAssistance.InstallationId.IRemoteAssistanceInstallationIdProvider),
         typeof(Galmeria.Phoenix.Application.RemoteAssistance.Acknowledgements.IRemoteAssistanceTinnitusAcknowledgement),
     };
+
+    /// <summary>
+    /// The instrument model (HIPC) the configuration database would hold: the device layer tests' model, written into a
+    /// configuration database by MpConfig's own package writer and read by 012's HipcModelService as MpConfig's composition
+    /// creates it (as tests/Phoenix.BusinessLogic.Tests ProductModels do); written once per test run.
+    /// </summary>
+    private static readonly Lazy<Syrora.MpConfig.IQueryHipcModel> HipcModel =
+        new(() => new DeviceLayer.Engines.Tests.ModelFixture().Compose().GetRequiredService<Syrora.MpConfig.IQueryHipcModel>());
 
     public static object NotConnectedOf(Type type) =>
         typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!.MakeGenericMethod(type, typeof(NotConnected)).Invoke(null, null)!;
@@ -86,6 +93,7 @@ public static class StartComposition
         {
             container.RegisterInstance(type, NotConnectedOf(type), IfAlreadyRegistered.Replace);
         }
+        container.RegisterInstance(HipcModel.Value, IfAlreadyRegistered.Replace);
         // As DryIocBootstrapper.ConfigureServiceLocator.
         var serviceLocator = container.Resolve<IServiceLocator>();
         ServiceLocator.SetLocatorProvider(() => serviceLocator);

@@ -1,6 +1,7 @@
 using System.Xml.Linq;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.AutoFit;
 using Galmeria.Phoenix.BusinessLogic.AutoFitEngine;
 using Microsoft.Extensions.DependencyInjection;
 using Syrora.MpConfig;

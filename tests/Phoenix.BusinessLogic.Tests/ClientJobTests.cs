@@ -59,7 +59,7 @@ public class ClientJobTests
             typeof(Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine.IAudiogramCategorization).Assembly,
             typeof(IRealEarCalculator).Assembly,
             typeof(Galmeria.Phoenix.BusinessLogic.RationaleEngine.Native.NativeRationaleApi).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitPrintCurve).Assembly,
+            typeof(Galmeria.Phoenix.BusinessLogic.AutoFit.AutoFitPrintCurve).Assembly,
             Type.GetType("Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitEngineImplementation, Galmeria.Phoenix.BusinessLogic.AutoFitEngine")!.Assembly,
             typeof(Storage).Assembly,
             Type.GetType("Galmeria.Phoenix.BusinessLogic.EventBroker.FittingEngineEventBrokerSuspensionSupport, Galmeria.Phoenix.BusinessLogic.EventBroker")!.Assembly,

@@ -417,6 +417,12 @@ internal sealed class RecordingEventBroker : AbstractEventBroker
 
     internal List<string> RequeriedSessions { get; } = new();
 
+    internal List<string> ProgramEvents { get; } = new();
+
+    public override void ProgramLinkingChanged(string fittingSessionId, bool enabled) => ProgramEvents.Add($"Linking {enabled}");
+
+    public override void ActiveProgramChanged(string fittingSessionId, ProgramSlot activeSlotId) => ProgramEvents.Add($"Active {activeSlotId}");
+
     public override void UndoRedoActionsChanged(string fittingSessionId, string[] undoActions, string[] redoActions)
     {
         UndoRedoChanges.Add((fittingSessionId, undoActions, redoActions));

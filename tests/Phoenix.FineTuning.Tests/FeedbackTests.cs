@@ -131,4 +131,42 @@ public class FeedbackTests
         Assert.Equal(45.0, limit.VectorDouble.Single(v => v.Name == "GainLimitFor0dBLoopgain").Value[0]);
         Assert.Equal(Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager.FeedbackLimitSource.Predicted, manager.GetSource(SessionId, StrictSide.Left, ProgramSlot.P1));
     }
+    /// <summary>
+    /// The feedback limit's source is changed on a program through its own trimmer (282 ModifyTrimmer -> 279
+    /// FeedbackLimitSourceTransformation): the instrument's source is Predicted again and the program's anti-feedback limit is
+    /// recalculated from it through the gain legalizer.
+    /// </summary>
+    [Fact]
+    public void TheFeedbackLimitSourceIsChangedOnAProgramThroughItsTrimmer()
+    {
+        using var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>(),
+            FineTuningAssistantTests.Variants(), (FineTuningAssistantTests.Constants(), null, FineTuningAssistantTests.HipcProperties()));
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        var session = FineTuningAssistantTests.Fitted(SessionId);
+        var general = session.HISystemConfiguration.HIProdRegs.Left.GeneralUnits.Single(u => u.Name == "FeedbackLimit");
+        general.StringValue[0].Value = "True";
+        var program = session.HISystemConfiguration.HIProdRegs.Left.ProgramUnits.Single().ProgramUnits.Single(u => u.Name == "AntiFeedback");
+        program.VectorDouble[0].Value = new double[FineTuningAssistantTests.Bands.Length];
+        Assert.True(storage.TryGetOrCreateSessionForWrite(SessionId, out var create));
+        using (create)
+        {
+            create.Session.SessionId = SessionId;
+            create.Session.TemporaryData = session.TemporaryData;
+            create.Session.FittingControlState = session.FittingControlState;
+            create.Session.InstrumentSelection = session.InstrumentSelection;
+            create.Session.HISystemConfiguration = session.HISystemConfiguration;
+            create.Commit();
+        }
+
+        provider.GetRequiredService<Galmeria.Phoenix.BusinessLogic.TrimmerManager.ITrimmerManager>().ModifyTrimmer(SessionId, new[] { new Galmeria.Phoenix.BusinessLogic.TrimmerManager.Trimmer
+        {
+            Path = new Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerLocator(SystemPart.HearingInstrument, StrictSide.Left, ProgramSlot.P1, "AntiFeedback", "LimitSource").ToString(),
+            Value = "Predicted",
+        } });
+
+        var settings = storage.GetSessionForRead(SessionId).HISystemConfiguration.HIProdRegs.Left;
+        Assert.Equal("False", settings.GeneralUnits.Single(u => u.Name == "FeedbackLimit").StringValue.Single(v => v.Name == "LimitHasBeenMeasured").Value);
+        // Anti-feedback off, no real-ear correction: the program's limit is the gain limit for 0 dB loop gain in every band.
+        Assert.All(settings.ProgramUnits.Single().ProgramUnits.Single(u => u.Name == "AntiFeedback").VectorDouble.Single(v => v.Name == "FeedbackLimit").Value, limit => Assert.Equal(45.0, limit));
+    }
 }

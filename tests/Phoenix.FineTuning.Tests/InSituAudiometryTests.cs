@@ -15,7 +15,7 @@ public class InSituAudiometryTests
     [Fact]
     public async Task AThresholdIsMeasuredWithTonesThroughTheInstrumentAndStored()
     {
-        var host = await Composition.ConnectedFittingSessionAsync(SessionId, new Dictionary<(string, string), XElement>(), new Dictionary<string, string[]>(), new RecordingEventBroker(), instrument => instrument.Device.AsNew(),
+        var host = await Composition.ConnectedFittingSessionAsync(SessionId, new Dictionary<(string, string), XElement>(), new Dictionary<string, string[]>(), new RecordingEventBroker(),
             session => session.ClientData = new ClientData { ClinicalPatient = new ClinicalPatient() },
             Composition.FittingEngineAssemblies.Concat(new[] { typeof(InSituState).Assembly, typeof(ClinicalDataManager).Assembly, typeof(Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager.DateTimeProvider).Assembly }).ToArray());
         var inSitu = host.Get<IInSituAudiometryManager>();

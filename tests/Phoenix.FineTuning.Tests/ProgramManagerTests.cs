@@ -29,4 +29,31 @@ public class ProgramManagerTests
         Assert.Equal(ProgramSlot.P3, manager.GetActiveProgram("fitting-p"));
         Assert.Equal(ProgramSlot.None, manager.GetActiveProgram("unknown"));
     }
+
+    [Fact]
+    public void ProgramChangesAreStoredInTheSessionAndToldOnlyWhenTheProgramEngineMadeThem()
+    {
+        var broker = new RecordingEventBroker();
+        using var provider = Composition.TransferSettingsBusinessLogic(broker, new Dictionary<(string, string), System.Xml.Linq.XElement>(), null,
+            typeof(Galmeria.Phoenix.BusinessLogic.ProgramManager.ProgramManager).Assembly);
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        Assert.True(storage.TryGetOrCreateSessionForWrite("fitting-l", out var create));
+        using (create)
+        {
+            create.Session.SessionId = "fitting-l";
+            create.Session.InstrumentSelection = new Sideable<InstrumentSelectionData> { Left = new InstrumentSelectionData() };
+            create.Session.FittingControlState = new FittingControlState { ActiveProgram = ProgramId.P1 };
+            create.Commit();
+        }
+
+        var manager = provider.GetRequiredKeyedService<IProgramManager>("Implementation");
+        manager.SetProgramLinking("fitting-l", linkPrograms: true);
+        // The standard slot is no user program: the engine refuses it as active program.
+        manager.SetActiveProgram("fitting-l", ProgramSlot.Standard);
+
+        Assert.True(manager.GetProgramLinking("fitting-l"));
+        Assert.True(storage.GetSessionForRead("fitting-l").FittingControlState.AreProgramsLinked);
+        Assert.Equal(ProgramSlot.P1, manager.GetActiveProgram("fitting-l"));
+        Assert.Equal(new[] { "Linking True" }, broker.ProgramEvents);
+    }
 }

@@ -1,8 +1,8 @@
+using System.Xml.Linq;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.BusinessLogic.TechnicalMeasurementManager;
-using Microsoft.Extensions.DependencyInjection;
 
 namespace Phoenix.FineTuning.Tests;
 
@@ -11,25 +11,30 @@ public class TechnicalMeasurementTests
     private const string SessionId = "fitting-2";
 
     [Fact]
-    public void EnteringTechnicalMeasurementModeStartsTheSideInOffOnItsMediumConnection()
+    public async Task TechnicalMeasurementModeStartsOffAndIsEnteredOnTheConnectedInstrument()
     {
         var broker = new RecordingEventBroker();
-        using var provider = Composition.FittingBusinessLogic(broker);
-        var mediumStorage = provider.GetRequiredService<IMediumConnectionStorage>();
-        var manager = provider.GetRequiredService<ITechnicalMeasurementManager>();
-        Assert.True(mediumStorage.TryGetOrCreateMediumConnectionForWrite("medium-2", out var create));
-        using (create)
-        {
-            create.Session.MediumConnectionId = "medium-2";
-            create.Session.FittingSessionId = SessionId;
-            create.Commit();
-        }
+        var host = await Composition.ConnectedFittingSessionAsync(SessionId, new Dictionary<(string, string), XElement>(), new Dictionary<string, string[]>(), broker,
+            session => session.FittingControlState = new FittingControlState(),
+            Type.GetType("Galmeria.Phoenix.BusinessLogic.TechnicalMeasurementManager.TechnicalMeasurementManager, Galmeria.Phoenix.BusinessLogic.TechnicalMeasurementManager")!.Assembly);
+        var mediumStorage = host.Get<IMediumConnectionStorage>();
+        var manager = host.Get<ITechnicalMeasurementManager>();
 
-        manager.Initialize(SessionId, StrictSide.Right);
+        manager.Initialize(SessionId, StrictSide.Left);
 
-        Assert.Equal(TechnicalMode.Off, manager.GetCurrentSetting(SessionId, StrictSide.Right));
-        Assert.Equal(TechnicalMode.Off, mediumStorage.FindMediumConnectionForRead(SessionId).CurrentTechnicalMode.Right);
-        Assert.Equal(new[] { (StrictSide.Right, TechnicalMode.Off) }, broker.TechnicalModesInitialized);
-        Assert.Equal(Enum.GetValues<TechnicalMode>(), manager.GetAvailableSettings(SessionId, StrictSide.Right));
+        Assert.Equal(TechnicalMode.Off, manager.GetCurrentSetting(SessionId, StrictSide.Left));
+        Assert.Equal(TechnicalMode.Off, mediumStorage.FindMediumConnectionForRead(SessionId).CurrentTechnicalMode.Left);
+        Assert.Equal(new[] { (StrictSide.Left, TechnicalMode.Off) }, broker.TechnicalModesInitialized);
+        Assert.Equal(Enum.GetValues<TechnicalMode>(), manager.GetAvailableSettings(SessionId, StrictSide.Left));
+
+        manager.PersistSetting(SessionId, StrictSide.Left, TechnicalMode.A);
+
+        // The instrument runs the technical program A0 P1: NVRAM boot scope NonUser (17), fitted state Technical (1), the
+        // NonUser record's program cycle LockedA0 (5), the controlled state entered with the NonUser boot record.
+        var nvram = host.Device.ReadNvramFile(DeviceLayer.Managers.Tests.InstrumentModel.RuntimeNvramFile, 0, 3);
+        Assert.Equal((17, 1, 5, 17), (nvram[0], nvram[2], host.Device.ReadNvramFile(17, 0, 1)[0], host.Device.BootRecord));
+        Assert.Equal(TechnicalMode.A, manager.GetCurrentSetting(SessionId, StrictSide.Left));
+        var port = mediumStorage.FindMediumConnectionForRead(SessionId).ConnectionState.Left.CommunicationPort;
+        Assert.Equal("TechnicalA0P1", await host.Get<Syrora.MpHal.FittingManager.IFittingManager>().GetProgramAsync("session", port));
     }
 }

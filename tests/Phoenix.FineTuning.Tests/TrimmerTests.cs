@@ -64,4 +64,70 @@ public class TrimmerTests
         undoRedo.Undo(SessionId, 1);
         Assert.Equal("Off", Assert.Single(trimmers.GetTrimmers(SessionId, new[] { path })).Value);
     }
+
+    /// <summary>
+    /// The installed acoustics the MPO trimmer converts the MPO register in situ with (on the standard specification
+    /// frequencies): no hook correction and no pressure division correction (the alternative acoustics respond flat), a
+    /// 10 mm vent as long as the standard vent, no leak, and an internal vent response of 0 dB for the vent diameters
+    /// 1 and 2 mm (the instrument's 1.8 mm vent lies between them).
+    /// </summary>
+    private static Dictionary<string, object> AcousticsConstants()
+    {
+        var frequencies = AudiologicalConstants.StandardSpecificationFrequencies;
+        var flat = new double[frequencies.Length];
+        return new Dictionary<string, object>
+        {
+            ["HWIP.HookCorrection"] = flat,
+            ["ASTHI.PDC"] = new[] { frequencies, flat },
+            ["ASTHI.VentLength"] = 10.0,
+            ["ASTHI.StandardVentLength"] = 10.0,
+            ["ASTHI.LeakEquivalentDiameter"] = 0.0,
+            ["ASTHI.VentResponseDiameters"] = new[] { 1.0, 2.0 },
+            ["ASTHI.VentResponseInternal"] = new[] { flat, flat },
+        };
+    }
+
+    [Fact]
+    public void TheMpoIsLoweredThroughItsMatrixTrimmerAndTheChangeIsUndone()
+    {
+        var constants = FineTuningAssistantTests.Constants().Concat(AcousticsConstants()).ToDictionary(c => c.Key, c => c.Value);
+        using var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), System.Xml.Linq.XElement>(),
+            FineTuningAssistantTests.Variants(), (constants, null, FineTuningAssistantTests.HipcProperties()));
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        var trimmers = provider.GetRequiredService<ITrimmerManager>();
+        var undoRedo = provider.GetRequiredService<IUndoRedoManager>();
+        var session = FineTuningAssistantTests.Fitted(SessionId);
+        Assert.True(storage.TryGetOrCreateSessionForWrite(SessionId, out var create));
+        using (create)
+        {
+            create.Session.SessionId = SessionId;
+            create.Session.TemporaryData = session.TemporaryData;
+            create.Session.FittingControlState = session.FittingControlState;
+            create.Session.InstrumentSelection = session.InstrumentSelection;
+            create.Session.HISystemConfiguration = session.HISystemConfiguration;
+            create.Commit();
+        }
+
+        double[] Mpo() => storage.GetSessionForRead(SessionId).HISystemConfiguration.HIProdRegs.Left.ProgramUnits.Single(p => p.ProgramId == ProgramId.P1)
+            .ProgramUnits.Single(u => u.Name == "Gain").VectorDouble.Single(v => v.Name == "Mpo").Value;
+        string path = new Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerLocator(SystemPart.HearingInstrument, StrictSide.Left, ProgramSlot.P1, "Gain", "MPO").ToString();
+        var mpo = Assert.Single(trimmers.GetMatrixTrimmers(SessionId, new[] { path }));
+        // Shown in situ: the register plus the vent compensation and the internal vent response (both 0 dB here).
+        Assert.Equal(110, mpo.Value[0][Array.IndexOf(mpo.Grid.Frequencies, 1000)]);
+
+        undoRedo.CreateUndoAction(SessionId, "MPO lower");
+        trimmers.ModifyMatrixTrimmer(SessionId, new[] { new MatrixTrimmerDelta
+        {
+            Path = mpo.Path, Grid = mpo.Grid, StepNumber = -3,
+            GridSelection = new[] { mpo.Grid.Frequencies.Select(frequency => frequency == 1000).ToArray() },
+        } });
+        var lowered = Mpo();
+
+        undoRedo.Undo(SessionId, 1);
+
+        // 3 dB less MPO in the 1 kHz band only; back to 110 dB after the undo.
+        Assert.Equal(107, lowered[Array.IndexOf(FineTuningAssistantTests.Bands, 1000)]);
+        Assert.Equal(110, lowered[0]);
+        Assert.All(Mpo(), value => Assert.Equal(110, value));
+    }
 }

@@ -48,15 +48,6 @@ public class RemoteAssistanceSessionTests
                 : targetMethod.Invoke(Inner, args);
     }
 
-    /// <summary>The product data's brands: none configured.</summary>
-    public class NoBrands : DispatchProxy
-    {
-        protected override object Invoke(MethodInfo targetMethod, object[] args) =>
-            targetMethod.Name == nameof(Syrora.MpConfig.IQueryHipcModel.GetSupportedBrands)
-                ? Array.CreateInstance(targetMethod.ReturnType.GetElementType()!, 0)
-                : throw new InvalidOperationException(targetMethod.Name + " is not connected");
-    }
-
     /// <summary>The hearing-aid user's app: its end of the cloud session and of the channels.</summary>
     private sealed class App : IRemoteAssistanceCloudSessionCallbacks, IRemoteAssistanceCloudTransportCallbacks
     {
@@ -116,7 +107,6 @@ public class RemoteAssistanceSessionTests
             ComponentConfigurationWithVersions.Inner = container.Resolve<IQueryComponentConfiguration>();
             container.RegisterInstance(typeof(IQueryComponentConfiguration),
                 DispatchProxy.Create<IQueryComponentConfiguration, ComponentConfigurationWithVersions>(), IfAlreadyRegistered.Replace);
-            container.RegisterInstance(typeof(Syrora.MpConfig.IQueryHipcModel), DispatchProxy.Create<Syrora.MpConfig.IQueryHipcModel, NoBrands>(), IfAlreadyRegistered.Replace);
             // The cloud session client is outside code: its stand-in (the sessions of one process meet in one hub).
             var cloudSession = new RemoteAssistanceCloudSessionImplementation();
             container.RegisterInstance(typeof(IRemoteAssistanceCloudSession), cloudSession, IfAlreadyRegistered.Replace);
@@ -157,6 +147,9 @@ public class RemoteAssistanceSessionTests
             WaitFor(() => !connected.IsEmpty, "the connect result");
             Assert.Equal(RemoteAssistanceCloudOperationResult.Success, connected.Single().Result);
             Assert.Equal(remoteAssistanceId, manager.GetRemoteAssistanceId(fittingSessionId));
+            // The brands the fitter offers in the session: the configuration database's (012's instrument model).
+            Assert.Equal(new[] { DeviceLayer.Engines.Tests.ModelFixture.InternalInstrumentBrandUid.ToString() },
+                container.Resolve<Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.SupportedVersions.ISupportedVersionsResolver>().ResolveSupportedVersionsAndChannels("brand").HearingInstruments);
             var app = new App();
             var appTransport = new RemoteAssistanceCloudTransportImplementation(container.Resolve<ILogger>());
             foreach (var channel in new[] { "VisitStatus", "TextMessages" })

@@ -50,8 +50,7 @@ public class RemoteFittingSessionFlowTests
     }
 
     /// <summary>The WPF side of the application (not in this net10.0 build): the open fitting session, the brand, the
-    /// installation id, the cloud connection ok; no tinnitus acknowledgement needed; the product data's brands (not
-    /// shipped): none.</summary>
+    /// installation id, the cloud connection ok; no tinnitus acknowledgement needed.</summary>
     public class ApplicationSide : DispatchProxy
     {
         internal static string FittingSessionId;
@@ -62,7 +61,6 @@ public class RemoteFittingSessionFlowTests
             "get_Customer" => "Genie",
             "GetInstallationId" => Guid.Empty,
             "get_IsConnectionOk" => true,
-            "GetSupportedBrands" => Array.CreateInstance(targetMethod.ReturnType.GetElementType()!, 0),
             _ when targetMethod.ReturnType == typeof(bool) => false,
             _ => throw new InvalidOperationException(targetMethod.Name + " is not connected")
         };
@@ -168,7 +166,6 @@ public class RemoteFittingSessionFlowTests
             var credentials = DispatchProxy.Create<IRemoteAssistanceCloudSessionConfiguration, TypedCredentials>();
             ((TypedCredentials)(object)credentials).Inner = container.Resolve<IRemoteAssistanceCloudSessionConfiguration>();
             container.RegisterInstance(typeof(IRemoteAssistanceCloudSessionConfiguration), credentials, IfAlreadyRegistered.Replace);
-            container.RegisterInstance(typeof(Syrora.MpConfig.IQueryHipcModel), DispatchProxy.Create<Syrora.MpConfig.IQueryHipcModel, ApplicationSide>(), IfAlreadyRegistered.Replace);
             container.RegisterInstance(typeof(IProvideFittingSession), DispatchProxy.Create<IProvideFittingSession, ApplicationSide>(), IfAlreadyRegistered.Replace);
             container.RegisterInstance(typeof(IAppConfiguration), DispatchProxy.Create<IAppConfiguration, ApplicationSide>(), IfAlreadyRegistered.Replace);
             container.RegisterInstance(typeof(IRemoteAssistanceInstallationIdProvider), DispatchProxy.Create<IRemoteAssistanceInstallationIdProvider, ApplicationSide>(), IfAlreadyRegistered.Replace);

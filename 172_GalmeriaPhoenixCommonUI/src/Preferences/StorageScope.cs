@@ -22,6 +22,7 @@ public enum StorageScope
     Transient = ApplicationLifetime,
     Machine = LocalMachine,
     Local = LocalMachine, // h12f
+    Global = LocalMachine, // h12g: kept for every user of the machine (179 PediatricFittingModePreference)
     Client = Custom + 1,
     UserSession,
     System,

@@ -90,14 +90,14 @@ public interface ITinnitusSupport
   /// Gets value indicating whether safety level is exceeded in at least one of programs.
   /// This method requests current state of safety level from the instrument.
   /// </summary>
-  Sideable<bool> IsSafetyLevelExceededOnAnyProgramSideable(string sessionId, bool atMaxVolumeControl);
+  Sideable<bool> IsSafetyLevelExceededOnAnyProgramSideable(string sessionId, bool atMaxVolumeControl = false);
 
   /// <summary>
   /// Gets value indicating whether safety level is exceeded in at least one of programs.
   /// This method requests current state of safety level from the instrument.
   /// NOTE: In theory, actual state of sides might differ, but not expected to happen in the practice.
   /// </summary>
-  bool IsSafetyLevelExceededOnAnyProgram(string sessionId, bool atMaxVolumeControl);
+  bool IsSafetyLevelExceededOnAnyProgram(string sessionId, bool atMaxVolumeControl = false);
 
   /// <summary>
   /// Gets dictionary for mapping between program and Tinnitus sound name.

@@ -65,7 +65,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Tinnitus
             {
                 case TinnitusNotificationKind.SafetyVolumeLevelExceeded:
                     return !preferenceManager.Value.GetPreference<bool>(new PreferencePath { Category = "Tinnitus", Element = "WasSafetyLevelExceeded", Instance = instance }) &&
-                           tinnitusSupport.Value.IsSafetyLevelExceededOnAnyProgram(fittingSessionId, onlyProgramsThatAreSelected: false);
+                           tinnitusSupport.Value.IsSafetyLevelExceededOnAnyProgram(fittingSessionId, atMaxVolumeControl: false);
 
                 case TinnitusNotificationKind.AgeWarning:
                     return !preferenceManager.Value.GetPreference<bool>(new PreferencePath { Category = "Tinnitus", Element = "WasAgeWarningAlreadyShown", Instance = instance }) &&

@@ -1,7 +1,7 @@
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.CommonUI.Events;
+// using Galmeria.Phoenix.CommonUI.Events;
 using Galmeria.Phoenix.CommonUI.Shell;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AutoFit;

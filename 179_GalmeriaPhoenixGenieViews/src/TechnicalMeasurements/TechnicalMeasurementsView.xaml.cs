@@ -1,8 +1,8 @@
 using System.Windows.Automation;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-using Galmeria.Phoenix.CommonUI.Support.Translate;
-using Galmeria.Phoenix.CommonUI.Viewmodels;
+// using Galmeria.Phoenix.CommonUI.Support.Translate;
+// using Galmeria.Phoenix.CommonUI.Viewmodels;
 
 namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
 {

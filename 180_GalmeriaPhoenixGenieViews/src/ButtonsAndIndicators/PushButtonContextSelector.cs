@@ -26,8 +26,8 @@ namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators
 
             // Default context is always available.
             Subcommands.Add(new UICommand(
-                    executeAction: () => ChangePushButtonUseCase(Standard),
-                    canExecuteFunction: () => true
+                    execute: () => ChangePushButtonUseCase(Standard),
+                    canExecute: () => true
                 )
             {
                 Id = Standard.ToString(),
@@ -51,7 +51,7 @@ namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators
             // SingleOrDefault throws if the call control command was added twice. The add and
             // remove guards keep it at most once.
             var contextCommand = Subcommands.SingleOrDefault(contextCommand =>
-                contextCommand.Id == CallControl.ToString());
+                contextCommand.Id == Phone.ToString());
             var callControlContextExists = contextCommand != null;
 
             if (isCallControlSupported && !callControlContextExists)
@@ -94,7 +94,7 @@ namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators
 
             // Call control forces side coupling on after saving the previous state. Any other
             // context puts the saved state back.
-            if (newUseCase == CallControl)
+            if (newUseCase == Phone)
             {
                 SetRestorePointForSideCoupling();
                 SetSideCouplingState(true);
@@ -134,10 +134,10 @@ namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators
         private UICommand CreatePhoneContextUiCommand()
         {
             return new UICommand(
-                executeAction: () => ChangePushButtonUseCase(CallControl),
-                canExecuteFunction: () => true)
+                execute: () => ChangePushButtonUseCase(Phone),
+                canExecute: () => true)
             {
-                Id = CallControl.ToString(),
+                Id = Phone.ToString(),
                 LabelKey = "String.PushButtons.UseCase.Phone",
                 DescriptionKey = "String.PushButtons.UseCase.Phone.Description"
             };

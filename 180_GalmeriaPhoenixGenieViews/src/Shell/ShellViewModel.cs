@@ -9,7 +9,7 @@ namespace Galmeria.Phoenix.GenieViews.Shell
     using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
     using Galmeria.Phoenix.ApplicationService.LoggingService;
     using Galmeria.Phoenix.BusinessLogic.Office;
-    using Galmeria.Phoenix.BusinessLogic.ProgramLogic;
+    // using Galmeria.Phoenix.BusinessLogic.ProgramLogic;
     using Galmeria.Phoenix.CommonUI;
     using Galmeria.Phoenix.CommonUI.Core;
     using Galmeria.Phoenix.CommonUI.Shell;
@@ -113,12 +113,12 @@ namespace Galmeria.Phoenix.GenieViews.Shell
         {
             // Enter and exit events carry the active fitting session so listeners can tell which
             // session's shell changed focus.
-            this.PublishEvent(new ShellActivationEvent() { FittingSessionId = this.ActiveFittingSessionId, ActivationState = ActivationState.Enter });
+            this.PublishEvent(new ShellActivationEvent() { FittingSessionId = this.ActiveFittingSessionId, ActivationState = ActivationState.Activated });
         }
 
         public void ViewDeactivated()
         {
-            this.PublishEvent(new ShellActivationEvent() { FittingSessionId = this.ActiveFittingSessionId, ActivationState = ActivationState.Exit });
+            this.PublishEvent(new ShellActivationEvent() { FittingSessionId = this.ActiveFittingSessionId, ActivationState = ActivationState.Deactivated });
         }
 
         protected override void SubscribeToEvents()

@@ -18,7 +18,9 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         /// <summary>
         /// AutoFit capability not supported.
         /// </summary>
-        NotSupported = 0x02
+        NotSupported = 0x02,
+        // Names 214's AutoFit half uses (h8f).
+        NotAvailable = 200, Available = 201,
     }
 
     /// <summary>
@@ -56,6 +58,8 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         /// Indicates that the service provider is capable of guiding the probe placement as part of the AutoFit
         /// procedure. If so, a probe guide strategy must be provided.
         /// </summary>
-        ProbeGuide = 0x05
+        ProbeGuide = 0x05,
+        // Names 214's AutoFit half uses (h8f).
+        RemEnabled = 200, RposeEnabled = 201, RecdEnabled = 202, RECDMeasurement = 203, CalibrationMeasurement = 204, MpoEnabled = 205,
     }
 }

@@ -13,7 +13,9 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         /// <summary>
         /// The target source is from another or was set by another manufacturer.
         /// </summary>
-        External
+        External,
+        // Names 214's AutoFit half uses (h8f).
+        Default = 200, Bundled = 201, Prescribed = 202, Rem = 203,
     }
 
     /// <summary>
@@ -30,6 +32,8 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         /// </summary>
         Speechmapping,
         // Names other callers use
-        AutoFit
+        AutoFit,
+        // Names 214's AutoFit half uses (h8f).
+        SpeechMapping = Speechmapping, EarmoldGainAdjustment = 200, RemSetting = 201, VerificationSystem = 202, Fitting = 203, Reag = 204, DefaultReag = 205, REMDirect = 206, AcousticalVerification = 207, REMInSitu = 208,
     }
 }

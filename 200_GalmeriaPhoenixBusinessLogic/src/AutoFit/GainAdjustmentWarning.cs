@@ -16,6 +16,8 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         /// </summary>
         HighFrequencyHighGainAdjustment,
         HighFrequencyIssues = HighFrequencyHighGainAdjustment,
-        Occurred = 2
+        Occurred = 2,
+        // Names 214's AutoFit half uses (h8f).
+        HighFrequencyHighAdjustment = HighFrequencyHighGainAdjustment,
     }
 }

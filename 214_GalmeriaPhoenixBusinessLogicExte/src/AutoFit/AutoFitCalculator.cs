@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
 using Syrora.AudiologyService;
-using Syrora.AudiologyService.Contracts.BusinessLogicTypes;
-using Syrora.AudiologyService.Contracts.BusinessLogicTypes.Enums;
-using Syrora.AudiologyService.Contracts.BusinessLogicTypes.FittingSoftware;
+// using Syrora.AudiologyService.Contracts.BusinessLogicTypes;
+// using Syrora.AudiologyService.Contracts.BusinessLogicTypes.Enums;
+// using Syrora.AudiologyService.Contracts.BusinessLogicTypes.FittingSoftware;
 using Syrora.MpConfig;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic;

@@ -25,7 +25,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
         /// The procedure only matters for in-situ speech mapping; for the other measurement types
         /// it is ignored.
         /// </summary>
-        public static RemActivityType ConvertToRemActivityType(RemProcedure remProcedure, AutoFitMeasurementType measurementType)
+        public static RemActivityType ConvertToRemActivityType(this RemProcedure remProcedure, AutoFitMeasurementType measurementType)
         {
             switch (measurementType)
             {
@@ -90,7 +90,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
         /// For example 50 gives Quiet and 80 gives Speech. Negative values and anything above 90
         /// throw.
         /// </summary>
-        public static AutoFitInputLevel ConvertToAutoFitInputLevel(int inputLevelInDb)
+        public static AutoFitInputLevel ConvertToAutoFitInputLevel(this int inputLevelInDb)
         {
             switch (inputLevelInDb)
             {
@@ -220,7 +220,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
         /// Index order follows level order, from Silence as 0 up to Voice as 4. Levels that
         /// ConvertToAutoFitInputLevel rejects throw there, before this switch is reached.
         /// </summary>
-        public static int ConvertToMeasurementCurveIndex(int inputLevel)
+        public static int ConvertToMeasurementCurveIndex(this int inputLevel)
         {
             switch (ConvertToAutoFitInputLevel(inputLevel))
             {

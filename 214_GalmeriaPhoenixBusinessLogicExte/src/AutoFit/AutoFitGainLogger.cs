@@ -41,7 +41,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 
             this.Log().Sensor(gain, 
                 nameof(AutoFitManager),
-                FormattableString.Invariant($"{nameof(AutoFitManager)} - {nameof(AutoFitManager.CalculateCorrection)}: Gain (Map) {additionalInfo} side: {side} "));
+                FormattableString.Invariant($"{nameof(AutoFitManager)} - {nameof(IAutoFitCalculator.CalculateCorrection)}: Gain (Map) {additionalInfo} side: {side} "));
         }
 
         public void LogSimulatedGain(SessionData sessionData, StrictSide side, string additionalInfo = "")
@@ -52,7 +52,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 
             this.Log().Sensor(response,
                 nameof(AutoFitManager),
-                FormattableString.Invariant($"{nameof(AutoFitManager)} - {nameof(AutoFitManager.CalculateCorrection)}: Simulated IG {additionalInfo} ({65}) side: {side} smoothed for UI: {false} "));
+                FormattableString.Invariant($"{nameof(AutoFitManager)} - {nameof(IAutoFitCalculator.CalculateCorrection)}: Simulated IG {additionalInfo} ({65}) side: {side} smoothed for UI: {false} "));
         }
 
         public ILogging Logging => logging?.Value;

@@ -4,14 +4,15 @@ using System.Linq;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
-using Galmeria.Phoenix.BusinessLogic.SessionStorage.Extensions;
+// using Galmeria.Phoenix.BusinessLogic.SessionStorage.Extensions;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.Extensions;
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
+using RemData = Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemData;
 
-using Galmeria.Phoenix.BusinessLogic.Extensions;
+// using Galmeria.Phoenix.BusinessLogic.Extensions;
 
 /// <summary>
 /// Registered as a singleton, so one instance serves every fitting session; all per-session state

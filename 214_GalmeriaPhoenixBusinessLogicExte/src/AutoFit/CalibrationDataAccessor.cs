@@ -5,6 +5,7 @@ using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
+using RemData = Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemData;
 
 /// <summary>
 /// Singleton over per-session temporary state; every read and write goes through the SessionData

@@ -3,6 +3,7 @@ using Galmeria.Phoenix.BusinessLogic;
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 {
+    using RemData = Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemData;
     /// <summary>
     /// Probe-tube calibration flow. The Can* queries return the sides eligible for each action.
     /// </summary>

@@ -3,6 +3,7 @@ using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 {
+    using RemData = Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemData;
     /// <summary>
     /// Storage side of calibration. It inherits the common REM queries from ICommonDataAccessor.
     /// </summary>

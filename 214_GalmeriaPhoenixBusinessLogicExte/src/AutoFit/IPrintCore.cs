@@ -4,6 +4,7 @@ using Galmeria.Phoenix.BusinessLogic;
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 {
+    using RemData = Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemData;
     /// <summary>
     /// Gathers the curves and data used for the printed report.
     /// </summary>

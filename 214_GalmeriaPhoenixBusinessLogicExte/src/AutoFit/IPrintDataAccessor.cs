@@ -4,6 +4,7 @@ using Galmeria.Phoenix.BusinessLogic;
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 {
+    using RemData = Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemData;
     /// <summary>
     /// Storage side of IPrintCore. Its write and snapshot members mirror that interface's
     /// signatures.

@@ -3,6 +3,7 @@ using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 {
+    using RemData = Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemData;
     /// <summary>
     /// Data access for unaided ear (REUG) measurements.
     /// </summary>

@@ -7,7 +7,7 @@ using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.HIConnection;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Core.Extensions;
+// using Galmeria.Phoenix.Core.Extensions;
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
 

@@ -13,6 +13,7 @@ using MeasurementMethod = Galmeria.Phoenix.BusinessLogic.MeasurementMethod;
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 {
+    using RemData = Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemData;
     [Export(new[] { typeof(IMeasurementDataAccessor) }, IsSingleton = true)]
     internal class MeasurementDataAccessor : CommonDataAccessor, IMeasurementDataAccessor
     {

@@ -10,6 +10,7 @@ using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 {
+    using RemData = Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemData;
     /// <summary>
     /// Registered as a single shared instance. Dependencies are lazy, so nothing is resolved until
     /// a method first needs it.

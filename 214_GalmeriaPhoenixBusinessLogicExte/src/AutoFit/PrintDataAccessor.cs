@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Syrora.MpConfig;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.BusinessLogic.ArcusConnection.RemConfiguration;
+// using Galmeria.Phoenix.BusinessLogic.ArcusConnection.RemConfiguration;
 using Galmeria.Phoenix.BusinessLogic.AutoFit;
 using Galmeria.Phoenix.BusinessLogic.AutoFitEngine;
 using Galmeria.Phoenix.BusinessLogic.ResponseEngine;
@@ -13,6 +13,8 @@ using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 {
+    using AutoFitPrintData = Galmeria.Phoenix.BusinessLogic.AutoFitPrintData;
+    using RemData = Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemData;
     /// <summary>
     /// Exported as a singleton, so nothing per session is kept in fields; all print state lives in
     /// the SessionData passed to each call and in its temporary session objects.
@@ -462,7 +464,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
                 };
                 var calculatedCurves = responseEngine.Value.GetGainResponse(sessionData,
                     new[] { signalDefinition }, curveType, SimulationEnvironmentType.Fitting,
-                    BroadbandGrid.Default, side, ProgramSlot.ProgramSlotC, insitu: true, remExemption: true);
+                    BroadbandGrid.Default, side, ProgramSlot.ProgramSlotC);
                 // A level is skipped unless exactly one curve comes back, so the result can be
                 // shorter than the level list, or empty.
                 if (calculatedCurves != null && calculatedCurves.Length == 1)

@@ -7,7 +7,7 @@ using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit.UsageLogging;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
 using static System.FormattableString;
 

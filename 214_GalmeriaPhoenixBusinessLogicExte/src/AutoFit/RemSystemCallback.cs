@@ -7,7 +7,7 @@ using Galmeria.Phoenix.BusinessLogic.AutoFit;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit.UsageLogging;
-using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Facade;
+// using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Facade;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
 using Galmeria.Phoenix.BusinessLogic.AutoFitEngine;
@@ -15,6 +15,7 @@ using RemProbeGuideStatus = Galmeria.Phoenix.HardwareAbstraction.RemSystemManage
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 {
+    using RemData = Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemData;
 	/// <summary>
 	/// Exported as a single shared instance. The Lazy dependencies are resolved on first use, not
 	/// at construction.

@@ -44,7 +44,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
                 SimulationEnvironmentType.ReferenceEarSimulatorWithTransposition,
                 BroadbandGrid.ISO_Extended,
                 side,
-                ProgramSlot.P1);
+                ProgramSlot.P1,
+                AcousticalUnit.DBSPL);
 
             FrequencyRange frequencyRange = GetFrequencyRange(sessionData, side, ResponseType.ResponseEngineInputSpl90, CurveType.InSituOutput);
             Dictionary<int, Spectrum> dictionary = new Dictionary<int, Spectrum>();
@@ -118,7 +119,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
                 SimulationEnvironmentType.ReferenceEarSimulatorWithTransposition,
                 BroadbandGrid.ISO_Extended,
                 side,
-                ProgramSlot.P1);
+                ProgramSlot.P1,
+                AcousticalUnit.DBSPL);
 
             FrequencyRange frequencyRange = GetFrequencyRange(sessionData, side, ResponseType.ResponseLevel, CurveType.Hearing);
             
@@ -161,7 +163,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
                 SimulationEnvironmentType.ReferenceEarSimulatorWithTransposition,
                 BroadbandGrid.ISO_Extended,
                 side,
-                ProgramSlot.P1);
+                ProgramSlot.P1,
+                AcousticalUnit.DBSPL);
 
             // Uses the Leveling curve type so the range matches the curve requested above.
             FrequencyRange frequencyRange = GetFrequencyRange(sessionData, side, ResponseType.ResponseLevel, CurveType.Leveling);

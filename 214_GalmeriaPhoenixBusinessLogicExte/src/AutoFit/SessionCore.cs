@@ -15,6 +15,7 @@ using RemData = Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemData;
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 {
+    using RemData = Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemData;
  /// <summary>
  /// Registered as a singleton, so it holds no per-session state; every session is addressed by its
  /// fitting session id and REM session id passed in on each call.

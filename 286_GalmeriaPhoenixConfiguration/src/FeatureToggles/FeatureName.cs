@@ -196,6 +196,18 @@ namespace Galmeria.Phoenix.Configuration.FeatureToggles
 		// h12f: toggles the CommonUI support views (174) ask for
 		PmsRelatedContent,
 		DisclaimerVerifitLinkVentingAutoselectionDialog,
+		// h12g: toggles the 179 views and modules ask for
+		AppStateSpokenNotification,
+		AutoFitCalibrationBinauralMeasurements,
+		EN2334561_SpeakerOnWrongSideWarningRelaxed,
+		Genie22_26_VacLabel,
+		MenuHomeRedesign,
+		NewClientListView,
+		RFPDD1757,
+		RecmOptimizationBamAi,
+		SetMaxWearingTime,
+		Seus,
+		SubNavigationController,
 
 		// Other spellings the callers use for the same toggles.
 		Zentatra = ZENTATRA,

@@ -71,6 +71,16 @@ public class ExportAttribute : Attribute
     }
 
     /// <summary>
+    /// h12g: the form with the lifetime given positionally (<c>[Export(new[] { typeof(X) }, false)]</c>, as 179's view
+    /// models write it): <paramref name="isSingleton"/> sets <see cref="IsSingleton"/>.
+    /// </summary>
+    public ExportAttribute(Type[] serviceTypes, bool isSingleton)
+        : this(serviceTypes)
+    {
+        IsSingleton = isSingleton;
+    }
+
+    /// <summary>
     /// Create an instance of the <see cref="ExportAttribute"/> class with the <paramref name="serviceName"/>
     /// and <paramref name="serviceTypes"/> params..
     /// </summary>

@@ -18,11 +18,12 @@ namespace Galmeria.Phoenix.Application.Genie.Composition
     /// The brand's registrations: every [Export] of the brand's parts that are in the build (the providers of
     /// this part, the brand's remote-assistance predicates of Galmeria.Phoenix.BrandViews), in the form the
     /// application's ContainerConfiguration uses; and the [Export]s of the application's UI assemblies next to the
-    /// program (the common UI and its support, the remote-assistance module), as the business-logic composition registers its own.
+    /// program (the common UI and its support, the remote-assistance module, the brand's shared views and its views with
+    /// their modules), as the business-logic composition registers its own.
     /// </summary>
     public sealed partial class ContainerConfiguration
     {
-        private static readonly string[] ApplicationAssemblies = { "Phoenix.Application.CommonUI*.dll", "Galmeria.Phoenix.Application.RemoteAssistance.dll" };
+        private static readonly string[] ApplicationAssemblies = { "Phoenix.Application.CommonUI*.dll", "Galmeria.Phoenix.Application.RemoteAssistance.dll", "Phoenix.Application.GenieSharedViews.dll", "Galmeria.Phoenix.GenieViews.dll" };
 
         public void Configure(IRegistrator builder)
         {

@@ -1,14 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
 using Galmeria.Phoenix.BusinessLogic.AutoFit;
-using Galmeria.Phoenix.BusinessLogic.AutoFit.AutoFitModuleCommunication;
+// using Galmeria.Phoenix.BusinessLogic.AutoFit.AutoFitModuleCommunication;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
 
 namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit.UsageLogging
 {
+    using AutoFitPrintData = Galmeria.Phoenix.BusinessLogic.AutoFitPrintData;
     /// <summary>
     /// Builds anonymised usage-logging events for automatic fitting; per-ear data is included only
     /// for sides listed as applied.
@@ -81,6 +83,20 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit.Usag
                        {
                        ModuleId = remModuleConfiguration.ModuleId,
                        ModuleName = remModuleConfiguration.ModuleName
+                   };
+        }
+
+        public static RemModuleConnectedEvent CreateModuleConnectedEvent(string fittingSessionId, RemModuleConfiguration remModuleConfiguration, RemProcedure procedure, Sideable<bool> connected, Sideable<bool> areCalibrationsAcquired, Sideable<DateTime?> acquiredCalibrationDates)
+        {
+            return new RemModuleConnectedEvent(fittingSessionId)
+                   {
+                   ModuleId = remModuleConfiguration?.ModuleId,
+                   ModuleName = remModuleConfiguration?.ModuleName,
+                   Procedure = procedure.ToString(),
+                   ConnectedSides = connected.StrictSides().Where(connected.Value).ToStringArray(),
+                   ExternalCalibration = areCalibrationsAcquired.StrictSides().Any(areCalibrationsAcquired.Value),
+                   CalibrationSides = areCalibrationsAcquired.StrictSides().Where(areCalibrationsAcquired.Value).ToStringArray(),
+                   CalibrationDates = acquiredCalibrationDates.StrictSides().Where(side => acquiredCalibrationDates.Value(side).HasValue).Select(side => acquiredCalibrationDates.Value(side).Value.ToString("O", CultureInfo.InvariantCulture)).ToArray()
                    };
         }
 

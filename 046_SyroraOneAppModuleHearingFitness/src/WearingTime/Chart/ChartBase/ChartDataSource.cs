@@ -56,7 +56,10 @@ public sealed class ChartDataSource : IDisposable
             .CombineLatest(_reloadSubject)
             .ObserveOn(RxApp.TaskpoolScheduler)
             .Do(_ => ClearAllData())
-            .CombineLatest(timePeriodsPublished)
+            // The periods join on the task pool as well: combined on the thread that sets them (the view's binding,
+            // inside the view model's change-notification lock) they went on into the Throttle, which forwards on the
+            // pool under its own lock back into the view model's properties: the two locks in opposite orders deadlocked.
+            .CombineLatest(timePeriodsPublished.ObserveOn(RxApp.TaskpoolScheduler))
             .Select(x => x.Item2)
             .Where(x => x.DateRangeType != DateRangeType.Invalid)
             .Do(x => _positionStream.OnNext(GetReferencePosition(x.DateRangeType, x.Range.From)))

@@ -1,0 +1,185 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+
+namespace Galmeria.Phoenix.CommonUI
+{
+    /// <summary>
+    /// A matrix of cells (its items, e.g. <see cref="CellViewModel"/>s, row by row) with a header over the row headers,
+    /// a row of <see cref="ColumnHeaders"/> and a column of <see cref="RowHeaders"/> (e.g. <see cref="HeaderViewModel"/>s,
+    /// shown by their Value, as the cells are). The matrix has as many columns as it has column headers; its cells
+    /// can be selected (several at once). <see cref="HeaderExpandedStateChanged"/> tells when a header is expanded
+    /// or collapsed.
+    /// </summary>
+    [TemplatePart(Name = ColumnHeadersPart, Type = typeof(ItemsControl))]
+    [TemplatePart(Name = RowHeadersPart, Type = typeof(ItemsControl))]
+    public class HeaderedMatrix : ListBox
+    {
+        private const string ColumnHeadersPart = "PART_ColumnHeaders";
+        private const string RowHeadersPart = "PART_RowHeaders";
+
+        public static readonly DependencyProperty HeaderProperty =
+            DependencyProperty.Register(nameof(Header), typeof(object), typeof(HeaderedMatrix));
+
+        public static readonly DependencyProperty RowHeadersProperty =
+            DependencyProperty.Register(nameof(RowHeaders), typeof(IList), typeof(HeaderedMatrix),
+                new FrameworkPropertyMetadata(null, OnHeadersChanged));
+
+        public static readonly DependencyProperty ColumnHeadersProperty =
+            DependencyProperty.Register(nameof(ColumnHeaders), typeof(IList), typeof(HeaderedMatrix),
+                new FrameworkPropertyMetadata(null, OnHeadersChanged));
+
+        private readonly List<HeaderViewModel> observedHeaders = new List<HeaderViewModel>();
+
+        static HeaderedMatrix()
+        {
+            StyleProperty.OverrideMetadata(typeof(HeaderedMatrix), new FrameworkPropertyMetadata(CreateDefaultStyle()));
+        }
+
+        /// <summary>
+        /// Raised when a row or column header is expanded or collapsed.
+        /// </summary>
+        public event EventHandler HeaderExpandedStateChanged = delegate { };
+
+        /// <summary>
+        /// The content over the row headers, left of the column headers.
+        /// </summary>
+        public object Header
+        {
+            get => GetValue(HeaderProperty);
+            set => SetValue(HeaderProperty, value);
+        }
+
+        public IList RowHeaders
+        {
+            get => (IList)GetValue(RowHeadersProperty);
+            set => SetValue(RowHeadersProperty, value);
+        }
+
+        public IList ColumnHeaders
+        {
+            get => (IList)GetValue(ColumnHeadersProperty);
+            set => SetValue(ColumnHeadersProperty, value);
+        }
+
+        /// <summary>
+        /// Selects the given cells and nothing else; null clears the selection. A cell is given as its data item or as
+        /// its container in this matrix; the selection holds the data items.
+        /// </summary>
+        public void SelectItems(IEnumerable items)
+        {
+            var selection = new List<object>();
+            foreach (var item in items ?? Array.Empty<object>())
+            {
+                var dataItem = item is DependencyObject container ? ItemContainerGenerator.ItemFromContainer(container) : DependencyProperty.UnsetValue;
+                selection.Add(dataItem == DependencyProperty.UnsetValue ? item : dataItem);
+            }
+
+            SetSelectedItems(selection);
+        }
+
+        private static void OnHeadersChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((HeaderedMatrix)d).ObserveHeaders();
+        }
+
+        private void ObserveHeaders()
+        {
+            foreach (var header in observedHeaders)
+            {
+                header.IsExpandedStateChanged -= OnHeaderIsExpandedStateChanged;
+            }
+
+            observedHeaders.Clear();
+            foreach (var headers in new[] { RowHeaders, ColumnHeaders })
+            {
+                if (headers == null)
+                {
+                    continue;
+                }
+
+                foreach (var header in headers)
+                {
+                    if (header is HeaderViewModel headerViewModel)
+                    {
+                        headerViewModel.IsExpandedStateChanged += OnHeaderIsExpandedStateChanged;
+                        observedHeaders.Add(headerViewModel);
+                    }
+                }
+            }
+        }
+
+        private void OnHeaderIsExpandedStateChanged(object sender, EventArgs e)
+        {
+            HeaderExpandedStateChanged(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Header content top left, column headers in one row, row headers in one column, the cells in a grid of as
+        /// many columns as there are column headers.
+        /// </summary>
+        private static Style CreateDefaultStyle()
+        {
+            var root = new FrameworkElementFactory(typeof(Grid));
+            var autoRow = new FrameworkElementFactory(typeof(RowDefinition));
+            autoRow.SetValue(RowDefinition.HeightProperty, GridLength.Auto);
+            var starRow = new FrameworkElementFactory(typeof(RowDefinition));
+            var autoColumn = new FrameworkElementFactory(typeof(ColumnDefinition));
+            autoColumn.SetValue(ColumnDefinition.WidthProperty, GridLength.Auto);
+            var starColumn = new FrameworkElementFactory(typeof(ColumnDefinition));
+            root.AppendChild(autoRow);
+            root.AppendChild(starRow);
+            root.AppendChild(autoColumn);
+            root.AppendChild(starColumn);
+
+            var header = new FrameworkElementFactory(typeof(ContentPresenter));
+            header.SetValue(ContentPresenter.ContentProperty, new TemplateBindingExtension(HeaderProperty));
+            root.AppendChild(header);
+
+            var columnHeaders = new FrameworkElementFactory(typeof(ItemsControl), ColumnHeadersPart);
+            columnHeaders.SetValue(Grid.ColumnProperty, 1);
+            columnHeaders.SetValue(ItemsControl.ItemsSourceProperty, new TemplateBindingExtension(ColumnHeadersProperty));
+            columnHeaders.SetValue(ItemsControl.DisplayMemberPathProperty, nameof(HeaderViewModel.Value));
+            columnHeaders.SetValue(ItemsControl.ItemsPanelProperty, UniformGridPanel(UniformGrid.RowsProperty, 1));
+            root.AppendChild(columnHeaders);
+
+            var rowHeaders = new FrameworkElementFactory(typeof(ItemsControl), RowHeadersPart);
+            rowHeaders.SetValue(Grid.RowProperty, 1);
+            rowHeaders.SetValue(ItemsControl.ItemsSourceProperty, new TemplateBindingExtension(RowHeadersProperty));
+            rowHeaders.SetValue(ItemsControl.DisplayMemberPathProperty, nameof(HeaderViewModel.Value));
+            rowHeaders.SetValue(ItemsControl.ItemsPanelProperty, UniformGridPanel(UniformGrid.ColumnsProperty, 1));
+            root.AppendChild(rowHeaders);
+
+            var cells = new FrameworkElementFactory(typeof(ItemsPresenter));
+            cells.SetValue(Grid.RowProperty, 1);
+            cells.SetValue(Grid.ColumnProperty, 1);
+            root.AppendChild(cells);
+
+            // The cell grid has one column per column header.
+            var cellPanel = new FrameworkElementFactory(typeof(UniformGrid));
+            cellPanel.SetBinding(UniformGrid.ColumnsProperty, new Binding($"{nameof(ColumnHeaders)}.{nameof(IList.Count)}")
+            {
+                RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(HeaderedMatrix), 1)
+            });
+
+            var style = new Style(typeof(HeaderedMatrix));
+            style.Setters.Add(new Setter(TemplateProperty, new ControlTemplate(typeof(HeaderedMatrix)) { VisualTree = root }));
+            style.Setters.Add(new Setter(ItemsPanelProperty, new ItemsPanelTemplate(cellPanel)));
+            style.Setters.Add(new Setter(DisplayMemberPathProperty, nameof(CellViewModel.Value)));
+            style.Setters.Add(new Setter(SelectionModeProperty, SelectionMode.Extended));
+            style.Seal();
+            return style;
+        }
+
+        private static ItemsPanelTemplate UniformGridPanel(DependencyProperty countProperty, int count)
+        {
+            var panel = new FrameworkElementFactory(typeof(UniformGrid));
+            panel.SetValue(countProperty, count);
+            return new ItemsPanelTemplate(panel);
+        }
+    }
+}
