@@ -63,6 +63,6 @@ namespace Galmeria.Cosmos {
     invalid_phandle = 0x7F7E,
     invalid_permissions = 0x7F7F,
       // Names the callers use.
-      SUCCESS = success, TIMEOUT = timeout, UNKNOWN_REQUEST = request_not_supported, LL_CONNECTION_PENDING = 0x7F80,
+      SUCCESS = success, TIMEOUT = timeout, LL_CONNECTION_PENDING = 0x7F80, UNKNOWN_REQUEST = 0x7F81,
   }
 }

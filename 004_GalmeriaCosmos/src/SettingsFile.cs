@@ -64,11 +64,13 @@ namespace Galmeria.Cosmos {
             INITIALIZE,
             // Names the device families use for the same conditions.
             BASIC_SETTING = ALWAYS, AlwaysSet = ALWAYS, AllSettings = ALWAYS, Normal = ALWAYS, None = ALWAYS, eCOND_NONE = ALWAYS,
-            IfSet = EXISTS, IfExisting = EXISTS, ExistingOnly = EXISTS, OnlyInitIfSet = EXISTS, eCOND_INIT = EXISTS,
-            IfNotSet = INITIALIZE, IfNotExisting = INITIALIZE, OnlyInitIfNotSet = INITIALIZE, eCOND_INIT_IF_MISSING = INITIALIZE,
-            FwDependant,
+            ExistingOnly = EXISTS,
+            FwDependant = 3,
             RemainingToDefault,
             SelectedSettings,
+            // Family condition names with their own values.
+            IfSet = 200, IfExisting = 201, OnlyInitIfSet = 202, eCOND_INIT = 203,
+            IfNotSet = 204, IfNotExisting = 205, OnlyInitIfNotSet = 206, eCOND_INIT_IF_MISSING = 207,
          }
 
          /// <summary>

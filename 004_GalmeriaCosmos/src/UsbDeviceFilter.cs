@@ -14,7 +14,7 @@ namespace Galmeria.Cosmos
             Prohibited,
             Dontcare,
             // Names the callers use.
-            First = Mandatory, HasMultipleInterfaces = Mandatory, MatchInterfaceId = Mandatory, MatchAlternateSetting = Mandatory, Exclusive = Prohibited, Any = Dontcare, IgnoreInterfaceId = Dontcare, SecondInterface = Dontcare, SecondUsageIfFirst = Prohibited, TargetedInterfaceNew = Dontcare,
+            First = Mandatory, MatchInterfaceId = Mandatory, HasMultipleInterfaces = Mandatory, SecondUsageIfFirst = Prohibited, MatchAlternateSetting = 201, Exclusive = 202, Any = 203, IgnoreInterfaceId = 204, SecondInterface = 205, TargetedInterfaceNew = 207,
         }
 
         private int[] vendorId;

@@ -744,7 +744,7 @@ namespace Galmeria.Cosmos
         {
             FM, Telecoil, Line_Input, Phone_NB = 8, Wide_Band_Speech, A2DP, TV_Stereo = 16, TV_Mono, TV_Surrond, Remote_Mic_Partner = 24, Remote_Mic_Table,
             // Names the callers use.
-            [XmlIgnore] OBLE_CONTENT_A2DP = A2DP, [XmlIgnore] BIDIRECTIONAL = Phone_NB, [XmlIgnore] BASIC_AUDIO = Line_Input, [XmlIgnore] NOT_USED = 0xFF,
+            [XmlIgnore] OBLE_CONTENT_A2DP = A2DP, [XmlIgnore] NOT_USED = 0xFF, [XmlIgnore] BIDIRECTIONAL = 200, [XmlIgnore] BASIC_AUDIO = 201,
         }
     }
 

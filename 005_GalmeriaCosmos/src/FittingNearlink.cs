@@ -21,7 +21,7 @@ namespace Galmeria.Cosmos
         PowerOff = 2,
         Failed = 3,
         // Names the callers use.
-        OK = Success, Error = Failed, Busy = 4, QueueFull = 5, AsyncInProgress = 6, NoNearlink = 7,
+        OK = Success, Busy = 4, QueueFull = 5, AsyncInProgress = 6, NoNearlink = 7, Error = 8,
     }
 
     /// <summary>

@@ -34,7 +34,7 @@ namespace Galmeria.Cosmos
         AlreadyConnected,
         Failure,
         // Names the callers use.
-        Successful = Success, Connected = AlreadyConnected, Executed = Success, Failed = Failure, Error = Failure, NotConnected = 3, Refused = 4, NotSupported = 5,
+        Successful = Success, Connected = AlreadyConnected, Failed = Failure, Error = Failure, NotConnected = 3, Refused = 4, NotSupported = 5, Executed = 6,
     }
 
     public enum EConnectionType : int
@@ -54,12 +54,13 @@ namespace Galmeria.Cosmos
         MODE_UNKNOWN = 255, // Used internally only - never returned from Nautilus.
 
         // Names the device families use for the same modes.
-        // Luna runs image 0/1/2 as DancePad/Button/ueBridge (LunaBoot.SetDeviceMode); Enlil's
-        // application task is its developer (WSPAD) image; the Aurora is reached in service mode.
-        Bootloader = MODE_BOOTLOADER, Boot = MODE_BOOTLOADER, BootloaderMode = MODE_BOOTLOADER, DEVICEMODE_BOOTLOADER = MODE_BOOTLOADER, Loader = MODE_BOOTLOADER, DancePad = MODE_BOOTLOADER,
-        Application = MODE_APPLICATION, App = MODE_APPLICATION, APP = MODE_APPLICATION, ApplicationMode = MODE_APPLICATION, OperationalMode = MODE_APPLICATION, Normal = MODE_APPLICATION, Run = MODE_APPLICATION, Button = MODE_APPLICATION, Developer = MODE_APPLICATION,
-        Service = MODE_SERVICE, ServiceMode = MODE_SERVICE, DEVICEMODE_SERVICE = MODE_SERVICE, Maintenance = MODE_SERVICE, Engineering = MODE_SERVICE, ueBridge = MODE_SERVICE, Feitian = MODE_SERVICE, BootLab = MODE_SERVICE, NJET = MODE_SERVICE,
-        Dfu = 3, DfuMode = Dfu, Upgrader = Dfu,
+        Bootloader = MODE_BOOTLOADER, Boot = MODE_BOOTLOADER, BootloaderMode = MODE_BOOTLOADER, DEVICEMODE_BOOTLOADER = MODE_BOOTLOADER, Loader = MODE_BOOTLOADER,
+        Application = MODE_APPLICATION, App = MODE_APPLICATION, APP = MODE_APPLICATION, ApplicationMode = MODE_APPLICATION,
+        Service = MODE_SERVICE, ServiceMode = MODE_SERVICE, DEVICEMODE_SERVICE = MODE_SERVICE, ueBridge = MODE_SERVICE,
+        Dfu = 3, DfuMode = Dfu,
+        // Family mode names with their own values.
+        DancePad = 200, OperationalMode = 201, Normal = 202, Run = 203, Button = 204, Developer = 205,
+        Maintenance = 206, Engineering = 207, Feitian = 209, BootLab = 210, NJET = 211, Upgrader = 212,
         last = 4,
         Unknown = MODE_UNKNOWN, UNKNOWN = MODE_UNKNOWN, Invalid = MODE_UNKNOWN,
     }
@@ -115,7 +116,7 @@ namespace Galmeria.Cosmos
         NautilusCallFailed,
         BadStatusValue,
         // Names the callers use.
-        Successfully = Success, Executed = Success, Failed = NautilusCallFailed, UnableToKick = BadStatusValue, Blocked = 4, NotSupported = 5, Unknown = 6,
+        Successfully = Success, Failed = NautilusCallFailed, Blocked = 4, NotSupported = 5, Unknown = 6, Executed = 7, UnableToKick = 8,
     }
 
     public class StringEventArgs : EventArgs

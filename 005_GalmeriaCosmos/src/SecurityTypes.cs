@@ -49,7 +49,7 @@ namespace Galmeria.Cosmos
         // Names the callers use.
         MITM_NOT_REQUIRED = NotRequired,
         // Names the callers use.
-        PREFER_NO = NotRequired,
+        PREFER_NO = 3,
     }
 
     /// <summary>

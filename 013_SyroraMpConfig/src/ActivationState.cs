@@ -13,8 +13,8 @@ namespace Syrora.MpConfig
         /// No portfolio service is there to tell the state.
         /// </summary>
         Unknown,
-        Activated = Selectable,
-        Enabled = Detectable,
+        Activated = 200,
+        Enabled = 201,
         ToBeActivated = DelayedActivated,
         // Names callers use (h8c)
         Active = Selectable,
@@ -23,7 +23,7 @@ namespace Syrora.MpConfig
         // Names callers use (h8c)
         Hidden = 9,
         Authorized = Selectable,
-        Unauthorized = Disabled,
+        Unauthorized = 204,
         Delayed = DelayedActivated,
         AutoActivated = 10
     }

@@ -11,6 +11,6 @@ namespace Syrora.MpConfig
         /// <summary>
         /// The runtime application image (the hardware abstraction model's name for <see cref="Primary"/>).
         /// </summary>
-        Runtime = Primary
+        Runtime = 200
     }
 }

@@ -20,12 +20,12 @@ namespace Syrora.MpConfig
         /// <summary>
         /// The package is installed in the configuration database (the updaters' name for <see cref="Available"/>).
         /// </summary>
-        Installed = Available,
+        Installed = 200,
         /// <summary>
         /// The package was found and is present (the UTL contracts updater's name for <see cref="Available"/>).
         /// </summary>
-        Found = Available,
-        Ok = Available,
+        Found = 201,
+        Ok = 202,
         /// <summary>
         /// The package was downloaded but could not be recorded.
         /// </summary>

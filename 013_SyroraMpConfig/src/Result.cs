@@ -14,15 +14,15 @@ namespace Syrora.MpConfig
         /// <summary>
         /// The query failed (the package updaters' name for <see cref="Exception"/>).
         /// </summary>
-        Failed = Exception,
+        Failed = 200,
         /// <summary>
         /// The server gave no valid response (the package updaters' name for <see cref="HttpError"/>).
         /// </summary>
-        NoValidResponse = HttpError,
+        NoValidResponse = 201,
         /// <summary>
         /// The requested package is not in the listing (the package updaters' name for <see cref="DduPackageNotFound"/>).
         /// </summary>
-        NoMatchFound = DduPackageNotFound,
+        NoMatchFound = 202,
         /// <summary>
         /// No connection to the package server.
         /// </summary>

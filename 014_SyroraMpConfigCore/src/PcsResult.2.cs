@@ -34,12 +34,12 @@ namespace Syrora.MpConfig.Core
         /// <summary>
         /// The query failed (the package updaters' name for <see cref="Exception"/>)
         /// </summary>
-        Failed = Exception,
+        Failed = 200,
 
         /// <summary>
         /// No valid response (the package updaters' name for <see cref="HttpError"/>)
         /// </summary>
-        NoValidResponse = HttpError,
+        NoValidResponse = 201,
 
         /// <summary>
         /// No connection to the server

@@ -11,11 +11,11 @@ namespace Syrora.MpConfig.Core
         /// <summary>
         /// A device data update package download (the package providers' name for <see cref="Download"/>).
         /// </summary>
-        Ddu = Download,
+        Ddu = 200,
 
         /// <summary>
         /// A package document download (the package updaters' name for <see cref="Download"/>).
         /// </summary>
-        Package = Download
+        Package = 201
     }
 }

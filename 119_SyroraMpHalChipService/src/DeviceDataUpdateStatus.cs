@@ -39,10 +39,10 @@ namespace Syrora.MpHal.ChipService
         [EnumMember]
         UpdatedDeviceDataUpdatePackage = 4,
         // The names the update manager reads the instrument's status under (the instrument reports the values above).
-        Unknown = None,
-        NotInUpdateMode = Initial,
+        Unknown = 200,
+        NotInUpdateMode = 201,
         UpdateReady = 7,
-        ProcessingUpdate = UpdatingDeviceDataUpdatePackage,
+        ProcessingUpdate = 202,
         Updated = UpdatedDeviceDataUpdatePackage,
         Validating = 10,
         Installing,

@@ -35,12 +35,12 @@ namespace Syrora.MpHal.ChipService
         /// <summary>
         /// The older name of the interactive session.
         /// </summary>
-        Shared = Interactive,
+        Shared = 200,
         /// <summary>
         /// No session: the instrument is not connected.
         /// </summary>
-        Uninitialized = None,
-        NotConnected = None,
+        Uninitialized = 201,
+        NotConnected = Uninitialized,
         General = 9,
         DfuServerUpdateSession = 10,
         SopiMaster = 11,

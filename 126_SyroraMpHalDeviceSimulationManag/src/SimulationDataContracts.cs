@@ -61,8 +61,8 @@ namespace Syrora.MpHal.DeviceSimulationManager
         // The simulation manager's names: dB SPL for air conduction, dB re 1 µN for bone
         // anchored devices.
         dBSPL = DBSPL,
-        dBreV = DBuN,
-        GainAtTm1 = DBSPL,
+        dBreV = 200,
+        GainAtTm1 = 201,
         VoltageAfterHa = 2
     }
 

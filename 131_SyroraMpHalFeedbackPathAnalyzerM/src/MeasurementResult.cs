@@ -67,10 +67,10 @@ public enum MeasurementStatus
     /// </summary>
     [EnumMember]
     Faulted,
-    Starting = Initializing,
-    InProgress = EmittingNoise,
-    Done = Stopped,
-    Failed = Faulted,
+    Starting = 200,
+    InProgress = 201,
+    Done = 202,
+    Failed = 203,
     Restarting = 5,
     Stabilizing = 6,
     Running = 7

@@ -77,7 +77,7 @@ namespace Syrora.MpHal.HIConnectionManager
         WrongBootState,
         WrongUpdateStatus,
         ActiveUpdate,
-        Success = Ready,
+        Success = 200,
         AppTypeValidationFailed = WrongApplicationType,
         BootStateValidationFailed = WrongBootState,
         DfuUpdateStatusValidationFailed = WrongUpdateStatus,
@@ -109,9 +109,9 @@ namespace Syrora.MpHal.HIConnectionManager
 		Bonding,
 		[EnumMember]
 		Bonded,
-		NotStarted = None,
+		NotStarted = 200,
 		Initialized = 3,
-		Completed = Bonded
+		Completed = 201
 	}
 
 	/// <summary>
@@ -234,7 +234,7 @@ namespace Syrora.MpHal.HIConnectionManager
 		SilentReset,
 		[EnumMember]
 		HardReset,
-		NoReset = None,
+		NoReset = 200,
 		AutoReconnect = 8,
 		Force = 9,
 		IncomingDisconnect = 10,

@@ -9,7 +9,7 @@ namespace Syrora.MpHal.MediumService
         Explicit,
         Undefined,
         UTL,
-        AutoReconnect = Implicit,
-        None = Undefined,
+        AutoReconnect = 200,
+        None = 201,
     }
 }

@@ -28,7 +28,7 @@ namespace Syrora.MpHal.MediumService
         BluetoothMediumLocationNoPermission = 9,
 
         // Names the medium service uses for the conditions above.
-        AdapterNotPresent = MediumNotAccessible,
+        AdapterNotPresent = 200,
         AdapterMissingPresentOrComPortLocked = MediumNotAccessible,
         ConnectionKeyMissingOrHasInvalidValues = MediumConnectionKeyError,
         OpenTimeout = MediumConnectionTimeout,

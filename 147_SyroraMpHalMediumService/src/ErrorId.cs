@@ -67,11 +67,11 @@ namespace Syrora.MpHal.MediumService
 
         // Names the Windows media use for existing values.
         MediumFirmwareVersionTooOld = MediumFirmwareTooOld,
-        MediumError = MediumDetectionError,
-        Unknown = Undefined,
-        E500_IS_UNKNOWN_ERROR = Undefined,
-        MEDIUM_BOND_LOST = BondRemoved,
-        InvalidDfuState = MediumUpgradeError,
+        MediumError = 200,
+        Unknown = 201,
+        E500_IS_UNKNOWN_ERROR = 202,
+        MEDIUM_BOND_LOST = 203,
+        InvalidDfuState = 204,
         NoAcknowledgeFromDevice = ConnectionLinkNack,
     }
 }

@@ -23,10 +23,10 @@ namespace Syrora.MpHal.MediumService
         BleSingleScan = 4,
 
         // Names the medium controllers use.
-        Default = DiscoverInstruments,
+        Default = 200,
         DiscoverDevices = DiscoverInstruments,
-        CommunicationInterface = DiscoverInstruments,
+        CommunicationInterface = 201,
         ScanAll = ScanForAllInstrument,
-        FastAndAll = ScanForAllInstrument,
+        FastAndAll = 202,
     }
 }

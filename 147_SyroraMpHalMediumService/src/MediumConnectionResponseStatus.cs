@@ -18,6 +18,6 @@ namespace Syrora.MpHal.MediumService
 
         OK = ConnectionOk,
 
-        ResponseError = ConnectionError,
+        ResponseError = 200,
     }
 }

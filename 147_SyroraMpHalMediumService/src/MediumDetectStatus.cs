@@ -18,7 +18,7 @@ namespace Syrora.MpHal.MediumService
         [EnumMember] Completed,
 
         // The Windows medium detection's names for Aborted and Completed.
-        Cancelled = Aborted,
+        Cancelled = 200,
         Finished = Completed
     }
 }

@@ -22,7 +22,7 @@ namespace Syrora.MpHal.MediumService
         /// <summary>
         ///     The Windows medium detection's names: a full scan, a scan reporting each device once, a short scan
         /// </summary>
-        Thorough = FullScan,
+        Thorough = 200,
         RemoveDuplicates = OnlyOneOfEachDevice,
         Quick = QuickScan
 

@@ -18,8 +18,8 @@ namespace Syrora.MpHal.MediumService
         [EnumMember] Failed,
 
         // Names the NoahLink Wireless upgrades use.
-        Loading = Started,
-        Loaded = Completed,
+        Loading = 200,
+        Loaded = 201,
         LoadFailed = Failed,
     }
 }

@@ -11,10 +11,10 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         Faulted,
         Stopped,
 
-        // Names the start (103) uses: the same values, and the closing of the application.
+        // Names the start (103) uses: Started is its state machine's Running; Starting, Closing and Closed have numbers of their own.
         Closing,
-        Starting = Initializing,
+        Starting = 200,
         Started = Running,
-        Closed = Stopped
+        Closed = 201
     }
 }

@@ -12,7 +12,7 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         Medium = 2,
         High = 1,
         Override = 0,
-        Normal = Low,
+        Normal = 200,
         MEDIUM = Medium,
         Higher = High,
         OverridePriorityHandler = Override,

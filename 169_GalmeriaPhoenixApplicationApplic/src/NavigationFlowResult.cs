@@ -14,6 +14,6 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
 		/// The NavigationFlow has been cancelled.
 		/// </summary>
 		Cancelled,
-		Success = Executed,
+		Success = 200,
 	}
 }

@@ -41,18 +41,18 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// </summary>
         Five = 5,
 
-        // Other names the callers use for the same value.
-        Invalid = NotAvailable,
-        Inapplicable = NotAvailable,
+        // Other names the callers use; those with a number of their own are not shown to be NotAvailable.
+        Invalid = 201,
+        Inapplicable = 202,
         // Names other callers use
-        Undefined = NotAvailable,
+        Undefined = 203,
         None = Zero,
         Short = One,
         Medium = Two,
         Long = Three,
         CrossFit = Four,
         Bolt = Five,
-        NotSupported = NotAvailable,
+        NotSupported = 204,
         // Names 214's AutoFit half uses (h8f).
         Unknown = 200,
     }

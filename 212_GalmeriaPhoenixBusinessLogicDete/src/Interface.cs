@@ -328,14 +328,14 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		FlushInProgressAnotherPending,
 		// The connect status (211) converts the medium connection's flush states (202) by these names, value for value.
 		FlushingInProgress = FlushInProgress,
-		FlushingDone = InSync,
-		FlushingNotStarted = RequiresFlush,
+		[EnumMember] FlushingDone = 200,
+		[EnumMember] FlushingNotStarted = 201,
 		[EnumMember]
 		NotConnected = 4,
 		NotStarted = FlushingNotStarted,
 		Flushing = FlushingInProgress,
 		InProgress = FlushInProgress,
-		Pending = RequiresFlush,
+		[EnumMember] Pending = 202,
 		Stopped = 7,
 		RequestedAbortion = 8
 	}

@@ -10,10 +10,10 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     AlreadyRunning, //!< Another instance of the application appears to be running.
     Error, //!< Error occured while attempting to launch application.
     Launched = Successful, //!< The name the bootstrapper's OfficeToRemAdapter reads.
-    Blocked = AlreadyRunning, //!< The name the bootstrapper's OfficeToRemAdapter reads.
+    Blocked = 200, //!< The name the bootstrapper's OfficeToRemAdapter reads.
     // The names the office's IMC launchers use (h10e).
     OK = Successful,
-    NotYetInitialized = Unknown,
+    NotYetInitialized = 201,
     ErrorDuringProcessStart = Error,
     ModuleNotResolved = 4,
     NoSuitableModuleFound = 5

@@ -27,6 +27,6 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     // The office conversion's names for the masked/unmeasurable tags (h10e).
     MaskedNoStatus = Masked,
     MaskedNotMeasurable = MaskedUnmeasurable,
-    NotMeasurable = UnmaskedUnmeasurable
+    NotMeasurable = 200
   }
 }

@@ -47,7 +47,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     //   Logging state change or database created/loaded
     Legacy,
     // The office logging manager's names (h10e).
-    Unknown = NotValid,
+    Unknown = 200,
     NewClient = CreateClient,
   }
 }

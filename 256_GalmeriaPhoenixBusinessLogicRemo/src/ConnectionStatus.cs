@@ -12,7 +12,7 @@ namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager {
     Disconnected,
 
     Unstable,
-    NotStarted = NotSet,
+    NotStarted = 200,
     Online = Connected,
     Connecting = 4
   }

@@ -14,8 +14,8 @@ namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager {
 
     UserNotFound,
 
-    // Another name the callers use for the same value.
-    Undefined = ValueNotSet,
+    // Other names the callers use; Undefined is not shown to be ValueNotSet.
+    Undefined = 200,
     NotMatch = NoMatch,
     MissingRegion = NoRegionAssigned,
     UserForgotPassword = 5

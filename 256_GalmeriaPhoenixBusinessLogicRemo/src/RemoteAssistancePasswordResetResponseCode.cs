@@ -8,11 +8,11 @@ namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager {
     ServiceNotAvailable,
     UnknownError,
 
-    // Other names the callers use for the same values.
+    // Other names the callers use; connectionError and backendError are not shown to be any first value (255 sends backendError for an unavailable service, connectionError for any other error).
     success = Ok,
     inValidEmailOrFormat = InvalidEmail,
-    connectionError = ServiceNotAvailable,
-    backendError = UnknownError,
+    connectionError = 200,
+    backendError = 201,
     Success = Ok,
     EmailNotFound = 4,
     ExceededRequestLimit = 5,

@@ -11,7 +11,7 @@ public enum RemDataType
     Recd,
     Reud,
     RECD = Recd,
-    REURGain = Reud,
+    [EnumMember] REURGain = 200,
     Rtube = 2,
     Fttgm = 3
 }

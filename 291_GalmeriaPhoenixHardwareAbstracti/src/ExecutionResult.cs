@@ -49,7 +49,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         InvalidBinauralEqualization,
         Unauthorized,
         ErrNetwork = NetworkError,
-        ErrUnknown = UnknownException,
+        ErrUnknown = 200,
         NotCalibrated = Uncalibrated,
         OperationFailed = 29,
         SpeechmapMeasurementTimedOut = 30,

@@ -9,7 +9,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         TestBox,
         OnSimulatedRealEar = TestBox,
         TestBoxes = TestBox,
-        HIFit = OnEar,
+        HIFit = 200,
         RECD = 2,
         Manual = 3,
         CarboMapping = 4

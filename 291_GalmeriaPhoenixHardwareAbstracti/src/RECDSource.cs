@@ -9,7 +9,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         VerifitPredicted = 1,
         FittingApplication = 2,
         Measured = VerifitMeasured,
-        Standard = VerifitPredicted,
+        Standard = 200,
         DeviceMeasured = 3,
         MeasuredWithVenting = 4
     }

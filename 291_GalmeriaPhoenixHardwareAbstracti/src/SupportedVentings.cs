@@ -10,7 +10,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         Extended = 2,
         Basic = Base,
         None = 3,
-        Multi = Extended,
+        Multi = 200,
         Closed = 4,
         Open = 5
     }

@@ -46,7 +46,7 @@ public enum VocalEffort
     Moderate,
     Raised,
     Loud,
-    Normal = Moderate,
+    Normal = 202,
     // Names 214's AutoFit half uses (h8f).
     Default = 200, Low = 201,
 }

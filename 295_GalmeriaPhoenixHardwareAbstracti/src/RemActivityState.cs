@@ -36,7 +36,7 @@ public enum RemActivityStatus
 
     [EnumMember]
     RemActivityStopped,
-    Error = RemActivityFailed,
+    [EnumMember] Error = 204,
     Aborted = 5,
     Active = 6,
     Completed = 7,

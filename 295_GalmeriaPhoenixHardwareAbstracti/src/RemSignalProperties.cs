@@ -42,7 +42,7 @@ public enum SignalType
 
     [EnumMember]
     MPO,
-    Unknown = None,
+    [EnumMember] Unknown = 204,
     Noise = PinkNoise,
     Mpo = MPO,
     Chirp = 4,

@@ -45,7 +45,7 @@ public enum RemCapabilityValue
     Supported,
     NotSupported,
     Unknown = Undefined,
-    Enabled = Supported,
+    Enabled = 201,
     Unsupported = NotSupported,
     NotAvailable = 3,
     NOT_AVAILABLE = NotAvailable,

@@ -24,7 +24,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex
         ///     The trial period duration has been set due to patient change.
         /// </summary>
         PatientChanged,
-        User = Manual,
+        User = 200,
         NewInstrumentConnect = 4,
         NegativeTrialPeriodOnConnect = 5,
         DifferentDemoUser = 6

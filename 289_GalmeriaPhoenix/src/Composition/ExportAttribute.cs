@@ -71,6 +71,14 @@ public class ExportAttribute : Attribute
     }
 
     /// <summary>
+    /// h12g: one service type named as the callers name it (<c>[Export(type: typeof(IX))]</c>).
+    /// </summary>
+    public ExportAttribute(Type type)
+        : this(new[] { type })
+    {
+    }
+
+    /// <summary>
     /// h12g: the form with the lifetime given positionally (<c>[Export(new[] { typeof(X) }, false)]</c>, as 179's view
     /// models write it): <paramref name="isSingleton"/> sets <see cref="IsSingleton"/>.
     /// </summary>

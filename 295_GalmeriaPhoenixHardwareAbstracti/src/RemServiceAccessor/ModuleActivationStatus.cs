@@ -17,6 +17,6 @@ public enum ModuleActivationStatus
     AlreadyActive = 5,
     MODULE_ACTIVE_ALREADY = AlreadyActive,
     // The names the bootstrapper's OfficeToRemAdapter returns for a launched / an already running IMC module.
-    Success = Activated,
-    AlreadyBlocked = ModuleIsAlreadyRunning
+    Success = 200,
+    AlreadyBlocked = 201
 }

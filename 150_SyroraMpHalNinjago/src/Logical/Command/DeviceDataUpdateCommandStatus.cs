@@ -73,11 +73,11 @@ namespace Syrora.MpHal.Ninjago.Logical.Command
         DduServerDduChunkTransferError = 0xE2,
 
         // Names the error mapping uses for the package and manifest rejections above.
-        InvalidSize = DduServerUnsupportedPackage,
-        WrongVersionField = DduServerIllegalManifestAppVersion,
-        InvalidStructure = DduServerIllegalManifestHwPlatConf,
-        WrongHashType = DduServerIllegalManifestWrongHashAlgo,
-        WrongChecksum = DduServerIllegalManifestSignature,
-        WrongFileName = DduServerIllegalManifestFwSetup
+        InvalidSize = 201,
+        WrongVersionField = 202,
+        InvalidStructure = 203,
+        WrongHashType = 204,
+        WrongChecksum = 205,
+        WrongFileName = 206
     }
 }
