@@ -108,6 +108,16 @@ public abstract class Module : IPhoenixModule
 		return factory;
 	}
 
+	/// <summary>
+	/// h12k: the navigation task a view belongs to: the view's name without its "View" ending (the task "BasicFitting" is
+	/// shown by "BasicFittingView" and entered by the command "To_BasicFitting"); null for no view.
+	/// </summary>
+	protected string GetNavigationTaskFromViewName(string viewName)
+	{
+		const string ViewSuffix = "View";
+		return viewName != null && viewName.EndsWith(ViewSuffix, StringComparison.Ordinal) ? viewName.Substring(0, viewName.Length - ViewSuffix.Length) : viewName;
+	}
+
 	protected UICondition RegisterUICondition(string conditionId, Func<bool> condition)
 	{
 		var uiCondition = new UICondition(EventAggregator, conditionId, condition);

@@ -199,6 +199,14 @@ namespace Galmeria.Phoenix.CommonUI
             return ViewModelSupport.CommandCatalog.Value.GetCommand(commandId);
         }
 
+        /// <summary>
+        /// h12j: the command registered as <paramref name="commandId"/>, if there is one (the shell's view model asks so).
+        /// </summary>
+        protected bool TryGetCommand(string commandId, out IPhoenixCommand command)
+        {
+            return ViewModelSupport.CommandCatalog.Value.TryGetCommand(commandId, out command);
+        }
+
         protected void RegisterCommand(IPhoenixCommand command)
         {
             ViewModelSupport.CommandCatalog.Value.RegisterCommand(command);

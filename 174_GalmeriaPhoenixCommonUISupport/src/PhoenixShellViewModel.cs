@@ -4,13 +4,13 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 
-using Syrora.MpConfig.Contracts;
+// using Syrora.MpConfig.Contracts;
 
-using Prism.Commands;
+// using Prism.Commands;
 
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.Application.ApplicationCore;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 
 using IEventAggregator = Galmeria.Phoenix.Application.ApplicationCore.IEventAggregator;
 using UICommand = Galmeria.Phoenix.CommonUI.UICommand;
@@ -101,7 +101,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
       get => GetBackingValue<IUICommand?>();
       set
       {
-        _ = SetBackingValue(value);
+        SetBackingValue(value);
       }
     }
 
@@ -214,7 +214,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
 
     protected override void RegisterConditions()
     {
-      _ = RegisterCondition("CanCollapseDropDownPanel", commandArgs => CanExecuteCollapseDropDownPanel());
+      RegisterCondition("CanCollapseDropDownPanel", commandArgs => CanExecuteCollapseDropDownPanel());
 
       base.RegisterConditions();
     }
@@ -245,23 +245,23 @@ namespace Galmeria.Phoenix.CommonUI.Support
     {
       base.SubscribeToEvents();
 
-      _ = SubscribeToEvent<UserFlowReadyEvent>(OnUserFlowReady);
-      _ = SubscribeToEvent<ApplicationShutdownEvent>(OnApplicationShutdown);
+      SubscribeToEvent<UserFlowReadyEvent>(OnUserFlowReady);
+      SubscribeToEvent<ApplicationShutdownEvent>(OnApplicationShutdown);
       // Interactivity flags bind to the UI, so this handler runs on the main thread.
-      _ = SubscribeToEvent<ViewInteractivityChangedEvent>(OnViewInteractivityChanged, EventThread.MainThread);
-      _ = SubscribeToEvent<AfterNewViewActivated>(OnAfterNewViewActivated);
-      _ = SubscribeToEvent<ViewDeactivatedEvent>(OnViewDeactivatedEvent);
+      SubscribeToEvent<ViewInteractivityChangedEvent>(OnViewInteractivityChanged, EventThread.MainThread);
+      SubscribeToEvent<AfterNewViewActivated>(OnAfterNewViewActivated);
+      SubscribeToEvent<ViewDeactivatedEvent>(OnViewDeactivatedEvent);
     }
 
     protected override void UnsubscribeFromEvents()
     {
       base.UnsubscribeFromEvents();
 
-      _ = UnsubscribeFromEvent<UserFlowReadyEvent>(OnUserFlowReady);
-      _ = UnsubscribeFromEvent<ApplicationShutdownEvent>(OnApplicationShutdown);
-      _ = UnsubscribeFromEvent<ViewInteractivityChangedEvent>(OnViewInteractivityChanged);
-      _ = UnsubscribeFromEvent<AfterNewViewActivated>(OnAfterNewViewActivated);
-      _ = UnsubscribeFromEvent<ViewDeactivatedEvent>(OnViewDeactivatedEvent);
+      UnsubscribeFromEvent<UserFlowReadyEvent>(OnUserFlowReady);
+      UnsubscribeFromEvent<ApplicationShutdownEvent>(OnApplicationShutdown);
+      UnsubscribeFromEvent<ViewInteractivityChangedEvent>(OnViewInteractivityChanged);
+      UnsubscribeFromEvent<AfterNewViewActivated>(OnAfterNewViewActivated);
+      UnsubscribeFromEvent<ViewDeactivatedEvent>(OnViewDeactivatedEvent);
     }
 
     private void OnApplicationShutdown(ApplicationShutdownEvent e)
@@ -308,7 +308,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
       // The close command exists only after the user flow is ready; until then CloseCommand is
       // null.
       CloseCommand = new CloseUiCommand(ApplicationClose, CanCloseApplication);
-      _ = RegisterCommand(CloseCommand);
+      RegisterCommand(CloseCommand);
 
       ShowMenuAndToolBar = true;
       ShowTaskPane = true;

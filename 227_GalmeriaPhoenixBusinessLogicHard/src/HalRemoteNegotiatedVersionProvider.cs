@@ -10,8 +10,8 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
     /// One singleton serves both interfaces, so a version set through one is read through the
     /// other.
     /// </summary>
-    [Export(typeof(IRemoteNegotiatedVersionProvider), typeof(IHalRemoteNegotiatedVersionProvider), IsSingleton = true)]
-    public class HalRemoteNegotiatedVersionProvider : IRemoteNegotiatedVersionProvider, IHalRemoteNegotiatedVersionProvider
+    [Export(typeof(Syrora.MpHal.HardwareAbstractionInterfaces.IRemoteNegotiatedVersionProvider), typeof(IHalRemoteNegotiatedVersionProvider), IsSingleton = true)]
+    public class HalRemoteNegotiatedVersionProvider : Syrora.MpHal.HardwareAbstractionInterfaces.IRemoteNegotiatedVersionProvider, IHalRemoteNegotiatedVersionProvider
     {
         private Version negotiatedVersion;
 

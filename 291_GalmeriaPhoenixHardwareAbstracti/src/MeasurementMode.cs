@@ -9,7 +9,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         TestBox,
         OnSimulatedRealEar = TestBox,
         TestBoxes = TestBox,
-        HIFit = 200,
+        HIFit = OnEar,
         RECD = 2,
         Manual = 3,
         CarboMapping = 4

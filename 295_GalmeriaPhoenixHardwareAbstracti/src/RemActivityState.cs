@@ -77,7 +77,7 @@ public enum RemActivityType
     GetTarget = 11,
     Ig90Confirmation = 12,
     NoiseMapping = 13,
-    ProbeGuide = 14,
+    ProbeGuide = ProbeGuideMeasurement,
     Quick = 15,
     Reference = 16,
     SpeechIntelligibilityIndex = 17,

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 using DryIoc;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
@@ -85,6 +86,15 @@ namespace Galmeria.Phoenix.BusinessLogic.Composition
                         }
                     }
                 }
+
+                // An exported class's [ImportingFactory] delegate builds the class: the delegate's arguments fill the
+                // constructor parameters of the same name, the others come from the container as for the export.
+                foreach (var delegateType in type.GetNestedTypes(BindingFlags.Public | BindingFlags.NonPublic)
+                    .Where(t => t.IsSubclassOf(typeof(Delegate)) && t.GetCustomAttribute<ImportingFactoryAttribute>() != null && type.IsDefined(typeof(ExportAttribute), false)))
+                {
+                    var implementation = type;
+                    builder.Register(DelegateFactory.Of(r => FactoryDelegate(r, delegateType, implementation), Reuse.Singleton), delegateType, null, null, false);
+                }
             }
 
             // A service exported under names only stays reachable without a name (the facade asks for the service itself):
@@ -114,13 +124,20 @@ namespace Galmeria.Phoenix.BusinessLogic.Composition
         /// Builds an exported class: a parameter marked [Instance("name")] takes the service registered under that name;
         /// an optional one ([Instance(IsOptional = true)] or a default value) takes its default when nothing is registered.
         /// </summary>
-        private static object Create(IResolverContext resolver, Type type)
+        private static object Create(IResolverContext resolver, Type type) => Create(resolver, type, Array.Empty<string>(), Array.Empty<object>());
+
+        private static object Create(IResolverContext resolver, Type type, string[] givenNames, object[] given)
         {
             var constructors = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             var constructor = constructors.SingleOrDefault(c => c.GetCustomAttribute<ImportingConstructorAttribute>() != null)
                 ?? constructors.Where(c => c.IsPublic).OrderByDescending(c => c.GetParameters().Length).First();
             var arguments = constructor.GetParameters().Select(parameter =>
             {
+                if (Array.IndexOf(givenNames, parameter.Name) is var index and >= 0)
+                {
+                    return given[index];
+                }
+
                 var instance = parameter.GetCustomAttribute<InstanceAttribute>();
                 var optional = parameter.HasDefaultValue || instance?.IsOptional == true;
                 var parameterType = parameter.ParameterType;
@@ -140,6 +157,16 @@ namespace Galmeria.Phoenix.BusinessLogic.Composition
                 return service ?? (parameter.HasDefaultValue ? parameter.DefaultValue : null);
             }).ToArray();
             return constructor.Invoke(arguments);
+        }
+
+        private static Delegate FactoryDelegate(IResolverContext resolver, Type delegateType, Type type)
+        {
+            var arguments = delegateType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType, p.Name)).ToArray();
+            var values = Expression.NewArrayInit(typeof(object), arguments.Select(a => Expression.Convert(a, typeof(object))));
+            var names = arguments.Select(a => a.Name).ToArray();
+            Func<object[], object> create = given => Create(resolver, type, names, given);
+            var body = Expression.Convert(Expression.Invoke(Expression.Constant(create), values), delegateType.GetMethod("Invoke").ReturnType);
+            return Expression.Lambda(delegateType, body, arguments).Compile();
         }
 
         private static bool IsRegistered(IResolverContext resolver, Type serviceType, string serviceKey)

@@ -35,6 +35,9 @@ public sealed class AppStart : IDisposable
         // app (in a unit-test run it puts main-thread work on whatever thread is current).
         Splat.ModeDetector.OverrideModeDetector(Splat.ModeDetection.Mode.Run);
         PhonePlatform.Install(phoneDirectory);
+        // The Android phone the app runs on (stand-in): its system services, the app's activity; its language English (UK).
+        Java.Util.Locale.Default = new Java.Util.Locale("en", "GB");
+        AndroidPlatformStandIn.AndroidPhone.Install(PhonePlatform.App.PackageName);
         Environment.SetEnvironmentVariable("HOME", phoneDirectory);
         // The app writes its log files under the phone's documents folder.
         Directory.CreateDirectory(Path.Combine(phoneDirectory, "Documents"));
@@ -55,24 +58,11 @@ public sealed class AppStart : IDisposable
         container.RegisterInstance<IMediumService>(Medium, IfAlreadyRegistered.Replace);
         container.RegisterInstance<IMediumDetection>(new WiredMediumDetection(), IfAlreadyRegistered.Replace);
         container.RegisterInstance<Syrora.OneApp.Lib.UI.Core.AppThemes.IThemeUpdater>(new PhoneTheme(), IfAlreadyRegistered.Replace);
-        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceInfo>(new PhoneInfo(), IfAlreadyRegistered.Replace);
-        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings.IDeviceCalendarSettings>(new PhoneCalendar(), IfAlreadyRegistered.Replace);
-        container.RegisterInstance<Syrora.OneApp.Lib.Diagnostics.Contracts.Firebase.Crashlytics.ICrashlyticsWrapper>(new PhoneCrashReports(), IfAlreadyRegistered.Replace);
-        container.RegisterInstance<Syrora.OneApp.Lib.UI.Core.Notifications.ILocalNotificationService>(NotificationShade, IfAlreadyRegistered.Replace);
-        container.RegisterInstance<Syrora.OneApp.Lib.UI.Core.Notifications.ILocalNotificationRequestTracker>(NotificationShade, IfAlreadyRegistered.Replace);
-        container.RegisterInstance<Syrora.OneApp.Lib.Diagnostics.Contracts.Firebase.Logger.IFirebaseLoggerConfigurator>(new PhoneAnalytics(), IfAlreadyRegistered.Replace);
-        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Location.IDeviceCountryProvider>(new PhoneCountry(), IfAlreadyRegistered.Replace);
-        container.RegisterInstance<Syrora.OneApp.Lib.Storage.Contracts.Migration.ILegacyDataManager>(new PhoneLegacyStorage(), IfAlreadyRegistered.Replace);
-        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Notifications.INotificationPermission>(Notifications, IfAlreadyRegistered.Replace);
-        var settingsApp = new PhoneSettingsApp();
-        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings.IDeviceSettingsLauncher>(settingsApp, IfAlreadyRegistered.Replace);
-        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceSettingsLauncher>(settingsApp, IfAlreadyRegistered.Replace);
+        // The phone's platform services: the app's own Android classes (030, 020, 032, 036) on the stand-in Android phone,
+        // registered as the Android composition registers them (MobileDeviceComposition.ConfigurePlatformServices,
+        // DiagnosticsComposition.RegisterFirebase, NetworkingComposition, StorageComposition, UiComposition; built for Android only).
+        AndroidPlatformServices.Register(container);
         container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationInfo>(new PhoneLocation(), IfAlreadyRegistered.Replace);
-        container.RegisterInstance<Syrora.OneApp.Lib.Networking.Contracts.ExternalLinks.WebLink.IApplicationStoreLinkFacade>(new PhoneAppStore(), IfAlreadyRegistered.Replace);
-        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.RemoteMicrophone.IRemoteMicrophoneManager>(new PhoneRemoteMicrophone(), IfAlreadyRegistered.Replace);
-        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Watch.IAppleWatchSessionManager>(new PhoneWatchSession(), IfAlreadyRegistered.Replace);
-        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Services.ILeAudioFeatureDetector>(new PhoneLeAudio(), IfAlreadyRegistered.Replace);
-        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.IKeyboardTracker>(new PhoneKeyboard(), IfAlreadyRegistered.Replace);
         // The remote-assistance cloud hub (in process, stubs/RemoteAssistanceCloudSession) and the phone's video call SDK
         // (stubs/VonageVideoStandIn), which the platform composition gives the app.
         container.RegisterMany<Galmeria.RemoteAssistance.CloudSession.RemoteAssistanceCloudSessionImplementation>(Reuse.Singleton);
@@ -92,10 +82,6 @@ public sealed class AppStart : IDisposable
     public HearingInstrumentDevice Instrument { get; }
 
     public HearingInstrumentMediumService Medium { get; }
-
-    internal PhoneNotifications Notifications { get; } = new();
-
-    internal PhoneNotificationShade NotificationShade { get; } = new();
 
     public Application App { get; private set; }
 

@@ -251,6 +251,9 @@ namespace Gallavia.EquipmentServer
                     return SetClientData(args);
                 case "getClientData":
                     return ClientData(Await<Prescription>(h => speechmap.onGetClientData += h, h => speechmap.onGetClientData -= h, () => speechmap.getClientData()));
+                case "getRECD":
+                    var measuredRecd = Await<Assessment>(h => speechmap.onGetMeasuredRECD += h, h => speechmap.onGetMeasuredRECD -= h, () => speechmap.getMeasuredRECD(SpeechmapSide(Arg(args, 0))));
+                    return new JObject { { "left", Recd(measuredRecd.LeftAudiometry?.recd) }, { "right", Recd(measuredRecd.RightAudiometry?.recd) } };
                 case "getTestResults":
                     var results = Await<IMeasurementResults>(h => speechmap.onMeasurementResults += h, h => speechmap.onMeasurementResults -= h,
                         () => speechmap.getTestResults(Mode(Arg(args, 0)), SpeechmapSide(Arg(args, 1)), TestNumber(Arg(args, 2))));
@@ -462,6 +465,22 @@ namespace Gallavia.EquipmentServer
         /// The simulator's prescription as the keyed reply the client reads; parts the prescription does not expose
         /// (language type, transducer, ventings, binaural) and missing ears are left out, which the client reads as null.
         /// </summary>
+        /// <summary>A measured RECD as the client reads it back: its type, earpiece and one level per frequency of its type.</summary>
+        private static JToken Recd(RECD recd)
+        {
+            if (recd == null)
+            {
+                return JValue.CreateNull();
+            }
+
+            return new JObject
+            {
+                { "recdtype", new JObject { { "key", recd.recdtype.key }, { "title", recd.recdtype.title } } },
+                { "recdearpiece", new JObject { { "key", recd.recdearpiece.key }, { "title", recd.recdearpiece.title } } },
+                { "recddata", Levels(recd.recddata, recd.recdtype.key == "wrecd" ? AudiogramWide.FREQUENCIES_WIDE : Audiogram.FREQUENCIES) },
+            };
+        }
+
         private static JToken ClientData(Prescription prescription)
         {
             var reply = new JObject();

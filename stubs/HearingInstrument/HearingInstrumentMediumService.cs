@@ -38,6 +38,17 @@ namespace HearingInstrument.StandIn
 
         public IGattMedium Gatt { get; }
 
+        /// <summary>
+        /// The detection timeout the medium gives in its properties, as the phone's BLE medium does (none unless set; the
+        /// HAL then detects with its wired strategy).
+        /// </summary>
+        public int? DetectionTimeout { get; set; }
+
+        /// <summary>
+        /// A fault on the wire (none unless set): every transfer has one bit flipped on the way.
+        /// </summary>
+        public WireFault Fault { get; set; }
+
         public IRemoteMedium RemoteMedium { get; } = new WiredRemoteMedium();
 
         public IGattServiceUtility GattServiceUtility => null;
@@ -166,6 +177,8 @@ namespace HearingInstrument.StandIn
                 ["MaximumRxPacketSize"] = new MediumProperty("MaximumRxPacketSize", typeof(int), MaximumPacketSize, true),
                 ["Protocol"] = new MediumProperty("Protocol", typeof(string), "PIF2", true),
             };
+            if (DetectionTimeout is int timeout)
+                all["DetectionTimeout"] = new MediumProperty("DetectionTimeout", typeof(int), timeout, false);
             IReadOnlyDictionary<string, MediumProperty> result = propertyNames == null || propertyNames.Length == 0
                 ? all
                 : all.Where(p => propertyNames.Contains(p.Key)).ToDictionary(p => p.Key, p => p.Value);
@@ -187,7 +200,18 @@ namespace HearingInstrument.StandIn
                 return Task.FromResult(new MediumResponse { Status = MediumResponseStatus.MediumError, StatusDescription = $"Port {port} is not connected on {connectionId}." });
             }
 
+            if (Fault == WireFault.RequestHeaderCrc)
+            {
+                writeData = (byte[])writeData.Clone();
+                writeData[4] ^= 0x01;
+            }
+
             byte[] reply = Instrument.Transfer(writeData, readSize);
+            if (Fault == WireFault.Reply)
+            {
+                reply[0] ^= 0x01;
+            }
+
             TransferCount++;
             var response = new MediumResponse { Status = MediumResponseStatus.Success, StatusDescription = "OK", Data = reply };
             return TransferTime > TimeSpan.Zero ? Task.Delay(TransferTime).ContinueWith(_ => response, TaskScheduler.Default) : Task.FromResult(response);
@@ -260,5 +284,17 @@ namespace HearingInstrument.StandIn
         }
 
         private static NotSupportedException WirelessOnly(string member) => new($"{member} needs a wireless medium; this stand-in is a wired programming medium.");
+    }
+
+    /// <summary>Where a faulty wire flips a bit of a transfer.</summary>
+    public enum WireFault
+    {
+        None,
+
+        /// <summary>In the request's first packet header CRC (the instrument finds it and answers with a link error status).</summary>
+        RequestHeaderCrc,
+
+        /// <summary>In the reply's first byte (the receiver's CRC check finds it).</summary>
+        Reply,
     }
 }

@@ -6,7 +6,7 @@ namespace HearingInstrument.StandIn
     /// <summary>
     /// The instrument's hearing-instrument GATT service as a phone's remote control uses it: the active program (one of
     /// the instrument's programs), the program list (available-programs bit mask, and the select-then-read program
-    /// information), the main, streaming and tinnitus volumes with their ranges, its streaming status and battery. The instrument keeps what the
+    /// information), the main, streaming and tinnitus volumes with their ranges, its streaming status and battery, the streaming devices bonded to it and the one it streams from. The instrument keeps what the
     /// phone writes and reports it back; it refuses a program it does not have, a volume outside its range and the
     /// selection of an unknown program.
     /// </summary>
@@ -28,6 +28,7 @@ namespace HearingInstrument.StandIn
         public const string BondingService = "0A23AE62-C4C2-43D1-87B1-E8C83839A063";
         public const string BondedDeviceAccess = "6EFAB52E-3002-4764-9430-016CEF4DFC87";
         public const string BondedDeviceInfo = "34DFC7CB-5252-430B-BA6D-DF2FE87914E7";
+        public const string StreamingDevice = "786FF607-774D-49D6-80A5-A17E08823D91";
 
         private const byte NoSelection = 255;
 
@@ -36,6 +37,7 @@ namespace HearingInstrument.StandIn
         private readonly (sbyte Min, sbyte Max) mainRange;
         private readonly (sbyte Min, sbyte Max) streamingRange;
         private readonly (sbyte Min, sbyte Max) tinnitusRange;
+        private readonly List<(byte Handle, byte Type, byte[] Address)> bonded = new();
 
         /// <summary>
         /// Adds the service to the instrument with its programs (by id; the first is active), all volumes at the top of
@@ -77,6 +79,8 @@ namespace HearingInstrument.StandIn
             // The bonding service: the streaming devices bonded to the instrument (none) are listed on request.
             gatt.SetCharacteristic(BondingService, BondedDeviceAccess, [0, 0]);
             gatt.SetCharacteristic(BondingService, BondedDeviceInfo, [0]);
+            // The streaming device the phone chooses: 0x10, its address, its handle.
+            gatt.SetCharacteristic(Service, StreamingDevice, new byte[8]);
             gatt.Writing += OnWriting;
         }
 
@@ -92,6 +96,23 @@ namespace HearingInstrument.StandIn
                 return ((sbyte)value[0], value[1] == 0);
             }
         }
+
+        /// <summary>
+        /// A streaming device (a TV box, a remote microphone) is bonded to the instrument under a handle, with its device
+        /// type and address.
+        /// </summary>
+        public void Bond(byte handle, byte type, byte[] address) => bonded.Add((handle, type, (byte[])address.Clone()));
+
+        /// <summary>
+        /// The instrument's streaming status changes as a streaming device starts or stops sending to it: the state (0 idle,
+        /// 2 streaming from a streamer), remote microphone neither allowed nor requested, and the last used streamer's
+        /// address and handle.
+        /// </summary>
+        public void Stream(byte state, byte[] address, byte handle) =>
+            gatt.SetCharacteristic(Service, StreamingStatus, [state, 0, 0, .. address, handle]);
+
+        /// <summary>Whether the noise suppression boost is on: the boost pattern (2, 4, 1, 1, 4) after the sound settings' first two bytes.</summary>
+        public bool Boost => gatt.Read(Service, SoundSettings).Skip(2).Take(5).SequenceEqual(new byte[] { 2, 4, 1, 1, 4 });
 
         private void OnWriting(string service, string characteristic, byte[] value)
         {
@@ -127,6 +148,9 @@ namespace HearingInstrument.StandIn
                 case TinnitusVolume:
                     CheckVolume(value, tinnitusRange);
                     break;
+                case StreamingDevice:
+                    SelectStreamingDevice(value);
+                    break;
                 case AvailablePrograms:
                 case ProgramInfo:
                 case ProgramInfoVersion:
@@ -150,11 +174,31 @@ namespace HearingInstrument.StandIn
 
             if (value.Length >= 1 && value[0] == 1)
             {
+                foreach (var device in bonded)
+                {
+                    gatt.SetCharacteristic(BondingService, BondedDeviceInfo, [device.Handle, device.Type, .. device.Address]);
+                }
+
                 gatt.SetCharacteristic(BondingService, BondedDeviceInfo, [0]);
                 return;
             }
 
             throw new InvalidOperationException($"The instrument has no bonded device for command {string.Join(",", value)}.");
+        }
+
+        /// <summary>
+        /// The phone chooses a bonded streaming device (0x10, address, handle): the instrument streams from it from now on
+        /// (its status reports it as the last used streamer); a device it has not bonded is refused.
+        /// </summary>
+        private void SelectStreamingDevice(byte[] value)
+        {
+            if (value.Length != 8 || value[0] != 0x10 || !bonded.Any(d => d.Handle == value[7] && d.Address.SequenceEqual(value[1..7])))
+            {
+                throw new InvalidOperationException($"The instrument has no bonded streaming device {string.Join(",", value)}.");
+            }
+
+            var status = gatt.Read(Service, StreamingStatus);
+            Stream(status[0], value[1..7], value[7]);
         }
 
         /// <summary>

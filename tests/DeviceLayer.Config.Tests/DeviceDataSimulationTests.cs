@@ -9,8 +9,9 @@ namespace DeviceLayer.Config.Tests;
 
 /// <summary>
 /// Device simulation from device data through the simulation manager as the device-layer composition
-/// (120 common + 087 extensions) joins it: the production registers of the instrument select effect
-/// states, the manager reads the platform, hardware and effect-state constants of the instrument model
+/// (MpConfig composition, 120 common + 087 extensions) joins it over a configuration database holding the
+/// instrument model: the production registers of the instrument select effect states, the manager reads the
+/// platform, hardware and effect-state constants of the instrument model through the bridge providers (133)
 /// and the engine computes the curve.
 /// </summary>
 public class DeviceDataSimulationTests
@@ -38,7 +39,6 @@ public class DeviceDataSimulationTests
         var model = new SimulationModel
         {
             SimulationEffects = new[] { "TinnitusShapingLevel", "CompressionMap", "MPOClient" }.Concat(GeneralEffects.Where(name => !name.StartsWith("InputAmp", StringComparison.Ordinal) && !name.StartsWith("InputChannel", StringComparison.Ordinal))).ToArray(),
-            HiidFromHipc = new Dictionary<string, object> { ["HIID.EIMGenericModelKey.GenericModel"] = 7u },
             EffectsInterface = new XElement("EffectsInterface",
                 new XElement("Effect", new XAttribute("Name", "TinnitusShapingLevel"), new XAttribute("Scope", "Program"),
                     new XElement("State", new XAttribute("Name", "Level1"), new XAttribute("Content", ""), new XAttribute("Selection", "Standard")),
@@ -224,21 +224,11 @@ public class DeviceDataSimulationTests
         return model;
     }
 
-    private static IDeviceSimulationManager Manager(SimulationModel model)
-    {
-        var services = new ServiceCollection();
-        new Syrora.MpHal.Composition.Common.ContainerConfiguration().Configure(services);
-        new Syrora.MpHal.Composition.Extensions.ContainerConfiguration().Configure(services);
-        services.AddSingleton<ITransformationModelProvider>(model);
-        services.AddSingleton<IHiidModelProvider>(model);
-        services.AddSingleton<IRuntimeModelProvider>(model);
-        services.AddSingleton<IActionModelProvider>(model);
-        return services.BuildServiceProvider().GetRequiredService<IDeviceSimulationManager>();
-    }
+    private static IDeviceSimulationManager Manager(SimulationModel model) => model.Compose().GetRequiredService<IDeviceSimulationManager>();
 
     private static DeviceData Device(int tinnitusShapingLevel, int compressionStep = 1) => new()
     {
-        HipcConfiguration = new Dictionary<string, object>(),
+        HipcConfiguration = SimulationModel.Hipc(),
         HiidSelection = new HiidData { Version = new Version(1, 0), Properties = new Dictionary<string, object> { ["HIID.EIMGenericModelKey.GenericModel"] = 7u } },
         ProdRegs = new ProdRegs
         {

@@ -1,7 +1,7 @@
+using System.Globalization;
 using System.Xml.Linq;
-using Syrora.MpHal.HardwareAbstractionInterfaces;
+using DeviceLayer.Engines.Tests;
 using Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes;
-using Syrora.MpHal.HearingInstrumentContracts;
 
 namespace DeviceLayer.Config.Tests;
 
@@ -10,84 +10,106 @@ namespace DeviceLayer.Config.Tests;
 /// transformation engines read: the effects interface (effect scopes and states), the factory
 /// effect configuration, a production-register map whose tinnitus unit selects the state of the
 /// TinnitusShapingLevel effect, and the constants of the platform (ESPlatform.*), the hardware
-/// (HWIP.*, ASTHI.*) and the effect states (FDSM.*, stored per state).
+/// (HWIP.*, ASTHI.*) and the effect states (FDSM.*, stored per state). Test data only: <see cref="Compose"/>
+/// writes it into a configuration database (MpConfig) through the device-layer tests' <see cref="ModelFixture"/>,
+/// and the device layer reads it through the bridge providers (133).
 /// </summary>
-internal sealed class SimulationModel : ITransformationModelProvider, IHiidModelProvider, IRuntimeModelProvider, IActionModelProvider
+internal sealed class SimulationModel
 {
     public XElement EffectsInterface { get; set; } = new("EffectsInterface");
-    public XElement EffectsTransformations { get; set; } = new("EffectsTransformations");
-    public XElement[] HwTransformationParts { get; set; } = [];
     public XElement ProdRegsMap { get; set; }
     public ProdRegsTransformationsPackage ProdRegsTransformations { get; set; }
     public XElement DefaultProductionEffects { get; set; }
     public string[] SimulationEffects { get; set; } = [];
+    /// <summary>
+    /// Constants by key ("ESPlatform.x", "HWIP.x"); a constant of a selection (e.g. an effect state) is stored under
+    /// "key@Gate.Name.Value" (e.g. "FDSM.x@Effects.CompressionMap.Step1").
+    /// </summary>
     public Dictionary<string, object> Constants { get; } = new();
     /// <summary>
     /// The instrument's selection frames (e.g. which hardware variant a front-end response is measured for).
     /// </summary>
     public Dictionary<string, object> SelectionFrames { get; } = new();
-    public IReadOnlyDictionary<string, object> HiidFromHipc { get; set; } = new Dictionary<string, object>();
-    public HiidInterfaceInfo HiidInterface { get; set; }
-    public XElement HiidMappings { get; set; }
+    public Version Generation { get; set; } = new(3, 0);
 
-    public XElement GetEffectsInterface(IReadOnlyDictionary<string, object> hiidProperties) => EffectsInterface;
-    public XElement GetEffectsTransformations(IReadOnlyDictionary<string, object> hiidProperties) => EffectsTransformations;
-    public XElement[] GetEffectsDataFlows(IReadOnlyDictionary<string, object> hiidProperties) => [];
-    public XElement[] GetEffectsWorkers(IReadOnlyDictionary<string, object> hiidProperties) => [];
-    public HwTransformationsPackage GetHwTransformationsPackage(IReadOnlyDictionary<string, object> hiidProperties)
-        => new() { TransformationParts = HwTransformationParts, PackageVersion = new Version(5, 0) };
-    public XElement[] GetHwTransformationWorkers(IReadOnlyDictionary<string, object> hiidProperties) => [];
-
-    public HiidInterfaceInfo GetCompatibleHiidInterface(Version hiidVersion) => HiidInterface;
-    public XElement GetHiidMappings(Version hiidVersion) => HiidMappings;
-    public XElement GetHiidMappings(Version hiidVersion, int esPlatformTargetUid) => HiidMappings;
-    public XElement[] GetHiidReaders(Version hiidVersion) => [];
-    public XElement[] GetHiidReaders(Version hiidVersion, int esPlatformTargetUid) => [];
-    public XElement[] GetHiidWriters(Version hiidVersion) => [];
-    public XElement[] GetHiidWriters(Version hiidVersion, int esPlatformTargetUid) => [];
-
-    // Documents none of the tested jobs read.
-    public XElement GetProdRegsMap(IReadOnlyDictionary<string, object> hiidProperties) => ProdRegsMap;
-    public ProdRegsTransformationsPackage GetProdRegsTransformationsPackage(IReadOnlyDictionary<string, object> hiidProperties) => ProdRegsTransformations;
-    public HiidData ConvertHipcConfigurationToHiid(IReadOnlyDictionary<string, object> hipcConfiguration) => new() { Properties = HiidFromHipc };
-    public HiidData ConvertHipcConfigurationToHiid(IReadOnlyDictionary<string, object> hipcConfiguration, Version version) => new() { Version = version, Properties = HiidFromHipc };
-    public CompatibilityInformation GetCompatibilityInformation(IReadOnlyDictionary<string, object> hiidProperties) => new() { ProdRegsMapVersion = new Version(1, 0), Generation = new Version(3, 0) };
-    public XElement GetFdsmEffectsMappings(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public string[] GetSimulationEffects(IReadOnlyDictionary<string, object> hiidProperties) => SimulationEffects.Select(e => "Effects." + e).ToArray();
-    public string ConvertHiidPropertyToHipcEntity(string parameterName, object value) => throw new NotSupportedException();
-    public string[] GetAvailableVents(IReadOnlyDictionary<string, object> hipcConfiguration) => throw new NotSupportedException();
-    public bool TryGetConstant<T>(string key, IReadOnlyDictionary<string, object> hipcConfiguration, out T constant) => TryGetConstant(key, hipcConfiguration, null, out constant);
-    public bool TryGetConstant<T>(string key, IReadOnlyDictionary<string, object> hipcConfiguration, IReadOnlyDictionary<string, object> selectionGates, out T constant)
+    /// <summary>
+    /// The HIPC configuration of an instrument of this model (model, platform, release package).
+    /// </summary>
+    public static Dictionary<string, object> Hipc() => new()
     {
-        // A constant of an effect state is stored under "key@Effects.<effect>.<state>".
-        var gate = selectionGates?.Values.OfType<string>().SingleOrDefault();
-        if ((gate != null && Constants.TryGetValue(key + "@" + gate, out var value)) || Constants.TryGetValue(key, out value))
-        {
-            constant = (T)value;
-            return true;
-        }
+        ["HIPC.InternalInstrumentModel"] = "HIPC.InternalInstrumentModel.Alpha",
+        ["HIPC.GenericModel"] = "HIPC.GenericModel.GM7",
+        ["HIPC.HardwarePlatform"] = "HIPC.HardwarePlatform.HP1",
+        ["ReleasePackageVersion"] = ModelFixture.ReleasePackageVersion,
+    };
 
-        constant = default;
-        return false;
+    /// <summary>
+    /// Writes the model into a new configuration database and composes the device layer over it.
+    /// </summary>
+    public IServiceProvider Compose()
+    {
+        var fixture = new ModelFixture
+        {
+            EffectsInterface = EffectsInterface,
+            ProdRegsMap = ProdRegsMap,
+            ProdRegsTransformations = ProdRegsTransformations,
+            DefaultProductionEffects = DefaultProductionEffects,
+            Generation = Generation,
+            // The platform has no variations: every instrument of the model is on it.
+            HardwarePlatformVariations = [],
+        };
+        fixture.ReleaseDocuments["SimulationEffects"] = new XElement("SimulationEffects", SimulationEffects.Select(e => new XElement("Effect", new XAttribute("Id", "Effects." + e))));
+        foreach (var group in Constants.GroupBy(c => c.Key.Split('.')[0]))
+        {
+            var document = new XElement(group.Key, group.GroupBy(c => c.Key.Split('@')[0]).Select(constant => Constant(constant.Key.Substring(group.Key.Length + 1), constant.ToArray())));
+            if (group.Key == "HWIP")
+            {
+                document.Add(new XElement("SelectionFrames", SelectionFrames.Select(frame => new XElement("SelectionFrame", new XAttribute("Id", frame.Key),
+                    new XElement("ValueGroups", new XElement("ValueGroup", new XElement("Value", frame.Value)))))));
+            }
+            // ASTHI per model, ESPlatform per ES platform target (ES1), the others per hardware platform (HP1).
+            fixture.ReleaseDocuments[group.Key switch { "ASTHI" => "ASTHI", "ESPlatform" => "ESPlatformConstants.ES1", _ => group.Key + ".HP1" }] = document;
+        }
+        fixture.ReleaseDocuments["SelectionGateAssignmentView"] = new XElement("SelectionGateAssignmentView",
+            SelectionFrames.Keys.Select(frame => new XElement("SelectionGate", new XAttribute("Link", frame), new XAttribute("AssignedInInputSource", frame.Split('.')[0]))));
+        return fixture.Compose();
     }
-    public T GetSelectionFrame<T>(string key, IReadOnlyDictionary<string, object> hipcConfiguration)
-        => SelectionFrames.TryGetValue(key, out var value) ? (T)value : throw new KeyNotFoundException("No selection frame " + key);
-    public T GetConstant<T>(string key, IReadOnlyDictionary<string, object> hipcConfiguration) => GetConstant<T>(key, hipcConfiguration, null);
-    public T GetConstant<T>(string key, IReadOnlyDictionary<string, object> hipcConfiguration, IReadOnlyDictionary<string, object> selections)
-        => TryGetConstant<T>(key, hipcConfiguration, selections, out var constant) ? constant : throw new KeyNotFoundException("No constant " + key);
-    public string GetVariant(IReadOnlyDictionary<string, object> hipcConfiguration, string variant) => throw new NotSupportedException();
-    public string GetVariant(IReadOnlyDictionary<string, object> hipcConfiguration, string programTemplate, string variant) => throw new NotSupportedException();
-    public XElement GetDefaultProductionEffectsConfiguration(IReadOnlyDictionary<string, object> hiidProperties) => DefaultProductionEffects;
-    public XElement[] GetProdRegsWorkers(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public byte[] GetProdRegsFunctionsLibrary(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement GetHiidMemoryMap(Version hiidVersion) => throw new NotSupportedException();
-    public XElement GetHiidMemoryMap(Version hiidVersion, int esPlatformTargetUid) => throw new NotSupportedException();
-    public bool IsReleasePackageSupported(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement GetRuntimeMemoryMap(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement GetRuntimeCommandMap(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement GetDefaultProductionSettings(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement GetActionInterface(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement GetActionBindings(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement[] GetActionHelpers(IReadOnlyDictionary<string, object> hiidProperties) => throw new NotSupportedException();
-    public XElement GetActionWorkflow(IReadOnlyDictionary<string, object> hiidProperties, string actionName) => throw new NotSupportedException();
+
+    /// <summary>
+    /// A constant of a constants document: one value group, or one per value of the selection gate it depends on.
+    /// </summary>
+    private static XElement Constant(string id, KeyValuePair<string, object>[] values)
+    {
+        var gate = values[0].Key.Contains('@') ? values[0].Key.Split('@')[1] : null;
+        var gateName = gate?.Substring(0, gate.LastIndexOf('.'));
+        var type = Type(values[0].Value);
+        return new XElement("Constant", new XAttribute("Id", id), new XAttribute("Type", type),
+            new XElement("ValueGroups", gateName == null ? null : new XAttribute("Dependencies", gateName),
+                values.Select(v => new XElement("ValueGroup",
+                    gateName == null ? null : new XElement("Dependency", v.Key.Split('@')[1].Split('.').Last()),
+                    Value(v.Value)))));
+    }
+
+    private static string Type(object value) => value switch
+    {
+        double[][] => "MatrixDouble",
+        double[] => "VectorDouble",
+        double => "Double",
+        int => "Int",
+        string => "String",
+        _ => throw new NotSupportedException(value.GetType().Name),
+    };
+
+    /// <summary>A value; a matrix is written column by column (its Cols vectors of Rows values each).</summary>
+    private static XElement Value(object value) => value switch
+    {
+        double[][] matrix => new XElement("Value", new XAttribute("Rows", matrix.Length), new XAttribute("Cols", matrix[0].Length),
+            "[" + string.Join(",", Enumerable.Range(0, matrix[0].Length).Select(column => Vector(matrix.Select(row => row[column])))) + "]"),
+        double[] vector => new XElement("Value", new XAttribute("Cols", vector.Length), Vector(vector)),
+        double number => new XElement("Value", number.ToString("R", CultureInfo.InvariantCulture)),
+        int number => new XElement("Value", number.ToString(CultureInfo.InvariantCulture)),
+        _ => new XElement("Value", value),
+    };
+
+    private static string Vector(IEnumerable<double> values) => "[" + string.Join(",", values.Select(v => v.ToString("R", CultureInfo.InvariantCulture))) + "]";
 }

@@ -8,9 +8,12 @@ namespace DeviceLayer.Engines.Tests;
 
 public class ChipCommandTransferTests
 {
-    private sealed class NegotiatedVersion(Version version) : IRemoteNegotiatedVersionProvider
+    /// <summary>The fitting software's negotiated-version provider (227) after its session negotiated the given version.</summary>
+    private static IRemoteNegotiatedVersionProvider NegotiatedVersion(Version version)
     {
-        public Version GetNegotiatedVersion() => version;
+        var provider = new Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.HalRemoteNegotiatedVersionProvider();
+        provider.SetNegotiatedVersion(version);
+        return provider;
     }
 
     private static HalFunctionPackage Package(ChipCommand command) => new()
@@ -23,7 +26,7 @@ public class ChipCommandTransferTests
     [Fact]
     public void Chip_command_package_travels_to_a_remote_peer_and_back()
     {
-        var serializer = new HalDataSerializer(new NegotiatedVersion(new Version(24, 2)));
+        var serializer = new HalDataSerializer(NegotiatedVersion(new Version(24, 2)));
         var command = new ChipParameterChipCommand
         {
             Action = MemoryAction.Write,
@@ -48,8 +51,8 @@ public class ChipCommandTransferTests
     {
         var command = new HIChipCommand(false, true) { CommandName = "session.open_session", Input = new Dictionary<string, object> { ["session_type"] = 3 } };
 
-        var json = new HalDataSerializer(new NegotiatedVersion(new Version(23, 4))).Serialize(Package(command));
-        var received = new HalDataSerializer(new NegotiatedVersion(new Version(23, 4))).Deserialize<HalFunctionPackage>(json);
+        var json = new HalDataSerializer(NegotiatedVersion(new Version(23, 4))).Serialize(Package(command));
+        var received = new HalDataSerializer(NegotiatedVersion(new Version(23, 4))).Deserialize<HalFunctionPackage>(json);
 
         Assert.Contains("HIChipCommandDTOv1", json);
         var copy = Assert.IsType<HIChipCommand>(((ChipCommandFunctionArgument)Assert.Single(received.Arguments)).Value);

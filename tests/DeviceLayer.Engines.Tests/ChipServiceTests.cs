@@ -20,8 +20,7 @@ public class ChipServiceTests
         model.Host = services =>
         {
             services.AddSingleton<IMediumService>(medium);
-            services.AddSingleton<IRemoteNegotiatedVersionProvider, HostServices>();
-            services.AddSingleton<IRemoteAssistanceCloudProxy, HostServices>();
+            RemoteSession(services);
         };
         return (model.Compose().GetRequiredService<IChipService>(), medium);
     }
@@ -59,15 +58,16 @@ public class ChipServiceTests
     }
 
     /// <summary>
-    /// Host services: the negotiated remote version; the cloud is not used.
+    /// The remote-session services as the fitting software's composition gives them to the device layer: the negotiated
+    /// remote protocol version (227), the cloud proxy (227) over the remote-assistance cloud transport (565: logging
+    /// through the business logic's transport logger, 255); the cloud relay is the stand-in in stubs/RemoteAssistanceCloudTransport.
     /// </summary>
-    internal sealed class HostServices : IRemoteNegotiatedVersionProvider, IRemoteAssistanceCloudProxy
+    internal static void RemoteSession(IServiceCollection services)
     {
-        public Version GetNegotiatedVersion() => new(24, 2);
-        public Task OpenChannelAsync(string remoteAssistanceId, string channelId, IRemoteAssistanceCloudProxyCallback callback) => throw new NotSupportedException();
-        public Task OpenChannelAsync(string remoteAssistanceId, string channelId, IRemoteAssistanceCloudProxyCallback callback, TimeSpan faultTimeout) => throw new NotSupportedException();
-        public Task<MessageResponse> SendMessageAsync(string remoteAssistanceId, string channelId, MessageRequest message) => throw new NotSupportedException();
-        public Task CloseChannelAsync(string remoteAssistanceId, string channelId) => throw new NotSupportedException();
-        public Task ClearChannelAsync(string remoteAssistanceId, string channelId, CancellationToken cancellationToken) => throw new NotSupportedException();
+        services.AddSingleton<IRemoteNegotiatedVersionProvider, Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.HalRemoteNegotiatedVersionProvider>();
+        services.AddSingleton<Galmeria.RemoteAssistance.CloudTransportInterface.IRemoteAssistanceCloudTransport>(_ =>
+            new Galmeria.RemoteAssistance.CloudTransport.RemoteAssistanceCloudTransportImplementation(new Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.CloudTransportLogger()));
+        services.AddTransient<IRemoteAssistanceCloudProxy>(provider => new Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.RemoteAssistanceCloudTransportProxy(
+            provider.GetRequiredService<Galmeria.RemoteAssistance.CloudTransportInterface.IRemoteAssistanceCloudTransport>()));
     }
 }

@@ -106,6 +106,9 @@ internal sealed class ModelFixture
             new XElement("AudiologicalStyle", new XAttribute("Id", "HIPC.AudiologicalStyle.RIC"),
                 new XElement("HardwarePlatform", new XAttribute("Id", "HIPC.HardwarePlatform.HP1"), new XAttribute("Uid", HardwarePlatformUid)))));
 
+    /// <summary>The model's platform generation (the generic model's metadata), if any.</summary>
+    public Version Generation { get; set; }
+
     public Action<IServiceCollection> Host { get; set; }
 
     /// <summary>
@@ -258,11 +261,12 @@ internal sealed class ModelFixture
     private static XElement Variation(string id, params string[] variants) =>
         new("Variation", new XAttribute("Id", id), new XElement("Variants", variants.Select(v => new XElement("Variant", new XAttribute("Id", v)))));
 
-    private static XElement Metadata() => new("Configuration.Metadata",
-        new XElement("GenericModel", GenericModel), new XElement("ReleasePackageVersion", ReleasePackageVersion));
+    private XElement Metadata() => new("Configuration.Metadata",
+        new XElement("GenericModel", GenericModel), new XElement("ReleasePackageVersion", ReleasePackageVersion),
+        Generation == null ? null : new XElement("Generation", Generation));
 
     /// <summary>A document of the release package carries the model and release it belongs to.</summary>
-    private static XElement Model(XElement document)
+    private XElement Model(XElement document)
     {
         var copy = new XElement(document);
         copy.AddFirst(Metadata());

@@ -478,8 +478,7 @@ public class WorkflowProcessorTests
         model.Host = services =>
         {
             services.AddSingleton<IMediumService>(medium);
-            services.AddSingleton<IRemoteNegotiatedVersionProvider, ChipServiceTests.HostServices>();
-            services.AddSingleton<IRemoteAssistanceCloudProxy, ChipServiceTests.HostServices>();
+            ChipServiceTests.RemoteSession(services);
         };
         var services = model.Compose();
         var chipService = services.GetRequiredService<IChipService>();

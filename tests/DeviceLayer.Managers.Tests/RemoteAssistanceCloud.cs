@@ -1,62 +1,27 @@
-// Stand-in for the remote-assistance cloud (a server not to be had here): carries each participant's messages to the other's channel, in process.
-using System.Collections.Concurrent;
+using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
+using Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager;
+using Galmeria.RemoteAssistance.CloudTransport;
+using Galmeria.RemoteAssistance.CloudTransportInterface;
+using Microsoft.Extensions.DependencyInjection;
 using Syrora.MpHal.HardwareAbstractionInterfaces;
-using Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes;
 
 namespace DeviceLayer.Managers.Tests;
 
-/// <summary>
-/// The cloud between the fitter (HCP) and the end user: a message sent on a channel reaches the callback the other
-/// participant opened that channel with, and its answer goes back to the sender.
-/// </summary>
-internal sealed class RemoteAssistanceCloud
+internal sealed partial class Host
 {
-    public RemoteAssistanceCloud()
+    /// <summary>
+    /// The remote-session services as the fitting software's composition gives them to the device layer: the negotiated
+    /// remote protocol version (227, one provider for both interfaces), the cloud proxy (227) over the remote-assistance
+    /// cloud transport (565: one transport, logging through the business logic's transport logger, 255). The cloud relay
+    /// is not to be had: the transport is the stand-in in stubs/RemoteAssistanceCloudTransport, which carries the
+    /// messages between the hosts of this process.
+    /// </summary>
+    static partial void AddRemoteSession(IServiceCollection services)
     {
-        Hcp = new Participant();
-        EndUser = new Participant();
-        Hcp.Other = EndUser;
-        EndUser.Other = Hcp;
-    }
-
-    public Participant Hcp { get; }
-
-    public Participant EndUser { get; }
-
-    internal sealed class Participant : IRemoteAssistanceCloudProxy
-    {
-        private readonly ConcurrentDictionary<(string, string), IRemoteAssistanceCloudProxyCallback> channels = new();
-
-        public Participant Other { get; set; }
-
-        public Task OpenChannelAsync(string remoteAssistanceId, string channelId, IRemoteAssistanceCloudProxyCallback callback)
-        {
-            channels[(remoteAssistanceId, channelId)] = callback;
-            return Task.CompletedTask;
-        }
-
-        public Task OpenChannelAsync(string remoteAssistanceId, string channelId, IRemoteAssistanceCloudProxyCallback callback, TimeSpan faultTimeout) =>
-            OpenChannelAsync(remoteAssistanceId, channelId, callback);
-
-        public async Task<MessageResponse> SendMessageAsync(string remoteAssistanceId, string channelId, MessageRequest message)
-        {
-            // The other participant may open the channel a little later.
-            IRemoteAssistanceCloudProxyCallback callback = null;
-            await Host.WaitUntilAsync(() => Other.channels.TryGetValue((remoteAssistanceId, channelId), out callback));
-            if (callback == null)
-            {
-                throw new TimeoutException($"No participant listens on channel {channelId}.");
-            }
-
-            return await callback.ReceiveMessageAsync(remoteAssistanceId, channelId, message) ?? MessageResponse.Empty;
-        }
-
-        public Task CloseChannelAsync(string remoteAssistanceId, string channelId)
-        {
-            channels.TryRemove((remoteAssistanceId, channelId), out _);
-            return Task.CompletedTask;
-        }
-
-        public Task ClearChannelAsync(string remoteAssistanceId, string channelId, CancellationToken cancellationToken) => Task.CompletedTask;
+        services.AddSingleton<HalRemoteNegotiatedVersionProvider>();
+        services.AddSingleton<Syrora.MpHal.HardwareAbstractionInterfaces.IRemoteNegotiatedVersionProvider>(provider => provider.GetRequiredService<HalRemoteNegotiatedVersionProvider>());
+        services.AddSingleton<IHalRemoteNegotiatedVersionProvider>(provider => provider.GetRequiredService<HalRemoteNegotiatedVersionProvider>());
+        services.AddSingleton<IRemoteAssistanceCloudTransport>(_ => new RemoteAssistanceCloudTransportImplementation(new CloudTransportLogger()));
+        services.AddTransient<IRemoteAssistanceCloudProxy>(provider => new RemoteAssistanceCloudTransportProxy(provider.GetRequiredService<IRemoteAssistanceCloudTransport>()));
     }
 }

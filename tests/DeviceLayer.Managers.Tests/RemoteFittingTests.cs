@@ -49,11 +49,13 @@ public class RemoteFittingTests
     /// <summary>
     /// The end user's side detects its new instrument on the wired medium and moves its session into remote assistance;
     /// the fitter's side (its own host, joined through the cloud) detects the instrument over the cloud and connects it.
+    /// Both sides use the remote protocol version their remote-assistance session negotiated.
     /// </summary>
     private static async Task<(Host EndUser, Host Hcp, string Port)> StartRemoteFittingAsync()
     {
-        var cloud = new RemoteAssistanceCloud();
-        var endUser = new Host(s => s.AddSingleton<IRemoteAssistanceCloudProxy>(cloud.EndUser), DeviceDataTests.Model);
+        var remoteAssistanceId = "RA" + Guid.NewGuid().ToString("N");
+        var endUser = new Host(model: DeviceDataTests.Model);
+        endUser.Get<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IHalRemoteNegotiatedVersionProvider>().SetNegotiatedVersion(new Version(24, 2));
         endUser.Device.AsNew();
         var endUserConnection = endUser.Get<IHIConnectionManager>();
         var detected = false;
@@ -62,14 +64,15 @@ public class RemoteFittingTests
         await endUserConnection.AssignMediumAsync("session", "Name=Wired;SerialNo=7");
         await endUserConnection.DetectAsync("session");
         await Host.WaitUntilAsync(() => detected);
-        await endUserConnection.AssignMediumAsync("session", "Name=Wired;SerialNo=7;RemoteAssistanceId=RA1;Participant=EndUser");
+        await endUserConnection.AssignMediumAsync("session", $"Name=Wired;SerialNo=7;RemoteAssistanceId={remoteAssistanceId};Participant=EndUser");
 
-        var hcp = new Host(s => s.AddSingleton<IRemoteAssistanceCloudProxy>(cloud.Hcp), DeviceDataTests.Model);
+        var hcp = new Host(model: DeviceDataTests.Model);
+        hcp.Get<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IHalRemoteNegotiatedVersionProvider>().SetNegotiatedVersion(new Version(24, 2));
         var hcpConnection = hcp.Get<IHIConnectionManager>();
         string port = null;
         hcpConnection.InstrumentDetected += (_, e) => port = e.Instrument.Port;
         hcpConnection.CreateSession("session", new SessionInfo { ApplicationId = 1, ApplicationVersion = new Version(1, 0) });
-        await hcpConnection.AssignMediumAsync("session", "Name=Wired;SerialNo=7;Participant=Hcp;RemoteAssistanceId=RA1");
+        await hcpConnection.AssignMediumAsync("session", $"Name=Wired;SerialNo=7;Participant=Hcp;RemoteAssistanceId={remoteAssistanceId}");
         await hcpConnection.DetectAsync("session");
         await Host.WaitUntilAsync(() => port != null);
         await hcpConnection.ConnectAsync("session", port, "20264711", ConnectionOption.Exclusive);

@@ -100,21 +100,13 @@ public class WindowsMediaTests
     [Fact]
     public async Task The_BLE_fitting_service_refuses_authenticated_operations_without_a_key()
     {
-        var device = System.Reflection.DispatchProxy.Create<Syrora.MpHal.MediumService.Common.Bluetooth.IBluetoothLeDevice, UnusedDevice>();
+        // The NoahLink Wireless device (145) with no dongle or peripheral behind it: any GATT traffic would fail on it.
+        var device = new Syrora.MpHal.MediumService.Common.NoahLinkWireless.BluetoothLeDevice(null, null, null, null, null);
         using var fittingService = new Syrora.MpHal.MediumService.Common.Bluetooth.FittingService(null, device, new Syrora.MpHal.MediumService.Common.NoahLinkWireless.CryptoProvider(), 5000);
 
         var refused = await Assert.ThrowsAsync<MediumException>(() => fittingService.SendReceiveAsync(new byte[] { 0x01 }, 4));
 
         Assert.Equal(ErrorId.MediumConnectionKeyError, refused.CommunicationErrorId);
         Assert.False(fittingService.Authenticated);
-    }
-
-    /// <summary>
-    /// A device nothing may be sent to: the refusal must come before any GATT traffic.
-    /// </summary>
-    public class UnusedDevice : System.Reflection.DispatchProxy
-    {
-        protected override object Invoke(System.Reflection.MethodInfo targetMethod, object[] args)
-            => throw new InvalidOperationException("No GATT traffic expected: " + targetMethod?.Name);
     }
 }

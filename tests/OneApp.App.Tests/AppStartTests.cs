@@ -10,7 +10,9 @@ using OneApp.Libs.Tests;
 using OneApp.Start;
 using OneAppCloudServices;
 using Syrora.MpHal.HardwareAbstractionInterfaces;
-using Syrora.OneApp.Lib.Hal.Pairing.Contracts;
+using Syrora.OneApp.Module.PairingFlow.Core.Flow.Context;
+using Syrora.OneApp.Module.PairingFlow.Core.Flow.AndroidFlow;
+using Syrora.OneApp.Module.PairingFlow.Core.Flow.SharedFlow;
 using Syrora.OneApp.Module.Contracts.Wfu;
 using Syrora.OneApp.Module.WFU.Core.UpdateAvailability;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionMode;
@@ -28,13 +30,22 @@ public sealed class StartedApp : IAsyncLifetime
         // (as in tests/OneApp.Libs.Tests), and the instrument stand-in on the phone's medium carries the identity it
         // describes, with primary application 3.0.0 (firmware the update service serves updates for).
         var container = (DryIoc.IContainer)Start.MauiApp.Services;
-        container.RegisterInstance<ITransformationModelProvider>(Models, DryIoc.IfAlreadyRegistered.Replace);
-        container.RegisterInstance<IHiidModelProvider>(Models, DryIoc.IfAlreadyRegistered.Replace);
-        container.RegisterInstance<IRuntimeModelProvider>(Models, DryIoc.IfAlreadyRegistered.Replace);
-        container.RegisterInstance<IActionModelProvider>(Models, DryIoc.IfAlreadyRegistered.Replace);
-        container.RegisterInstance<IUtlServiceContractProvider>(Models, DryIoc.IfAlreadyRegistered.Replace);
+        container.RegisterInstance(Models.Get<ITransformationModelProvider>(), DryIoc.IfAlreadyRegistered.Replace);
+        container.RegisterInstance(Models.Get<IHiidModelProvider>(), DryIoc.IfAlreadyRegistered.Replace);
+        container.RegisterInstance(Models.Get<IRuntimeModelProvider>(), DryIoc.IfAlreadyRegistered.Replace);
+        container.RegisterInstance(Models.Get<IActionModelProvider>(), DryIoc.IfAlreadyRegistered.Replace);
+        container.RegisterInstance(Models.Get<IUtlServiceContractProvider>(), DryIoc.IfAlreadyRegistered.Replace);
         container.RegisterInstance(Models.Get<Syrora.MpConfig.IQueryHardwareAbstractionModel>(), DryIoc.IfAlreadyRegistered.Replace);
         Start.Instrument.WithHiid(Serial).WithWrapperHiid().WriteNvramFile(13, 22, [3, 0, 0]);
+        // The firmware update service (loopback stand-in, its endpoint given by the cloud's Wfu capability) serves an update
+        // for the instrument's model.
+        Start.Cloud.SetCapability("Wfu", "{\"dfu\":{\"endpoint\":\"" + FirmwareService.BaseAddress + "\"}}");
+        FirmwareService.PublishPackage(101, "fw-3.2.zip", new JsonObject
+        {
+            ["UpdatePackageUid"] = "pkg-32", ["ProductCategory"] = "HI", ["InternalInstrumentBrand"] = 2, ["InternalInstrumentModel"] = 101,
+            ["PrimaryAppVersion"] = "[3,2,0]", ["MaintenanceAppVersion"] = "[1,0,0]", ["ReleasePackageVersion"] = "[3,2]",
+            ["ReleaseNote"] = "Better sound", ["SoftwareRevisionString"] = "[3,2,0]", ["AdditionalUpdatesAvailable"] = false,
+        }, [1, 2, 3]);
     }
 
     private const uint Serial = 20264711;
@@ -43,18 +54,31 @@ public sealed class StartedApp : IAsyncLifetime
 
     internal DeviceLayer.Managers.Tests.Host Models { get; } = new(model: HalInstrumentModel.Apply);
 
+    public FirmwareUpdateServer FirmwareService { get; } = new(FreePort());
+
     public Task InitializeAsync() => Start.StartAsync();
 
     public Task DisposeAsync()
     {
         Start.Dispose();
+        FirmwareService.Dispose();
         return Task.CompletedTask;
+    }
+
+    private static int FreePort()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
     }
 }
 
 /// <summary>
-/// The tests share the started app and run in the order declared here: the last two go on as a user does (pair the
-/// instrument, open and leave the update flow, answer the first-launch page), which the first-launch tests must not see.
+/// The tests share the started app and run in the order declared here: the last two go on as a user does (answer the
+/// first-launch page and pair the hearing aid through the pairing flow, open and leave the update flow), which the
+/// first-launch tests must not see.
 /// </summary>
 public sealed class DeclarationOrder : ITestCaseOrderer
 {
@@ -161,19 +185,37 @@ public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
     }
 
     [Fact]
+    public async Task StartupFlowGoesOnToTheHomePageWithThePairedInstrument()
+    {
+        var container = (DryIoc.IContainer)app.Start.MauiApp.Services;
+        var beforeWeStart = (Syrora.OneApp.Module.Startup.Core.ViewModels.BeforeWeStartViewModel)(await WaitForPageAsync("BeforeWeStart", TimeSpan.FromSeconds(60))).BindingContext;
+
+        // the user answers the first-launch page; the startup flow's pairing step starts the pairing flow, the user pairs the
+        // hearing aid (the stand-in, through the phone's Bluetooth) on its pages
+        await app.Start.App.Dispatcher.DispatchAsync(() => beforeWeStart.NotNowCommand.Execute(null));
+        await Tap<PairWithHearingAidsViewModel>(vm => vm.PairNowCommand);
+        await Tap<Syrora.OneApp.Module.ReusableBlocks.Core.Location.AndroidFlow.LocationPermissionViewModel>(vm => vm.AllowCommand);
+        await Tap<CheckTheBatteriesViewModel>(vm => vm.OnUnderstandCommand);
+        await Tap<RestartHearingAidsViewModel>(vm => vm.GoNextCommand);
+        // One aid is next to the phone: the flow tells its companion was not found; the user continues with the one.
+        await Tap<CompanionNotFoundViewModel>(vm => vm.ContinueCommand);
+        await Tap<ConfirmHearingAidsViewModel>(vm => vm.OnAgreeCommand);
+        var connecting = await Shown<ConnectingToHearingAidsViewModel>();
+        for (var until = DateTime.UtcNow.AddSeconds(60); connecting.PairingResult != PairingResult.OnlyLeftSuccess && DateTime.UtcNow < until;)
+            await Task.Delay(100);
+        Assert.Equal(PairingResult.OnlyLeftSuccess, connecting.PairingResult);
+        await app.Start.App.Dispatcher.DispatchAsync(() => connecting.ContinueCommand.Execute(null));
+        var home = await WaitForPageAsync("HomePage", TimeSpan.FromSeconds(60));
+
+        Assert.IsType<Syrora.OneApp.Module.Startup.Core.ViewModels.HomeViewModel>(home.BindingContext);
+        Assert.Equal("20264711", container.Resolve<ISessionStateTracker>().CurrentState.SelectedHearingInstruments.Left.IdentificationData.SerialNumber);
+    }
+
+    [Fact]
     public async Task UpdateCheckOfThePairedInstrumentShowsTheUpdateAvailablePage()
     {
         await app.Start.WaitForFirstPageAsync(TimeSpan.FromSeconds(60));
         var container = (DryIoc.IContainer)app.Start.MauiApp.Services;
-        using var firmwareService = new FirmwareUpdateServer(FreePort());
-        app.Start.Cloud.SetCapability("Wfu", "{\"dfu\":{\"endpoint\":\"" + firmwareService.BaseAddress + "\"}}");
-        firmwareService.PublishPackage(101, "fw-3.2.zip", new JsonObject
-        {
-            ["UpdatePackageUid"] = "pkg-32", ["ProductCategory"] = "HI", ["InternalInstrumentBrand"] = 2, ["InternalInstrumentModel"] = 101,
-            ["PrimaryAppVersion"] = "[3,2,0]", ["MaintenanceAppVersion"] = "[1,0,0]", ["ReleasePackageVersion"] = "[3,2]",
-            ["ReleaseNote"] = "Better sound", ["SoftwareRevisionString"] = "[3,2,0]", ["AdditionalUpdatesAvailable"] = false,
-        }, [1, 2, 3]);
-        await PairTheInstrumentAsync(container);
 
         await container.Resolve<IUpdateAvailabilityTracker>().FirstAsync(available => available).ToTask().WaitAsync(TimeSpan.FromSeconds(60));
         // the update flow as the app starts it (the hearing aids' update entry, the update alert)
@@ -188,33 +230,23 @@ public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
         Assert.Equal("Better sound", resolvedViewModel.ReleaseNotes);
         // the user leaves the update flow
         await app.Start.App.Dispatcher.DispatchAsync(() => resolvedViewModel.GoBackCommand.Execute(null));
-        await WaitForPageAsync("BeforeWeStart", TimeSpan.FromSeconds(30));
+        await WaitForPageAsync("HomePage", TimeSpan.FromSeconds(30));
     }
 
-    [Fact]
-    public async Task StartupFlowGoesOnToTheHomePageWithThePairedInstrument()
+    /// <summary>The view model of the popup or page on top once it is one of <typeparamref name="T"/>.</summary>
+    private async Task<T> Shown<T>() where T : class
     {
-        var container = (DryIoc.IContainer)app.Start.MauiApp.Services;
-        await PairTheInstrumentAsync(container);
-        var beforeWeStart = (Syrora.OneApp.Module.Startup.Core.ViewModels.BeforeWeStartViewModel)(await WaitForPageAsync("BeforeWeStart", TimeSpan.FromSeconds(60))).BindingContext;
-
-        // the user answers the first-launch page; the startup flow's pairing step finds the paired instrument
-        await app.Start.App.Dispatcher.DispatchAsync(() => beforeWeStart.NotNowCommand.Execute(null));
-        var home = await WaitForPageAsync("HomePage", TimeSpan.FromSeconds(60));
-
-        Assert.IsType<Syrora.OneApp.Module.Startup.Core.ViewModels.HomeViewModel>(home.BindingContext);
-        Assert.Equal("20264711", container.Resolve<ISessionStateTracker>().CurrentState.SelectedHearingInstruments.Left.IdentificationData.SerialNumber);
+        for (var until = DateTime.UtcNow.AddSeconds(60); DateTime.UtcNow < until; await Task.Delay(100))
+            if ((Mopups.Services.MopupService.Instance.PopupStack.LastOrDefault() ?? await app.Start.CurrentPageAsync())?.BindingContext is T viewModel)
+                return viewModel;
+        throw new TimeoutException($"{typeof(T).Name} not shown (top page: {(await app.Start.CurrentPageAsync())?.GetType().Name})");
     }
 
-    /// <summary>Detects, selects and connects the instrument stand-in through the app's HAL pairing, unless it is paired already.</summary>
-    private static async Task PairTheInstrumentAsync(DryIoc.IContainer container)
+    /// <summary>The user taps the command of the page showing <typeparamref name="T"/> (on the main thread).</summary>
+    private async Task Tap<T>(Func<T, System.Windows.Input.ICommand> command) where T : class
     {
-        if (container.Resolve<ISessionStateTracker>().CurrentState.SelectedHearingInstruments.HasAnyHi)
-            return;
-        var pairing = container.Resolve<IPairingManager>();
-        var group = await pairing.DetectHearingInstrumentsAsync(CancellationToken.None).WaitAsync(TimeSpan.FromSeconds(30));
-        await pairing.SelectHearingInstrumentsAsync(group);
-        await pairing.ConnectHearingInstrumentsAsync(group, CancellationToken.None).WaitAsync(TimeSpan.FromSeconds(30));
+        var viewModel = await Shown<T>();
+        await app.Start.App.Dispatcher.DispatchAsync(() => command(viewModel).Execute(null));
     }
 
     private async Task<Page> WaitForPageAsync(string name, TimeSpan timeout)
@@ -225,14 +257,5 @@ public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
             await Task.Delay(100);
         Assert.Equal(name, page?.GetType().Name);
         return page;
-    }
-
-    private static int FreePort()
-    {
-        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 }

@@ -9,9 +9,7 @@ using Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices;
 using Syrora.OneApp.Lib.InternalFramework.Composition;
 using Syrora.OneApp.Lib.Networking;
 using Syrora.OneApp.Lib.Storage.Composition;
-using Syrora.OneApp.Lib.InternalFramework.Location;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.Location;
-using Syrora.OneApp.Lib.UI.Translations.Contracts;
 using Syrora.OneApp.Lib.User;
 using Syrora.OneApp.Lib.LogPoints.Composition;
 
@@ -44,12 +42,16 @@ internal sealed class AppHost : IDisposable
         NetworkingComposition.Configure(Container);
         UserComposition.Configure(Container);
         LogPointsComposition.Configure(Container);
-        // Lib.UI's localizer (036) reads the app's string resources, which were not shipped.
-        Container.RegisterInstance<ILocalizer>(new FixedLocalizer());
-        // The device country comes from the phone's telephony service (030, Android only).
-        Container.RegisterInstance<IDeviceCountryProvider>(new FixedDeviceCountry());
-        // The phone's device info is 030's Android implementation.
-        Container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceInfo>(new FixedDeviceInfo());
+        // Lib.UI (036) as the app composes it: its localizer reads the app's string resources.
+        Syrora.OneApp.Lib.UI.UiComposition.Configure(Container);
+        // The phone's country and device info: 030's Android classes (registered as its Android composition does) on the
+        // stand-in Android phone, set to English (UK).
+        Java.Util.Locale.Default = new Java.Util.Locale("en", "GB");
+        AndroidPlatformStandIn.AndroidPhone.Install(PhonePlatform.App.PackageName);
+        Container.Register<IDeviceCountryProvider, Syrora.OneApp.Lib.MobileDevice.Android.Location.DeviceCountryProviderAndroid>(Reuse.Singleton);
+        Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceInfo, Syrora.OneApp.Lib.MobileDevice.Android.DeviceInfoAndroid>();
+        Container.Register<Syrora.OneApp.Lib.MobileDevice.Android.Bluetooth.INativeServiceProvider, Syrora.OneApp.Lib.MobileDevice.Android.Bluetooth.NativeServiceProvider>();
+        Container.Register<Syrora.OneApp.Lib.MobileDevice.Android.IAppContextProvider, Syrora.OneApp.Lib.MobileDevice.Android.Background.ContextValue>();
     }
 
     public string Root { get; }
@@ -126,35 +128,4 @@ internal sealed class AppHost : IDisposable
           </appSettings>
         </configuration>
         """;
-
-    private sealed class FixedDeviceCountry : IDeviceCountryProvider
-    {
-        public CountryCode GetDeviceCountryCode() => new("GB");
-    }
-
-    private sealed class FixedDeviceInfo : Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceInfo
-    {
-        public Version OsVersion { get; } = new(14, 0);
-
-        public string DeviceModel => "Phone";
-
-        public string DeviceManufacturer => "Maker";
-
-        public string Bucket => "Active";
-
-        public Syrora.OneApp.Lib.MobileDevice.Contracts.Platform GetPlatform() => Syrora.OneApp.Lib.MobileDevice.Contracts.Platform.Android;
-
-        public string GetSecurityPatch() => "2026-01-01";
-
-        public Task<bool> CheckIfBackgroundRefreshIsEnabled() => Task.FromResult(true);
-    }
-
-    private sealed class FixedLocalizer : ILocalizer
-    {
-        public LanguageCode LocaleLanguageCode { get; } = new("en", "GB");
-
-        public LanguageCode UiLanguageCode { get; } = new("en", "GB");
-
-        public string GetString(string resourceIdentifier) => resourceIdentifier;
-    }
 }

@@ -31,11 +31,11 @@ internal sealed class HalHost : IDisposable
         HalWrapperComposition.Configure(container);
         container.RegisterInstance<IMediumService>(Models.Medium, IfAlreadyRegistered.Replace);
         container.RegisterInstance<IMediumDetection>(new WiredMediumDetection(), IfAlreadyRegistered.Replace);
-        container.RegisterInstance<ITransformationModelProvider>(Models, IfAlreadyRegistered.Replace);
-        container.RegisterInstance<IHiidModelProvider>(Models, IfAlreadyRegistered.Replace);
-        container.RegisterInstance<IRuntimeModelProvider>(Models, IfAlreadyRegistered.Replace);
-        container.RegisterInstance<IActionModelProvider>(Models, IfAlreadyRegistered.Replace);
-        container.RegisterInstance<IUtlServiceContractProvider>(Models, IfAlreadyRegistered.Replace);
+        container.RegisterInstance(Models.Get<ITransformationModelProvider>(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance(Models.Get<IHiidModelProvider>(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance(Models.Get<IRuntimeModelProvider>(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance(Models.Get<IActionModelProvider>(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance(Models.Get<IUtlServiceContractProvider>(), IfAlreadyRegistered.Replace);
         container.RegisterInstance(Models.Get<Syrora.MpConfig.IQueryHardwareAbstractionModel>(), IfAlreadyRegistered.Replace);
         // As the Android platform composition (068) does: the stored instrument settings in the app's data folder.
         var dataFolder = Directory.CreateTempSubdirectory("hal-app").FullName;

@@ -1,9 +1,5 @@
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
-using System.Reflection;
-using System.Runtime.ExceptionServices;
-using DryIoc;
-using Syrora.MpHal.MediumService;
 using Syrora.OneApp.Lib.Hal.Pairing.Contracts;
 using Syrora.OneApp.Lib.Hal.Session.Contracts;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
@@ -22,7 +18,8 @@ public class HalTimedMediumJobTests
     public async Task ReconnectWithDetectionFindsTheBondedInstrumentOnItsKnownPort()
     {
         using var host = new HalHost();
-        host.App.Container.RegisterInstance(TimedMedium.Wrap(host.Models.Medium), IfAlreadyRegistered.Replace);
+        // The phone's BLE medium gives a detection timeout of 20 s.
+        host.Models.Medium.DetectionTimeout = 20000;
         host.StartDatabase();
         host.Resolve<ISessionManager>().Initialize();
         var tracker = host.Resolve<ISessionStateTracker>();
@@ -38,40 +35,5 @@ public class HalTimedMediumJobTests
         var state = await tracker.FirstAsync(s => s.LeftConnectionStatus is ConnectedStatus).ToTask().WaitAsync(TimeSpan.FromSeconds(10));
 
         Assert.Equal(group.Left.Port, state.SelectedHearingInstruments.Left.Port);
-    }
-
-    /// <summary>
-    /// The wired medium stand-in with the detection timeout the phone's BLE medium properties give (20 s).
-    /// </summary>
-    public class TimedMedium : DispatchProxy
-    {
-        private IMediumService medium;
-
-        public static IMediumService Wrap(IMediumService medium)
-        {
-            var proxy = Create<IMediumService, TimedMedium>();
-            ((TimedMedium)(object)proxy).medium = medium;
-            return proxy;
-        }
-
-        protected override object Invoke(MethodInfo targetMethod, object[] args)
-        {
-            object result = null;
-            try
-            {
-                result = targetMethod.Invoke(medium, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-            }
-
-            return targetMethod.Name == nameof(IMediumService.GetMediumPropertiesAsync) && ((string[])args[1] is not { Length: > 0 } names || names.Contains("DetectionTimeout"))
-                ? WithDetectionTimeoutAsync((Task<IReadOnlyDictionary<string, MediumProperty>>)result)
-                : result;
-        }
-
-        private static async Task<IReadOnlyDictionary<string, MediumProperty>> WithDetectionTimeoutAsync(Task<IReadOnlyDictionary<string, MediumProperty>> properties) =>
-            new Dictionary<string, MediumProperty>(await properties) { ["DetectionTimeout"] = new MediumProperty("DetectionTimeout", typeof(int), 20000, false) };
     }
 }

@@ -133,23 +133,13 @@ public sealed class AccountJobTests
         Syrora.OneApp.Lib.UI.Core.UICoreComposition.Configure(host.Container);
         Syrora.OneApp.Lib.LogPoints.Composition.LogPointsComposition.Configure(host.Container);
         AuthenticationCoreComposition.Configure(host.Container);
-        host.Container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceInfo>(new PhoneDeviceInfo());
         host.Container.RegisterInstance<IAuthenticationManager>(signIn, IfAlreadyRegistered.Replace);
         host.Container.RegisterInstance<ITokenProvider>(signIn, IfAlreadyRegistered.Replace);
         host.Container.RegisterInstance<IGoBackToMyProfilePageNavigationAction>(new BackToProfile(host.Navigation));
         host.Container.RegisterInstance<IReplaceMyProfileSignedInPageWithMyProfilePageNavigationAction>(new BackToProfile(host.Navigation));
-        foreach (var service in NotRunningHere)
-            host.Container.RegisterInstance(service, AbsentService.Create(service));
+        // The phone's Bluetooth (the alert bar's interactions), a device stand-in.
+        PhoneBluetoothStandIn.PhoneBluetooth.Install(host.Container);
     }
-
-    /// <summary>Services of parts that do not run here: the Android platform (the alert bar's interactions).</summary>
-    private static readonly Type[] NotRunningHere =
-    {
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Services.ITurnOnBluetoothService),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Permission.IBluetoothPermissionSource),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings.IDeviceSettingsLauncher),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Shared.Bluetooth.IBluetoothAdapter),
-    };
 
     private static Task Run(ICommand command) =>
         ((ReactiveUI.ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit>)command).Execute().ToTask();

@@ -9,7 +9,6 @@ using Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices;
 using Syrora.OneApp.Lib.InternalFramework.Composition;
 using Syrora.OneApp.Lib.Networking;
 using Syrora.OneApp.Lib.Storage.Composition;
-using Syrora.OneApp.Lib.InternalFramework.Location;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.Location;
 using Syrora.OneApp.Lib.UI.Translations.Contracts;
 using Syrora.OneApp.Lib.User;
@@ -61,11 +60,32 @@ internal sealed class AppHost : IDisposable
             ReusableBlocksCoreComposition.Configure(Container);
             AboutTheAppCoreComposition.Configure(Container);
             Container.RegisterInstance<INavigationService>(Navigation);
-            // Without Lib.UI (036) composed: a localizer that answers the keys.
-            Container.RegisterInstance<ILocalizer>(new FixedLocalizer());
+            // Lib.UI's (036) localizer, registered as its UiComposition registers it (the app's string resources).
+            Container.Register<ILocalizer, Syrora.OneApp.Lib.UI.Translations.Localizer>();
         }
-        // The device country comes from the phone's telephony service (030, Android only).
-        Container.RegisterInstance<IDeviceCountryProvider>(new FixedDeviceCountry());
+        // The phone's platform services: the app's Android classes (030, 020, 032, 034, 036; registered as their Android compositions
+        // register them) on the stand-in Android phone, set to English (UK).
+        Java.Util.Locale.Default = new Java.Util.Locale("en", "GB");
+        AndroidPlatformStandIn.AndroidPhone.Install(PhonePlatform.App.PackageName);
+        Container.Register<IDeviceCountryProvider, Syrora.OneApp.Lib.MobileDevice.Android.Location.DeviceCountryProviderAndroid>(Reuse.Singleton);
+        Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceInfo, Syrora.OneApp.Lib.MobileDevice.Android.DeviceInfoAndroid>();
+        Container.Register<Syrora.OneApp.Lib.MobileDevice.Android.Bluetooth.INativeServiceProvider, Syrora.OneApp.Lib.MobileDevice.Android.Bluetooth.NativeServiceProvider>();
+        Container.Register<Syrora.OneApp.Lib.MobileDevice.Android.IAppContextProvider, Syrora.OneApp.Lib.MobileDevice.Android.Background.ContextValue>();
+        Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings.IDeviceSettingsLauncher, Syrora.OneApp.Lib.MobileDevice.Android.DeviceSettings.DeviceSettingsLauncher>();
+        Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceSettingsLauncher, Syrora.OneApp.Lib.MobileDevice.Android.DeviceSettingsLauncher>();
+        Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings.IDeviceCalendarSettings, Syrora.OneApp.Lib.MobileDevice.Android.DeviceSettings.AndroidDeviceCalendarSettings>();
+        Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Services.ILeAudioFeatureDetector, Syrora.OneApp.Lib.MobileDevice.Android.Bluetooth.Services.AndroidLeAudioFeatureDetector>();
+        Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.Watch.IAppleWatchSessionManager, Syrora.OneApp.Lib.MobileDevice.Android.Watch.AppleWatchInfoDroid>();
+        Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.Notifications.INotificationPermission, Syrora.OneApp.Lib.MobileDevice.Android.Notifications.NotificationPermissionAndroid>();
+        Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.IKeyboardTracker, Syrora.OneApp.Lib.MobileDevice.Android.EmptyKeyboardTracker>(Reuse.Singleton);
+        Container.Register<Syrora.OneApp.Lib.Diagnostics.Contracts.Firebase.Logger.IFirebaseLoggerConfigurator, Syrora.OneApp.Lib.Diagnostics.Firebase.Logger.FirebaseLoggerConfigurator>();
+        Container.Register<Syrora.OneApp.Lib.Diagnostics.Contracts.Firebase.Crashlytics.ICrashlyticsWrapper, Syrora.OneApp.Lib.Diagnostics.Firebase.Crashlytics.CrashlyticsWrapper>();
+        Container.Register<Syrora.OneApp.Lib.Networking.Contracts.ExternalLinks.WebLink.IApplicationStoreLinkFacade, Syrora.OneApp.Lib.Networking.ExternalLinks.WebLink.ApplicationStoreLinkFacade>(Reuse.Singleton);
+        // 036's notification service on the phone's notification manager (with the app context; the deep-link keys it uses come
+        // with 030's MobileDeviceComposition, which the tests that show notifications compose).
+        Container.RegisterDelegate(r => r.Resolve<Syrora.OneApp.Lib.MobileDevice.Android.IAppContextProvider>().AppContext);
+        Container.Register<Syrora.OneApp.Lib.UI.Core.Notifications.ILocalNotificationService, Syrora.OneApp.Lib.UI.Notifications.LocalNotificationService>(Reuse.Singleton);
+        Container.Register<Syrora.OneApp.Lib.Storage.Contracts.Migration.ILegacyDataManager, Syrora.OneApp.Lib.Storage.Migration.LegacySecureStorage.LegacyDataManager>();
     }
 
     public string Root { get; }
@@ -79,6 +99,18 @@ internal sealed class AppHost : IDisposable
     public Container Container { get; }
 
     public T Resolve<T>() => Container.Resolve<T>();
+
+    /// <summary>
+    /// Lib.UI's (036) app lifetime events and screen-change tracker, as its UI composition registers them (the tracker's
+    /// class is internal to 036's navigation; the modules' pairing and update flows log screens through it).
+    /// </summary>
+    public void RegisterLifetimeAndScreenTracking()
+    {
+        Container.Register<Syrora.OneApp.Lib.UI.AppLifetime.AppLifetimeEventsSender>(Reuse.Singleton);
+        Container.RegisterMapping<Syrora.OneApp.Lib.UI.Core.Services.IAppLifetimeEventsSource, Syrora.OneApp.Lib.UI.AppLifetime.AppLifetimeEventsSender>();
+        Container.Register(typeof(IScreenChangeTracker), typeof(Syrora.OneApp.Lib.UI.UiComposition).Assembly
+            .GetType("Syrora.OneApp.Lib.UI.Navigation.ScreenChange.ScreenChangeTracker", true), Reuse.Singleton);
+    }
 
     /// <summary>Runs the app start services as the app does, in their order.</summary>
     public void StartServices()
@@ -107,6 +139,8 @@ internal sealed class AppHost : IDisposable
           <appSettings>
             <add key="AppInfo_ApplicationType" value="OneApp" />
             <add key="AppInfo_Brand" value="TestBrand" />
+            <add key="HAL_ApplicationHiidReleaseType" value="Final" />
+            <add key="HAL_SupportedHearingInstruments" value="2" />
             <add key="Version_Major" value="1" />
             <add key="Version_Minor" value="2" />
             <add key="Version_Patch" value="3" />
@@ -138,6 +172,11 @@ internal sealed class AppHost : IDisposable
             <add key="ConsentDefinitionVersion_AnonymousData" value="1.0" />
             <add key="InAppNotifications_CapabilityName" value="InAppNotifications" />
             <add key="InAppNotifications_CapabilityVersion" value="1.0" />
+            <add key="Pcs_CapabilityName" value="Pcs" />
+            <add key="Pcs_CapabilityVersion" value="1.0" />
+            <add key="Pcs_ClientId" value="OneApp" />
+            <add key="Pcs_ConfigurationVersion" value="1" />
+            <add key="Pcs_UseDevelopmentConfiguration" value="false" />
             <add key="Wfu_EswCapabilityName" value="Wfu" />
             <add key="Wfu_EswCapabilityVersion" value="1.0" />
             <add key="Wfu_UpdateType" value="Standard" />
@@ -174,18 +213,4 @@ internal sealed class AppHost : IDisposable
           </appSettings>
         </configuration>
         """;
-
-    private sealed class FixedDeviceCountry : IDeviceCountryProvider
-    {
-        public CountryCode GetDeviceCountryCode() => new("GB");
-    }
-
-    private sealed class FixedLocalizer : ILocalizer
-    {
-        public LanguageCode LocaleLanguageCode { get; } = new("en", "GB");
-
-        public LanguageCode UiLanguageCode { get; } = new("en", "GB");
-
-        public string GetString(string resourceIdentifier) => resourceIdentifier;
-    }
 }

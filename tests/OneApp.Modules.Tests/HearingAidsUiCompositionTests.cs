@@ -14,48 +14,33 @@ namespace OneApp.Modules.Tests;
 public sealed class HearingAidsUiCompositionTests
 {
     /// <summary>
-    /// Services only parts that cannot run here give (the HAL wrapper's pairing, program and tap control managers, the
-    /// Android platform), the pairing, troubleshooting and firmware update modules' facades (the reusable blocks' popups are composed), and the hearing aids / remote control analytics loggers (no
-    /// implementation in the log points part yet): absent services.
+    /// The phone's location (030's is Android platform code that does not build here): an absent service. The HAL wrapper (026) runs over the instrument stand-in; the pairing, troubleshooting and
+    /// firmware update modules are composed.
     /// </summary>
     private static readonly Type[] NotBuildableHere =
     {
-        typeof(Syrora.OneApp.Lib.Hal.Pairing.Contracts.IPairingManager),
-        typeof(Syrora.OneApp.Lib.Hal.Pairing.Contracts.IReconnectionManager),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery.IBatteryLevelsTracker),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery.IBatteryTimeTracker),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume.IVolumePersistencyManager),
-        typeof(Syrora.OneApp.Lib.Hal.Session.Contracts.ISessionManager),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.UserInterfaceConfiguration.IUserInterfaceControlManager),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program.IProgramManager),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Services.ILeAudioFeatureDetector),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Shared.Bluetooth.IBluetoothAdapter),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Permission.IBluetoothPermissionSource),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Services.ITurnOnBluetoothService),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings.IDeviceSettingsLauncher),
         typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationInfo),
-        typeof(Syrora.OneApp.Lib.UI.Core.Notifications.ILocalNotificationService),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Notifications.INotificationPermission),
-        typeof(Syrora.OneApp.Module.Contracts.PairingFlow.IPairingFlowFacade),
-        typeof(Syrora.OneApp.Module.Contracts.Troubleshooting.ITroubleshootingFacade),
-        typeof(Syrora.OneApp.Module.Contracts.Wfu.IWfuFacade),
     };
 
     [Fact]
-    public void HearingAidsUiCompositionRegistersViewModelsThatResolveFromTheContainer()
+    public async Task HearingAidsUiCompositionRegistersViewModelsThatResolveFromTheContainer()
     {
         using var host = new AppHost(withModuleUi: true);
-        var session = new InstrumentSession(new Instrument(Side.Left, "port-L", new Identification("SN-100", 5, 21), new Firmware(new Version(3, 1))));
+        var aids = new HearingAidsOnThePhone(host);
+        _ = new HearingInstrument.StandIn.HearingInstrumentRemoteControl(aids.Device, new Dictionary<int, (byte, string, bool, bool)> { [0] = (1, "General", false, true) },
+            mainRange: (0, 20), streamingRange: (-6, 6), tinnitusRange: (-10, 0));
         Syrora.OneApp.Lib.UI.UiComposition.Configure(host.Container);
-        Syrora.OneApp.Lib.MobileDevice.MobileDeviceComposition.Configure(host.Container);
-        Syrora.OneApp.Lib.LogPoints.Composition.LogPointsComposition.Configure(host.Container);
         Syrora.OneApp.Module.ReusableBlocks.Core.ReusableBlocksCoreComposition.Configure(host.Container);
         HearingAidsComposition.Configure(host.Container);
-        host.Container.RegisterInstance<ISessionStateTracker>(session);
-        host.Container.RegisterInstance<IHiChangeDetector>(session);
-        host.Container.RegisterInstance<IDeviceInfo>(new PhoneDeviceInfo());
+        // The modules the hearing aids pages start: firmware update, pairing and troubleshooting.
+        Syrora.OneApp.Module.WFU.Core.Composition.WfuCoreComposition.Configure(host.Container);
+        Syrora.OneApp.Module.PairingFlow.Core.PairingFlowCoreComposition.Configure(host.Container);
+        Syrora.OneApp.Module.Troubleshooting.Core.TroubleshootingCoreComposition.Configure(host.Container);
         foreach (var service in NotBuildableHere)
-            host.Container.RegisterInstance(service, AbsentService.Create(service));
+            host.Container.RegisterInstance(service, AbsentService.Create(service), IfAlreadyRegistered.Replace);
+        // The aid is paired and activated: the tap control page leaves at once when no aid is.
+        host.StartServices();
+        await aids.PairAndActivateAsync();
 
         var mappings = (ConcurrentDictionary<Type, Type>)typeof(RegistratorViewExtensions)
             .GetField("ViewViewModelMappings", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;

@@ -26,10 +26,8 @@ public sealed class InAppNotificationsJobTests
         var id = Guid.NewGuid();
         messageService.Publish(Message(id, "Spring offer", DateTime.UtcNow.AddDays(7)), Message(Guid.NewGuid(), "Old offer", DateTime.UtcNow.AddDays(-1)));
         InAppNotificationsCoreComposition.Configure(host.Container);
-        host.Container.RegisterInstance<ISessionStateTracker>(new InstrumentSession());
-        host.Container.RegisterInstance<IDeviceInfo>(new PhoneDeviceInfo());
-        foreach (var service in NotRunningHere)
-            host.Container.RegisterInstance(service, AbsentService.Create(service));
+        // The HAL wrapper (026) over the instrument stand-in (no aid paired).
+        _ = new HearingAidsOnThePhone(host);
         host.StartServices();
 
         await host.Resolve<IInAppNotificationsFacade>().Start();
@@ -45,13 +43,6 @@ public sealed class InAppNotificationsJobTests
         Assert.Equal(2, messageService.Queries.Count);
         Assert.Contains("brand=", messageService.Queries.First());
     }
-
-    /// <summary>Services of parts that do not run here: the watch session and the HAL program manager.</summary>
-    private static readonly Type[] NotRunningHere =
-    {
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Watch.IAppleWatchSessionManager),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program.IProgramManager),
-    };
 
     private static JsonObject Message(Guid id, string title, DateTime expiry) => new()
     {

@@ -14,12 +14,6 @@ namespace OneApp.Modules.Tests;
 public sealed class ModuleCompositionTests
 {
     /// <summary>
-    /// Services only parts that cannot run here register: the HAL wrapper (026, not built), the Android platform
-    /// services (Firebase, Bluetooth, location, settings, store link, legacy storage, notifications, watch session), the troubleshooting and hearing fitness modules (058, 046, not built), the
-    /// remote control and hearing aids analytics loggers (no implementation in the log points part yet).
-    /// They are given as absent services (no instrument, no platform events).
-    /// </summary>
-    /// <summary>
     /// Screens of the firmware update flow that read the running flow's update data when they are created (the flow
     /// navigates to them only once it has it).
     /// </summary>
@@ -43,46 +37,21 @@ public sealed class ModuleCompositionTests
         typeof(Syrora.OneApp.Module.Authentication.Core.Flows.SendEmail.ViewModels.SendEmailViewModel),
     };
 
+    /// <summary>
+    /// Services only the Android platform registers (location): absent services.
+    /// </summary>
     private static readonly Type[] NotBuildableHere =
     {
-        typeof(Syrora.OneApp.Lib.Hal.Pairing.Contracts.IPairingManager),
-        typeof(Syrora.OneApp.Lib.Hal.Pairing.Contracts.IReconnectionManager),
-        typeof(Syrora.OneApp.Lib.Hal.Pcs.Contracts.IReleasePackageInstaller),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery.IBatteryLevelsTracker),
-        typeof(Syrora.OneApp.Lib.Hal.Session.Contracts.ISessionManager),
-        typeof(Syrora.OneApp.Lib.Hal.Wfu.Contracts.IFittingDataBackupRepository),
-        typeof(Syrora.OneApp.Lib.Hal.Wfu.Contracts.IWfuManager),
-        typeof(Syrora.OneApp.Lib.Hal.Pairing.Contracts.HiValidation.IHearingInstrumentGenerationValidator),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume.IVolumePersistencyManager),
-        typeof(Syrora.OneApp.Lib.Hal.Pairing.Contracts.HiValidation.IHearingInstrumentBrandValidator),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Notifications.INotificationPermission),
-        typeof(Syrora.OneApp.Lib.UI.Core.Notifications.ILocalNotificationService),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Services.ILeAudioFeatureDetector),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.UserInterfaceConfiguration.IUserInterfaceControlManager),
-        typeof(Syrora.OneApp.Lib.Hal.Pcs.Contracts.IHiidPackageInstaller),
-        typeof(Syrora.OneApp.Lib.Storage.Contracts.Migration.ILegacyDataManager),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Shared.Bluetooth.IBluetoothAdapter),
-        typeof(Syrora.OneApp.Lib.Diagnostics.Contracts.Firebase.Logger.IFirebaseLoggerConfigurator),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Permission.IBluetoothPermissionSource),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Services.ITurnOnBluetoothService),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings.IDeviceSettingsLauncher),
         typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationInfo),
-        typeof(Syrora.OneApp.Lib.Networking.Contracts.ExternalLinks.WebLink.IApplicationStoreLinkFacade),
-        typeof(Syrora.OneApp.Module.Contracts.Troubleshooting.ITroubleshootingFacade),
-        typeof(Syrora.OneApp.Module.Contracts.HearingFitness.IHearingFitnessFacade),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Watch.IAppleWatchSessionManager),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program.IProgramManager),
     };
 
     [Fact]
     public void ModuleUiCompositionsRegisterViewModelsThatResolveFromTheContainer()
     {
         using var host = new AppHost(withModuleUi: true);
-        var instrument = new Instrument(Side.Left, "port-L", new Identification("SN-100", 5, 21), new Firmware(new Version(3, 1)));
-        var session = new InstrumentSession(instrument);
+        // The phone's services, its Bluetooth and the HAL wrapper over the instrument stand-in, as the app composes them.
+        _ = new HearingAidsOnThePhone(host);
         Syrora.OneApp.Lib.UI.UiComposition.Configure(host.Container);
-        Syrora.OneApp.Lib.MobileDevice.MobileDeviceComposition.Configure(host.Container);
-        Syrora.OneApp.Lib.LogPoints.Composition.LogPointsComposition.Configure(host.Container);
         Syrora.OneApp.Module.Startup.UI.StartupComposition.Configure(host.Container);
         Syrora.OneApp.Module.AboutTheApp.UI.AboutTheAppComposition.Configure(host.Container);
         Syrora.OneApp.Module.ReusableBlocks.UI.ReusableBlocksComposition.Configure(host.Container);
@@ -92,11 +61,10 @@ public sealed class ModuleCompositionTests
         Syrora.OneApp.Module.Authentication.UI.AuthenticationComposition.Configure(host.Container);
         // The hearing aids UI (045) is not built: its core registers the facade the other modules start.
         Syrora.OneApp.Module.HearingAids.Core.HearingAidsCoreComposition.Configure(host.Container);
-        host.Container.RegisterInstance<ISessionStateTracker>(session);
-        host.Container.RegisterInstance<IHiChangeDetector>(session);
-        host.Container.RegisterInstance<IDeviceInfo>(new PhoneDeviceInfo());
+        Syrora.OneApp.Module.Troubleshooting.Core.TroubleshootingCoreComposition.Configure(host.Container);
+        Syrora.OneApp.Module.HearingFitness.Core.HearingFitnessCoreComposition.Configure(host.Container);
         foreach (var service in NotBuildableHere)
-            host.Container.RegisterInstance(service, AbsentService.Create(service));
+            host.Container.RegisterInstance(service, AbsentService.Create(service), IfAlreadyRegistered.Replace);
 
         var viewModels = ((ConcurrentDictionary<Type, Type>)typeof(RegistratorViewExtensions)
             .GetField("ViewViewModelMappings", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Keys;

@@ -18,6 +18,8 @@ using Syrora.OneApp.Module.PairingFlow.Core.Flow.AndroidFlow;
 using Syrora.OneApp.Module.PairingFlow.Core.Flow.Context;
 using Syrora.OneApp.Module.PairingFlow.Core.Flow.SharedFlow;
 
+using OneApp.Libs.Tests;
+
 namespace OneApp.Modules.Tests;
 
 public sealed class PairingJobTests
@@ -26,23 +28,16 @@ public sealed class PairingJobTests
     public async Task NewHearingAidsAreDetectedConfirmedAndConnectedThroughThePairingFlow()
     {
         using var host = new AppHost();
-        var left = new Instrument(Side.Left, "port-L", new Identification("SN-L", 5, 21), new Firmware(new Version(3, 1)));
-        var right = new Instrument(Side.Right, "port-R", new Identification("SN-R", 5, 21), new Firmware(new Version(3, 1)));
-        var session = new InstrumentSession();
-        var device = new PairingDevice(session, new InstrumentsGroup(left, right));
+        var aids = new HearingAidsOnThePhone(host);
+        _ = new HearingInstrument.StandIn.HearingInstrumentRemoteControl(aids.Device, new Dictionary<int, (byte, string, bool, bool)> { [0] = (1, "General", false, true) },
+            mainRange: (0, 20), streamingRange: (-6, 6), tinnitusRange: (-10, 0));
         PairingFlowCoreComposition.Configure(host.Container);
-        Syrora.OneApp.Lib.LogPoints.Composition.LogPointsComposition.Configure(host.Container);
-        host.Container.RegisterInstance<ISessionStateTracker>(session);
-        host.Container.RegisterInstance<IHiChangeDetector>(session);
-        host.Container.RegisterInstance<IPairingManager>(device);
-        host.Container.RegisterInstance<ISessionManager>(device);
-        host.Container.RegisterInstance<IHearingInstrumentGenerationValidator>(device);
-        host.Container.RegisterInstance<IHearingInstrumentBrandValidator>(device);
-        host.Container.RegisterInstance<IDeviceInfo>(new PhoneDeviceInfo());
+        // The pairing flow's routing leads to troubleshooting (not taken here).
+        Syrora.OneApp.Module.Troubleshooting.Core.TroubleshootingCoreComposition.Configure(host.Container);
         host.Container.RegisterInstance<ILocationInfo>(new PhoneLocation());
-        foreach (var service in NotRunningHere)
-            host.Container.RegisterInstance(service, AbsentService.Create(service));
+        host.RegisterLifetimeAndScreenTracking();
         host.StartServices();
+        await aids.StartSessionAsync();
         var finished = false;
 
         await host.Resolve<IPairingFlowFacade>().Start(new PairingFlowCallbacks(() =>
@@ -53,35 +48,22 @@ public sealed class PairingJobTests
         await Run(Current<PairWithHearingAidsViewModel>(host).PairNowCommand);
         await Run(Current<CheckTheBatteriesViewModel>(host).OnUnderstandCommand);
         await Run(Current<RestartHearingAidsViewModel>(host).GoNextCommand);
+        // One aid is next to the phone: the flow tells its companion was not found; the user continues with the one.
+        var alone = await Eventually(() => host.Navigation.Current as CompanionNotFoundViewModel);
+        Assert.True(alone.IsOnlyLeftHiDetected);
+        await Run(alone.ContinueCommand);
         var confirm = await Eventually(() => host.Navigation.Current as ConfirmHearingAidsViewModel);
         await Run(confirm.OnAgreeCommand);
         var connecting = await Eventually(() => host.Navigation.Current as ConnectingToHearingAidsViewModel);
-        await Eventually(() => connecting.PairingResult == PairingResult.Success ? connecting : null);
+        await Eventually(() => connecting.PairingResult == PairingResult.OnlyLeftSuccess ? connecting : null);
         await Run(connecting.ContinueCommand);
 
         Assert.True(finished);
-        Assert.Same(left, device.Selected!.Left);
-        Assert.Same(right, device.Selected.Right);
-        Assert.True(session.CurrentState.AllInstrumentsActivated());
+        // As the flow ends the session goes interactive: the remote control activates the aid.
+        var state = await host.Resolve<ISessionStateTracker>().FirstAsync(s => s.LeftConnectionStatus is ActivatedStatus).ToTask().WaitAsync(TimeSpan.FromSeconds(30));
+        Assert.Equal((HalInstrumentModel.GapDeviceName, "20264711"), (state.SelectedHearingInstruments.Left.Name, state.SelectedHearingInstruments.Left.IdentificationData.SerialNumber));
+        Assert.True(await aids.Models.Medium.IsInstrumentBondedAsync(null, state.SelectedHearingInstruments.Left.Port));
     }
-
-    /// <summary>
-    /// Services of parts that do not run here: HAL wrapper, Android platform, troubleshooting module, the running MAUI
-    /// app (screen changes, lifetime events).
-    /// </summary>
-    private static readonly Type[] NotRunningHere =
-    {
-        typeof(IReconnectionManager),
-        typeof(Syrora.OneApp.Lib.Hal.Pairing.Contracts.HiConnection.IConnectionMonitor),
-        typeof(Syrora.OneApp.Lib.Hal.Pcs.Contracts.IHiidPackageInstaller),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Shared.Bluetooth.IBluetoothAdapter),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Permission.IBluetoothPermissionSource),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Services.ITurnOnBluetoothService),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings.IDeviceSettingsLauncher),
-        typeof(Syrora.OneApp.Lib.UI.Core.Navigation.IScreenChangeTracker),
-        typeof(Syrora.OneApp.Lib.UI.Core.Services.IAppLifetimeEventsSource),
-        typeof(Syrora.OneApp.Module.Contracts.Troubleshooting.ITroubleshootingFacade),
-    };
 
     private static T Current<T>(AppHost host) => Assert.IsType<T>(host.Navigation.Current);
 

@@ -3,6 +3,7 @@ using System.Reactive.Linq;
 using System.Reflection;
 using System.Windows.Input;
 using DryIoc;
+using DryIoc.Microsoft.DependencyInjection;
 using Galmeria.RemoteAssistance.CloudSession;
 using Galmeria.RemoteAssistance.CloudSessionInterface;
 using Galmeria.RemoteAssistance.CloudTransport;
@@ -35,31 +36,15 @@ public sealed class RemoteAssistanceJobTests
     private const string User = "wearer@example.invalid";
 
     /// <summary>
-    /// Services of parts that cannot run here: the HAL session and its hearing aids' services (026 needs an instrument
-    /// connection), the phone's camera, microphone, battery, notifications and store link (030/036, Android only), the
-    /// remote assistance analytics logger (no implementation in 028) and the modules' entry points. Given as absent
-    /// services (no instrument, no events).
+    /// Services of parts that cannot run here: the phone's camera, microphone, battery (030, Android only) and
+    /// notifications (036's need 030's deep-link keys, not composed here). Given as absent services (no events).
     /// </summary>
     private static readonly Type[] NotBuildableHere =
     {
-        typeof(ISessionManager),
-        typeof(Syrora.OneApp.Lib.Hal.Wrapper.Session.Infrastructure.Setup.IHalSessionConfiguration),
-        typeof(Syrora.OneApp.Lib.Hal.Pairing.Contracts.HiConnection.IConnectionMonitor),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery.IBatteryLevelsTracker),
         typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Battery.IBatteryInfo),
         typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.AudioVideo.ICameraInfo),
         typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.AudioVideo.IMicrophoneInfo),
         typeof(Syrora.OneApp.Lib.UI.Core.Notifications.ILocalNotificationService),
-        typeof(Syrora.OneApp.Lib.UI.Core.Services.IAppLifetimeEventsSource),
-        typeof(Syrora.OneApp.Lib.Networking.Contracts.ExternalLinks.WebLink.IApplicationStoreLinkFacade),
-        typeof(Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteAssistance.IRemoteAssistanceEventLogger),
-        typeof(Syrora.OneApp.Lib.LogPoints.Contracts.IPrivacyNoticeEventLogger),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteAssistance.Contracts.Recovery.IFittingRecoveryManager),
-        typeof(Syrora.OneApp.Module.Contracts.PairingFlow.IPairingFlowFacade),
-        typeof(Syrora.OneApp.Module.Contracts.Authentication.ISignInFacade),
-        typeof(Syrora.OneApp.Module.Contracts.Authentication.ISignUpFacade),
-        typeof(Syrora.OneApp.Module.Contracts.Troubleshooting.ITroubleshootingFacade),
-        typeof(Syrora.OneApp.Lib.UI.Core.ViewModels.AlertBar.IAlertBarViewModelBuilder),
     };
 
     [Fact]
@@ -159,13 +144,20 @@ public sealed class RemoteAssistanceJobTests
             "{\"cloud_url\":\"http://127.0.0.1:1/hub\",\"geodistribution_service_uri\":\"http://127.0.0.1:1/geo\"}");
 
         RemoteAssistanceComposition.Configure(host.Container);
-        Syrora.OneApp.Lib.Hal.Wrapper.RemoteAssistance.Composition.Register(host.Container);
-        host.Container.RegisterInstance<IHalVersionsProvider>(new ShippedHalVersions());
+        // The HAL wrapper (026) as the app composes it (155): MpHal's version provider, the package installer, the
+        // session and its hearing aids' services, over the instrument stand-in (no aid paired).
+        _ = new HearingAidsOnThePhone(host);
         host.Container.RegisterMany<RemoteAssistanceCloudSessionImplementation>(Reuse.Singleton);
         VideoStandIn.Register(host.Container);
-        host.Container.RegisterInstance<ISessionStateTracker>(new InstrumentSession());
         host.Container.RegisterInstance<ITokenProvider>(new SignedInWearer(), IfAlreadyRegistered.Replace);
-        host.Container.RegisterInstance<IReleasePackageInstaller>(new InstalledReleasePackages());
+        // The modules the remote assistance pages start (pairing, troubleshooting, sign-in/up), the alert bar (037), the
+        // app's lifetime events and screen-change tracker (036), as their compositions register them.
+        host.RegisterLifetimeAndScreenTracking();
+        Syrora.OneApp.Lib.UI.Core.UICoreComposition.Configure(host.Container);
+        Syrora.OneApp.Module.PairingFlow.Core.PairingFlowCoreComposition.Configure(host.Container);
+        host.Container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationInfo>(new PhoneLocation());
+        Syrora.OneApp.Module.Troubleshooting.Core.TroubleshootingCoreComposition.Configure(host.Container);
+        Syrora.OneApp.Module.Authentication.Core.AuthenticationCoreComposition.Configure(host.Container);
         foreach (var service in NotBuildableHere)
             host.Container.RegisterInstance(service, AbsentService.Create(service), IfAlreadyRegistered.Replace);
     }
@@ -256,16 +248,6 @@ public sealed class RemoteAssistanceJobTests
         public bool IsInfoEnabled => false;
     }
 
-    /// <summary>
-    /// The HAL's remoting versions as a release carries them (this build stamps no assembly versions, from which the
-    /// HAL reads its own).
-    /// </summary>
-    private sealed class ShippedHalVersions : IHalVersionsProvider
-    {
-        public Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes.HalRemotingVersions GetVersions(Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes.Participant current) =>
-            new() { CurrentVersion = new Version(8, 0), MinimumSupportedRemoteVersion = new Version(6, 0) };
-    }
-
     /// <summary>The wearer is signed in (the sign-in service, B2C, is not reachable here).</summary>
     private sealed class SignedInWearer : ITokenProvider
     {
@@ -286,11 +268,5 @@ public sealed class RemoteAssistanceJobTests
         public LoggedUser GetLoggedUserDetails(AuthToken authToken) => _user;
 
         public Task RefreshAccessTokenSilently() => Task.CompletedTask;
-    }
-
-    /// <summary>The hearing aids' fitting packages are on the phone (the package service runs in the HAL wrapper).</summary>
-    private sealed class InstalledReleasePackages : IReleasePackageInstaller
-    {
-        public Task<bool> EnsureReleasePackageInstalled(IHearingInstrument hearingInstrument) => Task.FromResult(true);
     }
 }

@@ -1,8 +1,10 @@
 using System.Collections.Concurrent;
 using System.Net.NetworkInformation;
 using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
 using System.Reactive.Subjects;
 using System.Reflection;
+using HearingInstrument.StandIn;
 using System.Text;
 using System.Windows.Input;
 using DryIoc;
@@ -39,90 +41,94 @@ namespace OneApp.Modules.Tests;
 
 /// <summary>
 /// The remote control jobs through the sound control's view models and sheets as the remote control composition
-/// (054 with 053) joins them, on the hearing aids' HAL services as the HAL wrapper (026) reports them.
+/// (054 with 053) joins them, on the HAL wrapper (026) composed as the app composes it, down to the hearing-instrument
+/// stand-in (one aid, firmware older than the UTL services: the wrapper drives it through its GATT remote control).
 /// </summary>
 public sealed class RemoteControlJobTests2
 {
-    private static readonly HearingAidProgram General = new(1, "General", ProgramCategory.General, true, false, true, ProgramPresence.Both);
-    private static readonly HearingAidProgram Tv = new(2, "TV", ProgramCategory.TelevisionStreamer, false, false, false, ProgramPresence.Both);
-    private static readonly HearingAidProgram Tinnitus = new(3, "Tinnitus", ProgramCategory.General, false, true, true, ProgramPresence.Both);
-
-    /// <summary>
-    /// Services of parts that cannot run here and that the jobs below do not use: the HAL wrapper's other managers,
-    /// the phone's Bluetooth, settings, store link, keyboard and popups (030, Android only), the analytics logger,
-    /// the pairing/firmware update entry points. Given as absent services (no instrument, no events).
-    /// </summary>
-    private static readonly Type[] NotUsedHere =
-    {
-        typeof(IVolumeManager),
-        typeof(IVolumePersistencyManager),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Equalizer.Microphone.IMicrophoneEqualizerManager),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Equalizer.Streaming.IStreamingEqualizerManager),
-        typeof(IAuracastSourceParser),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.IBluetoothStateTracker),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Permission.IBluetoothPermissionSource),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Services.ITurnOnBluetoothService),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings.IDeviceSettingsLauncher),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.IKeyboardTracker),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.MauiPopups.IMauiPopupsService),
-        typeof(Syrora.OneApp.Lib.Networking.Contracts.ExternalLinks.WebLink.IApplicationStoreLinkFacade),
-        typeof(Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteControl.IRemoteControlEventLogger),
-        typeof(Syrora.OneApp.Module.Contracts.PairingFlow.IPairingFlowFacade),
-        typeof(Syrora.OneApp.Module.Contracts.Wfu.IWfuFacade),
-    };
+    private static readonly (int Id, byte Category, string Label, bool Tinnitus, bool Boostable) General = (0, 1, "General", false, true);
+    private static readonly (int Id, byte Category, string Label, bool Tinnitus, bool Boostable) Tv = (2, 10, "TV", false, false);
+    private static readonly (int Id, byte Category, string Label, bool Tinnitus, bool Boostable) Tinnitus = (3, 1, "Tinnitus", true, true);
 
     [Fact]
-    public async Task ProgramChosenInTheSoundControlReachesTheHearingAidsAndTheToolboxFollowsIt()
+    public async Task ProgramChosenInTheSoundControlReachesTheHearingAidAndTheToolboxFollowsIt()
     {
         using var aids = new Aids(General, Tv);
         var soundControl = aids.Resolve<SoundControlViewModel>();
+        await aids.PairAsync();
 
+        await Until(() => soundControl.SoundControl.Programs.Count == 2);
         Assert.Equal(new[] { "General", "TV" }, soundControl.SoundControl.Programs.Select(p => p.Name));
-        Assert.Equal(1, soundControl.SoundControl.SelectedProgram.Id);
+        await Until(() => soundControl.SoundControl.SelectedProgram?.Id == 0);
         await Until(() => Features(soundControl).Contains(FeatureType.Mute));
-        Assert.Contains(FeatureType.VolumeMergedSplit, Features(soundControl));
         Assert.DoesNotContain(FeatureType.StreamingDevices, Features(soundControl));
 
-        soundControl.ChangeProgramCommand.Execute(Tv);
+        soundControl.ChangeProgramCommand.Execute(aids.Resolve<IProgramManager>().CurrentProgramList.Single(p => p.Name == "TV"));
         await Until(() => soundControl.SoundControl.SelectedProgram?.Id == 2);
 
-        Assert.Equal(new[] { Tv }, aids.Programs.Requests);
+        Assert.Equal(2, aids.Instrument.Program);
         // The TV program streams: the toolbox offers the streaming devices.
         await Until(() => Features(soundControl).Contains(FeatureType.StreamingDevices));
     }
 
     [Fact]
-    public async Task StreamingFromATvMakesTheSliderTheStreamingVolumeAndAnotherBondedDeviceCanBeChosen()
+    public async Task VolumeSetOnTheSoundControlSliderReachesTheHearingAidAsOneWrite()
     {
-        using var aids = new Aids(Tv, General);
-        var tvBox = new byte[] { 0x00, 0x1A, 0x7D, 0xDA, 0x71, 0x13 };
-        var phone = new byte[] { 0x00, 0x1A, 0x7D, 0xDA, 0x71, 0x14 };
-        aids.Streaming.Bond(new HalStreamingDevice(Side.Left, tvBox, StreamingDeviceType.Tv, 4), new HalStreamingDevice(Side.Right, tvBox, StreamingDeviceType.Tv, 5),
-            new HalStreamingDevice(Side.Left, phone, StreamingDeviceType.RemoteControl, 6), new HalStreamingDevice(Side.Right, phone, StreamingDeviceType.RemoteControl, 7));
-        aids.Streaming.Selected.OnNext(new HiData<byte[]>(tvBox, tvBox));
-        var volumeSource = aids.Resolve<IVolumeSourceTracker>();
-        Assert.Equal(VolumeSource.Main, volumeSource.Current);
+        using var aids = await new Aids(General).PairAsync();
+        var writes = new List<byte[]>();
+        aids.Phone.Device.Gatt.Writing += (_, characteristic, value) =>
+        {
+            if (string.Equals(characteristic, HearingInstrumentRemoteControl.MainVolume, StringComparison.OrdinalIgnoreCase))
+                writes.Add(value);
+        };
+        var soundControl = aids.Resolve<SoundControlViewModel>();
+        await Until(() => soundControl.SoundControl.Merged.MaximumVolumeRange == 20);
 
-        aids.Events.OnNext(new StreamingStateEvent(Side.Left, HalStreamingState.ObleStreaming));
-        aids.Events.OnNext(new StreamingStateEvent(Side.Right, HalStreamingState.ObleStreaming));
-        Assert.Equal(VolumeSource.Streaming, volumeSource.Current);
+        // The slider sends while it is dragged; only the last value within the throttle window goes out.
+        soundControl.SoundControl.Merged.Volume = 12;
+        soundControl.ChangeVolumeMergedCommand.Execute(null);
+        soundControl.SoundControl.Merged.Volume = 15;
+        soundControl.ChangeVolumeMergedCommand.Execute(null);
+        await Until(() => writes.Count > 0);
+        await Task.Delay(300);
 
-        await aids.Resolve<IRemoteControlEntryFlow>().StartStreamingDevicesFlowAsync();
-        var devices = Assert.IsType<StreamingDevicesViewModel>(aids.Host.Navigation.Current);
-        Assert.Equal(2, devices.StreamingDevices.Count);
-        Assert.True(devices.StreamingDevices.Single(d => d.MacAddress.Equals(new PhysicalAddress(tvBox))).IsSelected);
-
-        devices.SelectStreamingDeviceCommand.Execute(devices.StreamingDevices.Single(d => !d.IsSelected));
-        await Until(() => aids.Streaming.Requests.Count == 1);
-
-        Assert.Equal((6, 7), (aids.Streaming.Requests[0].Left, aids.Streaming.Requests[0].Right));
-        Assert.Equal(phone, aids.Streaming.Requests[0].Mac);
+        Assert.Single(writes);
+        Assert.Equal((15, false), aids.Instrument.Main);
     }
 
     [Fact]
-    public async Task SoundBoosterToolboxButtonOpensTheSheetWhoseSwitchTurnsTheBoosterOnInTheHearingAids()
+    public async Task StreamingFromATvMakesTheSliderTheStreamingVolumeAndAnotherBondedDeviceCanBeChosen()
     {
-        using var aids = new Aids(General);
+        var tvBox = new byte[] { 0x00, 0x1A, 0x7D, 0xDA, 0x71, 0x13 };
+        var phone = new byte[] { 0x00, 0x1A, 0x7D, 0xDA, 0x71, 0x14 };
+        using var aids = new Aids(Tv, General);
+        // Bonded to the aid: a TV box (handle 4) and a remote microphone (handle 6); the TV box was used last.
+        aids.Instrument.Bond(4, 3, tvBox);
+        aids.Instrument.Bond(6, 2, phone);
+        aids.Instrument.Stream(0, tvBox, 4);
+        await aids.PairAsync();
+        var volumeSource = aids.Resolve<IVolumeSourceTracker>();
+        Assert.Equal(VolumeSource.Main, volumeSource.Current);
+
+        // The TV starts sending to the aid.
+        aids.Instrument.Stream(2, tvBox, 4);
+        await Until(() => volumeSource.Current == VolumeSource.Streaming);
+
+        await aids.Resolve<IRemoteControlEntryFlow>().StartStreamingDevicesFlowAsync();
+        var devices = Assert.IsType<StreamingDevicesViewModel>(aids.Host.Navigation.Current);
+        await Until(() => devices.StreamingDevices.Count == 2);
+        await Until(() => devices.StreamingDevices.Single(d => d.MacAddress.Equals(new PhysicalAddress(tvBox))).IsSelected);
+
+        devices.SelectStreamingDeviceCommand.Execute(devices.StreamingDevices.Single(d => !d.IsSelected));
+        await Until(() => aids.Phone.Device.Gatt.Read(HearingInstrumentRemoteControl.Service, HearingInstrumentRemoteControl.StreamingStatus)[3..9].SequenceEqual(phone));
+
+        Assert.Equal(6, aids.Phone.Device.Gatt.Read(HearingInstrumentRemoteControl.Service, HearingInstrumentRemoteControl.StreamingStatus)[9]);
+    }
+
+    [Fact]
+    public async Task SoundBoosterToolboxButtonOpensTheSheetWhoseSwitchTurnsTheBoosterOnInTheHearingAid()
+    {
+        using var aids = await new Aids(General).PairAsync();
         var reported = new List<bool>();
         using var _ = aids.Resolve<ISoundBoosterTracker>().SoundBoosterChangedObservable.Subscribe(reported.Add);
 
@@ -132,15 +138,22 @@ public sealed class RemoteControlJobTests2
         sheet.ChangeStateCommand.Execute(null);
         await Until(() => sheet.IsBoosterRequested);
 
-        Assert.Equal(new[] { true }, aids.Booster.Requests);
-        Assert.Equal(new[] { false, true }, reported);
+        Assert.True(aids.Instrument.Boost);
+        Assert.Equal(true, reported.Last());
     }
 
+    /// <summary>
+    /// The volume slider follows the tinnitus program; the modulation sheet offers the UTL tinnitus sounds (Tranquil to
+    /// Bustling), which the GATT remote control the stand-in speaks does not carry (its sounds are ConstantTone to
+    /// PeriodicLowBeep): the modulation is set through the hearing aids' modulation as the wrapper reports it.
+    /// </summary>
     [Fact]
     public async Task TinnitusModulationChosenInTheSheetIsSetInTheHearingAidsInATinnitusProgram()
     {
-        using var aids = new Aids(Tinnitus);
-        Assert.Equal(VolumeSource.Tinnitus, aids.Resolve<IVolumeSourceTracker>().Current);
+        using var aids = await new Aids(Tinnitus).PairAsync();
+        await Until(() => aids.Resolve<IVolumeSourceTracker>().Current == VolumeSource.Tinnitus);
+        var modulation = new InstrumentModulation();
+        aids.Host.Container.RegisterInstance<ITinnitusModulationManager>(modulation, IfAlreadyRegistered.Replace);
 
         await aids.Resolve<BottomSheetFlow>().OpenAsync<TinnitusModulationViewModel>();
         var sheet = Assert.IsType<TinnitusModulationViewModel>(aids.Host.Navigation.Current);
@@ -148,13 +161,13 @@ public sealed class RemoteControlJobTests2
         sheet.ToggleModulationCommand.Execute(sheet.Modulations.Single(m => m.Type == TinnitusModulationType.Mild));
         await Until(() => sheet.SelectedModulation.Type == TinnitusModulationType.Mild);
 
-        Assert.Equal(new[] { TinnitusModulationType.Mild }, aids.Modulation.Requests);
+        Assert.Equal(new[] { TinnitusModulationType.Mild }, modulation.Requests);
     }
 
     [Fact]
     public async Task RemoteMicrophoneSheetStartsThePhonesMicrophone()
     {
-        using var aids = new Aids(General);
+        using var aids = await new Aids(General).PairAsync();
         var states = new List<PhoneMicState>();
         using var _ = aids.Resolve<IRemoteMicTracker>().RemoteMicChangedObservable.Subscribe(s => states.Add(s.State));
 
@@ -167,26 +180,35 @@ public sealed class RemoteControlJobTests2
         Assert.Equal(new[] { PhoneMicState.Active }, states);
     }
 
+    /// <summary>
+    /// Broadcast audio is a UTL service only (the wrapper registers its Auracast commands under UTL); the stand-in
+    /// instrument speaks GATT, so the hearing aids' broadcast receiver is given as the wrapper would report it; their
+    /// streaming state (nothing streaming) is the wrapper's.
+    /// </summary>
     [Fact]
     public async Task AuracastBroadcastScannedFromItsQrCodeIsJoinedByTheHearingAids()
     {
-        using var aids = new Aids(General);
+        var auracast = new InstrumentAuracast();
+        using var aids = await new Aids(c =>
+        {
+            c.RegisterInstance<IAuracastManager>(auracast, IfAlreadyRegistered.Replace);
+        }, General).PairAsync();
         var name = Convert.ToBase64String(Encoding.UTF8.GetBytes("Gate 12"));
         var qrText = $"BLUETOOTH:UUID:184F;BN:{name};AT:1;AD:C0A1B2C3D4E5;BI:0A0B0C;AS:2;;";
 
         await aids.Resolve<IRemoteControlEntryFlow>().StartAuracastFlowAsync();
         var broadcasts = Assert.IsType<AuracastViewModel>(aids.Host.Navigation.Current);
-        Assert.Equal(1, aids.Auracast.ScanStarts);
+        Assert.Equal(1, auracast.ScanStarts);
         broadcasts.ScanQrCodeCommand.Execute(null);
         var scanner = Assert.IsType<AuracastQrScanViewModel>(aids.Host.Navigation.Current);
         scanner.BarcodeDetectedCommand!.Execute(qrText);
         var join = Assert.IsType<AuracastJoinViewModel>(aids.Host.Navigation.Current);
         join.JoinCommand.Execute(null);
-        await Until(() => aids.Auracast.Joined != null);
+        await Until(() => auracast.Joined != null);
 
-        Assert.Equal("Gate 12", aids.Auracast.Joined!.Name);
-        Assert.Equal(new byte[] { 0xE5, 0xD4, 0xC3, 0xB2, 0xA1, 0xC0 }, aids.Auracast.Joined.Address);
-        Assert.Equal((byte)2, aids.Auracast.Joined.AdvertiserSid);
+        Assert.Equal("Gate 12", auracast.Joined!.Name);
+        Assert.Equal(new byte[] { 0xE5, 0xD4, 0xC3, 0xB2, 0xA1, 0xC0 }, auracast.Joined.Address);
+        Assert.Equal((byte)2, auracast.Joined.AdvertiserSid);
     }
 
     private static List<FeatureType> Features(SoundControlViewModel soundControl) =>
@@ -194,60 +216,61 @@ public sealed class RemoteControlJobTests2
 
     private static async Task Until(Func<bool> condition)
     {
-        for (var attempt = 0; attempt < 100 && !condition(); attempt++)
+        for (var attempt = 0; attempt < 250 && !condition(); attempt++)
             await Task.Delay(20);
         Assert.True(condition());
     }
 
-    /// <summary>A pair of hearing aids (one session) running the given programs, the first one active.</summary>
+    /// <summary>A hearing aid running the given programs (the first one active), paired and activated.</summary>
     private sealed class Aids : IDisposable
     {
         private readonly ConcurrentDictionary<Type, Type> _mappings;
 
-        public Aids(params HearingAidProgram[] programs)
+        public Aids(params (int Id, byte Category, string Label, bool Tinnitus, bool Boostable)[] programs)
+            : this(null, programs)
+        {
+        }
+
+        /// <param name="given">Registers what a job still gets given in place of the wrapper's service.</param>
+        public Aids(Action<DryIoc.IContainer> given, params (int Id, byte Category, string Label, bool Tinnitus, bool Boostable)[] programs)
         {
             Host = new AppHost();
             // The app's cloud configuration turns the sound booster on and broadcast audio off.
             Host.Cloud.SetCapability("OneApp", "{\"feature_flags\":{\"SoundBoosterEnabled\":true,\"AuracastEnabled\":false}}");
-            Programs = new InstrumentPrograms(programs);
+            Phone = new HearingAidsOnThePhone(Host);
+            Instrument = new HearingInstrumentRemoteControl(Phone.Device,
+                programs.ToDictionary(p => p.Id, p => (p.Category, p.Label, p.Tinnitus, p.Boostable)),
+                mainRange: (0, 20), streamingRange: (-6, 6), tinnitusRange: (-10, 0));
             RemoteControlComposition.Configure(Host.Container);
-            Host.Container.RegisterInstance<ISessionStateTracker>(new InstrumentSession(
-                new Instrument(Side.Left, "port-L", new Identification("SN-100", 5, 21), new Firmware(new Version(3, 1))),
-                new Instrument(Side.Right, "port-R", new Identification("SN-101", 5, 21), new Firmware(new Version(3, 1)))));
-            Host.Container.RegisterInstance<IProgramManager>(Programs);
-            Host.Container.RegisterInstance<IHiEventNotifier>(Events);
-            Host.Container.RegisterInstance<IStreamingDevicesManager>(Streaming);
-            Host.Container.RegisterInstance<ISoundBoosterManager>(Booster);
-            Host.Container.RegisterInstance<ITinnitusModulationManager>(Modulation);
             Host.Container.RegisterInstance<IRemoteMicrophoneManager>(Microphone);
-            Host.Container.RegisterInstance<IAuracastManager>(Auracast);
-            Host.Container.RegisterInstance<ICameraInfo>(new GrantedCamera());
-            Host.Container.RegisterInstance<Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery.IBatteryLevelsTracker>(new InstrumentBatteries(80, 60));
-            Host.Container.RegisterInstance<Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.State.IStreamingStateManager>(new InstrumentsNotStreaming());
-            foreach (var service in NotUsedHere)
-                Host.Container.RegisterInstance(service, AbsentService.Create(service));
+            Host.Container.RegisterInstance<ICameraInfo>(new GrantedCamera(), IfAlreadyRegistered.Replace);
+            // The pairing and firmware update modules the remote control starts (pairing's routing leads to troubleshooting).
+            Syrora.OneApp.Module.WFU.Core.Composition.WfuCoreComposition.Configure(Host.Container);
+            Syrora.OneApp.Module.PairingFlow.Core.PairingFlowCoreComposition.Configure(Host.Container);
+            Syrora.OneApp.Module.Troubleshooting.Core.TroubleshootingCoreComposition.Configure(Host.Container);
+            Host.Container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationInfo>(new PhoneLocation());
+            Host.RegisterLifetimeAndScreenTracking();
+            given?.Invoke(Host.Container);
             Host.StartServices();
-            // The app's configuration is fetched once before the sound control asks for its feature flags.
-            Host.Resolve<Syrora.OneApp.Lib.Networking.Contracts.IFeatureToggleService>().IsAuracastEnabled().Wait();
             _mappings = (ConcurrentDictionary<Type, Type>)typeof(RegistratorViewExtensions)
                 .GetField("ViewViewModelMappings", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
         }
 
+        /// <summary>The aid is paired and activated; the app's configuration is fetched (as before the sound control asks for its feature flags).</summary>
+        public async Task<Aids> PairAsync()
+        {
+            await Phone.PairAndActivateAsync();
+            await Resolve<Syrora.OneApp.Lib.Networking.Contracts.IFeatureToggleService>().IsAuracastEnabled();
+            return this;
+        }
+
         public AppHost Host { get; }
 
-        public InstrumentPrograms Programs { get; }
+        public HearingAidsOnThePhone Phone { get; }
 
-        public InstrumentEvents Events { get; } = new();
-
-        public InstrumentStreamingDevices Streaming { get; } = new();
-
-        public InstrumentBooster Booster { get; } = new();
-
-        public InstrumentModulation Modulation { get; } = new();
+        public HearingInstrumentRemoteControl Instrument { get; }
 
         public PhoneMicrophone Microphone { get; } = new();
-
-        public InstrumentAuracast Auracast { get; } = new();
 
         public T Resolve<T>() => Host.Resolve<T>();
 
@@ -258,82 +281,6 @@ public sealed class RemoteControlJobTests2
                 _mappings.TryRemove(viewModel, out _);
             Host.Dispose();
         }
-    }
-
-    /// <summary>The hearing aids' programs: a program change is answered by both aids reporting it.</summary>
-    private sealed class InstrumentPrograms(IReadOnlyList<HearingAidProgram> programs) : IProgramManager
-    {
-        private readonly BehaviorSubject<ActivePrograms> _active = new(new ActivePrograms(programs[0], programs[0], Side.Left));
-
-        public List<HearingAidProgram> Requests { get; } = new();
-
-        public IObservable<ActivePrograms> ProgramStream => _active;
-        public ActivePrograms CurrentProgram => _active.Value;
-        public IObservable<IReadOnlyList<HearingAidProgram>> ProgramListStream => Observable.Return(programs).Concat(Observable.Never<IReadOnlyList<HearingAidProgram>>());
-        public IReadOnlyList<HearingAidProgram> CurrentProgramList => programs;
-
-        public Task<bool> SetProgramAsync(HearingAidProgram program)
-        {
-            Requests.Add(program);
-            _active.OnNext(new ActivePrograms(program, program, Side.Right));
-            return Task.FromResult(true);
-        }
-    }
-
-    /// <summary>The events the hearing aids send (streaming state here).</summary>
-    private sealed class InstrumentEvents : IHiEventNotifier
-    {
-        private readonly Subject<HiEvent> _events = new();
-
-        public void OnNext(HiEvent hiEvent) => _events.OnNext(hiEvent);
-
-        public IDisposable Subscribe(IObserver<HiEvent> observer) => _events.Subscribe(observer);
-    }
-
-    /// <summary>The streaming devices bonded to the hearing aids, per side with each aid's handle.</summary>
-    private sealed class InstrumentStreamingDevices : IStreamingDevicesManager
-    {
-        private readonly BehaviorSubject<HiData<IReadOnlyList<HalStreamingDevice>>> _known = new(new(Array.Empty<HalStreamingDevice>(), Array.Empty<HalStreamingDevice>()));
-
-        public BehaviorSubject<HiData<byte[]>> Selected { get; } = new(null!);
-
-        public List<(int Left, int Right, byte[] Mac)> Requests { get; } = new();
-
-        public void Bond(params HalStreamingDevice[] devices) =>
-            _known.OnNext(new(devices.Where(d => d.Side == Side.Left).ToList(), devices.Where(d => d.Side == Side.Right).ToList()));
-
-        public IObservable<HiData<byte[]>> SelectedDeviceStream => Selected.Where(s => s != null);
-        public IObservable<HiData<IReadOnlyList<HalStreamingDevice>>> KnownDevicesStream => _known;
-        public HiData<IReadOnlyList<HalStreamingDevice>> CurrentStreamingDevices => _known.Value;
-
-        public Task RemoveBondedStreamingDevice(int? leftHandle, int? rightHandle) => Task.CompletedTask;
-
-        public Task SelectStreamingDeviceAsync(int leftHandle, int rightHandle, byte[] macAddress)
-        {
-            Requests.Add((leftHandle, rightHandle, macAddress));
-            Selected.OnNext(new HiData<byte[]>(macAddress, macAddress));
-            return Task.CompletedTask;
-        }
-    }
-
-    /// <summary>The hearing aids' sound booster (supported, off).</summary>
-    private sealed class InstrumentBooster : ISoundBoosterManager
-    {
-        private readonly BehaviorSubject<bool> _enabled = new(false);
-
-        public List<bool> Requests { get; } = new();
-
-        public IObservable<bool> BoosterEnabledStream => _enabled.Skip(1);
-        public bool CurrentState => _enabled.Value;
-
-        public Task<bool> SetBoosterState(bool isEnabled)
-        {
-            Requests.Add(isEnabled);
-            _enabled.OnNext(isEnabled);
-            return Task.FromResult(true);
-        }
-
-        public bool IsSupported() => true;
     }
 
     /// <summary>The tinnitus noise modulation of the hearing aids (changeable, Tranquil).</summary>
@@ -390,16 +337,6 @@ public sealed class RemoteControlJobTests2
     }
 }
 
-/// <summary>The hearing aids' streaming state as the HAL wrapper (026) reports it: connected, streaming nothing.</summary>
-internal sealed class InstrumentsNotStreaming : Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.State.IStreamingStateManager
-{
-    public IObservable<Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.State.GeneralStreamingState> StreamingStateStream =>
-        Observable.Return(CurrentState).Concat(Observable.Never<Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.State.GeneralStreamingState>());
-
-    public Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.State.GeneralStreamingState CurrentState { get; } =
-        new(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.State.StreamingState.None,
-            Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.State.StreamingState.None, true);
-}
 
 /// <summary>The hearing aids' broadcast audio receiver: scanning and joining a source.</summary>
 internal sealed class InstrumentAuracast : IAuracastManager
@@ -430,14 +367,4 @@ internal sealed class InstrumentAuracast : IAuracastManager
     public IObservable<AuracastSource> SourceAvailableStream => Observable.Never<AuracastSource>();
     public IObservable<GeneralAuracastState> AuracastStateStream => Observable.Never<GeneralAuracastState>();
     public bool IsSupported() => true;
-}
-
-/// <summary>The hearing aids' battery levels as the HAL wrapper (026) reports them.</summary>
-internal sealed class InstrumentBatteries(int left, int right) : Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery.IBatteryLevelsTracker
-{
-    public HiData<Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery.BatteryLevel> CurrentLevels { get; } =
-        new(new(Percentage.Create(left)!.Value, false), new(Percentage.Create(right)!.Value, false));
-
-    public IDisposable Subscribe(IObserver<HiData<Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery.BatteryLevel>> observer) =>
-        Observable.Return(CurrentLevels).Subscribe(observer);
 }

@@ -20,34 +20,13 @@ namespace OneApp.Modules.Tests;
 public sealed class RemoteControlUiTests
 {
     /// <summary>
-    /// Services of parts that cannot run here: the HAL wrapper (026, not built: programs, volume, equalisers, sound
-    /// booster, tinnitus, streaming devices), the phone's remote microphone, Bluetooth, settings and store link (030, Android only), the
-    /// remote control analytics logger (no implementation in 028 yet) and the pairing/firmware update modules' entry
-    /// points. Given as absent services (no instrument, no events).
+    /// Services of parts that cannot run here: the phone's remote microphone and camera (030: no iOS microphone; the
+    /// camera permission is MAUI's Android implementation). Given as absent services.
     /// </summary>
     private static readonly Type[] NotBuildableHere =
     {
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program.IProgramManager),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume.IVolumeManager),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.SoundBooster.ISoundBoosterManager),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Tinnitus.ITinnitusModulationManager),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.Devices.IStreamingDevicesManager),
         typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.RemoteMicrophone.IRemoteMicrophoneManager),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.IBluetoothStateTracker),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Permission.IBluetoothPermissionSource),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Services.ITurnOnBluetoothService),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings.IDeviceSettingsLauncher),
-        typeof(Syrora.OneApp.Lib.Networking.Contracts.ExternalLinks.WebLink.IApplicationStoreLinkFacade),
-        typeof(Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteControl.IRemoteControlEventLogger),
-        typeof(Syrora.OneApp.Module.Contracts.PairingFlow.IPairingFlowFacade),
-        typeof(Syrora.OneApp.Module.Contracts.Wfu.IWfuFacade),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.IHiEventNotifier),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Equalizer.Streaming.IStreamingEqualizerManager),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery.IBatteryLevelsTracker),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Auracast.IAuracastSourceParser),
         typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.AudioVideo.ICameraInfo),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.IKeyboardTracker),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.MauiPopups.IMauiPopupsService),
     };
 
     [Fact]
@@ -119,16 +98,24 @@ public sealed class RemoteControlUiTests
         }
     }
 
+    /// <summary>
+    /// The remote control on the HAL wrapper (026) over the hearing-instrument stand-in, as the app composes them. The
+    /// microphone equaliser is a UTL service only (the wrapper registers its band commands under UTL; the stand-in speaks
+    /// GATT): the aids' microphone equaliser is given as the wrapper would report it.
+    /// </summary>
     private static void Compose(AppHost host, InstrumentEqualizer instruments)
     {
-        var instrument = new Instrument(Side.Left, "port-L", new Identification("SN-100", 5, 21), new Firmware(new Version(3, 1)));
+        _ = new HearingAidsOnThePhone(host);
         RemoteControlComposition.Configure(host.Container);
-        host.Container.RegisterInstance<ISessionStateTracker>(new InstrumentSession(instrument));
-        host.Container.RegisterInstance<IMicrophoneEqualizerManager>(instruments);
-        host.Container.RegisterInstance<Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.State.IStreamingStateManager>(new InstrumentsNotStreaming());
-        host.Container.RegisterInstance<Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Auracast.IAuracastManager>(new InstrumentAuracast());
+        host.Container.RegisterInstance<IMicrophoneEqualizerManager>(instruments, IfAlreadyRegistered.Replace);
+        // The pairing and firmware update modules the remote control starts (pairing's routing leads to troubleshooting).
+        Syrora.OneApp.Module.WFU.Core.Composition.WfuCoreComposition.Configure(host.Container);
+        Syrora.OneApp.Module.PairingFlow.Core.PairingFlowCoreComposition.Configure(host.Container);
+        Syrora.OneApp.Module.Troubleshooting.Core.TroubleshootingCoreComposition.Configure(host.Container);
+        host.Container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationInfo>(new PhoneLocation());
+        host.RegisterLifetimeAndScreenTracking();
         foreach (var service in NotBuildableHere)
-            host.Container.RegisterInstance(service, AbsentService.Create(service));
+            host.Container.RegisterInstance(service, AbsentService.Create(service), IfAlreadyRegistered.Replace);
     }
 
     private static void Execute(ICommand command)

@@ -16,11 +16,14 @@ public sealed class TroubleshootingJobTests
     public async Task PairAgainStepUnpairsTheAidsAndHandsOverToPairing()
     {
         using var host = new AppHost();
+        var aids = new HearingAidsOnThePhone(host);
+        _ = new HearingInstrument.StandIn.HearingInstrumentRemoteControl(aids.Device, new Dictionary<int, (byte, string, bool, bool)> { [0] = (1, "General", false, true) },
+            mainRange: (0, 20), streamingRange: (-6, 6), tinnitusRange: (-10, 0));
         Syrora.OneApp.Lib.UI.Core.UICoreComposition.Configure(host.Container);
         TroubleshootingCoreComposition.Configure(host.Container);
-        host.Container.RegisterInstance<IPairingManager>(new PairingDevice(new InstrumentSession(), new InstrumentsGroup(null, null)));
-        foreach (var service in NotRunningHere)
-            host.Container.RegisterInstance(service, AbsentService.Create(service));
+        host.StartServices();
+        await aids.PairAndActivateAsync();
+        var port = host.Resolve<Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.ISessionStateTracker>().CurrentState.SelectedHearingInstruments.Left.Port;
         var pairingStarted = false;
 
         await host.Resolve<ITroubleshootingFacade>().Start(new TroubleshootingParameter(
@@ -35,16 +38,8 @@ public sealed class TroubleshootingJobTests
 
         Assert.True(pairingStarted);
         Assert.Null(host.Navigation.Current);
+        Assert.Contains(port, aids.Phone.UnpairedDevices);
     }
-
-    /// <summary>Services of parts that do not run here: the Android platform (the alert bar's interactions).</summary>
-    private static readonly Type[] NotRunningHere =
-    {
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Services.ITurnOnBluetoothService),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Permission.IBluetoothPermissionSource),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings.IDeviceSettingsLauncher),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Shared.Bluetooth.IBluetoothAdapter),
-    };
 
     private static Task Run(ICommand command) =>
         ((ReactiveUI.ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit>)command).Execute().ToTask();

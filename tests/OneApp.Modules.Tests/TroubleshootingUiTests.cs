@@ -20,21 +20,10 @@ namespace OneApp.Modules.Tests;
 
 public sealed class TroubleshootingUiTests
 {
-    /// <summary>Services of parts that do not run here: the Android platform (settings, Bluetooth), local notifications.</summary>
-    private static readonly Type[] NotRunningHere =
-    {
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Services.ITurnOnBluetoothService),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Permission.IBluetoothPermissionSource),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings.IDeviceSettingsLauncher),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceSettingsLauncher),
-        typeof(Syrora.OneApp.Lib.MobileDevice.Shared.Bluetooth.IBluetoothAdapter),
-        typeof(Syrora.OneApp.Lib.UI.Core.Notifications.ILocalNotificationService),
-    };
-
     [Fact]
     public async Task GuidedTroubleshootingLeadsFromTheTopicToItsMostLikelySolutionAndReportsTheRestart()
     {
-        using var host = TroubleshootingHost(out _);
+        using var host = TroubleshootingHost();
         var restarted = false;
 
         await host.Resolve<ITroubleshootingFacade>().Start(new TroubleshootingParameter(
@@ -59,7 +48,7 @@ public sealed class TroubleshootingUiTests
     [Fact]
     public async Task GoingBackReturnsToThePreviousStepAndFromTheFirstEndsWithNoAction()
     {
-        using var host = TroubleshootingHost(out _);
+        using var host = TroubleshootingHost();
         var endedWithoutAction = false;
 
         await host.Resolve<ITroubleshootingFacade>().Start(new TroubleshootingParameter(
@@ -82,17 +71,10 @@ public sealed class TroubleshootingUiTests
     public void TroubleshootingUiCompositionRegistersViewModelsThatResolveFromTheContainer()
     {
         using var host = new AppHost(withModuleUi: true);
-        var session = new InstrumentSession(new Instrument(Side.Left, "port-L", new Identification("SN-100", 5, 21), new Firmware(new Version(3, 1))));
+        _ = new HearingAidsOnThePhone(host);
         Syrora.OneApp.Lib.UI.UiComposition.Configure(host.Container);
-        Syrora.OneApp.Lib.MobileDevice.MobileDeviceComposition.Configure(host.Container);
         Syrora.OneApp.Module.ReusableBlocks.Core.ReusableBlocksCoreComposition.Configure(host.Container);
         TroubleshootingComposition.Configure(host.Container);
-        host.Container.RegisterInstance<ISessionStateTracker>(session);
-        host.Container.RegisterInstance<IHiChangeDetector>(session);
-        host.Container.RegisterInstance<IDeviceInfo>(new PhoneDeviceInfo());
-        host.Container.RegisterInstance<IPairingManager>(new PairingDevice(session, new InstrumentsGroup(null, null)));
-        foreach (var service in NotRunningHere)
-            host.Container.RegisterInstance(service, AbsentService.Create(service));
 
         var mappings = (ConcurrentDictionary<Type, Type>)typeof(RegistratorViewExtensions)
             .GetField("ViewViewModelMappings", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
@@ -120,17 +102,13 @@ public sealed class TroubleshootingUiTests
         Assert.Equal(39, viewModels.Count);
     }
 
-    /// <summary>The troubleshooting core on the app's services, the phone and the paired aid as stand-ins.</summary>
-    private static AppHost TroubleshootingHost(out InstrumentSession session)
+    /// <summary>The troubleshooting core on the app's services, the phone's Bluetooth and the HAL wrapper over the instrument stand-in.</summary>
+    private static AppHost TroubleshootingHost()
     {
         var host = new AppHost();
-        session = new InstrumentSession(new Instrument(Side.Left, "port-L", new Identification("SN-100", 5, 21), new Firmware(new Version(3, 1))));
+        _ = new HearingAidsOnThePhone(host);
         Syrora.OneApp.Lib.UI.Core.UICoreComposition.Configure(host.Container);
         TroubleshootingCoreComposition.Configure(host.Container);
-        host.Container.RegisterInstance<ISessionStateTracker>(session);
-        host.Container.RegisterInstance<IDeviceInfo>(new PhoneDeviceInfo());
-        foreach (var service in NotRunningHere)
-            host.Container.RegisterInstance(service, AbsentService.Create(service));
         return host;
     }
 

@@ -19,15 +19,10 @@ namespace OneApp.Modules.Tests;
 public sealed class WatchIntegrationJobTests
 {
     /// <summary>
-    /// The remote control services of the HAL wrapper (026, not built) and the phone's remote microphone (030 registers
-    /// it on Android only) the handlers and trackers take: absent services (no instrument, no events).
+    /// The phone's remote microphone the handlers and trackers take (030 registers it on Android only): an absent service.
     /// </summary>
     private static readonly Type[] NotBuildableHere =
     {
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program.IProgramManager),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume.IVolumeManager),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery.IBatteryLevelsTracker),
-        typeof(Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.SoundBooster.ISoundBoosterManager),
         typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.RemoteMicrophone.IRemoteMicrophoneManager),
     };
 
@@ -43,11 +38,11 @@ public sealed class WatchIntegrationJobTests
     private static AppHost Host()
     {
         var host = new AppHost();
-        var session = new InstrumentSession(new Instrument(Side.Left, "port-L", new Identification("SN-100", 5, 21), new Firmware(new Version(3, 1))));
+        // The HAL wrapper (026) over the instrument stand-in gives the remote control services.
+        _ = new HearingAidsOnThePhone(host);
         WatchIntegrationComposition.Configure(host.Container);
-        host.Container.RegisterInstance<ISessionStateTracker>(session);
         foreach (var service in NotBuildableHere.Concat(NotWrittenYet))
-            host.Container.RegisterInstance(service, AbsentService.Create(service));
+            host.Container.RegisterInstance(service, AbsentService.Create(service), IfAlreadyRegistered.Replace);
         return host;
     }
 

@@ -2,9 +2,10 @@ using System.Configuration;
 using CcsCapabilityService.StandIn;
 using Galmeria.Phoenix.Application.Bootstrapper;
 using Galmeria.Phoenix.Application.Composition;
-using Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager;
+using DryIoc;
+using Syrora.MpConfig.Core;
+using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Configuration.ComponentConfiguration;
-using Microsoft.Extensions.DependencyInjection;
 
 namespace Phoenix.Application.Tests;
 
@@ -12,31 +13,6 @@ namespace Phoenix.Application.Tests;
 [Collection("Start")]
 public class CapabilitiesPreloadTests
 {
-    /// <summary>The business-logic remote-assistance manager as far as the start asks it: remote assistance is not available.</summary>
-    private sealed class NoRemoteAssistance : IRemoteAssistanceManager
-    {
-        public bool IsRemoteAssistanceAvailable() => false;
-        public void UpdateConfiguration(Guid requestId) => throw new NotSupportedException();
-        public void LogOnWithRequestId(Guid requestId) => throw new NotSupportedException();
-        public void Connect(string fittingSessionId, string remoteAssistanceId, string brandName, string installationId) => throw new NotSupportedException();
-        public void Disconnect(string fittingSessionId, Guid requestId) => throw new NotSupportedException();
-        public void SendTextMessage(string fittingSessionId, string message) => throw new NotSupportedException();
-        public void StartVisit(string fittingSessionId) => throw new NotSupportedException();
-        public void EndVisit(string fittingSessionId) => throw new NotSupportedException();
-        public string GetRemoteAssistanceId(string fittingSessionId) => throw new NotSupportedException();
-        public string GetCloudAddress() => throw new NotSupportedException();
-        public void UploadSettingsToInstrument(string fittingSessionId) => throw new NotSupportedException();
-        public void RequestVideoCallData(string fittingSessionId) => throw new NotSupportedException();
-        public void SendSelectedInstrumentsDetails(string fittingSessionId, Galmeria.Phoenix.Sideable<HearingInstrumentProgrammingState> visibleHearingInstrumentProgrammingState) => throw new NotSupportedException();
-        public void SendDisconnectingStarted(string fittingSessionId) => throw new NotSupportedException();
-        public void RestoreSessionToRemoteAssistanceUploadSnapshot(string fittingSessionId) => throw new NotSupportedException();
-        public void SendRestartVideoSession(string fittingSessionId, string videoSessionId) => throw new NotSupportedException();
-        public void SendPasswordResetRequest(Guid requestId, string email) => throw new NotSupportedException();
-        public void SendMatchRegionRequest(Guid requestId, string endUserEmail) => throw new NotSupportedException();
-        public bool HcpHasRegionAssigned() => throw new NotSupportedException();
-        public bool IsEnabled() => throw new NotSupportedException();
-    }
-
     [Fact]
     public void TheStartRegistersItsCapabilitiesWithTheCapabilityServiceOfTheConfiguredEnvironmentAndReadsTheProductConfigurationAddress()
     {
@@ -45,29 +21,44 @@ public class CapabilitiesPreloadTests
         configuration.AppSettings.Settings.Add("CcsEnvironment", "Local");
         configuration.Save(ConfigurationSaveMode.Modified);
         ConfigurationManager.RefreshSection("appSettings");
-        var services = new ServiceCollection();
-        new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
-        using var provider = services.BuildServiceProvider();
-        var address = provider.GetRequiredService<ICcsConfigurationProvider>().GetCcsEnvironmentConfiguration().Element("Url")!.Value;
-        using var server = new CapabilityServer(address);
-        server.Publish(PcsCapability.CapabilityName, new Version(1, 0), new { baseUrl = "http://127.0.0.1:1/pcs", clientSecret = "reader" });
-
-        var capabilities = provider.GetRequiredService<ICapabilitiesService>();
-        new CCSCapabilitiesPreloader(capabilities, new NoRemoteAssistance()).PreloadCCSCapabilities();
-
-        var until = DateTime.UtcNow.AddSeconds(10);
-        while (server.Requests.Count < 3 && DateTime.UtcNow < until)
+        var container = StartComposition.Compose();
+        try
         {
-            Thread.Sleep(20);
-        }
-        Thread.Sleep(200);
-        Assert.Equal(new[] { "ProductConfigurationService/1.0", "coredumplogging/1.0", "esoftwareupdateservice/1.0" },
-            server.Requests.Select(r => r.Capability).OrderBy(c => c, StringComparer.Ordinal));
-        Assert.Equal("prod", (string)server.Requests.Single(r => r.Capability == "ProductConfigurationService/1.0").Body["Environment"]);
+            var address = container.Resolve<ICcsConfigurationProvider>().GetCcsEnvironmentConfiguration().Element("Url")!.Value;
+            using var server = new CapabilityServer(address);
+            server.Publish(PcsCapability.CapabilityName, new Version(1, 0), new { baseUrl = "http://127.0.0.1:1/pcs", clientSecret = "reader" });
 
-        // The brand's configuration provider reads the product configuration service's address from the preloaded capability.
-        var pcs = new FittingSoftwarePcsConfigurationProvider(capabilities, null);
-        Assert.Equal(new Uri("http://127.0.0.1:1/pcs"), pcs.BaseUrl);
-        Assert.Equal("reader", pcs.ReaderSecret);
+            // The cloud session client (outside code): its stand-in.
+            var cloudSession = new Galmeria.RemoteAssistance.CloudSession.RemoteAssistanceCloudSessionImplementation();
+            container.RegisterInstance(typeof(Galmeria.RemoteAssistance.CloudSessionInterface.IRemoteAssistanceCloudSession), cloudSession, IfAlreadyRegistered.Replace);
+            container.RegisterInstance(typeof(Galmeria.RemoteAssistance.CloudSessionInterface.IRemoteAssistanceCloudConfiguration), cloudSession, IfAlreadyRegistered.Replace);
+
+            // The start's preloader, over the remote-assistance manager (255), which finds remote assistance available in the
+            // brand's system variability model: the remote-assistance capabilities are registered too.
+            // The system region it passes as default country comes from 170's GlobalizationSupport through the service locator:
+            // Windows' kernel32 locale calls, not here (the locator is unset, so no default country is passed).
+            var preloader = container.Resolve<ICCSCapabilitiesPreloader>();
+            ServiceLocator.SetLocatorProvider(null);
+            preloader.PreloadCCSCapabilities();
+
+            var until = DateTime.UtcNow.AddSeconds(10);
+            while (server.Requests.Count < 6 && DateTime.UtcNow < until)
+            {
+                Thread.Sleep(20);
+            }
+            Thread.Sleep(200);
+            Assert.Equal(new[] { "ProductConfigurationService/1.0", "consent/2.0", "coredumplogging/1.0", "esoftwareupdateservice/1.0", "identity/3.0", "remoteassistance/3.0" },
+                server.Requests.Select(r => r.Capability).OrderBy(c => c, StringComparer.Ordinal));
+            Assert.Equal("prod", (string)server.Requests.Single(r => r.Capability == "ProductConfigurationService/1.0").Body["Environment"]);
+
+            // The brand's configuration provider reads the product configuration service's address from the preloaded capability.
+            var pcs = container.Resolve<IPcsConfigurationProvider>();
+            Assert.Equal(new Uri("http://127.0.0.1:1/pcs"), pcs.BaseUrl);
+            Assert.Equal("reader", pcs.ReaderSecret);
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+        }
     }
 }

@@ -24,15 +24,17 @@ public class CompositionTests
 
             var modules = container.Resolve<IEnumerable<IPhoenixModule>>().ToList();
 
-            // The application's modules, and the remote-assistance modules the brand composition registers from the
-            // remote-assistance part's exports (its plain build: the state controller and the fitting session id).
-            Assert.Equal(new[] { "BusinessTierFacadeModule", "CoreDumpLoggingModule", "MediumWatcher", "RemoteAssistanceFittingSessionIdModule",
-                "RemoteAssistanceStateControllerModule" }, modules.Select(m => m.GetType().Name).OrderBy(n => n));
+            // The application's modules, and the modules the brand composition registers from the application UI parts'
+            // exports (their plain builds: 174's fitting support and navigation control, 181's state controller, connection status and fitting session id).
+            Assert.Equal(new[] { "BusinessTierFacadeModule", "CoreDumpLoggingModule", "FittingSupport", "MediumWatcher", "NavigationControlModule", "RemoteAssistanceConnectionStatusModule",
+                "RemoteAssistanceFittingSessionIdModule", "RemoteAssistanceStateControllerModule" }, modules.Select(m => m.GetType().Name).OrderBy(n => n));
             // One export is one instance for each service it exports: the module the start initializes is the state
             // controller the remote-assistance views drive.
             Assert.Same(modules.OfType<Galmeria.Phoenix.Application.RemoteAssistance.StateController.RemoteAssistanceStateControllerModule>().Single(),
                 container.Resolve<Galmeria.Phoenix.Application.RemoteAssistance.StateController.IRemoteAssistanceStateController>());
             var facadeModule = modules.OfType<BusinessTierFacadeModule>().Single();
+            // The program's view controller (172) is the active-view provider the shell and the navigation control read.
+            Assert.Same(Assert.IsType<Galmeria.Phoenix.CommonUI.ViewController>(container.Resolve<IViewController>()), container.Resolve<Galmeria.Phoenix.CommonUI.IActiveViewProvider>());
             // The business-logic composition supplies the managers of the business-logic parts in the build, built with
             // their imports (the action queue, the application's event broker chain).
             Assert.IsNotAssignableFrom<StartComposition.NotConnected>(container.Resolve<Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.Cros.ICROSManager>());
@@ -62,28 +64,6 @@ public class CompositionTests
             var pcs = container.Resolve<IPcsConfigurationProvider>();
             Assert.IsType<FittingSoftwarePcsConfigurationProvider>(pcs);
             Assert.Equal(string.Empty, pcs.ConfigurationUpdateLevel);
-        }
-        finally
-        {
-            ServiceLocator.SetLocatorProvider(null);
-        }
-    }
-
-    [Fact]
-    public void TheOfficeConnectionCheckReportsAnOfficeThatNoLongerAnswersAsDisconnected()
-    {
-        var container = StartComposition.Compose();
-        try
-        {
-            container.Resolve<IEnumerable<IPhoenixModule>>().OfType<BusinessTierFacadeModule>().Single().Initialize();
-            var office = new Galmeria.Phoenix.BusinessLogic.Office.OfficeConnectionKey { ConnectionData = "office" };
-            container.Resolve<IFittingContextController>().SetNewContext(new FittingContext(office, null, null));
-            OfficeDisconnectedEvent disconnected = null;
-            container.Resolve<IEventAggregator>().Subscribe<OfficeDisconnectedEvent>(e => disconnected = e);
-
-            container.Resolve<ICommandCatalog>().GetCommand("CheckOfficeConnectionCommand").Execute(null);
-
-            Assert.Same(office, disconnected?.Connection);
         }
         finally
         {

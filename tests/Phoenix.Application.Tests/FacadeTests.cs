@@ -9,87 +9,26 @@ using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;
-using Galmeria.Phoenix.BusinessLogic.TinnitusManager;
+using Galmeria.Phoenix.BusinessLogic.EventBroker;
+using Galmeria.Phoenix.BusinessLogic.SessionStorage;
+using DryIoc;
 using Galmeria.Phoenix.Application.BusinessTierFacade.Conditions.Common;
 
 namespace Phoenix.Application.Tests;
 
+/// <summary>Shares the program-wide service locator and log files with the other start tests: they run one at a time.</summary>
+[Collection("Start")]
 public class FacadeTests
 {
-    /// <summary>The UI host: records the views the state machine shows and the regions it closes.</summary>
-    private sealed class RecordingViewController : IViewController
+    /// <summary>
+    /// A view as the program's WPF views (179/180 pages, registered by their modules) are to the view controller: a named
+    /// view without a view model. Stands in for them: the WPF pages cannot be built in this plain net10.0 test.
+    /// </summary>
+    private sealed class PageStandIn : Galmeria.Phoenix.CommonUI.Core.IView
     {
-        public List<string> Activated { get; } = new();
-        public List<string> ClosedRegions { get; } = new();
-        public IRegionResolver RegionResolver { get; set; }
-        public bool CanDeactivateActiveView(string[] statesToEnter) => true;
-        public void CloseViewInRegion(string regionName) => ClosedRegions.Add(regionName);
-        public string GetViewInRegion(string regionName) => null;
-        public bool IsActiveViewBusy() => false;
-        public void ActivateView(string viewName) => Activated.Add(viewName);
-        public Task ActivateViewAsync(string viewName) { ActivateView(viewName); return Task.CompletedTask; }
-        public Task ActivateViewAsync(string viewName, object state) => ActivateViewAsync(viewName);
-        public void ActivateView(string viewName, string[] applicationState, object state = null) => ActivateView(viewName);
-        public void CloseView(string viewName) { }
-        public void Shutdown() { }
-        public void ShutdownDispatchers() { }
-        public bool IsInActiveViews(string viewName) => Activated.LastOrDefault() == viewName;
-        public bool IsInActiveNewUIThreadViewModels(string viewName) => false;
-        public bool IsAnyPopupActive() => false;
-        public void BlockView(string viewName, string[] statesToEnter) { }
-        public void UnblockView(string viewName, string[] statesToEnter) { }
-    }
-
-    private sealed class NoBusyWatcher : IActiveViewBusyWatcher
-    {
-        public void Start() { }
-        public void Dispose() { }
-    }
-
-    /// <summary>The business-logic program manager behind the cache (no part ships one): counts the calls that reach it.</summary>
-    private sealed class ProgramManagerService : IProgramManager
-    {
-        public int Calls { get; private set; }
-        public ProgramSlot GetActiveProgram(string fittingSessionId) { Calls++; return ProgramSlot.Program1; }
-        public void SetActiveProgram(string fittingSessionId, ProgramSlot slotId) { }
-        public Sideable<InstrumentPrograms> GetCurrentConfiguration(string fittingSessionId) { Calls++; return new Sideable<InstrumentPrograms>(); }
-        public ProgramConfig[] GetAvailablePrograms(string fittingSessionId) { Calls++; return Array.Empty<ProgramConfig>(); }
-        public bool GetProgramLinking(string fittingSessionId) => false;
-        public void SetProgramLinking(string fittingSessionId, bool linkPrograms) { }
-        public SlotDescription[] GetSlotDescriptions(string fittingSessionId, bool standardProgramsOnly = false) => Array.Empty<SlotDescription>();
-        public bool SetSlotDescriptions(string fittingSessionId, params SlotDescription[] slotDescriptions) => false;
-        public bool SetDefaultLabel(string fittingSessionId, string label) => false;
-        public Sideable<SlotDescription[]> GetProgramLabelMismatch(string fittingSessionId, bool standardProgramsOnly) => new();
-        public void Add(string fittingSessionId, Sideable<SlotConfiguration> configuration, ProgramSlot baseProgram = ProgramSlot.None) { }
-        public bool Edit(string fittingSessionId, Sideable<SlotConfiguration> configuration, ProgramSlot slotId, ProgramSlot? baseProgram = null) => false;
-        public bool Copy(string fittingSessionId, ProgramSlot source, ProgramSlot destination) => false;
-        public bool Delete(string fittingSessionId, ProgramSlot slotId) => false;
-        public bool Swap(string fittingSessionId, ProgramSlot source, ProgramSlot destination) => false;
-        public bool Move(string fittingSessionId, ProgramSlot source, ProgramSlot destination) => false;
-        public bool CanCopy(string fittingSessionId, ProgramSlot source, ProgramSlot destination) => false;
-        public bool CanDelete(string fittingSessionId, ProgramSlot slotId) => false;
-        public bool CanSwap(string fittingSessionId, ProgramSlot source, ProgramSlot destination) => false;
-        public bool CanMove(string fittingSessionId, ProgramSlot source, ProgramSlot destination) => false;
-    }
-
-    /// <summary>The business-logic tinnitus manager (no part ships one).</summary>
-    private sealed class TinnitusManagerService : ITinnitusManager
-    {
-        public bool Supported { get; set; }
-        public bool IsTinnitusSupported(string fittingSessionId) => Supported;
-        public bool IsTinnitusConfigurable() => true;
-        public bool IsTinnitusReadOnly(string fittingSessionId) => false;
-        public bool IsTinnitusOn(string fittingSessionId) => Supported;
-        public void SetTinnitusMutedState(string fittingSessionId, bool muted) { }
-        public bool IsTinnitusMuted(string fittingSessionId) => false;
-        public bool IsTinnitusSupportedInProgram(string fittingSessionId, ProgramSlot programSlot) => Supported;
-        public bool IsTinnitusSupportedOnSide(string fittingSessionId, StrictSide side) => Supported;
-        public bool DoesAnyInstrumentSupportTinnitus(string fittingSessionId) => Supported;
-        public Sideable<bool> IsSafetyLevelExceeded(string fittingSessionId, ProgramSlot programSlot, bool atMaxVolumeControl = false) => new();
-        public bool IsTinnitusFSVMReadOnly() => false;
-        public void PerformMandatoryTinnitusAdjustment(string fittingSessionId) { }
-        public string[] GetNatureSounds(string fittingSessionId) => Array.Empty<string>();
-        public string[] GetBroadbandSounds(string fittingSessionId) => Array.Empty<string>();
+        public Galmeria.Phoenix.CommonUI.Core.IViewModel ViewModel { get; set; }
+        public string Name { get; set; }
+        public bool LogicalChildrenHidden { get; set; }
     }
 
     private static void WaitFor(Func<bool> condition)
@@ -138,7 +77,18 @@ public class FacadeTests
             var actionQueue = new ActionQueue(new AsyncCausalityTracer(), Log<ActionQueue>());
             var fittingContext = new FittingContextController(eventAggregator);
             fittingContext.SetNewContext(new FittingContext(new OfficeConnectionKey { ConnectionData = "standalone", ModuleId = 1 }, null, "session-1"));
-            var views = new RecordingViewController();
+            // The program's view controller (172) over the view factories the modules register (here for the flow's views).
+            var viewFactories = new Galmeria.Phoenix.CommonUI.ViewFactoryCatalog();
+            foreach (var viewName in new[] { "ClientView", "EndView" })
+            {
+                viewFactories.Add(viewName, new Galmeria.Phoenix.CommonUI.ViewFactory((name, state, locale) => new PageStandIn(), Galmeria.Phoenix.CommonUI.RegionNames.MainRegion));
+            }
+            var views = new Galmeria.Phoenix.CommonUI.ViewController(viewFactories,
+                new Galmeria.Phoenix.CommonUI.PhoenixRegionManager(new Prism.Regions.RegionManager()), eventAggregator);
+            var activated = new List<string>();
+            var closedRegions = new List<string>();
+            eventAggregator.Subscribe<Galmeria.Phoenix.CommonUI.AfterNewViewActivated>(e => activated.Add(e.ViewName), EventThread.Publisher);
+            eventAggregator.Subscribe<Galmeria.Phoenix.CommonUI.ViewDeactivatedEvent>(e => closedRegions.Add(e.RegionName), EventThread.Publisher);
             var commandCatalog = new CommandCatalog();
             var conditionCatalog = new ConditionCatalog();
             commandCatalog.RegisterCommand(new ExecutePendingActionsCommand(new PendingActionExecutor(actionQueue), fittingContext));
@@ -153,7 +103,7 @@ public class FacadeTests
             var core = new ApplicationStateMachineEngineCore(commandCatalog, new GuardEvaluator(conditionCatalog), statusController,
                 new Lazy<IViewController>(() => views), new Lazy<INavigationFlowController>(() => navigationFlow), Log<ApplicationStateMachineEngineCore>());
             using var stateMachine = new ApplicationStateMachine(core, new TaskQueue(statusController, Log<TaskQueue>()), eventAggregator,
-                new NoBusyWatcher(), Log<ApplicationStateMachine>());
+                new Galmeria.Phoenix.CommonUI.ActiveViewBusyNotifier(views, eventAggregator), Log<ApplicationStateMachine>());
             stateMachine.Initialize(XElement.Parse(Workflow));
             stateMachine.Start();
             WaitFor(() => sessionWorkDoneWhenFlowFinished.HasValue);
@@ -161,8 +111,8 @@ public class FacadeTests
             Assert.Equal("ClientStep", stateMachine.CurrentStateId);
             Assert.True(sessionWorkDoneWhenFlowFinished);
             // The guard names no registered condition, so its action is skipped.
-            Assert.Empty(views.ClosedRegions);
-            Assert.Equal(new[] { "ClientView" }, views.Activated);
+            Assert.Empty(closedRegions);
+            Assert.Equal(new[] { "ClientView" }, activated);
         }
         finally
         {
@@ -170,64 +120,94 @@ public class FacadeTests
         }
     }
 
+    /// <summary>A fitting session of the business logic's session storage, open in the program's fitting context.</summary>
+    private static void OpenSession(IContainer container, string fittingSessionId, Action<SessionData> data)
+    {
+        Assert.True(container.Resolve<ISessionStorage>().TryGetOrCreateSessionForWrite(fittingSessionId, out var create));
+        using (create)
+        {
+            create.Session.SessionId = fittingSessionId;
+            data(create.Session);
+            create.Commit();
+        }
+        container.Resolve<IFittingContextController>().SetNewContext(new FittingContext(new OfficeConnectionKey { ConnectionData = "standalone" }, null, fittingSessionId));
+    }
+
+    /// <summary>Changes the session in the business logic's storage without telling the application.</summary>
+    private static void ChangeSession(IContainer container, string fittingSessionId, Action<SessionData> change)
+    {
+        using var transaction = container.Resolve<ISessionStorage>().GetSessionForWrite(fittingSessionId);
+        change(transaction.Session);
+        transaction.Commit();
+    }
+
     [Fact]
     public void BusinessLogicEventsReachTheApplicationThroughTheCacheControllerAndKeepTheCachedProgramCurrent()
     {
-        var eventAggregator = NewEventAggregator();
-        var storage = new ApplicationCacheDataStorage();
-        var programCache = new ProgramManagerCacheDataAccessor(storage);
-        var controller = new ApplicationCacheController(new FittingEngineEventBrokerCallback(eventAggregator), storage,
-            new[]
+        var container = StartComposition.Compose();
+        try
+        {
+            // The application's program manager (the cached layer over 855's) and the broker the business logic reports to.
+            var programManager = container.Resolve<IProgramManager>();
+            var broker = container.Resolve<IFittingEngineEventBroker>();
+            var published = new List<ProgramManagerStateChangedEvent>();
+            container.Resolve<IEventAggregator>().Subscribe<ProgramManagerStateChangedEvent>(published.Add, EventThread.Publisher);
+            OpenSession(container, "session-1", session =>
             {
-                new Lazy<IApplicationCacheDataAccessor>(() => programCache),
-                new Lazy<IApplicationCacheDataAccessor>(() => new ResponseManagerCacheDataAccessor(storage)),
-                new Lazy<IApplicationCacheDataAccessor>(() => new TrimmerManagerCacheDataAccessor(storage)),
+                session.InstrumentSelection = new Sideable<InstrumentSelectionData> { Left = new InstrumentSelectionData() };
+                session.FittingControlState = new FittingControlState { ActiveProgram = ProgramId.P1 };
             });
-        var broker = new AggregatingFittingEngineEventBroker(controller);
-        var service = new ProgramManagerService();
-        var programManager = new ProgramManagerCached(new Lazy<IProgramManager>(() => service), programCache);
-        var published = new List<ProgramManagerStateChangedEvent>();
-        eventAggregator.Subscribe<ProgramManagerStateChangedEvent>(published.Add, EventThread.Publisher);
 
-        Assert.Equal(ProgramSlot.Program1, programManager.GetActiveProgram("session-1"));
-        Assert.Equal(ProgramSlot.Program1, programManager.GetActiveProgram("session-1"));
-        Assert.Equal(1, service.Calls);
+            Assert.Equal(ProgramSlot.P1, programManager.GetActiveProgram("session-1"));
+            // Cached: a change the business logic does not report is not seen.
+            ChangeSession(container, "session-1", session => session.FittingControlState.ActiveProgram = ProgramId.P2);
+            Assert.Equal(ProgramSlot.P1, programManager.GetActiveProgram("session-1"));
 
-        broker.ActiveProgramChanged("session-1", ProgramSlot.Program3);
-        Assert.Equal(ProgramSlot.Program3, programManager.GetActiveProgram("session-1"));
-        Assert.Equal(1, service.Calls);
-        Assert.True(Assert.Single(published).IsActiveProgramChanged);
+            broker.ActiveProgramChanged("session-1", ProgramSlot.P3);
+            Assert.Equal(ProgramSlot.P3, programManager.GetActiveProgram("session-1"));
+            Assert.True(Assert.Single(published).IsActiveProgramChanged);
 
-        broker.ProgramManagerStateChanged("session-1", null);
-        Assert.Equal(ProgramSlot.Program1, programManager.GetActiveProgram("session-1"));
-        Assert.Equal(2, service.Calls);
-        Assert.Equal("session-1", published.Last().FittingSessionId);
+            // A changed program state empties the session's cache: the program is read from the business logic again.
+            broker.ProgramManagerStateChanged("session-1", null);
+            Assert.Equal(ProgramSlot.P2, programManager.GetActiveProgram("session-1"));
+            Assert.Equal("session-1", published.Last().FittingSessionId);
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+        }
     }
 
     [Fact]
     public void AConditionKeepsItsValueUntilABusinessLogicEventOfItsSessionInvalidatesIt()
     {
-        var eventAggregator = NewEventAggregator();
-        var catalog = new ConditionCatalog();
-        var support = new ConditionSupport(catalog, eventAggregator, null, new ConditionInvalidatingEventHandler(eventAggregator));
-        var tinnitus = new TinnitusManagerService();
-        var context = new FittingContext(new OfficeConnectionKey { ConnectionData = "standalone" }, null, "session-1");
-        new TinnitusSupportedCondition(support, tinnitus).Register(() => context);
-        var businessLogicEvents = new FittingEngineEventBrokerCallback(eventAggregator);
+        var container = StartComposition.Compose();
+        try
+        {
+            OpenSession(container, "session-1", _ => { });
+            container.Resolve<IEnumerable<IPhoenixModule>>().OfType<BusinessTierFacadeModule>().Single().Initialize();
+            var catalog = container.Resolve<IConditionCatalog>();
+            var broker = container.Resolve<IFittingEngineEventBroker>();
 
-        Assert.False(catalog.IsTrue("IsTinnitusSupported", null));
-        tinnitus.Supported = true;
-        Assert.False(catalog.IsTrue("IsTinnitusSupported", null));
+            Assert.False(catalog.IsTrue("InstrumentSelected", null));
+            ChangeSession(container, "session-1", session => session.InstrumentSelection = new Sideable<InstrumentSelectionData> { Left = new InstrumentSelectionData() });
 
-        // Conditions are invalidated off the publishing thread; each invalidation announces itself.
-        var refreshes = new List<string>();
-        eventAggregator.Subscribe<ApplicationStateTransitionsForConditionRefreshSuggestedEvent>(e => { lock (refreshes) refreshes.Add(e.ConditionId); }, EventThread.Publisher);
-        businessLogicEvents.ActiveProgramChanged("session-2", ProgramSlot.Program2);
-        businessLogicEvents.ActiveProgramChanged("session-1", ProgramSlot.Program2);
-        WaitFor(() => { lock (refreshes) return refreshes.Count > 0; });
-        Thread.Sleep(200);
+            // Conditions are invalidated off the publishing thread; each invalidation announces itself.
+            var refreshes = new List<string>();
+            container.Resolve<IEventAggregator>().Subscribe<ApplicationStateTransitionsForConditionRefreshSuggestedEvent>(e => { lock (refreshes) refreshes.Add(e.ConditionId); }, EventThread.Publisher);
+            broker.SelectionChanged("session-2", new[] { StrictSide.Left }, null);
+            Thread.Sleep(200);
+            Assert.False(catalog.IsTrue("InstrumentSelected", null));
+            lock (refreshes) Assert.Empty(refreshes);
 
-        Assert.Equal(new[] { "IsTinnitusSupported" }, refreshes);
-        Assert.True(catalog.IsTrue("IsTinnitusSupported", null));
+            broker.SelectionChanged("session-1", new[] { StrictSide.Left }, null);
+            WaitFor(() => { lock (refreshes) return refreshes.Contains("InstrumentSelected"); });
+
+            Assert.True(catalog.IsTrue("InstrumentSelected", null));
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+        }
     }
 }

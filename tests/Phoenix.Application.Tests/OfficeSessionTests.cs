@@ -1,15 +1,10 @@
-using System.Reflection;
 using DryIoc;
-using DryIoc.Microsoft.DependencyInjection;
 using Galmeria.Phoenix.Application.ApplicationCore;
-using Galmeria.Phoenix.Application.Genie.Composition;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
-using Microsoft.Extensions.DependencyInjection;
-using Syrora.MpConfig.Core;
 
 namespace Phoenix.Application.Tests;
 
@@ -17,83 +12,11 @@ namespace Phoenix.Application.Tests;
 [Collection("Start")]
 public class OfficeSessionTests
 {
-    /// <summary>
-    /// A service the start's container gets from outside the application layer and the compositions this test runs (as
-    /// in CompositionTests, without the office, which the business-logic composition now brings). Not connected: any
-    /// call fails.
-    /// </summary>
-    private static readonly Type[] Outside =
-    {
-        typeof(Syrora.MpConfig.IQueryHipcModel),
-        typeof(Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.IInstrumentSelectionManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.ITelririaProgrammerManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.ICommunicationMediumDetectionManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.TinnitusManager.ITinnitusManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.MemoryDataManager.IMemoryDataManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.ClientManager.IClinicalDataManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.BusinessLogicOrchestrator.IBusinessLogicOrchestrator),
-        typeof(Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingManager.ICoreDumpFlowProcessor),
-        typeof(ILocalizationTextProvider),
-        typeof(IAudiogramConfirmationService),
-        typeof(IOfficeEventHandler),
-        typeof(IViewController),
-        typeof(IInsituConfirmationService),
-        // The device layer's host services (the Windows composition and the product's model data).
-        typeof(Syrora.MpHal.HardwareAbstractionInterfaces.IRemoteNegotiatedVersionProvider),
-        typeof(Syrora.MpHal.MediumDetectionManager.IMediumDetectionManager),
-    };
-
-    /// <summary>
-    /// The variability model of a configuration database without variants (the product's database is not shipped): no
-    /// variation has a variant.
-    /// </summary>
-    public class NoVariants : DispatchProxy
-    {
-        protected override object Invoke(MethodInfo targetMethod, object[] args) =>
-            targetMethod.ReturnType.IsArray ? Array.CreateInstance(targetMethod.ReturnType.GetElementType()!, 0) : null;
-    }
-
-    private static object NotConnectedOf(Type type) =>
-        typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!
-            .MakeGenericMethod(type, typeof(StartComposition.NotConnected)).Invoke(null, null)!;
-
-    /// <summary>The start's registrations (ContainerBuilder's order), the outside services not connected.</summary>
-    private static IContainer Compose()
-    {
-        var container = new Container().WithDependencyInjectionAdapter();
-        var registrator = (IRegistrator)container;
-        var serviceCollection = new ServiceCollection();
-        new Galmeria.Phoenix.Application.Bootstrapper.Composition.ContainerConfiguration().Configure(registrator);
-        new Galmeria.Phoenix.Common.Composition.Windows.ContainerConfiguration().Configure(serviceCollection);
-        new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(serviceCollection);
-        Syrora.MpConfig.Composition.ContainerConfiguration.Configure(serviceCollection);
-        new Galmeria.Phoenix.BusinessLogic.Composition.ContainerConfiguration().Configure(registrator);
-        new Galmeria.Phoenix.BusinessLogic.Composition.CloudTransportExportsProvider().RegisterExports(registrator);
-        new Galmeria.Phoenix.HardwareAbstraction.Composition.ContainerConfiguration().Configure(registrator);
-        new Syrora.MpHal.Composition.Common.ContainerConfiguration().Configure(serviceCollection);
-        Syrora.MpHal.Composition.Common.Extensions.EmulationComposition.Composition.Configure(serviceCollection);
-        new Syrora.MpHal.Composition.Extensions.ContainerConfiguration().Configure(serviceCollection);
-        new Galmeria.Phoenix.Application.Composition.ContainerConfiguration().Configure(registrator);
-        new GenieCompositionExportProvider().RegisterExports(registrator);
-        container.Populate(serviceCollection);
-        foreach (var type in Outside)
-        {
-            container.RegisterInstance(type, NotConnectedOf(type), IfAlreadyRegistered.Replace);
-        }
-
-        container.RegisterInstance(typeof(Syrora.MpConfig.IQueryVariabilityModel),
-            DispatchProxy.Create<Syrora.MpConfig.IQueryVariabilityModel, NoVariants>(), IfAlreadyRegistered.Replace);
-
-        var serviceLocator = container.Resolve<IServiceLocator>();
-        ServiceLocator.SetLocatorProvider(() => serviceLocator);
-        return container;
-    }
-
     [Fact]
     public async Task AFittingSessionSavedToTheStandaloneDatabaseLoadsBackIntoANewFittingSession()
     {
         string databasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
-        var container = Compose();
+        var container = StartComposition.Compose();
         try
         {
             // As OfficeSetup.InitializeOffice: the standalone database prepared, then the office connected to it.

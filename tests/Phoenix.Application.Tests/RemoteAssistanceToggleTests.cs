@@ -1,48 +1,66 @@
+using DryIoc;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.Application.ApplicationCore;
+using Galmeria.Phoenix.CommonUI;
+using Galmeria.Phoenix.CommonUI.Core;
 using Galmeria.Phoenix.CommonUI.Support;
 
 namespace Phoenix.Application.Tests;
 
+/// <summary>Shares the program-wide service locator with the other start tests: they run one at a time.</summary>
+[Collection("Start")]
 public class RemoteAssistanceToggleTests
 {
-    /// <summary>The shell's navigation state (the UI host).</summary>
-    private sealed class Navigation : INavigationControl
+    /// <summary>
+    /// A view as the program's WPF views (179/180 pages, registered by their modules) are to the view controller: a named
+    /// view without a view model. Stands in for them: the WPF pages cannot be built in this plain net10.0 test.
+    /// </summary>
+    private sealed class PageStandIn : IView
     {
-        public IList<OrganizerStep> OrganizerSteps { get; } = new List<OrganizerStep>();
-        public IList<TaskPaneGroup> TaskPaneGroups { get; } = new List<TaskPaneGroup>();
-        public string OrganizerStep { get; set; }
-        public string TaskGroup => null;
-        public string Task => null;
-        public string[] Overlays => Array.Empty<string>();
-        public string ActiveOverlay => null;
-        public string Panel => null;
+        public IViewModel ViewModel { get; set; }
+        public string Name { get; set; }
+        public bool LogicalChildrenHidden { get; set; }
     }
 
     [Fact]
     public void TheRemoteAssistanceToggleIsUnlockedOnlyInTheFittingStep()
     {
-        var eventAggregator = new EventAggregatorWrapper(new Lazy<Prism.Events.IEventAggregator>(() => new Prism.Events.EventAggregator()));
-        var navigation = new Navigation { OrganizerStep = "ClientStep" };
-        var predicate = new NavigationStepTogglePredicate(new Lazy<IEventAggregator>(() => eventAggregator), new Lazy<INavigationControl>(() => navigation));
-        var changes = 0;
-        predicate.IsLockedChanged += (_, _) => changes++;
+        var container = StartComposition.Compose();
+        container.RegisterInstance(StartComposition.ProductComponentConfiguration, IfAlreadyRegistered.Replace);
+        try
+        {
+            // The shell's navigation state: 174's navigation control (a module of the start) over the navigation layout of the
+            // product data, following the views the program's view controller (172) activates for the application's states.
+            var navigation = container.Resolve<INavigationControl>();
+            ((IPhoenixModule)navigation).Initialize();
+            var viewFactories = container.Resolve<IViewFactoryCatalog>();
+            viewFactories.Add("ClientView", new ViewFactory((name, state, locale) => new PageStandIn(), RegionNames.MainRegion));
+            viewFactories.Add("BasicFittingView", new ViewFactory((name, state, locale) => new PageStandIn(), RegionNames.MainRegion));
+            var views = container.Resolve<IViewController>();
+            views.ActivateView("ClientView", new[] { "ClientStep" });
 
-        predicate.Initialize();
-        Assert.True(predicate.IsLocked);
+            var predicate = new NavigationStepTogglePredicate(container.Resolve<Lazy<IEventAggregator>>(), new Lazy<INavigationControl>(() => navigation));
+            var changes = 0;
+            predicate.IsLockedChanged += (_, _) => changes++;
 
-        navigation.OrganizerStep = "FittingStep";
-        eventAggregator.Publish(new NavigationChangedEvent { OrganizerStep = "FittingStep" });
-        Assert.False(predicate.IsLocked);
+            predicate.Initialize();
+            Assert.True(predicate.IsLocked);
 
-        navigation.OrganizerStep = "fittingstep";
-        eventAggregator.Publish(new NavigationChangedEvent { OrganizerStep = "fittingstep" });
-        Assert.True(predicate.IsLocked);
-        Assert.Equal(3, changes);
+            views.ActivateView("BasicFittingView", new[] { "FittingStep", "BasicFitting" });
+            Assert.Equal("FittingStep", navigation.OrganizerStep);
+            Assert.False(predicate.IsLocked);
 
-        predicate.Cleanup();
-        navigation.OrganizerStep = "FittingStep";
-        eventAggregator.Publish(new NavigationChangedEvent { OrganizerStep = "FittingStep" });
-        Assert.True(predicate.IsLocked);
+            views.ActivateView("ClientView", new[] { "ClientStep" });
+            Assert.True(predicate.IsLocked);
+            Assert.Equal(3, changes);
+
+            predicate.Cleanup();
+            views.ActivateView("BasicFittingView", new[] { "FittingStep", "BasicFitting" });
+            Assert.True(predicate.IsLocked);
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+        }
     }
 }

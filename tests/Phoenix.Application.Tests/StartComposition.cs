@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Xml.Linq;
 using DryIoc;
 using DryIoc.Microsoft.DependencyInjection;
 using Galmeria.Phoenix.Application.ApplicationCore;
@@ -14,11 +15,9 @@ namespace Phoenix.Application.Tests;
 public static class StartComposition
 {
     /// <summary>
-    /// A service the start's container gets from outside the application layer and the compositions this test runs: the
-    /// business-logic managers the business-logic composition cannot build here (their parts or imports are not in the
-    /// build: the detect/connect manager, the measurement data engine, the office; the device layer's Windows composition),
-    /// the configuration database (product data, not shipped) and the WPF user interface (not built here). Not connected:
-    /// any call fails.
+    /// A service the start's container has no class for here: the core-dump flow processor (no part holds it) and the WPF
+    /// user interface's services (172/174/181's net10.0-windows builds, not built here). Not
+    /// connected: any call fails.
     /// </summary>
     public class NotConnected : DispatchProxy
     {
@@ -28,39 +27,54 @@ public static class StartComposition
 
     private static readonly Type[] Outside =
     {
-        typeof(Syrora.MpConfig.IQueryVariabilityModel),
-        typeof(Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.IInstrumentSelectionManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.ITelririaProgrammerManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.ICommunicationMediumDetectionManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.TinnitusManager.ITinnitusManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.Office.IOfficeSessionManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.Office.IOfficeClientManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.MemoryDataManager.IMemoryDataManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.ClientManager.IClinicalDataManager),
-        typeof(Galmeria.Phoenix.BusinessLogic.BusinessLogicOrchestrator.IBusinessLogicOrchestrator),
         typeof(Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingManager.ICoreDumpFlowProcessor),
+        // The user interface's (172/174: string resources, confirmation dialogs, office integration).
         typeof(ILocalizationTextProvider),
         typeof(IAudiogramConfirmationService),
         typeof(IOfficeEventHandler),
-        typeof(IViewController),
         typeof(IInsituConfirmationService),
-        typeof(Galmeria.Phoenix.BusinessLogic.Office.IOfficeSystemManager),
-        // The WPF side of the application's modules (174's fitting support, 172's app configuration, 181's connection status,
-        // installation id and tinnitus acknowledgement: their net10.0-windows builds).
-        typeof(Galmeria.Phoenix.CommonUI.IProvideFittingSession),
-        typeof(Galmeria.Phoenix.CommonUI.Shell.IAppConfiguration),
-        typeof(Galmeria.Phoenix.Application.RemoteAssistance.ConnectionStatus.IRemoteAssistanceConnectionStatus),
-        typeof(Galmeria.Phoenix.Application.RemoteAssistance.InstallationId.IRemoteAssistanceInstallationIdProvider),
-        typeof(Galmeria.Phoenix.Application.RemoteAssistance.Acknowledgements.IRemoteAssistanceTinnitusAcknowledgement),
+        // 174's selection support (the selected instruments as the shell shows them; its texts come from 172's WPF markup
+        // extension PhoenixStringExtension, so it is built on net10.0-windows only).
+        typeof(Galmeria.Phoenix.CommonUI.Support.ISelectionSupport),
     };
 
     /// <summary>
-    /// The instrument model (HIPC) the configuration database would hold: the device layer tests' model, written into a
-    /// configuration database by MpConfig's own package writer and read by 012's HipcModelService as MpConfig's composition
-    /// creates it (as tests/Phoenix.BusinessLogic.Tests ProductModels do); written once per test run.
+    /// The product data the configuration database would hold: the device layer tests' instrument model (HIPC) and the
+    /// brand's system variability model, written into a configuration database by MpConfig's own package writer and read by
+    /// 012's HipcModelService and VariabilityModelService as MpConfig's composition creates them (as
+    /// tests/Phoenix.BusinessLogic.Tests ProductModels do); written once per test run.
     /// </summary>
-    private static readonly Lazy<Syrora.MpConfig.IQueryHipcModel> HipcModel =
-        new(() => new DeviceLayer.Engines.Tests.ModelFixture().Compose().GetRequiredService<Syrora.MpConfig.IQueryHipcModel>());
+    private static readonly Lazy<IServiceProvider> ProductData = new(() =>
+    {
+        var model = new DeviceLayer.Engines.Tests.ModelFixture();
+        // The program's brand (read by the fitting software's configuration, 285) and its system variability model (FSVM):
+        // remote assistance is available.
+        model.Host = services => new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
+        model.PackageDocuments.Add(("PlatformConfiguration", "BrandInfo", new XElement("BrandInfo", new XElement("ApplicationBrand", "Genie"))));
+        // The CommonUI component's navigation layout (174's NavigationControlModule): the organizer steps of the standard layout.
+        model.PackageDocuments.Add(("PlatformConfiguration", "ComponentConfiguration.CommonUI.NavigationLayout.Standard", new XElement("NavigationLayout",
+            new XAttribute("Id", "Standard"), new[] { "ClientStep", "InstrumentStep", "FittingStep" }.Select(step => new XElement("OrganizerStep", new XAttribute("Id", step))))));
+        // The CommonUI component's sorting configuration (174's sorting service, which the preferences' factory defaults read):
+        // no sorting configured.
+        model.PackageDocuments.Add(("PlatformConfiguration", "ComponentConfiguration.CommonUI.SortingServiceConfiguration", new XElement("SortingServiceConfiguration")));
+        model.PackageDocuments.Add(("FSVM", "FSVM.Genie", new XElement("FSVM", new XElement("Variation", new XAttribute("Id", "RemoteAssistance"),
+            new XAttribute("MultiSelection", "false"), new XElement("Variants", new XElement("Variant", new XAttribute("Id", "Available")))))));
+        return model.Compose();
+    });
+
+    /// <summary>
+    /// The product data's component configuration (the configuration database's CommonUI documents). Not in <see cref="Compose"/>:
+    /// the remote-assistance tests read the shipped configuration through the program's own reader (ConfigurationDataOverridePath).
+    /// </summary>
+    public static Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration ProductComponentConfiguration =>
+        ProductData.Value.GetRequiredService<Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration>();
+
+    /// <summary>
+    /// The common application data folder whose "ConfigurationData" holds the product data's configuration database: the
+    /// installation's data folder (the "CommonApplicationData" setting) where the program's own configuration reader finds it.
+    /// </summary>
+    public static string ProductDataFolder =>
+        ProductData.Value.GetRequiredService<Syrora.MpConfig.Core.IServiceConfigurationProvider>().LookupValue("CommonApplicationData");
 
     public static object NotConnectedOf(Type type) =>
         typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!.MakeGenericMethod(type, typeof(NotConnected)).Invoke(null, null)!;
@@ -82,7 +96,12 @@ public static class StartComposition
         new Galmeria.Phoenix.BusinessLogic.Composition.ContainerConfiguration().Configure(registrator);
         new Galmeria.Phoenix.BusinessLogic.Composition.CloudTransportExportsProvider().RegisterExports(registrator);
         new Galmeria.Phoenix.HardwareAbstraction.Composition.ContainerConfiguration().Configure(registrator);
-        // The device layer's Windows composition runs its Windows parts, then this shared one.
+        // The device layer's Windows composition runs its Windows parts (122: the medium detection manager over the host's
+        // programming media, here the wired medium of the hearing-instrument stand-in), then this shared one.
+        new Syrora.MpHal.MediumDetectionManager.Composition.ContainerConfiguration().Configure(serviceCollection);
+        serviceCollection.AddSingleton<Syrora.MpHal.MediumService.IMediumDetection>(new HearingInstrument.StandIn.WiredMediumDetection());
+        serviceCollection.AddSingleton<Syrora.MpHal.MediumService.IMediumService>(
+            new HearingInstrument.StandIn.HearingInstrumentMediumService(new HearingInstrument.StandIn.HearingInstrumentDevice(), "Left"));
         new Syrora.MpHal.Composition.Common.ContainerConfiguration().Configure(serviceCollection);
         Syrora.MpHal.Composition.Common.Extensions.EmulationComposition.Composition.Configure(serviceCollection);
         new Syrora.MpHal.Composition.Extensions.ContainerConfiguration().Configure(serviceCollection);
@@ -93,7 +112,8 @@ public static class StartComposition
         {
             container.RegisterInstance(type, NotConnectedOf(type), IfAlreadyRegistered.Replace);
         }
-        container.RegisterInstance(HipcModel.Value, IfAlreadyRegistered.Replace);
+        container.RegisterInstance(ProductData.Value.GetRequiredService<Syrora.MpConfig.IQueryHipcModel>(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance(ProductData.Value.GetRequiredService<Syrora.MpConfig.IQueryVariabilityModel>(), IfAlreadyRegistered.Replace);
         // As DryIocBootstrapper.ConfigureServiceLocator.
         var serviceLocator = container.Resolve<IServiceLocator>();
         ServiceLocator.SetLocatorProvider(() => serviceLocator);

@@ -83,9 +83,7 @@ public class AutoFitGainJobTests
             ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
             ["PTM.MicPathInputGain"] = new[] { "PTM.MicPathInputGain.On" },
         }, null, null,
-            // The instrument side (the hardware-abstraction facade over the device layer) is not reached by the adjustment.
-            services => services.AddSingleton(OutsideHost<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IBinauralPairing>.Create(new()))
-                .AddSingleton(OutsideHost<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IDeviceSimulationManagerFacade>.Create(new())),
+            _ => { },
             typeof(Galmeria.Phoenix.BusinessLogic.TrimmerEngine.ConfigurationFacadeFactory).Assembly,
             Type.GetType("Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitEngineImplementation, Galmeria.Phoenix.BusinessLogic.AutoFitEngine")!.Assembly,
             // The engines the trimmer transformations call.

@@ -23,21 +23,9 @@ public class ClientJobTests
         }
     }
 
-    /// <summary>The hearing-instrument save steps belong to the hardware facade, which is not in the build.</summary>
-    private sealed class NoInstrumentSavePipelineItem : ISaveSessionPipelineItem
-    {
-        public void Process(SessionData storedSessionData, SessionData processedSessionData)
-        {
-        }
-
-        public Task ProcessAsync(SessionData storedSessionData, SessionData processedSessionData, CommitSessionDataTransactionSettings commitSettings) => Task.CompletedTask;
-    }
-
     internal static ServiceProvider ComposeClientManagement(RecordingEventBroker broker) =>
         ExportComposition.Compose(
-            services =>
-            {
-                services.AddProductModels(new Dictionary<string, object>(), new Dictionary<string, string[]>
+            model => ProductModels.Describe(model, new Dictionary<string, object>(), new Dictionary<string, string[]>
                 {
                     ["FSVM.FittingRationaleAssignment"] = new[] { "FSVM.FittingRationaleAssignment.RationalePerProgram" },
                 }, new Dictionary<(string, string), XElement>
@@ -47,10 +35,11 @@ public class ClientJobTests
                         "<Language InternalName='Japanese' IsoCode='ja-JP' LanguageCategory='Tonal'/></Languages></LanguageConfiguration>"),
                     [("PediatricFittingModeEngine", "PediatricInstruments")] = XElement.Parse(
                         "<PediatricInstruments><PediatricInstrument Id='HIPC.ProductModel.Kid'/></PediatricInstruments>"),
-                });
+                }),
+            services =>
+            {
                 services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
                 services.AddSingleton<IFittingEngineEventBroker>(broker);
-                services.AddSingleton<ISaveSessionPipelineItem, NoInstrumentSavePipelineItem>();
             },
             typeof(ClinicalDataManager).Assembly,
             typeof(Galmeria.Phoenix.BusinessLogic.ClientEngine.IClinicalDataEngine).Assembly,

@@ -23,6 +23,37 @@ internal static class ExportComposition
     public static ServiceProvider Compose(Action<IServiceCollection> outside, params Assembly[] assemblies)
     {
         IServiceCollection services = new ServiceCollection();
+        Register(services, assemblies);
+        outside(services);
+        return services.BuildServiceProvider();
+    }
+
+    /// <summary>
+    /// As above, joined in one container with the instrument side as the program joins it: the hardware-abstraction facade
+    /// (227) and the transformation engine (278) over the device layer as its programs compose it (120 + 087, on the wired
+    /// hearing-instrument stand-in, see tests/DeviceLayer.Managers.Tests), and the fitting software's configuration (285),
+    /// all over one configuration database that holds the product models the given action describes (see
+    /// <see cref="ProductModels.Describe"/>).
+    /// </summary>
+    public static ServiceProvider Compose(Action<DeviceLayer.Engines.Tests.ModelFixture> productModels, Action<IServiceCollection> outside, params Assembly[] assemblies)
+    {
+        var host = new DeviceLayer.Managers.Tests.Host(services =>
+        {
+            Register(services, assemblies.Concat(new[]
+            {
+                typeof(Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.HearingInstrumentSaveSessionPipelineItem).Assembly,
+                Type.GetType("Galmeria.Phoenix.BusinessLogic.TransformationEngine.TransformationEngine, Galmeria.Phoenix.BusinessLogic.TransformationEngine")!.Assembly,
+            }).Distinct().ToArray());
+            new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
+            // The instruments the fitting software fits, as its start's container build (176) registers them.
+            services.AddSingleton<Syrora.MpHal.HIConnectionManager.IInstrumentFilterProvider>(new Galmeria.Phoenix.Application.Bootstrapper.AllInstrumentFilterProvider());
+            outside(services);
+        }, productModels);
+        return (ServiceProvider)host.Services;
+    }
+
+    private static void Register(IServiceCollection services, Assembly[] assemblies)
+    {
         services.AddTransient(typeof(Lazy<>), typeof(LazyService<>));
         new ContainerConfiguration().Configure(services);
         var serviceTypes = new HashSet<Type>();
@@ -86,9 +117,6 @@ internal static class ExportComposition
                 return array;
             });
         }
-
-        outside(services);
-        return services.BuildServiceProvider();
     }
 
     /// <summary>

@@ -15,16 +15,6 @@ public class InstrumentSelectionJobTests
         public override void SelectionChanged(string fittingSessionId, StrictSide[] sides, string requestId) => SelectedSides = sides;
     }
 
-    /// <summary>The hearing-instrument save steps belong to the hardware facade, which is not in the build.</summary>
-    private sealed class NoInstrumentSaveItem : Galmeria.Phoenix.BusinessLogic.SessionStorage.ISaveSessionPipelineItem
-    {
-        public void Process(SessionData storedSessionData, SessionData processedSessionData)
-        {
-        }
-
-        public Task ProcessAsync(SessionData storedSessionData, SessionData processedSessionData, Galmeria.Phoenix.BusinessLogic.SessionStorage.CommitSessionDataTransactionSettings commitSettings) => Task.CompletedTask;
-    }
-
     /// <summary>The selection engine (263) with the engines it calls, as the program composes them.</summary>
     internal static readonly System.Reflection.Assembly[] SelectionEngineAssemblies =
     {
@@ -60,8 +50,7 @@ public class InstrumentSelectionJobTests
                 ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
                 ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
             }, null, ProductModels.MiniRite,
-            services => services.AddSingleton<IFittingEngineEventBroker>(broker).AddSingleton<Galmeria.Phoenix.BusinessLogic.SessionStorage.ISaveSessionPipelineItem>(new NoInstrumentSaveItem())
-                .AddSingleton(OutsideHost<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IDeviceSimulationManagerFacade>.Create(new())),
+            services => services.AddSingleton<IFittingEngineEventBroker>(broker),
             SelectionEngineAssemblies);
         var client = FirstFitJobTests.Client();
         var session = new SessionData

@@ -14,15 +14,11 @@ public class PreferencesJobTests
     public void HcpFittingPreferencesAreStoredInTheSessionAndOfferedWithTheAvailableRationales()
     {
         using var provider = ExportComposition.Compose(
-            services =>
+            model => ProductModels.Describe(model, new Dictionary<string, object>(), new Dictionary<string, string[]>
             {
-                services.AddProductModels(new Dictionary<string, object>(), new Dictionary<string, string[]>
-                {
-                    ["FSVM.FittingRationale"] = new[] { "FVM.FittingRationale.NALNL2", "FVM.FittingRationale.DSL50aPaed", "FVM.FittingRationale.DSL50aAdult" },
-                });
-                services.AddSingleton<Galmeria.Phoenix.BusinessLogic.EventBroker.IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker());
-                services.AddSingleton<ISaveSessionPipelineItem>(new PassThroughSaveItem());
-            },
+                ["FSVM.FittingRationale"] = new[] { "FVM.FittingRationale.NALNL2", "FVM.FittingRationale.DSL50aPaed", "FVM.FittingRationale.DSL50aAdult" },
+            }),
+            services => services.AddSingleton<Galmeria.Phoenix.BusinessLogic.EventBroker.IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker()),
             typeof(IPreferenceManager).Assembly,
             Type.GetType("Galmeria.Phoenix.BusinessLogic.PreferenceManager.PreferenceManager, Galmeria.Phoenix.BusinessLogic.PreferenceManager")!.Assembly,
             typeof(Storage).Assembly,
@@ -47,14 +43,5 @@ public class PreferencesJobTests
         Assert.Equal("FVM.FittingRationale.DSL50aPaed", storage.GetSessionForRead("session-p").HcpPreferences.ChildDefaultRationale);
         Assert.Contains("FVM.FittingRationale.DSL50aPaed", stored.DefaultRationaleSet.ChildAvailableRationales);
         Assert.DoesNotContain(125d, stored.ABRCorrections.Frequencies);
-    }
-
-    private sealed class PassThroughSaveItem : ISaveSessionPipelineItem
-    {
-        public void Process(SessionData storedSessionData, SessionData processedSessionData)
-        {
-        }
-
-        public Task ProcessAsync(SessionData storedSessionData, SessionData processedSessionData, CommitSessionDataTransactionSettings commitSettings) => Task.CompletedTask;
     }
 }

@@ -57,9 +57,9 @@ internal static class PrescriptionComposition
     /// <summary>As above, with the test's own constants.</summary>
     internal static ServiceProvider Compose(Dictionary<string, object> constants, XElement prodRegsMap, Dictionary<string, string[]> variants, Dictionary<(string, string), XElement> components, Action<DeviceLayer.Engines.Tests.ModelFixture> instrumentModel, Action<IServiceCollection> more, params System.Reflection.Assembly[] moreAssemblies) =>
         ExportComposition.Compose(
+            model => ProductModels.Describe(model, constants, variants, components ?? new(), prodRegsMap, HipcProperties(), instrumentModel),
             services =>
             {
-                services.AddProductModels(constants, variants, components, prodRegsMap, HipcProperties(), instrumentModel);
                 services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
                 // Added last: a test's own tables replace the ones above.
                 more(services);

@@ -26,7 +26,7 @@ public class ReprescribeJobTests
                 ["FVM.TinnitusTreatment"] = new[] { "FVM.TinnitusTreatment.NotAvailable" },
                 ["FVM.FrequencyLowering"] = new[] { "FVM.FrequencyLowering.NotAvailable" },
             },
-            services => services.AddSingleton(OutsideHost<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IDeviceSimulationManagerFacade>.Create(new())),
+            _ => { },
             typeof(IReprescribeEngine).Assembly,
             Type.GetType("Galmeria.Phoenix.BusinessLogic.ReprescribeEngine.ReprescribeEngine, Galmeria.Phoenix.BusinessLogic.ReprescribeEngine")!.Assembly,
             typeof(Galmeria.Phoenix.BusinessLogic.ClientEngine.IClinicalDataEngine).Assembly,

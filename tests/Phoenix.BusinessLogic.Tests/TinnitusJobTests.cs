@@ -27,9 +27,8 @@ public class TinnitusJobTests
     [Fact]
     public void RaisingOneEarsTinnitusVolumeLimitRaisesTheBinauralLimitOfBothEars()
     {
-        // The instrument side (device simulation through the hardware facade) is not reached on this path.
         using var provider = PrescriptionComposition.Compose(new System.Xml.Linq.XElement("ProdRegs"), new Dictionary<string, string[]>(),
-            services => services.AddSingleton(OutsideHost<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IDeviceSimulationManagerFacade>.Create(new())),
+            _ => { },
             typeof(ITinnitusEngine).Assembly,
             typeof(TinnitusEngineImplementation).Assembly,
             typeof(Galmeria.Phoenix.BusinessLogic.ProgramEngine.IProgramInfoHandler).Assembly,

@@ -158,118 +158,41 @@ internal static class Composition
     private static Lazy<T> LazyOf<T>(IServiceProvider provider, Type exporter) => new Lazy<T>(() => (T)provider.GetRequiredService(exporter));
 
     /// <summary>
-    /// The fitting business logic of issue 9 with the session storage it runs on; the instrument
-    /// side (hardware-abstraction facade, part 227, over the device layer) is not composed here.
+    /// The fitting business logic of issue 9 (session storage, undo/redo, trimmer engine and manager, legalizer) with the
+    /// hardware-abstraction facade (227) and its save-pipeline items over the device layer, as the program composes them;
+    /// no instrument is connected (the jobs that need one use ConnectedFittingSessionAsync).
     /// </summary>
-    internal static ServiceProvider FittingBusinessLogic(RecordingEventBroker broker)
-    {
-        var services = Services(
-            typeof(Galmeria.Phoenix.BusinessLogic.ActionQueue.ActionQueue).Assembly,
-            typeof(IEventBrokerSuspensionSupport).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.EventBroker.FittingEngineEventBrokerSuspensionSupport, Galmeria.Phoenix.BusinessLogic.EventBroker")!.Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.SessionStorage.SessionDataTransaction).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.UndoRedoManager.UndoRedoManager, Galmeria.Phoenix.BusinessLogic.UndoRedoManager")!.Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.TechnicalMeasurementManager.TechnicalMeasurementManager, Galmeria.Phoenix.BusinessLogic.TechnicalMeasurementManager")!.Assembly);
-        services.AddSingleton<IFittingEngineEventBroker>(broker);
-        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IFittingManagerFacade>.Create());
-        services.AddSingleton<Galmeria.Phoenix.BusinessLogic.SessionStorage.ISaveSessionPipelineItem, NoInstrumentSavePipelineItem>();
-        return services.BuildServiceProvider();
-    }
+    internal static IServiceProvider FittingBusinessLogic(RecordingEventBroker broker, params Assembly[] more)
+        => DeviceBusinessLogic(broker, new Dictionary<(string, string), System.Xml.Linq.XElement>(), more).Services;
 
     /// <summary>
-    /// The fitting business logic with the trimmer engine (279) and trimmer manager (281); the
-    /// installed configuration model is written from tables (no variants, no constants) into a configuration
-    /// database the product model services read.
+    /// The fitting business logic with data logging (memory data manager, 239) joined to it.
     /// </summary>
-    internal static ServiceProvider TrimmerBusinessLogic(RecordingEventBroker broker)
-    {
-        return TrimmerServices(broker).BuildServiceProvider();
-    }
-
-    private static ServiceCollection TrimmerServices(RecordingEventBroker broker, params Assembly[] more) => TrimmerServices(broker, null, null, more);
+    internal static IServiceProvider DataLoggingBusinessLogic(RecordingEventBroker broker)
+        => FittingBusinessLogic(broker, Type.GetType("Galmeria.Phoenix.BusinessLogic.MemoryDataManager.MemoryDataManager, Galmeria.Phoenix.BusinessLogic.MemoryDataManager")!.Assembly);
 
     /// <summary>
-    /// The trimmer business logic over the installed product models and the fitting software's configuration, as the
-    /// program composes them (MpConfig 097, configuration 285), written from the given component configuration documents
-    /// and variants (see Phoenix.BusinessLogic.Tests' ProductModels).
+    /// The spoken notification engine (270) with the fitting business logic, MpConfig's package provider and 227's device-data
+    /// update manager over the device layer.
     /// </summary>
-    private static ServiceCollection TrimmerServices(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants, params Assembly[] more)
-        => TrimmerServices(broker, components, variants, null, more);
-
-    /// <summary>
-    /// As above, with the installed instrument model's constants, production-register map and HIPC property values.
-    /// </summary>
-    private static ServiceCollection TrimmerServices(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants,
-        (Dictionary<string, object> Constants, System.Xml.Linq.XElement ProdRegsMap, Dictionary<string, Dictionary<string, string>> HipcProperties)? models, params Assembly[] more)
-    {
-        var services = Services(new[] {
-            typeof(Galmeria.Phoenix.BusinessLogic.ActionQueue.ActionQueue).Assembly,
-            typeof(IEventBrokerSuspensionSupport).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.EventBroker.FittingEngineEventBrokerSuspensionSupport, Galmeria.Phoenix.BusinessLogic.EventBroker")!.Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.SessionStorage.SessionDataTransaction).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.UndoRedoManager.UndoRedoManager, Galmeria.Phoenix.BusinessLogic.UndoRedoManager")!.Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.TrimmerEngine.ConfigurationFacadeFactory).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.TrimmerManager.TrimmerManager).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.Legalizer.LegalizerLimitsFactory).Assembly }.Concat(more).ToArray());
-        services.AddSingleton<IFittingEngineEventBroker>(broker);
-        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IFittingManagerFacade>.Create());
-        services.AddSingleton<Galmeria.Phoenix.BusinessLogic.SessionStorage.ISaveSessionPipelineItem, NoInstrumentSavePipelineItem>();
-        global::Phoenix.BusinessLogic.Tests.ProductModels.AddProductModels(services, models?.Constants ?? new Dictionary<string, object>(), variants ?? new Dictionary<string, string[]>(), components, models?.ProdRegsMap, models?.HipcProperties);
-        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IBinauralPairing>.Create());
-        return services;
-    }
-
-    /// <summary>
-    /// The trimmer business logic with data logging (memory data manager, 239) joined to it.
-    /// </summary>
-    internal static ServiceProvider DataLoggingBusinessLogic(RecordingEventBroker broker, params Assembly[] more)
-    {
-        return TrimmerServices(broker, more.Append(Type.GetType("Galmeria.Phoenix.BusinessLogic.MemoryDataManager.MemoryDataManager, Galmeria.Phoenix.BusinessLogic.MemoryDataManager")!.Assembly).ToArray()).BuildServiceProvider();
-    }
-
-    /// <summary>
-    /// The spoken notification engine (270) with the fitting business logic and MpConfig's package provider; the
-    /// instrument's update manager (227's, over the device layer) is not reached when conflicts are discovered.
-    /// </summary>
-    internal static ServiceProvider SpokenNotificationBusinessLogic(RecordingEventBroker broker)
-    {
-        var services = TrimmerServices(broker, Type.GetType("Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine.SpokenNotificationEngine, Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine")!.Assembly);
-        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IDeviceDataUpdateManager>.Create());
-        return services.BuildServiceProvider();
-    }
-
-    /// <summary>
-    /// The indicator demonstration manager (229) with the fitting business logic; the instrument is
-    /// reached through the given utility facade (227's, over the device layer, is not composed here).
-    /// </summary>
-    internal static ServiceProvider IndicatorDemonstrationBusinessLogic(RecordingEventBroker broker, Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IUtilityManagerFacade instrument, Dictionary<(string, string), System.Xml.Linq.XElement> components)
-    {
-        var services = TrimmerServices(broker, components, null, Type.GetType("Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager.IndicatorDemonstrationManagerImplementation, Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager")!.Assembly);
-        services.AddSingleton(instrument);
-        return services.BuildServiceProvider();
-    }
+    internal static IServiceProvider SpokenNotificationBusinessLogic(RecordingEventBroker broker)
+        => FittingBusinessLogic(broker, Type.GetType("Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine.SpokenNotificationEngine, Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine")!.Assembly);
 
     /// <summary>
     /// The transfer settings engine (275) with the trimmer business logic and the prescription, program, CROS and
     /// represcribe engines it calls.
     /// </summary>
-    internal static ServiceProvider TransferSettingsBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants = null, params Assembly[] more)
+    internal static IServiceProvider TransferSettingsBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants = null, params Assembly[] more)
         => TransferSettingsBusinessLogic(broker, components, variants, null, more);
 
     /// <summary>
     /// As above, with the installed instrument model's constants, production-register map and HIPC property values (the
     /// prescription of the target's programs and system reads them).
     /// </summary>
-    internal static ServiceProvider TransferSettingsBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants,
+    internal static IServiceProvider TransferSettingsBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants,
         (Dictionary<string, object> Constants, System.Xml.Linq.XElement ProdRegsMap, Dictionary<string, Dictionary<string, string>> HipcProperties)? models, params Assembly[] more)
-    {
-        var services = TrimmerServices(broker, components, variants, models, FittingEngineAssemblies.Concat(new[] {
-            typeof(Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.TransferSettingsEngineService).Assembly, typeof(Galmeria.Phoenix.BusinessLogic.TransferSettingsManager.TransferSettingsManager).Assembly }).Concat(more).ToArray());
-        services.AddSingleton<IEnumerable<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>>(Array.Empty<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>());
-        // The device simulation (227's facade over the device layer's managers) is not composed here; a transfer does not reach it.
-        services.AddSingleton(NotLanded<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IDeviceSimulationManagerFacade>.Create());
-        return services.BuildServiceProvider();
-    }
+        => DeviceBusinessLogic(broker, components, variants ?? new Dictionary<string, string[]>(), models, FittingEngineAssemblies.Concat(new[] {
+            typeof(Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.TransferSettingsEngineService).Assembly, typeof(Galmeria.Phoenix.BusinessLogic.TransferSettingsManager.TransferSettingsManager).Assembly }).Concat(more).ToArray()).Services;
 
     /// <summary>
     /// The prescription, program, CROS, represcribe, tinnitus and auto-fit engines the trimmer transformations and the
@@ -305,13 +228,9 @@ internal static class Composition
     /// The settings validation engine (269) with the trimmer business logic; the prescription engine
     /// is reached only when invalid trimmers are re-prescribed.
     /// </summary>
-    internal static ServiceProvider SettingsValidationBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components)
-    {
-        var services = TrimmerServices(broker, components, null, PrescriptionAssemblies.Append(
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine.SettingsValidationEngine, Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine")!.Assembly).ToArray());
-        services.AddSingleton<IEnumerable<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>>(Array.Empty<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>());
-        return services.BuildServiceProvider();
-    }
+    internal static IServiceProvider SettingsValidationBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components)
+        => DeviceBusinessLogic(broker, components, PrescriptionAssemblies.Append(
+            Type.GetType("Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine.SettingsValidationEngine, Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine")!.Assembly).ToArray()).Services;
 
     /// <summary>
     /// The trimmer business logic with the hardware-abstraction facade (227) joined to the device layer in one
@@ -325,6 +244,13 @@ internal static class Composition
     /// As above, with the given variants in the installed product models (e.g. the program templates).
     /// </summary>
     internal static DeviceLayer.Managers.Tests.Host DeviceBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants, params Assembly[] more)
+        => DeviceBusinessLogic(broker, components, variants, null, more);
+
+    /// <summary>
+    /// As above, with the installed instrument model's constants, production-register map and HIPC property values.
+    /// </summary>
+    internal static DeviceLayer.Managers.Tests.Host DeviceBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants,
+        (Dictionary<string, object> Constants, System.Xml.Linq.XElement ProdRegsMap, Dictionary<string, Dictionary<string, string>> HipcProperties)? models, params Assembly[] more)
     {
         return new DeviceLayer.Managers.Tests.Host(services =>
         {
@@ -344,7 +270,10 @@ internal static class Composition
             // The fitting software's configuration (285) over the device layer's configuration database, which also holds
             // the product models (MpConfig's services, 097) and the given component configuration documents.
             new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
-        }, model => global::Phoenix.BusinessLogic.Tests.ProductModels.Describe(model, new Dictionary<string, object>(), variants, components));
+            // The instruments the fitting software fits, as its start's container build (176) registers them.
+            services.AddSingleton<Syrora.MpHal.HIConnectionManager.IInstrumentFilterProvider>(new Galmeria.Phoenix.Application.Bootstrapper.AllInstrumentFilterProvider());
+        }, model => global::Phoenix.BusinessLogic.Tests.ProductModels.Describe(model, models?.Constants ?? new Dictionary<string, object>(), variants, components,
+            models?.ProdRegsMap, models?.HipcProperties));
     }
 
     /// <summary>
@@ -392,20 +321,6 @@ internal static class Composition
         return host;
     }
 
-    /// <summary>
-    /// Stands for the hardware-abstraction facade's services (227) where a composition has no device layer
-    /// (DeviceBusinessLogic composes the real ones over it): any call into it fails, so a test passes only on
-    /// paths that never reach the instrument.
-    /// </summary>
-    internal class NotLanded<T> : DispatchProxy
-    {
-        internal static T Create() => DispatchProxy.Create<T, NotLanded<T>>();
-
-        protected override object Invoke(MethodInfo targetMethod, object[] args)
-        {
-            throw new NotSupportedException($"{typeof(T).Name}.{targetMethod.Name}: part not in the build");
-        }
-    }
 }
 
 /// <summary>
@@ -461,17 +376,4 @@ internal sealed class RecordingEventBroker : AbstractEventBroker
     {
         TechnicalModesInitialized.Add((side, mode));
     }
-}
-
-/// <summary>
-/// Takes the place of the save-pipeline items of the hardware-abstraction facade (227's, over the device
-/// layer, not composed here) for sessions with no instrument connected: nothing is written to a device.
-/// </summary>
-internal sealed class NoInstrumentSavePipelineItem : Galmeria.Phoenix.BusinessLogic.SessionStorage.ISaveSessionPipelineItem
-{
-    public void Process(Galmeria.Phoenix.BusinessLogic.SessionData storedSessionData, Galmeria.Phoenix.BusinessLogic.SessionData processedSessionData)
-    {
-    }
-
-    public Task ProcessAsync(Galmeria.Phoenix.BusinessLogic.SessionData storedSessionData, Galmeria.Phoenix.BusinessLogic.SessionData processedSessionData, Galmeria.Phoenix.BusinessLogic.SessionStorage.CommitSessionDataTransactionSettings commitSettings) => Task.CompletedTask;
 }

@@ -32,7 +32,7 @@ public class DataLoggingTests
     public void TheDataLoggedOnBothInstrumentsIsReadAsOneSessionWithItsSummaries()
     {
         var broker = new RecordingEventBroker();
-        using var provider = Composition.DataLoggingBusinessLogic(broker);
+        var provider = Composition.DataLoggingBusinessLogic(broker);
         var storage = provider.GetRequiredService<ISessionStorage>();
         var manager = provider.GetRequiredService<IMemoryDataManager>();
         var start = new DateTime(2026, 11, 2);

@@ -95,7 +95,7 @@ public class FeedbackTests
     [Fact]
     public void TheFeedbackLimitIsSetBackFromTheMeasuredToThePredictedLimit()
     {
-        using var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>(),
+        var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>(),
             FineTuningAssistantTests.Variants(), (FineTuningAssistantTests.Constants(), null, FineTuningAssistantTests.HipcProperties()),
             typeof(Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager.IFeedbackLimitManager).Assembly,
             Type.GetType("Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager.FeedbackLimitManagerImplementation, Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager")!.Assembly);
@@ -139,7 +139,7 @@ public class FeedbackTests
     [Fact]
     public void TheFeedbackLimitSourceIsChangedOnAProgramThroughItsTrimmer()
     {
-        using var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>(),
+        var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>(),
             FineTuningAssistantTests.Variants(), (FineTuningAssistantTests.Constants(), null, FineTuningAssistantTests.HipcProperties()));
         var storage = provider.GetRequiredService<ISessionStorage>();
         var session = FineTuningAssistantTests.Fitted(SessionId);

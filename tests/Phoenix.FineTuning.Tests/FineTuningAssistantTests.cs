@@ -109,7 +109,7 @@ public class FineTuningAssistantTests
     [Fact]
     public void TheAssistantSuggestsAGainSolutionForAComplaintAndAppliesIt()
     {
-        using var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(),
+        var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(),
             new Dictionary<(string, string), XElement> { [("FineTuningAssistantManager", "Configuration")] = Configuration }, Variants(),
             (Constants(), null, HipcProperties()), Type.GetType("Galmeria.Phoenix.BusinessLogic.FineTuningAssistant.FineTuningAssistantManagerWrapper, Galmeria.Phoenix.BusinessLogic.FineTuningAssistantManager")!.Assembly);
         var storage = provider.GetRequiredService<ISessionStorage>();

@@ -11,7 +11,7 @@ public class ProgramManagerTests
     [Fact]
     public void TheActiveProgramOfASessionIsReadThroughTheProgramManagerTheCachedLayerWraps()
     {
-        using var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), System.Xml.Linq.XElement>(), null,
+        var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), System.Xml.Linq.XElement>(), null,
             typeof(Galmeria.Phoenix.BusinessLogic.ProgramManager.ProgramManager).Assembly);
         var storage = provider.GetRequiredService<ISessionStorage>();
         Assert.True(storage.TryGetOrCreateSessionForWrite("fitting-p", out var create));
@@ -34,7 +34,7 @@ public class ProgramManagerTests
     public void ProgramChangesAreStoredInTheSessionAndToldOnlyWhenTheProgramEngineMadeThem()
     {
         var broker = new RecordingEventBroker();
-        using var provider = Composition.TransferSettingsBusinessLogic(broker, new Dictionary<(string, string), System.Xml.Linq.XElement>(), null,
+        var provider = Composition.TransferSettingsBusinessLogic(broker, new Dictionary<(string, string), System.Xml.Linq.XElement>(), null,
             typeof(Galmeria.Phoenix.BusinessLogic.ProgramManager.ProgramManager).Assembly);
         var storage = provider.GetRequiredService<ISessionStorage>();
         Assert.True(storage.TryGetOrCreateSessionForWrite("fitting-l", out var create));

@@ -36,7 +36,7 @@ public class SettingsValidationTests
     [Fact]
     public void ABinauralSettingThatDiffersBetweenTheInstrumentsIsReportedAsInvalid()
     {
-        using var provider = Composition.SettingsValidationBusinessLogic(new RecordingEventBroker(),
+        var provider = Composition.SettingsValidationBusinessLogic(new RecordingEventBroker(),
             new Dictionary<(string, string), XElement>() { [("BinauralSettingsValidationEngine", "SettingsValidationData")] = ValidationData });
         var validation = provider.GetRequiredService<IBinauralSettingsValidationEngine>();
         var session = new SessionData

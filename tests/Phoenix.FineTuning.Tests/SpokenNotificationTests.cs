@@ -10,7 +10,7 @@ public class SpokenNotificationTests
     [Fact]
     public void InstrumentsSpeakingDifferentLanguagesAreReportedAsABinauralConflict()
     {
-        using var provider = Composition.SpokenNotificationBusinessLogic(new RecordingEventBroker());
+        var provider = Composition.SpokenNotificationBusinessLogic(new RecordingEventBroker());
         var engine = provider.GetRequiredService<ISpokenNotificationEngine>();
         var packages = new SpokenNotificationPackages
         {

@@ -43,7 +43,7 @@ public class TransferSettingsTests
     [Fact]
     public void AConfiguredSettingIsTransferredFromTheSourceInstrumentsProgramToTheTargets()
     {
-        using var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(),
+        var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(),
             new Dictionary<(string, string), XElement>() { [("TransferSettingsEngine", "TransferSettingsEngineConfigurationShared")] = Configuration });
         var engine = provider.GetRequiredService<ITransferSettingsEngine>();
         var transformers = provider.GetRequiredService<ITransformerProvider>();
@@ -63,7 +63,7 @@ public class TransferSettingsTests
     [Fact]
     public void ATransferIsRefusedWhenTheTargetInstrumentsLackASideOrTheSourceRationale()
     {
-        using var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>(),
+        var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>(),
             new Dictionary<string, string[]> { ["FSVM.FittingRationale"] = new[] { "FVM.FittingRationale.NAL-NL2" } });
         var storage = provider.GetRequiredService<ISessionStorage>();
         var manager = provider.GetRequiredService<ITransferSettingsManager>();
@@ -139,7 +139,7 @@ public class TransferSettingsTests
     public void SettingsAreTransferredToNewInstrumentsWhoseProgramsAndSystemArePrescribedFirst()
     {
         var broker = new RecordingEventBroker();
-        using var provider = Composition.TransferSettingsBusinessLogic(broker,
+        var provider = Composition.TransferSettingsBusinessLogic(broker,
             new Dictionary<(string, string), XElement>() { [("TransferSettingsEngine", "TransferSettingsEngineConfigurationShared")] = XElement.Parse(
                 "<TransferSettingsConfiguration><TrimmerAction Name=\"AntiFeedbackLimitGainMode\"><CoveredTrimmers><Trimmer Path=\"SystemPart=HearingInstrument\\Side=*\\ProgramSlot={0}\\Unit=AntiFeedback\\Name=AntiFeedbackLimitGainMode\" /></CoveredTrimmers><Implicit Type=\"Direct\" Scope=\"Program\" /></TrimmerAction></TransferSettingsConfiguration>") },
             new Dictionary<string, string[]>

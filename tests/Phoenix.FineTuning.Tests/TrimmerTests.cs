@@ -36,7 +36,7 @@ public class TrimmerTests
     public void ATrimmerIsFineTunedThroughTheTrimmerEngineAndTheChangeIsUndone()
     {
         var broker = new RecordingEventBroker();
-        using var provider = Composition.TrimmerBusinessLogic(broker);
+        var provider = Composition.FittingBusinessLogic(broker);
         var storage = provider.GetRequiredService<ISessionStorage>();
         var trimmers = provider.GetRequiredService<ITrimmerManager>();
         var undoRedo = provider.GetRequiredService<IUndoRedoManager>();
@@ -91,7 +91,7 @@ public class TrimmerTests
     public void TheMpoIsLoweredThroughItsMatrixTrimmerAndTheChangeIsUndone()
     {
         var constants = FineTuningAssistantTests.Constants().Concat(AcousticsConstants()).ToDictionary(c => c.Key, c => c.Value);
-        using var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), System.Xml.Linq.XElement>(),
+        var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), System.Xml.Linq.XElement>(),
             FineTuningAssistantTests.Variants(), (constants, null, FineTuningAssistantTests.HipcProperties()));
         var storage = provider.GetRequiredService<ISessionStorage>();
         var trimmers = provider.GetRequiredService<ITrimmerManager>();

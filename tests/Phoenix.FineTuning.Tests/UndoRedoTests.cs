@@ -39,7 +39,7 @@ public class UndoRedoTests
     public void AFineTuningChangeIsUndoneAndRedoneThroughTheSessionStorage()
     {
         var broker = new RecordingEventBroker();
-        using var provider = Composition.FittingBusinessLogic(broker);
+        var provider = Composition.FittingBusinessLogic(broker);
         var storage = provider.GetRequiredService<ISessionStorage>();
         var undoRedo = provider.GetRequiredService<IUndoRedoManager>();
 
@@ -70,7 +70,7 @@ public class UndoRedoTests
     public void TheUndoHistoryKeepsTheNewestStepsAndANewChangeDropsTheRedoHistory()
     {
         var broker = new RecordingEventBroker();
-        using var provider = Composition.FittingBusinessLogic(broker);
+        var provider = Composition.FittingBusinessLogic(broker);
         var storage = provider.GetRequiredService<ISessionStorage>();
         var undoRedo = provider.GetRequiredService<IUndoRedoManager>();
         Assert.True(storage.TryGetOrCreateSessionForWrite(SessionId, out var create));

@@ -11,29 +11,14 @@ namespace Phoenix.Foundation.Tests;
 public class StateMachineTests
 {
     /// <summary>
-    /// Records the views the state machine asks the UI host to show. The view controller is the WPF program's user
-    /// interface, handed in from outside; no part of the project implements it.
+    /// A view as the program's WPF views (179/180 pages, registered by their modules) are to the view controller: a named
+    /// view without a view model. Stands in for them: the WPF pages cannot be built in this plain net10.0 test.
     /// </summary>
-    private sealed class RecordingViewController : IViewController
+    private sealed class PageStandIn : Galmeria.Phoenix.CommonUI.Core.IView
     {
-        public List<string> Activated { get; } = new();
-        public IRegionResolver RegionResolver { get; set; }
-        public bool CanDeactivateActiveView(string[] statesToEnter) => true;
-        public void CloseViewInRegion(string regionName) { }
-        public string GetViewInRegion(string regionName) => null;
-        public bool IsActiveViewBusy() => false;
-        public void ActivateView(string viewName) => Activated.Add(viewName);
-        public Task ActivateViewAsync(string viewName) { ActivateView(viewName); return Task.CompletedTask; }
-        public Task ActivateViewAsync(string viewName, object state) => ActivateViewAsync(viewName);
-        public void ActivateView(string viewName, string[] applicationState, object state = null) => ActivateView(viewName);
-        public void CloseView(string viewName) { }
-        public void Shutdown() { }
-        public void ShutdownDispatchers() { }
-        public bool IsInActiveViews(string viewName) => Activated.LastOrDefault() == viewName;
-        public bool IsInActiveNewUIThreadViewModels(string viewName) => false;
-        public bool IsAnyPopupActive() => false;
-        public void BlockView(string viewName, string[] statesToEnter) { }
-        public void UnblockView(string viewName, string[] statesToEnter) { }
+        public Galmeria.Phoenix.CommonUI.Core.IViewModel ViewModel { get; set; }
+        public string Name { get; set; }
+        public bool LogicalChildrenHidden { get; set; }
     }
 
     private static void WaitFor(Func<bool> condition)
@@ -61,7 +46,15 @@ public class StateMachineTests
             // The command the state machine runs when it leaves a view, over the action queue, as the facade (170) registers it.
             commandCatalog.RegisterCommand(new ExecutePendingActionsCommand(new PendingActionExecutor(new ActionQueue(new AsyncCausalityTracer())),
                 new FittingContextController(eventAggregator)));
-            var views = new RecordingViewController();
+            // The program's view controller (172) over the view factories the modules register (here for the flow's views).
+            var viewFactories = new ViewFactoryCatalog();
+            foreach (var viewName in new[] { "ClientView", "InstrumentSelectionView", "BasicFittingView", "EndView" })
+            {
+                viewFactories.Add(viewName, new ViewFactory((name, state, locale) => new PageStandIn(), RegionNames.MainRegion));
+            }
+            var views = new ViewController(viewFactories, new PhoenixRegionManager(new Prism.Regions.RegionManager()), eventAggregator);
+            var activated = new List<string>();
+            eventAggregator.Subscribe<AfterNewViewActivated>(e => activated.Add(e.ViewName), EventThread.Publisher);
             var core = new ApplicationStateMachineEngineCore(commandCatalog, new GuardEvaluator(new ConditionCatalog()), statusController,
                 new Lazy<IViewController>(() => views), new Lazy<INavigationFlowController>(() => null), Log<ApplicationStateMachineEngineCore>());
             using var stateMachine = new ApplicationStateMachine(core, new TaskQueue(statusController, Log<TaskQueue>()), eventAggregator,
@@ -82,8 +75,9 @@ public class StateMachineTests
             Assert.Equal("BasicFitting", stateMachine.CurrentStateId);
 
             stateMachine.RequestEnterState("End");
-            WaitFor(() => stateMachine.CurrentStateId == "End" && views.Activated.Contains("EndView"));
-            Assert.Equal(new[] { "ClientView", "InstrumentSelectionView", "BasicFittingView", "EndView" }, views.Activated);
+            WaitFor(() => stateMachine.CurrentStateId == "End" && activated.Contains("EndView"));
+            Assert.Equal(new[] { "ClientView", "InstrumentSelectionView", "BasicFittingView", "EndView" }, activated);
+            Assert.Equal("EndView", views.GetViewInRegion(RegionNames.MainRegion));
         }
         finally
         {

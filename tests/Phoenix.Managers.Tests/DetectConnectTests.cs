@@ -13,6 +13,48 @@ public class DetectConnectTests
 {
     internal const string SessionId = "fitting-detect";
 
+    /// <summary>
+    /// The business logic the orchestrator (201) drives, as the program's business-logic composition (565) loads it: the
+    /// orchestrator, instrument selection, acoustics, client and session managers, the selection and prescription engines
+    /// with the engines they use, the session persister and the office (241) on its standalone database.
+    /// </summary>
+    internal static readonly string[] BusinessLogic =
+    {
+        "Galmeria.Phoenix.BusinessLogic.BusinessLogicOrchestrator",
+        "Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager",
+        "Galmeria.Phoenix.BusinessLogic.AcousticsManager",
+        "Galmeria.Phoenix.BusinessLogic.ClientManager",
+        "Galmeria.Phoenix.BusinessLogic.ClientEngine",
+        "Galmeria.Phoenix.BusinessLogic.PediatricFittingModeEngine",
+        "Galmeria.Phoenix.BusinessLogic.PreferenceManager",
+        "Galmeria.Phoenix.BusinessLogic.SelectionEngine",
+        "Galmeria.Phoenix.BusinessLogic.PrescriptionEngine",
+        "Galmeria.Phoenix.BusinessLogic.RationaleEngine",
+        "Galmeria.Phoenix.BusinessLogic.AcousticalTransformation",
+        "Galmeria.Phoenix.BusinessLogic.CROSEngine",
+        "Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngine",
+        "Galmeria.Phoenix.BusinessLogic.AutoFitEngine",
+        "Galmeria.Phoenix.BusinessLogic.ProgramEngine",
+        "Galmeria.Phoenix.BusinessLogic.TinnitusEngine",
+        "Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine",
+        "Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine",
+        "Galmeria.Phoenix.BusinessLogic.ReprescribeEngine",
+        "Syrora.AudiologyService.ProgramService",
+        "Syrora.AudiologyService.RestoreSettingsService",
+        "Galmeria.Phoenix.BusinessLogic",
+        "Galmeria.Phoenix.BusinessLogic.SessionManager",
+        "Galmeria.Phoenix.BusinessLogic.SessionPersistence",
+        "Galmeria",
+        "Galmeria.Phoenix.ModuleApi.NoahProxy",
+    };
+
+    /// <summary>The application layer's parts the office reports to: its business-tier facade (the office callback) and core.</summary>
+    internal static readonly string[] Application =
+    {
+        "Galmeria.Phoenix.Application.BusinessTierFacade",
+        "Galmeria.Phoenix.Application.ApplicationCore",
+    };
+
     [Fact]
     public async Task AWiredHearingAidIsDetectedThroughTheDetectManager()
     {
@@ -93,8 +135,23 @@ public class DetectConnectTests
     }
 
     /// <summary>
+    /// Stands for the usage-logging correlation id, whose only implementation is the WPF program's usage-logging module
+    /// (174/179, not built here): any call into it fails.
+    /// </summary>
+    private class WpfOnly<T> : System.Reflection.DispatchProxy
+    {
+        internal static T Create() => System.Reflection.DispatchProxy.Create<T, WpfOnly<T>>();
+
+        protected override object Invoke(System.Reflection.MethodInfo targetMethod, object[] args)
+        {
+            throw new NotSupportedException($"{typeof(T).Name}.{targetMethod.Name}: WPF part not in the build");
+        }
+    }
+
+    /// <summary>
     /// The user of the connect flow (the UI's decision collector): keeps the instrument's settings on both sides,
-    /// keeps the binaural conflicts as they are.
+    /// keeps the binaural conflicts as they are. The program's collector (174 ConnectFlowDecisionsCollector, asking 179's
+    /// connection module and binaural-conflict dialogs) is WPF user interface, not built here.
     /// </summary>
     private sealed class User : IConnectFlowDecisionMaker, IConnectionFlowWatcher
     {
@@ -127,6 +184,7 @@ public class DetectConnectTests
     /// </summary>
     internal static DeviceLayer.Managers.Tests.Host Compose(Action<IServiceCollection> moreServices = null, Dictionary<string, string[]> variants = null, Dictionary<string, Dictionary<string, string>> hipcProperties = null, Dictionary<string, object> constants = null, Action<DeviceLayer.Engines.Tests.ModelFixture> instrumentModel = null, params System.Reflection.Assembly[] more)
     {
+        more = BusinessLogic.Concat(Application).Select(System.Reflection.Assembly.Load).Concat(more).ToArray();
         return new DeviceLayer.Managers.Tests.Host(services =>
         {
             FineTuning.Tests.Composition.Register(services,
@@ -157,25 +215,13 @@ public class DetectConnectTests
             // The fitting software's configuration (285) over the device layer's configuration database, which also holds
             // the product models (MpConfig's services, 097).
             new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
-            // Engines the detection does not reach (they serve the connect flow's settings work).
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<Galmeria.Phoenix.BusinessLogic.SelectionEngine.ISelectionEngine>.Create());
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.Configuration.LegacyHandling.ILegacyHandling>.Create());
-            // The capabilities service (a sign-in service) names no core dump logging endpoint.
-            services.AddSingleton<Galmeria.Phoenix.Configuration.ComponentConfiguration.ICapabilitiesService>(new CapabilitiesServiceStandIn(new Dictionary<string, string>()));
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.IPrescriptionEngine>.Create());
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.ProgramEngine.IProgramEngine>.Create());
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.DetectConnectManager.IKnowCorrelationId>.Create());
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.SelectionEngine.IInstrumentSelectionEngine>.Create());
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.EventBroker.ICacheBroker>.Create());
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.ProgramEngine.IProgramInfoHandler>.Create());
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.ReprescribeEngine.IReprescribeEngine>.Create());
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.SelectionEngine.IIncompatibleProgramsHandler>.Create());
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngine.IInSituAudiometryEngine>.Create());
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.AutoFitEngine.IAutoFitEngine>.Create());
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine.IBinauralSettingsValidationEngine>.Create());
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine.IValidateLocalControls>.Create());
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine.ISettingsValidationEngine>.Create());
-            services.AddSingleton(FineTuning.Tests.Composition.NotLanded<global::Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine.ISpokenNotificationEngine>.Create());
+            // The instruments the fitting software fits, as its start's container build (176) registers them.
+            services.AddSingleton<Syrora.MpHal.HIConnectionManager.IInstrumentFilterProvider>(new Galmeria.Phoenix.Application.Bootstrapper.AllInstrumentFilterProvider());
+            // The connect flow's usage-logging correlation id: its only implementation is the WPF user interface's usage-logging
+            // module (174 UsageLoggingModuleBase, subclassed in 179), which is not built here.
+            services.AddSingleton(WpfOnly<global::Galmeria.Phoenix.BusinessLogic.DetectConnectManager.IKnowCorrelationId>.Create());
+            // The application's event aggregator (168) publishes on Prism's, as the start's bootstrapper (176) registers it.
+            services.AddSingleton<Prism.Events.IEventAggregator>(new Prism.Events.EventAggregator());
             // [ImportingFactory] delegates (209, 211 and the more assemblies), built as the program's container builds them: the delegate's
             // arguments, the other constructor parameters from the container.
             foreach (var factoryType in new[] { typeof(Utils).Assembly, typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectEngine.Converters).Assembly }.Concat(more)
@@ -197,11 +243,9 @@ public class DetectConnectTests
             var user = new User();
             services.AddKeyedSingleton<IConnectFlowDecisionMaker>("StandardConnectFlowCollector", user);
             services.AddKeyedSingleton<IConnectionFlowWatcher>("StandardConnectFlowCollector", user);
-            // More of the business logic (the orchestrator's flow): its exports take the place of the engines not landed above.
-            if (more.Length > 0)
-            {
-                FineTuning.Tests.Composition.Register(services, more);
-            }
+            // The rest of the business logic as the program's business-logic composition (565) loads it, and the application
+            // layer's parts the business logic reports to.
+            FineTuning.Tests.Composition.Register(services, more);
 
             moreServices?.Invoke(services);
         }, model =>

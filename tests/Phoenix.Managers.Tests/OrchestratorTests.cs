@@ -1,4 +1,3 @@
-using System.Reflection;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.BusinessLogicOrchestrator;
@@ -12,40 +11,6 @@ namespace Phoenix.Managers.Tests;
 
 public class OrchestratorTests
 {
-    /// <summary>
-    /// The business logic the orchestrator (201) drives, as the program's business-logic composition (565) loads it: the
-    /// orchestrator, instrument selection, acoustics, client and session managers, the selection and prescription engines
-    /// with the engines they use, the session persister and the office (241) on its standalone database.
-    /// </summary>
-    private static readonly string[] BusinessLogic =
-    {
-        "Galmeria.Phoenix.BusinessLogic.BusinessLogicOrchestrator",
-        "Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager",
-        "Galmeria.Phoenix.BusinessLogic.AcousticsManager",
-        "Galmeria.Phoenix.BusinessLogic.ClientManager",
-        "Galmeria.Phoenix.BusinessLogic.ClientEngine",
-        "Galmeria.Phoenix.BusinessLogic.PediatricFittingModeEngine",
-        "Galmeria.Phoenix.BusinessLogic.PreferenceManager",
-        "Galmeria.Phoenix.BusinessLogic.SelectionEngine",
-        "Galmeria.Phoenix.BusinessLogic.PrescriptionEngine",
-        "Galmeria.Phoenix.BusinessLogic.RationaleEngine",
-        "Galmeria.Phoenix.BusinessLogic.AcousticalTransformation",
-        "Galmeria.Phoenix.BusinessLogic.CROSEngine",
-        "Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngine",
-        "Galmeria.Phoenix.BusinessLogic.AutoFitEngine",
-        "Galmeria.Phoenix.BusinessLogic.ProgramEngine",
-        "Galmeria.Phoenix.BusinessLogic.TinnitusEngine",
-        "Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine",
-        "Galmeria.Phoenix.BusinessLogic.ReprescribeEngine",
-        "Syrora.AudiologyService.ProgramService",
-        "Syrora.AudiologyService.RestoreSettingsService",
-        "Galmeria.Phoenix.BusinessLogic",
-        "Galmeria.Phoenix.BusinessLogic.SessionManager",
-        "Galmeria.Phoenix.BusinessLogic.SessionPersistence",
-        "Galmeria",
-        "Galmeria.Phoenix.ModuleApi.NoahProxy",
-    };
-
     private static readonly double[] Bands = [250, 315, 400, 500, 630, 800, 1000, 1250, 1600, 2000, 2500, 3150, 4000, 5000, 6300, 8000];
 
     /// <summary>The vents of a mould with their equivalent diameters (mm).</summary>
@@ -55,17 +20,11 @@ public class OrchestratorTests
         ["HIPC.Vent.2mm"] = "2", ["HIPC.Vent.Vent2Point4mm"] = "2.4", ["HIPC.Vent.Vent3mm"] = "3", ["HIPC.Vent.Vent4mm"] = "4",
     };
 
-    /// <summary>The application's listener of the office's callbacks (the application layer is not composed here).</summary>
-    public class Application : DispatchProxy
-    {
-        protected override object Invoke(MethodInfo targetMethod, object[] args) => null;
-    }
-
     [Fact]
     public async Task TheOrchestratorFitsTheDetectedHearingAidAndTheSessionIsSaved()
     {
         string databasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
-        var host = DetectConnectTests.Compose(services => services.AddSingleton(DispatchProxy.Create<IOfficeSystemCallback, Application>()),
+        var host = DetectConnectTests.Compose(null,
             // The program templates of the instrument's platform (its first program slot takes the general program).
             new Dictionary<string, string[]> { ["FVM.UserProgramTemplates"] = ["PTM.Template.General"], ["PTM.ProgramSlot"] = ["PTM.ProgramSlot.Slot1"] },
             // The property values of the instrument model's acoustics the prescription reads.
@@ -90,8 +49,7 @@ public class OrchestratorTests
                 model.AcousticalModel.Element("HookRelations").Element("HookRelation").Add(new System.Xml.Linq.XElement("Earpiece", new System.Xml.Linq.XAttribute("Id", "HIPC.Earpiece.Mould")));
                 model.AcousticalModel.Element("VentRelations").Add(new System.Xml.Linq.XElement("Earpiece", new System.Xml.Linq.XAttribute("Id", "HIPC.Earpiece.Mould"),
                     Vents.Select(vent => new System.Xml.Linq.XElement("Vent", new System.Xml.Linq.XAttribute("Id", vent.Key)))));
-            },
-            BusinessLogic.Select(Assembly.Load).ToArray());
+            });
         try
         {
             // The office on its standalone database (as OfficeSetup.InitializeOffice), with the client being fitted.

@@ -1,16 +1,30 @@
 using Galmeria.Office.DataProvider;
 using Galmeria.Phoenix.BusinessLogic.Office;
+using DryIoc;
+using DryIoc.Microsoft.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Phoenix.Office.Tests;
 
 public class OfficeDatabaseTests
 {
-    private static ServiceProvider Compose() => ExportComposition.Compose(_ => { }, typeof(IOfficeSystem).Assembly, typeof(Galmeria.Phoenix.ModuleApi.ModuleApiFactory).Assembly);
-
-    private static IOfficeSystem Connect(ServiceProvider provider, string databasePath, DataProviderId dataProvider = DataProviderId.Standalone)
+    /// <summary>
+    /// The start's registrations of the common services (284) and of the business logic (565: the office and the Noah module
+    /// API among its assemblies), as the program's container builder runs them.
+    /// </summary>
+    private static IContainer Compose()
     {
-        var officeSystem = provider.GetRequiredService<IOasDataProviderFactory>().CreateOfficeSystem();
+        var container = new Container().WithDependencyInjectionAdapter();
+        var services = new ServiceCollection();
+        new Galmeria.Phoenix.Common.Composition.Windows.ContainerConfiguration().Configure(services);
+        new Galmeria.Phoenix.BusinessLogic.Composition.ContainerConfiguration().Configure(container);
+        container.Populate(services);
+        return container;
+    }
+
+    private static IOfficeSystem Connect(IContainer provider, string databasePath, DataProviderId dataProvider = DataProviderId.Standalone)
+    {
+        var officeSystem = provider.Resolve<IOasDataProviderFactory>().CreateOfficeSystem();
         var connectionKey = new ConnectionKey
         {
             Provider = dataProvider,
@@ -29,10 +43,10 @@ public class OfficeDatabaseTests
     {
         string databasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
         using var provider = Compose();
-        provider.GetRequiredService<IDbInitialization>().InitializeStandaloneDatabase(
+        provider.Resolve<IDbInitialization>().InitializeStandaloneDatabase(
             new StandaloneDatabaseConfiguration { SqliteDatabasePath = databasePath }, new OfficeConfiguration());
 
-        var factory = provider.GetRequiredService<IOasDataProviderFactory>();
+        var factory = provider.Resolve<IOasDataProviderFactory>();
         var officeSystem = Connect(provider, databasePath);
         IClientManager clientManager = officeSystem.DataProvider.GetClientManager();
         IClientData client = clientManager.CreateClient();

@@ -1,7 +1,5 @@
 using System.Collections.Concurrent;
 using System.Configuration;
-using System.Reflection;
-using System.Xml.Linq;
 using CcsCapabilityService.StandIn;
 using DryIoc;
 using Galmeria.Phoenix.Application.ApplicationCore;
@@ -31,23 +29,6 @@ namespace Phoenix.RemoteAssistance.Tests;
 [Collection("Start")]
 public class RemoteAssistanceSessionTests
 {
-    /// <summary>The component configuration the product data would hold: the remote-assistance manager's version configuration.</summary>
-    public class ComponentConfigurationWithVersions : DispatchProxy
-    {
-        internal static IQueryComponentConfiguration Inner;
-
-        internal static readonly XElement Versions = XElement.Parse(
-            "<RemoteAssistanceCloudVersioningConfiguration><SupportedBlVersions>2.0</SupportedBlVersions><SupportedChannels>"
-            + string.Concat(new[] { "ConnectionStatus", "TextMessages", "VisitStatus", "HearingInstrumentsInfo", "DetectedInstruments" }
-                .Select(c => $"<SupportedChannel><Name>{c}</Name><SupportedVersions>1.0;2.0</SupportedVersions></SupportedChannel>"))
-            + "</SupportedChannels></RemoteAssistanceCloudVersioningConfiguration>");
-
-        protected override object Invoke(MethodInfo targetMethod, object[] args) =>
-            targetMethod.Name.EndsWith("GetConfigurationDocument") && (string)args[0] == "RemoteAssistanceManager" && (string)args[1] == "VersionConfiguration"
-                ? Versions
-                : targetMethod.Invoke(Inner, args);
-    }
-
     /// <summary>The hearing-aid user's app: its end of the cloud session and of the channels.</summary>
     private sealed class App : IRemoteAssistanceCloudSessionCallbacks, IRemoteAssistanceCloudTransportCallbacks
     {
@@ -83,8 +64,12 @@ public class RemoteAssistanceSessionTests
     public void TheFitterOpensTheCloudSessionOfAFittingSessionAndItsCommandsReachTheAppsChannels()
     {
         var configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-        configuration.AppSettings.Settings.Remove("CcsEnvironment");
-        configuration.AppSettings.Settings.Add("CcsEnvironment", "Local");
+        // The capability service of the local environment; the shipped version configuration (255's ConfigurationData).
+        foreach (var (key, value) in new[] { ("CcsEnvironment", "Local"), ("ConfigurationDataOverridePath", Path.Combine(AppContext.BaseDirectory, "ConfigurationData")) })
+        {
+            configuration.AppSettings.Settings.Remove(key);
+            configuration.AppSettings.Settings.Add(key, value);
+        }
         configuration.Save(ConfigurationSaveMode.Modified);
         ConfigurationManager.RefreshSection("appSettings");
         var container = StartComposition.Compose();
@@ -104,16 +89,10 @@ public class RemoteAssistanceSessionTests
             {
                 VideoProviderName = "OpenTok", CloudUrl = "http://127.0.0.1:1/ra", GeodistributionServiceUri = "http://127.0.0.1:1/geo", DataLocationEnabled = false,
             });
-            ComponentConfigurationWithVersions.Inner = container.Resolve<IQueryComponentConfiguration>();
-            container.RegisterInstance(typeof(IQueryComponentConfiguration),
-                DispatchProxy.Create<IQueryComponentConfiguration, ComponentConfigurationWithVersions>(), IfAlreadyRegistered.Replace);
             // The cloud session client is outside code: its stand-in (the sessions of one process meet in one hub).
             var cloudSession = new RemoteAssistanceCloudSessionImplementation();
             container.RegisterInstance(typeof(IRemoteAssistanceCloudSession), cloudSession, IfAlreadyRegistered.Replace);
             container.RegisterInstance(typeof(IRemoteAssistanceCloudConfiguration), cloudSession, IfAlreadyRegistered.Replace);
-            // The fitter's sign-in (the identity client's provider) is not part of this job: not connected, as in the state-flow test.
-            container.RegisterInstance(typeof(Galmeria.RemoteAssistance.IdentityClientInterface.IIdentityProvider),
-                StartComposition.NotConnectedOf(typeof(Galmeria.RemoteAssistance.IdentityClientInterface.IIdentityProvider)), IfAlreadyRegistered.Replace);
             container.Resolve<IEnumerable<IPhoenixModule>>().OfType<BusinessTierFacadeModule>().Single().Initialize();
             var events = container.Resolve<IEventAggregator>();
             var configured = new ConcurrentQueue<RemoteAssistanceUpdateConfigurationCompletedEvent>();

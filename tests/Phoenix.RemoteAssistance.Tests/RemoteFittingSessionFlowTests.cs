@@ -8,7 +8,6 @@ using ConsentService.StandIn;
 using DryIoc;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-using Galmeria.Phoenix.Application.RemoteAssistance.Acknowledgements;
 using Galmeria.Phoenix.Application.RemoteAssistance.ConnectionStatus;
 using Galmeria.Phoenix.Application.RemoteAssistance.FittingSessionId;
 using Galmeria.Phoenix.Application.RemoteAssistance.InstallationId;
@@ -36,35 +35,21 @@ namespace Phoenix.RemoteAssistance.Tests;
 [Collection("Start")]
 public class RemoteFittingSessionFlowTests
 {
-    /// <summary>The sign-in window's entry: the fitter's credentials over the cloud configuration (the window needs Windows).</summary>
-    public class TypedCredentials : DispatchProxy
-    {
-        internal IRemoteAssistanceCloudSessionConfiguration Inner;
-
-        protected override object Invoke(MethodInfo targetMethod, object[] args) => targetMethod.Name switch
-        {
-            "get_UserName" => User,
-            "get_UserPassword" => Password,
-            _ => targetMethod.Invoke(Inner, args)
-        };
-    }
-
-    /// <summary>The WPF side of the application (not in this net10.0 build): the open fitting session, the brand, the
-    /// installation id, the cloud connection ok; no tinnitus acknowledgement needed.</summary>
+    /// <summary>
+    /// 181's installation id: kept in the fitter's (User) preference storage, which only the WPF program's genie views (179's
+    /// HCPPreferenceStorage) hold: no installation id stored.
+    /// </summary>
     public class ApplicationSide : DispatchProxy
     {
-        internal static string FittingSessionId;
-
         protected override object Invoke(MethodInfo targetMethod, object[] args) => targetMethod.Name switch
         {
-            "get_SessionId" => FittingSessionId,
-            "get_Customer" => "Genie",
             "GetInstallationId" => Guid.Empty,
-            "get_IsConnectionOk" => true,
-            _ when targetMethod.ReturnType == typeof(bool) => false,
             _ => throw new InvalidOperationException(targetMethod.Name + " is not connected")
         };
     }
+
+    /// <summary>The fitting session open in the program during the session run.</summary>
+    private static string FittingSessionId;
 
     /// <summary>The hearing-aid user's app: its end of the cloud session and of the visit's channel.</summary>
     private sealed class App : IRemoteAssistanceCloudSessionCallbacks, IRemoteAssistanceCloudTransportCallbacks
@@ -121,7 +106,7 @@ public class RemoteFittingSessionFlowTests
             waitFor(s => s is VisitState);
         });
 
-        Assert.Equal(new[] { (ApplicationSide.FittingSessionId, "Is it <louder> now?") }, texts);
+        Assert.Equal(new[] { (FittingSessionId, "Is it <louder> now?") }, texts);
         Assert.Equal(new[] { "BeforeVisitState", "VisitState", "PatientConnectionIssueDuringVisitState", "VisitState", "CleanupState" },
             states.SkipWhile(s => s != "BeforeVisitState").Skip(1).Take(5));
     }
@@ -130,7 +115,10 @@ public class RemoteFittingSessionFlowTests
     private static List<string> RunSession(Action<App, IEventAggregator, Action<Func<RemoteAssistanceStateBase, bool>>> duringVisit)
     {
         var configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-        foreach (var (key, value) in new[] { ("CcsEnvironment", "Local"), ("ConfigurationDataOverridePath", Path.Combine(AppContext.BaseDirectory, "ConfigurationData")) })
+        // The installation's data folder holds the product's configuration database (the CommonUI component configuration the
+        // preferences' factory defaults read: the tinnitus acknowledgement's).
+        foreach (var (key, value) in new[] { ("CcsEnvironment", "Local"), ("ConfigurationDataOverridePath", Path.Combine(AppContext.BaseDirectory, "ConfigurationData")),
+            ("CommonApplicationData", StartComposition.ProductDataFolder) })
         {
             configuration.AppSettings.Settings.Remove(key);
             configuration.AppSettings.Settings.Add(key, value);
@@ -159,30 +147,29 @@ public class RemoteFittingSessionFlowTests
                 VideoProviderName = "OpenTok", CloudUrl = "http://127.0.0.1:1/ra", GeodistributionServiceUri = "http://127.0.0.1:1/geo", DataLocationEnabled = false,
             });
             // The cloud session client (outside code): its stand-in. The identity client (157) is the composition's, over 255's
-            // cloud configuration with the fitter's credentials typed in.
+            // cloud configuration.
             var cloudSession = new RemoteAssistanceCloudSessionImplementation();
             container.RegisterInstance(typeof(IRemoteAssistanceCloudSession), cloudSession, IfAlreadyRegistered.Replace);
             container.RegisterInstance(typeof(IRemoteAssistanceCloudConfiguration), cloudSession, IfAlreadyRegistered.Replace);
-            var credentials = DispatchProxy.Create<IRemoteAssistanceCloudSessionConfiguration, TypedCredentials>();
-            ((TypedCredentials)(object)credentials).Inner = container.Resolve<IRemoteAssistanceCloudSessionConfiguration>();
-            container.RegisterInstance(typeof(IRemoteAssistanceCloudSessionConfiguration), credentials, IfAlreadyRegistered.Replace);
-            container.RegisterInstance(typeof(IProvideFittingSession), DispatchProxy.Create<IProvideFittingSession, ApplicationSide>(), IfAlreadyRegistered.Replace);
-            container.RegisterInstance(typeof(IAppConfiguration), DispatchProxy.Create<IAppConfiguration, ApplicationSide>(), IfAlreadyRegistered.Replace);
+            // The fitter's credentials, typed in (the sign-in window needs Windows): the identity client's non-interactive sign-in.
+            container.Resolve<Galmeria.RemoteAssistance.IdentityClient.Identity.IB2CIdentityProviderFactory>().ConfigureNonInteractive(User, Password);
             container.RegisterInstance(typeof(IRemoteAssistanceInstallationIdProvider), DispatchProxy.Create<IRemoteAssistanceInstallationIdProvider, ApplicationSide>(), IfAlreadyRegistered.Replace);
-            container.RegisterInstance(typeof(IRemoteAssistanceTinnitusAcknowledgement), DispatchProxy.Create<IRemoteAssistanceTinnitusAcknowledgement, ApplicationSide>(), IfAlreadyRegistered.Replace);
-            container.RegisterInstance(typeof(IRemoteAssistanceConnectionStatus), DispatchProxy.Create<IRemoteAssistanceConnectionStatus, ApplicationSide>(), IfAlreadyRegistered.Replace);
             var modules = container.Resolve<IEnumerable<IPhoenixModule>>().ToList();
             modules.OfType<BusinessTierFacadeModule>().Single().Initialize();
-            ApplicationSide.FittingSessionId = Guid.NewGuid().ToString();
-            Assert.True(container.Resolve<Galmeria.Phoenix.BusinessLogic.SessionStorage.ISessionStorage>().TryGetOrCreateSessionForWrite(ApplicationSide.FittingSessionId, out var transaction));
+            FittingSessionId = Guid.NewGuid().ToString();
+            Assert.True(container.Resolve<Galmeria.Phoenix.BusinessLogic.SessionStorage.ISessionStorage>().TryGetOrCreateSessionForWrite(FittingSessionId, out var transaction));
             using (transaction)
             {
                 transaction.Session.ClientData = new Galmeria.Phoenix.BusinessLogic.ClientData();
                 transaction.Commit();
             }
+            // The program opens the fitting session: the fitting context the fitting support (174) reads the session from.
+            container.Resolve<IFittingContextController>().SetNewContext(new FittingContext(
+                new Galmeria.Phoenix.BusinessLogic.Office.OfficeConnectionKey { ConnectionData = "standalone", ModuleId = 1 }, null, FittingSessionId));
             var events = container.Resolve<IEventAggregator>();
             var ui = container.Resolve<IProvideUiSynchronizationContext>();
             modules.OfType<RemoteAssistanceFittingSessionIdModule>().Single().Initialize();
+            modules.OfType<RemoteAssistanceConnectionStatusModule>().Single().Initialize();
             var controller = modules.OfType<RemoteAssistanceStateControllerModule>().Single();
             var states = new List<RemoteAssistanceStateBase>();
             events.Subscribe<RemoteAssistanceStateChangedEvent>(e => states.Add(e.NewState), EventThread.Publisher);
@@ -210,7 +197,7 @@ public class RemoteFittingSessionFlowTests
             // The business logic read the cloud configuration (the capabilities, then the shipped version configuration),
             // read the signed-in user's configuration for the user's region, matched the end user's region at the consent
             // service and opened the fitting session's cloud session.
-            Assert.Equal(endUser, container.Resolve<Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.IRemoteAssistanceManager>().GetRemoteAssistanceId(ApplicationSide.FittingSessionId));
+            Assert.Equal(endUser, container.Resolve<Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.IRemoteAssistanceManager>().GetRemoteAssistanceId(FittingSessionId));
             Assert.Equal(new[] { "identity/1.0", "consent/1.0", "remoteassistance/1.0", "identity/1.0", "consent/1.0", "remoteassistance/1.0" },
                 ccs.Requests.Select(r => r.Capability));
             Assert.Equal("EU", ccs.Requests.Last().Body["region"]!.ToString());

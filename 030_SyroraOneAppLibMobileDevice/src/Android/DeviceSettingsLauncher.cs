@@ -4,6 +4,7 @@ using Android.Gms.Location;
 using Android.Gms.Tasks;
 using Android.Net;
 using Microsoft.Maui.ApplicationModel;
+using Platform = Microsoft.Maui.ApplicationModel.Platform;
 using Syrora.OneApp.Lib.MobileDevice.Contracts;
 using Task = System.Threading.Tasks.Task;
 using Uri = Android.Net.Uri;
@@ -24,14 +25,14 @@ public sealed class DeviceSettingsLauncher : IDeviceSettingsLauncher
 
     public void OpenDefaultPage()
     {
-        var provider = $"{global::Android.Provider.Settings.ActionSettings}";
+        var provider = $"{(global::Android.Provider.Settings.ActionSettings)}";
 
         StartActivityFromProvider(provider);
     }
 
     public void OpenAppOrDefaultPage()
     {
-        var provider = $"{global::Android.Provider.Settings.ActionApplicationDetailsSettings}";
+        var provider = $"{(global::Android.Provider.Settings.ActionApplicationDetailsSettings)}";
         // A null package name still builds a URI, but the details page then has no app to show.
         var theUri = Uri.FromParts(Package, _appContextProvider.AppContext?.PackageName, null);
 
@@ -46,7 +47,7 @@ public sealed class DeviceSettingsLauncher : IDeviceSettingsLauncher
 
     public void OpenApplicationsOrDefaultPage()
     {
-        var provider = $"{global::Android.Provider.Settings.ActionManageAllApplicationsSettings}";
+        var provider = $"{(global::Android.Provider.Settings.ActionManageAllApplicationsSettings)}";
 
         StartActivityFromProvider(provider);
     }
@@ -68,14 +69,14 @@ public sealed class DeviceSettingsLauncher : IDeviceSettingsLauncher
 
     public void OpenBluetoothOrDefaultPage()
     {
-        var provider = $"{global::Android.Provider.Settings.ActionBluetoothSettings}";
+        var provider = $"{(global::Android.Provider.Settings.ActionBluetoothSettings)}";
 
         StartActivityFromProvider(provider);
     }
 
     public void OpenBluetoothAppSettingsOrDefaultPage()
     {
-        var provider = $"{global::Android.Provider.Settings.ActionApplicationDetailsSettings}";
+        var provider = $"{(global::Android.Provider.Settings.ActionApplicationDetailsSettings)}";
         var package = "com.android.bluetooth";
         var theUri = Uri.FromParts(Package, package, null);
 

@@ -31,8 +31,8 @@ public sealed class SoundControlViewModel : OneAppViewModel
         _volumeChangeUiDispatcher = volumeChangeUiDispatcher;
 
         ChangeProgramCommand = ReactiveCommand.CreateFromTask<HearingAidProgram>(ChangeProgramAsync);
-        ChangeVolumeMergedCommand = ReactiveCommand.Create(() => SendVolume(SoundControl.Merged.Volume, SoundControl.Merged.Volume));
-        ChangeVolumeCommand = ReactiveCommand.Create(() => SendVolume(SoundControl.Left.Volume, SoundControl.Right.Volume));
+        ChangeVolumeMergedCommand = ReactiveCommand.Create(() => SendVolume(SoundControl.Merged.Volume, SoundControl.Merged.Volume, SoundControl.Merged.IsMuted, SoundControl.Merged.IsMuted));
+        ChangeVolumeCommand = ReactiveCommand.Create(() => SendVolume(SoundControl.Left.Volume, SoundControl.Right.Volume, SoundControl.Left.IsMuted, SoundControl.Right.IsMuted));
         ChangeMuteMergedCommand = ReactiveCommand.Create(() => SendMute(SoundControl.Merged.IsMuted, SoundControl.Merged.IsMuted));
         ChangeMuteCommand = ReactiveCommand.Create(() => SendMute(SoundControl.Left.IsMuted, SoundControl.Right.IsMuted));
         OpenStreamingDevicesCommand = ReactiveCommand.CreateFromTask(flow.OpenAsync<StreamingDevicesViewModel>);
@@ -105,7 +105,15 @@ public sealed class SoundControlViewModel : OneAppViewModel
         await _programManager.SetProgramAsync(program);
     }
 
-    private void SendVolume(int left, int right) => _volumeChangeUiDispatcher.SendVolume(left, right, SoundControl.VolumeSource);
+    /// <summary>
+    /// The slider's volume goes with its sides' mute state: a GATT instrument takes volume and mute in one write, and the
+    /// wrapper's GATT volume command skips a request that lacks either.
+    /// </summary>
+    private void SendVolume(int left, int right, bool leftMuted, bool rightMuted)
+    {
+        _volumeChangeUiDispatcher.SendVolume(left, right, SoundControl.VolumeSource);
+        SendMute(leftMuted, rightMuted);
+    }
 
     private void SendMute(bool left, bool right) => _volumeChangeUiDispatcher.SendMute(left, right, SoundControl.VolumeSource);
 }

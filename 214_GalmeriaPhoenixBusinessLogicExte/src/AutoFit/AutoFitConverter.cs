@@ -29,6 +29,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
         {
             switch (measurementType)
             {
+                case AutoFitMeasurementType.Unaided:
+                    return RemActivityType.UnAidedMeasurement;
                 case AutoFitMeasurementType.loudSpeakerCalibration:
                     return RemActivityType.Calibration;
                 case AutoFitMeasurementType.probeMicrophoneCalibration:
@@ -112,6 +114,10 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
         {
             switch (procedure)
             {
+                case Galmeria.Phoenix.BusinessLogic.AutoFit.RemProcedure.InsertionGain:
+                    return AutoFitProcedure.InsertionGain;
+                case Galmeria.Phoenix.BusinessLogic.AutoFit.RemProcedure.Speechmapping:
+                    return AutoFitProcedure.Speechmapping;
                 case Galmeria.Phoenix.BusinessLogic.AutoFit.RemProcedure.REMDirect:
                     return AutoFitProcedure.REMDirect;
                 case Galmeria.Phoenix.BusinessLogic.AutoFit.RemProcedure.REMInSitu:

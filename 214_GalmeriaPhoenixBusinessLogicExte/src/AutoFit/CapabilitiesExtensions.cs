@@ -37,6 +37,10 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
         {
             switch (value)
             {
+                case RemCapabilityValue.Undefined:
+                    return AutoFitCapabilityValue.Undefined;
+                case RemCapabilityValue.Supported:
+                    return AutoFitCapabilityValue.Supported;
                 case RemCapabilityValue.Available:
                     return AutoFitCapabilityValue.Available;
                 case RemCapabilityValue.NotAvailable:

@@ -78,10 +78,31 @@ namespace Prism.Regions
     /// <summary>The regions of the shell by name.</summary>
     public interface IRegionManager
     {
+        /// <summary>The regions this manager holds.</summary>
+        IRegionCollection Regions { get; }
     }
 
     public partial class RegionManager : IRegionManager
     {
+        public RegionManager()
+        {
+            Regions = new RegionCollection(this);
+        }
+
+        public IRegionCollection Regions { get; }
+    }
+
+    /// <summary>Regions by name.</summary>
+    public interface IRegionCollection : IEnumerable<IRegion>
+    {
+        /// <summary>The region of that name; <see cref="KeyNotFoundException"/> when there is none.</summary>
+        IRegion this[string regionName] { get; }
+
+        void Add(IRegion region);
+
+        bool Remove(string regionName);
+
+        bool ContainsRegionWithName(string regionName);
     }
 
     /// <summary>The views registered for a region by name, created through the container when the region is shown.</summary>

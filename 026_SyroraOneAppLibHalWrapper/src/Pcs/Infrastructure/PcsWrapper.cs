@@ -31,7 +31,7 @@ internal sealed class PcsWrapper : IPcsWrapper
     public Task<bool> DownloadHiidPackage()
     {
         return RunOperation(() => _hiidPackageUpdater.CheckForHiidPackageUpdates(),
-            result => result.Result.All(package => package.Status == PackageAvailabilityStatus.Ok));
+            result => result.Result.All(package => package.Status == PackageAvailabilityStatus.Installed));
     }
 
     public Task<bool> DownloadReleasePackage(uint genericModelUid, Version releasePackageVersion)
@@ -39,7 +39,7 @@ internal sealed class PcsWrapper : IPcsWrapper
         return RunOperation(() =>
         {
             return _releasePackageUpdater.EnsureReleasePackageAvailability(genericModelUid, releasePackageVersion);
-        }, result => result.Result.Status == PackageAvailabilityStatus.Ok);
+        }, result => result.Result.Status == PackageAvailabilityStatus.Available);
     }
     
     /// <summary>

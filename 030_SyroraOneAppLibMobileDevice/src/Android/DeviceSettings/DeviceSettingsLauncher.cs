@@ -1,5 +1,4 @@
 namespace Syrora.OneApp.Lib.MobileDevice.Android.DeviceSettings;
-using Syrora.OneApp.Lib.MobileDevice.Contracts;
 using global::Android;
 using global::Android.Content;
 using global::Android.Gms.Location;

@@ -10,9 +10,11 @@ namespace Syrora.OneApp.Lib.MobileDevice.Android.Notifications
     {
         public static string NotificationPermissionName = "android.permission.POST_NOTIFICATIONS";
 
+#if ANDROID
         public override (string androidPermission, bool isRuntime)[] RequiredPermissions => new List<(string androidPermission, bool isRuntime)>
         {
           (NotificationPermissionName, true)
         }.ToArray();
+#endif
     }
 }

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using Syrora.OneApp.Lib.Storage.Exceptions;
 using Syrora.OneApp.Lib.Storage.Platforms.Android;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Storage;

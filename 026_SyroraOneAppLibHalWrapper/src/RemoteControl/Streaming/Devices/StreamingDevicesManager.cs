@@ -42,9 +42,9 @@ internal sealed class StreamingDevicesManager : IStreamingDevicesManager, IRefre
 
         // Known devices are folded from two kinds of update functions: a refresh replaces the
         // whole state, a delete edits the current one. The seed gives both sides empty lists.
-        // Replay(1) with AutoConnect hands late subscribers the latest lists and keeps the
-        // pipeline alive after the first subscription, so CurrentStreamingDevices only tracks
-        // changes once something has subscribed.
+        // Replay(1) with AutoConnect(0) subscribes at once (as the streaming state manager does),
+        // so the lists read when an aid activates are kept for CurrentStreamingDevices and late
+        // subscribers (the streaming devices sheet opens later).
         KnownDevicesStream = refreshList
             .Merge(delete)
             .Scan(new HiData<IReadOnlyList<StreamingDevice>>(new List<StreamingDevice>(), new List<StreamingDevice>()),
@@ -55,7 +55,7 @@ internal sealed class StreamingDevicesManager : IStreamingDevicesManager, IRefre
             })
             .Do(devices => logger.Debug("Current devices list changed to: {@devices}", [devices]))
             .Replay(1)
-            .AutoConnect();
+            .AutoConnect(0);
 
         var selectedDeviceUpdates = hiEventNotifier
             .OfType<StreamingDeviceEvent>()
@@ -71,7 +71,7 @@ internal sealed class StreamingDevicesManager : IStreamingDevicesManager, IRefre
             .DistinctUntilChanged()
             .Do(device => logger.Debug("Selected device changed to: {@device}", [device]))
             .Replay(1)
-            .AutoConnect();
+            .AutoConnect(0);
     }
 
     public IObservable<HiData<byte[]>> SelectedDeviceStream { get; }

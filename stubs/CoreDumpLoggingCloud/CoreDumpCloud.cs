@@ -1,16 +1,15 @@
+// Stand-in for the core-dump logging cloud service, a server that can't be had here: serves on loopback the two calls the core-dump logging engine makes.
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using Galmeria.Phoenix.Configuration.ComponentConfiguration;
-using Newtonsoft.Json;
 
-namespace Phoenix.Managers.Tests;
+namespace CoreDumpLoggingCloud.StandIn;
 
 /// <summary>
 /// Stand-in for the core-dump logging cloud service on loopback: answers the last stored core
 /// dump id and records the core dumps logged to it.
 /// </summary>
-internal sealed class CoreDumpCloud : IDisposable
+public sealed class CoreDumpCloud : IDisposable
 {
     private readonly HttpListener listener = new HttpListener();
     private readonly long lastStoredId;
@@ -63,31 +62,4 @@ internal sealed class CoreDumpCloud : IDisposable
     }
 
     public void Dispose() => listener.Close();
-}
-
-/// <summary>
-/// Stand-in for the component configuration service (CCS): hands out the capability documents
-/// it was given, as the service's JSON.
-/// </summary>
-internal sealed class CapabilitiesServiceStandIn : ICapabilitiesService
-{
-    private readonly Dictionary<string, string> capabilities;
-
-    public CapabilitiesServiceStandIn(Dictionary<string, string> capabilities) => this.capabilities = capabilities;
-
-    public Task<ServiceResponse<T>> GetCapability<T>(string capability, object additionalParams = null) where T : class
-    {
-        var found = capabilities.TryGetValue(capability, out var json);
-        return Task.FromResult(new ServiceResponse<T>
-        {
-            ResponseData = found ? JsonConvert.DeserializeObject<T>(json) : null,
-            ResponseStatusCode = found ? HttpStatusCode.OK : HttpStatusCode.NotFound,
-        });
-    }
-
-    public Task RegisterCapability(string capability, Version version, object additionalParams = null) => Task.CompletedTask;
-
-    public Task SetDefaultCountry(string country) => Task.CompletedTask;
-
-    public Task SetDefaultRegion(string region) => Task.CompletedTask;
 }
