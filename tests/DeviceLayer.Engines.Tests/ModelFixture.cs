@@ -111,6 +111,9 @@ internal sealed class ModelFixture
 
     public Action<IServiceCollection> Host { get; set; }
 
+    /// <summary>The host program's container over the composed services (the fitting software's DryIoc); else Microsoft DI's provider.</summary>
+    public Func<IServiceCollection, IServiceProvider> Container { get; set; }
+
     /// <summary>
     /// Writes the model into a new configuration database and composes the device layer over it.
     /// </summary>
@@ -134,7 +137,7 @@ internal sealed class ModelFixture
         Host?.Invoke(services);
         // The fitting software's configuration (285) reads the same database as its "PhoenixConfig" instance.
         services.AddOrReplaceSingleton<IDecrypter>(_ => new TestDecrypter(), "PhoenixConfig");
-        var provider = services.BuildServiceProvider();
+        var provider = Container?.Invoke(services) ?? services.BuildServiceProvider();
 
         var writer = provider.GetRequiredService<IConfigurationBackendUpdaterService>("MpConfig");
         foreach (var package in Packages())

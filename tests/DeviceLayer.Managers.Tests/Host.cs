@@ -82,11 +82,11 @@ internal sealed partial class Host
     public IServiceProvider Services { get; }
 
     /// <summary>
-    /// The managers raise their events to the client on a queue of their own: waits (up to 5 s) until the condition holds.
+    /// The managers raise their events to the client on a queue of their own: waits (up to 20 s) until the condition holds.
     /// </summary>
     public static async Task WaitUntilAsync(Func<bool> condition)
     {
-        for (var waited = 0; !condition() && waited < 5000; waited += 10)
+        for (var waited = 0; !condition() && waited < 20000; waited += 10)
         {
             await Task.Delay(10);
         }

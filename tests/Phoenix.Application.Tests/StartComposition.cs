@@ -15,9 +15,8 @@ namespace Phoenix.Application.Tests;
 public static class StartComposition
 {
     /// <summary>
-    /// A service the start's container has no class for here: the core-dump flow processor (no part holds it) and the WPF
-    /// user interface's services (172/174/181's net10.0-windows builds, not built here). Not
-    /// connected: any call fails.
+    /// A service the start's container has no class for here: the WPF user interface's services (172/174/181's
+    /// net10.0-windows builds, not built here). Not connected: any call fails.
     /// </summary>
     public class NotConnected : DispatchProxy
     {
@@ -27,7 +26,6 @@ public static class StartComposition
 
     private static readonly Type[] Outside =
     {
-        typeof(Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingManager.ICoreDumpFlowProcessor),
         // The user interface's (172/174: string resources, confirmation dialogs, office integration).
         typeof(ILocalizationTextProvider),
         typeof(IAudiogramConfirmationService),

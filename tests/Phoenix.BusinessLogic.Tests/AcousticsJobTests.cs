@@ -30,17 +30,7 @@ public class AcousticsJobTests
             {
                 ["FVM.CrosReception"] = new[] { "FVM.CrosReception.Available" },
             }, null, ProductModels.MiniRite,
-            services => services.AddSingleton<Galmeria.Phoenix.BusinessLogic.EventBroker.IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker()),
-            typeof(AcousticsManager).Assembly,
-            typeof(ICROSEngine).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngine.InSituAudiometryEngineImplementation, Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngine")!.Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.SelectionEngine.IInstrumentSelectionEngine).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.SelectionEngine.InstrumentSelectionEngineImplementation).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.TrimmerEngine.ConfigurationFacadeFactory).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.ClientEngine.IClinicalDataEngine).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitEngineImplementation, Galmeria.Phoenix.BusinessLogic.AutoFitEngine")!.Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.EventBroker.FittingEngineEventBrokerSuspensionSupport, Galmeria.Phoenix.BusinessLogic.EventBroker")!.Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.ActionQueue.ActionQueue).Assembly);
+            services => services.AddSingleton<Galmeria.Phoenix.BusinessLogic.EventBroker.IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker()));
 
         var possible = provider.GetRequiredService<AcousticsManager>().GetPossibleAcoustics(Key());
 

@@ -11,16 +11,13 @@ namespace Phoenix.BusinessLogic.Tests;
 
 public class AudiogramJobTests
 {
-    internal static ServiceProvider ComposeAudiogramProcessing() =>
+    internal static DryIoc.IContainer ComposeAudiogramProcessing() =>
         ExportComposition.Compose(
             services =>
             {
                 services.AddProductModels(new Dictionary<string, object>(), new Dictionary<string, string[]>());
                 services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
-            },
-            typeof(IAudiogramCategorization).Assembly,
-            typeof(IRealEarCalculator).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.RationaleEngine.Native.NativeRationaleApi).Assembly);
+            });
 
     private static ClinicalPatientData PatientWithLeftAudiogram(double[] frequencies, double[] ac, double[] bc)
     {

@@ -83,17 +83,7 @@ public class AutoFitGainJobTests
             ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
             ["PTM.MicPathInputGain"] = new[] { "PTM.MicPathInputGain.On" },
         }, null, null,
-            _ => { },
-            typeof(Galmeria.Phoenix.BusinessLogic.TrimmerEngine.ConfigurationFacadeFactory).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitEngineImplementation, Galmeria.Phoenix.BusinessLogic.AutoFitEngine")!.Assembly,
-            // The engines the trimmer transformations call.
-            typeof(Galmeria.Phoenix.BusinessLogic.TinnitusEngine.TinnitusEngineImplementation).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.ProgramEngine.IProgramEngine).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.ProgramEngine.ProgramInfoHandler, Galmeria.Phoenix.BusinessLogic.ProgramEngine")!.Assembly,
-            Type.GetType("Syrora.AudiologyService.ProgramService.ProgramInfoHandler, Syrora.AudiologyService.ProgramService")!.Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.CROSEngine.ICROSEngine).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.ReprescribeEngine.ReprescribeEngine, Galmeria.Phoenix.BusinessLogic.ReprescribeEngine")!.Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine.ValidateLocalControls, Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine")!.Assembly);
+            _ => { });
         var session = Fitted();
         var frequencies = new double[] { 250, 500, 1000, 2000, 4000, 8000 };
 

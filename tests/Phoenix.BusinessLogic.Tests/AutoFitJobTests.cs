@@ -1,7 +1,6 @@
 using System.Xml.Linq;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.AutoFit;
 using Galmeria.Phoenix.BusinessLogic.AutoFitEngine;
 using Microsoft.Extensions.DependencyInjection;
 using Syrora.MpConfig;
@@ -14,9 +13,7 @@ public class AutoFitJobTests
     public void WithoutAnUnaidedSpeechmappingTheAutoFitShowsTheClientsMeasuredRealEarUnaidedGain()
     {
         using var provider = ExportComposition.Compose(
-            services => services.AddProductModels(new Dictionary<string, object>(), new Dictionary<string, string[]>()),
-            typeof(AutoFitPrintCurve).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitEngineImplementation, Galmeria.Phoenix.BusinessLogic.AutoFitEngine")!.Assembly);
+            services => services.AddProductModels(new Dictionary<string, object>(), new Dictionary<string, string[]>()));
         var measured = new Spectrum { Frequencies = new double[] { 500, 1000, 2000, 4000 }, Values = new double[] { 1.1, 1.4, 3.9, 4.5 } };
         var session = new SessionData
         {

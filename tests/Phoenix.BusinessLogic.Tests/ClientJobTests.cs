@@ -23,7 +23,7 @@ public class ClientJobTests
         }
     }
 
-    internal static ServiceProvider ComposeClientManagement(RecordingEventBroker broker) =>
+    internal static DryIoc.IContainer ComposeClientManagement(RecordingEventBroker broker) =>
         ExportComposition.Compose(
             model => ProductModels.Describe(model, new Dictionary<string, object>(), new Dictionary<string, string[]>
                 {
@@ -40,19 +40,7 @@ public class ClientJobTests
             {
                 services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
                 services.AddSingleton<IFittingEngineEventBroker>(broker);
-            },
-            typeof(ClinicalDataManager).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.ClientEngine.IClinicalDataEngine).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.PersonalizationEngine.IPersonalizationEngine).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.PediatricFittingModeEngine.PediatricFittingModeEngineImplementation).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine.IAudiogramCategorization).Assembly,
-            typeof(IRealEarCalculator).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.RationaleEngine.Native.NativeRationaleApi).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.AutoFit.AutoFitPrintCurve).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitEngineImplementation, Galmeria.Phoenix.BusinessLogic.AutoFitEngine")!.Assembly,
-            typeof(Storage).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.EventBroker.FittingEngineEventBrokerSuspensionSupport, Galmeria.Phoenix.BusinessLogic.EventBroker")!.Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.ActionQueue.ActionQueue).Assembly);
+            });
 
     [Fact]
     public void NewClientProfileIsStoredAndEditedThroughTheClinicalDataManager()

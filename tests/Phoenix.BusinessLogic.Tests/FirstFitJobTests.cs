@@ -1,6 +1,5 @@
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine;
 using Galmeria.Phoenix.BusinessLogic.RationaleEngine;
 using Galmeria.Phoenix.BusinessLogic.RealEarEngine;
 using Microsoft.Extensions.DependencyInjection;
@@ -58,11 +57,7 @@ public class FirstFitJobTests
             {
                 services.AddProductModels(new Dictionary<string, object> { ["ASTHI.GainMPOInterfaceCenterFrequencies"] = Bands }, new Dictionary<string, string[]>());
                 services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
-            },
-            typeof(IAudiogramCategorization).Assembly,
-            typeof(IRealEarCalculator).Assembly,
-            typeof(RationaleCalculator).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.RationaleEngine.Native.NativeRationaleApi).Assembly);
+            });
 
         var target = provider.GetRequiredService<IRationaleCalculator>().CalculatePlatformTarget(Client(), LeftInstrument(), StrictSide.Left, ProgramId.P1);
 

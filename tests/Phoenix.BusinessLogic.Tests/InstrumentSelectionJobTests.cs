@@ -15,32 +15,6 @@ public class InstrumentSelectionJobTests
         public override void SelectionChanged(string fittingSessionId, StrictSide[] sides, string requestId) => SelectedSides = sides;
     }
 
-    /// <summary>The selection engine (263) with the engines it calls, as the program composes them.</summary>
-    internal static readonly System.Reflection.Assembly[] SelectionEngineAssemblies =
-    {
-        typeof(InstrumentSelectionManager).Assembly,
-        typeof(Galmeria.Phoenix.BusinessLogic.CROSEngine.ICROSEngine).Assembly,
-        typeof(Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticsManager).Assembly,
-        Type.GetType("Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngine.InSituAudiometryEngineImplementation, Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngine")!.Assembly,
-        typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectEngine.ConnectEngineWrapperImplementation).Assembly,
-        typeof(Galmeria.Phoenix.BusinessLogic.SessionStorage.Storage).Assembly,
-        typeof(Galmeria.Phoenix.BusinessLogic.SelectionEngine.IInstrumentSelectionEngine).Assembly,
-        typeof(Galmeria.Phoenix.BusinessLogic.SelectionEngine.InstrumentSelectionEngineImplementation).Assembly,
-        typeof(Galmeria.Phoenix.BusinessLogic.TrimmerEngine.ConfigurationFacadeFactory).Assembly,
-        typeof(Galmeria.Phoenix.BusinessLogic.ClientEngine.IClinicalDataEngine).Assembly,
-        Type.GetType("Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitEngineImplementation, Galmeria.Phoenix.BusinessLogic.AutoFitEngine")!.Assembly,
-        Type.GetType("Galmeria.Phoenix.BusinessLogic.EventBroker.FittingEngineEventBrokerSuspensionSupport, Galmeria.Phoenix.BusinessLogic.EventBroker")!.Assembly,
-        typeof(Galmeria.Phoenix.BusinessLogic.ActionQueue.ActionQueue).Assembly,
-        typeof(Syrora.AudiologyService.RestoreSettingsService.IRestoreSettingsService).Assembly,
-        Type.GetType("Syrora.AudiologyService.RestoreSettingsService.RestoreSettingsService, Syrora.AudiologyService.RestoreSettingsService")!.Assembly,
-        Type.GetType("Syrora.AudiologyService.ProgramService.ProgramInfoHandler, Syrora.AudiologyService.ProgramService")!.Assembly,
-        Type.GetType("Galmeria.Phoenix.BusinessLogic.ProgramEngine.ProgramInfoHandler, Galmeria.Phoenix.BusinessLogic.ProgramEngine")!.Assembly,
-        typeof(Galmeria.Phoenix.BusinessLogic.TinnitusEngine.TinnitusEngineImplementation).Assembly,
-        Type.GetType("Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine.ValidateLocalControls, Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine")!.Assembly,
-        typeof(Galmeria.Phoenix.BusinessLogic.ReprescribeEngine.IReprescribeEngine).Assembly,
-        Type.GetType("Galmeria.Phoenix.BusinessLogic.ReprescribeEngine.ReprescribeEngine, Galmeria.Phoenix.BusinessLogic.ReprescribeEngine")!.Assembly,
-    };
-
     [Fact]
     public void AnInstrumentSelectedForANewSessionIsStoredWithItsPrescribedFitting()
     {
@@ -50,8 +24,7 @@ public class InstrumentSelectionJobTests
                 ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
                 ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
             }, null, ProductModels.MiniRite,
-            services => services.AddSingleton<IFittingEngineEventBroker>(broker),
-            SelectionEngineAssemblies);
+            services => services.AddSingleton<IFittingEngineEventBroker>(broker));
         var client = FirstFitJobTests.Client();
         var session = new SessionData
         {

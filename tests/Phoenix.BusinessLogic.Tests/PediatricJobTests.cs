@@ -34,8 +34,7 @@ public class PediatricJobTests
                         "<PediatricInstruments><PediatricInstrument Id='HIPC.ProductModel.Kid'/></PediatricInstruments>"),
                 });
                 services.AddSingleton<IFittingEngineEventBroker>(broker);
-            },
-            typeof(PediatricFittingModeEngineImplementation).Assembly);
+            });
         var session = new SessionData
         {
             SessionId = "session-k",

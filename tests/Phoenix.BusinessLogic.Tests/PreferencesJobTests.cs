@@ -18,12 +18,7 @@ public class PreferencesJobTests
             {
                 ["FSVM.FittingRationale"] = new[] { "FVM.FittingRationale.NALNL2", "FVM.FittingRationale.DSL50aPaed", "FVM.FittingRationale.DSL50aAdult" },
             }),
-            services => services.AddSingleton<Galmeria.Phoenix.BusinessLogic.EventBroker.IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker()),
-            typeof(IPreferenceManager).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.PreferenceManager.PreferenceManager, Galmeria.Phoenix.BusinessLogic.PreferenceManager")!.Assembly,
-            typeof(Storage).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.EventBroker.FittingEngineEventBrokerSuspensionSupport, Galmeria.Phoenix.BusinessLogic.EventBroker")!.Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.ActionQueue.ActionQueue).Assembly);
+            services => services.AddSingleton<Galmeria.Phoenix.BusinessLogic.EventBroker.IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker()));
         var storage = provider.GetRequiredService<ISessionStorage>();
         Assert.True(storage.TryGetOrCreateSessionForWrite("session-p", out var transaction));
         using (transaction)

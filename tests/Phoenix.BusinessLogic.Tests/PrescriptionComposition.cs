@@ -1,9 +1,5 @@
 using System.Xml.Linq;
-using Galmeria.Phoenix;
-using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine;
 using Galmeria.Phoenix.BusinessLogic.RealEarEngine;
-using Galmeria.Phoenix.Configuration.ComponentConfiguration;
 using Microsoft.Extensions.DependencyInjection;
 using Syrora.MpConfig;
 
@@ -41,21 +37,21 @@ internal static class PrescriptionComposition
         ["HIPC.Earpiece.Mould"] = new() { ["Type"] = "Mould" },
     };
 
-    internal static ServiceProvider Compose(XElement prodRegsMap, Dictionary<string, string[]> variants) =>
+    internal static DryIoc.IContainer Compose(XElement prodRegsMap, Dictionary<string, string[]> variants) =>
         Compose(prodRegsMap, variants, _ => { });
 
-    internal static ServiceProvider Compose(XElement prodRegsMap, Dictionary<string, string[]> variants, Action<IServiceCollection> more, params System.Reflection.Assembly[] moreAssemblies) =>
-        Compose(prodRegsMap, variants, null, more, moreAssemblies);
+    internal static DryIoc.IContainer Compose(XElement prodRegsMap, Dictionary<string, string[]> variants, Action<IServiceCollection> more) =>
+        Compose(prodRegsMap, variants, null, more);
 
-    internal static ServiceProvider Compose(XElement prodRegsMap, Dictionary<string, string[]> variants, Dictionary<(string, string), XElement> components, Action<IServiceCollection> more, params System.Reflection.Assembly[] moreAssemblies) =>
-        Compose(prodRegsMap, variants, components, null, more, moreAssemblies);
+    internal static DryIoc.IContainer Compose(XElement prodRegsMap, Dictionary<string, string[]> variants, Dictionary<(string, string), XElement> components, Action<IServiceCollection> more) =>
+        Compose(prodRegsMap, variants, components, null, more);
 
     /// <summary>As above, with the test's own description of the instrument model (see <see cref="ProductModels.MiniRite"/>).</summary>
-    internal static ServiceProvider Compose(XElement prodRegsMap, Dictionary<string, string[]> variants, Dictionary<(string, string), XElement> components, Action<DeviceLayer.Engines.Tests.ModelFixture> instrumentModel, Action<IServiceCollection> more, params System.Reflection.Assembly[] moreAssemblies) =>
-        Compose(Constants(), prodRegsMap, variants, components, instrumentModel, more, moreAssemblies);
+    internal static DryIoc.IContainer Compose(XElement prodRegsMap, Dictionary<string, string[]> variants, Dictionary<(string, string), XElement> components, Action<DeviceLayer.Engines.Tests.ModelFixture> instrumentModel, Action<IServiceCollection> more) =>
+        Compose(Constants(), prodRegsMap, variants, components, instrumentModel, more);
 
     /// <summary>As above, with the test's own constants.</summary>
-    internal static ServiceProvider Compose(Dictionary<string, object> constants, XElement prodRegsMap, Dictionary<string, string[]> variants, Dictionary<(string, string), XElement> components, Action<DeviceLayer.Engines.Tests.ModelFixture> instrumentModel, Action<IServiceCollection> more, params System.Reflection.Assembly[] moreAssemblies) =>
+    internal static DryIoc.IContainer Compose(Dictionary<string, object> constants, XElement prodRegsMap, Dictionary<string, string[]> variants, Dictionary<(string, string), XElement> components, Action<DeviceLayer.Engines.Tests.ModelFixture> instrumentModel, Action<IServiceCollection> more) =>
         ExportComposition.Compose(
             model => ProductModels.Describe(model, constants, variants, components ?? new(), prodRegsMap, HipcProperties(), instrumentModel),
             services =>
@@ -63,14 +59,5 @@ internal static class PrescriptionComposition
                 services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
                 // Added last: a test's own tables replace the ones above.
                 more(services);
-            },
-            new[] {
-            typeof(IAudiogramCategorization).Assembly,
-            typeof(IRealEarCalculator).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.RationaleEngine.RationaleCalculator).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.RationaleEngine.Native.NativeRationaleApi).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.Legalizer.LegalizerLimitsFactory).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.AcousticalTransformation.AcousticalModelSerializer).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.PrescriptionService).Assembly,
-            typeof(PowerCategoryProvider).Assembly }.Concat(moreAssemblies).ToArray());
+            });
 }

@@ -35,9 +35,7 @@ public class ProductInformationJobTests
                 {
                     ["GetActiveUser"] = _ => null,
                 }));
-            },
-            typeof(IEvtenoDataProvider).Assembly,
-            typeof(EvtenoDataProvider).Assembly);
+            });
 
         var info = provider.GetRequiredService<IEvtenoDataProvider>().SendData("session-1", client.ToString(), null);
 

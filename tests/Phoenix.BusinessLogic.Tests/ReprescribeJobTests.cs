@@ -26,15 +26,7 @@ public class ReprescribeJobTests
                 ["FVM.TinnitusTreatment"] = new[] { "FVM.TinnitusTreatment.NotAvailable" },
                 ["FVM.FrequencyLowering"] = new[] { "FVM.FrequencyLowering.NotAvailable" },
             },
-            _ => { },
-            typeof(IReprescribeEngine).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.ReprescribeEngine.ReprescribeEngine, Galmeria.Phoenix.BusinessLogic.ReprescribeEngine")!.Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.ClientEngine.IClinicalDataEngine).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.TinnitusEngine.TinnitusEngineImplementation).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.ProgramEngine.ProgramInfoHandler, Galmeria.Phoenix.BusinessLogic.ProgramEngine")!.Assembly,
-            Type.GetType("Syrora.AudiologyService.ProgramService.ProgramInfoHandler, Syrora.AudiologyService.ProgramService")!.Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.TrimmerEngine.ConfigurationFacadeFactory).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.AutoFitEngine.AutoFitEngineImplementation, Galmeria.Phoenix.BusinessLogic.AutoFitEngine")!.Assembly);
+            _ => { });
         var engine = provider.GetRequiredService<IPrescriptionEngine>();
         var client = FirstFitJobTests.Client();
         var instruments = FirstFitJobTests.LeftInstrument();

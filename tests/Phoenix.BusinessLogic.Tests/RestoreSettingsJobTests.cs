@@ -47,10 +47,7 @@ public class RestoreSettingsJobTests
             {
                 ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
             },
-            _ => { },
-            typeof(IRestoreSettingsService).Assembly,
-            Type.GetType("Syrora.AudiologyService.RestoreSettingsService.RestoreSettingsService, Syrora.AudiologyService.RestoreSettingsService")!.Assembly,
-            Type.GetType("Syrora.AudiologyService.ProgramService.ProgramInfoHandler, Syrora.AudiologyService.ProgramService")!.Assembly);
+            _ => { });
         var engine = provider.GetRequiredService<IPrescriptionEngine>();
         // The new instrument: the same model and release package as the old one (the product models hold one), another colour.
         var oldInstrument = Fitting(engine, "HIPC.Color.Beige");

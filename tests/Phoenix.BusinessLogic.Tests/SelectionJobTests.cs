@@ -26,8 +26,7 @@ public class SelectionJobTests
     public void ANewSelectionIsCompatibleWithinTheSameMajorReleasePackage()
     {
         using var provider = PrescriptionComposition.Compose(new System.Xml.Linq.XElement("ProdRegs"), new Dictionary<string, string[]>(),
-            services => services.AddSingleton<Galmeria.Phoenix.BusinessLogic.EventBroker.IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker()),
-            InstrumentSelectionJobTests.SelectionEngineAssemblies);
+            services => services.AddSingleton<Galmeria.Phoenix.BusinessLogic.EventBroker.IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker()));
         var current = new Sideable<SelectedInstrument> { Left = Instrument("2.1.0"), Right = Instrument("2.1.0") };
         var selected = new Sideable<SelectedInstrument> { Left = Instrument("2.3.0"), Right = Instrument("3.0.0") };
 

@@ -28,12 +28,7 @@ public class TinnitusJobTests
     public void RaisingOneEarsTinnitusVolumeLimitRaisesTheBinauralLimitOfBothEars()
     {
         using var provider = PrescriptionComposition.Compose(new System.Xml.Linq.XElement("ProdRegs"), new Dictionary<string, string[]>(),
-            _ => { },
-            typeof(ITinnitusEngine).Assembly,
-            typeof(TinnitusEngineImplementation).Assembly,
-            typeof(Galmeria.Phoenix.BusinessLogic.ProgramEngine.IProgramInfoHandler).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.ProgramEngine.ProgramInfoHandler, Galmeria.Phoenix.BusinessLogic.ProgramEngine")!.Assembly,
-            Type.GetType("Syrora.AudiologyService.ProgramService.ProgramInfoHandler, Syrora.AudiologyService.ProgramService")!.Assembly);
+            _ => { });
         var prodRegs = new SystemProdRegs
         {
             HIProdRegs = new Sideable<HIProdRegs>

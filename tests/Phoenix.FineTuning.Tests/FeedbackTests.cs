@@ -20,7 +20,7 @@ public class FeedbackTests
     [Fact]
     public async Task TheBackgroundNoiseIsMeasuredOnTheInstrumentBeforeAFeedbackMeasurement()
     {
-        var host = await Composition.ConnectedFittingSessionAsync(SessionId, new Dictionary<(string, string), XElement>() { [("FeedbackMeasurementManager", "FeedbackMeasurementManager")] = MeasurementConfiguration }, typeof(DateTimeProvider).Assembly);
+        var host = await Composition.ConnectedFittingSessionAsync(SessionId, new Dictionary<(string, string), XElement>() { [("FeedbackMeasurementManager", "FeedbackMeasurementManager")] = MeasurementConfiguration });
         var manager = host.Get<IFeedbackMeasurementManager>();
         // The compressor's input level per band, as the instrument measures it.
         host.Device.WriteRam([1, 2], 48, [30, 42, 36, 28]);
@@ -71,7 +71,7 @@ public class FeedbackTests
         var host = await Composition.ConnectedFittingSessionAsync(SessionId,
             new Dictionary<(string, string), XElement>() { [("FeedbackIndicatorManager", "FeedbackIndicatorManagerConfiguration")] = XElement.Parse(
                 "<FeedbackIndicatorManagerConfiguration><PostExecutionDelayMs>10</PostExecutionDelayMs></FeedbackIndicatorManagerConfiguration>") },
-            new Dictionary<string, string[]> { ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" }, ["PTM.MicPathInputGain"] = new[] { "PTM.MicPathInputGain.On" } }, broker, FeedbackShieldOnGainLimitOff, Composition.FittingEngineAssemblies.Concat(new[] { typeof(FeedbackRiskState).Assembly, Type.GetType("Galmeria.Phoenix.BusinessLogic.FeedbackIndicatorManager.FeedbackIndicatorManager, Galmeria.Phoenix.BusinessLogic.FeedbackIndicatorManager")!.Assembly }).ToArray());
+            new Dictionary<string, string[]> { ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" }, ["PTM.MicPathInputGain"] = new[] { "PTM.MicPathInputGain.On" } }, broker, FeedbackShieldOnGainLimitOff);
         var manager = host.Get<IFeedbackIndicatorManager>();
         // The anti-feedback risk indication the instrument measures (the stand-in instrument names its values Low/Medium/High).
         host.Device.WriteRam([1, 2], 52, [2]);
@@ -96,9 +96,7 @@ public class FeedbackTests
     public void TheFeedbackLimitIsSetBackFromTheMeasuredToThePredictedLimit()
     {
         var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>(),
-            FineTuningAssistantTests.Variants(), (FineTuningAssistantTests.Constants(), null, FineTuningAssistantTests.HipcProperties()),
-            typeof(Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager.IFeedbackLimitManager).Assembly,
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager.FeedbackLimitManagerImplementation, Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager")!.Assembly);
+            FineTuningAssistantTests.Variants(), (FineTuningAssistantTests.Constants(), null, FineTuningAssistantTests.HipcProperties()));
         var storage = provider.GetRequiredService<ISessionStorage>();
         var session = FineTuningAssistantTests.Fitted(SessionId);
         var measured = Enumerable.Repeat(55.0, FineTuningAssistantTests.Bands.Length).ToArray();
@@ -121,7 +119,7 @@ public class FeedbackTests
             create.Commit();
         }
 
-        var manager = provider.GetRequiredKeyedService<Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager.IFeedbackLimitManager>("Implementation");
+        var manager = DryIoc.Resolver.Resolve<Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager.IFeedbackLimitManager>((DryIoc.IResolver)provider, "Implementation");
         Assert.True(manager.CanSetSource(SessionId, Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager.FeedbackLimitSource.Predicted, StrictSide.Left));
 
         manager.SetSource(SessionId, Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager.FeedbackLimitSource.Predicted, StrictSide.Left);

@@ -111,7 +111,7 @@ public class FineTuningAssistantTests
     {
         var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(),
             new Dictionary<(string, string), XElement> { [("FineTuningAssistantManager", "Configuration")] = Configuration }, Variants(),
-            (Constants(), null, HipcProperties()), Type.GetType("Galmeria.Phoenix.BusinessLogic.FineTuningAssistant.FineTuningAssistantManagerWrapper, Galmeria.Phoenix.BusinessLogic.FineTuningAssistantManager")!.Assembly);
+            (Constants(), null, HipcProperties()));
         var storage = provider.GetRequiredService<ISessionStorage>();
         var session = Fitted("session");
         Assert.True(storage.TryGetOrCreateSessionForWrite(session.SessionId, out var create));
@@ -125,7 +125,7 @@ public class FineTuningAssistantTests
             create.Commit();
         }
 
-        var assistant = provider.GetRequiredKeyedService<IFineTuningAssistantManager>("Implementation");
+        var assistant = DryIoc.Resolver.Resolve<IFineTuningAssistantManager>((DryIoc.IResolver)provider, "Implementation");
         var solutions = assistant.GetFineTuningTree("session").SelectMany(Solutions).ToArray();
         Assert.NotEmpty(solutions);
         var softer = solutions.First(id => id == "D27B6AB79104F884EE4B7720BA0F22D2A87752AD");

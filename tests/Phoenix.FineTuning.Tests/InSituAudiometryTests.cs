@@ -16,8 +16,7 @@ public class InSituAudiometryTests
     public async Task AThresholdIsMeasuredWithTonesThroughTheInstrumentAndStored()
     {
         var host = await Composition.ConnectedFittingSessionAsync(SessionId, new Dictionary<(string, string), XElement>(), new Dictionary<string, string[]>(), new RecordingEventBroker(),
-            session => session.ClientData = new ClientData { ClinicalPatient = new ClinicalPatient() },
-            Composition.FittingEngineAssemblies.Concat(new[] { typeof(InSituState).Assembly, typeof(ClinicalDataManager).Assembly, typeof(Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager.DateTimeProvider).Assembly }).ToArray());
+            session => session.ClientData = new ClientData { ClinicalPatient = new ClinicalPatient() });
         var inSitu = host.Get<IInSituAudiometryManager>();
         // The instrument's tone generator: mute, stimulus, frequency (2 bytes), level, tone on.
         byte[] ToneGenerator() => host.Device.ReadRam([1, 2], 40, 6);

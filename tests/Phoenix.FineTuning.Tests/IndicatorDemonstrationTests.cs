@@ -22,8 +22,7 @@ public class IndicatorDemonstrationTests
                     "<Configuration><IndicatorDataMapping><Indicator Id=\"LowBattery\" HalIndicatorName=\"Chime\" Time=\"1\" IsVisual=\"false\" /></IndicatorDataMapping></Configuration>"),
                 [("IndicatorDemonstrationManager", "SpokenNotificationLanguages")] = XElement.Parse(
                     "<SpokenNotificationLanguages><SpokeNotificationConfigurationData><Item Language=\"English\" LanguageCode=\"en-GB\" /></SpokeNotificationConfigurationData></SpokenNotificationLanguages>"),
-            },
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager.IndicatorDemonstrationManagerImplementation, Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager")!.Assembly);
+            });
         var port = await host.ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive);
         var storage = host.Get<ISessionStorage>();
         var mediumStorage = host.Get<IMediumConnectionStorage>();

@@ -11,8 +11,7 @@ public class ProgramManagerTests
     [Fact]
     public void TheActiveProgramOfASessionIsReadThroughTheProgramManagerTheCachedLayerWraps()
     {
-        var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), System.Xml.Linq.XElement>(), null,
-            typeof(Galmeria.Phoenix.BusinessLogic.ProgramManager.ProgramManager).Assembly);
+        var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), System.Xml.Linq.XElement>(), null);
         var storage = provider.GetRequiredService<ISessionStorage>();
         Assert.True(storage.TryGetOrCreateSessionForWrite("fitting-p", out var create));
         using (create)
@@ -24,7 +23,7 @@ public class ProgramManagerTests
         }
 
         // The application's cached layer (170) asks the business logic's "Implementation" export.
-        var manager = provider.GetRequiredKeyedService<IProgramManager>("Implementation");
+        var manager = DryIoc.Resolver.Resolve<IProgramManager>((DryIoc.IResolver)provider, "Implementation");
 
         Assert.Equal(ProgramSlot.P3, manager.GetActiveProgram("fitting-p"));
         Assert.Equal(ProgramSlot.None, manager.GetActiveProgram("unknown"));
@@ -34,8 +33,7 @@ public class ProgramManagerTests
     public void ProgramChangesAreStoredInTheSessionAndToldOnlyWhenTheProgramEngineMadeThem()
     {
         var broker = new RecordingEventBroker();
-        var provider = Composition.TransferSettingsBusinessLogic(broker, new Dictionary<(string, string), System.Xml.Linq.XElement>(), null,
-            typeof(Galmeria.Phoenix.BusinessLogic.ProgramManager.ProgramManager).Assembly);
+        var provider = Composition.TransferSettingsBusinessLogic(broker, new Dictionary<(string, string), System.Xml.Linq.XElement>(), null);
         var storage = provider.GetRequiredService<ISessionStorage>();
         Assert.True(storage.TryGetOrCreateSessionForWrite("fitting-l", out var create));
         using (create)
@@ -46,7 +44,7 @@ public class ProgramManagerTests
             create.Commit();
         }
 
-        var manager = provider.GetRequiredKeyedService<IProgramManager>("Implementation");
+        var manager = DryIoc.Resolver.Resolve<IProgramManager>((DryIoc.IResolver)provider, "Implementation");
         manager.SetProgramLinking("fitting-l", linkPrograms: true);
         // The standard slot is no user program: the engine refuses it as active program.
         manager.SetActiveProgram("fitting-l", ProgramSlot.Standard);

@@ -15,8 +15,7 @@ public class TechnicalMeasurementTests
     {
         var broker = new RecordingEventBroker();
         var host = await Composition.ConnectedFittingSessionAsync(SessionId, new Dictionary<(string, string), XElement>(), new Dictionary<string, string[]>(), broker,
-            session => session.FittingControlState = new FittingControlState(),
-            Type.GetType("Galmeria.Phoenix.BusinessLogic.TechnicalMeasurementManager.TechnicalMeasurementManager, Galmeria.Phoenix.BusinessLogic.TechnicalMeasurementManager")!.Assembly);
+            session => session.FittingControlState = new FittingControlState());
         var mediumStorage = host.Get<IMediumConnectionStorage>();
         var manager = host.Get<ITechnicalMeasurementManager>();
 

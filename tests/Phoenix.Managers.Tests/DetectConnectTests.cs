@@ -13,41 +13,6 @@ public class DetectConnectTests
 {
     internal const string SessionId = "fitting-detect";
 
-    /// <summary>
-    /// The business logic the orchestrator (201) drives, as the program's business-logic composition (565) loads it: the
-    /// orchestrator, instrument selection, acoustics, client and session managers, the selection and prescription engines
-    /// with the engines they use, the session persister and the office (241) on its standalone database.
-    /// </summary>
-    internal static readonly string[] BusinessLogic =
-    {
-        "Galmeria.Phoenix.BusinessLogic.BusinessLogicOrchestrator",
-        "Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager",
-        "Galmeria.Phoenix.BusinessLogic.AcousticsManager",
-        "Galmeria.Phoenix.BusinessLogic.ClientManager",
-        "Galmeria.Phoenix.BusinessLogic.ClientEngine",
-        "Galmeria.Phoenix.BusinessLogic.PediatricFittingModeEngine",
-        "Galmeria.Phoenix.BusinessLogic.PreferenceManager",
-        "Galmeria.Phoenix.BusinessLogic.SelectionEngine",
-        "Galmeria.Phoenix.BusinessLogic.PrescriptionEngine",
-        "Galmeria.Phoenix.BusinessLogic.RationaleEngine",
-        "Galmeria.Phoenix.BusinessLogic.AcousticalTransformation",
-        "Galmeria.Phoenix.BusinessLogic.CROSEngine",
-        "Galmeria.Phoenix.BusinessLogic.InSituAudiometryEngine",
-        "Galmeria.Phoenix.BusinessLogic.AutoFitEngine",
-        "Galmeria.Phoenix.BusinessLogic.ProgramEngine",
-        "Galmeria.Phoenix.BusinessLogic.TinnitusEngine",
-        "Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine",
-        "Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine",
-        "Galmeria.Phoenix.BusinessLogic.ReprescribeEngine",
-        "Syrora.AudiologyService.ProgramService",
-        "Syrora.AudiologyService.RestoreSettingsService",
-        "Galmeria.Phoenix.BusinessLogic",
-        "Galmeria.Phoenix.BusinessLogic.SessionManager",
-        "Galmeria.Phoenix.BusinessLogic.SessionPersistence",
-        "Galmeria",
-        "Galmeria.Phoenix.ModuleApi.NoahProxy",
-    };
-
     /// <summary>The application layer's parts the office reports to: its business-tier facade (the office callback) and core.</summary>
     internal static readonly string[] Application =
     {
@@ -75,24 +40,33 @@ public class DetectConnectTests
         await FitAsync(host);
         var instrument = await DetectAsync(host);
         Assert.NotNull(instrument.HipcConfiguration);
-        // The user takes the detected instrument on the side it is fitted on (left).
-        Assert.True(host.Get<ISessionStorage>().TryGetSessionForWrite(SessionId, out var select));
-        using (select)
-        {
-            select.Session.InstrumentSelection.Assign(StrictSide.Left, new InstrumentSelectionData { SerialNumber = instrument.Serial, InstrumentKey = instrument.HipcConfiguration, InstrumentGeneration = "1.0" });
-            select.Commit();
-        }
-
-        var connectManager = host.Services.GetRequiredKeyedService<IConnectManagerBase<IQueueExclusivityContext, Task>>("Implementation");
-        var queue = host.Get<IActionQueue>();
-        queue.QueueYieldableAsyncAction(SessionId, context => connectManager.Connect(context, CommunicationMedium.WiredSerial, false));
-        await queue.WaitForPendingActionsAsync(SessionId);
-        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => ConnectionStatus(host) == InstrumentConnectionStatus.MainCommunicationConnection);
+        await ConnectAsync(host, instrument);
 
         Assert.Equal(InstrumentConnectionStatus.MainCommunicationConnection, ConnectionStatus(host));
     }
 
-    private static async Task FitAsync(DeviceLayer.Managers.Tests.Host host)
+    /// <summary>
+    /// The user takes the detected instrument on the side it is fitted on (left) and connects it; with coreDumpLogging the
+    /// fitter's preference for reading instruments' error logs is set and the medium is queried for core dumps.
+    /// </summary>
+    internal static async Task ConnectAsync(DeviceLayer.Managers.Tests.Host host, Galmeria.Phoenix.BusinessLogic.DetectedInstruments.PhoenixCompleteInstrument instrument, bool coreDumpLogging = false)
+    {
+        Assert.True(host.Get<ISessionStorage>().TryGetSessionForWrite(SessionId, out var select));
+        using (select)
+        {
+            select.Session.InstrumentSelection.Assign(StrictSide.Left, new InstrumentSelectionData { SerialNumber = instrument.Serial, InstrumentKey = instrument.HipcConfiguration, InstrumentGeneration = "1.0" });
+            select.Session.HcpPreferences.InstrumentErrorLoggingEnabled = coreDumpLogging;
+            select.Commit();
+        }
+
+        var connectManager = DryIoc.Resolver.Resolve<IConnectManagerBase<IQueueExclusivityContext, Task>>((DryIoc.IResolver)host.Services, "Implementation");
+        var queue = host.Get<IActionQueue>();
+        queue.QueueYieldableAsyncAction(SessionId, context => connectManager.Connect(context, CommunicationMedium.WiredSerial, coreDumpLogging));
+        await queue.WaitForPendingActionsAsync(SessionId);
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => ConnectionStatus(host) == InstrumentConnectionStatus.MainCommunicationConnection);
+    }
+
+    internal static async Task FitAsync(DeviceLayer.Managers.Tests.Host host)
     {
         DeviceLayer.Managers.Tests.InstrumentModel.AsNew(host.Device);
         var port = await host.ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive);
@@ -182,36 +156,14 @@ public class DetectConnectTests
     /// <summary>
     /// The business logic (192 093 267 227 278 209 211) composed on the device layer with the wired hearing-instrument stand-in.
     /// </summary>
-    internal static DeviceLayer.Managers.Tests.Host Compose(Action<IServiceCollection> moreServices = null, Dictionary<string, string[]> variants = null, Dictionary<string, Dictionary<string, string>> hipcProperties = null, Dictionary<string, object> constants = null, Action<DeviceLayer.Engines.Tests.ModelFixture> instrumentModel = null, params System.Reflection.Assembly[] more)
+    internal static DeviceLayer.Managers.Tests.Host Compose(Action<IServiceCollection> moreServices = null, Dictionary<string, string[]> variants = null, Dictionary<string, Dictionary<string, string>> hipcProperties = null, Dictionary<string, object> constants = null, Action<DeviceLayer.Engines.Tests.ModelFixture> instrumentModel = null)
     {
-        more = BusinessLogic.Concat(Application).Select(System.Reflection.Assembly.Load).Concat(more).ToArray();
         return new DeviceLayer.Managers.Tests.Host(services =>
         {
-            FineTuning.Tests.Composition.Register(services,
-                typeof(ActionQueue).Assembly,
-                typeof(IEventBrokerSuspensionSupport).Assembly,
-                Type.GetType("Galmeria.Phoenix.BusinessLogic.EventBroker.FittingEngineEventBrokerSuspensionSupport, Galmeria.Phoenix.BusinessLogic.EventBroker")!.Assembly,
-                typeof(SessionDataTransaction).Assembly,
-                typeof(Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.UtilityManagerFacade).Assembly,
-                Type.GetType("Galmeria.Phoenix.BusinessLogic.TransformationEngine.TransformationEngine, Galmeria.Phoenix.BusinessLogic.TransformationEngine")!.Assembly,
-                typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectEngine.Converters).Assembly,
-                typeof(Utils).Assembly,
-                typeof(Galmeria.Phoenix.BusinessLogic.TrimmerEngine.ConfigurationFacadeFactory).Assembly,
-                typeof(Galmeria.Phoenix.BusinessLogic.Legalizer.LegalizerLimitsFactory).Assembly,
-                typeof(Galmeria.Phoenix.BusinessLogic.CoreDumpLoggingEngine.CoreDumpLoggingService).Assembly,
-                typeof(Galmeria.Phoenix.BusinessLogic.PersonalizationEngine.PersonalizationEngine).Assembly,
-                typeof(Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine.AudiogramProcessingEngineService).Assembly,
-                typeof(Galmeria.Phoenix.BusinessLogic.RealEarEngine.RealEarEngineImplementation).Assembly,
-                typeof(Galmeria.Phoenix.BusinessLogic.RationaleEngine.Native.NativeRationaleApi).Assembly);
+            new Galmeria.Phoenix.Common.Composition.Windows.ContainerConfiguration().Configure(services);
             services.AddSingleton<IEnumerable<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>>(Array.Empty<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>());
             // Open generic exports (211's LoggingSupport<T>) are registered as open generics, as the program's container resolves them.
-            foreach (var open in services.Where(d => d.ServiceType.IsGenericTypeDefinition && d.ImplementationFactory != null).ToList())
-            {
-                services.Remove(open);
-            }
-
             services.AddSingleton(typeof(ILoggingSupport<>), typeof(Utils).Assembly.GetType("Galmeria.Phoenix.BusinessLogic.DetectConnectManager.LoggingSupport`1")!);
-            services.AddSingleton<IFittingEngineEventBroker>(new RecordingEventBroker());
             // The fitting software's configuration (285) over the device layer's configuration database, which also holds
             // the product models (MpConfig's services, 097).
             new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
@@ -222,34 +174,20 @@ public class DetectConnectTests
             services.AddSingleton(WpfOnly<global::Galmeria.Phoenix.BusinessLogic.DetectConnectManager.IKnowCorrelationId>.Create());
             // The application's event aggregator (168) publishes on Prism's, as the start's bootstrapper (176) registers it.
             services.AddSingleton<Prism.Events.IEventAggregator>(new Prism.Events.EventAggregator());
-            // [ImportingFactory] delegates (209, 211 and the more assemblies), built as the program's container builds them: the delegate's
-            // arguments, the other constructor parameters from the container.
-            foreach (var factoryType in new[] { typeof(Utils).Assembly, typeof(Galmeria.Phoenix.BusinessLogic.DetectConnectEngine.Converters).Assembly }.Concat(more)
-                .SelectMany(a => a.GetTypes()).Where(t => t.IsSubclassOf(typeof(Delegate)) && t.DeclaringType != null && t.GetCustomAttributes(true).Any(a => a.GetType().Name == "ImportingFactoryAttribute")))
-            {
-                services.AddSingleton(factoryType, provider =>
-                {
-                    var arguments = factoryType.GetMethod("Invoke")!.GetParameters().Select(p => System.Linq.Expressions.Expression.Parameter(p.ParameterType, p.Name)).ToArray();
-                    var constructor = factoryType.DeclaringType!.GetConstructors().OrderByDescending(c => c.GetParameters().Length).First();
-                    var values = constructor.GetParameters().Select(p => (System.Linq.Expressions.Expression)arguments.FirstOrDefault(a => a.Name == p.Name && a.Type == p.ParameterType)
-                        ?? System.Linq.Expressions.Expression.Constant(provider.GetService(p.ParameterType), p.ParameterType));
-                    return System.Linq.Expressions.Expression.Lambda(factoryType, System.Linq.Expressions.Expression.New(constructor, values), arguments).Compile();
-                });
-            }
-
             // The serial programming medium as the detect manager names it.
             services.AddSingleton<Syrora.MpHal.MediumService.IMediumDetection>(new HearingInstrument.StandIn.WiredMediumDetection("Serial", "name=Serial;serialNo=0;"));
-            // The user deciding the connect flow's conflicts, under the name the connect manager asks for.
+            // The user deciding the connect flow's conflicts, under the names the connect manager asks for (after a firmware
+            // upgrade it asks the "ConnectToSelectedFlowCollector", which no part of the tree exports either).
             var user = new User();
             services.AddKeyedSingleton<IConnectFlowDecisionMaker>("StandardConnectFlowCollector", user);
+            services.AddKeyedSingleton<IConnectFlowDecisionMaker>("ConnectToSelectedFlowCollector", user);
             services.AddKeyedSingleton<IConnectionFlowWatcher>("StandardConnectFlowCollector", user);
-            // The rest of the business logic as the program's business-logic composition (565) loads it, and the application
-            // layer's parts the business logic reports to.
-            FineTuning.Tests.Composition.Register(services, more);
-
             moreServices?.Invoke(services);
         }, model =>
         {
+            // The fitting software's container: the business logic as the program's business-logic composition (565) loads
+            // it, with the application layer's parts the business logic reports to (their exports registered by 565 too).
+            model.Container = services => FineTuning.Tests.Composition.FittingSoftwareContainer(services, new RecordingEventBroker(), Application.Select(System.Reflection.Assembly.Load).ToArray());
             global::Phoenix.BusinessLogic.Tests.ProductModels.Describe(model, constants ?? new Dictionary<string, object>(), variants ?? new Dictionary<string, string[]>(), new Dictionary<(string, string), System.Xml.Linq.XElement>
             {
                 // The personalization engine's default questionnaire answers (the client has no questionnaires).
@@ -302,7 +240,7 @@ public class DetectConnectTests
             create.Commit();
         }
 
-        var detectManager = host.Services.GetRequiredKeyedService<IDetectManagerBase<IQueueExclusivityContext, Task>>("Implementation");
+        var detectManager = DryIoc.Resolver.Resolve<IDetectManagerBase<IQueueExclusivityContext, Task>>((DryIoc.IResolver)host.Services, "Implementation");
         var queue = host.Get<IActionQueue>();
         queue.QueueYieldableAsyncAction(SessionId, context => detectManager.StartDetection(context, CommunicationMedium.WiredSerial, false));
         await queue.WaitForPendingActionsAsync(SessionId);

@@ -68,7 +68,7 @@ public class OrchestratorTests
 
             // A fitting session for the client, in which the instrument is detected; the client's clinical data as the client's
             // loading leaves them, the fitter's preferred rationale for adults.
-            var sessionManager = host.Services.GetRequiredKeyedService<ISessionManager>("Implementation");
+            var sessionManager = DryIoc.Resolver.Resolve<ISessionManager>((DryIoc.IResolver)host.Services, "Implementation");
             sessionManager.StartFittingSession(DetectConnectTests.SessionId, connection.ToString(), "1.0.0");
             var instrument = await DetectConnectTests.DetectAsync(host);
             using (var transaction = host.Get<ISessionStorage>().GetSessionForWrite(DetectConnectTests.SessionId))
@@ -88,7 +88,7 @@ public class OrchestratorTests
             }
 
             // The orchestrator selects the detected instrument (the first fit) and gives the session's summary.
-            var orchestrator = host.Services.GetRequiredKeyedService<IBusinessLogicOrchestrator>("Implementation");
+            var orchestrator = DryIoc.Resolver.Resolve<IBusinessLogicOrchestrator>((DryIoc.IResolver)host.Services, "Implementation");
             var summary = orchestrator.SelectInstrumentsAndGetSessionSummary(DetectConnectTests.SessionId,
                 new Sideable<InstrumentKey> { Left = new InstrumentKey { InstrumentId = instrument.HipcConfiguration, InstrumentGeneration = "1.0" } });
             Assert.NotNull(summary);
