@@ -32,6 +32,10 @@ public static class WatchIntegrationComposition
         registrator.Register<IWatchIntentHandler<ChangeProgramRequest>, ChangeProgramWatchIntentHandler>(Reuse.Singleton);
         registrator.Register<IWatchIntentHandler<ChangeSoundBoosterRequest>, ChangeSoundBoosterWatchIntentHandler>(Reuse.Singleton);
         registrator.Register<IWatchIntentHandler<DisableRemoteMicRequest>, DisableRemoteMicWatchIntentHandler>(Reuse.Singleton);
+        // Volume and mute from the watch (the dispatcher) and the volume steps and mute of the Android widget.
+        registrator.Register<IWatchIntentHandler<Syrora.OneApp.Lib.WatchIntegration.Contracts.Volume.ChangeVolumeRequest>, ChangeVolumeWatchIntentHandler>(Reuse.Singleton);
+        registrator.Register<IWatchIntentHandler<Syrora.OneApp.Lib.WatchIntegration.Contracts.Volume.ChangeMuteRequest>, ChangeMuteWatchIntentHandler>(Reuse.Singleton);
+        registrator.Register<IWatchIntentHandler<Syrora.OneApp.Lib.WatchIntegration.Contracts.Volume.ChangeVolumeByOneRequest>, ChangeVolumeByOneWatchIntentHandler>(Reuse.Singleton);
 
         RegisterAppStateTracking(registrator);
         RegisterPlatformDependencies(registrator);

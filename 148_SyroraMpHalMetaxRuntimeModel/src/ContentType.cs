@@ -11,6 +11,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         Undefined = 0,
         BuildTime = 1,
         Runtime = 2,
-        Data = 3,
+        // The chip service's name of the build-time content (118 builds its build-time variables from it).
+        Data = BuildTime,
     }
 }

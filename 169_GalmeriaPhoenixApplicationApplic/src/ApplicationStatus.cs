@@ -15,6 +15,8 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         Closing,
         Starting = 200,
         Started = Running,
-        Closed = 201
+        Closed = 201,
+        // h12n: the name 174's usage logging reads the faulted state (the status that carries the exception) by
+        Error = Faulted
     }
 }

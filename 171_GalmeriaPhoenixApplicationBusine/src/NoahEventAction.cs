@@ -23,6 +23,16 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         /// <summary>
         /// Process last exising cached event
         /// </summary>
-        ProcessCachedEvent
+        ProcessCachedEvent,
+
+        /// <summary>
+        /// h11l: the office module's name for Lock (office events disabled while instruments are connected or detected)
+        /// </summary>
+        Disable = Lock,
+
+        /// <summary>
+        /// h11l: the office module's name for Unlock
+        /// </summary>
+        Enable = Unlock
     }
 }

@@ -36,6 +36,11 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         UnitName = Unit,
         TrimmerId = Unit,
         TrimmerName = Name,
-        Trimmer = Name
+        Trimmer = Name,
+        // h12n: the names 174's usage logging reads the trimmer's group (the unit, e.g. "Tinnitus") by
+        Category = Unit,
+        TrimmerGroup = Unit,
+        // h12n: the side part of a matrix trimmer's path (174's transfer-settings usage logging parses it as the side)
+        ReceiverType = Side
     }
 }

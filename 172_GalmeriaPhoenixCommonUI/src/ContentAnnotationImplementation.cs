@@ -41,9 +41,10 @@ namespace Galmeria.Phoenix.CommonUI
         /// <param name="model">
         /// The model. 
         /// </param>
-        public override void Render(IRenderContext rc, PlotModel model)
+        public override void Render(IRenderContext rc) // h12l: OxyPlot 2.0 form (the model is the annotation's PlotModel)
         {
-            base.Render(rc, model);
+            base.Render(rc);
+            PlotModel model = this.PlotModel;
 
             // The point is the box's top-left corner.
             ScreenPoint point = this.GetPoint(this.X, this.Y, model);
@@ -96,7 +97,7 @@ namespace Galmeria.Phoenix.CommonUI
             double xp;
             switch (x.Unit)
             {
-                case PlotLengthUnit.RelativeToPlotModel:
+                case PlotLengthUnit.RelativeToViewport:
                     xp = model.Width * x.Value;
                     break;
                 case PlotLengthUnit.RelativeToPlotArea:
@@ -113,7 +114,7 @@ namespace Galmeria.Phoenix.CommonUI
             double yp;
             switch (y.Unit)
             {
-                case PlotLengthUnit.RelativeToPlotModel:
+                case PlotLengthUnit.RelativeToViewport:
                     yp = model.Height * y.Value;
                     break;
                 case PlotLengthUnit.RelativeToPlotArea:
@@ -152,7 +153,7 @@ namespace Galmeria.Phoenix.CommonUI
                 case PlotLengthUnit.RelativeToPlotArea:
                     xv = model.PlotArea.Width * x.Value;
                     break;
-                case PlotLengthUnit.RelativeToPlotModel:
+                case PlotLengthUnit.RelativeToViewport:
                     xv = model.Width * x.Value;
                     break;
                 default:
@@ -170,7 +171,7 @@ namespace Galmeria.Phoenix.CommonUI
                 case PlotLengthUnit.RelativeToPlotArea:
                     yv = model.PlotArea.Height * y.Value;
                     break;
-                case PlotLengthUnit.RelativeToPlotModel:
+                case PlotLengthUnit.RelativeToViewport:
 
                     yv = model.Height * y.Value;
                     break;

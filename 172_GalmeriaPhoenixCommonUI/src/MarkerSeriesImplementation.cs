@@ -118,7 +118,7 @@ public class MarkerSeriesImplementation : LineSeriesImplementation
         // marker on the next render.
         if (this.GhostMarkersDisplayMode == GhostMarkersDisplayMode.OnHighlightNearestMarker)
         {
-            this.NearestMarker = result?.NearestHitPoint.GetDataPoint();
+            this.NearestMarker = result == null ? null : this.InverseTransform(result.NearestHitPoint); // h12l: OxyPlot 2.0 form
         }
 
         return result;
@@ -147,7 +147,7 @@ public class MarkerSeriesImplementation : LineSeriesImplementation
 
             // Smoothed points are used only when smoothing is on and they have been computed;
             // otherwise the raw points are used.
-            if (this.Smooth && this.SmoothedPoints != null)
+            if (this.InterpolationAlgorithm != null && this.SmoothedPoints != null) // h12l: OxyPlot 2.0 smooths by an interpolation algorithm
             {
                 return this.GetNearestInterpolatedPointInternal(this.SmoothedPoints, point);
             }

@@ -61,6 +61,12 @@ public abstract class Module : IPhoenixModule
 		EventAggregator.Publish(eventToPublish);
 	}
 
+	/// <summary>h11l: publishes an event that carries a payload of its own type (e.g. a system event's text).</summary>
+	protected void PublishEvent<TEvent, TPayload>(TPayload payload) where TEvent : Prism.Events.PubSubEvent<TPayload>, new()
+	{
+		EventAggregator.Publish<TEvent, TPayload>(payload);
+	}
+
 	/// <summary>
 	/// Runs <paramref name="action"/> later on the UI thread.
 	/// </summary>

@@ -15,7 +15,7 @@ using Point = System.Windows.Point;
 using Size = System.Windows.Size;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using System.Windows.Threading;
-using Galmeria.Phoenix.ApplicationService.LoggingServiceInterface;
+// using Galmeria.Phoenix.ApplicationService.LoggingServiceInterface;
 using LinearAxis = OxyPlot.Wpf.LinearAxis;
 
 namespace Galmeria.Phoenix.CommonUI

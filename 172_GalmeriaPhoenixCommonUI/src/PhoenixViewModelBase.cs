@@ -210,11 +210,41 @@ namespace Galmeria.Phoenix.CommonUI
         protected void RegisterCommand(IPhoenixCommand command)
         {
             ViewModelSupport.CommandCatalog.Value.RegisterCommand(command);
+            registeredCommands.Add(command);
         }
 
         protected void RegisterCondition(string conditionId, Func<object, bool> condition)
         {
             ViewModelSupport.ConditionCatalog.Value.RegisterCondition(conditionId, condition);
+            registeredConditionIds.Add(conditionId);
+        }
+
+        /// <summary>
+        /// h12o: the commands and conditions this view model registered through RegisterCommand/RegisterCondition,
+        /// taken out of the catalogs again by UnregisterAllCommands/UnregisterAllConditions (179's and 180's indicator
+        /// and push-button view models call them when they close).
+        /// </summary>
+        private readonly System.Collections.Generic.List<IPhoenixCommand> registeredCommands = new System.Collections.Generic.List<IPhoenixCommand>();
+        private readonly System.Collections.Generic.List<string> registeredConditionIds = new System.Collections.Generic.List<string>();
+
+        protected void UnregisterAllCommands()
+        {
+            foreach (var command in registeredCommands)
+            {
+                ViewModelSupport.CommandCatalog.Value.UnregisterCommand(command);
+            }
+
+            registeredCommands.Clear();
+        }
+
+        protected void UnregisterAllConditions()
+        {
+            foreach (var conditionId in registeredConditionIds)
+            {
+                ViewModelSupport.ConditionCatalog.Value.UnregisterCondition(conditionId);
+            }
+
+            registeredConditionIds.Clear();
         }
 
         /// <summary>
@@ -250,6 +280,15 @@ namespace Galmeria.Phoenix.CommonUI
 
             command.Execute(parameter);
             return true;
+        }
+
+        /// <summary>
+        /// h12m: executes the command registered as <paramref name="commandId"/> (179's view models call it for commands the
+        /// application registers, e.g. the communicating entertainments; an unknown id throws as GetCommand does).
+        /// </summary>
+        protected void ExecuteCommand(string commandId, object parameter = null)
+        {
+            GetCommand(commandId).Execute(parameter);
         }
 
         /// <summary>

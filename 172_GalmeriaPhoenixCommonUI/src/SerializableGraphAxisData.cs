@@ -108,5 +108,14 @@ namespace Galmeria.Phoenix.CommonUI
 			get { return GetBackingValue<string>(); }
 			set { SetBackingValue(value); }
 		}
+
+		/// <summary>
+		/// Gets or sets where the axis title stands along the axis (0 start, 1 end; null: the axis' own default).
+		/// </summary>
+		public double? TitleHorizontalPosition
+		{
+			get { return GetBackingValue<double?>(); }
+			set { SetBackingValue(value); }
+		}
 	}
 }

@@ -13,8 +13,19 @@ namespace Galmeria.Phoenix.CommonUI
         public AxisType AxisType
         {
             get { return GetBackingValue<AxisType>(); }
-            set { SetBackingValue(value); }
+            set
+            {
+                // h12l: the graph (PhoenixGraphBase) rebuilds its axes when the kind changes.
+                if (SetBackingValue(value))
+                {
+                    AxisTypeChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }
         }
+
+        /// <summary>Raised when <see cref="AxisType"/> changes.</summary>
+        [field: NonSerialized]
+        public event EventHandler AxisTypeChanged;
 
         public double Minimum
         {
@@ -28,15 +39,15 @@ namespace Galmeria.Phoenix.CommonUI
             set { SetBackingValue(value); }
         }
 
-        public double MajorStep
+        public double? MajorStep // h12l: optional (null: the axis' own step), as the graph and AxisData treat it
         {
-            get { return GetBackingValue<double>(); }
+            get { return GetBackingValue<double?>(); }
             set { SetBackingValue(value); }
         }
 
-        public double MinorStep
+        public double? MinorStep // h12l: optional (null: the axis' own step), as the graph and AxisData treat it
         {
-            get { return GetBackingValue<double>(); }
+            get { return GetBackingValue<double?>(); }
             set { SetBackingValue(value); }
         }
 

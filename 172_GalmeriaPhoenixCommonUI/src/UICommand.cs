@@ -260,6 +260,11 @@ namespace Galmeria.Phoenix.CommonUI
             set => SetBackingValue(value);
         }
 
+        /// <summary>
+        /// h12m: CanExecute without a parameter, as the 174/179 view models call it.
+        /// </summary>
+        public bool CanExecute() => CanExecute(null);
+
         /// <inheritdoc />
         public bool CanExecute(object parameter)
         {
@@ -293,6 +298,11 @@ namespace Galmeria.Phoenix.CommonUI
         /// Event raised when the command can execute or can not execute.
         /// </summary>
         public event EventHandler CanExecuteChanged;
+
+        /// <summary>
+        /// h12m: Execute without a parameter, as the 174/179 view models call it.
+        /// </summary>
+        public void Execute() => Execute(null);
 
         /// <inheritdoc />
         public virtual void Execute(object parameter)

@@ -5,6 +5,8 @@ namespace Galmeria.Phoenix.CommonUI.Support
         NotConnected,
         Detecting,
         Connecting,
-        Connected
+        Connected,
+        // h11l: read by the office module (a connect or detect that ended in an error)
+        Error
     }
 }

@@ -2,6 +2,7 @@
 
 using System.Linq;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
+using Galmeria.Phoenix.BusinessLogic;
 
 #endregion
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NDdc = Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
+using Galmeria.Phoenix.BusinessLogic;
 
 #endregion
 
@@ -91,12 +92,12 @@ public static class ConnectInfoHelper
         // A side is reported only if it was in connectedSides before and now reads NotConnected. A
         // null side value does not count, because its status compares as null rather than
         // NotConnected.
-        if (connectionInfo.Left?.ConnectionStatus == NDdc.InstrumentConnectionStatus.NotConnected && connectedSides.Contains(StrictSide.Left))
+        if (connectionInfo.Left?.ConnectionStatus == InstrumentConnectionStatus.NotConnected && connectedSides.Contains(StrictSide.Left))
         {
             disconnectedSides.Add(StrictSide.Left);
         }
 
-        if (connectionInfo.Right?.ConnectionStatus == NDdc.InstrumentConnectionStatus.NotConnected && connectedSides.Contains(StrictSide.Right))
+        if (connectionInfo.Right?.ConnectionStatus == InstrumentConnectionStatus.NotConnected && connectedSides.Contains(StrictSide.Right))
         {
             disconnectedSides.Add(StrictSide.Right);
         }
@@ -108,7 +109,7 @@ public static class ConnectInfoHelper
     {
         // A side counts as connected only if an instrument is selected for it and its status is
         // Ok; an Ok status for a side without a selected instrument is ignored.
-        return hasInstrument(side) && info.IsInStatus(side, NDdc.InstrumentConnectionStatus.Ok);
+        return hasInstrument(side) && info.IsInStatus(side, InstrumentConnectionStatus.Ok);
     }
 
     private static bool DetermineIfSideHasConnection(StrictSide side, Sideable<NDdc.ConnectInfo> info, ISelectionSupport selectionSupport)
@@ -116,6 +117,6 @@ public static class ConnectInfoHelper
         // Unlike IsConnected, CommunicationFailed also counts, so a side that is reachable but in
         // conflict is kept. HasSide is checked first, so a missing side is never reported.
         return selectionSupport.HasInstrument(side) && info.HasSide(side) &&
-               (info.IsInStatus(side, NDdc.InstrumentConnectionStatus.Ok) || info.IsInStatus(side, NDdc.InstrumentConnectionStatus.CommunicationFailed));
+               (info.IsInStatus(side, InstrumentConnectionStatus.Ok) || info.IsInStatus(side, InstrumentConnectionStatus.CommunicationFailed));
     }
 }

@@ -1,5 +1,6 @@
 using System.Linq;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
+using Galmeria.Phoenix.BusinessLogic;
 
 namespace Galmeria.Phoenix.CommonUI.Support
 {

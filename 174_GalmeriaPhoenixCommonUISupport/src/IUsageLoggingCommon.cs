@@ -65,7 +65,7 @@ public interface IUsageLoggingCommon
     /// <summary>
     /// Firmware versions are given as left and right pairs.
     /// </summary>
-    void LogDemoFlexFirmwareVersionMismatchFirmwareUpgraded(Sideable<bool> areDemoFlexInstruments, Sideable<string> internalInstrumentModels, Sideable<(string LeftFirmwareVersion, string RightFirmwareVersion)> firmwareVersions);
+    void LogDemoFlexFirmwareVersionMismatchFirmwareUpgraded(Sideable<bool> areDemoFlexInstruments, Sideable<string> internalInstrumentModels, Sideable<(string Before, string After)> firmwareVersions);
 
     /// <summary>
     /// Logs the display resolution and scale together with the window size and whether it is

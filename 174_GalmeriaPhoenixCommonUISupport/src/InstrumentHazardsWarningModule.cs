@@ -85,7 +85,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
             SubscribeToEvent<NotifyWarningsHaveBeenCheckedEvent>(OnWarningsHaveBeenShown, EventThread.PublisherThread);
             
             PhoenixCommand command = new PhoenixCommand(
-                execute: _ => ShowInstrumentHazardsWarningsIfNeeded(),
+                action: _ => ShowInstrumentHazardsWarningsIfNeeded(),
                 canExecute: _ => true) { Id = "ShowInstrumentHazardsWarningsIfNeeded" };
             RegisterCommand(command);
             
@@ -324,11 +324,11 @@ namespace Galmeria.Phoenix.CommonUI.Support
         {
             // While taken, child-safety events are queued instead of shown.
             RegisterCommand(new PhoenixCommand(
-                execute: _ => isControlledExternally = true,
+                action: _ => isControlledExternally = true,
                 canExecute: _ => true) { Id = "InstrumentHazardsWarnings.TakeControl" });
 
             RegisterCommand(new PhoenixCommand(
-                execute: _ =>
+                action: _ =>
                 {
                     // A pending child-safety event is replayed once. Both flags are cleared
                     // whether or not one was pending.

@@ -30,4 +30,7 @@ public static class ObservableSideableExtensions
     public static IEnumerable<TResult> Select<T, TResult>(this ObservableSideable<T> sideable, Func<T, TResult> selector) => sideable.AsEnumerable().Select(selector);
 
     public static int Count<T>(this ObservableSideable<T> sideable, Func<T, bool> predicate) => sideable.AsEnumerable().Count(predicate);
+
+    // h12p: 174's DemoFlexSupport asks for the sides whose value matches (as 289's Sideable<T>.SidesWhere: the present sides, Left first)
+    public static IEnumerable<StrictSide> SidesWhere<T>(this ObservableSideable<T> sideable, Func<T, bool> predicate) => sideable.ToSideable.SidesWhere(predicate);
 }

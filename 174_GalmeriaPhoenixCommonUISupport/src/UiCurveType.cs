@@ -154,6 +154,10 @@ namespace Galmeria.Phoenix.CommonUI.Support
         DefaultHighlightCurve,
         SelectedFrequencyRangeFitting,
         NahmMargins,
-        ResponseMargins
+        ResponseMargins,
+        // h12l: the UI curves of the fitting graph's data providers (179 HighlightedAreaCurveDataProvider, InputOutputCurvesDataProvider)
+        HighlightedOutputAllowableStimuliLevelRange,
+        HighlightedGainAllowableStimuliLevelRange,
+        InputOutput
     }
 }

@@ -77,7 +77,7 @@ public class ApplicationCommandsModule : ApplicationCommandsModuleBase
 
     IPhoenixCommand<object> resetExecuteAutoDetectOnce =
       new PhoenixCommand(
-      execute: args => this.ResetExecuteAutoDetectOnce(),
+      action: args => this.ResetExecuteAutoDetectOnce(),
       canExecute: args => true)
     { Id = "ResetExecuteAutoDetectOnce" };
     this.RegisterCommand(resetExecuteAutoDetectOnce);
@@ -90,7 +90,7 @@ public class ApplicationCommandsModule : ApplicationCommandsModuleBase
     //Wrapper for connect, that takes SessionID as an argument
     IPhoenixCommand<object> connectToDetectedInstruments =
       new PhoenixCommand(
-      execute: args => this.detectConnectCommandWrapper.Value.ExecuteConnectToDetectedInstruments(this.fittingSupport.Value.SessionId),
+      action: args => this.detectConnectCommandWrapper.Value.ExecuteConnectToDetectedInstruments(this.fittingSupport.Value.SessionId),
       canExecute: args => true)
     { Id = "ConnectToDetectedInstruments" };
     this.RegisterCommand(connectToDetectedInstruments);

@@ -88,11 +88,11 @@ namespace Galmeria.Phoenix.GenieViews
         if (measuredAudiogramSet.Value(side) != null)
         {
           // Copying corrected audio to UI component itemconatatiner
-          AddCorrectedAudiogram(measuredAudiogramSet.Value(side).ACCorrected, CorrectedAudiogramType.ACCorrected, newAudiogram[side]);
+          AddCorrectedAudiogram(measuredAudiogramSet.Value(side).ACCorrected, CorrectedAudiogramType.AcCorrected, newAudiogram[side]);
           // Each corrected kind is copied independently; a null kind is ignored inside
           // AddCorrectedAudiogram, so the others still fill.
-          AddCorrectedAudiogram(measuredAudiogramSet.Value(side).BCCorrected, CorrectedAudiogramType.BCCorrected, newAudiogram[side]);
-          AddCorrectedAudiogram(measuredAudiogramSet.Value(side).UCLCorrected, CorrectedAudiogramType.UCLCorrected, newAudiogram[side]);
+          AddCorrectedAudiogram(measuredAudiogramSet.Value(side).BCCorrected, CorrectedAudiogramType.BcCorrected, newAudiogram[side]);
+          AddCorrectedAudiogram(measuredAudiogramSet.Value(side).UCLCorrected, CorrectedAudiogramType.UclCorrected, newAudiogram[side]);
         }
       }
 
@@ -344,17 +344,17 @@ namespace Galmeria.Phoenix.GenieViews
       {
         if (audiogram.Value(side).ACAudiogram != null)
         {
-          AddAudiogram(audiogram.Value(side).ACAudiogram, AudiogramType.AC, audiogramSet.Audiograms[side]);
+          AddAudiogram(audiogram.Value(side).ACAudiogram, AudiogramType.Ac, audiogramSet.Audiograms[side]);
         }
 
         if (audiogram.Value(side).BCAudiogram != null)
         {
-          AddAudiogram(audiogram.Value(side).BCAudiogram, AudiogramType.BC, audiogramSet.Audiograms[side]);
+          AddAudiogram(audiogram.Value(side).BCAudiogram, AudiogramType.Bc, audiogramSet.Audiograms[side]);
         }
 
         if (audiogram.Value(side).UCLAudiogram != null)
         {
-          AddAudiogram(audiogram.Value(side).UCLAudiogram, AudiogramType.UCL, audiogramSet.Audiograms[side]);
+          AddAudiogram(audiogram.Value(side).UCLAudiogram, AudiogramType.Ucl, audiogramSet.Audiograms[side]);
         }
       }
     }
@@ -373,17 +373,17 @@ namespace Galmeria.Phoenix.GenieViews
           // are added.
           if (!audiogram.Value(side).ACAudiogram.IsNullOrEmpty())
           {
-            AddAudiogram(audiogram.Value(side).ACAudiogram, AudiogramType.AC, audiogramSet.Audiograms[side]);
+            AddAudiogram(audiogram.Value(side).ACAudiogram, AudiogramType.Ac, audiogramSet.Audiograms[side]);
           }
 
           if (!audiogram.Value(side).BCAudiogram.IsNullOrEmpty())
           {
-            AddAudiogram(audiogram.Value(side).BCAudiogram, AudiogramType.BC, audiogramSet.Audiograms[side]);
+            AddAudiogram(audiogram.Value(side).BCAudiogram, AudiogramType.Bc, audiogramSet.Audiograms[side]);
           }
 
           if (!audiogram.Value(side).UCLAudiogram.IsNullOrEmpty())
           {
-            AddAudiogram(audiogram.Value(side).UCLAudiogram, AudiogramType.UCL, audiogramSet.Audiograms[side]);
+            AddAudiogram(audiogram.Value(side).UCLAudiogram, AudiogramType.Ucl, audiogramSet.Audiograms[side]);
           }
         }
     }

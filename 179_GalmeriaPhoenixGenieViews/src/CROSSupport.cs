@@ -3,7 +3,7 @@ using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.Cros;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.CommonUI.ApplicationCore;
+// using Galmeria.Phoenix.CommonUI.ApplicationCore;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Composition;
 using System;

@@ -1070,7 +1070,7 @@ namespace Galmeria.Phoenix.GenieViews
                     {
                         navigateCommand = new UICommand(
                             () => this.navigateToButtonsAndIndicatorsCommand.Execute(),
-                            null, sync: this.UiSynchronizationContext)
+                            null, uiSynchronizationContext: this.UiSynchronizationContext)
                         { LabelKey = "String.SharedEndUserSettings.ChangedSettings.ButtonsAndIndicators.Label" };
                         stringKey = $"String.SharedEndUserSettings.ChangedSettings.{e.SettingName}.{value}.Label";
                         messageId = NotificationCenterMessageConstants.VolumeControlPersistenceMessageId.ToString();
@@ -1080,7 +1080,7 @@ namespace Galmeria.Phoenix.GenieViews
                     {
                         navigateCommand = new UICommand(
                             () => this.navigateToButtonsAndIndicatorsCommand.Execute(),
-                            null, sync: this.UiSynchronizationContext)
+                            null, uiSynchronizationContext: this.UiSynchronizationContext)
                         { LabelKey = "String.SharedEndUserSettings.ChangedSettings.ButtonsAndIndicators.Label" };
                         // A distinct message is used only when two sides are reported and their
                         // new values differ.
@@ -1099,7 +1099,7 @@ namespace Galmeria.Phoenix.GenieViews
                 {
                     navigateCommand = new UICommand(
                         () => this.navigateToDataLoggingCommand.Execute(),
-                        null, sync: this.UiSynchronizationContext)
+                        null, uiSynchronizationContext: this.UiSynchronizationContext)
                     { LabelKey = "String.SharedEndUserSettings.ChangedSettings.DataLogging.Label" };
                     stringKey = "String.SharedEndUserSettings.ChangedSettings." + e.SettingName + ".Label";
                     messageId = NotificationCenterMessageConstants.SoundEqualizerMessageId.ToString();
@@ -1112,7 +1112,7 @@ namespace Galmeria.Phoenix.GenieViews
             {
                 navigateCommand = new UICommand(
                     () => this.navigateAudibleIndicatorCommand.Execute(),
-                    null, sync: this.UiSynchronizationContext)
+                    null, uiSynchronizationContext: this.UiSynchronizationContext)
                 { LabelKey = "String.SharedEndUserSettings.ChangedSettings.AudibleIndicators.Label" };
                 stringKey = "String.SharedEndUserSettings.ChangedSettings.AudibleIndicators.ValueChanged.Label";
                 messageId = NotificationCenterMessageConstants.AudibleIndicatorsMessageId.ToString();

@@ -25,9 +25,12 @@ using Galmeria.Phoenix.CommonUI.Support.TransferSettings.UsageLogging;
 using Galmeria.Phoenix.CommonUI.Support.UsageLogging;
 using Galmeria.Phoenix.CommonUI.Support.UsageLogging.Events;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 using Galmeria.Phoenix.UsageLogging;
 using Galmeria.Phoenix.BusinessLogic;
+using DeviceType = Galmeria.Phoenix.BusinessLogic.DetectConnectManager.DeviceType;
+using PreferenceChangedEvent = Galmeria.Phoenix.CommonUI.Preferences.PreferenceChangedEvent;
+using CommunicationErrorEvent = Galmeria.Phoenix.UsageLogging.CommunicationErrorEvent;
 
 namespace Galmeria.Phoenix.GenieViews
 {

@@ -14,7 +14,7 @@ namespace Galmeria.Phoenix.GenieViews
     /// <summary>
     /// Not a singleton, so each import gets its own instance.
     /// </summary>
-    [Export(contracts: new[] { typeof(GlobalPhoneProgramAttenuationData) }, IsSingleton = false)]
+    [Export(serviceTypes: new[] { typeof(GlobalPhoneProgramAttenuationData) }, IsSingleton = false)]
     public class GlobalPhoneProgramAttenuationData : TrimmerBasedHierarchicalUIData
     {
         [ImportingConstructor]

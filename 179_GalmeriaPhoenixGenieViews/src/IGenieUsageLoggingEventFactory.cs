@@ -47,9 +47,9 @@ namespace Galmeria.Phoenix.GenieViews
         UsageLoggingEventBase CreateFittingBandsSelectionEvent(int bands);
 
         /// <summary>
-        /// Same warning type as IUsageLogger uses, here reached through a relative namespace.
+        /// Same warning type as IUsageLogger uses.
         /// </summary>
-        UsageLoggingEventBase CreateDetectConnectWarningsDisplayedEvent(IEnumerable<UsageLogging.DetectConnectWarning> warnings, string view);
+        UsageLoggingEventBase CreateDetectConnectWarningsDisplayedEvent(IEnumerable<Galmeria.Phoenix.UsageLogging.DetectConnectWarning> warnings, string view);
 
         UsageLoggingEventBase CreateDetectedInstrumentsDisplayedEvent(int instrumentsCount, string view, string leftSelected, string rightSelected);
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Galmeria.Phoenix.Application.ApplicationCore;
+using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.CommonUI;
@@ -58,11 +59,11 @@ namespace Galmeria.Phoenix.GenieViews
             // which confirmation design is active.
             if (IsFeatureEnabled(FeatureName.ConfirmationViewDesign2025))
             {
-                RegisterViewFactory<ConfirmationView, OfficeErrorViewModel>(nameof(OfficeErrorView), "ModalDialogRegion");
+                RegisterViewFactory<ConfirmationView, OfficeErrorViewModel>("OfficeErrorView", "ModalDialogRegion");
             }
             else
             {
-                RegisterViewFactory<ConfirmationOldView, OfficeErrorViewModel>(nameof(OfficeErrorView), "ModalDialogRegion");
+                RegisterViewFactory<ConfirmationOldView, OfficeErrorViewModel>("OfficeErrorView", "ModalDialogRegion");
             }
         }
         /// <summary>

@@ -10,18 +10,18 @@ using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.FeedbackIndicatorManager;
 using Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager;
-using Galmeria.Phoenix.BusinessLogic.FineTuningAssistantManager;
+// using Galmeria.Phoenix.BusinessLogic.FineTuningAssistantManager; (h12n: no part holds this namespace)
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
 using Galmeria.Phoenix.BusinessLogic.TinnitusManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsManager;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.CommonUI.LogicalName;
+// using Galmeria.Phoenix.CommonUI.LogicalName; (h12n: no part holds this namespace)
 using Galmeria.Phoenix.CommonUI.Preferences;
-using Galmeria.Phoenix.CommonUI.ScreenController;
+// using Galmeria.Phoenix.CommonUI.ScreenController; (h12n: no part holds this namespace)
 using Galmeria.Phoenix.CommonUI.Shell;
-using Galmeria.Phoenix.CommonUI.SideComparator;
+// using Galmeria.Phoenix.CommonUI.SideComparator; (h12n: no part holds this namespace)
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AudiogramSupport;
 using Galmeria.Phoenix.CommonUI.Support.Fitting.UsageLogging;
@@ -409,9 +409,8 @@ namespace Galmeria.Phoenix.GenieViews
         void IUsageLoggingCommon.LogHiConnectedSidesChanged(InstrumentStatus leftInstrumentStatus, InstrumentStatus rightInstrumentStatus)
             => LogHiConnectedSidesChanged(leftInstrumentStatus, rightInstrumentStatus);
 
-        // The hardware resolution tuple is ordered height then width, while the work-area size is
-        // ordered width then height. Callers must match each order.
-        void IUsageLoggingCommon.LogWorkArea((int hwHeight, int hwWidth) displayHwResolution, double displayScale, (int width, int height) fswSize, bool isFswMaximized)
+        // Both tuples are ordered width then height, as the base's LogWorkArea takes them.
+        void IUsageLoggingCommon.LogWorkArea((int Width, int Height) displayHwResolution, double displayScale, (int Width, int Height) fswSize, bool isFswMaximized)
             => LogWorkArea(displayHwResolution, displayScale, fswSize, isFswMaximized);
         #endregion
     }

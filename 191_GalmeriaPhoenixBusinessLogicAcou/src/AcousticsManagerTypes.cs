@@ -44,6 +44,8 @@ public enum AcousticType { Hook, Earpiece, Tubing, Vent, Receiver, AttachmentMet
     BTE = AttachmentMethod + 1,
     // Name the orchestrator uses (h10c)
     ReceiverPhysicalCouplingType,
+    // Names 174's usage logging reads the session's acoustics by (h12n)
+    FrequencyLowering, NoiseReduction, TympanicMembraneType, Tinnitus, TemporalDynamics,
 };
 
 /// <summary>

@@ -66,10 +66,10 @@ namespace Galmeria.Phoenix.BusinessLogic.EvtenoDataProvider
             EvtenoConfiguration evtenoConfiguration = new EvtenoConfiguration(this.Log().CreateLogging<EvtenoConfiguration>());
             try
             {
-                // GetOfficeSummary is called twice. Only the Noah3 and Hiprom launchers go on; any
+                // GetOfficeSummary is called twice. Only the Noah and Hiprom launchers go on; any
                 // other launcher, or a null summary, returns DataNotSentHearingDeviceNotSupported
                 // without posting anything.
-                if ((officeSystemManager?.Value?.GetOfficeSummary()?.Launcher != OfficeId.Noah3 &&
+                if ((officeSystemManager?.Value?.GetOfficeSummary()?.Launcher != OfficeId.Noah &&
                     officeSystemManager?.Value?.GetOfficeSummary()?.Launcher != OfficeId.Hiprom))
                 {
                     // This return, and those that follow inside the try, leave before the send

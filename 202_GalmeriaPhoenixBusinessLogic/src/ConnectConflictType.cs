@@ -125,6 +125,10 @@ namespace Galmeria.Phoenix.BusinessLogic
         ReleasePackageMismatch = 35,
         SessionHasDetachedSide = 36,
         UseInSituAudiogram = 37,
-        AdvancedTinnitusRelief = 38
+        AdvancedTinnitusRelief = 38,
+        // The connect-to-selected flow's decision maker (174) names the detect engine's factory-settings conflict (209) so.
+        FactorySettingsProtection = FactorySettings,
+        SideMissing = 39,
+        DeviceNotPhoenix = 40
     }
 }

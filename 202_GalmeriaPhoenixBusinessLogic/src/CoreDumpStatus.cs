@@ -43,11 +43,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         NotReadingCores = ReadyToStartReadingCoreDumps,
         CoreDumpsAreReady = CoreDumpsReadyForUploadToCloud,
         ReadyToBeUploaded = CoreDumpsReadyForUploadToCloud,
-        FailedReadingCoreDump = 5,
+        FailedReadingCoreDump = ErrorWhenReadingOutCoreDumpsDuringUpdate,
         Inconclusive = 6,
         InvalidCoreDump = 7,
-        ReadCoreDump = 8,
-        ReadingCoreDumpsSucceeded = 9,
-        UpdateCoreDumpOrLogStatusFailed = 10
+        ReadCoreDump = ReadyToStartReadingCoreDumps,
+        ReadingCoreDumpsSucceeded = CoreDumpsReadyForUploadToCloud,
+        UpdateCoreDumpOrLogStatusFailed = ErrorWhenReadingOutCoreDumpsDuringUpdate
     }
 }

@@ -65,7 +65,13 @@ namespace Galmeria.Phoenix.BusinessLogic
         InDetect = DetectingWithAutoConnect,
         InstrumentReconnecting = 17,
         LinkLost = 18,
-        Active = 19
+        Active = 19,
+        // h11k: the names 174's connect-info helpers read: a connected side, a side whose connect failed (the flow marks it Error)
+        Ok = Connected,
+        CommunicationFailed = Failed,
+        ConnectionError = Failed,
+        // h11k: 181's instrument-status logger: a side whose connect has started (211 sets ConnectingAndInspecting)
+        ConnectStarted = Connecting
     }
 
     /// <summary>

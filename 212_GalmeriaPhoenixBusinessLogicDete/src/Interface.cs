@@ -235,7 +235,10 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		CrosReceiver = 12,
 		CrosTransmitter = 13,
 		LocalCrosMaster = 14,
-		DEVICE_IRONWOOD = 15
+		DEVICE_IRONWOOD = 15,
+		// h12n: the BLE devices 174's usage logging reports as paired
+		Hatch = 16,
+		HIMateCourier = 17
 	}
 
 	[DataContract]
@@ -398,7 +401,11 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		MediumError = 31,
 		MpMustBeRestartedCannotContactServer = 32,
 		UnknownCannotContactServer = 33,
-		WirelessBondError = 34
+		WirelessBondError = 34,
+		// h11k: the medium error 174's connection advice names (ConnectInfoExtensions.HasMediumConnectionError)
+		WrongCable = 35,
+		// h12n: the instrument's AGC error 179's CommunicationErrorData drops while the other side is still connected
+		AGCDetected = 36
     }
 
 #if DUPLICATE_OF_202 // built once: 202's InstrumentPersistenceStatus has these values and more
@@ -628,7 +635,10 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		AllSessions = 6,
 		PresetSessionSettings = 7,
 		SelectSessionSettings = 8,
-		UseSelectedInstrument = 9
+		UseSelectedInstrument = 9,
+		// The connect-to-selected flow's decision maker (174): keep the instrument's settings / write the session's over them.
+		KeepOriginal = UseInstrumentSetting,
+		OverWrite = UseSessionSettings
 	}
 
 	[DataContract]

@@ -39,6 +39,8 @@ internal static class ConnectionOptionExtensions
             ConnectionOption.Exclusive => global::Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive,
             ConnectionOption.Normal => global::Syrora.MpHal.HIConnectionManager.ConnectionOption.Normal,
             ConnectionOption.ResetToFactorySettings => global::Syrora.MpHal.HIConnectionManager.ConnectionOption.ResetToFactorySettings,
+            // The HAL verifies no custom DSP on connect: the connect without that check is the adapter's default connect.
+            ConnectionOption.DisableCustomDspVerification => global::Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive,
             _ => null
         };
     }

@@ -15,10 +15,11 @@ internal static class InstrumentScanModeExtensions
     /// <returns>HAL enum.</returns>
     internal static global::Syrora.MpHal.HIConnectionManager.InstrumentScanMode? ToHalType(this InstrumentScanMode instrumentScanMode)
     {
-        // AU, BLE, HID and the detect managers' Connect/Pair are mapped. Any other scan mode, such as
-        // combined flag values, becomes null.
+        // AU, BLE, HID, the detect managers' Connect/Pair and the default scan (the HAL's DiscoverInstruments, which
+        // the facade's interface calls FullScan) are mapped. Any other scan mode, such as combined flag values, becomes null.
         return instrumentScanMode switch
         {
+            InstrumentScanMode.DiscoverInstruments or InstrumentScanMode.FullScan => global::Syrora.MpHal.HIConnectionManager.InstrumentScanMode.DiscoverInstruments,
             InstrumentScanMode.AU => global::Syrora.MpHal.HIConnectionManager.InstrumentScanMode.AU,
             InstrumentScanMode.BLE => global::Syrora.MpHal.HIConnectionManager.InstrumentScanMode.BLE,
             InstrumentScanMode.HID => global::Syrora.MpHal.HIConnectionManager.InstrumentScanMode.HID,

@@ -26,5 +26,9 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
         Activated = InstrumentsUnlocked,
         Deactivated = InstrumentsLocked,
         Error = 10,
+        // h12p: 174's firmware-upgrade support drops its package cache when the activation changed the instruments (unlocked them,
+        // as 174's DemoFlexSupport clears on Activated); NoActivationPossible is a result of its own (174 DemoFlexSupport)
+        InstrumentsChanged = InstrumentsUnlocked,
+        NoActivationPossible = 11,
     }
 }

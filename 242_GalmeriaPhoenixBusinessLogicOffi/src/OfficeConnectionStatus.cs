@@ -22,6 +22,8 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     ModuleNotConnect = ModuleNotConnected,
     Unknown = 12,
     MobileApp = 13,
-    Connected = ModuleConnected
+    Connected = ModuleConnected,
+    // h12n: the name 174's usage logging waits for (the office module connected) before it starts
+    ServiceSessionEstablished = ModuleConnected
   }
 }

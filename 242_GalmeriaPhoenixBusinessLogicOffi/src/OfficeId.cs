@@ -14,7 +14,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     Hiprom = 5,
     // Launchers the office system manager reports (h10e)
     Noah = Noah4,
-    Generic = 6,
+    Generic = Standalone, // a start by no office system: the standalone office (103's OfficeSetup, 174 read Standalone) (h8m)
     OneOffice = 7,
     StandAlone = Standalone,
   }

@@ -21,7 +21,8 @@ namespace Galmeria.Phoenix.BusinessLogic.PreferenceManager
             AllBeepsOn,
             // Names other callers use
             SpaceSD = OnlyJingleOn,
-            RCuser = AllBeepsOn
+            RCuser = AllBeepsOn,
+            JingleBeepsOn = OnlyJingleOn // h11k: as 202's BeepsRuleState names it (179 BeepsTypeConverter)
         };
 
         [DataMember(Order = 10)]

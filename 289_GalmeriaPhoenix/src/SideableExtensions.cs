@@ -69,6 +69,14 @@ namespace Galmeria.Phoenix
         }
 
         /// <summary>
+        /// h12o: the two sides, Left first (180's push-button overviews walk them as StrictSide.BothSides).
+        /// </summary>
+        extension(StrictSide)
+        {
+            public static StrictSide[] BothSides => new[] { StrictSide.Left, StrictSide.Right };
+        }
+
+        /// <summary>
         /// The values of the present sides, Left first.
         /// </summary>
         public static IEnumerable<T> AsEnumerable<T>(this Sideable<T> sideable)

@@ -97,6 +97,18 @@ namespace Galmeria.Phoenix.BusinessLogic.Composition
                 }
             }
 
+            // An open generic export (211's LoggingSupport<T> as ILoggingSupport<>) is registered open: the container closes it per request.
+            foreach (var type in assemblies.SelectMany(TypesOf).Where(t => t.IsClass && !t.IsAbstract && t.IsGenericTypeDefinition))
+            {
+                foreach (var export in type.GetCustomAttributes<ExportAttribute>())
+                {
+                    foreach (var serviceType in export.ServiceTypes.Length == 0 ? new[] { type } : export.ServiceTypes)
+                    {
+                        builder.Register(serviceType, type, export.IsSingleton ? Reuse.Singleton : Reuse.Transient, serviceKey: export.ServiceName);
+                    }
+                }
+            }
+
             // A service exported under names only stays reachable without a name (the facade asks for the service itself):
             // its "Implementation" export first (the outer layer, e.g. the office managers' error-handling wrappers).
             foreach (var (serviceType, factory, _) in named.OrderBy(n => n.Name != "Implementation"))

@@ -10,6 +10,16 @@ namespace OxyPlot.Wpf
     /// </summary>
     public abstract class Annotation : FrameworkElement
     {
+        public static readonly DependencyProperty LayerProperty = DependencyProperty.Register(
+            "Layer", typeof(OxyPlot.Annotations.AnnotationLayer), typeof(Annotation), new PropertyMetadata(OxyPlot.Annotations.AnnotationLayer.AboveSeries, AppearanceChanged));
+
+        /// <summary>Gets or sets the layer the annotation is drawn in.</summary>
+        public OxyPlot.Annotations.AnnotationLayer Layer
+        {
+            get { return (OxyPlot.Annotations.AnnotationLayer)this.GetValue(LayerProperty); }
+            set { this.SetValue(LayerProperty, value); }
+        }
+
         /// <summary>Gets or sets the OxyPlot annotation this element wraps.</summary>
         public OxyPlot.Annotations.Annotation InternalAnnotation { get; protected set; }
 
@@ -19,6 +29,7 @@ namespace OxyPlot.Wpf
         /// <summary>Copies the element's properties to the annotation.</summary>
         public virtual void SynchronizeProperties()
         {
+            this.InternalAnnotation.Layer = this.Layer;
         }
 
         /// <summary>Tells the plot holding this element that its look changed.</summary>
@@ -81,15 +92,93 @@ namespace OxyPlot.Wpf
     /// </summary>
     public class LineAnnotation : PathAnnotation
     {
+        public static readonly DependencyProperty TypeProperty = DependencyProperty.Register(
+            "Type", typeof(OxyPlot.Annotations.LineAnnotationType), typeof(LineAnnotation), new PropertyMetadata(OxyPlot.Annotations.LineAnnotationType.LinearEquation, DataChanged));
+
+        public static readonly DependencyProperty XProperty = DependencyProperty.Register(
+            "X", typeof(double), typeof(LineAnnotation), new PropertyMetadata(0.0, DataChanged));
+
+        public static readonly DependencyProperty YProperty = DependencyProperty.Register(
+            "Y", typeof(double), typeof(LineAnnotation), new PropertyMetadata(0.0, DataChanged));
+
         public LineAnnotation()
         {
             this.InternalAnnotation = new OxyPlot.Annotations.LineAnnotation();
+        }
+
+        public OxyPlot.Annotations.LineAnnotationType Type
+        {
+            get { return (OxyPlot.Annotations.LineAnnotationType)this.GetValue(TypeProperty); }
+            set { this.SetValue(TypeProperty, value); }
+        }
+
+        public double X
+        {
+            get { return (double)this.GetValue(XProperty); }
+            set { this.SetValue(XProperty, value); }
+        }
+
+        public double Y
+        {
+            get { return (double)this.GetValue(YProperty); }
+            set { this.SetValue(YProperty, value); }
+        }
+
+        public override void SynchronizeProperties()
+        {
+            base.SynchronizeProperties();
+            var a = (OxyPlot.Annotations.LineAnnotation)this.InternalAnnotation;
+            a.Type = this.Type;
+            a.X = this.X;
+            a.Y = this.Y;
         }
 
         public override OxyPlot.Annotations.Annotation CreateModel()
         {
             this.SynchronizeProperties();
             return this.InternalAnnotation;
+        }
+    }
+
+    /// <summary>
+    /// Annotation drawn as a filled shape.
+    /// </summary>
+    public abstract class ShapeAnnotation : Annotation
+    {
+        public static readonly DependencyProperty FillProperty = DependencyProperty.Register(
+            "Fill", typeof(Color), typeof(ShapeAnnotation), new PropertyMetadata(Colors.LightBlue, AppearanceChanged));
+
+        public static readonly DependencyProperty StrokeProperty = DependencyProperty.Register(
+            "Stroke", typeof(Color), typeof(ShapeAnnotation), new PropertyMetadata(Colors.Transparent, AppearanceChanged));
+
+        public static readonly DependencyProperty StrokeThicknessProperty = DependencyProperty.Register(
+            "StrokeThickness", typeof(double), typeof(ShapeAnnotation), new PropertyMetadata(0.0, AppearanceChanged));
+
+        public Color Fill
+        {
+            get { return (Color)this.GetValue(FillProperty); }
+            set { this.SetValue(FillProperty, value); }
+        }
+
+        public Color Stroke
+        {
+            get { return (Color)this.GetValue(StrokeProperty); }
+            set { this.SetValue(StrokeProperty, value); }
+        }
+
+        public double StrokeThickness
+        {
+            get { return (double)this.GetValue(StrokeThicknessProperty); }
+            set { this.SetValue(StrokeThicknessProperty, value); }
+        }
+
+        public override void SynchronizeProperties()
+        {
+            base.SynchronizeProperties();
+            var a = (OxyPlot.Annotations.ShapeAnnotation)this.InternalAnnotation;
+            a.Fill = this.Fill.ToOxyColor();
+            a.Stroke = this.Stroke.ToOxyColor();
+            a.StrokeThickness = this.StrokeThickness;
         }
     }
 }

@@ -20,6 +20,12 @@ namespace OxyPlot.Wpf
         public static readonly DependencyProperty MajorStepProperty = DependencyProperty.Register(
             "MajorStep", typeof(double), typeof(Axis), new PropertyMetadata(double.NaN, AppearanceChanged));
 
+        public static readonly DependencyProperty MinorStepProperty = DependencyProperty.Register(
+            "MinorStep", typeof(double), typeof(Axis), new PropertyMetadata(double.NaN, AppearanceChanged));
+
+        public static readonly DependencyProperty TitleProperty = DependencyProperty.Register(
+            "Title", typeof(string), typeof(Axis), new PropertyMetadata(null, AppearanceChanged));
+
         public static readonly DependencyProperty MinimumPaddingProperty = DependencyProperty.Register(
             "MinimumPadding", typeof(double), typeof(Axis), new PropertyMetadata(0.01, AppearanceChanged));
 
@@ -51,6 +57,18 @@ namespace OxyPlot.Wpf
         {
             get { return (double)this.GetValue(MajorStepProperty); }
             set { this.SetValue(MajorStepProperty, value); }
+        }
+
+        public double MinorStep
+        {
+            get { return (double)this.GetValue(MinorStepProperty); }
+            set { this.SetValue(MinorStepProperty, value); }
+        }
+
+        public string Title
+        {
+            get { return (string)this.GetValue(TitleProperty); }
+            set { this.SetValue(TitleProperty, value); }
         }
 
         public double MinimumPadding
@@ -114,11 +132,30 @@ namespace OxyPlot.Wpf
             a.Minimum = this.Minimum;
             a.Maximum = this.Maximum;
             a.MajorStep = this.MajorStep;
+            a.MinorStep = this.MinorStep;
+            a.Title = this.Title;
             a.MinimumPadding = this.MinimumPadding;
             a.MaximumPadding = this.MaximumPadding;
             a.Position = this.Position;
             a.IsAxisVisible = this.Visibility == Visibility.Visible;
             a.LabelFormatter = this.LabelFormatter;
+        }
+    }
+
+    /// <summary>
+    /// WPF element of a linear axis.
+    /// </summary>
+    public class LinearAxis : Axis
+    {
+        public LinearAxis()
+        {
+            this.InternalAxis = new OxyPlot.Axes.LinearAxis();
+        }
+
+        public override OxyPlot.Axes.Axis CreateModel()
+        {
+            this.SynchronizeProperties();
+            return this.InternalAxis;
         }
     }
 }

@@ -89,9 +89,27 @@ namespace OxyPlot.Wpf
         public static readonly DependencyProperty MarkerFillProperty = DependencyProperty.Register(
             "MarkerFill", typeof(Color), typeof(LineSeries), new PropertyMetadata(ConverterExtensions.Automatic, AppearanceChanged));
 
+        public static readonly DependencyProperty DataFieldXProperty = DependencyProperty.Register(
+            "DataFieldX", typeof(string), typeof(LineSeries), new PropertyMetadata(null, DataChanged));
+
+        public static readonly DependencyProperty DataFieldYProperty = DependencyProperty.Register(
+            "DataFieldY", typeof(string), typeof(LineSeries), new PropertyMetadata(null, DataChanged));
+
         public LineSeries()
         {
             this.InternalSeries = new OxyPlot.Series.LineSeries();
+        }
+
+        public string DataFieldX
+        {
+            get { return (string)this.GetValue(DataFieldXProperty); }
+            set { this.SetValue(DataFieldXProperty, value); }
+        }
+
+        public string DataFieldY
+        {
+            get { return (string)this.GetValue(DataFieldYProperty); }
+            set { this.SetValue(DataFieldYProperty, value); }
         }
 
         public Color MarkerStroke
@@ -113,6 +131,73 @@ namespace OxyPlot.Wpf
             s.Color = this.Color.ToOxyColor();
             s.MarkerStroke = this.MarkerStroke.ToOxyColor();
             s.MarkerFill = this.MarkerFill.ToOxyColor();
+            s.DataFieldX = this.DataFieldX;
+            s.DataFieldY = this.DataFieldY;
+        }
+    }
+
+    /// <summary>
+    /// WPF element of a bar or column series: bars of the items' values (ValueField), stacked when IsStacked.
+    /// </summary>
+    public abstract class BarSeriesBase : Series
+    {
+        public static readonly DependencyProperty ValueFieldProperty = DependencyProperty.Register(
+            "ValueField", typeof(string), typeof(BarSeriesBase), new PropertyMetadata(null, DataChanged));
+
+        public static readonly DependencyProperty IsStackedProperty = DependencyProperty.Register(
+            "IsStacked", typeof(bool), typeof(BarSeriesBase), new PropertyMetadata(false, AppearanceChanged));
+
+        public static readonly DependencyProperty FillColorProperty = DependencyProperty.Register(
+            "FillColor", typeof(Color), typeof(BarSeriesBase), new PropertyMetadata(ConverterExtensions.Automatic, AppearanceChanged));
+
+        public string ValueField
+        {
+            get { return (string)this.GetValue(ValueFieldProperty); }
+            set { this.SetValue(ValueFieldProperty, value); }
+        }
+
+        public bool IsStacked
+        {
+            get { return (bool)this.GetValue(IsStackedProperty); }
+            set { this.SetValue(IsStackedProperty, value); }
+        }
+
+        public Color FillColor
+        {
+            get { return (Color)this.GetValue(FillColorProperty); }
+            set { this.SetValue(FillColorProperty, value); }
+        }
+
+        protected override void SynchronizeProperties(OxyPlot.Series.Series series)
+        {
+            base.SynchronizeProperties(series);
+            var s = (OxyPlot.Series.BarSeriesBase)series;
+            s.ItemsSource = this.ItemsSource;
+            s.ValueField = this.ValueField;
+            s.IsStacked = this.IsStacked;
+            s.FillColor = this.FillColor.ToOxyColor();
+        }
+    }
+
+    /// <summary>
+    /// WPF element of a column series (vertical bars).
+    /// </summary>
+    public class ColumnSeries : BarSeriesBase
+    {
+        public ColumnSeries()
+        {
+            this.InternalSeries = new OxyPlot.Series.ColumnSeries();
+        }
+    }
+
+    /// <summary>
+    /// WPF element of a bar series (horizontal bars).
+    /// </summary>
+    public class BarSeries : BarSeriesBase
+    {
+        public BarSeries()
+        {
+            this.InternalSeries = new OxyPlot.Series.BarSeries();
         }
     }
 }

@@ -41,6 +41,10 @@ internal static partial class InstrumentModel
                   <converter primValue="1" enumValue="Beep" />
                   <converter primValue="2" enumValue="Chime" />
                 </convInfo>
+                <convInfo name="lights">
+                  <converter primValue="0" enumValue="None" />
+                  <converter primValue="1" enumValue="Blink" />
+                </convInfo>
                 <convInfo name="bootScopes">
                   <converter primValue="16" enumValue="User" />
                   <converter primValue="17" enumValue="NonUser" />
@@ -264,6 +268,11 @@ internal static partial class InstrumentModel
             <view name="indicator" category="runtime_memory_view">
               <variables>
                 <variable name="demonstration" kind="primitive" varInfo="#p.u8" convInfo="#p.indicators" locInfo="#p.ram" address="32" extent="8" dimensions="" distances="" extents="" prototype="" />
+              </variables>
+            </view>
+            <view name="visualIndicator" category="runtime_memory_view">
+              <variables>
+                <variable name="demonstration" kind="primitive" varInfo="#p.u8" convInfo="#p.lights" locInfo="#p.ram" address="33" extent="8" dimensions="" distances="" extents="" prototype="" />
               </variables>
             </view>
             <view name="coredump">
@@ -766,6 +775,10 @@ internal static partial class InstrumentModel
               <Inputs><Input Name="IndicatorName" Type="String" /></Inputs>
             </Action>
             <Action Name="StopIndicatorDemonstration" />
+            <Action Name="StartVisualIndicatorDemonstration">
+              <Inputs><Input Name="VisualIndicatorName" Type="String" /></Inputs>
+            </Action>
+            <Action Name="StopVisualIndicatorDemonstration" />
             <Action Name="MuteHI">
               <Inputs><Input Name="State" Type="String" /></Inputs>
             </Action>
@@ -960,6 +973,23 @@ internal static partial class InstrumentModel
             <workflow xmlns="{Corona}" name="StopIndicatorDemonstration" firstStep="set">
               <step xmlns="" stepName="set" action="setEnumString">
                 <argument inlet="item" valueType="String" value="indicator.demonstration" />
+                <argument inlet="value" valueType="String" value="None" />
+              </step>
+            </workflow>
+            """),
+        ["StartVisualIndicatorDemonstration"] = XElement.Parse($"""
+            <workflow xmlns="{Corona}" name="StartVisualIndicatorDemonstration" firstStep="set">
+              <input xmlns="" slotName="VisualIndicatorName" valueType="String" />
+              <step xmlns="" stepName="set" action="setEnumString">
+                <argument inlet="item" valueType="String" value="visualIndicator.demonstration" />
+                <argument inlet="value" sourceSlot="VisualIndicatorName" />
+              </step>
+            </workflow>
+            """),
+        ["StopVisualIndicatorDemonstration"] = XElement.Parse($"""
+            <workflow xmlns="{Corona}" name="StopVisualIndicatorDemonstration" firstStep="set">
+              <step xmlns="" stepName="set" action="setEnumString">
+                <argument inlet="item" valueType="String" value="visualIndicator.demonstration" />
                 <argument inlet="value" valueType="String" value="None" />
               </step>
             </workflow>

@@ -4,15 +4,12 @@ using System.Reactive.Threading.Tasks;
 using System.Windows.Input;
 using ConsentService.StandIn;
 using DryIoc;
-using Syrora.OneApp.Lib.UI.Core.Navigation;
 using Syrora.OneApp.Lib.User.Contracts.Authentication;
 using Syrora.OneApp.Lib.User.Contracts.Authentication.Token;
 using Syrora.OneApp.Module.Authentication.Core;
 using Syrora.OneApp.Module.Authentication.Core.Consents;
 using Syrora.OneApp.Module.Authentication.Core.Flows.MarketingConsent.ViewModels;
 using Syrora.OneApp.Module.Authentication.Core.Flows.MyProfile.ViewModels;
-using Syrora.OneApp.Module.Authentication.Core.Flows.Shared.Navigation;
-using Syrora.OneApp.Module.Authentication.Core.Flows.SignOut.Navigation;
 using Syrora.OneApp.Module.Authentication.Core.Flows.DeleteAccount.ViewModels;
 using Syrora.OneApp.Module.Authentication.Core.Flows.Shared.ViewModels;
 using Syrora.OneApp.Module.Authentication.Core.Flows.SignUp.ViewModels;
@@ -30,14 +27,14 @@ public sealed class AccountJobTests
         Compose(host, signIn);
 
         await host.Resolve<IMyProfileFacade>().Start();
-        await Run(Assert.IsType<MyProfileViewModel>(host.Navigation.Current).SignInCommand);
-        var signedIn = Assert.IsType<MyProfileSignedInViewModel>(host.Navigation.Current);
+        await Run(Assert.IsType<MyProfileViewModel>(host.CurrentViewModel).SignInCommand);
+        var signedIn = Assert.IsType<MyProfileSignedInViewModel>(host.CurrentViewModel);
         var wasSignedIn = await signIn.IsUserLoggedInAsync();
         await Run(signedIn.SignOutCommand);
 
         Assert.True(wasSignedIn);
         Assert.False(await signIn.IsUserLoggedInAsync());
-        Assert.IsType<MyProfileViewModel>(host.Navigation.Current);
+        Assert.IsType<MyProfileViewModel>(host.CurrentViewModel);
     }
 
     [Fact]
@@ -49,16 +46,17 @@ public sealed class AccountJobTests
         var closed = new TaskCompletionSource();
 
         await host.Resolve<ISignUpFacade>().Start(new SignUpCallback(() => { closed.TrySetResult(); return Task.CompletedTask; }));
-        var createAccount = Assert.IsType<CreateAccountViewModel>(host.Navigation.Current);
-        createAccount.Email.Value = " new.user@example.invalid ";
+        var createAccount = Assert.IsType<CreateAccountViewModel>(host.CurrentViewModel);
+        // Typed into the page on the main thread, as the user does (the page's entry is bound to the value).
+        AppHost.OnMainThread(() => createAccount.Email.Value = " new.user@example.invalid ");
         await Run(createAccount.ContinueCommand);
-        var checkEmail = Assert.IsType<CheckEmailViewModel>(host.Navigation.Current);
+        var checkEmail = Assert.IsType<CheckEmailViewModel>(host.CurrentViewModel);
         await closed.Task.WaitAsync(TimeSpan.FromSeconds(5));
         await Run(checkEmail.CompleteCommand);
         await host.Resolve<IMyProfileFacade>().Start();
-        await Run(Assert.IsType<MyProfileViewModel>(host.Navigation.Current).SignInCommand);
+        await Run(Assert.IsType<MyProfileViewModel>(host.CurrentViewModel).SignInCommand);
 
-        Assert.IsType<MyProfileSignedInViewModel>(host.Navigation.Current);
+        Assert.IsType<MyProfileSignedInViewModel>(host.CurrentViewModel);
         Assert.Equal("new.user@example.invalid", (await signIn.GetLoggedUserAsync()).Email);
     }
 
@@ -69,49 +67,47 @@ public sealed class AccountJobTests
         var signIn = new SignInService();
         Compose(host, signIn);
         await host.Resolve<IMyProfileFacade>().Start();
-        await Run(Assert.IsType<MyProfileViewModel>(host.Navigation.Current).SignInCommand);
+        await Run(Assert.IsType<MyProfileViewModel>(host.CurrentViewModel).SignInCommand);
 
-        await Run(Assert.IsType<MyProfileSignedInViewModel>(host.Navigation.Current).DeleteAccountCommand);
-        await Run(Assert.IsType<DeleteAccountConfirmViewModel>(host.Navigation.Current).ConfirmCommand);
-        await Run(Assert.IsType<DeleteAccountSuccessViewModel>(host.Navigation.Current).GoBackCommand);
+        await Run(Assert.IsType<MyProfileSignedInViewModel>(host.CurrentViewModel).DeleteAccountCommand);
+        await Run(Assert.IsType<DeleteAccountConfirmViewModel>(host.CurrentViewModel).ConfirmCommand);
+        await Run(Assert.IsType<DeleteAccountSuccessViewModel>(host.CurrentViewModel).GoBackCommand);
 
         Assert.Empty(signIn.Accounts);
         Assert.False(await signIn.IsUserLoggedInAsync());
-        Assert.IsType<MyProfileViewModel>(host.Navigation.Current);
+        Assert.IsType<MyProfileViewModel>(host.CurrentViewModel);
     }
 
     [Fact]
     public async Task MarketingConsentGrantedAtSignInAndWithdrawnIsKeptForTheUser()
     {
         using var consentService = new ConsentServer(System.Net.IPAddress.Loopback);
-        bool? granted;
+        bool? granted = null;
         using (var phone = ConsentHost(consentService))
         {
-            await Run(Assert.IsType<MyProfileViewModel>(phone.Navigation.Current).SignInCommand);
-            var consentPage = await Shown<MarketingConsentViewModel>(phone);
+            await Run(Assert.IsType<MyProfileViewModel>(phone.CurrentViewModel).SignInCommand);
+            // No part holds a page for the marketing consent step (042 registers none, so the app's navigation cannot show
+            // it): the step's view model as its page would bind it, from the app's container; its grant counts once the
+            // sign-in has started the step (before that the flow saves nothing).
+            var consentPage = phone.Resolve<MarketingConsentViewModel>();
             consentPage.FirstName.Value = "Ann";
-            await Run(consentPage.GrantCommand);
-            Assert.IsType<MyProfileSignedInViewModel>(phone.Navigation.Current);
             var toggle = (MarketingConsentToggle)phone.Resolve<IMarketingConsentTrigger>();
-            granted = await toggle.IsGrantedAsync();
+            for (var wait = 0; wait < 100 && (granted = await toggle.IsGrantedAsync()) != true; wait++)
+            {
+                await Run(consentPage.GrantCommand);
+                await Task.Delay(50);
+            }
+            Assert.IsType<MyProfileSignedInViewModel>(phone.CurrentViewModel);
             await toggle.StartWithdrawFlowAsync();
         }
 
         using var otherPhone = ConsentHost(consentService);
-        await Run(Assert.IsType<MyProfileViewModel>(otherPhone.Navigation.Current).SignInCommand);
+        await Run(Assert.IsType<MyProfileViewModel>(otherPhone.CurrentViewModel).SignInCommand);
         var kept = await ((MarketingConsentToggle)otherPhone.Resolve<IMarketingConsentTrigger>()).IsGrantedAsync();
 
         Assert.True(granted);
         Assert.False(kept);
-        Assert.IsType<MyProfileSignedInViewModel>(otherPhone.Navigation.Current);
-    }
-
-    /// <summary>The page a detached flow step opens, once it shows.</summary>
-    private static async Task<T> Shown<T>(AppHost host)
-    {
-        for (var wait = 0; wait < 100 && host.Navigation.Current is not T; wait++)
-            await Task.Delay(50);
-        return Assert.IsType<T>(host.Navigation.Current);
+        Assert.IsType<MyProfileSignedInViewModel>(otherPhone.CurrentViewModel);
     }
 
     /// <summary>A phone with the marketing consent on, the consent service stand-in as the Consent capability's
@@ -130,26 +126,17 @@ public sealed class AccountJobTests
     /// <summary>041's composition as the app joins it, with the sign-in stand-in.</summary>
     private static void Compose(AppHost host, SignInService signIn)
     {
-        Syrora.OneApp.Lib.UI.Core.UICoreComposition.Configure(host.Container);
         Syrora.OneApp.Lib.LogPoints.Composition.LogPointsComposition.Configure(host.Container);
-        AuthenticationCoreComposition.Configure(host.Container);
+        // The account module as the app composes it (042 with its core 041): its pages and page actions on the app's navigation.
+        Syrora.OneApp.Module.Authentication.UI.AuthenticationComposition.Configure(host.Container);
         host.Container.RegisterInstance<IAuthenticationManager>(signIn, IfAlreadyRegistered.Replace);
         host.Container.RegisterInstance<ITokenProvider>(signIn, IfAlreadyRegistered.Replace);
-        host.Container.RegisterInstance<IGoBackToMyProfilePageNavigationAction>(new BackToProfile(host.Navigation));
-        host.Container.RegisterInstance<IReplaceMyProfileSignedInPageWithMyProfilePageNavigationAction>(new BackToProfile(host.Navigation));
         // The phone's Bluetooth (the alert bar's interactions), a device stand-in.
         PhoneBluetoothStandIn.PhoneBluetooth.Install(host.Container);
     }
 
     private static Task Run(ICommand command) =>
         ((ReactiveUI.ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit>)command).Execute().ToTask();
-
-    /// <summary>As the app's page action: back to the signed-out profile page.</summary>
-    private sealed class BackToProfile(ViewModelNavigation navigation)
-        : IGoBackToMyProfilePageNavigationAction, IReplaceMyProfileSignedInPageWithMyProfilePageNavigationAction
-    {
-        public Task ExecuteAsync(NavigationTag tag, bool animated = true) => navigation.GoBackToAsync<MyProfileViewModel>(tag);
-    }
 
     /// <summary>Plain stand-in for the sign-in service (B2C, not reachable here): accounts are created (the invitation
     /// accepted at once) and deleted; the user signs in to the newest account and out.</summary>

@@ -10,13 +10,10 @@ using Syrora.OneApp.Lib.InternalFramework.Composition;
 using Syrora.OneApp.Lib.Networking;
 using Syrora.OneApp.Lib.Storage.Composition;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.Location;
-using Syrora.OneApp.Lib.UI.Translations.Contracts;
 using Syrora.OneApp.Lib.User;
 using Syrora.OneApp.Module.HearingFitness.Storage;
-using Syrora.OneApp.Module.ReusableBlocks.Core;
-using Syrora.OneApp.Module.AboutTheApp.Core;
-using Syrora.OneApp.Lib.UI.Core.Navigation;
 using PhoneMailStandIn;
+using Splat;
 
 // The hosts install process-wide stand-ins (phone platform, app settings), so the test classes run one after another.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -33,7 +30,8 @@ internal sealed class AppHost : IDisposable
     public const string CoreDumpSubscriptionKey = "coredump-test-key";
 
     /// <param name="withModuleUi">
-    /// The module UI compositions are added by the test (they add their cores, the app's navigation and localizer).
+    /// The module UI compositions are added by the test (they add their cores, the app's navigation and localizer);
+    /// else the host composes Lib.UI and shows the app (the app's window and navigation).
     /// </param>
     public AppHost(bool withModuleUi = false)
     {
@@ -54,14 +52,16 @@ internal sealed class AppHost : IDisposable
         UserComposition.Configure(Container);
         HearingFitnessStorageComposition.Configure(Container);
         Mail = PhoneMail.Install(Path.Combine(Root, "outbox"));
-        Navigation = new ViewModelNavigation(Container);
         if (!withModuleUi)
         {
-            ReusableBlocksCoreComposition.Configure(Container);
-            AboutTheAppCoreComposition.Configure(Container);
-            Container.RegisterInstance<INavigationService>(Navigation);
-            // Lib.UI's (036) localizer, registered as its UiComposition registers it (the app's string resources).
-            Container.Register<ILocalizer, Syrora.OneApp.Lib.UI.Translations.Localizer>();
+            // The reusable blocks and about-the-app modules as the app composes them (075, 095 with their cores): their pages.
+            Syrora.OneApp.Module.ReusableBlocks.UI.ReusableBlocksComposition.Configure(Container);
+            Syrora.OneApp.Module.AboutTheApp.UI.AboutTheAppComposition.Configure(Container);
+            // Lib.UI (036) as the app composes it: its core (037), the navigation, which runs in the app's window (ShowApp),
+            // the localizer (the app's string resources), the app lifetime events.
+            Syrora.OneApp.Lib.UI.UiComposition.Configure(Container);
+            // The app's log points (028), which 036's screen-change logging writes to.
+            Syrora.OneApp.Lib.LogPoints.Composition.LogPointsComposition.Configure(Container);
         }
         // The phone's platform services: the app's Android classes (030, 020, 032, 034, 036; registered as their Android compositions
         // register them) on the stand-in Android phone, set to English (UK).
@@ -86,7 +86,63 @@ internal sealed class AppHost : IDisposable
         Container.RegisterDelegate(r => r.Resolve<Syrora.OneApp.Lib.MobileDevice.Android.IAppContextProvider>().AppContext);
         Container.Register<Syrora.OneApp.Lib.UI.Core.Notifications.ILocalNotificationService, Syrora.OneApp.Lib.UI.Notifications.LocalNotificationService>(Reuse.Singleton);
         Container.Register<Syrora.OneApp.Lib.Storage.Contracts.Migration.ILegacyDataManager, Syrora.OneApp.Lib.Storage.Migration.LegacySecureStorage.LegacyDataManager>();
+        if (!withModuleUi)
+            ShowApp();
     }
+
+    /// <summary>
+    /// The phone's main thread, as the app's host gives it to MAUI (examples/OneApp.Start): one per process, as on a phone.
+    /// MAUI's main-thread calls (036's navigation runs on it) go to it.
+    /// </summary>
+    private static readonly OneApp.Start.PhoneDispatcher PhoneMainThread = new();
+
+    static AppHost() => Microsoft.Maui.Dispatching.DispatcherProvider.SetCurrent(PhoneMainThread);
+
+    /// <summary>The running application, with the app's resources (its App.xaml) and the container as its services.</summary>
+    public Microsoft.Maui.Controls.Application App { get; private set; }
+
+    /// <summary>The window's navigation page (the page the module's flow starts from at its bottom).</summary>
+    public Microsoft.Maui.Controls.NavigationPage NavigationPage { get; private set; }
+
+    /// <summary>
+    /// The app as its host starts it (examples/OneApp.Start, 155's App.CreateWindow): the application's handler carries the
+    /// container, the window shows a navigation page, and 036's navigation provider is bound to its navigation and the
+    /// popup service. Popups a former test left open are closed first.
+    /// </summary>
+    private void ShowApp()
+    {
+        // As the app's MauiProgram: MAUI's hosting builds its own services (animations, dispatching) into the app's
+        // container (155 ContainerConfiguration's service provider factory) and joins MAUI's MainThread to the host's dispatcher.
+        var builder = Microsoft.Maui.Hosting.MauiApp.CreateBuilder();
+        builder.ConfigureContainer(new DryIoc.Microsoft.DependencyInjection.DryIocServiceProviderFactory(Container));
+        builder.Build();
+        OnMainThread(() =>
+        {
+            Mopups.Services.MopupService.Instance.PopAllAsync(false).GetAwaiter().GetResult();
+            // As the app's container setup (155 ContainerConfiguration): Splat's locator answers from the container.
+            Splat.Locator.SetLocator(new Splat.DryIoc.DryIocDependencyResolver(Container));
+            Splat.Locator.CurrentMutable.InitializeSplat();
+            var mauiContext = new Microsoft.Maui.MauiContext(Container);
+            App = new Microsoft.Maui.Controls.Application();
+            // App.xaml's dictionaries are named relative to its place in 155 (src/), as XamlC resolves them there.
+            Microsoft.Maui.Controls.Xaml.Extensions.LoadFromXaml(App, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "App.xaml"))
+                .Replace("Source=\"", "Source=\"/src/"));
+            App.Handler = new OneApp.Start.HostApplicationHandler(mauiContext);
+            Microsoft.Maui.Controls.Application.Current = App;
+            NavigationPage = new Microsoft.Maui.Controls.NavigationPage(new Microsoft.Maui.Controls.ContentPage());
+            _ = new Microsoft.Maui.Controls.Window(NavigationPage);
+            Container.Resolve<Syrora.OneApp.Lib.UI.Navigation.INavigationProvider>().Initialize(NavigationPage.Navigation, Mopups.Services.MopupService.Instance);
+            return true;
+        });
+    }
+
+    /// <summary>The view model of the popup or page on top (read on the main thread, as the app shows it).</summary>
+    public object? CurrentViewModel => OnMainThread(() =>
+        (Mopups.Services.MopupService.Instance.PopupStack.LastOrDefault() ?? NavigationPage.Navigation.NavigationStack.LastOrDefault())?.BindingContext);
+
+    /// <summary>Runs the function on the main thread (at once when already there: a job's steps go on where the app's navigation ends).</summary>
+    internal static T OnMainThread<T>(Func<T> function) =>
+        PhoneMainThread.IsDispatchRequired ? PhoneMainThread.InvokeAsync(function).GetAwaiter().GetResult() : function();
 
     public string Root { get; }
 
@@ -94,23 +150,9 @@ internal sealed class AppHost : IDisposable
 
     public PhoneMail Mail { get; }
 
-    public ViewModelNavigation Navigation { get; }
-
     public Container Container { get; }
 
     public T Resolve<T>() => Container.Resolve<T>();
-
-    /// <summary>
-    /// Lib.UI's (036) app lifetime events and screen-change tracker, as its UI composition registers them (the tracker's
-    /// class is internal to 036's navigation; the modules' pairing and update flows log screens through it).
-    /// </summary>
-    public void RegisterLifetimeAndScreenTracking()
-    {
-        Container.Register<Syrora.OneApp.Lib.UI.AppLifetime.AppLifetimeEventsSender>(Reuse.Singleton);
-        Container.RegisterMapping<Syrora.OneApp.Lib.UI.Core.Services.IAppLifetimeEventsSource, Syrora.OneApp.Lib.UI.AppLifetime.AppLifetimeEventsSender>();
-        Container.Register(typeof(IScreenChangeTracker), typeof(Syrora.OneApp.Lib.UI.UiComposition).Assembly
-            .GetType("Syrora.OneApp.Lib.UI.Navigation.ScreenChange.ScreenChangeTracker", true), Reuse.Singleton);
-    }
 
     /// <summary>Runs the app start services as the app does, in their order.</summary>
     public void StartServices()
@@ -121,6 +163,12 @@ internal sealed class AppHost : IDisposable
 
     public void Dispose()
     {
+        if (App != null)
+        {
+            // The next host's services are not this container's.
+            Splat.Locator.SetLocator(new Splat.ModernDependencyResolver());
+            Splat.Locator.CurrentMutable.InitializeSplat();
+        }
         Container.Dispose();
         Cloud.Dispose();
     }

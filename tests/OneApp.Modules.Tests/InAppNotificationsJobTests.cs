@@ -25,13 +25,14 @@ public sealed class InAppNotificationsJobTests
             "{\"api_key\":\"message-key\",\"notification_api_url\":\"" + messageService.BaseAddress + "\"}");
         var id = Guid.NewGuid();
         messageService.Publish(Message(id, "Spring offer", DateTime.UtcNow.AddDays(7)), Message(Guid.NewGuid(), "Old offer", DateTime.UtcNow.AddDays(-1)));
-        InAppNotificationsCoreComposition.Configure(host.Container);
+        // The in-app notifications module as the app composes it (094 with its core): its pages on the app's navigation.
+        Syrora.OneApp.Module.InAppNotifications.UI.Composition.InAppNotificationsComposition.Configure(host.Container);
         // The HAL wrapper (026) over the instrument stand-in (no aid paired).
         _ = new HearingAidsOnThePhone(host);
         host.StartServices();
 
         await host.Resolve<IInAppNotificationsFacade>().Start();
-        var list = Assert.IsType<InAppNotificationsViewModel>(host.Navigation.Current);
+        var list = Assert.IsType<InAppNotificationsViewModel>(host.CurrentViewModel);
         var shown = await list.WhenAnyValue(vm => vm.Notifications).FirstAsync(n => n.Count > 0).Timeout(TimeSpan.FromSeconds(30));
         var handled = false;
         foreach (var action in host.Container.ResolveMany<IDeepLinkAction>())
@@ -39,7 +40,7 @@ public sealed class InAppNotificationsJobTests
 
         Assert.Equal("Spring offer", Assert.Single(shown).Title);
         Assert.True(handled);
-        Assert.Equal(id, Assert.IsType<InAppNotificationDetailsViewModel>(host.Navigation.Current).Notification!.Id);
+        Assert.Equal(id, Assert.IsType<InAppNotificationDetailsViewModel>(host.CurrentViewModel).Notification!.Id);
         Assert.Equal(2, messageService.Queries.Count);
         Assert.Contains("brand=", messageService.Queries.First());
     }

@@ -61,7 +61,7 @@ public sealed class ModuleCompositionTests
         Syrora.OneApp.Module.Authentication.UI.AuthenticationComposition.Configure(host.Container);
         // The hearing aids UI (045) is not built: its core registers the facade the other modules start.
         Syrora.OneApp.Module.HearingAids.Core.HearingAidsCoreComposition.Configure(host.Container);
-        Syrora.OneApp.Module.Troubleshooting.Core.TroubleshootingCoreComposition.Configure(host.Container);
+        Syrora.OneApp.Module.Troubleshooting.UI.TroubleshootingComposition.Configure(host.Container);
         Syrora.OneApp.Module.HearingFitness.Core.HearingFitnessCoreComposition.Configure(host.Container);
         foreach (var service in NotBuildableHere)
             host.Container.RegisterInstance(service, AbsentService.Create(service), IfAlreadyRegistered.Replace);

@@ -42,7 +42,7 @@ public sealed class ModuleJobTests
         Serilog.Log.CloseAndFlush();
 
         await host.Resolve<IConsumerSupportFacade>().Start(new ConsumerSupportNavigationParameter(true, "support@example.test"));
-        var viewModel = Assert.IsType<ConsumerSupportViewModel>(host.Navigation.Current);
+        var viewModel = Assert.IsType<ConsumerSupportViewModel>(host.CurrentViewModel);
         await ((ReactiveUI.ReactiveCommand<Unit, Unit>)viewModel.OpenEmailCommand).Execute();
 
         var mail = Assert.Single(host.Mail.Outbox);

@@ -31,11 +31,11 @@ public sealed class PairingJobTests
         var aids = new HearingAidsOnThePhone(host);
         _ = new HearingInstrument.StandIn.HearingInstrumentRemoteControl(aids.Device, new Dictionary<int, (byte, string, bool, bool)> { [0] = (1, "General", false, true) },
             mainRange: (0, 20), streamingRange: (-6, 6), tinnitusRange: (-10, 0));
-        PairingFlowCoreComposition.Configure(host.Container);
+        // The pairing module as the app composes it (051 with its core 088): its pages on the app's navigation.
+        Syrora.OneApp.Module.PairingFlow.UI.PairingFlowComposition.Configure(host.Container);
         // The pairing flow's routing leads to troubleshooting (not taken here).
         Syrora.OneApp.Module.Troubleshooting.Core.TroubleshootingCoreComposition.Configure(host.Container);
         host.Container.RegisterInstance<ILocationInfo>(new PhoneLocation());
-        host.RegisterLifetimeAndScreenTracking();
         host.StartServices();
         await aids.StartSessionAsync();
         var finished = false;
@@ -49,12 +49,12 @@ public sealed class PairingJobTests
         await Run(Current<CheckTheBatteriesViewModel>(host).OnUnderstandCommand);
         await Run(Current<RestartHearingAidsViewModel>(host).GoNextCommand);
         // One aid is next to the phone: the flow tells its companion was not found; the user continues with the one.
-        var alone = await Eventually(() => host.Navigation.Current as CompanionNotFoundViewModel);
+        var alone = await Eventually(() => host.CurrentViewModel as CompanionNotFoundViewModel);
         Assert.True(alone.IsOnlyLeftHiDetected);
         await Run(alone.ContinueCommand);
-        var confirm = await Eventually(() => host.Navigation.Current as ConfirmHearingAidsViewModel);
+        var confirm = await Eventually(() => host.CurrentViewModel as ConfirmHearingAidsViewModel);
         await Run(confirm.OnAgreeCommand);
-        var connecting = await Eventually(() => host.Navigation.Current as ConnectingToHearingAidsViewModel);
+        var connecting = await Eventually(() => host.CurrentViewModel as ConnectingToHearingAidsViewModel);
         await Eventually(() => connecting.PairingResult == PairingResult.OnlyLeftSuccess ? connecting : null);
         await Run(connecting.ContinueCommand);
 
@@ -65,7 +65,7 @@ public sealed class PairingJobTests
         Assert.True(await aids.Models.Medium.IsInstrumentBondedAsync(null, state.SelectedHearingInstruments.Left.Port));
     }
 
-    private static T Current<T>(AppHost host) => Assert.IsType<T>(host.Navigation.Current);
+    private static T Current<T>(AppHost host) => Assert.IsType<T>(host.CurrentViewModel);
 
     private static Task Run(ICommand command) =>
         ((ReactiveUI.ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit>)command).Execute().ToTask();

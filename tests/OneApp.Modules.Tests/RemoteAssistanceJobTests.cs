@@ -36,15 +36,14 @@ public sealed class RemoteAssistanceJobTests
     private const string User = "wearer@example.invalid";
 
     /// <summary>
-    /// Services of parts that cannot run here: the phone's camera, microphone, battery (030, Android only) and
-    /// notifications (036's need 030's deep-link keys, not composed here). Given as absent services (no events).
+    /// Services of parts that cannot run here: the phone's camera, microphone, battery (030, Android only). Given as absent
+    /// services (no events).
     /// </summary>
     private static readonly Type[] NotBuildableHere =
     {
         typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Battery.IBatteryInfo),
         typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.AudioVideo.ICameraInfo),
         typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.AudioVideo.IMicrophoneInfo),
-        typeof(Syrora.OneApp.Lib.UI.Core.Notifications.ILocalNotificationService),
     };
 
     [Fact]
@@ -111,14 +110,14 @@ public sealed class RemoteAssistanceJobTests
         // The wearer opens the waiting room: the remote session is set up (capability, session id, cloud, versions,
         // video, remote HAL, channels) and the professional starts the visit once the app's channels answer.
         await host.Resolve<IVisitFlow>().StartAsync();
-        var visit = Assert.IsType<VisitViewModel>(host.Navigation.Current);
+        var visit = Assert.IsType<VisitViewModel>(host.CurrentViewModel);
         await clinic.SendWhenAnsweredAsync("VisitStatus", "ManageVisit", "Started");
         Assert.Equal(new Version(2, 1), clinic.Negotiated!.BLVersion);
         Assert.True(visit.IsVisitStarted);
 
         await clinic.SendWhenAnsweredAsync("TextMessages", "SendTextChatMessage", "Hello, can you hear me?");
         visit.GoToChatCommand.Execute(null);
-        var chat = Assert.IsType<VisitChatViewModel>(host.Navigation.Current);
+        var chat = Assert.IsType<VisitChatViewModel>(host.CurrentViewModel);
         chat.MessageText = "Yes, loud and clear";
         chat.SendMessageCommand.Execute(null);
 
@@ -150,10 +149,8 @@ public sealed class RemoteAssistanceJobTests
         host.Container.RegisterMany<RemoteAssistanceCloudSessionImplementation>(Reuse.Singleton);
         VideoStandIn.Register(host.Container);
         host.Container.RegisterInstance<ITokenProvider>(new SignedInWearer(), IfAlreadyRegistered.Replace);
-        // The modules the remote assistance pages start (pairing, troubleshooting, sign-in/up), the alert bar (037), the
-        // app's lifetime events and screen-change tracker (036), as their compositions register them.
-        host.RegisterLifetimeAndScreenTracking();
-        Syrora.OneApp.Lib.UI.Core.UICoreComposition.Configure(host.Container);
+        // The modules the remote assistance pages start (pairing, troubleshooting, sign-in/up), as their compositions
+        // register them (the alert bar, the app's lifetime events and screen-change tracker come with the host's Lib.UI).
         Syrora.OneApp.Module.PairingFlow.Core.PairingFlowCoreComposition.Configure(host.Container);
         host.Container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationInfo>(new PhoneLocation());
         Syrora.OneApp.Module.Troubleshooting.Core.TroubleshootingCoreComposition.Configure(host.Container);

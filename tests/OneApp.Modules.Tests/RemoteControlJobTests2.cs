@@ -115,7 +115,7 @@ public sealed class RemoteControlJobTests2
         await Until(() => volumeSource.Current == VolumeSource.Streaming);
 
         await aids.Resolve<IRemoteControlEntryFlow>().StartStreamingDevicesFlowAsync();
-        var devices = Assert.IsType<StreamingDevicesViewModel>(aids.Host.Navigation.Current);
+        var devices = Assert.IsType<StreamingDevicesViewModel>(aids.Host.CurrentViewModel);
         await Until(() => devices.StreamingDevices.Count == 2);
         await Until(() => devices.StreamingDevices.Single(d => d.MacAddress.Equals(new PhysicalAddress(tvBox))).IsSelected);
 
@@ -133,7 +133,7 @@ public sealed class RemoteControlJobTests2
         using var _ = aids.Resolve<ISoundBoosterTracker>().SoundBoosterChangedObservable.Subscribe(reported.Add);
 
         await aids.Resolve<ISoundBoosterToolboxHandler>().StartAsync();
-        var sheet = Assert.IsType<SoundBoosterViewModel>(aids.Host.Navigation.Current);
+        var sheet = Assert.IsType<SoundBoosterViewModel>(aids.Host.CurrentViewModel);
         Assert.False(sheet.IsBoosterRequested);
         sheet.ChangeStateCommand.Execute(null);
         await Until(() => sheet.IsBoosterRequested);
@@ -156,7 +156,7 @@ public sealed class RemoteControlJobTests2
         aids.Host.Container.RegisterInstance<ITinnitusModulationManager>(modulation, IfAlreadyRegistered.Replace);
 
         await aids.Resolve<BottomSheetFlow>().OpenAsync<TinnitusModulationViewModel>();
-        var sheet = Assert.IsType<TinnitusModulationViewModel>(aids.Host.Navigation.Current);
+        var sheet = Assert.IsType<TinnitusModulationViewModel>(aids.Host.CurrentViewModel);
         Assert.Equal(TinnitusModulationType.Tranquil, sheet.SelectedModulation.Type);
         sheet.ToggleModulationCommand.Execute(sheet.Modulations.Single(m => m.Type == TinnitusModulationType.Mild));
         await Until(() => sheet.SelectedModulation.Type == TinnitusModulationType.Mild);
@@ -172,7 +172,7 @@ public sealed class RemoteControlJobTests2
         using var _ = aids.Resolve<IRemoteMicTracker>().RemoteMicChangedObservable.Subscribe(s => states.Add(s.State));
 
         await aids.Resolve<IRemoteControlEntryFlow>().StartRemoteMicFlowAsync();
-        var sheet = Assert.IsType<RemoteMicrophoneViewModel>(aids.Host.Navigation.Current);
+        var sheet = Assert.IsType<RemoteMicrophoneViewModel>(aids.Host.CurrentViewModel);
         sheet.ChangeStateCommand.Execute(null);
         await Until(() => sheet.IsTurnOnRequested);
 
@@ -197,12 +197,12 @@ public sealed class RemoteControlJobTests2
         var qrText = $"BLUETOOTH:UUID:184F;BN:{name};AT:1;AD:C0A1B2C3D4E5;BI:0A0B0C;AS:2;;";
 
         await aids.Resolve<IRemoteControlEntryFlow>().StartAuracastFlowAsync();
-        var broadcasts = Assert.IsType<AuracastViewModel>(aids.Host.Navigation.Current);
+        var broadcasts = Assert.IsType<AuracastViewModel>(aids.Host.CurrentViewModel);
         Assert.Equal(1, auracast.ScanStarts);
         broadcasts.ScanQrCodeCommand.Execute(null);
-        var scanner = Assert.IsType<AuracastQrScanViewModel>(aids.Host.Navigation.Current);
+        var scanner = Assert.IsType<AuracastQrScanViewModel>(aids.Host.CurrentViewModel);
         scanner.BarcodeDetectedCommand!.Execute(qrText);
-        var join = Assert.IsType<AuracastJoinViewModel>(aids.Host.Navigation.Current);
+        var join = Assert.IsType<AuracastJoinViewModel>(aids.Host.CurrentViewModel);
         join.JoinCommand.Execute(null);
         await Until(() => auracast.Joined != null);
 
@@ -249,7 +249,6 @@ public sealed class RemoteControlJobTests2
             Syrora.OneApp.Module.PairingFlow.Core.PairingFlowCoreComposition.Configure(Host.Container);
             Syrora.OneApp.Module.Troubleshooting.Core.TroubleshootingCoreComposition.Configure(Host.Container);
             Host.Container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationInfo>(new PhoneLocation());
-            Host.RegisterLifetimeAndScreenTracking();
             given?.Invoke(Host.Container);
             Host.StartServices();
             _mappings = (ConcurrentDictionary<Type, Type>)typeof(RegistratorViewExtensions)

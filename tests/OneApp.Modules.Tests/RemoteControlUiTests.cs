@@ -20,12 +20,11 @@ namespace OneApp.Modules.Tests;
 public sealed class RemoteControlUiTests
 {
     /// <summary>
-    /// Services of parts that cannot run here: the phone's remote microphone and camera (030: no iOS microphone; the
-    /// camera permission is MAUI's Android implementation). Given as absent services.
+    /// Services of parts that cannot run here: the phone's camera (the camera permission is MAUI's Android
+    /// implementation). Given as absent services.
     /// </summary>
     private static readonly Type[] NotBuildableHere =
     {
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.RemoteMicrophone.IRemoteMicrophoneManager),
         typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.AudioVideo.ICameraInfo),
     };
 
@@ -79,7 +78,7 @@ public sealed class RemoteControlUiTests
         try
         {
             await host.Resolve<IMicEqualizerFlow>().StartAsync();
-            var equaliser = Assert.IsType<MicEqualizerViewModel>(host.Navigation.Current);
+            var equaliser = Assert.IsType<MicEqualizerViewModel>(host.CurrentViewModel);
             Assert.Equal(new[] { 1d, 2d, 3d }, equaliser.Frequencies.Select(band => band.Value));
 
             // The knobs are dragged, then the chosen value is sent (a drag can stop between steps).
@@ -113,7 +112,10 @@ public sealed class RemoteControlUiTests
         Syrora.OneApp.Module.PairingFlow.Core.PairingFlowCoreComposition.Configure(host.Container);
         Syrora.OneApp.Module.Troubleshooting.Core.TroubleshootingCoreComposition.Configure(host.Container);
         host.Container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationInfo>(new PhoneLocation());
-        host.RegisterLifetimeAndScreenTracking();
+        // The phone's remote microphone as 030's Android composition registers it (its EmptyMicrophoneManager, internal to 030).
+        host.Container.Register(typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.RemoteMicrophone.IRemoteMicrophoneManager),
+            typeof(Syrora.OneApp.Lib.MobileDevice.MobileDeviceComposition).Assembly.GetType("Syrora.OneApp.Lib.MobileDevice.RemoteMicrophone.EmptyMicrophoneManager", true),
+            ifAlreadyRegistered: IfAlreadyRegistered.Replace);
         foreach (var service in NotBuildableHere)
             host.Container.RegisterInstance(service, AbsentService.Create(service), IfAlreadyRegistered.Replace);
     }

@@ -19,8 +19,10 @@ public sealed class TroubleshootingJobTests
         var aids = new HearingAidsOnThePhone(host);
         _ = new HearingInstrument.StandIn.HearingInstrumentRemoteControl(aids.Device, new Dictionary<int, (byte, string, bool, bool)> { [0] = (1, "General", false, true) },
             mainRange: (0, 20), streamingRange: (-6, 6), tinnitusRange: (-10, 0));
-        Syrora.OneApp.Lib.UI.Core.UICoreComposition.Configure(host.Container);
-        TroubleshootingCoreComposition.Configure(host.Container);
+        // The troubleshooting module as the app composes it (059 with its core 058): its pages on the app's navigation.
+        Syrora.OneApp.Module.Troubleshooting.UI.TroubleshootingComposition.Configure(host.Container);
+        // The Android page of the step, registered as 059's composition registers it on Android (RegisterPlatformDependencies).
+        Syrora.OneApp.Lib.UI.Navigation.Extensions.RegistratorViewExtensions.RegisterPage<Syrora.OneApp.Module.Troubleshooting.UI.Views.Android.PairAgainHearingAidsToDevicePage, PairAgainHearingAidsToDeviceViewModel>(host.Container);
         host.StartServices();
         await aids.PairAndActivateAsync();
         var port = host.Resolve<Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.ISessionStateTracker>().CurrentState.SelectedHearingInstruments.Left.Port;
@@ -33,12 +35,16 @@ public sealed class TroubleshootingJobTests
                 return Task.CompletedTask;
             }),
             TroubleshootingSolution.PairAgainYourHearingAids_Android));
-        await Run(Assert.IsType<PairAgainHearingAidsToDeviceViewModel>(host.Navigation.Current).UnpairCommand);
-        await Run(Assert.IsType<PairAgainHearingAidsToDeviceBottomSheetViewModel>(host.Navigation.Current).PairAgain);
+        await Run(Assert.IsType<PairAgainHearingAidsToDeviceViewModel>(host.CurrentViewModel).UnpairCommand);
+        await Run(Assert.IsType<PairAgainHearingAidsToDeviceBottomSheetViewModel>(host.CurrentViewModel).PairAgain);
 
         Assert.True(pairingStarted);
-        Assert.Null(host.Navigation.Current);
+        Assert.Null(host.CurrentViewModel);
         Assert.Contains(port, aids.Phone.UnpairedDevices);
+        // The page mappings are process-wide: the troubleshooting composition test counts the module's own.
+        ((System.Collections.Concurrent.ConcurrentDictionary<Type, Type>)typeof(Syrora.OneApp.Lib.UI.Navigation.Extensions.RegistratorViewExtensions)
+            .GetField("ViewViewModelMappings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.GetValue(null)!)
+            .TryRemove(typeof(PairAgainHearingAidsToDeviceViewModel), out _);
     }
 
     private static Task Run(ICommand command) =>

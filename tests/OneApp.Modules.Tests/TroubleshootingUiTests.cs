@@ -33,16 +33,16 @@ public sealed class TroubleshootingUiTests
                 return Task.CompletedTask;
             }),
             TroubleshootingSolution.Root));
-        await Run(Assert.IsType<RootTroubleshootingViewModel>(host.Navigation.Current).GeneralConnectivityCommand);
-        var issue = Assert.IsType<TroubleshootingSolutionsGroupViewModel>(host.Navigation.Current);
+        await Run(Assert.IsType<RootTroubleshootingViewModel>(host.CurrentViewModel).GeneralConnectivityCommand);
+        var issue = Assert.IsType<TroubleshootingSolutionsGroupViewModel>(host.CurrentViewModel);
         Assert.Equal(TroubleshootingSolutionsGroup.GeneralConnectivityIssues, issue.IssueDescription);
         Assert.Equal(TroubleshootingSolution.RestartYourHearingAids, issue.MostLikelySolution!.Solution);
         Assert.Contains(issue.Solutions!.OtherSolutions, s => s.Solution == TroubleshootingSolution.PairAgainYourHearingAids_Android);
         await Run(issue.MostLikelySolution.Command);
-        await Run(Assert.IsType<RestartHearingAidsViewModel>(host.Navigation.Current).RestartedCommand);
+        await Run(Assert.IsType<RestartHearingAidsViewModel>(host.CurrentViewModel).RestartedCommand);
 
         Assert.True(restarted);
-        Assert.Null(host.Navigation.Current);
+        Assert.Null(host.CurrentViewModel);
     }
 
     [Fact]
@@ -58,13 +58,13 @@ public sealed class TroubleshootingUiTests
                 return Task.CompletedTask;
             }),
             TroubleshootingSolution.Root));
-        await Run(Assert.IsType<RootTroubleshootingViewModel>(host.Navigation.Current).TvSoundsOffOnCommand);
-        await Run(Assert.IsType<TroubleshootingSolutionsGroupViewModel>(host.Navigation.Current).GoBackCommand);
+        await Run(Assert.IsType<RootTroubleshootingViewModel>(host.CurrentViewModel).TvSoundsOffOnCommand);
+        await Run(Assert.IsType<TroubleshootingSolutionsGroupViewModel>(host.CurrentViewModel).GoBackCommand);
 
         Assert.False(endedWithoutAction);
-        await Run(Assert.IsType<RootTroubleshootingViewModel>(host.Navigation.Current).GoBackCommand);
+        await Run(Assert.IsType<RootTroubleshootingViewModel>(host.CurrentViewModel).GoBackCommand);
         Assert.True(endedWithoutAction);
-        Assert.Null(host.Navigation.Current);
+        Assert.Null(host.CurrentViewModel);
     }
 
     [Fact]
@@ -107,8 +107,7 @@ public sealed class TroubleshootingUiTests
     {
         var host = new AppHost();
         _ = new HearingAidsOnThePhone(host);
-        Syrora.OneApp.Lib.UI.Core.UICoreComposition.Configure(host.Container);
-        TroubleshootingCoreComposition.Configure(host.Container);
+        TroubleshootingComposition.Configure(host.Container);
         return host;
     }
 

@@ -18,31 +18,21 @@ namespace OneApp.Modules.Tests;
 
 public sealed class WatchIntegrationJobTests
 {
-    /// <summary>
-    /// The phone's remote microphone the handlers and trackers take (030 registers it on Android only): an absent service.
-    /// </summary>
-    private static readonly Type[] NotBuildableHere =
-    {
-        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.RemoteMicrophone.IRemoteMicrophoneManager),
-    };
+    private static AppHost Host() => Host(out _);
 
-    /// <summary>
-    /// The volume and mute intent handlers the dispatcher takes: no part implements them yet.
-    /// </summary>
-    private static readonly Type[] NotWrittenYet =
-    {
-        typeof(IWatchIntentHandler<ChangeVolumeRequest>),
-        typeof(IWatchIntentHandler<ChangeMuteRequest>),
-    };
-
-    private static AppHost Host()
+    private static AppHost Host(out HearingAidsOnThePhone phone)
     {
         var host = new AppHost();
-        // The HAL wrapper (026) over the instrument stand-in gives the remote control services.
-        _ = new HearingAidsOnThePhone(host);
+        // The HAL wrapper (026) over the instrument stand-in gives the remote control services; the remote control's
+        // core (053, as the app's remote control composition adds it) tracks which volume the phone controls.
+        phone = new HearingAidsOnThePhone(host);
+        Syrora.OneApp.Module.RemoteControl.Core.RemoteControlCoreComposition.Configure(host.Container);
         WatchIntegrationComposition.Configure(host.Container);
-        foreach (var service in NotBuildableHere.Concat(NotWrittenYet))
-            host.Container.RegisterInstance(service, AbsentService.Create(service), IfAlreadyRegistered.Replace);
+        // The phone's remote microphone the handlers and trackers take, as 030's Android composition registers it (its
+        // EmptyMicrophoneManager, internal to 030).
+        host.Container.Register(typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.RemoteMicrophone.IRemoteMicrophoneManager),
+            typeof(Syrora.OneApp.Lib.MobileDevice.MobileDeviceComposition).Assembly.GetType("Syrora.OneApp.Lib.MobileDevice.RemoteMicrophone.EmptyMicrophoneManager", true),
+            ifAlreadyRegistered: IfAlreadyRegistered.Replace);
         return host;
     }
 
@@ -80,5 +70,25 @@ public sealed class WatchIntegrationJobTests
 
         var refreshedAt = Assert.Single(refreshes);
         Assert.InRange(refreshedAt, before, host.Resolve<IDateTimeProvider>().GetCurrent());
+    }
+
+    [Fact]
+    public async Task VolumeAndMuteFromTheWatchReachTheHearingAid()
+    {
+        using var host = Host(out var phone);
+        var aid = new HearingInstrument.StandIn.HearingInstrumentRemoteControl(phone.Device,
+            new Dictionary<int, (byte, string, bool, bool)> { [0] = (1, "General", false, true) }, mainRange: (0, 20), streamingRange: (-6, 6), tinnitusRange: (-10, 0));
+        host.StartServices();
+        await phone.PairAndActivateAsync();
+        var volume = host.Resolve<Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume.IVolumeManager>();
+        for (var wait = 0; wait < 250 && volume.CurrentMain?.Left?.Maximum != 20; wait++)
+            await Task.Delay(20);
+        var dispatcher = host.Resolve<IWatchIntentDispatcher>();
+
+        // The watch sets its surroundings volume (both sides), then mutes it.
+        await dispatcher.DispatchIntent((int)IntentType.ChangeVolume, "{\"timestamp\":1765670000000,\"programId\":\"0\",\"volumeSource\":0,\"side\":2,\"newValue\":9}");
+        Assert.Equal((9, false), aid.Main);
+        await dispatcher.DispatchIntent((int)IntentType.ChangeMute, "{\"timestamp\":1765670001000,\"programId\":\"0\",\"volumeSource\":0,\"side\":2,\"newValue\":true}");
+        Assert.Equal((9, true), aid.Main);
     }
 }

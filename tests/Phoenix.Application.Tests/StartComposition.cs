@@ -26,11 +26,14 @@ public static class StartComposition
 
     private static readonly Type[] Outside =
     {
-        // The user interface's (172/174: string resources, confirmation dialogs, office integration).
-        typeof(ILocalizationTextProvider),
+        // The confirmation dialogs (172 AudiogramConfirmationService, 180 InsituConfirmationService): both ask 172's
+        // ConfirmationService (with 172's ConfirmationController in the net10.0-windows build), which builds WPF commands and
+        // confirmation view models and falls back to WPF's message box.
         typeof(IAudiogramConfirmationService),
-        typeof(IOfficeEventHandler),
         typeof(IInsituConfirmationService),
+        // The office integration (179 OfficeIntegrationModule over 174's OfficeIntegrationModuleBase, net10.0-windows: it
+        // registers WPF confirmation views and tells dialogs by WPF's PhoenixDialogBase).
+        typeof(IOfficeEventHandler),
         // 174's selection support (the selected instruments as the shell shows them; its texts come from 172's WPF markup
         // extension PhoenixStringExtension, so it is built on net10.0-windows only).
         typeof(Galmeria.Phoenix.CommonUI.Support.ISelectionSupport),
@@ -55,8 +58,11 @@ public static class StartComposition
         // The CommonUI component's sorting configuration (174's sorting service, which the preferences' factory defaults read):
         // no sorting configured.
         model.PackageDocuments.Add(("PlatformConfiguration", "ComponentConfiguration.CommonUI.SortingServiceConfiguration", new XElement("SortingServiceConfiguration")));
+        // The FSVM: remote assistance is available; the fitting rationales the fitter may choose (the preference manager, 246, lists them).
         model.PackageDocuments.Add(("FSVM", "FSVM.Genie", new XElement("FSVM", new XElement("Variation", new XAttribute("Id", "RemoteAssistance"),
-            new XAttribute("MultiSelection", "false"), new XElement("Variants", new XElement("Variant", new XAttribute("Id", "Available")))))));
+            new XAttribute("MultiSelection", "false"), new XElement("Variants", new XElement("Variant", new XAttribute("Id", "Available")))),
+            new XElement("Variation", new XAttribute("Id", "FittingRationale"), new XAttribute("MultiSelection", "true"),
+                new XElement("Variants", new XElement("Variant", new XAttribute("Id", "NALNL2")))))));
         return model.Compose();
     });
 

@@ -11,6 +11,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Phoenix.Managers.Tests;
 
+[Collection("Capability service")]
 public class CoreDumpLoggingTests
 {
     /// <summary>

@@ -4,6 +4,7 @@ using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
+using Galmeria.Phoenix.CommonUI.Support.ConnectDetect;
 using Microsoft.Extensions.DependencyInjection;
 using Phoenix.FineTuning.Tests;
 
@@ -13,11 +14,16 @@ public class DetectConnectTests
 {
     internal const string SessionId = "fitting-detect";
 
-    /// <summary>The application layer's parts the office reports to: its business-tier facade (the office callback) and core.</summary>
+    /// <summary>
+    /// The application layer's parts the business logic reports to: its business-tier facade (the office callback) and core; the
+    /// common UI and its support (the connect flow's decision collectors), whose exports the brand's composition (177) registers.
+    /// </summary>
     internal static readonly string[] Application =
     {
         "Galmeria.Phoenix.Application.BusinessTierFacade",
         "Galmeria.Phoenix.Application.ApplicationCore",
+        "Phoenix.Application.CommonUI",
+        "Phoenix.Application.CommonUI.Support",
     };
 
     [Fact]
@@ -123,16 +129,21 @@ public class DetectConnectTests
     }
 
     /// <summary>
-    /// The user of the connect flow (the UI's decision collector): keeps the instrument's settings on both sides,
-    /// keeps the binaural conflicts as they are. The program's collector (174 ConnectFlowDecisionsCollector, asking 179's
-    /// connection module and binaural-conflict dialogs) is WPF user interface, not built here.
+    /// The user at the connect flow's dialogs: keeps the instrument's settings on both sides, keeps the binaural conflicts as
+    /// they are. Stands for 179's ConnectionModule (the detect/connect window, ISettingsDecisionCollector and
+    /// ICanNotifyConnectionFlow) and IncompatibleSettingsModule (the binaural-conflict dialogs), which 174's
+    /// ConnectFlowDecisionsCollector asks; both are WPF modules of the net10.0-windows part 179, not built here.
     /// </summary>
-    private sealed class User : IConnectFlowDecisionMaker, IConnectionFlowWatcher
+    private sealed class User : ISettingsDecisionCollector, ICanNotifyConnectionFlow, IBinauralSettingsDecisionCollector
     {
-        public Task<BinauralConflictDecision[]> GetBinauralConflictsDecisions(string fittingSessionId, Syrora.AudiologyService.BinauralSettingsType[] conflicts) =>
+        public Task<BinauralConflictDecision[]> Collect(string fittingSessionId, Syrora.AudiologyService.BinauralSettingsType[] conflicts) =>
             Task.FromResult(conflicts.Select(c => new BinauralConflictDecision { Conflict = c }).ToArray());
 
-        public Task<ConflictDecision> GetConflictDecision(string fittingSessionId, ConnectionConflicts conflicts)
+        public void UserDecisionProvided(BinauralConflictDecision[] result)
+        {
+        }
+
+        public Task<ConflictDecision> Collect(string fittingSessionId, ConnectionConflicts conflicts)
         {
             var decision = new ConflictDecision();
             foreach (var side in new[] { StrictSide.Left, StrictSide.Right })
@@ -162,32 +173,37 @@ public class DetectConnectTests
         {
             new Galmeria.Phoenix.Common.Composition.Windows.ContainerConfiguration().Configure(services);
             services.AddSingleton<IEnumerable<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>>(Array.Empty<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>());
-            // Open generic exports (211's LoggingSupport<T>) are registered as open generics, as the program's container resolves them.
-            services.AddSingleton(typeof(ILoggingSupport<>), typeof(Utils).Assembly.GetType("Galmeria.Phoenix.BusinessLogic.DetectConnectManager.LoggingSupport`1")!);
             // The fitting software's configuration (285) over the device layer's configuration database, which also holds
             // the product models (MpConfig's services, 097).
             new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
             // The instruments the fitting software fits, as its start's container build (176) registers them.
             services.AddSingleton<Syrora.MpHal.HIConnectionManager.IInstrumentFilterProvider>(new Galmeria.Phoenix.Application.Bootstrapper.AllInstrumentFilterProvider());
             // The connect flow's usage-logging correlation id: its only implementation is the WPF user interface's usage-logging
-            // module (174 UsageLoggingModuleBase, subclassed in 179), which is not built here.
+            // module (179 UsageLoggingGenieModule, part 179 is net10.0-windows only, over 174's UsageLoggingModuleBase, which
+            // names a namespace no part holds, Office.Error), not built here. The connect flow only constructs it (211's
+            // AssignCorrelationIdAsync, its one caller, is called by nothing).
             services.AddSingleton(WpfOnly<global::Galmeria.Phoenix.BusinessLogic.DetectConnectManager.IKnowCorrelationId>.Create());
-            // The application's event aggregator (168) publishes on Prism's, as the start's bootstrapper (176) registers it.
-            services.AddSingleton<Prism.Events.IEventAggregator>(new Prism.Events.EventAggregator());
             // The serial programming medium as the detect manager names it.
             services.AddSingleton<Syrora.MpHal.MediumService.IMediumDetection>(new HearingInstrument.StandIn.WiredMediumDetection("Serial", "name=Serial;serialNo=0;"));
-            // The user deciding the connect flow's conflicts, under the names the connect manager asks for (after a firmware
-            // upgrade it asks the "ConnectToSelectedFlowCollector", which no part of the tree exports either).
+            // The user at the connect flow's dialogs, which 174's decision collectors ("StandardConnectFlowCollector",
+            // "ConnectToSelectedFlowCollector", registered from their [Export]s) ask.
             var user = new User();
-            services.AddKeyedSingleton<IConnectFlowDecisionMaker>("StandardConnectFlowCollector", user);
-            services.AddKeyedSingleton<IConnectFlowDecisionMaker>("ConnectToSelectedFlowCollector", user);
-            services.AddKeyedSingleton<IConnectionFlowWatcher>("StandardConnectFlowCollector", user);
+            services.AddSingleton<ISettingsDecisionCollector>(user);
+            services.AddSingleton<ICanNotifyConnectionFlow>(user);
+            services.AddSingleton<IBinauralSettingsDecisionCollector>(user);
             moreServices?.Invoke(services);
         }, model =>
         {
             // The fitting software's container: the business logic as the program's business-logic composition (565) loads
             // it, with the application layer's parts the business logic reports to (their exports registered by 565 too).
-            model.Container = services => FineTuning.Tests.Composition.FittingSoftwareContainer(services, new RecordingEventBroker(), Application.Select(System.Reflection.Assembly.Load).ToArray());
+            // The start's bootstrapper registrations (176: Prism's event aggregator the application's (168) publishes on, the
+            // view-model resolver of the UI modules' support) complete it.
+            model.Container = services =>
+            {
+                var container = FineTuning.Tests.Composition.FittingSoftwareContainer(services, new RecordingEventBroker(), Application.Select(System.Reflection.Assembly.Load).ToArray());
+                new Galmeria.Phoenix.Application.Bootstrapper.Composition.ContainerConfiguration().Configure((DryIoc.IRegistrator)container);
+                return container;
+            };
             global::Phoenix.BusinessLogic.Tests.ProductModels.Describe(model, constants ?? new Dictionary<string, object>(), variants ?? new Dictionary<string, string[]>(), new Dictionary<(string, string), System.Xml.Linq.XElement>
             {
                 // The personalization engine's default questionnaire answers (the client has no questionnaires).

@@ -10,11 +10,11 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.Application.RemoteAssistance.ConnectionStatus;
 using Galmeria.Phoenix.Application.RemoteAssistance.FittingSessionId;
-using Galmeria.Phoenix.Application.RemoteAssistance.InstallationId;
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController.States;
 using Galmeria.Phoenix.Application.RemoteAssistance.Toggle;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
+using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Shell;
 using Galmeria.Phoenix.Configuration.ComponentConfiguration;
@@ -35,19 +35,6 @@ namespace Phoenix.RemoteAssistance.Tests;
 [Collection("Start")]
 public class RemoteFittingSessionFlowTests
 {
-    /// <summary>
-    /// 181's installation id: kept in the fitter's (User) preference storage, which only the WPF program's genie views (179's
-    /// HCPPreferenceStorage) hold: no installation id stored.
-    /// </summary>
-    public class ApplicationSide : DispatchProxy
-    {
-        protected override object Invoke(MethodInfo targetMethod, object[] args) => targetMethod.Name switch
-        {
-            "GetInstallationId" => Guid.Empty,
-            _ => throw new InvalidOperationException(targetMethod.Name + " is not connected")
-        };
-    }
-
     /// <summary>The fitting session open in the program during the session run.</summary>
     private static string FittingSessionId;
 
@@ -126,6 +113,7 @@ public class RemoteFittingSessionFlowTests
         configuration.Save(ConfigurationSaveMode.Modified);
         ConfigurationManager.RefreshSection("appSettings");
         var container = StartComposition.Compose();
+        var databasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
         using var ccs = Serve(container.Resolve<ICcsConfigurationProvider>().GetCcsEnvironmentConfiguration().Element("Url")!.Value);
         using var signIn = new SignInService(IPAddress.Loopback, User, Password, "['HCP']");
         signIn.Start();
@@ -153,7 +141,6 @@ public class RemoteFittingSessionFlowTests
             container.RegisterInstance(typeof(IRemoteAssistanceCloudConfiguration), cloudSession, IfAlreadyRegistered.Replace);
             // The fitter's credentials, typed in (the sign-in window needs Windows): the identity client's non-interactive sign-in.
             container.Resolve<Galmeria.RemoteAssistance.IdentityClient.Identity.IB2CIdentityProviderFactory>().ConfigureNonInteractive(User, Password);
-            container.RegisterInstance(typeof(IRemoteAssistanceInstallationIdProvider), DispatchProxy.Create<IRemoteAssistanceInstallationIdProvider, ApplicationSide>(), IfAlreadyRegistered.Replace);
             var modules = container.Resolve<IEnumerable<IPhoenixModule>>().ToList();
             modules.OfType<BusinessTierFacadeModule>().Single().Initialize();
             FittingSessionId = Guid.NewGuid().ToString();
@@ -161,11 +148,21 @@ public class RemoteFittingSessionFlowTests
             using (transaction)
             {
                 transaction.Session.ClientData = new Galmeria.Phoenix.BusinessLogic.ClientData();
+                // The fitter's preferences the session holds (the fitter's preference storage, 179, keeps the installation id there).
+                transaction.Session.HcpPreferences = new Galmeria.Phoenix.BusinessLogic.HcpPreferenceData { AdultDefaultRationale = "FSVM.FittingRationale.NALNL2" };
                 transaction.Commit();
             }
+            // As the start's office setup: the standalone database prepared and the office connected to it (the fitter's preferences
+            // are saved to its active user).
+            var officeConfiguration = new OfficeConfiguration(Guid.NewGuid().ToString(), 1, "Fitter");
+            var office = container.Resolve<IOfficeSystemManager>().Connect(new OfficeConnectionParameters
+            {
+                ApplicationGuid = officeConfiguration.ApplicationGuid, UserName = officeConfiguration.UserName, ModuleId = officeConfiguration.ModuleId,
+                Provider = OfficeId.StandAlone, ConnectionString = container.Resolve<IDbInitialization>().InitializeStandaloneDatabase(
+                    new StandaloneDatabaseConfiguration(databasePath, new MigrationOptions(true, Path.GetTempPath())), officeConfiguration),
+            });
             // The program opens the fitting session: the fitting context the fitting support (174) reads the session from.
-            container.Resolve<IFittingContextController>().SetNewContext(new FittingContext(
-                new Galmeria.Phoenix.BusinessLogic.Office.OfficeConnectionKey { ConnectionData = "standalone", ModuleId = 1 }, null, FittingSessionId));
+            container.Resolve<IFittingContextController>().SetNewContext(new FittingContext(office, null, FittingSessionId));
             var events = container.Resolve<IEventAggregator>();
             var ui = container.Resolve<IProvideUiSynchronizationContext>();
             modules.OfType<RemoteAssistanceFittingSessionIdModule>().Single().Initialize();
@@ -234,6 +231,7 @@ public class RemoteFittingSessionFlowTests
         finally
         {
             ServiceLocator.SetLocatorProvider(null);
+            File.Delete(databasePath);
         }
     }
 

@@ -9,8 +9,9 @@ namespace Phoenix.RemoteAssistance.Tests;
 
 /// <summary>
 /// Stand-in for the firmware update service (a server that can't be had here), on loopback: answers the data engine's
-/// POST {base}/{request} with the one package it holds for any device (its info, its zip: a firmware zip with the package
-/// files inside), registers started/ended/failed updates under an update id.
+/// POST {base}/{request} with the one package it holds for any device (its info, its zip: for a hearing instrument, product
+/// category "HI", the package files themselves; for an accessory a firmware zip with the package files inside), registers
+/// started/ended/failed updates under an update id.
 /// </summary>
 internal sealed class UpgradeServer : IDisposable
 {
@@ -52,7 +53,7 @@ internal sealed class UpgradeServer : IDisposable
             object answer = request switch
             {
                 "packageinfo" => new { UpdatePackageUid = packageId, FinalImageVersion = version },
-                "package" => new { UpdatePackageIdentificationData = new { UpdatePackageUid = packageId, FinalImageVersion = version, ReleaseNote = "Fixes" }, ZipData = Zip() },
+                "package" => new { UpdatePackageIdentificationData = new { UpdatePackageUid = packageId, FinalImageVersion = version, ReleaseNote = "Fixes" }, ZipData = Zip((string)query["ProductCategory"] == "HI") },
                 "updatestarted" or "updateended" or "updatefailed" => "update-1",
                 _ => null,
             };
@@ -72,7 +73,7 @@ internal sealed class UpgradeServer : IDisposable
         }
     }
 
-    private byte[] Zip()
+    private byte[] Zip(bool filesOnly)
     {
         var inner = new MemoryStream();
         using (var firmware = new ZipArchive(inner, ZipArchiveMode.Create, true))
@@ -82,6 +83,11 @@ internal sealed class UpgradeServer : IDisposable
                 using var stream = firmware.CreateEntry(name).Open();
                 stream.Write(content, 0, content.Length);
             }
+        }
+
+        if (filesOnly)
+        {
+            return inner.ToArray();
         }
 
         var outer = new MemoryStream();

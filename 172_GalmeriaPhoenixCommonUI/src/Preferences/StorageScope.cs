@@ -30,5 +30,6 @@ public enum StorageScope
     Device,
     MachineUser,
     MachineAndRole,
-    MachineAndUser
+    // h11k: the fitter's (HCP) preference storage (174 HCPPreferenceStorageBase) reports this scope; the providers store under HCP / User
+    MachineAndUser = HCP
 }

@@ -8,12 +8,12 @@ using Galmeria.Phoenix.BusinessLogic.ClientManager;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 using Galmeria.Phoenix.CommonUI.Support.AutoFit;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support.UsageLogging;
-using Galmeria.Phoenix.FittingAssistantSupport;
-using Galmeria.Phoenix.Navigation;
+// using Galmeria.Phoenix.FittingAssistantSupport;
+// using Galmeria.Phoenix.Navigation;
 
 namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
 {

@@ -26,7 +26,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.ConnectDetect
             this.performanceEventLogging = performanceEventLogging;
         }
 
-        public async Task<BinauralConflictDecision[]> GetBinauralConflictsDecisions(string fittingSessionId, Galmeria.Phoenix.BusinessLogic.BinauralSettingsType[] conflicts)
+        public async Task<BinauralConflictDecision[]> GetBinauralConflictsDecisions(string fittingSessionId, Syrora.AudiologyService.BinauralSettingsType[] conflicts)
         {
             // Disposing the logger at the end of the using block logs the end event, so the
             // awaited collection is measured between start and end.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Galmeria.Phoenix.BusinessLogic;
+using Syrora.AudiologyService; // BinauralSettingsType
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.Composition;
 
@@ -98,5 +99,13 @@ public sealed partial class ConnectToSelectedConflictDecisionMaker : IConnectFlo
         }
 
         return SettingSelection.OverWrite;
+    }
+
+    /// <summary>
+    /// A conflict outside the allowed ones is forbidden in this flow.
+    /// </summary>
+    private bool IsAnyConflictForbidden(IReadOnlyCollection<ConnectConflictType> conflicts)
+    {
+        return conflicts.Any(conflict => !allowedConflicts.Contains(conflict));
     }
 }

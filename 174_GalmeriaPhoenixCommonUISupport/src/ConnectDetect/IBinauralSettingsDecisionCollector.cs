@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using Galmeria.Phoenix.BusinessLogic;
+using Syrora.AudiologyService; // BinauralSettingsType
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 
 

@@ -379,7 +379,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
             // The wizard is opened only after the temporary sessions that store the previous
             // selection have been updated for this change.
             transferSettingsSourceSession.Value.UpdateTemporarySessionsStoringPreviousSelectionForDemoFlex();
-            viewController.Value.ActivateView(DemoFlexWizardViewName, parameter: pricePoint);
+            viewController.Value.ActivateView(DemoFlexWizardViewName, applicationState: null, state: pricePoint);
         }
         
         private void RefreshSelectedPricePoint()

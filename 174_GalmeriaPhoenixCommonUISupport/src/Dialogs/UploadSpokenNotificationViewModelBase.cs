@@ -243,7 +243,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Dialogs
         {
             // Close reports success only when the last state was Success, and it is blocked while
             // an upload is running.
-            CloseCommand = new UICommand(() => ExecuteClose(CurrentState == UpdateState.Success), canCommandExecuteFunc: () => !IsUpdateInProgress)
+            CloseCommand = new UICommand(() => ExecuteClose(CurrentState == UpdateState.Success), canExecute: () => !IsUpdateInProgress)
             {
                 Id = "Close",
                 LabelKey = "String.Common.Command.Close.Label",

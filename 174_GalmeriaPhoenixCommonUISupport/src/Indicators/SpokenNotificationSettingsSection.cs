@@ -7,7 +7,7 @@ using Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
-using Galmeria.Phoenix.Facade.ConfigurationFacade;
+// using Galmeria.Phoenix.Facade.ConfigurationFacade;
 
 namespace Galmeria.Phoenix.CommonUI.Support.Indicators
 {

@@ -17,10 +17,10 @@ using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Core;
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.CommonUI.Support.AudiogramSupport;
-using Galmeria.Phoenix.CommonUI.Support.DetectConnect;
+// using Galmeria.Phoenix.CommonUI.Support.DetectConnect; (h12n: no part holds this namespace)
 using Galmeria.Phoenix.CommonUI.Support.Fitting.UsageLogging.Events;
 using Galmeria.Phoenix.CommonUI.Support.Fitting;
-using Galmeria.Phoenix.CommonUI.Support.TransferSettings.Providers;
+// using Galmeria.Phoenix.CommonUI.Support.TransferSettings.Providers; (h12n: no part holds this namespace)
 using Galmeria.Phoenix.CommonUI.Support.TransferSettings.UsageLogging;
 using Galmeria.Phoenix.CommonUI.Support.UsageLogging.Events;
 using Galmeria.Phoenix.UsageLogging;
@@ -29,12 +29,19 @@ using ReprescribeSettingsSelectedOption = Galmeria.Phoenix.CommonUI.Support.Usag
 using SessionEvents = Galmeria.Phoenix.CommonUI.Support.UsageLogging.Events;
 using Galmeria.Phoenix.BusinessLogic.AcousticsManager;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsManager;
-using Galmeria.Phoenix.CommonUI.Support.AudiologicalCareType;
+// using Galmeria.Phoenix.CommonUI.Support.AudiologicalCareType; (h12n: no part holds this namespace)
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
-using Galmeria.Phoenix.CommonUI.Support.UsageLogging.ToneAbortedLogger;
+// using Galmeria.Phoenix.CommonUI.Support.UsageLogging.ToneAbortedLogger; (h12n: no part holds this namespace)
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade;
-using Galmeria.Phoenix.Config.Contracts.Instrument;
+// using Galmeria.Phoenix.Config.Contracts.Instrument; (h12n: no part holds this namespace)
 using Galmeria.Phoenix.CommonUI.Support.UsageLogging;
+using AudiogramSet = Galmeria.Phoenix.CommonUI.Support.AudiogramSupport.AudiogramSet;
+using PreferenceChangedEvent = Galmeria.Phoenix.CommonUI.Preferences.PreferenceChangedEvent;
+using DetectionCompletedEvent = Galmeria.Phoenix.UsageLogging.DetectionCompletedEvent;
+using SmartSpeakerModuleChangedEvent = Galmeria.Phoenix.UsageLogging.SmartSpeakerModuleChangedEvent;
+using OfficeErrorRetrySuccessfulEvent = Galmeria.Phoenix.UsageLogging.OfficeErrorRetrySuccessfulEvent;
+using OfficeErrorOccuredEvent = Galmeria.Phoenix.UsageLogging.OfficeErrorOccuredEvent;
+using BcInclusionChangedEvent = Galmeria.Phoenix.CommonUI.Support.UsageLogging.Events.BcInclusionChangedEvent;
 
 namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging
 {
@@ -451,8 +458,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging
         {
             var productModels = new Sideable<string>
             {
-                Left = leftSelectInstrument.InstrumentId.ProductModel(),
-                Right = rightSelectInstrument.InstrumentId.ProductModel()
+                Left = Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions.ProductModel(leftSelectInstrument.InstrumentId),
+                Right = Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions.ProductModel(rightSelectInstrument.InstrumentId)
             };
 
             var isDemoFlexes = new Sideable<bool>
@@ -593,7 +600,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging
 
             bool isConnectedSide = connectedSides.Contains(side);
             var instrumentFamily = instrumentKey.Family.Name;
-            var instrumentStyle = instrumentKey.InstrumentId.Style();
+            var instrumentStyle = Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions.Style(instrumentKey.InstrumentId);
             var autophoneSettingTrimmer =
                 AuxDetectionTrimmerHelper.TryGetSideTrimmer(trimmers, side, "AutoPhoneProgram");
             var autophoneEnabled = false;
@@ -621,7 +628,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging
             bool volumeControl = false;
             // Instruments without a volume control are always reported as false, whatever any
             // trimmer holds.
-            if (instrumentKey.HasVolumeControl())
+            if (InstrumentFeatures.HasVolumeControl(instrumentKey))
             {
                 Trimmer trimmer = PushButtonTrimmerHelper.TryGetSideTrimmer(trimmers, side, "VolumeControlOnOff", null);
                 volumeControl = trimmer != null &&
@@ -641,15 +648,15 @@ namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging
             return new SessionEvents.InstrumentSettings(
                 acoustics: CreateAcoustics(side),
                 audiograms: audiograms,
-                foundInConnection: isConnectedSide,
+                connected: isConnectedSide,
                 family: instrumentFamily,
                 style: instrumentStyle,
-                autophoneEnabled: autophoneEnabled,
-                autophoneAssigned: autophoneAssigned,
+                autoPhone: autophoneEnabled,
+                autophoneBaseProgram: autophoneAssigned,
                 volumeControl: volumeControl,
-                tonesStartup: tonesStartup,
-                useInSituAudiograms: useInsituAudiogramSetting,
-                isDemoFlexInstrument: instrumentKey.IsDemoFlexInstrument
+                jingle: tonesStartup,
+                usingInSituAudiogram: useInsituAudiogramSetting,
+                isDemoFlex: instrumentKey.IsDemoFlexInstrument
             );
         }
 
@@ -688,10 +695,10 @@ namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging
             return new SessionEvents.Audiograms(
                 ac: ac,
                 bc: bc,
-                ul: ul,
+                ucl: ul,
                 inSitu: inSituAudiogram,
-                clinicalSeverity: clinicalSeverity,
-                clinicalShape: clinicalShape);
+                audiogramSeverity: clinicalSeverity,
+                audiogramShape: clinicalShape);
         }
 
         /// <summary>
@@ -714,7 +721,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging
 
         private SessionEvents.Acoustics CreateAcoustics(StrictSide side)
         {
-            var acousticOptions = acousticsManager.Value.GetTaggedAcousticOptions(fittingSupport.Value.SessionId, side);
+            var acousticOptions = acousticsManager.Value.GetTaggedAcousticOptions(fittingSupport.Value.SessionId, side, AcousticOptionTag.Selected);
             var frequencyLowering = GetAcousticValue(acousticOptions, AcousticType.FrequencyLowering);
             var noiseReduction = GetAcousticValue(acousticOptions, AcousticType.NoiseReduction);
             var immittanceEar = GetAcousticValue(acousticOptions, AcousticType.TympanicMembraneType);
@@ -760,7 +767,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging
                     // handle null.
                     var name = GetProgramName(p.ProgramValue, p.RationaleValue, null);
 
-                    var programSlot = i.ToProgramSlot();
+                    var programSlot = ProgramManagerHelper.ToProgramSlot(i);
 
                     var noiseManagement = GetNoiseManagementValue(trimmers, programSlot, side);
 
@@ -773,11 +780,11 @@ namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging
                     var nrTransition = GetTrimmerValue(nrTransitionTrimmer);
 
                     return new SessionEvents.Program(
-                           position: programSlot.ToString(),
+                           slot: programSlot.ToString(),
                            name: name,
-                           noiseManagement: noiseManagement,
-                           beamformingMode: beamformingMode,
-                           nrTransition: nrTransition
+                           noiseReduction: noiseManagement,
+                           directionality: beamformingMode,
+                           openSoundTrasitionState: nrTransition
                            );
                 })
                 .ToList();

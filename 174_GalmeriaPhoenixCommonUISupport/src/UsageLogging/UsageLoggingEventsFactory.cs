@@ -6,10 +6,12 @@ using Galmeria.Phoenix.BusinessLogic.TransferSettingsManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.CommonUI.Support.TransferSettings.UsageLogging;
 using Galmeria.Phoenix.CommonUI.Support.UsageLogging.Events;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 using Galmeria.Phoenix.UsageLogging;
 using System;
 using Galmeria.Phoenix.BusinessLogic;
+using DeviceType = Galmeria.Phoenix.BusinessLogic.DetectConnectManager.DeviceType;
+using PreferenceChangedEvent = Galmeria.Phoenix.CommonUI.Preferences.PreferenceChangedEvent;
 
 namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging;
 

@@ -21,8 +21,12 @@ using Galmeria.Phoenix.CommonUI.Support.AudiogramSupport;
 using Galmeria.Phoenix.CommonUI.Support.Fitting.UsageLogging;
 using Galmeria.Phoenix.UsageLogging;
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade;
-using Galmeria.Phoenix.BusinessLogic.Office.Error;
+// using Galmeria.Phoenix.BusinessLogic.Office.Error; (h12n: no part holds this namespace)
 using Microsoft.Extensions.Logging;
+using PreferenceChangedEvent = Galmeria.Phoenix.CommonUI.Preferences.PreferenceChangedEvent;
+using DetectionCompletedEvent = Galmeria.Phoenix.Application.BusinessTierFacade.DetectionCompletedEvent;
+using SmartSpeakerModuleChangedEvent = Galmeria.Phoenix.Application.BusinessTierFacade.SmartSpeakerModuleChangedEvent;
+using DeviceType = Galmeria.Phoenix.BusinessLogic.DetectConnectManager.DeviceType;
 
 namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging
 {
@@ -351,7 +355,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging
 
             if (tinnitusNoiseTypeTrimmer != null)
             {
-                var trimmers = trimmerManager.Value.GetTrimmers(eventData.FittingSessionId, tinnitusNoiseTypeTrimmer);
+                var trimmers = trimmerManager.Value.GetTrimmers(eventData.FittingSessionId, new[] { tinnitusNoiseTypeTrimmer });
                 foreach(var trimmer in trimmers)
                 {
                     var e = eventsFactory.Value.CreateTinnitusSoundPlayedEvent(trimmer);
@@ -491,7 +495,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging
                 market, 
                 SetUsageLoggingFilesDirectory(), 
                 GetAppConfigValue("Galmeria.DataDriven.Analytics.Config.MaxTotalFileSizeInMiB", MaxTotalFileSizeInMiB), 
-                shouldSkipUnregisteredGodzillaEvents: true, 
+                enableCompression: true, 
                 GetKnownEventList());
             
             var systemRegion = globalizationSupport.Value.GetSystemRegion();

@@ -5,7 +5,7 @@ using Galmeria.Phoenix.BusinessLogic.AcousticsManager;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.CommonUI.ButtonAccess;
+// using Galmeria.Phoenix.CommonUI.ButtonAccess;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AcousticsPanel;
 using Galmeria.Phoenix.CommonUI.Support.InSituAudiometry;

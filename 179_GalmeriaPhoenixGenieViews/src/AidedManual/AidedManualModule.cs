@@ -27,7 +27,7 @@ namespace Galmeria.Phoenix.GenieViews.AidedManual
 			if (IsFeatureEnabled(FeatureName.AutoFit_GenieNxStylingFeatures))
 			{
 				RegisterViewFactory<AidedManualView, AidedManualViewModel>(
-                viewAddress: "AidedManualView",
+                viewName: "AidedManualView",
                  regionId: "MainRegion"
 				);
 				return;
@@ -35,7 +35,7 @@ namespace Galmeria.Phoenix.GenieViews.AidedManual
 			}
 
 			RegisterViewFactory<AidedManualOldView, AidedManualViewModel>(
-               viewAddress: "AidedManualView",
+               viewName: "AidedManualView",
                 regionId: "MainRegion"
 			);
 

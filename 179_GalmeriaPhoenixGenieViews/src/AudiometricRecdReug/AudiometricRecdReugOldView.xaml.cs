@@ -1,12 +1,12 @@
 using System.Windows;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.CommonUI.Graphs;
-using Galmeria.Phoenix.Core.Utils;
-using Galmeria.Phoenix.GenieViews.AudiometricRecdReug.Presentation;
-using Galmeria.Phoenix.GenieViews.AudiometricRecdReug.ViewModel;
-using Galmeria.Phoenix.GenieViews.AudiometricRecdReug.ViewModel.GraphViewModels;
-using static Galmeria.Phoenix.ApplicationCore.Interfaces.Audiometry.Measurement.AudiometricExtendedRecruitmentContext;
-using static Galmeria.Phoenix.ApplicationCore.Interfaces.Audiometry.Measurement.RecruitmentTrialsPair;
+// h12l: no part holds this namespace, nothing here uses it: using Galmeria.Phoenix.CommonUI.Graphs;
+// h12l: no part holds this namespace, nothing here uses it: using Galmeria.Phoenix.Core.Utils;
+// h12l: no part holds this namespace, nothing here uses it: using Galmeria.Phoenix.GenieViews.AudiometricRecdReug.Presentation;
+// h12l: no part holds this namespace, nothing here uses it: using Galmeria.Phoenix.GenieViews.AudiometricRecdReug.ViewModel;
+// h12l: no part holds this namespace, nothing here uses it: using Galmeria.Phoenix.GenieViews.AudiometricRecdReug.ViewModel.GraphViewModels;
+// h12l: no part holds this namespace, nothing here uses it: using static Galmeria.Phoenix.ApplicationCore.Interfaces.Audiometry.Measurement.AudiometricExtendedRecruitmentContext;
+// h12l: no part holds this namespace, nothing here uses it: using static Galmeria.Phoenix.ApplicationCore.Interfaces.Audiometry.Measurement.RecruitmentTrialsPair;
 
 namespace Galmeria.Phoenix.GenieViews.AudiometricRecdReug
 {

@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.GenieViews.AudiometricRecdReug
 {
     using System.Collections.Generic;
-    using Galmeria.Phoenix.BusinessLogic.Platform;
+// using Galmeria.Phoenix.BusinessLogic.Platform;
     using Galmeria.Phoenix.CommonUI;
     using Galmeria.Phoenix.CommonUI.Support;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 
 namespace Galmeria.Phoenix.GenieViews.AudiometricRecdReug
 {

@@ -17,7 +17,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFit
     using Galmeria.Phoenix.CommonUI.Support.Entertainment;
     using Galmeria.Phoenix.CommonUI.Support.UsageLogging;
     using Galmeria.Phoenix.Composition;
-    using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
     using Galmeria.Phoenix.GenieViews.Dialogs.AutoFit;
     using Galmeria.Phoenix.BusinessLogic.AutoFit;
     using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;

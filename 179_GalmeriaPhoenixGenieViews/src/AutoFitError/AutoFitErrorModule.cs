@@ -49,7 +49,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitError
         private void OpenAutoFitErrorDialog(object e)
         {
             // The cast throws if the parameter is not a string or null.
-            viewController.Value.ActivateView("AutoFitErrorView", e: (string)e);
+            viewController.Value.ActivateView("AutoFitErrorView", applicationState: null, state: (string)e);
         }
     }
 }

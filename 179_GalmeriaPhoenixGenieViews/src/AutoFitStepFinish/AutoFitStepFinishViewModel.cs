@@ -9,7 +9,7 @@ using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AutoFit;
 using Galmeria.Phoenix.CommonUI.Support.FittingGraph;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 using Galmeria.Phoenix.GenieViews.AutoFit;
 using Galmeria.Phoenix.GenieViews.FittingGraph;
 using Galmeria.Phoenix.GenieViews.PrintFunctionsConfiguration;

@@ -17,7 +17,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitStepUnaided
     using Galmeria.Phoenix.Composition;
     using Galmeria.Phoenix.Configuration;
     using Galmeria.Phoenix.Configuration.FeatureToggles;
-    using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
     using Galmeria.Phoenix.GenieViews.AutoFit;
     using Galmeria.Phoenix.GenieViews.Dialogs.AutoFit;
     using Galmeria.Phoenix.GenieViews.Dialogs.AutoFit.ProbeGuide;

@@ -4,7 +4,7 @@ using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Composition;
-using Syrora.MpConfig.Contracts.Internal;
+// using Syrora.MpConfig.Contracts.Internal;
 
 namespace Galmeria.Phoenix.GenieViews.BasicFittingControls;
 

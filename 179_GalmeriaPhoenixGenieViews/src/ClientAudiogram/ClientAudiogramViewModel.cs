@@ -243,16 +243,16 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
             base.AddCommands();
 
             CreateNewAudiogramCommand = new UICommand(
-                executeAction: ExecuteCreateNewAudiogram,
+                execute: ExecuteCreateNewAudiogram,
                 canExecute: CanExecuteCreateNewAudiogram,
-                isAvailableFunc: CreateNewAudiogramIsAvailable)
+                isAvailable: CreateNewAudiogramIsAvailable)
             {
                 Id = "CreateNewAudiogram",
                 LabelKey = "String.Audiogram.Command.CreateNewAudiogram.Label"
             };
 
             SaveChangesCommand = new UICommand(
-                executeAction: ExecuteSaveChanges,
+                execute: ExecuteSaveChanges,
                 canExecute: CanExecuteSaveChanges)
             {
                 Id = "SaveChanges",
@@ -261,7 +261,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
             };
 
             DiscardChangesCommand = new UICommand(
-                executeAction: ExecuteDiscardChanges,
+                execute: ExecuteDiscardChanges,
                 canExecute: CanExecuteDiscardChanges)
             {
                 Id = "DiscardChanges",
@@ -270,7 +270,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
             };
 
             CopyLeftCurveCommand = new UICommand(
-                executeAction: () => ExecuteCopyCurve(StrictSide.Left),
+                execute: () => ExecuteCopyCurve(StrictSide.Left),
                 canExecute: () => CanExecuteCopyOrClearCurve(StrictSide.Left))
             {
                 Id = "CopyLeftCurve",
@@ -278,7 +278,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
             };
 
             ClearLeftCurveCommand = new UICommand(
-                executeAction: () => ExecuteClearCurve(StrictSide.Left),
+                execute: () => ExecuteClearCurve(StrictSide.Left),
                 canExecute: () => CanExecuteCopyOrClearCurve(StrictSide.Left))
             {
                 Id = "ClearLeftCurve",
@@ -286,11 +286,11 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
             };
 
             ClearLeftAudiogramCommand = new RelayCommand(
-                executeAction: () => ExecuteClearAudiogram(StrictSide.Left),
+                execute: () => ExecuteClearAudiogram(StrictSide.Left),
                 canExecute: () => CanExecuteClearAudiogram(StrictSide.Left));
 
             CopyRightCurveCommand = new UICommand(
-                executeAction: () => ExecuteCopyCurve(StrictSide.Right),
+                execute: () => ExecuteCopyCurve(StrictSide.Right),
                 canExecute: () => CanExecuteCopyOrClearCurve(StrictSide.Right))
             {
                 Id = "CopyRightCurve",
@@ -298,7 +298,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
             };
 
             ClearRightCurveCommand = new UICommand(
-                executeAction: () => ExecuteClearCurve(StrictSide.Right),
+                execute: () => ExecuteClearCurve(StrictSide.Right),
                 canExecute: () => CanExecuteCopyOrClearCurve(StrictSide.Right))
             {
                 Id = "ClearRightCurve",
@@ -306,7 +306,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
             };
 
             ClearRightAudiogramCommand = new RelayCommand(
-                executeAction: () => ExecuteClearAudiogram(StrictSide.Right),
+                execute: () => ExecuteClearAudiogram(StrictSide.Right),
                 canExecute: () => CanExecuteClearAudiogram(StrictSide.Right));
         }
 

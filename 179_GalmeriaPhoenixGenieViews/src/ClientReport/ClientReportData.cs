@@ -29,9 +29,11 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
     using Galmeria.Phoenix.Composition;
     using Galmeria.Phoenix.Configuration.ComponentConfiguration;
     using Galmeria.Phoenix.Configuration.FeatureToggles;
-    using Galmeria.Phoenix.Core.Utilities;
+// using Galmeria.Phoenix.Core.Utilities;
     using Galmeria.Phoenix.GenieViews.ClientProfileAgeGroup;
     using Galmeria.Phoenix.GenieViews.TransferSettingWizard;
+    using AcousticOption = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticOption; // h12m: 191's, as the acoustics manager hands them out
+    using AcousticType = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticType; // h12m: 191's, as the acoustics manager hands them out
 
     /// <summary>
     /// Collects everything one fitting report or settings-transfer report displays. The export is

@@ -1,6 +1,7 @@
 using System;
 
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
+using Galmeria.Phoenix.BusinessLogic;
 
 namespace Galmeria.Phoenix.GenieViews.CommunicationError
 {

@@ -99,13 +99,13 @@ namespace Galmeria.Phoenix.GenieViews.CommunicationError
             // instead, and it is not logged here.
             if (viewController.Value.IsInActiveViews("TransferSettingsWizardViewFromTools") || viewController.Value.IsInActiveViews("TransferSettingsWizardViewFromDetectConnect"))
             {
-                viewController.Value.ActivateView("CommunicationErrorInTransferSettingsView", data: data);
+                viewController.Value.ActivateView("CommunicationErrorInTransferSettingsView", applicationState: null, state: data);
             }
             else
             {
                 this.Log().Error($"Opening error view because of {data.ErrorInfo?.ErrorCode}");
 
-                viewController.Value.ActivateView("CommunicationErrorView", data: data);
+                viewController.Value.ActivateView("CommunicationErrorView", applicationState: null, state: data);
             }
 
             // The error is recorded after the view is activated, so an activation raised

@@ -32,13 +32,13 @@ namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow
                 // need to know which view is active.
                 RegisterViewFactory<DetectConnectOneWindowView, DetectConnectOneWindowViewModel>(
                     viewName: ViewName,
-                    regionName: "ModalDialogRegion");
+                    regionId: "ModalDialogRegion");
             }
             else
             {
                 RegisterViewFactory<DetectConnectOneWindowOldView, DetectConnectOneWindowViewModel>(
                     viewName: ViewName,
-                    regionName: "ModalDialogRegion");
+                    regionId: "ModalDialogRegion");
             }
         }
     }

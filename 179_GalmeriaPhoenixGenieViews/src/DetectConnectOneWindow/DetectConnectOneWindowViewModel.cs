@@ -21,7 +21,7 @@ using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Composition.ImportAllocationPolicies;
 using Galmeria.Phoenix.Configuration;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.TelririaProgrammer.Events;

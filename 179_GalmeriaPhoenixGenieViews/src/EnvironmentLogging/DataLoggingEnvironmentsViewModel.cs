@@ -8,7 +8,7 @@ using Galmeria.Phoenix.CommonUI.Support.DataLogging;
 using Galmeria.Phoenix.BusinessLogic.MemoryDataManager;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 
 namespace Galmeria.Phoenix.GenieViews.EnvironmentLogging
 {

@@ -6,7 +6,7 @@ namespace Galmeria.Phoenix.GenieViews.FamilySelection
 {
     using Application.BusinessTierFacade;
     using BusinessLogic.ClientManager;
-    using BusinessLogic.FittingSessionInterface;
+// using BusinessLogic.FittingSessionInterface;
     using Composition;
     using Configuration.FeatureToggles;
     using CommonUI;
@@ -15,8 +15,8 @@ namespace Galmeria.Phoenix.GenieViews.FamilySelection
     using Application.ApplicationCore;
     using GenieViews.UIConditions;
     using System.Windows.Input;
-    using Core;
-    using CommonUI.FeaturesOverview;
+// using Core;
+// using CommonUI.FeaturesOverview;
 
     [Export(new[] { typeof(FamilySelectionViewModel) }, IsSingleton = false)]
     public class FamilySelectionViewModel : PhoenixViewModelBase, IActiveAware
@@ -91,7 +91,7 @@ namespace Galmeria.Phoenix.GenieViews.FamilySelection
 
             // Registered by id so that the overview window's close command reaches this view model
             // and hides the overview.
-            RegisterCommand(new UICommand(FamilySelectionCloseFeaturesOverviewCommandExecute) { Id = WindowCommands.CloseFeaturesOverview });
+            RegisterCommand(new UICommand(FamilySelectionCloseFeaturesOverviewCommandExecute) { Id = ApplicationCommandsNames.CloseFeaturesOverview }); // h12m: the command id 179 keeps in ApplicationCommandsNames (InstrumentSelectionViewModel registers the same "CloseFeaturesOverview")
         }
 
         private void FamilySelectionCloseFeaturesOverviewCommandExecute()

@@ -10,7 +10,7 @@ using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.FirmwareUpgrade;
 using Galmeria.Phoenix.CommonUI.Support;

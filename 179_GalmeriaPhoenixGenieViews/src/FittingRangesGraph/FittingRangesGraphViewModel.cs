@@ -14,6 +14,7 @@ using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AudiogramSupport;
+using Galmeria.Phoenix.CommonUI.Preferences; // h12l: PreferenceChangedEvent (the preference paths it compares)
 
 namespace Galmeria.Phoenix.GenieViews.FittingRangesGraph
 {

@@ -35,15 +35,15 @@ namespace Galmeria.Phoenix.GenieViews.GraphSelector
                 // what sets one screen's selector apart from another's. The registered name is the
                 // key that callers use to request the view.
                 RegisterViewFactory<GraphSelectorView, GraphSelectorViewModel>(
-                name: "GraphSelectorView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel => { viewModel.ConfigurationId = "Standard"; }
+                viewName: "GraphSelectorView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel => { viewModel.ConfigurationId = "Standard"; }
                 );
 
                 RegisterViewFactory<GraphSelectorView, GraphSelectorViewModel>(
-                name: "GraphSelectorWithMuteTinnitusView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel =>
+                viewName: "GraphSelectorWithMuteTinnitusView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel =>
                 {
                     // This shares the "Standard" configuration with "GraphSelectorView". The two
                     // registrations differ only in MuteTinnitusAvailable, so a change to the
@@ -54,27 +54,27 @@ namespace Galmeria.Phoenix.GenieViews.GraphSelector
                 );
 
                 RegisterViewFactory<GraphSelectorView, GraphSelectorViewModel>(
-                name: "REMGraphSelectorView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel => { viewModel.ConfigurationId = "REM"; }
+                viewName: "REMGraphSelectorView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel => { viewModel.ConfigurationId = "REM"; }
                 );
 
                 RegisterViewFactory<GraphSelectorView, GraphSelectorViewModel>(
-                name: "AcousticsGraphSelectorView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel => { viewModel.ConfigurationId = "Acoustics"; }
+                viewName: "AcousticsGraphSelectorView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel => { viewModel.ConfigurationId = "Acoustics"; }
                 );
 
                 RegisterViewFactory<GraphSelectorView, GraphSelectorViewModel>(
-                name: "TechnicalMeasurementsGraphSelectorView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel => { viewModel.ConfigurationId = "TechnicalMeasurements"; }
+                viewName: "TechnicalMeasurementsGraphSelectorView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel => { viewModel.ConfigurationId = "TechnicalMeasurements"; }
                 );
 
                 RegisterViewFactory<GraphSelectorView, GraphSelectorViewModel>(
-                name: "FeedbackGraphSelectorView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel => { viewModel.ConfigurationId = "Feedback"; }
+                viewName: "FeedbackGraphSelectorView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel => { viewModel.ConfigurationId = "Feedback"; }
                 );
 
                 // This lambda cannot be static because it captures the local name object, so the
@@ -82,9 +82,9 @@ namespace Galmeria.Phoenix.GenieViews.GraphSelector
                 // under.
                 var insertionGainGraphSelector = new AutoFitGraphSelectorName(RemProcedure.InsertionGain);
                 RegisterViewFactory<GraphSelectorView, AutoFitGraphSelectorViewModel>(
-                name: insertionGainGraphSelector.View,
-                regionName: "ReusablePartRegion",
-                factory: viewModel => { viewModel.ConfigurationId = insertionGainGraphSelector.ConfigurationId; }
+                viewName: insertionGainGraphSelector.View,
+                regionId: "ReusablePartRegion",
+                configure: viewModel => { viewModel.ConfigurationId = insertionGainGraphSelector.ConfigurationId; }
                 );
 
                 // Speech mapping gets its own name object, so its view name and ConfigurationId
@@ -92,29 +92,29 @@ namespace Galmeria.Phoenix.GenieViews.GraphSelector
                 // AutoFitGraphSelectorViewModel.
                 var speechmappingGraphSelector = new AutoFitGraphSelectorName(RemProcedure.SpeechMapping);
                 RegisterViewFactory<GraphSelectorView, AutoFitGraphSelectorViewModel>(
-                name: speechmappingGraphSelector.View,
-                regionName: "ReusablePartRegion",
-                factory: viewModel => { viewModel.ConfigurationId = speechmappingGraphSelector.ConfigurationId; }
+                viewName: speechmappingGraphSelector.View,
+                regionId: "ReusablePartRegion",
+                configure: viewModel => { viewModel.ConfigurationId = speechmappingGraphSelector.ConfigurationId; }
                 );
 
                 RegisterViewFactory<GraphSelectorView, GraphSelectorViewModel>(
-                name: "TinnitusGraphSelectorView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel => { viewModel.ConfigurationId = "Tinnitus"; }
+                viewName: "TinnitusGraphSelectorView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel => { viewModel.ConfigurationId = "Tinnitus"; }
                 );
 
                 RegisterViewFactory<GraphSelectorView, GraphSelectorViewModel>(
-                name: "FrequencyLoweringGraphSelectorView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel => { viewModel.ConfigurationId = "FrequencyLowering"; }
+                viewName: "FrequencyLoweringGraphSelectorView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel => { viewModel.ConfigurationId = "FrequencyLowering"; }
                 );
 
                 // Unlike the other registrations, this one uses ClfsGraphSelectorViewModel, so
                 // keep that view model type when editing this entry.
                 RegisterViewFactory<GraphSelectorView, ClfsGraphSelectorViewModel>(
-                name: "ClfsGraphSelectorView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel => { viewModel.ConfigurationId = "Clfs"; }
+                viewName: "ClfsGraphSelectorView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel => { viewModel.ConfigurationId = "Clfs"; }
                 );
             }
             else
@@ -122,15 +122,15 @@ namespace Galmeria.Phoenix.GenieViews.GraphSelector
                 // This branch uses GraphSelectorOldView, paired with the same view models and
                 // ConfigurationIds as the other branch.
                 RegisterViewFactory<GraphSelectorOldView, GraphSelectorViewModel>(
-                name: "GraphSelectorView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel => { viewModel.ConfigurationId = "Standard"; }
+                viewName: "GraphSelectorView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel => { viewModel.ConfigurationId = "Standard"; }
                 );
 
                 RegisterViewFactory<GraphSelectorOldView, GraphSelectorViewModel>(
-                name: "GraphSelectorWithMuteTinnitusView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel =>
+                viewName: "GraphSelectorWithMuteTinnitusView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel =>
                 {
                     // This shares the "Standard" configuration with "GraphSelectorView" and
                     // differs only in MuteTinnitusAvailable, the same as in the other branch.
@@ -140,27 +140,27 @@ namespace Galmeria.Phoenix.GenieViews.GraphSelector
                 );
 
                 RegisterViewFactory<GraphSelectorOldView, GraphSelectorViewModel>(
-                name: "REMGraphSelectorView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel => { viewModel.ConfigurationId = "REM"; }
+                viewName: "REMGraphSelectorView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel => { viewModel.ConfigurationId = "REM"; }
                 );
 
                 RegisterViewFactory<GraphSelectorOldView, GraphSelectorViewModel>(
-                name: "AcousticsGraphSelectorView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel => { viewModel.ConfigurationId = "Acoustics"; }
+                viewName: "AcousticsGraphSelectorView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel => { viewModel.ConfigurationId = "Acoustics"; }
                 );
 
                 RegisterViewFactory<GraphSelectorOldView, GraphSelectorViewModel>(
-                name: "TechnicalMeasurementsGraphSelectorView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel => { viewModel.ConfigurationId = "TechnicalMeasurements"; }
+                viewName: "TechnicalMeasurementsGraphSelectorView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel => { viewModel.ConfigurationId = "TechnicalMeasurements"; }
                 );
 
                 RegisterViewFactory<GraphSelectorOldView, GraphSelectorViewModel>(
-                name: "FeedbackGraphSelectorView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel => { viewModel.ConfigurationId = "Feedback"; }
+                viewName: "FeedbackGraphSelectorView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel => { viewModel.ConfigurationId = "Feedback"; }
                 );
 
                 // This lambda cannot be static because it captures the local name object, so the
@@ -168,35 +168,35 @@ namespace Galmeria.Phoenix.GenieViews.GraphSelector
                 // RemProcedure.
                 var insertionGainGraphSelector = new AutoFitGraphSelectorName(RemProcedure.InsertionGain);
                 RegisterViewFactory<GraphSelectorOldView, AutoFitGraphSelectorViewModel>(
-                name: insertionGainGraphSelector.View,
-                regionName: "ReusablePartRegion",
-                factory: viewModel => { viewModel.ConfigurationId = insertionGainGraphSelector.ConfigurationId; }
+                viewName: insertionGainGraphSelector.View,
+                regionId: "ReusablePartRegion",
+                configure: viewModel => { viewModel.ConfigurationId = insertionGainGraphSelector.ConfigurationId; }
                 );
 
                 var speechmappingGraphSelector = new AutoFitGraphSelectorName(RemProcedure.SpeechMapping);
                 RegisterViewFactory<GraphSelectorOldView, AutoFitGraphSelectorViewModel>(
-                name: speechmappingGraphSelector.View,
-                regionName: "ReusablePartRegion",
-                factory: viewModel => { viewModel.ConfigurationId = speechmappingGraphSelector.ConfigurationId; }
+                viewName: speechmappingGraphSelector.View,
+                regionId: "ReusablePartRegion",
+                configure: viewModel => { viewModel.ConfigurationId = speechmappingGraphSelector.ConfigurationId; }
                 );
 
                 RegisterViewFactory<GraphSelectorOldView, GraphSelectorViewModel>(
-                name: "TinnitusGraphSelectorView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel => { viewModel.ConfigurationId = "Tinnitus"; }
+                viewName: "TinnitusGraphSelectorView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel => { viewModel.ConfigurationId = "Tinnitus"; }
                 );
 
                 RegisterViewFactory<GraphSelectorOldView, GraphSelectorViewModel>(
-                name: "FrequencyLoweringGraphSelectorView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel => { viewModel.ConfigurationId = "FrequencyLowering"; }
+                viewName: "FrequencyLoweringGraphSelectorView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel => { viewModel.ConfigurationId = "FrequencyLowering"; }
                 );
 
                 // This also uses ClfsGraphSelectorViewModel, the same as in the other branch.
                 RegisterViewFactory<GraphSelectorOldView, ClfsGraphSelectorViewModel>(
-                name: "ClfsGraphSelectorView",
-                regionName: "ReusablePartRegion",
-                factory: static viewModel => { viewModel.ConfigurationId = "Clfs"; }
+                viewName: "ClfsGraphSelectorView",
+                regionId: "ReusablePartRegion",
+                configure: static viewModel => { viewModel.ConfigurationId = "Clfs"; }
                 );
             }
         }

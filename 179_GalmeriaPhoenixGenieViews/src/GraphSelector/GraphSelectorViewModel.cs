@@ -368,7 +368,7 @@ namespace Galmeria.Phoenix.GenieViews.GraphSelector
                 {
                     var menuItem = new UICommand(
                         this.GetCommand(option.CommandKey),
-                        null)
+                        isAvailable: null)
                     {
                         Id = option.Id,
                         LabelKey = option.LabelKey,
@@ -393,7 +393,7 @@ namespace Galmeria.Phoenix.GenieViews.GraphSelector
                     {
                         hierarchicalMenuItem.Subcommands.Add(new UICommand(
                             this.GetCommand(subcommand.CommandKey),
-                            null)
+                            isAvailable: null)
                         {
                             Id = subcommand.Id,
                             LabelKey = this.OptionLabelKeyResolver(subcommand),
@@ -433,7 +433,7 @@ namespace Galmeria.Phoenix.GenieViews.GraphSelector
                 {
                     var menuItem = new UICommand(
                         this.GetCommand(option.CommandKey),
-                        null)
+                        isAvailable: null)
                     {
                         Id = option.Id,
                         LabelKey = option.LabelKey,
@@ -472,7 +472,7 @@ namespace Galmeria.Phoenix.GenieViews.GraphSelector
                     {
                         hierarchicalMenuItem.Subcommands.Add(new UICommand(
                             this.GetCommand(subcommand.CommandKey),
-                            null)
+                            isAvailable: null)
                         {
                             Id = subcommand.Id,
                             LabelKey = this.OptionLabelKeyResolver(subcommand),

@@ -25,43 +25,43 @@ namespace Galmeria.Phoenix.GenieViews.InstrumentImage
             // model is created, not later.
             base.RegisterViewFactory<InstrumentImageView, InstrumentImageViewModel>(
                 XbarRegionNames.InstrumentImageLeftView,
-                viewExportTargetRegion: XbarRegionNames.ReusablePartRegion,
+                regionId: XbarRegionNames.ReusablePartRegion,
                 vm => Configure(vm, StrictSide.Left, "Default"));
 
             base.RegisterViewFactory<InstrumentImageView, InstrumentImageViewModel>(
                 XbarRegionNames.InstrumentImageRightView,
-                viewExportTargetRegion: XbarRegionNames.ReusablePartRegion,
+                regionId: XbarRegionNames.ReusablePartRegion,
                 vm => Configure(vm, StrictSide.Right, "Default"));
 
             // Only the thumbnails can show a side indicator, and only when the program duplication
             // feature is enabled; every other view passes false.
             base.RegisterViewFactory<InstrumentImageView, InstrumentImageViewModel>(
                 XbarRegionNames.InstrumentImageThumbnailLeftView,
-                viewExportTargetRegion: XbarRegionNames.ReusablePartRegion,
+                regionId: XbarRegionNames.ReusablePartRegion,
                 vm => Configure(vm, StrictSide.Left, "IndicatorThumbnail", base.IsFeatureEnabled(FeatureName.LittProgramDuplicationv1)));
 
             base.RegisterViewFactory<InstrumentImageView, InstrumentImageViewModel>(
                 XbarRegionNames.InstrumentImageThumbnailRightView,
-                viewExportTargetRegion: XbarRegionNames.ReusablePartRegion,
+                regionId: XbarRegionNames.ReusablePartRegion,
                 vm => Configure(vm, StrictSide.Right, "IndicatorThumbnail", base.IsFeatureEnabled(FeatureName.LittProgramDuplicationv1)));
 
             // The configuration id picks the layout variant, so left and right views in one region
             // must use the same id.
             base.RegisterViewFactory<InstrumentImageView, InstrumentImageViewModel>(
                 XbarRegionNames.InstrumentImageUserInstructionLeftView,
-                viewExportTargetRegion: XbarRegionNames.ReusablePartRegion,
+                regionId: XbarRegionNames.ReusablePartRegion,
                 vm => Configure(vm, StrictSide.Left, "UserInstruction"));
 
             base.RegisterViewFactory<InstrumentImageView, InstrumentImageViewModel>(
                 XbarRegionNames.InstrumentImageUserInstructionRightView,
-                viewExportTargetRegion: XbarRegionNames.ReusablePartRegion,
+                regionId: XbarRegionNames.ReusablePartRegion,
                 vm => Configure(vm, StrictSide.Right, "UserInstruction"));
 
             // The transfer settings views use a derived view model that is bound to a temporary
             // session owner instead of the usual fitting session.
             base.RegisterViewFactory<InstrumentImageView, TransferSettingsInstrumentImageViewModel>(
                 XbarRegionNames.InstrumentImageFullTransferSettingsSourceLeftView,
-                viewExportTargetRegion: XbarRegionNames.ReusablePartRegion,
+                regionId: XbarRegionNames.ReusablePartRegion,
                 vm =>
                 {
                     Configure(vm, StrictSide.Left, "UniformStretch");
@@ -71,7 +71,7 @@ namespace Galmeria.Phoenix.GenieViews.InstrumentImage
                 });
             base.RegisterViewFactory<InstrumentImageView, TransferSettingsInstrumentImageViewModel>(
                 XbarRegionNames.InstrumentImageFullTransferSettingsSourceRightView,
-                viewExportTargetRegion: XbarRegionNames.ReusablePartRegion,
+                regionId: XbarRegionNames.ReusablePartRegion,
                 vm =>
                 {
                     Configure(vm, StrictSide.Right, "UniformStretch");
@@ -80,7 +80,7 @@ namespace Galmeria.Phoenix.GenieViews.InstrumentImage
 
             base.RegisterViewFactory<InstrumentImageView, TransferSettingsInstrumentImageViewModel>(
                 XbarRegionNames.InstrumentImageFullTransferSettingsTargetLeftView,
-                viewExportTargetRegion: XbarRegionNames.ReusablePartRegion,
+                regionId: XbarRegionNames.ReusablePartRegion,
                 vm =>
                 {
                     Configure(vm, StrictSide.Left, "UniformStretch");
@@ -90,7 +90,7 @@ namespace Galmeria.Phoenix.GenieViews.InstrumentImage
                 });
             base.RegisterViewFactory<InstrumentImageView, TransferSettingsInstrumentImageViewModel>(
                 XbarRegionNames.InstrumentImageFullTransferSettingsTargetRightView,
-                viewExportTargetRegion: XbarRegionNames.ReusablePartRegion,
+                regionId: XbarRegionNames.ReusablePartRegion,
                 vm =>
                 {
                     Configure(vm, StrictSide.Right, "UniformStretch");

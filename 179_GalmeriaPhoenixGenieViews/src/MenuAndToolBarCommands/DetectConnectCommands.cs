@@ -9,7 +9,7 @@ using Galmeria.Phoenix.BusinessLogic.Instruments;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.CommonUI.Support;
-using Galmeria.Phoenix.Core.EventArgs;
+// using Galmeria.Phoenix.Core.EventArgs;
 
 namespace Galmeria.Phoenix.GenieViews.MenuAndToolBarCommands
 {

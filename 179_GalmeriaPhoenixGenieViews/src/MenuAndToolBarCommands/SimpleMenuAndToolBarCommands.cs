@@ -18,7 +18,7 @@ using Galmeria.Phoenix.GenieViews.Menu;
 using Galmeria.Phoenix.GenieViews.PrintFunctionsConfiguration;
 using Galmeria.Phoenix.GenieViews.ToolBar;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 
 namespace Galmeria.Phoenix.GenieViews.MenuAndToolBarCommands
 {

@@ -17,7 +17,7 @@ namespace Galmeria.Phoenix.GenieViews.NoiseSuppressionAdvanced
     using Galmeria.Phoenix.CommonUI.Support;
     using Galmeria.Phoenix.Composition;
     using Galmeria.Phoenix.Configuration.FeatureToggles;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
     using Galmeria.Phoenix.GenieViews.NoiseSuppression;
     using Galmeria.Phoenix.GenieViews.NoiseSuppressionControls;
 

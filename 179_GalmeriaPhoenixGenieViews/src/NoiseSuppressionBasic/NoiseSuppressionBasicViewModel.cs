@@ -7,10 +7,10 @@ using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-using Galmeria.Phoenix.CoreContracts;
-using Galmeria.Phoenix.Core.Contracts.LiveTrimming.ParametricEqualizerTrimmerImplementations;
+// using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.Core.Contracts.LiveTrimming.ParametricEqualizerTrimmerImplementations;
 using Galmeria.Phoenix.GenieViews.NoiseSuppression;
-using Galmeria.Phoenix.UxServices;
+// using Galmeria.Phoenix.UxServices;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.GenieViews.NoiseSuppressionBasic

@@ -1,13 +1,13 @@
 using System;
 using System.Linq;
-using Syrora.MpConfig.Contracts.NoiseSuppressionTrimmers;
-using Syrora.MpConfig.Contracts.TrimmerEnums;
+// using Syrora.MpConfig.Contracts.NoiseSuppressionTrimmers;
+// using Syrora.MpConfig.Contracts.TrimmerEnums;
 using JetBrains.Annotations;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.CoreContracts;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.Composition;
 

@@ -8,7 +8,7 @@ using Galmeria.Phoenix.Application.CommonResources;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.CoreContracts;
 using Galmeria.Phoenix.Event;
 using Galmeria.Phoenix.UxServices.Core;
 using Galmeria.Phoenix.Composition;

@@ -70,7 +70,7 @@ namespace Galmeria.Phoenix.GenieViews.PediatricSettings
                         ? SystemPart.Both
                         : SystemPart.HearingInstrument,
                     Side,
-                    trimmerUnit: trimmerParams.Unit.ToString(),
+                    unitName: trimmerParams.Unit.ToString(),
                     trimmerName: trimmerParams.TrimmerName));
 
             // This is a deferred query that runs again on every ToArray, so Initialize and Update

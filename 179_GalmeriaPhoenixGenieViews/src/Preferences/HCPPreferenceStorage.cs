@@ -8,6 +8,7 @@ using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.Preferences;
 using Galmeria.Phoenix.Composition;
+using IPreferenceManager = Galmeria.Phoenix.BusinessLogic.PreferenceManager.IPreferenceManager;
 
 namespace Galmeria.Phoenix.GenieViews.Preferences;
 

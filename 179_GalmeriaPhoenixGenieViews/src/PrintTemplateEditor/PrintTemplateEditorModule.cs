@@ -38,7 +38,7 @@ namespace Galmeria.Phoenix.GenieViews.PrintTemplateEditor
         {
             var titlePageId = parameter as string;
             var state = titlePageId;
-            viewController.Value.ActivateView(ViewName, state: state);
+            viewController.Value.ActivateView(ViewName, applicationState: null, state: state);
         }
 
     }

@@ -23,8 +23,8 @@ namespace Galmeria.Phoenix.GenieViews.ProgramSelector
             // The view is registered under the name ProgramSelectorView, with its reusable parts
             // placed in ReusablePartRegion; other code looks it up by these names.
             RegisterViewFactory<ProgramSelectorView, ProgramSelectorViewModel>(
-                name: "ProgramSelectorView",
-                reusablePartRegion: "ReusablePartRegion");
+                viewName: "ProgramSelectorView",
+                regionId: "ReusablePartRegion");
         }
     }
 }

@@ -7,8 +7,8 @@ using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.RemSettings;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
-using Galmeria.Phoenix.Core;
-using Galmeria.Phoenix.Core.Extensions;
+// using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core.Extensions;
 
 namespace Galmeria.Phoenix.GenieViews.RemSettings
 {

@@ -1,13 +1,13 @@
 using System.Windows;
 using System.Windows.Controls;
-using Galmeria.Phoenix.CoreContracts.Constants;
-using Galmeria.Phoenix.CoreContracts.Devices;
-using Galmeria.Phoenix.CoreContracts;
-using Galmeria.Phoenix.CoreContracts.Resources;
+// using Galmeria.Phoenix.CoreContracts.Constants;
+// using Galmeria.Phoenix.CoreContracts.Devices;
+// using Galmeria.Phoenix.CoreContracts;
+// using Galmeria.Phoenix.CoreContracts.Resources;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.SharedResources.PhoenixValidationRules;
 using static Galmeria.Phoenix.CommonUI.SharedResources.UiApplicationContext;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 using System.Windows.Threading;
 
 namespace Galmeria.Phoenix.GenieViews.SaveAndExit

@@ -24,6 +24,8 @@ namespace Galmeria.Phoenix.GenieViews.SaveSettings
     using Galmeria.Phoenix.CommonUI.Support.FileFormat;
     using Galmeria.Phoenix.CommonUI.Support.Tinnitus;
     using Galmeria.Phoenix.Configuration.FeatureToggles;
+    using AcousticOption = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticOption; // h12m: 191's, as the acoustics manager hands them out
+    using AcousticType = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticType; // h12m: 191's, as the acoustics manager hands them out
 
     public abstract class SaveSettingsModule : MenuAndToolBarCommandModule
     {

@@ -22,6 +22,7 @@ namespace Galmeria.Phoenix.GenieViews.StatusIndicatorWithInstrumentInfo
     using Galmeria.Phoenix.Composition;
     using Galmeria.Phoenix.Configuration.FeatureToggles;
     using Galmeria.Phoenix.GenieCustomControls;
+    using AcousticType = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticType; // h12m: 191's, as the acoustics manager hands them out
 
 #pragma warning disable 1591
 
@@ -324,8 +325,8 @@ namespace Galmeria.Phoenix.GenieViews.StatusIndicatorWithInstrumentInfo
             ICommand demoManagerCommand = this.GetCommand("To_DemoManager");
 
             this.DemoManagerCommand = new UICommand(
-                execute: demoManagerCommand,
-                isEnabled: () =>
+                command: demoManagerCommand,
+                isAvailable: () =>
                 {
                     // The trial-period command is enabled only while the instrument is shown and
                     // is a demo device.

@@ -5,7 +5,7 @@ using Galmeria.Phoenix.BusinessLogic.ProgramManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.BusinessLogic.UndoRedoManager;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;

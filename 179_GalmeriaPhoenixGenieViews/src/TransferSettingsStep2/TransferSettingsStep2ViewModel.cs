@@ -15,7 +15,7 @@ using Galmeria.Phoenix.CommonUI.Support.DemoManager;
 using Galmeria.Phoenix.CommonUI.Support.TransferSettings;
 using Galmeria.Phoenix.CommonUI.Support.Tinnitus;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 using Galmeria.Phoenix.GenieViews.SelectableAcoustics;
 using Galmeria.Phoenix.GenieViews.Shared.AcousticsPreview;
 using Galmeria.Phoenix.GenieViews.TransferSettingsSessionPreview;

@@ -1,7 +1,7 @@
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.CoreContracts.UIConditions;
+// using Galmeria.Phoenix.CoreContracts.UIConditions;
 
 namespace Galmeria.Phoenix.GenieViews.UIConditions
 {

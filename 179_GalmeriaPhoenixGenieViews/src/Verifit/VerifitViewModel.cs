@@ -19,12 +19,12 @@ using Galmeria.Phoenix.CommonUI.Support.GraphSelectorUsageLogging;
 using Galmeria.Phoenix.CommonUI.Support.UsageLogging;
 using Galmeria.Phoenix.CommonUI.Support.Verifit;
 using Galmeria.Phoenix.CommonUI.Core;
-using Galmeria.Phoenix.Core.Extensions;
+// using Galmeria.Phoenix.Core.Extensions;
 using Galmeria.Phoenix.GenieViews.PrintFunctionsConfiguration;
 using Galmeria.Phoenix.GenieViews.PrintFunctionsConfiguration.ReportPreview;
 using Galmeria.Phoenix.Logging;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Core;
+// using Galmeria.Phoenix.Core;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
 
 namespace Galmeria.Phoenix.GenieViews.Verifit

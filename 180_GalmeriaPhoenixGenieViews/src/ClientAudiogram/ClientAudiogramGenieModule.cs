@@ -1,9 +1,9 @@
 using Galmeria.Phoenix;
-using Galmeria.Phoenix.Sequencing;
-using Galmeria.Phoenix.Sequencing.StateChange;
-using Galmeria.Phoenix.Sequencing.Task;
+// using Galmeria.Phoenix.Sequencing;
+// using Galmeria.Phoenix.Sequencing.StateChange;
+// using Galmeria.Phoenix.Sequencing.Task;
 using Galmeria.Phoenix.Application.ApplicationCore;
-using Galmeria.Phoenix.Application.Localization;
+// using Galmeria.Phoenix.Application.Localization;
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
 using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;
@@ -11,7 +11,7 @@ using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AudiogramSupport;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.GenieViews.Reminders;
+// using Galmeria.Phoenix.GenieViews.Reminders;
 
 namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
 {

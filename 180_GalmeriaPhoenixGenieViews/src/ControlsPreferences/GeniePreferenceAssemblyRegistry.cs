@@ -1,4 +1,4 @@
-// using Galmeria.Phoenix.GenieViews.AcousticsPreferences;
+using Galmeria.Phoenix.GenieViews.AcousticsPreferences;
 using System.Reflection;
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.CommonUI.Support.Preferences;

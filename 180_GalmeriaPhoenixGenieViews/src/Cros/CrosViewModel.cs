@@ -1,6 +1,6 @@
 using System;
 using Galmeria.Phoenix.Application.ApplicationCore;
-using Galmeria.Phoenix.Application.Localization;
+// using Galmeria.Phoenix.Application.Localization;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;
@@ -9,7 +9,7 @@ using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.Cros;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.GenieViews.Reminders;
+// using Galmeria.Phoenix.GenieViews.Reminders;
 
 namespace Galmeria.Phoenix.GenieViews.Cros
 {

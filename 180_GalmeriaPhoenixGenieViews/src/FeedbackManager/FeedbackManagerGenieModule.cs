@@ -1,5 +1,5 @@
 using System;
-using Galmeria.Phoenix.GenieViews.Reminders;
+// using Galmeria.Phoenix.GenieViews.Reminders;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;

@@ -3,7 +3,7 @@ using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager;
 using Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager;
-using Galmeria.Phoenix.Application.Localization;
+// using Galmeria.Phoenix.Application.Localization;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;
 using Galmeria.Phoenix.BusinessLogic.UndoRedoManager;
 using Galmeria.Phoenix.CommonUI;

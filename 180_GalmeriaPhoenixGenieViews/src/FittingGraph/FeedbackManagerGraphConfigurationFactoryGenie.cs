@@ -8,9 +8,9 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
     internal class FeedbackManagerGraphConfigurationFactoryGenie : FeedbackManagerGraphConfigurationFactory
     {
         /// <summary>
-        /// Marks this factory as the one for the Genie graph type.
+        /// h12o: the feedback graph is the insertion-gain graph (its title key below; GraphType holds no brand value).
         /// </summary>
-        public override GraphType GraphTypeValue => GraphType.Genie;
+        public override GraphType GraphTypeValue => GraphType.InsertionGain;
 
         [ImportingConstructor]
         public FeedbackManagerGraphConfigurationFactoryGenie(Lazy<IGraphSelectorManager> graphSelectorManager)

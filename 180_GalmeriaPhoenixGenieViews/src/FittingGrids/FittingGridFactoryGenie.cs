@@ -23,11 +23,11 @@ namespace Galmeria.Phoenix.GenieViews.FittingGrids
         {
             switch (trimmerConfigType)
             {
-                case GridName.DetailedGrid:
+                case GridName.Full:
                     return fittingGridFactory(trimmerConfigType, FullTrimmerConfiguration);
-                case GridName.CollapsedGrid:
+                case GridName.Collapsed:
                     return fittingGridFactory(trimmerConfigType, CollapsedTrimmerConfigurations);
-                case GridName.ReducedGrid:
+                case GridName.Reduced:
                     return fittingGridFactory(trimmerConfigType, ReducedTrimmerConfigurations);
                 default:
                     throw new ArgumentException($"The {nameof(trimmerConfigType)} ({trimmerConfigType}) was not recognized");

@@ -1,11 +1,11 @@
 using System;
 using System.Linq;
 using System.Xaml;
-using Galmeria.Phoenix.ApplicationService.ApplicationSettingsInterface;
-using Galmeria.Phoenix.ApplicationService.LoggingService.ActiveDirectoryIntegration;
+// using Galmeria.Phoenix.ApplicationService.ApplicationSettingsInterface;
+// using Galmeria.Phoenix.ApplicationService.LoggingService.ActiveDirectoryIntegration;
 using Galmeria.Phoenix.ApplicationService.UsageLoggingServiceInterface;
 using Galmeria.Phoenix.BusinessLogic.AcousticsManager;
-using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore;
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore;
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.FeedbackIndicatorManager;
@@ -22,8 +22,8 @@ using Galmeria.Phoenix.BusinessLogic.UndoRedoManager;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-using Galmeria.Phoenix.Application.ExternalMeasurementManager;
-using Galmeria.Phoenix.Application.RemoteAssistance.Interface;
+// using Galmeria.Phoenix.Application.ExternalMeasurementManager;
+// using Galmeria.Phoenix.Application.RemoteAssistance.Interface;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.CommonUI.Support;
@@ -32,7 +32,7 @@ using Galmeria.Phoenix.CommonUI.Support.TransferSettings;
 using Galmeria.Phoenix.CommonUI.Support.TransferSettings.UsageLogging;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Contracts;
+// using Galmeria.Phoenix.Contracts;
 
 namespace Galmeria.Phoenix.GenieViews.InstrumentSelection
 {

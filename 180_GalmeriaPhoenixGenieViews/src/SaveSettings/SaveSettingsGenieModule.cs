@@ -6,7 +6,7 @@ using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;
-using Galmeria.Phoenix.BusinessLogic.ProgramManager.Trimming;
+// using Galmeria.Phoenix.BusinessLogic.ProgramManager.Trimming;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.Configuration;

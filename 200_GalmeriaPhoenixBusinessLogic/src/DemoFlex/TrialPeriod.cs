@@ -34,6 +34,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex
         ///     Eight weeks.
         /// </summary>
         EightWeeks = 56,
-        Unlimited = 0
+        Unlimited = 0,
+        FortyTwoDays = SixWeeks // h12p: 174 DemoFlexSupport's default trial period
     }
 }

@@ -40,6 +40,10 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         SameFirmware = 4,
         TwsGateway = 5,
         TwsHiHi = 6,
-        UpgradeAndPricePointChange = 7
+        UpgradeAndPricePointChange = 7,
+
+        // h12p: the DemoFlex upgrade session's scope (174's DemoFlex session provider) is the price point change: 225 pushes the
+        // DemoFlex package (PushDemoFlexPackageToSession) and backs up/raises the price point only for PricePointChange
+        DemoFlex = PricePointChange
     }
 }

@@ -50,6 +50,16 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         NotFound = CloudResponseNotFound,
         UnderMaintenance = CloudResponseUnderMaintenance,
         Failure = CloudResponseFailure,
-        Timeout = CloudResponseTimeout
+        Timeout = CloudResponseTimeout,
+        // h12p: the names 174's StatusMessagesBuilder gives the detection results, in the same order as the codes (400 bad request,
+        // 500 bad response, 404 not found; cannot get new firmware = under maintenance, service down = failure, no connection =
+        // timeout, other = instrument not supported), as its UpgradeError names pair with 226's UpgradeError values
+        NotRecognized400 = CloudBadRequest,
+        NotRecognized500 = CloudBadResponse,
+        NotRecognized404 = CloudResponseNotFound,
+        NotRecognizedNoInternet = CloudResponseUnderMaintenance,
+        NotRecognizedServiceDown = CloudResponseFailure,
+        NotRecognizedNoInternetConnection = CloudResponseTimeout,
+        NotRecognizedOther = InstrumentNotSupported
     }
 }

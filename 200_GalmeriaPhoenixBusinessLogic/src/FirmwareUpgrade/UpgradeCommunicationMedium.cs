@@ -47,7 +47,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         DualLink = 14,
         HighSpeedUsb = Hipro2,
         InfraRed = 16,
-        Serial = 17,
+        Serial = USB,
         Serial2 = 18,
         Wireless = NoahLinkWireless,
         WirelessCapableDongle = 19,

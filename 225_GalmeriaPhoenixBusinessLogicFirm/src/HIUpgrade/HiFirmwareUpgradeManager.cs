@@ -1054,6 +1054,11 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade
                     return UpgradeCommunicationMedium.Serial;
                 case "serial2":
                     return UpgradeCommunicationMedium.Serial2;
+                // The detect manager's Bluetooth media (211 MediumHelper's wireless-only names).
+                case "pairingmodeble":
+                case "reconnectmultipleble":
+                case "remoteassistanceble":
+                    return UpgradeCommunicationMedium.Wireless;
             }
 
             throw new ArgumentOutOfRangeException($"Unknown medium name: {name}"); // should never happen

@@ -14,6 +14,11 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex {
         InvalidPackage = 7,
         Latency = 8,
         Maintenance = 9,
-        NoSuitablePackage = 10
+        NoSuitablePackage = 10,
+        // h12p: the names 174's AvailablePackagesCache / DemoFlexSupport use (no network, server error, success; package information available = success)
+        NoNetworkConnectionError = NoInternet,
+        AccessOrLoggingError = ServerError,
+        SUCCESS = Success,
+        PackageInformationAvailable = Success
     }
 }

@@ -201,7 +201,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.DeviceFirmwareUpgrad
                 LabelKey = TabLabelKey
             };
 
-            ShowAvailableUpdates = new UICommand(() => viewController.Value.ActivateView("ReleaseNotesView", data: ComposeReleaseNotes()),
+            ShowAvailableUpdates = new UICommand(() => viewController.Value.ActivateView("ReleaseNotesView", applicationState: null, state: ComposeReleaseNotes()),
                                                  () => DetectedDevices.Any(x => !string.IsNullOrEmpty(x.Value.ReleaseNote)))
             {
                 LabelKey = "String.FirmwareUpgrade.ReleaseInformation"

@@ -35,7 +35,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Verifit.VerifitAssistedProbeTubePlac
         {
             base.AddCommands();
 
-            Commands.Add(new UICommand(action: OkAction, predicate: () => true)
+            Commands.Add(new UICommand(execute: OkAction, canExecute: () => true)
             {
                 Id = "Ok",
                 LabelKey = "String.Common.Command.Close.Label",
@@ -44,7 +44,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Verifit.VerifitAssistedProbeTubePlac
 
             // Only a checkbox holder: its IsChecked state is read when the dialog is closed, so
             // the action is deliberately empty.
-            SuppressDialogCommand = new UICommand(action: DoNothing, predicate: null)
+            SuppressDialogCommand = new UICommand(execute: DoNothing, canExecute: null)
             {
                 Id = "SuppressDialog",
                 LabelKey = "String.Common.Command.SuppressDialog.Label",

@@ -101,7 +101,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Verifit.VerifitAssistedProbeTubePlac
             // otherwise it only wraps the OpenWebsite command and is not added to Commands.
             if (IsFeatureEnabled(Configuration.FeatureToggles.FeatureName.PmsRelatedContent))
             {
-                OpenVerifitUserGuideCommand = new UICommand(action: () => ((ICommand)GetCommand("OpenWebsite")).Execute(GetLocalizedString("String.VerifitAssistedProbeTubePlacement.Website.Link")))
+                OpenVerifitUserGuideCommand = new UICommand(execute: () => ((ICommand)GetCommand("OpenWebsite")).Execute(GetLocalizedString("String.VerifitAssistedProbeTubePlacement.Website.Link")))
                 {
                     Id = "Link",
                     LabelKey = "String.VerifitAssistedProbeTubePlacement.Link.Label"

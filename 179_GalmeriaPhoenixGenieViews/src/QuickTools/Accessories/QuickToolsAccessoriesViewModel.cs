@@ -5,7 +5,7 @@ using Galmeria.Phoenix.CommonUI.Core;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.GenieViews.Accessories;
-using Galmeria.Phoenix.GenieViews.Accessories.AccessoriesOverview;
+// using Galmeria.Phoenix.GenieViews.Accessories.AccessoriesOverview;
 using System;
 using System.Linq;
 

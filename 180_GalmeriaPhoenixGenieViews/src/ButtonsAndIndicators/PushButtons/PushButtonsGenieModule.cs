@@ -27,7 +27,7 @@ namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators.PushButtons
                 "MainRegion",
                 model =>
                 {
-                    model.FixedTabSelectionForViewModel = PushButtonUseCase.StandardUseCases;
+                    model.FixedTabSelectionForViewModel = PushButtonUseCase.Standard;
                 });
 
             this.RegisterViewFactory<PushButtonsView, PushButtonsGenieViewModel>(
@@ -35,7 +35,7 @@ namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators.PushButtons
                 "MainRegion",
                 model =>
                 {
-                    model.FixedTabSelectionForViewModel = PushButtonUseCase.CallControls;
+                    model.FixedTabSelectionForViewModel = PushButtonUseCase.Phone;
                 });
 
             this.RegisterViewFactory<PushButtonsTabView, PushButtonsGenieTabViewModel>(

@@ -1,12 +1,12 @@
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-using Galmeria.Phoenix.Application.BusinessTierFacade.TrimmerDefinitions;
+// using Galmeria.Phoenix.Application.BusinessTierFacade.TrimmerDefinitions;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.LocalControls;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.Environment;
+// using Galmeria.Phoenix.Environment;
 using System;
 using System.Linq;
 using System.Text;

@@ -24,11 +24,11 @@ namespace Galmeria.Phoenix.GenieViews.ReusableParts.FittingGrids
         {
             switch (trimmerConfigType)
             {
-                case GridName.DetailedGrid:
+                case GridName.Full:
                     return fittingGridFactory(trimmerConfigType, FullTrimmerConfiguration);
-                case GridName.CollapsedGrid:
+                case GridName.Collapsed:
                     return fittingGridFactory(trimmerConfigType, CollapsedTrimmerConfigurations);
-                case GridName.ReducedGrid:
+                case GridName.Reduced:
                     return fittingGridFactory(trimmerConfigType, ReducedTrimmerConfiguration);
                 default:
                     // Unknown or out-of-range grid names throw rather than fall back to a default

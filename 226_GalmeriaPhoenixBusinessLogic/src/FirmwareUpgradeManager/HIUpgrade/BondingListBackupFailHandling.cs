@@ -10,6 +10,9 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade {
         Abort,
         [EnumMember]
         ContinueToUpgrade,
-        ContinueWithoutRestore = 2
+        ContinueWithoutRestore = 2,
+        // h12p: the user's answers as 174's BondingListBackupHelper names them (Yes: go on with the upgrade, No: stop it)
+        ContinueUpgrade = ContinueToUpgrade,
+        StopUpgrade = Abort
     }
 }

@@ -82,6 +82,20 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade {
         UpdateApiNotAuthorizedError = 29,
         UpdateApiServiceCertificateError = 30,
         UpdateApiTimeoutError = 31,
-        UpdateApiTokenExpiredError = 32
+        UpdateApiTokenExpiredError = 32,
+        // h12p: the names 174's StatusMessagesBuilder (status text per error) gives the first 13 errors, in the same order
+        InstrumentNotUpdatedUnknownError = Unknown,
+        InstrumentNotUpdatedPrgMedium = CommunicationMediumIsNotAvailable,
+        InstrumentMismatch = WrongInstrument,
+        InstrumentNotUpdatedCannotConnInstr = InstrumentIsNotAvailable,
+        InstrumentNotUpdatedBatteryLow = InstrumentLowBattery,
+        UnableToGetFirmwareWebService400 = CloudRegisterStartBadRequest,
+        UnableToGetFirmwareWebService500 = CloudRegisterStartBadResponse,
+        UnableToGetNewFirmware = CloudRegisterStartUnderMaintenance,
+        UnableToGetFirmwareWebServiceDown = CloudRegisterStartResponseFailure,
+        NoInternetConnection = CloudRegisterStartResponseTimeout,
+        UnrecognizedDevice404 = CloudRegisterStartResponseNotFound,
+        InstrumentNotUpdatedRechargeableBatteryLow = InstrumentLowBatteryRechargeable,
+        InstrumentNotUpdateRechargeableBatteryLowSuggestion = InstrumentLowBatteryRechargeableSuggestion
     }
 }

@@ -78,8 +78,7 @@ namespace Himsa.Noah.Modules
 
         public static NoahProperties GetNoahProperties()
         {
-            var version = typeof(ModuleAPI).Assembly.GetName().Version;
-            return new NoahProperties(null, Environment.MachineName, new NoahVersion(version.Major, version.Minor));
+            return new NoahProperties(null, Environment.MachineName, new NoahVersion(NoahHost.Version.Major, NoahHost.Version.Minor));
         }
 
         /// <summary>

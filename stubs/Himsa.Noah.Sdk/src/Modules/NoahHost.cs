@@ -18,6 +18,11 @@ namespace Himsa.Noah.Modules
 
         public static User CurrentUser { get; } = new User(Environment.UserName);
 
+        /// <summary>
+        /// The Noah 4 release the stand-in host stands for (its module API reports it as the server's version).
+        /// </summary>
+        public static Version Version { get; } = new Version(4, 16);
+
         public static IReadOnlyList<Module> Modules
         {
             get { lock (SyncRoot) { return modules.ToList(); } }

@@ -1,7 +1,7 @@
 using System;
 using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
 using Galmeria.Phoenix.DataDictionary;
-using InstrumentStatus = Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManagerInterface.InstrumentStatus;
+using InstrumentStatus = Galmeria.Phoenix.UsageLogging.InstrumentStatus;
 
 namespace Galmeria.Phoenix.UsageLogging
 {

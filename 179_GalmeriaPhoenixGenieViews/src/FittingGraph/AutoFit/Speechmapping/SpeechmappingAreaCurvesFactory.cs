@@ -32,7 +32,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph.AutoFit.Speechmapping
             {
                 // Label and tooltip functions capture this group's key, so each area curve reports
                 // its own input level rather than the last one iterated.
-                foreach (var curve in GetAreaCurves(speechInputGroup.ToArray(), selectedRange, toolTipEvaluator: ResolveToolTip(speechInputGroup.Key), labelEvaluator: ResolveLabel(speechInputGroup.Key)))
+                foreach (var curve in GetAreaCurves(speechInputGroup.ToArray(), selectedRange, toolTipResolver: ResolveToolTip(speechInputGroup.Key), labelResolver: ResolveLabel(speechInputGroup.Key)))
                 {
                     yield return curve;
                 }

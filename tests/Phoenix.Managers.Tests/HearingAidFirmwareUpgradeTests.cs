@@ -1,0 +1,80 @@
+using System.Configuration;
+using System.Net;
+using System.Net.Sockets;
+using CcsCapabilityService.StandIn;
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.BusinessLogic.ActionQueue;
+using Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade;
+using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade;
+using Galmeria.Phoenix.BusinessLogic.SessionStorage;
+using Galmeria.Phoenix.Configuration.ComponentConfiguration;
+
+namespace Phoenix.Managers.Tests;
+
+/// <remarks>Serves the capability service stand-in on its fixed loopback address: one test of the collection at a time.</remarks>
+[Collection("Capability service")]
+public class HearingAidFirmwareUpgradeTests
+{
+    /// <summary>
+    /// The job: the hearing aid detected on the wired serial programmer (211, over 227 and the device layer on the
+    /// instrument stand-in) is taken into a firmware-upgrade session (225, composed as 565 loads the business logic): the
+    /// fitting session's medium moves to the upgrade session as the wired programmer; detected again in the upgrade session
+    /// on that programmer (225's default scan through 227 and the device layer), the instrument's update time is estimated
+    /// for it and the update service (810's client, its address from the capability service; a stand-in on loopback) is
+    /// asked for the instrument's package, which 225 reads as an available update (its revision shown to the user). The
+    /// calls go through the manager as the application calls it (IHiFirmwareUpgradeManager, queued on the upgrade session).
+    /// </summary>
+    [Fact]
+    public async Task TheDetectedHearingAidsUpgradeSessionAsksTheUpdateServiceForItsPackage()
+    {
+        // The installation's data the upgrader reads from the application's settings: the manufacturer info (brand), the
+        // common data folder the packages are kept in, the capability service's loopback environment.
+        var folder = Path.Combine(Path.GetTempPath(), "hifwu" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        var manufacturerInfo = Path.Combine(folder, "ManufacturerInfo.xml");
+        File.WriteAllText(manufacturerInfo, "<ManufacturerInfo><MarketName>Global</MarketName><Brand>Belmerex</Brand></ManufacturerInfo>");
+        var configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+        foreach (var (key, value) in new[] { ("CcsEnvironment", "Local"), ("ManufacturerInfoLocation", manufacturerInfo), ("CommonApplicationData", folder) })
+        {
+            configuration.AppSettings.Settings.Remove(key);
+            configuration.AppSettings.Settings.Add(key, value);
+        }
+
+        configuration.Save(ConfigurationSaveMode.Modified);
+        ConfigurationManager.RefreshSection("appSettings");
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        // The instrument's package: its identification data (the software revision shown to the user) and the images.
+        var identification = "<UpdatePackageIdentificationData><ContentSetup Link=\"Wireless\"><Variables><Variable Link=\"software_revision_string\" PrimValue=\"2.0\" /></Variables></ContentSetup></UpdatePackageIdentificationData>";
+        using var server = new Phoenix.RemoteAssistance.Tests.UpgradeServer($"http://127.0.0.1:{port}/dfu/", "hi-package-1", "2.0.0", new Dictionary<string, byte[]>
+        {
+            ["UpdatePackageIdentificationData.xml"] = System.Text.Encoding.UTF8.GetBytes(identification),
+            ["ConfigurationImage.bin"] = [1, 2, 3, 4],
+            ["ReadWriteImageDriverRoute.bin"] = [5, 6],
+            ["ReadWriteImageDriverFile.bin"] = [7, 8],
+        });
+        // The hardware platform's battery level below which no instrument is updated (%).
+        var host = DetectConnectTests.Compose(constants: new Dictionary<string, object> { ["HWIP.BatteryLevelFittingThreshold"] = 10 });
+        using var ccs = new CapabilityServer(host.Get<ICcsConfigurationProvider>().GetCcsEnvironmentConfiguration().Element("Url")!.Value);
+        ccs.Publish("esoftwareupdateservice", new Version(1, 0), new { baseUrl = $"http://127.0.0.1:{port}/dfu" });
+        await DetectConnectTests.FitAsync(host);
+        var instrument = await DetectConnectTests.DetectAsync(host);
+
+        var manager = host.Get<IHiFirmwareUpgradeManager>();
+        await manager.StartUpgradeSessionForDetected(DetectConnectTests.SessionId, "upgrade", "detect-1", UpgradeScope.FirmwareUpgrade, false, default, new Sideable<string> { Left = instrument.Serial }, false, CancellationToken.None);
+        await manager.DetectInUpgradeSession("upgrade", "detect-2", UpgradeCommunicationMedium.Serial, "1.0.0");
+        await host.Get<IActionQueue>().WaitForPendingActionsAsync("upgrade");
+        var sessions = host.Get<IHiUpgradeSessionStorage>();
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => !server.Requests.IsEmpty && sessions.GetHiUpgradeSessionForRead("upgrade").Instruments.Left?.IsDetectionCompleted == true);
+
+        Assert.Equal(("package", instrument.Serial), Assert.Single(server.Requests));
+        var session = sessions.GetHiUpgradeSessionForRead("upgrade");
+        Assert.Equal(UpgradeCommunicationMedium.USB, session.Medium);
+        // The old-generation time of the wired USB programmer (an instrument without wireless upgrade).
+        Assert.Equal(795, session.Instruments.Left.DetectedInstrument.EstimatedTimeMonaural);
+        Assert.True(session.Instruments.Left.DetectedInstrument.UpdateAvailable);
+        Assert.Equal("2.0", session.Instruments.Left.DetectedInstrument.FirmwareNewestVersionForUser);
+    }
+}
