@@ -4,7 +4,6 @@ using Syrora.OneApp.Module.Authentication.Core.Consents;
 using Syrora.OneApp.Module.Authentication.Core.Flows.DataLocation.Navigation;
 using Syrora.OneApp.Module.Authentication.Core.Flows.DeleteAccount.Navigation;
 using Syrora.OneApp.Module.Authentication.Core.Flows.MarketingConsent.Navigation;
-using Syrora.OneApp.Module.Authentication.Core.Flows.MarketingConsent.ViewModels;
 using Syrora.OneApp.Module.Authentication.Core.Flows.MyProfile;
 using Syrora.OneApp.Module.Authentication.Core.Flows.MyProfile.Navigation;
 using Syrora.OneApp.Module.Authentication.Core.Flows.SignIn;
@@ -30,7 +29,6 @@ public static class AuthenticationCoreComposition
         registrator.Register<IDeleteAccountFlow, DeleteAccountFlow>(Reuse.Singleton);
         registrator.Register<IDataLocationFlow, DataLocationFlow>(Reuse.Singleton);
         registrator.Register<IMarketingConsentFlow, MarketingConsentFlow>(Reuse.Singleton);
-        registrator.Register<MarketingConsentViewModel>();
         registrator.RegisterMany(new[] { typeof(IToggleConsent), typeof(IMarketingConsentTrigger) }, typeof(MarketingConsentToggle), Reuse.Singleton);
     }
 }

@@ -24,6 +24,10 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         Warning = 4,
         Error = 5,
         Plausibility = 6,
+        // h12s: own values (no caller pairs them with another): the advice 179's communication-medium upgrade shows
+        // while it offers or runs, and the bold error of 179's REM launcher's modal confirmation
+        Advice = 7,
+        ErrorBold = 8,
         // Other names the callers use for the same value.
         Information = Info,
     }

@@ -41,6 +41,22 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         Category = Unit,
         TrimmerGroup = Unit,
         // h12n: the side part of a matrix trimmer's path (174's transfer-settings usage logging parses it as the side)
-        ReceiverType = Side
+        ReceiverType = Side,
+        // h12s: the names 174/179's trimmer-change handlers read the parts by (their compared values show the part:
+        // "AntiFeedback"/"Technical"/"VolumeControl"/"NoiseSuppression"/"AdaptationManager" are units, "LimitSource"/
+        // "VolumeControlRangeHCP"/trimmer names are names, side.ToString() is the side, SystemPart.RingL the system part)
+        Section = Unit,
+        Feature = Unit,
+        First = Unit,
+        FeedbackSubSystem = Unit,
+        Map = Name,
+        Item = Name,
+        Second = Name,
+        Element = Name,
+        Parameter = Name,
+        Part = Name,
+        Root = SystemPart,
+        RingId = Side,
+        StrictSide = Side
     }
 }

@@ -101,5 +101,13 @@ namespace Galmeria.Phoenix.CommonUI
                 yield return readOnlySideable.Right;
             }
         }
+
+        /// <summary>
+        /// A read-only copy of both sides (the connect flow hands conflicts on so).
+        /// </summary>
+        public static ReadOnlySideable<T> ToReadOnly<T>(this Sideable<T> sideable)
+        {
+            return new ReadOnlySideable<T>(sideable.Left, sideable.Right);
+        }
     }
 }

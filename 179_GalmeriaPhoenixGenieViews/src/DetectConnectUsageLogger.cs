@@ -49,7 +49,7 @@ namespace Galmeria.Phoenix.GenieViews
             if (statuses.Any())
             {
                 // Every warning shares the one side given by the caller, which may be null.
-                var detectConnectWarnings = statuses.Select(x => new UsageLogging.DetectConnectWarning(x.StatusKey, side));
+                var detectConnectWarnings = statuses.Select(x => new Galmeria.Phoenix.UsageLogging.DetectConnectWarning(x.StatusKey, side));
                 this.usageLogger.Value.DetectConnectWarningsDisplayed(detectConnectWarnings, viewName);
             }
         }

@@ -140,7 +140,7 @@ namespace Galmeria.Phoenix.GenieViews
             }
             else
             {
-                fittingLevelReceiver = new InstrumentFeatureItem(hipcConfiguration.FittingLevel(), true);
+                fittingLevelReceiver = new InstrumentFeatureItem(Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions.FittingLevel(hipcConfiguration), true);
                 return new List<InstrumentFeatureItem> { fittingLevelReceiver };
             };
         }
@@ -155,7 +155,7 @@ namespace Galmeria.Phoenix.GenieViews
             string communicationChannel = detectInformation.CommunicationChannel;
             bool isSupportedByPlatformConfiguration = detectInformation.InstrumentSupportedByPlatformConfiguration;
             bool isModelSupportedByPlatformConfiguration = detectInformation.ProductModelSupportedByPlatformConfiguration;
-            bool showFamilyName = InstrumentFeatures.ShowFamilyName(detectInformation.InstrumentKey.ProductModel());
+            bool showFamilyName = InstrumentFeatures.ShowFamilyName(Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions.ProductModel(detectInformation.InstrumentKey));
             var isWirelessConnection = communicationDevicesProvider.Value.LastCommunicationDevice.IsWireless;
 
             // The family name is left null when the platform configuration supports the product
@@ -170,7 +170,7 @@ namespace Galmeria.Phoenix.GenieViews
             InstrumentData instrumentData;
 
             var selectedFamily = selectionSupport.Value.GetSelectedFamily()?.Name;
-            var productModel = detectInformation.InstrumentKey.ProductModel();
+            var productModel = Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions.ProductModel(detectInformation.InstrumentKey);
             // Both names must be present. An empty selection or an empty model never counts as a
             // different family.
             bool differentFamilyThanSelected =
@@ -269,8 +269,8 @@ namespace Galmeria.Phoenix.GenieViews
             }
             else
             {
-                currentReceiver = instrumentKey.InstrumentId.FittingLevel();
-                return new List<string>() { instrumentKey.InstrumentId.FittingLevel() };
+                currentReceiver = Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions.FittingLevel(instrumentKey.InstrumentId);
+                return new List<string>() { Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions.FittingLevel(instrumentKey.InstrumentId) };
             }
         }
 

@@ -58,6 +58,10 @@ public enum SystemPart
     Unit,
     Unknown,
     Vhi,
+    // h12s: own values (no caller pairs them with another): the CROS trimmers' contralateral part (174 CrosSourceMixingData,
+    // CrosStreamBalanceData) and the firmware-control part of 179's REM-settings trimmers (RemSettings/*)
+    ContraLeftOrRight,
+    FirmwareControl,
 
     // Other names the callers use for the same values.
     Instrument = HearingInstrument,

@@ -129,6 +129,26 @@ namespace Galmeria.Phoenix.BusinessLogic
         // The connect-to-selected flow's decision maker (174) names the detect engine's factory-settings conflict (209) so.
         FactorySettingsProtection = FactorySettings,
         SideMissing = 39,
-        DeviceNotPhoenix = 40
+        DeviceNotPhoenix = 40,
+        // h12s: 179's detect/connect notifications name these so (same meaning: a re-spelling, or the notification's
+        // own name: WrongInstrumentTypeNotification checks DifferentFamilyOrStyleThanSelected)
+        SmartSpeakerModuleMissing = MissingSmartSpeaker,
+        NonMatchingInstruments = NonMatchingInstrument,
+        DifferentFamilyOrStyleThanSelected = WrongInstrumentType,
+        // h12s: 179's one-window conflict helper: the side whose instrument is missing (174's decision maker reads SideMissing)
+        // and the smart-speaker side conflict ("FittedSideDifferentThanSSMSide", as InstrumentPortDifferentThanSmartSpeakerSide)
+        MissingInstrumentOnSide = SideMissing,
+        DifferentArtisApHeadsetSide = InstrumentPortDifferentThanSmartSpeakerSide,
+        // h12s: conflicts of their own that 179's notifications and its non-matching-instruments handler check or raise
+        [EnumMember]
+        MissingSecondDevice = 41,
+        [EnumMember]
+        UnmatchedInstruments = 42,
+        [EnumMember]
+        InstrumentDoesNotSupportLinkedMode = 43,
+        [EnumMember]
+        RecipientSupportsLinkedMode = 44,
+        [EnumMember]
+        NonMatchingInstrumentSerialNumbersWhileConnecting = 45
     }
 }

@@ -86,17 +86,14 @@ public sealed class AccountJobTests
         using (var phone = ConsentHost(consentService))
         {
             await Run(Assert.IsType<MyProfileViewModel>(phone.CurrentViewModel).SignInCommand);
-            // No part holds a page for the marketing consent step (042 registers none, so the app's navigation cannot show
-            // it): the step's view model as its page would bind it, from the app's container; its grant counts once the
-            // sign-in has started the step (before that the flow saves nothing).
-            var consentPage = phone.Resolve<MarketingConsentViewModel>();
-            consentPage.FirstName.Value = "Ann";
-            var toggle = (MarketingConsentToggle)phone.Resolve<IMarketingConsentTrigger>();
-            for (var wait = 0; wait < 100 && (granted = await toggle.IsGrantedAsync()) != true; wait++)
-            {
-                await Run(consentPage.GrantCommand);
+            // Once signed in, the app asks the consent service and shows the marketing consent step (042's page) over the profile.
+            for (var wait = 0; wait < 100 && phone.CurrentViewModel is not MarketingConsentViewModel; wait++)
                 await Task.Delay(50);
-            }
+            var consentPage = Assert.IsType<MarketingConsentViewModel>(phone.CurrentViewModel);
+            AppHost.OnMainThread(() => consentPage.FirstName.Value = "Ann");
+            await Run(consentPage.GrantCommand);
+            var toggle = (MarketingConsentToggle)phone.Resolve<IMarketingConsentTrigger>();
+            granted = await toggle.IsGrantedAsync();
             Assert.IsType<MyProfileSignedInViewModel>(phone.CurrentViewModel);
             await toggle.StartWithdrawFlowAsync();
         }

@@ -31,5 +31,9 @@ public enum StorageScope
     MachineUser,
     MachineAndRole,
     // h11k: the fitter's (HCP) preference storage (174 HCPPreferenceStorageBase) reports this scope; the providers store under HCP / User
-    MachineAndUser = HCP
+    MachineAndUser = HCP,
+    // h12s: 174's Verifit preferences store "per user and machine" (ClfsPreferenceProvider's comment) as UserMachine; the
+    // fitter's (...Hcp) preferences of 174's disclaimer/AutoFit providers store as Remote: the fitter's (HCP) storage
+    UserMachine = MachineAndUser,
+    Remote = HCP
 }

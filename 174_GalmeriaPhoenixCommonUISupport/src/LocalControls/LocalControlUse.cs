@@ -11,6 +11,22 @@ namespace Galmeria.Phoenix.CommonUI.Support.LocalControls
     ApplyLongPress,
     ApplyVeryLongPress,
     TurnTheWheel,
-    ApplyDoubleTap
+    ApplyDoubleTap,
+    // h12s: the uses the overviews of 174/179/180 assign and read (their names are resource-key parts: own values)
+    Off,
+    Undefined,
+    ShortPress,
+    LongPress,
+    VeryLongPress,
+    AnswerCallButton,
+    EndCallButton,
+    TapAnswerCall,
+    VolumeControlStepWise,
+    VolumeControlWithControlWheel,
+    PushButtonOne,
+    VisualIndicationsOnly,
+    VolumeControl,
+    SingleUseCase,
+    WheelVolumeControl
   }
 }

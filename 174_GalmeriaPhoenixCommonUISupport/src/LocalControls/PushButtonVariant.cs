@@ -7,6 +7,11 @@ namespace Galmeria.Phoenix.CommonUI.Support.LocalControls
     /// </summary>
     Unspecified,
     Single,
-    Double
+    Double,
+    // h12s: the variants 179/180's overviews assign (read as resource-key parts "{text}.{variant}": own values)
+    SingleOfDouble,
+    NoVariant,
+    PushButtonBFlipFlopWithShortLongPress,
+    Simple
   }
 }

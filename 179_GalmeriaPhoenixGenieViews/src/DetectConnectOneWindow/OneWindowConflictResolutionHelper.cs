@@ -12,7 +12,7 @@ using Galmeria.Phoenix.GenieViews.Utils;
 namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow;
 
 [Export(new[] { typeof(IOneWindowConflictResolutionHelper), typeof(IPhoenixModule) }, IsSingleton = true)]
-public partial class OneWindowConflictResolutionHelper : Module, IOneWindowConflictResolutionHelper
+public partial class OneWindowConflictResolutionHelper : Module, IOneWindowConflictResolutionHelper, ILoggable
 {
     [ImportingConstructor]
     public OneWindowConflictResolutionHelper(Lazy<IKnowDetectedInstruments> knowDetectedInstruments, IModuleSupport moduleSupport, [Instance(IsOptional = true)] Lazy<ILogging<OneWindowConflictResolutionHelper>>? logging = null) : base(moduleSupport)
@@ -30,7 +30,7 @@ public partial class OneWindowConflictResolutionHelper : Module, IOneWindowConfl
 
     public void SavePresentedConflicts(Sideable<IEnumerable<string>> statusKeys)
     {
-        Sideable<ConnectConflictType[]> resolvedAsNotification = statusKeys.Select(bsq);
+        Sideable<ConnectConflictType[]> resolvedAsNotification = statusKeys.Select(keys => keys.Where(conflictsResolvableAsNotifications.ContainsKey).Select(GetConflictType).ToArray());
         // The conflicts are moved between sides before they are recorded, so the stored sides
         // already reflect the flip.
         FlipOtherSideMissingConflictIfPresent(resolvedAsNotification);

@@ -318,10 +318,10 @@ namespace Galmeria.Phoenix.GenieViews.ReserveGain
                 var currentSlot = programManager.Value.GetActiveProgram(e.FittingSessionId).ToString();
                 // Keeps only ReserveGain paths for the active program slot and this side. Changes
                 // to other trimmers, slots or ears cause no refresh.
-                var changedTrimmers = e.TrimmerPath.Where(p => TrimmerPath.GetPart(p, TrimmerPathKey.Trimmer) == "VolumeControl" &&
+                var changedTrimmers = e.TrimmerPath.Where(p => TrimmerPath.GetPart(p, TrimmerPathKey.Unit) == "VolumeControl" &&
                                                                TrimmerPath.GetPart(p, TrimmerPathKey.Parameter) == "ReserveGain" &&
                                                                TrimmerPath.GetPart(p, TrimmerPathKey.ProgramSlot) == currentSlot &&
-                                                               TrimmerPath.GetPart(p, TrimmerPathKey.Part) == Side.ToString()).ToArray();
+                                                               TrimmerPath.GetPart(p, TrimmerPathKey.Side) == Side.ToString()).ToArray();
 
                 // An event with no matching path leaves the view untouched.
                 if (changedTrimmers.Any())

@@ -53,7 +53,7 @@ namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow.Notifications.SideN
         {
             // Assumes the instrument has a selected side, as ShouldBeDisplayed already requires; a
             // null side throws here.
-            var selectedInstKey = selectionSupport.Value.Instruments.ToSideable()[instrumentData.SelectedSide!.Value];
+            var selectedInstKey = selectionSupport.Value.Instruments.ToSideable[instrumentData.SelectedSide!.Value];
             // Yields the previously selected length as the single format argument, which fills
             // PreviousWireLength in the key.
             return [selectedInstKey?.SmartSpeakerModuleData?.WireLength.ToFriendlyString()];

@@ -35,7 +35,7 @@ namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow.Notifications.SideN
             bool useFittingLevelReceiver = featureToggles.Value.IsEnabled(FeatureName.UseFittingLevelReceiver);
             // Any result other than None counts, so every kind of high-power warning raises this
             // single notice.
-            return HazardsValidator.Value.HighPowerHazardWarning(instrumentData.InstrumentKey, isChildSafetyApplicable, useFittingLevelReceiver ? instrumentData.FittingLevelReceiver.FeatureId : instrumentData.Receiver) != HighPowerWarnings.None;
+            return HazardsValidator.Value.HighPowerHazardWarning(instrumentData.InstrumentKey, isChildSafetyApplicable, useFittingLevelReceiver ? instrumentData.FittingLevelReceiver.FeatureId : instrumentData.Receiver) != HighPowerHazardWarning.None;
         }
     }
 }

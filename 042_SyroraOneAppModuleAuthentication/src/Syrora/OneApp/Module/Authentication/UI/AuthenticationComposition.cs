@@ -6,6 +6,7 @@ using Syrora.OneApp.Module.Authentication.Core.Flows.SignOut.Navigation;
 using Syrora.OneApp.Module.Authentication.UI.Flows.DataLocation.Views;
 using Syrora.OneApp.Module.Authentication.UI.Flows.DataTransferInProgress;
 using Syrora.OneApp.Module.Authentication.UI.Flows.DeleteAccount.Views;
+using Syrora.OneApp.Module.Authentication.UI.Flows.MarketingConsent.Views;
 using Syrora.OneApp.Module.Authentication.UI.Flows.MyProfile.Views;
 using Syrora.OneApp.Module.Authentication.UI.Flows.SendEmail.Views;
 using Syrora.OneApp.Module.Authentication.UI.Flows.Shared.Navigation;
@@ -21,6 +22,7 @@ using Syrora.OneApp.Module.Authentication.Core.Flows.SignUp.ViewModels;
 using Syrora.OneApp.Module.Authentication.Core.Flows.Shared.ViewModels;
 using Syrora.OneApp.Module.Authentication.Core.Flows.SendEmail.ViewModels;
 using Syrora.OneApp.Module.Authentication.Core.Flows.DeleteAccount.ViewModels;
+using Syrora.OneApp.Module.Authentication.Core.Flows.MarketingConsent.ViewModels;
 
 namespace Syrora.OneApp.Module.Authentication.UI;
 
@@ -60,6 +62,7 @@ public static class AuthenticationComposition
         registrator.RegisterPage<CheckEmailPage, CheckEmailViewModel>();
         registrator.RegisterPage<DataTransferInProgressBottomSheet, DataTransferInProgressViewModel>();
         registrator.RegisterPage<SendEmailPage, SendEmailViewModel>();
+        registrator.RegisterPage<MarketingConsentPage, MarketingConsentViewModel>();
         // The pairing comes from the type arguments, not from matching names: this sheet takes the
         // confirm view model.
         registrator.RegisterPage<ChangeDataLocationBottomSheet, ChangeDataLocationConfirmViewModel>();
