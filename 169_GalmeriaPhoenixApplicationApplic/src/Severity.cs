@@ -30,5 +30,13 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         ErrorBold = 8,
         // Other names the callers use for the same value.
         Information = Info,
+        // h12w: 179 PediatricSettingsViewModel's confirmation, DetectButtonViewModelOld
+        Informational = Info,
+        // h12x: the noise level below the safe value (174 InSituNoiseLevelIndicatorTimer: Normal, 174 CommonIsaViewModel: Good, 179 NoiseLevelIndicatorTimer: OK; above it Warning/Error)
+        Normal = Success, Good = Success, OK = Success,
+        // h12x: the alert of 174's in-situ connection-lost notification (own value)
+        Alert = 9,
+        // h12v: 179 ProgramConfigurationViewModel's informative inline banner about changing a program's type
+        Notice = Info,
     }
 }

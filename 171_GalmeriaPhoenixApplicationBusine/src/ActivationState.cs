@@ -6,5 +6,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade;
 public enum ActivationState
 {
     Activated = 0,
-    Deactivated
+    Deactivated,
+    // h12x: 174's in-situ view model reads the shell's deactivation (180's ShellViewModel publishes Deactivated) so
+    Disabled = Deactivated
 }

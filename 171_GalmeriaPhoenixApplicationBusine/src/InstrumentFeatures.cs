@@ -379,7 +379,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
             return instrument?.InstrumentId?.BatteryType() == "HIPC.BatteryType.LiIon";
         }
 
-        public static bool HasFixedBattery(InstrumentKey instrument)
+        public static bool HasFixedBattery(this InstrumentKey instrument)
         {
             return instrument?.InstrumentId?.FixedBattery() == "HIPC.FixedBattery.Yes";
         }

@@ -33,6 +33,12 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         /// <summary>
         /// h11l: the office module's name for Unlock
         /// </summary>
-        Enable = Unlock
+        Enable = Unlock,
+
+        /// <summary>
+        /// h12u: 179's ConnectionModule's names: Lock when the connection flow starts, Unlock when it ends
+        /// </summary>
+        Connect = Lock,
+        Release = Unlock
     }
 }

@@ -17,7 +17,7 @@ public static class PushButtonTrimmerHelper
     /// A missing trimmer reads as false. Any value other than "Enable", including "NotAvailable",
     /// also reads as false.
     /// </summary>
-    public static bool ExtractTrimmerValue(TrimmerManager.Trimmer? trimmer)
+    public static bool ExtractTrimmerValue(this TrimmerManager.Trimmer? trimmer)
     {
         if (trimmer == null)
             return false;
@@ -25,7 +25,7 @@ public static class PushButtonTrimmerHelper
         return trimmer.Value == "Enable";
     }
 
-    public static bool IsAvailable(TrimmerManager.Trimmer? trimmer)
+    public static bool IsAvailable(this TrimmerManager.Trimmer? trimmer)
     {
         return trimmer != null && trimmer.Value != "NotAvailable";
     }
@@ -34,7 +34,7 @@ public static class PushButtonTrimmerHelper
     /// Returns the first match in list order. A side of "*" matches any requested side, so a star
     /// trimmer earlier in the list wins over a side-specific one.
     /// </summary>
-    public static TrimmerManager.Trimmer? TryGetSideTrimmer(IEnumerable<TrimmerManager.Trimmer> trimmers, StrictSide side, string trimmerName, string? unitName = null)
+    public static TrimmerManager.Trimmer? TryGetSideTrimmer(this IEnumerable<TrimmerManager.Trimmer> trimmers, StrictSide side, string trimmerName, string? unitName = null)
     {
         foreach (var trimmer in trimmers)
         {
@@ -54,7 +54,7 @@ public static class PushButtonTrimmerHelper
     /// <summary>
     /// Only Binaural-unit trimmers on the Vhi system part match. The side is not checked.
     /// </summary>
-    public static TrimmerManager.Trimmer? TryGetBinauralTrimmer(IEnumerable<TrimmerManager.Trimmer> trimmers, string trimmerName)
+    public static TrimmerManager.Trimmer? TryGetBinauralTrimmer(this IEnumerable<TrimmerManager.Trimmer> trimmers, string trimmerName)
     {
         foreach (var trimmer in trimmers)
         {
@@ -74,7 +74,7 @@ public static class PushButtonTrimmerHelper
     /// <summary>
     /// A missing trimmer and an unknown value both map to NotAvailable.
     /// </summary>
-    public static PushButtonChangeDirection GetPushButtonChangeDirection(IEnumerable<TrimmerManager.Trimmer> trimmers, StrictSide side, string trimmerName)
+    public static PushButtonChangeDirection GetPushButtonChangeDirection(this IEnumerable<TrimmerManager.Trimmer> trimmers, StrictSide side, string trimmerName)
     {
         var trimmer = TryGetSideTrimmer(trimmers, side, trimmerName);
         if (trimmer is null)
@@ -96,7 +96,7 @@ public static class PushButtonTrimmerHelper
     /// The name is checked against a fixed list only. Any other name, even one that starts with
     /// "Binaural", returns false.
     /// </summary>
-    public static bool IsBinauralTrimmer(string trimmerName)
+    public static bool IsBinauralTrimmer(this string trimmerName)
     {
         if (trimmerName == "BinauralProgramChangeOnOff" ||
             trimmerName == "BinauralMuteOnOff" ||

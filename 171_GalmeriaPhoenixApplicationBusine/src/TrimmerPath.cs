@@ -2,7 +2,7 @@ using Galmeria.Phoenix.BusinessLogic;
 
 namespace Galmeria.Phoenix.Application.BusinessTierFacade;
 
-public static class TrimmerPath
+public static partial class TrimmerPath
 {
     /// <summary>
     /// "*" in a path part means the part applies to every value, for example both sides.

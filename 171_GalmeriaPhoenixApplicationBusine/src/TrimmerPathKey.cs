@@ -57,6 +57,24 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         Part = Name,
         Root = SystemPart,
         RingId = Side,
-        StrictSide = Side
+        StrictSide = Side,
+        // h12v: 179 TinnitusViewModel reads the unit ("Tinnitus") and the trimmer name ("TinnitusOnOff") by these
+        SubevaluationKind = Unit,
+        SubevaluationName = Name,
+        // h12v: 179 TinnitusSoundsViewModelBase compares it with "Tinnitus" (the unit)
+        BinauralChannelIdOrGroup = Unit,
+        // h12t: 179 TinnitusVolumeControlViewModel parses the instrument side of a trimmer path by it
+        InstrumentSide = Side,
+        // h12v: 179's client report reads the unit ("NoiseReduction", "Tinnitus", "FrequencyLowering", "VolumeControl", "IndicatorVisual")
+        // and the side (compared with strictSide.ToString()) by these
+        ParameterGroup = Unit,
+        ParameterSet = Unit,
+        SystemSide = Side,
+        // h12w: 179 NoiseSuppressionAdvancedViewModel compares them with "NoiseSuppression" (the unit 171's
+        // NoiseSuppressionTrimmerHelper writes) and with the active program slot
+        NoiseSuppressionConfigurationName = Unit,
+        ProgramName = ProgramSlot,
+        // h12w: 179 MaxWearingTimetableViewModel converts the part it reads by this to a program slot (ToProgramSlot)
+        GroupId = ProgramSlot
     }
 }

@@ -1,3 +1,5 @@
+using Galmeria.Phoenix.Application.ApplicationCore;
+
 namespace Galmeria.Phoenix.CommonUI;
 
 /// <summary>

@@ -23,8 +23,21 @@ namespace Galmeria.Phoenix.CommonUI
         [LanguageChangeAware]
         public object Value
         {
-            get { return GetBackingValue<object>(); }
+            // h12w: a delegate set through SetValueDelegate is read instead, as in HeaderViewModel
+            get { return getValue == null ? GetBackingValue<object>() : getValue(); }
             set { SetBackingValue(value); }
+        }
+
+        private Func<object> getValue;
+
+        /// <summary>
+        /// h12w: sets the cell value getter delegate (as HeaderViewModel.SetValueDelegate; 179 MaxWearingTimetableViewModel's
+        /// cells read the hours of the current language through it).
+        /// </summary>
+        public void SetValueDelegate(Func<object> valueResolver)
+        {
+            this.getValue = valueResolver;
+            RaisePropertyChanged(nameof(Value));
         }
 
         /// <summary>

@@ -1,3 +1,5 @@
+using System.Windows.Threading;
+using Galmeria.Phoenix.Composition;
 using Thread = System.Threading.Thread;
 using Galmeria.Phoenix.CommonUI.Support.Dispatcher;
 

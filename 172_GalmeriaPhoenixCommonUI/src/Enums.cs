@@ -23,7 +23,9 @@ namespace Galmeria.Phoenix.CommonUI
         /// This way, changed preference values will not take effect until the user is done modifying them.
         /// </summary>
         WhenUserFinishesInput,
-        Post = 3
+        Post = 3,
+        // h12v: 179 Birthdate's constraints run when the field loses focus
+        OnLoose = WhenUserFinishesInput
     }
     public enum AxisType
     {

@@ -29,5 +29,12 @@ namespace Galmeria.Phoenix.CommonUI
             get => GetBackingValue<UICollection<CellViewModel>>();
             set => SetBackingValue(value);
         }
+
+        /// <summary>h12v: the matrix is shown without its row headers (179's AccessoriesTooltipProvider sets it for its one hidden row).</summary>
+        public bool HideRowHeaders
+        {
+            get => GetBackingValue<bool>();
+            set => SetBackingValue(value);
+        }
     }
 }

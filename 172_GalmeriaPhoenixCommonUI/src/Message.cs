@@ -31,6 +31,11 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         public bool IsLink => Command != null;
+
+        /// <summary>
+        /// h12u: an empty line between message lines (179's TelririaProgrammerStepViewModel separates its lines with it).
+        /// </summary>
+        public static Message Empty => new Message { Label = string.Empty };
     }
 
     /// <summary>

@@ -13,6 +13,11 @@ namespace Galmeria.Phoenix.CommonUI
 
         [DllImport("kernel32.dll", EntryPoint = "GetCurrentThreadId")]
         private static extern uint GetCurrentThreadIdNative();
+
+        /// <summary>h12x: whether the window is maximized (PositionOnRightOfMainWindowBehavior leaves a maximized window in place).</summary>
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        internal static extern bool IsZoomed(IntPtr hWnd);
     }
 
     internal partial class NewUIThreadPopupWindowAction

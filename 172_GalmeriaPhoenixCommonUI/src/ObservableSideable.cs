@@ -6,7 +6,7 @@ namespace Galmeria.Phoenix.CommonUI
     /// <summary>
     /// A left and a right value that notify their changes (the observable form of Sideable&lt;T&gt;).
     /// </summary>
-    public class ObservableSideable<T> : PhoenixLanguageAwareBase
+    public class ObservableSideable<T> : PhoenixLanguageAwareBase, System.Collections.Generic.IEnumerable<T>
     {
         public ObservableSideable()
         {
@@ -54,6 +54,26 @@ namespace Galmeria.Phoenix.CommonUI
         /// The plain (not observable) copy of the two values.
         /// </summary>
         public Sideable<T> ToSideable => new Sideable<T> { Left = Left, Right = Right };
+
+        /// <summary>
+        /// h12w: the values of the sides that hold one (HasRight/HasLeft, in the order of Sides): 179's view models query them
+        /// with LINQ (BatteriesViewModel "First() throws if no instrument is selected", PediatricSettingsViewModel Sides.First(),
+        /// QuickToolsUpdaterViewModel Where, SoundPerceptionViewModel SelectMany).
+        /// </summary>
+        public System.Collections.Generic.IEnumerator<T> GetEnumerator()
+        {
+            if (HasRight)
+            {
+                yield return Right;
+            }
+
+            if (HasLeft)
+            {
+                yield return Left;
+            }
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
         public T this[StrictSide side]
         {

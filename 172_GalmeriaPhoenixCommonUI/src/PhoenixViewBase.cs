@@ -9,7 +9,7 @@ namespace Galmeria.Phoenix.CommonUI
     /// Base of the views: a user control whose data context is its view model; it tells when it becomes active and
     /// hands closing questions and cleanup to the view model.
     /// </summary>
-    public class PhoenixViewBase : UserControl, IView, IRenderPerformanceMeasurable, IViewLifetimeManagement, Prism.IActiveAware
+    public class PhoenixViewBase : UserControl, IView, IRenderPerformanceMeasurable, IViewLifetimeManagement, Prism.IActiveAware, IAdditionalAutomationContentAware
     {
         public static readonly DependencyProperty TitleProperty =
             DependencyProperty.Register(nameof(Title), typeof(string), typeof(PhoenixViewBase), new PropertyMetadata(null, OnTitleChanged));
@@ -54,6 +54,25 @@ namespace Galmeria.Phoenix.CommonUI
         public virtual void CleanupAfterClosing()
         {
             ViewModel?.CleanupAfterClosing();
+        }
+
+        // h12x: the providers of extra automation content the placeable-content behavior registers with its view; the view's
+        // automation peer exposes their items beside its own children.
+        private readonly System.Collections.Generic.List<IAdditionalAutomationContentItemsProvider> placeableContentItemsProviders = new();
+
+        void IAdditionalAutomationContentAware.RegisterPlaceableContentItemsProvider(IAdditionalAutomationContentItemsProvider placeableContentItemsProvider)
+        {
+            placeableContentItemsProviders.Add(placeableContentItemsProvider);
+        }
+
+        void IAdditionalAutomationContentAware.UnregisterPlaceableContentItemsProvider(IAdditionalAutomationContentItemsProvider placeableContentItemsProvider)
+        {
+            placeableContentItemsProviders.Remove(placeableContentItemsProvider);
+        }
+
+        protected override System.Windows.Automation.Peers.AutomationPeer OnCreateAutomationPeer()
+        {
+            return new AdditionalContentAwareUserControlAutomationPeer(this, placeableContentItemsProviders);
         }
 
         private static void OnTitleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

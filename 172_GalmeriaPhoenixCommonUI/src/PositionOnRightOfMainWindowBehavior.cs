@@ -78,6 +78,17 @@ namespace Galmeria.Phoenix.CommonUI
             AttachToWindowContentRender();
         }
 
+        // h12x: no part held it: the dialog is placed once its window has rendered (OnWindowContentRendered unsubscribes).
+        private void AttachToWindowContentRender()
+        {
+            AssociatedObject.Loaded -= OnDialogContentLoaded;
+            var window = Window.GetWindow(AssociatedObject);
+            if (window != null)
+            {
+                window.ContentRendered += OnWindowContentRendered;
+            }
+        }
+
         private void OnWindowContentRendered(object sender, EventArgs e)
         {
             var window = (Window)sender;
@@ -93,9 +104,9 @@ namespace Galmeria.Phoenix.CommonUI
             var rightMargin = RightMargin;
             // Invoke runs synchronously, so the locals captured here are updated before the dialog
             // is positioned after the call.
-            Application.Current.Dispatcher.Invoke(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {                
-                var mainWindow = Application.Current.MainWindow;                
+                var mainWindow = System.Windows.Application.Current.MainWindow;                
                 var presentationSource = PresentationSource.FromVisual(mainWindow);
 
                 // Without a presentation source the main window has no device transform, so

@@ -38,7 +38,12 @@ namespace Galmeria.Phoenix.CommonUI
     public enum ExecutionOrder 
     { 
         After, 
-        Before 
+        Before,
+        // h12w: other names the callers use for the same order (179 CommunicationMediumPreferences/TaskPane, ReprescribeSettings, 174 SpokenNotificationUtilities)
+        Last = After,
+        AfterExecute = After,
+        First = Before,
+        FirstAction = Before
     }
 
     //Enum to identify GhostMarkerDisplayMode for AudiogramWithAssurance control.
@@ -68,7 +73,9 @@ namespace Galmeria.Phoenix.CommonUI
     public enum PushButtonUseCase
     {
         Standard = 0,
-        Phone
+        Phone,
+        // h12t: 179 IndicatorsViewModelBase enables the indicators' side coupling only in this context (own value; no selector offers it here)
+        EndFitting
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ public class UIElementCoachmarkTarget(UIElement uiElement) : ICoachmarkTargetCon
 {
 	public bool IsVisible => uiElement.IsVisible;
 
-	public Direction ToolTipPlacement => uiElement.GetToolTipPlacement();
+	public Direction ToolTipPlacement => ToolTipExtensions.GetToolTipPlacement(uiElement);
 
 	public object PlacementTarget => uiElement;
 

@@ -18,7 +18,7 @@ namespace Galmeria.Phoenix.CommonUI
 	/// place of the view active there. Keeps the active views in the order they were activated (the last one on top) and
 	/// publishes the activation events.
 	/// </summary>
-	[Export(new[] { typeof(IViewController), typeof(IActiveViewProvider) }, IsSingleton = true)]
+	[Export(new[] { typeof(IViewController), typeof(IActiveViewProvider), typeof(IUserInteractionController) }, IsSingleton = true)]
 	public sealed class ViewController : IViewController, IActiveViewProvider, ILoggable
 	{
 		private readonly object sync = new object();

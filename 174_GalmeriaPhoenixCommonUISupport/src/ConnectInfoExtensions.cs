@@ -199,6 +199,14 @@ public static class ConnectInfoExtensions
     }
 
     /// <summary>
+    /// h12u: any side has an error (179's ConnectionModule, ShouldCloseEntertainment and ShouldCloseVerifitEntertainment call it so).
+    /// </summary>
+    public static bool HasError(this Sideable<ConnectInfo> info)
+    {
+        return info != null && info.StrictSides().Any(side => info.HasError(side));
+    }
+
+    /// <summary>
     /// Returns <see langword="true"/> if the <paramref name="info"/> has a communication error for which to give connection advice.
     /// </summary>
     public static bool HasMediumConnectionError(this Sideable<ConnectInfo> info)

@@ -19,7 +19,7 @@ public static class ConnectInfoHelper
     /// Return all connected instrument sides
     /// </summary>
     /// <returns>An array if instrument sides. May be emply if none is connected.</returns>
-    public static StrictSide[] GetConnectedSides(Sideable<NDdc.ConnectInfo> connectionInfo, ISelectionSupport selectionSupport)
+    public static StrictSide[] GetConnectedSides(this Sideable<NDdc.ConnectInfo> connectionInfo, ISelectionSupport selectionSupport)
     {
         return GetConnectedSides(connectionInfo, selectionSupport.HasInstrument);
     }

@@ -10,6 +10,8 @@ using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.CommonUI.Support.ConnectDetect;
+// h12u: the status enum is built once, in 202 (212's copy is compiled out as its duplicate)
+using InstrumentConnectionStatus = Galmeria.Phoenix.BusinessLogic.InstrumentConnectionStatus;
 
 namespace Galmeria.Phoenix.CommonUI.Support
 {
@@ -347,6 +349,12 @@ namespace Galmeria.Phoenix.CommonUI.Support
             {
                 return false;
             }
+        }
+
+        // h12u: called by IsConnectionStatusChanged, held by no part: a change of the side's communication error code
+        private static bool ErrorCodeChanged(ConnectInfo status, ConnectInfo newStatus)
+        {
+            return status.ErrorInfo?.ErrorCode != newStatus.ErrorInfo?.ErrorCode;
         }
 
         private void LogHiConnectedSidesChangedToGodzilla(IEnumerable<StrictSide> connectedSides)

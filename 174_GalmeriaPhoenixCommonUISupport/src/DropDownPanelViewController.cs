@@ -164,7 +164,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         // allowed.
         private bool IsOverlayViewAllowsToExpand()
         {
-            var currentActiveOverlayRegion = this.activeViewProvider.Value.GetActiveViewByRegions(RegionId.OverlayRegions);
+            var currentActiveOverlayRegion = this.activeViewProvider.Value.GetActiveViewByRegions(new[] { "OverlayRegion", "ExclusiveOverlayRegion" });
             var overlayableActiveViewModel = currentActiveOverlayRegion?.ViewModel as IOverlayableViewModel;
             var result = overlayableActiveViewModel == null || overlayableActiveViewModel.AllowToShowDropDownPanel;
             return result;

@@ -6,6 +6,8 @@ namespace Galmeria.Phoenix.CommonUI.Support
         PathIsTooLong,
         SavingFailed,
         UnauthorizedAccess,
-        UnknownError
+        UnknownError,
+        // h12w: 179 ExportClientActivityLogModule (any other status is reported as the export's failure)
+        Success = Ok
     }
 }

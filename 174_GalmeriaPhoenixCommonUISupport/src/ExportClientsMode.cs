@@ -3,6 +3,8 @@ namespace Galmeria.Phoenix.CommonUI.Support
     public enum ExportClientsMode
     {
         ExportAll,
-        ExportSelected
+        ExportSelected,
+        // h12x: ExportClientsViewModel starts the migration of all clients under this name
+        All = ExportAll
     }
 }

@@ -6,6 +6,9 @@ namespace Galmeria.Phoenix.CommonUI.Support
         Noah4,
         Text,
         Pdf,
-        AllFiles
+        AllFiles,
+        // h12w: 179 ExportClientActivityLogModule (the activity log is saved as csv or xml)
+        Xml,
+        CsvAndXml
     }
 }

@@ -48,6 +48,21 @@ namespace Galmeria.Phoenix.CommonUI.Support
                                             DescriptionKey = "String.Common.FileFilter.Pdf.Description",
                                             FileExtensionKey = "String.Common.FileFilter.Pdf.Filter"
                                         }
+                },
+                {
+                    // h12w: the filters 179's ExportClientActivityLogModule offers for the exported activity log
+                    FileFilter.Xml, new FileFilterData
+                                        {
+                                            DescriptionKey = "String.Common.FileFilter.Xml.Description",
+                                            FileExtensionKey = "String.Common.FileFilter.Xml.Filter"
+                                        }
+                },
+                {
+                    FileFilter.CsvAndXml, new FileFilterData
+                                        {
+                                            DescriptionKey = "String.Common.FileFilter.CsvAndXml.Description",
+                                            FileExtensionKey = "String.Common.FileFilter.CsvAndXml.Filter"
+                                        }
                 }
             };
 

@@ -105,7 +105,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
             {
                 IViewModel viewModel = blockingView.ViewModel;
 
-                if (blockingView is PhoenixViewBase phoenixViewBase && !phoenixViewBase.CanClose())
+                if (blockingView is PhoenixViewBase phoenixViewBase && !phoenixViewBase.CanClose(null))
                 {
                     return false;
                 }

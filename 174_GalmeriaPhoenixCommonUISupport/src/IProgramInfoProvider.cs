@@ -21,7 +21,7 @@ public interface IProgramInfoProvider
     /// <summary>
     /// withTinnitus is false by default, so tinnitus is only added when asked for.
     /// </summary>
-    string GetProgramDisplayString(ProgramTemplate program, Rationale rationale, bool withTinnitus = false, string locale = null);
+    string GetProgramDisplayString(ProgramTemplate program, Rationale rationale = null, bool withTinnitus = false, string locale = null); // h12v: 179's program manager asks for the name alone (no rationale)
 
     string GetProgramDisplayString(ProgramSlot slot, ProgramTemplate program, Rationale rationale, string locale = null);
 
@@ -36,7 +36,7 @@ public interface IProgramInfoProvider
 
     string GetRationaleDisplayString(Rationale rationale, string locale = null);
 
-    string GetProgramHeaderString(string program, string rationale, string locale);
+    string GetProgramHeaderString(string program, string rationale, string locale = null);
 
     /// <summary>
     /// Builds a default label from the programs on both sides.

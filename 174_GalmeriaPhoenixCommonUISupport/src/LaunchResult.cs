@@ -12,5 +12,8 @@ public enum LaunchResult
     [MessageKey("M2160")]
     DocNotFound,
     [MessageKey("M2161")]
-    LaunchError
+    LaunchError,
+    // h12w: the names 179's ExternalProgramInteractionModule sets after launching a tool (success / the Win32Exception of the launch)
+    LaunchSucceeded = Ok,
+    Failed = LaunchError
 }

@@ -32,7 +32,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
 
         private NoiseSuppressionClassificationData CreateClassificationData()
         {
-            XDocument document = this.componentConfiguration.Value.GetConfigurationDocument("Common", "NoiseSuppressionClassificationData");
+            XElement document = this.componentConfiguration.Value.GetConfigurationDocument("Common", "NoiseSuppressionClassificationData");
             return NoiseSuppressionClassificationDataExtensions.Deserialize(document);
         }
     }

@@ -167,7 +167,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
                 if (
                     initialSpeakerData is not null &&
                     smartSpeakerModuleData is not null &&
-                    initialSpeakerData.State != SmartSpeakerModuleState.SmartSpeakerLocked)
+                    initialSpeakerData.State != SmartSpeakerState.SmartSpeakerLocked)
                 {
                     if (initialSpeakerData.PhysicalSide != smartSpeakerModuleData.PhysicalSide ||
                         initialSpeakerData.FittingLevel != smartSpeakerModuleData.FittingLevel)

@@ -130,7 +130,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         /// <param name="withTinnitus">With tinnitus prefix.</param>
         /// <param name="locale">The locale.</param>
         /// <returns>Display string.</returns>
-        public string GetProgramDisplayString(ProgramTemplate program, Rationale rationale, bool withTinnitus = false, string locale = null)
+        public string GetProgramDisplayString(ProgramTemplate program, Rationale rationale = null, bool withTinnitus = false, string locale = null)
         {
             if (program == null)
             {
@@ -265,7 +265,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         /// <param name="rationale">Rationale Name.</param>
         /// <param name="locale">The locale.</param>
         /// <returns>Program Header.</returns>
-        public string GetProgramHeaderString(string program, string rationale, string locale)
+        public string GetProgramHeaderString(string program, string rationale, string locale = null)
         {
             // With the ZENTATRA toggle off, the old header keys carry a ".Header" suffix; with it on,
             // the plain program and rationale keys are used. The suffix is applied to both the

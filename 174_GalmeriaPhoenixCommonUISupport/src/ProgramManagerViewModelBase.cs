@@ -42,6 +42,11 @@ namespace Galmeria.Phoenix.CommonUI.Support
         public bool CanEditOrChangePrograms => remoteAssistanceUploadState.Value.CanChangePrograms;
 
         /// <summary>
+        /// h12v: the UI synchronization context (as Module's), handed by 179's ProgramManagerViewModel to its slot data.
+        /// </summary>
+        protected IUiSynchronizationContext UiSynchronizationContext => ViewModelSupport.ProvideUiSynchronizationContext.SynchronizationContext;
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="ProgramManagerViewModelBase" /> class.
         /// </summary>
         /// <param name="viewModelSupport">The view model support.</param>

@@ -110,7 +110,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
                 return false;
             }
 
-            if (this.conditionCatalog.Value.IsTrue("IsTelririaProgrammerInOffsiteSession"))
+            if (this.conditionCatalog.Value.IsTrue("IsTelririaProgrammerInOffsiteSession", null))
             {
                 return false;
             }

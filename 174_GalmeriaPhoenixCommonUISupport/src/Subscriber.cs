@@ -7,5 +7,10 @@ public enum Subscriber
 {
     Default,
     StateMachine,
-    ViewModel
+    ViewModel,
+
+    // h12v: 179's program manager view models subscribe as view models (ReprescriptionModuleBase knows only Default,
+    // StateMachine and ViewModel and throws on any other)
+    ProgramManagerViewModel = ViewModel,
+    ProgramManagerOld = ViewModel,
 }

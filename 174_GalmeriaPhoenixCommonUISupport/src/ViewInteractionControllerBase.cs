@@ -4,7 +4,6 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.CommonUI;
 
 using System.Windows.Threading;
-using Galmeria.Phoenix.CommonUI.Extensions;
 namespace Galmeria.Phoenix.CommonUI.Support
 {
    public abstract class ViewInteractionControllerBase : Module, IViewInteractionController
@@ -31,7 +30,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
          // right after an unblock can therefore be undone when the queued unblock runs.
          foreach (var view in Views)
          {
-            userInteractionController.Value.BlockView(view);
+            userInteractionController.Value.BlockView(view, null);
          }
       }
 
@@ -44,7 +43,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
          {
             foreach (var view in Views)
             {
-               userInteractionController.Value.UnblockView(view);
+               userInteractionController.Value.UnblockView(view, null);
             }
          }, DispatcherPriority.Normal);
       }

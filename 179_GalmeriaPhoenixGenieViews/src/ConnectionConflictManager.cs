@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-using Galmeria.Phoenix.Application.GenieCustomControls.Windows;
+// using Galmeria.Phoenix.Application.GenieCustomControls.Windows; // h12u: namespace no part holds, nothing of it used
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
@@ -14,10 +14,10 @@ using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.PasswordProtection;
 using Galmeria.Phoenix.CommonUI.Support.TransferSettings;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.GenieViews.Controls.RightMenu;
+// using Galmeria.Phoenix.GenieViews.Controls.RightMenu; // h12u: namespace no part holds, nothing of it used
 using Galmeria.Phoenix.GenieViews.DetectConnectOneWindow;
 using Galmeria.Phoenix.GenieViews.DetectConnectOneWindow.Steps;
-using Galmeria.Phoenix.GenieViews.Infrastructure;
+// using Galmeria.Phoenix.GenieViews.Infrastructure; // h12u: namespace no part holds, nothing of it used
 
 namespace Galmeria.Phoenix.GenieViews
 {

@@ -26,6 +26,9 @@ using Galmeria.Phoenix.GenieViews.InstrumentImage;
 using Galmeria.Phoenix.GenieViews.Utils;
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
 using Galmeria.Phoenix.CommonUI.Support.Notification;
+// h12u: the class the calls below mean (171 and 174 hold one each; 202's is the fuller copy of 171's, its methods RemovableSpeaker, FittingLevel, SetProperty)
+using HipcConfigurationExtensions = Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions;
+using static Galmeria.Phoenix.BusinessLogic.SmartSpeakerStateExtensions;
 
 namespace Galmeria.Phoenix.GenieViews
 {
@@ -311,13 +314,13 @@ namespace Galmeria.Phoenix.GenieViews
 
             this.isRetrying = false;
 
-            if (connectInfo.IsInStatus(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.InstrumentConnectionStatus.Connected))
+            if (connectInfo.IsInStatus(InstrumentConnectionStatus.Connected))
             {
                 this.NotifyConnected(this.SessionId, false);
             }
             else
             {
-                this.DetectConnectState = ConnectDetectState.NotApplicable;
+                this.ConnectDetectState = ConnectDetectState.NotApplicable;
                 this.NotifyConnectedSidesChanged(this.SessionId, true);
 
                 this.RemoveNotification(NotificationCenterMessageConstants.SharedEndUserSettingMessageIds);
@@ -573,7 +576,7 @@ namespace Galmeria.Phoenix.GenieViews
             // ones.
             instrumentData.ImageToShow = instrumentData.SetImageToShow(instrumentData.SelectedSide);
 
-            this.usageLogger.Value.ButtonClicked("Receiver", instrumentData.InstanceGuid.ToString());
+            this.usageLogger.Value.ButtonClicked("Receiver", "", instrumentData.InstanceGuid.ToString());
         }
 
         private void UpdatePreselection(bool fullDetection)
@@ -902,7 +905,7 @@ namespace Galmeria.Phoenix.GenieViews
 
                     // The branches are tried in order and only the first match runs. For example,
                     // a connecting side takes precedence over an earlier error.
-                    if (e.ConnectionInfo.IsInStatus(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.InstrumentConnectionStatus.Connecting))
+                    if (e.ConnectionInfo.IsInStatus(InstrumentConnectionStatus.Connecting))
                     {
                         this.Log().Debug("/BeginInvoke/IF/1/IsInStatus(Connecting)/");
 
@@ -929,7 +932,7 @@ namespace Galmeria.Phoenix.GenieViews
                             this.ConnectDetectState = ConnectDetectState.NotApplicable;
                         }
                     }
-                    else if ((e.ConnectionInfo.IsInStatus(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.InstrumentConnectionStatus.ConnectionLost)
+                    else if ((e.ConnectionInfo.IsInStatus(InstrumentConnectionStatus.ConnectionLost)
                         || e.ConnectionInfo.HasError()) && !this.SmartSpeakerModuleEventHandler.DisconnectedSides.Any())
                     {
                         this.Log().Debug("/BeginInvoke/IF/3/IsInStatus(ConnectionLost) || ConnectionInfo.HasError()/");
@@ -951,7 +954,7 @@ namespace Galmeria.Phoenix.GenieViews
                         this.openCommunicationErrorCommand.Value.Execute(new CommunicationErrorData(e.ConnectionInfo, retryAction,
                             this.OnMediumErrorDialogClosed, this.ConnectionInfo));
                     }
-                    else if (e.ConnectionInfo.IsInStatus(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.InstrumentConnectionStatus.Disconnected) &&
+                    else if (e.ConnectionInfo.IsInStatus(InstrumentConnectionStatus.Disconnected) &&
                              this.SmartSpeakerModuleEventHandler.DisconnectedSides.Any())
                     {
                         this.CloseEntertainmentView();
@@ -975,7 +978,7 @@ namespace Galmeria.Phoenix.GenieViews
                         // same disconnection is not reported twice.
                         this.SmartSpeakerModuleEventHandler.DisconnectedSides = StrictSides.None;
                     }
-                    else if (e.ConnectionInfo.AreAllSidesNull() || e.ConnectionInfo.IsInStatus(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.InstrumentConnectionStatus.Disconnected))
+                    else if (e.ConnectionInfo.AreAllSidesNull() || e.ConnectionInfo.IsInStatus(InstrumentConnectionStatus.Disconnected))
                     {
                         this.Log().Debug("/BeginInvoke/IF/4/ConnectionInfo.AreAllSidesNull() || ConnectionInfo.IsInStatus(Disconnected)/");
 
@@ -1008,7 +1011,7 @@ namespace Galmeria.Phoenix.GenieViews
                     {
                         this.Log().Debug("/BeginInvoke/IF/5/else/");
 
-                        if (e.ConnectionInfo.IsInStatus(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.InstrumentConnectionStatus.Connecting))
+                        if (e.ConnectionInfo.IsInStatus(InstrumentConnectionStatus.Connecting))
                         {
                             this.Log().Debug("/BeginInvoke/IF/5/51/ConnectionInfo.IsInStatus(Connecting)/");
 
@@ -1024,7 +1027,7 @@ namespace Galmeria.Phoenix.GenieViews
 
                             // allConnected is false when only one side connected. It is carried in
                             // InstrumentsConnectedEvent.
-                            var allConnected = e.ConnectionInfo.AreAllSidesInStatus(Galmeria.Phoenix.BusinessLogic.DetectConnectManager.InstrumentConnectionStatus.Connected);
+                            var allConnected = e.ConnectionInfo.AreAllSidesInStatus(InstrumentConnectionStatus.Connected);
                             this.NotifyConnected(e.FittingSessionId, allConnected);
 
                             this.CloseEntertainmentView();
@@ -1190,14 +1193,14 @@ namespace Galmeria.Phoenix.GenieViews
         
         private void NotifyConnected(string sessionId, bool allConnected)
         {
-            this.DetectConnectState = ConnectDetectState.Connected;
+            this.ConnectDetectState = ConnectDetectState.Connected;
             this.PublishEvent(
                 new InstrumentsConnectedEvent { FittingSessionId = sessionId, AllSidesConnected = allConnected });
         }
 
         private void OnConnectionConflictsResolved(ConnectionConflictsResolvedEvent e)
         {
-            this.DetectConnectState = ConnectDetectState.Connection;
+            this.ConnectDetectState = ConnectDetectState.Connection;
             TrySetConflictsCompletionResult(this.conflictManager.Value.Decision());
         }
 
@@ -1551,7 +1554,7 @@ namespace Galmeria.Phoenix.GenieViews
         {
             if (this.ShouldDetectBeExecutedInCurrentStepAndTool)
             {
-                this.DetectConnectState = ConnectDetectState.Detection;
+                this.ConnectDetectState = ConnectDetectState.Detection;
             }
         }
 

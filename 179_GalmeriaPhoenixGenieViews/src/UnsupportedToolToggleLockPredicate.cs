@@ -48,7 +48,7 @@ namespace Galmeria.Phoenix.GenieViews
     };
 
     /// <inheritdoc cref="UnsupportedToolsToggleLockPredicateBase.PanelsBlacklist" />
-    protected override (string taskId, string panelId)[] PanelsBlacklist
+    protected override (string Task, string Panel)[] PanelsBlacklist
       => new[]
         {
           (taskId: "ButtonsAndIndicators", panelId: "TinnitusVolumeControlView"),

@@ -27,7 +27,9 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         HalReportedInvalidHiid = 12,
         SuspiciousStartup = 13,
         // h12b: a failure in onboarding code (172 OnboardingSafeExecutor)
-        System = 14
+        System = 14,
+        // h12w: 179 InstructionVideosModule / InstructionVideosViewModel track the invalid media player under this name
+        DetailedExternalHandling = MediaPlayerVersionIsNotValid
     }
 
     /// <summary>
@@ -55,7 +57,9 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         HipcConfigurationError = HipcConfigurationNull,
         ApplicationStartup = Startup,
         // h12b: a failure in onboarding code (172 OnboardingSafeExecutor)
-        OnboardingFunctionTrace = 14
+        OnboardingFunctionTrace = 14,
+        // h12w: 179 InstructionVideosModule / InstructionVideosViewModel ("Media Player Version is not valid")
+        DetailedExternalHandlingMessage = MediaPlayerVersionIsNotValid
     }
 
     /// <summary>

@@ -82,4 +82,12 @@ public enum SystemPart
     // A side's own instrument trimmer (the fine-tuning assistant takes its side trimmers by these names; locators write "HearingInstrument").
     Sides = HearingInstrument,
     None = HearingInstrument,
+    // h12x: 174's notification demos address a side's instrument trimmer (Instruments); ProgramChangeInfoSupport reads the binaural
+    // broadband trimmer under Hardware, which 179's fast data view reads under Program (= HearingInstrument).
+    Instruments = HearingInstrument, Hardware = HearingInstrument,
+    // h12v: 179 TinnitusSignalLevel writes the tinnitus OverallVolume trimmer under Sound; 280's TrimmerLocator holds it under HearingInstrument
+    Sound = HearingInstrument,
+    // h12t: 179 TinnitusVolumeControlRange queries the tinnitus volume-control on/off trimmers under World and keeps its range
+    // trimmer under CommonFittingFormulaPrescriptionData (path parts, own values)
+    World = FirmwareControl + 1, CommonFittingFormulaPrescriptionData = FirmwareControl + 2,
 }

@@ -149,6 +149,15 @@ namespace Galmeria.Phoenix.BusinessLogic
         [EnumMember]
         RecipientSupportsLinkedMode = 44,
         [EnumMember]
-        NonMatchingInstrumentSerialNumbersWhileConnecting = 45
+        NonMatchingInstrumentSerialNumbersWhileConnecting = 45,
+        // h12u: 179's ConnectionModule: both instruments are replacement candidates for the same physical side (a conflict of its own;
+        // with it the fitting level of a removable speaker is taken from the session)
+        HicBothReplacementWithSamePhysicalSide = 46,
+        // h12u: 179's ShouldCloseDisconnectingEntertainmentInRemoteAssistance: the selected instrument is not supported in the
+        // remote-assistance mode (the remote-assistance selection conflict)
+        SelectedNHSInRemoteAssistanceMode = InstrumentUnsupportedInRemoteAssistance,
+        // h12x: 174's in-situ view model: a side whose instrument reflects the fitting conflict (a conflict of its own)
+        [EnumMember]
+        SideReflectsFittingConflict = 47
     }
 }

@@ -71,7 +71,15 @@ namespace Galmeria.Phoenix.BusinessLogic
         CommunicationFailed = Failed,
         ConnectionError = Failed,
         // h11k: 181's instrument-status logger: a side whose connect has started (211 sets ConnectingAndInspecting)
-        ConnectStarted = Connecting
+        ConnectStarted = Connecting,
+        // h12u: 174's ConnectionModuleBase and 179's DisconnectGuard: a side with no instrument present (Disconnected "includes
+        // also cases where no instruments are detected")
+        NotPresent = Disconnected,
+        // h12u: 179's ShouldCloseEntertainment / ShouldCloseDisconnectingEntertainmentInRemoteAssistance: a side whose instrument is
+        // incompatible (a state of its own: the entertainment closes on it even with an error on the info)
+        Incompatible = 20,
+        // h12x: 174's InstrumentStatusData: a side with no instrument detected (its start state; as NotPresent)
+        NotDetected = Disconnected
     }
 
     /// <summary>

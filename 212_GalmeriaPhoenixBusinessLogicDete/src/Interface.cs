@@ -238,7 +238,10 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		DEVICE_IRONWOOD = 15,
 		// h12n: the BLE devices 174's usage logging reports as paired
 		Hatch = 16,
-		HIMateCourier = 17
+		HIMateCourier = 17,
+		// h12w: 179 RemoteControlAccessoriesViewModel / TVAccessoriesViewModel name their supported (bonded) devices so
+		Remote = RemoteControl,
+		TVBox = TvBox
 	}
 
 	[DataContract]
@@ -246,7 +249,9 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 	{
 		Good,
 		Bad,
-		Replace = 2
+		Replace = 2,
+		// h12x: 174's battery views read the battery test's result as pass/fail
+		Pass = Good, Fail = Bad
 	}
 
 	[DataContract]
@@ -405,7 +410,14 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		// h11k: the medium error 174's connection advice names (ConnectInfoExtensions.HasMediumConnectionError)
 		WrongCable = 35,
 		// h12n: the instrument's AGC error 179's CommunicationErrorData drops while the other side is still connected
-		AGCDetected = 36
+		AGCDetected = 36,
+		// h12u: 179's ConnectionModule: a hardware conflict it does not report (ignored), and the smart speaker module
+		// disconnected from the instrument (the error it raises itself)
+		HardwareConflictDetected = 37,
+		SmartSpeakerInstrumentModuleDisconnected = 38,
+		// h12u: 179's CommunicationErrorSupport: the communication was lost and a retry was asked for (the one code whose retry may
+		// go through a full detection)
+		CommunicationLostRetryRequested = 39
     }
 
 #if DUPLICATE_OF_202 // built once: 202's InstrumentPersistenceStatus has these values and more
@@ -638,7 +650,9 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		UseSelectedInstrument = 9,
 		// The connect-to-selected flow's decision maker (174): keep the instrument's settings / write the session's over them.
 		KeepOriginal = UseInstrumentSetting,
-		OverWrite = UseSessionSettings
+		OverWrite = UseSessionSettings,
+		// h12x: 174's UseSessionSettingsConflictHandler resolves the different-settings conflict with the session's settings under this name
+		FromDefaultSession = UseSessionSettings
 	}
 
 	[DataContract]

@@ -22,6 +22,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
         Multi = Extended,
         None = 3,
         Closed = 4,
-        Open = 5
+        Open = 5,
+        // h12x: 174's venting autoselection: the basic ventings the old library supports, the extended ones (290's converter) the new library
+        SupportedByOldLib = Base, SupportedByNewLib = Extended
     }
 }

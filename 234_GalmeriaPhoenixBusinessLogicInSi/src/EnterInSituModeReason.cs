@@ -6,6 +6,8 @@ namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometryManager
 	public enum EnterInSituModeReason
 	{
 		Default,
-		InstrumentConnected
+		InstrumentConnected,
+		// h12x: 174's in-situ view model enters the mode on opening without another reason
+		Open = Default
 	}
 }

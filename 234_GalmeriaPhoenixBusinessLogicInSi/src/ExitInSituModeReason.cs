@@ -7,6 +7,8 @@ namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometryManager
 	{
 		Default,
 		InstrumentNotConnected,
-		EnabledNoiseLevelMeter
+		EnabledNoiseLevelMeter,
+		// h12x: 174's in-situ view model leaves the mode on closing, or because the side's instrument was disconnected (DetectAndConnect)
+		Close = Default, DetectAndConnect = InstrumentNotConnected
 	}
 }

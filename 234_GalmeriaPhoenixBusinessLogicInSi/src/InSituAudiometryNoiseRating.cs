@@ -8,6 +8,8 @@ namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometryManager
 		Any,
 		Good,
 		Acceptable,
-		Poor
+		Poor,
+		// h12x: 174's noise level indicator reads the rating set's low (good) and high (poor) noise ratings
+		Low = Good, High = Poor
 	}
 }

@@ -21,4 +21,8 @@ public enum CofittableStatus
     DifferentMajorVersion,
     // Names callers use (h8c)
     DifferentMinorVersion = 10,
+    // h12u: 179's one-window notifications: a pair of another product model in a compatible family group (235's AreCofittable
+    // reports a different product model as the minor difference) and a pair the model says cannot be fitted together (major)
+    CompatibleFamilyGroup = DifferentMinorVersion,
+    NonCompatibleFamilyGroup = DifferentMajorVersion,
 }

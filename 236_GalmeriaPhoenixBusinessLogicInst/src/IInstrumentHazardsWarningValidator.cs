@@ -45,5 +45,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
         NotApplicable = None,
         HighPowerHazard = 10,
         HighPowerHazardStyleSpecificWarningTextEarPairs = 11,
+        // h12x: the bilateral fitting of a newborn (age 0), for which 174's hazard warning module requests its own notification (own value)
+        Age0Bilateral = 12,
     }
 }

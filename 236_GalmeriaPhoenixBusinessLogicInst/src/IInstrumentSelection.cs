@@ -173,5 +173,8 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
         Compatible = FixablePricePointMismatch,
         DifferentFamilyGroup = FamilyGroupMismatch,
         Different = UnfixablePricePointMismatch,
+        // h12u: 179's price-point notifications: the mismatch a demo-flex instrument can fix (235's CheckPricePointsCompatibility
+        // returns Compatible only when a demo-flex instrument's possible price points leave a common one)
+        MismatchingPricePointIsInDemoFlex = FixablePricePointMismatch,
     }
 }

@@ -24,6 +24,8 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     MobileApp = 13,
     Connected = ModuleConnected,
     // h12n: the name 174's usage logging waits for (the office module connected) before it starts
-    ServiceSessionEstablished = ModuleConnected
+    ServiceSessionEstablished = ModuleConnected,
+    // h12x: 174's client export closes on the office's disconnect
+    Disconnected = ModuleNotConnected
   }
 }

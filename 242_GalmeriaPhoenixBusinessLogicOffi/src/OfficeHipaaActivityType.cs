@@ -49,5 +49,9 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     // The office logging manager's names (h10e).
     Unknown = 200,
     NewClient = CreateClient,
+    // h12x: 174's client export logs the export of a client's data
+    FittingExport = ExportClientData,
+    // h12x: 174's in-situ audiometry logs the in-situ audiogram updated (an audiogram update) and viewed (own value)
+    UpdatePatientInSituAudiogram = UpdateAudiogram, ViewPatientInSituAudiogram = 201,
   }
 }

@@ -6,6 +6,8 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     /// Single member at zero, so a default value selects it.
     /// </summary>
     Imc2RemModule = 0,
-    Patient = 1 // h10e: the patient modules the office system lists
+    Patient = 1, // h10e: the patient modules the office system lists
+    AudiogramWithTympanogram = 2, // h12x: the REM modules 174's AutoFit module selection lists (own value)
+    All = 3 // h12x: every module, 174's REM module launcher asks whether any is installed (own value)
   }
 }

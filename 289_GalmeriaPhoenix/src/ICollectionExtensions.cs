@@ -14,5 +14,17 @@ namespace Galmeria.Phoenix
         {
             return collection == null || collection.Count == 0;
         }
+
+        /// <summary>
+        /// Adds the items to the collection one by one, in their order (h12x: 174's fine-tuning assistant and demo troubleshooting fill
+        /// their observable collections so).
+        /// </summary>
+        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (var item in items)
+            {
+                collection.Add(item);
+            }
+        }
     }
 }

@@ -115,5 +115,8 @@ namespace Galmeria.Phoenix
     public static class StrictSides
     {
         public static readonly StrictSide[] Both = { StrictSide.Left, StrictSide.Right };
+
+        // h12u: no side (179's ConnectionModule resets the smart speaker handler's disconnected sides to it)
+        public static readonly StrictSide[] None = Array.Empty<StrictSide>();
     }
 }

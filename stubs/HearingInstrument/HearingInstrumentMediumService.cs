@@ -28,7 +28,11 @@ namespace HearingInstrument.StandIn
 
         public HearingInstrumentDevice Instrument { get; }
 
-        public string Port { get; }
+        /// <summary>
+        /// The port the instrument is plugged into (a wired programmer names its two sockets "0" (left) and "1" (right)); set
+        /// before the instrument is detected.
+        /// </summary>
+        public string Port { get; set; }
 
         /// <summary>Number of transfers the instrument has answered.</summary>
         public int TransferCount { get; private set; }

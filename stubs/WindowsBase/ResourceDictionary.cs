@@ -20,5 +20,15 @@ namespace System.Windows
         public bool Contains(object key) => resources.ContainsKey(key);
 
         public void Add(object key, object value) => resources.Add(key, value);
+
+        /// <summary>
+        /// The XAML resource file to load (a pack URI): compiled XAML resources are read by the WPF program only, so here none can
+        /// be located (as WPF reports a resource it cannot locate).
+        /// </summary>
+        public Uri Source
+        {
+            get => null;
+            set => throw new System.IO.IOException("Cannot locate resource '" + value + "': XAML resources are read by the WPF program only.");
+        }
     }
 }

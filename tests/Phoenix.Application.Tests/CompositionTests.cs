@@ -25,9 +25,13 @@ public class CompositionTests
             var modules = container.Resolve<IEnumerable<IPhoenixModule>>().ToList();
 
             // The application's modules, and the modules the brand composition registers from the application UI parts'
-            // exports (their plain builds: 174's fitting support and navigation control, 181's state controller, connection status and fitting session id).
-            Assert.Equal(new[] { "BusinessTierFacadeModule", "CoreDumpLoggingModule", "FittingSupport", "MediumWatcher", "NavigationControlModule", "RemoteAssistanceConnectionStatusModule",
-                "RemoteAssistanceFittingSessionIdModule", "RemoteAssistanceStateControllerModule" }, modules.Select(m => m.GetType().Name).OrderBy(n => n));
+            // exports (their plain builds: 174's fitting support, navigation control, instrument firmware upgrade support and local programming
+            // devices, 179's view interaction controllers and programming devices' provider, 181's state controller, connection status and
+            // fitting session id).
+            Assert.Equal(new[] { "BusinessTierFacadeModule", "CommunicationDevicesProvider", "CoreDumpLoggingModule", "FittingSupport", "InstrumentFirmwareUpgradeSupport",
+                "LocalProgrammingDevicesSelection", "MediumWatcher", "NavigationControlModule", "NavigationViewInteractionController", "QuickScanProgrammingDevice",
+                "RemoteAssistanceConnectionStatusModule", "RemoteAssistanceFittingSessionIdModule", "RemoteAssistanceStateControllerModule", "SelectionViewInteractionController" },
+                modules.Select(m => m.GetType().Name).OrderBy(n => n));
             // One export is one instance for each service it exports: the module the start initializes is the state
             // controller the remote-assistance views drive.
             Assert.Same(modules.OfType<Galmeria.Phoenix.Application.RemoteAssistance.StateController.RemoteAssistanceStateControllerModule>().Single(),
@@ -35,6 +39,12 @@ public class CompositionTests
             var facadeModule = modules.OfType<BusinessTierFacadeModule>().Single();
             // The program's view controller (172) is the active-view provider the shell and the navigation control read.
             Assert.Same(Assert.IsType<Galmeria.Phoenix.CommonUI.ViewController>(container.Resolve<IViewController>()), container.Resolve<Galmeria.Phoenix.CommonUI.IActiveViewProvider>());
+            // The in-situ confirmation the Noah event handlers request is the brand's (180), which shows its warning as a banner
+            // through 179's audiogram warning provider and the program's notification service (172).
+            Assert.IsType<Galmeria.Phoenix.GenieViews.ConfirmationService.InsituConfirmationService>(container.Resolve<IInsituConfirmationService>());
+            Assert.IsType<Galmeria.Phoenix.CommonUI.NotificationService>(container.Resolve<Galmeria.Phoenix.CommonUI.INotificationService>());
+            // The user interface's language the firmware upgrade support reads is the program's locale manager (172).
+            Assert.IsType<Galmeria.Phoenix.CommonUI.Shell.UiLocaleManager>(container.Resolve<Galmeria.Phoenix.CommonUI.Core.IUiLocaleManager>());
             // The business-logic composition supplies the managers of the business-logic parts in the build, built with
             // their imports (the action queue, the application's event broker chain).
             Assert.IsNotAssignableFrom<StartComposition.NotConnected>(container.Resolve<Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.Cros.ICROSManager>());

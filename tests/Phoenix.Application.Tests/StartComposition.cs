@@ -26,17 +26,12 @@ public static class StartComposition
 
     private static readonly Type[] Outside =
     {
-        // The confirmation dialogs (172 AudiogramConfirmationService, 180 InsituConfirmationService): both ask 172's
-        // ConfirmationService (with 172's ConfirmationController in the net10.0-windows build), which builds WPF commands and
-        // confirmation view models and falls back to WPF's message box.
-        typeof(IAudiogramConfirmationService),
-        typeof(IInsituConfirmationService),
         // The office integration (179 OfficeIntegrationModule over 174's OfficeIntegrationModuleBase, net10.0-windows: it
         // registers WPF confirmation views and tells dialogs by WPF's PhoenixDialogBase).
         typeof(IOfficeEventHandler),
-        // 174's selection support (the selected instruments as the shell shows them; its texts come from 172's WPF markup
-        // extension PhoenixStringExtension, so it is built on net10.0-windows only).
-        typeof(Galmeria.Phoenix.CommonUI.Support.ISelectionSupport),
+        // The connected sides as the connection views know them (179 ConnectionModule: the detect/connect dialogs' module, WPF; 174's
+        // instrument firmware upgrade support reads it).
+        typeof(Galmeria.Phoenix.CommonUI.Support.IKnowConnectedSides),
     };
 
     /// <summary>

@@ -172,6 +172,16 @@ internal sealed class RecordingEventBroker : AbstractEventBroker
 
     internal List<string> ProgramEvents { get; } = new();
 
+    /// <summary>h11m: the upgrade sessions whose bonding-list backup failed (the business logic then asks the application for the user's decision).</summary>
+    internal List<string> BondingListBackupFailures { get; } = new();
+
+    public override void BondingListBackupFailed(string upgradeSessionId, string detectId, bool rechargeable) => BondingListBackupFailures.Add(upgradeSessionId);
+
+    /// <summary>h10w: the instruments' upgrade errors (side, error), as the business logic reports them to the application.</summary>
+    internal System.Collections.Concurrent.ConcurrentQueue<(StrictSide Side, string Error)> UpgradeErrors { get; } = new();
+
+    public override void InstrumentUpgradeError(string upgradeSessionId, string detectId, StrictSide side, string serialNumber, string upgradeError) => UpgradeErrors.Enqueue((side, upgradeError));
+
     public override void ProgramLinkingChanged(string fittingSessionId, bool enabled) => ProgramEvents.Add($"Linking {enabled}");
 
     public override void ActiveProgramChanged(string fittingSessionId, ProgramSlot activeSlotId) => ProgramEvents.Add($"Active {activeSlotId}");

@@ -8,6 +8,9 @@ using Galmeria.Phoenix.CommonUI.Support.ConnectDetect;
 using Microsoft.Extensions.DependencyInjection;
 using Phoenix.FineTuning.Tests;
 
+// The tests share the process's configuration file (the capability service's environment) and the service locator.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Phoenix.Managers.Tests;
 
 public class DetectConnectTests
@@ -24,6 +27,10 @@ public class DetectConnectTests
         "Galmeria.Phoenix.Application.ApplicationCore",
         "Phoenix.Application.CommonUI",
         "Phoenix.Application.CommonUI.Support",
+        // h11m: the brand's shared views' and the remote assistance's plain builds (the programming devices' provider and the remote
+        // assistance's state, which 174's instrument firmware upgrade support reads), as the start's brand composition scans them.
+        "Phoenix.Application.GenieSharedViews",
+        "Galmeria.Phoenix.Application.RemoteAssistance",
     };
 
     [Fact]
@@ -65,10 +72,9 @@ public class DetectConnectTests
             select.Commit();
         }
 
-        var connectManager = DryIoc.Resolver.Resolve<IConnectManagerBase<IQueueExclusivityContext, Task>>((DryIoc.IResolver)host.Services, "Implementation");
-        var queue = host.Get<IActionQueue>();
-        queue.QueueYieldableAsyncAction(SessionId, context => connectManager.Connect(context, CommunicationMedium.WiredSerial, coreDumpLogging));
-        await queue.WaitForPendingActionsAsync(SessionId);
+        // The connect manager as the application calls it (211's wrapper queues the connect on the session's queue).
+        host.Get<IConnectManager>().Connect(SessionId, CommunicationMedium.WiredSerial, coreDumpLogging);
+        await host.Get<IActionQueue>().WaitForPendingActionsAsync(SessionId);
         await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => ConnectionStatus(host) == InstrumentConnectionStatus.MainCommunicationConnection);
     }
 
@@ -118,7 +124,7 @@ public class DetectConnectTests
     /// Stands for the usage-logging correlation id, whose only implementation is the WPF program's usage-logging module
     /// (174/179, not built here): any call into it fails.
     /// </summary>
-    private class WpfOnly<T> : System.Reflection.DispatchProxy
+    internal class WpfOnly<T> : System.Reflection.DispatchProxy
     {
         internal static T Create() => System.Reflection.DispatchProxy.Create<T, WpfOnly<T>>();
 

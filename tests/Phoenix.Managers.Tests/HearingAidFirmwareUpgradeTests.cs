@@ -8,6 +8,8 @@ using Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade;
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.Configuration.ComponentConfiguration;
+using Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.HiFirmwareUpgrade;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Phoenix.Managers.Tests;
 
@@ -22,7 +24,9 @@ public class HearingAidFirmwareUpgradeTests
     /// on that programmer (225's default scan through 227 and the device layer), the instrument's update time is estimated
     /// for it and the update service (810's client, its address from the capability service; a stand-in on loopback) is
     /// asked for the instrument's package, which 225 reads as an available update (its revision shown to the user). The
-    /// calls go through the manager as the application calls it (IHiFirmwareUpgradeManager, queued on the upgrade session).
+    /// calls go through the manager as the application calls it (IHiFirmwareUpgradeManager, queued on the upgrade session), the
+    /// detection and the upgrade through the application's upgrade support (174), whose upgrade hands 225 the program's decision
+    /// maker: the instrument's bonding list is backed up, the update registered and the image written on the wired programmer.
     /// </summary>
     [Fact]
     public async Task TheDetectedHearingAidsUpgradeSessionAsksTheUpdateServiceForItsPackage()
@@ -55,26 +59,50 @@ public class HearingAidFirmwareUpgradeTests
             ["ReadWriteImageDriverRoute.bin"] = [5, 6],
             ["ReadWriteImageDriverFile.bin"] = [7, 8],
         });
-        // The hardware platform's battery level below which no instrument is updated (%).
-        var host = DetectConnectTests.Compose(constants: new Dictionary<string, object> { ["HWIP.BatteryLevelFittingThreshold"] = 10 });
+        // Not connected: the WPF user interface's services 174's upgrade support reads (179 ConnectionModule's connected sides, 172
+        // UiLocaleManager's language: WPF only, not built here). The hardware platform's battery level below which no instrument is
+        // updated (%).
+        var host = DetectConnectTests.Compose(services =>
+        {
+            services.AddSingleton(DetectConnectTests.WpfOnly<Galmeria.Phoenix.CommonUI.Support.IKnowConnectedSides>.Create());
+            services.AddSingleton(DetectConnectTests.WpfOnly<Galmeria.Phoenix.CommonUI.Core.IUiLocaleManager>.Create());
+        }, constants: new Dictionary<string, object> { ["HWIP.BatteryLevelFittingThreshold"] = 10 });
+        // The instrument in the left socket of the wired programmer (its ports "0" and "1").
+        host.Medium.Port = "0";
         using var ccs = new CapabilityServer(host.Get<ICcsConfigurationProvider>().GetCcsEnvironmentConfiguration().Element("Url")!.Value);
         ccs.Publish("esoftwareupdateservice", new Version(1, 0), new { baseUrl = $"http://127.0.0.1:{port}/dfu" });
         await DetectConnectTests.FitAsync(host);
         var instrument = await DetectConnectTests.DetectAsync(host);
 
+        // The application's upgrade session (174's session information) and its upgrade support, as the upgrade view drives them.
+        var upgrade = host.Get<IHiUpgradeSessionInformationProvider>().SessionId;
+        var support = host.Get<IInstrumentFirmwareUpgradeSupport>();
         var manager = host.Get<IHiFirmwareUpgradeManager>();
-        await manager.StartUpgradeSessionForDetected(DetectConnectTests.SessionId, "upgrade", "detect-1", UpgradeScope.FirmwareUpgrade, false, default, new Sideable<string> { Left = instrument.Serial }, false, CancellationToken.None);
-        await manager.DetectInUpgradeSession("upgrade", "detect-2", UpgradeCommunicationMedium.Serial, "1.0.0");
-        await host.Get<IActionQueue>().WaitForPendingActionsAsync("upgrade");
+        await manager.StartUpgradeSessionForDetected(DetectConnectTests.SessionId, upgrade, "detect-1", UpgradeScope.FirmwareUpgrade, false, default, new Sideable<string> { Left = instrument.Serial }, false, CancellationToken.None);
+        support.StartByDetecting(UpgradeCommunicationMedium.Serial);
+        await host.Get<IActionQueue>().WaitForPendingActionsAsync(upgrade);
         var sessions = host.Get<IHiUpgradeSessionStorage>();
-        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => !server.Requests.IsEmpty && sessions.GetHiUpgradeSessionForRead("upgrade").Instruments.Left?.IsDetectionCompleted == true);
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => !server.Requests.IsEmpty && sessions.GetHiUpgradeSessionForRead(upgrade).Instruments.Left?.IsDetectionCompleted == true);
 
         Assert.Equal(("package", instrument.Serial), Assert.Single(server.Requests));
-        var session = sessions.GetHiUpgradeSessionForRead("upgrade");
+        var session = sessions.GetHiUpgradeSessionForRead(upgrade);
         Assert.Equal(UpgradeCommunicationMedium.USB, session.Medium);
         // The old-generation time of the wired USB programmer (an instrument without wireless upgrade).
         Assert.Equal(795, session.Instruments.Left.DetectedInstrument.EstimatedTimeMonaural);
         Assert.True(session.Instruments.Left.DetectedInstrument.UpdateAvailable);
         Assert.Equal("2.0", session.Instruments.Left.DetectedInstrument.FirmwareNewestVersionForUser);
+
+        // The user starts the upgrade (the application's upgrade support with the program's upgrade-flow decision maker, 174's
+        // "BondingListBackupHelper"): 225 connects the instrument for the upgrade and backs up its bonding list through the HAL
+        // (the instrument keeps none: nothing to restore, no decision to ask), detects it again, registers the update as started
+        // at the update service and has the HAL write the package's image on the wired programmer. The HAL's write stops at
+        // the instrument's resident serial number (aufw_pack.resident_serial_number, which the stand-in's model does not
+        // hold): the business logic reports the instrument not updated to the application and the failed update to the service.
+        var broker = (Phoenix.FineTuning.Tests.RecordingEventBroker)host.Get<Galmeria.Phoenix.BusinessLogic.EventBroker.IFittingEngineEventBroker>();
+        support.Upgrade(new[] { StrictSide.Left });
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => !broker.UpgradeErrors.IsEmpty && server.Requests.Count == 3);
+        Assert.Empty(broker.BondingListBackupFailures);
+        Assert.Equal(new[] { ("package", instrument.Serial), ("updatestarted", instrument.Serial), ("updatefailed", instrument.Serial) }, server.Requests);
+        Assert.Equal((StrictSide.Left, "InstrumentNotUpdatedUnknownError"), Assert.Single(broker.UpgradeErrors));
     }
 }

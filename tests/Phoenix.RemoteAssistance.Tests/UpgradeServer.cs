@@ -19,6 +19,8 @@ internal sealed class UpgradeServer : IDisposable
     private readonly string packageId;
     private readonly string version;
     private readonly Dictionary<string, byte[]> files;
+    // The update id the service registers an update under (a GUID, as the business logic reads it).
+    private readonly string updateId = Guid.NewGuid().ToString();
 
     public UpgradeServer(string prefix, string packageId, string version, Dictionary<string, byte[]> files)
     {
@@ -54,7 +56,7 @@ internal sealed class UpgradeServer : IDisposable
             {
                 "packageinfo" => new { UpdatePackageUid = packageId, FinalImageVersion = version },
                 "package" => new { UpdatePackageIdentificationData = new { UpdatePackageUid = packageId, FinalImageVersion = version, ReleaseNote = "Fixes" }, ZipData = Zip((string)query["ProductCategory"] == "HI") },
-                "updatestarted" or "updateended" or "updatefailed" => "update-1",
+                "updatestarted" or "updateended" or "updatefailed" => updateId,
                 _ => null,
             };
             var response = context.Response;

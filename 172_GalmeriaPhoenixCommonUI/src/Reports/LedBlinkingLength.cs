@@ -13,5 +13,7 @@ public enum LedBlinkingLength
     /// <summary>
     /// Long light break
     /// </summary>
-    Long
+    Long,
+    // h12x: the shorter blink 174's LedLightSupport shows as blinking (own value)
+    Shorter
 }

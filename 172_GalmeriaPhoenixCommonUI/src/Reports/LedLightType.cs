@@ -45,5 +45,7 @@ public enum LedLightType
     /// <summary>
     /// The type id out of range, appropriate LED translation is unknown.
     /// </summary>
-    Unknown
+    Unknown,
+    // h12x: the warning light 174's LedLightSupport gives per family and blink length (own values)
+    None, RedBlinking, RedLeftPressed, GreenBlinking, GreenSolid
 }

@@ -161,8 +161,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
                         }
                     }
                 },
-                caption: $"String.AutoFit.Confirmation.{e.GainAdjustmentWarning}.Title",
-                message: $"String.AutoFit.Confirmation.{e.GainAdjustmentWarning}.Message",
+                headerKey: $"String.AutoFit.Confirmation.{e.GainAdjustmentWarning}.Title",
+                contentKey: $"String.AutoFit.Confirmation.{e.GainAdjustmentWarning}.Message",
                 severity: severity);
         }
 

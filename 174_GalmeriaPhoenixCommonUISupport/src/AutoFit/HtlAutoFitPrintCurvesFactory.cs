@@ -1,5 +1,6 @@
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.CommonUI.Support.AudiogramSupport;
+using Audiogram = Galmeria.Phoenix.CommonUI.Support.AudiogramSupport.Audiogram;
 
 namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
 {

@@ -72,8 +72,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.Batteries
 
             SubscribeToEvent<NavigationChangedEvent>(OnNavigationChanged, EventThread.MainThread);
             SubscribeToEvent<Application.BusinessTierFacade.BatteryStatusChangedEvent>(OnBatteryStatusChanged, EventThread.MainThread);
-            SubscribeToEvent<BusinessLogic.ConnectManager.ConnectDetectStateChangedEvent>(OnConnectDetectStateChanged, EventThread.MainThread);
-            SubscribeToEvent<BusinessLogic.InstrumentSelectionManager.ConnectedSidesChangedEvent>(OnConnectedSidesChanged, EventThread.MainThread);
+            SubscribeToEvent<ConnectDetectStateChangedEvent>(OnConnectDetectStateChanged, EventThread.MainThread);
+            SubscribeToEvent<ConnectedSidesChangedEvent>(OnConnectedSidesChanged, EventThread.MainThread);
             SubscribeToEvent<BusinessLogic.DetectConnectManager.BatteryChargingStateRefreshSuggestedEvent>(OnBatteryChargingStateRefreshSuggestedEvent, EventThread.MainThread);
         }
 
@@ -128,7 +128,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Batteries
         /// <param name="batteryStatus">Current Battery Status</param>
         protected void HandleNotificationsOnConnectDetectStateChange(Sideable<BatteryStatus> batteryStatus)
         {
-            using (this.Logger().CreatePerformanceSensor("EventHandler", $"{nameof(BusinessLogic.ConnectManager.ConnectDetectStateChangedEvent)}{nameof(BatteryStatusModuleBase)}"))
+            using (this.Logger().CreatePerformanceSensor("EventHandler", $"{nameof(ConnectDetectStateChangedEvent)}{nameof(BatteryStatusModuleBase)}"))
             {
                 if (!IsBatteryRechargeabilitySupported())
                 {
@@ -194,13 +194,13 @@ namespace Galmeria.Phoenix.CommonUI.Support.Batteries
             }
         }
 
-        private void OnConnectDetectStateChanged(BusinessLogic.ConnectManager.ConnectDetectStateChangedEvent e)
+        private void OnConnectDetectStateChanged(ConnectDetectStateChangedEvent e)
         {
             if (IsSessionValid(e.FittingSessionId))
             {
                 refreshingBatteryState = false;
 
-                if (e.NewState == BusinessLogic.ConnectManager.ConnectDetectState.Connected)
+                if (e.NewState == ConnectDetectState.Connected)
                 {
                     // Cleared before the check so a side already charging at connect counts as
                     // newly charging and the notice shows.
@@ -216,7 +216,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Batteries
             }
         }
 
-        private void OnConnectedSidesChanged(BusinessLogic.InstrumentSelectionManager.ConnectedSidesChangedEvent e)
+        private void OnConnectedSidesChanged(ConnectedSidesChangedEvent e)
         {
             // Only a newly gained connection in the current session triggers a refresh.
             if (!CanRefreshBatteryState)

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
+using Syrora.AudiologyService; // BinauralSettingsType
 
 namespace Galmeria.Phoenix.CommonUI.Support.ConnectDetect
 {

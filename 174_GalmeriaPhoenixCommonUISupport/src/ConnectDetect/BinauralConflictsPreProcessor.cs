@@ -6,6 +6,7 @@ using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.Composition;
 using Trimmer = Galmeria.Phoenix.BusinessLogic.TrimmerManager.Trimmer;
+using Syrora.AudiologyService; // BinauralSettingsType
 
 namespace Galmeria.Phoenix.CommonUI.Support.ConnectDetect
 {

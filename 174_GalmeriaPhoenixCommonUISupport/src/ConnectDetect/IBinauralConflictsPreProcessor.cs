@@ -1,5 +1,6 @@
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
+using Syrora.AudiologyService; // BinauralSettingsType
 
 namespace Galmeria.Phoenix.CommonUI.Support.ConnectDetect
 {

@@ -4,8 +4,8 @@ using System.IO.Packaging;
 using System.Windows.Documents;
 using System.Windows.Xps.Packaging;
 using System.Windows.Xps.Serialization;
-// using Syncfusion.Pdf;
-// using Syncfusion.XPS;
+using Syncfusion.Pdf;
+using Syncfusion.XPS;
 using Galmeria.Phoenix.CommonUI;
 
 namespace Galmeria.Phoenix.CommonUI.Support.FileFormat

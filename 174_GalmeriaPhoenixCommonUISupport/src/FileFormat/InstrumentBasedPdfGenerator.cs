@@ -4,10 +4,13 @@ using Syncfusion.Pdf;
 using Syncfusion.Pdf.Parsing;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic;
+using InstrumentSelectionManager = Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.CommonUI;
 
 namespace Galmeria.Phoenix.CommonUI.Support.FileFormat
 {
+    using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions; // h12z: 202's HipcConfiguration extensions (171 repeats Style/FittingLevel with the same signatures; this inner import is found first)
+
     public class InstrumentBasedPdfGenerator : IPdfGenerator
     {
         private readonly IPrintoutFilePathProvider filePathProvider;

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-// using Syncfusion.Windows.PdfViewer;
+using Syncfusion.Windows.PdfViewer;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.CommonUI.Core;
 using Galmeria.Phoenix.Composition;

@@ -6,11 +6,11 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Documents;
-// using Syncfusion.Pdf;
-// using Syncfusion.Pdf.Parsing;
+using Syncfusion.Pdf;
+using Syncfusion.Pdf.Parsing;
 using Galmeria.Phoenix.CommonUI.Support.Mapi;
 // using Galmeria.Phoenix.Core;
-// using Syncfusion.Pdf.Interactive;
+using Syncfusion.Pdf.Interactive;
 
 namespace Galmeria.Phoenix.CommonUI.Support.FileFormat
 {

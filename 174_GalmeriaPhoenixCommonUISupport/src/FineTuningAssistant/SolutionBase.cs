@@ -69,6 +69,15 @@ namespace Galmeria.Phoenix.CommonUI.Support.FineTuningAssistant
         }
 
         /// <summary>
+        /// True when each of the sides is among the solution's available sides (h12x: MatrixSolutionViewModelFactory enables its
+        /// apply commands so).
+        /// </summary>
+        protected bool IsSideAvailable(params StrictSide[] sides)
+        {
+            return availableSides != null && sides.All(side => availableSides.Contains(side));
+        }
+
+        /// <summary>
         /// Returns null for a null id so callers can pass a missing side straight through.
         /// </summary>
         protected static string GetSolutionLabelKey(string id)

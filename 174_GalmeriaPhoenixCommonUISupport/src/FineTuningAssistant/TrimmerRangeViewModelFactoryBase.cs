@@ -5,6 +5,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.FineTuningAssistant
     using System;
     using System.Collections;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Linq;
     using Galmeria.Phoenix.Application.ApplicationCore;
     using Galmeria.Phoenix.Application.BusinessTierFacade;
@@ -259,6 +260,20 @@ namespace Galmeria.Phoenix.CommonUI.Support.FineTuningAssistant
         }
 
         private string ToId(string labelKey) => labelKey != null ? labelKey + "Id" : null;
+
+        /// <summary>
+        /// The text's label (its solution label key, formatted with the texts of its parameters in their order, as the undo label
+        /// takes them) in the current language (h12x: no part held it; the header and trimmer lines are labelled so).
+        /// </summary>
+        private string FormatResourceString(FormattedText formattedText)
+        {
+            var format = this.phoenixStringResolver.Value.GetString(SolutionBase.GetSolutionLabelKey(formattedText.TextId, formattedText.Parameters));
+            var values = (formattedText.Parameters ?? Array.Empty<TextParameter>())
+                .OrderBy(parameter => parameter.ParameterIndex)
+                .Select(parameter => (object)this.phoenixStringResolver.Value.GetString(parameter.Parameter.ConvertToAdvancedNextKey(this.IsAdvancedNext, this.ResourceKeyMapping, this.AdvancedNameKey)))
+                .ToArray();
+            return string.Format(CultureInfo.CurrentCulture, format, values);
+        }
 
         private static TrimmerRangeSolution FindTrimmerRangeSolution(TrimmerRangeSolution[] trimmerRangeSolutions, FormattedText formattedText)
         {

@@ -86,7 +86,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Help
 			this.Log().Debug($"Launching help file: {documentFileName}");
 			// Usage is recorded only after the launcher reports OK, so failed opens are never
 			// counted.
-			if (this.documentLauncher.Value.LaunchHtml(documentFileName) != ResultCode.OK)
+			if (this.documentLauncher.Value.LaunchHtml(documentFileName) != LaunchResult.Ok)
 			{
 				this.Log().Warn("Unable to open context help file for {0}", helpId);
 				return;

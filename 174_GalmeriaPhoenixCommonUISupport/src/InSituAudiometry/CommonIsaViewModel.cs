@@ -19,7 +19,8 @@ using Galmeria.Phoenix.BusinessLogic.ClientManager;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
-using Galmeria.Phoenix.BusinessLogic.FineTuningAssistantManager;
+// using Galmeria.Phoenix.BusinessLogic.FineTuningAssistantManager; // h12x: no part holds it; nothing of it is named here
+using Galmeria.Phoenix.CommonUI.Support.InstrumentStatus; // h12x: InstrumentStatusData
 using Galmeria.Phoenix.BusinessLogic.InSituAudiometryManager;
 using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.BusinessLogic.ResponseManager;
@@ -243,7 +244,7 @@ abstract public class CommonIsaViewModel : PhoenixViewModelBase, IActiveAware, I
 
         lastCanPlayTones = canPlayTones;
 
-        this.Log().LogMessage("CommonIsaViewModel", Level.Info, $"CanPlayTones changed to: {canPlayTones}");
+        this.Log().LogMessage("CommonIsaViewModel", ApplicationService.LoggingService.Level.Info, $"CanPlayTones changed to: {canPlayTones}");
     }
 
     /// <summary>
@@ -453,12 +454,12 @@ abstract public class CommonIsaViewModel : PhoenixViewModelBase, IActiveAware, I
     {
         ToneTypes = new EnumHierarchicalUIData<ToneType>(SortingService,
             tt => new UICommand(() => OnToneTypeChanged(tt), () => !TalkOverEnabled && IsAnySelectedInInSituMode),
-            tt => tt != ToneType.FrequencyModulatedTone,
+            tt => tt != ToneType.Warble, // h12x: the frequency-modulated tone (ToneType is iterated: read under its name)
             null,
             null,
             _ => null)
         {
-            SelectedValue = ToneType.PulsedTone
+            SelectedValue = ToneType.Pulsed // h12x: the pulsed tone, under its name
         };
         ToneTypes.SelectedItem = ToneTypes.Items.Single(item => item.Id == ToneTypes.SelectedValue.ToString());
     }
@@ -1612,7 +1613,7 @@ abstract public class CommonIsaViewModel : PhoenixViewModelBase, IActiveAware, I
     /// Ucl is excluded from the created and changed checks that drive the activity logs.
     /// </summary>
     private static IEnumerable<AudiogramType> AudiogramTypes =>
-        AudiologicalConstants.AudiogramTypes.Where(type => type != AudiogramType.Ucl);
+        AudiogramSupport.AudiologicalConstants.AudiogramTypes.Where(type => type != AudiogramType.Ucl);
 
     private static bool CheckAudiogram(AudiometrySource source, Func<AudiometrySource, StrictSide, AudiogramType, bool> predicate)
     {

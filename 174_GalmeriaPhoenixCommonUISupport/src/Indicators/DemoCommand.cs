@@ -157,6 +157,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Indicators
                 // manager. Only spoken demos use the spoken notification manager.
                 case NotificationType.Vibration:
                 case NotificationType.Acoustic:
+                case NotificationType.IndicatorDemonstration:
                     indicatorDemonstrationManager.Value.StartDemo(provideFittingSession.Value.SessionId, side, demoId, cancellationToken);
                     break;
             }
@@ -194,7 +195,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Indicators
             // Without this condition, isBatteryCharging keeps its last value and defaults to
             // false. So charging never blocks a demo on devices that cannot be fitted in the
             // charger.
-            if (conditionCatalog.Value.IsTrue("IsFittingInTheChargerSupported"))
+            if (conditionCatalog.Value.IsTrue("IsFittingInTheChargerSupported", null))
             {
                 UpdateProperty(ref isBatteryCharging, batteryManager.Value
                     .IsBatteryCharging(provideFittingSession.Value.SessionId)

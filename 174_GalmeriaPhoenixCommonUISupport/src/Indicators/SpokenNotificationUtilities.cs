@@ -18,12 +18,12 @@ namespace Galmeria.Phoenix.CommonUI.Support.Indicators
             if (indicators.ToSideable.StrictSides().Count() != 2) { return; }
 
             // ToDictionary throws if one side holds two toggles with the same Id.
-            Dictionary<string, IndicatorToggleCommandWithDemo> leftDictionary = indicators[StrictSide.LEFT].Items
+            Dictionary<string, IndicatorToggleCommandWithDemo> leftDictionary = indicators[StrictSide.Left].Items
                 .OfType<HierarchicalUIData>()
                 .SelectMany(i => i.Items.OfType<IndicatorToggleCommandWithDemo>())
                 .ToDictionary(it => it.Id);
 
-            Dictionary<string, IndicatorToggleCommandWithDemo> rightDictionary = indicators[StrictSide.RIGHT].Items
+            Dictionary<string, IndicatorToggleCommandWithDemo> rightDictionary = indicators[StrictSide.Right].Items
                 .OfType<HierarchicalUIData>()
                 .SelectMany(i => i.Items.OfType<IndicatorToggleCommandWithDemo>())
                 .ToDictionary(it => it.Id);
@@ -83,7 +83,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Indicators
             this.sideCouplingData = sideCouplingData;
             this.onTogglingFinished = onTogglingFinished;
 
-            RegisterAction(execute: new Action(() =>
+            RegisterAction(action: new Action(() =>
             {
                 beforeCommandExecuted?.Invoke();
                 ToggleToNotificationType();

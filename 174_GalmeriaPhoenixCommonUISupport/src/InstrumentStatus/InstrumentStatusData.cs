@@ -4,6 +4,7 @@ using System.Linq;
 
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
+using Galmeria.Phoenix.BusinessLogic; // h12x: InstrumentConnectionStatus (202)
 
 /// <summary>
 /// Keeps the current and previous connection state per side, so changes can be told apart from
@@ -134,5 +135,17 @@ public sealed class InstrumentStatusData
 		// Moving a connected side to NotDetected makes its HasDisconnected true until the next
 		// update.
 		this.UpdateWith(InstrumentConnectionStatus.NotDetected, InstrumentConnectionStatus.NotDetected);
+	}
+
+	/// <summary>
+	/// h12x: written from its caller (174's CommonIsaViewModel updates its sides from the current connect info so): the sides
+	/// connected now count as having just connected (their HasConnected is true until the next update), as ForceUpdateAsDisconnected
+	/// does for a disconnect.
+	/// </summary>
+	public void ForceUpdateAsConnected(ConnectInfo left, ConnectInfo right)
+	{
+		this.leftStatus = InstrumentConnectionStatus.NotDetected;
+		this.rightStatus = InstrumentConnectionStatus.NotDetected;
+		this.UpdateWith(left?.ConnectionStatus ?? InstrumentConnectionStatus.NotDetected, right?.ConnectionStatus ?? InstrumentConnectionStatus.NotDetected);
 	}
 }

@@ -13,6 +13,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.LocalControls
     RejectCall,
     EndCall,
     TapAnswerCall,
-    TapEndCall
+    TapEndCall,
+    // h12t: 179 CallControlCommands (the call-control push button); the name is a resource-key part (String.PushButtons.Control.Header.X)
+    PressForCallControl
   }
 }

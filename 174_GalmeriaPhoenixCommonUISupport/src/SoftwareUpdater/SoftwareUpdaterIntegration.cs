@@ -61,7 +61,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.SoftwareUpdater
 
     private void OnUserFlowReady(UserFlowReadyEvent e)
     {
-      using (Log().CreatePerformanceSensor("EventHandler", nameof(UserFlowReadyEvent) + "+" + nameof(SoftwareUpdaterIntegration)))
+      using (this.Log().CreatePerformanceSensor("EventHandler", nameof(UserFlowReadyEvent) + "+" + nameof(SoftwareUpdaterIntegration)))
       {
         if (e.IsReady)
         {

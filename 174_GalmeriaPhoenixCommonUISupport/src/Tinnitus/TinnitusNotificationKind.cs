@@ -8,6 +8,11 @@ namespace Galmeria.Phoenix.CommonUI.Support.Tinnitus
     SafetyVolumeLevelExceeded,
     AgeWarning,
     ExitingMuted,
-    ReadOnlyWarning
+    ReadOnlyWarning,
+    // h12v: the names 179's TinnitusViewModel requests them by (volume trimmer change -> the safety-level check,
+    // client age change -> the age warning, closing -> the exiting-muted warning)
+    TrimmerChange = SafetyVolumeLevelExceeded,
+    ClientAgeChange = AgeWarning,
+    Exiting = ExitingMuted
   }
 }

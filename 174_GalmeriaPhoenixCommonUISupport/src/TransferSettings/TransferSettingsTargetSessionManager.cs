@@ -193,8 +193,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.TransferSettings
         private void OnSessionDataLoaded(SessionDataLoadedEvent e)
         {
             using (((ISensorLogging)this.Log()).CreatePerformanceSensor(
-                experimentGroup: "EventHandler",
-                experimentName: "SessionDataLoadedEvent+TransferSettingsTargetSessionManager"))
+                sensorName: "EventHandler",
+                description: "SessionDataLoadedEvent+TransferSettingsTargetSessionManager"))
             {
 
                 // Loading data into another session leaves the target session open. Only a reload

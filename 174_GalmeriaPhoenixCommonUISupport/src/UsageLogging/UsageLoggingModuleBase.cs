@@ -30,6 +30,8 @@ using DeviceType = Galmeria.Phoenix.BusinessLogic.DetectConnectManager.DeviceTyp
 
 namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging
 {
+    using InstrumentStatus = Galmeria.Phoenix.UsageLogging.InstrumentStatus; // h12x: the usage-logging status, not the namespace ...Support.InstrumentStatus
+
     /// <summary>
     /// Base for usage-logging modules. It records analytics events and keeps per-session state:
     /// logical session, correlation id and BLE device status. Subclasses supply the preference

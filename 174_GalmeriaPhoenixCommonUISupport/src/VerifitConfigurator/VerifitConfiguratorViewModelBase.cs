@@ -5,6 +5,7 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit;
 using Galmeria.Phoenix.CommonUI.Support.AutoFit;
+using Galmeria.Phoenix.CommonUI.Preferences; // h12x: PreferenceChangedEvent
  
 namespace Galmeria.Phoenix.CommonUI.Support.VerifitConfigurator
 {

@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.GenieViews.Accessories
 {
     using Application.ApplicationCore;
-    using Application.ApplicationModules;
+    // using Application.ApplicationModules;
     using Application.BusinessTierFacade;
     using Application.RemoteAssistance.StateController;
     using ApplicationModules;
@@ -11,12 +11,12 @@ namespace Galmeria.Phoenix.GenieViews.Accessories
     using BusinessLogic.TrimmerManager;
     using CommonUI;
     using CommonUI.Support;
-    using CommonUI.ViewServices;
+    // using CommonUI.ViewServices;
     using Composition;
     using DaiFmAccessories;
     using GenieCustomControls;
-    using Prefer.Languages;
-    using Properties;
+    // using Prefer.Languages;
+    // using Properties;
     using System;
     using System.Collections.Generic;
     using System.Linq;

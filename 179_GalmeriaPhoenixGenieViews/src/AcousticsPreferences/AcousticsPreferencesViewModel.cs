@@ -39,7 +39,7 @@ namespace Galmeria.Phoenix.GenieViews.AcousticsPreferences
             BusinessLogic.PreferenceManager.PreferenceData preferenceData = this.blPreferenceManager.Value.GetFittingDefaultPreferences(this.ActiveFittingSessionId);
             PreferenceLayout acoustics = new PreferenceLayout() { Category = "Acoustics" };
 
-            PreferenceElement tubingElement = new PreferenceElement() { Id = "DefaultTubing", ElementType = "String", SelectionMode = SelectionMode.Single };
+            PreferenceElement tubingElement = new PreferenceElement() { Id = "DefaultTubing", ElementType = "String", SelectionMode = System.Windows.Controls.SelectionMode.Single };
 
             // Each available tubing becomes one option; an empty list yields a DefaultTubing
             // command with no subcommands, which HasContentToShow reports as nothing to show.

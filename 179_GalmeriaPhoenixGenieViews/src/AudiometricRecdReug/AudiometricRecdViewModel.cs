@@ -1,11 +1,11 @@
 using System;
 using System.Linq;
 using System.Text;
-using Galmeria.Phoenix.ApplicationService.Persistence.ClientData;
+// using Galmeria.Phoenix.ApplicationService.Persistence.ClientData;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
-using Galmeria.Phoenix.BusinessLogic.Events;
+// using Galmeria.Phoenix.BusinessLogic.Events;
 using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
 using Galmeria.Phoenix.CommonUI;

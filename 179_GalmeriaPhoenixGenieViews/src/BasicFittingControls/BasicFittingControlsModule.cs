@@ -28,7 +28,7 @@ namespace Galmeria.Phoenix.GenieViews.BasicFittingControls
             }
             else
             {
-                this.RegisterViewFactory<global::Galmeria.Phoenix.GenieViews.BasicFittingControls.Views.BasicFittingControlsView.BasicFittingControlsOldView, BasicFittingControlsViewModel>("BasicFittingControlsView", "MainRegion", vm =>
+                this.RegisterViewFactory<global::Galmeria.Phoenix.GenieViews.BasicFittingControls.BasicFittingControlsOldView, BasicFittingControlsViewModel>("BasicFittingControlsView", "MainRegion", vm =>
                 {
                     vm.ShowManualAdaptationManager = this.ShowManualAdaptationManager;
                 });

@@ -57,7 +57,7 @@ public abstract class IndicatorsViewModelBase : PhoenixViewModelBase
     {
         // Kept if already set, so a repeated Initialize reuses the same coupling object that the
         // indicators were bound to.
-        SideCoupling = SideCoupling ?? sideCouplingDataFactory(IsSideCouplingAvailable, SideCouplingContext.AllTrimmers, () => PushButtonContext == PushButtonUseCase.EndFitting);
+        SideCoupling = SideCoupling ?? sideCouplingDataFactory(IsSideCouplingAvailable, SideCouplingContext.Global, () => PushButtonContext == PushButtonUseCase.EndFitting);
         // Indicators must exist before they are initialised, and both must be done before
         // SideCoupling.Initialize, because the availability check it receives reads the indicator
         // sections.

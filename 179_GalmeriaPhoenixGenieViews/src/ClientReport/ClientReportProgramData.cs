@@ -4,23 +4,23 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
-using Syrora.Galmeria.Entreprise.DomainConstants;
+// using Syrora.Galmeria.Entreprise.DomainConstants;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-using Galmeria.Phoenix.Application.CommonUI;
-using Galmeria.Phoenix.Application.CommonUI.Support;
-using Galmeria.Phoenix.Application.CommonUI.Support.RemoteAssistance;
+// using Galmeria.Phoenix.Application.CommonUI;
+// using Galmeria.Phoenix.Application.CommonUI.Support;
+// using Galmeria.Phoenix.Application.CommonUI.Support.RemoteAssistance;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.FrequencyLoweringRepository;
-using Galmeria.Phoenix.BusinessLogic.LocalLibrary;
+// using Galmeria.Phoenix.BusinessLogic.FrequencyLoweringRepository;
+// using Galmeria.Phoenix.BusinessLogic.LocalLibrary;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;
 using Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
-using Galmeria.Phoenix.ClientData.Frequencies;
+// using Galmeria.Phoenix.ClientData.Frequencies;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.GenieCustomControls;
-using Galmeria.Phoenix.GenieViews.RemoteAssistance.ViewModel;
+// using Galmeria.Phoenix.GenieViews.RemoteAssistance.ViewModel;
 
 namespace Galmeria.Phoenix.GenieViews.ClientReport
 {
@@ -47,7 +47,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
 
         private static readonly string[] PrescribedMatrixTrimmerQueries =
         [
-            TrimmerPath.Create(path: SystemPart.Prescribed, side: null, programSlot: null, parameterGroup: "Gain", trimmerName: "MPO")
+            TrimmerPath.Create(systemPart: SystemPart.Prescribed, side: null, programSlot: null, unitName: "Gain", trimmerName: "MPO")
         ];
 
         private const string RationaleNalnl2 = "FVM.FittingRationale.NALNL2";
@@ -187,8 +187,8 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
                         Label =
                             programInfoProvider.Value.GetProgramHeaderDisplayString(
                                 side: null,
-                                programSlot: programSlot,
-                                programName: slotConfiguration.Value(side).ProgramValue,
+                                slot: programSlot,
+                                program: slotConfiguration.Value(side).ProgramValue,
                                 rationale: slotConfiguration.Value(side).RationaleValue,
                                 locale: input.Locale),
                         GraphViewName = new Galmeria.Phoenix.CommonUI.Support.FittingGraph.GraphName("PrintGraphs", side, programSlot).View,
@@ -803,12 +803,12 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
             string locale,
             Action<UIDataItem, string> itemPostProcessAction = null)
         {
-            bool isFrequencyLoweringOn = frequencyLoweringTrimmerHelper.Value.IsFrequencyLoweringOn(sessionId, trimmerManager.Value, side: side, programSlot: programSlot);
+            bool isFrequencyLoweringOn = frequencyLoweringTrimmerHelper.Value.IsFrequencyLoweringOn(sessionId, trimmerManager.Value, side: side, slot: programSlot);
 
-            string enablePath = TrimmerPath.Create(path: SystemPart.Prescribed,
+            string enablePath = TrimmerPath.Create(systemPart: SystemPart.Prescribed,
                 side: side,
                 programSlot: programSlot,
-                parameterGroup: "FrequencyLowering",
+                unitName: "FrequencyLowering",
                 trimmerName: "FrequencyLoweringEnable");
 
             // The on/off item is always added, even when frequency lowering is off. The details

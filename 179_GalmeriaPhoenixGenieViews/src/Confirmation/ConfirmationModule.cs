@@ -2,7 +2,7 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
-// using Galmeria.Phoenix.GenieViews.CrossCutting.Confirmation;
+using Galmeria.Phoenix.GenieViews.CrossCutting.Confirmation;
 
 namespace Galmeria.Phoenix.GenieViews.Confirmation;
 

@@ -10,6 +10,7 @@ using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.DataLogging;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
+using SoundEqualizerData = Galmeria.Phoenix.BusinessLogic.MemoryDataManager.SoundEqualizerData;
 
 namespace Galmeria.Phoenix.GenieViews.DataLoggingSoundEqualizer
 {

@@ -72,7 +72,7 @@ namespace Galmeria.Phoenix.GenieViews.DefaultRationalePreferences
       // Adult, adult SPUP and child each become a single-selection string element whose options
       // are the sorted rationale ids, in the sorting service's order.
       var adultRationales = SortRationales(preferences.DefaultRationaleSet.AdultAvailableRationales);
-      var adultElement = new PreferenceElement { Id = "Adult", ElementType = "String", SelectionMode = SelectionMode.Single };
+      var adultElement = new PreferenceElement { Id = "Adult", ElementType = "String", SelectionMode = System.Windows.Controls.SelectionMode.Single };
       foreach (var rationale in adultRationales)
       {
         adultElement.Options.Add(new PreferenceOption { Id = rationale });
@@ -81,7 +81,7 @@ namespace Galmeria.Phoenix.GenieViews.DefaultRationalePreferences
       
 
       var adultSPUPRationales = SortRationales(preferences.DefaultRationaleSet.AdultSPUPAvailableRationales);
-      var adultSPUPElement = new PreferenceElement { Id = "AdultSPUP", ElementType = "String", SelectionMode = SelectionMode.Single };
+      var adultSPUPElement = new PreferenceElement { Id = "AdultSPUP", ElementType = "String", SelectionMode = System.Windows.Controls.SelectionMode.Single };
       foreach (var rationale in adultSPUPRationales)
       {
         adultSPUPElement.Options.Add(new PreferenceOption { Id = rationale });
@@ -90,7 +90,7 @@ namespace Galmeria.Phoenix.GenieViews.DefaultRationalePreferences
       
 
       var childRationales = SortRationales(preferences.DefaultRationaleSet.ChildAvailableRationales);
-      var childElement = new PreferenceElement { Id = "Child", ElementType = "String", SelectionMode = SelectionMode.Single };
+      var childElement = new PreferenceElement { Id = "Child", ElementType = "String", SelectionMode = System.Windows.Controls.SelectionMode.Single };
       foreach (var rationale in childRationales)
       {
         childElement.Options.Add(new PreferenceOption { Id = rationale });
@@ -98,7 +98,7 @@ namespace Galmeria.Phoenix.GenieViews.DefaultRationalePreferences
       preferenceLayout.Elements.Add(childElement);
       
 
-      var languageElement = new PreferenceElement { Id = "Language", ElementType = "String", SelectionMode = SelectionMode.Single };
+      var languageElement = new PreferenceElement { Id = "Language", ElementType = "String", SelectionMode = System.Windows.Controls.SelectionMode.Single };
       // Each language option takes its label from "String.LanguageCode." plus the ISO code, for
       // example "String.LanguageCode.fr".
       var languages = clinicalDataManager.Value.GetIsoLanguageCodes(ActiveFittingSessionId);

@@ -8,6 +8,10 @@ namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow
         Detection,
         Connection,
         ImmediateConnection,
-        ExpectedInstrumentsNotFound
+        ExpectedInstrumentsNotFound,
+        // h12u: DetectConnectCommandWrapper's names: a connect from the connect command, and one after a firmware upgrade (the one
+        // connect mode that goes to the connection without the programmer step)
+        Connect = Connection,
+        ConnectAfterUpgrade = ImmediateConnection
     }
 }

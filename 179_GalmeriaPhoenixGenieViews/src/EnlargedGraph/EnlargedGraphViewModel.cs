@@ -57,7 +57,7 @@ namespace Galmeria.Phoenix.GenieViews.EnlargedGraph
             // whose name does not start with "floating" is activated.
             if (IsFeatureEnabled(FeatureName.GenieNoahFittingExperience))
             {
-                SubscribeToEvent<BeforeNewViewActivatedEvent>(OnNewViewActivated, Application.ApplicationCore.EventThread.Main);
+                SubscribeToEvent<BeforeNewViewActivatedEvent>(OnNewViewActivated, EventThread.Main);
             }
         }
 

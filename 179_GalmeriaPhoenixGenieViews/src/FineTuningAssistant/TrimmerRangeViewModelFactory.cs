@@ -23,7 +23,7 @@ namespace Galmeria.Phoenix.GenieViews.FineTuningAssistant
         /// Applied only when IsAdvancedNext is true. Each pair maps a base resource key to its
         /// AdvancedNext key.
         /// </summary>
-        protected override List<(string From, string To)> ResourceKeyMapping { get; } = [
+        protected override List<(string TrimmerName, string ResourceName)> ResourceKeyMapping { get; } = [
             ("String.NoiseSuppression", "String.NoiseSuppression.AdvancedNext"),
             ("String.FineTuningAssistant.BeamFormerAndNoiseReductionTransition", "String.FineTuningAssistant.AdvancedNext.BeamFormerAndNoiseReductionTransition"),
             ("String.Shell.TaskPane.Task.NoiseSuppressionAdvanced", "String.Shell.TaskPane.Task.NoiseSuppressionAdvancedNext"),
@@ -35,7 +35,7 @@ namespace Galmeria.Phoenix.GenieViews.FineTuningAssistant
         /// replacement. The same trimmer can therefore get different substitutions depending on
         /// which name appears.
         /// </summary>
-        protected override IDictionary<(string OldKey, string NewKey), string> StringKeySubstitutionMapping { get; } = new Dictionary<(string OldKey, string NewKey), string>
+        protected override IDictionary<(string, string), string> StringKeySubstitutionMapping { get; } = new Dictionary<(string OldKey, string NewKey), string>
         {
             { ("TransientNoiseAttenuationBinaural", "Automatics"), "LoudSoundGuard" },
             { ("TransientNoiseAttenuationBinaural", "TransientNoiseReduction"), "TransientNoiseAttenuation" }

@@ -42,7 +42,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
 			{
 				if (configuration.AudiologicalViewConfiguration.ShowBcAudiogramCurve)
 				{
-					yield return AudiogramType.BC;
+					yield return AudiogramType.Bc;
 				}
 			}
 		}
@@ -123,7 +123,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
 
 		private bool IsCurveExcluded(AudiogramType curveType)
 		{
-			return curveType == AudiogramType.BC && !provider.IsBCAudiogramUsed();
+			return curveType == AudiogramType.Bc && !provider.IsBCAudiogramUsed();
 		}
 	}
 }

@@ -40,14 +40,14 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
         }
 
         /// <summary>
-        /// The factory is created on first access and then reused. CalibrationFactors is passed as
-        /// null, so the factory must not rely on factors being supplied here.
+        /// The factory is created on first access and then reused. No calibration factors are passed
+        /// (the factory takes none); it gets the provider's locale as its siblings do.
         /// </summary>
         protected override IEnumerable<UiCurvesFactory> UiCurvesFactories => this.uiCurvesFactories ??=
             [
                 new AutoFitCalibrationCurvesFactory(
-                    Configuration: this.Configuration,
-                    CalibrationFactors: null
+                    configuration: this.Configuration,
+                    locale: this.Locale
                 )
             ];
     }

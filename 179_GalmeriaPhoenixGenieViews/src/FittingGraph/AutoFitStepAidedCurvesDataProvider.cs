@@ -58,14 +58,14 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
                 {
                     this.uiCurvesFactories = new Collection<UiCurvesFactory>
                     {
-                        new TargetResponseCurvesFactory(Configuration: this.Configuration, Rationale: this.Rationale, locale: this.Locale),
-                        new AidedResponseCurvesFactory(Configuration: this.Configuration, locale: this.Locale)
+                        new TargetResponseCurvesFactory(configuration: this.Configuration, rationale: this.Rationale, locale: this.Locale),
+                        new AidedResponseCurvesFactory(configuration: this.Configuration, locale: this.Locale)
                     };
                     // The initial measurement is hidden while the manual tab is active, so it is
                     // not mixed with manual results.
                     if (isManualMeasurementTabSelected == false)
                     {
-                        this.uiCurvesFactories.Add(new AidedInitialResponseCurvesFactory(Configuration: this.Configuration, locale: this.Locale));
+                        this.uiCurvesFactories.Add(new AidedInitialResponseCurvesFactory(configuration: this.Configuration, locale: this.Locale));
                     }
                 }
                 return this.uiCurvesFactories;

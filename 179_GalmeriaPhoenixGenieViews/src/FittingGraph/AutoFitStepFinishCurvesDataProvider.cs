@@ -60,7 +60,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
                 {
                     this.uiCurvesFactories = new Collection<UiCurvesFactory>
                     {
-                        new TargetResponseCurvesFactory(Configuration: this.Configuration, Rationale: this.Rationale, locale: this.Locale),
+                        new TargetResponseCurvesFactory(configuration: this.Configuration, rationale: this.Rationale, locale: this.Locale),
                     };
 
                     // When the fit is discarded, only the target curve remains.
@@ -72,18 +72,18 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
                         // exactly one aided curve is added.
                         if ((isManualMeasurementValid && this.Configuration.ShowAutoFitInitialMeasurement) || isManualMeasurementCredible)
                         {
-                            this.uiCurvesFactories.Add(new AidedManualResponseCurvesFactory(Configuration: this.Configuration, locale: this.Locale));
+                            this.uiCurvesFactories.Add(new AidedManualResponseCurvesFactory(configuration: this.Configuration, locale: this.Locale));
                         }
                         else
                         {
-                            this.uiCurvesFactories.Add(new AidedAutomaticResponseCurvesFactory(Configuration: this.Configuration, locale: this.Locale));
+                            this.uiCurvesFactories.Add(new AidedAutomaticResponseCurvesFactory(configuration: this.Configuration, locale: this.Locale));
                         }
 
                         // The initial curve needs both the configuration flag and the automatic
                         // tab.
                         if (this.Configuration.ShowAutoFitInitialMeasurement && isManualMeasurementTabSelected == false)
                         {
-                            this.uiCurvesFactories.Add(new AidedInitialResponseCurvesFactory(Configuration: this.Configuration, locale: this.Locale));
+                            this.uiCurvesFactories.Add(new AidedInitialResponseCurvesFactory(configuration: this.Configuration, locale: this.Locale));
                         }
                     }
                 }

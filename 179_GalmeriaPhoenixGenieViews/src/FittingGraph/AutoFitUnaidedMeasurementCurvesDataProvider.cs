@@ -53,7 +53,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
                     this.uiCurvesFactories = new Collection<UiCurvesFactory>();
                     if (this.Configuration.IsPrintGraph == false)
                     {
-                        this.uiCurvesFactories.Add(new AutoFitUnaidedMeasuredCurvesFactory(Configuration: this.Configuration, locale: this.Locale));
+                        this.uiCurvesFactories.Add(new AutoFitUnaidedMeasuredCurvesFactory(configuration: this.Configuration, locale: this.Locale));
                     }
                 }
 

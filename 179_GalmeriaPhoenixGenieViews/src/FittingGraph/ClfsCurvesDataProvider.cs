@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support.AutoFit;

@@ -15,10 +15,11 @@ using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AutoFit;
 using Galmeria.Phoenix.CommonUI.Support.Tinnitus;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-using Galmeria.Phoenix.Application.Common;
+// using Galmeria.Phoenix.Application.Common;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.GenieViews.Preferences;
+using Rationale = Galmeria.Phoenix.BusinessLogic.Rationale;
 
 namespace Galmeria.Phoenix.GenieViews.FittingGraph
 {

@@ -6,7 +6,8 @@ using System.Windows.Input;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-using Galmeria.Phoenix.Application.CommonUI;
+// using Galmeria.Phoenix.Application.CommonUI;
+using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.ResponseManager;
@@ -433,14 +434,14 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
             {
                 // Every curve is cleaned up before Reset, including curves that also appear in
                 // e.Curves. This runs on the UI synchronization context.
-                this.Curves.ForEach(c => c.Cleanup(this.UiSynchronizationContext));  
+                this.Curves.ForEach(c => c.Cleanup(this.ViewModelSupport.ProvideUiSynchronizationContext.SynchronizationContext));  
                 this.Curves.Reset(e.Curves);
                 CommonViews.LoggingExtensions.PerformanceAreasLogging?.OnGraphsUpdated();
             }
             else
             {
                 var removed = this.Curves.Where(x => !e.Curves.Contains(x)).ToList();
-                removed.ForEach(c => c.Cleanup(this.UiSynchronizationContext));
+                removed.ForEach(c => c.Cleanup(this.ViewModelSupport.ProvideUiSynchronizationContext.SynchronizationContext));
                 this.Curves.RemoveRange(removed);
             }
         }

@@ -64,7 +64,7 @@ public abstract class FrequencyCurvesDataProvider : CurveDataProvider
 			// adds no curves.
 			if (array.Any())
 			{
-				ResponseCurve[] responseCurves = (from c in ResponseManager.GetResponse(base.FittingSessionId, array, reoccuring: true)
+				ResponseCurve[] responseCurves = (from c in ResponseManager.GetResponse(base.FittingSessionId, array)
 					where c != null
 					select c).ToArray();
 				list.AddRange(item.GetCurves(responseCurves, selectedRange).ToList());
@@ -265,7 +265,7 @@ public abstract class FrequencyCurvesDataProvider : CurveDataProvider
 			ResponseDefinition[] array = FilterResponseDefinitions(responseDefinitions);
 			if (array.Any())
 			{
-				ResponseCurve[] responses = ResponseManager.GetResponse(base.FittingSessionId, array, reoccuring: true);
+				ResponseCurve[] responses = ResponseManager.GetResponse(base.FittingSessionId, array);
 				// A null or empty response produces no curves instead of an exception, so the
 				// graph simply shows nothing.
 				if (responses == null)

@@ -102,10 +102,10 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
 
         protected virtual AudiogramType GetAudiogramType()
         {
-            // Fine-tuned is used unless the session is set to use the in-situ audiogram.
+            // The AC audiogram (the fine-tuned one, whose values give the markers) is used unless the session is set to use the in-situ audiogram.
             if (!ClientDataManager.GetUseInSituAudiogramSetting(FittingSessionId))
             {
-                return AudiogramType.FineTuned;
+                return AudiogramType.Ac;
             }
             return AudiogramType.InSitu;
         }

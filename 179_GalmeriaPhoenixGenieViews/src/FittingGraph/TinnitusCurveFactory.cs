@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.ConstantResources.Presets.ResourceContainers.Shared;
+// using Galmeria.Phoenix.BusinessLogic.ConstantResources.Presets.ResourceContainers.Shared;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.Tinnitus;

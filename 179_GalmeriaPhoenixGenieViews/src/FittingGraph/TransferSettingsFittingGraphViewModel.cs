@@ -58,7 +58,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
             base.Initialize(state, locale);
 
             // Check if target session is transferred before this component is initialized
-            if (IsTargetGraph && transferSettingsTargetSessionManager.Value.TransferState == TransferSettingsState.Transferred)
+            if (IsTargetGraph && transferSettingsTargetSessionManager.Value.TransferState == TransferSettingsState.Completed)
             {
                 UpdateTargetBinding(transferSettingsTargetSessionManager.Value.GetSessionId());
             }
@@ -91,7 +91,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
         {
             // Covers a transfer that completes after initialization; the earlier Initialize check
             // covers one completed before.
-            if (!boundToTarget && e.State == TransferSettingsState.Transferred)
+            if (!boundToTarget && e.State == TransferSettingsState.Completed)
             {
                 UpdateTargetBinding(transferSettingsTargetSessionManager.Value.GetSessionId());
             }

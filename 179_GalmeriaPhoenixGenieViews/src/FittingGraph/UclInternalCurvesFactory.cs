@@ -27,7 +27,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
 
         protected override Phx.CurveType SourceCurveType => Phx.CurveType.UclInternal;
 
-        protected override AudiogramType AudiogramType => AudiogramType.UCL;
+        protected override AudiogramType AudiogramType => AudiogramType.Ucl;
 
         /// <summary>
         /// Takes the UCL part of the non-corrected audiogram.

@@ -6,16 +6,16 @@ using System.Linq;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using Galmeria.Phoenix.Application.CommonUI.Support;
-using Galmeria.Phoenix.BusinessLogic.ExpectedGain;
-using Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManagerInterface;
+// using Galmeria.Phoenix.Application.CommonUI.Support;
+// using Galmeria.Phoenix.BusinessLogic.ExpectedGain;
+// using Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManagerInterface;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Preferences;
-using Galmeria.Phoenix.CommonUI.RibbonCommands;
+// using Galmeria.Phoenix.CommonUI.RibbonCommands;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
-using Galmeria.Phoenix.Configuration.Preferences;
+// using Galmeria.Phoenix.Configuration.Preferences;
 using Galmeria.Phoenix.GenieViews;
 
 namespace Galmeria.Phoenix.GenieViews.FittingGrids
@@ -300,7 +300,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGrids
 
         private void ReinitializeGrids()
         {
-            using (Log().CreatePerformanceSensor())
+            using (this.Log().CreatePerformanceSensor(nameof(ReinitializeGrids)))
             {
                 foreach (var grid in Grids)
                 {

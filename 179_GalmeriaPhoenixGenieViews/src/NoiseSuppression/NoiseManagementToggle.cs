@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using Galmeria.Phoenix.Application.ApplicationCore;
+using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using Galmeria.Phoenix.Application.ApplicationCore;
+using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
@@ -61,7 +62,7 @@ namespace Galmeria.Phoenix.GenieViews.NoiseSuppression
 
             // From generation 7.0 on, a different label key is used; Replace changes every
             // ".Label" in the key, not only the last one.
-            if (this.SelectionSupport.Value.IsSelectedHiGenerationOrLater(generation: new Version(7, 0)))
+            if (this.SelectionSupport.Value.IsSelectedHiGenerationOrLater(compareToVersion: new Version(7, 0)))
             {
                 this.LabelKey = this.LabelKey.Replace(".Label", ".FromGen7.Label");
             }

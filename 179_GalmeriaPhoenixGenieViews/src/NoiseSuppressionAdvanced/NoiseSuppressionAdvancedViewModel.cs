@@ -262,7 +262,7 @@ namespace Galmeria.Phoenix.GenieViews.NoiseSuppressionAdvanced
             // unit, belong to the "NoiseSuppression" configuration and target the active program
             // slot. Other changes are ignored.
             string[] trimmerPaths = e.TrimmerPath
-                .Where(path => TrimmerNames.Contains(TrimmerPath.GetPart(path, TrimmerPathKey.Unit))
+                .Where(path => TrimmerNames.Contains(TrimmerPath.GetPart(path, TrimmerPathKey.Name))
                        && TrimmerPath.GetPart(path, TrimmerPathKey.NoiseSuppressionConfigurationName) == "NoiseSuppression"
                        && TrimmerPath.GetPart(path, TrimmerPathKey.ProgramName) == currentSlot)
                 .ToArray();
@@ -301,7 +301,7 @@ namespace Galmeria.Phoenix.GenieViews.NoiseSuppressionAdvanced
             // Program1.
             string path = NoiseSuppressionTrimmerHelper.CreateTrimmerPath(ProgramSlot.Program1);
             string[] trimmerPaths = this.trimmerManager.Value.QueryTrimmerPaths(sessionId, path)
-                .Where(trimmerPath => TrimmerNames.Contains(TrimmerPath.GetPart(trimmerPath, TrimmerPathKey.Unit)))
+                .Where(trimmerPath => TrimmerNames.Contains(TrimmerPath.GetPart(trimmerPath, TrimmerPathKey.Name)))
                 .ToArray();
             Trimmer[] prescribedTrimmers = this.trimmerManager.Value.GetPrescribedTrimmers(sessionId, trimmerPaths);
             Trimmer[] trimmers = this.trimmerManager.Value.GetTrimmers(sessionId, trimmerPaths);
@@ -329,8 +329,8 @@ namespace Galmeria.Phoenix.GenieViews.NoiseSuppressionAdvanced
 
             // Empty sides are skipped. The flag is true only when some side is single-mic and no
             // side is dual-mic.
-            bool isSingle = this.instruments.SidesWhere(x => x != null && x.InstrumentId.Microphone() == "HIPC.Microphone.Single").Any();
-            bool isDual = this.instruments.SidesWhere(x => x != null && x.InstrumentId.Microphone() == "HIPC.Microphone.Dual").Any();
+            bool isSingle = this.instruments.SidesWhere(x => x != null && BusinessLogic.HipcConfigurationExtensions.Microphone(x.InstrumentId) == "HIPC.Microphone.Single").Any();
+            bool isDual = this.instruments.SidesWhere(x => x != null && BusinessLogic.HipcConfigurationExtensions.Microphone(x.InstrumentId) == "HIPC.Microphone.Dual").Any();
 
             this.HasSingleMicHearingInstrumentsOnly = isSingle && !isDual;
         }
@@ -512,7 +512,7 @@ namespace Galmeria.Phoenix.GenieViews.NoiseSuppressionAdvanced
 
             string sessionId = this.ActiveFittingSessionId;
 
-            string trimmerName = TrimmerPath.GetPart(path, TrimmerPathKey.Unit);
+            string trimmerName = TrimmerPath.GetPart(path, TrimmerPathKey.Name);
 
             string actionNameId = string.Format(CultureInfo.InvariantCulture, undoRedoIdFormat, trimmerName, newValue);
             // On generation 7 or later the AdvancedNext transition undo text uses its ".FromGen7"
@@ -553,7 +553,7 @@ namespace Galmeria.Phoenix.GenieViews.NoiseSuppressionAdvanced
         {
             // Reads the snapshot taken in InitializeInstruments, so InitializeInstruments must
             // have run before this is used.
-            return this.instruments.Value(side).InstrumentId.Microphone() == "HIPC.Microphone.Dual";
+            return BusinessLogic.HipcConfigurationExtensions.Microphone(this.instruments.Value(side).InstrumentId) == "HIPC.Microphone.Dual";
         }
 
         private string GetPhoneProgramSide(string sessionId)

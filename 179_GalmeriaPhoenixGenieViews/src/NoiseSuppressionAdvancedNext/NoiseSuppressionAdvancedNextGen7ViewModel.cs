@@ -303,7 +303,7 @@ public class NoiseSuppressionAdvancedNextGen7ViewModel : NoiseSuppressionAdvance
 
         var path = TrimmerPath.CreateBinaural(SystemPart.HearingInstrument, ProgramSlot.Normal, "NoiseSuppression", "BeamFormerAndNoiseReductionTransition");
 
-        var prescribedTrimmers = this.trimmerManager.Value.GetPrescribedTrimmers(this.ActiveFittingSessionId, path);
+        var prescribedTrimmers = this.trimmerManager.Value.GetPrescribedTrimmers(this.ActiveFittingSessionId, new[] { path });
         var prescribedValue = prescribedTrimmers.First().Value;
 
         // A transition item matches when its Id ends with the prescribed trimmer value, and the

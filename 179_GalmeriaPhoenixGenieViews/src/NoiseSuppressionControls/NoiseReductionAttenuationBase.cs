@@ -8,12 +8,13 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-using Galmeria.Phoenix.CommonUI.Support.Media;
+// using Galmeria.Phoenix.CommonUI.Support.Media;
 // using Galmeria.Phoenix.Core.WpfWindows;
 // using Galmeria.Phoenix.CoreContracts;
-using Galmeria.Phoenix.Event;
+// using Galmeria.Phoenix.Event;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.Composition;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Galmeria.Phoenix.GenieViews.NoiseSuppressionControls
 {

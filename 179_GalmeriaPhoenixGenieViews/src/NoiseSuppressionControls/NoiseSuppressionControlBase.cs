@@ -4,13 +4,13 @@ using System.Windows;
 using JetBrains.Annotations;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-using Galmeria.Phoenix.Application.CommonResources;
+// using Galmeria.Phoenix.Application.CommonResources;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 // using Galmeria.Phoenix.CoreContracts;
-using Galmeria.Phoenix.Event;
-using Galmeria.Phoenix.UxServices.Core;
+// using Galmeria.Phoenix.Event;
+// using Galmeria.Phoenix.UxServices.Core;
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.GenieViews.NoiseSuppressionControls
@@ -71,7 +71,7 @@ namespace Galmeria.Phoenix.GenieViews.NoiseSuppressionControls
         {
             get
             {
-                return TrimmerPath.CreateBinaural(UnitName: UnitName, TrimmerName: TrimmerName);
+                return TrimmerPath.CreateBinaural(null, unitName: UnitName, trimmerName: TrimmerName);
             }
         }
 

@@ -45,10 +45,10 @@ public class HighPowerNotificationLifetimeManager : HazardNotificationLifetimeMa
     }
 
     /// <summary>
-    /// A warning counts as a hazard whenever the validator reports any source other than
-    /// PreferenceSource.Unknown.
+    /// A warning counts as a hazard whenever the validator reports any warning other than
+    /// HighPowerHazardWarning.None.
     /// </summary>
     protected override bool IsHazard(
         IInstrumentHazardsWarningValidator validator, InstrumentKey[] instrumentKeys, bool childSafetyApplicable, bool hasCros)
-        => validator.HighPowerHazardWarning(instrumentKeys, childSafetyApplicable) != PreferenceSource.Unknown;
+        => validator.HighPowerHazardWarning(instrumentKeys, childSafetyApplicable) != HighPowerHazardWarning.None;
 }

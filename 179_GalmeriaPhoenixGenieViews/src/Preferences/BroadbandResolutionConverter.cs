@@ -1,4 +1,5 @@
 using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.ResponseEngine;
 
 namespace Galmeria.Phoenix.GenieViews.Preferences
 {

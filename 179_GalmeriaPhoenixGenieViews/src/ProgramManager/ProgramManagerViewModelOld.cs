@@ -9,7 +9,7 @@ using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
 using Galmeria.Phoenix.Application.RemoteAssistance.UploadState;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;
-using Galmeria.Phoenix.BusinessLogic.ProgramManager.SlotNamesSelector;
+// using Galmeria.Phoenix.BusinessLogic.ProgramManager.SlotNamesSelector;
 using Galmeria.Phoenix.BusinessLogic.UndoRedoManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;

@@ -258,7 +258,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
         public void UpdateCustomLabels()
         {
             // SingleOrDefault throws if more than one label exists for this slot.
-            var customLabel = customLabels.Value.GetCustomLabelsForLocale().SingleOrDefault(x => x.SlotId == ProgramSlot);
+            var customLabel = customLabels.Value.GetCustomLabelsForLocale(null).SingleOrDefault(x => x.SlotId == ProgramSlot);
 
             // A default or blank label shows no custom name. Note and explanation are still taken
             // from the label.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-using Galmeria.Phoenix.CommonUI.Support.Measurement;
+// using Galmeria.Phoenix.CommonUI.Support.Measurement;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;

@@ -2,7 +2,7 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
-// using Galmeria.Phoenix.GenieViews.Confirmation;
+using Galmeria.Phoenix.GenieViews.Confirmation;
 
 namespace Galmeria.Phoenix.GenieViews.SuggestReevaluateMeasurement
 {

@@ -53,7 +53,7 @@ namespace Galmeria.Phoenix.GenieViews.TVAccessories {
             // wireless RF. The lambda is evaluated whenever the coupling data asks, so it reflects
             // the current selection.
             SideCoupling = sideCouplingDataFactory(
-                couplingOptionAvailable: () => SelectionSupport.Value.IsBinaural &&
+                isAvailable: () => SelectionSupport.Value.IsBinaural &&
                     InstrumentFeatures.HasWirelessRF(SelectionSupport.Value.Instruments.Left) &&
                     InstrumentFeatures.HasWirelessRF(SelectionSupport.Value.Instruments.Right),
                 SideCouplingContext.Tv);

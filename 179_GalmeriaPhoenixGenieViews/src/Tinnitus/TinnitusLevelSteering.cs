@@ -1,7 +1,7 @@
 using System;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-using Galmeria.Phoenix.Application.BusinessTierFacade.ChangeObserving;
+// using Galmeria.Phoenix.Application.BusinessTierFacade.ChangeObserving;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;

@@ -11,7 +11,7 @@ using Galmeria.Phoenix.BusinessLogic.UndoRedoManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.Tinnitus;
-using Galmeria.Phoenix.DataContracts;
+// using Galmeria.Phoenix.DataContracts;
 using Galmeria.Phoenix.GenieViews.TinnitusBroadbandSounds;
 
 namespace Galmeria.Phoenix.GenieViews.Tinnitus

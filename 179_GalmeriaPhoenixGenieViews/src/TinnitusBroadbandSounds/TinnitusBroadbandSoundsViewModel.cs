@@ -7,6 +7,7 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.BusinessLogic.TinnitusManager;
 using Galmeria.Phoenix.BusinessLogic.UndoRedoManager;
 using Galmeria.Phoenix.Composition;
+using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.Tinnitus;

@@ -7,6 +7,7 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
+using Galmeria.Phoenix.Composition;
 using BusinessLogicSystemPart = Galmeria.Phoenix.BusinessLogic.SystemPart;
 using BusinessLogicProgramSlot = Galmeria.Phoenix.BusinessLogic.ProgramSlot;
 

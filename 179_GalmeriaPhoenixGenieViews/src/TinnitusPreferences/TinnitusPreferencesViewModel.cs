@@ -64,7 +64,7 @@ namespace Galmeria.Phoenix.GenieViews.TinnitusPreferences
             {
                 Id = "DefaultSound",
                 ElementType = "String",
-                SelectionMode = SelectionMode.Single
+                SelectionMode = System.Windows.Controls.SelectionMode.Single
             };
 
             // The options come from the fitting defaults of the active session, so the list
@@ -85,7 +85,7 @@ namespace Galmeria.Phoenix.GenieViews.TinnitusPreferences
             {
                 Id = "DefaultSideCouplingState",
                 ElementType = "Bool",
-                SelectionMode = SelectionMode.Single
+                SelectionMode = System.Windows.Controls.SelectionMode.Single
             };
 
             // Option ids use bool.ToString, giving "True" and "False", which must match how the

@@ -67,6 +67,7 @@ namespace Galmeria.Phoenix.GenieViews.Utils {
             set {
                 if (SetBackingValue(value)) {
                     IsSelected = value.HasValue;
+                    ImageToShow = SetImageToShow(value);
                 }
             }
         }
@@ -102,9 +103,16 @@ namespace Galmeria.Phoenix.GenieViews.Utils {
             set => SetBackingValue(value);
         }
 
-        /// <summary>The image of the side the instrument is selected on, else the general image.</summary>
-        public object ImageToShow => SelectedSide == StrictSide.Left ? ImageLeftSide ?? Image
-            : SelectedSide == StrictSide.Right ? ImageRightSide ?? Image : Image;
+        /// <summary>The image of the side the instrument is selected on, else the general image (h12u: the connection module
+        /// sets it again once it has set the three images).</summary>
+        public object ImageToShow {
+            get => GetBackingValue<object>() ?? SetImageToShow(SelectedSide);
+            set => SetBackingValue(value);
+        }
+
+        /// <summary>The image for <paramref name="side"/>, else the general image (h12u: 179's ConnectionModule calls it).</summary>
+        public object SetImageToShow(StrictSide? side) => side == StrictSide.Left ? ImageLeftSide ?? Image
+            : side == StrictSide.Right ? ImageRightSide ?? Image : Image;
 
         public string CommunicationChannel { get; }
 

@@ -18,6 +18,7 @@ using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.GenieViews.AutoFitReport;
 using Galmeria.Phoenix.GenieViews.ClientProfileAgeGroup;
 using Galmeria.Phoenix.GenieViews.Reports;
+using AutoFitRemFeature = Galmeria.Phoenix.GenieViews.AutoFitReport.AutoFitRemFeature;
 
 namespace Galmeria.Phoenix.GenieViews.VerifitReport
 {

@@ -15,7 +15,7 @@ using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.LocalControls;
 using Galmeria.Phoenix.CommonUI.Support.Tinnitus;
-using Galmeria.Phoenix.Application.BusinessTierFacade.Measurements.Subpathways;
+// using Galmeria.Phoenix.Application.BusinessTierFacade.Measurements.Subpathways;
 using System;
 using Galmeria.Phoenix.BusinessLogic.AcousticsManager;
 

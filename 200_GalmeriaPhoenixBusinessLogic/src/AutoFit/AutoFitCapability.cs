@@ -21,6 +21,8 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         NotSupported = 0x02,
         // Names 214's AutoFit half uses (h8f).
         NotAvailable = 200, Available = 201,
+        // h12x: the on/off state 174's AutoFit instructions read (own values)
+        On = 202, Off = 203,
     }
 
     /// <summary>
@@ -61,5 +63,9 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         ProbeGuide = 0x05,
         // Names 214's AutoFit half uses (h8f).
         RemEnabled = 200, RposeEnabled = 201, RecdEnabled = 202, RECDMeasurement = 203, CalibrationMeasurement = 204, MpoEnabled = 205,
+        // h12x: 174's aided measurement: both sides measured on the test box at once (alias); the audiometric signal generator (own value)
+        TwoSimultaneousMeasurements = TestBoxSimultaneousBinauralMeasurement, AudiometricSignalGenerator = 206,
+        // h12x: the capability whose on/off state 174's AutoFit instructions show the max SPL under (own value)
+        IceAutomat = 207,
     }
 }

@@ -35,5 +35,9 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         AutoFit,
         // Names 214's AutoFit half uses (h8f).
         SpeechMapping = Speechmapping, EarmoldGainAdjustment = 200, RemSetting = 201, VerificationSystem = 202, Fitting = 203, Reag = 204, DefaultReag = 205, REMDirect = 206, AcousticalVerification = 207, REMInSitu = 208,
+        // h12x: the procedures 174's AutoFit configurators and graph names tell apart (own values).
+        HIS = 209, Real = 210, Loudness = 211,
+        // h12z: the AutoFit report's procedure 179's PdfTaskGeneratorBase asks the print results for (the insertion-gain goal; FastDataViewReport asks InsertionGain for the same report).
+        AutofitGoal = InsertionGain,
     }
 }

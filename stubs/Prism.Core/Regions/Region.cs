@@ -16,13 +16,22 @@ namespace Prism.Regions
 
         public IRegionManager RegionManager { get; set; }
 
+        public Comparison<object> SortComparison { get; set; }
+
         public IViewsCollection Views
         {
             get
             {
                 lock (sync)
                 {
-                    return new ViewsCollection(views.Select(v => v.Value).ToList());
+                    var ordered = views.Select(v => v.Value).ToList();
+                    if (SortComparison != null)
+                    {
+                        // A stable sort: views the comparison holds equal keep the order they were added in.
+                        ordered = ordered.OrderBy(view => view, Comparer<object>.Create(SortComparison)).ToList();
+                    }
+
+                    return new ViewsCollection(ordered);
                 }
             }
         }

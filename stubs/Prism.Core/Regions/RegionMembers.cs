@@ -29,6 +29,9 @@ namespace Prism.Regions
 
         /// <summary>The view added under the name; null when there is none.</summary>
         object GetView(string viewName);
+
+        /// <summary>The order of <see cref="Views"/>; null for the order they were added.</summary>
+        Comparison<object> SortComparison { get; set; }
     }
 
     /// <summary>A read-only sequence of views.</summary>

@@ -35,7 +35,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Verifit.VerifitNetworkErrorDialog
 
         [ImportingConstructor]
         public VerifitNetworkErrorDialogViewModel(IViewModelSupport viewModelSupport, 
-            Lazy<Preferences.IPreferenceManager> preferenceManager, 
+            Lazy<IPreferenceManager> preferenceManager, 
             Lazy<IInputConverter>[] inputConverters) : base(viewModelSupport)
         {
             this.preferenceManager = preferenceManager;

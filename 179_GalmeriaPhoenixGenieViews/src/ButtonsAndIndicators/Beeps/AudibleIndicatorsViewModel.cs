@@ -529,7 +529,7 @@ namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators.Beeps
             // language are changed. A null languageId matches only selections that have an item
             // with a null Id.
             var unsynchronizedLanguageSelections = Enumerable.Where(
-                AudibleIndicatorSettings.LanguageSelection,
+                AudibleIndicatorSettings.LanguageSelection.AsEnumerable(),
                 selection => selection.IsAvailable && selection.IsEnabled && selection.SelectedItem?.Id != languageId
             );
             foreach (var selection in unsynchronizedLanguageSelections)

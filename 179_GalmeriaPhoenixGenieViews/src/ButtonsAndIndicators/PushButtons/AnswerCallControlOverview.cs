@@ -6,6 +6,7 @@ namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators.PushButtons
     using Galmeria.Phoenix.Application.BusinessTierFacade;
     using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
     using Galmeria.Phoenix.Composition;
+    using Support = Galmeria.Phoenix.CommonUI.Support;
 
     /// <summary>
     /// The answer call control overview.

@@ -94,8 +94,8 @@ namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators.PushButtons
         /// </summary>
         protected void Update(string sessionId)
         {
-            IsSideAvailable.Left = selectionSupport.Value.HasLeftInstrument || crosSupport.Value.IsCrosSelected(StrictSide.LeftSide, sessionId);
-            IsSideAvailable.Right = selectionSupport.Value.HasRightInstrument || crosSupport.Value.IsCrosSelected(StrictSide.RightSide, sessionId);
+            IsSideAvailable.Left = selectionSupport.Value.HasLeftInstrument || crosSupport.Value.IsCrosSelected(StrictSide.Left, sessionId);
+            IsSideAvailable.Right = selectionSupport.Value.HasRightInstrument || crosSupport.Value.IsCrosSelected(StrictSide.Right, sessionId);
 
             var sidePath = TrimmerPath.Create(SystemPart.Local, null, "LocalControl");
             var binauralPath = TrimmerPath.CreateBinaural(SystemPart.Hp, "Binaural");
@@ -193,7 +193,7 @@ namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators.PushButtons
         {
             foreach (var side in buttonsOverview.Sides)
             {
-                var orderingData = side == StrictSide.LeftSide ? buttonsOverview.Left : buttonsOverview.Right;
+                var orderingData = side == StrictSide.Left ? buttonsOverview.Left : buttonsOverview.Right;
                 // Sides with no data or a single item have nothing to reorder.
                 if (orderingData is null || orderingData.Items.Count <= 1)
                 {

@@ -3,6 +3,7 @@ namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators.PushButtons
     using System;
 
     using Galmeria.Phoenix.Composition;
+    using Support = Galmeria.Phoenix.CommonUI.Support;
 
     /// <summary>
     /// The tap call control commands.

@@ -6,6 +6,7 @@ namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators.PushButtons
     using Galmeria.Phoenix.Application.BusinessTierFacade;
     using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
     using Galmeria.Phoenix.Composition;
+    using Support = Galmeria.Phoenix.CommonUI.Support;
 
     /// <summary>
     /// The volume control commands.
@@ -258,10 +259,10 @@ namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators.PushButtons
                 && PushButtonTrimmerHelper.GetPushButtonChangeDirection(trimmers, side, "ControlDirectionOnOff")
                 != PushButtonChangeDirection.None)
             {
-                // Start maps to the side-independent softer graphic; any other non-None direction
+                // Down maps to the side-independent softer graphic; any other non-None direction
                 // maps to the louder graphic for that side.
                 return PushButtonTrimmerHelper.GetPushButtonChangeDirection(trimmers, side, "ControlDirectionOnOff")
-                       != PushButtonChangeDirection.Start
+                       != PushButtonChangeDirection.Down
                            ? $"SinglePushButtonVolume.Louder.{side}"
                            : "SinglePushButtonVolume.Softer";
             }

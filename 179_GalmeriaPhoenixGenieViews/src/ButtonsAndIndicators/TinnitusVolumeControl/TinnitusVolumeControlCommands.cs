@@ -155,7 +155,7 @@ namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators.TinnitusVolumeControl
                         case PushButtonChangeDirection.Up:
                             return $"SinglePushButtonVolume.Louder.{side}";
 
-                        case PushButtonChangeDirection.Forward:
+                        case PushButtonChangeDirection.TurnAround:
                             return $"SinglePushButtonTurn.TurnAround.{side}";
                     }
                 }

@@ -6,6 +6,7 @@ using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support.ConnectDetect;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
+using Syrora.AudiologyService; // BinauralSettingsType (h12u: as 174's connect-flow files name it)
 
 namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow.Steps
 {
@@ -165,7 +166,7 @@ namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow.Steps
                     // The message names the opposite side: if tinnitus is supported on the left,
                     // the Right text is shown, otherwise the Left text.
                     var strictSide = tinnitusManager.Value.IsTinnitusSupportedOnSide(
-                            ActiveFittingSessionId, StrictSide.LEFTSIDE)
+                            ActiveFittingSessionId, StrictSide.Left)
                                          ? "String.IncompatibleSettings.TinnitusForcedOff.Message.Right"
                                          : "String.IncompatibleSettings.TinnitusForcedOff.Message.Left";
 

@@ -1,9 +1,10 @@
 using System.Windows;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ResponseManager;
-using Galmeria.Phoenix.BusinessLogic.StateManager;
+// using Galmeria.Phoenix.BusinessLogic.StateManager;
 using Galmeria.Phoenix.CommonUI.Support;
 using ResponseCurve = Galmeria.Phoenix.BusinessLogic.ResponseManager.ResponseCurve;
+using Point = System.Windows.Point;
 
 namespace Galmeria.Phoenix.GenieViews.FittingGraph.AutoFit
 {

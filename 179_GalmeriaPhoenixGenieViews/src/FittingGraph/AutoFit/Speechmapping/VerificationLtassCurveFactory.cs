@@ -4,7 +4,7 @@ using System.Windows;
 using Galmeria.Phoenix.BusinessLogic.ResponseManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-using Galmeria.Phoenix.GenieViews.FittingGraph.Support;
+// using Galmeria.Phoenix.GenieViews.FittingGraph.Support;
 using CurveType = Galmeria.Phoenix.BusinessLogic.CurveType;
 
 namespace Galmeria.Phoenix.GenieViews.FittingGraph.AutoFit.Speechmapping;

@@ -9,7 +9,7 @@ using Galmeria.Phoenix.CommonUI.Support.UsageLogging.Events;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.UsageLogging;
 
-namespace Galmeria.Phoenix.Application.CommonUI.Support
+namespace Galmeria.Phoenix.CommonUI.Support // h12x: the part's namespace (Galmeria.Phoenix.Application.CommonUI would hide Galmeria.Phoenix.CommonUI from 181's CommonUI.Module names)
 {
     /// <summary>
     /// Exported through the composition container under the interface, so consumers import the
@@ -24,7 +24,7 @@ namespace Galmeria.Phoenix.Application.CommonUI.Support
         /// version should match the EventVersion the event class reports, because a mismatch would
         /// leave that event outside this list.
         /// </summary>
-        public IEnumerable<(string fullName, Version version)> GetWhitelistedEvents()
+        public IEnumerable<(string, Version)> GetWhitelistedEvents()
         {
             // Entries come from typeof(...).FullName, so renaming or moving an event class changes
             // its whitelisted name automatically. A removed class fails compilation instead of
