@@ -30,5 +30,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
         // as 174's DemoFlexSupport clears on Activated); NoActivationPossible is a result of its own (174 DemoFlexSupport)
         InstrumentsChanged = InstrumentsUnlocked,
         NoActivationPossible = 11,
+        // h12ab: 179 ActivateInstallationCodePreferencesViewModel publishes no activation event for this result (a silicon firmware update is needed first)
+        SiliconFirmwareUpdateRequired = 12,
     }
 }

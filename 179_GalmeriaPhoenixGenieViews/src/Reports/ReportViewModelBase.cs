@@ -6,7 +6,7 @@ using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.AcousticsManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
-using Galmeria.Phoenix.BusinessLogic.ProgramManager.Interfaces;
+// using Galmeria.Phoenix.BusinessLogic.ProgramManager.Interfaces;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;

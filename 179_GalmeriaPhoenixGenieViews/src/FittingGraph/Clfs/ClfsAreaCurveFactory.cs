@@ -7,6 +7,7 @@ using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.Verifit;
+using ToBeTranslated.Phoenix1.Core;
 
 namespace Galmeria.Phoenix.GenieViews.FittingGraph.Clfs
 {

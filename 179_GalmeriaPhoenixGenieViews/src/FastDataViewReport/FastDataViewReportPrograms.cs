@@ -1,0 +1,10 @@
+using Galmeria.Phoenix.CommonUI;
+
+namespace Galmeria.Phoenix.GenieViews.FastDataViewReport;
+
+/// <summary>
+/// Program rows per side (h12ab: written from its callers in FastDataViewReportViewModel).
+/// </summary>
+public class FastDataViewReportPrograms : Sideable<FastDataViewReportProgram>
+{
+}
