@@ -38,10 +38,13 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         RawNvram = Raw,
         ActionAudiogramNvram = ActionNvram,
         ActionAudiogramRam = ActionRam,
-        Flash = 51,
-        MemoryMapAddress = 52,
+        // The flash a firmware image is written to: on the Aurora protocol the raw NVRAM (written and read back by address).
+        Flash = Raw,
+        // RAM behind a route (the write driver's place, a NoC register): the DMA write of the programming protocol.
+        MemoryMapAddress = RamNoc,
         DataFlash = 53,
-        NVM = 54,
+        // The non-volatile memory the update id is read from at address 0: the same raw NVRAM as Flash.
+        NVM = Raw,
         MetaxRam = 55,
         // The raw binary read of the instrument's memory (ReadRawBinaryChipCommand): on the Aurora protocol the raw
         // NVRAM read, its only raw read.

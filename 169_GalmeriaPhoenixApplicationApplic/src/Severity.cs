@@ -38,5 +38,12 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         Alert = 9,
         // h12v: 179 ProgramConfigurationViewModel's informative inline banner about changing a program's type
         Notice = Info,
+        // h12ag: 179 TechnicalMeasurementsViewModel's post-confirmation that stays until acknowledged (own value)
+        Sticky = 10,
+        // h12ad: 179 FirmwareUpgradeHostViewModel's "cannot close now" warning in red: the error severity
+        Red = Error,
+        // h12ah: 179 InstrumentSelectionViewModel's upload confirmation before a disconnect and its notice that a smart speaker module
+        // will be disconnected on a fitting level change (own value)
+        Confirmation = 11,
     }
 }

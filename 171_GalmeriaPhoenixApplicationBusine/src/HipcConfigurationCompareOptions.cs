@@ -26,6 +26,13 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         /// <summary>
         /// Ignores release_package_version when comparing the HIPC configuration
         /// </summary>
-        IgnoreReleasePackageVersion = 3,
+        IgnoreReleasePackageVersion = 4,
+
+        // h12ah: the names the instrument selection (179) compares by: the plain comparison (versions included; a HIPC
+        // configuration holds no serial number to leave out) and the one without the release package version
+        Default = None,
+        CompareVersions = None,
+        WithoutSerialNumber = None,
+        WithoutReleasePackageVersion = IgnoreReleasePackageVersion,
     }
 }

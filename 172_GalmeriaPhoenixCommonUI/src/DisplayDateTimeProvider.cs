@@ -136,8 +136,16 @@ public class DisplayDateTimeProvider : IDisplayDateTimeProvider
         return value.ToString(defaultOSState.ShortTimePattern, defaultOSState.CultureInfo);
     }
 
-    public string ToShortDateString(DateTime value, bool includeTime = false)
+    public string ToShortDateString(DateTime value, bool includeTime = false, bool shouldIncludeCentury = true)
     {
+        // h12ag: a short date with a two-digit year: the OS pattern's four-digit year written with two digits
+        if (!shouldIncludeCentury && value > DateConstants.Unspecified && !DesignerPropertiesHelper.IsInDesignMode)
+        {
+            var osState = defaultOSCultureInfoProvider.Value;
+            var date = value.ToString(osState.ShortDatePattern.Replace("yyyy", "yy"), osState.CultureInfo);
+            return includeTime ? date + " " + value.ToString(osState.ShortTimePattern, osState.CultureInfo) : date;
+        }
+
         // A null culture is allowed because Convert reads culture only through the provider.
         return (string)Convert(value, typeof(string), null, null, includeTime);
     }

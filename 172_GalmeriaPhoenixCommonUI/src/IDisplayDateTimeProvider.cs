@@ -22,7 +22,8 @@ namespace Galmeria.Phoenix.CommonUI
         /// <summary>
         /// Time is omitted by default.
         /// </summary>
-        string ToShortDateString(DateTime value, bool includeTime = false);
+        /// h12ag: without the century the year is written with two digits (174's TrialPeriodEditorViewModel passes shouldIncludeCentury: false).
+        string ToShortDateString(DateTime value, bool includeTime = false, bool shouldIncludeCentury = true);
 
         /// <summary>
         /// Returns only the time part.

@@ -36,6 +36,14 @@ namespace Galmeria.Phoenix.CommonUI
         /// h12u: an empty line between message lines (179's TelririaProgrammerStepViewModel separates its lines with it).
         /// </summary>
         public static Message Empty => new Message { Label = string.Empty };
+
+        /// <summary>
+        /// h12ac: the level names 179's TransferSettingsCommunicationErrorViewModel gives its lines (an error line: the alert level).
+        /// </summary>
+        public static class LogLevel
+        {
+            public const int Error = MessageLevel.Alert;
+        }
     }
 
     /// <summary>

@@ -42,6 +42,12 @@ namespace Galmeria.Phoenix.CommonUI
 
         protected IViewModelSupport ViewModelSupport { get; }
 
+        /// <summary>
+        /// h12ac: the UI synchronization context the view models post to by this name (as <see cref="Module"/> gives its modules;
+        /// 179's DetectConnectOneWindowViewModel, InstrumentSelectionViewModel, InSituAudiometryViewModel).
+        /// </summary>
+        protected IUiSynchronizationContext UiSynchronizationContext => ViewModelSupport.ProvideUiSynchronizationContext.SynchronizationContext;
+
         public UICollection<IUICommand> Commands { get; }
 
         public virtual string Title
@@ -187,11 +193,26 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
+        /// The new front end's feature (h12ad: 179's CommunicationDeviceFirmwareUpgradeViewModel and AutoConnectFailedViewModel ask
+        /// IsFeatureEnabled(FeatureNFE); their modules choose the new views by FeatureName.GenieNewFrontEnd).
+        /// </summary>
+        protected static FeatureName FeatureNFE => FeatureName.GenieNewFrontEnd;
+
+        /// <summary>
         /// Runs <paramref name="action"/> later on the UI thread (h12g: the form the view models call).
         /// </summary>
         protected void BeginInvoke(Action action, System.Windows.Threading.DispatcherPriority priority = System.Windows.Threading.DispatcherPriority.Normal)
         {
             ViewModelSupport.ProvideUiSynchronizationContext.SynchronizationContext.Post(action, priority);
+        }
+
+        /// <summary>
+        /// Runs <paramref name="action"/> on the UI thread and returns when it has run (h12ag: 174's DemoFlexWizardViewModelBase calls it, as
+        /// Module.Invoke).
+        /// </summary>
+        protected void Invoke(Action action, System.Windows.Threading.DispatcherPriority priority = System.Windows.Threading.DispatcherPriority.Normal)
+        {
+            ViewModelSupport.ProvideUiSynchronizationContext.SynchronizationContext.Send(action, priority);
         }
 
         protected IPhoenixCommand GetCommand(string commandId)

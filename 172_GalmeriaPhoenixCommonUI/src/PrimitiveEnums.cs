@@ -85,7 +85,9 @@ namespace Galmeria.Phoenix.CommonUI
     {
         None = 0,
         Left,
-        Right
+        Right,
+        // h12ad: own value (179 HiFirmwareUpgradeViewModel's cannot-restore-settings inline banner; not iterated)
+        Top
     }
     
     /// <summary>

@@ -104,6 +104,16 @@ namespace Galmeria.Phoenix.CommonUI
             UpdateAvailableState();
         }
         /// <summary>
+        /// Sets the command up in one expression and returns it (h12ag: 174's DemoFlexWizardViewModelBase writes
+        /// new UICommand(...).Init(command => { command.Id = ...; })).
+        /// </summary>
+        public UICommand Init(Action<UICommand> init)
+        {
+            init?.Invoke(this);
+            return this;
+        }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="UICommand"/> class.
         /// </summary>
         public UICommand(Action execute, Func<bool> canExecute = null, Lazy<IEventAggregator> eventAggregator = null, IUiSynchronizationContext uiSynchronizationContext = null)

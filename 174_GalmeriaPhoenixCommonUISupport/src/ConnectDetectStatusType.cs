@@ -12,6 +12,8 @@ namespace Galmeria.Phoenix.CommonUI.Support
         // view model lets no selection with an Error status continue); Info (also written Information) only informs.
         Error,
         Info,
-        Information = Info
+        Information = Info,
+        // h12ac: 179's SelectedInstrumentsConflictStepViewModel lets no selection with a Stop status continue (as Error above)
+        Stop = Error
     }
 }

@@ -5,6 +5,9 @@ namespace Galmeria.Phoenix.CommonUI.Support
         ExportAll,
         ExportSelected,
         // h12x: ExportClientsViewModel starts the migration of all clients under this name
-        All = ExportAll
+        All = ExportAll,
+        // h12af: 179's ExportClientsModule registers its two export commands under these names
+        AllClients = ExportAll,
+        SelectedClients = ExportSelected
     }
 }

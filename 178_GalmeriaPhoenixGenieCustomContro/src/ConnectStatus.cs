@@ -53,5 +53,29 @@ namespace Galmeria.Phoenix.GenieCustomControls
         /// Settings are saved in the instrument's memory.
         /// </summary>
         SettingsSaved = 11,
+        // h12ac: the statuses 179's connect-status indicators (ConnectStatusIndicator(Old)ViewModel, StatusIndicatorWithInstrumentInfoViewModel)
+        // and their mapping ConnectInfoExtensions.ConnectInfoToConnectStatus use. Same meaning as a value above: an instrument search
+        // (Searching opens the indicator's initial flow, as detection), no instrument found/detected, the connected side fitted in this
+        // session (ConnectInfoToConnectStatus: connected and in sync; StatusIndicatorWithInstrumentInfo counts Connected as connected).
+        Searching = Detecting,
+        NotFound = NoInstrument,
+        NotDetected = NoInstrument,
+        FittingOnline = Connected,
+        // states of their own
+        NoSession = 12,
+        FitError = 13,
+        FitIDMismatch = 14,
+        OtherOnline = 15,
+        FitFromBatch = 16,
+        SimulationConnected = 17,
+        OnlineAfterFitWithIssues = 18,
+        InUse = 19,
+        Disconnected = 20,
+        Incompatible = 21,
+        AtACoupler = 22,
+        UnWornInstrument = 23,
+        BatteryLow = 24,
+        // StatusIndicatorWithInstrumentInfo: "an error ... still counts as connected": the connected side with a fitting error
+        Error = FitError,
     }
 }

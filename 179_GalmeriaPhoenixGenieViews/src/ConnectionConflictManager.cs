@@ -107,6 +107,7 @@ namespace Galmeria.Phoenix.GenieViews
         /// <summary>
         /// Initializes a new instance of the <see cref="ConnectionConflictManager"/> class.
         /// </summary>
+        [ImportingConstructor] // h12ac: the composition takes the constructor marked so
         public ConnectionConflictManager(
             Lazy<IInstrumentSelectionManager> instrumentSelectionManager,
             Lazy<IConfirmationService> confirmationService,
@@ -121,7 +122,7 @@ namespace Galmeria.Phoenix.GenieViews
             Lazy<IPasswordManagerFactory> passwordManagerFactory,
             Lazy<IConnectionConflictHandlersManager> connectionConflictHandlersManager,
             Lazy<IMenuAndToolBarCommandManager> menuAndToolBarCommandManager,
-            Lazy<IDetectConnectOneWindowActivator> detectConnectOneWindowActivator,
+            [Instance("NonBlinkingDetectConnectOneWindowActivator")] Lazy<IDetectConnectOneWindowActivator> detectConnectOneWindowActivator, // h12ac: both activators are exported by name; the one its peers (ConnectionModule, CommunicationErrorSupport) take
             Lazy<IOneWindowConflictResolutionHelper> oneWindowConflictResolutionHelper)
         {
             this.instrumentSelectionManager = instrumentSelectionManager;

@@ -43,7 +43,7 @@ namespace Galmeria.Phoenix.GenieViews
             this.usageLogger.Value.ButtonClicked(button, viewName, null);
         }
 
-        public void LogNotificationsDisplayed(IEnumerable<ConnectDetectStatus> statuses, StrictSide? side)
+        public void LogNotificationsDisplayed(IEnumerable<ConnectDetectStatus> statuses, StrictSide? side = null)
         {
             // An empty set of statuses logs nothing, so no empty warning entry is written.
             if (statuses.Any())

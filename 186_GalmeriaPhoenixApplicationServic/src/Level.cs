@@ -12,6 +12,8 @@ namespace Galmeria.Phoenix.ApplicationService.LoggingService
 		Error,
 		Fatal,
 		Verbose = Trace,
-		Warning = Warn
+		Warning = Warn,
+		// h12ad: 179 SaveSettingsViewModel's name for the information level
+		Information = Info
 	}
 }

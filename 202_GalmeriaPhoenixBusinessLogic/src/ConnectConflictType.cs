@@ -158,6 +158,45 @@ namespace Galmeria.Phoenix.BusinessLogic
         SelectedNHSInRemoteAssistanceMode = InstrumentUnsupportedInRemoteAssistance,
         // h12x: 174's in-situ view model: a side whose instrument reflects the fitting conflict (a conflict of its own)
         [EnumMember]
-        SideReflectsFittingConflict = 47
+        SideReflectsFittingConflict = 47,
+        // h12ac: 179's SelectSettingsStepViewModel: a factory-new instrument (as FactorySettings), the pairing on the wrong sides (its
+        // hasWrongSideConflict: WrongSide), a different receiver (the removable speaker, as DifferentSpeaker); own: a factory-new
+        // legacy instrument, a hardware serial number the session cannot take, a pairing mismatch between the two instruments
+        FactoryNew = FactorySettings,
+        PairingSides = WrongSide,
+        DifferentReceiver = DifferentRemovableSpeaker,
+        FactoryNewLegacy = 48,
+        NotCompatibleHardwareSerialNumber = 49,
+        PairingMismatch = 50,
+        // h12ac: the conflicts 179's ConnectionConflictManager orders and asks for (its ordered list, ResolveOutdatedSettingsVersionConflict,
+        // ResolveConflicts' smart-speaker module exchange); no caller shows which conflict above any of them is: own values (no manager sets
+        // them yet, so the manager handles the listed conflicts that do occur: DifferentSerialNumber, InTechnicalState)
+        HaveUnacceptableMulti = 51,
+        HaveMulti = 52,
+        BothPartial = 53,
+        MountWrongSide = 54,
+        PoorConnection = 55,
+        SoftwareNotMatchInstrument = 56,
+        SoftwareNotLatest = 57,
+        LosingIntranetConnection = 58,
+        SqliteNotMatching = 59,
+        LowBattery = 60,
+        FlexNoLicense = 61,
+        FlexNoModule = 62,
+        FlexNoEtherCan = 63,
+        BypassModeConnected = 64,
+        DifferentAcousticsModel = 65,
+        OldSettingsVersion = 66,
+        HiInstrumentWithFactory = 67,
+        HiInstrumentWithDifferentPreviousSelection = 68,
+        HiInstrumentWithDifferentAudioGram = 69,
+        Hi3InstrumentWithNonClinicalPreviousSelection = 70,
+        OldInstrument = 71,
+        IncompleteAccessory = 72,
+        SameSerialNumber = 73,
+        PartialHi3InstrumentWithSameSerialNumber = 74,
+        MultiConnectionMeasureNotAllowed = 75,
+        InvalidSettingsVersion = 76,
+        SmartSpeakerModuleExchange = 77
     }
 }

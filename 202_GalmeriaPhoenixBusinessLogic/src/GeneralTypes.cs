@@ -78,8 +78,28 @@ namespace Galmeria.Phoenix.BusinessLogic
         // h12u: 179's ShouldCloseEntertainment / ShouldCloseDisconnectingEntertainmentInRemoteAssistance: a side whose instrument is
         // incompatible (a state of its own: the entertainment closes on it even with an error on the info)
         Incompatible = 20,
+        // h12ad: 179 DisconnectGuard counts a side as connected when it is Ready (connected) or Performing (connected, running an operation)
+        Ready = Connected,
+        Performing = Connected,
+        // h12ag: 174's PricePointChangerViewModel: a side whose connect is going on (no price point change meanwhile)
+        ConnectInProgress = Connecting,
         // h12x: 174's InstrumentStatusData: a side with no instrument detected (its start state; as NotPresent)
-        NotDetected = Disconnected
+        NotDetected = Disconnected,
+        // h12ac: 179's DetectButtonViewModelOld: a side in in-situ mode (counted as still connected there; a state of its own)
+        InSitu = 21,
+        // h12ac: 179's ConnectInfoExtensions: a side whose connect failed (as CommunicationFailed), a side filled from a batch and a
+        // simulated connection (states of their own)
+        ConnectFailed = Failed,
+        FromBatch = 22,
+        SimulationConnected = 23,
+        // h12ac: 179's SelectSettingsStepViewModel: a side whose instrument is not supported (its settings choice is skipped; own value)
+        NotSupported = 24,
+        // h12ae: 179's ShouldCloseVerifitEntertainment: the side went offline (the opposite of Online = Connected)
+        Offline = Disconnected,
+        // h12ah: 179's InstrumentSelectionViewModel: a side connected normally (as Connected), and a connected side that asks for
+        // retraining (the selection re-reads its connected sides on it; a state of its own)
+        Normal = Connected,
+        NormalRetrainingRequired = 25
     }
 
     /// <summary>
@@ -127,7 +147,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         [EnumMember] Failed = 8,
         PersistenceFailed = Failed,
         [EnumMember] OverwriteWarning = 9,
-        [EnumMember] PersistenceDisallowed = 10
+        [EnumMember] PersistenceDisallowed = 10,
+        // h12ac: 179's ConnectInfoExtensions (connect-status indicators): the connected side whose content matches the PC (it shows
+        // as fitting online, as InSync); a software match / mismatch of its own
+        Connected = InSync,
+        SoftwareMatch = 11,
+        SoftwareMismatch = 12
     }
 
     /// <summary>

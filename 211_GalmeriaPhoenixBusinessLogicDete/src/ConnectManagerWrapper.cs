@@ -57,6 +57,9 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
         public bool IsDataLeakage(string fittingSessionId, bool isDemoFlex, string newSerialNumber)
             => service.Value.IsDataLeakage(fittingSessionId, isDemoFlex, newSerialNumber);
 
+        // h12ac: takes the plain id: passes through
+        public void ClearAutoConnectRecommended(string fittingSessionId) => service.Value.ClearAutoConnectRecommended(fittingSessionId);
+
         private void Queue(string fittingSessionId, Func<IQueueExclusivityContext, Task> action, [System.Runtime.CompilerServices.CallerMemberName] string callerName = null)
         {
             actionQueue.Value.QueueYieldableAsyncAction(fittingSessionId, action, callerName);

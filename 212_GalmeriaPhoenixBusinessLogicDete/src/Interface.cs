@@ -241,7 +241,9 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		HIMateCourier = 17,
 		// h12w: 179 RemoteControlAccessoriesViewModel / TVAccessoriesViewModel name their supported (bonded) devices so
 		Remote = RemoteControl,
-		TVBox = TvBox
+		TVBox = TvBox,
+		// h12ag: 179 AudioClipAccessoriesViewModel names its supported (bonded) device so (the audio clip tab; PairingStatus.AudioClip)
+		Electronics = Audioclip
 	}
 
 	[DataContract]
@@ -417,7 +419,22 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		SmartSpeakerInstrumentModuleDisconnected = 38,
 		// h12u: 179's CommunicationErrorSupport: the communication was lost and a retry was asked for (the one code whose retry may
 		// go through a full detection)
-		CommunicationLostRetryRequested = 39
+		CommunicationLostRetryRequested = 39,
+		// h12ac: the names 179's CommunicationErrorViewModel reads for the codes above (its resource keys name them: InstrumentLowBattery,
+		// MissingReleasePackage, MediumConnectionTimeout; the remote medium's disconnection / Bluetooth off; corrupted instrument data)
+		UnknownError = Unknown,
+		LowBattery = InstrumentLowBattery,
+		ReleasePackagePairingError = MissingReleasePackage,
+		ConnectionTimeout = MediumConnectionTimeout,
+		RemoteConnectionLost = RemoteMediumDisconnected,
+		RemoteBluetoothOff = RemoteMediumBluetoothOff,
+		CorruptedInstrument = CorruptedInstrumentData,
+		// h12ac: codes of their own: the connection to the instrument was lost (CommunicationErrorViewModel), and the remote programmer
+		// errors 179's CommunicationErrorModule orders (target not found; programmer not on the internet at the site / from the remote side)
+		ConnectionLost = 40,
+		CannotFindOutRemoteTarget = 41,
+		ProgrammerNotAvailableOnInternetAtSite = 42,
+		ProgrammerNotAvailableOnInternetFromRemote = 43
     }
 
 #if DUPLICATE_OF_202 // built once: 202's InstrumentPersistenceStatus has these values and more
@@ -652,7 +669,18 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		KeepOriginal = UseInstrumentSetting,
 		OverWrite = UseSessionSettings,
 		// h12x: 174's UseSessionSettingsConflictHandler resolves the different-settings conflict with the session's settings under this name
-		FromDefaultSession = UseSessionSettings
+		FromDefaultSession = UseSessionSettings,
+		// h12ac: 179's SelectSettingsStepViewModel starts each side with an Unknown selection (no selection made yet: Default)
+		Unknown = Default,
+		// h12ac: 179's SelectSettingsStepViewModel: the last session's settings (its "Session" choice) and a new fitting; 179's
+		// DetectConnectOneWindowViewModel logs every side's choice but Other (a choice of its own)
+		LastSession = UseSessionSettings,
+		NewFitting = StartNewFitting,
+		Other = 10,
+		// h12ac: 179's ConnectionConflictManager: the session's settings (as Session) and the factory settings a new client falls back to
+		// (a choice of its own: no caller shows which handler takes it)
+		SessionSettings = UseSessionSettings,
+		FactorySettings = 11
 	}
 
 	[DataContract]

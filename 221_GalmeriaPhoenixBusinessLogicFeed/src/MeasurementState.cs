@@ -33,5 +33,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager
         NotMeasurable,
         Done,
         Error,
+        // h12ag: 179 ProgramSelectorViewModel counts it (with Measuring) as a feedback measurement going on (own value)
+        AwaitingIgnoreResult,
     }
 }

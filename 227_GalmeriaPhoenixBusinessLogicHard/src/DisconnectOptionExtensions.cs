@@ -26,6 +26,9 @@ internal static class DisconnectOptionExtensions
             DisconnectOption.Restart => global::Syrora.MpHal.HIConnectionManager.DisconnectOption.Restart,
             DisconnectOption.RestartFactorySettingsRestore => global::Syrora.MpHal.HIConnectionManager.DisconnectOption.RestartFactorySettingsRestore,
             DisconnectOption.RestartSoftReset => global::Syrora.MpHal.HIConnectionManager.DisconnectOption.RestartSoftReset,
+            // The upgrade's disconnect after the bonding-list backup, which reboots the instrument: the link ends from the
+            // instrument's side, the HAL's incoming disconnect.
+            DisconnectOption.RebootDetected => global::Syrora.MpHal.HIConnectionManager.DisconnectOption.IncomingDisconnect,
             _ => null
         };
     }

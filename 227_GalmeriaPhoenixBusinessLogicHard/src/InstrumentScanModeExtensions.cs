@@ -17,10 +17,11 @@ internal static class InstrumentScanModeExtensions
     {
         // AU, BLE, HID, the detect managers' Connect/Pair and the default scan (the HAL's DiscoverInstruments, which
         // the facade's interface calls FullScan; also the upgrade's rescan after the bonding-list backup: the HAL's wired detection
-        // has no changes-only scan, the upgrade matches the instruments found again by serial) are mapped. Any other scan mode, such as combined flag values, becomes null.
+        // has no changes-only scan, the upgrade matches the instruments found again by serial; and the upgrade's detection of the
+        // upgraded instruments before their bonding lists are restored) are mapped. Any other scan mode, such as combined flag values, becomes null.
         return instrumentScanMode switch
         {
-            InstrumentScanMode.DiscoverInstruments or InstrumentScanMode.FullScan or InstrumentScanMode.RescanChangesOnly => global::Syrora.MpHal.HIConnectionManager.InstrumentScanMode.DiscoverInstruments,
+            InstrumentScanMode.DiscoverInstruments or InstrumentScanMode.FullScan or InstrumentScanMode.RescanChangesOnly or InstrumentScanMode.UpgradeRestore => global::Syrora.MpHal.HIConnectionManager.InstrumentScanMode.DiscoverInstruments,
             InstrumentScanMode.AU => global::Syrora.MpHal.HIConnectionManager.InstrumentScanMode.AU,
             InstrumentScanMode.BLE => global::Syrora.MpHal.HIConnectionManager.InstrumentScanMode.BLE,
             InstrumentScanMode.HID => global::Syrora.MpHal.HIConnectionManager.InstrumentScanMode.HID,

@@ -7,8 +7,8 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
     internal static class UpdateStatusExtensions
     {
         /// <summary>
-        /// Idle becomes NotStarted and Finished becomes Completed; other hardware states such as
-        /// any running state return null.
+        /// Idle becomes NotStarted, Finished becomes Completed, Started and Failed keep their names; other hardware
+        /// states return null.
         /// </summary>
         internal static global::Galmeria.Phoenix.BusinessLogic.DeviceUpdate.UpdateStatus? ToPhoenixType(
             this Syrora.MpHal.DeviceUpdateManager.UpdateStatus updateStatus)
@@ -23,6 +23,13 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 
                 case Syrora.MpHal.DeviceUpdateManager.UpdateStatus.Finished:
                     return global::Galmeria.Phoenix.BusinessLogic.DeviceUpdate.UpdateStatus.Completed;
+
+                // The image write's start (InProgress) and failure (127 WriteImageManagerImplementation): the Phoenix states of the same name.
+                case Syrora.MpHal.DeviceUpdateManager.UpdateStatus.Started:
+                    return global::Galmeria.Phoenix.BusinessLogic.DeviceUpdate.UpdateStatus.Started;
+
+                case Syrora.MpHal.DeviceUpdateManager.UpdateStatus.Failed:
+                    return global::Galmeria.Phoenix.BusinessLogic.DeviceUpdate.UpdateStatus.Failed;
 
                 default:
                     return null;

@@ -25,4 +25,6 @@ public enum CofittableStatus
     // reports a different product model as the minor difference) and a pair the model says cannot be fitted together (major)
     CompatibleFamilyGroup = DifferentMinorVersion,
     NonCompatibleFamilyGroup = DifferentMajorVersion,
+    // h12ac: 179's DetectConnectOneWindowViewModel logs a demo-flex pair whose firmware does not match (a status of its own)
+    FirmwareMismatch = 11,
 }

@@ -26,6 +26,8 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     // h12n: the name 174's usage logging waits for (the office module connected) before it starts
     ServiceSessionEstablished = ModuleConnected,
     // h12x: 174's client export closes on the office's disconnect
-    Disconnected = ModuleNotConnected
+    Disconnected = ModuleNotConnected,
+    // h12af: 179's client import reads the import file's connection as opened when the module connected
+    Opened = ModuleConnected
   }
 }

@@ -53,5 +53,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     FittingExport = ExportClientData,
     // h12x: 174's in-situ audiometry logs the in-situ audiogram updated (an audiogram update) and viewed (own value)
     UpdatePatientInSituAudiogram = UpdateAudiogram, ViewPatientInSituAudiogram = 201,
+    // h12af: 179's client import logs each imported client (own value: the log text is the name)
+    ClientImported = 202,
   }
 }

@@ -129,4 +129,8 @@ public enum TransferSettingsValidationStatus
     BinauralConflict,
     IncompatibleCompressionConcept,
     IncompatiblePlatformTarget,
+    // h12ac: the names 179's SelectSettingsStepViewModel reads (its resource keys name the values above)
+    Valid = IsValid,
+    RationaleMissing = RationaleNotAvailable,
+    InvalidTransferSides = TransferSidesIncompatibility,
 }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Text;
@@ -58,6 +59,23 @@ namespace Phoenix.Serialize
             }
 
             return builder.ToString();
+        }
+
+        /// <summary>
+        /// A deep copy through XML; null where the value cannot be written or read back (h12ah: 179's instrument selection copies
+        /// its filter this way and keeps its last result on null).
+        /// </summary>
+        public static T CloneUsingSerialization<T>(T value, SerializationOptions options = null)
+            where T : class
+        {
+            try
+            {
+                return FromXmlString<T>(ToXmlString(value, options), options);
+            }
+            catch (Exception e) when (e is SerializationException || e is InvalidOperationException || e is XmlException)
+            {
+                return null;
+            }
         }
     }
 }

@@ -230,6 +230,14 @@ namespace HearingInstrument.StandIn
             {
                 pendingFirmwareReply = RunSequences(payload);
             }
+            else if (messageType == 0x01 && payload.Length == 4)
+            {
+                // Link control: a reset (boot from RAM, NVRAM or into programming mode) restarts the firmware, which
+                // forgets its operation queue and leaves the controlled state.
+                postedResults.Clear();
+                pendingFirmwareReply = Array.Empty<byte>();
+                ControlledState = false;
+            }
         }
 
         /// <summary>Runs the Aurora sequences of one firmware write and builds their answer.</summary>
@@ -389,6 +397,35 @@ namespace HearingInstrument.StandIn
                                 results.Add(NvramFileOf(i / NvramFileSize)[i % NvramFileSize]);
                             }
 
+                            break;
+                        }
+                    case 0x0c: // write raw NVRAM (the flash the files lie in, one after another; 24-bit address, 16-bit length, data)
+                        {
+                            int address = body[position] << 16 | body[position + 1] << 8 | body[position + 2];
+                            position += 3;
+                            int length = ReadUInt16(body, ref position);
+                            for (int i = 0; i < length; i++)
+                            {
+                                NvramFileOf((address + i) / NvramFileSize)[(address + i) % NvramFileSize] = body[position + i];
+                                Written((address + i) / NvramFileSize, (address + i) % NvramFileSize + 1);
+                            }
+
+                            position += length;
+                            results.Add(OperationOk);
+                            break;
+                        }
+                    case 0x11: // image checksum: the CRC-32 of the image of the given size (32 bits) at the start of the raw NVRAM
+                        {
+                            int size = ReadInt32(body, ref position);
+                            var image = new byte[size];
+                            for (int i = 0; i < size; i++)
+                            {
+                                image[i] = NvramFileOf(i / NvramFileSize)[i % NvramFileSize];
+                            }
+
+                            results.Add(OperationOk);
+                            uint checksum = CrcCalculator.CalculateCrc32(image);
+                            results.AddRange([(byte)(checksum >> 24), (byte)(checksum >> 16), (byte)(checksum >> 8), (byte)checksum]);
                             break;
                         }
                     case 0x03: // read RAM (DMA)

@@ -180,6 +180,7 @@ internal static partial class InstrumentModel
                     <variable name="FittedHIState" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.runtime" address="2" extent="8" dimensions="" distances="" extents="" prototype="" />
                     <variable name="FittingID" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.runtime" address="4" extent="128" dimensions="16" distances="8" extents="8" prototype="" />
                     <variable name="FittedSide" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="4055" extent="8" dimensions="" distances="" extents="" prototype="" />
+                    <variable name="ApplicationId" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.fitting" address="4054" extent="8" dimensions="" distances="" extents="" prototype="" />
                   </variables>
                 </view>
               </views>
@@ -190,6 +191,13 @@ internal static partial class InstrumentModel
                   <variables>
                     <variable name="gap_device_name" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.wireless" address="0" extent="8" dimensions="" distances="" extents="" prototype="" />
                     <variable name="software_revision_string" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.wireless" address="8" extent="8" dimensions="" distances="" extents="" prototype="" />
+                  </variables>
+                </view>
+                <!-- The serial number the instrument keeps resident (format in the top nibble, then the number), which the
+                     firmware upgrade checks before it writes an image. -->
+                <view name="resident_serial_number">
+                  <variables>
+                    <variable name="serial_number" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.wireless" address="16" extent="32" dimensions="4" distances="8" extents="8" prototype="" />
                   </variables>
                 </view>
               </views>
@@ -472,8 +480,9 @@ internal static partial class InstrumentModel
         instrument.WriteRam([1, 2], 16, [16, 2, 41]);
         instrument.WriteRam([1, 2], 20, [26, 11, 2, 0]);
         instrument.WriteRam([1, 2], 26, [24, 25, 28, 24]);
-        // The application keeps the serial number with its format (8 digits) in the top bit.
+        // The application keeps the serial number with its format (8 digits) in the top bit; its resident copy in file 6.
         instrument.SerialNumber = unchecked((int)(serial | 0x80000000));
+        instrument.WriteNvramFile(6, 16, BitConverter.GetBytes(instrument.SerialNumber).Reverse().ToArray());
         instrument.WriteNvramFile(5, 0, [(byte)(serial >> 24), (byte)(serial >> 16), (byte)(serial >> 8), (byte)serial]);
         return instrument;
     }

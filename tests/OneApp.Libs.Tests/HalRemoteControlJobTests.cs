@@ -57,7 +57,11 @@ public class HalRemoteControlJobTests
         var (host, instrument) = await StartActivatedAsync();
         using var _ = host;
         var programs = host.Resolve<IProgramManager>();
-        var list = await programs.ProgramListStream.FirstAsync(l => l.Count == 2).ToTask().WaitAsync(TimeSpan.FromSeconds(30));
+        // The list is listened to only while subscribed (one read at activation is not replayed): read it again, as the
+        // instrument data reading coordinator does.
+        var listed = programs.ProgramListStream.FirstAsync(l => l.Count == 2).ToTask();
+        await host.Resolve<Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Program.IRefreshProgramManager>().Refresh();
+        var list = await listed.WaitAsync(TimeSpan.FromSeconds(30));
 
         var changed = await programs.SetProgramAsync(list.Single(p => p.Name == "TV"));
 

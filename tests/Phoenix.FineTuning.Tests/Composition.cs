@@ -177,10 +177,12 @@ internal sealed class RecordingEventBroker : AbstractEventBroker
 
     public override void BondingListBackupFailed(string upgradeSessionId, string detectId, bool rechargeable) => BondingListBackupFailures.Add(upgradeSessionId);
 
-    /// <summary>h10w: the instruments' upgrade errors (side, error), as the business logic reports them to the application.</summary>
-    internal System.Collections.Concurrent.ConcurrentQueue<(StrictSide Side, string Error)> UpgradeErrors { get; } = new();
+    /// <summary>h10w/h10x: the instruments' upgrade outcomes (side, error or the new version with the bonding-list restore status), as the business logic reports them to the application.</summary>
+    internal System.Collections.Concurrent.ConcurrentQueue<(StrictSide Side, string Outcome)> Upgrades { get; } = new();
 
-    public override void InstrumentUpgradeError(string upgradeSessionId, string detectId, StrictSide side, string serialNumber, string upgradeError) => UpgradeErrors.Enqueue((side, upgradeError));
+    public override void InstrumentUpgradeError(string upgradeSessionId, string detectId, StrictSide side, string serialNumber, string upgradeError) => Upgrades.Enqueue((side, upgradeError));
+
+    public override void InstrumentUpgradeSucceeded(string upgradeSessionId, string detectId, StrictSide side, string serialNumber, string newVersion, string bondingListRestoreStatus) => Upgrades.Enqueue((side, $"{newVersion} {bondingListRestoreStatus}"));
 
     public override void ProgramLinkingChanged(string fittingSessionId, bool enabled) => ProgramEvents.Add($"Linking {enabled}");
 

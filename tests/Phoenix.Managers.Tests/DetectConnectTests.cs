@@ -262,10 +262,12 @@ public class DetectConnectTests
             create.Commit();
         }
 
-        var detectManager = DryIoc.Resolver.Resolve<IDetectManagerBase<IQueueExclusivityContext, Task>>((DryIoc.IResolver)host.Services, "Implementation");
-        var queue = host.Get<IActionQueue>();
-        queue.QueueYieldableAsyncAction(SessionId, context => detectManager.StartDetection(context, CommunicationMedium.WiredSerial, false));
-        await queue.WaitForPendingActionsAsync(SessionId);
+        // A wired programmer takes time on the wire: the HAL's detection callbacks (started, then the instruments found) reach
+        // the detect flow's queue as far apart as they would with one (the flow ignores instruments found before it started).
+        host.Medium.TransferTime = TimeSpan.FromMilliseconds(2);
+        // The detect manager as the application calls it (211's IDetectManager: it queues the start on the session's queue).
+        host.Get<IDetectManager>().StartDetection(SessionId, CommunicationMedium.WiredSerial, false);
+        await host.Get<IActionQueue>().WaitForPendingActionsAsync(SessionId);
 
         await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForRead(SessionId, out var medium) && medium.DetectedInstruments?.Length > 0);
 

@@ -26,7 +26,8 @@ public class HearingAidFirmwareUpgradeTests
     /// asked for the instrument's package, which 225 reads as an available update (its revision shown to the user). The
     /// calls go through the manager as the application calls it (IHiFirmwareUpgradeManager, queued on the upgrade session), the
     /// detection and the upgrade through the application's upgrade support (174), whose upgrade hands 225 the program's decision
-    /// maker: the instrument's bonding list is backed up, the update registered and the image written on the wired programmer.
+    /// maker: the instrument's bonding list is backed up, the update registered, the image written on the wired programmer, the
+    /// upgrade reported finished to the application and the ended update registered at the service.
     /// </summary>
     [Fact]
     public async Task TheDetectedHearingAidsUpgradeSessionAsksTheUpdateServiceForItsPackage()
@@ -50,22 +51,23 @@ public class HearingAidFirmwareUpgradeTests
         probe.Start();
         var port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
-        // The instrument's package: its identification data (the software revision shown to the user) and the images.
+        // The instrument's package: its identification data (the software revision shown to the user) and the images (the
+        // firmware image, the write driver and its place in RAM).
+        byte[] image = [.. Enumerable.Range(1, 64).Select(i => (byte)i)];
         var identification = "<UpdatePackageIdentificationData><ContentSetup Link=\"Wireless\"><Variables><Variable Link=\"software_revision_string\" PrimValue=\"2.0\" /></Variables></ContentSetup></UpdatePackageIdentificationData>";
         using var server = new Phoenix.RemoteAssistance.Tests.UpgradeServer($"http://127.0.0.1:{port}/dfu/", "hi-package-1", "2.0.0", new Dictionary<string, byte[]>
         {
             ["UpdatePackageIdentificationData.xml"] = System.Text.Encoding.UTF8.GetBytes(identification),
-            ["ConfigurationImage.bin"] = [1, 2, 3, 4],
+            ["ConfigurationImage.bin"] = image,
             ["ReadWriteImageDriverRoute.bin"] = [5, 6],
             ["ReadWriteImageDriverFile.bin"] = [7, 8],
         });
-        // Not connected: the WPF user interface's services 174's upgrade support reads (179 ConnectionModule's connected sides, 172
-        // UiLocaleManager's language: WPF only, not built here). The hardware platform's battery level below which no instrument is
-        // updated (%).
+        // Not connected: the connected sides 174's upgrade support reads (179 ConnectionModule, WPF only, not built here; the user
+        // interface's language is the program's, 172's UiLocaleManager). The hardware platform's battery level below which no
+        // instrument is updated (%).
         var host = DetectConnectTests.Compose(services =>
         {
             services.AddSingleton(DetectConnectTests.WpfOnly<Galmeria.Phoenix.CommonUI.Support.IKnowConnectedSides>.Create());
-            services.AddSingleton(DetectConnectTests.WpfOnly<Galmeria.Phoenix.CommonUI.Core.IUiLocaleManager>.Create());
         }, constants: new Dictionary<string, object> { ["HWIP.BatteryLevelFittingThreshold"] = 10 });
         // The instrument in the left socket of the wired programmer (its ports "0" and "1").
         host.Medium.Port = "0";
@@ -95,14 +97,17 @@ public class HearingAidFirmwareUpgradeTests
         // The user starts the upgrade (the application's upgrade support with the program's upgrade-flow decision maker, 174's
         // "BondingListBackupHelper"): 225 connects the instrument for the upgrade and backs up its bonding list through the HAL
         // (the instrument keeps none: nothing to restore, no decision to ask), detects it again, registers the update as started
-        // at the update service and has the HAL write the package's image on the wired programmer. The HAL's write stops at
-        // the instrument's resident serial number (aufw_pack.resident_serial_number, which the stand-in's model does not
-        // hold): the business logic reports the instrument not updated to the application and the failed update to the service.
+        // at the update service and has the HAL write the package's image on the wired programmer (118: the instrument checked by
+        // its resident serial number, the update id and the write driver, the image body, its checksum, the image start, the
+        // power reset and the application info); detected again, the upgraded instrument has no bonding list to restore: the
+        // business logic registers the ended update at the service and reports the new version to the application.
         var broker = (Phoenix.FineTuning.Tests.RecordingEventBroker)host.Get<Galmeria.Phoenix.BusinessLogic.EventBroker.IFittingEngineEventBroker>();
         support.Upgrade(new[] { StrictSide.Left });
-        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => !broker.UpgradeErrors.IsEmpty && server.Requests.Count == 3);
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => !broker.Upgrades.IsEmpty && server.Requests.Count == 3);
         Assert.Empty(broker.BondingListBackupFailures);
-        Assert.Equal(new[] { ("package", instrument.Serial), ("updatestarted", instrument.Serial), ("updatefailed", instrument.Serial) }, server.Requests);
-        Assert.Equal((StrictSide.Left, "InstrumentNotUpdatedUnknownError"), Assert.Single(broker.UpgradeErrors));
+        Assert.Equal((StrictSide.Left, "2.0.0 NoBondingList"), Assert.Single(broker.Upgrades));
+        Assert.Equal(new[] { ("package", instrument.Serial), ("updatestarted", instrument.Serial), ("updateended", instrument.Serial) }, server.Requests);
+        // The image in the instrument's flash (its raw NVRAM).
+        Assert.Equal(image[18..], host.Device.ReadNvramFile(0, 18, image.Length - 18));
     }
 }

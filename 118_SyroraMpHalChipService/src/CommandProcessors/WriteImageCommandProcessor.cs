@@ -59,13 +59,11 @@ namespace Syrora.MpHal.ChipService.CommandProcessors
                 // back to the update id path.
                 commandParams.SessionData.DetectedInstruments.TryGetValue(commandParams.ExecutionContextUninitialized.Port, out var instrument);
                 var verifyInstrumentResult = await VerifyInstrumentAsync(commandParams, instrument, writeImageChipCommand).ConfigureAwait(false);
-                // On this path the driver was already written and the update id verified once. The
-                // id is then rewritten and checked again before the image body goes out.
-                if (verifyInstrumentResult == VerifyInstrumentResult.UpdateId)
+                // On the update id path the driver was already written and the update id verified on the chip. An
+                // instrument verified by its serial number gets the update id here (it marks the update in progress
+                // and the image checksum covers it), with the driver on top, read back before the image body goes out.
+                if (verifyInstrumentResult == VerifyInstrumentResult.SerialNumber)
                 {
-                    // If the instrument has no "product unique id", we need to verify the instrument some other way. Use
-                    // UpdateId
-
                     var updateIdWithCrc = AppendCrcToUpdateId(writeImageChipCommand.UpdateId);
 
                     // Overwrites the start of flash, which is why the driver is written again

@@ -90,15 +90,33 @@ namespace Syrora.MpHal.Ninjago.Logical
         /// </summary>
         public async Task<bool> ResetInstrumentAsync(ResetType resetType = ResetType.SoftReset, bool waitForInstrumentReady = true)
         {
-            SoftResetOptions options = resetType switch
+            // The boot resets go through the PIF2 link control: a power reset boots the image in NVRAM, leaving the UID code
+            // boots into programming mode, the muted boot runs the driver written to RAM.
+            Protocol.PIF2.Pif2ControlType? control = resetType switch
             {
-                ResetType.SoftReset => SoftResetOptions.None,
-                ResetType.SoftResetSkipJingle => SoftResetOptions.SkipStartJingle,
-                ResetType.SoftResetHard => SoftResetOptions.HardReset,
-                _ => throw new NotSupportedException($"Reset {resetType} is not available through the programming protocol."),
+                ResetType.BootFromRam or ResetType.Muted => Protocol.PIF2.Pif2ControlType.ResetBootFromRam,
+                ResetType.BootFromNvram or ResetType.Power => Protocol.PIF2.Pif2ControlType.ResetBootFromNvram,
+                ResetType.BootIntoProgrammingMode or ResetType.UidCode => Protocol.PIF2.Pif2ControlType.ResetBootProgrammingMode,
+                ResetType.Backdoor => Protocol.PIF2.Pif2ControlType.Backdoor,
+                _ => null,
             };
+            if (control != null && ProgrammingProtocol is AuroraProgrammingProtocol aurora)
+            {
+                await aurora.ControlAsync(control.Value).ConfigureAwait(false);
+            }
+            else
+            {
+                SoftResetOptions options = resetType switch
+                {
+                    ResetType.SoftReset => SoftResetOptions.None,
+                    ResetType.SoftResetSkipJingle => SoftResetOptions.SkipStartJingle,
+                    ResetType.SoftResetHard => SoftResetOptions.HardReset,
+                    _ => throw new NotSupportedException($"Reset {resetType} is not available through the programming protocol."),
+                };
 
-            await state.SoftResetAsync(options).ConfigureAwait(false);
+                await state.SoftResetAsync(options).ConfigureAwait(false);
+            }
+
             if (!waitForInstrumentReady)
             {
                 return true;

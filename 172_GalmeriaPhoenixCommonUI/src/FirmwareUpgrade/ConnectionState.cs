@@ -16,5 +16,9 @@ public enum ConnectionState
     /// <summary>
     /// Instrument communication is busy, can not be used for FWU.
     /// </summary>
-    Busy
+    Busy,
+    // h12ad: the names the firmware-upgrade tab header is set and read with (174 HiFirmwareUpgradeViewModelBase, DemoFlexWizardViewModelBase, 179 HiFirmwareUpgradeWizardViewModel)
+    Disconnected = NotConnected,
+    InProgress = Busy,
+    AllOff = NotConnected
 }

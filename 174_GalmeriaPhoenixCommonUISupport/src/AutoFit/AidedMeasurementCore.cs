@@ -98,6 +98,15 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
             return true;
         }
 
+        /// <summary>
+        /// h12ae: the stop commands of 179's aided steps (AidedManual/AidedAutomatic): a side is being measured and no stop has been
+        /// requested yet (stopPending, cleared when the measurement ends).
+        /// </summary>
+        public bool CanStopAidedMeasurement()
+        {
+            return this.SideWithMeasurementStarted != Side.None && !this.stopPending;
+        }
+
         public void StopAidedMeasurement(string sessionId)
         {
             this.stopPending = true;

@@ -13,6 +13,18 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
         Unaided,
         Recd,
         Aided,
-        Finish
+        Finish,
+        // h12ae: own values (the enum is not iterated): the name part of the panels 179's AutoFitViewModel shows while navigating between
+        // steps (not logged as a step change); no step (179 AutoFitGraphConfigurationFactory: the base configuration); the steps 179's
+        // AutoFitStepNumberResolver numbers (insertion gain, on-ear and test-box speech mapping flows) and AidedAutomatic's rerecording step
+        AutoFitNavigatingSteps = 6,
+        None = 7,
+        MeasureRerecording = 8,
+        RealEarSoundPressureLevel = 9,
+        ModifyFrequencyGain = 10,
+        AidedMaximumOutputG80 = 11,
+        AidedMaximumOutput90 = 12,
+        IdentifyUserPreferences = 13,
+        StimuliSequence = 14
     }
 }

@@ -9,6 +9,8 @@ public static class CommunicationMediumDataUtils
     {
         MatchSerialNumberIfPresent,
         MatchSerialNumberAndWirelessProperties,
+        // h12ac: 179's DetectConnect selects the programming-device command by the medium alone
+        Medium,
     }
 
     /// <summary>
@@ -18,7 +20,7 @@ public static class CommunicationMediumDataUtils
     /// <param name="anotherDevice">Another tested device.</param>
     /// <param name="comparisonCriteria">Criteria used to determine if the devices are the same.</param>
     /// <returns>If the connected devices are the same.</returns>
-    public static bool AreSameCommunicationDevices(CommunicationMediumData device, CommunicationMediumData anotherDevice, ComparisonCriteria comparisonCriteria)
+    public static bool AreSameCommunicationDevices(this CommunicationMediumData device, CommunicationMediumData anotherDevice, ComparisonCriteria comparisonCriteria)
     {        
         // A null on either side or a different medium is never the same device, whatever the
         // criteria.
@@ -27,6 +29,11 @@ public static class CommunicationMediumDataUtils
             return false;
         }
         
+        if (comparisonCriteria == ComparisonCriteria.Medium)
+        {
+            return true;
+        }
+
         if (comparisonCriteria == ComparisonCriteria.MatchSerialNumberIfPresent)
         {
             // Lenient match: a missing serial on either device counts as equal, so two cable
@@ -45,7 +52,7 @@ public static class CommunicationMediumDataUtils
     /// True when more than one entry shares the medium and the wireless flag, e.g. two wireless
     /// devices of one medium give true.
     /// </summary>
-    public static bool HasMultipleDevicesOfSameKind(IEnumerable<CommunicationMediumData> supportedMediums, CommunicationMediumData medium)
+    public static bool HasMultipleDevicesOfSameKind(this IEnumerable<CommunicationMediumData> supportedMediums, CommunicationMediumData medium)
     {
         return supportedMediums.Count(s => s.Medium == medium.Medium && s.IsWireless == medium.IsWireless) > 1;
     }

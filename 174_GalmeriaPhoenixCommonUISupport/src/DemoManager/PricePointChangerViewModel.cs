@@ -231,7 +231,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
                 pricePointItem.InitializeApplyCommand(
                     () => OpenPricePointChangerWizard(pricePoint), 
                     CanExecuteOpenPricePointChangerWizard,
-                    GetStringResolver("String.DemoManager.PricePointChanger.Apply"),
+                    "String.DemoManager.PricePointChanger.Apply".GetStringResolver(), // h12ag: 172 holds it as the string extension
                     GetDemoFlexUpdateCommandDescription
                     );
 
@@ -391,11 +391,11 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
             // side is selected, the empty model matches no item and nothing is selected.
             if (selectedInstruments.HasBoth() || selectedInstruments.HasSide(StrictSide.Left))
             {
-                internalInstrumentModelOfSelectedInstrument = selectedInstruments.Left.InstrumentId.ProductModel();
+                internalInstrumentModelOfSelectedInstrument = Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions.ProductModel(selectedInstruments.Left.InstrumentId); // h12ag: 202 and 171 both hold ProductModel (the call names 202s, as InstrumentHelpers does)
             }
             else if (selectedInstruments.HasSide(StrictSide.Right))
             {
-                internalInstrumentModelOfSelectedInstrument = selectedInstruments.Right.InstrumentId.ProductModel();
+                internalInstrumentModelOfSelectedInstrument = Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions.ProductModel(selectedInstruments.Right.InstrumentId);
             }
 
             // This compares against Details.InternalInstrumentModel, the full value, not the

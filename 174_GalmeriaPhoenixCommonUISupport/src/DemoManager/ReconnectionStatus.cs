@@ -8,6 +8,9 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
         NotStarted,
         Reconnecting,
         Connected,
-        NotConnected
+        NotConnected,
+        // h12ag: DemoFlexWizardViewModelBase: a reconnected side whose serial matches the one before the update, or not (own values)
+        Match,
+        KeepedFirmwareVersionSerialsDidntMatch
     }
 }

@@ -9,6 +9,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.Entertainment
         Disconnecting,
         VerifitCommunicating,
         AutoFitCommunicating,
-        ExitInSituMode
+        ExitInSituMode,
+        // h12ae: the waiting screens 179's EntertainmentModule registers (own values; the names are the view keys)
+        AcousticKickstartStreaming, AcousticKickstartFileBased, Tone, SoundFile, Entertainment
     }
 }

@@ -14,7 +14,7 @@ using Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade;
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade;
 using Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
-using Galmeria.Phoenix.Common;
+// using Galmeria.Phoenix.Common;
 using Galmeria.Phoenix.CommonUI.FirmwareUpgrade;
 using Galmeria.Phoenix.CommonUI.Support.ConnectDetect;
 using Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade;
@@ -392,7 +392,7 @@ public abstract class HiFirmwareUpgradeViewModelBase : PhoenixViewModelBase, IFi
 
         // Disconnects when any session instrument's fitting level differs from the one recorded
         // for its smart speaker module.
-        if (SelectionSupport.Value.Instruments.Any(x => x.SmartSpeakerModuleData != null && x.InstrumentId.FittingLevelValue() != x.SmartSpeakerModuleData.FittingLevel))
+        if (SelectionSupport.Value.Instruments.Any(x => x.SmartSpeakerModuleData != null && Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions.FittingLevelValue(x.InstrumentId) != x.SmartSpeakerModuleData.FittingLevel))
         {
             connectManager.Value.Disconnect(ActiveFittingSessionId, SelectionSupport.Value.AvailableSides.ToArray(), false, false, false);
             ClearSmartSpeakerEventDisconnectedSides();
@@ -647,6 +647,8 @@ public abstract class HiFirmwareUpgradeViewModelBase : PhoenixViewModelBase, IFi
         // A subcommand is offered for a medium only if a matching programmer device is available.
         // With a remote programmer manager, only NFMI is offered. Mediums not listed in the switch
         // are always offered.
+        // h12ad: the NFMI medium is read as 200's TelririaProgrammer (the remote Telriria programmer manager offers only it); 200's media are
+        // iterated for these subcommands, so no Nfmi name is added there
         this.Mediums = new EnumHierarchicalUICommand<UpgradeCommunicationMedium>(
                 () => { },
                 () => true,
@@ -658,14 +660,15 @@ public abstract class HiFirmwareUpgradeViewModelBase : PhoenixViewModelBase, IFi
                 {
                     if (this.telririaProgrammerManager.IsRemote())
                     {
-                        return medium == UpgradeCommunicationMedium.Nfmi;
+                        return medium == UpgradeCommunicationMedium.TelririaProgrammer;
                     }
 
                     return medium switch
                     {
-                        UpgradeCommunicationMedium.Nfmi => availableMediums.Any(x => x.Medium == CommunicationMedium.NfmiProgrammer),
-                        UpgradeCommunicationMedium.Wifi => availableMediums.Any(x => x.Medium == CommunicationMedium.WifiProgrammer),
-                        UpgradeCommunicationMedium.Bluetooth => availableMediums.Any(x => x.Medium == CommunicationMedium.BluetoothProgrammer),
+                        UpgradeCommunicationMedium.TelririaProgrammer => availableMediums.Any(x => x.Medium == CommunicationMedium.NfmiProgrammer),
+                        // h12ad: 200's upgrade media hold no Wi-Fi or Bluetooth programmer (the subcommands are its values), so these arms never match:
+                        // UpgradeCommunicationMedium.Wifi => availableMediums.Any(x => x.Medium == CommunicationMedium.WifiProgrammer),
+                        // UpgradeCommunicationMedium.Bluetooth => availableMediums.Any(x => x.Medium == CommunicationMedium.BluetoothProgrammer),
                         _ => true
                     };
                 },
@@ -689,7 +692,7 @@ public abstract class HiFirmwareUpgradeViewModelBase : PhoenixViewModelBase, IFi
         {
             if (availableMediums.Any(x => x.Medium == CommunicationMedium.NfmiProgrammer))
             {
-                lastSelectedMedium = UpgradeCommunicationMedium.Nfmi;
+                lastSelectedMedium = UpgradeCommunicationMedium.TelririaProgrammer;
             }
         }
         else
@@ -851,7 +854,7 @@ public abstract class HiFirmwareUpgradeViewModelBase : PhoenixViewModelBase, IFi
                 InlineBanner = null;
                 break;
             case DetectionStatus.Failure:
-                GeneralMessage = statusMessagesBuilder.Value.CreateStatusMessage(Mediums!.SelectedValue == UpgradeCommunicationMedium.Nfmi
+                GeneralMessage = statusMessagesBuilder.Value.CreateStatusMessage(Mediums!.SelectedValue == UpgradeCommunicationMedium.TelririaProgrammer
                     ? StatusType.ConnectionLostHiU
                     : StatusType.ConnectionLostHi);
                 break;
@@ -931,7 +934,7 @@ public abstract class HiFirmwareUpgradeViewModelBase : PhoenixViewModelBase, IFi
 
     private bool IsSelectedMediumWireless()
     {
-        return Mediums?.SelectedValue == UpgradeCommunicationMedium.NoahlinkWireless || Mediums?.SelectedValue == UpgradeCommunicationMedium.Wifi || Mediums?.SelectedValue == UpgradeCommunicationMedium.Nfmi;
+        return Mediums?.SelectedValue == UpgradeCommunicationMedium.NoahLinkWireless || Mediums?.SelectedValue == UpgradeCommunicationMedium.TelririaProgrammer; // h12ad: "|| == Wifi" dropped: 200's upgrade media hold no Wi-Fi programmer
     }
 
     /// <summary>
@@ -1062,7 +1065,7 @@ public abstract class HiFirmwareUpgradeViewModelBase : PhoenixViewModelBase, IFi
     protected void LogIfDemoFlexFirmwareMismatchCorrected(Sideable<(string Version, string Origin)> firmwareVersionInfo)
     {
         Sideable<HiFirmwareInformationData> instruments = DetectedInstruments!.ToSideable;
-        if (!instruments.HasBoth || !instruments.Any(instr => instr.IsDemoFlexInstrument) || firmwareVersionInfo.Left.Origin != firmwareVersionInfo.Right.Origin)
+        if (!instruments.HasBoth() || !instruments.Any(instr => instr.IsDemoFlexInstrument) || firmwareVersionInfo.Left.Origin != firmwareVersionInfo.Right.Origin)
         {
             return;
         }

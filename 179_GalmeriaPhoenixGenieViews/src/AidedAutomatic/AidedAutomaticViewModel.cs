@@ -16,6 +16,7 @@ using Galmeria.Phoenix.GenieViews.RemSettings;
 
 namespace Galmeria.Phoenix.GenieViews.AidedAutomatic
 {
+    using FrequencyLowering = Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // h12ae: the REM feature (not the namespace GenieViews.FrequencyLowering)
     [Export(typeof(AidedAutomaticViewModel))]
     public class AidedAutomaticViewModel : AutoFitAidedStepViewModelBase, IAutoFitCapabilityStatusChangedAware
     {
@@ -60,7 +61,7 @@ namespace Galmeria.Phoenix.GenieViews.AidedAutomatic
                 frequencyLoweringFactory,
                 adaptationManagerFactory,
                 stepNumberResolver,
-                AutoFitStep.AidedAutomatic)
+                AutoFitStep.Aided)
         {
             this.preferenceManager = preferenceManager;
             this.remProcedureProvider = remProcedureProvider;
@@ -224,7 +225,7 @@ namespace Galmeria.Phoenix.GenieViews.AidedAutomatic
             if (measurementFinished == false)
             {
                 Instructions.Items.Clear();
-                foreach (var instruction in autoFitInstructionSupport.Value.GetInstructions(AutoFitStep.AidedAutomatic))
+                foreach (var instruction in autoFitInstructionSupport.Value.GetInstructions(AutoFitStep.Aided))
                 {
                     Instructions.Items.Add(instruction);
                 }

@@ -8,7 +8,7 @@ using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.CommonUI.Interactivity;
+// using Galmeria.Phoenix.CommonUI.Interactivity; // h12ag: dead using
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.GenieViews.Accessories;
@@ -46,13 +46,13 @@ namespace Galmeria.Phoenix.GenieViews.AudioClipAccessories
 
          // Order here sets the display order: loudness, M relative to remote mic, then sound
          // quality.
-         this.LeftGeneralPerception.Reset(new[]
+         this.LeftGeneralPerception.Reset(new AudioClipConfigurationData[] // h12ag: the items share only their base (as TVAccessoriesViewModel writes it)
          {
             remoteMicLoudnessDataFactory(StrictSide.Left),
             mRelativeToRemoteMicDataFactory(StrictSide.Left),
             audioClipSoundQualityDataFactory(StrictSide.Left)
          });
-         this.RightGeneralPerception.Reset(new[]
+         this.RightGeneralPerception.Reset(new AudioClipConfigurationData[]
          {
             remoteMicLoudnessDataFactory(StrictSide.Right),
             mRelativeToRemoteMicDataFactory(StrictSide.Right),

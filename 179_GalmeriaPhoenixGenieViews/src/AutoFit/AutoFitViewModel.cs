@@ -614,9 +614,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFit
                     s.Owner != TemporarySessionOwner.CommonOwners.AutoFitInitial))
             {
                 this.temporarySessionTokenId = this.temporarySessionManager.Value.StartTemporarySession(
-                    TemporarySessionOwner.CommonOwners.AutoFitInitial,
-                    isVolatile: false,
-                    initialCarePointId: null);
+                    TemporarySessionOwner.CommonOwners.AutoFitInitial);
             }
         }
 
@@ -658,7 +656,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFit
             {
                 this.moduleResolver.Value.ResolveModuleName(
                     this.fittingSupport.Value.Connection,
-                    nameof(IAutoFitManager.SetModuleId), 
+                    "SetModuleId", 
                     "CancelAutoFitRemModuleSelection",
                     IsStandalone);
             }
@@ -892,9 +890,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFit
                     }
 
                     this.temporarySessionTokenId = this.temporarySessionManager.Value.StartTemporarySession(
-                        TemporarySessionOwner.CommonOwners.AutoFitInitial, 
-                        isVolatile: false,  
-                        initialCarePointId: null);
+                        TemporarySessionOwner.CommonOwners.AutoFitInitial);
 
                     this.SetIsConnectingToHi(false);
                 }

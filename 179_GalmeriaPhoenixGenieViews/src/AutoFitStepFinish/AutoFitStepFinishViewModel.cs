@@ -67,7 +67,7 @@ public class AutoFitStepFinishViewModel : AutoFitStepViewModelBase, IAutoFitFini
         Lazy<IPreferenceManager> preferenceManager,
         Lazy<IGraphSelectorManager> graphSelectorManager,
         Lazy<IAutoFitManager> autoFitManager )
-        : base( temporarySessionManager, fittingSupport, selectionSupport, muteSupport, viewModelSupport, stepNumberResolver, AutoFitStep.FinishStep )
+        : base( temporarySessionManager, fittingSupport, selectionSupport, muteSupport, viewModelSupport, stepNumberResolver, AutoFitStep.Finish )
     {
         this.autoFitManager = autoFitManager;
         this.remProcedureProvider = remProcedureProvider;
@@ -420,7 +420,7 @@ public class AutoFitStepFinishViewModel : AutoFitStepViewModelBase, IAutoFitFini
         var factory = new AutoFitGraphConfigurationFactory( graphSelectorManager,
                                                             preferenceManager,
                                                             graphId,
-                                                            AutoFitStep.FinishStep,
+                                                            AutoFitStep.Finish,
                                                             remProcedure,
                                                             showResultInGraph: false );
 

@@ -20,7 +20,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitStepUnaided
 // using Galmeria.Phoenix.Core;
     using Galmeria.Phoenix.GenieViews.AutoFit;
     using Galmeria.Phoenix.GenieViews.Dialogs.AutoFit;
-    using Galmeria.Phoenix.GenieViews.Dialogs.AutoFit.ProbeGuide;
+    // using Galmeria.Phoenix.GenieViews.Dialogs.AutoFit.ProbeGuide;
     using Galmeria.Phoenix.GenieViews.ExternalMeasurement.AutoFit.ProbeGuide;
 
     /// <summary>
@@ -84,7 +84,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitStepUnaided
             Lazy<IViewModelConfigurator<IAutoFitUnaidedStepConfigurable>> configurator,
             Lazy<IAutoFitStepNumberResolver> stepNumberResolver,
             Lazy<IAutoFitPreferenceManager> preferenceManager)
-            : base(autoFitDataManager, temporarySessionManager, fittingSupport, selectionSupport, muteSupport, viewModelSupport, stepNumberResolver, AutoFitStep.Step2_1Unaided)
+            : base(autoFitDataManager, temporarySessionManager, fittingSupport, selectionSupport, muteSupport, viewModelSupport, stepNumberResolver, AutoFitStep.Unaided)
         {
             this.autoFitManager = autoFitManager;
             this.configurator = configurator;
@@ -107,12 +107,12 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitStepUnaided
         /// <summary>
         /// Gets or sets the left graph name.
         /// </summary>
-        public override GraphName LeftGraphName { get; set; } = new AutoFitGraphName(AutoFitStep.Step2_1Unaided, StrictSide.Left);
+        public override GraphName LeftGraphName { get; set; } = new AutoFitGraphName(AutoFitStep.Unaided, StrictSide.Left);
 
         /// <summary>
         /// Gets or sets the right graph name.
         /// </summary>
-        public override GraphName RightGraphName { get; set; } = new AutoFitGraphName(AutoFitStep.Step2_1Unaided, StrictSide.Right);
+        public override GraphName RightGraphName { get; set; } = new AutoFitGraphName(AutoFitStep.Unaided, StrictSide.Right);
 
         /// <summary>
         /// Start Measurement on Left Side
@@ -388,6 +388,9 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitStepUnaided
             RefreshAllCommands();
         }
 
+        // h12ae: the stop commands are enabled until a stop has been requested (stopPending, cleared when the measurement ends)
+        private bool CanStopMeasurement() => !stopPending;
+
         private bool IsStopMeasurementAvailable(Side side)
         {
             // Only the stop command that matches the exact side started is shown. Starting Both
@@ -495,7 +498,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitStepUnaided
 
         private string InstructionAfterLabelResolver()
         {
-            int stepNumber = this.ResolveStepNumber(AutoFitStep.Step2_1Unaided);
+            int stepNumber = this.ResolveStepNumber(AutoFitStep.Unaided);
             // The follow-up text names the next step, so step 3 formats the message with 4.
             return string.Format(GetLocalizedString("String.AutoFit.UnaidedMeasurement.InstructionsAfter.Format(Step)"), (stepNumber + 1));
         }

@@ -47,7 +47,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
         public ClientAudiogramViewModel(
             Lazy<IOfficeClientManager> officeClientManager,
             Lazy<IOfficeLoggingDataManager> officeLoggingDataManager,
-            Lazy<ApplicationCore.IConfirmationService> confirmationService,
+            Lazy<IConfirmationService> confirmationService,
             Lazy<IFittingSupport> fittingSupport,
             IViewModelSupport viewModelSupport,
             Lazy<IPreferenceManager> preferenceManager,

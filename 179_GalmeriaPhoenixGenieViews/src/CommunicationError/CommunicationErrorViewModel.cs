@@ -38,6 +38,32 @@ namespace Galmeria.Phoenix.GenieViews.CommunicationError
 
         public ILogging Logging => logging?.Value;
 
+        // h12ac: the constructor the [Export]ed class and TransferSettingsCommunicationErrorViewModel call (six services and the
+        // optional logging; the fitting session comes from the view-model support, as in CommunicationMediumPreferencesViewModel).
+        // No caller shows which codes need every side disconnected: none is listed, so the dialog drops the failing side only,
+        // unless both sides lost the link or a remote visit is going on (ExecuteNoConnection).
+        [ImportingConstructor]
+        public CommunicationErrorViewModel(
+            Lazy<ICommunicationDevicesProvider> communicationDevicesProvider,
+            Lazy<IRemoteAssistanceStatus> remoteAssistanceStatus,
+            IViewModelSupport viewModelSupport,
+            Lazy<ISelectionSupport> selectionSupport,
+            Lazy<IConnectManager> connectManager,
+            Lazy<ITelririaProgrammerManager> telririaProgrammerManager,
+            [Instance(IsOptional = true)] Lazy<ILogging<CommunicationErrorViewModel>> logging = null)
+            : base(viewModelSupport)
+        {
+            this.communicationDevicesProvider = communicationDevicesProvider;
+            this.remoteAssistanceStatus = remoteAssistanceStatus;
+            this.selectionSupport = selectionSupport;
+            this.provideFittingSession = viewModelSupport.ProvideFittingSession;
+            this.connectManager = connectManager;
+            this.telririaProgrammerManager = telririaProgrammerManager;
+            this.logging = logging;
+            this.errorCodesRequiringAllSidesDisconnect = Array.Empty<CommunicationErrorCode>();
+            this.RetryResourceKey = "String.Common.Command.Retry.Label";
+        }
+
         #region PhoenixViewModelBase methods
 
         /// <summary>

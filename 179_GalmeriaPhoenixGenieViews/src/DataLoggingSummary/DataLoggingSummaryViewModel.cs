@@ -5,7 +5,7 @@ namespace Galmeria.Phoenix.GenieViews.DataLoggingSummary
     using System.Collections.ObjectModel;
     using System.Globalization;
     using System.Linq;
-using Galmeria.Phoenix.ApplicationCore.Interface;
+// using Galmeria.Phoenix.ApplicationCore.Interface; // h12ag: dead using (no such namespace)
     using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
     using Galmeria.Phoenix.Application.ApplicationCore;
     using Galmeria.Phoenix.Application.BusinessTierFacade;

@@ -14,6 +14,7 @@ using Galmeria.Phoenix.CommonUI.Support.CommunicationDevices;
 using Galmeria.Phoenix.CommonUI.Support.HiFirmwareUpgrade;
 using Galmeria.Phoenix.GenieViews.MenuAndToolBarCommands;
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade;
+using Galmeria.Phoenix.CommonUI.Preferences;
 
 #pragma warning disable 680
 
@@ -338,7 +339,7 @@ namespace Galmeria.Phoenix.GenieViews.FirmwareUpdater
             updateInfo.InstrumentHeader = new UIDataItem(eventAggregator);
             // The header is resolved through a delegate, so it can be produced again when the
             // language changes.
-            updateInfo.InstrumentHeader.SetResourceLabelDelegate(() => new InstrumentNameHelper(stringResolver).GetLocalizedInstrumentNameHeader(instrument, showFamilyName: InstrumentFeatures.ShowFamilyName(instrument.Family?.Name)));
+            updateInfo.InstrumentHeader.SetResourceLabelDelegate(() => new InstrumentNameHelper(stringResolver).GetLocalizedInstrumentNameHeader(instrument, withFamily: InstrumentFeatures.ShowFamilyName(instrument.Family?.Name)));
             updateInfo.IsSimulated = IsInstrumentSimulated(instrument);
             updateInfo.GraphicKey = $"InstrumentImage{updateInfo.Side}View";
             updateInfo.IsConnected = connectedSides.Contains(updateInfo.Side);

@@ -278,7 +278,7 @@ namespace Galmeria.Phoenix.GenieViews.FirmwareUpgrade
 
             this.FirmwareInformationCommand.LabelKey = "String.HiFirmwareUpgradeWizard.Command.FirmwareInformation";
 
-            this.ContinueCommand = new UICommand(this.ExecuteContinue, this.CanExecuteContinue, this.IsContinueAvailable)
+            this.ContinueCommand = new UICommand(this.ExecuteContinue, CanExecuteContinue, this.IsContinueAvailable)
             {
                 Id = "Continue",
                 LabelKey = "String.HiFirmwareUpgradeWizard.Command.Continue",

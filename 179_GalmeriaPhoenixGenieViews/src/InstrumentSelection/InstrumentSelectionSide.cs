@@ -13,9 +13,13 @@ using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.InSituAudiometry;
 using EventArgs = System.EventArgs;
+using Phoenix.Serialize;
+using PhoenixTechnicalTypes = Galmeria.Phoenix;
 
 namespace Galmeria.Phoenix.GenieViews.InstrumentSelection
 {
+    // h12ah: the HIPC extensions both 202 and 171 hold are taken from 202 (the fuller copy); 171-only ones (Compare) from 171
+    using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions;
     public class InstrumentSelectionSide : PhoenixLanguageAwareBase
     {
         public event EventHandler<EventArgs<StrictSide>> SelectedInstrumentChanged = delegate { };
@@ -609,7 +613,7 @@ namespace Galmeria.Phoenix.GenieViews.InstrumentSelection
             else
             {
                 var acousticsForSession = acousticsManager.Value.GetTaggedAcousticOptions(fittingSupport.Value.SessionId, side);
-                acousticsForSession = acousticsForSession.Where(c => c.AcousticType == AcousticsManager.AcousticType.Receiver);
+                acousticsForSession = acousticsForSession.Where(c => c.AcousticType == AcousticsManager.AcousticType.Receiver).ToArray();
                 receiver = acousticsForSession.FirstOrDefault()?.Value;
             }
 
@@ -1480,10 +1484,10 @@ namespace Galmeria.Phoenix.GenieViews.InstrumentSelection
             if (!IsFamilyActive)
             {
                 var styleId = SelectedStyle?.StyleId ?? NoneStyle;
-                foreach (var style in Styles.Where(c =>
+                foreach (var styleItem in Styles.Where(c =>
                     c.StyleId != styleId))
                 {
-                    style.IsEnabled = false;
+                    styleItem.IsEnabled = false;
                 }
             }
         }

@@ -16,6 +16,7 @@ using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
 using Galmeria.Phoenix.GenieCustomControls;
 using ApplicationCore = Galmeria.Phoenix.Application.ApplicationCore;
+using FeedbackMeasurementManager = Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager; // h12ag: the namespace the file names types by
 
 namespace Galmeria.Phoenix.GenieViews.ProgramSelector
 {
@@ -225,7 +226,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramSelector
             UnsubscribeFromEvent<SelectedPanelChangedEvent>(OnSelectedPanelChanged);
         }
 
-        protected override void OnInstrumentSettingsRequerySuggested(ApplicationCore.InstrumentSettingsRequerySuggestedEvent e)
+        protected override void OnInstrumentSettingsRequerySuggested(Application.ApplicationCore.InstrumentSettingsRequerySuggestedEvent e)
         {
             base.OnInstrumentSettingsRequerySuggested(e);
 

@@ -92,12 +92,11 @@ namespace Galmeria.Phoenix.GenieViews.RemSettings
                     // The single "Ok" entry does nothing, so the dialog only informs and takes no
                     // follow-up action.
                     confirmationService.Value.RequestConfirmation(
-                        confirmationType: new Dictionary<string, Action> { { "Ok", () => { } } },
-                        titleKey: "String.RemSettings.Warning.DisconnectedInstruments.Title",
-                        messageKey: DisconnectedInstrumentsMessage,
+                        commands: new Dictionary<string, Action> { { "Ok", () => { } } },
+                        headerKey: "String.RemSettings.Warning.DisconnectedInstruments.Title",
+                        contentKey: DisconnectedInstrumentsMessage,
                         severity: Severity.Warning,
-                        isModal: true,
-                        isAlert: false
+                        isModal: true
                     );
                 }
             }, DispatcherPriority.Normal);
@@ -110,12 +109,11 @@ namespace Galmeria.Phoenix.GenieViews.RemSettings
         protected override void ShowStoreDataError()
         {
             confirmationService.Value.RequestConfirmation(
-                confirmationType: new Dictionary<string, Action> { { "Ok", () => {} } },
-                titleKey: "String.RemSettings.Warning.DataNotSaved.Message.Title",
-                messageKey: "String.RemSettings.Warning.DataNotSaved.Message",
+                commands: new Dictionary<string, Action> { { "Ok", () => {} } },
+                headerKey: "String.RemSettings.Warning.DataNotSaved.Message.Title",
+                contentKey: "String.RemSettings.Warning.DataNotSaved.Message",
                 severity: Severity.Normal,
-                isModal: true,
-                isAlert: false
+                isModal: true
             );
         }
 
@@ -124,16 +122,15 @@ namespace Galmeria.Phoenix.GenieViews.RemSettings
             // "Yes" does nothing and stays on this page; "No" runs the "To_BasicFitting" command,
             // if one is registered.
             confirmationService.Value.RequestConfirmation(
-                confirmationType: new Dictionary<string, Action>
+                commands: new Dictionary<string, Action>
                 {
                     { "Yes", () => { } },
                     { "No", () => GetCommand("To_BasicFitting")?.Execute(null) }
                 },
-                titleKey: "String.Confirmation.Title.Warning",
-                messageKey: "String.RemSettings.Confirmation.Continue.Message",
+                headerKey: "String.Confirmation.Title.Warning",
+                contentKey: "String.RemSettings.Confirmation.Continue.Message",
                 severity: Severity.Attention,
-                isModal: true,
-                isAlert: false
+                isModal: true
             );
         }
     }

@@ -5,8 +5,8 @@ using System.Windows.Controls;
 // using Galmeria.Phoenix.CoreContracts;
 // using Galmeria.Phoenix.CoreContracts.Resources;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.CommonUI.SharedResources.PhoenixValidationRules;
-using static Galmeria.Phoenix.CommonUI.SharedResources.UiApplicationContext;
+// using Galmeria.Phoenix.CommonUI.SharedResources.PhoenixValidationRules;
+// using static Galmeria.Phoenix.CommonUI.SharedResources.UiApplicationContext;
 // using Galmeria.Phoenix.Core;
 using System.Windows.Threading;
 

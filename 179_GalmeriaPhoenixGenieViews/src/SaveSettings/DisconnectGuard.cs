@@ -176,7 +176,7 @@ namespace Galmeria.Phoenix.GenieViews.SaveSettings
 
         private void OnConnectionStatusChanged(ConnectionStatusChangedEvent e)
         {
-            using (LoggingExtensions.Logger<DisconnectGuard>().CreatePerformanceSensor(SensorType.EventHandler, $"{nameof(ConnectionStatusChangedEvent)}+{nameof(DisconnectGuard)}"))
+            using (LoggingExtensions.Logger<DisconnectGuard>().CreatePerformanceSensor("EventHandler", $"{nameof(ConnectionStatusChangedEvent)}+{nameof(DisconnectGuard)}"))
             {
                 // Connection Lost detection:
                 if ((this.wasConnected.Left && e.ConnectionInfo.Left.IsInStatus(InstrumentConnectionStatus.ConnectionLost)) ||
@@ -254,12 +254,12 @@ namespace Galmeria.Phoenix.GenieViews.SaveSettings
             // Be friendly with the SaveSettings flow and make it go to the portal instead of working with the Select Patient wizard.
             if (isQuit)
             {
-                officeIntegrationModule.Value.ReplyShouldDisconnect(reply: false);
+                officeIntegrationModule.Value.ReplyShouldDisconnect(shouldDisconnect: false);
             }
 
             if (isSwitchClient)
             {
-                officeIntegrationModule.Value.ReplyShouldSwitchPatient(reply: false);
+                officeIntegrationModule.Value.ReplyShouldSwitchPatient(shouldSwitch: false);
             }
 
             eventAggregator.Value.Publish(new ClosingSessionFinishedEvent { Result = ClosingSessionFinishedResult.Disconnected });

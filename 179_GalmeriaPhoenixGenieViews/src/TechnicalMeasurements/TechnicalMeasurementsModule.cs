@@ -14,6 +14,8 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
     using ApplicationService.LoggingService;
 
     #region Module
+    // h12ag: registered as its neighbours (MuteCommands, EndSessionCommands) are; nothing else started it (no brand subclass holds it)
+    [Export(typeof(IPhoenixModule), IsSingleton = true)]
     public class TechnicalMeasurementsModule : MenuAndToolBarCommandModule
     {
         private readonly Lazy<IViewController> viewController;
@@ -37,6 +39,7 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
         /// </summary>
         protected virtual bool UseNotificationBanners => false;
 
+        [ImportingConstructor]
         public TechnicalMeasurementsModule(
             Lazy<IViewController> viewController,
             Lazy<IMenuAndToolBarCommandManager> commandManager,
@@ -78,9 +81,10 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
             this.SubscribeToEvent<ConnectedSidesChangedEvent>(this.OnConnectedSidesChanged);
             this.SubscribeToEvent<BatteryChargingStateChangedEvent>(this.OnBatteryChargingStateChanged);
 
+            // h12ag: the state MuteMicrophoneModule publishes (its query on ProgramSlot.Current; ProgramSlot.Tinnitus -> Current)
             // The initial mute state is queried here; after that only
             // MicrophoneMutedStateChangedEvent updates it.
-            this.isMicrophoneMuted = tinnitusSupport.Value.IsMicrophoneMuted(this.FittingSupport.Value.SessionId, BusinessLogic.ProgramSlot.Tinnitus);
+            this.isMicrophoneMuted = tinnitusSupport.Value.IsMicrophoneMuted(this.FittingSupport.Value.SessionId, BusinessLogic.ProgramSlot.Current);
 
             // Must run after the command is created, since UpdateIsBatteryCharging refreshes it.
             this.UpdateIsBatteryCharging();

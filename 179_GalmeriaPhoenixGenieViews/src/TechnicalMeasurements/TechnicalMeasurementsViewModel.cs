@@ -60,10 +60,11 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
             StringResolver = phoenixStringResolver;
             this.viewModelSupport = viewModelSupport;
             isConnected = new ObservableSideable<bool>();
+            // h12ag: the user (no technical) mode is TechnicalMode.Off, the mode 272 initializes, resets and deactivates to (User -> Off)
             // Both sides start out assumed to be in User mode, the state that lets Close finish
             // with DialogResult true.
-            currentPersistedSettings = new ObservableSideable<BusinessLogic.TechnicalMode> {Left = BusinessLogic.TechnicalMode.User, Right = BusinessLogic.TechnicalMode.User};
-            desiredPersistedSettings = new ObservableSideable<BusinessLogic.TechnicalMode> {Left = BusinessLogic.TechnicalMode.User, Right = BusinessLogic.TechnicalMode.User};
+            currentPersistedSettings = new ObservableSideable<BusinessLogic.TechnicalMode> {Left = BusinessLogic.TechnicalMode.Off, Right = BusinessLogic.TechnicalMode.Off};
+            desiredPersistedSettings = new ObservableSideable<BusinessLogic.TechnicalMode> {Left = BusinessLogic.TechnicalMode.Off, Right = BusinessLogic.TechnicalMode.Off};
         }
 
         // Each side is handled in a fixed order: connection state, side model, settings and
@@ -209,7 +210,7 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
             if (currentSetting == null && persistedSetting == null)
             {
                 // (Re)set User as current selection if no external changes exist.
-                Sides[side].SelectedSetting = Sides[side].Settings.Single(command => command.Id == BusinessLogic.TechnicalMode.User.ToString());
+                Sides[side].SelectedSetting = Sides[side].Settings.Single(command => command.Id == BusinessLogic.TechnicalMode.Off.ToString());
             }
         }
 
@@ -245,7 +246,7 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
 
             selectionSupport.Value.AvailableSides.ForEach(side =>
                 {
-                    if (isConnected[side] && currentPersistedSettings[side] != BusinessLogic.TechnicalMode.User)
+                    if (isConnected[side] && currentPersistedSettings[side] != BusinessLogic.TechnicalMode.Off)
                     {
                         resetInitiated = true;
                         ExecuteResetSettings(side);
@@ -292,7 +293,7 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
         // Reset is offered only for a connected side whose persisted mode is not User.
         private bool CanExecuteResetSettings(StrictSide side)
         {
-            return isConnected[side] && !IsAnySideBusyWithWrite && currentPersistedSettings[side] != BusinessLogic.TechnicalMode.User;
+            return isConnected[side] && !IsAnySideBusyWithWrite && currentPersistedSettings[side] != BusinessLogic.TechnicalMode.Off;
         }
 
         private void ExecuteResetSettings(StrictSide side)
@@ -433,8 +434,8 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
         {
             var hasTechnicalSettingsLeftInHi = new ObservableSideable<bool>
                                                    {
-                                                       Left = (currentPersistedSettings.Left != BusinessLogic.TechnicalMode.User) || (desiredPersistedSettings.Left != BusinessLogic.TechnicalMode.User),
-                                                       Right = (currentPersistedSettings.Right != BusinessLogic.TechnicalMode.User) || (desiredPersistedSettings.Right != BusinessLogic.TechnicalMode.User)
+                                                       Left = (currentPersistedSettings.Left != BusinessLogic.TechnicalMode.Off) || (desiredPersistedSettings.Left != BusinessLogic.TechnicalMode.Off),
+                                                       Right = (currentPersistedSettings.Right != BusinessLogic.TechnicalMode.Off) || (desiredPersistedSettings.Right != BusinessLogic.TechnicalMode.Off)
                                                    };
 
             if (hasTechnicalSettingsLeftInHi.AsEnumerable().Any(hasTechnicalOnSide => hasTechnicalOnSide))

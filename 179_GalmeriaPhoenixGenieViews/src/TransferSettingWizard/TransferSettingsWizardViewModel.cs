@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Prism.Commands;
+// using Prism.Commands;
 using Prism.Regions;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
@@ -9,7 +9,7 @@ using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.CommonUI.Behaviours;
+// using Galmeria.Phoenix.CommonUI.Behaviours;
 using Galmeria.Phoenix.CommonUI.Core;
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.CommonUI.Support;

@@ -118,7 +118,7 @@ namespace Galmeria.Phoenix.GenieViews.TransientNoiseAttenuation
             {
                 // SingleOrDefault returns null when the path matches no trimmer, but throws if it
                 // matches more than one, so the path is expected to name at most one trimmer.
-                Trimmer transientNoiseAttenuationTrimmer = trimmerManager.Value.GetTrimmers(ActiveFittingSessionId, TransientNoiseAttenuation.Path).SingleOrDefault();
+                Trimmer transientNoiseAttenuationTrimmer = trimmerManager.Value.GetTrimmers(ActiveFittingSessionId, new[] { TransientNoiseAttenuation.Path }).SingleOrDefault();
                 // A missing trimmer, or one with fewer than six possible values (for example
                 // five), gets the standard info text; six or more values get the TopPricePoint
                 // text.

@@ -9,16 +9,17 @@ using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AutoFit;
 using Galmeria.Phoenix.CommonUI.Support.Verifit;
-using Galmeria.Phoenix.CommonUI.Support.Verifit.Messages;
+// using Galmeria.Phoenix.CommonUI.Support.Verifit.Messages;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.GenieViews.RemSettings.AdaptationManager;
-using Galmeria.Phoenix.GenieViews.RemSettings.AntiFeedbackSystem;
-using Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering;
-using Galmeria.Phoenix.GenieViews.RemSettings.NoiseSuppressionTrimmer;
+using AdaptationManager = Galmeria.Phoenix.GenieViews.RemSettings.AdaptationManager; // h12ae: the class (its Factory), not a namespace
+using AntiFeedbackSystem = Galmeria.Phoenix.GenieViews.RemSettings.AntiFeedbackSystem; // h12ae: the class (its Factory), not a namespace
+// using Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // h12ae: a class; aliased inside the namespace
+using NoiseSuppressionTrimmer = Galmeria.Phoenix.GenieViews.RemSettings.NoiseSuppressionTrimmer; // h12ae: the class (its Factory), not a namespace
 using Galmeria.Phoenix.GenieViews.Verifit;
 
 namespace Galmeria.Phoenix.GenieViews.VerifitManual
 {
+    using FrequencyLowering = Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // h12ae: the REM feature (not the namespace GenieViews.FrequencyLowering)
     /// <summary>
     /// The VerifitManualViewModel is responsible for passing commands from the manual verifit view to the backend.
     /// </summary>
@@ -31,7 +32,7 @@ namespace Galmeria.Phoenix.GenieViews.VerifitManual
         /// </summary>
         private readonly Lazy<IVerifitStateManager> stateManager;
         private Func<object, bool> isStopPendingDueToHiMuteCondition;
-        private Side sideMeasurementStarted = Side.UNKNOWN;
+        private Side sideMeasurementStarted = Side.None;
         /// <summary>
         /// Sides a start command may use; emptied on start and on connection loss, refilled from
         /// the available sides on activation and in HandleButtons.
@@ -98,9 +99,9 @@ namespace Galmeria.Phoenix.GenieViews.VerifitManual
         private void AddManualMeasurementCommands()
         {
             StartManualLeft = new UICommand(
-                () => StartManualMeasurement(Side.L),
-                () => CanStartManualMeasurement(StrictSide.L),
-                () => IsStartManualMeasurementAvailable(Side.L),
+                () => StartManualMeasurement(Side.Left),
+                () => CanStartManualMeasurement(StrictSide.Left),
+                () => IsStartManualMeasurementAvailable(Side.Left),
                 null,
                 null)
             {
@@ -109,9 +110,9 @@ namespace Galmeria.Phoenix.GenieViews.VerifitManual
             };
 
             StartManualRight = new UICommand(
-                () => StartManualMeasurement(Side.R),
-                () => CanStartManualMeasurement(StrictSide.R),
-                () => IsStartManualMeasurementAvailable(Side.R),
+                () => StartManualMeasurement(Side.Right),
+                () => CanStartManualMeasurement(StrictSide.Right),
+                () => IsStartManualMeasurementAvailable(Side.Right),
                 null,
                 null)
             {
@@ -122,9 +123,9 @@ namespace Galmeria.Phoenix.GenieViews.VerifitManual
             // The both-ears start needs both L and R in sidesMeasurementCanBeStarted, so it is
             // disabled when only one side is available.
             StartManualBoth = new UICommand(
-                () => StartManualMeasurement(Side.LR),
-                () => CanStartManualMeasurement(StrictSide.R, StrictSide.L),
-                () => IsStartManualMeasurementAvailable(Side.LR),
+                () => StartManualMeasurement(Side.Both),
+                () => CanStartManualMeasurement(StrictSide.Right, StrictSide.Left),
+                () => IsStartManualMeasurementAvailable(Side.Both),
                 null,
                 null)
             {
@@ -137,7 +138,7 @@ namespace Galmeria.Phoenix.GenieViews.VerifitManual
             StopManualLeft = new UICommand(
                 StopManualMeasurement,
                 CanStopManualMeasurement,
-                () => IsStopManualMeasurementAvailable(Side.L),
+                () => IsStopManualMeasurementAvailable(Side.Left),
                 null,
                 null)
             {
@@ -148,7 +149,7 @@ namespace Galmeria.Phoenix.GenieViews.VerifitManual
             StopManualRight = new UICommand(
                 StopManualMeasurement,
                 CanStopManualMeasurement,
-                () => IsStopManualMeasurementAvailable(Side.R),
+                () => IsStopManualMeasurementAvailable(Side.Right),
                 null,
                 null)
             {
@@ -159,7 +160,7 @@ namespace Galmeria.Phoenix.GenieViews.VerifitManual
             StopManualBoth = new UICommand(
                 StopManualMeasurement,
                 CanStopManualMeasurement,
-                () => IsStopManualMeasurementAvailable(Side.LR),
+                () => IsStopManualMeasurementAvailable(Side.Both),
                 null,
                 null)
             {
@@ -208,7 +209,7 @@ namespace Galmeria.Phoenix.GenieViews.VerifitManual
 
         private bool CanStartManualMeasurement(params StrictSide[] sides)
         {
-            if (sideMeasurementStarted != Side.UNKNOWN)
+            if (sideMeasurementStarted != Side.None)
                 return false;
 
             return sides.All(sidesMeasurementCanBeStarted.Contains) && SelectedLevels.Any();
@@ -218,7 +219,7 @@ namespace Galmeria.Phoenix.GenieViews.VerifitManual
         {
             var showAvailable = true;
 
-            if (side == Side.LR)
+            if (side == Side.Both)
                 showAvailable = VerifitSupport.Value.CanRunBothMeasurement(stateManager.Value.State.DeviceInfo, stateManager.Value.State.MeasurementMethod);
 
             // A side whose measurement is running hides its start command, and its stop command
@@ -237,7 +238,7 @@ namespace Galmeria.Phoenix.GenieViews.VerifitManual
 
         private bool CanStopManualMeasurement()
         {
-            if (sideMeasurementStarted == Side.UNKNOWN)
+            if (sideMeasurementStarted == Side.None)
                 return false;
 
             // Stopping needs a running side, no pending stop, base permission, and no pending stop
@@ -254,7 +255,7 @@ namespace Galmeria.Phoenix.GenieViews.VerifitManual
         {
             base.OnMeasurementStarted();
 
-            if (sideMeasurementStarted != Side.UNKNOWN)
+            if (sideMeasurementStarted != Side.None)
             {
                 // After the instrument confirms, the start list narrows to the started sides, e.g.
                 // starting LR gives [R, L]; start commands stay disabled because
@@ -268,14 +269,14 @@ namespace Galmeria.Phoenix.GenieViews.VerifitManual
         {
             // Unlike the completed path, the base handler is not called here; only the side is
             // reset and the buttons rebuilt.
-            sideMeasurementStarted = Side.UNKNOWN;
+            sideMeasurementStarted = Side.None;
             HandleButtons();
         }
 
         protected override void OnMeasurementCompleted()
         {
             base.OnMeasurementCompleted();
-            sideMeasurementStarted = Side.UNKNOWN;
+            sideMeasurementStarted = Side.None;
             HandleButtons();
         }
 
@@ -286,7 +287,7 @@ namespace Galmeria.Phoenix.GenieViews.VerifitManual
             // side, so every start and stop command is disabled until HandleButtons or the next
             // activation refills the list.
             StopPending = false;
-            sideMeasurementStarted = Side.UNKNOWN;
+            sideMeasurementStarted = Side.None;
             sidesMeasurementCanBeStarted.Clear();
 
             RefreshAllCommands();

@@ -13,9 +13,9 @@ using Galmeria.Phoenix.CommonUI.Support.UsageLogging;
 using Galmeria.Phoenix.CommonUI.Support.Verifit;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-using Galmeria.Phoenix.Application.CommonUI;
+// using Galmeria.Phoenix.Application.CommonUI;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
-using Galmeria.Phoenix.GenieViews.Messages;
+// using Galmeria.Phoenix.GenieViews.Messages;
 using Galmeria.Phoenix.GenieViews.Verifit;
 
 namespace Galmeria.Phoenix.GenieViews.VerifitSetup
@@ -315,7 +315,7 @@ namespace Galmeria.Phoenix.GenieViews.VerifitSetup
                 var item =
                     new UICommand(() =>
                             {
-                                usageLogging.Value.LogVerifitSettingsChange(VerifitSetting.RecdSource, singleSource.ToString());
+                                usageLogging.Value.LogVerifitSettingsChange(VerifitSetting.Recd, singleSource.ToString());
                                 SaveRECDSource(singleSource);
                             })
                         {

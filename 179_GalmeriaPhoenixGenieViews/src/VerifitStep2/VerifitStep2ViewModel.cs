@@ -151,16 +151,16 @@ namespace Galmeria.Phoenix.GenieViews.VerifitStep2
             // the selected panel is not in Panels.
             if (IsActive)
             {
-                Panels.Where(panel => panel != SelectedPanel).ForEach(panel => panel.ViewModel.IsActive = false);
-                Panels.Single(panel => panel == SelectedPanel).ViewModel.IsActive = true;
+                Panels.Where(panel => panel != SelectedPanel).ForEach(panel => ((IActiveAware)panel.ViewModel).IsActive = false);
+                ((IActiveAware)Panels.Single(panel => panel == SelectedPanel).ViewModel).IsActive = true;
                 LogVerifitStepChanged();
             }
             else
             {
-                Panels.Single(panel => panel == SelectedPanel).ViewModel.IsActive = false;
+                ((IActiveAware)Panels.Single(panel => panel == SelectedPanel).ViewModel).IsActive = false;
                 // Clearing WasActivated on every panel means a later deactivation does not
                 // unsubscribe tabs that were never reactivated.
-                Panels.ForEach(panel => panel.ViewModel.WasActivated = false);
+                Panels.ForEach(panel => ((IWasActiveAware)panel.ViewModel).WasActivated = false);
             }
 
             // The selected panel can be a view model of another kind, so the cast can give null,

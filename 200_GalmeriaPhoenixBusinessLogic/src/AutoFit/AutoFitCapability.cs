@@ -23,6 +23,8 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         NotAvailable = 200, Available = 201,
         // h12x: the on/off state 174's AutoFit instructions read (own values)
         On = 202, Off = 203,
+        // h12ae: 179's AidedManual: a capability the instrument does not support
+        Unsupported = NotSupported,
     }
 
     /// <summary>
@@ -67,5 +69,10 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         TwoSimultaneousMeasurements = TestBoxSimultaneousBinauralMeasurement, AudiometricSignalGenerator = 206,
         // h12x: the capability whose on/off state 174's AutoFit instructions show the max SPL under (own value)
         IceAutomat = 207,
+        // h12ae: 179's AutoFit view models: the REM module's max SPL limit (AutoFitViewModel on a max sound level exceeded), the probe guide
+        // (AutoFitStepUnaided: IsProbeGuideAvailable), the aided MPO measurement (AidedManual)
+        IsRemDeliveredMaxSplLimitSupported = MaxSPL, ManualProbeMove = ProbeGuide, AidedMpoMeasurement = MPOMeasurement,
+        // h12ae: 179's AidedAutomatic refreshes the max SPL instruction on it (174's AutoFitInstructionProvider reads that label's state from IceAutomat)
+        MaximumSplVerification = IceAutomat,
     }
 }

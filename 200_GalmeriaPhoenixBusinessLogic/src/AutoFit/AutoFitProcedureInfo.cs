@@ -37,6 +37,10 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         SpeechMapping = Speechmapping, EarmoldGainAdjustment = 200, RemSetting = 201, VerificationSystem = 202, Fitting = 203, Reag = 204, DefaultReag = 205, REMDirect = 206, AcousticalVerification = 207, REMInSitu = 208,
         // h12x: the procedures 174's AutoFit configurators and graph names tell apart (own values).
         HIS = 209, Real = 210, Loudness = 211,
+        // h12ae: the procedures 179's AutoFit module / AutoFit launch tell apart (own values): RECD, RECD in web fitting, performance.
+        RECD = 212, WebfittingRecd = 213, Performance = 214,
+        // h12ae: 179's AidedAutomatic gives EsmLive the speech mapping help topic (the speech mapping procedure)
+        EsmLive = Speechmapping,
         // h12z: the AutoFit report's procedure 179's PdfTaskGeneratorBase asks the print results for (the insertion-gain goal; FastDataViewReport asks InsertionGain for the same report).
         AutofitGoal = InsertionGain,
     }

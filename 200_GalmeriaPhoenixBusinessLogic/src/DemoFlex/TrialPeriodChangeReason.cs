@@ -27,6 +27,8 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex
         User = 200,
         NewInstrumentConnect = 4,
         NegativeTrialPeriodOnConnect = 5,
-        DifferentDemoUser = 6
+        DifferentDemoUser = 6,
+        // h12ag: 174 DemoManagerModuleBase shows no default-period notice for a change of unknown reason (own value)
+        Unknown = 201
     }
 }

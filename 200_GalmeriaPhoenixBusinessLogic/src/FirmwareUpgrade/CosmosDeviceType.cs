@@ -18,7 +18,13 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         /// Remote Control
         /// </summary>
         [EnumMember]
-        Luna = 1
+        Luna = 1,
+
+        // h12ad: the streaming devices 174's ConnectClip/TvAdapterFirmwareUpgradeViewModel upgrade (own values; 225 parses the product
+        // name into this enum, nothing iterates it); 179's HattoriIntegration names the ConnectClip's tab AudioClip
+        ConnectClip = 2,
+        TvAdapter = 3,
+        AudioClip = ConnectClip
     }
 
     /// <summary>

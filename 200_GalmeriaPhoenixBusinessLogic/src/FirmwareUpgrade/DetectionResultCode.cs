@@ -60,6 +60,9 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         NotRecognizedNoInternet = CloudResponseUnderMaintenance,
         NotRecognizedServiceDown = CloudResponseFailure,
         NotRecognizedNoInternetConnection = CloudResponseTimeout,
-        NotRecognizedOther = InstrumentNotSupported
+        NotRecognizedOther = InstrumentNotSupported,
+        // h12ad: own values (174 HiFirmwareUpgradeViewModelBase counts a detected side with these results as connected; not iterated)
+        RefreshFailed = 8,
+        OtherSideConnected = 9
     }
 }

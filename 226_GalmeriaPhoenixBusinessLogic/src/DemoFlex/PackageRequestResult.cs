@@ -19,6 +19,10 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex {
         NoNetworkConnectionError = NoInternet,
         AccessOrLoggingError = ServerError,
         SUCCESS = Success,
-        PackageInformationAvailable = Success
+        PackageInformationAvailable = Success,
+        // h12ag: 174 DemoFlexWizardViewModelBase: no connection (as NoNetworkConnectionError), cancelled by the user; a corrupt package is an own value
+        NoConnectionAvailable = NoInternet,
+        Canceled = CancelledByUser,
+        DataCorruption = 11
     }
 }

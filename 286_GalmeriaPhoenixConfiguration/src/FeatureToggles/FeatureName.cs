@@ -211,5 +211,7 @@ namespace Galmeria.Phoenix.Configuration.FeatureToggles
 
 		// Other spellings the callers use for the same toggles.
 		Zentatra = ZENTATRA,
+		// h12ac: 179's AutoConnectFailedViewModel: with FeatureNFE on it shows the ZENTATRA variant of its message
+		FeatureNFE = ZENTATRA,
 	}
 }

@@ -141,6 +141,16 @@ namespace Syrora.MpHal.Ninjago.Protocol.Aurora
             return transportProtocol.IdentifyAsync();
         }
 
+        /// <summary>
+        /// Resets the instrument through the link control of the PIF2 transport (the only transport that has one).
+        /// </summary>
+        public Task ControlAsync(PIF2.Pif2ControlType controlType)
+        {
+            return transportProtocol is Pif2TransportProtocol pif2
+                ? pif2.ControlAsync(controlType)
+                : throw new NotSupportedException($"The {transportProtocol.Name} transport has no link control.");
+        }
+
         public override bool IsExtendedIdentificationAvailable(Dictionary<string, int> identification)
         {
             return transportProtocol.IsExtendedIdentificationAvailable(identification);

@@ -134,6 +134,14 @@ namespace Syrora.MpHal.Ninjago.Protocol.Aurora
             return protocol.IdentifyAsync();
         }
 
+        /// <summary>
+        /// Sends a PIF2 link control (a reset with the boot source, backdoor, clear cause) to the instrument.
+        /// </summary>
+        public Task ControlAsync(Pif2ControlType controlType)
+        {
+            return protocol.ControlAsync(controlType);
+        }
+
         public bool IsExtendedIdentificationAvailable(Dictionary<string, int> identification)
         {
             // Throws KeyNotFoundException if the identification lacks this key.

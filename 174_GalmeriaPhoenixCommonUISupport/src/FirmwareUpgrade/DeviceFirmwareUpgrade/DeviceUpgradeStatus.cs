@@ -17,6 +17,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.DeviceFirmwareUpgrad
         InternetConnectivity,
         NoUpdateAvailable,
         Detected,
-        DetectFailed
+        DetectFailed,
+        // h12ad: DeviceFirmwareInformationData.UpdateFinished sets the finished device's status so
+        Success = Succeeded
     }
 }

@@ -7,5 +7,7 @@ public enum TransferSettingsAvailabilityInConflictResolution
 {
   Available,
   NotAvailable,
-  Chosen
+  Chosen,
+  // h12ac: 179's SelectSettingsStepViewModel logs the transfer settings chosen on a side under this name
+  Selected = Chosen
 }

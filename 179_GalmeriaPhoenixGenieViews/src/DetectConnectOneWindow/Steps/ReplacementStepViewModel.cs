@@ -188,14 +188,14 @@ namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow.Steps
             // A side with no selected instrument stays null in both sideables.
             var selectedInstruments = new Sideable<string>
             {
-                Left = Instruments.GetSelectedInstrument(StrictSide.LEFTSIDE)?.CommunicationChannel,
-                Right = Instruments.GetSelectedInstrument(StrictSide.RIGHTSIDE)?.CommunicationChannel,
+                Left = Instruments.GetSelectedInstrument(StrictSide.Left)?.CommunicationChannel,
+                Right = Instruments.GetSelectedInstrument(StrictSide.Right)?.CommunicationChannel,
             };
 
             var currentInstruments = new Sideable<InstrumentKey>
             {
-                Left = Instruments.GetSelectedInstrument(StrictSide.LEFTSIDE)?.InstrumentKey,
-                Right = Instruments.GetSelectedInstrument(StrictSide.RIGHTSIDE)?.InstrumentKey,
+                Left = Instruments.GetSelectedInstrument(StrictSide.Left)?.InstrumentKey,
+                Right = Instruments.GetSelectedInstrument(StrictSide.Right)?.InstrumentKey,
             };
 
             // The warnings-checked event is published before the communication channel is set and

@@ -17,7 +17,9 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.DeviceUpgrade {
         Ok = Success,
         UploadToDeviceFailed = UploadFailed,
         DeviceAlreadyRemoved = 4,
-        StartServerCommunicationError = 5
+        StartServerCommunicationError = 5,
+        // h12ad: 174 DeviceFirmwareInformationData.UpdateFinished: the plain upload failure (225 raises UploadToDeviceFailed)
+        Failed = UploadFailed
     }
 
 }

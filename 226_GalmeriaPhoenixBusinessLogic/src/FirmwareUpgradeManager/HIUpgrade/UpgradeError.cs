@@ -96,6 +96,24 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade {
         NoInternetConnection = CloudRegisterStartResponseTimeout,
         UnrecognizedDevice404 = CloudRegisterStartResponseNotFound,
         InstrumentNotUpdatedRechargeableBatteryLow = InstrumentLowBatteryRechargeable,
-        InstrumentNotUpdateRechargeableBatteryLowSuggestion = InstrumentLowBatteryRechargeableSuggestion
+        InstrumentNotUpdateRechargeableBatteryLowSuggestion = InstrumentLowBatteryRechargeableSuggestion,
+        // h12ad: 174 HiFirmwareUpgradeViewModelBase: a side not associated with the session (own value, only compared); HI_VM_FAILURE gets the
+        // side-specific status message, the one StatusMessagesBuilder maps for the instrument mismatch (Error4.{0}.Hdr)
+        SideNotAssociatedWithSession = 33,
+        HI_VM_FAILURE = WrongInstrument,
+        // h12ag: 174 DemoFlexWizardTroubleshootData's names: medium/instrument not available are the existing errors, battery too low is the
+        // low battery (as BatteryLevelTooLow); the accu-or-battery and disconnected-or-empty battery errors are own values (same scenario)
+        CommunicationMediumNotAvailable = CommunicationMediumIsNotAvailable,
+        InstrumentNotAvailable = InstrumentIsNotAvailable,
+        BatteryTooLow = InstrumentLowBattery,
+        InstrumentAccuOrBatteryLow = 34,
+        DisconnectedOrEmptyBattery = 35,
+        // h12ag: 174 DemoFlexWizardViewModelBase's update-failure texts (keys built from the name: own values)
+        ConnectionFailed = 36,
+        TargetVersionIsLower = 37,
+        TargetVersionIsIdentical = 38,
+        StallError = 39,
+        InternalSunbirdError = 40,
+        NotImplementedFirmwareUpdateError = 41
     }
 }

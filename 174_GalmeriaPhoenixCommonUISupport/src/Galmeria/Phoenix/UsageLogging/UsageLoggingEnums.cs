@@ -15,5 +15,8 @@ public enum InstrumentStatus
 /// </summary>
 public enum DisconnectionReason
 {
-    FittingLevelChanged
+    FittingLevelChanged,
+    // h12ah: 179's InstrumentSelectionViewModel logs the disconnect of smart speaker module sides whose type is no longer
+    // available for the selection (own value: a reason of its own in the log)
+    TypeNotAvailable
 }

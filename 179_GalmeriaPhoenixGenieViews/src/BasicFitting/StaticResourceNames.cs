@@ -1,0 +1,11 @@
+namespace Galmeria.Phoenix.GenieViews.BasicFitting
+{
+    /// <summary>
+    /// Names of the panels the basic fitting screen hosts (h12ag: written from BasicFittingViewModel, its only caller;
+    /// BasicFittingControlsModule registers the controls panel as "BasicFittingControlsView").
+    /// </summary>
+    public static class StaticResourceNames
+    {
+        public const string BasicFittingControlsViewName = "BasicFittingControlsView";
+    }
+}
