@@ -20,10 +20,5 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         DisconnectRequest = DisconnectRequested,
         SwitchPatientRequest = SwitchPatientRequested,
         OfficeClientChanged = ClientChanged,
-        // h12ad: own values: the office events 179 SaveSettingsViewModel blocks while it saves before the office or the power-off quit (the
-        // office's quit, open and create requests); not iterated
-        Quit = 6,
-        Open = 7,
-        Create = 8,
     }
 }

@@ -45,19 +45,13 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         Added = Lock,
         Remove = Lock,
         Add = Unlock,
-        // h12ad: 179 HiFirmwareUpgradeViewModel unlocks the office when it does not connect after the upgrade (CreateUnlock); SaveSettingsViewModel
-        // blocks the office's events while it saves before quitting and unblocks them after
+        // h12ad: 179 HiFirmwareUpgradeViewModel unlocks the office when it does not connect after the upgrade
         CreateUnlock = Unlock,
-        Block = Lock,
-        Unblock = Unlock,
         // h12ae: 179's AutoFitViewModel locks the office for the AutoFit run and unlocks it on close; RemSettingsViewModelOld the same for REM
         NoahOfficeLock = Lock,
         NoahOfficeUnlock = Unlock,
         SetLocked = Lock,
         SetUnlocked = Unlock,
-        // h12ag: 174's DemoFlexWizardViewModelBase sets the office busy while the wizard is open and free when it closes
-        SetBusy = Lock,
-        SetFree = Unlock,
         // h12ah: 179's InstrumentSelectionViewModel locks the office while instruments are selected and unlocks it after
         Locked = Lock,
         UnLocked = Unlock

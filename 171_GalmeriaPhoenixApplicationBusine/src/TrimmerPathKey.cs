@@ -76,9 +76,6 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         ProgramName = ProgramSlot,
         // h12w: 179 MaxWearingTimetableViewModel converts the part it reads by this to a program slot (ToProgramSlot)
         GroupId = ProgramSlot,
-        // h12ag: 179 MuteMicrophoneModule compares them with "Tinnitus" (the unit 174's TinnitusSupport writes) and "MuteMicrophone" (the name)
-        TrimmerCharacter = Unit,
-        TrimmerParamLevel2 = Name,
         // h12ae: 179 RemSettingsViewModelOld builds TrimmerPath.Create(null, null, null, namespace, name) from these ("Gain" namespace, "MPO" name)
         // and compares the XML param part with the active program; VerifitStep2ViewModel reads the "Gain" section and the gain/MPO parameter name
         TrimmerNameSpace = Unit,

@@ -8,9 +8,6 @@ namespace Galmeria.Phoenix.CommonUI.Support
         // h12ae: 179's RemSettingsViewModel: a session close put off (the tool stays open, as ProgramManager/InSitu read Canceled)
         PostponeClosingSession = Canceled,
         Aborted = Canceled, // h12ae: RemSettingsViewModelOld ("we did not exit REM")
-        // h12ad: 179 SaveSettingsViewModel's result (saved successfully / cancelled or failed)
-        Success = Saved,
-        CancelledOrFailure = Canceled,
         // h12ad: 179 DisconnectGuard's GuardUtils.CancelDisconnect (the save dialog cancelled or the connection lost before the disconnect)
         Disconnected = Canceled
     }

@@ -15,10 +15,8 @@ namespace Galmeria.Phoenix.CommonUI.Support
         Detection = Detecting,
         // h12ac: 179's DetectConnectCommands: a connection flagged as noisy (still connected: detect may run from it); a state of its own
         ConnectedNoise = 5,
-        // h12ag: 179's TechnicalMeasurementsViewModel (a re-detect that ended with validated instruments: technical modes are reset)
-        // and IncompatibleProgramsNotificationModule (a detect that opened a new session): states of their own
+        // h12ag: 179's TechnicalMeasurementsViewModel (a re-detect that ended with validated instruments: technical modes are reset): a state of its own
         DetectedWithCybersecurityValidated = 6,
-        DetectedNewSession = 7,
         // h12ae: 179's AutoFitViewModel: nothing going on (no connect/detect; as NotApplicable) and a detect/connect that ended with the instruments connected
         Idle = NotConnected,
         Finished = Connected

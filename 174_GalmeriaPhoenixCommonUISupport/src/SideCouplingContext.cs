@@ -27,11 +27,4 @@ public enum SideCouplingContext
 
     /// <summary>h12w: 179 SoundPerceptionViewModel names the default global context so.</summary>
     General = Global,
-
-    /// <summary>h12ag: 179 FrequencyLoweringViewModel names the default context so (no context of its own; its coupling toggle is
-    /// offered, so it is not Independent).</summary>
-    None = Global,
-
-    /// <summary>h12ag: 179 DataLoggingSummaryViewModel names the default (fitting) context so.</summary>
-    Fitting = Global,
 }

@@ -88,11 +88,12 @@ namespace Galmeria.Phoenix.GenieViews
 
         private void OnTrimmerChanged(TrimmerChangedEvent e)
         {
+            // h12ag: the character is the path's unit part, the parameter its name part (TrimmerPathKey TrimmerCharacter -> Unit, TrimmerParamLevel2 -> Name)
             // Only trimmer changes whose path names the tinnitus character and the mute microphone
             // parameter matter; a change to any other trimmer leaves the mute state as it was.
             if (e.FittingSessionId == fittingSupport.Value.SessionId &&
-                e.TrimmerPath.Any(path => TrimmerPath.GetPart(path, TrimmerPathKey.TrimmerCharacter) == ApiTrimmerCharacterTypes.Tinnitus.ToString() &&
-                                          TrimmerPath.GetPart(path, TrimmerPathKey.TrimmerParamLevel2) == ApiTrimmerCharacter1_Tinnitus_Param.MuteMicrophone.ToString()))
+                e.TrimmerPath.Any(path => TrimmerPath.GetPart(path, TrimmerPathKey.Unit) == ApiTrimmerCharacterTypes.Tinnitus.ToString() &&
+                                          TrimmerPath.GetPart(path, TrimmerPathKey.Name) == ApiTrimmerCharacter1_Tinnitus_Param.MuteMicrophone.ToString()))
             {
                 RaiseMicrophoneMutedStateChangedEvent();
             }

@@ -12,8 +12,6 @@ namespace Galmeria.Phoenix.ApplicationService.LoggingService
 		Error,
 		Fatal,
 		Verbose = Trace,
-		Warning = Warn,
-		// h12ad: 179 SaveSettingsViewModel's name for the information level
-		Information = Info
+		Warning = Warn
 	}
 }

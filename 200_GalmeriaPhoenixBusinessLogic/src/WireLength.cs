@@ -55,8 +55,5 @@ namespace Galmeria.Phoenix.BusinessLogic
         NotSupported = 204,
         // Names 214's AutoFit half uses (h8f).
         Unknown = 200,
-        // h12ag: 179 QuickTools/QuickToolsConfirmationDialog side data: the length of missing module data (198's print data uses Undefined for it)
-        NotFound = Undefined,
-        NotDefined = Undefined,
     }
 }

@@ -81,8 +81,6 @@ namespace Galmeria.Phoenix.BusinessLogic
         // h12ad: 179 DisconnectGuard counts a side as connected when it is Ready (connected) or Performing (connected, running an operation)
         Ready = Connected,
         Performing = Connected,
-        // h12ag: 174's PricePointChangerViewModel: a side whose connect is going on (no price point change meanwhile)
-        ConnectInProgress = Connecting,
         // h12x: 174's InstrumentStatusData: a side with no instrument detected (its start state; as NotPresent)
         NotDetected = Disconnected,
         // h12ac: 179's DetectButtonViewModelOld: a side in in-situ mode (counted as still connected there; a state of its own)

@@ -241,9 +241,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		HIMateCourier = 17,
 		// h12w: 179 RemoteControlAccessoriesViewModel / TVAccessoriesViewModel name their supported (bonded) devices so
 		Remote = RemoteControl,
-		TVBox = TvBox,
-		// h12ag: 179 AudioClipAccessoriesViewModel names its supported (bonded) device so (the audio clip tab; PairingStatus.AudioClip)
-		Electronics = Audioclip
+		TVBox = TvBox
 	}
 
 	[DataContract]

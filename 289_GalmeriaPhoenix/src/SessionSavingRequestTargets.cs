@@ -22,7 +22,4 @@ public enum SessionSavingRequestTargets
     /// HI.
     /// </summary>
     HI = 2,
-    // h12ad: 179 SaveSettingsViewModel's names (save in the database / in the hearing instruments)
-    Database = DataBase,
-    Instrument = HI,
 }

@@ -19,6 +19,8 @@ public class ActionQueueTests
 
         Assert.Equal(3, result.Result);
         Assert.Equal(new[] { "first", "priority", "second" }, order);
+        // The function's result is set while its entry is still being taken off the queue.
+        queue.WaitForPendingActions("session");
         Assert.True(queue.IsQueueEmpty("session"));
     }
 

@@ -128,7 +128,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
     {
       // The Telriria medium overrides the texts for availability and unknown errors; other
       // scenarios fall through to the general mapping.
-      if (medium == UpgradeCommunicationMedium.Telriria)
+      if (medium == UpgradeCommunicationMedium.TelririaProgrammer) // h12ag: the Telriria programmer medium (Telriria -> TelririaProgrammer; the enum is iterated)
       {
         switch (troubleshootScenario)
         {
@@ -199,15 +199,15 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
     {
       switch (upgradeError)
       {
-        case UpgradeError.CommunicationMediumNotAvailable:
+        case UpgradeError.CommunicationMediumIsNotAvailable: // h12ag: the names of 226's UpgradeError (CommunicationMediumNotAvailable, InstrumentNotAvailable, BatteryTooLow)
           return DemoFlexWizardTroubleshootScenario.CommunicationMediumIsNotAvailable;
-        case UpgradeError.InstrumentNotAvailable:
+        case UpgradeError.InstrumentIsNotAvailable:
           return DemoFlexWizardTroubleshootScenario.InstrumentIsNotAvailable;
         // All battery-related errors share one low-battery scenario; unmapped errors become
         // Unknown.
         case UpgradeError.InstrumentAccuOrBatteryLow:
         case UpgradeError.DisconnectedOrEmptyBattery:
-        case UpgradeError.BatteryTooLow:
+        case UpgradeError.InstrumentLowBattery:
           return DemoFlexWizardTroubleshootScenario.InstrumentLowBattery;
         default:
           return DemoFlexWizardTroubleshootScenario.Unknown;

@@ -241,7 +241,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
         /// Same condition as IsAvailableRetryServer, exposed for binding.
         /// </summary>
         public bool HasServerError
-            => ServerCommunicationResult == PackageRequestResult.NoConnectionAvailable ||
+            => ServerCommunicationResult == PackageRequestResult.NoInternet ||
                ServerCommunicationResult == PackageRequestResult.DataCorruption;
 
         public override String HelpId
@@ -286,7 +286,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
             CloseServerCommunicationNotifications();
 
             //Force DemoFid to check if Noah is free for rest operations after DemoHiWizard is closed
-            PublishEvent(new NoahOfficeLockableEvent { NoahEventAction = NoahEventAction.SetFree });
+            PublishEvent(new NoahOfficeLockableEvent { NoahEventAction = NoahEventAction.Unlock });
             PublishEvent(new ApplicationStateTransitionsRefreshSuggestedEvent());
         }
 
@@ -308,7 +308,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
         public override void Initialize(Object state)
         {
             //Lock DemoFlex menu option - additional operations in DemoHiWizard should be unavailable until it not closed
-            PublishEvent(new NoahOfficeLockableEvent { NoahEventAction = NoahEventAction.SetBusy });
+            PublishEvent(new NoahOfficeLockableEvent { NoahEventAction = NoahEventAction.Lock });
 
             PerformanceLogging.Value.LogEvent("DemoFlexWizardOpened");
             this.CurrentStep = DemoFlexWizardStep.GetReady;
@@ -745,7 +745,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
 
         protected Boolean IsAvailableRetryServer()
         {
-            return ServerCommunicationResult == PackageRequestResult.NoConnectionAvailable ||
+            return ServerCommunicationResult == PackageRequestResult.NoInternet ||
                    ServerCommunicationResult == PackageRequestResult.DataCorruption;
         }
 
@@ -894,7 +894,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
         {
             // A cancelled request changes nothing; cancellations come from switching price point
             // or closing the wizard through CancelAllCloudRequests.
-            if (e.Result == PackageRequestResult.Canceled)
+            if (e.Result == PackageRequestResult.CancelledByUser)
             {
                 return;
             }
@@ -995,7 +995,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
                     {
                         // An empty list after the check is treated as a lost connection, which
                         // enables the retry command.
-                        result = PackageRequestResult.NoConnectionAvailable;
+                        result = PackageRequestResult.NoInternet;
                     }
 
                     HandlePricePointAppliedResult(result);

@@ -512,7 +512,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
             instrumentSelected.Left == knowConnectedSides.IsConnected(StrictSide.Left) &&
             instrumentSelected.Right == knowConnectedSides.IsConnected(StrictSide.Right);
 
-        private bool IsAnyConnecting() => connectManager.Value.GetConnectInfo(ActiveFittingSessionId).Any(x => x.ConnectionStatus == InstrumentConnectionStatus.ConnectInProgress);
+        private bool IsAnyConnecting() => connectManager.Value.GetConnectInfo(ActiveFittingSessionId).Any(x => x.ConnectionStatus == InstrumentConnectionStatus.Connecting); // h12ag: a connect going on (ConnectInProgress -> Connecting)
         
 
         private void ShowNoConnectNotification()

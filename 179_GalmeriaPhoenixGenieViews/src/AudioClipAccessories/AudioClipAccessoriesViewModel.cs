@@ -70,7 +70,7 @@ namespace Galmeria.Phoenix.GenieViews.AudioClipAccessories
       protected override IEnumerable<DeviceType> SupportedDevices =>
          new[]
          {
-            DeviceType.Electronics
+            DeviceType.Audioclip // h12ag: the audio clip tab's bonded device (DeviceType.Electronics -> Audioclip; 211 converts device types by name, so no alias)
          };
       protected override string PairingStatusFormatKey => "String.Accessories.PairingStatus.AudioClip.Format(Device)";
       protected override string NoDevicesPairedResourceKey => "String.Accessories.PairingStatus.AudioClip.NoDevices";

@@ -95,7 +95,7 @@ namespace Galmeria.Phoenix.GenieViews.DataLoggingSummary
             isDataLoggingRenovationEnabled = IsFeatureEnabled(FeatureName.Logging_Renovation);
             // The binaural check is passed as a delegate, so coupling reads the current selection
             // each time instead of the value at initialization.
-            SideCoupling = sideCouplingDataFactory(() => selectionSupport.Value.IsBinaural, SideCouplingContext.Fitting);
+            SideCoupling = sideCouplingDataFactory(() => selectionSupport.Value.IsBinaural, SideCouplingContext.Global); // h12ag: the default (fitting) context (Fitting -> Global)
             SideCoupling.Initialize();
             DataLoggingData.Left.Initialize();
             DataLoggingData.Right.Initialize();

@@ -54,8 +54,6 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         HiPro2Emulator = Hipro2Emulator,
         HiPro_USB = HiproUsb,
         HiPro_ComPort = Hipro,
-        HiPro_HighSpeed = Hipro2,
-        // h12ag: 174 DemoFlexWizardTroubleshootData's name for the Telriria programmer medium
-        Telriria = TelririaProgrammer
+        HiPro_HighSpeed = Hipro2
     }
 }

@@ -20,9 +20,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex {
         AccessOrLoggingError = ServerError,
         SUCCESS = Success,
         PackageInformationAvailable = Success,
-        // h12ag: 174 DemoFlexWizardViewModelBase: no connection (as NoNetworkConnectionError), cancelled by the user; a corrupt package is an own value
-        NoConnectionAvailable = NoInternet,
-        Canceled = CancelledByUser,
+        // h12ag: 174 DemoFlexWizardViewModelBase: a corrupt package (own value)
         DataCorruption = 11
     }
 }

@@ -101,11 +101,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade {
         // side-specific status message, the one StatusMessagesBuilder maps for the instrument mismatch (Error4.{0}.Hdr)
         SideNotAssociatedWithSession = 33,
         HI_VM_FAILURE = WrongInstrument,
-        // h12ag: 174 DemoFlexWizardTroubleshootData's names: medium/instrument not available are the existing errors, battery too low is the
-        // low battery (as BatteryLevelTooLow); the accu-or-battery and disconnected-or-empty battery errors are own values (same scenario)
-        CommunicationMediumNotAvailable = CommunicationMediumIsNotAvailable,
-        InstrumentNotAvailable = InstrumentIsNotAvailable,
-        BatteryTooLow = InstrumentLowBattery,
+        // h12ag: 174 DemoFlexWizardTroubleshootData's accu-or-battery and disconnected-or-empty battery errors (own values; the low-battery scenario)
         InstrumentAccuOrBatteryLow = 34,
         DisconnectedOrEmptyBattery = 35,
         // h12ag: 174 DemoFlexWizardViewModelBase's update-failure texts (keys built from the name: own values)
