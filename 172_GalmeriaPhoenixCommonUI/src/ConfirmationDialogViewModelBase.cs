@@ -95,6 +95,13 @@ namespace Galmeria.Phoenix.CommonUI
         [ObservableProperty]
         public UICollection<IUICommand> OptionsCommands { get; set; }
 
+#if WINDOWS
+        /// <summary>
+        /// The dialog's mini banners (h12aj: 179's ReprescribeSettingsViewModel adds and clears them; the dialog view's MiniBanners).
+        /// </summary>
+        public UICollection<IMiniBanner> MiniBanners { get; } = new UICollection<IMiniBanner>();
+#endif
+
         /// <summary>
         /// Cancel button command (initialized automatically)
         /// </summary>

@@ -327,5 +327,13 @@ namespace Galmeria.Phoenix.CommonUI
         {
             return resourceKey.GetString(Locale);
         }
+
+        /// <summary>
+        /// h12ai: the string of <paramref name="resourceKey"/> in <paramref name="locale"/> (a report's own language).
+        /// </summary>
+        protected string GetLocalizedString(string resourceKey, string locale)
+        {
+            return resourceKey.GetString(locale);
+        }
     }
 }

@@ -48,7 +48,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
             var programs = new List<ProgramId>(selectedPrograms);
 
             // If "Other Programs" has been selected
-            if (instrumentSelection != null && selectedPrograms.Contains(ProgramId.ProgramNoneP1))
+            if (instrumentSelection != null && selectedPrograms.Contains(ProgramId.P1))
             {
                 programs.AddRange(GetProgramsDependentOnP1(instrumentSelection, selectedPrograms));
             }
@@ -101,7 +101,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
 			if (programs == null)
 			{
 				// This means that this wasn't scripted so hardcode the programs.
-				selectedPrograms.AddRange(new[] { ProgramId.ProgramNoneP1, ProgramId.Program1, ProgramId.Program2, ProgramId.Program3 });
+				selectedPrograms.AddRange(new[] { ProgramId.P1, ProgramId.P2, ProgramId.P3, ProgramId.P4 });
 			}
 			else
 			{
@@ -111,23 +111,23 @@ namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
 					switch (program)
 					{
 						case ProgramSlot.P1:
-							selectedPrograms.Add(ProgramId.ProgramNoneP1);
+							selectedPrograms.Add(ProgramId.P1);
 							break;
 						case ProgramSlot.P2:
-							selectedPrograms.Add(ProgramId.Program1);
+							selectedPrograms.Add(ProgramId.P2);
 							break;
 						case ProgramSlot.P3:
-							selectedPrograms.Add(ProgramId.Program2);
+							selectedPrograms.Add(ProgramId.P3);
 							break;
 						case ProgramSlot.P4:
-							selectedPrograms.Add(ProgramId.Program3);
+							selectedPrograms.Add(ProgramId.P4);
 							break;
 					}
 				}
 			}
 
 			// Background programs are added only with P1, because they are calculated from it.
-			if (selectedPrograms.Contains(ProgramId.ProgramNoneP1))
+			if (selectedPrograms.Contains(ProgramId.P1))
 			{
 				// add all programs for the instrument
 				var nonUserPrograms = GetNonUserPrograms(instrumentSelection);

@@ -170,9 +170,9 @@ namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
                 foreach (var side in sidesToAdjustForTinnitus)
                 {
                     var represcribedPrograms = programInfo.Value(side).GetReprescribedPrograms();
-                    // Program ids without a slot mapping come back as the default slot and are
+                    // Program ids without a slot mapping come back as ProgramSlot.None and are
                     // dropped here, so only mapped programs are reported.
-                    var represcribedProgramSlots = represcribedPrograms.Select(ProgramIdToSlot).Where(s => s != default(ProgramSlot)).ToArray();
+                    var represcribedProgramSlots = represcribedPrograms.Select(ProgramIdToSlot).Where(s => s != ProgramSlot.None).ToArray();
                     result.CompletedResult.ReprescribedPrograms.Assign(side, represcribedProgramSlots);
                 }
             }
@@ -277,7 +277,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
                 case ProgramId.P10:
                     return ProgramSlot.Program10;
                 default:
-                    return default(ProgramSlot);
+                    return ProgramSlot.None;
             }
         }
 

@@ -9,7 +9,7 @@ namespace Phoenix.BusinessLogic.Tests;
 
 public class GainJobTests
 {
-    private static readonly XElement ProdRegsMap = XElement.Parse(
+    internal static readonly XElement ProdRegsMap = XElement.Parse(
         "<ProdRegs><Units>" +
         "<Unit Name='FeedbackLimit' ProdRegsScope='Program'><Properties><Property Name='GainLimitFor0dBLoopgain' Type='VectorDouble'/>" +
         "<Property Name='LimitHasBeenMeasured' Type='Boolean'/></Properties></Unit>" +

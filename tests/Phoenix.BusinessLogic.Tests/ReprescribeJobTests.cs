@@ -1,60 +1,88 @@
-using System.Xml.Linq;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine;
-using Galmeria.Phoenix.BusinessLogic.ReprescribeEngine;
+using Galmeria.Phoenix.BusinessLogic.ReprescribeManager;
+using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Microsoft.Extensions.DependencyInjection;
+using Phoenix.Serialize;
 
 namespace Phoenix.BusinessLogic.Tests;
 
 public class ReprescribeJobTests
 {
-    private static readonly XElement ProdRegsMap = XElement.Parse(
-        "<ProdRegs><Units>" +
-        "<Unit Name='FeedbackLimit' ProdRegsScope='General'><Properties><Property Name='GainLimitFor0dBLoopgain' Type='VectorDouble'/>" +
-        "<Property Name='LimitHasBeenMeasured' Type='Boolean'/></Properties></Unit>" +
-        "</Units><ProgramTemplateGroups><ProgramTemplateGroup><ProgramTemplate Name='PTM.Template.General'/><Units/>" +
-        "</ProgramTemplateGroup></ProgramTemplateGroups></ProdRegs>");
-
-    [Fact]
-    public void DataChangedInPrefittingRepresribesTheSession()
+    private sealed class ReprescriptionBroker : AbstractEventBroker
     {
-        using var provider = PrescriptionComposition.Compose(ProdRegsMap, new Dictionary<string, string[]>
-            {
-                ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
-                ["FSVM.PediatricSettings"] = new[] { "FSVM.PediatricSettings.NotAvailable" },
-                ["FVM.TinnitusTreatment"] = new[] { "FVM.TinnitusTreatment.NotAvailable" },
-                ["FVM.FrequencyLowering"] = new[] { "FVM.FrequencyLowering.NotAvailable" },
-            },
-            _ => { });
+        internal List<ReprescriptionCompletedResult> Completed { get; } = new();
+
+        public override void ReprescriptionCompleted(string fittingSessionId, string info) =>
+            Completed.Add(info.FromXmlString<ReprescriptionCompletedResult>());
+    }
+
+    /// <summary>
+    /// After a change to the client's data, the represcription (as 174's ReprescriptionHelperBase asks the program's
+    /// represcribe manager for the programs of a side) prescribes the program's gain anew in the stored session and reports it.
+    /// </summary>
+    [Fact]
+    public void ReprescriptionAfterAChangePrescribesTheProgramsGainAnew()
+    {
+        var broker = new ReprescriptionBroker();
+        var constants = PrescriptionComposition.Constants();
+        constants["CCP.AudiogramThresholdAFB"] = new[] { new double[] { 250, 500, 1000, 2000, 4000, 8000 }, new double[] { 40, 40, 40, 40, 40, 40 } };
+        using var provider = PrescriptionComposition.Compose(constants, GainJobTests.ProdRegsMap, new Dictionary<string, string[]>
+        {
+            ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
+            ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
+            ["PTM.MicPathInputGain"] = new[] { "PTM.MicPathInputGain.Off" },
+            ["FSVM.PediatricSettings"] = new[] { "FSVM.PediatricSettings.NotAvailable" },
+            ["FVM.TinnitusTreatment"] = new[] { "FVM.TinnitusTreatment.NotAvailable" },
+            ["FVM.FrequencyLowering"] = new[] { "FVM.FrequencyLowering.NotAvailable" },
+        }, null, null, services => services.AddSingleton<IFittingEngineEventBroker>(broker));
         var engine = provider.GetRequiredService<IPrescriptionEngine>();
         var client = FirstFitJobTests.Client();
-        var instruments = FirstFitJobTests.LeftInstrument();
         var preferences = new HcpPreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" };
-        var session = new SessionData
+        var instruments = FirstFitJobTests.LeftInstrument();
+        var key = instruments.Left.InstrumentKey;
+        key.Properties = key.Properties.Select(p => p.Name == "HIPC.HearingDeviceType" ? new StringProperty { Name = p.Name, Value = "HIPC.HearingDeviceType.BAHS" } : p).ToArray();
+        instruments.Left.Programs = engine.PrescribePrograms(client, preferences, new Sideable<HipcConfiguration> { Left = key }).Left;
+
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        Assert.True(storage.TryGetOrCreateSessionForWrite("session-1", out var transaction));
+        using (transaction)
         {
-            SessionId = "session-1",
-            ClientData = new ClientData { ClinicalPatient = new ClinicalPatient { AgeInMonths = client.AgeInMonths, Gender = client.Gender, FittingRationaleId = client.FittingRationaleId, MeasuredAudiograms = client.MeasuredAudiograms } },
-            InstrumentSelection = instruments,
-            HcpPreferences = preferences,
-            HISystemConfiguration = engine.PrescribeProdRegs(client, instruments, preferences),
-            FittingControlState = new FittingControlState(),
-        };
+            transaction.Session.ClientData = new ClientData { ClinicalPatient = new ClinicalPatient { AgeInMonths = client.AgeInMonths, Gender = client.Gender, FittingRationaleId = client.FittingRationaleId, MeasuredAudiograms = client.MeasuredAudiograms } };
+            transaction.Session.InstrumentSelection = instruments;
+            transaction.Session.HcpPreferences = preferences;
+            transaction.Session.HISystemConfiguration = engine.PrescribeProdRegs(client, instruments, preferences);
+            transaction.Session.FittingControlState = new FittingControlState();
+            // The fitting read from the instrument carries its global volume control settings and its (unmeasured) feedback limit.
+            var left = transaction.Session.HISystemConfiguration.HIProdRegs.Left;
+            left.GeneralUnits = (left.GeneralUnits ?? Array.Empty<ProdRegsUnit>()).Append(new ProdRegsUnit
+            {
+                Name = "VolumeControlGlobal",
+                StringValue = new[] { new StringProdRegs { Name = "ReserveGain", Value = "Dynamic" }, new StringProdRegs { Name = "Type", Value = "Standard" } },
+            }).Append(new ProdRegsUnit { Name = "FeedbackLimit" }).ToArray();
+            // The program's gain as fine-tuned before the change.
+            foreach (var row in Map(transaction.Session))
+            {
+                Array.Clear(row);
+            }
 
-        // The fitting read from the instrument carries its global volume control settings.
-        var left = session.HISystemConfiguration.HIProdRegs.Left;
-        left.GeneralUnits = (left.GeneralUnits ?? Array.Empty<ProdRegsUnit>()).Append(new ProdRegsUnit
-        {
-            Name = "VolumeControlGlobal",
-            StringValue = new[] { new StringProdRegs { Name = "ReserveGain", Value = "Dynamic" }, new StringProdRegs { Name = "Type", Value = "Standard" } },
-        }).ToArray();
+            transaction.Commit();
+        }
 
-        var result = provider.GetRequiredService<IReprescribeEngine>().Represcribe(session, ReprescriptionCause.DataChangedInPrefittingRiskingGainAdjustment,
-            new[] { StrictSide.Left }, new[] { ProgramSlot.Program1 }, new ReprescriptionOptions());
+        provider.GetRequiredService<IReprescribeManager>().ReprescribePrograms("session-1", ReprescriptionCause.AudiogramChanged,
+            new Sideable<ProgramSlot[]> { Left = new[] { ProgramSlot.Program1 } }, new ReprescriptionOptions());
 
-        Assert.Equal(ReprescriptionCause.DataChangedInPrefittingRiskingGainAdjustment, result.CompletedResult.Cause);
-        Assert.NotNull(result.ReprescribedSession);
-        Assert.NotNull(result.CompletedResult.ReprescribedPrograms.Left);
-        Assert.Contains(result.ReprescribedSession.HISystemConfiguration.HIProdRegs.Left.GeneralUnits, unit => unit.Name == "FeedbackLimit");
+        var map = Map(storage.GetSessionForRead("session-1"));
+        // More loss at 4 kHz than at 250 Hz: more soft gain there, as the first fit prescribes.
+        Assert.True(map[0][12] > map[0][0]);
+        var completed = Assert.Single(broker.Completed);
+        Assert.Equal(ReprescriptionCause.AudiogramChanged, completed.Cause);
+        Assert.Contains(ProgramSlot.Program1, completed.ReprescribedPrograms.Left);
     }
+
+    private static double[][] Map(SessionData session) =>
+        session.HISystemConfiguration.HIProdRegs.Left.ProgramUnits.Single(p => p.ProgramId == ProgramId.P1).ProgramUnits
+            .Single(u => u.Name == "Gain").MatrixDouble.Single(m => m.Name == "Map").Value;
 }

@@ -75,7 +75,7 @@ namespace Galmeria.Phoenix.GenieViews.ReprescribeSettings
 
     public override void Initialize(object state)
     {
-      DefaultReprescriptionHelper = this.represcriptionHelperFactory();
+      DefaultReprescriptionHelper = this.represcriptionHelperFactory(null);
 
       config = (ReprescribeConfirmationConfig)state;
 
@@ -167,13 +167,13 @@ namespace Galmeria.Phoenix.GenieViews.ReprescribeSettings
         // does not bind it again.
         if (actionsMapping.TryGetValue("BeforeReprescribe", out var beforeReprescribe))
         {
-          yesCommand.RegisterAction(beforeReprescribe, executionOrder: ExecutionOrder.First);
+          yesCommand.RegisterAction(beforeReprescribe, order: ExecutionOrder.First);
           actionsMapping.Remove("BeforeReprescribe");
         }
 
         if (actionsMapping.TryGetValue("BeforeKeepSettings", out var beforeKeepSettings))
         {
-          noCommand.RegisterAction(beforeKeepSettings, executionOrder: ExecutionOrder.First);
+          noCommand.RegisterAction(beforeKeepSettings, order: ExecutionOrder.First);
           actionsMapping.Remove("BeforeKeepSettings");
         }
 
@@ -194,8 +194,8 @@ namespace Galmeria.Phoenix.GenieViews.ReprescribeSettings
       }
 
       base.MapCommandsWithUserDefinedActionsInternal(actionsMapping,
-        represcribe: false,
-        useCompleteActions: true,
+        closeDialogOnEachCommand: false,
+        createCommandsIfDoNotExist: true,
         primaryCommandId: primaryCommandId);
     }
 
@@ -388,7 +388,7 @@ namespace Galmeria.Phoenix.GenieViews.ReprescribeSettings
 
     private void ExecuteReprescribeSettings()
     {
-      userSelectedOption = ReprescribeSettingsSelectedOption.ReprescribeSettings;
+      userSelectedOption = ReprescribeSettingsSelectedOption.Represcribe;
 
       // With AutoFit, both Yes and No only remove the correction here. Completion is then expected
       // through OnReprescriptionSuggested.
@@ -443,7 +443,7 @@ namespace Galmeria.Phoenix.GenieViews.ReprescribeSettings
 
       // Keeping settings still applies the mandatory tinnitus adjustment when tinnitus is on.
       // Recalculating leaves tinnitus to the option chosen in the sub-commands.
-      if (userSelectedOption == ReprescribeSettingsSelectedOption.ReprescribeSettings)
+      if (userSelectedOption == ReprescribeSettingsSelectedOption.Represcribe)
       {
         ReprescribeSettings();
       }
@@ -487,7 +487,7 @@ namespace Galmeria.Phoenix.GenieViews.ReprescribeSettings
       if (options.IncludeBC)
       {
         usageLogger.Value.BcInclusionChanged(
-          include: true, BcInclusionSource.Represcribe);
+          bcInclusionValue: true, BcInclusionSource.ReprescriptionDialog);
       }
     }
 
