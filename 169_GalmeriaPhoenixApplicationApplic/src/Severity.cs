@@ -45,5 +45,9 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         // h12ah: 179 InstrumentSelectionViewModel's upload confirmation before a disconnect and its notice that a smart speaker module
         // will be disconnected on a fitting level change (own value)
         Confirmation = 11,
+        // h12ak: own values: 179 EvtenoInfoViewModel's shutdown dialog (High), 179 HattoriIntegration's firmware-upgrade hosts' close
+        // confirmation without a severity (None)
+        High = 12,
+        None = 13,
     }
 }

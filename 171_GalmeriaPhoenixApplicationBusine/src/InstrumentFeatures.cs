@@ -43,7 +43,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         /// <summary>
         /// A null instrument, a null id or a missing device type gives false.
         /// </summary>
-        public static bool IsBoneConducted(InstrumentKey instrument)
+        public static bool IsBoneConducted(this InstrumentKey instrument) // h12am: 179 UserInstructionReportViewModel calls it as an extension
         {
             return instrument?.InstrumentId?.HearingDeviceType() == "HIPC.HearingDeviceType.BAHS";
         }
@@ -106,7 +106,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         /// Null or empty names throw rather than return false. Any other name outside the listed
         /// dome earpieces gives false.
         /// </summary>
-        public static bool IsDome(string earpieceName)
+        public static bool IsDome(this string earpieceName)
         {
             if (string.IsNullOrEmpty(earpieceName))
             {
@@ -159,7 +159,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         /// <summary>
         /// Matches by prefix and ignores case. For example, MicroMouldVent3mmLong also matches.
         /// </summary>
-        public static bool IsMicroMouldVent(string ventName)
+        public static bool IsMicroMouldVent(this string ventName)
         {
             if (string.IsNullOrEmpty(ventName))
             {
@@ -172,7 +172,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         /// <summary>
         /// Matches by prefix and ignores case. Null or empty names throw.
         /// </summary>
-        public static bool IsMicroShellVent(string ventName)
+        public static bool IsMicroShellVent(this string ventName)
         {
             if (string.IsNullOrEmpty(ventName))
             {
@@ -369,7 +369,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         public static string BatterySize675Name => BatterySize675;
         public static string BatterySize675PName => BatterySize675P;
 
-        public static bool HasRemovableSpeaker(InstrumentKey instrument)
+        public static bool HasRemovableSpeaker(this InstrumentKey instrument)
         {
             return instrument?.InstrumentId?.RemovableSpeaker() == RemovableSpeakerCapability;
         }

@@ -54,6 +54,13 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         SetUnlocked = Unlock,
         // h12ah: 179's InstrumentSelectionViewModel locks the office while instruments are selected and unlocks it after
         Locked = Lock,
-        UnLocked = Unlock
+        UnLocked = Unlock,
+        // h12al: 174's AcousticsViewModel locks the observers for the whole apply "so that intermediate session states are not propagated"
+        LockObservers = Lock,
+        UnlockObservers = Unlock,
+        // h12al: 179's SaveSettingsViewModel blocks the office's Quit/Open/Create events (its EventFilter) until saved and unblocks them
+        // on a failed disconnect: the locker's Lock/Unlock with a filter
+        Block = Lock,
+        Unblock = Unlock
     }
 }

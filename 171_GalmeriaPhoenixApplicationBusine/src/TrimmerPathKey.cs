@@ -81,6 +81,21 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         TrimmerNameSpace = Unit,
         XmlParamPart = ProgramSlot,
         TrimmerSectionName = Unit,
-        TrimmerParameterName = Name
+        TrimmerParameterName = Name,
+        // h12am: 179 ReportViewModelBase reads the frequency-lowering trimmer names ("Configuration", "Weight", "RetainSource") by it
+        // (179 ClientReportProgramData reads the same names by TrimmerName)
+        GenericPartName = Name,
+        // h12am: 179 AudioClipReportViewModel builds the ringtone label key from the beep trimmer's name (AudioClipLandlineBeepOnOff, ...) by it
+        Source = Name,
+        // h12al: 179 SaveSettingsModule reads the noise-suppression transition trimmer's name ("BeamFormerAndNoiseReductionTransition",
+        // the name part of its path filter) and its program slot (compared with ToProgramSlot(i)) by these
+        ModelName = Name,
+        FirstProgramSlot = ProgramSlot,
+        // h12am: 179 FastDataViewReportViewModel reads the trimmer name ("BinauralBroadbandOnOff", "TransientNoiseReductionBinaural", ...) and its
+        // unit ("NoiseReduction", "BinauralProcessing": 179 ClientReportProgramData reads the same pairs by TrimmerName / ParameterGroup) by these
+        Function = Name,
+        FunctionGroup = Unit,
+        // h12am: 179 TinnitusGuideReportViewModel compares it with side.ToString() (the side part)
+        TrimmerIndex = Side
     }
 }

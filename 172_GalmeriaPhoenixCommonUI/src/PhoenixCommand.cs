@@ -6,9 +6,9 @@ using Galmeria.Phoenix.ApplicationService.LoggingService;
 namespace Galmeria.Phoenix.CommonUI
 {
     /// <summary>
-    /// An implementation of <see cref="IPhoenixCommand"/> and <see cref="ICommand"/>.
+    /// An implementation of <see cref="IPhoenixCommand"/> (over an object parameter: <see cref="IPhoenixCommand{T}"/> of object) and <see cref="ICommand"/>.
     /// </summary>
-    public class PhoenixCommand : IPhoenixCommand
+    public class PhoenixCommand : IPhoenixCommand, IPhoenixCommand<object>
     {
         /// <summary>
         /// Name under which each Execute call is measured, tagged with Id; Id is null if it was

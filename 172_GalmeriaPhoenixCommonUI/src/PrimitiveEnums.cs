@@ -9,7 +9,8 @@ namespace Galmeria.Phoenix.CommonUI
         NotStarted,
         InProgress,
         Complete,
-        Failed
+        Failed,
+        Completed = Complete // h12al: 179 SaveSettingsModule marks the save done
     }
 
     /// <summary>
@@ -148,7 +149,13 @@ namespace Galmeria.Phoenix.CommonUI
         /// The Override aspect ratio.
         /// This is returned by the default aspect ratio provider on non-customized systems.
         /// </summary>
-        IO
+        IO,
+
+        // h12an: the ratios 179's floating fitting graph and fitting-ranges graph name (own values; the enum is neither iterated
+        // nor parsed by number): no fixed ratio, square (input/output graphs), wide
+        Freestanding = 5,
+        Square = 6,
+        Wide = 7
     }
 
     /// <summary>

@@ -38,6 +38,7 @@ namespace Galmeria.Phoenix.CommonUI
 
             var view = viewFactoryCatalog.Value[viewName].Constructor(viewName, null, locale);
             view.ViewModel?.Initialize(null, locale);
+            (view as PhoenixViewBase)?.Register(host);
             host.View = view;
         }
 

@@ -74,5 +74,13 @@ namespace Galmeria.Phoenix.CommonUI
             get => GetBackingValue<bool>();
             set => SetBackingValue(value);
         }
+
+        /// <summary>
+        /// h12ak: the timers the notification center runs for this notification (174's NotificationCenterCommandsBase): the delay
+        /// before it is shown, and how long it stays shown; null when none runs.
+        /// </summary>
+        public Support.ITimer OpeningTimer { get; set; }
+
+        public Support.ITimer ClosingTimer { get; set; }
     }
 }

@@ -12,5 +12,9 @@ public enum UndoRedoResetHistory
     /// <summary>
     /// History persists across tool changes and is cleared only on close.
     /// </summary>
-    OnClose
+    OnClose,
+    /// <summary>
+    /// h12ak: the name 179's UndoRedoCommands reads: it clears the history when a new view becomes active in the main region.
+    /// </summary>
+    Disabled = OnToolChange
 }

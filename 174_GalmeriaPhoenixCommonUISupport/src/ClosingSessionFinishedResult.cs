@@ -9,6 +9,9 @@ namespace Galmeria.Phoenix.CommonUI.Support
         PostponeClosingSession = Canceled,
         Aborted = Canceled, // h12ae: RemSettingsViewModelOld ("we did not exit REM")
         // h12ad: 179 DisconnectGuard's GuardUtils.CancelDisconnect (the save dialog cancelled or the connection lost before the disconnect)
-        Disconnected = Canceled
+        Disconnected = Canceled,
+        // h12al: 179's SaveSettingsViewModel: the session saved, or not (cancelled or failed)
+        Success = Saved,
+        CancelledOrFailure = Canceled
     }
 }

@@ -12,6 +12,7 @@ using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 
 namespace Galmeria.Phoenix.CommonUI.Support
 {
+    using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions; // h12al: 202's HipcConfiguration extensions (171 repeats Style/FittingLevel/BatterySize with the same signatures; this inner import is found first)
     /// <summary>
     /// Resolves instrument pictures and hotspot maps from application resources by building lookup
     /// keys, most specific first, and caching the result per instrument, side and acoustics for the
@@ -309,7 +310,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
             lookupKeys.Add(currentKey);
 
             // Custom instruments have a different lookup key "Custom_DF1_L_MontmarteMini_R.png"
-            if (instrument.IsCustom())
+            if (InstrumentFeatures.IsCustom(instrument))
             {
                 // Custom instruments add the battery size and custom feature combinations instead
                 // of fitting level and acoustics.
@@ -417,7 +418,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         {
             var featurePrefixesOrdered = new List<string>();
 
-            if (instrument.HasTelecoil())
+            if (InstrumentFeatures.HasTelecoil(instrument))
             {
                 featurePrefixesOrdered.Add(Telecoil);
             }

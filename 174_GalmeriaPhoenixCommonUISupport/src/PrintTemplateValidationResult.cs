@@ -9,5 +9,8 @@ public enum PrintTemplateValidationResult
 
     TemplateNameNotFilled,
 
-    TemplateNameAlreadyExists
+    TemplateNameAlreadyExists,
+
+    // h12am: 179 PrintTemplateEditorViewModel saves and closes on it (the passed validation)
+    Ok = Correct
 }

@@ -21,9 +21,8 @@ namespace Galmeria.Phoenix.CommonUI.Support
         /// <returns>The enumerable of <see cref="AcousticOption"/></returns>
         public static IEnumerable<AcousticOption> GetPrintableAcousticOptions(IEnumerable<AcousticOption> options, bool isCustom)
         {
-            // Only Setting options pass, so at most one option comes out: the first in input
-            // order.
-            var filteredOptions = options.Where(o => o.AcousticType == AcousticType.Setting);
+            // Setting options are not printed; of the others the first option of each type comes out, in input order.
+            var filteredOptions = options.Where(o => o.AcousticType != AcousticType.Setting);
             var types = new List<AcousticType>();
 
             foreach (var option in filteredOptions)

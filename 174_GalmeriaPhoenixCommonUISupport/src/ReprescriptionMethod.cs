@@ -25,4 +25,7 @@ public enum ReprescriptionMethod
 
     /// <summary>Subscriber represcribes when closing</summary>
     SubscriberReprescribesWhenClosing,
+
+    // h12al: 179's AcousticsViewModel: the user is queried on a suggestion its handler does not claim (as AskUserImmediately)
+    UserQuery = AskUserImmediately,
 }

@@ -13,4 +13,6 @@ public enum Subscriber
     // StateMachine and ViewModel and throws on any other)
     ProgramManagerViewModel = ViewModel,
     ProgramManagerOld = ViewModel,
+    // h12al: 179's AcousticsViewModel subscribes its own handler as a view model
+    AcousticsTool = ViewModel,
 }

@@ -53,5 +53,53 @@ namespace Galmeria.Phoenix.CommonUI.Support
         {
             return actionName + PartSeparator + "Programs=" + programManager.GetActiveProgram(sessionId) + ValueSeparator + "*";
         }
+
+        /// <summary>
+        /// h12ak: the sides part of a stored name as a side's name (179's UndoRedoCommands parses it into CommandSide): the one side
+        /// named, "Both" for both; empty when the name holds no sides.
+        /// </summary>
+        public static string GetUndoRedoSidesString(string undoRedoActionName)
+        {
+            var sides = GetPart(undoRedoActionName, "Sides");
+            if (string.IsNullOrEmpty(sides))
+            {
+                return string.Empty;
+            }
+
+            var names = sides.Split(ValueSeparator);
+            return names.Length > 1 ? "Both" : names[0];
+        }
+
+        /// <summary>
+        /// h12ak: the label of a stored name in the current language (179's UndoRedoCommands' undo/redo entries): the label key's
+        /// string, or the format key's string filled with the parameters' strings; a name without parts is itself the key. Unless
+        /// <paramref name="removeActionNumber"/>, the program the action changed (its number, as stored) follows in brackets.
+        /// </summary>
+        public static string GetLocalizedUndoRedoString(string undoRedoActionName, bool removeActionNumber)
+        {
+            if (string.IsNullOrEmpty(undoRedoActionName) || !undoRedoActionName.Contains('='))
+            {
+                return undoRedoActionName?.GetString();
+            }
+
+            string label = GetPart(undoRedoActionName, "Label")?.GetString();
+            string format = GetPart(undoRedoActionName, "Format");
+            if (label == null && format != null)
+            {
+                var parameters = GetPart(undoRedoActionName, "Parameters")?.Split(ValueSeparator).Select(key => (object)key.GetString()).ToArray() ?? new object[0];
+                label = string.Format(System.Globalization.CultureInfo.CurrentCulture, format.GetString(), parameters);
+            }
+
+            string program = GetPart(undoRedoActionName, "Program") ?? GetPart(undoRedoActionName, "Programs")?.Split(ValueSeparator)[0];
+            return removeActionNumber || string.IsNullOrEmpty(program) ? label : label + " (" + program + ")";
+        }
+
+        private static string GetPart(string undoRedoActionName, string partName)
+        {
+            return undoRedoActionName?.Split(PartSeparator)
+                .Where(part => part.StartsWith(partName + "=", System.StringComparison.Ordinal))
+                .Select(part => part.Substring(partName.Length + 1))
+                .FirstOrDefault();
+        }
     }
 }

@@ -62,7 +62,7 @@ namespace Galmeria.Phoenix.GenieViews {
 
 		public void SetGraphType(string configurationId, string groupId, string persistenceId, GraphType value) {
 			// Reading before writing avoids a SetPreference call when the value is unchanged.
-			if (!System.Equals(GetGraphType(configurationId, groupId, persistenceId), value)) {
+			if (!object.Equals(GetGraphType(configurationId, groupId, persistenceId), value)) {
 				// The write path uses a null instance while the read in GetGraphType uses
 				// configurationId. Read and write therefore address the same preference only when
 				// configurationId is null.
@@ -108,9 +108,9 @@ namespace Galmeria.Phoenix.GenieViews {
 		}
 
 		public void SetSpeechmappingAvailableCurves(string groupId, string persistenceId, SpeechmappingCurveTypeId[] availableCurves) {
-			// System.Equals on arrays compares references. A new array with the same curves as the
+			// object.Equals on arrays compares references. A new array with the same curves as the
 			// stored one still counts as different and is written.
-			if (!System.Equals(GetSpeechmappingAvailableCurves(groupId, persistenceId), availableCurves)) {
+			if (!object.Equals(GetSpeechmappingAvailableCurves(groupId, persistenceId), availableCurves)) {
 				var preferencePath = GetPreferencePath(SpeechmappingAvailableCurvesKey, context: persistenceId);
 				preferenceManager.Value.SetPreference(preferencePath, availableCurves);
 			}
@@ -128,9 +128,9 @@ namespace Galmeria.Phoenix.GenieViews {
 		}
 
 		public void SetInputLevels(string groupId, string persistenceId, double[] value) {
-			// System.Equals compares array references, not contents. Passing a freshly built array
+			// object.Equals compares array references, not contents. Passing a freshly built array
 			// with identical levels still triggers a write.
-			if (!System.Equals(GetInputLevels(groupId, persistenceId), value)) {
+			if (!object.Equals(GetInputLevels(groupId, persistenceId), value)) {
 				var preferencePath = GetPreferencePath(InputLevelsKey, groupId, persistenceId);
 				preferenceManager.Value.SetPreference(preferencePath, value);
 			}
@@ -230,9 +230,9 @@ namespace Galmeria.Phoenix.GenieViews {
 		}
 
 		public void SetAudiologicalCurves(string groupId, string persistenceId, AudiologicalCurve[] value) {
-			// System.Equals compares the array references, so equal content held in a different
+			// object.Equals compares the array references, so equal content held in a different
 			// array instance is written again.
-			if (!System.Equals(GetAudiologicalCurves(groupId, persistenceId), value)) {
+			if (!object.Equals(GetAudiologicalCurves(groupId, persistenceId), value)) {
 				var preferencePath = GetPreferencePath(AudiologicalCurvesKey, groupId, persistenceId);
 				preferenceManager.Value.SetPreference(preferencePath, value);
 			}

@@ -12,6 +12,7 @@ namespace Galmeria.Phoenix.ApplicationService.LoggingService
 		Error,
 		Fatal,
 		Verbose = Trace,
-		Warning = Warn
+		Warning = Warn,
+		Information = Info // h12al: 179 SaveSettingsViewModel's log level
 	}
 }

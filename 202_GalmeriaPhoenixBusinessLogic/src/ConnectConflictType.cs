@@ -197,6 +197,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         PartialHi3InstrumentWithSameSerialNumber = 74,
         MultiConnectionMeasureNotAllowed = 75,
         InvalidSettingsVersion = 76,
-        SmartSpeakerModuleExchange = 77
+        SmartSpeakerModuleExchange = 77,
+        // h12al: 179's TransferSettingsStep2ViewModel: the instruments changed while disconnected (a conflict of its own)
+        InstrumentsChangedWhileDisconnected = 78
     }
 }

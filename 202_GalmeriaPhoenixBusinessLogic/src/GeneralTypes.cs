@@ -97,7 +97,19 @@ namespace Galmeria.Phoenix.BusinessLogic
         // h12ah: 179's InstrumentSelectionViewModel: a side connected normally (as Connected), and a connected side that asks for
         // retraining (the selection re-reads its connected sides on it; a state of its own)
         Normal = Connected,
-        NormalRetrainingRequired = 25
+        NormalRetrainingRequired = 25,
+        // h12al: 174's AcousticsViewModel: no instrument connected when every side is Closed (as Disconnected); a side connected in
+        // online piloting and a side opened with a fit (states of their own). 174's AcousticsFunctionsSideData: a side whose connection
+        // is missing (as Disconnected) and a side whose device is not powered (a state of its own)
+        Closed = Disconnected,
+        ConnectionMissing = Disconnected,
+        OpenedInOnlinePiloting = 26,
+        OpenedWithFit = 27,
+        DeviceNotPowered = 28,
+        // h12al: 179's TransferSettingsWizardViewModel warns on a decapitated side (a state of its own); 179's VerifyAcousticsViewModel
+        // re-reads the acoustics when a side is Used (a state of its own)
+        Decapitated = 29,
+        Used = 30
     }
 
     /// <summary>

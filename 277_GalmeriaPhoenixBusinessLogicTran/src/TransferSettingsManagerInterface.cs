@@ -133,4 +133,11 @@ public enum TransferSettingsValidationStatus
     Valid = IsValid,
     RationaleMissing = RationaleNotAvailable,
     InvalidTransferSides = TransferSidesIncompatibility,
+    // h12ak: the names 179's SimpleMenuAndToolBarCommands reads (its messages: sides mismatch, no target instruments, incompatible
+    // platform target, the source's rationale missing for the target); IgnoredTarget is its own value (it shares the no-target message)
+    SidesMismatch = TransferSidesIncompatibility,
+    NoTargetInstruments = NoTargetSession,
+    IncompatibleInstruments = IncompatiblePlatformTarget,
+    RationaleMismatch = RationaleNotAvailable,
+    IgnoredTarget = 8,
 }

@@ -22,4 +22,8 @@ public enum SessionSavingRequestTargets
     /// HI.
     /// </summary>
     HI = 2,
+
+    // h12al: 179's SaveSettingsViewModel: save to the database and to the instruments
+    Database = DataBase,
+    Instrument = HI,
 }

@@ -47,5 +47,8 @@ public enum LedLightType
     /// </summary>
     Unknown,
     // h12x: the warning light 174's LedLightSupport gives per family and blink length (own values)
-    None, RedBlinking, RedLeftPressed, GreenBlinking, GreenSolid
+    None, RedBlinking, RedLeftPressed, GreenBlinking, GreenSolid,
+    // h12am: the lights 179 UserInstructionReportViewModel shows (program warning lights and the energy-saving light that ends them,
+    // the start-up light); the names are the graphic keys of the report's LED rows (own values)
+    Warning, EnergySaving, Startup
 }

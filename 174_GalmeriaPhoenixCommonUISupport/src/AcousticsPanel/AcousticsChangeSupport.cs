@@ -74,16 +74,16 @@ namespace Galmeria.Phoenix.CommonUI.Support.AcousticsPanel
                 if (AreOptionsDifferent(initialHook, hook) && initialHook != null && hook != null) // AreOptionsDifferent returns false when both options are null
                 {
                     // hook changed ... see if changed from HOOK to CORDA
-                    if (!InstrumentFeatures.IsCordaHook((InstrumentFeatures.Hookswitch)initialHook.Value) && // original value was not corda 
-                        InstrumentFeatures.IsCordaHook((InstrumentFeatures.Hookswitch)hook.Value)) // and new value = corda
+                    if (!InstrumentFeatures.IsCordaHook(initialHook.Value) && // original value was not corda 
+                        InstrumentFeatures.IsCordaHook(hook.Value)) // and new value = corda
                     {
                         // The flags are OR-ed onto AcousticsChanged, so the result can carry a
                         // hook flag and earpiece flags together.
                         changeType |= AcousticChangeTypes.HookSwitchedToCorda; 
                     }
                     else // otherwise, see if corda is swapped for a hook:
-                        if (InstrumentFeatures.IsCordaHook((InstrumentFeatures.Hookswitch)initialHook.Value) && // original value was corda 
-                        !InstrumentFeatures.IsCordaHook((InstrumentFeatures.Hookswitch)hook.Value)) // and new value is not
+                        if (InstrumentFeatures.IsCordaHook(initialHook.Value) && // original value was corda 
+                        !InstrumentFeatures.IsCordaHook(hook.Value)) // and new value is not
                     {
                         changeType |= AcousticChangeTypes.CordaSwitchedToHook;
                     }
@@ -99,13 +99,13 @@ namespace Galmeria.Phoenix.CommonUI.Support.AcousticsPanel
                     {
                         // Only a move across the dome boundary adds a flag. Dome to another dome,
                         // or non-dome to non-dome, leaves just EarpieceChanged.
-                        if (!InstrumentFeatures.IsDome((InstrumentFeatures.Earpiece)initialEarPiece.Value)  // original value was not dome
-                            && InstrumentFeatures.IsDome((InstrumentFeatures.Earpiece)earPiece.Value)) // but new option is: now its dome
+                        if (!InstrumentFeatures.IsDome(initialEarPiece.Value)  // original value was not dome
+                            && InstrumentFeatures.IsDome(earPiece.Value)) // but new option is: now its dome
                         {
                             changeType |= AcousticChangeTypes.MouldSwitchedToDome;
                         }
-                        else if (InstrumentFeatures.IsDome((InstrumentFeatures.Earpiece)initialEarPiece.Value)
-                            && !InstrumentFeatures.IsDome((InstrumentFeatures.Earpiece)earPiece.Value))
+                        else if (InstrumentFeatures.IsDome(initialEarPiece.Value)
+                            && !InstrumentFeatures.IsDome(earPiece.Value))
                         {
                             changeType |= AcousticChangeTypes.DomeSwitchedToMould;
                         }

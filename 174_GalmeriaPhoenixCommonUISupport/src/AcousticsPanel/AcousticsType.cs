@@ -6,6 +6,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.AcousticsPanel
     public enum AcousticsType
     {
         Editable,
-        Fixed
+        Fixed,
+        // h12al: 179's HIInfoModule configures its panel for direct volume control (a type of its own)
+        DirectVolumeControl
     }
 }

@@ -9,6 +9,7 @@ using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.AcousticsManager;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsManager;
 using Galmeria.Phoenix.CommonUI;
+using Galmeria.Phoenix.CommonUI.Preferences; // h12al: PreferenceChangedEvent (Path) is 172's
 using Galmeria.Phoenix.CommonUI.Support.TransferSettings;
 
 namespace Galmeria.Phoenix.CommonUI.Support.AcousticsPanel
@@ -145,7 +146,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AcousticsPanel
             };
 
             Reinitialize(StrictSides.Both);
-            IsEnabled = !navigationManager.Value.IsElementBlocked(nameof(AcousticsView));
+            IsEnabled = !navigationManager.Value.IsElementBlocked("AcousticsView");
 
             // The target control works on the transfer session, which needs no instrument session.
             // Its status is synced to the current transfer state at start.
@@ -155,7 +156,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AcousticsPanel
                 temporarySession = new TemporarySessionId(
                     TemporarySessionOwner.CommonOwners.TransferSettingsTargetControl,
                     sessionId,
-                    isInstrumentSessionRequired: false);
+                    hasMediumConnection: false); // h12al: the constructor's flag; the transfer session needs no instrument (medium) connection
                 TransferSettingsStatusUpdate(TransferSettingsTargetSessionManager.Value.TransferState);
             }
         }
@@ -318,7 +319,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AcousticsPanel
 
         private void OnNavigationManagerStateChanged(NavigationManagerStateChangedEvent e)
         {
-            if (e.ElementNames.Contains(nameof(AcousticsView)))
+            if (e.ElementNames.Contains("AcousticsView"))
             {
                 IsEnabled = !e.IsBlocked;
             }
@@ -718,11 +719,11 @@ namespace Galmeria.Phoenix.CommonUI.Support.AcousticsPanel
             {
                 // Block and release use one fixed context, so releasing undoes exactly this
                 // panel's block.
-                navigationManager.Value.BlockElements(new[] { nameof(AcousticsView) }, navigationManagerContext);
+                navigationManager.Value.BlockElements(new[] { "AcousticsView" }, navigationManagerContext);
             }
             else
             {
-                navigationManager.Value.ReleaseElements(new[] { nameof(AcousticsView) }, navigationManagerContext);
+                navigationManager.Value.ReleaseElements(new[] { "AcousticsView" }, navigationManagerContext);
             }
         }
 

@@ -307,12 +307,12 @@ namespace Galmeria.Phoenix.CommonUI.Support.AudiogramSelector
                 return null;
             }
 
-            var points = new List<Point>();
+            var points = new List<System.Windows.Point>();
             for (int i = 0; i < audiogram.Frequencies.Length; i++)
             {
                 if (AudiologicalConstants.Frequencies.Contains(audiogram.Frequencies[i]))
                 {
-                    points.Add(new Point { X = audiogram.Frequencies[i], Y = audiogram.Values[i] });
+                    points.Add(new System.Windows.Point { X = audiogram.Frequencies[i], Y = audiogram.Values[i] });
                 }
             }
 
@@ -321,8 +321,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.AudiogramSelector
 
         private string CreateAudiogramModificationDate(DateTime dateTime)
         {
-            // Local time is used because isUtc is false.
-            return _displayDateTimeProvider.Value.ToShortDateString(dateTime, isUtc: false); // returns localized modification date
+            // Date only (includeTime false), formatted as given.
+            return _displayDateTimeProvider.Value.ToShortDateString(dateTime, false); // returns localized modification date
         }
 
         private void SetAudiogramFormat(string audiogramFormat)
@@ -348,7 +348,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AudiogramSelector
         /// </summary>
         private void RaiseReprescriptionSuggested(string clientId)
         {
-            StrictSide[] sidesToReprescribe = _businessLogicOrchestrator.Value.GetSidesToReprescribeDueToAudiogramChange(ActiveFittingSessionId, clientId);
+            StrictSide[] sidesToReprescribe = _businessLogicOrchestrator.Value.GetSidesToReprescribeDueToAudiogramChange(ActiveFittingSessionId, clientId, loadLatestAudiogram: false); // h12ao: the selected audiogram was just loaded
 
             if (!sidesToReprescribe.Any())
             {
@@ -387,7 +387,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AudiogramSelector
             var sidesSelectedForFT = _instrumentSelectionManager.Value.GetInstrumentSelectionSnapshot(ActiveFittingSessionId).StrictSides();
             if (sidesSelectedForFT.All(side => _clinicalDataManager.Value.GetUseInSituAudiogramSetting(ActiveFittingSessionId, side)))
             {
-                _insituConfirmationService.Value.RequestConfirmation(isApplyingAudiogram: true);
+                _insituConfirmationService.Value.RequestConfirmation(true);
             }
         }
 

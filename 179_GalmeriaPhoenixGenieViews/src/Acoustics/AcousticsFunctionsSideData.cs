@@ -35,6 +35,14 @@ namespace Galmeria.Phoenix.GenieViews.Acoustics
 																		AcousticType.CollectionVentCustomStyle
 																	};
 
+		// h12al: the constructor AcousticsSideData (base call) and SelectableAcousticsData call; no file held it
+		public AcousticsFunctionsSideData(Lazy<ISortingService> sortingService, Lazy<ISelectionSupport> selectionSupport)
+		{
+			this.sortingService = sortingService;
+			this.selectionSupport = selectionSupport;
+			AcousticsFunctions = new UICollection<AcousticsFunctionData>();
+		}
+
 		public InstrumentType AvailableInstrument
 		{
 			get

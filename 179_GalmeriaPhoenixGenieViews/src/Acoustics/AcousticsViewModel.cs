@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using Galmeria.Phoenix.Application.ApplicationCore;
-using Galmeria.Phoenix.Application.ApplicationCore.Extensions;
+// using Galmeria.Phoenix.Application.ApplicationCore.Extensions; // h12al: no part holds it
+using Galmeria.Phoenix.CommonUI.Preferences; // h12al: PreferenceChangedEvent (Path) is 172's
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.AcousticsManager;
@@ -671,7 +672,7 @@ namespace Galmeria.Phoenix.GenieViews.Acoustics
 
             // Tinnitus is represcribed for a BTE hook/corda switch, or for a RITE dome/mould
             // switch when the instrument has a power fitting level.
-            if (selectedInstrument.Value(side).IsBTE())
+            if (InstrumentFeatures.IsBTE(selectedInstrument.Value(side)))
             {
                 if (changeType.HasFlag(AcousticChangeTypes.HookSwitchedToCorda) ||
                     changeType.HasFlag(AcousticChangeTypes.CordaSwitchedToHook))
@@ -680,7 +681,7 @@ namespace Galmeria.Phoenix.GenieViews.Acoustics
                 }
             }
 
-            if (selectedInstrument.Value(side)?.InstrumentId.StyleCategory() == HIPCStyleCategory.Rite)
+            if (selectedInstrument.Value(side)?.InstrumentId.IsRite() == true) // h12al: 202's IsRite (style category RITE); no part holds HIPCStyleCategory
             {
                 if (changeType.HasFlag(AcousticChangeTypes.MouldSwitchedToDome) ||
                     changeType.HasFlag(AcousticChangeTypes.DomeSwitchedToMould))

@@ -31,20 +31,23 @@ namespace Galmeria.Phoenix.GenieViews.AudiogramGraph {
         }
 
         public override void Initialize() {
-            RegisterAudiometricAudiogramGraph(StrictSide.LEFT);
-            RegisterAudiometricAudiogramGraph(StrictSide.RIGHT);
-            RegisterInSituAudiogramGraph(StrictSide.LEFT);
-            RegisterInSituAudiogramGraph(StrictSide.RIGHT);
+            // h12ao: the curve and side names are written as 174's AudiogramType/CorrectedAudiogramType and 289's StrictSide hold them
+            // (were FIRST/SECOND/SUMMATED/INSITU, LEFT/RIGHT: Ac/Bc/Ucl are the session and corrected audiograms the graph's data provider
+            // gives, InSitu the in-situ one; 174's in-situ graph shows Ac, Bc, InSitu); the fixed square ratio is GraphAspectRatio.Square (was QUADRATIC).
+            RegisterAudiometricAudiogramGraph(StrictSide.Left);
+            RegisterAudiometricAudiogramGraph(StrictSide.Right);
+            RegisterInSituAudiogramGraph(StrictSide.Left);
+            RegisterInSituAudiogramGraph(StrictSide.Right);
 
             // The toggle picks exactly one of two graph families per ear. Both register under the
             // same region and both register an enlarged view, so any code looking up a graph name
             // must use the family that matches the toggle.
             if (IsFeatureEnabled(FeatureName.ACOUSTIC_PANEL)) {
-                RegisterAcousticPanelAudiogramGraph(StrictSide.RIGHT);
-                RegisterAcousticPanelAudiogramGraph(StrictSide.LEFT);
+                RegisterAcousticPanelAudiogramGraph(StrictSide.Right);
+                RegisterAcousticPanelAudiogramGraph(StrictSide.Left);
             } else {
-                RegisterPersonalProfileAudiogramGraph(StrictSide.LEFT);
-                RegisterPersonalProfileAudiogramGraph(StrictSide.RIGHT);
+                RegisterPersonalProfileAudiogramGraph(StrictSide.Left);
+                RegisterPersonalProfileAudiogramGraph(StrictSide.Right);
             }
         }
 
@@ -60,11 +63,11 @@ namespace Galmeria.Phoenix.GenieViews.AudiogramGraph {
                         viewModel.GraphName = graphName;
                         // The mini view shows only the first curve. The floating view below adds
                         // the second and summated curves.
-                        viewModel.SupportedAudiogramCurves = new AudiogramType[] { AudiogramType.FIRST };
+                        viewModel.SupportedAudiogramCurves = new AudiogramType[] { AudiogramType.Ac };
                         // The mini view keeps a fixed square ratio, while the floating view reads
                         // its ratio through the preference manager. So the small tile does not
                         // change shape with user preferences.
-                        viewModel.AspectRatioProvider = new FixedAspectRatioProvider(GraphAspectRatio.QUADRATIC);
+                        viewModel.AspectRatioProvider = new FixedAspectRatioProvider(GraphAspectRatio.Square);
                         viewModel.CanMagnify = true;
                         viewModel.ShowAxes = false;
                         viewModel.ReduceAxisRanges = true;
@@ -81,7 +84,7 @@ namespace Galmeria.Phoenix.GenieViews.AudiogramGraph {
                     viewModel.GraphName = graphName;
                     viewModel.AspectRatioProvider = CreateAudiogramAspectRatioProvider();
                     viewModel.SupportedAudiogramCurves = new AudiogramType[] {
-                        AudiogramType.FIRST, AudiogramType.SECOND, AudiogramType.SUMMATED
+                        AudiogramType.Ac, AudiogramType.Bc, AudiogramType.Ucl
                     };
                     viewModel.ShowAxes = true;
                     // Only the preview floating view sets this. The personal-profile floating view
@@ -106,7 +109,7 @@ namespace Galmeria.Phoenix.GenieViews.AudiogramGraph {
                     viewModel => {
                         viewModel.Side = side;
                         viewModel.GraphName = graphName;
-                        viewModel.SupportedAudiogramCurves = new AudiogramType[] { AudiogramType.FIRST };
+                        viewModel.SupportedAudiogramCurves = new AudiogramType[] { AudiogramType.Ac };
                         // Unlike the preview mini view, this ratio comes from preferences and not
                         // from a fixed square.
                         viewModel.AspectRatioProvider = CreateAudiogramAspectRatioProvider();
@@ -122,7 +125,7 @@ namespace Galmeria.Phoenix.GenieViews.AudiogramGraph {
                     viewModel.GraphName = graphName;
                     viewModel.AspectRatioProvider = CreateAudiogramAspectRatioProvider();
                     viewModel.SupportedAudiogramCurves = new AudiogramType[] {
-                        AudiogramType.FIRST, AudiogramType.SECOND, AudiogramType.SUMMATED
+                        AudiogramType.Ac, AudiogramType.Bc, AudiogramType.Ucl
                     };
                     viewModel.ShowAxes = true;
                 });
@@ -140,12 +143,12 @@ namespace Galmeria.Phoenix.GenieViews.AudiogramGraph {
                     viewModel.GraphName = graphName;
                     viewModel.AspectRatioProvider = CreateAudiogramAspectRatioProvider();
                     viewModel.SupportedAudiogramCurves = new AudiogramType[] {
-                        AudiogramType.FIRST, AudiogramType.SECOND, AudiogramType.SUMMATED
+                        AudiogramType.Ac, AudiogramType.Bc, AudiogramType.Ucl
                     };
                     // Corrected curves are listed in the same order as the uncorrected ones above.
                     // Keep the two lists aligned when adding a type.
                     viewModel.SupportedCorrectedAudiogramCurves = new CorrectedAudiogramType[] {
-                        CorrectedAudiogramType.FIRST, CorrectedAudiogramType.SECOND, CorrectedAudiogramType.SUMMATED
+                        CorrectedAudiogramType.AcCorrected, CorrectedAudiogramType.BcCorrected, CorrectedAudiogramType.UclCorrected
                     };
                     viewModel.ShowGraphLegend = true;
                     viewModel.ShowGraphTitle = true;
@@ -169,10 +172,10 @@ namespace Galmeria.Phoenix.GenieViews.AudiogramGraph {
                     viewModel.GraphName = graphName;
                     viewModel.AspectRatioProvider = CreateAudiogramAspectRatioProvider();
                     viewModel.SupportedAudiogramCurves = new AudiogramType[] {
-                        AudiogramType.FIRST, AudiogramType.SECOND, AudiogramType.INSITU
+                        AudiogramType.Ac, AudiogramType.Bc, AudiogramType.InSitu
                     };
                     viewModel.SupportedCorrectedAudiogramCurves = new CorrectedAudiogramType[] {
-                        CorrectedAudiogramType.FIRST, CorrectedAudiogramType.SECOND, CorrectedAudiogramType.INSITU
+                        CorrectedAudiogramType.AcCorrected, CorrectedAudiogramType.BcCorrected, CorrectedAudiogramType.InSituCorrected
                     };
                     viewModel.ShowGraphLegend = true;
                     viewModel.ShowGraphTitle = true;

@@ -10,8 +10,8 @@ using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AudiogramSupport;
-using Galmeria.Phoenix.CommonUI.Support.RepresciptionSupport;
-using Galmeria.Phoenix.CommonUI.WPFEssentials;
+// using Galmeria.Phoenix.CommonUI.Support.RepresciptionSupport; // h12ao: IReprescriptionModule stands in Galmeria.Phoenix.CommonUI.Support (174)
+// using Galmeria.Phoenix.CommonUI.WPFEssentials; // h12ao: no type of it is used
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
@@ -328,7 +328,7 @@ namespace Galmeria.Phoenix.GenieViews.AudiometricAudiogram
         }
         
 
-        private static bool AreEqual(Audiogram current, Audiogram other)
+        private static bool AreEqual(BusinessLogic.Audiogram current, BusinessLogic.Audiogram other)
         {
             if (current == null && other == null)
             {

@@ -14,7 +14,7 @@ using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AutoFit;
 using Galmeria.Phoenix.CommonUI.Support.FittingGraph;
 using Galmeria.Phoenix.CommonUI.Support.LocalControls;
-using Galmeria.Phoenix.CommonUI.Support.Reports;
+// using Galmeria.Phoenix.CommonUI.Support.Reports;
 using System;
 using Galmeria.Phoenix.Composition;
 

@@ -7,17 +7,19 @@ using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
-using Galmeria.Phoenix.Common.Notification;
+// using Galmeria.Phoenix.Common.Notification;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AutoFit;
 using Galmeria.Phoenix.CommonUI.Support.FittingGraph;
 using Galmeria.Phoenix.CommonUI.Support.LocalControls;
-using Galmeria.Phoenix.CommonUI.Support.Reports;
+// using Galmeria.Phoenix.CommonUI.Support.Reports;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.GenieViews.ClientProfileAgeGroup;
 using Galmeria.Phoenix.GenieViews.Preferences;
 using Galmeria.Phoenix.GenieViews.Reports;
+using AutoFitPrintData = Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFitPrintData; // h12am: the print data 215's IAutoFitManager hands out (202 holds an older one)
+using InstrumentPrintData = Galmeria.Phoenix.BusinessLogic.InstrumentPrintData; // h12am: 200's (its namespace is not imported here)
 
 namespace Galmeria.Phoenix.GenieViews.AutoFitReport;
 

@@ -14,7 +14,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitReport
 	using Galmeria.Phoenix.CommonUI.Support;
 	using Galmeria.Phoenix.CommonUI.Support.AutoFit;
 	using Galmeria.Phoenix.CommonUI.Support.FittingGraph;
-	using Galmeria.Phoenix.CommonUI.Support.Reports;
+	// using Galmeria.Phoenix.CommonUI.Support.Reports;
 	using Galmeria.Phoenix.Composition;
 	using Galmeria.Phoenix.GenieViews.Reports;
 

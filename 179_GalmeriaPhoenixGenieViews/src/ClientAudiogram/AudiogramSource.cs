@@ -4,7 +4,8 @@ using Galmeria.Phoenix.CommonUI.Support.AudiogramSupport;
 namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
 {
     /// <summary>
-    /// The audiogram types this screen offers are left, right and aided.
+    /// The audiogram types this screen offers: AC, BC and UCL, the curves its view model loads and saves (h12ao: the
+    /// names were L, R and Aided, which 174's AudiogramType does not hold; its readers read Ac, Bc and Ucl).
     /// </summary>
     public class AudiogramSource : AudiogramSourceBase
     {
@@ -12,9 +13,9 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
         {
             get
             {
-                yield return AudiogramType.L;
-                yield return AudiogramType.R;
-                yield return AudiogramType.Aided;
+                yield return AudiogramType.Ac;
+                yield return AudiogramType.Bc;
+                yield return AudiogramType.Ucl;
             }
         }
 

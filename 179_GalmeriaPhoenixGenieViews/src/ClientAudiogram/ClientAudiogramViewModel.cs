@@ -39,7 +39,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
             {
                 // AvInt is left out of loading, the created/edited checks and clearing a whole
                 // ear.
-                return AudiologicalConstants.AudiogramTypes.Where(type => type != AudiogramType.AvInt);
+                return AudiogramSupport.AudiologicalConstants.AudiogramTypes/*.Where(type => type != AudiogramType.AvInt): h12ao: 174's AudiogramType holds no AvInt*/;
             }
         }
 
@@ -203,10 +203,10 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
                         ["No"] = () => ExecuteDiscardChanges(),
                         ["Yes"] = () => ExecuteSaveChanges()
                     },
-                    titleKey: "String.Audiogram.Confirmation.Save.Title",
-                    messageKey: "String.Audiogram.Confirmation.Save.Message",
-                    severity: ApplicationCore.Severity.Warning,
-                    hasCancel: true);
+                    headerKey: "String.Audiogram.Confirmation.Save.Title",
+                    contentKey: "String.Audiogram.Confirmation.Save.Message",
+                    severity: Application.ApplicationCore.Severity.Warning,
+                    isModal: true); // h12ao: parameter names as 169's IConfirmationService has them (were titleKey/messageKey/hasCancel; the commands give the Cancel button, the fifth argument is true as in this file's other calls)
             }
             return canClose;
         }
@@ -457,19 +457,19 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
             officeAudiogramData.Audiogram.Left = new OfficeAudiogramSet();
             var left = audiogram.Left;
             officeAudiogramData.Audiogram.Left.ACAudiogram = new OfficeAudiogram();
-            CopyAudiogramToOfficeAudiogram(left[AudiogramType.PureToneAir], officeAudiogramData.Audiogram.Left.ACAudiogram);
+            CopyAudiogramToOfficeAudiogram(left[AudiogramType.Ac], officeAudiogramData.Audiogram.Left.ACAudiogram);
             officeAudiogramData.Audiogram.Left.BCAudiogram = new OfficeAudiogram();
-            CopyAudiogramToOfficeAudiogram(left[AudiogramType.PureToneBone], officeAudiogramData.Audiogram.Left.BCAudiogram);
+            CopyAudiogramToOfficeAudiogram(left[AudiogramType.Bc], officeAudiogramData.Audiogram.Left.BCAudiogram);
             officeAudiogramData.Audiogram.Left.UCLAudiogram = new OfficeAudiogram();
             CopyAudiogramToOfficeAudiogram(left[AudiogramType.Ucl], officeAudiogramData.Audiogram.Left.UCLAudiogram);
 
             officeAudiogramData.Audiogram.Right = new OfficeAudiogramSet();
             var right = audiogram.Right;
             officeAudiogramData.Audiogram.Right.ACAudiogram = new OfficeAudiogram();
-            CopyAudiogramToOfficeAudiogram(right[AudiogramType.PureToneAir], officeAudiogramData.Audiogram.Right.ACAudiogram);
+            CopyAudiogramToOfficeAudiogram(right[AudiogramType.Ac], officeAudiogramData.Audiogram.Right.ACAudiogram);
 
             officeAudiogramData.Audiogram.Right.BCAudiogram = new OfficeAudiogram();
-            CopyAudiogramToOfficeAudiogram(right[AudiogramType.PureToneBone], officeAudiogramData.Audiogram.Right.BCAudiogram);
+            CopyAudiogramToOfficeAudiogram(right[AudiogramType.Bc], officeAudiogramData.Audiogram.Right.BCAudiogram);
 
             officeAudiogramData.Audiogram.Right.UCLAudiogram = new OfficeAudiogram();
             CopyAudiogramToOfficeAudiogram(right[AudiogramType.Ucl], officeAudiogramData.Audiogram.Right.UCLAudiogram);
@@ -589,7 +589,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
                     },
                     () => GetLocalizedString("String.Audiogram.Confirmation.ClearCurve.Title"),
                     () => GetMessage("String.Common.Confirmation.ClearCurve." + side + ".Format(CurveName)", SelectedAudiogramType),
-                    ApplicationCore.Severity.Warning,
+                    Application.ApplicationCore.Severity.Warning,
                     true);
         }
 
@@ -603,7 +603,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
                     },
                     () => GetLocalizedString("String.Audiogram.Confirmation.OverwriteCurve.Title"),
                     () => GetMessage("String.Common.Confirmation.OverwriteCurve." + side + ".Format(CurveName)", SelectedAudiogramType),
-                    ApplicationCore.Severity.Warning,
+                    Application.ApplicationCore.Severity.Warning,
                     true);
         }
 
@@ -617,7 +617,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
                     },
                     () => GetLocalizedString("String.Audiogram.Confirmation.ClearAudiogram.Title"),
                     () => GetLocalizedString("String.Audiogram.Confirmation.ClearAudiogram." + side + ".Message"),
-                    ApplicationCore.Severity.Warning,
+                    Application.ApplicationCore.Severity.Warning,
                     true);
         }
 

@@ -34,6 +34,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
     using Galmeria.Phoenix.GenieViews.TransferSettingWizard;
     using AcousticOption = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticOption; // h12m: 191's, as the acoustics manager hands them out
     using AcousticType = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticType; // h12m: 191's, as the acoustics manager hands them out
+    using RealEarDataOrigin = Galmeria.Phoenix.BusinessLogic.RealEarDataOrigin; // h12am: the origin 200's ClientRECDData/ClientREUGData carry (174 holds another)
 
     /// <summary>
     /// Collects everything one fitting report or settings-transfer report displays. The export is
@@ -909,9 +910,8 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
         {
             var instrumentNameHelper = new InstrumentNameHelper(this.stringResolver);
             string instrumentTypeName = instrumentNameHelper.GetLocalizedInstrumentName(
-                instrumentKey, this.locale, showFittingLevel: this.input.ShowFittingLevel, showRserNowRserFMNow: false,
-                showFamilyName: InstrumentFeatures.ShowFamilyName(instrumentKey?.Family?.Name),
-                showCCData: true);
+                instrumentKey, this.locale, withFittingLevel: this.input.ShowFittingLevel,
+                withFamily: InstrumentFeatures.ShowFamilyName(instrumentKey?.Family?.Name)); // h12am: the helper's flag names; it has no RSER/FM-now or CC-data part
 
             if (this.input.IsTransferSettingsReport)
             {
@@ -923,9 +923,8 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
                 }
 
                 string instrumentTypeNameSourceSession = instrumentNameHelper.GetLocalizedInstrumentName(
-                    instrumentKeySourceSession, this.locale, showFittingLevel: this.input.ShowFittingLevel, showRserNowRserFMNow: false,
-                    showFamilyName: InstrumentFeatures.ShowFamilyName(instrumentKey?.Family?.Name),
-                    showCCData: true);
+                    instrumentKeySourceSession, this.locale, withFittingLevel: this.input.ShowFittingLevel,
+                    withFamily: InstrumentFeatures.ShowFamilyName(instrumentKey?.Family?.Name)); // h12am: as above
 
                 HierarchicalUIData dataSourceSessionBasicData = this.CreateInstrumentBasicDataSection(instrumentKeySourceSession, instrumentTypeNameSourceSession, instrumentNameHelper, fittedOSPL90);
                 this.InstrumentsBasicDataSourceSession.Assign(strictSide, dataSourceSessionBasicData);
@@ -1313,12 +1312,12 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
         // BCX-style 675 instruments always show the 675P size text. All others use the battery
         // part of the instrument name, or a not-present text when there is no battery size.
         protected virtual UIDataItem CreateBatteryData(string locale, InstrumentKey instrumentKey, InstrumentNameHelper instrumentNameHelper) =>
-            instrumentKey?.InstrumentId?.Style() == InstrumentFeatures.BCXStyleName && instrumentKey?.InstrumentId?.BatterySize() == InstrumentFeatures.BatterySize675Name
+            BusinessLogic.HipcConfigurationExtensions.Style(instrumentKey?.InstrumentId) == InstrumentFeatures.BCXStyleName && BusinessLogic.HipcConfigurationExtensions.BatterySize(instrumentKey?.InstrumentId) == InstrumentFeatures.BatterySize675Name
                 ? new UIDataItem
                   {
                       LabelKey = "String.UserInstructionReport.BatterySize.Label",
                       Locale = locale,
-                      Description = !string.IsNullOrEmpty(instrumentKey.InstrumentId.BatterySize())
+                      Description = !string.IsNullOrEmpty(BusinessLogic.HipcConfigurationExtensions.BatterySize(instrumentKey.InstrumentId))
                                         ? this.GetLocalizedString("String.HIPC.BatterySize.Size675P", locale)
                                         : this.GetLocalizedString("String.Common.BatterySize.NotPresent", locale)
                   }
@@ -1326,7 +1325,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
                   {
                       LabelKey = "String.UserInstructionReport.BatterySize.Label",
                       Locale = locale,
-                      Description = !string.IsNullOrEmpty(instrumentKey.InstrumentId.BatterySize())
+                      Description = !string.IsNullOrEmpty(BusinessLogic.HipcConfigurationExtensions.BatterySize(instrumentKey.InstrumentId))
                                         ? instrumentNameHelper.GetNamePartValue(instrumentKey, InstrumentNameHelper.NamePart.Battery, locale)
                                         : this.stringResolver.Value.GetString("String.Common.BatterySize.NotPresent", locale)
                   };

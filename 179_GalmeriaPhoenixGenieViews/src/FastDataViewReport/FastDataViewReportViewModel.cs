@@ -18,7 +18,7 @@ using Galmeria.Phoenix.GenieViews.AutoFitReport;
 using Galmeria.Phoenix.GenieViews.Preferences;
 using Galmeria.Phoenix.GenieViews.VerifitReport;
 using Galmeria.Phoenix.GenieViews.Reports;
-using Galmeria.Phoenix.CommonUI.Support.Reports;
+// using Galmeria.Phoenix.CommonUI.Support.Reports;
 
 namespace Galmeria.Phoenix.GenieViews.FastDataViewReport
 {
@@ -35,6 +35,8 @@ namespace Galmeria.Phoenix.GenieViews.FastDataViewReport
     using Galmeria.Phoenix.CommonUI.Support.FittingGraph;
     using Galmeria.Phoenix.CommonUI.Support.Tinnitus;
     using Galmeria.Phoenix.GenieViews.AutoFitReport;
+    using AutoFitPrintData = Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFitPrintData; // h12am: the print data 215's IAutoFitManager hands out (202 holds an older one)
+    using RealEarDataOrigin = Galmeria.Phoenix.BusinessLogic.RealEarDataOrigin; // h12am: the origin 200's ClientRECDData/ClientREUGData carry (174 holds another)
 
     /// <summary>
     /// A new instance is created for every import. Initialize only adds to the collections below
@@ -896,7 +898,7 @@ namespace Galmeria.Phoenix.GenieViews.FastDataViewReport
             {
                 LabelKey = "String.UserInstructionReport.BatterySize.Label",
                 Locale = locale,
-                Description = !string.IsNullOrEmpty(instrumentKey.InstrumentId.BatterySize())
+                Description = !string.IsNullOrEmpty(BusinessLogic.HipcConfigurationExtensions.BatterySize(instrumentKey.InstrumentId))
                     ? instrumentNameHelper.GetNamePartValue(instrumentKey, InstrumentNameHelper.NamePart.Battery, locale)
                     : this.stringResolver.Value.GetString("String.Common.BatterySize.NotPresent", locale),
             };
@@ -1074,7 +1076,7 @@ namespace Galmeria.Phoenix.GenieViews.FastDataViewReport
 
             var printDataValue = printData.Value(side);
             var measurementData = new AutoFitReportMeasurementData(
-                new AutoFitGraphName(AutoFitStep.FinalFit, side, remProcedure: remProcedure, isFinal: true)
+                new AutoFitGraphName(AutoFitStep.Finish, side, remProcedure: remProcedure, isPrint: true) /* h12am: the finish step's print graph (174 AutoFitGraphName's names) */
                     .View);
 
             var measurementDate = printDataValue.AidedMeasurementDate;
@@ -1177,7 +1179,7 @@ namespace Galmeria.Phoenix.GenieViews.FastDataViewReport
             }
 
             var adjustmentType = new AutoFitReportMeasurementData(
-                new AutoFitGraphName(AutoFitStep.FinalFit, side, remProcedure: RemProcedure.InsertionGain, isFinal: true)
+                new AutoFitGraphName(AutoFitStep.Finish, side, remProcedure: RemProcedure.InsertionGain, isPrint: true) /* h12am: as above */
                     .View);
 
             this.aidedMeasurementAutoFitInsertionGain.MeasurementData.Value(side).Items.AddRange(adjustmentType.Items);

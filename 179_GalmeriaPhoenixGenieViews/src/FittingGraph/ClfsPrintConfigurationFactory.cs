@@ -42,8 +42,9 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
             configuration.InputLevels = defautlInputLevels;
 
             // We are using visibility of speechmapping curves as indication that RECD is in target mode
+            // h12an: TargetMean70/TargetWdrc read as 174's one target id (SpeechmappingCurveIdConverter maps Target to the target curves and throws on any other)
             configuration.SpeechmappingCurves =
-                new[] { SpeechmappingCurveTypeId.TargetMean70, SpeechmappingCurveTypeId.TargetWdrc };
+                new[] { SpeechmappingCurveTypeId.Target /* TargetMean70 */, SpeechmappingCurveTypeId.Target /* TargetWdrc */ };
 
             return configuration;
         }

@@ -14,8 +14,9 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
             : base(configuration, locale)
         {
             // The band runs from the lower UCL limit up to the safe upper limit.
-            LowerSourceCurveType = BusinessLogic.CurveType.CurveUclLimitLower;
-            UpperSourceCurveType = BusinessLogic.CurveType.CurveUclLimitSafeUpper;
+            // h12an: the safe limits are the two safe output-limit curves (InSituAudiometryBoundsCurvesDataProvider gives these two the transducer-approved stimulus)
+            LowerSourceCurveType = BusinessLogic.CurveType.LowOutputLimitSafe; // CurveUclLimitLower
+            UpperSourceCurveType = BusinessLogic.CurveType.HighOutputLimitSafe; // CurveUclLimitSafeUpper
         }
 
         protected override bool DisplayOnGraphLegend => false;

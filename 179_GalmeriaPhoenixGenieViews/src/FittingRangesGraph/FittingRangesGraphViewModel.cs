@@ -383,7 +383,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingRangesGraph
 
             // Only a filter difference (as judged by InstrumentFilterForStyleEquals) triggers the
             // costly overview query. Otherwise setup is kept.
-            if (!selectionSupport.Value.InstrumentFilterForStyleEquals(filter, newFilter))
+            if (!selectionSupport.Value.InstrumentFilterForStyleEquals(filter, newFilter, includeSide: false)) // h12an: the interface takes includeSide (this graph's side never changes)
             {
                 filter = newFilter;
 
@@ -534,16 +534,17 @@ namespace Galmeria.Phoenix.GenieViews.FittingRangesGraph
             var audiogramSet = audiogramProvider.GetSessionAudiogram().Audiograms[Side];
 
             // Ben curve is added before Ear. An audiogram type with no points produces no curve.
-            var ben = audiogramSet[AudiogramType.Ben];
+            // h12an: Ben/Ear read as 174's Bc/Ac (the bone curve is the one hidden while the BC audiogram is unused, as ToolTipResolver treats "Bc")
+            var ben = audiogramSet[AudiogramType.Bc];
             if (ben.Any())
             {
-                audiogramCurves.Add(CreateAudiogramCurve(ben, AudiogramType.Ben));
+                audiogramCurves.Add(CreateAudiogramCurve(ben, AudiogramType.Bc));
             }
 
-            var ear = audiogramSet[AudiogramType.Ear];
+            var ear = audiogramSet[AudiogramType.Ac];
             if (ear.Any())
             {
-                audiogramCurves.Add(CreateAudiogramCurve(ear, AudiogramType.Ear));
+                audiogramCurves.Add(CreateAudiogramCurve(ear, AudiogramType.Ac));
             }
 
             // Publishes all curves, including the fitting ranges, not just the audiogram curves.
@@ -585,7 +586,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingRangesGraph
         {
             // Ben is hidden when IsBCAudiogramUsed(null) is false. This call passes null, unlike
             // the tooltip call, which passes the active session id.
-            return type == AudiogramType.Ben && !audiogramProvider.IsBCAudiogramUsed(null);
+            return type == AudiogramType.Bc && !audiogramProvider.IsBCAudiogramUsed(null);
         }
     }
 }

@@ -69,8 +69,9 @@ namespace Galmeria.Phoenix.GenieViews.NavigationHost
         private readonly IReadOnlyDictionary<UiLayout, double> collapsedGenieLogoHeightThresholdDictionary =
             new Dictionary<UiLayout, double>
             {
-                { UiLayout.General, 0 },
-                { UiLayout.Small, 850 },
+                // h12ak: 172's layouts (iterated by UiLayoutManager, so no names added): General is Default, Small is Under900p
+                { UiLayout.Default, 0 },
+                { UiLayout.Under900p, 850 },
             };
 
         [ImportingConstructor]

@@ -459,7 +459,7 @@ namespace Galmeria.Phoenix.GenieViews.Reports
         {
             // Trimmers with no program slot in their path are treated as shared by every program
             // and are included for any slot.
-            return trimmers.Where(t => TrimmerPath.GetPart(t.Path, TrimmerPathKey.SystemPart) == "FrequencyLowering"
+            return trimmers.Where(t => TrimmerPath.GetPart(t.Path, TrimmerPathKey.Unit) == "FrequencyLowering"
                && TrimmerPath.GetPart(t.Path, TrimmerPathKey.Side) == side.ToString()
                && (TrimmerPath.GetPart(t.Path, TrimmerPathKey.ProgramSlot) == programSlot.ToString() || string.IsNullOrEmpty(TrimmerPath.GetPart(t.Path, TrimmerPathKey.ProgramSlot)))).ToList();
         }

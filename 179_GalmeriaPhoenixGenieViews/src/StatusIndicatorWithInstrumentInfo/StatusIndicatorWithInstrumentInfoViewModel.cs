@@ -386,7 +386,7 @@ namespace Galmeria.Phoenix.GenieViews.StatusIndicatorWithInstrumentInfo
             // Keys are built as "String." plus the family name and plus the style, for example
             // family "X" gives "String.X".
             this.InstrumentDisplayNameKey = "String." + instruments.Value(this.Side).Family.Name;
-            this.InstrumentDisplayStyleKey = "String." + instruments.Value(this.Side).InstrumentId.Style();
+            this.InstrumentDisplayStyleKey = "String." + BusinessLogic.HipcConfigurationExtensions.Style(instruments.Value(this.Side).InstrumentId);
         }
 
         private void UpdateIsDemoFlexInstrument(Sideable<InstrumentKey> instruments)
@@ -413,7 +413,7 @@ namespace Galmeria.Phoenix.GenieViews.StatusIndicatorWithInstrumentInfo
             // instrument without a removable speaker, its fitting level; otherwise null.
             // HasRemovableSpeaker is called on a possibly null instrument, so its null behaviour
             // decides this branch when no instrument is selected for the side.
-            this.Receiver = receiver != null ? receiver.Value : !selectedInstrument.HasRemovableSpeaker() ? selectedInstrument?.InstrumentId?.FittingLevel() : null;
+            this.Receiver = receiver != null ? receiver.Value : !selectedInstrument.HasRemovableSpeaker() ? (selectedInstrument?.InstrumentId == null ? null : BusinessLogic.HipcConfigurationExtensions.FittingLevel(selectedInstrument.InstrumentId)) : null;
 
             string shellAcousticsKey = null;
 
@@ -473,7 +473,7 @@ namespace Galmeria.Phoenix.GenieViews.StatusIndicatorWithInstrumentInfo
 
         private void OnSelectedInstrumentChanged(SelectionChangedEvent e)
         {
-            using (this.Log().CreatePerformanceSensor(text: "EventHandler", key: "SelectionChangedEvent+StatusIndicatorWithInstrumentInfoViewModel"))
+            using (this.Log().CreatePerformanceSensor("EventHandler", "SelectionChangedEvent+StatusIndicatorWithInstrumentInfoViewModel"))
             {
                 if (this.temporarySessionManager.Value.GetActiveSessionIds(this.friendlyTemporarySessionOwners).Contains(e.FittingSessionId))
                 {
@@ -622,7 +622,7 @@ namespace Galmeria.Phoenix.GenieViews.StatusIndicatorWithInstrumentInfo
 
                         var feedbackSource = this.feedbackLimitManager.Value.GetSource(sessionId, this.Side, ProgramSlot.Current);
                         measurementStatus = this.GetLocalizedString(
-                            feedbackSource == FeedbackLimitSource.Measurement
+                            feedbackSource == FeedbackLimitSource.Measured
                                 ? "String.Shell.InstrumentToolTip.FeedbackLimits.Measured"
                                 : "String.Shell.InstrumentToolTip.FeedbackLimits.NotMeasured");
                     });
@@ -706,7 +706,7 @@ namespace Galmeria.Phoenix.GenieViews.StatusIndicatorWithInstrumentInfo
                  // text, after whichever tooltip format was chosen.
                  if (this.instrumentSelectionSupport.Value.IsDevelopmentModel(instruments.Value(this.Side).InstrumentId))
                  {
-                     this.InstrumentToolTip += Environment.NewLine + "Release Package Version: " + instruments.Value(this.Side).InstrumentId.ReleasePackageVersionFull().ToString(3);
+                     this.InstrumentToolTip += Environment.NewLine + "Release Package Version: " + BusinessLogic.HipcConfigurationExtensions.ReleasePackageVersionFull(instruments.Value(this.Side).InstrumentId).ToString(3);
                  }
 
                  // The remaining trial period is re-read at the end of every update so the demo

@@ -107,9 +107,9 @@ namespace Galmeria.Phoenix.GenieViews.TinnitusGuideReport
             base.Initialize(state, locale);
 
             // ToDictionary keys the overviews by Behavior, so two factories reporting the same
-            // behavior would throw. Later lookups expect exactly the TinnitusVolumeControl and
+            // behavior would throw. Later lookups expect exactly the VolumeControl and
             // ProgramSwitch keys.
-            overviews = new[]
+            overviews = new LocalControlsOverview[] // h12am: the overviews' common base (no element type is the best type)
             {
                 tinnitusVolumeControlReportOverviewFactory.Invoke(),
                 programSwitchReportOverviewFactory.Invoke()
@@ -196,6 +196,31 @@ namespace Galmeria.Phoenix.GenieViews.TinnitusGuideReport
             } : null;
 
             return Tuple.Create(InitializeProgramInformation(currentProgramConfiguration, soundNames, activeTinnitusPrograms, tinnitusControlOverview, locale), binauralNotice);
+        }
+
+        // h12am: the per-side program rows (no file held this overload; written from its caller above): each active tinnitus program a
+        // side holds, labelled with its sound name as the wearing-time grid labels it, under the program-switch overview's text for that side.
+        private ObservableSideable<HierarchicalUIData> InitializeProgramInformation(Sideable<InstrumentPrograms> programConfiguration, IDictionary<ProgramSlot, string> soundNames, IEnumerable<ProgramSlot> activeTinnitusPrograms, LocalControlsOverview overview, string locale)
+        {
+            var programs = new ObservableSideable<HierarchicalUIData>();
+            foreach (var side in programConfiguration.StrictSides())
+            {
+                if (!selectionSupport.Value.HasInstrument(side))
+                {
+                    continue;
+                }
+
+                var sidePrograms = new HierarchicalUIData { Locale = locale, Description = overview?[side]?.Items.FirstOrDefault()?.Description };
+                var programCount = programConfiguration.Value(side)?.Programs?.Length ?? 0;
+                foreach (var programSlot in activeTinnitusPrograms.Where(slot => slot.ToProgramIndex() < programCount && soundNames.ContainsKey(slot)))
+                {
+                    sidePrograms.Items.Add(new UIDataItem { Label = ProgramWithSoundNameLabel(programSlot.ToProgramIndex(), soundNames[programSlot], locale), Locale = locale });
+                }
+
+                programs[side] = sidePrograms;
+            }
+
+            return programs;
         }
 
         private string HoursToString(double hours, string locale)
@@ -357,7 +382,7 @@ namespace Galmeria.Phoenix.GenieViews.TinnitusGuideReport
                 return null;
             }
 
-            var volumeControlOverview = overviews[LocalControlBehavior.TinnitusVolumeControl];
+            var volumeControlOverview = overviews[LocalControlBehavior.VolumeControl]; // h12am: TinnitusVolumeControlOverview's Behavior (a VolumeControlOverview)
             isVolumeControlBinaural = volumeControlOverview.IsBinauralCoordinationEnabled;
 
             var tinnitusActivePrograms = tinnitusSupport.Value.GetActiveTinnitusProgramSlots(FittingSessionId).ToArray();

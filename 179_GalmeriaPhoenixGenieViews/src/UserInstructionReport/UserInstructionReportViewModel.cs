@@ -19,7 +19,7 @@ using Galmeria.Phoenix.CommonUI.Support.LocalControls;
 using Galmeria.Phoenix.CommonUI.Support.Tinnitus;
 using Galmeria.Phoenix.Configuration;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
-using Galmeria.Phoenix.DataFormats.Transforms;
+// using Galmeria.Phoenix.DataFormats.Transforms;
 using Galmeria.Phoenix.GenieViews.ButtonsAndIndicators.PushButtons;
 using Galmeria.Phoenix.GenieViews.Reports;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
@@ -194,7 +194,7 @@ namespace Galmeria.Phoenix.GenieViews.UserInstructionReport
         {
             base.Initialize(state, locale);
 
-            overviews = new[]
+            overviews = new LocalControlsOverview[] // h12am: the overviews' common base (no element type is the best type)
             {
                 volumeControlReportOverviewFactory(),
                 programSwitchReportOverviewFactory(),
@@ -204,7 +204,7 @@ namespace Galmeria.Phoenix.GenieViews.UserInstructionReport
                 rejectOrEndCallControlReportOverviewFactory(),
             }.ToDictionary(o => o.Behavior);
 
-            tinnitusOverviews = new[]
+            tinnitusOverviews = new LocalControlsOverview[] // h12am: the overviews' common base (no element type is the best type)
             {
                 tinnitusVolumeControlReportOverviewFactory(),
             }.ToDictionary(o => o.Behavior);
@@ -426,7 +426,7 @@ namespace Galmeria.Phoenix.GenieViews.UserInstructionReport
                 // single instrument's image fills the empty side. Mixed styles get a top view per
                 // existing side.
                 if((instrumentKeys.HasOne() ||
-                    (instrumentKeys.HasBoth() && instrumentKeys.Left.InstrumentId.Style() == instrumentKeys.Right.InstrumentId.Style())))
+                    (instrumentKeys.HasBoth() && BusinessLogic.HipcConfigurationExtensions.Style(instrumentKeys.Left.InstrumentId) == BusinessLogic.HipcConfigurationExtensions.Style(instrumentKeys.Right.InstrumentId))))
                 { 
                     foreach (var side in new[] { StrictSide.Left, StrictSide.Right })
                     {
@@ -515,7 +515,7 @@ namespace Galmeria.Phoenix.GenieViews.UserInstructionReport
                 var wfs = configurationManagerSupport.Value.LoadConfigurationDocument<WaxProtectionMapping>("WaxProtectionMapping", "CommonUI").FilterTypes.Where(ft => ft.KitKey == "Style");
 
                 var waxProtectionDescription = "String.UserInstructionReport.WaxFilter.Value.None";
-                var style = instrumentKey.InstrumentId.Style();
+                var style = BusinessLogic.HipcConfigurationExtensions.Style(instrumentKey.InstrumentId);
 
                 // The style is matched against each filter type's kit values, ignoring case. With
                 // no match the text is "None".
@@ -626,7 +626,7 @@ namespace Galmeria.Phoenix.GenieViews.UserInstructionReport
 
             var slotDescriptions = customLabels.Value.GetCustomLabelsForLocale(locale);
 
-            var programChange = overviews[LocalControlBehavior.ProgramChange];
+            var programChange = overviews[LocalControlBehavior.ProgramSwitch]; // h12am: the program-switch overview's Behavior
 
             if (programChange == null)
             {
@@ -945,7 +945,7 @@ namespace Galmeria.Phoenix.GenieViews.UserInstructionReport
 
         private void InitializeShutdownData(string locale)
         {
-            var shutdownOverview = overviews[LocalControlBehavior.PowerOff];
+            var shutdownOverview = overviews[LocalControlBehavior.Shutdown]; // h12am: ShutdownReportOverview's Behavior
             // The power-off instruction is shown only for rechargeable instruments that have an
             // instrument and overview text on that side.
             foreach (var side in shutdownOverview.Sides
@@ -1029,7 +1029,7 @@ namespace Galmeria.Phoenix.GenieViews.UserInstructionReport
                     : string.Empty;
 
             var rejectEndCall =
-                overviews[LocalControlBehavior.RejectOrEndCall][side]?.Items ??
+                overviews[LocalControlBehavior.RejectCall][side] /* h12am: RejectCallControlReportOverview's Behavior */?.Items ??
                 new UICollection<UIDataItem>();
 
             var declineBeepGraphicKey = IsTrimmerEnabled(GetTrimmer(gen72TrimmersUnit, "DeclineEndCallBeepOnOff", side)?.Value)
@@ -1691,7 +1691,7 @@ namespace Galmeria.Phoenix.GenieViews.UserInstructionReport
             {
                 LabelKey = "String.UserInstructionReport.BatterySize.Label",
                 Locale = locale,
-                Description = string.IsNullOrEmpty(instrumentKey.InstrumentId.BatterySize()) ? stringResolver.Value.GetString("String.Common.BatterySize.NotPresent", locale) : instrumentNameHelper.GetNamePartValue(instrumentKey, InstrumentNameHelper.NamePart.Battery, locale)
+                Description = string.IsNullOrEmpty(BusinessLogic.HipcConfigurationExtensions.BatterySize(instrumentKey.InstrumentId)) ? stringResolver.Value.GetString("String.Common.BatterySize.NotPresent", locale) : instrumentNameHelper.GetNamePartValue(instrumentKey, InstrumentNameHelper.NamePart.Battery, locale)
             };
         }
 
