@@ -30,7 +30,7 @@ namespace Galmeria.Phoenix.CommonUI
 
         private FrameworkElement parentElement;
         private FrameworkElement thisElement;
-        private CalloutAdorner calloutAdorner;
+        private ContentPresenterAdorner calloutAdorner; // h12ap: the callout adorner is 172's ContentPresenterAdorner (the callout as its content)
 
         public CalloutService()
         {
@@ -46,8 +46,9 @@ namespace Galmeria.Phoenix.CommonUI
             this.thisElement = (FrameworkElement)sender;
             this.parentElement = (FrameworkElement)this.thisElement.Parent;
 
-            this.calloutAdorner = new CalloutAdorner(this.parentElement, GetCallout(this.thisElement))
+            this.calloutAdorner = new ContentPresenterAdorner(this.parentElement)
             {
+                Content = GetCallout(this.thisElement),
                 Visibility = Visibility.Collapsed
             };
             // If there is no adorner layer above the parent, the adorner is created but never

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -33,7 +35,27 @@ namespace Galmeria.Phoenix.CommonUI
             DependencyProperty.Register(nameof(ColumnHeaders), typeof(IList), typeof(HeaderedMatrix),
                 new FrameworkPropertyMetadata(null, OnHeadersChanged));
 
+        private static readonly DependencyPropertyKey ColumnHeaderItemsPropertyKey =
+            DependencyProperty.RegisterReadOnly(nameof(ColumnHeaderItems), typeof(IList), typeof(HeaderedMatrix), new PropertyMetadata(null));
+
+        private static readonly DependencyPropertyKey RowHeaderItemsPropertyKey =
+            DependencyProperty.RegisterReadOnly(nameof(RowHeaderItems), typeof(IList), typeof(HeaderedMatrix), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty ColumnHeaderItemsProperty = ColumnHeaderItemsPropertyKey.DependencyProperty;
+
+        public static readonly DependencyProperty RowHeaderItemsProperty = RowHeaderItemsPropertyKey.DependencyProperty;
+
         private readonly List<HeaderViewModel> observedHeaders = new List<HeaderViewModel>();
+
+        // h12ap: the header elements shown (one per header; a row without a header gets an empty one), holding their cells
+        private readonly ObservableCollection<HeaderItem> columnHeaderItems = new ObservableCollection<HeaderItem>();
+        private readonly ObservableCollection<HeaderItem> rowHeaderItems = new ObservableCollection<HeaderItem>();
+
+        public HeaderedMatrix()
+        {
+            SetValue(ColumnHeaderItemsPropertyKey, columnHeaderItems);
+            SetValue(RowHeaderItemsPropertyKey, rowHeaderItems);
+        }
 
         static HeaderedMatrix()
         {
@@ -67,6 +89,53 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
+        /// The <see cref="HeaderItem"/>s of the <see cref="ColumnHeaders"/>, each holding the cells of its column.
+        /// </summary>
+        public IList ColumnHeaderItems => (IList)GetValue(ColumnHeaderItemsProperty);
+
+        /// <summary>
+        /// The <see cref="HeaderItem"/>s of the <see cref="RowHeaders"/>, each holding the cells of its row.
+        /// </summary>
+        public IList RowHeaderItems => (IList)GetValue(RowHeaderItemsProperty);
+
+        /// <summary>
+        /// The cell element showing the given item (null while it has none).
+        /// </summary>
+        public CellItem GetContainerFromItem(object item)
+        {
+            return ItemContainerGenerator.ContainerFromItem(item) as CellItem;
+        }
+
+        protected override DependencyObject GetContainerForItemOverride()
+        {
+            return new CellItem();
+        }
+
+        protected override bool IsItemItsOwnContainerOverride(object item)
+        {
+            return item is CellItem;
+        }
+
+        protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
+        {
+            base.PrepareContainerForItemOverride(element, item);
+            if (element is CellItem cell)
+            {
+                PlaceCell(cell, item);
+            }
+        }
+
+        protected override void ClearContainerForItemOverride(DependencyObject element, object item)
+        {
+            if (element is CellItem cell)
+            {
+                RemoveCell(cell);
+            }
+
+            base.ClearContainerForItemOverride(element, item);
+        }
+
+        /// <summary>
         /// Selects the given cells and nothing else; null clears the selection. A cell is given as its data item or as
         /// its container in this matrix; the selection holds the data items.
         /// </summary>
@@ -76,6 +145,12 @@ namespace Galmeria.Phoenix.CommonUI
             foreach (var item in items ?? Array.Empty<object>())
             {
                 var dataItem = item is DependencyObject container ? ItemContainerGenerator.ItemFromContainer(container) : DependencyProperty.UnsetValue;
+                if (dataItem == DependencyProperty.UnsetValue && item is CellItem subcell)
+                {
+                    // h12ap: the element of a finer cell (a cell's Subitems) stands for its view model
+                    dataItem = subcell.DataContext;
+                }
+
                 selection.Add(dataItem == DependencyProperty.UnsetValue ? item : dataItem);
             }
 
@@ -95,6 +170,7 @@ namespace Galmeria.Phoenix.CommonUI
             }
 
             observedHeaders.Clear();
+            BuildHeaderItems();
             foreach (var headers in new[] { RowHeaders, ColumnHeaders })
             {
                 if (headers == null)
@@ -116,6 +192,84 @@ namespace Galmeria.Phoenix.CommonUI
         private void OnHeaderIsExpandedStateChanged(object sender, EventArgs e)
         {
             HeaderExpandedStateChanged(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// h12ap: one header element per header, and the cells shown so far placed under them again.
+        /// </summary>
+        private void BuildHeaderItems()
+        {
+            columnHeaderItems.Clear();
+            rowHeaderItems.Clear();
+            foreach (var header in ColumnHeaders ?? Array.Empty<object>())
+            {
+                columnHeaderItems.Add(new HeaderItem(header as HeaderViewModel));
+            }
+
+            foreach (var header in RowHeaders ?? Array.Empty<object>())
+            {
+                rowHeaderItems.Add(new HeaderItem(header as HeaderViewModel));
+            }
+
+            foreach (var item in Items)
+            {
+                if (GetContainerFromItem(item) is CellItem cell)
+                {
+                    PlaceCell(cell, item);
+                }
+            }
+        }
+
+        /// <summary>
+        /// h12ap: the cells fill the matrix row by row, one column per column header: the cell goes under the header
+        /// elements of its row and column (in item order), and gets the elements of its finer cells.
+        /// </summary>
+        private void PlaceCell(CellItem cell, object item)
+        {
+            RemoveCell(cell);
+            var columns = Math.Max(1, ColumnHeaders?.Count ?? 0);
+            cell.Index = Items.IndexOf(item);
+            if (cell.Index < 0)
+            {
+                return;
+            }
+
+            cell.Row = GetHeaderItem(rowHeaderItems, cell.Index / columns);
+            cell.Column = GetHeaderItem(columnHeaderItems, cell.Index % columns);
+            InsertInOrder(cell.Row.Items, cell);
+            InsertInOrder(cell.Column.Items, cell);
+
+            if (item is CellViewModel viewModel && viewModel.Subitems != null)
+            {
+                foreach (var subitem in viewModel.Subitems)
+                {
+                    cell.Subitems.Add(new CellItem { Content = subitem, DataContext = subitem, Row = cell.Row, Column = cell.Column, Index = cell.Index });
+                }
+            }
+        }
+
+        private static void RemoveCell(CellItem cell)
+        {
+            cell.Row?.Items.Remove(cell);
+            cell.Column?.Items.Remove(cell);
+            cell.Row = null;
+            cell.Column = null;
+            cell.Subitems.Clear();
+        }
+
+        private static HeaderItem GetHeaderItem(IList<HeaderItem> headerItems, int index)
+        {
+            while (headerItems.Count <= index)
+            {
+                headerItems.Add(new HeaderItem(null));
+            }
+
+            return headerItems[index];
+        }
+
+        private static void InsertInOrder(IList<CellItem> cells, CellItem cell)
+        {
+            cells.Insert(cells.TakeWhile(other => other.Index < cell.Index).Count(), cell);
         }
 
         /// <summary>
@@ -142,15 +296,13 @@ namespace Galmeria.Phoenix.CommonUI
 
             var columnHeaders = new FrameworkElementFactory(typeof(ItemsControl), ColumnHeadersPart);
             columnHeaders.SetValue(Grid.ColumnProperty, 1);
-            columnHeaders.SetValue(ItemsControl.ItemsSourceProperty, new TemplateBindingExtension(ColumnHeadersProperty));
-            columnHeaders.SetValue(ItemsControl.DisplayMemberPathProperty, nameof(HeaderViewModel.Value));
+            columnHeaders.SetValue(ItemsControl.ItemsSourceProperty, new TemplateBindingExtension(ColumnHeaderItemsProperty));
             columnHeaders.SetValue(ItemsControl.ItemsPanelProperty, UniformGridPanel(UniformGrid.RowsProperty, 1));
             root.AppendChild(columnHeaders);
 
             var rowHeaders = new FrameworkElementFactory(typeof(ItemsControl), RowHeadersPart);
             rowHeaders.SetValue(Grid.RowProperty, 1);
-            rowHeaders.SetValue(ItemsControl.ItemsSourceProperty, new TemplateBindingExtension(RowHeadersProperty));
-            rowHeaders.SetValue(ItemsControl.DisplayMemberPathProperty, nameof(HeaderViewModel.Value));
+            rowHeaders.SetValue(ItemsControl.ItemsSourceProperty, new TemplateBindingExtension(RowHeaderItemsProperty));
             rowHeaders.SetValue(ItemsControl.ItemsPanelProperty, UniformGridPanel(UniformGrid.ColumnsProperty, 1));
             root.AppendChild(rowHeaders);
 

@@ -14,7 +14,7 @@ namespace Galmeria.Phoenix.CommonUI
         public static void SetOtherSideElement(DependencyObject element, FrameworkElement value) =>
             element.SetValue(OtherSideElementProperty, value);
 
-        public static FrameworkElement GetOtherSideElement(DependencyObject element) =>
+        public static FrameworkElement GetOtherSideElement(this DependencyObject element) =>
             (FrameworkElement)element.GetValue(OtherSideElementProperty);
     }
 }

@@ -14,6 +14,8 @@ namespace Galmeria.Phoenix.CommonUI.Support
         Info,
         Information = Info,
         // h12ac: 179's SelectedInstrumentsConflictStepViewModel lets no selection with a Stop status continue (as Error above)
-        Stop = Error
+        Stop = Error,
+        // h12aq: 179's CustomStyleInvalidAcousticsNotification: a status that lets the fitting go on and only informs (as Info above)
+        Success = Info
     }
 }

@@ -51,12 +51,7 @@ internal class InstrumentKeyExtractor
 		var instrumentName = instrumentNameHelper.GetLocalizedInstrumentName(
 			instrumentKey,
 			locale,
-			showPower: false,
-			showId: true,
-			showPayment: true,
-			showModelTml: true,
-			showChannels: true,
-			showMpo: false
+			withBattery: false // h12aq: the helper's flag names (family, style, fitting level shown; it has no power/MPO part); the battery has its own row below
 		);
 
 		var instrument = new HierarchicalUIData { Label = instrumentName };
@@ -93,7 +88,7 @@ internal class InstrumentKeyExtractor
 				LabelKey = "String.ClientReport.InstrumentData.BatterySize.Label",
 				Locale = locale,
 				Description =
-					!string.IsNullOrEmpty(instrumentKey.InstrumentId.BatterySize())
+					!string.IsNullOrEmpty(BusinessLogic.HipcConfigurationExtensions.BatterySize(instrumentKey.InstrumentId))
 						? instrumentNameHelper.GetNamePartValue(instrumentKey, InstrumentNameHelper.NamePart.Battery, locale)
 						: stringResolver.Value.GetString("String.Common.BatterySize.NotPresent", locale)
 			}

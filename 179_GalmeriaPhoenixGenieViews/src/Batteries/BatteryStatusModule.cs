@@ -64,6 +64,16 @@ namespace Galmeria.Phoenix.GenieViews.Batteries
             base.HandleNotificationsOnBatteryStatusChanged(e.Status);
         }
 
+        /// <summary>
+        /// h12aq: the abstract member the base calls when a side's battery condition is Fail (the text the batteries
+        /// view shows for that condition); the notification center keeps one tile under the id and updates its sides.
+        /// </summary>
+        protected override void ShowBadConditionNotification(Sideable<bool> affectedSides)
+        {
+            this.notificationCenter.Value.PushNotification(new NotificationRequest(this.badConditionNotificationId,
+                "String.Batteries.Lifespan.Condition.Bad", null, affectedSides, null));
+        }
+
         protected override void CloseBadConditionNotification()
         {
             if (!string.IsNullOrEmpty(badConditionNotificationId))

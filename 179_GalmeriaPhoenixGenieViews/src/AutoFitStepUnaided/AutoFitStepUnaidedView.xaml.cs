@@ -1,0 +1,13 @@
+namespace Galmeria.Phoenix.GenieViews.AutoFitStepUnaided
+{
+    /// <summary>
+    /// The AutoFit unaided step (view model <see cref="AutoFitStepUnaidedViewModel"/>; h12aq: the page AutoFitStepUnaidedModule registers).
+    /// </summary>
+    public partial class AutoFitStepUnaidedView : Galmeria.Phoenix.CommonUI.TabPanelViewBase
+    {
+        public AutoFitStepUnaidedView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}
