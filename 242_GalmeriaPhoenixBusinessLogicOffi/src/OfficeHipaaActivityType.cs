@@ -55,10 +55,6 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     UpdatePatientInSituAudiogram = UpdateAudiogram, ViewPatientInSituAudiogram = 201,
     // h12af: 179's client import logs each imported client (own value: the log text is the name)
     ClientImported = 202,
-    // h12ak: 179's SimpleMenuAndToolBarCommands logs the client's data printed when the print dialog opens
-    Print = PrintClientData,
-    // h12ao: 179's client audiogram logs an existing audiogram edited or removed (beside CreateAudiogram for a new one)
-    EditAudiogram = UpdateAudiogram,
     // h12al: 179's SaveSettingsModule logs the first save of a session's selection and of its fitting settings (own values)
     LastSelection = 203,
     LastSettings = 204,

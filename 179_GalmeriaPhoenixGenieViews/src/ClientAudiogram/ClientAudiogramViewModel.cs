@@ -432,7 +432,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
 
             if (AudiogramAupdatedOrRemoved(audiogramSource))
             {
-                officeLoggingDataManager.Value.AddHipaaActivityLog(fittingSupport.Value.ClientId, OfficeHipaaActivityType.EditAudiogram);
+                officeLoggingDataManager.Value.AddHipaaActivityLog(fittingSupport.Value.ClientId, OfficeHipaaActivityType.UpdateAudiogram); // 242: EditAudiogram is UpdateAudiogram (an existing audiogram updated)
             }
 
             // One timestamp is used for both the in-memory modification date and the stored

@@ -310,7 +310,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientList
         private readonly String[] requiredFields =
         [
             nameof(EditableClientData.LastName),
-            nameof(EditableClientData.BirthDate),
+            "BirthDate", // the entry MissingFields names (the member is Birthdate)
             nameof(EditableClientData.FirstName)
         ];
 
@@ -792,7 +792,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientList
                     var client = selectedClients.Single();
 
                     officeLoggingDataManager.Value.AddHipaaActivityLog(client.ClientId, sessionIds,
-                        OfficeHipaaActivityType.DeleteClientSubHistory);
+                        OfficeHipaaActivityType.DeleteSession); // the log names the removed sessions as deleted sessions (242 holds no DeleteClientSubHistory)
 
                     await this.officeSessionManager.Value.RemoveSessionsAsync(sessionIds);
 
@@ -911,7 +911,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientList
             if (isAddingNewClient)
             {
                 officeLoggingDataManager.Value.AddHipaaActivityLog(clientToEdit.ClientId,
-                    OfficeHipaaActivityType.AddClient);
+                    OfficeHipaaActivityType.CreateClient); // 242: AddClient is CreateClient (a client created)
                 // The previous selection is collapsed and forgotten when adding, so ExitEditing
                 // selects nothing and the new client is not hidden under an old expanded item.
                 if (previousSelectedItem is ISessionData { Parent.IsExpanded: true } sessionData)
@@ -928,7 +928,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientList
             else
             {
                 officeLoggingDataManager.Value.AddHipaaActivityLog(clientToEdit.ClientId,
-                    OfficeHipaaActivityType.ChangeClient);
+                    OfficeHipaaActivityType.UpdateClient); // 242: ChangeClient is UpdateClient (the client data updated)
                 ClientsList.SelectedClient.Refresh();
                 ClientsList.RefreshExpandedItem(ClientsList.SelectedClient);
             }

@@ -224,7 +224,7 @@ namespace Galmeria.Phoenix.GenieViews.MenuAndToolBarCommands
         {
             // The print activity is recorded against the current client before the print
             // configuration view opens.
-            officeLoggingDataManager.Value.AddHipaaActivityLog(FittingSupport.Value.ClientId, OfficeHipaaActivityType.Print);
+            officeLoggingDataManager.Value.AddHipaaActivityLog(FittingSupport.Value.ClientId, OfficeHipaaActivityType.PrintClientData); // 242: Print is PrintClientData (the client's data printed)
             viewController.Value.ActivateView("PrintFunctionsConfigurationView");
             // The view the print was started from is logged as the source of the opened dialog.
             usageLogger.Value.DialogOpened(typeof(PrintFunctionsConfigurationView).FullName, viewSource);
