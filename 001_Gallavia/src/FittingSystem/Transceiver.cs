@@ -226,8 +226,9 @@ namespace Gallavia.FittingSystem
         internal String generateCommand(String version, String method, String[] args)
         {
             // The counter also advances for plain commands, so JSON ids skip values. A plain
-            // command followed by a JSON one gives the JSON one id 2.
-            _cmdID++;
+            // command followed by a JSON one gives the JSON one id 2. Taken atomically: the probe guide's polling thread and a
+            // cancel thread generate commands at once, and a shared id let both pass the holding pattern onto one socket.
+            int cmdID = Interlocked.Increment(ref _cmdID);
 
             string reply;
             DateTime time = DateTime.Now;
@@ -263,7 +264,7 @@ namespace Gallavia.FittingSystem
                 // The timestamp uses the local time and the current culture's default format.
                 jsonParams.Add("timestamp", time.ToString());
                 jsonRPC.Add("params", jsonParams);
-                jsonRPC.Add("id", _cmdID); // appended to all commands as identifier
+                jsonRPC.Add("id", cmdID); // appended to all commands as identifier
 
                 reply = jsonRPC.ToString(Formatting.None);
             }
