@@ -46,6 +46,44 @@ public class FittingTests
     }
 
     [Fact]
+    public async Task Settings_a_remote_fitting_could_not_write_are_restored_to_the_end_users_instrument()
+    {
+        var (endUser, hcp, port) = await RemoteFittingTests.StartRemoteFittingAsync();
+        var fitting = hcp.Get<IFittingManager>();
+        var hcpConnection = hcp.Get<IHIConnectionManager>();
+        var data = DeviceDataTests.Data();
+        var failed = false;
+        hcpConnection.ConnectionStateChanged += (_, e) => failed |= e.ConnectionState == ConnectionState.Failed;
+
+        // The instrument goes out of reach: the persist of the fitter's first write fails on the end user's side and the
+        // connection fails; the next write is refused there, and the end user's chip service keeps it as stored settings.
+        endUser.Medium.Port = "Gone";
+        await fitting.SetDeviceDataAsync("session", port, data);
+        await fitting.FlushDeviceDataAsync("session", port, FlushDeviceDataPersistanceOption.None);
+        await Host.WaitUntilAsync(() => failed);
+        await fitting.SetDeviceDataAsync("session", port, data);
+        await Record.ExceptionAsync(() => fitting.FlushDeviceDataAsync("session", port, FlushDeviceDataPersistanceOption.None));
+        await hcpConnection.DisconnectAsync("session", port);
+        // Back in reach, the end user's side leaves remote assistance, detects the instrument with recoverable settings,
+        // connects it and restores them; disconnecting finishes their persist.
+        endUser.Medium.Port = "Left";
+        var connection = endUser.Get<IHIConnectionManager>();
+        var recoverable = false;
+        connection.InstrumentDetected += (_, e) => recoverable = ((DetectedInstrument)e.Instrument).RecoverableSettingsFound;
+        await connection.AssignMediumAsync("session", "Name=Wired;SerialNo=7");
+        await connection.DetectAsync("session");
+        await Host.WaitUntilAsync(() => recoverable);
+        await connection.ConnectAsync("session", "Left", "20264711", ConnectionOption.Exclusive);
+        await endUser.Get<IFittingManager>().RestoreSettingsAsync("session", "Left");
+        await connection.DisconnectAsync("session", "Left");
+
+        // NVRAM file 12 holds the refused write's device data (fitting id first); the fitting is completed (runtime
+        // NVRAM fitting state 2).
+        Assert.Equal(data.FittingId.ToByteArray(), endUser.Device.ReadNvramFile(12, 12, 16));
+        Assert.Equal(2, endUser.Device.ReadNvramFile(InstrumentModel.RuntimeNvramFile, 3, 1)[0]);
+    }
+
+    [Fact]
     public async Task Device_data_of_an_instrument_whose_fitting_is_not_completed_is_not_read()
     {
         var host = new Host();

@@ -51,7 +51,7 @@ public class RemoteFittingTests
     /// the fitter's side (its own host, joined through the cloud) detects the instrument over the cloud and connects it.
     /// Both sides use the remote protocol version their remote-assistance session negotiated.
     /// </summary>
-    private static async Task<(Host EndUser, Host Hcp, string Port)> StartRemoteFittingAsync()
+    internal static async Task<(Host EndUser, Host Hcp, string Port)> StartRemoteFittingAsync()
     {
         var remoteAssistanceId = "RA" + Guid.NewGuid().ToString("N");
         var endUser = new Host(model: DeviceDataTests.Model);
