@@ -197,8 +197,10 @@ public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
         await Tap<Syrora.OneApp.Module.ReusableBlocks.Core.Location.AndroidFlow.LocationPermissionViewModel>(vm => vm.AllowCommand);
         await Tap<CheckTheBatteriesViewModel>(vm => vm.OnUnderstandCommand);
         await Tap<RestartHearingAidsViewModel>(vm => vm.GoNextCommand);
-        // One aid is next to the phone: the flow tells its companion was not found; the user continues with the one.
-        await Tap<CompanionNotFoundViewModel>(vm => vm.ContinueCommand);
+        // One aid is next to the phone: the flow tells its companion was not found; the user continues with the one and
+        // agrees once the sheet has closed (its Continue ends when the flow is back at the confirmation step).
+        var companionNotFound = await Shown<CompanionNotFoundViewModel>();
+        await app.Start.App.Dispatcher.DispatchAsync(() => ((ReactiveUI.ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit>)companionNotFound.ContinueCommand).Execute().ToTask());
         await Tap<ConfirmHearingAidsViewModel>(vm => vm.OnAgreeCommand);
         var connecting = await Shown<ConnectingToHearingAidsViewModel>();
         for (var until = DateTime.UtcNow.AddSeconds(60); connecting.PairingResult != PairingResult.OnlyLeftSuccess && DateTime.UtcNow < until;)

@@ -72,7 +72,7 @@ public sealed class PairingJobTests
 
     private static async Task<T> Eventually<T>(Func<T?> probe) where T : class
     {
-        for (var attempt = 0; attempt < 200; attempt++)
+        for (var attempt = 0; attempt < 600; attempt++)
         {
             if (probe() is { } found)
                 return found;

@@ -234,6 +234,6 @@ public sealed class ConnectingToHearingAidsViewModel : OneAppViewModel, INavigat
     {
         // ToPropertyEx backs the [ObservableAsProperty] percentage picked by propertySelector. The
         // returned subscription must be disposed to stop updates.
-        return _pairingProgressTracker.TrackProgress(hiConnectionStateObservable)!.ToPropertyEx(this, propertySelector);
+        return _pairingProgressTracker.TrackProgress(hiConnectionStateObservable)!.ToPropertyEx(this, propertySelector, scheduler: RxApp.MainThreadScheduler);
     }
 }

@@ -12,13 +12,14 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.Session.Infrastructure.State;
 internal sealed class SessionStateTracker : IMutableSessionStateTracker
 {
     private readonly IAppLogger<SessionStateTracker> _appLogger;
-    private readonly ISubject<ISessionState> _sessionStateSubject = new Subject<ISessionState>();
+    private readonly ISubject<ISessionState> _sessionStateSubject;
     private ISessionState _currentState;
 
     public SessionStateTracker(ISessionStateFactory sessionStateFactory, IAppLogger<SessionStateTracker> appLogger)
     {
         _appLogger = appLogger;
         _currentState = sessionStateFactory.CreateEmpty();
+        _sessionStateSubject = new BehaviorSubject<ISessionState>(_currentState);
     }
 
     public ISessionState CurrentState
@@ -48,10 +49,7 @@ internal sealed class SessionStateTracker : IMutableSessionStateTracker
     /// New subscribers get the current state first and then every later change, so they never start
     /// without a value.
     /// </summary>
-    public IDisposable Subscribe(IObserver<ISessionState> observer) =>
-        Observable.Return(_currentState)
-            .Concat(_sessionStateSubject.AsObservable())
-            .Subscribe(observer);
+    public IDisposable Subscribe(IObserver<ISessionState> observer) => _sessionStateSubject.Subscribe(observer);
 
     private void LogSessionStateChange()
     {
