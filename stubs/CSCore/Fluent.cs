@@ -231,6 +231,7 @@ namespace CSCore
         private readonly double step;
         private float[] frames = new float[0];
         private int frameCount;
+        private long length;
         private double sourcePosition;
         private long position;
 
@@ -241,6 +242,7 @@ namespace CSCore
             step = (double)source.WaveFormat.SampleRate / sampleRate;
             WaveFormat = new WaveFormat(sampleRate, 32, channels, AudioEncoding.IeeeFloat);
             Load();
+            length = (long)frameCount * sampleRate / source.WaveFormat.SampleRate;
         }
 
         public WaveFormat WaveFormat { get; }
@@ -257,7 +259,7 @@ namespace CSCore
             }
         }
 
-        public long Length => (long)Math.Floor((frameCount - 1) / step + 1) * channels;
+        public long Length => length * channels;
 
         public int Read(float[] output, int offset, int count)
         {
@@ -266,7 +268,7 @@ namespace CSCore
             while (written < framesWanted)
             {
                 var index = (int)sourcePosition;
-                if (index >= frameCount)
+                if (position >= length || index >= frameCount)
                 {
                     break;
                 }

@@ -10,7 +10,7 @@ namespace SoundStudio.Tests
     public class ImportTests
     {
         [Fact]
-        public void An_imported_file_is_converted_to_mono_44100_Hz_and_the_scene_statistics_are_calculated_from_it()
+        public void An_imported_stereo_22050_Hz_file_is_converted_to_mono_44100_Hz_keeps_its_duration_and_the_scene_statistics_are_calculated_from_it()
         {
             using (var host = new SoundStudioHost())
             {
@@ -18,13 +18,13 @@ namespace SoundStudio.Tests
                 var converted = Path.Combine(host.Root, "converted.wav");
                 using (var file = File.Create(source))
                 {
-                    TestAudio.Sine(2, 48000, 2).CopyTo(file);
+                    TestAudio.Sine(3, 22050, 2).CopyTo(file);
                 }
 
                 var result = host.Resolve<ISoundFileConverter>().ToWaveFormat(source, converted);
 
                 Assert.False(result.HasErrors, result.ErrorMessage);
-                Assert.Equal("00:02", result.Duration);
+                Assert.Equal("00:03", result.Duration);
                 using (var reader = new BinaryReader(File.OpenRead(converted)))
                 {
                     reader.BaseStream.Position = 22;
