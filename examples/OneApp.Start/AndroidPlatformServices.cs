@@ -52,6 +52,8 @@ internal static class AndroidPlatformServices
             Syrora.OneApp.Lib.Diagnostics.Firebase.Logger.FirebaseLoggerConfigurator>(ifAlreadyRegistered: replace);
         container.Register<Syrora.OneApp.Lib.Diagnostics.Contracts.Firebase.Crashlytics.ICrashlyticsWrapper,
             Syrora.OneApp.Lib.Diagnostics.Firebase.Crashlytics.CrashlyticsWrapper>(ifAlreadyRegistered: replace);
+        container.Register<Syrora.OneApp.Lib.Diagnostics.Contracts.Firebase.Storage.IFirebaseStorageWrapper,
+            Syrora.OneApp.Lib.Diagnostics.Firebase.Storage.FirebaseStorageWrapper>(ifAlreadyRegistered: replace);
         // 036 (UiComposition.RegisterPlatformDependencies)
         container.RegisterMany<Syrora.OneApp.Lib.UI.Notifications.LocalNotificationService>(Reuse.Singleton);
         // 034 (StorageComposition.RegisterMigration, Android only): the legacy secure storage's reader

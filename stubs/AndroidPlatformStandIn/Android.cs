@@ -643,6 +643,11 @@ namespace Android.Net
 
         public static Uri Parse(string text) => new(text);
 
+        public static Uri FromFile(Java.IO.File file) => new(new System.Uri(file.AbsolutePath).AbsoluteUri);
+
+        /// <summary>The decoded path of the URI.</summary>
+        public string Path => System.Uri.UnescapeDataString(new System.Uri(_text).AbsolutePath);
+
         public static Uri FromParts(string scheme, string ssp, string fragment) =>
             new($"{scheme}:{ssp}{(fragment == null ? string.Empty : "#" + fragment)}");
 

@@ -1,28 +1,151 @@
-// Stand-in for the Android platform APIs: the Google Play services types (location settings, tasks) the app's Android classes call.
+// Stand-in for the Android platform APIs: the Google Play services types (location settings, tasks and awaiting them) the app's Android classes call.
 using System.Collections.Generic;
 
 namespace Android.Gms.Tasks
 {
-    /// <summary>A Play services task: here one that has completed, with its failure if it failed.</summary>
+    /// <summary>
+    /// A Play services task: completed when created with its failure (or none), or pending until the work behind it
+    /// completes it. Listeners added to a completed task are called at once, the others when it completes.
+    /// </summary>
     public class Task : Java.Lang.Object
     {
-        private readonly Java.Lang.Exception _failure;
+        private readonly List<IOnSuccessListener> _successListeners = new();
+        private readonly List<IOnFailureListener> _failureListeners = new();
+        private bool _isComplete;
+        private Java.Lang.Object _result;
+        private Java.Lang.Exception _failure;
 
-        internal Task(Java.Lang.Exception failure) => _failure = failure;
+        internal Task(Java.Lang.Exception failure) => Complete(null, failure);
 
-        public bool IsSuccessful => _failure == null;
+        /// <summary>A pending task.</summary>
+        protected Task()
+        {
+        }
+
+        public bool IsComplete
+        {
+            get { lock (_successListeners) return _isComplete; }
+        }
+
+        public bool IsSuccessful
+        {
+            get { lock (_successListeners) return _isComplete && _failure == null; }
+        }
+
+        public Java.Lang.Exception Exception
+        {
+            get { lock (_successListeners) return _failure; }
+        }
+
+        public Java.Lang.Object Result
+        {
+            get { lock (_successListeners) return _result; }
+        }
 
         public Task AddOnFailureListener(IOnFailureListener listener)
         {
+            lock (_successListeners)
+            {
+                if (!_isComplete)
+                {
+                    _failureListeners.Add(listener);
+                    return this;
+                }
+            }
+
             if (_failure != null)
                 listener.OnFailure(_failure);
             return this;
+        }
+
+        public Task AddOnSuccessListener(IOnSuccessListener listener)
+        {
+            lock (_successListeners)
+            {
+                if (!_isComplete)
+                {
+                    _successListeners.Add(listener);
+                    return this;
+                }
+            }
+
+            if (_failure == null)
+                listener.OnSuccess(_result);
+            return this;
+        }
+
+        protected bool RemoveListener(IOnSuccessListener listener)
+        {
+            lock (_successListeners)
+                return _successListeners.Remove(listener);
+        }
+
+        protected bool RemoveListener(IOnFailureListener listener)
+        {
+            lock (_successListeners)
+                return _failureListeners.Remove(listener);
+        }
+
+        /// <summary>Completes a pending task with its result or failure; false when it had completed already.</summary>
+        protected bool Complete(Java.Lang.Object result, Java.Lang.Exception failure)
+        {
+            IOnSuccessListener[] successListeners;
+            IOnFailureListener[] failureListeners;
+            lock (_successListeners)
+            {
+                if (_isComplete)
+                    return false;
+                _isComplete = true;
+                _result = result;
+                _failure = failure;
+                successListeners = _successListeners.ToArray();
+                failureListeners = _failureListeners.ToArray();
+                _successListeners.Clear();
+                _failureListeners.Clear();
+            }
+
+            if (failure == null)
+                foreach (var listener in successListeners)
+                    listener.OnSuccess(result);
+            else
+                foreach (var listener in failureListeners)
+                    listener.OnFailure(failure);
+            return true;
         }
     }
 
     public interface IOnFailureListener : Android.Runtime.IJavaObject
     {
         void OnFailure(Java.Lang.Exception e);
+    }
+
+    public interface IOnSuccessListener : Android.Runtime.IJavaObject
+    {
+        void OnSuccess(Java.Lang.Object result);
+    }
+}
+
+namespace Android.Gms.Extensions
+{
+    /// <summary>Awaiting a Play services task: its result once it completes, its failure thrown.</summary>
+    public static class TasksExtensions
+    {
+        public static System.Runtime.CompilerServices.TaskAwaiter<Java.Lang.Object> GetAwaiter(this Android.Gms.Tasks.Task task)
+        {
+            var completion = new System.Threading.Tasks.TaskCompletionSource<Java.Lang.Object>(System.Threading.Tasks.TaskCreationOptions.RunContinuationsAsynchronously);
+            var listener = new Listener(completion);
+            task.AddOnSuccessListener(listener);
+            task.AddOnFailureListener(listener);
+            return completion.Task.GetAwaiter();
+        }
+
+        private sealed class Listener(System.Threading.Tasks.TaskCompletionSource<Java.Lang.Object> completion)
+            : Java.Lang.Object, Android.Gms.Tasks.IOnSuccessListener, Android.Gms.Tasks.IOnFailureListener
+        {
+            public void OnSuccess(Java.Lang.Object result) => completion.TrySetResult(result);
+
+            public void OnFailure(Java.Lang.Exception e) => completion.TrySetException(e);
+        }
     }
 }
 

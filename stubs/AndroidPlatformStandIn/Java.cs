@@ -1,4 +1,4 @@
-// Stand-in for the Android platform APIs: the Java runtime types (java.lang, java.util) the app's Android classes call.
+// Stand-in for the Android platform APIs: the Java runtime types (java.lang, java.util, java.io) the app's Android classes call.
 using System;
 using System.Globalization;
 
@@ -85,5 +85,18 @@ namespace Java.Util
                 return (int)culture.DateTimeFormat.FirstDayOfWeek + 1;
             }
         }
+    }
+}
+
+namespace Java.IO
+{
+    /// <summary>java.io.File: a path on the phone's file system.</summary>
+    public sealed class File : Java.Lang.Object
+    {
+        public File(string pathname) => Path = pathname;
+
+        public string Path { get; }
+
+        public string AbsolutePath => System.IO.Path.GetFullPath(Path);
     }
 }
