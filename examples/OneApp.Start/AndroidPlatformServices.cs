@@ -20,7 +20,7 @@ namespace OneApp.Start;
 /// <summary>
 /// The Android platform services of the app as its Android composition registers them (030
 /// MobileDeviceComposition.ConfigurePlatformServices, 020 DiagnosticsComposition.RegisterFirebase, 032
-/// NetworkingComposition, 034 StorageComposition, 036 UiComposition; all built for Android only): the app's own Android classes, which run here on the stand-in
+/// NetworkingComposition, 034 StorageComposition, 036 UiComposition, 059 TroubleshootingComposition; all built for Android only): the app's own Android classes, which run here on the stand-in
 /// Android phone (stubs/AndroidPlatformStandIn). Same services, types and reuse as there, for the classes that build.
 /// </summary>
 internal static class AndroidPlatformServices
@@ -59,6 +59,11 @@ internal static class AndroidPlatformServices
         // 034 (StorageComposition.RegisterMigration, Android only): the legacy secure storage's reader
         container.Register<Syrora.OneApp.Lib.Storage.Contracts.Migration.ILegacyDataManager,
             Syrora.OneApp.Lib.Storage.Migration.LegacySecureStorage.LegacyDataManager>(ifAlreadyRegistered: replace);
+        // 059 (TroubleshootingComposition.RegisterPlatformDependencies): the troubleshooting pages of the Android build
+        Syrora.OneApp.Lib.UI.Navigation.Extensions.RegistratorViewExtensions.RegisterPage<Syrora.OneApp.Module.Troubleshooting.UI.Views.Android.PairAgainHearingAidsToDevicePage,
+            Syrora.OneApp.Module.Troubleshooting.Core.ViewModels.PairAgainHearingAids.Android.PairAgainHearingAidsToDeviceViewModel>(container);
+        Syrora.OneApp.Lib.UI.Navigation.Extensions.RegistratorViewExtensions.RegisterPage<Syrora.OneApp.Module.Troubleshooting.UI.Views.Android.RestartTheAppPage,
+            Syrora.OneApp.Module.Troubleshooting.Core.ViewModels.RestartTheAppViewModel>(container);
         // 032 (NetworkingComposition)
         container.Register<Syrora.OneApp.Lib.Networking.Contracts.ExternalLinks.WebLink.IApplicationStoreLinkFacade,
             Syrora.OneApp.Lib.Networking.ExternalLinks.WebLink.ApplicationStoreLinkFacade>(Reuse.Singleton, ifAlreadyRegistered: replace);
