@@ -43,6 +43,11 @@ public sealed class InAppNotificationsJobTests
         Assert.Equal(id, Assert.IsType<InAppNotificationDetailsViewModel>(host.CurrentViewModel).Notification!.Id);
         Assert.Equal(2, messageService.Queries.Count);
         Assert.Contains("brand=", messageService.Queries.First());
+
+        // The list opened again (with the cached ETag) while the message service does not answer: the messages had are kept.
+        messageService.Dispose();
+        await list.RefreshCommand.Execute().Timeout(TimeSpan.FromSeconds(30));
+        Assert.Equal("Spring offer", Assert.Single(list.Notifications).Title);
     }
 
     private static JsonObject Message(Guid id, string title, DateTime expiry) => new()

@@ -72,6 +72,13 @@ internal sealed class ApiCallExecutor : IApiCallExecutor
         {
             LogApiCallExecuted(operationName, typeof(T));
             var result = await taskToExecute.Invoke();
+            // A Refit response the server never answered (the request failed) carries no headers or status: a failed call.
+            if (result is Refit.IApiResponse { IsReceived: false } unanswered)
+            {
+                LogApiCallFailed(unanswered.Error, operationName, typeof(T));
+                return ApiResult<T>.Fail(unanswered.Error);
+            }
+
             LogApiCallSucceeded(operationName, typeof(T));
             return ApiResult<T>.Success(result);
         }
