@@ -29,6 +29,7 @@ public sealed class StartedApp : IAsyncLifetime
         // The model database the app ships with is not here: the device-layer tests' instrument model stands in for it
         // (as in tests/OneApp.Libs.Tests), and the instrument stand-in on the phone's medium carries the identity it
         // describes, with primary application 3.0.0 (firmware the update service serves updates for).
+        Start = new(Phone);
         var container = (DryIoc.IContainer)Start.MauiApp.Services;
         container.RegisterInstance(Models.Get<ITransformationModelProvider>(), DryIoc.IfAlreadyRegistered.Replace);
         container.RegisterInstance(Models.Get<IHiidModelProvider>(), DryIoc.IfAlreadyRegistered.Replace);
@@ -50,7 +51,10 @@ public sealed class StartedApp : IAsyncLifetime
 
     private const uint Serial = 20264711;
 
-    public AppStart Start { get; } = new(Directory.CreateTempSubdirectory("oneapp-test-phone-").FullName);
+    /// <summary>The phone's data folder of the app.</summary>
+    public string Phone { get; } = Directory.CreateTempSubdirectory("oneapp-test-phone-").FullName;
+
+    public AppStart Start { get; }
 
     internal DeviceLayer.Managers.Tests.Host Models { get; } = new(model: HalInstrumentModel.Apply);
 
@@ -58,9 +62,19 @@ public sealed class StartedApp : IAsyncLifetime
 
     public Task InitializeAsync() => Start.StartAsync();
 
+    /// <summary>The user closes the app (its data folder stays on the phone).</summary>
+    public void Close()
+    {
+        if (!_closed)
+            Start.Dispose();
+        _closed = true;
+    }
+
+    private bool _closed;
+
     public Task DisposeAsync()
     {
-        Start.Dispose();
+        Close();
         FirmwareService.Dispose();
         return Task.CompletedTask;
     }
@@ -76,9 +90,9 @@ public sealed class StartedApp : IAsyncLifetime
 }
 
 /// <summary>
-/// The tests share the started app and run in the order declared here: the last two go on as a user does (answer the
-/// first-launch page and pair the hearing aid through the pairing flow, open and leave the update flow), which the
-/// first-launch tests must not see.
+/// The tests share the started app and run in the order declared here: the last ones go on as a user does (answer the
+/// first-launch page and pair the hearing aid through the pairing flow, open and leave the update flow and troubleshooting
+/// solutions, close the app and start it again), which the first-launch tests must not see.
 /// </summary>
 public sealed class DeclarationOrder : ITestCaseOrderer
 {
@@ -233,6 +247,42 @@ public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
         // the user leaves the update flow
         await app.Start.App.Dispatcher.DispatchAsync(() => resolvedViewModel.GoBackCommand.Execute(null));
         await WaitForPageAsync("HomePage", TimeSpan.FromSeconds(30));
+    }
+
+    [Fact]
+    public async Task TroubleshootingSolutionsOfTheAndroidBuildOpenFromTheHomePage()
+    {
+        await WaitForPageAsync("HomePage", TimeSpan.FromSeconds(60));
+        var troubleshooting = app.Start.MauiApp.Services.GetRequiredService<Syrora.OneApp.Module.Contracts.Troubleshooting.ITroubleshootingFacade>();
+
+        foreach (var (solution, page) in new[] { (Syrora.OneApp.Module.Contracts.Troubleshooting.TroubleshootingSolution.PairAgainYourHearingAids_Android, "PairAgainHearingAidsToDevicePage"),
+            (Syrora.OneApp.Module.Contracts.Troubleshooting.TroubleshootingSolution.RestartTheApp, "RestartTheAppPage") })
+        {
+            await app.Start.App.Dispatcher.DispatchAsync(() => troubleshooting.Start(new Syrora.OneApp.Module.Contracts.Troubleshooting.TroubleshootingParameter(solution: solution)));
+            var shown = await WaitForPageAsync(page, TimeSpan.FromSeconds(30));
+            // the user leaves the solution
+            await app.Start.App.Dispatcher.DispatchAsync(() => ((Syrora.OneApp.Lib.UI.Core.ViewModels.IContainBackButton)shown.BindingContext).GoBackCommand.Execute(null));
+            await WaitForPageAsync("HomePage", TimeSpan.FromSeconds(30));
+        }
+    }
+
+    [Fact]
+    public async Task SecondStartOnTheSameDataFolderGoesOnFromTheSplashPageToTheHomePage()
+    {
+        await WaitForPageAsync("HomePage", TimeSpan.FromSeconds(60));
+
+        // The user closes the app and starts it again: a new process on the same data folder, as the example starts it.
+        app.Close();
+        using var second = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(
+            Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", [Path.Combine(AppContext.BaseDirectory, "OneApp.Start.dll"), app.Phone])
+            { RedirectStandardOutput = true, RedirectStandardError = true })!;
+        var errors = second.StandardError.ReadToEndAsync();
+        string line, firstPage = null;
+        while ((line = await second.StandardOutput.ReadLineAsync().WaitAsync(TimeSpan.FromSeconds(120))) != null)
+            firstPage ??= line.StartsWith("First page: ") ? line : null;
+        await second.WaitForExitAsync();
+
+        Assert.True(firstPage == "First page: Syrora.OneApp.Module.Startup.UI.Home.HomePage", $"{firstPage}\n{await errors}");
     }
 
     /// <summary>The view model of the popup or page on top once it is one of <typeparamref name="T"/>.</summary>
