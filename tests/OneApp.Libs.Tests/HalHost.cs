@@ -55,7 +55,8 @@ internal sealed class HalHost : IDisposable
 
     /// <summary>
     /// Opens the encrypted database as the app start does (its start service); the other start services are not
-    /// run here: 030's background life-time logger needs an IMobileDeviceEventLogger that no part holds yet.
+    /// run here: 030's background life-time logger needs the log points' IMobileDeviceEventLogger (028), which this host
+    /// does not compose.
     /// </summary>
     public void StartDatabase() =>
         ((Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices.IAppStartService)Resolve<Syrora.OneApp.Lib.Storage.ImplementationContracts.Database.ISqliteConnectionProvider>()).Start();

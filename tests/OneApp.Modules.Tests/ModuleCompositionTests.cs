@@ -59,7 +59,8 @@ public sealed class ModuleCompositionTests
         Syrora.OneApp.Module.PairingFlow.UI.PairingFlowComposition.Configure(host.Container);
         Syrora.OneApp.Module.InAppNotifications.UI.Composition.InAppNotificationsComposition.Configure(host.Container);
         Syrora.OneApp.Module.Authentication.UI.AuthenticationComposition.Configure(host.Container);
-        // The hearing aids UI (045) is not built: its core registers the facade the other modules start.
+        // The hearing aids core: it registers the facade the other modules start (045's pages have their own test,
+        // HearingAidsUiCompositionTests).
         Syrora.OneApp.Module.HearingAids.Core.HearingAidsCoreComposition.Configure(host.Container);
         Syrora.OneApp.Module.Troubleshooting.UI.TroubleshootingComposition.Configure(host.Container);
         Syrora.OneApp.Module.HearingFitness.Core.HearingFitnessCoreComposition.Configure(host.Container);

@@ -78,7 +78,7 @@ public sealed class ModuleJobTests
     {
         using var host = new AppHost();
         Syrora.OneApp.Module.HearingAids.Core.HearingAidsCoreComposition.Configure(host.Container);
-        // The instruments' battery estimate comes through the HAL wrapper (026, not built): a plain instrument stand-in.
+        // The instruments' battery estimate comes through the HAL wrapper (026), which this test does not run: a plain instrument stand-in.
         host.Container.RegisterInstance<Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery.IBatteryTimeTracker>(
             new InstrumentBatteryTime(new(TimeSpan.FromMinutes(100), null)));
 

@@ -126,7 +126,7 @@ public sealed class RemoteControlUiTests
         command.Execute(null);
     }
 
-    /// <summary>The hearing aids' microphone equaliser as the HAL wrapper (026, not built) reports it.</summary>
+    /// <summary>The hearing aids' microphone equaliser as the HAL wrapper (026) reports it; these page tests run no HAL.</summary>
     private sealed class InstrumentEqualizer(BandGains bands) : IMicrophoneEqualizerManager
     {
         private readonly BehaviorSubject<BandGains> _bands = new(bands);
