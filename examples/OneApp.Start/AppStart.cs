@@ -9,6 +9,7 @@ using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Hosting;
 using OneAppCloudServices;
 using PhoneBluetoothStandIn;
+using PhoneSignInStandIn;
 using ReactiveUI;
 using Syrora.MpHal.HardwareAbstractionInterfaces;
 using Syrora.MpHal.MediumService;
@@ -54,6 +55,9 @@ public sealed class AppStart : IDisposable
         // What the platform composition (Android: 068, 030) gives the app: the phone's Bluetooth, the medium with the
         // instrument on it and its detection, the stored instrument settings in the app's data folder.
         Bluetooth = PhoneBluetooth.Install(container);
+        // The sign-in: MSAL's web view and the identity service are not reachable from MSAL's net10.0 build (see the README),
+        // so the sign-in stand-in takes the place of 038's sign-in manager and token provider.
+        SignIn = PhoneSignIn.Install(container);
         Medium = new HearingInstrumentMediumService(Instrument, "Left");
         container.RegisterInstance<IMediumService>(Medium, IfAlreadyRegistered.Replace);
         container.RegisterInstance<IMediumDetection>(new WiredMediumDetection(), IfAlreadyRegistered.Replace);
@@ -78,6 +82,8 @@ public sealed class AppStart : IDisposable
     public CloudServer Cloud { get; }
 
     public PhoneBluetooth Bluetooth { get; }
+
+    public PhoneSignIn SignIn { get; }
 
     public HearingInstrumentDevice Instrument { get; }
 

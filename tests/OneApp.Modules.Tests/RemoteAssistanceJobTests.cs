@@ -18,8 +18,6 @@ using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.InternalFramework;
 using Syrora.OneApp.Lib.UI.Navigation.Extensions;
-using Syrora.OneApp.Lib.User.Contracts.Authentication;
-using Syrora.OneApp.Lib.User.Contracts.Authentication.Token;
 using Syrora.OneApp.Module.RemoteAssistance.Core.Flows;
 using Syrora.OneApp.Module.RemoteAssistance.Core.ViewModels;
 using Syrora.OneApp.Module.RemoteAssistance.UI;
@@ -148,7 +146,8 @@ public sealed class RemoteAssistanceJobTests
         _ = new HearingAidsOnThePhone(host);
         host.Container.RegisterMany<RemoteAssistanceCloudSessionImplementation>(Reuse.Singleton);
         VideoStandIn.Register(host.Container);
-        host.Container.RegisterInstance<ITokenProvider>(new SignedInWearer(), IfAlreadyRegistered.Replace);
+        // The wearer is signed in (the sign-in stand-in in place of 038's, as the example host).
+        PhoneSignInStandIn.PhoneSignIn.Install(host.Container, User).SignInAsync().GetAwaiter().GetResult();
         // The modules the remote assistance pages start (pairing, troubleshooting, sign-in/up), as their compositions
         // register them (the alert bar, the app's lifetime events and screen-change tracker come with the host's Lib.UI).
         Syrora.OneApp.Module.PairingFlow.Core.PairingFlowCoreComposition.Configure(host.Container);
@@ -243,27 +242,5 @@ public sealed class RemoteAssistanceJobTests
         public bool IsWarnEnabled => false;
 
         public bool IsInfoEnabled => false;
-    }
-
-    /// <summary>The wearer is signed in (the sign-in service, B2C, is not reachable here).</summary>
-    private sealed class SignedInWearer : ITokenProvider
-    {
-        private readonly LoggedUser _user = new(User, "Wearer", "GB");
-
-        public Task<LoggedUser> GetLoggedUserAsync() => Task.FromResult(_user);
-
-        public Task<AuthToken> GetTokenAsync() => Task.FromResult(new AuthToken("token"));
-
-        public Task<bool> IsUserLoggedInAsync() => Task.FromResult(true);
-
-        public Task<UserIdentity> GetUserIdentityAsync() => Task.FromResult<UserIdentity>(null!);
-
-        public Task<string> GetOidAsync() => Task.FromResult("wearer-oid");
-
-        public System.Net.Http.Headers.AuthenticationHeaderValue CreateAuthenticationHeaderValue(AuthToken authToken) => new("Bearer", authToken.Value);
-
-        public LoggedUser GetLoggedUserDetails(AuthToken authToken) => _user;
-
-        public Task RefreshAccessTokenSilently() => Task.CompletedTask;
     }
 }
