@@ -92,7 +92,7 @@ public sealed class StartedApp : IAsyncLifetime
 /// <summary>
 /// The tests share the started app and run in the order declared here: the last ones go on as a user does (answer the
 /// first-launch page and pair the hearing aid through the pairing flow, open and leave the update flow and troubleshooting
-/// solutions, close the app and start it again), which the first-launch tests must not see.
+/// solutions, sign in, close the app and start it again), which the first-launch tests must not see.
 /// </summary>
 public sealed class DeclarationOrder : ITestCaseOrderer
 {
@@ -267,9 +267,21 @@ public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
     }
 
     [Fact]
-    public async Task SecondStartOnTheSameDataFolderGoesOnFromTheSplashPageToTheHomePage()
+    public async Task UserSignsInFromTheProfileWithTheHostsSignIn()
     {
         await WaitForPageAsync("HomePage", TimeSpan.FromSeconds(60));
+
+        await app.Start.App.Dispatcher.DispatchAsync(() => app.Start.MauiApp.Services.GetRequiredService<Syrora.OneApp.Module.Contracts.Authentication.IMyProfileFacade>().Start());
+        await Tap<Syrora.OneApp.Module.Authentication.Core.Flows.MyProfile.ViewModels.MyProfileViewModel>(vm => vm.SignInCommand);
+        await Shown<Syrora.OneApp.Module.Authentication.Core.Flows.MyProfile.ViewModels.MyProfileSignedInViewModel>();
+
+        Assert.Equal("user@example.invalid", (await app.Start.SignIn.GetLoggedUserAsync()).Email);
+    }
+
+    [Fact]
+    public async Task SecondStartOnTheSameDataFolderGoesOnFromTheSplashPageToTheHomePage()
+    {
+        await app.Start.WaitForFirstPageAsync(TimeSpan.FromSeconds(60));
 
         // The user closes the app and starts it again: a new process on the same data folder, as the example starts it.
         app.Close();
@@ -278,9 +290,17 @@ public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
             { RedirectStandardOutput = true, RedirectStandardError = true })!;
         var errors = second.StandardError.ReadToEndAsync();
         string line, firstPage = null;
-        while ((line = await second.StandardOutput.ReadLineAsync().WaitAsync(TimeSpan.FromSeconds(120))) != null)
-            firstPage ??= line.StartsWith("First page: ") ? line : null;
-        await second.WaitForExitAsync();
+        try
+        {
+            while ((line = await second.StandardOutput.ReadLineAsync().WaitAsync(TimeSpan.FromSeconds(120))) != null)
+                firstPage ??= line.StartsWith("First page: ") ? line : null;
+            await second.WaitForExitAsync().WaitAsync(TimeSpan.FromSeconds(60));
+        }
+        finally
+        {
+            if (!second.HasExited)
+                second.Kill(true);
+        }
 
         Assert.True(firstPage == "First page: Syrora.OneApp.Module.Startup.UI.Home.HomePage", $"{firstPage}\n{await errors}");
     }
