@@ -152,7 +152,7 @@ namespace Firebase.Storage
             {
                 File.Delete(target);
             }
-            catch (IOException e)
+            catch (Exception e) when (e is IOException or UnauthorizedAccessException)
             {
                 Finish(null, new StorageException(e.Message, e is FileNotFoundException ? StorageException.ErrorObjectNotFound : StorageException.ErrorUnknown));
             }
