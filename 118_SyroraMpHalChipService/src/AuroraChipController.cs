@@ -280,7 +280,7 @@ namespace Syrora.MpHal.ChipService
             {
                 // If we are in the middle of a disconnection proccess, the call to the Error occured race conditions with the ongoing disconnection.
                 // Instead we set a variable which tells the DisconnectAsync to wait for the communicationQueue to process and afterwards call AbortConnectionAsync.
-                currentState.ErrorOccurred();
+                currentState.ErrorOccurred(exception, backgroundOperationFailed);
             }
             else
             {

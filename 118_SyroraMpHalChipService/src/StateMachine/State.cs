@@ -5,6 +5,8 @@ using System.Threading.Tasks;
 using Syrora.MpHal.ChipService.Queue;
 using Syrora.MpHal.ChipService.TransitionStrategy;
 using Syrora.MpHal.LoggingInterface;
+using Syrora.MpHal.MediumService;
+using Syrora.MpHal.Ninjago;
 using Syrora.MpHal.Ninjago.Logical;
 
 namespace Syrora.MpHal.ChipService.StateMachine;
@@ -96,17 +98,33 @@ internal abstract class State
     }
 
     /// <summary>
-    /// A communication error drops the session and leaves the controller faulted until it is
-    /// disconnected or closed.
+    /// A communication error (medium, protocol or chip service), or any error of a background
+    /// operation, drops the session and leaves the controller faulted until it is disconnected or
+    /// closed. A command the chip service refused before anything reached the instrument leaves
+    /// the session usable.
     /// </summary>
-    public virtual void ErrorOccurred()
+    public virtual void ErrorOccurred(Exception exception, bool backgroundOperationFailed)
     {
+        if (!backgroundOperationFailed && !IsCommunicationError(exception))
+        {
+            Logger?.Warn(FormattableString.Invariant($"Command refused on port {Port}, the session stays: {exception?.Message}"));
+            return;
+        }
+
         stateChange.ErrorOccurred();
         if (auroraChipControllerState.CurrentState != ChipControllerState.Faulted)
         {
             stateChange.ChangeState(ChipControllerState.Faulted);
         }
     }
+
+    private static bool IsCommunicationError(Exception exception) => exception switch
+    {
+        null => false,
+        MediumException or NinjagoException or ChipServiceException => true,
+        AggregateException aggregate => aggregate.InnerExceptions.Any(IsCommunicationError),
+        _ => IsCommunicationError(exception.InnerException),
+    };
 
     public virtual void StoreBackgroundException(Exception exception)
     {

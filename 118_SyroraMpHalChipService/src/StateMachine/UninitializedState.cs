@@ -37,7 +37,7 @@ internal class UninitializedState : State
     /// <summary>
     /// Without a session an error has nothing to fault.
     /// </summary>
-    public override void ErrorOccurred()
+    public override void ErrorOccurred(Exception exception, bool backgroundOperationFailed)
     {
     }
 }
