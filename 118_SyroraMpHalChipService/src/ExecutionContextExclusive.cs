@@ -185,7 +185,18 @@ namespace Syrora.MpHal.ChipService
             var newView = MemoryMapManager.CreateMemoryMapContainer();
             newView.CopyFrom(cache, false);
             variables.CopyTo(newView);
-            var missingRecordItems = newView.Ram(newSlot).ScopeSelections.Where(s => s.Record != null)
+            ILogicalRam newRam;
+            try
+            {
+                newRam = newView.Ram(newSlot);
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+                // The program cycle has no such slot: refused as an unknown program is.
+                throw new InvalidOperationException("Invalid program: " + await GetProgramNameAsync(newSlot).ConfigureAwait(false));
+            }
+
+            var missingRecordItems = newRam.ScopeSelections.Where(s => s.Record != null)
                 .SelectMany(s => cache.Scope[s.Scope, s.Record].ControlVector.ControlItems.Select(c => c.ControlVariable))
                 .Where(v => !v.HasAllValues())
                 .ToArray();

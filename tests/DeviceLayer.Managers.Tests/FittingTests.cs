@@ -32,6 +32,24 @@ public class FittingTests
         // Program1 still in the program scope vector (RAM 21), no beep.
         Assert.Contains("Invalid program: P9", error?.ToString());
         Assert.Equal((11, 0), (host.Device.ReadRam([1, 2], 21, 1)[0], host.Device.Notification));
+        // The connection stays usable.
+        await fitting.SetProgramAsync("session", port, "P2");
+        Assert.Equal("P2", await fitting.GetProgramAsync("session", port));
+    }
+
+    [Fact]
+    public async Task Program_the_instrument_has_no_slot_for_is_refused_as_an_unknown_one()
+    {
+        var host = new Host();
+        host.Device.AsNew();
+        var port = await host.ConnectAsync(ConnectionOption.Exclusive);
+        var fitting = host.Get<IFittingManager>();
+
+        // The instrument's program tables hold three programs.
+        var error = await Record.ExceptionAsync(() => fitting.SetProgramAsync("session", port, "P7"));
+
+        Assert.Contains("Invalid program: P7", error?.ToString());
+        Assert.Equal((11, 0, "P1"), (host.Device.ReadRam([1, 2], 21, 1)[0], host.Device.Notification, await fitting.GetProgramAsync("session", port)));
     }
 
     [Fact]
