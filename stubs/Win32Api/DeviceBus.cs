@@ -110,11 +110,19 @@ namespace Win32Api
     {
         private static readonly List<VirtualDevice> devices = new List<VirtualDevice>();
 
+        static DeviceBus()
+        {
+            NativeHost.Register();
+        }
+
+        public const int DBT_DEVICEARRIVAL = 0x8000;
+        public const int DBT_DEVICEREMOVECOMPLETE = 0x8004;
+
         public static void Plug(VirtualDevice device)
         {
             lock (devices)
                 devices.Add(device);
-            User32.BroadcastDeviceChange(User32.DBT_DEVICEARRIVAL, device.InterfaceClass, device.DevicePath);
+            NativeHost.Win32Api_BroadcastDeviceChange(DBT_DEVICEARRIVAL, device.InterfaceClass.ToByteArray(), device.DevicePath);
         }
 
         public static void Unplug(VirtualDevice device)
@@ -122,7 +130,7 @@ namespace Win32Api
             lock (devices)
                 devices.Remove(device);
             device.Close();
-            User32.BroadcastDeviceChange(User32.DBT_DEVICEREMOVECOMPLETE, device.InterfaceClass, device.DevicePath);
+            NativeHost.Win32Api_BroadcastDeviceChange(DBT_DEVICEREMOVECOMPLETE, device.InterfaceClass.ToByteArray(), device.DevicePath);
         }
 
         internal static VirtualDevice Find(string devicePath)
@@ -137,10 +145,10 @@ namespace Win32Api
                 return devices.FirstOrDefault(d => d.Owns(handle));
         }
 
-        internal static VirtualDevice[] Devices(Guid interfaceClass)
+        internal static VirtualDevice[] Devices(Guid? interfaceClass)
         {
             lock (devices)
-                return devices.Where(d => d.InterfaceClass == interfaceClass).ToArray();
+                return devices.Where(d => interfaceClass == null || d.InterfaceClass == interfaceClass).ToArray();
         }
     }
 

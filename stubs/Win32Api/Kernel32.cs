@@ -1,95 +1,116 @@
-// Stand-in for the Windows host's kernel32 device files and setupapi enumeration over the virtual device bus.
+// Stand-in for the Windows host's device layer: the native stand-ins of kernel32, setupapi, winusb and hid (native/*.c) reach the virtual device bus through these callbacks.
 using System;
-using System.Linq;
 using System.Runtime.InteropServices;
 
 namespace Win32Api
 {
-    public static class Kernel32
+    /// <summary>
+    /// Registers the bus with the native libraries that take the Windows libraries' place; until
+    /// then (nothing plugged yet) they see no device.
+    /// </summary>
+    internal static unsafe class NativeHost
     {
-        public static readonly IntPtr INVALID_HANDLE_VALUE = new IntPtr(-1);
         public const int ERROR_FILE_NOT_FOUND = 2;
-        public const int ERROR_SHARING_VIOLATION = 32;
-
-        /// <summary>
-        /// Opens a plugged device: the handle is one end of a packet socket whose other end is the
-        /// device, so reads and writes keep report boundaries. Share mode 0 is exclusive.
-        /// </summary>
-        public static IntPtr CreateFile(string fileName, uint desiredAccess, uint shareMode, IntPtr securityAttributes, uint creationDisposition, uint flags, IntPtr templateFile)
-        {
-            VirtualDevice device = DeviceBus.Find(fileName ?? "");
-            if (device == null)
-            {
-                Marshal.SetLastPInvokeError(ERROR_FILE_NOT_FOUND);
-                return INVALID_HANDLE_VALUE;
-            }
-            IntPtr handle = device.Open();
-            if (handle == IntPtr.Zero)
-            {
-                Marshal.SetLastPInvokeError(ERROR_SHARING_VIOLATION);
-                return INVALID_HANDLE_VALUE;
-            }
-            device.handles.Clear();
-            device.handles.Add(handle);
-            Hid.EnsureProvider();
-            return handle;
-        }
-    }
-
-    public static class DeviceIo
-    {
         public const int ERROR_INVALID_FUNCTION = 1;
+        public const int ERROR_SHARING_VIOLATION = 32;
         public const int ERROR_INSUFFICIENT_BUFFER = 122;
 
-        /// <summary>
-        /// Sends a control code with its input to the device behind the handle and copies its
-        /// answer into output.
-        /// </summary>
-        public static bool DeviceIoControl(IntPtr handle, uint controlCode, byte[] input, byte[] output, out int bytesReturned)
-        {
-            bytesReturned = 0;
-            VirtualDevice device = DeviceBus.FindByHandle(handle);
-            byte[] answer = device?.OnIoControl(controlCode, input ?? new byte[0]);
-            if (answer == null)
-            {
-                Marshal.SetLastPInvokeError(ERROR_INVALID_FUNCTION);
-                return false;
-            }
-            if (output == null || answer.Length > output.Length)
-            {
-                Marshal.SetLastPInvokeError(ERROR_INSUFFICIENT_BUFFER);
-                return false;
-            }
-            Array.Copy(answer, output, answer.Length);
-            bytesReturned = answer.Length;
-            return true;
-        }
-    }
+        [DllImport("kernel32.dll")]
+        private static extern void Win32Api_SetKernel32Provider(delegate* unmanaged<char*, uint, IntPtr> open, delegate* unmanaged<IntPtr, int> close,
+            delegate* unmanaged<IntPtr, uint, byte*, uint, byte*, uint, uint*, int> ioctl);
 
-    public static class SetupApi
-    {
-        /// <summary>Device paths of the present devices of an interface class.</summary>
-        public static string[] GetDevicePaths(Guid interfaceClass) =>
-            DeviceBus.Devices(interfaceClass).Select(d => d.DevicePath).ToArray();
+        [DllImport("setupapi.dll")]
+        private static extern void Win32Api_SetSetupApiProvider(delegate* unmanaged<byte*, char*, int, byte*, char*, char*, int, int> device);
 
-        /// <summary>The location information property of a device (SPDRP_LOCATION_INFORMATION).</summary>
-        public static string GetLocationInformation(string devicePath) => DeviceBus.Find(devicePath)?.Location;
-    }
+        [DllImport("winusb.dll")]
+        private static extern void Win32Api_SetWinUsbProvider(delegate* unmanaged<IntPtr, ushort*, int> device);
 
-    public static unsafe class Hid
-    {
         [DllImport("hid.dll")]
         private static extern void Win32Api_SetCapsProvider(delegate* unmanaged<IntPtr, ushort*, ushort*, ushort*, int> provider);
 
-        private static bool registered;
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        internal static extern void Win32Api_BroadcastDeviceChange(int eventType, byte[] guid, string path);
 
-        internal static void EnsureProvider()
+        internal static void Register()
         {
-            if (!registered)
-            {
-                registered = true;
-                Win32Api_SetCapsProvider(&Caps);
-            }
+            Win32Api_SetKernel32Provider(&Open, &Close, &IoControl);
+            Win32Api_SetSetupApiProvider(&Device);
+            Win32Api_SetWinUsbProvider(&UsbDevice);
+            Win32Api_SetCapsProvider(&Caps);
+        }
+
+        /// <summary>
+        /// Opens a plugged device: the handle is one end of a packet socket whose other end is the
+        /// device, so reads and writes keep report boundaries. A device is opened by one handle at a time.
+        /// </summary>
+        [UnmanagedCallersOnly]
+        private static IntPtr Open(char* path, uint share)
+        {
+            VirtualDevice device = DeviceBus.Find(new string(path));
+            if (device == null)
+                return new IntPtr(-ERROR_FILE_NOT_FOUND);
+            IntPtr handle = device.Open();
+            if (handle == IntPtr.Zero)
+                return new IntPtr(-ERROR_SHARING_VIOLATION);
+            device.handles.Clear();
+            device.handles.Add(handle);
+            return handle;
+        }
+
+        [UnmanagedCallersOnly]
+        private static int Close(IntPtr handle)
+        {
+            VirtualDevice device = DeviceBus.FindByHandle(handle);
+            device?.handles.Remove(handle);
+            return LibC.close((int)handle) == 0 ? 1 : 0;
+        }
+
+        /// <summary>Sends a control code with its input to the device behind the handle and copies its answer into output.</summary>
+        [UnmanagedCallersOnly]
+        private static int IoControl(IntPtr handle, uint code, byte* input, uint inputSize, byte* output, uint outputSize, uint* returned)
+        {
+            VirtualDevice device = DeviceBus.FindByHandle(handle);
+            byte[] answer = device?.OnIoControl(code, input == null ? new byte[0] : new ReadOnlySpan<byte>(input, (int)inputSize).ToArray());
+            if (answer == null)
+                return ERROR_INVALID_FUNCTION;
+            if (output == null && answer.Length > 0 || answer.Length > outputSize)
+                return ERROR_INSUFFICIENT_BUFFER;
+            answer.CopyTo(new Span<byte>(output, answer.Length));
+            *returned = (uint)answer.Length;
+            return 0;
+        }
+
+        /// <summary>The index-th present device of an interface class (any when null) or with a path (any when null).</summary>
+        [UnmanagedCallersOnly]
+        private static int Device(byte* guid, char* path, int index, byte* guidOut, char* pathOut, char* locationOut, int cap)
+        {
+            VirtualDevice[] devices = guid == null ? DeviceBus.Devices(null) : DeviceBus.Devices(new Guid(new ReadOnlySpan<byte>(guid, 16)));
+            if (path != null)
+                devices = Array.FindAll(devices, d => string.Equals(d.DevicePath, new string(path), StringComparison.OrdinalIgnoreCase));
+            if (index >= devices.Length)
+                return 0;
+            VirtualDevice device = devices[index];
+            device.InterfaceClass.TryWriteBytes(new Span<byte>(guidOut, 16));
+            Copy(device.DevicePath, pathOut, cap);
+            Copy(device.Location ?? "", locationOut, cap);
+            return 1;
+        }
+
+        private static void Copy(string text, char* target, int cap)
+        {
+            int n = Math.Min(text.Length, cap - 1);
+            text.AsSpan(0, n).CopyTo(new Span<char>(target, n));
+            target[n] = '\0';
+        }
+
+        [UnmanagedCallersOnly]
+        private static int UsbDevice(IntPtr handle, ushort* packetSize)
+        {
+            VirtualDevice device = DeviceBus.FindByHandle(handle);
+            if (device == null)
+                return 0;
+            *packetSize = device.InputReportByteLength;
+            return 1;
         }
 
         [UnmanagedCallersOnly]
