@@ -59,8 +59,11 @@ namespace Galmeria.Cosmos
         Service = MODE_SERVICE, ServiceMode = MODE_SERVICE, DEVICEMODE_SERVICE = MODE_SERVICE, ueBridge = MODE_SERVICE,
         Dfu = 3, DfuMode = Dfu,
         // Family mode names with their own values.
-        DancePad = 200, OperationalMode = 201, Normal = 202, Run = 203, Button = 204, Developer = 205,
-        Maintenance = 206, Engineering = 207, Feitian = 209, BootLab = 210, NJET = 211, Upgrader = 212,
+        DancePad = 200, OperationalMode = 201, Run = 203, Button = 204, Developer = 205,
+        Engineering = 207, NJET = 211, Upgrader = 212,
+        // Olympus/Luna and Enlil name their application and service images so: their firmware upgrades
+        // run the service image and then need the Aurora parts these modes gate.
+        Normal = MODE_APPLICATION, Maintenance = MODE_SERVICE, BootLab = MODE_SERVICE, Feitian = MODE_SERVICE,
         last = 4,
         Unknown = MODE_UNKNOWN, UNKNOWN = MODE_UNKNOWN, Invalid = MODE_UNKNOWN,
     }
