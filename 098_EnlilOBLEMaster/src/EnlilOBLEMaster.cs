@@ -16,11 +16,12 @@ namespace EnlilOBLEMaster {
         
         /// <summary>
         /// Returns only the protocol's success flag for clearing stored pairings; the response
-        /// object is discarded, so callers never see device detail.
+        /// object is discarded, so callers never see device detail. The device's current protocol
+        /// is used: a reconnect (another image started) replaces it.
         /// </summary>
         public bool GenerateNewRandomBroadcastKey() {
             object responceObject;
-            return m_DeviceProtocol.BLEControlClearPairings(out responceObject);
+            return m_Device.GetProtocol().BLEControlClearPairings(out responceObject);
         }
        
     }

@@ -15,16 +15,16 @@ namespace Cosmos.Tests
             new NautilusHidDevice(@"\\?\hid#vid_1a17&pid_6012#9&" + instance + @"&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}", "Port_#0008.Hub_#0001") { Mode = mode, Product = "Luna", Board = "LUNA-B3" };
 
         [Fact]
-        public void ClearsAuroraBondingsInServiceMode()
+        public void ClearsBleBondingsInServiceMode()
         {
             var hid = Luna("71", 2);
-            hid.AuroraBondings.Add("00025B00A1B2");
+            hid.BleBondings.Add("00025B00A1B2");
             ICosmosDevice device = CosmosBus.Attach(hid, 0x1A17);
             try
             {
                 Assert.Equal("LunaDevice", device.GetType().Name);
                 Assert.True(device.Aurora.GetAuroraConnection.ClearPairings());
-                Assert.Empty(hid.AuroraBondings);
+                Assert.Empty(hid.BleBondings);
             }
             finally
             {
