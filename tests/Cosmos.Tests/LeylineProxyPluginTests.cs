@@ -1,5 +1,9 @@
+using System;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using CosmosDevices;
+using Win32Api;
 using Galmeria.Cosmos;
 
 namespace Cosmos.Tests
@@ -44,6 +48,56 @@ namespace Cosmos.Tests
             {
                 File.Delete(file);
                 CosmosBus.Detach(device, csr);
+            }
+        }
+        [Fact]
+        public void UpgradesCsrFirmwareByDfuAndStartsTheApplicationImage()
+        {
+            var csr = new CsrDfuDevice(@"\\?\usb#vid_1a17&pid_ffff#d&42&0&0000#{f12d3cf8-b11d-457e-8641-be2af2d6d204}", "Port_#0014.Hub_#0001");
+            csr.ApplicationImage = new CsrBleDongle(@"\\?\hid#vid_1a17&pid_6005#d&43&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}", "Port_#0014.Hub_#0001");
+            csr.PersistentStore[0x0001] = new ushort[] { 0x0002, 0x5B01 };
+            ICosmosDevice device = CosmosBus.Attach(csr, 0x1A17);
+            string dir = Path.Combine(Path.GetTempPath(), "dfu" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                // A DFU file: the image, then the 16-byte suffix (device, product, vendor, bcdDFU,
+                // "UFD", length 16, CRC over all before it).
+                byte[] body = Enumerable.Range(0, 700).Select(i => (byte)(i * 13)).ToArray();
+                byte[] file = new byte[body.Length + 16];
+                body.CopyTo(file, 0);
+                new byte[] { 0xFF, 0xFF, 0xFF, 0xFF, 0x17, 0x1A, 0x10, 0x01, 0x55, 0x46, 0x44, 16 }.CopyTo(file, body.Length);
+                BitConverter.GetBytes(new Crc32().Crc32_CheckSumCsrStyle(file, (uint)file.Length - 4)).CopyTo(file, file.Length - 4);
+                File.WriteAllBytes(Path.Combine(dir, "fw.dfu"), file);
+                File.WriteAllText(Path.Combine(dir, "package.xml"), @"<NEBULA>
+  <PACKAGE name=""LeylineProxy 2.2"" device=""LeylineProxy"" vendor=""V"" version=""2.2.0"">
+    <FIRMWARE hardware="""">
+      <IMAGE target=""CSR"" type=""APPLICATION"" version=""2.2.0"" file=""fw.dfu"" address=""0x0"" />
+    </FIRMWARE>
+  </PACKAGE>
+</NEBULA>");
+                IFirmwareUpgrade upgrade = device.FirmwareUpgrade;
+                var done = new ManualResetEventSlim();
+                bool succeeded = false;
+                upgrade.UploadSucceeded += (_, __) => { succeeded = true; done.Set(); };
+                upgrade.UploadFailed += (_, __) => done.Set();
+                var starter = new Thread(() => upgrade.ProgramFirmware(Path.Combine(dir, "package.xml")));
+                starter.Start();
+                starter.Join();
+
+                Assert.True(done.Wait(90000), "no outcome: " + upgrade.ErrorMessage());
+                Assert.True(succeeded, upgrade.ErrorMessage());
+                Assert.Equal(body, csr.Firmware);
+                Assert.Equal(new ushort[] { 1 }, csr.PersistentStore[0x03C9]);
+                Assert.True(device.GetDeviceMode(out EDeviceMode mode));
+                Assert.Equal(EDeviceMode.Application, mode);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+                device.Close();
+                DeviceBus.Unplug(csr.ApplicationImage);
+                DeviceBus.Unplug(csr);
             }
         }
     }
