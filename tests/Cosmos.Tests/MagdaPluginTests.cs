@@ -13,7 +13,7 @@ namespace Cosmos.Tests
     public class MagdaPluginTests
     {
         private static NautilusHidDevice Magda(string instance) =>
-            new NautilusHidDevice(@"\\?\hid#vid_2e86&pid_1190#a&" + instance + @"&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}", "Port_#0010.Hub_#0001") { Version = (3, 2, 1) };
+            new NautilusHidDevice(@"\\?\hid#vid_2e86&pid_1190#a&" + instance + @"&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}", "Port_#00" + instance + ".Hub_#0002") { Version = (3, 2, 1) };
 
         [Fact]
         public void DetectsMagdaInRunImage()

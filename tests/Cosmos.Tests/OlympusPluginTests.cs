@@ -12,7 +12,7 @@ namespace Cosmos.Tests
     public class OlympusPluginTests
     {
         private static NautilusHidDevice Luna(string instance, byte mode) =>
-            new NautilusHidDevice(@"\\?\hid#vid_1a17&pid_6012#9&" + instance + @"&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}", "Port_#0008.Hub_#0001") { Mode = mode, Product = "Luna", Board = "LUNA-B3" };
+            new NautilusHidDevice(@"\\?\hid#vid_1a17&pid_6012#9&" + instance + @"&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}", "Port_#00" + instance + ".Hub_#0002") { Mode = mode, Product = "Luna", Board = "LUNA-B3" };
 
         [Fact]
         public void ClearsBleBondingsInServiceMode()

@@ -8,7 +8,7 @@ namespace Cosmos.Tests
     public class OrbisPluginTests
     {
         private static NautilusHidDevice Orbis(string instance) =>
-            new NautilusHidDevice(@"\\?\hid#vid_1a17&pid_6120#b&" + instance + @"&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}", "Port_#0011.Hub_#0001") { Product = "Orbis", Board = "ORBIS-C2" };
+            new NautilusHidDevice(@"\\?\hid#vid_1a17&pid_6120#b&" + instance + @"&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}", "Port_#00" + instance + ".Hub_#0002") { Product = "Orbis", Board = "ORBIS-C2" };
 
         [Fact]
         public void WritesOrbisSettingInApplicationImage()

@@ -11,7 +11,7 @@ namespace Cosmos.Tests
     public class Streamer1PluginTests
     {
         private static NautilusWinUsbDevice Streamer(string instance) =>
-            new NautilusWinUsbDevice(@"\\?\usb#vid_1a17&pid_6108&mi_00#c&" + instance + @"&0&0000#{228eaa66-a7d3-492f-a1e6-8c39f4d8ecf4}", "Port_#0012.Hub_#0001") { Version = (2, 4, 1) };
+            new NautilusWinUsbDevice(@"\\?\usb#vid_1a17&pid_6108&mi_00#c&" + instance + @"&0&0000#{228eaa66-a7d3-492f-a1e6-8c39f4d8ecf4}", "Port_#00" + instance + ".Hub_#0002") { Version = (2, 4, 1) };
 
         [Fact]
         public void ReadsStreamerApplicationVersion()
