@@ -85,7 +85,9 @@ public class BeepService : Module, IBeepService
         // The channel is marked as beeping before the request is sent, so a completion event
         // arriving quickly sets it back to false and not the other way round.
         beepingChannels[communicationChannel] = true;
-        detectManager.Value.PlaySpottingBeeps(sessionId, communicationChannel, OutputType.None);
+        // This version's detect manager takes the beep's volume level (0, 5, 10, 15, 20: 211's beep levels), not an output
+        // type: the plain beep (no output type) is the first level, 0.
+        detectManager.Value.PlaySpottingBeeps(sessionId, communicationChannel, 0);
     }
 
     /// <summary>

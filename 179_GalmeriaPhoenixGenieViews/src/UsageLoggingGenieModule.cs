@@ -250,12 +250,13 @@ namespace Galmeria.Phoenix.GenieViews
                 };
 
                 // A connected side whose current-program feedback limit comes from TransferIns is
-                // reported as null, overriding any persisted risk read above.
+                // reported as null, overriding any persisted risk read above. This version's sources
+                // are Predicted and Measured only: no source is TransferIns, so no side is overridden.
                 knowConnectedSides.Value.ConnectedSides
                     .Where(s => feedbackLimitManager.Value.GetSource(
                                FittingSupport.Value.SessionId,
                                s,
-                               ProgramSlot.Current) == FeedbackLimitSource.TransferIns)
+                               ProgramSlot.Current) is not (FeedbackLimitSource.Predicted or FeedbackLimitSource.Measured))
                     .ForEach(side => persistedRisk.Assign(side, (bool?)null));
 
                 // Built from ConnectedSides, which the guard above ensures is not empty. At least

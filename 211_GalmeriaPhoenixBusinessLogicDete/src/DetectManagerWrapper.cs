@@ -29,6 +29,9 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 
         public bool StopDetection(string fittingSessionId) => service.Value.StopDetection(fittingSessionId);
 
+        public void PlaySpottingBeeps(string fittingSessionId, string communicationChannel, int volume)
+            => service.Value.PlaySpottingBeeps(fittingSessionId, communicationChannel, volume);
+
         public void SetCommunicationChannel(string fittingSessionId, Sideable<string> communicationChannel)
             => service.Value.SetCommunicationChannel(fittingSessionId, communicationChannel);
 

@@ -535,7 +535,7 @@ namespace DryIoc
 
         private bool CanResolve(Type serviceType, object serviceKey)
         {
-            if (GetFactories(serviceType, serviceKey, all: false).Count > 0)
+            if (GetFactories(serviceType, serviceKey, all: false).Count > 0 || serviceType.IsArray)
                 return true;
             if (!serviceType.IsGenericType)
                 return false;

@@ -15,6 +15,7 @@ namespace Galmeria.Phoenix.GenieViews.EnlargedGraph
     /// Registers one floating enlarged-graph host per graph name and tracks which hosts are open,
     /// so open and close commands enable only in the matching state.
     /// </summary>
+    [Export(typeof(IEnlargedGraph), typeof(IPhoenixModule), IsSingleton = true)]
     public class EnlargedGraphModule : Module, IEnlargedGraph
     {
         private readonly Lazy<IViewController> viewController;

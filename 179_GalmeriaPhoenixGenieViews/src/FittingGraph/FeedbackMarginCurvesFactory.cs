@@ -58,8 +58,9 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
         {
             get
             {
-                // Only Program1 is consulted, whatever program the graph shows.
-                if (feedbackLimitSourceCache.GetSource(fittingSessionId, Side, ProgramSlot.Program1) == FeedbackLimitSource.CFL)
+                // Only Program1 is consulted, whatever program the graph shows. This version's sources are
+                // Predicted and Measured only: no source is CFL, so the HFL curve is drawn.
+                if (feedbackLimitSourceCache.GetSource(fittingSessionId, Side, ProgramSlot.Program1) is not (FeedbackLimitSource.Predicted or FeedbackLimitSource.Measured))
                 {
                     if (!this.useRiskAssessmentCurve)
                     {
@@ -80,8 +81,8 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
                 if (this.useRiskAssessmentCurve)
                 {
                     // Risk bands apply only to CFL; other sources fall through to the plain area,
-                    // unless the gain limit is off.
-                    if (feedbackLimitSourceCache.GetSource(fittingSessionId, Side, ProgramSlot.Program1) == FeedbackLimitSource.CFL)
+                    // unless the gain limit is off. No source of this version (Predicted, Measured) is CFL.
+                    if (feedbackLimitSourceCache.GetSource(fittingSessionId, Side, ProgramSlot.Program1) is not (FeedbackLimitSource.Predicted or FeedbackLimitSource.Measured))
                     {
                         if (responseCurves == null)
                         {
