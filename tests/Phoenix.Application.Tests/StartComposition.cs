@@ -79,8 +79,11 @@ public static class StartComposition
     public static object NotConnectedOf(Type type) =>
         typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!.MakeGenericMethod(type, typeof(NotConnected)).Invoke(null, null)!;
 
-    /// <summary>The start's registrations with the outside services not connected, and the service locator set.</summary>
-    public static IContainer Compose()
+    /// <summary>
+    /// The start's registrations with the outside services not connected (left unregistered when not
+    /// <paramref name="connectOutside"/>), and the service locator set.
+    /// </summary>
+    public static IContainer Compose(bool connectOutside = true)
     {
         // The registrations ContainerBuilder runs, in its order: the bootstrapper's (Prism, bootstrapper services), the
         // configuration's, the business logic's (its [Export]s and the cloud transport), the hardware abstraction's, the
@@ -108,7 +111,7 @@ public static class StartComposition
         new Galmeria.Phoenix.Application.Composition.ContainerConfiguration().Configure(registrator);
         new GenieCompositionExportProvider().RegisterExports(registrator);
         container.Populate(serviceCollection);
-        foreach (var type in Outside)
+        foreach (var type in connectOutside ? Outside : Type.EmptyTypes)
         {
             container.RegisterInstance(type, NotConnectedOf(type), IfAlreadyRegistered.Replace);
         }

@@ -48,7 +48,7 @@ public class StateMachineTests
                 new FittingContextController(eventAggregator)));
             // The program's view controller (172) over the view factories the modules register (here for the flow's views).
             var viewFactories = new ViewFactoryCatalog();
-            foreach (var viewName in new[] { "ClientView", "InstrumentSelectionView", "BasicFittingView", "EndView" })
+            foreach (var viewName in new[] { "ClientListView", "InstrumentSelectionView", "BasicFittingView" })
             {
                 viewFactories.Add(viewName, new ViewFactory((name, state, locale) => new PageStandIn(), RegionNames.MainRegion));
             }
@@ -75,9 +75,10 @@ public class StateMachineTests
             Assert.Equal("BasicFitting", stateMachine.CurrentStateId);
 
             stateMachine.RequestEnterState("End");
-            WaitFor(() => stateMachine.CurrentStateId == "End" && activated.Contains("EndView"));
-            Assert.Equal(new[] { "ClientView", "InstrumentSelectionView", "BasicFittingView", "EndView" }, activated);
-            Assert.Equal("EndView", views.GetViewInRegion(RegionNames.MainRegion));
+            WaitFor(() => stateMachine.CurrentStateId == "End");
+            // The end shows no view of its own: the last step's view stays.
+            Assert.Equal(new[] { "ClientListView", "InstrumentSelectionView", "BasicFittingView" }, activated);
+            Assert.Equal("BasicFittingView", views.GetViewInRegion(RegionNames.MainRegion));
         }
         finally
         {
