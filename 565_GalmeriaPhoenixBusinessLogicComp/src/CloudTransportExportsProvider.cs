@@ -1,5 +1,6 @@
 using DryIoc;
 using Galmeria.Phoenix.Application.Composition;
+using Galmeria.RemoteAssistance.CloudSession;
 using Galmeria.RemoteAssistance.CloudSessionInterface;
 using Galmeria.RemoteAssistance.CloudTransport;
 using Galmeria.RemoteAssistance.CloudTransportInterface;
@@ -13,7 +14,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Composition
 {
     /// <summary>
     /// Registers the remote-assistance cloud transport the business logic's remote-assistance manager and the HAL's
-    /// cloud proxy import; it logs through the transport logger the business logic exports. Also the identity client
+    /// cloud proxy import, and the cloud session the remote-assistance manager imports; it logs through the transport logger the business logic exports. Also the identity client
     /// (157) the remote-assistance manager signs the fitter in with, over the business logic's cloud session
     /// configuration and reset-password delegate; its window parts (sign-in window owner, browser-session logout) are
     /// Windows-only.
@@ -25,6 +26,10 @@ namespace Galmeria.Phoenix.BusinessLogic.Composition
         {
             registrator.Register(typeof(IRemoteAssistanceCloudTransport),
                 DelegateFactory.Of(r => new RemoteAssistanceCloudTransportImplementation((ILogger)r.Resolve(typeof(ILogger), null, IfUnresolved.Throw)), Reuse.Singleton));
+            // The cloud session is one instance for the session and its configuration (video call data).
+            var cloudSession = DelegateFactory.Of(r => new RemoteAssistanceCloudSessionImplementation(), Reuse.Singleton);
+            registrator.Register(cloudSession, typeof(IRemoteAssistanceCloudSession), null, null, false);
+            registrator.Register(cloudSession, typeof(IRemoteAssistanceCloudConfiguration), null, null, false);
             registrator.Register(typeof(IB2CIdentityProviderFactory),
                 DelegateFactory.Of(r => new B2CIdentityProviderFactory(new Lazy<IWindowToPlatformParametersAdapter>(() => new WindowToPlatformParametersAdapter()),
                     (IRemoteAssistanceCloudSessionConfiguration)r.Resolve(typeof(IRemoteAssistanceCloudSessionConfiguration), null, IfUnresolved.Throw)), Reuse.Singleton));

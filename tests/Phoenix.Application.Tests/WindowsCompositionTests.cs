@@ -24,13 +24,17 @@ public class WindowsCompositionTests
 
     /// <summary>
     /// Services whose only class is in a file still left out of the build (README, Left out of the build): 179's graph
-    /// selector manager, 174/179's represcription module, 179's Hattori integration. The views that import them are
-    /// composed when those files come in.
+    /// selector manager, 174/179's represcription module, 179's Hattori integration; the views that import them are
+    /// composed when those files come in. And two business-logic services no file holds a class of, which the start
+    /// reaches only through a Lazy it does not read: the firmware upgrade's data engine V2 and the office's OAS data
+    /// migration task factory.
     /// </summary>
-    private static readonly string[] WaitingOnLeftOutFiles =
+    private static readonly string[] Waiting =
     {
         "Galmeria.Phoenix.GenieViews.IGraphSelectorManager", "Galmeria.Phoenix.CommonUI.Support.IReprescriptionModule",
         "Galmeria.Phoenix.GenieViews.MenuAndToolBarCommands.IHattoriIntegration",
+        "Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeDataEngineInterface.IFirmwareUpgradeDataEngineV2",
+        "Galmeria.Phoenix.BusinessLogic.OasDataMigrator.IMigrationTaskFactory",
     };
 
     [Fact]
@@ -53,9 +57,14 @@ public class WindowsCompositionTests
             .Where(file => Path.GetFileNameWithoutExtension(file) != businessLogic.Assembly.GetName().Name);
         var assemblies = uiFiles.Concat(businessLogicFiles).Distinct().Select(context.LoadFromAssemblyPath).ToList();
         var exported = assemblies.SelectMany(TypesOf).Where(t => t.IsClass && !t.IsAbstract && Exports(t).Any()).ToList();
-        // The Windows user interface's classes (the brand composition's assemblies): the business logic's are the plain
-        // builds the plain start's tests compose.
+        // The Windows user interface's classes (the brand composition's assemblies) and the classes their imports reach.
+        var classesOf = exported.SelectMany(t => Exports(t).Select(service => (Service: Name(service), Class: t))).ToLookup(e => e.Service, e => e.Class);
         var windowsClasses = exported.Where(t => uiFiles.Contains(t.Assembly.Location)).ToList();
+        var reached = windowsClasses.ToHashSet();
+        for (var i = 0; i < windowsClasses.Count; i++)
+        {
+            windowsClasses.AddRange(Imports(windowsClasses[i]).SelectMany(import => classesOf[Name(Unwrapped(import))]).Where(reached.Add).ToList());
+        }
 
         // Registered: every exported service (an [ImportingFactory] delegate of an exported class as well), and what the
         // start's code registers without a key (its compositions, as the plain start's container holds them).
@@ -71,7 +80,7 @@ public class WindowsCompositionTests
             Galmeria.Phoenix.Application.ApplicationCore.ServiceLocator.SetLocatorProvider(null);
         }
 
-        var missing = windowsClasses.SelectMany(type => Imports(type).Where(import => !Resolvable(import, registered) && !WaitingOnLeftOutFiles.Contains(Name(Unwrapped(import))))
+        var missing = windowsClasses.SelectMany(type => Imports(type).Where(import => !Resolvable(import, registered) && !Waiting.Contains(Name(Unwrapped(import))))
                 .Select(import => $"{type.FullName} imports {import}"))
             .ToList();
         Assert.True(missing.Count == 0, string.Join(Environment.NewLine, missing));
