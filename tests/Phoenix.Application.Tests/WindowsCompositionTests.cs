@@ -1,4 +1,3 @@
-using System.Collections.Immutable;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Reflection.Metadata;
@@ -86,8 +85,11 @@ public class WindowsCompositionTests
         Assert.True(missing.Count == 0, string.Join(Environment.NewLine, missing));
 
         // Every view the state machine's definition maps a step to is registered by a module of the composition.
-        var modules = exported.SelectMany(BaseTypes).Where(t => assemblies.Contains(t.Assembly)).ToList();
-        var views = modules.GroupBy(t => t.Assembly).SelectMany(group => RegisteredViewNames(group.Key.Location, group.Select(Outermost).ToHashSet())).ToHashSet();
+        var composed = exported.SelectMany(BaseTypes).Where(t => assemblies.Contains(t.Assembly)).ToList();
+        var factories = composed.GroupBy(t => t.Assembly).SelectMany(group => RegisteredViews(group.Key.Location, group.Select(Outermost).ToHashSet())).ToList();
+        var views = factories.Select(f => f.View).ToHashSet();
+        // The view model of each view a module registers is built by the container (176's view-model resolver).
+        Assert.Empty(factories.Where(f => f.ViewModel != null && !registered.Contains(f.ViewModel)).Select(f => f.View + ": " + f.ViewModel).Distinct());
         var definition = XElement.Load(Path.Combine(folder, "ConfigurationData",
             "PlatformConfiguration.ComponentConfiguration.StateMachineEngine.StandardFittingStateMachineDefinition.xml"));
         var stepViews = definition.Descendants("ViewMapping").Elements("State").Select(s => (string)s.Attribute("view")!).ToList();
@@ -204,15 +206,16 @@ public class WindowsCompositionTests
     }
 
     /// <summary>
-    /// The view names the given classes (and the lambdas nested in them) register: the first string loaded for the call of
-    /// a module's RegisterViewFactory (its view name; the region's name follows it).
+    /// The views the given classes (and the lambdas nested in them) register: for each call of a module's
+    /// RegisterViewFactory, the first string loaded for it (its view name; the region's name follows it) and its view model
+    /// type argument (null when it is a generic parameter).
     /// </summary>
-    private static IEnumerable<string> RegisteredViewNames(string assemblyFile, HashSet<string> classes)
+    private static IEnumerable<(string View, string? ViewModel)> RegisteredViews(string assemblyFile, HashSet<string> classes)
     {
         var opCodes = typeof(OpCodes).GetFields().Select(f => (OpCode)f.GetValue(null)!).ToDictionary(o => (ushort)o.Value);
         using var pe = new PEReader(File.OpenRead(assemblyFile));
         var reader = pe.GetMetadataReader();
-        var names = new List<string>();
+        var names = new List<(string, string?)>();
         foreach (var typeHandle in reader.TypeDefinitions)
         {
             var outer = reader.GetTypeDefinition(typeHandle);
@@ -248,9 +251,10 @@ public class WindowsCompositionTests
                     }
                     else if (code == OpCodes.Call || code == OpCodes.Callvirt)
                     {
-                        if (MethodName(reader, MetadataTokens.EntityHandle(operand)) == "RegisterViewFactory" && strings.Count > 0)
+                        var called = MetadataTokens.EntityHandle(operand);
+                        if (MethodName(reader, called) == "RegisterViewFactory" && strings.Count > 0)
                         {
-                            names.Add(strings[0]);
+                            names.Add((strings[0], called.Kind == HandleKind.MethodSpecification ? LastTypeArgument(reader, (MethodSpecificationHandle)called) : null));
                         }
 
                         strings.Clear();
@@ -270,6 +274,42 @@ public class WindowsCompositionTests
         }
 
         return names;
+    }
+
+    /// <summary>The full name of a generic method's last type argument when it is a class.</summary>
+    private static string? LastTypeArgument(MetadataReader reader, MethodSpecificationHandle handle)
+    {
+        var blob = reader.GetBlobReader(reader.GetMethodSpecification(handle).Signature);
+        blob.ReadByte();
+        string? last = null;
+        for (var count = blob.ReadCompressedInteger(); count > 0; count--)
+        {
+            var code = blob.ReadSignatureTypeCode();
+            last = code == SignatureTypeCode.TypeHandle ? TypeName(reader, blob.ReadTypeHandle()) : null;
+            if (code != SignatureTypeCode.TypeHandle && count > 1)
+            {
+                // Only the last argument (the view model) is wanted: an earlier one that is no plain class ends the reading.
+                return null;
+            }
+        }
+
+        return last;
+    }
+
+    private static string TypeName(MetadataReader reader, EntityHandle handle)
+    {
+        if (handle.Kind == HandleKind.TypeDefinition)
+        {
+            var definition = reader.GetTypeDefinition((TypeDefinitionHandle)handle);
+            return definition.GetDeclaringType() is { IsNil: false } declaring
+                ? TypeName(reader, declaring) + "+" + reader.GetString(definition.Name)
+                : reader.GetString(definition.Namespace) + "." + reader.GetString(definition.Name);
+        }
+
+        var reference = reader.GetTypeReference((TypeReferenceHandle)handle);
+        return reference.ResolutionScope.Kind == HandleKind.TypeReference
+            ? TypeName(reader, reference.ResolutionScope) + "+" + reader.GetString(reference.Name)
+            : reader.GetString(reference.Namespace) + "." + reader.GetString(reference.Name);
     }
 
     private static string MethodName(MetadataReader reader, EntityHandle handle) => handle.Kind switch
