@@ -25,6 +25,19 @@ public abstract class ReprescriptionModuleBase : Module, IReprescriptionModule
     protected ReprescriptionSuggestedEvent CurrentPendingEvent { get; private set; }
     protected ReprescriptionSuggestedEvent CurrentUnknownPendingEvent { get; private set; }
 
+    protected ReprescriptionModuleBase(IModuleSupport moduleSupport, Lazy<IApplicationUsageLogging> applicationUsageLogging)
+        : base(moduleSupport)
+    {
+        this.applicationUsageLogging = applicationUsageLogging;
+        subscriberStack = new Stack<SubscriberState>();
+        // no caller names default causes: a derived module's subscriptions bring their own
+        DefaultKnownCauses = [];
+        DefaultIgnoredCauses = [];
+    }
+
+    /// <summary>True when a default-handled suggestion is to be confirmed by the user; by default it is represcribed without asking.</summary>
+    protected virtual bool ShouldAskForReprescription(ReprescriptionSuggestedEvent e) => false;
+
     public override void Initialize()
     {
         SubscribeToEvent<ReprescriptionSuggestedEvent>(OnReprescriptionSuggested, EventThread.UIThread);
@@ -323,8 +336,8 @@ public abstract class ReprescriptionModuleBase : Module, IReprescriptionModule
                     (current, represcriptionCase) => current + " " + represcriptionCase.Cause);
             this.Logger().Error(unexpectedCause);
             applicationUsageLogging.Value.TrackSuspiciousApplicationBehaviour(
-                SuspiciousApplicationBehaviourCategory.BusinessLogicErrorCritical,
-                SuspiciousApplicationBehaviourUseCase.UnintendedCodePath,
+                SuspiciousApplicationBehaviourCategory.Represcription,
+                SuspiciousApplicationBehaviourUseCase.UnknownPendingReprescriptionEvent,
                 [unexpectedCause]);
             ClearUnknownPendingEvent();
         }

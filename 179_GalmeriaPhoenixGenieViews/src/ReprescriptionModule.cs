@@ -14,6 +14,7 @@ namespace Galmeria.Phoenix.GenieViews
 {
     public class ReprescriptionDone : PhoenixEvent<ReprescriptionDone> { }
 
+    [Export(new[] { typeof(IReprescriptionModule), typeof(IPhoenixModule) }, IsSingleton = true)]
     public class ReprescriptionModule : ReprescriptionModuleBase, ILoggable
     {
         private readonly ReprescriptionHelper.Factory represcriptionHelperFactory;

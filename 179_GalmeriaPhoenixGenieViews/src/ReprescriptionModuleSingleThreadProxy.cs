@@ -63,7 +63,7 @@ namespace Galmeria.Phoenix.GenieViews
         {
             // State machine subscriptions are handled on the calling thread without dispatching,
             // since the state machine drives the sequence itself.
-            if (CurrentSubscription?.ReprescriptionMethod == ReprescriptionMethod.StateMachine)
+            if (CurrentSubscription?.ReprescriptionMethod == ReprescriptionMethod.DrivenByStateMachine)
             {
                 base.OnReprescriptionSuggested(e);
             }
@@ -96,7 +96,7 @@ namespace Galmeria.Phoenix.GenieViews
 
         /// <summary>
         /// Clears the represcription cause from the suggested ReprescriptionCases and completes the represcription if there are no more suggested ReprescriptionCases 
-        /// to <see cref="ReprescriptionMethod.StateMachine"/>.        
+        /// to <see cref="ReprescriptionMethod.DrivenByStateMachine"/>.        
         /// </summary>
         /// <param name="causeToRemove">Cause to remove from suggested causes.</param>
         /// <returns>The result of the method.</returns>

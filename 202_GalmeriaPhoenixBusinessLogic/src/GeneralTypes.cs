@@ -57,6 +57,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         // The names the connect manager (211) gives the disconnected and connecting states.
         InstrumentDisconnected = Disconnected,
         ConnectingAndInspecting = Connecting,
+        // 179's quick tools count a side whose connect is in progress as connecting
+        InProgress = Connecting,
         ConnectionEstablishing = Connecting,
         InstrumentConnecting = Connecting,
         PendingConnection = 14,
@@ -162,7 +164,10 @@ namespace Galmeria.Phoenix.BusinessLogic
         // as fitting online, as InSync); a software match / mismatch of its own
         Connected = InSync,
         SoftwareMatch = 11,
-        SoftwareMismatch = 12
+        SoftwareMismatch = 12,
+        // 179's quick tools: a connected side whose settings are modified and not yet written / are written
+        ModifiedAndNotYetWritten = OutOfSync,
+        Ok = InSync
     }
 
     /// <summary>

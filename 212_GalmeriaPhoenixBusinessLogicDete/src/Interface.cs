@@ -241,7 +241,13 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		HIMateCourier = 17,
 		// h12w: 179 RemoteControlAccessoriesViewModel / TVAccessoriesViewModel name their supported (bonded) devices so
 		Remote = RemoteControl,
-		TVBox = TvBox
+		TVBox = TvBox,
+		// 179's accessories overview rows (phone, docked phone, phone micro loop, control device, audio clip microphone): own values, no HAL number is known for them
+		Phone = 100,
+		DockedPhone = 101,
+		PhoneMicroLoop = 102,
+		ControlDevice = 103,
+		AudioClipMic = 104
 	}
 
 	[DataContract]

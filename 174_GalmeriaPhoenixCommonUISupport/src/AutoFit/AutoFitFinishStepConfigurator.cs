@@ -22,8 +22,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
         {
             RemProcedure remProcedure = autoFitRemProcedureProvider.GetRemProcedure();
             // The finish graphs never show the initial result.
-            Configurable.LeftGraphName = new AutoFitGraphName(AutoFitStep.Finish, StrictSide.Left, remProcedure, showInitialResult: false);
-            Configurable.RightGraphName = new AutoFitGraphName(AutoFitStep.Finish, StrictSide.Right, remProcedure, showInitialResult: false);
+            Configurable.LeftGraphName = new AutoFitGraphName(AutoFitStep.Finish, StrictSide.Left, remProcedure, isPrint: false);
+            Configurable.RightGraphName = new AutoFitGraphName(AutoFitStep.Finish, StrictSide.Right, remProcedure, isPrint: false);
             Configurable.GraphSelectorName = new AutoFitGraphSelectorName(remProcedure);
             // Only the SMR procedure offers applying the manual measurement as its own option.
             Configurable.HasSeparateApplyManualOption = remProcedure == RemProcedure.SMR;

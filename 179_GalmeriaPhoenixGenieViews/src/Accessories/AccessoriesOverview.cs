@@ -1,6 +1,8 @@
 namespace Galmeria.Phoenix.GenieViews.Accessories
 {
     using Application.ApplicationCore;
+    // the bonded devices (BleConnectivityDevice) and the rows (DeviceData) carry the detect/connect device type
+    using DeviceType = Galmeria.Phoenix.BusinessLogic.DetectConnectManager.DeviceType;
     // using Application.ApplicationModules;
     using Application.BusinessTierFacade;
     using Application.RemoteAssistance.StateController;
@@ -87,15 +89,15 @@ namespace Galmeria.Phoenix.GenieViews.Accessories
             // or disconnect.
             hiSupportAudioClip = DoHIsSupportsAudioClip();
 
-            if (instruments.ToSideable.HasAnyWirelessRF())
+            if (InstrumentFeatures.HasAnyWirelessRF(instruments.ToSideable))
             {
                 availableDevicesInfo.AddRange(CreateDefaultBleDevices());
             }
-            if (instruments.ToSideable.HasAnyMagnetDetector())
+            if (InstrumentFeatures.HasAnyMagnetDetector(instruments.ToSideable))
             {
                 availableDevicesInfo.Add(CreateMagnetDetectorDevice());
             }
-            if (instruments.ToSideable.HasAnyDAIConnector())
+            if (InstrumentFeatures.HasAnyDAIConnector(instruments.ToSideable))
             {
                 availableDevicesInfo.Add(CreateDAIConnectorDevice());
             }

@@ -80,6 +80,9 @@ namespace Galmeria.Phoenix.GenieViews.PhoneAccessories
             SideCoupling = sideCouplingDataFactory(shouldCoupleToggles);
         }
 
+        // the phone row's device types (179 AccessoriesOverview counts the same three under Phone)
+        protected override IEnumerable<DeviceType> SupportedDevices => new[] { DeviceType.Phone, DeviceType.DockedPhone, DeviceType.PhoneMicroLoop };
+
         protected override string NoDevicesPairedResourceKey
         {
             get { return "String.Accessories.PairingStatus.Phone.NoDevices"; }

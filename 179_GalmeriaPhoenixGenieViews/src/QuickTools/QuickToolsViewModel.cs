@@ -1,6 +1,7 @@
 namespace Galmeria.Phoenix.GenieViews.QuickTools
 {
-    using Accessories;
+    // the shared accessories overview (QuickTools.Accessories holds the quick tools' own tab)
+    using Galmeria.Phoenix.GenieViews.Accessories;
     using Application.ApplicationCore;
     using BusinessLogic.DetectConnectManager;
     using BusinessLogic.Office;
@@ -14,6 +15,7 @@ namespace Galmeria.Phoenix.GenieViews.QuickTools
     using System.Globalization;
     using System.Linq;
     using Support = CommonUI.Support;
+    using InstrumentPersistenceStatus = Galmeria.Phoenix.BusinessLogic.InstrumentPersistenceStatus;
 
     /// <summary>
     /// Each request for this view model builds a new instance, so the per-ear data, commands and
@@ -127,9 +129,9 @@ namespace Galmeria.Phoenix.GenieViews.QuickTools
             ClientName = string.Format(CultureInfo.CurrentUICulture, clientNameFormatString, clientSummary.FirstName, clientSummary.LastName);
 
             // Connect only if ConnectCommand is available
-            if (ConnectCommand?.CanExecute() == true)
+            if (ConnectCommand?.CanExecute(null) == true)
             {
-                ConnectCommand.Execute();
+                ConnectCommand.Execute(null);
             }
 
             // Accessories are initialized last, after the side data and any connect request have
@@ -254,12 +256,12 @@ namespace Galmeria.Phoenix.GenieViews.QuickTools
 
         private bool CanExecuteToFitting()
         {
-            return toBasicFittingCommand?.CanExecute() == true;
+            return toBasicFittingCommand?.CanExecute(null) == true;
         }
 
         private void ExecuteToFitting()
         {
-            toBasicFittingCommand?.Execute();
+            toBasicFittingCommand?.Execute(null);
             // The view closes right after the fitting command runs, whether or not that command
             // was available.
             CloseView();
@@ -267,7 +269,7 @@ namespace Galmeria.Phoenix.GenieViews.QuickTools
 
         private bool CanExecuteToClientList()
         {
-            return toClientStepCommand?.CanExecute() == true;
+            return toClientStepCommand?.CanExecute(null) == true;
         }
 
         private bool IsClientListAvailable() => isStandalone;
@@ -277,17 +279,17 @@ namespace Galmeria.Phoenix.GenieViews.QuickTools
             // The view does not close here; it closes on the next navigation change that this flag
             // lets through.
             closeOnNavigationChange = true;
-            toClientStepCommand?.Execute();
+            toClientStepCommand?.Execute(null);
         }
 
         private bool CanExecuteExit()
         {
-            return toEndCommand?.CanExecute() == true;
+            return toEndCommand?.CanExecute(null) == true;
         }
 
         private void ExecuteExit()
         {
-            toEndCommand?.Execute();
+            toEndCommand?.Execute(null);
         }
 
         private void ExecuteHelp()

@@ -162,12 +162,12 @@ namespace Galmeria.Phoenix.GenieViews.SaveAndExit
 			// The paths are queried once with the right instrument as a template; the returned
 			// paths are presumably used for both sides, because the side trimmers are later picked
 			// out per side by the helpers.
-			string autoPhoneProgramTrimmerPath = TrimmerPath.Create(SystemPart.RightInstrument, setting: "AuxDetection",
-				control: "AutoPhoneProgram");
+			string autoPhoneProgramTrimmerPath = TrimmerPath.Create(SystemPart.RightInstrument, unit: "AuxDetection",
+				name: "AutoPhoneProgram");
 			autoPhoneProgramTrimmerPaths = trimmerManager.Value.QueryTrimmerPaths(FittingSupport.Value.SessionId, autoPhoneProgramTrimmerPath);
 
-			string programChangeTrimmerPath = TrimmerPath.Create(SystemPart.RightInstrument, setting: "LocalControl",
-				control: "ProgramChangeOnOff");
+			string programChangeTrimmerPath = TrimmerPath.Create(SystemPart.RightInstrument, unit: "LocalControl",
+				name: "ProgramChangeOnOff");
 			programChangeTrimmerPaths = trimmerManager.Value.QueryTrimmerPaths(FittingSupport.Value.SessionId, programChangeTrimmerPath);
 
 			// Binaural trimmers are single values, not per side; Update takes only the first
@@ -176,8 +176,8 @@ namespace Galmeria.Phoenix.GenieViews.SaveAndExit
 				"BinauralProgramChangeOnOff");
 			binauralProgramChangeTrimmerPaths = trimmerManager.Value.QueryTrimmerPaths(FittingSupport.Value.SessionId, binauralProgramChangeTrimmerPath);
 
-			string volumeControlTrimmerPath = TrimmerPath.Create(SystemPart.RightInstrument, setting: "LocalControl",
-				control: "VolumeControlOnOff");
+			string volumeControlTrimmerPath = TrimmerPath.Create(SystemPart.RightInstrument, unit: "LocalControl",
+				name: "VolumeControlOnOff");
 			volumeControlTrimmerPaths = trimmerManager.Value.QueryTrimmerPaths(FittingSupport.Value.SessionId, volumeControlTrimmerPath);
 
 			string binauralVolumeControlTrimmerPath = TrimmerPath.CreateBinaural(SystemPart.Undefined, "Binaural",
@@ -188,12 +188,12 @@ namespace Galmeria.Phoenix.GenieViews.SaveAndExit
 				"BinauralBroadbandOnOff");
 			binauralBroadbandTrimmerPaths = trimmerManager.Value.QueryTrimmerPaths(FittingSupport.Value.SessionId, binauralBroadbandTrimmerPath);
 
-			string tinnitusVolumeControlTrimmerPath = TrimmerPath.Create(SystemPart.RightInstrument, setting: "LocalControl",
-				control: "TinnitusVolumeControlOnOff");
+			string tinnitusVolumeControlTrimmerPath = TrimmerPath.Create(SystemPart.RightInstrument, unit: "LocalControl",
+				name: "TinnitusVolumeControlOnOff");
 			tinnitusVolumeControlTrimmerPaths = trimmerManager.Value.QueryTrimmerPaths(FittingSupport.Value.SessionId, tinnitusVolumeControlTrimmerPath);
 
-			string callControlTrimmerPath = TrimmerPath.Create(SystemPart.RightInstrument, setting: "LocalControl",
-				control: "CallControlOnOff");
+			string callControlTrimmerPath = TrimmerPath.Create(SystemPart.RightInstrument, unit: "LocalControl",
+				name: "CallControlOnOff");
 			callControlTrimmerPaths = trimmerManager.Value.QueryTrimmerPaths(FittingSupport.Value.SessionId, callControlTrimmerPath);
 
 			PasswordProtection.Initialize();
@@ -337,7 +337,7 @@ namespace Galmeria.Phoenix.GenieViews.SaveAndExit
 			var summaryInfo				= InstrumentSummaryInfoData[side];
 			// FittingLevel is shown only while ShowFittingLevel is set for this side; otherwise
 			// the description is cleared.
-			summaryInfo.Description		= ShowFittingLevel.Value(side) ? instrument?.InstrumentId.FittingLevel() : null;
+			summaryInfo.Description		= ShowFittingLevel.Value(side) ? (instrument == null ? null : Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions.FittingLevel(instrument.InstrumentId)) : null;
 			summaryInfo.GraphicKey		= IsFeatureEnabled(FeatureName.GenieMigrationRuleKit) ? $"HiSideIndicatorViewL{side}Stateless" : $"InstrumentImage{side}View";
 		}
 
@@ -675,7 +675,7 @@ namespace Galmeria.Phoenix.GenieViews.SaveAndExit
 
 				// Instruments[side] is dereferenced without a null check, so every side in Sides
 				// must have an instrument.
-				var batterySize = Instruments[side].InstrumentId.BatterySize();
+				var batterySize = Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions.BatterySize(Instruments[side].InstrumentId);
 				string batterySizeString = this.stringResolver.Value.GetString("String." + batterySize);
 
 				string batteryLife;

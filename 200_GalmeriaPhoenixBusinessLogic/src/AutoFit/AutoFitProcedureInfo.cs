@@ -43,5 +43,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         EsmLive = Speechmapping,
         // h12z: the AutoFit report's procedure 179's PdfTaskGeneratorBase asks the print results for (the insertion-gain goal; FastDataViewReport asks InsertionGain for the same report).
         AutofitGoal = InsertionGain,
+        // the procedures 174's AutoFit curve types and 179's AutoFit graphs/steps tell apart (own values).
+        SMR = 215, FREMPlusSpeechmapping = 216,
     }
 }
