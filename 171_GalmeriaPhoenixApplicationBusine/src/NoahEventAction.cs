@@ -58,6 +58,13 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         // h12al: 174's AcousticsViewModel locks the observers for the whole apply "so that intermediate session states are not propagated"
         LockObservers = Lock,
         UnlockObservers = Unlock,
+        // 179's Verifit view model locks the office when it opens (Stop) and unlocks it when it closes (Start); the feedback manager
+        // locks it for a measurement and unlocks it on idle, abort or finish; the demo flex wizard locks it when fitting starts
+        Stop = Lock,
+        Start = Unlock,
+        LockFromView = Lock,
+        UnlockFromView = Unlock,
+        StartFitting = Lock,
         // h12al: 179's SaveSettingsViewModel blocks the office's Quit/Open/Create events (its EventFilter) until saved and unblocks them
         // on a failed disconnect: the locker's Lock/Unlock with a filter
         Block = Lock,

@@ -19,6 +19,8 @@ namespace Galmeria.Phoenix.CommonUI.Support
         DetectedWithCybersecurityValidated = 6,
         // h12ae: 179's AutoFitViewModel: nothing going on (no connect/detect; as NotApplicable) and a detect/connect that ended with the instruments connected
         Idle = NotConnected,
-        Finished = Connected
+        Finished = Connected,
+        // 179's incompatible programs notice stays while a detect has found a new session: a state of its own
+        DetectedNewSession = 7
     }
 }

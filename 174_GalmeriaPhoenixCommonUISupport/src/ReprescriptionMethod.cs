@@ -28,4 +28,13 @@ public enum ReprescriptionMethod
 
     // h12al: 179's AcousticsViewModel: the user is queried on a suggestion its handler does not claim (as AskUserImmediately)
     UserQuery = AskUserImmediately,
+
+    // 179's audiometric audiogram, program manager (both), Verifit and in-situ audiometry view models: a handling of their
+    // own is shown by no caller and ReprescriptionModuleBase throws on a method it does not know; their suggestions take
+    // the default handling
+    ProcessDynamic = Default,
+    UpdateUi = Default,
+    SuggestedRotationOfCurrentProgram = Default,
+    ShowFitting = Default,
+    InSituCurveChanged = Default,
 }

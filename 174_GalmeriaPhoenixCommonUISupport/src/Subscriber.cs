@@ -15,4 +15,8 @@ public enum Subscriber
     ProgramManagerOld = ViewModel,
     // h12al: 179's AcousticsViewModel subscribes its own handler as a view model
     AcousticsTool = ViewModel,
+    // 179's audiometric audiogram, Verifit and in-situ audiometry view models subscribe as view models too
+    ChangeRepresAudiogram = ViewModel,
+    Verifit = ViewModel,
+    BusinessLogicState = ViewModel,
 }

@@ -59,6 +59,9 @@ namespace Galmeria.Phoenix.BusinessLogic
         ConnectingAndInspecting = Connecting,
         // 179's quick tools count a side whose connect is in progress as connecting
         InProgress = Connecting,
+        // 179's Hattori integration waits while a connect or disconnect is being aborted (states of their own)
+        ConnectAborting = 31,
+        DisconnectAborting = 32,
         ConnectionEstablishing = Connecting,
         InstrumentConnecting = Connecting,
         PendingConnection = 14,

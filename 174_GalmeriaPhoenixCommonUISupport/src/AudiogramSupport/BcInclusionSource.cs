@@ -6,6 +6,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.AudiogramSupport
     public enum BcInclusionSource
     {
         AudiogramTool,
-        ReprescriptionDialog
+        ReprescriptionDialog,
+        // 179's audiometric audiogram view (logged under its own name)
+        Audiogram
     }
 }

@@ -6,6 +6,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.FileFormat
     public enum PageOrientation
     {
         Portrait,
-        Landscape
+        Landscape,
+        // 179's coloring book print: landscape, flipped; the PDF and print code here turn pages, no flip is held
+        LandscapeRotateFlipX = Landscape
     }
 }

@@ -35,6 +35,10 @@ namespace Galmeria.Phoenix.CommonUI.Support.HiFirmwareUpgrade
     TelririaProgrammerCannotConnInstr, // kept for backwards compatibility (killed by US48144) obsolete
     // h12ad: the connection to the instrument lost during detection (HiFirmwareUpgradeViewModelBase; over the NFMI/Telriria programmer or another medium)
     ConnectionLostHiU = TelririaProgrammerCannotConnInstr,
-    ConnectionLostHi = InstrumentNotUpdatedCannotConnInstr
+    ConnectionLostHi = InstrumentNotUpdatedCannotConnInstr,
+    // 179's firmware upgrade wizard: the troubleshoot hint when no instrument connected over a wired medium (cannot connect the
+    // instrument) and over another one (unknown error); the messages table holds these two
+    NoConnectedDevice = InstrumentNotUpdatedCannotConnInstr,
+    Unknown = InstrumentNotUpdatedUnknownError
   }
 }

@@ -38,6 +38,21 @@ namespace Galmeria.Phoenix.GenieViews.AudiometricAudiogram
 
 	    public UICollection<MeasurementSetting> AvailableSettings { get; }
 
+	    // The options are listed in the enums' declared order; the mappings are filled from the client data manager's setups.
+	    public AudiometricMeasurementSettings(Lazy<IProvideFittingSession> provideFittingSession, Lazy<IClinicalDataManager> clientDataManager,
+	        IProvideUiSynchronizationContext provideUiSynchronizationContext)
+	    {
+	        this.provideFittingSession = provideFittingSession;
+	        this.clientDataManager = clientDataManager;
+	        synchronizationContext = provideUiSynchronizationContext.SynchronizationContext;
+	        orderOfMethods = (AudiometryMethod[])Enum.GetValues(typeof(AudiometryMethod));
+	        orderOfTransducers = (AudiometryTransducer[])Enum.GetValues(typeof(AudiometryTransducer));
+	        orderOfUnits = (AudiometryUnit[])Enum.GetValues(typeof(AudiometryUnit));
+	        methodToTransducersMapping = new Dictionary<AudiometryMethod, AudiometryTransducer[]>();
+	        methodToUnitsMapping = new Dictionary<AudiometryMethod, AudiometryUnit[]>();
+	        AvailableSettings = new UICollection<MeasurementSetting>();
+	    }
+
 	    public bool InitialStateChanged
 	    {
 	        // Compares the stored audiogram with the snapshot taken at the last Initialize, so any

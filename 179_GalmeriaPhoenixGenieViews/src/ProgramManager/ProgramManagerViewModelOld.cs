@@ -364,7 +364,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
                 return;
             }
 
-            PerformanceAreasLogging?.OnAddingProgram();
+            LoggingExtensions.PerformanceAreasLogging?.OnAddingProgram();
             // A new program always lands in the first empty slot; with 2 programs configured,
             // numberOfPrograms is 2 and the new slot is Program3. numberOfPrograms must stay below
             // availableSlots.Length here or the lookup overflows the array.
@@ -376,7 +376,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
 
         private void EditProgram(ProgramChangeData data)
         {
-            PerformanceAreasLogging?.OnEditingProgram();
+            LoggingExtensions.PerformanceAreasLogging?.OnEditingProgram();
             var slotId = availableSlots[data.ProgramIndex];
             newSlotToSelect = slotId;
             var fittingSessionId = fittingSupport.Value.SessionId;
@@ -438,7 +438,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
 
         private void CopyProgram()
         {
-            PerformanceAreasLogging?.OnCopyingProgram();
+            LoggingExtensions.PerformanceAreasLogging?.OnCopyingProgram();
             var current = ProgramList.Single(p => p.ChangeCurrentProgramCommand.IsChecked);
             var currentIndex = ProgramList.IndexOf(current);
             var currentProgramSlot = availableSlots[currentIndex];
@@ -459,7 +459,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
 
         private void DeleteProgram()
         {
-            PerformanceAreasLogging?.OnDeletingProgram();
+            LoggingExtensions.PerformanceAreasLogging?.OnDeletingProgram();
             var itemToDelete = ProgramList.Single(p => p.ChangeCurrentProgramCommand.IsChecked);
             var index = ProgramList.IndexOf(itemToDelete);
             var slotToDelete = availableSlots[index];
@@ -492,7 +492,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
 
         private void SwapPrograms(int step)
         {
-            PerformanceAreasLogging?.OnSwappingProgram();
+            LoggingExtensions.PerformanceAreasLogging?.OnSwappingProgram();
 
             IsSwappingPrograms = true;
             var firstIsSelected = ProgramList.Single(p => p.ChangeCurrentProgramCommand.IsChecked);

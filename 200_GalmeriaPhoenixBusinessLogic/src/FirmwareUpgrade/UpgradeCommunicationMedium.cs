@@ -54,6 +54,8 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         HiPro2Emulator = Hipro2Emulator,
         HiPro_USB = HiproUsb,
         HiPro_ComPort = Hipro,
-        HiPro_HighSpeed = Hipro2
+        HiPro_HighSpeed = Hipro2,
+        // 179's firmware upgrade wizard tells a wired medium apart (own value)
+        Wired = 20
     }
 }
