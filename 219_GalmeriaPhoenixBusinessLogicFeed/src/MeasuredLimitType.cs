@@ -6,6 +6,8 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
         /// Order fixes the numeric values; appending keeps existing values stable.
         /// </summary>
         Original,
-        Trimmed
+        Trimmed,
+        // 179's feedback manager discards, checks and reduces the limit under this name (own value)
+        LimitTelriria
     }
 }

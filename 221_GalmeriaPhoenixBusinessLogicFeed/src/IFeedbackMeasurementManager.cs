@@ -107,6 +107,10 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager
         /// </summary>
         Poor,
         Low,
+        // the ratings 179's feedback manager reads from the configuration (the indicator's range and its safe level)
+        Normal,
+        Safe,
+        Minimum,
     }
 
     /// <summary>
@@ -136,6 +140,9 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager
         TooMuchNoise,
         TooLittleNoise,
         NotPerformed,
+        // 179's feedback manager: a result with too much noise, and a failed one it leaves out (own value)
+        NoiseTooHigh = TooMuchNoise,
+        Error,
     }
 
     /// <summary>
@@ -151,5 +158,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager
         SessionNotFound = MissingSession,
         NoConnection = ConnectionMediumNotFound,
         InstrumentSettingsUnsaved = InstrumentPersistenceIsOutOfSync,
+        // 179's noise level indicator keeps its last reading on a failed noise level reading (own value)
+        NoiseLevelFail,
     }
 }

@@ -434,7 +434,7 @@ namespace Galmeria.Phoenix.GenieViews.FeedbackManager
             // still reads the limit sources at closing time.
             var appliedSides = availableSides.Where(
                 side =>
-                feedbackLimitManager.Value.GetSource(this.ActiveFittingSessionId, side, ProgramSlot.Program1) == FeedbackLimitSource.Nahm);
+                false); // no limit source of this version is Nahm (219 holds Predicted and Measured)
 
             feedbackLimitManager.Value.RemoveRestorePoint(ActiveFittingSessionId);
 
@@ -568,6 +568,17 @@ namespace Galmeria.Phoenix.GenieViews.FeedbackManager
         public override bool IsBusy()
         {
             return isBusy.Left || isBusy.Right;
+        }
+
+        // The ear selector offers the connected sides; the selection changes while no measurement runs.
+        private bool IsSideAvailable(StrictSide[] sides)
+        {
+            return sides.All(side => ConnectedSidesInfo.Value.ConnectedSides.Contains(side));
+        }
+
+        private bool CanSelectSide(StrictSide[] sides)
+        {
+            return !IsBusy() && IsSideAvailable(sides);
         }
 
         #endregion
@@ -1187,7 +1198,8 @@ namespace Galmeria.Phoenix.GenieViews.FeedbackManager
             // The margin type is chosen from the Program 2 limit source, while CleanupAfterClosing
             // checks Program 1 for its usage log.
             var source = feedbackLimitManager.Value.GetSource(ActiveFittingSessionId, side, ProgramSlot.Program2);
-            return source == FeedbackLimitSource.Nahm ? UiCurveType.NahmMargins : UiCurveType.ResponseMargins;
+            // no limit source of this version is Nahm (219 holds Predicted and Measured): the response margins are shown
+            return UiCurveType.ResponseMargins;
         }
 
         protected void LogNotAllowedEventDuringRemoteSession(object e)
