@@ -61,6 +61,9 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         // 179's accessories overview reads the "AutoPhoneProgram" trimmer of the "AuxDetection" unit by this name; 179's aided manual view compares it with trimmer names
         MenuList = Name,
         TrimmerNameInPath = Name,
+        // 179's graph selector compares these with "AntiFeedback" (a unit) and "LimitSource" (a name)
+        DomainPart = Unit,
+        PrivateDomainPart = Name,
         // h12v: 179 TinnitusViewModel reads the unit ("Tinnitus") and the trimmer name ("TinnitusOnOff") by these
         SubevaluationKind = Unit,
         SubevaluationName = Name,

@@ -155,7 +155,10 @@ namespace Galmeria.Phoenix.CommonUI
         // nor parsed by number): no fixed ratio, square (input/output graphs), wide
         Freestanding = 5,
         Square = 6,
-        Wide = 7
+        Wide = 7,
+        // 179's fitting graph module: graphs without the minimized toolbox, and a ratio of its own (own values)
+        NO_MINIMIZED_TOOLBOX = 8,
+        SPECIAL = 9
     }
 
     /// <summary>

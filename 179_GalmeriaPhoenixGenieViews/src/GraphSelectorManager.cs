@@ -23,6 +23,7 @@ namespace Galmeria.Phoenix.GenieViews
     using CommonUI.Support.Preferences.Enums;
     using CommonUI.Support.Tinnitus;
     using ApplicationService.LoggingService;
+    using global::Phoenix.Serialize;
 
     [Export(new[] { typeof(IGraphSelectorManager) }, IsSingleton = true)]
     public partial class GraphSelectorManager : IGraphSelectorManager

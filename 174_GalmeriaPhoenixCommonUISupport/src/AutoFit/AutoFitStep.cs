@@ -25,6 +25,16 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
         AidedMaximumOutputG80 = 11,
         AidedMaximumOutput90 = 12,
         IdentifyUserPreferences = 13,
-        StimuliSequence = 14
+        StimuliSequence = 14,
+        // own values: the learning phases 179's fitting graph module registers graphs for, and the graph name parts 179's
+        // AutoFit report view models print under
+        AutoFitLearningPhase1Request = 15,
+        AutoFitLearningPhase2Request = 16,
+        AutoFitLearningPhase3Request = 17,
+        AutoFitLearningPhase4Request = 18,
+        UnaidedCondition = 19,
+        AdjustmentType = 20,
+        Displaying = 21,
+        Speechmapping = 22
     }
 }

@@ -9,6 +9,10 @@ namespace Galmeria.Phoenix.CommonUI.Support.Preferences
     InitialMeasurement = 1,
     VerificationLtass = 2,
     Percentile = 3,
-    Target = 4
+    Target = 4,
+    // 179's AutoFit print graph shows the mean-70 and WDRC targets (own values); 179's graph selector reads no curve as None
+    TargetMean70 = 5,
+    TargetWdrc = 6,
+    None = Undefined
   }
 }

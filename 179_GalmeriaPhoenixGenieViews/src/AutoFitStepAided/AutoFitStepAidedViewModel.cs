@@ -334,7 +334,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitStepAided
                 autoFitGraphConfigurationId,
                 AutoFitStep.Aided,
                 remProcedure,
-                isAvgModeEnabled: false);
+                isPrint: false);
 
             var config = factory.Create(null);
             GraphType = config.GraphTitleKey;

@@ -422,7 +422,7 @@ public class AutoFitStepFinishViewModel : AutoFitStepViewModelBase, IAutoFitFini
                                                             graphId,
                                                             AutoFitStep.Finish,
                                                             remProcedure,
-                                                            showResultInGraph: false );
+                                                            isPrint: false );
 
         // The graph type only provides a title key, which names the REM graph in use. The title is
         // shown only for a bilateral procedure.

@@ -451,7 +451,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
             var configurationFactory = new AutoFitGraphConfigurationFactory(this.GraphSelectorManager, this.preferenceManager, null, autoFitStep, remProcedure, true);
             // isForPrinting makes the print name differ from the on-screen graph of the same step,
             // side and procedure. Without it the two registrations would share a name.
-            AutoFitGraphName graphName = new AutoFitGraphName(autoFitStep, side, remProcedure, isForPrinting: true);
+            AutoFitGraphName graphName = new AutoFitGraphName(autoFitStep, side, remProcedure, isPrint: true);
 
             if (IsFeatureEnabled(FeatureName.RefreshThemeFreedom))
             {

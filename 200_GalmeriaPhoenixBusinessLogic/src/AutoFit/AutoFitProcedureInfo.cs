@@ -45,5 +45,6 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         AutofitGoal = InsertionGain,
         // the procedures 174's AutoFit curve types and 179's AutoFit graphs/steps tell apart (own values).
         SMR = 215, FREMPlusSpeechmapping = 216,
+        RealEarAided = 217, RealEarAidedNoSound = 218, Bilateral = 219, UnGuided = 220, AidedCondition = 221, Fit = 222, Estimation = 223,
     }
 }

@@ -17,5 +17,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Preferences.Enums
     IEC318 = 2,
     B_AA0159 = 3,
     RealEar = 4,
+    // 179's graph selector: the Zwislocki coupler (own value)
+    Zwislocki = 5,
   }
 }
