@@ -19,6 +19,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.RealEarMeasu
         // h12ae: the two presets 179's RemSettingsViewModelOld offers (own values; their names are its resource-key parts)
         [EnumMember] Starter = 3,
         [EnumMember] Original = 4,
+        // 179's Verifit view model activates REM with the default drip tip (own value)
+        [EnumMember] DefaultDripTip = 5,
     }
 
     /// <summary>

@@ -24,6 +24,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
         Closed = 4,
         Open = 5,
         // h12x: 174's venting autoselection: the basic ventings the old library supports, the extended ones (290's converter) the new library
-        SupportedByOldLib = Base, SupportedByNewLib = Extended
+        SupportedByOldLib = Base, SupportedByNewLib = Extended,
+        // 179's Verifit view model: a device that supports no venting
+        VentingNotSupported = None
     }
 }

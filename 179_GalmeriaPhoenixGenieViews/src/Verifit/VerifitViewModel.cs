@@ -9,20 +9,21 @@ using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-using Galmeria.Phoenix.Application.Service;
-using Galmeria.Phoenix.Application.Service.VisualComposition;
+// using Galmeria.Phoenix.Application.Service;
+// using Galmeria.Phoenix.Application.Service.VisualComposition;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AutoFit;
-using Galmeria.Phoenix.CommonUI.Support.GraphSelectorUsageLogging;
+// using Galmeria.Phoenix.CommonUI.Support.GraphSelectorUsageLogging;
 using Galmeria.Phoenix.CommonUI.Support.UsageLogging;
 using Galmeria.Phoenix.CommonUI.Support.Verifit;
 using Galmeria.Phoenix.CommonUI.Core;
 // using Galmeria.Phoenix.Core.Extensions;
 using Galmeria.Phoenix.GenieViews.PrintFunctionsConfiguration;
+using Galmeria.Phoenix.GenieViews.VerifitBinauralSoundFieldAssist;
 using Galmeria.Phoenix.GenieViews.PrintFunctionsConfiguration.ReportPreview;
-using Galmeria.Phoenix.Logging;
+// using Galmeria.Phoenix.Logging;
 using Galmeria.Phoenix.Composition;
 // using Galmeria.Phoenix.Core;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
@@ -578,7 +579,7 @@ namespace Galmeria.Phoenix.GenieViews.Verifit
                 confirmationService.Value.Builder()
                     .WithTitleAndContent(() => GetLocalizedString("String.AutoFitClose.Title"), 
                         () => GetLocalizedString("String.AutoFitClose.Information"))
-                    .WithCommands(
+                    .WithCommands(new IPhoenixCommand[] {
                         new UICommand(() => Close(true))
                         {
                             Id = "Ok",
@@ -589,7 +590,7 @@ namespace Galmeria.Phoenix.GenieViews.Verifit
                         {
                             Id = "Cancel",
                             LabelKey = "String.Common.Command.Cancel.Label",
-                        })
+                        } })
                     .ShowModal();
                 return;
             }

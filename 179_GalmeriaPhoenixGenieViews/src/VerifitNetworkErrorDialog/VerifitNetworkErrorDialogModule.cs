@@ -26,7 +26,7 @@ namespace Galmeria.Phoenix.GenieViews.VerifitNetworkErrorDialog
                 // Both view models get the same Configure call, so the address type, hostname and
                 // IP address preferences stay shared between the two layouts.
                 RegisterViewFactory<VerifitNetworkErrorDialogView, VerifitNetworkErrorDialogGenieViewModel>(
-                    "VerifitNetworkErrorDialogView", ApplicationShellRegionNames.ModalDialogRegion,
+                    "VerifitNetworkErrorDialogView", RegionNames.ModalDialogRegion,
                     vm => vm.Configure(
                         VerifitSupport.VerifitAddressTypePreferencePath,
                         VerifitSupport.VerifitHostnamePreferencePath,
@@ -38,7 +38,7 @@ namespace Galmeria.Phoenix.GenieViews.VerifitNetworkErrorDialog
             else
             {
                 RegisterViewFactory<VerifitNetworkErrorDialogOldView, VerifitNetworkErrorDialogViewModel>(
-                    "VerifitNetworkErrorDialogView", ApplicationShellRegionNames.ModalDialogRegion,
+                    "VerifitNetworkErrorDialogView", RegionNames.ModalDialogRegion,
                     vm => vm.Configure(
                         VerifitSupport.VerifitAddressTypePreferencePath,
                         VerifitSupport.VerifitHostnamePreferencePath,
