@@ -9,5 +9,7 @@ public enum ReprescribeSettingsConfirmationResult
 
     KeepSettings,
 
-    Cancel
+    Cancel,
+    // 179's in-situ audiometry view model stops closing on this answer (own value)
+    GoToHomeView
 }

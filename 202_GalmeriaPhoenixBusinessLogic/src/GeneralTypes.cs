@@ -62,6 +62,9 @@ namespace Galmeria.Phoenix.BusinessLogic
         // 179's Hattori integration waits while a connect or disconnect is being aborted (states of their own)
         ConnectAborting = 31,
         DisconnectAborting = 32,
+        // 179's in-situ audiometry view model: a connect or a start that failed (states of their own)
+        ConnectingError = 33,
+        StartingError = 34,
         ConnectionEstablishing = Connecting,
         InstrumentConnecting = Connecting,
         PendingConnection = 14,

@@ -8,6 +8,9 @@ namespace Galmeria.Phoenix.CommonUI.Support.AudiogramSupport
         Ac,
         Bc,
         Ucl,
-        InSitu
+        InSitu,
+        // 179's in-situ audiometry view model copies these two from the session audiogram (own values)
+        Reference,
+        FlatAudiologyEarphone
     }
 }

@@ -16,6 +16,10 @@ namespace Galmeria.Phoenix.CommonUI.Support.InSituAudiometry
     /// <summary>
     /// Isa is Active but request to Isa is not sent yet. Some actions are not possible until Isa is not running 
     /// </summary>
-    ActiveDisabled
+    ActiveDisabled,
+    // 179's in-situ audiometry view model: the normal (no ISA) view, ISA active, ISA active but disabled
+    Normal = Disabled,
+    Isa = Active,
+    IsaModeDisabled = ActiveDisabled
   }
 }

@@ -6,6 +6,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.InSituAudiometry
   public enum TonePlaybackState
   {
     Playing,
-    Stopped
+    Stopped,
+    // 179's in-situ audiometry view model: no tone playing
+    Inactive = Stopped
   }
 }

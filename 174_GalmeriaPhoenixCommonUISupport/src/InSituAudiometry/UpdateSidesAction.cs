@@ -12,4 +12,10 @@ public enum UpdateSidesAction
   /// Leaves ISA mode heading to the noise level meter, unlike plain ExitIsaMode.
   /// </summary>
   ExitIsaModeToNoiseLevelMeter,
+  // 179's in-situ audiometry view model: entering and leaving (disabling) the mode as the base asks, and a reset and a
+  // refresh of its own
+  Enter = EnterIsaMode,
+  Disable = ExitIsaMode,
+  Reset = 4,
+  Refresh = 5
 }

@@ -334,7 +334,7 @@ namespace Galmeria.Phoenix.GenieViews.InSituAudiometry
             // Normal is requested before the exit, with restartIsa false, so leaving the screen
             // does not restart in-situ mode.
             IsaModeSwitchSetRequested(CommonViewIsaMode.Normal);
-            TryExecuteExitInSituMode(restartIsa: false);
+            TryExecuteExitInSituMode();
             base.CleanupAfterClosing();
         }
 
@@ -415,14 +415,14 @@ namespace Galmeria.Phoenix.GenieViews.InSituAudiometry
             // and whether its graph is current.
             PlayingStimulusLeftCommand = new UICommand(() => { },
                                                             canExecute: () => TonePlaybackState == TonePlaybackState.Inactive && CurrentSide == StrictSide.Left,
-                                                            updateEnabled: () => Sides.Left.Graph.IsCurrent)
+                                                            isAvailable: () => Sides.Left.Graph.IsCurrent)
             {
                 GraphicKey = "InSituAudiometry.Play.Stimulus.Left"
             };
 
             PlayingStimulusRightCommand = new UICommand(() => { },
                                                             canExecute: () => TonePlaybackState == TonePlaybackState.Inactive && CurrentSide == StrictSide.Right,
-                                                            updateEnabled: () => Sides.Right.Graph.IsCurrent)
+                                                            isAvailable: () => Sides.Right.Graph.IsCurrent)
             {
                 GraphicKey = "InSituAudiometry.Play.Stimulus.Right"
             };
@@ -453,7 +453,7 @@ namespace Galmeria.Phoenix.GenieViews.InSituAudiometry
                 Id = "CurrentStimulusFrequencyAndLevel"
             };
 
-            CurrentStimulusFrequencyAndLevel.SetResourceDelegates(() =>
+            CurrentStimulusFrequencyAndLevel.SetResourceLabelDelegate(() =>
             {
                 var stimulusPoint = AudiometrySource.Stimulus[CurrentSide];
                 var (frequencyValue, levelValue) = GetStimulusValues(stimulusPoint);

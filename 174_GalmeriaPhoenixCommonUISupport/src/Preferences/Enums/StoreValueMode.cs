@@ -14,6 +14,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.Preferences.Enums
     /// <summary>
     /// Store values automatically to client upon identification ends.
     /// </summary>
-    Automatically
+    Automatically,
+    // 179's in-situ audiometry view model
+    Manual = Manually
   }
 }
