@@ -267,6 +267,9 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager
         public NoiseSuppressionVariant SupportedNoiseSuppression { get; set; }
 
         public bool IsDemoFlexInstrument { get; set; }
+
+        // the target source 179's AutoFit report shows when the rationale names none
+        public Galmeria.Phoenix.BusinessLogic.AutoFit.AutoFitTargetSource TargetSource { get; set; }
     }
 
     /// <summary>

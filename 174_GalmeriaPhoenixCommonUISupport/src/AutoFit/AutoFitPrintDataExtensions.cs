@@ -56,4 +56,34 @@ public static class AutoFitPrintDataExtensions
             Right = autoFitPrintData.Value(StrictSide.Right).AcousticOptions
         };
     }
+
+    // 215's print data (the one IAutoFitManager hands out) carries the same instrument fields.
+    public static InstrumentPrintData ToInstrumentPrintData(this BusinessLogic.ExternalMeasurementManager.AutoFitPrintData autoFitPrintData)
+    {
+        return new InstrumentPrintData
+        {
+            BatterySize = autoFitPrintData.BatterySize,
+            FamilyName = autoFitPrintData.FamilyName,
+            FittingSoftwareRationale = autoFitPrintData.Rationale,
+            FittingLevel = autoFitPrintData.FittingLevel,
+            ProgramTemplateName = autoFitPrintData.Program,
+            SerialNumber = autoFitPrintData.SerialNumber,
+            IsSmartSpeakerModuleSupported = autoFitPrintData.IsSmartSpeakerModuleSupported,
+            ReceiverSerialNumber = autoFitPrintData.ReceiverSerialNumber,
+            Style = autoFitPrintData.Style,
+            WireLength = autoFitPrintData.WireLength,
+            IsCustom = autoFitPrintData.IsCustom,
+            SupportedNoiseSuppression = autoFitPrintData.SupportedNoiseSuppression,
+            IsDemoFlexInstrument = autoFitPrintData.IsDemoFlexInstrument
+        };
+    }
+
+    public static Sideable<StringProperty[]> ToAcousticOptions(this Sideable<BusinessLogic.ExternalMeasurementManager.AutoFitPrintData> autoFitPrintData)
+    {
+        return new Sideable<StringProperty[]>
+        {
+            Left = autoFitPrintData.Value(StrictSide.Left).AcousticOptions,
+            Right = autoFitPrintData.Value(StrictSide.Right).AcousticOptions
+        };
+    }
 }

@@ -17,6 +17,8 @@ using Galmeria.Phoenix.CommonUI.Support.LocalControls;
 // using Galmeria.Phoenix.CommonUI.Support.Reports;
 using System;
 using Galmeria.Phoenix.Composition;
+using Galmeria.Phoenix.GenieViews.Reports;
+using AutoFitPrintData = Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFitPrintData; // the print data 215's IAutoFitManager hands out
 
 
 namespace Galmeria.Phoenix.GenieViews.AutoFitReport
@@ -117,7 +119,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitReport
 
                 // Without a REUG measurement the date row is still added, with an empty
                 // description.
-                DateTime? measurementDate = printData.HasReugMeasurement()
+                DateTime? measurementDate = ReportHelpers.HasReugMeasurement(printData)
                     ? (DateTime?)printData.ReugMeasurementDate
                     : null;
                 data.Items.Add(new UIDataItem
@@ -138,7 +140,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitReport
                 {
                     LabelKey = "String.AutoFitReport.Measurement.Signal.Label",
                     Locale = locale,
-                    DescriptionKey = printData.HasReugMeasurement() ? !string.IsNullOrEmpty(description) ? $"String.Preferences.Print.Command.InputSpectrum.{description}.Label" : "String.Empty" : "String.Empty"
+                    DescriptionKey = ReportHelpers.HasReugMeasurement(printData) ? !string.IsNullOrEmpty(description) ? $"String.Preferences.Print.Command.InputSpectrum.{description}.Label" : "String.Empty" : "String.Empty"
                 });
 
                 measurement.MeasurementData.Assign(side, data);
@@ -180,8 +182,8 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitReport
         {
             return new Sideable<bool>
             {
-                Left = this.PrintData.Left.Style != null && this.PrintData.Left.HasAidedMeasurement(),
-                Right = this.PrintData.Right.Style != null && this.PrintData.Right.HasAidedMeasurement()
+                Left = this.PrintData.Left.Style != null && ReportHelpers.HasAidedMeasurement(this.PrintData.Left),
+                Right = this.PrintData.Right.Style != null && ReportHelpers.HasAidedMeasurement(this.PrintData.Right)
             };
         }
     }

@@ -19,6 +19,7 @@ using Galmeria.Phoenix.GenieViews.ClientProfileAgeGroup;
 using Galmeria.Phoenix.GenieViews.Preferences;
 using Galmeria.Phoenix.GenieViews.Reports;
 using AutoFitPrintData = Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFitPrintData; // h12am: the print data 215's IAutoFitManager hands out (202 holds an older one)
+using static Galmeria.Phoenix.BusinessLogic.WireLengthExtensions; // WireLength.ToFriendlyString (200)
 using InstrumentPrintData = Galmeria.Phoenix.BusinessLogic.InstrumentPrintData; // h12am: 200's (its namespace is not imported here)
 
 namespace Galmeria.Phoenix.GenieViews.AutoFitReport;
@@ -236,7 +237,7 @@ public abstract class AutoFitReportViewModelBase : ReportViewModelBase
                 else if (instrumentSelection.HasSide(side))
                 {
                     acousticOption = GetAcousticOptions(instrumentSelection.Value(side).InstrumentId);
-                    isCustom = instrumentSelection.Value(side).InstrumentId.IsCustom();
+                    isCustom = Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions.IsCustom(instrumentSelection.Value(side).InstrumentId);
                 }
                 // This is the fallback group: a header with no items. It is replaced when acoustic
                 // options exist.

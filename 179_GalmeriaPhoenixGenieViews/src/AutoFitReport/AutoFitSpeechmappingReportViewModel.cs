@@ -17,6 +17,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitReport
 	// using Galmeria.Phoenix.CommonUI.Support.Reports;
 	using Galmeria.Phoenix.Composition;
 	using Galmeria.Phoenix.GenieViews.Reports;
+	using AutoFitPrintData = Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFitPrintData; // the print data 215's IAutoFitManager hands out
 
 	/// <summary>
 	/// Defines the view model for the AutoFit Speechmapping Report.
@@ -169,7 +170,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitReport
 					Locale = locale,
 
 					// Only get the name for the rational as the description will be presented as a localized string and not the actual value that should not b localized
-					DescriptionKey = sidePrintData.HasAidedMeasurement() && sidePrintData.AutoFitRationale?.Name != null
+					DescriptionKey = ReportHelpers.HasAidedMeasurement(sidePrintData) && sidePrintData.AutoFitRationale?.Name != null
 						? $"String.Common.Rationale.{sidePrintData.AutoFitRationale.Name}"
 						: "String.Empty"
 				}
@@ -214,8 +215,8 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitReport
 		{
 			return new Sideable<bool>
 			{
-				Left = PrintData.Left.HasAidedMeasurement(),
-				Right = PrintData.Right.HasAidedMeasurement(),
+				Left = ReportHelpers.HasAidedMeasurement(PrintData.Left),
+				Right = ReportHelpers.HasAidedMeasurement(PrintData.Right),
 			};
 		}
 	}

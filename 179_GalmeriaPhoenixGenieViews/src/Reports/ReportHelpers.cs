@@ -12,5 +12,7 @@ namespace Galmeria.Phoenix.GenieViews.Reports
         /// Whether the side's AutoFit print data holds an aided measurement (it carries the aided measurement's date).
         /// </summary>
         public static bool HasAidedMeasurement(AutoFitPrintData printData) => printData?.AidedMeasurementDate != null;
+
+        public static bool HasReugMeasurement(AutoFitPrintData printData) => printData?.ReugMeasurementDate != null;
     }
 }
