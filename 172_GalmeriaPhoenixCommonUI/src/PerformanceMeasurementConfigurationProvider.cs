@@ -16,6 +16,10 @@ namespace Galmeria.Phoenix.CommonUI
                 [DispatcherPriority.Normal] = string.Empty
             };
 
+        // The measurements the performance sinks run between two events; no caller names any.
+        public static IReadOnlyCollection<PerformanceMeasurementConfiguration> MeasurementConfigurations { get; } =
+            new PerformanceMeasurementConfiguration[0];
+
         public static string GetDispatcherCategoryModifiedName(string name, DispatcherPriority dispatcherPriority) =>
             name + DispatcherVariants[dispatcherPriority];
     }
