@@ -8,6 +8,14 @@ namespace Galmeria.Phoenix.CommonUI
     /// </summary>
     public class PreferencePanelView : TabPanelViewBase
     {
+        /// <summary>
+        /// A panel a module's view factory creates: the factory sets its view model.
+        /// </summary>
+        protected PreferencePanelView()
+        {
+            (this as IComponentConnector)?.InitializeComponent();
+        }
+
         protected PreferencePanelView(IViewModelLocator viewModelLocator)
         {
             // The derived page's markup (the panels' code-behind does not load it itself).

@@ -6,6 +6,11 @@ namespace Galmeria.Phoenix.GenieViews.PasswordProtectionPreferences
     [Export(typeof(PasswordProtectionPreferencesView))]
     public partial class PasswordProtectionPreferencesView : PreferencePanelView, Application.ApplicationCore.IHelpProvider
     {
+        // PasswordProtectionPreferencesModule's view factory creates the panel and sets its view model
+        public PasswordProtectionPreferencesView()
+        {
+        }
+
         [ImportingConstructor]
         public PasswordProtectionPreferencesView(
             IViewModelLocator viewModelLocator)
