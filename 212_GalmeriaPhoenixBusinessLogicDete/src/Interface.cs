@@ -231,14 +231,17 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		ASHA = 9,
 		Eble = 10,
 		EbleDongle = 11,
+		// the names 202's DeviceType (the fuller copy) holds carry its numbers (the HAL's: 12 and 13 are the EPOS and night-out dongles)
+		EbleDongleEpos = 12,
+		EbleDongleNightOut = 13,
 		HearingAid = HearingInstrument,
-		CrosReceiver = 12,
-		CrosTransmitter = 13,
-		LocalCrosMaster = 14,
-		DEVICE_IRONWOOD = 15,
-		// h12n: the BLE devices 174's usage logging reports as paired
-		Hatch = 16,
-		HIMateCourier = 17,
+		CrosReceiver = 43,
+		CrosTransmitter = 44,
+		LocalCrosMaster = 45,
+		DEVICE_IRONWOOD = 46,
+		// h12n: the BLE devices 174's usage logging reports as paired (202 holds neither; numbers of their own past the HAL's)
+		Hatch = 47,
+		HIMateCourier = 48,
 		// h12w: 179 RemoteControlAccessoriesViewModel / TVAccessoriesViewModel name their supported (bonded) devices so
 		Remote = RemoteControl,
 		TVBox = TvBox,
