@@ -57,6 +57,14 @@ namespace Galmeria.Phoenix.BusinessLogic
         // The names the connect manager (211) gives the disconnected and connecting states.
         InstrumentDisconnected = Disconnected,
         ConnectingAndInspecting = Connecting,
+        // 179's quick tools count a side whose connect is in progress as connecting
+        InProgress = Connecting,
+        // 179's Hattori integration waits while a connect or disconnect is being aborted (states of their own)
+        ConnectAborting = 31,
+        DisconnectAborting = 32,
+        // 179's in-situ audiometry view model: a connect or a start that failed (states of their own)
+        ConnectingError = 33,
+        StartingError = 34,
         ConnectionEstablishing = Connecting,
         InstrumentConnecting = Connecting,
         PendingConnection = 14,
@@ -162,7 +170,10 @@ namespace Galmeria.Phoenix.BusinessLogic
         // as fitting online, as InSync); a software match / mismatch of its own
         Connected = InSync,
         SoftwareMatch = 11,
-        SoftwareMismatch = 12
+        SoftwareMismatch = 12,
+        // 179's quick tools: a connected side whose settings are modified and not yet written / are written
+        ModifiedAndNotYetWritten = OutOfSync,
+        Ok = InSync
     }
 
     /// <summary>
