@@ -28,11 +28,6 @@ public class CapabilitiesPreloadTests
             using var server = new CapabilityServer(address);
             server.Publish(PcsCapability.CapabilityName, new Version(1, 0), new { baseUrl = "http://127.0.0.1:1/pcs", clientSecret = "reader" });
 
-            // The cloud session client (outside code): its stand-in.
-            var cloudSession = new Galmeria.RemoteAssistance.CloudSession.RemoteAssistanceCloudSessionImplementation();
-            container.RegisterInstance(typeof(Galmeria.RemoteAssistance.CloudSessionInterface.IRemoteAssistanceCloudSession), cloudSession, IfAlreadyRegistered.Replace);
-            container.RegisterInstance(typeof(Galmeria.RemoteAssistance.CloudSessionInterface.IRemoteAssistanceCloudConfiguration), cloudSession, IfAlreadyRegistered.Replace);
-
             // The start's preloader, over the remote-assistance manager (255), which finds remote assistance available in the
             // brand's system variability model: the remote-assistance capabilities are registered too.
             // The system region it passes as default country comes from 170's GlobalizationSupport through the service locator:

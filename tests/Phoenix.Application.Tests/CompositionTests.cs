@@ -80,4 +80,47 @@ public class CompositionTests
             ServiceLocator.SetLocatorProvider(null);
         }
     }
+
+    [Fact]
+    public void TheStartResolvesWhatTheBootstrapperAsksForAndReadsItsDocumentsFromTheProgramFolder()
+    {
+        StartComposition.UseProgramSettings();
+        var container = StartComposition.Compose();
+        try
+        {
+            // What PhoenixBootstrapper resolves, in its order (application services, state machine, office, fitting session).
+            foreach (var service in new[] { typeof(ICCSCapabilitiesPreloader), typeof(Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration),
+                         typeof(IPhoenixVersion), typeof(IEventAggregator), typeof(IApplicationStatusController), typeof(Galmeria.Phoenix.BusinessLogic.ActionQueue.IActionQueue),
+                         typeof(IConditionCatalog), typeof(ICommandCatalog), typeof(Prism.Events.IEventAggregator), typeof(Galmeria.Phoenix.Application.Bootstrapper.PcsBackgroundChecker),
+                         typeof(Galmeria.Phoenix.Application.StateMachineEngine.IApplicationStateMachineEngine), typeof(Galmeria.Phoenix.BusinessLogic.Office.IOfficeSystemManager),
+                         typeof(Galmeria.Phoenix.BusinessLogic.Office.IDbInitialization), typeof(Syrora.MpConfig.IQueryVariabilityModel), typeof(Galmeria.Phoenix.Application.Bootstrapper.OfficeToRemAdapter),
+                         typeof(Galmeria.Phoenix.BusinessLogic.SessionManager.ISessionManager), typeof(Galmeria.Phoenix.BusinessLogic.Office.IOfficeClientManager),
+                         typeof(IFittingContextController), typeof(IViewController), typeof(Galmeria.Phoenix.ApplicationService.UsageLoggingService.IApplicationUsageLogging) })
+            {
+                Assert.NotNull(container.Resolve(service));
+            }
+
+            // The remote-assistance manager's cloud (the preloader's import) is the brand's cloud plug-in's, loaded from the program folder.
+            Assert.Same(container.Resolve<Galmeria.RemoteAssistance.CloudSessionInterface.IRemoteAssistanceCloudSession>(),
+                container.Resolve<Galmeria.RemoteAssistance.CloudSessionInterface.IRemoteAssistanceCloudConfiguration>());
+
+            // The documents the start reads come from the program folder, as its settings name it: the state machine definition
+            // the engine is initialized with, the office setup's Noah module id, the organizer's standard layout.
+            var documents = container.Resolve<Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration>();
+            container.Resolve<Galmeria.Phoenix.Application.StateMachineEngine.IApplicationStateMachineEngine>()
+                .Initialize(documents.GetConfigurationDocument("StateMachineEngine", "StandardFittingStateMachineDefinition"));
+            Assert.NotNull(documents.GetConfigurationDocument("Bootstrapper", "Bootstrapper").Element("Office")!.Element("NoahSubModuleId"));
+            var modules = container.Resolve<IEnumerable<IPhoenixModule>>().ToList();
+            foreach (var module in modules)
+            {
+                module.Initialize();
+            }
+            Assert.Equal(new[] { "ClientStep", "InstrumentStep", "FittingStep" },
+                container.Resolve<Galmeria.Phoenix.CommonUI.Support.INavigationControl>().OrganizerSteps.Select(step => step.Id));
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+        }
+    }
 }

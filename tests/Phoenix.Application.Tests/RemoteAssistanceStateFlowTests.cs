@@ -7,7 +7,6 @@ using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
 using Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.Configuration.ComponentConfiguration;
-using Galmeria.RemoteAssistance.CloudSession;
 using Galmeria.RemoteAssistance.CloudSessionInterface;
 
 namespace Phoenix.Application.Tests;
@@ -32,11 +31,8 @@ public class RemoteAssistanceStateFlowTests
         try
         {
             // The capability service of the environment publishes no remote-assistance capabilities: the business logic's
-            // configuration update for the controller's request fails. The cloud session client (outside code): its stand-in.
+            // configuration update for the controller's request fails. The cloud session client is the brand's cloud plug-in's.
             using var ccs = new CapabilityServer(container.Resolve<ICcsConfigurationProvider>().GetCcsEnvironmentConfiguration().Element("Url")!.Value);
-            var cloudSession = new RemoteAssistanceCloudSessionImplementation();
-            container.RegisterInstance(typeof(IRemoteAssistanceCloudSession), cloudSession, IfAlreadyRegistered.Replace);
-            container.RegisterInstance(typeof(IRemoteAssistanceCloudConfiguration), cloudSession, IfAlreadyRegistered.Replace);
             var modules = container.Resolve<IEnumerable<IPhoenixModule>>().ToList();
             modules.OfType<BusinessTierFacadeModule>().Single().Initialize();
             var controller = modules.OfType<RemoteAssistanceStateControllerModule>().Single();

@@ -25,12 +25,12 @@ public class RemoteAssistanceToggleTests
     [Fact]
     public void TheRemoteAssistanceToggleIsUnlockedOnlyInTheFittingStep()
     {
+        StartComposition.UseProgramSettings();
         var container = StartComposition.Compose();
-        container.RegisterInstance(StartComposition.ProductComponentConfiguration, IfAlreadyRegistered.Replace);
         try
         {
-            // The shell's navigation state: 174's navigation control (a module of the start) over the navigation layout of the
-            // product data, following the views the program's view controller (172) activates for the application's states.
+            // The shell's navigation state: 174's navigation control (a module of the start) over the navigation layout shipped
+            // in the program folder, following the views the program's view controller (172) activates for the application's states.
             var navigation = container.Resolve<INavigationControl>();
             ((IPhoenixModule)navigation).Initialize();
             var viewFactories = container.Resolve<IViewFactoryCatalog>();

@@ -48,9 +48,6 @@ public static class StartComposition
         // remote assistance is available.
         model.Host = services => new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
         model.PackageDocuments.Add(("PlatformConfiguration", "BrandInfo", new XElement("BrandInfo", new XElement("ApplicationBrand", "Genie"))));
-        // The CommonUI component's navigation layout (174's NavigationControlModule): the organizer steps of the standard layout.
-        model.PackageDocuments.Add(("PlatformConfiguration", "ComponentConfiguration.CommonUI.NavigationLayout.Standard", new XElement("NavigationLayout",
-            new XAttribute("Id", "Standard"), new[] { "ClientStep", "InstrumentStep", "FittingStep" }.Select(step => new XElement("OrganizerStep", new XAttribute("Id", step))))));
         // The CommonUI component's sorting configuration (174's sorting service, which the preferences' factory defaults read):
         // no sorting configured.
         model.PackageDocuments.Add(("PlatformConfiguration", "ComponentConfiguration.CommonUI.SortingServiceConfiguration", new XElement("SortingServiceConfiguration")));
@@ -63,18 +60,24 @@ public static class StartComposition
     });
 
     /// <summary>
-    /// The product data's component configuration (the configuration database's CommonUI documents). Not in <see cref="Compose"/>:
-    /// the remote-assistance tests read the shipped configuration through the program's own reader (ConfigurationDataOverridePath).
-    /// </summary>
-    public static Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration ProductComponentConfiguration =>
-        ProductData.Value.GetRequiredService<Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration>();
-
-    /// <summary>
     /// The common application data folder whose "ConfigurationData" holds the product data's configuration database: the
     /// installation's data folder (the "CommonApplicationData" setting) where the program's own configuration reader finds it.
     /// </summary>
     public static string ProductDataFolder =>
         ProductData.Value.GetRequiredService<Syrora.MpConfig.Core.IServiceConfigurationProvider>().LookupValue("CommonApplicationData");
+
+    /// <summary>The program's settings (103's App.config, shipped beside the program as its .dll.config), as the start reads them.</summary>
+    public static void UseProgramSettings()
+    {
+        var configuration = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None);
+        foreach (var setting in XElement.Load(Path.Combine(AppContext.BaseDirectory, "Galmeria.Phoenix.Application.Bootstrapper.dll.config")).Element("appSettings")!.Elements("add"))
+        {
+            configuration.AppSettings.Settings.Remove((string)setting.Attribute("key"));
+            configuration.AppSettings.Settings.Add((string)setting.Attribute("key"), (string)setting.Attribute("value"));
+        }
+        configuration.Save(System.Configuration.ConfigurationSaveMode.Modified);
+        System.Configuration.ConfigurationManager.RefreshSection("appSettings");
+    }
 
     public static object NotConnectedOf(Type type) =>
         typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!.MakeGenericMethod(type, typeof(NotConnected)).Invoke(null, null)!;

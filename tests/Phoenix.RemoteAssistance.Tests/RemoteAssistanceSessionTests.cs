@@ -89,10 +89,7 @@ public class RemoteAssistanceSessionTests
             {
                 VideoProviderName = "OpenTok", CloudUrl = "http://127.0.0.1:1/ra", GeodistributionServiceUri = "http://127.0.0.1:1/geo", DataLocationEnabled = false,
             });
-            // The cloud session client is outside code: its stand-in (the sessions of one process meet in one hub).
-            var cloudSession = new RemoteAssistanceCloudSessionImplementation();
-            container.RegisterInstance(typeof(IRemoteAssistanceCloudSession), cloudSession, IfAlreadyRegistered.Replace);
-            container.RegisterInstance(typeof(IRemoteAssistanceCloudConfiguration), cloudSession, IfAlreadyRegistered.Replace);
+            // The cloud session client is the brand's cloud plug-in's (the sessions of one process meet in the stand-in's hub).
             container.Resolve<IEnumerable<IPhoenixModule>>().OfType<BusinessTierFacadeModule>().Single().Initialize();
             var events = container.Resolve<IEventAggregator>();
             var configured = new ConcurrentQueue<RemoteAssistanceUpdateConfigurationCompletedEvent>();

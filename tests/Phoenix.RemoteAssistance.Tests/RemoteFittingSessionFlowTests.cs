@@ -134,11 +134,8 @@ public class RemoteFittingSessionFlowTests
             {
                 VideoProviderName = "OpenTok", CloudUrl = "http://127.0.0.1:1/ra", GeodistributionServiceUri = "http://127.0.0.1:1/geo", DataLocationEnabled = false,
             });
-            // The cloud session client (outside code): its stand-in. The identity client (157) is the composition's, over 255's
+            // The cloud session client is the brand's cloud plug-in's. The identity client (157) is the composition's, over 255's
             // cloud configuration.
-            var cloudSession = new RemoteAssistanceCloudSessionImplementation();
-            container.RegisterInstance(typeof(IRemoteAssistanceCloudSession), cloudSession, IfAlreadyRegistered.Replace);
-            container.RegisterInstance(typeof(IRemoteAssistanceCloudConfiguration), cloudSession, IfAlreadyRegistered.Replace);
             // The fitter's credentials, typed in (the sign-in window needs Windows): the identity client's non-interactive sign-in.
             container.Resolve<Galmeria.RemoteAssistance.IdentityClient.Identity.IB2CIdentityProviderFactory>().ConfigureNonInteractive(User, Password);
             var modules = container.Resolve<IEnumerable<IPhoenixModule>>().ToList();
