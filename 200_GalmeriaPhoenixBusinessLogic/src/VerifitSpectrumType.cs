@@ -21,7 +21,6 @@ public enum VerifitSpectrumType
     NoneAidedInput,
     NoneAidedInputWithNoise,
     OriginalMpoTarget,
-    OriginalSpeechSpectrum,
     OriginalSpeechSpectrumMpo,
     Output,
     Percentile30,
@@ -59,4 +58,8 @@ public enum VerifitSpectrumType
     VerificationPercentile30,
     VerificationPercentile99,
     VerificationUncomfortableLoudness,
+
+    // The speech spectrum the automatic adjustment reads (214's ManagerBase) is the LTASS of the first measurement, which the
+    // graph engine stores as the initial measurement.
+    OriginalSpeechSpectrum = InitialMeasurement,
 }

@@ -19,11 +19,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
         /// Extended means anything between min and max when supported and also base in addition
         /// </summary>
         Extended = 2,
-        Multi = Extended,
         None = 3,
-        Closed = 4,
-        Open = 5,
-        // h12x: 174's venting autoselection: the basic ventings the old library supports, the extended ones (290's converter) the new library
+        // 174's venting autoselection: the basic ventings the old library supports, the extended ones (290's converter) the new library
         SupportedByOldLib = Base, SupportedByNewLib = Extended
     }
 }

@@ -41,16 +41,16 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         SREM_MPO90 = 18,
         MPO_1100 = 19,
         MPO_1600 = 20,
-        Soft = BroadBand50,
-        Speech = BroadBand55,
-        Level60 = BroadBand60,
-        Loud = BroadBand65,
-        Level70 = BroadBand70,
-        Hard = BroadBand75,
-        Level80 = BroadBand80,
+        Soft = Soft50,
+        Speech = Soft55,
+        Level60 = Avg60,
+        Loud = Avg65,
+        Level70 = Avg70,
+        Hard = Loud75,
+        Level80 = Loud80,
         Mpo = MpoOnEar,
         Ucl = 21,
         CarboMpo = 22,
-        SpeechMapping = 23
+        SpeechMapping = Avg65
     }
 }

@@ -9,9 +9,6 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         Base = 1,
         Extended = 2,
         Basic = Base,
-        None = 3,
-        Multi = 200,
-        Closed = 4,
-        Open = 5
+        None = 3
     }
 }

@@ -11,6 +11,8 @@ using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Microsoft.Extensions.DependencyInjection;
 using Phoenix.BusinessLogic.Tests;
 using Level = Galmeria.Phoenix.BusinessLogic.Level;
+using LevelId = Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.LevelId;
+using StimulusId = Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.StimulusId;
 using Rationale = Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit.Rationale;
 
 namespace Phoenix.ExternalMeasurement.Tests;
@@ -53,6 +55,8 @@ public class ExternalMeasurementTests
         public override void MeasurementStateChanged(string fittingSessionId, string measurementState, StrictSide[] sides = null) => Events.Enqueue(measurementState);
 
         public override void MeasurementResponseChanged(string fittingSessionId, string[] measurementResponses) => Events.Enqueue("Responses " + measurementResponses.Length);
+
+        public override void AutoFitGainAdjustmentWarningOccurred(string fittingSessionId, string gainAdjustmentWarnings) => Events.Enqueue("Warning");
     }
 
     [Fact]
@@ -62,7 +66,7 @@ public class ExternalMeasurementTests
         using var equipment = new Gallavia.EquipmentServer.EquipmentServer(IPAddress.Parse(address), 8040, 80, "vf2", "3.3.21962");
         equipment.Start();
         var broker = new RecordingEventBroker();
-        var (manager, queue) = Compose(broker);
+        var (manager, queue, _) = Compose(broker);
 
         Run(queue, () => manager.OpenSession(SessionId));
         Run(queue, () => manager.Connect(SessionId, new VerifitDeviceConfiguration { Address = address, MaxSPL = 0 }));
@@ -74,6 +78,11 @@ public class ExternalMeasurementTests
             Stimulus = new Stimulus { Key = "SpeechWbCarrot" },
             RECDSource = RECDSource.VerifitPredicted,
         }));
+        // The Verifit screen's device information: the equipment's model and the ventings it supports for the instrument's
+        // acoustics (an open dome on a 3 mm vent: the basic ones).
+        var device = manager.GetDeviceInfo(SessionId);
+        Assert.Equal(DeviceModel.Verifit2, device.Model);
+        Assert.Equal(SupportedVentings.Base, device.SupportedVentings);
         Run(queue, () => manager.StartMeasurement(SessionId, new MeasurementConfiguration { Sides = [StrictSide.Left], InputLevels = [new Level { Key = "Avg65" }], MeasurementType = MeasurementType.Manual }));
 
         Assert.True(SpinWait.SpinUntil(() => broker.Events.Any(e => e.Contains("Finished")), TimeSpan.FromSeconds(90)), string.Join("\n", broker.Events));
@@ -83,12 +92,60 @@ public class ExternalMeasurementTests
         Run(queue, () => manager.Disconnect(SessionId));
     }
 
+    /// <summary>
+    /// An automatic measurement (AutoFit) with the fitter's own choice among what the equipment offers (the ISTS speech stimulus,
+    /// NAL-NL1, soft 55 and average 65 dB): the fitted instrument is represcribed, measured, its gain brought to the target at
+    /// 65 dB (the fitter goes on past an adjustment warning, as the AutoFit screen asks) and measured again. A discard brings the
+    /// gain from before the measurement back, an apply the adjusted gain.
+    /// </summary>
+    [Fact]
+    public void An_automatic_measurement_brings_the_gain_to_the_target_and_the_fitter_discards_or_applies_it()
+    {
+        var address = Environment.GetEnvironmentVariable("GALLAVIA_EQUIPMENT_ADDRESS") ?? "127.0.0.1";
+        using var equipment = new Gallavia.EquipmentServer.EquipmentServer(IPAddress.Parse(address), 8040, 80, "vf2", "3.3.21962");
+        equipment.Start();
+        var broker = new RecordingEventBroker();
+        var (manager, queue, sessions) = Compose(broker);
+        double[][] Gain() => sessions.GetSessionForRead(SessionId).HISystemConfiguration.HIProdRegs.Left.ProgramUnits.First()
+            .ProgramUnits.Single(u => u.Name == "Gain").MatrixDouble.Single(m => m.Name == "Map").Value;
+        Run(queue, () => manager.OpenSession(SessionId));
+        Run(queue, () => manager.Connect(SessionId, new VerifitDeviceConfiguration { Address = address, MaxSPL = 0 }));
+        Assert.True(SpinWait.SpinUntil(() => broker.Events.Contains("Connected"), TimeSpan.FromSeconds(30)), string.Join(",", broker.Events));
+
+        var ists = manager.GetMeasurementStimuli(SessionId).SelectMany(m => m.Stimulus).First(s => Enum.Parse<StimulusId>(s.Key) == StimulusId.SpeechIsts);
+        Run(queue, () => manager.SetDeviceSetup(SessionId, new VerifitConfiguration
+        {
+            MeasurementMethod = MeasurementMethod.HIFit, Rationale = new Rationale { Key = "NalNl1" }, Stimulus = ists, RECDSource = RECDSource.VerifitPredicted,
+        }));
+        Assert.Contains(manager.GetLevels(SessionId, MeasurementMethod.HIFit, ists, MeasurementType.Automatic), l => Enum.Parse<LevelId>(l.Key) == LevelId.Soft55);
+        var before = Gain();
+        Run(queue, () => manager.StartMeasurement(SessionId, new MeasurementConfiguration
+        {
+            Sides = [StrictSide.Left], InputLevels = [new Level { Key = "Soft55" }, new Level { Key = "Avg65" }], MeasurementType = MeasurementType.Automatic,
+        }));
+        Assert.True(SpinWait.SpinUntil(() => broker.Events.Any(e => e.Contains("Finished") || e == "Warning"), TimeSpan.FromSeconds(120)), string.Join("\n", broker.Events));
+        if (broker.Events.Contains("Warning"))
+        {
+            Run(queue, () => manager.ResumeAutomaticAdjustment(SessionId));
+        }
+
+        Assert.True(SpinWait.SpinUntil(() => broker.Events.Any(e => e.Contains("CompletelyFinished")), TimeSpan.FromSeconds(120)), string.Join("\n", broker.Events));
+        Assert.DoesNotContain(broker.Events, e => e.StartsWith("Error"));
+        var adjusted = Gain();
+        Assert.NotEqual(before, adjusted);
+        Run(queue, () => manager.DiscardGain(SessionId, [StrictSide.Left]));
+        Assert.Equal(before, Gain());
+        Run(queue, () => manager.ApplyGain(SessionId, [StrictSide.Left]));
+        Assert.Equal(adjusted, Gain());
+        Run(queue, () => manager.Disconnect(SessionId));
+    }
+
     [Fact]
     public void Connecting_where_no_equipment_answers_leaves_the_device_unconnected()
     {
         var address = Environment.GetEnvironmentVariable("GALLAVIA_EQUIPMENT_ADDRESS") ?? "127.0.0.1";
         var broker = new RecordingEventBroker();
-        var (manager, queue) = Compose(broker);
+        var (manager, queue, _) = Compose(broker);
 
         Run(queue, () => manager.OpenSession(SessionId));
         Run(queue, () => manager.Connect(SessionId, new VerifitDeviceConfiguration { Address = address, MaxSPL = 0 }));
@@ -105,7 +162,7 @@ public class ExternalMeasurementTests
     /// business logic, the hardware abstraction and the device layer, the business logic reporting to the listener; a fitting
     /// session of a client with a fitted left instrument.
     /// </summary>
-    private static (IClfsManager Manager, IActionQueue Queue) Compose(IFittingEngineEventBroker broker)
+    private static (IClfsManager Manager, IActionQueue Queue, ISessionStorage Sessions) Compose(IFittingEngineEventBroker broker)
     {
         var container = new Container().WithDependencyInjectionAdapter();
         var services = new ServiceCollection();
@@ -124,71 +181,123 @@ public class ExternalMeasurementTests
         Syrora.MpHal.Composition.Common.Extensions.EmulationComposition.Composition.Configure(services);
         new Syrora.MpHal.Composition.Extensions.ContainerConfiguration().Configure(services);
         // The installed product models (a configuration database written by MpConfig's own package writer): the instrument
-        // model's acoustic constants (ASTHI), the AutoFit engine's configuration and the instrument's acoustics.
+        // model's constants (its bands, feedback limit, soft gain limits, anti-feedback thresholds), its programs and the
+        // units its fitting writes, the brand's system variability (no pediatric settings), the AutoFit engine's
+        // configuration and the instrument's acoustics.
+        var bands = new double[] { 250, 315, 400, 500, 630, 800, 1000, 1250, 1600, 2000, 2500, 3150, 4000, 5000, 6300, 8000 };
         services.AddProductModels(new Dictionary<string, object>
         {
-            ["ASTHI.GainMPOInterfaceCenterFrequencies"] = new double[] { 250, 315, 400, 500, 630, 800, 1000, 1250, 1600, 2000, 2500, 3150, 4000, 5000, 6300, 8000 },
-        }, new Dictionary<string, string[]>(), new Dictionary<(string, string), System.Xml.Linq.XElement>
+            ["ASTHI.GainMPOInterfaceCenterFrequencies"] = bands,
+            ["ASTHI.IGMaxInterfaceCenterFrequencies"] = bands,
+            ["CACP.PredictedFeedbackLimit2"] = Enumerable.Repeat(45.0, bands.Length).ToArray(),
+            ["FSPlatform.MinStIGSoft"] = 0.0,
+            ["FSPlatform.LFDelta"] = 0.0,
+            ["CCP.AudiogramThresholdAFB"] = new[] { new double[] { 250, 500, 1000, 2000, 4000, 8000 }, new double[] { 40, 40, 40, 40, 40, 40 } },
+            // The gain trimmer the automatic adjustment moves: its crossover frequencies and kneepoint levels.
+            ["ASTHI.GainMPOInterfaceCrossoverFrequencies"] = new double[] { 200, 280, 355, 450, 560, 710, 900, 1120, 1400, 1800, 2240, 2800, 3550, 4500, 5600, 7100, 9000 },
+            ["CCP.PR_KPLevels"] = new[] { 40.0, 55.0, 70.0, 85.0 }.Select(level => Enumerable.Repeat(level, bands.Length).ToArray()).ToArray(),
+        }, new Dictionary<string, string[]>
+        {
+            ["FVM.FittingBands"] = ["FVM.FittingBands.Bands16"],
+            ["FVM.UserProgramTemplates"] = ["PTM.Template.General"],
+            ["PTM.ProgramSlot"] = ["PTM.ProgramSlot.Slot1"],
+            ["PTM.MicPathInputGain"] = ["PTM.MicPathInputGain.Off"],
+            ["FVM.TinnitusTreatment"] = ["FVM.TinnitusTreatment.NotAvailable"],
+            ["FVM.FrequencyLowering"] = ["FVM.FrequencyLowering.NotAvailable"],
+            ["FSVM.PediatricSettings"] = ["FSVM.PediatricSettings.NotAvailable"],
+        }, new Dictionary<(string, string), System.Xml.Linq.XElement>
         {
             // The AutoFit engine's REM features printed with a measurement: the instrument's noise reduction.
             [("AutoFitEngine", "RemTrimmers")] = System.Xml.Linq.XElement.Parse("<ArrayOfRemTrimmer><RemTrimmer><TrimmerName>NoiseReduction</TrimmerName><TrimmerUnit>NoiseReduction</TrimmerUnit><SystemPartScope>HearingInstrument</SystemPartScope></RemTrimmer></ArrayOfRemTrimmer>"),
-        }, hipcProperties: new Dictionary<string, Dictionary<string, string>>
+        }, System.Xml.Linq.XElement.Parse(
+            "<ProdRegs><Units>" +
+            "<Unit Name='FeedbackLimit' ProdRegsScope='Program'><Properties><Property Name='GainLimitFor0dBLoopgain' Type='VectorDouble'/><Property Name='LimitHasBeenMeasured' Type='Boolean'/></Properties></Unit>" +
+            "<Unit Name='AntiFeedback' ProdRegsScope='Program'><Properties><Property Name='On' Type='String'/><Property Name='Mode' Type='String'/><Property Name='FeedbackLimit' Type='VectorDouble'/></Properties></Unit>" +
+            "<Unit Name='Gain' ProdRegsScope='Program'><Properties><Property Name='KP' Type='VectorDouble'/><Property Name='KpMedium' Type='VectorDouble'/><Property Name='KpLoud' Type='VectorDouble'/>" +
+            "<Property Name='KpVeryLoud' Type='VectorDouble'/><Property Name='Map' Type='MatrixDouble'/><Property Name='PrescribedSoftGain' Type='VectorDouble'/><Property Name='Mpo' Type='VectorDouble'/></Properties></Unit>" +
+            "</Units><ProgramTemplateGroups><ProgramTemplateGroup><ProgramTemplate Name='PTM.Template.General'/><Units><Unit Link='FeedbackLimit'/><Unit Link='AntiFeedback'/><Unit Link='Gain'/></Units>" +
+            "</ProgramTemplateGroup></ProgramTemplateGroups></ProdRegs>"), new Dictionary<string, Dictionary<string, string>>
         {
-            // The instrument's acoustics: an open dome on a 3 mm vent.
+            // The instrument's acoustics: an open dome on a 3 mm vent, fitting level 85.
             ["HIPC.Earpiece.OpenDome"] = new() { ["Type"] = "HIPC.Earpiece.Type.Dome" },
             ["HIPC.Vent.Vent3mm"] = new() { ["EquivalentDiameter"] = "3" },
+            ["HIPC.FittingLevel.Level85"] = new() { ["Level"] = "85" },
         });
         container.Populate(services);
         container.RegisterInstance(broker, IfAlreadyRegistered.Replace);
 
+        // The fitted instrument on the left, first fitted with NAL-NL2 through the prescription engine: the tests' instrument model
+        // as a bone-anchored instrument, whose vent compensation is none (the standard instrument's has no implementation in the
+        // sources).
+        var audiogram = new Sideable<AudiogramSet>
+        {
+            Left = new AudiogramSet { ACAudiogram = new Audiogram { Frequencies = [250, 500, 1000, 2000, 4000], Values = [20, 30, 40, 50, 60] } },
+            Right = new AudiogramSet { ACAudiogram = new Audiogram { Frequencies = [250, 500, 1000, 2000, 4000], Values = [20, 30, 40, 50, 60] } },
+        };
+        var client = new Syrora.AudiologyService.ClinicalPatientData { AgeInMonths = 600, Gender = GenderId.Female, FittingRationaleId = "FVM.FittingRationale.NALNL2", MeasuredAudiograms = audiogram };
+        var preferences = new HcpPreferenceData { RemSoftInputLevel = 55, AdultDefaultRationale = "FVM.FittingRationale.NALNL2" };
+        var key = new HipcConfiguration
+        {
+            Properties =
+            [
+                new StringProperty("HIPC.Style", "HIPC.Style.MiniRite"), new StringProperty("HIPC.Earpiece", "HIPC.Earpiece.OpenDome"), new StringProperty("HIPC.Vent", "HIPC.Vent.Vent3mm"),
+                new StringProperty("HIPC.FittingLevel", "HIPC.FittingLevel.Level85"), new StringProperty("HIPC.HearingDeviceType", "HIPC.HearingDeviceType.BAHS"),
+                new StringProperty("HIPC.InternalInstrumentModel", ProductModels.InternalInstrumentModel), new VersionProperty { Name = "ReleasePackageVersion", Value = ProductModels.ReleasePackageVersion },
+            ],
+        };
+        var engine = container.Resolve<Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.IPrescriptionEngine>();
+        var instruments = new Sideable<InstrumentSelectionData>
+        {
+            Left = new InstrumentSelectionData { InstrumentKey = key, InstrumentGeneration = "1.0", Programs = engine.PrescribePrograms(client, preferences, new Sideable<HipcConfiguration> { Left = key }).Left },
+        };
         Assert.True(container.Resolve<ISessionStorage>().TryGetOrCreateSessionForWrite(SessionId, out var create));
         using (create)
         {
             create.Session.SessionId = SessionId;
-            // The fitted instrument on the left: the tests' instrument model, its normal program prescribed NAL-NL2.
-            create.Session.InstrumentSelection = new Sideable<InstrumentSelectionData>
+            create.Session.InstrumentSelection = instruments;
+            create.Session.HISystemConfiguration = engine.PrescribeProdRegs(client, instruments, preferences);
+            // The fitting read from the instrument also carries the registers the gain trimmer reads: its (unmeasured) feedback
+            // limit, real-ear compensation, adaptation manager, volume control and vent compensation.
+            var left = create.Session.HISystemConfiguration.HIProdRegs.Left;
+            VectorDoubleProdRegs Vector(string name, double value) => new() { Name = name, Value = Enumerable.Repeat(value, bands.Length).ToArray() };
+            MatrixDoubleProdRegs Matrix(string name) => new() { Name = name, Value = Enumerable.Range(0, 4).Select(_ => new double[bands.Length]).ToArray() };
+            left.GeneralUnits = (left.GeneralUnits ?? []).Concat(
+            [
+                new ProdRegsUnit { Name = "FeedbackLimit", VectorDouble = [Vector("GainLimitFor0dBLoopgain", 45)], StringValue = [new StringProdRegs { Name = "LimitHasBeenMeasured", Value = "False" }] },
+                new ProdRegsUnit { Name = "RealEarCompensation", VectorDouble = [Vector("RECDD", 0)] },
+                new ProdRegsUnit { Name = "AdaptationManagerGlobal", StringValue = [new StringProdRegs { Name = "Mode", Value = "Manual" }],
+                    DoubleValue = [new DoubleProdRegs { Name = "CurrentStep", Value = 0 }, new DoubleProdRegs { Name = "EndStep", Value = 0 }] },
+                new ProdRegsUnit { Name = "VolumeControlGlobal", StringValue = [new StringProdRegs { Name = "ReserveGain", Value = "5dB" }, new StringProdRegs { Name = "Type", Value = "SmallLinear" }] },
+            ]).ToArray();
+            foreach (var program in left.ProgramUnits)
             {
-                Left = new InstrumentSelectionData
-                {
-                    InstrumentKey = new HipcConfiguration
-                    {
-                        Properties =
-                        [
-                            new StringProperty("HIPC.Style", "HIPC.Style.MiniRite"), new StringProperty("HIPC.Earpiece", "HIPC.Earpiece.OpenDome"), new StringProperty("HIPC.Vent", "HIPC.Vent.Vent3mm"),
-                            new StringProperty("HIPC.InternalInstrumentModel", ProductModels.InternalInstrumentModel), new VersionProperty { Name = "ReleasePackageVersion", Value = ProductModels.ReleasePackageVersion },
-                        ],
-                    },
-                    InstrumentGeneration = "1.0",
-                    Programs = new ProgramConfiguration { ProgramSetups = [new ProgramSetup { ProgramId = ProgramId.Normal, ProgramTemplate = "PTM.Template.General", RationaleName = "FVM.FittingRationale.NALNL2" }] },
-                },
-            };
-            create.Session.HISystemConfiguration = new SystemProdRegs
-            {
-                BinauralUnits = [],
-                HIProdRegs = new Sideable<HIProdRegs> { Left = new HIProdRegs { GeneralUnits = [], ProgramUnits = [new ProgramProdRegs { ProgramId = ProgramId.Normal, ProgramUnits = [] }] } },
-            };
-            create.Session.HcpPreferences = new HcpPreferenceData { RemSoftInputLevel = 55 };
+                program.ProgramUnits = program.ProgramUnits.Concat(
+                [
+                    new ProdRegsUnit { Name = "VentCompensation", MatrixDouble = [Matrix("AppliedLinear"), Matrix("AppliedNonLinear")] },
+                    new ProdRegsUnit { Name = "AdaptationManager", MatrixDouble = [Matrix("CurrentStepChange"), Matrix("PrescribedStepChange")] },
+                    new ProdRegsUnit { Name = "VolumeControl", DoubleValue = [new DoubleProdRegs { Name = "VolumeControlMaxLimitLocal", Value = 0 }, new DoubleProdRegs { Name = "VolumeControlMinLimitLocal", Value = 0 }] },
+                ]).ToArray();
+            }
+            create.Session.HISystemConfiguration = create.Session.HISystemConfiguration.GenerateLocators();
+            create.Session.FittingControlState = new FittingControlState();
+            create.Session.HcpPreferences = preferences;
             create.Session.ClientData = new ClientData
             {
                 ClinicalPatient = new ClinicalPatient
                 {
-                    AgeInMonths = 600, Gender = GenderId.Female, LanguageCategory = LanguageCategoryId.NonTonal, Audiometry = new Audiometry(),
+                    AgeInMonths = 600, Gender = GenderId.Female, FittingRationaleId = "FVM.FittingRationale.NALNL2", LanguageCategory = LanguageCategoryId.NonTonal, Audiometry = new Audiometry { AudiometryTransducer = AudiometryTransducer.CrossPhones },
                     // The client's RECD: predicted, for a foam plug.
                     RealEarData = new Sideable<RealEarData>
                     {
                         Left = new RealEarData { DataOriginRECD = RealEarDataOrigin.Predicted, RECDMeasurementSetup = RECDMeasurementSetup.ITEFoamPlug },
                         Right = new RealEarData { DataOriginRECD = RealEarDataOrigin.Predicted, RECDMeasurementSetup = RECDMeasurementSetup.ITEFoamPlug },
                     },
-                    MeasuredAudiograms = new Sideable<AudiogramSet>
-                    {
-                        Left = new AudiogramSet { ACAudiogram = new Audiogram { Frequencies = [250, 500, 1000, 2000, 4000], Values = [20, 30, 40, 50, 60] } },
-                        Right = new AudiogramSet { ACAudiogram = new Audiogram { Frequencies = [250, 500, 1000, 2000, 4000], Values = [20, 30, 40, 50, 60] } },
-                    },
+                    MeasuredAudiograms = audiogram,
                 },
             };
             create.Commit();
         }
 
-        return (container.Resolve<IClfsManager>(), container.Resolve<IActionQueue>());
+        return (container.Resolve<IClfsManager>(), container.Resolve<IActionQueue>(), container.Resolve<ISessionStorage>());
     }
 }

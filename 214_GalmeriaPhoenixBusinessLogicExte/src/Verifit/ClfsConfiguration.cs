@@ -13,6 +13,18 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
 
         internal static StimulusId[] AvailableSpeechStimuliIds { get; } = new[]
         {
+            StimulusId.SpeechWbCarrot,
+            StimulusId.SpeechWbEar,
+            StimulusId.SpeechIsts,
+            StimulusId.SpeechFr,
+            StimulusId.SpeechDe,
+            StimulusId.SpeechEs,
+            StimulusId.SpeechPtBr,
+            StimulusId.SpeechCmn,
+            StimulusId.SpeechYue,
+            StimulusId.SpeechKo,
+            StimulusId.SpeechCarrot,
+            StimulusId.SpeechEar,
             StimulusId.InternallyGeneratedSpeechShapedNoise
         };
 

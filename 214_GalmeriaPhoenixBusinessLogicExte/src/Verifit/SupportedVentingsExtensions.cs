@@ -12,9 +12,10 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
         {
             return supportedVentings switch
             {
-                Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.SupportedVentings.Multi => SupportedVentings.Multi,
-                Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.SupportedVentings.Closed => SupportedVentings.Closed,
-                Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.SupportedVentings.Open => SupportedVentings.Open,
+                Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.SupportedVentings.Unknown => SupportedVentings.Unknown,
+                Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.SupportedVentings.Base => SupportedVentings.Base,
+                Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.SupportedVentings.Extended => SupportedVentings.Extended,
+                Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.SupportedVentings.None => SupportedVentings.None,
                 _ => throw new ArgumentOutOfRangeException(nameof(supportedVentings))
             };
         }
@@ -27,9 +28,10 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
         {
             return supportedVentings switch
             {
-                SupportedVentings.Multi => Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.SupportedVentings.Multi,
-                SupportedVentings.Closed => Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.SupportedVentings.Closed,
-                SupportedVentings.Open => Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.SupportedVentings.Open,
+                SupportedVentings.Unknown => Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.SupportedVentings.Unknown,
+                SupportedVentings.Base => Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.SupportedVentings.Base,
+                SupportedVentings.Extended => Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.SupportedVentings.Extended,
+                SupportedVentings.None => Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.SupportedVentings.None,
                 _ => throw new ArgumentOutOfRangeException(nameof(supportedVentings))
             };
         }
