@@ -2,13 +2,15 @@ using System.Threading.Tasks;
 using Syrora.MpHal.MediumService;
 using Syrora.MpHal.Ninjago.Logical;
 using Syrora.MpHal.Ninjago.Logical.Interceptor;
+using Syrora.MpHal.Ninjago.Protocol.PIF2;
 using Syrora.MpHal.Ninjago.Protocol.UTL;
 
 namespace Syrora.MpHal.ChipService;
 
 /// <summary>
 /// Creates the chip accessors of a port: the core accessor speaks the protocol the medium reports
-/// in its "Protocol" property, and the memory accessor adds the memory-map operations on top.
+/// in its "Protocol" property, in the programming protocol generation the instrument reports on a
+/// wired link, and the memory accessor adds the memory-map operations on top.
 /// </summary>
 internal sealed class ChipAccessorFactory : IChipAccessorFactory
 {
@@ -40,8 +42,16 @@ internal sealed class ChipAccessorFactory : IChipAccessorFactory
             throw new ChipServiceException(ErrorId.CommunicationError, false, $"The medium of session {mediumSessionId} does not report its protocol.");
         }
 
+        var transport = protocol.Value.ToString();
+        var version = ProgrammingProtocolVersions.Aurora;
+        if (transport is "PIF2" or "IIC")
+        {
+            var identification = await new Pif2Protocol(mediumService, mediumSessionId, port).IdentifyAsync().ConfigureAwait(false);
+            version = new InstrumentState(identification).GetProgrammingProtocolVersion() == ProgrammingProtocolVersions.Utl ? ProgrammingProtocolVersions.Utl : version;
+        }
+
         return new CoreChipAccessor(mediumService, commandEventFactoryProvider, utlMetadataHandlerSwitch, hiidFactory,
-            protocol.Value.ToString(), mediumSessionId, port);
+            transport, mediumSessionId, port, version);
     }
 
     public IMemoryChipAccessor Create(ICoreChipAccessor coreChipAccessor)

@@ -8,7 +8,8 @@ namespace HearingInstrument.StandIn
     /// CRC-8, dummy, optional payload with CRC-16 and dummy); the reply carries the data the last
     /// (read) packet asks for, a link status byte, a CRC-16 and a dummy byte. Firmware writes carry
     /// Aurora sequences: posted operations are run against the instrument's RAM and NVRAM files and their results
-    /// are kept per sequence id until a get sequence fetches them.
+    /// are kept per sequence id until a get sequence fetches them; an instrument reporting the UTL protocol version
+    /// answers UTL instead.
     /// </summary>
     public sealed class HearingInstrumentDevice
     {
@@ -60,6 +61,15 @@ namespace HearingInstrument.StandIn
 
         public byte NvramFileNumber { get; set; } = 4;
         public byte Pif2FwVersion { get; set; } = 2;
+
+        /// <summary>
+        /// The programming protocol version an instrument speaking UTL reports (as <see cref="Pif2FwVersion"/>): its
+        /// firmware writes then carry UTL adaptation operations, which <see cref="Utl"/> answers.
+        /// </summary>
+        public const byte UtlProtocolVersion = 128;
+
+        /// <summary>The instrument's UTL server on the wired link.</summary>
+        public UtlServer Utl { get; } = new();
         public byte Pif2State { get; set; } = 1;
         public byte PifAccesses { get; set; } = 0;
         public byte FwVersion { get; set; } = 2;
@@ -228,7 +238,7 @@ namespace HearingInstrument.StandIn
         {
             if (messageType == 0x07)
             {
-                pendingFirmwareReply = RunSequences(payload);
+                pendingFirmwareReply = Pif2FwVersion == UtlProtocolVersion ? Utl.Answer(payload) : RunSequences(payload);
             }
             else if (messageType == 0x01 && payload.Length == 4)
             {

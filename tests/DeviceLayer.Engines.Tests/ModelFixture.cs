@@ -153,7 +153,8 @@ internal sealed class ModelFixture
 
     /// <summary>
     /// The base configuration (portfolio, hardware values, HIID interface versions, the installed
-    /// service contracts: the instrument's detect-info service 0x02000004 1.0), the release package
+    /// service contracts: the instrument's detect-info service 0x02000004 1.0 with its version operation, whose output is
+    /// CBOR), the release package
     /// of the generic model and the HIID package.
     /// </summary>
     private IEnumerable<byte[]> Packages()
@@ -172,7 +173,10 @@ internal sealed class ModelFixture
                 HiidInterface == null ? null : new XElement("HiidInterfaceVersion", new XAttribute("Version", HiidInterface.Version)))),
             Document("UtlServiceContracts.InstalledContracts", "", new XElement("UtlServiceContracts",
                 new XElement("Service", new XAttribute("Name", "detect_info"), new XAttribute("Id", "02000004"), new XElement("Version", "1.0")))),
-            Document("UtlServiceContracts.detect_info", "1.0", XElement.Parse("<contract><service serviceId=\"33554436\" /></contract>")));
+            Document("UtlServiceContracts.detect_info", "1.0", XElement.Parse(
+                "<contract><provider name=\"detect_info\" serviceId=\"33554436\"><protocol name=\"get_version\"><opcode value=\"0x01\" codec=\"UTL\" />" +
+                "<output slotName=\"data\" valueType=\"CBORBinary\" /><decoder firstStep=\"data\"><step stepName=\"data\" action=\"getDataCBORBinary\" targetSlot=\"data\" /></decoder>" +
+                "</protocol></provider></contract>")));
 
         var release = new List<(XElement, IEnumerable<(string, XElement)>)>
         {

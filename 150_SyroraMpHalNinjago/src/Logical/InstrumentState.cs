@@ -11,7 +11,7 @@ namespace Syrora.MpHal.Ninjago.Logical
     /// Decoded view of an identify reply: boot, firmware, protocol, battery and application states,
     /// plus answers to whether the instrument is ready and whether each state has settled.
     /// </summary>
-    internal class InstrumentState : IInstrumentState
+    public class InstrumentState : IInstrumentState
     {
         private InstrumentBootState bootState;
         private InstrumentFirmwareState firmwareState;

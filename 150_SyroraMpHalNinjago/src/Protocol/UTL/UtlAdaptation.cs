@@ -12,6 +12,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL;
 /// </summary>
 internal class UtlAdaptation : IUtlAdaptation
 {
+    private static readonly byte[] AdaptationVersion = [1, 2];
     private readonly IUtlMedium medium;
     private readonly ILogger logger;
     private bool disposed;
@@ -31,7 +32,8 @@ internal class UtlAdaptation : IUtlAdaptation
 
     public Task<bool> ConnectAsync(IUtlPduReceiver<IList<TransportPart>> utlPduReceiver, byte[] versionNumbers)
     {
-        return medium.ConnectAsync(new AdaptationPduReceiver(utlPduReceiver, logger), versionNumbers);
+        // The transport gives its own version; the adaptation's (1.2, whose operations it speaks) follows it.
+        return medium.ConnectAsync(new AdaptationPduReceiver(utlPduReceiver, logger), [.. versionNumbers, .. AdaptationVersion]);
     }
 
     public Task<bool> DisconnectAsync()
