@@ -1,5 +1,7 @@
 using System.Threading.Tasks;
 using Syrora.MpHal.MediumService;
+using Syrora.MpHal.MetaxRuntimeModel.Cbor;
+using Syrora.MpHal.Ninjago.DetectionHelper;
 using Syrora.MpHal.Ninjago.Logical;
 using Syrora.MpHal.Ninjago.Logical.Interceptor;
 using Syrora.MpHal.Ninjago.Protocol.PIF2;
@@ -19,18 +21,24 @@ internal sealed class ChipAccessorFactory : IChipAccessorFactory
     private readonly IHiidFactory hiidFactory;
 
     /// <summary>
-    /// The interceptors that keep a memory accessor's cache in line with the commands run on the instrument.
+    /// The interceptors that keep a memory accessor's cache in line with the commands run on the instrument, and those
+    /// that decode the detect information the detect-info commands answer.
     /// </summary>
-    private readonly IHICommandInterceptorProvider interceptorProvider = new HiCommandInterceptorProvider(
-    [
-        new EnterControlledStateHiCommandInterceptor(), new EnterControlledStateWithSessionEstablishedHiCommandInterceptor(),
-        new ExitControlledStateHiCommandInterceptor(), new OpenSopiSessionHiCommandInterceptor(), new CloseSopiSessionHiCommandInterceptor(),
-        new OpenUpdateSessionHiCommandInterceptor(), new CloseUpdateSessionHiCommandInterceptor(),
-    ]);
+    private readonly IHICommandInterceptorProvider interceptorProvider;
 
     public ChipAccessorFactory(IHiidFactory hiidFactory)
     {
         this.hiidFactory = hiidFactory;
+        var detectInfoDecoder = new DetectInfoDecoder(new CborSerializer(), hiidFactory);
+        interceptorProvider = new HiCommandInterceptorProvider(
+        [
+            new EnterControlledStateHiCommandInterceptor(), new EnterControlledStateWithSessionEstablishedHiCommandInterceptor(),
+            new ExitControlledStateHiCommandInterceptor(), new OpenSopiSessionHiCommandInterceptor(), new CloseSopiSessionHiCommandInterceptor(),
+            new OpenUpdateSessionHiCommandInterceptor(), new CloseUpdateSessionHiCommandInterceptor(),
+            new DetectInfoGetDetectInfoInterceptor(detectInfoDecoder), new DetectInfoGetVersionInterceptor(detectInfoDecoder),
+            new DetectInfoGetSsmInfoInterceptor(detectInfoDecoder), new DetectInfoGetHiidInterceptor(detectInfoDecoder),
+            new DetectInfoGetAppStateInterceptor(detectInfoDecoder),
+        ]);
     }
 
     public async Task<ICoreChipAccessor> Create(IMediumService mediumService, IHICommandEventFactoryProvider commandEventFactoryProvider,

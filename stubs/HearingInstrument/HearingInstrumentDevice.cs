@@ -69,7 +69,8 @@ namespace HearingInstrument.StandIn
         public const byte UtlProtocolVersion = 128;
 
         /// <summary>The instrument's UTL server on the wired link.</summary>
-        public UtlServer Utl { get; } = new();
+        public UtlServer Utl => utl ??= new UtlServer(this);
+        private UtlServer utl;
         public byte Pif2State { get; set; } = 1;
         public byte PifAccesses { get; set; } = 0;
         public byte FwVersion { get; set; } = 2;

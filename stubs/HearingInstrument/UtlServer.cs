@@ -17,6 +17,7 @@ namespace HearingInstrument.StandIn
     {
         private const byte Ok = 0x40;
         private const byte ClientErrorForbidden = 0x83;
+        private const byte Refused = 0xC1;
         private const byte ServerErrorNotImplemented = 0xA1;
         private const byte ServiceUnavailable = 0xA3;
         private const int AdaptationMtu = 512;
@@ -33,13 +34,42 @@ namespace HearingInstrument.StandIn
         private byte requestHandle;
         private byte requestIdentifier;
         private byte requestCode;
+        private int? transaction;
 
         /// <summary>
-        /// The instrument's services: the detect-info service 0x02000004 1.0, whose version operation (0x01) answers the
-        /// service version as CBOR ({"version": [major, minor]}).
+        /// The instrument's services: the session service 0x02000001 1.0 (open session 0x01 with the session type in its
+        /// first byte, close session 0x02, open transaction pipeline 0x03 within a session, start transaction 0x05 (its 16-bit
+        /// id) within a session, commit transaction 0x06 of the started id, verify instrument 0x04: the
+        /// instrument's serial number in 32 bits and whether a session is required in the top bit of the next byte; a
+        /// refusal is the context-specific client error 6.1) and the detect-info service 0x02000004 1.0, whose version
+        /// operation (0x01) answers the service version as CBOR ({"version": [major, minor]}).
         /// </summary>
-        public UtlServer()
+        public UtlServer(HearingInstrumentDevice instrument)
         {
+            Add(0x02000001, new Version(1, 0), new Dictionary<byte, Func<byte[], byte[]>>
+            {
+                [0x01] = request => { SessionType = request.Length > 0 ? request[0] : 0; return []; },
+                [0x02] = _ => { SessionType = null; return []; },
+                [0x03] = _ => SessionType != null ? [] : null,
+                [0x05] = request =>
+                {
+                    if (SessionType == null || transaction != null)
+                    {
+                        return null;
+                    }
+
+                    transaction = request[0] << 8 | request[1];
+                    return [];
+                },
+                [0x06] = request =>
+                {
+                    bool open = transaction == (request[0] << 8 | request[1]);
+                    transaction = null;
+                    return open ? [] : null;
+                },
+                [0x04] = request => (request[0] << 24 | request[1] << 16 | request[2] << 8 | request[3]) == instrument.SerialNumber
+                    && (SessionType != null || (request[4] & 0x80) == 0) ? [] : null,
+            });
             Add(0x02000004, new Version(1, 0), new Dictionary<byte, Func<byte[], byte[]>>
             {
                 [0x01] = _ => Cbor(writer =>
@@ -55,13 +85,19 @@ namespace HearingInstrument.StandIn
             });
         }
 
+        /// <summary>The type of the session a client opened (none while closed).</summary>
+        public int? SessionType { get; private set; }
+
         /// <summary>Whether a client has connected the adaptation layer.</summary>
         public bool Connected { get; private set; }
 
         /// <summary>The requests the services have answered, by service id and operation code.</summary>
         public List<(uint ServiceId, byte Code)> Answered { get; } = new();
 
-        /// <summary>Hosts a service under the next handle, with its operations by code (request content to answer content).</summary>
+        /// <summary>
+        /// Hosts a service under the next handle, with its operations by code (request content to answer content; no
+        /// answer refuses the request).
+        /// </summary>
         public void Add(uint serviceId, Version version, IReadOnlyDictionary<byte, Func<byte[], byte[]>> operations)
             => services[(byte)(services.Count + 1)] = new UtlService(serviceId, version, operations);
 
@@ -81,6 +117,7 @@ namespace HearingInstrument.StandIn
                     }
 
                     Connected = true;
+                    SessionType = null;
                     replies.Clear();
                     frame.Clear();
                     content = null;
@@ -179,7 +216,8 @@ namespace HearingInstrument.StandIn
             }
 
             Answered.Add((service.Id, code));
-            return (Ok, operation(request));
+            var answer = operation(request);
+            return answer == null ? (Refused, []) : (Ok, answer);
         }
 
         /// <summary>A response in frames of the transport MTU: a header frame with the status, then data frames; the last ends the message.</summary>

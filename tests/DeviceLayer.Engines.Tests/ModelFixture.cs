@@ -153,8 +153,8 @@ internal sealed class ModelFixture
 
     /// <summary>
     /// The base configuration (portfolio, hardware values, HIID interface versions, the installed
-    /// service contracts: the instrument's detect-info service 0x02000004 1.0 with its version operation, whose output is
-    /// CBOR), the release package
+    /// service contracts: the instrument's session service 0x02000001 1.0 and its detect-info service 0x02000004 1.0 with
+    /// its version operation, whose output is CBOR), the release package
     /// of the generic model and the HIID package.
     /// </summary>
     private IEnumerable<byte[]> Packages()
@@ -172,10 +172,12 @@ internal sealed class ModelFixture
             Document("HiidInterfaceVersions", "", new XElement("HiidInterfaceVersions",
                 HiidInterface == null ? null : new XElement("HiidInterfaceVersion", new XAttribute("Version", HiidInterface.Version)))),
             Document("UtlServiceContracts.InstalledContracts", "", new XElement("UtlServiceContracts",
-                new XElement("Service", new XAttribute("Name", "detect_info"), new XAttribute("Id", "02000004"), new XElement("Version", "1.0")))),
+                new XElement("Service", new XAttribute("Name", "detect_info"), new XAttribute("Id", "02000004"), new XElement("Version", "1.0")),
+                new XElement("Service", new XAttribute("Name", "session"), new XAttribute("Id", "02000001"), new XElement("Version", "1.0")))),
+            Document("UtlServiceContracts.session", "1.0", XElement.Parse(SessionContract)),
             Document("UtlServiceContracts.detect_info", "1.0", XElement.Parse(
                 "<contract><provider name=\"detect_info\" serviceId=\"33554436\"><protocol name=\"get_version\"><opcode value=\"0x01\" codec=\"UTL\" />" +
-                "<output slotName=\"data\" valueType=\"CBORBinary\" /><decoder firstStep=\"data\"><step stepName=\"data\" action=\"getDataCBORBinary\" targetSlot=\"data\" /></decoder>" +
+                "<output slotName=\"data\" valueType=\"Binary\" /><decoder firstStep=\"data\"><step stepName=\"data\" action=\"getDataBinary\" targetSlot=\"data\" /></decoder>" +
                 "</protocol></provider></contract>")));
 
         var release = new List<(XElement, IEnumerable<(string, XElement)>)>
@@ -264,6 +266,59 @@ internal sealed class ModelFixture
             ]);
         }
     }
+
+    /// <summary>
+    /// The UTL session service 0x02000001: open session (its type in 8 bits), close session, open transaction pipeline,
+    /// verify instrument (serial number 32 bits, session required 1 bit, 7 bits), start transaction (id 16 bits, type 8
+    /// bits) and commit transaction (id 16 bits).
+    /// </summary>
+    private const string SessionContract = """
+        <contract>
+          <provider name="session" serviceId="33554433">
+            <protocol name="open_session">
+              <opcode value="0x01" codec="UTL" />
+              <input slotName="session_type" valueType="Int" />
+              <input slotName="private_token_key" valueType="Int" />
+              <input slotName="session_time" valueType="Int" />
+              <input slotName="application_id" valueType="Int" />
+              <input slotName="application_version_major" valueType="Int" />
+              <input slotName="application_version_minor" valueType="Int" />
+              <input slotName="application_version_revision" valueType="Int" />
+              <encoder firstStep="type">
+                <step stepName="type" action="putDataUInt"><argument value="8" valueType="Int" /><argument sourceSlot="session_type" /></step>
+              </encoder>
+            </protocol>
+            <protocol name="close_session"><opcode value="0x02" codec="UTL" /></protocol>
+            <protocol name="open_transaction_pipeline"><opcode value="0x03" codec="UTL" /></protocol>
+            <protocol name="start_transaction">
+              <opcode value="0x05" codec="UTL" />
+              <input slotName="id" valueType="Int" />
+              <input slotName="transaction_type" valueType="Int"><enumeration name="COMMAND" value="5" /></input>
+              <encoder firstStep="id">
+                <step stepName="id" action="putDataUInt" nextStep="type"><argument value="16" valueType="Int" /><argument sourceSlot="id" /></step>
+                <step stepName="type" action="putDataUInt"><argument value="8" valueType="Int" /><argument sourceSlot="transaction_type" /></step>
+              </encoder>
+            </protocol>
+            <protocol name="commit_transaction">
+              <opcode value="0x06" codec="UTL" />
+              <input slotName="id" valueType="Int" />
+              <encoder firstStep="id">
+                <step stepName="id" action="putDataUInt"><argument value="16" valueType="Int" /><argument sourceSlot="id" /></step>
+              </encoder>
+            </protocol>
+            <protocol name="verify_instrument">
+              <opcode value="0x04" codec="UTL" />
+              <input slotName="require_controlled_state" valueType="Boolean" />
+              <input slotName="serial_number" valueType="Int" />
+              <encoder firstStep="serial">
+                <step stepName="serial" action="putDataInt" nextStep="required"><argument value="32" valueType="Int" /><argument sourceSlot="serial_number" /></step>
+                <step stepName="required" action="putDataBoolean" nextStep="padding"><argument sourceSlot="require_controlled_state" /></step>
+                <step stepName="padding" action="putDataUInt"><argument value="7" valueType="Int" /><argument value="0" valueType="Int" /></step>
+              </encoder>
+            </protocol>
+          </provider>
+        </contract>
+        """;
 
     private static XElement Variation(string id, params string[] variants) =>
         new("Variation", new XAttribute("Id", id), new XElement("Variants", variants.Select(v => new XElement("Variant", new XAttribute("Id", v)))));

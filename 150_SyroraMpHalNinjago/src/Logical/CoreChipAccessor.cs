@@ -72,10 +72,12 @@ namespace Syrora.MpHal.Ninjago.Logical
         }
 
         /// <summary>
-        /// Only clears the instrument's operation queue; the access state stays as it is.
+        /// Only clears the instrument's operation queue, without reading its communication parameters; HI commands
+        /// (the session opening) run from here on.
         /// </summary>
         public Task InitializeMinimalAsync()
         {
+            state = new InitializedState(CommandEventFactoryProvider, ProgrammingProtocol);
             return ProgrammingProtocol.InitializeAsync();
         }
 

@@ -113,15 +113,22 @@ namespace Syrora.MpHal.Ninjago.Logical
         public Task InitializeMinimalAsync() => core.InitializeMinimalAsync();
 
         /// <summary>
-        /// After the instrument ran the commands, the cache-aware interceptors of the commands bring the cache (once
-        /// there is one) in line with what the commands changed on the instrument (controlled state, sessions).
+        /// After the instrument ran the commands, the result-decoding interceptors of the commands decode their raw
+        /// results (detect information), and the cache-aware ones bring the cache (once there is one) in line with what
+        /// the commands changed on the instrument (controlled state, sessions).
         /// </summary>
         public async Task ExecuteHICommandsAsync(params IHICommand[] commands)
         {
             await core.ExecuteHICommandsAsync(commands).ConfigureAwait(false);
-            var interceptors = cache == null ? [] : interceptorProvider?.GetHICommandInterceptors().OfType<IHICommandCacheAwareInterceptor>().ToArray() ?? [];
+            var all = interceptorProvider?.GetHICommandInterceptors() ?? [];
+            var interceptors = cache == null ? [] : all.OfType<IHICommandCacheAwareInterceptor>().ToArray();
             foreach (var command in commands)
             {
+                foreach (var decoding in all.OfType<IHICommandResultDecodingInterceptor>().Where(i => i.CommandName == command.Name))
+                {
+                    await decoding.Execute(command).ConfigureAwait(false);
+                }
+
                 foreach (var interceptor in interceptors.Where(i => i.CommandName == command.Name))
                 {
                     interceptor.Execute(command, cache);
