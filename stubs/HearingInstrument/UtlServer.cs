@@ -38,11 +38,11 @@ namespace HearingInstrument.StandIn
 
         /// <summary>
         /// The instrument's services: the session service 0x02000001 1.0 (open session 0x01 with the session type in its
-        /// first byte, close session 0x02, open transaction pipeline 0x03 within a session, start transaction 0x05 (its 16-bit
-        /// id) within a session, commit transaction 0x06 of the started id, verify instrument 0x04: the
-        /// instrument's serial number in 32 bits and whether a session is required in the top bit of the next byte; a
-        /// refusal is the context-specific client error 6.1) and the detect-info service 0x02000004 1.0, whose version
-        /// operation (0x01) answers the service version as CBOR ({"version": [major, minor]}).
+        /// first byte, close session 0x02, open transaction pipeline 0x03 within a session, verify instrument 0x04: the
+        /// instrument's serial number in 32 bits and whether a session is required in the top bit of the next byte, start
+        /// transaction 0x05 with its 16-bit id within a session, commit transaction 0x06 of the started id; a refusal is the
+        /// context-specific client error 6.1) and the detect-info service 0x02000004 1.0, whose version operation (0x01)
+        /// answers the service version as CBOR ({"version": [major, minor]}).
         /// </summary>
         public UtlServer(HearingInstrumentDevice instrument)
         {
@@ -118,6 +118,7 @@ namespace HearingInstrument.StandIn
 
                     Connected = true;
                     SessionType = null;
+                    transaction = null;
                     replies.Clear();
                     frame.Clear();
                     content = null;
