@@ -11,4 +11,7 @@ public enum SoundPlaybackStatus
     Stopped = 1,
     Paused = 2,
     Playing = 3,
+
+    /// <summary>Nothing plays: the sound can be started (the personal profile's questionnaire reads it so).</summary>
+    Ready = Stopped,
 }

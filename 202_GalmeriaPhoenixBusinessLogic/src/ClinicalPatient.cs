@@ -28,7 +28,7 @@ public class ClinicalPatient
     public string FittingRationaleId { get; set; } = null!;
 
     [DataMember(Order = 50), DataDictionary(ValidFrom = "20.2")]
-    public GenderId Gender { get; set; } = null!;
+    public GenderId Gender { get; set; }
 
     [DataMember(Order = 60), DataDictionary(ValidFrom = "20.2")]
     public LanguageCategoryId LanguageCategory { get; set; } = null!;

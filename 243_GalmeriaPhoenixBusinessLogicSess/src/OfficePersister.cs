@@ -381,7 +381,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
             var patient = sessionData.ClientData.ClinicalPatient;
 
             // An undefined or None gender value leaves the patient's existing gender unchanged.
-            if (GenderId.IsDefined(officeClientData.Gender))
+            if (Enum.IsDefined(typeof (GenderId), officeClientData.Gender))
             {
                 var gender = (GenderId) officeClientData.Gender;
 

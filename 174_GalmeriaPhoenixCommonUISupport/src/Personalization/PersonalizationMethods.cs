@@ -6,6 +6,9 @@ namespace Galmeria.Phoenix.CommonUI.Support.Personalization
   public enum PersonalizationMethods
   {
     Questionnaire,
-    AudibleContrastThreshold
+    AudibleContrastThreshold,
+
+    /// <summary>The audible contrast threshold (ACT) method, as the personal profile names it.</summary>
+    Act = AudibleContrastThreshold
   }
 }

@@ -5,7 +5,6 @@ using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
 using Galmeria.Phoenix.CommonUI;
-using GenderId = Galmeria.Phoenix.BusinessLogic.RationaleEngine.Native.GenderId;
 
 namespace Galmeria.Phoenix.GenieViews.ClientList
 {

@@ -36,6 +36,12 @@ internal sealed class PersonalProfileReprescriptionHelper
         ReprescriptionCause.PersonalActivatedAud, ReprescriptionCause.PersonalActiveListeningDeactivation, ReprescriptionCause.PersonalActiveListeningActivation
     };
 
+    public PersonalProfileReprescriptionHelper(Lazy<IReprescriptionModule> represcriptionModule, Lazy<IClinicalDataManager> clinicalDataManager)
+    {
+        this.represcriptionModule = represcriptionModule;
+        this.clinicalDataManager = clinicalDataManager;
+    }
+
     public void Initialize(PersonalProfileMemento personalProfileMemento)
     {
         this.initialPersonalProfileMemento = personalProfileMemento;

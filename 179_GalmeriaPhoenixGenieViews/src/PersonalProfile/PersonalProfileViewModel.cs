@@ -237,13 +237,13 @@ namespace Galmeria.Phoenix.GenieViews.PersonalProfile
         {
             base.AddCommands();
 
-            UseActPersonalizationCommand = new UICommand(() => SelectPersonalizationMethod(PersonalizationMethods.Act), () => true) 
+            UseActPersonalizationCommand = new UICommand(() => SelectPersonalizationMethod(CommonUI.Support.Personalization.PersonalizationMethods.Act), () => true) 
             { 
                 LabelKey = "String.PersonalProfile.PersonalizationMethod.Method.Act.Title.Label",
                 DescriptionKey = "String.PersonalProfile.PersonalizationMethod.Method.Act.Content.Label",
             };
 
-            UseQuestionnaireCommand = new UICommand(() => SelectPersonalizationMethod(PersonalizationMethods.Questionnaire), () => true)
+            UseQuestionnaireCommand = new UICommand(() => SelectPersonalizationMethod(CommonUI.Support.Personalization.PersonalizationMethods.Questionnaire), () => true)
             { 
                 LabelKey = "String.PersonalProfile.PersonalizationMethod.Method.Questionnaire.Title.Label",
                 DescriptionKey = "String.PersonalProfile.PersonalizationMethod.Method.Questionnaire.Content.Label",
@@ -261,10 +261,10 @@ namespace Galmeria.Phoenix.GenieViews.PersonalProfile
 
             switch (personalizationMethod)
             {
-                case PersonalizationMethods.Questionnaire:
+                case CommonUI.Support.Personalization.PersonalizationMethods.Questionnaire:
                     UpdateUseQuestionnairePersonalization();
                     break;
-                case PersonalizationMethods.Act:
+                case CommonUI.Support.Personalization.PersonalizationMethods.Act:
                     UpdateUseActPersonalization();
                     break;
                 default:
@@ -323,7 +323,7 @@ namespace Galmeria.Phoenix.GenieViews.PersonalProfile
         {
             var canClose = true;
 
-            if (SelectedPersonalizationMethod.PersonalizationMethod == PersonalizationMethods.Act && AudibleContrastThresholdData.HasUnsavedData())
+            if (SelectedPersonalizationMethod.PersonalizationMethod == CommonUI.Support.Personalization.PersonalizationMethods.Act && AudibleContrastThresholdData.HasUnsavedData())
             {
                 // The ACT value is captured before the dialog opens, so saving writes the value
                 // that was shown when closing started, even if a later update changes ActValue.
@@ -391,7 +391,7 @@ namespace Galmeria.Phoenix.GenieViews.PersonalProfile
 
             // On a successful close, interaction is switched off and the view model leaves the
             // represcription module, so no further suggestions reach a closing view.
-            var canExit = canClose && base.ConfirmClosing() && represcriptionModule.Value.ConfirmClosing(showErrorMessageBoxIfReprescribeInProgress: true, showReprescribeInProgressConfirmationBox: true);
+            var canExit = canClose && base.ConfirmClosing() && represcriptionModule.Value.ConfirmClosing(true, true);
             if (canExit)
             {
                 IsInteractive = false;
@@ -446,6 +446,26 @@ namespace Galmeria.Phoenix.GenieViews.PersonalProfile
         private void UpdatePediatricModeIsOn()
         {
             IsPediatricModeOn = !clinicalDataManager.Value.IsAdult(ActiveFittingSessionId);
+        }
+
+        // The personal profile's own causes are held until it closes; the user is asked about them then.
+        private void SubscribeToReprescriptionModule()
+        {
+            knownReprescriptionCauses = new[]
+            {
+                ReprescriptionCause.PersonalActValueChange, ReprescriptionCause.PersonalActivatedAud, ReprescriptionCause.PersonalActiveListeningActivation,
+                ReprescriptionCause.PersonalActiveListeningDeactivation, ReprescriptionCause.PersonalChild, ReprescriptionCause.PersonalChildDetermination,
+                ReprescriptionCause.PersonalChildManualUpdate, ReprescriptionCause.PersonalGender, ReprescriptionCause.PersonalLanguageChange,
+                ReprescriptionCause.PersonalTwoSidedUse, ReprescriptionCause.PersonalizationChange, ReprescriptionCause.PersonalizationMethodChanged
+            };
+            represcriptionModule.Value.Subscribe(new Subscription
+            {
+                Subscriber = Subscriber.ViewModel,
+                ReprescriptionMethod = ReprescriptionMethod.AskUserWhenClosing,
+                KnownCauses = knownReprescriptionCauses,
+                HandledBySubscriber = LocalEventHandlerForReprescriptionModule,
+                PendingReprescriptionAdded = PendingReprescriptionHandler()
+            });
         }
 
         // Returns true to ask the represcription module to drop this subscription. That happens

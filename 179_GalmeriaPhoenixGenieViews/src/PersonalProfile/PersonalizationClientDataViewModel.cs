@@ -219,7 +219,7 @@ namespace Galmeria.Phoenix.GenieViews.PersonalProfile
             OfficeClientData data = this.officeClientManager.Value.LoadClient(this.fittingSupport.Value.ClientId);
 
             // gender cannot be set if a gender has been set previously
-            this.OkToSelectGender = data == null || data.Gender == Galmeria.Phoenix.BusinessLogic.Office.Gender.Unspecified;
+            this.OkToSelectGender = data == null || data.Gender == (int)GenderId.None;
 
             // only fitit clients can set the expected age
             this.IsBirthdateSet = data?.Summary != null && data.Summary.BirthDate != DateConstants.Unspecified;

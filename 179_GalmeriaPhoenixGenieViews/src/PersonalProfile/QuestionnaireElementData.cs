@@ -13,6 +13,13 @@ namespace Galmeria.Phoenix.GenieViews.PersonalProfile
             set => SetBackingValue(value);
         }
 
+        /// <summary>The first element of the questionnaire is its header.</summary>
+        public bool IsHeaderItem
+        {
+            get => GetBackingValue<bool>();
+            set => SetBackingValue(value);
+        }
+
         public UICommand PlayCommand { get; set; }
 
         public UICommand PauseCommand { get; set; }
