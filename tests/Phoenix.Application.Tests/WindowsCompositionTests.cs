@@ -30,8 +30,6 @@ public class WindowsCompositionTests
     /// </summary>
     private static readonly string[] Waiting =
     {
-        "Galmeria.Phoenix.GenieViews.IGraphSelectorManager", "Galmeria.Phoenix.CommonUI.Support.IReprescriptionModule",
-        "Galmeria.Phoenix.GenieViews.MenuAndToolBarCommands.IHattoriIntegration",
         "Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeDataEngineInterface.IFirmwareUpgradeDataEngineV2",
         "Galmeria.Phoenix.BusinessLogic.OasDataMigrator.IMigrationTaskFactory",
     };
