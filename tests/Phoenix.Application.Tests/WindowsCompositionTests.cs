@@ -22,11 +22,8 @@ public class WindowsCompositionTests
     private static readonly string[] WindowsRegistrations = { "Galmeria.Phoenix.Application.ApplicationCore.IApplicationResourcesProvider" };
 
     /// <summary>
-    /// Services whose only class is in a file still left out of the build (README, Left out of the build): 179's graph
-    /// selector manager, 174/179's represcription module, 179's Hattori integration; the views that import them are
-    /// composed when those files come in. And two business-logic services no file holds a class of, which the start
-    /// reaches only through a Lazy it does not read: the firmware upgrade's data engine V2 and the office's OAS data
-    /// migration task factory.
+    /// Two business-logic services no file holds a class of, which the start reaches only through a Lazy it does not
+    /// read: the firmware upgrade's data engine V2 and the office's OAS data migration task factory.
     /// </summary>
     private static readonly string[] Waiting =
     {
