@@ -10,7 +10,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         /// <summary>
         /// Unlike the RECD overload, neither Sideable argument may be null.
         /// </summary>
-        public static bool AreEqual(Sideable<ClientREUGData> currentState, Sideable<ClientREUGData> otherState)
+        public static bool AreEqual(this Sideable<ClientREUGData> currentState, Sideable<ClientREUGData> otherState)
         {
             var result = AreEqual(currentState.Left, otherState.Left) && AreEqual(currentState.Right, otherState.Right);
             return result;
@@ -36,13 +36,13 @@ namespace Galmeria.Phoenix.CommonUI.Support
             return result;
         }
 
-        public static bool AreEqual(REUGData current, REUGData other)
+        public static bool AreEqual(this REUGData current, REUGData other)
         {
             var result = RemDataEqual(current, other);
             return result;
         }
 
-        public static bool AreEqual(Sideable<ClientRECDData> currentState, Sideable<ClientRECDData> otherState)
+        public static bool AreEqual(this Sideable<ClientRECDData> currentState, Sideable<ClientRECDData> otherState)
         {
             // A null current state compares each ear as null, so it matches only when both of
             // otherState's ears are null. A null otherState throws.

@@ -9,4 +9,11 @@ public enum RealEarDataOrigin
     Predicted, // Used for REM Data when REM Measurement Data is predicted
     Rem, // Used for indicator measurement to determine measurement type
     RemInSitu,
+
+    // The RECD/REUG screens' names: synthetic and combined data are kept beside the others; their measured data is
+    // the REM measurement, their predicted data the NAL-NL2 prediction.
+    Synthetic,
+    Combined,
+    Measured = Rem,
+    PredictedFromNalNl2 = Predicted,
 }

@@ -15,6 +15,8 @@ namespace Galmeria.Phoenix.CommonUI.Support
         private readonly AudiologicalPointCollection predicted;
         private readonly AudiologicalPointCollection rem;
         private readonly AudiologicalPointCollection remInSitu;
+        private readonly AudiologicalPointCollection synthetic = new AudiologicalPointCollection();
+        private readonly AudiologicalPointCollection combined = new AudiologicalPointCollection();
         /// <summary>
         /// A counter rather than a flag, so nested updates stay silent until the outermost one
         /// finishes.
@@ -49,8 +51,12 @@ namespace Galmeria.Phoenix.CommonUI.Support
                         return rem;
                     case RealEarDataOrigin.RemInSitu:
                         return remInSitu;
+                    case RealEarDataOrigin.Synthetic:
+                        return synthetic;
+                    case RealEarDataOrigin.Combined:
+                        return combined;
                     default:
-                        throw new ArgumentOutOfRangeException("origin", string.Format(CultureInfo.InvariantCulture, "RECD/REUG data origin must be either 'Predicted', 'Rem' or 'RemInSitu'"));
+                        throw new ArgumentOutOfRangeException("origin", string.Format(CultureInfo.InvariantCulture, "RECD/REUG data origin must be either 'Predicted', 'Rem', 'RemInSitu', 'Synthetic' or 'Combined'"));
                 }
             }
         }
@@ -77,6 +83,10 @@ namespace Galmeria.Phoenix.CommonUI.Support
             predicted.Max = max;
             rem.Max = max;
             remInSitu.Max = max;
+            synthetic.Min = min;
+            synthetic.Max = max;
+            combined.Min = min;
+            combined.Max = max;
         }
 
         public void SetRealEarData(RealEarDataOrigin origin, IEnumerable<AudiologicalPoint> points, bool notifyListeners = false)

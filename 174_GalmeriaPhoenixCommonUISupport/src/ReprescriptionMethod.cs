@@ -37,4 +37,6 @@ public enum ReprescriptionMethod
     SuggestedRotationOfCurrentProgram = Default,
     ShowFitting = Default,
     InSituCurveChanged = Default,
+    // 179's RECD/REUG screens
+    APriori = Default,
 }

@@ -19,4 +19,6 @@ public enum Subscriber
     ChangeRepresAudiogram = ViewModel,
     Verifit = ViewModel,
     BusinessLogicState = ViewModel,
+    // and 179's RECD/REUG screens
+    RealEar = ViewModel,
 }

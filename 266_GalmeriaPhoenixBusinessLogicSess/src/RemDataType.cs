@@ -13,5 +13,7 @@ public enum RemDataType
     RECD = Recd,
     [EnumMember] REURGain = 200,
     Rtube = 2,
-    Fttgm = 3
+    Fttgm = 3,
+    // 179's REUG screen: the real-ear unaided gain
+    Reug = REURGain
 }

@@ -185,6 +185,9 @@ public enum RealEarDataLoggingOrigin
     Imported,
     FittingSoftware,
     Predicted,
+    // 179's RECD/REUG screens log these names
+    ImportedFromRem,
+    Measured,
 }
 
 /// <summary>

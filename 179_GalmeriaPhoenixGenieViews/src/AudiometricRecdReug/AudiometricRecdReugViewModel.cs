@@ -16,6 +16,7 @@ using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.UsageLogging;
 using Galmeria.Phoenix.GenieViews.ClientProfileAgeGroup;
+using RealEarDataOrigin = Galmeria.Phoenix.CommonUI.Support.RealEarDataOrigin;
 
 namespace Galmeria.Phoenix.GenieViews.AudiometricRecdReug
 {

@@ -320,7 +320,7 @@ namespace Galmeria.Phoenix.GenieViews.AudiometricRecdReug
         /// </summary>
         protected override void TriggerImportRemData()
         {
-            SessionManager.Value.LoadREMDataByType(FittingSupport.Value.SessionId, FittingSupport.Value.ClientId?.ToString(), RemDataType.Reug);
+            SessionManager.Value.LoadREMDataByType(FittingSupport.Value.SessionId, FittingSupport.Value.ClientId?.ToString(), new[] { RemDataType.Reug });
         }
 
         /// <summary>

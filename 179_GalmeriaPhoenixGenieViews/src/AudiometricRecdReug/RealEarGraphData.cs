@@ -191,7 +191,7 @@ namespace Galmeria.Phoenix.GenieViews.AudiometricRecdReug
         private void AddCurve(string curveType, IEnumerable<AudiologicalPoint> pointCollection, StrictSide side)
         {
             var graphPoints = pointCollection.Select(point => new GraphPoint(point.Frequency, point.Value)).ToList();
-            string curveTooltip = ToolTipResolver.GetRealEarDataToolTip(DataType.ToString(), curveType);
+            var curveTooltip = ToolTipResolver.GetRealEarDataToolTip(DataType.ToString(), curveType);
 
             Curves.Add(new Curve(graphPoints, curveTooltip)
             {
