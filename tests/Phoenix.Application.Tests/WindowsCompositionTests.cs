@@ -85,6 +85,15 @@ public class WindowsCompositionTests
         var views = factories.Select(f => f.View).ToHashSet();
         // The view model of each view a module registers is built by the container (176's view-model resolver).
         Assert.Empty(factories.Where(f => f.ViewModel != null && !registered.Contains(f.ViewModel)).Select(f => f.View + ": " + f.ViewModel).Distinct());
+        // The screens whose jobs run without a window (WPF does not run here) are composed: each view model is a class the
+        // container builds, reached from the Windows user interface.
+        var screens = new[]
+        {
+            "FeedbackManager.FeedbackManagerGenieViewModel", "ProgramManager.ProgramManagerViewModel", "QuickTools.QuickToolsViewModel",
+            "AutoFitStepAided.AutoFitStepAidedViewModel", "AutoFitStepFinish.AutoFitStepFinishViewModel",
+            "InSituAudiometry.InSituAudiometryGenieViewModel", "PersonalProfile.PersonalProfileViewModel",
+        }.Select(name => "Galmeria.Phoenix.GenieViews." + name);
+        Assert.Empty(screens.Where(name => !registered.Contains(name) || windowsClasses.All(t => t.FullName != name)));
         var definition = XElement.Load(Path.Combine(folder, "ConfigurationData",
             "PlatformConfiguration.ComponentConfiguration.StateMachineEngine.StandardFittingStateMachineDefinition.xml"));
         var stepViews = definition.Descendants("ViewMapping").Elements("State").Select(s => (string)s.Attribute("view")!).ToList();
