@@ -22,16 +22,11 @@ public class WindowsCompositionTests
     private static readonly string[] WindowsRegistrations = { "Galmeria.Phoenix.Application.ApplicationCore.IApplicationResourcesProvider" };
 
     /// <summary>
-    /// Services whose only class is in a file still left out of the build (README, Left out of the build): 179's graph
-    /// selector manager, 174/179's represcription module, 179's Hattori integration; the views that import them are
-    /// composed when those files come in. And two business-logic services no file holds a class of, which the start
-    /// reaches only through a Lazy it does not read: the firmware upgrade's data engine V2 and the office's OAS data
-    /// migration task factory.
+    /// Two business-logic services no file holds a class of, which the start reaches only through a Lazy it does not
+    /// read: the firmware upgrade's data engine V2 and the office's OAS data migration task factory.
     /// </summary>
     private static readonly string[] Waiting =
     {
-        "Galmeria.Phoenix.GenieViews.IGraphSelectorManager", "Galmeria.Phoenix.CommonUI.Support.IReprescriptionModule",
-        "Galmeria.Phoenix.GenieViews.MenuAndToolBarCommands.IHattoriIntegration",
         "Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeDataEngineInterface.IFirmwareUpgradeDataEngineV2",
         "Galmeria.Phoenix.BusinessLogic.OasDataMigrator.IMigrationTaskFactory",
     };
@@ -90,6 +85,15 @@ public class WindowsCompositionTests
         var views = factories.Select(f => f.View).ToHashSet();
         // The view model of each view a module registers is built by the container (176's view-model resolver).
         Assert.Empty(factories.Where(f => f.ViewModel != null && !registered.Contains(f.ViewModel)).Select(f => f.View + ": " + f.ViewModel).Distinct());
+        // The screens whose jobs run without a window (WPF does not run here) are composed: each view model is a class the
+        // container builds, reached from the Windows user interface.
+        var screens = new[]
+        {
+            "FeedbackManager.FeedbackManagerGenieViewModel", "ProgramManager.ProgramManagerViewModel", "QuickTools.QuickToolsViewModel",
+            "AutoFitStepAided.AutoFitStepAidedViewModel", "AutoFitStepFinish.AutoFitStepFinishViewModel",
+            "InSituAudiometry.InSituAudiometryGenieViewModel", "PersonalProfile.PersonalProfileViewModel",
+        }.Select(name => "Galmeria.Phoenix.GenieViews." + name);
+        Assert.Empty(screens.Where(name => !registered.Contains(name) || windowsClasses.All(t => t.FullName != name)));
         var definition = XElement.Load(Path.Combine(folder, "ConfigurationData",
             "PlatformConfiguration.ComponentConfiguration.StateMachineEngine.StandardFittingStateMachineDefinition.xml"));
         var stepViews = definition.Descendants("ViewMapping").Elements("State").Select(s => (string)s.Attribute("view")!).ToList();
