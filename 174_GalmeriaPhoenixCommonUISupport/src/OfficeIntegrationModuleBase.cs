@@ -71,7 +71,12 @@ namespace Galmeria.Phoenix.CommonUI.Support
             }
         }
 
+#if WINDOWS
         private bool IsActiveViewDialog => this.activeViewProvider.ActiveView is PhoenixDialogBase;
+#else
+        // The plain build holds no WPF views: no active view is a dialog.
+        private bool IsActiveViewDialog => false;
+#endif
 
         private bool IsAnyPopupActive => this.viewController.Value.IsAnyPopupActive();
 

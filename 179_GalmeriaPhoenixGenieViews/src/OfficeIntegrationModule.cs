@@ -10,7 +10,9 @@ using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.Entertainment;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
+#if WINDOWS
 using Galmeria.Phoenix.GenieViews.Confirmation;
+#endif
 
 namespace Galmeria.Phoenix.GenieViews
 {
@@ -55,6 +57,7 @@ namespace Galmeria.Phoenix.GenieViews
         {
             base.Initialize();
 
+#if WINDOWS // the plain build holds no WPF views: the office error view is registered by the Windows build only
             // Both branches register under the same view name and region, so callers need not know
             // which confirmation design is active.
             if (IsFeatureEnabled(FeatureName.ConfirmationViewDesign2025))
@@ -65,6 +68,7 @@ namespace Galmeria.Phoenix.GenieViews
             {
                 RegisterViewFactory<ConfirmationOldView, OfficeErrorViewModel>("OfficeErrorView", "ModalDialogRegion");
             }
+#endif
         }
         /// <summary>
         /// The waiting screen opens only after the base accepts the request; a refused request

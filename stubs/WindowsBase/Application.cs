@@ -28,5 +28,8 @@ namespace System.Windows
         public static Application Current { get; private set; }
 
         public Dispatcher Dispatcher { get; }
+
+        /// <summary>The application's main window (set by the host that shows it).</summary>
+        public Window MainWindow { get; set; }
     }
 }

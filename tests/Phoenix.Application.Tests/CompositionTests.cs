@@ -27,15 +27,20 @@ public class CompositionTests
             // The application's modules, and the modules the brand composition registers from the application UI parts'
             // exports (their plain builds: 174's fitting support, navigation control, instrument firmware upgrade support and local programming
             // devices, 179's view interaction controllers and programming devices' provider, 181's state controller, connection status and
-            // fitting session id).
+            // fitting session id, the office integration and the usage logging).
             Assert.Equal(new[] { "BusinessTierFacadeModule", "CommunicationDevicesProvider", "CoreDumpLoggingModule", "FittingSupport", "InstrumentFirmwareUpgradeSupport",
-                "LocalProgrammingDevicesSelection", "MediumWatcher", "NavigationControlModule", "NavigationViewInteractionController", "QuickScanProgrammingDevice",
-                "RemoteAssistanceConnectionStatusModule", "RemoteAssistanceFittingSessionIdModule", "RemoteAssistanceStateControllerModule", "SelectionViewInteractionController" },
+                "LocalProgrammingDevicesSelection", "MediumWatcher", "NavigationControlModule", "NavigationViewInteractionController", "OfficeIntegrationModule", "QuickScanProgrammingDevice",
+                "RemoteAssistanceConnectionStatusModule", "RemoteAssistanceFittingSessionIdModule", "RemoteAssistanceStateControllerModule", "SelectionViewInteractionController",
+                "UsageLoggingGenieModule" },
                 modules.Select(m => m.GetType().Name).OrderBy(n => n));
             // One export is one instance for each service it exports: the module the start initializes is the state
             // controller the remote-assistance views drive.
             Assert.Same(modules.OfType<Galmeria.Phoenix.Application.RemoteAssistance.StateController.RemoteAssistanceStateControllerModule>().Single(),
                 container.Resolve<Galmeria.Phoenix.Application.RemoteAssistance.StateController.IRemoteAssistanceStateController>());
+            // The office events reach 179's office integration module, which logs through 179's usage logging.
+            Assert.Same(modules.OfType<Galmeria.Phoenix.GenieViews.OfficeIntegrationModule>().Single(), container.Resolve<IOfficeEventHandler>());
+            Assert.Same(modules.OfType<Galmeria.Phoenix.GenieViews.UsageLoggingGenieModule>().Single(),
+                container.Resolve<Galmeria.Phoenix.CommonUI.Support.IUsageLoggingCommon>());
             var facadeModule = modules.OfType<BusinessTierFacadeModule>().Single();
             // The program's view controller (172) is the active-view provider the shell and the navigation control read.
             Assert.Same(Assert.IsType<Galmeria.Phoenix.CommonUI.ViewController>(container.Resolve<IViewController>()), container.Resolve<Galmeria.Phoenix.CommonUI.IActiveViewProvider>());

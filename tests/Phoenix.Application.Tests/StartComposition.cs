@@ -26,9 +26,6 @@ public static class StartComposition
 
     private static readonly Type[] Outside =
     {
-        // The office integration (179 OfficeIntegrationModule over 174's OfficeIntegrationModuleBase): its plain code compiles, but it
-        // imports the usage logging (IUsageLoggingCommon), whose only class, 179's UsageLoggingGenieModule, is out of both builds.
-        typeof(IOfficeEventHandler),
         // The connected sides as the connection views know them (179 ConnectionModule: the detect/connect dialogs' module; 174's
         // instrument firmware upgrade support reads it): it imports the usage logging too, and services whose classes are out of
         // both builds (179 ConnectionConflictManager, InstrumentImageManager, BeepService; 174 NotificationCenterCommandsBase).
