@@ -55,12 +55,10 @@ namespace Galmeria.Phoenix.CommonUI
         /// </summary>
         public Sideable<T> ToSideable => new Sideable<T> { Left = Left, Right = Right };
 
-#if WINDOWS // ReadOnlySideable is built in the Windows build only
         /// <summary>
         /// h12ac: the read-only copy of the two values (179's DetectConnectOneWindowViewModel hands its selection so to the notifications).
         /// </summary>
         public ReadOnlySideable<T> ToReadOnlySideable => new ReadOnlySideable<T>(Left, Right);
-#endif
 
         /// <summary>
         /// h12w: the values of the sides that hold one (HasRight/HasLeft, in the order of Sides): 179's view models query them

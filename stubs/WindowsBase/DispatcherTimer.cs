@@ -11,8 +11,17 @@ namespace System.Windows.Threading
     {
         private readonly Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
         private readonly object sync = new object();
+        private readonly DispatcherPriority priority;
         private Timer timer;
         private bool isEnabled;
+
+        public DispatcherTimer()
+            : this(DispatcherPriority.Background)
+        {
+        }
+
+        /// <summary>A timer whose ticks are queued at the given priority.</summary>
+        public DispatcherTimer(DispatcherPriority priority) => this.priority = priority;
 
         public event EventHandler Tick;
 
@@ -58,7 +67,7 @@ namespace System.Windows.Threading
                 {
                     Tick?.Invoke(this, EventArgs.Empty);
                 }
-            }), DispatcherPriority.Background);
+            }), priority);
         }
     }
 }

@@ -27,11 +27,14 @@ public class CompositionTests
             // The application's modules, and the modules the brand composition registers from the application UI parts'
             // exports (their plain builds: 174's fitting support, navigation control, instrument firmware upgrade support and local programming
             // devices, 179's view interaction controllers and programming devices' provider, 181's state controller, connection status and
-            // fitting session id, the office integration and the usage logging).
-            Assert.Equal(new[] { "BusinessTierFacadeModule", "CommunicationDevicesProvider", "CoreDumpLoggingModule", "FittingSupport", "InstrumentFirmwareUpgradeSupport",
-                "LocalProgrammingDevicesSelection", "MediumWatcher", "NavigationControlModule", "NavigationViewInteractionController", "OfficeIntegrationModule", "QuickScanProgrammingDevice",
-                "RemoteAssistanceConnectionStatusModule", "RemoteAssistanceFittingSessionIdModule", "RemoteAssistanceStateControllerModule", "SelectionViewInteractionController",
-                "UsageLoggingGenieModule" },
+            // fitting session id, the office integration, the usage logging, and the connection module with what it imports: the
+            // detect/connect commands, beeps, entertainment, notification center, one-window dialog module, smart speaker handler).
+            Assert.Equal(new[] { "BeepService", "BusinessTierFacadeModule", "CommunicationDevicesProvider", "ConnectionModule", "CoreDumpLoggingModule",
+                "DetectConnectCommandWrapper", "DetectConnectOneWindowModule", "DialogsAndBannersTrackingModule", "EntertainmentModule", "FittingSupport",
+                "InstrumentFirmwareUpgradeSupport", "LocalProgrammingDevicesSelection", "MediumWatcher", "NavigationControlModule", "NavigationViewInteractionController",
+                "NotificationCenterCommands", "OfficeIntegrationModule", "QuickScanProgrammingDevice", "RemoteAssistanceConnectionStatusModule",
+                "RemoteAssistanceFittingSessionIdModule", "RemoteAssistanceStateControllerModule", "SelectionViewInteractionController", "ShouldCloseEntertainmentFactory",
+                "SmartSpeakerModuleEventHandler", "UsageLoggingGenieModule" },
                 modules.Select(m => m.GetType().Name).OrderBy(n => n));
             // One export is one instance for each service it exports: the module the start initializes is the state
             // controller the remote-assistance views drive.
@@ -41,6 +44,8 @@ public class CompositionTests
             Assert.Same(modules.OfType<Galmeria.Phoenix.GenieViews.OfficeIntegrationModule>().Single(), container.Resolve<IOfficeEventHandler>());
             Assert.Same(modules.OfType<Galmeria.Phoenix.GenieViews.UsageLoggingGenieModule>().Single(),
                 container.Resolve<Galmeria.Phoenix.CommonUI.Support.IUsageLoggingCommon>());
+            // The connected sides the usage logging and the firmware upgrade support read are 179's connection module's.
+            Assert.Same(modules.OfType<Galmeria.Phoenix.GenieViews.ConnectionModule>().Single(), container.Resolve<Galmeria.Phoenix.CommonUI.Support.IKnowConnectedSides>());
             var facadeModule = modules.OfType<BusinessTierFacadeModule>().Single();
             // The program's view controller (172) is the active-view provider the shell and the navigation control read.
             Assert.Same(Assert.IsType<Galmeria.Phoenix.CommonUI.ViewController>(container.Resolve<IViewController>()), container.Resolve<Galmeria.Phoenix.CommonUI.IActiveViewProvider>());
@@ -52,9 +57,9 @@ public class CompositionTests
             Assert.IsType<Galmeria.Phoenix.CommonUI.Shell.UiLocaleManager>(container.Resolve<Galmeria.Phoenix.CommonUI.Core.IUiLocaleManager>());
             // The business-logic composition supplies the managers of the business-logic parts in the build, built with
             // their imports (the action queue, the application's event broker chain).
-            Assert.IsNotAssignableFrom<StartComposition.NotConnected>(container.Resolve<Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.Cros.ICROSManager>());
-            Assert.IsNotAssignableFrom<StartComposition.NotConnected>(container.Resolve<Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager.IFeedbackMeasurementManager>());
-            Assert.IsNotAssignableFrom<StartComposition.NotConnected>(container.Resolve<Galmeria.Phoenix.BusinessLogic.ActionQueue.IActionQueue>());
+            Assert.NotNull(container.Resolve<Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.Cros.ICROSManager>());
+            Assert.NotNull(container.Resolve<Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager.IFeedbackMeasurementManager>());
+            Assert.NotNull(container.Resolve<Galmeria.Phoenix.BusinessLogic.ActionQueue.IActionQueue>());
             Assert.Same(facadeModule, container.Resolve<ICacheBroker>("BusinessTierFacadeCache"));
             facadeModule.Initialize();
             var commands = container.Resolve<ICommandCatalog>();

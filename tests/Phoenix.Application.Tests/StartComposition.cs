@@ -11,27 +11,9 @@ using Microsoft.Extensions.DependencyInjection;
 using Syrora.MpConfig.Core;
 namespace Phoenix.Application.Tests;
 
-/// <summary>The start's registrations (ContainerBuilder's order) with the services from outside not connected.</summary>
+/// <summary>The start's registrations (ContainerBuilder's order).</summary>
 public static class StartComposition
 {
-    /// <summary>
-    /// A service the start's container has no class for here: the WPF user interface's services (172/174/181's
-    /// net10.0-windows builds, not built here). Not connected: any call fails.
-    /// </summary>
-    public class NotConnected : DispatchProxy
-    {
-        protected override object Invoke(MethodInfo targetMethod, object[] args) =>
-            throw new InvalidOperationException(targetMethod.DeclaringType!.Name + "." + targetMethod.Name + " is not connected");
-    }
-
-    private static readonly Type[] Outside =
-    {
-        // The connected sides as the connection views know them (179 ConnectionModule: the detect/connect dialogs' module; 174's
-        // instrument firmware upgrade support reads it): it imports the usage logging too, and services whose classes are out of
-        // both builds (179 ConnectionConflictManager, InstrumentImageManager, BeepService; 174 NotificationCenterCommandsBase).
-        typeof(Galmeria.Phoenix.CommonUI.Support.IKnowConnectedSides),
-    };
-
     /// <summary>
     /// The product data the configuration database would hold: the device layer tests' instrument model (HIPC) and the
     /// brand's system variability model, written into a configuration database by MpConfig's own package writer and read by
@@ -73,14 +55,10 @@ public static class StartComposition
     public static string ProductDataFolder =>
         ProductData.Value.GetRequiredService<Syrora.MpConfig.Core.IServiceConfigurationProvider>().LookupValue("CommonApplicationData");
 
-    public static object NotConnectedOf(Type type) =>
-        typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!.MakeGenericMethod(type, typeof(NotConnected)).Invoke(null, null)!;
-
     /// <summary>
-    /// The start's registrations with the outside services not connected (left unregistered when not
-    /// <paramref name="connectOutside"/>), and the service locator set.
+    /// The start's registrations (every service the start composes has its class), and the service locator set.
     /// </summary>
-    public static IContainer Compose(bool connectOutside = true)
+    public static IContainer Compose()
     {
         // The registrations ContainerBuilder runs, in its order: the bootstrapper's (Prism, bootstrapper services), the
         // configuration's, the business logic's (its [Export]s and the cloud transport), the hardware abstraction's, the
@@ -108,10 +86,6 @@ public static class StartComposition
         new Galmeria.Phoenix.Application.Composition.ContainerConfiguration().Configure(registrator);
         new GenieCompositionExportProvider().RegisterExports(registrator);
         container.Populate(serviceCollection);
-        foreach (var type in connectOutside ? Outside : Type.EmptyTypes)
-        {
-            container.RegisterInstance(type, NotConnectedOf(type), IfAlreadyRegistered.Replace);
-        }
         container.RegisterInstance(ProductData.Value.GetRequiredService<Syrora.MpConfig.IQueryHipcModel>(), IfAlreadyRegistered.Replace);
         container.RegisterInstance(ProductData.Value.GetRequiredService<Syrora.MpConfig.IQueryVariabilityModel>(), IfAlreadyRegistered.Replace);
         // As DryIocBootstrapper.ConfigureServiceLocator.

@@ -69,7 +69,7 @@ public class WindowsCompositionTests
         // start's code registers without a key (its compositions, as the plain start's container holds them).
         var registered = exported.SelectMany(t => Exports(t).Concat(t.GetNestedTypes(BindingFlags.Public | BindingFlags.NonPublic).Where(IsImportingFactory)))
             .Select(Name).Concat(WindowsRegistrations).ToHashSet();
-        var container = StartComposition.Compose(connectOutside: false);
+        var container = StartComposition.Compose();
         try
         {
             registered.UnionWith(container.GetServiceRegistrations().Where(r => r.OptionalServiceKey == null).Select(r => Name(r.ServiceType)));

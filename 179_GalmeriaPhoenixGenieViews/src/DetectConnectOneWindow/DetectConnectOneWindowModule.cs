@@ -25,6 +25,7 @@ namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow
         /// </summary>
         public override void Initialize()
         {
+#if WINDOWS // the plain build holds no WPF views: the one-window dialog is registered by the Windows build only
             var newWizardIsEnabled = this.IsFeatureEnabled(FeatureName.WizardRedesignPhase2);
             if(newWizardIsEnabled)
             {
@@ -40,6 +41,7 @@ namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow
                     viewName: ViewName,
                     regionId: "ModalDialogRegion");
             }
+#endif
         }
     }
 }

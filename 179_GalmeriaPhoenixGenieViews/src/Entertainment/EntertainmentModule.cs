@@ -23,6 +23,7 @@ namespace Galmeria.Phoenix.GenieViews.Entertainment
 
         public override void Initialize()
         {  
+#if WINDOWS // the plain build holds no WPF views: the entertainment views are registered by the Windows build only
            // The UIFW feature toggle picks one of two view sets. Both branches must register the
            // same categories and factory key, because callers look views up by category and not by
            // view type.
@@ -54,8 +55,10 @@ namespace Galmeria.Phoenix.GenieViews.Entertainment
                     "ModalDialogRegion",
                     vm => vm.EntertainmentKey = EntertainmentCategory.Entertainment.ToString());
            }
+#endif
         }
     }
+#if WINDOWS
     /// <summary>
     /// Interaction logic for EntertainmentOldView.xaml
     /// </summary>
@@ -85,4 +88,5 @@ namespace Galmeria.Phoenix.GenieViews.Entertainment
             RenderNotifier = new DefaultRenderNotifier(this);
         }
     }
+#endif
 }
