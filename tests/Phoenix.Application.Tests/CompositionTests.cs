@@ -32,7 +32,7 @@ public class CompositionTests
             Assert.Equal(new[] { "BeepService", "BusinessTierFacadeModule", "CommunicationDevicesProvider", "ConnectionModule", "CoreDumpLoggingModule",
                 "DetectConnectCommandWrapper", "DetectConnectOneWindowModule", "DialogsAndBannersTrackingModule", "EntertainmentModule", "FittingSupport",
                 "InstrumentFirmwareUpgradeSupport", "LocalProgrammingDevicesSelection", "MediumWatcher", "NavigationControlModule", "NavigationViewInteractionController",
-                "NotificationCenterCommands", "OfficeIntegrationModule", "QuickScanProgrammingDevice", "RemoteAssistanceConnectionStatusModule",
+                "NotificationCenterCommands", "OfficeIntegrationModule", "OneWindowConflictResolutionHelper", "QuickScanProgrammingDevice", "RemoteAssistanceConnectionStatusModule",
                 "RemoteAssistanceFittingSessionIdModule", "RemoteAssistanceStateControllerModule", "SelectionViewInteractionController", "ShouldCloseEntertainmentFactory",
                 "SmartSpeakerModuleEventHandler", "UsageLoggingGenieModule" },
                 modules.Select(m => m.GetType().Name).OrderBy(n => n));
