@@ -23,8 +23,8 @@ public class GainJobTests
 
     /// <summary>
     /// The first fit's Gain unit (kneepoints, legalized gain map, MPO) for a bone-anchored instrument, whose vent compensation
-    /// is none, in a program without microphone input (the standard instrument's vent compensation and the microphone
-    /// programs' interference minimizers have no implementation in the sources).
+    /// is none, in a program without microphone input (the microphone programs' interference minimizers have no
+    /// implementation in the sources).
     /// </summary>
     [Fact]
     public void FirstFitPrescribesTheGainUnitOfABoneAnchoredInstrument()

@@ -227,8 +227,7 @@ public class ExternalMeasurementTests
         container.RegisterInstance(broker, IfAlreadyRegistered.Replace);
 
         // The fitted instrument on the left, first fitted with NAL-NL2 through the prescription engine: the tests' instrument model
-        // as a bone-anchored instrument, whose vent compensation is none (the standard instrument's has no implementation in the
-        // sources).
+        // as a bone-anchored instrument, whose vent compensation is none.
         var audiogram = new Sideable<AudiogramSet>
         {
             Left = new AudiogramSet { ACAudiogram = new Audiogram { Frequencies = [250, 500, 1000, 2000, 4000], Values = [20, 30, 40, 50, 60] } },

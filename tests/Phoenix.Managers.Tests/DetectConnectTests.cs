@@ -214,7 +214,7 @@ public class DetectConnectTests
             {
                 // The personalization engine's default questionnaire answers (the client has no questionnaires).
                 [("PersonalizationEngine", "Questionnaires")] = System.Xml.Linq.XElement.Parse("""<Questionnaires><QuestionnaireElement Id="Defaults" /></Questionnaires>"""),
-            }, hipcProperties: hipcProperties, instrumentModel: instrumentModel);
+            }, hipcProperties: hipcProperties);
             // The instrument's hardware platform: a removable speaker with its fitting level.
             model.HardwarePlatformVariations = DeviceLayer.Engines.Tests.ModelFixture.RemovableSpeakerVariations();
             // The fitting identity and wireless names in the runtime memory map, and the product registers (adaptation manager,
@@ -243,6 +243,9 @@ public class DetectConnectTests
                 };
                 model.DefaultProductionEffects = new System.Xml.Linq.XElement("DefaultProductionEffects");
             }
+
+            // A test's own description of the instrument model (acoustics, settings map) comes last.
+            instrumentModel?.Invoke(model);
         });
     }
 

@@ -20,13 +20,35 @@ public class OrchestratorTests
         ["HIPC.Vent.2mm"] = "2", ["HIPC.Vent.Vent2Point4mm"] = "2.4", ["HIPC.Vent.Vent3mm"] = "3", ["HIPC.Vent.Vent4mm"] = "4",
     };
 
+    /// <summary>The settings map's program units the first fit writes: the feedback limit and anti-feedback the gain's limits read, and the gain.</summary>
+    private static readonly System.Xml.Linq.XElement[] ProgramUnits = System.Xml.Linq.XElement.Parse(
+        "<Units>" +
+        "<Unit Name='FeedbackLimit' ProdRegsScope='Program'><Properties><Property Name='GainLimitFor0dBLoopgain' Type='VectorDouble'/>" +
+        "<Property Name='LimitHasBeenMeasured' Type='Boolean'/></Properties></Unit>" +
+        "<Unit Name='AntiFeedback' ProdRegsScope='Program'><Properties><Property Name='On' Type='String'/><Property Name='Mode' Type='String'/>" +
+        "<Property Name='FeedbackLimit' Type='VectorDouble'/></Properties></Unit>" +
+        "<Unit Name='Gain' ProdRegsScope='Program'><Properties><Property Name='KP' Type='VectorDouble'/><Property Name='KpMedium' Type='VectorDouble'/>" +
+        "<Property Name='KpLoud' Type='VectorDouble'/><Property Name='KpVeryLoud' Type='VectorDouble'/><Property Name='Map' Type='MatrixDouble'/>" +
+        "<Property Name='PrescribedSoftGain' Type='VectorDouble'/><Property Name='Mpo' Type='VectorDouble'/></Properties></Unit>" +
+        "</Units>").Elements().ToArray();
+
     [Fact]
     public async Task TheOrchestratorFitsTheDetectedHearingAidAndTheSessionIsSaved()
     {
+        // The first fit prescribes the gain from the client's audiogram: more loss, more gain.
+        var mild = await FitAndSaveAsync([10, 10, 15, 20, 30, 35]);
+        var moderate = await FitAndSaveAsync([20, 25, 35, 50, 65, 70]);
+        Assert.NotEqual(mild, moderate);
+        Assert.True(moderate[0][12] > mild[0][12]);
+    }
+
+    /// <summary>Detects the instrument, fits it for a client with the given audiogram and saves the session; gives the fitted gain map.</summary>
+    private static async Task<double[][]> FitAndSaveAsync(double[] audiogram)
+    {
         string databasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
         var host = DetectConnectTests.Compose(null,
-            // The program templates of the instrument's platform (its first program slot takes the general program).
-            new Dictionary<string, string[]> { ["FVM.UserProgramTemplates"] = ["PTM.Template.General"], ["PTM.ProgramSlot"] = ["PTM.ProgramSlot.Slot1"] },
+            // The program templates of the instrument's platform (its first program slot takes the general program, without microphone input).
+            new Dictionary<string, string[]> { ["FVM.UserProgramTemplates"] = ["PTM.Template.General"], ["PTM.ProgramSlot"] = ["PTM.ProgramSlot.Slot1"], ["PTM.MicPathInputGain"] = ["PTM.MicPathInputGain.Off"] },
             // The property values of the instrument model's acoustics the prescription reads.
             new Dictionary<string, Dictionary<string, string>>
             {
@@ -42,6 +64,14 @@ public class OrchestratorTests
                 ["CACP.PredictedFeedbackLimit2"] = Enumerable.Repeat(45.0, Bands.Length).ToArray(),
                 ["FSPlatform.MinStIGSoft"] = 0.0,
                 ["FSPlatform.LFDelta"] = 0.0,
+                // The bone-conduction thresholds above which anti-feedback is switched on.
+                ["CCP.AudiogramThresholdAFB"] = new[] { new double[] { 250, 500, 1000, 2000, 4000, 8000 }, new double[] { 40, 40, 40, 40, 40, 40 } },
+                // The vents' internal response (the vent compensation's): a 10 mm vent as long as the standard one, no leak, 0 dB for 1 and 4 mm.
+                ["ASTHI.VentLength"] = 10.0,
+                ["ASTHI.StandardVentLength"] = 10.0,
+                ["ASTHI.LeakEquivalentDiameter"] = 0.0,
+                ["ASTHI.VentResponseDiameters"] = new[] { 1.0, 4.0 },
+                ["ASTHI.VentResponseInternal"] = new[] { new double[AudiologicalConstants.StandardSpecificationFrequencies.Length], new double[AudiologicalConstants.StandardSpecificationFrequencies.Length] },
             },
             // The instrument (a RIC) also takes a mould (the earpiece prescribed for a RIC) with the vents from closed to 4 mm.
             model =>
@@ -49,6 +79,11 @@ public class OrchestratorTests
                 model.AcousticalModel.Element("HookRelations").Element("HookRelation").Add(new System.Xml.Linq.XElement("Earpiece", new System.Xml.Linq.XAttribute("Id", "HIPC.Earpiece.Mould")));
                 model.AcousticalModel.Element("VentRelations").Add(new System.Xml.Linq.XElement("Earpiece", new System.Xml.Linq.XAttribute("Id", "HIPC.Earpiece.Mould"),
                     Vents.Select(vent => new System.Xml.Linq.XElement("Vent", new System.Xml.Linq.XAttribute("Id", vent.Key)))));
+                // The settings map holds the units the general program's first fit writes.
+                model.ProdRegsMap.Element("Units").Add(ProgramUnits);
+                model.ProdRegsMap.Element("ProgramTemplateGroups").Add(new System.Xml.Linq.XElement("ProgramTemplateGroup",
+                    new System.Xml.Linq.XElement("ProgramTemplate", new System.Xml.Linq.XAttribute("Name", "PTM.Template.General")),
+                    new System.Xml.Linq.XElement("Units", ProgramUnits.Select(unit => new System.Xml.Linq.XElement("Unit", new System.Xml.Linq.XAttribute("Link", (string)unit.Attribute("Name")))))));
             });
         try
         {
@@ -78,7 +113,7 @@ public class OrchestratorTests
                     ClinicalPatient = new ClinicalPatient
                     {
                         AgeInMonths = 540, Gender = GenderId.Female, LanguageCode = "English", FittingRationaleId = "FVM.FittingRationale.NALNL2",
-                        MeasuredAudiograms = new Sideable<AudiogramSet> { Left = new AudiogramSet { ACAudiogram = new Audiogram { Frequencies = [250, 500, 1000, 2000, 4000, 8000], Values = [20, 25, 35, 50, 65, 70] } } },
+                        MeasuredAudiograms = new Sideable<AudiogramSet> { Left = new AudiogramSet { ACAudiogram = new Audiogram { Frequencies = [250, 500, 1000, 2000, 4000, 8000], Values = audiogram } } },
                     },
                     SocialClient = new SocialClient(),
                 };
@@ -105,6 +140,8 @@ public class OrchestratorTests
             Assert.NotNull(saved.HISystemConfiguration.HIProdRegs.Left);
             var office = sessionManager.LoadValidatedOfficeSession(saved.OfficeSession.OfficeSessionId);
             Assert.Equal("Alpha", office.SelectedInstruments.Left);
+            return saved.HISystemConfiguration.HIProdRegs.Left.ProgramUnits.Single(p => p.ProgramId == ProgramId.P1).ProgramUnits
+                .Single(u => u.Name == "Gain").MatrixDouble.Single(m => m.Name == "Map").Value;
         }
         finally
         {
