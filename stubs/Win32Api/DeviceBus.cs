@@ -54,12 +54,14 @@ namespace Win32Api
 
         internal IntPtr Open()
         {
-            if (devSide >= 0)
-                return IntPtr.Zero;
             int[] sv = new int[2];
-            if (LibC.socketpair(1 /* AF_UNIX */, 5 /* SOCK_SEQPACKET */, 0, sv) != 0)
-                return IntPtr.Zero;
-            devSide = sv[1];
+            // Checked and taken under one lock: of two opens at the same time only one gets the device.
+            lock (handles)
+            {
+                if (devSide >= 0 || LibC.socketpair(1 /* AF_UNIX */, 5 /* SOCK_SEQPACKET */, 0, sv) != 0)
+                    return IntPtr.Zero;
+                devSide = sv[1];
+            }
             int fd = sv[1];
             reader = new Thread(() =>
             {
@@ -77,11 +79,10 @@ namespace Win32Api
                     {
                     }
                 }
-                // The host closed its end: close this end, unless the device was opened again since.
-                if (Interlocked.CompareExchange(ref devSide, -1, fd) == fd)
-                {
-                    LibC.close(fd);
-                }
+                // The host closed its end or the device was unplugged: this end is closed here, by the
+                // thread that reads it, so no read meets its number handed on to another socket.
+                Interlocked.CompareExchange(ref devSide, -1, fd);
+                LibC.close(fd);
             }) { IsBackground = true, Name = "VirtualDevice " + DevicePath };
             reader.Start();
             return new IntPtr(sv[0]);
@@ -91,13 +92,14 @@ namespace Win32Api
         {
             int fd = Interlocked.Exchange(ref devSide, -1);
             if (fd >= 0)
-            {
                 LibC.shutdown(fd, 2);
-                LibC.close(fd);
-            }
         }
 
-        internal bool Owns(IntPtr handle) => handles.Contains(handle);
+        internal bool Owns(IntPtr handle)
+        {
+            lock (handles)
+                return handles.Contains(handle);
+        }
 
         internal readonly List<IntPtr> handles = new List<IntPtr>();
     }

@@ -52,8 +52,16 @@ namespace Win32Api
             IntPtr handle = device.Open();
             if (handle == IntPtr.Zero)
                 return new IntPtr(-ERROR_SHARING_VIOLATION);
-            device.handles.Clear();
-            device.handles.Add(handle);
+            // The number is new to this open: a device that still lists it holds a handle closed since
+            // (a device file closed by its stream, not by CloseHandle).
+            foreach (VirtualDevice other in DeviceBus.Devices(null))
+                lock (other.handles)
+                    other.handles.Remove(handle);
+            lock (device.handles)
+            {
+                device.handles.Clear();
+                device.handles.Add(handle);
+            }
             return handle;
         }
 
@@ -61,7 +69,11 @@ namespace Win32Api
         private static int Close(IntPtr handle)
         {
             VirtualDevice device = DeviceBus.FindByHandle(handle);
-            device?.handles.Remove(handle);
+            if (device != null)
+                lock (device.handles)
+                    device.handles.Remove(handle);
+            // Like CloseHandle, this ends a read still pending on the handle (close alone does not wake it).
+            LibC.shutdown((int)handle, 2);
             return LibC.close((int)handle) == 0 ? 1 : 0;
         }
 
