@@ -24,7 +24,7 @@ public class ActivationResult
         /// No operation done
         /// </summary>
         None,
-        // Names callers use (h8c)
+        // Names callers use
         Activated = Activation,
         Deactivated = Deactivation,
         AlreadyActivatedOrDeactivated = 3,

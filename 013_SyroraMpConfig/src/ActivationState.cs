@@ -16,11 +16,11 @@ namespace Syrora.MpConfig
         Activated = 200,
         Enabled = 201,
         ToBeActivated = DelayedActivated,
-        // Names callers use (h8c)
+        // Names callers use
         Active = Selectable,
         DelayedActivation = DelayedActivated,
         Undetectable = 8,
-        // Names callers use (h8c)
+        // Names callers use
         Hidden = 9,
         Authorized = Selectable,
         Unauthorized = 204,

@@ -74,7 +74,7 @@ namespace Syrora.MpHal.FittingManager
         // The fitting manager (132) names the full read "Default".
         Default = All,
         BypassFittingStateCheck = 3,
-        // Options the hardware-abstraction facade maps from Phoenix (h10b); a read from the device is the full read.
+        // Options the hardware-abstraction facade maps from Phoenix; a read from the device is the full read.
         Cached = 4, FromDevice = All,
 
     }
@@ -96,7 +96,7 @@ namespace Syrora.MpHal.FittingManager
         DefaultIsi,
         TargetIsi,
         UserMemory,
-        // Options the hardware-abstraction facade maps to and from Phoenix (h10b).
+        // Options the hardware-abstraction facade maps to and from Phoenix.
         ToCachedAndQuickSyncImage = 8, ToCachedImage = 9, ToHi = 10, ToQuickSyncImage = 11,
     }
 
@@ -113,7 +113,7 @@ namespace Syrora.MpHal.FittingManager
         AudibleAndPersisted,
         None,
         DefaultIsi,
-        // Options the hardware-abstraction facade maps from Phoenix (h10b).
+        // Options the hardware-abstraction facade maps from Phoenix.
         FromCachedImage = 4, FromQuickSyncImage = 5,
     }
 

@@ -22,7 +22,7 @@ namespace EVTENO.GENIE.DTO
 
         [EnumMember]
         RemoteControl,
-        // Names callers use (h8c)
+        // Names callers use
         Mobile = 6,
         Tablet = 7,
         TeleCoil = 8,

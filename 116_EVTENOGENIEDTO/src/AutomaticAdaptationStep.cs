@@ -14,7 +14,7 @@ namespace EVTENO.GENIE.DTO
         Two,
         [EnumMember]
         Three,
-        // Names callers use (h8c)
+        // Names callers use
         Initial = One,
         Refining = Two,
         Ready = Three,

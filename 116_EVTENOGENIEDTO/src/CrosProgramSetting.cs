@@ -19,7 +19,7 @@ namespace EVTENO.GENIE.DTO
 
         [EnumMember]
         CrosAndBiCrosDisabled = 3,
-        // Names callers use (h8c)
+        // Names callers use
         NotAssociated = None,
         MicAndStream = BiCros,
         StreamOnly = Cros,

@@ -24,7 +24,7 @@ public enum DeviceUpdateStatus
     UpdateFinished,
     UpdateInProgress,
     TerminatingUpdate,
-    // States the hardware-abstraction facade maps to Phoenix (h10b).
+    // States the hardware-abstraction facade maps to Phoenix.
     Unknown = 10, Ok = 11, PrimaryUpdateChecksumInvalid = 12, MaintenanceUpdateChecksumInvalid = 13,
     FirmwareTransferring = 14
 }

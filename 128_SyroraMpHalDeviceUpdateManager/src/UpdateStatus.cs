@@ -17,6 +17,6 @@ public enum UpdateStatus
     [EnumMember] Failed = 2,
     Successful = Completed,
     InProgress = Started,
-    // States the hardware-abstraction facade maps to Phoenix (h10b).
+    // States the hardware-abstraction facade maps to Phoenix.
     Idle = 3, Aborted = 4, Finished = Completed, DFU_Finished = 5,
 }

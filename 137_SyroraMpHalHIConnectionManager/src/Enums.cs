@@ -150,7 +150,7 @@ namespace Syrora.MpHal.HIConnectionManager
 		FlushFailed = 1 << 11,
 		[EnumMember]
 		BackgroundOperationNotNecessary = 1 << 12,
-		// States the hardware-abstraction facade maps to Phoenix (h10b).
+		// States the hardware-abstraction facade maps to Phoenix.
 		NotReady = 1 << 19, Closed = 1 << 20, Closing = 1 << 21, Faulted = 1 << 22, Opened = 1 << 23, Opening = 1 << 24,
 		FaultedModulesSkipped = 1 << 25, Faulting = 1 << 26, SimulationReady = 1 << 27, OtaStarted = 1 << 28, OtaFailed = 1 << 29,
 		OtaFinished = 1 << 30, ReadyForSessionStart = 1 << 31
@@ -200,7 +200,7 @@ namespace Syrora.MpHal.HIConnectionManager
 		Connecting,
 		Ready,
 		Failed,
-		// States the hardware-abstraction facade maps to Phoenix (h10b).
+		// States the hardware-abstraction facade maps to Phoenix.
 		OK = 13, InstrumentCommunicationFailure = 14, NotListeningForInstrument = 15, InstrumentNotPresent = 16, OnlyPartialInstrumentPresent = 17,
 		IncompatibleInstrument = 18, ConnectionFailed = 19, NotConnected = 20, CommunicationFaulted = 21, CommunicationModuleFaulted = 22,
 	}
@@ -215,7 +215,7 @@ namespace Syrora.MpHal.HIConnectionManager
 		[EnumMember]
 		Aborted,
 		Failed,
-		// Detection loop states the hardware-abstraction facade maps to Phoenix (h10b).
+		// Detection loop states the hardware-abstraction facade maps to Phoenix.
 		NoDetectionLoopRunning = 4, DetectionLoopRunning = 5, DetectionLoopPaused = 6,
 	}
 
@@ -240,7 +240,7 @@ namespace Syrora.MpHal.HIConnectionManager
 		IncomingDisconnect = 10,
 		AirTransport = 6,
 		OcclusionControl = 7,
-		// Options the hardware-abstraction facade maps from Phoenix (h10b).
+		// Options the hardware-abstraction facade maps from Phoenix.
 		Disconnect = 11, EnterListenMode = 12, CoreDump = 13, Restart = 14, RestartFactorySettingsRestore = 15, RestartSoftReset = 16,
 		Stop = 17
 	}

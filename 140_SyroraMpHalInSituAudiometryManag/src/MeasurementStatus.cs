@@ -19,7 +19,7 @@ namespace Syrora.MpHal.InSituAudiometryManager
         MeasurementIdle = Ready,
         MeasurementCompleted = Stopped,
         MeasurementInProgress = TalkOver,
-        // Other names the hardware-abstraction facade uses for the same values (h10b).
+        // Other names the hardware-abstraction facade uses for the same values.
         NotStarted = Ready, Done = Stopped, InProgress = TalkOver,
     }
 }

@@ -16,9 +16,9 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         Starting = 200,
         Started = Running,
         Closed = 201,
-        // h12n: the name 174's usage logging reads the faulted state (the status that carries the exception) by
+        // The name 174's usage logging reads the faulted state (the status that carries the exception) by
         Error = Faulted,
-        // h12u: the name 179's ShouldCloseEntertainment reads the application's closing by (it force-closes the entertainment then)
+        // The name 179's ShouldCloseEntertainment reads the application's closing by (it force-closes the entertainment then)
         ShuttingDown = Closing
     }
 }

@@ -36,7 +36,7 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         /// <summary>
         /// Request confirmation with the header and content to be lazily evaluated just before the confirmation dialog opens.
         /// </summary>
-        void RequestConfirmation(IDictionary<string, Action> commands, Func<string> headerResolver, Func<string> contentResolver, Severity severity = Severity.Info, bool isModal = true); // h12p: severity Info unless named (as the header/content-key overload; 174's BondingListBackupHelper names none)
+        void RequestConfirmation(IDictionary<string, Action> commands, Func<string> headerResolver, Func<string> contentResolver, Severity severity = Severity.Info, bool isModal = true); // severity Info unless named (as the header/content-key overload; 174's BondingListBackupHelper names none)
 
         /// <summary>
         /// Closes the confirmations that were opened with these tokens.

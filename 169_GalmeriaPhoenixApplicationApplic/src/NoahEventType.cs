@@ -20,7 +20,7 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         DisconnectRequest = DisconnectRequested,
         SwitchPatientRequest = SwitchPatientRequested,
         OfficeClientChanged = ClientChanged,
-        // h12al: the office events 179's SaveSettingsViewModel blocks while it saves before quitting (own values)
+        // The office events 179's SaveSettingsViewModel blocks while it saves before quitting (own values)
         Quit = 6,
         Open = 7,
         Create = 8,

@@ -24,28 +24,28 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         Warning = 4,
         Error = 5,
         Plausibility = 6,
-        // h12s: own values (no caller pairs them with another): the advice 179's communication-medium upgrade shows
+        // Own values (no caller pairs them with another): the advice 179's communication-medium upgrade shows
         // while it offers or runs, and the bold error of 179's REM launcher's modal confirmation
         Advice = 7,
         ErrorBold = 8,
         // Other names the callers use for the same value.
         Information = Info,
-        // h12w: 179 PediatricSettingsViewModel's confirmation, DetectButtonViewModelOld
+        // 179 PediatricSettingsViewModel's confirmation, DetectButtonViewModelOld
         Informational = Info,
-        // h12x: the noise level below the safe value (174 InSituNoiseLevelIndicatorTimer: Normal, 174 CommonIsaViewModel: Good, 179 NoiseLevelIndicatorTimer: OK; above it Warning/Error)
+        // The noise level below the safe value (174 InSituNoiseLevelIndicatorTimer: Normal, 174 CommonIsaViewModel: Good, 179 NoiseLevelIndicatorTimer: OK; above it Warning/Error)
         Normal = Success, Good = Success, OK = Success,
-        // h12x: the alert of 174's in-situ connection-lost notification (own value)
+        // The alert of 174's in-situ connection-lost notification (own value)
         Alert = 9,
-        // h12v: 179 ProgramConfigurationViewModel's informative inline banner about changing a program's type
+        // 179 ProgramConfigurationViewModel's informative inline banner about changing a program's type
         Notice = Info,
-        // h12ag: 179 TechnicalMeasurementsViewModel's post-confirmation that stays until acknowledged (own value)
+        // 179 TechnicalMeasurementsViewModel's post-confirmation that stays until acknowledged (own value)
         Sticky = 10,
-        // h12ad: 179 FirmwareUpgradeHostViewModel's "cannot close now" warning in red: the error severity
+        // 179 FirmwareUpgradeHostViewModel's "cannot close now" warning in red: the error severity
         Red = Error,
-        // h12ah: 179 InstrumentSelectionViewModel's upload confirmation before a disconnect and its notice that a smart speaker module
+        // 179 InstrumentSelectionViewModel's upload confirmation before a disconnect and its notice that a smart speaker module
         // will be disconnected on a fitting level change (own value)
         Confirmation = 11,
-        // h12ak: own values: 179 EvtenoInfoViewModel's shutdown dialog (High), 179 HattoriIntegration's firmware-upgrade hosts' close
+        // Own values: 179 EvtenoInfoViewModel's shutdown dialog (High), 179 HattoriIntegration's firmware-upgrade hosts' close
         // confirmation without a severity (None)
         High = 12,
         None = 13,

@@ -7,6 +7,6 @@ public enum ActivationState
 {
     Activated = 0,
     Deactivated,
-    // h12x: 174's in-situ view model reads the shell's deactivation (180's ShellViewModel publishes Deactivated) so
+    // 174's in-situ view model reads the shell's deactivation (180's ShellViewModel publishes Deactivated) so
     Disabled = Deactivated
 }

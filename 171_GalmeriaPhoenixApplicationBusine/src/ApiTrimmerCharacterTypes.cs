@@ -2,7 +2,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
 {
     /// <summary>
     /// The trimmer characters (units of a trimmer path) by name, as their paths carry them
-    /// (h12ag: written from 179's MuteMicrophoneModule, its only caller; 174's TinnitusSupport writes the unit "Tinnitus").
+    /// (written from 179's MuteMicrophoneModule, its only caller; 174's TinnitusSupport writes the unit "Tinnitus").
     /// </summary>
     public enum ApiTrimmerCharacterTypes
     {
@@ -10,7 +10,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
     }
 
     /// <summary>
-    /// The parameters of the tinnitus trimmer character by name (h12ag: 174's TinnitusSupport writes "MuteMicrophone").
+    /// The parameters of the tinnitus trimmer character by name (174's TinnitusSupport writes "MuteMicrophone").
     /// </summary>
     public enum ApiTrimmerCharacter1_Tinnitus_Param
     {

@@ -28,7 +28,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         /// </summary>
         IgnoreReleasePackageVersion = 4,
 
-        // h12ah: the names the instrument selection (179) compares by: the plain comparison (versions included; a HIPC
+        // The names the instrument selection (179) compares by: the plain comparison (versions included; a HIPC
         // configuration holds no serial number to leave out) and the one without the release package version
         Default = None,
         CompareVersions = None,

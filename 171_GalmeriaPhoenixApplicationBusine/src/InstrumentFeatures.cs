@@ -43,7 +43,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         /// <summary>
         /// A null instrument, a null id or a missing device type gives false.
         /// </summary>
-        public static bool IsBoneConducted(this InstrumentKey instrument) // h12am: 179 UserInstructionReportViewModel calls it as an extension
+        public static bool IsBoneConducted(this InstrumentKey instrument) // 179 UserInstructionReportViewModel calls it as an extension
         {
             return instrument?.InstrumentId?.HearingDeviceType() == "HIPC.HearingDeviceType.BAHS";
         }

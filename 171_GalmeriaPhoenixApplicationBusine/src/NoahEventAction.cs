@@ -26,36 +26,36 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         ProcessCachedEvent,
 
         /// <summary>
-        /// h11l: the office module's name for Lock (office events disabled while instruments are connected or detected)
+        /// The office module's name for Lock (office events disabled while instruments are connected or detected)
         /// </summary>
         Disable = Lock,
 
         /// <summary>
-        /// h11l: the office module's name for Unlock
+        /// The office module's name for Unlock
         /// </summary>
         Enable = Unlock,
 
         /// <summary>
-        /// h12u: 179's ConnectionModule's names: Lock when the connection flow starts, Unlock when it ends
+        /// 179's ConnectionModule's names: Lock when the connection flow starts, Unlock when it ends
         /// </summary>
         Connect = Lock,
         Release = Unlock,
-        // h12ad: 174 HiFirmwareUpgradeViewModelBase publishes Added "to lock office"; 179 FirmwareUpgradeHostViewModel publishes Remove when it
+        // 174 HiFirmwareUpgradeViewModelBase publishes Added "to lock office"; 179 FirmwareUpgradeHostViewModel publishes Remove when it
         // opens and undoes it with Add when it closes
         Added = Lock,
         Remove = Lock,
         Add = Unlock,
-        // h12ad: 179 HiFirmwareUpgradeViewModel unlocks the office when it does not connect after the upgrade
+        // 179 HiFirmwareUpgradeViewModel unlocks the office when it does not connect after the upgrade
         CreateUnlock = Unlock,
-        // h12ae: 179's AutoFitViewModel locks the office for the AutoFit run and unlocks it on close; RemSettingsViewModelOld the same for REM
+        // 179's AutoFitViewModel locks the office for the AutoFit run and unlocks it on close; RemSettingsViewModelOld the same for REM
         NoahOfficeLock = Lock,
         NoahOfficeUnlock = Unlock,
         SetLocked = Lock,
         SetUnlocked = Unlock,
-        // h12ah: 179's InstrumentSelectionViewModel locks the office while instruments are selected and unlocks it after
+        // 179's InstrumentSelectionViewModel locks the office while instruments are selected and unlocks it after
         Locked = Lock,
         UnLocked = Unlock,
-        // h12al: 174's AcousticsViewModel locks the observers for the whole apply "so that intermediate session states are not propagated"
+        // 174's AcousticsViewModel locks the observers for the whole apply "so that intermediate session states are not propagated"
         LockObservers = Lock,
         UnlockObservers = Unlock,
         // 179's Verifit view model locks the office when it opens (Stop) and unlocks it when it closes (Start); the feedback manager
@@ -65,7 +65,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         LockFromView = Lock,
         UnlockFromView = Unlock,
         StartFitting = Lock,
-        // h12al: 179's SaveSettingsViewModel blocks the office's Quit/Open/Create events (its EventFilter) until saved and unblocks them
+        // 179's SaveSettingsViewModel blocks the office's Quit/Open/Create events (its EventFilter) until saved and unblocks them
         // on a failed disconnect: the locker's Lock/Unlock with a filter
         Block = Lock,
         Unblock = Unlock

@@ -30,7 +30,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         /// </summary>
         UpAndDown = 4,
 
-        // h12s: 179's volume-control overviews and commands compare PushButtonTrimmerHelper.GetPushButtonChangeDirection's
+        // 179's volume-control overviews and commands compare PushButtonTrimmerHelper.GetPushButtonChangeDirection's
         // result with None; the helper answers NotAvailable when no direction is set
         None = NotAvailable
     }

@@ -1,6 +1,6 @@
 namespace Galmeria.Phoenix.Application.BusinessTierFacade;
 
-// h12t: the unit and trimmer names 179's push-button view models (CallControlCommands, TinnitusVolumeControlViewModel) read
+// The unit and trimmer names 179's push-button view models (CallControlCommands, TinnitusVolumeControlViewModel) read
 // through TrimmerPath.Names and TrimmerValues; the names are PushButtonTrimmerConstants' own.
 public static partial class TrimmerPath
 {

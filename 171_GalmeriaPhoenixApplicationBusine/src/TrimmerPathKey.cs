@@ -30,19 +30,19 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         /// </summary>
         Name = 4,
 
-        // h12f: the other names the callers read the parts by
+        // The other names the callers read the parts by
         Device = Side,
         Program = ProgramSlot,
         UnitName = Unit,
         TrimmerId = Unit,
         TrimmerName = Name,
         Trimmer = Name,
-        // h12n: the names 174's usage logging reads the trimmer's group (the unit, e.g. "Tinnitus") by
+        // The names 174's usage logging reads the trimmer's group (the unit, e.g. "Tinnitus") by
         Category = Unit,
         TrimmerGroup = Unit,
-        // h12n: the side part of a matrix trimmer's path (174's transfer-settings usage logging parses it as the side)
+        // The side part of a matrix trimmer's path (174's transfer-settings usage logging parses it as the side)
         ReceiverType = Side,
-        // h12s: the names 174/179's trimmer-change handlers read the parts by (their compared values show the part:
+        // The names 174/179's trimmer-change handlers read the parts by (their compared values show the part:
         // "AntiFeedback"/"Technical"/"VolumeControl"/"NoiseSuppression"/"AdaptationManager" are units, "LimitSource"/
         // "VolumeControlRangeHCP"/trimmer names are names, side.ToString() is the side, SystemPart.RingL the system part)
         Section = Unit,
@@ -64,44 +64,44 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         // 179's graph selector compares these with "AntiFeedback" (a unit) and "LimitSource" (a name)
         DomainPart = Unit,
         PrivateDomainPart = Name,
-        // h12v: 179 TinnitusViewModel reads the unit ("Tinnitus") and the trimmer name ("TinnitusOnOff") by these
+        // 179 TinnitusViewModel reads the unit ("Tinnitus") and the trimmer name ("TinnitusOnOff") by these
         SubevaluationKind = Unit,
         SubevaluationName = Name,
-        // h12v: 179 TinnitusSoundsViewModelBase compares it with "Tinnitus" (the unit)
+        // 179 TinnitusSoundsViewModelBase compares it with "Tinnitus" (the unit)
         BinauralChannelIdOrGroup = Unit,
-        // h12t: 179 TinnitusVolumeControlViewModel parses the instrument side of a trimmer path by it
+        // 179 TinnitusVolumeControlViewModel parses the instrument side of a trimmer path by it
         InstrumentSide = Side,
-        // h12v: 179's client report reads the unit ("NoiseReduction", "Tinnitus", "FrequencyLowering", "VolumeControl", "IndicatorVisual")
+        // 179's client report reads the unit ("NoiseReduction", "Tinnitus", "FrequencyLowering", "VolumeControl", "IndicatorVisual")
         // and the side (compared with strictSide.ToString()) by these
         ParameterGroup = Unit,
         ParameterSet = Unit,
         SystemSide = Side,
-        // h12w: 179 NoiseSuppressionAdvancedViewModel compares them with "NoiseSuppression" (the unit 171's
+        // 179 NoiseSuppressionAdvancedViewModel compares them with "NoiseSuppression" (the unit 171's
         // NoiseSuppressionTrimmerHelper writes) and with the active program slot
         NoiseSuppressionConfigurationName = Unit,
         ProgramName = ProgramSlot,
-        // h12w: 179 MaxWearingTimetableViewModel converts the part it reads by this to a program slot (ToProgramSlot)
+        // 179 MaxWearingTimetableViewModel converts the part it reads by this to a program slot (ToProgramSlot)
         GroupId = ProgramSlot,
-        // h12ae: 179 RemSettingsViewModelOld builds TrimmerPath.Create(null, null, null, namespace, name) from these ("Gain" namespace, "MPO" name)
+        // 179 RemSettingsViewModelOld builds TrimmerPath.Create(null, null, null, namespace, name) from these ("Gain" namespace, "MPO" name)
         // and compares the XML param part with the active program; VerifitStep2ViewModel reads the "Gain" section and the gain/MPO parameter name
         TrimmerNameSpace = Unit,
         XmlParamPart = ProgramSlot,
         TrimmerSectionName = Unit,
         TrimmerParameterName = Name,
-        // h12am: 179 ReportViewModelBase reads the frequency-lowering trimmer names ("Configuration", "Weight", "RetainSource") by it
+        // 179 ReportViewModelBase reads the frequency-lowering trimmer names ("Configuration", "Weight", "RetainSource") by it
         // (179 ClientReportProgramData reads the same names by TrimmerName)
         GenericPartName = Name,
-        // h12am: 179 AudioClipReportViewModel builds the ringtone label key from the beep trimmer's name (AudioClipLandlineBeepOnOff, ...) by it
+        // 179 AudioClipReportViewModel builds the ringtone label key from the beep trimmer's name (AudioClipLandlineBeepOnOff, ...) by it
         Source = Name,
-        // h12al: 179 SaveSettingsModule reads the noise-suppression transition trimmer's name ("BeamFormerAndNoiseReductionTransition",
+        // 179 SaveSettingsModule reads the noise-suppression transition trimmer's name ("BeamFormerAndNoiseReductionTransition",
         // the name part of its path filter) and its program slot (compared with ToProgramSlot(i)) by these
         ModelName = Name,
         FirstProgramSlot = ProgramSlot,
-        // h12am: 179 FastDataViewReportViewModel reads the trimmer name ("BinauralBroadbandOnOff", "TransientNoiseReductionBinaural", ...) and its
+        // 179 FastDataViewReportViewModel reads the trimmer name ("BinauralBroadbandOnOff", "TransientNoiseReductionBinaural", ...) and its
         // unit ("NoiseReduction", "BinauralProcessing": 179 ClientReportProgramData reads the same pairs by TrimmerName / ParameterGroup) by these
         Function = Name,
         FunctionGroup = Unit,
-        // h12am: 179 TinnitusGuideReportViewModel compares it with side.ToString() (the side part)
+        // 179 TinnitusGuideReportViewModel compares it with side.ToString() (the side part)
         TrimmerIndex = Side
     }
 }

@@ -38,7 +38,7 @@ public class AdaptiveGapStackPanel : Panel
         "MinGap", 
         typeof(Gap), 
         typeof(AdaptiveGapStackPanel), 
-        new FrameworkPropertyMetadata(new Gap(0d), FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsArrange)); // h12b: 0d, 0 pixels (a literal 0 also fits Gap(GapUnitType))
+        new FrameworkPropertyMetadata(new Gap(0d), FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsArrange)); // 0d, 0 pixels (a literal 0 also fits Gap(GapUnitType))
 
     public Gap MaxGap
     {

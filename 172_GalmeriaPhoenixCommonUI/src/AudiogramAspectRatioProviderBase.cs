@@ -5,7 +5,7 @@ using Galmeria.Phoenix.CommonUI.Preferences;
 namespace Galmeria.Phoenix.CommonUI
 {
     /// <summary>
-    /// h12an: written from its callers (179 AudiogramAspectRatioProvider and FloatingFittingGraphAspectRatioProvider, 174's audiogram
+    /// Written from its callers (179 AudiogramAspectRatioProvider and FloatingFittingGraphAspectRatioProvider, 174's audiogram
     /// graph sides and audiogram selector): the ratio of an audiogram is the audiogram format the user chose (the GraphAspectRatio
     /// preference at <see cref="AudiogramFormatPreferencePath"/>); a change of that preference raises <see cref="AspectRatioChanged"/>
     /// between <see cref="Initialize"/> and <see cref="Uninitialize"/>.

@@ -3,7 +3,7 @@ namespace Galmeria.Phoenix.CommonUI
     using System;
     using System.Collections.Generic;
 
-    // using Galmeria.Phoenix.CommonUI.Controls.Graphs; (h12c: dead using, no part holds this namespace)
+    // using Galmeria.Phoenix.CommonUI.Controls.Graphs; (dead using, no part holds this namespace)
 
     using global::OxyPlot;
     using global::OxyPlot.Axes;
@@ -138,7 +138,7 @@ namespace Galmeria.Phoenix.CommonUI
         /// <param name="pass">
         /// The pass.
         /// </param>
-        public override void Render(IRenderContext rc, int pass) // h12c: OxyPlot 2.0 form (the plot model is this.PlotModel)
+        public override void Render(IRenderContext rc, int pass) // OxyPlot 2.0 form (the plot model is this.PlotModel)
         {
             // Rendering goes through the shared renderer, so the custom title position, angle and
             // alignment settings are honoured.

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Microsoft.Xaml.Behaviors;
-// h12b: no part holds this namespace: using Galmeria.Phoenix.CommonUI.Controls;
+// No part holds this namespace: using Galmeria.Phoenix.CommonUI.Controls;
 
 namespace Galmeria.Phoenix.CommonUI
 {

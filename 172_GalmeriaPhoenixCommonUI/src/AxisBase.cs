@@ -5,7 +5,7 @@ namespace Galmeria.Phoenix.CommonUI
     using System.Windows.Media;
     using System.Globalization;
     using Galmeria.Phoenix.Application.ApplicationCore;
-    // using Galmeria.Phoenix.CommonUI.Controls.Graphs; (h12c: dead using, no part holds this namespace)
+    // using Galmeria.Phoenix.CommonUI.Controls.Graphs; (dead using, no part holds this namespace)
 
     using global::OxyPlot;
     using global::OxyPlot.Axes;

@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.CommonUI
 {
     using System;
-    // using Galmeria.Phoenix.CommonUI.Controls.Graphs; (h12c: dead using, no part holds this namespace)
+    // using Galmeria.Phoenix.CommonUI.Controls.Graphs; (dead using, no part holds this namespace)
 
     using global::OxyPlot;
     using global::OxyPlot.Axes;
@@ -30,7 +30,7 @@ namespace Galmeria.Phoenix.CommonUI
             {
                 if (axis.IsVertical())
                 {
-                    size = new OxySize(size.Width - axis.AxisTitleDistance, size.Height); // h12c: OxySize is immutable in OxyPlot 2.0
+                    size = new OxySize(size.Width - axis.AxisTitleDistance, size.Height); // OxySize is immutable in OxyPlot 2.0
                     size = new OxySize(size.Width - titleSize.Height, size.Height);
 
                     // Only the first output is used. On the audiological axis it receives the

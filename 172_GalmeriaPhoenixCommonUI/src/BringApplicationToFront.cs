@@ -4,7 +4,7 @@ using Galmeria.Phoenix.Composition;
 namespace Galmeria.Phoenix.CommonUI
 {
 	/// <summary>
-	/// h11l: brings the application's main window to the front (restored first when minimized), on the UI thread.
+	/// Brings the application's main window to the front (restored first when minimized), on the UI thread.
 	/// </summary>
 	[Export(typeof(IBringApplicationToFront), IsSingleton = true)]
 	public sealed class BringApplicationToFront : IBringApplicationToFront

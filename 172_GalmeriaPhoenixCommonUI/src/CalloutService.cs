@@ -30,7 +30,7 @@ namespace Galmeria.Phoenix.CommonUI
 
         private FrameworkElement parentElement;
         private FrameworkElement thisElement;
-        private ContentPresenterAdorner calloutAdorner; // h12ap: the callout adorner is 172's ContentPresenterAdorner (the callout as its content)
+        private ContentPresenterAdorner calloutAdorner; // the callout adorner is 172's ContentPresenterAdorner (the callout as its content)
 
         public CalloutService()
         {

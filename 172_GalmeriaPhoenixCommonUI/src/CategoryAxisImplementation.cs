@@ -7,7 +7,7 @@ namespace Galmeria.Phoenix.CommonUI
     using System.Globalization;
     using global::OxyPlot;
     using global::OxyPlot.Axes;
-    // using Galmeria.Phoenix.CommonUI.Controls.Graphs; (h12c: dead using, no part holds this namespace)
+    // using Galmeria.Phoenix.CommonUI.Controls.Graphs; (dead using, no part holds this namespace)
 
     /// <summary>
     /// This is the OxyPlot category axis, with translated labels, optional label hiding and custom
@@ -18,7 +18,7 @@ namespace Galmeria.Phoenix.CommonUI
     {
         public string LabelKeyFormatString { get; set; }
 
-        protected override string FormatValueOverride(double x) // h12c: OxyPlot 2.0 form (FormatValue is no longer virtual)
+        protected override string FormatValueOverride(double x) // OxyPlot 2.0 form (FormatValue is no longer virtual)
         {
             // When LabelKeyFormatString is blank, the base category text is returned unchanged.
             var res = base.FormatValueOverride(x);
@@ -151,7 +151,7 @@ namespace Galmeria.Phoenix.CommonUI
         /// <param name="pass">
         /// The pass.
         /// </param>
-        public override void Render(IRenderContext rc, int pass) // h12c: OxyPlot 2.0 form (the plot model is this.PlotModel)
+        public override void Render(IRenderContext rc, int pass) // OxyPlot 2.0 form (the plot model is this.PlotModel)
         {
             // The shared renderer is used so that the custom title settings are honoured.
             var axisRenderer = new HorizontalAndVerticalAxisRenderer(rc, this.PlotModel);

@@ -23,7 +23,7 @@ namespace Galmeria.Phoenix.CommonUI
         [LanguageChangeAware]
         public object Value
         {
-            // h12w: a delegate set through SetValueDelegate is read instead, as in HeaderViewModel
+            // A delegate set through SetValueDelegate is read instead, as in HeaderViewModel
             get { return getValue == null ? GetBackingValue<object>() : getValue(); }
             set { SetBackingValue(value); }
         }
@@ -31,7 +31,7 @@ namespace Galmeria.Phoenix.CommonUI
         private Func<object> getValue;
 
         /// <summary>
-        /// h12w: sets the cell value getter delegate (as HeaderViewModel.SetValueDelegate; 179 MaxWearingTimetableViewModel's
+        /// Sets the cell value getter delegate (as HeaderViewModel.SetValueDelegate; 179 MaxWearingTimetableViewModel's
         /// cells read the hours of the current language through it).
         /// </summary>
         public void SetValueDelegate(Func<object> valueResolver)

@@ -45,7 +45,7 @@ namespace Galmeria.Phoenix.CommonUI
         private bool defaultViewChanged = false;
         private readonly Severity[] allowedInlineBannerSeverities = { Severity.Error, Severity.Warning, Severity.Plausibility, Severity.Info };
 
-        // h12b: the form ConfirmationService creates it in (the default view, how to display the output, the services)
+        // The form ConfirmationService creates it in (the default view, how to display the output, the services)
         public ConfirmationBuilder(string defaultViewName, Action<ConfirmationBuilderOutput> display, Lazy<IPreferenceManager> preferenceManager, Lazy<ICommandCatalog> commandCatalog)
         {
             this.viewName = defaultViewName;

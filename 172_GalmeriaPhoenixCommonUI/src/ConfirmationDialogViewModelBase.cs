@@ -97,7 +97,7 @@ namespace Galmeria.Phoenix.CommonUI
 
 #if WINDOWS
         /// <summary>
-        /// The dialog's mini banners (h12aj: 179's ReprescribeSettingsViewModel adds and clears them; the dialog view's MiniBanners).
+        /// The dialog's mini banners (179's ReprescribeSettingsViewModel adds and clears them; the dialog view's MiniBanners).
         /// </summary>
         public UICollection<IMiniBanner> MiniBanners { get; } = new UICollection<IMiniBanner>();
 #endif

@@ -41,7 +41,7 @@ namespace Galmeria.Phoenix.CommonUI
         /// <param name="model">
         /// The model. 
         /// </param>
-        public override void Render(IRenderContext rc) // h12l: OxyPlot 2.0 form (the model is the annotation's PlotModel)
+        public override void Render(IRenderContext rc) // OxyPlot 2.0 form (the model is the annotation's PlotModel)
         {
             base.Render(rc);
             PlotModel model = this.PlotModel;

@@ -138,7 +138,7 @@ public class DisplayDateTimeProvider : IDisplayDateTimeProvider
 
     public string ToShortDateString(DateTime value, bool includeTime = false, bool shouldIncludeCentury = true)
     {
-        // h12ag: a short date with a two-digit year: the OS pattern's four-digit year written with two digits
+        // A short date with a two-digit year: the OS pattern's four-digit year written with two digits
         if (!shouldIncludeCentury && value > DateConstants.Unspecified && !DesignerPropertiesHelper.IsInDesignMode)
         {
             var osState = defaultOSCultureInfoProvider.Value;

@@ -3,7 +3,7 @@ using System.Windows;
 namespace Galmeria.Phoenix.CommonUI
 {
     /// <summary>
-    /// h12v: marks the element that is being dragged (attached IsBeingDragged), set on the drag source for the length of a
+    /// Marks the element that is being dragged (attached IsBeingDragged), set on the drag source for the length of a
     /// drag, so its style can show it (179's ProgramAssignmentDragDropHandler sets it around DoDragDrop).
     /// </summary>
     public static class DragAndDropExtensions

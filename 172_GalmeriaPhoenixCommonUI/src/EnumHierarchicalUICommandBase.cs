@@ -115,7 +115,7 @@ namespace Galmeria.Phoenix.CommonUI
                     unsortedSubcommands,
                     item => item.Id,
                     item => item.Label,
-                    ignoreCase: true); // h12b: the service names it ignoreCase (was caseSensitive: false)
+                    ignoreCase: true); // the service names it ignoreCase (was caseSensitive: false)
 
             // Subcommands starts empty, so after construction it holds exactly the generated
             // commands.

@@ -24,7 +24,7 @@ namespace Galmeria.Phoenix.CommonUI
         /// </summary>
         WhenUserFinishesInput,
         Post = 3,
-        // h12v: 179 Birthdate's constraints run when the field loses focus
+        // 179 Birthdate's constraints run when the field loses focus
         OnLoose = WhenUserFinishesInput
     }
     public enum AxisType
@@ -33,7 +33,7 @@ namespace Galmeria.Phoenix.CommonUI
         AudiologicalLogarithmic,
         Category,
         Linear,
-        // h12b: the kinds of axis the graph view models set (172, 174, 179)
+        // The kinds of axis the graph view models set (172, 174, 179)
         Logarithmic,
         Categorical,
         Decibel,

@@ -39,7 +39,7 @@ public class ExistingSideToDataTemplateSelector : DataTemplateSelector
         // Both when Left and Right are set, otherwise whichever one is set, otherwise None; e.g.
         // Left set and Right null gives "Left".
         existingSide = (sideableType.Left != null && sideableType.Right != null)
-            ? "Both" : (sideableType.Left != null) ? "Left" : (sideableType.Right != null) ? "Right" : "None"; // h12x: the names of 174's Side, which 172 cannot see
+            ? "Both" : (sideableType.Left != null) ? "Left" : (sideableType.Right != null) ? "Right" : "None"; // the names of 174's Side, which 172 cannot see
         // Matches by exact, case-sensitive string, so Side in XAML must be spelled like the enum
         // name; the first match wins on duplicates.
         var template = Templates.FirstOrDefault(sideToTemplateItem => sideToTemplateItem.Side == existingSide);

@@ -2,7 +2,7 @@ namespace Galmeria.Phoenix.CommonUI
 {
     /// <summary>
     /// A trimmer-range solution of the fine-tuning assistant: the solution's header with one child item per trimmer line, each
-    /// telling whether its trimmer can move and, if so, the current and end values (h12x: no part held it; 174's
+    /// telling whether its trimmer can move and, if so, the current and end values (no part held it; 174's
     /// TrimmerRangeViewModelFactoryBase builds it).
     /// </summary>
     public class FineTuningAssistantTrimmerRangeData : HierarchicalUIData

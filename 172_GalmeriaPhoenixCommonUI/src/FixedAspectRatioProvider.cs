@@ -3,7 +3,7 @@ using System;
 namespace Galmeria.Phoenix.CommonUI
 {
     /// <summary>
-    /// h12an: written from its callers (179 FittingGraphModule, FittingRangesGraphViewModel, AudiogramGraphModule): an aspect
+    /// Written from its callers (179 FittingGraphModule, FittingRangesGraphViewModel, AudiogramGraphModule): an aspect
     /// ratio provider that always gives the one ratio it was created with, whatever the axis and graph type; it never changes.
     /// </summary>
     public class FixedAspectRatioProvider : IAspectRatioProvider

@@ -34,7 +34,7 @@ namespace Galmeria.Phoenix.CommonUI
 			}
 			set
 			{
-				// h12b: OxyPlot 2's DataPoint is immutable
+				// OxyPlot 2's DataPoint is immutable
 				dataPoint = new DataPoint(value, dataPoint.Y);
 			}
 		}

@@ -1,4 +1,4 @@
-// h12b: no part holds this namespace: using Phoenix.CommonUI.Material.ValueConverter;
+// No part holds this namespace: using Phoenix.CommonUI.Material.ValueConverter;
 using System;
 using System.ComponentModel;
 using System.Globalization;

@@ -47,7 +47,7 @@ namespace Galmeria.Phoenix.CommonUI
 
         private readonly List<HeaderViewModel> observedHeaders = new List<HeaderViewModel>();
 
-        // h12ap: the header elements shown (one per header; a row without a header gets an empty one), holding their cells
+        // The header elements shown (one per header; a row without a header gets an empty one), holding their cells
         private readonly ObservableCollection<HeaderItem> columnHeaderItems = new ObservableCollection<HeaderItem>();
         private readonly ObservableCollection<HeaderItem> rowHeaderItems = new ObservableCollection<HeaderItem>();
 
@@ -147,7 +147,7 @@ namespace Galmeria.Phoenix.CommonUI
                 var dataItem = item is DependencyObject container ? ItemContainerGenerator.ItemFromContainer(container) : DependencyProperty.UnsetValue;
                 if (dataItem == DependencyProperty.UnsetValue && item is CellItem subcell)
                 {
-                    // h12ap: the element of a finer cell (a cell's Subitems) stands for its view model
+                    // The element of a finer cell (a cell's Subitems) stands for its view model
                     dataItem = subcell.DataContext;
                 }
 
@@ -195,7 +195,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12ap: one header element per header, and the cells shown so far placed under them again.
+        /// One header element per header, and the cells shown so far placed under them again.
         /// </summary>
         private void BuildHeaderItems()
         {
@@ -221,7 +221,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12ap: the cells fill the matrix row by row, one column per column header: the cell goes under the header
+        /// The cells fill the matrix row by row, one column per column header: the cell goes under the header
         /// elements of its row and column (in item order), and gets the elements of its finer cells.
         /// </summary>
         private void PlaceCell(CellItem cell, object item)

@@ -30,7 +30,7 @@ namespace Galmeria.Phoenix.CommonUI
             set => SetBackingValue(value);
         }
 
-        /// <summary>h12v: the matrix is shown without its row headers (179's AccessoriesTooltipProvider sets it for its one hidden row).</summary>
+        /// <summary>The matrix is shown without its row headers (179's AccessoriesTooltipProvider sets it for its one hidden row).</summary>
         public bool HideRowHeaders
         {
             get => GetBackingValue<bool>();

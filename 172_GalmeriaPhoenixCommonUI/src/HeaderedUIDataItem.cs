@@ -19,14 +19,14 @@ namespace Galmeria.Phoenix.CommonUI
         public string Header
         {
             get => getHeader != null ? getHeader() : string.IsNullOrEmpty(HeaderKey) ? null : HeaderKey.GetString(Locale);
-            // h12ag: a fixed header text, as Label takes one (179's UsageLoggingViewModel sets the resolved text)
+            // A fixed header text, as Label takes one (179's UsageLoggingViewModel sets the resolved text)
             set { getHeader = value == null ? null : () => value; RaisePropertyChanged(nameof(Header)); }
         }
 
         private Func<string> getHeader;
 
         /// <summary>
-        /// h12ae: label, description and header resolved when read (179's AutoFitLaunchViewModel: the feedback status per side).
+        /// Label, description and header resolved when read (179's AutoFitLaunchViewModel: the feedback status per side).
         /// </summary>
         public void SetResourceDelegates(Func<string> labelResolver, Func<object> descriptionResolver, Func<string> headerResolver)
         {

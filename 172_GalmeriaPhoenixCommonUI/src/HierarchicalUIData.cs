@@ -47,7 +47,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12g: whether the data has an expandable part (e.g. a popup's details).
+        /// Whether the data has an expandable part (e.g. a popup's details).
         /// </summary>
         public bool IsExpandable
         {
@@ -56,7 +56,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12g: whether the data's expandable part (e.g. a popup's details) is shown.
+        /// Whether the data's expandable part (e.g. a popup's details) is shown.
         /// </summary>
         public bool IsExpanded
         {

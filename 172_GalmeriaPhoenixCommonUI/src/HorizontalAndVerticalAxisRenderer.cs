@@ -117,7 +117,7 @@ namespace Galmeria.Phoenix.CommonUI
         /// Ticks and gridlines are collected and drawn as two batches at the end, after the axis
         /// line. Labels, the zero line and extra gridlines are drawn straight away.
         /// </summary>
-        protected override void RenderMajorItems(Axis axis, double axisPosition, double titlePosition, bool drawAxisLine) // h12c: OxyPlot 2.0 form; the axis line is drawn as before
+        protected override void RenderMajorItems(Axis axis, double axisPosition, double titlePosition, bool drawAxisLine) // OxyPlot 2.0 form; the axis line is drawn as before
         {
             // Lets values just past the range through, so rounding does not drop an end tick. For
             // example, a minor step of 5 gives a tolerance of 0.005.
@@ -314,7 +314,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12c: OxyPlot 1.x renderer helper that 2.0 dropped (written from its callers): the alignments of a
+        /// OxyPlot 1.x renderer helper that 2.0 dropped (written from its callers): the alignments of a
         /// text box turned by the given angle, seen from the text's own axes (snapped to quarter turns).
         /// </summary>
         protected static void GetRotatedAlignments(double boxAngle, HorizontalAlignment boxHorizontalAlignment, VerticalAlignment boxVerticalAlignment, out HorizontalAlignment textHorizontalAlignment, out VerticalAlignment textVerticalAlignment)

@@ -22,7 +22,7 @@ namespace Galmeria.Phoenix.CommonUI
         /// <summary>
         /// Time is omitted by default.
         /// </summary>
-        /// h12ag: without the century the year is written with two digits (174's TrialPeriodEditorViewModel passes shouldIncludeCentury: false).
+        /// Without the century the year is written with two digits (174's TrialPeriodEditorViewModel passes shouldIncludeCentury: false).
         string ToShortDateString(DateTime value, bool includeTime = false, bool shouldIncludeCentury = true);
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace Galmeria.Phoenix.CommonUI
         /// </summary>
         void RequestNotification(IDictionary<string, Action> commands, string contentKey, Severity severity, Guid? notificationToken = default);
 
-        // h12ag: the resolver parameters are named content, as 174's DemoManagerModuleBase passes them (content: ...)
+        // The resolver parameters are named content, as 174's DemoManagerModuleBase passes them (content: ...)
         void RequestNotification(IDictionary<string, Action> commands, Func<string> content, Severity severity, Guid? notificationToken = default);
 
         void RequestNotification(string notificationName, IDictionary<string, Action> commands, string contentKey, Severity severity);

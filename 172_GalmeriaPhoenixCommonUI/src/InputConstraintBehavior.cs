@@ -3,7 +3,7 @@ using Microsoft.Xaml.Behaviors;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
-// h12b: no part holds this namespace: using Phoenix.Application.CommonUI.ValueConstraintAttributes;
+// No part holds this namespace: using Phoenix.Application.CommonUI.ValueConstraintAttributes;
 
 namespace Galmeria.Phoenix.CommonUI
 {

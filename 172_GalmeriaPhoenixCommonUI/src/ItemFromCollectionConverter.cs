@@ -6,7 +6,7 @@ using System.Windows.Data;
 
 namespace Galmeria.Phoenix.CommonUI
 {
-    // h12b: CollectionOperation stands twice; the copy in Enums.cs (same members) is built.
+    // CollectionOperation stands twice; the copy in Enums.cs (same members) is built.
     // public enum CollectionOperation
     // {
     //     First,

@@ -104,7 +104,7 @@ namespace Galmeria.Phoenix.CommonUI
 
                 // Order is unsmoothed points below the span, then smoothed points, then unsmoothed
                 // points above it. Union also drops exact duplicates.
-                var merged = // h12c: SmoothedPoints has no setter in OxyPlot 2.0: its list is refilled
+                var merged = // SmoothedPoints has no setter in OxyPlot 2.0: its list is refilled
                     ActualPoints.Where(point => point.X < minSmoothedX)
                     .Union(SmoothedPoints)
                     .Union(ActualPoints.Where(point => point.X > maxSmoothedX))
@@ -118,7 +118,7 @@ namespace Galmeria.Phoenix.CommonUI
             }
         }
 
-        public override void Render(OxyPlot.IRenderContext rc) // h12c: OxyPlot 2.0 form
+        public override void Render(OxyPlot.IRenderContext rc) // OxyPlot 2.0 form
         {
             base.Render(rc);
 
@@ -139,7 +139,7 @@ namespace Galmeria.Phoenix.CommonUI
                                    SelectedRangeStrokeThickness,
                                    Array.Empty<double>(),
                                    LineJoin,
-                                   false); // h12c: OxyPlot 2.0 form (aliased)
+                                   false); // OxyPlot 2.0 form (aliased)
             }
         }
 

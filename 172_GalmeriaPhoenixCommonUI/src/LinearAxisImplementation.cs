@@ -96,7 +96,7 @@ namespace Galmeria.Phoenix.CommonUI
         public double? LabelMaximum { get; set; }
         public double? LabelStep { get; set; }
 
-        public override void Render(IRenderContext rc, int pass) // h12c: OxyPlot 2.0 form (the plot model is this.PlotModel)
+        public override void Render(IRenderContext rc, int pass) // OxyPlot 2.0 form (the plot model is this.PlotModel)
         {
             var axisRenderer = new HorizontalAndVerticalAxisRenderer(rc, this.PlotModel);
 

@@ -99,7 +99,7 @@ public class MarkerSeriesImplementation : LineSeriesImplementation
     /// </summary>
     /// <param name="rc">The RenderContext on which to draw.</param>
     /// <param name="model">The PlotModel containing the series.</param>
-    public override void Render(IRenderContext rc) // h12c: OxyPlot 2.0 form
+    public override void Render(IRenderContext rc) // OxyPlot 2.0 form
     {
         // The line is drawn first so the markers paint on top of it.
         base.Render(rc);
@@ -118,7 +118,7 @@ public class MarkerSeriesImplementation : LineSeriesImplementation
         // marker on the next render.
         if (this.GhostMarkersDisplayMode == GhostMarkersDisplayMode.OnHighlightNearestMarker)
         {
-            this.NearestMarker = result == null ? null : this.InverseTransform(result.NearestHitPoint); // h12l: OxyPlot 2.0 form
+            this.NearestMarker = result == null ? null : this.InverseTransform(result.NearestHitPoint); // OxyPlot 2.0 form
         }
 
         return result;
@@ -147,7 +147,7 @@ public class MarkerSeriesImplementation : LineSeriesImplementation
 
             // Smoothed points are used only when smoothing is on and they have been computed;
             // otherwise the raw points are used.
-            if (this.InterpolationAlgorithm != null && this.SmoothedPoints != null) // h12l: OxyPlot 2.0 smooths by an interpolation algorithm
+            if (this.InterpolationAlgorithm != null && this.SmoothedPoints != null) // OxyPlot 2.0 smooths by an interpolation algorithm
             {
                 return this.GetNearestInterpolatedPointInternal(this.SmoothedPoints, point);
             }

@@ -33,12 +33,12 @@ namespace Galmeria.Phoenix.CommonUI
         public bool IsLink => Command != null;
 
         /// <summary>
-        /// h12u: an empty line between message lines (179's TelririaProgrammerStepViewModel separates its lines with it).
+        /// An empty line between message lines (179's TelririaProgrammerStepViewModel separates its lines with it).
         /// </summary>
         public static Message Empty => new Message { Label = string.Empty };
 
         /// <summary>
-        /// h12ac: the level names 179's TransferSettingsCommunicationErrorViewModel gives its lines (an error line: the alert level).
+        /// The level names 179's TransferSettingsCommunicationErrorViewModel gives its lines (an error line: the alert level).
         /// </summary>
         public static class LogLevel
         {

@@ -61,7 +61,7 @@ public abstract class Module : IPhoenixModule
 		EventAggregator.Publish(eventToPublish);
 	}
 
-	/// <summary>h11l: publishes an event that carries a payload of its own type (e.g. a system event's text).</summary>
+	/// <summary>Publishes an event that carries a payload of its own type (e.g. a system event's text).</summary>
 	protected void PublishEvent<TEvent, TPayload>(TPayload payload) where TEvent : Prism.Events.PubSubEvent<TPayload>, new()
 	{
 		EventAggregator.Publish<TEvent, TPayload>(payload);
@@ -76,7 +76,7 @@ public abstract class Module : IPhoenixModule
 	}
 
 	/// <summary>
-	/// Runs <paramref name="action"/> on the UI thread and returns when it has run (h12b: NotificationRequestDispatcher calls it).
+	/// Runs <paramref name="action"/> on the UI thread and returns when it has run (NotificationRequestDispatcher calls it).
 	/// </summary>
 	protected void Invoke(Action action, DispatcherPriority priority = DispatcherPriority.Normal)
 	{
@@ -115,7 +115,7 @@ public abstract class Module : IPhoenixModule
 	}
 
 	/// <summary>
-	/// h12k: the navigation task a view belongs to: the view's name without its "View" ending (the task "BasicFitting" is
+	/// The navigation task a view belongs to: the view's name without its "View" ending (the task "BasicFitting" is
 	/// shown by "BasicFittingView" and entered by the command "To_BasicFitting"); null for no view.
 	/// </summary>
 	protected string GetNavigationTaskFromViewName(string viewName)
@@ -137,7 +137,7 @@ public abstract class Module : IPhoenixModule
 	}
 
 	/// <summary>
-	/// h12g: evaluates the condition registered as <paramref name="conditionId"/>; <paramref name="defaultValue"/> when no such
+	/// Evaluates the condition registered as <paramref name="conditionId"/>; <paramref name="defaultValue"/> when no such
 	/// condition is registered.
 	/// </summary>
 	protected bool EvaluateCondition(string conditionId, object parameter, bool defaultValue)
@@ -146,7 +146,7 @@ public abstract class Module : IPhoenixModule
 	}
 
 	/// <summary>
-	/// h12g: evaluates the condition registered as <paramref name="conditionId"/>; false when no such condition is registered.
+	/// Evaluates the condition registered as <paramref name="conditionId"/>; false when no such condition is registered.
 	/// </summary>
 	protected bool TryEvaluateCondition(string conditionId, object parameter, out bool result)
 	{
@@ -161,7 +161,7 @@ public abstract class Module : IPhoenixModule
 	}
 
 	/// <summary>
-	/// h12g: executes the command registered as <paramref name="commandId"/> when it is registered and can execute; tells whether it ran.
+	/// Executes the command registered as <paramref name="commandId"/> when it is registered and can execute; tells whether it ran.
 	/// </summary>
 	protected bool TryExecuteCommand(string commandId, object parameter = null)
 	{

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Galmeria.Phoenix.CommonUI
 {
     /// <summary>
-    /// h11l: the native functions the popup window actions call.
+    /// The native functions the popup window actions call.
     /// </summary>
     internal static class NativeMethods
     {
@@ -15,7 +15,7 @@ namespace Galmeria.Phoenix.CommonUI
         [DllImport("kernel32.dll", EntryPoint = "GetCurrentThreadId")]
         private static extern uint GetCurrentThreadIdNative();
 
-        /// <summary>h12x: whether the window is maximized (PositionOnRightOfMainWindowBehavior leaves a maximized window in place).</summary>
+        /// <summary>Whether the window is maximized (PositionOnRightOfMainWindowBehavior leaves a maximized window in place).</summary>
         [DllImport("user32.dll")]
         [return: MarshalAs(UnmanagedType.Bool)]
         internal static extern bool IsZoomed(IntPtr hWnd);
@@ -104,7 +104,7 @@ namespace Galmeria.Phoenix.CommonUI
     {
         private static partial class NativeMethods
         {
-            /// <summary>h11l: makes <paramref name="ownerHandle"/> the owner of a window shown on another thread.</summary>
+            /// <summary>Makes <paramref name="ownerHandle"/> the owner of a window shown on another thread.</summary>
             public static void SetOwnerWindowMultithread(IntPtr handle, IntPtr ownerHandle) =>
                 SetWindowLong(handle, WindowIndex.GWL_HWNDPARENT, ownerHandle.ToInt32());
         }

@@ -11,7 +11,7 @@ namespace Galmeria.Phoenix.CommonUI
     {
         private bool isAnyNotificationAvailable;
 
-        // h12b: the form the notification center creates it in; the availability follows the notifications
+        // The form the notification center creates it in; the availability follows the notifications
         public NotificationCenterTileCommand(System.Windows.Input.ICommand command, System.Lazy<IEventAggregator> eventAggregator) : base(command, eventAggregator)
         {
             Subcommands.CollectionChanged += SubCommandsCollectionChanged;

@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.CommonUI
 {
     /// <summary>
-    /// h12aq: a message line shown as a numbered point (179's DisclaimerDialogAPTPViewModel numbers the lines of its disclaimer
+    /// A message line shown as a numbered point (179's DisclaimerDialogAPTPViewModel numbers the lines of its disclaimer
     /// with it); its text is read from <paramref name="labelKey"/>.
     /// </summary>
     public class NumberedMessage : Message

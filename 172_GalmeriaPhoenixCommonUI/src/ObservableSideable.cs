@@ -56,12 +56,12 @@ namespace Galmeria.Phoenix.CommonUI
         public Sideable<T> ToSideable => new Sideable<T> { Left = Left, Right = Right };
 
         /// <summary>
-        /// h12ac: the read-only copy of the two values (179's DetectConnectOneWindowViewModel hands its selection so to the notifications).
+        /// The read-only copy of the two values (179's DetectConnectOneWindowViewModel hands its selection so to the notifications).
         /// </summary>
         public ReadOnlySideable<T> ToReadOnlySideable => new ReadOnlySideable<T>(Left, Right);
 
         /// <summary>
-        /// h12w: the values of the sides that hold one (HasRight/HasLeft, in the order of Sides): 179's view models query them
+        /// The values of the sides that hold one (HasRight/HasLeft, in the order of Sides): 179's view models query them
         /// with LINQ (BatteriesViewModel "First() throws if no instrument is selected", PediatricSettingsViewModel Sides.First(),
         /// QuickToolsUpdaterViewModel Where, SoundPerceptionViewModel SelectMany).
         /// </summary>

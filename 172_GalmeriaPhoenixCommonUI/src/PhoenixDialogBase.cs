@@ -184,7 +184,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12g: the form the dialog pages write in markup (SizeToContent="WidthAndHeight"), the same value as
+        /// The form the dialog pages write in markup (SizeToContent="WidthAndHeight"), the same value as
         /// <see cref="DialogSizeToContent"/>.
         /// </summary>
         public SizeToContent SizeToContent

@@ -2,7 +2,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
-// h12b: no part holds this namespace: using Galmeria.Phoenix.CommonUI.Controls.CustomFrame;
+// No part holds this namespace: using Galmeria.Phoenix.CommonUI.Controls.CustomFrame;
 
 namespace Galmeria.Phoenix.CommonUI
 {

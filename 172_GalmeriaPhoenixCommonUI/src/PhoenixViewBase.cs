@@ -56,11 +56,11 @@ namespace Galmeria.Phoenix.CommonUI
             ViewModel?.CleanupAfterClosing();
         }
 
-        // h12ak: the hosts the views were placed in, by view name (the reusable part controller registers each view it places).
+        // The hosts the views were placed in, by view name (the reusable part controller registers each view it places).
         private static readonly System.Collections.Generic.Dictionary<string, IHost> viewHosts = new();
 
         /// <summary>
-        /// h12ak: registers this view as placed in <paramref name="host"/> under its name (179's TaskPaneView overrides it).
+        /// Registers this view as placed in <paramref name="host"/> under its name (179's TaskPaneView overrides it).
         /// </summary>
         public virtual void Register(IHost host)
         {
@@ -71,7 +71,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12ak: takes the view registered under <paramref name="viewName"/> out of its host, when that host still shows it.
+        /// Takes the view registered under <paramref name="viewName"/> out of its host, when that host still shows it.
         /// </summary>
         protected void RemoveRegisteredView(string viewName)
         {
@@ -81,7 +81,7 @@ namespace Galmeria.Phoenix.CommonUI
             }
         }
 
-        // h12x: the providers of extra automation content the placeable-content behavior registers with its view; the view's
+        // The providers of extra automation content the placeable-content behavior registers with its view; the view's
         // automation peer exposes their items beside its own children.
         private readonly System.Collections.Generic.List<IAdditionalAutomationContentItemsProvider> placeableContentItemsProviders = new();
 

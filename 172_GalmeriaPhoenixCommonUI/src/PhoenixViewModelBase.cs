@@ -43,7 +43,7 @@ namespace Galmeria.Phoenix.CommonUI
         protected IViewModelSupport ViewModelSupport { get; }
 
         /// <summary>
-        /// h12ac: the UI synchronization context the view models post to by this name (as <see cref="Module"/> gives its modules;
+        /// the UI synchronization context the view models post to by this name (as <see cref="Module"/> gives its modules;
         /// 179's DetectConnectOneWindowViewModel, InstrumentSelectionViewModel, InSituAudiometryViewModel).
         /// </summary>
         protected IUiSynchronizationContext UiSynchronizationContext => ViewModelSupport.ProvideUiSynchronizationContext.SynchronizationContext;
@@ -82,7 +82,7 @@ namespace Galmeria.Phoenix.CommonUI
         public virtual string HelpId => null;
 
         /// <summary>
-        /// h12g: subtitle of the dialog that shows the view; null for none.
+        /// Subtitle of the dialog that shows the view; null for none.
         /// </summary>
         public virtual string Subtitle => null;
 
@@ -193,13 +193,13 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// The new front end's feature (h12ad: 179's CommunicationDeviceFirmwareUpgradeViewModel and AutoConnectFailedViewModel ask
+        /// The new front end's feature (179's CommunicationDeviceFirmwareUpgradeViewModel and AutoConnectFailedViewModel ask
         /// IsFeatureEnabled(FeatureNFE); their modules choose the new views by FeatureName.GenieNewFrontEnd).
         /// </summary>
         protected static FeatureName FeatureNFE => FeatureName.GenieNewFrontEnd;
 
         /// <summary>
-        /// Runs <paramref name="action"/> later on the UI thread (h12g: the form the view models call).
+        /// Runs <paramref name="action"/> later on the UI thread (the form the view models call).
         /// </summary>
         protected void BeginInvoke(Action action, System.Windows.Threading.DispatcherPriority priority = System.Windows.Threading.DispatcherPriority.Normal)
         {
@@ -207,7 +207,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// Runs <paramref name="action"/> on the UI thread and returns when it has run (h12ag: 174's DemoFlexWizardViewModelBase calls it, as
+        /// Runs <paramref name="action"/> on the UI thread and returns when it has run (174's DemoFlexWizardViewModelBase calls it, as
         /// Module.Invoke).
         /// </summary>
         protected void Invoke(Action action, System.Windows.Threading.DispatcherPriority priority = System.Windows.Threading.DispatcherPriority.Normal)
@@ -221,7 +221,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12j: the command registered as <paramref name="commandId"/>, if there is one (the shell's view model asks so).
+        /// The command registered as <paramref name="commandId"/>, if there is one (the shell's view model asks so).
         /// </summary>
         protected bool TryGetCommand(string commandId, out IPhoenixCommand command)
         {
@@ -241,7 +241,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12o: the commands and conditions this view model registered through RegisterCommand/RegisterCondition,
+        /// The commands and conditions this view model registered through RegisterCommand/RegisterCondition,
         /// taken out of the catalogs again by UnregisterAllCommands/UnregisterAllConditions (179's and 180's indicator
         /// and push-button view models call them when they close).
         /// </summary>
@@ -269,7 +269,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12g: the condition registered as <paramref name="conditionId"/>.
+        /// The condition registered as <paramref name="conditionId"/>.
         /// </summary>
         protected Func<object, bool> GetCondition(string conditionId)
         {
@@ -289,7 +289,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12g: executes the command registered as <paramref name="commandId"/> when it is registered and can execute;
+        /// Executes the command registered as <paramref name="commandId"/> when it is registered and can execute;
         /// tells whether it ran.
         /// </summary>
         protected bool TryExecuteCommand(string commandId, object parameter = null)
@@ -304,7 +304,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12m: executes the command registered as <paramref name="commandId"/> (179's view models call it for commands the
+        /// Executes the command registered as <paramref name="commandId"/> (179's view models call it for commands the
         /// application registers, e.g. the communicating entertainments; an unknown id throws as GetCommand does).
         /// </summary>
         protected void ExecuteCommand(string commandId, object parameter = null)
@@ -313,7 +313,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12g: the branded string of <paramref name="resourceKey"/>.
+        /// The branded string of <paramref name="resourceKey"/>.
         /// </summary>
         protected string GetBrandedString(string resourceKey)
         {
@@ -329,7 +329,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12ai: the string of <paramref name="resourceKey"/> in <paramref name="locale"/> (a report's own language).
+        /// The string of <paramref name="resourceKey"/> in <paramref name="locale"/> (a report's own language).
         /// </summary>
         protected string GetLocalizedString(string resourceKey, string locale)
         {

@@ -78,7 +78,7 @@ namespace Galmeria.Phoenix.CommonUI
             AttachToWindowContentRender();
         }
 
-        // h12x: no part held it: the dialog is placed once its window has rendered (OnWindowContentRendered unsubscribes).
+        // No part held it: the dialog is placed once its window has rendered (OnWindowContentRendered unsubscribes).
         private void AttachToWindowContentRender()
         {
             AssociatedObject.Loaded -= OnDialogContentLoaded;

@@ -6,7 +6,7 @@ using Galmeria.Phoenix.CommonUI.Preferences;
 namespace Galmeria.Phoenix.CommonUI
 {
     /// <summary>
-    /// h12an: written from its caller (179 PreferenceAwareAspectRatioProvider, the fitting graphs' default provider): the graph type
+    /// Written from its caller (179 PreferenceAwareAspectRatioProvider, the fitting graphs' default provider): the graph type
     /// (named by <typeparamref name="TGraphType"/>) picks the ratio: audiological graphs follow the user's audiogram format, IEC
     /// graphs are shown ISO when the user chose the ISO graph view and IEC otherwise, input/output graphs get the IO ratio; any other
     /// (or unknown) graph type has no fixed ratio. A change of either preference raises <see cref="AspectRatioChanged"/> between

@@ -10,7 +10,7 @@ namespace Galmeria.Phoenix.CommonUI
         InProgress,
         Complete,
         Failed,
-        Completed = Complete // h12al: 179 SaveSettingsModule marks the save done
+        Completed = Complete // 179 SaveSettingsModule marks the save done
     }
 
     /// <summary>
@@ -40,7 +40,7 @@ namespace Galmeria.Phoenix.CommonUI
     { 
         After, 
         Before,
-        // h12w: other names the callers use for the same order (179 CommunicationMediumPreferences/TaskPane, ReprescribeSettings, 174 SpokenNotificationUtilities)
+        // Other names the callers use for the same order (179 CommunicationMediumPreferences/TaskPane, ReprescribeSettings, 174 SpokenNotificationUtilities)
         Last = After,
         AfterExecute = After,
         First = Before,
@@ -75,7 +75,7 @@ namespace Galmeria.Phoenix.CommonUI
     {
         Standard = 0,
         Phone,
-        // h12t: 179 IndicatorsViewModelBase enables the indicators' side coupling only in this context (own value; no selector offers it here)
+        // 179 IndicatorsViewModelBase enables the indicators' side coupling only in this context (own value; no selector offers it here)
         EndFitting
     }
 
@@ -87,7 +87,7 @@ namespace Galmeria.Phoenix.CommonUI
         None = 0,
         Left,
         Right,
-        // h12ad: own value (179 HiFirmwareUpgradeViewModel's cannot-restore-settings inline banner; not iterated)
+        // Own value (179 HiFirmwareUpgradeViewModel's cannot-restore-settings inline banner; not iterated)
         Top
     }
     
@@ -151,7 +151,7 @@ namespace Galmeria.Phoenix.CommonUI
         /// </summary>
         IO,
 
-        // h12an: the ratios 179's floating fitting graph and fitting-ranges graph name (own values; the enum is neither iterated
+        // The ratios 179's floating fitting graph and fitting-ranges graph name (own values; the enum is neither iterated
         // nor parsed by number): no fixed ratio, square (input/output graphs), wide
         Freestanding = 5,
         Square = 6,

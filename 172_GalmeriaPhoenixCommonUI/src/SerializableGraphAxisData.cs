@@ -7,7 +7,7 @@ namespace Galmeria.Phoenix.CommonUI
 	using System.Xml.Serialization;
 	using OxyPlot;
 	using OxyPlot.Annotations;
-	// h12b: no part holds this namespace: using Galmeria.Phoenix.Core;
+	// No part holds this namespace: using Galmeria.Phoenix.Core;
 
 	/// <summary>
 	/// XML root holding one configuration per axis. IsNullable = false omits a null axis instead of

@@ -15,7 +15,7 @@ namespace Galmeria.Phoenix.CommonUI
             get { return GetBackingValue<AxisType>(); }
             set
             {
-                // h12l: the graph (PhoenixGraphBase) rebuilds its axes when the kind changes.
+                // The graph (PhoenixGraphBase) rebuilds its axes when the kind changes.
                 if (SetBackingValue(value))
                 {
                     AxisTypeChanged?.Invoke(this, EventArgs.Empty);
@@ -39,13 +39,13 @@ namespace Galmeria.Phoenix.CommonUI
             set { SetBackingValue(value); }
         }
 
-        public double? MajorStep // h12l: optional (null: the axis' own step), as the graph and AxisData treat it
+        public double? MajorStep // optional (null: the axis' own step), as the graph and AxisData treat it
         {
             get { return GetBackingValue<double?>(); }
             set { SetBackingValue(value); }
         }
 
-        public double? MinorStep // h12l: optional (null: the axis' own step), as the graph and AxisData treat it
+        public double? MinorStep // optional (null: the axis' own step), as the graph and AxisData treat it
         {
             get { return GetBackingValue<double?>(); }
             set { SetBackingValue(value); }

@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.CommonUI
 {
     /// <summary>
-    /// One control made of a left-ear and a right-ear item (h12ag: written from its callers, 179's
+    /// One control made of a left-ear and a right-ear item (written from its callers, 179's
     /// SideableTrimmerBasedHierarchicalUIData, which sets the sides, and FeedbackShieldBinaural, which gives the texts and
     /// raises HasLeft/HasRight).
     /// </summary>

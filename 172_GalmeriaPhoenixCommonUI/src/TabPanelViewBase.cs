@@ -22,7 +22,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12ae: the command of this panel's tab header: its view model's HeaderCommand (the step view models of the AutoFit and
+        /// The command of this panel's tab header: its view model's HeaderCommand (the step view models of the AutoFit and
         /// Verifit wizards hold one); null when the view model has none. 179's AutoFitViewModel/VerifitViewModel refresh it.
         /// </summary>
         public IUICommand TabHeaderCommand => ViewModel?.GetType().GetProperty("HeaderCommand")?.GetValue(ViewModel) as IUICommand;

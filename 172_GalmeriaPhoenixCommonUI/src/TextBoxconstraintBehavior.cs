@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-// h12b: no part holds this namespace: using Phoenix.Application.CommonUI.ValueConstraintAttributes;
+// No part holds this namespace: using Phoenix.Application.CommonUI.ValueConstraintAttributes;
 
 namespace Galmeria.Phoenix.CommonUI
 {

@@ -76,7 +76,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12ak: the timers the notification center runs for this notification (174's NotificationCenterCommandsBase): the delay
+        /// The timers the notification center runs for this notification (174's NotificationCenterCommandsBase): the delay
         /// before it is shown, and how long it stays shown; null when none runs.
         /// </summary>
         public Support.ITimer OpeningTimer { get; set; }

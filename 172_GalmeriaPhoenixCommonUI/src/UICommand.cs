@@ -104,7 +104,7 @@ namespace Galmeria.Phoenix.CommonUI
             UpdateAvailableState();
         }
         /// <summary>
-        /// Sets the command up in one expression and returns it (h12ag: 174's DemoFlexWizardViewModelBase writes
+        /// Sets the command up in one expression and returns it (174's DemoFlexWizardViewModelBase writes
         /// new UICommand(...).Init(command => { command.Id = ...; })).
         /// </summary>
         public UICommand Init(Action<UICommand> init)
@@ -271,7 +271,7 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// h12m: CanExecute without a parameter, as the 174/179 view models call it.
+        /// CanExecute without a parameter, as the 174/179 view models call it.
         /// </summary>
         public bool CanExecute() => CanExecute(null);
 
@@ -310,7 +310,7 @@ namespace Galmeria.Phoenix.CommonUI
         public event EventHandler CanExecuteChanged;
 
         /// <summary>
-        /// h12m: Execute without a parameter, as the 174/179 view models call it.
+        /// Execute without a parameter, as the 174/179 view models call it.
         /// </summary>
         public void Execute() => Execute(null);
 

@@ -234,7 +234,7 @@ namespace Galmeria.Phoenix.CommonUI
 		}
 
 		/// <summary>
-		/// h12g: this item as the derived item type <typeparamref name="T"/> it is (e.g. an item of a command list as its UICommand).
+		/// this item as the derived item type <typeparamref name="T"/> it is (e.g. an item of a command list as its UICommand).
 		/// </summary>
 		public T As<T>() where T : UIDataItem
 		{

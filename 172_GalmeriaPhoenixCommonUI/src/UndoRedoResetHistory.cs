@@ -14,11 +14,11 @@ public enum UndoRedoResetHistory
     /// </summary>
     OnClose,
     /// <summary>
-    /// h12ak: the name 179's UndoRedoCommands reads: it clears the history when a new view becomes active in the main region.
+    /// The name 179's UndoRedoCommands reads: it clears the history when a new view becomes active in the main region.
     /// </summary>
     Disabled = OnToolChange,
     /// <summary>
-    /// h12aq: the name 179's UndoRedoPreferenceProvider gives the factory default of the AutoReset preference: automatic reset off,
+    /// The name 179's UndoRedoPreferenceProvider gives the factory default of the AutoReset preference: automatic reset off,
     /// the history is kept across tool changes.
     /// </summary>
     Off = OnClose

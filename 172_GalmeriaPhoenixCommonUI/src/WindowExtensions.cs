@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-// h12b: no part holds this namespace: using Phoenix.Application.CommonUI.Core.Enums;
+// No part holds this namespace: using Phoenix.Application.CommonUI.Core.Enums;
 
 namespace Galmeria.Phoenix.CommonUI
 {

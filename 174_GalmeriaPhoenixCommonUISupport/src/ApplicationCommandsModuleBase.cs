@@ -8,7 +8,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
     using Composition;
     using CommonUI;
     using Microsoft.Win32;
-    using Galmeria.Phoenix.CommonUI.Preferences; // h12m: was "using Preferences;", which inside CommonUI.Support finds 174's CommonUI.Support.Preferences; IPreferenceManager and PreferencePath are 172's
+    using Galmeria.Phoenix.CommonUI.Preferences; // was "using Preferences;", which inside CommonUI.Support finds 174's CommonUI.Support.Preferences; IPreferenceManager and PreferencePath are 172's
     using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
 
     public abstract class ApplicationCommandsModuleBase : Module

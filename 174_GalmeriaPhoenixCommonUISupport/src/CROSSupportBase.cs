@@ -386,7 +386,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         {
             // The release package version comes from the left instrument, or from the right one if
             // the left has none. It stays null when neither side gives a version.
-            var packageVersion = BusinessLogic.HipcConfigurationExtensions.ReleasePackageVersionFull(instruments?.Left) ?? BusinessLogic.HipcConfigurationExtensions.ReleasePackageVersionFull(instruments?.Right); // h12m: 202's (171 has the same method); both take a null instrument
+            var packageVersion = BusinessLogic.HipcConfigurationExtensions.ReleasePackageVersionFull(instruments?.Left) ?? BusinessLogic.HipcConfigurationExtensions.ReleasePackageVersionFull(instruments?.Right); // 202's (171 has the same method); both take a null instrument
             var crosSupported = this.FamilySupportsCROS(family, packageVersion);
             // Each instrument is asked individually only when the family check fails.
             if (!crosSupported && instruments != null)

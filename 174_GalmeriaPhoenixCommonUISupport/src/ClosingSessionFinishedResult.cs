@@ -5,12 +5,12 @@ namespace Galmeria.Phoenix.CommonUI.Support
         Saved,
         Canceled,
         Closed = 2,
-        // h12ae: 179's RemSettingsViewModel: a session close put off (the tool stays open, as ProgramManager/InSitu read Canceled)
+        // 179's RemSettingsViewModel: a session close put off (the tool stays open, as ProgramManager/InSitu read Canceled)
         PostponeClosingSession = Canceled,
-        Aborted = Canceled, // h12ae: RemSettingsViewModelOld ("we did not exit REM")
-        // h12ad: 179 DisconnectGuard's GuardUtils.CancelDisconnect (the save dialog cancelled or the connection lost before the disconnect)
+        Aborted = Canceled, // RemSettingsViewModelOld ("we did not exit REM")
+        // 179 DisconnectGuard's GuardUtils.CancelDisconnect (the save dialog cancelled or the connection lost before the disconnect)
         Disconnected = Canceled,
-        // h12al: 179's SaveSettingsViewModel: the session saved, or not (cancelled or failed)
+        // 179's SaveSettingsViewModel: the session saved, or not (cancelled or failed)
         Success = Saved,
         CancelledOrFailure = Canceled
     }

@@ -8,14 +8,14 @@ namespace Galmeria.Phoenix.CommonUI.Support
         Warning,
         ImportantNotBlocking,
 
-        // h12h, from the callers (179's detect-connect notifications): Error keeps the fitting from going on (the one-window
+        // From the callers (179's detect-connect notifications): Error keeps the fitting from going on (the one-window
         // view model lets no selection with an Error status continue); Info (also written Information) only informs.
         Error,
         Info,
         Information = Info,
-        // h12ac: 179's SelectedInstrumentsConflictStepViewModel lets no selection with a Stop status continue (as Error above)
+        // 179's SelectedInstrumentsConflictStepViewModel lets no selection with a Stop status continue (as Error above)
         Stop = Error,
-        // h12aq: 179's CustomStyleInvalidAcousticsNotification: a status that lets the fitting go on and only informs (as Info above)
+        // 179's CustomStyleInvalidAcousticsNotification: a status that lets the fitting go on and only informs (as Info above)
         Success = Info
     }
 }

@@ -199,7 +199,7 @@ public static class ConnectInfoExtensions
     }
 
     /// <summary>
-    /// h12u: any side has an error (179's ConnectionModule, ShouldCloseEntertainment and ShouldCloseVerifitEntertainment call it so).
+    /// Any side has an error (179's ConnectionModule, ShouldCloseEntertainment and ShouldCloseVerifitEntertainment call it so).
     /// </summary>
     public static bool HasError(this Sideable<ConnectInfo> info)
     {

@@ -10,7 +10,7 @@ using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.CommonUI.Support.ConnectDetect;
-// h12u: the status enum is built once, in 202 (212's copy is compiled out as its duplicate)
+// The status enum is built once, in 202 (212's copy is compiled out as its duplicate)
 using InstrumentConnectionStatus = Galmeria.Phoenix.BusinessLogic.InstrumentConnectionStatus;
 
 namespace Galmeria.Phoenix.CommonUI.Support
@@ -351,7 +351,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
             }
         }
 
-        // h12u: called by IsConnectionStatusChanged, held by no part: a change of the side's communication error code
+        // Called by IsConnectionStatusChanged, held by no part: a change of the side's communication error code
         private static bool ErrorCodeChanged(ConnectInfo status, ConnectInfo newStatus)
         {
             return status.ErrorInfo?.ErrorCode != newStatus.ErrorInfo?.ErrorCode;

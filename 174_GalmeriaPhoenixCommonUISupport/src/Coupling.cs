@@ -4,11 +4,11 @@ namespace Galmeria.Phoenix.CommonUI.Support
     {
         Absolute,
         Relative,
-        // h12v: 179 StreamConfigurationData (the accessories' stream settings: one option, the same on both ears)
+        // 179 StreamConfigurationData (the accessories' stream settings: one option, the same on both ears)
         Symmetrical = Absolute,
-        // h12w: 179 SoundPerceptionSelection ("keeps both sides on the same value": the same value written to the other side)
+        // 179 SoundPerceptionSelection ("keeps both sides on the same value": the same value written to the other side)
         Synchronized = Absolute,
-        // h12w: 179 FrequencyLoweringData ("the other ear's value is derived rather than copied one-for-one": the step change applied there)
+        // 179 FrequencyLoweringData ("the other ear's value is derived rather than copied one-for-one": the step change applied there)
         SlaveCalculated = Relative
     }
 }

@@ -7,7 +7,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         SavingFailed,
         UnauthorizedAccess,
         UnknownError,
-        // h12w: 179 ExportClientActivityLogModule (any other status is reported as the export's failure)
+        // 179 ExportClientActivityLogModule (any other status is reported as the export's failure)
         Success = Ok
     }
 }

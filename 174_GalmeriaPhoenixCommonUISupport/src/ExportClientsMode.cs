@@ -4,9 +4,9 @@ namespace Galmeria.Phoenix.CommonUI.Support
     {
         ExportAll,
         ExportSelected,
-        // h12x: ExportClientsViewModel starts the migration of all clients under this name
+        // ExportClientsViewModel starts the migration of all clients under this name
         All = ExportAll,
-        // h12af: 179's ExportClientsModule registers its two export commands under these names
+        // 179's ExportClientsModule registers its two export commands under these names
         AllClients = ExportAll,
         SelectedClients = ExportSelected
     }

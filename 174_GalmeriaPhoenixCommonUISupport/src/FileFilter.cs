@@ -7,7 +7,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         Text,
         Pdf,
         AllFiles,
-        // h12w: 179 ExportClientActivityLogModule (the activity log is saved as csv or xml)
+        // 179 ExportClientActivityLogModule (the activity log is saved as csv or xml)
         Xml,
         CsvAndXml
     }

@@ -50,7 +50,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
                                         }
                 },
                 {
-                    // h12w: the filters 179's ExportClientActivityLogModule offers for the exported activity log
+                    // The filters 179's ExportClientActivityLogModule offers for the exported activity log
                     FileFilter.Xml, new FileFilterData
                                         {
                                             DescriptionKey = "String.Common.FileFilter.Xml.Description",

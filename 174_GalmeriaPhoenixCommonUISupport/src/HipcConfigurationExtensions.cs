@@ -4,7 +4,7 @@ using Galmeria.Phoenix.Application.BusinessTierFacade;
 
 namespace Galmeria.Phoenix.CommonUI.Support
 {
-    using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions; // h12m: the HipcConfiguration extensions of 202 (171 repeats some with the same signatures; this inner import is found first)
+    using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions; // the HipcConfiguration extensions of 202 (171 repeats some with the same signatures; this inner import is found first)
     public static class HipcConfigurationExtensions
     {
         /// <summary>

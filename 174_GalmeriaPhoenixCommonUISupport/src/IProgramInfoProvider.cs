@@ -21,7 +21,7 @@ public interface IProgramInfoProvider
     /// <summary>
     /// withTinnitus is false by default, so tinnitus is only added when asked for.
     /// </summary>
-    string GetProgramDisplayString(ProgramTemplate program, Rationale rationale = null, bool withTinnitus = false, string locale = null); // h12v: 179's program manager asks for the name alone (no rationale)
+    string GetProgramDisplayString(ProgramTemplate program, Rationale rationale = null, bool withTinnitus = false, string locale = null); // 179's program manager asks for the name alone (no rationale)
 
     string GetProgramDisplayString(ProgramSlot slot, ProgramTemplate program, Rationale rationale, string locale = null);
 

@@ -12,7 +12,7 @@ using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 
 namespace Galmeria.Phoenix.CommonUI.Support
 {
-    using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions; // h12al: 202's HipcConfiguration extensions (171 repeats Style/FittingLevel/BatterySize with the same signatures; this inner import is found first)
+    using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions; // 202's HipcConfiguration extensions (171 repeats Style/FittingLevel/BatterySize with the same signatures; this inner import is found first)
     /// <summary>
     /// Resolves instrument pictures and hotspot maps from application resources by building lookup
     /// keys, most specific first, and caching the result per instrument, side and acoustics for the

@@ -13,7 +13,7 @@ public enum LaunchResult
     DocNotFound,
     [MessageKey("M2161")]
     LaunchError,
-    // h12w: the names 179's ExternalProgramInteractionModule sets after launching a tool (success / the Win32Exception of the launch)
+    // The names 179's ExternalProgramInteractionModule sets after launching a tool (success / the Win32Exception of the launch)
     LaunchSucceeded = Ok,
     Failed = LaunchError
 }

@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.CommonUI.Support;
 
 /// <summary>
-/// Names the message shown to the user for an enum value (h12x: no part held it; LaunchResult marks its results with it).
+/// Names the message shown to the user for an enum value (no part held it; LaunchResult marks its results with it).
 /// </summary>
 [AttributeUsage(AttributeTargets.Field)]
 public sealed class MessageKeyAttribute : Attribute

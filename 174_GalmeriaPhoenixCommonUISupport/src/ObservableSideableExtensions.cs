@@ -31,10 +31,10 @@ public static class ObservableSideableExtensions
 
     public static int Count<T>(this ObservableSideable<T> sideable, Func<T, bool> predicate) => sideable.AsEnumerable().Count(predicate);
 
-    // h12p: 174's DemoFlexSupport asks for the sides whose value matches (as 289's Sideable<T>.SidesWhere: the present sides, Left first)
+    // 174's DemoFlexSupport asks for the sides whose value matches (as 289's Sideable<T>.SidesWhere: the present sides, Left first)
     public static IEnumerable<StrictSide> SidesWhere<T>(this ObservableSideable<T> sideable, Func<T, bool> predicate) => sideable.ToSideable.SidesWhere(predicate);
 
-    // h12v: 179's TinnitusViewModel runs an action on each present side's value (its per-side max-wearing-time controls)
+    // 179's TinnitusViewModel runs an action on each present side's value (its per-side max-wearing-time controls)
     public static void ForEach<T>(this ObservableSideable<T> sideable, Action<T> action)
     {
         foreach (var value in sideable.AsEnumerable())

@@ -176,7 +176,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
 
         private void OnNotifyNavigationFlowStarted(Application.BusinessTierFacade.NotifyNavigationFlowStartedEvent obj) => this.PublishEvent(this.GetNoahOfficeLockableEvent(Application.BusinessTierFacade.NoahEventAction.Disable));
 
-        // h11l: the office lock event of this fitting session (as the connect/detect handler above publishes it)
+        // The office lock event of this fitting session (as the connect/detect handler above publishes it)
         private Application.BusinessTierFacade.NoahOfficeLockableEvent GetNoahOfficeLockableEvent(Application.BusinessTierFacade.NoahEventAction action) =>
             new Application.BusinessTierFacade.NoahOfficeLockableEvent() { FittingSessionId = this.fittingSupport.Value.SessionId, NoahEventAction = action };
 

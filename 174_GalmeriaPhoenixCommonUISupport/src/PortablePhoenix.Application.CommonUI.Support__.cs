@@ -73,7 +73,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         };
 
         [ImportingFactory]
-        // h12w: context and isEnabledFunc default (the global context; null = always enabled, as the constructor reads it):
+        // Context and isEnabledFunc default (the global context; null = always enabled, as the constructor reads it):
         // 179's accessory, adaptation-manager and basic-fitting view models pass only isAvailable, others the context too
         public delegate SideCouplingData Factory(Func<bool> isAvailable, SideCouplingContext context = SideCouplingContext.Global, Func<bool> isEnabledFunc = null);
 

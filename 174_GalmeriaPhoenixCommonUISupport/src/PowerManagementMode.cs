@@ -7,7 +7,7 @@ public enum PowerManagementMode
 {
     None = 0,
     BatteryProtectionMode = 1,
-    // h12al: 179's save-settings dialog: opened for battery protection (Battery), or the standard save its module defaults to
+    // 179's save-settings dialog: opened for battery protection (Battery), or the standard save its module defaults to
     // (FittingSoftwareMode) and Program, which "share the standard" title and content with any mode but Battery (as None)
     Battery = BatteryProtectionMode,
     FittingSoftwareMode = None,

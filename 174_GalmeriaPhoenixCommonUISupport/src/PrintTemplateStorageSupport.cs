@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Application.ApplicationCore;
 using Composition;
-using Galmeria.Phoenix.CommonUI.Preferences; // h12m: was "using Preferences;", which inside CommonUI.Support finds 174's CommonUI.Support.Preferences; IPreferenceManager and PreferencePath are 172's
+using Galmeria.Phoenix.CommonUI.Preferences; // was "using Preferences;", which inside CommonUI.Support finds 174's CommonUI.Support.Preferences; IPreferenceManager and PreferencePath are 172's
 
 [Export(typeof(IPrintTemplateStorageSupport), IsSingleton = true)]
 public class PrintTemplateStorageSupport : IPrintTemplateStorageSupport

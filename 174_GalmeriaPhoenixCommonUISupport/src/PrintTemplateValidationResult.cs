@@ -11,6 +11,6 @@ public enum PrintTemplateValidationResult
 
     TemplateNameAlreadyExists,
 
-    // h12am: 179 PrintTemplateEditorViewModel saves and closes on it (the passed validation)
+    // 179 PrintTemplateEditorViewModel saves and closes on it (the passed validation)
     Ok = Correct
 }

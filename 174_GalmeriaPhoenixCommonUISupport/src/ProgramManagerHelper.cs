@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-// h12h: the namespace holds HipcConfiguration extensions that 202 holds as well (the calls are 202's); only this type is used from it
+// The namespace holds HipcConfiguration extensions that 202 holds as well (the calls are 202's); only this type is used from it
 using InstrumentFeatures = Galmeria.Phoenix.Application.BusinessTierFacade.InstrumentFeatures;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
@@ -132,7 +132,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         /// </summary>
         /// <param name="programNumber">The program number.</param>
         /// <returns>A program slot.</returns>
-        public static ProgramSlot ToProgramSlot(this int programNumber) // h12v: 179 CustomLabelData and ClientReportProgramData call it on the zero-based number
+        public static ProgramSlot ToProgramSlot(this int programNumber) // 179 CustomLabelData and ClientReportProgramData call it on the zero-based number
         {
             // Zero based number to slot: 0 gives Program1 and 3 gives Program4; anything outside 0
             // to 3, including negatives, yields None rather than an error.
@@ -147,7 +147,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
             }
         }
 
-        public static ProgramSlot ToProgramSlot(this string programName) // h12w: 179 MaxWearingTimetableViewModel calls it on a trimmer path's program part
+        public static ProgramSlot ToProgramSlot(this string programName) // 179 MaxWearingTimetableViewModel calls it on a trimmer path's program part
         {
             // Match is exact and case sensitive, so "program1" yields None.
             switch (programName) 

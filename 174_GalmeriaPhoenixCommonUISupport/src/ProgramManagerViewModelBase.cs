@@ -42,7 +42,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         public bool CanEditOrChangePrograms => remoteAssistanceUploadState.Value.CanChangePrograms;
 
         /// <summary>
-        /// h12v: the UI synchronization context (as Module's), handed by 179's ProgramManagerViewModel to its slot data.
+        /// The UI synchronization context (as Module's), handed by 179's ProgramManagerViewModel to its slot data.
         /// </summary>
         protected IUiSynchronizationContext UiSynchronizationContext => ViewModelSupport.ProvideUiSynchronizationContext.SynchronizationContext;
 

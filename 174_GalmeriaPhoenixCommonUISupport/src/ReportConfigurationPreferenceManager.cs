@@ -3,7 +3,7 @@ namespace Galmeria.Phoenix.CommonUI.Support;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Galmeria.Phoenix.CommonUI.Preferences; // h12m: was "using Preferences;", which inside CommonUI.Support finds 174's CommonUI.Support.Preferences; IPreferenceManager and PreferencePath are 172's
+using Galmeria.Phoenix.CommonUI.Preferences; // was "using Preferences;", which inside CommonUI.Support finds 174's CommonUI.Support.Preferences; IPreferenceManager and PreferencePath are 172's
 
 /// <summary>
 /// Default report preference manager.

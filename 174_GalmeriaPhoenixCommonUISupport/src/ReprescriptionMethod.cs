@@ -26,7 +26,7 @@ public enum ReprescriptionMethod
     /// <summary>Subscriber represcribes when closing</summary>
     SubscriberReprescribesWhenClosing,
 
-    // h12al: 179's AcousticsViewModel: the user is queried on a suggestion its handler does not claim (as AskUserImmediately)
+    // 179's AcousticsViewModel: the user is queried on a suggestion its handler does not claim (as AskUserImmediately)
     UserQuery = AskUserImmediately,
 
     // 179's audiometric audiogram, program manager (both), Verifit and in-situ audiometry view models: a handling of their

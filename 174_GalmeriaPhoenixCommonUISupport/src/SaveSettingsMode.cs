@@ -12,7 +12,7 @@ public enum SaveSettingsMode
     BeforeSwitchClient,
     Disconnect = 3,
     PatientChange = 4,
-    // h12al: 179's SaveSettingsModule registers its before-client-step and before-client-switch dialogs by these names; 179's
+    // 179's SaveSettingsModule registers its before-client-step and before-client-switch dialogs by these names; 179's
     // SaveSettingsViewModel: a save asked for by the office (it replies ShouldDisconnect) and at power off (modes of their own)
     BeforeClientStepOperation = BeforeClientStep,
     BeforeClientSwitch = BeforeSwitchClient,

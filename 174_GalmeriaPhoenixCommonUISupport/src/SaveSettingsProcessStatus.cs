@@ -13,7 +13,7 @@ public enum SaveSettingsProcessStatus
 
     Finished,
     Canceled,
-    // h12al: 179's SaveSettingsModule: the dialog closed (Completed, as Finished) or cancelled (Cancelled, as Canceled), no settings
+    // 179's SaveSettingsModule: the dialog closed (Completed, as Finished) or cancelled (Cancelled, as Canceled), no settings
     // changes (Nothing: its "no changes" condition), the check running (Unknown, as Started)
     Completed = Finished,
     Cancelled = Canceled,

@@ -10,10 +10,10 @@ public enum Side
     Right = 1,
     Both = 2,
 
-    // h12v: 179's program manager: a program on both ears (ProgramConfiguration: neither side is a shadow program)
+    // 179's program manager: a program on both ears (ProgramConfiguration: neither side is a shadow program)
     Bilateral = Both,
 
-    /// <summary>h12v: no side chosen yet (179 ProgramConfigurationViewModel keeps saving disabled while a template that can
+    /// <summary>No side chosen yet (179 ProgramConfigurationViewModel keeps saving disabled while a template that can
     /// take a side has this; None stays "the template takes no side").</summary>
     Uninitialized = -2,
 }

@@ -9,22 +9,22 @@ public enum SideCouplingContext
     /// <summary>The tinnitus context.</summary>
     Tinnitus = 1,
 
-    // h12v: 179's tinnitus sound controls (TinnitusSoundsViewModelBase's coupling toggle, the signal levels, the noise
+    // 179's tinnitus sound controls (TinnitusSoundsViewModelBase's coupling toggle, the signal levels, the noise
     // types) name the tinnitus context so, as their neighbours TinnitusOnOff/TinnitusAmplitudeModulation name it Tinnitus
     Signal = Tinnitus,
     Volume = Tinnitus,
     Unit = Tinnitus,
 
-    /// <summary>h12v: never coupled (179 MuteMicrophone, TinnitusLevelSteering: a change on one side is not copied to the
+    /// <summary>Never coupled (179 MuteMicrophone, TinnitusLevelSteering: a change on one side is not copied to the
     /// other); SideCouplingManager reports a context it was never given as uncoupled.</summary>
     Independent = 2,
 
-    /// <summary>h12w: the frequency-compression grids' own coupling (179 FittingGridsViewModel), kept apart from the global one.</summary>
+    /// <summary>The frequency-compression grids' own coupling (179 FittingGridsViewModel), kept apart from the global one.</summary>
     FrequencyCompression = 3,
 
-    /// <summary>h12w: the TV adapter's streaming coupling (179 TVAccessoriesViewModel), kept apart from the global one.</summary>
+    /// <summary>The TV adapter's streaming coupling (179 TVAccessoriesViewModel), kept apart from the global one.</summary>
     Tv = 4,
 
-    /// <summary>h12w: 179 SoundPerceptionViewModel names the default global context so.</summary>
+    /// <summary>179 SoundPerceptionViewModel names the default global context so.</summary>
     General = Global,
 }

@@ -9,11 +9,11 @@ public enum Subscriber
     StateMachine,
     ViewModel,
 
-    // h12v: 179's program manager view models subscribe as view models (ReprescriptionModuleBase knows only Default,
+    // 179's program manager view models subscribe as view models (ReprescriptionModuleBase knows only Default,
     // StateMachine and ViewModel and throws on any other)
     ProgramManagerViewModel = ViewModel,
     ProgramManagerOld = ViewModel,
-    // h12al: 179's AcousticsViewModel subscribes its own handler as a view model
+    // 179's AcousticsViewModel subscribes its own handler as a view model
     AcousticsTool = ViewModel,
     // 179's audiometric audiogram, Verifit and in-situ audiometry view models subscribe as view models too
     ChangeRepresAudiogram = ViewModel,

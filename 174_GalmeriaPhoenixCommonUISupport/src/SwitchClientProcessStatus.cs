@@ -11,7 +11,7 @@ public enum SwitchClientProcessStatus
     Finished = 2,
     Canceled = 3,
 
-    // h11l: the names 179's office module uses: a switch the office asked for runs while the status is Requested (the base
+    // The names 179's office module uses: a switch the office asked for runs while the status is Requested (the base
     // keeps it until the switch completes); it ends Finished or Canceled.
     InProgress = Requested,
     Completed = Finished,

@@ -10,6 +10,6 @@ public enum SwitchModuleProcessStatus
     Requested = 1,
     Finished = 2,
     Canceled = 3,
-    // h11l: the user confirmed the office's disconnect request (set by the office module)
+    // The user confirmed the office's disconnect request (set by the office module)
     Confirmed = 4,
 }

@@ -82,7 +82,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         ExternalMpoMeasured,
         ExternalMpoTarget,
         /// <summary>
-        /// h12h: the curve kinds the graph factories, highlight lists and converters of 174/179 name (each its own curve,
+        /// The curve kinds the graph factories, highlight lists and converters of 174/179 name (each its own curve,
         /// from 54 on, after FeedbackRiskMeasured).
         /// </summary>
         Thresholds = 54,
@@ -155,7 +155,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         SelectedFrequencyRangeFitting,
         NahmMargins,
         ResponseMargins,
-        // h12l: the UI curves of the fitting graph's data providers (179 HighlightedAreaCurveDataProvider, InputOutputCurvesDataProvider)
+        // The UI curves of the fitting graph's data providers (179 HighlightedAreaCurveDataProvider, InputOutputCurvesDataProvider)
         HighlightedOutputAllowableStimuliLevelRange,
         HighlightedGainAllowableStimuliLevelRange,
         InputOutput

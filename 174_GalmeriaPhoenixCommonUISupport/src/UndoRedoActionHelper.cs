@@ -55,7 +55,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         }
 
         /// <summary>
-        /// h12ak: the sides part of a stored name as a side's name (179's UndoRedoCommands parses it into CommandSide): the one side
+        /// The sides part of a stored name as a side's name (179's UndoRedoCommands parses it into CommandSide): the one side
         /// named, "Both" for both; empty when the name holds no sides.
         /// </summary>
         public static string GetUndoRedoSidesString(string undoRedoActionName)
@@ -71,7 +71,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         }
 
         /// <summary>
-        /// h12ak: the label of a stored name in the current language (179's UndoRedoCommands' undo/redo entries): the label key's
+        /// The label of a stored name in the current language (179's UndoRedoCommands' undo/redo entries): the label key's
         /// string, or the format key's string filled with the parameters' strings; a name without parts is itself the key. Unless
         /// <paramref name="removeActionNumber"/>, the program the action changed (its number, as stored) follows in brackets.
         /// </summary>

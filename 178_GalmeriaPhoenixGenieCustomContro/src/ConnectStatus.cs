@@ -53,7 +53,7 @@ namespace Galmeria.Phoenix.GenieCustomControls
         /// Settings are saved in the instrument's memory.
         /// </summary>
         SettingsSaved = 11,
-        // h12ac: the statuses 179's connect-status indicators (ConnectStatusIndicator(Old)ViewModel, StatusIndicatorWithInstrumentInfoViewModel)
+        // The statuses 179's connect-status indicators (ConnectStatusIndicator(Old)ViewModel, StatusIndicatorWithInstrumentInfoViewModel)
         // and their mapping ConnectInfoExtensions.ConnectInfoToConnectStatus use. Same meaning as a value above: an instrument search
         // (Searching opens the indicator's initial flow, as detection), no instrument found/detected, the connected side fitted in this
         // session (ConnectInfoToConnectStatus: connected and in sync; StatusIndicatorWithInstrumentInfo counts Connected as connected).

@@ -7,7 +7,7 @@ namespace Galmeria.Phoenix.GenieViews
 {
   /// <inheritdoc cref="IAudiogramGraphConfig" />
   /// <remarks>
-  /// h12ao: no file held an implementation. The audiogram graphs (client audiogram, audiogram graph, in-situ graph) ask it
+  /// No file held an implementation. The audiogram graphs (client audiogram, audiogram graph, in-situ graph) ask it
   /// per type and rebuild their curves when the DisplayCurvePoints preference changes, so every type follows that preference.
   /// </remarks>
   [Export(typeof(IAudiogramGraphConfig), IsSingleton = true)]

@@ -1,5 +1,5 @@
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
-using InstrumentPersistenceStatus = Galmeria.Phoenix.BusinessLogic.InstrumentPersistenceStatus; // h12ac: built once, in 202 (212's copy compiled out)
+using InstrumentPersistenceStatus = Galmeria.Phoenix.BusinessLogic.InstrumentPersistenceStatus; // built once, in 202 (212's copy compiled out)
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.GenieCustomControls;
 using System;

@@ -5,7 +5,7 @@ using Galmeria.Phoenix.CommonUI.Support;
 namespace Galmeria.Phoenix.GenieViews
 {
     /// <summary>
-    /// h12ac: the other half of the conflict manager, which no part held, written from the calls of the first half
+    /// The other half of the conflict manager, which no part held, written from the calls of the first half
     /// (ConnectionConflictManager.cs): the conflicts of the ordered list are taken one at a time; each resolver marks its
     /// conflict solved and calls <see cref="ProcessConflicts"/> again; with none left the resolution is reported.
     /// </summary>

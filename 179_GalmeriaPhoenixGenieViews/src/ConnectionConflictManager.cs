@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-// using Galmeria.Phoenix.Application.GenieCustomControls.Windows; // h12u: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.Application.GenieCustomControls.Windows; // namespace no part holds, nothing of it used
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
@@ -14,10 +14,10 @@ using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.PasswordProtection;
 using Galmeria.Phoenix.CommonUI.Support.TransferSettings;
 using Galmeria.Phoenix.Composition;
-// using Galmeria.Phoenix.GenieViews.Controls.RightMenu; // h12u: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.GenieViews.Controls.RightMenu; // namespace no part holds, nothing of it used
 using Galmeria.Phoenix.GenieViews.DetectConnectOneWindow;
 using Galmeria.Phoenix.GenieViews.DetectConnectOneWindow.Steps;
-// using Galmeria.Phoenix.GenieViews.Infrastructure; // h12u: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.GenieViews.Infrastructure; // namespace no part holds, nothing of it used
 
 namespace Galmeria.Phoenix.GenieViews
 {
@@ -107,7 +107,7 @@ namespace Galmeria.Phoenix.GenieViews
         /// <summary>
         /// Initializes a new instance of the <see cref="ConnectionConflictManager"/> class.
         /// </summary>
-        [ImportingConstructor] // h12ac: the composition takes the constructor marked so
+        [ImportingConstructor] // the composition takes the constructor marked so
         public ConnectionConflictManager(
             Lazy<IInstrumentSelectionManager> instrumentSelectionManager,
             Lazy<IConfirmationService> confirmationService,
@@ -122,7 +122,7 @@ namespace Galmeria.Phoenix.GenieViews
             Lazy<IPasswordManagerFactory> passwordManagerFactory,
             Lazy<IConnectionConflictHandlersManager> connectionConflictHandlersManager,
             Lazy<IMenuAndToolBarCommandManager> menuAndToolBarCommandManager,
-            [Instance("NonBlinkingDetectConnectOneWindowActivator")] Lazy<IDetectConnectOneWindowActivator> detectConnectOneWindowActivator, // h12ac: both activators are exported by name; the one its peers (ConnectionModule, CommunicationErrorSupport) take
+            [Instance("NonBlinkingDetectConnectOneWindowActivator")] Lazy<IDetectConnectOneWindowActivator> detectConnectOneWindowActivator, // both activators are exported by name; the one its peers (ConnectionModule, CommunicationErrorSupport) take
             Lazy<IOneWindowConflictResolutionHelper> oneWindowConflictResolutionHelper)
         {
             this.instrumentSelectionManager = instrumentSelectionManager;

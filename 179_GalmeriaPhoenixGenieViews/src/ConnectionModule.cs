@@ -26,7 +26,7 @@ using Galmeria.Phoenix.GenieViews.InstrumentImage;
 using Galmeria.Phoenix.GenieViews.Utils;
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
 using Galmeria.Phoenix.CommonUI.Support.Notification;
-// h12u: the class the calls below mean (171 and 174 hold one each; 202's is the fuller copy of 171's, its methods RemovableSpeaker, FittingLevel, SetProperty)
+// The class the calls below mean (171 and 174 hold one each; 202's is the fuller copy of 171's, its methods RemovableSpeaker, FittingLevel, SetProperty)
 using HipcConfigurationExtensions = Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions;
 using static Galmeria.Phoenix.BusinessLogic.SmartSpeakerStateExtensions;
 

@@ -513,7 +513,7 @@ public sealed class DetectConnectCommandWrapper : Module, IDetectConnectCommandW
 
   public ILogging? Logging => this.logging?.Value;
 
-  // h12u: the LogDebug helpers the calls above and the constructor's comment name (held by no base): messages on the optional logger
+  // The LogDebug helpers the calls above and the constructor's comment name (held by no base): messages on the optional logger
   private void LogDebug(string message) => this.Logging?.Debug(message);
 
   private void LogError(string message) => this.Logging?.Error(message);

@@ -55,7 +55,7 @@ namespace Galmeria.Phoenix.GenieViews
             }
             else if (isInputOutputGraph(graphTypeString))
             {
-                return GraphAspectRatio.IEC.ToString(); // h12an: Iec, the IEC ratio
+                return GraphAspectRatio.IEC.ToString(); // Iec, the IEC ratio
             }
             else if (isInputAgainstOutputGraph(graphTypeString))
             {

@@ -14,6 +14,6 @@ namespace Galmeria.Phoenix.GenieViews
 
         void LogButtonClicked(string button);
 
-        void LogNotificationsDisplayed(IEnumerable<ConnectDetectStatus> statuses, StrictSide? side = null); // h12ac: the sideless notifications are logged without a side
+        void LogNotificationsDisplayed(IEnumerable<ConnectDetectStatus> statuses, StrictSide? side = null); // the sideless notifications are logged without a side
     }
 }

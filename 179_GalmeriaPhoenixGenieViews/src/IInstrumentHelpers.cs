@@ -1,9 +1,9 @@
 using Galmeria.Phoenix.CommonUI;
-// using Galmeria.Phoenix.RemoteAssistance.RpcMessages; (h12q: no part holds this namespace; nothing of it is used)
+// using Galmeria.Phoenix.RemoteAssistance.RpcMessages; (no part holds this namespace; nothing of it is used)
 using System.Collections.Generic;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.GenieViews.Utils;
-// using Galmeria.Phoenix.GenieViews.DetectConnectView; (h12q: no part holds this namespace; nothing of it is used)
+// using Galmeria.Phoenix.GenieViews.DetectConnectView; (no part holds this namespace; nothing of it is used)
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 
 namespace Galmeria.Phoenix.GenieViews

@@ -174,7 +174,7 @@ namespace Galmeria.Phoenix.GenieViews
         /// <summary>
         /// Gets the name part value from a key for the given name part.
         /// </summary>
-        public string GetNamePartValue(InstrumentKey key, NamePart part, string locale = null) // h12al: 179 TransferSettingsStep2ViewModel and SaveSettingsModule give no locale
+        public string GetNamePartValue(InstrumentKey key, NamePart part, string locale = null) // 179 TransferSettingsStep2ViewModel and SaveSettingsModule give no locale
         {
             // Unlike the key-based name builder, Battery here does not apply the BCX 675 to 675P
             // mapping.

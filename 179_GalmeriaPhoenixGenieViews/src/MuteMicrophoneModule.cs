@@ -88,7 +88,7 @@ namespace Galmeria.Phoenix.GenieViews
 
         private void OnTrimmerChanged(TrimmerChangedEvent e)
         {
-            // h12ag: the character is the path's unit part, the parameter its name part (TrimmerPathKey TrimmerCharacter -> Unit, TrimmerParamLevel2 -> Name)
+            // The character is the path's unit part, the parameter its name part (TrimmerPathKey TrimmerCharacter -> Unit, TrimmerParamLevel2 -> Name)
             // Only trimmer changes whose path names the tinnitus character and the mute microphone
             // parameter matter; a change to any other trimmer leaves the mute state as it was.
             if (e.FittingSessionId == fittingSupport.Value.SessionId &&

@@ -10,18 +10,18 @@ using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.FeedbackIndicatorManager;
 using Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager;
-// using Galmeria.Phoenix.BusinessLogic.FineTuningAssistantManager; (h12n: no part holds this namespace)
+// using Galmeria.Phoenix.BusinessLogic.FineTuningAssistantManager; (no part holds this namespace)
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
 using Galmeria.Phoenix.BusinessLogic.TinnitusManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsManager;
 using Galmeria.Phoenix.CommonUI;
-// using Galmeria.Phoenix.CommonUI.LogicalName; (h12n: no part holds this namespace)
+// using Galmeria.Phoenix.CommonUI.LogicalName; (no part holds this namespace)
 using Galmeria.Phoenix.CommonUI.Preferences;
-// using Galmeria.Phoenix.CommonUI.ScreenController; (h12n: no part holds this namespace)
+// using Galmeria.Phoenix.CommonUI.ScreenController; (no part holds this namespace)
 using Galmeria.Phoenix.CommonUI.Shell;
-// using Galmeria.Phoenix.CommonUI.SideComparator; (h12n: no part holds this namespace)
+// using Galmeria.Phoenix.CommonUI.SideComparator; (no part holds this namespace)
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AudiogramSupport;
 using Galmeria.Phoenix.CommonUI.Support.Fitting.UsageLogging;

@@ -13,6 +13,6 @@ namespace Galmeria.Phoenix.ApplicationService.LoggingService
 		Fatal,
 		Verbose = Trace,
 		Warning = Warn,
-		Information = Info // h12al: 179 SaveSettingsViewModel's log level
+		Information = Info // 179 SaveSettingsViewModel's log level
 	}
 }

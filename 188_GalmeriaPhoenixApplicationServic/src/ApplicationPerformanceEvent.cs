@@ -64,7 +64,7 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         HiFirmwareUpgrade = 17,
         F5_SessionManager_LoadFittingSessionDataAsync = 18,
         ApplicationInitializationTime = 19,
-        // h12b: the performance areas the UI sensors measure (172 UiPerformanceSensorGodzillaAdapterFactory)
+        // The performance areas the UI sensors measure (172 UiPerformanceSensorGodzillaAdapterFactory)
         ChangingStep = 20,
         ChangingTool = 21,
         Detection = 22,

@@ -26,9 +26,9 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         NamedPipe = NoahProxy,
         HalReportedInvalidHiid = 12,
         SuspiciousStartup = 13,
-        // h12b: a failure in onboarding code (172 OnboardingSafeExecutor)
+        // A failure in onboarding code (172 OnboardingSafeExecutor)
         System = 14,
-        // h12w: 179 InstructionVideosModule / InstructionVideosViewModel track the invalid media player under this name
+        // 179 InstructionVideosModule / InstructionVideosViewModel track the invalid media player under this name
         DetailedExternalHandling = MediaPlayerVersionIsNotValid
     }
 
@@ -56,9 +56,9 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         GetHiidData = 13,
         HipcConfigurationError = HipcConfigurationNull,
         ApplicationStartup = Startup,
-        // h12b: a failure in onboarding code (172 OnboardingSafeExecutor)
+        // A failure in onboarding code (172 OnboardingSafeExecutor)
         OnboardingFunctionTrace = 14,
-        // h12w: 179 InstructionVideosModule / InstructionVideosViewModel ("Media Player Version is not valid")
+        // 179 InstructionVideosModule / InstructionVideosViewModel ("Media Player Version is not valid")
         DetailedExternalHandlingMessage = MediaPlayerVersionIsNotValid
     }
 

@@ -1,4 +1,4 @@
-// Own code (h8c): element-wise helpers and the linear interpolation the transformation's files call that no part holds.
+// Own code: element-wise helpers and the linear interpolation the transformation's files call that no part holds.
 using System.Linq;
 
 namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation

@@ -1,4 +1,4 @@
-// Own code (h8c): the acoustical model configuration the transformation's files read (the document classes, their
+// Own code: the acoustical model configuration the transformation's files read (the document classes, their
 // provider collection and the serializer), written from their callers. The document is the component configuration
 // document "AcousticalTransformation"/"AcousticalModel", read with XmlSerializer (element names = member names).
 using System;

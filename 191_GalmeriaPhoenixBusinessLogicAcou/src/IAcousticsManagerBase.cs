@@ -26,7 +26,7 @@ public interface IAcousticsManagerBase<TSession> : IRemappableService
 	void SetAcousticOptions(TSession session, Sideable<AcousticsConfiguration> newAcoustics);
 
 	[OperationContract, SkipQueue]
-	AcousticOption[] GetTaggedAcousticOptions(TSession session, StrictSide side, AcousticOptionTag tag = AcousticOptionTag.Selected); // h12ah: 179 InstrumentSelection reads the session's acoustics without a tag
+	AcousticOption[] GetTaggedAcousticOptions(TSession session, StrictSide side, AcousticOptionTag tag = AcousticOptionTag.Selected); // 179 InstrumentSelection reads the session's acoustics without a tag
 
 	[OperationContract, SkipQueue]
 	AcousticOption[] GetPossibleAcoustics(HipcConfiguration instrumentKey);

@@ -12,7 +12,7 @@ public enum EvtenoStatus
     ServerUnreachable,
     Sent,
     InvalidCertHashInConfiguration,
-    // Names callers use (h8c)
+    // Names callers use
     DataSentToEvtenoServer = Sent,
     DataNotSentNoahLanguageNotSupported = InvalidLanguage,
     DataNotSentCommunicationError = ServerUnreachable,

@@ -34,7 +34,7 @@ public enum LocalizedEvtenoInformationType
     HearingDeviceSerialNumber = 26,
     RemoteControlModelName = 27,
     RemoteControlSerialNumber = 28,
-    // Names callers use (h8c)
+    // Names callers use
     Label = CurrentLanguage,
     HipcStyle = InstrumentStyle,
     HipcEarpiece = Earpiece,

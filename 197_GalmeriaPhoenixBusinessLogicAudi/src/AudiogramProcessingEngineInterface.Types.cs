@@ -27,13 +27,13 @@ public enum ProcessingFlags : int
 
     // Use the In-Situ audiogram where it is used instead of the AC audiogram
     UseInSituIfUsedInsteadOfAC = 1 << 4,
-    // Names callers use (h8c)
+    // Names callers use
     KeepMissingDataAsMissingData = 1 << 5,
     UsePureToneFrequenciesOnly = 1 << 6,
     PlainToneEquivalence = 1 << 7,
     IncludeSwitches = 1 << 8,
     FittingLimitsApplied = 1 << 9,
-    // Names callers use (h8c)
+    // Names callers use
     NoCorrection = None,
 }
 

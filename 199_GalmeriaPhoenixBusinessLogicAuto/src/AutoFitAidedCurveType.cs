@@ -30,7 +30,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
         AIdedReagAfterOutputList,
         RemTargets,
         Unaided,
-        // Names callers use (h8c)
+        // Names callers use
         None = Undefined,
         PreTargetMatchingGain = BeforeAdjustment,
         PostTargetMatchingGain = AfterAdjustment,
@@ -41,7 +41,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
         SpeechmappingMedium = 44,
         SpeechmappingSoft = 45,
         SpeechmappingMpo = 46,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         InsertionGain = 200, Response = 201,
     }
 }

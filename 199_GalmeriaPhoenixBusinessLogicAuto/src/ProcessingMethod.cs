@@ -16,7 +16,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
         InterpolateAndSmooth,
         CosineInterpolationOnly,
         InterpolateSmoothing,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         Interpolation = 200, LongTermAlgorithm = 201,
     }
 }

@@ -179,7 +179,7 @@ public enum CurveType
     UncomfortLevel,
     UncomfortableLevelGainStimulus,
     eMAT,
-    // h12an: the curves 179's fitting-graph curve factories read from the response (own values, appended so the others keep their numbers):
+    // The curves 179's fitting-graph curve factories read from the response (own values, appended so the others keep their numbers):
     // the aided-spectrum (SPLogram) band edges, with frequency lowering off, the in-situ audiometry UCL band, the input range, the
     // instrument response's zero-input edge and the most comfortable range band
     LowerLimitingAidedSpl,

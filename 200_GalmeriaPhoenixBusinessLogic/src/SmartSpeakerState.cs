@@ -21,6 +21,6 @@ public enum SmartSpeakerState
     SmartSpeakerMissing,
     SmartSpeakerModuleMissing,
     SpeakerSideError,
-    // h12x: the locked smart speaker (own value), which 174's non-matching-instruments conflict handler does not compare
+    // The locked smart speaker (own value), which 174's non-matching-instruments conflict handler does not compare
     SmartSpeakerLocked,
 }

@@ -58,7 +58,7 @@ public enum SystemPart
     Unit,
     Unknown,
     Vhi,
-    // h12s: own values (no caller pairs them with another): the CROS trimmers' contralateral part (174 CrosSourceMixingData,
+    // Own values (no caller pairs them with another): the CROS trimmers' contralateral part (174 CrosSourceMixingData,
     // CrosStreamBalanceData) and the firmware-control part of 179's REM-settings trimmers (RemSettings/*)
     ContraLeftOrRight,
     FirmwareControl,
@@ -82,12 +82,12 @@ public enum SystemPart
     // A side's own instrument trimmer (the fine-tuning assistant takes its side trimmers by these names; locators write "HearingInstrument").
     Sides = HearingInstrument,
     None = HearingInstrument,
-    // h12x: 174's notification demos address a side's instrument trimmer (Instruments); ProgramChangeInfoSupport reads the binaural
+    // 174's notification demos address a side's instrument trimmer (Instruments); ProgramChangeInfoSupport reads the binaural
     // broadband trimmer under Hardware, which 179's fast data view reads under Program (= HearingInstrument).
     Instruments = HearingInstrument, Hardware = HearingInstrument,
-    // h12v: 179 TinnitusSignalLevel writes the tinnitus OverallVolume trimmer under Sound; 280's TrimmerLocator holds it under HearingInstrument
+    // 179 TinnitusSignalLevel writes the tinnitus OverallVolume trimmer under Sound; 280's TrimmerLocator holds it under HearingInstrument
     Sound = HearingInstrument,
-    // h12t: 179 TinnitusVolumeControlRange queries the tinnitus volume-control on/off trimmers under World and keeps its range
+    // 179 TinnitusVolumeControlRange queries the tinnitus volume-control on/off trimmers under World and keeps its range
     // trimmer under CommonFittingFormulaPrescriptionData (path parts, own values)
     World = FirmwareControl + 1, CommonFittingFormulaPrescriptionData = FirmwareControl + 2,
 }

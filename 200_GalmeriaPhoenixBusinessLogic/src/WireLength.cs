@@ -53,7 +53,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         CrossFit = Four,
         Bolt = Five,
         NotSupported = 204,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         Unknown = 200,
     }
 }

@@ -39,22 +39,22 @@ namespace Galmeria.Phoenix.BusinessLogic
         Dbfs = 40,
         SoundPressureLevel = DBSPL,
         Dbvs = 41,
-        // Names callers use (h8c)
+        // Names callers use
         DbHL = DBHL,
         DbSpl = DBSPL,
         dB_SPL = DBSPL,
         ft66 = 42,
-        // Names callers use (h8c)
+        // Names callers use
         Db = DBGain,
         DecibelGain = DBGain,
         Decibel = DBGain,
         Spl = DBSPL,
         DecibelSpl = DBSPL,
-        // Names callers use (h8c)
+        // Names callers use
         IEC = 100,
         DB_HL_Fid = 101,
         DB_HL_FidNeutral = 102,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         DecibelSoundPressureLevel = DBSPL,
     }
 
@@ -111,15 +111,15 @@ namespace Galmeria.Phoenix.BusinessLogic
         ModelCorrection = 13,
         // Names other callers use
         ReverseUnaidedMeasuredSpeechReception,
-        // Names callers use (h8c)
+        // Names callers use
         Gain = 60,
         InsituToIlm = 61,
-        // Names callers use (h8c)
+        // Names callers use
         UndefinedName = Undefined,
         InsGain = InsertionGain,
         RealEarUnaidedGain = 62,
         ReGain = 63,
-        // Names callers use (h8c)
+        // Names callers use
         Aided = AidedGain,
         Insertion = InsertionGain,
         Vent = VentGain,
@@ -131,7 +131,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         RemUnaidedMainRemReference = 102,
         RemAidedMainRemReference = 103,
         SPLSourceOutputGain = 104,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         [EnumMember] IsolatedGain = 200,
     }
 
@@ -193,12 +193,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         HIExternalSoundPressureOrForceLevel = 42,
         HearingLevel = 43,
         EarInputPressure = 44,
-        // Names callers use (h8c)
+        // Names callers use
         Spectrum = 60,
         TotalOutputComponent = 61,
         GainplusLoss = 62,
         HearingThreshold = 63,
-        // Names callers use (h8c)
+        // Names callers use
         UndefinedName = Undefined,
         Unaided = OutputUnaided,
         SoundPressureAtHearingInstrumentInput = HIInputLevel,
@@ -208,7 +208,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         Dynamic = 67,
         SoundPressureAtEardrum = 68,
         KsOutput = 69,
-        // Names callers use (h8c)
+        // Names callers use
         Output711 = HiOutput711,
         REMReference = RemReference,
         InputUnaided = 100,
@@ -218,7 +218,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         Input2C = 104,
         Input2D = 105,
         AidedOutput2EarDrum = 106,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         [EnumMember] RetrospectiveTarget = 200, [EnumMember] HearingInstrumentInput = 201,
     }
 

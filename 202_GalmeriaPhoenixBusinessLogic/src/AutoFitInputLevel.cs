@@ -44,7 +44,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         L65 = 7,
         L80 = 8,
         L90 = 9,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         [EnumMember] AboveNormal = 200, [EnumMember] Silence = 201, [EnumMember] Quiet = 202, [EnumMember] Speech = 203, [EnumMember] Voice = 204, [EnumMember] Adjustment = 205, [EnumMember] Loud = 206, [EnumMember] BelowNormal = 207,
     }
 }

@@ -14,7 +14,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// Autofit speechmapping
         /// </summary>
         Speechmapping = 1,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         FirFit = 200, NALNL2 = 201, AutoRECD = 202, Usp = 203, REMDirect = 204, Reag = 205, Default = 206, AutoFit = 207, AcousticalVerification = 208, REMInSitu = 209,
     }
 }

@@ -55,7 +55,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         Rem,
         REAG,
         REAR,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         Insertion = InsertionGain, AssessmentSoft = Percentile30, AssessmentLoud = Percentile99, AssessmentNormal = 200, Htl = 201, AidedRealEarSummationCurve = 202, RemoteFirFit = 203, RemoteTarget = 204, SoundIntensityIndex = 205, recdCurve = 206, iterativeCorrections = 207, measurement = 208, target = 209, Target = 210, Measured = 211,
     }
 }

@@ -34,7 +34,7 @@ public class BrightnessRuleState : PersonalizationRuleState
         Normal = Standard,
         Medium = Standard,
         Bright = Increased,
-        // Names callers use (h8c)
+        // Names callers use
         Off = Reduced,
         On = Standard,
         Active = Increased,

@@ -130,16 +130,16 @@ namespace Galmeria.Phoenix.BusinessLogic
         FactorySettingsProtection = FactorySettings,
         SideMissing = 39,
         DeviceNotPhoenix = 40,
-        // h12s: 179's detect/connect notifications name these so (same meaning: a re-spelling, or the notification's
+        // 179's detect/connect notifications name these so (same meaning: a re-spelling, or the notification's
         // own name: WrongInstrumentTypeNotification checks DifferentFamilyOrStyleThanSelected)
         SmartSpeakerModuleMissing = MissingSmartSpeaker,
         NonMatchingInstruments = NonMatchingInstrument,
         DifferentFamilyOrStyleThanSelected = WrongInstrumentType,
-        // h12s: 179's one-window conflict helper: the side whose instrument is missing (174's decision maker reads SideMissing)
+        // 179's one-window conflict helper: the side whose instrument is missing (174's decision maker reads SideMissing)
         // and the smart-speaker side conflict ("FittedSideDifferentThanSSMSide", as InstrumentPortDifferentThanSmartSpeakerSide)
         MissingInstrumentOnSide = SideMissing,
         DifferentArtisApHeadsetSide = InstrumentPortDifferentThanSmartSpeakerSide,
-        // h12s: conflicts of their own that 179's notifications and its non-matching-instruments handler check or raise
+        // Conflicts of their own that 179's notifications and its non-matching-instruments handler check or raise
         [EnumMember]
         MissingSecondDevice = 41,
         [EnumMember]
@@ -150,16 +150,16 @@ namespace Galmeria.Phoenix.BusinessLogic
         RecipientSupportsLinkedMode = 44,
         [EnumMember]
         NonMatchingInstrumentSerialNumbersWhileConnecting = 45,
-        // h12u: 179's ConnectionModule: both instruments are replacement candidates for the same physical side (a conflict of its own;
+        // 179's ConnectionModule: both instruments are replacement candidates for the same physical side (a conflict of its own;
         // with it the fitting level of a removable speaker is taken from the session)
         HicBothReplacementWithSamePhysicalSide = 46,
-        // h12u: 179's ShouldCloseDisconnectingEntertainmentInRemoteAssistance: the selected instrument is not supported in the
+        // 179's ShouldCloseDisconnectingEntertainmentInRemoteAssistance: the selected instrument is not supported in the
         // remote-assistance mode (the remote-assistance selection conflict)
         SelectedNHSInRemoteAssistanceMode = InstrumentUnsupportedInRemoteAssistance,
-        // h12x: 174's in-situ view model: a side whose instrument reflects the fitting conflict (a conflict of its own)
+        // 174's in-situ view model: a side whose instrument reflects the fitting conflict (a conflict of its own)
         [EnumMember]
         SideReflectsFittingConflict = 47,
-        // h12ac: 179's SelectSettingsStepViewModel: a factory-new instrument (as FactorySettings), the pairing on the wrong sides (its
+        // 179's SelectSettingsStepViewModel: a factory-new instrument (as FactorySettings), the pairing on the wrong sides (its
         // hasWrongSideConflict: WrongSide), a different receiver (the removable speaker, as DifferentSpeaker); own: a factory-new
         // legacy instrument, a hardware serial number the session cannot take, a pairing mismatch between the two instruments
         FactoryNew = FactorySettings,
@@ -168,7 +168,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         FactoryNewLegacy = 48,
         NotCompatibleHardwareSerialNumber = 49,
         PairingMismatch = 50,
-        // h12ac: the conflicts 179's ConnectionConflictManager orders and asks for (its ordered list, ResolveOutdatedSettingsVersionConflict,
+        // The conflicts 179's ConnectionConflictManager orders and asks for (its ordered list, ResolveOutdatedSettingsVersionConflict,
         // ResolveConflicts' smart-speaker module exchange); no caller shows which conflict above any of them is: own values (no manager sets
         // them yet, so the manager handles the listed conflicts that do occur: DifferentSerialNumber, InTechnicalState)
         HaveUnacceptableMulti = 51,
@@ -198,7 +198,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         MultiConnectionMeasureNotAllowed = 75,
         InvalidSettingsVersion = 76,
         SmartSpeakerModuleExchange = 77,
-        // h12al: 179's TransferSettingsStep2ViewModel: the instruments changed while disconnected (a conflict of its own)
+        // 179's TransferSettingsStep2ViewModel: the instruments changed while disconnected (a conflict of its own)
         InstrumentsChangedWhileDisconnected = 78
     }
 }

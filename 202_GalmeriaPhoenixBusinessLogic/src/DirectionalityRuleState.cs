@@ -29,7 +29,7 @@ public class DirectionalityRuleState : PersonalizationRuleState
         DirectionalAdapt = OpenAutomatic,
         Directional = FullDirectional,
         Omni = PinnaOmni,
-        // Names callers use (h8c)
+        // Names callers use
         NoRestrictions = OpenAutomatic,
     }
 

@@ -74,39 +74,39 @@ namespace Galmeria.Phoenix.BusinessLogic
         InstrumentReconnecting = 17,
         LinkLost = 18,
         Active = 19,
-        // h11k: the names 174's connect-info helpers read: a connected side, a side whose connect failed (the flow marks it Error)
+        // The names 174's connect-info helpers read: a connected side, a side whose connect failed (the flow marks it Error)
         Ok = Connected,
         CommunicationFailed = Failed,
         ConnectionError = Failed,
-        // h11k: 181's instrument-status logger: a side whose connect has started (211 sets ConnectingAndInspecting)
+        // 181's instrument-status logger: a side whose connect has started (211 sets ConnectingAndInspecting)
         ConnectStarted = Connecting,
-        // h12u: 174's ConnectionModuleBase and 179's DisconnectGuard: a side with no instrument present (Disconnected "includes
+        // 174's ConnectionModuleBase and 179's DisconnectGuard: a side with no instrument present (Disconnected "includes
         // also cases where no instruments are detected")
         NotPresent = Disconnected,
-        // h12u: 179's ShouldCloseEntertainment / ShouldCloseDisconnectingEntertainmentInRemoteAssistance: a side whose instrument is
+        // 179's ShouldCloseEntertainment / ShouldCloseDisconnectingEntertainmentInRemoteAssistance: a side whose instrument is
         // incompatible (a state of its own: the entertainment closes on it even with an error on the info)
         Incompatible = 20,
-        // h12ad: 179 DisconnectGuard counts a side as connected when it is Ready (connected) or Performing (connected, running an operation)
+        // 179 DisconnectGuard counts a side as connected when it is Ready (connected) or Performing (connected, running an operation)
         Ready = Connected,
         Performing = Connected,
-        // h12x: 174's InstrumentStatusData: a side with no instrument detected (its start state; as NotPresent)
+        // 174's InstrumentStatusData: a side with no instrument detected (its start state; as NotPresent)
         NotDetected = Disconnected,
-        // h12ac: 179's DetectButtonViewModelOld: a side in in-situ mode (counted as still connected there; a state of its own)
+        // 179's DetectButtonViewModelOld: a side in in-situ mode (counted as still connected there; a state of its own)
         InSitu = 21,
-        // h12ac: 179's ConnectInfoExtensions: a side whose connect failed (as CommunicationFailed), a side filled from a batch and a
+        // 179's ConnectInfoExtensions: a side whose connect failed (as CommunicationFailed), a side filled from a batch and a
         // simulated connection (states of their own)
         ConnectFailed = Failed,
         FromBatch = 22,
         SimulationConnected = 23,
-        // h12ac: 179's SelectSettingsStepViewModel: a side whose instrument is not supported (its settings choice is skipped; own value)
+        // 179's SelectSettingsStepViewModel: a side whose instrument is not supported (its settings choice is skipped; own value)
         NotSupported = 24,
-        // h12ae: 179's ShouldCloseVerifitEntertainment: the side went offline (the opposite of Online = Connected)
+        // 179's ShouldCloseVerifitEntertainment: the side went offline (the opposite of Online = Connected)
         Offline = Disconnected,
-        // h12ah: 179's InstrumentSelectionViewModel: a side connected normally (as Connected), and a connected side that asks for
+        // 179's InstrumentSelectionViewModel: a side connected normally (as Connected), and a connected side that asks for
         // retraining (the selection re-reads its connected sides on it; a state of its own)
         Normal = Connected,
         NormalRetrainingRequired = 25,
-        // h12al: 174's AcousticsViewModel: no instrument connected when every side is Closed (as Disconnected); a side connected in
+        // 174's AcousticsViewModel: no instrument connected when every side is Closed (as Disconnected); a side connected in
         // online piloting and a side opened with a fit (states of their own). 174's AcousticsFunctionsSideData: a side whose connection
         // is missing (as Disconnected) and a side whose device is not powered (a state of its own)
         Closed = Disconnected,
@@ -114,7 +114,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         OpenedInOnlinePiloting = 26,
         OpenedWithFit = 27,
         DeviceNotPowered = 28,
-        // h12al: 179's TransferSettingsWizardViewModel warns on a decapitated side (a state of its own); 179's VerifyAcousticsViewModel
+        // 179's TransferSettingsWizardViewModel warns on a decapitated side (a state of its own); 179's VerifyAcousticsViewModel
         // re-reads the acoustics when a side is Used (a state of its own)
         Decapitated = 29,
         Used = 30
@@ -166,7 +166,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         PersistenceFailed = Failed,
         [EnumMember] OverwriteWarning = 9,
         [EnumMember] PersistenceDisallowed = 10,
-        // h12ac: 179's ConnectInfoExtensions (connect-status indicators): the connected side whose content matches the PC (it shows
+        // 179's ConnectInfoExtensions (connect-status indicators): the connected side whose content matches the PC (it shows
         // as fitting online, as InSync); a software match / mismatch of its own
         Connected = InSync,
         SoftwareMatch = 11,
@@ -297,7 +297,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// </summary>
         [EnumMember]
         EbleDongleNightOut = 13,
-        // Names callers use (h8c)
+        // Names callers use
         StreamingTv = TvBox,
         SmartPhone = 40,
         Tablet = 41,
@@ -348,18 +348,18 @@ namespace Galmeria.Phoenix.BusinessLogic
         Main = Microphone,
         Silence = 40,
         MicrophoneFree = 41,
-        // Names callers use (h8c)
+        // Names callers use
         Spectrum = 42,
-        // Names callers use (h8c)
+        // Names callers use
         Ch1 = Microphone,
         InSitu = 43,
         Shoe = 44,
-        // Names callers use (h8c)
+        // Names callers use
         NoSource = None,
         NoInputSource = None,
         EarDrum = 100,
         EarCanal = 101,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         [EnumMember] Acoustic = 200,
     }
 
@@ -496,7 +496,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         Universal = 27,
         Off = P1,
         NoProgram = 29,
-        // Names callers use (h8c)
+        // Names callers use
         AllSounds = P1,
         NormalProgram = P1,
         InitialProgram = P1,
@@ -505,7 +505,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         ShadowInherit = AutophoneShadow,
         DAIShadowInherit = DAIShadow,
         Quiet = 30,
-        // Names callers use (h8c)
+        // Names callers use
         ProgramPhone = Autophone,
         ProgramP2 = 50,
         ProgramP3 = 51,
@@ -522,7 +522,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         P3_Optional = 58,
         Home = 59,
         Default = P1,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         [EnumMember] AutoFit = 200,
     }
 
@@ -683,24 +683,24 @@ namespace Galmeria.Phoenix.BusinessLogic
         Booth = 41,
         LongTimeAveragedHoldingChamberOutput = Testbox2cc,
         MicrophoneInletToHAReceiver = 42,
-        // Names callers use (h8c)
+        // Names callers use
         EstimatedInsitu = Insitu,
         AudiometricZero = 43,
         SpectacleReal = 44,
         WorldHeadAnechoicSimple = 45,
         _0sizeCylinderOpenNotch = 46,
-        // Names callers use (h8c)
+        // Names callers use
         FreeField = Field,
         EarSimulator = Kemar711,
         Aided = 47,
         Unaided = 48,
         Ig = 49,
         Core = 50,
-        // Names callers use (h8c)
+        // Names callers use
         Neutral_OneLevel = 100,
         FieldStudy = 101,
         ZC_Mic = 102,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         [EnumMember] Fitting = 200, [EnumMember] Reag = 201, [EnumMember] ReferenceEarSimulatorWithTransposition = 202,
     }
 
@@ -744,7 +744,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         AllowHigherVersionInOtherSelection,
         IgnoreReleasePackage = Ignore,
         RemovableSpeakerAsUmbrella = Equal,
-        // Names callers use (h8c)
+        // Names callers use
         MajorAndMinor = Equal,
         OnlyMajor = 10,
         DoNotCheckReleasePackage = Ignore
@@ -784,7 +784,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// Ultra power power category
         /// </summary>
         UltraPower,
-        // Names callers use (h8c)
+        // Names callers use
         LessOrEqual70dB = NonPower,
         GreaterThan70dB_UpTo85dB = Power,
         GreaterThan85dB = PowerPlus,

@@ -65,7 +65,7 @@ namespace Galmeria.Phoenix.BusinessLogic
             Normal = Neutral,
             Medium = Neutral,
             On = Raised,
-            // Names callers use (h8c)
+            // Names callers use
             Lower = Lowered,
             Higher = Raised,
         }

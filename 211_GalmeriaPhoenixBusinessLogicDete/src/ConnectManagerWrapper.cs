@@ -6,7 +6,7 @@ using Galmeria.Phoenix.Composition;
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 {
     /// <summary>
-    /// The application's face of the connect manager (h12u: 212's IConnectManager had no implementation; its callers are the
+    /// The application's face of the connect manager (212's IConnectManager had no implementation; its callers are the
     /// UI's connection module and command wrapper, 174's ConnectionModuleBase and smart-speaker handler): each one-way
     /// connect/disconnect is queued on the fitting session's queue and runs there on the manager with the session's
     /// exclusivity context; the calls the manager marks [SkipQueue] (and Retry, which takes the plain id) pass through.
@@ -57,7 +57,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
         public bool IsDataLeakage(string fittingSessionId, bool isDemoFlex, string newSerialNumber)
             => service.Value.IsDataLeakage(fittingSessionId, isDemoFlex, newSerialNumber);
 
-        // h12ac: takes the plain id: passes through
+        // Takes the plain id: passes through
         public void ClearAutoConnectRecommended(string fittingSessionId) => service.Value.ClearAutoConnectRecommended(fittingSessionId);
 
         private void Queue(string fittingSessionId, Func<IQueueExclusivityContext, Task> action, [System.Runtime.CompilerServices.CallerMemberName] string callerName = null)

@@ -6,7 +6,7 @@ using Galmeria.Phoenix.Composition;
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 {
     /// <summary>
-    /// The application's face of the detect manager (h12ac: 212's IDetectManager, called by 179's one-window detection view
+    /// The application's face of the detect manager (212's IDetectManager, called by 179's one-window detection view
     /// model and replacement step): the one-way start of a detection is queued on the fitting session's queue and runs there
     /// on the manager with the session's exclusivity context (as ConnectManagerWrapper does for connects); the calls that take
     /// the plain id pass through.

@@ -20,7 +20,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		bool CanRetry(string fittingSessionId);
 		Sideable<ConnectInfo> GetConnectInfo(string fittingSessionId);
 		bool IsDataLeakage(string fittingSessionId, bool isDemoFlex, string newSerialNumber);
-		// h12ac: 179's replacement step clears the recommendation before it connects to the detected instruments
+		// 179's replacement step clears the recommendation before it connects to the detected instruments
 		void ClearAutoConnectRecommended(string fittingSessionId);
 	}
 }

@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 {
 	/// <summary>
-	/// The detect manager as the application calls it: IDetectManagerBase with a plain fitting-session id (h12ac: the members
+	/// The detect manager as the application calls it: IDetectManagerBase with a plain fitting-session id (the members
 	/// 179's one-window detection view model and replacement step and its beep service call).
 	/// </summary>
 	public interface IDetectManager

@@ -239,10 +239,10 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		CrosTransmitter = 44,
 		LocalCrosMaster = 45,
 		DEVICE_IRONWOOD = 46,
-		// h12n: the BLE devices 174's usage logging reports as paired (202 holds neither; numbers of their own past the HAL's)
+		// The BLE devices 174's usage logging reports as paired (202 holds neither; numbers of their own past the HAL's)
 		Hatch = 47,
 		HIMateCourier = 48,
-		// h12w: 179 RemoteControlAccessoriesViewModel / TVAccessoriesViewModel name their supported (bonded) devices so
+		// 179 RemoteControlAccessoriesViewModel / TVAccessoriesViewModel name their supported (bonded) devices so
 		Remote = RemoteControl,
 		TVBox = TvBox,
 		// 179's accessories overview rows (phone, docked phone, phone micro loop, control device, audio clip microphone): own values, no HAL number is known for them
@@ -259,7 +259,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		Good,
 		Bad,
 		Replace = 2,
-		// h12x: 174's battery views read the battery test's result as pass/fail
+		// 174's battery views read the battery test's result as pass/fail
 		Pass = Good, Fail = Bad
 	}
 
@@ -416,18 +416,18 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		MpMustBeRestartedCannotContactServer = 32,
 		UnknownCannotContactServer = 33,
 		WirelessBondError = 34,
-		// h11k: the medium error 174's connection advice names (ConnectInfoExtensions.HasMediumConnectionError)
+		// The medium error 174's connection advice names (ConnectInfoExtensions.HasMediumConnectionError)
 		WrongCable = 35,
-		// h12n: the instrument's AGC error 179's CommunicationErrorData drops while the other side is still connected
+		// The instrument's AGC error 179's CommunicationErrorData drops while the other side is still connected
 		AGCDetected = 36,
-		// h12u: 179's ConnectionModule: a hardware conflict it does not report (ignored), and the smart speaker module
+		// 179's ConnectionModule: a hardware conflict it does not report (ignored), and the smart speaker module
 		// disconnected from the instrument (the error it raises itself)
 		HardwareConflictDetected = 37,
 		SmartSpeakerInstrumentModuleDisconnected = 38,
-		// h12u: 179's CommunicationErrorSupport: the communication was lost and a retry was asked for (the one code whose retry may
+		// 179's CommunicationErrorSupport: the communication was lost and a retry was asked for (the one code whose retry may
 		// go through a full detection)
 		CommunicationLostRetryRequested = 39,
-		// h12ac: the names 179's CommunicationErrorViewModel reads for the codes above (its resource keys name them: InstrumentLowBattery,
+		// The names 179's CommunicationErrorViewModel reads for the codes above (its resource keys name them: InstrumentLowBattery,
 		// MissingReleasePackage, MediumConnectionTimeout; the remote medium's disconnection / Bluetooth off; corrupted instrument data)
 		UnknownError = Unknown,
 		LowBattery = InstrumentLowBattery,
@@ -436,7 +436,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		RemoteConnectionLost = RemoteMediumDisconnected,
 		RemoteBluetoothOff = RemoteMediumBluetoothOff,
 		CorruptedInstrument = CorruptedInstrumentData,
-		// h12ac: codes of their own: the connection to the instrument was lost (CommunicationErrorViewModel), and the remote programmer
+		// Codes of their own: the connection to the instrument was lost (CommunicationErrorViewModel), and the remote programmer
 		// errors 179's CommunicationErrorModule orders (target not found; programmer not on the internet at the site / from the remote side)
 		ConnectionLost = 40,
 		CannotFindOutRemoteTarget = 41,
@@ -675,16 +675,16 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		// The connect-to-selected flow's decision maker (174): keep the instrument's settings / write the session's over them.
 		KeepOriginal = UseInstrumentSetting,
 		OverWrite = UseSessionSettings,
-		// h12x: 174's UseSessionSettingsConflictHandler resolves the different-settings conflict with the session's settings under this name
+		// 174's UseSessionSettingsConflictHandler resolves the different-settings conflict with the session's settings under this name
 		FromDefaultSession = UseSessionSettings,
-		// h12ac: 179's SelectSettingsStepViewModel starts each side with an Unknown selection (no selection made yet: Default)
+		// 179's SelectSettingsStepViewModel starts each side with an Unknown selection (no selection made yet: Default)
 		Unknown = Default,
-		// h12ac: 179's SelectSettingsStepViewModel: the last session's settings (its "Session" choice) and a new fitting; 179's
+		// 179's SelectSettingsStepViewModel: the last session's settings (its "Session" choice) and a new fitting; 179's
 		// DetectConnectOneWindowViewModel logs every side's choice but Other (a choice of its own)
 		LastSession = UseSessionSettings,
 		NewFitting = StartNewFitting,
 		Other = 10,
-		// h12ac: 179's ConnectionConflictManager: the session's settings (as Session) and the factory settings a new client falls back to
+		// 179's ConnectionConflictManager: the session's settings (as Session) and the factory settings a new client falls back to
 		// (a choice of its own: no caller shows which handler takes it)
 		SessionSettings = UseSessionSettings,
 		FactorySettings = 11

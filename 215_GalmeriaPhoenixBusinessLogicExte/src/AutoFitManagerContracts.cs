@@ -10,7 +10,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
     /// AutoFit to real-ear (REM) targets: the measurement session on the REM system, its measurements, calibration,
     /// probe guide, rationale and the results applied to the fitting.
     /// </summary>
-    public interface IAutoFitManager : ISiiDataProvider // h12am: 179 SiiTableModule configures the SII table with it (as with IClfsManager); 214's AutoFitManager implements both
+    public interface IAutoFitManager : ISiiDataProvider // 179 SiiTableModule configures the SII table with it (as with IClfsManager); 214's AutoFitManager implements both
     {
         void OpenSession(string fittingSessionId, RemProcedure remProcedure);
 

@@ -16,7 +16,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
         Manual,
         Full = 2,
         Continue = 3,
-        // h12ae: 179 VerifitSetupViewModel fetches the levels by these and hands them to IVerifitStateManager.SetAvailableInputLevels(automatic, manual)
+        // 179 VerifitSetupViewModel fetches the levels by these and hands them to IVerifitStateManager.SetAvailableInputLevels(automatic, manual)
         FrequencySpectrumLevel = Automatic,
         SoundPressureLevel = Manual
     }

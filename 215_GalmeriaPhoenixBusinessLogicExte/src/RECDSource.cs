@@ -23,7 +23,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
         PhoenixLiveMeasurement = FittingApplication,
         ClientMeasurement = 3,
         NotApplicable = 4,
-        // h12x: 174's Verifit configurator has the device measure the RECD (291's RECDSource: Measured = VerifitMeasured)
+        // 174's Verifit configurator has the device measure the RECD (291's RECDSource: Measured = VerifitMeasured)
         Measure = VerifitMeasured
     }
 }

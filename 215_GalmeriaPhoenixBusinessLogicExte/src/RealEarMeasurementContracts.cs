@@ -16,7 +16,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.RealEarMeasu
         [EnumMember] AutoFit = 2,
         [EnumMember] SpeechInQuiet = Speech,
         [EnumMember] SpeechInNoise = Noise,
-        // h12ae: the two presets 179's RemSettingsViewModelOld offers (own values; their names are its resource-key parts)
+        // The two presets 179's RemSettingsViewModelOld offers (own values; their names are its resource-key parts)
         [EnumMember] Starter = 3,
         [EnumMember] Original = 4,
         // 179's Verifit view model activates REM with the default drip tip (own value)

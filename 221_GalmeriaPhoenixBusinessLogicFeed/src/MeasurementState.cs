@@ -33,7 +33,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager
         NotMeasurable,
         Done,
         Error,
-        // h12ag: 179 ProgramSelectorViewModel counts it (with Measuring) as a feedback measurement going on (own value)
+        // 179 ProgramSelectorViewModel counts it (with Measuring) as a feedback measurement going on (own value)
         AwaitingIgnoreResult,
         // 179's feedback manager: the measurement warming up before it measures (own value)
         WarmingUp,

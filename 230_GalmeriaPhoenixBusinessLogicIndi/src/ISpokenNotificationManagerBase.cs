@@ -83,9 +83,9 @@ namespace Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager {
         Spoken = Voice,
         Beep = Tonal,
         None = Invalid,
-        // h12x: 174's indicator demos: the notification kinds by their trimmers (IndicatorSection puts the tonal trimmer under Acoustic); Vibration, Sound own values
+        // 174's indicator demos: the notification kinds by their trimmers (IndicatorSection puts the tonal trimmer under Acoustic); Vibration, Sound own values
         SpokenNotification = Voice, TonalNotification = Tonal, VisualNotification = Visual, Undefined = Invalid, Acoustic = Tonal, Vibration = 4, Sound = 5,
-        // h12t: 179 AudioClipRingtones demos its ringtone beeps (MobileBeep, LandlineBeep, VoIPBeep) under Confirm; 179 VisualIndicators
+        // 179 AudioClipRingtones demos its ringtone beeps (MobileBeep, LandlineBeep, VoIPBeep) under Confirm; 179 VisualIndicators
         // demos the blinking patterns through the indicator demonstration manager under IndicatorDemonstration (own value)
         Confirm = Tonal, IndicatorDemonstration = 6,
     }

@@ -7,7 +7,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometryManager
 	{
 		Default,
 		InstrumentConnected,
-		// h12x: 174's in-situ view model enters the mode on opening without another reason
+		// 174's in-situ view model enters the mode on opening without another reason
 		Open = Default,
 		// 179's in-situ audiometry view model: a side that has just connected, and a re-entry after a reset (own value)
 		SideConnected = InstrumentConnected,

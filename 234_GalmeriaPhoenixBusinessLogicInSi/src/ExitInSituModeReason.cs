@@ -8,7 +8,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometryManager
 		Default,
 		InstrumentNotConnected,
 		EnabledNoiseLevelMeter,
-		// h12x: 174's in-situ view model leaves the mode on closing, or because the side's instrument was disconnected (DetectAndConnect)
+		// 174's in-situ view model leaves the mode on closing, or because the side's instrument was disconnected (DetectAndConnect)
 		Close = Default, DetectAndConnect = InstrumentNotConnected,
 		// 179's in-situ audiometry module and view model: an exit reported as manual, an exit on a refresh (own value)
 		Manual = Default,

@@ -9,7 +9,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometryManager
 		Good,
 		Acceptable,
 		Poor,
-		// h12x: 174's noise level indicator reads the rating set's low (good) and high (poor) noise ratings
+		// 174's noise level indicator reads the rating set's low (good) and high (poor) noise ratings
 		Low = Good, High = Poor
 	}
 }

@@ -8,7 +8,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometryManager
 		Disabled = 0,
 		Enabled = 1,
 		Faulted = 2,
-		// The names the application reads for the same states (the in-situ manager reports them, h9f).
+		// The names the application reads for the same states (the in-situ manager reports them).
 		InSitu = Enabled,
 		Stopped = Disabled,
 		Error = Faulted

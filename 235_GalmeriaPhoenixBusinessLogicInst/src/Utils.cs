@@ -1,4 +1,4 @@
-// Own code (h8c): the instrument-selection helpers the manager's files call that no part holds, written from their callers.
+// Own code: the instrument-selection helpers the manager's files call that no part holds, written from their callers.
 using System;
 using System.Collections.Generic;
 using System.Linq;

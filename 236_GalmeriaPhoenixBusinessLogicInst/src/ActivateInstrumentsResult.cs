@@ -21,16 +21,16 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
         /// The previously unlocked instruments could not be locked back.
         /// </summary>
         RemoveFailed,
-        // Names callers use (h8c)
+        // Names callers use
         Invalid = InvalidCode,
         Activated = InstrumentsUnlocked,
         Deactivated = InstrumentsLocked,
         Error = 10,
-        // h12p: 174's firmware-upgrade support drops its package cache when the activation changed the instruments (unlocked them,
+        // 174's firmware-upgrade support drops its package cache when the activation changed the instruments (unlocked them,
         // as 174's DemoFlexSupport clears on Activated); NoActivationPossible is a result of its own (174 DemoFlexSupport)
         InstrumentsChanged = InstrumentsUnlocked,
         NoActivationPossible = 11,
-        // h12ab: 179 ActivateInstallationCodePreferencesViewModel publishes no activation event for this result (a silicon firmware update is needed first)
+        // 179 ActivateInstallationCodePreferencesViewModel publishes no activation event for this result (a silicon firmware update is needed first)
         SiliconFirmwareUpdateRequired = 12,
     }
 }

@@ -19,12 +19,12 @@ public enum CofittableStatus
     /// The given Keys have a different major version.
     /// </summary>
     DifferentMajorVersion,
-    // Names callers use (h8c)
+    // Names callers use
     DifferentMinorVersion = 10,
-    // h12u: 179's one-window notifications: a pair of another product model in a compatible family group (235's AreCofittable
+    // 179's one-window notifications: a pair of another product model in a compatible family group (235's AreCofittable
     // reports a different product model as the minor difference) and a pair the model says cannot be fitted together (major)
     CompatibleFamilyGroup = DifferentMinorVersion,
     NonCompatibleFamilyGroup = DifferentMajorVersion,
-    // h12ac: 179's DetectConnectOneWindowViewModel logs a demo-flex pair whose firmware does not match (a status of its own)
+    // 179's DetectConnectOneWindowViewModel logs a demo-flex pair whose firmware does not match (a status of its own)
     FirmwareMismatch = 11,
 }

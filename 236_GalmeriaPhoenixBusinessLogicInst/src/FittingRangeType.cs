@@ -8,7 +8,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
         AC,
         BC,
         SSDAC,
-        // Names callers use (h8c)
+        // Names callers use
         Normal = AC,
         NH = 10,
     }

@@ -41,11 +41,11 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
         None,
         Warning711,
         Warning2cc,
-        // Names callers use (h8c)
+        // Names callers use
         NotApplicable = None,
         HighPowerHazard = 10,
         HighPowerHazardStyleSpecificWarningTextEarPairs = 11,
-        // h12x: the bilateral fitting of a newborn (age 0), for which 174's hazard warning module requests its own notification (own value)
+        // The bilateral fitting of a newborn (age 0), for which 174's hazard warning module requests its own notification (own value)
         Age0Bilateral = 12,
     }
 }

@@ -168,12 +168,12 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
         UnfixablePricePointMismatch = 3,
         FixablePricePointMismatch = 4,
         PricePointsAligned = 5,
-        // Names callers use (h8c)
+        // Names callers use
         Same = PricePointsAligned,
         Compatible = FixablePricePointMismatch,
         DifferentFamilyGroup = FamilyGroupMismatch,
         Different = UnfixablePricePointMismatch,
-        // h12u: 179's price-point notifications: the mismatch a demo-flex instrument can fix (235's CheckPricePointsCompatibility
+        // 179's price-point notifications: the mismatch a demo-flex instrument can fix (235's CheckPricePointsCompatibility
         // returns Compatible only when a demo-flex instrument's possible price points leave a common one)
         MismatchingPricePointIsInDemoFlex = FixablePricePointMismatch,
     }

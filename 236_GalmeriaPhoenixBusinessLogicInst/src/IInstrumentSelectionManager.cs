@@ -49,7 +49,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
         /// speakers.
         /// </summary>
         [OperationContract, Phoenix.SkipQueue]
-        Sideable<bool> AreSelectionsCompatible(Sideable<InstrumentKey> firstSelection, Sideable<InstrumentKey> secondSelection, bool allowDifferentRemovableSpeaker = false); // h12ah: 179 InstrumentSelection asks for the plain match without the flag
+        Sideable<bool> AreSelectionsCompatible(Sideable<InstrumentKey> firstSelection, Sideable<InstrumentKey> secondSelection, bool allowDifferentRemovableSpeaker = false); // 179 InstrumentSelection asks for the plain match without the flag
 
         [OperationContract, Phoenix.SkipQueue]
         Sideable<bool> HasHigherOrEqualReleasePackageVersion(Sideable<InstrumentKey> thisSelection, Sideable<InstrumentKey> thanSelection);

@@ -1,4 +1,4 @@
-// Own code (h8c): the two legalizer limit sources no part holds (IMaxLimitCalculator, ILegalizerMpoLimitFactory),
+// Own code: the two legalizer limit sources no part holds (IMaxLimitCalculator, ILegalizerMpoLimitFactory),
 // written from their callers. The product's full-on gain and maximum output tables are not in the sources, so the
 // limits follow the instrument's fitting level (HIPC.FittingLevel.LevelNN): full-on coupler gain NN - 20 dB and
 // maximum output NN + 45 dB SPL, moved to the ear with the RECD.

@@ -11,7 +11,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     Error, //!< Error occured while attempting to launch application.
     Launched = Successful, //!< The name the bootstrapper's OfficeToRemAdapter reads.
     Blocked = 200, //!< The name the bootstrapper's OfficeToRemAdapter reads.
-    // The names the office's IMC launchers use (h10e).
+    // The names the office's IMC launchers use.
     OK = Successful,
     NotYetInitialized = 201,
     ErrorDuringProcessStart = Error,

@@ -24,11 +24,11 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     Lab4 = 19,
     HathThreshold = 20,
     HathResult = 21,
-    // The office conversion's names for the masked/unmeasurable tags (h10e).
+    // The office conversion's names for the masked/unmeasurable tags.
     MaskedNoStatus = Masked,
     MaskedNotMeasurable = MaskedUnmeasurable,
     NotMeasurable = 200,
-    // h12x: the tag names 174's audiogram tooltip parses: a normal reading (None, Measurable), no response, unmeasurable (own values)
+    // The tag names 174's audiogram tooltip parses: a normal reading (None, Measurable), no response, unmeasurable (own values)
     None = 201, Measurable = 202, MeasurableNoResponse = 203, UnmeasurableNoResponse = 204, MeasurableUnmeasurable = 205, UnmeasurableUnmeasurable = 206
   }
 }

@@ -29,6 +29,6 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
 		HearingLinkHiddenTreshold = 19,
 		HearingLinkHaHLThirdOcatve = 20,
 		HearingLinkHTLThirdOcatve = 21,
-		Unknown = 22 // h10e: an audiometry type the office conversion does not know
+		Unknown = 22 // an audiometry type the office conversion does not know
 	}
 }

@@ -17,7 +17,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
 
     ByRightInstrumentName,
 
-    // The names the office client manager and summary comparer use (h10e).
+    // The names the office client manager and summary comparer use.
     Unsorted = None,
     BirthDate = ByBirthDate,
     FirstName = ByFirstName,

@@ -23,11 +23,11 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     Unknown = 12,
     MobileApp = 13,
     Connected = ModuleConnected,
-    // h12n: the name 174's usage logging waits for (the office module connected) before it starts
+    // The name 174's usage logging waits for (the office module connected) before it starts
     ServiceSessionEstablished = ModuleConnected,
-    // h12x: 174's client export closes on the office's disconnect
+    // 174's client export closes on the office's disconnect
     Disconnected = ModuleNotConnected,
-    // h12af: 179's client import reads the import file's connection as opened when the module connected
+    // 179's client import reads the import file's connection as opened when the module connected
     Opened = ModuleConnected
   }
 }

@@ -132,7 +132,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
 
         public override int GetHashCode() => HashCode.Combine(Frequencies?.Length ?? 0, Values?.Length ?? 0);
 
-        // h12n: the value stored at one of the audiogram's frequencies (179's AudiogramDataProvider reads it for the frequencies it holds)
+        // The value stored at one of the audiogram's frequencies (179's AudiogramDataProvider reads it for the frequencies it holds)
         public double GetValue(double frequency) => Values[Array.IndexOf(Frequencies, frequency)];
 
         private static bool Same<T>(T[] one, T[] other)

@@ -7,9 +7,9 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     /// </summary>
     Save = 0,
     Logging,
-    SaveInstrumentLoggingError = Logging, // h10e: the error info provider's name
-    OperationError = 2, // h10e: any other failed office operation
-    // h12x: 174's office error handlers: the save handler's dialog is the save error's (String.Confirmation.OfficeError.Save); the office not started (own value)
+    SaveInstrumentLoggingError = Logging, // the error info provider's name
+    OperationError = 2, // any other failed office operation
+    // 174's office error handlers: the save handler's dialog is the save error's (String.Confirmation.OfficeError.Save); the office not started (own value)
     CannotSaveDocumentFile = Save,
     OfficeNotStarted = 3
   }

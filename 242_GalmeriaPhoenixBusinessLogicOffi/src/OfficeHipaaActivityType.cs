@@ -46,16 +46,16 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     // Summary:
     //   Logging state change or database created/loaded
     Legacy,
-    // The office logging manager's names (h10e).
+    // The office logging manager's names.
     Unknown = 200,
     NewClient = CreateClient,
-    // h12x: 174's client export logs the export of a client's data
+    // 174's client export logs the export of a client's data
     FittingExport = ExportClientData,
-    // h12x: 174's in-situ audiometry logs the in-situ audiogram updated (an audiogram update) and viewed (own value)
+    // 174's in-situ audiometry logs the in-situ audiogram updated (an audiogram update) and viewed (own value)
     UpdatePatientInSituAudiogram = UpdateAudiogram, ViewPatientInSituAudiogram = 201,
-    // h12af: 179's client import logs each imported client (own value: the log text is the name)
+    // 179's client import logs each imported client (own value: the log text is the name)
     ClientImported = 202,
-    // h12al: 179's SaveSettingsModule logs the first save of a session's selection and of its fitting settings (own values)
+    // 179's SaveSettingsModule logs the first save of a session's selection and of its fitting settings (own values)
     LastSelection = 203,
     LastSettings = 204,
   }

@@ -10,11 +10,11 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     Noah3 = 2, //!< Noah3 hosted interface.
     Noah4 = 3, //!< Noah4 hosted interface.
     Standalone,
-    // Names callers use (h8c)
+    // Names callers use
     Hiprom = 5,
-    // Launchers the office system manager reports (h10e)
+    // Launchers the office system manager reports
     Noah = Noah4,
-    Generic = Standalone, // a start by no office system: the standalone office (103's OfficeSetup, 174 read Standalone) (h8m)
+    Generic = Standalone, // a start by no office system: the standalone office (103's OfficeSetup, 174 read Standalone)
     OneOffice = 7,
     StandAlone = Standalone,
   }

@@ -27,6 +27,6 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     // Summary:
     //   An unknown error occurred while processing the session.
     UnknownError = 6,
-    Unknown = UnknownError, // h10e: the office conversion's name
+    Unknown = UnknownError, // the office conversion's name
   }
 }

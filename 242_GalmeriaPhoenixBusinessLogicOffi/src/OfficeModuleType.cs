@@ -6,10 +6,10 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     /// Single member at zero, so a default value selects it.
     /// </summary>
     Imc2RemModule = 0,
-    Patient = 1, // h10e: the patient modules the office system lists
-    AudiogramWithTympanogram = 2, // h12x: the REM modules 174's AutoFit module selection lists (own value)
-    All = 3, // h12x: every module, 174's REM module launcher asks whether any is installed (own value)
-    FittingModule = AudiogramWithTympanogram, // h12ae: 179's MeasurementModulesPreferences lists the AutoFit modules by it, as 174's AutoFit module selection lists them
-    ExternalMeasurement = AudiogramWithTympanogram // h12ae: 174's AutoFitModuleResolver picks the REM module from the list its selection dialog shows
+    Patient = 1, // the patient modules the office system lists
+    AudiogramWithTympanogram = 2, // the REM modules 174's AutoFit module selection lists (own value)
+    All = 3, // every module, 174's REM module launcher asks whether any is installed (own value)
+    FittingModule = AudiogramWithTympanogram, // 179's MeasurementModulesPreferences lists the AutoFit modules by it, as 174's AutoFit module selection lists them
+    ExternalMeasurement = AudiogramWithTympanogram // 174's AutoFitModuleResolver picks the REM module from the list its selection dialog shows
   }
 }

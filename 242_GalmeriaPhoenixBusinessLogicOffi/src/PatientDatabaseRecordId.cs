@@ -25,7 +25,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
   }
 
   /// <summary>
-  /// A client record in a Noah database, the database named by its aliases (h10e).
+  /// A client record in a Noah database, the database named by its aliases.
   /// </summary>
   public sealed class NoahDatabaseRecordId : PatientDatabaseRecordId
   {

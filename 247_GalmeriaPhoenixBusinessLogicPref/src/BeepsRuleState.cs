@@ -22,7 +22,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PreferenceManager
             // Names other callers use
             SpaceSD = OnlyJingleOn,
             RCuser = AllBeepsOn,
-            JingleBeepsOn = OnlyJingleOn // h11k: as 202's BeepsRuleState names it (179 BeepsTypeConverter)
+            JingleBeepsOn = OnlyJingleOn // as 202's BeepsRuleState names it (179 BeepsTypeConverter)
         };
 
         [DataMember(Order = 10)]

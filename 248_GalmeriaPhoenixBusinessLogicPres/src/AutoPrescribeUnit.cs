@@ -17,7 +17,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
     {
         Standard,
         Pediatric,
-        // Names callers use (h8c)
+        // Names callers use
         NonPediatric = Standard,
     }
 

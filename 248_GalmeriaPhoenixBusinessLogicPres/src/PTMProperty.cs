@@ -49,7 +49,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 		/// Value must follow the Soft Gain Rule.
 		/// </summary>
 		FollowSoftGainRule,
-		// Names callers use (h8c)
+		// Names callers use
 		SingleValue,
 		SoftGainPrescription,
 }

@@ -12,7 +12,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
         White,
         Pink,
         Red,
-        // Names callers use (h8c)
+        // Names callers use
         None,
     }
 }

@@ -29,9 +29,9 @@ public enum AdaptationStep
     NotSet = -1,
     Fine = 4,
     OrientationRegulationInSituGain = 5,
-    // Names callers use (h8c)
+    // Names callers use
     TrimmerDisablingForChange = 6,
-    // Names callers use (h8c)
+    // Names callers use
     Default = Prescribed,
     InitialFit = Prescribed,
     Fit = 7,

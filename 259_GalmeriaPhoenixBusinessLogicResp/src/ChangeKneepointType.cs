@@ -7,7 +7,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
     {
         NoChange,
         UseOverallLevel,
-        // Names callers use (h8c)
+        // Names callers use
         LeaveAsIs = NoChange,
         UseChannelLevel = 2,
     }

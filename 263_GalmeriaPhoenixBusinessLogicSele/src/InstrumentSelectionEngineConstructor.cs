@@ -1,4 +1,4 @@
-// Own code (h8d): the selection engine's importing constructor, which the sources lack (its readonly fields were never
+// Own code: the selection engine's importing constructor, which the sources lack (its readonly fields were never
 // set), written from the fields and their uses.
 using System;
 using Galmeria.Phoenix.ApplicationService.LoggingService;

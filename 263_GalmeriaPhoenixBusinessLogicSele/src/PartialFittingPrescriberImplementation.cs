@@ -159,7 +159,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SelectionEngine
                 // enum member added without a matching name makes every call throw.
                 foreach (AcousticType acousticType in Enum.GetValues(typeof(AcousticType)))
                 {
-                    // The receiver is the fitting level, not one of the HIPC acoustic properties (h8d).
+                    // The receiver is the fitting level, not one of the HIPC acoustic properties.
                     if (acousticType == AcousticType.Receiver) continue;
                     var hipcAcousticId = $"{WellknownProperties.Hipc}.{acousticType}";
                     if (!new[] { WellknownProperties.Earpiece, WellknownProperties.Hook, WellknownProperties.Vent, WellknownProperties.Tubing, WellknownProperties.AttachmentMethod }

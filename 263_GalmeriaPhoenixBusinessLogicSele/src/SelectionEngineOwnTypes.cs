@@ -1,4 +1,4 @@
-// Own code (h8c): the constants and the program clean-up the selection engine's files use that no part holds,
+// Own code: the constants and the program clean-up the selection engine's files use that no part holds,
 // written from their callers.
 using System.Linq;
 

@@ -38,9 +38,9 @@ public enum ValidationResult
     ModelRemoved = 11,
     ValidationFailed = 12,
     Invalid = 13,
-    // h12x: 174's session load error dialogs, read as 265's FireEventHelper reports a load: validation failed, version not supported, development model instrument
+    // 174's session load error dialogs, read as 265's FireEventHelper reports a load: validation failed, version not supported, development model instrument
     InvalidSession = ValidationFailed, VersionNotValid = VersionNotSupported, DevelopmentSession = ModelRemoved,
-    // h12v: 179's client list SessionData: a valid session, and one whose development model blocks loading (243's SelectionDataHandler
+    // 179's client list SessionData: a valid session, and one whose development model blocks loading (243's SelectionDataHandler
     // returns InvalidReuseDevelopmentModel with the conflict text in Info; SessionData shows "cannot be opened" + Info)
     Ok = NoErrors, IncompatibleDevelopmentModel = InvalidReuseDevelopmentModel,
 }

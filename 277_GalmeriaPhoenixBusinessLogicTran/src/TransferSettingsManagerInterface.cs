@@ -129,11 +129,11 @@ public enum TransferSettingsValidationStatus
     BinauralConflict,
     IncompatibleCompressionConcept,
     IncompatiblePlatformTarget,
-    // h12ac: the names 179's SelectSettingsStepViewModel reads (its resource keys name the values above)
+    // The names 179's SelectSettingsStepViewModel reads (its resource keys name the values above)
     Valid = IsValid,
     RationaleMissing = RationaleNotAvailable,
     InvalidTransferSides = TransferSidesIncompatibility,
-    // h12ak: the names 179's SimpleMenuAndToolBarCommands reads (its messages: sides mismatch, no target instruments, incompatible
+    // The names 179's SimpleMenuAndToolBarCommands reads (its messages: sides mismatch, no target instruments, incompatible
     // platform target, the source's rationale missing for the target); IgnoredTarget is its own value (it shares the no-target message)
     SidesMismatch = TransferSidesIncompatibility,
     NoTargetInstruments = NoTargetSession,

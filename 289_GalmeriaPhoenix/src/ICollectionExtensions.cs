@@ -16,7 +16,7 @@ namespace Galmeria.Phoenix
         }
 
         /// <summary>
-        /// Adds the items to the collection one by one, in their order (h12x: 174's fine-tuning assistant and demo troubleshooting fill
+        /// Adds the items to the collection one by one, in their order (174's fine-tuning assistant and demo troubleshooting fill
         /// their observable collections so).
         /// </summary>
         public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)

@@ -51,7 +51,7 @@ public class Result<T, TError>
     public T OrElse(Func<TError, T> other) => this.IsSuccess ? this.Value : other(this.Error);
 
     /// <summary>
-    /// h12o: the value; an error is thrown (180's in-situ audiometry reads the sound-level safety limit so).
+    /// The value; an error is thrown (180's in-situ audiometry reads the sound-level safety limit so).
     /// </summary>
     public T OrThrow() => this.IsSuccess ? this.Value : throw new InvalidOperationException(this.Error?.ToString());
 }

@@ -23,7 +23,7 @@ public enum SessionSavingRequestTargets
     /// </summary>
     HI = 2,
 
-    // h12al: 179's SaveSettingsViewModel: save to the database and to the instruments
+    // 179's SaveSettingsViewModel: save to the database and to the instruments
     Database = DataBase,
     Instrument = HI,
 }

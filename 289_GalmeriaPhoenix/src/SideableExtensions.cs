@@ -69,7 +69,7 @@ namespace Galmeria.Phoenix
         }
 
         /// <summary>
-        /// h12o: the two sides, Left first (180's push-button overviews walk them as StrictSide.BothSides).
+        /// The two sides, Left first (180's push-button overviews walk them as StrictSide.BothSides).
         /// </summary>
         extension(StrictSide)
         {
@@ -116,7 +116,7 @@ namespace Galmeria.Phoenix
     {
         public static readonly StrictSide[] Both = { StrictSide.Left, StrictSide.Right };
 
-        // h12u: no side (179's ConnectionModule resets the smart speaker handler's disconnected sides to it)
+        // No side (179's ConnectionModule resets the smart speaker handler's disconnected sides to it)
         public static readonly StrictSide[] None = Array.Empty<StrictSide>();
     }
 }

@@ -17,7 +17,7 @@ namespace Galmeria.Phoenix
             Linear,
             linear = Linear,
             PiecewiseLinear = Linear,
-            // Names callers use (h8c)
+            // Names callers use
             Nearest,
         }
 
@@ -35,7 +35,7 @@ namespace Galmeria.Phoenix
             Log10,
             Linear,
             FirstOrder = Linear,
-            // Names callers use (h8c)
+            // Names callers use
             LinearToZero,
         }
 

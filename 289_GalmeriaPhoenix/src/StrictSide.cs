@@ -24,6 +24,6 @@ public enum StrictSide
     LeftOrFirst = Left,
     RightOrSecond = Right,
 
-    // h12b: the side of an indicator not (yet) bound to an instrument (178 HiIndicator's default)
+    // The side of an indicator not (yet) bound to an instrument (178 HiIndicator's default)
     Unknown,
 }

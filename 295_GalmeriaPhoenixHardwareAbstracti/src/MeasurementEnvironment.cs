@@ -7,6 +7,6 @@ public enum MeasurementEnvironment
     Advanced = 2,
     Clinical = 3,
     SoundBooth = 4,
-    // Names 214's AutoFit half uses (h8f).
+    // Names 214's AutoFit half uses.
     AnechoicChamber = 200, Room = 201,
 }

@@ -20,6 +20,6 @@ public enum ProbeGuideStatus
     Prepared = 6,
     Running = 7,
     Unknown = 8,
-    // Names 214's AutoFit half uses (h8f).
+    // Names 214's AutoFit half uses.
     InPosition = 200, ReadyForPrimeRef = 201,
 }

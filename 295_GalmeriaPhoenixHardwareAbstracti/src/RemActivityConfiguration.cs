@@ -47,6 +47,6 @@ public enum VocalEffort
     Raised,
     Loud,
     Normal = 202,
-    // Names 214's AutoFit half uses (h8f).
+    // Names 214's AutoFit half uses.
     Default = 200, Low = 201,
 }

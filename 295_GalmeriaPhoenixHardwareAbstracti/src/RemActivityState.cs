@@ -43,7 +43,7 @@ public enum RemActivityStatus
     NotActive = 8,
     Running = 9,
     Stopped = 10,
-    // Names 214's AutoFit half uses (h8f).
+    // Names 214's AutoFit half uses.
     [EnumMember] TimedOut = 200, [EnumMember] Done = 201, [EnumMember] Interrupted = 202, [EnumMember] NotStarted = 203,
 }
 
@@ -86,6 +86,6 @@ public enum RemActivityType
     TargetInsertionGain = 20,
     TargetResponse = 21,
     TubeCalibration = 22,
-    // Names 214's AutoFit half uses (h8f).
+    // Names 214's AutoFit half uses.
     [EnumMember] GAIN_MEASUREMENT = 200, [EnumMember] GAIN_MEASUREMENT_OVER_SHOOT = 201, [EnumMember] ReferenceMicrophoneCalibration = 202, [EnumMember] ierSimSpeechMapping = 203, [EnumMember] Recd = 204, [EnumMember] Calibrate = 205, [EnumMember] Measurement = 206, [EnumMember] UnAidedMeasurement = 207, [EnumMember] AutoAidedMeasurement = 208, [EnumMember] ManualAidedMeasurement = 209, [EnumMember] Test = 210, [EnumMember] SpeechMappingWithRem = 211,
 }

@@ -71,6 +71,6 @@ public enum RemErrorCategory
     TransducerError = 25,
     TubeCalibration_NotPlugged = 26,
     UnableToStartNSPMeas = 27,
-    // Names 214's AutoFit half uses (h8f).
+    // Names 214's AutoFit half uses.
     MaxOutputLevelExceeded = MaximumLevelExceeded,
 }

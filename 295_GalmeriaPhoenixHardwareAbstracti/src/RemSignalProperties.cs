@@ -47,6 +47,6 @@ public enum SignalType
     Mpo = MPO,
     Chirp = 4,
     Tone = 5,
-    // Names 214's AutoFit half uses (h8f).
+    // Names 214's AutoFit half uses.
     NONE = None, [EnumMember] SPEECH_LP1000MAX = 200, [EnumMember] Measurement = 201, [EnumMember] OnAid = 202, [EnumMember] SPEECH = 203,
 }

@@ -32,7 +32,7 @@ public enum RemCapability
     Mpo = 10,
     SetCustomTargetCurve = 11,
     SetTargetCurveFromImHwa = 12,
-    // Names 214's AutoFit half uses (h8f).
+    // Names 214's AutoFit half uses.
     RemEnabled = 200, RposeEnabled = 201, RecdEnabled = 202, RECDMeasurement = 203, CalibrationMeasurement = 204, MpoLimiterEnabled = 205,
 }
 
@@ -50,6 +50,6 @@ public enum RemCapabilityValue
     NotAvailable = 3,
     NOT_AVAILABLE = NotAvailable,
     Disabled = 4,
-    // Names 214's AutoFit half uses (h8f).
+    // Names 214's AutoFit half uses.
     UnSupported = NotSupported, Available = 200,
 }

@@ -47,6 +47,6 @@ public enum RemConnectionStatus
     Lost = 10,
     Mode1 = 11,
     NotConnected = 12,
-    // Names 214's AutoFit half uses (h8f).
+    // Names 214's AutoFit half uses.
     ModuleAlreadyRunning = AlreadyRunning, ModuleActivated = Activated, [EnumMember] ModuleIsBusy = 200, [EnumMember] CloseCompleted = 201, [EnumMember] ConnectionAborted = 202,
 }

@@ -10,7 +10,7 @@ namespace Galmeria.Phoenix.ModuleApi
         ModuleNotRegistered = 2,
         TooManyRunningModulesOfSameCategory = 3,
         Ok = 4,
-        // The Noah module launcher's failure codes, matched by name in its exception text (h10e).
+        // The Noah module launcher's failure codes, matched by name in its exception text.
         IGNORED_MODULE_ALREADY_RUNNING = 10,
         ERR_MODULE_NOT_FOUND = 11,
         ERR_SOFTWARE_ALREADY_RUNNING = 12,

@@ -62,7 +62,7 @@ namespace Phoenix.Serialize
         }
 
         /// <summary>
-        /// A deep copy through XML; null where the value cannot be written or read back (h12ah: 179's instrument selection copies
+        /// A deep copy through XML; null where the value cannot be written or read back (179's instrument selection copies
         /// its filter this way and keeps its last result on null).
         /// </summary>
         public static T CloneUsingSerialization<T>(T value, SerializationOptions options = null)

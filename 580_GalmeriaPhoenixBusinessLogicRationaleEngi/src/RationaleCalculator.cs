@@ -1,4 +1,4 @@
-// Own code (h8c): IRationaleCalculator, which the prescription (248) and response (259) engines call and nothing
+// Own code: IRationaleCalculator, which the prescription (248) and response (259) engines call and nothing
 // implemented, written from its callers over the native rationale API (251/253).
 using System;
 using System.Collections.Generic;

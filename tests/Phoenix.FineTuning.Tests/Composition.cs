@@ -172,12 +172,12 @@ internal sealed class RecordingEventBroker : AbstractEventBroker
 
     internal List<string> ProgramEvents { get; } = new();
 
-    /// <summary>h11m: the upgrade sessions whose bonding-list backup failed (the business logic then asks the application for the user's decision).</summary>
+    /// <summary>The upgrade sessions whose bonding-list backup failed (the business logic then asks the application for the user's decision).</summary>
     internal List<string> BondingListBackupFailures { get; } = new();
 
     public override void BondingListBackupFailed(string upgradeSessionId, string detectId, bool rechargeable) => BondingListBackupFailures.Add(upgradeSessionId);
 
-    /// <summary>h10w/h10x: the instruments' upgrade outcomes (side, error or the new version with the bonding-list restore status), as the business logic reports them to the application.</summary>
+    /// <summary>The instruments' upgrade outcomes (side, error or the new version with the bonding-list restore status), as the business logic reports them to the application.</summary>
     internal System.Collections.Concurrent.ConcurrentQueue<(StrictSide Side, string Outcome)> Upgrades { get; } = new();
 
     public override void InstrumentUpgradeError(string upgradeSessionId, string detectId, StrictSide side, string serialNumber, string upgradeError) => Upgrades.Enqueue((side, upgradeError));

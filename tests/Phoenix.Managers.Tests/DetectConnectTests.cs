@@ -27,7 +27,7 @@ public class DetectConnectTests
         "Galmeria.Phoenix.Application.ApplicationCore",
         "Phoenix.Application.CommonUI",
         "Phoenix.Application.CommonUI.Support",
-        // h11m: the brand's shared views' and the remote assistance's plain builds (the programming devices' provider and the remote
+        // The brand's shared views' and the remote assistance's plain builds (the programming devices' provider and the remote
         // assistance's state, which 174's instrument firmware upgrade support reads), as the start's brand composition scans them.
         "Phoenix.Application.GenieSharedViews",
         "Galmeria.Phoenix.Application.RemoteAssistance",

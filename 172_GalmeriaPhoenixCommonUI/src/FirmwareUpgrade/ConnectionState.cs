@@ -17,7 +17,7 @@ public enum ConnectionState
     /// Instrument communication is busy, can not be used for FWU.
     /// </summary>
     Busy,
-    // h12ad: the names the firmware-upgrade tab header is set and read with (174 HiFirmwareUpgradeViewModelBase, DemoFlexWizardViewModelBase, 179 HiFirmwareUpgradeWizardViewModel)
+    // The names the firmware-upgrade tab header is set and read with (174 HiFirmwareUpgradeViewModelBase, DemoFlexWizardViewModelBase, 179 HiFirmwareUpgradeWizardViewModel)
     Disconnected = NotConnected,
     InProgress = Busy,
     AllOff = NotConnected

@@ -1,6 +1,6 @@
 namespace Galmeria.Phoenix.CommonUI.NotificationCenter
 {
-	// h12b: no part holds this namespace: using Galmeria.Phoenix.CommonUI.UserMessages;
+	// No part holds this namespace: using Galmeria.Phoenix.CommonUI.UserMessages;
 
 	public class NotificationRequest
 	{

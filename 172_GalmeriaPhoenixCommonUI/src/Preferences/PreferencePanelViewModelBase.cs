@@ -6,15 +6,15 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Controls;
-// h12b: no part holds this namespace: using Galmeria.Phoenix.Application.CommonUI.Core.Common;
+// No part holds this namespace: using Galmeria.Phoenix.Application.CommonUI.Core.Common;
 using Galmeria.Phoenix.Application.ApplicationCore;
-// h12b: no part holds this namespace: using Galmeria.Phoenix.CommonUI.Themes;
-// h12b: no part holds this namespace: using Galmeria.Phoenix.CommonUI.UserInterface;
-// h12b: no part holds this namespace: using Galmeria.Phoenix.CommonUI.Utility;
-// h12b: no part holds this namespace: using Galmeria.Phoenix.Core.Commands;
-// h12b: no part holds this namespace: using Galmeria.Phoenix.Core.Services;
-// h12b: no part holds this namespace: using Galmeria.Phoenix.Config.Contracts;
-// h12b: no part holds this namespace: using Galmeria.Phoenix.ServiceLocation;
+// No part holds this namespace: using Galmeria.Phoenix.CommonUI.Themes;
+// No part holds this namespace: using Galmeria.Phoenix.CommonUI.UserInterface;
+// No part holds this namespace: using Galmeria.Phoenix.CommonUI.Utility;
+// No part holds this namespace: using Galmeria.Phoenix.Core.Commands;
+// No part holds this namespace: using Galmeria.Phoenix.Core.Services;
+// No part holds this namespace: using Galmeria.Phoenix.Config.Contracts;
+// No part holds this namespace: using Galmeria.Phoenix.ServiceLocation;
 
 namespace Galmeria.Phoenix.CommonUI.Preferences
 {

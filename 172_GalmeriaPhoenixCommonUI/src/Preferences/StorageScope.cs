@@ -18,11 +18,11 @@ public enum StorageScope
     Custom,
     User = HCP,
     Session = FittingSession,
-    // h12d: the other names the views (179) store preferences under
+    // The other names the views (179) store preferences under
     Transient = ApplicationLifetime,
     Machine = LocalMachine,
-    Local = LocalMachine, // h12f
-    Global = LocalMachine, // h12g: kept for every user of the machine (179 PediatricFittingModePreference)
+    Local = LocalMachine,
+    Global = LocalMachine, // kept for every user of the machine (179 PediatricFittingModePreference)
     Client = Custom + 1,
     UserSession,
     System,
@@ -30,9 +30,9 @@ public enum StorageScope
     Device,
     MachineUser,
     MachineAndRole,
-    // h11k: the fitter's (HCP) preference storage (174 HCPPreferenceStorageBase) reports this scope; the providers store under HCP / User
+    // The fitter's (HCP) preference storage (174 HCPPreferenceStorageBase) reports this scope; the providers store under HCP / User
     MachineAndUser = HCP,
-    // h12s: 174's Verifit preferences store "per user and machine" (ClfsPreferenceProvider's comment) as UserMachine; the
+    // 174's Verifit preferences store "per user and machine" (ClfsPreferenceProvider's comment) as UserMachine; the
     // fitter's (...Hcp) preferences of 174's disclaimer/AutoFit providers store as Remote: the fitter's (HCP) storage
     UserMachine = MachineAndUser,
     Remote = HCP

@@ -2,7 +2,7 @@ using System.Drawing.Printing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-// h12b: no part holds this namespace: using Phoenix.Core;
+// No part holds this namespace: using Phoenix.Core;
 using PrintDialog = System.Windows.Controls.PrintDialog;
 using Size = System.Windows.Size;
 

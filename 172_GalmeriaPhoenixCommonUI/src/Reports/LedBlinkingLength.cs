@@ -14,9 +14,9 @@ public enum LedBlinkingLength
     /// Long light break
     /// </summary>
     Long,
-    // h12x: the shorter blink 174's LedLightSupport shows as blinking (own value)
+    // The shorter blink 174's LedLightSupport shows as blinking (own value)
     Shorter,
-    // h12am: the blink lengths 179 UserInstructionReportViewModel asks 174 LedLightSupport for the warning colour by (battery low /
+    // The blink lengths 179 UserInstructionReportViewModel asks 174 LedLightSupport for the warning colour by (battery low /
     // volume limit: Continuous; error mode / shut-down: Cyclic); own values (LedLightSupport shows both as a steady light, as Short/Long)
     Continuous, Cyclic
 }

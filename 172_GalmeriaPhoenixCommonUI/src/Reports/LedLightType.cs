@@ -46,9 +46,9 @@ public enum LedLightType
     /// The type id out of range, appropriate LED translation is unknown.
     /// </summary>
     Unknown,
-    // h12x: the warning light 174's LedLightSupport gives per family and blink length (own values)
+    // The warning light 174's LedLightSupport gives per family and blink length (own values)
     None, RedBlinking, RedLeftPressed, GreenBlinking, GreenSolid,
-    // h12am: the lights 179 UserInstructionReportViewModel shows (program warning lights and the energy-saving light that ends them,
+    // The lights 179 UserInstructionReportViewModel shows (program warning lights and the energy-saving light that ends them,
     // the start-up light); the names are the graphic keys of the report's LED rows (own values)
     Warning, EnergySaving, Startup
 }

@@ -429,7 +429,7 @@ internal static class ReportPaginator
 			new HeaderFooter
 			{
 				PageNumber = pageNumber,
-				ReportDate = displayDateTimeProvider.Value.ToShortDateString(DateTime.Now), // h12ap: the local date (the provider formats the value as given; it has no UTC form)
+				ReportDate = displayDateTimeProvider.Value.ToShortDateString(DateTime.Now), // the local date (the provider formats the value as given; it has no UTC form)
 				Template = template,
 				PageNumberOutOfTotalPagesFormatKey = footerPageNoFormatKey,
 				Title = title,

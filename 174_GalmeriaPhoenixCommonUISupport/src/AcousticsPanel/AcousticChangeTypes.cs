@@ -8,7 +8,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AcousticsPanel
     [Flags]
     public enum AcousticChangeTypes
     {
-        None = 0, // h12al: AcousticsViewModel's side with no current or initial acoustics (no change)
+        None = 0, // AcousticsViewModel's side with no current or initial acoustics (no change)
         AcousticsChanged = 1,
         EarpieceChanged = 2,
         HookSwitchedToCorda = 4,

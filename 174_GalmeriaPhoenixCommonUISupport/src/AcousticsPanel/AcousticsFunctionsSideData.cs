@@ -4,8 +4,8 @@ using System.Linq;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
-using InstrumentConnectionStatus = Galmeria.Phoenix.BusinessLogic.InstrumentConnectionStatus; // h12al: 202's
-using static Galmeria.Phoenix.BusinessLogic.WireLengthExtensions; // h12al: WireLength.ToFriendlyString (200)
+using InstrumentConnectionStatus = Galmeria.Phoenix.BusinessLogic.InstrumentConnectionStatus; // 202's
+using static Galmeria.Phoenix.BusinessLogic.WireLengthExtensions; // WireLength.ToFriendlyString (200)
 using Galmeria.Phoenix.BusinessLogic.AcousticsManager;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;

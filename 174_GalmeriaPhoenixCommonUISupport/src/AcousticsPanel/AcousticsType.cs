@@ -7,7 +7,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AcousticsPanel
     {
         Editable,
         Fixed,
-        // h12al: 179's HIInfoModule configures its panel for direct volume control (a type of its own)
+        // 179's HIInfoModule configures its panel for direct volume control (a type of its own)
         DirectVolumeControl
     }
 }

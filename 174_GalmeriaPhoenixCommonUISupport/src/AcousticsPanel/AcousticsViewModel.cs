@@ -10,9 +10,9 @@ using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-// using Galmeria.Phoenix.CommonUI.InstrumentHazardsWarningProcessor; // h12al: no part holds it; the interface is 174's CommonUI.Support one
+// using Galmeria.Phoenix.CommonUI.InstrumentHazardsWarningProcessor; // no part holds it; the interface is 174's CommonUI.Support one
 using Galmeria.Phoenix.CommonUI.Support.InSituAudiometry;
-// using Galmeria.Phoenix.CommonUI.TemporarySessionManager; // h12al: no part holds it; the interface is 174's CommonUI.Support one
+// using Galmeria.Phoenix.CommonUI.TemporarySessionManager; // no part holds it; the interface is 174's CommonUI.Support one
 using Galmeria.Phoenix.UsageLogging;
 
 namespace Galmeria.Phoenix.CommonUI.Support.AcousticsPanel

@@ -9,7 +9,7 @@ using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.AcousticsManager;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsManager;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.CommonUI.Preferences; // h12al: PreferenceChangedEvent (Path) is 172's
+using Galmeria.Phoenix.CommonUI.Preferences; // PreferenceChangedEvent (Path) is 172's
 using Galmeria.Phoenix.CommonUI.Support.TransferSettings;
 
 namespace Galmeria.Phoenix.CommonUI.Support.AcousticsPanel
@@ -156,7 +156,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AcousticsPanel
                 temporarySession = new TemporarySessionId(
                     TemporarySessionOwner.CommonOwners.TransferSettingsTargetControl,
                     sessionId,
-                    hasMediumConnection: false); // h12al: the constructor's flag; the transfer session needs no instrument (medium) connection
+                    hasMediumConnection: false); // the constructor's flag; the transfer session needs no instrument (medium) connection
                 TransferSettingsStatusUpdate(TransferSettingsTargetSessionManager.Value.TransferState);
             }
         }

@@ -348,7 +348,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AudiogramSelector
         /// </summary>
         private void RaiseReprescriptionSuggested(string clientId)
         {
-            StrictSide[] sidesToReprescribe = _businessLogicOrchestrator.Value.GetSidesToReprescribeDueToAudiogramChange(ActiveFittingSessionId, clientId, loadLatestAudiogram: false); // h12ao: the selected audiogram was just loaded
+            StrictSide[] sidesToReprescribe = _businessLogicOrchestrator.Value.GetSidesToReprescribeDueToAudiogramChange(ActiveFittingSessionId, clientId, loadLatestAudiogram: false); // the selected audiogram was just loaded
 
             if (!sidesToReprescribe.Any())
             {

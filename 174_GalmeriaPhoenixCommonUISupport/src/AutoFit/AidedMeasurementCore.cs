@@ -99,7 +99,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
         }
 
         /// <summary>
-        /// h12ae: the stop commands of 179's aided steps (AidedManual/AidedAutomatic): a side is being measured and no stop has been
+        /// The stop commands of 179's aided steps (AidedManual/AidedAutomatic): a side is being measured and no stop has been
         /// requested yet (stopPending, cleared when the measurement ends).
         /// </summary>
         public bool CanStopAidedMeasurement()

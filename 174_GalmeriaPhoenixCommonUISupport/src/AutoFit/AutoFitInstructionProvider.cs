@@ -46,7 +46,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
 		// between on-ear and test-box instructions follows the latest session setting.
 		private IEnumerable<UIDataItem> GetAidedInstructions()
 		{
-			if (autoFitManager.Value.GetMeasurementMethod(fittingSupport.Value.SessionId) == Galmeria.Phoenix.BusinessLogic.MeasurementMethod.OnEar) // h12x: the manager's method type (215 IAutoFitManager)
+			if (autoFitManager.Value.GetMeasurementMethod(fittingSupport.Value.SessionId) == Galmeria.Phoenix.BusinessLogic.MeasurementMethod.OnEar) // the manager's method type (215 IAutoFitManager)
 			{
 				return GetOnEarInstructions();
 			}

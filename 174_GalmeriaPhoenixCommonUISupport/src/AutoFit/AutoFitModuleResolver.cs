@@ -104,7 +104,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
 						}
 					}
 				};
-				confirmationService.Value.RequestConfirmation("AutoFitRemModuleSelectionView", callbacks); // h12ae: allowEnlargement: true dropped (no confirmation service or builder has an enlargement option)
+				confirmationService.Value.RequestConfirmation("AutoFitRemModuleSelectionView", callbacks); // allowEnlargement: true dropped (no confirmation service or builder has an enlargement option)
 			}
 		}
 

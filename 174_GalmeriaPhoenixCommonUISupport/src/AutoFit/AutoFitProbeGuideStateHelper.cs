@@ -198,7 +198,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
 				}
 				else
 				{
-					probeGuideMeasurementData.UpdateValue(null, isPlacementCorrect: false); // h12ae: a cleared reading (ProbeGuideMeasurementData takes no forceUpdate)
+					probeGuideMeasurementData.UpdateValue(null, isPlacementCorrect: false); // a cleared reading (ProbeGuideMeasurementData takes no forceUpdate)
 				}
 				// AnyMeasurementTaken reflects whether a real value survived the restore or reset.
 				probeGuideMeasurementData.AnyMeasurementTaken = probeGuideMeasurementData.RealValue.HasValue;
@@ -218,7 +218,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
 						result.KeepToRestore();
 					}
 					result.IsBeingMeasured = false;
-					result.UpdateValue(null, isPlacementCorrect: false); // h12ae: a cleared reading
+					result.UpdateValue(null, isPlacementCorrect: false); // a cleared reading
 					result.AnyMeasurementTaken = false;
 					result.IsLagDetected = false;
 					result.IsSimulated = true;
@@ -236,7 +236,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
 			ProbeGuideMeasurementData probeGuideMeasurementData = SideBeingMeasuredData;
 			probeGuideMeasurementData.IsBeingMeasured = true;
 			probeGuideMeasurementData.CanBeMeasured = false;
-			probeGuideMeasurementData.UpdateValue(null, isPlacementCorrect: false); // h12ae: a cleared reading
+			probeGuideMeasurementData.UpdateValue(null, isPlacementCorrect: false); // a cleared reading
 			// The other ear is locked while this one measures, since only one side is measured at
 			// a time.
 			StrictSide strictSide = SideBeingMeasured.Value.Flip();
@@ -256,7 +256,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
 				// records it as ProbePositionUnknown unless the measurement faulted.
 				if (arg.IsLagDetected || !arg.RealValue.HasValue)
 				{
-					arg.UpdateValue(null, isPlacementCorrect: false); // h12ae: a cleared reading (ProbeGuideMeasurementData takes no forceUpdate)
+					arg.UpdateValue(null, isPlacementCorrect: false); // a cleared reading (ProbeGuideMeasurementData takes no forceUpdate)
 					arg.AnyMeasurementTaken = false;
 					arg.IsLagDetected = false;
 				}
@@ -280,7 +280,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
 		private void ToLagDetected()
 		{
 			ProbeGuideMeasurementData probeGuideMeasurementData = SideBeingMeasuredData;
-			probeGuideMeasurementData.UpdateValue(null, isPlacementCorrect: false); // h12ae: a cleared reading (ProbeGuideMeasurementData takes no forceUpdate)
+			probeGuideMeasurementData.UpdateValue(null, isPlacementCorrect: false); // a cleared reading (ProbeGuideMeasurementData takes no forceUpdate)
 			probeGuideMeasurementData.IsLagDetected = true;
 		}
 

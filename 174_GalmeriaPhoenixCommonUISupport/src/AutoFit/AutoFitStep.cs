@@ -14,7 +14,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
         Recd,
         Aided,
         Finish,
-        // h12ae: own values (the enum is not iterated): the name part of the panels 179's AutoFitViewModel shows while navigating between
+        // Own values (the enum is not iterated): the name part of the panels 179's AutoFitViewModel shows while navigating between
         // steps (not logged as a step change); no step (179 AutoFitGraphConfigurationFactory: the base configuration); the steps 179's
         // AutoFitStepNumberResolver numbers (insertion gain, on-ear and test-box speech mapping flows) and AidedAutomatic's rerecording step
         AutoFitNavigatingSteps = 6,

@@ -9,7 +9,7 @@ public static class CommunicationMediumDataUtils
     {
         MatchSerialNumberIfPresent,
         MatchSerialNumberAndWirelessProperties,
-        // h12ac: 179's DetectConnect selects the programming-device command by the medium alone
+        // 179's DetectConnect selects the programming-device command by the medium alone
         Medium,
     }
 

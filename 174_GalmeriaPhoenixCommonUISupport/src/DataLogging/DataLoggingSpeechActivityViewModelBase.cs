@@ -6,7 +6,7 @@ using Galmeria.Phoenix;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.CommonUI;
-using MemoryDataManager = Galmeria.Phoenix.BusinessLogic.MemoryDataManager; // h12x: the namespace the sessions are named by
+using MemoryDataManager = Galmeria.Phoenix.BusinessLogic.MemoryDataManager; // the namespace the sessions are named by
 
 namespace Galmeria.Phoenix.CommonUI.Support.DataLogging;
 

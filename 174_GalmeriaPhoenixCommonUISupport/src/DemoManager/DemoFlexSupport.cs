@@ -16,12 +16,12 @@ using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.HiFirmwareUpgrade;
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
-// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore; // h12p: no part holds this namespace
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicCore; // no part holds this namespace
 using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
 {
-    using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions; // h12p: 202's HipcConfiguration extensions (171 repeats ProductModel with the same signature; this inner import is found first)
+    using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions; // 202's HipcConfiguration extensions (171 repeats ProductModel with the same signature; this inner import is found first)
 
     /// <summary>
     /// One shared instance serves both the IDemoFlexSupport and the IPhoenixModule contracts, so

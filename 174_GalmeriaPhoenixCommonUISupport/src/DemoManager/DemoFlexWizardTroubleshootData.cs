@@ -128,7 +128,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
     {
       // The Telriria medium overrides the texts for availability and unknown errors; other
       // scenarios fall through to the general mapping.
-      if (medium == UpgradeCommunicationMedium.TelririaProgrammer) // h12ag: the Telriria programmer medium (Telriria -> TelririaProgrammer; the enum is iterated)
+      if (medium == UpgradeCommunicationMedium.TelririaProgrammer) // the Telriria programmer medium (Telriria -> TelririaProgrammer; the enum is iterated)
       {
         switch (troubleshootScenario)
         {
@@ -199,7 +199,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
     {
       switch (upgradeError)
       {
-        case UpgradeError.CommunicationMediumIsNotAvailable: // h12ag: the names of 226's UpgradeError (CommunicationMediumNotAvailable, InstrumentNotAvailable, BatteryTooLow)
+        case UpgradeError.CommunicationMediumIsNotAvailable: // the names of 226's UpgradeError (CommunicationMediumNotAvailable, InstrumentNotAvailable, BatteryTooLow)
           return DemoFlexWizardTroubleshootScenario.CommunicationMediumIsNotAvailable;
         case UpgradeError.InstrumentIsNotAvailable:
           return DemoFlexWizardTroubleshootScenario.InstrumentIsNotAvailable;

@@ -209,7 +209,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
 
             string activeViewName = activeViewProvider.Value.GetActiveViewByRegion("MainRegion").Name;
             bool demoManagerActive = activeViewName?.Equals(DemoManagerViewName) == true;
-            // h12ag: the event carries the result as TrialPeriodOperationResult (TrialPeriodChangeResult -> TrialPeriodOperationResult)
+            // The event carries the result as TrialPeriodOperationResult (TrialPeriodChangeResult -> TrialPeriodOperationResult)
             // The default-applied notice is skipped for unknown or failed changes, while the demo
             // page is already open, and in offsite programmer sessions.
             if ((e.Reason == TrialPeriodChangeReason.Unknown || e.Result != TrialPeriodOperationResult.Success)

@@ -231,7 +231,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
                 pricePointItem.InitializeApplyCommand(
                     () => OpenPricePointChangerWizard(pricePoint), 
                     CanExecuteOpenPricePointChangerWizard,
-                    "String.DemoManager.PricePointChanger.Apply".GetStringResolver(), // h12ag: 172 holds it as the string extension
+                    "String.DemoManager.PricePointChanger.Apply".GetStringResolver(), // 172 holds it as the string extension
                     GetDemoFlexUpdateCommandDescription
                     );
 
@@ -391,7 +391,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
             // side is selected, the empty model matches no item and nothing is selected.
             if (selectedInstruments.HasBoth() || selectedInstruments.HasSide(StrictSide.Left))
             {
-                internalInstrumentModelOfSelectedInstrument = Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions.ProductModel(selectedInstruments.Left.InstrumentId); // h12ag: 202 and 171 both hold ProductModel (the call names 202s, as InstrumentHelpers does)
+                internalInstrumentModelOfSelectedInstrument = Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions.ProductModel(selectedInstruments.Left.InstrumentId); // 202 and 171 both hold ProductModel (the call names 202s, as InstrumentHelpers does)
             }
             else if (selectedInstruments.HasSide(StrictSide.Right))
             {
@@ -512,7 +512,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
             instrumentSelected.Left == knowConnectedSides.IsConnected(StrictSide.Left) &&
             instrumentSelected.Right == knowConnectedSides.IsConnected(StrictSide.Right);
 
-        private bool IsAnyConnecting() => connectManager.Value.GetConnectInfo(ActiveFittingSessionId).Any(x => x.ConnectionStatus == InstrumentConnectionStatus.Connecting); // h12ag: a connect going on (ConnectInProgress -> Connecting)
+        private bool IsAnyConnecting() => connectManager.Value.GetConnectInfo(ActiveFittingSessionId).Any(x => x.ConnectionStatus == InstrumentConnectionStatus.Connecting); // a connect going on (ConnectInProgress -> Connecting)
         
 
         private void ShowNoConnectNotification()

@@ -9,7 +9,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
         Reconnecting,
         Connected,
         NotConnected,
-        // h12ag: DemoFlexWizardViewModelBase: a reconnected side whose serial matches the one before the update, or not (own values)
+        // DemoFlexWizardViewModelBase: a reconnected side whose serial matches the one before the update, or not (own values)
         Match,
         KeepedFirmwareVersionSerialsDidntMatch
     }

@@ -223,7 +223,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.DemoManager
 
             var additionalData = new UIDataItem();
             additionalData.SetResourceDelegates(
-                $"{ToolKeysPrefix}.AdditionalInfo.Label".GetStringResolver(), // h12ag: 172 holds it as the string extension 
+                $"{ToolKeysPrefix}.AdditionalInfo.Label".GetStringResolver(), // 172 holds it as the string extension 
                 () =>
                 {
                     // The label and description are built lazily by the delegates, so they follow

@@ -10,7 +10,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Entertainment
         VerifitCommunicating,
         AutoFitCommunicating,
         ExitInSituMode,
-        // h12ae: the waiting screens 179's EntertainmentModule registers (own values; the names are the view keys)
+        // The waiting screens 179's EntertainmentModule registers (own values; the names are the view keys)
         AcousticKickstartStreaming, AcousticKickstartFileBased, Tone, SoundFile, Entertainment
     }
 }

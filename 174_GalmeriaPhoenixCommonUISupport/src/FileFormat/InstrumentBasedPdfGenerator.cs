@@ -9,7 +9,7 @@ using Galmeria.Phoenix.CommonUI;
 
 namespace Galmeria.Phoenix.CommonUI.Support.FileFormat
 {
-    using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions; // h12z: 202's HipcConfiguration extensions (171 repeats Style/FittingLevel with the same signatures; this inner import is found first)
+    using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions; // 202's HipcConfiguration extensions (171 repeats Style/FittingLevel with the same signatures; this inner import is found first)
 
     public class InstrumentBasedPdfGenerator : IPdfGenerator
     {

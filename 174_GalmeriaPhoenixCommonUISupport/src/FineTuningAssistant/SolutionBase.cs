@@ -69,7 +69,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.FineTuningAssistant
         }
 
         /// <summary>
-        /// True when each of the sides is among the solution's available sides (h12x: MatrixSolutionViewModelFactory enables its
+        /// True when each of the sides is among the solution's available sides (MatrixSolutionViewModelFactory enables its
         /// apply commands so).
         /// </summary>
         protected bool IsSideAvailable(params StrictSide[] sides)

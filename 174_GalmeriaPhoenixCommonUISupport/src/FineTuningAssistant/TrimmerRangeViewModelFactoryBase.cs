@@ -263,7 +263,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.FineTuningAssistant
 
         /// <summary>
         /// The text's label (its solution label key, formatted with the texts of its parameters in their order, as the undo label
-        /// takes them) in the current language (h12x: no part held it; the header and trimmer lines are labelled so).
+        /// takes them) in the current language (no part held it; the header and trimmer lines are labelled so).
         /// </summary>
         private string FormatResourceString(FormattedText formattedText)
         {

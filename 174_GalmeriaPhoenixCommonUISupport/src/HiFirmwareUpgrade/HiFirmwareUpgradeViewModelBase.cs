@@ -647,7 +647,7 @@ public abstract class HiFirmwareUpgradeViewModelBase : PhoenixViewModelBase, IFi
         // A subcommand is offered for a medium only if a matching programmer device is available.
         // With a remote programmer manager, only NFMI is offered. Mediums not listed in the switch
         // are always offered.
-        // h12ad: the NFMI medium is read as 200's TelririaProgrammer (the remote Telriria programmer manager offers only it); 200's media are
+        // The NFMI medium is read as 200's TelririaProgrammer (the remote Telriria programmer manager offers only it); 200's media are
         // iterated for these subcommands, so no Nfmi name is added there
         this.Mediums = new EnumHierarchicalUICommand<UpgradeCommunicationMedium>(
                 () => { },
@@ -666,7 +666,7 @@ public abstract class HiFirmwareUpgradeViewModelBase : PhoenixViewModelBase, IFi
                     return medium switch
                     {
                         UpgradeCommunicationMedium.TelririaProgrammer => availableMediums.Any(x => x.Medium == CommunicationMedium.NfmiProgrammer),
-                        // h12ad: 200's upgrade media hold no Wi-Fi or Bluetooth programmer (the subcommands are its values), so these arms never match:
+                        // 200's upgrade media hold no Wi-Fi or Bluetooth programmer (the subcommands are its values), so these arms never match:
                         // UpgradeCommunicationMedium.Wifi => availableMediums.Any(x => x.Medium == CommunicationMedium.WifiProgrammer),
                         // UpgradeCommunicationMedium.Bluetooth => availableMediums.Any(x => x.Medium == CommunicationMedium.BluetoothProgrammer),
                         _ => true
@@ -934,7 +934,7 @@ public abstract class HiFirmwareUpgradeViewModelBase : PhoenixViewModelBase, IFi
 
     private bool IsSelectedMediumWireless()
     {
-        return Mediums?.SelectedValue == UpgradeCommunicationMedium.NoahLinkWireless || Mediums?.SelectedValue == UpgradeCommunicationMedium.TelririaProgrammer; // h12ad: "|| == Wifi" dropped: 200's upgrade media hold no Wi-Fi programmer
+        return Mediums?.SelectedValue == UpgradeCommunicationMedium.NoahLinkWireless || Mediums?.SelectedValue == UpgradeCommunicationMedium.TelririaProgrammer; // "|| == Wifi" dropped: 200's upgrade media hold no Wi-Fi programmer
     }
 
     /// <summary>

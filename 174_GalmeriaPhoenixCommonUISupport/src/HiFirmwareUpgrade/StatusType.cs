@@ -33,7 +33,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.HiFirmwareUpgrade
     InstrumentDetectedOnWrongSide, // kept for backwards compatibility (Killed by US62645) replaced by StatusType.ProgrammingDeviceUnsupported
     TelririaProgrammerUnavailable, // kept for backwards compatibility (Killed by US48144) obsolete
     TelririaProgrammerCannotConnInstr, // kept for backwards compatibility (killed by US48144) obsolete
-    // h12ad: the connection to the instrument lost during detection (HiFirmwareUpgradeViewModelBase; over the NFMI/Telriria programmer or another medium)
+    // The connection to the instrument lost during detection (HiFirmwareUpgradeViewModelBase; over the NFMI/Telriria programmer or another medium)
     ConnectionLostHiU = TelririaProgrammerCannotConnInstr,
     ConnectionLostHi = InstrumentNotUpdatedCannotConnInstr,
     // 179's firmware upgrade wizard: the troubleshoot hint when no instrument connected over a wired medium (cannot connect the

@@ -19,8 +19,8 @@ using Galmeria.Phoenix.BusinessLogic.ClientManager;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
-// using Galmeria.Phoenix.BusinessLogic.FineTuningAssistantManager; // h12x: no part holds it; nothing of it is named here
-using Galmeria.Phoenix.CommonUI.Support.InstrumentStatus; // h12x: InstrumentStatusData
+// using Galmeria.Phoenix.BusinessLogic.FineTuningAssistantManager; // no part holds it; nothing of it is named here
+using Galmeria.Phoenix.CommonUI.Support.InstrumentStatus; // InstrumentStatusData
 using Galmeria.Phoenix.BusinessLogic.InSituAudiometryManager;
 using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.BusinessLogic.ResponseManager;
@@ -454,12 +454,12 @@ abstract public class CommonIsaViewModel : PhoenixViewModelBase, IActiveAware, I
     {
         ToneTypes = new EnumHierarchicalUIData<ToneType>(SortingService,
             tt => new UICommand(() => OnToneTypeChanged(tt), () => !TalkOverEnabled && IsAnySelectedInInSituMode),
-            tt => tt != ToneType.Warble, // h12x: the frequency-modulated tone (ToneType is iterated: read under its name)
+            tt => tt != ToneType.Warble, // the frequency-modulated tone (ToneType is iterated: read under its name)
             null,
             null,
             _ => null)
         {
-            SelectedValue = ToneType.Pulsed // h12x: the pulsed tone, under its name
+            SelectedValue = ToneType.Pulsed // the pulsed tone, under its name
         };
         ToneTypes.SelectedItem = ToneTypes.Items.Single(item => item.Id == ToneTypes.SelectedValue.ToString());
     }

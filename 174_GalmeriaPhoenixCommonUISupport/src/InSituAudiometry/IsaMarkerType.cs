@@ -7,7 +7,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.InSituAudiometry
   {
     StimulusFrequencyMarker,
     StimulusFrequencyStoredMarker,
-    // h12x: the threshold markers 174's in-situ audiogram graph side draws (own values)
+    // The threshold markers 174's in-situ audiogram graph side draws (own values)
     Unmasked, UnmaskedNoResponse, UnmaskedUnmeasurable, Masked, MaskedNoResponse, MaskedUnmeasurable,
   }
 }

@@ -4,7 +4,7 @@ using System.Linq;
 
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
-using Galmeria.Phoenix.BusinessLogic; // h12x: InstrumentConnectionStatus (202)
+using Galmeria.Phoenix.BusinessLogic; // InstrumentConnectionStatus (202)
 
 /// <summary>
 /// Keeps the current and previous connection state per side, so changes can be told apart from
@@ -138,7 +138,7 @@ public sealed class InstrumentStatusData
 	}
 
 	/// <summary>
-	/// h12x: written from its caller (174's CommonIsaViewModel updates its sides from the current connect info so): the sides
+	/// Written from its caller (174's CommonIsaViewModel updates its sides from the current connect info so): the sides
 	/// connected now count as having just connected (their HasConnected is true until the next update), as ForceUpdateAsDisconnected
 	/// does for a disconnect.
 	/// </summary>

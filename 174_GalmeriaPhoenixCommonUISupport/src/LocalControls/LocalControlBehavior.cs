@@ -14,7 +14,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.LocalControls
     EndCall,
     TapAnswerCall,
     TapEndCall,
-    // h12t: 179 CallControlCommands (the call-control push button); the name is a resource-key part (String.PushButtons.Control.Header.X)
+    // 179 CallControlCommands (the call-control push button); the name is a resource-key part (String.PushButtons.Control.Header.X)
     PressForCallControl
   }
 }

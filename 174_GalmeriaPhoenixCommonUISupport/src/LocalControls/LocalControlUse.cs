@@ -12,7 +12,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.LocalControls
     ApplyVeryLongPress,
     TurnTheWheel,
     ApplyDoubleTap,
-    // h12s: the uses the overviews of 174/179/180 assign and read (their names are resource-key parts: own values)
+    // The uses the overviews of 174/179/180 assign and read (their names are resource-key parts: own values)
     Off,
     Undefined,
     ShortPress,

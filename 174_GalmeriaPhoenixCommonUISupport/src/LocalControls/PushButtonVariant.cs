@@ -8,7 +8,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.LocalControls
     Unspecified,
     Single,
     Double,
-    // h12s: the variants 179/180's overviews assign (read as resource-key parts "{text}.{variant}": own values)
+    // The variants 179/180's overviews assign (read as resource-key parts "{text}.{variant}": own values)
     SingleOfDouble,
     NoVariant,
     PushButtonBFlipFlopWithShortLongPress,

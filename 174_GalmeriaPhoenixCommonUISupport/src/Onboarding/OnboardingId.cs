@@ -10,7 +10,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Onboarding
     // onboarding for testing, should be used by unit tests only, maps to nonexistent onboarding.xml
     ForTestingOnly,
 
-    // h12ak: the name 179's AdditionalToolsViewModel reopens the ZENTATRA onboarding by (CreateReopenZENTATRAOnboardingCommand...)
+    // The name 179's AdditionalToolsViewModel reopens the ZENTATRA onboarding by (CreateReopenZENTATRAOnboardingCommand...)
     GNFositionOnboarding = ZENTATRA,
   }
 }

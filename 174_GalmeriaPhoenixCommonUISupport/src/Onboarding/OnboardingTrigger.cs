@@ -7,6 +7,6 @@ namespace Galmeria.Phoenix.CommonUI.Support.Onboarding
   {
     ManualOnly, // Onboarding is not triggered automatically, it can only be launched on-demand
     ApplicationStartup, // Application will attempt to launch onboarding(s) every time it is launched
-    ShellContentRendered, // h12j: the shell's content has been rendered (179's ShellNewViewModel launches on it)
+    ShellContentRendered, // the shell's content has been rendered (179's ShellNewViewModel launches on it)
   }
 }

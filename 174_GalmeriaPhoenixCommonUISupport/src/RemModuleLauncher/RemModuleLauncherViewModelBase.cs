@@ -6,8 +6,8 @@ using Galmeria.Phoenix.BusinessLogic.ProgramManager;
 using Galmeria.Phoenix.CommonUI.Support.AutoFit;
 using Galmeria.Phoenix.CommonUI.Support.Tinnitus;
 using Galmeria.Phoenix.CommonUI;
-using Galmeria.Phoenix.CommonUI.Preferences; // h12x: PreferenceChangedEvent
-using ProgramSlot = Galmeria.Phoenix.BusinessLogic.ProgramSlot; // h12x: the slot ITinnitusSupport takes
+using Galmeria.Phoenix.CommonUI.Preferences; // PreferenceChangedEvent
+using ProgramSlot = Galmeria.Phoenix.BusinessLogic.ProgramSlot; // the slot ITinnitusSupport takes
 using System;
 using System.Globalization;
 using System.Linq;

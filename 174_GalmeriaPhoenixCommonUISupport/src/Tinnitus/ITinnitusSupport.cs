@@ -64,7 +64,7 @@ public interface ITinnitusSupport
   /// <summary>
   /// Gets value indicating whether microphone is muted for specific input program.
   /// </summary>
-  bool IsMicrophoneMuted(string sessionId, ProgramSlot slot = ProgramSlot.Current); // h12ag: 179 BasicFitting/TransientNoiseAttenuation ask without a slot (the active program)
+  bool IsMicrophoneMuted(string sessionId, ProgramSlot slot = ProgramSlot.Current); // 179 BasicFitting/TransientNoiseAttenuation ask without a slot (the active program)
 
   /// <summary>
   /// Gets value indicating whether microphone is muted in any of available programs.

@@ -9,7 +9,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Tinnitus
     AgeWarning,
     ExitingMuted,
     ReadOnlyWarning,
-    // h12v: the names 179's TinnitusViewModel requests them by (volume trimmer change -> the safety-level check,
+    // The names 179's TinnitusViewModel requests them by (volume trimmer change -> the safety-level check,
     // client age change -> the age warning, closing -> the exiting-muted warning)
     TrimmerChange = SafetyVolumeLevelExceeded,
     ClientAgeChange = AgeWarning,

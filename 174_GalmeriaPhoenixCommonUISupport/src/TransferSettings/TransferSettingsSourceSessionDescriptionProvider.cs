@@ -134,7 +134,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.TransferSettings
             
             foreach (var side in instrumentKeys.StrictSides())
             {
-                var instrumentName = instrumentNameProvider.GetLocalizedInstrumentName(instrumentKeys.Value(side), withDemoFlex: true); // h12al: the interface's flag (179 TransferSettingsStep1ViewModel passes true for it too)
+                var instrumentName = instrumentNameProvider.GetLocalizedInstrumentName(instrumentKeys.Value(side), withDemoFlex: true); // the interface's flag (179 TransferSettingsStep1ViewModel passes true for it too)
                 // The key embeds the side's text, so every strict side needs its own resource
                 // entry with exactly this spelling.
                 var format = phoenixStringResolver.GetString($"String.TransferSettingsStartDialog.SessionInfo.InstrumentInfoLabel.{side}.Format(IntrumentInfoLabel)");

@@ -17,10 +17,10 @@ using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Core;
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.CommonUI.Support.AudiogramSupport;
-// using Galmeria.Phoenix.CommonUI.Support.DetectConnect; (h12n: no part holds this namespace)
+// using Galmeria.Phoenix.CommonUI.Support.DetectConnect; (no part holds this namespace)
 using Galmeria.Phoenix.CommonUI.Support.Fitting.UsageLogging.Events;
 using Galmeria.Phoenix.CommonUI.Support.Fitting;
-// using Galmeria.Phoenix.CommonUI.Support.TransferSettings.Providers; (h12n: no part holds this namespace)
+// using Galmeria.Phoenix.CommonUI.Support.TransferSettings.Providers; (no part holds this namespace)
 using Galmeria.Phoenix.CommonUI.Support.TransferSettings.UsageLogging;
 using Galmeria.Phoenix.CommonUI.Support.UsageLogging.Events;
 using Galmeria.Phoenix.UsageLogging;
@@ -29,11 +29,11 @@ using ReprescribeSettingsSelectedOption = Galmeria.Phoenix.CommonUI.Support.Usag
 using SessionEvents = Galmeria.Phoenix.CommonUI.Support.UsageLogging.Events;
 using Galmeria.Phoenix.BusinessLogic.AcousticsManager;
 using Galmeria.Phoenix.BusinessLogic.TransferSettingsManager;
-// using Galmeria.Phoenix.CommonUI.Support.AudiologicalCareType; (h12n: no part holds this namespace)
+// using Galmeria.Phoenix.CommonUI.Support.AudiologicalCareType; (no part holds this namespace)
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
-// using Galmeria.Phoenix.CommonUI.Support.UsageLogging.ToneAbortedLogger; (h12n: no part holds this namespace)
+// using Galmeria.Phoenix.CommonUI.Support.UsageLogging.ToneAbortedLogger; (no part holds this namespace)
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade;
-// using Galmeria.Phoenix.Config.Contracts.Instrument; (h12n: no part holds this namespace)
+// using Galmeria.Phoenix.Config.Contracts.Instrument; (no part holds this namespace)
 using Galmeria.Phoenix.CommonUI.Support.UsageLogging;
 using AudiogramSet = Galmeria.Phoenix.CommonUI.Support.AudiogramSupport.AudiogramSet;
 using PreferenceChangedEvent = Galmeria.Phoenix.CommonUI.Preferences.PreferenceChangedEvent;

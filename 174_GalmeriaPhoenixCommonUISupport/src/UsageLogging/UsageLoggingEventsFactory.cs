@@ -15,7 +15,7 @@ using PreferenceChangedEvent = Galmeria.Phoenix.CommonUI.Preferences.PreferenceC
 
 namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging;
 
-using InstrumentStatus = Galmeria.Phoenix.UsageLogging.InstrumentStatus; // h12x: the usage-logging status, not the namespace ...Support.InstrumentStatus
+using InstrumentStatus = Galmeria.Phoenix.UsageLogging.InstrumentStatus; // the usage-logging status, not the namespace ...Support.InstrumentStatus
 
 /// <summary>
 /// Builds usage-log events without sending them; callers pass each returned event to the logging

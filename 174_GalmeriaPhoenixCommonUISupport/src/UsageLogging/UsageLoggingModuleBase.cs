@@ -21,7 +21,7 @@ using Galmeria.Phoenix.CommonUI.Support.AudiogramSupport;
 using Galmeria.Phoenix.CommonUI.Support.Fitting.UsageLogging;
 using Galmeria.Phoenix.UsageLogging;
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade;
-// using Galmeria.Phoenix.BusinessLogic.Office.Error; (h12n: no part holds this namespace)
+// using Galmeria.Phoenix.BusinessLogic.Office.Error; (no part holds this namespace)
 using Microsoft.Extensions.Logging;
 using PreferenceChangedEvent = Galmeria.Phoenix.CommonUI.Preferences.PreferenceChangedEvent;
 using DetectionCompletedEvent = Galmeria.Phoenix.Application.BusinessTierFacade.DetectionCompletedEvent;
@@ -30,7 +30,7 @@ using DeviceType = Galmeria.Phoenix.BusinessLogic.DetectConnectManager.DeviceTyp
 
 namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging
 {
-    using InstrumentStatus = Galmeria.Phoenix.UsageLogging.InstrumentStatus; // h12x: the usage-logging status, not the namespace ...Support.InstrumentStatus
+    using InstrumentStatus = Galmeria.Phoenix.UsageLogging.InstrumentStatus; // the usage-logging status, not the namespace ...Support.InstrumentStatus
 
     /// <summary>
     /// Base for usage-logging modules. It records analytics events and keeps per-session state:

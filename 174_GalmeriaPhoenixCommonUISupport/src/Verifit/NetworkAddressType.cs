@@ -7,8 +7,8 @@ public enum NetworkAddressType
 {
     IPv4,
     Hostname,
-    // h12x: the Verifit network error dialog (and 179's Verifit view) name the IPv4 literal so
+    // The Verifit network error dialog (and 179's Verifit view) name the IPv4 literal so
     IpAddress = IPv4,
-    // h12w: 179 VerifitConfiguratorViewModel reads the IP-address preference path for it, the hostname path otherwise
+    // 179 VerifitConfiguratorViewModel reads the IP-address preference path for it, the hostname path otherwise
     IP = IPv4,
 }

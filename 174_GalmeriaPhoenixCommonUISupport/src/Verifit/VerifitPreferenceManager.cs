@@ -1,7 +1,7 @@
 using System;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit;
-using Rationale = Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit.Rationale; // h12m: the device's rationale (Key, LocalizedName) the Verifit configuration takes; 200 also has a Rationale
+using Rationale = Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit.Rationale; // the device's rationale (Key, LocalizedName) the Verifit configuration takes; 200 also has a Rationale
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.Composition;
 

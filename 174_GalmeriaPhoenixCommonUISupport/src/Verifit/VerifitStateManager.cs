@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Galmeria.Phoenix.BusinessLogic; // h12x: Level, as IVerifitStateManager names it
+using Galmeria.Phoenix.BusinessLogic; // Level, as IVerifitStateManager names it
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit;
 using Galmeria.Phoenix.Composition;

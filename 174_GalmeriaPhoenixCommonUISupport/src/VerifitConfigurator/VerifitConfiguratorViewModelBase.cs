@@ -5,7 +5,7 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit;
 using Galmeria.Phoenix.CommonUI.Support.AutoFit;
-using Galmeria.Phoenix.CommonUI.Preferences; // h12x: PreferenceChangedEvent
+using Galmeria.Phoenix.CommonUI.Preferences; // PreferenceChangedEvent
  
 namespace Galmeria.Phoenix.CommonUI.Support.VerifitConfigurator
 {

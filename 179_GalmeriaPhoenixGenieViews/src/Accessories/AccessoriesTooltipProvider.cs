@@ -28,7 +28,7 @@ namespace Galmeria.Phoenix.GenieViews.Accessories
         private static object CreateSimpleTooltip(double value, string trimmerName)
         {
             return string.Format(CultureInfo.CurrentUICulture,
-        @"String.Accessories.Tooltip.Format(Value)".GetString(), GainTrimmerHelper.ToDisplayValue(value, trimmerName)); // h12v: 171's helper is a plain static method
+        @"String.Accessories.Tooltip.Format(Value)".GetString(), GainTrimmerHelper.ToDisplayValue(value, trimmerName)); // 171's helper is a plain static method
         
         }
 

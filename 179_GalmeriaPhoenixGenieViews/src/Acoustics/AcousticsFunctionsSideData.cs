@@ -35,7 +35,7 @@ namespace Galmeria.Phoenix.GenieViews.Acoustics
 																		AcousticType.CollectionVentCustomStyle
 																	};
 
-		// h12al: the constructor AcousticsSideData (base call) and SelectableAcousticsData call; no file held it
+		// The constructor AcousticsSideData (base call) and SelectableAcousticsData call; no file held it
 		public AcousticsFunctionsSideData(Lazy<ISortingService> sortingService, Lazy<ISelectionSupport> selectionSupport)
 		{
 			this.sortingService = sortingService;

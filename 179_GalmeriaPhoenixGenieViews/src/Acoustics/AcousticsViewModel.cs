@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using Galmeria.Phoenix.Application.ApplicationCore;
-// using Galmeria.Phoenix.Application.ApplicationCore.Extensions; // h12al: no part holds it
-using Galmeria.Phoenix.CommonUI.Preferences; // h12al: PreferenceChangedEvent (Path) is 172's
+// using Galmeria.Phoenix.Application.ApplicationCore.Extensions; // no part holds it
+using Galmeria.Phoenix.CommonUI.Preferences; // PreferenceChangedEvent (Path) is 172's
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.AcousticsManager;
@@ -681,7 +681,7 @@ namespace Galmeria.Phoenix.GenieViews.Acoustics
                 }
             }
 
-            if (selectedInstrument.Value(side)?.InstrumentId.IsRite() == true) // h12al: 202's IsRite (style category RITE); no part holds HIPCStyleCategory
+            if (selectedInstrument.Value(side)?.InstrumentId.IsRite() == true) // 202's IsRite (style category RITE); no part holds HIPCStyleCategory
             {
                 if (changeType.HasFlag(AcousticChangeTypes.MouldSwitchedToDome) ||
                     changeType.HasFlag(AcousticChangeTypes.DomeSwitchedToMould))

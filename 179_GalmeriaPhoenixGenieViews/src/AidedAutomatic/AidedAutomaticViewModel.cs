@@ -16,7 +16,7 @@ using Galmeria.Phoenix.GenieViews.RemSettings;
 
 namespace Galmeria.Phoenix.GenieViews.AidedAutomatic
 {
-    using FrequencyLowering = Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // h12ae: the REM feature (not the namespace GenieViews.FrequencyLowering)
+    using FrequencyLowering = Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // the REM feature (not the namespace GenieViews.FrequencyLowering)
     [Export(typeof(AidedAutomaticViewModel))]
     public class AidedAutomaticViewModel : AutoFitAidedStepViewModelBase, IAutoFitCapabilityStatusChangedAware
     {

@@ -18,7 +18,7 @@ using Galmeria.Phoenix.GenieViews.RemSettings;
 
 namespace Galmeria.Phoenix.GenieViews.AidedManual
 {
-    using FrequencyLowering = Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // h12ae: the REM feature (not the namespace GenieViews.FrequencyLowering)
+    using FrequencyLowering = Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // the REM feature (not the namespace GenieViews.FrequencyLowering)
 	[Export(typeof(AidedManualViewModel), IsSingleton = false)]
 	public class AidedManualViewModel : AutoFitAidedStepViewModelBase, IAutoFitCapabilityStatusChangedAware
 	{

@@ -8,7 +8,7 @@ using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.CommonUI;
-// using Galmeria.Phoenix.CommonUI.Interactivity; // h12ag: dead using
+// using Galmeria.Phoenix.CommonUI.Interactivity; // dead using
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.GenieViews.Accessories;
@@ -46,7 +46,7 @@ namespace Galmeria.Phoenix.GenieViews.AudioClipAccessories
 
          // Order here sets the display order: loudness, M relative to remote mic, then sound
          // quality.
-         this.LeftGeneralPerception.Reset(new AudioClipConfigurationData[] // h12ag: the items share only their base (as TVAccessoriesViewModel writes it)
+         this.LeftGeneralPerception.Reset(new AudioClipConfigurationData[] // the items share only their base (as TVAccessoriesViewModel writes it)
          {
             remoteMicLoudnessDataFactory(StrictSide.Left),
             mRelativeToRemoteMicDataFactory(StrictSide.Left),
@@ -70,7 +70,7 @@ namespace Galmeria.Phoenix.GenieViews.AudioClipAccessories
       protected override IEnumerable<DeviceType> SupportedDevices =>
          new[]
          {
-            DeviceType.Audioclip // h12ag: the audio clip tab's bonded device (DeviceType.Electronics -> Audioclip; 211 converts device types by name, so no alias)
+            DeviceType.Audioclip // the audio clip tab's bonded device (DeviceType.Electronics -> Audioclip; 211 converts device types by name, so no alias)
          };
       protected override string PairingStatusFormatKey => "String.Accessories.PairingStatus.AudioClip.Format(Device)";
       protected override string NoDevicesPairedResourceKey => "String.Accessories.PairingStatus.AudioClip.NoDevices";

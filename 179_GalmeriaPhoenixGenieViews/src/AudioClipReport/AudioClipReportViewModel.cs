@@ -15,7 +15,7 @@ using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.CommonUI;
 // using Galmeria.Phoenix.CommonUI.HardwareService;
 using Galmeria.Phoenix.CommonUI.Support;
-using Galmeria.Phoenix.CommonUI.Support.LocalControls; // h12am: ILocalControlsSupport (the base ReportViewModelBase takes it from there)
+using Galmeria.Phoenix.CommonUI.Support.LocalControls; // ILocalControlsSupport (the base ReportViewModelBase takes it from there)
 using Galmeria.Phoenix.CommonUI.Support.Tinnitus;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
@@ -373,7 +373,7 @@ namespace Galmeria.Phoenix.GenieViews.AudioClipReport
             {
                 // Index i is turned into a slot id to match custom labels; with no match the label
                 // slot is null.
-                var programSlot = CommonUI.Support.ProgramManagerHelper.ToProgramSlot(i); // h12am: 174's helper (Support alone binds to GenieViews.Support here)
+                var programSlot = CommonUI.Support.ProgramManagerHelper.ToProgramSlot(i); // 174's helper (Support alone binds to GenieViews.Support here)
                 // SingleOrDefault throws if two custom labels share the same slot id.
                 var customLabelSlot = slotDescriptions.SingleOrDefault(c => c.SlotId == programSlot);
 

@@ -31,7 +31,7 @@ namespace Galmeria.Phoenix.GenieViews.AudiogramGraph {
         }
 
         public override void Initialize() {
-            // h12ao: the curve and side names are written as 174's AudiogramType/CorrectedAudiogramType and 289's StrictSide hold them
+            // The curve and side names are written as 174's AudiogramType/CorrectedAudiogramType and 289's StrictSide hold them
             // (were FIRST/SECOND/SUMMATED/INSITU, LEFT/RIGHT: Ac/Bc/Ucl are the session and corrected audiograms the graph's data provider
             // gives, InSitu the in-situ one; 174's in-situ graph shows Ac, Bc, InSitu); the fixed square ratio is GraphAspectRatio.Square (was QUADRATIC).
             RegisterAudiometricAudiogramGraph(StrictSide.Left);

@@ -8,7 +8,7 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-using Galmeria.Phoenix.CommonUI.Preferences; // h12ao: PreferenceChangedEvent (172)
+using Galmeria.Phoenix.CommonUI.Preferences; // PreferenceChangedEvent (172)
 using Galmeria.Phoenix.CommonUI.Support.FittingGraph;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
@@ -224,7 +224,7 @@ namespace Galmeria.Phoenix.GenieViews.AudiogramGraph
             {
                 var correctedAudiogram = provider.GetCorrectedAudiogram();
 
-                CopyableExtensions.ForEach( // h12ao: the ForEach the project holds (289)
+                CopyableExtensions.ForEach( // the ForEach the project holds (289)
                     AudiogramSupport.AudiologicalConstants.CorrectedAudiogramTypes,
                     type =>
                     {
@@ -245,7 +245,7 @@ namespace Galmeria.Phoenix.GenieViews.AudiogramGraph
             {
                 var audiogramSet = provider.GetSessionAudiogram();
 
-                CopyableExtensions.ForEach( // h12ao: the ForEach the project holds (289)
+                CopyableExtensions.ForEach( // the ForEach the project holds (289)
                     AudiogramSupport.AudiologicalConstants.AudiogramTypes,
                     type =>
                     {

@@ -10,8 +10,8 @@ using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AudiogramSupport;
-// using Galmeria.Phoenix.CommonUI.Support.RepresciptionSupport; // h12ao: IReprescriptionModule stands in Galmeria.Phoenix.CommonUI.Support (174)
-// using Galmeria.Phoenix.CommonUI.WPFEssentials; // h12ao: no type of it is used
+// using Galmeria.Phoenix.CommonUI.Support.RepresciptionSupport; // IReprescriptionModule stands in Galmeria.Phoenix.CommonUI.Support (174)
+// using Galmeria.Phoenix.CommonUI.WPFEssentials; // no type of it is used
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration;
 using Galmeria.Phoenix.Configuration.FeatureToggles;

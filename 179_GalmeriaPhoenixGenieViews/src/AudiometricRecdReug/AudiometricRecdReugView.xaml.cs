@@ -1,12 +1,12 @@
 using System.Windows;
 using Galmeria.Phoenix.CommonUI;
-// h12l: no part holds this namespace, nothing here uses it: using Galmeria.Phoenix.CommonUI.Graphs;
-// h12l: no part holds this namespace, nothing here uses it: using Galmeria.Phoenix.Core.Utils;
-// h12l: no part holds this namespace, nothing here uses it: using Galmeria.Phoenix.GenieViews.AudiometricRecdReug.Presentation;
-// h12l: no part holds this namespace, nothing here uses it: using Galmeria.Phoenix.GenieViews.AudiometricRecdReug.ViewModel;
-// h12l: no part holds this namespace, nothing here uses it: using Galmeria.Phoenix.GenieViews.AudiometricRecdReug.ViewModel.GraphViewModels;
-// h12l: no part holds this namespace, nothing here uses it: using static Galmeria.Phoenix.ApplicationCore.Interfaces.Audiometry.Measurement.AudiometricExtendedRecruitmentContext;
-// h12l: no part holds this namespace, nothing here uses it: using static Galmeria.Phoenix.ApplicationCore.Interfaces.Audiometry.Measurement.RecruitmentTrialsPair;
+// No part holds this namespace, nothing here uses it: using Galmeria.Phoenix.CommonUI.Graphs;
+// No part holds this namespace, nothing here uses it: using Galmeria.Phoenix.Core.Utils;
+// No part holds this namespace, nothing here uses it: using Galmeria.Phoenix.GenieViews.AudiometricRecdReug.Presentation;
+// No part holds this namespace, nothing here uses it: using Galmeria.Phoenix.GenieViews.AudiometricRecdReug.ViewModel;
+// No part holds this namespace, nothing here uses it: using Galmeria.Phoenix.GenieViews.AudiometricRecdReug.ViewModel.GraphViewModels;
+// No part holds this namespace, nothing here uses it: using static Galmeria.Phoenix.ApplicationCore.Interfaces.Audiometry.Measurement.AudiometricExtendedRecruitmentContext;
+// No part holds this namespace, nothing here uses it: using static Galmeria.Phoenix.ApplicationCore.Interfaces.Audiometry.Measurement.RecruitmentTrialsPair;
 
 namespace Galmeria.Phoenix.GenieViews.AudiometricRecdReug
 {

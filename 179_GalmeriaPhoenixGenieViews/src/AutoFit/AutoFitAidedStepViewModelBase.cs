@@ -8,7 +8,7 @@ using Galmeria.Phoenix.GenieViews.RemSettings;
 
 namespace Galmeria.Phoenix.GenieViews.AutoFit
 {
-    using FrequencyLowering = Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // h12ae: the REM feature (not the namespace GenieViews.FrequencyLowering)
+    using FrequencyLowering = Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // the REM feature (not the namespace GenieViews.FrequencyLowering)
     /// <summary>
     /// Base for aided-measurement steps: owns the selectable input-level commands and keeps their
     /// checked state in step with the AutoFit data manager.

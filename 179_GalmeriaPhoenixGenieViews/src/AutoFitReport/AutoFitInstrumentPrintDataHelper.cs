@@ -7,8 +7,8 @@ using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.AcousticsManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-using AcousticOption = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticOption; // h12m: 191's, as the acoustics manager hands them out
-using AcousticType = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticType; // h12m: 191's, as the acoustics manager hands them out
+using AcousticOption = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticOption; // 191's, as the acoustics manager hands them out
+using AcousticType = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticType; // 191's, as the acoustics manager hands them out
 
 /// <summary>
 /// AutoFit Instrument Print Data Helper

@@ -18,9 +18,9 @@ using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.GenieViews.ClientProfileAgeGroup;
 using Galmeria.Phoenix.GenieViews.Preferences;
 using Galmeria.Phoenix.GenieViews.Reports;
-using AutoFitPrintData = Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFitPrintData; // h12am: the print data 215's IAutoFitManager hands out (202 holds an older one)
+using AutoFitPrintData = Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFitPrintData; // the print data 215's IAutoFitManager hands out (202 holds an older one)
 using static Galmeria.Phoenix.BusinessLogic.WireLengthExtensions; // WireLength.ToFriendlyString (200)
-using InstrumentPrintData = Galmeria.Phoenix.BusinessLogic.InstrumentPrintData; // h12am: 200's (its namespace is not imported here)
+using InstrumentPrintData = Galmeria.Phoenix.BusinessLogic.InstrumentPrintData; // 200's (its namespace is not imported here)
 
 namespace Galmeria.Phoenix.GenieViews.AutoFitReport;
 

@@ -51,7 +51,7 @@ internal class InstrumentKeyExtractor
 		var instrumentName = instrumentNameHelper.GetLocalizedInstrumentName(
 			instrumentKey,
 			locale,
-			withBattery: false // h12aq: the helper's flag names (family, style, fitting level shown; it has no power/MPO part); the battery has its own row below
+			withBattery: false // the helper's flag names (family, style, fitting level shown; it has no power/MPO part); the battery has its own row below
 		);
 
 		var instrument = new HierarchicalUIData { Label = instrumentName };

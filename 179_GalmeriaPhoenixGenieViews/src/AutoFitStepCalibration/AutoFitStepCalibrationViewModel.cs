@@ -302,7 +302,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitStepCalibration
 			RefreshAllCommands();
 		}
 
-		// h12ae: the stop commands are enabled until a stop has been requested (stopPending, cleared by HandleButtons or a lost connection)
+		// The stop commands are enabled until a stop has been requested (stopPending, cleared by HandleButtons or a lost connection)
 		private bool CanStopTubeCalibration() => !stopPending;
 
 		private bool IsStopAvailable(Side side)

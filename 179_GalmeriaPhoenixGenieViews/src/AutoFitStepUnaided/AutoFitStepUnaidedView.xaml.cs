@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.GenieViews.AutoFitStepUnaided
 {
     /// <summary>
-    /// The AutoFit unaided step (view model <see cref="AutoFitStepUnaidedViewModel"/>; h12aq: the page AutoFitStepUnaidedModule registers).
+    /// The AutoFit unaided step (view model <see cref="AutoFitStepUnaidedViewModel"/>; the page AutoFitStepUnaidedModule registers).
     /// </summary>
     public partial class AutoFitStepUnaidedView : Galmeria.Phoenix.CommonUI.TabPanelViewBase
     {

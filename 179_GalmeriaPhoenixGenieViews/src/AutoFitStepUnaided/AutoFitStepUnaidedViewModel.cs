@@ -388,7 +388,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFitStepUnaided
             RefreshAllCommands();
         }
 
-        // h12ae: the stop commands are enabled until a stop has been requested (stopPending, cleared when the measurement ends)
+        // The stop commands are enabled until a stop has been requested (stopPending, cleared when the measurement ends)
         private bool CanStopMeasurement() => !stopPending;
 
         private bool IsStopMeasurementAvailable(Side side)

@@ -2,7 +2,7 @@ namespace Galmeria.Phoenix.GenieViews.BasicFitting
 {
     /// <summary>
     /// Names of the views the fitting tools ribbon group shows and of the region they are shown in
-    /// (h12ag: written from BasicFittingModule, its only caller; the state machine shows "BasicFittingView").
+    /// (written from BasicFittingModule, its only caller; the state machine shows "BasicFittingView").
     /// </summary>
     public static class FittingToolsRibbonGroupRegions
     {

@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.GenieViews.BasicFitting
 {
     /// <summary>
-    /// Names of the panels the basic fitting screen hosts (h12ag: written from BasicFittingViewModel, its only caller;
+    /// Names of the panels the basic fitting screen hosts (written from BasicFittingViewModel, its only caller;
     /// BasicFittingControlsModule registers the controls panel as "BasicFittingControlsView").
     /// </summary>
     public static class StaticResourceNames

@@ -65,7 +65,7 @@ namespace Galmeria.Phoenix.GenieViews.Batteries
         }
 
         /// <summary>
-        /// h12aq: the abstract member the base calls when a side's battery condition is Fail (the text the batteries
+        /// The abstract member the base calls when a side's battery condition is Fail (the text the batteries
         /// view shows for that condition); the notification center keeps one tile under the id and updates its sides.
         /// </summary>
         protected override void ShowBadConditionNotification(Sideable<bool> affectedSides)

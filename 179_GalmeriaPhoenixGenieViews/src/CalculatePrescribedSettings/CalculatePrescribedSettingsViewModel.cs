@@ -4,7 +4,7 @@ namespace Galmeria.Phoenix.GenieViews.CalculatePrescribedSettings
     using System.Collections.Generic;
     using System.Linq;
     using Galmeria.Phoenix.Application.BusinessTierFacade;
-    // using Galmeria.Phoenix.Application.BusinessTierFacadeInterface.DataFitting; // h12ag: dead using
+    // using Galmeria.Phoenix.Application.BusinessTierFacadeInterface.DataFitting; // dead using
     using Galmeria.Phoenix.BusinessLogic;
     using Galmeria.Phoenix.BusinessLogic.ProgramManager;
     using Galmeria.Phoenix.BusinessLogic.TrimmerManager;

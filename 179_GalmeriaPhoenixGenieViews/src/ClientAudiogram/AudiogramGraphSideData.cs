@@ -28,7 +28,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
         /// MPo is excluded, so that audiogram type never gets a curve here.
         /// </summary>
         public override IEnumerable<AudiogramType> AudiogramTypes =>
-            AudiogramSupport.AudiologicalConstants.AudiogramTypes/*.Where(type => type != AudiogramType.MPo): h12ao: 174's AudiogramType holds no MPo*/;
+            AudiogramSupport.AudiologicalConstants.AudiogramTypes/*.Where(type => type != AudiogramType.MPo): 174's AudiogramType holds no MPo*/;
 
         protected override void UpdateGraphData()
         {

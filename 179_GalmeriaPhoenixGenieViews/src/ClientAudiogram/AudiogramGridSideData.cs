@@ -15,7 +15,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
     /// Keeps the order of AudiologicalConstants.AudiogramTypes without ArithmeticMean; the filter
     /// reruns on every enumeration.
     /// </summary>
-    public override IEnumerable<AudiogramType> AudiogramTypes => AudiogramSupport.AudiologicalConstants.AudiogramTypes/*.Where(type => type != AudiogramType.ArithmeticMean): h12ao: 174's AudiogramType holds no ArithmeticMean*/;
+    public override IEnumerable<AudiogramType> AudiogramTypes => AudiogramSupport.AudiologicalConstants.AudiogramTypes/*.Where(type => type != AudiogramType.ArithmeticMean): 174's AudiogramType holds no ArithmeticMean*/;
 
     public override void Initialize()
     {

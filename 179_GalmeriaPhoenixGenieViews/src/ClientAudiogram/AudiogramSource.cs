@@ -4,7 +4,7 @@ using Galmeria.Phoenix.CommonUI.Support.AudiogramSupport;
 namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
 {
     /// <summary>
-    /// The audiogram types this screen offers: AC, BC and UCL, the curves its view model loads and saves (h12ao: the
+    /// The audiogram types this screen offers: AC, BC and UCL, the curves its view model loads and saves (the
     /// names were L, R and Aided, which 174's AudiogramType does not hold; its readers read Ac, Bc and Ucl).
     /// </summary>
     public class AudiogramSource : AudiogramSourceBase

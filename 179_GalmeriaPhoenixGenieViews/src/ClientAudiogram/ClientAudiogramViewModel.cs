@@ -39,7 +39,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
             {
                 // AvInt is left out of loading, the created/edited checks and clearing a whole
                 // ear.
-                return AudiogramSupport.AudiologicalConstants.AudiogramTypes/*.Where(type => type != AudiogramType.AvInt): h12ao: 174's AudiogramType holds no AvInt*/;
+                return AudiogramSupport.AudiologicalConstants.AudiogramTypes/*.Where(type => type != AudiogramType.AvInt): 174's AudiogramType holds no AvInt*/;
             }
         }
 
@@ -206,7 +206,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientAudiogram
                     headerKey: "String.Audiogram.Confirmation.Save.Title",
                     contentKey: "String.Audiogram.Confirmation.Save.Message",
                     severity: Application.ApplicationCore.Severity.Warning,
-                    isModal: true); // h12ao: parameter names as 169's IConfirmationService has them (were titleKey/messageKey/hasCancel; the commands give the Cancel button, the fifth argument is true as in this file's other calls)
+                    isModal: true); // parameter names as 169's IConfirmationService has them (were titleKey/messageKey/hasCancel; the commands give the Cancel button, the fifth argument is true as in this file's other calls)
             }
             return canClose;
         }

@@ -294,7 +294,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientList
         {
             // Requires SortMethod to be set; callers check it before reaching here.
             var sortingStrategy = ClientListSortingStrategyFactory.Get(SortMethod.SortMemberPath, SortMethod.SortDirection);
-            sortableItems.Sort(sortingStrategy.Compare); // h12v: the comparer is an IComparer<IClientData> (and IComparer): its object overload sorts the T items
+            sortableItems.Sort(sortingStrategy.Compare); // the comparer is an IComparer<IClientData> (and IComparer): its object overload sorts the T items
 
             flatItemsCache.Clear();
             MakeFlatAndAddRange(sortableItems);

@@ -32,9 +32,9 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
 // using Galmeria.Phoenix.Core.Utilities;
     using Galmeria.Phoenix.GenieViews.ClientProfileAgeGroup;
     using Galmeria.Phoenix.GenieViews.TransferSettingWizard;
-    using AcousticOption = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticOption; // h12m: 191's, as the acoustics manager hands them out
-    using AcousticType = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticType; // h12m: 191's, as the acoustics manager hands them out
-    using RealEarDataOrigin = Galmeria.Phoenix.BusinessLogic.RealEarDataOrigin; // h12am: the origin 200's ClientRECDData/ClientREUGData carry (174 holds another)
+    using AcousticOption = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticOption; // 191's, as the acoustics manager hands them out
+    using AcousticType = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticType; // 191's, as the acoustics manager hands them out
+    using RealEarDataOrigin = Galmeria.Phoenix.BusinessLogic.RealEarDataOrigin; // the origin 200's ClientRECDData/ClientREUGData carry (174 holds another)
 
     /// <summary>
     /// Collects everything one fitting report or settings-transfer report displays. The export is
@@ -911,7 +911,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
             var instrumentNameHelper = new InstrumentNameHelper(this.stringResolver);
             string instrumentTypeName = instrumentNameHelper.GetLocalizedInstrumentName(
                 instrumentKey, this.locale, withFittingLevel: this.input.ShowFittingLevel,
-                withFamily: InstrumentFeatures.ShowFamilyName(instrumentKey?.Family?.Name)); // h12am: the helper's flag names; it has no RSER/FM-now or CC-data part
+                withFamily: InstrumentFeatures.ShowFamilyName(instrumentKey?.Family?.Name)); // the helper's flag names; it has no RSER/FM-now or CC-data part
 
             if (this.input.IsTransferSettingsReport)
             {
@@ -924,7 +924,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
 
                 string instrumentTypeNameSourceSession = instrumentNameHelper.GetLocalizedInstrumentName(
                     instrumentKeySourceSession, this.locale, withFittingLevel: this.input.ShowFittingLevel,
-                    withFamily: InstrumentFeatures.ShowFamilyName(instrumentKey?.Family?.Name)); // h12am: as above
+                    withFamily: InstrumentFeatures.ShowFamilyName(instrumentKey?.Family?.Name)); // as above
 
                 HierarchicalUIData dataSourceSessionBasicData = this.CreateInstrumentBasicDataSection(instrumentKeySourceSession, instrumentTypeNameSourceSession, instrumentNameHelper, fittedOSPL90);
                 this.InstrumentsBasicDataSourceSession.Assign(strictSide, dataSourceSessionBasicData);

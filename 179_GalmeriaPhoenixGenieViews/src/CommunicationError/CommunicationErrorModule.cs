@@ -153,7 +153,7 @@ namespace Galmeria.Phoenix.GenieViews.CommunicationError
             {
                 if (TryFindCommunicationErrorData(out CommunicationErrorData communicationErrorData))
                 {
-                    viewModel.Initialize(communicationErrorData, (viewModel as PhoenixViewModelBase)?.Locale); // h12ac: IViewModel takes the locale too: the one it has
+                    viewModel.Initialize(communicationErrorData, (viewModel as PhoenixViewModelBase)?.Locale); // IViewModel takes the locale too: the one it has
                 }
             }
 

@@ -38,7 +38,7 @@ namespace Galmeria.Phoenix.GenieViews.CommunicationError
 
         public ILogging Logging => logging?.Value;
 
-        // h12ac: the constructor the [Export]ed class and TransferSettingsCommunicationErrorViewModel call (six services and the
+        // The constructor the [Export]ed class and TransferSettingsCommunicationErrorViewModel call (six services and the
         // optional logging; the fitting session comes from the view-model support, as in CommunicationMediumPreferencesViewModel).
         // No caller shows which codes need every side disconnected: none is listed, so the dialog drops the failing side only,
         // unless both sides lost the link or a remote visit is going on (ExecuteNoConnection).

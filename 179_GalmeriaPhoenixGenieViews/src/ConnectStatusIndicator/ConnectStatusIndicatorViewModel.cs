@@ -10,7 +10,7 @@ using CommonUI.Support;
 using Composition;
 using GenieCustomControls;
 using BusinessLogic.DetectConnectManager;
-using SideableExtensions = Galmeria.Phoenix.SideableExtensions; // h12ac: held by 289 (Galmeria.Phoenix)
+using SideableExtensions = Galmeria.Phoenix.SideableExtensions; // held by 289 (Galmeria.Phoenix)
 
 /// <summary>
 /// One instance per ear: the module registers a left and a right view, each setting Side, so state

@@ -4,7 +4,7 @@ namespace Galmeria.Phoenix.GenieViews.DataLoggingConfiguration
     using Configuration.FeatureToggles;
     using Composition;
     using CommonUI;
-    using UiRegions = Galmeria.Phoenix.CommonUI.RegionNames; // h12m: the region names the module reads as UiRegions are 172's RegionNames ("ReusablePartRegion")
+    using UiRegions = Galmeria.Phoenix.CommonUI.RegionNames; // the region names the module reads as UiRegions are 172's RegionNames ("ReusablePartRegion")
 
     [Export(typeof(IPhoenixModule), IsSingleton = true)]
     public class DataLoggingConfigurationModule : Module

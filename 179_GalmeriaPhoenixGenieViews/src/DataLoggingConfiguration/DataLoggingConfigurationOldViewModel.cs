@@ -265,7 +265,7 @@ namespace Galmeria.Phoenix.GenieViews.DataLoggingConfiguration
             _sessions = new Sideable<HierarchicalUIData> { Left = new HierarchicalUIData(), Right = new HierarchicalUIData() };
             _programsToSessionIdMapping = new Sideable<IDictionary<string, UICommandCollection>> { Left = new Dictionary<string, UICommandCollection>(), Right = new Dictionary<string, UICommandCollection>() };
 
-            _allMemorySessions = _dataLoggingConfigurationManager.Value.GetAllSessions(); // h12m: was GetAllSessions(filterSameMemoryConfiguration: false); the manager has no such filter, so all sessions, unfiltered, as asked
+            _allMemorySessions = _dataLoggingConfigurationManager.Value.GetAllSessions(); // was GetAllSessions(filterSameMemoryConfiguration: false); the manager has no such filter, so all sessions, unfiltered, as asked
             foreach (StrictSide side in _allMemorySessions.StrictSides())
             {
                 foreach (var memorySession in _allMemorySessions.Value(side))

@@ -5,7 +5,7 @@ namespace Galmeria.Phoenix.GenieViews.DataLoggingSummary
     using System.Collections.ObjectModel;
     using System.Globalization;
     using System.Linq;
-// using Galmeria.Phoenix.ApplicationCore.Interface; // h12ag: dead using (no such namespace)
+// using Galmeria.Phoenix.ApplicationCore.Interface; // dead using (no such namespace)
     using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
     using Galmeria.Phoenix.Application.ApplicationCore;
     using Galmeria.Phoenix.Application.BusinessTierFacade;
@@ -95,7 +95,7 @@ namespace Galmeria.Phoenix.GenieViews.DataLoggingSummary
             isDataLoggingRenovationEnabled = IsFeatureEnabled(FeatureName.Logging_Renovation);
             // The binaural check is passed as a delegate, so coupling reads the current selection
             // each time instead of the value at initialization.
-            SideCoupling = sideCouplingDataFactory(() => selectionSupport.Value.IsBinaural, SideCouplingContext.Global); // h12ag: the default (fitting) context (Fitting -> Global)
+            SideCoupling = sideCouplingDataFactory(() => selectionSupport.Value.IsBinaural, SideCouplingContext.Global); // the default (fitting) context (Fitting -> Global)
             SideCoupling.Initialize();
             DataLoggingData.Left.Initialize();
             DataLoggingData.Right.Initialize();

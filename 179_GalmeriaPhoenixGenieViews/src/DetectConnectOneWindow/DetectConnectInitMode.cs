@@ -9,7 +9,7 @@ namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow
         Connection,
         ImmediateConnection,
         ExpectedInstrumentsNotFound,
-        // h12u: DetectConnectCommandWrapper's names: a connect from the connect command, and one after a firmware upgrade (the one
+        // DetectConnectCommandWrapper's names: a connect from the connect command, and one after a firmware upgrade (the one
         // connect mode that goes to the connection without the programmer step)
         Connect = Connection,
         ConnectAfterUpgrade = ImmediateConnection

@@ -1,7 +1,7 @@
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
-// using Module = Galmeria.Phoenix.CommonUI.Module; (h12g: the project declares this alias for every file)
+// using Module = Galmeria.Phoenix.CommonUI.Module; (the project declares this alias for every file)
 
 namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow
 {

@@ -8,32 +8,32 @@ using System.Windows.Input;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-// using Galmeria.Phoenix.Application.BusinessTierFacade.Messages; // h12ac: namespace no part holds, nothing of it used
-// using Galmeria.Phoenix.Application.CommonUI.Support.Bridge; // h12ac: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.Application.BusinessTierFacade.Messages; // namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.Application.CommonUI.Support.Bridge; // namespace no part holds, nothing of it used
 using Galmeria.Phoenix.BusinessLogic;
-// using Galmeria.Phoenix.BusinessLogic.BasicSettings; // h12ac: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.BusinessLogic.BasicSettings; // namespace no part holds, nothing of it used
 using Galmeria.Phoenix.BusinessLogic.BusinessLogicOrchestrator;
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
-// using Galmeria.Phoenix.BusinessLogic.ProgramManager.Messages; // h12ac: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.BusinessLogic.ProgramManager.Messages; // namespace no part holds, nothing of it used
 using Galmeria.Phoenix.Composition;
-// using Galmeria.Phoenix.Composition.ImportAllocationPolicies; // h12ac: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.Composition.ImportAllocationPolicies; // namespace no part holds, nothing of it used
 using Galmeria.Phoenix.Configuration;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
 // using Galmeria.Phoenix.Core;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-// using Galmeria.Phoenix.CommonUI.Support.TelririaProgrammer.Events; // h12ac: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.CommonUI.Support.TelririaProgrammer.Events; // namespace no part holds, nothing of it used
 using Galmeria.Phoenix.CommonUI.Support.ConnectDetect;
-// using Galmeria.Phoenix.CommonUI.Support.DataExchange.FirmwareUpgradeApplication; // h12ac: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.CommonUI.Support.DataExchange.FirmwareUpgradeApplication; // namespace no part holds, nothing of it used
 using Galmeria.Phoenix.CommonUI.Support.DemoManager;
-// using Galmeria.Phoenix.CommonUI.Support.MeasurementSetup; // h12ac: namespace no part holds, nothing of it used
-// using Galmeria.Phoenix.CommonUI.Support.ProgramData; // h12ac: namespace no part holds, nothing of it used
-// using Galmeria.Phoenix.CommonUI.Support.ProgramData.Hybrid; // h12ac: namespace no part holds, nothing of it used
-// using Galmeria.Phoenix.CommonUI.Support.RemoteAssistance.RemoteAssistanceSupport.Events; // h12ac: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.CommonUI.Support.MeasurementSetup; // namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.CommonUI.Support.ProgramData; // namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.CommonUI.Support.ProgramData.Hybrid; // namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.CommonUI.Support.RemoteAssistance.RemoteAssistanceSupport.Events; // namespace no part holds, nothing of it used
 using Galmeria.Phoenix.CommonUI.Support.Selection.Notifications;
-// using Galmeria.Phoenix.CommonUI.Support.GenieSupport.GeniePreferences; // h12ac: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.CommonUI.Support.GenieSupport.GeniePreferences; // namespace no part holds, nothing of it used
 using Galmeria.Phoenix.GenieViews.Connection.Connection;
 using Galmeria.Phoenix.GenieViews.CrossCutting;
 using Galmeria.Phoenix.GenieViews.CrossCutting.TemporarySession;
@@ -41,7 +41,7 @@ using Galmeria.Phoenix.GenieViews.DetectConnectOneWindow.Steps;
 using Galmeria.Phoenix.GenieViews.MenuAndToolBarCommands;
 using Galmeria.Phoenix.GenieViews.Utils;
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
-// using Galmeria.Phoenix.BusinessLogic.OperationControl.Events; // h12ac: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.BusinessLogic.OperationControl.Events; // namespace no part holds, nothing of it used
 using System.Runtime.CompilerServices;
 
 namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow
@@ -1072,7 +1072,7 @@ namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow
         private void AssignSelectedInstruments()
         {
             // A side with no instrument gets a side-specific placeholder, never null.
-            Selection.Left = (IInstrumentData)Instruments.GetSelectedInstrument(StrictSide.Left) ?? new NoneInstrumentData(StrictSide.Left); // h12ac: both as IInstrumentData
+            Selection.Left = (IInstrumentData)Instruments.GetSelectedInstrument(StrictSide.Left) ?? new NoneInstrumentData(StrictSide.Left); // both as IInstrumentData
             Selection.Right = (IInstrumentData)Instruments.GetSelectedInstrument(StrictSide.Right) ?? new NoneInstrumentData(StrictSide.Right);
         }
 

@@ -91,7 +91,7 @@ namespace Galmeria.Phoenix.GenieViews.FamilySelection
 
             // Registered by id so that the overview window's close command reaches this view model
             // and hides the overview.
-            RegisterCommand(new UICommand(FamilySelectionCloseFeaturesOverviewCommandExecute) { Id = ApplicationCommandsNames.CloseFeaturesOverview }); // h12m: the command id 179 keeps in ApplicationCommandsNames (InstrumentSelectionViewModel registers the same "CloseFeaturesOverview")
+            RegisterCommand(new UICommand(FamilySelectionCloseFeaturesOverviewCommandExecute) { Id = ApplicationCommandsNames.CloseFeaturesOverview }); // the command id 179 keeps in ApplicationCommandsNames (InstrumentSelectionViewModel registers the same "CloseFeaturesOverview")
         }
 
         private void FamilySelectionCloseFeaturesOverviewCommandExecute()

@@ -3,7 +3,7 @@ using Galmeria.Phoenix.CommonUI;
 namespace Galmeria.Phoenix.GenieViews.FastDataViewReport;
 
 /// <summary>
-/// One program's rows for one side of the report (h12ab: written from its callers in FastDataViewReportViewModel).
+/// One program's rows for one side of the report (written from its callers in FastDataViewReportViewModel).
 /// </summary>
 public class FastDataViewReportProgram : HierarchicalUIData
 {

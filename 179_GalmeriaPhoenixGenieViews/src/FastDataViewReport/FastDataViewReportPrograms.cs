@@ -3,7 +3,7 @@ using Galmeria.Phoenix.CommonUI;
 namespace Galmeria.Phoenix.GenieViews.FastDataViewReport;
 
 /// <summary>
-/// Program rows per side (h12ab: written from its callers in FastDataViewReportViewModel).
+/// Program rows per side (written from its callers in FastDataViewReportViewModel).
 /// </summary>
 public class FastDataViewReportPrograms : Sideable<FastDataViewReportProgram>
 {

@@ -35,8 +35,8 @@ namespace Galmeria.Phoenix.GenieViews.FastDataViewReport
     using Galmeria.Phoenix.CommonUI.Support.FittingGraph;
     using Galmeria.Phoenix.CommonUI.Support.Tinnitus;
     using Galmeria.Phoenix.GenieViews.AutoFitReport;
-    using AutoFitPrintData = Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFitPrintData; // h12am: the print data 215's IAutoFitManager hands out (202 holds an older one)
-    using RealEarDataOrigin = Galmeria.Phoenix.BusinessLogic.RealEarDataOrigin; // h12am: the origin 200's ClientRECDData/ClientREUGData carry (174 holds another)
+    using AutoFitPrintData = Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFitPrintData; // the print data 215's IAutoFitManager hands out (202 holds an older one)
+    using RealEarDataOrigin = Galmeria.Phoenix.BusinessLogic.RealEarDataOrigin; // the origin 200's ClientRECDData/ClientREUGData carry (174 holds another)
 
     /// <summary>
     /// A new instance is created for every import. Initialize only adds to the collections below
@@ -1076,7 +1076,7 @@ namespace Galmeria.Phoenix.GenieViews.FastDataViewReport
 
             var printDataValue = printData.Value(side);
             var measurementData = new AutoFitReportMeasurementData(
-                new AutoFitGraphName(AutoFitStep.Finish, side, remProcedure: remProcedure, isPrint: true) /* h12am: the finish step's print graph (174 AutoFitGraphName's names) */
+                new AutoFitGraphName(AutoFitStep.Finish, side, remProcedure: remProcedure, isPrint: true) /* the finish step's print graph (174 AutoFitGraphName's names) */
                     .View);
 
             var measurementDate = printDataValue.AidedMeasurementDate;
@@ -1179,7 +1179,7 @@ namespace Galmeria.Phoenix.GenieViews.FastDataViewReport
             }
 
             var adjustmentType = new AutoFitReportMeasurementData(
-                new AutoFitGraphName(AutoFitStep.Finish, side, remProcedure: RemProcedure.InsertionGain, isPrint: true) /* h12am: as above */
+                new AutoFitGraphName(AutoFitStep.Finish, side, remProcedure: RemProcedure.InsertionGain, isPrint: true) /* as above */
                     .View);
 
             this.aidedMeasurementAutoFitInsertionGain.MeasurementData.Value(side).Items.AddRange(adjustmentType.Items);

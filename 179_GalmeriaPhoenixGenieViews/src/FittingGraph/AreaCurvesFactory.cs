@@ -5,9 +5,9 @@ using System.Windows;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ResponseManager;
 using Galmeria.Phoenix.CommonUI;
-// h12l: no part holds this namespace, nothing here uses it: using Galmeria.Phoenix.CommonUI.ModelViews.ResponseGraph;
+// No part holds this namespace, nothing here uses it: using Galmeria.Phoenix.CommonUI.ModelViews.ResponseGraph;
 using Galmeria.Phoenix.CommonUI.Support;
-using Point = System.Windows.Point; // h12l: the curves' tooltip point (BusinessLogic has a Point too)
+using Point = System.Windows.Point; // the curves' tooltip point (BusinessLogic has a Point too)
 
 namespace Galmeria.Phoenix.GenieViews.FittingGraph
 {

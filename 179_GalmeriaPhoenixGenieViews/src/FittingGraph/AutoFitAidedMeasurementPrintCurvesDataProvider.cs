@@ -76,7 +76,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
             // even when no print curves come back.
             this.Configuration.InputLevels = targetInputLevels.Select(l => (double)l);
 
-            var prints = this.autoFitManager.GetPrintCurves(this.FittingSessionId, RemProcedure.AutoFit /* h12an: Initial */, this.Side, this.Configuration.GraphType.ToResponseType(CouplerType.RealEar));
+            var prints = this.autoFitManager.GetPrintCurves(this.FittingSessionId, RemProcedure.AutoFit /* Initial */, this.Side, this.Configuration.GraphType.ToResponseType(CouplerType.RealEar));
 
             // The target curves use the fallback levels, while the aided curves use only the
             // chosen set, which may be empty.
@@ -112,12 +112,12 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
 
         private int[] GetManualInputLevels()
         {
-            return this.autoFitManager.GetManualMeasuredInputLevels(this.FittingSessionId, RemProcedure.AutoFit /* h12an: Initial */).Value(this.Side);
+            return this.autoFitManager.GetManualMeasuredInputLevels(this.FittingSessionId, RemProcedure.AutoFit /* Initial */).Value(this.Side);
         }
 
         private int[] GetAutomaticInputLevels()
         {
-            return this.autoFitManager.GetAutomaticMeasuredInputLevels(this.FittingSessionId, RemProcedure.AutoFit /* h12an: Initial */).Value(this.Side);
+            return this.autoFitManager.GetAutomaticMeasuredInputLevels(this.FittingSessionId, RemProcedure.AutoFit /* Initial */).Value(this.Side);
         }
 
         /// <summary>

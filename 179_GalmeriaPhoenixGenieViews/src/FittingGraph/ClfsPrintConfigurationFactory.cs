@@ -42,7 +42,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
             configuration.InputLevels = defautlInputLevels;
 
             // We are using visibility of speechmapping curves as indication that RECD is in target mode
-            // h12an: TargetMean70/TargetWdrc read as 174's one target id (SpeechmappingCurveIdConverter maps Target to the target curves and throws on any other)
+            // TargetMean70/TargetWdrc read as 174's one target id (SpeechmappingCurveIdConverter maps Target to the target curves and throws on any other)
             configuration.SpeechmappingCurves =
                 new[] { SpeechmappingCurveTypeId.Target /* TargetMean70 */, SpeechmappingCurveTypeId.Target /* TargetWdrc */ };
 

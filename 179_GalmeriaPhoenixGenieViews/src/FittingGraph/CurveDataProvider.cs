@@ -1,8 +1,8 @@
-using Galmeria.Phoenix.BusinessLogic; // h12l: CurveType and the response curves' Point
+using Galmeria.Phoenix.BusinessLogic; // CurveType and the response curves' Point
 using Galmeria.Phoenix.BusinessLogic.ResponseManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-using Galmeria.Phoenix.CommonUI.Support.CurveSupport; // h12l: CurveComparer
+using Galmeria.Phoenix.CommonUI.Support.CurveSupport; // CurveComparer
 
 namespace Galmeria.Phoenix.GenieViews.FittingGraph;
 

@@ -8,8 +8,8 @@ using Galmeria.Phoenix.CommonUI.Support.Tinnitus;
 using Galmeria.Phoenix.BusinessLogic.ResponseManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
-using Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager; // h12l: FeedbackLimitSource
-using BusinessTierFacade = Galmeria.Phoenix.Application.BusinessTierFacade; // h12l: the file names BusinessTierFacade.TrimmerPath
+using Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager; // FeedbackLimitSource
+using BusinessTierFacade = Galmeria.Phoenix.Application.BusinessTierFacade; // the file names BusinessTierFacade.TrimmerPath
 
 namespace Galmeria.Phoenix.GenieViews.FittingGraph
 {

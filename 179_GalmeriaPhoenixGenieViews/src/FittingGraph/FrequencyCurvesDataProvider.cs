@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ResponseManager;
-using Galmeria.Phoenix.BusinessLogic.ResponseEngine; // h12l: BroadbandGrid
+using Galmeria.Phoenix.BusinessLogic.ResponseEngine; // BroadbandGrid
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.Preferences.Enums;

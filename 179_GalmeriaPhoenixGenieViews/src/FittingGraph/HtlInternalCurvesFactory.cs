@@ -8,8 +8,8 @@ using Galmeria.Phoenix.BusinessLogic.ResponseManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AudiogramSupport;
-using Point = System.Windows.Point; // h12l: the curves' tooltip point (BusinessLogic has a Point too)
-using Audiogram = Galmeria.Phoenix.BusinessLogic.Audiogram; // h12l: the non-corrected audiogram (AudiogramSupport has an Audiogram too)
+using Point = System.Windows.Point; // the curves' tooltip point (BusinessLogic has a Point too)
+using Audiogram = Galmeria.Phoenix.BusinessLogic.Audiogram; // the non-corrected audiogram (AudiogramSupport has an Audiogram too)
 
 namespace Galmeria.Phoenix.GenieViews.FittingGraph
 {

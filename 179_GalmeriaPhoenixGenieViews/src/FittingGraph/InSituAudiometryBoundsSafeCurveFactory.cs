@@ -14,7 +14,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
             : base(configuration, locale)
         {
             // The band runs from the lower UCL limit up to the safe upper limit.
-            // h12an: the safe limits are the two safe output-limit curves (InSituAudiometryBoundsCurvesDataProvider gives these two the transducer-approved stimulus)
+            // The safe limits are the two safe output-limit curves (InSituAudiometryBoundsCurvesDataProvider gives these two the transducer-approved stimulus)
             LowerSourceCurveType = BusinessLogic.CurveType.LowOutputLimitSafe; // CurveUclLimitLower
             UpperSourceCurveType = BusinessLogic.CurveType.HighOutputLimitSafe; // CurveUclLimitSafeUpper
         }

@@ -4,7 +4,7 @@ using System.Windows;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-using Point = System.Windows.Point; // h12l: the curves' tooltip point (BusinessLogic has a Point too)
+using Point = System.Windows.Point; // the curves' tooltip point (BusinessLogic has a Point too)
 
 namespace Galmeria.Phoenix.GenieViews.FittingGraph
 {

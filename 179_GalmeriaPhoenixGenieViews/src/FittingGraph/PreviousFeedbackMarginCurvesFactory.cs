@@ -4,7 +4,7 @@ using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.Tinnitus;
-using Galmeria.Phoenix.BusinessLogic.ResponseManager; // h12l: ResponseCurve
+using Galmeria.Phoenix.BusinessLogic.ResponseManager; // ResponseCurve
 
 namespace Galmeria.Phoenix.GenieViews.FittingGraph
 {

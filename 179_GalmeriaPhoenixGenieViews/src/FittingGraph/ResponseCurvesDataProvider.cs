@@ -3,13 +3,13 @@ using Galmeria.Phoenix.BusinessLogic.ResponseManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.Tinnitus;
-// h12l: no part holds this namespace, nothing here uses it: using Galmeria.Phoenix.BusinessLogic.Measurement;
+// No part holds this namespace, nothing here uses it: using Galmeria.Phoenix.BusinessLogic.Measurement;
 using Galmeria.Phoenix.GenieViews.Preferences;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-// h12l: no part holds this namespace, nothing here uses it: using Galmeria.Phoenix.BusinessLogic.CoreContract;
+// No part holds this namespace, nothing here uses it: using Galmeria.Phoenix.BusinessLogic.CoreContract;
 using Galmeria.Phoenix.CommonUI.Support.Preferences.Enums;
 
 

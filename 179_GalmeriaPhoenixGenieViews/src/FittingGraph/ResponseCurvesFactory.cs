@@ -7,7 +7,7 @@ using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ResponseManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
-using Point = System.Windows.Point; // h12l: the curves' tooltip point (BusinessLogic has a Point too)
+using Point = System.Windows.Point; // the curves' tooltip point (BusinessLogic has a Point too)
 using Galmeria.Phoenix.CommonUI.Support.Preferences.Enums;
 using Galmeria.Phoenix.GenieViews.Preferences;
 

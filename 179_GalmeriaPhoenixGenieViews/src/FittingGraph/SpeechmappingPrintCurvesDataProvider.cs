@@ -102,12 +102,12 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
                 // the print curves are built.
                 Configuration.InputLevels = inputLevels.Select(l => (double)l);
                 // The response type is taken as if measured in a 2cc coupler.
-                var printCurves = autoFitManager.GetPrintCurves(FittingSessionId, RemProcedure.Speechmapping /* h12an: Speech */, Side, Configuration.GraphType.ToResponseType(CouplerType.Coupler2Cc));
+                var printCurves = autoFitManager.GetPrintCurves(FittingSessionId, RemProcedure.Speechmapping /* Speech */, Side, Configuration.GraphType.ToResponseType(CouplerType.Coupler2Cc));
                 var sessionAudiogram = audiogramDataProviderFactory().GetSessionAudiogram();
 
                 var factories = new AutoFitPrintCurvesFactory[]
                                     {
-                                        new HtlAutoFitPrintCurvesFactory(Locale, sessionAudiogram.Audiograms[Side][AudiogramType.Ac]), // h12an: Htl: the HTL-internal curve is the AC audiogram (HtlInternalCurvesFactory)
+                                        new HtlAutoFitPrintCurvesFactory(Locale, sessionAudiogram.Audiograms[Side][AudiogramType.Ac]), // Htl: the HTL-internal curve is the AC audiogram (HtlInternalCurvesFactory)
                                         new UclAutoFitPrintCurvesFactory(Locale, sessionAudiogram.Audiograms[Side][AudiogramType.Ucl]), 
                                         new TargetResponseAutoFitPrintCurvesFactory(Locale, inputLevels), 
                                         new MpoTargetResponseAutoFitPrintCurvesFactory(Locale, inputLevels), 
@@ -134,8 +134,8 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
         private IEnumerable<int> GetInputLevels()
         {
             var measuredInputLevels = new List<int>();
-            measuredInputLevels.AddRange(autoFitManager.GetAutomaticMeasuredInputLevels(FittingSessionId, RemProcedure.Speechmapping /* h12an: Speech */).Value(Side));
-            measuredInputLevels.AddRange(autoFitManager.GetManualMeasuredInputLevels(FittingSessionId, RemProcedure.Speechmapping /* h12an: Speech */).Value(Side));
+            measuredInputLevels.AddRange(autoFitManager.GetAutomaticMeasuredInputLevels(FittingSessionId, RemProcedure.Speechmapping /* Speech */).Value(Side));
+            measuredInputLevels.AddRange(autoFitManager.GetManualMeasuredInputLevels(FittingSessionId, RemProcedure.Speechmapping /* Speech */).Value(Side));
 
             // Automatic and manual levels may overlap; duplicates are dropped but the first-seen
             // order is kept, e.g. 55,65 + 65,80 gives 55,65,80.

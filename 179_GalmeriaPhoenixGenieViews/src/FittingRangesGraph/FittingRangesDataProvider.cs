@@ -32,7 +32,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingRangesGraph
             if (instrument != null && earpiece != null)
             {
                 // Filter all FittingRanges with type Target
-                var targetData = instrumentSelectionSupport.Value.GetFittingRanges(instrument.InstrumentId)?.FirstOrDefault(data => data.Type == FittingRangeType.AC /* h12an: Target */);
+                var targetData = instrumentSelectionSupport.Value.GetFittingRanges(instrument.InstrumentId)?.FirstOrDefault(data => data.Type == FittingRangeType.AC /* Target */);
 
                 // Filter FittingRange that has current fitting level value
                 var fittingLevel = instrument.InstrumentId.FittingLevel();

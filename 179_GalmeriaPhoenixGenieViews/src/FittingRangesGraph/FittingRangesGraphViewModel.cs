@@ -14,7 +14,7 @@ using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AudiogramSupport;
-using Galmeria.Phoenix.CommonUI.Preferences; // h12l: PreferenceChangedEvent (the preference paths it compares)
+using Galmeria.Phoenix.CommonUI.Preferences; // PreferenceChangedEvent (the preference paths it compares)
 
 namespace Galmeria.Phoenix.GenieViews.FittingRangesGraph
 {
@@ -383,7 +383,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingRangesGraph
 
             // Only a filter difference (as judged by InstrumentFilterForStyleEquals) triggers the
             // costly overview query. Otherwise setup is kept.
-            if (!selectionSupport.Value.InstrumentFilterForStyleEquals(filter, newFilter, includeSide: false)) // h12an: the interface takes includeSide (this graph's side never changes)
+            if (!selectionSupport.Value.InstrumentFilterForStyleEquals(filter, newFilter, includeSide: false)) // the interface takes includeSide (this graph's side never changes)
             {
                 filter = newFilter;
 
@@ -534,7 +534,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingRangesGraph
             var audiogramSet = audiogramProvider.GetSessionAudiogram().Audiograms[Side];
 
             // Ben curve is added before Ear. An audiogram type with no points produces no curve.
-            // h12an: Ben/Ear read as 174's Bc/Ac (the bone curve is the one hidden while the BC audiogram is unused, as ToolTipResolver treats "Bc")
+            // Ben/Ear read as 174's Bc/Ac (the bone curve is the one hidden while the BC audiogram is unused, as ToolTipResolver treats "Bc")
             var ben = audiogramSet[AudiogramType.Bc];
             if (ben.Any())
             {

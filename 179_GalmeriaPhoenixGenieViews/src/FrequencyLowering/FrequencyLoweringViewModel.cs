@@ -38,7 +38,7 @@ namespace Galmeria.Phoenix.GenieViews.FrequencyLowering
             // commands can run.
             SideCoupling = sideCouplingDataFactory(
                 () => selectionSupport.Value.IsBinaural,
-                 SideCouplingContext.Global, // h12ag: the default context (None -> Global)
+                 SideCouplingContext.Global, // the default context (None -> Global)
                  IsSideCouplingEnabled);
 
             Sides = new ObservableSideable<FrequencyLoweringSide>

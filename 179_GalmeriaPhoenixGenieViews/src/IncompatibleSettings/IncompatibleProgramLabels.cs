@@ -6,11 +6,11 @@ using CommonUI.Support.ConnectDetect;
 using BusinessLogic;
 using BusinessLogic.DetectConnectManager;
 using BusinessLogic.ProgramManager;
-using Syrora.AudiologyService; // BinauralSettingsType (h12u: as 174's connect-flow files name it)
+using Syrora.AudiologyService; // BinauralSettingsType (as 174's connect-flow files name it)
 using System;
 using System.Collections.Generic;
 using Composition;
-using SideableExtensions = Galmeria.Phoenix.SideableExtensions; // h12u: held by 289 (Galmeria.Phoenix)
+using SideableExtensions = Galmeria.Phoenix.SideableExtensions; // held by 289 (Galmeria.Phoenix)
 
 [Export(typeof(IIncompatibleSettingsHandler), IsSingleton = false)]
 public class IncompatibleProgramLabels : IIncompatibleSettingsHandler

@@ -8,7 +8,7 @@ using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.ConnectDetect;
-using Syrora.AudiologyService; // BinauralSettingsType (h12u: as 174's connect-flow files name it)
+using Syrora.AudiologyService; // BinauralSettingsType (as 174's connect-flow files name it)
 
 namespace Galmeria.Phoenix.GenieViews.IncompatibleSettings
 {

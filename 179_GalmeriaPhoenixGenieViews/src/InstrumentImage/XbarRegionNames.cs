@@ -1,7 +1,7 @@
 namespace Galmeria.Phoenix.GenieViews.InstrumentImage
 {
     /// <summary>
-    /// h12al: the view names InstrumentImageModule registers the instrument pictures under (each name is its own text, as the
+    /// The view names InstrumentImageModule registers the instrument pictures under (each name is its own text, as the
     /// callers build them: "InstrumentImageThumbnail" + side + "View", "InstrumentImageFullTransferSettingsSource" + side + "View")
     /// and the region they go into (RegionNames.ReusablePartRegion); no part held them.
     /// </summary>

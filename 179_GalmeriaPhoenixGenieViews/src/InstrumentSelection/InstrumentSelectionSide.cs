@@ -18,7 +18,7 @@ using PhoenixTechnicalTypes = Galmeria.Phoenix;
 
 namespace Galmeria.Phoenix.GenieViews.InstrumentSelection
 {
-    // h12ah: the HIPC extensions both 202 and 171 hold are taken from 202 (the fuller copy); 171-only ones (Compare) from 171
+    // The HIPC extensions both 202 and 171 hold are taken from 202 (the fuller copy); 171-only ones (Compare) from 171
     using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions;
     public class InstrumentSelectionSide : PhoenixLanguageAwareBase
     {

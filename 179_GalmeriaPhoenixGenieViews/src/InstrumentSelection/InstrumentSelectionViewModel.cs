@@ -26,7 +26,7 @@ using Galmeria.Phoenix.UsageLogging;
 
 namespace Galmeria.Phoenix.GenieViews.InstrumentSelection
 {
-    // h12ah: the HIPC extensions both 202 and 171 hold are taken from 202 (the fuller copy); 171-only ones (Compare) from 171
+    // The HIPC extensions both 202 and 171 hold are taken from 202 (the fuller copy); 171-only ones (Compare) from 171
     using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions;
     using HipcConfigurationExtensions = Galmeria.Phoenix.Application.BusinessTierFacade.HipcConfigurationExtensions;
     public abstract class InstrumentSelectionViewModel : PhoenixViewModelBase, ICanBlockUserInteraction, ILoggable
@@ -1748,7 +1748,7 @@ namespace Galmeria.Phoenix.GenieViews.InstrumentSelection
 
             if (sides.Length != 0)
             {
-                connectManager.Value.Disconnect(FittingSupport.Value.SessionId, sides); // h12ah: the connect manager (211) logs no disconnect of its own
+                connectManager.Value.Disconnect(FittingSupport.Value.SessionId, sides); // the connect manager (211) logs no disconnect of its own
                 usageLogger.Value.LogHiDisconnect(sides, DisconnectionReason.TypeNotAvailable);
             }
         }

@@ -5,7 +5,7 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.Application.RemoteAssistance;
-// using Galmeria.Phoenix.BusinessLogic.Instruments; // h12ac: no part holds it; nothing of it is used
+// using Galmeria.Phoenix.BusinessLogic.Instruments; // no part holds it; nothing of it is used
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.CommonUI.Support;

@@ -41,7 +41,7 @@ namespace Galmeria.Phoenix.GenieViews.NavigationHost
         }
     }
 
-#if WINDOWS // h11m: the plain build holds the two view interaction controllers only (this module registers a WPF view)
+#if WINDOWS // the plain build holds the two view interaction controllers only (this module registers a WPF view)
     [Export(typeof(IPhoenixModule), IsSingleton = true)]
     public class NavigationHostModule : Module
     {

@@ -69,7 +69,7 @@ namespace Galmeria.Phoenix.GenieViews.NavigationHost
         private readonly IReadOnlyDictionary<UiLayout, double> collapsedGenieLogoHeightThresholdDictionary =
             new Dictionary<UiLayout, double>
             {
-                // h12ak: 172's layouts (iterated by UiLayoutManager, so no names added): General is Default, Small is Under900p
+                // 172's layouts (iterated by UiLayoutManager, so no names added): General is Default, Small is Under900p
                 { UiLayout.Default, 0 },
                 { UiLayout.Under900p, 850 },
             };

@@ -7,7 +7,7 @@ using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.GenieViews.NoiseSuppression
 {
-    using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions; // h12m: the HipcConfiguration extensions of 202 (171 repeats some with the same signatures; this inner import is found first)
+    using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions; // the HipcConfiguration extensions of 202 (171 repeats some with the same signatures; this inner import is found first)
     /// <summary>
     /// Represents UI type data corresponding to the <see cref="HipcConfiguration.Microphone"/> setting.
     /// </summary>

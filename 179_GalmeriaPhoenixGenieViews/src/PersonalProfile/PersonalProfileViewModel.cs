@@ -5,13 +5,13 @@ using System.Windows.Input;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.BusinessLogic;
-// using Galmeria.Phoenix.BusinessLogic.Clientmanager; // h12ag: dead using
+// using Galmeria.Phoenix.BusinessLogic.Clientmanager; // dead using
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Core;
-// using Galmeria.Phoenix.CommonUI.Core.ComponentModels; // h12ag: dead using
+// using Galmeria.Phoenix.CommonUI.Core.ComponentModels; // dead using
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.Personalization;

@@ -139,6 +139,6 @@ public class PrintLayoutsPreferencesViewModel : ResettablePreferencePanelViewMod
                 ["Cancel"] = () => { }
             },
             "String.PrintTemplateEditor.RemoveWarning.Title", "String.PrintTemplateEditor.RemoveWarning.Content",
-            severity: Severity.Warning); // h12am: showIcon dropped: the service has no such option (the severity picks the dialog's look)
+            severity: Severity.Warning); // showIcon dropped: the service has no such option (the severity picks the dialog's look)
     }
 }

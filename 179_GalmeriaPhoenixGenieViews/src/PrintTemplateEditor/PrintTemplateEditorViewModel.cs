@@ -8,7 +8,7 @@ using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Reports;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Composition;
-using Galmeria.Phoenix.GenieViews.Support.Events; // h12am: restored (PrintTemplateEditionCompletedEvent is there)
+using Galmeria.Phoenix.GenieViews.Support.Events; // restored (PrintTemplateEditionCompletedEvent is there)
 using Galmeria.Phoenix.GenieViews.TitlePage;
 
 namespace Galmeria.Phoenix.GenieViews.PrintTemplateEditor
@@ -205,7 +205,7 @@ namespace Galmeria.Phoenix.GenieViews.PrintTemplateEditor
                 {
                     ["Ok"] = () => Exit(false),
                     ["Cancel"] = () => { },
-                }, "String.PrintTemplateEditor.Discard.Title", "String.PrintTemplateEditor.Discard.Content", severity: Severity.Warning); // h12am: isCancelEnabled/process dropped: the service has no such options
+                }, "String.PrintTemplateEditor.Discard.Title", "String.PrintTemplateEditor.Discard.Content", severity: Severity.Warning); // isCancelEnabled/process dropped: the service has no such options
             }
             else
             {
@@ -262,7 +262,7 @@ namespace Galmeria.Phoenix.GenieViews.PrintTemplateEditor
             confirmationService.Value.RequestConfirmation(new System.Collections.Generic.Dictionary<string, Action>
             {
                 ["Ok"] = () => { },
-            }, titlePath, contentPath, severity: Severity.Warning); // h12am: as above
+            }, titlePath, contentPath, severity: Severity.Warning); // as above
         }
 
         private void Save()

@@ -221,7 +221,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
             {
                 return new ProgramData(
                         () => ExecuteCommand(id),
-                        program.ProgramValue, null, null) // h12v: no rationale, no sides (ProgramData's constructor takes both)
+                        program.ProgramValue, null, null) // no rationale, no sides (ProgramData's constructor takes both)
                 {
                     Label = label,
                     Id = id,

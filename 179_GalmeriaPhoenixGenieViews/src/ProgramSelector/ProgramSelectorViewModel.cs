@@ -16,7 +16,7 @@ using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
 using Galmeria.Phoenix.GenieCustomControls;
 using ApplicationCore = Galmeria.Phoenix.Application.ApplicationCore;
-using FeedbackMeasurementManager = Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager; // h12ag: the namespace the file names types by
+using FeedbackMeasurementManager = Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager; // the namespace the file names types by
 
 namespace Galmeria.Phoenix.GenieViews.ProgramSelector
 {

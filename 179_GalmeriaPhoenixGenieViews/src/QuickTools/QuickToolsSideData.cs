@@ -193,7 +193,7 @@ public class QuickToolsSideData : PhoenixLanguageAwareBase
 	{
 		// A module whose wire length is NotFound shows no wire length, though its receiver serial
 		// number is still shown.
-		if ((object)instrumentKey?.SmartSpeakerModuleData != null && instrumentKey.SmartSpeakerModuleData.WireLength != WireLength.Undefined) // h12ag: the length of missing module data, as 198's print data gives it (NotFound -> Undefined)
+		if ((object)instrumentKey?.SmartSpeakerModuleData != null && instrumentKey.SmartSpeakerModuleData.WireLength != WireLength.Undefined) // the length of missing module data, as 198's print data gives it (NotFound -> Undefined)
 		{
 			string @string = stringResolver.Value.GetString("String.QuickTools.SmartSpeakerModule.WireLength.Format(WireLength)");
 			// Formatted with CurrentCulture, whereas the serial number strings use

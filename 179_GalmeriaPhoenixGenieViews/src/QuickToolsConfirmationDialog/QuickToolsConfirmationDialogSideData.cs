@@ -124,7 +124,7 @@ namespace Galmeria.Phoenix.GenieViews.QuickToolsConfirmationDialog
         private void UpdateWireLengthDisplayString()
         {
             // NotDefined is treated like missing module data, so no length text is shown for it.
-            if (this.instrumentKey?.SmartSpeakerModuleData != null && this.instrumentKey.SmartSpeakerModuleData.WireLength != WireLength.Undefined) // h12ag: the length of missing module data, as 198's print data gives it (NotDefined -> Undefined)
+            if (this.instrumentKey?.SmartSpeakerModuleData != null && this.instrumentKey.SmartSpeakerModuleData.WireLength != WireLength.Undefined) // the length of missing module data, as 198's print data gives it (NotDefined -> Undefined)
             {
                 var wireLengthText = stringResolver.Value.GetString("String.QuickTools.SmartSpeakerModule.WireLength.Format(WireLength)");
                 // Unlike the serial number strings, this one is formatted with the current culture

@@ -69,7 +69,7 @@ namespace Galmeria.Phoenix.GenieViews.QuickToolsConfirmationDialog
             // closed again at the end of this method.
             var standaloneSession = this.temporarySessionManager.Value.StartTemporarySession(
                 GenieTemporarySessionOwner.QuickTools,
-                transferMediumConnection: false); // h12ag: an inactive session is one that holds no medium connection (isActive -> transferMediumConnection)
+                transferMediumConnection: false); // an inactive session is one that holds no medium connection (isActive -> transferMediumConnection)
             // If no LoadStandaloneDataCommand is registered, loading is skipped and the snapshot
             // is read from whatever the session holds.
             GetCommand("LoadStandaloneDataCommand")?.Execute(standaloneSession.SessionId);

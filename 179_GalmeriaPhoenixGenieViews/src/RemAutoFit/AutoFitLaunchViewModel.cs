@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.BusinessLogic.AcousticsManager;
-using Galmeria.Phoenix.BusinessLogic; // h12ae: ProgramSlot
+using Galmeria.Phoenix.BusinessLogic; // ProgramSlot
 using Galmeria.Phoenix.BusinessLogic.AutoFit;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager;

@@ -3,7 +3,7 @@ using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager;
 namespace Galmeria.Phoenix.GenieViews.Reports
 {
     /// <summary>
-    /// Helpers the report view models share (h12am: written from its callers, 179 FastDataViewReportViewModel and
+    /// Helpers the report view models share (written from its callers, 179 FastDataViewReportViewModel and
     /// AutoFitReportViewModelBase, which print a side's aided-measurement rows only when there is an aided measurement).
     /// </summary>
     public static class ReportHelpers

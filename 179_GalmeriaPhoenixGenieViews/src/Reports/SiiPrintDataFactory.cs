@@ -4,7 +4,7 @@ using System.Linq;
 using Galmeria.Phoenix.BusinessLogic;
 // using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
 using Galmeria.Phoenix.CommonUI;
-using AutoFitPrintData = Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFitPrintData; // h12am: the print data 215's IAutoFitManager hands out, with its SII measurements (202 holds an older one)
+using AutoFitPrintData = Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFitPrintData; // the print data 215's IAutoFitManager hands out, with its SII measurements (202 holds an older one)
 
 namespace Galmeria.Phoenix.GenieViews.Reports
 {

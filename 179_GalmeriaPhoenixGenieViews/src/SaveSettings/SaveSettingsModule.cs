@@ -24,10 +24,10 @@ namespace Galmeria.Phoenix.GenieViews.SaveSettings
     using Galmeria.Phoenix.CommonUI.Support.FileFormat;
     using Galmeria.Phoenix.CommonUI.Support.Tinnitus;
     using Galmeria.Phoenix.Configuration.FeatureToggles;
-    using AcousticOption = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticOption; // h12m: 191's, as the acoustics manager hands them out
-    using AcousticType = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticType; // h12m: 191's, as the acoustics manager hands them out
-    using Level = Galmeria.Phoenix.ApplicationService.LoggingService.Level; // h12al: the log level (202 holds a Level of its own)
-    using Regions = Galmeria.Phoenix.CommonUI.RegionNames; // h12al: the shell's region names (no part holds a Regions class)
+    using AcousticOption = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticOption; // 191's, as the acoustics manager hands them out
+    using AcousticType = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticType; // 191's, as the acoustics manager hands them out
+    using Level = Galmeria.Phoenix.ApplicationService.LoggingService.Level; // the log level (202 holds a Level of its own)
+    using Regions = Galmeria.Phoenix.CommonUI.RegionNames; // the shell's region names (no part holds a Regions class)
 
     public abstract class SaveSettingsModule : MenuAndToolBarCommandModule
     {
@@ -293,7 +293,7 @@ namespace Galmeria.Phoenix.GenieViews.SaveSettings
 
             var client = this.officeClientManager.Value.LoadClient(this.FittingSupport.Value.ClientId);
 
-            string shortDate = this.displayDateTimeProvider.Value.ToShortDateString(DateTime.Now); // h12al: the provider has no useNumerals form: its short date
+            string shortDate = this.displayDateTimeProvider.Value.ToShortDateString(DateTime.Now); // the provider has no useNumerals form: its short date
             // Formatted with the invariant culture. The date is already localized by the display
             // provider and goes in as argument {0}, with the comment as {1}.
             string commentText =

@@ -22,7 +22,7 @@ namespace Galmeria.Phoenix.GenieViews.StatusIndicatorWithInstrumentInfo
     using Galmeria.Phoenix.Composition;
     using Galmeria.Phoenix.Configuration.FeatureToggles;
     using Galmeria.Phoenix.GenieCustomControls;
-    using AcousticType = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticType; // h12m: 191's, as the acoustics manager hands them out
+    using AcousticType = Galmeria.Phoenix.BusinessLogic.AcousticsManager.AcousticType; // 191's, as the acoustics manager hands them out
 
 #pragma warning disable 1591
 

@@ -14,7 +14,7 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
     using ApplicationService.LoggingService;
 
     #region Module
-    // h12ag: registered as its neighbours (MuteCommands, EndSessionCommands) are; nothing else started it (no brand subclass holds it)
+    // Registered as its neighbours (MuteCommands, EndSessionCommands) are; nothing else started it (no brand subclass holds it)
     [Export(typeof(IPhoenixModule), IsSingleton = true)]
     public class TechnicalMeasurementsModule : MenuAndToolBarCommandModule
     {
@@ -81,7 +81,7 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
             this.SubscribeToEvent<ConnectedSidesChangedEvent>(this.OnConnectedSidesChanged);
             this.SubscribeToEvent<BatteryChargingStateChangedEvent>(this.OnBatteryChargingStateChanged);
 
-            // h12ag: the state MuteMicrophoneModule publishes (its query on ProgramSlot.Current; ProgramSlot.Tinnitus -> Current)
+            // The state MuteMicrophoneModule publishes (its query on ProgramSlot.Current; ProgramSlot.Tinnitus -> Current)
             // The initial mute state is queried here; after that only
             // MicrophoneMutedStateChangedEvent updates it.
             this.isMicrophoneMuted = tinnitusSupport.Value.IsMicrophoneMuted(this.FittingSupport.Value.SessionId, BusinessLogic.ProgramSlot.Current);

@@ -60,7 +60,7 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
             StringResolver = phoenixStringResolver;
             this.viewModelSupport = viewModelSupport;
             isConnected = new ObservableSideable<bool>();
-            // h12ag: the user (no technical) mode is TechnicalMode.Off, the mode 272 initializes, resets and deactivates to (User -> Off)
+            // The user (no technical) mode is TechnicalMode.Off, the mode 272 initializes, resets and deactivates to (User -> Off)
             // Both sides start out assumed to be in User mode, the state that lets Close finish
             // with DialogResult true.
             currentPersistedSettings = new ObservableSideable<BusinessLogic.TechnicalMode> {Left = BusinessLogic.TechnicalMode.Off, Right = BusinessLogic.TechnicalMode.Off};

@@ -58,12 +58,12 @@ namespace Galmeria.Phoenix.GenieViews.Tinnitus
             // Shows the dialog from the view named "TinnitusWearingTimeWarningView" rather than
             // from header and message keys; the user can close it.
             confirmationService.Value.RequestConfirmation("TinnitusWearingTimeWarningView", confirmAction
-                                                          /* h12v: isClosable: true dropped: 172's ConfirmationService has no such flag; the Ok command closes it */);
+                                                          /* isClosable: true dropped: 172's ConfirmationService has no such flag; the Ok command closes it */);
         }
 
         protected override void ShowReadOnlyWarning()
         {
-            // h12v: the base shows this once per instance when the instrument's tinnitus settings are read-only;
+            // The base shows this once per instance when the instrument's tinnitus settings are read-only;
             // a warning notification, as the age warning.
             notificationService.Value.RequestNotification(null, "String.Tinnitus.ReadOnlyWarning.Description", Severity.Warning);
         }

@@ -109,7 +109,7 @@ namespace Galmeria.Phoenix.GenieViews.TinnitusGuideReport
             // ToDictionary keys the overviews by Behavior, so two factories reporting the same
             // behavior would throw. Later lookups expect exactly the VolumeControl and
             // ProgramSwitch keys.
-            overviews = new LocalControlsOverview[] // h12am: the overviews' common base (no element type is the best type)
+            overviews = new LocalControlsOverview[] // the overviews' common base (no element type is the best type)
             {
                 tinnitusVolumeControlReportOverviewFactory.Invoke(),
                 programSwitchReportOverviewFactory.Invoke()
@@ -198,7 +198,7 @@ namespace Galmeria.Phoenix.GenieViews.TinnitusGuideReport
             return Tuple.Create(InitializeProgramInformation(currentProgramConfiguration, soundNames, activeTinnitusPrograms, tinnitusControlOverview, locale), binauralNotice);
         }
 
-        // h12am: the per-side program rows (no file held this overload; written from its caller above): each active tinnitus program a
+        // The per-side program rows (no file held this overload; written from its caller above): each active tinnitus program a
         // side holds, labelled with its sound name as the wearing-time grid labels it, under the program-switch overview's text for that side.
         private ObservableSideable<HierarchicalUIData> InitializeProgramInformation(Sideable<InstrumentPrograms> programConfiguration, IDictionary<ProgramSlot, string> soundNames, IEnumerable<ProgramSlot> activeTinnitusPrograms, LocalControlsOverview overview, string locale)
         {
@@ -382,7 +382,7 @@ namespace Galmeria.Phoenix.GenieViews.TinnitusGuideReport
                 return null;
             }
 
-            var volumeControlOverview = overviews[LocalControlBehavior.VolumeControl]; // h12am: TinnitusVolumeControlOverview's Behavior (a VolumeControlOverview)
+            var volumeControlOverview = overviews[LocalControlBehavior.VolumeControl]; // TinnitusVolumeControlOverview's Behavior (a VolumeControlOverview)
             isVolumeControlBinaural = volumeControlOverview.IsBinauralCoordinationEnabled;
 
             var tinnitusActivePrograms = tinnitusSupport.Value.GetActiveTinnitusProgramSlots(FittingSessionId).ToArray();

@@ -21,7 +21,7 @@ using Galmeria.Phoenix.GenieViews.Shared.AcousticsPreview;
 using Galmeria.Phoenix.GenieViews.TransferSettingsSessionPreview;
 using Galmeria.Phoenix.GenieViews.TransferSettingWizard;
 using Galmeria.Phoenix.GenieViews.Utils;
-using Setting = Galmeria.Phoenix.BusinessLogic.Setting; // h12al: 200's transfer setting (SingleFeatureTransferResult.Setting)
+using Setting = Galmeria.Phoenix.BusinessLogic.Setting; // 200's transfer setting (SingleFeatureTransferResult.Setting)
 
 namespace Galmeria.Phoenix.GenieViews.TransferSettingsStep2
 {
@@ -150,8 +150,8 @@ namespace Galmeria.Phoenix.GenieViews.TransferSettingsStep2
 
             base.Initialize();
             detectedInstruments = knowDetectedInstruments.Value.DetectedInstruments;
-            sourceSessionId = temporarySessionManager.Value.GetFirstActiveSession(TemporarySessionOwner.CommonOwners.TransferSettingsSource); // h12al: the source session manager's owner
-            var acousticsSessionId = temporarySessionManager.Value.GetFirstActiveSession(TemporarySessionOwner.CommonOwners.Acoustics); // h12al: the acoustics tool's session owner (no part holds AcousticsSessionManager)
+            sourceSessionId = temporarySessionManager.Value.GetFirstActiveSession(TemporarySessionOwner.CommonOwners.TransferSettingsSource); // the source session manager's owner
+            var acousticsSessionId = temporarySessionManager.Value.GetFirstActiveSession(TemporarySessionOwner.CommonOwners.Acoustics); // the acoustics tool's session owner (no part holds AcousticsSessionManager)
 
             // The target session is prepared from the acoustics session, so its id is only
             // available after this call.

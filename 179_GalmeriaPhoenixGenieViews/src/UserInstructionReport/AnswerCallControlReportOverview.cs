@@ -23,7 +23,7 @@ public class AnswerCallControlReportOverview : AnswerCallControlOverview
     protected override string DescriptionKeyPrefix => AnswerCallDescriptionKeyPrefix;
 
     /// <inheritdoc/>
-    public override LocalControlBehavior Behavior => LocalControlBehavior.AnswerCall; // h12am: the name the report looks it up by (UserInstructionReportViewModel: overviews[AnswerCall])
+    public override LocalControlBehavior Behavior => LocalControlBehavior.AnswerCall; // the name the report looks it up by (UserInstructionReportViewModel: overviews[AnswerCall])
 
     /// <summary>
     /// All three services arrive lazily and are handed unchanged to the base overview; this class

@@ -23,7 +23,7 @@ public class RejectCallControlReportOverview : EndCallControlOverview
     protected override string DescriptionKeyPrefix => DeclineOrEndCallDescriptionKeyPrefix;
 
     /// <inheritdoc/>
-    public override LocalControlBehavior Behavior => LocalControlBehavior.RejectCall; // h12am: as its base RejectCallControlOverview (the report looks the reject-or-end overview up by that name)
+    public override LocalControlBehavior Behavior => LocalControlBehavior.RejectCall; // as its base RejectCallControlOverview (the report looks the reject-or-end overview up by that name)
 
     /// <summary>
     /// Dependencies pass unchanged to the base overview.

@@ -194,7 +194,7 @@ namespace Galmeria.Phoenix.GenieViews.UserInstructionReport
         {
             base.Initialize(state, locale);
 
-            overviews = new LocalControlsOverview[] // h12am: the overviews' common base (no element type is the best type)
+            overviews = new LocalControlsOverview[] // the overviews' common base (no element type is the best type)
             {
                 volumeControlReportOverviewFactory(),
                 programSwitchReportOverviewFactory(),
@@ -204,7 +204,7 @@ namespace Galmeria.Phoenix.GenieViews.UserInstructionReport
                 rejectOrEndCallControlReportOverviewFactory(),
             }.ToDictionary(o => o.Behavior);
 
-            tinnitusOverviews = new LocalControlsOverview[] // h12am: the overviews' common base (no element type is the best type)
+            tinnitusOverviews = new LocalControlsOverview[] // the overviews' common base (no element type is the best type)
             {
                 tinnitusVolumeControlReportOverviewFactory(),
             }.ToDictionary(o => o.Behavior);
@@ -626,7 +626,7 @@ namespace Galmeria.Phoenix.GenieViews.UserInstructionReport
 
             var slotDescriptions = customLabels.Value.GetCustomLabelsForLocale(locale);
 
-            var programChange = overviews[LocalControlBehavior.ProgramSwitch]; // h12am: the program-switch overview's Behavior
+            var programChange = overviews[LocalControlBehavior.ProgramSwitch]; // the program-switch overview's Behavior
 
             if (programChange == null)
             {
@@ -945,7 +945,7 @@ namespace Galmeria.Phoenix.GenieViews.UserInstructionReport
 
         private void InitializeShutdownData(string locale)
         {
-            var shutdownOverview = overviews[LocalControlBehavior.Shutdown]; // h12am: ShutdownReportOverview's Behavior
+            var shutdownOverview = overviews[LocalControlBehavior.Shutdown]; // ShutdownReportOverview's Behavior
             // The power-off instruction is shown only for rechargeable instruments that have an
             // instrument and overview text on that side.
             foreach (var side in shutdownOverview.Sides
@@ -1029,7 +1029,7 @@ namespace Galmeria.Phoenix.GenieViews.UserInstructionReport
                     : string.Empty;
 
             var rejectEndCall =
-                overviews[LocalControlBehavior.RejectCall][side] /* h12am: RejectCallControlReportOverview's Behavior */?.Items ??
+                overviews[LocalControlBehavior.RejectCall][side] /* RejectCallControlReportOverview's Behavior */?.Items ??
                 new UICollection<UIDataItem>();
 
             var declineBeepGraphicKey = IsTrimmerEnabled(GetTrimmer(gen72TrimmersUnit, "DeclineEndCallBeepOnOff", side)?.Value)

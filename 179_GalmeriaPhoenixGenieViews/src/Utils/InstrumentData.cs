@@ -103,14 +103,14 @@ namespace Galmeria.Phoenix.GenieViews.Utils {
             set => SetBackingValue(value);
         }
 
-        /// <summary>The image of the side the instrument is selected on, else the general image (h12u: the connection module
+        /// <summary>The image of the side the instrument is selected on, else the general image (the connection module
         /// sets it again once it has set the three images).</summary>
         public object ImageToShow {
             get => GetBackingValue<object>() ?? SetImageToShow(SelectedSide);
             set => SetBackingValue(value);
         }
 
-        /// <summary>The image for <paramref name="side"/>, else the general image (h12u: 179's ConnectionModule calls it).</summary>
+        /// <summary>The image for <paramref name="side"/>, else the general image (179's ConnectionModule calls it).</summary>
         public object SetImageToShow(StrictSide? side) => side == StrictSide.Left ? ImageLeftSide ?? Image
             : side == StrictSide.Right ? ImageRightSide ?? Image : Image;
 

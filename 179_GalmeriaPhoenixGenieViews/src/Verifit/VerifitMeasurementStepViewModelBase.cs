@@ -15,8 +15,8 @@ using Galmeria.Phoenix.GenieViews.RemSettings;
 
 namespace Galmeria.Phoenix.GenieViews.Verifit
 {
-    using FrequencyLowering = Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // h12ae: the REM feature (not the namespace GenieViews.FrequencyLowering)
-    using Level = Galmeria.Phoenix.BusinessLogic.Level; // h12ae: the input level IClfsManager/IVerifitStateManager exchange
+    using FrequencyLowering = Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // the REM feature (not the namespace GenieViews.FrequencyLowering)
+    using Level = Galmeria.Phoenix.BusinessLogic.Level; // the input level IClfsManager/IVerifitStateManager exchange
     /// <summary>
     /// Shared base for Verifit measurement steps. It keeps the input-level check commands in step
     /// with the state manager's selected levels and warns when the device loses calibration during
@@ -82,7 +82,7 @@ namespace Galmeria.Phoenix.GenieViews.Verifit
         protected bool MeasurementCanBeStopped { get; private set; }
 
         /// <summary>
-        /// h12ae: whether the start/stop commands of a side are offered: every ear of the side has an instrument (as the AutoFit
+        /// Whether the start/stop commands of a side are offered: every ear of the side has an instrument (as the AutoFit
         /// steps' HasInstrument; the manual and automatic Verifit steps ask it for Left, Right and Both).
         /// </summary>
         protected bool IsStartStopAvailable(Side side)
@@ -115,7 +115,7 @@ namespace Galmeria.Phoenix.GenieViews.Verifit
         {
             get
             {
-                var features = new TrimmerBasedHierarchicalUIData[] // h12ae: the element type (the features are different subclasses)
+                var features = new TrimmerBasedHierarchicalUIData[] // the element type (the features are different subclasses)
                 {
                     noiseSuppressionTrimmerFactory("RemNoiseManagement"),
                     noiseSuppressionTrimmerFactory("RemNoiseReductionAttenuationInSimple"),

@@ -12,15 +12,15 @@ using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AutoFit;
 using Galmeria.Phoenix.CommonUI.Support.Verifit;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
-using AdaptationManager = Galmeria.Phoenix.GenieViews.RemSettings.AdaptationManager; // h12ae: the class (its Factory), not a namespace
-using AntiFeedbackSystem = Galmeria.Phoenix.GenieViews.RemSettings.AntiFeedbackSystem; // h12ae: the class (its Factory), not a namespace
-// using Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // h12ae: a class; aliased inside the namespace
-using NoiseSuppressionTrimmer = Galmeria.Phoenix.GenieViews.RemSettings.NoiseSuppressionTrimmer; // h12ae: the class (its Factory), not a namespace
+using AdaptationManager = Galmeria.Phoenix.GenieViews.RemSettings.AdaptationManager; // the class (its Factory), not a namespace
+using AntiFeedbackSystem = Galmeria.Phoenix.GenieViews.RemSettings.AntiFeedbackSystem; // the class (its Factory), not a namespace
+// using Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // a class; aliased inside the namespace
+using NoiseSuppressionTrimmer = Galmeria.Phoenix.GenieViews.RemSettings.NoiseSuppressionTrimmer; // the class (its Factory), not a namespace
 using Galmeria.Phoenix.GenieViews.Verifit;
 
 namespace Galmeria.Phoenix.GenieViews.VerifitAutomatic
 {
-    using FrequencyLowering = Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // h12ae: the REM feature (not the namespace GenieViews.FrequencyLowering)
+    using FrequencyLowering = Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // the REM feature (not the namespace GenieViews.FrequencyLowering)
     /// <summary>
     /// View model for the automatic measurement step; start and stop commands are per ear or both
     /// ears, and only one measurement runs at a time, tracked by sideMeasurementStarted.
@@ -315,12 +315,12 @@ namespace Galmeria.Phoenix.GenieViews.VerifitAutomatic
             
             // Puts back the flags saved at start, so a cancelled run does not leave the warning
             // cleared.
-            stateManager.Value.SetSidesWithGainLimitedToFeedback(previousFeedbackLimitWarning, Side.Both); // h12ae: both flags put back
+            stateManager.Value.SetSidesWithGainLimitedToFeedback(previousFeedbackLimitWarning, Side.Both); // both flags put back
             RaisePropertyChanged(nameof(FeedbackLimitWarning), nameof(StopMeasurement));
             RefreshAllCommands();
         }
 
-        // h12ae: as the manual step's CanStopManualMeasurement: a running side, no pending stop (StopPending, or the one the hearing
+        // As the manual step's CanStopManualMeasurement: a running side, no pending stop (StopPending, or the one the hearing
         // instrument's mute condition keeps), and the device allows stopping
         private bool CanStopMeasurement()
         {
@@ -359,7 +359,7 @@ namespace Galmeria.Phoenix.GenieViews.VerifitAutomatic
 
         private void OnGainAdjustmentWarningOccurred(AutoFitGainAdjustmentWarningOccurredEvent e)
         {
-            Severity severity = Severity.Warning; // h12ae: the gain-adjustment warning (IVerifitAutomaticCore's default severity for it)
+            Severity severity = Severity.Warning; // the gain-adjustment warning (IVerifitAutomaticCore's default severity for it)
             verifitAutomaticCore.Value.OnGainAdjustmentWarningOccurred(e, severity);
         }
 

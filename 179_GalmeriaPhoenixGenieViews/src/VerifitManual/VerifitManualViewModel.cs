@@ -11,15 +11,15 @@ using Galmeria.Phoenix.CommonUI.Support.AutoFit;
 using Galmeria.Phoenix.CommonUI.Support.Verifit;
 // using Galmeria.Phoenix.CommonUI.Support.Verifit.Messages;
 using Galmeria.Phoenix.Composition;
-using AdaptationManager = Galmeria.Phoenix.GenieViews.RemSettings.AdaptationManager; // h12ae: the class (its Factory), not a namespace
-using AntiFeedbackSystem = Galmeria.Phoenix.GenieViews.RemSettings.AntiFeedbackSystem; // h12ae: the class (its Factory), not a namespace
-// using Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // h12ae: a class; aliased inside the namespace
-using NoiseSuppressionTrimmer = Galmeria.Phoenix.GenieViews.RemSettings.NoiseSuppressionTrimmer; // h12ae: the class (its Factory), not a namespace
+using AdaptationManager = Galmeria.Phoenix.GenieViews.RemSettings.AdaptationManager; // the class (its Factory), not a namespace
+using AntiFeedbackSystem = Galmeria.Phoenix.GenieViews.RemSettings.AntiFeedbackSystem; // the class (its Factory), not a namespace
+// using Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // a class; aliased inside the namespace
+using NoiseSuppressionTrimmer = Galmeria.Phoenix.GenieViews.RemSettings.NoiseSuppressionTrimmer; // the class (its Factory), not a namespace
 using Galmeria.Phoenix.GenieViews.Verifit;
 
 namespace Galmeria.Phoenix.GenieViews.VerifitManual
 {
-    using FrequencyLowering = Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // h12ae: the REM feature (not the namespace GenieViews.FrequencyLowering)
+    using FrequencyLowering = Galmeria.Phoenix.GenieViews.RemSettings.FrequencyLowering; // the REM feature (not the namespace GenieViews.FrequencyLowering)
     /// <summary>
     /// The VerifitManualViewModel is responsible for passing commands from the manual verifit view to the backend.
     /// </summary>

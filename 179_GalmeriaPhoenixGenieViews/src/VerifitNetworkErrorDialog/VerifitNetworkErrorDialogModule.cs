@@ -1,7 +1,7 @@
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support.Verifit;
-using Galmeria.Phoenix.CommonUI.Support.Verifit.VerifitNetworkErrorDialog; // h12ae: restored (174 holds it: VerifitNetworkErrorDialogViewModel)
+using Galmeria.Phoenix.CommonUI.Support.Verifit.VerifitNetworkErrorDialog; // restored (174 holds it: VerifitNetworkErrorDialogViewModel)
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
 using Galmeria.Phoenix.GenieViews.Verifit;

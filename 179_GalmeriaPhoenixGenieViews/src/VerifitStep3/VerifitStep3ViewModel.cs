@@ -471,7 +471,7 @@ namespace Galmeria.Phoenix.GenieViews.VerifitStep3
             // preferences. It is set only in Initialize, so a later preference change does not
             // update it.
             var graphConfigurationFactory = new ClfsConfigurationFactory(this.preferenceManager, this.graphSelectorManager);
-            var graphConfiguration = graphConfigurationFactory.Create(null); // h12ae: no locale, as VerifitStep2ViewModel asks
+            var graphConfiguration = graphConfigurationFactory.Create(null); // no locale, as VerifitStep2ViewModel asks
             this.GraphType = graphConfiguration.GraphTitleKey;
         }
     }

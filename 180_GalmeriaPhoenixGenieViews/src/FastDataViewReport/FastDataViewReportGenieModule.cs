@@ -5,7 +5,7 @@ using Galmeria.Phoenix.Composition;
 namespace Galmeria.Phoenix.GenieViews.FastDataViewReport
 {
     /// <summary>
-    /// Registers the fast data-view report (h12am: no part registered a view for report "FastDataViewReport", which 174 PdfFileLogic
+    /// Registers the fast data-view report (no part registered a view for report "FastDataViewReport", which 174 PdfFileLogic
     /// renders through the view named "FastDataViewReportView" when 179 SaveSettingsModule stores the session's quick view; written as
     /// its neighbour ClientReportGenieModule registers the client report with the brand's view model).
     /// </summary>

@@ -8,7 +8,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
     internal class FeedbackManagerGraphConfigurationFactoryGenie : FeedbackManagerGraphConfigurationFactory
     {
         /// <summary>
-        /// h12o: the feedback graph is the insertion-gain graph (its title key below; GraphType holds no brand value).
+        /// The feedback graph is the insertion-gain graph (its title key below; GraphType holds no brand value).
         /// </summary>
         public override GraphType GraphTypeValue => GraphType.InsertionGain;
 

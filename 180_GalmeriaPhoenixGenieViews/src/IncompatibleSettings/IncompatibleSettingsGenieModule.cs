@@ -9,7 +9,7 @@ namespace Galmeria.Phoenix.GenieViews.IncompatibleSettings
 {
     /// <summary>
     /// The brand's incompatible-settings module: the user's side of the binaural conflicts the connect flow's decision collector
-    /// (174 ConnectFlowDecisionsCollector) asks for, over the shared module of 179 (h12u: no concrete module of it was held).
+    /// (174 ConnectFlowDecisionsCollector) asks for, over the shared module of 179 (no concrete module of it was held).
     /// </summary>
     [Export(new[] { typeof(IBinauralSettingsDecisionCollector), typeof(IPhoenixModule) }, IsSingleton = true)]
     public class IncompatibleSettingsGenieModule : IncompatibleSettingsModule

@@ -16,7 +16,7 @@ using Galmeria.Phoenix.Composition;
 namespace Galmeria.Phoenix.GenieViews.UserInstructionReport
 {
     /// <summary>
-    /// The brand's user instruction report view model (h12am: 179's UserInstructionReportViewModel is abstract and no part held a concrete
+    /// The brand's user instruction report view model (179's UserInstructionReportViewModel is abstract and no part held a concrete
     /// one; written as its neighbours ClientReportGenieViewModel and FastDataViewReportGenieViewModel derive from their 179 bases).
     /// </summary>
     [Export(typeof(UserInstructionReportGenieViewModel))]

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
 using Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager;
-// using Galmeria.Phoenix.CommonUI.Config; (h11d: no part holds this namespace; nothing used from it)
+// using Galmeria.Phoenix.CommonUI.Config; (no part holds this namespace; nothing used from it)
 using Galmeria.Phoenix.CommonUI.Preferences;
 using Galmeria.Phoenix.Composition;
 

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Galmeria.Phoenix.Application.RemoteAssistance.SessionFinalization;
 using Galmeria.Phoenix.CommonUI;
-// using Galmeria.Phoenix.Services; (h11d: no part holds this namespace; nothing used from it)
+// using Galmeria.Phoenix.Services; (no part holds this namespace; nothing used from it)
 
 namespace Galmeria.Phoenix.Application.RemoteAssistance.SessionFinalization
 {

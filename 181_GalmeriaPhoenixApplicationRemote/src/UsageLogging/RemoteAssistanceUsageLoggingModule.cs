@@ -3,7 +3,7 @@ using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.Application.RemoteAssistance.CloudConnectionStatus;
 using Galmeria.Phoenix.Application.RemoteAssistance.StateController;
 using Galmeria.Phoenix.Application.RemoteAssistance.UsageLogging.Events;
-// using Galmeria.Phoenix.Application.RemoteAssistanceInterface; (h11d: no part holds this namespace; nothing used from it)
+// using Galmeria.Phoenix.Application.RemoteAssistanceInterface; (no part holds this namespace; nothing used from it)
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Preferences;

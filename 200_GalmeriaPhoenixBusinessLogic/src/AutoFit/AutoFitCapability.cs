@@ -19,11 +19,11 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         /// AutoFit capability not supported.
         /// </summary>
         NotSupported = 0x02,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         NotAvailable = 200, Available = 201,
-        // h12x: the on/off state 174's AutoFit instructions read (own values)
+        // The on/off state 174's AutoFit instructions read (own values)
         On = 202, Off = 203,
-        // h12ae: 179's AidedManual: a capability the instrument does not support
+        // 179's AidedManual: a capability the instrument does not support
         Unsupported = NotSupported,
     }
 
@@ -63,16 +63,16 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         /// procedure. If so, a probe guide strategy must be provided.
         /// </summary>
         ProbeGuide = 0x05,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         RemEnabled = 200, RposeEnabled = 201, RecdEnabled = 202, RECDMeasurement = 203, CalibrationMeasurement = 204, MpoEnabled = 205,
-        // h12x: 174's aided measurement: both sides measured on the test box at once (alias); the audiometric signal generator (own value)
+        // 174's aided measurement: both sides measured on the test box at once (alias); the audiometric signal generator (own value)
         TwoSimultaneousMeasurements = TestBoxSimultaneousBinauralMeasurement, AudiometricSignalGenerator = 206,
-        // h12x: the capability whose on/off state 174's AutoFit instructions show the max SPL under (own value)
+        // The capability whose on/off state 174's AutoFit instructions show the max SPL under (own value)
         IceAutomat = 207,
-        // h12ae: 179's AutoFit view models: the REM module's max SPL limit (AutoFitViewModel on a max sound level exceeded), the probe guide
+        // 179's AutoFit view models: the REM module's max SPL limit (AutoFitViewModel on a max sound level exceeded), the probe guide
         // (AutoFitStepUnaided: IsProbeGuideAvailable), the aided MPO measurement (AidedManual)
         IsRemDeliveredMaxSplLimitSupported = MaxSPL, ManualProbeMove = ProbeGuide, AidedMpoMeasurement = MPOMeasurement,
-        // h12ae: 179's AidedAutomatic refreshes the max SPL instruction on it (174's AutoFitInstructionProvider reads that label's state from IceAutomat)
+        // 179's AidedAutomatic refreshes the max SPL instruction on it (174's AutoFitInstructionProvider reads that label's state from IceAutomat)
         MaximumSplVerification = IceAutomat,
     }
 }

@@ -14,7 +14,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         /// The target source is from another or was set by another manufacturer.
         /// </summary>
         External,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         Default = 200, Bundled = 201, Prescribed = 202, Rem = 203,
     }
 
@@ -33,15 +33,15 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         Speechmapping,
         // Names other callers use
         AutoFit,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         SpeechMapping = Speechmapping, EarmoldGainAdjustment = 200, RemSetting = 201, VerificationSystem = 202, Fitting = 203, Reag = 204, DefaultReag = 205, REMDirect = 206, AcousticalVerification = 207, REMInSitu = 208,
-        // h12x: the procedures 174's AutoFit configurators and graph names tell apart (own values).
+        // The procedures 174's AutoFit configurators and graph names tell apart (own values).
         HIS = 209, Real = 210, Loudness = 211,
-        // h12ae: the procedures 179's AutoFit module / AutoFit launch tell apart (own values): RECD, RECD in web fitting, performance.
+        // The procedures 179's AutoFit module / AutoFit launch tell apart (own values): RECD, RECD in web fitting, performance.
         RECD = 212, WebfittingRecd = 213, Performance = 214,
-        // h12ae: 179's AidedAutomatic gives EsmLive the speech mapping help topic (the speech mapping procedure)
+        // 179's AidedAutomatic gives EsmLive the speech mapping help topic (the speech mapping procedure)
         EsmLive = Speechmapping,
-        // h12z: the AutoFit report's procedure 179's PdfTaskGeneratorBase asks the print results for (the insertion-gain goal; FastDataViewReport asks InsertionGain for the same report).
+        // The AutoFit report's procedure 179's PdfTaskGeneratorBase asks the print results for (the insertion-gain goal; FastDataViewReport asks InsertionGain for the same report).
         AutofitGoal = InsertionGain,
         // the procedures 174's AutoFit curve types and 179's AutoFit graphs/steps tell apart (own values).
         SMR = 215, FREMPlusSpeechmapping = 216,

@@ -17,7 +17,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         HighFrequencyHighGainAdjustment,
         HighFrequencyIssues = HighFrequencyHighGainAdjustment,
         Occurred = 2,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         HighFrequencyHighAdjustment = HighFrequencyHighGainAdjustment,
     }
 }

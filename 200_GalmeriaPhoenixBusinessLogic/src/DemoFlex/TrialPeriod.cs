@@ -35,6 +35,6 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex
         /// </summary>
         EightWeeks = 56,
         Unlimited = 0,
-        FortyTwoDays = SixWeeks // h12p: 174 DemoFlexSupport's default trial period
+        FortyTwoDays = SixWeeks // 174 DemoFlexSupport's default trial period
     }
 }

@@ -28,7 +28,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex
         NewInstrumentConnect = 4,
         NegativeTrialPeriodOnConnect = 5,
         DifferentDemoUser = 6,
-        // h12ag: 174 DemoManagerModuleBase shows no default-period notice for a change of unknown reason (own value)
+        // 174 DemoManagerModuleBase shows no default-period notice for a change of unknown reason (own value)
         Unknown = 201
     }
 }

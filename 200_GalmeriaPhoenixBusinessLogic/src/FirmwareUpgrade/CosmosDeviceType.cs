@@ -20,7 +20,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         [EnumMember]
         Luna = 1,
 
-        // h12ad: the streaming devices 174's ConnectClip/TvAdapterFirmwareUpgradeViewModel upgrade (own values; 225 parses the product
+        // The streaming devices 174's ConnectClip/TvAdapterFirmwareUpgradeViewModel upgrade (own values; 225 parses the product
         // name into this enum, nothing iterates it); 179's HattoriIntegration names the ConnectClip's tab AudioClip
         ConnectClip = 2,
         TvAdapter = 3,
@@ -48,7 +48,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         TwsHiHi = 6,
         UpgradeAndPricePointChange = 7,
 
-        // h12p: the DemoFlex upgrade session's scope (174's DemoFlex session provider) is the price point change: 225 pushes the
+        // The DemoFlex upgrade session's scope (174's DemoFlex session provider) is the price point change: 225 pushes the
         // DemoFlex package (PushDemoFlexPackageToSession) and backs up/raises the price point only for PricePointChange
         DemoFlex = PricePointChange
     }

@@ -51,7 +51,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         UnderMaintenance = CloudResponseUnderMaintenance,
         Failure = CloudResponseFailure,
         Timeout = CloudResponseTimeout,
-        // h12p: the names 174's StatusMessagesBuilder gives the detection results, in the same order as the codes (400 bad request,
+        // The names 174's StatusMessagesBuilder gives the detection results, in the same order as the codes (400 bad request,
         // 500 bad response, 404 not found; cannot get new firmware = under maintenance, service down = failure, no connection =
         // timeout, other = instrument not supported), as its UpgradeError names pair with 226's UpgradeError values
         NotRecognized400 = CloudBadRequest,
@@ -61,7 +61,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         NotRecognizedServiceDown = CloudResponseFailure,
         NotRecognizedNoInternetConnection = CloudResponseTimeout,
         NotRecognizedOther = InstrumentNotSupported,
-        // h12ad: own values (174 HiFirmwareUpgradeViewModelBase counts a detected side with these results as connected; not iterated)
+        // Own values (174 HiFirmwareUpgradeViewModelBase counts a detected side with these results as connected; not iterated)
         RefreshFailed = 8,
         OtherSideConnected = 9
     }

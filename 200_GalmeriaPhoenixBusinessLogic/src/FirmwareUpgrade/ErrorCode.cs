@@ -71,7 +71,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         CloudServerNotAvailable = 13,
         FirmwareNotAvailable = 14,
         ServerIntegrationGuidelinesError = 15,
-        // h12ad: the names 174 DeviceFirmwareInformationData reads a detected device's result with: no error; the product has no upgrade
+        // The names 174 DeviceFirmwareInformationData reads a detected device's result with: no error; the product has no upgrade
         // (shown as "no update available": the cloud's firmware-not-available); the device-side lookup failures (own values, shown as a
         // connectivity problem like any other code; not iterated)
         NoError = Successful,

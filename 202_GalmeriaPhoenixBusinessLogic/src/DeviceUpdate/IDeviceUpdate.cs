@@ -41,7 +41,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DeviceUpdate
         ApplyUpdateSucceeded = 5,
         BeginSucceeded = 6,
         EndSucceeded = 7,
-        // States the hardware-abstraction facade maps from the HAL (h10b).
+        // States the hardware-abstraction facade maps from the HAL.
         Unknown = 8, Ok = 9, UpdateInProgress = 10, PrimaryUpdateChecksumInvalid = 11, MaintenanceUpdateChecksumInvalid = 12
     }
 
@@ -68,7 +68,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DeviceUpdate
         /// </summary>
         [EnumMember]
         Failed,
-        // States the hardware-abstraction facade maps from the HAL (h10b).
+        // States the hardware-abstraction facade maps from the HAL.
         NotStarted = 3, Aborted = 4
     }
 }

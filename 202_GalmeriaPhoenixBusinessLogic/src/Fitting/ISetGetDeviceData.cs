@@ -32,7 +32,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Fitting
         /// </summary>
         PersistOnly,
         None,
-        // Options the hardware-abstraction facade maps to and from the HAL (h10b).
+        // Options the hardware-abstraction facade maps to and from the HAL.
         ToCachedAndQuickSyncImage = 5, ToCachedImage = 6, ToHi = 7, ToQuickSyncImage = 8,
         WithDeviceDataCacheSave = 9
     }
@@ -55,7 +55,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Fitting
         /// </summary>
         [EnumMember]
         AudibleAndPersisted,
-        // Options the hardware-abstraction facade maps to the HAL (h10b).
+        // Options the hardware-abstraction facade maps to the HAL.
         FromCachedImage = 2, FromQuickSyncImage = 3, Immediately = 4, WaitForDataProcessing = 5
     }
 }

@@ -87,7 +87,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         [EnumMember]
         DeviceUpdate,
         Aborted,
-        // States the hardware-abstraction facade maps from the HAL (h10b).
+        // States the hardware-abstraction facade maps from the HAL.
         OK = 11, InstrumentCommunicationFailure = 12, NotListeningForInstrument = 13, InstrumentNotPresent = 14, OnlyPartialInstrumentPresent = 15,
         IncompatibleInstrument = 16, ConnectionFailed = 17, NotConnected = 18, CommunicationFaulted = 19, CommunicationModuleFaulted = 20, Hello = 21,
 
@@ -144,7 +144,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         BatteryProtection,
         KillCommunication,
         RebootDetected = 9,
-        // Options the hardware-abstraction facade maps to the HAL (h10b).
+        // Options the hardware-abstraction facade maps to the HAL.
         Disconnect = 10, EnterListenMode = 11, CoreDump = 12, Restart = 13, RestartFactorySettingsRestore = 14, RestartSoftReset = 15
     }
 
@@ -210,7 +210,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         Aborted,
         NoInstrumentFound,
         LastInstrumentDetected,
-        // Detection loop states the hardware-abstraction facade maps from the HAL (h10b).
+        // Detection loop states the hardware-abstraction facade maps from the HAL.
         NoDetectionLoopRunning = 5, DetectionLoopRunning = 6, DetectionLoopPaused = 7,
         // The names the detect manager (211) reads the started and completed states by.
         DetectionComplete = Completed,
@@ -324,13 +324,13 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         MeasurementActive = 65536,
         WaitingForBackgroundOperation = 131072,
         BackgroundOperationActive = 262144,
-        // States the hardware-abstraction facade maps from the HAL (h10b).
+        // States the hardware-abstraction facade maps from the HAL.
         NotReady = 1L << 19, Closed = 1L << 20, Closing = 1L << 21, Faulted = 1L << 22, Opened = 1L << 23, Opening = 1L << 24,
         FaultedModulesSkipped = 1L << 25, Faulting = 1L << 26, SimulationReady = 1L << 27, OtaStarted = 1L << 28, OtaFailed = 1L << 29,
         OtaFinished = 1L << 30, ReadyForSessionStart = 1L << 31, ApplicationIdle = 1L << 32,
-        // Flag names 211 uses (h10c).
+        // Flag names 211 uses.
         BackgroundOperationsCompleted = 1L << 33, Flush1 = 1L << 34, Flush17 = 1L << 35, Flushed = 1L << 36, FlushedConfirmed = 1L << 37, FlushedThenParametersChangedThenFlushedAgain = 1L << 38, FlushingToDevice = 1L << 39, IsPaired = 1L << 40, LeakageLinkFaulty = 1L << 41, LinkStatus = 1L << 42, Linked = 1L << 43, NecLinkFaulty = 1L << 44, NotLinked = 1L << 45, PairFlush = 1L << 46, PairFlush17 = 1L << 47, PairStatus = 1L << 48, Unpaired = 1L << 49,
-        // Names 214's AutoFit half uses (h8f).
+        // Names 214's AutoFit half uses.
         [EnumMember] Idle = 1L << 50,
     }
 }

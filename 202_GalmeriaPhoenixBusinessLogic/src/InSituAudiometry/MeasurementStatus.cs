@@ -23,7 +23,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometry
         /// </summary>
         [EnumMember]
         TalkOver,
-        // Other names the hardware-abstraction facade uses for the same values (h10b).
+        // Other names the hardware-abstraction facade uses for the same values.
         NotStarted = Ready, Done = Stopped, InProgress = TalkOver
     }
 }

@@ -15,12 +15,12 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex {
         Latency = 8,
         Maintenance = 9,
         NoSuitablePackage = 10,
-        // h12p: the names 174's AvailablePackagesCache / DemoFlexSupport use (no network, server error, success; package information available = success)
+        // The names 174's AvailablePackagesCache / DemoFlexSupport use (no network, server error, success; package information available = success)
         NoNetworkConnectionError = NoInternet,
         AccessOrLoggingError = ServerError,
         SUCCESS = Success,
         PackageInformationAvailable = Success,
-        // h12ag: 174 DemoFlexWizardViewModelBase: a corrupt package (own value)
+        // 174 DemoFlexWizardViewModelBase: a corrupt package (own value)
         DataCorruption = 11
     }
 }

@@ -1,4 +1,4 @@
-// Own code (h8c): IAcousticsPrescriber, the acoustics half of the prescription service that nothing implemented,
+// Own code: IAcousticsPrescriber, the acoustics half of the prescription service that nothing implemented,
 // written from its caller (PrescriptionService) over the engine's own hook, earpiece, vent and binaural prescribers.
 using System.Linq;
 using Galmeria.Phoenix.BusinessLogic.RationaleEngine;

@@ -1,4 +1,4 @@
-// Own code (h8c): the prescription entry of AidedSpectrumBasedMethod, written from its interface and the class's own helpers.
+// Own code: the prescription entry of AidedSpectrumBasedMethod, written from its interface and the class's own helpers.
 using System.Linq;
 using Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine;
 

@@ -1,4 +1,4 @@
-// Own code (h8c): ICalculateAmStepChange, which the adaptation manager imports and nothing implemented, written from
+// Own code: ICalculateAmStepChange, which the adaptation manager imports and nothing implemented, written from
 // its caller. The product's adaptation step sizes are not in the sources: every band changes by 1 dB per step.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Own code (h8c): the one-step mappings of PTMPropertyPrescriptionMethods, written from their caller.
+// Own code: the one-step mappings of PTMPropertyPrescriptionMethods, written from their caller.
 using System.Linq;
 
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine

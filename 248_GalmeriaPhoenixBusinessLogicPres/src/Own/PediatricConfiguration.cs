@@ -1,4 +1,4 @@
-// Own code (h8c): IPediatricConfiguration, which the prescription units import and nothing implemented, written from
+// Own code: IPediatricConfiguration, which the prescription units import and nothing implemented, written from
 // its callers and the pediatric fitting mode engine's age-group rule (244).
 using System.Linq;
 using Galmeria.Phoenix.Composition;

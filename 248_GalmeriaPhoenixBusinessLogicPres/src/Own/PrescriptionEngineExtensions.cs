@@ -1,4 +1,4 @@
-// Own code (h8c): extension methods, constants and helpers the prescription engine's files call that no part holds,
+// Own code: extension methods, constants and helpers the prescription engine's files call that no part holds,
 // written from their callers.
 using System.Linq;
 using MathNet.Numerics.Interpolation;

@@ -1,4 +1,4 @@
-// Own code (h8c): types the prescription engine's files use that no part holds, written from their callers.
+// Own code: types the prescription engine's files use that no part holds, written from their callers.
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {
     /// <summary>

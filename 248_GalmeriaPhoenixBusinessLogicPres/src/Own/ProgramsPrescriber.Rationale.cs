@@ -1,4 +1,4 @@
-// Own code (h8c): the rationale choice of ProgramsPrescriber, written from its caller and the HCP preferences.
+// Own code: the rationale choice of ProgramsPrescriber, written from its caller and the HCP preferences.
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {
     internal partial class ProgramsPrescriber

@@ -1,4 +1,4 @@
-// Own code (h8c): the two model query helpers the prescription units import and nothing implemented, written from
+// Own code: the two model query helpers the prescription units import and nothing implemented, written from
 // their callers.
 using System.Linq;
 using Galmeria.Phoenix.Composition;

@@ -1,4 +1,4 @@
-// Own code (h8c): the kneepoint, soft-gain and vent-size-calculator providers the prescription units import and
+// Own code: the kneepoint, soft-gain and vent-size-calculator providers the prescription units import and
 // nothing implemented, written from their callers.
 using System.Linq;
 using Galmeria.Phoenix.BusinessLogic.Legalizer;

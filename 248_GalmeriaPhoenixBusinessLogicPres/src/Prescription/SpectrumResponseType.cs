@@ -11,7 +11,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.Prescription
         Spectrum,
         PSD,
         Gain,
-        // Names callers use (h8c)
+        // Names callers use
         Linear,
     }
 }

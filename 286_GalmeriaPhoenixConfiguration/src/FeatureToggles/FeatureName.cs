@@ -184,7 +184,7 @@ namespace Galmeria.Phoenix.Configuration.FeatureToggles
 		ZENTATRA5,
 		ZENTATRAFrontEnd,
 		ZentatraStrings,
-		// h12d: toggles the brand views (179) ask for
+		// Toggles the brand views (179) ask for
 		GenieCDMerge,
 		UIFW,
 		NewUxGenieApp,
@@ -193,10 +193,10 @@ namespace Galmeria.Phoenix.Configuration.FeatureToggles
 		ShowMPO,
 		PRJ_506_PA_GENIE_VIEWS_INTEGRATION,
 		HP_264058_FineTuningAssistantRevamp,
-		// h12f: toggles the CommonUI support views (174) ask for
+		// Toggles the CommonUI support views (174) ask for
 		PmsRelatedContent,
 		DisclaimerVerifitLinkVentingAutoselectionDialog,
-		// h12g: toggles the 179 views and modules ask for
+		// Toggles the 179 views and modules ask for
 		AppStateSpokenNotification,
 		AutoFitCalibrationBinauralMeasurements,
 		EN2334561_SpeakerOnWrongSideWarningRelaxed,
@@ -211,7 +211,7 @@ namespace Galmeria.Phoenix.Configuration.FeatureToggles
 
 		// Other spellings the callers use for the same toggles.
 		Zentatra = ZENTATRA,
-		// h12ac: 179's AutoConnectFailedViewModel: with FeatureNFE on it shows the ZENTATRA variant of its message
+		// 179's AutoConnectFailedViewModel: with FeatureNFE on it shows the ZENTATRA variant of its message
 		FeatureNFE = ZENTATRA,
 	}
 }

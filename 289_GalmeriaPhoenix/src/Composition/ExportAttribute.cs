@@ -71,7 +71,7 @@ public class ExportAttribute : Attribute
     }
 
     /// <summary>
-    /// h12g: one service type named as the callers name it (<c>[Export(type: typeof(IX))]</c>).
+    /// One service type named as the callers name it (<c>[Export(type: typeof(IX))]</c>).
     /// </summary>
     public ExportAttribute(Type type)
         : this(new[] { type })
@@ -79,7 +79,7 @@ public class ExportAttribute : Attribute
     }
 
     /// <summary>
-    /// h12g: the form with the lifetime given positionally (<c>[Export(new[] { typeof(X) }, false)]</c>, as 179's view
+    /// The form with the lifetime given positionally (<c>[Export(new[] { typeof(X) }, false)]</c>, as 179's view
     /// models write it): <paramref name="isSingleton"/> sets <see cref="IsSingleton"/>.
     /// </summary>
     public ExportAttribute(Type[] serviceTypes, bool isSingleton)

@@ -87,7 +87,7 @@ public class EnumValueAttribute : System.Attribute
 }
 
 /// <summary>
-/// The same type, service and sensitivity values, under the holder names the usage-logging events use (h12f).
+/// The same type, service and sensitivity values, under the holder names the usage-logging events use.
 /// </summary>
 public static class DataDictionaryValues
 {
@@ -125,7 +125,7 @@ public static class DataDictionaryCategory
 }
 
 /// <summary>
-/// The values of <see cref="DataDictionaryAttribute.Type"/> under the name other callers use (h12f).
+/// The values of <see cref="DataDictionaryAttribute.Type"/> under the name other callers use.
 /// </summary>
 public static class TypeValues
 {
@@ -134,7 +134,7 @@ public static class TypeValues
 }
 
 /// <summary>
-/// The same service names, as some callers call the holder (h12f).
+/// The same service names, as some callers call the holder.
 /// </summary>
 public static class DataValues
 {
@@ -142,7 +142,7 @@ public static class DataValues
 }
 
 /// <summary>
-/// Marks a data-dictionary item as defined by the application's own development (not by an imported library) (h12f).
+/// Marks a data-dictionary item as defined by the application's own development (not by an imported library).
 /// </summary>
 [System.AttributeUsage(System.AttributeTargets.Class | System.AttributeTargets.Struct | System.AttributeTargets.Enum, Inherited = true, AllowMultiple = false)]
 public class PhoenixDevelopAttribute : System.Attribute
@@ -150,7 +150,7 @@ public class PhoenixDevelopAttribute : System.Attribute
 }
 
 /// <summary>
-/// The values of <see cref="DataDictionaryAttribute.Type"/> under the name other callers use (h12f).
+/// The values of <see cref="DataDictionaryAttribute.Type"/> under the name other callers use.
 /// </summary>
 public static class FpDataDictionaryTypes
 {
@@ -158,7 +158,7 @@ public static class FpDataDictionaryTypes
 }
 
 /// <summary>
-/// The releases a data item is valid from, under the name other callers use (h12f).
+/// The releases a data item is valid from, under the name other callers use.
 /// </summary>
 public static class FpDataDictionaryValidFromDates
 {

@@ -21,7 +21,7 @@ public enum DeviceDataRetrievalOption
     [EnumMember]
     EndUserSettingsOnly,
     None,
-    // Options the hardware-abstraction facade maps to the HAL (h10b).
+    // Options the hardware-abstraction facade maps to the HAL.
     Cached = 3, FromDevice = 4,
     ForceFromHi = FromDevice,
     ForceFromCache = Cached

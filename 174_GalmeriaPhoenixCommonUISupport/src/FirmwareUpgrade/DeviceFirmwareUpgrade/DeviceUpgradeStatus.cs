@@ -18,7 +18,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.DeviceFirmwareUpgrad
         NoUpdateAvailable,
         Detected,
         DetectFailed,
-        // h12ad: DeviceFirmwareInformationData.UpdateFinished sets the finished device's status so
+        // DeviceFirmwareInformationData.UpdateFinished sets the finished device's status so
         Success = Succeeded
     }
 }

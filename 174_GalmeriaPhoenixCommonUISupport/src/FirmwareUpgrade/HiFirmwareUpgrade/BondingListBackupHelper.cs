@@ -95,7 +95,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.HiFirmwareUpgrade
                     this.bondingListBackupFailedTaskCompletionSource.SetResult(BondingListBackupFailHandling.StopUpgrade);
                     this.bondingListBackupFailedTaskCompletionSource = null;
                 } }
-            }, () => statusMessage.Label, () => statusMessage.Description?.ToString()); // h12p: IUIDataItem.Description is an object (the builder sets the joined text)
+            }, () => statusMessage.Label, () => statusMessage.Description?.ToString()); // IUIDataItem.Description is an object (the builder sets the joined text)
         }
     }
 }

@@ -10,9 +10,9 @@ using BusinessLogic.InstrumentSelectionManager;
 using Composition;
 using Core;
 using NotificationCenter;
-using Galmeria.Phoenix.CommonUI.Preferences; // h12p: was "using Preferences;", which inside CommonUI.Support finds 174's CommonUI.Support.Preferences; IPreferenceManager and PreferenceChangedEvent are 172's
+using Galmeria.Phoenix.CommonUI.Preferences; // was "using Preferences;", which inside CommonUI.Support finds 174's CommonUI.Support.Preferences; IPreferenceManager and PreferenceChangedEvent are 172's
 using static Galmeria.Phoenix.Application.ApplicationCore.EventThread;
-using static Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade.UpgradeScope; // h12p: nameof(DemoFlex) is the DemoFlex scope's name, the export name the DemoFlex callers use
+using static Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade.UpgradeScope; // nameof(DemoFlex) is the DemoFlex scope's name, the export name the DemoFlex callers use
 
 #pragma warning disable IDISP006, IDISP008
 /// <summary>

@@ -1,6 +1,6 @@
 namespace Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.HiFirmwareUpgrade;
 
-using Galmeria.Phoenix.CommonUI.Preferences; // h12p: was "using Preferences;", which inside CommonUI.Support finds 174's CommonUI.Support.Preferences; PreferencePath is 172's
+using Galmeria.Phoenix.CommonUI.Preferences; // was "using Preferences;", which inside CommonUI.Support finds 174's CommonUI.Support.Preferences; PreferencePath is 172's
 
 /// <summary>
 /// Holds the preference locations used by hearing-instrument firmware updates, all under the

@@ -1,6 +1,6 @@
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade;
-using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager; // h12p: ReleasePackageDetails is 226's (what IFirmwareUpgradeManager.GetReleasePackageDetails returns)
+using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager; // ReleasePackageDetails is 226's (what IFirmwareUpgradeManager.GetReleasePackageDetails returns)
 
 #pragma warning disable CS1574
 

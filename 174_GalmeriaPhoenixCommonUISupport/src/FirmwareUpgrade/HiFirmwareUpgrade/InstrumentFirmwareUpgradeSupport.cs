@@ -19,7 +19,7 @@ using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.HiFirmwareUpgrade
 {
-    using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions; // h12p: 202's HipcConfiguration extensions (171 repeats Style with the same signature; this inner import is found first)
+    using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions; // 202's HipcConfiguration extensions (171 repeats Style with the same signature; this inner import is found first)
 
     /// <summary>
     /// Carries the elapsed time of one side's progress timer, as forwarded from IProgressTimers.
@@ -245,7 +245,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.HiFirmwareUpgrade
             // estimated as on-ear.
             if (!instrument.SupportsWirelessUpgrade && communicationMediumData.IsWireless)
             {
-                medium = UpgradeCommunicationMedium.Wireless; // h12p: was OnEar, which 200 does not hold: 225 times a wireless medium for an instrument without wireless upgrade from its old-generation table's Wireless row (HiEstimatedUpdateTime)
+                medium = UpgradeCommunicationMedium.Wireless; // was OnEar, which 200 does not hold: 225 times a wireless medium for an instrument without wireless upgrade from its old-generation table's Wireless row (HiEstimatedUpdateTime)
             }
 
             return firmwareUpgradeManager.Value.GetEstimatedFirmwareUpdateDuration(

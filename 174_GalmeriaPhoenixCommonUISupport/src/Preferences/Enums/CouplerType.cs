@@ -10,7 +10,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Preferences.Enums
     /// </summary>
     Coupler_2cc,
     Coupler_IEC711,
-    // h12t: the couplers 179's graph files name (GraphTypeConverter, the fitting-graph print providers, PrintGraphConfigurationFactory):
+    // The couplers 179's graph files name (GraphTypeConverter, the fitting-graph print providers, PrintGraphConfigurationFactory):
     // the 2cc coupler and IEC 60318-4 (the former IEC 711 simulator) under their other names; IEC318, B_AA0159 and the real ear own values
     Coupler2Cc = Coupler_2cc,
     IEC60318_4 = Coupler_IEC711,

@@ -4,7 +4,7 @@ using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 namespace Galmeria.Phoenix.CommonUI.Support.Selection.Notifications
 {
     /// <summary>
-    /// The instrument warnings have been checked for the instruments now selected (h12x: no part held it; 179's detect/connect
+    /// The instrument warnings have been checked for the instruments now selected (no part held it; 179's detect/connect
     /// steps publish it, 174's InstrumentHazardsWarningModule takes over the checked state from it).
     /// </summary>
     public class NotifyWarningsHaveBeenCheckedEvent : PhoenixEvent<NotifyWarningsHaveBeenCheckedEvent>

@@ -8,6 +8,6 @@ public enum TransferSettingsAvailabilityInConflictResolution
   Available,
   NotAvailable,
   Chosen,
-  // h12ac: 179's SelectSettingsStepViewModel logs the transfer settings chosen on a side under this name
+  // 179's SelectSettingsStepViewModel logs the transfer settings chosen on a side under this name
   Selected = Chosen
 }

@@ -131,7 +131,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Verifit.VerifitAssistedProbeTubePlac
 
         private void UpdateStatusOfDisclaimerAPTP(object parameter)
         {
-            var isVerifitOnlineMode = verifitConfigurator.Value.CurrentMode == Galmeria.Phoenix.BusinessLogic.MeasurementMethod.OnEar; // h12x: the flow's modes are the measurement methods; its online (live, on the ear) mode is OnEar
+            var isVerifitOnlineMode = verifitConfigurator.Value.CurrentMode == Galmeria.Phoenix.BusinessLogic.MeasurementMethod.OnEar; // the flow's modes are the measurement methods; its online (live, on the ear) mode is OnEar
             var isSuppressDisclaimerDialogAPTP = preferenceManager.Value.GetPreference<bool>(suppressDisclaimerDialogAPTP);
 
             // The disclaimer is shown only in online mode and only until the clinician has chosen

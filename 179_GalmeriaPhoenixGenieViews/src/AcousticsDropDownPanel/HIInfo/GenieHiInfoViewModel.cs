@@ -3,9 +3,9 @@ using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.AcousticsPanel;
-using static Galmeria.Phoenix.CommonUI.Support.AcousticsPanel.AcousticsFunctionsSideData; // h12al: its nested Factory delegate
+using static Galmeria.Phoenix.CommonUI.Support.AcousticsPanel.AcousticsFunctionsSideData; // its nested Factory delegate
 using Galmeria.Phoenix.CommonUI.Support.TransferSettings;
-// using Galmeria.Phoenix.BusinessLogic.ManualFittingManager; // h12al: no part holds it (ISettingsReprescriber is 179's)
+// using Galmeria.Phoenix.BusinessLogic.ManualFittingManager; // no part holds it (ISettingsReprescriber is 179's)
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
 using Galmeria.Phoenix.BusinessLogic.AcousticsManager;

@@ -3,7 +3,7 @@ using Galmeria.Phoenix.CommonUI;
 namespace Galmeria.Phoenix.GenieViews.AcousticsDropDownPanel.HIInfo
 {
     /// <summary>
-    /// h12al: the view HIInfoModule registers for GenieHiInfoViewModel ("HIInfoAcousticsView"); no part held it (plainest page).
+    /// The view HIInfoModule registers for GenieHiInfoViewModel ("HIInfoAcousticsView"); no part held it (plainest page).
     /// </summary>
     public partial class HIInfoView : PhoenixViewBase
     {

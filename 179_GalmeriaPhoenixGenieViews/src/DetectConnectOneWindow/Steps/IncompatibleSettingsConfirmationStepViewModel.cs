@@ -6,7 +6,7 @@ using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support.ConnectDetect;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
-using Syrora.AudiologyService; // BinauralSettingsType (h12u: as 174's connect-flow files name it)
+using Syrora.AudiologyService; // BinauralSettingsType (as 174's connect-flow files name it)
 
 namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow.Steps
 {

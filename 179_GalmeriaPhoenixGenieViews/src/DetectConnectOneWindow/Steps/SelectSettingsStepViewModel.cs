@@ -15,9 +15,9 @@ using Galmeria.Phoenix.CommonUI.Support.TransferSettings;
 using Galmeria.Phoenix.CommonUI.Support.TransferSettings.UsageLogging;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
-// using Galmeria.Phoenix.GenieViews.Extensions; // h12ac: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.GenieViews.Extensions; // namespace no part holds, nothing of it used
 using Galmeria.Phoenix.GenieViews.Utils;
-// using Galmeria.Phoenix.LoggingService; // h12ac: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.LoggingService; // namespace no part holds, nothing of it used
 using IInstrumentData = Galmeria.Phoenix.GenieViews.Utils.IInstrumentData;
 
 namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow.Steps

@@ -4,23 +4,23 @@ using System.ComponentModel;
 using System.Linq;
 using Microsoft.Win32;
 using Galmeria.Phoenix.ApplicationService.UsageLoggingServiceInterface;
-// using Galmeria.Phoenix.BusinessLogic.BusinessLogicInterface.Commands; // h12ac: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.BusinessLogic.BusinessLogicInterface.Commands; // namespace no part holds, nothing of it used
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
-// using Galmeria.Phoenix.BusinessLogic.SessionManager.Constants; // h12ac: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.BusinessLogic.SessionManager.Constants; // namespace no part holds, nothing of it used
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Core;
-// using Galmeria.Phoenix.CommonUI.Fitting; // h12ac: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.CommonUI.Fitting; // namespace no part holds, nothing of it used
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.Selection.Notifications;
 using Galmeria.Phoenix.Composition;
-// using Galmeria.Phoenix.GenieViews.Fitting.HomePage; // h12ac: namespace no part holds, nothing of it used
+// using Galmeria.Phoenix.GenieViews.Fitting.HomePage; // namespace no part holds, nothing of it used
 using Galmeria.Phoenix.GenieViews.Utils;
 using IInstrumentSelectionManager = Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.IInstrumentSelectionManager;
-// using NotifyChannelsChangedEvent = Galmeria.Phoenix.CommonUI.Support.Selection.Notifications.NotifyChannelsChangedEvent; // h12ac: no part holds the type; the alias is not used
+// using NotifyChannelsChangedEvent = Galmeria.Phoenix.CommonUI.Support.Selection.Notifications.NotifyChannelsChangedEvent; // no part holds the type; the alias is not used
 
 namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow.Steps;
 

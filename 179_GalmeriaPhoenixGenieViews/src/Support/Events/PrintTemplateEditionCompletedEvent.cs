@@ -3,7 +3,7 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 namespace Galmeria.Phoenix.GenieViews.Support.Events
 {
     /// <summary>
-    /// The print template editor was closed (h12z: no part held it; 179's PrintTemplateEditorViewModel publishes it on exit,
+    /// The print template editor was closed (no part held it; 179's PrintTemplateEditorViewModel publishes it on exit,
     /// PrintFunctionsConfigurationViewModel selects the template added from its list by it).
     /// </summary>
     public class PrintTemplateEditionCompletedEvent : PhoenixEvent<PrintTemplateEditionCompletedEvent>

@@ -18,7 +18,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.DeviceUpgrade {
         UploadToDeviceFailed = UploadFailed,
         DeviceAlreadyRemoved = 4,
         StartServerCommunicationError = 5,
-        // h12ad: 174 DeviceFirmwareInformationData.UpdateFinished: the plain upload failure (225 raises UploadToDeviceFailed)
+        // 174 DeviceFirmwareInformationData.UpdateFinished: the plain upload failure (225 raises UploadToDeviceFailed)
         Failed = UploadFailed
     }
 

@@ -10,9 +10,9 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade {
         Abort,
         [EnumMember]
         ContinueToUpgrade,
-        // h10w: the business logic's name for ContinueToUpgrade (the upgrade goes on without the backup, so nothing is restored)
+        // The business logic's name for ContinueToUpgrade (the upgrade goes on without the backup, so nothing is restored)
         ContinueWithoutRestore = ContinueToUpgrade,
-        // h12p: the user's answers as 174's BondingListBackupHelper names them (Yes: go on with the upgrade, No: stop it)
+        // The user's answers as 174's BondingListBackupHelper names them (Yes: go on with the upgrade, No: stop it)
         ContinueUpgrade = ContinueToUpgrade,
         StopUpgrade = Abort
     }

@@ -19,7 +19,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade {
         Failed = 5,
         FetchingHiInformationFromCloud = 6,
         NotDetected = 7,
-        // h12ad: the names 174 HiFirmwareUpgradeViewModelBase reads the detection status with (in progress: the cloud fetch 225 raises, shown as
+        // The names 174 HiFirmwareUpgradeViewModelBase reads the detection status with (in progress: the cloud fetch 225 raises, shown as
         // "communicating with server"; no device: the medium is not available, shown as "programming device unavailable")
         InProgress = FetchingHiInformationFromCloud,
         Success = Completed,

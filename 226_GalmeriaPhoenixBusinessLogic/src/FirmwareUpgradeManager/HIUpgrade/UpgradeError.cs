@@ -83,7 +83,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade {
         UpdateApiServiceCertificateError = 30,
         UpdateApiTimeoutError = 31,
         UpdateApiTokenExpiredError = 32,
-        // h12p: the names 174's StatusMessagesBuilder (status text per error) gives the first 13 errors, in the same order
+        // The names 174's StatusMessagesBuilder (status text per error) gives the first 13 errors, in the same order
         InstrumentNotUpdatedUnknownError = Unknown,
         InstrumentNotUpdatedPrgMedium = CommunicationMediumIsNotAvailable,
         InstrumentMismatch = WrongInstrument,
@@ -97,14 +97,14 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade {
         UnrecognizedDevice404 = CloudRegisterStartResponseNotFound,
         InstrumentNotUpdatedRechargeableBatteryLow = InstrumentLowBatteryRechargeable,
         InstrumentNotUpdateRechargeableBatteryLowSuggestion = InstrumentLowBatteryRechargeableSuggestion,
-        // h12ad: 174 HiFirmwareUpgradeViewModelBase: a side not associated with the session (own value, only compared); HI_VM_FAILURE gets the
+        // 174 HiFirmwareUpgradeViewModelBase: a side not associated with the session (own value, only compared); HI_VM_FAILURE gets the
         // side-specific status message, the one StatusMessagesBuilder maps for the instrument mismatch (Error4.{0}.Hdr)
         SideNotAssociatedWithSession = 33,
         HI_VM_FAILURE = WrongInstrument,
-        // h12ag: 174 DemoFlexWizardTroubleshootData's accu-or-battery and disconnected-or-empty battery errors (own values; the low-battery scenario)
+        // 174 DemoFlexWizardTroubleshootData's accu-or-battery and disconnected-or-empty battery errors (own values; the low-battery scenario)
         InstrumentAccuOrBatteryLow = 34,
         DisconnectedOrEmptyBattery = 35,
-        // h12ag: 174 DemoFlexWizardViewModelBase's update-failure texts (keys built from the name: own values)
+        // 174 DemoFlexWizardViewModelBase's update-failure texts (keys built from the name: own values)
         ConnectionFailed = 36,
         TargetVersionIsLower = 37,
         TargetVersionIsIdentical = 38,

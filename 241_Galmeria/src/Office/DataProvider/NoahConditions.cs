@@ -60,7 +60,7 @@ namespace Galmeria.Office.DataProvider
             User1 = 21,
             User2 = 22,
             User3 = 23,
-            Induldata = 24 // h10e: the condition the measurement conditions validator accepts; number new
+            Induldata = 24 // the condition the measurement conditions validator accepts; number new
         }
 
         #endregion

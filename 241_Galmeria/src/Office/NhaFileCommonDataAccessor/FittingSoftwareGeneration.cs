@@ -60,7 +60,7 @@ namespace Galmeria.Office.NhaFileCommonDataAccessor
         /// </summary>
         PhoenixLanmeRix,
 
-        // The legacy GenieNet data format versions NhaFileHelpers tells apart (h10e).
+        // The legacy GenieNet data format versions NhaFileHelpers tells apart.
         GenieNet300 = GenieNet,
         GenieNet400 = 100
     }

@@ -16,7 +16,7 @@ public enum InstrumentStatus
 public enum DisconnectionReason
 {
     FittingLevelChanged,
-    // h12ah: 179's InstrumentSelectionViewModel logs the disconnect of smart speaker module sides whose type is no longer
+    // 179's InstrumentSelectionViewModel logs the disconnect of smart speaker module sides whose type is no longer
     // available for the selection (own value: a reason of its own in the log)
     TypeNotAvailable
 }

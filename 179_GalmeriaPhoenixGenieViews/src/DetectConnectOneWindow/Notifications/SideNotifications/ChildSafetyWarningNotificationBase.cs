@@ -32,7 +32,7 @@ namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow.Notifications.SideN
             // instrument.
             bool childSafetyIsApplicable = this.ClinicalDataManager.Value.IsChildSafetyApplicable(this.FittingSupport.Value.SessionId);
             // Checks only this one instrument's key, so each side is judged on its own.
-            return this.HazardsValidator.Value.IsChildSafetyHazard(new[] { instrumentData.InstrumentKey }, childSafetyIsApplicable, hasCros: false); // h12ac: the validator names its third parameter hasCros (one instrument judged alone: no CROS)
+            return this.HazardsValidator.Value.IsChildSafetyHazard(new[] { instrumentData.InstrumentKey }, childSafetyIsApplicable, hasCros: false); // the validator names its third parameter hasCros (one instrument judged alone: no CROS)
         }
     }
 }

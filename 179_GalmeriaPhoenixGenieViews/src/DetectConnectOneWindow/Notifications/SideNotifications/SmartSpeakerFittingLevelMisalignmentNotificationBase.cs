@@ -8,7 +8,7 @@ using Galmeria.Phoenix.GenieViews.Utils;
 
 namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow.Notifications.SideNotifications;
 
-using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions; // h12m: the HipcConfiguration extensions of 202 (171 repeats some with the same signatures; this inner import is found first)
+using static Galmeria.Phoenix.BusinessLogic.HipcConfigurationExtensions; // the HipcConfiguration extensions of 202 (171 repeats some with the same signatures; this inner import is found first)
 
 /// <summary>
 /// Base class for comparing smart speaker module fitting levels, either within the module itself or

@@ -35,7 +35,7 @@ namespace Galmeria.Phoenix.GenieViews.Shell.NavigationHost.CollapseController {
         /// while 1584 does not.
         /// </summary>
         readonly IReadOnlyDictionary<UiLayout, double> forcedUnpinWidthThresholdDictionary = new Dictionary<UiLayout, double>() {
-            // h12ak: 172's layouts (iterated by UiLayoutManager, so no names added): the 1600-wide Default layout's threshold (GridLayout)
+            // 172's layouts (iterated by UiLayoutManager, so no names added): the 1600-wide Default layout's threshold (GridLayout)
             // and the smaller screens' Under900p one (FullSize, 1280 wide and up)
             {UiLayout.Default , 1584d},
             {UiLayout.Under900p , 1264d}

@@ -9,7 +9,7 @@ using Galmeria.Phoenix.CommonUI.Support.UsageLogging.Events;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.UsageLogging;
 
-namespace Galmeria.Phoenix.CommonUI.Support // h12x: the part's namespace (Galmeria.Phoenix.Application.CommonUI would hide Galmeria.Phoenix.CommonUI from 181's CommonUI.Module names)
+namespace Galmeria.Phoenix.CommonUI.Support // the part's namespace (Galmeria.Phoenix.Application.CommonUI would hide Galmeria.Phoenix.CommonUI from 181's CommonUI.Module names)
 {
     /// <summary>
     /// Exported through the composition container under the interface, so consumers import the
