@@ -190,7 +190,7 @@ public class CoachmarkController : ApplicationModule, ICoachmarkController
 										   ICoachmarkControl coachmarkControl;
 										   if (coachmarkRegistry.TryGetCoachmark(applicationState, out coachmarkControl))
 										   {
-											   coachmarkControl.Show(stepNumber, numberOfSteps);
+											   coachmarkControl.Show(new CalloutCoachmarkRequest { StepNumber = stepNumber, NumberOfSteps = numberOfSteps }, null);
 										   }
 									   });
 	}

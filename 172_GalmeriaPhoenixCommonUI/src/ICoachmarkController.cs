@@ -1,11 +1,11 @@
-using Galmeria.Phoenix.CommonUI.Core;
+using Galmeria.Phoenix.Application.ApplicationCore;
 
 namespace Galmeria.Phoenix.CommonUI;
 
 /// <summary>
 /// Module contract for the onboarding sequence; ShowNextCallout is not part of it.
 /// </summary>
-public interface ICoachmarkController : IModule
+public interface ICoachmarkController : IPhoenixModule
 {
 	ShowCoachmarkOutcome Show(string coachmarkId, ICoachmarkRequest coachmarkRequest);
 	void RemoveCoachmarks();

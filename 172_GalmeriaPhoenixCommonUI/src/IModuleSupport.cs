@@ -55,5 +55,10 @@ namespace Galmeria.Phoenix.CommonUI
         /// Creates performance sensors.
         /// </summary>
         Lazy<IPerformanceGodzillaSensorFactory> PerformanceGodzillaSensorFactory { get; }
+
+        /// <summary>
+        /// Shows and closes views in the regions.
+        /// </summary>
+        Lazy<IViewController> ViewController { get; }
     }
 }

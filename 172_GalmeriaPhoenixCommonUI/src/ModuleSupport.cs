@@ -23,7 +23,8 @@ namespace Galmeria.Phoenix.CommonUI
 			Lazy<IConditionCatalog> conditionCatalog,
 			Lazy<IEventAggregator> eventAggregator,
 			Lazy<IQueryFeatureTogglesConfiguration> featureToggle,
-			Lazy<IPerformanceGodzillaSensorFactory> performanceGodzillaSensorFactory)
+			Lazy<IPerformanceGodzillaSensorFactory> performanceGodzillaSensorFactory,
+			Lazy<IViewController> viewController = null)
 		{
 			ProvideUiSynchronizationContext = provideUiSynchronizationContext;
 			ViewCreator = viewCreator;
@@ -34,6 +35,7 @@ namespace Galmeria.Phoenix.CommonUI
 			EventAggregator = eventAggregator;
 			FeatureToggle = featureToggle;
 			PerformanceGodzillaSensorFactory = performanceGodzillaSensorFactory;
+			ViewController = viewController;
 		}
 
 		public IProvideUiSynchronizationContext ProvideUiSynchronizationContext { get; }
@@ -45,5 +47,6 @@ namespace Galmeria.Phoenix.CommonUI
 		public Lazy<IEventAggregator> EventAggregator { get; }
 		public Lazy<IQueryFeatureTogglesConfiguration> FeatureToggle { get; }
 		public Lazy<IPerformanceGodzillaSensorFactory> PerformanceGodzillaSensorFactory { get; }
+		public Lazy<IViewController> ViewController { get; }
 	}
 }

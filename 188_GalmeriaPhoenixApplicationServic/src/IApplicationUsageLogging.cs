@@ -157,5 +157,10 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         /// </summary>
         /// <param name="correlationId">Correlation ID</param>
         void SetCorrelationId(Guid? correlationId);
+
+        /// <summary>
+        /// Tracks the user's going from one view to another.
+        /// </summary>
+        void TrackNavigation(string fromView, string toView, ViewActivationSource source);
     }
 }

@@ -133,6 +133,11 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
             TrackEvent(eventToLog);
         }
 
+        public void TrackNavigation(string fromView, string toView, ViewActivationSource source)
+        {
+            TrackEvent(new NavigationEvent(fromView, toView, source));
+        }
+
         public void TrackException(Exception exception)
         {
             TrackEvent(new ExceptionOccuredEvent(exception));
