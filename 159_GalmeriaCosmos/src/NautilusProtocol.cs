@@ -37,6 +37,13 @@ namespace Galmeria.Cosmos
         private ConcurrentQueue<DatagramV2> eventQueue;
         private BlockingCollection<DatagramV2> eventCollection;
         private IDatagram recvDatagram;
+        /// <summary>
+        /// Set while SendAndReceive waits for its reply. Every protocol on an endpoint sees every
+        /// reply; the first one waiting takes it and marks it answered, so a protocol that sends
+        /// next cannot take the same reply for its own while it is still being handed round.
+        /// </summary>
+        private volatile bool waiting;
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<IDatagram, object> answered = new System.Runtime.CompilerServices.ConditionalWeakTable<IDatagram, object>();
 
         /// <summary>
         /// Indexed by the one-byte datagram id, so 256 slots cover every id. Slot 0 is also used
@@ -137,9 +144,10 @@ namespace Galmeria.Cosmos
                         transactionLock.Wait();
                 }
                 recvDatagram = null;
+                waiting = true;
                 await endpoint.SendAsync(sendDatagram);
                 // Returns null if no reply arrives within TimeoutPeriod. A reply that arrives
-                // later is drained by the next call.
+                // later, while nothing waits, is passed over.
                 if(! await transactionLock.WaitAsync((int)TimeoutPeriod_ms))
                 {
                     LogError("Nautilus Task<IDatagram> SendAndReceive(IDatagram sendDatagram): Receive time-out: No response received");
@@ -170,6 +178,7 @@ namespace Galmeria.Cosmos
             }
             finally
             {
+                waiting = false;
                 threadLock.Release();
             }
             return null;
@@ -195,6 +204,7 @@ namespace Galmeria.Cosmos
                         transactionLock.Wait();
                 }
                 recvDatagram = null;
+                waiting = true;
                 endpoint.Send(sendDatagram);
 
                 if (!transactionLock.Wait((int)TimeoutPeriod_ms))
@@ -224,6 +234,7 @@ namespace Galmeria.Cosmos
             }
             finally
             {
+                waiting = false;
                 threadLock.Release();
             }
             return null;
@@ -312,7 +323,7 @@ namespace Galmeria.Cosmos
                             fred = outstandingIds[0];
                             outstandingIds[0] = null;
                         }
-                        else
+                        else if (waiting && answered.TryAdd(datagram, null))
                         {
                             recvDatagram = datagram;
                             transactionLock.Release();
