@@ -288,6 +288,7 @@ public static unsafe class DslMioNative
 
         var frequencyCount = assessment->ac->columns;
         var targets = dsl_container_new(2, frequencyCount);
+        var insertionGain = dsl_container_new(2, frequencyCount);
         var compressionThresholdInput = dsl_container_new(2, frequencyCount);
         var compressionRatio = dsl_container_new(2, frequencyCount);
         for (var i = 0; i < frequencyCount; i++)
@@ -311,6 +312,8 @@ public static unsafe class DslMioNative
             var output = input > threshold ? threshold + gain + ((input - threshold) / ratio) : input + gain;
             dsl_container_set(targets, 0, i, frequency);
             dsl_container_set(targets, 1, i, output);
+            dsl_container_set(insertionGain, 0, i, frequency);
+            dsl_container_set(insertionGain, 1, i, output - input);
             dsl_container_set(compressionThresholdInput, 0, i, frequency);
             dsl_container_set(compressionThresholdInput, 1, i, threshold);
             dsl_container_set(compressionRatio, 0, i, frequency);
@@ -319,6 +322,7 @@ public static unsafe class DslMioNative
 
         var result = (_dsl_dslmio_t*)Marshal.AllocHGlobal(sizeof(_dsl_dslmio_t));
         result->targets = targets;
+        result->insertionGain = insertionGain;
         result->compressionThresholdInput = compressionThresholdInput;
         result->compressionRatio = compressionRatio;
         return result;
@@ -332,6 +336,7 @@ public static unsafe class DslMioNative
         }
 
         dsl_container_delete(targets->targets);
+        dsl_container_delete(targets->insertionGain);
         dsl_container_delete(targets->compressionThresholdInput);
         dsl_container_delete(targets->compressionRatio);
         Marshal.FreeHGlobal((IntPtr)targets);
@@ -339,9 +344,15 @@ public static unsafe class DslMioNative
 
     // ---- reports ------------------------------------------------------------------------------
 
+    /// <summary>The aided response (REAR and SPL formats) or, in the 80/50/65 format, the insertion gain.</summary>
     public static _dsl_datacontainer_t* dsl_report_targets(_dsl_assessment_t* assessment, _dsl_dslmio_t* targets, dsl_verification_format_t format, dsl_hearing_aid_style_t style, void* reserved)
     {
-        return targets == null ? null : dsl_datacontainer_new(Copy(targets->targets), HLUnit);
+        if (targets == null)
+        {
+            return null;
+        }
+
+        return dsl_datacontainer_new(Copy(format == dsl_verification_format_t.DSL_IO_VERIFICATION_80_50_65 ? targets->insertionGain : targets->targets), HLUnit);
     }
 
     public static _dsl_container_t* dsl_report_compression_threshold_input(_dsl_dslmio_t* targets) => targets == null ? null : Copy(targets->compressionThresholdInput);

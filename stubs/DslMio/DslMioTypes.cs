@@ -98,6 +98,7 @@ public unsafe struct _dsl_input_signal_t
 public unsafe struct _dsl_dslmio_t
 {
     public _dsl_container_t* targets;
+    public _dsl_container_t* insertionGain;
     public _dsl_container_t* compressionThresholdInput;
     public _dsl_container_t* compressionRatio;
 }

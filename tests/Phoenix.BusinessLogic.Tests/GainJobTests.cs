@@ -29,31 +29,89 @@ public class GainJobTests
     [Fact]
     public void FirstFitPrescribesTheGainUnitOfABoneAnchoredInstrument()
     {
-        var constants = PrescriptionComposition.Constants();
-        // The bone-conduction thresholds above which anti-feedback is switched on.
-        constants["CCP.AudiogramThresholdAFB"] = new[] { new double[] { 250, 500, 1000, 2000, 4000, 8000 }, new double[] { 40, 40, 40, 40, 40, 40 } };
-        using var provider = PrescriptionComposition.Compose(constants, ProdRegsMap, new Dictionary<string, string[]>
-        {
-            ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
-            ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
-            ["PTM.MicPathInputGain"] = new[] { "PTM.MicPathInputGain.Off" },
-        }, null, null, _ => { });
-        var engine = provider.GetRequiredService<IPrescriptionEngine>();
-        var client = FirstFitJobTests.Client();
-        var preferences = new PreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" };
-        var instruments = FirstFitJobTests.LeftInstrument();
-        var key = instruments.Left.InstrumentKey;
-        key.Properties = key.Properties.Select(p => p.Name == "HIPC.HearingDeviceType" ? new StringProperty { Name = p.Name, Value = "HIPC.HearingDeviceType.BAHS" } : p).ToArray();
+        using var provider = Compose(Constants(), ProdRegsMap);
+        var units = FirstFitOfABoneAnchoredInstrument(provider, FirstFitJobTests.Client(), new PreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" });
 
-        var programs = engine.PrescribePrograms(client, preferences, new Sideable<HipcConfiguration> { Left = key });
-        instruments.Left.Programs = programs.Left;
-        var prodRegs = engine.PrescribeProdRegs(client, instruments, preferences);
-
-        var gain = prodRegs.HIProdRegs.Left.ProgramUnits.Single(p => p.ProgramId == ProgramId.P1).ProgramUnits.Single(u => u.Name == "Gain");
+        var gain = units.Single(u => u.Name == "Gain");
         var map = gain.MatrixDouble.Single(m => m.Name == "Map").Value;
         Assert.Equal(4, map.Length);
         // More loss at 4 kHz than at 250 Hz: more soft gain there.
         Assert.True(map[0][12] > map[0][0]);
         Assert.Equal(PrescriptionComposition.Bands.Length, gain.VectorDouble.Single(v => v.Name == "Mpo").Value.Length);
+    }
+
+    /// <summary>
+    /// The first fit's gain with DSL, the rationale of a child by default and one an adult's HCP may choose, calculated by the
+    /// native rationale library.
+    /// </summary>
+    [Fact]
+    public void FirstFitOfAChildAndOfAnAdultWithADslRationalePrescribesTheGain()
+    {
+        using var provider = Compose(Constants(), ProdRegsMap);
+        var preferences = new PreferenceData { AdultDefaultRationale = "FVM.FittingRationale.DSL50aAdult", ChildDefaultRationale = "FVM.FittingRationale.DSL50aPaed" };
+
+        foreach (var (ageInMonths, rationale) in new[] { (60, "FVM.FittingRationale.DSL50aPaed"), (600, "FVM.FittingRationale.DSL50aAdult") })
+        {
+            var client = FirstFitJobTests.Client();
+            client.AgeInMonths = ageInMonths;
+            var units = FirstFitOfABoneAnchoredInstrument(provider, client, preferences);
+
+            var map = units.Single(u => u.Name == "Gain").MatrixDouble.Single(m => m.Name == "Map").Value;
+            // More loss at 4 kHz than at 250 Hz: more soft gain there; loud speech gets less gain than soft speech.
+            Assert.True(map[0][12] > map[0][0], rationale);
+            Assert.True(map[3][12] < map[0][12], rationale);
+        }
+    }
+
+    /// <summary>
+    /// A gain unit without KpMedium, KpLoud and KpVeryLoud: the kneepoint rows after KP are the KneePointLevels constant's,
+    /// as the soft gain trimmer's slope between the soft and moderate kneepoints shows.
+    /// </summary>
+    [Fact]
+    public void KneepointsAUnitDoesNotHoldAreTheKneepointLevelsConstants()
+    {
+        var bands = PrescriptionComposition.Bands.Length;
+        var constants = Constants();
+        constants["FSPlatform.PR_KPLevels"] = new[] { 40.0, 55, 70, 85 }.Select(level => Enumerable.Repeat(level, bands).ToArray()).ToArray();
+        var prodRegsMap = new XElement(ProdRegsMap);
+        prodRegsMap.Descendants("Property").Where(property => ((string)property.Attribute("Name")).StartsWith("Kp", StringComparison.Ordinal)).Remove();
+        prodRegsMap.Element("Units").Add(XElement.Parse("<Unit Name='SoftGainTrimmer' ProdRegsScope='Program'><Properties><Property Name='Rule' Type='String'/>" +
+            "<Property Name='SlopeBetweenKneepoints' Type='VectorDouble'/></Properties></Unit>"));
+        prodRegsMap.Descendants("ProgramTemplateGroup").Single().Element("Units").Add(new XElement("Unit", new XAttribute("Link", "SoftGainTrimmer")));
+        using var provider = Compose(constants, prodRegsMap);
+
+        var units = FirstFitOfABoneAnchoredInstrument(provider, FirstFitJobTests.Client(), new PreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" });
+
+        var map = units.Single(u => u.Name == "Gain").MatrixDouble.Single(m => m.Name == "Map").Value;
+        var kp = units.Single(u => u.Name == "Gain").VectorDouble.Single(v => v.Name == "KP").Value;
+        var slope = units.Single(u => u.Name == "SoftGainTrimmer").VectorDouble.Single(v => v.Name == "SlopeBetweenKneepoints").Value;
+        Assert.All(Enumerable.Range(0, bands), band => Assert.Equal((map[1][band] - map[0][band]) / (55 - kp[band]), slope[band], 9));
+    }
+
+    /// <summary>The tests' constants with the bone-conduction thresholds above which anti-feedback is switched on.</summary>
+    private static Dictionary<string, object> Constants()
+    {
+        var constants = PrescriptionComposition.Constants();
+        constants["CCP.AudiogramThresholdAFB"] = new[] { new double[] { 250, 500, 1000, 2000, 4000, 8000 }, new double[] { 40, 40, 40, 40, 40, 40 } };
+        return constants;
+    }
+
+    private static DryIoc.IContainer Compose(Dictionary<string, object> constants, XElement prodRegsMap) =>
+        PrescriptionComposition.Compose(constants, prodRegsMap, new Dictionary<string, string[]>
+        {
+            ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
+            ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
+            ["PTM.MicPathInputGain"] = new[] { "PTM.MicPathInputGain.Off" },
+        }, null, null, _ => { });
+
+    /// <summary>The first fit's programs and prodregs of the tests' instrument, bone-anchored: the units of its program 1.</summary>
+    private static ProdRegsUnit[] FirstFitOfABoneAnchoredInstrument(DryIoc.IContainer provider, ClinicalPatientData client, PreferenceData preferences)
+    {
+        var engine = provider.GetRequiredService<IPrescriptionEngine>();
+        var instruments = FirstFitJobTests.LeftInstrument();
+        var key = instruments.Left.InstrumentKey;
+        key.Properties = key.Properties.Select(p => p.Name == "HIPC.HearingDeviceType" ? new StringProperty { Name = p.Name, Value = "HIPC.HearingDeviceType.BAHS" } : p).ToArray();
+        instruments.Left.Programs = engine.PrescribePrograms(client, preferences, new Sideable<HipcConfiguration> { Left = key }).Left;
+        return engine.PrescribeProdRegs(client, instruments, preferences).HIProdRegs.Left.ProgramUnits.Single(p => p.ProgramId == ProgramId.P1).ProgramUnits;
     }
 }

@@ -37,4 +37,47 @@ public class PrescriptionJobTests
         Assert.Equal(PrescriptionComposition.Bands.Length, limit.Length);
         Assert.All(limit.Zip(predicted), pair => Assert.True(pair.First <= pair.Second));
     }
+
+    /// <summary>
+    /// Binaural coordination of a pair: master control goes with the instruments' wireless capability, off for a pair without
+    /// it ("HIPC.WirelessRF.No").
+    /// </summary>
+    [Fact]
+    public void BinauralMasterControlIsPrescribedOnlyForAWirelessPair()
+    {
+        var prodRegsMap = XElement.Parse(
+            "<ProdRegs><Units><Unit Name='BinauralCoordination' ProdRegsScope='General'><Properties>" +
+            string.Concat(new[] { "Master", "Volume", "Program", "FlightMode", "Mute" }.Select(name => $"<Property Name='Binaural{name}{(name == "Program" ? "Selection" : "Control")}' Type='String'/>")) +
+            "</Properties></Unit></Units><ProgramTemplateGroups/></ProdRegs>");
+        using var provider = PrescriptionComposition.Compose(prodRegsMap, new Dictionary<string, string[]>
+        {
+            ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
+            ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
+        });
+        var engine = provider.GetRequiredService<IPrescriptionEngine>();
+        var client = FirstFitJobTests.Client();
+        client.MeasuredAudiograms.Right = client.MeasuredAudiograms.Left;
+        var preferences = new PreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" };
+
+        foreach (var (wirelessRF, expected) in new[] { ("HIPC.WirelessRF.No", "Disable"), ("HIPC.WirelessRF.Yes", "Enable") })
+        {
+            InstrumentSelectionData Instrument()
+            {
+                var instrument = FirstFitJobTests.LeftInstrument().Left;
+                instrument.InstrumentKey.Properties = instrument.InstrumentKey.Properties.Concat(new PropertyBase[]
+                {
+                    new StringProperty { Name = "HIPC.WirelessRF", Value = wirelessRF },
+                    new StringProperty { Name = "HIPC.PushButton", Value = "HIPC.PushButton.None" },
+                    new StringProperty { Name = "HIPC.ControlWheel", Value = "HIPC.ControlWheel.None" },
+                }).ToArray();
+                return instrument;
+            }
+
+            var instruments = new Sideable<InstrumentSelectionData> { Left = Instrument(), Right = Instrument() };
+            var prodRegs = engine.PrescribeProdRegs(client, instruments, preferences);
+
+            var coordination = prodRegs.HIProdRegs.Left.GeneralUnits.Single(u => u.Name == "BinauralCoordination").StringValue;
+            Assert.Equal(expected, coordination.Single(v => v.Name == "BinauralMasterControl").Value);
+        }
+    }
 }

@@ -36,7 +36,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
             var sides = new[] { StrictSide.Left, StrictSide.Right };
             return sides.All(side => instrumentSelectionData?.Value(side)?.InstrumentKey is { } instrumentKey
                 && !string.IsNullOrEmpty(instrumentKey.WirelessRF())
-                && instrumentKey.WirelessRF() != "HIPC.WirelessRF.None");
+                && instrumentKey.WirelessRF() != "HIPC.WirelessRF.No");
         }
 
         /// <summary>

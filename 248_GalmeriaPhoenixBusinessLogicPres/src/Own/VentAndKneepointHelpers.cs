@@ -9,19 +9,29 @@ using Galmeria.Phoenix.Composition;
 namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 {
     /// <summary>
-    /// The kneepoint levels a prescribed gain unit carries: KP, then KpMedium, KpLoud and KpVeryLoud where the
-    /// unit has them (the end-step gain prescription writes them there).
+    /// The four kneepoint rows (soft, medium, loud, very loud) of a prescribed gain unit: KP, then KpMedium, KpLoud and
+    /// KpVeryLoud where the unit has KpMedium (the end-step gain prescription writes them there), else the
+    /// KneePointLevels constant's medium, loud and very loud rows.
     /// </summary>
     [Export(typeof(IKneepointLevelsProvider), IsSingleton = true)]
     internal sealed class KneepointLevelsProvider : IKneepointLevelsProvider
     {
-        private static readonly string[] KneepointNames = { "KP", "KpMedium", "KpLoud", "KpVeryLoud" };
+        private readonly IQueryConstantsModel constantsModel;
 
-        public double[][] GetKPLevels(IPrescribeContext prescribeContext, ProdRegsUnit gainUnit) =>
-            KneepointNames
-                .Select(name => gainUnit.VectorDouble?.FirstOrDefault(vector => vector.Name == name)?.Value)
-                .Where(levels => levels != null)
-                .ToArray();
+        [ImportingConstructor]
+        public KneepointLevelsProvider(IQueryConstantsModel constantsModel)
+        {
+            this.constantsModel = constantsModel;
+        }
+
+        public double[][] GetKPLevels(IPrescribeContext prescribeContext, ProdRegsUnit gainUnit)
+        {
+            double[] Levels(string name) => gainUnit.VectorDouble?.FirstOrDefault(vector => vector.Name == name)?.Value;
+            var levels = Levels("KpMedium") != null
+                ? new[] { "KpMedium", "KpLoud", "KpVeryLoud" }.Select(Levels)
+                : prescribeContext.KneepointsConstant(constantsModel, prescribeContext.InstrumentKey()).Skip(1).Take(3);
+            return levels.Prepend(Levels("KP")).ToArray();
+        }
     }
 
     /// <summary>
