@@ -48,6 +48,8 @@ namespace Syrora.OneApp.Lib.Networking
             registrator.Register<IHttpClientFactory, HttpClientFactory>(Reuse.Singleton);
             registrator.Register<IPolicyFactory, PolicyFactory>(Reuse.Singleton);
             registrator.Register<IAsyncCacheProvider, MemoryCacheProvider>(Reuse.Singleton);
+            registrator.RegisterDelegate<Microsoft.Extensions.Caching.Memory.IMemoryCache>(() =>
+                new Microsoft.Extensions.Caching.Memory.MemoryCache(new Microsoft.Extensions.Caching.Memory.MemoryCacheOptions()), Reuse.Singleton);
             registrator
                 .Register<INetworkStateProvider, NetworkStateProvider>();
             registrator.Register<IWebBrowser, WebBrowser>();

@@ -1,4 +1,5 @@
 using System.Reactive.Concurrency;
+using System.Reactive.Linq;
 using DryIoc;
 using HearingInstrument.StandIn;
 using MauiPlatformStandIn;
@@ -25,7 +26,7 @@ namespace OneApp.Start;
 /// </summary>
 public sealed class AppStart : IDisposable
 {
-    /// <summary>The loopback port of app.config's cloud endpoint.</summary>
+    /// <summary>The loopback port of the cloud endpoint in the app's settings (155's app.config).</summary>
     public const int CloudPort = 18417;
 
     private readonly PhoneDispatcher _mainThread = new();
@@ -67,6 +68,7 @@ public sealed class AppStart : IDisposable
         // DiagnosticsComposition.RegisterFirebase, NetworkingComposition, StorageComposition, UiComposition; built for Android only).
         AndroidPlatformServices.Register(container);
         container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationInfo>(new PhoneLocation(), IfAlreadyRegistered.Replace);
+        container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationTracker>(Location, IfAlreadyRegistered.Replace);
         // The remote-assistance cloud hub (in process, stubs/RemoteAssistanceCloudSession) and the phone's video call SDK
         // (stubs/VonageVideoStandIn), which the platform composition gives the app.
         container.RegisterMany<Galmeria.RemoteAssistance.CloudSession.RemoteAssistanceCloudSessionImplementation>(Reuse.Singleton);
@@ -89,6 +91,9 @@ public sealed class AppStart : IDisposable
 
     public HearingInstrumentMediumService Medium { get; }
 
+    /// <summary>The phone's location fixes (the app's location tracker).</summary>
+    public PhoneLocationTracker Location { get; } = new();
+
     public Application App { get; private set; }
 
     public Window Window { get; private set; }
@@ -104,8 +109,29 @@ public sealed class AppStart : IDisposable
         Window = (Window)((IApplication)App).CreateWindow(new ActivationState(mauiContext));
         ((IWindow)Window).Created();
         ((IWindow)Window).Activated();
+        StartForegroundServices();
         return true;
     });
+
+    /// <summary>
+    /// The app's foreground service as the activity's post-create launches it (155's AndroidForegroundServiceLauncher and
+    /// AndroidForegroundService, Android only): once the phone's Bluetooth permission is granted, the foreground services
+    /// that start on app launch are started in their order.
+    /// </summary>
+    private void StartForegroundServices()
+    {
+        var services = MauiApp.Services;
+        _foregroundService = services.GetRequiredService<Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Permission.IBluetoothPermissionSource>()
+            .PermissionChange.FirstAsync(granted => granted).ObserveOn(TaskPoolScheduler.Default)
+            .Subscribe(_ =>
+            {
+                foreach (var service in services.GetServices<Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices.IRunInForeground>()
+                             .Where(service => service.ShouldStartOnAppLaunch).OrderBy(service => service.Order))
+                    service.Start();
+            });
+    }
+
+    private IDisposable _foregroundService;
 
     /// <summary>The page on top of the window's navigation stack (read on the main thread).</summary>
     public Task<Page> CurrentPageAsync() => _mainThread.InvokeAsync(() =>
@@ -128,6 +154,7 @@ public sealed class AppStart : IDisposable
 
     public void Dispose()
     {
+        _foregroundService?.Dispose();
         (MauiApp.Services as IDisposable)?.Dispose();
         Cloud.Dispose();
     }

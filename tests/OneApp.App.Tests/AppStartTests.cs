@@ -15,6 +15,8 @@ using Syrora.OneApp.Module.PairingFlow.Core.Flow.AndroidFlow;
 using Syrora.OneApp.Module.PairingFlow.Core.Flow.SharedFlow;
 using Syrora.OneApp.Module.Contracts.Wfu;
 using Syrora.OneApp.Module.WFU.Core.UpdateAvailability;
+using Syrora.OneApp.Module.HearingAids.Core.FindMyHearingAids;
+using Syrora.OneApp.Module.HearingAids.Core.FindMyHearingAids.Maps;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionMode;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using DeviceLayer.Managers.Tests;
@@ -133,69 +135,52 @@ public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
     /// UpdateSuccess follows only a finished update, which the wired instrument stand-in refuses (the chip service opens
     /// no device update session on it; a DFU-capable instrument is needed): not reached here.
     /// </summary>
-    private static readonly string[] InsideARunningFirmwareUpdate =
+    private const string InsideARunningFirmwareUpdate = "built from a running firmware update's flow context";
+
+    /// <summary>The registrations that are not built here for a reason other than a missing class, with the reason.</summary>
+    private static readonly Dictionary<string, string> NotBuiltHere = new()
     {
-        "Syrora.OneApp.Module.WFU.Core.ViewModels.UpdateAvailableViewModel",
-        "Syrora.OneApp.Module.WFU.Core.ViewModels.UpdateSuccessViewModel",
+        ["Syrora.OneApp.Module.WFU.Core.ViewModels.UpdateAvailableViewModel"] = InsideARunningFirmwareUpdate,
+        ["Syrora.OneApp.Module.WFU.Core.ViewModels.UpdateSuccessViewModel"] = InsideARunningFirmwareUpdate,
+        ["Syrora.OneApp.Module.WFU.UI.Views.UpdateAvailablePage"] = InsideARunningFirmwareUpdate,
+        ["Syrora.OneApp.Module.WFU.UI.Views.UpdateSuccessPage"] = InsideARunningFirmwareUpdate,
+        // the watch state's session status comes from the Android widget state (155's SessionStatusTracker), which the app
+        // registers with its Android foreground service only
+        ["Syrora.OneApp.Module.WatchIntegration.Core.StateTracking.IAppStateTracker"] = "Android-only widget state",
     };
 
     [Fact]
-    public void EveryViewModelTheModulesRegisterResolves()
-    {
-        var container = (DryIoc.IContainer)app.Start.MauiApp.Services;
-        var viewModels = container.GetServiceRegistrations().Select(r => r.ServiceType)
-            .Where(t => t.Name.EndsWith("ViewModel") && t.Namespace!.StartsWith("Syrora.OneApp.Module.") && !InsideARunningFirmwareUpdate.Contains(t.FullName))
-            .Distinct().ToList();
-        var failures = new List<string>();
-        foreach (var viewModel in viewModels)
-        {
-            try
-            {
-                Assert.IsType(viewModel, container.Resolve(viewModel, DryIoc.IfUnresolved.Throw));
-            }
-            catch (Exception e)
-            {
-                failures.Add($"{viewModel.FullName}: {e.GetBaseException().Message}");
-            }
-        }
-
-        Assert.True(failures.Count == 0, $"{viewModels.Count - failures.Count} of {viewModels.Count} view models resolve:\n{string.Join("\n", failures)}");
-    }
-
-    /// <summary>The pages of <see cref="InsideARunningFirmwareUpdate"/>: each builds its view model from the running update's flow context (UpdateAvailablePage resolves in the update test).</summary>
-    private static readonly string[] PagesInsideARunningFirmwareUpdate =
-    {
-        "Syrora.OneApp.Module.WFU.UI.Views.UpdateAvailablePage",
-        "Syrora.OneApp.Module.WFU.UI.Views.UpdateSuccessPage",
-    };
-
-    [Fact]
-    public async Task EveryPageTheModulesRegisterResolves()
+    public async Task EveryRegistrationOfTheAppsContainerResolves()
     {
         await app.Start.WaitForFirstPageAsync(TimeSpan.FromSeconds(60));
         var container = (DryIoc.IContainer)app.Start.MauiApp.Services;
-        var pages = container.GetServiceRegistrations().Select(r => r.ServiceType)
-            .Where(t => typeof(Microsoft.Maui.Controls.VisualElement).IsAssignableFrom(t) && t.Namespace!.StartsWith("Syrora.OneApp.Module.") && !PagesInsideARunningFirmwareUpdate.Contains(t.FullName))
-            .Distinct().ToList();
+        // each registration once: a keyed one by its key, the unkeyed ones of a service together, as a list of them is
+        // resolved (the app-ready services the startup facade starts once home is shown, the start services, ...)
+        var registrations = container.GetServiceRegistrations()
+            .Where(r => !r.ServiceType.IsGenericTypeDefinition && !NotBuiltHere.ContainsKey(r.ServiceType.FullName!))
+            .GroupBy(r => (r.ServiceType, r.OptionalServiceKey)).Select(g => g.Key).ToList();
         // pages are built on the main thread, as the app's navigation builds them
         var failures = await app.Start.App.Dispatcher.DispatchAsync(() =>
         {
             var failed = new List<string>();
-            foreach (var page in pages)
+            foreach (var (service, key) in registrations)
             {
                 try
                 {
-                    Assert.IsType(page, container.Resolve(page, DryIoc.IfUnresolved.Throw));
+                    if (key == null)
+                        _ = container.ResolveMany(service).ToList();
+                    else
+                        container.Resolve(service, key, DryIoc.IfUnresolved.Throw);
                 }
                 catch (Exception e)
                 {
-                    failed.Add($"{page.FullName}: {e.GetBaseException().Message}\n{e.GetBaseException().StackTrace}");
+                    failed.Add($"{service.FullName} {key}: {e.GetBaseException().Message}");
                 }
             }
             return failed;
         });
 
-        Assert.True(failures.Count == 0, $"{pages.Count - failures.Count} of {pages.Count} pages resolve:\n{string.Join("\n", failures)}");
+        Assert.True(failures.Count == 0, $"{registrations.Count - failures.Count} of {registrations.Count} registrations resolve:\n{string.Join("\n", failures)}");
     }
 
     [Fact]
@@ -228,12 +213,31 @@ public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
     }
 
     [Fact]
+    public async Task FindMyHearingAidsPlacesTheConnectedHearingAidWhereThePhoneIs()
+    {
+        await WaitForPageAsync("HomePage", TimeSpan.FromSeconds(60));
+        var monitor = app.Start.MauiApp.Services.GetRequiredService<IFmhaMonitor>();
+
+        // the phone (its location tracker) moves while the left aid is connected
+        app.Start.Location.MoveTo(new Microsoft.Maui.Devices.Sensors.Location(55.6761, 12.5683));
+        var left = await monitor.LeftHiStatusChange.FirstAsync(details => details.State == HAOnMapConnectionState.Connected && details.Location.Latitude == 55.6761)
+            .ToTask().WaitAsync(TimeSpan.FromSeconds(30));
+
+        Assert.Equal(12.5683, left.Location.Longitude);
+    }
+
+    [Fact]
     public async Task UpdateCheckOfThePairedInstrumentShowsTheUpdateAvailablePage()
     {
         await app.Start.WaitForFirstPageAsync(TimeSpan.FromSeconds(60));
         var container = (DryIoc.IContainer)app.Start.MauiApp.Services;
 
-        await container.Resolve<IUpdateAvailabilityTracker>().FirstAsync(available => available).ToTask().WaitAsync(TimeSpan.FromSeconds(60));
+        // The first pairing drops the update data found while pairing (026's HiChangeDetector, one of the app-ready services
+        // started once home is shown); the app checks again at its update check interval, which the test brings forward.
+        var availability = container.Resolve<IUpdateAvailabilityTracker>();
+        await availability.FirstAsync(available => !available).ToTask().WaitAsync(TimeSpan.FromSeconds(60));
+        availability.Refresh();
+        await availability.FirstAsync(available => available).ToTask().WaitAsync(TimeSpan.FromSeconds(60));
         // the update flow as the app starts it (the hearing aids' update entry, the update alert)
         await app.Start.App.Dispatcher.DispatchAsync(() => container.Resolve<IWfuFacade>().Start(null));
         var page = await WaitForPageAsync("UpdateAvailablePage", TimeSpan.FromSeconds(30));
@@ -273,6 +277,8 @@ public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
 
         await app.Start.App.Dispatcher.DispatchAsync(() => app.Start.MauiApp.Services.GetRequiredService<Syrora.OneApp.Module.Contracts.Authentication.IMyProfileFacade>().Start());
         await Tap<Syrora.OneApp.Module.Authentication.Core.Flows.MyProfile.ViewModels.MyProfileViewModel>(vm => vm.SignInCommand);
+        // the app asks for the marketing consent after sign-in; the user answers not now
+        await Tap<Syrora.OneApp.Module.Authentication.Core.Flows.MarketingConsent.ViewModels.MarketingConsentViewModel>(vm => vm.NotNowCommand);
         await Shown<Syrora.OneApp.Module.Authentication.Core.Flows.MyProfile.ViewModels.MyProfileSignedInViewModel>();
 
         Assert.Equal("user@example.invalid", (await app.Start.SignIn.GetLoggedUserAsync()).Email);

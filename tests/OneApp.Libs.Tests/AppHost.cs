@@ -17,11 +17,10 @@ namespace OneApp.Libs.Tests;
 
 /// <summary>
 /// The libraries composed as the app composes them, on a stand-in phone (files under a temporary
-/// directory) with the app settings pointing at the loopback cloud stand-in.
+/// directory) with the app's settings, their cloud endpoint the loopback cloud stand-in.
 /// </summary>
 internal sealed class AppHost : IDisposable
 {
-    public const string CcsAuthorizationKey = "ccs-test-key";
     public const string CoreDumpSubscriptionKey = "coredump-test-key";
 
     public AppHost()
@@ -30,8 +29,11 @@ internal sealed class AppHost : IDisposable
         PhonePlatform.Install(Root);
         PhonePlatform.Network.NetworkAccess = Microsoft.Maui.Networking.NetworkAccess.Internet;
         Environment.SetEnvironmentVariable("HOME", Root);
-        Cloud = new CloudServer(FreePort(), CcsAuthorizationKey, CoreDumpSubscriptionKey);
-        ConfigurationManager.Init(new Dictionary<string, string> { ["app.config"] = AppConfig(Cloud.BaseAddress) });
+        // The app's own settings (155's app.config, beside the tests), with its cloud endpoint at this host's cloud stand-in.
+        ConfigurationManager.Init();
+        var settings = ConfigurationManager.Current.AppSettings;
+        Cloud = new CloudServer(FreePort(), settings["Ccs_AuthorizationKey"], CoreDumpSubscriptionKey);
+        settings["Ccs_Endpoint"] = Cloud.BaseAddress;
 
         Container = new Container();
         InternalFrameworkComposition.Configure(Container);
@@ -83,49 +85,4 @@ internal sealed class AppHost : IDisposable
         listener.Stop();
         return port;
     }
-
-    private static string AppConfig(string cloudAddress) => $"""
-        <configuration>
-          <appSettings>
-            <add key="AppInfo_ApplicationType" value="OneApp" />
-            <add key="AppInfo_Brand" value="TestBrand" />
-            <add key="HAL_ApplicationHiidReleaseType" value="Final" />
-            <add key="HAL_SupportedHearingInstruments" value="2" />
-            <add key="Version_Major" value="1" />
-            <add key="Version_Minor" value="2" />
-            <add key="Version_Patch" value="3" />
-            <add key="Version_BuildId" value="45" />
-            <add key="Log_MinimumLevel" value="Debug" />
-            <add key="Log_FileCount" value="3" />
-            <add key="Log_FileSize" value="1000000" />
-            <add key="Log_EnableLoggingSensitiveData" value="true" />
-            <add key="Ccs_System" value="test" />
-            <add key="Ccs_Endpoint" value="{cloudAddress}" />
-            <add key="Ccs_AuthorizationKey" value="{CcsAuthorizationKey}" />
-            <add key="Ccs_Environment" value="dev" />
-            <add key="Ccs_Module" value="oneapp" />
-            <add key="Ccs_ConfigurationId" value="cfg" />
-            <add key="App_CapabilityName" value="OneApp" />
-            <add key="App_CapabilityVersion" value="1.0" />
-            <add key="CoreDumpLogging_CapabilityName" value="CoreDumpLogging" />
-            <add key="CoreDumpLogging_CapabilityVersion" value="1.0" />
-            <add key="FeatureToggle_AreLogsAttachedToCustomerSupportEmail" value="true" />
-            <add key="Identity_CapabilityName" value="Identity" />
-            <add key="Identity_CapabilityVersion" value="1.0" />
-            <add key="DataLocation_CapabilityName" value="DataLocation" />
-            <add key="DataLocation_CapabilityVersion" value="1.0" />
-            <add key="Consent_CapabilityName" value="Consent" />
-            <add key="Consent_CapabilityVersion" value="1.0" />
-            <add key="ConsentDefinitionId_AnonymousData" value="6c1d1b7e-3f55-4a5e-9b0e-2d3c4b5a6f70" />
-            <add key="ConsentDefinitionVersion_AnonymousData" value="1.0" />
-            <add key="Godzilla_CapabilityName" value="EventDataCatalog" />
-            <add key="Godzilla_CapabilityVersion" value="1.0" />
-            <add key="Godzilla_LogLevel" value="Debug" />
-            <add key="Godzilla_Environment" value="dev" />
-            <add key="Godzilla_TestIdentifier" value="test" />
-            <add key="Godzilla_InstrumentationKey" value="analytics-test-key" />
-            <add key="Godzilla_BrandSuffix" value="" />
-          </appSettings>
-        </configuration>
-        """;
 }

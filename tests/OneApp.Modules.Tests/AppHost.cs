@@ -22,11 +22,10 @@ namespace OneApp.Modules.Tests;
 
 /// <summary>
 /// The libraries and feature modules composed as the app composes them, on a stand-in phone (files under a temporary
-/// directory) with the app settings pointing at the loopback cloud stand-in.
+/// directory) with the app's settings, their cloud endpoint the loopback cloud stand-in.
 /// </summary>
 internal sealed class AppHost : IDisposable
 {
-    public const string CcsAuthorizationKey = "ccs-test-key";
     public const string CoreDumpSubscriptionKey = "coredump-test-key";
 
     /// <param name="withModuleUi">
@@ -39,8 +38,11 @@ internal sealed class AppHost : IDisposable
         PhonePlatform.Install(Root);
         PhonePlatform.Network.NetworkAccess = Microsoft.Maui.Networking.NetworkAccess.Internet;
         Environment.SetEnvironmentVariable("HOME", Root);
-        Cloud = new CloudServer(FreePort(), CcsAuthorizationKey, CoreDumpSubscriptionKey);
-        ConfigurationManager.Init(new Dictionary<string, string> { ["app.config"] = AppConfig(Cloud.BaseAddress) });
+        // The app's own settings (155's app.config, beside the tests), with its cloud endpoint at this host's cloud stand-in.
+        ConfigurationManager.Init();
+        var settings = ConfigurationManager.Current.AppSettings;
+        Cloud = new CloudServer(FreePort(), settings["Ccs_AuthorizationKey"], CoreDumpSubscriptionKey);
+        settings["Ccs_Endpoint"] = Cloud.BaseAddress;
 
         Container = new Container();
         InternalFrameworkComposition.Configure(Container);
@@ -181,84 +183,4 @@ internal sealed class AppHost : IDisposable
         listener.Stop();
         return port;
     }
-
-    private static string AppConfig(string cloudAddress) => $"""
-        <configuration>
-          <appSettings>
-            <add key="AppInfo_ApplicationType" value="OneApp" />
-            <add key="AppInfo_Brand" value="TestBrand" />
-            <add key="HAL_ApplicationHiidReleaseType" value="Final" />
-            <add key="HAL_SupportedHearingInstruments" value="2" />
-            <add key="Version_Major" value="1" />
-            <add key="Version_Minor" value="2" />
-            <add key="Version_Patch" value="3" />
-            <add key="Version_BuildId" value="45" />
-            <add key="Log_MinimumLevel" value="Debug" />
-            <add key="Log_FileCount" value="3" />
-            <add key="Log_FileSize" value="1000000" />
-            <add key="Log_EnableLoggingSensitiveData" value="true" />
-            <add key="Ccs_System" value="test" />
-            <add key="Ccs_Endpoint" value="{cloudAddress}" />
-            <add key="Ccs_AuthorizationKey" value="{CcsAuthorizationKey}" />
-            <add key="Ccs_Environment" value="dev" />
-            <add key="Ccs_Module" value="oneapp" />
-            <add key="Ccs_ConfigurationId" value="cfg" />
-            <add key="App_CapabilityName" value="OneApp" />
-            <add key="App_CapabilityVersion" value="1.0" />
-            <add key="CoreDumpLogging_CapabilityName" value="CoreDumpLogging" />
-            <add key="CoreDumpLogging_CapabilityVersion" value="1.0" />
-            <add key="FeatureToggle_AreLogsAttachedToCustomerSupportEmail" value="true" />
-            <add key="Killswitch_CapabilityName" value="Killswitch" />
-            <add key="Killswitch_CapabilityVersion" value="1.0" />
-            <add key="Identity_CapabilityName" value="Identity" />
-            <add key="Identity_CapabilityVersion" value="1.0" />
-            <add key="DataLocation_CapabilityName" value="DataLocation" />
-            <add key="DataLocation_CapabilityVersion" value="1.0" />
-            <add key="Consent_CapabilityName" value="Consent" />
-            <add key="Consent_CapabilityVersion" value="1.0" />
-            <add key="ConsentDefinitionId_AnonymousData" value="6c1d1b7e-3f55-4a5e-9b0e-2d3c4b5a6f70" />
-            <add key="ConsentDefinitionVersion_AnonymousData" value="1.0" />
-            <add key="InAppNotifications_CapabilityName" value="InAppNotifications" />
-            <add key="InAppNotifications_CapabilityVersion" value="1.0" />
-            <add key="Pcs_CapabilityName" value="Pcs" />
-            <add key="Pcs_CapabilityVersion" value="1.0" />
-            <add key="Pcs_ClientId" value="OneApp" />
-            <add key="Pcs_ConfigurationVersion" value="1" />
-            <add key="Pcs_UseDevelopmentConfiguration" value="false" />
-            <add key="Wfu_EswCapabilityName" value="Wfu" />
-            <add key="Wfu_EswCapabilityVersion" value="1.0" />
-            <add key="Wfu_UpdateType" value="Standard" />
-            <add key="Wfu_UpdateCheckIntervalInMinutes" value="60" />
-            <add key="FeatureToggle_WfuEnabled" value="true" />
-            <add key="FeatureToggle_IsAccountCreationEnabled" value="true" />
-            <add key="FeatureToggle_IsMarketingConsentEnabled" value="false" />
-            <add key="ConsentDefinitionId_Wfu" value="0b8e6f2a-4c1d-4e5f-9a7b-3c2d1e0f9a8b" />
-            <add key="ConsentDefinitionVersion_Wfu" value="1.0" />
-            <add key="ConsentDefinitionId_FiftyPercentBatteryNotification" value="de9cf0e8-c97e-5301-ae55-ad877f38268c" />
-            <add key="ConsentDefinitionVersion_FiftyPercentBatteryNotification" value="1.0" />
-            <add key="ConsentDefinitionId_HfConnectionReminder" value="0b786834-b946-5168-9bda-6edde3eb43cc" />
-            <add key="ConsentDefinitionVersion_HfConnectionReminder" value="1.0" />
-            <add key="ConsentDefinitionId_HfGoalAchieved" value="f568363d-54cf-5de0-b726-84d84ac747cd" />
-            <add key="ConsentDefinitionVersion_HfGoalAchieved" value="1.0" />
-            <add key="ConsentDefinitionId_HfProgressSummary" value="b79353b8-6c4b-5ae2-a4ce-ae10925208f6" />
-            <add key="ConsentDefinitionVersion_HfProgressSummary" value="1.0" />
-            <add key="ConsentDefinitionId_LowBatteryNotification" value="28a82ae0-fe90-5f0c-a255-6a536b879323" />
-            <add key="ConsentDefinitionVersion_LowBatteryNotification" value="1.0" />
-            <add key="ConsentDefinitionId_NewsNotifications" value="ee966714-2318-507a-b515-314ddcbcf7ec" />
-            <add key="ConsentDefinitionVersion_NewsNotifications" value="1.0" />
-            <add key="ConsentDefinitionId_RedirectToTroubleshooting" value="82ea4f23-0cbb-5a58-b442-c2341cf6d5c6" />
-            <add key="ConsentDefinitionVersion_RedirectToTroubleshooting" value="1.0" />
-            <add key="ConsentDefinitionId_RemoteFitting" value="0a3c97f3-0c91-57ca-af81-35b7d39d70e5" />
-            <add key="ConsentDefinitionVersion_RemoteFitting" value="1.0" />
-            <add key="ConsentDefinitionId_Marketing" value="5b0e8a52-8f36-5c55-9a53-3c1a4b7e9d21" />
-            <add key="ConsentDefinitionVersion_Marketing" value="1.0" />
-            <add key="ConsentDefinitionId_TenPercentBatteryNotification" value="dc731e62-8137-5bcc-ae8b-d2026b2a6c8a" />
-            <add key="ConsentDefinitionVersion_TenPercentBatteryNotification" value="1.0" />
-            <add key="ConsentDefinitionId_ThirtyPercentBatteryNotification" value="841c35e7-c862-5af3-937a-d96f29f68e5c" />
-            <add key="ConsentDefinitionVersion_ThirtyPercentBatteryNotification" value="1.0" />
-            <add key="ConsentDefinitionId_TwentyPercentBatteryNotification" value="ea374819-cb44-56b0-a23f-13bc6fd418bb" />
-            <add key="ConsentDefinitionVersion_TwentyPercentBatteryNotification" value="1.0" />
-          </appSettings>
-        </configuration>
-        """;
 }

@@ -54,6 +54,7 @@ public static class LogPointsComposition
         registrator.RegisterMany<Syrora.OneApp.Lib.LogPoints.Features.HearingFitness.HearingFitnessEventLogger>(Reuse.Singleton);
         registrator.RegisterMany<Syrora.OneApp.Lib.LogPoints.Features.HearingAids.HearingAidsEventLogger>(Reuse.Singleton);
         registrator.RegisterMany<Syrora.OneApp.Lib.LogPoints.Features.InAppNotification.InAppNotificationEventLogger>(Reuse.Singleton);
+        registrator.RegisterMany<Syrora.OneApp.Lib.LogPoints.Features.AppRating.AppRatingEventLogger>(Reuse.Singleton);
         registrator.Register<IAppStartService, DisruptionEventLogger>(Reuse.Singleton);
         registrator.Register<Syrora.OneApp.Lib.LogPoints.Contracts.Features.Disruptions.IDisruptionsLogger, DisruptionsLogger>(Reuse.Singleton);
     }
