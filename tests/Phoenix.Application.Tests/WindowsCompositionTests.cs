@@ -3,6 +3,7 @@ using System.Reflection.Emit;
 using System.Reflection.Metadata;
 using System.Reflection.Metadata.Ecma335;
 using System.Reflection.PortableExecutable;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using DryIoc;
 
@@ -99,6 +100,50 @@ public class WindowsCompositionTests
         var stepViews = definition.Descendants("ViewMapping").Elements("State").Select(s => (string)s.Attribute("view")!).ToList();
         Assert.Contains("ClientListView", stepViews);
         Assert.Empty(stepViews.Where(view => !views.Contains(view)));
+    }
+
+    [Fact]
+    public void EveryBindingOfARegisteredViewNamesAPropertyOfItsViewModel()
+    {
+        var folder = WindowsProgramFolder();
+        var runtime = Path.GetDirectoryName(typeof(object).Assembly.Location)!;
+        using var context = new MetadataLoadContext(new PathAssemblyResolver(
+            Directory.GetFiles(folder, "*.dll").Concat(Directory.GetFiles(runtime, "*.dll")).Concat(WindowsDesktopReferences())));
+        var ui = Files(folder, (string[])typeof(Galmeria.Phoenix.Application.Genie.Composition.ContainerConfiguration)
+            .GetField("ApplicationAssemblies", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Select(context.LoadFromAssemblyPath).ToList();
+        var classes = ui.SelectMany(TypesOf).DistinctBy(t => t.FullName).ToDictionary(t => t.FullName!);
+        var xmlns = new[] { "PresentationFramework", "PresentationCore", "WindowsBase" }.Select(context.LoadFromAssemblyName).Concat(ui)
+            .SelectMany(a => a.GetCustomAttributesData().Where(d => d.AttributeType.Name == "XmlnsDefinitionAttribute")
+                .Select(d => (Uri: (string)d.ConstructorArguments[0].Value!, Assembly: a, Namespace: (string)d.ConstructorArguments[1].Value!)))
+            .ToLookup(d => d.Uri);
+        var root = Path.GetFullPath(Path.Combine(folder, "..", "..", "..", ".."));
+        var markup = Directory.EnumerateFiles(root, "*.xaml", SearchOption.AllDirectories)
+            .Select(file => (Markup: file, Class: Regex.Match(File.ReadAllText(file), "x:Class=\"([^\"]+)\"").Groups[1].Value))
+            .Where(x => x.Class.Length > 0).ToDictionary(x => x.Class, x => x.Markup);
+
+        // Every pair a module's RegisterViewFactory names, with the markup of its view.
+        var pairs = ui.SelectMany(a => RegisteredViews(a.Location, TypesOf(a).Select(Outermost).ToHashSet()))
+            .Where(f => f.ViewModel != null && f.ViewClass != null && markup.ContainsKey(f.ViewClass)).Select(f => (View: f.ViewClass!, ViewModel: f.ViewModel!)).Distinct().ToList();
+        Assert.Contains(("Galmeria.Phoenix.GenieViews.ClientList.ClientListView", "Galmeria.Phoenix.GenieViews.ClientList.ClientListViewModel"), pairs);
+        var faults = pairs.SelectMany(pair =>
+        {
+            var own = classes[pair.View].Assembly;
+            Type? TypeOf(XName name)
+            {
+                if (!name.NamespaceName.StartsWith("clr-namespace:", StringComparison.Ordinal))
+                {
+                    return xmlns[name.NamespaceName].Select(d => d.Assembly.GetType(d.Namespace + "." + name.LocalName)).FirstOrDefault(t => t != null);
+                }
+
+                var parts = name.NamespaceName["clr-namespace:".Length..].Split(";assembly=");
+                return (parts.Length > 1 ? context.LoadFromAssemblyName(parts[1]) : own).GetType(parts[0] + "." + name.LocalName);
+            }
+
+            return classes.TryGetValue(pair.ViewModel, out var viewModel)
+                ? BindingFaults(XElement.Load(markup[pair.View]), viewModel, TypeOf).Select(fault => $"{Path.GetFileName(markup[pair.View])} ({viewModel.Name}): {fault}")
+                : new[] { pair.ViewModel + " is no class of the user interface" };
+        }).Distinct().ToList();
+        Assert.True(faults.Count == 0, string.Join(Environment.NewLine, faults));
     }
 
     /// <summary>The Windows program's folder: 103's output of the configuration this test is built in.</summary>
@@ -211,15 +256,15 @@ public class WindowsCompositionTests
 
     /// <summary>
     /// The views the given classes (and the lambdas nested in them) register: for each call of a module's
-    /// RegisterViewFactory, the first string loaded for it (its view name; the region's name follows it) and its view model
-    /// type argument (null when it is a generic parameter).
+    /// RegisterViewFactory, the first string loaded for it (its view name; the region's name follows it), its view model
+    /// type argument and its view class type argument (each null when it is a generic parameter).
     /// </summary>
-    private static IEnumerable<(string View, string? ViewModel)> RegisteredViews(string assemblyFile, HashSet<string> classes)
+    private static IEnumerable<(string View, string? ViewModel, string? ViewClass)> RegisteredViews(string assemblyFile, HashSet<string> classes)
     {
         var opCodes = typeof(OpCodes).GetFields().Select(f => (OpCode)f.GetValue(null)!).ToDictionary(o => (ushort)o.Value);
         using var pe = new PEReader(File.OpenRead(assemblyFile));
         var reader = pe.GetMetadataReader();
-        var names = new List<(string, string?)>();
+        var names = new List<(string, string?, string?)>();
         foreach (var typeHandle in reader.TypeDefinitions)
         {
             var outer = reader.GetTypeDefinition(typeHandle);
@@ -258,7 +303,8 @@ public class WindowsCompositionTests
                         var called = MetadataTokens.EntityHandle(operand);
                         if (MethodName(reader, called) == "RegisterViewFactory" && strings.Count > 0)
                         {
-                            names.Add((strings[0], called.Kind == HandleKind.MethodSpecification ? LastTypeArgument(reader, (MethodSpecificationHandle)called) : null));
+                            var (viewClass, viewModel) = called.Kind == HandleKind.MethodSpecification ? TypeArguments(reader, (MethodSpecificationHandle)called) : (null, null);
+                            names.Add((strings[0], viewModel, viewClass));
                         }
 
                         strings.Clear();
@@ -280,24 +326,26 @@ public class WindowsCompositionTests
         return names;
     }
 
-    /// <summary>The full name of a generic method's last type argument when it is a class.</summary>
-    private static string? LastTypeArgument(MetadataReader reader, MethodSpecificationHandle handle)
+    /// <summary>The full names of a generic method's first and last type arguments when they are classes.</summary>
+    private static (string? First, string? Last) TypeArguments(MetadataReader reader, MethodSpecificationHandle handle)
     {
         var blob = reader.GetBlobReader(reader.GetMethodSpecification(handle).Signature);
         blob.ReadByte();
-        string? last = null;
-        for (var count = blob.ReadCompressedInteger(); count > 0; count--)
+        string? first = null, last = null;
+        for (int count = blob.ReadCompressedInteger(), i = count; i > 0; i--)
         {
             var code = blob.ReadSignatureTypeCode();
             last = code == SignatureTypeCode.TypeHandle ? TypeName(reader, blob.ReadTypeHandle()) : null;
-            if (code != SignatureTypeCode.TypeHandle && count > 1)
+            first = i == count ? last : first;
+            if (code != SignatureTypeCode.TypeHandle && i > 1)
             {
-                // Only the last argument (the view model) is wanted: an earlier one that is no plain class ends the reading.
-                return null;
+                // Only the first (the view) and the last argument (the view model) are wanted: an earlier one that is no
+                // plain class ends the reading.
+                return (first, null);
             }
         }
 
-        return last;
+        return (first, last);
     }
 
     private static string TypeName(MetadataReader reader, EntityHandle handle)
@@ -314,6 +362,108 @@ public class WindowsCompositionTests
         return reference.ResolutionScope.Kind == HandleKind.TypeReference
             ? TypeName(reader, reference.ResolutionScope) + "+" + reader.GetString(reference.Name)
             : reader.GetString(reference.Namespace) + "." + reader.GetString(reference.Name);
+    }
+
+    /// <summary>The WPF properties (under System.Windows) whose metadata binds them both ways where a binding names no mode.</summary>
+    private static readonly HashSet<string> TwoWayByDefault = new[]
+    {
+        "Controls.TextBox.Text", "Controls.ComboBox.Text", "Controls.ComboBox.IsDropDownOpen", "Controls.Primitives.Selector.SelectedItem",
+        "Controls.Primitives.Selector.SelectedValue", "Controls.Primitives.Selector.SelectedIndex", "Controls.Primitives.ToggleButton.IsChecked",
+        "Controls.Primitives.RangeBase.Value", "Controls.Primitives.Popup.IsOpen", "Controls.Expander.IsExpanded", "Controls.ListBoxItem.IsSelected",
+        "Controls.TabItem.IsSelected", "Controls.TreeViewItem.IsSelected", "Controls.TreeViewItem.IsExpanded", "Controls.MenuItem.IsChecked",
+        "Controls.DatePicker.SelectedDate", "Controls.Calendar.SelectedDate", "Documents.Run.Text",
+    }.Select(property => "System.Windows." + property).ToHashSet();
+
+    /// <summary>
+    /// The faults of a view's bindings to its data context (the view model; inside a template, the template's DataType, none
+    /// known without one or below an element that sets its own DataContext): a path whose first name is no public property
+    /// of the context's class, and a binding both ways to a property without a public setter. A binding with an element
+    /// name, a relative source or a source of its own does not read the data context.
+    /// </summary>
+    private static IEnumerable<string> BindingFaults(XElement element, Type? context, Func<XName, Type?> typeOf)
+    {
+        var name = element.Name.LocalName;
+        if (!name.Contains('.') && name.EndsWith("Template", StringComparison.Ordinal))
+        {
+            var dataType = ((string?)element.Attribute("DataType"))?.Trim('{', '}').Replace("x:Type ", string.Empty).Trim().Split(':');
+            context = dataType == null ? null
+                : typeOf((dataType.Length > 1 ? element.GetNamespaceOfPrefix(dataType[0])! : element.GetDefaultNamespace()) + dataType[^1]);
+        }
+
+        foreach (var attribute in element.Attributes().OrderBy(a => a.Name.LocalName != "DataContext"))
+        {
+            if (context != null && Regex.IsMatch(attribute.Value, @"^\{Binding[\s}]") && BindingFault(element, attribute.Name.LocalName, attribute.Value, context, typeOf) is { } fault)
+            {
+                yield return fault;
+            }
+
+            context = attribute.Name.LocalName == "DataContext" ? null : context;
+        }
+
+        foreach (var fault in element.Elements().SelectMany(child => BindingFaults(child, context, typeOf)))
+        {
+            yield return fault;
+        }
+    }
+
+    private static string? BindingFault(XElement target, string property, string markup, Type context, Func<XName, Type?> typeOf)
+    {
+        var arguments = BindingArguments(markup);
+        var path = arguments.GetValueOrDefault("Path", string.Empty);
+        if (new[] { "ElementName", "RelativeSource", "Source" }.Any(arguments.ContainsKey) || path is "" or "." || path[0] is '(' or '[')
+        {
+            return null;
+        }
+
+        var names = path.Split('.').Select(name => name.Split('[')[0].Trim()).ToList();
+        var member = Property(context, names[0]);
+        if (member == null)
+        {
+            return $"{path}: {context.Name} has no public property {names[0]}";
+        }
+
+        // The property written back is the path's last, where its type is known along the path.
+        foreach (var name in names.Skip(1))
+        {
+            member = member == null ? null : Property(member.PropertyType, name);
+        }
+
+        var mode = arguments.GetValueOrDefault("Mode", "Default");
+        var twoWay = mode is "TwoWay" or "OneWayToSource"
+                     || mode == "Default" && typeOf(target.Name) is { } type && BaseTypes(type).Any(t => TwoWayByDefault.Contains(t.FullName + "." + property));
+        return twoWay && member != null && member.GetSetMethod() == null ? $"{path}: bound both ways ({target.Name.LocalName}.{property}) to a property without a public setter" : null;
+    }
+
+    private static PropertyInfo? Property(Type type, string name) =>
+        type.GetProperties().Concat(type.IsInterface ? type.GetInterfaces().SelectMany(i => i.GetProperties()) : Enumerable.Empty<PropertyInfo>()).FirstOrDefault(p => p.Name == name);
+
+    /// <summary>The arguments of a {Binding ...} markup extension by name; the path given without a name as "Path".</summary>
+    private static Dictionary<string, string> BindingArguments(string markup)
+    {
+        var body = markup.Trim()[1..^1]["Binding".Length..];
+        var parts = new List<string>();
+        var (depth, quoted, start) = (0, false, 0);
+        for (var i = 0; i < body.Length; i++)
+        {
+            quoted ^= body[i] == '\'';
+            depth += quoted ? 0 : body[i] == '{' ? 1 : body[i] == '}' ? -1 : 0;
+            if (!quoted && depth == 0 && body[i] == ',')
+            {
+                parts.Add(body[start..i]);
+                start = i + 1;
+            }
+        }
+
+        parts.Add(body[start..]);
+        var arguments = new Dictionary<string, string>();
+        foreach (var part in parts.Select(part => part.Trim()).Where(part => part.Length > 0))
+        {
+            var equals = part.IndexOf('=');
+            var named = equals > 0 && part[..equals].Trim().All(char.IsLetter);
+            arguments[named ? part[..equals].Trim() : "Path"] = named ? part[(equals + 1)..].Trim() : part;
+        }
+
+        return arguments;
     }
 
     private static string MethodName(MetadataReader reader, EntityHandle handle) => handle.Kind switch

@@ -23,6 +23,17 @@ namespace Galmeria.Phoenix.GenieViews.FrequencyLowering
         public ObservableSideable<FrequencyLoweringSide> Sides { get; }
         public SideCouplingData SideCoupling { get; }
 
+        /// <summary>
+        /// The ear panes of the view (right ear in the first column).
+        /// </summary>
+        public FrequencyLoweringSide RightChannelContent => Sides.Right;
+        public FrequencyLoweringSide LeftChannelContent => Sides.Left;
+
+        /// <summary>
+        /// The settings take input while either ear has an instrument.
+        /// </summary>
+        public bool IsEnabled => Sides.Any(side => side.IsAvailable);
+
         [ImportingConstructor]
         public FrequencyLoweringViewModel(Lazy<ITrimmerManager> trimmerManager,
             IViewModelSupport viewModelSupport,
@@ -46,6 +57,13 @@ namespace Galmeria.Phoenix.GenieViews.FrequencyLowering
                         Left = frequencyLoweringSideFactory.Invoke(StrictSide.Left),
                         Right = frequencyLoweringSideFactory.Invoke(StrictSide.Right),
                     };
+            Sides.ForEach(side => side.PropertyChanged += (_, e) =>
+            {
+                if (e.PropertyName == nameof(FrequencyLoweringSide.IsAvailable))
+                {
+                    RaisePropertyChanged(nameof(IsEnabled));
+                }
+            });
         }
 
         public override void Initialize()

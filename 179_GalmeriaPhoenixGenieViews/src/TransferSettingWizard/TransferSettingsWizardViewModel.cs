@@ -287,6 +287,29 @@ namespace Galmeria.Phoenix.GenieViews.TransferSettingWizard
         public IUICommand SuppressIntroductionCommand { get; private set; }
         public override string HelpId => "Help.31A_MenuTools_TransferSettings";
 
+        /// <summary>
+        /// The old wizard's panes, one a step: the selected panel while it is that step, else null, so one step shows at a
+        /// time.
+        /// </summary>
+        public PhoenixViewBase TransferSettingsWizardView => SelectedStep(TransferSettingsStep1Name);
+        public PhoenixViewBase TransferMatchFittingWizardView => SelectedStep(TransferSettingsStep2Name);
+        public PhoenixViewBase NextStepWizardView => SelectedStep(TransferSettingsStep3Name);
+
+        /// <summary>
+        /// The wizard's size: its selected step's (NaN, the size of the content, where the step or the selection sets none).
+        /// </summary>
+        public double Width => SelectedPanel?.Width ?? double.NaN;
+        public double Height => SelectedPanel?.Height ?? double.NaN;
+
+        private PhoenixViewBase SelectedStep(string name) => SelectedPanel?.Name == name ? SelectedPanel : null;
+
+        protected override void OnSelectedPanelChanged()
+        {
+            base.OnSelectedPanelChanged();
+            new[] { nameof(TransferSettingsWizardView), nameof(TransferMatchFittingWizardView), nameof(NextStepWizardView), nameof(Width), nameof(Height) }
+                .ForEach(name => RaisePropertyChanged(name));
+        }
+
         private void OnTransferSettingsStateChanged(TransferSettingsStateChangedEvent e)
         {
             ChangeButtonsState(e.State == TransferSettingsState.InProcess);
