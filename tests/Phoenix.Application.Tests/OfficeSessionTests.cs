@@ -1,10 +1,12 @@
 using DryIoc;
+using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
+using Oas = Galmeria.Office.DataProvider;
 
 namespace Phoenix.Application.Tests;
 
@@ -19,19 +21,8 @@ public class OfficeSessionTests
         var container = StartComposition.Compose();
         try
         {
-            // As OfficeSetup.InitializeOffice: the standalone database prepared, then the office connected to it.
-            var officeConfiguration = new OfficeConfiguration(Guid.NewGuid().ToString(), 1, "Fitter");
             var officeSystemManager = container.Resolve<IOfficeSystemManager>();
-            var connection = officeSystemManager.Connect(new OfficeConnectionParameters
-            {
-                ApplicationGuid = officeConfiguration.ApplicationGuid,
-                UserName = officeConfiguration.UserName,
-                ModuleId = officeConfiguration.ModuleId,
-                Provider = OfficeId.StandAlone,
-                ConnectionString = container.Resolve<IDbInitialization>().InitializeStandaloneDatabase(
-                    new StandaloneDatabaseConfiguration(databasePath, new MigrationOptions(true, Path.GetTempPath())), officeConfiguration),
-            });
-            Assert.Equal(OfficeConnectionStatus.Connected, connection.ConnectionStatus);
+            var connection = ConnectStandalone(container, databasePath, 1);
             var client = container.Resolve<IOfficeClientManager>().AddClient(connection,
                 new OfficeClientData { Summary = new OfficeClientSummary { FirstName = "Ada", LastName = "Lovelace", BirthDate = new DateTime(1960, 12, 10) } });
 
@@ -73,5 +64,79 @@ public class OfficeSessionTests
             ServiceLocator.SetLocatorProvider(null);
             File.Delete(databasePath);
         }
+    }
+
+    [Fact]
+    public async Task ClientsExportedToAnotherDatabaseAreReadThereAndAClientWithAnInvalidSessionIsInTheMigratorsReport()
+    {
+        string sourcePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
+        string destinationPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
+        var container = StartComposition.Compose();
+        try
+        {
+            // Both databases of the program's own module (sessions of another manufacturer's module are not exported).
+            var source = ConnectStandalone(container, sourcePath, (int)Oas.ModuleId.PhoenixGenie);
+            var destination = ConnectStandalone(container, destinationPath, (int)Oas.ModuleId.PhoenixGenie);
+            var connections = container.Resolve<IOasConnectionManager>();
+            var factory = container.Resolve<Oas.IOasDataProviderFactory>();
+            // Ada's session holds the left instrument's selection and fitting; Bob's only the selection, which the source repairs
+            // (a session of this module must have a fitting for a selected instrument) when it gives the session.
+            foreach (var (name, items) in new[] { ("Ada", new[] { Oas.DataItemId.SelectionData, Oas.DataItemId.FittingData }), ("Bob", new[] { Oas.DataItemId.SelectionData }) })
+            {
+                var clients = connections.GetConnection(source).DataProvider.GetClientManager();
+                var client = clients.CreateClient();
+                client.FirstName = name;
+                clients.SetActiveClient(clients.SaveClientData(client).ClientId);
+                var session = connections.GetConnection(source).DataProvider.GetActiveClient().GetActiveFittingSession();
+                session.LoadActiveSession();
+                foreach (var item in items)
+                {
+                    session.ActiveSession.SetItem(Oas.StrictSide.Left, factory.CreateDataItem(item, name, 3, item.ToString()));
+                }
+                session.ActiveSession.SessionSummary.SelectedInstruments[Oas.StrictSide.Left] = factory.CreateInstrumentSummary("Instrument", "1234");
+                session.SaveActiveSession();
+            }
+
+            // As the export dialog (174): a migrator from the fitting's office to the other, started for all clients; it ends
+            // with the finished event the dialog waits for.
+            var finished = new TaskCompletionSource<OfficeMigratorInfo>();
+            container.Resolve<IEventAggregator>().Subscribe<MigrationFinishedEvent>(e => finished.TrySetResult(e.MigrationInfo), EventThread.Publisher, true);
+            var migrators = container.Resolve<IOfficeDataMigratorManager>();
+            var migrator = migrators.OpenOfficeMigrator(source, destination);
+            migrators.StartMigration(migrator);
+            var info = await finished.Task.WaitAsync(TimeSpan.FromSeconds(30));
+            var reports = migrators.GetMigrationErrors(migrator);
+            migrators.CloseOfficeMigrator(migrator);
+
+            Assert.Equal((2, 1), (info.ClientsTotalToMigrate, info.ClientsMigrationFailed));
+            Assert.Equal(OfficeMigratorErrorType.InvalidSession, reports.SelectMany(r => r.ErrorDetails).Single().ErrorType);
+            var exported = connections.GetConnection(destination).DataProvider.GetClientManager();
+            Assert.Equal(new[] { "Ada", "Bob" }, exported.GetClientIds().Select(id => exported.LoadClientData(id).FirstName).Order());
+            var adasSessions = exported.GetSessionManager(exported.GetClientIds().Single(id => exported.LoadClientData(id).FirstName == "Ada"));
+            Assert.Equal("Ada", adasSessions.LoadSessionData(adasSessions.GetSessionIds().Single()).GetItem(Oas.StrictSide.Left, Oas.DataItemId.FittingData).Data);
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+            File.Delete(sourcePath);
+            File.Delete(destinationPath);
+        }
+    }
+
+    /// <summary>As OfficeSetup.InitializeOffice: the standalone database prepared, then the office connected to it.</summary>
+    private static OfficeConnectionKey ConnectStandalone(IContainer container, string databasePath, int moduleId)
+    {
+        var officeConfiguration = new OfficeConfiguration(Guid.NewGuid().ToString(), moduleId, "Fitter");
+        var connection = container.Resolve<IOfficeSystemManager>().Connect(new OfficeConnectionParameters
+        {
+            ApplicationGuid = officeConfiguration.ApplicationGuid,
+            UserName = officeConfiguration.UserName,
+            ModuleId = officeConfiguration.ModuleId,
+            Provider = OfficeId.StandAlone,
+            ConnectionString = container.Resolve<IDbInitialization>().InitializeStandaloneDatabase(
+                new StandaloneDatabaseConfiguration(databasePath, new MigrationOptions(true, Path.GetTempPath())), officeConfiguration),
+        });
+        Assert.Equal(OfficeConnectionStatus.Connected, connection.ConnectionStatus);
+        return connection;
     }
 }

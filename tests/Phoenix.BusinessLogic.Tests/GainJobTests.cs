@@ -23,11 +23,34 @@ public class GainJobTests
 
     /// <summary>
     /// The first fit's Gain unit (kneepoints, legalized gain map, MPO) for a bone-anchored instrument, whose vent compensation
-    /// is none, in a program without microphone input (the microphone programs' interference minimizers have no
-    /// implementation in the sources).
+    /// is none, in a program without microphone input.
     /// </summary>
     [Fact]
     public void FirstFitPrescribesTheGainUnitOfABoneAnchoredInstrument()
+    {
+        var gain = FirstFitGainUnit("PTM.MicPathInputGain.Off", "HIPC.Earpiece.Mould");
+
+        var map = gain.MatrixDouble.Single(m => m.Name == "Map").Value;
+        Assert.Equal(4, map.Length);
+        // More loss at 4 kHz than at 250 Hz: more soft gain there.
+        Assert.True(map[0][12] > map[0][0]);
+        Assert.Equal(PrescriptionComposition.Bands.Length, gain.VectorDouble.Single(v => v.Name == "Mpo").Value.Length);
+    }
+
+    /// <summary>
+    /// The first fit of a microphone program on an open dome writes its gains: the interference minimizer closed the bands up
+    /// to the open dome's close frequency (850 Hz) to the minimum insertion gain (0 dB) at every level.
+    /// </summary>
+    [Fact]
+    public void FirstFitOfAMicrophoneProgramOnAnOpenDomeClosesTheLowFrequencyBands()
+    {
+        var map = FirstFitGainUnit("PTM.MicPathInputGain.On", "HIPC.Earpiece.OpenDome").MatrixDouble.Single(m => m.Name == "Map").Value;
+
+        Assert.All(map, level => Assert.Equal(new double[6], level.Take(6)));
+        Assert.All(map, level => Assert.True(level[6] > 0));
+    }
+
+    private static ProdRegsUnit FirstFitGainUnit(string micPathInputGain, string earpiece)
     {
         var constants = PrescriptionComposition.Constants();
         // The bone-conduction thresholds above which anti-feedback is switched on.
@@ -36,24 +59,24 @@ public class GainJobTests
         {
             ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
             ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
-            ["PTM.MicPathInputGain"] = new[] { "PTM.MicPathInputGain.Off" },
+            ["PTM.MicPathInputGain"] = new[] { micPathInputGain },
         }, null, null, _ => { });
         var engine = provider.GetRequiredService<IPrescriptionEngine>();
         var client = FirstFitJobTests.Client();
         var preferences = new PreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" };
         var instruments = FirstFitJobTests.LeftInstrument();
         var key = instruments.Left.InstrumentKey;
-        key.Properties = key.Properties.Select(p => p.Name == "HIPC.HearingDeviceType" ? new StringProperty { Name = p.Name, Value = "HIPC.HearingDeviceType.BAHS" } : p).ToArray();
+        key.Properties = key.Properties.Select(p => p.Name switch
+        {
+            "HIPC.HearingDeviceType" => new StringProperty { Name = p.Name, Value = "HIPC.HearingDeviceType.BAHS" },
+            "HIPC.Earpiece" => new StringProperty { Name = p.Name, Value = earpiece },
+            _ => p,
+        }).ToArray();
 
         var programs = engine.PrescribePrograms(client, preferences, new Sideable<HipcConfiguration> { Left = key });
         instruments.Left.Programs = programs.Left;
         var prodRegs = engine.PrescribeProdRegs(client, instruments, preferences);
 
-        var gain = prodRegs.HIProdRegs.Left.ProgramUnits.Single(p => p.ProgramId == ProgramId.P1).ProgramUnits.Single(u => u.Name == "Gain");
-        var map = gain.MatrixDouble.Single(m => m.Name == "Map").Value;
-        Assert.Equal(4, map.Length);
-        // More loss at 4 kHz than at 250 Hz: more soft gain there.
-        Assert.True(map[0][12] > map[0][0]);
-        Assert.Equal(PrescriptionComposition.Bands.Length, gain.VectorDouble.Single(v => v.Name == "Mpo").Value.Length);
+        return prodRegs.HIProdRegs.Left.ProgramUnits.Single(p => p.ProgramId == ProgramId.P1).ProgramUnits.Single(u => u.Name == "Gain");
     }
 }

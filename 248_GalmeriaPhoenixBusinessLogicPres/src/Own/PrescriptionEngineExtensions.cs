@@ -40,12 +40,13 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
         }
 
         /// <summary>
-        /// A program takes the microphone when its template offers a microphone path input gain.
+        /// A program takes the microphone unless its template's only microphone path input gain variant is off; no
+        /// variant or several count as microphone.
         /// </summary>
         public static bool IsMicProgram(this ProgramSetup programSetup, HipcConfiguration instrumentKey, IQueryVariabilityModel queryVariabilityModel)
         {
             var variants = queryVariabilityModel.GetVariants(instrumentKey.ToHearingDeviceConfiguration(), programSetup.ProgramTemplate, "PTM.MicPathInputGain");
-            return variants != null && variants.Any(variant => !variant.EndsWith(".Off", StringComparison.Ordinal));
+            return variants?.Length != 1 || !variants[0].EndsWith(".Off", StringComparison.Ordinal);
         }
     }
 
