@@ -23,8 +23,7 @@ public class GainJobTests
 
     /// <summary>
     /// The first fit's Gain unit (kneepoints, legalized gain map, MPO) for a bone-anchored instrument, whose vent compensation
-    /// is none, in a program without microphone input (the microphone programs' interference minimizers have no
-    /// implementation in the sources).
+    /// is none, in a program without microphone input.
     /// </summary>
     [Fact]
     public void FirstFitPrescribesTheGainUnitOfABoneAnchoredInstrument()
@@ -38,6 +37,21 @@ public class GainJobTests
         // More loss at 4 kHz than at 250 Hz: more soft gain there.
         Assert.True(map[0][12] > map[0][0]);
         Assert.Equal(PrescriptionComposition.Bands.Length, gain.VectorDouble.Single(v => v.Name == "Mpo").Value.Length);
+    }
+
+    /// <summary>
+    /// The first fit of a microphone program on an open dome writes its gains: the interference minimizer closed the bands up
+    /// to the open dome's close frequency (850 Hz) to the minimum insertion gain (0 dB) at every level.
+    /// </summary>
+    [Fact]
+    public void FirstFitOfAMicrophoneProgramOnAnOpenDomeClosesTheLowFrequencyBands()
+    {
+        using var provider = Compose(Constants(), ProdRegsMap, "PTM.MicPathInputGain.On");
+        var units = FirstFitOfABoneAnchoredInstrument(provider, FirstFitJobTests.Client(), new PreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" }, "HIPC.Earpiece.OpenDome");
+
+        var map = units.Single(u => u.Name == "Gain").MatrixDouble.Single(m => m.Name == "Map").Value;
+        Assert.All(map, level => Assert.Equal(new double[6], level.Take(6)));
+        Assert.All(map, level => Assert.True(level[6] > 0));
     }
 
     /// <summary>
@@ -96,21 +110,26 @@ public class GainJobTests
         return constants;
     }
 
-    private static DryIoc.IContainer Compose(Dictionary<string, object> constants, XElement prodRegsMap) =>
+    private static DryIoc.IContainer Compose(Dictionary<string, object> constants, XElement prodRegsMap, string micPathInputGain = "PTM.MicPathInputGain.Off") =>
         PrescriptionComposition.Compose(constants, prodRegsMap, new Dictionary<string, string[]>
         {
             ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
             ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
-            ["PTM.MicPathInputGain"] = new[] { "PTM.MicPathInputGain.Off" },
+            ["PTM.MicPathInputGain"] = new[] { micPathInputGain },
         }, null, null, _ => { });
 
-    /// <summary>The first fit's programs and prodregs of the tests' instrument, bone-anchored: the units of its program 1.</summary>
-    private static ProdRegsUnit[] FirstFitOfABoneAnchoredInstrument(DryIoc.IContainer provider, ClinicalPatientData client, PreferenceData preferences)
+    /// <summary>The first fit's programs and prodregs of the tests' instrument, bone-anchored (with the given earpiece): the units of its program 1.</summary>
+    private static ProdRegsUnit[] FirstFitOfABoneAnchoredInstrument(DryIoc.IContainer provider, ClinicalPatientData client, PreferenceData preferences, string earpiece = null)
     {
         var engine = provider.GetRequiredService<IPrescriptionEngine>();
         var instruments = FirstFitJobTests.LeftInstrument();
         var key = instruments.Left.InstrumentKey;
-        key.Properties = key.Properties.Select(p => p.Name == "HIPC.HearingDeviceType" ? new StringProperty { Name = p.Name, Value = "HIPC.HearingDeviceType.BAHS" } : p).ToArray();
+        key.Properties = key.Properties.Select(p => p.Name switch
+        {
+            "HIPC.HearingDeviceType" => new StringProperty { Name = p.Name, Value = "HIPC.HearingDeviceType.BAHS" },
+            "HIPC.Earpiece" when earpiece != null => new StringProperty { Name = p.Name, Value = earpiece },
+            _ => p,
+        }).ToArray();
         instruments.Left.Programs = engine.PrescribePrograms(client, preferences, new Sideable<HipcConfiguration> { Left = key }).Left;
         return engine.PrescribeProdRegs(client, instruments, preferences).HIProdRegs.Left.ProgramUnits.Single(p => p.ProgramId == ProgramId.P1).ProgramUnits;
     }
