@@ -9,6 +9,10 @@ using Syrora.OneApp.Module.RemoteControl.Core.Auracast.Uri;
 using Syrora.OneApp.Module.RemoteControl.Core.Equaliser.Microphone;
 using Syrora.OneApp.Module.RemoteControl.Core.Equaliser.Streaming;
 using Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Microphone.ConditionController;
+using Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Streaming;
+using Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Streaming.ConditionController;
+using Syrora.OneApp.Module.RemoteControl.Core.Logpoints;
+using Syrora.OneApp.Module.RemoteControl.Core.Logpoints.TriggerSource;
 using Syrora.OneApp.Module.RemoteControl.Core.Program.Desync;
 using Syrora.OneApp.Module.RemoteControl.Core.RemoteMicrophone;
 using Syrora.OneApp.Module.RemoteControl.Core.Root;
@@ -20,11 +24,12 @@ using Syrora.OneApp.Module.RemoteControl.Core.Streaming.Devices.Flow;
 using Syrora.OneApp.Module.RemoteControl.Core.Toolbox;
 using Syrora.OneApp.Module.RemoteControl.Core.Toolbox.Items;
 using Syrora.OneApp.Module.RemoteControl.Core.Volume.Source;
+using Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteControl.Models;
 
 namespace Syrora.OneApp.Module.RemoteControl.Core;
 
 /// <summary>
-/// Registers the remote control core services that exist so far (volume, program, streaming, sound booster, remote microphone, equaliser and desync trackers, toolbox entries, the entry flows).
+/// Registers the remote control core services (volume, program, streaming, sound booster, remote microphone, equaliser and desync trackers, toolbox entries and their dispatcher, the entry flows, the analytics logger).
 /// </summary>
 public static class RemoteControlCoreComposition
 {
@@ -37,6 +42,9 @@ public static class RemoteControlCoreComposition
         registrator.RegisterMany(new[] { typeof(IProgramTracker), typeof(IAppProgramTracker) }, typeof(ProgramTracker), Reuse.Singleton);
         registrator.Register<BottomSheetFlow>(Reuse.Singleton);
         registrator.Register<IMicEqualizerFlow, MicEqualizerFlow>(Reuse.Singleton);
+        registrator.Register<IStreamingEqualizerFlow, StreamingEqualizerFlow>(Reuse.Singleton);
+        registrator.Register<IStreamingEqualizerDataRepository, StreamingEqualizerDataRepository>(Reuse.Singleton);
+        registrator.Register<IStreamingEqualiserAvailabilityController, StreamingEqualiserAvailabilityController>(Reuse.Singleton);
         registrator.Register<IStreamingStateTracker, StreamingStateTracker>(Reuse.Singleton);
         registrator.Register<IStreamingDesynchronizedTracker, StreamingDesynchronizedTracker>(Reuse.Singleton);
         registrator.Register<IProgramDesynchronizedTracker, ProgramDesynchronizedTracker>(Reuse.Singleton);
@@ -62,5 +70,11 @@ public static class RemoteControlCoreComposition
         registrator.Register<IToolboxItemsProvider, ToolboxItemsProvider>(Reuse.Singleton);
         registrator.Register<AuracastItem>(Reuse.Singleton);
         registrator.Register<IToolboxTracker, ToolboxTracker>(Reuse.Singleton);
+        registrator.Register<IToolboxActionDispatcher, ToolboxActionDispatcher>(Reuse.Singleton);
+        registrator.Register<IRemoteControlAnalyticsLogger, RemoteControlAnalyticsLogger>(Reuse.Singleton);
+        registrator.Register<ITriggerSourceKeeper<ProgramChangeTriggerSource>, ProgramChangeTriggerKeeper>(Reuse.Singleton);
+        registrator.Register<ITriggerSourceKeeper<TriggerSource>, VolumeChangeTriggerKeeper>(Reuse.Singleton);
+        registrator.Register<ITriggerSourceKeeper<BoosterChangedTriggerSource>, BoosterChangeTriggerKeeper>(Reuse.Singleton);
+        registrator.Register<ITriggerSourceKeeper<MuteTriggerSource>, MuteTriggerKeeper>(Reuse.Singleton);
     }
 }

@@ -4,6 +4,7 @@ global using EqualiserOptionViewModel = Syrora.OneApp.Module.RemoteControl.Core.
 global using MicEqualiserViewModel = Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Microphone.MicEqualizerViewModel;
 global using MicEqualiserInstructionViewModel = Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Microphone.MicEqualizerInstructionViewModel;
 global using StreamingEqualiserViewModel = Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Streaming.StreamingEqualizerViewModel;
+global using StreamingEqualiserInstructionViewModel = Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Streaming.StreamingEqualizerInstructionViewModel;
 global using VolumeBindable = Syrora.OneApp.Module.RemoteControl.Core.Volume.VolumeDataModel;
 global using VolumeControlState = Syrora.OneApp.Module.RemoteControl.Core.Volume.VolumeControlState;
 global using EqualiserType = Syrora.OneApp.Module.RemoteControl.Core.Equalizer.EqualizerType;

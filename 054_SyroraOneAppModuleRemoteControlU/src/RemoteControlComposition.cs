@@ -16,7 +16,7 @@ using Syrora.OneApp.Module.RemoteControl.Core.Streaming.RepetitiveDisconnections
 using Syrora.OneApp.Module.RemoteControl.Core.Tinnitus;
 using Syrora.OneApp.Module.RemoteControl.Core.Toolbox;
 using Syrora.OneApp.Module.RemoteControl.UI.Equaliser.Microphone;
-// using Syrora.OneApp.Module.RemoteControl.UI.Equaliser.Streaming;
+using Syrora.OneApp.Module.RemoteControl.UI.Equaliser.Streaming;
 using Syrora.OneApp.Module.RemoteControl.UI.RemoteMicrophone;
 using Syrora.OneApp.Module.RemoteControl.UI.Root;
 using Syrora.OneApp.Module.RemoteControl.UI.Recovery;
@@ -46,9 +46,8 @@ public static class RemoteControlComposition
         // changes the key the tab is registered under.
         registrator.RegisterTab<RemoteControlView, RemoteControlViewModel>(TabModule.SoundControl.ToString());
         registrator.RegisterView<SoundControlView, SoundControlViewModel>();
-        // The streaming equaliser sheet and its instruction are not built (see the csproj).
-        // registrator.RegisterPage<StreamingEqualiserBottomSheet, StreamingEqualiserViewModel>();
-        // registrator.RegisterPage<StreamingEqualiserInstruction, StreamingEqualiserInstructionViewModel>();
+        registrator.RegisterPage<StreamingEqualiserBottomSheet, StreamingEqualiserViewModel>();
+        registrator.RegisterPage<StreamingEqualiserInstruction, StreamingEqualiserInstructionViewModel>();
         registrator.RegisterPage<MicEqualiserBottomSheet, MicEqualiserViewModel>();
         registrator.RegisterPage<MicEqualiserInstruction, MicEqualiserInstructionViewModel>();
         registrator.RegisterPage<SoundBoosterBottomSheet, SoundBoosterViewModel>();

@@ -36,6 +36,8 @@ internal static class AndroidPlatformServices
         container.Register<IDeviceCountryProvider, DeviceCountryProviderAndroid>(Reuse.Singleton, ifAlreadyRegistered: replace);
         container.Register<IAppleWatchSessionManager, AppleWatchInfoDroid>(ifAlreadyRegistered: replace);
         container.Register<ILeAudioFeatureDetector, AndroidLeAudioFeatureDetector>(ifAlreadyRegistered: replace);
+        container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.BluetoothConnectedDevices.IHearingInstrumentsStateTracker,
+            Syrora.OneApp.Lib.MobileDevice.Android.Bluetooth.BluetoothConnectedDevices.AndroidHiStateTracker>(ifAlreadyRegistered: replace);
         container.Register<INotificationPermission, NotificationPermissionAndroid>(ifAlreadyRegistered: replace);
         // The Android composition's EmptyMicrophoneManager (internal to 030).
         container.Register(typeof(IRemoteMicrophoneManager),

@@ -597,12 +597,56 @@ namespace Android.Bluetooth
         public BluetoothAdapter Adapter { get; }
     }
 
-    /// <summary>The phone's Bluetooth adapter: whether its chip supports LE Audio (settable; this phone's does not).</summary>
+    /// <summary>
+    /// The phone's Bluetooth adapter: whether its chip supports LE Audio and which profiles the system offers (settable;
+    /// this phone has neither LE Audio nor the hearing aid profile).
+    /// </summary>
     public sealed class BluetoothAdapter : Java.Lang.Object
     {
         public bool LeAudioSupported { get; set; }
 
+        public HashSet<ProfileType> Profiles { get; } = new();
+
         public int IsLeAudioSupported() => LeAudioSupported ? BluetoothStatusCodes.FeatureSupported : BluetoothStatusCodes.FeatureNotSupported;
+
+        /// <summary>Binds the listener to the profile's proxy: false when the system does not offer the profile.</summary>
+        public bool GetProfileProxy(Android.Content.Context context, IBluetoothProfileServiceListener listener, ProfileType profile)
+        {
+            if (!Profiles.Contains(profile))
+            {
+                return false;
+            }
+
+            listener.OnServiceConnected(profile, new ProfileProxy());
+            return true;
+        }
+
+        public void CloseProfileProxy(ProfileType profile, IBluetoothProfile proxy)
+        {
+        }
+
+        private sealed class ProfileProxy : Java.Lang.Object, IBluetoothProfile
+        {
+        }
+    }
+
+    public enum ProfileType
+    {
+        Headset = 1,
+        A2dp = 2,
+        HearingAid = 21,
+        LeAudio = 22,
+    }
+
+    public interface IBluetoothProfile
+    {
+    }
+
+    public interface IBluetoothProfileServiceListener
+    {
+        void OnServiceConnected(ProfileType profile, IBluetoothProfile proxy);
+
+        void OnServiceDisconnected(ProfileType profile);
     }
 }
 

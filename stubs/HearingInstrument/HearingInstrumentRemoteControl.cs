@@ -6,7 +6,8 @@ namespace HearingInstrument.StandIn
     /// <summary>
     /// The instrument's hearing-instrument GATT service as a phone's remote control uses it: the active program (one of
     /// the instrument's programs), the program list (available-programs bit mask, and the select-then-read program
-    /// information), the main, streaming and tinnitus volumes with their ranges, its streaming status and battery, the streaming devices bonded to it and the one it streams from. The instrument keeps what the
+    /// information), the main, streaming and tinnitus volumes with their ranges, its streaming status and battery, the streaming devices bonded to it and the one it streams from,
+    /// the band levels of its tinnitus sound and of the streamed sound. The instrument keeps what the
     /// phone writes and reports it back; it refuses a program it does not have, a volume outside its range and the
     /// selection of an unknown program.
     /// </summary>
@@ -29,6 +30,7 @@ namespace HearingInstrument.StandIn
         public const string BondedDeviceAccess = "6EFAB52E-3002-4764-9430-016CEF4DFC87";
         public const string BondedDeviceInfo = "34DFC7CB-5252-430B-BA6D-DF2FE87914E7";
         public const string StreamingDevice = "786FF607-774D-49D6-80A5-A17E08823D91";
+        public const string EqualizerSettings = "60415E72-C345-417A-BB2B-BBBA95B2C9A3";
 
         private const byte NoSelection = 255;
 
@@ -81,6 +83,8 @@ namespace HearingInstrument.StandIn
             gatt.SetCharacteristic(BondingService, BondedDeviceInfo, [0]);
             // The streaming device the phone chooses: 0x10, its address, its handle.
             gatt.SetCharacteristic(Service, StreamingDevice, new byte[8]);
+            // Band levels: eight tinnitus sound attenuations, then eight streamed sound gains (0 dB each).
+            gatt.SetCharacteristic(Service, EqualizerSettings, new byte[16]);
             gatt.Writing += OnWriting;
         }
 
@@ -110,6 +114,9 @@ namespace HearingInstrument.StandIn
         /// </summary>
         public void Stream(byte state, byte[] address, byte handle) =>
             gatt.SetCharacteristic(Service, StreamingStatus, [state, 0, 0, .. address, handle]);
+
+        /// <summary>The streamed sound's eight band gains (signed steps of 20·log10(2)/32 dB).</summary>
+        public sbyte[] StreamingBandGains => gatt.Read(Service, EqualizerSettings)[8..].Select(b => (sbyte)b).ToArray();
 
         /// <summary>Whether the noise suppression boost is on: the boost pattern (2, 4, 1, 1, 4) after the sound settings' first two bytes.</summary>
         public bool Boost => gatt.Read(Service, SoundSettings).Skip(2).Take(5).SequenceEqual(new byte[] { 2, 4, 1, 1, 4 });
@@ -150,6 +157,13 @@ namespace HearingInstrument.StandIn
                     break;
                 case StreamingDevice:
                     SelectStreamingDevice(value);
+                    break;
+                case EqualizerSettings:
+                    if (value.Length != 16)
+                    {
+                        throw new InvalidOperationException($"Band levels {string.Join(",", value)} are not 16 bytes.");
+                    }
+
                     break;
                 case AvailablePrograms:
                 case ProgramInfo:

@@ -3,6 +3,7 @@ using System.Reactive.Threading.Tasks;
 using System.Windows.Input;
 using ConsentService.StandIn;
 using DryIoc;
+using Syrora.OneApp.Lib.UI.Core.AppThemes;
 using Syrora.OneApp.Module.Authentication.Core;
 using Syrora.OneApp.Module.Authentication.Core.Consents;
 using Syrora.OneApp.Module.Authentication.Core.Flows.MarketingConsent.ViewModels;
@@ -31,6 +32,21 @@ public sealed class AccountJobTests
         Assert.True(wasSignedIn);
         Assert.False(await signIn.IsUserLoggedInAsync());
         Assert.IsType<MyProfileViewModel>(host.CurrentViewModel);
+    }
+
+    [Fact]
+    public async Task ThemeChosenOnTheProfileIsSetInTheThemeController()
+    {
+        using var host = new AppHost();
+        Compose(host);
+        await host.Resolve<IMyProfileFacade>().Start();
+        var profile = Assert.IsType<MyProfileViewModel>(host.CurrentViewModel);
+
+        // The theme selector's choice, as its two-way binding writes it back.
+        AppHost.OnMainThread(() => profile.SelectedTheme = ThemeChoice.Dark);
+
+        Assert.True(profile.IsThemeSelectionSupported);
+        Assert.Equal(ThemeChoice.Dark, await host.Resolve<IThemeSelectionController>().SelectedThemeObservable.FirstAsync());
     }
 
     [Fact]

@@ -75,6 +75,7 @@ internal sealed class AppHost : IDisposable
         Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.IDeviceSettingsLauncher, Syrora.OneApp.Lib.MobileDevice.Android.DeviceSettingsLauncher>();
         Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.DeviceSettings.IDeviceCalendarSettings, Syrora.OneApp.Lib.MobileDevice.Android.DeviceSettings.AndroidDeviceCalendarSettings>();
         Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.Services.ILeAudioFeatureDetector, Syrora.OneApp.Lib.MobileDevice.Android.Bluetooth.Services.AndroidLeAudioFeatureDetector>();
+        Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.BluetoothConnectedDevices.IHearingInstrumentsStateTracker, Syrora.OneApp.Lib.MobileDevice.Android.Bluetooth.BluetoothConnectedDevices.AndroidHiStateTracker>();
         Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.Watch.IAppleWatchSessionManager, Syrora.OneApp.Lib.MobileDevice.Android.Watch.AppleWatchInfoDroid>();
         Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.Notifications.INotificationPermission, Syrora.OneApp.Lib.MobileDevice.Android.Notifications.NotificationPermissionAndroid>();
         Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.IKeyboardTracker, Syrora.OneApp.Lib.MobileDevice.Android.EmptyKeyboardTracker>(Reuse.Singleton);
@@ -86,6 +87,8 @@ internal sealed class AppHost : IDisposable
         Container.RegisterDelegate(r => r.Resolve<Syrora.OneApp.Lib.MobileDevice.Android.IAppContextProvider>().AppContext);
         Container.Register<Syrora.OneApp.Lib.UI.Core.Notifications.ILocalNotificationService, Syrora.OneApp.Lib.UI.Notifications.LocalNotificationService>(Reuse.Singleton);
         Container.Register<Syrora.OneApp.Lib.Storage.Contracts.Migration.ILegacyDataManager, Syrora.OneApp.Lib.Storage.Migration.LegacySecureStorage.LegacyDataManager>();
+        // The phone's theme as the app's host gives it (examples/OneApp.Start; Android's is 036 ThemeUpdater).
+        Container.RegisterInstance<Syrora.OneApp.Lib.UI.Core.AppThemes.IThemeUpdater>(new OneApp.Start.PhoneTheme());
         if (!withModuleUi)
             ShowApp();
     }

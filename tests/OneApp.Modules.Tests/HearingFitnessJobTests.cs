@@ -1,4 +1,13 @@
+using System.Collections.Concurrent;
+using System.Reactive.Threading.Tasks;
+using System.Reflection;
 using DryIoc;
+using Syrora.OneApp.Lib.UI.Navigation.Extensions;
+using Syrora.OneApp.Module.Contracts;
+using Syrora.OneApp.Module.HearingFitness.Core.Navigation.Flows;
+using Syrora.OneApp.Module.HearingFitness.Core.Navigation.Models;
+using Syrora.OneApp.Module.HearingFitness.Core.Onboarding;
+using Syrora.OneApp.Module.HearingFitness.UI;
 using Syrora.OneApp.Lib.InternalFramework.Numbers;
 using Syrora.OneApp.Lib.Storage.Contracts.Database;
 using Syrora.OneApp.Module.HearingFitness.Core;
@@ -37,6 +46,40 @@ public sealed class HearingFitnessJobTests
         var goal = Assert.Single(await goals.QueryGoalsAsync([today]));
         Assert.Equal(8, (double)goal.Hours, 1);
     }
+
+    [Fact]
+    public async Task SkipOnTheOnboardingStoriesLeadsToTheDailyGoalWhoseChoiceEndsTheOnboarding()
+    {
+        using var host = new AppHost();
+        _ = new HearingAidsOnThePhone(host);
+        HearingFitnessComposition.Configure(host.Container);
+        host.StartServices();
+        var mappings = (ConcurrentDictionary<Type, Type>)typeof(RegistratorViewExtensions)
+            .GetField("ViewViewModelMappings", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
+        try
+        {
+            var ended = new TaskCompletionSource();
+            await host.Resolve<IOnboardingFlow>().StartIfNeededAsync(new CompletionHandler(() => Task.FromResult(ended.TrySetResult())));
+
+            await Run(Assert.IsType<OnboardingViewModel>(host.CurrentViewModel).SkipCommand);
+            var dailyGoal = Assert.IsType<DailyGoalViewModel>(host.CurrentViewModel);
+            for (var wait = 0; wait < 100 && dailyGoal.SelectedDailyGoal == null; wait++)
+                await Task.Delay(50);
+            await Run(dailyGoal.SetDailyGoalCommand);
+            await ended.Task.WaitAsync(TimeSpan.FromSeconds(10));
+
+            Assert.True((await host.Resolve<IRepository<OnboardingState>>().GetAsync(OnboardingState.Id))?.IsOnboardingShown);
+        }
+        finally
+        {
+            // The page map is process-wide: the other composition tests must not meet these pages in their containers.
+            foreach (var viewModel in mappings.Where(m => m.Value.Assembly == typeof(HearingFitnessComposition).Assembly).Select(m => m.Key).ToList())
+                mappings.TryRemove(viewModel, out _);
+        }
+    }
+
+    private static Task Run(System.Windows.Input.ICommand command) =>
+        ((ReactiveUI.ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit>)command).Execute().ToTask();
 
     private static Counter SessionCounter(long sessionId, TimeSpan onTime, DateTimeOffset sessionEnd) => new(
         Guid.NewGuid(), "SN-L", sessionEnd, SamplingType.Session, sessionId, TimeSpan.Zero, TimeSpan.Zero, 0, onTime,

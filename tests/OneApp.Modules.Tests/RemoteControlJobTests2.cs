@@ -24,6 +24,8 @@ using Syrora.OneApp.Lib.MobileDevice.Contracts.RemoteMicrophone;
 using Syrora.OneApp.Lib.UI.Navigation.Extensions;
 using Syrora.OneApp.Module.RemoteControl.Core.Auracast;
 using Syrora.OneApp.Module.RemoteControl.Core.Common;
+using Syrora.OneApp.Module.RemoteControl.Core.Equalizer;
+using Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Streaming;
 using Syrora.OneApp.Module.RemoteControl.Core.RemoteMicrophone;
 using Syrora.OneApp.Module.RemoteControl.Core.Root;
 using Syrora.OneApp.Module.RemoteControl.Core.SoundBooster;
@@ -33,6 +35,7 @@ using Syrora.OneApp.Module.RemoteControl.Core.Tinnitus;
 using Syrora.OneApp.Module.RemoteControl.Core.Toolbox;
 using Syrora.OneApp.Module.RemoteControl.Core.Volume.Source;
 using Syrora.OneApp.Module.RemoteControl.UI;
+using Syrora.OneApp.Module.RemoteControl.UI.SoundControl;
 using HalStreamingDevice = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.Devices.StreamingDevice;
 using HalStreamingState = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.StreamingState;
 using ModuleStreamingDevice = Syrora.OneApp.Module.RemoteControl.Core.Streaming.Devices.StreamingDevice;
@@ -210,6 +213,57 @@ public sealed class RemoteControlJobTests2
         Assert.Equal(new byte[] { 0xE5, 0xD4, 0xC3, 0xB2, 0xA1, 0xC0 }, auracast.Joined.Address);
         Assert.Equal((byte)2, auracast.Joined.AdvertiserSid);
     }
+
+    /// <summary>
+    /// The toolbox tiles act through the toolbox dispatcher: the sound control's mute tile mutes the hearing aid, the
+    /// "more" sheet's mute tile unmutes it. (The GATT aid has no sound booster the wrapper offers: its booster tile is not shown.)
+    /// </summary>
+    [Fact]
+    public async Task MuteTilesOfTheSoundControlAndItsMoreSheetMuteAndUnmuteTheHearingAid()
+    {
+        using var aids = await new Aids(General).PairAsync();
+        var soundControl = AppHost.OnMainThread(() => new SoundControlView());
+        await Until(() => Features(soundControl.ViewModel!).Contains(FeatureType.Mute));
+
+        Tap(soundControl, FeatureType.Mute);
+        await Until(() => aids.Instrument.Main.Muted);
+        soundControl.ViewModel!.OpenToolboxMoreCommand.Execute(null);
+        await Until(() => aids.Host.CurrentViewModel is ToolboxMoreViewModel);
+        Tap(AppHost.OnMainThread(() => Mopups.Services.MopupService.Instance.PopupStack.Last()), FeatureType.Mute);
+        await Until(() => !aids.Instrument.Main.Muted);
+    }
+
+    [Fact]
+    public async Task StreamingEqualiserTileOpensItsSheetWhileTheAidStreamsAndTheBandChangeReachesTheAid()
+    {
+        var tvBox = new byte[] { 0x00, 0x1A, 0x7D, 0xDA, 0x71, 0x13 };
+        using var aids = new Aids(Tv);
+        aids.Instrument.Bond(4, 3, tvBox);
+        aids.Instrument.Stream(2, tvBox, 4);
+        await aids.PairAsync();
+        var soundControl = AppHost.OnMainThread(() => new SoundControlView());
+        await Until(() => Features(soundControl.ViewModel!).Contains(FeatureType.StreamingEqualiser));
+
+        Tap(soundControl, FeatureType.StreamingEqualiser);
+        await Until(() => aids.Host.CurrentViewModel is StreamingEqualizerViewModel);
+        var equaliser = (StreamingEqualizerViewModel)aids.Host.CurrentViewModel!;
+        equaliser.LowFrequency.Value = 6;
+        equaliser.SelectedValueCommand.Execute(null);
+        await Until(() => aids.Instrument.StreamingBandGains[0] != 0);
+
+        Assert.Equal(EqualizerType.Streaming, equaliser.Type);
+        // 6 dB is 32 steps of 20·log10(2)/32 dB in the low band; the mid and high bands stay at 0 dB.
+        Assert.Equal(new sbyte[] { 32, 0, 0, 0, 0, 0, 0, 0 }, aids.Instrument.StreamingBandGains);
+    }
+
+    /// <summary>A tap on the view's toolbox tile of the feature: its button's command with its entry.</summary>
+    private static void Tap(Microsoft.Maui.IVisualTreeElement view, FeatureType feature) => AppHost.OnMainThread(() =>
+    {
+        var tile = view.GetVisualTreeDescendants().OfType<Syrora.OneApp.Lib.UI.VisualLayer.Controls.IconButton>()
+            .First(b => b.CommandParameter is ToolboxItem item && item.FeatureType == feature && b.Parent is Microsoft.Maui.Controls.VisualElement { InputTransparent: false });
+        tile.Command.Execute(tile.CommandParameter);
+        return true;
+    });
 
     private static List<FeatureType> Features(SoundControlViewModel soundControl) =>
         soundControl.SoundControl.ToolboxItems.Select(i => i.FeatureType).ToList();

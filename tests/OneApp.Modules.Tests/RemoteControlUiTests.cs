@@ -55,7 +55,7 @@ public sealed class RemoteControlUiTests
 
             Assert.True(failures.Count == 0, string.Join("\n", failures));
             // Sheets and instruction pages of the sound control, the Auracast pages, plus the sound control view itself.
-            Assert.Equal(25, viewModels.Count);
+            Assert.Equal(27, viewModels.Count);
             Assert.NotNull(host.Resolve<RemoteControlViewModel>());
             Assert.IsType<RemoteControlViewFactory>(host.Resolve<IRemoteControlViewFactory>());
         }

@@ -26,5 +26,11 @@ public enum StreamingState
     PhoneConnecting,
 
     // Common Streaming State
-    Other
+    Other,
+
+    // The streamer the aids take the stream from
+    PhoneStreamer,
+    RemoteStreamer,
+    AuracastStreamer,
+    AuracastWatchStreamer
 }

@@ -23,6 +23,13 @@ public static class SessionStateExtensions
         => sessionState.SelectedHearingInstruments.GetHiQuantity() == 2;
 
     /// <summary>
+    /// Checks if the selected HIs are of the Darwin generation or a later one: the generation reached through UTL.
+    /// </summary>
+    /// <returns>True if the selected HearingInstruments speak UTL; false for older (GATT) ones or none.</returns>
+    public static bool HasDarwinOrHigherInstruments(this ISessionState sessionState)
+        => sessionState.SelectedHearingInstruments.GetHearingAidProtocol() == HearingAidProtocol.UTL;
+
+    /// <summary>
     /// Verify if any paired HearingInstrument is available in the HearingInstrumentGroup.
     /// </summary>
     /// <param name="sessionState">Session state including HearingInstrumentGroup where at least one has

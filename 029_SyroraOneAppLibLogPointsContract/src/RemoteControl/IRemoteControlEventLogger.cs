@@ -19,6 +19,12 @@ public interface IRemoteControlEventLogger
 
     void LogMultipleTVAOrEduMicListEvent(int numberOfDevicesPaired);
 
+    void LogTVAOrEduMicNameChangedEvent();
+
+    void LogActiveTVAOrEduMicChangedEvent(ActiveTvaOrEduMicChangedEventSource source);
+
+    void LogBasicSoundToolUsageEvent(BasicSoundToolUsageEventData data);
+
     void LogPhoneMicStateEvent(PhoneMicState state, int? programId);
 
     void LogProgramChangedEvent(Side? side, ProgramChangedEventDescription currentProgramChangedEvent);

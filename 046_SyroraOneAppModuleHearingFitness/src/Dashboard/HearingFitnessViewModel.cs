@@ -164,7 +164,7 @@ public sealed class HearingFitnessViewModel : OneAppViewModel, INavigationAware 
     public IAlertBarViewModel AlertBarViewModel { get; }
 
     [Reactive]
-    private bool HasData { get; set; }
+    public bool HasData { get; private set; }
 
     [Reactive]
     public bool InaccurateData { get; set; }

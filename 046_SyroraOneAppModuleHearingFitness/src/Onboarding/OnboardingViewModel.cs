@@ -10,7 +10,8 @@ using ReactiveUI.Fody.Helpers;
 namespace Syrora.OneApp.Module.HearingFitness.Core.Onboarding;
 
 /// <summary>
-/// Steps through the introduction stories and then hands over to the daily-goal step.
+/// Steps through the introduction stories and then hands over to the daily-goal step; skipping the stories hands over
+/// at once.
 /// </summary>
 public class OnboardingViewModel : OneAppViewModel, IContainBackButton, IContainAlertBar
 {
@@ -31,12 +32,15 @@ public class OnboardingViewModel : OneAppViewModel, IContainBackButton, IContain
         ShowDailyGoalOrGoToNextStoryCommand =
             ReactiveCommand.CreateFromTask(ShowDailyGoalOrGoToNextStoryAsync).WithExecutionBlocker(this);
         GoBackCommand = ReactiveCommand.CreateFromTask(onboardingFlow.GoBackAsync).WithExecutionBlocker(this);
+        SkipCommand = ReactiveCommand.CreateFromTask(onboardingFlow.GoToDailyGoalAsync).WithExecutionBlocker(this);
         AlertBarViewModel = alertBarViewModelBuilder.Build();
     }
 
     public ICommand ShowDailyGoalOrGoToNextStoryCommand { get; }
 
     public ICommand GoBackCommand { get; }
+
+    public ICommand SkipCommand { get; }
 
     public IAlertBarViewModel AlertBarViewModel { get; }
 

@@ -141,6 +141,10 @@ public sealed class WearingTimeViewModel
 
         this.WhenAnyValue(x => x.DateRangeType).Select(_ => true).ToPropertyEx(this, vm => vm.ChartTypeSwitched);
 
+        this.WhenAnyValue(x => x.SelectedDate)
+            .Select(date => date.Date == dateTimeProvider.GetCurrent().Date)
+            .ToPropertyEx(this, vm => vm.IsTodayData);
+
         // Polls the last sync time right away and then every minute. It stops once a sync from
         // today or later is seen, so a sync that happens later in the session is not picked up.
         Observable.Timer(TimeSpan.Zero, TimeSpan.FromMinutes(1), RxApp.TaskpoolScheduler)
@@ -459,6 +463,10 @@ public sealed class WearingTimeViewModel
 
     [Reactive]
     public bool HasData { get; private set; }
+
+    /// <summary>Whether the selected day is today.</summary>
+    [ObservableAsProperty]
+    public bool IsTodayData { get; }
 
     [Reactive]
     public bool InaccurateData { get; private set; }

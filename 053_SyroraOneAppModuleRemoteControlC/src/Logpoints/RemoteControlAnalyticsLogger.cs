@@ -67,12 +67,11 @@ internal sealed class RemoteControlAnalyticsLogger(
 
     public void LogMutedStateChangedEvent(MuteLogDto muteLogDto, Side side)
     {
-        // Reset happens before logging. That is harmless because the trigger source travels inside
-        // the DTO, not through the keeper.
+        // The keeper is cleared, so a stale source is not attached to a later change.
         muteTriggerSourceKeeper.ResetToDefault();
         remoteControlEventLogger.LogMutedStateChangedEvent(
-            muteLogDto.ProgramId, muteLogDto.TriggerSource, muteLogDto.VolumeSource.ToGodzillaVolumeSource(), muteLogDto.IsSplitted,
-            muteLogDto.IsBinaural, muteLogDto.IsMuted, side);
+            side, muteLogDto.ProgramId.GetValueOrDefault(), muteLogDto.VolumeSource.ToGodzillaVolumeSource(), muteLogDto.IsMuted,
+            muteLogDto.IsSplitted, muteLogDto.IsBinaural);
     }
 
     public void LogActiveTvaOrEduMicChangedEvent(ActiveTvaOrEduMicChangedEventSource source)
@@ -83,38 +82,34 @@ internal sealed class RemoteControlAnalyticsLogger(
     public void LogMultipleTvaOrEduMicListEvent(int numberOfDevicesPaired, int? numberOfDevicesPairedIncorrectly, bool isBinaural,
         int numberOfConnectedHi)
     {
-        remoteControlEventLogger.LogMultipleTVAOrEduMicListEvent(
-            numberOfDevicesPaired, numberOfDevicesPairedIncorrectly, isBinaural, numberOfConnectedHi);
+        remoteControlEventLogger.LogMultipleTVAOrEduMicListEvent(numberOfDevicesPaired);
     }
 
     /// <summary>
-    /// Order matters here. Current is read as an argument before the reset, so this event carries
-    /// the stored source and the next one starts from UserInteraction.
+    /// The event carries the program changed to; the trigger source is reset, so the next change
+    /// starts from UserInteraction.
     /// </summary>
     public void LogProgramChangedEvent(ProgramChangedEventDescription? previousProgram,
         ProgramChangedEventDescription? currentProgram, Side? side)
     {
         remoteControlEventLogger.LogProgramChangedEvent(side,
-            MapProgramChangedEventDescriptionToLogPointsType(previousProgram),
-            MapProgramChangedEventDescriptionToLogPointsType(currentProgram),
-            programTriggerSourceKeeper.Current);
+            MapProgramChangedEventDescriptionToLogPointsType(currentProgram));
 
         programTriggerSourceKeeper.ResetToDefault();
     }
 
     public void LogStreamingChangedEvent(TypeOfStreaming type, StreamingChangedTriggerSource triggerSource)
     {
-        remoteControlEventLogger.LogStreamingChangedEvent(type, triggerSource);
+        remoteControlEventLogger.LogStreamingChangedEvent(type);
     }
 
     /// <summary>
-    /// The trigger source arrives as a parameter, so clearing the keeper first does not change what
-    /// is logged.
+    /// The keeper is cleared, so a stale source is not attached to a later change.
     /// </summary>
     public void LogBoosterState(BoosterState state, int? programId, BoosterChangedTriggerSource triggerSource)
     {
         soundBoosterSourceKeeper.ResetToDefault();
-        remoteControlEventLogger.LogBoosterStateEvent(state, programId, triggerSource);
+        remoteControlEventLogger.LogBoosterStateEvent(state, programId);
     }
 
     /// <summary>
@@ -127,24 +122,24 @@ internal sealed class RemoteControlAnalyticsLogger(
             .Select(CreateProgramLogData)
             .Select(MapProgramLogDataToLogPointsType)
             .ToList();
-        remoteControlEventLogger.LogProgramsStateChangedEvent(side, programLogDataList, triggerSource);
+        remoteControlEventLogger.LogProgramsStateChangedEvent(side, programLogDataList);
     }
 
     /// <summary>
-    /// The DTO already captured the keeper's Current when it was built, so resetting here only
-    /// affects later volume events.
+    /// Resetting the keeper here only affects later volume events. IsMerged is "OneHi" with one
+    /// instrument, else whether the slider is merged.
     /// </summary>
     public void LogVolumeChangedEvent(VolumeChangedDto volumeChangedDto)
     {
         volumeChangeSourceKeeper.ResetToDefault();
-        remoteControlEventLogger.LogVolumeChangedEvent(volumeChangedDto.ProgramId, volumeChangedDto.VolumeLevel,
-            volumeChangedDto.IsMerged,
-            volumeChangedDto.IsStreamingActive, volumeChangedDto.VolumeType, volumeChangedDto.TriggerSource, volumeChangedDto.Side);
+        remoteControlEventLogger.LogVolumeChangedEvent(volumeChangedDto.Side, volumeChangedDto.ProgramId.GetValueOrDefault(),
+            volumeChangedDto.VolumeType, volumeChangedDto.VolumeLevel, volumeChangedDto.IsMerged == bool.FalseString,
+            volumeChangedDto.IsMerged != "OneHi", volumeChangedDto.IsStreamingActive);
     }
 
     public void LogPhoneMicState(PhoneMicState state, int? programId, PhoneMicChangedTriggerSource triggerSource)
     {
-        remoteControlEventLogger.LogPhoneMicStateEvent(state, programId, triggerSource);
+        remoteControlEventLogger.LogPhoneMicStateEvent(state, programId);
     }
 
     private ProgramLogData CreateProgramLogData(HearingAidProgram program)

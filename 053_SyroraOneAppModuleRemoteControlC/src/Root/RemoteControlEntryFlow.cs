@@ -17,10 +17,12 @@ internal sealed class RemoteControlEntryFlow : IRemoteControlEntryFlow
     private readonly StreamingDevicesFlow _streamingDevicesFlow;
     private readonly IAuracastJoinFlow _auracastJoinFlow;
     private readonly IAuracastStateFlow _auracastStateFlow;
+    private readonly IStreamingEqualizerFlow _streamingEqualizerFlow;
 
     public RemoteControlEntryFlow(BottomSheetFlow bottomSheetFlow, IMicEqualizerFlow micEqualizerFlow, StreamingDevicesFlow streamingDevicesFlow,
-        IAuracastJoinFlow auracastJoinFlow, IAuracastStateFlow auracastStateFlow)
+        IAuracastJoinFlow auracastJoinFlow, IAuracastStateFlow auracastStateFlow, IStreamingEqualizerFlow streamingEqualizerFlow)
     {
+        _streamingEqualizerFlow = streamingEqualizerFlow;
         _bottomSheetFlow = bottomSheetFlow;
         _micEqualizerFlow = micEqualizerFlow;
         _streamingDevicesFlow = streamingDevicesFlow;
@@ -28,12 +30,7 @@ internal sealed class RemoteControlEntryFlow : IRemoteControlEntryFlow
         _auracastStateFlow = auracastStateFlow;
     }
 
-    /// <summary>
-    /// The streaming equaliser flow (StreamingEqualizerFlow) is not in the build: it needs an instrument generation
-    /// check no contract answers.
-    /// </summary>
-    public Task StartStreamingEqualiserFlowAsync(StreamingEqualizerViewModelInput input) =>
-        Task.FromException(new NotSupportedException("The streaming equaliser flow is not in the build."));
+    public Task StartStreamingEqualiserFlowAsync(StreamingEqualizerViewModelInput input) => _streamingEqualizerFlow.StartAsync(input);
 
     public Task StartMicEqualiserFlowAsync() => _micEqualizerFlow.StartAsync();
 

@@ -17,7 +17,8 @@ namespace Syrora.OneApp.Module.RemoteControl.Core.SoundControl;
 
 /// <summary>
 /// The sound control of the remote control tab: the aids' programs and the selected one, the main volume (per
-/// side and merged), program changes and volume/mute changes from the sliders, and the toolbox entries.
+/// side and merged), program changes and volume/mute changes from the sliders, and the toolbox entries (a tapped entry
+/// goes to the toolbox dispatcher).
 /// </summary>
 public sealed class SoundControlViewModel : OneAppViewModel
 {
@@ -25,7 +26,8 @@ public sealed class SoundControlViewModel : OneAppViewModel
     private readonly IVolumeChangeUIDispatcher _volumeChangeUiDispatcher;
 
     public SoundControlViewModel(IProgramTracker programTracker, IProgramManager programManager, IVolumeTracker volumeTracker,
-        IVolumeChangeUIDispatcher volumeChangeUiDispatcher, BottomSheetFlow flow, IToolboxTracker toolboxTracker)
+        IVolumeChangeUIDispatcher volumeChangeUiDispatcher, BottomSheetFlow flow, IToolboxTracker toolboxTracker,
+        IToolboxActionDispatcher toolboxActionDispatcher)
     {
         _programManager = programManager;
         _volumeChangeUiDispatcher = volumeChangeUiDispatcher;
@@ -37,6 +39,7 @@ public sealed class SoundControlViewModel : OneAppViewModel
         ChangeMuteCommand = ReactiveCommand.Create(() => SendMute(SoundControl.Left.IsMuted, SoundControl.Right.IsMuted));
         OpenStreamingDevicesCommand = ReactiveCommand.CreateFromTask(flow.OpenAsync<StreamingDevicesViewModel>);
         OpenToolboxMoreCommand = ReactiveCommand.CreateFromTask(() => flow.OpenAsync<ToolboxMoreViewModel, SoundControlBindable>(SoundControl));
+        ExecuteFeatureCommand = ReactiveCommand.Create<ToolboxItem>(toolboxActionDispatcher.TriggerToolboxItemChange);
 
         programTracker.ProgramsChangedObservable
             .Subscribe(programs => SoundControl.Programs = programs.Select(p => new HearingAidProgramUiModel(p)).ToList())
@@ -67,6 +70,8 @@ public sealed class SoundControlViewModel : OneAppViewModel
     public ICommand OpenStreamingDevicesCommand { get; }
 
     public ICommand OpenToolboxMoreCommand { get; }
+
+    public ICommand ExecuteFeatureCommand { get; }
 
     private void OnProgramChanged(ActivePrograms programs)
     {

@@ -1,23 +1,24 @@
 namespace Syrora.OneApp.Module.RemoteControl.Core.Toolbox;
 
 /// <summary>
-/// The sound tools the toolbox offers.
+/// The sound tools the toolbox offers. The core's entries and the UI's tiles name some tools differently: the names
+/// at the end stand for the same tools as the ones they are set to.
 /// </summary>
 public enum FeatureType
 {
     Mute,
-    VolumeMute,
     VolumeMergedSplit,
-    VolumeOffsetSplit,
     StreamingEqualiser,
     Mic,
-    RemoteMicrophone,
     MicEqualiser,
     SoundBooster,
-    SpeechBooster,
     SoundModulation,
     TinnitusEqualiser,
-    TinnitusModulation,
     StreamingDevices,
-    Auracast
+    Auracast,
+    VolumeMute = Mute,
+    VolumeOffsetSplit = VolumeMergedSplit,
+    RemoteMicrophone = Mic,
+    SpeechBooster = SoundBooster,
+    TinnitusModulation = SoundModulation
 }

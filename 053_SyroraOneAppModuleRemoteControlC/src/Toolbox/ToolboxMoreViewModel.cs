@@ -9,13 +9,15 @@ using ReactiveUI.Fody.Helpers;
 namespace Syrora.OneApp.Module.RemoteControl.Core.Toolbox;
 
 /// <summary>
-/// The sheet with all toolbox entries of the sound control that opened it (the sound control passes its state).
+/// The sheet with all toolbox entries of the sound control that opened it (the sound control passes its state); a
+/// tapped entry goes to the toolbox dispatcher.
 /// </summary>
 public sealed class ToolboxMoreViewModel : ReactiveObject, INavigationAware<SoundControlBindable>
 {
-    public ToolboxMoreViewModel(BottomSheetFlow flow)
+    public ToolboxMoreViewModel(BottomSheetFlow flow, IToolboxActionDispatcher toolboxActionDispatcher)
     {
         GoBackCommand = ReactiveCommand.CreateFromTask(flow.GoBackAsync);
+        ToggleFeatureCommand = ReactiveCommand.Create<ToolboxItem>(toolboxActionDispatcher.TriggerToolboxItemChange);
     }
 
     [Reactive]
@@ -25,6 +27,8 @@ public sealed class ToolboxMoreViewModel : ReactiveObject, INavigationAware<Soun
     public VolumeSource ItemVolumeSource => SoundControl.VolumeSource;
 
     public ICommand GoBackCommand { get; }
+
+    public ICommand ToggleFeatureCommand { get; }
 
     public void HandleInputParameter(SoundControlBindable param)
     {

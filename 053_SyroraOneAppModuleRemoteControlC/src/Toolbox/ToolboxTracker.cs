@@ -3,6 +3,7 @@ using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Program;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.RemoteMicrophone;
 using Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Microphone.ConditionController;
+using Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Streaming.ConditionController;
 using Syrora.OneApp.Module.RemoteControl.Core.Program;
 using Syrora.OneApp.Module.RemoteControl.Core.SoundBooster;
 using Syrora.OneApp.Module.RemoteControl.Core.Toolbox.Items;
@@ -10,23 +11,23 @@ using Syrora.OneApp.Module.RemoteControl.Core.Toolbox.Items;
 namespace Syrora.OneApp.Module.RemoteControl.Core.Toolbox;
 
 /// <summary>
-/// Publishes the toolbox entries the current program and instruments support, in the provider's order, each time
-/// the program or the session changes. The streaming and tinnitus equaliser entries are not offered: their flow
-/// (StreamingEqualizerFlow) is not in the build.
+/// Publishes the toolbox entries the current program and instruments support, in this order, each time the program
+/// or the session changes.
 /// </summary>
 internal sealed class ToolboxTracker : IToolboxTracker
 {
     private static readonly FeatureType[] Order =
     {
         FeatureType.Mute, FeatureType.VolumeMergedSplit, FeatureType.SoundBooster, FeatureType.Mic, FeatureType.MicEqualiser,
-        FeatureType.StreamingDevices, FeatureType.SoundModulation
+        FeatureType.StreamingEqualiser, FeatureType.StreamingDevices, FeatureType.SoundModulation, FeatureType.TinnitusEqualiser
     };
 
     private readonly IObservable<IEnumerable<ToolboxItem>> _items;
 
     public ToolboxTracker(IToolboxItemsProvider itemsProvider, AuracastItem auracastItem, IProgramTracker programTracker,
         ISessionStateTracker sessionStateTracker, ISoundBoosterAvailabilityController soundBoosterAvailability,
-        IMicrophoneEqualiserAvailabilityController microphoneEqualiserAvailability, IRemoteMicrophoneManager remoteMicrophoneManager)
+        IMicrophoneEqualiserAvailabilityController microphoneEqualiserAvailability, IRemoteMicrophoneManager remoteMicrophoneManager,
+        IStreamingEqualiserAvailabilityController streamingEqualiserAvailability)
     {
         auracastItem.StartTracking();
         _items = programTracker.ProgramChangedObservable
@@ -49,8 +50,9 @@ internal sealed class ToolboxTracker : IToolboxTracker
                         FeatureType.SoundBooster => await soundBoosterAvailability.IsSupported(),
                         FeatureType.Mic => remoteMicrophoneManager.IsSupported() && t.program.SupportsRemoteMic(),
                         FeatureType.MicEqualiser => microphoneEqualiserAvailability.IsSupported(),
+                        FeatureType.StreamingEqualiser => streamingEqualiserAvailability.IsStreamingEqualizerAvailable(t.program),
                         FeatureType.StreamingDevices => t.program.SupportsStreaming(),
-                        FeatureType.SoundModulation => t.program.IsTinnitus,
+                        FeatureType.SoundModulation or FeatureType.TinnitusEqualiser => t.program.IsTinnitus,
                         _ => false
                     };
                     if (supported)

@@ -4,8 +4,8 @@ using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Volume;
 namespace Syrora.OneApp.Module.RemoteControl.Core.Volume;
 
 /// <summary>
-/// Sends the volume values and mute flags given for each side as one volume change request; a side
-/// without a value is left as it is.
+/// Sends the volume values and mute flags given for each side as one volume change request; a value not given is
+/// sent as the source's current one (a GATT instrument takes volume and mute only together).
 /// </summary>
 internal sealed class VolumeDispatcher : IVolumeDispatcher
 {
@@ -18,11 +18,17 @@ internal sealed class VolumeDispatcher : IVolumeDispatcher
 
     public Task SendValues((int? Left, int? Right)? volume, (bool? Left, bool? Right)? mute = null, VolumeSource source = VolumeSource.Main, bool muteOverride = false)
     {
+        var current = source switch
+        {
+            VolumeSource.Streaming => _volumeManager.CurrentStreaming,
+            VolumeSource.Tinnitus => _volumeManager.CurrentTinnitus,
+            _ => _volumeManager.CurrentMain
+        };
         var request = new VolumeChangeRequest.Builder(source)
-            .WithLeftVolumeRequest(volume?.Left)
-            .WithRightVolumeRequest(volume?.Right)
-            .WithLeftMuteRequest(mute?.Left)
-            .WithRightMuteRequest(mute?.Right)
+            .WithLeftVolumeRequest(volume?.Left ?? current?.Left?.Value)
+            .WithRightVolumeRequest(volume?.Right ?? current?.Right?.Value)
+            .WithLeftMuteRequest(mute?.Left ?? current?.Left?.IsMuted)
+            .WithRightMuteRequest(mute?.Right ?? current?.Right?.IsMuted)
             .Build();
 
         return _volumeManager.SendVolumeChangeAsync(request);

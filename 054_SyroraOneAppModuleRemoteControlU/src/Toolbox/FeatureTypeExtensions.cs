@@ -22,6 +22,7 @@ namespace Syrora.OneApp.Module.RemoteControl.UI.Toolbox
                 FeatureType.TinnitusModulation => ("RemoteControl_SoundControlView_TinnitusModulation_IconButton", "icon_tinnitus_modulation_SVG", Strings.RemoteControl_ToolboxItem_TinnitusModulation),
                 FeatureType.VolumeOffsetSplit => ("RemoteControl_SoundControlView_VolumeMergedSplit_IconButton", "icon_unmerge_sound_controls_SVG", Strings.RemoteControl_ToolboxItem_Unmerge),
                 FeatureType.VolumeMute => ("RemoteControl_SoundControlView_Mute_IconButton", "icon_mute_SVG", GetMuteName(volumeSource)),
+                FeatureType.TinnitusEqualiser => ("RemoteControl_SoundControlView_TinnitusEqualiser_IconButton", "icon_tinnitus_sound_equalizer_SVG", self.Name),
                 FeatureType.StreamingDevices => ("RemoteControl_SoundControlView_StreamingDevices_IconButton", "icon_external_device_SVG", Strings.RemoteControl_ToolboxItem_StreamingDevices),
                 _ => throw new InvalidOperationException($"Unexpected {nameof(FeatureType)}: {self.FeatureType}")
             };

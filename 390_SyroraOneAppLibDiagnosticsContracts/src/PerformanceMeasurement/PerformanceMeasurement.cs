@@ -56,7 +56,8 @@ public enum SensorExecutionMode
     Sequential,
     Parallel,
     Concurrent,
-    OneOff
+    OneOff,
+    Background
 }
 
 /// <param name="Name">The step's name.</param>

@@ -13,22 +13,24 @@ namespace Syrora.OneApp.Module.RemoteControl.Core.Equaliser.Streaming
     {
         public string Key => _key;
         public IReadOnlyDictionary<string, string> StorageKeyValueDictionary => _storedFrequencies;
+        public Dictionary<string, string> EqualizerFrequencies => _storedFrequencies;
         public bool SecureStorage => false;
         public Guid Id => _id;
 
         private readonly Guid _id;
         private readonly string _key;
-        private readonly IReadOnlyDictionary<string,string> _storedFrequencies;
+        private readonly Dictionary<string,string> _storedFrequencies;
 
-        public EqualizerFrequenciesStoreable(Guid id, Dictionary<string,string> storedFrequencies)
+        public EqualizerFrequenciesStoreable(Guid id, Dictionary<string,string> equalizerFrequencies)
         {
             _id = id;
             // The key is always the type name, so every instance shares one storage key and only
             // the Id tells records apart.
             _key = nameof(EqualizerFrequenciesStoreable);
             // Keeps the caller's dictionary itself, so later changes by the caller show through
-            // StorageKeyValueDictionary.
-            _storedFrequencies = storedFrequencies;
+            // StorageKeyValueDictionary. The parameter is named as EqualizerFrequencies, so a stored
+            // record is read back through this constructor.
+            _storedFrequencies = equalizerFrequencies;
         }
     }
 }

@@ -17,8 +17,8 @@ namespace Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Streaming
         Task StoreEqualizerDataAsync(BandGains bandGains, StreamingState? streamingState, ProgramCategory programCategory);
 
         /// <summary>
-        /// Loading needs the full program and the general streaming state.
+        /// Loading needs the full program and the streaming state a save was made under.
         /// </summary>
-        Task<BandGains> RetrieveEqualizerDataAsync(HearingAidProgram program, GeneralStreamingState streamingState);
+        Task<BandGains> RetrieveEqualizerDataAsync(HearingAidProgram program, StreamingState? streamingState);
     }
 }

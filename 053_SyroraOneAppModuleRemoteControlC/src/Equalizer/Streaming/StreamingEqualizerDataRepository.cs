@@ -15,6 +15,7 @@ using Syrora.OneApp.Lib.InternalFramework.DateTime;
 using Syrora.OneApp.Lib.Storage.Contracts.Database;
 using Syrora.OneApp.Module.RemoteControl.Core.Equaliser.Streaming;
 using JetBrains.Annotations;
+using StreamingState = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.StreamingState;
 
 namespace Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Streaming;
 
@@ -72,15 +73,15 @@ public sealed class StreamingEqualizerDataRepository : IStreamingEqualizerDataRe
     /// parsing throws; callers then keep the current levels.
     /// </summary>
     public async Task<BandGains?> RetrieveEqualizerDataAsync(HearingAidProgram program,
-        GeneralStreamingState streamingState)
+        StreamingState? streamingState)
     {
         _appLogger.Debug(
             "Retrieving equalizer data for program category \'{programCategory}\' and streaming state \'{streamingState}\'",
             [program.ProgramCategory, streamingState]);
 
-        // Reads use the Any state of the general streaming state, so the key matches what a save
-        // under the same streaming type produced.
-        string storageKey = ConstructStorageKey(streamingState.Any, program.ProgramCategory);
+        // Reads build the key as saves do, so the key matches what a save under the same streaming
+        // type produced.
+        string storageKey = ConstructStorageKey(streamingState, program.ProgramCategory);
         try
         {
             var equalizerFrequenciesStoreable = await RetrieveSavedValues();

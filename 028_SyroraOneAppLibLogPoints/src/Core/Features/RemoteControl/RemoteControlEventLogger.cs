@@ -32,6 +32,15 @@ internal sealed class RemoteControlEventLogger : IRemoteControlEventLogger
     public void LogMultipleTVAOrEduMicListEvent(int numberOfDevicesPaired) =>
         _godzillaAnalytics.TrackEvent(new MultipleTvaOrEduMicListEvent(_consentProvider.AnonymousDataConsent, numberOfDevicesPaired));
 
+    public void LogTVAOrEduMicNameChangedEvent() =>
+        _godzillaAnalytics.TrackEvent(new TvaOrEduMicNameChangedEvent(_consentProvider.AnonymousDataConsent));
+
+    public void LogActiveTVAOrEduMicChangedEvent(ActiveTvaOrEduMicChangedEventSource source) =>
+        _godzillaAnalytics.TrackEvent(new ActiveTvaOrEduMicChangedEvent(_consentProvider.AnonymousDataConsent, source));
+
+    public void LogBasicSoundToolUsageEvent(BasicSoundToolUsageEventData data) =>
+        _godzillaAnalytics.TrackEvent(new BasicSoundToolUsageEvent(_consentProvider.AnonymousDataConsent, data));
+
     public void LogPhoneMicStateEvent(PhoneMicState state, int? programId) =>
         _godzillaAnalytics.TrackEvent(new PhoneMicStateEvent(_consentProvider.AnonymousDataConsent, state, programId));
 

@@ -7,6 +7,7 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reactive.Threading.Tasks;
 using System.Windows.Input;
+using Syrora.OneApp.Lib.UI.Core.AppThemes;
 using Syrora.OneApp.Lib.UI.Core.Navigation;
 using Syrora.OneApp.Lib.UI.Core.Utils;
 using Syrora.OneApp.Lib.UI.Core.ViewModels;
@@ -27,16 +28,22 @@ public class MyProfileSignedInViewModel : OneAppViewModel, INavigationAware, ICo
 {
     private readonly IAuthenticationManager authenticationManager;
     private readonly IDataLocationService dataLocationService;
+    private readonly IThemeSelectionController themeSelectionController;
+    private ThemeChoice selectedTheme;
 
     public MyProfileSignedInViewModel(
         IMyProfileFlow myProfileFlow,
         IAuthenticationManager authenticationManager,
         IToggleConsentBuilder toggleConsentBuilder,
         IDataLocationService dataLocationService,
-        IAlertBarViewModelBuilder alertBarViewModelBuilder)
+        IAlertBarViewModelBuilder alertBarViewModelBuilder,
+        IThemeSelectionController themeSelectionController)
     {
         this.authenticationManager = authenticationManager;
         this.dataLocationService = dataLocationService;
+        this.themeSelectionController = themeSelectionController;
+        this.Subscriptions.Add(themeSelectionController.SelectedThemeObservable
+            .Subscribe(theme => this.RaiseAndSetIfChanged(ref selectedTheme, theme, nameof(SelectedTheme))));
 
         // The blocker stops commands on this page from running together;
         // IsDataLocationInitializing tracks this command while it runs.
@@ -94,6 +101,21 @@ public class MyProfileSignedInViewModel : OneAppViewModel, INavigationAware, ICo
     public ICommand SignOutCommand { get; }
 
     public ICommand GoBackCommand { get; }
+
+    public bool IsThemeSelectionSupported => themeSelectionController.IsThemeSelectionSupported;
+
+    /// <summary>
+    /// The theme the controller applies: a choice made here is set in it; its choices are shown here.
+    /// </summary>
+    public ThemeChoice SelectedTheme
+    {
+        get => selectedTheme;
+        set
+        {
+            this.RaiseAndSetIfChanged(ref selectedTheme, value);
+            themeSelectionController.SetTheme(value);
+        }
+    }
 
     /// <summary>
     /// Details are reloaded on every visit because the user may have changed account or region

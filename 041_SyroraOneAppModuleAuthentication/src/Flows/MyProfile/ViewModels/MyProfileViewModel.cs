@@ -3,6 +3,7 @@ using System.Reactive;
 using System.Reactive.Linq;
 using System.Windows.Input;
 using Syrora.OneApp.Lib.Configuration.Contracts;
+using Syrora.OneApp.Lib.UI.Core.AppThemes;
 using Syrora.OneApp.Lib.UI.Core.Navigation;
 using Syrora.OneApp.Lib.UI.Core.Utils;
 using Syrora.OneApp.Lib.UI.Core.ViewModels;
@@ -18,13 +19,21 @@ namespace Syrora.OneApp.Module.Authentication.Core.Flows.MyProfile.ViewModels;
 
 public class MyProfileViewModel : OneAppViewModel, INavigationAware, IContainBackButton, IContainAlertBar
 {
+    private readonly IThemeSelectionController _themeSelectionController;
+    private ThemeChoice _selectedTheme;
+
     public MyProfileViewModel(
         IMyProfileFlow myProfileFlow,
         IToggleConsentBuilder toggleConsentBuilder,
         ILocalizer localizer,
         IAlertBarViewModelBuilder alertBarViewModelBuilder,
-        ILocalFeatureToggles featureToggles)
+        ILocalFeatureToggles featureToggles,
+        IThemeSelectionController themeSelectionController)
     {
+        _themeSelectionController = themeSelectionController;
+        Subscriptions.Add(themeSelectionController.SelectedThemeObservable
+            .Subscribe(theme => this.RaiseAndSetIfChanged(ref _selectedTheme, theme, nameof(SelectedTheme))));
+
         // With account creation off, both commands stay null, so the bound buttons do nothing.
         if (featureToggles.IsAccountCreationEnabled)
         {
@@ -80,6 +89,21 @@ public class MyProfileViewModel : OneAppViewModel, INavigationAware, IContainBac
     public bool IsSignUpLoading { get; }
 
     public string OtherCredentialsText { get; }
+
+    public bool IsThemeSelectionSupported => _themeSelectionController.IsThemeSelectionSupported;
+
+    /// <summary>
+    /// The theme the controller applies: a choice made here is set in it; its choices are shown here.
+    /// </summary>
+    public ThemeChoice SelectedTheme
+    {
+        get => _selectedTheme;
+        set
+        {
+            this.RaiseAndSetIfChanged(ref _selectedTheme, value);
+            _themeSelectionController.SetTheme(value);
+        }
+    }
 
     /// <summary>
     /// Restarts every toggle on each visit so consent states are refreshed.
