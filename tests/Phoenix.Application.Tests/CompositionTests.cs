@@ -110,6 +110,16 @@ public class CompositionTests
                 Assert.NotNull(container.Resolve(service));
             }
 
+            // The firmware upgrades (225) read the program's settings and the manufacturer info and version it ships; the upgrade
+            // sessions' data engines are the online (810) and the offline one.
+            foreach (var service in new[] { typeof(Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.IFirmwareUpgradeManager), typeof(Galmeria.Phoenix.BusinessLogic.DemoFlex.IDemoFlexManager),
+                         typeof(Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.DeviceUpgrade.IDeviceFirmwareUpgradeManager) })
+            {
+                Assert.NotNull(container.Resolve(service));
+            }
+            var engines = container.Resolve<Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.IUpgradeServiceSelector>();
+            Assert.NotSame(engines.GetFirmwareUpgradeDataEngine(Galmeria.Phoenix.BusinessLogic.UpdateMode.Online), engines.GetFirmwareUpgradeDataEngine(Galmeria.Phoenix.BusinessLogic.UpdateMode.Offline));
+
             // The remote-assistance manager's cloud (the preloader's import) is the brand's cloud plug-in's, loaded from the program folder.
             Assert.Same(container.Resolve<Galmeria.RemoteAssistance.CloudSessionInterface.IRemoteAssistanceCloudSession>(),
                 container.Resolve<Galmeria.RemoteAssistance.CloudSessionInterface.IRemoteAssistanceCloudConfiguration>());

@@ -12,7 +12,7 @@ using Syrora.MpConfig.Core;
 namespace Phoenix.Application.Tests;
 
 /// <summary>The start's registrations (ContainerBuilder's order).</summary>
-public static class StartComposition
+public static partial class StartComposition
 {
     /// <summary>
     /// The product data the configuration database would hold: the device layer tests' instrument model (HIPC) and the
@@ -44,19 +44,6 @@ public static class StartComposition
     /// </summary>
     public static string ProductDataFolder =>
         ProductData.Value.GetRequiredService<Syrora.MpConfig.Core.IServiceConfigurationProvider>().LookupValue("CommonApplicationData");
-
-    /// <summary>The program's settings (103's App.config, shipped beside the program as its .dll.config), as the start reads them.</summary>
-    public static void UseProgramSettings()
-    {
-        var configuration = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None);
-        foreach (var setting in XElement.Load(Path.Combine(AppContext.BaseDirectory, "Galmeria.Phoenix.Application.Bootstrapper.dll.config")).Element("appSettings")!.Elements("add"))
-        {
-            configuration.AppSettings.Settings.Remove((string)setting.Attribute("key"));
-            configuration.AppSettings.Settings.Add((string)setting.Attribute("key"), (string)setting.Attribute("value"));
-        }
-        configuration.Save(System.Configuration.ConfigurationSaveMode.Modified);
-        System.Configuration.ConfigurationManager.RefreshSection("appSettings");
-    }
 
     /// <summary>
     /// The start's registrations (every service the start composes has its class), and the service locator set.

@@ -22,12 +22,11 @@ public class WindowsCompositionTests
     private static readonly string[] WindowsRegistrations = { "Galmeria.Phoenix.Application.ApplicationCore.IApplicationResourcesProvider" };
 
     /// <summary>
-    /// Two business-logic services no file holds a class of, which the start reaches only through a Lazy it does not
-    /// read: the firmware upgrade's data engine V2 and the office's OAS data migration task factory.
+    /// A business-logic service no file holds a class of, which the start reaches only through a Lazy it does not
+    /// read: the office's OAS data migration task factory.
     /// </summary>
     private static readonly string[] Waiting =
     {
-        "Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeDataEngineInterface.IFirmwareUpgradeDataEngineV2",
         "Galmeria.Phoenix.BusinessLogic.OasDataMigrator.IMigrationTaskFactory",
     };
 

@@ -1,12 +1,14 @@
-using System.Configuration;
 using System.Net;
 using System.Net.Sockets;
 using CcsCapabilityService.StandIn;
 using Galmeria.Phoenix;
+using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade;
+using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager;
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
+using Galmeria.Phoenix.BusinessLogic.UpgradeSession;
 using Galmeria.Phoenix.Configuration.ComponentConfiguration;
 using Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.HiFirmwareUpgrade;
 using Microsoft.Extensions.DependencyInjection;
@@ -32,49 +34,8 @@ public class HearingAidFirmwareUpgradeTests
     [Fact]
     public async Task TheDetectedHearingAidsUpgradeSessionAsksTheUpdateServiceForItsPackage()
     {
-        // The installation's data the upgrader reads from the application's settings: the manufacturer info (brand), the
-        // common data folder the packages are kept in, the capability service's loopback environment.
-        var folder = Path.Combine(Path.GetTempPath(), "hifwu" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        var manufacturerInfo = Path.Combine(folder, "ManufacturerInfo.xml");
-        File.WriteAllText(manufacturerInfo, "<ManufacturerInfo><MarketName>Global</MarketName><Brand>Belmerex</Brand></ManufacturerInfo>");
-        var configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-        foreach (var (key, value) in new[] { ("CcsEnvironment", "Local"), ("ManufacturerInfoLocation", manufacturerInfo), ("CommonApplicationData", folder) })
-        {
-            configuration.AppSettings.Settings.Remove(key);
-            configuration.AppSettings.Settings.Add(key, value);
-        }
-
-        configuration.Save(ConfigurationSaveMode.Modified);
-        ConfigurationManager.RefreshSection("appSettings");
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        // The instrument's package: its identification data (the software revision shown to the user) and the images (the
-        // firmware image, the write driver and its place in RAM).
-        byte[] image = [.. Enumerable.Range(1, 64).Select(i => (byte)i)];
-        var identification = "<UpdatePackageIdentificationData><ContentSetup Link=\"Wireless\"><Variables><Variable Link=\"software_revision_string\" PrimValue=\"2.0\" /></Variables></ContentSetup></UpdatePackageIdentificationData>";
-        using var server = new Phoenix.RemoteAssistance.Tests.UpgradeServer($"http://127.0.0.1:{port}/dfu/", "hi-package-1", "2.0.0", new Dictionary<string, byte[]>
-        {
-            ["UpdatePackageIdentificationData.xml"] = System.Text.Encoding.UTF8.GetBytes(identification),
-            ["ConfigurationImage.bin"] = image,
-            ["ReadWriteImageDriverRoute.bin"] = [5, 6],
-            ["ReadWriteImageDriverFile.bin"] = [7, 8],
-        });
-        // Not connected: the connected sides 174's upgrade support reads (179 ConnectionModule, WPF only, not built here; the user
-        // interface's language is the program's, 172's UiLocaleManager). The hardware platform's battery level below which no
-        // instrument is updated (%).
-        var host = DetectConnectTests.Compose(services =>
-        {
-            services.AddSingleton(DetectConnectTests.WpfOnly<Galmeria.Phoenix.CommonUI.Support.IKnowConnectedSides>.Create());
-        }, constants: new Dictionary<string, object> { ["HWIP.BatteryLevelFittingThreshold"] = 10 });
-        // The instrument in the left socket of the wired programmer (its ports "0" and "1").
-        host.Medium.Port = "0";
-        using var ccs = new CapabilityServer(host.Get<ICcsConfigurationProvider>().GetCcsEnvironmentConfiguration().Element("Url")!.Value);
-        ccs.Publish("esoftwareupdateservice", new Version(1, 0), new { baseUrl = $"http://127.0.0.1:{port}/dfu" });
-        await DetectConnectTests.FitAsync(host);
-        var instrument = await DetectConnectTests.DetectAsync(host);
+        using var installation = await InstallAsync();
+        var (host, server, instrument) = (installation.Host, installation.Server, installation.Instrument);
 
         // The application's upgrade session (174's session information) and its upgrade support, as the upgrade view drives them.
         var upgrade = host.Get<IHiUpgradeSessionInformationProvider>().SessionId;
@@ -108,6 +69,106 @@ public class HearingAidFirmwareUpgradeTests
         Assert.Equal((StrictSide.Left, "2.0.0 NoBondingList"), Assert.Single(broker.Upgrades));
         Assert.Equal(new[] { ("package", instrument.Serial), ("updatestarted", instrument.Serial), ("updateended", instrument.Serial) }, server.Requests);
         // The image in the instrument's flash (its raw NVRAM).
-        Assert.Equal(image[18..], host.Device.ReadNvramFile(0, 18, image.Length - 18));
+        Assert.Equal(Image[18..], host.Device.ReadNvramFile(0, 18, Image.Length - 18));
+    }
+
+    /// <summary>
+    /// A wireless-capable instrument (its platform has a primary and a maintenance application) taken into an online upgrade
+    /// session of its same firmware: the session asks for its package through the online data engine (810's client of the
+    /// update service) and reads it as an available update. The offline engine answers from the packages kept in the
+    /// installation's package folder: a development package only when development packages are allowed, for the instrument's
+    /// serial number.
+    /// </summary>
+    [Fact]
+    public async Task TheWirelessHearingAidsOnlineSessionAsksTheUpdateServiceAndTheOfflineEngineAnswersFromItsPackages()
+    {
+        using var installation = await InstallAsync();
+        var (host, server, instrument) = (installation.Host, installation.Server, installation.Instrument);
+        // What the detection flow gives for such a platform (209): the stand-in serves no app state (UTL detect info), which the
+        // flow reads for one, so the wired instrument's detection is given the platform's applications here.
+        Assert.True(host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForWrite(DetectConnectTests.SessionId, out var medium));
+        using (medium)
+        {
+            var detected = medium.Session.DetectedInstruments.OfType<Galmeria.Phoenix.BusinessLogic.DetectedInstruments.PhoenixCompleteInstrument>().Single();
+            (detected.SupportsWirelessUpgrade, detected.PrimaryAppFirmwareVersion, detected.MaintenanceAppFirmwareVersion) = (true, new Version(1, 0, 0), new Version(1, 0, 0));
+            medium.Commit();
+        }
+
+        var upgrade = host.Get<IHiUpgradeSessionInformationProvider>().SessionId;
+        await host.Get<IHiFirmwareUpgradeManager>().StartUpgradeSessionForDetected(DetectConnectTests.SessionId, upgrade, "detect-1", UpgradeScope.SameFirmware, false, UpdateMode.Online, new Sideable<string> { Left = instrument.Serial }, false, CancellationToken.None);
+        await host.Get<IActionQueue>().WaitForPendingActionsAsync(upgrade);
+        var session = host.Get<IHiUpgradeSessionStorage>().GetHiUpgradeSessionForRead(upgrade);
+        Assert.Equal(("package", instrument.Serial), Assert.Single(server.Requests));
+        Assert.True(session.Instruments.Left.DetectedInstrument.UpdateAvailable);
+        Assert.Equal("2.0", session.Instruments.Left.DetectedInstrument.FirmwareNewestVersionForUser);
+
+        var identification = session.Instruments.Left.IdentificationData;
+        var development = Directory.CreateDirectory(Path.Combine(installation.Folder, "FirmwareUpdater", "FirmwarePackages", "Development")).FullName;
+        File.WriteAllText(Path.Combine(development, "offline-1.json"), Newtonsoft.Json.JsonConvert.SerializeObject(new FirmwareUpdatePackage
+        {
+            UpdatePackageIdentificationData = new Galmeria.Phoenix.BusinessLogic.UpgradeSession.UpdatePackageIdentificationData { UpdatePackageUid = "offline-1", InternalInstrumentBrand = identification.InternalInstrumentBrand, InternalInstrumentModel = identification.InternalInstrumentModel },
+            ZipData = [1, 2, 3],
+        }));
+        var offline = host.Get<IUpgradeServiceSelector>().GetFirmwareUpgradeDataEngine(UpdateMode.Offline);
+        Assert.Equal(CloudResponseStatus.FwNotAvailable, (await offline.RequestAvailableUpdatePackage(identification, null, false, CancellationToken.None)).ResponseStatus);
+        var answer = await offline.RequestAvailableUpdatePackage(identification, null, true, CancellationToken.None);
+        Assert.Equal(CloudResponseStatus.Success, answer.ResponseStatus);
+        Assert.Equal(("offline-1", instrument.Serial), (answer.Result.UpdatePackageIdentificationData.UpdatePackageUid, answer.Result.UpdatePackageIdentificationData.SerialNumber));
+        Assert.Single(server.Requests);
+    }
+
+    /// <summary>
+    /// The instrument's package: its identification data (the software revision shown to the user), the images of a wired
+    /// upgrade (the firmware image, the write driver and its place in RAM) and the applications of a wireless one.
+    /// </summary>
+    private static readonly byte[] Image = [.. Enumerable.Range(1, 64).Select(i => (byte)i)];
+
+    private static readonly Dictionary<string, byte[]> PackageFiles = new()
+    {
+        ["UpdatePackageIdentificationData.xml"] = System.Text.Encoding.UTF8.GetBytes("<UpdatePackageIdentificationData><ContentSetup Link=\"Wireless\"><Variables><Variable Link=\"software_revision_string\" PrimValue=\"2.0\" /></Variables></ContentSetup></UpdatePackageIdentificationData>"),
+        ["ConfigurationImage.bin"] = Image,
+        ["ReadWriteImageDriverRoute.bin"] = [5, 6],
+        ["ReadWriteImageDriverFile.bin"] = [7, 8],
+        ["Primary/app.duffy.json"] = "{}"u8.ToArray(),
+        ["Maintenance/app.duffy.json"] = "{}"u8.ToArray(),
+    };
+
+    /// <summary>The installation, the update service and the business logic on the instrument stand-in with its instrument.</summary>
+    private sealed record Installation(DeviceLayer.Managers.Tests.Host Host, Phoenix.RemoteAssistance.Tests.UpgradeServer Server, CapabilityServer Ccs, string Folder,
+        Galmeria.Phoenix.BusinessLogic.DetectedInstruments.PhoenixCompleteInstrument Instrument) : IDisposable
+    {
+        public void Dispose()
+        {
+            Server.Dispose();
+            Ccs.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The program's settings (the installation's data folder, where the packages are kept, is the test's own), the update
+    /// service with the instrument's package and the capability service that publishes it; the instrument, in the left socket
+    /// of the wired programmer, fitted and detected in the fitting session.
+    /// </summary>
+    private static async Task<Installation> InstallAsync()
+    {
+        var folder = Directory.CreateTempSubdirectory("hifwu").FullName;
+        Phoenix.Application.Tests.StartComposition.UseProgramSettings(("CommonApplicationData", folder));
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        var server = new Phoenix.RemoteAssistance.Tests.UpgradeServer($"http://127.0.0.1:{port}/dfu/", "hi-package-1", "2.0.0", PackageFiles);
+        // Not connected: the connected sides 174's upgrade support reads (179 ConnectionModule, WPF only, not built here; the user
+        // interface's language is the program's, 172's UiLocaleManager). The hardware platform's battery level below which no
+        // instrument is updated (%).
+        var host = DetectConnectTests.Compose(services =>
+        {
+            services.AddSingleton(DetectConnectTests.WpfOnly<Galmeria.Phoenix.CommonUI.Support.IKnowConnectedSides>.Create());
+        }, constants: new Dictionary<string, object> { ["HWIP.BatteryLevelFittingThreshold"] = 10 });
+        host.Medium.Port = "0";
+        var ccs = new CapabilityServer(host.Get<ICcsConfigurationProvider>().GetCcsEnvironmentConfiguration().Element("Url")!.Value);
+        ccs.Publish("esoftwareupdateservice", new Version(1, 0), new { baseUrl = $"http://127.0.0.1:{port}/dfu" });
+        await DetectConnectTests.FitAsync(host);
+        return new Installation(host, server, ccs, folder, await DetectConnectTests.DetectAsync(host));
     }
 }

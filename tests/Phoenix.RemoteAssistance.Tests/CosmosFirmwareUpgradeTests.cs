@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using System.Configuration;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -46,29 +45,17 @@ public class CosmosFirmwareUpgradeTests
         return image;
     }
 
-    private static void SetAppSetting(Configuration configuration, string key, string value)
-    {
-        configuration.AppSettings.Settings.Remove(key);
-        configuration.AppSettings.Settings.Add(key, value);
-    }
-
     /// <summary>What one upgrade run gave: the detected device, the upload's end, the service's requests, the accessory.</summary>
     private sealed record Run(StreamingDevice Device, DeviceUpgradeStatus Status, string[] Requests, NautilusHidDevice Accessory, byte[] Image);
 
     /// <summary>Detects the accessory, uploads its package and stops detecting.</summary>
     private static Run Upgrade(string location)
     {
-        // The installation's data: the manufacturer info (brand), the common data folder the packages are kept in.
+        // The program's settings and the installation's data it ships (the manufacturer info: brand); the common data folder
+        // the packages are kept in is the test's own.
         var folder = Path.Combine(Path.GetTempPath(), "fwu" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
-        var manufacturerInfo = Path.Combine(folder, "ManufacturerInfo.xml");
-        File.WriteAllText(manufacturerInfo, "<ManufacturerInfo><MarketName>Global</MarketName><Brand>Belmerex</Brand></ManufacturerInfo>");
-        var configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-        SetAppSetting(configuration, "CcsEnvironment", "Local");
-        SetAppSetting(configuration, "ManufacturerInfoLocation", manufacturerInfo);
-        SetAppSetting(configuration, "CommonApplicationData", folder);
-        configuration.Save(ConfigurationSaveMode.Modified);
-        ConfigurationManager.RefreshSection("appSettings");
+        StartComposition.UseProgramSettings(("CommonApplicationData", folder));
 
         var container = StartComposition.Compose();
         var address = container.Resolve<ICcsConfigurationProvider>().GetCcsEnvironmentConfiguration().Element("Url")!.Value;

@@ -55,7 +55,7 @@ internal sealed class UpgradeServer : IDisposable
             object answer = request switch
             {
                 "packageinfo" => new { UpdatePackageUid = packageId, FinalImageVersion = version },
-                "package" => new { UpdatePackageIdentificationData = new { UpdatePackageUid = packageId, FinalImageVersion = version, ReleaseNote = "Fixes" }, ZipData = Zip((string)query["ProductCategory"] == "HI") },
+                "package" => new { UpdatePackageIdentificationData = new { UpdatePackageUid = packageId, FinalImageVersion = version, PrimaryAppVersion = version, ReleaseNote = "Fixes" }, ZipData = Zip((string)query["ProductCategory"] == "HI") },
                 "updatestarted" or "updateended" or "updatefailed" => updateId,
                 _ => null,
             };
