@@ -22,15 +22,6 @@ public class WindowsCompositionTests
     /// <summary>What only the Windows build of the start's code registers (176's resource dictionary provider).</summary>
     private static readonly string[] WindowsRegistrations = { "Galmeria.Phoenix.Application.ApplicationCore.IApplicationResourcesProvider" };
 
-    /// <summary>
-    /// A business-logic service no file holds a class of, which the start reaches only through a Lazy it does not
-    /// read: the firmware upgrade's data engine V2.
-    /// </summary>
-    private static readonly string[] Waiting =
-    {
-        "Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeDataEngineInterface.IFirmwareUpgradeDataEngineV2",
-    };
-
     [Fact]
     public void EveryExportOfTheWindowsStartHasAClassForEachImportAndEveryStepsViewIsRegistered()
     {
@@ -74,7 +65,7 @@ public class WindowsCompositionTests
             Galmeria.Phoenix.Application.ApplicationCore.ServiceLocator.SetLocatorProvider(null);
         }
 
-        var missing = windowsClasses.SelectMany(type => Imports(type).Where(import => !Resolvable(import, registered) && !Waiting.Contains(Name(Unwrapped(import))))
+        var missing = windowsClasses.SelectMany(type => Imports(type).Where(import => !Resolvable(import, registered))
                 .Select(import => $"{type.FullName} imports {import}"))
             .ToList();
         Assert.True(missing.Count == 0, string.Join(Environment.NewLine, missing));
