@@ -22,7 +22,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
             Get<ISessionManager>().UseLatestAudiogram(sessionId);
 
             IPhoenixCommand toFitting;
-            if (Get<ICommandCatalog>().TryGetCommand("To_Fitting", out toFitting) && toFitting.CanExecute(null))
+            if (Get<ICommandCatalog>().TryGetCommand("To_FittingStep", out toFitting) && toFitting.CanExecute(null))
             {
                 toFitting.Execute(null);
             }

@@ -193,10 +193,11 @@ namespace Galmeria.Phoenix.CommonUI
 		}
 
 		/// <summary>
-		/// Closes every view, the last activated first.
+		/// Tells the application it is shutting down, then closes every view, the last activated first.
 		/// </summary>
 		public void Shutdown()
 		{
+			eventAggregator.Publish(new ApplicationShutdownEvent());
 			foreach (var entry in ActiveEntries().Reverse())
 			{
 				Close(entry.View, entry.RegionName);

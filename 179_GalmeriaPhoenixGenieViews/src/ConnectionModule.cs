@@ -111,6 +111,10 @@ namespace Galmeria.Phoenix.GenieViews
 
         private bool isRetrying = false;
 
+        // Set when the resolved connection conflicts start a new fitting on a side; the connect that
+        // completes them starts it.
+        private bool isNewFittingRequested = false;
+
         // This is an int rather than a bool so that Interlocked can set and reset it atomically. 1
         // means the medium error dialog is open and 0 means it is not.
         private int isMediumErrorDialogOpened = 0;
@@ -1147,6 +1151,12 @@ namespace Galmeria.Phoenix.GenieViews
 
             this.SetConnectionFlowCompletionResult();
 
+            if (this.isNewFittingRequested)
+            {
+                this.isNewFittingRequested = false;
+                this.PublishEvent(new NewFittingStartedEvent());
+            }
+
             this.performanceEventLogging?.Value.LogEvent("ConnectionFlowEnd");
         }
 
@@ -1201,7 +1211,9 @@ namespace Galmeria.Phoenix.GenieViews
         private void OnConnectionConflictsResolved(ConnectionConflictsResolvedEvent e)
         {
             this.ConnectDetectState = ConnectDetectState.Connection;
-            TrySetConflictsCompletionResult(this.conflictManager.Value.Decision());
+            var decision = this.conflictManager.Value.Decision();
+            this.isNewFittingRequested = new[] { decision.SideDecisions.Left, decision.SideDecisions.Right }.Any(side => side?.Source == SettingSelection.NewFitting);
+            TrySetConflictsCompletionResult(decision);
         }
 
         internal Sideable<DetectInformation> FindDetectInfo(Sideable<ConnectInfo> newConnectionInfo)

@@ -102,7 +102,7 @@ public class WindowsCompositionTests
     }
 
     /// <summary>The Windows program's folder: 103's output of the configuration this test is built in.</summary>
-    private static string WindowsProgramFolder()
+    internal static string WindowsProgramFolder()
     {
         var directory = new DirectoryInfo(AppContext.BaseDirectory);
         var configuration = directory.Parent!.Name;

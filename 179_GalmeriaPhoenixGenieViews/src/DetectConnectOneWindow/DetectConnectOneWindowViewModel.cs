@@ -443,6 +443,17 @@ namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow
             {
                 Id = "DetectConnect.OneWindow.TryCloseEntertainmentStep"
             });
+
+            // A communication device detection (the programming device upgrade's) takes the device over: the instrument
+            // detection of this window is cancelled as its Cancel button does.
+            RegisterCommand(new UICommand(() =>
+            {
+                this.Log().Debug("CancelHiDetectionOnMediumDetection");
+                ExecuteCancel();
+            })
+            {
+                Id = "CancelHiDetectionOnMediumDetection"
+            });
         }
 
         private void SetCurrentStepCommands()

@@ -1023,6 +1023,8 @@ namespace Galmeria.Phoenix.GenieViews.FeedbackManager
                 }
 
                 usageLogger.Value.FeedbackMeasurementLimitAccepted(sides, "FeedbackManager");
+                // The accepted limit is shown in the fitting graphs.
+                this.PublishEvent(new ShowFeedbackLimitEvent { SessionId = sessionId });
             }
             else
             {

@@ -108,6 +108,7 @@ public sealed class RemoteAssistanceVideoControlViewModel : NewUiThreadViewModel
         RegisterCommand(new PhoenixCommand(ToggleBlur, CanToggleAudioVideo) { Id = "RemoteAssistance.ToggleBlur" });
         RegisterCommand(new PhoenixCommand(RefreshSession, CanRefreshSession, CanRefreshSession) { Id = "RemoteAssistance.RefreshSession" });
         OpenUrlCommand = new UICommand(OpenUrl) { Id = "VideoControl.OpenUrl" };
+        PublishEvent(new OpenTokCanToggleAudioVideoChangedEvent());
     }
 
     /// <summary>
@@ -135,7 +136,7 @@ public sealed class RemoteAssistanceVideoControlViewModel : NewUiThreadViewModel
 
         // This is set even while credentials are still pending, so RefreshSession is enabled
         // before the call has actually started.
-        isSessionInitialized = true;
+        SetSessionInitialized(true);
     }
 
     /// <summary>
@@ -179,7 +180,7 @@ public sealed class RemoteAssistanceVideoControlViewModel : NewUiThreadViewModel
         {
             // This is cleared before the reload so RefreshSession stays disabled until Init runs
             // again.
-            isSessionInitialized = false;
+            SetSessionInitialized(false);
             RaiseReloadRequested();
         }
         // This is updated on every event, including ones that caused no reload.
@@ -243,6 +244,16 @@ public sealed class RemoteAssistanceVideoControlViewModel : NewUiThreadViewModel
         return isSessionInitialized;
     }
 
+    /// <summary>
+    /// The refresh command can run only while the session is initialized; the views offering the
+    /// audio, video and refresh buttons are told each time that changes.
+    /// </summary>
+    private void SetSessionInitialized(bool value)
+    {
+        isSessionInitialized = value;
+        PublishEvent(new OpenTokCanToggleAudioVideoChangedEvent());
+    }
+
     private void RefreshSession(object shouldSendRestartSession)
     {
         // This acts only when the parameter is a boxed true and credentials already exist.
@@ -250,7 +261,7 @@ public sealed class RemoteAssistanceVideoControlViewModel : NewUiThreadViewModel
         if (shouldSendRestartSession is bool toSendRestartSession && toSendRestartSession && credentials is not null)
         {
             // Cleared before the reload is raised, matching the partner-reconnect path.
-            isSessionInitialized = false;
+            SetSessionInitialized(false);
             RaiseReloadRequested();
         }
     }

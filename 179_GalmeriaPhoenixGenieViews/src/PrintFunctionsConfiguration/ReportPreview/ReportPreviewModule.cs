@@ -4,6 +4,7 @@ using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Composition;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Core;
+using Galmeria.Phoenix.CommonUI.Reports;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.FileFormat;
 using Galmeria.Phoenix.Configuration.FeatureToggles;
@@ -69,6 +70,26 @@ namespace Galmeria.Phoenix.GenieViews.PrintFunctionsConfiguration.ReportPreview
 
             var openReportsPreviewDialog = new UICommand<ReportPreviewParameters>(this.OpenReportsPreviewDialog) { Id = "OpenReportsPreviewDialog" };
             RegisterCommand(openReportsPreviewDialog);
+
+            // The print support's preview of the pages it laid out (IPrintSupport.ShowPreviewDialog).
+            RegisterCommand(new UICommand<PrintPreviewData>(ShowPrintPreview) { Id = "ShowPrintPreview" });
+        }
+
+        /// <summary>
+        /// Shows the document in a viewer window over the main window until the user closes it; the print support then
+        /// releases the views the pages were made of.
+        /// </summary>
+        private static void ShowPrintPreview(PrintPreviewData previewData)
+        {
+            var window = new System.Windows.Window
+            {
+                Content = new System.Windows.Controls.DocumentViewer { Document = previewData.Document },
+                Owner = System.Windows.Application.Current?.MainWindow,
+                WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner,
+                ShowInTaskbar = false
+            };
+            window.Closed += (sender, e) => previewData.CleanupAfterClosing?.Invoke();
+            window.ShowDialog();
         }
 
         private void OpenReportsPreviewDialog(ReportPreviewParameters previewParameters)
