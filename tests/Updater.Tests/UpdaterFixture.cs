@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.ServiceModel;
+using System.Text;
 using System.Threading;
 using System.Xml.Linq;
 using Galmeria.Genesis.SoftwareUpdater.Common;
@@ -64,7 +67,7 @@ public sealed class UpdaterFixture : IDisposable
 
     /// <summary>
     /// Starts the download service (305) the way the README does, under mono-service, from a copy
-    /// whose configuration points at the given company data folder; returns once its IPC port is open.
+    /// whose configuration points at the given company data folder; returns once its IPC port answers.
     /// </summary>
     public static Process StartDownloadService(string folder, string companyFolder)
     {
@@ -85,8 +88,25 @@ public sealed class UpdaterFixture : IDisposable
         {
             UseShellExecute = false
         });
-        WaitFor(() => File.Exists(port), "the download service's IPC port");
+        // The port's socket file is made before the service listens on it: a call in between is refused.
+        WaitFor(() => Answers(port), "the download service's IPC port");
         return process;
+    }
+
+    private static bool Answers(string socketFile)
+    {
+        using (var socket = new Socket(AddressFamily.Unix, SocketType.Stream, ProtocolType.Unspecified))
+        {
+            try
+            {
+                socket.Connect(new UnixSocketEndPoint(socketFile));
+                return true;
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+        }
     }
 
     public static void WriteCompanyData(string folder, string brand)
@@ -138,6 +158,32 @@ public sealed class UpdaterFixture : IDisposable
         {
             service.Kill();
         }
+    }
+}
+
+/// <summary>The address of a Unix domain socket (the IPC channel's port on Mono).</summary>
+internal sealed class UnixSocketEndPoint : EndPoint
+{
+    private readonly string path;
+
+    public UnixSocketEndPoint(string path)
+    {
+        this.path = path;
+    }
+
+    public override AddressFamily AddressFamily => AddressFamily.Unix;
+
+    public override EndPoint Create(SocketAddress socketAddress) => this;
+
+    public override SocketAddress Serialize()
+    {
+        var bytes = Encoding.UTF8.GetBytes(path);
+        var address = new SocketAddress(AddressFamily.Unix, 2 + bytes.Length + 1);
+        for (var i = 0; i < bytes.Length; i++)
+        {
+            address[2 + i] = bytes[i];
+        }
+        return address;
     }
 }
 
