@@ -108,6 +108,7 @@ public class WindowsCompositionTests
             .ToLookup(d => d.Uri);
         var root = Path.GetFullPath(Path.Combine(folder, "..", "..", "..", ".."));
         var markup = Directory.EnumerateFiles(root, "*.xaml", SearchOption.AllDirectories)
+            .Where(file => !file.Contains($"{Path.DirectorySeparatorChar}bin{Path.DirectorySeparatorChar}") && !file.Contains($"{Path.DirectorySeparatorChar}obj{Path.DirectorySeparatorChar}"))
             .Select(file => (Markup: file, Class: Regex.Match(File.ReadAllText(file), "x:Class=\"([^\"]+)\"").Groups[1].Value))
             .Where(x => x.Class.Length > 0).ToDictionary(x => x.Class, x => x.Markup);
 
