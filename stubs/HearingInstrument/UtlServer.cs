@@ -38,17 +38,28 @@ namespace HearingInstrument.StandIn
 
         /// <summary>
         /// The instrument's services: the session service 0x02000001 1.0 (open session 0x01 with the session type in its
-        /// first byte, close session 0x02, open transaction pipeline 0x03 within a session, verify instrument 0x04: the
-        /// instrument's serial number in 32 bits and whether a session is required in the top bit of the next byte, start
-        /// transaction 0x05 with its 16-bit id within a session, commit transaction 0x06 of the started id; a refusal is the
-        /// context-specific client error 6.1) and the detect-info service 0x02000004 1.0, whose version operation (0x01)
-        /// answers the service version as CBOR ({"version": [major, minor]}).
+        /// first byte, which only a ready application (FwState1 0x0F) opens, close session 0x02, open transaction pipeline
+        /// 0x03 within a session, verify instrument 0x04: the instrument's serial number in 32 bits and whether a session is
+        /// required in the top bit of the next byte, start transaction 0x05 with its 16-bit id within a session, commit
+        /// transaction 0x06 of the started id; a refusal is the context-specific client error 6.1) and the detect-info
+        /// service 0x02000004 1.0, whose version operation (0x01) answers the service version as CBOR ({"version": [major,
+        /// minor]}) and whose detect-info operation (0x00) answers the instrument's HIID as CBOR ({"HIID": {1001: version,
+        /// key: entry, ...}}, see <see cref="WriteHiid"/>).
         /// </summary>
         public UtlServer(HearingInstrumentDevice instrument)
         {
             Add(0x02000001, new Version(1, 0), new Dictionary<byte, Func<byte[], byte[]>>
             {
-                [0x01] = request => { SessionType = request.Length > 0 ? request[0] : 0; return []; },
+                [0x01] = request =>
+                {
+                    if (instrument.FwState1 != 0x0F)
+                    {
+                        return null;
+                    }
+
+                    SessionType = request.Length > 0 ? request[0] : 0;
+                    return [];
+                },
                 [0x02] = _ => { SessionType = null; return []; },
                 [0x03] = _ => SessionType != null ? [] : null,
                 [0x05] = request =>
@@ -80,6 +91,13 @@ namespace HearingInstrument.StandIn
                     writer.WriteInt32(1);
                     writer.WriteInt32(0);
                     writer.WriteEndArray();
+                    writer.WriteEndMap();
+                }),
+                [0x00] = _ => Cbor(writer =>
+                {
+                    writer.WriteStartMap(1);
+                    writer.WriteTextString("HIID");
+                    WriteHiid(writer, instrument);
                     writer.WriteEndMap();
                 }),
             });
@@ -276,6 +294,28 @@ namespace HearingInstrument.StandIn
             {
                 replies.Enqueue(pdu.ToArray());
             }
+        }
+
+        /// <summary>
+        /// The HIID the instrument keeps in its HIID file (as on the PIF2 link): the version and the number of device info
+        /// entries at 50, then per entry its key, NVRAM file and size (16 bits each) from 56. Written as a map of the version
+        /// (key 1001: major, minor) and each entry's key to the content of its file.
+        /// </summary>
+        private static void WriteHiid(CborWriter writer, HearingInstrumentDevice instrument)
+        {
+            byte[] header = instrument.ReadNvramFile(instrument.NvramFileNumber, 50, 4);
+            int count = header[2] << 8 | header[3];
+            byte[] table = instrument.ReadNvramFile(instrument.NvramFileNumber, 56, count * 6);
+            writer.WriteStartMap(count + 1);
+            writer.WriteInt32(1001);
+            writer.WriteByteString(header.AsSpan(0, 2));
+            for (int entry = 0; entry < table.Length; entry += 6)
+            {
+                writer.WriteInt32(table[entry] << 8 | table[entry + 1]);
+                writer.WriteByteString(instrument.ReadNvramFile(table[entry + 2] << 8 | table[entry + 3], 0, table[entry + 4] << 8 | table[entry + 5]));
+            }
+
+            writer.WriteEndMap();
         }
 
         private static byte[] Cbor(Action<CborWriter> write)

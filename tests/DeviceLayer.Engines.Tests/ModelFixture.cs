@@ -154,7 +154,7 @@ internal sealed class ModelFixture
     /// <summary>
     /// The base configuration (portfolio, hardware values, HIID interface versions, the installed
     /// service contracts: the instrument's session service 0x02000001 1.0 and its detect-info service 0x02000004 1.0 with
-    /// its version operation, whose output is CBOR), the release package
+    /// its version and detect-info operations, whose outputs are CBOR), the release package
     /// of the generic model and the HIID package.
     /// </summary>
     private IEnumerable<byte[]> Packages()
@@ -177,6 +177,8 @@ internal sealed class ModelFixture
             Document("UtlServiceContracts.session", "1.0", XElement.Parse(SessionContract)),
             Document("UtlServiceContracts.detect_info", "1.0", XElement.Parse(
                 "<contract><provider name=\"detect_info\" serviceId=\"33554436\"><protocol name=\"get_version\"><opcode value=\"0x01\" codec=\"UTL\" />" +
+                "<output slotName=\"data\" valueType=\"Binary\" /><decoder firstStep=\"data\"><step stepName=\"data\" action=\"getDataBinary\" targetSlot=\"data\" /></decoder>" +
+                "</protocol><protocol name=\"get_detect_info\"><opcode value=\"0x00\" codec=\"UTL\" />" +
                 "<output slotName=\"data\" valueType=\"Binary\" /><decoder firstStep=\"data\"><step stepName=\"data\" action=\"getDataBinary\" targetSlot=\"data\" /></decoder>" +
                 "</protocol></provider></contract>")));
 

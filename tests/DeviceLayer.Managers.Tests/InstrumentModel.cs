@@ -206,6 +206,24 @@ internal static partial class InstrumentModel
         </memoryMap>
         """);
 
+    /// <summary>
+    /// The HIID memory map of the model's UTL instruments, which give their HIID by device info entry (DIET key): the
+    /// registers of <see cref="HiidMemoryMap"/> that lie in a DIET entry, in device info entry packs by its key.
+    /// </summary>
+    public static XElement UtlHiidMemoryMap()
+    {
+        var dietKeys = HiidMemoryMap.Descendants("locInfo").Where(l => (string)l.Element("locator").Attribute("kind") == "nvram_diet")
+            .ToDictionary(l => "#p." + (string)l.Attribute("name"), l => (string)l.Element("locator").Attribute("index"));
+        var entries = HiidMemoryMap.Element("views").Element("view").Element("views").Elements("view")
+            .Select(view => (view, variables: view.Element("variables").Elements().ToArray()))
+            .Where(entry => entry.variables.All(v => dietKeys.ContainsKey((string)v.Attribute("locInfo"))))
+            .Select(entry => new XElement("pack", new XAttribute("name", (string)entry.view.Attribute("name")), new XAttribute("category", "device_info_entry_pack"),
+                new XAttribute("key", dietKeys[(string)entry.variables[0].Attribute("locInfo")]),
+                new XElement("variables", entry.variables.Select(v => new XElement(v.Name, v.Attributes().Where(a => a.Name != "locInfo"))))));
+        return new XElement(HiidMemoryMap.Name, HiidMemoryMap.Attributes(), HiidMemoryMap.Element("pools"),
+            new XElement("packs", new XElement("pack", new XAttribute("name", "hiid"), new XElement("packs", entries))));
+    }
+
     public static readonly XElement HiidMappings = XElement.Parse("""
         <HIIDMappings Version="2.1">
           <ContentMappingFrame>

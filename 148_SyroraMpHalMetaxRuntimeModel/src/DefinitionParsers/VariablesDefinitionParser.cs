@@ -60,7 +60,7 @@ internal class VariablesDefinitionParser : DefinitionParser, IVariablesDefinitio
 
         variable.Links[NodeLinkType.VariableInfo] = variableElement.ExtractStringFromAttribute("varInfo");
 
-        string? strLocInfo = variableElement.ExtractStringFromAttribute("locInfo");
+        string? strLocInfo = variableElement.ExtractStringFromAttribute("locInfo", false);
         variable.Links[NodeLinkType.Locator] = strLocInfo;
         variable.Links[NodeLinkType.Converter] = variableElement.ExtractStringFromAttribute("convInfo");
         variable.Links[NodeLinkType.Prototype] = variableElement.ExtractStringFromAttribute("prototype");
