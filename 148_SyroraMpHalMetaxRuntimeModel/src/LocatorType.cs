@@ -45,7 +45,9 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         DataFlash = 53,
         // The non-volatile memory the update id is read from at address 0: the same raw NVRAM as Flash.
         NVM = Raw,
-        MetaxRam = 55,
+        // RAM behind a route (the front-end chip's registers, the NVRAM driver's place): the DMA read and write of the
+        // programming protocol.
+        MetaxRam = RamNoc,
         // The raw binary read of the instrument's memory (ReadRawBinaryChipCommand): on the Aurora protocol the raw
         // NVRAM read, its only raw read.
         System = Raw,

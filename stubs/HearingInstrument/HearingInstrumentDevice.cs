@@ -244,10 +244,12 @@ namespace HearingInstrument.StandIn
             else if (messageType == 0x01 && payload.Length == 4)
             {
                 // Link control: a reset (boot from RAM, NVRAM or into programming mode) restarts the firmware, which
-                // forgets its operation queue and leaves the controlled state.
+                // forgets its operation queue and leaves the controlled state; the boot code reports where it booted
+                // (FwState0: from RAM or NVRAM with the programming protocol ready, or the ROM's programming mode).
                 postedResults.Clear();
                 pendingFirmwareReply = Array.Empty<byte>();
                 ControlledState = false;
+                FwState0 = payload[0] switch { 0x07 => 0x71, 0x02 => 0xF1, 0x03 => 0x30, _ => FwState0 };
             }
         }
 

@@ -58,6 +58,31 @@ public class ConnectionTests
     }
 
     [Fact]
+    public async Task An_instrument_whose_update_stopped_halfway_is_booted_into_programming_mode_for_its_NVRAM_driver()
+    {
+        var host = new Host();
+        // Its application failed the security check (a virus: the image is not whole) and its HIID is not written yet.
+        host.Device.FwState1 = 0x10;
+        host.Device.WriteNvramFile(host.Device.NvramFileNumber, 50, [0, 0]);
+        var connectionManager = host.Get<IHIConnectionManager>();
+        var errors = new System.Collections.Concurrent.ConcurrentQueue<InstrumentDetectErrorEventArgs>();
+        var detectStates = new System.Collections.Concurrent.ConcurrentQueue<DetectionState>();
+        connectionManager.DetectError += (_, e) => errors.Enqueue(e);
+        connectionManager.DetectStateChanged += (_, e) => detectStates.Enqueue(e.DetectState);
+
+        connectionManager.CreateSession("session", new SessionInfo { ApplicationId = 1 });
+        await connectionManager.AssignMediumAsync("session", "Name=Wired;SerialNo=7");
+        await connectionManager.DetectAsync("session");
+        await Host.WaitUntilAsync(() => detectStates.Contains(DetectionState.Completed));
+
+        // Booted into programming mode (ROM boot) for the driver; its front-end chip does not answer, so no NVRAM driver
+        // is loaded and no update id read: nothing is detected.
+        Assert.Equal(0x30, host.Device.FwState0);
+        Assert.Empty(errors);
+        Assert.Equal([DetectionState.Started, DetectionState.Completed], detectStates);
+    }
+
+    [Fact]
     public async Task Fitting_connect_is_refused_when_the_instrument_maps_do_not_match_the_release_package()
     {
         var memoryMap = new Host(model: m => m.RuntimeMemoryMap.SetAttributeValue("version", "5.1"));

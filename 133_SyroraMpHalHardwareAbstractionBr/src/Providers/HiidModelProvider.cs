@@ -15,8 +15,11 @@ internal class HiidModelProvider(IQueryHardwareAbstractionModel configurationMod
 {
     private readonly IQueryHardwareAbstractionModel configurationModel = configurationModel ?? throw new ArgumentNullException(nameof(configurationModel));
 
+    /// <summary>
+    /// Null when the configuration holds no HIID interface compatible with the version.
+    /// </summary>
     public HiidInterfaceInfo GetCompatibleHiidInterface(Version hiidVersion)
-        => Converter.ToHiidInterfaceInfo(configurationModel.GetCompatibleHiidInterface(hiidVersion));
+        => configurationModel.GetCompatibleHiidInterface(hiidVersion) is { } hiidInterface ? Converter.ToHiidInterfaceInfo(hiidInterface) : null;
 
     public XElement GetHiidMemoryMap(Version hiidVersion)
         => configurationModel.GetHiidMemoryMap(hiidVersion);

@@ -93,12 +93,13 @@ namespace Syrora.MpHal.Ninjago.Logical
         public async Task<bool> ResetInstrumentAsync(ResetType resetType = ResetType.SoftReset, bool waitForInstrumentReady = true)
         {
             // The boot resets go through the PIF2 link control: a power reset boots the image in NVRAM, leaving the UID code
-            // boots into programming mode, the muted boot runs the driver written to RAM.
+            // boots into programming mode, the muted boot runs the driver written to RAM. Booting on an error (an image
+            // whose check found a virus) stays in programming mode too, where the NVRAM driver is loaded into RAM.
             Protocol.PIF2.Pif2ControlType? control = resetType switch
             {
                 ResetType.BootFromRam or ResetType.Muted => Protocol.PIF2.Pif2ControlType.ResetBootFromRam,
                 ResetType.BootFromNvram or ResetType.Power => Protocol.PIF2.Pif2ControlType.ResetBootFromNvram,
-                ResetType.BootIntoProgrammingMode or ResetType.UidCode => Protocol.PIF2.Pif2ControlType.ResetBootProgrammingMode,
+                ResetType.BootIntoProgrammingMode or ResetType.UidCode or ResetType.BootOnError => Protocol.PIF2.Pif2ControlType.ResetBootProgrammingMode,
                 ResetType.Backdoor => Protocol.PIF2.Pif2ControlType.Backdoor,
                 _ => null,
             };
@@ -124,7 +125,11 @@ namespace Syrora.MpHal.Ninjago.Logical
                 return true;
             }
 
-            var results = await VerifyInstrumentReadyAsync(VerifyInstrumentOptions.FirmwareReady | VerifyInstrumentOptions.ApplicationReady, false).ConfigureAwait(false);
+            // In programming mode only the boot code runs: there is no application to wait for.
+            var ready = control == Protocol.PIF2.Pif2ControlType.ResetBootProgrammingMode
+                ? VerifyInstrumentOptions.FirmwareReady
+                : VerifyInstrumentOptions.FirmwareReady | VerifyInstrumentOptions.ApplicationReady;
+            var results = await VerifyInstrumentReadyAsync(ready, false).ConfigureAwait(false);
             return results.HasFlag(VerifyInstrumentResults.FirmwareReady) && results.HasFlag(VerifyInstrumentResults.ApplicationReady);
         }
 
@@ -205,6 +210,17 @@ namespace Syrora.MpHal.Ninjago.Logical
             if (instrumentState.CheckInstrumentBatteryLevelOk(checkOptions, throwsIfNotReady))
             {
                 results |= VerifyInstrumentResults.BatteryLevelOk;
+            }
+
+            // The start is over once the application reports a state it stays in; the virus is what its security check finds.
+            if (checkOptions.HasFlag(VerifyInstrumentOptions.StartupOk) && instrumentState.IsApplicationStateSettled)
+            {
+                results |= VerifyInstrumentResults.StartupOk;
+            }
+
+            if (!instrumentState.IsSecurityCheckFailed())
+            {
+                results |= VerifyInstrumentResults.NoVirusDetected;
             }
 
             logger?.Debug(() => $"Instrument on {Port}: {results}.");

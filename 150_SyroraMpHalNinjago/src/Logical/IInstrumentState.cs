@@ -11,6 +11,7 @@ namespace Syrora.MpHal.Ninjago.Logical
         bool       IsFirmwareReady();
         bool       IsInProgrammingMode();
         bool       IsInRamBootMode();
+        bool       IsSecurityCheckFailed();
 
         /// <summary>
         /// The Settled flags tell whether each part of the state has been reported at all, separate

@@ -142,6 +142,14 @@ namespace Syrora.MpHal.Ninjago.Logical
         }
 
         /// <summary>
+        /// The application's security check stopped it from booting: its image may be compromised.
+        /// </summary>
+        public bool IsSecurityCheckFailed()
+        {
+            return applicationState == InstrumentApplicationState.SecurityCheckFails;
+        }
+
+        /// <summary>
         /// Says whether the firmware has finished moving between states; throws on a combination
         /// not listed, so new enum values need a case here.
         /// </summary>
