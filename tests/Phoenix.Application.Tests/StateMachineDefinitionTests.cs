@@ -95,9 +95,10 @@ public class StateMachineDefinitionTests
             // As the client list opens the selected client (here the start's fitting context, without instruments): its
             // session is loaded through the navigation flow, then the instrument step is shown.
             container.Resolve<ICommandCatalog>().GetCommand("To_OpenSessionAtAppropriateStep").Execute(null);
-            WaitFor(() => engine.CurrentStateId == "InstrumentStep", "Not in the instrument step");
+            // The step's view is shown after the engine has entered the step.
+            var activeView = container.Resolve<IActiveViewProvider>();
+            WaitFor(() => engine.CurrentStateId == "InstrumentStep" && activeView.ActiveView?.Name == "InstrumentSelectionView", "Not in the instrument step's view");
             Assert.Equal(1, flowsFinished);
-            Assert.Equal("InstrumentSelectionView", container.Resolve<IActiveViewProvider>().ActiveView?.Name);
         }
         finally
         {
