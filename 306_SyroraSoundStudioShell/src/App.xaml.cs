@@ -52,6 +52,7 @@ namespace Syrora.SoundStudio.Shell
             mainWindow.Show();
             splashScreen?.Close(TimeSpan.Zero);
             ApplyCommandLine(Environment.GetCommandLineArgs().Skip(1).ToList(), true);
+            _ = bootstrapper.Container.Resolve<StartScreens>().Show();
         }
 
         private void ApplyCommandLine(IReadOnlyCollection<string> commandLine, bool applicationStart)

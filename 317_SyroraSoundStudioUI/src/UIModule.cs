@@ -18,7 +18,8 @@ namespace Syrora.SoundStudio.UI
 
             // Register the components requiring custom registration
 
-            builder.Register(c => new FileOpenService(c.Resolve<MainWindow>(), c.Resolve<ISupportedAudioFormats>(), c.Resolve<IHcpSettingsManager>(), c.Resolve<IFileSystemService>(), c.Resolve<IMessageDialogService>())).As<IFileOpenService>().SingleInstance();
+            // Registered as the interface, so the service's class is loaded only when it is resolved.
+            builder.Register<IFileOpenService>(c => new FileOpenService(c.Resolve<MainWindow>(), c.Resolve<ISupportedAudioFormats>(), c.Resolve<IHcpSettingsManager>(), c.Resolve<IFileSystemService>(), c.Resolve<IMessageDialogService>())).SingleInstance();
         }
     }
 }

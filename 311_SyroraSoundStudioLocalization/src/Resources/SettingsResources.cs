@@ -35,6 +35,26 @@ namespace Syrora.SoundStudio.Localization
 
         public ILocalized<string> CalibrationInterruptedDialogMessageText => this.calibrationInterruptedDialogMessageText ?? (this.calibrationInterruptedDialogMessageText = this.GetLocalizedString("CalibrationInterruptedDialogMessageText"));
 
+        private ILocalized<string> calibrationMethodDistanceDescription;
+
+        public ILocalized<string> CalibrationMethodDistanceDescription => this.calibrationMethodDistanceDescription ?? (this.calibrationMethodDistanceDescription = this.GetLocalizedString("CalibrationMethodDistanceDescription"));
+
+        private ILocalized<string> calibrationMethodSelectTitle;
+
+        public ILocalized<string> CalibrationMethodSelectTitle => this.calibrationMethodSelectTitle ?? (this.calibrationMethodSelectTitle = this.GetLocalizedString("CalibrationMethodSelectTitle"));
+
+        private ILocalized<string> calibrationMethodVolumeDescription;
+
+        public ILocalized<string> CalibrationMethodVolumeDescription => this.calibrationMethodVolumeDescription ?? (this.calibrationMethodVolumeDescription = this.GetLocalizedString("CalibrationMethodVolumeDescription"));
+
+        private ILocalized<string> calibrationPositioningTitle;
+
+        public ILocalized<string> CalibrationPositioningTitle => this.calibrationPositioningTitle ?? (this.calibrationPositioningTitle = this.GetLocalizedString("CalibrationPositioningTitle"));
+
+        private ILocalized<string> calibrationSpeakerIdentifyTitle;
+
+        public ILocalized<string> CalibrationSpeakerIdentifyTitle => this.calibrationSpeakerIdentifyTitle ?? (this.calibrationSpeakerIdentifyTitle = this.GetLocalizedString("CalibrationSpeakerIdentifyTitle"));
+
         private ILocalized<string> calibrationStatusViewEditButtonText;
 
         public ILocalized<string> CalibrationStatusViewEditButtonText => this.calibrationStatusViewEditButtonText ?? (this.calibrationStatusViewEditButtonText = this.GetLocalizedString("CalibrationStatusViewEditButtonText"));

@@ -67,15 +67,20 @@ namespace Syrora.SoundStudio.Registration
         }
 
         /// <summary>
-        /// Whether the types of the class's fields can be loaded here (WPF types cannot where WPF is missing).
+        /// Whether the types of the class's fields, and of the fields of its constructors' parameters, can be loaded
+        /// here (WPF types cannot where WPF is missing).
         /// </summary>
         private static bool CanLoad(System.Type type)
         {
             try
             {
-                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                LoadFieldTypes(type);
+                foreach (var constructor in type.GetConstructors())
                 {
-                    var fieldType = field.FieldType;
+                    foreach (var parameter in constructor.GetParameters())
+                    {
+                        LoadFieldTypes(parameter.ParameterType);
+                    }
                 }
 
                 return true;
@@ -83,6 +88,14 @@ namespace Syrora.SoundStudio.Registration
             catch (System.Exception exception) when (exception is System.TypeLoadException || exception is System.IO.FileNotFoundException)
             {
                 return false;
+            }
+        }
+
+        private static void LoadFieldTypes(System.Type type)
+        {
+            foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                var fieldType = field.FieldType;
             }
         }
     }

@@ -1,6 +1,7 @@
 using ReactiveUI;
 using Syrora.SoundStudio.Registration;
 using Syrora.SoundStudio.UI.Infrastructure;
+using Syrora.SoundStudio.UI.Pages.Settings.Calibration;
 using Syrora.SoundStudio.UI.Pages.Settings.CustomizeSoftware;
 
 namespace Syrora.SoundStudio.UI.Pages.Settings
@@ -13,12 +14,15 @@ namespace Syrora.SoundStudio.UI.Pages.Settings
     {
         private bool isCalibrationSelected;
 
-        public SettingsPageVm(CustomizeSoftwareVm customizeSoftware)
+        public SettingsPageVm(CustomizeSoftwareVm customizeSoftware, CalibrationWizardVm calibration)
         {
             CustomizeSoftware = customizeSoftware;
+            Calibration = calibration;
         }
 
         public CustomizeSoftwareVm CustomizeSoftware { get; }
+
+        public CalibrationWizardVm Calibration { get; }
 
         public bool IsCalibrationSelected
         {
@@ -30,10 +34,12 @@ namespace Syrora.SoundStudio.UI.Pages.Settings
         {
             base.OnOpen();
             CustomizeSoftware.OnOpen();
+            Calibration.OnOpen();
         }
 
         public override void OnClose()
         {
+            Calibration.OnClose();
             CustomizeSoftware.OnClose();
             base.OnClose();
         }
