@@ -3,6 +3,7 @@ using Galmeria.RemoteAssistance.CloudSessionInterface;
 using GALMERIA.RemoteAssistance.ClientInterfaces;
 using Syrora.OneApp.Lib.AppMessaging.Contracts;
 using Syrora.OneApp.Lib.AppMessaging.Contracts.Messages;
+using Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.Deeplink;
 using Syrora.OneApp.Lib.UI.Core.ViewModels.AlertBar.Interactions;
 using Syrora.OneApp.Lib.User.Contracts.Consent.Toggle;
@@ -158,7 +159,7 @@ public static class RemoteAssistanceCoreComposition
             new[] { typeof(IRemoteVisitInProgressMessageInvoker), typeof(IAppMessageSource<AppMessage>) },
             typeof(RemoteVisitInProgressMessageSource), Reuse.Singleton);
         registrator.RegisterMany(
-            new[] { typeof(IHcpNetworkDisconnectedMessageManager), typeof(IAppMessageSource<AppMessage>) },
+            new[] { typeof(IHcpNetworkDisconnectedMessageManager), typeof(IAppMessageSource<AppMessage>), typeof(IAppStartService) },
             typeof(HcpNetworkDisconnectedMessageSourceManager), Reuse.Singleton);
         registrator.Register<IDeepLinkAction, RemoteVisitNotificationDeepLinkAction>();
     }

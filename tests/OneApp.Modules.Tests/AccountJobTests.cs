@@ -3,6 +3,8 @@ using System.Reactive.Threading.Tasks;
 using System.Windows.Input;
 using ConsentService.StandIn;
 using DryIoc;
+using Syrora.OneApp.Lib.MobileDevice.Contracts.Deeplink;
+using Syrora.OneApp.Lib.MobileDevice.Contracts.Deeplink.Parameter;
 using Syrora.OneApp.Lib.UI.Core.AppThemes;
 using Syrora.OneApp.Module.Authentication.Core;
 using Syrora.OneApp.Module.Authentication.Core.Consents;
@@ -31,6 +33,20 @@ public sealed class AccountJobTests
 
         Assert.True(wasSignedIn);
         Assert.False(await signIn.IsUserLoggedInAsync());
+        Assert.IsType<MyProfileViewModel>(host.CurrentViewModel);
+    }
+
+    [Fact]
+    public async Task ProfileLinkOpensTheProfile()
+    {
+        using var host = new AppHost();
+        Compose(host);
+        Syrora.OneApp.Lib.MobileDevice.MobileDeviceComposition.Configure(host.Container);
+
+        // The link the Android activity declares, as the phone hands it to the app while it runs.
+        await host.Resolve<IDeepLinkActionLauncher>().LaunchActionAsync(
+            UrlDeepLinkParameters.TryCreate(DeepLinkExecutionType.HotRun, "https://test-link.account.example/BelmerexApp/android/profile")!);
+
         Assert.IsType<MyProfileViewModel>(host.CurrentViewModel);
     }
 

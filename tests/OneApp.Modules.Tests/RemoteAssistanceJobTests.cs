@@ -12,6 +12,8 @@ using Galmeria.RemoteAssistance.CloudTransportInterface.Exceptions;
 using Syrora.MpHal.HardwareAbstractionInterfaces;
 using Syrora.OneApp.Lib.UI.Core.VisualLayer.Chat;
 using Mobile.BuildTools.Configuration;
+using Syrora.OneApp.Lib.AppMessaging.Contracts;
+using Syrora.OneApp.Lib.AppMessaging.Contracts.Messages;
 using Syrora.OneApp.Lib.Hal.Pcs.Contracts;
 using Syrora.OneApp.Lib.Hal.Session.Contracts;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.HearingInstrument;
@@ -81,13 +83,60 @@ public sealed class RemoteAssistanceJobTests
     }
 
     [Fact]
-    public async Task WearerJoinsTheVisitAndChatsWithTheProfessional()
+    public Task WearerJoinsTheVisitAndChatsWithTheProfessional() => RunVisit(async (host, clinic, visit) =>
     {
+        Assert.Equal(new Version(2, 1), clinic.Negotiated!.BLVersion);
+        await clinic.SendWhenAnsweredAsync("TextMessages", "SendTextChatMessage", "Hello, can you hear me?");
+        visit.GoToChatCommand.Execute(null);
+        var chat = Assert.IsType<VisitChatViewModel>(host.CurrentViewModel);
+        chat.MessageText = "Yes, loud and clear";
+        chat.SendMessageCommand.Execute(null);
+
+        await Until(() => clinic.Received.Count == 1);
+        Assert.Equal("Yes, loud and clear", clinic.Received.Single());
+        Assert.Equal(new[] { ("Hello, can you hear me?", ChatMessageType.Incoming), ("Yes, loud and clear", ChatMessageType.Outgoing) },
+            chat.Messages.Select(message => (message.Text, message.Type)));
+    });
+
+    [Fact]
+    public Task WearerEndsTheVisitAndTheProfessionalIsTold() => RunVisit(async (host, clinic, visit) =>
+    {
+        await ((ReactiveUI.ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit>)visit.EndVisitCommand).Execute();
+
+        Assert.Equal("EndedByEndUser", Assert.Single(clinic.VisitStatuses));
+        Assert.IsType<EndVisitViewModel>(host.CurrentViewModel);
+    });
+
+    [Fact]
+    public Task ProfessionalLosingTheConnectionRaisesTheAlert() => RunVisit(async (host, clinic, visit) =>
+    {
+        var messages = host.Resolve<IAppMessagingCenter>();
+        await clinic.SendWhenAnsweredAsync("ConnectionStatus", "PartnerConnectionStatusUpdate", "Disconnected");
+        await Until(() => messages.HasMessageWithId(AppMessageId.HcpNetworkDisconnected));
+        Assert.True(messages.HasMessageWithId(AppMessageId.HcpNetworkDisconnected));
+    });
+
+    /// <summary>
+    /// The app started, the professional in the session: the wearer opens the waiting room, the remote session is set
+    /// up (capability, session id, cloud, versions, video, remote HAL, channels) and the professional starts the visit
+    /// once the app's channels answer; then the job runs on the visit.
+    /// </summary>
+    private static async Task RunVisit(Func<AppHost, Clinic, VisitViewModel, Task> job)
+    {
+        // A wearer of their own (the session id): the in-process cloud stand-ins keep the former visits' ends.
+        var user = $"wearer-{Guid.NewGuid():N}@example.invalid";
         using var host = new AppHost();
-        Compose(host);
+        Compose(host, user);
         try
         {
-            await RunVisit(host);
+            host.StartServices();
+            var clinic = new Clinic();
+            await clinic.JoinAsync(user);
+            await host.Resolve<IVisitFlow>().StartAsync();
+            var visit = Assert.IsType<VisitViewModel>(host.CurrentViewModel);
+            await clinic.SendWhenAnsweredAsync("VisitStatus", "ManageVisit", "Started");
+            Assert.True(visit.IsVisitStarted);
+            await job(host, clinic, visit);
         }
         finally
         {
@@ -99,39 +148,13 @@ public sealed class RemoteAssistanceJobTests
         }
     }
 
-    private static async Task RunVisit(AppHost host)
-    {
-        host.StartServices();
-        var clinic = new Clinic();
-        await clinic.JoinAsync(User);
-
-        // The wearer opens the waiting room: the remote session is set up (capability, session id, cloud, versions,
-        // video, remote HAL, channels) and the professional starts the visit once the app's channels answer.
-        await host.Resolve<IVisitFlow>().StartAsync();
-        var visit = Assert.IsType<VisitViewModel>(host.CurrentViewModel);
-        await clinic.SendWhenAnsweredAsync("VisitStatus", "ManageVisit", "Started");
-        Assert.Equal(new Version(2, 1), clinic.Negotiated!.BLVersion);
-        Assert.True(visit.IsVisitStarted);
-
-        await clinic.SendWhenAnsweredAsync("TextMessages", "SendTextChatMessage", "Hello, can you hear me?");
-        visit.GoToChatCommand.Execute(null);
-        var chat = Assert.IsType<VisitChatViewModel>(host.CurrentViewModel);
-        chat.MessageText = "Yes, loud and clear";
-        chat.SendMessageCommand.Execute(null);
-
-        await Until(() => clinic.Received.Count == 1);
-        Assert.Equal("Yes, loud and clear", clinic.Received.Single());
-        Assert.Equal(new[] { ("Hello, can you hear me?", ChatMessageType.Incoming), ("Yes, loud and clear", ChatMessageType.Outgoing) },
-            chat.Messages.Select(message => (message.Text, message.Type)));
-    }
-
     private static async Task Until(Func<bool> condition)
     {
         for (var i = 0; i < 200 && !condition(); i++)
             await Task.Delay(50);
     }
 
-    private static void Compose(AppHost host)
+    private static void Compose(AppHost host, string user = User)
     {
         var settings = ((ConfigurationManager)ConfigurationManager.Current).AppSettings;
         settings["RemoteAssistance_CapabilityName"] = "RemoteAssistance";
@@ -147,7 +170,7 @@ public sealed class RemoteAssistanceJobTests
         host.Container.RegisterMany<RemoteAssistanceCloudSessionImplementation>(Reuse.Singleton);
         VideoStandIn.Register(host.Container);
         // The wearer is signed in (the sign-in stand-in in place of 038's, as the example host).
-        PhoneSignInStandIn.PhoneSignIn.Install(host.Container, User).SignInAsync().GetAwaiter().GetResult();
+        PhoneSignInStandIn.PhoneSignIn.Install(host.Container, user).SignInAsync().GetAwaiter().GetResult();
         // The modules the remote assistance pages start (pairing, troubleshooting, sign-in/up), as their compositions
         // register them (the alert bar, the app's lifetime events and screen-change tracker come with the host's Lib.UI).
         Syrora.OneApp.Module.PairingFlow.Core.PairingFlowCoreComposition.Configure(host.Container);
@@ -176,6 +199,8 @@ public sealed class RemoteAssistanceJobTests
         public RemoteAssistanceNegotiatedVersion? Negotiated { get; private set; }
 
         public ConcurrentQueue<string> Received { get; } = new();
+
+        public ConcurrentQueue<string> VisitStatuses { get; } = new();
 
         public async Task JoinAsync(string sessionId)
         {
@@ -210,6 +235,8 @@ public sealed class RemoteAssistanceJobTests
         {
             if (channelId == "TextMessages")
                 Received.Enqueue(message.Payload);
+            if (channelId == "VisitStatus")
+                VisitStatuses.Enqueue(message.Payload);
             return Task.FromResult(new RemoteResponse(message.PayloadType, string.Empty));
         }
 

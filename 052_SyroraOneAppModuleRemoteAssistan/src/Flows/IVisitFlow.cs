@@ -9,7 +9,7 @@ public interface IVisitFlow
     Task StartAsync();
 
     /// <summary>
-    /// Callers may pass shouldNotifyHcp; VisitFlow does not read it.
+    /// shouldNotifyHcp: the professional is told that the wearer ends the visit.
     /// </summary>
     Task GoNextAsync(bool shouldNotifyHcp = false);
 

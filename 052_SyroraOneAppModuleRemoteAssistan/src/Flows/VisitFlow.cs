@@ -6,8 +6,10 @@ using Syrora.OneApp.Module.RemoteAssistance.Core.AppMessages;
 using Syrora.OneApp.Module.RemoteAssistance.Core.Models;
 using Syrora.OneApp.Module.RemoteAssistance.Core.Navigation;
 using Syrora.OneApp.Module.RemoteAssistance.Core.RemoteVisit;
+using Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Communication.VisitStatus;
 using Syrora.OneApp.Module.RemoteAssistance.Core.ViewModels;
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Syrora.OneApp.Module.RemoteAssistance.Core.Flows;
@@ -23,6 +25,7 @@ internal class VisitFlow : IVisitFlow
     private readonly ISomethingWentWrongPopupFacade _somethingWentWrongFacade;
     private readonly IRemoteVisitInProgressMessageInvoker _remoteVisitInProgressMessageInvoker;
     private readonly IPerformanceMeasurementService _performanceMeasurementService;
+    private readonly IVisitStatusService _visitStatusService;
 
     /// <summary>
     /// Shared by every popup path; while true, further popup requests return without showing
@@ -38,13 +41,15 @@ internal class VisitFlow : IVisitFlow
                      IRemoteAssistanceSessionManager sessionManager,
                      ISomethingWentWrongPopupFacade somethingWentWrongFacade,
                      IRemoteVisitInProgressMessageInvoker remoteVisitInProgressMessageInvoker,
-                     IPerformanceMeasurementService performanceMeasurementService)
+                     IPerformanceMeasurementService performanceMeasurementService,
+                     IVisitStatusService visitStatusService)
     {
         _navigationService = navigationService;
         _sessionManager = sessionManager;
         _somethingWentWrongFacade = somethingWentWrongFacade;
         _remoteVisitInProgressMessageInvoker = remoteVisitInProgressMessageInvoker;
         _performanceMeasurementService = performanceMeasurementService;
+        _visitStatusService = visitStatusService;
     }
 
     public Task StartAsync()
@@ -53,11 +58,12 @@ internal class VisitFlow : IVisitFlow
     }
 
     /// <summary>
-    /// shouldNotifyHcp is not read here; every caller takes the same transition.
+    /// shouldNotifyHcp tells the professional that the visit ends before the session closes; every
+    /// caller takes the same transition.
     /// </summary>
     public Task GoNextAsync(bool shouldNotifyHcp)
     {
-        return GoNextInternalAsync();
+        return GoNextInternalAsync(shouldNotifyHcp);
     }
 
     /// <summary>
@@ -167,9 +173,14 @@ internal class VisitFlow : IVisitFlow
     /// The session closes before any page changes; the end page is pushed before the visit stack is
     /// removed so the app never shows an empty stack in between.
     /// </summary>
-    private async Task GoToEndVisitAsync()
+    private async Task GoToEndVisitAsync(bool shouldNotifyHcp)
     {
         _currentVm = nameof(EndVisitViewModel);
+
+        if (shouldNotifyHcp)
+        {
+            await _visitStatusService.SendEndVisitAsync(CancellationToken.None);
+        }
 
         _sessionManager.CloseSession();
 
@@ -230,13 +241,13 @@ internal class VisitFlow : IVisitFlow
     /// Waiting room or chat goes to the end page, the end page closes the flow, and any other
     /// state, including empty, opens the waiting room.
     /// </summary>
-    private async Task GoNextInternalAsync()
+    private async Task GoNextInternalAsync(bool shouldNotifyHcp = false)
     {
         Task task = _currentVm switch
         {
-            nameof(VisitViewModel) => GoToEndVisitAsync(),
+            nameof(VisitViewModel) => GoToEndVisitAsync(shouldNotifyHcp),
             nameof(EndVisitViewModel) => CloseEndVisitAsync(),
-            nameof(VisitChatViewModel) => GoToEndVisitAsync(),
+            nameof(VisitChatViewModel) => GoToEndVisitAsync(shouldNotifyHcp),
             _ => GoToVisitAsync(),
         };
         await task;

@@ -11,9 +11,11 @@ using Syrora.OneApp.Lib.UI.Core.Navigation;
 using Syrora.OneApp.Lib.UI.Core.ViewModels;
 using Syrora.OneApp.Lib.UI.Core.VisualLayer.HearingAidsStatus;
 using Syrora.OneApp.Module.RemoteAssistance.Core.Flows;
+using Syrora.OneApp.Module.RemoteAssistance.Core.Models;
 using Syrora.OneApp.Module.RemoteAssistance.Core.RemoteVisit;
 using Syrora.OneApp.Module.RemoteAssistance.Core.RemoteVisit.HiIndicators;
 using Syrora.OneApp.Module.RemoteAssistance.Core.RemoteVisit.Vonage;
+using Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Communication.InSitu;
 using Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Contracts;
 using Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Contracts.ChannelCommunicationEvents.AudiologistConnectionStatus;
 using Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Contracts.ChannelCommunicationEvents.VisitStatus;
@@ -39,6 +41,7 @@ public class VisitViewModel : OneAppViewModel, INavigationAware, IContainBackBut
     private readonly IHiIndicatorsManager _hiIndicatorsManager;
     private readonly IOngoingVisitNotificationManager _ongoingVisitNotificationManager;
     private readonly IRemoteAssistanceEventLogger _eventLogger;
+    private readonly IInSituExamStateTracker _inSituExamStateTracker;
     private readonly ObservableAsPropertyHelper<HIStatusIndicatorMode> _leftIndicatorStatus;
     private readonly ObservableAsPropertyHelper<HIStatusIndicatorMode> _rightIndicatorStatus;
     private readonly ObservableAsPropertyHelper<string?> _hcpStreamId;
@@ -54,7 +57,8 @@ public class VisitViewModel : OneAppViewModel, INavigationAware, IContainBackBut
                           IRemoteAssistanceAudioVideoTrackers audioVideoTrackers,
                           IHiIndicatorsManager hiIndicatorsManager,
                           IOngoingVisitNotificationManager ongoingVisitNotificationManager,
-                          IRemoteAssistanceEventLogger eventLogger)
+                          IRemoteAssistanceEventLogger eventLogger,
+                          IInSituExamStateTracker inSituExamStateTracker)
     {
         _visitFlow = visitFlow;
         _sessionManager = sessionManager;
@@ -62,6 +66,7 @@ public class VisitViewModel : OneAppViewModel, INavigationAware, IContainBackBut
         _hiIndicatorsManager = hiIndicatorsManager;
         _ongoingVisitNotificationManager = ongoingVisitNotificationManager;
         _eventLogger = eventLogger;
+        _inSituExamStateTracker = inSituExamStateTracker;
 
         // The visit counts as started from the professional's "Started" status on; replayed so the
         // page sees it whenever it subscribes.
@@ -92,7 +97,7 @@ public class VisitViewModel : OneAppViewModel, INavigationAware, IContainBackBut
         connectionStatusTracker
             .Where(status => IsVisitStarted && status is AudiologistDisconnected or AudiologistReconnecting)
             .ObserveOn(RxApp.MainThreadScheduler)
-            .SelectMany(_ => Observable.FromAsync(() => _visitFlow.ShowHcpLostConnectionAsync(false)))
+            .SelectMany(_ => Observable.FromAsync(() => _visitFlow.ShowHcpLostConnectionAsync(IsInSituMode)))
             .Subscribe()
             .DisposeWith(Subscriptions);
 
@@ -101,6 +106,27 @@ public class VisitViewModel : OneAppViewModel, INavigationAware, IContainBackBut
             .Where(_ => IsVisitStarted)
             .ObserveOn(RxApp.MainThreadScheduler)
             .SelectMany(_ => Observable.FromAsync(_visitFlow.ClosePopupAsync))
+            .Subscribe()
+            .DisposeWith(Subscriptions);
+
+        // The wearer's own connection: while the video session reconnects the lost-connection popup
+        // shows; it closes once the session is back.
+        vonageService.IsReconnecting
+            .DistinctUntilChanged()
+            .SkipWhile(reconnecting => !reconnecting)
+            .ObserveOn(RxApp.MainThreadScheduler)
+            .SelectMany(reconnecting => Observable.FromAsync(() => reconnecting
+                ? _visitFlow.ShowEuLostConnectionAsync(new EuOfflineParameter(IsVisitStarted, IsInSituMode))
+                : _visitFlow.ClosePopupAsync()))
+            .Subscribe()
+            .DisposeWith(Subscriptions);
+
+        // The professional's in-situ exam shows its popup while the visit runs (a hearing aid left
+        // unsettled asks for a restart); the popup closes itself once the exam is idle.
+        inSituExamStateTracker
+            .Where(state => IsVisitStarted && state is InSituExamState.InExam or InSituExamState.Corrupted)
+            .ObserveOn(RxApp.MainThreadScheduler)
+            .SelectMany(state => Observable.FromAsync(() => _visitFlow.ShowInSituAsync(state == InSituExamState.Corrupted)))
             .Subscribe()
             .DisposeWith(Subscriptions);
 
@@ -132,6 +158,11 @@ public class VisitViewModel : OneAppViewModel, INavigationAware, IContainBackBut
     [ObservableAsProperty] public HIStatusIndicatorMode RightIndicatorStatus { get; }
 
     [ObservableAsProperty] public string? HcpStreamId { get; }
+
+    /// <summary>
+    /// A hearing aid of the visit is in the in-situ program (the exam state is not idle).
+    /// </summary>
+    private bool IsInSituMode => _inSituExamStateTracker.InSituState != InSituExamState.Idle;
 
     public ICommand ToggleAudioCommand { get; }
 
@@ -209,6 +240,7 @@ public class VisitViewModel : OneAppViewModel, INavigationAware, IContainBackBut
     {
         _ongoingVisitNotificationManager.RemoveNotification();
         _hiIndicatorsManager.Dispose();
+        _inSituExamStateTracker.CleanAfterVisit();
         _sessionSubscription?.Dispose();
         _sessionSubscription = null;
         _isSessionRequested = false;

@@ -1,5 +1,6 @@
 using Syrora.OneApp.Lib.AppMessaging.Contracts;
 using Syrora.OneApp.Lib.AppMessaging.Contracts.Messages;
+using Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices;
 using Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Contracts;
 using Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Contracts.ChannelCommunicationEvents.AudiologistConnectionStatus;
 using ReactiveUI;
@@ -10,11 +11,13 @@ using System.Reactive.Subjects;
 namespace Syrora.OneApp.Module.RemoteAssistance.Core.AppMessages.HcpLostConnection;
 
 /// <summary>
-/// Raises the clinician-lost-connection notice from tracker events, and clears it when disposed.
+/// Raises the clinician-lost-connection notice from tracker events, and clears it when disposed;
+/// started with the app's other start services.
 /// </summary>
 public class
     HcpNetworkDisconnectedMessageSourceManager : IAppMessageSource<HcpNetworkDisconnectedMessage>,
-                                                 IHcpNetworkDisconnectedMessageManager
+                                                 IHcpNetworkDisconnectedMessageManager,
+                                                 IAppStartService
 {
     private readonly ISubject<bool> _hcpNetworkDisconnectedSubject = new Subject<bool>();
 
