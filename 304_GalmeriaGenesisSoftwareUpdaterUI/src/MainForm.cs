@@ -23,6 +23,8 @@ namespace Galmeria.Genesis.SoftwareUpdater.UI
         private readonly ToolStripMenuItem checkMenuItem;
         private readonly ToolStripMenuItem downloadMenuItem;
         private readonly ToolStripMenuItem installMenuItem;
+        private readonly ToolStripMenuItem cancelDownloadMenuItem;
+        private readonly ToolStripMenuItem cancelInstallationMenuItem;
         private readonly ToolStripMenuItem settingsMenuItem;
         private readonly Timer animationTimer;
         private readonly Icon idleIcon;
@@ -48,9 +50,11 @@ namespace Galmeria.Genesis.SoftwareUpdater.UI
             checkMenuItem = new ToolStripMenuItem(Strings.Get("Menu_CheckForUpdates"), null, (s, e) => updateController.UpdateCheck(true));
             downloadMenuItem = new ToolStripMenuItem(Strings.Get("Menu_Download"), null, (s, e) => updateController.StartDownload());
             installMenuItem = new ToolStripMenuItem(Strings.Get("Menu_Install"), null, (s, e) => updateController.StartInstallation());
+            cancelDownloadMenuItem = new ToolStripMenuItem(Strings.Get("Menu_CancelDownload"), null, (s, e) => updateController.CancelDownload());
+            cancelInstallationMenuItem = new ToolStripMenuItem(Strings.Get("Menu_CancelInstallation"), null, (s, e) => updateController.CancelInstallation());
             settingsMenuItem = new ToolStripMenuItem(Strings.Get("Menu_Settings"), null, (s, e) => ShowSettings());
             trayMenu = new ContextMenuStrip();
-            trayMenu.Items.AddRange(new ToolStripItem[] { checkMenuItem, downloadMenuItem, installMenuItem, new ToolStripSeparator(), settingsMenuItem });
+            trayMenu.Items.AddRange(new ToolStripItem[] { checkMenuItem, downloadMenuItem, installMenuItem, cancelDownloadMenuItem, cancelInstallationMenuItem, new ToolStripSeparator(), settingsMenuItem });
             trayMenu.Opening += (s, e) => UpdateMenu();
 
             notifyIcon = new NotifyIcon
@@ -192,6 +196,8 @@ namespace Galmeria.Genesis.SoftwareUpdater.UI
             checkMenuItem.Enabled = !checking && (state == updateController.IdleState || state == updateController.InstallWaitState);
             downloadMenuItem.Visible = state == updateController.IdleState && updateController.UpdateManifest != null;
             installMenuItem.Visible = state == updateController.InstallWaitState;
+            cancelDownloadMenuItem.Visible = state == updateController.DownloadingState;
+            cancelInstallationMenuItem.Visible = state == updateController.InstallWaitState;
         }
 
         private void UpdateAvailable(UpdateAvailableEventArgs e)

@@ -104,8 +104,8 @@ namespace Galmeria.Genesis.SoftwareUpdater.UI
 
                 updateController.UpdateStatusChanged += updateController_UpdateStatusChanged;
 
-                updateController.InitializeController();
-
+                // The form subscribes before the controller reads the preferences, so the notice that
+                // they could not be loaded reaches the tray.
                 updaterForm = new MainForm(updateController);
                 // The mutex is released when the form closes so a later start can take it again.
                 updaterForm.FormClosed += (s, e) =>
@@ -113,6 +113,8 @@ namespace Galmeria.Genesis.SoftwareUpdater.UI
                     if (singleInstanceMutex != null)
                         singleInstanceMutex.Close();
                 };
+
+                updateController.InitializeController();
                 // Runs after the form exists, so status-change events raised here can reach a form
                 // already subscribed to the controller.
                 updateController.InitializeState();

@@ -61,6 +61,9 @@ public sealed class TrayFixture : IDisposable
     }
 }
 
+// In the "Updater" collection: its fixture writes the tests' company data before this class's fixture
+// reads Config, which keeps what it first reads (an empty brand when the manufacturer file is missing).
+[Collection("Updater")]
 public class TrayProgramTests : IClassFixture<TrayFixture>
 {
     private static string Log => File.Exists(Path.Combine(TrayFixture.UpdaterFolder, "log1.txt"))

@@ -10,6 +10,8 @@ using System.Threading;
 using System.Xml.Linq;
 using Galmeria.Genesis.SoftwareUpdater.Common;
 using Galmeria.Genesis.SoftwareUpdater.DownloadServiceFacade;
+using Galmeria.Genesis.SoftwareUpdater.InstallationManager;
+using Galmeria.Genesis.SoftwareUpdater.UpdateController;
 using Galmeria.Genesis.SoftwareUpdater.VersionManager;
 using UpdateWebService;
 using Xunit;
@@ -19,8 +21,9 @@ using Xunit;
 
 /// <summary>
 /// One company data folder (from FittingDataDir in App.config), the update web server stand-in on
-/// loopback, the download service (305) on its IPC port in this process and one download facade
-/// (062): Remoting allows one of each per process.
+/// loopback, the download service (305) on its IPC port in this process, one download facade
+/// (062): Remoting allows one of each per process, and the tray program's update controller (320),
+/// one per process as there: its states listen to the facade's events for good.
 /// </summary>
 public sealed class UpdaterFixture : IDisposable
 {
@@ -51,9 +54,14 @@ public sealed class UpdaterFixture : IDisposable
         server.Start();
         service = StartDownloadService(Path.Combine(Root, "service"), DataFolder);
         DownloadService = new BitsDownloadServiceFacade();
+        Controller = new UpdateController(DownloadService, CreateVersionManager(), new InstallManager(Config.InstallFilesFolder), LogHandler.Instance);
+        Controller.InitializeController();
+        Controller.InitializeState();
     }
 
     public IDownloadServiceFacade DownloadService { get; }
+
+    public UpdateController Controller { get; }
 
     /// <summary>The version manager with the real WCF proxy, pointed at the stand-in by the endpoint in App.config.</summary>
     public static VersionManager CreateVersionManager()
