@@ -16,10 +16,11 @@ namespace Galmeria.Phoenix.CommonUI
 	/// Shows the application's named views in the shell's regions: a view is created by the factory its module registered
 	/// in the view factory catalog and shown in the region the factory (or the region resolver) names, where it takes the
 	/// place of the view active there. Keeps the active views in the order they were activated (the last one on top) and
-	/// publishes the activation events.
+	/// publishes the activation events. The Windows build shows a view whose factory names a host window in a window of
+	/// its own instead (ViewController.HostWindows.cs).
 	/// </summary>
 	[Export(new[] { typeof(IViewController), typeof(IActiveViewProvider), typeof(IUserInteractionController) }, IsSingleton = true)]
-	public sealed class ViewController : IViewController, IActiveViewProvider, ILoggable
+	public sealed partial class ViewController : IViewController, IActiveViewProvider, ILoggable
 	{
 		private readonly object sync = new object();
 		private readonly IViewFactoryCatalog viewFactoryCatalog;
@@ -86,6 +87,13 @@ namespace Galmeria.Phoenix.CommonUI
 				Close(entry.View, entry.RegionName);
 			}
 
+#if WINDOWS
+			if (factory.HostViewName != null)
+			{
+				ShowInHostWindow(viewName, factory, regionName, applicationState, state);
+				return;
+			}
+#endif
 			var region = GetOrAddRegion(regionName);
 			var view = region.GetView(viewName) as IView;
 			// The region shows one view: the one active there makes room.
@@ -122,6 +130,9 @@ namespace Galmeria.Phoenix.CommonUI
 
 		public void CloseView(string viewName)
 		{
+#if WINDOWS
+			CloseHostWindows(viewName);
+#endif
 			foreach (var entry in ActiveEntries().Where(e => e.View.Name == viewName))
 			{
 				Close(entry.View, entry.RegionName);
@@ -166,15 +177,20 @@ namespace Galmeria.Phoenix.CommonUI
 
 		public bool IsInActiveViews(string viewName)
 		{
-			return ActiveEntries().Any(e => e.View.Name == viewName);
+			return ActiveEntries().Any(e => e.View.Name == viewName) || IsInActiveNewUIThreadViewModels(viewName);
 		}
 
 		/// <summary>
-		/// Views are created and shown on the thread that activates them: no view model runs on a UI thread of its own.
+		/// Whether the view is shown in a window of its own. Views are created and shown on the thread that activates them
+		/// (the plain build shows none in a window of its own).
 		/// </summary>
 		public bool IsInActiveNewUIThreadViewModels(string viewName)
 		{
+#if WINDOWS
+			return IsInHostWindow(viewName);
+#else
 			return false;
+#endif
 		}
 
 		public bool IsAnyPopupActive()
@@ -198,6 +214,9 @@ namespace Galmeria.Phoenix.CommonUI
 		public void Shutdown()
 		{
 			eventAggregator.Publish(new ApplicationShutdownEvent());
+#if WINDOWS
+			CloseHostWindows(null);
+#endif
 			foreach (var entry in ActiveEntries().Reverse())
 			{
 				Close(entry.View, entry.RegionName);
@@ -213,8 +232,8 @@ namespace Galmeria.Phoenix.CommonUI
 		}
 
 		/// <summary>
-		/// No view runs on a UI thread of its own (see <see cref="IsInActiveNewUIThreadViewModels"/>): there is no such
-		/// dispatcher to shut down.
+		/// No view runs on a UI thread of its own (a host window runs on the thread that activated its view): there is no
+		/// such dispatcher to shut down.
 		/// </summary>
 		public void ShutdownDispatchers()
 		{

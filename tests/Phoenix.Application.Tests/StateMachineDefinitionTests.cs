@@ -48,10 +48,17 @@ public class StateMachineDefinitionTests
     public void EveryStepCommandTheProgramsCodeAsksForIsThereOnceTheDefinitionIsLoaded()
     {
         // The "To_<state>" literals of the Windows program's own assemblies (103's output).
-        var asked = Directory.GetFiles(WindowsCompositionTests.WindowsProgramFolder(), "*.dll")
-            .Where(file => Path.GetFileName(file).StartsWith("Galmeria.Phoenix.", StringComparison.Ordinal) || Path.GetFileName(file).StartsWith("Phoenix.", StringComparison.Ordinal))
-            .SelectMany(UserStrings).Where(s => s.StartsWith("To_", StringComparison.Ordinal) && s.Length > 3).ToHashSet();
+        var files = Directory.GetFiles(WindowsCompositionTests.WindowsProgramFolder(), "*.dll")
+            .Where(file => Path.GetFileName(file).StartsWith("Galmeria.Phoenix.", StringComparison.Ordinal) || Path.GetFileName(file).StartsWith("Phoenix.", StringComparison.Ordinal)).ToList();
+        var asked = files.SelectMany(UserStrings).Where(s => s.StartsWith("To_", StringComparison.Ordinal) && s.Length > 3).ToHashSet();
         Assert.Contains("To_OpenSessionAtAppropriateStep", asked);
+        // The states 174's NavigateToStateCommandWrapper is made with (it runs "To_" + the state id): the first string given
+        // to its factory, and the tool names the spoken notifications hand to it.
+        asked.UnionWith(files.SelectMany(file => WindowsCompositionTests.Calls(file, _ => true))
+            .SelectMany(call => call.Method.EndsWith("NavigateToStateCommandWrapper+Factory::Invoke", StringComparison.Ordinal) ? call.Strings.Take(1)
+                : call.Method.EndsWith("::set_NavigateToToolName", StringComparison.Ordinal) ? call.Strings : Enumerable.Empty<string>())
+            .Select(state => "To_" + state));
+        Assert.Contains("To_ProgramManager", asked);
 
         StartComposition.UseProgramSettings();
         var container = StartComposition.Compose();

@@ -72,7 +72,9 @@ public class WindowsCompositionTests
 
         // Every view the state machine's definition maps a step to is registered by a module of the composition.
         var composed = exported.SelectMany(BaseTypes).Where(t => assemblies.Contains(t.Assembly)).ToList();
-        var factories = composed.GroupBy(t => t.Assembly).SelectMany(group => RegisteredViews(group.Key.Location, group.Select(Outermost).ToHashSet())).ToList();
+        var categories = context.LoadFromAssemblyName("Phoenix.Application.CommonUI.Support").GetType("Galmeria.Phoenix.CommonUI.Support.Entertainment.EntertainmentCategory")!
+            .GetFields(BindingFlags.Public | BindingFlags.Static).ToDictionary(f => (int)f.GetRawConstantValue()!, f => f.Name);
+        var factories = composed.GroupBy(t => t.Assembly).SelectMany(group => RegisteredViews(group.Key.Location, group.Select(Outermost).ToHashSet(), categories)).ToList();
         var views = factories.Select(f => f.View).ToHashSet();
         // The view model of each view a module registers is built by the container (176's view-model resolver).
         Assert.Empty(factories.Where(f => f.ViewModel != null && !registered.Contains(f.ViewModel)).Select(f => f.View + ": " + f.ViewModel).Distinct());
@@ -90,6 +92,9 @@ public class WindowsCompositionTests
         var stepViews = definition.Descendants("ViewMapping").Elements("State").Select(s => (string)s.Attribute("view")!).ToList();
         Assert.Contains("ClientListView", stepViews);
         Assert.Empty(stepViews.Where(view => !views.Contains(view)));
+        // The About dialog and the wait screens the code opens by name (each wait screen with its "Open<category>Entertainment").
+        Assert.Empty(new[] { "AboutView", "DisconnectingEntertainmentView", "SwitchClientEntertainmentView", "AutoFitCommunicatingEntertainmentView",
+            "VerifitCommunicatingEntertainmentView", "ExitInSituModeEntertainmentView" }.Where(view => !views.Contains(view)));
     }
 
     [Fact]
@@ -248,14 +253,42 @@ public class WindowsCompositionTests
     /// <summary>
     /// The views the given classes (and the lambdas nested in them) register: for each call of a module's
     /// RegisterViewFactory, the first string loaded for it (its view name; the region's name follows it), its view model
-    /// type argument and its view class type argument (each null when it is a generic parameter).
+    /// type argument and its view class type argument (each null when it is a generic parameter); for each call of 174's
+    /// EntertainmentModuleBase.Register with one of the given categories, the view it names "&lt;category&gt;EntertainmentView"
+    /// (with the command "Open&lt;category&gt;Entertainment").
     /// </summary>
-    private static IEnumerable<(string View, string? ViewModel, string? ViewClass)> RegisteredViews(string assemblyFile, HashSet<string> classes)
+    private static IEnumerable<(string View, string? ViewModel, string? ViewClass)> RegisteredViews(string assemblyFile, HashSet<string> classes,
+        IReadOnlyDictionary<int, string>? categories = null)
+    {
+        var names = new List<(string, string?, string?)>();
+        foreach (var (reader, called, method, strings, constant) in Calls(assemblyFile, classes.Contains))
+        {
+            if (method.EndsWith("::RegisterViewFactory", StringComparison.Ordinal) && strings.Length > 0)
+            {
+                var (viewClass, viewModel) = called.Kind == HandleKind.MethodSpecification ? TypeArguments(reader, (MethodSpecificationHandle)called) : (null, null);
+                names.Add((strings[0], viewModel, viewClass));
+            }
+            else if (method.EndsWith("EntertainmentModuleBase::Register", StringComparison.Ordinal) && constant is { } value && categories != null
+                     && categories.TryGetValue(value, out var category))
+            {
+                names.Add((category + "EntertainmentView", null, null));
+            }
+        }
+
+        return names;
+    }
+
+    /// <summary>
+    /// The calls the methods of the given classes (and of the lambdas nested in them) make, in the order of their IL: the
+    /// method called ("type::name"), the strings loaded since the call before it (a string put into a field, as into a
+    /// variable its lambda captures, where the field is read) and the integer loaded right before it.
+    /// </summary>
+    internal static IEnumerable<(MetadataReader Reader, EntityHandle Called, string Method, string[] Strings, int? Constant)> Calls(string assemblyFile,
+        Func<string, bool> isClass)
     {
         var opCodes = typeof(OpCodes).GetFields().Select(f => (OpCode)f.GetValue(null)!).ToDictionary(o => (ushort)o.Value);
         using var pe = new PEReader(File.OpenRead(assemblyFile));
         var reader = pe.GetMetadataReader();
-        var names = new List<(string, string?, string?)>();
         foreach (var typeHandle in reader.TypeDefinitions)
         {
             var outer = reader.GetTypeDefinition(typeHandle);
@@ -264,8 +297,7 @@ public class WindowsCompositionTests
                 outer = reader.GetTypeDefinition(declaring);
             }
 
-            var outerName = reader.GetString(outer.Namespace) + "." + reader.GetString(outer.Name);
-            if (!classes.Contains(outerName))
+            if (!isClass(reader.GetString(outer.Namespace) + "." + reader.GetString(outer.Name)))
             {
                 continue;
             }
@@ -280,6 +312,9 @@ public class WindowsCompositionTests
 
                 var il = pe.GetMethodBody(method.RelativeVirtualAddress).GetILBytes();
                 var strings = new List<string>();
+                var fields = new Dictionary<int, string>();
+                int? constant = null;
+                var previous = OpCodes.Nop;
                 for (var offset = 0; offset < il.Length;)
                 {
                     var code = il[offset] == 0xFE ? opCodes[(ushort)(0xFE00 | il[offset + 1])] : opCodes[il[offset]];
@@ -289,18 +324,25 @@ public class WindowsCompositionTests
                     {
                         strings.Add(reader.GetUserString(MetadataTokens.UserStringHandle(operand & 0xFFFFFF)));
                     }
+                    else if (code == OpCodes.Stfld && previous == OpCodes.Ldstr)
+                    {
+                        fields[operand] = strings[^1];
+                        strings.RemoveAt(strings.Count - 1);
+                    }
+                    else if (code == OpCodes.Ldfld && fields.TryGetValue(operand, out var field))
+                    {
+                        strings.Add(field);
+                    }
                     else if (code == OpCodes.Call || code == OpCodes.Callvirt)
                     {
                         var called = MetadataTokens.EntityHandle(operand);
-                        if (MethodName(reader, called) == "RegisterViewFactory" && strings.Count > 0)
-                        {
-                            var (viewClass, viewModel) = called.Kind == HandleKind.MethodSpecification ? TypeArguments(reader, (MethodSpecificationHandle)called) : (null, null);
-                            names.Add((strings[0], viewModel, viewClass));
-                        }
-
+                        yield return (reader, called, DeclaringType(reader, called) + "::" + MethodName(reader, called), strings.ToArray(), constant);
                         strings.Clear();
                     }
 
+                    // ldc.i4.m1 to ldc.i4.8 (0x15 to 0x1E), ldc.i4.s, ldc.i4
+                    previous = code;
+                    constant = code == OpCodes.Ldc_I4 ? operand : code == OpCodes.Ldc_I4_S ? (sbyte)il[offset] : code.Value is >= 0x15 and <= 0x1E ? code.Value - 0x16 : null;
                     offset += code.OperandType switch
                     {
                         OperandType.InlineNone => 0,
@@ -313,8 +355,6 @@ public class WindowsCompositionTests
                 }
             }
         }
-
-        return names;
     }
 
     /// <summary>The full names of a generic method's first and last type arguments when they are classes.</summary>
@@ -456,6 +496,15 @@ public class WindowsCompositionTests
 
         return arguments;
     }
+
+    private static string DeclaringType(MetadataReader reader, EntityHandle handle) => handle.Kind switch
+    {
+        HandleKind.MethodDefinition => TypeName(reader, reader.GetMethodDefinition((MethodDefinitionHandle)handle).GetDeclaringType()),
+        HandleKind.MemberReference when reader.GetMemberReference((MemberReferenceHandle)handle).Parent is { Kind: HandleKind.TypeDefinition or HandleKind.TypeReference } parent
+            => TypeName(reader, parent),
+        HandleKind.MethodSpecification => DeclaringType(reader, reader.GetMethodSpecification((MethodSpecificationHandle)handle).Method),
+        _ => string.Empty,
+    };
 
     private static string MethodName(MetadataReader reader, EntityHandle handle) => handle.Kind switch
     {

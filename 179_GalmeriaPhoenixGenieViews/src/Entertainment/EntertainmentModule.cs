@@ -33,6 +33,10 @@ namespace Galmeria.Phoenix.GenieViews.Entertainment
                 Register<EntertainmentView>(EntertainmentCategory.AcousticKickstartFileBased);
                 Register<EntertainmentView>(EntertainmentCategory.Tone);
                 Register<EntertainmentView>(EntertainmentCategory.SoundFile);
+                Register<EntertainmentView>(EntertainmentCategory.SwitchClient);
+                Register<EntertainmentView>(EntertainmentCategory.Disconnecting);
+                Register<EntertainmentView>(EntertainmentCategory.VerifitCommunicating);
+                Register<EntertainmentView>(EntertainmentCategory.AutoFitCommunicating);
 
                 // The factory key is the category name followed by "EntertainmentView". The view
                 // model's EntertainmentKey is set to that same category name, so the key and the
@@ -40,6 +44,12 @@ namespace Galmeria.Phoenix.GenieViews.Entertainment
                 RegisterViewFactory<EntertainmentView, EntertainmentViewModel>(EntertainmentCategory.Entertainment + "EntertainmentView",
                     "ModalDialogRegion",
                     vm => vm.EntertainmentKey = EntertainmentCategory.Entertainment.ToString());
+
+                // The in-situ exit guard shows this one as a dialog with no IShouldClose and closes it
+                // by name, so it is registered as the Entertainment view is, not through Register.
+                RegisterViewFactory<EntertainmentView, EntertainmentViewModel>("ExitInSituModeEntertainmentView",
+                    "ModalDialogRegion",
+                    vm => vm.EntertainmentKey = EntertainmentCategory.ExitInSituMode.ToString());
            }
            else
            {
@@ -50,10 +60,18 @@ namespace Galmeria.Phoenix.GenieViews.Entertainment
                 Register<EntertainmentOldView>(EntertainmentCategory.AcousticKickstartFileBased);
                 Register<EntertainmentOldView>(EntertainmentCategory.Tone);
                 Register<EntertainmentOldView>(EntertainmentCategory.SoundFile);
+                Register<EntertainmentOldView>(EntertainmentCategory.SwitchClient);
+                Register<EntertainmentOldView>(EntertainmentCategory.Disconnecting);
+                Register<EntertainmentOldView>(EntertainmentCategory.VerifitCommunicating);
+                Register<EntertainmentOldView>(EntertainmentCategory.AutoFitCommunicating);
               
                 RegisterViewFactory<EntertainmentOldView, EntertainmentViewModel>(EntertainmentCategory.Entertainment + "EntertainmentView",
                     "ModalDialogRegion",
                     vm => vm.EntertainmentKey = EntertainmentCategory.Entertainment.ToString());
+
+                RegisterViewFactory<EntertainmentOldView, EntertainmentViewModel>("ExitInSituModeEntertainmentView",
+                    "ModalDialogRegion",
+                    vm => vm.EntertainmentKey = EntertainmentCategory.ExitInSituMode.ToString());
            }
 #endif
         }

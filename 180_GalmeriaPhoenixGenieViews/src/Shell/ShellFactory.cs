@@ -11,14 +11,14 @@ namespace Galmeria.Phoenix.GenieViews.Shell
     /// Creates the brand's shell, the application's main window: a <see cref="ShellView"/> with a new, initialized
     /// <see cref="ShellViewModel"/> (the bootstrapper's CreateShell asks for it before the modules are initialized). The
     /// shell shows the regions' views, which the view controller and the notification service keep: the main region's
-    /// active view in its scroll viewer, the active view of the overlay and modal regions over it, the notification bar's
+    /// active view in its scroll viewer, the active view of the overlay and dialog regions over it, the notification bar's
     /// views in its banner area; each time a view is activated or deactivated.
     /// </summary>
     [Export(typeof(IShellFactory), IsSingleton = true)]
     public class ShellFactory : IShellFactory
     {
         private static readonly string[] OverlayRegions =
-            { "OverlayRegion", "ExclusiveOverlayRegion", RegionNames.ModalDialogRegion, CommonRegions.OverlayModalDialogRegion, CommonRegions.BigModalWindowRegion };
+            { "OverlayRegion", "ExclusiveOverlayRegion", "NonModalDialogRegion", RegionNames.ModalDialogRegion, CommonRegions.OverlayModalDialogRegion, CommonRegions.BigModalWindowRegion };
 
         private const string NotificationBarRegion = "NotificationBarRegion";
 
