@@ -20,10 +20,14 @@ using Syrora.OneApp.Module.RemoteControl.Core.SoundBooster;
 using Syrora.OneApp.Module.RemoteControl.Core.SoundControl;
 using Syrora.OneApp.Module.RemoteControl.Core.Streaming;
 using Syrora.OneApp.Module.RemoteControl.Core.Streaming.Desync;
+using Syrora.OneApp.Module.RemoteControl.Core.Streaming.Devices;
 using Syrora.OneApp.Module.RemoteControl.Core.Streaming.Devices.Flow;
+using Syrora.OneApp.Module.RemoteControl.Core.Streaming.RepetitiveDisconnections;
 using Syrora.OneApp.Module.RemoteControl.Core.Toolbox;
 using Syrora.OneApp.Module.RemoteControl.Core.Toolbox.Items;
 using Syrora.OneApp.Module.RemoteControl.Core.Volume.Source;
+using Syrora.OneApp.Module.RemoteControl.Core.VolumePersistency;
+using Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices;
 using Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteControl.Models;
 
 namespace Syrora.OneApp.Module.RemoteControl.Core;
@@ -76,5 +80,12 @@ public static class RemoteControlCoreComposition
         registrator.Register<ITriggerSourceKeeper<TriggerSource>, VolumeChangeTriggerKeeper>(Reuse.Singleton);
         registrator.Register<ITriggerSourceKeeper<BoosterChangedTriggerSource>, BoosterChangeTriggerKeeper>(Reuse.Singleton);
         registrator.Register<ITriggerSourceKeeper<MuteTriggerSource>, MuteTriggerKeeper>(Reuse.Singleton);
+        registrator.Register<IStreamingService, StreamingService>(Reuse.Singleton);
+        registrator.RegisterMany(new[] { typeof(IStreamingDevicesTracker), typeof(IStreamingDevicesNameRefreshNotifier) }, typeof(StreamingDevicesTracker), Reuse.Singleton);
+        registrator.Register<IStreamingBandGainsService, StreamingBandGainsService>(Reuse.Singleton);
+        registrator.Register<IAppTinnitusPersistencyRepository, AppTinnitusPersistencyRepository>(Reuse.Singleton);
+        registrator.Register<ISoundControlStatusMonitor, SoundControlStatusMonitor>();
+        registrator.Register<IRepetitiveDisconnectionsSubscriber, RepetitiveDisconnectionsSubscriber>(Reuse.Singleton);
+        registrator.Register<IAppReadyService, RepetitiveDisconnectionsLogger>(Reuse.Singleton);
     }
 }

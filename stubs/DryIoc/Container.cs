@@ -445,6 +445,18 @@ namespace DryIoc
                 var method = typeof(Container).GetMethod(nameof(CreateLazyOf), BindingFlags.NonPublic | BindingFlags.Instance).MakeGenericMethod(itemType);
                 return GetFactories(itemType, null, all: true).Select(f => method.Invoke(this, new object[] { f.Factory })).ToList();
             }
+            if (factories.Count == 0 && serviceType.IsGenericType && serviceType.GetGenericTypeDefinition() == typeof(KeyValuePair<,>))
+            {
+                // KeyValuePair<TKey, T>[]: one pair per registration whose key is a TKey, with its key; T may wrap the
+                // registered service (Func<S>, Lazy<S>).
+                var keyType = serviceType.GetGenericArguments()[0];
+                var valueType = serviceType.GetGenericArguments()[1];
+                var wrapped = valueType.IsGenericType && (valueType.GetGenericTypeDefinition() == typeof(Lazy<>) || valueType.GetGenericTypeDefinition() == typeof(Func<>));
+                var registeredType = wrapped ? valueType.GetGenericArguments()[0] : valueType;
+                return GetFactories(registeredType, null, all: true).Where(f => keyType.IsInstanceOfType(f.ServiceKey))
+                    .Select(f => Activator.CreateInstance(serviceType, f.ServiceKey, wrapped ? Resolve(valueType, f.ServiceKey) : Create(f.Factory, valueType)))
+                    .ToList();
+            }
             return factories.Select(f => Create(f.Factory, serviceType)).ToList();
         }
 

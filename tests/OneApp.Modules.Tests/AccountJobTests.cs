@@ -136,8 +136,9 @@ public sealed class AccountJobTests
         Syrora.OneApp.Lib.LogPoints.Composition.LogPointsComposition.Configure(host.Container);
         // The account module as the app composes it (042 with its core 041): its pages and page actions on the app's navigation.
         Syrora.OneApp.Module.Authentication.UI.AuthenticationComposition.Configure(host.Container);
-        // The phone's Bluetooth (the alert bar's interactions), a device stand-in.
+        // The phone's Bluetooth (the alert bar's interactions), a device stand-in, with the app's tracker of its state (030).
         PhoneBluetoothStandIn.PhoneBluetooth.Install(host.Container);
+        host.Container.Register<Syrora.OneApp.Lib.MobileDevice.Contracts.Bluetooth.IBluetoothStateTracker, Syrora.OneApp.Lib.MobileDevice.Shared.Bluetooth.BluetoothStateTracker>(Reuse.Singleton);
         return PhoneSignInStandIn.PhoneSignIn.Install(host.Container);
     }
 

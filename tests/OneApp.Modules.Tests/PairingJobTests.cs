@@ -65,6 +65,26 @@ public sealed class PairingJobTests
         Assert.True(await aids.Models.Medium.IsInstrumentBondedAsync(null, state.SelectedHearingInstruments.Left.Port));
     }
 
+    [Fact]
+    public async Task PairingWithThePhonesBluetoothOffGoesOnOnceItIsTurnedOn()
+    {
+        using var host = new AppHost();
+        var aids = new HearingAidsOnThePhone(host);
+        Syrora.OneApp.Module.PairingFlow.UI.PairingFlowComposition.Configure(host.Container);
+        Syrora.OneApp.Module.Troubleshooting.Core.TroubleshootingCoreComposition.Configure(host.Container);
+        host.Container.RegisterInstance<ILocationInfo>(new PhoneLocation());
+        host.StartServices();
+        await aids.StartSessionAsync();
+        aids.Phone.SetBluetooth(false);
+
+        await host.Resolve<IPairingFlowFacade>().Start(new PairingFlowCallbacks(() => Task.CompletedTask));
+        await Run(Current<PairWithHearingAidsViewModel>(host).PairNowCommand);
+        var turnOn = await Eventually(() => host.CurrentViewModel as Syrora.OneApp.Module.ReusableBlocks.Core.Bluetooth.TurnBluetoothOn.TurnBluetoothOnViewModel);
+        await Run(turnOn.TurnItOnCommand);
+
+        await Eventually(() => host.CurrentViewModel as CheckTheBatteriesViewModel);
+    }
+
     private static T Current<T>(AppHost host) => Assert.IsType<T>(host.CurrentViewModel);
 
     private static Task Run(ICommand command) =>

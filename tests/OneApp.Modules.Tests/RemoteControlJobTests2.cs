@@ -129,6 +129,51 @@ public sealed class RemoteControlJobTests2
     }
 
     [Fact]
+    public async Task RenamedStreamingDeviceShowsItsNewNameInTheDevicesList()
+    {
+        using var aids = new Aids(Tv);
+        aids.Instrument.Bond(4, 3, new byte[] { 0x00, 0x1A, 0x7D, 0xDA, 0x71, 0x13 });
+        await aids.PairAsync();
+
+        await aids.Resolve<IRemoteControlEntryFlow>().StartStreamingDevicesFlowAsync();
+        var devices = Assert.IsType<StreamingDevicesViewModel>(aids.Host.CurrentViewModel);
+        await Until(() => devices.StreamingDevices.Count == 1);
+        devices.EditDeviceCommand.Execute(devices.StreamingDevices.Single());
+        var manage = Assert.IsType<ManageDeviceViewModel>(aids.Host.CurrentViewModel);
+        manage.DeviceName.Value = "Living room TV";
+        manage.SaveNameCommand.Execute(null);
+
+        await Until(() => devices.StreamingDevices.Single().Name == "Living room TV" && aids.Host.CurrentViewModel == devices);
+    }
+
+    /// <summary>
+    /// The app's rule is three disconnections within a minute: each time the TV's stream to the aid (re)starts counts
+    /// (the app's ready services watch it, as the app starts them once it is ready).
+    /// </summary>
+    [Fact]
+    public async Task StreamingThatDropsTwiceWithinTheRuleRaisesTheRepeatedDisconnectionsNotification()
+    {
+        var tvBox = new byte[] { 0x00, 0x1A, 0x7D, 0xDA, 0x71, 0x13 };
+        using var aids = new Aids(Tv);
+        aids.Instrument.Bond(4, 3, tvBox);
+        await aids.PairAsync();
+        foreach (var service in aids.Host.Container.ResolveMany<Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices.IAppReadyService>().OrderBy(s => s.Order))
+            service.Start();
+        var streaming = aids.Resolve<Syrora.OneApp.Module.RemoteControl.Core.Streaming.IStreamingStateTracker>();
+
+        // Streaming (2), searching for the TV again (1), streaming again, ...
+        foreach (byte state in new byte[] { 2, 1, 2, 1, 2 })
+        {
+            aids.Instrument.Stream(state, tvBox, 4);
+            await Until(() => streaming.Current.Left == (state == 2 ? HalStreamingState.ObleStreaming : HalStreamingState.ObleSearching));
+        }
+
+        var notifications = (Android.App.NotificationManager)aids.Resolve<Android.Content.Context>().GetSystemService(Android.Content.Context.NotificationService);
+        await Until(() => notifications.GetActiveNotifications().Any(n =>
+            n.Id == Syrora.OneApp.Module.RemoteControl.Core.Streaming.RepetitiveDisconnections.RepetitiveDisconnectionsNotificationModel.RepetitiveDisconnectionsNotificationId.GetHashCode()));
+    }
+
+    [Fact]
     public async Task SoundBoosterToolboxButtonOpensTheSheetWhoseSwitchTurnsTheBoosterOnInTheHearingAid()
     {
         using var aids = await new Aids(General).PairAsync();
@@ -231,6 +276,22 @@ public sealed class RemoteControlJobTests2
         await Until(() => aids.Host.CurrentViewModel is ToolboxMoreViewModel);
         Tap(AppHost.OnMainThread(() => Mopups.Services.MopupService.Instance.PopupStack.Last()), FeatureType.Mute);
         await Until(() => !aids.Instrument.Main.Muted);
+    }
+
+    /// <summary>
+    /// The sound control offers the "Unmerge" tile for two hearing aids; the stand-in is one aid, so the tile's command
+    /// is sent with the tile's entry, as a tap sends it: the sound control's volume sliders split.
+    /// </summary>
+    [Fact]
+    public async Task UnmergeTileSplitsTheVolumeSliders()
+    {
+        using var aids = await new Aids(General).PairAsync();
+        var soundControl = AppHost.OnMainThread(() => new SoundControlView());
+        var sliders = AppHost.OnMainThread(() => soundControl.GetVisualTreeDescendants().OfType<Syrora.OneApp.Module.RemoteControl.UI.Volume.VolumeControlsContainer>().Single());
+        Assert.False(sliders.IsSplit);
+
+        soundControl.ViewModel!.ExecuteFeatureCommand.Execute(new ToolboxItem(FeatureType.VolumeMergedSplit, "Unmerge"));
+        await Until(() => AppHost.OnMainThread(() => sliders.IsSplit));
     }
 
     [Fact]

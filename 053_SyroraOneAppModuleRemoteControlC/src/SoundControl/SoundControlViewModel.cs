@@ -16,21 +16,22 @@ using ReactiveUI;
 namespace Syrora.OneApp.Module.RemoteControl.Core.SoundControl;
 
 /// <summary>
-/// The sound control of the remote control tab: the aids' programs and the selected one, the main volume (per
-/// side and merged), program changes and volume/mute changes from the sliders, and the toolbox entries (a tapped entry
-/// goes to the toolbox dispatcher).
+/// The sound control of the remote control tab: the state its status monitor keeps (the aids' programs and the
+/// selected one, the volume per side and merged, split or not, the toolbox entries), program changes and volume/mute
+/// changes from the sliders, and the toolbox entries' taps (to the toolbox dispatcher).
 /// </summary>
 public sealed class SoundControlViewModel : OneAppViewModel
 {
     private readonly IProgramManager _programManager;
     private readonly IVolumeChangeUIDispatcher _volumeChangeUiDispatcher;
 
-    public SoundControlViewModel(IProgramTracker programTracker, IProgramManager programManager, IVolumeTracker volumeTracker,
-        IVolumeChangeUIDispatcher volumeChangeUiDispatcher, BottomSheetFlow flow, IToolboxTracker toolboxTracker,
-        IToolboxActionDispatcher toolboxActionDispatcher)
+    public SoundControlViewModel(ISoundControlStatusMonitor soundControlStatusMonitor, IProgramManager programManager,
+        IVolumeChangeUIDispatcher volumeChangeUiDispatcher, BottomSheetFlow flow, IToolboxActionDispatcher toolboxActionDispatcher)
     {
         _programManager = programManager;
         _volumeChangeUiDispatcher = volumeChangeUiDispatcher;
+        SoundControl = soundControlStatusMonitor.SoundControlBindable;
+        soundControlStatusMonitor.DisposeWith(Subscriptions);
 
         ChangeProgramCommand = ReactiveCommand.CreateFromTask<HearingAidProgram>(ChangeProgramAsync);
         ChangeVolumeMergedCommand = ReactiveCommand.Create(() => SendVolume(SoundControl.Merged.Volume, SoundControl.Merged.Volume, SoundControl.Merged.IsMuted, SoundControl.Merged.IsMuted));
@@ -40,22 +41,9 @@ public sealed class SoundControlViewModel : OneAppViewModel
         OpenStreamingDevicesCommand = ReactiveCommand.CreateFromTask(flow.OpenAsync<StreamingDevicesViewModel>);
         OpenToolboxMoreCommand = ReactiveCommand.CreateFromTask(() => flow.OpenAsync<ToolboxMoreViewModel, SoundControlBindable>(SoundControl));
         ExecuteFeatureCommand = ReactiveCommand.Create<ToolboxItem>(toolboxActionDispatcher.TriggerToolboxItemChange);
-
-        programTracker.ProgramsChangedObservable
-            .Subscribe(programs => SoundControl.Programs = programs.Select(p => new HearingAidProgramUiModel(p)).ToList())
-            .DisposeWith(Subscriptions);
-        programTracker.ProgramChangedObservable
-            .Subscribe(OnProgramChanged)
-            .DisposeWith(Subscriptions);
-        volumeTracker.MainVolumeObservable
-            .Subscribe(OnMainVolumeChanged)
-            .DisposeWith(Subscriptions);
-        toolboxTracker
-            .Subscribe(items => SoundControl.ToolboxItems = items.ToList())
-            .DisposeWith(Subscriptions);
     }
 
-    public SoundControlBindable SoundControl { get; } = new() { VolumeSource = VolumeSource.Main };
+    public SoundControlBindable SoundControl { get; }
 
     public ICommand ChangeProgramCommand { get; }
 
@@ -72,31 +60,6 @@ public sealed class SoundControlViewModel : OneAppViewModel
     public ICommand OpenToolboxMoreCommand { get; }
 
     public ICommand ExecuteFeatureCommand { get; }
-
-    private void OnProgramChanged(ActivePrograms programs)
-    {
-        var selected = programs?.Selected;
-        foreach (var program in SoundControl.Programs)
-        {
-            program.IsSelected = selected != null && program.Id == selected.Id;
-        }
-
-        SoundControl.SelectedProgram = SoundControl.Programs.FirstOrDefault(p => p.IsSelected)
-                                       ?? (selected == null ? null : new HearingAidProgramUiModel(selected) { IsSelected = true });
-        SoundControl.Initialized = selected != null;
-    }
-
-    private void OnMainVolumeChanged(VolumeMergedModel volume)
-    {
-        if (volume == null)
-        {
-            return;
-        }
-
-        SoundControl.Left.Update(volume.Left);
-        SoundControl.Right.Update(volume.Right);
-        SoundControl.Merged.Update(VolumeCalculator.GetMergedVolume(volume.Left, volume.Right));
-    }
 
     private async Task ChangeProgramAsync(HearingAidProgram program)
     {

@@ -1,6 +1,7 @@
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices;
 using Syrora.OneApp.Lib.LogPoints.Contracts.Features.RemoteControl;
+using Syrora.OneApp.Lib.UI.Core.Notifications;
 
 namespace Syrora.OneApp.Module.RemoteControl.Core.Streaming.RepetitiveDisconnections;
 
@@ -9,13 +10,15 @@ internal sealed class RepetitiveDisconnectionsLogger : IAppReadyService
 	private readonly IRepetitiveDisconnectionsSubscriber _repetitiveDisconnectionsSubscriber;
 	private readonly IAppLogger<RepetitiveDisconnectionsLogger> _appLogger;
 	private readonly IRemoteControlEventLogger _remoteControlEventLogger;
+	private readonly ILocalNotificationService _localNotificationService;
 	private IDisposable? _subscription;
 
-	public RepetitiveDisconnectionsLogger(IRepetitiveDisconnectionsSubscriber repetitiveDisconnectionsSubscriber, IAppLogger<RepetitiveDisconnectionsLogger> appLogger, IRemoteControlEventLogger remoteControlEventLogger)
+	public RepetitiveDisconnectionsLogger(IRepetitiveDisconnectionsSubscriber repetitiveDisconnectionsSubscriber, IAppLogger<RepetitiveDisconnectionsLogger> appLogger, IRemoteControlEventLogger remoteControlEventLogger, ILocalNotificationService localNotificationService)
 	{
 		_repetitiveDisconnectionsSubscriber = repetitiveDisconnectionsSubscriber;
 		_appLogger = appLogger;
 		_remoteControlEventLogger = remoteControlEventLogger;
+		_localNotificationService = localNotificationService;
 	}
 
 	public void Start()
@@ -40,13 +43,15 @@ internal sealed class RepetitiveDisconnectionsLogger : IAppReadyService
 		);
 
 	/// <summary>
-	/// Both calls are synchronous, so the handler returns an already completed task.
+	/// The calls are synchronous, so the handler returns an already completed task.
 	/// </summary>
 	private Task OnRepetitiveDisconnectionDetected(List<DateTimeOffset> disconnections)
 	{
 		_appLogger.Debug("Detected repetitive disconnections while streaming event has been sent.");
 
 		_remoteControlEventLogger.LogRepetitiveDisconnectionEvent(disconnections);
+
+		_localNotificationService.DisplayNotification(new RepetitiveDisconnectionsNotificationModel());
 
 		return Task.CompletedTask;
 	}

@@ -1,27 +1,38 @@
 using System.Windows.Input;
 using Syrora.OneApp.Lib.UI.Core.Navigation;
+using Syrora.OneApp.Lib.UI.Core.Validation;
+using Syrora.OneApp.Lib.UI.Translations.Contracts;
 using Syrora.OneApp.Module.RemoteControl.Core.Common;
+using Syrora.OneApp.Module.RemoteControl.Core.Common.ValidationRules;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 
 namespace Syrora.OneApp.Module.RemoteControl.Core.Streaming.Devices.Flow;
 
 /// <summary>
-/// The sheet renaming one streaming device: the name is cut to the limit, save keeps it and closes the sheet.
+/// The sheet renaming one streaming device: a valid name (not empty, within the limit) is saved for the device's
+/// address, the devices list is told to show it, and the sheet closes.
 /// </summary>
 public sealed class ManageDeviceViewModel : ReactiveObject, INavigationAware<StreamingDevice>
 {
     public const int MaximumNameLength = 20;
 
-    public ManageDeviceViewModel(BottomSheetFlow flow)
+    public ManageDeviceViewModel(BottomSheetFlow flow, IStreamingService streamingService,
+        IStreamingDevicesNameRefreshNotifier nameRefreshNotifier, ILocalizer localizer)
     {
+        DeviceName = new ValidatableObject<string>()
+            .AddRule(new NotEmptyRule(localizer.GetString("RemoteControl_ManageDeviceBottomSheet_EmptyValidationError")))
+            .AddRule(new MaxLengthRule(MaximumNameLength, localizer.GetString("RemoteControl_ManageDeviceBottomSheet_MaxLengthValidationError")));
         SaveNameCommand = ReactiveCommand.CreateFromTask(async () =>
         {
-            if (Device != null && !string.IsNullOrWhiteSpace(DeviceName))
+            DeviceName.ForceValidation();
+            if (Device == null || !DeviceName.IsValid)
             {
-                Device = Device with { Name = DeviceName.Trim() };
+                return;
             }
 
+            await streamingService.SaveDeviceNameAsync(DeviceName.Value.Trim(), Device.MacAddress.ToString());
+            nameRefreshNotifier.NotifyStreamingDeviceNameChanged();
             await flow.GoBackAsync();
         });
     }
@@ -31,19 +42,13 @@ public sealed class ManageDeviceViewModel : ReactiveObject, INavigationAware<Str
     [Reactive]
     public StreamingDevice Device { get; private set; }
 
-    private string _deviceName;
-
-    public string DeviceName
-    {
-        get => _deviceName;
-        set => this.RaiseAndSetIfChanged(ref _deviceName, value is { Length: > MaximumNameLength } ? value[..MaximumNameLength] : value);
-    }
+    public ValidatableObject<string> DeviceName { get; }
 
     public ICommand SaveNameCommand { get; }
 
     public void HandleInputParameter(StreamingDevice param)
     {
         Device = param;
-        DeviceName = param?.Name;
+        DeviceName.Value = param?.Name;
     }
 }

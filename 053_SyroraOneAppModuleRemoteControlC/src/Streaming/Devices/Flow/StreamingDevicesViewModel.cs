@@ -1,17 +1,13 @@
-using System.Linq;
-using System.Net.NetworkInformation;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Windows.Input;
 using Syrora.OneApp.Lib.Hal.Session.Contracts;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.HiStatus;
-using Syrora.OneApp.Lib.InternalFramework;
 using Syrora.OneApp.Lib.UI.Core.ViewModels;
 using Syrora.OneApp.Module.RemoteControl.Core.Common;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
-using HalStreamingDevice = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.Devices.StreamingDevice;
 using IStreamingDevicesManager = Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Streaming.Devices.IStreamingDevicesManager;
 
 namespace Syrora.OneApp.Module.RemoteControl.Core.Streaming.Devices.Flow;
@@ -24,8 +20,8 @@ public sealed class StreamingDevicesViewModel : OneAppViewModel
 {
     private readonly IStreamingDevicesManager _streamingDevicesManager;
 
-    public StreamingDevicesViewModel(IStreamingDevicesManager streamingDevicesManager, ISessionStateTracker sessionStateTracker,
-        BottomSheetFlow flow)
+    public StreamingDevicesViewModel(IStreamingDevicesManager streamingDevicesManager, IStreamingDevicesTracker streamingDevicesTracker,
+        ISessionStateTracker sessionStateTracker, BottomSheetFlow flow)
     {
         _streamingDevicesManager = streamingDevicesManager;
         SelectStreamingDeviceCommand = ReactiveCommand.CreateFromTask<StreamingDevice>(SelectAsync);
@@ -34,12 +30,10 @@ public sealed class StreamingDevicesViewModel : OneAppViewModel
         SingleDeviceInfoCommand = ReactiveCommand.CreateFromTask(flow.OpenAsync<SingleDeviceInfoViewModel>);
         LearnMoreCommand = ReactiveCommand.CreateFromTask(flow.OpenAsync<StreamingDevicesInstructionViewModel>);
 
-        streamingDevicesManager.KnownDevicesStream
-            .StartWith(streamingDevicesManager.CurrentStreamingDevices)
-            .CombineLatest(streamingDevicesManager.SelectedDeviceStream.StartWith((HiData<byte[]>)null), Merge)
-            .Subscribe(devices =>
+        streamingDevicesTracker.StreamingDevicesChangedObservable
+            .Subscribe(state =>
             {
-                StreamingDevices = devices;
+                StreamingDevices = state.Devices;
                 IsLoading = false;
             })
             .DisposeWith(Subscriptions);
@@ -66,22 +60,6 @@ public sealed class StreamingDevicesViewModel : OneAppViewModel
     public ICommand SingleDeviceInfoCommand { get; }
 
     public ICommand LearnMoreCommand { get; }
-
-    private static IReadOnlyList<StreamingDevice> Merge(HiData<IReadOnlyList<HalStreamingDevice>> known, HiData<byte[]> selected)
-    {
-        var all = (known?.Left ?? Array.Empty<HalStreamingDevice>()).Concat(known?.Right ?? Array.Empty<HalStreamingDevice>());
-        var selectedAddress = selected?.Left ?? selected?.Right;
-        return all
-            .GroupBy(device => device.Address)
-            .Select(group => new StreamingDevice(
-                group.First().DeviceType.ToString(),
-                group.Key,
-                group.FirstOrDefault(d => d.Side == Side.Left)?.DeviceHandle ?? StreamingDevice.NoHandle,
-                group.FirstOrDefault(d => d.Side == Side.Right)?.DeviceHandle ?? StreamingDevice.NoHandle,
-                selectedAddress != null && group.Key.Equals(new PhysicalAddress(selectedAddress)),
-                false))
-            .ToList();
-    }
 
     private Task SelectAsync(StreamingDevice device)
     {
