@@ -22,7 +22,17 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
         /// <summary>
         /// Curve types supported/handled by our sensor.
         /// </summary>
-        public CurveType[]? CurveTypes { get; }
+        public CurveType[]? CurveTypes { get; } = new CurveType[]
+        {
+            CurveType.AcAudiogram,
+            CurveType.AcAudiogramNonCorrected,
+            CurveType.AcThreshold0,
+            CurveType.ACUncomfortable,
+            CurveType.AcUncomfortableNonCorrected,
+            CurveType.AcMclNonCorrected,
+            CurveType.AcMclLowNonCorrected,
+            CurveType.AcMclHighNonCorrected,
+        };
 
         /// <summary>
         /// Response Meta Type which identifies the responsiblity of the sensor:
@@ -31,17 +41,28 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
         /// - the gain
         /// of an algorithm or its settings.
         /// </summary>
-        public ResponseMetaType[]? ResponseMetaTypes { get; }
+        public ResponseMetaType[]? ResponseMetaTypes { get; } = new ResponseMetaType[] { ResponseMetaType.Output };
 
         /// <summary>
         /// The simulation environment types supported/handled by our sensor.
         /// </summary>
-        public SimulationEnvironmentType[]? SimulationEnvironmentTypes { get; }
+        public SimulationEnvironmentType[]? SimulationEnvironmentTypes { get; } = new SimulationEnvironmentType[] { SimulationEnvironmentType.AudiometryEquivalentAdult };
 
         /// <summary>
         /// Logger instance for our sensor.
         /// </summary>
         public Phoenix.ApplicationService.LoggingService.ILogging? Logging { get; private set; }
+
+        [Galmeria.Phoenix.Composition.ImportingConstructor]
+        public AudiogramAdapter(
+            ResponseEngineConfigurationFactory configurationFactory,
+            IAudiogramProcessingEngineService audiogramProcessingEngine,
+            [Galmeria.Phoenix.Composition.Instance(IsOptional = true)] Phoenix.ApplicationService.LoggingService.ILogging<AudiogramAdapter>? logging = null)
+        {
+            this.configuration = configurationFactory.Configuration;
+            this.audiogramProcessingEngine = audiogramProcessingEngine;
+            Logging = logging;
+        }
 
         /// <summary>
         /// Builds one curve for the requested type, then duplicates it so there is one entry per

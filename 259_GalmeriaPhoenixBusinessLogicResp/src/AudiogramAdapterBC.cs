@@ -20,7 +20,12 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
         /// <summary>
         /// Curve types supported/handled by our sensor.
         /// </summary>
-        public CurveType[]? CurveTypes { get; }
+        public CurveType[]? CurveTypes { get; } = new CurveType[]
+        {
+            CurveType.AcAudiogram,
+            CurveType.AcAudiogramNonCorrected,
+            CurveType.AcThreshold0,
+        };
 
         /// <summary>
         /// Response Meta Type which identifies the responsiblity of the sensor:
@@ -29,17 +34,28 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
         /// - the gain
         /// of an algorithm or its settings.
         /// </summary>
-        public ResponseMetaType[]? ResponseMetaTypes { get; }
+        public ResponseMetaType[]? ResponseMetaTypes { get; } = new ResponseMetaType[] { ResponseMetaType.Output };
 
         /// <summary>
         /// The simulation environment types supported/handled by our sensor.
         /// </summary>
-        public SimulationEnvironmentType[]? SimulationEnvironmentTypes { get; }
+        public SimulationEnvironmentType[]? SimulationEnvironmentTypes { get; } = new SimulationEnvironmentType[] { SimulationEnvironmentType.AudiometryBC };
 
         /// <summary>
         /// Logger instance for our sensor.
         /// </summary>
         public Phoenix.ApplicationService.LoggingService.ILogging? Logging { get; private set; }
+
+        [Galmeria.Phoenix.Composition.ImportingConstructor]
+        public AudiogramAdapterBC(
+            ResponseEngineConfigurationFactory configurationFactory,
+            IAudiogramProcessingEngineService audiogramProcessingEngine,
+            [Galmeria.Phoenix.Composition.Instance(IsOptional = true)] Phoenix.ApplicationService.LoggingService.ILogging<AudiogramAdapterBC>? logging = null)
+        {
+            this.configuration = configurationFactory.Configuration;
+            this.audiogramProcessingEngine = audiogramProcessingEngine;
+            Logging = logging;
+        }
 
         /// <summary>
         /// Same flow as the air-conduction adapter, but for bone-conduction data. It handles

@@ -18,9 +18,31 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
 
 
         public string? Name => nameof(FrequencyLoweringCalculator);
-        public CurveType[]? CurveTypes { get; }
-        public ResponseMetaType[]? ResponseMetaTypes { get; }
-        public SimulationEnvironmentType[]? SimulationEnvironmentTypes { get; }
+        public CurveType[]? CurveTypes { get; } = new CurveType[] { CurveType.FLAmplificationBefore, CurveType.FLAmplificationAfter };
+        public ResponseMetaType[]? ResponseMetaTypes { get; } = new ResponseMetaType[] { ResponseMetaType.Gain, ResponseMetaType.Output };
+        public SimulationEnvironmentType[]? SimulationEnvironmentTypes { get; } = new SimulationEnvironmentType[]
+        {
+            SimulationEnvironmentType.Testbox711,
+            SimulationEnvironmentType.Testbox2cc,
+            SimulationEnvironmentType.Kemar711,
+            SimulationEnvironmentType.Insitu,
+            SimulationEnvironmentType.Kemar711Occluded,
+            SimulationEnvironmentType.SkullSimulator,
+            SimulationEnvironmentType.InsituAidedBC,
+            SimulationEnvironmentType.InsituInternal,
+            SimulationEnvironmentType.Field,
+        };
+
+        [Galmeria.Phoenix.Composition.ImportingConstructor]
+        public FrequencyLoweringCalculator(
+            ResponseEngineConfigurationFactory configurationFactory,
+            ITrimmerEngine trimmerEngine,
+            [Galmeria.Phoenix.Composition.Instance(IsOptional = true)] ILogging<FrequencyLoweringCalculator>? logging = null)
+        {
+            this.configuration = configurationFactory.Configuration;
+            this.trimmerEngine = trimmerEngine;
+            Logging = logging;
+        }
 
 
         /// <summary>

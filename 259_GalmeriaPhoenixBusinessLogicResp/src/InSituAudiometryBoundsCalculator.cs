@@ -18,11 +18,26 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
 
         public string Name => SensorName;
 
-        public CurveType[] CurveTypes { get; }
+        public CurveType[] CurveTypes { get; } = new CurveType[]
+        {
+            CurveType.IASLowerLimit,
+            CurveType.IASLowerLimitNonCorrected,
+            CurveType.IASSafetyMarginTarget,
+            CurveType.IASUpperLimit,
+        };
 
-        public ResponseMetaType[] ResponseMetaTypes { get; }
+        public ResponseMetaType[] ResponseMetaTypes { get; } = new ResponseMetaType[] { ResponseMetaType.Output };
 
-        public SimulationEnvironmentType[] SimulationEnvironmentTypes { get; }
+        public SimulationEnvironmentType[] SimulationEnvironmentTypes { get; } = new SimulationEnvironmentType[] { SimulationEnvironmentType.Insitu };
+
+        [Galmeria.Phoenix.Composition.ImportingConstructor]
+        public InSituAudiometryBoundsCalculator(
+            System.Lazy<IInSituAudiometryEngine> inSituAudiometryEngine,
+            [Galmeria.Phoenix.Composition.Instance(IsOptional = true)] ILogging<InSituAudiometryBoundsCalculator>? logging = null)
+        {
+            this.inSituAudiometryEngine = inSituAudiometryEngine;
+            Logging = logging;
+        }
 
         /// <summary>
         /// Results are passed through CollectCalculatedResults together with the generated input

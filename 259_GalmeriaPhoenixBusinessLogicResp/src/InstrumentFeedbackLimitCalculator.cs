@@ -26,22 +26,44 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
         /// <summary>
         /// Gets an array of supported curve types
         /// </summary>
-        public CurveType[] CurveTypes { get; }
+        public CurveType[] CurveTypes { get; } = new[] { CurveType.InstrumentFeedbackLimit };
 
         /// <summary>
         /// Gets an array of supported response meta types
         /// </summary>
-        public ResponseMetaType[] ResponseMetaTypes { get; }
+        public ResponseMetaType[] ResponseMetaTypes { get; } = new[] { ResponseMetaType.Gain, ResponseMetaType.Output };
 
         /// <summary>
         /// Gets an array of supported simulation environments
         /// </summary>
-        public SimulationEnvironmentType[] SimulationEnvironmentTypes { get; }
+        public SimulationEnvironmentType[] SimulationEnvironmentTypes { get; } = new SimulationEnvironmentType[]
+        {
+            SimulationEnvironmentType.Testbox711,
+            SimulationEnvironmentType.Testbox2cc,
+            SimulationEnvironmentType.Kemar711,
+            SimulationEnvironmentType.Insitu,
+            SimulationEnvironmentType.Kemar711Occluded,
+            SimulationEnvironmentType.SkullSimulator,
+            SimulationEnvironmentType.InsituAidedBC,
+            SimulationEnvironmentType.InsituInternal,
+            SimulationEnvironmentType.Field,
+        };
 
         /// <summary>
         /// Gets logging instance
         /// </summary>
         public ILogging Logging { get; private set; }
+
+        [ImportingConstructor]
+        public InstrumentFeedbackLimitCalculator(
+            IAcousticalTransformation acousticalEngine,
+            TrimmerExecutor trimmerExecutor,
+            [Instance(IsOptional = true)] ILogging<InstrumentFeedbackLimitCalculator> logging = null)
+        {
+            this.acousticalEngine = acousticalEngine;
+            this.trimmerExecutor = trimmerExecutor;
+            Logging = logging;
+        }
 
         /// <summary>
         /// Only CurveType.InstrumentFeedbackLimit is accepted. Any other curve type throws

@@ -25,17 +25,52 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
         /// <summary>
         /// Gets an array of supported curve types
         /// </summary>
-        public CurveType[] CurveTypes { get; }
+        public CurveType[] CurveTypes { get; } = new[]
+        {
+            CurveType.Null,
+            CurveType.Plain,
+            CurveType.InputOutput,
+            CurveType.AcousticalMeasurementITC,
+            CurveType.AcousticalMeasurementITE,
+            CurveType.AcousticalMeasurementITCWithTechnicalProgram,
+            CurveType.AcousticalMeasurementITEWithTechnicalProgram,
+            CurveType.AcousticalMeasurementHCWithTechnicalProgram,
+            CurveType.CurveINRLowSound,
+            CurveType.CurveINRHighSound,
+            CurveType.CurveINRActivation,
+        };
 
         /// <summary>
         /// Gets an array of supported response meta types
         /// </summary>
-        public ResponseMetaType[] ResponseMetaTypes { get; }
+        public ResponseMetaType[] ResponseMetaTypes { get; } = new[] { ResponseMetaType.Gain, ResponseMetaType.Output, ResponseMetaType.InputOutput };
 
         /// <summary>
         /// Gets an array of supported simulation environments
         /// </summary>
-        public SimulationEnvironmentType[] SimulationEnvironmentTypes { get; }
+        public SimulationEnvironmentType[] SimulationEnvironmentTypes { get; } = new SimulationEnvironmentType[]
+        {
+            SimulationEnvironmentType.Testbox711,
+            SimulationEnvironmentType.Testbox2cc,
+            SimulationEnvironmentType.Kemar711,
+            SimulationEnvironmentType.Insitu,
+            SimulationEnvironmentType.Kemar711Occluded,
+            SimulationEnvironmentType.SkullSimulator,
+            SimulationEnvironmentType.InsituAidedBC,
+            SimulationEnvironmentType.InsituInternal,
+            SimulationEnvironmentType.Field,
+        };
+
+        [ImportingConstructor]
+        public InstrumentResponseCalculator(
+            IAcousticalTransformation acousticalTransformation,
+            TrimmerExecutor trimmerExecutor,
+            [Instance(IsOptional = true)] ILogging<InstrumentResponseCalculator> logging = null)
+        {
+            this.acousticalTransformation = acousticalTransformation;
+            this.trimmerExecutor = trimmerExecutor;
+            Logging = logging;
+        }
 
         public List<AcousticalCurve> CalculateCurve(
             SessionData session,

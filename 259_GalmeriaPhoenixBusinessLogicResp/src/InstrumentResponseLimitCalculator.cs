@@ -56,6 +56,17 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
         private readonly IAcousticalTransformation acousticalEngine;
         private readonly TrimmerExecutor trimmerExecutor;
 
+        [ImportingConstructor]
+        public InstrumentResponseLimitCalculator(
+            IAcousticalTransformation acousticalEngine,
+            TrimmerExecutor trimmerExecutor,
+            [Instance(IsOptional = true)] ILogging<InstrumentResponseLimitCalculator> logging = null)
+        {
+            this.acousticalEngine = acousticalEngine;
+            this.trimmerExecutor = trimmerExecutor;
+            Logging = logging;
+        }
+
         /// <summary>
         /// Calculates instrument response values
         /// </summary>

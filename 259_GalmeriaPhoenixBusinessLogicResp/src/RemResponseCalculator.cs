@@ -31,16 +31,46 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
         /// Gets the curve types.
         /// </summary>
         /// <value>The types of curve.</value>
-        public CurveType[] CurveTypes { get; }
+        public CurveType[] CurveTypes { get; } = new[]
+        {
+            CurveType.TubeCalibration,
+            CurveType.UnaidedResponse,
+            CurveType.AidedResponsePreTargetMatching,
+            CurveType.AidedResponsePreTargetMatchingWithSpeechmapping,
+            CurveType.AidedResponsePostTargetMatching,
+            CurveType.SolutionData,
+            CurveType.SpeechmappingSoft,
+            CurveType.SpeechmappingAverage,
+            CurveType.SpeechmappingLoud,
+            CurveType.SpeechmappingVeryLoud,
+            CurveType.SpeechmappingMpo,
+            CurveType.SpeechmappingOwn,
+            CurveType.RemTarget,
+            CurveType.RemTargetWithDemandingInputs,
+        };
 
-        public ResponseMetaType[] ResponseMetaTypes { get; }
+        public ResponseMetaType[] ResponseMetaTypes { get; } = new[] { ResponseMetaType.Gain, ResponseMetaType.Output };
 
         /// <summary>
         /// Gets the simulation environment types.
         /// </summary>
         /// <value>The simulation environment types.</value>
-        public SimulationEnvironmentType[] SimulationEnvironmentTypes { get; }
+        public SimulationEnvironmentType[] SimulationEnvironmentTypes { get; } = new[] { SimulationEnvironmentType.Insitu };
         #endregion Properties
+
+        [ImportingConstructor]
+        public RemResponseCalculator(
+            IAcousticalTransformation acousticalModel,
+            IAutoFitEngine autofitEngine,
+            ResponseEngineConfigurationFactory configurationFactory,
+            [Instance(IsOptional = true)] ILogging<RemResponseCalculator> logging = null)
+        {
+            this.acousticalModel = acousticalModel;
+            this.autofitEngine = autofitEngine;
+            this.configuration = configurationFactory.Configuration;
+            this.doubleComparer = new DoubleComparer();
+            Logging = logging;
+        }
 
         /// <summary>
         /// Dispatches on curve type; each branch returns one entry per signal definition or an

@@ -14,6 +14,15 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
 
         public StimuliType[] StimuliTypes { get; } = { StimuliType.FlatBroadband, StimuliType.ILTASSpeechShapedNoise, StimuliType.FlatBandLimited, StimuliType.SpeechShaped50dBSPL, StimuliType.SpeechShaped60dBSPL, StimuliType.SpeechShaped70dBSPL, StimuliType.SpeechShaped80dBSPL, StimuliType.SpeechShaped90dBSPL, StimuliType.SpeechShaped100dBSPL, StimuliType.SpeechShaped110dBSPL, StimuliType.SpeechShaped120dBSPL };
 
+        [ImportingConstructor]
+        public SignalGeneratorBroadBand(
+            ResponseEngineConfigurationFactory configurationFactory,
+            [Instance(IsOptional = true)] ILogging<SignalGeneratorBroadBand> logging = null)
+        {
+            this.Logging = logging;
+            this.configuration = configurationFactory.Configuration;
+        }
+
         public ILogging Logging { get; private set; }
 
         /// <summary>

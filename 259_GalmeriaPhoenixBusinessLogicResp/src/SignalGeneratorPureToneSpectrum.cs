@@ -14,6 +14,15 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
 
         public StimuliType[] StimuliTypes { get; } = { StimuliType.PureToneSpectrum120dBSPL, StimuliType.PureToneSpectrum110dBSPL, StimuliType.PureToneSpectrum100dBSPL, StimuliType.PureToneSpectrum90dBSPL, StimuliType.PureToneSpectrum80dBSPL, StimuliType.PureToneSpectrum70dBSPL };
 
+        [ImportingConstructor]
+        public SignalGeneratorPureToneSpectrum(
+            ResponseEngineConfigurationFactory configurationFactory,
+            [Instance(IsOptional = true)] ILogging<SignalGeneratorPureToneSpectrum> logging = null)
+        {
+            this.Logging = logging;
+            this.configuration = configurationFactory.Configuration;
+        }
+
         public ILogging Logging { get; private set; }
 
         /// <summary>

@@ -21,13 +21,20 @@ internal class TinnitusCalculator(Lazy<IDeviceSimulationManagerFacade> deviceSim
 
     public string Name => SensorName;
 
-    /// <summary>
-    /// CurveTypes, ResponseMetaTypes and SimulationEnvironmentTypes are never assigned here, so
-    /// they stay null.
-    /// </summary>
-    public CurveType[] CurveTypes { get; }
-    public ResponseMetaType[] ResponseMetaTypes { get; }
-    public SimulationEnvironmentType[] SimulationEnvironmentTypes { get; }
+    public CurveType[] CurveTypes { get; } = [CurveType.TinnitusLevelResponse];
+    public ResponseMetaType[] ResponseMetaTypes { get; } = [ResponseMetaType.Output];
+    public SimulationEnvironmentType[] SimulationEnvironmentTypes { get; } = new SimulationEnvironmentType[]
+    {
+        SimulationEnvironmentType.Testbox711,
+        SimulationEnvironmentType.Testbox2cc,
+        SimulationEnvironmentType.Kemar711,
+        SimulationEnvironmentType.Insitu,
+        SimulationEnvironmentType.Kemar711Occluded,
+        SimulationEnvironmentType.SkullSimulator,
+        SimulationEnvironmentType.InsituAidedBC,
+        SimulationEnvironmentType.InsituInternal,
+        SimulationEnvironmentType.Field,
+    };
 
     public List<AcousticalCurve> CalculateCurve(SessionData session, CurveSpecificData simData, CurveCalculatorInjectedFunctions fcns)
     {

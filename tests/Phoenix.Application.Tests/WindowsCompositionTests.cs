@@ -69,6 +69,11 @@ public class WindowsCompositionTests
                 .Select(import => $"{type.FullName} imports {import}"))
             .ToList();
         Assert.True(missing.Count == 0, string.Join(Environment.NewLine, missing));
+        // The detect/connect window, the save-settings and represcribe dialogs and the acoustics panel's side data are built
+        // through their importing constructors, each import resolved above.
+        Assert.All(new[] { "GenieViews.DetectConnectOneWindow.DetectConnectOneWindowViewModel", "GenieViews.SaveSettings.SaveSettingsViewModel",
+                "GenieViews.ReprescribeSettings.ReprescribeSettingsViewModel", "CommonUI.Support.AcousticsPanel.AcousticsFunctionsSideData" },
+            name => Assert.NotEmpty(Imports(windowsClasses.Single(t => t.FullName == "Galmeria.Phoenix." + name))));
 
         // Every view the state machine's definition maps a step to is registered by a module of the composition.
         var composed = exported.SelectMany(BaseTypes).Where(t => assemblies.Contains(t.Assembly)).ToList();

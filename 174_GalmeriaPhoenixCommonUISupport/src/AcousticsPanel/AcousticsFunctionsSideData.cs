@@ -42,6 +42,28 @@ namespace Galmeria.Phoenix.CommonUI.Support.AcousticsPanel
 
         private readonly Lazy<ILogging<AcousticsFunctionsSideData>> logging;
 
+        [ImportingConstructor]
+        public AcousticsFunctionsSideData(
+            Lazy<ISortingService> sortingService,
+            Lazy<IInstrumentSelectionSupport> instrumentSelectionSupport,
+            Lazy<ISelectionSupport> selectionSupport,
+            Lazy<IFittingSupport> fittingSupport,
+            Lazy<IConnectManager> connectManager,
+            Lazy<IEventAggregator> eventAggregator,
+            Lazy<ICROSSupport> crosSupport,
+            [Instance(IsOptional = true)] Lazy<ILogging<AcousticsFunctionsSideData>> logging = null)
+        {
+            this.sortingService = sortingService;
+            this.instrumentSelectionSupport = instrumentSelectionSupport;
+            this.selectionSupport = selectionSupport;
+            this.fittingSupport = fittingSupport;
+            this.connectManager = connectManager;
+            this.eventAggregator = eventAggregator;
+            this.crosSupport = crosSupport;
+            this.logging = logging;
+            AcousticsFunctions = new UICollection<HierarchicalUIData>();
+        }
+
         /// <summary>
         /// Logging
         /// </summary>

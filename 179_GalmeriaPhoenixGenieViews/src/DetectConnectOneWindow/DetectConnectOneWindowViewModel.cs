@@ -112,7 +112,8 @@ namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow
         public bool ShallUpdateDemoFlexUpdateButtonDescription => false;
         public string FooterLabel => null;
         public bool IsWireless => communicationDevicesProvider.Value.LastCommunicationDevice?.IsWireless ?? false;
-        IReadOnlyCollection<string> IOneWindowStepViewModel.NotificationsFilter { get; }
+        IReadOnlyCollection<string> IOneWindowStepViewModel.NotificationsFilter { get; } =
+            typeof(Notifications.InstrumentNotificationKeys).GetFields().Select(key => (string)key.GetRawConstantValue()).ToArray();
 
         public DetectConnectStepEnum Step
         {
@@ -161,6 +162,82 @@ namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow
         // Static
         private readonly ReadOnlySideable<ConnectConflictType[]> emptyConnectionConflicts;
         private readonly ConnectDetectStatus changedReceiverWarning;
+
+        [ImportingConstructor]
+        public DetectConnectOneWindowViewModel(
+            Lazy<IEventAggregator> eventAggregator,
+            Lazy<IDetectManager> detectManager,
+            IKnowDetectedInstruments knowDetectedInstruments,
+            Lazy<ICommunicationDevicesProvider> communicationDevicesProvider,
+            Lazy<ITemporarySessionManager> temporarySessionManager,
+            Lazy<IInstrumentSelectionSupport> instrumentSelectionSupport,
+            Lazy<IBusinessLogicOrchestrator> businessLogicOrchestrator,
+            Lazy<IHattoriIntegration> hattoriIntegration,
+            Lazy<IBeepService> beepService,
+            Lazy<IInstrumentNotificationHelper> instrumentNotificationHelper,
+            Lazy<IAllowClosingOneWindowEntertainmentStep> allowClosingEntertainmentStep,
+            Lazy<IInstrumentSelectionManager> instrumentSelectionManager,
+            Lazy<IClinicalDataManager> clinicalDataManager,
+            Lazy<IPerformanceEventLogging> performanceLogging,
+            Lazy<IDemoFlexForceUpdateRequestedCondition> demoFlexForceUpdateRequestedCondition,
+            Lazy<IDemoFlexSupport> demoFlexSupport,
+            Lazy<IUsageLoggingCommon> usageLogger,
+            Lazy<IRemoteAssistanceStatus> remoteAssistanceStatus,
+            Lazy<INavigationControl> navigationControl,
+            DetectConnectUsageLogger.Factory detectConnectUsageLoggerFactory,
+            IOneWindowConflictResolutionHelper oneWindowConflictResolutionHelper,
+            IStepCreator stepCreator,
+            ITaskService taskService,
+            IViewController viewController,
+            IDispatcher dispatcher,
+            IViewModelSupport viewModelSupport,
+            [Instance(IsOptional = true)] Lazy<ISmartSpeakerModuleInfoProvider> smartSpeakerModuleInfoProvider = null,
+            [Instance(IsOptional = true)] Lazy<ILogging<DetectConnectOneWindowViewModel>> logger = null)
+            : base(viewModelSupport)
+        {
+            this.eventAggregator = eventAggregator;
+            this.detectManager = detectManager;
+            this.knowDetectedInstruments = knowDetectedInstruments;
+            this.communicationDevicesProvider = communicationDevicesProvider;
+            this.smartSpeakerModuleInfoProvider = smartSpeakerModuleInfoProvider;
+            this.temporarySessionManager = temporarySessionManager;
+            this.instrumentSelectionSupport = instrumentSelectionSupport;
+            this.businessLogicOrchestrator = businessLogicOrchestrator;
+            this.hattoriIntegration = hattoriIntegration;
+            this.beepService = beepService;
+            this.instrumentNotificationHelper = instrumentNotificationHelper;
+            this.allowClosingEntertainmentStep = allowClosingEntertainmentStep;
+            this.instrumentSelectionManager = instrumentSelectionManager;
+            this.clinicalDataManager = clinicalDataManager;
+            this.performanceLogging = performanceLogging;
+            this.demoFlexForceUpdateRequestedCondition = demoFlexForceUpdateRequestedCondition;
+            this.demoFlexSupport = demoFlexSupport;
+            this.usageLogger = usageLogger;
+            this.remoteAssistanceStatus = remoteAssistanceStatus;
+            this.navigationControl = navigationControl;
+            detectConnectUsageLogger = detectConnectUsageLoggerFactory(nameof(DetectConnectOneWindowView));
+            this.oneWindowConflictResolutionHelper = oneWindowConflictResolutionHelper;
+            this.stepCreator = stepCreator;
+            this.taskService = taskService;
+            this.viewController = viewController;
+
+            Instruments = knowDetectedInstruments.DetectedInstruments;
+            Messages = new UICollection<Message>();
+            SidelessStatusList = new ClearAwareObservableCollection<ConnectDetectStatus>(dispatcher);
+            Selection = new ObservableSideable<IInstrumentData>
+            {
+                Left = new NoneInstrumentData(StrictSide.Left),
+                Right = new NoneInstrumentData(StrictSide.Right)
+            };
+            emptyConnectionConflicts = new ReadOnlySideable<ConnectConflictType[]>(Array.Empty<ConnectConflictType>(), Array.Empty<ConnectConflictType>());
+            changedReceiverWarning = new ConnectDetectStatus
+            {
+                StatusKey = Notifications.InstrumentNotificationKeys.DifferentReceiversKey,
+                StatusType = ConnectDetectStatusType.Warning
+            };
+
+            Logging = logger?.Value;
+        }
 
         public override void Initialize(object state)
        {

@@ -71,6 +71,34 @@ namespace Galmeria.Phoenix.GenieViews.ReprescribeSettings
       ReprescriptionCause.StandardAct, ReprescriptionCause.Tinnitus, ReprescriptionCause.StandardActv2
     };
 
+    [ImportingConstructor]
+    public ReprescribeSettingsViewModel(
+      Lazy<ISessionManager> sessionManager,
+      Lazy<IAutoFitManager> autoFitManager,
+      Lazy<ITinnitusSupport> tinnitusSupport,
+      Lazy<ITrimmerManager> trimmerManager,
+      Lazy<IFrequencyLoweringTrimmerHelper> frequencyLoweringTrimmerHelper,
+      Lazy<IClinicalDataManager> clinicalDataManager,
+      Lazy<INavigationControl> navigationControl,
+      Lazy<IRemoteAssistanceStatus> remoteAssistanceStatus,
+      ReprescriptionHelper.Factory represcriptionHelperFactory,
+      Lazy<IUsageLogger> usageLogger,
+      IViewModelSupport viewModelSupport)
+      : base(viewModelSupport)
+    {
+      this.sessionManager = sessionManager;
+      this.autoFitManager = autoFitManager;
+      this.tinnitusSupport = tinnitusSupport;
+      this.trimmerManager = trimmerManager;
+      this.frequencyLoweringTrimmerHelper = frequencyLoweringTrimmerHelper;
+      this.clinicalDataManager = clinicalDataManager;
+      this.navigationControl = navigationControl;
+      this.remoteAssistanceStatus = remoteAssistanceStatus;
+      this.represcriptionHelperFactory = represcriptionHelperFactory;
+      this.usageLogger = usageLogger;
+      CausesList = new UICollection<UIDataItem>();
+    }
+
     protected ReprescriptionHelper DefaultReprescriptionHelper { get; private set; }
 
     public override void Initialize(object state)

@@ -70,6 +70,42 @@ namespace Galmeria.Phoenix.GenieViews.SaveSettings
         private const string LoggerName = "Galmeria.Phoenix.GenieViews.SaveSettings.SaveSettingsViewModel";
         private readonly System.Lazy<Galmeria.Phoenix.ApplicationService.LoggingService.ILogging<global::Galmeria.Phoenix.GenieViews.SaveSettings.SaveSettingsViewModel>> logging;
         public Galmeria.Phoenix.ApplicationService.LoggingService.ILogging Logging => logging?.Value;
+
+        [ImportingConstructor]
+        public SaveSettingsViewModel(
+            System.Lazy<IBatteryManager> batteryManager,
+            System.Lazy<IOfficeClientManager> officeClientManager,
+            System.Lazy<ISessionManager> fittingSessionManager,
+            System.Lazy<IRemoteAssistanceStatus> remoteAssistanceStatus,
+            System.Lazy<IOfficeIntegrationModule> officeIntegrationModule,
+            System.Lazy<IFeedbackIndicatorManager> feedbackIndicatorManager,
+            System.Lazy<IUsageLogger> usageLogger,
+            System.Lazy<IFittingSupport> fittingSupport,
+            System.Lazy<ISelectionSupport> selectionSupport,
+            System.Lazy<ITransferSettingsReportDataCollector> transferSettingsReportDataCollector,
+            System.Lazy<IPreferenceManager> preferenceManager,
+            System.Lazy<IEventAggregator> eventAggregator,
+            System.Lazy<INavigationManager> navigationManager,
+            IViewModelSupport viewModelSupport,
+            [Instance(IsOptional = true)] System.Lazy<Galmeria.Phoenix.ApplicationService.LoggingService.ILogging<global::Galmeria.Phoenix.GenieViews.SaveSettings.SaveSettingsViewModel>> logging = null)
+            : base(viewModelSupport)
+        {
+            this.batteryManager = batteryManager;
+            this.officeClientManager = officeClientManager;
+            this.fittingSessionManager = fittingSessionManager;
+            this.remoteAssistanceStatus = remoteAssistanceStatus;
+            this.officeIntegrationModule = officeIntegrationModule;
+            this.feedbackIndicatorManager = feedbackIndicatorManager;
+            this.usageLogger = usageLogger;
+            this.fittingSupport = fittingSupport;
+            this.selectionSupport = selectionSupport;
+            this.transferSettingsReportDataCollector = transferSettingsReportDataCollector;
+            this.preferenceManager = preferenceManager;
+            this.eventAggregator = eventAggregator;
+            this.navigationManager = navigationManager;
+            this.logging = logging;
+        }
+
         public bool IsRemoteAssistanceVisitStarted => remoteAssistanceStatus.Value.IsVisitStarted;
         public bool IsGenieNewFrontEndEnabled => IsFeatureEnabled(FeatureName.GenieNewFrontEnd);
         public bool ShowLeavingFittingForSelectedClientWarning { get { return GetBackingValue<bool>(); } private set { SetBackingValue(value); } }

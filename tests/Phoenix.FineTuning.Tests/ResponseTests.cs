@@ -1,0 +1,79 @@
+using System.Xml.Linq;
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.ResponseManager;
+using Galmeria.Phoenix.BusinessLogic.SessionStorage;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Phoenix.FineTuning.Tests;
+
+public class ResponseTests
+{
+    private const string Frequencies = "<DefaultFrequencies count='6'>250 500 1000 2000 4000 8000</DefaultFrequencies>";
+
+    /// <summary>
+    /// The response engine's configuration (installed with the product) in its plainest form: the curve calculators in the
+    /// order the engine's fallback begins with, the simulated instrument response first.
+    /// </summary>
+    private static readonly XElement EngineConfiguration = XElement.Parse(
+        $"<ResponseEngineConfiguration><SimulationFrequencies>{Frequencies}</SimulationFrequencies><PredefSimulationLevel/>" +
+        "<InputOutput><DefaultInputLevelGrid count='3'>50 65 80</DefaultInputLevelGrid></InputOutput>" +
+        "<Presentation><Smoothing/><BroadbandGridConversion/><FrequencyRanges/></Presentation><SignalGenerator/>" +
+        "<CurveCalculatorNames orderedNames='InstrumentResponseCalculator InstrumentResponseLimitCalculator InstrumentFeedbackLimitCalculator AudiogramAdapter'/>" +
+        "</ResponseEngineConfiguration>");
+
+    /// <summary>The response manager's configuration: the audiogram as a response of the fitted instrument, in its audiometric environment.</summary>
+    private static readonly XElement ManagerConfiguration = XElement.Parse(
+        $"<ResponseManagerConfiguration><SimulationFrequencies>{Frequencies}</SimulationFrequencies><PredefSimulationLevel/>" +
+        "<ResponseTypeDependencies><Dependency unit='dB' metaType='Output' simulationEnvironmentType='AudiometryEquivalentAdult'><ResponseType Values='Audiogram'/></Dependency></ResponseTypeDependencies>" +
+        "<SupportedResponseCurves><WithoutInstrument/><WithInstrument programTemplatePattern='.*'><ResponseTypeNode Values='Audiogram'>" +
+        "<CurveTypeNode Values='AcAudiogram'/><StimulusTypeNode Values='Audiometry' MinStimulus='0' MaxStimulus='120'/><ResponseTypeContextNode Values='Default'/>" +
+        "</ResponseTypeNode></WithInstrument></SupportedResponseCurves></ResponseManagerConfiguration>");
+
+    /// <summary>
+    /// The fitting graph's audiogram curve of a fitted session (261 GetResponse -> 259's engine, which takes the first
+    /// calculator in its order that handles the curve): the audiogram adapter computes it from the client's audiogram.
+    /// </summary>
+    [Fact]
+    public void TheAudiogramCurveOfAFittedSessionIsTheClientsAudiogram()
+    {
+        var provider = Composition.DeviceBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>
+        {
+            [("ResponseEngine", "Configuration")] = EngineConfiguration,
+            [("ResponseManager", "Configuration")] = ManagerConfiguration,
+        }).Services;
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        var manager = DryIoc.Resolver.Resolve<IResponseManager>((DryIoc.IResolver)provider, "Implementation");
+        var audiogram = new ResponseDefinition
+        {
+            Side = StrictSide.Left, Program = ProgramSlot.Active, ResponseType = ResponseType.Audiogram, CurveType = CurveType.AcAudiogram, StimuliType = StimuliType.Audiometry,
+        };
+
+        double[] Curve(string id, params double[] levels)
+        {
+            var session = FineTuningAssistantTests.Fitted(id);
+            Assert.True(storage.TryGetOrCreateSessionForWrite(id, out var create));
+            using (create)
+            {
+                create.Session.SessionId = id;
+                create.Session.FittingControlState = session.FittingControlState;
+                create.Session.InstrumentSelection = session.InstrumentSelection;
+                create.Session.HISystemConfiguration = session.HISystemConfiguration;
+                create.Session.ClientData = new ClientData { ClinicalPatient = new ClinicalPatient
+                {
+                    AgeInMonths = 600,
+                    MeasuredAudiograms = new Sideable<AudiogramSet> { Left = new AudiogramSet
+                    {
+                        ACAudiogram = new Audiogram { Frequencies = new double[] { 250, 500, 1000, 2000, 4000, 8000 }, Values = levels },
+                    } },
+                } };
+                create.Commit();
+            }
+
+            return Assert.Single(manager.GetResponse(id, new[] { audiogram })).Curve.Select(point => point.Y).ToArray();
+        }
+
+        Assert.Equal(new double[] { 20, 25, 35, 50, 65, 70 }, Curve("mild", 20, 25, 35, 50, 65, 70));
+        Assert.Equal(new double[] { 40, 45, 55, 70, 80, 85 }, Curve("severe", 40, 45, 55, 70, 80, 85));
+    }
+}
