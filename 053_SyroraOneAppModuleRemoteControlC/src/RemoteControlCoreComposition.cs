@@ -64,6 +64,9 @@ public static class RemoteControlCoreComposition
         registrator.Register<IMicrophoneEqualiserAvailabilityController, MicrophoneEqualiserAvailabilityController>(Reuse.Singleton);
         registrator.Register<IAuracastJoinFlow, AuracastJoinFlow>(Reuse.Singleton);
         registrator.Register<IAuracastStateFlow, AuracastStateFlow>(Reuse.Singleton);
+        // The Auracast state views resolve their view models from the app.
+        registrator.Register<AuracastControlsViewModel>();
+        registrator.Register<ReconnectingViewModel>();
         registrator.Register<IAuracastUriConverter, UriConverter>(Reuse.Singleton);
         registrator.Register<IAuracastPasswordProvider, AuracastPasswordProvider>(Reuse.Singleton);
         registrator.Register<IRemoteControlEntryFlow, RemoteControlEntryFlow>(Reuse.Singleton);

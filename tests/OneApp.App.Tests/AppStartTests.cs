@@ -167,10 +167,11 @@ public sealed class AppStartTests(StartedApp app) : IClassFixture<StartedApp>
             {
                 try
                 {
-                    if (key == null)
-                        _ = container.ResolveMany(service).ToList();
-                    else
-                        container.Resolve(service, key, DryIoc.IfUnresolved.Throw);
+                    var resolved = key == null ? container.ResolveMany(service).ToList() : [container.Resolve(service, key, DryIoc.IfUnresolved.Throw)];
+                    // the find-my-hearing-aids map's view model polls the aids' signal strength until it is disposed, as the
+                    // navigation disposes a removed page's
+                    foreach (var map in resolved.Select(r => (r as Page)?.BindingContext ?? r).OfType<FindMyHearingAidsViewModel>())
+                        map.Dispose();
                 }
                 catch (Exception e)
                 {

@@ -1,7 +1,10 @@
+using System.Reactive.Threading.Tasks;
 using DryIoc;
 using HearingInstrument.StandIn;
 using Syrora.OneApp.Module.HearingAids.Core;
+using Syrora.OneApp.Module.HearingAids.Core.FindMyHearingAids;
 using Syrora.OneApp.Module.HearingAids.Core.HearingAids.Overview;
+using Syrora.OneApp.Module.HearingAids.Core.Navigation;
 
 namespace OneApp.Modules.Tests;
 
@@ -46,5 +49,45 @@ public sealed class HearingAidsJobTests
         Assert.Equal(80, (int)hearingAids.Left.BatteryLevel!.Value);
         Assert.Null(hearingAids.Left.BatteryTimeLeft);
         overview.BeforeNavigatedFrom();
+    }
+
+    /// <summary>
+    /// Find my hearing aids from the overview (045 with its core, in the app's window): the map shows the position stored
+    /// for the paired left aid; its back button leaves the map. The phone's location fixes are 030's Android tracker: absent.
+    /// </summary>
+    [Fact]
+    public async Task FindMyHearingAidsMapShowsTheStoredPositionOfThePairedAidAndItsBackButtonLeaves()
+    {
+        using var host = new AppHost();
+        var aids = new HearingAidsOnThePhone(host);
+        Syrora.OneApp.Module.HearingAids.UI.HearingAidsComposition.Configure(host.Container);
+        Syrora.OneApp.Module.WFU.Core.Composition.WfuCoreComposition.Configure(host.Container);
+        Syrora.OneApp.Module.PairingFlow.Core.PairingFlowCoreComposition.Configure(host.Container);
+        Syrora.OneApp.Module.Troubleshooting.Core.TroubleshootingCoreComposition.Configure(host.Container);
+        host.Container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationInfo>(new PhoneLocation());
+        host.Container.RegisterInstance((Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationTracker)AbsentService.Create(typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationTracker)));
+        host.StartServices();
+        await aids.PairAndActivateAsync();
+        await host.Resolve<IFmhaLocalStorage>().StoreLocation(Syrora.OneApp.Lib.InternalFramework.Side.Left, new Microsoft.Maui.Devices.Sensors.Location(55.6761, 12.5683));
+        var mappings = (System.Collections.Concurrent.ConcurrentDictionary<Type, Type>)typeof(Syrora.OneApp.Lib.UI.Navigation.Extensions.RegistratorViewExtensions)
+            .GetField("ViewViewModelMappings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.GetValue(null)!;
+        try
+        {
+            await host.Resolve<IEntryPointNavigationFlow>().GoToFindMyHearingAids(true);
+            var map = Assert.IsType<FindMyHearingAidsViewModel>(host.CurrentViewModel);
+            for (var attempt = 0; attempt < 100 && map.LeftHiDetails == null; attempt++)
+                await Task.Delay(50);
+
+            Assert.True(map.LeftIsPaired);
+            Assert.Equal((55.6761, 12.5683), (map.LeftHiDetails!.Location.Latitude, map.LeftHiDetails.Location.Longitude));
+            await ((ReactiveUI.ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit>)map.GoBackCommand).Execute().ToTask();
+            Assert.Null(host.CurrentViewModel);
+        }
+        finally
+        {
+            // The page map is process-wide: the other composition tests must not meet these pages in their containers.
+            foreach (var viewModel in mappings.Where(m => m.Value.Assembly == typeof(Syrora.OneApp.Module.HearingAids.UI.HearingAidsComposition).Assembly).Select(m => m.Key).ToList())
+                mappings.TryRemove(viewModel, out _);
+        }
     }
 }

@@ -20,6 +20,7 @@ public sealed class HearingAidsUiCompositionTests
     private static readonly Type[] NotBuildableHere =
     {
         typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationInfo),
+        typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationTracker),
     };
 
     [Fact]
@@ -57,7 +58,10 @@ public sealed class HearingAidsUiCompositionTests
         {
             try
             {
-                Assert.NotNull(host.Container.Resolve(viewModel));
+                // Disposed as the navigation disposes a removed page's view model (the map's polls the aids' signal strength until then).
+                var resolved = host.Container.Resolve(viewModel);
+                Assert.NotNull(resolved);
+                (resolved as IDisposable)?.Dispose();
             }
             catch (Exception e)
             {

@@ -13,7 +13,9 @@ using Syrora.OneApp.Lib.Storage.Contracts.Database;
 using Syrora.OneApp.Module.HearingFitness.Core;
 using Syrora.OneApp.Module.HearingFitness.Core.DailyGoal;
 using Syrora.OneApp.Module.HearingFitness.Core.Features;
+using Syrora.OneApp.Module.HearingFitness.Core.Dashboard;
 using Syrora.OneApp.Module.HearingFitness.Core.Metrics;
+using Syrora.OneApp.Module.HearingFitness.Core.WearingTime;
 using Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter;
 
 namespace OneApp.Modules.Tests;
@@ -73,6 +75,36 @@ public sealed class HearingFitnessJobTests
         finally
         {
             // The page map is process-wide: the other composition tests must not meet these pages in their containers.
+            foreach (var viewModel in mappings.Where(m => m.Value.Assembly == typeof(HearingFitnessComposition).Assembly).Select(m => m.Key).ToList())
+                mappings.TryRemove(viewModel, out _);
+        }
+    }
+
+    /// <summary>The dashboard's wearing-time row opens the wearing time; back on the dashboard ends the flow.</summary>
+    [Fact]
+    public async Task DashboardOpensTheWearingTimeAndItsBackButtonEndsTheFlow()
+    {
+        using var host = new AppHost();
+        _ = new HearingAidsOnThePhone(host);
+        HearingFitnessComposition.Configure(host.Container);
+        host.StartServices();
+        var mappings = (ConcurrentDictionary<Type, Type>)typeof(RegistratorViewExtensions)
+            .GetField("ViewViewModelMappings", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
+        try
+        {
+            await host.Resolve<IHearingFitnessFlow>().StartAsync();
+            var dashboard = Assert.IsType<HearingFitnessViewModel>(host.CurrentViewModel);
+
+            await Run(dashboard.GoToWearingTimeCommand);
+            var wearingTime = Assert.IsType<WearingTimeViewModel>(host.CurrentViewModel);
+            await Run(wearingTime.GoBackCommand);
+            Assert.Same(dashboard, host.CurrentViewModel);
+            await Run(dashboard.GoBackCommand);
+
+            Assert.Null(host.CurrentViewModel);
+        }
+        finally
+        {
             foreach (var viewModel in mappings.Where(m => m.Value.Assembly == typeof(HearingFitnessComposition).Assembly).Select(m => m.Key).ToList())
                 mappings.TryRemove(viewModel, out _);
         }

@@ -215,6 +215,20 @@ public sealed class RemoteControlJobTests2
     }
 
     /// <summary>
+    /// A tap on the sound control's Auracast tile (its command with the tile's entry) acts through the toolbox dispatcher:
+    /// with the aids on no broadcast, it starts the join flow.
+    /// </summary>
+    [Fact]
+    public async Task AuracastTileStartsTheJoinFlowWhileTheAidsAreOnNoBroadcast()
+    {
+        using var aids = await new Aids(c => c.RegisterInstance<IAuracastManager>(new InstrumentAuracast(), IfAlreadyRegistered.Replace), General).PairAsync();
+
+        aids.Resolve<SoundControlViewModel>().ExecuteFeatureCommand.Execute(aids.Resolve<Syrora.OneApp.Module.RemoteControl.Core.Toolbox.Items.AuracastItem>());
+
+        await Until(() => aids.Host.CurrentViewModel is AuracastViewModel);
+    }
+
+    /// <summary>
     /// The toolbox tiles act through the toolbox dispatcher: the sound control's mute tile mutes the hearing aid, the
     /// "more" sheet's mute tile unmutes it. (The GATT aid has no sound booster the wrapper offers: its booster tile is not shown.)
     /// </summary>

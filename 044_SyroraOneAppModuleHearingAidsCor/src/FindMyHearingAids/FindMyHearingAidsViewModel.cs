@@ -18,10 +18,13 @@ using Syrora.OneApp.Lib.Storage.Contracts;
 using Syrora.OneApp.Lib.UI.Core.Navigation;
 using Syrora.OneApp.Lib.UI.Core.ViewModels;
 using Syrora.OneApp.Lib.UI.Core.ViewModels.AlertBar;
+using Syrora.OneApp.Module.HearingAids.Core.FindMyHearingAids.Flows;
 using Syrora.OneApp.Module.HearingAids.Core.FindMyHearingAids.GeoCoding;
+using Syrora.OneApp.Module.HearingAids.Core.FindMyHearingAids.Location;
 using Syrora.OneApp.Module.HearingAids.Core.FindMyHearingAids.Maps;
 using Syrora.OneApp.Module.HearingAids.Core.FindMyHearingAids.SignalStrength;
 using Microsoft.Maui.Devices.Sensors;
+using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 
 namespace Syrora.OneApp.Module.HearingAids.Core.FindMyHearingAids;
@@ -35,6 +38,42 @@ public sealed class FindMyHearingAidsViewModel
     private readonly IFmhaLocalStorage _localStorage;
     private readonly ISessionStateTracker _sessionStateTracker;
     private readonly IAppLogger<FindMyHearingAidsViewModel> _logger;
+
+    public FindMyHearingAidsViewModel(
+        IFmhaMonitor fmhaMonitor,
+        IGeoCodingWrapper geoCodingWrapper,
+        ISignalStrengthTracker signalStrengthTracker,
+        IFmhaLocalStorage localStorage,
+        ISessionStateTracker sessionStateTracker,
+        IAppLogger<FindMyHearingAidsViewModel> logger,
+        IPairingManager pairingManager,
+        IUserLocationProvider userLocationProvider,
+        IFindMyHearingAidsFlow findMyHearingAidsFlow,
+        IAlertBarViewModelBuilder alertBarViewModelBuilder)
+    {
+        _fmhaMonitor = fmhaMonitor;
+        _geoCodingWrapper = geoCodingWrapper;
+        _signalStrengthTracker = signalStrengthTracker;
+        _localStorage = localStorage;
+        _sessionStateTracker = sessionStateTracker;
+        _logger = logger;
+
+        // A side is paired when the cached instruments group holds an instrument for it.
+        var pairedInstruments = pairingManager.LoadSessionFromCacheAsync().GetAwaiter().GetResult();
+        LeftIsPaired = pairedInstruments.Left != null;
+        RightIsPaired = pairedInstruments.Right != null;
+
+        // The map opens on the phone's last tracked location, if it has one.
+        var lastKnownLocation = userLocationProvider.LastKnownLocation;
+        if (lastKnownLocation != null)
+            SetLastKnownLocation(lastKnownLocation);
+
+        AlertBarViewModel = alertBarViewModelBuilder.Build();
+        GoBackCommand = ReactiveCommand.CreateFromTask(findMyHearingAidsFlow.GoBackAsync);
+        ShowLearnMoreCommand = ReactiveCommand.CreateFromTask(findMyHearingAidsFlow.ShowLearnMoreAsync);
+
+        InitializeSubscriptions();
+    }
 
     [Reactive]
     public bool LeftIsConnected { get; private set; }

@@ -21,7 +21,7 @@ public sealed partial class HearingAidsTapControlView : Lib.UI.VisualLayer.Page.
         // Named elements from the XAML are only assigned here, so every binding below must come
         // after this call.
         InitializeComponent();
-
+        ApplyDoubleTapSectionBindings();
 
         // Caps the scroll view width at 700 so wide displays keep a readable column. A display
         // width of 1080 gives 700, and a width of 600 stays 600.

@@ -1,4 +1,8 @@
+using System;
+using System.Linq;
+using Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.UserInterfaceConfiguration;
 using Syrora.OneApp.Lib.UI.VisualLayer.Page;
+using Syrora.OneApp.Module.HearingAids.UI.HearingAids.Converters;
 using Microsoft.Maui.Controls;
 
 namespace Syrora.OneApp.Module.HearingAids.UI.HearingAids;
@@ -11,6 +15,14 @@ public sealed partial class HearingAidsTapControlView : OneAppContentPage
     /// </summary>
     private void ApplyDoubleTapSectionBindings()
     {
+        // The pickers offer every double-tap action, shown by its translation, as the double-tap sections' own pickers do.
+        var actions = Enum.GetValues<UserInterfaceConfigurationEnums.UserInterfaceAction>().Cast<object>().ToList();
+        foreach (var picker in new[] { TinnitusRightAction, TinnitusVolumeRightAction, AuracastLeftAction, AuracastRightAction })
+        {
+            picker.ItemsSource = actions;
+            picker.ItemDisplayBinding = new Binding(".", converter: new DoubleTapActionToTranslationConverter());
+        }
+
         // Tinnitus double tap section
         TinnitusLeftSection.SetBinding(VisualElement.IsVisibleProperty, new Binding("TinnitusDoubleTapSection.Visibility.ShowLeftSection"));
         TinnitusRightSection.SetBinding(VisualElement.IsVisibleProperty, new Binding("TinnitusDoubleTapSection.Visibility.ShowRightSection"));

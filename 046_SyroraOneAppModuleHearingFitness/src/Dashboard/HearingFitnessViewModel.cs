@@ -24,6 +24,7 @@ using Syrora.OneApp.Module.HearingFitness.Core.Notifications.Services;
 using Syrora.OneApp.Module.HearingFitness.Core.Services;
 // using Syrora.OneApp.Module.HearingFitness.Core.Metrics.Contracts;
 using Syrora.OneApp.Module.HearingFitness.Core.Navigation.Models;
+using Syrora.OneApp.Module.HearingFitness.Core.Navigation.Flows;
 using Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter;
 using DynamicData;
 using IResult = Syrora.OneApp.Module.HearingFitness.Core.Metrics.IResult;
@@ -65,7 +66,9 @@ public sealed class HearingFitnessViewModel : OneAppViewModel, INavigationAware 
         IHearingFitnessFeaturesTracker hearingFitnessFeaturesTracker,
         IPerformanceMeasurementService performanceMeasurementService,
         ICounterRepository counterRepository,
-        ICountersSynchronizationDateProvider countersSynchronizationDateProvider)
+        ICountersSynchronizationDateProvider countersSynchronizationDateProvider,
+        IHearingFitnessFlow hearingFitnessFlow,
+        IWearTimeDailyGoalManager dailyGoalManager)
     {
         _activityTracker = activityTracker;
         _dateTimeProvider = dateTimeProvider;
@@ -73,8 +76,17 @@ public sealed class HearingFitnessViewModel : OneAppViewModel, INavigationAware 
         
         _subject = new Subject<Range<DateTimeOffset>>();
 
-        GoToWearingTimeCommand = ReactiveCommand.Create(hearingFitnessFeaturesTracker.MeasurementDataPresented);
-        GoToLearnMoreCommand = ReactiveCommand.Create(hearingFitnessFeaturesTracker.LearnMorePresented);
+        GoToWearingTimeCommand = ReactiveCommand.CreateFromTask(() =>
+        {
+            hearingFitnessFeaturesTracker.MeasurementDataPresented();
+            return hearingFitnessFlow.GoToWearingTimeAsync();
+        }).WithExecutionBlocker(this);
+        GoToLearnMoreCommand = ReactiveCommand.CreateFromTask(() =>
+        {
+            hearingFitnessFeaturesTracker.LearnMorePresented();
+            return hearingFitnessFlow.GoToLearnMoreAsync();
+        }).WithExecutionBlocker(this);
+        GoBackCommand = ReactiveCommand.CreateFromTask(hearingFitnessFlow.GoBackAsync).WithExecutionBlocker(this);
 
         ControlDrawingEndedCommand = ReactiveCommand.Create(ControlDrawingEnded);
 
@@ -109,6 +121,16 @@ public sealed class HearingFitnessViewModel : OneAppViewModel, INavigationAware 
                 if (!HasData) FinishPerformanceLogpoint();
             })
             .Subscribe(time => WearingTime = new LoadedProperty<IResult>(time))
+            .DisposeWith(Subscriptions);
+
+        // The day shown is the day of the range last queried.
+        _subject
+            .Select(range => range.From)
+            .ToPropertyEx(this, x => x.Date)
+            .DisposeWith(Subscriptions);
+
+        dailyGoalManager.CurrentDailyGoalStream
+            .ToPropertyEx(this, x => x.Goal)
             .DisposeWith(Subscriptions);
 
         // Every counter repository emission re-queries today's range; the emitted counters

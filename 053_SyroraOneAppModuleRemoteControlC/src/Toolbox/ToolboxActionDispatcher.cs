@@ -111,6 +111,10 @@ internal class ToolboxActionDispatcher : IToolboxActionDispatcher
             case FeatureType.StreamingDevices:
                 await HandleOnExternalDeviceToggle();
                 break;
+            case FeatureType.Auracast:
+                // The Auracast tile runs its own action: the controls of the joined broadcast, or the join flow.
+                await item.ExecuteAsync();
+                break;
             default:
                 // Entries without a case, such as SoundModulation and TinnitusEqualiser, only flip
                 // their local selection and send nothing to the instruments.
