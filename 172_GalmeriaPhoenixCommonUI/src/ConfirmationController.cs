@@ -57,12 +57,24 @@ namespace Galmeria.Phoenix.CommonUI
 		public void CloseConfirmations(params Guid[] tokens)
 		{
 			var names = tokens.Select(token => token.ToString()).ToList();
+			// Without tokens every open confirmation closes; with tokens those whose view model took one of them as name.
+			Close(view => names.Count == 0 || (view.ViewModel is IDesiredViewName desired && names.Contains(desired.DesiredViewName)));
+		}
+
+		/// <summary>
+		/// Closes the open confirmations of the given name (the view controller's CloseView of that name).
+		/// </summary>
+		internal void CloseConfirmation(string confirmationName)
+		{
+			Close(view => view.Name == confirmationName);
+		}
+
+		private void Close(Func<IView, bool> match)
+		{
 			List<IView> toClose;
 			lock (sync)
 			{
-				// Without tokens every open confirmation closes; with tokens those whose view model took one of them as name.
-				toClose = openConfirmations.Where(view => names.Count == 0
-					|| (view.ViewModel is IDesiredViewName desired && names.Contains(desired.DesiredViewName))).ToList();
+				toClose = openConfirmations.Where(match).ToList();
 			}
 
 			foreach (var view in toClose)

@@ -26,6 +26,7 @@ namespace Galmeria.Phoenix.CommonUI
 		private readonly IViewFactoryCatalog viewFactoryCatalog;
 		private readonly IPhoenixRegionManager regionManager;
 		private readonly IEventAggregator eventAggregator;
+		private readonly Lazy<IConfirmationController> confirmationController;
 
 		/// <summary>The active views, first activated first.</summary>
 		private readonly List<ActiveEntry> activeViews = new List<ActiveEntry>();
@@ -34,11 +35,13 @@ namespace Galmeria.Phoenix.CommonUI
 
 		[ImportingConstructor]
 		public ViewController(IViewFactoryCatalog viewFactoryCatalog, IPhoenixRegionManager regionManager, IEventAggregator eventAggregator,
-			[Instance(IsOptional = true)] IRegionResolver regionResolver = null, [Instance(IsOptional = true)] ILogging<ViewController> logging = null)
+			[Instance(IsOptional = true)] IRegionResolver regionResolver = null, [Instance(IsOptional = true)] ILogging<ViewController> logging = null,
+			[Instance(IsOptional = true)] Lazy<IConfirmationController> confirmationController = null)
 		{
 			this.viewFactoryCatalog = viewFactoryCatalog;
 			this.regionManager = regionManager;
 			this.eventAggregator = eventAggregator;
+			this.confirmationController = confirmationController;
 			RegionResolver = regionResolver;
 			Logging = logging;
 		}
@@ -130,6 +133,8 @@ namespace Galmeria.Phoenix.CommonUI
 
 		public void CloseView(string viewName)
 		{
+			// A confirmation of that name (shown in a window of its own by the confirmation controller) closes as well.
+			(confirmationController?.Value as ConfirmationController)?.CloseConfirmation(viewName);
 #if WINDOWS
 			CloseHostWindows(viewName);
 #endif
