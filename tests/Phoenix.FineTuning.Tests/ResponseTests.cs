@@ -9,26 +9,12 @@ namespace Phoenix.FineTuning.Tests;
 
 public class ResponseTests
 {
-    private const string Frequencies = "<DefaultFrequencies count='6'>250 500 1000 2000 4000 8000</DefaultFrequencies>";
-
     /// <summary>
-    /// The response engine's configuration (installed with the product) in its plainest form: the curve calculators in the
-    /// order the engine's fallback begins with, the simulated instrument response first.
+    /// A component configuration document the program ships in its folder (103's ConfigurationData, the engine's
+    /// calculators in the order its fallback begins with, the simulated instrument response first).
     /// </summary>
-    private static readonly XElement EngineConfiguration = XElement.Parse(
-        $"<ResponseEngineConfiguration><SimulationFrequencies>{Frequencies}</SimulationFrequencies><PredefSimulationLevel/>" +
-        "<InputOutput><DefaultInputLevelGrid count='3'>50 65 80</DefaultInputLevelGrid></InputOutput>" +
-        "<Presentation><Smoothing/><BroadbandGridConversion/><FrequencyRanges/></Presentation><SignalGenerator/>" +
-        "<CurveCalculatorNames orderedNames='InstrumentResponseCalculator InstrumentResponseLimitCalculator InstrumentFeedbackLimitCalculator AudiogramAdapter'/>" +
-        "</ResponseEngineConfiguration>");
-
-    /// <summary>The response manager's configuration: the audiogram as a response of the fitted instrument, in its audiometric environment.</summary>
-    private static readonly XElement ManagerConfiguration = XElement.Parse(
-        $"<ResponseManagerConfiguration><SimulationFrequencies>{Frequencies}</SimulationFrequencies><PredefSimulationLevel/>" +
-        "<ResponseTypeDependencies><Dependency unit='dB' metaType='Output' simulationEnvironmentType='AudiometryEquivalentAdult'><ResponseType Values='Audiogram'/></Dependency></ResponseTypeDependencies>" +
-        "<SupportedResponseCurves><WithoutInstrument/><WithInstrument programTemplatePattern='.*'><ResponseTypeNode Values='Audiogram'>" +
-        "<CurveTypeNode Values='AcAudiogram'/><StimulusTypeNode Values='Audiometry' MinStimulus='0' MaxStimulus='120'/><ResponseTypeContextNode Values='Default'/>" +
-        "</ResponseTypeNode></WithInstrument></SupportedResponseCurves></ResponseManagerConfiguration>");
+    private static XElement Shipped(string component) => XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData",
+        $"PlatformConfiguration.ComponentConfiguration.{component}.Configuration.xml"));
 
     /// <summary>
     /// The fitting graph's audiogram curve of a fitted session (261 GetResponse -> 259's engine, which takes the first
@@ -39,8 +25,8 @@ public class ResponseTests
     {
         var provider = Composition.DeviceBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>
         {
-            [("ResponseEngine", "Configuration")] = EngineConfiguration,
-            [("ResponseManager", "Configuration")] = ManagerConfiguration,
+            [("ResponseEngine", "Configuration")] = Shipped("ResponseEngine"),
+            [("ResponseManager", "Configuration")] = Shipped("ResponseManager"),
         }).Services;
         var storage = provider.GetRequiredService<ISessionStorage>();
         var manager = DryIoc.Resolver.Resolve<IResponseManager>((DryIoc.IResolver)provider, "Implementation");
