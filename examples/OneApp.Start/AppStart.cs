@@ -54,12 +54,13 @@ public sealed class AppStart : IDisposable
         RxApp.TaskpoolScheduler = TaskPoolScheduler.Default;
         var container = (DryIoc.IContainer)MauiApp.Services;
         // What the platform composition (Android: 068, 030) gives the app: the phone's Bluetooth, the medium with the
-        // instrument on it and its detection, the stored instrument settings in the app's data folder.
+        // instrument on it and its detection (the phone keeps its bonds in its data folder), the stored instrument settings in
+        // the app's data folder.
         Bluetooth = PhoneBluetooth.Install(container);
         // The sign-in: MSAL's web view and the identity service are not reachable from MSAL's net10.0 build (see the README),
         // so the sign-in stand-in takes the place of 038's sign-in manager and token provider.
         SignIn = PhoneSignIn.Install(container);
-        Medium = new HearingInstrumentMediumService(Instrument, "Left");
+        Medium = new HearingInstrumentMediumService(Instrument, "Left", Path.Combine(phoneDirectory, "bluetooth-bonds"));
         container.RegisterInstance<IMediumService>(Medium, IfAlreadyRegistered.Replace);
         container.RegisterInstance<IMediumDetection>(new WiredMediumDetection(), IfAlreadyRegistered.Replace);
         container.RegisterInstance<Syrora.OneApp.Lib.UI.Core.AppThemes.IThemeUpdater>(new PhoneTheme(), IfAlreadyRegistered.Replace);

@@ -19,12 +19,20 @@ namespace HearingInstrument.StandIn
         private readonly Dictionary<string, BleReconnectionStrategy> reconnectingPorts = new();
         private readonly object sync = new();
 
-        public HearingInstrumentMediumService(HearingInstrumentDevice instrument, string port = "Left")
+        /// <param name="bondsFile">Where the phone keeps its bonds while the app is closed (none: they end with the medium).</param>
+        public HearingInstrumentMediumService(HearingInstrumentDevice instrument, string port = "Left", string bondsFile = null)
         {
             Instrument = instrument ?? throw new ArgumentNullException(nameof(instrument));
             Port = port;
             Gatt = new WiredGattMedium(this);
+            this.bondsFile = bondsFile;
+            if (File.Exists(bondsFile))
+            {
+                bondedPorts.UnionWith(File.ReadAllLines(bondsFile));
+            }
         }
+
+        private readonly string bondsFile;
 
         public HearingInstrumentDevice Instrument { get; }
 
@@ -151,6 +159,11 @@ namespace HearingInstrument.StandIn
                 else if (bondingOption == BondingOption.Remove)
                 {
                     bondedPorts.Remove(port);
+                }
+
+                if (bondsFile != null)
+                {
+                    File.WriteAllLines(bondsFile, bondedPorts);
                 }
             }
 

@@ -151,12 +151,14 @@ internal sealed class PairingFlowFacade : IPairingFlowFacade
     }
 
     /// <summary>
-    /// Without permission this is always false, so hearing aids are never unpaired.
+    /// Without permission, or before the session is open (its bonded devices can not be read yet), this is always false,
+    /// so hearing aids are never unpaired.
     /// </summary>
     private async Task<bool> ShouldUnpairHearingAidsAsync()
     {
         var isBluetoothPermissionGranted = await CheckBluetoothPermission();
         return isBluetoothPermissionGranted &&
+               !string.IsNullOrWhiteSpace(_sessionStateTracker.CurrentState.SessionId) &&
                !await _pairingManager.AnyBleConnectedDevicesMatchCached();
     }
 
