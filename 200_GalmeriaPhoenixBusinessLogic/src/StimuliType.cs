@@ -5,6 +5,7 @@ namespace Galmeria.Phoenix.BusinessLogic;
 /// </summary>
 public enum StimuliType
 {
+    PureTone,
     AnsiS342,
     AnsiS35,
     Audiometry,
@@ -32,7 +33,6 @@ public enum StimuliType
     OwnVoice,
     PinkNoise,
     Pure,
-    PureTone,
     PureToneSpectrum100dBSPL,
     PureToneSpectrum110dBSPL,
     PureToneSpectrum120dBSPL,
@@ -57,10 +57,10 @@ public enum StimuliType
     SpeechShaped90dBSPL,
     Steady,
     TinnitusSignal,
-    Tone,
     TrafficNoise,
     Undefined,
     VAAT_Signal,
     White,
     WhiteNoise,
+    Tone = PureTone,
 }

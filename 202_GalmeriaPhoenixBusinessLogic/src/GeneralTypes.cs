@@ -347,18 +347,18 @@ namespace Galmeria.Phoenix.BusinessLogic
         InputSignalMicrophone = Microphone,
         Main = Microphone,
         Silence = 40,
-        MicrophoneFree = 41,
+        MicrophoneFree = Telecoil,
         // Names callers use
         Spectrum = 42,
         // Names callers use
         Ch1 = Microphone,
-        InSitu = 43,
-        Shoe = 44,
+        InSitu = Microphone,
+        Shoe = Microphone,
         // Names callers use
         NoSource = None,
         NoInputSource = None,
-        EarDrum = 100,
-        EarCanal = 101,
+        EarDrum = Microphone,
+        EarCanal = Telecoil,
         // Names 214's AutoFit half uses.
         [EnumMember] Acoustic = 200,
     }

@@ -30,7 +30,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 
         private readonly IQueryConstantsModel constantsModel;
 
-        private const AcousticalSignalName InputSignalName = AcousticalSignalName.Input;
+        private const AcousticalSignalName InputSignalName = AcousticalSignalName.InputHi;
         private const AcousticalSignalName OutputSignalName = AcousticalSignalName.OutputHi;
         private const string SensorName = "DeviceSimulationManagerFacade";
 
