@@ -80,12 +80,12 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
     }
 
     /// <summary>
-    /// Transfer functions summed into one gain; Sign "neg" subtracts one.
+    /// Transfer functions summed into one gain; Sign "neg" subtracts one. An empty element is the empty sum (0 dB).
     /// </summary>
     public class TransferFunctionSum
     {
         [XmlElement("TransferFunction")]
-        public TransferFunctionXmlConfig[] TransferFunction { get; set; } = Array.Empty<TransferFunctionXmlConfig>();
+        public List<TransferFunctionXmlConfig> TransferFunction { get; set; } = new List<TransferFunctionXmlConfig>();
     }
 
     public class VentHiPathCombinator
