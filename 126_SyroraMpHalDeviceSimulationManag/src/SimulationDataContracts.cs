@@ -42,8 +42,9 @@ namespace Syrora.MpHal.DeviceSimulationManager
         // given by its coefficients.
         Level = Sinusoid,
         Coefficient = Noise,
-        White = 2,
-        Pink = 3
+        // The names the fitting software's facade (227) hands its noise and other stimuli by.
+        White = Noise,
+        Pink = Sinusoid
     }
 
     [DataContract]
@@ -62,7 +63,8 @@ namespace Syrora.MpHal.DeviceSimulationManager
         // anchored devices.
         dBSPL = DBSPL,
         dBreV = 200,
-        GainAtTm1 = 201,
+        // The fitting software's facade (227) reads the dB SPL output by this name.
+        GainAtTm1 = DBSPL,
         VoltageAfterHa = 2
     }
 

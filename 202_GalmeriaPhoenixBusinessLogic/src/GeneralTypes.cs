@@ -482,10 +482,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         P9 = Program9,
         P10 = Program10,
         MainProgram = P1,
-        User1 = 23,
-        User2 = 24,
-        User3 = 25,
-        User4 = 26,
+        // The user programs are the first four programs (190's acoustics manager and 227's HAL program names read them so).
+        User1 = P1,
+        User2 = P2,
+        User3 = P3,
+        User4 = P4,
         // Names the transfer settings engine (275) uses: the master program is P1, the user programs follow it.
         MasterProgram = P1,
         UserProgram = P2,

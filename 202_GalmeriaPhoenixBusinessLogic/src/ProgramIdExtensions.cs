@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 
 namespace Galmeria.Phoenix.BusinessLogic;
 
@@ -47,5 +49,15 @@ public static class ProgramIdExtensions
     public static bool IsStandardProgram(this ProgramId programId)
     {
         return standardPrograms.Contains(programId);
+    }
+
+    /// <summary>
+    /// The program's own name, the first declared for its value (P1, TV, ...); ToString may give any of the other
+    /// names that share the value.
+    /// </summary>
+    public static string ToProgramName(this ProgramId programId)
+    {
+        return typeof(ProgramId).GetFields(BindingFlags.Public | BindingFlags.Static)
+            .FirstOrDefault(field => (ProgramId)field.GetValue(null) == programId)?.Name ?? programId.ToString();
     }
 }

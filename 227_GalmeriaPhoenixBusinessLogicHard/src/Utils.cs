@@ -202,22 +202,22 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             };
 
         /// <summary>
-        /// UserDefined1 maps to whatever program is currently active, while slots 2 to 5 map to
-        /// User1 to User4, one position lower.
+        /// UserDefined1 (the active program) maps to whatever program is currently active, while slots
+        /// 2 to 5 (P1 to P4) map to User1 to User4, one position lower.
         /// </summary>
         internal static string ToHalProgram(this ProgramSlot program, FittingControlState fittingControlState)
         {
             var programId = program switch
             {
-                ProgramSlot.UserDefined1 => fittingControlState.ActiveProgram,
-                ProgramSlot.UserDefined2 => ProgramId.User1,
-                ProgramSlot.UserDefined3 => ProgramId.User2,
-                ProgramSlot.UserDefined4 => ProgramId.User3,
-                ProgramSlot.UserDefined5 => ProgramId.User4,
+                ProgramSlot.UserDefined1 or ProgramSlot.ActiveProgram => fittingControlState.ActiveProgram,
+                ProgramSlot.UserDefined2 or ProgramSlot.P1 => ProgramId.User1,
+                ProgramSlot.UserDefined3 or ProgramSlot.P2 => ProgramId.User2,
+                ProgramSlot.UserDefined4 or ProgramSlot.P3 => ProgramId.User3,
+                ProgramSlot.UserDefined5 or ProgramSlot.P4 => ProgramId.User4,
                 _ => throw new ArgumentOutOfRangeException(nameof(program)),
             };
 
-            return programId.ToString();
+            return programId.ToProgramName();
         }
         #pragma warning restore MA0051
 

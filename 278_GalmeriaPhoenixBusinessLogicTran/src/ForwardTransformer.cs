@@ -532,7 +532,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransformationEngine
                 return "TVBox1"; //HAL uses TVBox1
             }
 
-            return programId.ToString();
+            return programId.ToProgramName();
         }
 
         private static Int32 SideToBluetoothSide(StrictSide side)

@@ -92,10 +92,12 @@ internal static class Composition
         => DeviceBusinessLogic(broker, components, variants, null);
 
     /// <summary>
-    /// As above, with the installed instrument model's constants, production-register map and HIPC property values.
+    /// As above, with the installed instrument model's constants, production-register map and HIPC property values; the given
+    /// description of the instrument model (e.g. InstrumentSimulationModel.Describe, what the device simulation reads) comes last.
     /// </summary>
     internal static DeviceLayer.Managers.Tests.Host DeviceBusinessLogic(RecordingEventBroker broker, Dictionary<(string, string), System.Xml.Linq.XElement> components, Dictionary<string, string[]> variants,
-        (Dictionary<string, object> Constants, System.Xml.Linq.XElement ProdRegsMap, Dictionary<string, Dictionary<string, string>> HipcProperties)? models)
+        (Dictionary<string, object> Constants, System.Xml.Linq.XElement ProdRegsMap, Dictionary<string, Dictionary<string, string>> HipcProperties)? models,
+        Action<DeviceLayer.Engines.Tests.ModelFixture> instrumentModel = null)
     {
         return new DeviceLayer.Managers.Tests.Host(services =>
         {
@@ -109,7 +111,7 @@ internal static class Composition
         }, model =>
         {
             global::Phoenix.BusinessLogic.Tests.ProductModels.Describe(model, models?.Constants ?? new Dictionary<string, object>(), variants, components,
-                models?.ProdRegsMap, models?.HipcProperties);
+                models?.ProdRegsMap, models?.HipcProperties, instrumentModel);
             model.Container = services => FittingSoftwareContainer(services, broker);
         });
     }

@@ -63,9 +63,10 @@ namespace Galmeria.Phoenix.BusinessLogic.DeviceSimulation
         /// </summary>
         [EnumMember]
         Sinusoid,
-        White = 2,
-        Pink = 3,
-        Inter = 4,
-        Intra = 5
+        // The names 227 converts a stimulus by (noise-like ICS stimuli, other stimuli) and hands the HAL by.
+        White = Noise,
+        Pink = Sinusoid,
+        Inter = Noise,
+        Intra = Sinusoid
     }
 }
