@@ -48,12 +48,13 @@ namespace Syrora.MpHal.DeviceSimulationEngine
             }
         }
 
-        /// <summary>Adds the vector to every row of the matrix.</summary>
+        /// <summary>Adds each element of the vector to its row of the matrix (one value per channel or band).</summary>
         public static void AddInPlace(double[][] target, double[] addend)
         {
-            foreach (var row in target)
+            CheckLength(target, addend);
+            for (var row = 0; row < target.Length; row++)
             {
-                AddInPlace(row, addend);
+                AddInPlace(target[row], addend[row]);
             }
         }
 
@@ -224,15 +225,15 @@ namespace Syrora.MpHal.DeviceSimulationEngine
 
         public static double[] MultiplyElements(double factor, double[] values) => values.Select(value => factor * value).ToArray();
 
-        /// <summary>Multiplies every column of the matrix by the magnitude of the vector's element for that column.</summary>
+        /// <summary>Multiplies every column of the matrix by the vector's magnitudes, element by element (row i by |vector[i]|).</summary>
         public static void MultiplyAbsoluteVectorOnMatrixColumnsInPlace(Complex[][] matrix, double[] vector)
         {
-            foreach (var row in matrix)
+            CheckLength(matrix, vector);
+            for (var row = 0; row < matrix.Length; row++)
             {
-                CheckLength(row, vector);
-                for (var column = 0; column < row.Length; column++)
+                for (var column = 0; column < matrix[row].Length; column++)
                 {
-                    row[column] *= Math.Abs(vector[column]);
+                    matrix[row][column] *= Math.Abs(vector[row]);
                 }
             }
         }

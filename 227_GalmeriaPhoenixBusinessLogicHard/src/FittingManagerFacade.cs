@@ -823,7 +823,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             // Deactivating returns the instrument to the session's active program. Any other mode
             // switches to that mode's HAL program.
             var program = technicalMode == TechnicalMode.Inactive
-                ? currentProgram.ToString()
+                ? currentProgram.ToProgramName()
                 : Utils.ToHalProgram(technicalMode);
 
             var task = this.fittingManager.SetProgramAsync(

@@ -10,11 +10,68 @@ namespace Phoenix.FineTuning.Tests;
 public class ResponseTests
 {
     /// <summary>
-    /// A component configuration document the program ships in its folder (103's ConfigurationData, the engine's
-    /// calculators in the order its fallback begins with, the simulated instrument response first).
+    /// A component configuration document the program ships in its folder (103's ConfigurationData: the engine's
+    /// calculators in the order its fallback begins with, the simulated instrument response first; the manager's curves;
+    /// the acoustical model's 2cc coupler).
     /// </summary>
-    private static XElement Shipped(string component) => XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData",
-        $"PlatformConfiguration.ComponentConfiguration.{component}.Configuration.xml"));
+    private static XElement Shipped(string component, string document = "Configuration") => XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData",
+        $"PlatformConfiguration.ComponentConfiguration.{component}.{document}.xml"));
+
+    /// <summary>
+    /// The response manager (261) of the business logic over the installed instrument model with what its device
+    /// simulation (125) reads; the program template's telecoil/shoe input gain is the default one, so curves are simulated
+    /// through the microphones.
+    /// </summary>
+    private static (ISessionStorage Storage, IResponseManager Manager) Compose()
+    {
+        var provider = Composition.DeviceBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>
+        {
+            [("ResponseEngine", "Configuration")] = Shipped("ResponseEngine"),
+            [("ResponseManager", "Configuration")] = Shipped("ResponseManager"),
+            [("AcousticalTransformation", "AcousticalModel")] = Shipped("AcousticalTransformation", "AcousticalModel"),
+        }, new Dictionary<string, string[]> { ["FVM.UserProgramTemplates"] = ["PTM.Template.General"], ["PTM.TelecoilShoeInputGain"] = ["PTM.TelecoilShoeInputGain.Default"] },
+            null, InstrumentSimulationModel.Describe).Services;
+        return (provider.GetRequiredService<ISessionStorage>(), DryIoc.Resolver.Resolve<IResponseManager>((DryIoc.IResolver)provider, "Implementation"));
+    }
+
+    /// <summary>Stores a fitted session of the client with the given audiogram, its instrument at the given adaptation step.</summary>
+    private static void Store(ISessionStorage storage, string id, double[] audiogram, double adaptationStep = 0)
+    {
+        var session = FineTuningAssistantTests.Fitted(id);
+        var instrument = session.InstrumentSelection.Left.InstrumentKey;
+        instrument.Properties = instrument.Properties.Concat(new PropertyBase[]
+        {
+            new StringProperty { Name = "HIPC.GenericModel", Value = "HIPC.GenericModel.GM7" },
+            new StringProperty { Name = "HIPC.HardwarePlatform", Value = "HIPC.HardwarePlatform.HP1" },
+            new StringProperty { Name = "HIPC.RemovableSpeaker", Value = "HIPC.RemovableSpeaker.Yes" },
+        }).ToArray();
+        session.HISystemConfiguration.HIProdRegs.Left.GeneralUnits.Single(unit => unit.Name == "AdaptationManagerGlobal")
+            .DoubleValue.Single(value => value.Name == "CurrentStep").Value = adaptationStep;
+        Assert.True(storage.TryGetOrCreateSessionForWrite(id, out var create));
+        using (create)
+        {
+            create.Session.SessionId = id;
+            create.Session.FittingControlState = session.FittingControlState;
+            create.Session.InstrumentSelection = session.InstrumentSelection;
+            create.Session.HISystemConfiguration = session.HISystemConfiguration;
+            create.Session.ClientData = new ClientData { ClinicalPatient = new ClinicalPatient
+            {
+                AgeInMonths = 600,
+                MeasuredAudiograms = new Sideable<AudiogramSet> { Left = new AudiogramSet
+                {
+                    ACAudiogram = new Audiogram { Frequencies = new double[] { 250, 500, 1000, 2000, 4000, 8000 }, Values = audiogram },
+                } },
+            } };
+            create.Commit();
+        }
+    }
+
+    private static ResponseDefinition Definition(ResponseType response, CurveType curve, StimuliType stimulus, double level = 0) => new()
+    {
+        Side = StrictSide.Left, Program = ProgramSlot.Active, ResponseType = response, CurveType = curve, StimuliType = stimulus, Stimuli = level,
+    };
+
+    private static double[] Values(ResponseCurve curve) => curve.Curve.Select(point => point.Y).ToArray();
 
     /// <summary>
     /// The fitting graph's audiogram curve of a fitted session (261 GetResponse -> 259's engine, which takes the first
@@ -23,43 +80,40 @@ public class ResponseTests
     [Fact]
     public void TheAudiogramCurveOfAFittedSessionIsTheClientsAudiogram()
     {
-        var provider = Composition.DeviceBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>
-        {
-            [("ResponseEngine", "Configuration")] = Shipped("ResponseEngine"),
-            [("ResponseManager", "Configuration")] = Shipped("ResponseManager"),
-        }).Services;
-        var storage = provider.GetRequiredService<ISessionStorage>();
-        var manager = DryIoc.Resolver.Resolve<IResponseManager>((DryIoc.IResolver)provider, "Implementation");
-        var audiogram = new ResponseDefinition
-        {
-            Side = StrictSide.Left, Program = ProgramSlot.Active, ResponseType = ResponseType.Audiogram, CurveType = CurveType.AcAudiogram, StimuliType = StimuliType.Audiometry,
-        };
+        var (storage, manager) = Compose();
+        Store(storage, "mild", [20, 25, 35, 50, 65, 70]);
+        Store(storage, "severe", [40, 45, 55, 70, 80, 85]);
+        var audiogram = Definition(ResponseType.Audiogram, CurveType.AcAudiogram, StimuliType.Audiometry);
 
-        double[] Curve(string id, params double[] levels)
-        {
-            var session = FineTuningAssistantTests.Fitted(id);
-            Assert.True(storage.TryGetOrCreateSessionForWrite(id, out var create));
-            using (create)
-            {
-                create.Session.SessionId = id;
-                create.Session.FittingControlState = session.FittingControlState;
-                create.Session.InstrumentSelection = session.InstrumentSelection;
-                create.Session.HISystemConfiguration = session.HISystemConfiguration;
-                create.Session.ClientData = new ClientData { ClinicalPatient = new ClinicalPatient
-                {
-                    AgeInMonths = 600,
-                    MeasuredAudiograms = new Sideable<AudiogramSet> { Left = new AudiogramSet
-                    {
-                        ACAudiogram = new Audiogram { Frequencies = new double[] { 250, 500, 1000, 2000, 4000, 8000 }, Values = levels },
-                    } },
-                } };
-                create.Commit();
-            }
+        Assert.Equal(new double[] { 20, 25, 35, 50, 65, 70 }, Values(Assert.Single(manager.GetResponse("mild", [audiogram]))));
+        Assert.Equal(new double[] { 40, 45, 55, 70, 80, 85 }, Values(Assert.Single(manager.GetResponse("severe", [audiogram]))));
+    }
 
-            return Assert.Single(manager.GetResponse(id, new[] { audiogram })).Curve.Select(point => point.Y).ToArray();
+    /// <summary>
+    /// The coupler output and the feedback limit of a fitted session: the 65 dB tone through the acoustical model's 2cc
+    /// coupler and the instrument's simulation of the session's settings (the adaptation step selects 6 dB more gain).
+    /// </summary>
+    [Fact]
+    public void TheInstrumentResponseAndFeedbackLimitAreSimulatedFromTheSessionsSettings()
+    {
+        var (storage, manager) = Compose();
+        Store(storage, "first", [20, 25, 35, 50, 65, 70]);
+        Store(storage, "adapted", [20, 25, 35, 50, 65, 70], adaptationStep: 1);
+        ResponseDefinition[] curves =
+        [
+            Definition(ResponseType.CouplerOutput, CurveType.Plain, StimuliType.PureTone, 65),
+            Definition(ResponseType.CouplerOutput, CurveType.InstrumentFeedbackLimit, StimuliType.PureTone, 65),
+        ];
+
+        var first = manager.GetResponse("first", curves);
+        var adapted = manager.GetResponse("adapted", curves);
+
+        Assert.Equal(2, first.Length);
+        Assert.Equal(2, adapted.Length);
+        for (var curve = 0; curve < 2; curve++)
+        {
+            Assert.Equal(6, first[curve].Curve.Length);
+            Assert.All(Values(adapted[curve]).Zip(Values(first[curve])), pair => Assert.Equal(6, pair.First - pair.Second, 3));
         }
-
-        Assert.Equal(new double[] { 20, 25, 35, 50, 65, 70 }, Curve("mild", 20, 25, 35, 50, 65, 70));
-        Assert.Equal(new double[] { 40, 45, 55, 70, 80, 85 }, Curve("severe", 40, 45, 55, 70, 80, 85));
     }
 }
