@@ -93,6 +93,10 @@ internal sealed class AppHost : IDisposable
         Container.RegisterInstance<Syrora.OneApp.Lib.UI.Core.AppThemes.IThemeUpdater>(new OneApp.Start.PhoneTheme());
         if (!withModuleUi)
             ShowApp();
+        // ReactiveUI's schedulers as the phone's platform sets them (after Splat's resolver is set, whose start sets
+        // ReactiveUI's defaults): view-model work observed on the main thread runs on the phone's main thread.
+        ReactiveUI.RxApp.MainThreadScheduler = new OneApp.Start.PhoneMainThreadScheduler(PhoneMainThread);
+        ReactiveUI.RxApp.TaskpoolScheduler = System.Reactive.Concurrency.TaskPoolScheduler.Default;
     }
 
     /// <summary>
@@ -101,7 +105,15 @@ internal sealed class AppHost : IDisposable
     /// </summary>
     private static readonly OneApp.Start.PhoneDispatcher PhoneMainThread = new();
 
-    static AppHost() => Microsoft.Maui.Dispatching.DispatcherProvider.SetCurrent(PhoneMainThread);
+    /// <remarks>
+    /// As the app's host, the app runs as on the phone, also in the test runner (ReactiveUI's unit-test mode would run
+    /// main-thread work on whatever thread is current, e.g. a page's progress timer beside the HAL's session states).
+    /// </remarks>
+    static AppHost()
+    {
+        Microsoft.Maui.Dispatching.DispatcherProvider.SetCurrent(PhoneMainThread);
+        Splat.ModeDetector.OverrideModeDetector(Splat.ModeDetection.Mode.Run);
+    }
 
     /// <summary>The running application, with the app's resources (its App.xaml) and the container as its services.</summary>
     public Microsoft.Maui.Controls.Application App { get; private set; }
