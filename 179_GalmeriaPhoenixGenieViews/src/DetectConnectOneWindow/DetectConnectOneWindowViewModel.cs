@@ -184,6 +184,7 @@ namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow
             Lazy<IUsageLoggingCommon> usageLogger,
             Lazy<IRemoteAssistanceStatus> remoteAssistanceStatus,
             Lazy<INavigationControl> navigationControl,
+            Lazy<ISmartSpeakerModuleInfoProvider> smartSpeakerModuleInfoProvider,
             DetectConnectUsageLogger.Factory detectConnectUsageLoggerFactory,
             IOneWindowConflictResolutionHelper oneWindowConflictResolutionHelper,
             IStepCreator stepCreator,
@@ -191,7 +192,6 @@ namespace Galmeria.Phoenix.GenieViews.DetectConnectOneWindow
             IViewController viewController,
             IDispatcher dispatcher,
             IViewModelSupport viewModelSupport,
-            [Instance(IsOptional = true)] Lazy<ISmartSpeakerModuleInfoProvider> smartSpeakerModuleInfoProvider = null,
             [Instance(IsOptional = true)] Lazy<ILogging<DetectConnectOneWindowViewModel>> logger = null)
             : base(viewModelSupport)
         {

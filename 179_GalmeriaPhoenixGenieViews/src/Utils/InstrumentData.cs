@@ -7,6 +7,7 @@ using Galmeria.Phoenix.CommonUI.Core;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
+using Galmeria.Phoenix.Application.BusinessTierFacade;
 
 namespace Galmeria.Phoenix.GenieViews.Utils {
     /// <summary>
@@ -206,7 +207,17 @@ namespace Galmeria.Phoenix.GenieViews.Utils {
 
         public string SmartSpeakerWireLengthDisplayString { get; set; }
 
-        public bool CustomStyleWrongSide() => false;
+        public bool CustomStyleWrongSide() {
+            // A custom instrument is built for one ear (a UniSide one fits either); it is on the wrong side when fitted to the other.
+            var side = FittedSide ?? ProposedSide;
+            if (!side.HasValue || !InstrumentFeatures.IsCustom(InstrumentKey)) {
+                return false;
+            }
+
+            var earSidePhysical = InstrumentKey.InstrumentId.EarSidePhysical();
+            return (earSidePhysical == HipcDictionaryData.EarSidePhysicalLeft && side != StrictSide.Left)
+                || (earSidePhysical == HipcDictionaryData.EarSidePhysicalRight && side != StrictSide.Right);
+        }
 
         public bool Equals(IInstrumentData other) {
             return other != null && (ReferenceEquals(this, other)

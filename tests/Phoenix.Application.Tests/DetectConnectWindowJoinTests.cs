@@ -1,0 +1,74 @@
+using DryIoc;
+using Galmeria.Phoenix.Application.ApplicationCore;
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.Application.BusinessTierFacade;
+using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.ClientManager;
+using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
+using Galmeria.Phoenix.BusinessLogic.Office;
+using Galmeria.Phoenix.BusinessLogic.SessionStorage;
+using Galmeria.Phoenix.CommonUI.Support;
+using Galmeria.Phoenix.GenieViews.Utils;
+
+namespace Phoenix.Application.Tests;
+
+/// <summary>
+/// What the detect/connect window (179) and the personal profile import, from the start's container: the smart speaker
+/// messages of a wireless detection that finds nothing, the custom instrument's wrong-side check, the questionnaires manager.
+/// </summary>
+[Collection("Start")]
+public class DetectConnectWindowJoinTests
+{
+    private static HipcConfiguration Instrument(params (string Name, string Value)[] properties)
+        => new() { Properties = properties.Select(p => (PropertyBase)new StringProperty(p.Name, p.Value)).ToArray() };
+
+    [Fact]
+    public void TheSmartSpeakerMessagesFollowTheSessionsInstrumentsAndTheQuestionnairesManagerResolves()
+    {
+        var container = StartComposition.Compose();
+        try
+        {
+            var provider = container.Resolve<ISmartSpeakerModuleInfoProvider>();
+            foreach (var (sessionId, module) in new[] { ("without-module", (SmartSpeakerModuleData)null), ("with-module", new SmartSpeakerModuleData()) })
+            {
+                Assert.True(container.Resolve<ISessionStorage>().TryGetOrCreateSessionForWrite(sessionId, out var create));
+                using (create)
+                {
+                    create.Session.SessionId = sessionId;
+                    create.Session.InstrumentSelection = new Sideable<InstrumentSelectionData>
+                    {
+                        Left = new InstrumentSelectionData { InstrumentKey = Instrument(), SmartSpeakerModuleData = module }
+                    };
+                    create.Commit();
+                }
+            }
+
+            string[] MessagesOf(string sessionId)
+            {
+                container.Resolve<IFittingContextController>().SetNewContext(new FittingContext(new OfficeConnectionKey { ConnectionData = "standalone" }, null, sessionId));
+                return provider.GetSmartSpeakerMessages().Select(m => m.LabelKey).ToArray();
+            }
+
+            Assert.Empty(MessagesOf("without-module"));
+            Assert.Equal(new[] { "String.ConnectDetect.Wireless.SmartSpeaker.Missing" }, MessagesOf("with-module"));
+            // The personal profile's questionnaires (205's contract) are the business logic's manager.
+            Assert.Equal("QuestionnairesManager", container.Resolve<IQuestionnairesManager>().GetType().Name);
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+        }
+    }
+
+    [Fact]
+    public void ACustomInstrumentBuiltForOneEarIsOnTheWrongSideOnlyWhenFittedToTheOther()
+    {
+        InstrumentData Fitted(string style, StrictSide side) => new(Array.Empty<Lazy<Galmeria.Phoenix.CommonUI.IInputConverter>>(),
+            new InstrumentKey { InstrumentId = Instrument(("HIPC.Style", style), ("HIPC.EarSidePhysical", "HIPC.EarSidePhysical.Right")) },
+            "channel", false, true, false, true) { FittedSide = side };
+
+        Assert.True(Fitted("HIPC.Style.ITC", StrictSide.Left).CustomStyleWrongSide());
+        Assert.False(Fitted("HIPC.Style.ITC", StrictSide.Right).CustomStyleWrongSide());
+        Assert.False(Fitted("HIPC.Style.BTE13M", StrictSide.Left).CustomStyleWrongSide());
+    }
+}
