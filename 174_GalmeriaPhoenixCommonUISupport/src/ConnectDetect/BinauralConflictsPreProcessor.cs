@@ -36,14 +36,19 @@ namespace Galmeria.Phoenix.CommonUI.Support.ConnectDetect
                 switch (settingType)
                 {
                     case BinauralSettingsType.Programs:
+                    case BinauralSettingsType.Program:
+                    case BinauralSettingsType.ProgramsAssignment:
                         result.DecidedByUser.Add(Incompatibility.Programs);
                         break;
 
                     case BinauralSettingsType.ProgramLabels:
+                    case BinauralSettingsType.ProgramLabel:
+                    case BinauralSettingsType.ProgramsLabel:
                         result.DecidedByUser.Add(Incompatibility.ProgramLabels);
                         break;
 
                     case BinauralSettingsType.TrimmersBTE:
+                    case BinauralSettingsType.StringTrimmer:
                         ProcessConflicts(result, sessionId,
                             id => trimmerManager.Value.GetIncompatibleTrimmers(id),
                             (handler, conflict) => handler.CanResolveConflict(conflict),
@@ -52,6 +57,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.ConnectDetect
                         break;
 
                     case BinauralSettingsType.MatrixTrimmers:
+                    case BinauralSettingsType.Matrix:
                         ProcessConflicts(result, sessionId,
                             id => trimmerManager.Value.GetIncompatibleMatrixTrimmers(id),
                             (handler, conflict) => handler.CanResolveConflict(conflict),
@@ -60,10 +66,12 @@ namespace Galmeria.Phoenix.CommonUI.Support.ConnectDetect
                         break;
 
                     case BinauralSettingsType.SSD:
+                    case BinauralSettingsType.Exclusion:
                         result.DecidedByUser.Add(Incompatibility.SSD);
                         break;
 
                     case BinauralSettingsType.TinnitusMasker:
+                    case BinauralSettingsType.TinnitusAvailabilityConflict:
                         result.DecidedByUser.Add(Incompatibility.TinnitusForcedOff);
                         break;
 
@@ -72,6 +80,15 @@ namespace Galmeria.Phoenix.CommonUI.Support.ConnectDetect
                         result.ResolvedSilently.Add(new BinauralConflictDecision()
                         {
                             Conflict = BinauralSettingsType.OtherAccessories,
+                            Side = null
+                        });
+                        break;
+
+                    case BinauralSettingsType.BCExclusion:
+                        // Settled without a side, as the connect flow's BC audiogram exclusion handler needs none.
+                        result.ResolvedSilently.Add(new BinauralConflictDecision()
+                        {
+                            Conflict = BinauralSettingsType.IsBCAudiogramExcluded,
                             Side = null
                         });
                         break;

@@ -41,11 +41,19 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance.ConnectErrorMessageBuild
                         : phoenixStringResolver.Value.GetString("String.Ra.TryLater");
                     break;
                 case RemoteAssistanceCloudOperationResult.ConnectionError:
+                case RemoteAssistanceCloudOperationResult.RequiredRoleNotAssigned:
+                case RemoteAssistanceCloudOperationResult.NotAllowed:
                     errorMessage = isForCommunicator
                         ? phoenixStringResolver.Value.GetString("String.Ra.ServiceNotAvailable")
                         : phoenixStringResolver.Value.GetString("String.Ra.LogInDifferentAccount");
                     break;
                 case RemoteAssistanceCloudOperationResult.Timeout:
+                case RemoteAssistanceCloudOperationResult.Error:
+                case RemoteAssistanceCloudOperationResult.B2CProblem:
+                case RemoteAssistanceCloudOperationResult.Fail:
+                case RemoteAssistanceCloudOperationResult.Busy:
+                case RemoteAssistanceCloudOperationResult.RemoteAssistanceCloudAvailability:
+                case RemoteAssistanceCloudOperationResult.RemoteAssistanceCloudNotLoggedIn:
                     errorMessage = isForCommunicator
                         ? phoenixStringResolver.Value.GetString("String.Ra.ServiceNotAvailable")
                         : phoenixStringResolver.Value.GetString("String.Ra.TryLater");

@@ -1431,9 +1431,10 @@ namespace Galmeria.Phoenix.BusinessLogic.ClientManager
                 case PersonalizationMethod.QuestionnaireBased:
                     return !questionnairesManager.Value.IsQuestionnaireApplicable(fittingSessionId);
                 case PersonalizationMethod.ActBased:
+                case PersonalizationMethod.Act:
                     return ShouldShowActWarning(fittingSessionId);
                 default:
-                    // Only the two methods handled above are accepted. Any other value throws.
+                    // Only the questionnaire and ACT methods handled above are accepted. Any other value throws.
                     throw new ArgumentException($"Personalization method {method} not found.");
             }
         }
