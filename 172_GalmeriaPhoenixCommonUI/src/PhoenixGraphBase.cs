@@ -1224,10 +1224,19 @@ namespace Galmeria.Phoenix.CommonUI
 			{
 				case AxisType.Default:
 				case AxisType.AudiologicalLogarithmic:
+				case AxisType.Logarithmic:
+				case AxisType.Frequency:
 					return new AudiologicalLogAxis();
 				case AxisType.Category:
+				case AxisType.Categorical:
+				case AxisType.StringLabels:
 					return new CategoryAxis();
 				case AxisType.Linear:
+				case AxisType.Decibel:
+				case AxisType.GenericValues:
+				case AxisType.Numeric:
+				case AxisType.NumericDecibel:
+				case AxisType.SensationLevel:
 					return new LinearAxis();
 				default:
 					throw new InvalidOperationException("Unknown type of the axis");

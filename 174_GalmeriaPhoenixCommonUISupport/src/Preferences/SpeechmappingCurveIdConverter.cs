@@ -30,6 +30,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.Preferences
                     yield return UiCurveType.VerificationSpeechBanana;
                     break;
                 case SpeechmappingCurveTypeId.Target:
+                case SpeechmappingCurveTypeId.TargetMean70:
+                case SpeechmappingCurveTypeId.TargetWdrc:
                     yield return UiCurveType.ExternalTarget;
                     yield return UiCurveType.ExternalMpoTarget;
                     yield return UiCurveType.TargetResponse;
