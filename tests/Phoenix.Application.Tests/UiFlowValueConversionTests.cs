@@ -1,15 +1,15 @@
 using DryIoc;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix;
-using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.Application.RemoteAssistance.ConnectErrorMessageBuilder;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
-using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.CommonUI;
+using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.CommonUI.Support.ConnectDetect;
+using Galmeria.Phoenix.CommonUI.Support.Preferences;
 using Syrora.AudiologyService;
 
 namespace Phoenix.Application.Tests;
@@ -60,12 +60,19 @@ public class UiFlowValueConversionTests
                 create.Session.SessionId = "profile";
                 create.Commit();
             }
-            container.Resolve<IFittingContextController>().SetNewContext(new FittingContext(new OfficeConnectionKey { ConnectionData = "standalone" }, null, "profile"));
             Assert.False(container.Resolve<IClinicalDataManager>().ShouldShowPersonalizationMethodWarning("profile", PersonalizationMethod.Act));
         }
         finally
         {
             ServiceLocator.SetLocatorProvider(null);
         }
+    }
+
+    [Fact]
+    public void TheAutoFitPrintsTargetCurvesShowTheTargets()
+    {
+        // The AutoFit print's configuration names its targets TargetMean70 and TargetWdrc; the curve factories ask each.
+        Assert.Contains(UiCurveType.TargetResponse, SpeechmappingCurveTypeId.TargetMean70.ToCurveTypes());
+        Assert.Contains(UiCurveType.TargetResponse, SpeechmappingCurveTypeId.TargetWdrc.ToCurveTypes());
     }
 }
