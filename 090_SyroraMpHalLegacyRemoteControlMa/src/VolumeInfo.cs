@@ -16,12 +16,7 @@ public enum VolumeSource
     Streaming,
 
     [EnumMember]
-    Tinnitus,
-    User,
-    Physician,
-    TotalVolume = Main,
-    StreamingVolume = Streaming,
-    TinnitusVolume = Tinnitus,
+    Tinnitus
 }
 
 [DataContract]

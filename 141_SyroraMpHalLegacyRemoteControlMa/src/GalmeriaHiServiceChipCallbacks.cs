@@ -175,17 +175,17 @@ internal class GalmeriaHiServiceChipCallbacks : IChipCallbacks
             
             case "1454E9D6-F658-4190-8589-22AA9E3021EB":
                 // Three characteristics share one volume parser; only the VolumeSource passed
-                // along tells the listener whether the user, the physician setting or streaming
+                // along tells the listener whether the main, the streaming or the tinnitus volume
                 // changed.
-                NotifyVolumeChanged(value, VolumeSource.User);
+                NotifyVolumeChanged(value, VolumeSource.Main);
                 break;
             
             case "50632720-4C0F-4BC4-960A-2404BDFDFBCA":
-                NotifyVolumeChanged(value, VolumeSource.Physician);
+                NotifyVolumeChanged(value, VolumeSource.Streaming);
                 break;
             
             case "E5892EBE-97D0-4F97-8F8E-CB85D16A4CC1":
-                NotifyVolumeChanged(value, VolumeSource.Streaming);
+                NotifyVolumeChanged(value, VolumeSource.Tinnitus);
                 break;
             
             case "58BBCCC5-5A57-4E00-98D5-18C6A0408DFD":

@@ -755,9 +755,9 @@ namespace Syrora.MpHal.LegacyRemoteControlManager
         /// </summary>
         private readonly IDictionary<VolumeSource, string> volumeCharacteristics = new Dictionary<VolumeSource, string>
         {
-            { VolumeSource.TotalVolume, TotalVolumeCharacteristicUid },
-            { VolumeSource.StreamingVolume, StreamingVolumeCharacteristicUid },
-            { VolumeSource.TinnitusVolume, TinnitusVolumeCharacteristicUid }
+            { VolumeSource.Main, TotalVolumeCharacteristicUid },
+            { VolumeSource.Streaming, StreamingVolumeCharacteristicUid },
+            { VolumeSource.Tinnitus, TinnitusVolumeCharacteristicUid }
         };
 
         /// <summary>

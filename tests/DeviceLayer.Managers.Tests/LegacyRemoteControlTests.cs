@@ -27,9 +27,9 @@ public class LegacyRemoteControlTests
 
         await remoteControl.ActivateAsync("session", port);
         await remoteControl.SetProgramAsync("session", port, 2);
-        await remoteControl.SetVolumeAsync("session", port, -3, true, VolumeSource.TotalVolume);
+        await remoteControl.SetVolumeAsync("session", port, -3, true, VolumeSource.Main);
         var program = await remoteControl.GetProgramAsync("session", port);
-        var volume = await remoteControl.GetVolumeAsync("session", port, VolumeSource.TotalVolume);
+        var volume = await remoteControl.GetVolumeAsync("session", port, VolumeSource.Main);
         var battery = await remoteControl.GetBatteryInfoAsync("session", port);
         var streaming = await remoteControl.GetStreamingStateAsync("session", port);
         // The user changes the program on the instrument: it notifies the new program.
