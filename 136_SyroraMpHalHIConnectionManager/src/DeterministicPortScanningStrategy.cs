@@ -65,10 +65,11 @@ namespace Syrora.MpHal.HIConnectionManager
         {
             switch (scanMode)
             {
-                // HearingInstrument and Default both scan free ports; only Broadcaster selects
-                // broadcaster scanning.
+                // HearingInstrument, Default and the scan with retries all scan free ports; only
+                // Broadcaster selects broadcaster scanning.
                 case InstrumentScanMode.HearingInstrument:
                 case InstrumentScanMode.Default:
+                case InstrumentScanMode.ScanWithRetries:
                     return PortScanMode.Free;
                 case InstrumentScanMode.Broadcaster:
                     return PortScanMode.Broadcaster;

@@ -40,9 +40,9 @@ namespace Syrora.MpHal.HIConnectionManager
 
         public async Task StartAsync(string connectionId, CancellationToken cancellationToken, string?[]? knownBlePorts)
         {
-            // In AllKnownDevices mode, detection ends once as many ports have been handled as
-            // known ports were given. Otherwise there is no limit.
-            var stopAfterNumberOfAdvertisements = scanMode == InstrumentScanMode.AllKnownDevices && knownBlePorts != null ? knownBlePorts.Length : 0;
+            // In AllKnownDevices mode (and its scan with retries), detection ends once as many ports
+            // have been handled as known ports were given. Otherwise there is no limit.
+            var stopAfterNumberOfAdvertisements = scanMode is InstrumentScanMode.AllKnownDevices or InstrumentScanMode.ScanWithRetries && knownBlePorts != null ? knownBlePorts.Length : 0;
             using (var portAdvisementCallback = callbackFactory.Create(connectionId, mediumParameters, detectionEventCallbackHandler, stopAfterNumberOfAdvertisements, cancellationToken))
             {
                 using (logger?.CreatePerformanceSensor("HardwareAbstractionDetection", $"{nameof(TimedScanningStrategy)}.{nameof(StartAsync)} "))
@@ -105,7 +105,7 @@ namespace Syrora.MpHal.HIConnectionManager
             // Specific is mapped to a scan of all ports.
             return scanMode switch
             {
-                InstrumentScanMode.AllKnownDevices => PortScanMode.AllKnownDevices,
+                InstrumentScanMode.AllKnownDevices or InstrumentScanMode.ScanWithRetries => PortScanMode.AllKnownDevices,
                 InstrumentScanMode.DiscoverableOnly => PortScanMode.DiscoverableOnly,
                 InstrumentScanMode.Specific => PortScanMode.All,
                 _ => throw new ArgumentOutOfRangeException(nameof(scanMode), "Unsupported HI scan mode")
