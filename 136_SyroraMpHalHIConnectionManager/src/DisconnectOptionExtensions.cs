@@ -27,6 +27,28 @@ namespace Syrora.MpHal.HIConnectionManager
                     return DisconnectFlags.AirTransport;
                 case DisconnectOption.OcclusionControl:
                     return DisconnectFlags.OcclusionControl;
+                // The options that name no reset or power-off (the app's plain disconnects, the
+                // unpairing's stop, Phoenix's disconnect, listen mode and core dump) disconnect
+                // with no flag.
+                case DisconnectOption.None:
+                case DisconnectOption.NoReset:
+                case DisconnectOption.Stop:
+                case DisconnectOption.Disconnect:
+                case DisconnectOption.EnterListenMode:
+                case DisconnectOption.CoreDump:
+                    return DisconnectFlags.None;
+                case DisconnectOption.PowerOffToShelf:
+                    return DisconnectFlags.PowerOffToShelfMode;
+                case DisconnectOption.Reset:
+                case DisconnectOption.Restart:
+                case DisconnectOption.RestartSoftReset:
+                    return DisconnectFlags.Reset;
+                case DisconnectOption.SilentReset:
+                    return DisconnectFlags.SilentReset;
+                case DisconnectOption.HardReset:
+                    return DisconnectFlags.HardReset;
+                case DisconnectOption.RestartFactorySettingsRestore:
+                    return DisconnectFlags.ClearInstrument;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(disconnectOption));
             }
