@@ -7,7 +7,7 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.Wfu.Infrastructure;
 internal static class Extensions
 {
     /// <summary>
-    /// Maps each HAL device status to the contract status one to one.
+    /// Maps each HAL device status to the contract status its name means.
     /// </summary>
     public static UpdateStatus ToUpdateStatus(this DeviceUpdateStatus status)
     {
@@ -15,11 +15,12 @@ internal static class Extensions
         // it can be reported.
         return status switch
         {
-            DeviceUpdateStatus.Initial => UpdateStatus.Initial,
-            DeviceUpdateStatus.Completed => UpdateStatus.Completed,
-            DeviceUpdateStatus.Failed => UpdateStatus.Failed,
+            DeviceUpdateStatus.Initial or DeviceUpdateStatus.ReadyForUpdate => UpdateStatus.Initial,
+            DeviceUpdateStatus.Completed or DeviceUpdateStatus.UpdateFinished => UpdateStatus.Completed,
+            DeviceUpdateStatus.Finalized or DeviceUpdateStatus.TerminatingUpdate => UpdateStatus.Finalized,
+            DeviceUpdateStatus.Failed or DeviceUpdateStatus.IllegalState => UpdateStatus.Failed,
             DeviceUpdateStatus.FirmwareTransferring => UpdateStatus.FirmwareTransferring,
-            DeviceUpdateStatus.UpdateInProgress => UpdateStatus.Started,
+            DeviceUpdateStatus.Started or DeviceUpdateStatus.UpdateInProgress => UpdateStatus.Started,
             _ => throw new ArgumentOutOfRangeException(nameof(status), status, null)
         };
     }
