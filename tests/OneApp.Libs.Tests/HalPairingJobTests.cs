@@ -16,7 +16,7 @@ namespace OneApp.Libs.Tests;
 
 public class HalPairingJobTests
 {
-    private static async Task<HalHost> StartAsync()
+    internal static async Task<HalHost> StartAsync()
     {
         var host = new HalHost();
         host.StartDatabase();
@@ -25,7 +25,7 @@ public class HalPairingJobTests
         return host;
     }
 
-    private static async Task<InstrumentsGroup> PairAsync(HalHost host)
+    internal static async Task<InstrumentsGroup> PairAsync(HalHost host)
     {
         var pairing = host.Resolve<IPairingManager>();
         var group = await pairing.DetectHearingInstrumentsAsync(CancellationToken.None).WaitAsync(TimeSpan.FromSeconds(30));

@@ -17,7 +17,7 @@ namespace OneApp.Libs.Tests;
 /// </summary>
 public class HalRemoteControlJobTests
 {
-    private static async Task<(HalHost Host, HearingInstrumentRemoteControl Instrument)> StartActivatedAsync()
+    internal static async Task<(HalHost Host, HearingInstrumentRemoteControl Instrument)> StartActivatedAsync()
     {
         var host = new HalHost();
         var instrument = new HearingInstrumentRemoteControl(host.Device,
