@@ -59,10 +59,10 @@ public sealed class EventGroupDateStoreable : IStoreable
     [JsonConstructor]
     public EventGroupDateStoreable(
     Guid id,
-    DateTime date)
+    DateTime eventGroupDate)
     {
         Id = id;
-        EventGroupDate = date;
+        EventGroupDate = eventGroupDate;
     }
 
     public Guid Id { get; }
