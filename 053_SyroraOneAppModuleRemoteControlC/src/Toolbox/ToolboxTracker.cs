@@ -6,7 +6,6 @@ using Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Microphone.ConditionCont
 using Syrora.OneApp.Module.RemoteControl.Core.Equalizer.Streaming.ConditionController;
 using Syrora.OneApp.Module.RemoteControl.Core.Program;
 using Syrora.OneApp.Module.RemoteControl.Core.SoundBooster;
-using Syrora.OneApp.Module.RemoteControl.Core.Toolbox.Items;
 
 namespace Syrora.OneApp.Module.RemoteControl.Core.Toolbox;
 
@@ -24,12 +23,11 @@ internal sealed class ToolboxTracker : IToolboxTracker
 
     private readonly IObservable<IEnumerable<ToolboxItem>> _items;
 
-    public ToolboxTracker(IToolboxItemsProvider itemsProvider, AuracastItem auracastItem, IProgramTracker programTracker,
+    public ToolboxTracker(IToolboxItemsProvider itemsProvider, IProgramTracker programTracker,
         ISessionStateTracker sessionStateTracker, ISoundBoosterAvailabilityController soundBoosterAvailability,
         IMicrophoneEqualiserAvailabilityController microphoneEqualiserAvailability, IRemoteMicrophoneManager remoteMicrophoneManager,
         IStreamingEqualiserAvailabilityController streamingEqualiserAvailability)
     {
-        auracastItem.StartTracking();
         _items = programTracker.ProgramChangedObservable
             .Select(programs => programs?.Selected)
             .CombineLatest(sessionStateTracker.Select(state => state?.IsBinaural() == true).DistinctUntilChanged(), (program, binaural) => (program, binaural))
@@ -59,11 +57,6 @@ internal sealed class ToolboxTracker : IToolboxTracker
                     {
                         items.Add(itemsProvider.GetToolboxItem(feature));
                     }
-                }
-
-                if (await auracastItem.IsSupported(t.program))
-                {
-                    items.Add(auracastItem);
                 }
 
                 return items;
