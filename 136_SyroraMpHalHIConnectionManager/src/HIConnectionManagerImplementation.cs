@@ -394,11 +394,12 @@ namespace Syrora.MpHal.HIConnectionManager
             try
             {
                 logger?.Debug("Called from client");
-                // Maintenance maps to a maintenance session, and DetectAndConnect maps to session
-                // type One. Any other option is rejected before the chip service is called.
+                // Maintenance and the fitting recovery's reboot map to a maintenance session, and
+                // DetectAndConnect maps to session type One. Any other option is rejected before
+                // the chip service is called.
                 var sessionType = connectionOption switch
                 {
-                    ConnectionOption.Maintenance => SessionType.Maintenance,
+                    ConnectionOption.Maintenance or ConnectionOption.Reboot => SessionType.Maintenance,
                     ConnectionOption.DetectAndConnect => SessionType.One,
                     _ => throw new ArgumentOutOfRangeException(nameof(connectionOption), connectionOption, null)
                 };
@@ -468,8 +469,9 @@ namespace Syrora.MpHal.HIConnectionManager
                     {
                         ReconnectType = ChipService.ReconnectType.Restore
                     },
-                    // A standard reconnect (the link came back) connects the known port again, as at first.
-                    ReconnectType.Standard => new ConnectionOptions(),
+                    // A standard reconnect (the link came back) and an online one (remote instruments)
+                    // connect the known port again, as at first.
+                    ReconnectType.Standard or ReconnectType.Online => new ConnectionOptions(),
                     _ => throw new ArgumentOutOfRangeException(nameof(reconnectType), reconnectType, null)
                 };
                 await this.chipService.ConnectAsync(sessionId, port, string.Empty, SessionType.One, connectionOption)

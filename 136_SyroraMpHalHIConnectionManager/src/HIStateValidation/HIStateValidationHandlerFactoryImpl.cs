@@ -38,6 +38,8 @@ namespace Syrora.MpHal.HIConnectionManager.HIStateValidation
                     // Returns null if no storage handler was registered.
                     return handlers.FirstOrDefault(h => h is HIConfigurationStorageValidationHandler);
                 case ReconnectType.FittingId:
+                // An online reconnect validates by fitting identity and version, as the fitting id check does.
+                case ReconnectType.Online:
                     // The chain order matters. Reading the revision and app state runs first, so
                     // the revision and app state checks have data. The fitting id is read only
                     // after both pass, and it is compared last. Reordering would validate unset
