@@ -83,7 +83,8 @@ public class FittingTests
         await Record.ExceptionAsync(() => fitting.FlushDeviceDataAsync("session", port, FlushDeviceDataPersistanceOption.None));
         await hcpConnection.DisconnectAsync("session", port);
         // Back in reach, the end user's side leaves remote assistance, detects the instrument with recoverable settings,
-        // connects it and restores them; disconnecting finishes their persist.
+        // connects it as the app's fitting recovery does (its reboot connect) and restores them; disconnecting finishes
+        // their persist.
         endUser.Medium.Port = "Left";
         var connection = endUser.Get<IHIConnectionManager>();
         var recoverable = false;
@@ -91,7 +92,7 @@ public class FittingTests
         await connection.AssignMediumAsync("session", "Name=Wired;SerialNo=7");
         await connection.DetectAsync("session");
         await Host.WaitUntilAsync(() => recoverable);
-        await connection.ConnectAsync("session", "Left", "20264711", ConnectionOption.Exclusive);
+        await connection.ConnectAsync("session", "Left", "20264711", ConnectionOption.Reboot);
         await endUser.Get<IFittingManager>().RestoreSettingsAsync("session", "Left");
         await connection.DisconnectAsync("session", "Left");
 

@@ -49,7 +49,7 @@ namespace OneApp.Modules.Tests;
 /// </summary>
 public sealed class RemoteControlJobTests2
 {
-    private static readonly (int Id, byte Category, string Label, bool Tinnitus, bool Boostable) General = (0, 1, "General", false, true);
+    internal static readonly (int Id, byte Category, string Label, bool Tinnitus, bool Boostable) General = (0, 1, "General", false, true);
     private static readonly (int Id, byte Category, string Label, bool Tinnitus, bool Boostable) Tv = (2, 10, "TV", false, false);
     private static readonly (int Id, byte Category, string Label, bool Tinnitus, bool Boostable) Tinnitus = (3, 1, "Tinnitus", true, true);
 
@@ -340,10 +340,10 @@ public sealed class RemoteControlJobTests2
         return true;
     });
 
-    private static List<FeatureType> Features(SoundControlViewModel soundControl) =>
+    internal static List<FeatureType> Features(SoundControlViewModel soundControl) =>
         soundControl.SoundControl.ToolboxItems.Select(i => i.FeatureType).ToList();
 
-    private static async Task Until(Func<bool> condition)
+    internal static async Task Until(Func<bool> condition)
     {
         for (var attempt = 0; attempt < 250 && !condition(); attempt++)
             await Task.Delay(20);
@@ -351,7 +351,7 @@ public sealed class RemoteControlJobTests2
     }
 
     /// <summary>A hearing aid running the given programs (the first one active), paired and activated.</summary>
-    private sealed class Aids : IDisposable
+    internal sealed class Aids : IDisposable
     {
         private readonly ConcurrentDictionary<Type, Type> _mappings;
 
@@ -432,7 +432,7 @@ public sealed class RemoteControlJobTests2
     }
 
     /// <summary>The phone's microphone streamed to the aids (030's is Android/iOS only).</summary>
-    private sealed class PhoneMicrophone : IRemoteMicrophoneManager
+    internal sealed class PhoneMicrophone : IRemoteMicrophoneManager
     {
         private readonly Subject<RemoteMicrophoneState> _state = new();
 
