@@ -76,4 +76,21 @@ public class HalConversionJobTests
         Assert.False(await host.Models.Medium.IsConnectedAsync(sessionId, group.Left.Port));
         Assert.DoesNotContain(group.Left.Port, host.Models.Medium.ReconnectingPorts.Keys);
     }
+
+    /// <summary>
+    /// An online reconnect (remote instruments), as the wrapper's reconnect makes it, connects the dropped aid again.
+    /// </summary>
+    [Fact]
+    public async Task OnlineReconnectConnectsTheAidAgain()
+    {
+        using var host = await HalPairingJobTests.StartAsync();
+        var port = (await HalPairingJobTests.PairAsync(host)).Left.Port;
+        var sessionId = host.Resolve<ISessionStateTracker>().CurrentState.SessionId;
+        var connection = host.Resolve<IHIConnectionManager>();
+        await connection.DisconnectAsync(sessionId, port);
+
+        await connection.ReconnectAsync(sessionId, port, ReconnectType.Online);
+
+        Assert.True(await host.Models.Medium.IsConnectedAsync(sessionId, port));
+    }
 }
