@@ -26,14 +26,16 @@ public class HalConversionJobTests
         var (host, _) = await HalRemoteControlJobTests.StartActivatedAsync();
         using var _ = host;
         var volume = host.Resolve<IVolumeManager>();
+        // The volume and the mute state of a change reach the stream one after the other.
         var main = volume.MainVolumeStream.FirstAsync(v => v.Left.Value == -5).ToTask().WaitAsync(TimeSpan.FromSeconds(20));
-        var tinnitus = volume.TinnitusVolumeStream.FirstAsync(v => v.Left.Value == -7).ToTask().WaitAsync(TimeSpan.FromSeconds(20));
+        var tinnitus = volume.TinnitusVolumeStream.FirstAsync(v => v.Left.Value == -7 && v.Left.IsMuted).ToTask().WaitAsync(TimeSpan.FromSeconds(20));
 
         host.Device.Gatt.SetCharacteristic(HearingInstrumentRemoteControl.Service, HearingInstrumentRemoteControl.MainVolume, [unchecked((byte)-5), 1]);
         host.Device.Gatt.SetCharacteristic(HearingInstrumentRemoteControl.Service, HearingInstrumentRemoteControl.TinnitusVolume, [unchecked((byte)-7), 0]);
 
         Assert.False((await main).Left.IsMuted);
-        Assert.True((await tinnitus).Left.IsMuted);
+        Assert.Equal(-7, (await tinnitus).Left.Value);
+        Assert.Equal(-5, volume.CurrentMain.Left.Value);
     }
 
     /// <summary>
