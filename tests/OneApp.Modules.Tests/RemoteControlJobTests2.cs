@@ -47,7 +47,7 @@ namespace OneApp.Modules.Tests;
 /// (054 with 053) joins them, on the HAL wrapper (026) composed as the app composes it, down to the hearing-instrument
 /// stand-in (one aid, firmware older than the UTL services: the wrapper drives it through its GATT remote control).
 /// </summary>
-public sealed class RemoteControlJobTests2
+public sealed partial class RemoteControlJobTests2
 {
     private static readonly (int Id, byte Category, string Label, bool Tinnitus, bool Boostable) General = (0, 1, "General", false, true);
     private static readonly (int Id, byte Category, string Label, bool Tinnitus, bool Boostable) Tv = (2, 10, "TV", false, false);
@@ -174,7 +174,7 @@ public sealed class RemoteControlJobTests2
     }
 
     [Fact]
-    public async Task SoundBoosterToolboxButtonOpensTheSheetWhoseSwitchTurnsTheBoosterOnInTheHearingAid()
+    public async Task SoundBoosterToolboxButtonOpensTheSheetWhoseSwitchTurnsTheBoosterOnAndOffInTheHearingAid()
     {
         using var aids = await new Aids(General).PairAsync();
         var reported = new List<bool>();
@@ -183,11 +183,15 @@ public sealed class RemoteControlJobTests2
         await aids.Resolve<ISoundBoosterToolboxHandler>().StartAsync();
         var sheet = Assert.IsType<SoundBoosterViewModel>(aids.Host.CurrentViewModel);
         Assert.False(sheet.IsBoosterRequested);
-        sheet.ChangeStateCommand.Execute(null);
+        // The sheet's switch sends its new state.
+        sheet.ChangeStateCommand.Execute(true);
         await Until(() => sheet.IsBoosterRequested);
 
         Assert.True(aids.Instrument.Boost);
         Assert.Equal(true, reported.Last());
+
+        sheet.ChangeStateCommand.Execute(false);
+        await Until(() => !sheet.IsBoosterRequested && !aids.Instrument.Boost);
     }
 
     /// <summary>
@@ -213,7 +217,7 @@ public sealed class RemoteControlJobTests2
     }
 
     [Fact]
-    public async Task RemoteMicrophoneSheetStartsThePhonesMicrophone()
+    public async Task RemoteMicrophoneSheetStartsAndStopsThePhonesMicrophone()
     {
         using var aids = await new Aids(General).PairAsync();
         var states = new List<PhoneMicState>();
@@ -221,11 +225,15 @@ public sealed class RemoteControlJobTests2
 
         await aids.Resolve<IRemoteControlEntryFlow>().StartRemoteMicFlowAsync();
         var sheet = Assert.IsType<RemoteMicrophoneViewModel>(aids.Host.CurrentViewModel);
-        sheet.ChangeStateCommand.Execute(null);
+        // The sheet's switch sends its new state.
+        sheet.ChangeStateCommand.Execute(true);
         await Until(() => sheet.IsTurnOnRequested);
 
         Assert.True(aids.Microphone.IsActive);
         Assert.Equal(new[] { PhoneMicState.Active }, states);
+
+        sheet.ChangeStateCommand.Execute(false);
+        await Until(() => !sheet.IsTurnOnRequested && !aids.Microphone.IsActive);
     }
 
     /// <summary>

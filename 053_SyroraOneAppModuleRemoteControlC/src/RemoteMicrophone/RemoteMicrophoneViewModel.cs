@@ -21,7 +21,7 @@ public sealed class RemoteMicrophoneViewModel : OneAppViewModel
         _remoteMicrophoneManager = remoteMicrophoneManager;
         IsTurnOnRequested = remoteMicrophoneManager.IsActive;
 
-        ChangeStateCommand = ReactiveCommand.CreateFromTask(ChangeStateAsync);
+        ChangeStateCommand = ReactiveCommand.CreateFromTask<bool>(ChangeStateAsync);
         LearnMoreCommand = ReactiveCommand.CreateFromTask(flow.OpenAsync<RemoteMicrophoneInstructionViewModel>);
 
         remoteMicrophoneManager.StateChangedObservable
@@ -39,18 +39,24 @@ public sealed class RemoteMicrophoneViewModel : OneAppViewModel
 
     public ICommand LearnMoreCommand { get; }
 
-    private async Task ChangeStateAsync()
+    private async Task ChangeStateAsync(bool turnOn)
     {
+        // A toggle that only mirrors the state the manager reports changes nothing.
+        if (turnOn == _remoteMicrophoneManager.IsActive)
+        {
+            return;
+        }
+
         IsProcessingRequest = true;
         try
         {
-            if (_remoteMicrophoneManager.IsActive)
+            if (turnOn)
             {
-                _remoteMicrophoneManager.Stop();
+                await _remoteMicrophoneManager.Start();
             }
             else
             {
-                await _remoteMicrophoneManager.Start();
+                _remoteMicrophoneManager.Stop();
             }
 
             IsTurnOnRequested = _remoteMicrophoneManager.IsActive;

@@ -23,7 +23,7 @@ public sealed class SoundBoosterViewModel : OneAppViewModel
         IsBoosterRequested = soundBoosterManager.CurrentState;
         RemoteToggleSwitchEnabled = soundBoosterManager.IsSupported();
 
-        ChangeStateCommand = ReactiveCommand.CreateFromTask(ChangeStateAsync);
+        ChangeStateCommand = ReactiveCommand.CreateFromTask<bool>(ChangeStateAsync);
         LearnMoreCommand = ReactiveCommand.CreateFromTask(flow.OpenAsync<SoundBoosterInstructionViewModel>);
 
         soundBoosterManager.BoosterEnabledStream
@@ -44,12 +44,17 @@ public sealed class SoundBoosterViewModel : OneAppViewModel
 
     public ICommand LearnMoreCommand { get; }
 
-    private async Task ChangeStateAsync()
+    private async Task ChangeStateAsync(bool requested)
     {
+        // A toggle that only mirrors the state the aids report changes nothing.
+        if (requested == _soundBoosterManager.CurrentState)
+        {
+            return;
+        }
+
         IsProcessingRequest = true;
         try
         {
-            var requested = !_soundBoosterManager.CurrentState;
             // The aids' answer decides the shown state; a refused request leaves it as it was.
             IsBoosterRequested = await _soundBoosterManager.SetBoosterState(requested) ? requested : _soundBoosterManager.CurrentState;
         }
