@@ -1,4 +1,4 @@
-// Stand-in for the cloud's consent service (not reachable here): answers the region match of the end users registered with it, on loopback.
+// Stand-in for the cloud's consent service (not reachable here): answers the region match of the end users registered with it, keeps their consents and moves their data to another country, on loopback.
 namespace ConsentService.StandIn;
 
 using System;
@@ -17,12 +17,17 @@ using Newtonsoft.Json.Linq;
 /// Keeps each signed-in user's consents (the token's oid): POST /Grant, /Withdraw and /Reject record the consent's last
 /// action (Grant also its version), POST /Read answers the last action, version and date, or 404 for a consent the user
 /// never decided. A body without a ConsentType is refused with a bad request, a request without a token with 401.
+/// Moves a signed-in user's data to another country: GET /CanSetUserCountry answers true; POST /SetUserCountry with a
+/// countryCode starts the move and answers its statusKey (a body without one is refused with a bad request); the
+/// stand-in keeps the data in one place, so GET /GetMigrationStatus/{statusKey} answers Completed for a move the user
+/// started, 404 for any other key.
 /// </summary>
 public sealed class ConsentServer : IDisposable
 {
     private readonly HttpListener listener = new HttpListener();
     private readonly ConcurrentDictionary<string, string> endUserRegions = new ConcurrentDictionary<string, string>(StringComparer.OrdinalIgnoreCase);
     private readonly ConcurrentDictionary<(string User, Guid Consent), JObject> consents = new ConcurrentDictionary<(string User, Guid Consent), JObject>();
+    private readonly ConcurrentDictionary<(string User, Guid Migration), string> migrations = new ConcurrentDictionary<(string User, Guid Migration), string>();
 
     public ConsentServer(IPAddress address)
     {
@@ -71,6 +76,11 @@ public sealed class ConsentServer : IDisposable
         if (request.HttpMethod == "POST" && Actions.TryGetValue(request.Url.AbsolutePath.TrimEnd('/'), out var action))
         {
             this.AnswerConsent(context, action);
+            return;
+        }
+
+        if (this.AnswerDataLocation(context))
+        {
             return;
         }
 
@@ -155,6 +165,61 @@ public sealed class ConsentServer : IDisposable
             _ => new JObject { ["ConsentType"] = consentId, ["LastAction"] = action, ["Version"] = body["Version"], ["Date"] = DateTime.UtcNow.ToString("o") },
             (_, kept) => new JObject { ["ConsentType"] = consentId, ["LastAction"] = action, ["Version"] = body["Version"] ?? kept["Version"], ["Date"] = DateTime.UtcNow.ToString("o") });
         Reply(context, 200, null);
+    }
+
+    /// <summary>Answers the data location requests; false for any other request.</summary>
+    private bool AnswerDataLocation(HttpListenerContext context)
+    {
+        var request = context.Request;
+        var path = request.Url.AbsolutePath.TrimEnd('/');
+        var isStatus = request.HttpMethod == "GET" && path.StartsWith("/GetMigrationStatus/", StringComparison.OrdinalIgnoreCase);
+        var isSet = request.HttpMethod == "POST" && path.Equals("/SetUserCountry", StringComparison.OrdinalIgnoreCase);
+        var isCanSet = request.HttpMethod == "GET" && path.Equals("/CanSetUserCountry", StringComparison.OrdinalIgnoreCase);
+        if (!isStatus && !isSet && !isCanSet)
+        {
+            return false;
+        }
+
+        var user = (string)ClaimsOf(request.Headers["Authorization"])?["oid"];
+        if (string.IsNullOrEmpty(user))
+        {
+            Reply(context, 401, null);
+        }
+        else if (isCanSet)
+        {
+            Reply(context, 200, new JObject { ["canSetUserCountry"] = true });
+        }
+        else if (isStatus)
+        {
+            var known = Guid.TryParse(path.Substring("/GetMigrationStatus/".Length), out var migration) && this.migrations.ContainsKey((user, migration));
+            Reply(context, known ? 200 : 404, known ? new JObject { ["status"] = "Completed" } : null);
+        }
+        else
+        {
+            using var reader = new System.IO.StreamReader(request.InputStream, Encoding.UTF8);
+            string country;
+            try
+            {
+                country = (string)JObject.Parse(reader.ReadToEnd())["countryCode"];
+            }
+            catch (Newtonsoft.Json.JsonException)
+            {
+                country = null;
+            }
+
+            if (string.IsNullOrEmpty(country))
+            {
+                Reply(context, 400, new JObject { ["Code"] = "InvalidParameter", ["Error"] = "The country code is not valid" });
+            }
+            else
+            {
+                var migration = Guid.NewGuid();
+                this.migrations[(user, migration)] = country;
+                Reply(context, 200, new JObject { ["statusKey"] = migration });
+            }
+        }
+
+        return true;
     }
 
     /// <summary>The region claim of a bearer JWT; "" for a token without one, null for no readable token.</summary>

@@ -17,7 +17,7 @@ using Syrora.OneApp.Module.Contracts.Authentication;
 
 namespace OneApp.Modules.Tests;
 
-public sealed class AccountJobTests
+public sealed partial class AccountJobTests
 {
     [Fact]
     public async Task UserSignsInFromTheProfileAndSignsOutAgain()

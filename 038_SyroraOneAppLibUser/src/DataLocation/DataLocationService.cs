@@ -93,9 +93,9 @@ internal sealed class DataLocationService : IDataLocationService
             Observable.FromAsync(() => dataLocationStorage.SetCountryAsync(selectedCountry.Code.CodeIsoAlpha2, cts.Token))
                 .SelectMany((status) =>
                     {
-                        // Only a migration that reports Starting is polled; every other status,
-                        // including errors, is passed straight through.
-                        if (status is DataLocationMigrationStatus { OperationStatus: MigrationOperationStatus.Starting } migrationStatus)
+                        // Only a started migration (Preparing or Starting) is polled; every other
+                        // status, including errors, is passed straight through.
+                        if (status is DataLocationMigrationStatus { OperationStatus: MigrationOperationStatus.Preparing or MigrationOperationStatus.Starting } migrationStatus)
                         {
                             return GetMigrationStatus(migrationStatus.MigrationId, cts.Token);
                         }

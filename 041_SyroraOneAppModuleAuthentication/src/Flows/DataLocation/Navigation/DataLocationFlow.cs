@@ -174,9 +174,9 @@ public class DataLocationFlow : IDataLocationFlow
                         var parameter = DataLocationNavigationParameter.CreateCancellation(true);
                         await NavigateTo<DataTransferInProgressViewModel>(parameter);
                     }),
-                    MigrationOperationStatus.NotFinishedYet => WithSignOut(NavigateTo<ChangeDataLocationNotFinishedYetViewModel>),
-                    MigrationOperationStatus.Failed => WithSignOut(NavigateTo<ChangeDataLocationFailedViewModel>),
-                    MigrationOperationStatus.Successful => WithSignOut(NavigateTo<ChangeDataLocationSucceedViewModel>),
+                    MigrationOperationStatus.NotFinishedYet or MigrationOperationStatus.InProgress => WithSignOut(NavigateTo<ChangeDataLocationNotFinishedYetViewModel>),
+                    MigrationOperationStatus.Failed or MigrationOperationStatus.Error => WithSignOut(NavigateTo<ChangeDataLocationFailedViewModel>),
+                    MigrationOperationStatus.Successful or MigrationOperationStatus.Completed => WithSignOut(NavigateTo<ChangeDataLocationSucceedViewModel>),
                     _ => Observable.Return(Unit.Default)
                 },
                 DataLocationNotStarted => Observable.FromAsync(_ => SomethingWentWrong()),
