@@ -5,6 +5,9 @@
 //  - the core dump logging service: POST {prefix}/GetLastStoredCoreDump answers the highest stored
 //    core dump id of the serial number (or null), POST {prefix}/LogCoreDumpData stores the items;
 //    a wrong Ocp-Apim-Subscription-Key gets 401.
+//  - the identity provider's account service: POST onecustomer/passwordreset with {"email",...} sends the password
+//    reset mail to an account it holds (200, an empty JSON object); an email without '@' gets 400 with code
+//    InvalidEmail, an email it holds no account for 404 with code UserNotExistsInTenant.
 // The core dump logging service can be set to be unavailable (503) for its next requests.
 using System.Collections.Concurrent;
 using System.Net;
@@ -20,6 +23,8 @@ namespace OneAppCloudServices
         private readonly HttpListener _listener = new();
         private readonly ConcurrentDictionary<string, string> _capabilities = new(StringComparer.OrdinalIgnoreCase);
         private readonly ConcurrentDictionary<string, SortedSet<long>> _coreDumps = new();
+        private readonly ConcurrentDictionary<string, bool> _accounts = new(StringComparer.OrdinalIgnoreCase);
+        private readonly ConcurrentQueue<string> _resetMails = new();
         private readonly string _authorizationKey;
         private readonly string _coreDumpSubscriptionKey;
         private int _unavailableRequests;
@@ -39,6 +44,14 @@ namespace OneAppCloudServices
         public string BaseAddress { get; }
 
         public string CoreDumpEndpoint => BaseAddress + "coredumps";
+
+        public string AccountServiceEndpoint => BaseAddress + "onecustomer";
+
+        /// <summary>The account service holds an account for this email.</summary>
+        public void AddAccount(string email) => _accounts[email] = true;
+
+        /// <summary>The addresses the account service sent the password reset mail to, in order.</summary>
+        public IReadOnlyCollection<string> ResetMails => _resetMails.ToArray();
 
         /// <summary>Answers the capability with this JSON (the "data" part).</summary>
         public void SetCapability(string name, string dataJson) => _capabilities[name] = dataJson;
@@ -86,6 +99,8 @@ namespace OneAppCloudServices
                     Reply(response, HttpStatusCode.MethodNotAllowed, null);
                 else if (path.StartsWith("coredumps/", StringComparison.OrdinalIgnoreCase))
                     HandleCoreDumps(context, path.Substring("coredumps/".Length), body);
+                else if (path.Equals("onecustomer/passwordreset", StringComparison.OrdinalIgnoreCase))
+                    HandlePasswordReset(response, body);
                 else
                     HandleCapability(context, path);
             }
@@ -168,6 +183,24 @@ namespace OneAppCloudServices
                 default:
                     Reply(context.Response, HttpStatusCode.NotFound, null);
                     return;
+            }
+        }
+
+        private void HandlePasswordReset(HttpListenerResponse response, string body)
+        {
+            var email = (string?)Property(JsonNode.Parse(body)!.AsObject(), "email") ?? string.Empty;
+            if (!email.Contains('@'))
+            {
+                Reply(response, HttpStatusCode.BadRequest, new JsonObject { ["code"] = "InvalidEmail", ["error"] = "The email is not valid" }.ToJsonString());
+            }
+            else if (!_accounts.ContainsKey(email))
+            {
+                Reply(response, HttpStatusCode.NotFound, new JsonObject { ["code"] = "UserNotExistsInTenant", ["error"] = "No account for this email" }.ToJsonString());
+            }
+            else
+            {
+                _resetMails.Enqueue(email);
+                Reply(response, HttpStatusCode.OK, "{}");
             }
         }
 

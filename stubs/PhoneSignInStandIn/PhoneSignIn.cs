@@ -20,11 +20,26 @@ public sealed class PhoneSignIn : IAuthenticationManager, ITokenProvider
     /// <summary>Takes the place of 038's sign-in manager and token provider, which need MSAL's sign-in.</summary>
     public static PhoneSignIn Install(IRegistrator registrator, params string[] accounts)
     {
-        var signIn = new PhoneSignIn(accounts);
+        var signIn = new PhoneSignIn(accounts) { _passwordReset = PasswordResetOf(registrator) };
         registrator.RegisterInstance<IAuthenticationManager>(signIn, IfAlreadyRegistered.Replace);
         registrator.RegisterInstance<ITokenProvider>(signIn, IfAlreadyRegistered.Replace);
         return signIn;
     }
+
+    /// <summary>
+    /// The password reset as 038's manager sends it: through 038's account service provider (internal to 038; it needs
+    /// no MSAL), resolved from the app's container; null where the registrator resolves nothing.
+    /// </summary>
+    private static Func<string, Task<AccountFlowResult>>? PasswordResetOf(IRegistrator registrator)
+    {
+        var provider = Type.GetType("Syrora.OneApp.Lib.User.Authentication.OneCustomer.IOneCustomerServiceProvider, Syrora.OneApp.Lib.User");
+        if (registrator is not IResolver resolver || provider == null)
+            return null;
+        var send = provider.GetMethod("SendUserPasswordResetAsync")!;
+        return mail => (Task<AccountFlowResult>)send.Invoke(resolver.Resolve(provider), [mail, null, null, null])!;
+    }
+
+    private Func<string, Task<AccountFlowResult>>? _passwordReset;
 
     public List<string> Accounts { get; }
 
@@ -80,7 +95,8 @@ public sealed class PhoneSignIn : IAuthenticationManager, ITokenProvider
 
     public Task<AuthToken> SignUpAsync(SocialMediaType socialMediaType) => Task.FromResult<AuthToken>(null!);
 
-    public Task<AccountFlowResult> ResetPasswordAsync(string mailAddress) => Task.FromResult(AccountFlowResult.Failure);
+    public Task<AccountFlowResult> ResetPasswordAsync(string mailAddress) =>
+        _passwordReset?.Invoke(mailAddress) ?? Task.FromResult(AccountFlowResult.Failure);
 
     /// <summary>As the service: the signed-in account is deleted and the user signed out.</summary>
     public async Task<AccountFlowResult> DeleteAccountAsync()

@@ -135,6 +135,7 @@ public class CreateAccountFlow : ICreateAccountFlow
         switch (result)
         {
             case AccountFlowResult.Success:
+            case AccountFlowResult.UserNotExistsInTenant:
                 // Navigate first, then report, so observers see PasswordResetSend only after the
                 // check-email page is shown.
                 await NavigateTo<CheckEmailViewModel, CheckEmailNavigationParameter>(navigationParameter);
