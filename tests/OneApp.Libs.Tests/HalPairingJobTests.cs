@@ -14,11 +14,12 @@ using Syrora.OneApp.Lib.InternalFramework;
 
 namespace OneApp.Libs.Tests;
 
-public class HalPairingJobTests
+public partial class HalPairingJobTests
 {
-    private static async Task<HalHost> StartAsync()
+    private static Task<HalHost> StartAsync() => StartAsync(new HalHost());
+
+    private static async Task<HalHost> StartAsync(HalHost host)
     {
-        var host = new HalHost();
         host.StartDatabase();
         host.Resolve<ISessionManager>().Initialize();
         await host.Resolve<ISessionStateTracker>().Select(s => s.SessionId).FirstAsync(id => !string.IsNullOrEmpty(id)).ToTask().WaitAsync(TimeSpan.FromSeconds(20));

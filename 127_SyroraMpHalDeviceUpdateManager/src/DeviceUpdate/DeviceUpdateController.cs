@@ -412,7 +412,7 @@ namespace Syrora.MpHal.DeviceUpdateManager.DeviceUpdate
             var instrumentUpdateStateWasFailed = TryRetrieveDeviceState(
                     sessionData.DetectedInstruments[port].DetectInformation,
                     out var state)
-                && state == DeviceUpdateUpdateState.UpdatingPrimaryApp;
+                && state == DeviceUpdateUpdateState.UpdatingPrimary;
 
             if (instrumentUpdateStateWasFailed)
             {

@@ -13,14 +13,6 @@ namespace Syrora.MpHal.ChipService.ChipCommands.DeviceUpdate
         UpdatingMaintenanceFailed = 4,
         UpdatingPrimary = 5,
         UpdatedPrimary = 6,
-        UpdatingPrimaryFailed = 7,
-        UpdatingPrimaryApp,
-        SoftDeviceInitialized,
-        SoftMaintenanceUpdatingInitialized,
-        SoftPrimaryUpdatingInitialized,
-        SoftMaintenanceUpdatingFailed,
-        SoftPrimaryUpdatingFailed,
-        SoftMaintenanceUpdatingCompleted,
-        SoftPrimaryUpdatingCompleted,
+        UpdatingPrimaryFailed = 7
     }
 }

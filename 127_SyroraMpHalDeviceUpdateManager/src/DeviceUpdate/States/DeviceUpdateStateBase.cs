@@ -111,19 +111,19 @@ namespace Syrora.MpHal.DeviceUpdateManager.DeviceUpdate.States
             // this state's session, port and chip service.
             switch (dfuUpdateState)
             {
-                case DeviceUpdateUpdateState.SoftDeviceInitialized:
+                case DeviceUpdateUpdateState.Initial:
                     return new InitialDeviceUpdateState(this);
-                case DeviceUpdateUpdateState.SoftMaintenanceUpdatingInitialized:
+                case DeviceUpdateUpdateState.UpdatingMaintenance:
                     return new UpdatingMaintenanceDeviceUpdateState(this);
-                case DeviceUpdateUpdateState.SoftPrimaryUpdatingInitialized:
+                case DeviceUpdateUpdateState.UpdatingPrimary:
                     return new UpdatingPrimaryDeviceUpdateState(this);
-                case DeviceUpdateUpdateState.SoftMaintenanceUpdatingFailed:
+                case DeviceUpdateUpdateState.UpdatingMaintenanceFailed:
                     return new FailedMaintenanceDeviceUpdateState(this);
-                case DeviceUpdateUpdateState.SoftPrimaryUpdatingFailed:
+                case DeviceUpdateUpdateState.UpdatingPrimaryFailed:
                     return new FailedPrimaryDeviceUpdateState(this);
-                case DeviceUpdateUpdateState.SoftMaintenanceUpdatingCompleted:
+                case DeviceUpdateUpdateState.UpdatedMaintenance:
                     return new UpdatedMaintenanceDeviceUpdateState(this);
-                case DeviceUpdateUpdateState.SoftPrimaryUpdatingCompleted:
+                case DeviceUpdateUpdateState.UpdatedPrimary:
                     return new UpdatedPrimaryDeviceUpdateState(this);
             }
 

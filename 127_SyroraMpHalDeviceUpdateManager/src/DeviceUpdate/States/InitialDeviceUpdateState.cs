@@ -8,7 +8,7 @@ using ChipCommands = Syrora.MpHal.ChipService.ChipCommands;
 namespace Syrora.MpHal.DeviceUpdateManager.DeviceUpdate.States
 {
     /// <summary>
-    /// The state restored from SoftDeviceInitialized. It differs from the base only by letting
+    /// The state restored from Initial. It differs from the base only by letting
     /// initialisation boot.
     /// </summary>
     internal class InitialDeviceUpdateState : DeviceUpdateStateBase
