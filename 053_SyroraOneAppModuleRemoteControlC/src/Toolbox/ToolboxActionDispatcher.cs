@@ -97,6 +97,7 @@ internal class ToolboxActionDispatcher : IToolboxActionDispatcher
                 LogBasicToolUsage(item);
                 break;
             case FeatureType.StreamingEqualiser:
+            case FeatureType.TinnitusEqualiser:
                 await HandleOnStreamingEqualiserPressedAsync();
                 break;
             case FeatureType.MicEqualiser:
@@ -116,8 +117,8 @@ internal class ToolboxActionDispatcher : IToolboxActionDispatcher
                 await item.ExecuteAsync();
                 break;
             default:
-                // Entries without a case, such as SoundModulation and TinnitusEqualiser, only flip
-                // their local selection and send nothing to the instruments.
+                // Entries without a case, such as SoundModulation, only flip their local selection
+                // and send nothing to the instruments.
                 item.IsSelected = !item.IsSelected;
                 break;
         }

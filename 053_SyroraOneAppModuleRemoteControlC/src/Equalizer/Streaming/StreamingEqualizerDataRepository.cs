@@ -117,17 +117,18 @@ public sealed class StreamingEqualizerDataRepository : IStreamingEqualizerDataRe
 
     /// <summary>
     /// Phone or remote streaming in a Flexible or Personal program gets its own key per category;
-    /// both Auracast kinds share one key; every other case, including a null state, falls back to
-    /// the phone streamer key.
+    /// Auracast searching and streaming share one key; every other case, including a null state,
+    /// falls back to the phone streamer key.
     /// </summary>
     private static string ConstructStorageKey(StreamingState? streamingState, ProgramCategory programCategory)
     {
         return streamingState switch
         {
-            StreamingState.PhoneStreamer or StreamingState.RemoteStreamer
+            StreamingState.ObleStreaming or StreamingState.AbleStreaming or StreamingState.AshaStreaming
+                or StreamingState.EbleStreaming
                 when programCategory is ProgramCategory.Flexible or ProgramCategory.Personal => programCategory
                 .ToString(),
-            StreamingState.AuracastStreamer or StreamingState.AuracastWatchStreamer => AuracastStreamerStorageKey,
+            StreamingState.EbleBisSearching or StreamingState.EbleBisStreaming => AuracastStreamerStorageKey,
             _ => PhoneStreamerStorageKey
         };
     }
