@@ -44,7 +44,7 @@ public class AnonymousDataConsentFacade : IAnonymousDataConsentFacade
         var status = await _consentStorage.IsGrantedAsync(_consentDefinition);
         // A status with no decision maps to null, so callers can tell "never asked" from
         // "declined".
-        return status switch { ConsentStatus.Granted => true, ConsentStatus.Rejected => false, _ => null };
+        return status.ToNullableBool();
     }
 
     public async Task GrantAsync()
