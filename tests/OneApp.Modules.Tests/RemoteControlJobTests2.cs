@@ -331,7 +331,8 @@ public sealed partial class RemoteControlJobTests2
         await Until(() => aids.Host.CurrentViewModel is StreamingEqualizerViewModel);
         var equaliser = (StreamingEqualizerViewModel)aids.Host.CurrentViewModel!;
         equaliser.LowFrequency.Value = 6;
-        equaliser.SelectedValueCommand.Execute(null);
+        // The band is sent to the aid and stored (the host is disposed only after both).
+        await ((ReactiveUI.ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit>)equaliser.SelectedValueCommand).Execute();
         await Until(() => aids.Instrument.StreamingBandGains[0] != 0);
 
         Assert.Equal(EqualizerType.Streaming, equaliser.Type);
