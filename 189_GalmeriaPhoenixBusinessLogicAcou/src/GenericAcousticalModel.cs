@@ -52,6 +52,10 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
                 case AcousticalSignalName.Output711:
                 case AcousticalSignalName.OutputHi:
                 case AcousticalSignalName.OutputAided:
+                // The desired main signal is the in-situ output; the instrument input is asked for
+                // to be simulated, so both need the instrument input signals.
+                case AcousticalSignalName.DesiredMainSignal:
+                case AcousticalSignalName.HearingInstrumentInput:
                     return true;
                 default:
                     throw new NotImplementedException($"Whether signal '{signalName}' depends on HiOutputSignals is unknown");
@@ -179,8 +183,9 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
         public AcousticalSignal CalculateOutput(InputSignal inputSignal, HearingInstrumentOutputSignal hiOutputSignal, AcousticalSignalName outputName)
         {
             AcousticalSignal ret;
-            // Only Output711, OutputAided and OutputUnaided are public outputs. InputHi has its
-            // own method, and OutputHi and OutputVent are intermediate steps that callers must not
+            // Only Output711, OutputAided and OutputUnaided are public outputs, besides the names
+            // below that stand for one of them or for the instrument's input. InputHi has its own
+            // method, and OutputHi and OutputVent are intermediate steps that callers must not
             // request.
             switch (outputName)
             {
@@ -193,6 +198,14 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
                 case AcousticalSignalName.OutputAided:
                 case AcousticalSignalName.OutputUnaided:
                     ret = CalculateOutputPrivate(inputSignal, hiOutputSignal, outputName);
+                    break;
+                // The desired main signal is the aided output in the ear.
+                case AcousticalSignalName.DesiredMainSignal:
+                    ret = CalculateOutputPrivate(inputSignal, hiOutputSignal, AcousticalSignalName.OutputAided);
+                    break;
+                // The sound pressure at the instrument's input is its active input signal.
+                case AcousticalSignalName.SoundPressureAtHearingInstrumentInput:
+                    ret = CalculateHIInputSignal(inputSignal, false).GetActiveInputSource();
                     break;
                 case AcousticalSignalName.OutputHi:
                 case AcousticalSignalName.OutputVent:
@@ -721,9 +734,12 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
             }
             else
             {
+                // The source output gain a conversion between environments passes through is the
+                // instrument's 711 gain.
                 switch (sourceGain.Name)
                 {
                     case AcousticalTransferFunctionName.TransferTo711:
+                    case AcousticalTransferFunctionName.SPLSourceOutputGain:
                         switch (destGainName)
                         {
                             case AcousticalTransferFunctionName.Aided:
@@ -742,6 +758,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
                         switch (destGainName)
                         {
                             case AcousticalTransferFunctionName.TransferTo711:
+                            case AcousticalTransferFunctionName.SPLSourceOutputGain:
                                 ret = ConvertGain_AidedTo711(inputSignal, sourceGain);
                                 break;
                             case AcousticalTransferFunctionName.Insertion:
@@ -754,6 +771,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
                         switch (destGainName)
                         {
                             case AcousticalTransferFunctionName.TransferTo711:
+                            case AcousticalTransferFunctionName.SPLSourceOutputGain:
                                 // Use the aided gain as baseline
                                 AcousticalTransferFunction ampTransferFunctionToAid = ConvertGainPrivate(inputSignal, sourceGain, AcousticalTransferFunctionName.Aided);
                                 ret = ConvertGainPrivate(inputSignal, ampTransferFunctionToAid, AcousticalTransferFunctionName.TransferTo711);
@@ -878,6 +896,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
             switch (name)
             {
                 case AcousticalTransferFunctionName.TransferTo711:
+                case AcousticalTransferFunctionName.SPLSourceOutputGain:
                     transferFunction.InputName = AcousticalSignalName.InputHi;
                     transferFunction.OutputName = AcousticalSignalName.Output711;
                     transferFunction.IsLinear = false;
@@ -952,14 +971,19 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
             }
             else
             {
+                // Output1 is the instrument's 711 output; the sound pressure at the eardrum is the
+                // aided output; the output in the ear or the 2cc coupler is the aided output there.
                 switch (sourceOutput.Name)
                 {
                     case AcousticalSignalName.Output711:
+                    case AcousticalSignalName.Output1:
                         switch (destOutputName)
                         {
                             case AcousticalSignalName.OutputHi:
                                 dest = ConvertOutput_711ToHi(sourceOutput); break;
                             case AcousticalSignalName.OutputAided:
+                            case AcousticalSignalName.HiEarOutput:
+                            case AcousticalSignalName.EarOutput2cc:
                                 // There is no direct path from 711 to Aided. The conversion passes
                                 // through OutputHi, and the vent is combined there.
                                 var hiOut = ConvertOutput_711ToHi(sourceOutput);
@@ -976,9 +1000,11 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
                         }
                         break;
                     case AcousticalSignalName.OutputAided: 
+                    case AcousticalSignalName.SoundPressureAtEardrum:
                         switch (destOutputName)
                         {
                             case AcousticalSignalName.Output711:
+                            case AcousticalSignalName.Output1:
                                 // This is the reverse route: the vent contribution is removed
                                 // first, then OutputGain.
                                 var hiOut = ConvertOutput_AidedToHi(input, sourceOutput);                                

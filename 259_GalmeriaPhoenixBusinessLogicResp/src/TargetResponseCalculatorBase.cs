@@ -419,8 +419,10 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
           {             // Phoenix PrecribedTarget -> spectrum
             // For each band, the kneepoint levels of that band form the x axis and the prescribed
             // gains the y axis. Gain is interpolated linearly at the band's input level and held
-            // flat beyond the first and last kneepoints.
+            // flat beyond the first and last kneepoints. The fitting graph's target response to
+            // the stimulus is this gain curve.
             case CurveType.GainCurveSc:
+            case CurveType.StimuliResponse:
               for (int i = 0; i < prescribedTarget.Frequencies.Length; i++)
               { //spreadSpectrum
                 // Both arrays are sized by the number of kneepoint rows; the gain rows are assumed

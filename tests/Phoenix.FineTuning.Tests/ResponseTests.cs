@@ -22,7 +22,7 @@ public class ResponseTests
     /// simulation (125) reads; the program template's telecoil/shoe input gain is the default one, so curves are simulated
     /// through the microphones.
     /// </summary>
-    private static (ISessionStorage Storage, IResponseManager Manager) Compose()
+    internal static (ISessionStorage Storage, IResponseManager Manager) Compose(Dictionary<string, object> constants = null)
     {
         var provider = Composition.DeviceBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>
         {
@@ -30,12 +30,12 @@ public class ResponseTests
             [("ResponseManager", "Configuration")] = Shipped("ResponseManager"),
             [("AcousticalTransformation", "AcousticalModel")] = Shipped("AcousticalTransformation", "AcousticalModel"),
         }, new Dictionary<string, string[]> { ["FVM.UserProgramTemplates"] = ["PTM.Template.General"], ["PTM.TelecoilShoeInputGain"] = ["PTM.TelecoilShoeInputGain.Default"] },
-            null, InstrumentSimulationModel.Describe).Services;
+            constants == null ? null : (constants, null, null), InstrumentSimulationModel.Describe).Services;
         return (provider.GetRequiredService<ISessionStorage>(), DryIoc.Resolver.Resolve<IResponseManager>((DryIoc.IResolver)provider, "Implementation"));
     }
 
     /// <summary>Stores a fitted session of the client with the given audiogram, its instrument at the given adaptation step.</summary>
-    private static void Store(ISessionStorage storage, string id, double[] audiogram, double adaptationStep = 0)
+    internal static void Store(ISessionStorage storage, string id, double[] audiogram, double adaptationStep = 0)
     {
         var session = FineTuningAssistantTests.Fitted(id);
         var instrument = session.InstrumentSelection.Left.InstrumentKey;
@@ -66,12 +66,12 @@ public class ResponseTests
         }
     }
 
-    private static ResponseDefinition Definition(ResponseType response, CurveType curve, StimuliType stimulus, double level = 0) => new()
+    internal static ResponseDefinition Definition(ResponseType response, CurveType curve, StimuliType stimulus, double level = 0) => new()
     {
         Side = StrictSide.Left, Program = ProgramSlot.Active, ResponseType = response, CurveType = curve, StimuliType = stimulus, Stimuli = level,
     };
 
-    private static double[] Values(ResponseCurve curve) => curve.Curve.Select(point => point.Y).ToArray();
+    internal static double[] Values(ResponseCurve curve) => curve.Curve.Select(point => point.Y).ToArray();
 
     /// <summary>
     /// The fitting graph's audiogram curve of a fitted session (261 GetResponse -> 259's engine, which takes the first
