@@ -952,8 +952,8 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
         }
 
         /// <summary>
-        /// The Current slot resolves to the program active in the fitting control state. Slot P3
-        /// maps to NormalPresumed, while P0 to P2 map to programs one to three.
+        /// The Current slot resolves to the program active in the fitting control state. Slots P1
+        /// to P3 map to programs one to three and P4 to NormalPresumed.
         /// </summary>
         private static ProgramId ProgramSlotToProgramId(FeedbackLimitDataAccessor accessor, ProgramSlot slot)
         {
@@ -966,13 +966,13 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
                     }
 
                     return accessor.Session.FittingControlState.ActiveProgram;
-                case ProgramSlot.P0:
-                    return ProgramId.ProgramOne;
                 case ProgramSlot.P1:
-                    return ProgramId.ProgramTwo;
+                    return ProgramId.ProgramOne;
                 case ProgramSlot.P2:
-                    return ProgramId.ProgramThree;
+                    return ProgramId.ProgramTwo;
                 case ProgramSlot.P3:
+                    return ProgramId.ProgramThree;
+                case ProgramSlot.P4:
                     return ProgramId.NormalPresumed;
                 default:
                     throw new ArgumentException("Invalid program slot {0}", slot.ToString());

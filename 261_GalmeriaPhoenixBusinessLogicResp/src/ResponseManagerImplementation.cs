@@ -419,16 +419,15 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseManager
 
                         return fitCtrlState.ActiveProgram;
                     }
-                case ProgramSlot.Slot0:
-                case ProgramSlot.Slot1:
-                case ProgramSlot.Slot2:
-                case ProgramSlot.Slot3:
-                    {
-                        // Slot0 to Slot3 map to program ids 0 to 3 by their distance from Slot0,
-                        // e.g. Slot2 gives 2. This relies on the four slot values being
-                        // consecutive.
-                        return (ProgramId)((int)program - (int)ProgramSlot.Slot0);
-                    }
+                // Each program slot maps to the program id of the same name.
+                case ProgramSlot.P1: return ProgramId.P1;
+                case ProgramSlot.P2: return ProgramId.P2;
+                case ProgramSlot.P3: return ProgramId.P3;
+                case ProgramSlot.P4: return ProgramId.P4;
+                case ProgramSlot.TV: return ProgramId.TV;
+                case ProgramSlot.RemoteMic: return ProgramId.RemoteMic1;
+                case ProgramSlot.DAIAndMic: return ProgramId.DAIAndMic;
+                case ProgramSlot.DAI: return ProgramId.DAI;
                 default:
                     {
                         // Any other slot, including Undefined, is rejected here.
