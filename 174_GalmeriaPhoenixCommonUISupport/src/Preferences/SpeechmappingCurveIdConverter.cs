@@ -29,7 +29,10 @@ namespace Galmeria.Phoenix.CommonUI.Support.Preferences
                     yield return UiCurveType.VerificationPercentile99;
                     yield return UiCurveType.VerificationSpeechBanana;
                     break;
+                // The mean-70 and WDRC targets are shown as the target curves.
                 case SpeechmappingCurveTypeId.Target:
+                case SpeechmappingCurveTypeId.TargetMean70:
+                case SpeechmappingCurveTypeId.TargetWdrc:
                     yield return UiCurveType.ExternalTarget;
                     yield return UiCurveType.ExternalMpoTarget;
                     yield return UiCurveType.TargetResponse;

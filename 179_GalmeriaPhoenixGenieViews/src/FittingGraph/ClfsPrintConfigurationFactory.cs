@@ -42,7 +42,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
             configuration.InputLevels = defautlInputLevels;
 
             // We are using visibility of speechmapping curves as indication that RECD is in target mode
-            // TargetMean70/TargetWdrc read as 174's one target id (SpeechmappingCurveIdConverter maps Target to the target curves and throws on any other)
+            // TargetMean70/TargetWdrc read as 174's one target id (SpeechmappingCurveIdConverter maps each of them to the target curves)
             configuration.SpeechmappingCurves =
                 new[] { SpeechmappingCurveTypeId.Target /* TargetMean70 */, SpeechmappingCurveTypeId.Target /* TargetWdrc */ };
 

@@ -31,6 +31,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
             {
                 case AutoFitMeasurementType.Unaided:
                     return RemActivityType.UnAidedMeasurement;
+                case AutoFitMeasurementType.Aided:
+                    return RemActivityType.AutoAidedMeasurement;
                 case AutoFitMeasurementType.loudSpeakerCalibration:
                     return RemActivityType.Calibration;
                 case AutoFitMeasurementType.probeMicrophoneCalibration:
