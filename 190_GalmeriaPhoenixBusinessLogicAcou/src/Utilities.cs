@@ -104,8 +104,7 @@ public static class Utilities
     }
 
     /// <summary>
-    /// Receiver has no case here or in the reverse mapping, so converting a receiver option in
-    /// either direction throws.
+    /// Each acoustic type maps to the one of the same name, the receiver too, in either direction.
     /// </summary>
     public static AcousticType BusinessLogicAcousticTypeToAcousticType(Galmeria.Phoenix.BusinessLogic.AcousticType acousticType)
     {
@@ -121,6 +120,8 @@ public static class Utilities
                 return AcousticType.Vent;
             case Galmeria.Phoenix.BusinessLogic.AcousticType.AttachmentMethod:
                 return AcousticType.AttachmentMethod;
+            case Galmeria.Phoenix.BusinessLogic.AcousticType.Receiver:
+                return AcousticType.Receiver;
             default:
                 throw new ArgumentOutOfRangeException("BusinessLogicAcousticTypeToAcousticType: Unknown acoustic type " + acousticType);
         }
@@ -140,6 +141,8 @@ public static class Utilities
                 return Galmeria.Phoenix.BusinessLogic.AcousticType.Vent;
             case AcousticType.AttachmentMethod:
                 return Galmeria.Phoenix.BusinessLogic.AcousticType.AttachmentMethod;
+            case AcousticType.Receiver:
+                return Galmeria.Phoenix.BusinessLogic.AcousticType.Receiver;
             default:
                 throw new ArgumentOutOfRangeException("AcousticTypeToBusinessLogicAcousticType: Unknown acoustic type " + acousticType);
         }
