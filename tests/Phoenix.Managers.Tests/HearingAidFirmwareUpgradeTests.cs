@@ -42,14 +42,14 @@ public class HearingAidFirmwareUpgradeTests
         var support = host.Get<IInstrumentFirmwareUpgradeSupport>();
         var manager = host.Get<IHiFirmwareUpgradeManager>();
         await manager.StartUpgradeSessionForDetected(DetectConnectTests.SessionId, upgrade, "detect-1", UpgradeScope.FirmwareUpgrade, false, default, new Sideable<string> { Left = instrument.Serial }, false, CancellationToken.None);
-        support.StartByDetecting(UpgradeCommunicationMedium.Serial);
+        support.StartByDetecting(UpgradeCommunicationMedium.HiproUsb);
         await host.Get<IActionQueue>().WaitForPendingActionsAsync(upgrade);
         var sessions = host.Get<IHiUpgradeSessionStorage>();
         await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => !server.Requests.IsEmpty && sessions.GetHiUpgradeSessionForRead(upgrade).Instruments.Left?.IsDetectionCompleted == true);
 
         Assert.Equal(("package", instrument.Serial), Assert.Single(server.Requests));
         var session = sessions.GetHiUpgradeSessionForRead(upgrade);
-        Assert.Equal(UpgradeCommunicationMedium.USB, session.Medium);
+        Assert.Equal(UpgradeCommunicationMedium.HiproUsb, session.Medium);
         // The old-generation time of the wired USB programmer (an instrument without wireless upgrade).
         Assert.Equal(795, session.Instruments.Left.DetectedInstrument.EstimatedTimeMonaural);
         Assert.True(session.Instruments.Left.DetectedInstrument.UpdateAvailable);

@@ -38,23 +38,13 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         /// </summary>
         Hipro2Emulator = 7,
         Unknown = 8,
-        USB = HiproUsb,
-        Usb = USB,
         USBTest = 10,
-        ComPort = Hipro,
         ConnectLink = 12,
         ConnectLink3 = 13,
         DualLink = 14,
-        HighSpeedUsb = Hipro2,
         InfraRed = 16,
-        Serial = USB,
         Serial2 = 18,
-        Wireless = NoahLinkWireless,
         WirelessCapableDongle = 19,
-        HiPro2Emulator = Hipro2Emulator,
-        HiPro_USB = HiproUsb,
-        HiPro_ComPort = Hipro,
-        HiPro_HighSpeed = Hipro2,
         // 179's firmware upgrade wizard tells a wired medium apart (own value)
         Wired = 20
     }

@@ -159,11 +159,11 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade
         {
             switch (medium)
             {
-                case UpgradeCommunicationMedium.ComPort:
+                case UpgradeCommunicationMedium.Hipro:
                     return "ComPort";
-                case UpgradeCommunicationMedium.Usb:
+                case UpgradeCommunicationMedium.HiproUsb:
                     return "USB";
-                case UpgradeCommunicationMedium.HighSpeedUsb:
+                case UpgradeCommunicationMedium.Hipro2:
                     return "HighSpeedUSB";
             }
             return "NotSpecified";
@@ -176,9 +176,9 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade
         {
             switch (medium)
             {
-                case UpgradeCommunicationMedium.HighSpeedUsb:
-                case UpgradeCommunicationMedium.Usb:
-                case UpgradeCommunicationMedium.ComPort:
+                case UpgradeCommunicationMedium.Hipro2:
+                case UpgradeCommunicationMedium.HiproUsb:
+                case UpgradeCommunicationMedium.Hipro:
                     return "Hipro";
             }
             return medium.ToString();

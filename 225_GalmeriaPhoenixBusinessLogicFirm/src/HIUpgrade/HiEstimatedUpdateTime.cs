@@ -12,9 +12,9 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade;
 internal static class HiEstimatedUpdateTime {
 	private static readonly Dictionary<UpgradeCommunicationMedium, UpdateTime> OldGenerationDevices = new Dictionary<UpgradeCommunicationMedium, UpdateTime> {
 			{ UpgradeCommunicationMedium.DualLink, new UpdateTime(135, 250) },
-			{ UpgradeCommunicationMedium.USB, new UpdateTime(795, 1580) },
+			{ UpgradeCommunicationMedium.HiproUsb, new UpdateTime(795, 1580) },
 			{ UpgradeCommunicationMedium.ConnectLink, new UpdateTime(790) },
-			{ UpgradeCommunicationMedium.Wireless, new UpdateTime(75, 130) },
+			{ UpgradeCommunicationMedium.NoahLinkWireless, new UpdateTime(75, 130) },
 			{ UpgradeCommunicationMedium.USBTest, new UpdateTime(0) },
 			{ UpgradeCommunicationMedium.Unknown, new UpdateTime(0) },
 			{ UpgradeCommunicationMedium.ConnectLink3, new UpdateTime(114, 160) },
@@ -22,9 +22,9 @@ internal static class HiEstimatedUpdateTime {
 	};
 	private static readonly Dictionary<UpgradeCommunicationMedium, UpdateTime> Generation5PlusDevices = new Dictionary<UpgradeCommunicationMedium, UpdateTime> {
 			{ UpgradeCommunicationMedium.DualLink, new UpdateTime(440, 780) },
-			{ UpgradeCommunicationMedium.USB, new UpdateTime(3550) },
+			{ UpgradeCommunicationMedium.HiproUsb, new UpdateTime(3550) },
 			{ UpgradeCommunicationMedium.ConnectLink, new UpdateTime(1860) },
-			{ UpgradeCommunicationMedium.Wireless, new UpdateTime(310) },
+			{ UpgradeCommunicationMedium.NoahLinkWireless, new UpdateTime(310) },
 			{ UpgradeCommunicationMedium.USBTest, new UpdateTime(210) },
 			{ UpgradeCommunicationMedium.Unknown, new UpdateTime(390) },
 			{ UpgradeCommunicationMedium.ConnectLink3, new UpdateTime(114, 160) },
@@ -42,7 +42,7 @@ internal static class HiEstimatedUpdateTime {
 					{ new[] { "HIPC.Style.IIC", "HIPC.Style.CIC" }, new UpdateTime(295, 515) },
 				}
 			},
-			{ UpgradeCommunicationMedium.USB, new Dictionary<string[], UpdateTime>
+			{ UpgradeCommunicationMedium.HiproUsb, new Dictionary<string[], UpdateTime>
 				{
 					{ new[] { "Average" }, new UpdateTime(4260) },
 					{ new[] { "HIPC.Style.IIC", "HIPC.Style.CIC" }, new UpdateTime(2515) },
@@ -54,7 +54,7 @@ internal static class HiEstimatedUpdateTime {
 					{ new[] { "HIPC.Style.IIC", "HIPC.Style.CIC" }, new UpdateTime(1315) },
 				}
 			},
-			{ UpgradeCommunicationMedium.Wireless, new Dictionary<string[], UpdateTime>
+			{ UpgradeCommunicationMedium.NoahLinkWireless, new Dictionary<string[], UpdateTime>
 				{
 					{ new[] { "Average" }, new UpdateTime(370) },
 					{ new[] { "HIPC.Style.IIC", "HIPC.Style.CIC" }, new UpdateTime(175, 225) },

@@ -1023,16 +1023,16 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade
                 if (!connectionStringParts.ContainsKey("EDITION"))
                 {
                     // HiPro 2 detection will not have this property and it need to be IsMediumHighSpeed set to correct value
-                    return isMediumHighSpeed ? UpgradeCommunicationMedium.HiPro_HighSpeed : UpgradeCommunicationMedium.HiPro_ComPort;
+                    return isMediumHighSpeed ? UpgradeCommunicationMedium.Hipro2 : UpgradeCommunicationMedium.Hipro;
                 }
                 switch (connectionStringParts["EDITION"])
                 {
                     case "ComPort":
-                        return UpgradeCommunicationMedium.HiPro_ComPort;
+                        return UpgradeCommunicationMedium.Hipro;
                     case "USB":
-                        return UpgradeCommunicationMedium.HiPro_USB;
+                        return UpgradeCommunicationMedium.HiproUsb;
                     case "HighSpeedUSB":
-                        return UpgradeCommunicationMedium.HiPro_HighSpeed;
+                        return UpgradeCommunicationMedium.Hipro2;
                 }
 
                 throw new ArgumentOutOfRangeException($"Unknown Hipro edition: {connectionStringParts["EDITION"]}"); // should never happen
@@ -1049,16 +1049,16 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade
                 case "noahlinkwirelessemulator":
                     return UpgradeCommunicationMedium.NoahLinkWirelessEmulator;
                 case "hipro2emulator":
-                    return UpgradeCommunicationMedium.HiPro2Emulator;
+                    return UpgradeCommunicationMedium.Hipro2Emulator;
                 case "serial":
-                    return UpgradeCommunicationMedium.Serial;
+                    return UpgradeCommunicationMedium.HiproUsb;
                 case "serial2":
                     return UpgradeCommunicationMedium.Serial2;
                 // The detect manager's Bluetooth media (211 MediumHelper's wireless-only names).
                 case "pairingmodeble":
                 case "reconnectmultipleble":
                 case "remoteassistanceble":
-                    return UpgradeCommunicationMedium.Wireless;
+                    return UpgradeCommunicationMedium.NoahLinkWireless;
             }
 
             throw new ArgumentOutOfRangeException($"Unknown medium name: {name}"); // should never happen

@@ -239,7 +239,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade
             var productModel = hipcPackageReleaseInstrument.HipcConfiguration.ProductModel();
             var serial = hipcPackageReleaseInstrument.Serial;
             // Any medium other than the two serial kinds is treated as Bluetooth.
-            bool isBluetooth = upgradeSession.Medium != UpgradeCommunicationMedium.Serial2 && upgradeSession.Medium != UpgradeCommunicationMedium.Serial;
+            bool isBluetooth = upgradeSession.Medium != UpgradeCommunicationMedium.Serial2 && upgradeSession.Medium != UpgradeCommunicationMedium.HiproUsb;
 
             coreDumpFlowStatus = await halHermetizationWrapper.UpdateCoreDumpStatusAsync(
                 coreDumpFlowStatus,

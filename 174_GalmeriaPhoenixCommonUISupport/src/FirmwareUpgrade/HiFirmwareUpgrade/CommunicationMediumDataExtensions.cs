@@ -18,7 +18,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.HiFirmwareUpgrade
                 case CommunicationMedium.Air:
                     return null;
                 case CommunicationMedium.Wireless:
-                    return UpgradeCommunicationMedium.Wireless; // was WirelessHs, which 200 does not hold: the UI's wireless medium is 225's wireless medium (its update-time key)
+                    return UpgradeCommunicationMedium.NoahLinkWireless; // was WirelessHs, which 200 does not hold: the UI's wireless medium is 225's wireless medium (its update-time key)
                 case CommunicationMedium.Programmer:
                     // Only the programmer medium splits by speed; the cast gives both branches of
                     // the conditional the nullable type.
@@ -26,7 +26,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.HiFirmwareUpgrade
                         ? UpgradeCommunicationMedium.TelririaProgrammer
                         : (UpgradeCommunicationMedium?) UpgradeCommunicationMedium.TelririaProgrammer; // were ProgrammerHs/ProgrammerLs: the UI's Programmer medium is the Telriria programmer (CommunicationDevicesProviderBase), 225's TelririaProgrammer; 225 takes the speed separately (IsHighSpeed)
                 case CommunicationMedium.Usb:
-                    return UpgradeCommunicationMedium.Usb;
+                    return UpgradeCommunicationMedium.HiproUsb;
                 case CommunicationMedium.Paeds:
                     return UpgradeCommunicationMedium.Unknown; // was PaedsProgrammer (and below NeuroLProgrammer, NeuroL): 225 holds no such upgrade medium; Unknown is its tables' row for a medium it does not know
                 case CommunicationMedium.NeuroL:

@@ -245,7 +245,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.HiFirmwareUpgrade
             // estimated as on-ear.
             if (!instrument.SupportsWirelessUpgrade && communicationMediumData.IsWireless)
             {
-                medium = UpgradeCommunicationMedium.Wireless; // was OnEar, which 200 does not hold: 225 times a wireless medium for an instrument without wireless upgrade from its old-generation table's Wireless row (HiEstimatedUpdateTime)
+                medium = UpgradeCommunicationMedium.NoahLinkWireless; // was OnEar, which 200 does not hold: 225 times a wireless medium for an instrument without wireless upgrade from its old-generation table's Wireless row (HiEstimatedUpdateTime)
             }
 
             return firmwareUpgradeManager.Value.GetEstimatedFirmwareUpdateDuration(
