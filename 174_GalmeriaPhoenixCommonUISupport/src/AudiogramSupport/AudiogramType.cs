@@ -8,10 +8,6 @@ namespace Galmeria.Phoenix.CommonUI.Support.AudiogramSupport
         Ac,
         Bc,
         Ucl,
-        InSitu,
-        // 179's in-situ audiometry view model copies these two from the session audiogram: its air-conduction thresholds (the
-        // types are iterated for the audiogram grid and graph, so no own values)
-        Reference = Ac,
-        FlatAudiologyEarphone = Ac
+        InSitu
     }
 }

@@ -7,8 +7,5 @@ namespace Galmeria.Phoenix.CommonUI.Support.InSituAudiometry
   {
     Client,
     InSitu,
-    // 179's in-situ audiometry view model: use the in-situ audiogram, or the client's (reference) one
-    UseInSituAudiogram = InSitu,
-    ReferenceAudiogram = Client
   }
 }

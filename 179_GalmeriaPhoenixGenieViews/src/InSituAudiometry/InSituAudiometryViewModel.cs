@@ -809,7 +809,7 @@ namespace Galmeria.Phoenix.GenieViews.InSituAudiometry
             // the user.
             if (AudiometrySource.HasInSituAudiogram() && ephemeralAudiogramSelection)
             {
-                SelectedAudiogram = AudiogramSelection.UseInSituAudiogram;
+                SelectedAudiogram = AudiogramSelection.InSitu;
             }
 
             Audiograms.SelectedValue = SelectedAudiogram;
@@ -1159,8 +1159,8 @@ namespace Galmeria.Phoenix.GenieViews.InSituAudiometry
         {
             Audiograms.SelectedValue = SelectedAudiogram =
                 ClinicalDataManager.Value.GetUseInSituAudiogramSetting(FittingSupport.Value.SessionId)
-                    ? AudiogramSelection.UseInSituAudiogram
-                    : AudiogramSelection.ReferenceAudiogram;
+                    ? AudiogramSelection.InSitu
+                    : AudiogramSelection.Client;
             // A selection loaded from settings is ephemeral. OnAudiometryChanged may override it
             // with the in-situ audiogram once one exists. A user pick via SelectAudiogramType
             // clears the flag.
@@ -1178,9 +1178,9 @@ namespace Galmeria.Phoenix.GenieViews.InSituAudiometry
             // This can-execute check has a side effect. If no in-situ audiogram exists, it forces
             // the selection back to the reference audiogram every time the command's state is
             // queried.
-            if (audiogram == AudiogramSelection.UseInSituAudiogram && !AudiometrySource.HasInSituAudiogram())
+            if (audiogram == AudiogramSelection.InSitu && !AudiometrySource.HasInSituAudiogram())
             {
-                Audiograms.SelectedValue = SelectedAudiogram = AudiogramSelection.ReferenceAudiogram;
+                Audiograms.SelectedValue = SelectedAudiogram = AudiogramSelection.Client;
                 return false;
             }
 
@@ -1206,12 +1206,11 @@ namespace Galmeria.Phoenix.GenieViews.InSituAudiometry
             AudiometrySource.ModuleId = sideableAudiograms.ModuleId;
             AudiometrySource.ModificationDate = sideableAudiograms.ModificationDate;
 
-            // For each side, both Reference and FlatAudiologyEarphone are copied from the session
-            // audiogram. If the session has no audiogram for a side, any stored one of each type
-            // is cleared.
+            // For each side, the air-conduction audiogram is copied from the session audiogram. If
+            // the session has no audiogram for a side, any stored one is cleared.
             foreach (var side in sideableAudiograms.Audiograms.Sides)
             {
-                foreach (var type in new[] { AudiogramType.Reference, AudiogramType.FlatAudiologyEarphone })
+                foreach (var type in new[] { AudiogramType.Ac })
                 {
                     if (sideableAudiograms.Audiograms[side] is not null)
                         AudiometrySource.AddAudiogram(side, type, sideableAudiograms.Audiograms[side][type]);
