@@ -1015,7 +1015,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 		public static IRECDEarpiece CreateRecdEarpiece(RECDSource recdSource, string recdMeasurementSetupKey, IEnumerable<IRECDEarpiece> availableCouplings)
 		{
 			// Only a measured RECD names an earpiece; a standard or any other source gives null.
-			if (recdSource == RECDSource.Measured)
+			if (recdSource == RECDSource.VerifitMeasured)
 			{
 				return ToRecdEarpiece(recdMeasurementSetupKey, availableCouplings);
 			}

@@ -519,7 +519,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 
                 var assessment = session.ApiWrapper.GetMeasuredRecd(side);
                 var sideMeasurement = side == StrictSide.Left ? assessment?.LeftAudiometry : assessment?.RightAudiometry;
-                return sideMeasurement?.recd.ToDeviceRecd(RECDSource.Measured);
+                return sideMeasurement?.recd.ToDeviceRecd(RECDSource.VerifitMeasured);
             }
         }
 

@@ -8,7 +8,6 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         VerifitMeasured = 0,
         VerifitPredicted = 1,
         FittingApplication = 2,
-        Measured = VerifitMeasured,
         Standard = 200,
         DeviceMeasured = 3,
         MeasuredWithVenting = 4

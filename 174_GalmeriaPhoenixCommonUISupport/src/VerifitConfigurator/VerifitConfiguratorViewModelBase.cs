@@ -484,7 +484,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.VerifitConfigurator
             // The only setup applied by this flow is measuring the RECD source.
             var configuration = new VerifitConfiguration
             {
-                RECDSource = RECDSource.Measure
+                RECDSource = RECDSource.VerifitMeasured
             };
             this.clfsManager.Value.SetDeviceSetup(this.ActiveFittingSessionId, configuration);
         }

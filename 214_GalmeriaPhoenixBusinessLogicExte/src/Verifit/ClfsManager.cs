@@ -435,7 +435,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
                 // RECD. Otherwise it is NotApplicable.
                 if (clientRECDDataHandler.Value.HasFittingSoftwareMeasuredRECD(sessionContext))
                 {
-                    return RECDSource.PhoenixLiveMeasurement;
+                    return RECDSource.FittingApplication;
                 }
                 else
                 {

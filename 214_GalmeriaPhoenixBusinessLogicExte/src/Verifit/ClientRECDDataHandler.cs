@@ -58,7 +58,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
         {
             var clientRecdData = GetClientRECDData(fittingSessionId);
             Sideable<ClientRECDData> newRecdData;
-            if (currentRECDSource == RECDSource.Verifit)
+            if (currentRECDSource == RECDSource.VerifitMeasured)
             {
                 // Falling back to the current data when Verifit has no side makes the change check
                 // below find no difference, so nothing is written.
