@@ -207,8 +207,8 @@ public partial class ClinicalDataEngine : IClinicalDataEngine, ILoggable
         if (represcriptionCases.Any(rc => rc.Cause == ReprescriptionCause.FittingRationaleChanged
                                           || rc.Cause == ReprescriptionCause.ProfileChanged))
         {
-            this.autoFitEngine.RemoveReagCorrection(sessionData, StrictSide.One);
-            this.autoFitEngine.RemoveReagCorrection(sessionData, StrictSide.Two);
+            this.autoFitEngine.RemoveReagCorrection(sessionData, StrictSide.Left);
+            this.autoFitEngine.RemoveReagCorrection(sessionData, StrictSide.Right);
         }
 
         // A changed rationale or age invalidates the predicted RECD, so a new one is flagged.

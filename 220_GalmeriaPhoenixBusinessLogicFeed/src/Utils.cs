@@ -15,9 +15,9 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager
             switch (port)
             {
                 case "0":
-                    return StrictSide.LeftOrFirst;
+                    return StrictSide.Left;
                 case "1":
-                    return StrictSide.RightOrSecond;
+                    return StrictSide.Right;
                 default:
                     // The first side whose port matches wins.
                     foreach (StrictSide side in mediumConnection.ConnectionState.StrictSides())

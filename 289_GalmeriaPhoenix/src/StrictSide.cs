@@ -18,12 +18,6 @@ public enum StrictSide
     /// </summary> 
     Right,
 
-    // Names other callers use
-    One = Left,
-    Two = Right,
-    LeftOrFirst = Left,
-    RightOrSecond = Right,
-
     // The side of an indicator not (yet) bound to an instrument (178 HiIndicator's default)
     Unknown,
 }
