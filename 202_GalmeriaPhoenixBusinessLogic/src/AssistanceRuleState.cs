@@ -31,12 +31,6 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// Very high level assistance from the customer.
         /// </summary>
         VeryHigh = 4,
-        // Names other callers use
-        VeryLowAssistance = VeryLow,
-        LowAssistance = Low,
-        MediumAssistance = Medium,
-        HighAssistance = High,
-        On = Medium,
         NoAssistance = 5
     }
 }

@@ -28,16 +28,7 @@ public class BrightnessRuleState : PersonalizationRuleState
         Standard = 1,
 
         [EnumMember]
-        Increased = 2,
-        // Names other callers use
-        Soft = Reduced,
-        Normal = Standard,
-        Medium = Standard,
-        Bright = Increased,
-        // Names callers use
-        Off = Reduced,
-        On = Standard,
-        Active = Increased,
+        Increased = 2
     }
 
     public BrightnessRuleState Copy()

@@ -34,18 +34,7 @@ public class HelpRuleState : PersonalizationRuleState
         Low = 3,
 
         [EnumMember]
-        VeryLow = 4,
-        // Names other callers use
-        ExtraHelp = VeryHigh,
-        MoreHelp = High,
-        On = Moderate,
-        LessHelp = Low,
-        // Names other callers use
-        NarrowFocus = VeryHigh,
-        MidFocus = High,
-        WideFocus = Moderate,
-        ForwardFocus = Low,
-        OmniDirectionalOnly = VeryLow
+        VeryLow = 4
     }
 
     public HelpRuleState Copy()

@@ -40,13 +40,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// <summary>
         /// Maximum
         /// </summary>
-        Maximum,
-        // Names other callers use
-        Neutral = Off,
-        PositiveSmall = Minimum,
-        PositiveMedium = Medium,
-        PositiveMaximum = Maximum,
-        On = Medium
+        Maximum
     }
 
     /// <summary>
@@ -66,9 +60,6 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// High
         /// </summary>
         High,
-        // Names other callers use
-        Light = Low,
-        Strong = High,
         Off
     }
 

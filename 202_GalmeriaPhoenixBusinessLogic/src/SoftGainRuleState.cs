@@ -59,15 +59,7 @@ namespace Galmeria.Phoenix.BusinessLogic
             Neutral,
 
             [EnumMember]
-            Raised,
-            // Names other callers use
-            Off = Lowered,
-            Normal = Neutral,
-            Medium = Neutral,
-            On = Raised,
-            // Names callers use
-            Lower = Lowered,
-            Higher = Raised,
+            Raised
         }
     }
 }

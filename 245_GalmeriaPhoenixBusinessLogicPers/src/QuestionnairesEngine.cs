@@ -147,7 +147,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine
             Func<int, string, QuestionnaireElement[], string, PersonalizationRule> calculateSoftGainRule = (a, s, q, id) => CalculateSoftGainRule(s, q, id, CalculateBrightnessRule(a, s, q, id).Value.State);
             var rules = new[]
             {
-                new { Id = QuestionnairePersonalPrescriptionQuestions, RulesFunction = new[] { (Func<int, string, QuestionnaireElement[], string, PersonalizationRule>)((a, s, q, id) => new BrightnessRule { Value = new BrightnessRuleState { State = BrightnessRuleState.PossibleStates.Normal } }), (Func<int, string, QuestionnaireElement[], string, PersonalizationRule>)((a, s, q, id) => new HelpRule { Value = new HelpRuleState { State = HelpRuleState.PossibleStates.ExtraHelp } }), (Func<int, string, QuestionnaireElement[], string, PersonalizationRule>)((a, s, q, id) => new SoftGainRule { Value = new SoftGainRuleState { State = SoftGainRuleState.PossibleStates.Normal } }) } },
+                new { Id = QuestionnairePersonalPrescriptionQuestions, RulesFunction = new[] { (Func<int, string, QuestionnaireElement[], string, PersonalizationRule>)((a, s, q, id) => new BrightnessRule { Value = new BrightnessRuleState { State = BrightnessRuleState.PossibleStates.Standard } }), (Func<int, string, QuestionnaireElement[], string, PersonalizationRule>)((a, s, q, id) => new HelpRule { Value = new HelpRuleState { State = HelpRuleState.PossibleStates.VeryHigh } }), (Func<int, string, QuestionnaireElement[], string, PersonalizationRule>)((a, s, q, id) => new SoftGainRule { Value = new SoftGainRuleState { State = SoftGainRuleState.PossibleStates.Neutral } }) } },
                 new { Id = QuestionnairePreferenceManagerA, RulesFunction = new[] { calculateBrightnessRule, calculateHelpRule, calculateSoftGainRule } },
                 new { Id = QuestionnairePreferenceManagerB, RulesFunction = new[] { calculateBrightnessRule, calculateHelpRule, calculateSoftGainRule } },
                 new { Id = QuestionnairePreferenceManagerC, RulesFunction = new[] { calculateBrightnessRule, calculateHelpRule, calculateSoftGainRule } },
@@ -183,11 +183,11 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine
             }
             else if (score < thresholds[1])
             {
-                return new TransientNoiseReductionRule { State = TransientNoiseReductionRuleState.Light };
+                return new TransientNoiseReductionRule { State = TransientNoiseReductionRuleState.Low };
             }
             else
             {
-                return new TransientNoiseReductionRule { State = TransientNoiseReductionRuleState.Strong };
+                return new TransientNoiseReductionRule { State = TransientNoiseReductionRuleState.High };
             }
         }
 
@@ -206,19 +206,19 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine
             // above. This needs at least 3 ascending thresholds.
             if (score < thresholds[0])
             {
-                return new GainRelaxRule { State = GainRelaxRuleState.PositiveMaximum };
+                return new GainRelaxRule { State = GainRelaxRuleState.Maximum };
             }
             else if (score < thresholds[1])
             {
-                return new GainRelaxRule { State = GainRelaxRuleState.PositiveMedium };
+                return new GainRelaxRule { State = GainRelaxRuleState.Medium };
             }
             else if (score < thresholds[2])
             {
-                return new GainRelaxRule { State = GainRelaxRuleState.PositiveSmall };
+                return new GainRelaxRule { State = GainRelaxRuleState.Minimum };
             }
             else
             {
-                return new GainRelaxRule { State = GainRelaxRuleState.Neutral };
+                return new GainRelaxRule { State = GainRelaxRuleState.Off };
             }
         }
 
@@ -241,19 +241,19 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine
             }
             else if (score < thresholds[1])
             {
-                return new AssistanceRule { State = AssistanceRuleState.VeryLowAssistance };
+                return new AssistanceRule { State = AssistanceRuleState.VeryLow };
             }
             else if (score < thresholds[2])
             {
-                return new AssistanceRule { State = AssistanceRuleState.LowAssistance };
+                return new AssistanceRule { State = AssistanceRuleState.Low };
             }
             else if (score < thresholds[3])
             {
-                return new AssistanceRule { State = AssistanceRuleState.MediumAssistance };
+                return new AssistanceRule { State = AssistanceRuleState.Medium };
             }
             else
             {
-                return new AssistanceRule { State = AssistanceRuleState.HighAssistance };
+                return new AssistanceRule { State = AssistanceRuleState.High };
             }
         }
 
@@ -281,14 +281,14 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine
                     Condition = audiogramReconstructable &&
                                 ((ageInYears >= 18 && ageInYears < 80 && (score == thresholds[2] || score == thresholds[3])) ||
                                  ((ageInYears >= 80 && score == thresholds[3]))),
-                    Rule = BrightnessRuleState.PossibleStates.Bright
+                    Rule = BrightnessRuleState.PossibleStates.Increased
                 },
                 new
                 {
                     Condition = audiogramReconstructable &&
                                 ((ageInYears >= 18 && ageInYears < 60 && score == thresholds[0]) ||
                                  ((ageInYears >= 60 && (score == thresholds[0] || score == thresholds[1])))),
-                    Rule = BrightnessRuleState.PossibleStates.Soft
+                    Rule = BrightnessRuleState.PossibleStates.Reduced
                 },
             }
             .Where(p => p.Condition)
@@ -299,9 +299,9 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine
             // holds.
             var value = pick.Length switch
             {
-                0 => BrightnessRuleState.PossibleStates.Normal,
+                0 => BrightnessRuleState.PossibleStates.Standard,
                 1 => pick.Single(),
-                _ => BrightnessRuleState.PossibleStates.Normal
+                _ => BrightnessRuleState.PossibleStates.Standard
             };
 
             return new BrightnessRule
@@ -333,13 +333,13 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine
                     // middle state.
                     Condition = (ageInYears >= 18 && ageInYears < 80 && (score == thresholds[2] || score == thresholds[3])) ||
                                 ((ageInYears >= 80 && score == thresholds[3])),
-                    Rule = HelpRuleState.PossibleStates.MoreHelp
+                    Rule = HelpRuleState.PossibleStates.High
                 },
                 new
                 {
                     Condition = (ageInYears >= 18 && ageInYears < 60 && score == thresholds[0]) ||
                                 ((ageInYears >= 60 && (score == thresholds[0] || score == thresholds[1]))),
-                    Rule = HelpRuleState.PossibleStates.LessHelp
+                    Rule = HelpRuleState.PossibleStates.Low
                 },
             }
             .Where(p => p.Condition)
@@ -348,9 +348,9 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine
             // Both zero matches and two matches map to ExtraHelp.
             var value = pick.Length switch
             {
-                0 => HelpRuleState.PossibleStates.ExtraHelp,
+                0 => HelpRuleState.PossibleStates.VeryHigh,
                 1 => pick.Single(),
-                _ => HelpRuleState.PossibleStates.ExtraHelp
+                _ => HelpRuleState.PossibleStates.VeryHigh
             };
 
             return new HelpRule
@@ -381,13 +381,13 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine
                     // Off needs a preference plus Soft brightness. On needs no preference plus
                     // Normal or Bright brightness. Every other combination, including every power
                     // severity, yields Normal.
-                    Condition = audiogramReconstructable && hasAnySubjectivePref && brightnessRuleState == BrightnessRuleState.PossibleStates.Soft,
-                    Rule = SoftGainRuleState.PossibleStates.Off
+                    Condition = audiogramReconstructable && hasAnySubjectivePref && brightnessRuleState == BrightnessRuleState.PossibleStates.Reduced,
+                    Rule = SoftGainRuleState.PossibleStates.Lowered
                 },
                 new
                 {
-                    Condition = audiogramReconstructable && !hasAnySubjectivePref && (brightnessRuleState == BrightnessRuleState.PossibleStates.Normal || brightnessRuleState == BrightnessRuleState.PossibleStates.Bright),
-                    Rule = SoftGainRuleState.PossibleStates.On
+                    Condition = audiogramReconstructable && !hasAnySubjectivePref && (brightnessRuleState == BrightnessRuleState.PossibleStates.Standard || brightnessRuleState == BrightnessRuleState.PossibleStates.Increased),
+                    Rule = SoftGainRuleState.PossibleStates.Raised
                 },
             }
             .Where(p => p.Condition)
@@ -395,9 +395,9 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine
             .ToArray();
             var value = pick.Length switch
             {
-                0 => SoftGainRuleState.PossibleStates.Normal,
+                0 => SoftGainRuleState.PossibleStates.Neutral,
                 1 => pick.Single(),
-                _ => SoftGainRuleState.PossibleStates.Normal
+                _ => SoftGainRuleState.PossibleStates.Neutral
             };
 
             return new SoftGainRule

@@ -469,32 +469,32 @@ internal class PreferenceManager : IPreferenceManager, ILoggable
     // enum needs a case here and in the reverse mapping.
     private static BusinessLogic.HelpRuleState.PossibleStates MapDirectionalityLevel(HelpRuleState.PossibleStates directionalityLevel) => directionalityLevel switch
     {
-        HelpRuleState.PossibleStates.OmniDirectionalOnly =>
-            BusinessLogic.HelpRuleState.PossibleStates.OmniDirectionalOnly,
-        HelpRuleState.PossibleStates.ForwardFocus =>
-            BusinessLogic.HelpRuleState.PossibleStates.ForwardFocus,
-        HelpRuleState.PossibleStates.MidFocus =>
-            BusinessLogic.HelpRuleState.PossibleStates.MidFocus,
-        HelpRuleState.PossibleStates.NarrowFocus =>
-            BusinessLogic.HelpRuleState.PossibleStates.NarrowFocus,
-        HelpRuleState.PossibleStates.WideFocus =>
-            BusinessLogic.HelpRuleState.PossibleStates.WideFocus,
+        HelpRuleState.PossibleStates.VeryLow =>
+            BusinessLogic.HelpRuleState.PossibleStates.VeryLow,
+        HelpRuleState.PossibleStates.Low =>
+            BusinessLogic.HelpRuleState.PossibleStates.Low,
+        HelpRuleState.PossibleStates.High =>
+            BusinessLogic.HelpRuleState.PossibleStates.High,
+        HelpRuleState.PossibleStates.VeryHigh =>
+            BusinessLogic.HelpRuleState.PossibleStates.VeryHigh,
+        HelpRuleState.PossibleStates.Moderate =>
+            BusinessLogic.HelpRuleState.PossibleStates.Moderate,
         _ =>
             throw new NotImplementedException(string.Format(CultureInfo.InvariantCulture, "HelpRuleState.PossibleStates directionalityLevel = '{0}' is undefined in BusinessLogic.HelpRuleState.PossibleStates", directionalityLevel.ToString())),
     };
 
     private static HelpRuleState.PossibleStates MapDirectionalityLevel(BusinessLogic.HelpRuleState.PossibleStates directionalityLevel) => directionalityLevel switch
     {
-        BusinessLogic.HelpRuleState.PossibleStates.OmniDirectionalOnly =>
-         HelpRuleState.PossibleStates.OmniDirectionalOnly,
-        BusinessLogic.HelpRuleState.PossibleStates.ForwardFocus =>
-            HelpRuleState.PossibleStates.ForwardFocus,
-        BusinessLogic.HelpRuleState.PossibleStates.MidFocus =>
-            HelpRuleState.PossibleStates.MidFocus,
-        BusinessLogic.HelpRuleState.PossibleStates.NarrowFocus =>
-            HelpRuleState.PossibleStates.NarrowFocus,
-        BusinessLogic.HelpRuleState.PossibleStates.WideFocus =>
-            HelpRuleState.PossibleStates.WideFocus,
+        BusinessLogic.HelpRuleState.PossibleStates.VeryLow =>
+         HelpRuleState.PossibleStates.VeryLow,
+        BusinessLogic.HelpRuleState.PossibleStates.Low =>
+            HelpRuleState.PossibleStates.Low,
+        BusinessLogic.HelpRuleState.PossibleStates.High =>
+            HelpRuleState.PossibleStates.High,
+        BusinessLogic.HelpRuleState.PossibleStates.VeryHigh =>
+            HelpRuleState.PossibleStates.VeryHigh,
+        BusinessLogic.HelpRuleState.PossibleStates.Moderate =>
+            HelpRuleState.PossibleStates.Moderate,
         _ =>
             throw new NotImplementedException(string.Format(CultureInfo.InvariantCulture, "BusinessLogic.HelpRuleState.PossibleStates directionalityLevel = '{0}' is undefined in HelpRuleState.PossibleStates", directionalityLevel.ToString())),
     };

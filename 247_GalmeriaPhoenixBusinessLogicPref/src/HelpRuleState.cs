@@ -14,7 +14,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PreferenceManager
         /// enums.
         /// </summary>
         [XmlType("HelpRuleStatePossibleStates")]
-        public enum PossibleStates { VeryHigh, High, Moderate, Low, VeryLow, NarrowFocus = VeryHigh, MidFocus = High, WideFocus = Moderate, ForwardFocus = Low, OmniDirectionalOnly = VeryLow }; //Don't touch order, numbering is important. (The names after VeryLow are the directionality names callers use for the same levels.)
+        public enum PossibleStates { VeryHigh, High, Moderate, Low, VeryLow }; //Don't touch order, numbering is important.
 
         [DataMember(Order = 10)]
         public PossibleStates State { get; set; }

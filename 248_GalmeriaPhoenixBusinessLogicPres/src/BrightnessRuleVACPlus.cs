@@ -44,7 +44,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
             var brightnessRule = GetRule(personalizationRules);
             // With no brightness personalization rule, the state defaults to On, which prescribes
             // "0".
-            return PrescribeBrightness(instrumentId, program, brightnessRule?.Value.State ?? BrightnessRuleState.PossibleStates.On, p1Program);
+            return PrescribeBrightness(instrumentId, program, brightnessRule?.Value.State ?? BrightnessRuleState.PossibleStates.Standard, p1Program);
         }
 
         /// <summary>
@@ -63,9 +63,9 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
             {
                 var brightnessRuleOutput = new Dictionary<BrightnessRuleState.PossibleStates, string>
                 {
-                    [BrightnessRuleState.PossibleStates.Off] = "-1",
-                    [BrightnessRuleState.PossibleStates.On] = "0",
-                    [BrightnessRuleState.PossibleStates.Active] = "1"
+                    [BrightnessRuleState.PossibleStates.Reduced] = "-1",
+                    [BrightnessRuleState.PossibleStates.Standard] = "0",
+                    [BrightnessRuleState.PossibleStates.Increased] = "1"
                 };
 
                 // The indexer throws KeyNotFoundException for any state besides Off, On and

@@ -50,9 +50,9 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
             {
                 return new Dictionary<SoftGainRuleState.PossibleStates, string>
             {
-                    { SoftGainRuleState.PossibleStates.Lower, "-1" },
+                    { SoftGainRuleState.PossibleStates.Lowered, "-1" },
                     { SoftGainRuleState.PossibleStates.Neutral, "0" },
-                    { SoftGainRuleState.PossibleStates.Higher, "1" },
+                    { SoftGainRuleState.PossibleStates.Raised, "1" },
                 }[state];
             }
             // Inherit is treated the same as FollowP1: the value is taken from the first program.

@@ -102,11 +102,11 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine.AudibleContrastTh
         {
             return new PersonalizationRule[]
             {
-                new AssistanceRule { State = AssistanceRuleState.On },
-                new BrightnessRule { Value = new BrightnessRuleState { State = BrightnessRuleState.PossibleStates.Medium} },
-                new GainRelaxRule { State = GainRelaxRuleState.On},
-                new HelpRule { Value = new HelpRuleState { State = HelpRuleState.PossibleStates.On} },
-                new SoftGainRule { Value = new SoftGainRuleState { State = SoftGainRuleState.PossibleStates.Medium} },
+                new AssistanceRule { State = AssistanceRuleState.Medium },
+                new BrightnessRule { Value = new BrightnessRuleState { State = BrightnessRuleState.PossibleStates.Standard} },
+                new GainRelaxRule { State = GainRelaxRuleState.Medium},
+                new HelpRule { Value = new HelpRuleState { State = HelpRuleState.PossibleStates.Moderate} },
+                new SoftGainRule { Value = new SoftGainRuleState { State = SoftGainRuleState.PossibleStates.Neutral} },
                 new TransientNoiseReductionRule { State = TransientNoiseReductionRuleState.Off } };
         }
 
@@ -175,7 +175,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine.AudibleContrastTh
             if (!constantsModel.Value.TryGetConstant(helpRule, instrument, out double[] ruleThresholds))
                 return null;
 
-            var ruleState = GetRuleState(score, ruleThresholds, HelpRuleState.PossibleStates.On, CastRuleStateEnum<HelpRuleState.PossibleStates>(reverse: true));
+            var ruleState = GetRuleState(score, ruleThresholds, HelpRuleState.PossibleStates.Moderate, CastRuleStateEnum<HelpRuleState.PossibleStates>(reverse: true));
 
             return new HelpRule
             {
@@ -191,7 +191,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine.AudibleContrastTh
             if (!constantsModel.Value.TryGetConstant(assistanceRule, instrument, out double[] ruleThresholds))
                 return null;
 
-            var ruleState = GetRuleState(score, ruleThresholds, AssistanceRuleState.On, CastRuleStateEnum<AssistanceRuleState>());
+            var ruleState = GetRuleState(score, ruleThresholds, AssistanceRuleState.Medium, CastRuleStateEnum<AssistanceRuleState>());
 
             return new AssistanceRule
             {
@@ -204,7 +204,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine.AudibleContrastTh
             if (!constantsModel.Value.TryGetConstant(softGainRule, instrument, out double[] ruleThresholds))
                 return null;
 
-            var ruleState = GetRuleState(score, ruleThresholds, SoftGainRuleState.PossibleStates.Medium, CastRuleStateEnum<SoftGainRuleState.PossibleStates>(reverse: true));
+            var ruleState = GetRuleState(score, ruleThresholds, SoftGainRuleState.PossibleStates.Neutral, CastRuleStateEnum<SoftGainRuleState.PossibleStates>(reverse: true));
 
             return new SoftGainRule
             {
@@ -233,7 +233,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine.AudibleContrastTh
             if (!constantsModel.Value.TryGetConstant(gainRelaxRule, instrument, out double[] ruleThresholds))
                 return null;
 
-            var ruleState = GetRuleState(score, ruleThresholds, GainRelaxRuleState.On, CastRuleStateEnum<GainRelaxRuleState>());
+            var ruleState = GetRuleState(score, ruleThresholds, GainRelaxRuleState.Medium, CastRuleStateEnum<GainRelaxRuleState>());
 
             return new GainRelaxRule
             {
@@ -246,7 +246,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine.AudibleContrastTh
             if (!constantsModel.Value.TryGetConstant(brightnessRule, instrument, out double[] ruleThresholds))
                 return null;
 
-            var ruleState = GetRuleState(score, ruleThresholds, BrightnessRuleState.PossibleStates.Medium, CastRuleStateEnum<BrightnessRuleState.PossibleStates>(reverse: true));
+            var ruleState = GetRuleState(score, ruleThresholds, BrightnessRuleState.PossibleStates.Standard, CastRuleStateEnum<BrightnessRuleState.PossibleStates>(reverse: true));
 
             return new BrightnessRule
             {
