@@ -245,7 +245,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// </summary>
         private void Initialize()
         {
-            var allProgramValues = typeof(ProgramSlot).GetEnumValues().Cast<ProgramSlot>();
+            var allProgramValues = typeof(ProgramSlot).GetEnumValues().Cast<ProgramSlot>().Distinct();
             ProgramGainsBlocked = allProgramValues.Select(value => new ProgramGainsBlocked().Initialize(value)).ToArray();
         }
     }

@@ -46,7 +46,7 @@ namespace Galmeria.Phoenix.GenieViews.AudiometricAudiogram
 	        this.clientDataManager = clientDataManager;
 	        synchronizationContext = provideUiSynchronizationContext.SynchronizationContext;
 	        orderOfMethods = (AudiometryMethod[])Enum.GetValues(typeof(AudiometryMethod));
-	        orderOfTransducers = (AudiometryTransducer[])Enum.GetValues(typeof(AudiometryTransducer));
+	        orderOfTransducers = ((AudiometryTransducer[])Enum.GetValues(typeof(AudiometryTransducer))).Distinct().ToArray();
 	        orderOfUnits = (AudiometryUnit[])Enum.GetValues(typeof(AudiometryUnit));
 	        methodToTransducersMapping = new Dictionary<AudiometryMethod, AudiometryTransducer[]>();
 	        methodToUnitsMapping = new Dictionary<AudiometryMethod, AudiometryUnit[]>();

@@ -1016,7 +1016,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
         /// </summary>
         private void UpdateCurvesAfterRemovingCorrection(string fittingSessionId)
         {
-            var allProgramSlots = ((ProgramSlot[])Enum.GetValues(typeof(ProgramSlot))).ToArray();
+            var allProgramSlots = ((ProgramSlot[])Enum.GetValues(typeof(ProgramSlot))).Distinct().ToArray();
             var allCurves = ((CurveType[])Enum.GetValues(typeof(CurveType))).Select(curve => new ChangedResponseCurve
             {
                 CurveType = curve,
