@@ -6,6 +6,5 @@ namespace Syrora.MpConfig
         /// Explicit zero keeps this the default value of PackageCategory.
         /// </summary>
         SpoNo = 0,
-        SpeakerLanguage = SpoNo,
     }
 }

@@ -253,8 +253,6 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// </summary>
         [EnumMember]
         AttachmentMethod = 4,
-        // Names other callers use
-        Sound = Tubing,
         Receiver = 5
     }
 }

@@ -187,7 +187,7 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
         {
             // When no sound option is given, the 2 mm tube correction is used.
             const string defaultTubing = "HIPC.Tubing.Tube2mm";
-            return AudiologicalConstants.GetTubingCorrection(acousticOptions.GetAcousticOption(AcousticType.Sound, defaultTubing));
+            return AudiologicalConstants.GetTubingCorrection(acousticOptions.GetAcousticOption(AcousticType.Tubing, defaultTubing));
         }
 
         protected Spectrum GetMouldToFoamPlugCorrection(AcousticOption[] acousticOptions, HipcConfiguration hipcConfiguration)

@@ -157,7 +157,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine
 
             //If internet access not available, this will be captured in QueryCompatiblePackages call.
             FetchDataResult<DduPackageIdentification[]> fetchDataResult =
-                deviceDataUpdatePackageProvider.QueryCompatiblePackagesAsync(Syrora.MpConfig.PackageCategory.SpeakerLanguage, sideInformation.KeyId, sideInformation.DduPackageVersion).ConfigureAwait(false)
+                deviceDataUpdatePackageProvider.QueryCompatiblePackagesAsync(Syrora.MpConfig.PackageCategory.SpoNo, sideInformation.KeyId, sideInformation.DduPackageVersion).ConfigureAwait(false)
                                                .GetAwaiter().GetResult();
 
             // A response with no spoken notification entries is treated like a query failure.
@@ -331,7 +331,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine
             if (spokenNotificationPackageInfo != null)
             {
                 FetchDataResult<DduPackageIdentification[]> fetchDataResult = await deviceDataUpdatePackageProvider.QueryCompatiblePackagesAsync(
-                    Syrora.MpConfig.PackageCategory.SpeakerLanguage, (byte)spokenNotificationPackageInfo.KeyId, spokenNotificationPackageInfo.DduPackageVersion).ConfigureAwait(false);
+                    Syrora.MpConfig.PackageCategory.SpoNo, (byte)spokenNotificationPackageInfo.KeyId, spokenNotificationPackageInfo.DduPackageVersion).ConfigureAwait(false);
 
                 // A failed query is only logged. No ear gets a NewVersion, and reading continues.
                 if (fetchDataResult.Result == Result.Ok)
