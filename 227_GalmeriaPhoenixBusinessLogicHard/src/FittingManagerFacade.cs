@@ -134,11 +134,11 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             }
 
             // The program check and slot activation run before sending, so an invalid active
-            // program is reset to P0 and slot P1 is activated on the devices before the data is
+            // program is reset to P1 and slot P1 is activated on the devices before the data is
             // exported.
             if (!IsActiveProgramValid(sessionData))
             {
-                sessionData.FittingControlState.ActiveProgram = ProgramId.P0;
+                sessionData.FittingControlState.ActiveProgram = ProgramId.P1;
                 this.ActivateProgramSlot(sessionData, ProgramSlot.P1);
             }
 

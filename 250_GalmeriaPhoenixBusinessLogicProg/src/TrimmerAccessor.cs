@@ -137,7 +137,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
 
 				var originalP1 = hiProdRegs[ProgramId.Program1];
 
-				var originalShadow = hiProdRegs.ProgramUnits.SingleOrDefault(e => e.ProgramId == ProgramId.Shadow);
+				var originalShadow = hiProdRegs.ProgramUnits.SingleOrDefault(e => e.ProgramId == ProgramId.AutophoneShadow);
 				var numberOfPrograms = this.configurationAccessor.GetSlotCount(data.InstrumentSelection.Value(visitSide).InstrumentKey);
 				var numberOfUserPrograms = ProgramManagementToolBox.CountUserPrograms(instrumentSelectionData.Programs.ProgramSetups);
 				

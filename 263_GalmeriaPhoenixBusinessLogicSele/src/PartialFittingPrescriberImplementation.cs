@@ -86,11 +86,11 @@ namespace Galmeria.Phoenix.BusinessLogic.SelectionEngine
             prescribedSystemProdRegs?.GenerateLocators();
 
             sessionData.HISystemConfiguration = prescribedSystemProdRegs;
-            // The fitting state is reset because the new configuration has no programs yet; no
-            // program is active and no fitting ids are set.
+            // The fitting state is reset because the new configuration has no programs yet; the
+            // first program is active and no fitting ids are set.
             sessionData.FittingControlState = new FittingControlState
             {
-                ActiveProgram = ProgramId.NoProgram,
+                ActiveProgram = ProgramId.P1,
                 FittingId = new Sideable<Guid>()
             };
             // Labels are restored after the configuration is replaced but are read from the

@@ -637,13 +637,13 @@ internal sealed class SessionManagerImplementation : ILoggable
         SessionData mergeFrom = destinationSession;
         SessionData mergeTo = sourceSession.Copy();
 
-        // A missing control state defaults to the Quiet program with linked programs.
+        // A missing control state defaults to the first program with linked programs.
         if (mergeTo.FittingControlState is null)
         {
             mergeTo.FittingControlState
                 = new()
                 {
-                    ActiveProgram = ProgramId.Quiet,
+                    ActiveProgram = ProgramId.P1,
                     AreProgramsLinked = true
                 };
         }
