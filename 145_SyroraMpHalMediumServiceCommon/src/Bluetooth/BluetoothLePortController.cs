@@ -103,7 +103,8 @@ namespace Syrora.MpHal.MediumService.Common.Bluetooth
         }
 
         /// <summary>
-        /// Only Bond and UnBond are accepted; any other value throws rather than being ignored.
+        /// Bond and UnBond create and remove the bond; None and BondingDisabled leave it as it is;
+        /// any other value throws rather than being ignored.
         /// </summary>
         public virtual Task UpdateBondingAsync(BondingOption bondingOption)
         {
@@ -114,6 +115,10 @@ namespace Syrora.MpHal.MediumService.Common.Bluetooth
 
                 case BondingOption.UnBond:
                     return this.device.RemoveBondAsync();
+
+                case BondingOption.None:
+                case BondingOption.BondingDisabled:
+                    return Task.CompletedTask;
 
                 default:
                     throw new InvalidOperationException($"Unknown BondingOption {bondingOption}");
