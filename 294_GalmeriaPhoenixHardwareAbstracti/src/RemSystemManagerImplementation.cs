@@ -216,15 +216,21 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager
             remSessionStorage.SetSession(session);
             switch (activityType)
             {
+                // AutoFit's names: its tube calibration starts a Measurement, its equalization step a
+                // Test, its in-situ speech mappings their REM procedure's speech mapping.
                 case RemActivityType.TubeCalibration:
+                case RemActivityType.Measurement:
                     this.Log().Debug("RemSystemManagerImplementation.StartRemActivityAction: Activity started. Type: {0}. Session id: {1}", activityType, remSessionId);
                     session.RemService!.StartTubeCalibration(activitySide);
                     break;
                 case RemActivityType.EqualizerAlignment:
+                case RemActivityType.Test:
                     this.Log().Debug("RemSystemManagerImplementation.StartRemActivityAction: Activity started. Type: {0}. Session id: {1}", activityType, remSessionId);
                     session.RemService!.StartEqualization(activitySide, activityType, measurementEnvironment, inputlevel, signalType, activityConfig.Duration);
                     break;
                 case RemActivityType.SpeechMapping:
+                case RemActivityType.SpeechMappingWithRem:
+                case RemActivityType.ierSimSpeechMapping:
                 case RemActivityType.NoiseMapping:
                     this.Log().Debug("RemSystemManagerImplementation.StartRemActivityAction: Activity started. Type: {0}. Session id: {1}", activityType, remSessionId);
                     // Speech and noise mapping always measure with normal vocal effort; only the
@@ -268,14 +274,18 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager
             switch (session.CurrentActivityType)
             {
                 case RemActivityType.TubeCalibration:
+                case RemActivityType.Measurement:
                     this.Log().Debug("RemSystemManagerImplementation.StopRemActivityAction: Activity stopped. Type: {0}. Session id: {1}", session.CurrentActivityType, remSessionId);
                     session.RemService!.StopTubeCalibration();
                     return;
                 case RemActivityType.EqualizerAlignment:
+                case RemActivityType.Test:
                     this.Log().Debug("RemSystemManagerImplementation.StopRemActivityAction: Activity stopped. Type: {0}. Session id: {1}", session.CurrentActivityType, remSessionId);
                     session.RemService!.StopEqualization();
                     return;
                 case RemActivityType.SpeechMapping:
+                case RemActivityType.SpeechMappingWithRem:
+                case RemActivityType.ierSimSpeechMapping:
                 case RemActivityType.NoiseMapping:
                 case RemActivityType.SpeechIntelligibilityIndex:
                     this.Log().Debug("RemSystemManagerImplementation.StopRemActivityAction: Activity stopped. Type: {0}. Session id: {1}", session.CurrentActivityType, remSessionId);

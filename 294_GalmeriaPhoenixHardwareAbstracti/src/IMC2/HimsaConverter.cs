@@ -81,9 +81,12 @@ public static class HimsaConverter
   {
     return signalType switch
     {
-      SignalType.Unknown or SignalType.Chirp => TSignalType.Unknown,
+      // AutoFit's steps: no stimulus of the system's own (None) and the instrument's own (OnAid)
+      // are of no type the system knows; its speech stimuli are speech.
+      SignalType.Unknown or SignalType.Chirp or SignalType.None or SignalType.OnAid => TSignalType.Unknown,
       SignalType.Noise => TSignalType.ShapedNoise,
       SignalType.Tone => TSignalType.Tone,
+      SignalType.SPEECH or SignalType.SPEECH_LP1000MAX => TSignalType.REAR_SPEECH,
       _ => throw new NotSupportedException(),
     };
   }
@@ -126,6 +129,10 @@ public static class HimsaConverter
       IMCErrorType.NoProbeSwitch => RemErrorCategory.TransducerError,
       IMCErrorType.BadCableConfigNSPMeas => RemErrorCategory.BadCableConfigNSPMeas,
       IMCErrorType.SignalConfigError => RemErrorCategory.ExternalSpeakerNotConnectedError,
+      // A request that gets no data back reports an empty result; a failed command has no category
+      // of its own.
+      IMCErrorType.NoDataError => RemErrorCategory.EmptyResultError,
+      IMCErrorType.IMC2CustomCommandError or IMCErrorType.IMC2InitialImcError => RemErrorCategory.Other,
       _ => throw new NotSupportedException(),
     };
   }
