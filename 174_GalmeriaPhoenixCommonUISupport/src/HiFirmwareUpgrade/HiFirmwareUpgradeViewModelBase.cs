@@ -853,7 +853,10 @@ public abstract class HiFirmwareUpgradeViewModelBase : PhoenixViewModelBase, IFi
                 GeneralMessage = null;
                 InlineBanner = null;
                 break;
+            // An aborted detection (NotDetected) and an unrecoverable one (Default) failed as well.
             case DetectionStatus.Failure:
+            case DetectionStatus.NotDetected:
+            case DetectionStatus.Default:
                 GeneralMessage = statusMessagesBuilder.Value.CreateStatusMessage(Mediums!.SelectedValue == UpgradeCommunicationMedium.TelririaProgrammer
                     ? StatusType.ConnectionLostHiU
                     : StatusType.ConnectionLostHi);
