@@ -146,7 +146,17 @@ public sealed class MediumDetectionManagerImplementation : IMediumDetectionManag
         public void UpgradeError(string errorId, string message) =>
             manager.UpgradeError?.Invoke(manager, new UpgradeErrorEventArgs(sessionId, errorId, message));
 
+        /// <summary>
+        /// The NoahLink Wireless upgrades report their progress as Loading (Started's progress) and their end as
+        /// Loaded (Completed).
+        /// </summary>
         public void UpgradeStatusChanged(MediumService.UpgradeStatus status, int progress) =>
-            manager.UpgradeStatusChanged?.Invoke(manager, new UpgradeStatusChangedEventArgs(sessionId, Enum.Parse<UpgradeStatus>(status.ToString()), progress));
+            manager.UpgradeStatusChanged?.Invoke(manager, new UpgradeStatusChangedEventArgs(sessionId, status switch
+            {
+                MediumService.UpgradeStatus.Started or MediumService.UpgradeStatus.Loading => UpgradeStatus.Started,
+                MediumService.UpgradeStatus.Completed or MediumService.UpgradeStatus.Loaded => UpgradeStatus.Completed,
+                MediumService.UpgradeStatus.Failed => UpgradeStatus.Failed,
+                _ => throw new ArgumentOutOfRangeException(nameof(status), status, null)
+            }, progress));
     }
 }

@@ -5,8 +5,8 @@ using global::Galmeria.Phoenix.BusinessLogic.MediumDetection;
 internal static class UpgradeStatusExtensions
 {
     /// <summary>
-    /// Statuses outside the three mapped ones yield null, so a caller cannot tell an unknown status
-    /// from a missing one.
+    /// The medium's Started comes with the upgrade's progress (0 to 100). Statuses outside the mapped
+    /// ones yield null, so a caller cannot tell an unknown status from a missing one.
     /// </summary>
     internal static UpgradeStatus? ToPhoenixType(this global::Syrora.MpHal.MediumDetectionManager.UpgradeStatus upgradeStatus)
     {
@@ -15,6 +15,9 @@ internal static class UpgradeStatusExtensions
                        global::Syrora.MpHal.MediumDetectionManager.UpgradeStatus.FirmwareIsUpToDate => UpgradeStatus.FirmwareIsUpToDate,
                        global::Syrora.MpHal.MediumDetectionManager.UpgradeStatus.DownloadingFirmware => UpgradeStatus.DownloadingFirmware,
                        global::Syrora.MpHal.MediumDetectionManager.UpgradeStatus.UpgradePerformed => UpgradeStatus.UpgradePerformed,
+                       global::Syrora.MpHal.MediumDetectionManager.UpgradeStatus.Started => UpgradeStatus.Progress,
+                       global::Syrora.MpHal.MediumDetectionManager.UpgradeStatus.Completed => UpgradeStatus.Completed,
+                       global::Syrora.MpHal.MediumDetectionManager.UpgradeStatus.Failed => UpgradeStatus.Failed,
                        _ => null
                    };
     }

@@ -186,6 +186,13 @@ internal sealed class RecordingEventBroker : AbstractEventBroker
 
     public override void InstrumentUpgradeSucceeded(string upgradeSessionId, string detectId, StrictSide side, string serialNumber, string newVersion, string bondingListRestoreStatus) => Upgrades.Enqueue((side, $"{newVersion} {bondingListRestoreStatus}"));
 
+    /// <summary>The programming device's firmware upgrade (its progress and its end), as the business logic reports it to the application.</summary>
+    internal System.Collections.Concurrent.ConcurrentQueue<string> MediumUpgrades { get; } = new();
+
+    public override void UpgradeFirmwareProgress(string fittingSessionId, string programmingMediumDevice, int progress) => MediumUpgrades.Enqueue($"Progress {progress}");
+
+    public override void UpgradeFirmwareCompleted(string fittingSessionId, string programmingMediumDevice, bool result) => MediumUpgrades.Enqueue($"Completed {result}");
+
     public override void ProgramLinkingChanged(string fittingSessionId, bool enabled) => ProgramEvents.Add($"Linking {enabled}");
 
     public override void ActiveProgramChanged(string fittingSessionId, ProgramSlot activeSlotId) => ProgramEvents.Add($"Active {activeSlotId}");
