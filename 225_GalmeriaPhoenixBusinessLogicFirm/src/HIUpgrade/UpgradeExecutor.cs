@@ -143,9 +143,9 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade
                     side,
                     detectId,
                     serial);
-            // Only an OK response counts; any other status skips ApplyUpdate and is shown to the
-            // user as an error.
-            var startReported = reportStatus == CloudResponseStatus.OK;
+            // An OK response counts, and so does the offline engine's NotSent (its registrations stay
+            // unsent); any other status skips ApplyUpdate and is shown to the user as an error.
+            var startReported = reportStatus is CloudResponseStatus.OK or CloudResponseStatus.NotSent;
 
             if (startReported)
             {
@@ -168,8 +168,8 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade
 
             if (!startReported)
             {
-                // Throws KeyNotFoundException for any non-OK status missing from errorTranslator.
-                var error = this.errorTranslator[reportStatus];
+                // A status missing from errorTranslator takes its Unknown row.
+                var error = this.errorTranslator.TryGetValue(reportStatus, out var known) ? known : this.errorTranslator[CloudResponseStatus.Unknown];
 
                 this.uiCallbacks.Value.RaiseInstrumentUpgradeError(hiUpgradeSessionId, detectId, side, serial, error);
             }
