@@ -89,9 +89,14 @@ internal static class HiEstimatedUpdateTime {
 
 	/// <summary>
 	/// A null generation or style falls back to the old-generation table, as does any device
-	/// without wireless upgrade support, whatever its generation.
+	/// without wireless upgrade support, whatever its generation. The tables hold the same media; a
+	/// medium they do not hold takes their Unknown row.
 	/// </summary>
 	private static UpdateTime GetUpdateTime(UpgradeCommunicationMedium medium, Version? generation, string? style, bool supportsWirelessUpgrade) {
+		if (!OldGenerationDevices.ContainsKey(medium)) {
+			medium = UpgradeCommunicationMedium.Unknown;
+		}
+
 		if (generation == null || style == null) {
 			return OldGenerationDevices[medium];
 		}

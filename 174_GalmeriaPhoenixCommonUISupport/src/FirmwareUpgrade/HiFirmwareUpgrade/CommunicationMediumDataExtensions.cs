@@ -18,6 +18,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.HiFirmwareUpgrade
                 case CommunicationMedium.Air:
                     return null;
                 case CommunicationMedium.Wireless:
+                case CommunicationMedium.WirelessReconnect:
+                case CommunicationMedium.RemoteAssistance:
                     return UpgradeCommunicationMedium.Wireless; // was WirelessHs, which 200 does not hold: the UI's wireless medium is 225's wireless medium (its update-time key)
                 case CommunicationMedium.Programmer:
                     // Only the programmer medium splits by speed; the cast gives both branches of
@@ -26,7 +28,10 @@ namespace Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.HiFirmwareUpgrade
                         ? UpgradeCommunicationMedium.TelririaProgrammer
                         : (UpgradeCommunicationMedium?) UpgradeCommunicationMedium.TelririaProgrammer; // were ProgrammerHs/ProgrammerLs: the UI's Programmer medium is the Telriria programmer (CommunicationDevicesProviderBase), 225's TelririaProgrammer; 225 takes the speed separately (IsHighSpeed)
                 case CommunicationMedium.Usb:
+                case CommunicationMedium.UsbCableMediumDirectConnection:
                     return UpgradeCommunicationMedium.Usb;
+                case CommunicationMedium.WiredSerial:
+                    return UpgradeCommunicationMedium.Serial;
                 case CommunicationMedium.Paeds:
                     return UpgradeCommunicationMedium.Unknown; // was PaedsProgrammer (and below NeuroLProgrammer, NeuroL): 225 holds no such upgrade medium; Unknown is its tables' row for a medium it does not know
                 case CommunicationMedium.NeuroL:

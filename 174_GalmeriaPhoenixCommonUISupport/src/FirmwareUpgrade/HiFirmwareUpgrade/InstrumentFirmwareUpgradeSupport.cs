@@ -41,7 +41,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.FirmwareUpgrade.HiFirmwareUpgrade
     /// token list.
     /// </summary>
     [Export(typeof(IInstrumentFirmwareUpgradeSupport), typeof(IFirmwareUpgradeSupport), typeof(IFirmwareUpgradeInformationProvider), typeof(IPhoenixModule), IsSingleton = true)]
-    internal class InstrumentFirmwareUpgradeSupport : Module, IInstrumentFirmwareUpgradeSupport, ILoggable
+    internal class InstrumentFirmwareUpgradeSupport : Module, IInstrumentFirmwareUpgradeSupport, IFirmwareUpgradeSupport, IFirmwareUpgradeInformationProvider, ILoggable
     {
         private readonly Lazy<IHiFirmwareUpgradeManager> hiFirmwareUpgradeManager;
         private readonly Lazy<IFirmwareUpgradeManager> firmwareUpgradeManager;
