@@ -17,7 +17,7 @@ namespace Phoenix.Managers.Tests;
 
 /// <remarks>Serves the capability service stand-in on its fixed loopback address: one test of the collection at a time.</remarks>
 [Collection("Capability service")]
-public class HearingAidFirmwareUpgradeTests
+public partial class HearingAidFirmwareUpgradeTests
 {
     /// <summary>
     /// The job: the hearing aid detected on the wired serial programmer (211, over 227 and the device layer on the

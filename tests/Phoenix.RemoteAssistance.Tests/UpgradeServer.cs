@@ -35,6 +35,9 @@ internal sealed class UpgradeServer : IDisposable
     /// <summary>The requests in order with the serial number they named.</summary>
     public ConcurrentQueue<(string Request, string SerialNumber)> Requests { get; } = new();
 
+    /// <summary>The requests answered 404 (Not Found).</summary>
+    public ConcurrentDictionary<string, bool> NotFound { get; } = new();
+
     private async Task Serve()
     {
         while (listener.IsListening)
@@ -52,7 +55,7 @@ internal sealed class UpgradeServer : IDisposable
             var request = context.Request.Url!.AbsolutePath.Trim('/').Split('/').Last();
             var query = JObject.Parse(new StreamReader(context.Request.InputStream).ReadToEnd());
             Requests.Enqueue((request, (string)query["SerialNumber"]));
-            object answer = request switch
+            object answer = NotFound.ContainsKey(request) ? null : request switch
             {
                 "packageinfo" => new { UpdatePackageUid = packageId, FinalImageVersion = version },
                 "package" => new { UpdatePackageIdentificationData = new { UpdatePackageUid = packageId, FinalImageVersion = version, PrimaryAppVersion = version, ReleaseNote = "Fixes" }, ZipData = Zip((string)query["ProductCategory"] == "HI") },

@@ -62,7 +62,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.HiFirmwareUpgrade
         };
 
         /// <summary>
-        /// Only these UpgradeError values are supported; any other value throws on lookup in
+        /// An UpgradeError with no entry here takes the unknown error's status in
         /// CreateStatusMessage.
         /// </summary>
         private readonly Dictionary<UpgradeError, StatusType> upgradeErrorToStatusType =
@@ -125,7 +125,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.HiFirmwareUpgrade
 
         public IUIDataItem CreateStatusMessage(UpgradeError upgradeError, StrictSide side)
         {
-            StatusType statusType = upgradeErrorToStatusType[upgradeError];
+            StatusType statusType = upgradeErrorToStatusType.TryGetValue(upgradeError, out var known) ? known : upgradeErrorToStatusType[UpgradeError.InstrumentNotUpdatedUnknownError];
             return GetStatusMessage(statusType, side);
         }
 
