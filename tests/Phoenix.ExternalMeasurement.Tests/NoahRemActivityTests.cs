@@ -79,7 +79,7 @@ public class NoahRemActivityTests
     {
         var (client, clientRecorder) = Recorder<IIMCControlClient>.Create();
         clientRecorder.Answer = (method, _) => method.Name == nameof(IIMCControlClient.GetCSignals) ? IMC2RetParam.NotSupported_2 : null;
-        var remService = new IMC2RemService(new IMC2Service(client), Recorder<IRemProgressDataConverter>.Create().Proxy);
+        using var remService = new IMC2RemService(new IMC2Service(client), new RemProgressDataConverter(new IMC2JsonExtractor()));
         var (callback, callbacks) = Recorder<IRemServiceCallback>.Create();
         remService.Subscribe(callback);
         remService.StartTubeCalibration(new[] { StrictSide.Left });
