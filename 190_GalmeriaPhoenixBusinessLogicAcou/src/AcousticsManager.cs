@@ -762,7 +762,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticsManager
 			var trimmerParameter = new TrimmerParameter(sessionData);
 			var reserveGainTrimmers = trimmerEngine.QueryTrimmerLocator(
 				trimmerParameter,
-				new[] { FormattableString.Invariant($"SystemPart=HearingInstrument\\ProgramSlot={activeProgram.ToProgramSlot()}\\Side={side}\\Unit=VolumeControl\\Name=ReserveGain") });
+				new[] { FormattableString.Invariant($"SystemPart=HearingInstrument\\ProgramSlot={activeProgram.ToProgramSlot().ToLocatorName()}\\Side={side}\\Unit=VolumeControl\\Name=ReserveGain") });
 
 			OnTrimmerChanged(sessionData.SessionId, reserveGainTrimmers);
 		}

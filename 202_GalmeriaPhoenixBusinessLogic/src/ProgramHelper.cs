@@ -37,6 +37,6 @@ public static class ProgramHelper
     /// active program yields the None slot name.
     /// </summary>
     public static string ReplaceActiveProgram(string query, ProgramId activeProgram) {
-        return query.Replace(ProgramSlot.Userprogram.ToString(), activeProgram.ToStandardProgramSlot().ToString());
+        return query.Replace(ProgramSlot.Userprogram.ToLocatorName(), activeProgram.ToStandardProgramSlot().ToLocatorName());
     }
 }

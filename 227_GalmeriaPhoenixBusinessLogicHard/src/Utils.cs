@@ -203,14 +203,14 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 
         /// <summary>
         /// UserDefined1 (the active program) maps to whatever program is currently active, while slots
-        /// 2 to 5 (P1 to P4) map to User1 to User4, one position lower.
+        /// 2 to 5 (P1 to P4) map to User1 to User4, one position lower; program A is the first program.
         /// </summary>
         internal static string ToHalProgram(this ProgramSlot program, FittingControlState fittingControlState)
         {
             var programId = program switch
             {
                 ProgramSlot.UserDefined1 or ProgramSlot.ActiveProgram => fittingControlState.ActiveProgram,
-                ProgramSlot.UserDefined2 or ProgramSlot.P1 => ProgramId.User1,
+                ProgramSlot.UserDefined2 or ProgramSlot.P1 or ProgramSlot.A or ProgramSlot.SlotA => ProgramId.User1,
                 ProgramSlot.UserDefined3 or ProgramSlot.P2 => ProgramId.User2,
                 ProgramSlot.UserDefined4 or ProgramSlot.P3 => ProgramId.User3,
                 ProgramSlot.UserDefined5 or ProgramSlot.P4 => ProgramId.User4,

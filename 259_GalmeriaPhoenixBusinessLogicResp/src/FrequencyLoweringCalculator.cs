@@ -129,7 +129,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
 
             // The configured locator is a format string. Side fills placeholder {0} and the
             // standard program slot fills {1}.
-            string locatorStr = string.Format(CultureInfo.InvariantCulture, configLocator, side, progSlot);
+            string locatorStr = string.Format(CultureInfo.InvariantCulture, configLocator, side, progSlot.ToLocatorName());
 
             var locators = new TrimmerLocator[] { TrimmerLocator.Parse(locatorStr) };
 

@@ -183,8 +183,8 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade.ApplicationCache
             // The active program is read once per call, so all queries in a batch are rewritten
             // against the same program.
             var activeProgram = programManager.GetActiveProgram(sessionId);
-            var activeProgramIdentifier = activeProgram.ToString();
-            var genericProgramIdentifier = ProgramSlot.ActiveProgram.ToString();
+            var activeProgramIdentifier = activeProgram.ToLocatorName();
+            var genericProgramIdentifier = nameof(ProgramSlot.ActiveProgram);
             var newQueries = new List<string>();
             foreach (var query in queries)
             {
