@@ -435,8 +435,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
 				// The trimmer is set to Disable and then back to Enable so the engine reapplies
 				// the tinnitus volume control after a program was deleted. Swapping the two calls
 				// would leave the control disabled.
-				ModifyTrimmer(data, $"SystemPart={SystemPart.HearingInstrument}\\Side={whichSideWasOn}\\Unit=LocalControl\\Name=TinnitusVolumeControlOnOff", DisableValue);
-				ModifyTrimmer(data, $"SystemPart={SystemPart.HearingInstrument}\\Side={whichSideWasOn}\\Unit=LocalControl\\Name=TinnitusVolumeControlOnOff", EnableValue);
+				ModifyTrimmer(data, $"SystemPart={nameof(SystemPart.HearingInstrument)}\\Side={whichSideWasOn}\\Unit=LocalControl\\Name=TinnitusVolumeControlOnOff", DisableValue);
+				ModifyTrimmer(data, $"SystemPart={nameof(SystemPart.HearingInstrument)}\\Side={whichSideWasOn}\\Unit=LocalControl\\Name=TinnitusVolumeControlOnOff", EnableValue);
 				// The binaural status is read before the toggle and written again afterwards, so
 				// the binaural setting is restored to its earlier enabled state.
 				if (binauralStatus)
@@ -506,7 +506,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
 			if( updatedMode != null)
 			{
 				var allPrograms = instrumentSelection.Programs.ProgramSetups;
-				var currentlyConfiguredProgram = allPrograms.FirstOrDefault(p => p.ProgramId.ToString().Equals(currentSetting));
+				var currentlyConfiguredProgram = allPrograms.FirstOrDefault(p => p.ProgramId.ToProgramName().Equals(currentSetting));
 
 				// The currently assigned program is kept when its template already matches the
 				// phone mode. For example, with mode "T" and an assigned program whose template is
@@ -531,7 +531,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
 				}
 			}
 
-			var updatedSetting = updatedProgramId.ToString();
+			var updatedSetting = updatedProgramId.ToProgramName();
 
 			if (updatedSetting == currentSetting)
 			{

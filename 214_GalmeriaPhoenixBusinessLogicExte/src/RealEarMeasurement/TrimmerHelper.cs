@@ -385,13 +385,13 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.RealEarMeasu
                 foreach (StrictSide strictSide in strictSides)
                 {
                     paths.Add(string.Format(CultureInfo.InvariantCulture, @"SystemPart={0}\Side={1}\ProgramSlot={2}\Unit={3}\Name={4}",
-                        remTrimmer.SystemPartScope, strictSide, program.ToString(), remTrimmer.TrimmerUnit, remTrimmer.TrimmerName));
+                        remTrimmer.SystemPartScope, strictSide, program.ToLocatorName(), remTrimmer.TrimmerUnit, remTrimmer.TrimmerName));
                 }
             }
             else
             {
                 paths.Add( string.Format(CultureInfo.InvariantCulture, @"SystemPart={0}\ProgramSlot={1}\Unit={2}\Name={3}",
-                    remTrimmer.SystemPartScope, program.ToString(), remTrimmer.TrimmerUnit, remTrimmer.TrimmerName));
+                    remTrimmer.SystemPartScope, program.ToLocatorName(), remTrimmer.TrimmerUnit, remTrimmer.TrimmerName));
             }
         }
         #endregion

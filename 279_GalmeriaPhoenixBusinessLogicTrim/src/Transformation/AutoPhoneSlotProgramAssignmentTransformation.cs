@@ -93,7 +93,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
         private string[] GetDisabledValues(TrimmerGetArguments arguments, StrictSide side, string programTemplate, IList<string> slots)
         {
             var programSetups = arguments.InstrumentSelectionData.Value(side).Programs.ProgramSetups;
-            return programSetups.Where(p => p.ProgramTemplate != programTemplate).Select(p => p.ProgramId.ToString()).Where(s => slots.Contains(s) && s != AutophoneProgramName).ToArray();
+            return programSetups.Where(p => p.ProgramTemplate != programTemplate).Select(p => p.ProgramId.ToProgramName()).Where(s => slots.Contains(s) && s != AutophoneProgramName).ToArray();
         }
 
         private static IList<string> GetSlotIds(TrimmerTransformationArguments arguments)
@@ -105,10 +105,10 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
             }
             StrictSide side = arguments.TrimmerDefinition.Side.Value;
             var programSetups = arguments.InstrumentSelectionData.Value(side).Programs.ProgramSetups;
-            var result = programSetups.Where(item => item.ProgramTemplate.Equals(phoneMicTemplateName) || item.ProgramTemplate.Equals(phoneCoilTemplateName) || item.ProgramTemplate.Equals(phoneMicCoilTemplateName)).Select(item => item.ProgramId.ToString()).ToList();
+            var result = programSetups.Where(item => item.ProgramTemplate.Equals(phoneMicTemplateName) || item.ProgramTemplate.Equals(phoneCoilTemplateName) || item.ProgramTemplate.Equals(phoneMicCoilTemplateName)).Select(item => item.ProgramId.ToProgramName()).ToList();
             // The AutoPhoneSlot id is always offered, even when no phone program exists, so the
             // list is never empty.
-            result.Add(ProgramId.AutoPhoneSlot.ToString());
+            result.Add(ProgramId.AutoPhoneSlot.ToProgramName());
             return result;
         }
 
@@ -164,7 +164,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
                 return AutophoneProgramName;
             }
 
-            return programSetup.ProgramId.ToString();
+            return programSetup.ProgramId.ToProgramName();
         }
     }
 }

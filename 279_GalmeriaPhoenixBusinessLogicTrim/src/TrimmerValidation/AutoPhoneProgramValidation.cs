@@ -65,7 +65,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerValidation
                     // A match that is missing or not a string prod reg gives null here and throws
                     // on the assignment.
                     var phoneStringProdReg = ProdRegsUtil.Find(arguments.ProdRegs, prodToLegalize) as StringProdRegs;
-                    phoneStringProdReg.Value = programId.ToString();
+                    phoneStringProdReg.Value = programId.ToProgramName();
                 }
             }
         }
