@@ -76,9 +76,8 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
                 var sd = TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.Side);
                 var slot = TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.ProgramSlot);
 
-                // The slot is compared with the enum's ToString form, so path slot text must match
-                // the enum member names.
-                if (unit == "Cros" && name == trimmerName && slot == activeProgramSlot.ToString())
+                // The slot is compared with the slot name the locators write.
+                if (unit == "Cros" && name == trimmerName && slot == activeProgramSlot.ToLocatorName())
                 {
                     // A trimmer whose side is the wildcard applies to both sides and is accepted
                     // for any requested side.

@@ -89,7 +89,7 @@ public static class NoiseSuppressionTrimmerHelper
         return 
             trimmers.SingleOrDefault(trimmer => 
                 TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.Name) == trimmerName &&
-                TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.ProgramSlot) == programSlot.ToString() &&
+                TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.ProgramSlot) == programSlot.ToLocatorName() &&
                 TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.Unit) == UnitName &&
                 (!side.HasValue || TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.Side) == side.Value.ToString()));
     }

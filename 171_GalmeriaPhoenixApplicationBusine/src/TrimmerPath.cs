@@ -89,7 +89,7 @@ public static partial class TrimmerPath
         var trimmerName = GetPart(trimmerPath, TrimmerPathKey.Name);
 
         return GetPart(trimmerPath, TrimmerPathKey.Side) == side.ToString() &&
-               GetPart(trimmerPath, TrimmerPathKey.ProgramSlot) == programSlot.ToString() &&
+               GetPart(trimmerPath, TrimmerPathKey.ProgramSlot) == programSlot.ToLocatorName() &&
                GetPart(trimmerPath, TrimmerPathKey.Unit) == trimmerUnit &&
                trimmerNames.Contains(trimmerName);
     }
@@ -122,7 +122,7 @@ public static partial class TrimmerPath
         var trimmerName = GetPart(trimmerPath, TrimmerPathKey.Name);
 
         return GetPart(trimmerPath, TrimmerPathKey.Unit) == trimmerUnit &&
-               GetPart(trimmerPath, TrimmerPathKey.ProgramSlot) == programSlot.ToString() &&
+               GetPart(trimmerPath, TrimmerPathKey.ProgramSlot) == programSlot.ToLocatorName() &&
                trimmerNames.Contains(trimmerName);
     }
 }

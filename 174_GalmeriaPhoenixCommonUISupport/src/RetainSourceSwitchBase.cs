@@ -56,7 +56,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         protected override void OnTrimmerChanged(TrimmerChangedEvent eventData)
         {
             base.OnTrimmerChanged(eventData);
-            var activeProgramSlot = ProgramManager.Value.GetActiveProgram(eventData.FittingSessionId).ToString();
+            var activeProgramSlot = ProgramManager.Value.GetActiveProgram(eventData.FittingSessionId).ToLocatorName();
             // The other side's lowering state is re-read only when the changed trimmer is the
             // opposite side's lowering-enable trimmer in the active program; other changes keep
             // the cached value.

@@ -1094,7 +1094,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
             // A path without a program slot, or with the prime slot, applies to every program, so
             // it counts alongside paths of the active slot.
             return gridTrimmers.Contains(trimmerName) &&
-                (trimmerProgramSlot == null || trimmerProgramSlot == ProgramSlot.Prime.ToString() || trimmerProgramSlot == this.ProgramSlot.ToString());
+                (trimmerProgramSlot == null || trimmerProgramSlot == ProgramSlot.Prime.ToString() || trimmerProgramSlot == this.ProgramSlot.ToLocatorName());
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Galmeria.Phoenix.Application.ApplicationCore;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
+using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.BusinessLogic.UndoRedoManager;
@@ -430,7 +431,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
                 return;
             }
 
-            var activeProgramSlot = this.ProgramManager.Value.GetActiveProgram(eventData.FittingSessionId).ToString();
+            var activeProgramSlot = this.ProgramManager.Value.GetActiveProgram(eventData.FittingSessionId).ToLocatorName();
 
             // Only events for this unit and trimmer name, on this side when one is set, and either
             // program-independent or in the active program, refresh this instance.

@@ -4,6 +4,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
     using System.Linq;
     using Galmeria.Phoenix.Application.ApplicationCore;
     using Galmeria.Phoenix.Application.BusinessTierFacade;
+    using Galmeria.Phoenix.BusinessLogic;
     using Galmeria.Phoenix.BusinessLogic.ProgramManager;
     using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
     using Galmeria.Phoenix.BusinessLogic.UndoRedoManager;
@@ -165,7 +166,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
                 return;
             }
 
-            var activeProgramSlot = this.ProgramManager.Value.GetActiveProgram(eventData.FittingSessionId).ToString();
+            var activeProgramSlot = this.ProgramManager.Value.GetActiveProgram(eventData.FittingSessionId).ToLocatorName();
 
             var trimmerPaths = eventData.TrimmerPath.Where(p =>
             {

@@ -96,11 +96,11 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine {
 				// queried without it, always in the active program slot.
 				if (trimmer.SystemPartScope == "HearingInstrument")
 				{
-					trimmerQueries.Add($"SystemPart={trimmer.SystemPartScope}\\Side={side}\\ProgramSlot={slot}\\Unit={trimmer.TrimmerUnit}\\Name={trimmer.TrimmerName}");
+					trimmerQueries.Add($"SystemPart={trimmer.SystemPartScope}\\Side={side}\\ProgramSlot={slot.ToLocatorName()}\\Unit={trimmer.TrimmerUnit}\\Name={trimmer.TrimmerName}");
 				}
 				else
 				{
-					trimmerQueries.Add($"SystemPart={trimmer.SystemPartScope}\\ProgramSlot={slot}\\Unit={trimmer.TrimmerUnit}\\Name={trimmer.TrimmerName}");
+					trimmerQueries.Add($"SystemPart={trimmer.SystemPartScope}\\ProgramSlot={slot.ToLocatorName()}\\Unit={trimmer.TrimmerUnit}\\Name={trimmer.TrimmerName}");
 				}
 			}
 

@@ -129,7 +129,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Tinnitus
             // The safety flag is refreshed before base.OnTrimmerChanged, so the base handler sees
             // the new value when it re-checks availability. Unlike Initialize, this uses the
             // active program, not Program1.
-            if (TinnitusTrimmerHelper.ContainsTinnitusMaxWearingTimeTrimmer(eventData.TrimmerPath, program.ToString(), this.SideValue.ToString()))
+            if (TinnitusTrimmerHelper.ContainsTinnitusMaxWearingTimeTrimmer(eventData.TrimmerPath, program.ToLocatorName(), this.SideValue.ToString()))
             {
                 this.safetyLevelExceeded = this.tinnitusManager.Value.IsSafetyLevelExceeded(eventData.FittingSessionId, program).Value(this.SideValue);
             }
@@ -145,7 +145,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Tinnitus
 
             // The on/off match is checked against the active program, but the state is then
             // re-read from Program1. That matches Initialize, which also reads Program1.
-            if (TinnitusTrimmerHelper.ContainsTinnitusOnOffTrimmer(eventData.TrimmerPath, program.ToString()))
+            if (TinnitusTrimmerHelper.ContainsTinnitusOnOffTrimmer(eventData.TrimmerPath, program.ToLocatorName()))
             {
                 this.isTinnitusOn = this.tinnitusSupport.Value.IsTinnitusOn(this.FittingSupport.Value.SessionId, ProgramSlot.Program1);
                 this.RaisePropertyChanged(nameof(this.IsAvailable), nameof(this.HandleOnTrimmerChanged));

@@ -444,8 +444,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.Tinnitus
 
             // The keys are always P1 to P4, whatever the device has. A slot with no NoiseType
             // trimmer maps to null. SingleOrDefault throws if two trimmers carry the same program
-            // part. The match relies on the path's program part being spelled like the enum name.
-            return this.allSlots.ToDictionary(s => s, s => tinnitusSetting.SingleOrDefault(t => TrimmerPath.GetPart(t.Path, TrimmerPathKey.Program) == s.ToString())?.Value);
+            // part. The match relies on the path's program part being spelled as the locators write the slot.
+            return this.allSlots.ToDictionary(s => s, s => tinnitusSetting.SingleOrDefault(t => TrimmerPath.GetPart(t.Path, TrimmerPathKey.Program) == s.ToLocatorName())?.Value);
         }
 
         public Sideable<bool> GetVolumeControlStatus(string sessionId)
@@ -611,7 +611,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Tinnitus
 
             // This is true when any changed path is the Tinnitus "OverallVolume" trimmer of the
             // active program. The program part is compared as the slot's enum name.
-            return e.TrimmerPath.Where(p => TrimmerPath.GetPart(p, TrimmerPathKey.TrimmerId) == "Tinnitus" && TrimmerPath.GetPart(p, TrimmerPathKey.Program) == activeProgramSlot.ToString() && TrimmerPath.GetPart(p, TrimmerPathKey.TrimmerName) == "OverallVolume").Any();
+            return e.TrimmerPath.Where(p => TrimmerPath.GetPart(p, TrimmerPathKey.TrimmerId) == "Tinnitus" && TrimmerPath.GetPart(p, TrimmerPathKey.Program) == activeProgramSlot.ToLocatorName() && TrimmerPath.GetPart(p, TrimmerPathKey.TrimmerName) == "OverallVolume").Any();
         }
 
     }

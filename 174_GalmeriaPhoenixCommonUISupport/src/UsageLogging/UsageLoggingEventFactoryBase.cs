@@ -780,7 +780,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.UsageLogging
                     var nrTransition = GetTrimmerValue(nrTransitionTrimmer);
 
                     return new SessionEvents.Program(
-                           slot: programSlot.ToString(),
+                           slot: programSlot.ToLocatorName(),
                            name: name,
                            noiseReduction: noiseManagement,
                            directionality: beamformingMode,

@@ -177,7 +177,7 @@ namespace Galmeria.Phoenix.GenieViews.Bimodal
                 return;
             }
 
-            string program = ProgramManager.Value.GetActiveProgram(eventData.FittingSessionId).ToString();
+            string program = ProgramManager.Value.GetActiveProgram(eventData.FittingSessionId).ToLocatorName();
             // The check uses the active program's name, while the flags below are still read from
             // slot 1.
             bool isTrimmerPathRelatedToFrequencyCutoffActiveOnValue = BimodalTrimmerHelper.ContainsFrequencyCutoffActiveTrimmer(eventData.TrimmerPath, side.ToString(), program);

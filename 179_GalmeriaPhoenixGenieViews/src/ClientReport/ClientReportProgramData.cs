@@ -290,7 +290,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
             // SingleOrDefault throws if more than one trimmer matches the slot, name and group.
             // The lookups below therefore rely on each such trimmer being unique per program slot
             // across both sides.
-            transientNoiseAttenuationTrimmer = trimmers.SingleOrDefault(trimmer => trimmer.Path.GetPart(TrimmerPathKey.ProgramSlot) == programSlot.ToString() &&
+            transientNoiseAttenuationTrimmer = trimmers.SingleOrDefault(trimmer => trimmer.Path.GetPart(TrimmerPathKey.ProgramSlot) == programSlot.ToLocatorName() &&
                         trimmer.Path.GetPart(TrimmerPathKey.TrimmerName) == "TransientNoiseAttenuationBinaural" &&
                         trimmer.Path.GetPart(TrimmerPathKey.ParameterGroup) == "NoiseReduction");
 
@@ -311,7 +311,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
 
             Trimmer transientNoiseReductionTrimmer = trimmers.SingleOrDefault(
                 trimmer =>
-                        trimmer.Path.GetPart(TrimmerPathKey.ProgramSlot) == programSlot.ToString() &&
+                        trimmer.Path.GetPart(TrimmerPathKey.ProgramSlot) == programSlot.ToLocatorName() &&
                         trimmer.Path.GetPart(TrimmerPathKey.TrimmerName) == "TransientNoiseReductionBinaural" &&
                         trimmer.Path.GetPart(TrimmerPathKey.ParameterGroup) == "NoiseReduction");
 
@@ -330,7 +330,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
 
             Trimmer windNoiseReductionTrimmer = trimmers.SingleOrDefault(
                         trimmer =>
-                        trimmer.Path.GetPart(TrimmerPathKey.ProgramSlot) == programSlot.ToString() &&
+                        trimmer.Path.GetPart(TrimmerPathKey.ProgramSlot) == programSlot.ToLocatorName() &&
                         trimmer.Path.GetPart(TrimmerPathKey.TrimmerName) == "NewBinauralWindNoiseReductionControl" &&
                         trimmer.Path.GetPart(TrimmerPathKey.ParameterGroup) == "NoiseReduction");
 
@@ -349,7 +349,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
 
             Trimmer spatialNoiseReductionTrimmer = trimmers.SingleOrDefault(
                         trimmer =>
-                        trimmer.Path.GetPart(TrimmerPathKey.ProgramSlot) == programSlot.ToString() &&
+                        trimmer.Path.GetPart(TrimmerPathKey.ProgramSlot) == programSlot.ToLocatorName() &&
                         trimmer.Path.GetPart(TrimmerPathKey.TrimmerName) == "BinauralNoiseManagement" &&
                         trimmer.Path.GetPart(TrimmerPathKey.ParameterGroup) == "BinauralProcessing");
 
@@ -371,7 +371,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
 
             Trimmer silencerControlTrimmer = trimmers.SingleOrDefault(
                         trimmer =>
-                        trimmer.Path.GetPart(TrimmerPathKey.ProgramSlot) == programSlot.ToString() &&
+                        trimmer.Path.GetPart(TrimmerPathKey.ProgramSlot) == programSlot.ToLocatorName() &&
                         trimmer.Path.GetPart(TrimmerPathKey.TrimmerName) == "SilencerControlBinaural" &&
                         trimmer.Path.GetPart(TrimmerPathKey.ParameterGroup) == "NoiseReduction");
 
@@ -585,7 +585,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
             // for the slot.
             Trimmer tinnitusSoundTypeTrimmer = trimmers.FirstOrDefault(t => t.Path.GetPart(TrimmerPathKey.ParameterGroup) == "Tinnitus"
                 && t.Path.GetPart(TrimmerPathKey.TrimmerName) == "NoiseType"
-                && t.Path.GetPart(TrimmerPathKey.ProgramSlot) == programSlot.ToString());
+                && t.Path.GetPart(TrimmerPathKey.ProgramSlot) == programSlot.ToLocatorName());
 
             if (isTinnitusToneEnabled && tinnitusSoundTypeTrimmer != null)
             {
@@ -884,7 +884,7 @@ namespace Galmeria.Phoenix.GenieViews.ClientReport
              .Where(t =>
                  t.Path.GetPart(TrimmerPathKey.ParameterGroup) == "FrequencyLowering" &&
                  t.Path.GetPart(TrimmerPathKey.Side) == side.ToString() &&
-                 (t.Path.GetPart(TrimmerPathKey.ProgramSlot) == programSlot.ToString() ||
+                 (t.Path.GetPart(TrimmerPathKey.ProgramSlot) == programSlot.ToLocatorName() ||
                      string.IsNullOrEmpty(t.Path.GetPart(TrimmerPathKey.ProgramSlot))
                  )
             ).ToList();

@@ -846,7 +846,7 @@ namespace Galmeria.Phoenix.GenieViews.FastDataViewReport
         private static void CreateAutomaticsData(ProgramSlot programSlot, Trimmer[] trimmers, FastDataViewReportProgram sideProgram, string locale)
         {
             var trimmer = trimmers.SingleOrDefault(trimmer =>
-                   TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.ProgramSlot) == programSlot.ToString()
+                   TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.ProgramSlot) == programSlot.ToLocatorName()
                    && TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.Function) == "TransientNoiseReductionBinaural"
                    && TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.FunctionGroup) == "NoiseReduction");
             if (trimmer?.Value is not null)
@@ -860,7 +860,7 @@ namespace Galmeria.Phoenix.GenieViews.FastDataViewReport
             }
 
             trimmer = trimmers.SingleOrDefault(trimmer =>
-                   TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.ProgramSlot) == programSlot.ToString()
+                   TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.ProgramSlot) == programSlot.ToLocatorName()
                    && TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.Function) == "BinauralNoiseManagement"
                    && TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.FunctionGroup) == "BinauralProcessing");
             if (trimmer?.Value is not null)
@@ -874,7 +874,7 @@ namespace Galmeria.Phoenix.GenieViews.FastDataViewReport
             }
 
             trimmer = trimmers.SingleOrDefault(trimmer =>
-               TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.ProgramSlot) == programSlot.ToString()
+               TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.ProgramSlot) == programSlot.ToLocatorName()
                && TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.Function) == "SilencerControlBinaural"
                && TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.FunctionGroup) == "NoiseReduction");
             // The row is shown only when the value differs from "On", so the printed text here is

@@ -112,7 +112,7 @@ namespace Galmeria.Phoenix.GenieViews.FrequencyLowering
                 return;
             }
 
-            var program = ProgramManager.Value.GetActiveProgram(eventData.FittingSessionId).ToString();
+            var program = ProgramManager.Value.GetActiveProgram(eventData.FittingSessionId).ToLocatorName();
 
             // Only changes to this ear's enable trimmer in the active program alter
             // isFrequencyLoweringOn. The state is then re-read from P1 to stay consistent with

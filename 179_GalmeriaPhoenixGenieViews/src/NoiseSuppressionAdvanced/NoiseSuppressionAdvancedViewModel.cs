@@ -256,7 +256,7 @@ namespace Galmeria.Phoenix.GenieViews.NoiseSuppressionAdvanced
                 return;
             }
 
-            string currentSlot = this.programManager.Value.GetActiveProgram(fittingSessionId).ToString();
+            string currentSlot = this.programManager.Value.GetActiveProgram(fittingSessionId).ToLocatorName();
 
             // Only changes that are relevant here are handled. The path must name a known trimmer
             // unit, belong to the "NoiseSuppression" configuration and target the active program

@@ -955,7 +955,7 @@ namespace Galmeria.Phoenix.GenieViews.RemSettings
         private void UpdateActiveProgram()
         {
             // Stored as text to compare with the program part of trimmer paths.
-            this.activeProgram = this.programManager.Value.GetActiveProgram(ActiveFittingSessionId).ToString();
+            this.activeProgram = this.programManager.Value.GetActiveProgram(ActiveFittingSessionId).ToLocatorName();
         }
 
         private void UpdateToolEnabledBasedOnBatteryChargingState()

@@ -778,7 +778,7 @@ namespace Galmeria.Phoenix.GenieViews.RemSettings
         {
             // The active program is kept as a string so it can be compared directly with the
             // XmlParamPart of a trimmer path.
-            this.activeProgram = programManager.Value.GetActiveProgram(ActiveFittingSessionId).ToString();
+            this.activeProgram = programManager.Value.GetActiveProgram(ActiveFittingSessionId).ToLocatorName();
         }
 
         private void UpdateToolEnabledBasedOnBatteryChargingState()

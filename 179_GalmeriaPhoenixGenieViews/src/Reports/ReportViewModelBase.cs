@@ -461,7 +461,7 @@ namespace Galmeria.Phoenix.GenieViews.Reports
             // and are included for any slot.
             return trimmers.Where(t => TrimmerPath.GetPart(t.Path, TrimmerPathKey.Unit) == "FrequencyLowering"
                && TrimmerPath.GetPart(t.Path, TrimmerPathKey.Side) == side.ToString()
-               && (TrimmerPath.GetPart(t.Path, TrimmerPathKey.ProgramSlot) == programSlot.ToString() || string.IsNullOrEmpty(TrimmerPath.GetPart(t.Path, TrimmerPathKey.ProgramSlot)))).ToList();
+               && (TrimmerPath.GetPart(t.Path, TrimmerPathKey.ProgramSlot) == programSlot.ToLocatorName() || string.IsNullOrEmpty(TrimmerPath.GetPart(t.Path, TrimmerPathKey.ProgramSlot)))).ToList();
         }
     }
 }

@@ -315,7 +315,7 @@ namespace Galmeria.Phoenix.GenieViews.ReserveGain
         {
             if (e.FittingSessionId == FittingSessionId)
             {
-                var currentSlot = programManager.Value.GetActiveProgram(e.FittingSessionId).ToString();
+                var currentSlot = programManager.Value.GetActiveProgram(e.FittingSessionId).ToLocatorName();
                 // Keeps only ReserveGain paths for the active program slot and this side. Changes
                 // to other trimmers, slots or ears cause no refresh.
                 var changedTrimmers = e.TrimmerPath.Where(p => TrimmerPath.GetPart(p, TrimmerPathKey.Unit) == "VolumeControl" &&

@@ -349,7 +349,7 @@ namespace Galmeria.Phoenix.GenieViews.SaveSettings
                 return string.Empty;
             }
 
-            string programSlot = ProgramManagerHelper.ToProgramSlot(programIndex).ToString();
+            string programSlot = ProgramManagerHelper.ToProgramSlot(programIndex).ToLocatorName();
             foreach (Trimmer trimmer in trimmers)
             {
                 string modelName = TrimmerPath.GetPart(trimmer.Path, TrimmerPathKey.ModelName);

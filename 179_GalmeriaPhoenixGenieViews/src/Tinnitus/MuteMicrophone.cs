@@ -120,7 +120,7 @@ public class MuteMicrophone : TrimmerBasedToggleCommand, ITinnitusControl
             return;
         }
 
-        var configuration = ProgramManager.Value.GetActiveProgram(eventData.FittingSessionId).ToString();
+        var configuration = ProgramManager.Value.GetActiveProgram(eventData.FittingSessionId).ToLocatorName();
 
         // The tinnitus state is read again only when the changed trimmer is the tinnitus on/off
         // trimmer for the active program, so other trimmer changes do not raise IsEnabled.

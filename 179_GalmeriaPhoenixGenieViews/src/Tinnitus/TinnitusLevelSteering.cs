@@ -110,7 +110,7 @@ public class TinnitusLevelSteering : TrimmerBasedToggleCommand, ITinnitusControl
             return;
         }
 
-        var configuration = ProgramManager.Value.GetActiveProgram(eventData.FittingSessionId).ToString();
+        var configuration = ProgramManager.Value.GetActiveProgram(eventData.FittingSessionId).ToLocatorName();
 
         // IsEnabled is raised only after a change to the tinnitus on/off trimmer of the active
         // program.

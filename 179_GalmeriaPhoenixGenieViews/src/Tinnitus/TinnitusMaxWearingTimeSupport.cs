@@ -131,7 +131,7 @@ namespace Galmeria.Phoenix.GenieViews.Tinnitus
 
         private void CheckMaxWearingTimeTrimmer(string[] trimmerPaths, StrictSide side, ProgramSlot programSlot)
         {
-            var programName = programSlot.ToString();
+            var programName = programSlot.ToLocatorName();
 
             // The on/off check takes no side, so toggling tinnitus refreshes both sides, while a
             // max-wearing-time change refreshes only its own side.

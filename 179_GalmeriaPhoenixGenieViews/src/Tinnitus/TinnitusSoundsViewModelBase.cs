@@ -276,9 +276,8 @@ namespace Galmeria.Phoenix.GenieViews.Tinnitus
                 var name = TrimmerPath.GetPart(path, TrimmerPathKey.TrimmerId);
                 var slot = TrimmerPath.GetPart(path, TrimmerPathKey.ProgramSlot);
 
-                // The slot is matched by comparing the path part against the active program's
-                // string form, so both must use the same text form.
-                if (part == "Tinnitus" && slot == activeSlot.ToString())
+                // The slot is matched by comparing the path part against the slot name the locators write.
+                if (part == "Tinnitus" && slot == activeSlot.ToLocatorName())
                 {
                     if (name == "TinnitusOnOff")
                     {
