@@ -49,9 +49,6 @@ namespace Galmeria.Phoenix.GenieViews
         /// Added at the end; putting new members anywhere else would shift the numbers of the
         /// members after them.
         /// </summary>
-        ClientReportTransferSettings,
-        // 179's AutoFit finish step previews all measurements and adjustments: the AutoFit report, the speech mapping one for a bilateral procedure
-        AutoFitAllMeasurementsAndAdjustments = AutoFitReport,
-        AutoFitAllMeasurementsAndAdjustments65 = SpeechmappingReport
+        ClientReportTransferSettings
     }
 }

@@ -89,6 +89,8 @@ public class ExternalMeasurementTests
         // The measured curves reached the session and were announced; the device reported no error.
         Assert.False(broker.Events.Any(e => e.StartsWith("Error")), string.Join("\n", broker.Events));
         Assert.Contains(broker.Events, e => e.StartsWith("Responses ") && e != "Responses 0");
+        // The result is kept under the level's key, which the Verifit screens and reports read it by.
+        Assert.Contains(manager.GetMeasurementResult(SessionId), r => r.Side == StrictSide.Left && r.InputLevelKey == "Avg65");
         Run(queue, () => manager.Disconnect(SessionId));
     }
 

@@ -281,8 +281,8 @@ public class AutoFitStepFinishViewModel : AutoFitStepViewModelBase, IAutoFitFini
         // A bilateral REM procedure uses the 65 report variant, and every other procedure uses the
         // default report.
         var printoutId = remProcedureProvider.Value.GetRemProcedure() == RemProcedure.Bilateral
-                             ? PrintoutId.AutoFitAllMeasurementsAndAdjustments65
-                             : PrintoutId.AutoFitAllMeasurementsAndAdjustments;
+                             ? PrintoutId.SpeechmappingReport
+                             : PrintoutId.AutoFitReport;
 
         var parameters = new ReportPreviewParameters
         {

@@ -628,7 +628,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
             // Validation spectrum. For example, if levels are Soft, Avg65 and Loud75 and only
             // Avg65 is validated, the result is Soft and Loud75.
             return levels.Where(l => measurements.Any(m => m.Side == side
-                && m.InputLevelKey == l.ToString()
+                && m.InputLevelKey == l.ToLevelName()
                 && m.Measurements.Any(s => s.SpectrumType == VerifitSpectrumType.Validation)) == false)
                 .ToArray();
         }
@@ -1006,7 +1006,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
                 .Where(l => allLevels.Any(c => c.Id == l))
                 .Select(x => new Level
                 {
-                    Key = x.ToString(),
+                    Key = x.ToLevelName(),
                     IsMandatory = ClfsConfiguration.AutomaticMandatoryLevels.Contains(x)
                 })               
                 .ToArray();
@@ -1018,7 +1018,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
                 .Where(l => allLevels.Any(c => c.Id == l))
                 .Select(l => new Level
                 {
-                    Key = l.ToString()
+                    Key = l.ToLevelName()
                 })
                 .ToList();
 
@@ -1142,7 +1142,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
                 return false;
             }
             var levelMeasurements = measurements.Where(c => c.Side == side
-                && c.InputLevelKey == level.ToString())
+                && c.InputLevelKey == level.ToLevelName())
                 .ToArray();
 
             if (levelMeasurements.Length == 0)

@@ -82,9 +82,9 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
                     {
                         // Only a restored result whose level is both preferred and re-measured
                         // now, on this side, loses its initial curves. Levels are matched by their
-                        // string form, as stored in InputLevelKey.
-                        if (context.PreferredLevels.Any(c => c.ToString() == previousResult.InputLevelKey)
-                            && outputs.Any(o => o.InputLevel.ToString() == previousResult.InputLevelKey)
+                        // name, as stored in InputLevelKey.
+                        if (context.PreferredLevels.Any(c => c.ToLevelName() == previousResult.InputLevelKey)
+                            && outputs.Any(o => o.InputLevel.ToLevelName() == previousResult.InputLevelKey)
                             && previousResult.Side == side
                         )
                         {
@@ -156,14 +156,14 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
 
             var response = new MeasurementResponse
             {
-                LevelKey = output.InputLevel.ToString(),
+                LevelKey = output.InputLevel.ToLevelName(),
                 Side = output.Side,
                 SpectrumTypes = updatedCurves.ToArray()
             };
 
             var result = new VerifitMeasurementResult
             {
-                InputLevelKey = output.InputLevel.ToString(),
+                InputLevelKey = output.InputLevel.ToLevelName(),
                 Side = output.Side,
                 Slot = output.Slot,
                 Measurements = measurements.ToArray()
@@ -216,14 +216,14 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
                     }));
                     measurementResponses.Add(new MeasurementResponse()
                     {
-                        LevelKey = data.level.ToString(),
+                        LevelKey = data.level.ToLevelName(),
                         Side = data.contextSide,
                         SpectrumTypes = types.ToArray()
                     });
 
                     results.Add(new VerifitMeasurementResult()
                     {
-                        InputLevelKey = data.level.ToString(),
+                        InputLevelKey = data.level.ToLevelName(),
                         Side = data.contextSide,
                         Slot = validOutputs[0].Slot,
                         Measurements = measurements.ToArray()
@@ -285,7 +285,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
             List<VerifitSpectrumType> curvesToUpdate)
         {
             StrictSide side = output.Side;
-            string inputLevel = output.InputLevel.ToString();
+            string inputLevel = output.InputLevel.ToLevelName();
             var measurements = new List<VerifitSpectrum>();
             // MPO levels get only MPO curves. Other levels get their measured curves followed by
             // an optional target.
@@ -468,7 +468,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
         {
             foreach (VerifitMeasurementResult result in results)
             foreach (MeasurementOutput output in outputs)
-                if (result.InputLevelKey == output.InputLevel.ToString() && result.Side == output.Side)
+                if (result.InputLevelKey == output.InputLevel.ToLevelName() && result.Side == output.Side)
                 {
                     yield return result;
                 }

@@ -206,7 +206,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
                         return false;
                     }
 
-                    if (a.measurement.InputLevelKey != LevelId.SpeechMapping.ToString() ||
+                    if (a.measurement.InputLevelKey != LevelId.SpeechMapping.ToLevelName() ||
                         !a.spectrumTypes.Contains(VerifitSpectrumType.OriginalSpeechSpectrum))
                     {
                         return false;

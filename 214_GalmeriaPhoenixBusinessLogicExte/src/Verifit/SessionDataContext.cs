@@ -68,14 +68,14 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
                 {
                     var siiSnapshot = new SiiMeasurement()
                     {
-                        Level = singleLevel.ToString(),
+                        Level = singleLevel.ToLevelName(),
                         LevelValue = Verifit.Converters.VerifitConverter.ConvertLevelIdToInt(singleLevel),
                         Side = singleSide,
                     };
                     // SingleOrDefault throws if the stored results hold more than one entry for
                     // the same side and input level. MergeResults is what keeps that pair unique
                     // in the stored results.
-                    var measurement = savedMeasurementResults?.SingleOrDefault(x => x.Side == singleSide && x.InputLevelKey == singleLevel.ToString());
+                    var measurement = savedMeasurementResults?.SingleOrDefault(x => x.Side == singleSide && x.InputLevelKey == singleLevel.ToLevelName());
                     var initial = measurement?[VerifitSpectrumType.FINAL_AID];
                     var validation = measurement?[VerifitSpectrumType.VALIDATION_AID];
 
