@@ -119,7 +119,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
                 return string.Empty;
             }
 
-            return this.stringResolver.Value.GetString("String.Common.ProgramSlot." + slot, locale);
+            return this.stringResolver.Value.GetString("String.Common.ProgramSlot." + slot.ToLocatorName(), locale);
         }
 
         /// <summary>

@@ -996,7 +996,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine
 
         private static Audiometry GetAudiometry(ClinicalPatientData clinicalPatient)
         {
-            var defaultAudiometry = new Audiometry { AudiometryMethod = AudiometryMethod.Manual, AudiometryTransducer = AudiometryTransducer.PTA, AudiometryUnit = AudiometryUnit.PureTone };
+            var defaultAudiometry = new Audiometry { AudiometryMethod = AudiometryMethod.Manual, AudiometryTransducer = AudiometryTransducer.CrossPhones, AudiometryUnit = AudiometryUnit.PureTone };
             // Missing audiometry is treated as manual pure-tone audiometry, so no ABR correction
             // applies.
             return clinicalPatient.Audiometry ?? defaultAudiometry;

@@ -26,7 +26,4 @@ public enum AudiometryTransducer
     OpenEarSpeaker,
     Other,
     Tdh39,
-
-    // The pure-tone audiometry default of the audiogram processing: headphones (CrossPhones)
-    PTA = CrossPhones,
 }

@@ -24,9 +24,6 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     Lab4 = 19,
     HathThreshold = 20,
     HathResult = 21,
-    // The office conversion's names for the masked/unmeasurable tags.
-    MaskedNoStatus = Masked,
-    MaskedNotMeasurable = MaskedUnmeasurable,
     NotMeasurable = 200,
     // The tag names 174's audiogram tooltip parses: a normal reading (None, Measurable), no response, unmeasurable (own values)
     None = 201, Measurable = 202, MeasurableNoResponse = 203, UnmeasurableNoResponse = 204, MeasurableUnmeasurable = 205, UnmeasurableUnmeasurable = 206

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;
 using Galmeria.Phoenix.Composition;
 
@@ -64,7 +65,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.TransferSettings
             }
             // Slot names are resolved from a resource key built from the SlotId, so each slot id
             // needs a matching string resource.
-            var notTransferredProgramStrings = slots.Select(slot => stringResolver.Value.GetString($"String.Common.ProgramSlot.{slot.SlotId}") + " " + slot.Label);
+            var notTransferredProgramStrings = slots.Select(slot => stringResolver.Value.GetString($"String.Common.ProgramSlot.{slot.SlotId.ToLocatorName()}") + " " + slot.Label);
             var notTransferredSlotsString = string.Join(", ", notTransferredProgramStrings);
             var suffix = stringResolver.Value.GetString(suffixKey);
             return notTransferredSlotsString + " " + suffix;

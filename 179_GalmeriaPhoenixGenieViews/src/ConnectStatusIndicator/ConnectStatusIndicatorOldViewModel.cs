@@ -115,9 +115,9 @@ namespace Galmeria.Phoenix.GenieViews.ConnectStatusIndicator
          if (status == ConnectStatus.Connected || status == ConnectStatus.AtACoupler || status == ConnectStatus.NotDetected)
          {
             // The resource key is built from the enum member name, e.g. Connected gives
-            // "String.ConnectIndicator.ToolTip.Connected". Renaming a member changes which string
-            // is looked up.
-            this.ToolTip = $"String.ConnectIndicator.ToolTip.{status}".GetString();
+            // "String.ConnectIndicator.ToolTip.Connected" (NotDetected by its own name, which ToString
+            // may give as another name of its value). Renaming a member changes which string is looked up.
+            this.ToolTip = $"String.ConnectIndicator.ToolTip.{(status == ConnectStatus.NotDetected ? nameof(ConnectStatus.NotDetected) : status.ToString())}".GetString();
          }
          else
          {

@@ -414,7 +414,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
                 LoggingExtensions.PerformanceAreasLogging?.OnAddingProgram();
                 // The undo step is created before the change, so undoing it brings back the state
                 // before the save.
-                CreateUndoRedoSnapshot(sessionId, UndoRedoFormatAdd, ProgramSlotPrefix + programSlot);
+                CreateUndoRedoSnapshot(sessionId, UndoRedoFormatAdd, ProgramSlotPrefix + programSlot.ToLocatorName());
                 programManager.Value.Add(sessionId, programsConfiguration, programInfoProvider.Value.BaseProgram);
                 return;
             }
@@ -428,7 +428,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
                 return;
             }
             LoggingExtensions.PerformanceAreasLogging?.OnEditingProgram();
-            CreateUndoRedoSnapshot(sessionId, UndoRedoFormatEdit, ProgramSlotPrefix + programSlot);
+            CreateUndoRedoSnapshot(sessionId, UndoRedoFormatEdit, ProgramSlotPrefix + programSlot.ToLocatorName());
             programManager.Value.Edit(sessionId, programsConfiguration, programSlot, programInfoProvider.Value.BaseProgram);
         }
 

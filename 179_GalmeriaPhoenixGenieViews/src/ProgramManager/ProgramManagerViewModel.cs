@@ -180,7 +180,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
                         () => CanEditOrChangePrograms)
                     {
                         Id = slot.ToString(),
-                        GraphicKey = slot.ToString(),
+                        GraphicKey = slot.ToLocatorName(),
                         IsChecked = slot == currentSelectedProgram
                     };
 

@@ -272,7 +272,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
             for (var i = 0; i < availableSlots.Length; i++)
             {
                 var slot = availableSlots[i];
-                var slotName = slot.ToString();
+                var slotName = slot.ToLocatorName();
                 var slotPrograms = availablePrograms.Where(program => program.PossibleSlots.Contains(slot)).ToList();
 
                 var sortedPrograms =
@@ -311,7 +311,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
 
             if (newSlotToSelect.HasValue)
             {
-                newSlotName = newSlotToSelect.ToString();
+                newSlotName = newSlotToSelect.Value.ToLocatorName();
                 newSlotToSelect = null;
             }
             else if (itemToChange != null)
@@ -370,7 +370,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
             // availableSlots.Length here or the lookup overflows the array.
             newSlotToSelect = availableSlots[numberOfPrograms];
             var fittingSessionId = fittingSupport.Value.SessionId;
-            CreateUndoRedoSnapshot(fittingSessionId, UndoRedoFormatAdd, $"{ProgramSlotPrefix}{newSlotToSelect}");
+            CreateUndoRedoSnapshot(fittingSessionId, UndoRedoFormatAdd, $"{ProgramSlotPrefix}{newSlotToSelect?.ToLocatorName()}");
             programManager.Value.Add(fittingSessionId, data.Configuration, programInfoProvider.Value.BaseProgram);
         }
 
@@ -381,7 +381,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
             newSlotToSelect = slotId;
             var fittingSessionId = fittingSupport.Value.SessionId;
             var actionKey = data.Change == ProgramChangeKind.Rationale ? UndoRedoFormatChangeRationale : UndoRedoFormatEdit;
-            CreateUndoRedoSnapshot(fittingSessionId, actionKey, ProgramSlotPrefix + slotId);
+            CreateUndoRedoSnapshot(fittingSessionId, actionKey, ProgramSlotPrefix + slotId.ToLocatorName());
             programManager.Value.Edit(fittingSessionId, data.Configuration, slotId, programInfoProvider.Value.BaseProgram);
         }
 
@@ -442,7 +442,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
             var current = ProgramList.Single(p => p.ChangeCurrentProgramCommand.IsChecked);
             var currentIndex = ProgramList.IndexOf(current);
             var currentProgramSlot = availableSlots[currentIndex];
-            var currentId = $"{ProgramSlotPrefix}{currentProgramSlot}";
+            var currentId = $"{ProgramSlotPrefix}{currentProgramSlot.ToLocatorName()}";
             // The copy goes to the first empty slot, the same slot rule used for adding.
             var newProgram = availableSlots[numberOfPrograms];
             newSlotToSelect = newProgram;
@@ -466,7 +466,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
             // After a deletion the selection returns to the first slot, which is never deleted.
             newSlotToSelect = ProgramSlot.Program1;
             var fittingSessionId = fittingSupport.Value.SessionId;
-            CreateUndoRedoSnapshot(fittingSessionId, UndoRedoFormatDelete, ProgramSlotPrefix + slotToDelete);
+            CreateUndoRedoSnapshot(fittingSessionId, UndoRedoFormatDelete, ProgramSlotPrefix + slotToDelete.ToLocatorName());
 
             programManager.Value.Delete(fittingSessionId, slotToDelete);
         }
@@ -503,8 +503,8 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
             var secondProgramSlot = availableSlots[secondIndex];
             newSlotToSelect = secondProgramSlot;
 
-            var firstId = $"{ProgramSlotPrefix}{firstProgramSlot}";
-            var secondId = $"{ProgramSlotPrefix}{secondProgramSlot}";
+            var firstId = $"{ProgramSlotPrefix}{firstProgramSlot.ToLocatorName()}";
+            var secondId = $"{ProgramSlotPrefix}{secondProgramSlot.ToLocatorName()}";
 
             var fittingSessionId = fittingSupport.Value.SessionId;
             CreateUndoRedoSnapshot(fittingSessionId, UndoRedoFormatSwap, firstId, secondId);

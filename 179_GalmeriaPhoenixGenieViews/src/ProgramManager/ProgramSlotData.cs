@@ -348,7 +348,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
             LoggingExtensions.PerformanceAreasLogging?.OnCopyingProgram();
             // The undo snapshot is taken before the change so that undo restores the state from
             // before the copy; the same order holds for delete, swap, move and rationale edits.
-            CreateUndoRedoSnapshot(UndoRedoFormatCopy, ProgramSlotPrefix + ProgramSlot.ToString());
+            CreateUndoRedoSnapshot(UndoRedoFormatCopy, ProgramSlotPrefix + ProgramSlot.ToLocatorName());
             programManager.Value.Copy(SessionId, ProgramSlot, firstEmptySlot);
         }
 
@@ -378,7 +378,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
                     ["Ok"] = () =>
                     {
                         LoggingExtensions.PerformanceAreasLogging?.OnDeletingProgram();
-                        CreateUndoRedoSnapshot(UndoRedoFormatDelete, ProgramSlotPrefix + ProgramSlot.ToString());
+                        CreateUndoRedoSnapshot(UndoRedoFormatDelete, ProgramSlotPrefix + ProgramSlot.ToLocatorName());
                         programManager.Value.Delete(SessionId, ProgramSlot);
                     },
                     ["Cancel"] = null
@@ -423,7 +423,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
             if (shouldSwap)
             {
                 LoggingExtensions.PerformanceAreasLogging?.OnSwappingProgram();
-                CreateUndoRedoSnapshot(UndoRedoFormatSwap, ProgramSlotPrefix + ProgramSlot.ToString(), ProgramSlotPrefix + targetData.ProgramSlot.ToString());
+                CreateUndoRedoSnapshot(UndoRedoFormatSwap, ProgramSlotPrefix + ProgramSlot.ToLocatorName(), ProgramSlotPrefix + targetData.ProgramSlot.ToLocatorName());
                 programManager.Value.Swap(SessionId, ProgramSlot, targetData.ProgramSlot);
             }
         }
@@ -468,7 +468,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
             {
                 LoggingExtensions.PerformanceAreasLogging?.OnMovingProgram();
                 var target = FindTargetSlot(targetGapIndex);
-                CreateUndoRedoSnapshot(UndoRedoFormatMove, ProgramSlotPrefix + ProgramSlot.ToString(), ProgramSlotPrefix + target.ToString());
+                CreateUndoRedoSnapshot(UndoRedoFormatMove, ProgramSlotPrefix + ProgramSlot.ToLocatorName(), ProgramSlotPrefix + target.ToLocatorName());
                 programManager.Value.Move(SessionId, ProgramSlot, target);
             }
         }
@@ -647,7 +647,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
         private void ExecuteContinue(string rationale)
         {
             LoggingExtensions.PerformanceAreasLogging?.OnEditingProgram();
-            CreateUndoRedoSnapshot(UndoRedoFormatChangeRationale, ProgramSlotPrefix + ProgramSlot.ToString());
+            CreateUndoRedoSnapshot(UndoRedoFormatChangeRationale, ProgramSlotPrefix + ProgramSlot.ToLocatorName());
 
             var value = availablePrograms.First(x => x.ProgramValue.Name == slotConfiguration.ProgramValue.Name).Rationales.First(x => x.Name == rationale);
 

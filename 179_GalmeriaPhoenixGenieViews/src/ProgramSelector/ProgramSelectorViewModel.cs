@@ -369,7 +369,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramSelector
                 newList.Add(new ProgramSelectorUICommand(() => SelectProgram(programIndex), () => CanSelectProgram(programIndex))
                 {
                     Id = "ProgramSelector.SelectProgram." + programIndex,
-                    GraphicKey = ProgramManagerHelper.ToProgramSlot(programIndex).ToString(),
+                    GraphicKey = ProgramManagerHelper.ToProgramSlot(programIndex).ToLocatorName(),
                     ShowRationale = oneProgram
                 });
             }

@@ -932,8 +932,8 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     private static readonly Dictionary<AudiogramStatus, OfficeAudiogramMeasurementTag> StatusToTag = new Dictionary
       <AudiogramStatus, OfficeAudiogramMeasurementTag>
         {
-          { AudiogramStatus.MaskedNoStatus, OfficeAudiogramMeasurementTag.MaskedNoStatus },
-          { AudiogramStatus.MaskedNotMeasurable, OfficeAudiogramMeasurementTag.MaskedNotMeasurable },
+          { AudiogramStatus.MaskedNoStatus, OfficeAudiogramMeasurementTag.Masked },
+          { AudiogramStatus.MaskedNotMeasurable, OfficeAudiogramMeasurementTag.MaskedUnmeasurable },
           { AudiogramStatus.MaskedNoResponse, OfficeAudiogramMeasurementTag.MaskedNoResponse },
           { AudiogramStatus.NoResponse, OfficeAudiogramMeasurementTag.NoResponse },
           { AudiogramStatus.NotMeasurable, OfficeAudiogramMeasurementTag.NotMeasurable },
@@ -949,8 +949,8 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     private static readonly Dictionary<OfficeAudiogramMeasurementTag, AudiogramStatus> TagToStatus = new Dictionary
       <OfficeAudiogramMeasurementTag, AudiogramStatus>
         {
-          { OfficeAudiogramMeasurementTag.MaskedNoStatus, AudiogramStatus.MaskedNoStatus },
-          { OfficeAudiogramMeasurementTag.MaskedNotMeasurable, AudiogramStatus.MaskedNotMeasurable },
+          { OfficeAudiogramMeasurementTag.Masked, AudiogramStatus.MaskedNoStatus },
+          { OfficeAudiogramMeasurementTag.MaskedUnmeasurable, AudiogramStatus.MaskedNotMeasurable },
           { OfficeAudiogramMeasurementTag.MaskedNoResponse, AudiogramStatus.MaskedNoResponse },
           { OfficeAudiogramMeasurementTag.NoResponse, AudiogramStatus.NoResponse },
           { OfficeAudiogramMeasurementTag.NotMeasurable, AudiogramStatus.NotMeasurable },
