@@ -163,13 +163,14 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
             }
 
             #region Local functions
-            // Any flush status outside the four mapped values throws rather than falling back to a
+            // Any flush status outside the five mapped values throws rather than falling back to a
             // default.
             InstrumentFlushStatus ConvertFlushStatus(FlushStatus flushStatus) => flushStatus switch
             {
                 FlushStatus.NotConnected => InstrumentFlushStatus.NotConnected,
                 FlushStatus.FlushingNotStarted => InstrumentFlushStatus.FlushingNotStarted,
                 FlushStatus.FlushingInProgress => InstrumentFlushStatus.FlushingInProgress,
+                FlushStatus.InProgressAndPending => InstrumentFlushStatus.FlushInProgressAnotherPending,
                 FlushStatus.FlushingDone => InstrumentFlushStatus.FlushingDone,
                 _ => throw new ArgumentOutOfRangeException(nameof(flushStatus))
             };
