@@ -34,7 +34,8 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
             switch (connectScenario)
             {
                 case ConnectScenario.Connect:
-                    // Connect runs the full list. A stopping conflict hides everything after it.
+                case ConnectScenario.ConnectToSelected:
+                    // Connect, to the detected or the selected instruments, runs the full list. A stopping conflict hides everything after it.
                     // FirmwareUpgradeInProgress comes before the version checks, and
                     // FactorySettings comes before the per-fitting checks.
                     this.detectionConflicts = new IDetectionConflict[]
