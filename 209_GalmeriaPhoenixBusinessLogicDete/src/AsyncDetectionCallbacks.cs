@@ -98,9 +98,9 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
                 return;
             switch (detectState)
             {
-                // Both terminal states end the collection, so enumerating Instruments stops.
-                case DetectionState.LastInstrumentDetected:
-                case DetectionState.NoInstrumentFound:
+                // The completed detection (the last instrument detected, or none found) ends the
+                // collection, so enumerating Instruments stops.
+                case DetectionState.Completed:
                     // The task completes before adding is closed; an instrument arriving in
                     // between would still be accepted.
                     tcs.TrySetResult(true);

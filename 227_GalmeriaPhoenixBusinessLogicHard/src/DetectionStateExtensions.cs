@@ -36,13 +36,15 @@ internal static class DetectionStateExtensions
     /// <returns>Phoenix enum.</returns>
     internal static DetectionState? ToPhoenixType(this global::Syrora.MpHal.HIConnectionManager.DetectionState detectionState)
     {
-        // This is the reverse of ToHalType and must stay in step with it. An unlisted
-        // hardware-layer state becomes null instead of throwing.
+        // This is the reverse of ToHalType and must stay in step with it; a failed detection, which
+        // Phoenix has no name for, ends as aborted. An unlisted hardware-layer state becomes null
+        // instead of throwing.
         return detectionState switch
         {
             global::Syrora.MpHal.HIConnectionManager.DetectionState.Started => DetectionState.Started,
             global::Syrora.MpHal.HIConnectionManager.DetectionState.Completed => DetectionState.Completed,
-            global::Syrora.MpHal.HIConnectionManager.DetectionState.Aborted => DetectionState.Aborted,
+            global::Syrora.MpHal.HIConnectionManager.DetectionState.Aborted or
+                global::Syrora.MpHal.HIConnectionManager.DetectionState.Failed => DetectionState.Aborted,
             global::Syrora.MpHal.HIConnectionManager.DetectionState.NoDetectionLoopRunning => DetectionState.NoDetectionLoopRunning,
             global::Syrora.MpHal.HIConnectionManager.DetectionState.DetectionLoopRunning => DetectionState.DetectionLoopRunning,
             global::Syrora.MpHal.HIConnectionManager.DetectionState.DetectionLoopPaused => DetectionState.DetectionLoopPaused,
