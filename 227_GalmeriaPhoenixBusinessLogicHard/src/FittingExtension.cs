@@ -39,13 +39,19 @@ internal static class DeviceDataRetrievalOptionExtensions
 internal static class FlushDeviceDataPersistanceOptionExtensions
 {
     /// <summary>
-    /// Only the two image sources are mapped; any other member gives null, which callers must check
-    /// before passing it on.
+    /// The two image sources and the two audible options keep their names; a flush now or after the
+    /// data processing is the HAL's flush with no persistence option; any other member gives null,
+    /// which callers must check before passing it on.
     /// </summary>
     internal static Syrora.MpHal.FittingManager.FlushDeviceDataPersistanceOption?
         ToHalType(this FlushDeviceDataPersistanceOption flushDeviceDataPersistanceOption) =>
         flushDeviceDataPersistanceOption switch
         {
+            FlushDeviceDataPersistanceOption.Audible => Syrora.MpHal.FittingManager.FlushDeviceDataPersistanceOption.Audible,
+            FlushDeviceDataPersistanceOption.AudibleAndPersisted => Syrora.MpHal.FittingManager
+                .FlushDeviceDataPersistanceOption.AudibleAndPersisted,
+            FlushDeviceDataPersistanceOption.Immediately or FlushDeviceDataPersistanceOption.WaitForDataProcessing =>
+                Syrora.MpHal.FittingManager.FlushDeviceDataPersistanceOption.None,
             FlushDeviceDataPersistanceOption.FromCachedImage => Syrora.MpHal.FittingManager
                 .FlushDeviceDataPersistanceOption.FromCachedImage,
             FlushDeviceDataPersistanceOption.FromQuickSyncImage => Syrora.MpHal.FittingManager
@@ -103,7 +109,8 @@ internal static class LoggedVCDataExtensions
 internal static class SetDeviceDataPersistanceOptionExtensions
 {
     /// <summary>
-    /// Four persistence targets are mapped one-to-one; an unmatched value gives null.
+    /// Four persistence targets, the four audible options and None are mapped one-to-one; an
+    /// unmatched value gives null.
     /// </summary>
     internal static SetDeviceDataPersistanceOption? ToPhoenixType(
         this Syrora.MpHal.FittingManager.SetDeviceDataPersistanceOption setDeviceDataPersistanceOption) =>
@@ -116,12 +123,20 @@ internal static class SetDeviceDataPersistanceOptionExtensions
             Syrora.MpHal.FittingManager.SetDeviceDataPersistanceOption.ToHi => SetDeviceDataPersistanceOption.ToHi,
             Syrora.MpHal.FittingManager.SetDeviceDataPersistanceOption.ToQuickSyncImage =>
                 SetDeviceDataPersistanceOption.ToQuickSyncImage,
+            Syrora.MpHal.FittingManager.SetDeviceDataPersistanceOption.AudibleAndBackgroundPersist =>
+                SetDeviceDataPersistanceOption.AudibleAndBackgroundPersist,
+            Syrora.MpHal.FittingManager.SetDeviceDataPersistanceOption.AudibleAndInstantlyPersist =>
+                SetDeviceDataPersistanceOption.AudibleAndInstantlyPersist,
+            Syrora.MpHal.FittingManager.SetDeviceDataPersistanceOption.AudibleOnly => SetDeviceDataPersistanceOption.AudibleOnly,
+            Syrora.MpHal.FittingManager.SetDeviceDataPersistanceOption.PersistOnly => SetDeviceDataPersistanceOption.PersistOnly,
+            Syrora.MpHal.FittingManager.SetDeviceDataPersistanceOption.None => SetDeviceDataPersistanceOption.None,
             _ => null
         };
 
     /// <summary>
     /// Must list the same members as ToPhoenixType above so a value converted both ways comes back
-    /// unchanged.
+    /// unchanged; only WithDeviceDataCacheSave, a write the instrument persists at once, has no way
+    /// back.
     /// </summary>
     internal static Syrora.MpHal.FittingManager.SetDeviceDataPersistanceOption? ToHalType(
         this SetDeviceDataPersistanceOption setDeviceDataPersistanceOption) =>
@@ -134,6 +149,13 @@ internal static class SetDeviceDataPersistanceOptionExtensions
             SetDeviceDataPersistanceOption.ToHi => Syrora.MpHal.FittingManager.SetDeviceDataPersistanceOption.ToHi,
             SetDeviceDataPersistanceOption.ToQuickSyncImage =>
                 Syrora.MpHal.FittingManager.SetDeviceDataPersistanceOption.ToQuickSyncImage,
+            SetDeviceDataPersistanceOption.AudibleAndBackgroundPersist =>
+                Syrora.MpHal.FittingManager.SetDeviceDataPersistanceOption.AudibleAndBackgroundPersist,
+            SetDeviceDataPersistanceOption.AudibleAndInstantlyPersist or SetDeviceDataPersistanceOption.WithDeviceDataCacheSave =>
+                Syrora.MpHal.FittingManager.SetDeviceDataPersistanceOption.AudibleAndInstantlyPersist,
+            SetDeviceDataPersistanceOption.AudibleOnly => Syrora.MpHal.FittingManager.SetDeviceDataPersistanceOption.AudibleOnly,
+            SetDeviceDataPersistanceOption.PersistOnly => Syrora.MpHal.FittingManager.SetDeviceDataPersistanceOption.PersistOnly,
+            SetDeviceDataPersistanceOption.None => Syrora.MpHal.FittingManager.SetDeviceDataPersistanceOption.None,
             _ => null
         };
 }

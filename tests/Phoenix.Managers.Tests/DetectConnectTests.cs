@@ -78,6 +78,20 @@ public class DetectConnectTests
         await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => ConnectionStatus(host) == InstrumentConnectionStatus.MainCommunicationConnection);
     }
 
+    /// <summary>The product configuration the instrument is fitted with (its model and acoustics).</summary>
+    internal static Dictionary<string, object> FittedHipcConfiguration() => new()
+    {
+        ["GenericModel"] = "HIPC.GenericModel.GM7",
+        ["InternalInstrumentModel"] = "HIPC.InternalInstrumentModel.Alpha",
+        ["HardwarePlatform"] = "HIPC.HardwarePlatform.HP1",
+        ["ReleasePackageVersion"] = DeviceLayer.Managers.Tests.InstrumentModel.ReleasePackageVersion,
+        ["EarPiece"] = "HIPC.EarPiece.A",
+        ["Hook"] = "HIPC.Hook.B",
+        ["Vent"] = "HIPC.Vent.A",
+        ["Tubing"] = "HIPC.Tubing.B",
+        ["FittingLevelAcoustics"] = "HIPC.FittingLevelAcoustics.A",
+    };
+
     internal static async Task FitAsync(DeviceLayer.Managers.Tests.Host host)
     {
         DeviceLayer.Managers.Tests.InstrumentModel.AsNew(host.Device);
@@ -86,18 +100,7 @@ public class DetectConnectTests
         var data = new Syrora.MpHal.HearingInstrumentContracts.DeviceData
         {
             FittingId = Guid.NewGuid(),
-            HipcConfiguration = new Dictionary<string, object>
-            {
-                ["GenericModel"] = "HIPC.GenericModel.GM7",
-                ["InternalInstrumentModel"] = "HIPC.InternalInstrumentModel.Alpha",
-                ["HardwarePlatform"] = "HIPC.HardwarePlatform.HP1",
-                ["ReleasePackageVersion"] = DeviceLayer.Managers.Tests.InstrumentModel.ReleasePackageVersion,
-                ["EarPiece"] = "HIPC.EarPiece.A",
-                ["Hook"] = "HIPC.Hook.B",
-                ["Vent"] = "HIPC.Vent.A",
-                ["Tubing"] = "HIPC.Tubing.B",
-                ["FittingLevelAcoustics"] = "HIPC.FittingLevelAcoustics.A",
-            },
+            HipcConfiguration = FittedHipcConfiguration(),
             HiidSelection = new Syrora.MpHal.HearingInstrumentContracts.HiidData { Version = DeviceLayer.Managers.Tests.InstrumentModel.HiidVersion, Properties = new Dictionary<string, object>
             {
                 ["HIID.ApplicationStagingInfo.FittedSide"] = "Left",

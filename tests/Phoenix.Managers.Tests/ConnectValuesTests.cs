@@ -1,0 +1,114 @@
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.ActionQueue;
+using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
+using Galmeria.Phoenix.BusinessLogic.Fitting;
+using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
+using Galmeria.Phoenix.BusinessLogic.SessionStorage;
+using Galmeria.Phoenix.HalDataTypes;
+
+namespace Phoenix.Managers.Tests;
+
+/// <summary>
+/// The values the detect and connect flows (209, 211) and the fitting facade (227) pass to the HAL through 227's
+/// conversions, on a hearing aid detected and connected on the wired stand-in.
+/// </summary>
+public class ConnectValuesTests
+{
+    private const string SessionId = DetectConnectTests.SessionId;
+
+    private static async Task<DeviceLayer.Managers.Tests.Host> ConnectedAsync()
+    {
+        var host = DetectConnectTests.Compose();
+        await DetectConnectTests.FitAsync(host);
+        await DetectConnectTests.ConnectAsync(host, await DetectConnectTests.DetectAsync(host));
+        return host;
+    }
+
+    private static MediumConnectionSession Medium(DeviceLayer.Managers.Tests.Host host)
+    {
+        Assert.True(host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForRead(SessionId, out var medium));
+        return medium;
+    }
+
+    /// <summary>
+    /// The fitting as the connect flow read it from the instrument, given a new fitting id, is written back with the Phoenix
+    /// default persistence (None) and flushed waiting for the data processing, as the fitting facade does, through 227's
+    /// adapter: the instrument holds the new fitting.
+    /// </summary>
+    [Fact]
+    public async Task AFittingIsWrittenAndFlushedToTheInstrument()
+    {
+        var host = DetectConnectTests.Compose();
+        await DetectConnectTests.FitAsync(host);
+        var instrument = await DetectConnectTests.DetectAsync(host);
+        await DetectConnectTests.ConnectAsync(host, instrument);
+        var medium = Medium(host);
+        var port = medium.ConnectionState.Value(StrictSide.Left).CommunicationPort;
+        var fitting = host.Get<IFittingManager>();
+        var hipc = DetectConnectTests.FittedHipcConfiguration();
+        var data = await fitting.GetDeviceDataAsync(medium.MediumConnectionId, port, hipc, null, DeviceDataRetrievalOption.ForceFromHi);
+        data.FittingId = Guid.NewGuid();
+
+        await fitting.SetDeviceDataAsync(medium.MediumConnectionId, port, data);
+        await fitting.FlushDeviceDataAsync(medium.MediumConnectionId, port, FlushDeviceDataPersistanceOption.WaitForDataProcessing);
+
+        Assert.Equal(data.FittingId, (await fitting.GetDeviceDataAsync(medium.MediumConnectionId, port, hipc, null, DeviceDataRetrievalOption.ForceFromHi)).FittingId);
+    }
+
+    /// <summary>
+    /// A parameter changed while the side's flush runs leaves a flush pending behind it; the connect info still converts.
+    /// </summary>
+    [Fact]
+    public async Task TheConnectInfoOfASideWhoseFlushIsPendingConverts()
+    {
+        var host = await ConnectedAsync();
+        Assert.True(host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForWrite(SessionId, out var write));
+        using (write)
+        {
+            write.Session.ConnectionState.Value(StrictSide.Left).FlushStatus = FlushStatus.FlushAgain;
+            write.Commit();
+        }
+
+        var info = host.Get<IConnectManager>().GetConnectInfo(SessionId);
+
+        Assert.Equal(InstrumentFlushStatus.FlushInProgressAnotherPending, info.Value(StrictSide.Left).FlushStatus);
+    }
+
+    /// <summary>
+    /// The user disconnects the connected hearing aid (the connect engine's soft disconnect): the HAL disconnects and closes
+    /// the instrument's port and the side is reset.
+    /// </summary>
+    [Fact]
+    public async Task AUsersDisconnectReachesTheInstrument()
+    {
+        var host = await ConnectedAsync();
+
+        host.Get<IConnectManager>().Disconnect(SessionId);
+        await host.Get<IActionQueue>().WaitForPendingActionsAsync(SessionId);
+
+        Assert.Equal((InstrumentConnectionStatus.Disconnected, null), (Medium(host).ConnectionState.Value(StrictSide.Left).ConnectionStatus, Medium(host).ConnectionState.Value(StrictSide.Left).CommunicationPort));
+    }
+
+    /// <summary>
+    /// The detect retry (the user's "search again" while a side is not connected) detects the instrument again on the
+    /// session's medium, in the standard scan mode.
+    /// </summary>
+    [Fact]
+    public async Task ADetectRetryDetectsTheInstrument()
+    {
+        var host = DetectConnectTests.Compose();
+        var instrument = await DetectConnectTests.DetectAsync(host);
+        Assert.True(host.Get<ISessionStorage>().TryGetSessionForWrite(SessionId, out var select));
+        using (select)
+        {
+            select.Session.InstrumentSelection.Assign(StrictSide.Left, new InstrumentSelectionData { SerialNumber = instrument.Serial, InstrumentKey = instrument.HipcConfiguration });
+            select.Commit();
+        }
+
+        host.Get<IConnectManager>().Retry(SessionId);
+
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => Medium(host).DetectedInstruments?.Length > 0);
+        Assert.Equal(instrument.Serial, Assert.Single(Medium(host).DetectedInstruments.OfType<Galmeria.Phoenix.BusinessLogic.DetectedInstruments.PhoenixCompleteInstrument>()).Serial);
+    }
+}
