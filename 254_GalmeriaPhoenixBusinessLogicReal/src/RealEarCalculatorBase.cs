@@ -118,7 +118,9 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
                     isInterpolated = true;
                     isMouldToAddCorrection = true;
                     break;
+                // Selection asks for the default setup (ITE + foam plug), as no acoustics come with it.
                 case RECDMeasurementSetup.ITEFoamPlug:
+                case RECDMeasurementSetup.Selection:
                     bteMould = 0;
                     isInterpolated = true;
                     isMouldToAddCorrection = false;
@@ -373,8 +375,10 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
         {
             switch (measurementSetup)
             {
-                // ITE foam plug is the reference setup, so it is returned as is, without a copy.
+                // ITE foam plug is the reference setup, so it is returned as is, without a copy;
+                // Selection asks for the default setup.
                 case RECDMeasurementSetup.ITEFoamPlug:
+                case RECDMeasurementSetup.Selection:
                     return recdPredicted;
 
                 case RECDMeasurementSetup.BTEFoamPlug:
