@@ -84,7 +84,8 @@ public class IdentityProvider : IIdentityProvider, IIdentityTokenProvider
         // Values outside the listed cases throw.
         return policyType switch
         {
-            PolicyType.SignIn => Policy.SignIn,
+            // The professional's token for the consumer-side services is the signed-in one.
+            PolicyType.SignIn or PolicyType.B2BC2C => Policy.SignIn,
             PolicyType.SignUp => Policy.SignUp,
             PolicyType.ResetPassword => Policy.ResetPassword,
             PolicyType.EditProfile => Policy.EditProfile,
