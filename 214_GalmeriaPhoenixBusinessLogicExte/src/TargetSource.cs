@@ -521,9 +521,11 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager
             switch (procedure)
             {
                 case AutoFitProcedure.FirFit:
+                case AutoFitProcedure.InsertionGain:
                     autoFitSpectrum.Id.SpectrumType = AutoFitSpectrumType.RemoteFirFit;
                     break;
                 case AutoFitProcedure.Usp:
+                case AutoFitProcedure.Speechmapping:
                     autoFitSpectrum.Id.SpectrumType = AutoFitSpectrumType.RemoteTarget;
                     break;
                 default:
@@ -562,6 +564,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager
             switch (procedure)
             {
                 case AutoFitProcedure.FirFit:
+                case AutoFitProcedure.InsertionGain:
                     frequencyRange = frequencyRangeProvider.Value.GetFrequencyRange(ResponseType.Gain, curveType,
                         gainStimulusType, rationaleName);
                     response = responseEngine.Value.GetGainResponse(sessionData, signalDefinitions.ToArray(),
@@ -571,6 +574,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager
                         ?.Values;
                     break;
                 case AutoFitProcedure.Usp:
+                case AutoFitProcedure.Speechmapping:
                     frequencyRange = frequencyRangeProvider.Value.GetFrequencyRange(ResponseType.Output, curveType,
                         gainStimulusType, rationaleName);
                     response = responseEngine.Value.GetOutputResponse(sessionData, signalDefinitions.ToArray(),
