@@ -809,6 +809,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
                 case ProgramSlot.P2: return ProgramId.P2;
                 case ProgramSlot.P3: return ProgramId.P3;
                 case ProgramSlot.P4: return ProgramId.P4;
+                // Slot C is the third slot (A, B, C).
+                case ProgramSlot.ProgramSlotC: return ProgramId.P3;
 
                 // Invalid case:
                 default:

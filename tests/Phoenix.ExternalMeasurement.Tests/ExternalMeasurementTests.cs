@@ -25,7 +25,7 @@ namespace Phoenix.ExternalMeasurement.Tests;
 /// </summary>
 public class ExternalMeasurementTests
 {
-    private const string SessionId = "fitting-rem";
+    internal const string SessionId = "fitting-rem";
 
     /// <summary>A call of the manager as the program's service layer makes it: queued in the fitting session's context.</summary>
     private static void Run(IActionQueue queue, Action call)
@@ -164,6 +164,12 @@ public class ExternalMeasurementTests
     /// </summary>
     private static (IClfsManager Manager, IActionQueue Queue, ISessionStorage Sessions) Compose(IFittingEngineEventBroker broker)
     {
+        var container = ComposeContainer(broker);
+        return (container.Resolve<IClfsManager>(), container.Resolve<IActionQueue>(), container.Resolve<ISessionStorage>());
+    }
+
+    internal static IContainer ComposeContainer(IFittingEngineEventBroker broker)
+    {
         var container = new Container().WithDependencyInjectionAdapter();
         var services = new ServiceCollection();
         new Galmeria.Phoenix.Common.Composition.Windows.ContainerConfiguration().Configure(services);
@@ -297,6 +303,6 @@ public class ExternalMeasurementTests
             create.Commit();
         }
 
-        return (container.Resolve<IClfsManager>(), container.Resolve<IActionQueue>(), container.Resolve<ISessionStorage>());
+        return container;
     }
 }

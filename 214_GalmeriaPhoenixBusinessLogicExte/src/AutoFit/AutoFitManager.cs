@@ -806,7 +806,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
                 this.measurementDataAccessor.Value.AddSideToReprescribeForSpeechmapping(sessionData, side);
                 this.measurementDataAccessor.Value.SetIsManualTrimmingDone(sessionData, side, true);
 
-                if (procedure == RemProcedure.AutoFit)
+                if (procedure == RemProcedure.InsertionGain)
                 {
                     this.printCore.Value.SetReugForPrint(sessionData, new[] { side });
                 }

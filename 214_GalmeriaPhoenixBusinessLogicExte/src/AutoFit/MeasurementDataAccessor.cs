@@ -292,7 +292,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
                 var procedure = this.GetRemProcedure(sessionData);
                 var realEarData = sessionData.ClientData.ClinicalPatient.RealEarData;
 
-                bool isAutoFit = procedure == RemProcedure.AutoFit;
+                bool isAutoFit = procedure == RemProcedure.InsertionGain;
 
                 // An REUG counts only when it is present and has at least one frequency and one
                 // value. An empty stored curve does not allow AutoFit to start.

@@ -79,12 +79,12 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 
         /// <summary>
         /// When no procedure is passed, the procedure stored in the data store is used. Any
-        /// procedure other than AutoFit or SpeechMapping gives false.
+        /// procedure other than InsertionGain or SpeechMapping gives false.
         /// </summary>
         public bool HasAutoFitPrintReportResults(SessionData sessionData, RemProcedure? remProcedure = null)
         {
             var activeRemProcedure = remProcedure ?? printDataAccessor.Value.GetRemProcedure(sessionData);
-            if (activeRemProcedure == RemProcedure.AutoFit)
+            if (activeRemProcedure == RemProcedure.InsertionGain)
             {
                 return AutoFitPrintDataContainsGraphsInfo(
                     sessionData.ClientData.ClinicalPatient.AutoFitPrintData);

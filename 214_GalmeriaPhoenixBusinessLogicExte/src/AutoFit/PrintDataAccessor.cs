@@ -93,7 +93,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
             // Only REAG and Speechmapping clear anything. Any other procedure leaves the print
             // data as it is, with no exception.
             var procedure = GetRemProcedure(sessionData);
-            if (RemProcedure.Reag == procedure)
+            if (RemProcedure.InsertionGain == procedure)
             {
                 RemoveAutomaticReagFromPrintData(sessionData, sides);
             }
@@ -325,7 +325,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
         {
             var state = GetTemporarySession<AutoFitManagerState>(sessionData);
             var procedure = state.RemProcedure;
-            if (procedure == RemProcedure.Reag)
+            if (procedure == RemProcedure.InsertionGain)
             {
                 // Copies are taken so that edits to the live data during the procedure do not
                 // reach the stored initial state. A missing side stores null.
@@ -351,7 +351,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
         {
             var state = GetTemporarySession<AutoFitManagerState>(sessionData);
             var procedure = GetRemProcedure(sessionData);
-            if (procedure == RemProcedure.Reag)
+            if (procedure == RemProcedure.InsertionGain)
             {
                 RestoreInitialAutoFitPrintData(sessionData, side, state);
             }
@@ -370,7 +370,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
             var procedure = GetRemProcedure(sessionData);
             switch (procedure)
             {
-                case RemProcedure.Reag: CreateReagPrintDataSnapshot(sessionData, side); break;
+                case RemProcedure.InsertionGain: CreateReagPrintDataSnapshot(sessionData, side); break;
                 case RemProcedure.Speechmapping: CreateSpeechmappingPrintDataSnapshot(sessionData, side); break;
                 default: throw new NotSupportedException("Not supported REM procedure was selected");
             }
