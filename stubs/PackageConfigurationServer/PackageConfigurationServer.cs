@@ -101,7 +101,8 @@ public sealed class PackageConfigurationServer : IDisposable
             return;
         }
 
-        if (packages.TryGetValue(path, out var package))
+        // A package published without content is listed but no longer held: its download is not found.
+        if (packages.TryGetValue(path, out var package) && package.Content != null)
         {
             context.Response.ContentType = "application/zip";
             context.Response.OutputStream.Write(package.Content);

@@ -238,6 +238,7 @@ namespace Syrora.MpConfig.PackageUpdates
             {
                 //Unable to download package from the server
                 case AddPackageStatus.UnableToDownload:
+                case AddPackageStatus.Throttled:
                     Logger?.LogError($"PCS> The package {package} was not found when querying the remote server - URI: {package.PackageUri}");
                     return (PackageAvailabilityStatus.NotFound, new ErrorInformation { ErrorMessage = addPackageResult.Message });
                 case AddPackageStatus.Ok:

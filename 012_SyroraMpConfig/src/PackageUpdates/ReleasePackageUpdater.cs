@@ -197,9 +197,10 @@ namespace Syrora.MpConfig.PackageUpdates
 
             switch (addResult.Status)
             {
-                // A Missing result is returned without touching the portfolio, and it is reported
+                // A Missing or Throttled result is returned without touching the portfolio, and it is reported
                 // as NotFound rather than as an error.
                 case AddPackageStatus.Missing:
+                case AddPackageStatus.Throttled:
                     // can happen if we get some stale informations from the cache. Not necessarily an error really
                     Logger?.LogError($"PCS> The package {package} was not found when querying the remote server - URI: {package.PackageUri}");
                     return (PackageAvailabilityStatus.NotFound, new ErrorInformation { ErrorMessage = addResult.Message });

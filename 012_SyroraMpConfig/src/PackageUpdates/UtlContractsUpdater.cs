@@ -181,6 +181,7 @@ public class UtlContractsUpdater : IUtlContractsUpdater
 
             // Both failure states leave the document untouched and only mark the result as failed.
             case AddPackageStatus.NotFound:
+            case AddPackageStatus.Throttled:
             case AddPackageStatus.UnknownError:
                 success = false;
                 break;
@@ -201,6 +202,7 @@ public class UtlContractsUpdater : IUtlContractsUpdater
         switch (result.Status)
         {
             case AddPackageStatus.NotFound:
+            case AddPackageStatus.Throttled:
                 Logger.LogError($"{nameof(UtlContractsUpdater)}> The package {package} was not found when querying the remote server - URI: {package.PackageUri}");
                 return (PackageAvailabilityStatus.NotFound, new ErrorInformation { ErrorMessage = result.Message });
 
