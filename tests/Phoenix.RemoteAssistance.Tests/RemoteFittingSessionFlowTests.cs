@@ -39,7 +39,7 @@ public class RemoteFittingSessionFlowTests
     private static string FittingSessionId;
 
     /// <summary>The hearing-aid user's app: its end of the cloud session and of the visit's channel.</summary>
-    private sealed class App : IRemoteAssistanceCloudSessionCallbacks, IRemoteAssistanceCloudTransportCallbacks
+    internal sealed class App : IRemoteAssistanceCloudSessionCallbacks, IRemoteAssistanceCloudTransportCallbacks
     {
         public readonly ConcurrentQueue<string> Visit = new();
         public readonly ConcurrentQueue<RemoteAssistanceConnectionStatus> Connection = new();
@@ -99,7 +99,7 @@ public class RemoteFittingSessionFlowTests
     }
 
     /// <summary>The session from turning on to off; <paramref name="duringVisit"/> runs once the visit has started.</summary>
-    private static List<string> RunSession(Action<App, IEventAggregator, Action<Func<RemoteAssistanceStateBase, bool>>> duringVisit)
+    internal static List<string> RunSession(Action<App, IEventAggregator, Action<Func<RemoteAssistanceStateBase, bool>>> duringVisit)
     {
         var configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
         // The installation's data folder holds the product's configuration database (the CommonUI component configuration the
