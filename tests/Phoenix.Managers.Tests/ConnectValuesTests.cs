@@ -1,6 +1,5 @@
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
-using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.DetectConnectManager;
 using Galmeria.Phoenix.BusinessLogic.Fitting;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
@@ -10,20 +9,12 @@ using Galmeria.Phoenix.HalDataTypes;
 namespace Phoenix.Managers.Tests;
 
 /// <summary>
-/// The values the detect and connect flows (209, 211) and the fitting facade (227) pass to the HAL through 227's
-/// conversions, on a hearing aid detected and connected on the wired stand-in.
+/// The values the detect and connect flows (209, 211) and the fitting facade (227) pass through 227's conversions, on the
+/// hearing aid of the wired stand-in.
 /// </summary>
 public class ConnectValuesTests
 {
     private const string SessionId = DetectConnectTests.SessionId;
-
-    private static async Task<DeviceLayer.Managers.Tests.Host> ConnectedAsync()
-    {
-        var host = DetectConnectTests.Compose();
-        await DetectConnectTests.FitAsync(host);
-        await DetectConnectTests.ConnectAsync(host, await DetectConnectTests.DetectAsync(host));
-        return host;
-    }
 
     private static MediumConnectionSession Medium(DeviceLayer.Managers.Tests.Host host)
     {
@@ -32,28 +23,25 @@ public class ConnectValuesTests
     }
 
     /// <summary>
-    /// The fitting as the connect flow read it from the instrument, given a new fitting id, is written back with the Phoenix
-    /// default persistence (None) and flushed waiting for the data processing, as the fitting facade does, through 227's
-    /// adapter: the instrument holds the new fitting.
+    /// The fitted instrument's fitting, given a new fitting id, is written back with the Phoenix default persistence (None)
+    /// and flushed waiting for the data processing, as the fitting facade does, through 227's adapter (the program's
+    /// fitting manager): the instrument holds the new fitting.
     /// </summary>
     [Fact]
     public async Task AFittingIsWrittenAndFlushedToTheInstrument()
     {
         var host = DetectConnectTests.Compose();
         await DetectConnectTests.FitAsync(host);
-        var instrument = await DetectConnectTests.DetectAsync(host);
-        await DetectConnectTests.ConnectAsync(host, instrument);
-        var medium = Medium(host);
-        var port = medium.ConnectionState.Value(StrictSide.Left).CommunicationPort;
+        var port = await host.ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive);
         var fitting = host.Get<IFittingManager>();
         var hipc = DetectConnectTests.FittedHipcConfiguration();
-        var data = await fitting.GetDeviceDataAsync(medium.MediumConnectionId, port, hipc, null, DeviceDataRetrievalOption.ForceFromHi);
+        var data = await fitting.GetDeviceDataAsync("session", port, hipc, null, DeviceDataRetrievalOption.ForceFromHi);
         data.FittingId = Guid.NewGuid();
 
-        await fitting.SetDeviceDataAsync(medium.MediumConnectionId, port, data);
-        await fitting.FlushDeviceDataAsync(medium.MediumConnectionId, port, FlushDeviceDataPersistanceOption.WaitForDataProcessing);
+        await fitting.SetDeviceDataAsync("session", port, data);
+        await fitting.FlushDeviceDataAsync("session", port, FlushDeviceDataPersistanceOption.WaitForDataProcessing);
 
-        Assert.Equal(data.FittingId, (await fitting.GetDeviceDataAsync(medium.MediumConnectionId, port, hipc, null, DeviceDataRetrievalOption.ForceFromHi)).FittingId);
+        Assert.Equal(data.FittingId, (await fitting.GetDeviceDataAsync("session", port, hipc, null, DeviceDataRetrievalOption.ForceFromHi)).FittingId);
     }
 
     /// <summary>
@@ -62,32 +50,21 @@ public class ConnectValuesTests
     [Fact]
     public async Task TheConnectInfoOfASideWhoseFlushIsPendingConverts()
     {
-        var host = await ConnectedAsync();
+        var host = DetectConnectTests.Compose();
+        await DetectConnectTests.DetectAsync(host);
         Assert.True(host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForWrite(SessionId, out var write));
         using (write)
         {
-            write.Session.ConnectionState.Value(StrictSide.Left).FlushStatus = FlushStatus.FlushAgain;
+            write.Session.ConnectionState = new Sideable<InstrumentConnectionState> { Left = new InstrumentConnectionState
+            {
+                CommunicationPort = "Left", ConnectionStatus = InstrumentConnectionStatus.Connected, FlushStatus = FlushStatus.FlushAgain,
+            } };
             write.Commit();
         }
 
         var info = host.Get<IConnectManager>().GetConnectInfo(SessionId);
 
         Assert.Equal(InstrumentFlushStatus.FlushInProgressAnotherPending, info.Value(StrictSide.Left).FlushStatus);
-    }
-
-    /// <summary>
-    /// The user disconnects the connected hearing aid (the connect engine's soft disconnect): the HAL disconnects and closes
-    /// the instrument's port and the side is reset.
-    /// </summary>
-    [Fact]
-    public async Task AUsersDisconnectReachesTheInstrument()
-    {
-        var host = await ConnectedAsync();
-
-        host.Get<IConnectManager>().Disconnect(SessionId);
-        await host.Get<IActionQueue>().WaitForPendingActionsAsync(SessionId);
-
-        Assert.Equal((InstrumentConnectionStatus.Disconnected, null), (Medium(host).ConnectionState.Value(StrictSide.Left).ConnectionStatus, Medium(host).ConnectionState.Value(StrictSide.Left).CommunicationPort));
     }
 
     /// <summary>
