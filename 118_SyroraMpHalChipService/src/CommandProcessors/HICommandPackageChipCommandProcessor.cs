@@ -33,7 +33,7 @@ namespace Syrora.MpHal.ChipService.CommandProcessors
             // may have changed it.
             if (commandParams.ExecutionContextInteractive.CurrentState == ChipControllerState.Interactive)
             {
-                if (command.PostExecutionHiSessionBehaviour == PostExecutionHiSessionBehaviour.CloseSession)
+                if (command.PostExecutionHiSessionBehaviour == PostExecutionHiSessionBehaviour.CloseHiSession)
                 {
                     if (commandParams.ExecutionContextInteractive.CurrentSessionType != SessionType.None)
                     {

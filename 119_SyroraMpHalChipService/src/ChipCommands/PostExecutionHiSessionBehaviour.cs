@@ -9,12 +9,9 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         RestoreHiInteractiveSession,
         CloseHiSession,
         KeepHiSession,
-        CloseSession = 3,
         OpenSessionIfClosed = 4,
         Persistent = 5,
         RestoreToPrevious = 6,
         PointerToHiSession = 7,
-        ReleaseSession = 8,
-        KeepSession = KeepHiSession,
     }
 }

@@ -61,7 +61,7 @@ namespace Syrora.MpHal.HIConnectionManager.HIStateValidation
 
             var releaseFunctionCommand = new HICommandPackageChipCommand
             {
-                PostExecutionHiSessionBehaviour = PostExecutionHiSessionBehaviour.ReleaseSession
+                PostExecutionHiSessionBehaviour = PostExecutionHiSessionBehaviour.CloseHiSession
             };
 
             var responseCommands = await chipService.ExecuteChipCommandsAsync(sessionId, port, new ChipCommand[] { setRequireHiEstablishSessionBehaviourToHiEstablished, readFittingIdCommand, releaseFunctionCommand })

@@ -68,7 +68,7 @@ namespace Syrora.MpHal.HIConnectionManager.HIStateValidation
                     },
                 },
                 MinimumRequiredSession = SessionType.None,
-                PostExecutionHiSessionBehaviour = PostExecutionHiSessionBehaviour.ReleaseSession,
+                PostExecutionHiSessionBehaviour = PostExecutionHiSessionBehaviour.CloseHiSession,
             };
 
             var responseCommands = await chipService.ExecuteChipCommandsAsync(sessionId, port, new ChipCommand[]

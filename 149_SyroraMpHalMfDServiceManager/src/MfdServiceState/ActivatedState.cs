@@ -239,8 +239,8 @@ namespace Syrora.MpHal.MfDServiceManager.MfdServiceState
                 Commands = commands,
                 MinimumRequiredSession = MapSessionType(operationPackage.MinimumRequiredSession),
                 PostExecutionHiSessionBehaviour = operationPackage.KeepSession
-                    ? PostExecutionHiSessionBehaviour.KeepSession
-                    : PostExecutionHiSessionBehaviour.CloseSession
+                    ? PostExecutionHiSessionBehaviour.KeepHiSession
+                    : PostExecutionHiSessionBehaviour.CloseHiSession
             };
         }
 
