@@ -1355,7 +1355,8 @@ namespace Syrora.MpHal.ChipService
           }
           break;
         case SessionType.NoSession:
-          if (targetSessionType == SessionType.FittingSession || targetSessionType == SessionType.ConnectedSecured || targetSessionType == SessionType.ConnectedUnsecured || targetSessionType == SessionType.SopiMaster)
+          if (targetSessionType == SessionType.FittingSession || targetSessionType == SessionType.ConnectedSecured || targetSessionType == SessionType.ConnectedUnsecured || targetSessionType == SessionType.SopiMaster
+              || targetSessionType == SessionType.HiEstablished)
           {
             return true;
           }

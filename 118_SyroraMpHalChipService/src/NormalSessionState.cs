@@ -267,7 +267,7 @@ namespace Syrora.MpHal.ChipService
                         var response = await this.mediumService.OpenAsync(this.mediumSession.SessionId, this.mediumSession.SessionData.MediumConnectionString, -1, cancellationToken).ConfigureAwait(false);
                         // A null response counts as a failure. A failure with an unmapped
                         // condition becomes a generic communication error.
-                        if (response == null || response.Status == MediumConnectionResponseStatus.Failure)
+                        if (response == null || response.Status == MediumConnectionResponseStatus.ConnectionError)
                         {
                             switch (response?.ErrorCondition)
                             {

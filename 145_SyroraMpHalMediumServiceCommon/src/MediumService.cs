@@ -525,37 +525,37 @@ namespace Syrora.MpHal.MediumService.Common
                     throw;
                 }
 
-                return new MediumConnectionResponse(MediumConnectionResponseStatus.OK, isReused ? "Connection successfully reused" : "Connection successfully opened", connectionId);
+                return new MediumConnectionResponse(MediumConnectionResponseStatus.ConnectionOk, isReused ? "Connection successfully reused" : "Connection successfully opened", connectionId);
             }
             catch (MediumException ex) when (ex.CommunicationErrorId == ErrorId.MediumInstrumentNotFound)
             {
-                return new MediumConnectionResponse(MediumConnectionResponseStatus.ResponseError, "Unable to open port - " + ex, connectionId, ErrorCondition.AdapterNotPresent);
+                return new MediumConnectionResponse(MediumConnectionResponseStatus.ConnectionError, "Unable to open port - " + ex, connectionId, ErrorCondition.AdapterNotPresent);
             }
             catch (MediumException ex) when (ex.CommunicationErrorId == ErrorId.MediumNotAccessible)
             {
-                return new MediumConnectionResponse(MediumConnectionResponseStatus.ResponseError, "Medium is not accessible - " + ex, connectionId, ErrorCondition.AdapterMissingPresentOrComPortLocked);
+                return new MediumConnectionResponse(MediumConnectionResponseStatus.ConnectionError, "Medium is not accessible - " + ex, connectionId, ErrorCondition.AdapterMissingPresentOrComPortLocked);
             }
             catch (MediumException ex) when (ex.CommunicationErrorId == ErrorId.MediumKeyNotFoundOrHasInvalidValue)
             {
-                return new MediumConnectionResponse(MediumConnectionResponseStatus.ResponseError, "Medium connection key is missing or has invalid value - " + ex, connectionId, ErrorCondition.ConnectionKeyMissingOrHasInvalidValues);
+                return new MediumConnectionResponse(MediumConnectionResponseStatus.ConnectionError, "Medium connection key is missing or has invalid value - " + ex, connectionId, ErrorCondition.ConnectionKeyMissingOrHasInvalidValues);
             }
             catch (MediumException ex) when (ex.CommunicationErrorId == ErrorId.MediumTimeout)
             {
-                return new MediumConnectionResponse(MediumConnectionResponseStatus.ResponseError, "Connecting to medium failed due to time out - " + ex, connectionId, ErrorCondition.OpenTimeout);
+                return new MediumConnectionResponse(MediumConnectionResponseStatus.ConnectionError, "Connecting to medium failed due to time out - " + ex, connectionId, ErrorCondition.OpenTimeout);
             }
             catch (MediumException ex) when (ex.CommunicationErrorId == ErrorId.MediumOperationCanceled)
             {
-                return new MediumConnectionResponse(MediumConnectionResponseStatus.ResponseError, "Connecting to medium was cancelled - " + ex, connectionId, ErrorCondition.Cancelled);
+                return new MediumConnectionResponse(MediumConnectionResponseStatus.ConnectionError, "Connecting to medium was cancelled - " + ex, connectionId, ErrorCondition.Cancelled);
             }
             catch (MediumException ex) when (ex.CommunicationErrorId == ErrorId.MediumDetectionFailed)
             {
                 // A detection failure is reported with the same Cancelled condition as a cancelled
                 // open.
-                return new MediumConnectionResponse(MediumConnectionResponseStatus.ResponseError, "Detecting medium failure - " + ex, connectionId, ErrorCondition.Cancelled);
+                return new MediumConnectionResponse(MediumConnectionResponseStatus.ConnectionError, "Detecting medium failure - " + ex, connectionId, ErrorCondition.Cancelled);
             }
             catch (Exception ex)
             {
-                return new MediumConnectionResponse(MediumConnectionResponseStatus.ResponseError, "Unable to open port - " + ex, connectionId);
+                return new MediumConnectionResponse(MediumConnectionResponseStatus.ConnectionError, "Unable to open port - " + ex, connectionId);
             }
             finally
             {

@@ -13,11 +13,6 @@ namespace Syrora.MpHal.MediumService
         /// </summary>
         [EnumMember] ConnectionOk,
 
-        [EnumMember] ConnectionError,
-        Failure = 2,
-
-        OK = ConnectionOk,
-
-        ResponseError = 200,
+        [EnumMember] ConnectionError
     }
 }
