@@ -9,7 +9,6 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         TestBox,
         OnSimulatedRealEar = TestBox,
         TestBoxes = TestBox,
-        HIFit = OnEar,
         RECD = 2,
         Manual = 3,
         CarboMapping = 4

@@ -23,7 +23,7 @@ namespace Phoenix.ExternalMeasurement.Tests;
 /// against the simulated measurement equipment on the address of the GALLAVIA_EQUIPMENT_ADDRESS setting (127.0.0.1 when
 /// unset). The device's callbacks reach 214's own device callback; the test listens to the business logic's events.
 /// </summary>
-public class ExternalMeasurementTests
+public partial class ExternalMeasurementTests
 {
     private const string SessionId = "fitting-rem";
 
@@ -162,7 +162,7 @@ public class ExternalMeasurementTests
     /// business logic, the hardware abstraction and the device layer, the business logic reporting to the listener; a fitting
     /// session of a client with a fitted left instrument.
     /// </summary>
-    private static (IClfsManager Manager, IActionQueue Queue, ISessionStorage Sessions) Compose(IFittingEngineEventBroker broker)
+    private static (IClfsManager Manager, IActionQueue Queue, ISessionStorage Sessions) Compose(IFittingEngineEventBroker broker, Action<IContainer> resolve = null)
     {
         var container = new Container().WithDependencyInjectionAdapter();
         var services = new ServiceCollection();
@@ -297,6 +297,7 @@ public class ExternalMeasurementTests
             create.Commit();
         }
 
+        resolve?.Invoke(container);
         return (container.Resolve<IClfsManager>(), container.Resolve<IActionQueue>(), container.Resolve<ISessionStorage>());
     }
 }

@@ -56,8 +56,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
 
         public static MeasurementMode Convert(MeasurementMethod method)
         {
-            // Every method except RealEar maps to HIFit.
-            return method == MeasurementMethod.RealEar ? MeasurementMode.RECD : MeasurementMode.HIFit;
+            // RealEar maps to RECD and TestBox to the test box; every other method is measured on the ear.
+            return method == MeasurementMethod.RealEar ? MeasurementMode.RECD : method == MeasurementMethod.TestBox ? MeasurementMode.TestBox : MeasurementMode.OnEar;
         }
 
         private static RationaleId Convert(Rationale rationale)
