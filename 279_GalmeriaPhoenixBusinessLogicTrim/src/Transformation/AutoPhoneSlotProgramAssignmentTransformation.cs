@@ -106,9 +106,9 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
             StrictSide side = arguments.TrimmerDefinition.Side.Value;
             var programSetups = arguments.InstrumentSelectionData.Value(side).Programs.ProgramSetups;
             var result = programSetups.Where(item => item.ProgramTemplate.Equals(phoneMicTemplateName) || item.ProgramTemplate.Equals(phoneCoilTemplateName) || item.ProgramTemplate.Equals(phoneMicCoilTemplateName)).Select(item => item.ProgramId.ToProgramName()).ToList();
-            // The AutoPhoneSlot id is always offered, even when no phone program exists, so the
+            // The Autophone id (no phone program) is always offered, even when no phone program exists, so the
             // list is never empty.
-            result.Add(ProgramId.AutoPhoneSlot.ToProgramName());
+            result.Add(ProgramId.Autophone.ToProgramName());
             return result;
         }
 
