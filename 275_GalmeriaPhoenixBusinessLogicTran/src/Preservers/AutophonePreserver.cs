@@ -68,7 +68,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Preservers
                 // Inverse of the mapping in PreserveState: None is written back as Universal.
                 var id = preservedState.Value(side).ProgramId == ProgramId.None ? ProgramId.Universal : preservedState.Value(side).ProgramId;
                 hearingInstrumentTrimmerHelper.SetValueByTrimmer(sessionData,
-                    id.ToString(),
+                    id?.ToProgramName() ?? string.Empty,
                     AutophoneBaseTrimmerPath, side, ProgramId.Universal);
                 hearingInstrumentTrimmerHelper.SetValueByTrimmer(sessionData,
                     preservedState.Value(side).MTBalance,
