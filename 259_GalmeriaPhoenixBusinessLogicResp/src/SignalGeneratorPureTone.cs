@@ -11,11 +11,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
     {
         private readonly IResponseEngineConfiguration configuration;
 
-        /// <summary>
-        /// The single element is the default enum value, so only that stimuli type passes the check
-        /// in GenerateSignal.
-        /// </summary>
-        public StimuliType[] StimuliTypes { get; } = new StimuliType[1];
+        public StimuliType[] StimuliTypes { get; } = { StimuliType.PureTone, StimuliType.Pure };
 
         [ImportingConstructor]
         public SignalGeneratorPureTone(

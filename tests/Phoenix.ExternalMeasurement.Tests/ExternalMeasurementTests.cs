@@ -204,12 +204,15 @@ public class ExternalMeasurementTests
             // The gain trimmer the automatic adjustment moves: its crossover frequencies and kneepoint levels.
             ["ASTHI.GainMPOInterfaceCrossoverFrequencies"] = new double[] { 200, 280, 355, 450, 560, 710, 900, 1120, 1400, 1800, 2240, 2800, 3550, 4500, 5600, 7100, 9000 },
             ["CCP.PR_KPLevels"] = new[] { 40.0, 55.0, 70.0, 85.0 }.Select(level => Enumerable.Repeat(level, bands.Length).ToArray()).ToArray(),
+            // The instrument's normal speech spectrum (the response engine's speech stimulus).
+            ["ASTHI.K_Speech_Normal"] = new[] { bands, Enumerable.Repeat(50.0, bands.Length).ToArray() },
         }, new Dictionary<string, string[]>
         {
             ["FVM.FittingBands"] = ["FVM.FittingBands.Bands16"],
             ["FVM.UserProgramTemplates"] = ["PTM.Template.General"],
             ["PTM.ProgramSlot"] = ["PTM.ProgramSlot.Slot1"],
             ["PTM.MicPathInputGain"] = ["PTM.MicPathInputGain.Off"],
+            ["PTM.TelecoilShoeInputGain"] = ["PTM.TelecoilShoeInputGain.Default"],
             ["FVM.TinnitusTreatment"] = ["FVM.TinnitusTreatment.NotAvailable"],
             ["FVM.FrequencyLowering"] = ["FVM.FrequencyLowering.NotAvailable"],
             ["FSVM.PediatricSettings"] = ["FSVM.PediatricSettings.NotAvailable"],
@@ -217,6 +220,9 @@ public class ExternalMeasurementTests
         {
             // The AutoFit engine's REM features printed with a measurement: the instrument's noise reduction.
             [("AutoFitEngine", "RemTrimmers")] = System.Xml.Linq.XElement.Parse("<ArrayOfRemTrimmer><RemTrimmer><TrimmerName>NoiseReduction</TrimmerName><TrimmerUnit>NoiseReduction</TrimmerUnit><SystemPartScope>HearingInstrument</SystemPartScope></RemTrimmer></ArrayOfRemTrimmer>"),
+            // The response engine's configuration as the program ships it in its folder (103's ConfigurationData).
+            [("ResponseEngine", "Configuration")] = System.Xml.Linq.XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData",
+                "PlatformConfiguration.ComponentConfiguration.ResponseEngine.Configuration.xml")),
         }, System.Xml.Linq.XElement.Parse(
             "<ProdRegs><Units>" +
             "<Unit Name='FeedbackLimit' ProdRegsScope='Program'><Properties><Property Name='GainLimitFor0dBLoopgain' Type='VectorDouble'/><Property Name='LimitHasBeenMeasured' Type='Boolean'/></Properties></Unit>" +
