@@ -809,6 +809,10 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
                 case ProgramSlot.P2: return ProgramId.P2;
                 case ProgramSlot.P3: return ProgramId.P3;
                 case ProgramSlot.P4: return ProgramId.P4;
+                case ProgramSlot.TV: return ProgramId.TV;
+                case ProgramSlot.RemoteMic: return ProgramId.RemoteMic1;
+                case ProgramSlot.DAIAndMic: return ProgramId.DAIAndMic;
+                case ProgramSlot.DAI: return ProgramId.DAI;
                 // Slot C is the third slot (A, B, C).
                 case ProgramSlot.ProgramSlotC: return ProgramId.P3;
 
