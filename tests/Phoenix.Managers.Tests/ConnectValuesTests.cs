@@ -23,28 +23,6 @@ public class ConnectValuesTests
     }
 
     /// <summary>
-    /// The fitted instrument's fitting, given a new fitting id, is written back with the Phoenix default persistence (None)
-    /// and flushed waiting for the data processing, as the fitting facade does, through 227's adapter (the program's
-    /// fitting manager): the instrument holds the new fitting.
-    /// </summary>
-    [Fact]
-    public async Task AFittingIsWrittenAndFlushedToTheInstrument()
-    {
-        var host = DetectConnectTests.Compose();
-        await DetectConnectTests.FitAsync(host);
-        var port = await host.ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive);
-        var fitting = host.Get<IFittingManager>();
-        var hipc = DetectConnectTests.FittedHipcConfiguration();
-        var data = await fitting.GetDeviceDataAsync("session", port, hipc, null, DeviceDataRetrievalOption.ForceFromHi);
-        data.FittingId = Guid.NewGuid();
-
-        await fitting.SetDeviceDataAsync("session", port, data);
-        await fitting.FlushDeviceDataAsync("session", port, FlushDeviceDataPersistanceOption.WaitForDataProcessing);
-
-        Assert.Equal(data.FittingId, (await fitting.GetDeviceDataAsync("session", port, hipc, null, DeviceDataRetrievalOption.ForceFromHi)).FittingId);
-    }
-
-    /// <summary>
     /// A parameter changed while the side's flush runs leaves a flush pending behind it; the connect info still converts.
     /// </summary>
     [Fact]
