@@ -5,6 +5,7 @@ using Galmeria.Phoenix.BusinessLogic.Fitting;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.HalDataTypes;
+using Syrora.MpHal.ChipService;
 
 namespace Phoenix.Managers.Tests;
 
@@ -20,6 +21,34 @@ public class ConnectValuesTests
     {
         Assert.True(host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForRead(SessionId, out var medium));
         return medium;
+    }
+
+    /// <summary>
+    /// The fitted instrument's fitting, given a new fitting id, is written back with the Phoenix default persistence (None)
+    /// and flushed waiting for the data processing, as the fitting facade does, through 227's adapter (the program's
+    /// fitting manager), once the connect flow's own write is persisted: the instrument holds the new fitting.
+    /// </summary>
+    [Fact]
+    public async Task AFittingIsWrittenAndFlushedToTheInstrument()
+    {
+        var host = DetectConnectTests.Compose();
+        await DetectConnectTests.FitAsync(host);
+        await DetectConnectTests.ConnectAsync(host, await DetectConnectTests.DetectAsync(host));
+        var (session, port) = (Medium(host).MediumConnectionId, "Left");
+        // A flush persists in the background: the instrument's fitting is completed once its NVRAM write is done.
+        var chip = host.Get<Syrora.MpHal.ChipService.IChipService>();
+        var persisted = () => DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => chip.GetSessionData(session).DetectedInstruments[port].GetFittingState() == "Completed");
+        await persisted();
+        var fitting = host.Get<IFittingManager>();
+        var hipc = DetectConnectTests.FittedHipcConfiguration();
+        var data = await fitting.GetDeviceDataAsync(session, port, hipc, null, DeviceDataRetrievalOption.ForceFromHi);
+        data.FittingId = Guid.NewGuid();
+
+        await fitting.SetDeviceDataAsync(session, port, data);
+        await fitting.FlushDeviceDataAsync(session, port, FlushDeviceDataPersistanceOption.WaitForDataProcessing);
+        await persisted();
+
+        Assert.Equal(data.FittingId, (await fitting.GetDeviceDataAsync(session, port, hipc, null, DeviceDataRetrievalOption.ForceFromHi)).FittingId);
     }
 
     /// <summary>
