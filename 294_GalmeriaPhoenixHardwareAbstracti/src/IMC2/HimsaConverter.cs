@@ -65,8 +65,11 @@ public static class HimsaConverter
     {
       RemActivityType.TargetInsertionGain or RemActivityType.TargetResponse => TMeasurementIdentification.RECD,
       RemActivityType.TargetIg90 => TMeasurementIdentification.Automatic,
-      RemActivityType.Ig90Confirmation => TMeasurementIdentification.RECD,
-      RemActivityType.Reference => TMeasurementIdentification.Reference,
+      // The speech and noise mappings and the SII measure the aided response in the ear, as the confirmation does.
+      RemActivityType.Ig90Confirmation or RemActivityType.SpeechMapping or RemActivityType.SpeechMappingWithRem or RemActivityType.ierSimSpeechMapping
+        or RemActivityType.NoiseMapping or RemActivityType.SpeechIntelligibilityIndex => TMeasurementIdentification.RECD,
+      // An equalization (AutoFit's Test) levels the reference microphone.
+      RemActivityType.Reference or RemActivityType.EqualizerAlignment or RemActivityType.Test => TMeasurementIdentification.Reference,
       _ => throw new NotSupportedException(),
     };
   }
