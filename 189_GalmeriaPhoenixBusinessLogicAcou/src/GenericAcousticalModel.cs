@@ -995,7 +995,9 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
                         switch (destOutputName)
                         {
                             case AcousticalSignalName.Output711: dest = ConvertOutput_HiTo711(sourceOutput); break;                            
-                            case AcousticalSignalName.OutputAided: dest = ConvertOutput_HiToAided(input, sourceOutput); break;
+                            case AcousticalSignalName.OutputAided:
+                            case AcousticalSignalName.HiEarOutput:
+                            case AcousticalSignalName.EarOutput2cc: dest = ConvertOutput_HiToAided(input, sourceOutput); break;
                             default: throw new InvalidOperationException($"No conversions implemented from '{sourceOutput.Name}' to '{destOutputName}'");
                         }
                         break;

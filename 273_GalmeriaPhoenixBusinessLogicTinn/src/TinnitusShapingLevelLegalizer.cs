@@ -436,6 +436,9 @@ namespace Galmeria.Phoenix.BusinessLogic.TinnitusEngine
             }
 
             SimulationEnvironment calculationEnvironment = GetCalculationEnvironment(sessionDataWrapper, SimulationEnvironmentType.EarMold);
+            // The simulated signal carries the tinnitus simulation's environment; like the 2cc
+            // calculation, it is marked as ear mold so the conversion in that environment accepts it.
+            hiOutput711.EnvironmentType = SimulationEnvironmentType.EarMold;
 
             //Standard 711 response -> Hi output -> Ear output in ear mold
             var earMoldOutput = acousticalTransformation.ConvertOutput(

@@ -34,8 +34,8 @@ public class ResponseTests
         return (provider.GetRequiredService<ISessionStorage>(), DryIoc.Resolver.Resolve<IResponseManager>((DryIoc.IResolver)provider, "Implementation"));
     }
 
-    /// <summary>Stores a fitted session of the client with the given audiogram, its instrument at the given adaptation step.</summary>
-    internal static void Store(ISessionStorage storage, string id, double[] audiogram, double adaptationStep = 0)
+    /// <summary>A fitted session whose instrument is of the simulation model's generic model and platform.</summary>
+    internal static SessionData Simulated(string id)
     {
         var session = FineTuningAssistantTests.Fitted(id);
         var instrument = session.InstrumentSelection.Left.InstrumentKey;
@@ -45,6 +45,13 @@ public class ResponseTests
             new StringProperty { Name = "HIPC.HardwarePlatform", Value = "HIPC.HardwarePlatform.HP1" },
             new StringProperty { Name = "HIPC.RemovableSpeaker", Value = "HIPC.RemovableSpeaker.Yes" },
         }).ToArray();
+        return session;
+    }
+
+    /// <summary>Stores a fitted session of the client with the given audiogram, its instrument at the given adaptation step.</summary>
+    internal static void Store(ISessionStorage storage, string id, double[] audiogram, double adaptationStep = 0)
+    {
+        var session = Simulated(id);
         session.HISystemConfiguration.HIProdRegs.Left.GeneralUnits.Single(unit => unit.Name == "AdaptationManagerGlobal")
             .DoubleValue.Single(value => value.Name == "CurrentStep").Value = adaptationStep;
         Assert.True(storage.TryGetOrCreateSessionForWrite(id, out var create));

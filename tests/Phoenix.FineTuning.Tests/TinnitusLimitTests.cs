@@ -1,0 +1,56 @@
+using System.Xml.Linq;
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.TinnitusEngine;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Phoenix.FineTuning.Tests;
+
+/// <summary>
+/// The tinnitus noise's regulatory limit and maximum wearing time (273's engine and its shaping-level legalizer) of a fitted
+/// session: the instrument's simulation of the noise (125) converted into the ear mold and the 2cc coupler by the shipped
+/// acoustical model, less the client's measured unaided ear gain (REUG) for the level in the free field.
+/// </summary>
+public class TinnitusLimitTests
+{
+    [Fact]
+    public void TheTinnitusNoisesRegulatoryLimitAndMaximumWearingTimeCompute()
+    {
+        var frequencies = AudiologicalConstants.StandardSpecificationFrequencies;
+        var constants = new Dictionary<string, object>
+        {
+            ["ASTHI.GainMPOInterfaceCenterFrequencies"] = FineTuningAssistantTests.Bands,
+            ["ASTHI.FrequencyWeightingA"] = frequencies.Select(_ => 0.0).ToArray(),
+            ["ASTHI.K_Speech_High"] = new[] { frequencies, frequencies.Select(_ => 60.0).ToArray() },
+        };
+        var engine = Composition.DeviceBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>
+        {
+            [("AcousticalTransformation", "AcousticalModel")] = XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData",
+                "PlatformConfiguration.ComponentConfiguration.AcousticalTransformation.AcousticalModel.xml")),
+        }, new Dictionary<string, string[]> { ["FVM.UserProgramTemplates"] = ["PTM.Template.General"], ["FVM.TinnitusModulationLevel"] = ["FVM.TinnitusModulationLevel.RMSNormalized"] },
+            (constants, null, null), model =>
+            {
+                InstrumentSimulationModel.Describe(model);
+                void Platform(string id, string cols, string value)
+                {
+                    var constant = model.ReleaseDocuments["ESPlatformConstants.ES1"].Elements("Constant").Single(c => (string)c.Attribute("Id") == id).Descendants("Value").Single();
+                    constant.SetAttributeValue("Cols", cols);
+                    constant.Value = value;
+                }
+                // The broadband MPO level of the noise is calibrated per simulated frequency; the noise 30 dB below full scale.
+                Platform("mpoOgleCalibValue", "21", "[" + string.Join(",", Enumerable.Repeat("100", 21)) + "]");
+                Platform("tinnitusVolumeBias", null, "-30");
+            }).Services.GetRequiredService<ITinnitusEngine>();
+        var session = ResponseTests.Simulated("tinnitus");
+        session.ClientData = new ClientData { ClinicalPatient = new ClinicalPatient { AgeInMonths = 600, RealEarData = new Sideable<RealEarData> { Left = new RealEarData
+        {
+            DataOriginREUG = RealEarDataOrigin.ManualMeasurement, FreeFieldAngle = FreeFieldAngle.Zero,
+            MeasuredREUG = new Spectrum { Frequencies = frequencies, Values = frequencies.Select(_ => 10.0).ToArray() },
+        } } } };
+
+        // The noise is 93.7 dB in the ear mold and the 2cc coupler, 83.7 dB in the free field (10 dB of unaided ear gain):
+        // 8 * 10^(1.3 / 10) = 10.8 hours a day; the volume control may rise min(103 - 93.7, 90 - 83.7) / 1.5 = 4 steps.
+        Assert.Equal(10, engine.GetMaxWearingTime(session, StrictSide.Left, ProgramSlot.P1, false));
+        Assert.Equal(4, engine.GetValidatedUpperVCLimit(session, StrictSide.Left, ProgramSlot.P1));
+    }
+}
