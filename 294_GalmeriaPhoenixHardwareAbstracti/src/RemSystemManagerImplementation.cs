@@ -217,7 +217,8 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager
             switch (activityType)
             {
                 // AutoFit's names: its tube calibration starts a Measurement, its equalization step a
-                // Test, its in-situ speech mappings their REM procedure's speech mapping.
+                // Test, its in-situ speech mappings their REM procedure's speech mapping, its aided
+                // measurements a measurement as the speech mappings do.
                 case RemActivityType.TubeCalibration:
                 case RemActivityType.Measurement:
                     this.Log().Debug("RemSystemManagerImplementation.StartRemActivityAction: Activity started. Type: {0}. Session id: {1}", activityType, remSessionId);
@@ -231,6 +232,8 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager
                 case RemActivityType.SpeechMapping:
                 case RemActivityType.SpeechMappingWithRem:
                 case RemActivityType.ierSimSpeechMapping:
+                case RemActivityType.AutoAidedMeasurement:
+                case RemActivityType.ManualAidedMeasurement:
                 case RemActivityType.NoiseMapping:
                     this.Log().Debug("RemSystemManagerImplementation.StartRemActivityAction: Activity started. Type: {0}. Session id: {1}", activityType, remSessionId);
                     // Speech and noise mapping always measure with normal vocal effort; only the
@@ -286,6 +289,8 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager
                 case RemActivityType.SpeechMapping:
                 case RemActivityType.SpeechMappingWithRem:
                 case RemActivityType.ierSimSpeechMapping:
+                case RemActivityType.AutoAidedMeasurement:
+                case RemActivityType.ManualAidedMeasurement:
                 case RemActivityType.NoiseMapping:
                 case RemActivityType.SpeechIntelligibilityIndex:
                     this.Log().Debug("RemSystemManagerImplementation.StopRemActivityAction: Activity stopped. Type: {0}. Session id: {1}", session.CurrentActivityType, remSessionId);

@@ -198,6 +198,7 @@ public partial class ExternalMeasurementTests
         {
             ["ASTHI.GainMPOInterfaceCenterFrequencies"] = bands,
             ["ASTHI.IGMaxInterfaceCenterFrequencies"] = bands,
+            ["ASTHI.OneThirdOctaveCenterFreq"] = bands,
             ["CACP.PredictedFeedbackLimit2"] = Enumerable.Repeat(45.0, bands.Length).ToArray(),
             ["FSPlatform.MinStIGSoft"] = 0.0,
             ["FSPlatform.LFDelta"] = 0.0,

@@ -135,6 +135,9 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
             {
                 case MeasurementMethod.AnechoicChamber:
                     return Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.MeasurementEnvironment.AnechoicChamber;
+                // The default method (the one GetSupportedMeasurementMethods gives every procedure but speech
+                // mapping) measures in the room.
+                case default(MeasurementMethod):
                 case MeasurementMethod.Room:
                     return Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.MeasurementEnvironment.Room;
                 default:

@@ -330,7 +330,7 @@ internal abstract class PerformMeasurementStep : IMeasurementStep
     }
 
     /// <summary>
-    /// Only gain measurements carry aided data; any other activity type throws before the session
+    /// Only aided measurements carry aided data; any other activity type throws before the session
     /// is touched.
     /// </summary>
     private void SetAidedMeasuringDataInSession(
@@ -339,8 +339,8 @@ internal abstract class PerformMeasurementStep : IMeasurementStep
         AidedMeasurementOrigin aidedMeasurementOrigin,
         bool isLastMeasurementInFlow)
     {
-        if (configuration.ActivityType != RemActivityType.GAIN_MEASUREMENT &&
-            configuration.ActivityType != RemActivityType.GAIN_MEASUREMENT_OVER_SHOOT)
+        if (configuration.ActivityType != RemActivityType.AutoAidedMeasurement &&
+            configuration.ActivityType != RemActivityType.ManualAidedMeasurement)
         {
             throw new ArgumentOutOfRangeException(nameof(configuration), "Invalid configuration.ActivityType");
         }
