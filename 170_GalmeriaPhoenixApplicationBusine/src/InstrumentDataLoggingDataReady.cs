@@ -64,7 +64,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
             {
                 new LocalizedInformation
                 {
-                     InformationType = LocalizedInformationType.SessionSaveSummary,
+                     InformationType = LocalizedInformationType.DataLogging,
                      Information = dataLoggingInfoText
                 }
             };

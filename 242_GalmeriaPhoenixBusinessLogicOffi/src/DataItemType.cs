@@ -19,8 +19,6 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
     None = 7,
     FittingParadigm = 8,
     LowFrequencyFit = 9,
-    InstrumentLoggingData = 10,
-    InstrumentLogging = InstrumentLoggingData,
     PropertyList = 11,
     LatestPropertyListStatus = 12,
     SubjectAudiogramStatusReason = 13

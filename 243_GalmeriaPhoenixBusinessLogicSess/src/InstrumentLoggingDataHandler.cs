@@ -20,7 +20,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
 
         public DataItemType SupportedDataType
         {
-            get { return DataItemType.InstrumentLoggingData; }
+            get { return DataItemType.DataLogging; }
         }
 
         [ImportingConstructor]
@@ -101,7 +101,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
 
         public bool HandleVersion(DataItem dataItem, OfficePersister.XmlContentVersion versions, bool performUpgrade)
         {
-            if (dataItem == null || dataItem.DataType != DataItemType.InstrumentLoggingData)
+            if (dataItem == null || dataItem.DataType != DataItemType.DataLogging)
             {
                 return false;
             }

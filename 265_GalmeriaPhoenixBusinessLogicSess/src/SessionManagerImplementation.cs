@@ -551,7 +551,7 @@ internal sealed class SessionManagerImplementation : ILoggable
                 {
                     var logging = this.officePersister.Value.SerializeMemorySession(memorySessions);
                     var fittingStamp = localizedFittingInformation.CommonInformation.FirstOrDefault(
-                        i => i != null && i.InformationType == LocalizedInformationType.InstrumentLoggingTimestamp);
+                        i => i != null && i.InformationType == LocalizedInformationType.DataLogging);
                     this.AddDataItemDescription(logging, fittingStamp);
 
                     this.officeClientManager.Value.AddInstrumentLoggings(officeClientId, new[] { logging });
@@ -1649,8 +1649,8 @@ internal sealed class SessionManagerImplementation : ILoggable
             }
 
             // CommonData
-            var sourceCommon = sourceSession.Find(DataItemType.InstrumentLogging);
-            var destinationCommon = destinationSession.Find(DataItemType.InstrumentLogging);
+            var sourceCommon = sourceSession.Find(DataItemType.DataLogging);
+            var destinationCommon = destinationSession.Find(DataItemType.DataLogging);
             if (sourceCommon != null && destinationCommon != null &&
                 sourceCommon.Data == destinationCommon.Data)
             {
@@ -1927,7 +1927,7 @@ internal sealed class SessionManagerImplementation : ILoggable
     {
         // CommonData
         // LocalizedInstrumentLoggingRemovedReason
-        var dataItem = officeSession.CommonData.FirstOrDefault(d => d.DataType == DataItemType.InstrumentLogging);
+        var dataItem = officeSession.CommonData.FirstOrDefault(d => d.DataType == DataItemType.DataLogging);
         var info = fittingInformation.CommonInformation.FirstOrDefault(i => i != null && i.InformationType == LocalizedInformationType.InstrumentLoggingRemovedReason);
         this.AddDataItemDescription(dataItem, info);
 

@@ -46,8 +46,6 @@ public enum LocalizedInformationType
     SubjectAudiogramStatusSummary = 35,
     LatestPropertyListValidation = 36,
     LastSessionStatus = 37,
-    InstrumentLoggingTimestamp = 38,
-    SessionSaveSummary = 39,
     // The names 179's SaveSettingsModule fills the saved session's information by: the instrument's name (ProductName), its
     // family and fitting-level name parts, the selection line, the initial/follow-up fitting text, the program's name and rationale,
     // the client-profile service text and the current locale (as the entries above); own: the two program receivers, the BTE receiver

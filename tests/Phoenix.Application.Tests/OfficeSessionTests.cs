@@ -124,7 +124,7 @@ public class OfficeSessionTests
     }
 
     /// <summary>As OfficeSetup.InitializeOffice: the standalone database prepared, then the office connected to it.</summary>
-    private static OfficeConnectionKey ConnectStandalone(IContainer container, string databasePath, int moduleId)
+    internal static OfficeConnectionKey ConnectStandalone(IContainer container, string databasePath, int moduleId)
     {
         var officeConfiguration = new OfficeConfiguration(Guid.NewGuid().ToString(), moduleId, "Fitter");
         var connection = container.Resolve<IOfficeSystemManager>().Connect(new OfficeConnectionParameters
