@@ -14,7 +14,7 @@ namespace Phoenix.Application.Tests;
 public class InstrumentLoggingOfficeTests
 {
     [Fact]
-    public void LoggingDownloadedFromTheInstrumentIsSavedForTheOpenClientAndLoadsBackForItsNextFittingSession()
+    public async Task LoggingDownloadedFromTheInstrumentIsSavedForTheOpenClientAndLoadsBackForItsNextFittingSession()
     {
         string databasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
         var container = StartComposition.Compose();
@@ -26,20 +26,28 @@ public class InstrumentLoggingOfficeTests
                 new OfficeClientData { Summary = new OfficeClientSummary { FirstName = "Ada", LastName = "Lovelace", BirthDate = new DateTime(1960, 12, 10) } });
             container.Resolve<IEnumerable<IPhoenixModule>>().OfType<BusinessTierFacadeModule>().Single().Initialize();
             container.Resolve<ISessionManager>().StartFittingSession("fitting", connection.ToString(), "1.0.0");
-            using (var transaction = container.Resolve<ISessionStorage>().GetSessionForWrite("fitting"))
+            // Opening the client: the application gives the client its own fitting session (170's conditions, on the UI thread).
+            var context = container.Resolve<IFittingContextController>();
+            context.SetNewContext(new FittingContext(connection, client.Summary.ClientId, "fitting"));
+            var deadline = DateTime.UtcNow.AddSeconds(20);
+            while (context.GetCurrentContext().FittingSessionId == "fitting" && DateTime.UtcNow < deadline)
+            {
+                await Task.Delay(20);
+            }
+
+            string fittingSessionId = context.GetCurrentContext().FittingSessionId;
+            using (var transaction = container.Resolve<ISessionStorage>().GetSessionForWrite(fittingSessionId))
             {
                 transaction.Session.MemorySessions = new[] { new Sideable<MemorySession> { Left = new MemorySession { Origin = MemorySessionOrigin.Download, LastSessionOnTime = 42 } } };
                 transaction.Commit();
             }
-            container.Resolve<IFittingContextController>().SetNewContext(new FittingContext(connection, client.Summary.ClientId, "fitting"));
 
             // As the data-logging screens (179) tell that the instrument's logging is downloaded; 170's handler saves it on
-            // the UI thread.
-            container.Resolve<IEventAggregator>().Publish(new InstrumentLoggingDataReadyEvent { FittingSessionId = "fitting" });
-            var deadline = DateTime.UtcNow.AddSeconds(10);
+            // the UI thread (the context this test started the program's event aggregator on, free while the test waits).
+            container.Resolve<IEventAggregator>().Publish(new InstrumentLoggingDataReadyEvent { FittingSessionId = fittingSessionId });
             while (clients.LoadInstrumentLoggings(client.Summary.ClientId).Count == 0 && DateTime.UtcNow < deadline)
             {
-                Thread.Sleep(20);
+                await Task.Delay(20);
             }
 
             // As the client's next fitting session loads the client's instrument loggings (LoadFittingSessionDataAsync).
