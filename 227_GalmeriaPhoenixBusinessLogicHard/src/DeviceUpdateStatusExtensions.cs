@@ -44,7 +44,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
                     return global::Galmeria.Phoenix.BusinessLogic.DeviceUpdate.DeviceUpdateStatus.EndSucceeded;
 
                 case Syrora.MpHal.DeviceUpdateManager.DeviceUpdateStatus.IllegalState:
-                    return global::Galmeria.Phoenix.BusinessLogic.DeviceUpdate.DeviceUpdateStatus.OperationFailed;
+                    return global::Galmeria.Phoenix.BusinessLogic.DeviceUpdate.DeviceUpdateStatus.Failed;
 
                 default:
                     return null;

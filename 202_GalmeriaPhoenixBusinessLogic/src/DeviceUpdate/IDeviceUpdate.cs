@@ -37,7 +37,6 @@ namespace Galmeria.Phoenix.BusinessLogic.DeviceUpdate
         /// </summary>
         [EnumMember]
         Failed,
-        OperationFailed = Failed,
         ApplyUpdateSucceeded = 5,
         BeginSucceeded = 6,
         EndSucceeded = 7,

@@ -11,7 +11,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.Callba
     {
         /// <summary>
         /// Wraps one update session of one instrument (medium session and port); the statuses that
-        /// complete an operation are the three succeeded statuses and OperationFailed.
+        /// complete an operation are the three succeeded statuses and Failed.
         /// </summary>
         public HalHermetizationWrapper(
             string mediumSessionId,
@@ -37,7 +37,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.Callba
                 DeviceUpdateStatus.BeginSucceeded,
                 DeviceUpdateStatus.ApplyUpdateSucceeded,
                 DeviceUpdateStatus.EndSucceeded,
-                DeviceUpdateStatus.OperationFailed,
+                DeviceUpdateStatus.Failed,
             };
         }
     }

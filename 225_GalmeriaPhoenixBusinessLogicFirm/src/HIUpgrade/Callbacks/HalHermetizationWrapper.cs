@@ -114,7 +114,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.Callba
         }
 
         /// <summary>
-        /// Returns true on BeginSucceeded and false on OperationFailed. Any other awaited status
+        /// Returns true on BeginSucceeded and false on Failed. Any other awaited status
         /// throws.
         /// </summary>
         public async Task<bool> BeginSession()
@@ -210,7 +210,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.Callba
         }
 
         /// <summary>
-        /// Starts a hardware operation and waits for its terminal status. On OperationFailed it
+        /// Starts a hardware operation and waits for its terminal status. On Failed it
         /// also waits for both the operation's cancellation and the error callback, so the return
         /// does not happen before those callbacks arrive. Throws on a reentrant call or after
         /// Close.
@@ -282,7 +282,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.Callba
                 result = true;
                 LogEntry("Task sources canceled");
             }
-            else if (status == DeviceUpdateStatus.OperationFailed)
+            else if (status == DeviceUpdateStatus.Failed)
             {
                 LogEntry("Operation failed, awaiting cancellation and error callback");
                 // If the operation is never cancelled or the error never arrives, this wait does
