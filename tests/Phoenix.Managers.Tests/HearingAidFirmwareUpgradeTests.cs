@@ -84,20 +84,7 @@ public partial class HearingAidFirmwareUpgradeTests
     {
         using var installation = await InstallAsync();
         var (host, server, instrument) = (installation.Host, installation.Server, installation.Instrument);
-        // What the detection flow gives for such a platform (209): the stand-in serves no app state (UTL detect info), which the
-        // flow reads for one, so the wired instrument's detection is given the platform's applications here.
-        Assert.True(host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForWrite(DetectConnectTests.SessionId, out var medium));
-        using (medium)
-        {
-            var detected = medium.Session.DetectedInstruments.OfType<Galmeria.Phoenix.BusinessLogic.DetectedInstruments.PhoenixCompleteInstrument>().Single();
-            (detected.SupportsWirelessUpgrade, detected.PrimaryAppFirmwareVersion, detected.MaintenanceAppFirmwareVersion) = (true, new Version(1, 0, 0), new Version(1, 0, 0));
-            medium.Commit();
-        }
-
-        var upgrade = host.Get<IHiUpgradeSessionInformationProvider>().SessionId;
-        await host.Get<IHiFirmwareUpgradeManager>().StartUpgradeSessionForDetected(DetectConnectTests.SessionId, upgrade, "detect-1", UpgradeScope.SameFirmware, false, UpdateMode.Online, new Sideable<string> { Left = instrument.Serial }, false, CancellationToken.None);
-        await host.Get<IActionQueue>().WaitForPendingActionsAsync(upgrade);
-        var session = host.Get<IHiUpgradeSessionStorage>().GetHiUpgradeSessionForRead(upgrade);
+        var (_, session) = await StartWirelessSessionAsync(installation);
         Assert.Equal(("package", instrument.Serial), Assert.Single(server.Requests));
         Assert.True(session.Instruments.Left.DetectedInstrument.UpdateAvailable);
         Assert.Equal("2.0", session.Instruments.Left.DetectedInstrument.FirmwareNewestVersionForUser);
@@ -115,6 +102,28 @@ public partial class HearingAidFirmwareUpgradeTests
         Assert.Equal(CloudResponseStatus.Success, answer.ResponseStatus);
         Assert.Equal(("offline-1", instrument.Serial), (answer.Result.UpdatePackageIdentificationData.UpdatePackageUid, answer.Result.UpdatePackageIdentificationData.SerialNumber));
         Assert.Single(server.Requests);
+    }
+
+    /// <summary>
+    /// The instrument, wireless-upgradable, taken into an online upgrade session of its same firmware (the session and its id).
+    /// What the detection flow gives for such a platform (209): the stand-in serves no app state (UTL detect info), which the
+    /// flow reads for one, so the wired instrument's detection is given the platform's applications here.
+    /// </summary>
+    private static async Task<(string Upgrade, HiUpgradeSession Session)> StartWirelessSessionAsync(Installation installation)
+    {
+        var host = installation.Host;
+        Assert.True(host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForWrite(DetectConnectTests.SessionId, out var medium));
+        using (medium)
+        {
+            var detected = medium.Session.DetectedInstruments.OfType<Galmeria.Phoenix.BusinessLogic.DetectedInstruments.PhoenixCompleteInstrument>().Single();
+            (detected.SupportsWirelessUpgrade, detected.PrimaryAppFirmwareVersion, detected.MaintenanceAppFirmwareVersion) = (true, new Version(1, 0, 0), new Version(1, 0, 0));
+            medium.Commit();
+        }
+
+        var upgrade = host.Get<IHiUpgradeSessionInformationProvider>().SessionId;
+        await host.Get<IHiFirmwareUpgradeManager>().StartUpgradeSessionForDetected(DetectConnectTests.SessionId, upgrade, "detect-1", UpgradeScope.SameFirmware, false, UpdateMode.Online, new Sideable<string> { Left = installation.Instrument.Serial }, false, CancellationToken.None);
+        await host.Get<IActionQueue>().WaitForPendingActionsAsync(upgrade);
+        return (upgrade, host.Get<IHiUpgradeSessionStorage>().GetHiUpgradeSessionForRead(upgrade));
     }
 
     /// <summary>

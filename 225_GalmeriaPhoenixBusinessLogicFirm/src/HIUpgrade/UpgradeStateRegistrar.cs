@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade;
 using Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.Composition;
@@ -59,6 +60,9 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade
             switch (session.Scope)
             {
                 case Phoenix.BusinessLogic.FirmwareUpgrade.UpgradeScope.TwsHiHi:
+                // The hearing instruments' own upgrades (the wireless upgrade's scopes) post as TwsHiHi does.
+                case UpgradeScope.FirmwareUpgrade or UpgradeScope.PricePointChange or UpgradeScope.AllApps
+                    or UpgradeScope.RecoveryOnly or UpgradeScope.SameFirmware or UpgradeScope.UpgradeAndPricePointChange:
                     task = PostRequest(requestType, hiUpgradeSessionId, upid);
                     break;
                 case Phoenix.BusinessLogic.FirmwareUpgrade.UpgradeScope.TwsGateway:

@@ -59,7 +59,15 @@ internal class WirelessUpgradeCallbacks : UpgradeCallbacksBase, IDeviceUpdateCal
         this.EnsureMediumConnectionAndQueueAction(
             mediumSessionId,
             message,
-            () => this.StatusChangedAction(port, status.ToString()),
+            // The session's steps arrive as the step they end: a begun session is the upgrade's
+            // Initial, an applied update its Completed, an ended session its Finalized.
+            () => this.StatusChangedAction(port, status switch
+            {
+                DeviceUpdateStatus.BeginSucceeded => nameof(UpgradeStatus.Initial),
+                DeviceUpdateStatus.ApplyUpdateSucceeded => nameof(UpgradeStatus.Completed),
+                DeviceUpdateStatus.EndSucceeded => nameof(UpgradeStatus.Finalized),
+                _ => status.ToString(),
+            }),
             nameof(IDeviceUpdateCallbacks.UpdateStatusChanged));
     }
 
