@@ -12,32 +12,51 @@ namespace Phoenix.ExternalMeasurement.Tests;
 public class NoahRemMeasurementConditionsTests
 {
     /// <summary>
-    /// AutoFit's in-situ speech mapping (SpeechMappingWithRem with speech) measures the aided response in the ear, as the
-    /// response target's identification; its equalization (a Test with the instrument's own signal) measures the reference.
+    /// AutoFit on the module, prepared in AutoFit's environment (the room of its default measurement method) once the
+    /// module's server is ready: its aided measurement (AutoAidedMeasurement with speech) measures the aided response in
+    /// the ear without the module's own equalization and its stop reaches the module; its equalization (a Test with the
+    /// instrument's own signal) measures the reference.
     /// </summary>
     [Fact]
-    public void AutoFitsSpeechMappingAndEqualizationSendTheirConditionsToTheModule()
+    public void AutoFitsAidedMeasurementAndEqualizationRunOnTheModulePreparedInAutoFitsRoom()
     {
         var left = new[] { StrictSide.Left };
+        var prepared = $"PrepareSystem {SubSystemPrepareSystem.prsFreeField}";
         Assert.Equal(
-            new[] { $"SetMeasurementConditions {TMeasurementIdentification.RECD}", "StartMeasurement" },
-            Start(s => s.StartMeasurement(left, RemActivityType.SpeechMappingWithRem, MeasurementEnvironment.Ear, 65, 1, SignalType.SPEECH, 15)));
+            new[] { prepared, "SuppressEqualization True", $"SetMeasurementConditions {TMeasurementIdentification.RECD}", "StartMeasurement", "StopMeasurement" },
+            Run(s =>
+            {
+                s.StartMeasurement(left, RemActivityType.AutoAidedMeasurement, MeasurementEnvironment.Room, 65, 1, SignalType.SPEECH, 15);
+                s.StopMeasurement();
+            }));
         Assert.Equal(
-            new[] { $"SetMeasurementConditions {TMeasurementIdentification.Reference}", "PerformEqualization" },
-            Start(s => s.StartEqualization(left, RemActivityType.Test, MeasurementEnvironment.Ear, 65, SignalType.OnAid, 15)));
+            new[] { prepared, $"SetMeasurementConditions {TMeasurementIdentification.Reference}", "PerformEqualization" },
+            Run(s => s.StartEqualization(left, RemActivityType.Test, MeasurementEnvironment.Room, 65, SignalType.OnAid, 15)));
     }
 
-    /// <summary>Starts on a new REM service and gives the client's condition and start calls, the conditions with their measurement identification.</summary>
-    private static IEnumerable<string> Start(Action<IMC2RemService> start)
+    /// <summary>
+    /// Runs on a new REM service prepared as the module controller's activation does (the launch configuration's
+    /// environment, applied when the module's server is ready) and gives the client's preparation, condition, start and
+    /// stop calls.
+    /// </summary>
+    private static IEnumerable<string> Run(Action<IMC2RemService> run)
     {
         var (client, clientRecorder) = NoahRemActivityTests.Recorder<IIMCControlClient>.Create();
         using var remService = new IMC2RemService(new IMC2Service(client), new RemProgressDataConverter(new IMC2JsonExtractor()));
         remService.Subscribe(NoahRemActivityTests.Recorder<IRemServiceCallback>.Create().Proxy);
-        start(remService);
+        remService.SetMeasurementEnvironment(MeasurementEnvironment.Room);
+        ((EventHandler<EventArgs>)clientRecorder.Calls.Single(c => c.Name == "add_ServerIsReady").Args[0])(client, EventArgs.Empty);
+        run(remService);
 
         return clientRecorder.Calls
-            .Where(c => c.Name is "SetMeasurementConditions" or "StartMeasurement" or "PerformEqualization")
-            .Select(c => c.Args[0] is MeasurementConditions conditions ? $"{c.Name} {conditions.MeasurementIdentification}" : c.Name)
+            .Where(c => c.Name is "PrepareSystem" or "SuppressEqualization" or "SetMeasurementConditions" or "StartMeasurement" or "PerformEqualization" or "StopMeasurement")
+            .Select(c => c.Args[0] switch
+            {
+                PrepareSystem prepareSystem => $"{c.Name} {prepareSystem.SubSystem}",
+                MeasurementConditions conditions => $"{c.Name} {conditions.MeasurementIdentification}",
+                bool suppress => $"{c.Name} {suppress}",
+                _ => c.Name,
+            })
             .ToList();
     }
 }

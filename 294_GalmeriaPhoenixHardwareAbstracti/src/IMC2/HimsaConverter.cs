@@ -65,9 +65,11 @@ public static class HimsaConverter
     {
       RemActivityType.TargetInsertionGain or RemActivityType.TargetResponse => TMeasurementIdentification.RECD,
       RemActivityType.TargetIg90 => TMeasurementIdentification.Automatic,
-      // The speech and noise mappings and the SII measure the aided response in the ear, as the confirmation does.
+      // The speech and noise mappings, the SII and AutoFit's aided measurements measure the aided response in the ear,
+      // as the confirmation does.
       RemActivityType.Ig90Confirmation or RemActivityType.SpeechMapping or RemActivityType.SpeechMappingWithRem or RemActivityType.ierSimSpeechMapping
-        or RemActivityType.NoiseMapping or RemActivityType.SpeechIntelligibilityIndex => TMeasurementIdentification.RECD,
+        or RemActivityType.NoiseMapping or RemActivityType.SpeechIntelligibilityIndex
+        or RemActivityType.AutoAidedMeasurement or RemActivityType.ManualAidedMeasurement => TMeasurementIdentification.RECD,
       // An equalization (AutoFit's Test) levels the reference microphone.
       RemActivityType.Reference or RemActivityType.EqualizerAlignment or RemActivityType.Test => TMeasurementIdentification.Reference,
       _ => throw new NotSupportedException(),
@@ -159,7 +161,8 @@ public static class HimsaConverter
   {
     return environment switch
     {
-      MeasurementEnvironment.SoundBooth => SubSystemPrepareSystem.prsFreeField,
+      // AutoFit's room and anechoic chamber are the loudspeaker's sound field, as the sound booth.
+      MeasurementEnvironment.SoundBooth or MeasurementEnvironment.Room or MeasurementEnvironment.AnechoicChamber => SubSystemPrepareSystem.prsFreeField,
       MeasurementEnvironment.Ear => SubSystemPrepareSystem.prsEarClosed,
       _ => throw new NotSupportedException(),
     };

@@ -200,8 +200,10 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2
 
             imc2Service.Progressing += Imc2ServiceOnProgressing;
             imc2Service.MeasurementEnded += Imc2ServiceOnActivityEnded;
-            // Equalization is suppressed only for Advanced and Aided measurements.
-            imc2Service.SuppressEqualization(remActivityType is RemActivityType.Advanced or RemActivityType.Aided);
+            // Equalization is suppressed only for Advanced and aided measurements (AutoFit's follow its own
+            // equalization step).
+            imc2Service.SuppressEqualization(remActivityType is RemActivityType.Advanced or RemActivityType.Aided
+                or RemActivityType.AutoAidedMeasurement or RemActivityType.ManualAidedMeasurement);
             Action unsubscribeAction = () =>
             {
                 imc2Service.Progressing -= Imc2ServiceOnProgressing;
@@ -237,6 +239,12 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2
                 }
             }
         }
+
+        /// <summary>The measurements StartMeasurement runs: its own and those the REM system manager starts for its names.</summary>
+        private static bool IsMeasurement(RemActivityType activity) => activity is RemActivityType.Aided or RemActivityType.Advanced
+            or RemActivityType.Quick or RemActivityType.SpeechMapping or RemActivityType.SpeechMappingWithRem or RemActivityType.ierSimSpeechMapping
+            or RemActivityType.AutoAidedMeasurement or RemActivityType.ManualAidedMeasurement or RemActivityType.NoiseMapping
+            or RemActivityType.SpeechIntelligibilityIndex;
 
         private void HandleMpoMeasurementNotSupportedError(IEnumerable<StrictSide> side, Action unsubscribeAction)
         {
@@ -395,9 +403,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2
 
             // Only measurement activities are stopped here; a running calibration or equalization
             // is left untouched.
-            if (currentActivity.Value == RemActivityType.Aided ||
-                        currentActivity.Value == RemActivityType.Advanced ||
-                        currentActivity.Value == RemActivityType.Quick)
+            if (IsMeasurement(currentActivity.Value))
             {
                 if (activityContext.Value == IMC2ActivityContext.Stop)
                 {
@@ -936,9 +942,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2
                 case RemActivityType.Equalization:
                     this.StopEqualization();
                     break;
-                case RemActivityType.Quick:
-                case RemActivityType.Advanced:
-                case RemActivityType.Aided:
+                case var activity when IsMeasurement(activity):
                     StopMeasurement();
                     break;
                 case RemActivityType.GetTarget:
