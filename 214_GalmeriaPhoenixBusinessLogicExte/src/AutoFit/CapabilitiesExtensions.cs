@@ -41,8 +41,12 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
                     return AutoFitCapabilityValue.Undefined;
                 case RemCapabilityValue.Supported:
                     return AutoFitCapabilityValue.Supported;
+                // The REM module reports a capability it offers as Enabled (the probe guide AutoFit reads as
+                // available), one it does not offer as Disabled.
+                case RemCapabilityValue.Enabled:
                 case RemCapabilityValue.Available:
                     return AutoFitCapabilityValue.Available;
+                case RemCapabilityValue.Disabled:
                 case RemCapabilityValue.NotAvailable:
                     return AutoFitCapabilityValue.NotAvailable;
                 case RemCapabilityValue.UnSupported:
@@ -72,6 +76,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
                     return RemCapability.CalibrationMeasurement;
                 case AutoFitCapability.MpoEnabled:
                     return RemCapability.MpoLimiterEnabled;
+                case AutoFitCapability.ProbeGuide:
+                    return RemCapability.ProbeGuide;
                 default:
                     throw new NotSupportedException();
             }
@@ -93,6 +99,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
                     return AutoFitCapability.CalibrationMeasurement;
                 case RemCapability.MpoLimiterEnabled:
                     return AutoFitCapability.MpoEnabled;
+                case RemCapability.ProbeGuide:
+                    return AutoFitCapability.ProbeGuide;
                 default:
                     throw new NotSupportedException();
             }

@@ -411,10 +411,11 @@ internal abstract class PerformMeasurementStep : IMeasurementStep
 
             if (target != null)
             {
+                // The target's kind: the insertion-gain procedure's targets are gains, the speech mapping's responses.
                 this.remSystemManager.Value.SetTargetCurve(
                     remSessionId,
                     target.ToRemTarget(inputLevel, rationale.Source == AutoFitTargetSource.Prescribed),
-                    config.ActivityType,
+                    this.RemProcedure == RemProcedure.InsertionGain ? RemActivityType.TargetInsertionGain : RemActivityType.TargetResponse,
                     rationale.Name,
                     inputLevel.ConvertToMeasurementCurveIndex());
             }
