@@ -216,16 +216,20 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager
             remSessionStorage.SetSession(session);
             switch (activityType)
             {
-                // AutoFit's names: its tube calibration starts a Measurement, its equalization step a
-                // Test, its in-situ speech mappings their REM procedure's speech mapping, its aided
+                // AutoFit's names: its tube calibration starts a Measurement and its probe microphone
+                // calibration a ReferenceMicrophoneCalibration (the module's probe calibration), its
+                // equalization step a Test and its loudspeaker calibration a Calibration, its in-situ
+                // speech mappings their REM procedure's speech mapping, its aided, unaided and RECD
                 // measurements a measurement as the speech mappings do.
                 case RemActivityType.TubeCalibration:
                 case RemActivityType.Measurement:
+                case RemActivityType.ReferenceMicrophoneCalibration:
                     this.Log().Debug("RemSystemManagerImplementation.StartRemActivityAction: Activity started. Type: {0}. Session id: {1}", activityType, remSessionId);
                     session.RemService!.StartTubeCalibration(activitySide);
                     break;
                 case RemActivityType.EqualizerAlignment:
                 case RemActivityType.Test:
+                case RemActivityType.Calibration:
                     this.Log().Debug("RemSystemManagerImplementation.StartRemActivityAction: Activity started. Type: {0}. Session id: {1}", activityType, remSessionId);
                     session.RemService!.StartEqualization(activitySide, activityType, measurementEnvironment, inputlevel, signalType, activityConfig.Duration);
                     break;
@@ -234,6 +238,8 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager
                 case RemActivityType.ierSimSpeechMapping:
                 case RemActivityType.AutoAidedMeasurement:
                 case RemActivityType.ManualAidedMeasurement:
+                case RemActivityType.UnAidedMeasurement:
+                case RemActivityType.Recd:
                 case RemActivityType.NoiseMapping:
                     this.Log().Debug("RemSystemManagerImplementation.StartRemActivityAction: Activity started. Type: {0}. Session id: {1}", activityType, remSessionId);
                     // Speech and noise mapping always measure with normal vocal effort; only the
@@ -278,11 +284,13 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager
             {
                 case RemActivityType.TubeCalibration:
                 case RemActivityType.Measurement:
+                case RemActivityType.ReferenceMicrophoneCalibration:
                     this.Log().Debug("RemSystemManagerImplementation.StopRemActivityAction: Activity stopped. Type: {0}. Session id: {1}", session.CurrentActivityType, remSessionId);
                     session.RemService!.StopTubeCalibration();
                     return;
                 case RemActivityType.EqualizerAlignment:
                 case RemActivityType.Test:
+                case RemActivityType.Calibration:
                     this.Log().Debug("RemSystemManagerImplementation.StopRemActivityAction: Activity stopped. Type: {0}. Session id: {1}", session.CurrentActivityType, remSessionId);
                     session.RemService!.StopEqualization();
                     return;
@@ -291,6 +299,8 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager
                 case RemActivityType.ierSimSpeechMapping:
                 case RemActivityType.AutoAidedMeasurement:
                 case RemActivityType.ManualAidedMeasurement:
+                case RemActivityType.UnAidedMeasurement:
+                case RemActivityType.Recd:
                 case RemActivityType.NoiseMapping:
                 case RemActivityType.SpeechIntelligibilityIndex:
                     this.Log().Debug("RemSystemManagerImplementation.StopRemActivityAction: Activity stopped. Type: {0}. Session id: {1}", session.CurrentActivityType, remSessionId);

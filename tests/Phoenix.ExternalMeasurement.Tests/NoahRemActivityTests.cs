@@ -42,7 +42,8 @@ public class NoahRemActivityTests
     /// AutoFit's tube calibration (214 CalibrationCore: a Measurement with the Measurement signal), its in-situ speech
     /// mapping with REM (PerformMeasurementStep: SpeechMappingWithRem with speech) and its equalization (EqualizationStep:
     /// a Test with the instrument's own signal) start the module's tube calibration, measurement and equalization, and
-    /// stop them again.
+    /// stop them again; so do PerformMeasurementStep's unaided measurement, probe microphone calibration
+    /// (ReferenceMicrophoneCalibration), loudspeaker calibration (Calibration) and RECD (without a signal of the system's own).
     /// </summary>
     [Fact]
     public void AutoFitsActivitiesStartAndStopOnTheNoahRemModule()
@@ -59,14 +60,16 @@ public class NoahRemActivityTests
         session.RemSystemStatusChanged(new RemSystemState { RemConnectionStatus = RemConnectionStatus.REM_CONNECTED });
 
         var left = new[] { StrictSide.Left };
-        foreach (var (type, signal) in new[] { (RemActivityType.Measurement, SignalType.Measurement), (RemActivityType.SpeechMappingWithRem, SignalType.SPEECH), (RemActivityType.Test, SignalType.OnAid) })
+        foreach (var (type, signal) in new[] { (RemActivityType.Measurement, SignalType.Measurement), (RemActivityType.SpeechMappingWithRem, SignalType.SPEECH), (RemActivityType.Test, SignalType.OnAid),
+            (RemActivityType.UnAidedMeasurement, SignalType.NONE), (RemActivityType.ReferenceMicrophoneCalibration, SignalType.NONE), (RemActivityType.Calibration, SignalType.NONE), (RemActivityType.Recd, SignalType.NONE) })
         {
             manager.StartRemActivity("rem", new RemActivityConfiguration { ActivitySide = left, ActivityType = type, SignalType = signal, InputLevel = 65 });
             manager.StopRemActivity("rem");
         }
 
         Assert.Equal(
-            new[] { "StartTubeCalibration", "StopTubeCalibration", "StartMeasurement", "StopMeasurement", "StartEqualization", "StopEqualization" },
+            new[] { "StartTubeCalibration", "StopTubeCalibration", "StartMeasurement", "StopMeasurement", "StartEqualization", "StopEqualization",
+                "StartMeasurement", "StopMeasurement", "StartTubeCalibration", "StopTubeCalibration", "StartEqualization", "StopEqualization", "StartMeasurement", "StopMeasurement" },
             service.Calls.Select(c => c.Name).Where(n => n.StartsWith("Start") || n.StartsWith("Stop")));
     }
 

@@ -66,12 +66,13 @@ public static class HimsaConverter
       RemActivityType.TargetInsertionGain or RemActivityType.TargetResponse => TMeasurementIdentification.RECD,
       RemActivityType.TargetIg90 => TMeasurementIdentification.Automatic,
       // The speech and noise mappings, the SII and AutoFit's aided measurements measure the aided response in the ear,
-      // as the confirmation does.
+      // as the confirmation does; AutoFit's unaided measurement the unaided response in the ear, its RECD the RECD.
       RemActivityType.Ig90Confirmation or RemActivityType.SpeechMapping or RemActivityType.SpeechMappingWithRem or RemActivityType.ierSimSpeechMapping
         or RemActivityType.NoiseMapping or RemActivityType.SpeechIntelligibilityIndex
-        or RemActivityType.AutoAidedMeasurement or RemActivityType.ManualAidedMeasurement => TMeasurementIdentification.RECD,
-      // An equalization (AutoFit's Test) levels the reference microphone.
-      RemActivityType.Reference or RemActivityType.EqualizerAlignment or RemActivityType.Test => TMeasurementIdentification.Reference,
+        or RemActivityType.AutoAidedMeasurement or RemActivityType.ManualAidedMeasurement
+        or RemActivityType.UnAidedMeasurement or RemActivityType.Recd => TMeasurementIdentification.RECD,
+      // An equalization (AutoFit's Test and its loudspeaker Calibration) levels the reference microphone.
+      RemActivityType.Reference or RemActivityType.EqualizerAlignment or RemActivityType.Test or RemActivityType.Calibration => TMeasurementIdentification.Reference,
       _ => throw new NotSupportedException(),
     };
   }

@@ -243,8 +243,8 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2
         /// <summary>The measurements StartMeasurement runs: its own and those the REM system manager starts for its names.</summary>
         private static bool IsMeasurement(RemActivityType activity) => activity is RemActivityType.Aided or RemActivityType.Advanced
             or RemActivityType.Quick or RemActivityType.SpeechMapping or RemActivityType.SpeechMappingWithRem or RemActivityType.ierSimSpeechMapping
-            or RemActivityType.AutoAidedMeasurement or RemActivityType.ManualAidedMeasurement or RemActivityType.NoiseMapping
-            or RemActivityType.SpeechIntelligibilityIndex;
+            or RemActivityType.AutoAidedMeasurement or RemActivityType.ManualAidedMeasurement or RemActivityType.UnAidedMeasurement
+            or RemActivityType.Recd or RemActivityType.NoiseMapping or RemActivityType.SpeechIntelligibilityIndex;
 
         private void HandleMpoMeasurementNotSupportedError(IEnumerable<StrictSide> side, Action unsubscribeAction)
         {
