@@ -75,7 +75,8 @@ public class NoahRemActivityTests
 
     /// <summary>
     /// A failed IMC2 command during a tube calibration (the signal list the module does not give) reaches the module's REM
-    /// service as the IMC2 service's custom-command error and is reported to the REM session with its category.
+    /// service as the IMC2 service's custom-command error, stops the tube calibration and is reported to the REM session with its
+    /// category.
     /// </summary>
     [Fact]
     public void AFailedImc2CommandReportsItsErrorCategory()
@@ -91,6 +92,7 @@ public class NoahRemActivityTests
 
         var error = Assert.Single(callbacks.Calls, c => c.Name == nameof(IRemServiceCallback.ErrorOccurred));
         Assert.Equal(RemErrorCategory.Other, ((RemErrorDescriptor)error.Args[0]).Category);
+        Assert.Contains(clientRecorder.Calls, c => c.Name == nameof(IIMCControlClient.StopMeasurement) && Equals(c.Args[0], StopMeasurementParameter.StopTubeCalibration));
     }
 
     /// <summary>The speech stimuli AutoFit measures with are the module's speech signal; its other signals are of no type the module knows.</summary>

@@ -929,6 +929,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2
             switch (currentActivity.Value)
             {
                 case RemActivityType.Calibration:
+                case RemActivityType.TubeCalibration:
                     // A "not plugged" error after a calibration stop was already requested is
                     // expected and dropped.
                     if (remErrorCategory == RemErrorCategory.TubeCalibration_NotPlugged &&
