@@ -43,8 +43,10 @@ namespace HearingInstrument.StandIn
         /// required in the top bit of the next byte, start transaction 0x05 with its 16-bit id within a session, commit
         /// transaction 0x06 of the started id; a refusal is the context-specific client error 6.1) and the detect-info
         /// service 0x02000004 1.0, whose version operation (0x01) answers the service version as CBOR ({"version": [major,
-        /// minor]}) and whose detect-info operation (0x00) answers the instrument's HIID as CBOR ({"HIID": {1001: version,
-        /// key: entry, ...}}, see <see cref="WriteHiid"/>).
+        /// minor]}) and whose detect-info operation (0x00) answers the instrument's HIID and its application state as CBOR
+        /// ({"HIID": {1001: version, key: entry, ...}, "AppState": {"DFU": {"UpdateStatus": "None", "ActiveUpdate": false}}}:
+        /// no firmware update under way; see <see cref="WriteHiid"/>); the firmware update service dfu_server 0x0200000A 1.0,
+        /// which opens the update session (0x01).
         /// </summary>
         public UtlServer(HearingInstrumentDevice instrument)
         {
@@ -95,11 +97,25 @@ namespace HearingInstrument.StandIn
                 }),
                 [0x00] = _ => Cbor(writer =>
                 {
-                    writer.WriteStartMap(1);
+                    writer.WriteStartMap(2);
                     writer.WriteTextString("HIID");
                     WriteHiid(writer, instrument);
+                    writer.WriteTextString("AppState");
+                    writer.WriteStartMap(1);
+                    writer.WriteTextString("DFU");
+                    writer.WriteStartMap(2);
+                    writer.WriteTextString("UpdateStatus");
+                    writer.WriteTextString("None");
+                    writer.WriteTextString("ActiveUpdate");
+                    writer.WriteBoolean(false);
+                    writer.WriteEndMap();
+                    writer.WriteEndMap();
                     writer.WriteEndMap();
                 }),
+            });
+            Add(0x0200000A, new Version(1, 0), new Dictionary<byte, Func<byte[], byte[]>>
+            {
+                [0x01] = _ => [],
             });
         }
 

@@ -153,8 +153,9 @@ internal sealed class ModelFixture
 
     /// <summary>
     /// The base configuration (portfolio, hardware values, HIID interface versions, the installed
-    /// service contracts: the instrument's session service 0x02000001 1.0 and its detect-info service 0x02000004 1.0 with
-    /// its version and detect-info operations, whose outputs are CBOR), the release package
+    /// service contracts: the instrument's session service 0x02000001 1.0, its detect-info service 0x02000004 1.0 with
+    /// its version and detect-info operations, whose outputs are CBOR, and its firmware update service dfu_server
+    /// 0x0200000A 1.0 with the operation that opens the update session), the release package
     /// of the generic model and the HIID package.
     /// </summary>
     private IEnumerable<byte[]> Packages()
@@ -173,8 +174,15 @@ internal sealed class ModelFixture
                 HiidInterface == null ? null : new XElement("HiidInterfaceVersion", new XAttribute("Version", HiidInterface.Version)))),
             Document("UtlServiceContracts.InstalledContracts", "", new XElement("UtlServiceContracts",
                 new XElement("Service", new XAttribute("Name", "detect_info"), new XAttribute("Id", "02000004"), new XElement("Version", "1.0")),
-                new XElement("Service", new XAttribute("Name", "session"), new XAttribute("Id", "02000001"), new XElement("Version", "1.0")))),
+                new XElement("Service", new XAttribute("Name", "session"), new XAttribute("Id", "02000001"), new XElement("Version", "1.0")),
+                new XElement("Service", new XAttribute("Name", "dfu_server"), new XAttribute("Id", "0200000A"), new XElement("Version", "1.0")))),
             Document("UtlServiceContracts.session", "1.0", XElement.Parse(SessionContract)),
+            Document("UtlServiceContracts.dfu_server", "1.0", XElement.Parse(
+                "<contract><provider name=\"dfu_server\" serviceId=\"33554442\">" +
+                "<protocol name=\"open_update_session\"><opcode value=\"0x01\" codec=\"UTL\" /><input slotName=\"update_token\" valueType=\"Binary\" />" +
+                "<input slotName=\"private_client_token\" valueType=\"Int\" /><input slotName=\"last_update_time\" valueType=\"Binary\" />" +
+                "<input slotName=\"software_application_id\" valueType=\"Int\" /><input slotName=\"serial_number\" valueType=\"Int\" /></protocol>" +
+                "</provider></contract>")),
             Document("UtlServiceContracts.detect_info", "1.0", XElement.Parse(
                 "<contract><provider name=\"detect_info\" serviceId=\"33554436\"><protocol name=\"get_version\"><opcode value=\"0x01\" codec=\"UTL\" />" +
                 "<output slotName=\"data\" valueType=\"Binary\" /><decoder firstStep=\"data\"><step stepName=\"data\" action=\"getDataBinary\" targetSlot=\"data\" /></decoder>" +
