@@ -106,7 +106,7 @@ public partial class HearingAidFirmwareUpgradeTests
 
     /// <summary>
     /// The instrument, wireless-upgradable, taken into an online upgrade session of its same firmware (the session and its id).
-    /// What the detection flow gives for such a platform (209): the stand-in serves no app state (UTL detect info), which the
+    /// What the detection flow gives for such a platform (209): the stand-in's PIF2 instrument serves no app state (UTL detect info), which the
     /// flow reads for one, so the wired instrument's detection is given the platform's applications here.
     /// </summary>
     private static async Task<(string Upgrade, HiUpgradeSession Session)> StartWirelessSessionAsync(Installation installation)

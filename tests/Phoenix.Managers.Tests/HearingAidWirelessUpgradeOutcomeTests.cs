@@ -15,7 +15,7 @@ public partial class HearingAidFirmwareUpgradeTests
     /// A wireless upgrade's update session, as the update wrapper (225's HalHermetizationWrapper) hands the device layer's
     /// steps on to the callbacks the executor composes for the upgrade session (begun, update in progress, applied, ended):
     /// the upgrade is reported to the application as succeeded, the ended update is registered at the update service and
-    /// the session keeps the upgrade as succeeded. The stand-in's wired instrument cannot open the UTL update session, so
+    /// the session keeps the upgrade as succeeded. The stand-in's PIF2 instrument cannot open the UTL update session and its UTL face does no transfer, so
     /// the callbacks are given the statuses the wrapper hands on.
     /// </summary>
     [Fact]
