@@ -15,7 +15,6 @@ public enum FreeFieldAngle
     Degree0,
     E0Deg,
     F0,
-    FacingForward,
     Forty5,
     FreeField0,
     FreeField0Deg,
@@ -28,4 +27,5 @@ public enum FreeFieldAngle
     Undefined,
     Zero,
     _0,
+    FacingForward = Angle0,
 }

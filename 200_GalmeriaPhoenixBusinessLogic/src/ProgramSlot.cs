@@ -48,7 +48,6 @@ public enum ProgramSlot
     General,
     GeneralPurpose,
     HI,
-    HiRes,
     Intelligent,
     MasterPrograms,
     Memory1,
@@ -96,6 +95,7 @@ public enum ProgramSlot
 
     // Other names the callers use for the same values.
     Program1 = P1,
+    HiRes = P1,
     Slot1 = P1,
     First = P1,
     One = P1,

@@ -132,7 +132,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         RemAidedMainRemReference = 103,
         SPLSourceOutputGain = 104,
         // Names 214's AutoFit half uses.
-        [EnumMember] IsolatedGain = 200,
+        [EnumMember] IsolatedGain = InsertionGain,
     }
 
     /// <summary>
@@ -216,10 +216,10 @@ namespace Galmeria.Phoenix.BusinessLogic
         Output1 = 102,
         VentChannelResponse = 103,
         Input2C = 104,
-        Input2D = 105,
+        Input2D = Input,
         AidedOutput2EarDrum = 106,
         // Names 214's AutoFit half uses.
-        [EnumMember] RetrospectiveTarget = 200, [EnumMember] HearingInstrumentInput = 201,
+        [EnumMember] RetrospectiveTarget = Input, [EnumMember] HearingInstrumentInput = 201,
     }
 
     /// <summary>

@@ -360,7 +360,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         EarDrum = Microphone,
         EarCanal = Telecoil,
         // Names 214's AutoFit half uses.
-        [EnumMember] Acoustic = 200,
+        [EnumMember] Acoustic = Microphone,
     }
 
     /// <summary>
@@ -524,7 +524,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         Home = 59,
         Default = P1,
         // Names 214's AutoFit half uses.
-        [EnumMember] AutoFit = 200,
+        [EnumMember] AutoFit = P1,
     }
 
     /// <summary>
