@@ -16,6 +16,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit.Conv
                 LevelId.Speech => 55,
                 LevelId.Loud => 65,
                 LevelId.Hard => 75,
+                LevelId.Level70 => 70,
+                LevelId.Level80 => 80,
                 _ => throw new ArgumentOutOfRangeException(nameof(level), "Selected value cannot be converted.")
             };
         }
