@@ -1,16 +1,13 @@
 using System.Collections.Concurrent;
 using DryIoc;
 using Galmeria.Phoenix;
-using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.AutoFit;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
-using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemServiceAccessor;
-using static Phoenix.ExternalMeasurement.Tests.NoahRemActivityTests;
 
 namespace Phoenix.ExternalMeasurement.Tests;
 
@@ -38,13 +35,12 @@ public class AutoFitAidedMeasurementTests
     [Fact]
     public void TheAidedMeasurementStartsAMeasurementOnTheRemModule()
     {
-        var container = ExternalMeasurementTests.ComposeContainer(new NoListener());
+        var (container, module, service) = AutoFitRemModuleTests.Connect(new NoListener());
         var failures = new Failures();
         container.Resolve<IActionQueue>().Register(failures);
-        IRemServiceCallback module = null;
-        // The module's REM service: it ends each equalization at once and offers no custom commands or tube calibration.
-        var (remService, service) = Recorder<IRemService>.Create();
-        service.Answer = (method, _) =>
+        // The module's REM service ends each equalization at once.
+        var answer = service.Answer;
+        service.Answer = (method, args) =>
         {
             if (method.Name == nameof(IRemService.StartEqualization))
             {
@@ -55,30 +51,9 @@ public class AutoFitAidedMeasurementTests
                 }));
             }
 
-            return method.Name switch
-            {
-                nameof(IRemService.Discovery) => Array.Empty<string>(),
-                nameof(IRemService.RequestCalibration) => new Sideable<RemCalibration>(),
-                _ => null,
-            };
+            return answer(method, args);
         };
-        var (controller, controllerRecorder) = Recorder<IModuleController>.Create();
-        controllerRecorder.Answer = (method, _) => method.Name == "get_RemService" ? remService : method.Name == nameof(IModuleController.Activate) ? ModuleActivationStatus.Activated : null;
-        var (factory, factoryRecorder) = Recorder<IModuleControllerFactory>.Create();
-        factoryRecorder.Answer = (_, args) => { module = (IRemServiceCallback)args[0]; return controller; };
-        container.RegisterInstance(factory, IfAlreadyRegistered.Replace);
-        Assert.True(container.Resolve<ISessionStorage>().TryGetSessionForWrite(SessionId, out var write));
-        using (write)
-        {
-            write.Session.TemporaryData = new GenericSystemData();
-            write.Commit();
-        }
-
         var manager = container.Resolve<IAutoFitManager>();
-        manager.OpenSession(SessionId, RemProcedure.InsertionGain);
-        manager.Connect(SessionId, new RemModuleConfiguration { ModuleId = "1", ModuleName = "REM", MaxSPL = 120 }, RemProcedure.InsertionGain);
-        Assert.True(SpinWait.SpinUntil(() => module != null, TimeSpan.FromSeconds(30)), string.Join("\n", failures.All));
-        module.RemSystemStatusChanged(new RemSystemState { RemConnectionStatus = RemConnectionStatus.REM_CONNECTED });
         manager.StartAidedMeasurement(SessionId, new RemMeasurementConfiguration
         {
             Side = [StrictSide.Left], MeasurementType = AutoFitMeasurementType.RealEar, GainAdjustmentMode = GainAdjustmentMode.AdjustManually, InputLevels = [65],

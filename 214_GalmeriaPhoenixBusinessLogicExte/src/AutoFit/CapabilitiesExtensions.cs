@@ -57,8 +57,9 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
         }
 
         /// <summary>
-        /// The two capability mappings must stay exact inverses. MpoEnabled pairs with
-        /// MpoLimiterEnabled, the only pair whose names differ.
+        /// The two capability mappings must stay exact inverses. The pairs whose names differ: MpoEnabled with
+        /// MpoLimiterEnabled; the REM module's names for AutoFit's max SPL (AutoFit's max SPL is sent as the module's max
+        /// sound level), MPO measurement and target curve.
         /// </summary>
         public static RemCapability ToRemCapability(this AutoFitCapability capability)
         {
@@ -78,6 +79,14 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
                     return RemCapability.MpoLimiterEnabled;
                 case AutoFitCapability.ProbeGuide:
                     return RemCapability.ProbeGuide;
+                case AutoFitCapability.TestBoxSimultaneousBinauralMeasurement:
+                    return RemCapability.TestBoxSimultaneousBinauralMeasurement;
+                case AutoFitCapability.MaxSPL:
+                    return RemCapability.MaxSoundLevel;
+                case AutoFitCapability.MPOMeasurement:
+                    return RemCapability.Mpo;
+                case AutoFitCapability.SetTargetCurve:
+                    return RemCapability.SetCustomTargetCurve;
                 default:
                     throw new NotSupportedException();
             }
@@ -101,6 +110,14 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
                     return AutoFitCapability.MpoEnabled;
                 case RemCapability.ProbeGuide:
                     return AutoFitCapability.ProbeGuide;
+                case RemCapability.TestBoxSimultaneousBinauralMeasurement:
+                    return AutoFitCapability.TestBoxSimultaneousBinauralMeasurement;
+                case RemCapability.MaxSoundLevel:
+                    return AutoFitCapability.MaxSPL;
+                case RemCapability.Mpo:
+                    return AutoFitCapability.MPOMeasurement;
+                case RemCapability.SetCustomTargetCurve:
+                    return AutoFitCapability.SetTargetCurve;
                 default:
                     throw new NotSupportedException();
             }

@@ -198,7 +198,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit.Usag
             {
                 switch (procedure)
                 {
-                    case RemProcedure.EarmoldGainAdjustment:
+                    case RemProcedure.InsertionGain:
                     {
                         AutoFitPrintData gainAdjustmentPrintData = sessionData.ClientData.ClinicalPatient.AutoFitPrintData.Value(side);
                         loggingData.AddRange(CreateInsertionGainLoggingData(side, gainAdjustmentPrintData));

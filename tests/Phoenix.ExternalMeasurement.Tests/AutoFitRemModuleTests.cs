@@ -1,0 +1,124 @@
+using System.Collections.Concurrent;
+using DryIoc;
+using Galmeria.Phoenix;
+using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
+using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.ActionQueue;
+using Galmeria.Phoenix.BusinessLogic.AutoFit;
+using Galmeria.Phoenix.BusinessLogic.EventBroker;
+using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager;
+using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
+using Galmeria.Phoenix.BusinessLogic.SessionStorage;
+using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
+using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemServiceAccessor;
+using static Phoenix.ExternalMeasurement.Tests.NoahRemActivityTests;
+using AutoFitPrintData = Galmeria.Phoenix.BusinessLogic.AutoFitPrintData;
+
+namespace Phoenix.ExternalMeasurement.Tests;
+
+/// <summary>
+/// The AutoFit manager (214) as the program's start composes it, connected in the insertion-gain procedure to the Noah REM
+/// module's side (294) on the fitted session of <see cref="ExternalMeasurementTests"/>; the module's controller and REM
+/// service are recorded test doubles (as in <see cref="NoahRemActivityTests"/>).
+/// </summary>
+public class AutoFitRemModuleTests
+{
+    private const string SessionId = ExternalMeasurementTests.SessionId;
+
+    private sealed class CapabilityListener : AbstractEventBroker
+    {
+        public ConcurrentQueue<(AutoFitCapability Capability, AutoFitCapabilityValue Value)> Changes { get; } = new();
+
+        public override void AutoFitCapabilityStatusChanged(string fittingSessionId, AutoFitCapability capability, AutoFitCapabilityValue newValue) =>
+            Changes.Enqueue((capability, newValue));
+    }
+
+    /// <summary>
+    /// The AutoFit screens' capability questions answer: whether both sides can be measured at once (174's aided
+    /// measurement), whether the REM module limits to the max SPL (179's max-SPL-exceeded message: the module's answer to
+    /// the max sound level AutoFit sets). The module's reports on that limit, on a refused MPO measurement (179's manual
+    /// aided measurement drops its MPO level) and on a refused target curve reach the AutoFit screens.
+    /// </summary>
+    [Fact]
+    public void TheRemModulesCapabilitiesReachTheAutoFitScreens()
+    {
+        var listener = new CapabilityListener();
+        var (container, module, _) = Connect(listener);
+        var manager = container.Resolve<IAutoFitManager>();
+
+        Assert.Equal(AutoFitCapabilityValue.Undefined, manager.GetAutoFitCapabilityValue(SessionId, AutoFitCapability.TwoSimultaneousMeasurements));
+        module.RemCapabilityStatusChanged(RemCapability.MaxSoundLevel, RemCapabilityValue.Supported);
+        module.RemCapabilityStatusChanged(RemCapability.Mpo, RemCapabilityValue.Unsupported);
+        module.RemCapabilityStatusChanged(RemCapability.SetCustomTargetCurve, RemCapabilityValue.Unsupported);
+
+        Assert.Equal(AutoFitCapabilityValue.Supported, manager.GetAutoFitCapabilityValue(SessionId, AutoFitCapability.IsRemDeliveredMaxSplLimitSupported));
+        Assert.True(SpinWait.SpinUntil(() => listener.Changes.Count(c => c.Capability != AutoFitCapability.ProbeGuide) == 3, TimeSpan.FromSeconds(30)), string.Join(",", listener.Changes));
+        Assert.Equal(
+            [(AutoFitCapability.MaxSPL, AutoFitCapabilityValue.Supported), (AutoFitCapability.AidedMpoMeasurement, AutoFitCapabilityValue.Unsupported),
+                (AutoFitCapability.SetTargetCurve, AutoFitCapabilityValue.NotSupported)],
+            listener.Changes.Where(c => c.Capability != AutoFitCapability.ProbeGuide));
+    }
+
+    /// <summary>
+    /// Finishing AutoFit with the insertion-gain results applied on the left records the AutoFit data-collected usage event
+    /// (the usage logging keeping every event it is given).
+    /// </summary>
+    [Fact]
+    public void FinishingAnInsertionGainAutoFitRecordsItsCollectedData()
+    {
+        var (container, _, _) = Connect(new CapabilityListener());
+        var directory = Path.Combine(Path.GetTempPath(), "autofit-usage-" + Guid.NewGuid().ToString("N"));
+        container.Resolve<IApplicationUsageLogging>().Initialize(
+            new AnalyticsConfiguration(Guid.NewGuid(), null, "Phoenix", "1.0", "Windows", "brand", "market", directory, 10, false, null), "DK");
+        var measured = new Spectrum { Frequencies = [500, 1000], Values = [60, 62] };
+        Assert.True(container.Resolve<ISessionStorage>().TryGetSessionForWrite(SessionId, out var write));
+        using (write)
+        {
+            write.Session.ClientData.ClinicalPatient.AutoFitPrintData = new Sideable<AutoFitPrintData> { Left = new AutoFitPrintData { REAGInputLevel = 65, REAGMeasuredOutput = measured } };
+            write.Session.ClientData.ClinicalPatient.RealEarData = new Sideable<RealEarData> { Left = new RealEarData { Correction = measured } };
+            write.Commit();
+        }
+
+        container.Resolve<IAutoFitManager>().FinishAutoFit(SessionId, new Sideable<bool> { Left = true }, new Sideable<bool> { Left = false });
+
+        var saved = Directory.GetFiles(directory, "*.json", SearchOption.AllDirectories).Select(File.ReadAllText).ToList();
+        Directory.Delete(directory, true);
+        Assert.Contains(saved, text => text.Contains("AutoFitDataCollectedEvent"));
+    }
+
+    /// <summary>
+    /// Connects the composed AutoFit manager to the recorded module (its REM service offers no custom commands or tube
+    /// calibration) and reports the module connected.
+    /// </summary>
+    internal static (IContainer Container, IRemServiceCallback Module, Recorder<IRemService> Service) Connect(IFittingEngineEventBroker broker)
+    {
+        var container = ExternalMeasurementTests.ComposeContainer(broker);
+        IRemServiceCallback module = null;
+        var (remService, service) = Recorder<IRemService>.Create();
+        service.Answer = (method, _) => method.Name switch
+        {
+            nameof(IRemService.Discovery) => Array.Empty<string>(),
+            nameof(IRemService.RequestCalibration) => new Sideable<RemCalibration>(),
+            _ => null,
+        };
+        var (controller, controllerRecorder) = Recorder<IModuleController>.Create();
+        controllerRecorder.Answer = (method, _) => method.Name == "get_RemService" ? remService : method.Name == nameof(IModuleController.Activate) ? ModuleActivationStatus.Activated : null;
+        var (factory, factoryRecorder) = Recorder<IModuleControllerFactory>.Create();
+        factoryRecorder.Answer = (_, args) => { module = (IRemServiceCallback)args[0]; return controller; };
+        container.RegisterInstance(factory, IfAlreadyRegistered.Replace);
+        Assert.True(container.Resolve<ISessionStorage>().TryGetSessionForWrite(SessionId, out var write));
+        using (write)
+        {
+            write.Session.TemporaryData = new GenericSystemData();
+            write.Commit();
+        }
+
+        var manager = container.Resolve<IAutoFitManager>();
+        manager.OpenSession(SessionId, RemProcedure.InsertionGain);
+        manager.Connect(SessionId, new RemModuleConfiguration { ModuleId = "1", ModuleName = "REM", MaxSPL = 120 }, RemProcedure.InsertionGain);
+        Assert.True(SpinWait.SpinUntil(() => module != null, TimeSpan.FromSeconds(30)));
+        module.RemSystemStatusChanged(new RemSystemState { RemConnectionStatus = RemConnectionStatus.REM_CONNECTED });
+        container.Resolve<IActionQueue>().WaitForPendingActionsAsync(SessionId).Wait();
+        return (container, module, service);
+    }
+}
