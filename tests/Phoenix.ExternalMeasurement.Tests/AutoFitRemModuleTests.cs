@@ -34,7 +34,7 @@ public class AutoFitRemModuleTests
     }
 
     /// <summary>
-    /// The AutoFit screens' capability questions answer: whether both sides can be measured at once (174's aided
+    /// The module's capabilities reported on connect reach AutoFit; the AutoFit screens' capability questions answer: whether both sides can be measured at once (174's aided
     /// measurement), whether the REM module limits to the max SPL (179's max-SPL-exceeded message: the module's answer to
     /// the max sound level AutoFit sets). The module's reports on that limit, on a refused MPO measurement (179's manual
     /// aided measurement drops its MPO level) and on a refused target curve reach the AutoFit screens.
@@ -45,6 +45,9 @@ public class AutoFitRemModuleTests
         var listener = new CapabilityListener();
         var (container, module, _) = Connect(listener);
         var manager = container.Resolve<IAutoFitManager>();
+        // On connect the module reports its speech-mapping and tube calibrations (neither offered here).
+        Assert.Equal([(AutoFitCapability.CalibrationMeasurement, AutoFitCapabilityValue.NotAvailable), (AutoFitCapability.CalibrationMeasurement, AutoFitCapabilityValue.NotAvailable)],
+            listener.Changes.Where(c => c.Capability == AutoFitCapability.CalibrationMeasurement));
 
         Assert.Equal(AutoFitCapabilityValue.Undefined, manager.GetAutoFitCapabilityValue(SessionId, AutoFitCapability.TwoSimultaneousMeasurements));
         module.RemCapabilityStatusChanged(RemCapability.MaxSoundLevel, RemCapabilityValue.Supported);
@@ -52,11 +55,11 @@ public class AutoFitRemModuleTests
         module.RemCapabilityStatusChanged(RemCapability.SetCustomTargetCurve, RemCapabilityValue.Unsupported);
 
         Assert.Equal(AutoFitCapabilityValue.Supported, manager.GetAutoFitCapabilityValue(SessionId, AutoFitCapability.IsRemDeliveredMaxSplLimitSupported));
-        Assert.True(SpinWait.SpinUntil(() => listener.Changes.Count(c => c.Capability != AutoFitCapability.ProbeGuide) == 3, TimeSpan.FromSeconds(30)), string.Join(",", listener.Changes));
+        Assert.True(SpinWait.SpinUntil(() => listener.Changes.Count(c => c.Capability is not (AutoFitCapability.ProbeGuide or AutoFitCapability.CalibrationMeasurement)) == 3, TimeSpan.FromSeconds(30)), string.Join(",", listener.Changes));
         Assert.Equal(
             [(AutoFitCapability.MaxSPL, AutoFitCapabilityValue.Supported), (AutoFitCapability.AidedMpoMeasurement, AutoFitCapabilityValue.Unsupported),
                 (AutoFitCapability.SetTargetCurve, AutoFitCapabilityValue.NotSupported)],
-            listener.Changes.Where(c => c.Capability != AutoFitCapability.ProbeGuide));
+            listener.Changes.Where(c => c.Capability is not (AutoFitCapability.ProbeGuide or AutoFitCapability.CalibrationMeasurement)));
     }
 
     /// <summary>

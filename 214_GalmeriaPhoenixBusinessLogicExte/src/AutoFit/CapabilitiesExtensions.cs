@@ -59,7 +59,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
         /// <summary>
         /// The two capability mappings must stay exact inverses. The pairs whose names differ: MpoEnabled with
         /// MpoLimiterEnabled; the REM module's names for AutoFit's max SPL (AutoFit's max SPL is sent as the module's max
-        /// sound level), MPO measurement and target curve.
+        /// sound level), MPO measurement and target curve. Only the module's two calibrations (speech mapping and tube) both
+        /// come back as AutoFit's calibration measurement.
         /// </summary>
         public static RemCapability ToRemCapability(this AutoFitCapability capability)
         {
@@ -105,6 +106,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
                 case RemCapability.RECDMeasurement:
                     return AutoFitCapability.RECDMeasurement;
                 case RemCapability.CalibrationMeasurement:
+                case RemCapability.CalibrationSpeechMd:
+                case RemCapability.CalibrationTube:
                     return AutoFitCapability.CalibrationMeasurement;
                 case RemCapability.MpoLimiterEnabled:
                     return AutoFitCapability.MpoEnabled;
