@@ -64,7 +64,8 @@ public class AutoFitRemModuleTests
 
     /// <summary>
     /// Finishing AutoFit with the insertion-gain results applied on the left records the AutoFit data-collected usage event
-    /// (the usage logging keeping every event it is given).
+    /// (the usage logging keeping the events the business logic's event lists whitelist, as 174's usage logging module
+    /// sets it up).
     /// </summary>
     [Fact]
     public void FinishingAnInsertionGainAutoFitRecordsItsCollectedData()
@@ -72,7 +73,8 @@ public class AutoFitRemModuleTests
         var (container, _, _) = Connect(new CapabilityListener());
         var directory = Path.Combine(Path.GetTempPath(), "autofit-usage-" + Guid.NewGuid().ToString("N"));
         container.Resolve<IApplicationUsageLogging>().Initialize(
-            new AnalyticsConfiguration(Guid.NewGuid(), null, "Phoenix", "1.0", "Windows", "brand", "market", directory, 10, false, null), "DK");
+            new AnalyticsConfiguration(Guid.NewGuid(), null, "Phoenix", "1.0", "Windows", "brand", "market", directory, 10, false,
+                container.ResolveMany<IListKnownGodzillaEvents>().SelectMany(events => events.GetWhitelistedEvents()).ToList()), "DK");
         var measured = new Spectrum { Frequencies = [500, 1000], Values = [60, 62] };
         Assert.True(container.Resolve<ISessionStorage>().TryGetSessionForWrite(SessionId, out var write));
         using (write)

@@ -168,7 +168,7 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         private bool IsWhitelisted(UsageLoggingEventBase usageEvent)
         {
             var whitelist = configuration?.EventWhitelist;
-            return whitelist == null || whitelist.Contains((usageEvent.GetType().FullName, usageEvent.EventVersion));
+            return whitelist == null || whitelist.Contains((usageEvent.EventName, usageEvent.EventVersion));
         }
     }
 }
