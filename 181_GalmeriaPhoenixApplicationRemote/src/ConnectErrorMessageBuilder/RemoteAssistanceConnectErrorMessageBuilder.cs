@@ -30,6 +30,8 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance.ConnectErrorMessageBuild
                 case RemoteAssistanceCloudOperationResult.Success:
                 case RemoteAssistanceCloudOperationResult.UserReady:
                 case RemoteAssistanceCloudOperationResult.GuestUserJoined:
+                // The end user's forgotten password is a user outcome, not an error (ErrorState).
+                case RemoteAssistanceCloudOperationResult.UserForgotPassword:
                     errorMessage = string.Empty;
                     break;
                 case RemoteAssistanceCloudOperationResult.NoConnection:
