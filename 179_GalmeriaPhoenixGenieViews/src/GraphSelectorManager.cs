@@ -1069,7 +1069,7 @@ namespace Galmeria.Phoenix.GenieViews
                         persistenceId);
                     var newSpMCurves = ToggleValue(
                         currentlySelectedSpMCurves,
-                        optionId != null ? ToEnum<SpeechmappingCurveTypeId>(optionId) : SpeechmappingCurveTypeId.None,
+                        optionId != null ? ToEnum<SpeechmappingCurveTypeId>(optionId) : SpeechmappingCurveTypeId.Undefined,
                         hasMultipleSelection).ToArray();
                     if (!Equals(currentlySelectedSpMCurves, newSpMCurves))
                     {

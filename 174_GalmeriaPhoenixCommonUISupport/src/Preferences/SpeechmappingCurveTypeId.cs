@@ -10,9 +10,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.Preferences
     VerificationLtass = 2,
     Percentile = 3,
     Target = 4,
-    // 179's AutoFit print graph shows the mean-70 and WDRC targets (own values); 179's graph selector reads no curve as None
+    // 179's AutoFit print graph shows the mean-70 and WDRC targets (own values)
     TargetMean70 = 5,
-    TargetWdrc = 6,
-    None = Undefined
+    TargetWdrc = 6
   }
 }
