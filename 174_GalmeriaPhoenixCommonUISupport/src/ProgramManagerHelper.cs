@@ -179,15 +179,10 @@ namespace Galmeria.Phoenix.CommonUI.Support
             {
                 case ProgramSlot.None: return -1;
                 
-                // AU1 to AU4 are the program manager's four slots (179 ProgramManagerViewModel).
-                case ProgramSlot.Program1:
-                case ProgramSlot.AU1: return 0;
-                case ProgramSlot.Program2:
-                case ProgramSlot.AU2: return 1;
-                case ProgramSlot.Program3:
-                case ProgramSlot.AU3: return 2;
-                case ProgramSlot.Program4:
-                case ProgramSlot.AU4: return 3;
+                case ProgramSlot.Program1: return 0;
+                case ProgramSlot.Program2: return 1;
+                case ProgramSlot.Program3: return 2;
+                case ProgramSlot.Program4: return 3;
 
                 default: throw new ArgumentOutOfRangeException("slot");
             }

@@ -18,10 +18,6 @@ public enum ProgramSlot
     A,
     AOP_P3,
     AP_FT,
-    AU1,
-    AU2,
-    AU3,
-    AU4,
     ActiveCanonicalProgram,
     AdaptationProgram,
     All,
@@ -95,6 +91,11 @@ public enum ProgramSlot
 
     // Other names the callers use for the same values.
     Program1 = P1,
+    // The program manager's four slots (179).
+    AU1 = P1,
+    AU2 = P2,
+    AU3 = P3,
+    AU4 = P4,
     HiRes = P1,
     Slot1 = P1,
     First = P1,
