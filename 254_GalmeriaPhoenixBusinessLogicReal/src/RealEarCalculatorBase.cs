@@ -414,14 +414,14 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
         public Spectrum GetREUG(HipcConfiguration hipcConfiguration, RealEarData realEarData, int ageInMonths, string rationaleName)    
         {
             Spectrum reug;
-            switch (realEarData.DataOriginREUG)
+            switch (ToMeasuredOrPredicted(realEarData.DataOriginREUG))
             {
                 case RealEarDataOrigin.ManualMeasurement:
                     reug = realEarData.MeasuredREUG.Copy();
                     // Zero-angle measurements are returned as measured. Other angles are resampled
                     // to the correction's grid before adding, so both share one frequency set. The
                     // correction always uses adult age 1080, whatever ageInMonths is.
-                    if (realEarData.FreeFieldAngle != FreeFieldAngle.Zero)
+                    if (ToReferenceAngle(realEarData.FreeFieldAngle) != FreeFieldAngle.Zero)
                     {
                         var angleCorrection = GetAngleCorrection(hipcConfiguration, realEarData, rationaleName, 1080);
                         reug = reug.ToFrequencies(angleCorrection.Frequencies);
@@ -483,6 +483,7 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
                 return predicted;
             }
 
+            freeFieldAngle = ToReferenceAngle(freeFieldAngle);
             // A 90° angle always goes to the DSL prediction, whatever the rationale, because this
             // check comes before the rationale tests.
             if (freeFieldAngle == FreeFieldAngle.Ninety)
@@ -601,14 +602,15 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
 
         private Spectrum GetREUGShifted(HipcConfiguration hipcConfiguration, RealEarData realEarData, int ageInMonths)
         {
-            switch (realEarData.DataOriginREUG)
+            var angle = ToReferenceAngle(realEarData.FreeFieldAngle);
+            switch (ToMeasuredOrPredicted(realEarData.DataOriginREUG))
             {
                 case RealEarDataOrigin.ManualMeasurement:
                 {
                     var shiftedReug = CalculateREUGShifted(realEarData.MeasuredREUG);
                     // Brings a 45° measurement to 0° by removing the adult shifted 45° curve and
                     // adding the adult shifted 0° curve, both on the 45° table's frequency grid.
-                    if (realEarData.FreeFieldAngle == FreeFieldAngle.Forty5)
+                    if (angle == FreeFieldAngle.Forty5)
                     {
                         var shiftedOeg45 = GetPredictedREUGShiftedAdult(FreeFieldAngle.Forty5);
                         var shiftedOeg0 = GetPredictedREUGShiftedAdult();
@@ -616,7 +618,7 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
                         shiftedReug.Subtract(shiftedOeg45);
                         shiftedReug.Add(shiftedOeg0);
                     }
-                    else if (realEarData.FreeFieldAngle == FreeFieldAngle.Ninety)
+                    else if (angle == FreeFieldAngle.Ninety)
                     {
                         // The 90° case uses the unshifted DSL adult correction, not a shifted
                         // table.
@@ -680,7 +682,7 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
 
         private Spectrum GetAngleCorrection(HipcConfiguration hipcConfiguration, RealEarData realEarData, string rationaleName, int adultAge)
         {
-            switch (realEarData.FreeFieldAngle)
+            switch (ToReferenceAngle(realEarData.FreeFieldAngle))
             {
                 case FreeFieldAngle.Forty5:
                     return GetREUG45To0DegreeCorrection(hipcConfiguration, adultAge, rationaleName);
@@ -690,6 +692,31 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
                     throw new ArgumentOutOfRangeException($"There is no implementation for correction of {realEarData.FreeFieldAngle}");
             }
         }
+
+        /// <summary>
+        /// The origin names the sessions store: a measurement (the screens, AutoFit, the office's manual entry) is read as
+        /// the manual measurement; no measurement yet (a new, loaded, reset or imported client) as predicted.
+        /// </summary>
+        private static RealEarDataOrigin ToMeasuredOrPredicted(RealEarDataOrigin origin) => origin switch
+        {
+            RealEarDataOrigin.Measured or RealEarDataOrigin.Manual => RealEarDataOrigin.ManualMeasurement,
+            RealEarDataOrigin.NotMeasured or RealEarDataOrigin.Computed or RealEarDataOrigin.None or RealEarDataOrigin.Unknown
+                or RealEarDataOrigin.UnknownOrigin => RealEarDataOrigin.Predicted,
+            RealEarDataOrigin.ManufacturerDefaultValuesRecd => RealEarDataOrigin.DefaultTable,
+            _ => origin,
+        };
+
+        /// <summary>
+        /// The loudspeaker angle by the names the callers give it: 0°, 45° or 90°.
+        /// </summary>
+        private static FreeFieldAngle ToReferenceAngle(FreeFieldAngle angle) => angle switch
+        {
+            FreeFieldAngle.Angle0 or FreeFieldAngle.Azimuth0Degrees or FreeFieldAngle.FreeField0 or FreeFieldAngle.FreeField0Deg
+                or FreeFieldAngle.E0Deg => FreeFieldAngle.Zero,
+            FreeFieldAngle.Angle45 or FreeFieldAngle.Azimuth45Degrees or FreeFieldAngle.FreeField45Deg => FreeFieldAngle.Forty5,
+            FreeFieldAngle.Angle90 or FreeFieldAngle.Azimuth90Degrees => FreeFieldAngle.Ninety,
+            _ => angle,
+        };
 
         private void LogSpectrum(Spectrum spectrum, string message)
         {
