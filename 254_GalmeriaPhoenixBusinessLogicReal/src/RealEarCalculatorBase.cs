@@ -118,9 +118,11 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
                     isInterpolated = true;
                     isMouldToAddCorrection = true;
                     break;
-                // Selection asks for the default setup (ITE + foam plug), as no acoustics come with it.
+                // Selection asks for the default setup (ITE + foam plug), as no acoustics come with it;
+                // the foam plug coupler is that standard setup measured RECDs are rebased on.
                 case RECDMeasurementSetup.ITEFoamPlug:
                 case RECDMeasurementSetup.Selection:
+                case RECDMeasurementSetup.FoamPlugCoupler:
                     bteMould = 0;
                     isInterpolated = true;
                     isMouldToAddCorrection = false;
@@ -376,9 +378,10 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
             switch (measurementSetup)
             {
                 // ITE foam plug is the reference setup, so it is returned as is, without a copy;
-                // Selection asks for the default setup.
+                // Selection asks for the default setup, the foam plug coupler is that standard setup.
                 case RECDMeasurementSetup.ITEFoamPlug:
                 case RECDMeasurementSetup.Selection:
+                case RECDMeasurementSetup.FoamPlugCoupler:
                     return recdPredicted;
 
                 case RECDMeasurementSetup.BTEFoamPlug:

@@ -47,4 +47,21 @@ public class RealEarScreenJobTests
         var at45 = engine.GetREUG(null, stored.Right, 600, NalNl2);
         Assert.Equal(measured.GetValue(2000), at45.GetValue(2000), 6);
     }
+
+    [Fact]
+    public void MeasuredRecdIsRebasedOnTheFoamPlugCoupler()
+    {
+        using var provider = AudiogramJobTests.ComposeAudiogramProcessing();
+        var engine = provider.GetRequiredService<IRealEarEngine>();
+        RealEarData Measured(RECDMeasurementSetup setup) => new()
+        {
+            DataOriginRECD = RealEarDataOrigin.ManualMeasurement, RECDMeasurementSetup = setup,
+            MeasuredRECD = new Spectrum { Frequencies = new double[] { 500, 1000, 2000, 4000 }, Values = new double[] { 4, 6, 9, 12 } },
+        };
+
+        var rebased = engine.GetRECD(null, Measured(RECDMeasurementSetup.ITEFoamPlug), 600, GenderId.Female, NalNl2);
+
+        var standard = engine.GetRECD(null, Measured(RECDMeasurementSetup.FoamPlugCoupler), 600, GenderId.Female, NalNl2);
+        Assert.Equal(standard.Values.Select(v => Math.Round(v, 6)), rebased.Values.Select(v => Math.Round(v, 6)));
+    }
 }
