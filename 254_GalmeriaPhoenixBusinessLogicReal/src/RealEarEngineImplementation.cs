@@ -178,7 +178,9 @@ public class RealEarEngineImplementation : IRealEarEngine, ILoggable
         // The audiometry argument must not be null, as its transducer is read directly.
         switch (audiometry.AudiometryTransducer)
         {
+            // The audiogram screen's Insert setup is the insert earphone this case corrects.
             case AudiometryTransducer.CrossPhones:
+            case AudiometryTransducer.Insert:
                 // For NAL or DSL the thresholds are already treated as referenced to RECD
                 // frequencies, so no correction is applied.
                 if (RationaleGroup.IsNalOrDsl(rationaleName))
