@@ -1815,6 +1815,13 @@ namespace Galmeria.Phoenix.BusinessLogic.SelectionEngine
                 case ProgramId.ProgramTinnitus:
                 case ProgramId.ProgramFocus:
                 case ProgramId.ProgramPhone:
+                // The shadow and streaming programs the prescription adds are not p1-p4 either.
+                case ProgramId.AutophoneShadow:
+                case ProgramId.TV:
+                case ProgramId.RemoteMic1:
+                case ProgramId.DAIAndMic:
+                case ProgramId.DAI:
+                case ProgramId.DAIShadow:
                     return ProgramType.NonUser;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(programId), programId, "ProgramId cannot correctly mapped to ProgramType.");
