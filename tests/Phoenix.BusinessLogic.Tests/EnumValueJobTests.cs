@@ -57,15 +57,7 @@ public class EnumValueJobTests
             services => services.AddSingleton<IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker()));
         var storage = provider.GetRequiredService<ISessionStorage>();
         var client = FirstFitJobTests.Client();
-        var key = FirstFitJobTests.LeftInstrument().Left.InstrumentKey;
-        key.Properties = key.Properties.Concat(new PropertyBase[]
-        {
-            new StringProperty { Name = "HIPC.GenericModel", Value = "HIPC.GenericModel.GM7" },
-            new StringProperty { Name = "HIPC.Style", Value = "HIPC.Style.MiniRITE" },
-            new StringProperty { Name = "HIPC.AudiologicalStyle", Value = "HIPC.AudiologicalStyle.RITE" },
-            new StringProperty { Name = "HIPC.StyleCategory", Value = "HIPC.StyleCategory.Standard" },
-            new StringProperty { Name = "HIPC.RemovableSpeaker", Value = "HIPC.RemovableSpeaker.Yes" },
-        }).ToArray();
+        var key = InstrumentSelectionJobTests.SelectableKey();
         Assert.True(storage.TryGetOrCreateSessionForWrite("session-p", out var transaction));
         using (transaction)
         {

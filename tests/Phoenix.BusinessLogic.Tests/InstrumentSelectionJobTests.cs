@@ -15,6 +15,21 @@ public class InstrumentSelectionJobTests
         public override void SelectionChanged(string fittingSessionId, StrictSide[] sides, string requestId) => SelectedSides = sides;
     }
 
+    /// <summary>The first fit's instrument with the style properties the platform needs to select it.</summary>
+    internal static HipcConfiguration SelectableKey()
+    {
+        var key = FirstFitJobTests.LeftInstrument().Left.InstrumentKey;
+        key.Properties = key.Properties.Concat(new PropertyBase[]
+        {
+            new StringProperty { Name = "HIPC.GenericModel", Value = "HIPC.GenericModel.GM7" },
+            new StringProperty { Name = "HIPC.Style", Value = "HIPC.Style.MiniRITE" },
+            new StringProperty { Name = "HIPC.AudiologicalStyle", Value = "HIPC.AudiologicalStyle.RITE" },
+            new StringProperty { Name = "HIPC.StyleCategory", Value = "HIPC.StyleCategory.Standard" },
+            new StringProperty { Name = "HIPC.RemovableSpeaker", Value = "HIPC.RemovableSpeaker.Yes" },
+        }).ToArray();
+        return key;
+    }
+
     [Fact]
     public void AnInstrumentSelectedForANewSessionIsStoredWithItsPrescribedFitting()
     {
@@ -33,15 +48,7 @@ public class InstrumentSelectionJobTests
             HcpPreferences = new HcpPreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" },
             FittingControlState = new FittingControlState(),
         };
-        var key = FirstFitJobTests.LeftInstrument().Left.InstrumentKey;
-        key.Properties = key.Properties.Concat(new PropertyBase[]
-        {
-            new StringProperty { Name = "HIPC.GenericModel", Value = "HIPC.GenericModel.GM7" },
-            new StringProperty { Name = "HIPC.Style", Value = "HIPC.Style.MiniRITE" },
-            new StringProperty { Name = "HIPC.AudiologicalStyle", Value = "HIPC.AudiologicalStyle.RITE" },
-            new StringProperty { Name = "HIPC.StyleCategory", Value = "HIPC.StyleCategory.Standard" },
-            new StringProperty { Name = "HIPC.RemovableSpeaker", Value = "HIPC.RemovableSpeaker.Yes" },
-        }).ToArray();
+        var key = SelectableKey();
 
         provider.GetRequiredService<InstrumentSelectionManager>().SelectInstruments(session,
             new Sideable<InstrumentKey> { Left = new InstrumentKey { InstrumentId = key, InstrumentGeneration = "1.0" } }, null, "request-1");

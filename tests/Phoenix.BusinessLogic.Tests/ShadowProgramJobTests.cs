@@ -16,15 +16,7 @@ public class ShadowProgramJobTests
                 ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
                 ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
             }, null, ProductModels.MiniRite, services => services.AddSingleton<IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker()));
-        var key = FirstFitJobTests.LeftInstrument().Left.InstrumentKey;
-        key.Properties = key.Properties.Concat(new PropertyBase[]
-        {
-            new StringProperty { Name = "HIPC.GenericModel", Value = "HIPC.GenericModel.GM7" },
-            new StringProperty { Name = "HIPC.Style", Value = "HIPC.Style.MiniRITE" },
-            new StringProperty { Name = "HIPC.AudiologicalStyle", Value = "HIPC.AudiologicalStyle.RITE" },
-            new StringProperty { Name = "HIPC.StyleCategory", Value = "HIPC.StyleCategory.Standard" },
-            new StringProperty { Name = "HIPC.RemovableSpeaker", Value = "HIPC.RemovableSpeaker.Yes" },
-        }).ToArray();
+        var key = InstrumentSelectionJobTests.SelectableKey();
         InstrumentSelectionData Fitted(string p2Template) => new()
         {
             InstrumentKey = key.Copy(),
