@@ -953,7 +953,8 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
 
         /// <summary>
         /// The Current slot resolves to the program active in the fitting control state. Slots P1
-        /// to P3 map to programs one to three and P4 to NormalPresumed.
+        /// to P3 map to programs one to three and P4 to NormalPresumed; the TV, remote mic and audio
+        /// input slots to their own programs.
         /// </summary>
         private static ProgramId ProgramSlotToProgramId(FeedbackLimitDataAccessor accessor, ProgramSlot slot)
         {
@@ -974,6 +975,11 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
                     return ProgramId.ProgramThree;
                 case ProgramSlot.P4:
                     return ProgramId.NormalPresumed;
+                case ProgramSlot.TV:
+                case ProgramSlot.RemoteMic:
+                case ProgramSlot.DAIAndMic:
+                case ProgramSlot.DAI:
+                    return slot.ToProgramId();
                 default:
                     throw new ArgumentException("Invalid program slot {0}", slot.ToString());
             }

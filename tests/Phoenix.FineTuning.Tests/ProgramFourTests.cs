@@ -12,16 +12,16 @@ namespace Phoenix.FineTuning.Tests;
 /// </summary>
 public class ProgramFourTests
 {
-    /// <summary>Adds program 4 (its own gain map) to the fitted session's instrument and settings.</summary>
-    private static SessionData WithProgramFour(SessionData session, double gain)
+    /// <summary>Adds program 4 (or the given program: its own gain map) to the fitted session's instrument and settings.</summary>
+    private static SessionData WithProgramFour(SessionData session, double gain, ProgramId program = ProgramId.P4)
     {
         var left = session.InstrumentSelection.Left;
-        left.Programs.ProgramSetups = [left.Programs.ProgramSetups[0], new ProgramSetup { ProgramId = ProgramId.P4, ProgramTemplate = "PTM.Template.General", RationaleName = "FVM.FittingRationale.NALNL2" }];
+        left.Programs.ProgramSetups = [left.Programs.ProgramSetups[0], new ProgramSetup { ProgramId = program, ProgramTemplate = "PTM.Template.General", RationaleName = "FVM.FittingRationale.NALNL2" }];
         var programOne = session.HISystemConfiguration.HIProdRegs.Left.ProgramUnits[0];
         var map = Enumerable.Range(0, 4).Select(_ => Enumerable.Repeat(gain, FineTuningAssistantTests.Bands.Length).ToArray()).ToArray();
         var programFour = new ProgramProdRegs
         {
-            ProgramId = ProgramId.P4,
+            ProgramId = program,
             ProgramUnits = [new ProdRegsUnit { Name = "Gain", MatrixDouble = [new MatrixDoubleProdRegs { Name = "Map", Value = map }] }],
         };
         session.HISystemConfiguration.HIProdRegs.Left.ProgramUnits = [programOne, programFour];
@@ -34,17 +34,20 @@ public class ProgramFourTests
             .Single(data => data.ProgramId == program).ProgramValues.Single(value => value.Name == "FeedbackLimitProgramData").Data).GainOriginal?.Value;
 
     /// <summary>
-    /// The represcription after an experience change (203 ClientUpdateReprescribeHelper's user programs, P1..P4) keeps and
-    /// then drops the feedback limit's restore point of each program (218 SetRestorePoint / RemoveRestorePoint): program 4's
-    /// own gain is kept for program 4, program 1's for program 1.
+    /// The represcription after an experience change (203 ClientUpdateReprescribeHelper's user programs, P1..P4) or a
+    /// rationale change (203's standard programs of the instrument: here program 1 and the TV program) keeps and then drops
+    /// the feedback limit's restore point of each program (218 SetRestorePoint / RemoveRestorePoint): program 4's (the TV
+    /// program's) own gain is kept for that program, program 1's for program 1.
     /// </summary>
-    [Fact]
-    public void TheFeedbackRestorePointOfTheUserProgramsCoversProgramFour()
+    [Theory]
+    [InlineData(ProgramId.P4, new[] { ProgramSlot.P1, ProgramSlot.P2, ProgramSlot.P3, ProgramSlot.P4 })]
+    [InlineData(ProgramId.TV, new[] { ProgramSlot.P1, ProgramSlot.TV })]
+    public void TheFeedbackRestorePointOfTheReprescribedProgramsCoversTheirOwnGain(ProgramId program, ProgramSlot[] slots)
     {
         var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>(),
             FineTuningAssistantTests.Variants(), (FineTuningAssistantTests.Constants(), null, FineTuningAssistantTests.HipcProperties()));
         var storage = provider.GetRequiredService<ISessionStorage>();
-        var session = WithProgramFour(FineTuningAssistantTests.Fitted("program-four"), 30);
+        var session = WithProgramFour(FineTuningAssistantTests.Fitted("program-four"), 30, program);
         session.TemporaryData.HiData = new Sideable<GenericHiData> { Left = new GenericHiData() };
         Assert.True(storage.TryGetOrCreateSessionForWrite(session.SessionId, out var create));
         using (create)
@@ -58,13 +61,13 @@ public class ProgramFourTests
         }
 
         var manager = DryIoc.Resolver.Resolve<Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager.IFeedbackLimitManager>((DryIoc.IResolver)provider, "Implementation");
-        var userPrograms = new Sideable<ProgramSlot[]> { Left = ProgramSlots.AllUserPrograms };
-        manager.SetRestorePoint(session.SessionId, userPrograms);
+        var programs = new Sideable<ProgramSlot[]> { Left = slots };
+        manager.SetRestorePoint(session.SessionId, programs);
 
-        Assert.Equal(30, GainOriginal(storage, session.SessionId, ProgramId.P4)[0][0]);
+        Assert.Equal(30, GainOriginal(storage, session.SessionId, program)[0][0]);
         Assert.Equal(20, GainOriginal(storage, session.SessionId, ProgramId.P1)[0][0]);
-        manager.RemoveRestorePoint(session.SessionId, userPrograms);
-        Assert.Null(GainOriginal(storage, session.SessionId, ProgramId.P4));
+        manager.RemoveRestorePoint(session.SessionId, programs);
+        Assert.Null(GainOriginal(storage, session.SessionId, program));
     }
 
     /// <summary>
