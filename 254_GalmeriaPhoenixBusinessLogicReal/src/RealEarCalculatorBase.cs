@@ -50,6 +50,7 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
             switch (realEarData.DataOriginRECD)
             {
                 case RealEarDataOrigin.ManualMeasurement:
+                case RealEarDataOrigin.Manual:
                 {
                     var headerTest = $"model: {hipcConfiguration.GenericModel()}, rationale: {rationaleName}, measurement setup: {realEarData.RECDMeasurementSetup}";
                     // Works on a copy, so the measured data held in realEarData is not changed by
@@ -74,6 +75,8 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
 
                 case RealEarDataOrigin.Predicted:
                 case RealEarDataOrigin.DefaultTable:
+                case RealEarDataOrigin.ManufacturerDefaultValuesRecd:
+                case RealEarDataOrigin.NotMeasured:
                 {                   
                     var headerTest = "model: " + hipcConfiguration.GenericModel() + ", rationale: " + rationaleName;
                     var recd = GetPredictedRECD(hipcConfiguration, ageInMonths, gender, rationaleName);

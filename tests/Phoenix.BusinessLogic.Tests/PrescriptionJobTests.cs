@@ -9,8 +9,8 @@ namespace Phoenix.BusinessLogic.Tests;
 
 public class PrescriptionJobTests
 {
-    [Fact]
-    public void FirstFitPrescribesProgramsAndFeedbackLimitsThroughThePrescriptionEngine()
+    /// <summary>The first fit of the tests' instrument for the client: program 1's prescribed units.</summary>
+    internal static ProdRegsUnit[] FirstFit(ClinicalPatientData client)
     {
         using var provider = PrescriptionComposition.Compose(ProductModels.ProdRegsMap, new Dictionary<string, string[]>
         {
@@ -19,7 +19,6 @@ public class PrescriptionJobTests
             ["PTM.MicPathInputGain"] = new[] { "PTM.MicPathInputGain.On" },
         });
         var engine = provider.GetRequiredService<IPrescriptionEngine>();
-        var client = FirstFitJobTests.Client();
         var preferences = new PreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" };
         var instruments = FirstFitJobTests.LeftInstrument();
 
@@ -28,7 +27,13 @@ public class PrescriptionJobTests
         var prodRegs = engine.PrescribeProdRegs(client, instruments, preferences);
 
         Assert.Equal("FVM.FittingRationale.NALNL2", programs.Left.ProgramSetups.Single(p => p.ProgramId == ProgramId.P1).RationaleName);
-        var units = prodRegs.HIProdRegs.Left.ProgramUnits.Single(p => p.ProgramId == ProgramId.P1).ProgramUnits;
+        return prodRegs.HIProdRegs.Left.ProgramUnits.Single(p => p.ProgramId == ProgramId.P1).ProgramUnits;
+    }
+
+    [Fact]
+    public void FirstFitPrescribesProgramsAndFeedbackLimitsThroughThePrescriptionEngine()
+    {
+        var units = FirstFit(FirstFitJobTests.Client());
         var predicted = units.Single(u => u.Name == "FeedbackLimit").VectorDouble.Single(v => v.Name == "GainLimitFor0dBLoopgain").Value;
         var antiFeedback = units.Single(u => u.Name == "AntiFeedback");
         Assert.Equal("false", antiFeedback.StringValue.Single(v => v.Name == "On").Value);
