@@ -46,10 +46,13 @@ public class CosmosFirmwareUpgradeTests
     }
 
     /// <summary>What one upgrade run gave: the detected device, the upload's end, the service's requests, the accessory.</summary>
-    private sealed record Run(StreamingDevice Device, DeviceUpgradeStatus Status, string[] Requests, NautilusHidDevice Accessory, byte[] Image);
+    private sealed record Run(StreamingDevice Device, DeviceUpgradeStatus? Status, string[] Requests, NautilusHidDevice Accessory, byte[] Image);
 
-    /// <summary>Detects the accessory, uploads its package and stops detecting.</summary>
-    private static Run Upgrade(string location)
+    /// <summary>
+    /// Detects the accessory, uploads its package (when the service offered one) and stops detecting; the service answers
+    /// the requests named by <paramref name="notFound"/> with Not Found.
+    /// </summary>
+    private static Run Upgrade(string location, params string[] notFound)
     {
         // The program's settings and the installation's data it ships (the manufacturer info: brand); the common data folder
         // the packages are kept in is the test's own.
@@ -75,6 +78,7 @@ public class CosmosFirmwareUpgradeTests
         using var server = new UpgradeServer($"http://127.0.0.1:{port}/dfu/", "pkg-123", "1.2.3",
             new Dictionary<string, byte[]> { ["Package.xml"] = package, ["app.bin"] = image });
         ccs.Publish("esoftwareupdateservice", new Version(1, 0), new { baseUrl = $"http://127.0.0.1:{port}/dfu" });
+        notFound.ToList().ForEach(request => server.NotFound[request] = true);
         var hid = new NautilusHidDevice($@"\\?\hid#vid_1a17&pid_ffff#8&{location}&0&0000#{{4d1e55b2-f16f-11cf-88cb-001111000030}}", $"Port_#00{location}.Hub_#0001")
         {
             Board = "ENLIL-B2",
@@ -109,14 +113,18 @@ public class CosmosFirmwareUpgradeTests
             }
 
             var device = Assert.Single(detected).Device;
-            manager.UploadCosmosDeviceFirmware(session, device.SerialNumber);
-            while (finished.IsEmpty && DateTime.UtcNow < deadline.AddSeconds(30))
+            if (device.Error == ErrorCode.Ok)
+            {
+                manager.UploadCosmosDeviceFirmware(session, device.SerialNumber);
+            }
+
+            while (device.Error == ErrorCode.Ok && finished.IsEmpty && DateTime.UtcNow < deadline.AddSeconds(30))
             {
                 Thread.Sleep(50);
             }
 
             manager.StopDetecting(session);
-            return new Run(device, Assert.Single(finished).Status, server.Requests.Select(r => r.Request).ToArray(), hid, image);
+            return new Run(device, finished.SingleOrDefault()?.Status, server.Requests.Select(r => r.Request).ToArray(), hid, image);
         }
         finally
         {
@@ -136,5 +144,20 @@ public class CosmosFirmwareUpgradeTests
         Assert.Equal(DeviceUpgradeStatus.Ok, run.Status);
         Assert.Equal(run.Image, run.Accessory.ReadFlashBytes(0x2000 / 1024, run.Image.Length));
         Assert.Equal(new[] { "packageinfo", "package", "updatestarted", "updateended" }, run.Requests);
+    }
+
+    /// <summary>
+    /// The service holds no package for the accessory (Not Found, which 810's client reports as such): the accessory is
+    /// still detected, with the service's failure and no firmware offered, and nothing is uploaded.
+    /// </summary>
+    [Fact]
+    public void AnAccessoryTheServiceHasNoPackageForIsDetectedWithTheFailure()
+    {
+        var run = Upgrade("4f", "packageinfo");
+
+        Assert.Equal(ErrorCode.Failed, run.Device.Error);
+        Assert.Null(run.Device.AvailableFirmwareVersion);
+        Assert.Null(run.Status);
+        Assert.Equal(new[] { "packageinfo" }, run.Requests);
     }
 }

@@ -64,13 +64,15 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgrade
         Success = Successful,
         Ok = Successful,
         CloudLatency = CloudResponseLatency,
-        Failed = 9,
-        ClientIntegrationGuidelinesError = 10,
-        CloudInternalServerError = 11,
-        CloudRequestError = 12,
-        CloudServerNotAvailable = 13,
-        FirmwareNotAvailable = 14,
-        ServerIntegrationGuidelinesError = 15,
+        // The results the cloud requests give (225's ConvertErrorCode) go to the UI serialized with the detected device: each
+        // carries [EnumMember].
+        [EnumMember] Failed = 9,
+        [EnumMember] ClientIntegrationGuidelinesError = 10,
+        [EnumMember] CloudInternalServerError = 11,
+        [EnumMember] CloudRequestError = 12,
+        [EnumMember] CloudServerNotAvailable = 13,
+        [EnumMember] FirmwareNotAvailable = 14,
+        [EnumMember] ServerIntegrationGuidelinesError = 15,
         // The names 174 DeviceFirmwareInformationData reads a detected device's result with: no error; the product has no upgrade
         // (shown as "no update available": the cloud's firmware-not-available); the device-side lookup failures (own values, shown as a
         // connectivity problem like any other code; not iterated)

@@ -38,6 +38,14 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.DeviceUpgrade
                 case CloudResponseStatus.ServerNotAvailable:
                 case CloudResponseStatus.ServerIntegrationGuidelinesError:
                 case CloudResponseStatus.ClientIntegrationGuidelinesError:
+                case CloudResponseStatus.NoResponse:
+                case CloudResponseStatus.Error:
+                case CloudResponseStatus.Timeout:
+                case CloudResponseStatus.BadRequest:
+                case CloudResponseStatus.BadResponse:
+                case CloudResponseStatus.NotFound:
+                case CloudResponseStatus.NotAuthorized:
+                case CloudResponseStatus.UnderMaintenance:
                     // Clears the latency indicator before completing, so the UI never keeps
                     // showing latency after the request has resolved.
                     callbacks.RaiseDeviceLatencyStatusChanged(upgradeSessionId, false);
