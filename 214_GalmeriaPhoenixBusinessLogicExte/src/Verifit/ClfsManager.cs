@@ -361,7 +361,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
                 // The soft level is taken from the HCP preference rather than fixed. Avg65 is the
                 // only mandatory level in automatic simulation, and only manual simulation offers
                 // Mpo.
-                var neutralLevel = VerifitConverter.ConvertValueToLevelId(sessionContext.GetSessionData().HcpPreferences.RemSoftInputLevel).ToString();
+                var neutralLevel = VerifitConverter.ConvertValueToLevelId(sessionContext.GetSessionData().HcpPreferences.RemSoftInputLevel).ToLevelName();
                 return measurementType == MeasurementType.Automatic
                     ? new[]
                     {
