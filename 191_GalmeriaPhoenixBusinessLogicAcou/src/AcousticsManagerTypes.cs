@@ -61,10 +61,8 @@ public enum AcousticType { Hook, Earpiece, Tubing, Vent, Receiver, AttachmentMet
     // Names callers use
     FittingLevel = Receiver,
     BTE = AttachmentMethod + 1,
-    // Name the orchestrator uses
-    ReceiverPhysicalCouplingType,
     // Names 174's usage logging reads the session's acoustics by
-    FrequencyLowering, NoiseReduction, TympanicMembraneType, Tinnitus, TemporalDynamics,
+    FrequencyLowering = BTE + 2, NoiseReduction, TympanicMembraneType, Tinnitus, TemporalDynamics,
     // Name the report printout filters the acoustic options by (174 PrintableAcousticsProvider)
     Setting,
     // 174 AcousticsChangeSupport's name for the earpiece ("find out what earpiece was specified")

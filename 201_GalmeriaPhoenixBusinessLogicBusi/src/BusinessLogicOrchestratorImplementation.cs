@@ -48,7 +48,7 @@ namespace Galmeria.Phoenix.BusinessLogic.BusinessLogicOrchestrator {
             // keep their current receiver.
             foreach (var side in selectedReceivers.StrictSides()) {
                 acousticsManager.Value.SetAcousticOption(fittingSessionId, side, new AcousticsManager.AcousticOption{
-                    AcousticType = AcousticsManager.AcousticType.ReceiverPhysicalCouplingType, Value = selectedReceivers.Value(side)
+                    AcousticType = AcousticsManager.AcousticType.Receiver, Value = selectedReceivers.Value(side)
                 });
             }
 

@@ -46,45 +46,7 @@ public class OrchestratorTests
     private static async Task<double[][]> FitAndSaveAsync(double[] audiogram)
     {
         string databasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
-        var host = DetectConnectTests.Compose(null,
-            // The program templates of the instrument's platform (its first program slot takes the general program, without microphone input).
-            new Dictionary<string, string[]> { ["FVM.UserProgramTemplates"] = ["PTM.Template.General"], ["PTM.ProgramSlot"] = ["PTM.ProgramSlot.Slot1"], ["PTM.MicPathInputGain"] = ["PTM.MicPathInputGain.Off"] },
-            // The property values of the instrument model's acoustics the prescription reads.
-            new Dictionary<string, Dictionary<string, string>>
-            {
-                ["HIPC.Earpiece.Mould"] = new() { ["Type"] = "Mould" },
-                ["HIPC.Earpiece.Dome"] = new() { ["Type"] = "Dome" },
-                ["HIPC.FittingLevel.Level85"] = new() { ["Level"] = "85" },
-            }.Concat(Vents.Select(vent => KeyValuePair.Create(vent.Key, new Dictionary<string, string> { ["EquivalentDiameter"] = vent.Value }))).ToDictionary(),
-            // The constants of the instrument's platform the prescription reads (its bands, feedback limit, soft gain limits).
-            new Dictionary<string, object>
-            {
-                ["ASTHI.GainMPOInterfaceCenterFrequencies"] = Bands,
-                ["ASTHI.IGMaxInterfaceCenterFrequencies"] = Bands,
-                ["CACP.PredictedFeedbackLimit2"] = Enumerable.Repeat(45.0, Bands.Length).ToArray(),
-                ["FSPlatform.MinStIGSoft"] = 0.0,
-                ["FSPlatform.LFDelta"] = 0.0,
-                // The bone-conduction thresholds above which anti-feedback is switched on.
-                ["CCP.AudiogramThresholdAFB"] = new[] { new double[] { 250, 500, 1000, 2000, 4000, 8000 }, new double[] { 40, 40, 40, 40, 40, 40 } },
-                // The vents' internal response (the vent compensation's): a 10 mm vent as long as the standard one, no leak, 0 dB for 1 and 4 mm.
-                ["ASTHI.VentLength"] = 10.0,
-                ["ASTHI.StandardVentLength"] = 10.0,
-                ["ASTHI.LeakEquivalentDiameter"] = 0.0,
-                ["ASTHI.VentResponseDiameters"] = new[] { 1.0, 4.0 },
-                ["ASTHI.VentResponseInternal"] = new[] { new double[AudiologicalConstants.StandardSpecificationFrequencies.Length], new double[AudiologicalConstants.StandardSpecificationFrequencies.Length] },
-            },
-            // The instrument (a RIC) also takes a mould (the earpiece prescribed for a RIC) with the vents from closed to 4 mm.
-            model =>
-            {
-                model.AcousticalModel.Element("HookRelations").Element("HookRelation").Add(new System.Xml.Linq.XElement("Earpiece", new System.Xml.Linq.XAttribute("Id", "HIPC.Earpiece.Mould")));
-                model.AcousticalModel.Element("VentRelations").Add(new System.Xml.Linq.XElement("Earpiece", new System.Xml.Linq.XAttribute("Id", "HIPC.Earpiece.Mould"),
-                    Vents.Select(vent => new System.Xml.Linq.XElement("Vent", new System.Xml.Linq.XAttribute("Id", vent.Key)))));
-                // The settings map holds the units the general program's first fit writes.
-                model.ProdRegsMap.Element("Units").Add(ProgramUnits);
-                model.ProdRegsMap.Element("ProgramTemplateGroups").Add(new System.Xml.Linq.XElement("ProgramTemplateGroup",
-                    new System.Xml.Linq.XElement("ProgramTemplate", new System.Xml.Linq.XAttribute("Name", "PTM.Template.General")),
-                    new System.Xml.Linq.XElement("Units", ProgramUnits.Select(unit => new System.Xml.Linq.XElement("Unit", new System.Xml.Linq.XAttribute("Link", (string)unit.Attribute("Name")))))));
-            });
+        var host = Compose();
         try
         {
             // The office on its standalone database (as OfficeSetup.InitializeOffice), with the client being fitted.
@@ -106,21 +68,7 @@ public class OrchestratorTests
             var sessionManager = DryIoc.Resolver.Resolve<ISessionManager>((DryIoc.IResolver)host.Services, "Implementation");
             sessionManager.StartFittingSession(DetectConnectTests.SessionId, connection.ToString(), "1.0.0");
             var instrument = await DetectConnectTests.DetectAsync(host);
-            using (var transaction = host.Get<ISessionStorage>().GetSessionForWrite(DetectConnectTests.SessionId))
-            {
-                transaction.Session.ClientData = new ClientData
-                {
-                    ClinicalPatient = new ClinicalPatient
-                    {
-                        AgeInMonths = 540, Gender = GenderId.Female, LanguageCode = "English", FittingRationaleId = "FVM.FittingRationale.NALNL2",
-                        MeasuredAudiograms = new Sideable<AudiogramSet> { Left = new AudiogramSet { ACAudiogram = new Audiogram { Frequencies = [250, 500, 1000, 2000, 4000, 8000], Values = audiogram } } },
-                    },
-                    SocialClient = new SocialClient(),
-                };
-                transaction.Session.FittingControlState.FittingMode = FittingMode.InitialFit;
-                transaction.Session.HcpPreferences.AdultDefaultRationale = "FVM.FittingRationale.NALNL2";
-                transaction.Commit();
-            }
+            AddClient(host, audiogram);
 
             // The orchestrator selects the detected instrument (the first fit) and gives the session's summary.
             var orchestrator = DryIoc.Resolver.Resolve<IBusinessLogicOrchestrator>((DryIoc.IResolver)host.Services, "Implementation");
@@ -146,6 +94,72 @@ public class OrchestratorTests
         finally
         {
             File.Delete(databasePath);
+        }
+    }
+
+    /// <summary>The business logic on the instrument model the first fit reads (its program templates, acoustics, constants and settings map), with a test's own description of the model last.</summary>
+    internal static DeviceLayer.Managers.Tests.Host Compose(Action<DeviceLayer.Engines.Tests.ModelFixture> moreModel = null) =>
+        DetectConnectTests.Compose(null,
+            // The program templates of the instrument's platform (its first program slot takes the general program, without microphone input).
+            new Dictionary<string, string[]> { ["FVM.UserProgramTemplates"] = ["PTM.Template.General"], ["PTM.ProgramSlot"] = ["PTM.ProgramSlot.Slot1"], ["PTM.MicPathInputGain"] = ["PTM.MicPathInputGain.Off"] },
+            // The property values of the instrument model's acoustics the prescription reads.
+            new Dictionary<string, Dictionary<string, string>>
+            {
+                ["HIPC.Earpiece.Mould"] = new() { ["Type"] = "Mould" },
+                ["HIPC.Earpiece.Dome"] = new() { ["Type"] = "Dome" },
+                ["HIPC.FittingLevel.Level85"] = new() { ["Level"] = "85" },
+                ["HIPC.FittingLevel.Level100"] = new() { ["Level"] = "100" },
+            }.Concat(Vents.Select(vent => KeyValuePair.Create(vent.Key, new Dictionary<string, string> { ["EquivalentDiameter"] = vent.Value }))).ToDictionary(),
+            // The constants of the instrument's platform the prescription reads (its bands, feedback limit, soft gain limits).
+            new Dictionary<string, object>
+            {
+                ["ASTHI.GainMPOInterfaceCenterFrequencies"] = Bands,
+                ["ASTHI.IGMaxInterfaceCenterFrequencies"] = Bands,
+                ["CACP.PredictedFeedbackLimit2"] = Enumerable.Repeat(45.0, Bands.Length).ToArray(),
+                // The battery life the instrument selection's snapshot reads.
+                ["CACP.BatteryLifeTime"] = 7,
+                ["FSPlatform.MinStIGSoft"] = 0.0,
+                ["FSPlatform.LFDelta"] = 0.0,
+                // The bone-conduction thresholds above which anti-feedback is switched on.
+                ["CCP.AudiogramThresholdAFB"] = new[] { new double[] { 250, 500, 1000, 2000, 4000, 8000 }, new double[] { 40, 40, 40, 40, 40, 40 } },
+                // The vents' internal response (the vent compensation's): a 10 mm vent as long as the standard one, no leak, 0 dB for 1 and 4 mm.
+                ["ASTHI.VentLength"] = 10.0,
+                ["ASTHI.StandardVentLength"] = 10.0,
+                ["ASTHI.LeakEquivalentDiameter"] = 0.0,
+                ["ASTHI.VentResponseDiameters"] = new[] { 1.0, 4.0 },
+                ["ASTHI.VentResponseInternal"] = new[] { new double[AudiologicalConstants.StandardSpecificationFrequencies.Length], new double[AudiologicalConstants.StandardSpecificationFrequencies.Length] },
+            },
+            // The instrument (a RIC) also takes a mould (the earpiece prescribed for a RIC) with the vents from closed to 4 mm.
+            model =>
+            {
+                model.AcousticalModel.Element("HookRelations").Element("HookRelation").Add(new System.Xml.Linq.XElement("Earpiece", new System.Xml.Linq.XAttribute("Id", "HIPC.Earpiece.Mould")));
+                model.AcousticalModel.Element("VentRelations").Add(new System.Xml.Linq.XElement("Earpiece", new System.Xml.Linq.XAttribute("Id", "HIPC.Earpiece.Mould"),
+                    Vents.Select(vent => new System.Xml.Linq.XElement("Vent", new System.Xml.Linq.XAttribute("Id", vent.Key)))));
+                // The settings map holds the units the general program's first fit writes.
+                model.ProdRegsMap.Element("Units").Add(ProgramUnits);
+                model.ProdRegsMap.Element("ProgramTemplateGroups").Add(new System.Xml.Linq.XElement("ProgramTemplateGroup",
+                    new System.Xml.Linq.XElement("ProgramTemplate", new System.Xml.Linq.XAttribute("Name", "PTM.Template.General")),
+                    new System.Xml.Linq.XElement("Units", ProgramUnits.Select(unit => new System.Xml.Linq.XElement("Unit", new System.Xml.Linq.XAttribute("Link", (string)unit.Attribute("Name")))))));
+                moreModel?.Invoke(model);
+            });
+
+    /// <summary>The client's clinical data as the client's loading leaves them in the session (an audiogram of the left ear), the fitter's preferred rationale for adults.</summary>
+    internal static void AddClient(DeviceLayer.Managers.Tests.Host host, double[] audiogram)
+    {
+        using (var transaction = host.Get<ISessionStorage>().GetSessionForWrite(DetectConnectTests.SessionId))
+        {
+            transaction.Session.ClientData = new ClientData
+            {
+                ClinicalPatient = new ClinicalPatient
+                {
+                    AgeInMonths = 540, Gender = GenderId.Female, LanguageCode = "English", FittingRationaleId = "FVM.FittingRationale.NALNL2",
+                    MeasuredAudiograms = new Sideable<AudiogramSet> { Left = new AudiogramSet { ACAudiogram = new Audiogram { Frequencies = [250, 500, 1000, 2000, 4000, 8000], Values = audiogram } } },
+                },
+                SocialClient = new SocialClient(),
+            };
+            transaction.Session.FittingControlState.FittingMode = FittingMode.InitialFit;
+            transaction.Session.HcpPreferences.AdultDefaultRationale = "FVM.FittingRationale.NALNL2";
+            transaction.Commit();
         }
     }
 }
