@@ -55,14 +55,25 @@ public class EnumValueJobTests
                 ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
             }, null, ProductModels.MiniRite,
             services => services.AddSingleton<IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker()));
+        CreateSessionWithLeftInstrument(provider, "session-p");
+
+        // The program selector's read: the business logic's program manager ("Implementation", under 170's cached layer).
+        var manager = DryIoc.Resolver.Resolve<IProgramManager>(provider, "Implementation");
+
+        Assert.Equal(ProgramSlot.P1, manager.GetActiveProgram("session-p"));
+    }
+
+    /// <summary>A session of the tests' client with the tests' instrument chosen for the left ear.</summary>
+    internal static void CreateSessionWithLeftInstrument(DryIoc.IContainer provider, string sessionId)
+    {
         var storage = provider.GetRequiredService<ISessionStorage>();
         var client = FirstFitJobTests.Client();
         var key = InstrumentSelectionJobTests.SelectableKey();
-        Assert.True(storage.TryGetOrCreateSessionForWrite("session-p", out var transaction));
+        Assert.True(storage.TryGetOrCreateSessionForWrite(sessionId, out var transaction));
         using (transaction)
         {
             var session = transaction.Session;
-            session.SessionId = "session-p";
+            session.SessionId = sessionId;
             session.ClientData = new ClientData { ClinicalPatient = new ClinicalPatient { AgeInMonths = client.AgeInMonths, Gender = client.Gender, FittingRationaleId = client.FittingRationaleId, MeasuredAudiograms = client.MeasuredAudiograms } };
             session.HcpPreferences = new HcpPreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" };
             session.FittingControlState = new FittingControlState();
@@ -70,10 +81,5 @@ public class EnumValueJobTests
                 new Sideable<InstrumentKey> { Left = new InstrumentKey { InstrumentId = key, InstrumentGeneration = "1.0" } }, null, "request-1");
             transaction.Commit();
         }
-
-        // The program selector's read: the business logic's program manager ("Implementation", under 170's cached layer).
-        var manager = DryIoc.Resolver.Resolve<IProgramManager>(provider, "Implementation");
-
-        Assert.Equal(ProgramSlot.P1, manager.GetActiveProgram("session-p"));
     }
 }
