@@ -225,6 +225,9 @@ public partial class ExternalMeasurementTests
             // The response engine's configuration as the program ships it in its folder (103's ConfigurationData).
             [("ResponseEngine", "Configuration")] = System.Xml.Linq.XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData",
                 "PlatformConfiguration.ComponentConfiguration.ResponseEngine.Configuration.xml")),
+            // The acoustical model the program ships, which the response engine converts targets between environments with.
+            [("AcousticalTransformation", "AcousticalModel")] = System.Xml.Linq.XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData",
+                "PlatformConfiguration.ComponentConfiguration.AcousticalTransformation.AcousticalModel.xml")),
         }, System.Xml.Linq.XElement.Parse(
             "<ProdRegs><Units>" +
             "<Unit Name='FeedbackLimit' ProdRegsScope='Program'><Properties><Property Name='GainLimitFor0dBLoopgain' Type='VectorDouble'/><Property Name='LimitHasBeenMeasured' Type='Boolean'/></Properties></Unit>" +

@@ -344,9 +344,9 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
     return;
 
    RemProcedure procedure = remDeviceStateDataAccessor.Value.GetRemProcedure(sessionData);
-   // Fitting and Speechmapping each clear the other procedure's print data and the Verifit print
+   // InsertionGain and Speechmapping each clear the other procedure's print data and the Verifit print
    // data before writing their own, so only the current procedure's print data remains.
-   if (procedure == RemProcedure.Fitting)
+   if (procedure == RemProcedure.InsertionGain)
    {
     ClearSpeechmappingPrintData(sessionData);
     ClearVerifitPrintData(sessionData);
@@ -371,14 +371,14 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
    if (saveManual)
    {
     hearingInstrumentDataAccessor.Value.RestoreInstrumentFromSnapshot(sessionData, side, SnapshotType.AfterManualMeasurement);
-    if(procedure == RemProcedure.Fitting)
+    if(procedure == RemProcedure.InsertionGain)
      SaveUnaidedToClient(sessionData, side);
    }
 
    if (saveAuto && !saveManual)
    {
     hearingInstrumentDataAccessor.Value.RestoreInstrumentFromSnapshot(sessionData, side, SnapshotType.AfterAutomaticMeasurement);
-    if (procedure == RemProcedure.Fitting)
+    if (procedure == RemProcedure.InsertionGain)
      SaveUnaidedToClient(sessionData, side);
    }
   }
@@ -391,7 +391,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
    if (unaidedMeasurementDone)
    {
     Sideable<RemData> remData = new Sideable<RemData>();
-    MeasurementSpectrums unaided = measurementDataAccessor.Value.GetUnaided(sessionData, side, AutoFitConverter.ToAutoFitProcedure(RemProcedure.Fitting));
+    MeasurementSpectrums unaided = measurementDataAccessor.Value.GetUnaided(sessionData, side, AutoFitConverter.ToAutoFitProcedure(RemProcedure.InsertionGain));
     remData.Assign(side, new RemData()
     {
      InputSpectrum = unaided.Input.Spectrum,
