@@ -185,7 +185,7 @@ public sealed partial class RemoteControlJobTests2
         Assert.False(sheet.IsBoosterRequested);
         // The sheet's switch sends its new state.
         sheet.ChangeStateCommand.Execute(true);
-        await Until(() => sheet.IsBoosterRequested);
+        await Until(() => sheet.IsBoosterRequested && sheet.ChangeStateCommand.CanExecute(false));
 
         Assert.True(aids.Instrument.Boost);
         Assert.Equal(true, reported.Last());
@@ -227,7 +227,7 @@ public sealed partial class RemoteControlJobTests2
         var sheet = Assert.IsType<RemoteMicrophoneViewModel>(aids.Host.CurrentViewModel);
         // The sheet's switch sends its new state.
         sheet.ChangeStateCommand.Execute(true);
-        await Until(() => sheet.IsTurnOnRequested);
+        await Until(() => sheet.IsTurnOnRequested && sheet.ChangeStateCommand.CanExecute(false));
 
         Assert.True(aids.Microphone.IsActive);
         Assert.Equal(new[] { PhoneMicState.Active }, states);
