@@ -187,7 +187,9 @@ internal sealed class AppHost : IDisposable
             Splat.Locator.CurrentMutable.InitializeSplat();
         }
         Container.Dispose();
-        Cloud.Dispose();
+        // The cloud stand-in answers until the test run ends: a request the disposed app still has in flight (the
+        // signed-in profile's country) would otherwise meet the stopping listener's own HTML error page.
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => Cloud.Dispose();
     }
 
     public static int FreePort()
