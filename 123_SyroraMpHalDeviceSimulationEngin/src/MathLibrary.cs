@@ -301,28 +301,10 @@ namespace Syrora.MpHal.DeviceSimulationEngine
             }
         }
 
-        /// <summary>Root of the sum of squared magnitudes down each column (over the rows).</summary>
-        public static double[] RootSumSquare(Complex[][] matrix)
-        {
-            var columns = matrix.Length == 0 ? 0 : matrix[0].Length;
-            var result = new double[columns];
-            for (var column = 0; column < columns; column++)
-            {
-                result[column] = Math.Sqrt(matrix.Sum(row => row[column].Magnitude * row[column].Magnitude));
-            }
-            return result;
-        }
+        /// <summary>Root of the sum of squared magnitudes along each row: one value per channel or band (row).</summary>
+        public static double[] RootSumSquare(Complex[][] matrix) => matrix.Select(RootSumSquare).ToArray();
 
-        public static double[] RootSumSquare(double[][] matrix)
-        {
-            var columns = matrix.Length == 0 ? 0 : matrix[0].Length;
-            var result = new double[columns];
-            for (var column = 0; column < columns; column++)
-            {
-                result[column] = Math.Sqrt(matrix.Sum(row => row[column] * row[column]));
-            }
-            return result;
-        }
+        public static double[] RootSumSquare(double[][] matrix) => matrix.Select(RootSumSquare).ToArray();
 
         public static double RootSumSquare(double[] vector) => Math.Sqrt(vector.Sum(v => v * v));
 

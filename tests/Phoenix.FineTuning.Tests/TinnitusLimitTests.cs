@@ -31,15 +31,8 @@ public class TinnitusLimitTests
             (constants, null, null), model =>
             {
                 InstrumentSimulationModel.Describe(model);
-                void Platform(string id, string cols, string value)
-                {
-                    var constant = model.ReleaseDocuments["ESPlatformConstants.ES1"].Elements("Constant").Single(c => (string)c.Attribute("Id") == id).Descendants("Value").Single();
-                    constant.SetAttributeValue("Cols", cols);
-                    constant.Value = value;
-                }
-                // The broadband MPO level of the noise is calibrated per simulated frequency; the noise 30 dB below full scale.
-                Platform("mpoOgleCalibValue", "21", "[" + string.Join(",", Enumerable.Repeat("100", 21)) + "]");
-                Platform("tinnitusVolumeBias", null, "-30");
+                // The noise 30 dB below full scale; the model's four channels each calibrate their broadband MPO level.
+                model.ReleaseDocuments["ESPlatformConstants.ES1"].Elements("Constant").Single(c => (string)c.Attribute("Id") == "tinnitusVolumeBias").Descendants("Value").Single().Value = "-30";
             }).Services.GetRequiredService<ITinnitusEngine>();
         var session = ResponseTests.Simulated("tinnitus");
         session.ClientData = new ClientData { ClinicalPatient = new ClinicalPatient { AgeInMonths = 600, RealEarData = new Sideable<RealEarData> { Left = new RealEarData
