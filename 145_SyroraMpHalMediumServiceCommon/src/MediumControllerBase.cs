@@ -385,7 +385,7 @@ namespace Syrora.MpHal.MediumService.Common
 
         public virtual BleReconnectionStrategy GetSupportedBleReconnectionStrategy()
         {
-            return BleReconnectionStrategy.AutoReconnect;
+            return BleReconnectionStrategy.Implicit;
         }
 
         public virtual void StartBleReconnection(string[] ports, BleReconnectionStrategy bleReconnectionStrategy)

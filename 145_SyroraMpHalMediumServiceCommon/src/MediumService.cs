@@ -852,7 +852,7 @@ namespace Syrora.MpHal.MediumService.Common
             }
 
             logger?.Error("Unable to get controller. ConnectionId: " + connectionId, nameof(GetSupportedBleReconnectionStrategy));
-            return BleReconnectionStrategy.None;
+            return BleReconnectionStrategy.Undefined;
         }
 
         public void StartBleReconnection(string connectionId, string[] ports, BleReconnectionStrategy bleReconnectionStrategy)

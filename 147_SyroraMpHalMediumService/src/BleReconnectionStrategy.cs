@@ -9,7 +9,5 @@ namespace Syrora.MpHal.MediumService
         Explicit,
         Undefined,
         UTL,
-        AutoReconnect = 200,
-        None = 201,
     }
 }

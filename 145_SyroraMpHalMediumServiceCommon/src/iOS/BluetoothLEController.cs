@@ -411,7 +411,7 @@ namespace Syrora.MpHal.MediumService.Common.iOS
         {
             // Reconnection is delegated to BondedPeripheralsStatusService, so no strategy is
             // advertised to callers.
-            return BleReconnectionStrategy.None;
+            return BleReconnectionStrategy.Undefined;
         }
 
         protected override void AddBondedDevice(string port)
