@@ -146,7 +146,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransformationEngine
             // A conflict is reported only when both sides carry a value and those values differ.
             if (IsUseInSituMismatch(useInSitu))
             {
-                result.Conflicts.Add(BinauralSettingsType.InSituAudiogramActivation);
+                result.Conflicts.Add(BinauralSettingsType.UseInSituAudiogram);
             }
 
             var actsPerSides = bldata.Select(x => x.AudibleContrastThreshold?.ToActData());

@@ -172,6 +172,11 @@ internal sealed class RecordingEventBroker : AbstractEventBroker
 
     internal List<string> RequeriedSessions { get; } = new();
 
+    /// <summary>The sessions whose in-situ audiogram use was cleared (the application tells the user it can not be used).</summary>
+    internal List<string> InSituUseCleared { get; } = new();
+
+    public override void UseInSituAudiogramCleared(string fittingSessionId) => InSituUseCleared.Add(fittingSessionId);
+
     internal List<string> ProgramEvents { get; } = new();
 
     /// <summary>The upgrade sessions whose bonding-list backup failed (the business logic then asks the application for the user's decision).</summary>

@@ -10,7 +10,7 @@ namespace Phoenix.FineTuning.Tests;
 
 public class ProgramValueTests
 {
-    private static void Store(ISessionStorage storage, SessionData session, Action<SessionData> change)
+    internal static void Store(ISessionStorage storage, SessionData session, Action<SessionData> change)
     {
         Assert.True(storage.TryGetOrCreateSessionForWrite(session.SessionId, out var create));
         using (create)
