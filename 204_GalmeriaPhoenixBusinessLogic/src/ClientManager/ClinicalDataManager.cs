@@ -1569,9 +1569,9 @@ namespace Galmeria.Phoenix.BusinessLogic.ClientManager
             {
                 // The stored curve is copied before downsampling, so the session's curve is never
                 // modified.
-                return ToMeasuredStandardCurve(realEarData.MeasuredREUG.Copy());
+                return ToMeasuredStandardCurve(realEarData.MeasuredREUG?.Copy());
             }
-            return realEarData.MeasuredREUG.Copy();
+            return realEarData.MeasuredREUG?.Copy();
         }
 
         private FreeFieldAngle REUGMeasurementSetupToFreeFieldAngle(REUGMeasurementSetup measurementSetup)
