@@ -18,6 +18,12 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
                 throw new ArgumentNullException(nameof(capabilities));
             }
 
+            // The REM module has no counterpart of these two, so its array never holds them.
+            if (capability is AutoFitCapability.IceAutomat or AutoFitCapability.AudiometricSignalGenerator)
+            {
+                return AutoFitCapabilityValue.NotSupported;
+            }
+
             // Array.Find returns the first match, so if a capability appears twice, later entries
             // are ignored.
             RemSystemCapability found = Array.Find(capabilities, pair => pair.Capability == capability.ToRemCapability());
