@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Text.Json;
 using DryIoc;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.ApplicationService.UsageLoggingService;
@@ -65,7 +66,7 @@ public class AutoFitRemModuleTests
     /// <summary>
     /// Finishing AutoFit with the insertion-gain results applied on the left records the AutoFit data-collected usage event
     /// (the usage logging keeping the events the business logic's event lists whitelist, as 174's usage logging module
-    /// sets it up).
+    /// sets it up), with one row for each measured level of the print data: the soft, the 65 dB and the loud level.
     /// </summary>
     [Fact]
     public void FinishingAnInsertionGainAutoFitRecordsItsCollectedData()
@@ -79,7 +80,14 @@ public class AutoFitRemModuleTests
         Assert.True(container.Resolve<ISessionStorage>().TryGetSessionForWrite(SessionId, out var write));
         using (write)
         {
-            write.Session.ClientData.ClinicalPatient.AutoFitPrintData = new Sideable<AutoFitPrintData> { Left = new AutoFitPrintData { REAGInputLevel = 65, REAGMeasuredOutput = measured } };
+            write.Session.ClientData.ClinicalPatient.AutoFitPrintData = new Sideable<AutoFitPrintData>
+            {
+                Left = new AutoFitPrintData
+                {
+                    REAGInputLevelLow = 55, REAGMeasuredLowOutput = measured, REAGInputLevel = 65, REAGMeasuredOutput = measured,
+                    REAGInputLevelHigh = 80, REAGMeasuredHighOutput = measured,
+                },
+            };
             write.Session.ClientData.ClinicalPatient.RealEarData = new Sideable<RealEarData> { Left = new RealEarData { Correction = measured } };
             write.Commit();
         }
@@ -88,7 +96,8 @@ public class AutoFitRemModuleTests
 
         var saved = Directory.GetFiles(directory, "*.json", SearchOption.AllDirectories).Select(File.ReadAllText).ToList();
         Directory.Delete(directory, true);
-        Assert.Contains(saved, text => text.Contains("AutoFitDataCollectedEvent"));
+        var collected = JsonDocument.Parse(Assert.Single(saved, text => text.Contains("AutoFitDataCollectedEvent"))).RootElement;
+        Assert.Equal([55, 65, 80], collected.GetProperty("AutoFitLoggingData").EnumerateArray().Select(row => row.GetProperty("InputLevel").GetInt32()));
     }
 
     /// <summary>

@@ -91,7 +91,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 
         /// <summary>
         /// Exact levels 0, 65 and 90 have their own bands; the open ranges between them fill in.
-        /// For example 50 gives Quiet and 80 gives Speech. Negative values and anything above 90
+        /// For example 50 gives Low and 80 gives High. Negative values and anything above 90
         /// throw.
         /// </summary>
         public static AutoFitInputLevel ConvertToAutoFitInputLevel(this int inputLevelInDb)
@@ -99,14 +99,14 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
             switch (inputLevelInDb)
             {
                 case 0: return AutoFitInputLevel.Silence;
-                case 65: return AutoFitInputLevel.Undefined;
+                case 65: return AutoFitInputLevel.Normal;
                 case 90: return AutoFitInputLevel.Voice;
                 default:
                     if (inputLevelInDb > 0 && inputLevelInDb < 65)
-                        return AutoFitInputLevel.Quiet;
+                        return AutoFitInputLevel.Low;
 
                     if (inputLevelInDb > 65 && inputLevelInDb < 90)
-                        return AutoFitInputLevel.Speech;
+                        return AutoFitInputLevel.High;
 
                     throw new ArgumentOutOfRangeException(nameof(inputLevelInDb), "Value of inputLevelInDb cannot be converted into AutoFitInputLevel");
             }
@@ -237,11 +237,11 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
             {
                 case AutoFitInputLevel.Silence:
                     return 0;
-                case AutoFitInputLevel.Quiet:
+                case AutoFitInputLevel.Low:
                     return 1;
-                case AutoFitInputLevel.Undefined:
+                case AutoFitInputLevel.Normal:
                     return 2;
-                case AutoFitInputLevel.Speech:
+                case AutoFitInputLevel.High:
                     return 3;
                 case AutoFitInputLevel.Voice:
                     return 4;
