@@ -71,10 +71,7 @@ public class AutoFitRemModuleTests
     public void FinishingAnInsertionGainAutoFitRecordsItsCollectedData()
     {
         var (container, _, _) = Connect(new CapabilityListener());
-        var directory = Path.Combine(Path.GetTempPath(), "autofit-usage-" + Guid.NewGuid().ToString("N"));
-        container.Resolve<IApplicationUsageLogging>().Initialize(
-            new AnalyticsConfiguration(Guid.NewGuid(), null, "Phoenix", "1.0", "Windows", "brand", "market", directory, 10, false,
-                container.ResolveMany<IListKnownGodzillaEvents>().SelectMany(events => events.GetWhitelistedEvents()).ToList()), "DK");
+        var directory = StartUsageLogging(container);
         var measured = new Spectrum { Frequencies = [500, 1000], Values = [60, 62] };
         Assert.True(container.Resolve<ISessionStorage>().TryGetSessionForWrite(SessionId, out var write));
         using (write)
@@ -86,9 +83,28 @@ public class AutoFitRemModuleTests
 
         container.Resolve<IAutoFitManager>().FinishAutoFit(SessionId, new Sideable<bool> { Left = true }, new Sideable<bool> { Left = false });
 
+        Assert.Contains(SavedUsageEvents(directory), text => text.Contains("AutoFitDataCollectedEvent"));
+    }
+
+    /// <summary>
+    /// Starts the usage logging keeping the events the business logic's event lists whitelist (as 174's usage logging
+    /// module sets it up), saving into a new directory, which it returns.
+    /// </summary>
+    internal static string StartUsageLogging(IContainer container)
+    {
+        var directory = Path.Combine(Path.GetTempPath(), "autofit-usage-" + Guid.NewGuid().ToString("N"));
+        container.Resolve<IApplicationUsageLogging>().Initialize(
+            new AnalyticsConfiguration(Guid.NewGuid(), null, "Phoenix", "1.0", "Windows", "brand", "market", directory, 10, false,
+                container.ResolveMany<IListKnownGodzillaEvents>().SelectMany(events => events.GetWhitelistedEvents()).ToList()), "DK");
+        return directory;
+    }
+
+    /// <summary>The usage events saved into the directory, which is then removed.</summary>
+    internal static List<string> SavedUsageEvents(string directory)
+    {
         var saved = Directory.GetFiles(directory, "*.json", SearchOption.AllDirectories).Select(File.ReadAllText).ToList();
         Directory.Delete(directory, true);
-        Assert.Contains(saved, text => text.Contains("AutoFitDataCollectedEvent"));
+        return saved;
     }
 
     /// <summary>

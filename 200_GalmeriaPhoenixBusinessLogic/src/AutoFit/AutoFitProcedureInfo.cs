@@ -34,7 +34,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFit
         // Names other callers use
         AutoFit,
         // Names 214's AutoFit half uses.
-        SpeechMapping = Speechmapping, EarmoldGainAdjustment = 200, RemSetting = 201, VerificationSystem = 202, Reag = 204, DefaultReag = 205, REMDirect = 206, AcousticalVerification = 207, REMInSitu = 208,
+        SpeechMapping = Speechmapping, EarmoldGainAdjustment = 200, RemSetting = 201, VerificationSystem = 202, Reag = 204, DefaultReag = 205, REMDirect = 206, REMInSitu = 208,
         // The procedures 174's AutoFit configurators and graph names tell apart (own values).
         HIS = 209, Real = 210, Loudness = 211,
         // The procedures 179's AutoFit module / AutoFit launch tell apart (own values): RECD, RECD in web fitting, performance.

@@ -1178,7 +1178,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 
         /// <summary>
         /// Builds the per-side correction recorded in the data-collected usage event. Under
-        /// AcousticalVerification the correction comes from speech mapping. Otherwise it is read
+        /// Speechmapping the correction comes from speech mapping. Otherwise it is read
         /// from the patient's real-ear data, and a side with no real-ear data gets a null
         /// correction instead of throwing.
         /// </summary>
@@ -1188,7 +1188,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 
             foreach (StrictSide side in new[] { StrictSide.Left, StrictSide.Right })
             {
-                Spectrum correction = procedure == RemProcedure.AcousticalVerification
+                Spectrum correction = procedure == RemProcedure.Speechmapping
                     ? this.measurementDataAccessor.Value.GetSpeechmappingCorrection(sessionData, side)
                     : sessionData.ClientData
                         .ClinicalPatient
