@@ -88,7 +88,7 @@ public partial class ClinicalDataEngine : IClinicalDataEngine, ILoggable
         }
 
         var patient = sessionData.ClientData.ClinicalPatient;
-        // Under RationalePerHI, an empty rationale is filled in from the first fitted side's P0
+        // Under RationalePerHI, an empty rationale is filled in from the first fitted side's first
         // program. With no instruments, it falls back to the HCP's child or adult default, chosen
         // by the patient's age. This writes to the stored patient, not only to the returned
         // profile.
@@ -99,7 +99,7 @@ public partial class ClinicalDataEngine : IClinicalDataEngine, ILoggable
                 sessionData.InstrumentSelection?.StrictSides().Any() == true
                     ? sessionData.InstrumentSelection.StrictSides()
                         .Select(s => sessionData.InstrumentSelection
-                            .Value(s).Programs[ProgramId.P0].RationaleName).FirstOrDefault()
+                            .Value(s).Programs[ProgramId.P1].RationaleName).FirstOrDefault()
                     : (IsChild(patient)
                         ? sessionData.HcpPreferences.ChildDefaultRationale
                         : sessionData.HcpPreferences.AdultDefaultRationale);
