@@ -118,9 +118,9 @@ public class AutoFitRemModuleTests
 
     /// <summary>
     /// Connects the composed AutoFit manager to the recorded module (its REM service offers no custom commands or tube
-    /// calibration) and reports the module connected.
+    /// calibration) in the procedure (insertion gain unless told) and reports the module connected.
     /// </summary>
-    internal static (IContainer Container, IRemServiceCallback Module, Recorder<IRemService> Service) Connect(IFittingEngineEventBroker broker)
+    internal static (IContainer Container, IRemServiceCallback Module, Recorder<IRemService> Service) Connect(IFittingEngineEventBroker broker, RemProcedure procedure = RemProcedure.InsertionGain)
     {
         var container = ExternalMeasurementTests.ComposeContainer(broker);
         IRemServiceCallback module = null;
@@ -144,8 +144,8 @@ public class AutoFitRemModuleTests
         }
 
         var manager = container.Resolve<IAutoFitManager>();
-        manager.OpenSession(SessionId, RemProcedure.InsertionGain);
-        manager.Connect(SessionId, new RemModuleConfiguration { ModuleId = "1", ModuleName = "REM", MaxSPL = 120 }, RemProcedure.InsertionGain);
+        manager.OpenSession(SessionId, procedure);
+        manager.Connect(SessionId, new RemModuleConfiguration { ModuleId = "1", ModuleName = "REM", MaxSPL = 120 }, procedure);
         Assert.True(SpinWait.SpinUntil(() => module != null, TimeSpan.FromSeconds(30)));
         module.RemSystemStatusChanged(new RemSystemState { RemConnectionStatus = RemConnectionStatus.REM_CONNECTED });
         container.Resolve<IActionQueue>().WaitForPendingActionsAsync(SessionId).Wait();

@@ -27,15 +27,13 @@ public class AutoFitSpeechmappingUsageTests
     [Fact]
     public void FinishingASpeechmappingAutoFitRecordsItsCorrection()
     {
-        var (container, _, _) = AutoFitRemModuleTests.Connect(new NoListener());
+        var (container, _, _) = AutoFitRemModuleTests.Connect(new NoListener(), RemProcedure.Speechmapping);
         var directory = AutoFitRemModuleTests.StartUsageLogging(container);
         Assert.True(container.Resolve<ISessionStorage>().TryGetSessionForWrite(SessionId, out var write));
         using (write)
         {
-            // What a speech-mapping session's adjustment step and close leave (the session is opened as insertion gain:
-            // opening it in speech mapping computes its targets in the REAG environment, which the acoustical model lacks).
+            // What a speech-mapping session's adjustment step and close leave.
             var state = (AutoFitManagerState)write.Session.TemporaryData.GetBinauralValue(nameof(AutoFitManagerState));
-            state.RemProcedure = RemProcedure.Speechmapping;
             state.Correction.Left = new Spectrum { Frequencies = [500, 1000], Values = [3.25, 4.75] };
             write.Session.ClientData.ClinicalPatient.SpeechmappingPrintData = new Sideable<SpeechmappingPrintData> { Left = new SpeechmappingPrintData { AidedMeasurements = [] } };
             write.Commit();
