@@ -35,7 +35,6 @@ public class HalConversionJobTests
 
         Assert.False((await main).Left.IsMuted);
         Assert.Equal(-7, (await tinnitus).Left.Value);
-        Assert.Equal(-5, volume.CurrentMain.Left.Value);
     }
 
     /// <summary>

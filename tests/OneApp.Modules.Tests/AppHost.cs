@@ -32,8 +32,12 @@ internal sealed class AppHost : IDisposable
     /// The module UI compositions are added by the test (they add their cores, the app's navigation and localizer);
     /// else the host composes Lib.UI and shows the app (the app's window and navigation).
     /// </param>
+    /// <summary>No host is live: the last one was disposed and the next one is not built yet.</summary>
+    private static volatile bool s_betweenHosts;
+
     public AppHost(bool withModuleUi = false)
     {
+        s_betweenHosts = false;
         Root = Directory.CreateTempSubdirectory("oneapp-").FullName;
         PhonePlatform.Install(Root);
         PhonePlatform.Network.NetworkAccess = Microsoft.Maui.Networking.NetworkAccess.Internet;
@@ -113,6 +117,14 @@ internal sealed class AppHost : IDisposable
     {
         Microsoft.Maui.Dispatching.DispatcherProvider.SetCurrent(PhoneMainThread);
         Splat.ModeDetector.OverrideModeDetector(Splat.ModeDetection.Mode.Run);
+        // An error the disposed host's background work meets (its container, database and views are gone) ends
+        // nothing; while a host is live, an unhandled error ends the run as ReactiveUI's own handler does.
+        var handler = ReactiveUI.RxApp.DefaultExceptionHandler;
+        ReactiveUI.RxApp.DefaultExceptionHandler = System.Reactive.Observer.Create<Exception>(e =>
+        {
+            if (!s_betweenHosts)
+                handler.OnNext(e);
+        });
     }
 
     /// <summary>The running application, with the app's resources (its App.xaml) and the container as its services.</summary>
@@ -186,6 +198,7 @@ internal sealed class AppHost : IDisposable
             Splat.Locator.SetLocator(new Splat.ModernDependencyResolver());
             Splat.Locator.CurrentMutable.InitializeSplat();
         }
+        s_betweenHosts = true;
         Container.Dispose();
         // The cloud stand-in answers until the test run ends: a request the disposed app still has in flight (the
         // signed-in profile's country) would otherwise meet the stopping listener's own HTML error page.

@@ -184,13 +184,13 @@ public sealed partial class RemoteControlJobTests2
         var sheet = Assert.IsType<SoundBoosterViewModel>(aids.Host.CurrentViewModel);
         Assert.False(sheet.IsBoosterRequested);
         // The sheet's switch sends its new state.
-        sheet.ChangeStateCommand.Execute(true);
-        await Until(() => sheet.IsBoosterRequested && sheet.ChangeStateCommand.CanExecute(false));
+        await Toggle(sheet.ChangeStateCommand, true);
+        await Until(() => sheet.IsBoosterRequested);
 
         Assert.True(aids.Instrument.Boost);
         Assert.Equal(true, reported.Last());
 
-        sheet.ChangeStateCommand.Execute(false);
+        await Toggle(sheet.ChangeStateCommand, false);
         await Until(() => !sheet.IsBoosterRequested && !aids.Instrument.Boost);
     }
 
@@ -226,13 +226,13 @@ public sealed partial class RemoteControlJobTests2
         await aids.Resolve<IRemoteControlEntryFlow>().StartRemoteMicFlowAsync();
         var sheet = Assert.IsType<RemoteMicrophoneViewModel>(aids.Host.CurrentViewModel);
         // The sheet's switch sends its new state.
-        sheet.ChangeStateCommand.Execute(true);
-        await Until(() => sheet.IsTurnOnRequested && sheet.ChangeStateCommand.CanExecute(false));
+        await Toggle(sheet.ChangeStateCommand, true);
+        await Until(() => sheet.IsTurnOnRequested);
 
         Assert.True(aids.Microphone.IsActive);
         Assert.Equal(new[] { PhoneMicState.Active }, states);
 
-        sheet.ChangeStateCommand.Execute(false);
+        await Toggle(sheet.ChangeStateCommand, false);
         await Until(() => !sheet.IsTurnOnRequested && !aids.Microphone.IsActive);
     }
 
@@ -348,6 +348,10 @@ public sealed partial class RemoteControlJobTests2
         tile.Command.Execute(tile.CommandParameter);
         return true;
     });
+
+    /// <summary>The sheet's switch sends its new state; the toggle ends when the command has run.</summary>
+    private static async Task Toggle(ICommand changeState, bool on) =>
+        await ((ReactiveUI.ReactiveCommand<bool, System.Reactive.Unit>)changeState).Execute(on);
 
     internal static List<FeatureType> Features(SoundControlViewModel soundControl) =>
         soundControl.SoundControl.ToolboxItems.Select(i => i.FeatureType).ToList();
