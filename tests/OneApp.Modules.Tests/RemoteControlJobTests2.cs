@@ -349,9 +349,15 @@ public sealed partial class RemoteControlJobTests2
         return true;
     });
 
-    /// <summary>The sheet's switch sends its new state; the toggle ends when the command has run.</summary>
-    private static async Task Toggle(ICommand changeState, bool on) =>
+    /// <summary>
+    /// The sheet's switch sends its new state; the toggle ends when the command has run and the sheet's bound switch has
+    /// taken the state on the main thread (its Toggled then mirrors it, as a user's next tap comes after it).
+    /// </summary>
+    private static async Task Toggle(ICommand changeState, bool on)
+    {
         await ((ReactiveUI.ReactiveCommand<bool, System.Reactive.Unit>)changeState).Execute(on);
+        AppHost.OnMainThread(() => true);
+    }
 
     internal static List<FeatureType> Features(SoundControlViewModel soundControl) =>
         soundControl.SoundControl.ToolboxItems.Select(i => i.FeatureType).ToList();
