@@ -14,7 +14,7 @@ namespace Galmeria.Phoenix.GenieCustomControls
             DependencyProperty.Register("HiImage", typeof(ImageSource), typeof(HiIndicator), new FrameworkPropertyMetadata(null));
 
         public static readonly DependencyProperty SideIndicatorProperty =
-            DependencyProperty.Register("SideIndicator", typeof(StrictSide), typeof(HiIndicator), new FrameworkPropertyMetadata(StrictSide.Unknown));
+            DependencyProperty.Register("SideIndicator", typeof(StrictSide), typeof(HiIndicator), new FrameworkPropertyMetadata(StrictSide.Left));
 
         /// <summary>
         /// The size defaults to M.

@@ -226,10 +226,10 @@ namespace Galmeria.Phoenix.BusinessLogic.EvtenoDataProvider
         {
             SessionData sessionData = sessionStorage?.GetSessionForRead(sessionId);
             List<HearingInstrument> instrumentList = new List<HearingInstrument>();
-            // Walks both sides. An entry is created only for the sides present in the
+            // Walks every StrictSide value. An entry is created only for the sides present in the
             // instrument selection, which gives an array of length 0 to 2 that the later steps
             // look up by FittedSide.
-            foreach (StrictSide side in StrictSide.BothSides)
+            foreach (StrictSide side in Enum.GetValues(typeof(StrictSide)))
             {
                 // sessionData is not null-checked here, although sessionStorage may be null as an
                 // optional import. A null session throws, and SendData catches it.
@@ -251,7 +251,7 @@ namespace Galmeria.Phoenix.BusinessLogic.EvtenoDataProvider
         private GenieNoahDTO GetHiidConfiguration(GenieNoahDTO evtenoData, string sessionId)
         {
             SessionData sessionData = sessionStorage?.GetSessionForRead(sessionId);
-            foreach (StrictSide side in StrictSide.BothSides)
+            foreach (StrictSide side in Enum.GetValues(typeof(StrictSide)))
             {
                 HearingInstrument hearingInstrument =
                     evtenoData.HearingInstruments.FirstOrDefault(I => I.FittedSide == ConvertSide(side));
@@ -338,7 +338,7 @@ namespace Galmeria.Phoenix.BusinessLogic.EvtenoDataProvider
             evtenoData.NoahInformation.Language =
                 localizedInformation?.CommonInformation?.FirstOrDefault(i => i.InformationType == LocalizedEvtenoInformationType.Label)?.Information;
 
-            foreach (StrictSide side in StrictSide.BothSides)
+            foreach (StrictSide side in Enum.GetValues(typeof(StrictSide)))
             {
                 HearingInstrument hearingInstrument =
                     evtenoData.HearingInstruments.FirstOrDefault(I => I.FittedSide == ConvertSide(side));
@@ -447,7 +447,7 @@ namespace Galmeria.Phoenix.BusinessLogic.EvtenoDataProvider
         private GenieNoahDTO GetSessionEvtenoData(GenieNoahDTO evtenoData, string sessionId)
         {
             SessionData sessionData = sessionStorage?.GetSessionForRead(sessionId);
-            foreach (StrictSide side in StrictSide.BothSides)
+            foreach (StrictSide side in Enum.GetValues(typeof(StrictSide)))
             {
                 HearingInstrument hearingInstrument =
                     evtenoData.HearingInstruments.FirstOrDefault(I => I.FittedSide == ConvertSide(side));

@@ -17,7 +17,4 @@ public enum StrictSide
     /// Describes that lock is requested on the 'Right' side
     /// </summary> 
     Right,
-
-    // The side of an indicator not (yet) bound to an instrument (178 HiIndicator's default)
-    Unknown,
 }

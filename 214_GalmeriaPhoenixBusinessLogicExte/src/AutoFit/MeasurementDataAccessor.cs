@@ -351,7 +351,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
             switch (remProcedure)
             {
                 case RemProcedure.AutoFit:
-                    foreach (StrictSide side in inputLevels.StrictSides())
+                    foreach (StrictSide side in Enum.GetValues(typeof(StrictSide)))
                     {
                         var printData = sessionData.ClientData.ClinicalPatient.AutoFitPrintData?.Value(side);
 
@@ -373,7 +373,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
                     
                     break;
                 case RemProcedure.Speechmapping:
-                    foreach (StrictSide side in inputLevels.StrictSides())
+                    foreach (StrictSide side in Enum.GetValues(typeof(StrictSide)))
                     {
                         var printData = sessionData?.ClientData.ClinicalPatient.SpeechmappingPrintData?.Value(side);
 
@@ -424,7 +424,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
             switch (remProcedure)
             {
                 case RemProcedure.AutoFit:
-                    foreach (StrictSide side in inputLevels.StrictSides())
+                    foreach (StrictSide side in Enum.GetValues(typeof(StrictSide)))
                     {
                         var printData = sessionData.ClientData.ClinicalPatient.AutoFitPrintData?.Value(side);
 
@@ -449,7 +449,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
                     {
                         var printData = sessionData?.ClientData.ClinicalPatient.SpeechmappingPrintData;
 
-                        foreach (StrictSide side in inputLevels.StrictSides())
+                        foreach (StrictSide side in Enum.GetValues(typeof(StrictSide)))
                         {
                             // Value(side) is not null-checked here, unlike in the automatic
                             // variant.
