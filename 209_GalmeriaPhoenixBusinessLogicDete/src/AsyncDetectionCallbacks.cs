@@ -98,9 +98,10 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
                 return;
             switch (detectState)
             {
-                // The completed detection (the last instrument detected, or none found) ends the
-                // collection, so enumerating Instruments stops.
+                // The completed or aborted detection ends the collection, so enumerating
+                // Instruments stops.
                 case DetectionState.Completed:
+                case DetectionState.Aborted:
                     // The task completes before adding is closed; an instrument arriving in
                     // between would still be accepted.
                     tcs.TrySetResult(true);

@@ -48,6 +48,12 @@ namespace HearingInstrument.StandIn
         /// <summary>The time a transfer takes on the wire (none unless set).</summary>
         public TimeSpan TransferTime { get; set; }
 
+        /// <summary>
+        /// The time a port scan goes on after it has reported the instrument's port, probing the programmer's other socket,
+        /// where nothing is plugged in (none unless set); cancelling the scan ends it.
+        /// </summary>
+        public TimeSpan ScanTime { get; set; }
+
         public IGattMedium Gatt { get; }
 
         /// <summary>
@@ -78,6 +84,11 @@ namespace HearingInstrument.StandIn
             if (callback != null)
             {
                 await callback.PortDetected(Port).ConfigureAwait(false);
+            }
+
+            if (ScanTime > TimeSpan.Zero)
+            {
+                await Task.Delay(ScanTime, token).ConfigureAwait(false);
             }
         }
 

@@ -58,6 +58,28 @@ public class DetectConnectTests
         Assert.Equal(InstrumentConnectionStatus.MainCommunicationConnection, ConnectionStatus(host));
     }
 
+    [Fact]
+    public async Task TheDetectionOfTheSelectedHearingAidEndsWhenItAbortsTheRunningScan()
+    {
+        var host = Compose();
+        DeviceLayer.Managers.Tests.InstrumentModel.AsNew(host.Device);
+        var instrument = await DetectAsync(host);
+        Assert.True(host.Get<ISessionStorage>().TryGetSessionForWrite(SessionId, out var select));
+        using (select)
+        {
+            select.Session.InstrumentSelection.Assign(StrictSide.Left, new InstrumentSelectionData { SerialNumber = instrument.Serial, InstrumentKey = instrument.HipcConfiguration, InstrumentGeneration = "1.0" });
+            select.Commit();
+        }
+
+        // The programmer still probes its other socket when the detection finds the selected instrument, which aborts the scan.
+        host.Medium.ScanTime = TimeSpan.FromMinutes(2);
+        host.Get<IConnectManager>().ConnectToSelectedInstruments(SessionId, CommunicationMedium.WiredSerial, false);
+        await host.Get<IActionQueue>().WaitForPendingActionsAsync(SessionId).WaitAsync(TimeSpan.FromSeconds(60));
+
+        // The connect flow went on with the instrument detected on its side.
+        Assert.NotNull(ConnectionStatus(host));
+    }
+
     /// <summary>
     /// The user takes the detected instrument on the side it is fitted on (left) and connects it; with coreDumpLogging the
     /// fitter's preference for reading instruments' error logs is set and the medium is queried for core dumps.
