@@ -118,7 +118,7 @@ public class AutoFitRemModuleTests
 
     /// <summary>
     /// Connects the composed AutoFit manager to the recorded module (its REM service offers no custom commands or tube
-    /// calibration) in the procedure (insertion gain unless told) and reports the module connected.
+    /// calibration) in the procedure (insertion gain unless told) and, once the module is activated, reports it connected.
     /// </summary>
     internal static (IContainer Container, IRemServiceCallback Module, Recorder<IRemService> Service) Connect(IFittingEngineEventBroker broker, RemProcedure procedure = RemProcedure.InsertionGain)
     {
@@ -146,7 +146,8 @@ public class AutoFitRemModuleTests
         var manager = container.Resolve<IAutoFitManager>();
         manager.OpenSession(SessionId, procedure);
         manager.Connect(SessionId, new RemModuleConfiguration { ModuleId = "1", ModuleName = "REM", MaxSPL = 120 }, procedure);
-        Assert.True(SpinWait.SpinUntil(() => module != null, TimeSpan.FromSeconds(30)));
+        // The module is activated once its REM service and launch configuration are on the session, which its connect reads.
+        Assert.True(SpinWait.SpinUntil(() => controllerRecorder.Calls.Any(c => c.Name == nameof(IModuleController.Activate)), TimeSpan.FromSeconds(30)));
         module.RemSystemStatusChanged(new RemSystemState { RemConnectionStatus = RemConnectionStatus.REM_CONNECTED });
         container.Resolve<IActionQueue>().WaitForPendingActionsAsync(SessionId).Wait();
         return (container, module, service);
