@@ -190,8 +190,7 @@ internal enum SideAction
 
     None,
 
-    Connect,
-    Skip = 3
+    Connect
 }
 
 internal enum UpgradeErrorType

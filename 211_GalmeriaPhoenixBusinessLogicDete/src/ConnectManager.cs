@@ -752,10 +752,10 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
                 {
                     Left = instrumentSelection.HasSide(StrictSide.Left)
                         ? SideAction.Connect
-                        : SideAction.Skip,
+                        : SideAction.SideNotPresent,
                     Right = instrumentSelection.HasSide(StrictSide.Right)
                        ? SideAction.Connect
-                       : SideAction.Skip
+                       : SideAction.SideNotPresent
                 }).ConfigureAwait(false);
             }
             else
