@@ -76,8 +76,12 @@ public class DetectConnectTests
         host.Get<IConnectManager>().ConnectToSelectedInstruments(SessionId, CommunicationMedium.WiredSerial, false);
         await host.Get<IActionQueue>().WaitForPendingActionsAsync(SessionId).WaitAsync(TimeSpan.FromSeconds(60));
 
-        // The connect flow went on with the instrument detected on its side.
+        // The connect flow went on with the instrument detected on its side, past the conflicts of the selected side alone (the
+        // unselected side is not present): the side waits for its settings to be read. A factory-new instrument goes no further,
+        // as the device layer reads the settings of fitted instruments only.
         Assert.NotNull(ConnectionStatus(host));
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => PersistenceStatus(host) == InstrumentPersistenceStatus.Unavailable);
+        Assert.Equal(InstrumentPersistenceStatus.Unavailable, PersistenceStatus(host));
     }
 
     /// <summary>
@@ -189,6 +193,9 @@ public class DetectConnectTests
 
         public Task NotifyConnectionFlowEnded(string fittingSessionId) => Task.CompletedTask;
     }
+
+    private static InstrumentPersistenceStatus? PersistenceStatus(DeviceLayer.Managers.Tests.Host host) =>
+        host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForRead(SessionId, out var medium) ? medium.ConnectionState?.Value(StrictSide.Left)?.PersistenceStatus : null;
 
     private static InstrumentConnectionStatus? ConnectionStatus(DeviceLayer.Managers.Tests.Host host) =>
         host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForRead(SessionId, out var medium) && medium.ConnectionState?.HasSide(StrictSide.Left) == true
