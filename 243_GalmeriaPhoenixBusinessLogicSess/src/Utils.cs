@@ -227,12 +227,24 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
 
         /// <summary>
         /// Lab3 and Lab4 map to HattingAir and HattingBone; the reverse converter below must keep
-        /// the same pairing for round trips. An unmapped tag throws rather than being dropped.
+        /// the same pairing for round trips. The office's point statuses map to a threshold (HTL), or to NoResponse where the
+        /// point holds no threshold. An unmapped tag throws rather than being dropped.
         /// </summary>
         private static AudiogramMeasurementTag Convert(OfficeAudiogramMeasurementTag officeAudiogramTag)
         {
             switch (officeAudiogramTag)
             {
+                case OfficeAudiogramMeasurementTag.NoStatus:
+                case OfficeAudiogramMeasurementTag.Masked:
+                case OfficeAudiogramMeasurementTag.AlwaysResponse:
+                case OfficeAudiogramMeasurementTag.Unknown:
+                    return AudiogramMeasurementTag.HTL;
+                case OfficeAudiogramMeasurementTag.MaskedNoResponse:
+                case OfficeAudiogramMeasurementTag.NotMeasurable:
+                case OfficeAudiogramMeasurementTag.MaskedUnmeasurable:
+                case OfficeAudiogramMeasurementTag.CouldNotTest:
+                case OfficeAudiogramMeasurementTag.DidNotTest:
+                    return AudiogramMeasurementTag.NoResponse;
                 case OfficeAudiogramMeasurementTag.Discomfort:
                     return AudiogramMeasurementTag.Discomfort;
                 case OfficeAudiogramMeasurementTag.HADL:

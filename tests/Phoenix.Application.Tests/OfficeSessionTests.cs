@@ -123,6 +123,65 @@ public class OfficeSessionTests
         }
     }
 
+    [Fact]
+    public void AnAudiogramWithNewPointsSavedFromTheAudiogramScreenOpensWithTheClient()
+    {
+        string databasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
+        var container = StartComposition.Compose();
+        try
+        {
+            var connection = ConnectStandalone(container, databasePath, 1);
+            var clients = container.Resolve<IOfficeClientManager>();
+            var client = clients.AddClient(connection,
+                new OfficeClientData { Summary = new OfficeClientSummary { FirstName = "Ada", LastName = "Lovelace", BirthDate = new DateTime(1960, 12, 10) } });
+
+            // The audiogram screen's new points (174's Audiogram tags each point it adds), saved as ClientAudiogramViewModel saves
+            // them: every curve of both sides, each point's tag parsed; the new client's first audiogram has no id yet.
+            var points = new Galmeria.Phoenix.CommonUI.Support.AudiogramSupport.Audiogram();
+            foreach (var (frequency, level) in new[] { (500.0, 30.0), (1000.0, 40.0), (2000.0, 55.0), (4000.0, 65.0) })
+            {
+                points.AddPoint(frequency, level);
+            }
+            OfficeAudiogram Curve(IEnumerable<Galmeria.Phoenix.CommonUI.Support.AudiogramSupport.AudiogramPoint> curve) => new()
+            {
+                Frequencies = curve.Select(p => p.Frequency).ToArray(),
+                Values = curve.Select(p => p.Value).ToArray(),
+                MeasurementPointTags = curve.Select(p => new OfficeMeasurementPointTag { Frequency = p.Frequency, MeasurementTag = Enum.Parse<OfficeAudiogramMeasurementTag>(p.MeasurementPointTag) }).ToArray(),
+            };
+            var none = Array.Empty<Galmeria.Phoenix.CommonUI.Support.AudiogramSupport.AudiogramPoint>();
+            clients.AddAudiogram(client.Summary.ClientId, new OfficeAudiogramData
+            {
+                CreationDate = DateTime.Now,
+                Audiogram = new Sideable<OfficeAudiogramSet>
+                {
+                    Left = new OfficeAudiogramSet { ACAudiogram = Curve(points), BCAudiogram = Curve(none), UCLAudiogram = Curve(none) },
+                    Right = new OfficeAudiogramSet { ACAudiogram = Curve(none), BCAudiogram = Curve(none), UCLAudiogram = Curve(none) },
+                },
+            });
+
+            // Opening the client: its latest audiogram loads into its fitting session (with the fitter's audiometry preferences).
+            var sessionManager = container.Resolve<ISessionManager>();
+            sessionManager.StartFittingSession("fitting", connection.ToString(), "1.0.0");
+            using (var transaction = container.Resolve<ISessionStorage>().GetSessionForWrite("fitting"))
+            {
+                transaction.Session.ClientData = new ClientData { ClinicalPatient = new ClinicalPatient(), SocialClient = new SocialClient() };
+                transaction.Session.HcpPreferences = new HcpPreferenceData { AudiometryTransducer = "DD45", AudiometryMethod = "Manual", MeasurementUnit = "HTL" };
+                transaction.Commit();
+            }
+            sessionManager.LoadLatestAudiogram("fitting", client.Summary.ClientId.ToString());
+            container.Resolve<IOfficeSystemManager>().Disconnect(connection);
+
+            var ac = container.Resolve<ISessionStorage>().GetSessionForRead("fitting").ClientData.ClinicalPatient.MeasuredAudiograms.Left.ACAudiogram;
+            Assert.Equal(new[] { 30.0, 40, 55, 65 }, ac.Values);
+            Assert.All(ac.MeasurementPointTags, tag => Assert.Equal(AudiogramMeasurementTag.HTL, tag.MeasurementTag));
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+            File.Delete(databasePath);
+        }
+    }
+
     /// <summary>As OfficeSetup.InitializeOffice: the standalone database prepared, then the office connected to it.</summary>
     internal static OfficeConnectionKey ConnectStandalone(IContainer container, string databasePath, int moduleId)
     {

@@ -76,7 +76,7 @@ namespace Galmeria.Office.DataProvider
 
         public string SerializeAudiogramDataId(IAudiogramData audiogramData) => audiogramData.Id.ToString(CultureInfo.InvariantCulture);
 
-        public int DeserializeAudiogramDataId(string audiogramDataId) => int.Parse(audiogramDataId, CultureInfo.InvariantCulture);
+        public int DeserializeAudiogramDataId(string audiogramDataId) => audiogramDataId == null ? -1 : int.Parse(audiogramDataId, CultureInfo.InvariantCulture);
 
         private static string Serialize<T>(T item)
         {

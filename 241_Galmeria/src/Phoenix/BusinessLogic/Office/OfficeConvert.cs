@@ -944,11 +944,15 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
           { AudiogramStatus.DidNotTest, OfficeAudiogramMeasurementTag.DidNotTest },
         };
     /// <summary>
-    /// Must stay the exact inverse of StatusToTag so tags survive the round trip.
+    /// The inverse of StatusToTag, so tags survive the round trip; the audiogram screen's unmasked tags give the statuses
+    /// they stand for.
     /// </summary>
     private static readonly Dictionary<OfficeAudiogramMeasurementTag, AudiogramStatus> TagToStatus = new Dictionary
       <OfficeAudiogramMeasurementTag, AudiogramStatus>
         {
+          { OfficeAudiogramMeasurementTag.Unmasked, AudiogramStatus.NoStatus },
+          { OfficeAudiogramMeasurementTag.UnmaskedNoResponse, AudiogramStatus.NoResponse },
+          { OfficeAudiogramMeasurementTag.UnmaskedUnmeasurable, AudiogramStatus.NotMeasurable },
           { OfficeAudiogramMeasurementTag.Masked, AudiogramStatus.MaskedNoStatus },
           { OfficeAudiogramMeasurementTag.MaskedUnmeasurable, AudiogramStatus.MaskedNotMeasurable },
           { OfficeAudiogramMeasurementTag.MaskedNoResponse, AudiogramStatus.MaskedNoResponse },
