@@ -178,9 +178,18 @@ public class RealEarEngineImplementation : IRealEarEngine, ILoggable
         // The audiometry argument must not be null, as its transducer is read directly.
         switch (audiometry.AudiometryTransducer)
         {
-            // The audiogram screen's Insert setup is the insert earphone this case corrects.
+            // Headphones and insert earphones by the names the audiogram screen (AirConduction, Headphones, Insert),
+            // the preferences and the office (by model; Other for an unnamed one) give them.
             case AudiometryTransducer.CrossPhones:
             case AudiometryTransducer.Insert:
+            case AudiometryTransducer.AirConduction:
+            case AudiometryTransducer.Headphone:
+            case AudiometryTransducer.Headphones:
+            case AudiometryTransducer.Tdh39:
+            case AudiometryTransducer.HDA200:
+            case AudiometryTransducer.DD45:
+            case AudiometryTransducer.ER2:
+            case AudiometryTransducer.Other:
                 // For NAL or DSL the thresholds are already treated as referenced to RECD
                 // frequencies, so no correction is applied.
                 if (RationaleGroup.IsNalOrDsl(rationaleName))
@@ -206,7 +215,11 @@ public class RealEarEngineImplementation : IRealEarEngine, ILoggable
                 reugdHandheld.Add(realEarCalculator.GetREUG90To0DegreeCorrection(hipcConfiguration, ageInMonths));
                 return reugdHandheld.ToFrequencies(audiologicalFrequencies);
             case AudiometryTransducer.OnHeadMouthSimulatorCO11:
-                // This transducer has no correction, so callers must handle a null result.
+            case AudiometryTransducer.BoneConductionMastoid:
+            case AudiometryTransducer.BoneConductionForehead:
+            case AudiometryTransducer.BoneSimulator:
+            case AudiometryTransducer.None:
+                // These setups (bone conduction, sound field) have no correction, so callers must handle a null result.
                 return null;
             default:
                 throw new ArgumentException("Unknown transducer : " + audiometry.AudiometryTransducer.ToString(), "audiometry");

@@ -40,6 +40,23 @@ public class GainJobTests
     }
 
     /// <summary>
+    /// The first fit's Gain unit of a client whose audiogram was measured with the audiogram screen's headphones: with
+    /// NAL-NL2 the thresholds take no transducer correction, as an audiogram without its audiometry (the headphones by default).
+    /// </summary>
+    [Fact]
+    public void FirstFitFromAHeadphoneAudiogramPrescribesTheGainUnit()
+    {
+        using var provider = Compose(Constants(), ProdRegsMap);
+        var preferences = new PreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" };
+        var client = FirstFitJobTests.Client();
+        client.Audiometry = new Audiometry { AudiometryMethod = AudiometryMethod.Manual, AudiometryTransducer = AudiometryTransducer.Headphones, AudiometryUnit = AudiometryUnit.dBHL };
+
+        double[][] Map(ClinicalPatientData patient) =>
+            FirstFitOfABoneAnchoredInstrument(provider, patient, preferences).Single(u => u.Name == "Gain").MatrixDouble.Single(m => m.Name == "Map").Value;
+        Assert.Equal(Map(FirstFitJobTests.Client()), Map(client));
+    }
+
+    /// <summary>
     /// The first fit of a microphone program on an open dome writes its gains: the interference minimizer closed the bands up
     /// to the open dome's close frequency (850 Hz) to the minimum insertion gain (0 dB) at every level.
     /// </summary>
