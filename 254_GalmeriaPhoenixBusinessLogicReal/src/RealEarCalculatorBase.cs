@@ -47,10 +47,9 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
         {
             // Measured and predicted RECDs take different routes. Only measured data is
             // interpolated, converted to the ITE foam plug setup and smoothed.
-            switch (realEarData.DataOriginRECD)
+            switch (ToMeasuredOrPredicted(realEarData.DataOriginRECD))
             {
                 case RealEarDataOrigin.ManualMeasurement:
-                case RealEarDataOrigin.Manual:
                 {
                     var headerTest = $"model: {hipcConfiguration.GenericModel()}, rationale: {rationaleName}, measurement setup: {realEarData.RECDMeasurementSetup}";
                     // Works on a copy, so the measured data held in realEarData is not changed by
@@ -75,8 +74,6 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
 
                 case RealEarDataOrigin.Predicted:
                 case RealEarDataOrigin.DefaultTable:
-                case RealEarDataOrigin.ManufacturerDefaultValuesRecd:
-                case RealEarDataOrigin.NotMeasured:
                 {                   
                     var headerTest = "model: " + hipcConfiguration.GenericModel() + ", rationale: " + rationaleName;
                     var recd = GetPredictedRECD(hipcConfiguration, ageInMonths, gender, rationaleName);
@@ -122,10 +119,12 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
                     isMouldToAddCorrection = true;
                     break;
                 // Selection asks for the default setup (ITE + foam plug), as no acoustics come with it;
-                // the foam plug coupler is that standard setup measured RECDs are rebased on.
+                // the foam plug coupler is that standard setup measured RECDs are rebased on; BTE is the
+                // setup real-ear data hold when none was chosen (the enum's default), the default setup too.
                 case RECDMeasurementSetup.ITEFoamPlug:
                 case RECDMeasurementSetup.Selection:
                 case RECDMeasurementSetup.FoamPlugCoupler:
+                case RECDMeasurementSetup.BTE:
                     bteMould = 0;
                     isInterpolated = true;
                     isMouldToAddCorrection = false;
@@ -381,10 +380,12 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
             switch (measurementSetup)
             {
                 // ITE foam plug is the reference setup, so it is returned as is, without a copy;
-                // Selection asks for the default setup, the foam plug coupler is that standard setup.
+                // Selection and BTE (the setup held when none was chosen) ask for the default setup, the
+                // foam plug coupler is that standard setup.
                 case RECDMeasurementSetup.ITEFoamPlug:
                 case RECDMeasurementSetup.Selection:
                 case RECDMeasurementSetup.FoamPlugCoupler:
+                case RECDMeasurementSetup.BTE:
                     return recdPredicted;
 
                 case RECDMeasurementSetup.BTEFoamPlug:

@@ -159,7 +159,8 @@ public class RealEarCalculatorPreCosmicHubble : RealEarCalculatorBase
         switch (measurementSetup)
         {
             case RECDMeasurementSetup.ITEFoamPlug:
-                // No transformation necessary
+            case RECDMeasurementSetup.BTE:
+                // No transformation necessary (BTE is the setup held when none was chosen, the default setup)
                 return recdMeasured;
             case RECDMeasurementSetup.BTEFoamPlug:
                 return BTEFoamPlugToITEFoamPlug(recdMeasured);

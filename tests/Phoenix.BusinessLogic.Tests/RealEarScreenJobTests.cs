@@ -1,6 +1,7 @@
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
+using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.RealEarEngine;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Microsoft.Extensions.DependencyInjection;
@@ -50,6 +51,30 @@ public class RealEarScreenJobTests
 
         var standard = engine.GetRECD(null, Measured(RECDMeasurementSetup.FoamPlugCoupler), 600, GenderId.Female, NalNl2);
         Assert.Equal(standard.Values.Select(v => Math.Round(v, 6)), rebased.Values.Select(v => Math.Round(v, 6)));
+    }
+
+    /// <summary>
+    /// The RECD screen opens on a new session with an instrument: no setup chosen yet, the prediction shown is the RECD
+    /// predicted for the default setup (ITE foam plug) with the instrument's rationale.
+    /// </summary>
+    [Fact]
+    public void TheRecdScreenOfANewSessionWithAnInstrumentShowsTheDefaultSetupsPrediction()
+    {
+        using var provider = PrescriptionComposition.Compose(GainJobTests.ProdRegsMap, new Dictionary<string, string[]>(),
+            services => services.AddSingleton<IFittingEngineEventBroker>(new ClientJobTests.RecordingEventBroker()));
+        var instruments = FirstFitJobTests.LeftInstrument();
+        Assert.True(provider.GetRequiredService<ISessionStorage>().TryGetOrCreateSessionForWrite("session-1", out var transaction));
+        using (transaction)
+        {
+            transaction.Session.ClientData.ClinicalPatient.AgeInMonths = 600;
+            transaction.Session.InstrumentSelection = instruments;
+            transaction.Commit();
+        }
+
+        var shown = provider.GetRequiredService<IClinicalDataManager>().GetClientRECDData("session-1");
+
+        var expected = provider.GetRequiredService<IRealEarEngine>().GetPredictedRECD(instruments.Left.InstrumentKey, 600, default, NalNl2, RECDMeasurementSetup.ITEFoamPlug, null);
+        Assert.Equal(expected.Values, shown.Left.Predicted.Data.Values);
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.ClientManager;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine;
 using Galmeria.Phoenix.BusinessLogic.ReprescribeManager;
@@ -27,9 +28,48 @@ public class ReprescribeJobTests
     public void ReprescriptionAfterAChangePrescribesTheProgramsGainAnew()
     {
         var broker = new ReprescriptionBroker();
+        using var provider = ComposeFittedSession(broker);
+        var storage = provider.GetRequiredService<ISessionStorage>();
+
+        provider.GetRequiredService<IReprescribeManager>().ReprescribePrograms("session-1", ReprescriptionCause.AudiogramChanged,
+            new Sideable<ProgramSlot[]> { Left = new[] { ProgramSlot.Program1 } }, new ReprescriptionOptions());
+
+        var map = Map(storage.GetSessionForRead("session-1"));
+        // More loss at 4 kHz than at 250 Hz: more soft gain there, as the first fit prescribes.
+        Assert.True(map[0][12] > map[0][0]);
+        var completed = Assert.Single(broker.Completed);
+        Assert.Equal(ReprescriptionCause.AudiogramChanged, completed.Cause);
+        Assert.Contains(ProgramSlot.Program1, completed.ReprescribedPrograms.Left);
+    }
+
+    /// <summary>
+    /// A RECD measured on the RECD screen (stored as it stores it) is prescribed with: the represcription it suggests
+    /// prescribes the program anew.
+    /// </summary>
+    [Fact]
+    public void ReprescriptionWithAMeasuredRecdPrescribesTheProgramAnew()
+    {
+        var broker = new ReprescriptionBroker();
+        using var provider = ComposeFittedSession(broker);
+        var manager = provider.GetRequiredService<IClinicalDataManager>();
+        var recd = manager.GetClientRECDData("session-1");
+        recd.Left.Measured = new RECDData { Data = new Spectrum { Frequencies = new double[] { 250, 500, 1000, 2000, 4000 }, Values = new double[] { 5, 8, 10, 14, 18 } } };
+        recd.Left.SelectedDataOrigin = RealEarDataOrigin.Measured;
+        manager.SetClientRECDData("session-1", new Sideable<ClientRECDData> { Left = recd.Left });
+
+        provider.GetRequiredService<IReprescribeManager>().ReprescribePrograms("session-1", ReprescriptionCause.RECDChanged,
+            new Sideable<ProgramSlot[]> { Left = new[] { ProgramSlot.Program1 } }, new ReprescriptionOptions());
+
+        Assert.Contains(ProgramSlot.Program1, Assert.Single(broker.Completed).ReprescribedPrograms.Left);
+        Assert.True(Map(provider.GetRequiredService<ISessionStorage>().GetSessionForRead("session-1"))[0][12] > 0);
+    }
+
+    /// <summary>A session whose left instrument's program 1 was fitted and fine-tuned to 0 dB gain before a change.</summary>
+    private static DryIoc.IContainer ComposeFittedSession(ReprescriptionBroker broker)
+    {
         var constants = PrescriptionComposition.Constants();
         constants["CCP.AudiogramThresholdAFB"] = new[] { new double[] { 250, 500, 1000, 2000, 4000, 8000 }, new double[] { 40, 40, 40, 40, 40, 40 } };
-        using var provider = PrescriptionComposition.Compose(constants, GainJobTests.ProdRegsMap, new Dictionary<string, string[]>
+        var provider = PrescriptionComposition.Compose(constants, GainJobTests.ProdRegsMap, new Dictionary<string, string[]>
         {
             ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
             ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
@@ -71,15 +111,7 @@ public class ReprescribeJobTests
             transaction.Commit();
         }
 
-        provider.GetRequiredService<IReprescribeManager>().ReprescribePrograms("session-1", ReprescriptionCause.AudiogramChanged,
-            new Sideable<ProgramSlot[]> { Left = new[] { ProgramSlot.Program1 } }, new ReprescriptionOptions());
-
-        var map = Map(storage.GetSessionForRead("session-1"));
-        // More loss at 4 kHz than at 250 Hz: more soft gain there, as the first fit prescribes.
-        Assert.True(map[0][12] > map[0][0]);
-        var completed = Assert.Single(broker.Completed);
-        Assert.Equal(ReprescriptionCause.AudiogramChanged, completed.Cause);
-        Assert.Contains(ProgramSlot.Program1, completed.ReprescribedPrograms.Left);
+        return provider;
     }
 
     private static double[][] Map(SessionData session) =>
