@@ -47,7 +47,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 
             if (binauralConflicts.Any())
             {
-                var programConflicts = binauralConflicts.Where(c => c == BinauralSettingsType.ProgramsAssignment || c == BinauralSettingsType.ProgramsLabel).ToArray();
+                var programConflicts = binauralConflicts.Where(c => c == BinauralSettingsType.ProgramsAssignment).ToArray();
                 var otherConflicts = binauralConflicts.Except(programConflicts).ToList();
                 conflictResolutionResult.Results ??= new List<ConflictExecutionResult>();
                 await this.HandleBinauralConflicts(exclusivityContext, decisionMaker, conflictResolutionResult.Results, otherConflicts, programConflicts, importDeviceDataConflicts).ConfigureAwait(false);

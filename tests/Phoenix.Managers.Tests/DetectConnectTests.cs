@@ -164,15 +164,28 @@ public class DetectConnectTests
     }
 
     /// <summary>
-    /// The user at the connect flow's dialogs: keeps the instrument's settings on both sides, keeps the binaural conflicts as
-    /// they are. Stands for 179's ConnectionModule (the detect/connect window, ISettingsDecisionCollector and
+    /// The user at the connect flow's dialogs: keeps the instrument's settings on both sides, takes the left side's programs,
+    /// program names and trimmers where the two differ and keeps the other binaural conflicts as they are. Stands for 179's ConnectionModule (the detect/connect window, ISettingsDecisionCollector and
     /// ICanNotifyConnectionFlow) and IncompatibleSettingsModule (the binaural-conflict dialogs), which 174's
     /// ConnectFlowDecisionsCollector asks; both are WPF modules of the net10.0-windows part 179, not built here.
     /// </summary>
     private sealed class User : ISettingsDecisionCollector, ICanNotifyConnectionFlow, IBinauralSettingsDecisionCollector
     {
         public Task<BinauralConflictDecision[]> Collect(string fittingSessionId, Syrora.AudiologyService.BinauralSettingsType[] conflicts) =>
-            Task.FromResult(conflicts.Select(c => new BinauralConflictDecision { Conflict = c }).ToArray());
+            Task.FromResult(conflicts.Select(Answer).ToArray());
+
+        /// <summary>
+        /// The decision under the name 179's dialog handler gives it (IncompatibleProgramsHandler, IncompatibleProgramLabels,
+        /// IncompatibleProgramSettingsBase).
+        /// </summary>
+        private static BinauralConflictDecision Answer(Syrora.AudiologyService.BinauralSettingsType conflict) => conflict switch
+        {
+            Syrora.AudiologyService.BinauralSettingsType.Program => new BinauralConflictDecision { Conflict = Syrora.AudiologyService.BinauralSettingsType.Program, Side = StrictSide.Left },
+            Syrora.AudiologyService.BinauralSettingsType.ProgramLabel => new BinauralConflictDecision { Conflict = Syrora.AudiologyService.BinauralSettingsType.ProgramName, Side = StrictSide.Left },
+            Syrora.AudiologyService.BinauralSettingsType.StringTrimmer => new TrimmerConflictDecision { Conflict = Syrora.AudiologyService.BinauralSettingsType.Trimmer, Side = StrictSide.Left, TrimmerPaths = [] },
+            Syrora.AudiologyService.BinauralSettingsType.Matrix => new TrimmerConflictDecision { Conflict = Syrora.AudiologyService.BinauralSettingsType.MatrixTrimmer, Side = StrictSide.Left, TrimmerPaths = [] },
+            _ => new BinauralConflictDecision { Conflict = conflict },
+        };
 
         public void UserDecisionProvided(BinauralConflictDecision[] result)
         {

@@ -36,19 +36,14 @@ namespace Galmeria.Phoenix.CommonUI.Support.ConnectDetect
                 switch (settingType)
                 {
                     case BinauralSettingsType.Programs:
-                    case BinauralSettingsType.Program:
-                    case BinauralSettingsType.ProgramsAssignment:
                         result.DecidedByUser.Add(Incompatibility.Programs);
                         break;
 
                     case BinauralSettingsType.ProgramLabels:
-                    case BinauralSettingsType.ProgramLabel:
-                    case BinauralSettingsType.ProgramsLabel:
                         result.DecidedByUser.Add(Incompatibility.ProgramLabels);
                         break;
 
                     case BinauralSettingsType.TrimmersBTE:
-                    case BinauralSettingsType.StringTrimmer:
                         ProcessConflicts(result, sessionId,
                             id => trimmerManager.Value.GetIncompatibleTrimmers(id),
                             (handler, conflict) => handler.CanResolveConflict(conflict),
@@ -57,7 +52,6 @@ namespace Galmeria.Phoenix.CommonUI.Support.ConnectDetect
                         break;
 
                     case BinauralSettingsType.MatrixTrimmers:
-                    case BinauralSettingsType.Matrix:
                         ProcessConflicts(result, sessionId,
                             id => trimmerManager.Value.GetIncompatibleMatrixTrimmers(id),
                             (handler, conflict) => handler.CanResolveConflict(conflict),
