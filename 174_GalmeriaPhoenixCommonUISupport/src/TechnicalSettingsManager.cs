@@ -113,7 +113,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
             if (availableSettings[sessionId].Value(side) == null)
             {
                 var settings = TechnicalMeasurementManager.GetAvailableSettings(sessionId, side);
-                var sortedSettings = sortingService.Value.Sort(TechnicalModeSortingContext, settings).ToArray();
+                var sortedSettings = sortingService.Value.Sort(TechnicalModeSortingContext, settings, setting => setting.ToModeName()).ToArray();
                 availableSettings[sessionId].Assign(side, sortedSettings);
             }
 

@@ -187,9 +187,9 @@ namespace Galmeria.Phoenix.BusinessLogic.TechnicalMeasurementManager
         /// <param name="side">The ear side</param>
         public TechnicalMode[] GetAvailableSettings(string fittingSessionId, StrictSide side)
         {
-            // Every enum value is returned, including Off, regardless of session or side; the
-            // arguments are not used.
-            return System.Enum.GetValues(typeof(TechnicalMode)) as TechnicalMode[];
+            // The modes the device layer enters, each once: Off (its Inactive, back to the session's
+            // active program) and the technical programs A, B and N; the arguments are not used.
+            return new[] { TechnicalMode.Off, TechnicalMode.A, TechnicalMode.B, TechnicalMode.N };
         }
 
         /// <summary>

@@ -58,6 +58,8 @@ internal static partial class InstrumentModel
                   <converter primValue="3" enumValue="LockedStandard" />
                   <converter primValue="4" enumValue="LockedUtility" />
                   <converter primValue="5" enumValue="LockedA0" />
+                  <converter primValue="6" enumValue="LockedB0" />
+                  <converter primValue="7" enumValue="LockedN0" />
                 </convInfo>
                 <convInfo name="programs">
                   <converter primValue="24" enumValue="Program1" />

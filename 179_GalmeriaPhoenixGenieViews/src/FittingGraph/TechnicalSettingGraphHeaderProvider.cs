@@ -63,7 +63,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
                 if (setting.HasValue)
                 {
                     headerValue =
-                        string.Format(CultureInfo.InvariantCulture, graphHeaderFormat, setting.Value).GetString();
+                        string.Format(CultureInfo.InvariantCulture, graphHeaderFormat, setting.Value.ToModeName()).GetString();
                 }
             }
 

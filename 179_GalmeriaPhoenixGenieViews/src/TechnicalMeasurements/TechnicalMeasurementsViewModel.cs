@@ -9,6 +9,7 @@ using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Composition;
+using static Galmeria.Phoenix.BusinessLogic.TechnicalModeExtensions;
 
 namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
 {
@@ -147,7 +148,7 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
             // and ExecuteProgramSetting match and parse.
             var settings = technicalSettingsManager.Value.GetAvailableSettings(fittingSupport.Value.SessionId, side).Select(setting =>
             {
-                var id = setting.ToString();
+                var id = setting.ToModeName();
                 return new UICommand(() => ExecuteApplySettings(side, setting), CanExecuteApplySettings)
                     {
                         Id = id, LabelKey = string.Format(CultureInfo.InvariantCulture, "String.TechnicalMeasurements.TechnicalMode.{0}.Label", id), GraphicKey = "TechnicalMeasurements.CurrentSetting"
@@ -191,7 +192,7 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
             var currentSetting = technicalSettingsManager.Value.GetSetting(fittingSupport.Value.SessionId, side);
             if (currentSetting != null)
             {
-                var settingCommand = Sides[side].Settings.First(command => command.Id == currentSetting.ToString());
+                var settingCommand = Sides[side].Settings.First(command => command.Id == currentSetting.Value.ToModeName());
                 if (Sides[side].SelectedSetting != settingCommand)
                 {
                     Sides[side].SelectedSetting = settingCommand;
@@ -204,13 +205,13 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
                 currentPersistedSettings[side] = persistedSetting.Value;
                 // The preferred marker only shows on a connected side. A disconnected side with a
                 // persisted mode shows no marker.
-                Sides[side].Settings.ForEach(command => command.IsPreferred = isConnected[side] && command.Id == currentPersistedSettings[side].ToString());
+                Sides[side].Settings.ForEach(command => command.IsPreferred = isConnected[side] && command.Id == currentPersistedSettings[side].ToModeName());
             }
 
             if (currentSetting == null && persistedSetting == null)
             {
                 // (Re)set User as current selection if no external changes exist.
-                Sides[side].SelectedSetting = Sides[side].Settings.Single(command => command.Id == BusinessLogic.TechnicalMode.Off.ToString());
+                Sides[side].SelectedSetting = Sides[side].Settings.Single(command => command.Id == BusinessLogic.TechnicalMode.Off.ToModeName());
             }
         }
 
@@ -274,7 +275,7 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
         // ExecuteProgramSetting would then dereference null.
         private bool CanExecuteProgramSetting(StrictSide side)
         {
-            return isConnected[side] && !IsAnySideBusyWithWrite && (Sides[side].SelectedSetting?.Id != currentPersistedSettings[side].ToString());
+            return isConnected[side] && !IsAnySideBusyWithWrite && (Sides[side].SelectedSetting?.Id != currentPersistedSettings[side].ToModeName());
         }
 
         // The side is marked busy before the write so that every command greys out until the
