@@ -813,8 +813,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
                 case ProgramSlot.RemoteMic: return ProgramId.RemoteMic1;
                 case ProgramSlot.DAIAndMic: return ProgramId.DAIAndMic;
                 case ProgramSlot.DAI: return ProgramId.DAI;
-                // Slot C is the third slot (A, B, C).
-                case ProgramSlot.ProgramSlotC: return ProgramId.P3;
+                // Slot C is the program AutoFit fits (the first).
+                case ProgramSlot.ProgramSlotC: return ProgramId.P1;
 
                 // Invalid case:
                 default:

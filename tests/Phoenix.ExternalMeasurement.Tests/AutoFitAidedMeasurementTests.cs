@@ -1,13 +1,16 @@
 using System.Collections.Concurrent;
 using DryIoc;
 using Galmeria.Phoenix;
+using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.AutoFit;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
+using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager;
 using Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemServiceAccessor;
+using static Phoenix.ExternalMeasurement.Tests.NoahRemActivityTests;
 
 namespace Phoenix.ExternalMeasurement.Tests;
 
@@ -35,6 +38,44 @@ public class AutoFitAidedMeasurementTests
     [Fact]
     public void TheAidedMeasurementStartsAMeasurementOnTheRemModule()
     {
+        var (container, _, service) = StartLeftAidedMeasurement();
+        var start = service.Calls.First(c => c.Name == nameof(IRemService.StartMeasurement)).Args;
+        Assert.Equal([StrictSide.Left], (IEnumerable<StrictSide>)start[0]);
+        Assert.Equal(RemActivityType.AutoAidedMeasurement, start[1]);
+        Assert.Equal(65, start[3]);
+        // The AutoFit screen's stop command: the left side is being measured; the stop reaches the module.
+        var manager = container.Resolve<IAutoFitManager>();
+        Assert.Equal([StrictSide.Left], manager.CanStopAidedMeasurement(SessionId));
+        manager.StopMeasurement(SessionId);
+        Assert.True(SpinWait.SpinUntil(() => service.Calls.Any(c => c.Name == nameof(IRemService.StopMeasurement)), TimeSpan.FromSeconds(30)));
+    }
+
+    /// <summary>
+    /// The module reports the aided measurement done: the left side's print snapshot holds the insertion gain the response
+    /// engine computes for the fitted program at each standard input level.
+    /// </summary>
+    [Fact]
+    public void AFinishedInsertionGainMeasurementGivesItsPrintSnapshot()
+    {
+        var (container, module, _) = StartLeftAidedMeasurement();
+
+        module.RemActivityStatusChanged(new RemActivityState
+        {
+            ActivityType = RemActivityType.AutoAidedMeasurement, ActivityStatus = RemActivityStatus.Done,
+            ActivityProgressData = new Sideable<RemData> { Left = new RemData { InputLevel = 65 } },
+        });
+        container.Resolve<IActionQueue>().WaitForPendingActionsAsync(SessionId).Wait();
+
+        var state = (AutoFitManagerState)container.Resolve<ISessionStorage>().GetSessionForRead(SessionId).TemporaryData.GetBinauralValue(nameof(AutoFitManagerState));
+        Assert.NotEmpty(state.AutoFitPrintDataSnapshot.Left.AfterAdjustment);
+    }
+
+    /// <summary>
+    /// Connects AutoFit to the recorded module (insertion gain), whose REM service ends each equalization at once, and
+    /// starts the aided measurement of the left side at 65 dB; returns once it reaches the module.
+    /// </summary>
+    private static (IContainer Container, IRemServiceCallback Module, Recorder<IRemService> Service) StartLeftAidedMeasurement()
+    {
         var (container, module, service) = AutoFitRemModuleTests.Connect(new NoListener());
         var failures = new Failures();
         container.Resolve<IActionQueue>().Register(failures);
@@ -61,13 +102,6 @@ public class AutoFitAidedMeasurementTests
 
         Assert.True(SpinWait.SpinUntil(() => service.Calls.Any(c => c.Name == nameof(IRemService.StartMeasurement)), TimeSpan.FromSeconds(30)),
             string.Join("\n", service.Calls.Select(c => c.Name).Concat(failures.All.Select(e => e.ToString()))));
-        var start = service.Calls.First(c => c.Name == nameof(IRemService.StartMeasurement)).Args;
-        Assert.Equal([StrictSide.Left], (IEnumerable<StrictSide>)start[0]);
-        Assert.Equal(RemActivityType.AutoAidedMeasurement, start[1]);
-        Assert.Equal(65, start[3]);
-        // The AutoFit screen's stop command: the left side is being measured; the stop reaches the module.
-        Assert.Equal([StrictSide.Left], manager.CanStopAidedMeasurement(SessionId));
-        manager.StopMeasurement(SessionId);
-        Assert.True(SpinWait.SpinUntil(() => service.Calls.Any(c => c.Name == nameof(IRemService.StopMeasurement)), TimeSpan.FromSeconds(30)));
+        return (container, module, service);
     }
 }
