@@ -15,6 +15,6 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// </summary>
         Speechmapping = 1,
         // Names 214's AutoFit half uses.
-        FirFit = 200, NALNL2 = 201, AutoRECD = 202, Usp = 203, REMDirect = 204, Reag = 205, Default = 206, AutoFit = 207, AcousticalVerification = 208, REMInSitu = 209,
+        FirFit = 200, NALNL2 = 201, AutoRECD = 202, Usp = 203, REMDirect = 204, Reag = 205, Default = 206, AutoFit = 207, REMInSitu = 209,
     }
 }

@@ -929,7 +929,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 
         /// <summary>
         /// Only automatic and semi-automatic aided runs touch print data; manual runs leave it
-        /// unchanged. For AcousticalVerification the REUG for the measured sides is stored for
+        /// unchanged. For Speechmapping the REUG for the measured sides is stored for
         /// printing first. Automatic runs also drop earlier automatic results for those sides, so
         /// the printout holds only the new run.
         /// </summary>
@@ -946,7 +946,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
             {
                 SessionData sessionData = sessionTransaction.Session;
 
-                if (remProcedure.ToAutoFitProcedure() == AutoFitProcedure.AcousticalVerification)
+                if (remProcedure.ToAutoFitProcedure() == AutoFitProcedure.Speechmapping)
                 {
                     printCore.Value.SetReugForPrint(sessionData, measurementConfiguration.Side.ToArray());
                 }
