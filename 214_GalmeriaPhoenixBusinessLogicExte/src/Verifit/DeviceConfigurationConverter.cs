@@ -30,8 +30,19 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
 
         private static HardwareAbstraction.ClfsDeviceManager.RECDSource Convert(RECDSource recdSource)
         {
-            // Parsing goes through the enum name, so the two RECDSource enums must share member
-            // names.
+            // The client's stored Verifit measurement is the RECD the device measured, and a client no
+            // RECD applies to gets the device's standard one; the other sources go through the enum
+            // name, which both RECDSource enums share.
+            if (recdSource == RECDSource.ClientMeasurement)
+            {
+                return HardwareAbstraction.ClfsDeviceManager.RECDSource.DeviceMeasured;
+            }
+
+            if (recdSource == RECDSource.NotApplicable)
+            {
+                return HardwareAbstraction.ClfsDeviceManager.RECDSource.Standard;
+            }
+
             if (Enum.TryParse(recdSource.ToString(), out HardwareAbstraction.ClfsDeviceManager.RECDSource result))
             {
                 return result;
