@@ -7,10 +7,10 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
         public static MeasurementMethod ToMeasurementMethod(
             this Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.MeasurementMode mode)
         {
-            // Only RECD mode maps to RealEar; every other mode falls back to HIFit.
+            // RECD mode maps to RealEar and the test box to TestBox; every other mode is on the ear.
             return (mode == Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.MeasurementMode.RECD)
                 ? MeasurementMethod.RealEar
-                : MeasurementMethod.HIFit;
+                : mode == Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.MeasurementMode.TestBox ? MeasurementMethod.TestBox : MeasurementMethod.OnEar;
         }
 
         public static PrintRemFeature[] ToPrintRemFeature(this AutoFitRemFeature[] input)

@@ -770,7 +770,9 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
 
             using (Sensor(nameof(GetMeasurementMethods)))
             {
-                var result = Enum.GetValues(typeof(MeasurementMethod)) as MeasurementMethod[];
+                // The device measures in its two modes, on the ear and in the test box (the modes its
+                // converter takes): each is offered once, as the method it reads as.
+                var result = new[] { MeasurementMode.OnEar, MeasurementMode.TestBox }.Select(ClfsDeviceExtensions.ToMeasurementMethod).ToArray();
                 return result;
             }
         }
