@@ -2,7 +2,8 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 {
     /// <summary>
     /// Numbers are explicit so values on the wire stay stable. Levels 1 to 7 and 10 to 16 carry
-    /// their dB figure in the name.
+    /// their dB figure in the name; the maximum-output levels the measurements read by number are
+    /// 270 and up.
     /// </summary>
     public enum LevelId
     {
@@ -37,10 +38,10 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         REM_Average70 = BroadBand70,
         REM_Loud = BroadBand75,
         REM_Loud80 = BroadBand80,
-        SREM_MPO85 = 17,
-        SREM_MPO90 = 18,
-        MPO_1100 = 19,
-        MPO_1600 = 20,
+        SREM_MPO85 = 270,
+        SREM_MPO90 = 271,
+        MPO_1100 = 272,
+        MPO_1600 = 273,
         Soft = Soft50,
         Speech = Soft55,
         Level60 = Avg60,
@@ -48,9 +49,9 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         Level70 = Avg70,
         Hard = Loud75,
         Level80 = Loud80,
-        Mpo = MpoOnEar,
-        Ucl = 21,
-        CarboMpo = 22,
+        Mpo = 274,
+        Ucl = 275,
+        CarboMpo = 276,
         SpeechMapping = Avg65
     }
 }
