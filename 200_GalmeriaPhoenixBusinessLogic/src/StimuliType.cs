@@ -55,7 +55,6 @@ public enum StimuliType
     SpeechShaped70dBSPL,
     SpeechShaped80dBSPL,
     SpeechShaped90dBSPL,
-    Steady,
     TinnitusSignal,
     TrafficNoise,
     Undefined,
@@ -63,4 +62,6 @@ public enum StimuliType
     White,
     WhiteNoise,
     Tone = PureTone,
+    // The fitted OSPL90's stimulus (261): the steady pure tone.
+    Steady = PureTone,
 }

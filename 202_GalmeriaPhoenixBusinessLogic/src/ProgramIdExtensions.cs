@@ -30,8 +30,7 @@ public static class ProgramIdExtensions
         { ProgramId.TV, ProgramSlot.TV },
         { ProgramId.RemoteMic1, ProgramSlot.RemoteMic },
         { ProgramId.DAIAndMic, ProgramSlot.DAIAndMic },
-        { ProgramId.DAI, ProgramSlot.DAI },
-        { ProgramId.P0, ProgramSlot.P0 }
+        { ProgramId.DAI, ProgramSlot.DAI }
     };
 
     public static ProgramSlot ToProgramSlot(this ProgramId programId)

@@ -154,8 +154,8 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
         }
 
         /// <summary>
-        /// When the variation is marked to inherit, the setting is read from program P0 of this
-        /// side; Single throws if P0 is missing or duplicated.
+        /// When the variation is marked to inherit, the setting is read from program P1 of this
+        /// side; Single throws if P1 is missing or duplicated.
         /// </summary>
         private ProgramSetup GetProgram(IPrescribeContext prescribeContext, HipcConfiguration instrumentKey, string ptmVariation)
         {
@@ -164,7 +164,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
             var programSetup = prescribeContext.ProgramSetup;
             if (inherit)
             {
-                programSetup = prescribeContext.InstrumentSelectionData.Value(prescribeContext.Side).Programs.ProgramSetups.Single(p => p.ProgramId == ProgramId.P0);
+                programSetup = prescribeContext.InstrumentSelectionData.Value(prescribeContext.Side).Programs.ProgramSetups.Single(p => p.ProgramId == ProgramId.P1);
             }
 
             return programSetup;

@@ -39,10 +39,10 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseManager
         /// </summary>
         private readonly HashSet<ProgramId> userPrograms = new HashSet<ProgramId>
                                                                {
-                                                                   ProgramId.P0,
                                                                    ProgramId.P1,
                                                                    ProgramId.P2,
-                                                                   ProgramId.P3
+                                                                   ProgramId.P3,
+                                                                   ProgramId.P4
                                                                };
 
         /// <summary>
@@ -157,12 +157,12 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseManager
             // after the gain change of earlier programs.
             var programSetups = sessionData.InstrumentSelection.Value(side).Programs.ProgramSetups.Where(programSetup => userPrograms.Contains(programSetup.ProgramId) && IsMicrophoneOn(programSetup.ProgramId, side, sessionData));
 
-            // The P0 gain matrix supplies the grid (levels, frequencies, crossovers) and the shape
+            // The P1 gain matrix supplies the grid (levels, frequencies, crossovers) and the shape
             // for every program; Single throws if the trimmer engine returns anything other than
             // one matrix.
-            var gainData = this.trimmerEngine.Value.GetMatrixTrimmers(new TrimmerParameter(sessionData), GetGainLocator(side, ProgramId.P0)).Single();
+            var gainData = this.trimmerEngine.Value.GetMatrixTrimmers(new TrimmerParameter(sessionData), GetGainLocator(side, ProgramId.P1)).Single();
 
-            // Builds a rows-by-columns matrix filled with 999.0, shaped like the P0 gain values,
+            // Builds a rows-by-columns matrix filled with 999.0, shaped like the P1 gain values,
             // e.g. 3 level rows of 16 values each. Repeat reuses one inner array for every row, so
             // all rows share the same array instance.
             var bkupGain = Enumerable.Repeat(Enumerable.Repeat(999.0, gainData.Value.First().Length).ToArray(), gainData.Value.Length).ToArray();

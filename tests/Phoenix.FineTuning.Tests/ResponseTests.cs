@@ -24,15 +24,19 @@ public class ResponseTests
     /// </summary>
     internal static (ISessionStorage Storage, IResponseManager Manager) Compose(Dictionary<string, object> constants = null)
     {
-        var provider = Composition.DeviceBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>
+        var provider = Provider(constants, new Dictionary<string, string[]>());
+        return (provider.GetRequiredService<ISessionStorage>(), DryIoc.Resolver.Resolve<IResponseManager>((DryIoc.IResolver)provider, "Implementation"));
+    }
+
+    /// <summary>The business logic of <see cref="Compose"/>, with the given variants also in the installed instrument model.</summary>
+    internal static IServiceProvider Provider(Dictionary<string, object> constants, Dictionary<string, string[]> variants) =>
+        Composition.DeviceBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>
         {
             [("ResponseEngine", "Configuration")] = Shipped("ResponseEngine"),
             [("ResponseManager", "Configuration")] = Shipped("ResponseManager"),
             [("AcousticalTransformation", "AcousticalModel")] = Shipped("AcousticalTransformation", "AcousticalModel"),
-        }, new Dictionary<string, string[]> { ["FVM.UserProgramTemplates"] = ["PTM.Template.General"], ["PTM.TelecoilShoeInputGain"] = ["PTM.TelecoilShoeInputGain.Default"] },
+        }, new Dictionary<string, string[]>(variants) { ["FVM.UserProgramTemplates"] = ["PTM.Template.General"], ["PTM.TelecoilShoeInputGain"] = ["PTM.TelecoilShoeInputGain.Default"] },
             constants == null ? null : (constants, null, null), InstrumentSimulationModel.Describe).Services;
-        return (provider.GetRequiredService<ISessionStorage>(), DryIoc.Resolver.Resolve<IResponseManager>((DryIoc.IResolver)provider, "Implementation"));
-    }
 
     /// <summary>A fitted session whose instrument is of the simulation model's generic model and platform.</summary>
     internal static SessionData Simulated(string id)
@@ -122,5 +126,24 @@ public class ResponseTests
             Assert.Equal(6, first[curve].Curve.Length);
             Assert.All(Values(adapted[curve]).Zip(Values(first[curve])), pair => Assert.Equal(6, pair.First - pair.Second, 3));
         }
+    }
+
+    /// <summary>
+    /// The client report's fitted OSPL90 (261's aggregated response values, asked for the sides the report shows; the grid of
+    /// the transducer's gain trimmer of program 1, the fitting's first program): on the fitted side, the highest output of its
+    /// programs for a 90 dB steady pure tone in the coupler, the top of the coupler output curve for 90 dB.
+    /// </summary>
+    [Fact]
+    public void TheFittedOspl90OfTheClientReportIsComputedPerSide()
+    {
+        var provider = Provider(FineTuningAssistantTests.Constants(), new Dictionary<string, string[]> { ["FVM.FittingBands"] = ["FVM.FittingBands.Bands16"] });
+        Store(provider.GetRequiredService<ISessionStorage>(), "report", [20, 25, 35, 50, 65, 70]);
+        var output = DryIoc.Resolver.Resolve<IResponseManager>((DryIoc.IResolver)provider, "Implementation")
+            .GetResponse("report", [Definition(ResponseType.CouplerOutput, CurveType.Plain, StimuliType.PureTone, 90)]);
+
+        var ospl90 = provider.GetRequiredService<IAggregatedResponseValues>().GetFittedOSPL90("report", [StrictSide.Left]);
+
+        Assert.True(ospl90.Left.IsValid);
+        Assert.Equal(Values(Assert.Single(output)).Max(), ospl90.Left.Value, 3);
     }
 }

@@ -280,13 +280,13 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit.Usag
         }
 
         /// <summary>
-        /// Reads the "Map" matrix of the "Gain" unit in program P0; any missing link in the chain
+        /// Reads the "Map" matrix of the "Gain" unit in program P1; any missing link in the chain
         /// gives null, but more than one match throws.
         /// </summary>
         private static double[][] GetStig(SessionData sessionData, StrictSide side)
         {
             return sessionData?.HISystemConfiguration?
-               .HIProdRegs?.Value(side)?.ProgramUnits?.SingleOrDefault(x => x.ProgramId == ProgramId.P0)?
+               .HIProdRegs?.Value(side)?.ProgramUnits?.SingleOrDefault(x => x.ProgramId == ProgramId.P1)?
                .ProgramUnits?.SingleOrDefault(x => x.Name == "Gain")?.MatrixDouble?.SingleOrDefault(x => x.Name == "Map")?.Value;
         }
 
