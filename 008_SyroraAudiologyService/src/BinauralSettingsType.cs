@@ -9,7 +9,6 @@ public enum BinauralSettingsType
     BinauralUseInSituConflict,
     Exclusion,
     FittingGain,
-    HasSsd,
     InSitu,
     InSituAudiogramActivation,
     IsBCAudiogramExcluded,
@@ -17,12 +16,8 @@ public enum BinauralSettingsType
     OtherAccessories,
     Program,
     ProgramLabel,
-    SSD,
     StringTrimmer,
     TinnitusAvailabilityConflict,
-    TinnitusForceOff,
-    TinnitusInBinauralSettings,
-    TinnitusMasker,
     UnsupportedSelectiveCalling,
     UseInSituAudiogram,
 
@@ -32,4 +27,11 @@ public enum BinauralSettingsType
     ProgramLabels = ProgramLabel, ProgramName = ProgramLabel, ProgramsLabel = ProgramLabel,
     TrimmersBTE = StringTrimmer, Trimmer = StringTrimmer, TrimmerIncompatibility = StringTrimmer,
     MatrixTrimmers = Matrix, MatrixTrimmer = Matrix, TrimmerMatrixIncompatibility = Matrix,
+
+    // The settings validation reports single-sided deafness on both sides as Exclusion and the connect flow's validation
+    // tinnitus forced off on one side as TinnitusAvailabilityConflict; the pre-processor groups, the dialogs answer and the
+    // connect flow's handlers read them under the others.
+    SSD = Exclusion, HasSsd = Exclusion,
+    TinnitusMasker = TinnitusAvailabilityConflict, TinnitusInBinauralSettings = TinnitusAvailabilityConflict,
+    TinnitusForceOff = TinnitusAvailabilityConflict,
 }

@@ -60,12 +60,10 @@ namespace Galmeria.Phoenix.CommonUI.Support.ConnectDetect
                         break;
 
                     case BinauralSettingsType.SSD:
-                    case BinauralSettingsType.Exclusion:
                         result.DecidedByUser.Add(Incompatibility.SSD);
                         break;
 
                     case BinauralSettingsType.TinnitusMasker:
-                    case BinauralSettingsType.TinnitusAvailabilityConflict:
                         result.DecidedByUser.Add(Incompatibility.TinnitusForcedOff);
                         break;
 
