@@ -6,10 +6,8 @@ namespace Syrora.AudiologyService;
 public enum BinauralSettingsType
 {
     BCExclusion,
-    BinauralUseInSituConflict,
     Exclusion,
     FittingGain,
-    InSitu,
     InSituAudiogramActivation,
     IsBCAudiogramExcluded,
     Matrix,
@@ -34,4 +32,8 @@ public enum BinauralSettingsType
     SSD = Exclusion, HasSsd = Exclusion,
     TinnitusMasker = TinnitusAvailabilityConflict, TinnitusInBinauralSettings = TinnitusAvailabilityConflict,
     TinnitusForceOff = TinnitusAvailabilityConflict,
+
+    // The transformation engine reports the in-situ audiogram conflict as UseInSituAudiogram; the pre-processor groups it
+    // and the connect flow's handler reads it under the others.
+    InSitu = UseInSituAudiogram, BinauralUseInSituConflict = UseInSituAudiogram,
 }

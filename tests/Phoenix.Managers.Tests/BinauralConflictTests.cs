@@ -11,7 +11,7 @@ public class BinauralConflictTests
 {
     /// <summary>
     /// The binaural conflicts the settings validation (269) reports for two instruments whose programs, program names,
-    /// trimmers or single-sided deafness differ, and the tinnitus conflict, answered at the dialogs, each go to the one
+    /// trimmers or single-sided deafness differ, the in-situ audiogram conflict of an import (278) and the tinnitus conflict, answered at the dialogs, each go to the one
     /// connect-flow handler (211) that takes them, as the connect flow picks it among the handlers the composition
     /// registers; the program names' handler executes its answer.
     /// </summary>
@@ -20,7 +20,8 @@ public class BinauralConflictTests
     {
         var host = DetectConnectTests.Compose();
         var decisions = await host.Get<IBinauralSettingsDecisionCollector>().Collect(DetectConnectTests.SessionId,
-            [BinauralSettingsType.Program, BinauralSettingsType.ProgramLabel, BinauralSettingsType.StringTrimmer, BinauralSettingsType.Matrix, BinauralSettingsType.Exclusion]);
+            [BinauralSettingsType.Program, BinauralSettingsType.ProgramLabel, BinauralSettingsType.StringTrimmer, BinauralSettingsType.Matrix, BinauralSettingsType.Exclusion,
+             BinauralSettingsType.UseInSituAudiogram]);
         // The tinnitus conflict (211's validation: tinnitus forced off on one side) as 179's confirmation step answers it.
         decisions = [.. decisions, new BinauralConflictDecision { Conflict = BinauralSettingsType.TinnitusInBinauralSettings }];
         // The connect flow's handlers, registered under its own (internal) handler interface.
