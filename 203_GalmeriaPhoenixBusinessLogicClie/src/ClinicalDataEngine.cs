@@ -480,7 +480,7 @@ public partial class ClinicalDataEngine : IClinicalDataEngine, ILoggable
         }
         foreach (var side in sides)
         {
-            var oldRationale = sessionData.InstrumentSelection.Value(side).Programs[ProgramId.P0].RationaleName;
+            var oldRationale = sessionData.InstrumentSelection.Value(side).Programs[ProgramId.P1].RationaleName;
             var newRationale = sessionData.HcpPreferences?.ChildDefaultRationale;
 
             // When the child default is unavailable for that instrument, a per-instrument fallback
@@ -490,7 +490,7 @@ public partial class ClinicalDataEngine : IClinicalDataEngine, ILoggable
                 newRationale = GetFallbackRationale(sessionData.ClientData, sessionData.InstrumentSelection.Value(side).InstrumentKey);
             }
 
-            // A side is added only when its rationale actually differs from its P0 rationale, so
+            // A side is added only when its rationale actually differs from its P1 rationale, so
             // an empty result means nothing changed.
             if (newRationale != null && !oldRationale.Equals(newRationale))
             {
@@ -550,7 +550,7 @@ public partial class ClinicalDataEngine : IClinicalDataEngine, ILoggable
                             ProgramValue = new ProgramTemplate
                             {
                                 IsShadow = false,
-                                Name = sessionData.InstrumentSelection.Value(side).Programs[ProgramId.P0].ProgramTemplate
+                                Name = sessionData.InstrumentSelection.Value(side).Programs[ProgramId.P1].ProgramTemplate
                             },
                             RationaleValue = new Rationale
                             {

@@ -1,5 +1,6 @@
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.ClientEngine;
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
@@ -32,5 +33,31 @@ public class RationalePerInstrumentProfileTests
         var profile = provider.GetRequiredService<IClinicalDataManager>().GetBasicPersonalProfile("per-hi");
 
         Assert.Equal("FVM.FittingRationale.NALNL2", profile.FittingRationale);
+    }
+
+    /// <summary>
+    /// With one rationale per instrument, switching a fitted client to the child rationale (as the represcription for
+    /// in-situ audiometry asks the clinical data engine) gives the first program's rationale way to the child default.
+    /// </summary>
+    [Fact]
+    public void AFittedClientSwitchedToChildTakesTheChildDefaultRationale()
+    {
+        using var provider = PrescriptionComposition.Compose(null, new Dictionary<string, string[]>
+        {
+            ["FSVM.FittingRationaleAssignment"] = new[] { "FSVM.FittingRationaleAssignment.RationalePerHI" },
+            ["FSVM.FittingRationaleAvailability"] = new[] { "FSVM.FittingRationaleAvailability.ByModelAndFS" },
+            ["FVM.FittingRationale"] = new[] { "FVM.FittingRationale.NALNL2", "FVM.FittingRationale.DSLv5" },
+        });
+        var session = new SessionData
+        {
+            InstrumentSelection = FirstFitJobTests.LeftInstrument(),
+            ClientData = new ClientData { ClinicalPatient = new ClinicalPatient { AgeInMonths = 40, FittingRationaleId = "FVM.FittingRationale.NALNL2" } },
+            HcpPreferences = new HcpPreferenceData { ChildDefaultRationale = "FVM.FittingRationale.DSLv5" },
+        };
+
+        Assert.True(provider.GetRequiredService<IClinicalDataEngine>().UpdateRationaleFromAdultToChild(session));
+
+        Assert.Equal("FVM.FittingRationale.DSLv5", session.InstrumentSelection.Left.Programs[ProgramId.P1].RationaleName);
+        Assert.Equal("FVM.FittingRationale.DSLv5", session.ClientData.ClinicalPatient.FittingRationaleId);
     }
 }
