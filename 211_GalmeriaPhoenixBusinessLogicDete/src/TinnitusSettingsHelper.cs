@@ -54,7 +54,7 @@ internal class TinnitusSettingsHelper : ITinnitusSettingsHelper
 
         // Only these four programs are reset; any other program the instrument has keeps its
         // tinnitus units.
-        var tinnitusPrograms = new[] { ProgramId.P0_Normal, ProgramId.P1_Tinnitus, ProgramId.P2_Optional, ProgramId.P3_Optional };
+        var tinnitusPrograms = new[] { ProgramId.P1, ProgramId.P2, ProgramId.P3, ProgramId.P4 };
         var programIds = sessionData.InstrumentSelection.Value(side).Programs.ProgramSetups.Where(ps => tinnitusPrograms.Contains(ps.ProgramId)).Select(ps => ps.ProgramId);
         foreach (var programId in programIds)
         {
@@ -111,17 +111,17 @@ internal class TinnitusSettingsHelper : ITinnitusSettingsHelper
             hiProdRegs.Assign(side, prescribedHiProdRegs);
         }
 
-        // The second prescription uses the left instrument's P0 setup as the program list for both
-        // sides, so its BinauralCoordination and LocalControl units reflect a P0-only (plus P1)
+        // The second prescription uses the left instrument's P1 setup as the program list for both
+        // sides, so its BinauralCoordination and LocalControl units reflect a P1-only (plus P2)
         // layout rather than the session's actual programs.
-        var prescriptionProgramSetups = sessionData.InstrumentSelection.Left.Programs.ProgramSetups.Where(ps => ps.ProgramId == ProgramId.P0_Normal).ToList();
-        // P1 is added when either side has a tinnitus program, so both sides get the same program
-        // list and the binaural units are prescribed consistently; First() needs a P0 setup on the
+        var prescriptionProgramSetups = sessionData.InstrumentSelection.Left.Programs.ProgramSetups.Where(ps => ps.ProgramId == ProgramId.P1).ToList();
+        // P2 is added when either side has it, so both sides get the same program
+        // list and the binaural units are prescribed consistently; First() needs a P1 setup on the
         // left instrument.
-        if (sessionData.InstrumentSelection.AsEnumerable().Any(i => i.Programs.ProgramSetups.Any(ps => ps.ProgramId == ProgramId.P1_Tinnitus)))
+        if (sessionData.InstrumentSelection.AsEnumerable().Any(i => i.Programs.ProgramSetups.Any(ps => ps.ProgramId == ProgramId.P2)))
         {
             var program1Setup = prescriptionProgramSetups.First().Copy();
-            program1Setup.ProgramId = ProgramId.P1_Tinnitus;
+            program1Setup.ProgramId = ProgramId.P2;
             prescriptionProgramSetups.Add(program1Setup);
         }
 

@@ -147,9 +147,9 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
         internal bool RemoveIllegalShadowProgramsInBinauralFitting(SessionData sessionData)
         {
             var hasChanged = false;
-            // Slots are visited from Program3 down to Program1 so that deleting a lower slot
+            // Slots are visited from P4 down to P2 so that deleting a lower slot
             // cannot shift a higher slot that is still to be checked.
-            foreach (var programId in new[] { ProgramId.Program3, ProgramId.Program2, ProgramId.Program1 })
+            foreach (var programId in new[] { ProgramId.P4, ProgramId.P3, ProgramId.P2 })
             {
                 var programSetups = new Sideable<ProgramSetup>
                 {
@@ -380,7 +380,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 
                 // Only the four user programs are reset to microphone-only input with zero stream
                 // balance; other program units keep their CROS settings.
-                var userPrograms = new[] { ProgramId.Program0, ProgramId.Program1, ProgramId.Program2, ProgramId.Program3 };
+                var userPrograms = new[] { ProgramId.P1, ProgramId.P2, ProgramId.P3, ProgramId.P4 };
 
                 foreach (ProgramProdRegs program in sessionData.HISystemConfiguration.HIProdRegs.Value(side).ProgramUnits.Where(p => userPrograms.Contains(p.ProgramId)))
                 {
@@ -430,21 +430,21 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
                 prescribedProdRegs.Assign(strictSide, ret);
             }
 
-            // The program set is built from the left side's Program0 only; First() below throws if
-            // the left side has no Program0.
+            // The program set is built from the left side's P1 only; First() below throws if
+            // the left side has no P1.
             List<ProgramSetup> programSetups = sessionData.InstrumentSelection.Left.Programs.ProgramSetups.
-                Where(ps => ps.ProgramId == ProgramId.Program0).
+                Where(ps => ps.ProgramId == ProgramId.P1).
                 ToList();
 
-            // Program1 is added when either side has it, so both sides are prescribed with the
+            // P2 is added when either side has it, so both sides are prescribed with the
             // same program layout.
-            if (sessionData.InstrumentSelection.AsEnumerable().Any(i => i.Programs.ProgramSetups.Any(ps => ps.ProgramId == ProgramId.Program1)))
+            if (sessionData.InstrumentSelection.AsEnumerable().Any(i => i.Programs.ProgramSetups.Any(ps => ps.ProgramId == ProgramId.P2)))
             {
                 // Add program 1 setup if there is a program 1, as it is not possible to have program 1 on a single side.
                 var p0 = programSetups.First().Copy();
-                // The copy is relabeled so the prescription engine sees a Program1 built from the
-                // Program0 setup.
-                p0.ProgramId = ProgramId.Program1;
+                // The copy is relabeled so the prescription engine sees a P2 built from the
+                // P1 setup.
+                p0.ProgramId = ProgramId.P2;
                 programSetups.Add(p0);
             }
 
