@@ -434,7 +434,6 @@ namespace Galmeria.Phoenix.BusinessLogic
         _1 = P1,
         A = P1,
         // Names other callers use
-        P0 = 22,
         HiProg1 = P1,
         HiProg2 = P2,
         HiProg3 = P3,
@@ -477,7 +476,6 @@ namespace Galmeria.Phoenix.BusinessLogic
         Program8 = P8,
         Program9 = 18,
         Program10 = 19,
-        ProgramNoneP1 = P0,
         Program6 = P6,
         P9 = Program9,
         P10 = Program10,
@@ -516,11 +514,6 @@ namespace Galmeria.Phoenix.BusinessLogic
         ProgramFocus = 55,
         autophone = Autophone,
         shadow_autophone = AutophoneShadow,
-        Program0 = P0,
-        P0_Normal = P0,
-        P1_Tinnitus = 56,
-        P2_Optional = 57,
-        P3_Optional = 58,
         Home = 59,
         Default = P1,
         // Names 214's AutoFit half uses.
