@@ -74,8 +74,9 @@ namespace Syrora.MpHal.FittingManager
         // The fitting manager (132) names the full read "Default".
         Default = All,
         BypassFittingStateCheck = 3,
-        // Options the hardware-abstraction facade maps from Phoenix; a read from the device is the full read.
-        Cached = 4, FromDevice = All,
+        // Options the hardware-abstraction facade maps from Phoenix; a read from the device is the full read of a fitted
+        // instrument and the end-user settings of one not fitted yet.
+        Cached = 4, FromDevice = 5,
 
     }
 

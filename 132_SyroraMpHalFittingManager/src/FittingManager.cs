@@ -362,6 +362,12 @@ namespace Syrora.MpHal.FittingManager
                         var detectedInstrument = sessionData.DetectedInstruments[port];
 
                         var hiidVersion = detectedInstrument.GetHiidInterfaceVersion();
+                        // A read from the device is the full read of a fitted instrument and the end-user settings of one not fitted yet.
+                        if (retrievalOption == DeviceDataRetrievalOption.FromDevice)
+                        {
+                            retrievalOption = detectedInstrument.GetFittingState() == "Completed" ? DeviceDataRetrievalOption.Default : DeviceDataRetrievalOption.BypassFittingStateCheck;
+                        }
+
                         // The fitting state check is skipped only for BypassFittingStateCheck;
                         // every other option needs a completed fitting.
                         if (retrievalOption != DeviceDataRetrievalOption.BypassFittingStateCheck &&

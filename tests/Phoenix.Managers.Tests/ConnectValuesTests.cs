@@ -52,6 +52,22 @@ public class ConnectValuesTests
     }
 
     /// <summary>
+    /// The connect flow reads a factory-new instrument from the device (as every side) through 227's adapter: the read the
+    /// fitting manager allows an instrument not fitted yet, its end-user settings.
+    /// </summary>
+    [Fact]
+    public async Task AFactoryNewInstrumentIsReadFromTheDevice()
+    {
+        var host = DetectConnectTests.Compose();
+        DeviceLayer.Managers.Tests.InstrumentModel.AsNew(host.Device);
+        var port = await host.ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive);
+
+        var data = await host.Get<IFittingManager>().GetDeviceDataAsync("session", port, DetectConnectTests.FittedHipcConfiguration(), null, DeviceDataRetrievalOption.ForceFromHi);
+
+        Assert.Null(data.HipcConfiguration);
+    }
+
+    /// <summary>
     /// A parameter changed while the side's flush runs leaves a flush pending behind it; the connect info still converts.
     /// </summary>
     [Fact]
