@@ -119,7 +119,6 @@ namespace Galmeria.Phoenix.BusinessLogic
         DifferentSpeaker = DifferentRemovableSpeaker,
         DspMissMatch = 31,
         ReleasePackageVersionMismatch = DifferentReleasePackageVersion,
-        NewInstrument = 32,
         VersionMigration = 33,
         OffsetMisalignment = 34,
         ReleasePackageMismatch = 35,

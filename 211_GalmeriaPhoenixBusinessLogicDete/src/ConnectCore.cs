@@ -341,7 +341,8 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 				
 				if (!flowAborted)
 				{
-					var success = await this.connectFlowExecutor.FinalizeConnection(exclusivityContext, decisionMaker, combined, sideActions).ConfigureAwait(false);
+					// Without connect conflicts there is no decision: the connection is finalized with an empty result.
+					var success = await this.connectFlowExecutor.FinalizeConnection(exclusivityContext, decisionMaker, combined ?? new CombinedResult { Results = new List<ConflictExecutionResult>() }, sideActions).ConfigureAwait(false);
 					flowAborted = !success;
 					Logging.Log().Debug( $"Completed execution of connect flow with connection, result = {flowAborted}");
 				}

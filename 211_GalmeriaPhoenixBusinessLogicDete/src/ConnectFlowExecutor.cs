@@ -420,7 +420,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
         /// <summary>
         /// Sides whose end-user settings are wiped: connected sides that chose Default. A connected
         /// side that chose Session and belongs to a different demo user than the session adds all
-        /// connected sides. A side with a NewInstrument conflict is never cleared.
+        /// connected sides. A side with a FactorySettings conflict (a factory-new instrument) is never cleared.
         /// </summary>
         private StrictSide[] GetSidesToClearEus(SessionData sessionData, CombinedResult conflictResolutionResult, StrictSide[] successfullyConnectedSides, IMediumConnectionSessionTransaction mcTx)
         {
@@ -441,7 +441,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
             }
 
             return sidesToClear.Distinct()
-                .Where(side => !mcTx.Session.ConnectionState.Value(side).ConnectConflicts.Contains(ConnectConflictType.NewInstrument))
+                .Where(side => !mcTx.Session.ConnectionState.Value(side).ConnectConflicts.Contains(ConnectConflictType.FactorySettings))
                 .ToArray();
         }
 
@@ -963,7 +963,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
             ConflictDecision conflictDecision,
             out List<BinauralSettingsType> importDeviceDataConflicts)
         {
-            var strictSides = successfullyConnectedSides.Where(side => conflictDecision.SideDecisions.Value(side)?.Source == SettingSelection.Instrument).ToArray();
+            var strictSides = successfullyConnectedSides.Where(side => conflictDecision?.SideDecisions.Value(side)?.Source == SettingSelection.Instrument).ToArray();
 
             // Other sides get null device data, so the import leaves them untouched.
             var devDataForImport = new Sideable<DeviceData>
@@ -1065,7 +1065,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
             foreach (StrictSide side in successfullyConnectedSides)
             {
                 var conflicts = mediumConnection.ConnectionState.Value(side).ConnectConflicts;
-                var isFactoryNew = conflicts != null && conflicts.Contains(ConnectConflictType.NewInstrument);
+                var isFactoryNew = conflicts != null && conflicts.Contains(ConnectConflictType.FactorySettings);
                 var needsMigration = conflicts != null && conflicts.Contains(ConnectConflictType.VersionMigration);
 
                 if (!mediumConnection.ConnectionState.Value(side).InstrumentSettingsOverwritten
@@ -1904,7 +1904,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
         /// </summary>
         private static bool IsFactoryNewHi(Sideable<InstrumentConnectionState> connectionState, StrictSide side)
         {
-            return connectionState.Value(side).ConnectConflicts.Contains(ConnectConflictType.NewInstrument);
+            return connectionState.Value(side).ConnectConflicts.Contains(ConnectConflictType.FactorySettings);
         }
 
         /// <summary>

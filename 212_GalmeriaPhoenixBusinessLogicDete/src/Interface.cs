@@ -672,8 +672,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		PresetSessionSettings = 7,
 		SelectSessionSettings = 8,
 		UseSelectedInstrument = 9,
-		// The connect-to-selected flow's decision maker (174): keep the instrument's settings / write the session's over them.
-		KeepOriginal = UseInstrumentSetting,
+		// The connect-to-selected flow's decision maker (174): write the session's settings over the instrument's.
 		OverWrite = UseSessionSettings,
 		// 174's UseSessionSettingsConflictHandler resolves the different-settings conflict with the session's settings under this name
 		FromDefaultSession = UseSessionSettings,

@@ -59,17 +59,57 @@ public class DetectConnectTests
     }
 
     [Fact]
+    public async Task AHearingAidWhoseFittingIsTheSessionsIsConnectedAgain()
+    {
+        var host = await ConnectAndDisconnectAsync();
+        await ConnectAgainAsync(host);
+
+        Assert.Equal(InstrumentConnectionStatus.MainCommunicationConnection, ConnectionStatus(host));
+    }
+
+    [Fact]
+    public async Task AFactoryNewHearingAidIsConnectedWithTheSessionsSettings()
+    {
+        var host = await ConnectAndDisconnectAsync(services => services.AddSingleton<ISettingsDecisionCollector>(new FirstFitUser()));
+        DeviceLayer.Managers.Tests.InstrumentModel.AsNew(host.Device);
+        await ConnectAgainAsync(host);
+
+        Assert.Equal(InstrumentConnectionStatus.MainCommunicationConnection, ConnectionStatus(host));
+        // The factory-new instrument has no settings of its own to go back to.
+        Assert.True(host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForRead(SessionId, out var medium));
+        Assert.False(medium.DeviceDataToRevertTo.Left.RevertAllowed);
+    }
+
+    /// <summary>
+    /// Connects the instrument fitted elsewhere (the session takes its settings) and disconnects it.
+    /// </summary>
+    private static async Task<DeviceLayer.Managers.Tests.Host> ConnectAndDisconnectAsync(Action<IServiceCollection> moreServices = null)
+    {
+        var host = Compose(moreServices);
+        await FitAsync(host);
+        await ConnectAsync(host, await DetectAsync(host));
+        host.Get<IConnectManager>().Disconnect(SessionId);
+        await host.Get<IActionQueue>().WaitForPendingActionsAsync(SessionId);
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => ConnectionStatus(host) == InstrumentConnectionStatus.Disconnected);
+        return host;
+    }
+
+    /// <summary>Detects the session's instrument again and connects it (its selection is the session's).</summary>
+    private static async Task ConnectAgainAsync(DeviceLayer.Managers.Tests.Host host)
+    {
+        host.Get<IDetectManager>().StartDetection(SessionId, CommunicationMedium.WiredSerial, false);
+        await host.Get<IActionQueue>().WaitForPendingActionsAsync(SessionId);
+        host.Get<IConnectManager>().Connect(SessionId, CommunicationMedium.WiredSerial, false);
+        await host.Get<IActionQueue>().WaitForPendingActionsAsync(SessionId);
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => ConnectionStatus(host) == InstrumentConnectionStatus.MainCommunicationConnection);
+    }
+
+    [Fact]
     public async Task TheDetectionOfTheSelectedHearingAidEndsWhenItAbortsTheRunningScan()
     {
-        var host = Compose();
+        // The session's instrument comes back from its firmware upgrade factory-new.
+        var host = await ConnectAndDisconnectAsync();
         DeviceLayer.Managers.Tests.InstrumentModel.AsNew(host.Device);
-        var instrument = await DetectAsync(host);
-        Assert.True(host.Get<ISessionStorage>().TryGetSessionForWrite(SessionId, out var select));
-        using (select)
-        {
-            select.Session.InstrumentSelection.Assign(StrictSide.Left, new InstrumentSelectionData { SerialNumber = instrument.Serial, InstrumentKey = instrument.HipcConfiguration, InstrumentGeneration = "1.0" });
-            select.Commit();
-        }
 
         // The programmer still probes its other socket when the detection finds the selected instrument, which aborts the scan.
         host.Medium.ScanTime = TimeSpan.FromMinutes(2);
@@ -77,11 +117,9 @@ public class DetectConnectTests
         await host.Get<IActionQueue>().WaitForPendingActionsAsync(SessionId).WaitAsync(TimeSpan.FromSeconds(60));
 
         // The connect flow went on with the instrument detected on its side, past the conflicts of the selected side alone (the
-        // unselected side is not present): the side waits for its settings to be read. A factory-new instrument goes no further,
-        // as the device layer reads the settings of fitted instruments only.
-        Assert.NotNull(ConnectionStatus(host));
-        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => PersistenceStatus(host) == InstrumentPersistenceStatus.Unavailable);
-        Assert.Equal(InstrumentPersistenceStatus.Unavailable, PersistenceStatus(host));
+        // unselected side is not present), and connected it with the session's settings.
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => ConnectionStatus(host) == InstrumentConnectionStatus.MainCommunicationConnection);
+        Assert.Equal(InstrumentConnectionStatus.MainCommunicationConnection, ConnectionStatus(host));
     }
 
     /// <summary>
@@ -192,6 +230,25 @@ public class DetectConnectTests
         public Task NotifyConnectionFlowStarted(string fittingSessionId, Sideable<ConnectInfo> info) => Task.CompletedTask;
 
         public Task NotifyConnectionFlowEnded(string fittingSessionId) => Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// The user at the connect flow's settings choice: a factory-new instrument's side is decided without a question (179's
+    /// ConnectionConflictManager: None, the session's settings); on another side the user keeps the instrument's settings.
+    /// </summary>
+    private sealed class FirstFitUser : ISettingsDecisionCollector
+    {
+        public Task<ConflictDecision> Collect(string fittingSessionId, ConnectionConflicts conflicts)
+        {
+            var decision = new ConflictDecision();
+            foreach (var side in new[] { StrictSide.Left, StrictSide.Right })
+            {
+                var factoryNew = conflicts.ConnectInfo.Value(side)?.Conflicts?.Contains(ConnectConflictType.FactorySettings) == true;
+                decision.SideDecisions.Assign(side, new SideDecision { Source = factoryNew ? SettingSelection.None : SettingSelection.UseInstrumentSetting });
+            }
+
+            return Task.FromResult(decision);
+        }
     }
 
     private static InstrumentPersistenceStatus? PersistenceStatus(DeviceLayer.Managers.Tests.Host host) =>

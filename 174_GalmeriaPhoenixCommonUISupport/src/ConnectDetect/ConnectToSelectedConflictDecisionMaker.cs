@@ -91,11 +91,11 @@ public sealed partial class ConnectToSelectedConflictDecisionMaker : IConnectFlo
             throw new InvalidOperationException("In this (connect to selected) flow only FactorySettings and DifferentReleasePackageVersion conflicts are allowed, but more have been found found: /" + string.Join(",", conflicts) + "/");
         }
 
-        // With FactorySettingsProtection present, the device settings are kept unless fine tuning
-        // is active, in which case they are overwritten.
+        // With FactorySettingsProtection present, the session's settings are kept (the factory-new instrument gets them
+        // back) unless fine tuning is active, in which case they are overwritten.
         if (!fsLazy.Value.IsInFineTuning)
         {
-            return SettingSelection.KeepOriginal;
+            return SettingSelection.None;
         }
 
         return SettingSelection.OverWrite;
