@@ -669,9 +669,10 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		Session = UseSessionSettings,
 		None = 5,
 		AllSessions = 6,
-		PresetSessionSettings = 7,
-		SelectSessionSettings = 8,
-		UseSelectedInstrument = 9,
+		// 211's settings handlers read the transfer settings, the session's settings and a new fitting under these names
+		PresetSessionSettings = TransferSettings,
+		SelectSessionSettings = UseSessionSettings,
+		UseSelectedInstrument = StartNewFitting,
 		// The connect-to-selected flow's decision maker (174): write the session's settings over the instrument's.
 		OverWrite = UseSessionSettings,
 		// 174's UseSessionSettingsConflictHandler resolves the different-settings conflict with the session's settings under this name
@@ -684,9 +685,10 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 		NewFitting = StartNewFitting,
 		Other = 10,
 		// 179's ConnectionConflictManager: the session's settings (as Session) and the factory settings a new client falls back to
-		// (a choice of its own: no caller shows which handler takes it)
+		// (as None: the session's settings kept without overwriting the instrument's, as 174's connect-to-selected flow answers
+		// a factory-new instrument outside fine tuning)
 		SessionSettings = UseSessionSettings,
-		FactorySettings = 11
+		FactorySettings = None
 	}
 
 	[DataContract]

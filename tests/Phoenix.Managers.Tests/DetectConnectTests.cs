@@ -80,6 +80,21 @@ public class DetectConnectTests
         Assert.False(medium.DeviceDataToRevertTo.Left.RevertAllowed);
     }
 
+    [Fact]
+    public async Task AHearingAidFittedElsewhereSinceIsConnectedWithTheSessionsSettingsTheUserKeeps()
+    {
+        var host = await ConnectAndDisconnectAsync();
+        await FitAsync(host);
+        // 179's select-settings step: the user keeps the last session's settings.
+        ((User)host.Get<ISettingsDecisionCollector>()).Source = SettingSelection.LastSession;
+        await ConnectAgainAsync(host);
+
+        Assert.Equal(InstrumentConnectionStatus.MainCommunicationConnection, ConnectionStatus(host));
+        // The session's settings went over the instrument's.
+        Assert.True(host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForRead(SessionId, out var medium));
+        Assert.True(medium.ConnectionState.Left.InstrumentSettingsOverwritten);
+    }
+
     /// <summary>
     /// Connects the instrument fitted elsewhere (the session takes its settings) and disconnects it.
     /// </summary>
@@ -177,7 +192,7 @@ public class DetectConnectTests
                 ["HIID.SerialNumbers.this_device_companion_id"] = "1",
                 ["HIID.SerialNumbers.other_device_companion_id"] = "2",
             } },
-            ProdRegs = new Syrora.MpHal.HearingInstrumentContracts.ProdRegs { Units = [new Syrora.MpHal.HearingInstrumentContracts.Unit("AdaptationManagerGlobal") { Properties = new Dictionary<string, object> { ["Mode"] = "Manual" } }, new Syrora.MpHal.HearingInstrumentContracts.Unit("LoggingAndLearning") { Properties = new Dictionary<string, object> { ["Config"] = "Off" } }], Programs = [] },
+            ProdRegs = new Syrora.MpHal.HearingInstrumentContracts.ProdRegs { Units = [new Syrora.MpHal.HearingInstrumentContracts.Unit("AdaptationManagerGlobal") { Properties = new Dictionary<string, object> { ["Mode"] = "Manual" } }, new Syrora.MpHal.HearingInstrumentContracts.Unit("LoggingAndLearning") { Properties = new Dictionary<string, object> { ["Config"] = "Off", ["SessionId"] = 0 } }], Programs = [] },
             BusinessData = Galmeria.Phoenix.BusinessLogic.TransformationEngine.BusinessLogicDataConverter.Serialize(new InstrumentSelectionData { SerialNumber = "20264711", InstrumentGeneration = "1.0" }, new Syrora.AudiologyService.ClinicalPatientData(), new SoftwareVersion { MajorVersion = 1 }, StrictSide.Left),
         };
         await fitting.SetDeviceDataAsync("session", port, data);
@@ -202,13 +217,16 @@ public class DetectConnectTests
     }
 
     /// <summary>
-    /// The user at the connect flow's dialogs: keeps the instrument's settings on both sides, takes the left side's programs,
+    /// The user at the connect flow's dialogs: keeps the instrument's settings on both sides (or makes the settings choice
+    /// <see cref="Source"/> names), takes the left side's programs,
     /// program names and trimmers where the two differ and keeps the other binaural conflicts as they are. Stands for 179's ConnectionModule (the detect/connect window, ISettingsDecisionCollector and
     /// ICanNotifyConnectionFlow) and IncompatibleSettingsModule (the binaural-conflict dialogs), which 174's
     /// ConnectFlowDecisionsCollector asks; both are WPF modules of the net10.0-windows part 179, not built here.
     /// </summary>
     private sealed class User : ISettingsDecisionCollector, ICanNotifyConnectionFlow, IBinauralSettingsDecisionCollector
     {
+        internal SettingSelection Source { get; set; } = SettingSelection.UseInstrumentSetting;
+
         public Task<BinauralConflictDecision[]> Collect(string fittingSessionId, Syrora.AudiologyService.BinauralSettingsType[] conflicts) =>
             Task.FromResult(conflicts.Select(Answer).ToArray());
 
@@ -234,7 +252,7 @@ public class DetectConnectTests
             var decision = new ConflictDecision();
             foreach (var side in new[] { StrictSide.Left, StrictSide.Right })
             {
-                decision.SideDecisions.Assign(side, new SideDecision { Source = SettingSelection.UseInstrumentSetting });
+                decision.SideDecisions.Assign(side, new SideDecision { Source = Source });
             }
 
             return Task.FromResult(decision);
@@ -332,8 +350,8 @@ public class DetectConnectTests
                 model.RuntimeMemoryMap.Element("views").Add(new System.Xml.Linq.XElement(hiidViews.Single(v => (string)v.Attribute("name") == "aufw_pack")));
                 model.ProdRegsMap = System.Xml.Linq.XElement.Parse("""
                     <ProdRegsMap xmlns="http://www.hearing-vendor.example/Impact" Version="1.0" SchemaVersion="1.0">
-                      <RestrictedVariableTypes xmlns=""><VariableType Type="String" /></RestrictedVariableTypes><ProdRegsScopes xmlns=""><ProdRegsScope Name="General" /></ProdRegsScopes>
-                      <Units xmlns=""><Unit Name="AdaptationManagerGlobal" ProdRegsScope="General"><Properties><Property Name="Mode" Type="String"><Restrictions><Restriction Value="Manual" /><Restriction Value="Auto" /><Restriction Value="Pause" /></Restrictions></Property></Properties></Unit><Unit Name="LoggingAndLearning" ProdRegsScope="General"><Properties><Property Name="Config" Type="String"><Restrictions><Restriction Value="Off" /><Restriction Value="On" /></Restrictions></Property></Properties></Unit></Units>
+                      <RestrictedVariableTypes xmlns=""><VariableType Type="Int" /><VariableType Type="String" /></RestrictedVariableTypes><ProdRegsScopes xmlns=""><ProdRegsScope Name="General" /></ProdRegsScopes>
+                      <Units xmlns=""><Unit Name="AdaptationManagerGlobal" ProdRegsScope="General"><Properties><Property Name="Mode" Type="String"><Restrictions><Restriction Value="Manual" /><Restriction Value="Auto" /><Restriction Value="Pause" /></Restrictions></Property></Properties></Unit><Unit Name="LoggingAndLearning" ProdRegsScope="General"><Properties><Property Name="Config" Type="String"><Restrictions><Restriction Value="Off" /><Restriction Value="On" /></Restrictions></Property><Property Name="SessionId" Type="Int" MinValue="0" MaxValue="2000000000" /></Properties></Unit></Units>
                       <ProdRegsProgramSlots xmlns="" /><ProgramTemplateGroups xmlns="" /><ProdRegsProgramProperties xmlns="" />
                     </ProdRegsMap>
                     """);
