@@ -71,6 +71,13 @@ public class DetectConnectTests
     public async Task AFactoryNewHearingAidIsConnectedWithTheSessionsSettings()
     {
         var host = await ConnectAndDisconnectAsync(services => services.AddSingleton<ISettingsDecisionCollector>(new FirstFitUser()));
+        // The session is loaded, as a client's loading leaves it (265's LoadFittingSessionDataAsync): its changes go to the instruments.
+        using (var loaded = host.Get<ISessionStorage>().GetSessionForWrite(SessionId))
+        {
+            loaded.Session.IsCompleted = true;
+            loaded.Commit();
+        }
+
         DeviceLayer.Managers.Tests.InstrumentModel.AsNew(host.Device);
         await ConnectAgainAsync(host);
 
@@ -78,6 +85,12 @@ public class DetectConnectTests
         // The factory-new instrument has no settings of its own to go back to.
         Assert.True(host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForRead(SessionId, out var medium));
         Assert.False(medium.DeviceDataToRevertTo.Left.RevertAllowed);
+        // The connect wrote the session's fitting to it: once persisted, the instrument holds the session's fitting id.
+        var chip = host.Get<Syrora.MpHal.ChipService.IChipService>();
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => Syrora.MpHal.ChipService.HiidDataExtensions.GetFittingState(chip.GetSessionData(medium.MediumConnectionId).DetectedInstruments["Left"].HiidData) == "Completed");
+        var written = await host.Get<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IFittingManager>().GetDeviceDataAsync(
+            medium.MediumConnectionId, "Left", FittedHipcConfiguration(), null, Galmeria.Phoenix.HalDataTypes.DeviceDataRetrievalOption.ForceFromHi);
+        Assert.Equal(host.Get<ISessionStorage>().GetSessionForRead(SessionId).FittingControlState.FittingId.Left, written.FittingId);
     }
 
     /// <summary>
@@ -149,7 +162,7 @@ public class DetectConnectTests
         ["InternalInstrumentModel"] = "HIPC.InternalInstrumentModel.Alpha",
         ["HardwarePlatform"] = "HIPC.HardwarePlatform.HP1",
         ["ReleasePackageVersion"] = DeviceLayer.Managers.Tests.InstrumentModel.ReleasePackageVersion,
-        ["EarPiece"] = "HIPC.EarPiece.A",
+        ["EarPiece"] = "HIPC.Earpiece.A",
         ["Hook"] = "HIPC.Hook.B",
         ["Vent"] = "HIPC.Vent.A",
         ["Tubing"] = "HIPC.Tubing.B",
@@ -319,6 +332,33 @@ public class DetectConnectTests
             }, hipcProperties: hipcProperties);
             // The instrument's hardware platform: a removable speaker with its fitting level.
             model.HardwarePlatformVariations = DeviceLayer.Engines.Tests.ModelFixture.RemovableSpeakerVariations();
+            // The instrument's acoustical model key under the fitting software's name of the ear piece (HIPC.Earpiece), with the
+            // parts its acoustical model prescribes: a dome, no hook, vent or tubing, the fitting level 85.
+            {
+                var hiid = new System.Xml.Linq.XElement(model.HiidInterface.Document);
+                var mappings = new System.Xml.Linq.XElement(model.HiidMappings);
+                foreach (var (name, part) in new[] { ("EarPiece", "Dome"), ("Hook", "None"), ("Vent", "None"), ("Tubing", "None"), ("FittingLevelAcoustics", "Level85") })
+                {
+                    hiid.Descendants("Property").Single(p => (string)p.Attribute("Name") == name && p.Attribute("Link") != null).Element("Restrictions").Add(
+                        new System.Xml.Linq.XElement("Restriction", new System.Xml.Linq.XAttribute("Value", part)));
+                    mappings.Descendants("Variable").Single(v => (string)v.Attribute("LinkValue") == name).Element("Enumerations").Add(
+                        new System.Xml.Linq.XElement("Enumeration", new System.Xml.Linq.XAttribute("ID", part), new System.Xml.Linq.XAttribute("Value", 3)));
+                }
+
+                hiid.Descendants("Property").Single(p => (string)p.Attribute("Link") == "HIPC.EarPiece").SetAttributeValue("Link", "HIPC.Earpiece");
+                // The removable speaker's instrument leaves its platform's fitting level undefined (the speaker sets it).
+                hiid.Descendants("Property").Single(p => (string)p.Attribute("Name") == "RemovableSpeaker").AddAfterSelf(System.Xml.Linq.XElement.Parse(
+                    """<Property Name="FittingLevel" Type="String" KeyRef="K5"><Restrictions><Restriction Value="Undefined" /></Restrictions></Property>"""));
+                mappings.Descendants("Variable").Single(v => (string)v.Attribute("LinkValue") == "RemovableSpeaker").AddAfterSelf(System.Xml.Linq.XElement.Parse(
+                    """<Variable Register="hiid.FittingIdentity.fitting_level" LinkValue="FittingLevel"><Enumerations><Enumeration ID="Undefined" Value="0" /></Enumerations></Variable>"""));
+                var memoryMap = new System.Xml.Linq.XElement(model.HiidMemoryMap);
+                memoryMap.Descendants("variable").Single(v => (string)v.Attribute("name") == "removable_speaker").AddAfterSelf(System.Xml.Linq.XElement.Parse(
+                    """<variable name="fitting_level" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.identity" address="12" extent="8" dimensions="" distances="" extents="" prototype="" />"""));
+                model.HiidInterface = new() { Version = model.HiidInterface.Version, Document = hiid };
+                model.HiidMappings = mappings;
+                model.HiidMemoryMap = memoryMap;
+            }
+
             // The fitting identity and wireless names in the runtime memory map, and the product registers (adaptation manager,
             // logging and learning) the fitting software stores, so the instrument can be fitted through the device layer.
             {
@@ -332,6 +372,7 @@ public class DetectConnectTests
                 model.RuntimeMemoryMap.Element("views").Add(new System.Xml.Linq.XElement(hiidViews.Single(v => (string)v.Attribute("name") == "aufw_pack")));
                 model.ProdRegsMap = System.Xml.Linq.XElement.Parse("""
                     <ProdRegsMap xmlns="http://www.hearing-vendor.example/Impact" Version="1.0" SchemaVersion="1.0">
+                      <ConfigurationMetadata xmlns="" Version="1.0" />
                       <RestrictedVariableTypes xmlns=""><VariableType Type="String" /></RestrictedVariableTypes><ProdRegsScopes xmlns=""><ProdRegsScope Name="General" /></ProdRegsScopes>
                       <Units xmlns=""><Unit Name="AdaptationManagerGlobal" ProdRegsScope="General"><Properties><Property Name="Mode" Type="String"><Restrictions><Restriction Value="Manual" /><Restriction Value="Auto" /><Restriction Value="Pause" /></Restrictions></Property></Properties></Unit><Unit Name="LoggingAndLearning" ProdRegsScope="General"><Properties><Property Name="Config" Type="String"><Restrictions><Restriction Value="Off" /><Restriction Value="On" /></Restrictions></Property></Properties></Unit></Units>
                       <ProdRegsProgramSlots xmlns="" /><ProgramTemplateGroups xmlns="" /><ProdRegsProgramProperties xmlns="" />
