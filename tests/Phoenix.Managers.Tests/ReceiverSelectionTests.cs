@@ -21,15 +21,13 @@ public class ReceiverSelectionTests
                 model.AcousticalModel.Element("VentRelations").Element("Earpiece").Add(new XElement("Vent", new XAttribute("Id", "HIPC.Vent.OpenVent")));
                 // The instrument's HIID names its fitting level (the platform has two), undefined (0) as its speaker is removable.
                 var hiid = new XElement(model.HiidInterface.Document);
-                hiid.Descendants("HIIDEntry").Single(e => (string)e.Attribute("Name") == "EIMHardwarePlatformConfigurationKey").Element("Properties").Add(XElement.Parse(
-                    """<Property Name="FittingLevel" Type="String" KeyRef="K5" Link="HIPC.FittingLevel"><Restrictions><Restriction Value="Undefined" /><Restriction Value="Level85" /><Restriction Value="Level100" /></Restrictions></Property>"""));
+                var fittingLevel = hiid.Descendants("Property").Single(p => (string)p.Attribute("Name") == "FittingLevel");
+                fittingLevel.SetAttributeValue("Link", "HIPC.FittingLevel");
+                fittingLevel.Element("Restrictions").Add(XElement.Parse("""<Restriction Value="Level85" />"""), XElement.Parse("""<Restriction Value="Level100" />"""));
                 model.HiidInterface = new Syrora.MpHal.HardwareAbstractionInterfaces.DataTypes.HiidInterfaceInfo { Version = model.HiidInterface.Version, Document = hiid };
                 model.HiidMappings = new XElement(model.HiidMappings);
-                model.HiidMappings.Descendants("Variables").First().Add(XElement.Parse(
-                    """<Variable Register="hiid.FittingIdentity.fitting_level" LinkValue="FittingLevel"><Enumerations><Enumeration ID="Undefined" Value="0" /><Enumeration ID="Level85" Value="1" /><Enumeration ID="Level100" Value="2" /></Enumerations></Variable>"""));
-                model.HiidMemoryMap = new XElement(model.HiidMemoryMap);
-                model.HiidMemoryMap.Descendants("view").Single(v => (string)v.Attribute("name") == "FittingIdentity").Element("variables").Add(XElement.Parse(
-                    """<variable name="fitting_level" kind="primitive" varInfo="#p.u8" convInfo="#p.same" locInfo="#p.identity" address="12" extent="8" dimensions="" distances="" extents="" prototype="" />"""));
+                model.HiidMappings.Descendants("Variable").Single(v => (string)v.Attribute("LinkValue") == "FittingLevel").Element("Enumerations").Add(
+                    XElement.Parse("""<Enumeration ID="Level85" Value="1" />"""), XElement.Parse("""<Enumeration ID="Level100" Value="2" />"""));
             });
         var instrument = await DetectConnectTests.DetectAsync(host);
         OrchestratorTests.AddClient(host, [20, 25, 35, 50, 65, 70]);
