@@ -58,10 +58,11 @@ public sealed class HearingAidsUiCompositionTests
         {
             try
             {
-                // Disposed as the navigation disposes a removed page's view model (the map's polls the aids' signal strength until then).
-                var resolved = host.Container.Resolve(viewModel);
+                // Resolved on the main thread, as the navigation builds a page's view model (its toggles are added there), and
+                // disposed as the navigation disposes a removed page's view model (the map's polls the aids' signal strength until then).
+                var resolved = AppHost.OnMainThread(() => host.Container.Resolve(viewModel));
                 Assert.NotNull(resolved);
-                (resolved as IDisposable)?.Dispose();
+                AppHost.OnMainThread(() => { (resolved as IDisposable)?.Dispose(); return true; });
             }
             catch (Exception e)
             {
