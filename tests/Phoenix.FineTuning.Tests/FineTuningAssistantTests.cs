@@ -97,20 +97,11 @@ public class FineTuningAssistantTests
         }.GenerateLocators(),
     };
 
-    /// <summary>The fine-tuning assistant's configuration (installed with the product): the gain and MPO matrix trimmers its actions move.</summary>
-    private static readonly XElement Configuration = XElement.Parse(
-        "<FineTuningAssistantConfiguration FittingSoftwareModel=\"Model1\">" +
-        "<FineTuningAssistantTrimmer Name=\"Gain\"><FineTuningAssistantTrimmerSet Priority=\"1\" ValidateActionType=\"FineTuningAssistantGainTrimmerAction\">" +
-        "<LocatorTemplate>SystemPart=HearingInstrument\\Side=*\\ProgramSlot={0}\\Unit=Gain\\Name=GainSTIG</LocatorTemplate></FineTuningAssistantTrimmerSet></FineTuningAssistantTrimmer>" +
-        "<FineTuningAssistantTrimmer Name=\"Mpo\"><FineTuningAssistantTrimmerSet Priority=\"1\" ValidateActionType=\"FineTuningAssistantMpoTrimmerAction\">" +
-        "<LocatorTemplate>SystemPart=HearingInstrument\\Side=*\\ProgramSlot={0}\\Unit=Gain\\Name=MPO</LocatorTemplate></FineTuningAssistantTrimmerSet></FineTuningAssistantTrimmer>" +
-        "</FineTuningAssistantConfiguration>");
-
     [Fact]
     public void TheAssistantSuggestsAGainSolutionForAComplaintAndAppliesIt()
     {
         var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(),
-            new Dictionary<(string, string), XElement> { [("FineTuningAssistantManager", "Configuration")] = Configuration }, Variants(),
+            new Dictionary<(string, string), XElement> { [("FineTuningAssistantManager", "Configuration")] = ResponseTests.Shipped("FineTuningAssistantManager") }, Variants(),
             (Constants(), null, HipcProperties()));
         var storage = provider.GetRequiredService<ISessionStorage>();
         var session = Fitted("session");

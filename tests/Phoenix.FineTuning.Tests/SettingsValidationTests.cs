@@ -9,14 +9,7 @@ namespace Phoenix.FineTuning.Tests;
 
 public class SettingsValidationTests
 {
-    private const string PowerBassPath = "SystemPart=HearingInstrument\\Side=*\\ProgramSlot=Program1\\Unit=PowerBass\\Name=PowerBass";
-
-    private static readonly XElement ValidationData = XElement.Parse(
-        "<SettingsValidationData><ProdRegsScopes><ProgramScope><ProdRegsUnitWrappers>" +
-        "<ProdRegsUnitWrapper Name=\"PowerBass\"><ProdRegsWrappers><StringProdRegsWrapper Name=\"PowerBass\"><TrimmerWrappers>" +
-        "<TrimmerWrapper Path=\"" + PowerBassPath + "\" TrimmerType=\"String\" />" +
-        "</TrimmerWrappers></StringProdRegsWrapper></ProdRegsWrappers></ProdRegsUnitWrapper>" +
-        "</ProdRegsUnitWrappers></ProgramScope></ProdRegsScopes></SettingsValidationData>");
+    private const string PowerBassPath = "SystemPart=HearingInstrument\\Side=*\\ProgramSlot=*\\Unit=PowerBass\\Name=PowerBass";
 
     private static InstrumentSelectionData Selection() => new InstrumentSelectionData
     {
@@ -37,7 +30,7 @@ public class SettingsValidationTests
     public void ABinauralSettingThatDiffersBetweenTheInstrumentsIsReportedAsInvalid()
     {
         var provider = Composition.SettingsValidationBusinessLogic(new RecordingEventBroker(),
-            new Dictionary<(string, string), XElement>() { [("BinauralSettingsValidationEngine", "SettingsValidationData")] = ValidationData });
+            new Dictionary<(string, string), XElement>() { [("BinauralSettingsValidationEngine", "SettingsValidationData")] = ResponseTests.Shipped("BinauralSettingsValidationEngine", "SettingsValidationData") });
         var validation = provider.GetRequiredService<IBinauralSettingsValidationEngine>();
         var session = new SessionData
         {
@@ -56,5 +49,23 @@ public class SettingsValidationTests
         validation.FixIncompatibleBinauralTrimmers(session, new[] { PowerBassPath }, StrictSide.Left);
 
         Assert.Empty(validation.ValidateBinauralSettings(session));
+    }
+
+    [Fact]
+    public void AnAdaptedSessionWhoseSettingsAreAllValidIsNotPrescribedAgain()
+    {
+        var provider = Composition.SettingsValidationBusinessLogic(new RecordingEventBroker(),
+            new Dictionary<(string, string), XElement>() { [("TrimmerEngine", "PossiblyInvalidTrimmers")] = ResponseTests.Shipped("TrimmerEngine", "PossiblyInvalidTrimmers") });
+        var session = new SessionData
+        {
+            IsSaved = true,
+            FittingControlState = new FittingControlState { FittingMode = FittingMode.Adapt },
+            InstrumentSelection = new Sideable<InstrumentSelectionData> { Left = Selection() },
+            HISystemConfiguration = new SystemProdRegs { BinauralUnits = Array.Empty<ProdRegsUnit>(), HIProdRegs = new Sideable<HIProdRegs> { Left = Settings("On") } }.GenerateLocators(),
+        };
+
+        provider.GetRequiredService<ISettingsValidationEngine>().PrescribeSessionIfInvalidTrimmersArePresent(session);
+
+        Assert.True(session.IsSaved);
     }
 }

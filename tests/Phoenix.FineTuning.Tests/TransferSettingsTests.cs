@@ -13,11 +13,8 @@ public class TransferSettingsTests
 {
     private static readonly string[] ConfigurationFileNames = { "TransferSettingsEngineConfigurationShared" };
 
-    private static readonly XElement Configuration = XElement.Parse(
-        "<TransferSettingsConfiguration>" +
-        "<TrimmerAction Name=\"PowerBass\"><CoveredTrimmers><Trimmer Path=\"SystemPart=HearingInstrument\\Side=*\\ProgramSlot={0}\\Unit=PowerBass\\Name=PowerBass\" /></CoveredTrimmers><Implicit Type=\"Direct\" Scope=\"Program\" /></TrimmerAction>" +
-        "<TrimmerAction Name=\"Gain\"><Explicit Type=\"Explicit\" Scope=\"Program\" /></TrimmerAction>" +
-        "</TransferSettingsConfiguration>");
+    /// <summary>The documents the transfer settings wizard names.</summary>
+    private static readonly string[] WizardConfigurationFileNames = { "TransferSettingsEngineConfigurationGenieShared", "TransferSettingsEngineConfigurationShared" };
 
     private static SessionData Instrument(string powerBass) => new SessionData
     {
@@ -44,13 +41,13 @@ public class TransferSettingsTests
     public void AConfiguredSettingIsTransferredFromTheSourceInstrumentsProgramToTheTargets()
     {
         var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(),
-            new Dictionary<(string, string), XElement>() { [("TransferSettingsEngine", "TransferSettingsEngineConfigurationShared")] = Configuration });
+            new Dictionary<(string, string), XElement>() { [("TransferSettingsEngine", "TransferSettingsEngineConfigurationShared")] = ResponseTests.Shipped("TransferSettingsEngine", "TransferSettingsEngineConfigurationShared") });
         var engine = provider.GetRequiredService<ITransferSettingsEngine>();
         var transformers = provider.GetRequiredService<ITransformerProvider>();
         var source = Instrument("On");
         var target = Instrument("Off");
 
-        Assert.Equal(new[] { "PowerBass", "Gain" }, engine.GetPossiblyTransferredSettings(source, ConfigurationFileNames).Select(setting => setting.Name));
+        Assert.Equal(new[] { "PowerBass" }, engine.GetPossiblyTransferredSettings(source, ConfigurationFileNames).Select(setting => setting.Name));
 
         foreach (var transformer in transformers.GetImplicitlyCalledTransformersByScope(TransformerScope.Program, ConfigurationFileNames))
         {
@@ -140,8 +137,7 @@ public class TransferSettingsTests
     {
         var broker = new RecordingEventBroker();
         var provider = Composition.TransferSettingsBusinessLogic(broker,
-            new Dictionary<(string, string), XElement>() { [("TransferSettingsEngine", "TransferSettingsEngineConfigurationShared")] = XElement.Parse(
-                "<TransferSettingsConfiguration><TrimmerAction Name=\"AntiFeedbackLimitGainMode\"><CoveredTrimmers><Trimmer Path=\"SystemPart=HearingInstrument\\Side=*\\ProgramSlot={0}\\Unit=AntiFeedback\\Name=AntiFeedbackLimitGainMode\" /></CoveredTrimmers><Implicit Type=\"Direct\" Scope=\"Program\" /></TrimmerAction></TransferSettingsConfiguration>") },
+            new Dictionary<(string, string), XElement>() { [("TransferSettingsEngine", "TransferSettingsEngineConfigurationShared")] = ResponseTests.Shipped("TransferSettingsEngine", "TransferSettingsEngineConfigurationShared") },
             new Dictionary<string, string[]>
             {
                 ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
@@ -188,5 +184,40 @@ public class TransferSettingsTests
         var units = target.HISystemConfiguration.HIProdRegs.Left.ProgramUnits.Single(p => p.ProgramId == ProgramId.P1).ProgramUnits;
         Assert.Equal(Bands.Length, units.Single(u => u.Name == "AntiFeedback").VectorDouble.Single(v => v.Name == "FeedbackLimit").Value.Length);
         Assert.Equal("GainLimitOff", units.Single(u => u.Name == "AntiFeedback").StringValue.Single(v => v.Name == "Mode").Value);
+    }
+
+    [Fact]
+    public void TheNoiseSuppressionCaseOfTheTransferIsTheClassOfBothInstrumentsVariants()
+    {
+        var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(),
+            new[] { ("Common", "NoiseSuppressionClassificationData"), ("TransferSettingsEngine", WizardConfigurationFileNames[0]), ("TransferSettingsEngine", WizardConfigurationFileNames[1]) }
+                .ToDictionary(document => document, document => ResponseTests.Shipped(document.Item1, document.Item2)),
+            new Dictionary<string, string[]>
+            {
+                ["FVM.NoiseSuppressionControl"] = new[] { "FVM.NoiseSuppressionControl.Advanced" },
+                ["FSVM.FittingRationale"] = new[] { "FVM.FittingRationale.NALNL2" },
+            });
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        // The advanced control of a generation 5 and of a generation 7 instrument: the variants of more sound intelligence.
+        foreach (var (id, generation) in new[] { ("source", "5.0"), ("target", "7.0") })
+        {
+            var session = Fitted(id, "GainLimitOff");
+            session.InstrumentSelection.Left.InstrumentGeneration = generation;
+            Assert.True(storage.TryGetOrCreateSessionForWrite(id, out var create));
+            using (create)
+            {
+                create.Session.SessionId = id;
+                create.Session.InstrumentSelection = session.InstrumentSelection;
+                create.Session.HISystemConfiguration = session.HISystemConfiguration;
+                create.Commit();
+            }
+        }
+
+        var manager = provider.GetRequiredService<ITransferSettingsManager>();
+        Assert.Equal(NoiseSuppressionVariantClassification.MoreSoundIntelligence, manager.GetNoiseSuppressionCase("source", "target"));
+        // The wizard's documents: the shared settings and the noise suppression.
+        var result = manager.GetTransferSettingsResult("source", "target", WizardConfigurationFileNames);
+        Assert.Equal(new[] { "AntiFeedbackLimitGainMode", "NoiseSuppressionGenie", "PowerBass" },
+            result.TransferredFeatures.Concat(result.NotTransferredFeatures).Select(feature => feature.Setting.Name).Where(name => !name.Contains('.')).Order());
     }
 }
