@@ -44,16 +44,18 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
                 return null;
             }
             
-            // testNumber and level are null when the device lists no matching key.
-            var testNumber = context.Accessor.TestNumbers.FirstOrDefault(x => x.key == inputLevel.ToTestNumberKey());
+            // The Mpo level is measured at the MPO level the device reports for the mode. testNumber
+            // and level are null when the device lists no matching key.
+            var deviceLevel = inputLevel == LevelId.Mpo ? MPO?.levels.FirstOrDefault()?.ToLevel().Id ?? inputLevel : inputLevel;
+            var testNumber = context.Accessor.TestNumbers.FirstOrDefault(x => x.key == deviceLevel.ToTestNumberKey());
             var measurementStimulus = GetMeasurementStimulus(inputLevel);
-            var level = measurementStimulus.levels.FirstOrDefault(x => x.key == inputLevel.ToLevelKey());
+            var level = measurementStimulus.levels.FirstOrDefault(x => x.key == deviceLevel.ToLevelKey());
 
             // Both sides share one resolver, with the slot chosen by the input level.
             var liveCurvesResolver = new Sideable<LiveCurvesSet>
             {
-                Left = new LiveCurvesSet {Slot = inputLevel.ToTestNumber()},
-                Right = new LiveCurvesSet {Slot = inputLevel.ToTestNumber()}
+                Left = new LiveCurvesSet {Slot = deviceLevel.ToTestNumber()},
+                Right = new LiveCurvesSet {Slot = deviceLevel.ToTestNumber()}
             };
 
             IList<IMeasurementResults> measurementResultsList = new List<IMeasurementResults>();
@@ -127,7 +129,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         /// </summary>
         private IStimulus GetMeasurementStimulus(LevelId inputLevel)
         {
-            if (inputLevel == LevelId.MPO_1100 || inputLevel == LevelId.MPO_1600)
+            if (inputLevel == LevelId.MPO_1100 || inputLevel == LevelId.MPO_1600 || inputLevel == LevelId.Mpo)
             {
                 if (MPO != null)
                 {

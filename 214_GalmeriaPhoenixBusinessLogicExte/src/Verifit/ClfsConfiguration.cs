@@ -8,8 +8,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
     internal static class ClfsConfiguration
     {
         internal const LevelId DefaultSoftLevel = LevelId.Level60;
-        internal const LevelId DefaultAvgLevel = LevelId.Level70;
-        internal const LevelId DefaultLoudLevel = LevelId.Level80;
+        internal const LevelId DefaultAvgLevel = LevelId.Avg65;
+        internal const LevelId DefaultLoudLevel = LevelId.Loud75;
 
         internal static StimulusId[] AvailableSpeechStimuliIds { get; } = new[]
         {
@@ -54,15 +54,12 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
         };
 
         /// <summary>
-        /// Levels whose numeric ids fall in 270 through 282 inclusive, taken from the enum at type
-        /// load. Ids in that range that are not defined in the enum are not included.
+        /// The automatic measurement always measures the average (speech-mapping) level.
         /// </summary>
-        internal static LevelId[] AutomaticMandatoryLevels { get; } =
-            Enum.GetValues(typeof(LevelId)).Cast<LevelId>().Where(l => (int)l >= 270 && (int)l <= 282).ToArray();
+        internal static LevelId[] AutomaticMandatoryLevels { get; } = { LevelId.Avg65 };
 
         /// <summary>
-        /// Covers 270 through 290, so it includes every automatic mandatory level plus any defined
-        /// level from 283 to 290.
+        /// The maximum-output levels: every defined level from 270 through 290.
         /// </summary>
         internal static LevelId[] MpoMeasurementLevels { get; } =
             Enum.GetValues(typeof(LevelId)).Cast<LevelId>().Where(l => (int)l >= 270 && (int)l <= 290).ToArray();
