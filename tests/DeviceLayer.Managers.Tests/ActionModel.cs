@@ -40,6 +40,7 @@ internal static partial class InstrumentModel
                   <converter primValue="0" enumValue="None" />
                   <converter primValue="1" enumValue="Beep" />
                   <converter primValue="2" enumValue="Chime" />
+                  <converter primValue="3" enumValue="ProgramChange" />
                 </convInfo>
                 <convInfo name="lights">
                   <converter primValue="0" enumValue="None" />

@@ -12,15 +12,10 @@ public class FeedbackTests
 {
     private const string SessionId = "fitting-feedback";
 
-    private static readonly XElement MeasurementConfiguration = XElement.Parse(
-        "<FeedbackMeasurementManager><Configuration><CanNeverAbort value=\"false\" />" +
-        "<NoiseRatingConfiguration><NoiseRating value=\"Low\" min=\"0\" max=\"90\" /></NoiseRatingConfiguration>" +
-        "<TrimmerLocators /></Configuration></FeedbackMeasurementManager>");
-
     [Fact]
     public async Task TheBackgroundNoiseIsMeasuredOnTheInstrumentBeforeAFeedbackMeasurement()
     {
-        var host = await Composition.ConnectedFittingSessionAsync(SessionId, new Dictionary<(string, string), XElement>() { [("FeedbackMeasurementManager", "FeedbackMeasurementManager")] = MeasurementConfiguration });
+        var host = await Composition.ConnectedFittingSessionAsync(SessionId, new Dictionary<(string, string), XElement>() { [("FeedbackMeasurementManager", "FeedbackMeasurementManager")] = ResponseTests.Shipped("FeedbackMeasurementManager", "FeedbackMeasurementManager") });
         var manager = host.Get<IFeedbackMeasurementManager>();
         // The compressor's input level per band, as the instrument measures it.
         host.Device.WriteRam([1, 2], 48, [30, 42, 36, 28]);
@@ -69,8 +64,7 @@ public class FeedbackTests
     {
         var broker = new RecordingEventBroker();
         var host = await Composition.ConnectedFittingSessionAsync(SessionId,
-            new Dictionary<(string, string), XElement>() { [("FeedbackIndicatorManager", "FeedbackIndicatorManagerConfiguration")] = XElement.Parse(
-                "<FeedbackIndicatorManagerConfiguration><PostExecutionDelayMs>10</PostExecutionDelayMs></FeedbackIndicatorManagerConfiguration>") },
+            new Dictionary<(string, string), XElement>() { [("FeedbackIndicatorManager", "FeedbackIndicatorManagerConfiguration")] = ResponseTests.Shipped("FeedbackIndicatorManager", "FeedbackIndicatorManagerConfiguration") },
             new Dictionary<string, string[]> { ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" }, ["PTM.MicPathInputGain"] = new[] { "PTM.MicPathInputGain.On" } }, broker, FeedbackShieldOnGainLimitOff);
         var manager = host.Get<IFeedbackIndicatorManager>();
         // The anti-feedback risk indication the instrument measures (the stand-in instrument names its values Low/Medium/High).

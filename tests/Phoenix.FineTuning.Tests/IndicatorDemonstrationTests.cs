@@ -18,10 +18,8 @@ public class IndicatorDemonstrationTests
         var host = Composition.DeviceBusinessLogic(broker,
             new Dictionary<(string, string), XElement>()
             {
-                [("IndicatorDemonstrationManager", "Configuration")] = XElement.Parse(
-                    "<Configuration><IndicatorDataMapping><Indicator Id=\"LowBattery\" HalIndicatorName=\"Chime\" Time=\"1\" IsVisual=\"false\" /></IndicatorDataMapping></Configuration>"),
-                [("IndicatorDemonstrationManager", "SpokenNotificationLanguages")] = XElement.Parse(
-                    "<SpokenNotificationLanguages><SpokeNotificationConfigurationData><Item Language=\"English\" LanguageCode=\"en-GB\" /></SpokeNotificationConfigurationData></SpokenNotificationLanguages>"),
+                [("IndicatorDemonstrationManager", "Configuration")] = ResponseTests.Shipped("IndicatorDemonstrationManager"),
+                [("IndicatorDemonstrationManager", "SpokenNotificationLanguages")] = ResponseTests.Shipped("IndicatorDemonstrationManager", "SpokenNotificationLanguages"),
             });
         var port = await host.ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive);
         var storage = host.Get<ISessionStorage>();
@@ -47,11 +45,11 @@ public class IndicatorDemonstrationTests
             medium.Commit();
         }
 
-        manager.StartDemo(SessionId, StrictSide.Left, "LowBattery", CancellationToken.None);
-        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => host.Device.ReadRam([1, 2], 32, 1)[0] == 2);
+        manager.StartDemo(SessionId, StrictSide.Left, "ProgramChangeBeep", CancellationToken.None);
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => host.Device.ReadRam([1, 2], 32, 1)[0] == 3);
 
-        // The instrument's indicator-demonstration variable holds Chime (2) while it plays.
-        Assert.Equal(2, host.Device.ReadRam([1, 2], 32, 1)[0]);
-        Assert.Equal(new[] { ("LowBattery", "started"), ("LowBattery", "completed") }, broker.IndicatorDemos);
+        // The instrument's indicator-demonstration variable holds the program-change tone (3) while it plays.
+        Assert.Equal(3, host.Device.ReadRam([1, 2], 32, 1)[0]);
+        Assert.Equal(new[] { ("ProgramChangeBeep", "started"), ("ProgramChangeBeep", "completed") }, broker.IndicatorDemos);
     }
 }

@@ -14,7 +14,7 @@ public class ResponseTests
     /// calculators in the order its fallback begins with, the simulated instrument response first; the manager's curves;
     /// the acoustical model's 2cc coupler).
     /// </summary>
-    private static XElement Shipped(string component, string document = "Configuration") => XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData",
+    internal static XElement Shipped(string component, string document = "Configuration") => XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData",
         $"PlatformConfiguration.ComponentConfiguration.{component}.{document}.xml"));
 
     /// <summary>

@@ -1,5 +1,7 @@
+using System.Xml.Linq;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager;
 using Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -29,5 +31,20 @@ public class SpokenNotificationTests
         Assert.Equal(SpokenNotificationConflictId.BinauralLanguageMismatch, conflict.Left);
         Assert.Equal(SpokenNotificationConflictId.BinauralLanguageMismatch, conflict.Right);
         Assert.False(session.IsSaved);
+    }
+
+    /// <summary>The spoken-notification levels the indicator views offer are the program's own (its shipped documents).</summary>
+    [Fact]
+    public void TheSpokenNotificationLevelsOfferedAreTheProgramsOwn()
+    {
+        var provider = Composition.DeviceBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>
+        {
+            [("IndicatorDemonstrationManager", "SpokenNotificationLanguages")] = ResponseTests.Shipped("IndicatorDemonstrationManager", "SpokenNotificationLanguages"),
+            [("IndicatorDemonstrationManager", "SpokenNotificationOffsetLevels")] = ResponseTests.Shipped("IndicatorDemonstrationManager", "SpokenNotificationOffsetLevels"),
+        }).Services;
+        var manager = DryIoc.Resolver.Resolve<ISpokenNotificationManager>((DryIoc.IResolver)provider, "Implementation");
+
+        // Medium is the level an instrument cleared of personal data is set back to.
+        Assert.Equal(new[] { "Low", "Medium", "High" }, manager.GetSupportedOffsetLevels(StrictSide.Left));
     }
 }
