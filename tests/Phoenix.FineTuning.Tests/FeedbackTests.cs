@@ -5,6 +5,7 @@ using Galmeria.Phoenix.BusinessLogic.FeedbackIndicatorManager;
 using Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Microsoft.Extensions.DependencyInjection;
+using Syrora.AudiologyService;
 
 namespace Phoenix.FineTuning.Tests;
 
@@ -27,6 +28,61 @@ public class FeedbackTests
         // The loudest band.
         Assert.True(first.IsSuccess);
         Assert.Equal(42.0, manager.GetNoiseLevel(SessionId).Value);
+    }
+
+    /// <summary>
+    /// A feedback path the instrument measured is converted to the critical gain limit (227's engine, as 220 converts each
+    /// result) on the bands its hardware abstraction facade configuration names: per band, the gain less the peak loop gain
+    /// (the soft gain simulated in the configured program plus the path); a path 10 dB weaker allows 10 dB more gain.
+    /// </summary>
+    [Fact]
+    public void AMeasuredFeedbackPathIsConvertedToTheCriticalGainLimitOnTheInstrumentsBands()
+    {
+        var bands = Enumerable.Range(0, 24).Select(i => 250 * Math.Pow(2, 5 * i / 23.0)).ToArray();
+        var crossovers = bands.Zip(bands.Skip(1), (low, high) => Math.Sqrt(low * high)).Append(10000).ToArray();
+        var engine = Composition.DeviceBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>
+        {
+            [("HardwareAbstractionFacade", "HardwareAbstractionFacade")] = ResponseTests.Shipped("HardwareAbstractionFacade", "HardwareAbstractionFacade"),
+        }, new Dictionary<string, string[]> { ["FVM.UserProgramTemplates"] = ["PTM.Template.General"] }, (new Dictionary<string, object>
+        {
+            ["ASTHI.GainMPOInterfaceCenterFrequencies"] = FineTuningAssistantTests.Bands,
+            ["ASTHI.IGMaxInterfaceCenterFrequencies"] = bands,
+            ["ASTHI.IGMaxInterfaceCrossoverFrequencies"] = crossovers,
+            ["ASTHI.InterpolationConstants16vs24Bands"] = Enumerable.Repeat(0.5, 8).ToArray(),
+        }, null, null), WithGainMap).Services.GetRequiredService<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IFeedbackPathAnalyzerEngine>();
+        var session = ResponseTests.Simulated(SessionId);
+        session.ClientData = new ClientData { ClinicalPatient = new ClinicalPatient { AgeInMonths = 600 } };
+        // The program's gain as the map the facade takes the linear gain from (its knee points and MPO are left out); the
+        // vent compensation is the instrument's.
+        var settings = session.HISystemConfiguration.HIProdRegs.Left;
+        settings.ProgramUnits.Single().ProgramUnits.Single(unit => unit.Name == "Gain").VectorDouble = [];
+        settings.GeneralUnits = [.. settings.GeneralUnits, settings.ProgramUnits.Single().ProgramUnits.Single(unit => unit.Name == "VentCompensation")];
+        Spectrum Limit(double path) => engine.ConvertMeasurementResult(session.ToExportDeviceDataParameters(StrictSide.Left), StrictSide.Left,
+            new Galmeria.Phoenix.BusinessLogic.FeedbackPathAnalyzer.MeasurementResult
+            {
+                MeasurementQuality = Galmeria.Phoenix.BusinessLogic.FeedbackPathAnalyzer.MeasurementQuality.Good,
+                FeedbackPathEstimateFront = [bands, bands.Select(_ => path).ToArray()],
+            }).CriticalGainLimitShaper;
+
+        var strong = Limit(-20);
+        var weak = Limit(-30);
+
+        Assert.Equal(bands, strong.Frequencies);
+        Assert.All(weak.Values.Zip(strong.Values), pair => Assert.Equal(10, pair.First - pair.Second, 6));
+    }
+
+    /// <summary>The simulated instrument's model, its program template also holding the program's gain map; the instrument's vent compensation.</summary>
+    private static void WithGainMap(DeviceLayer.Engines.Tests.ModelFixture model)
+    {
+        InstrumentSimulationModel.Describe(model);
+        var map = new XElement(model.ProdRegsMap);
+        map.Element("RestrictedVariableTypes")!.Add(new XElement("VariableType", new XAttribute("Type", "MatrixDouble")));
+        XElement Matrices(string unit, string scope, params string[] names) => new XElement("Unit", new XAttribute("Name", unit), new XAttribute("ProdRegsScope", scope),
+            new XElement("Properties", names.Select(name => new XElement("Property", new XAttribute("Name", name), new XAttribute("Type", "MatrixDouble"),
+                new XAttribute("Dimensions", "[4,16]"), new XAttribute("MinValue", "-50"), new XAttribute("MaxValue", "120")))));
+        map.Element("Units")!.Add(Matrices("Gain", "Program", "Map"), Matrices("VentCompensation", "General", "Full", "AppliedLinear", "AppliedNonLinear"));
+        map.Element("ProgramTemplateGroups")!.Element("ProgramTemplateGroup")!.Element("Units")!.Add(new XElement("Unit", new XAttribute("Link", "Gain")));
+        model.ProdRegsMap = map;
     }
 
     /// <summary>
