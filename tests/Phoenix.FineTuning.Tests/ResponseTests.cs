@@ -10,9 +10,9 @@ namespace Phoenix.FineTuning.Tests;
 public class ResponseTests
 {
     /// <summary>
-    /// A component configuration document the program ships in its folder (103's ConfigurationData: the engine's
+    /// A component configuration document the program ships in its folder's ConfigurationData (103's: the engine's
     /// calculators in the order its fallback begins with, the simulated instrument response first; the manager's curves;
-    /// the acoustical model's 2cc coupler).
+    /// the acoustical model's 2cc coupler; and the documents of the parts that read them).
     /// </summary>
     internal static XElement Shipped(string component, string document = "Configuration") => XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData",
         $"PlatformConfiguration.ComponentConfiguration.{component}.{document}.xml"));
