@@ -3,9 +3,9 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
     using Galmeria.Phoenix.Composition;
 
     /// <summary>
-    /// The adaptation manager's prescribed global settings. The prescription prescribes no start step for the adaptation
-    /// (no prescriber of the AdaptationManagerGlobal unit's StartStep): none is available on either side, and the
-    /// progress validation computes the progress from the end step only.
+    /// The adaptation manager's prescribed global settings. No prescribed start step is kept here: the AdaptationManagerGlobal
+    /// unit's prescriber starts the adaptation at the first step, for which the progress validation's progress from the end
+    /// step only is the same.
     /// </summary>
     [Export(typeof(IPrescribedAdaptationManagerGlobalSettings), IsSingleton = true)]
     internal sealed class PrescribedAdaptationManagerGlobalSettings : IPrescribedAdaptationManagerGlobalSettings

@@ -70,7 +70,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransformationEngine
 
     public class UnitsUnitPropertyRestriction
     {
-        [XmlText]
+        [XmlAttribute]
         public string Value { get; set; }
     }
 

@@ -85,7 +85,40 @@ public class DetectConnectTests
         // The factory-new instrument has no settings of its own to go back to.
         Assert.True(host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForRead(SessionId, out var medium));
         Assert.False(medium.DeviceDataToRevertTo.Left.RevertAllowed);
-        // The connect wrote the session's fitting to it: once persisted, the instrument holds the session's fitting id.
+        await AssertTheInstrumentHoldsTheSessionsFittingAsync(host, medium);
+    }
+
+    [Fact]
+    public async Task AFactoryNewHearingAidIsFittedFirstThroughTheOrchestratorAndConnected()
+    {
+        var host = OrchestratorTests.Compose(moreServices: services => services.AddSingleton<ISettingsDecisionCollector>(new FirstFitUser()));
+        // The fitting session of a client, in which the factory-new instrument is detected.
+        DryIoc.Resolver.Resolve<Galmeria.Phoenix.BusinessLogic.SessionManager.ISessionManager>((DryIoc.IResolver)host.Services, "Implementation")
+            .StartFittingSession(SessionId, new Galmeria.Phoenix.BusinessLogic.Office.OfficeConnectionKey { ConnectionData = "office", ModuleId = 1 }.ToString(), "1.0.0");
+        DeviceLayer.Managers.Tests.InstrumentModel.AsNew(host.Device);
+        var instrument = await DetectAsync(host);
+        OrchestratorTests.AddClient(host, [20, 25, 35, 50, 65, 70]);
+
+        // The orchestrator selects the instrument and prescribes its first fit; the session as a client's loading leaves it.
+        DryIoc.Resolver.Resolve<Galmeria.Phoenix.BusinessLogic.BusinessLogicOrchestrator.IBusinessLogicOrchestrator>((DryIoc.IResolver)host.Services, "Implementation")
+            .SelectInstrumentsAndGetSessionSummary(SessionId, new Sideable<Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.InstrumentKey> { Left = new() { InstrumentId = instrument.HipcConfiguration, SerialNumber = instrument.Serial, InstrumentGeneration = "1.0" } });
+        using (var loaded = host.Get<ISessionStorage>().GetSessionForWrite(SessionId))
+        {
+            loaded.Session.IsCompleted = true;
+            loaded.Commit();
+        }
+
+        host.Get<IConnectManager>().Connect(SessionId, CommunicationMedium.WiredSerial, false);
+        await host.Get<IActionQueue>().WaitForPendingActionsAsync(SessionId);
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => ConnectionStatus(host) == InstrumentConnectionStatus.MainCommunicationConnection);
+        Assert.Equal(InstrumentConnectionStatus.MainCommunicationConnection, ConnectionStatus(host));
+        Assert.True(host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForRead(SessionId, out var medium));
+        await AssertTheInstrumentHoldsTheSessionsFittingAsync(host, medium);
+    }
+
+    /// <summary>The connect wrote the session's fitting to the instrument: once persisted, it holds the session's fitting id.</summary>
+    private static async Task AssertTheInstrumentHoldsTheSessionsFittingAsync(DeviceLayer.Managers.Tests.Host host, MediumConnectionSession medium)
+    {
         var chip = host.Get<Syrora.MpHal.ChipService.IChipService>();
         await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => Syrora.MpHal.ChipService.HiidDataExtensions.GetFittingState(chip.GetSessionData(medium.MediumConnectionId).DetectedInstruments["Left"].HiidData) == "Completed");
         var written = await host.Get<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IFittingManager>().GetDeviceDataAsync(

@@ -20,16 +20,18 @@ public class OrchestratorTests
         ["HIPC.Vent.2mm"] = "2", ["HIPC.Vent.Vent2Point4mm"] = "2.4", ["HIPC.Vent.Vent3mm"] = "3", ["HIPC.Vent.Vent4mm"] = "4",
     };
 
-    /// <summary>The settings map's program units the first fit writes: the feedback limit and anti-feedback the gain's limits read, and the gain.</summary>
+    /// <summary>The settings map's program units the first fit writes: the feedback limit and anti-feedback the gain's limits read, and the gain (over the 16 bands, the map at 4 levels).</summary>
     private static readonly System.Xml.Linq.XElement[] ProgramUnits = System.Xml.Linq.XElement.Parse(
         "<Units>" +
-        "<Unit Name='FeedbackLimit' ProdRegsScope='Program'><Properties><Property Name='GainLimitFor0dBLoopgain' Type='VectorDouble'/>" +
+        "<Unit Name='FeedbackLimit' ProdRegsScope='Program'><Properties><Property Name='GainLimitFor0dBLoopgain' Type='VectorDouble' Dimensions='[16]' MinValue='0' MaxValue='120'/>" +
         "<Property Name='LimitHasBeenMeasured' Type='Boolean'/></Properties></Unit>" +
-        "<Unit Name='AntiFeedback' ProdRegsScope='Program'><Properties><Property Name='On' Type='String'/><Property Name='Mode' Type='String'/>" +
-        "<Property Name='FeedbackLimit' Type='VectorDouble'/></Properties></Unit>" +
-        "<Unit Name='Gain' ProdRegsScope='Program'><Properties><Property Name='KP' Type='VectorDouble'/><Property Name='KpMedium' Type='VectorDouble'/>" +
-        "<Property Name='KpLoud' Type='VectorDouble'/><Property Name='KpVeryLoud' Type='VectorDouble'/><Property Name='Map' Type='MatrixDouble'/>" +
-        "<Property Name='PrescribedSoftGain' Type='VectorDouble'/><Property Name='Mpo' Type='VectorDouble'/></Properties></Unit>" +
+        "<Unit Name='AntiFeedback' ProdRegsScope='Program'><Properties><Property Name='On' Type='String'><Restrictions><Restriction Value='false'/><Restriction Value='true'/></Restrictions></Property>" +
+        "<Property Name='Mode' Type='String'><Restrictions><Restriction Value='Default'/><Restriction Value='GainLimitOff'/></Restrictions></Property>" +
+        "<Property Name='FeedbackLimit' Type='VectorDouble' Dimensions='[16]' MinValue='0' MaxValue='120'/></Properties></Unit>" +
+        "<Unit Name='Gain' ProdRegsScope='Program'><Properties><Property Name='KP' Type='VectorDouble' Dimensions='[16]' MinValue='0' MaxValue='140'/>" +
+        "<Property Name='KpMedium' Type='VectorDouble' Dimensions='[16]' MinValue='0' MaxValue='140'/><Property Name='KpLoud' Type='VectorDouble' Dimensions='[16]' MinValue='0' MaxValue='140'/>" +
+        "<Property Name='KpVeryLoud' Type='VectorDouble' Dimensions='[16]' MinValue='0' MaxValue='140'/><Property Name='Map' Type='MatrixDouble' Dimensions='[4,16]' MinValue='-20' MaxValue='80'/>" +
+        "<Property Name='PrescribedSoftGain' Type='VectorDouble' Dimensions='[16]' MinValue='-20' MaxValue='80'/><Property Name='Mpo' Type='VectorDouble' Dimensions='[16]' MinValue='0' MaxValue='140'/></Properties></Unit>" +
         "</Units>").Elements().ToArray();
 
     [Fact]
@@ -98,8 +100,8 @@ public class OrchestratorTests
     }
 
     /// <summary>The business logic on the instrument model the first fit reads (its program templates, acoustics, constants and settings map), with a test's own description of the model last.</summary>
-    internal static DeviceLayer.Managers.Tests.Host Compose(Action<DeviceLayer.Engines.Tests.ModelFixture> moreModel = null) =>
-        DetectConnectTests.Compose(null,
+    internal static DeviceLayer.Managers.Tests.Host Compose(Action<DeviceLayer.Engines.Tests.ModelFixture> moreModel = null, Action<IServiceCollection> moreServices = null) =>
+        DetectConnectTests.Compose(moreServices,
             // The program templates of the instrument's platform (its first program slot takes the general program, without microphone input).
             new Dictionary<string, string[]> { ["FVM.UserProgramTemplates"] = ["PTM.Template.General"], ["PTM.ProgramSlot"] = ["PTM.ProgramSlot.Slot1"], ["PTM.MicPathInputGain"] = ["PTM.MicPathInputGain.Off"] },
             // The property values of the instrument model's acoustics the prescription reads.
@@ -135,11 +137,37 @@ public class OrchestratorTests
                 model.AcousticalModel.Element("HookRelations").Element("HookRelation").Add(new System.Xml.Linq.XElement("Earpiece", new System.Xml.Linq.XAttribute("Id", "HIPC.Earpiece.Mould")));
                 model.AcousticalModel.Element("VentRelations").Add(new System.Xml.Linq.XElement("Earpiece", new System.Xml.Linq.XAttribute("Id", "HIPC.Earpiece.Mould"),
                     Vents.Select(vent => new System.Xml.Linq.XElement("Vent", new System.Xml.Linq.XAttribute("Id", vent.Key)))));
-                // The settings map holds the units the general program's first fit writes.
+                // The settings map holds the units the general program's first fit writes, in the program scope, with their types.
+                model.ProdRegsMap.Element("ProdRegsScopes").Add(new System.Xml.Linq.XElement("ProdRegsScope", new System.Xml.Linq.XAttribute("Name", "Program")));
+                model.ProdRegsMap.Element("RestrictedVariableTypes").Add(new[] { "Boolean", "VectorDouble", "MatrixDouble" }.Select(type => new System.Xml.Linq.XElement("VariableType", new System.Xml.Linq.XAttribute("Type", type))));
                 model.ProdRegsMap.Element("Units").Add(ProgramUnits);
-                model.ProdRegsMap.Element("ProgramTemplateGroups").Add(new System.Xml.Linq.XElement("ProgramTemplateGroup",
-                    new System.Xml.Linq.XElement("ProgramTemplate", new System.Xml.Linq.XAttribute("Name", "PTM.Template.General")),
+                // The program slots the first fit stores programs in (the general program's, the phone's and TV's shadows) and their templates.
+                string[] slots = ["P1", "Autophone", "AutophoneShadow", "TVBox1"], templates = ["PTM.Template.General", "PTM.Template.ShadowCalculated"];
+                model.ProdRegsMap.Element("ProdRegsProgramSlots").Add(slots.Select(slot => new System.Xml.Linq.XElement("ProdRegsProgramSlot", new System.Xml.Linq.XAttribute("Name", slot))));
+                model.ProdRegsMap.Element("ProdRegsProgramProperties").Add(new[] { ("ProgramSlot", slots), ("ProgramTemplate", templates) }.Select(property => new System.Xml.Linq.XElement("ProdRegsProgramProperty",
+                    new System.Xml.Linq.XAttribute("Name", property.Item1), new System.Xml.Linq.XAttribute("Type", "String"),
+                    new System.Xml.Linq.XElement("Restrictions", property.Item2.Select(value => new System.Xml.Linq.XElement("Restriction", new System.Xml.Linq.XAttribute("Value", value)))))));
+                model.ProdRegsMap.Element("ProgramTemplateGroups").Add(System.Xml.Linq.XElement.Parse(
+                    "<ProgramTemplateGroup Name='Shadow'><ProgramTemplates><ProgramTemplate Name='PTM.Template.ShadowCalculated'/></ProgramTemplates><Units/></ProgramTemplateGroup>"));
+                model.ProdRegsMap.Element("ProgramTemplateGroups").Add(new System.Xml.Linq.XElement("ProgramTemplateGroup", new System.Xml.Linq.XAttribute("Name", "General"),
+                    new System.Xml.Linq.XElement("ProgramTemplates", new System.Xml.Linq.XElement("ProgramTemplate", new System.Xml.Linq.XAttribute("Name", "PTM.Template.General"))),
                     new System.Xml.Linq.XElement("Units", ProgramUnits.Select(unit => new System.Xml.Linq.XElement("Unit", new System.Xml.Linq.XAttribute("Link", (string)unit.Attribute("Name")))))));
+                // The instrument's acoustical model key also names the mould and its vents.
+                foreach (var (name, part, value) in Vents.Keys.Select((vent, index) => ("Vent", vent["HIPC.Vent.".Length..], index + 4)).Append(("EarPiece", "Mould", 4)))
+                {
+                    model.HiidInterface.Document.Descendants("Property").Single(p => (string)p.Attribute("Name") == name && p.Attribute("Link") != null).Element("Restrictions").Add(
+                        new System.Xml.Linq.XElement("Restriction", new System.Xml.Linq.XAttribute("Value", part)));
+                    model.HiidMappings.Descendants("Variable").Single(v => (string)v.Attribute("LinkValue") == name).Element("Enumerations").Add(
+                        new System.Xml.Linq.XElement("Enumeration", new System.Xml.Linq.XAttribute("ID", part), new System.Xml.Linq.XAttribute("Value", value)));
+                }
+
+                // The identity registers a first fit writes empty (no PIN code, wireless name or companion yet) hold the empty value too.
+                foreach (var (name, value) in new[] { ("FittingPassword", 1), ("gap_device_name", 0), ("companion_serial_number", 0) })
+                {
+                    model.HiidMappings.Descendants("Variable").Single(v => (string)v.Attribute("LinkValue") == name).Element("Enumerations").Add(
+                        new System.Xml.Linq.XElement("Enumeration", new System.Xml.Linq.XAttribute("ID", ""), new System.Xml.Linq.XAttribute("Value", value)));
+                }
+
                 moreModel?.Invoke(model);
             });
 
