@@ -650,7 +650,7 @@ namespace Galmeria.Phoenix.BusinessLogic.RealEarEngine
         /// Shifts the measured Real Ear Unaided Gain (REUG) in frequency
         /// </summary>
         /// <returns>the shifted spectrum at the audiological frequencies</returns>
-        private Spectrum CalculateREUGShifted(Spectrum measuredREUG)
+        internal static Spectrum CalculateREUGShifted(Spectrum measuredREUG)
         {
             var stdFreqs = AudiologicalConstants.AudFrequencies;
             // Starts empty and is filled one audiological frequency at a time, so the output grid

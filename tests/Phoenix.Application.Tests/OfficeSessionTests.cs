@@ -1,3 +1,4 @@
+using System.Xml.Linq;
 using DryIoc;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.Application.ApplicationCore;
@@ -179,6 +180,75 @@ public class OfficeSessionTests
         {
             ServiceLocator.SetLocatorProvider(null);
             File.Delete(databasePath);
+        }
+    }
+
+    [Fact]
+    public async Task AClientWhoseAudiogramWasMeasuredWithHeadphonesOpensTheFirstTime()
+    {
+        string databasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
+        StartComposition.UseProgramSettings();
+        // The component documents a client's loading reads that the program folder does not hold yet, in their plainest form.
+        var supplied = new[]
+        {
+            ("PersonalizationEngine.Questionnaires", new XElement("QuestionnaireElement", new XElement("Elements", new XElement("QuestionnaireElement", new XAttribute("Id", "Defaults"))))),
+            ("PediatricFittingModeEngine.PediatricInstruments", new XElement("PediatricInstruments")),
+        }.Select(d => (Path: Path.Combine(AppContext.BaseDirectory, "ConfigurationData", $"PlatformConfiguration.ComponentConfiguration.{d.Item1}.xml"), Document: d.Item2))
+            .Where(d => !File.Exists(d.Path)).ToList();
+        supplied.ForEach(d => d.Document.Save(d.Path));
+        var container = StartComposition.Compose();
+        try
+        {
+            var connection = ConnectStandalone(container, databasePath, 1);
+            var clients = container.Resolve<IOfficeClientManager>();
+            var client = clients.AddClient(connection,
+                new OfficeClientData { Summary = new OfficeClientSummary { FirstName = "Ada", LastName = "Lovelace", BirthDate = new DateTime(1960, 12, 10) } });
+            // The client's stored audiogram, measured with headphones; the client has no session and no rationale yet.
+            var none = new OfficeAudiogram { Frequencies = Array.Empty<double>(), Values = Array.Empty<double>(), MeasurementPointTags = Array.Empty<OfficeMeasurementPointTag>() };
+            var measured = new OfficeAudiogram
+            {
+                Frequencies = new[] { 500.0, 1000, 2000, 4000 },
+                Values = new[] { 30.0, 40, 55, 65 },
+                MeasurementPointTags = new[] { 500.0, 1000, 2000, 4000 }.Select(f => new OfficeMeasurementPointTag { Frequency = f, MeasurementTag = OfficeAudiogramMeasurementTag.Unmasked }).ToArray(),
+            };
+            clients.AddAudiogram(client.Summary.ClientId, new OfficeAudiogramData
+            {
+                CreationDate = DateTime.Now,
+                Audiogram = new Sideable<OfficeAudiogramSet>
+                {
+                    Left = new OfficeAudiogramSet { ACAudiogram = measured, BCAudiogram = none, UCLAudiogram = none, AudiometryData = OfficeAudiometryData.Headphones },
+                    Right = new OfficeAudiogramSet { ACAudiogram = none, BCAudiogram = none, UCLAudiogram = none, AudiometryData = OfficeAudiometryData.Headphones },
+                },
+            });
+            container.Resolve<IEnumerable<IPhoenixModule>>().OfType<BusinessTierFacadeModule>().Single().Initialize();
+            container.Resolve<ISessionManager>().StartFittingSession("fitting", connection.ToString(), "1.0.0");
+            // Opening the client (170's conditions give it its own fitting session, on the UI thread), then the state machine's
+            // load of the client's data.
+            var context = container.Resolve<IFittingContextController>();
+            context.SetNewContext(new FittingContext(connection, client.Summary.ClientId, "fitting"));
+            var deadline = DateTime.UtcNow.AddSeconds(20);
+            while (context.GetCurrentContext().FittingSessionId == "fitting" && DateTime.UtcNow < deadline)
+            {
+                await Task.Delay(20);
+            }
+            // The fitter's audiometry preferences, as the existing office tests give them: headphones (174's default transducer).
+            using (var transaction = container.Resolve<ISessionStorage>().GetSessionForWrite(context.GetCurrentContext().FittingSessionId))
+            {
+                transaction.Session.HcpPreferences = new HcpPreferenceData { AudiometryTransducer = "Tdh39", AudiometryMethod = "Manual", MeasurementUnit = "HTL" };
+                transaction.Commit();
+            }
+            container.Resolve<ICommandCatalog>().GetCommand(CommandNames.LoadStandaloneDataCommand).Execute(null);
+            container.Resolve<IOfficeSystemManager>().Disconnect(connection);
+
+            var loaded = container.Resolve<ISessionStorage>().GetSessionForRead(context.GetCurrentContext().FittingSessionId);
+            Assert.True(loaded.IsCompleted);
+            Assert.Equal(new[] { 30.0, 40, 55, 65 }, loaded.ClientData.ClinicalPatient.MeasuredAudiograms.Left.ACAudiogram.Values);
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+            File.Delete(databasePath);
+            supplied.ForEach(d => File.Delete(d.Path));
         }
     }
 

@@ -2,7 +2,6 @@ using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine;
 
-using Galmeria.Phoenix.BusinessLogic.RealEarEngine;
 using Microsoft.Extensions.DependencyInjection;
 using Syrora.AudiologyService;
 using Syrora.MpConfig;
@@ -16,7 +15,6 @@ public class AudiogramJobTests
             services =>
             {
                 services.AddProductModels(new Dictionary<string, object>(), new Dictionary<string, string[]>());
-                services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
             });
 
     private static ClinicalPatientData PatientWithLeftAudiogram(double[] frequencies, double[] ac, double[] bc)

@@ -5,7 +5,6 @@ using Galmeria.Phoenix.BusinessLogic.ClientManager;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.Configuration.ComponentConfiguration;
-using Galmeria.Phoenix.BusinessLogic.RealEarEngine;
 using Microsoft.Extensions.DependencyInjection;
 using Syrora.MpConfig;
 
@@ -38,7 +37,6 @@ public class ClientJobTests
                 }),
             services =>
             {
-                services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
                 services.AddSingleton<IFittingEngineEventBroker>(broker);
             });
 

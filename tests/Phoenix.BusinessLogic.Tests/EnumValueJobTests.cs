@@ -4,7 +4,6 @@ using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.BusinessLogic.PersonalizationEngine;
 using Galmeria.Phoenix.BusinessLogic.ProgramManager;
-using Galmeria.Phoenix.BusinessLogic.RealEarEngine;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Microsoft.Extensions.DependencyInjection;
 using Syrora.MpConfig;
@@ -26,7 +25,6 @@ public class EnumValueJobTests
                 ["CCP.ActMinAge"] = 18.0,
                 ["CCP.ActHelpRuleThresh"] = new[] { 10.0, 20, 30, 40 },
             }, new Dictionary<string, string[]>());
-            services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
         });
         var engine = provider.GetRequiredService<IPersonalizationEngine>();
         var audiogram = FirstFitJobTests.Client().MeasuredAudiograms.Left;

@@ -1,7 +1,6 @@
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.RationaleEngine;
-using Galmeria.Phoenix.BusinessLogic.RealEarEngine;
 using Microsoft.Extensions.DependencyInjection;
 using Syrora.AudiologyService;
 using Syrora.MpConfig;
@@ -56,7 +55,6 @@ public class FirstFitJobTests
             services =>
             {
                 services.AddProductModels(new Dictionary<string, object> { ["ASTHI.GainMPOInterfaceCenterFrequencies"] = Bands }, new Dictionary<string, string[]>());
-                services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
             });
 
         var target = provider.GetRequiredService<IRationaleCalculator>().CalculatePlatformTarget(Client(), LeftInstrument(), StrictSide.Left, ProgramId.P1);

@@ -1,5 +1,4 @@
 using System.Xml.Linq;
-using Galmeria.Phoenix.BusinessLogic.RealEarEngine;
 using Microsoft.Extensions.DependencyInjection;
 using Syrora.MpConfig;
 
@@ -56,7 +55,6 @@ internal static class PrescriptionComposition
             model => ProductModels.Describe(model, constants, variants, components ?? new(), prodRegsMap, HipcProperties(), instrumentModel),
             services =>
             {
-                services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
                 // Added last: a test's own tables replace the ones above.
                 more(services);
             });
