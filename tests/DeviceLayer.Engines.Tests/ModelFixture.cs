@@ -379,9 +379,11 @@ internal sealed class ModelFixture
         document.Save(entry);
     }
 
+    /// <summary>The database's folders; the override folder is the program's (its "ConfigurationData" beside it).</summary>
     private sealed class Settings(string common, string folder) : IServiceConfigurationProvider
     {
-        public string LookupValue(string key) => key switch { "ConfigurationDataPath" => folder, "CommonApplicationData" => common, _ => null };
+        public string LookupValue(string key) => key switch { "ConfigurationDataPath" => folder, "CommonApplicationData" => common,
+            "ConfigurationDataOverridePath" => Path.Combine(AppContext.BaseDirectory, "ConfigurationData"), _ => null };
     }
 
     /// <summary>AES-CBC with the IV in front, as the product's decrypter lays documents out.</summary>
