@@ -343,11 +343,7 @@ public class DetectConnectTests
                 new Galmeria.Phoenix.Application.Bootstrapper.Composition.ContainerConfiguration().Configure((DryIoc.IRegistrator)container);
                 return container;
             };
-            global::Phoenix.BusinessLogic.Tests.ProductModels.Describe(model, constants ?? new Dictionary<string, object>(), variants ?? new Dictionary<string, string[]>(), new Dictionary<(string, string), System.Xml.Linq.XElement>
-            {
-                // The personalization engine's default questionnaire answers (the client has no questionnaires).
-                [("PersonalizationEngine", "Questionnaires")] = System.Xml.Linq.XElement.Parse("""<Questionnaires><QuestionnaireElement Id="Defaults" /></Questionnaires>"""),
-            }, hipcProperties: hipcProperties);
+            global::Phoenix.BusinessLogic.Tests.ProductModels.Describe(model, constants ?? new Dictionary<string, object>(), variants ?? new Dictionary<string, string[]>(), hipcProperties: hipcProperties);
             // The instrument's hardware platform: a removable speaker with its fitting level.
             model.HardwarePlatformVariations = DeviceLayer.Engines.Tests.ModelFixture.RemovableSpeakerVariations();
             // The instrument's acoustical model key under the fitting software's name of the ear piece (HIPC.Earpiece), with the
