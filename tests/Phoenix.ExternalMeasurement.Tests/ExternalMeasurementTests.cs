@@ -171,6 +171,10 @@ public partial class ExternalMeasurementTests
         return (container.Resolve<IClfsManager>(), container.Resolve<IActionQueue>(), container.Resolve<ISessionStorage>());
     }
 
+    /// <summary>A component configuration document the program ships in its ConfigurationData folder.</summary>
+    private static System.Xml.Linq.XElement Shipped(string component, string document) =>
+        System.Xml.Linq.XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData", $"PlatformConfiguration.ComponentConfiguration.{component}.{document}.xml"));
+
     internal static IContainer ComposeContainer(IFittingEngineEventBroker broker)
     {
         var container = new Container().WithDependencyInjectionAdapter();
@@ -220,8 +224,12 @@ public partial class ExternalMeasurementTests
             ["FSVM.PediatricSettings"] = ["FSVM.PediatricSettings.NotAvailable"],
         }, new Dictionary<(string, string), System.Xml.Linq.XElement>
         {
-            // The AutoFit engine's REM features printed with a measurement: the instrument's noise reduction.
-            [("AutoFitEngine", "RemTrimmers")] = System.Xml.Linq.XElement.Parse("<ArrayOfRemTrimmer><RemTrimmer><TrimmerName>NoiseReduction</TrimmerName><TrimmerUnit>NoiseReduction</TrimmerUnit><SystemPartScope>HearingInstrument</SystemPartScope></RemTrimmer></ArrayOfRemTrimmer>"),
+            // The AutoFit engine's REM features printed with a measurement, REM mode's trimmers and AutoFit's correction limit, as
+            // the program ships them (198's and 214's ConfigurationData).
+            [("AutoFitEngine", "RemTrimmers")] = Shipped("AutoFitEngine", "RemTrimmers"),
+            [("RealEarMeasurementManager", "ConstantTrimmers")] = Shipped("RealEarMeasurementManager", "ConstantTrimmers"),
+            [("RealEarMeasurementManager", "ConfigurableTrimmers")] = Shipped("RealEarMeasurementManager", "ConfigurableTrimmers"),
+            [("ExternalMeasurementManager", "Configuration")] = Shipped("ExternalMeasurementManager", "Configuration"),
             // The response engine's configuration as the program ships it in its folder (103's ConfigurationData).
             [("ResponseEngine", "Configuration")] = System.Xml.Linq.XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData",
                 "PlatformConfiguration.ComponentConfiguration.ResponseEngine.Configuration.xml")),

@@ -42,4 +42,31 @@ public class InSituAudiometryTests
         Assert.Equal(new byte[] { 0, 0 }, new[] { ToneGenerator()[0], ToneGenerator()[5] });
         Assert.Equal(new double[] { 45 }, host.Get<IClinicalDataManager>().GetInSituAudiogram(SessionId).Left.Values);
     }
+
+    /// <summary>
+    /// The in-situ screens ask whether the instruments have in-situ audiometry (an instrument model whose variability model
+    /// offers it) and for the level no tone exceeds, as the program's in-situ configuration gives them.
+    /// </summary>
+    [Fact]
+    public void TheInSituScreenReadsTheInstrumentsSupportAndTheSafetyLimit()
+    {
+        var configuration = XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData", "PlatformConfiguration.ComponentConfiguration.InSituAudiometryEngine.Configuration.xml"));
+        var host = Composition.DeviceBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement> { [("InSituAudiometryEngine", "Configuration")] = configuration },
+            new Dictionary<string, string[]> { ["FVM.InSituAudiometry"] = ["FVM.InSituAudiometry.Available"] });
+        Assert.True(host.Get<ISessionStorage>().TryGetOrCreateSessionForWrite(SessionId, out var create));
+        using (create)
+        {
+            create.Session.SessionId = SessionId;
+            create.Session.InstrumentSelection = new Sideable<InstrumentSelectionData> { Left = new InstrumentSelectionData { InstrumentKey = new HipcConfiguration { Properties =
+            [
+                new StringProperty("HIPC.InternalInstrumentModel", global::Phoenix.BusinessLogic.Tests.ProductModels.InternalInstrumentModel),
+                new VersionProperty { Name = "ReleasePackageVersion", Value = global::Phoenix.BusinessLogic.Tests.ProductModels.ReleasePackageVersion },
+            ] } } };
+            create.Commit();
+        }
+
+        var inSitu = host.Get<IInSituAudiometryManager>();
+        Assert.True(inSitu.AreInstrumentsSupported(SessionId).OrThrow().Left);
+        Assert.Equal(100, inSitu.GetSoundLevelSafetyLimit().OrThrow());
+    }
 }
