@@ -182,6 +182,58 @@ public class OfficeSessionTests
         }
     }
 
+    [Fact]
+    public async Task AClientWithAStoredAudiogramOpensWithTheProgramsDocumentsAndTheFactoryDefaultPreferences()
+    {
+        // The program's settings: the documents it ships in its ConfigurationData, none of the test's own.
+        StartComposition.UseProgramSettings();
+        string databasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
+        var container = StartComposition.Compose();
+        try
+        {
+            var connection = ConnectStandalone(container, databasePath, 1);
+            var clients = container.Resolve<IOfficeClientManager>();
+            // A client without a birth date, with an audiogram stored in the office.
+            var client = clients.AddClient(connection, new OfficeClientData { Summary = new OfficeClientSummary { FirstName = "Ada", LastName = "Lovelace" } });
+            OfficeAudiogram Curve(params double[] values) => new()
+            {
+                Frequencies = new[] { 500.0, 1000, 2000, 4000 }.Take(values.Length).ToArray(),
+                Values = values,
+                MeasurementPointTags = Array.Empty<OfficeMeasurementPointTag>(),
+            };
+            clients.AddAudiogram(client.Summary.ClientId, new OfficeAudiogramData
+            {
+                CreationDate = DateTime.Now,
+                Audiogram = new Sideable<OfficeAudiogramSet>
+                {
+                    Left = new OfficeAudiogramSet { ACAudiogram = Curve(30, 40, 55, 65), BCAudiogram = Curve(), UCLAudiogram = Curve() },
+                    Right = new OfficeAudiogramSet { ACAudiogram = Curve(), BCAudiogram = Curve(), UCLAudiogram = Curve() },
+                },
+            });
+
+            // A fresh installation: the fitter's preference storage (174) loads the preferences of the session, which has none
+            // (the factory defaults), and commits them to it; then the client is opened as the client step's navigation flow
+            // loads it (LoadStandaloneDataCommand).
+            var sessionManager = container.Resolve<ISessionManager>();
+            sessionManager.StartFittingSession("fitting", connection.ToString(), "1.0.0");
+            var preferences = container.Resolve<Galmeria.Phoenix.BusinessLogic.PreferenceManager.IPreferenceManager>();
+            preferences.SetFittingDefaultPreferences("fitting", preferences.GetFittingDefaultPreferences("fitting"));
+            await sessionManager.LoadFittingSessionDataAsync("fitting", client.Summary.ClientId.ToString(), connection.ToString());
+            var languages = container.Resolve<Galmeria.Phoenix.BusinessLogic.ClientManager.IClinicalDataManager>().GetIsoLanguageCodes("fitting");
+            container.Resolve<IOfficeSystemManager>().Disconnect(connection);
+
+            var patient = container.Resolve<ISessionStorage>().GetSessionForRead("fitting").ClientData.ClinicalPatient;
+            Assert.Equal(new[] { 30.0, 40, 55, 65 }, patient.MeasuredAudiograms.Left.ACAudiogram.Values);
+            Assert.Equal((AudiometryTransducer.AirConduction, AudiometryUnit.dBHL, 840), (patient.Audiometry.AudiometryTransducer, patient.Audiometry.AudiometryUnit, patient.AgeInMonths));
+            Assert.Contains("English", languages);
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+            File.Delete(databasePath);
+        }
+    }
+
     /// <summary>As OfficeSetup.InitializeOffice: the standalone database prepared, then the office connected to it.</summary>
     internal static OfficeConnectionKey ConnectStandalone(IContainer container, string databasePath, int moduleId)
     {

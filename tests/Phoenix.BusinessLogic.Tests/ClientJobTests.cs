@@ -1,4 +1,3 @@
-using System.Xml.Linq;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
@@ -28,13 +27,6 @@ public class ClientJobTests
             model => ProductModels.Describe(model, new Dictionary<string, object>(), new Dictionary<string, string[]>
                 {
                     ["FSVM.FittingRationaleAssignment"] = new[] { "FSVM.FittingRationaleAssignment.RationalePerProgram" },
-                }, new Dictionary<(string, string), XElement>
-                {
-                    [("Shared", "LanguageConfiguration")] = XElement.Parse(
-                        "<LanguageConfiguration><Languages><Language InternalName='English' IsoCode='en-GB' LanguageCategory='NonTonal'/>" +
-                        "<Language InternalName='Japanese' IsoCode='ja-JP' LanguageCategory='Tonal'/></Languages></LanguageConfiguration>"),
-                    [("PediatricFittingModeEngine", "PediatricInstruments")] = XElement.Parse(
-                        "<PediatricInstruments><PediatricInstrument Id='HIPC.ProductModel.Kid'/></PediatricInstruments>"),
                 }),
             services =>
             {
@@ -69,7 +61,7 @@ public class ClientJobTests
         {
             AgeInMonths = 540,
             Gender = GenderId.Female,
-            LanguageCode = "Japanese",
+            LanguageCode = "Chinese",
             FittingRationale = "FVM.FittingRationale.NALNL2",
             Experience = new Sideable<ClientExperience>(),
         });

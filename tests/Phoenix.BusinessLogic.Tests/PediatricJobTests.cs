@@ -1,4 +1,3 @@
-using System.Xml.Linq;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
@@ -28,10 +27,6 @@ public class PediatricJobTests
                 services.AddProductModels(new Dictionary<string, object>(), new Dictionary<string, string[]>
                 {
                     ["FSVM.PediatricFittingMode"] = new[] { "FSVM.PediatricFittingMode.Available" },
-                }, new Dictionary<(string, string), XElement>
-                {
-                    [("PediatricFittingModeEngine", "PediatricInstruments")] = XElement.Parse(
-                        "<PediatricInstruments><PediatricInstrument Id='HIPC.ProductModel.Kid'/></PediatricInstruments>"),
                 });
                 services.AddSingleton<IFittingEngineEventBroker>(broker);
             });
