@@ -4,7 +4,6 @@ using Galmeria.Phoenix.BusinessLogic.ClientManager;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.Configuration.ComponentConfiguration;
-using Galmeria.Phoenix.BusinessLogic.RealEarEngine;
 using Microsoft.Extensions.DependencyInjection;
 using Syrora.MpConfig;
 
@@ -30,7 +29,6 @@ public class ClientJobTests
                 }),
             services =>
             {
-                services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
                 services.AddSingleton<IFittingEngineEventBroker>(broker);
             });
 
