@@ -1,4 +1,3 @@
-using System.Xml.Linq;
 using DryIoc;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.Application.ApplicationCore;
@@ -188,14 +187,6 @@ public class OfficeSessionTests
     {
         string databasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
         StartComposition.UseProgramSettings();
-        // The component documents a client's loading reads that the program folder does not hold yet, in their plainest form.
-        var supplied = new[]
-        {
-            ("PersonalizationEngine.Questionnaires", new XElement("QuestionnaireElement", new XElement("Elements", new XElement("QuestionnaireElement", new XAttribute("Id", "Defaults"))))),
-            ("PediatricFittingModeEngine.PediatricInstruments", new XElement("PediatricInstruments")),
-        }.Select(d => (Path: Path.Combine(AppContext.BaseDirectory, "ConfigurationData", $"PlatformConfiguration.ComponentConfiguration.{d.Item1}.xml"), Document: d.Item2))
-            .Where(d => !File.Exists(d.Path)).ToList();
-        supplied.ForEach(d => d.Document.Save(d.Path));
         var container = StartComposition.Compose();
         try
         {
@@ -248,7 +239,6 @@ public class OfficeSessionTests
         {
             ServiceLocator.SetLocatorProvider(null);
             File.Delete(databasePath);
-            supplied.ForEach(d => File.Delete(d.Path));
         }
     }
 
