@@ -27,9 +27,6 @@ public static partial class StartComposition
         // remote assistance is available.
         model.Host = services => new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
         model.PackageDocuments.Add(("PlatformConfiguration", "BrandInfo", new XElement("BrandInfo", new XElement("ApplicationBrand", "Genie"))));
-        // The CommonUI component's sorting configuration (174's sorting service, which the preferences' factory defaults read):
-        // no sorting configured.
-        model.PackageDocuments.Add(("PlatformConfiguration", "ComponentConfiguration.CommonUI.SortingServiceConfiguration", new XElement("SortingServiceConfiguration")));
         // The FSVM: remote assistance is available; the fitting rationales the fitter may choose (the preference manager, 246, lists them).
         model.PackageDocuments.Add(("FSVM", "FSVM.Genie", new XElement("FSVM", new XElement("Variation", new XAttribute("Id", "RemoteAssistance"),
             new XAttribute("MultiSelection", "false"), new XElement("Variants", new XElement("Variant", new XAttribute("Id", "Available")))),

@@ -17,7 +17,6 @@ public class PersonalizationJobTests
             {
                 ["FSVM.PersonalizationInputTool"] = new[] { "FSVM.PersonalizationInputTool.Questionnaire1" },
             });
-            services.AddSingleton<IEnumerable<ConstantDefinition>>(Array.Empty<ConstantDefinition>());
         });
         var engine = provider.GetRequiredService<IPersonalizationEngine>();
         // An adult first-time wearer's stored questionnaire: a softer sound chosen, the help question left open.

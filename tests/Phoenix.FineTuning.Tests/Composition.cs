@@ -102,7 +102,6 @@ internal static class Composition
         return new DeviceLayer.Managers.Tests.Host(services =>
         {
             new ContainerConfiguration().Configure(services);
-            services.AddSingleton<IEnumerable<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>>(Array.Empty<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>());
             // The fitting software's configuration (285) over the device layer's configuration database, which also holds
             // the product models (MpConfig's services, 097) and the given component configuration documents.
             new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);

@@ -344,7 +344,6 @@ public class DetectConnectTests
         return new DeviceLayer.Managers.Tests.Host(services =>
         {
             new Galmeria.Phoenix.Common.Composition.Windows.ContainerConfiguration().Configure(services);
-            services.AddSingleton<IEnumerable<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>>(Array.Empty<Galmeria.Phoenix.BusinessLogic.RealEarEngine.ConstantDefinition>());
             // The fitting software's configuration (285) over the device layer's configuration database, which also holds
             // the product models (MpConfig's services, 097).
             new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
