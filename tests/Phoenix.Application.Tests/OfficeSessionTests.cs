@@ -6,6 +6,7 @@ using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.Office;
 using Galmeria.Phoenix.BusinessLogic.SessionManager;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
+using Galmeria.Phoenix.CommonUI.Preferences;
 using Oas = Galmeria.Office.DataProvider;
 
 namespace Phoenix.Application.Tests;
@@ -245,8 +246,9 @@ public class OfficeSessionTests
     [Fact]
     public async Task AClientWithAStoredAudiogramOpensWithTheProgramsDocumentsAndTheFactoryDefaultPreferences()
     {
-        // The program's settings: the documents it ships in its ConfigurationData, none of the test's own.
-        StartComposition.UseProgramSettings();
+        // The program's settings: the documents it ships in its ConfigurationData, none of the test's own; the installation's
+        // data folder holds the product's configuration database.
+        StartComposition.UseProgramSettings(("CommonApplicationData", StartComposition.ProductDataFolder));
         string databasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
         var container = StartComposition.Compose();
         try
@@ -271,13 +273,16 @@ public class OfficeSessionTests
                 },
             });
 
-            // A fresh installation: the fitter's preference storage (174) loads the preferences of the session, which has none
-            // (the factory defaults), and commits them to it; then the client is opened as the client step's navigation flow
-            // loads it (LoadStandaloneDataCommand).
+            // A fresh installation: the factory defaults (172) of the fitter's preference storage (179's HCPPreferenceStorage) give
+            // a preference of the context's session, which has none; saving it commits the preferences to the session; then the
+            // client is opened as the client step's navigation flow loads it (LoadStandaloneDataCommand).
             var sessionManager = container.Resolve<ISessionManager>();
             sessionManager.StartFittingSession("fitting", connection.ToString(), "1.0.0");
-            var preferences = container.Resolve<Galmeria.Phoenix.BusinessLogic.PreferenceManager.IPreferenceManager>();
-            preferences.SetFittingDefaultPreferences("fitting", preferences.GetFittingDefaultPreferences("fitting"));
+            container.Resolve<IFittingContextController>().SetNewContext(new FittingContext(connection, client.Summary.ClientId, "fitting"));
+            var transducer = new PreferencePath { Category = "Audiogram", Context = "Standard", Element = "AudiometryTransducer" };
+            var persister = container.Resolve<IPreferencePersister>();
+            persister.SaveValue(transducer, container.Resolve<IPreferenceFactoryDefaultsManager>().GetDefaultValue<AudiometryTransducer>(transducer), StorageScope.HCP);
+            persister.Commit();
             await sessionManager.LoadFittingSessionDataAsync("fitting", client.Summary.ClientId.ToString(), connection.ToString());
             var languages = container.Resolve<Galmeria.Phoenix.BusinessLogic.ClientManager.IClinicalDataManager>().GetIsoLanguageCodes("fitting");
             container.Resolve<IOfficeSystemManager>().Disconnect(connection);
