@@ -4,13 +4,16 @@ using Galmeria.Phoenix.Application.Bootstrapper;
 
 namespace Phoenix.Application.Tests;
 
+// The splash settings lie in the installation's data folder, a setting the start tests change.
+[Collection("Start")]
 public class StartTests
 {
     [Fact]
     public void TheSplashScreenTimingsOfTheLastStartAreKeptWhateverTheCultureAndABrokenFileReadsAsNone()
     {
         var storage = new SplashScreenSettingsStorage(new SplashScreenSettingsFile());
-        var path = Path.Combine(AppContext.BaseDirectory, "SplashScreenSettings.xml");
+        var folder = System.Configuration.ConfigurationManager.AppSettings["CommonApplicationData"];
+        var path = Path.Combine(string.IsNullOrEmpty(folder) ? AppContext.BaseDirectory : folder, "SplashScreenSettings.xml");
         var culture = CultureInfo.CurrentCulture;
         try
         {
