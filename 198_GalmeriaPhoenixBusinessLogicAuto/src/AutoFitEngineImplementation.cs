@@ -134,6 +134,8 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
 
             switch (autoFitCurveDefinition.AutoFitAidedCurveType)
             {
+                // The response the automatic adjustment corrects is the one measured before it.
+                case AutoFitAidedCurveType.Response:
                 case AutoFitAidedCurveType.BeforeAdjustment:
                     validPatientCurves.AddRange(GenerateAidedInsertionGainCurves(beforeAdjustments, autoFitCurveDefinition));
                     break;

@@ -4,6 +4,7 @@ using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ActionQueue;
 using Galmeria.Phoenix.BusinessLogic.AutoFit;
+using Galmeria.Phoenix.BusinessLogic.AutoFitEngine;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit;
@@ -71,10 +72,37 @@ public class AutoFitAidedMeasurementTests
     }
 
     /// <summary>
-    /// Connects AutoFit to the recorded module (insertion gain), whose REM service ends each equalization at once, and
-    /// starts the aided measurement of the left side at 65 dB; returns once it reaches the module.
+    /// An automatic insertion-gain adjustment: the module measures the left ear's aided response at 65 dB before the
+    /// adjustment; the AutoFit engine gives that response (its input and output) as AutoFit's calculator asks for it to
+    /// compute the correction.
     /// </summary>
-    private static (IContainer Container, IRemServiceCallback Module, Recorder<IRemService> Service) StartLeftAidedMeasurement()
+    [Fact]
+    public void TheAutomaticAdjustmentFindsTheResponseMeasuredBeforeIt()
+    {
+        var (container, module, _) = StartLeftAidedMeasurement(GainAdjustmentMode.AdjustAutomatically);
+        module.RemActivityStatusChanged(new RemActivityState
+        {
+            ActivityType = RemActivityType.AutoAidedMeasurement, ActivityStatus = RemActivityStatus.Done,
+            ActivityProgressData = new Sideable<RemData> { Left = new RemData
+            {
+                InputLevel = 65, InputSpectrum = new Spectrum { Frequencies = [250, 8000], Values = [55, 55] },
+                OutputSpectrum = new Spectrum { Frequencies = [250, 8000], Values = [85, 85] },
+            } },
+        });
+        container.Resolve<IActionQueue>().WaitForPendingActionsAsync(SessionId).Wait();
+
+        var response = Assert.Single(container.Resolve<IAutoFitEngine>().GetAidedInsertionGainCurves(
+            container.Resolve<ISessionStorage>().GetSessionForRead(SessionId), new AutoFitCurveDefinition(StrictSide.Left, [65], AutoFitAidedCurveType.Response)));
+        Assert.Equal(30, response.RemOutput.Values.GetValue(1000) - response.RemInput.MainSignal.Values.GetValue(1000), 3);
+    }
+
+    /// <summary>
+    /// Connects AutoFit to the recorded module (insertion gain), whose REM service ends each equalization at once, and
+    /// starts the aided measurement of the left side at 65 dB (its gain adjusted manually unless told); returns once it
+    /// reaches the module.
+    /// </summary>
+    private static (IContainer Container, IRemServiceCallback Module, Recorder<IRemService> Service) StartLeftAidedMeasurement(
+        GainAdjustmentMode adjustment = GainAdjustmentMode.AdjustManually)
     {
         var (container, module, service) = AutoFitRemModuleTests.Connect(new NoListener());
         var failures = new Failures();
@@ -97,7 +125,7 @@ public class AutoFitAidedMeasurementTests
         var manager = container.Resolve<IAutoFitManager>();
         manager.StartAidedMeasurement(SessionId, new RemMeasurementConfiguration
         {
-            Side = [StrictSide.Left], MeasurementType = AutoFitMeasurementType.RealEar, GainAdjustmentMode = GainAdjustmentMode.AdjustManually, InputLevels = [65],
+            Side = [StrictSide.Left], MeasurementType = AutoFitMeasurementType.RealEar, GainAdjustmentMode = adjustment, InputLevels = [65],
         });
 
         Assert.True(SpinWait.SpinUntil(() => service.Calls.Any(c => c.Name == nameof(IRemService.StartMeasurement)), TimeSpan.FromSeconds(30)),

@@ -663,7 +663,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 			{
 				case OutputSpectrumType.Output:
 					outputSpectrum = remActivityState.ActivityProgressData.Value(side).OutputSpectrum;
-					outputSpectrumType1 = AutoFitSpectrumType.AidedRealEarSummationCurve;
+					outputSpectrumType1 = AutoFitSpectrumType.Output;
 					break;
 				case OutputSpectrumType.Percentile30:
 					outputSpectrum = remActivityState.ActivityProgressData.Value(side).Percentile30;
@@ -685,11 +685,11 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
 			}
 
 			AutoFitSpectrum input = new AutoFitSpectrum();
-			// The input spectrum is always stored as SoundIntensityIndex. Only the output spectrum
-			// type depends on outputSpectrumType.
+			// The input spectrum is always stored as Input. Only the output spectrum type depends on
+			// outputSpectrumType.
 			input.Id = new AutoFitSpectrumId
 			{
-				SpectrumType = AutoFitSpectrumType.SoundIntensityIndex,
+				SpectrumType = AutoFitSpectrumType.Input,
 				InputLevel = inputLevel.ConvertToAutoFitInputLevel(),
 				InputLevelValue = inputLevel,
 				Side = side,
