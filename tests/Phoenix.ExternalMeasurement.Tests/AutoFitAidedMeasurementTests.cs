@@ -71,29 +71,81 @@ public class AutoFitAidedMeasurementTests
         Assert.NotEmpty(state.AutoFitPrintDataSnapshot.Left.AfterAdjustment);
     }
 
+    /// <summary>Listens to the AutoFit screen's events: the measurement states, and a gain-adjustment warning the fitter goes on past.</summary>
+    private sealed class AutoFitScreen : AbstractEventBroker
+    {
+        public Func<IAutoFitManager> Manager { get; set; }
+
+        public ConcurrentQueue<string> States { get; } = new();
+
+        public override void MeasurementStateChanged(string fittingSessionId, string measurementState, StrictSide[] sides = null) => States.Enqueue(measurementState);
+
+        public override void AutoFitGainAdjustmentWarningOccurred(string fittingSessionId, string gainAdjustmentWarnings) => Manager().ContinueAutomaticAidedMeasurement(fittingSessionId);
+    }
+
     /// <summary>
-    /// An automatic insertion-gain adjustment: the module measures the left ear's aided response at 65 dB before the
-    /// adjustment; the AutoFit engine gives that response (its input and output) as AutoFit's calculator asks for it to
-    /// compute the correction.
+    /// The automatic insertion-gain adjustment run to its end: the module measures the left ear unaided (65 dB in, 70 out), then
+    /// aided at 65 dB with the gain adjusted automatically (55 in, 85 out before the adjustment, 100 after). The correction is
+    /// saved in the client's real-ear data, the represcription's real-ear compensation follows it, the instrument keeps its
+    /// volume control, and the measurement after the adjustment is reported.
     /// </summary>
     [Fact]
-    public void TheAutomaticAdjustmentFindsTheResponseMeasuredBeforeIt()
+    public void TheAutomaticAdjustmentSavesTheCorrectionRepresribesAndMeasuresAgain()
     {
-        var (container, module, _) = StartLeftAidedMeasurement(GainAdjustmentMode.AdjustAutomatically);
-        module.RemActivityStatusChanged(new RemActivityState
+        var screen = new AutoFitScreen();
+        var (container, module, service) = AutoFitRemModuleTests.Connect(screen);
+        var manager = container.Resolve<IAutoFitManager>();
+        screen.Manager = () => manager;
+        var failures = new Failures();
+        var queue = container.Resolve<IActionQueue>();
+        queue.Register(failures);
+        var sessions = container.Resolve<ISessionStorage>();
+        var answer = service.Answer;
+        var aided = 0;
+        service.Answer = (method, args) =>
         {
-            ActivityType = RemActivityType.AutoAidedMeasurement, ActivityStatus = RemActivityStatus.Done,
-            ActivityProgressData = new Sideable<RemData> { Left = new RemData
+            // The module ends each equalization and measurement at once with its levels.
+            if (method.Name is nameof(IRemService.StartEqualization) or nameof(IRemService.StartMeasurement))
             {
-                InputLevel = 65, InputSpectrum = new Spectrum { Frequencies = [250, 8000], Values = [55, 55] },
-                OutputSpectrum = new Spectrum { Frequencies = [250, 8000], Values = [85, 85] },
-            } },
-        });
-        container.Resolve<IActionQueue>().WaitForPendingActionsAsync(SessionId).Wait();
+                var type = method.Name == nameof(IRemService.StartEqualization) ? RemActivityType.Equalization : (RemActivityType)args[1];
+                var (input, output) = type == RemActivityType.AutoAidedMeasurement ? (55, aided++ == 0 ? 85 : 100) : (65, 70);
+                Task.Run(() => module.RemActivityStatusChanged(new RemActivityState
+                {
+                    ActivityType = type, ActivityStatus = RemActivityStatus.Done,
+                    ActivityProgressData = new Sideable<RemData> { Left = type == RemActivityType.Equalization ? new RemData() : new RemData
+                    {
+                        InputLevel = 65, InputSpectrum = new Spectrum { Frequencies = [250, 8000], Values = [input, input] },
+                        OutputSpectrum = new Spectrum { Frequencies = [250, 8000], Values = [output, output] },
+                    } },
+                }));
+            }
 
-        var response = Assert.Single(container.Resolve<IAutoFitEngine>().GetAidedInsertionGainCurves(
-            container.Resolve<ISessionStorage>().GetSessionForRead(SessionId), new AutoFitCurveDefinition(StrictSide.Left, [65], AutoFitAidedCurveType.Response)));
-        Assert.Equal(30, response.RemOutput.Values.GetValue(1000) - response.RemInput.MainSignal.Values.GetValue(1000), 3);
+            return answer(method, args);
+        };
+
+        manager.StartUnaidedMeasurement(SessionId, new RemMeasurementConfiguration { Side = [StrictSide.Left], MeasurementType = AutoFitMeasurementType.Unaided, InputLevels = [65] });
+        Assert.True(queue.WaitForPendingActionsAsync(SessionId + "_AutoFitMeasurement").Wait(TimeSpan.FromSeconds(60)));
+        queue.WaitForPendingActionsAsync(SessionId).Wait();
+        manager.StartAidedMeasurement(SessionId, new RemMeasurementConfiguration
+        {
+            Side = [StrictSide.Left], MeasurementType = AutoFitMeasurementType.RealEar, GainAdjustmentMode = GainAdjustmentMode.AdjustAutomatically, InputLevels = [65],
+        });
+        Assert.True(SpinWait.SpinUntil(() => aided == 2 || !failures.All.IsEmpty, TimeSpan.FromSeconds(120)), string.Join("\n", failures.All));
+        Assert.True(queue.WaitForPendingActionsAsync(SessionId + "_AutoFitMeasurement").Wait(TimeSpan.FromSeconds(60)));
+        queue.WaitForPendingActionsAsync(SessionId).Wait();
+
+        var dbg = sessions.GetSessionForRead(SessionId).HISystemConfiguration.HIProdRegs.Left;
+        Assert.True(failures.All.IsEmpty, string.Join(",", dbg.GeneralUnits.Select(u => u.Name)) + " | " + string.Join(",", dbg.ProgramUnits[0].ProgramUnits.Select(u => u.Name)) + "\n" + string.Join("\n", failures.All));
+        var session = sessions.GetSessionForRead(SessionId);
+        var correction = session.ClientData.ClinicalPatient.RealEarData.Left.Correction;
+        Assert.NotEmpty(correction.Values);
+        var general = session.HISystemConfiguration.HIProdRegs.Left.GeneralUnits;
+        var recdd = general.Single(unit => unit.Name == "RealEarCompensation").VectorDouble.Single(value => value.Name == "RECDD").Value;
+        Assert.Contains(general, unit => unit.Name == "VolumeControlGlobal");
+        var state = (AutoFitManagerState)session.TemporaryData.GetBinauralValue(nameof(AutoFitManagerState));
+        Assert.NotEmpty(state.AutoFitPrintDataSnapshot.Left.AfterAdjustment);
+        Assert.Contains(nameof(RemMeasurementState.Completed), screen.States.Last());
+        Assert.Equal(string.Join(",", correction.Values), string.Join(",", recdd));
     }
 
     /// <summary>

@@ -122,7 +122,7 @@ public class AutoFitRemModuleTests
     /// </summary>
     internal static (IContainer Container, IRemServiceCallback Module, Recorder<IRemService> Service) Connect(IFittingEngineEventBroker broker, RemProcedure procedure = RemProcedure.InsertionGain)
     {
-        var container = ExternalMeasurementTests.ComposeContainer(broker);
+        var container = ExternalMeasurementTests.ComposeContainer(broker, airConduction: true);
         IRemServiceCallback module = null;
         var (remService, service) = Recorder<IRemService>.Create();
         service.Answer = (method, _) => method.Name switch

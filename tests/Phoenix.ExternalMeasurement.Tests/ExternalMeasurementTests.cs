@@ -175,7 +175,11 @@ public partial class ExternalMeasurementTests
     private static System.Xml.Linq.XElement Shipped(string component, string document) =>
         System.Xml.Linq.XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData", $"PlatformConfiguration.ComponentConfiguration.{component}.{document}.xml"));
 
-    internal static IContainer ComposeContainer(IFittingEngineEventBroker broker)
+    /// <summary>
+    /// As <see cref="Compose"/>; an air-conduction instrument carries what the device simulation reads (the fine-tuning tests'
+    /// simulation model), the fitted instrument otherwise is bone-anchored.
+    /// </summary>
+    internal static IContainer ComposeContainer(IFittingEngineEventBroker broker, bool airConduction = false)
     {
         var container = new Container().WithDependencyInjectionAdapter();
         var services = new ServiceCollection();
@@ -198,6 +202,21 @@ public partial class ExternalMeasurementTests
         // units its fitting writes, the brand's system variability (no pediatric settings), the AutoFit engine's
         // configuration and the instrument's acoustics.
         var bands = new double[] { 250, 315, 400, 500, 630, 800, 1000, 1250, 1600, 2000, 2500, 3150, 4000, 5000, 6300, 8000 };
+        // The units the instrument model's program template holds.
+        var programUnits = System.Xml.Linq.XElement.Parse(
+            "<ProdRegs><Units>" +
+            "<Unit Name='FeedbackLimit' ProdRegsScope='Program'><Properties><Property Name='GainLimitFor0dBLoopgain' Type='VectorDouble' Dimensions='[16]' MinValue='0' MaxValue='120'/>" +
+            "<Property Name='LimitHasBeenMeasured' Type='Boolean'/></Properties></Unit>" +
+            "<Unit Name='AntiFeedback' ProdRegsScope='Program'><Properties><Property Name='On' Type='String'><Restrictions><Restriction Value='false'/><Restriction Value='true'/></Restrictions></Property>" +
+            "<Property Name='Mode' Type='String'><Restrictions><Restriction Value='Default'/><Restriction Value='GainLimitOff'/></Restrictions></Property>" +
+            "<Property Name='FeedbackLimit' Type='VectorDouble' Dimensions='[16]' MinValue='0' MaxValue='120'/></Properties></Unit>" +
+            "<Unit Name='Gain' ProdRegsScope='Program'><Properties><Property Name='KP' Type='VectorDouble' Dimensions='[16]' MinValue='0' MaxValue='140'/>" +
+            "<Property Name='KpMedium' Type='VectorDouble' Dimensions='[16]' MinValue='0' MaxValue='140'/><Property Name='KpLoud' Type='VectorDouble' Dimensions='[16]' MinValue='0' MaxValue='140'/>" +
+            "<Property Name='KpVeryLoud' Type='VectorDouble' Dimensions='[16]' MinValue='0' MaxValue='140'/><Property Name='Map' Type='MatrixDouble' Dimensions='[4,16]' MinValue='-20' MaxValue='80'/>" +
+            "<Property Name='PrescribedSoftGain' Type='VectorDouble' Dimensions='[16]' MinValue='-20' MaxValue='80'/><Property Name='Mpo' Type='VectorDouble' Dimensions='[16]' MinValue='0' MaxValue='140'/></Properties></Unit>" +
+            "</Units><ProgramTemplateGroups><ProgramTemplateGroup><ProgramTemplate Name='PTM.Template.General'/><Units><Unit Link='FeedbackLimit'/><Unit Link='AntiFeedback'/><Unit Link='Gain'/></Units>" +
+            "</ProgramTemplateGroup></ProgramTemplateGroups></ProdRegs>");
+        var flat = new double[AudiologicalConstants.StandardSpecificationFrequencies.Length];
         services.AddProductModels(new Dictionary<string, object>
         {
             ["ASTHI.GainMPOInterfaceCenterFrequencies"] = bands,
@@ -212,6 +231,15 @@ public partial class ExternalMeasurementTests
             ["CCP.PR_KPLevels"] = new[] { 40.0, 55.0, 70.0, 85.0 }.Select(level => Enumerable.Repeat(level, bands.Length).ToArray()).ToArray(),
             // The instrument's normal speech spectrum (the response engine's speech stimulus).
             ["ASTHI.K_Speech_Normal"] = new[] { bands, Enumerable.Repeat(50.0, bands.Length).ToArray() },
+            // The instrument's ISTS speech spectrum (AutoFit's simulated gain).
+            ["ASTHI.ISTS"] = new[] { AudiologicalConstants.StandardSpecificationFrequencies, AudiologicalConstants.StandardSpecificationFrequencies.Select(_ => 50.0).ToArray() },
+            // The acoustics of an air-conduction instrument: no hook or pressure division correction, a 10 mm vent, the open dome's
+            // flat responses.
+            ["HWIP.HookCorrection"] = flat,
+            ["ASTHI.PDC"] = new[] { AudiologicalConstants.StandardSpecificationFrequencies, flat },
+            ["ASTHI.VentLength"] = 10.0,
+            ["ASTHI.OpenDomeResponseInternal"] = flat,
+            ["ASTHI.OpenDomeResponseExternal"] = flat,
         }, new Dictionary<string, string[]>
         {
             ["FVM.FittingBands"] = ["FVM.FittingBands.Bands16"],
@@ -236,20 +264,23 @@ public partial class ExternalMeasurementTests
             // The acoustical model the program ships, which the response engine converts targets between environments with.
             [("AcousticalTransformation", "AcousticalModel")] = System.Xml.Linq.XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData",
                 "PlatformConfiguration.ComponentConfiguration.AcousticalTransformation.AcousticalModel.xml")),
-        }, System.Xml.Linq.XElement.Parse(
-            "<ProdRegs><Units>" +
-            "<Unit Name='FeedbackLimit' ProdRegsScope='Program'><Properties><Property Name='GainLimitFor0dBLoopgain' Type='VectorDouble'/><Property Name='LimitHasBeenMeasured' Type='Boolean'/></Properties></Unit>" +
-            "<Unit Name='AntiFeedback' ProdRegsScope='Program'><Properties><Property Name='On' Type='String'/><Property Name='Mode' Type='String'/><Property Name='FeedbackLimit' Type='VectorDouble'/></Properties></Unit>" +
-            "<Unit Name='Gain' ProdRegsScope='Program'><Properties><Property Name='KP' Type='VectorDouble'/><Property Name='KpMedium' Type='VectorDouble'/><Property Name='KpLoud' Type='VectorDouble'/>" +
-            "<Property Name='KpVeryLoud' Type='VectorDouble'/><Property Name='Map' Type='MatrixDouble'/><Property Name='PrescribedSoftGain' Type='VectorDouble'/><Property Name='Mpo' Type='VectorDouble'/></Properties></Unit>" +
-            "</Units><ProgramTemplateGroups><ProgramTemplateGroup><ProgramTemplate Name='PTM.Template.General'/><Units><Unit Link='FeedbackLimit'/><Unit Link='AntiFeedback'/><Unit Link='Gain'/></Units>" +
-            "</ProgramTemplateGroup></ProgramTemplateGroups></ProdRegs>"), new Dictionary<string, Dictionary<string, string>>
+        }, programUnits, new Dictionary<string, Dictionary<string, string>>
         {
             // The instrument's acoustics: an open dome on a 3 mm vent, fitting level 85.
             ["HIPC.Earpiece.OpenDome"] = new() { ["Type"] = "HIPC.Earpiece.Type.Dome" },
             ["HIPC.Vent.Vent3mm"] = new() { ["EquivalentDiameter"] = "3" },
             ["HIPC.FittingLevel.Level85"] = new() { ["Level"] = "85" },
-        });
+        }, airConduction ? model =>
+        {
+            Phoenix.FineTuning.Tests.InstrumentSimulationModel.Describe(model);
+            (model.HiidInterface, model.HiidMappings) = (DeviceLayer.Managers.Tests.InstrumentModel.HiidInterface, DeviceLayer.Managers.Tests.InstrumentModel.HiidMappings);
+            // The simulation model's map (its general units), its program template holding the program units above.
+            var map = model.ProdRegsMap = new System.Xml.Linq.XElement(model.ProdRegsMap);
+            map.Element("RestrictedVariableTypes").Add(new System.Xml.Linq.XElement("VariableType", new System.Xml.Linq.XAttribute("Type", "MatrixDouble")));
+            var program = programUnits.Element("Units").Elements().Where(unit => map.Element("Units").Elements().All(general => (string)general.Attribute("Name") != (string)unit.Attribute("Name"))).ToList();
+            map.Element("Units").Add(program);
+            map.Element("ProgramTemplateGroups").Element("ProgramTemplateGroup").Element("Units").Add(program.Select(unit => new System.Xml.Linq.XElement("Unit", new System.Xml.Linq.XAttribute("Link", (string)unit.Attribute("Name")))));
+        } : null);
         container.Populate(services);
         container.RegisterInstance(broker, IfAlreadyRegistered.Replace);
 
@@ -267,10 +298,17 @@ public partial class ExternalMeasurementTests
             Properties =
             [
                 new StringProperty("HIPC.Style", "HIPC.Style.MiniRite"), new StringProperty("HIPC.Earpiece", "HIPC.Earpiece.OpenDome"), new StringProperty("HIPC.Vent", "HIPC.Vent.Vent3mm"),
-                new StringProperty("HIPC.FittingLevel", "HIPC.FittingLevel.Level85"), new StringProperty("HIPC.HearingDeviceType", "HIPC.HearingDeviceType.BAHS"),
+                new StringProperty("HIPC.FittingLevel", "HIPC.FittingLevel.Level85"), new StringProperty("HIPC.HearingDeviceType", airConduction ? "HIPC.HearingDeviceType.HI" : "HIPC.HearingDeviceType.BAHS"),
                 new StringProperty("HIPC.InternalInstrumentModel", ProductModels.InternalInstrumentModel), new VersionProperty { Name = "ReleasePackageVersion", Value = ProductModels.ReleasePackageVersion },
             ],
         };
+        if (airConduction)
+        {
+            // The simulation model's generic model and platform.
+            key.Properties = [.. key.Properties, new StringProperty("HIPC.GenericModel", "HIPC.GenericModel.GM7"), new StringProperty("HIPC.HardwarePlatform", "HIPC.HardwarePlatform.HP1"),
+                new StringProperty("HIPC.RemovableSpeaker", "HIPC.RemovableSpeaker.Yes")];
+        }
+
         var engine = container.Resolve<Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.IPrescriptionEngine>();
         var instruments = new Sideable<InstrumentSelectionData>
         {
@@ -287,14 +325,15 @@ public partial class ExternalMeasurementTests
             var left = create.Session.HISystemConfiguration.HIProdRegs.Left;
             VectorDoubleProdRegs Vector(string name, double value) => new() { Name = name, Value = Enumerable.Repeat(value, bands.Length).ToArray() };
             MatrixDoubleProdRegs Matrix(string name) => new() { Name = name, Value = Enumerable.Range(0, 4).Select(_ => new double[bands.Length]).ToArray() };
-            left.GeneralUnits = (left.GeneralUnits ?? []).Concat(
+            ProdRegsUnit[] read =
             [
                 new ProdRegsUnit { Name = "FeedbackLimit", VectorDouble = [Vector("GainLimitFor0dBLoopgain", 45)], StringValue = [new StringProdRegs { Name = "LimitHasBeenMeasured", Value = "False" }] },
                 new ProdRegsUnit { Name = "RealEarCompensation", VectorDouble = [Vector("RECDD", 0)] },
                 new ProdRegsUnit { Name = "AdaptationManagerGlobal", StringValue = [new StringProdRegs { Name = "Mode", Value = "Manual" }],
                     DoubleValue = [new DoubleProdRegs { Name = "CurrentStep", Value = 0 }, new DoubleProdRegs { Name = "EndStep", Value = 0 }] },
                 new ProdRegsUnit { Name = "VolumeControlGlobal", StringValue = [new StringProdRegs { Name = "ReserveGain", Value = "5dB" }, new StringProdRegs { Name = "Type", Value = "SmallLinear" }] },
-            ]).ToArray();
+            ];
+            left.GeneralUnits = (left.GeneralUnits ?? []).Concat(read.Where(unit => left.GeneralUnits?.Any(prescribed => prescribed.Name == unit.Name) != true)).ToArray();
             foreach (var program in left.ProgramUnits)
             {
                 program.ProgramUnits = program.ProgramUnits.Concat(
@@ -312,15 +351,16 @@ public partial class ExternalMeasurementTests
                 ClinicalPatient = new ClinicalPatient
                 {
                     AgeInMonths = 600, Gender = GenderId.Female, FittingRationaleId = "FVM.FittingRationale.NALNL2", LanguageCategory = LanguageCategoryId.NonTonal, Audiometry = new Audiometry { AudiometryTransducer = AudiometryTransducer.CrossPhones },
-                    // The client's RECD: predicted, for a foam plug.
-                    RealEarData = new Sideable<RealEarData>
-                    {
-                        Left = new RealEarData { DataOriginRECD = RealEarDataOrigin.Predicted, RECDMeasurementSetup = RECDMeasurementSetup.ITEFoamPlug },
-                        Right = new RealEarData { DataOriginRECD = RealEarDataOrigin.Predicted, RECDMeasurementSetup = RECDMeasurementSetup.ITEFoamPlug },
-                    },
+                    // The client's real-ear data as the new session holds it, its RECD predicted for a foam plug.
+                    RealEarData = create.Session.ClientData.ClinicalPatient.RealEarData,
                     MeasuredAudiograms = audiogram,
                 },
             };
+            foreach (var ear in new[] { create.Session.ClientData.ClinicalPatient.RealEarData.Left, create.Session.ClientData.ClinicalPatient.RealEarData.Right })
+            {
+                (ear.DataOriginRECD, ear.RECDMeasurementSetup) = (RealEarDataOrigin.Predicted, RECDMeasurementSetup.ITEFoamPlug);
+            }
+
             create.Commit();
         }
 
