@@ -6,7 +6,8 @@ namespace Phoenix.BusinessLogic.Tests;
 /// <summary>
 /// The prescription's legalizer limits read the client's RECD (254 GetRECD) by the origin the session holds: a client
 /// profile without real-ear data loads with the manufacturer's default values (243), a new session starts not measured
-/// (267); both are prescribed with the predicted RECD, as a client without real-ear data is. A RECD the office's real-ear
+/// (267), and fresh real-ear data hold the enum's default (214 AudiometricDataContext); all are prescribed with the
+/// predicted RECD, as a client without real-ear data is. A RECD the office's real-ear
 /// measurement entered (243: Manual) is prescribed as the measured one.
 /// </summary>
 public class RealEarOriginPrescriptionTests
@@ -21,6 +22,7 @@ public class RealEarOriginPrescriptionTests
     [Theory]
     [InlineData(RealEarDataOrigin.ManufacturerDefaultValuesRecd)]
     [InlineData(RealEarDataOrigin.NotMeasured)]
+    [InlineData(default(RealEarDataOrigin))]
     public void AClientWithoutAMeasuredRecdIsPrescribedWithThePredictedRecd(RealEarDataOrigin origin)
     {
         Assert.Equal(FeedbackLimit(null), FeedbackLimit(origin));
