@@ -9,6 +9,7 @@ using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Microsoft.Extensions.DependencyInjection;
+using DeviceLayer.Managers.Tests;
 using Phoenix.BusinessLogic.Tests;
 using Level = Galmeria.Phoenix.BusinessLogic.Level;
 using LevelId = Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.LevelId;
@@ -192,11 +193,14 @@ public partial class ExternalMeasurementTests
         // programming media, here the wired medium of the hearing-instrument stand-in), then the shared one.
         new Syrora.MpHal.MediumDetectionManager.Composition.ContainerConfiguration().Configure(services);
         services.AddSingleton<Syrora.MpHal.MediumService.IMediumDetection>(new HearingInstrument.StandIn.WiredMediumDetection());
-        services.AddSingleton<Syrora.MpHal.MediumService.IMediumService>(
-            new HearingInstrument.StandIn.HearingInstrumentMediumService(new HearingInstrument.StandIn.HearingInstrumentDevice(), "Left"));
+        // The instruments the fitting software fits, as its start's container build (176) registers them.
+        services.AddSingleton<Syrora.MpHal.HIConnectionManager.IInstrumentFilterProvider>(new Galmeria.Phoenix.Application.Bootstrapper.AllInstrumentFilterProvider());
         new Syrora.MpHal.Composition.Common.ContainerConfiguration().Configure(services);
         Syrora.MpHal.Composition.Common.Extensions.EmulationComposition.Composition.Configure(services);
         new Syrora.MpHal.Composition.Extensions.ContainerConfiguration().Configure(services);
+        // The stand-in's wired medium, over the emulation's medium service.
+        services.AddSingleton<Syrora.MpHal.MediumService.IMediumService>(
+            new HearingInstrument.StandIn.HearingInstrumentMediumService(airConduction ? new HearingInstrument.StandIn.HearingInstrumentDevice().WithHiid(20264711) : new HearingInstrument.StandIn.HearingInstrumentDevice(), "Left"));
         // The installed product models (a configuration database written by MpConfig's own package writer): the instrument
         // model's constants (its bands, feedback limit, soft gain limits, anti-feedback thresholds), its programs and the
         // units its fitting writes, the brand's system variability (no pediatric settings), the AutoFit engine's
@@ -273,7 +277,11 @@ public partial class ExternalMeasurementTests
         }, airConduction ? model =>
         {
             Phoenix.FineTuning.Tests.InstrumentSimulationModel.Describe(model);
-            (model.HiidInterface, model.HiidMappings) = (DeviceLayer.Managers.Tests.InstrumentModel.HiidInterface, DeviceLayer.Managers.Tests.InstrumentModel.HiidMappings);
+            // The instrument model's identity, memory and actions, as the device-layer tests give them.
+            (model.HiidInterface, model.HiidMappings, model.HiidMemoryMap) = (InstrumentModel.HiidInterface, InstrumentModel.HiidMappings, InstrumentModel.HiidMemoryMap);
+            (model.HiidReaders, model.HiidWriters) = ([InstrumentModel.VersionReader, InstrumentModel.VersionVectorReader, InstrumentModel.DateReader], [InstrumentModel.VersionWriter, InstrumentModel.VersionVectorWriter, InstrumentModel.DateWriter]);
+            (model.RuntimeMemoryMap, model.RuntimeCommandMap, model.RuntimeCommandMapVersion) = (new(InstrumentModel.RuntimeMemoryMap), new(InstrumentModel.RuntimeCommandMap), InstrumentModel.RuntimeCommandMapVersion);
+            (model.DefaultProductionSettings, model.ActionsInterface, model.ActionsBindings, model.ActionWorkflows) = (InstrumentModel.DefaultProductionSettings, InstrumentModel.ActionsInterface, InstrumentModel.ActionsBindings, [.. InstrumentModel.ActionWorkflows.Values]);
             // The simulation model's map (its general units), its program template holding the program units above.
             var map = model.ProdRegsMap = new System.Xml.Linq.XElement(model.ProdRegsMap);
             map.Element("RestrictedVariableTypes").Add(new System.Xml.Linq.XElement("VariableType", new System.Xml.Linq.XAttribute("Type", "MatrixDouble")));
@@ -364,6 +372,41 @@ public partial class ExternalMeasurementTests
             create.Commit();
         }
 
+        if (airConduction)
+        {
+            ConnectAsync(container).GetAwaiter().GetResult();
+        }
+
         return container;
+    }
+
+    /// <summary>
+    /// Detects the instrument of the wired medium and connects it (exclusive connect) in the medium connection "session" of the
+    /// fitting session, as the device-layer tests connect it.
+    /// </summary>
+    private static async Task ConnectAsync(IContainer container)
+    {
+        var connections = container.Resolve<Syrora.MpHal.HIConnectionManager.IHIConnectionManager>();
+        string port = null;
+        connections.InstrumentDetected += (_, e) => port = e.Instrument.Port;
+        var dbg = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        connections.DetectError += (_, e) => dbg.Enqueue("err " + System.Text.Json.JsonSerializer.Serialize(e, new System.Text.Json.JsonSerializerOptions { IncludeFields = true }));
+        connections.DetectStateChanged += (_, e) => dbg.Enqueue("state " + System.Text.Json.JsonSerializer.Serialize(e));
+        connections.CreateSession("session", new Syrora.MpHal.HIConnectionManager.SessionInfo { ApplicationId = 1, ApplicationVersion = new Version(1, 0) });
+        await connections.AssignMediumAsync("session", "Name=Wired;SerialNo=7");
+        await connections.DetectAsync("session");
+        Assert.True(SpinWait.SpinUntil(() => port != null, TimeSpan.FromSeconds(20)), string.Join("\n", dbg));
+        await connections.ConnectAsync("session", port, "20264711", Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive);
+        Assert.True(container.Resolve<IMediumConnectionStorage>().TryGetOrCreateMediumConnectionForWrite("session", out var medium));
+        using (medium)
+        {
+            medium.Session.MediumConnectionId = "session";
+            medium.Session.FittingSessionId = SessionId;
+            medium.Session.ConnectionState = new Sideable<InstrumentConnectionState> { Left = new InstrumentConnectionState
+            {
+                CommunicationPort = port, ConnectionStatus = InstrumentConnectionStatus.Connected, PersistenceStatus = InstrumentPersistenceStatus.Persisted,
+            } };
+            medium.Commit();
+        }
     }
 }
