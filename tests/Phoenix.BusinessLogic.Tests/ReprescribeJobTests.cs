@@ -7,6 +7,7 @@ using Galmeria.Phoenix.BusinessLogic.ReprescribeManager;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Microsoft.Extensions.DependencyInjection;
 using Phoenix.Serialize;
+using System.Xml.Linq;
 
 namespace Phoenix.BusinessLogic.Tests;
 
@@ -64,12 +65,31 @@ public class ReprescribeJobTests
         Assert.True(Map(provider.GetRequiredService<ISessionStorage>().GetSessionForRead("session-1"))[0][12] > 0);
     }
 
+    /// <summary>
+    /// The instrument's global volume control settings (a general unit of its product model) are neither prescribed anew
+    /// nor dropped by a represcription: it keeps what the instrument holds.
+    /// </summary>
+    [Fact]
+    public void ReprescriptionKeepsTheInstrumentsGlobalVolumeControl()
+    {
+        var prodRegsMap = new XElement(GainJobTests.ProdRegsMap);
+        prodRegsMap.Element("Units").Add(XElement.Parse("<Unit Name='VolumeControlGlobal' ProdRegsScope='General'><Properties>" +
+            "<Property Name='ReserveGain' Type='String'/><Property Name='Type' Type='String'/></Properties></Unit>"));
+        using var provider = ComposeFittedSession(new ReprescriptionBroker(), prodRegsMap);
+
+        provider.GetRequiredService<IReprescribeManager>().ReprescribePrograms("session-1", ReprescriptionCause.AudiogramChanged,
+            new Sideable<ProgramSlot[]> { Left = new[] { ProgramSlot.Program1 } }, new ReprescriptionOptions());
+
+        var units = provider.GetRequiredService<ISessionStorage>().GetSessionForRead("session-1").HISystemConfiguration.HIProdRegs.Left.GeneralUnits;
+        Assert.Equal("Dynamic", units.Single(u => u.Name == "VolumeControlGlobal").StringValue.Single(v => v.Name == "ReserveGain").Value);
+    }
+
     /// <summary>A session whose left instrument's program 1 was fitted and fine-tuned to 0 dB gain before a change.</summary>
-    private static DryIoc.IContainer ComposeFittedSession(ReprescriptionBroker broker)
+    private static DryIoc.IContainer ComposeFittedSession(ReprescriptionBroker broker, XElement prodRegsMap = null)
     {
         var constants = PrescriptionComposition.Constants();
         constants["CCP.AudiogramThresholdAFB"] = new[] { new double[] { 250, 500, 1000, 2000, 4000, 8000 }, new double[] { 40, 40, 40, 40, 40, 40 } };
-        var provider = PrescriptionComposition.Compose(constants, GainJobTests.ProdRegsMap, new Dictionary<string, string[]>
+        var provider = PrescriptionComposition.Compose(constants, prodRegsMap ?? GainJobTests.ProdRegsMap, new Dictionary<string, string[]>
         {
             ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
             ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
@@ -97,7 +117,7 @@ public class ReprescribeJobTests
             transaction.Session.FittingControlState = new FittingControlState();
             // The fitting read from the instrument carries its global volume control settings and its (unmeasured) feedback limit.
             var left = transaction.Session.HISystemConfiguration.HIProdRegs.Left;
-            left.GeneralUnits = (left.GeneralUnits ?? Array.Empty<ProdRegsUnit>()).Append(new ProdRegsUnit
+            left.GeneralUnits = (left.GeneralUnits ?? Array.Empty<ProdRegsUnit>()).Where(u => u.Name != "VolumeControlGlobal").Append(new ProdRegsUnit
             {
                 Name = "VolumeControlGlobal",
                 StringValue = new[] { new StringProdRegs { Name = "ReserveGain", Value = "Dynamic" }, new StringProdRegs { Name = "Type", Value = "Standard" } },
