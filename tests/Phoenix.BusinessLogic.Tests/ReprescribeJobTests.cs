@@ -66,8 +66,8 @@ public class ReprescribeJobTests
     }
 
     /// <summary>
-    /// The instrument's global volume control settings (a general unit of its product model) are neither prescribed anew
-    /// nor dropped by a represcription: it keeps what the instrument holds.
+    /// A represcription keeps the global volume control settings the instrument holds (a general unit of its product model
+    /// that nothing prescribes from the client's data).
     /// </summary>
     [Fact]
     public void ReprescriptionKeepsTheInstrumentsGlobalVolumeControl()
