@@ -24,6 +24,8 @@ internal static class CommunicationStatesExtensions
         // Each check is independent, so the order of these lines does not change the combined
         // result. A new hardware-layer flag is ignored until a line like this is added for it.
         // Enum.HasFlag returns true for a flag whose value is zero, whatever the input.
+        if (communicationStates.HasFlag(global::Syrora.MpHal.HIConnectionManager.CommunicationStates.Ready)) result = result != null ? result | CommunicationStates.Ready : CommunicationStates.Ready;
+        if (communicationStates.HasFlag(global::Syrora.MpHal.HIConnectionManager.CommunicationStates.Busy)) result = result != null ? result | CommunicationStates.Busy : CommunicationStates.Busy;
         if (communicationStates.HasFlag(global::Syrora.MpHal.HIConnectionManager.CommunicationStates.NotReady)) result = result != null ? result | CommunicationStates.NotReady : CommunicationStates.NotReady;
         if (communicationStates.HasFlag(global::Syrora.MpHal.HIConnectionManager.CommunicationStates.Closed)) result = result != null ? result | CommunicationStates.Closed : CommunicationStates.Closed;
         if (communicationStates.HasFlag(global::Syrora.MpHal.HIConnectionManager.CommunicationStates.Closing)) result = result != null ? result | CommunicationStates.Closing : CommunicationStates.Closing;

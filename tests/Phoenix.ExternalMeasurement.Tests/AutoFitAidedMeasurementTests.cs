@@ -100,15 +100,23 @@ public class AutoFitAidedMeasurementTests
         var queue = container.Resolve<IActionQueue>();
         queue.Register(failures);
         var sessions = container.Resolve<ISessionStorage>();
+        double[] Recdd() => sessions.GetSessionForRead(SessionId).HISystemConfiguration.HIProdRegs.Left.GeneralUnits
+            .Single(unit => unit.Name == "RealEarCompensation").VectorDouble.Single(value => value.Name == "RECDD").Value;
         var answer = service.Answer;
-        var aided = 0;
+        var aided = new List<double[]>();
         service.Answer = (method, args) =>
         {
-            // The module ends each equalization and measurement at once with its levels.
+            // The module ends each equalization and measurement at once with its levels; each aided measurement is taken with the
+            // real-ear compensation the instrument then holds.
             if (method.Name is nameof(IRemService.StartEqualization) or nameof(IRemService.StartMeasurement))
             {
                 var type = method.Name == nameof(IRemService.StartEqualization) ? RemActivityType.Equalization : (RemActivityType)args[1];
-                var (input, output) = type == RemActivityType.AutoAidedMeasurement ? (55, aided++ == 0 ? 85 : 100) : (65, 70);
+                if (type == RemActivityType.AutoAidedMeasurement)
+                {
+                    aided.Add(Recdd());
+                }
+
+                var (input, output) = type == RemActivityType.AutoAidedMeasurement ? (55, aided.Count == 1 ? 85 : 100) : (65, 70);
                 Task.Run(() => module.RemActivityStatusChanged(new RemActivityState
                 {
                     ActivityType = type, ActivityStatus = RemActivityStatus.Done,
@@ -125,27 +133,27 @@ public class AutoFitAidedMeasurementTests
 
         manager.StartUnaidedMeasurement(SessionId, new RemMeasurementConfiguration { Side = [StrictSide.Left], MeasurementType = AutoFitMeasurementType.Unaided, InputLevels = [65] });
         Assert.True(queue.WaitForPendingActionsAsync(SessionId + "_AutoFitMeasurement").Wait(TimeSpan.FromSeconds(60)));
-        queue.WaitForPendingActionsAsync(SessionId).Wait();
         manager.StartAidedMeasurement(SessionId, new RemMeasurementConfiguration
         {
             Side = [StrictSide.Left], MeasurementType = AutoFitMeasurementType.RealEar, GainAdjustmentMode = GainAdjustmentMode.AdjustAutomatically, InputLevels = [65],
         });
-        Assert.True(SpinWait.SpinUntil(() => aided == 2 || !failures.All.IsEmpty, TimeSpan.FromSeconds(120)), string.Join("\n", failures.All));
-        Assert.True(queue.WaitForPendingActionsAsync(SessionId + "_AutoFitMeasurement").Wait(TimeSpan.FromSeconds(60)));
+        // The flow runs to its end (its queued measurement is done) or fails.
+        Assert.True(SpinWait.SpinUntil(() => !failures.All.IsEmpty || queue.WaitForPendingActionsAsync(SessionId + "_AutoFitMeasurement").Wait(0), TimeSpan.FromSeconds(120)));
         queue.WaitForPendingActionsAsync(SessionId).Wait();
 
-        var dbg = sessions.GetSessionForRead(SessionId).HISystemConfiguration.HIProdRegs.Left;
-        Assert.True(failures.All.IsEmpty, string.Join(",", dbg.GeneralUnits.Select(u => u.Name)) + " | " + string.Join(",", dbg.ProgramUnits[0].ProgramUnits.Select(u => u.Name)) + "\n" + string.Join("\n", failures.All));
+        Assert.True(failures.All.IsEmpty, string.Join("\n", failures.All));
         var session = sessions.GetSessionForRead(SessionId);
         var correction = session.ClientData.ClinicalPatient.RealEarData.Left.Correction;
         Assert.NotEmpty(correction.Values);
-        var general = session.HISystemConfiguration.HIProdRegs.Left.GeneralUnits;
-        var recdd = general.Single(unit => unit.Name == "RealEarCompensation").VectorDouble.Single(value => value.Name == "RECDD").Value;
-        Assert.Contains(general, unit => unit.Name == "VolumeControlGlobal");
+        // The represcription's real-ear compensation follows the saved correction (flat over the measured band): the measurement
+        // before the adjustment and the one after it.
+        var shift = Assert.Single(correction.Values.Distinct());
+        Assert.Equal(2, aided.Count);
+        Assert.All(aided[1].Zip(aided[0], (after, before) => after - before), difference => Assert.Equal(shift, difference, 3));
+        Assert.Contains(session.HISystemConfiguration.HIProdRegs.Left.GeneralUnits, unit => unit.Name == "VolumeControlGlobal");
         var state = (AutoFitManagerState)session.TemporaryData.GetBinauralValue(nameof(AutoFitManagerState));
         Assert.NotEmpty(state.AutoFitPrintDataSnapshot.Left.AfterAdjustment);
         Assert.Contains(nameof(RemMeasurementState.Completed), screen.States.Last());
-        Assert.Equal(string.Join(",", correction.Values), string.Join(",", recdd));
     }
 
     /// <summary>

@@ -118,7 +118,7 @@ public class AutoFitRemModuleTests
 
     /// <summary>
     /// Connects the composed AutoFit manager to the recorded module (its REM service offers no custom commands or tube
-    /// calibration) in the procedure (insertion gain unless told) and, once the module is activated, reports it connected.
+    /// calibration, nor target definitions) in the procedure (insertion gain unless told) and, once the module is activated, reports it connected.
     /// </summary>
     internal static (IContainer Container, IRemServiceCallback Module, Recorder<IRemService> Service) Connect(IFittingEngineEventBroker broker, RemProcedure procedure = RemProcedure.InsertionGain)
     {
@@ -129,6 +129,7 @@ public class AutoFitRemModuleTests
         {
             nameof(IRemService.Discovery) => Array.Empty<string>(),
             nameof(IRemService.RequestCalibration) => new Sideable<RemCalibration>(),
+            nameof(IRemService.GetRemTargetInfo) => new RemTargetInfo(),
             _ => null,
         };
         var (controller, controllerRecorder) = Recorder<IModuleController>.Create();

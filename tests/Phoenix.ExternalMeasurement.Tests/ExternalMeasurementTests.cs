@@ -182,25 +182,6 @@ public partial class ExternalMeasurementTests
     /// </summary>
     internal static IContainer ComposeContainer(IFittingEngineEventBroker broker, bool airConduction = false)
     {
-        var container = new Container().WithDependencyInjectionAdapter();
-        var services = new ServiceCollection();
-        new Galmeria.Phoenix.Common.Composition.Windows.ContainerConfiguration().Configure(services);
-        new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
-        Syrora.MpConfig.Composition.ContainerConfiguration.Configure(services);
-        new Galmeria.Phoenix.BusinessLogic.Composition.ContainerConfiguration().Configure(container);
-        new Galmeria.Phoenix.HardwareAbstraction.Composition.ContainerConfiguration().Configure(container);
-        // The device layer's Windows composition runs its Windows parts (122: the medium detection manager over the host's
-        // programming media, here the wired medium of the hearing-instrument stand-in), then the shared one.
-        new Syrora.MpHal.MediumDetectionManager.Composition.ContainerConfiguration().Configure(services);
-        services.AddSingleton<Syrora.MpHal.MediumService.IMediumDetection>(new HearingInstrument.StandIn.WiredMediumDetection());
-        // The instruments the fitting software fits, as its start's container build (176) registers them.
-        services.AddSingleton<Syrora.MpHal.HIConnectionManager.IInstrumentFilterProvider>(new Galmeria.Phoenix.Application.Bootstrapper.AllInstrumentFilterProvider());
-        new Syrora.MpHal.Composition.Common.ContainerConfiguration().Configure(services);
-        Syrora.MpHal.Composition.Common.Extensions.EmulationComposition.Composition.Configure(services);
-        new Syrora.MpHal.Composition.Extensions.ContainerConfiguration().Configure(services);
-        // The stand-in's wired medium, over the emulation's medium service.
-        services.AddSingleton<Syrora.MpHal.MediumService.IMediumService>(
-            new HearingInstrument.StandIn.HearingInstrumentMediumService(airConduction ? new HearingInstrument.StandIn.HearingInstrumentDevice().WithHiid(20264711) : new HearingInstrument.StandIn.HearingInstrumentDevice(), "Left"));
         // The installed product models (a configuration database written by MpConfig's own package writer): the instrument
         // model's constants (its bands, feedback limit, soft gain limits, anti-feedback thresholds), its programs and the
         // units its fitting writes, the brand's system variability (no pediatric settings), the AutoFit engine's
@@ -221,7 +202,7 @@ public partial class ExternalMeasurementTests
             "</Units><ProgramTemplateGroups><ProgramTemplateGroup><ProgramTemplate Name='PTM.Template.General'/><Units><Unit Link='FeedbackLimit'/><Unit Link='AntiFeedback'/><Unit Link='Gain'/></Units>" +
             "</ProgramTemplateGroup></ProgramTemplateGroups></ProdRegs>");
         var flat = new double[AudiologicalConstants.StandardSpecificationFrequencies.Length];
-        services.AddProductModels(new Dictionary<string, object>
+        var constants = new Dictionary<string, object>
         {
             ["ASTHI.GainMPOInterfaceCenterFrequencies"] = bands,
             ["ASTHI.IGMaxInterfaceCenterFrequencies"] = bands,
@@ -244,7 +225,8 @@ public partial class ExternalMeasurementTests
             ["ASTHI.VentLength"] = 10.0,
             ["ASTHI.OpenDomeResponseInternal"] = flat,
             ["ASTHI.OpenDomeResponseExternal"] = flat,
-        }, new Dictionary<string, string[]>
+        };
+        var variants = new Dictionary<string, string[]>
         {
             ["FVM.FittingBands"] = ["FVM.FittingBands.Bands16"],
             ["FVM.UserProgramTemplates"] = ["PTM.Template.General"],
@@ -254,7 +236,8 @@ public partial class ExternalMeasurementTests
             ["FVM.TinnitusTreatment"] = ["FVM.TinnitusTreatment.NotAvailable"],
             ["FVM.FrequencyLowering"] = ["FVM.FrequencyLowering.NotAvailable"],
             ["FSVM.PediatricSettings"] = ["FSVM.PediatricSettings.NotAvailable"],
-        }, new Dictionary<(string, string), System.Xml.Linq.XElement>
+        };
+        var components = new Dictionary<(string, string), System.Xml.Linq.XElement>
         {
             // The AutoFit engine's REM features printed with a measurement, REM mode's trimmers and AutoFit's correction limit, as
             // the program ships them (198's and 214's ConfigurationData).
@@ -268,29 +251,111 @@ public partial class ExternalMeasurementTests
             // The acoustical model the program ships, which the response engine converts targets between environments with.
             [("AcousticalTransformation", "AcousticalModel")] = System.Xml.Linq.XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData",
                 "PlatformConfiguration.ComponentConfiguration.AcousticalTransformation.AcousticalModel.xml")),
-        }, programUnits, new Dictionary<string, Dictionary<string, string>>
+        };
+        var hipc = new Dictionary<string, Dictionary<string, string>>
         {
             // The instrument's acoustics: an open dome on a 3 mm vent, fitting level 85.
             ["HIPC.Earpiece.OpenDome"] = new() { ["Type"] = "HIPC.Earpiece.Type.Dome" },
             ["HIPC.Vent.Vent3mm"] = new() { ["EquivalentDiameter"] = "3" },
+            ["HIPC.Vent.A"] = new() { ["EquivalentDiameter"] = "3" },
             ["HIPC.FittingLevel.Level85"] = new() { ["Level"] = "85" },
-        }, airConduction ? model =>
+        };
+        // An air-conduction instrument: what the device simulation reads (the fine-tuning tests' simulation model), its map's
+        // general units with the program template's units above.
+        void Simulated(DeviceLayer.Engines.Tests.ModelFixture model)
         {
             Phoenix.FineTuning.Tests.InstrumentSimulationModel.Describe(model);
-            // The instrument model's identity, memory and actions, as the device-layer tests give them.
-            (model.HiidInterface, model.HiidMappings, model.HiidMemoryMap) = (InstrumentModel.HiidInterface, InstrumentModel.HiidMappings, InstrumentModel.HiidMemoryMap);
-            (model.HiidReaders, model.HiidWriters) = ([InstrumentModel.VersionReader, InstrumentModel.VersionVectorReader, InstrumentModel.DateReader], [InstrumentModel.VersionWriter, InstrumentModel.VersionVectorWriter, InstrumentModel.DateWriter]);
-            (model.RuntimeMemoryMap, model.RuntimeCommandMap, model.RuntimeCommandMapVersion) = (new(InstrumentModel.RuntimeMemoryMap), new(InstrumentModel.RuntimeCommandMap), InstrumentModel.RuntimeCommandMapVersion);
-            (model.DefaultProductionSettings, model.ActionsInterface, model.ActionsBindings, model.ActionWorkflows) = (InstrumentModel.DefaultProductionSettings, InstrumentModel.ActionsInterface, InstrumentModel.ActionsBindings, [.. InstrumentModel.ActionWorkflows.Values]);
             // The simulation model's map (its general units), its program template holding the program units above.
             var map = model.ProdRegsMap = new System.Xml.Linq.XElement(model.ProdRegsMap);
             map.Element("RestrictedVariableTypes").Add(new System.Xml.Linq.XElement("VariableType", new System.Xml.Linq.XAttribute("Type", "MatrixDouble")));
             var program = programUnits.Element("Units").Elements().Where(unit => map.Element("Units").Elements().All(general => (string)general.Attribute("Name") != (string)unit.Attribute("Name"))).ToList();
             map.Element("Units").Add(program);
             map.Element("ProgramTemplateGroups").Element("ProgramTemplateGroup").Element("Units").Add(program.Select(unit => new System.Xml.Linq.XElement("Unit", new System.Xml.Linq.XAttribute("Link", (string)unit.Attribute("Name")))));
-        } : null);
-        container.Populate(services);
-        container.RegisterInstance(broker, IfAlreadyRegistered.Replace);
+            // The programs the program prescribes besides (phone, shadow and TV, in their slots) hold none of them.
+            map.Element("ProgramTemplateGroups").Add(System.Xml.Linq.XElement.Parse(
+                "<ProgramTemplateGroup Name='Other'><ProgramTemplates><ProgramTemplate Name='PTM.Template.AutoPhone'/><ProgramTemplate Name='PTM.Template.ShadowInherit'/>" +
+                "<ProgramTemplate Name='PTM.Template.TV'/></ProgramTemplates><Units/></ProgramTemplateGroup>"));
+            System.Xml.Linq.XElement Restrictions(string property) => map.Element("ProdRegsProgramProperties").Elements().Single(p => (string)p.Attribute("Name") == property).Element("Restrictions");
+            Restrictions("ProgramSlot").Add(new[] { "Autophone", "AutophoneShadow", "TVBox1" }.Select(slot => new System.Xml.Linq.XElement("Restriction", new System.Xml.Linq.XAttribute("Value", slot))));
+            Restrictions("ProgramTemplate").Add(new[] { "AutoPhone", "ShadowInherit", "TV" }.Select(template => new System.Xml.Linq.XElement("Restriction", new System.Xml.Linq.XAttribute("Value", "PTM.Template." + template))));
+            // The instrument's platform configuration key holds its fitting level (not set: the removable speaker selects it),
+            // stored beside its removable speaker.
+            var hiid = new System.Xml.Linq.XElement(model.HiidInterface.Document);
+            hiid.Descendants("HIIDEntry").Single(entry => (string)entry.Attribute("Name") == "EIMHardwarePlatformConfigurationKey").Element("Properties").Add(System.Xml.Linq.XElement.Parse(
+                "<Property Name='FittingLevel' Type='String' KeyRef='K5'><Restrictions><Restriction Value='Undefined' /></Restrictions></Property>"));
+            model.HiidInterface = new() { Version = model.HiidInterface.Version, Document = hiid };
+            model.HiidMemoryMap = new System.Xml.Linq.XElement(model.HiidMemoryMap);
+            var speaker = model.HiidMemoryMap.Descendants("variable").Single(variable => (string)variable.Attribute("name") == "removable_speaker");
+            var level = new System.Xml.Linq.XElement(speaker);
+            level.SetAttributeValue("name", "fitting_level");
+            level.SetAttributeValue("address", "12");
+            speaker.AddAfterSelf(level);
+            model.HiidMappings = new System.Xml.Linq.XElement(model.HiidMappings);
+            model.HiidMappings.Descendants("Variables").First().Add(System.Xml.Linq.XElement.Parse(
+                "<Variable Register='hiid.FittingIdentity.fitting_level' LinkValue='FittingLevel'><Enumerations><Enumeration ID='Undefined' Value='0' /></Enumerations></Variable>"));
+            // As the device-data tests write device data to the instrument: the fitted side and fitting id by their runtime names, the
+            // runtime memory map holding the HIID's fitting identity and wireless names (NVRAM files 13 and 6).
+            foreach (var (link, register) in new[] { ("FittedSide", "FittedSide"), ("FittingID", "FittingID") })
+            {
+                model.HiidMappings.Descendants("Variable").Single(v => (string)v.Attribute("LinkValue") == link).SetAttributeValue("Register", "hiid_pack.application_staging_xble." + register);
+            }
+
+            model.RuntimeMemoryMap.Element("pools").Element("pool").Element("locInfos").Add(
+                System.Xml.Linq.XElement.Parse("<locInfo name='identity'><locator kind='nvram_fs' index='13' /></locInfo>"),
+                System.Xml.Linq.XElement.Parse("<locInfo name='wireless'><locator kind='nvram_fs' index='6' /></locInfo>"));
+            var views = model.HiidMemoryMap.Element("views").Elements("view").ToList();
+            model.RuntimeMemoryMap.Element("views").Elements("view").Single(v => (string)v.Attribute("name") == "hiid").Element("views").Add(
+                new System.Xml.Linq.XElement(views.Single(v => (string)v.Attribute("name") == "hiid").Element("views").Elements("view").Single(v => (string)v.Attribute("name") == "FittingIdentity")));
+            model.RuntimeMemoryMap.Element("views").Add(new System.Xml.Linq.XElement(views.Single(v => (string)v.Attribute("name") == "aufw_pack")));
+
+        }
+
+        IContainer container = null;
+        IContainer Join(IServiceCollection services)
+        {
+            container = new Container().WithDependencyInjectionAdapter();
+            new Galmeria.Phoenix.BusinessLogic.Composition.ContainerConfiguration().Configure(container);
+            new Galmeria.Phoenix.HardwareAbstraction.Composition.ContainerConfiguration().Configure(container);
+            container.Populate(services);
+            container.RegisterInstance(broker, IfAlreadyRegistered.Replace);
+            return container;
+        }
+
+        Host host = null;
+        if (airConduction)
+        {
+            // The device layer as the device-layer tests compose it (their host, on the stand-in's wired medium and its instrument
+            // model), the fitting software's services and the installed product models in it.
+            host = new Host(services =>
+            {
+                new Galmeria.Phoenix.Common.Composition.Windows.ContainerConfiguration().Configure(services);
+                new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
+                // The instruments the fitting software fits, as its start's container build (176) registers them.
+                services.AddSingleton<Syrora.MpHal.HIConnectionManager.IInstrumentFilterProvider>(new Galmeria.Phoenix.Application.Bootstrapper.AllInstrumentFilterProvider());
+            }, model =>
+            {
+                ProductModels.Describe(model, constants, variants, components, programUnits, hipc, Simulated);
+                model.Container = services => Join(services);
+            });
+        }
+        else
+        {
+            var services = new ServiceCollection();
+            new Galmeria.Phoenix.Common.Composition.Windows.ContainerConfiguration().Configure(services);
+            new Galmeria.Phoenix.Configuration.Composition.ContainerConfiguration().Configure(services);
+            Syrora.MpConfig.Composition.ContainerConfiguration.Configure(services);
+            // The device layer's Windows composition runs its Windows parts (122: the medium detection manager over the host's
+            // programming media, here the wired medium of the hearing-instrument stand-in), then the shared one.
+            new Syrora.MpHal.MediumDetectionManager.Composition.ContainerConfiguration().Configure(services);
+            services.AddSingleton<Syrora.MpHal.MediumService.IMediumDetection>(new HearingInstrument.StandIn.WiredMediumDetection());
+            services.AddSingleton<Syrora.MpHal.MediumService.IMediumService>(
+                new HearingInstrument.StandIn.HearingInstrumentMediumService(new HearingInstrument.StandIn.HearingInstrumentDevice(), "Left"));
+            new Syrora.MpHal.Composition.Common.ContainerConfiguration().Configure(services);
+            Syrora.MpHal.Composition.Common.Extensions.EmulationComposition.Composition.Configure(services);
+            new Syrora.MpHal.Composition.Extensions.ContainerConfiguration().Configure(services);
+            services.AddProductModels(constants, variants, components, programUnits, hipc);
+            Join(services);
+        }
 
         // The fitted instrument on the left, first fitted with NAL-NL2 through the prescription engine: the tests' instrument model
         // as a bone-anchored instrument, whose vent compensation is none.
@@ -312,9 +377,12 @@ public partial class ExternalMeasurementTests
         };
         if (airConduction)
         {
-            // The simulation model's generic model and platform.
-            key.Properties = [.. key.Properties, new StringProperty("HIPC.GenericModel", "HIPC.GenericModel.GM7"), new StringProperty("HIPC.HardwarePlatform", "HIPC.HardwarePlatform.HP1"),
-                new StringProperty("HIPC.RemovableSpeaker", "HIPC.RemovableSpeaker.Yes")];
+            // The simulation model's generic model and platform; the acoustics under the names the instrument model's HIID interface
+            // gives them (its 3 mm vent is vent A).
+            key.Properties = [.. key.Properties.Where(property => property.Name != "HIPC.Vent"), new StringProperty("HIPC.GenericModel", "HIPC.GenericModel.GM7"),
+                new StringProperty("HIPC.HardwarePlatform", "HIPC.HardwarePlatform.HP1"), new StringProperty("HIPC.RemovableSpeaker", "HIPC.RemovableSpeaker.Yes"),
+                new StringProperty("HIPC.Vent", "HIPC.Vent.A"), new StringProperty("HIPC.EarPiece", "HIPC.EarPiece.A"), new StringProperty("HIPC.Hook", "HIPC.Hook.B"),
+                new StringProperty("HIPC.Tubing", "HIPC.Tubing.B"), new StringProperty("HIPC.FittingLevelAcoustics", "HIPC.FittingLevelAcoustics.A")];
         }
 
         var engine = container.Resolve<Galmeria.Phoenix.BusinessLogic.PrescriptionEngine.IPrescriptionEngine>();
@@ -322,10 +390,18 @@ public partial class ExternalMeasurementTests
         {
             Left = new InstrumentSelectionData { InstrumentKey = key, InstrumentGeneration = "1.0", Programs = engine.PrescribePrograms(client, preferences, new Sideable<HipcConfiguration> { Left = key }).Left },
         };
+        if (airConduction)
+        {
+            // What the connected instrument holds of its identity (its pin code, device name and companion).
+            (instruments.Left.PinCode, instruments.Left.GapDeviceName, instruments.Left.CompanionSerialNumber) = ("0000", "Stand-in HI", "20264712");
+        }
+
         Assert.True(container.Resolve<ISessionStorage>().TryGetOrCreateSessionForWrite(SessionId, out var create));
         using (create)
         {
             create.Session.SessionId = SessionId;
+            // The client's session is loaded (its instrument, once connected, is programmed with what the session commits).
+            create.Session.IsCompleted = airConduction;
             create.Session.InstrumentSelection = instruments;
             create.Session.HISystemConfiguration = engine.PrescribeProdRegs(client, instruments, preferences);
             // The fitting read from the instrument also carries the registers the gain trimmer reads: its (unmeasured) feedback
@@ -372,41 +448,23 @@ public partial class ExternalMeasurementTests
             create.Commit();
         }
 
-        if (airConduction)
+        if (host != null)
         {
-            ConnectAsync(container).GetAwaiter().GetResult();
+            // The instrument is connected in the fitting session's medium connection.
+            var port = host.ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive).GetAwaiter().GetResult();
+            Assert.True(container.Resolve<IMediumConnectionStorage>().TryGetOrCreateMediumConnectionForWrite("session", out var medium));
+            using (medium)
+            {
+                medium.Session.MediumConnectionId = "session";
+                medium.Session.FittingSessionId = SessionId;
+                medium.Session.ConnectionState = new Sideable<InstrumentConnectionState> { Left = new InstrumentConnectionState
+                {
+                    CommunicationPort = port, ConnectionStatus = InstrumentConnectionStatus.Connected, PersistenceStatus = InstrumentPersistenceStatus.Persisted,
+                } };
+                medium.Commit();
+            }
         }
 
         return container;
-    }
-
-    /// <summary>
-    /// Detects the instrument of the wired medium and connects it (exclusive connect) in the medium connection "session" of the
-    /// fitting session, as the device-layer tests connect it.
-    /// </summary>
-    private static async Task ConnectAsync(IContainer container)
-    {
-        var connections = container.Resolve<Syrora.MpHal.HIConnectionManager.IHIConnectionManager>();
-        string port = null;
-        connections.InstrumentDetected += (_, e) => port = e.Instrument.Port;
-        var dbg = new System.Collections.Concurrent.ConcurrentQueue<string>();
-        connections.DetectError += (_, e) => dbg.Enqueue("err " + System.Text.Json.JsonSerializer.Serialize(e, new System.Text.Json.JsonSerializerOptions { IncludeFields = true }));
-        connections.DetectStateChanged += (_, e) => dbg.Enqueue("state " + System.Text.Json.JsonSerializer.Serialize(e));
-        connections.CreateSession("session", new Syrora.MpHal.HIConnectionManager.SessionInfo { ApplicationId = 1, ApplicationVersion = new Version(1, 0) });
-        await connections.AssignMediumAsync("session", "Name=Wired;SerialNo=7");
-        await connections.DetectAsync("session");
-        Assert.True(SpinWait.SpinUntil(() => port != null, TimeSpan.FromSeconds(20)), string.Join("\n", dbg));
-        await connections.ConnectAsync("session", port, "20264711", Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive);
-        Assert.True(container.Resolve<IMediumConnectionStorage>().TryGetOrCreateMediumConnectionForWrite("session", out var medium));
-        using (medium)
-        {
-            medium.Session.MediumConnectionId = "session";
-            medium.Session.FittingSessionId = SessionId;
-            medium.Session.ConnectionState = new Sideable<InstrumentConnectionState> { Left = new InstrumentConnectionState
-            {
-                CommunicationPort = port, ConnectionStatus = InstrumentConnectionStatus.Connected, PersistenceStatus = InstrumentPersistenceStatus.Persisted,
-            } };
-            medium.Commit();
-        }
     }
 }

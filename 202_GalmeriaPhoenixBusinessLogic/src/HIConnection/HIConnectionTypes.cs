@@ -330,7 +330,5 @@ namespace Galmeria.Phoenix.BusinessLogic.HIConnection
         OtaFinished = 1L << 30, ReadyForSessionStart = 1L << 31, ApplicationIdle = 1L << 32,
         // Flag names 211 uses.
         BackgroundOperationsCompleted = 1L << 33, Flush1 = 1L << 34, Flush17 = 1L << 35, Flushed = 1L << 36, FlushedConfirmed = 1L << 37, FlushedThenParametersChangedThenFlushedAgain = 1L << 38, FlushingToDevice = 1L << 39, IsPaired = 1L << 40, LeakageLinkFaulty = 1L << 41, LinkStatus = 1L << 42, Linked = 1L << 43, NecLinkFaulty = 1L << 44, NotLinked = 1L << 45, PairFlush = 1L << 46, PairFlush17 = 1L << 47, PairStatus = 1L << 48, Unpaired = 1L << 49,
-        // Names 214's AutoFit half uses.
-        [EnumMember] Idle = 1L << 50,
     }
 }

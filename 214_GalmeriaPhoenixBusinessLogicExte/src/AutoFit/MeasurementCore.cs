@@ -118,10 +118,10 @@ internal class MeasurementCore : ILoggable, IAutoFitMeasurementCore, IHIConnecti
         }
         SessionData readableSession = sessionStorage.Value.GetSessionForRead(fittingSessionId);
 
-        // Programming is treated as done only when the device reports Idle during an aided run,
+        // Programming is treated as done only when the device reports Ready during an aided run,
         // and not while mute is being toggled, since muting also produces communication traffic
         // that must not release the waiting step.
-        if (communicationStates.HasFlag(CommunicationStates.Idle) &&
+        if (communicationStates.HasFlag(CommunicationStates.Ready) &&
             measurementDataAccessor.Value.IsAidedMeasurementInProgress(readableSession) &&
             !isAffectingMuteState)
         {
