@@ -62,10 +62,10 @@ namespace Syrora.MpHal.DeviceSimulationManager
         // The simulation manager's names: dB SPL for air conduction, dB re 1 µN for bone
         // anchored devices.
         dBSPL = DBSPL,
-        dBreV = 200,
+        dBreV = DBuN,
         // The fitting software's facade (227) reads the dB SPL output by this name.
         GainAtTm1 = DBSPL,
-        VoltageAfterHa = 2
+        VoltageAfterHa = DBuN
     }
 
     [DataContract]

@@ -38,7 +38,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         dB = DBGain,
         Dbfs = 40,
         SoundPressureLevel = DBSPL,
-        Dbvs = 41,
+        Dbvs = DBuN,
         // Names callers use
         DbHL = DBHL,
         DbSpl = DBSPL,

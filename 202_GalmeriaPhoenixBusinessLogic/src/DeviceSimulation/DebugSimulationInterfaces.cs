@@ -42,8 +42,8 @@ namespace Galmeria.Phoenix.BusinessLogic.DeviceSimulation
         DBuN,
         SoundPressureLevel = DBSPL,
         Dbspl = DBSPL,
-        VoltageAfterHa = 2,
-        DbVs = 3
+        VoltageAfterHa = DBuN,
+        DbVs = DBuN
     }
 
     /// <summary>
