@@ -160,6 +160,8 @@ public class DetectConnectTests
     {
         host.Get<IDetectManager>().StartDetection(SessionId, CommunicationMedium.WiredSerial, false);
         await host.Get<IActionQueue>().WaitForPendingActionsAsync(SessionId);
+        // The user connects once the detection has ended (its end reaches the queue after the start returned).
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForRead(SessionId, out var medium) && medium.DetectionStatus == InstrumentDetectionStatus.Ready);
         host.Get<IConnectManager>().Connect(SessionId, CommunicationMedium.WiredSerial, false);
         await host.Get<IActionQueue>().WaitForPendingActionsAsync(SessionId);
         await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => ConnectionStatus(host) == InstrumentConnectionStatus.MainCommunicationConnection);
