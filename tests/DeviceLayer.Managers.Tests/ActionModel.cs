@@ -41,6 +41,7 @@ internal static partial class InstrumentModel
                   <converter primValue="1" enumValue="Beep" />
                   <converter primValue="2" enumValue="Chime" />
                   <converter primValue="3" enumValue="ProgramChange" />
+                  <converter primValue="4" enumValue="IncomingCall" />
                 </convInfo>
                 <convInfo name="lights">
                   <converter primValue="0" enumValue="None" />

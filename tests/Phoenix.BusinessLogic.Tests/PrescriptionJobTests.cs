@@ -9,18 +9,23 @@ namespace Phoenix.BusinessLogic.Tests;
 
 public class PrescriptionJobTests
 {
-    /// <summary>The first fit of the tests' instrument for the client: program 1's prescribed units.</summary>
-    internal static ProdRegsUnit[] FirstFit(ClinicalPatientData client)
+    /// <summary>
+    /// The first fit of the tests' instrument for the client: program 1's prescribed units (with the model's units and its
+    /// program template's variants that a test adds, and the instrument's generation as its selection holds it).
+    /// </summary>
+    internal static ProdRegsUnit[] FirstFit(ClinicalPatientData client, XElement prodRegsMap = null, Dictionary<string, string[]> variants = null, string generation = null)
     {
-        using var provider = PrescriptionComposition.Compose(ProductModels.ProdRegsMap, new Dictionary<string, string[]>
+        var allVariants = new Dictionary<string, string[]>(variants ?? new())
         {
             ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
             ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
             ["PTM.MicPathInputGain"] = new[] { "PTM.MicPathInputGain.On" },
-        });
+        };
+        using var provider = PrescriptionComposition.Compose(prodRegsMap ?? ProductModels.ProdRegsMap, allVariants);
         var engine = provider.GetRequiredService<IPrescriptionEngine>();
         var preferences = new PreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" };
         var instruments = FirstFitJobTests.LeftInstrument();
+        instruments.Left.InstrumentGeneration = generation;
 
         var programs = engine.PrescribePrograms(client, preferences, new Sideable<HipcConfiguration> { Left = instruments.Left.InstrumentKey });
         instruments.Left.Programs = programs.Left;
@@ -41,6 +46,38 @@ public class PrescriptionJobTests
         var limit = antiFeedback.VectorDouble.Single(v => v.Name == "FeedbackLimit").Value;
         Assert.Equal(PrescriptionComposition.Bands.Length, limit.Length);
         Assert.All(limit.Zip(predicted), pair => Assert.True(pair.First <= pair.Second));
+    }
+
+    /// <summary>
+    /// The first fit of an instrument whose model has a NoiseSuppression unit: its registers hold the values the shipped
+    /// mappings give the program's variants (a legacy variant, a prescription variant, whether the program has a variant, the
+    /// beamformer pattern with the adaptation range's High).
+    /// </summary>
+    [Fact]
+    public void FirstFitWritesTheNoiseSuppressionRegistersThatTheProgramsVariantsMapTo()
+    {
+        var registers = new Dictionary<string, (string Variation, string Variant, string Value)>
+        {
+            ["TransientNoiseReductionControl"] = ("PTM.TransientNoiseReduction", "Medium", "OnMedium"),
+            ["SilencerControl"] = ("PTM.NoiseReductionMicSilencerAttenuation", "Insitu", "Insitu"),
+            ["WindNoiseReductionControl"] = ("PTM.WindNoiseAttenuationPrescription", "Medium", "On"),
+            ["NoiseReductionControl"] = ("PTM.NoiseReduction", "On", "On"),
+            ["BeamFormerPattern"] = ("PTM.BeamformerDirectionalityPatternPrescription", "AdaptiveCardioidPinnaInSitu", "AdaptiveDir"),
+            ["BeamFormerAndNoiseReductionTransition"] = ("PTM.BeamformerAndNoiseReductionTransitionPrescription", "AlwaysMaxHelp", "MostHelp"),
+            ["NoiseReductionAttenuationInSimple"] = ("PTM.NoiseReductionAttenuationInSimplePrescription", "Off", "Low"),
+            ["NoiseReductionAttenuationInComplex"] = ("PTM.NoiseReductionAttenuationInComplexPrescription", "Off", "VeryLow"),
+        };
+        var prodRegsMap = new XElement(ProductModels.ProdRegsMap);
+        prodRegsMap.Element("Units").Add(new XElement("Unit", new XAttribute("Name", "NoiseSuppression"), new XAttribute("ProdRegsScope", "Program"),
+            new XElement("Properties", registers.Keys.Select(name => new XElement("Property", new XAttribute("Name", name), new XAttribute("Type", "String"))))));
+        prodRegsMap.Descendants("ProgramTemplateGroup").Single().Element("Units").Add(new XElement("Unit", new XAttribute("Link", "NoiseSuppression")));
+        var variants = registers.Values.ToDictionary(r => r.Variation, r => new[] { $"{r.Variation}.{r.Variant}" });
+        variants["PTM.NoiseReduction"] = new[] { "PTM.NoiseReduction.On", "PTM.NoiseReduction.Off" };
+        variants["PTM.BeamformerDirLimitAdaptationRange"] = new[] { "PTM.BeamformerDirLimitAdaptationRange.Medium", "PTM.BeamformerDirLimitAdaptationRange.High" };
+
+        var noiseSuppression = FirstFit(FirstFitJobTests.Client(), prodRegsMap, variants, "1.0").Single(u => u.Name == "NoiseSuppression");
+
+        Assert.Equal(registers.ToDictionary(r => r.Key, r => r.Value.Value), noiseSuppression.StringValue.ToDictionary(v => v.Name, v => v.Value));
     }
 
     /// <summary>

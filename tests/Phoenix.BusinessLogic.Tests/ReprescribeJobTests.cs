@@ -84,6 +84,42 @@ public class ReprescribeJobTests
         Assert.Equal("Dynamic", units.Single(u => u.Name == "VolumeControlGlobal").StringValue.Single(v => v.Name == "ReserveGain").Value);
     }
 
+    /// <summary>
+    /// A represcription after an audiogram change keeps the feedback limit the fitter measured and the program's label (general
+    /// units of the instrument's model, as the product has them), while the program's gain is prescribed anew.
+    /// </summary>
+    [Fact]
+    public void ReprescriptionAfterAnAudiogramChangeKeepsTheMeasuredFeedbackLimitAndTheProgramLabel()
+    {
+        var prodRegsMap = new XElement(GainJobTests.ProdRegsMap);
+        prodRegsMap.Element("Units").Elements().Single(u => (string)u.Attribute("Name") == "FeedbackLimit").SetAttributeValue("ProdRegsScope", "General");
+        prodRegsMap.Descendants("Unit").Where(u => (string)u.Attribute("Link") == "FeedbackLimit").Remove();
+        prodRegsMap.Element("Units").Add(XElement.Parse("<Unit Name='ProgramLabels' ProdRegsScope='General'><Properties><Property Name='LabelP1' Type='String'/></Properties></Unit>"));
+        using var provider = ComposeFittedSession(new ReprescriptionBroker(), prodRegsMap);
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        var measured = Enumerable.Repeat(30.0, PrescriptionComposition.Bands.Length).ToArray();
+        Assert.True(storage.TryGetOrCreateSessionForWrite("session-1", out var transaction));
+        using (transaction)
+        {
+            var units = transaction.Session.HISystemConfiguration.HIProdRegs.Left.GeneralUnits;
+            var feedbackLimit = units.Single(u => u.Name == "FeedbackLimit");
+            feedbackLimit.VectorDouble.Single(v => v.Name == "GainLimitFor0dBLoopgain").Value = measured;
+            feedbackLimit.StringValue.Single(v => v.Name == "LimitHasBeenMeasured").Value = "True";
+            units.Single(u => u.Name == "ProgramLabels").StringValue.Single(v => v.Name == "LabelP1").Value = "Restaurant";
+            transaction.Commit();
+        }
+
+        provider.GetRequiredService<IReprescribeManager>().ReprescribePrograms("session-1", ReprescriptionCause.AudiogramChanged,
+            new Sideable<ProgramSlot[]> { Left = new[] { ProgramSlot.Program1 } }, new ReprescriptionOptions());
+
+        var session = storage.GetSessionForRead("session-1");
+        var general = session.HISystemConfiguration.HIProdRegs.Left.GeneralUnits;
+        Assert.Equal(measured, general.Single(u => u.Name == "FeedbackLimit").VectorDouble.Single(v => v.Name == "GainLimitFor0dBLoopgain").Value);
+        Assert.Equal("True", general.Single(u => u.Name == "FeedbackLimit").StringValue.Single(v => v.Name == "LimitHasBeenMeasured").Value);
+        Assert.Equal("Restaurant", general.Single(u => u.Name == "ProgramLabels").StringValue.Single(v => v.Name == "LabelP1").Value);
+        Assert.True(Map(session)[0][12] > Map(session)[0][0]);
+    }
+
     /// <summary>A session whose left instrument's program 1 was fitted and fine-tuned to 0 dB gain before a change.</summary>
     private static DryIoc.IContainer ComposeFittedSession(ReprescriptionBroker broker, XElement prodRegsMap = null)
     {
@@ -121,7 +157,12 @@ public class ReprescribeJobTests
             {
                 Name = "VolumeControlGlobal",
                 StringValue = new[] { new StringProdRegs { Name = "ReserveGain", Value = "Dynamic" }, new StringProdRegs { Name = "Type", Value = "Standard" } },
-            }).Append(new ProdRegsUnit { Name = "FeedbackLimit" }).ToArray();
+            }).ToArray();
+            if (left.GeneralUnits.All(u => u.Name != "FeedbackLimit"))
+            {
+                left.GeneralUnits = left.GeneralUnits.Append(new ProdRegsUnit { Name = "FeedbackLimit" }).ToArray();
+            }
+
             // The program's gain as fine-tuned before the change.
             foreach (var row in Map(transaction.Session))
             {

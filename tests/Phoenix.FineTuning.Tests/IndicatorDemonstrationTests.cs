@@ -11,8 +11,14 @@ public class IndicatorDemonstrationTests
 {
     private const string SessionId = "fitting-demo";
 
-    [Fact]
-    public async Task AnIndicatorIsDemonstratedOnTheConnectedInstrument()
+    /// <summary>
+    /// A beep the audible-indicator views demonstrate plays the instrument's tone: the program-change beep, and the accessory's
+    /// mobile ringtone (the incoming-call tone).
+    /// </summary>
+    [Theory]
+    [InlineData("ProgramChangeBeep", 3)]
+    [InlineData("MobileBeep", 4)]
+    public async Task AnIndicatorIsDemonstratedOnTheConnectedInstrument(string indicatorId, int tone)
     {
         var broker = new RecordingEventBroker();
         var host = Composition.DeviceBusinessLogic(broker,
@@ -45,11 +51,11 @@ public class IndicatorDemonstrationTests
             medium.Commit();
         }
 
-        manager.StartDemo(SessionId, StrictSide.Left, "ProgramChangeBeep", CancellationToken.None);
-        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => host.Device.ReadRam([1, 2], 32, 1)[0] == 3);
+        manager.StartDemo(SessionId, StrictSide.Left, indicatorId, CancellationToken.None);
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => host.Device.ReadRam([1, 2], 32, 1)[0] == tone);
 
-        // The instrument's indicator-demonstration variable holds the program-change tone (3) while it plays.
-        Assert.Equal(3, host.Device.ReadRam([1, 2], 32, 1)[0]);
-        Assert.Equal(new[] { ("ProgramChangeBeep", "started"), ("ProgramChangeBeep", "completed") }, broker.IndicatorDemos);
+        // The instrument's indicator-demonstration variable holds the tone while it plays.
+        Assert.Equal(tone, host.Device.ReadRam([1, 2], 32, 1)[0]);
+        Assert.Equal(new[] { (indicatorId, "started"), (indicatorId, "completed") }, broker.IndicatorDemos);
     }
 }

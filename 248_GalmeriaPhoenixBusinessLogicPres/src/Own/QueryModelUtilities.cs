@@ -23,10 +23,10 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
             Variants(queryVariabilityModel, hipcConfiguration, programSetup, ptmVariation)
                 .Where(ptmToProdRegs.ContainsKey).Select(variant => ptmToProdRegs[variant]).Distinct().ToArray();
 
-        /// <summary>True when the program offers one of the variants.</summary>
+        /// <summary>True when the program offers one of the variants (given by their names without the variation's).</summary>
         public bool ContainsVariation(IQueryVariabilityModel queryVariabilityModel, HipcConfiguration hipcConfiguration,
             ProgramSetup programSetup, string PTMVariation, params string[] PTMVariants) =>
-            Variants(queryVariabilityModel, hipcConfiguration, programSetup, PTMVariation).Any(PTMVariants.Contains);
+            Variants(queryVariabilityModel, hipcConfiguration, programSetup, PTMVariation).Any(variant => PTMVariants.Contains(PtmStructure.Split(variant)?.Value));
 
         /// <summary>As <see cref="ContainsVariation"/>; null when the program has no such variation.</summary>
         public bool? SafeContainsVariation(IQueryVariabilityModel queryVariabilityModel, HipcConfiguration hipcConfiguration,
