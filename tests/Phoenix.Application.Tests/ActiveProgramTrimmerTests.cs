@@ -37,7 +37,7 @@ public class ActiveProgramTrimmerTests
                         ProgramUnits = new[] { new ProgramProdRegs
                         {
                             ProgramId = activeProgram,
-                            ProgramUnits = new[] { new ProdRegsUnit { Name = "PowerBass", StringValue = new[] { new StringProdRegs { Name = "PowerBass", Value = "Off" } } } },
+                            ProgramUnits = new[] { new ProdRegsUnit { Name = "AntiFeedback", StringValue = new[] { new StringProdRegs { Name = "Mode", Value = "Default" } } } },
                         } },
                     } },
                 }.GenerateLocators();
@@ -46,10 +46,10 @@ public class ActiveProgramTrimmerTests
 
             // The UI's trimmer manager: usage logging over the application cache (170) over the business logic's.
             var trimmers = container.Resolve<ITrimmerManager>();
-            const string query = @"SystemPart=HearingInstrument\Side=Left\ProgramSlot=ActiveProgram\Unit=PowerBass\Name=PowerBass";
+            const string query = @"SystemPart=HearingInstrument\Side=Left\ProgramSlot=ActiveProgram\Unit=AntiFeedback\Name=AntiFeedbackLimitGainMode";
 
             var path = Assert.Single(trimmers.QueryTrimmerPaths("session-1", query));
-            Assert.Equal("Off", Assert.Single(trimmers.GetTrimmers("session-1", new[] { query })).Value);
+            Assert.Equal("Default", Assert.Single(trimmers.GetTrimmers("session-1", new[] { query })).Value);
             Assert.Contains(@"ProgramSlot=Program" + ((int)activeProgram + 1), path);
         }
         finally

@@ -1,27 +1,23 @@
-using DryIoc;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Microsoft.Extensions.DependencyInjection;
 using Syrora.MpConfig;
+using static Phoenix.FineTuning.Tests.FeatureTrimmerTests;
 
 namespace Phoenix.FineTuning.Tests;
 
 public class AutoPhoneTests
 {
-    private static ProdRegsUnit Unit(string name, params (string Name, string Value)[] values) =>
-        new ProdRegsUnit { Name = name, StringValue = values.Select(v => new StringProdRegs { Name = v.Name, Value = v.Value }).ToArray() };
-
     /// <summary>
-    /// The fitting business logic with the trimmer engine's configuration that holds the auto-phone trimmers (chosen by name,
-    /// as the engine's factory takes it) and a session whose program 1 is the telecoil phone program, the pickup off and the
-    /// phone slot prescribed to the Autophone program.
+    /// The fitting business logic with the shipped trimmer configuration and a session as the prescription writes it: an
+    /// instrument with a magnet detector and a telecoil whose program 1 is the microphone-and-telecoil phone program, beside
+    /// the auto-phone program; the magnet detection off, the inputs per program and the phone slot on the Autophone program.
     /// </summary>
     private static (ISessionStorage Storage, ITrimmerManager Trimmers) Compose(string sessionId)
     {
         var provider = Composition.FittingBusinessLogic(new RecordingEventBroker());
-        ((IContainer)provider).RegisterInstance("AutoPhoneTrimmerConfig.xml", serviceKey: "ConfigurationName");
         var storage = provider.GetRequiredService<ISessionStorage>();
         Assert.True(storage.TryGetOrCreateSessionForWrite(sessionId, out var create));
         using (create)
@@ -29,16 +25,22 @@ public class AutoPhoneTests
             create.Session.SessionId = sessionId;
             create.Session.InstrumentSelection = new Sideable<InstrumentSelectionData> { Left = new InstrumentSelectionData
             {
-                Programs = new ProgramConfiguration { ProgramSetups = [new ProgramSetup { ProgramId = ProgramId.P1, ProgramTemplate = "PTM.Template.PhoneCoil", RationaleName = "FVM.FittingRationale.VACPlus" }] },
+                InstrumentKey = new HipcConfiguration { Properties = [new StringProperty("HIPC.MagnetDetector", "HIPC.MagnetDetector.Yes"), new StringProperty("HIPC.Telecoil", "HIPC.Telecoil.Yes")] },
+                Programs = new ProgramConfiguration { ProgramSetups =
+                [
+                    new ProgramSetup { ProgramId = ProgramId.P1, ProgramTemplate = "PTM.Template.PhoneMicCoil", RationaleName = "FVM.FittingRationale.VACPlus" },
+                    new ProgramSetup { ProgramId = ProgramId.Autophone, ProgramTemplate = "PTM.Template.AutoPhone", RationaleName = "FVM.FittingRationale.VACPlus" },
+                ] },
             } };
             create.Session.HISystemConfiguration = new SystemProdRegs
             {
                 BinauralUnits = [],
                 HIProdRegs = new Sideable<HIProdRegs> { Left = new HIProdRegs
                 {
-                    GeneralUnits = [Unit("AuxDetection", ("GmrDetection", "Disable"), ("MicrophoneInput", "Default"), ("AuxiliaryInput", "Off")),
-                        Unit("ProgramSlotAssignment", ("AutophoneSlot1", "Autophone"))],
-                    ProgramUnits = [new ProgramProdRegs { ProgramId = ProgramId.P1, ProgramUnits = [] }],
+                    GeneralUnits = [Unit("AuxDetection", ("GmrDetection", "Disable")),
+                        Unit("ProgramSlotAssignment", ("UserSlot1", "P1"), ("AutophoneSlot1", "Autophone"), ("AutophoneShadowSlot1", "AutophoneShadow"))],
+                    ProgramUnits = [new ProgramProdRegs { ProgramId = ProgramId.P1, ProgramUnits = [InputSource(auxiliary: "Default")] },
+                        new ProgramProdRegs { ProgramId = ProgramId.Autophone, ProgramUnits = [InputSource()] }],
                 } },
             }.GenerateLocators();
             create.Commit();
@@ -48,18 +50,29 @@ public class AutoPhoneTests
     }
 
     /// <summary>
-    /// Switching the phone pickup to the telecoil (the auto-phone trimmer, whose validation assigns the phone program):
-    /// program 1 is the telecoil phone program, so the instrument's AutophoneSlot1 register is written "P1".
+    /// The phone pickup switched to microphone and telecoil (the auto-phone trimmer, whose validation assigns the phone
+    /// program): the magnet detection is enabled, the auto-phone program takes the telecoil with the microphone 6 dB down,
+    /// and program 1, the microphone-and-telecoil phone program, is written to the instrument's AutophoneSlot1 register.
     /// </summary>
     [Fact]
-    public void TheTelecoilPickupAssignsTheTelecoilPhoneProgramByItsName()
+    public void TheMicrophoneAndTelecoilPickupSetsTheAutoPhoneInputsAndAssignsThePhoneProgram()
     {
         var (storage, trimmers) = Compose("autophone");
+        const string path = @"SystemPart=HearingInstrument\Side=Left\Unit=AuxDetection\Name=AutoPhoneProgram";
 
-        trimmers.ModifyTrimmer("autophone", [new Trimmer { Path = @"SystemPart=HearingInstrument\Side=Left\Unit=AuxDetection\Name=AutoPhoneProgram", Value = "T" }]);
+        var pickup = Assert.Single(trimmers.GetTrimmers("autophone", [path]));
+        Assert.Equal("Off", pickup.Value);
+        Assert.Equal(["Off", "M", "T", "MT"], pickup.PossibleValues);
 
-        var slots = storage.GetSessionForRead("autophone").HISystemConfiguration.HIProdRegs.Left.GeneralUnits.Single(u => u.Name == "ProgramSlotAssignment");
-        Assert.Equal("P1", slots.StringValue.Single(r => r.Name == "AutophoneSlot1").Value);
+        trimmers.ModifyTrimmer("autophone", [new Trimmer { Path = path, Value = "MT" }]);
+
+        var instrument = storage.GetSessionForRead("autophone").HISystemConfiguration.HIProdRegs.Left;
+        string General(string unit, string name) => instrument.GeneralUnits.Single(u => u.Name == unit).StringValue.Single(r => r.Name == name).Value;
+        string Input(ProgramId program, string name) => instrument.ProgramUnits.Single(p => p.ProgramId == program).ProgramUnits.Single().StringValue.Single(r => r.Name == name).Value;
+        Assert.Equal("Enable", General("AuxDetection", "GmrDetection"));
+        Assert.Equal(("Minus6dB", "Default"), (Input(ProgramId.Autophone, "MicrophoneInput"), Input(ProgramId.Autophone, "AuxiliaryInput")));
+        Assert.Equal("Default", Input(ProgramId.P1, "MicrophoneInput"));
+        Assert.Equal("P1", General("ProgramSlotAssignment", "AutophoneSlot1"));
     }
 
     /// <summary>

@@ -9,7 +9,7 @@ namespace Phoenix.FineTuning.Tests;
 
 public class SettingsValidationTests
 {
-    private const string PowerBassPath = "SystemPart=HearingInstrument\\Side=*\\ProgramSlot=*\\Unit=PowerBass\\Name=PowerBass";
+    private const string PowerBassPath = "SystemPart=HearingInstrument\\Side=*\\Unit=PowerBass\\Name=PowerBassStreamerPhone";
 
     private static InstrumentSelectionData Selection() => new InstrumentSelectionData
     {
@@ -18,12 +18,8 @@ public class SettingsValidationTests
 
     private static HIProdRegs Settings(string powerBass) => new HIProdRegs
     {
-        GeneralUnits = Array.Empty<ProdRegsUnit>(),
-        ProgramUnits = new[] { new ProgramProdRegs
-        {
-            ProgramId = ProgramId.P1,
-            ProgramUnits = new[] { new ProdRegsUnit { Name = "PowerBass", StringValue = new[] { new StringProdRegs { Name = "PowerBass", Value = powerBass } } } },
-        } },
+        GeneralUnits = new[] { new ProdRegsUnit { Name = "PowerBass", StringValue = new[] { new StringProdRegs { Name = "BassBoostStrength", Value = powerBass } } } },
+        ProgramUnits = new[] { new ProgramProdRegs { ProgramId = ProgramId.P1, ProgramUnits = Array.Empty<ProdRegsUnit>() } },
     };
 
     [Fact]
@@ -39,7 +35,7 @@ public class SettingsValidationTests
             HISystemConfiguration = new SystemProdRegs
             {
                 BinauralUnits = Array.Empty<ProdRegsUnit>(),
-                HIProdRegs = new Sideable<HIProdRegs> { Left = Settings("On"), Right = Settings("Off") },
+                HIProdRegs = new Sideable<HIProdRegs> { Left = Settings("Medium"), Right = Settings("Off") },
             }.GenerateLocators(),
         };
 
@@ -61,7 +57,7 @@ public class SettingsValidationTests
             IsSaved = true,
             FittingControlState = new FittingControlState { FittingMode = FittingMode.Adapt },
             InstrumentSelection = new Sideable<InstrumentSelectionData> { Left = Selection() },
-            HISystemConfiguration = new SystemProdRegs { BinauralUnits = Array.Empty<ProdRegsUnit>(), HIProdRegs = new Sideable<HIProdRegs> { Left = Settings("On") } }.GenerateLocators(),
+            HISystemConfiguration = new SystemProdRegs { BinauralUnits = Array.Empty<ProdRegsUnit>(), HIProdRegs = new Sideable<HIProdRegs> { Left = Settings("Medium") } }.GenerateLocators(),
         };
 
         provider.GetRequiredService<ISettingsValidationEngine>().PrescribeSessionIfInvalidTrimmersArePresent(session);

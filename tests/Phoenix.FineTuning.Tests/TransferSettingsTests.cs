@@ -27,34 +27,30 @@ public class TransferSettingsTests
             BinauralUnits = Array.Empty<ProdRegsUnit>(),
             HIProdRegs = new Sideable<HIProdRegs> { Left = new HIProdRegs
             {
-                GeneralUnits = Array.Empty<ProdRegsUnit>(),
-                ProgramUnits = new[] { new ProgramProdRegs
-                {
-                    ProgramId = ProgramId.P1,
-                    ProgramUnits = new[] { new ProdRegsUnit { Name = "PowerBass", StringValue = new[] { new StringProdRegs { Name = "PowerBass", Value = powerBass } } } },
-                } },
+                GeneralUnits = new[] { new ProdRegsUnit { Name = "PowerBass", StringValue = new[] { new StringProdRegs { Name = "BassBoostStrength", Value = powerBass } } } },
+                ProgramUnits = new[] { new ProgramProdRegs { ProgramId = ProgramId.P1, ProgramUnits = Array.Empty<ProdRegsUnit>() } },
             } },
         }.GenerateLocators(),
     };
 
     [Fact]
-    public void AConfiguredSettingIsTransferredFromTheSourceInstrumentsProgramToTheTargets()
+    public void AConfiguredSettingIsTransferredFromTheSourceInstrumentToTheTarget()
     {
         var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(),
             new Dictionary<(string, string), XElement>() { [("TransferSettingsEngine", "TransferSettingsEngineConfigurationShared")] = ResponseTests.Shipped("TransferSettingsEngine", "TransferSettingsEngineConfigurationShared") });
         var engine = provider.GetRequiredService<ITransferSettingsEngine>();
         var transformers = provider.GetRequiredService<ITransformerProvider>();
-        var source = Instrument("On");
+        var source = Instrument("Medium");
         var target = Instrument("Off");
 
         Assert.Equal(new[] { "PowerBass" }, engine.GetPossiblyTransferredSettings(source, ConfigurationFileNames).Select(setting => setting.Name));
 
-        foreach (var transformer in transformers.GetImplicitlyCalledTransformersByScope(TransformerScope.Program, ConfigurationFileNames))
+        foreach (var transformer in transformers.GetImplicitlyCalledTransformersByScope(TransformerScope.General, ConfigurationFileNames))
         {
-            transformer.Transfer(source, target, StrictSide.Left, new ProgramTransferInfo(ProgramId.P1, ProgramId.P1));
+            transformer.Transfer(source, target, StrictSide.Left);
         }
 
-        Assert.Equal("On", target.HISystemConfiguration.HIProdRegs.Left.ProgramUnits[0].ProgramUnits[0].StringValue[0].Value);
+        Assert.Equal("Medium", target.HISystemConfiguration.HIProdRegs.Left.GeneralUnits[0].StringValue[0].Value);
     }
 
     [Fact]
@@ -64,7 +60,7 @@ public class TransferSettingsTests
             new Dictionary<string, string[]> { ["FSVM.FittingRationale"] = new[] { "FVM.FittingRationale.NAL-NL2" } });
         var storage = provider.GetRequiredService<ISessionStorage>();
         var manager = provider.GetRequiredService<ITransferSettingsManager>();
-        foreach (var (id, session) in new[] { ("source", Instrument("On")), ("target", Instrument("Off")) })
+        foreach (var (id, session) in new[] { ("source", Instrument("Medium")), ("target", Instrument("Off")) })
         {
             Assert.True(storage.TryGetOrCreateSessionForWrite(id, out var create));
             using (create)
@@ -196,6 +192,7 @@ public class TransferSettingsTests
             {
                 ["FVM.NoiseSuppressionControl"] = new[] { "FVM.NoiseSuppressionControl.Advanced" },
                 ["FSVM.FittingRationale"] = new[] { "FVM.FittingRationale.NALNL2" },
+                ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
             });
         var storage = provider.GetRequiredService<ISessionStorage>();
         // The advanced control of a generation 5 and of a generation 7 instrument: the variants of more sound intelligence.

@@ -19,15 +19,8 @@ public class TrimmerTests
         {
             Left = new HIProdRegs
             {
-                GeneralUnits = Array.Empty<ProdRegsUnit>(),
-                ProgramUnits = new[]
-                {
-                    new ProgramProdRegs
-                    {
-                        ProgramId = ProgramId.P1,
-                        ProgramUnits = new[] { new ProdRegsUnit { Name = "PowerBass", StringValue = new[] { new StringProdRegs { Name = "PowerBass", Value = powerBass } } } },
-                    },
-                },
+                GeneralUnits = new[] { new ProdRegsUnit { Name = "PowerBass", StringValue = new[] { new StringProdRegs { Name = "BassBoostStrength", Value = powerBass } } } },
+                ProgramUnits = new[] { new ProgramProdRegs { ProgramId = ProgramId.P1, ProgramUnits = Array.Empty<ProdRegsUnit>() } },
             },
         },
     }.GenerateLocators();
@@ -52,14 +45,15 @@ public class TrimmerTests
             create.Commit();
         }
 
-        string path = new Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerLocator(SystemPart.HearingInstrument, StrictSide.Left, ProgramSlot.P1, "PowerBass", "PowerBass").ToString();
+        // The phone stream's power bass (179's accessories), on the bass boost strength the prescription writes.
+        string path = new Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerLocator(SystemPart.HearingInstrument, StrictSide.Left, null, "PowerBass", "PowerBassStreamerPhone").ToString();
         var before = Assert.Single(trimmers.GetTrimmers(SessionId, new[] { path }));
         Assert.Equal("Off", before.Value);
-        Assert.Equal(new[] { "Off", "On" }, before.PossibleValues);
+        Assert.Equal(new[] { "Off", "Low", "Medium", "High" }, before.PossibleValues);
 
         undoRedo.CreateUndoAction(SessionId, "Power bass on");
-        trimmers.ModifyTrimmer(SessionId, new[] { new Trimmer { Path = path, Value = "On" } });
-        Assert.Equal("On", Assert.Single(trimmers.GetTrimmers(SessionId, new[] { path })).Value);
+        trimmers.ModifyTrimmer(SessionId, new[] { new Trimmer { Path = path, Value = "High" } });
+        Assert.Equal("High", Assert.Single(trimmers.GetTrimmers(SessionId, new[] { path })).Value);
 
         undoRedo.Undo(SessionId, 1);
         Assert.Equal("Off", Assert.Single(trimmers.GetTrimmers(SessionId, new[] { path })).Value);

@@ -24,11 +24,13 @@ internal class PowerBassTransformation : ITrimmerTransformation, ILoggable
     }
 
     /// <summary>
-    /// With no matching string prodreg the trimmer is shown empty rather than failing.
+    /// Reads the prodreg named as the trimmer, else the single string prodreg it is given (the
+    /// bass boost strength every power bass trimmer writes). With no matching string prodreg the
+    /// trimmer is shown empty rather than failing.
     /// </summary>
     public TrimmerState GetTrimmer(TrimmerGetArguments arguments)
     {
-        if (arguments.TryGetProdReg(out StringProdRegs prodReg))
+        if (arguments.TryGetProdReg(out StringProdRegs prodReg) || arguments.TryGetProdReg(out prodReg, null))
         {
             return arguments.CreateDefaultStringTrimmer(prodReg.Value);
         }
