@@ -147,6 +147,43 @@ public class WindowsCompositionTests
         Assert.True(faults.Count == 0, string.Join(Environment.NewLine, faults));
     }
 
+    [Fact]
+    public void ThePreferencesWindowShowsEveryPanelTheModulesRegisterAndEachPanelFindsTheCommandsItReads()
+    {
+        // The panels the modules of the Windows user interface register in the preference panel region.
+        var folder = WindowsProgramFolder();
+        var registered = Files(folder, (string[])typeof(Galmeria.Phoenix.Application.Genie.Composition.ContainerConfiguration)
+                .GetField("ApplicationAssemblies", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!)
+            .SelectMany(file => Calls(file, _ => true))
+            .Where(call => call.Method.EndsWith("::RegisterViewFactory", StringComparison.Ordinal) && call.Strings.Contains(Galmeria.Phoenix.CommonUI.RegionNames.PreferencePanelRegion))
+            .Select(call => call.Strings[0]).ToHashSet();
+        StartComposition.UseProgramSettings();
+        var container = StartComposition.Compose();
+        try
+        {
+            // 179's PreferencesViewModel.LoadPanels (WPF) creates the panels the layout names that are registered: every one.
+            var layout = container.Resolve<Galmeria.Phoenix.Configuration.ComponentConfiguration.IQueryComponentConfiguration>().GetConfigurationDocument("CommonUI", "PreferenceLayoutView");
+            Assert.Contains("PasswordProtectionPreferencesView", registered);
+            Assert.Equal(registered.Order(), layout.Descendants("Panel").Select(panel => (string)panel.Attribute("ViewName")!).Order());
+
+            // Each panel loads its group's layout through 174's preference manager; the panels that read commands by id find them.
+            var preferences = container.Resolve<Galmeria.Phoenix.CommonUI.Preferences.IPreferenceManager>();
+            Assert.All(new[] { "Update", "Telecoil", "PediatricFittingMode", "MeasurementModules", "DataLogging", "QuickTools", "Graphs", "RemoteAssistance",
+                "CommunicationMedium", "BatteryProtectionMode", "Print", "Controls", "Password", "InSituAudiometry", "DataSettings" }, group => Assert.NotEmpty(preferences.LoadConfiguration(group).Elements));
+            Assert.Equal(new[] { "IsPediatricFittingModeAllowed", "ShowPediatricPanelAtLeastOnce" }, preferences.LoadConfiguration("PediatricFittingMode").Elements.Select(e => e.Id));
+            Assert.Equal("0", preferences.LoadConfiguration("Password").Elements.Single(e => e.Id == "ProtectionStatus").Options.First().Id);
+            Assert.Equal(new[] { "AudiologicalView", "SPLogram", "FLogram", "TechnicalView" },
+                preferences.LoadConfiguration("Print").Elements.Single(e => e.Id == "GraphCategory").Options.Select(o => o.Id));
+            var measurementModules = preferences.LoadConfiguration("MeasurementModules").Elements;
+            Assert.Contains(measurementModules, e => e.Id == "AutoFitModules");
+            Assert.Contains(measurementModules.Single(e => e.Id == "AutoFitRemProcedure").Options, o => o.Id == "Speechmapping");
+        }
+        finally
+        {
+            Galmeria.Phoenix.Application.ApplicationCore.ServiceLocator.SetLocatorProvider(null);
+        }
+    }
+
     /// <summary>The Windows program's folder: 103's output of the configuration this test is built in.</summary>
     internal static string WindowsProgramFolder()
     {
