@@ -8,8 +8,6 @@ namespace Galmeria.Phoenix.BusinessLogic.InSituAudiometryManager
 		Any,
 		Good,
 		Acceptable,
-		Poor,
-		// 174's noise level indicator reads the rating set's low (good) and high (poor) noise ratings
-		Low = Good, High = Poor
+		Poor
 	}
 }

@@ -42,13 +42,13 @@ public class InSituNoiseLevelIndicatorTimer : PollTimerBase
 		var calibrationEventArgs = new InSituNoiseLevelCalibrationEventArgs();
 
 		InSituAudiometryNoiseRatingConfigurationSet set = this.insituAudiometryManager.Value.GetInSituAudiometryNoiseRatingSet(sessionId);
-		// The lower and upper bounds of the Low rating become the range a noise reading can take.
-		InSituAudiometryNoiseRatingConfiguration configuration = set[InSituAudiometryNoiseRating.Low];
+		// The lower and upper bounds of the Good rating become the range a noise reading can take.
+		InSituAudiometryNoiseRatingConfiguration configuration = set[InSituAudiometryNoiseRating.Good];
 		calibrationEventArgs.MaximumPossibleNoiseValue = configuration.MaxLevel;
 		calibrationEventArgs.MinimumPossibleNoiseValue = configuration.MinLevel;
 
-		configuration = set[InSituAudiometryNoiseRating.High];
-		// Both values come from the upper bound of the High rating; above it a reading becomes a
+		configuration = set[InSituAudiometryNoiseRating.Poor];
+		// Both values come from the upper bound of the Poor rating; above it a reading becomes a
 		// warning.
 		calibrationEventArgs.MinimumNoiseValue = configuration.MaxLevel;
 		calibrationEventArgs.NoiseLevelSafeValue = configuration.MaxLevel;
