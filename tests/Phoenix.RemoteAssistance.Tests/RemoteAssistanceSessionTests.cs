@@ -123,9 +123,11 @@ public class RemoteAssistanceSessionTests
             WaitFor(() => !connected.IsEmpty, "the connect result");
             Assert.Equal(RemoteAssistanceCloudOperationResult.Success, connected.Single().Result);
             Assert.Equal(remoteAssistanceId, manager.GetRemoteAssistanceId(fittingSessionId));
-            // The brands the fitter offers in the session: the configuration database's (012's instrument model).
-            Assert.Equal(new[] { DeviceLayer.Engines.Tests.ModelFixture.InternalInstrumentBrandUid.ToString() },
-                container.Resolve<Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.SupportedVersions.ISupportedVersionsResolver>().ResolveSupportedVersionsAndChannels("brand").HearingInstruments);
+            // The brands the fitter offers in the session: the configuration database's (012's instrument model); the channels
+            // outside versioning: those the negotiation runs on, as the app offers them (052).
+            var offered = container.Resolve<Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager.SupportedVersions.ISupportedVersionsResolver>().ResolveSupportedVersionsAndChannels("brand");
+            Assert.Equal(new[] { DeviceLayer.Engines.Tests.ModelFixture.InternalInstrumentBrandUid.ToString() }, offered.HearingInstruments);
+            Assert.Equal(new[] { "ConnectionStatus", "VersionNegotiation" }, offered.NotVersionedChannels);
             var app = new App();
             var appTransport = new RemoteAssistanceCloudTransportImplementation(container.Resolve<ILogger>());
             foreach (var channel in new[] { "VisitStatus", "TextMessages" })
