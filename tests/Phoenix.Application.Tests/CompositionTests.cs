@@ -28,13 +28,14 @@ public class CompositionTests
             // exports (their plain builds: 174's fitting support, navigation control, instrument firmware upgrade support and local programming
             // devices, 179's view interaction controllers and programming devices' provider, 181's state controller, connection status and
             // fitting session id, the office integration, the usage logging, and the connection module with what it imports: the
-            // detect/connect commands, beeps, entertainment, notification center, one-window dialog module, smart speaker handler).
+            // detect/connect commands, beeps, entertainment, notification center, one-window dialog module, smart speaker handler;
+            // 174's context help and 179's Technical Measurements command).
             Assert.Equal(new[] { "BeepService", "BusinessTierFacadeModule", "CommunicationDevicesProvider", "ConnectionModule", "CoreDumpLoggingModule",
-                "DetectConnectCommandWrapper", "DetectConnectOneWindowModule", "DialogsAndBannersTrackingModule", "EntertainmentModule", "FittingSupport",
+                "DetectConnectCommandWrapper", "DetectConnectOneWindowModule", "DialogsAndBannersTrackingModule", "EntertainmentModule", "FittingSupport", "HelpModule",
                 "InstrumentFirmwareUpgradeSupport", "LocalProgrammingDevicesSelection", "MediumWatcher", "NavigationControlModule", "NavigationViewInteractionController",
                 "NotificationCenterCommands", "OfficeIntegrationModule", "OneWindowConflictResolutionHelper", "QuickScanProgrammingDevice", "RemoteAssistanceConnectionStatusModule",
                 "RemoteAssistanceFittingSessionIdModule", "RemoteAssistanceStateControllerModule", "SelectionViewInteractionController", "ShouldCloseEntertainmentFactory",
-                "SmartSpeakerModuleEventHandler", "UsageLoggingGenieModule" },
+                "SmartSpeakerModuleEventHandler", "TechnicalMeasurementsModule", "UsageLoggingGenieModule" },
                 modules.Select(m => m.GetType().Name).OrderBy(n => n));
             // One export is one instance for each service it exports: the module the start initializes is the state
             // controller the remote-assistance views drive.

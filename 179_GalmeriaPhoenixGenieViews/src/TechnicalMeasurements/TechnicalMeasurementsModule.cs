@@ -89,6 +89,7 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
             // Must run after the command is created, since UpdateIsBatteryCharging refreshes it.
             this.UpdateIsBatteryCharging();
 
+#if WINDOWS // the plain build holds no WPF views: the measurement view is registered by the Windows build only
             if (IsFeatureEnabled(FeatureName.VerifitAs200SD))
             {
                 this.RegisterViewFactory<TechnicalMeasurementsView, TechnicalMeasurementsViewModel>(
@@ -101,6 +102,7 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
                     "TechnicalMeasurementsView", "ModalDialogRegion",
                     viewModel => viewModel.UseNotificationBanners = this.UseNotificationBanners);
             }
+#endif
         }
 
         private void OnConnectedSidesChanged(ConnectedSidesChangedEvent e)
@@ -167,7 +169,7 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
                    !this.viewController.Value.IsActiveViewBusy() &&
                    this.remoteAssistanceStatus.Value.IsOff &&
                    !this.isTelririaProgrammerInRemote &&
-                   this.EvaluateCondition("IsFeedbackManagerMeasuring", true);
+                   this.EvaluateCondition("IsFeedbackAnalyzerMeasuring", true);
         }
 
         private void ExecuteTechnicalMeasurementsCommand()
