@@ -40,7 +40,10 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
                                                                       ResponseMetaType.Output};
 
         public SimulationEnvironmentType[] SimulationEnvironmentTypes { get; } = new []{
-            SimulationEnvironmentType.EarSimulator
+            SimulationEnvironmentType.EarSimulator,
+            // the coupler and the ear the fitting graph shows its maximum response in
+            SimulationEnvironmentType.Testbox2cc,
+            SimulationEnvironmentType.Insitu
         };
 
         public ILogging Logging

@@ -12,7 +12,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
     {
         private readonly IResponseEngineConfiguration configuration;
 
-        public StimuliType[] StimuliTypes { get; } = { StimuliType.FlatBroadband, StimuliType.ILTASSpeechShapedNoise, StimuliType.Speech, StimuliType.FlatBandLimited, StimuliType.SpeechShaped50dBSPL, StimuliType.SpeechShaped60dBSPL, StimuliType.SpeechShaped70dBSPL, StimuliType.SpeechShaped80dBSPL, StimuliType.SpeechShaped90dBSPL, StimuliType.SpeechShaped100dBSPL, StimuliType.SpeechShaped110dBSPL, StimuliType.SpeechShaped120dBSPL };
+        public StimuliType[] StimuliTypes { get; } = { StimuliType.FlatBroadband, StimuliType.ILTASSpeechShapedNoise, StimuliType.Speech, StimuliType.ISTS, StimuliType.FlatBandLimited, StimuliType.SpeechShaped50dBSPL, StimuliType.SpeechShaped60dBSPL, StimuliType.SpeechShaped70dBSPL, StimuliType.SpeechShaped80dBSPL, StimuliType.SpeechShaped90dBSPL, StimuliType.SpeechShaped100dBSPL, StimuliType.SpeechShaped110dBSPL, StimuliType.SpeechShaped120dBSPL };
 
         [ImportingConstructor]
         public SignalGeneratorBroadBand(

@@ -129,6 +129,40 @@ public class ResponseTests
     }
 
     /// <summary>
+    /// The fitting graph's curves as the graph selector's Standard layout asks them (179's response, limit and input/output
+    /// curve providers): insertion gain and coupler output at the layout's input levels with its default signal (the pure
+    /// tone) and with the ISTS, the instrument response, the prescription's target and the maximum response, and the in-situ
+    /// input/output curve at 1 kHz. The graph keeps what the instrument-independent supported list holds; each comes back
+    /// computed, the instrument's curves from the session's settings (the adaptation step selects 6 dB more gain).
+    /// </summary>
+    [Fact]
+    public void TheStandardGraphsCurvesAreSupportedAndComputedFromTheInstrumentsSettings()
+    {
+        var constants = FineTuningAssistantTests.Constants();
+        constants["ASTHI.ISTS"] = new[] { FineTuningAssistantTests.Bands, FineTuningAssistantTests.Bands.Select(_ => 50.0).ToArray() };
+        var provider = Provider(constants, new Dictionary<string, string[]> { ["FVM.FittingBands"] = ["FVM.FittingBands.Bands16"] });
+        var manager = DryIoc.Resolver.Resolve<IResponseManager>((DryIoc.IResolver)provider, "Implementation");
+        Store(provider.GetRequiredService<ISessionStorage>(), "first", [20, 25, 35, 50, 65, 70]);
+        Store(provider.GetRequiredService<ISessionStorage>(), "adapted", [20, 25, 35, 50, 65, 70], adaptationStep: 1);
+        var curves = (from response in new[] { ResponseType.InsertionGain, ResponseType.CouplerOutput }
+                      from stimulus in new[] { StimuliType.PureTone, StimuliType.ISTS }
+                      from curve in new[] { (CurveType.Plain, new double[] { 50, 65, 80 }), (CurveType.StimuliResponse, [50, 65, 80]), (CurveType.ResponseMax, [0]) }
+                      from level in curve.Item2
+                      select Definition(response, curve.Item1, stimulus, level))
+            .Append(Definition(ResponseType.InSituInputOutput, CurveType.InputOutput, StimuliType.PureTone, 1000)).ToArray();
+
+        var supported = manager.GetSupportedResponseCurves("first").Responses;
+        var first = manager.GetResponse("first", curves);
+        var adapted = manager.GetResponse("adapted", curves);
+
+        Assert.All(curves, curve => Assert.Contains(supported, node => node.Values.Contains(curve.ResponseType)
+            && node.CurveTypes.Any(types => types.Values.Contains(curve.CurveType)) && node.StimulusTypes.Any(stimuli => stimuli.Values.Contains(curve.StimuliType))));
+        Assert.Equal(curves, first.Select(curve => curve.Definition));
+        Assert.All(first.Zip(adapted).Where(pair => pair.First.Definition.CurveType != CurveType.StimuliResponse),
+            pair => Assert.All(Values(pair.Second).Zip(Values(pair.First)), value => Assert.Equal(6, value.First - value.Second, 3)));
+    }
+
+    /// <summary>
     /// The client report's fitted OSPL90 (261's aggregated response values, asked for the sides the report shows; the grid of
     /// the transducer's gain trimmer of program 1, the fitting's first program): on the fitted side, the highest output of its
     /// programs for a 90 dB steady pure tone in the coupler, the top of the coupler output curve for 90 dB.

@@ -87,7 +87,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
 
         public override UiCurveType UiCurveType => UiCurveType.FrequencyLoweringDestination;
 
-        public override IEnumerable<CurveType> SourceCurveTypes => new [] { CurveType.FrequencyLoweringDestinationCurve };
+        public override IEnumerable<CurveType> SourceCurveTypes => new [] { CurveType.FLAmplificationAfter };
     }
 
     internal class FrequencyLoweringSourceCurveFactory : FrequencyLoweringCurveFactory
@@ -100,6 +100,6 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
 
         public override UiCurveType UiCurveType => UiCurveType.FrequencyLoweringSource;
 
-        public override IEnumerable<CurveType> SourceCurveTypes => new[] { CurveType.LoweringSourceCurve };
+        public override IEnumerable<CurveType> SourceCurveTypes => new[] { CurveType.FLAmplificationBefore };
     }
 }

@@ -57,7 +57,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
             get
             {
                 // Outside technical mode, or with no setting or an unlisted mode, the result is
-                // CurveType.Null.
+                // CurveType.Plain.
                 if (this.Configuration.IsInTechnicalMeasurementsMode)
                 {
                     var mode = technicalSettingsManager.GetSetting(fittingSessionId, side);
@@ -76,7 +76,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
                     }
                 }
 
-                return CurveType.Null;
+                return CurveType.Plain;
             }
         }
     }

@@ -13,7 +13,7 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
         public InstrumentResponseMaxCurvesFactory(GraphConfiguration configuration, string locale, System.Func<string, string> labelKeyDecorator = null)
             : base(configuration, locale, labelKeyDecorator)
         {
-            LowerSourceCurveType = BusinessLogic.CurveType.CurveINRZero;
+            LowerSourceCurveType = BusinessLogic.CurveType.ResponseMax;
         }
 
         public override UiCurveType UiCurveType => UiCurveType.InstrumentResponseMax;

@@ -17,7 +17,7 @@ namespace Galmeria.Phoenix.GenieViews.Preferences
                     return SignalType.AnsiS342;
                 case StimuliType.PinkNoise:
                     return SignalType.PinkNoise;
-                case StimuliType.PureWarbleTone:
+                case StimuliType.PureTone:
                     return SignalType.PureWarbleTone;
                 case StimuliType.WhiteNoise:
                     return SignalType.WhiteNoise;
@@ -63,7 +63,7 @@ namespace Galmeria.Phoenix.GenieViews.Preferences
                 case SignalType.TrafficNoise:
                     return StimuliType.TrafficNoise;
                 case SignalType.PureWarbleTone:
-                    return StimuliType.PureWarbleTone;
+                    return StimuliType.PureTone;
                 case SignalType.WhiteNoise:
                     return StimuliType.WhiteNoise;
                 case SignalType.PinkNoise:
@@ -85,9 +85,9 @@ namespace Galmeria.Phoenix.GenieViews.Preferences
                 case SignalType.SHSound:
                     return StimuliType.SHSound;
                 default:
-                    // Undefined, or any unmapped signal, becomes PureWarbleTone, so a round trip
-                    // through Undefined does not return Undefined.
-                    return StimuliType.PureWarbleTone;
+                    // Undefined, or any unmapped signal, becomes the pure (warble) tone, so a round
+                    // trip through Undefined does not return Undefined.
+                    return StimuliType.PureTone;
             }
         }
     }
