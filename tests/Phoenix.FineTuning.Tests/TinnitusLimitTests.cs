@@ -13,8 +13,11 @@ namespace Phoenix.FineTuning.Tests;
 /// </summary>
 public class TinnitusLimitTests
 {
-    [Fact]
-    public void TheTinnitusNoisesRegulatoryLimitAndMaximumWearingTimeCompute()
+    /// <summary>
+    /// The business logic over the shipped acoustical model and the instrument's simulation, its tinnitus noise 30 dB below
+    /// full scale; the given action adds to the instrument model.
+    /// </summary>
+    internal static IServiceProvider Composed(Action<DeviceLayer.Engines.Tests.ModelFixture> instrument = null)
     {
         var frequencies = AudiologicalConstants.StandardSpecificationFrequencies;
         var constants = new Dictionary<string, object>
@@ -23,7 +26,7 @@ public class TinnitusLimitTests
             ["ASTHI.FrequencyWeightingA"] = frequencies.Select(_ => 0.0).ToArray(),
             ["ASTHI.K_Speech_High"] = new[] { frequencies, frequencies.Select(_ => 60.0).ToArray() },
         };
-        var engine = Composition.DeviceBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>
+        return Composition.DeviceBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>
         {
             [("AcousticalTransformation", "AcousticalModel")] = XElement.Load(Path.Combine(AppContext.BaseDirectory, "ConfigurationData",
                 "PlatformConfiguration.ComponentConfiguration.AcousticalTransformation.AcousticalModel.xml")),
@@ -33,13 +36,27 @@ public class TinnitusLimitTests
                 InstrumentSimulationModel.Describe(model);
                 // The noise 30 dB below full scale; the model's four channels each calibrate their broadband MPO level.
                 model.ReleaseDocuments["ESPlatformConstants.ES1"].Elements("Constant").Single(c => (string)c.Attribute("Id") == "tinnitusVolumeBias").Descendants("Value").Single().Value = "-30";
-            }).Services.GetRequiredService<ITinnitusEngine>();
-        var session = ResponseTests.Simulated("tinnitus");
-        session.ClientData = new ClientData { ClinicalPatient = new ClinicalPatient { AgeInMonths = 600, RealEarData = new Sideable<RealEarData> { Left = new RealEarData
+                instrument?.Invoke(model);
+            }).Services;
+    }
+
+    /// <summary>The client, with a measured unaided ear gain (REUG) of 10 dB on the left.</summary>
+    internal static ClientData Client()
+    {
+        var frequencies = AudiologicalConstants.StandardSpecificationFrequencies;
+        return new ClientData { ClinicalPatient = new ClinicalPatient { AgeInMonths = 600, RealEarData = new Sideable<RealEarData> { Left = new RealEarData
         {
             DataOriginREUG = RealEarDataOrigin.ManualMeasurement, FreeFieldAngle = FreeFieldAngle.Zero,
             MeasuredREUG = new Spectrum { Frequencies = frequencies, Values = frequencies.Select(_ => 10.0).ToArray() },
         } } } };
+    }
+
+    [Fact]
+    public void TheTinnitusNoisesRegulatoryLimitAndMaximumWearingTimeCompute()
+    {
+        var engine = Composed().GetRequiredService<ITinnitusEngine>();
+        var session = ResponseTests.Simulated("tinnitus");
+        session.ClientData = Client();
 
         // The noise is 93.7 dB in the ear mold and the 2cc coupler, 83.7 dB in the free field (10 dB of unaided ear gain):
         // 8 * 10^(1.3 / 10) = 10.8 hours a day; the volume control may rise min(103 - 93.7, 90 - 83.7) / 1.5 = 4 steps.
