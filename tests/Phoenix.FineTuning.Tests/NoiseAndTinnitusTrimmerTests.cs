@@ -43,7 +43,7 @@ public class NoiseAndTinnitusTrimmerTests
         var left = session.HISystemConfiguration.HIProdRegs.Left;
         left.ProgramUnits[0].ProgramUnits = left.ProgramUnits[0].ProgramUnits.Concat(new[]
         {
-            new ProdRegsUnit { Name = "NoiseSuppression", StringValue = Strings(("BeamFormerPattern", "AdaptiveDir"), ("NoiseReductionControl", "On"), ("NoiseReductionAttenuationInSimple", "Medium")) },
+            new ProdRegsUnit { Name = "NoiseSuppression", StringValue = Strings(("BeamFormerPattern", "AdaptiveDir"), ("NoiseReductionControl", "On"), ("NoiseReductionAttenuationInSimple", "Medium"), ("NoiseReductionAttenuationInComplex", "Low")) },
             new ProdRegsUnit { Name = "TinnitusSound", StringValue = Strings(("SignalGeneratorOn", "On"), ("NoiseType", "Shaped"), ("SignalModulation", "Off"), ("LevelSteeringOn", "Off")) },
             new ProdRegsUnit { Name = "InputSource", StringValue = Strings(("MicrophoneInput", "Default")) },
             new ProdRegsUnit { Name = "TinnitusVolume", DoubleValue = new[] { Double("VolumeControlMinLimitLocal", -5), Double("VolumeControlMaxLimitLocal", 5), Double("VolumeControlMinLimitGlobal", -5), Double("VolumeControlMaxLimitGlobal", 5) } },
@@ -101,6 +101,13 @@ public class NoiseAndTinnitusTrimmerTests
         var rem = Assert.Single(trimmers.GetTrimmers(SessionId, new[] { remSimple }));
         Assert.Equal("High", rem.Value);
         Assert.True(rem.IsReadOnly);
+
+        // The REM screens' complex level shows Off while the noise reduction is off; a level switches it on.
+        string remComplex = Binaural("NoiseSuppression", "RemNoiseReductionAttenuationInComplex");
+        Assert.Equal("Off", Assert.Single(trimmers.GetTrimmers(SessionId, new[] { remComplex })).Value);
+        trimmers.ModifyTrimmer(SessionId, new[] { new Trimmer { Path = remComplex, Value = "Medium" } });
+        Assert.Equal("On", Register(storage, "NoiseSuppression", "NoiseReductionControl"));
+        Assert.Equal("Medium", Register(storage, "NoiseSuppression", "NoiseReductionAttenuationInComplex"));
     }
 
     [Fact]
@@ -113,10 +120,15 @@ public class NoiseAndTinnitusTrimmerTests
         Assert.Equal("Shaped", shown.Value);
         Assert.Equal(new[] { "Shaped", "White", "Pink", "Red", "Ocean1", "Ocean2", "Ocean3" }, shown.PossibleValues);
 
-        // Ocean2 is pink noise with the Ocean modulation.
+        // Ocean2 is pink noise with the Ocean modulation; the modulation trimmer then offers Ocean alone.
+        string modulation = Binaural("Tinnitus", "AmplitudeModulation");
+        Assert.Equal(new[] { "Off" }, Assert.Single(trimmers.GetTrimmers(SessionId, new[] { modulation })).PossibleValues);
         trimmers.ModifyTrimmer(SessionId, new[] { new Trimmer { Path = noiseType, Value = "Ocean2" } });
         Assert.Equal("Pink", Register(storage, "TinnitusSound", "NoiseType"));
         Assert.Equal("Ocean", Register(storage, "TinnitusSound", "SignalModulation"));
+        var ocean = Assert.Single(trimmers.GetTrimmers(SessionId, new[] { modulation }));
+        Assert.Equal("Ocean", ocean.Value);
+        Assert.Equal(new[] { "Ocean" }, ocean.PossibleValues);
 
         // A muted microphone turns the microphone input off; level steering is then read only.
         Assert.False(Assert.Single(trimmers.GetTrimmers(SessionId, new[] { steering })).IsReadOnly);
