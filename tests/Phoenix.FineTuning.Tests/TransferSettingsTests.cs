@@ -189,6 +189,7 @@ public class TransferSettingsTests
     [Fact]
     public void TheNoiseSuppressionCaseOfTheTransferIsTheClassOfBothInstrumentsVariants()
     {
+        // The instrument model's template and constants the trimmer engine reads for every trimmer the transfer lists.
         var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(),
             new[] { ("Common", "NoiseSuppressionClassificationData"), ("TransferSettingsEngine", WizardConfigurationFileNames[0]), ("TransferSettingsEngine", WizardConfigurationFileNames[1]) }
                 .ToDictionary(document => document, document => ResponseTests.Shipped(document.Item1, document.Item2)),
@@ -196,7 +197,9 @@ public class TransferSettingsTests
             {
                 ["FVM.NoiseSuppressionControl"] = new[] { "FVM.NoiseSuppressionControl.Advanced" },
                 ["FSVM.FittingRationale"] = new[] { "FVM.FittingRationale.NALNL2" },
-            });
+                // The template of the sessions' program.
+                ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
+            }, (FineTuningAssistantTests.Constants(), null, null));
         var storage = provider.GetRequiredService<ISessionStorage>();
         // The advanced control of a generation 5 and of a generation 7 instrument: the variants of more sound intelligence.
         foreach (var (id, generation) in new[] { ("source", "5.0"), ("target", "7.0") })
