@@ -53,8 +53,9 @@ public enum SystemPart
     Signal,
     SignalProcessing,
     TP,
-    Transducer,
-    Undefined,
+    // 261's fitted OSPL90 raises the instrument's gain matrix trimmer under this name (locators write "HearingInstrument").
+    Transducer = HearingInstrument,
+    Undefined = TP + 2,
     Unit,
     Unknown,
     Vhi,

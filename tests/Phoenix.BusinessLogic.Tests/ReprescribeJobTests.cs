@@ -84,6 +84,36 @@ public class ReprescribeJobTests
         Assert.Equal("Dynamic", units.Single(u => u.Name == "VolumeControlGlobal").StringValue.Single(v => v.Name == "ReserveGain").Value);
     }
 
+    /// <summary>
+    /// A represcription of an instrument whose adaptation manager the fitter set by hand (manual mode, the second step, two
+    /// weeks a step) keeps the fitter's steps: the merge applies the earlier fitting's step trimmers to the new prescription.
+    /// </summary>
+    [Fact]
+    public void ReprescriptionKeepsTheFittersManualAdaptationSteps()
+    {
+        var prodRegsMap = new XElement(GainJobTests.ProdRegsMap);
+        prodRegsMap.Element("Units").Add(XElement.Parse("<Unit Name='AdaptationManagerGlobal' ProdRegsScope='General'><Properties><Property Name='Mode' Type='String'/>" +
+            "<Property Name='StartStep' Type='Int'/><Property Name='EndStep' Type='Int'/><Property Name='CurrentStep' Type='Int'/>" +
+            "<Property Name='AdaptationTimePerStep' Type='Int'/><Property Name='SessionId' Type='Int'/></Properties></Unit>"));
+        using var provider = ComposeFittedSession(new ReprescriptionBroker(), prodRegsMap);
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        DoubleProdRegs Adaptation(SessionData session, string name) => session.HISystemConfiguration.HIProdRegs.Left.GeneralUnits
+            .Single(u => u.Name == "AdaptationManagerGlobal").DoubleValue.Single(v => v.Name == name);
+        using (var transaction = storage.GetSessionForWrite("session-1"))
+        {
+            Adaptation(transaction.Session, "StartStep").Value = 2;
+            Adaptation(transaction.Session, "AdaptationTimePerStep").Value = 14;
+            transaction.Commit();
+        }
+
+        provider.GetRequiredService<IReprescribeManager>().ReprescribePrograms("session-1", ReprescriptionCause.AudiogramChanged,
+            new Sideable<ProgramSlot[]> { Left = new[] { ProgramSlot.Program1 } }, new ReprescriptionOptions());
+
+        var represcribed = storage.GetSessionForRead("session-1");
+        Assert.Equal(2, Adaptation(represcribed, "StartStep").Value);
+        Assert.Equal(14, Adaptation(represcribed, "AdaptationTimePerStep").Value);
+    }
+
     /// <summary>A session whose left instrument's program 1 was fitted and fine-tuned to 0 dB gain before a change.</summary>
     private static DryIoc.IContainer ComposeFittedSession(ReprescriptionBroker broker, XElement prodRegsMap = null)
     {

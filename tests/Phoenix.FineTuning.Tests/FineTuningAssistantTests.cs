@@ -53,6 +53,7 @@ public class FineTuningAssistantTests
         FittingControlState = new FittingControlState { ActiveProgram = ProgramId.P1 },
         InstrumentSelection = new Sideable<InstrumentSelectionData> { Left = new InstrumentSelectionData
         {
+            InstrumentGeneration = "1.0",
             InstrumentKey = new HipcConfiguration { Properties = new PropertyBase[]
             {
                 new StringProperty { Name = "HIPC.FittingLevel", Value = "HIPC.FittingLevel.Level85" },

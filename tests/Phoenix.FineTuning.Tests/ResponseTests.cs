@@ -36,7 +36,7 @@ public class ResponseTests
             [("ResponseManager", "Configuration")] = Shipped("ResponseManager"),
             [("AcousticalTransformation", "AcousticalModel")] = Shipped("AcousticalTransformation", "AcousticalModel"),
         }, new Dictionary<string, string[]>(variants) { ["FVM.UserProgramTemplates"] = ["PTM.Template.General"], ["PTM.TelecoilShoeInputGain"] = ["PTM.TelecoilShoeInputGain.Default"] },
-            constants == null ? null : (constants, null, null), InstrumentSimulationModel.Describe).Services;
+            constants == null ? null : (constants, null, FineTuningAssistantTests.HipcProperties()), InstrumentSimulationModel.Describe).Services;
 
     /// <summary>A fitted session whose instrument is of the simulation model's generic model and platform.</summary>
     internal static SessionData Simulated(string id)
@@ -130,13 +130,16 @@ public class ResponseTests
 
     /// <summary>
     /// The client report's fitted OSPL90 (261's aggregated response values, asked for the sides the report shows; the grid of
-    /// the transducer's gain trimmer of program 1, the fitting's first program): on the fitted side, the highest output of its
-    /// programs for a 90 dB steady pure tone in the coupler, the top of the coupler output curve for 90 dB.
+    /// the instrument's gain matrix trimmer of program 1, the fitting's first program, which it raises in each program as far
+    /// as the legalizer allows, over the acoustics its in-situ conversion reads): on the fitted side, the highest output of its
+    /// programs for a 90 dB steady pure tone in the coupler, the top of the coupler output curve for 90 dB (the simulated
+    /// instrument's gain follows the adaptation step's compression map).
     /// </summary>
     [Fact]
     public void TheFittedOspl90OfTheClientReportIsComputedPerSide()
     {
-        var provider = Provider(FineTuningAssistantTests.Constants(), new Dictionary<string, string[]> { ["FVM.FittingBands"] = ["FVM.FittingBands.Bands16"] });
+        var provider = Provider(FineTuningAssistantTests.Constants().Concat(TrimmerTests.AcousticsConstants()).ToDictionary(c => c.Key, c => c.Value),
+            new Dictionary<string, string[]> { ["FVM.FittingBands"] = ["FVM.FittingBands.Bands16"], ["PTM.MicPathInputGain"] = ["PTM.MicPathInputGain.On"] });
         Store(provider.GetRequiredService<ISessionStorage>(), "report", [20, 25, 35, 50, 65, 70]);
         var output = DryIoc.Resolver.Resolve<IResponseManager>((DryIoc.IResolver)provider, "Implementation")
             .GetResponse("report", [Definition(ResponseType.CouplerOutput, CurveType.Plain, StimuliType.PureTone, 90)]);

@@ -68,10 +68,10 @@ public class TrimmerTests
     /// <summary>
     /// The installed acoustics the MPO trimmer converts the MPO register in situ with (on the standard specification
     /// frequencies): no hook correction and no pressure division correction (the alternative acoustics respond flat), a
-    /// 10 mm vent as long as the standard vent, no leak, and an internal vent response of 0 dB for the vent diameters
-    /// 1 and 2 mm (the instrument's 1.8 mm vent lies between them).
+    /// 10 mm vent as long as the standard vent, no leak, and an internal and external vent response of 0 dB for the
+    /// vent diameters 1 and 2 mm (the instrument's 1.8 mm vent lies between them).
     /// </summary>
-    private static Dictionary<string, object> AcousticsConstants()
+    internal static Dictionary<string, object> AcousticsConstants()
     {
         var frequencies = AudiologicalConstants.StandardSpecificationFrequencies;
         var flat = new double[frequencies.Length];
@@ -84,20 +84,18 @@ public class TrimmerTests
             ["ASTHI.LeakEquivalentDiameter"] = 0.0,
             ["ASTHI.VentResponseDiameters"] = new[] { 1.0, 2.0 },
             ["ASTHI.VentResponseInternal"] = new[] { flat, flat },
+            ["ASTHI.VentResponseExternal"] = new[] { flat, flat },
         };
     }
 
-    [Fact]
-    public void TheMpoIsLoweredThroughItsMatrixTrimmerAndTheChangeIsUndone()
+    /// <summary>The fitted session of the fine-tuning assistant's tests (an adult's) over the installed model with these acoustics.</summary>
+    private static IServiceProvider ComposeFitted()
     {
         var constants = FineTuningAssistantTests.Constants().Concat(AcousticsConstants()).ToDictionary(c => c.Key, c => c.Value);
         var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), System.Xml.Linq.XElement>(),
             FineTuningAssistantTests.Variants(), (constants, null, FineTuningAssistantTests.HipcProperties()));
-        var storage = provider.GetRequiredService<ISessionStorage>();
-        var trimmers = provider.GetRequiredService<ITrimmerManager>();
-        var undoRedo = provider.GetRequiredService<IUndoRedoManager>();
         var session = FineTuningAssistantTests.Fitted(SessionId);
-        Assert.True(storage.TryGetOrCreateSessionForWrite(SessionId, out var create));
+        Assert.True(provider.GetRequiredService<ISessionStorage>().TryGetOrCreateSessionForWrite(SessionId, out var create));
         using (create)
         {
             create.Session.SessionId = SessionId;
@@ -105,11 +103,47 @@ public class TrimmerTests
             create.Session.FittingControlState = session.FittingControlState;
             create.Session.InstrumentSelection = session.InstrumentSelection;
             create.Session.HISystemConfiguration = session.HISystemConfiguration;
+            create.Session.ClientData = new ClientData { ClinicalPatient = new ClinicalPatient { AgeInMonths = 600 } };
             create.Commit();
         }
 
-        double[] Mpo() => storage.GetSessionForRead(SessionId).HISystemConfiguration.HIProdRegs.Left.ProgramUnits.Single(p => p.ProgramId == ProgramId.P1)
-            .ProgramUnits.Single(u => u.Name == "Gain").VectorDouble.Single(v => v.Name == "Mpo").Value;
+        return provider;
+    }
+
+    private static ProdRegsUnit GainUnit(ISessionStorage storage) => storage.GetSessionForRead(SessionId).HISystemConfiguration.HIProdRegs.Left.ProgramUnits
+        .Single(p => p.ProgramId == ProgramId.P1).ProgramUnits.Single(u => u.Name == "Gain");
+
+    /// <summary>
+    /// The fitting grid's gain matrix (Gain/Gain) of the fitted program: 2 dB more at 1 kHz moves the gain map there only.
+    /// </summary>
+    [Fact]
+    public void TheFittingGridsGainIsRaisedInOneBand()
+    {
+        var provider = ComposeFitted();
+        var trimmers = provider.GetRequiredService<ITrimmerManager>();
+        string path = new Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerLocator(SystemPart.HearingInstrument, StrictSide.Left, ProgramSlot.P1, "Gain", "Gain").ToString();
+        var gain = Assert.Single(trimmers.GetMatrixTrimmers(SessionId, new[] { path }));
+
+        trimmers.ModifyMatrixTrimmer(SessionId, new[] { new MatrixTrimmerDelta
+        {
+            Path = gain.Path, Grid = gain.Grid, StepNumber = 2,
+            GridSelection = gain.Value.Select(_ => gain.Grid.Frequencies.Select(frequency => frequency == 1000).ToArray()).ToArray(),
+        } });
+
+        var map = GainUnit(provider.GetRequiredService<ISessionStorage>()).MatrixDouble.Single(m => m.Name == "Map").Value;
+        Assert.Equal(22, map[0][Array.IndexOf(FineTuningAssistantTests.Bands, 1000)]);
+        Assert.Equal(20, map[0][0]);
+    }
+
+    [Fact]
+    public void TheMpoIsLoweredThroughItsMatrixTrimmerAndTheChangeIsUndone()
+    {
+        var provider = ComposeFitted();
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        var trimmers = provider.GetRequiredService<ITrimmerManager>();
+        var undoRedo = provider.GetRequiredService<IUndoRedoManager>();
+
+        double[] Mpo() => GainUnit(storage).VectorDouble.Single(v => v.Name == "Mpo").Value;
         string path = new Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerLocator(SystemPart.HearingInstrument, StrictSide.Left, ProgramSlot.P1, "Gain", "MPO").ToString();
         var mpo = Assert.Single(trimmers.GetMatrixTrimmers(SessionId, new[] { path }));
         // Shown in situ: the register plus the vent compensation and the internal vent response (both 0 dB here).
