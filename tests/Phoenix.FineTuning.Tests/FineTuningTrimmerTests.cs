@@ -1,12 +1,16 @@
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.ProgramManager;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Microsoft.Extensions.DependencyInjection;
-using Galmeria.Phoenix.BusinessLogic.ProgramManager;
 
 namespace Phoenix.FineTuning.Tests;
 
+/// <summary>
+/// The fine-tuning trimmers the fitting screens, the program manager and the volume-control and DAI screens ask the trimmer
+/// manager for, on the trimmer engine's shipped configuration.
+/// </summary>
 public class FineTuningTrimmerTests
 {
     private static ProdRegsUnit Unit(string name, params (string Name, string Value)[] values) => new()
@@ -19,7 +23,7 @@ public class FineTuningTrimmerTests
     /// 3 at 7 days), the volume control's fitter range, data logging, the local controls, the program labels, the direct
     /// audio input's program rules and the binaural coordination.
     /// </summary>
-    internal static SessionData Fitted(string id)
+    private static SessionData Fitted(string id)
     {
         var session = FineTuningAssistantTests.Fitted(id);
         var left = session.HISystemConfiguration.HIProdRegs.Left;
@@ -42,24 +46,7 @@ public class FineTuningTrimmerTests
         return session;
     }
 
-    internal static IServiceProvider Compose(string id)
-    {
-        var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), System.Xml.Linq.XElement>(),
-            FineTuningAssistantTests.Variants(), (FineTuningAssistantTests.Constants(), null, FineTuningAssistantTests.HipcProperties()));
-        var session = Fitted(id);
-        Assert.True(provider.GetRequiredService<ISessionStorage>().TryGetOrCreateSessionForWrite(id, out var create));
-        using (create)
-        {
-            create.Session.SessionId = id;
-            create.Session.TemporaryData = session.TemporaryData;
-            create.Session.FittingControlState = session.FittingControlState;
-            create.Session.InstrumentSelection = session.InstrumentSelection;
-            create.Session.HISystemConfiguration = session.HISystemConfiguration;
-            create.Commit();
-        }
-
-        return provider;
-    }
+    private static IServiceProvider Compose(string id) => TrimmerTests.ComposeFitted(Fitted(id));
 
     private static ProdRegsValue Register(IServiceProvider provider, string id, string unit, string name) =>
         provider.GetRequiredService<ISessionStorage>().GetSessionForRead(id).HISystemConfiguration.HIProdRegs.Left.GeneralUnits

@@ -88,17 +88,16 @@ public class TrimmerTests
         };
     }
 
-    /// <summary>The fitted session of the fine-tuning assistant's tests (an adult's) over the installed model with these acoustics.</summary>
-    private static IServiceProvider ComposeFitted()
+    /// <summary>The given fitted session (an adult's) over the installed model of the fine-tuning assistant's tests with these acoustics.</summary>
+    internal static IServiceProvider ComposeFitted(SessionData session)
     {
         var constants = FineTuningAssistantTests.Constants().Concat(AcousticsConstants()).ToDictionary(c => c.Key, c => c.Value);
         var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), System.Xml.Linq.XElement>(),
             FineTuningAssistantTests.Variants(), (constants, null, FineTuningAssistantTests.HipcProperties()));
-        var session = FineTuningAssistantTests.Fitted(SessionId);
-        Assert.True(provider.GetRequiredService<ISessionStorage>().TryGetOrCreateSessionForWrite(SessionId, out var create));
+        Assert.True(provider.GetRequiredService<ISessionStorage>().TryGetOrCreateSessionForWrite(session.SessionId, out var create));
         using (create)
         {
-            create.Session.SessionId = SessionId;
+            create.Session.SessionId = session.SessionId;
             create.Session.TemporaryData = session.TemporaryData;
             create.Session.FittingControlState = session.FittingControlState;
             create.Session.InstrumentSelection = session.InstrumentSelection;
@@ -119,7 +118,7 @@ public class TrimmerTests
     [Fact]
     public void TheFittingGridsGainIsRaisedInOneBand()
     {
-        var provider = ComposeFitted();
+        var provider = ComposeFitted(FineTuningAssistantTests.Fitted(SessionId));
         var trimmers = provider.GetRequiredService<ITrimmerManager>();
         string path = new Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerLocator(SystemPart.HearingInstrument, StrictSide.Left, ProgramSlot.P1, "Gain", "Gain").ToString();
         var gain = Assert.Single(trimmers.GetMatrixTrimmers(SessionId, new[] { path }));
@@ -138,7 +137,7 @@ public class TrimmerTests
     [Fact]
     public void TheMpoIsLoweredThroughItsMatrixTrimmerAndTheChangeIsUndone()
     {
-        var provider = ComposeFitted();
+        var provider = ComposeFitted(FineTuningAssistantTests.Fitted(SessionId));
         var storage = provider.GetRequiredService<ISessionStorage>();
         var trimmers = provider.GetRequiredService<ITrimmerManager>();
         var undoRedo = provider.GetRequiredService<IUndoRedoManager>();
