@@ -61,6 +61,9 @@ namespace Galmeria.Phoenix.CommonUI.Support
 
             this.RegisterCommand(expandDropDownPanelCommand);
             this.RegisterCommand(collapseDropDownPanelCommand);
+
+            // The acoustics panel in the drop-down asks for it to be closed once its receiver-change prompts are answered.
+            this.SubscribeToEvent<CloseDialogEvent>(_ => this.ExecuteCollapseDropDownPanel());
         }
 
         public string ActiveViewName { get; private set; }

@@ -28,13 +28,14 @@ public class CompositionTests
             // exports (their plain builds: 174's fitting support, navigation control, instrument firmware upgrade support and local programming
             // devices, 179's view interaction controllers and programming devices' provider, 181's state controller, connection status and
             // fitting session id, the office integration, the usage logging, and the connection module with what it imports: the
-            // detect/connect commands, beeps, entertainment, notification center, one-window dialog module, smart speaker handler).
+            // detect/connect commands, beeps, entertainment, notification center, one-window dialog module, smart speaker handler;
+            // 180's session-load error module).
             Assert.Equal(new[] { "BeepService", "BusinessTierFacadeModule", "CommunicationDevicesProvider", "ConnectionModule", "CoreDumpLoggingModule",
                 "DetectConnectCommandWrapper", "DetectConnectOneWindowModule", "DialogsAndBannersTrackingModule", "EntertainmentModule", "FittingSupport",
                 "InstrumentFirmwareUpgradeSupport", "LocalProgrammingDevicesSelection", "MediumWatcher", "NavigationControlModule", "NavigationViewInteractionController",
                 "NotificationCenterCommands", "OfficeIntegrationModule", "OneWindowConflictResolutionHelper", "QuickScanProgrammingDevice", "RemoteAssistanceConnectionStatusModule",
-                "RemoteAssistanceFittingSessionIdModule", "RemoteAssistanceStateControllerModule", "SelectionViewInteractionController", "ShouldCloseEntertainmentFactory",
-                "SmartSpeakerModuleEventHandler", "UsageLoggingGenieModule" },
+                "RemoteAssistanceFittingSessionIdModule", "RemoteAssistanceStateControllerModule", "SelectionViewInteractionController", "SessionLoadErrorGenieModule",
+                "ShouldCloseEntertainmentFactory", "SmartSpeakerModuleEventHandler", "UsageLoggingGenieModule" },
                 modules.Select(m => m.GetType().Name).OrderBy(n => n));
             // One export is one instance for each service it exports: the module the start initializes is the state
             // controller the remote-assistance views drive.
@@ -91,6 +92,52 @@ public class CompositionTests
         }
     }
 
+    /// <summary>The dialogs asked of the confirmation service, which shows them on the WPF program's dispatcher (not here).</summary>
+    public class RequestedConfirmations : DispatchProxy
+    {
+        public List<string> Names { get; } = new();
+
+        protected override object? Invoke(MethodInfo? method, object?[]? args)
+        {
+            if (method!.Name == nameof(IConfirmationService.RequestConfirmation))
+            {
+                Names.Add(args!.OfType<string>().First());
+            }
+
+            return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+        }
+    }
+
+    [Fact]
+    public void ASessionTheBusinessLogicLoadsAsInvalidOpensTheSessionLoadErrorDialog()
+    {
+        var container = StartComposition.Compose();
+        try
+        {
+            var confirmations = DispatchProxy.Create<IConfirmationService, RequestedConfirmations>();
+            container.RegisterInstance(confirmations, IfAlreadyRegistered.Replace);
+            foreach (var module in container.Resolve<IEnumerable<IPhoenixModule>>())
+            {
+                module.Initialize();
+            }
+
+            var requested = ((RequestedConfirmations)(object)confirmations).Names;
+            var sessionId = container.Resolve<Galmeria.Phoenix.CommonUI.Support.IFittingSupport>().SessionId;
+            container.Resolve<IFittingEngineEventBroker>().SessionDataLoaded(sessionId, "InvalidSession", null);
+            var deadline = DateTime.UtcNow.AddSeconds(10);
+            while (requested.Count == 0 && DateTime.UtcNow < deadline)
+            {
+                Thread.Sleep(20);
+            }
+
+            Assert.Equal(new[] { "SessionLoadErrorView" }, requested);
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+        }
+    }
+
     [Fact]
     public void TheStartResolvesWhatTheBootstrapperAsksForAndReadsItsDocumentsFromTheProgramFolder()
     {
@@ -135,7 +182,7 @@ public class CompositionTests
             {
                 module.Initialize();
             }
-            Assert.Equal(new[] { "ClientStep", "InstrumentStep", "FittingStep" },
+            Assert.Equal(new[] { "ClientStep", "FamilyStep", "InstrumentStep", "FittingStep" },
                 container.Resolve<Galmeria.Phoenix.CommonUI.Support.INavigationControl>().OrganizerSteps.Select(step => step.Id));
         }
         finally

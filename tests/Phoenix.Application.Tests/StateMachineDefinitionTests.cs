@@ -3,23 +3,26 @@ using System.Reflection.Metadata.Ecma335;
 using System.Reflection.PortableExecutable;
 using DryIoc;
 using Galmeria.Phoenix.Application.ApplicationCore;
+using Galmeria.Phoenix.Application.Bootstrapper;
 using Galmeria.Phoenix.Application.BusinessTierFacade;
 using Galmeria.Phoenix.Application.StateMachineEngine;
 using Galmeria.Phoenix.CommonUI;
 using Galmeria.Phoenix.CommonUI.Core;
+using Galmeria.Phoenix.CommonUI.Support;
 using Galmeria.Phoenix.Configuration.ComponentConfiguration;
 
 namespace Phoenix.Application.Tests;
 
 /// <summary>
 /// The state machine's standard fitting definition as the start loads it from the program folder, with the start's
-/// composition: the steps' commands the program's code asks for, opening a client, shutting down.
+/// composition: the steps' commands the program's code asks for, the expired build, opening a client, the tools and the
+/// organizer's task pane, shutting down.
 /// </summary>
 [Collection("Start")]
 public class StateMachineDefinitionTests
 {
     /// <summary>A step's view as the state machine has the view controller show it (the WPF views do not run here).</summary>
-    private sealed class StepView : IView
+    internal sealed class StepView : IView
     {
         public IViewModel ViewModel { get; set; }
         public string Name { get; set; }
@@ -74,6 +77,37 @@ public class StateMachineDefinitionTests
         }
     }
 
+    /// <summary>
+    /// The start's order: the modules, the expiry condition of the build's expiry date (PhoenixBootstrapper), the definition
+    /// loaded and started; the views the definition shows, as their modules register them.
+    /// </summary>
+    private static IApplicationStateMachineEngine Start(IContainer container, DateTime expiryDate, params string[] views)
+    {
+        foreach (var module in container.Resolve<IEnumerable<IPhoenixModule>>())
+        {
+            module.Initialize();
+        }
+
+        var factories = container.Resolve<IViewFactoryCatalog>();
+        foreach (var view in views)
+        {
+            factories.Add(view, new ViewFactory((name, state, locale) => new StepView(), RegionNames.MainRegion));
+        }
+
+        ExpiryDateHandler.RegisterExpiryDateCondition(container.Resolve<IConditionCatalog>(), expiryDate);
+        var engine = LoadDefinition(container);
+        engine.Start();
+        return engine;
+    }
+
+    /// <summary>Runs a state's command and waits for the state it ends in (the state itself unless named) and its view.</summary>
+    private static void Enter(IContainer container, IApplicationStateMachineEngine engine, string state, string view, string? endState = null)
+    {
+        container.Resolve<ICommandCatalog>().GetCommand("To_" + state).Execute(null);
+        var activeView = container.Resolve<IActiveViewProvider>();
+        WaitFor(() => engine.CurrentStateId == (endState ?? state) && activeView.ActiveView?.Name == view, $"Not in {endState ?? state} with {view}");
+    }
+
     [Fact]
     public void OpeningTheSelectedClientFromTheClientListRunsTheSessionLoadAndMovesToItsStep()
     {
@@ -81,31 +115,95 @@ public class StateMachineDefinitionTests
         var container = StartComposition.Compose();
         try
         {
-            foreach (var module in container.Resolve<IEnumerable<IPhoenixModule>>())
-            {
-                module.Initialize();
-            }
-
-            // The views the definition shows, as their modules register them.
-            var views = container.Resolve<IViewFactoryCatalog>();
-            foreach (var view in new[] { "ClientListView", "InstrumentSelectionView" })
-            {
-                views.Add(view, new ViewFactory((name, state, locale) => new StepView(), RegionNames.MainRegion));
-            }
-
             var flowsFinished = 0;
             container.Resolve<IEventAggregator>().Subscribe<NotifyNavigationFlowFinishedEvent>(e => flowsFinished++, EventThread.Publisher);
-            using var engine = LoadDefinition(container);
-            engine.Start();
-            WaitFor(() => engine.CurrentStateId == "ClientStep", "Not in the client step");
+            using var engine = Start(container, container.Resolve<IPhoenixVersion>().ExpiryDate, "ClientListView", "InstrumentSelectionView");
+            WaitFor(() => engine.CurrentStateId == "ClientList", "Not in the client step's client list");
 
             // As the client list opens the selected client (here the start's fitting context, without instruments): its
             // session is loaded through the navigation flow, then the instrument step is shown.
-            container.Resolve<ICommandCatalog>().GetCommand("To_OpenSessionAtAppropriateStep").Execute(null);
             // The step's view is shown after the engine has entered the step.
-            var activeView = container.Resolve<IActiveViewProvider>();
-            WaitFor(() => engine.CurrentStateId == "InstrumentStep" && activeView.ActiveView?.Name == "InstrumentSelectionView", "Not in the instrument step's view");
+            Enter(container, engine, "OpenSessionAtAppropriateStep", "InstrumentSelectionView", "InstrumentSelection");
             Assert.Equal(1, flowsFinished);
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+        }
+    }
+
+    [Fact]
+    public void AnExpiredBuildShowsTheExpiredVersionDialogAndNoStepAndABuildNotExpiredStartsAtTheClientList()
+    {
+        foreach (var (expiryDate, expired) in new[] { (DateTime.Today.AddDays(-1), true), (DateTime.Today, false) })
+        {
+            StartComposition.UseProgramSettings();
+            var container = StartComposition.Compose();
+            try
+            {
+                using var engine = Start(container, expiryDate, "ClientListView", "SoftwareVersionExpiredView");
+                var activeView = container.Resolve<IActiveViewProvider>();
+                WaitFor(() => activeView.ActiveView != null, "No view shown");
+                Assert.Equal(expired ? "SoftwareVersionExpiredView" : "ClientListView", activeView.ActiveView!.Name);
+                if (expired)
+                {
+                    // No step past the dialog: the steps' commands do not run, the dialog's Ok (To_End) ends the program.
+                    var commands = container.Resolve<ICommandCatalog>();
+                    Assert.Empty(new[] { "To_ClientStep", "To_OpenSessionAtAppropriateStep", "To_FittingStep", "To_QuickTools" }.Where(id => commands.GetCommand(id).CanExecute(null)));
+                    commands.GetCommand("To_ClientStep").Execute(null);
+                    Thread.Sleep(200);
+                    Assert.Equal("SoftwareVersionExpired", engine.CurrentStateId);
+                    Assert.True(commands.GetCommand("To_End").CanExecute(null));
+                }
+            }
+            finally
+            {
+                ServiceLocator.SetLocatorProvider(null);
+            }
+        }
+    }
+
+    [Fact]
+    public void EachToolIsReachedByItsStateAndListedInItsStepsTaskPane()
+    {
+        var clientTools = new[] { ("ClientAudiogram", "ClientAudiogramView") };
+        var fittingTools = new[]
+        {
+            ("FittingAcoustics", "AcousticsView"), ("FeedbackManager", "FeedbackManagerView"), ("FineTuningAssistant", "FineTuningAssistantView"),
+            ("Automatics", "AutomaticsView"), ("Bimodal", "BimodalView"), ("FrequencyLowering", "FrequencyLoweringView"),
+            ("AutomaticAdaptationManager", "AutomaticAdaptationManagerView"), ("ReplacementHistory", "ReplacementHistoryView"),
+            ("TrialPeriodViewer", "TrialPeriodViewerView"), ("AutoFitReport", "AutoFitReportView"), ("SpeechmappingReport", "SpeechmappingReportView"),
+        };
+        StartComposition.UseProgramSettings();
+        var container = StartComposition.Compose();
+        try
+        {
+            using var engine = Start(container, container.Resolve<IPhoenixVersion>().ExpiryDate, clientTools.Concat(fittingTools).Select(t => t.Item2)
+                .Concat(new[] { "ClientListView", "FamilySelectionView", "InstrumentSelectionView", "BasicFittingView" }).ToArray());
+            var navigation = container.Resolve<INavigationControl>();
+            void ReachTools(string step, (string State, string View)[] tools)
+            {
+                foreach (var (state, view) in tools)
+                {
+                    Enter(container, engine, state, view);
+                    Assert.Equal((step, state), (navigation.OrganizerStep, navigation.Task));
+                    Assert.Contains(state, navigation.TaskPaneGroups.SelectMany(group => group.Tasks).Select(task => task.Id));
+                }
+            }
+
+            WaitFor(() => engine.CurrentStateId == "ClientList", "Not in the client step's client list");
+            ReachTools("ClientStep", clientTools);
+            Enter(container, engine, "FamilyStep", "FamilySelectionView");
+            Assert.Equal("FamilyStep", navigation.OrganizerStep);
+            Enter(container, engine, "ClientStep", "ClientListView", "ClientList");
+            Enter(container, engine, "OpenSessionAtAppropriateStep", "InstrumentSelectionView", "InstrumentSelection");
+            Assert.Equal(("InstrumentStep", "InstrumentSelection"), (navigation.OrganizerStep, navigation.Task));
+
+            // The fitting step once the fitter has selected an instrument (the instrument selection's view model registers
+            // the condition; it does not run here).
+            container.Resolve<IConditionCatalog>().RegisterCondition("HcpInstrumentSelected", _ => true);
+            Enter(container, engine, "FittingStep", "BasicFittingView", "BasicFitting");
+            ReachTools("FittingStep", fittingTools);
         }
         finally
         {

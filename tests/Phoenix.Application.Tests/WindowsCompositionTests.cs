@@ -100,6 +100,16 @@ public class WindowsCompositionTests
         // The About dialog and the wait screens the code opens by name (each wait screen with its "Open<category>Entertainment").
         Assert.Empty(new[] { "AboutView", "DisconnectingEntertainmentView", "SwitchClientEntertainmentView", "AutoFitCommunicatingEntertainmentView",
             "VerifitCommunicatingEntertainmentView", "ExitInSituModeEntertainmentView" }.Where(view => !views.Contains(view)));
+        // The dialogs and parts the brand's modules over the shared abstract ones register (the session-load errors, the
+        // audiogram selector, the audio player), and the panels the buttons-and-indicators tool loads by name.
+        var panels = Calls(Path.Combine(folder, "Phoenix.Application.GenieSharedViews.dll"), c => c == "Galmeria.Phoenix.GenieViews.ButtonsAndIndicators.ButtonsAndIndicatorsViewModel")
+            .SelectMany(call => call.Strings).Where(name => name.EndsWith("View", StringComparison.Ordinal)).ToList();
+        Assert.Contains("VisualIndicatorsView", panels);
+        Assert.Empty(new[] { "SessionLoadErrorView", "SessionLoadInvalidVersionView", "AudiogramSelectorView", "AudioPlayerView" }.Concat(panels)
+            .Where(view => !views.Contains(view)));
+        // The acoustics panel's request to close its dialog has a subscriber.
+        Assert.Contains(uiFiles.SelectMany(file => Calls(file, _ => true)), call => call.Method.EndsWith("::SubscribeToEvent", StringComparison.Ordinal)
+            && call.Called.Kind == HandleKind.MethodSpecification && TypeArguments(call.Reader, (MethodSpecificationHandle)call.Called).First == "Galmeria.Phoenix.CommonUI.CloseDialogEvent");
     }
 
     [Fact]

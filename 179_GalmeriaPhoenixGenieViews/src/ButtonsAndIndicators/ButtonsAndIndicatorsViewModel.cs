@@ -44,11 +44,11 @@ public class ButtonsAndIndicatorsViewModel : ViewCollectionViewModelBase
     }
     protected override IList<PhoenixViewBase> LoadPanels()
     {
-        // With motion buttons on, PushButtonsView replaces PushButtonsOldView and the separate
+        // With motion buttons on, the push buttons' tab view replaces PushButtonsOldView and the separate
         // audible indicators panel is dropped.
         if (this.IsFeatureEnabled(FeatureName.MotionButtons))
         {
-            desiredViews = new[] { "PushButtonsView", "VisualIndicatorsView", "TinnitusVolumeControlView" };
+            desiredViews = new[] { "PushButtonsTabView", "VisualIndicatorsView", "TinnitusVolumeControlView" };
         }
         return LoadPanelsByName(desiredViews);
     }
