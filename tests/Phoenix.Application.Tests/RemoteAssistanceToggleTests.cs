@@ -37,7 +37,7 @@ public class RemoteAssistanceToggleTests
             viewFactories.Add("ClientView", new ViewFactory((name, state, locale) => new PageStandIn(), RegionNames.MainRegion));
             viewFactories.Add("BasicFittingView", new ViewFactory((name, state, locale) => new PageStandIn(), RegionNames.MainRegion));
             var views = container.Resolve<IViewController>();
-            views.ActivateView("ClientView", new[] { "ClientStep" });
+            views.ActivateView("ClientView", new[] { "ClientStep", "ClientList" });
 
             var predicate = new NavigationStepTogglePredicate(container.Resolve<Lazy<IEventAggregator>>(), new Lazy<INavigationControl>(() => navigation));
             var changes = 0;
@@ -50,7 +50,7 @@ public class RemoteAssistanceToggleTests
             Assert.Equal("FittingStep", navigation.OrganizerStep);
             Assert.False(predicate.IsLocked);
 
-            views.ActivateView("ClientView", new[] { "ClientStep" });
+            views.ActivateView("ClientView", new[] { "ClientStep", "ClientList" });
             Assert.True(predicate.IsLocked);
             Assert.Equal(3, changes);
 

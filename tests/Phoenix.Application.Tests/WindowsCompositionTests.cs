@@ -108,8 +108,9 @@ public class WindowsCompositionTests
         Assert.Empty(new[] { "SessionLoadErrorView", "SessionLoadInvalidVersionView", "AudiogramSelectorView", "AudioPlayerView" }.Concat(panels)
             .Where(view => !views.Contains(view)));
         // The acoustics panel's request to close its dialog has a subscriber.
-        Assert.Contains(uiFiles.SelectMany(file => Calls(file, _ => true)), call => call.Method.EndsWith("::SubscribeToEvent", StringComparison.Ordinal)
-            && call.Called.Kind == HandleKind.MethodSpecification && TypeArguments(call.Reader, (MethodSpecificationHandle)call.Called).First == "Galmeria.Phoenix.CommonUI.CloseDialogEvent");
+        Assert.True(uiFiles.SelectMany(file => Calls(file, _ => true)).Any(call => call.Method.EndsWith("::SubscribeToEvent", StringComparison.Ordinal)
+            && call.Called.Kind == HandleKind.MethodSpecification && TypeArguments(call.Reader, (MethodSpecificationHandle)call.Called).First == "Galmeria.Phoenix.CommonUI.CloseDialogEvent"),
+            "Nothing subscribes CloseDialogEvent");
     }
 
     [Fact]
