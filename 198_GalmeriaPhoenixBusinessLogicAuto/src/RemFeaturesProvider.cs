@@ -38,7 +38,9 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine {
 				return null;
 			}
 			
-			string[] trimmerQueries = GetTrimmerQueries(remTrimmers!, side);
+			// The engine takes the program's own slot: the active program's slot name is replaced, as the trimmer manager does.
+			string[] trimmerQueries = GetTrimmerQueries(remTrimmers!, side)
+				.Select(query => ProgramHelper.ReplaceActiveProgram(query, ProgramHelper.GetActiveProgramId(session))).ToArray();
 	
             var parameters = new TrimmerParameter(session);
 			var trimmerLocators = TrimmerEngine.QueryTrimmerLocator(parameters, trimmerQueries);
