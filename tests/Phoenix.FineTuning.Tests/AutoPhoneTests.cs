@@ -25,7 +25,9 @@ public class AutoPhoneTests
             create.Session.SessionId = sessionId;
             create.Session.InstrumentSelection = new Sideable<InstrumentSelectionData> { Left = new InstrumentSelectionData
             {
-                InstrumentKey = new HipcConfiguration { Properties = [new StringProperty("HIPC.MagnetDetector", "HIPC.MagnetDetector.Yes"), new StringProperty("HIPC.Telecoil", "HIPC.Telecoil.Yes")] },
+                InstrumentKey = new HipcConfiguration { Properties = [new StringProperty("HIPC.MagnetDetector", "HIPC.MagnetDetector.Yes"), new StringProperty("HIPC.Telecoil", "HIPC.Telecoil.Yes"),
+                    new StringProperty("HIPC.InternalInstrumentModel", global::Phoenix.BusinessLogic.Tests.ProductModels.InternalInstrumentModel),
+                    new VersionProperty { Name = "ReleasePackageVersion", Value = global::Phoenix.BusinessLogic.Tests.ProductModels.ReleasePackageVersion }] },
                 Programs = new ProgramConfiguration { ProgramSetups =
                 [
                     new ProgramSetup { ProgramId = ProgramId.P1, ProgramTemplate = "PTM.Template.PhoneMicCoil", RationaleName = "FVM.FittingRationale.VACPlus" },
