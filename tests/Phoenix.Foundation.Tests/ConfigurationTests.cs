@@ -35,7 +35,7 @@ public class ConfigurationTests
             Assert.False(featureToggles.IsEnabled(FeatureName.Locator));
             Assert.True(featureToggles.IsEnabled(FeatureName.Tinnitus));
             Assert.False(featureToggles.IsEnabled(FeatureName.AppleMFI));
-            Assert.Equal(9, definition.Element("StateDeclaration").Elements("State").Count());
+            Assert.Equal(12, definition.Element("StateDeclaration").Elements("State").Count());
         }
         finally
         {

@@ -55,8 +55,15 @@ public class StateMachineTests
             var views = new ViewController(viewFactories, new PhoenixRegionManager(new Prism.Regions.RegionManager()), eventAggregator);
             var activated = new List<string>();
             eventAggregator.Subscribe<AfterNewViewActivated>(e => activated.Add(e.ViewName), EventThread.Publisher);
-            var core = new ApplicationStateMachineEngineCore(commandCatalog, new GuardEvaluator(new ConditionCatalog()), statusController,
-                new Lazy<IViewController>(() => views), new Lazy<INavigationFlowController>(() => null), Log<ApplicationStateMachineEngineCore>());
+            // The start registers the build's expiry (here a build whose date has not passed); the instrument selection's
+            // view model registers whether an instrument is selected.
+            var conditions = new ConditionCatalog();
+            Galmeria.Phoenix.Application.Bootstrapper.ExpiryDateHandler.RegisterExpiryDateCondition(conditions, DateTime.Today);
+            conditions.RegisterCondition("HcpInstrumentSelected", _ => true);
+            var core = new ApplicationStateMachineEngineCore(commandCatalog, new GuardEvaluator(conditions), statusController,
+                new Lazy<IViewController>(() => views),
+                new Lazy<INavigationFlowController>(() => new NavigationFlowController(commandCatalog, conditions, new FittingContextController(eventAggregator), eventAggregator)),
+                Log<ApplicationStateMachineEngineCore>());
             using var stateMachine = new ApplicationStateMachine(core, new TaskQueue(statusController, Log<TaskQueue>()), eventAggregator,
                 new ActiveViewBusyNotifier(views, eventAggregator), Log<ApplicationStateMachine>());
 
@@ -64,12 +71,12 @@ public class StateMachineTests
                 "PlatformConfiguration.ComponentConfiguration.StateMachineEngine.StandardFittingStateMachineDefinition.xml"));
             stateMachine.Initialize(definition);
             stateMachine.Start();
-            WaitFor(() => stateMachine.CurrentStateId == "ClientStep");
+            WaitFor(() => stateMachine.CurrentStateId == "ClientList");
             Assert.Equal(StateMachineStatus.Running, stateMachine.Status);
-            Assert.Equal("ClientStep", stateMachine.CurrentStateId);
+            Assert.Equal("ClientList", stateMachine.CurrentStateId);
 
             stateMachine.RequestEnterState("InstrumentStep");
-            WaitFor(() => stateMachine.CurrentStateId == "InstrumentStep");
+            WaitFor(() => stateMachine.CurrentStateId == "InstrumentSelection");
             stateMachine.RequestEnterState("FittingStep");
             WaitFor(() => stateMachine.CurrentStateId == "BasicFitting");
             Assert.Equal("BasicFitting", stateMachine.CurrentStateId);
