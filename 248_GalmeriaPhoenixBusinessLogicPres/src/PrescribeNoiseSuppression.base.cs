@@ -444,7 +444,7 @@ internal abstract class PrescribeNoiseSuppressionBase : IPrescribeUnit
     protected string[] GetRange(string rangeName)
     {
         return UnitMapping
-            .GetDictionaryOfVariation<int>(rangeName)
+            .GetDictionaryOfVariation<int>(rangeName, true)
             .OrderBy(pair => pair.Value)
             .Select(pair => pair.Key)
             .ToArray();
@@ -461,7 +461,7 @@ internal abstract class PrescribeNoiseSuppressionBase : IPrescribeUnit
         // The order mapping gives each allowed value a rank, used to find the nearest value the
         // instrument allows when the rule's preferred value is not available.
         Dictionary<string, int> restriction = UnitMapping
-                                              .GetDictionaryOfVariation<int>(orderMappingKey);
+                                              .GetDictionaryOfVariation<int>(orderMappingKey, true);
 
         var followValue = UnitMapping[ruleMappingKey, rule];
         // May return null despite the null-forgiving operator, since no fallback prescription is

@@ -49,24 +49,27 @@ public class PrescriptionJobTests
     }
 
     /// <summary>
-    /// The first fit of an instrument whose model has a NoiseSuppression unit: its registers hold the values the shipped
-    /// mappings give the program's variants (a legacy variant, a prescription variant, whether the program has a variant, the
-    /// beamformer pattern with the adaptation range's High).
+    /// The registers of a NoiseSuppression unit and the program's variant each is prescribed from (a legacy variant, a
+    /// prescription variant, whether the program has a variant, the beamformer pattern with the adaptation range's High).
     /// </summary>
-    [Fact]
-    public void FirstFitWritesTheNoiseSuppressionRegistersThatTheProgramsVariantsMapTo()
+    private static Dictionary<string, (string Variation, string Variant, string Value)> NoiseSuppressionRegisters() => new()
     {
-        var registers = new Dictionary<string, (string Variation, string Variant, string Value)>
-        {
-            ["TransientNoiseReductionControl"] = ("PTM.TransientNoiseReduction", "Medium", "OnMedium"),
-            ["SilencerControl"] = ("PTM.NoiseReductionMicSilencerAttenuation", "Insitu", "Insitu"),
-            ["WindNoiseReductionControl"] = ("PTM.WindNoiseAttenuationPrescription", "Medium", "On"),
-            ["NoiseReductionControl"] = ("PTM.NoiseReduction", "On", "On"),
-            ["BeamFormerPattern"] = ("PTM.BeamformerDirectionalityPatternPrescription", "AdaptiveCardioidPinnaInSitu", "AdaptiveDir"),
-            ["BeamFormerAndNoiseReductionTransition"] = ("PTM.BeamformerAndNoiseReductionTransitionPrescription", "AlwaysMaxHelp", "MostHelp"),
-            ["NoiseReductionAttenuationInSimple"] = ("PTM.NoiseReductionAttenuationInSimplePrescription", "Off", "Low"),
-            ["NoiseReductionAttenuationInComplex"] = ("PTM.NoiseReductionAttenuationInComplexPrescription", "Off", "VeryLow"),
-        };
+        ["TransientNoiseReductionControl"] = ("PTM.TransientNoiseReduction", "Medium", "OnMedium"),
+        ["SilencerControl"] = ("PTM.NoiseReductionMicSilencerAttenuation", "Insitu", "Insitu"),
+        ["WindNoiseReductionControl"] = ("PTM.WindNoiseAttenuationPrescription", "Medium", "On"),
+        ["NoiseReductionControl"] = ("PTM.NoiseReduction", "On", "On"),
+        ["BeamFormerPattern"] = ("PTM.BeamformerDirectionalityPatternPrescription", "AdaptiveCardioidPinnaInSitu", "AdaptiveDir"),
+        ["BeamFormerAndNoiseReductionTransition"] = ("PTM.BeamformerAndNoiseReductionTransitionPrescription", "AlwaysMaxHelp", "MostHelp"),
+        ["NoiseReductionAttenuationInSimple"] = ("PTM.NoiseReductionAttenuationInSimplePrescription", "Off", "Low"),
+        ["NoiseReductionAttenuationInComplex"] = ("PTM.NoiseReductionAttenuationInComplexPrescription", "Off", "VeryLow"),
+    };
+
+    /// <summary>
+    /// The first fit of an instrument whose model has a NoiseSuppression unit with the registers, its program having the
+    /// registers' variants (and the variants given): the unit's register values.
+    /// </summary>
+    private static Dictionary<string, string> FirstFitNoiseSuppression(ClinicalPatientData client, Dictionary<string, (string Variation, string Variant, string Value)> registers, Dictionary<string, string[]> more = null)
+    {
         var prodRegsMap = new XElement(ProductModels.ProdRegsMap);
         prodRegsMap.Element("Units").Add(new XElement("Unit", new XAttribute("Name", "NoiseSuppression"), new XAttribute("ProdRegsScope", "Program"),
             new XElement("Properties", registers.Keys.Select(name => new XElement("Property", new XAttribute("Name", name), new XAttribute("Type", "String"))))));
@@ -74,10 +77,38 @@ public class PrescriptionJobTests
         var variants = registers.Values.ToDictionary(r => r.Variation, r => new[] { $"{r.Variation}.{r.Variant}" });
         variants["PTM.NoiseReduction"] = new[] { "PTM.NoiseReduction.On", "PTM.NoiseReduction.Off" };
         variants["PTM.BeamformerDirLimitAdaptationRange"] = new[] { "PTM.BeamformerDirLimitAdaptationRange.Medium", "PTM.BeamformerDirLimitAdaptationRange.High" };
+        foreach (var variation in more ?? new())
+        {
+            variants[variation.Key] = variation.Value;
+        }
 
-        var noiseSuppression = FirstFit(FirstFitJobTests.Client(), prodRegsMap, variants, "1.0").Single(u => u.Name == "NoiseSuppression");
+        var noiseSuppression = FirstFit(client, prodRegsMap, variants, "1.0").Single(u => u.Name == "NoiseSuppression");
+        return noiseSuppression.StringValue.ToDictionary(v => v.Name, v => v.Value);
+    }
 
-        Assert.Equal(registers.ToDictionary(r => r.Key, r => r.Value.Value), noiseSuppression.StringValue.ToDictionary(v => v.Name, v => v.Value));
+    /// <summary>The first fit writes the values the shipped mappings give the program's variants.</summary>
+    [Fact]
+    public void FirstFitWritesTheNoiseSuppressionRegistersThatTheProgramsVariantsMapTo()
+    {
+        var registers = NoiseSuppressionRegisters();
+        Assert.Equal(registers.ToDictionary(r => r.Key, r => r.Value.Value), FirstFitNoiseSuppression(FirstFitJobTests.Client(), registers));
+    }
+
+    /// <summary>
+    /// A program with the older low-level attenuation variants and no attenuation prescription follows the client's help
+    /// rule: the help rule's value, or the nearest one the program offers below it, in the shipped order.
+    /// </summary>
+    [Fact]
+    public void FirstFitOfAProgramWithoutAnAttenuationPrescriptionFollowsTheHelpRule()
+    {
+        var registers = NoiseSuppressionRegisters();
+        registers["NoiseReductionAttenuationInSimple"] = ("PTM.NoiseReductionAttenuationLimitLowLevel", "Low", "Medium");
+        var client = FirstFitJobTests.Client();
+        client.PersonalizationRules = new PersonalizationRule[] { new HelpRule { Value = new HelpRuleState { State = HelpRuleState.PossibleStates.VeryHigh } } };
+
+        var values = FirstFitNoiseSuppression(client, registers, new() { ["PTM.NoiseReductionAttenuationLimitLowLevel"] = new[] { "PTM.NoiseReductionAttenuationLimitLowLevel.Low", "PTM.NoiseReductionAttenuationLimitLowLevel.Medium" } });
+
+        Assert.Equal(registers.ToDictionary(r => r.Key, r => r.Value.Value), values);
     }
 
     /// <summary>
