@@ -131,8 +131,8 @@ public class ResponseTests
     /// <summary>
     /// The fitting graph's curves as the graph selector's Standard layout asks them (179's response, limit and input/output
     /// curve providers): insertion gain and coupler output at the layout's input levels with its default signal (the pure
-    /// tone) and with the ISTS, the instrument response, the prescription's target and the maximum response, and the in-situ
-    /// input/output curve at 1 kHz. The graph keeps what the instrument-independent supported list holds; each comes back
+    /// tone) and with the ISTS, the instrument response, the prescription's target, the maximum response and the feedback
+    /// margin (the response and the feedback limit at the limit curves' level 0), and the in-situ input/output curve at 1 kHz. The graph keeps what the instrument-independent supported list holds; each comes back
     /// computed, the instrument's curves from the session's settings (the adaptation step selects 6 dB more gain).
     /// </summary>
     [Fact]
@@ -146,7 +146,8 @@ public class ResponseTests
         Store(provider.GetRequiredService<ISessionStorage>(), "adapted", [20, 25, 35, 50, 65, 70], adaptationStep: 1);
         var curves = (from response in new[] { ResponseType.InsertionGain, ResponseType.CouplerOutput }
                       from stimulus in new[] { StimuliType.PureTone, StimuliType.ISTS }
-                      from curve in new[] { (CurveType.Plain, new double[] { 50, 65, 80 }), (CurveType.StimuliResponse, [50, 65, 80]), (CurveType.ResponseMax, [0]) }
+                      from curve in new[] { (CurveType.Plain, new double[] { 0, 50, 65, 80 }), (CurveType.StimuliResponse, [50, 65, 80]), (CurveType.ResponseMax, [0]),
+                          (CurveType.InstrumentFeedbackLimit, [0]) }
                       from level in curve.Item2
                       select Definition(response, curve.Item1, stimulus, level))
             .Append(Definition(ResponseType.InSituInputOutput, CurveType.InputOutput, StimuliType.PureTone, 1000)).ToArray();

@@ -26,8 +26,9 @@ public class GraphSelectorLayoutTests
     }
 
     /// <summary>
-    /// The fitting screen's selector offers the graphs the response manager computes, with the signals, input levels and
-    /// frequencies it then turns into the graph's configuration, and stores the selection under the layout's persistence id;
+    /// The fitting screen's selector offers the graphs the response manager computes, with the signals, input levels, target
+    /// and feedback toggles and frequencies it then turns into the graph's configuration, and stores the selection under the
+    /// layout's persistence id;
     /// every other selector the modules register (AutoFit's through the layout it is based on) has its layout.
     /// </summary>
     [Fact]
@@ -45,6 +46,7 @@ public class GraphSelectorLayoutTests
         Assert.Equal(SelectionMode.Multiple, insertionGain["InputLevels"].SelectionMode);
         Assert.Equal(new[] { "50", "65", "80" }, insertionGain["InputLevels"].Options.Select(option => option.Id));
         Assert.Equal(SelectionMode.Toggle, insertionGain["TargetCurve.InsertionGain"].SelectionMode);
+        Assert.Equal(SelectionMode.Toggle, insertionGain["FeedbackCurve"].SelectionMode);
         Assert.Equal("1000", standard.CurveTypes[3].OptionGroups.Single(group => group.Id == "InputFrequencies").Options[1].Id);
         Assert.All(new[] { "REM", "Acoustics", "TechnicalMeasurements", "Feedback", "Tinnitus", "FrequencyLowering", "Clfs" },
             id => Assert.Equal(id, Load(id).PersistenceId));

@@ -14,8 +14,9 @@ using BusinessTierFacade = Galmeria.Phoenix.Application.BusinessTierFacade; // t
 namespace Galmeria.Phoenix.GenieViews.FittingGraph
 {
     /// <summary>
-    /// Builds the feedback margin area between the OSPL90 and speech spectrum curves, split into
-    /// one child area per risk band when the device exposes a headroom risk grid.
+    /// Builds the feedback margin area between the instrument's response and its feedback limit (the
+    /// headroom the risk grid classifies), split into one child area per risk band when the device
+    /// exposes a headroom risk grid.
     /// </summary>
     public class FeedbackMarginCurvesFactory : AreaCurvesFactory
     {
@@ -42,8 +43,8 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
             this.tinnitusSupport = tinnitusSupport;
             this.fittingSessionId = fittingSessionId;
             Side = side;
-            LowerSourceCurveType = CurveType.OSPL90SourceCurve;
-            UpperSourceCurveType = CurveType.SpeechSpectrumSourceCurve;
+            LowerSourceCurveType = CurveType.Plain;
+            UpperSourceCurveType = CurveType.InstrumentFeedbackLimit;
             // Decided once at construction; a risk grid that appears later in the session does not
             // switch this factory to risk curves.
             this.useRiskAssessmentCurve = FeedbackHeadroomTrimmer != null;
