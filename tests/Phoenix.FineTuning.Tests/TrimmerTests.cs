@@ -1,5 +1,7 @@
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.PrescriptionEngine;
+using Syrora.AudiologyService;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
 using Galmeria.Phoenix.BusinessLogic.TrimmerManager;
 using Galmeria.Phoenix.BusinessLogic.UndoRedoManager;
@@ -126,6 +128,85 @@ public class TrimmerTests
         var map = GainUnit(provider.GetRequiredService<ISessionStorage>()).MatrixDouble.Single(m => m.Name == "Map").Value;
         Assert.Equal(22, map[0][Array.IndexOf(FineTuningAssistantTests.Bands, 1000)]);
         Assert.Equal(20, map[0][0]);
+    }
+
+    /// <summary>
+    /// The tests' instrument model with the units a first fit prescribes for the fitting grid and the bimodal controls: the
+    /// general feedback limit, real-ear compensation, adaptation manager and volume control, and program 1's gain, vent
+    /// compensation, anti-feedback, adaptation manager step changes, volume control and bimodal fitting.
+    /// </summary>
+    private static readonly System.Xml.Linq.XElement FirstFitProdRegsMap = System.Xml.Linq.XElement.Parse(
+        "<ProdRegs><Units>" +
+        "<Unit Name='FeedbackLimit' ProdRegsScope='General'><Properties><Property Name='GainLimitFor0dBLoopgain' Type='VectorDouble'/><Property Name='LimitHasBeenMeasured' Type='Boolean'/></Properties></Unit>" +
+        "<Unit Name='RealEarCompensation' ProdRegsScope='General'><Properties><Property Name='RECDD' Type='VectorDouble'/></Properties></Unit>" +
+        "<Unit Name='AdaptationManagerGlobal' ProdRegsScope='General'><Properties><Property Name='Mode' Type='String'/><Property Name='StartStep' Type='Int'/>" +
+        "<Property Name='EndStep' Type='Int'/><Property Name='CurrentStep' Type='Int'/><Property Name='AdaptationTimePerStep' Type='Int'/></Properties></Unit>" +
+        "<Unit Name='VolumeControlGlobal' ProdRegsScope='General'><Properties><Property Name='ReserveGain' Type='String'><Restrictions><Restriction Value='5dB'/></Restrictions></Property>" +
+        "<Property Name='Type' Type='String'><Restrictions><Restriction Value='SmallLinear'/></Restrictions></Property>" +
+        "<Property Name='VolumeControlMinLimitHCP' Type='Double'/><Property Name='VolumeControlMaxLimitHCP' Type='Double'/></Properties></Unit>" +
+        "<Unit Name='Gain' ProdRegsScope='Program'><Properties><Property Name='KP' Type='VectorDouble'/><Property Name='KpMedium' Type='VectorDouble'/><Property Name='KpLoud' Type='VectorDouble'/>" +
+        "<Property Name='KpVeryLoud' Type='VectorDouble'/><Property Name='Map' Type='MatrixDouble'/><Property Name='PrescribedSoftGain' Type='VectorDouble'/><Property Name='Mpo' Type='VectorDouble'/></Properties></Unit>" +
+        "<Unit Name='VentCompensation' ProdRegsScope='Program'><Properties><Property Name='Full' Type='MatrixDouble'/><Property Name='AppliedLinear' Type='MatrixDouble'/><Property Name='AppliedNonLinear' Type='MatrixDouble'/></Properties></Unit>" +
+        "<Unit Name='AntiFeedback' ProdRegsScope='Program'><Properties><Property Name='On' Type='String'/><Property Name='Mode' Type='String'/><Property Name='FeedbackLimit' Type='VectorDouble'/></Properties></Unit>" +
+        "<Unit Name='AdaptationManager' ProdRegsScope='Program'><Properties><Property Name='CurrentStepChange' Type='MatrixDouble'/><Property Name='PrescribedStepChange' Type='MatrixDouble'/></Properties></Unit>" +
+        "<Unit Name='VolumeControl' ProdRegsScope='Program'><Properties><Property Name='VolumeControlMinLimitLocal' Type='Double'/><Property Name='VolumeControlMaxLimitLocal' Type='Double'/></Properties></Unit>" +
+        "<Unit Name='BiModal' ProdRegsScope='Program'><Properties><Property Name='FrequencyCutoffActive' Type='String'/><Property Name='FrequencyCutoffThreshold' Type='String'/></Properties></Unit>" +
+        "</Units><ProgramTemplateGroups><ProgramTemplateGroup><ProgramTemplate Name='PTM.Template.General'/><Units><Unit Link='Gain'/><Unit Link='VentCompensation'/>" +
+        "<Unit Link='AntiFeedback'/><Unit Link='AdaptationManager'/><Unit Link='VolumeControl'/><Unit Link='BiModal'/></Units></ProgramTemplateGroup></ProgramTemplateGroups></ProdRegs>");
+
+    /// <summary>
+    /// After a first fit through the prescription engine (an adult's audiogram, NAL-NL2), fine-tuning offers the fitting grid,
+    /// whose 2 dB more at 1 kHz moves the gain map there only, and the bimodal cutoff threshold the prescription set.
+    /// </summary>
+    [Fact]
+    public void AFirstFitOffersTheFittingGridAndTheBimodalCutoff()
+    {
+        var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), System.Xml.Linq.XElement>(), FineTuningAssistantTests.Variants(),
+            (FineTuningAssistantTests.Constants().Concat(AcousticsConstants()).ToDictionary(c => c.Key, c => c.Value), FirstFitProdRegsMap, FineTuningAssistantTests.HipcProperties()));
+        var prescription = provider.GetRequiredService<IPrescriptionEngine>();
+        var session = FineTuningAssistantTests.Fitted(SessionId);
+        session.ClientData = new ClientData { ClinicalPatient = new ClinicalPatient
+        {
+            AgeInMonths = 600, Gender = GenderId.Female, FittingRationaleId = "FVM.FittingRationale.NALNL2",
+            MeasuredAudiograms = new Sideable<AudiogramSet> { Left = new AudiogramSet
+            {
+                ACAudiogram = new Audiogram { Frequencies = new double[] { 250, 500, 1000, 2000, 4000, 8000 }, Values = new double[] { 20, 25, 35, 50, 65, 70 } },
+            } },
+        } };
+        var preferences = new HcpPreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" };
+        var patient = session.ClientData.ClinicalPatient.ToClinicalPatientData();
+        session.InstrumentSelection.Left.Programs = prescription.PrescribePrograms(patient, preferences,
+            new Sideable<HipcConfiguration> { Left = session.InstrumentSelection.Left.InstrumentKey }, "FVM.FittingRationale.NALNL2").Left;
+        session.HISystemConfiguration = prescription.PrescribeProdRegs(patient, session.InstrumentSelection, preferences, AdaptationStep.Prescribe);
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        Assert.True(storage.TryGetOrCreateSessionForWrite(SessionId, out var create));
+        using (create)
+        {
+            create.Session.SessionId = SessionId;
+            create.Session.TemporaryData = session.TemporaryData;
+            create.Session.FittingControlState = session.FittingControlState;
+            create.Session.ClientData = session.ClientData;
+            create.Session.HcpPreferences = preferences;
+            create.Session.InstrumentSelection = session.InstrumentSelection;
+            create.Session.HISystemConfiguration = session.HISystemConfiguration;
+            create.Commit();
+        }
+
+        var trimmers = provider.GetRequiredService<ITrimmerManager>();
+        var gain = Assert.Single(trimmers.GetMatrixTrimmers(SessionId, [new Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerLocator(SystemPart.HearingInstrument, StrictSide.Left, ProgramSlot.P1, "Gain", "Gain").ToString()]));
+        var band = Array.IndexOf(FineTuningAssistantTests.Bands, 1000);
+        var before = GainUnit(storage).MatrixDouble.Single(m => m.Name == "Map").Value.Select(row => row.ToArray()).ToArray();
+        trimmers.ModifyMatrixTrimmer(SessionId, [new MatrixTrimmerDelta
+        {
+            Path = gain.Path, Grid = gain.Grid, StepNumber = 2,
+            GridSelection = gain.Value.Select(_ => gain.Grid.Frequencies.Select(frequency => frequency == 1000).ToArray()).ToArray(),
+        }]);
+
+        var map = GainUnit(storage).MatrixDouble.Single(m => m.Name == "Map").Value;
+        Assert.Equal(before[0][band] + 2, map[0][band]);
+        Assert.Equal(before[0][0], map[0][0]);
+        var cutoff = Assert.Single(trimmers.GetTrimmers(SessionId, [new Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerLocator(SystemPart.HearingInstrument, StrictSide.Left, ProgramSlot.P1, "BiModal", "FrequencyCutoffThreshold").ToString()]));
+        Assert.Equal("6000", cutoff.Value);
     }
 
     [Fact]
