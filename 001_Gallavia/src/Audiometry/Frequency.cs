@@ -101,7 +101,7 @@ namespace Gallavia.Audiometry
             Hz6000 = new Frequency(6000);
             Hz8000 = new Frequency(8000);
             Hz10000 = new Frequency(10000);
-            Hz12500 = new Frequency(12750);
+            Hz12500 = new Frequency(12500);
             // Every value is a whole multiple of 1/16, so a float stores it exactly and generate
             // shows it without drift.
             Hz200 = new Frequency(203.125f);
