@@ -177,7 +177,7 @@ namespace Gallavia.Common
 
         public override int GetHashCode()
         {
-            return _serial.GetHashCode();
+            return _serial.ToLower().GetHashCode();
         }
 
 #endregion
