@@ -153,7 +153,10 @@ namespace Gallavia.FittingSimulator
             else if (model.ToLower().Equals("vf2") || model.ToLower().Equals("verifit2"))
                 myModel = Equipment.VF2;
             else
+            {
                 ServerException( new ServerException(ErrorEnum.ConnectionUnavailable, "FittingSimulator", "setModel", "Connection is unavilable") );
+                return;
+            }
 
             // The serial, version and loopback address are fixed. The simulated server reports
             // this library's own version, so no version check is needed.
