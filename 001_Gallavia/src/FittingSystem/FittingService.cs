@@ -143,6 +143,7 @@ namespace Gallavia.FittingSystem
             catch (Newtonsoft.Json.JsonReaderException) { ServerException(new ServerException(callLocation, new GallaviaException(ErrorEnum.IncompatibleVersion, "incompatibleversion", "json parser"))); }
             catch (ApplicationException e) { ApplicationException(e); }
             catch (ServerException e) { ServerException(e); }
+            catch (Exception e) { ApplicationException(new ApplicationException(ErrorEnum.UnknownException, callLocation, "serverInfo", e.Message, e)); }
         }
         /// <summary>
         /// Speechmap is always enabled once serverInfo reaches this point. ProbeGUIDE needs server
