@@ -93,6 +93,21 @@ namespace Gallavia.Tests
         }
 
         [Fact]
+        public void RangeScanAcrossAnAddressBlockBoundaryFindsTheEquipment()
+        {
+            // From the last address of the block below the equipment's, so the start's last octet
+            // exceeds the end's.
+            var bytes = equipment.Address.GetAddressBytes();
+            uint start = (uint)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(bytes, 0)) - bytes[3] - 1u;
+            var from = new IPAddress(BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int)start)));
+            var scanner = new NetworkScanner.NetworkScanner();
+
+            scanner.onStart(from, equipment.Address);
+
+            Assert.Equal(equipment.Address, Assert.Single(scanner.getServerList()).ipaddress);
+        }
+
+        [Fact]
         public void ScanWithAnotherServiceFilterReportsNothing()
         {
             var scanner = new NetworkScanner.NetworkScanner();

@@ -69,11 +69,14 @@ namespace Gallavia.NetworkScanner
 
             for (int i = int.Parse(fromAddressBytes[0]); i <= int.Parse(toAddressBytes[0]); ++i)
             {
-                for (int j = int.Parse(fromAddressBytes[1]); j <= int.Parse(toAddressBytes[1]); ++j)
+                for (int j = (i == int.Parse(fromAddressBytes[0])) ? int.Parse(fromAddressBytes[1]) : 0;
+                     j <= ((i == int.Parse(toAddressBytes[0])) ? int.Parse(toAddressBytes[1]) : 255); ++j)
                 {
-                    for (int k = int.Parse(fromAddressBytes[2]); k <= int.Parse(toAddressBytes[2]); ++k)
+                    for (int k = (i == int.Parse(fromAddressBytes[0]) && j == int.Parse(fromAddressBytes[1])) ? int.Parse(fromAddressBytes[2]) : 0;
+                         k <= ((i == int.Parse(toAddressBytes[0]) && j == int.Parse(toAddressBytes[1])) ? int.Parse(toAddressBytes[2]) : 255); ++k)
                     {
-                        for (int l = int.Parse(fromAddressBytes[3]); l <= int.Parse(toAddressBytes[3]); ++l)
+                        for (int l = (i == int.Parse(fromAddressBytes[0]) && j == int.Parse(fromAddressBytes[1]) && k == int.Parse(fromAddressBytes[2])) ? int.Parse(fromAddressBytes[3]) : 0;
+                             l <= ((i == int.Parse(toAddressBytes[0]) && j == int.Parse(toAddressBytes[1]) && k == int.Parse(toAddressBytes[2])) ? int.Parse(toAddressBytes[3]) : 255); ++l)
                         {
                             // This only leaves the innermost loop; outer iterations continue but
                             // start nothing new, since the check repeats each time.
