@@ -21,9 +21,9 @@ namespace Gallavia.ProbeGUIDE
             _transceiver = transceiver;
             _ServerVersion = new System.Version(serverVersion);
 
-            // Both parts must be at most the limit, so 3.1 and 2.0 get no prefix, but 2.5 gets
-            // "VerifitLink3 " because its minor 5 exceeds 1.
-            if (_ServerVersion.Major <= 3 && _ServerVersion.Minor <= 1)
+            // Versions up to and including 3.1 get no prefix, so 3.1, 2.5 and 2.0 get none, but
+            // 3.2 gets "VerifitLink3 ".
+            if (_ServerVersion.Major < 3 || (_ServerVersion.Major == 3 && _ServerVersion.Minor <= 1))
                 _VerifitLink_VersionPrepend = String.Empty;
             else
                 _VerifitLink_VersionPrepend = String.Format("{0} ", "VerifitLink3");
