@@ -288,11 +288,11 @@ namespace Galmeria.Cosmos
                         return;
                     }
 
-                    bleMaster.WaitDeviceReady();
-
                     // Set only once both semaphores are held. From here on the failure paths and
                     // the link-down paths know this connection owns a slot.
                     semaphoreAcquired = true;
+
+                    bleMaster.WaitDeviceReady();
 
                     ScanInterval = connectionParams.ScanInterval;
                     ScanWindow = connectionParams.ScanWindow;
@@ -317,6 +317,7 @@ namespace Galmeria.Cosmos
                             if (newAddress == null)
                             {
                                 bleMaster.connectionsSemaphore.Release();
+                                semaphoreAcquired = false;
                                 throw new IOException("Device is no longer present");
                             }
                         }
@@ -390,6 +391,24 @@ namespace Galmeria.Cosmos
                             throw ex;
                         }
                     }
+                }
+                catch
+                {
+                    lock (lockObject)
+                    {
+                        lock (bleMaster.connectionsSemaphore)
+                        {
+                            if ((semaphoreAcquired == true) && (bleMaster.connectionsSemaphore.CurrentCount < bleMaster.maxConnectionCount))
+                            {
+                                TraceInfo("connectionsSemaphore.Release()");
+
+                                bleMaster.connectionsSemaphore.Release();
+                                semaphoreAcquired = false;
+                            }
+                        }
+                    }
+
+                    throw;
                 }
                 finally
                 {
@@ -468,7 +487,31 @@ namespace Galmeria.Cosmos
                         }
                     }
 
-                    await gattClient.Disconnect();
+                    try
+                    {
+                        await gattClient.Disconnect();
+                    }
+                    catch
+                    {
+                        if (waitForClose)
+                        {
+                            lock (lockObject)
+                            {
+                                lock (aclClosedInd)
+                                {
+                                    var pending = aclClosedInd.ToArray();
+                                    aclClosedInd.Clear();
+                                    foreach (var h in pending)
+                                    {
+                                        if (h != disconnectHandler)
+                                            aclClosedInd.Enqueue(h);
+                                    }
+                                }
+                            }
+                        }
+
+                        throw;
+                    }
 
                     if (waitForClose)
                     {
