@@ -379,7 +379,14 @@ namespace Galmeria.Cosmos
 			// Rediscover services after Service Changed indication
 			// Called once the Service Changed indication has been acknowledged
 
-			await this.GetPrimaryServicesAsync();
+			try
+			{
+				await this.GetPrimaryServicesAsync();
+			}
+			catch (Exception ex)
+			{
+				TraceWarn(ex.Message);
+			}
 		}
 
 		/// <summary>
@@ -590,6 +597,8 @@ namespace Galmeria.Cosmos
 
 		internal async Task<IList<IGattService>> FindIncludedServices(IGattService service)
 		{
+			CheckConnected();
+
 			await bleMaster.gattRequestSempahore.WaitAsync();
 			TaskCompletionSource<IList<IGattService>> tcs;
 			try
@@ -853,6 +862,8 @@ namespace Galmeria.Cosmos
 
 			if (value.Length > 255)
 				throw new ArgumentOutOfRangeException("Value must not exceed 255 bytes in length");
+
+			CheckConnected();
 
 			await bleMaster.gattRequestSempahore.WaitAsync();
 			TaskCompletionSource<bool> retval;
