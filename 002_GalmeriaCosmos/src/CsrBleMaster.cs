@@ -189,6 +189,7 @@ namespace Galmeria.Cosmos
 
 		ManualResetEvent CsrBleScanEnableCfm;
 		bool scanningPaused = false;
+		ScanningParams? pausedScanningParams = null;
 		internal ICsrBleConnection bleConnectionProtocol = null;
 		internal ICsrGattClient gattClientProtocol = null;
 
@@ -855,16 +856,18 @@ namespace Galmeria.Cosmos
 			if (activeScanningParams != null && scanningPaused == false)
 			{
 				scanningPaused = true;
+				pausedScanningParams = activeScanningParams;
 				await StopScanningAsync();
+				scanningPaused = true;
 			}
 		}
 
 		public async Task ResumeScanning()
 		{
-			if (activeScanningParams != null && scanningPaused == true)
+			if (pausedScanningParams != null && scanningPaused == true)
 			{
 				scanningPaused = false;
-				await StartScanningAsync(activeScanningParams.Value);
+				await StartScanningAsync(pausedScanningParams.Value);
 			}
 		}
 
@@ -1365,7 +1368,10 @@ namespace Galmeria.Cosmos
 			// query does not report ready.
 			if (deviceStatus != DEVSTAT.DEV_READY && !IsGattClientReady())
 			{
-				WaitDeviceReadyAsync();
+				if (!devRdySemaphore.Wait(5000) && deviceStatus != DEVSTAT.DEV_STAT_UNKNOWN)
+				{
+					throw new LeyLineProxyDeviceException("Device not ready.");
+				}
 			}
 		}
 

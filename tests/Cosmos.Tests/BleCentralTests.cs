@@ -38,5 +38,28 @@ namespace Cosmos.Tests
                 CosmosBus.Detach(device, dongle);
             }
         }
+
+        [Fact]
+        public async Task ResumesScanningAfterPause()
+        {
+            var dongle = new CsrBleDongle(@"\\?\hid#vid_1a17&pid_6005#9&62&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}", "Port_#0016.Hub_#0001");
+            ICosmosDevice device = CosmosBus.Attach(dongle, 0x1A17);
+            try
+            {
+                IBLEMaster2 master = device.BLEMaster2;
+                await master.StartScanningAsync(new ScanningParams { OwnAddress = BdAddrType.Public, ScanInterval = 16, ScanWindow = 16 });
+                await master.PauseScanning();
+                await master.ResumeScanning();
+
+                var seen = new TaskCompletionSource<AdvertiseEventArgs>();
+                master.AdvertiseInd += (_, e) => seen.TrySetResult(e);
+                Assert.Same(seen.Task, await Task.WhenAny(seen.Task, Task.Delay(5000)));
+                await master.StopScanningAsync();
+            }
+            finally
+            {
+                CosmosBus.Detach(device, dongle);
+            }
+        }
     }
 }
