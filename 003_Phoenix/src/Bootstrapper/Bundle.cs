@@ -67,7 +67,9 @@ namespace Phoenix.Bootstrapper
         /// With no related bundles this is null. The comparison methods below check
         /// UpgradingRelatedBundle first.
         /// </summary>
-        public string RelatedBundleVersion => RelatedBundles.Max(x => x.Version);
+        public string RelatedBundleVersion => RelatedBundles.Select(x => x.Version)
+            .OrderByDescending(v => v, Comparer<string>.Create((a, b) => VerUtil.CompareStringVersions(a, b, allowNull: true)))
+            .FirstOrDefault();
 
         public bool UpgradingRelatedBundle => RelatedBundles.Any();
 
