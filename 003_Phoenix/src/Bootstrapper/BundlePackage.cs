@@ -73,7 +73,7 @@ namespace Phoenix.Bootstrapper
             if (!string.IsNullOrEmpty(productCode) && !string.IsNullOrEmpty(providerKey))
             {
                 var registryDependencies = Registry.ClassesRoot?.OpenSubKey("Installer\\Dependencies");
-                foreach (var dependency in registryDependencies.GetSubKeyNames())
+                foreach (var dependency in registryDependencies?.GetSubKeyNames() ?? new string[0])
                 {
                     var regKey_dependency = registryDependencies.OpenSubKey(dependency);
                     // A dependency key with no default value makes ToString throw.
