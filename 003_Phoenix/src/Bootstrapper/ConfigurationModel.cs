@@ -214,7 +214,7 @@ namespace Phoenix.Bootstrapper
             // ManufacturerInfo.xml.
             if (ManufacturerInfo.MarketName != market)
             {
-                Logger.LogStandard("Market changed from " + ManufacturerInfo.MarketName + " to " + market);
+                Logger?.LogStandard("Market changed from " + ManufacturerInfo.MarketName + " to " + market);
                 ManufacturerInfo.MarketName = market;
                 ManufacturerInfo.SaveConfiguration();
             }
