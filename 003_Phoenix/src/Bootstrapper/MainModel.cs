@@ -447,7 +447,7 @@ namespace Phoenix.Bootstrapper
             var package = BundleData.GetPackage(e.PayloadId);
             // A verification that will be retried does not count as a result yet, so the handling
             // state is left untouched until the final attempt.
-            if (e.Action != BOOTSTRAPPER_CACHEVERIFYCOMPLETE_ACTION.RetryVerification)
+            if (package != null && e.Action != BOOTSTRAPPER_CACHEVERIFYCOMPLETE_ACTION.RetryVerification)
             {
                 package.Handling.AcquireSuccess = e.Status == 0;
                 if (!package.Handling.AcquireSuccess)
