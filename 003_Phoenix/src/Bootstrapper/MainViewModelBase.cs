@@ -42,8 +42,8 @@ namespace Phoenix.Bootstrapper
             // The order of these checks decides the first page. A negative final result (a failure
             // already known at startup) wins over everything and goes straight to the result page.
             // Passive and layout runs skip the wizard. Uninstall uses its configured page. A
-            // resume after suspend offers modify/remove/repair. Only otherwise does the configured
-            // initial page apply.
+            // launch from the installed-programs list offers modify/remove/repair. Only otherwise
+            // does the configured initial page apply.
             if (this.model.FinalResult < 0)
             {
                 this.CurrentViewState = ViewStates.Result;
@@ -64,7 +64,7 @@ namespace Phoenix.Bootstrapper
             {
                 this.CurrentViewState = this.model.MyConfigurationModel.UninstallState;
             }
-            else if (this.model.Bootstrapper.Command.Resume == ResumeType.Suspend)
+            else if (this.model.Bootstrapper.Command.Resume == ResumeType.Arp)
             {
                 this.CurrentViewState = ViewStates.ModifyRemoveRepair;
             }
