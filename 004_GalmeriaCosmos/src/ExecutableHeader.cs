@@ -267,8 +267,8 @@ namespace Galmeria.Cosmos {
       }
 
       /// <summary>
-      /// An element with no text gives an empty InnerText, not null. Version.Parse then throws on
-      /// it, and on any malformed version, instead of returning null.
+      /// An element with no text gives an empty InnerText, not null. Version.TryParse rejects it,
+      /// and any malformed version, and null is returned.
       /// </summary>
       private FirmwareRequirement ParseFirmwareRequirementElement ( XmlNode node )
       {
@@ -280,15 +280,16 @@ namespace Galmeria.Cosmos {
          }
 
          String sValue = node.InnerText;
+         Version version;
 
-         if ( sValue == null ) {
-            PrintMessage ( "File contains empty REQUIREMENT element", "ERROR");
+         if ( Version.TryParse ( sValue, out version ) == false ) {
+            PrintMessage ( "File contains empty or invalid REQUIREMENT element", "ERROR");
             return null;
          }
 
          return new FirmwareRequirement {
             m_sType = TypeNode.Value,
-            m_Version = Version.Parse ( sValue ),
+            m_Version = version,
          };
       }
 
