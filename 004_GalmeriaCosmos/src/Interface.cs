@@ -393,9 +393,6 @@ namespace Galmeria.Cosmos
                 currentTarget.m_sId = currentSetTarget.m_sId;
                 currentTarget.m_iKey = currentSetTarget.m_iKey;
 
-                // Each target met in the file is appended to the primary definition's target list
-                // on every call, so repeated writes keep growing that list.
-                m_SettingsDefinitionFile.m_TargetList.Add(currentTarget);
                 if (!InterfaceOpen(currentTarget.m_iKey))
                 {
                     return false;
@@ -422,18 +419,21 @@ namespace Galmeria.Cosmos
                             UInt32 deviceFilledEntries;
                             if (!InterfaceReadCollectionSize(currentSetSetting.m_iTarget, currentSetSetting.m_iCollection, out deviceFilledEntries, out iAccessResult))
                             {
+                                InterfaceClose(currentTarget.m_iKey);
                                 return false;
                             }
+                            SettingsDefinitionFile definitionFile = m_NewSettingsDefinitionFile.IsValid() ? m_NewSettingsDefinitionFile : m_SettingsDefinitionFile;
+                            SettingsDefinitionFile.CSettingsDefinitionCollection definedCollection = definitionFile.m_TargetList.Where(t => t.m_sId == currentTarget.m_sId).SelectMany(t => t.m_CollectionList).FirstOrDefault(c => c.m_sId == currentCollection.m_sId) ?? currentCollection;
                             // The number of entries still uninitialized is the collection size
                             // minus what the device reports, e.g. 10 - 6 = 4; zero or less means
                             // everything is already present.
-                            int initializeEntries = (int)(currentCollection.GetSize() - deviceFilledEntries);
+                            int initializeEntries = (int)(definedCollection.GetSize() - deviceFilledEntries);
                             if (initializeEntries <= 0)
                             {
                                 // collection size on device is already current, all settings present
                                 break;
                             }
-                            var sortedSettings = currentCollection.GetSortedSettingsList();
+                            var sortedSettings = definedCollection.GetSortedSettingsList();
                             UInt32 selectedEntries = 0;
                             // Settings are taken from the highest key downward until their sizes
                             // add up to the missing count, e.g. sizes 2 and 2 cover 4 missing
@@ -452,6 +452,7 @@ namespace Galmeria.Cosmos
                             if (selectedEntries != initializeEntries)
                             {
                                 Error("Unable to estimate if settings are initialized in " + "Target-collection with keys '" + currentSetTarget.m_iKey + " - " + currentSetCollection.m_iKey + " '");
+                                InterfaceClose(currentTarget.m_iKey);
                                 return false;
                             }
                             break;
