@@ -183,6 +183,19 @@ namespace Galmeria.Cosmos
                             Value = Value.Concat(new int[this.m_iCount - Value.Length]).ToArray();
                         }
                         break;
+                    case "CSR_STRING":
+                        // Two characters per 16-bit value, low byte first. Input shorter than
+                        // m_iCount values is padded with zeros.
+                        Value = new int[(sValue.Length + 1) / 2];
+                        for (int CharIndex = 0; CharIndex < sValue.Length; CharIndex++)
+                        {
+                            Value[CharIndex / 2] |= (sValue[CharIndex] & 0xFF) << (8 * (CharIndex % 2));
+                        }
+                        if (this.m_iCount > Value.Length)
+                        {
+                            Value = Value.Concat(new int[this.m_iCount - Value.Length]).ToArray();
+                        }
+                        break;
                     default:
                         Value = new int[this.m_iCount];
                         char[] splitChars = new char[] { ' ', '\n', '\t' };
@@ -353,15 +366,15 @@ namespace Galmeria.Cosmos
             {
                 if (!TypeIsUnSigned())
                 {
-                    // GetSize includes m_iCount, so the sign bit is taken from the whole setting's
-                    // width, not one element. For sint8 with count 1: bit 7; 0xFF becomes -1. With
-                    // count 2 the width is 16 bits, so 0xFF stays 255.
-                    int iNegtiveBit = 1 << ((int)GetSize() * 8 - 1);
+                    // The sign bit is taken from one element's width. For sint8: bit 7; 0xFF
+                    // becomes -1. 32-bit values are already signed.
+                    int iElementBits = (int)(GetSize() / m_iCount) * 8;
+                    int iNegtiveBit = 1 << (iElementBits - 1);
                     // Check if input is negtive number
-                    if ((Input & iNegtiveBit) != 0)
+                    if ((Input & iNegtiveBit) != 0 && iElementBits < 32)
                     {
                         /* Sign extention required in order to be able to convert to string correct */
-                        int iSignExtention = (-1) << ((int)GetSize() * 8);
+                        int iSignExtention = (-1) << iElementBits;
                         Input |= iSignExtention;
                     }
                 }
