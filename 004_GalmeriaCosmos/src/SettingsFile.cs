@@ -224,8 +224,8 @@ namespace Galmeria.Cosmos {
       }
 
       /// <summary>
-      /// Only ArgumentException is caught, so I/O errors propagate to the caller. Ids and values
-      /// are written without XML escaping, and the declared ISO-8859-1 encoding does not match
+      /// Only ArgumentException is caught, so I/O errors propagate to the caller. Ids are
+      /// written without XML escaping, and the declared ISO-8859-1 encoding does not match
       /// StreamWriter's default UTF-8.
       /// </summary>
       public Boolean Save ( String sFileName )
@@ -256,7 +256,7 @@ namespace Galmeria.Cosmos {
                         writer.Write ( " condition=\"{0}\"", setting.m_eCondition.ToString() );
                      }
 
-                     writer.Write ( ">{0}", setting.m_sValue );
+                     writer.Write ( ">{0}", setting.m_sValue.Replace ( "&", "&amp;" ).Replace ( "<", "&lt;" ).Replace ( ">", "&gt;" ) );
                      writer.WriteLine ( "</SETTING>" );
                   }
 
