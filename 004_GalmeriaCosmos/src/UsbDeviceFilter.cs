@@ -112,7 +112,7 @@ namespace Galmeria.Cosmos
                     }
                 }
             }
-            else if (Array.IndexOf(DeviceFilter.HasValue ? DeviceFilter.Value.filterVendor : null, usbVendor) >= 0)
+            else if (DeviceFilter.HasValue && Array.IndexOf(DeviceFilter.Value.filterVendor, usbVendor) >= 0)
             {
                 // if the connected device has a VID that's filtered apply additional PID match (Belmerex or GALMERIA|OEMs)
                 if (usbVendor == UsbSmartPid.USB_VID_BELMEREX)
