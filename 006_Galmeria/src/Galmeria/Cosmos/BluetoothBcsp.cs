@@ -209,8 +209,9 @@ namespace Galmeria.Cosmos
                 int j = 0;
                 while (j < len)
                 {
-                    data1[j++] = (byte)(data[j / 2] & 0x00FF);
-                    if (j < len) data1[j++] = (byte)((data[j / 2]) >> 8);
+                    data1[j] = (byte)(data[j / 2] & 0x00FF);
+                    if (++j < len) data1[j] = (byte)((data[j / 2]) >> 8);
+                    j++;
                 }
                 VmMsgReceived((byte)(type & 0xFF), data1);
             }
