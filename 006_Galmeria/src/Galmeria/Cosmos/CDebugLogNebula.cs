@@ -360,18 +360,18 @@ namespace Galmeria.Cosmos
 
                         if (m_Type == (byte)EntryType.ASCII)
                         {
-                            // A null from ContentAsData makes this throw.
-                            return (Encoding.ASCII.GetString(ContentAsData()));
+                            // A null from ContentAsData is treated as empty content.
+                            return (Encoding.ASCII.GetString(ContentAsData() ?? new byte[0]));
                         }
                         else if (m_Type == (byte)EntryType.UINT8ARRAY)
                         {
-                            return (BitConverter.ToString(ContentAsData()).Replace('-', ' '));
+                            return (BitConverter.ToString(ContentAsData() ?? new byte[0]).Replace('-', ' '));
                         }
 
 
                         // For NUMBER, GetContent returns null, and String.Join then produces an
                         // empty string.
-                        return (String.Join(" ", GetContent()));
+                        return (String.Join(" ", GetContent() ?? new long[0]));
                     }
 
                     //
@@ -381,9 +381,9 @@ namespace Galmeria.Cosmos
                     public override long[] GetContent()
                     {
 
-                        // A null Input here throws on the .Length reads below for every array
-                        // type.
-                        byte[] Input = ContentAsData();
+                        // A null from ContentAsData is read as empty content here for every
+                        // array type.
+                        byte[] Input = ContentAsData() ?? new byte[0];
                         long[] Output = null;
 
                         switch (m_Type)
