@@ -42,12 +42,15 @@ namespace CosmosTranslators
 
         uint CurrentNumberOfArguments = 0;
 
+        int DatagramBufferCapacity = 0;
+
         //We instantiate the object this way to allow for multiple decoders for the same port (one for each direction)
         AlveoProtocol.Direction Direction; 
 
         public AlveoDecoder(int DatagramBufferSize, AlveoProtocol Protocol, AlveoProtocol.Direction Direction, ITypeHandler TypeHandler) : base(DatagramBufferSize)
         {
             DatagramBuffer = new ByteQueue(DatagramBufferSize);
+            DatagramBufferCapacity = DatagramBufferSize;
             this.Protocol = Protocol;
             this.TypeHandler = TypeHandler;
             this.Direction = Direction;
@@ -314,7 +317,8 @@ namespace CosmosTranslators
 
             //The size type field is in the byte order of the argument, so no additional conversion should be necessary
 
-            if (TypeHandler.ToUint32(CurrentSizeTypeBytes, out RepeatCount))
+            if (TypeHandler.ToUint32(CurrentSizeTypeBytes, out RepeatCount) &&
+                (long)RepeatCount * CurrentTypeSize <= DatagramBufferCapacity)
             {
                 CurrentNumberOfArguments = RepeatCount;
 
@@ -322,7 +326,7 @@ namespace CosmosTranslators
             }
             else
             {
-                // If the size cannot be read as a uint32, the datagram in progress is abandoned
+                // If the size cannot be read as a uint32, or its bytes cannot fit in the buffer, the datagram in progress is abandoned
                 // unqueued. Its consumed bytes are not restored.
                 DecodingState = DecodingStateType.Initialize;
             }
