@@ -572,6 +572,7 @@ namespace CosmosTranslators
             ConcatenatedDatagram.Valid = true;
             ConcatenatedDatagram.DecodingStatus = DecodingStatusType.DatagramComplete;
             ConcatenatedDatagram.Header.Info = Segments[0].Header.Info;                // Info is copied from the first segment (SegNo = 0)
+            ConcatenatedDatagram.Header.ID = Segments[0].Header.ID;                    // ID is copied from the first segment (SegNo = 0)
             ConcatenatedDatagram.Header.SegNo = 0;                                     // this will be the concatenated datagram so set SegNo to 0
             ConcatenatedDatagram.Header.SegCnt = 1;                                     // this will be the concatenated datagram so set the segment count to 1
             ConcatenatedDatagram.Header.Src = Segments[0].Header.Src;                  // Src is copied from the first segment (SegNo = 0)
