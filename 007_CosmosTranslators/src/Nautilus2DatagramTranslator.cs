@@ -27,8 +27,8 @@ namespace CosmosTranslators
         /// <param name="NautilusProtocol">Specifies the Nautilus protocol that contains the datagram/message definitions.</param>
         public Nautilus2DatagramTranslator(IDeframer Deframer, NautilusProtocol NautilusProtocol)
         {
-            // The deframer goes to the decoder only. The public Deframer field stays unset, and
-            // Reset calls Deframer.Reset.
+            // The deframer goes to the decoder and to the public Deframer field, which Reset uses.
+            this.Deframer = Deframer;
             this.Decoder.DataDeframer = Deframer;
             this.Protocol = NautilusProtocol;
         }
