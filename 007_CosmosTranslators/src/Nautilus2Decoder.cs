@@ -343,7 +343,7 @@ namespace CosmosTranslators
         private bool DecodingStateConcatenateAndStore()
         {
             // store all datagrams as separated datagrams. This depends on the flag ConcatenateSegments.
-            if ((ConcatenateSegments == false) || (CurrentDatagram.Header.SegCnt == 1))
+            if ((ConcatenateSegments == false) || (CurrentDatagram.Header.SegCnt <= 1))
             {
                 DecodedDatagrams.Enqueue(CurrentDatagram);
                 DecodingState = DecodingStateType.Initialize;
@@ -365,6 +365,11 @@ namespace CosmosTranslators
 
                 DecodedDatagrams.Enqueue(CurrentDatagram);
                 DecodingState = DecodingStateType.Initialize;
+            }
+            else
+            {
+                CurrentDatagram = new Nautilus2Datagram();
+                DecodingState = DecodingStateType.SearchForSync;
             }
 
             return true;

@@ -63,5 +63,31 @@ namespace Cosmos.Tests
             Assert.Contains("task = 2", text);
             Assert.Contains("build = 258", text);
         }
+
+        [Fact]
+        public void JoinsSegmentedNautilus2ResponseIntoOneDatagram()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, ProtocolXml);
+            var protocol = NautilusProtocol.Load(file);
+            File.Delete(file);
+
+            // The response of the first test in two segments of id 5: module, opcode and task in
+            // segment 0, the build in segment 1.
+            byte[] Frame(byte segNo, byte[] payload)
+            {
+                byte[] header = { (byte)(6 + payload.Length), 0, 1, 5, 1, 2, 2, segNo };
+                byte crc = Crc8(Crc8(0xFF, header), payload);
+                return new byte[] { 0x55, 0xBE, 0xEF }.Concat(header).Concat(payload).Concat(new[] { crc }).ToArray();
+            }
+
+            var translator = new Nautilus2DatagramTranslator(null, protocol);
+            translator.Receive(Frame(0, new byte[] { 0x00, 0x03, 2 }).Concat(Frame(1, new byte[] { 0x02, 0x01 })).ToArray());
+            string text = translator.Translate();
+
+            Assert.Contains("(005)", text);
+            Assert.Contains("task = 2", text);
+            Assert.Contains("build = 258", text);
+        }
     }
 }
