@@ -1746,7 +1746,7 @@ namespace Syrora.MpConfig.ConstantsModel
                     {
                         // When no gate supplies a value, the dependency is looked up as a
                         // selection frame. If that also fails and a wildcard is allowed,
-                        // tempDependency stays null. Parts() on null is then called below.
+                        // tempDependency stays null and the dependency falls back to "*".
                         if (!this.RetrieveSelectionFrame<string>(dependencyTypeWithoutWildCard, instrument, out tempDependency) && !isWildcardAllowed)
                         {
                             throw new ArgumentException(
@@ -1755,7 +1755,7 @@ namespace Syrora.MpConfig.ConstantsModel
                         }
                     }
 
-                    dependency = tempDependency;
+                    dependency = tempDependency ?? "*";
                     break;
             }
 

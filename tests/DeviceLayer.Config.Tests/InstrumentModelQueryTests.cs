@@ -1,0 +1,41 @@
+using System.Xml.Linq;
+using DeviceLayer.Engines.Tests;
+using Microsoft.Extensions.DependencyInjection;
+using Syrora.MpConfig;
+
+namespace DeviceLayer.Config.Tests;
+
+/// <summary>
+/// Queries of the instrument model (constants, variability and HIPC model services) as the MpConfig composition joins
+/// them over a configuration database holding the model.
+/// </summary>
+public class InstrumentModelQueryTests
+{
+    private static HearingDeviceConfiguration Instrument(params (string Key, object Value)[] properties) =>
+        HearingDeviceConfiguration.Create([.. SimulationModel.Hipc().Select(p => (p.Key, p.Value)), .. properties]);
+
+    private static IServiceProvider Compose(Action<ModelFixture> describe)
+    {
+        var fixture = new ModelFixture();
+        describe(fixture);
+        return fixture.Compose();
+    }
+
+    [Fact]
+    public void Constant_with_an_optional_selection_frame_takes_the_wildcard_value_when_the_frame_is_not_given()
+    {
+        var model = Compose(fixture =>
+        {
+            fixture.HardwarePlatformVariations = [];
+            fixture.ReleaseDocuments["HWIP.HP1"] = new XElement("HWIP", new XElement("Constant", new XAttribute("Id", "Gain"), new XAttribute("Type", "Int"),
+                new XElement("ValueGroups", new XAttribute("Dependencies", "HWIP.Mode*"),
+                    new XElement("ValueGroup", new XElement("Dependency", "*"), new XElement("Value", "7")),
+                    new XElement("ValueGroup", new XElement("Dependency", "Loud"), new XElement("Value", "9")))));
+            fixture.ReleaseDocuments["SelectionGateAssignmentView"] = new XElement("SelectionGateAssignmentView");
+        });
+        var constants = model.GetRequiredService<IQueryConstantsModel>();
+
+        Assert.Equal(7, constants.GetConstant<int>("HWIP.Gain", Instrument()));
+        Assert.Equal(9, constants.GetConstant<int>("HWIP.Gain", Instrument(), [new SelectionGateString { Name = "HWIP.Mode", Value = "Loud" }]));
+    }
+}
