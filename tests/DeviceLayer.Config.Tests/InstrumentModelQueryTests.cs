@@ -38,4 +38,17 @@ public class InstrumentModelQueryTests
         Assert.Equal(7, constants.GetConstant<int>("HWIP.Gain", Instrument()));
         Assert.Equal(9, constants.GetConstant<int>("HWIP.Gain", Instrument(), [new SelectionGateString { Name = "HWIP.Mode", Value = "Loud" }]));
     }
+
+    [Fact]
+    public void Epds_configuration_keys_the_acoustic_parts_by_their_property_uid()
+    {
+        var model = Compose(fixture => fixture.ReleaseDocuments["HIPCProperties"] = new XElement("HIPCProperties", new XElement("Properties",
+            new XElement("Property", new XAttribute("Id", "HIPC.Earpiece"), new XAttribute("Uid", 40),
+                new XElement("Value", new XAttribute("Id", "HIPC.Earpiece.Dome"), new XAttribute("Uid", 41))))));
+
+        var epds = model.GetRequiredService<IQueryHipcModel>().ConvertHearingDeviceConfigurationToEpds(
+            Instrument(("HIPC.AudiologicalStyle", "HIPC.AudiologicalStyle.RIC"), ("HIPC.Earpiece", "HIPC.Earpiece.Dome")));
+
+        Assert.Equal(41u, epds.Properties[40]);
+    }
 }

@@ -2938,15 +2938,16 @@ namespace Syrora.MpConfig.HipcModel
                 // Get the acoustic properties and their uid's.
                 var propertiesAndUids = this.documentRetrieval.RetrievePropertiesAndUids(instrument);
 
-                // A part is added only when the instrument has it and the uid table contains it.
-                // The pair added is the uid looked up by the value as key and the uid looked up by
-                // the property name as value.
+                // A part is added only when the instrument has it and the uid table contains both
+                // the property name and the value. The pair added is the uid looked up by the
+                // property name as key and the uid looked up by the value as value.
                 void AddAcousticProperty(string propertyName)
                 {
                     if (instrument.TryGetPropertyValue<string>(propertyName, out var id) &&
-                        propertiesAndUids.TryGetValue(propertyName, out var propertyUid))
+                        propertiesAndUids.TryGetValue(propertyName, out var propertyUid) &&
+                        propertiesAndUids.TryGetValue(id, out var valueUid))
                     {
-                        epdsUids.Add(propertiesAndUids[id], propertyUid);
+                        epdsUids.Add(propertyUid, valueUid);
                     }
                 }
 
