@@ -134,7 +134,11 @@ public class PhoenixAccessSupport : IPhoenixAccessSupport
         var convertedPropertiesSupportedByGenericModelDoc = convertedProperties.Where(x => hiidInterfaceHipcProperties.Contains(x.Key));
 
         // Find hw restrictions based on platform and updated instrument model
-        var hardwarePlatformDoc = genericModelDoc.Element("HardwarePlatforms").Elements("HardwarePlatform").Single(platform => platform.Attribute("Id").Value == hardwarePlatform);
+        var hardwarePlatformDoc = genericModelDoc.Element("HardwarePlatforms").Elements("HardwarePlatform").SingleOrDefault(platform => platform.Attribute("Id").Value == hardwarePlatform);
+        if (hardwarePlatformDoc is null)
+        {
+            return false;
+        }
         var instrumentFeaturesSupportedByHardwarePlatform = hardwarePlatformResolver.MapInstrumentToHardwarePlatform(convertedPropertiesSupportedByGenericModelDoc, hardwarePlatformDoc, useStrictMatching: false);
         // Any non-conforming feature rejects the whole device.
         if (instrumentFeaturesSupportedByHardwarePlatform.Any(x => !x.Conforming))
