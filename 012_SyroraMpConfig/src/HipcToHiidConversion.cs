@@ -337,8 +337,8 @@ namespace Syrora.MpConfig
 
                     return new Variant
                     {
-                        VariantId = hiidProperty.Key,
-                        Variation = $"{hiidProperty.Key}.{hiidProperty.Value}"
+                        VariantId = $"{hiidProperty.Key}.{hiidProperty.Value}",
+                        Variation = hiidProperty.Key
                     };
                 }).ToArray()
             });
