@@ -280,17 +280,24 @@ namespace Syrora.MpConfig.PackageUpdates
         {
             // The version is added only when missing, so repeated installs leave no duplicate
             // entries; the document is written back either way.
+            XElement addedVersion = null;
             if (!HiidInterfaceVersions().Elements("HiidInterfaceVersion").
                 Where(e => e.Attribute("Version")?.Value == version.ToString(2))
                 .Any())
             {
-                // The cached element is changed in place, so the new entry stays in memory even
+                // The cached element is changed in place; the new entry is taken out again
                 // when the write below fails.
-                HiidInterfaceVersions().Add(new XElement("HiidInterfaceVersion",
-                    new XAttribute("Version", version.ToString(2))));
+                addedVersion = new XElement("HiidInterfaceVersion",
+                    new XAttribute("Version", version.ToString(2)));
+                HiidInterfaceVersions().Add(addedVersion);
             }
-            return await configurationBackendUpdaterService.UpdateDocument("Hiid.HiidInterfaceVersions", this.HiidInterfaceVersions())
+            UpdateResult result = await configurationBackendUpdaterService.UpdateDocument("Hiid.HiidInterfaceVersions", this.HiidInterfaceVersions())
                 .ConfigureAwait(false);
+            if (!result.Success && addedVersion?.Parent != null)
+            {
+                addedVersion.Remove();
+            }
+            return result;
         }
     }
 }
