@@ -331,12 +331,12 @@ public class UtlContractsUpdater : IUtlContractsUpdater
                 Succeeded = true
             };
 
-        // A single package yields exactly one result unless processing threw, in which case Single
-        // throws.
+        // A single package yields exactly one result unless processing threw, in which case the
+        // result is null and the run is reported as failed.
         var (addPackageResults, success) = await InstallPackages([utlServiceContractDescription]).ConfigureAwait(false);
         return new PackageUpdaterResult<PackageResult, PcsQueryInformation>
         {
-            Result = addPackageResults.Single(), Succeeded = success,
+            Result = addPackageResults.SingleOrDefault(), Succeeded = success,
             AdditionalInformation = pcsQueryInformation
         };
     }
