@@ -51,4 +51,17 @@ public class InstrumentModelQueryTests
 
         Assert.Equal(41u, epds.Properties[40]);
     }
+
+    [Fact]
+    public void Variability_rule_on_the_absence_of_a_variant_does_not_fire_while_the_variant_is_offered()
+    {
+        var model = Compose(fixture => fixture.ReleaseDocuments["FVM"] = new XElement("FVM",
+            new XElement("Variation", new XAttribute("Id", "Programs"), new XAttribute("MultiSelection", "true"),
+                new XElement("Variants", new XElement("Variant", new XAttribute("Id", "Music")), new XElement("Variant", new XAttribute("Id", "Speech"))),
+                new XElement("Rules", new XElement("Rule", new XElement("Dependency", "!FVM.Programs.Speech"), new XElement("Add", "Quiet"))))));
+
+        var variants = model.GetRequiredService<IQueryVariabilityModel>().GetVariants(Instrument(), "FVM.Programs");
+
+        Assert.Equal(new[] { "FVM.Programs.Music", "FVM.Programs.Speech" }, variants);
+    }
 }

@@ -603,10 +603,10 @@ namespace Syrora.MpConfig.VariabilityModel
 
                         // A dependency on the variation being resolved is checked against the list
                         // built so far, not by resolving it again, which would recurse forever.
-                        // The "!" prefix is not applied in this branch.
+                        // The "!" prefix is applied in this branch as for the other terms.
                         if (dependencyVariation == variation)
                         {
-                            return variantsToReturn.Contains(requiredDependencyValue);
+                            return wantValue == variantsToReturn.Contains(requiredDependencyValue);
                         }
 
                         switch (dependencyVariation.Parts(0))
