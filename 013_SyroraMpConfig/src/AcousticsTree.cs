@@ -37,7 +37,8 @@ namespace Syrora.MpConfig
         /// <inheritdoc/>
         public override int GetHashCode()
         {
-            return this.AvailableEarpieces?.GetHashCode() ?? 0;
+            // Equal trees hold the same number of earpieces, whatever their order.
+            return this.AvailableEarpieces?.Length ?? 0;
         }
 
         /// <summary>
