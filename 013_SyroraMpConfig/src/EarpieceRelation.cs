@@ -42,10 +42,9 @@ namespace Syrora.MpConfig
 
         public override int GetHashCode()
         {
-            // Only Earpiece and the vents array reference feed the hash. Equal objects holding
-            // distinct but equal vent arrays can therefore hash differently, so dictionary lookups
-            // need the same array instance.
-            return ((this.Earpiece?.GetHashCode() ?? 0) * 397) ^ (this.AvailableVents?.GetHashCode() ?? 0);
+            // Only Earpiece feeds the hash. The arrays are compared by content in Equals, so equal
+            // objects holding distinct but equal arrays still hash alike.
+            return this.Earpiece?.GetHashCode() ?? 0;
         }
 
         public static bool operator ==(EarpieceRelation left, EarpieceRelation right)
