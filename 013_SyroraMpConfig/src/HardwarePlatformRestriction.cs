@@ -1,5 +1,6 @@
 namespace Syrora.MpConfig
 {
+    using System.Collections.Generic;
     using System.Linq;
 
     /// <summary>
@@ -33,7 +34,16 @@ namespace Syrora.MpConfig
         /// <inheritdoc/>
         public override int GetHashCode()
         {
-            return this.IllegalCombination.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                foreach (var variant in this.IllegalCombination)
+                {
+                    hash = (hash * 31) + EqualityComparer<Variant>.Default.GetHashCode(variant);
+                }
+
+                return hash;
+            }
         }
     }
 }
