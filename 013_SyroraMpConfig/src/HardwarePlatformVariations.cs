@@ -35,8 +35,8 @@ namespace Syrora.MpConfig
         /// <inheritdoc/>
         public override int GetHashCode()
         {
-            return this.AvailableVariations.GetHashCode() * 397
-                   ^ this.HardwarePlatformRestrictions.GetHashCode();
+            return this.AvailableVariations.Length * 397
+                   ^ this.HardwarePlatformRestrictions.Length;
         }
     }
 }
