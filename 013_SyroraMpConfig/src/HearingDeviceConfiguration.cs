@@ -49,9 +49,9 @@ namespace Syrora.MpConfig
         {
             // A null dictionary means there are no properties, so the lookup fails and returns
             // false.
-            if (this.properties != null && this.properties.TryGetValue(key, out var outValue))
+            if (this.properties != null && this.properties.TryGetValue(key, out var outValue) && outValue is T typedValue)
             {
-                value = (T)outValue;
+                value = typedValue;
                 return true;
             }
 
