@@ -136,8 +136,10 @@ namespace Syrora.MpConfig
         /// <inheritdoc/>
         public override int GetHashCode()
         {
-            // A missing field contributes 1 instead of throwing.
-            return ((this.Variation?.GetHashCode() ?? 1) * 397) ^ (this.AvailableVariants?.GetHashCode() ?? 1);
+            // A missing or empty name contributes 1 instead of throwing. The variants are combined
+            // without regard to order.
+            var variantsHash = (this.AvailableVariants ?? new string[0]).Select(x => x ?? string.Empty).Distinct().Aggregate(0, (h, v) => h ^ v.GetHashCode());
+            return ((string.IsNullOrEmpty(this.Variation) ? 1 : this.Variation.GetHashCode()) * 397) ^ variantsHash;
         }
     }
 
@@ -196,9 +198,8 @@ namespace Syrora.MpConfig
         /// <inheritdoc/>
         public override int GetHashCode()
         {
-            // Only the first two elements feed the hash. When there are fewer than two, each
-            // missing position contributes 1.
-            return ((this.IllegalCombination?.ElementAtOrDefault(0)?.GetHashCode() ?? 1) * 397) ^ (this.IllegalCombination?.ElementAtOrDefault(1)?.GetHashCode() ?? 1);
+            // The variant names are combined without regard to order; null and empty names hash alike.
+            return (this.IllegalCombination ?? new HipcVariant[0]).Select(x => x is null || string.IsNullOrEmpty(x.Variant) ? string.Empty : x.Variant).Distinct().Aggregate(0, (h, v) => h ^ v.GetHashCode());
         }
     }
 
