@@ -55,8 +55,8 @@ namespace Syrora.MpConfig
         /// <inheritdoc/>
         public override int GetHashCode()
         {
-            var hash = this.VariantId.GetHashCode();
-            return (hash * 397) ^ this.Variation.GetHashCode();
+            var hash = this.VariantId?.GetHashCode() ?? 0;
+            return (hash * 397) ^ (this.Variation?.GetHashCode() ?? 0);
         }
     }
 
@@ -98,7 +98,7 @@ namespace Syrora.MpConfig
         public override int GetHashCode()
         {
             var hash = this.VariationId.GetHashCode();
-            return (hash * 397) ^ this.AvailableVariants.GetHashCode();
+            return (hash * 397) ^ (this.AvailableVariants?.Aggregate(0, (h, v) => (h * 31) ^ (v?.GetHashCode() ?? 0)) ?? 0);
         }
     }
 
