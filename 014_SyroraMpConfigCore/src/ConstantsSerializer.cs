@@ -32,7 +32,7 @@ namespace Syrora.MpConfig.Core
         {
             var constantType = elementToConvert.Attribute("Type")?.Value;
 
-            foreach (var valueElement in elementToConvert.Elements("ValueGroups").Elements("ValueGroup").Elements("Value"))
+            foreach (var valueElement in elementToConvert.Elements("ValueGroups").Elements("ValueGroup").Elements("Value").ToList())
             {
                 var replacement = GenerateReplacement(valueElement, constantType);
 
