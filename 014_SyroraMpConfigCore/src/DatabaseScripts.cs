@@ -21,8 +21,8 @@ public static class DatabaseScripts
     public const string DocumentCollectionQuery = "select d.Document, d.DocumentId from Documents d join DocumentCollections dc on d.dc_id=dc.dc_id where dc.CollectionId=@collectionId and d.Version is null";
     public const string DocumentCollectionQueryWithVersion = "select d.Document, d.DocumentId from Documents d join DocumentCollections dc on d.dc_id=dc.dc_id where dc.CollectionId=@collectionId and d.Version=@version";
 
-    public const string DocumentCollectionIdQuery = "select pkg_id from DocumentCollections where CollectionId=@collectionId and Version is null";
-    public const string DocumentCollectionIdQueryWithVersion = "select pkg_id from DocumentCollections where CollectionId=@collectionId and Version=@version";
+    public const string DocumentCollectionIdQuery = "select dc_id from DocumentCollections where CollectionId=@collectionId and Version is null";
+    public const string DocumentCollectionIdQueryWithVersion = "select dc_id from DocumentCollections where CollectionId=@collectionId and Version=@version";
         
     public const string UpdateDocumentQuery = "update Documents set Document=@document where DocumentId=@documentId and Version is null";
     /// <summary>
