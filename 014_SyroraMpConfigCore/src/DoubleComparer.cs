@@ -34,18 +34,18 @@ public class DoubleComparer : IEqualityComparer<double>, IComparer<double>
     }
 
     /// <summary>
-    /// Indexes y by x's positions, so y must hold at least as many elements as x.
+    /// Arrays of different lengths are never equal; otherwise y is indexed by x's positions.
     /// </summary>
     public bool Equals(double[] x, double[] y)
     {
         // as default, assume "as is" comparison to make as large as doable
-        return !(x.Where((t, i) => !this.Equals(t, y[i])).Any());
+        return x.Length == y.Length && !(x.Where((t, i) => !this.Equals(t, y[i])).Any());
     }
 
     public bool Equals(double[][] x, double[][] y)
     {
         // as default, assume "as is" comparison to make as large as doable
-        return !(x.Where((t, i) => !this.Equals(t, y[i])).Any());
+        return x.Length == y.Length && !(x.Where((t, i) => !this.Equals(t, y[i])).Any());
     }
 
     public int GetHashCode(double obj)
