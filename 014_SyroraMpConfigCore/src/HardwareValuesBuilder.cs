@@ -31,8 +31,8 @@ internal class HardwareValuesComparer : IEqualityComparer<XElement>
         }
 
         // safe to do x.attribute since it checked not null above
-        return string.Equals(x.Attribute("Id").Value, y.Attribute("Id").Value)
-               && string.Equals(x.Attribute("Uid").Value, y.Attribute("Uid").Value);
+        return string.Equals(x.Attribute("Id")?.Value, y.Attribute("Id")?.Value)
+               && string.Equals(x.Attribute("Uid")?.Value, y.Attribute("Uid")?.Value);
     }
 
     public int GetHashCode(XElement obj) => obj.Attribute("Uid")?.Value.GetHashCode() ?? 0;
