@@ -143,7 +143,7 @@ public class HipcVariationInternal
         return $"{Variation}: {string.Join(",", AvailableVariants)}";
     }
 
-    public override int GetHashCode() => ((Variation?.GetHashCode() ?? 1) * 397) ^ (AvailableVariants?.GetHashCode() ?? 1);
+    public override int GetHashCode() => unchecked(((string.IsNullOrEmpty(Variation) ? 1 : Variation.GetHashCode()) * 397) ^ (AvailableVariants?.Aggregate(0, (h, v) => unchecked(h + (string.IsNullOrEmpty(v) ? 0 : v.GetHashCode()))) ?? 0));
 
 }
 
@@ -179,7 +179,7 @@ public class HipcRestrictionInternal
         // Lists only the Variant values, without their Variation names.
         return $"{string.Join(",", IllegalCombination.Select(x => x.Variant))}";
     }
-    public override int GetHashCode() => ((IllegalCombination.ElementAtOrDefault(0)?.GetHashCode() ?? 1) * 397) ^ (IllegalCombination.ElementAtOrDefault(1)?.GetHashCode() ?? 1);
+    public override int GetHashCode() => IllegalCombination.Aggregate(0, (h, v) => unchecked(h + (v?.GetHashCode() ?? 1)));
 }
 
 public class HipcVariantInternal
@@ -214,7 +214,7 @@ public class HipcVariantInternal
         return $"{Variation}: {Variant}";
     }
 
-    public override int GetHashCode() => Variant?.GetHashCode() ?? 0;
+    public override int GetHashCode() => string.IsNullOrEmpty(Variant) ? 0 : Variant.GetHashCode();
 
 }
 
