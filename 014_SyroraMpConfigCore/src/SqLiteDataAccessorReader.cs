@@ -34,7 +34,7 @@ public sealed class SqLiteDataAccessorReader : SqLiteDataAccessorBase,
         var dataSource = GetDataSource(databaseName);
         // A missing file fails here, before any connection is built, so SQLite never gets the
         // chance to create an empty database at that path.
-        if (!File.Exists(dataSource))
+        if (!dataSource.StartsWith("memory") && !File.Exists(dataSource))
         {
             Logger.LogError($"{databaseName}: The database '{dataSource}' doesn't exist.");
             throw new FileNotFoundException($"{databaseName}: The database '{dataSource}' doesn't exist.");
