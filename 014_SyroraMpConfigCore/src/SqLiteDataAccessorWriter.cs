@@ -519,8 +519,12 @@ namespace Syrora.MpConfig.Core
             using var destinationConnection = new SqliteConnection(destinationConnectionStringBuilder.ConnectionString);
             destinationConnection.Open();
             
-            var sourceConnection = GetOrAdd(databaseName).Connection as SqliteConnection;
-            sourceConnection!.BackupDatabase(destinationConnection);
+            var connectionState = GetOrAdd(databaseName);
+            var sourceConnection = connectionState.Connection as SqliteConnection;
+            lock (connectionState.ConnectionLock)
+            {
+                sourceConnection!.BackupDatabase(destinationConnection);
+            }
         }
 
         /// <summary>
@@ -540,8 +544,12 @@ namespace Syrora.MpConfig.Core
                 await destinationConnection.OpenAsync(cancellationToken).ConfigureAwait(false);
                 cancellationToken.ThrowIfCancellationRequested();
 
-                var sourceConnection = GetOrAdd(databaseName).Connection as SqliteConnection;
-                sourceConnection!.BackupDatabase(destinationConnection);
+                var connectionState = GetOrAdd(databaseName);
+                var sourceConnection = connectionState.Connection as SqliteConnection;
+                lock (connectionState.ConnectionLock)
+                {
+                    sourceConnection!.BackupDatabase(destinationConnection);
+                }
             }
 
             // A registered policy, for example a timeout, can bound the retry loop. Without one,
