@@ -67,8 +67,8 @@ namespace Syrora.MpHal.MediumService.Android
                             }
                     }
 
-                    // Returns the live list itself, not a copy; a later call changes it in place.
-                    return Task.FromResult<IEnumerable<IBleDevice>>(savedDeviceList);
+                    // Returns a copy taken under the lock; a later call does not change it.
+                    return Task.FromResult<IEnumerable<IBleDevice>>(savedDeviceList.ToList());
                 }
             }
             catch (Exception e)
