@@ -45,9 +45,9 @@ public sealed class FirebaseStorageWrapper : IFirebaseStorageWrapper
         using var onFailureListener = new OnFailureListener(taskCompletionSource.SetException);
         using var onSuccessListener = new OnSuccessListener(_ => taskCompletionSource.SetResult());
 
-        _ = await uploadTask.AddOnFailureListener(onFailureListener);
+        _ = uploadTask.AddOnFailureListener(onFailureListener);
 
-        _ = await uploadTask.AddOnSuccessListener(onSuccessListener);
+        _ = uploadTask.AddOnSuccessListener(onSuccessListener);
 
         Exception? exception = null;
         try
@@ -68,8 +68,8 @@ public sealed class FirebaseStorageWrapper : IFirebaseStorageWrapper
 
         // The listeners are removed before disposal, so no callback can reach an object that has
         // already been disposed.
-        _ = await uploadTask.RemoveOnFailureListener(onFailureListener);
-        _ = await uploadTask.RemoveOnSuccessListener(onSuccessListener);
+        _ = uploadTask.RemoveOnFailureListener(onFailureListener);
+        _ = uploadTask.RemoveOnSuccessListener(onSuccessListener);
 
         if (exception != null)
         {
