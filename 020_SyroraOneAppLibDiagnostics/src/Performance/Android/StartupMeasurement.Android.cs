@@ -148,6 +148,7 @@ public static class StartupMeasurement
         Dictionary<string, TimeSpan?> measurements = new()
         {
             { "Process started", ProcessStartTime },
+            { "Activity created", OnCreateTime + processStartTime },
             { "Activity started", OnStartTime + processStartTime },
             { "Activity resumed", OnResumeTime + processStartTime },
             { "Activity stopped", OnStopTime + processStartTime },
