@@ -84,12 +84,15 @@ internal sealed class CommandQueue : ICommandQueue, IAsyncDisposable
 
         while (_commandProcessingChannel.Reader.Count > 0)
         {
-            // After cancellation, commands still read here are dropped without their completion
-            // being set.
-            if (_commandProcessingChannel.Reader.TryRead(out var commandFromQueue)
-                && _cancellationTokenSource.IsCancellationRequested is false)
+            // After cancellation, commands still read here are completed as cancelled.
+            if (_commandProcessingChannel.Reader.TryRead(out var commandFromQueue))
             {
-                if (commandFromQueue.CanBeBundled)
+                if (_cancellationTokenSource.IsCancellationRequested)
+                {
+                    commandFromQueue.SetCancelled();
+                    _appLogger.LogOperationCancelled(commandFromQueue.CommandName);
+                }
+                else if (commandFromQueue.CanBeBundled)
                 {
                     localCommandBundle.Add(commandFromQueue);
                 }
