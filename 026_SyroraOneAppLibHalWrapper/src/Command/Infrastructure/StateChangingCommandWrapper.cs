@@ -16,5 +16,6 @@ internal sealed class StateChangingCommandWrapper<TParam>(
         // is left unchanged.
         var newState = await command.ExecuteAsync(mutableSessionStateTracker.CurrentState, parameters, token); 
         mutableSessionStateTracker.SetNewState(newState);
+        Result = newState;
     }
 }
