@@ -33,8 +33,8 @@ internal sealed class ReconnectionCoordinator
     {
         if (takeLeft)
         {
-            // The task fields are overwritten per call and never cleared, so Release also frees a
-            // side taken in an earlier call.
+            // The task fields are overwritten per call and cleared by Release, so Release frees
+            // only sides taken since the previous Release.
             _left = AcquireSemaphoreAsync(_leftSemaphore, Side.Left, token);
         }
 
@@ -70,11 +70,13 @@ internal sealed class ReconnectionCoordinator
         if (_left is not null)
         {
             ReleaseSemaphore(_leftSemaphore, Side.Left);
+            _left = null;
         }
 
         if (_right is not null)
         {
             ReleaseSemaphore(_rightSemaphore, Side.Right);
+            _right = null;
         }
     }
 
