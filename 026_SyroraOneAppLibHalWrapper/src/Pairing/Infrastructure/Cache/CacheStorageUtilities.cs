@@ -90,12 +90,11 @@ public sealed class CacheStorageUtilities : ICacheStorageUtilities
         var hardwarePlatformConfiguration = detectedHearingInstrument.IdentificationData.HardwarePlatformConfiguration == 0
             ? hearingInstrumentCache.IdentificationData.HardwarePlatformConfiguration
             : detectedHearingInstrument.IdentificationData.HardwarePlatformConfiguration;
-        // This value is computed from the fitting application version fields, not from a hardware
-        // platform field.
+        // This value is computed from the hardware platform configuration version fields.
         var hardwarePlatformVersion =
-            detectedHearingInstrument.IdentificationData.FittingApplicationVersion == _emptyVersion
-                ? hearingInstrumentCache.IdentificationData.FittingApplicationVersion
-                : detectedHearingInstrument.IdentificationData.FittingApplicationVersion;
+            detectedHearingInstrument.IdentificationData.HardwarePlatformConfigurationVersion == _emptyVersion
+                ? hearingInstrumentCache.IdentificationData.HardwarePlatformConfigurationVersion
+                : detectedHearingInstrument.IdentificationData.HardwarePlatformConfigurationVersion;
         var brandedProductModelVersion =
             detectedHearingInstrument.IdentificationData.BrandedProductModelVersion == _emptyVersion
                 ? hearingInstrumentCache.IdentificationData.BrandedProductModelVersion
