@@ -58,6 +58,7 @@ public sealed class DetectedHearingInstrumentMigrationWorker : IMigrationWorker
             return true;
         }
 
+        ITransaction transaction = null;
         try
         {
             // One side may be missing; that side is stored as null while the other is still
@@ -71,7 +72,7 @@ public sealed class DetectedHearingInstrumentMigrationWorker : IMigrationWorker
 
             var hiStoreable = new DetectedHearingInstrumentStoreable(_dbKey, deserializedLeft, deserializedRight);
             // The put happens inside a transaction that is committed only after the put completes.
-            var transaction = await transactionFactory.BeginTransactionAsync();
+            transaction = await transactionFactory.BeginTransactionAsync();
             await sqlRepository.PutAsync(hiStoreable);
             await transaction.CommitAsync();
             return true;
@@ -79,7 +80,12 @@ public sealed class DetectedHearingInstrumentMigrationWorker : IMigrationWorker
         catch (Exception)
         {
             // Any deserialization or storage failure reports false instead of throwing, leaving
-            // the legacy data untouched.
+            // the legacy data untouched; a begun transaction is rolled back.
+            if (transaction is not null)
+            {
+                await transaction.RollbackAsync();
+            }
+
             return false;
         }
     }
