@@ -57,7 +57,7 @@ internal sealed class UnpairCommand : IUnpairCommand
 
     private async Task SafeDisconnectAsync(ISessionState previousSessionState)
     {
-        // One try covers both sides, so a failure on the left skips the right disconnect as well.
+        // Each side has its own try, so a failure on the left does not skip the right disconnect.
         try
         {
             if (previousSessionState.SelectedHearingInstruments?.Left != null)
@@ -70,7 +70,15 @@ internal sealed class UnpairCommand : IUnpairCommand
                 // re-establish the link that was just dropped.
                 _connectionManager.StopBleReconnection(previousSessionState.SessionId, new[] { leftPort });
             }
+        }
+        catch (Exception e)
+        {
+            _logger.Warning("sessionId: ; infoMessage: problem with disconnect. {exceptionMessage}",
+                e.Message);
+        }
 
+        try
+        {
             if (previousSessionState.SelectedHearingInstruments?.Right != null)
             {
                 var rightPort = previousSessionState.SelectedHearingInstruments.Right.Port;
