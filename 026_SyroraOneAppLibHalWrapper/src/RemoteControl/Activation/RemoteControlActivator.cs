@@ -53,13 +53,17 @@ public sealed class RemoteControlActivator : IRemoteControlWorker
                                   .Retry(3);
 
         // DistinctUntilChanged sends the command only when the readiness pair changes, for example
-        // from (false, true) to (true, true). An error after the last attempt ends this whole
-        // subscription.
+        // from (false, true) to (true, true). An error after the last attempt is logged and the
+        // subscription keeps listening for later readiness changes.
         return _sessionStateTracker
                .Select(s => (s.LeftConnectionStatus.IsReadyToActivate(), s.RightConnectionStatus.IsReadyToActivate()))
                .DistinctUntilChanged()
                .Where(readyToActivate => readyToActivate is { Item1: true } or { Item2: true })
-               .SelectMany(_ => commandResultStream)
+               .SelectMany(_ => commandResultStream.Catch<CommandResult, Exception>(e =>
+               {
+                   _logger.LogOperationFailed("Could not activate remote control", e);
+                   return Observable.Empty<CommandResult>();
+               }))
                .Subscribe(
                    _ => { }, e =>
                    {
