@@ -196,7 +196,7 @@ public sealed class AuracastManager : IAuracastManager, IRefreshAuracastManager
         // Combines session changes with scanning states so that a side dropping its connection
         // ends scanning on that side.
         _endOfScanningTriggerMonitoring = _sessionStateTracker
-            .CombineLatest(AuracastStateStream.Where(s => s.IsAuracastScanningOnAnySide()), (session, auracast) =>
+            .CombineLatest(AuracastStateStream, (session, auracast) =>
                 new { session, auracast })
             .Do(t => { HandleScanningStateChange(t.session, t.auracast); })
             .Subscribe();
