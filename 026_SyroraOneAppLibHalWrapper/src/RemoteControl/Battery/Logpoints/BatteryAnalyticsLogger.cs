@@ -62,10 +62,10 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Battery.Logpoints
 
         private IObservable<BatteryStateChangedEventData> GetEventSourceWithTimeLeft(Side side)
         {
-            // Zip pairs values by position: the nth distinct level is paired with the nth distinct
-            // time left, and no event is produced until both sides of the pair exist.
+            // CombineLatest pairs the latest distinct level with the latest distinct time left,
+            // and no event is produced until both sides of the pair exist.
             return GetRawDataForSide(side)
-                .Zip(GetTimeLeftForSide(side))
+                .CombineLatest(GetTimeLeftForSide(side), (level, timeLeft) => (level, timeLeft))
                 .Select(data => CreateBatteryChangeEvent(side, data.Item1, data.Item2));
         }
 
