@@ -78,10 +78,10 @@ public sealed class GetProgramsStateUtlCommand : IGetProgramsStateCommand
         await _serviceManager.ExecuteAsync(sessionId, hi.Port, builder.Build());
 
         // Output is only populated after ExecuteAsync completes, so this read must stay after the
-        // await. A missing key throws KeyNotFoundException and a value that is not a boxed int
-        // throws on the cast.
+        // await. A missing key throws KeyNotFoundException and a value that is not a boxed number
+        // throws on the conversion.
         var program = ((IDictionary<string, object>)activeProgramOperation.Output)[service.ProgramIdKey];
-        var programId = (int)program;
+        var programId = Convert.ToInt32(program);
 
         return (hi.Side, new HalSelectedProgram(hi.Port, programId));
     }
