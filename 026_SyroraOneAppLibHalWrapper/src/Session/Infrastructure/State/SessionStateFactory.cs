@@ -45,8 +45,8 @@ public sealed class SessionStateFactory : ISessionStateFactory
             previousSessionState.RightConnectionStatus);
 
     /// <summary>
-    /// Both sides are replaced together: omitting one argument sets that side to null rather than
-    /// keeping the old status.
+    /// Each side is replaced only when its argument is given: omitting one argument keeps that
+    /// side's old status.
     /// </summary>
     public ISessionState WithConnectionStatusChange(
         ISessionState previousSessionState,
@@ -56,6 +56,6 @@ public sealed class SessionStateFactory : ISessionStateFactory
             previousSessionState.SessionId,
             previousSessionState.PairingSessionId,
             previousSessionState.SelectedHearingInstruments,
-            newLeftConnectionStatus,
-            newRightConnectionStatus);
+            newLeftConnectionStatus ?? previousSessionState.LeftConnectionStatus,
+            newRightConnectionStatus ?? previousSessionState.RightConnectionStatus);
 }
