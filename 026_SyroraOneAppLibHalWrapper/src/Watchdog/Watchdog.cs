@@ -178,7 +178,7 @@ public sealed class Watchdog : IWatchdog, IRunInForeground
             await _reconnectionManager.ReconnectAsync(ports, false,
                 _cancellationTokenSource?.Token ?? CancellationToken.None);
         }
-        catch (OperationCanceledException ex)
+        catch (Exception ex)
         {
             _logger.Warning(ex, "Reconnection failed");
         }
