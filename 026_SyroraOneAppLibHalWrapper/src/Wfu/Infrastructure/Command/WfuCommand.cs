@@ -143,6 +143,7 @@ internal sealed class WfuCommand(
             catch (Exception e)
             {
                 _logger.Error(e, "Failed during open session.");
+                await CleanupErrorsAsync(sessionId, [hi], progressObserver);
                 SetNewHalState(hi, HalDfuManagerState.Failed);
                 NotifyStateChanged(progressObserver, hi, HiUpdateStep.FailedNotMuted);
                 throw;
