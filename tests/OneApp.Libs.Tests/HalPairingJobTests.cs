@@ -88,4 +88,22 @@ public partial class HalPairingJobTests
         Assert.Equal((Side.Left, HiUpdateStep.FailedNotMuted), (results.Left.Side, results.Left.Step));
         Assert.IsType<InteractiveSessionMode>(host.Resolve<ISessionManager>().CurrentSessionMode);
     }
+
+    /// <summary>
+    /// A second update on the same WFU manager reports the states of its own run.
+    /// </summary>
+    [Fact]
+    public async Task SecondFirmwareUpdateOnTheSameManagerReportsItsOwnResult()
+    {
+        using var host = await StartAsync();
+        var group = await PairAsync(host);
+        var package = new FirmwareUpdatePackage(group.Left.IdentificationData.SerialNumber, new FirmwarePackageContent("{}", "{}"),
+            new FirmwarePackageData("HI", 2, 101, 1, 7, 1, 3, 1, "1.0.0", "9.1.0", "1.2.3", HalInstrumentModel.SoftwareRevision));
+        var wfu = host.Resolve<IWfuManager>();
+        await wfu.UpdateHiAsync([package]).WaitAsync(TimeSpan.FromSeconds(60));
+
+        var results = await wfu.UpdateHiAsync([package]).WaitAsync(TimeSpan.FromSeconds(60));
+
+        Assert.Equal((Side.Left, HiUpdateStep.FailedNotMuted), (results.Left?.Side, results.Left?.Step));
+    }
 }

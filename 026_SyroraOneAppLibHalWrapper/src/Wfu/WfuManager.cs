@@ -27,8 +27,7 @@ internal sealed class WfuManager : IWfuManager
 {
     private readonly IHiCommandExecutor commandExecutor;
     /// <summary>
-    /// Created once per manager and completed at the end of every update, so a second UpdateHiAsync
-    /// call on the same instance sees a subject that is already completed.
+    /// Created once per manager; every update forwards the states it sees into this subject.
     /// </summary>
     private readonly ISubject<UpdateState> _updateStateSubject;
     private readonly ISessionManager sessionManager;
@@ -52,24 +51,31 @@ internal sealed class WfuManager : IWfuManager
         // The update command runs only after the session has switched to firmware update mode.
         await sessionManager.SetSessionModeAsync(new WfuSessionMode());
 
-        // Both tasks subscribe before the command starts, so no state it pushes is missed; each
-        // side resolves to its last state, or to the default when that side reported nothing.
-        var lastLeftUpdateStateTask = _updateStateSubject.Where(s => s.Side == Side.Left).LastOrDefaultAsync().ToTask();
-        var lastRightUpdateStateTask = _updateStateSubject.Where(s => s.Side == Side.Right).LastOrDefaultAsync().ToTask();
+        try
+        {
+            ISubject<UpdateState> callStateSubject = new Subject<UpdateState>();
+            using var forwarding = callStateSubject.Subscribe(s => _updateStateSubject.OnNext(s));
+
+            // Both tasks subscribe before the command starts, so no state it pushes is missed; each
+            // side resolves to its last state, or to the default when that side reported nothing.
+            var lastLeftUpdateStateTask = callStateSubject.Where(s => s.Side == Side.Left).LastOrDefaultAsync().ToTask();
+            var lastRightUpdateStateTask = callStateSubject.Where(s => s.Side == Side.Right).LastOrDefaultAsync().ToTask();
 
 
-        var d = new WfuCommandParameter(_updateStateSubject, updateDataCollection.ToHalUpdatePackages());
-        await commandExecutor.ExecuteAsync<IWfuCommand, WfuCommandParameter>(d);
+            var d = new WfuCommandParameter(callStateSubject, updateDataCollection.ToHalUpdatePackages());
+            await commandExecutor.ExecuteAsync<IWfuCommand, WfuCommandParameter>(d);
 
-        // Complete the update state subject given the command has completed.
-        _updateStateSubject.OnCompleted();
-        var finalLeftState = await lastLeftUpdateStateTask;
-        var finalRightState = await lastRightUpdateStateTask;
+            // Complete the update state subject given the command has completed.
+            callStateSubject.OnCompleted();
+            var finalLeftState = await lastLeftUpdateStateTask;
+            var finalRightState = await lastRightUpdateStateTask;
 
-        // Interactive mode is restored only on the success path; if the command throws, the
-        // session stays in firmware update mode.
-        await sessionManager.SetSessionModeAsync(new InteractiveSessionMode());
-
-        return new UpdateResults(finalLeftState, finalRightState);
+            return new UpdateResults(finalLeftState, finalRightState);
+        }
+        finally
+        {
+            // Interactive mode is restored whether the command succeeds or throws.
+            await sessionManager.SetSessionModeAsync(new InteractiveSessionMode());
+        }
     }
 }
