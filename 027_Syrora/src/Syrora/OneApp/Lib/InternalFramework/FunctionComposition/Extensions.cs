@@ -64,8 +64,8 @@ public static class Extensions
         {
             return default;
         }
-        TIn targetResult = await target;
-        return map(targetResult);
+        TIn? targetResult = await target;
+        return targetResult is null ? default : map(targetResult);
     }
 
     /// <summary>
