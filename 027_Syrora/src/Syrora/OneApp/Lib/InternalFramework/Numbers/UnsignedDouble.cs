@@ -387,11 +387,11 @@ public sealed partial class UnsignedDouble :
         IFormatProvider? provider,
         out UnsignedDouble result)
     {
-        bool resultBool = double.TryParse(s, System.Globalization.NumberStyles.Any, provider, out double num);
+        bool resultBool = double.TryParse(s, style, provider, out double num);
         if (num < MinValue._value)
         {
             result = MinValue;
-            return resultBool;
+            return false;
         }
 
         result = new UnsignedDouble(num);
@@ -404,11 +404,11 @@ public sealed partial class UnsignedDouble :
         IFormatProvider? provider,
         out UnsignedDouble result)
     {
-        bool resultBool = double.TryParse(s, System.Globalization.NumberStyles.Any, provider, out double num);
+        bool resultBool = double.TryParse(s, style, provider, out double num);
         if (num < MinValue._value)
         {
             result = MinValue;
-            return resultBool;
+            return false;
         }
 
         result = new UnsignedDouble(num);
