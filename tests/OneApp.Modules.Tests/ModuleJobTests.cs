@@ -6,7 +6,9 @@ using Syrora.OneApp.Lib.Diagnostics.Contracts;
 using Syrora.OneApp.Module.Contracts.ReusableBlocks;
 using Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter;
 using Syrora.OneApp.Module.ReusableBlocks.Core.ConsumerSupport;
+using Syrora.OneApp.Lib.UI.Core.Navigation;
 using Syrora.OneApp.Module.Startup.Core.Killswitch;
+using Syrora.OneApp.Module.Startup.Core.ViewModels;
 
 namespace OneApp.Modules.Tests;
 
@@ -71,6 +73,24 @@ public sealed class ModuleJobTests
         var cached = await host.Resolve<IKillswitchCapabilityProvider>().KillswitchCapability.FirstAsync();
         Assert.True(cached.ApplicationDeactivated);
         await host.Resolve<ICounterRepository>().GetLastCounterFor("none", SamplingType.Daily);
+    }
+
+    /// <summary>Once the kill switch's screen is shown (as the kill switch shows it, on the main thread), the navigations
+    /// asked for later end at once and leave it shown.</summary>
+    [Fact]
+    public async Task NavigationsAfterTheKillSwitchScreenEndAndKeepItShown()
+    {
+        using var host = new AppHost();
+        _ = new HearingAidsOnThePhone(host);
+        Syrora.OneApp.Module.Startup.UI.StartupComposition.Configure(host.Container);
+        await AppHost.OnMainThread(() => host.Resolve<INavigationServiceTerminator>()
+            .NavigateToAndTerminateFurtherNavigations<AppNoLongerAvailableViewModel, string>(new NavigationTag("KILLSWITCHTAG"), "https://example.test/new-app"));
+
+        var navigation = host.Resolve<INavigationService>();
+        await navigation.GoBackAsync(new NavigationTag("KILLSWITCHTAG")).WaitAsync(TimeSpan.FromSeconds(10));
+        await navigation.GoBackAsync(new NavigationTag("KILLSWITCHTAG")).WaitAsync(TimeSpan.FromSeconds(10));
+
+        Assert.IsType<AppNoLongerAvailableViewModel>(host.CurrentViewModel);
     }
 
     [Fact]

@@ -22,6 +22,7 @@ internal sealed class AsyncQueue : INavigationQueue, IAsyncQueue, IDisposable
         // Once the queue is terminated, the job is skipped and the call completes normally.
         if (_disabled)
         {
+            _semaphore.Release();
             return;
         }
         try
@@ -42,6 +43,7 @@ internal sealed class AsyncQueue : INavigationQueue, IAsyncQueue, IDisposable
         {
             // A generic job skipped after termination yields default(T), which cannot be told
             // apart from a job that returned default.
+            _semaphore.Release();
             return default; // No more jobs are being executed
         }
 
@@ -62,6 +64,7 @@ internal sealed class AsyncQueue : INavigationQueue, IAsyncQueue, IDisposable
         if (_disabled)
         {
             // The last awaiting job should not enter, should only the first.
+            _semaphore.Release();
             return;
         }
 
@@ -79,19 +82,28 @@ internal sealed class AsyncQueue : INavigationQueue, IAsyncQueue, IDisposable
     }
 
     /// <summary>
-    /// The semaphore may be granted in any order. Whoever gets it completes the oldest queued entry
-    /// and then waits for its own entry, so callers go on in the order they enqueued.
+    /// The semaphore may be granted in any order. Whoever gets it goes on only if its own entry is the
+    /// oldest queued one, otherwise it gives the semaphore back and waits again, so callers go on in
+    /// the order they enqueued.
     /// </summary>
     private async Task WaitAsync()
     {
         var tcs = new TaskCompletionSource<bool>();
         _queue.Enqueue(tcs);
 
-        await _semaphore.WaitAsync();
+        while (true)
+        {
+            await _semaphore.WaitAsync();
 
-        _queue.TryDequeue(out var resultTcs);
-        resultTcs?.SetResult(true);
+            if (_queue.TryPeek(out var headTcs) && headTcs == tcs)
+            {
+                _queue.TryDequeue(out _);
+                tcs.SetResult(true);
+                return;
+            }
 
-        await tcs.Task;
+            _semaphore.Release();
+            await Task.Yield();
+        }
     }
 }
