@@ -37,9 +37,18 @@ public sealed class AndroidBackgroundWorker(Context context, WorkerParameters wo
                 this._contextSetter?.SetContext(base.ApplicationContext!);
             }
 
-            if (this._backgroundTasksExecutor is not null)
+            try
             {
-                await this._backgroundTasksExecutor.RunAllBackgroundTasks();
+                if (this._backgroundTasksExecutor is not null)
+                {
+                    await this._backgroundTasksExecutor.RunAllBackgroundTasks();
+                }
+            }
+            catch (System.Exception ex)
+            {
+                this._logger?.Debug($"Background work with ID {this.Id} has failed: {ex}");
+                p0.Set(ListenableWorker.Result.InvokeFailure());
+                return;
             }
 
             // Success is reported even when no executor was resolved.
