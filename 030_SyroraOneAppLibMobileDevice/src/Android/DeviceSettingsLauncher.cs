@@ -59,7 +59,13 @@ public sealed class DeviceSettingsLauncher : IDeviceSettingsLauncher
         var locationRequest = new LocationRequest.Builder(Priority.PriorityHighAccuracy, DefaultIntervalMillis).Build();
         var builder = new LocationSettingsRequest.Builder().AddLocationRequest(locationRequest);
 
-        var client = LocationServices.GetSettingsClient(_appContextProvider.AppContext);
+        var context = _appContextProvider.AppContext;
+        if (context is null)
+        {
+            return;
+        }
+
+        var client = LocationServices.GetSettingsClient(context);
         var task = client.CheckLocationSettings(builder.Build());
         var onFailureListener = new OnLocationAvailabilityFailureListener();
         // No success listener is attached, so when location is already enabled this method shows
@@ -133,7 +139,13 @@ internal sealed class OnLocationAvailabilityFailureListener : Java.Lang.Object, 
         {
             // The dialog needs a foreground activity, and its result comes back with this request
             // code, so any result handler must match on the same value.
-            exception.StartResolutionForResult(Platform.CurrentActivity, LocationSettingRequest);
+            var activity = Platform.CurrentActivity;
+            if (activity is null)
+            {
+                return;
+            }
+
+            exception.StartResolutionForResult(activity, LocationSettingRequest);
         }
         catch (IntentSender.SendIntentException)
         {
