@@ -118,7 +118,7 @@ namespace Syrora.OneApp.Lib.MobileDevice.Android.Location
                     _locationClient.Value?.RequestLocationUpdatesAsync(request, this, global::Android.OS.Looper.MainLooper)
                     ?? Task.CompletedTask)
                 .Do(_ => _logger.Debug("Subscribed to Android location updates"))
-                .Subscribe();
+                .Subscribe(_ => { }, _ => _logger.Debug("Could not subscribe to Android location updates"));
         }
     }
 }
