@@ -145,7 +145,7 @@ public static class MobileDeviceComposition
     /// </summary>
     private static void RegisterBackground(IRegistrator registrator)
     {
-        registrator.Register<ContextValue>();
+        registrator.Register<ContextValue>(Reuse.Singleton);
         registrator.RegisterMapping<IAppContextProvider, ContextValue>();
         registrator.RegisterMapping<IContextValueSetter, ContextValue>();
         // Makes the app context itself resolvable by reading it from IAppContextProvider at
