@@ -42,9 +42,9 @@ public sealed class CacheProvider<T>(IRepository<CacheData<T>> repository, IDate
         await _readerWriterLock.WaitAsync();
         try
         {
-            // Newest first, so when a key appears more than once the loop ends holding the oldest
+            // Oldest first, so when a key appears more than once the loop ends holding the newest
             // entry in memory.
-            var cachedData = (await _repository.GetAsync()).OrderByDescending(x => x.CreationDate);
+            var cachedData = (await _repository.GetAsync()).OrderBy(x => x.CreationDate);
             foreach (var cachedDatum in cachedData)
             {
                 // Entries without a key are obsolete and have to be deleted.
