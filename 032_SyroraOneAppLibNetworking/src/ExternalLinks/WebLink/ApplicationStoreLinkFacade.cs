@@ -83,6 +83,7 @@ public sealed class ApplicationStoreLinkFacade : IApplicationStoreLinkFacade
         catch (ActivityNotFoundException)
         {
             Intent browserIntent = new Intent(Intent.ActionView, Android.Net.Uri.Parse($"https://play.google.com/store/apps/details?id={packageName}"));
+            browserIntent.SetFlags(ActivityFlags.NewTask);
             context.StartActivity(browserIntent);
         }
     }
