@@ -31,6 +31,19 @@ public sealed class LibraryJobTests
     }
 
     [Fact]
+    public void NoInternetMessageStaysHiddenForAPhoneBackOnlineBeforeTheStart()
+    {
+        using var host = new AppHost();
+        MauiPlatformStandIn.PhonePlatform.Network.NetworkAccess = Microsoft.Maui.Networking.NetworkAccess.None;
+        var messagingCenter = host.Resolve<IAppMessagingCenter>();
+
+        MauiPlatformStandIn.PhonePlatform.Network.NetworkAccess = Microsoft.Maui.Networking.NetworkAccess.Internet;
+        ((IAppStartService)messagingCenter).Start();
+
+        Assert.DoesNotContain(messagingCenter.AllMessages.Items, m => m is NetworkDisconnectedMessage);
+    }
+
+    [Fact]
     public async Task LogsGoToFileAndExportAsEncryptedPackage()
     {
         using var host = new AppHost();

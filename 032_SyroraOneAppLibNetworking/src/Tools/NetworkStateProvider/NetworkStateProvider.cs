@@ -10,12 +10,12 @@ public sealed class NetworkStateProvider : INetworkStateProvider
     {
         // FromEventPattern attaches to Connectivity.ConnectivityChanged on each subscription and
         // detaches when that subscription is disposed.
-        InternetConnectionChanged = Observable
+        InternetConnectionChanged = Observable.Defer(() => Observable
             .FromEventPattern<ConnectivityChangedEventArgs>(
                 eh => Connectivity.ConnectivityChanged += eh,
                 eh => Connectivity.ConnectivityChanged -= eh)
             .Select(_ => IsInternetReachable)
-            .StartWith(IsInternetReachable)
+            .StartWith(IsInternetReachable))
             .Do(hasInternet => logger.Debug("Network state changed. Has internet {hasInternet}. NetworkAccess: {Connectivity_NetworkAccess}", new object[] { hasInternet, Connectivity.NetworkAccess }));
     }
 
