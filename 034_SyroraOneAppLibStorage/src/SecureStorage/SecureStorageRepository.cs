@@ -21,6 +21,11 @@ internal sealed class SecureStorageRepository(ISecureStorageWrapper secureStorag
         jsonSerializerOptions ??= DefaultSerializerOptions;
 
         var storedValue = await secureStorageWrapper.GetValueAsync(key);
+        // Strings are stored without serialization, so they are returned as stored
+        if (typeof(T) == typeof(string) && !string.IsNullOrWhiteSpace(storedValue))
+        {
+            return (T)(object)storedValue;
+        }
         // A missing, empty or whitespace value gives default(T) instead of a parse error. For
         // example, int gives 0 and a class gives null.
         T result = 
