@@ -392,6 +392,7 @@ namespace Android.App
     public enum PendingIntentFlags
     {
         Immutable = 0x4000000,
+        UpdateCurrent = 0x8000000,
     }
 
     public sealed class NotificationChannel : Java.Lang.Object

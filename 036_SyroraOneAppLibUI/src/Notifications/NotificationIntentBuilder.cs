@@ -1,3 +1,4 @@
+using System;
 using Android.App;
 using Android.Content;
 using Syrora.OneApp.Lib.MobileDevice.Contracts.Deeplinks;
@@ -16,6 +17,7 @@ public sealed class NotificationIntentBuilder
     private readonly Context? _appContext;
     private readonly IDeeplinkKeys _deeplinkKeys;
     private readonly Intent? _notificationIntent;
+    private object? _actionId;
 
     public NotificationIntentBuilder(INotificationModel notificationModel, Context? appContext, IDeeplinkKeys deeplinkKeys)
     {
@@ -38,12 +40,13 @@ public sealed class NotificationIntentBuilder
     public NotificationIntentBuilder WithAction(NotificationAction action)
     {
         _notificationIntent?.PutExtra(_deeplinkKeys.ActionKey, action.ActionId);
+        _actionId = action.ActionId;
         return this;
     }
 
     /// <summary>
     /// Returns null when there is no context or the package has no launch intent. The request code
-    /// is the NotificationId hash, matching the notification id.
+    /// is the NotificationId hash, combined with the action id when an action is set.
     /// </summary>
     public PendingIntent? Build()
     {
@@ -54,8 +57,10 @@ public sealed class NotificationIntentBuilder
 
         return PendingIntent.GetActivity(
             _appContext,
-            _notificationModel.NotificationId.GetHashCode(),
+            _actionId == null
+                ? _notificationModel.NotificationId.GetHashCode()
+                : HashCode.Combine(_notificationModel.NotificationId, _actionId),
             _notificationIntent,
-            PendingIntentFlags.Immutable)!;
+            PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent)!;
     }
 }
