@@ -147,7 +147,7 @@ public sealed partial class AlertBar : INavigationAware, IDisposable
         }
 
         _toggleResetSubscription = Observable.Return(Unit.Default)
-            .ObserveOn(RxApp.TaskpoolScheduler)
+            .ObserveOn(RxApp.MainThreadScheduler)
             .Do(_ => AlertToggle.InputTransparent = true)
             .Do(_ => ViewModel?.AlertInteraction.Execute(default))
             .Delay(TimeSpan.FromMilliseconds(2500), RxApp.TaskpoolScheduler)
