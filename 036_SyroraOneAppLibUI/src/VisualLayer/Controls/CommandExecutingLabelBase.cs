@@ -84,7 +84,7 @@ public abstract partial class CommandExecutingLabelBase<T> : Label
     /// Matches "(text)[param]": text may not contain brackets or parentheses and param may not
     /// contain whitespace. For "(Help)[0]" text is "Help" and param is "0".
     /// </summary>
-    [GeneratedRegex(@"\((?<text>[^\(\)\[\]]+)\)\[(?<param>\S+)\]")]
+    [GeneratedRegex(@"\((?<text>[^\(\)\[\]]+)\)\[(?<param>[^\]\s]+)\]")]
     private static partial Regex LinkRegex();
 
     private MatchCollection FindMatchingRegex(string text)
