@@ -13,8 +13,8 @@ public sealed class ChatTextInputFieldHandler : EditorHandler
         base.ConnectHandler(platformView);
 
         // TextView.InputType : It seems that Android sets Multiline if you support a MaxLines value greater than 1,
-        // which we don't support
-        platformView.InputType = Android.Text.InputTypes.Null;
+        // so the multiline text class is set explicitly
+        platformView.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextFlagMultiLine;
 
         if (VirtualView is ChatInputTextField inputField)
         {
