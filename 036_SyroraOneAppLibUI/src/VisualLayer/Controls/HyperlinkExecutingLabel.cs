@@ -24,9 +24,14 @@ public sealed class HyperlinkExecutingLabel : CommandExecutingLabelBase<string>
 
     /// <summary>
     /// This private property hides the bindable Command of the base class, which still reads the
-    /// bindable value, so links fall back to Commands, not to TapCommand.
+    /// bindable value, so the constructor sets that value to TapCommand as the default.
     /// </summary>
     private ICommand Command { get; } = TapCommand.Value;
+
+    public HyperlinkExecutingLabel()
+    {
+        base.Command = TapCommand.Value;
+    }
 
     #endregion
 
