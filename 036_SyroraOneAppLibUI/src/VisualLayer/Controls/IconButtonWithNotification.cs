@@ -149,7 +149,8 @@ namespace Syrora.OneApp.Lib.UI.VisualLayer.Controls
         }
 
         /// <summary>
-        /// Size is fixed when the dot is first made; later size changes do not resize it.
+        /// Size is fixed when the dot is first made from a size request; without one it follows
+        /// the grid's laid-out size.
         /// </summary>
         private static Shapes.Ellipse CreateDot(IconButtonWithNotification parent)
         {
@@ -174,6 +175,18 @@ namespace Syrora.OneApp.Lib.UI.VisualLayer.Controls
             dot.SetAppThemeColor(Shapes.Shape.FillProperty,
                                  Microsoft.Maui.Controls.Application.Current.GetResource<Color>("Success_03_Light_Color"),
                                  Microsoft.Maui.Controls.Application.Current.GetResource<Color>("Success_03_Dark_Color"));
+
+            if (width <= 0 || height <= 0)
+            {
+                void Resize()
+                {
+                    dot.WidthRequest = parent.Width / 4;
+                    dot.HeightRequest = parent.Height / 4;
+                }
+
+                Resize();
+                parent.SizeChanged += (sender, args) => Resize();
+            }
 
             return dot;
         }
