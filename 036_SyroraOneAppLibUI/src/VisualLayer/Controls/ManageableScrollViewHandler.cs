@@ -12,10 +12,9 @@ namespace Syrora.OneApp.Lib.UI.VisualLayer.Controls;
 public sealed class ManageableScrollViewHandler : ScrollViewHandler
 {
     /// <summary>
-    /// Content is mapped again because this mapper replaces the default one passed to the base
-    /// constructor.
+    /// Content is mapped again on top of the default mapper that this mapper chains to.
     /// </summary>
-    private static readonly PropertyMapper<ManageableScrollView, ManageableScrollViewHandler> PropertyMapper = new PropertyMapper<ManageableScrollView, ManageableScrollViewHandler>
+    private static readonly PropertyMapper<ManageableScrollView, ManageableScrollViewHandler> PropertyMapper = new PropertyMapper<ManageableScrollView, ManageableScrollViewHandler>(ScrollViewHandler.Mapper)
     {
         [nameof(ScrollView.Content)] = MapContent,
         [nameof(ManageableScrollView.IsScrollEnabled)] = MapScrollEnabled
