@@ -65,8 +65,8 @@ public sealed partial class StepProgressBarControl : Grid
         _dictionaryFields = new Dictionary<StepProgress, ProgressBarElement>();
 
         // Integer division: 3 fields give a step of 33, so the ranges are 1–33, 34–66 and 67–99,
-        // and 100 falls past every limit. Zero fields throws DivideByZeroException.
-        var stepSize = 100 / numberFields;
+        // and 100 falls past every limit. Zero fields gives a step of 0 and no fields.
+        var stepSize = numberFields > 0 ? 100 / numberFields : 0;
         // Children and columns are cleared before rebuilding, otherwise the new columns would be
         // appended after the old ones.
         ClearCurrentProgressGrid();
@@ -83,6 +83,8 @@ public sealed partial class StepProgressBarControl : Grid
 
             UpdateProgressGridWithNewBarField(barField, i);
         }
+
+        UpdateStatesBarFields(ProgressPercent, StatusProgress);
     }
 
     private void ClearCurrentProgressGrid()
