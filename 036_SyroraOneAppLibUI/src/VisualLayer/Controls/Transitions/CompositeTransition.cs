@@ -53,15 +53,20 @@ internal sealed class CompositeTransition : Transition
         {
             // The token source is reused while it exists; Cancel clears it so the next Run gets a
             // fresh one.
-            _delayCancellation ??= new CancellationTokenSource();
+            var cancellation = _delayCancellation ??= new CancellationTokenSource();
 
             foreach (var transition in _transitions.Select(t => t.Value))
             {
+                if (cancellation.IsCancellationRequested)
+                {
+                    break;
+                }
+
                 // The delay also comes before the first step, so the first change appears only
                 // after one AutoHideDelay.
                 if (animated && description?.AutoHideDelay is {} delay)
                 {
-                    await Task.Delay(delay, _delayCancellation?.Token ?? CancellationToken.None);
+                    await Task.Delay(delay, cancellation.Token);
                 }
 
                 await transition.Run(description, animated);
