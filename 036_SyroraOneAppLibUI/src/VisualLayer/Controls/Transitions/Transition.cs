@@ -50,14 +50,15 @@ internal abstract class Transition
                 {
                     // The task completes even on cancel, so awaiting callers are never left
                     // hanging.
-                    cts.SetResult();
                     // Only animate state change for the last step (when animation finish completely, or when animation was cancelled but progress mostly finished)
                     if (cancelled && Math.Abs(progress - 1) >= 0.001)
                     {
+                        cts.SetResult();
                         return;
                     }
 
                     AfterAnimationCompleted(state);
+                    cts.SetResult();
                 });
 
             return cts.Task;
