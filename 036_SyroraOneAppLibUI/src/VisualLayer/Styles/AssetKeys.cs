@@ -75,7 +75,7 @@ public static class AssetKeys
     /// the line chart. The value on this line is used exactly as written, and the asset file name
     /// has to match it character for character.
     /// </summary>
-    public const string Icon_HearingFitnessChartViewSwitchBarChartDefault = "icon_hearing_fitness___chart_view_switch__bar_chart__default";
+    public const string Icon_HearingFitnessChartViewSwitchBarChartDefault = "icon_hearing_fitness__chart_view_switch__bar_chart__default";
     public const string Icon_HearingFitnessChartViewSwitchBarChartActive = "icon_hearing_fitness__chart_view_switch__bar_chart__active";
     public const string Icon_HearingFitnessChartViewSwitchLineChartActive = "icon_hearing_fitness__chart_view_switch__line_chart__active";
     public const string Icon_HearingFitnessChartViewSwitchLineChartDefault = "icon_hearing_fitness__chart_view_switch__line_chart__default";
