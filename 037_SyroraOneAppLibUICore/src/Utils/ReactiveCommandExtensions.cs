@@ -41,11 +41,16 @@ public static class ReactiveCommandExtensions
                 viewModel
                     .CommandExecutionBlocker
                     .OnNext(true);
-                var result = await command.Execute(parameter).ToTask();
-                viewModel
-                    .CommandExecutionBlocker
-                    .OnNext(false);
-                return result;
+                try
+                {
+                    return await command.Execute(parameter).ToTask();
+                }
+                finally
+                {
+                    viewModel
+                        .CommandExecutionBlocker
+                        .OnNext(false);
+                }
             },
             command.CanExecute);
     }
