@@ -64,20 +64,28 @@ public class ToggleConsentObservable<TToggleConsent>
         // without publishing anything.
         if (Interlocked.CompareExchange(ref _isInRefresh, _trueValue, _falseValue) == _falseValue)
         {
-            // Subscribers see NotSet while the lookup is pending.
-            ResetConsentState();
-            var isGranted = await ToggleConsent.IsGrantedAsync();
-            // A null answer maps to Unknown, true to Granted, false to NotGranted.
-            var observedState = isGranted is null
-                ? ConsentObservedState.Unknown
-                : isGranted.Value
-                    ? ConsentObservedState.Granted
-                    : ConsentObservedState.NotGranted;
-            // The flag is cleared before publishing, so a subscriber reacting to the new state can
-            // start another refresh. If IsGrantedAsync throws, this line is not reached and later
-            // refreshes are skipped.
-            _isInRefresh = _falseValue;
-            _consentState.OnNext(observedState);
+            try
+            {
+                // Subscribers see NotSet while the lookup is pending.
+                ResetConsentState();
+                var isGranted = await ToggleConsent.IsGrantedAsync();
+                // A null answer maps to Unknown, true to Granted, false to NotGranted.
+                var observedState = isGranted is null
+                    ? ConsentObservedState.Unknown
+                    : isGranted.Value
+                        ? ConsentObservedState.Granted
+                        : ConsentObservedState.NotGranted;
+                // The flag is cleared before publishing, so a subscriber reacting to the new state can
+                // start another refresh. If IsGrantedAsync throws, the catch below clears the flag
+                // and rethrows.
+                _isInRefresh = _falseValue;
+                _consentState.OnNext(observedState);
+            }
+            catch
+            {
+                _isInRefresh = _falseValue;
+                throw;
+            }
         }
 
     }
