@@ -104,7 +104,7 @@ internal sealed class OneCustomerServiceProvider : IOneCustomerServiceProvider
 
         return apiResult.Exception != null
             ? await HandleApiExceptionAsync(OneCustomerOperation.SendUserInvitation, apiResult.Exception)
-            : apiResult.Value?.Error == null ? AccountFlowResult.UserNotExistsInTenant : AccountFlowResult.Failure;
+            : apiResult.Value?.Error == null ? AccountFlowResult.Success : AccountFlowResult.Failure;
     }
 
     /// <summary>
