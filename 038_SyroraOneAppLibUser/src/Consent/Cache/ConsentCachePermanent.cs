@@ -36,7 +36,7 @@ namespace Syrora.OneApp.Lib.User.Consent.Cache
             await _readerWriterLockSlim.WaitAsync();
             try
             {
-                _repository.DeleteAsync(ConsentPermanentCacheId);
+                await _repository.DeleteAsync(ConsentPermanentCacheId);
             }
             finally
             {
