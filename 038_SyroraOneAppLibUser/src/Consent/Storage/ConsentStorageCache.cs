@@ -47,7 +47,7 @@ namespace Syrora.OneApp.Lib.User.Consent.Storage
 
             // A valid answer younger than the refresh window is returned without calling the next
             // storage.
-            if (IsValid(cachedData.LastKnownValue) && !ShouldRefresh(cachedData)) return cachedData.LastKnownValue;
+            if (IsValid(cachedData.LastKnownValue) && !ShouldRefresh(cachedData)) return CalculateConsentStatus(cachedData);
 
             var result = await _nextStorage.IsGrantedAsync(consent);
 
@@ -105,9 +105,9 @@ namespace Syrora.OneApp.Lib.User.Consent.Storage
             var result = await consentStatusTask;
 
             if (!IsValid(result))
-                _consentCache.RestartTimeFromLastRefreshAttempt(consent);
+                await _consentCache.RestartTimeFromLastRefreshAttempt(consent);
             else
-                _consentCache.Set(consent, result);
+                await _consentCache.Set(consent, result);
 
             return CalculateProperResult(result);
         }
