@@ -119,7 +119,7 @@ internal sealed class DataLocationService : IDataLocationService
                                                    OperationStatus: MigrationOperationStatus.Completed
                                                                  or MigrationOperationStatus.Error
                                                } or DataLocationError)
-            .OfType<DataLocationMigrationStatus>()
+            .Where(status => status is DataLocationMigrationStatus or DataLocationError)
             .DefaultIfEmpty(DataLocationMigrationStatus.MigrationStatus(migrationId, MigrationOperationStatus.InProgress))
             .LastAsync();
     }
