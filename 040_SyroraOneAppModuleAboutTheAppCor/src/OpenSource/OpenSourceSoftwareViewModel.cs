@@ -66,6 +66,7 @@ public sealed class OpenSourceSoftwareViewModel : ReactiveObject, INavigationAwa
                       .WithValue()
                       .SelectMany(s => JsonSerializer.DeserializeAsyncEnumerable<OpenSourcePackage>(s).ToObservable())
                       .WithValue()
+                      .ObserveOn(RxApp.MainThreadScheduler)
                       .Subscribe(package => OpenSourcePackages.Add(package), () => stream?.Dispose());
         }
         catch (Exception e)
