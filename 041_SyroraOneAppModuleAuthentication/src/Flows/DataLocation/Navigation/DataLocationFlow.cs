@@ -91,6 +91,7 @@ public class DataLocationFlow : IDataLocationFlow
                     await SomethingWentWrong();
                 }
             })
+            .Catch((Exception _) => Observable.FromAsync(SomethingWentWrong))
             .Subscribe(_ => _changeDataLocationSubject.OnNext(new FlowStarted<ChangeDataLocationResult>()));
 
         return _changeDataLocationSubject.AsObservable();
