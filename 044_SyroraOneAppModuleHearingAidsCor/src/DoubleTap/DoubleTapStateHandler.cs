@@ -93,7 +93,7 @@ public sealed class DoubleTapStateHandler(
             return SaveStateToCoreWhenSet(newState);
         }
 
-        if (_lastReadState.HasValue) SaveToStorage(StorageKeySavedPreference, _lastReadState.Value);
+        if (_lastReadState.HasValue && _lastReadState.Value != DoubleTapState.None) SaveToStorage(StorageKeySavedPreference, _lastReadState.Value);
 
         return SaveStateToCoreWhenSet(DoubleTapState.None);
 
