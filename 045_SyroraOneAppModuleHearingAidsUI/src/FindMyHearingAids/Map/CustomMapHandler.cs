@@ -24,6 +24,11 @@ public class CustomMapHandler : MapHandler
     private const int PinVAnchor = 1;
 
     /// <summary>
+    /// Incremented on each pin redraw so image callbacks from an earlier redraw are ignored.
+    /// </summary>
+    private int _pinGeneration;
+
+    /// <summary>
     /// Constructor for CustomMapHandler
     /// </summary>
 
@@ -84,6 +89,7 @@ public class CustomMapHandler : MapHandler
     /// <param name="mapPins">list of pins</param>
     private void AddPins(IEnumerable<IMapPin> mapPins)
     {
+        int generation = ++_pinGeneration;
         // Map is null until OnMapReady; pins added before then are dropped and redrawn by the
         // ready callback.
         if (Map is null || MauiContext is null)
@@ -102,6 +108,8 @@ public class CustomMapHandler : MapHandler
             // marker is still added, just with the default icon.
             HaMapPin.LocalisationBadge.LoadImage(MauiContext, result =>
             {
+                if (generation != _pinGeneration)
+                    return;
                 if (result?.Value is Drawable drawable && drawable is BitmapDrawable bitmapDrawable && bitmapDrawable.Bitmap != null)
                 {
                     markerOption.SetIcon(BitmapDescriptorFactory.FromBitmap(bitmapDrawable.Bitmap));
