@@ -90,4 +90,39 @@ public sealed class HearingAidsJobTests
                 mappings.TryRemove(viewModel, out _);
         }
     }
+
+    /// <summary>
+    /// The tap control settings of the paired aid (045 in the app's window) fit the phone's screen (1080 pixels at
+    /// density 2.75): the page's column is no wider than the display in device-independent units.
+    /// </summary>
+    [Fact]
+    public async Task TapControlSettingsFitTheScreenWidth()
+    {
+        using var host = new AppHost();
+        var aids = new HearingAidsOnThePhone(host);
+        Syrora.OneApp.Module.HearingAids.UI.HearingAidsComposition.Configure(host.Container);
+        Syrora.OneApp.Module.WFU.Core.Composition.WfuCoreComposition.Configure(host.Container);
+        Syrora.OneApp.Module.PairingFlow.Core.PairingFlowCoreComposition.Configure(host.Container);
+        Syrora.OneApp.Module.Troubleshooting.Core.TroubleshootingCoreComposition.Configure(host.Container);
+        host.Container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationInfo>(new PhoneLocation());
+        host.Container.RegisterInstance((Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationTracker)AbsentService.Create(typeof(Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationTracker)));
+        host.StartServices();
+        await aids.PairAndActivateAsync();
+        var mappings = (System.Collections.Concurrent.ConcurrentDictionary<Type, Type>)typeof(Syrora.OneApp.Lib.UI.Navigation.Extensions.RegistratorViewExtensions)
+            .GetField("ViewViewModelMappings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.GetValue(null)!;
+        try
+        {
+            await host.Resolve<IEntryPointNavigationFlow>().GoToHearingAidTapControlSettings();
+            var width = AppHost.OnMainThread(() => host.NavigationPage.Navigation.NavigationStack.Last()
+                .FindByName<Microsoft.Maui.Controls.ScrollView>("MaxWidthScrollView").WidthRequest);
+
+            var display = Microsoft.Maui.Devices.DeviceDisplay.Current.MainDisplayInfo;
+            Assert.InRange(width, 1, display.Width / display.Density);
+        }
+        finally
+        {
+            foreach (var viewModel in mappings.Where(m => m.Value.Assembly == typeof(Syrora.OneApp.Module.HearingAids.UI.HearingAidsComposition).Assembly).Select(m => m.Key).ToList())
+                mappings.TryRemove(viewModel, out _);
+        }
+    }
 }

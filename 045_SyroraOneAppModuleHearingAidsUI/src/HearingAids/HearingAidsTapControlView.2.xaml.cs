@@ -24,8 +24,8 @@ public sealed partial class HearingAidsTapControlView : Lib.UI.VisualLayer.Page.
         ApplyDoubleTapSectionBindings();
 
         // Caps the scroll view width at 700 so wide displays keep a readable column. A display
-        // width of 1080 gives 700, and a width of 600 stays 600.
-        MaxWidthScrollView.WidthRequest = Math.Min(DeviceDisplay.Current.MainDisplayInfo.Width, 700);
+        // width of 1080 units gives 700, and a width of 600 units stays 600.
+        MaxWidthScrollView.WidthRequest = Math.Min(DeviceDisplay.Current.MainDisplayInfo.Width / DeviceDisplay.Current.MainDisplayInfo.Density, 700);
 
         // These are two-way bindings, so checking a radio button writes the side choice back to
         // the view model. Each binding is added to viewSubscriptions, which releases it.
