@@ -113,6 +113,8 @@ namespace Syrora.OneApp.Module.HearingFitness.Core.Counters
             // The merged counter stays open only if it is the session marked open in this dump;
             // any other match is closed.
             var updatedCounter = matchingCounter.AsUpdateOf(lastCounter, rawId != openCounterIncrementalId, offsetCounter);
+            if (offsetCounter != null)
+                updatedCounter = updatedCounter.AddOffset(offsetCounter);
             return (countersList.Where(x => x.Id != matchingCounter.Id), new List<Storage.Contracts.Counter.Counter> { updatedCounter });
         }
 
@@ -121,7 +123,7 @@ namespace Syrora.OneApp.Module.HearingFitness.Core.Counters
             var updated = countersTuple.Updated.Select(x => x.Id);
             // The offset is applied after matching, because matching compares device ids without
             // the offset.
-            var counters = countersTuple.New.Concat(countersTuple.Updated).Select(counter => offsetCounter == null ? counter : counter.AddOffset(offsetCounter)).ToList();
+            var counters = countersTuple.New.Select(counter => offsetCounter == null ? counter : counter.AddOffset(offsetCounter)).Concat(countersTuple.Updated).ToList();
             var modifiedCounters = new List<Storage.Contracts.Counter.Counter>();
 
             foreach (var counter in counters)
