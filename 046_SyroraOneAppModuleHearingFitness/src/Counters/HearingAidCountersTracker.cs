@@ -35,8 +35,8 @@ namespace Syrora.OneApp.Module.HearingFitness.Core.Counters
         private DateTimeOffset? _lastCountersReadTime;
 
         /// <summary>
-        /// Holds the on/off state; CombineLatest later in the pipeline still passes a tick whose
-        /// enable value is false, so false values trigger reads too.
+        /// Holds the on/off state; ticks whose enable value is false are dropped after
+        /// CombineLatest later in the pipeline, so only true values trigger reads.
         /// </summary>
         private readonly BehaviorSubject<bool> _hearingFitnessModuleSubject = new BehaviorSubject<bool>(false);
 
@@ -70,6 +70,7 @@ namespace Syrora.OneApp.Module.HearingFitness.Core.Counters
                 .Do(s => logger.Information("Hearing aids activated with states Left: {LeftConnectionStatus} Right: {RightConnectionStatus}", s.Item2?.LeftConnectionStatus, s.Item2?.RightConnectionStatus))
                 .Throttle(TimeSpan.FromSeconds(60), RxApp.TaskpoolScheduler)
                 .CombineLatest(enableStream)
+                .Where(x => x.Second)
                 .Timestamp(RxApp.TaskpoolScheduler)
                 .Where(x =>
                 {
