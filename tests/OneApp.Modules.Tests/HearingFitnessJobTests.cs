@@ -67,6 +67,8 @@ public sealed class HearingFitnessJobTests
             var dailyGoal = Assert.IsType<DailyGoalViewModel>(host.CurrentViewModel);
             for (var wait = 0; wait < 100 && dailyGoal.SelectedDailyGoal == null; wait++)
                 await Task.Delay(50);
+            // No goal is stored yet, so the page offers the default of six hours.
+            Assert.Equal(6, (double)dailyGoal.SelectedDailyGoal!.Value);
             await Run(dailyGoal.SetDailyGoalCommand);
             await ended.Task.WaitAsync(TimeSpan.FromSeconds(10));
 

@@ -91,8 +91,8 @@ namespace Syrora.OneApp.Module.HearingFitness.Core.DailyGoal
             Observable.Return(new[] {_dateTimeProvider.GetCurrent()})
                       .ObserveOn(RxApp.TaskpoolScheduler)
                       .SelectAsync(_dailyGoalManager.QueryGoalsAsync)
-                      .Do(x => _loadedGoal = x.OfType<DefinedGoal>().FirstOrDefault()?.Hours)
-                      .Select(x => x.OfType<DefinedGoal>().FirstOrDefault()?.Hours ?? DefaultDailyGoalValue)
+                      .Do(x => _loadedGoal = x.OfType<DefinedGoal>().FirstOrDefault(g => (double)g.Hours > 0)?.Hours)
+                      .Select(x => x.OfType<DefinedGoal>().FirstOrDefault(g => (double)g.Hours > 0)?.Hours ?? DefaultDailyGoalValue)
                       .ObserveOn(RxApp.MainThreadScheduler)
                       .Subscribe(value => SelectedDailyGoal = PickerItems.OrderBy(x => Math.Abs(x.Value - value))
                                                                          .First());
