@@ -65,7 +65,7 @@ internal static class SessionCalculationsExtensions
         var leftOverlap = range.GetMinOverlapWithRangeOnLeft(sessions[0], leftBarrier);
         // The last session's overlap falls back to zero when it cannot be bounded, so only the
         // middle sessions are certain to count.
-        var rightOverlap = range.GetMinOverlapWithRange(sessions[^1], leftBarrier, rightBarrier) ?? TimeSpan.Zero;
+        var rightOverlap = range.GetMinOverlapWithRange(sessions[^1], null, rightBarrier) ?? TimeSpan.Zero;
 
         return SumMinForAssignMultipleMinSessions(sessions, leftOverlap, rightOverlap);
     }
