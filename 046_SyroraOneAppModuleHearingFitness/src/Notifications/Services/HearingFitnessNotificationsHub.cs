@@ -124,9 +124,9 @@ public sealed partial class HearingFitnessNotificationsHub : IHearingFitnessNoti
     private bool IsSyncDateThresholdExceeded()
     {
         var lastValue = _countersSynchronizationDateProvider.GetValue();
-        // True when no sync date exists or the last sync is no older than the threshold; with a 30
-        // minute threshold, a sync 10 minutes ago returns true.
-        return !lastValue.HasValue || _syncDateThreshold >= _dateTimeProvider.GetCurrent() - lastValue.Value;
+        // True when no sync date exists or the last sync is older than the threshold; with a 30
+        // minute threshold, a sync 10 minutes ago returns false.
+        return !lastValue.HasValue || _syncDateThreshold < _dateTimeProvider.GetCurrent() - lastValue.Value;
     }
 
     public void Dispose() => _subscriptions.Dispose();
