@@ -85,9 +85,11 @@ public sealed class HearingFitnessUserActivityTracker : IHearingFitnessUserActiv
         else
         {
             FirstDailyGoalDate = activity.FirstDailyGoalSet;
-            // Counts stored days, today included, rather than distinct days in a strict seven-day
-            // window.
-            WasInHfThreeTimesInLastWeek = activity.HfEntries.Count() >= MinHfEntriesInLastWeek;
+            // Counts stored days no older than a week before today, today included, rather than
+            // distinct days in a strict seven-day window.
+            WasInHfThreeTimesInLastWeek = activity.HfEntries
+                .Count(dateTime => dateTime.Date >= _dateTimeProvider.GetCurrent().Date.AddDays(-7))
+                >= MinHfEntriesInLastWeek;
 
             // Example: goal first set 20 days ago gives NewHfUser; 40 days ago it depends on when
             // the dashboard was last shown.
