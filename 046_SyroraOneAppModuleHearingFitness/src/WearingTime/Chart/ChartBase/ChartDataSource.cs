@@ -80,14 +80,18 @@ public sealed class ChartDataSource : IDisposable
     {
         // Skips a range that is already loading or already stored, so overlapping passes don't
         // fetch it twice.
-        if (_chunksLoadingTokens.ContainsKey(dateRange.Range) ||
-            _chunks.Select(x => x.WholeDataRange).Contains(dateRange.Range))
+        CancellationTokenSource tokenSource;
+        lock (_chunksLoadingTokens)
         {
-            return;
-        }
+            if (_chunksLoadingTokens.ContainsKey(dateRange.Range) ||
+                _chunks.Select(x => x.WholeDataRange).Contains(dateRange.Range))
+            {
+                return;
+            }
 
-        var tokenSource = new CancellationTokenSource();
-        _chunksLoadingTokens.Add(dateRange.Range, tokenSource);
+            tokenSource = new CancellationTokenSource();
+            _chunksLoadingTokens.Add(dateRange.Range, tokenSource);
+        }
 
         var intervals = dateRange.DateRangeType switch
         {
@@ -96,7 +100,23 @@ public sealed class ChartDataSource : IDisposable
             _ => dateRange.Range.ExtractDays()
         };
 
-        var results = await _getDataFunc(intervals, tokenSource.Token);
+        IEnumerable<ChartDataPoint> results;
+        try
+        {
+            results = await _getDataFunc(intervals, tokenSource.Token);
+        }
+        catch (Exception)
+        {
+            lock (_chunksLoadingTokens)
+            {
+                if (_chunksLoadingTokens.TryGetValue(dateRange.Range, out var current) && current == tokenSource)
+                {
+                    _chunksLoadingTokens.Remove(dateRange.Range);
+                }
+            }
+
+            return;
+        }
         var list = results?.ToList();
 
         // A null or empty result, or a cancelled load, adds no chunk.
@@ -107,10 +127,13 @@ public sealed class ChartDataSource : IDisposable
             var dataRange = new DataChunk(list, dateRange.Range, dateRange.DateRangeType, referencePosition);
             _chunks.Add(dataRange);
 
-            if (_chunksLoadingTokens.TryGetValue(dateRange.Range, out tokenSource))
+            lock (_chunksLoadingTokens)
             {
-                await tokenSource.CancelAsync();
-                _chunksLoadingTokens.Remove(dateRange.Range);
+                if (_chunksLoadingTokens.TryGetValue(dateRange.Range, out tokenSource))
+                {
+                    tokenSource.Cancel();
+                    _chunksLoadingTokens.Remove(dateRange.Range);
+                }
             }
 
             // Only the chunk for the shown period may move the chart, and only when its position
@@ -143,20 +166,26 @@ public sealed class ChartDataSource : IDisposable
     {
         // Cancels any load not inside the span from the previous period's start to the next
         // period's end.
-        _chunksLoadingTokens.Keys.Where(x => x.From < loadRange.From || x.To > loadRange.To).ForEach(x =>
+        lock (_chunksLoadingTokens)
         {
-            _chunksLoadingTokens[x].Cancel();
-            _chunksLoadingTokens.Remove(x);
-        });
+            _chunksLoadingTokens.Keys.Where(x => x.From < loadRange.From || x.To > loadRange.To).ForEach(x =>
+            {
+                _chunksLoadingTokens[x].Cancel();
+                _chunksLoadingTokens.Remove(x);
+            });
+        }
     }
 
     private void ClearAllData()
     {
-        _chunksLoadingTokens.ForEach(x =>
+        lock (_chunksLoadingTokens)
         {
-            _chunksLoadingTokens[x.Key].Cancel();
-            _chunksLoadingTokens.Remove(x.Key);
-        });
+            _chunksLoadingTokens.ForEach(x =>
+            {
+                _chunksLoadingTokens[x.Key].Cancel();
+                _chunksLoadingTokens.Remove(x.Key);
+            });
+        }
 
         _chunks.Clear();
     }
