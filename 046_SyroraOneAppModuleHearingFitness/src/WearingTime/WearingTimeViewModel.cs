@@ -309,25 +309,34 @@ public sealed class WearingTimeViewModel
             .SelectAsync(
                 async _ =>
                 {
-                    // The token is read when the query starts; a later change cancels it through
-                    // the swap above, and the Catch turns that into NoResult.
-                    var time = await timeQuery.QueryTimeAsync(
-                        new[] { Period.Range },
-                        _dataLoadingTokenSource.Token
-                    );
-                    if (time.Count == 0)
+                    try
                     {
-                        return new NoResult();
-                    }
+                        // The token is read when the query starts; a later change cancels it through
+                        // the swap above, and the cancelled query is then skipped.
+                        var time = await timeQuery.QueryTimeAsync(
+                            new[] { Period.Range },
+                            _dataLoadingTokenSource.Token
+                        );
+                        if (time.Count == 0)
+                        {
+                            return new NoResult();
+                        }
 
-                    // A precise result is rebuilt as a new PreciseResult with the same value and
-                    // accuracy, which keeps the displayed result a plain PreciseResult. Any other
-                    // result is passed on unchanged.
-                    return time[0].Time is PreciseResult<UnsignedDouble> result
-                        ? new PreciseResult<UnsignedDouble>(result.Value, result.Accuracy)
-                        : time[0].Time;
+                        // A precise result is rebuilt as a new PreciseResult with the same value and
+                        // accuracy, which keeps the displayed result a plain PreciseResult. Any other
+                        // result is passed on unchanged.
+                        return time[0].Time is PreciseResult<UnsignedDouble> result
+                            ? new PreciseResult<UnsignedDouble>(result.Value, result.Accuracy)
+                            : time[0].Time;
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        return null;
+                    }
                 }
             )
+            .Where(time => time is not null)
+            .Select(time => time!)
             .Do(time =>
             {
                 HasData = time is not NoResult;
@@ -344,7 +353,17 @@ public sealed class WearingTimeViewModel
         // the linear chart is shown.
         dataStream
             .Where(x => x.Item3 == ChartType.Column)
-            .SelectAsync(x => _noticesController.GetType(x.Item2, _dataLoadingTokenSource.Token))
+            .SelectAsync(async x =>
+            {
+                try
+                {
+                    return await _noticesController.GetType(x.Item2, _dataLoadingTokenSource.Token);
+                }
+                catch (OperationCanceledException)
+                {
+                    return HearingFitnessNoticeType.Unknown;
+                }
+            })
             .Catch((OperationCanceledException _) => Observable.Return(HearingFitnessNoticeType.Unknown))
             .Do(
                 notice =>
@@ -359,7 +378,17 @@ public sealed class WearingTimeViewModel
         // flag. A null result, meaning cancelled or mismatched, clears it.
         dataStream
             .Where(x => x.Item3 == ChartType.Linear)
-            .SelectAsync(_ => GetDataForChart(Period.Range.ExtractDays(), _dataLoadingTokenSource.Token))
+            .SelectAsync(async _ =>
+            {
+                try
+                {
+                    return await GetDataForChart(Period.Range.ExtractDays(), _dataLoadingTokenSource.Token);
+                }
+                catch (OperationCanceledException)
+                {
+                    return null;
+                }
+            })
             .Do(
                 time =>
                 {
