@@ -176,7 +176,8 @@ public partial class RoundedPicker : AbsoluteLayout
         if (Items == null || Items.Count == 0) return;
         RepaintPath(PathRim, 1);
         RepaintPoints();
-        Select(_fillPercentage, true);
+        double fill = SelectedItem != null && _points.Find(x => x.Item?.Value == SelectedItem.Value) is { } bound ? bound.Filling : _fillPercentage;
+        Select(fill, true);
     }
 
     private void Select(double fill, bool adjust)
