@@ -46,8 +46,8 @@ public partial class ClipBehavior : Behavior<View>
         if (view.Width < 1 || view.Height < 1)
             return;
 
-        // Widens by right and bottom only, so the clip extends that far past the view's far edges;
+        // Widens by all four offsets, so the clip extends that far past each of the view's edges;
         // e.g. width 100 with Left 5, Right 5 spans -5 to 105.
-        _geometry.Rect = new Rect(-offsets.Left, -offsets.Top, view.Width + offsets.Right, view.Height + offsets.Bottom);
+        _geometry.Rect = new Rect(-offsets.Left, -offsets.Top, view.Width + offsets.Left + offsets.Right, view.Height + offsets.Top + offsets.Bottom);
     }
 }
