@@ -35,9 +35,9 @@ public partial class DailyGoalLineDrawer : Microsoft.Maui.Controls.Element
 
         path.MoveTo(lastXPosition, yPosition);
 
-        // The last point is left out; the line is run to the right edge after the loop at the
+        // The line is run to the right edge after the loop at the
         // current goal.
-        for (var i = 1; i < renderPointsByPosition.Count  - 1; i++)
+        for (var i = 1; i < renderPointsByPosition.Count; i++)
         {
             var pointGoal =  GetDailyGoal(renderPointsByPosition[i]);
             var xPosition = renderPointsByPosition[i].XPosition.ToChartXPosition(bounds.Width, position);
