@@ -74,7 +74,7 @@ public sealed class ConsentFlow : IConsentFlow
     {
         return _noInternetPopupFacade.RunIfInternetAvailable(() => _completionHandler
                                                                        ?.SuccessHandler
-                                                                        .Invoke() ?? _navigationService.GoBackAsync(NavigationTags.OnboardingTag));
+                                                                       ?.Invoke() ?? _navigationService.GoBackAsync(NavigationTags.OnboardingTag));
     }
 
     /// <summary>
