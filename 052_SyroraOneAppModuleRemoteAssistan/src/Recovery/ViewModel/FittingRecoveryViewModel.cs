@@ -20,6 +20,7 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.Recovery.ViewModel
     {
         private readonly IFittingRecoveryManager _fittingRecoveryManager;
         private readonly IDisposable _recoveryStatesSubscription;
+        private IDisposable _progressSubscription;
         
         public FittingRecoveryViewModel(ISessionStateTracker sessionStateTracker, IFittingRecoveryFlow fittingRecoveryFlow, IFittingRecoveryManager fittingRecoveryManager)
         {
@@ -71,7 +72,8 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.Recovery.ViewModel
             // Reset before the timer starts so the TakeWhile check begins from 0.
             RecoveryProgress = 0;
             
-            var subscription = Observable
+            _progressSubscription?.Dispose();
+            _progressSubscription = Observable
                 .Interval(TimeSpan.FromMilliseconds(500))
                 .TakeWhile(progress => RecoveryProgress < 99)
                 .ObserveOn(RxApp.MainThreadScheduler)
@@ -81,8 +83,9 @@ namespace Syrora.OneApp.Module.RemoteAssistance.Core.Recovery.ViewModel
         
         public void Dispose()
         {
-            // Ends the state subscription.
+            // Ends the state and progress subscriptions.
             _recoveryStatesSubscription.Dispose();
+            _progressSubscription?.Dispose();
         }
     }
 }
