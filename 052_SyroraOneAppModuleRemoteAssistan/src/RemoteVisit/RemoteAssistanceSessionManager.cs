@@ -133,7 +133,7 @@ internal sealed class RemoteAssistanceSessionManager : IRemoteAssistanceSessionM
             .AddStep(_startRemoteHalCommand, () => _openSessionId!, _stopRemoteHalCommand, () => _sessionMode!)
             .AddStep(_startDetectingHiStatus)
             .Build()
-            .Publish()
+            .Replay(1)
             .AutoConnect();
 
         return _sessionPipeline!;
