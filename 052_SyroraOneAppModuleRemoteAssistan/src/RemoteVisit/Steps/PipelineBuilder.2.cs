@@ -13,6 +13,7 @@ internal sealed class PipelineBuilder<T>
     private readonly IObservable<OperationResult<SessionError, T>> _stream;
     private readonly IList<IObservable<OperationResult<SessionError, Unit>>> _errorHandlers;
     private readonly IObservable<Unit> _disposeStream;
+    private SemaphoreSlim? _semaphore;
 
     public PipelineBuilder(
         T seedValue,
@@ -29,13 +30,11 @@ internal sealed class PipelineBuilder<T>
         IObservable<Unit> disposeStream)
     {
         _errorHandlers = new List<IObservable<OperationResult<SessionError, Unit>>>();
-        // The semaphore is held from the moment the wait succeeds until the subscription ends,
-        // because Finally releases it on completion, on error or on disposal. Each subscription
-        // waits afresh.
-        _stream = Observable
-            .FromAsync(ct => semaphore.WaitAsync(ct))
-            .Finally(() => semaphore.Release())
-            .Select(_ => OperationResult<SessionError, T>.Success(seedValue));
+        // The semaphore is held from the moment the wait succeeds until the built pipeline's
+        // subscription ends, because Build releases it on completion, on error or on disposal.
+        // Each subscription waits afresh.
+        _stream = Observable.Return(OperationResult<SessionError, T>.Success(seedValue));
+        _semaphore = semaphore;
         _disposeStream = disposeStream;
     }
 
@@ -54,7 +53,7 @@ internal sealed class PipelineBuilder<T>
         var stream = _stream
             .MapSuccess(x => OperationResult<SessionError, TOut>.Success(mapper(x)));
 
-        return new PipelineBuilder<TOut>(stream, _errorHandlers, _disposeStream);
+        return new PipelineBuilder<TOut>(stream, _errorHandlers, _disposeStream) { _semaphore = _semaphore };
     }
 
     public PipelineBuilder<TOut> AddStep<TOut>(
@@ -82,7 +81,7 @@ internal sealed class PipelineBuilder<T>
             _errorHandlers.Add(cleanupStep.CreateObservable(_disposeStream));
         }
 
-        return new PipelineBuilder<TOut>(stream, _errorHandlers, _disposeStream);
+        return new PipelineBuilder<TOut>(stream, _errorHandlers, _disposeStream) { _semaphore = _semaphore };
     }
 
     public PipelineBuilder<TOut> AddStep<TIn, TOut>(
@@ -107,7 +106,7 @@ internal sealed class PipelineBuilder<T>
             _errorHandlers.Add(cleanupStep.CreateObservable(_disposeStream));
         }
 
-        return new PipelineBuilder<TOut>(stream, _errorHandlers, _disposeStream);
+        return new PipelineBuilder<TOut>(stream, _errorHandlers, _disposeStream) { _semaphore = _semaphore };
     }
 
     public PipelineBuilder<TOut> AddStep<TInStep, TOut, TInCleanupStep>(
@@ -134,7 +133,7 @@ internal sealed class PipelineBuilder<T>
 
         _errorHandlers.Add(cleanup);
 
-        return new PipelineBuilder<TOut>(stream, _errorHandlers, _disposeStream);
+        return new PipelineBuilder<TOut>(stream, _errorHandlers, _disposeStream) { _semaphore = _semaphore };
     }
 
     public PipelineBuilder<TOut> AddParallelPipelines<TOut>(
@@ -152,7 +151,7 @@ internal sealed class PipelineBuilder<T>
                 .Merge(substreams))
             .FirstAsync();
 
-        return new PipelineBuilder<TOut>(stream, _errorHandlers, _disposeStream);
+        return new PipelineBuilder<TOut>(stream, _errorHandlers, _disposeStream) { _semaphore = _semaphore };
     }
 
     public PipelineBuilder<T> IgnoreSuccess()
@@ -160,12 +159,12 @@ internal sealed class PipelineBuilder<T>
         // Only errors pass here, so a successful run completes with no value at all.
         var stream = _stream.Where(x => x.Match(_ => false, _ => true));
 
-        return new PipelineBuilder<T>(stream, _errorHandlers, _disposeStream);
+        return new PipelineBuilder<T>(stream, _errorHandlers, _disposeStream) { _semaphore = _semaphore };
     }
 
     public IObservable<OperationResult<SessionError, T>> Build()
     {
-        return _stream
+        IObservable<OperationResult<SessionError, T>> pipeline = _stream
             .Catch(Observable.Return(OperationResult<SessionError, T>.Error(SessionError.Unknown)))
             .FlatMapError(error =>
                 _errorHandlers
@@ -173,7 +172,17 @@ internal sealed class PipelineBuilder<T>
                     Observable.Return(OperationResult<SessionError, Unit>.Error(error)),
                     (acc, next) => acc.Select(_ => next)
                     .Switch())
-                .Select(_ => OperationResult<SessionError, T>.Error(error)))
-            .TakeUntil(_disposeStream);
+                .Select(_ => OperationResult<SessionError, T>.Error(error)));
+
+        if (_semaphore != null)
+        {
+            var semaphore = _semaphore;
+            var guarded = pipeline;
+            pipeline = Observable
+                .FromAsync(ct => semaphore.WaitAsync(ct))
+                .SelectMany(_ => guarded.Finally(() => semaphore.Release()));
+        }
+
+        return pipeline.TakeUntil(_disposeStream);
     }
 }
