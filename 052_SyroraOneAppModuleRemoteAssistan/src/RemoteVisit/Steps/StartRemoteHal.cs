@@ -40,9 +40,9 @@ internal class StartRemoteHal : IStartRemoteHal
             })
             .TakeUntil(disposeStream);
 
-        // Success is reported at once and the mode switch runs fire-and-forget; a failure in
-        // SetSessionModeAsync never reaches this result stream.
-        return Observable.Return(OperationResult<SessionError, Unit>.Success(Unit.Default)).Do(_ => openSession.Subscribe());
+        // Success is reported only once the mode switch has finished; a failure in
+        // SetSessionModeAsync reaches this result stream as an error.
+        return openSession.Select(_ => OperationResult<SessionError, Unit>.Success(Unit.Default));
     }
 
     /// <summary>
