@@ -96,27 +96,36 @@ public abstract class BaseVonageService<TSession, TSubscriber, TPublisher> : IVo
 
         await _sessionSemaphore.WaitAsync();
 
-        // Any previous session is torn down first, so starting twice replaces rather than stacks
-        // sessions.
-        EndSessionInternal();
+        try
+        {
+            // Any previous session is torn down first, so starting twice replaces rather than stacks
+            // sessions.
+            EndSessionInternal();
 
-        IsSessionStarted = true;
-        var result = await StartSession();
+            IsSessionStarted = true;
+            var result = await StartSession();
 
-        // If StartSession throws past its Catch, the semaphore is not released and later calls
-        // would wait forever.
-        _sessionSemaphore.Release();
-
-        return result;
+            return result;
+        }
+        finally
+        {
+            // The semaphore is released even if teardown or StartSession throws past its Catch.
+            _sessionSemaphore.Release();
+        }
     }
 
     public async Task EndSession()
     {
         await _sessionSemaphore.WaitAsync();
 
-        EndSessionInternal();
-
-        _sessionSemaphore.Release();
+        try
+        {
+            EndSessionInternal();
+        }
+        finally
+        {
+            _sessionSemaphore.Release();
+        }
     }
 
     protected abstract void DisconnectSession(TSession session);
