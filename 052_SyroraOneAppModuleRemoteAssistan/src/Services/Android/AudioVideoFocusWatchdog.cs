@@ -220,6 +220,11 @@ internal class AudioVideoFocusWatchdog : Java.Lang.Object, IAudioFocusManager, I
             }
 
             IsListening = false;
+
+            if (_focusRequest is not null)
+            {
+                _audioManager?.AbandonAudioFocusRequest(_focusRequest);
+            }
         }
     }
 
