@@ -53,7 +53,9 @@ internal class DetectedInstrumentsResultService : IDetectedInstrumentsResultServ
             )
             .Do(_ => _logger.LogOperationEnded("HI status has been detected and sent to the server.", nameof(Start)))
             .FirstAsync()
-            .Subscribe();
+            .Subscribe(
+                _ => { },
+                ex => _logger.LogOperationFailed("Sending HI status to the server failed.", ex, nameof(Start)));
     }
 
     /// <summary>
