@@ -268,6 +268,23 @@ public sealed partial class RemoteControlJobTests2
     }
 
     /// <summary>
+    /// The broadcasts the hearing aids find are listed, each under its own name, also where one name begins another.
+    /// </summary>
+    [Fact]
+    public async Task AuracastBroadcastsFoundByTheHearingAidsAreAllListed()
+    {
+        var auracast = new InstrumentAuracast();
+        using var aids = await new Aids(c => c.RegisterInstance<IAuracastManager>(auracast, IfAlreadyRegistered.Replace), General).PairAsync();
+        await aids.Resolve<IRemoteControlEntryFlow>().StartAuracastFlowAsync();
+        var broadcasts = Assert.IsType<AuracastViewModel>(aids.Host.CurrentViewModel);
+
+        foreach (var name in new[] { "Gate 2", "Gate" })
+            auracast.Found.OnNext(new AuracastSource(name, 1, new byte[6], null, new byte[3], 2, false, new List<AuracastSubgroup>(), null));
+
+        Assert.Equal(new[] { "Gate 2", "Gate" }, broadcasts.AuracastSources.Select(source => source.Name));
+    }
+
+    /// <summary>
     /// A tap on the sound control's Auracast tile (its command with the tile's entry) acts through the toolbox dispatcher:
     /// with the aids on no broadcast, it starts the join flow.
     /// </summary>
@@ -511,7 +528,8 @@ internal sealed class InstrumentAuracast : IAuracastManager
     public Task StopScanningAsync() => Task.CompletedTask;
     public Task ContinueScanningAsync(Side side) => Task.CompletedTask;
     public IObservable<AuracastSource> AuracastSourceStream => Observable.Never<AuracastSource>();
-    public IObservable<AuracastSource> SourceAvailableStream => Observable.Never<AuracastSource>();
+    public Subject<AuracastSource> Found { get; } = new();
+    public IObservable<AuracastSource> SourceAvailableStream => Found;
     public IObservable<GeneralAuracastState> AuracastStateStream => Observable.Never<GeneralAuracastState>();
     public bool IsSupported() => true;
 }

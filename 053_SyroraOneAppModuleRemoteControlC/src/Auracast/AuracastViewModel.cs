@@ -149,13 +149,13 @@ public sealed class AuracastViewModel : OneAppViewModel, INavigationAware<Unit>,
     }
 
     /// <summary>
-    /// Replaces earlier entries for the same broadcast. Every listed entry whose name starts with
+    /// Replaces earlier entries for the same broadcast. Every listed entry whose name equals
     /// the new name is removed first, so one update never leaves duplicates behind.
     /// </summary>
     private void HandleAuracastSourceAvailableEvent(AuracastSource source)
     {
-        // A prefix match, not equality: a name "Gate" also removes an entry named "Gate 2".
-        List<AuracastSource> list = AuracastSources.Where((AuracastSource x) => x.Name.StartsWith(source.Name)).ToList();
+        // An exact name match: a name "Gate" does not remove an entry named "Gate 2".
+        List<AuracastSource> list = AuracastSources.Where((AuracastSource x) => x.Name == source.Name).ToList();
         if (list.Count != 0)
         {
             AuracastSources.RemoveMany(list);
