@@ -43,7 +43,7 @@ namespace Syrora.OneApp.Module.RemoteControl.Core.Auracast.Uri
 
                 return CreateAuracastSource(properties, parser);
             }
-            catch (Exception ex)
+            catch (Exception ex) when (ex is not UriConverterException)
             {
                 throw new UriConverterException(UriError.NotAnAuracastUri, "Conversion of Uri failed", ex);
             }
