@@ -42,8 +42,7 @@ internal sealed class BatteryAnalyticsLogger : ISoundControlTelemetryLogger
 
     private IObservable<BatteryStateChangedEventData> GetEventSourceWithTimeLeft(Side side) =>
         GetRawDataForSide(side)
-            .Zip(GetTimeLeftForSide(side))
-            .Select(data => CreateBatteryChangeEvent(side, data.First, data.Second));
+            .CombineLatest(GetTimeLeftForSide(side), (raw, timeLeft) => CreateBatteryChangeEvent(side, raw, timeLeft));
 
     private IObservable<BatteryStateChangedEventData> GetEventSourceWithoutTimeLeft(Side side) =>
         GetRawDataForSide(side)
