@@ -256,7 +256,7 @@ internal class SoundControlStatusMonitor : ISoundControlStatusMonitor, IDisposab
             _programDesynchronizedTracker.ProgramStateObservable
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .DistinctUntilChanged(static desyncState => desyncState.State)
-                .Do(v => { SoundControlBindable.IsProgramDesynchronized = v.State != SynchronizationState.Unknown; })
+                .Do(v => { SoundControlBindable.IsProgramDesynchronized = v.State == SynchronizationState.Desynchronized; })
                 .Where(v => v.Side != Side.All && v.State == SynchronizationState.Desynchronized)
                 .DoAsync(async v =>
                 {
