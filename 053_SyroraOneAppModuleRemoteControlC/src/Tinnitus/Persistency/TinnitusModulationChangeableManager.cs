@@ -130,9 +130,10 @@ public sealed class TinnitusModulationChangeableManager : ITinnitusModulationCha
             await _databaseGate.WaitAsync();
             itemsFromCache = _localCache;
 
-            // The first call loads the whole repository. Later calls return the same list without
-            // I/O until ClearStoredData resets it to null.
+            // The first call loads the whole repository. Later calls return a copy of the same list
+            // without I/O until ClearStoredData resets it to null.
             itemsFromCache ??= _localCache = (await _repository.GetAsync()).ToList();
+            itemsFromCache = itemsFromCache.ToList();
         }
         finally
         {
