@@ -70,16 +70,15 @@ public sealed partial class MaskView
             // hole larger than the view gives a negative offset.
             float holeY = (height - holeSize) / 2f;
 
-            // Full overlay: outer rect minus hole rect using nonzero winding
+            // Full overlay: outer rect minus hole rect using even-odd winding
             PathF mask = new PathF();
             mask.AppendRectangle(0f, 0f, width, height);
             mask.AppendRoundedRectangle(holeX, holeY, holeSize, holeSize, holeCornerRadius);
 
             canvas.SaveState();
             canvas.FillColor = m_Owner.MaskColor;
-            // Under NonZero, the hole stays clear only while the two sub-paths wind in opposite
-            // directions.
-            canvas.FillPath(mask, WindingMode.NonZero);
+            // Under EvenOdd, the hole stays clear whichever direction the two sub-paths wind.
+            canvas.FillPath(mask, WindingMode.EvenOdd);
 
             // 4 L corners with rounded inner arc
             canvas.StrokeColor = cornerColor;
