@@ -30,10 +30,14 @@ public sealed partial class ContainerPage : OneAppContentPage, INavigationAware
             .DistinctUntilChanged()
             .ObserveOn(RxApp.MainThreadScheduler)
             .Select(GetView)
-            .DoWhen(
-                _isPageVisible,
+            .Do(
                 newView =>
                 {
+                    if (!_isPageVisible)
+                    {
+                        return;
+                    }
+
                     // This runs before the Do below replaces Content, so the outgoing view is
                     // notified first and the new one after it.
                     navigationAwareNotifier.CallBeforeNavigatedFrom(ContainerView.Content);
