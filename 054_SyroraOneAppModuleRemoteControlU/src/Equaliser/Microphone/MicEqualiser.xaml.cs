@@ -147,6 +147,7 @@ public partial class MicEqualiser : IDrawable, INavigationAware
     {
         // Subscriptions to options are collected here and disposed when the page is left.
         _optionsComposite = new CompositeDisposable();
+        OnOptionsChanged();
     }
 
     /// <inheritdoc />
@@ -162,9 +163,9 @@ public partial class MicEqualiser : IDrawable, INavigationAware
             return;
         }
 
-        // A size change only schedules a repaint. Knobs are kept, because Redraw is not called
-        // here.
-        MainThread.BeginInvokeOnMainThread(Invalidate);
+        // A size change goes through Redraw, so the knobs are rebuilt for the new bounds on the
+        // next Draw.
+        Redraw();
     }
 
     private void ClearTouchPoints()
