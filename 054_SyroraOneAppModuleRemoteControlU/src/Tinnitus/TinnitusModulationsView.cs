@@ -41,6 +41,7 @@ public sealed partial class TinnitusModulationsView : Grid
 
     private void UpdateItems()
     {
+        this.Children.Clear();
         this.ColumnDefinitions.Clear();
         // A null Items skips the loop, leaving no columns and adding no buttons.
         for (int index = 0; index < Items?.Count; index++)
