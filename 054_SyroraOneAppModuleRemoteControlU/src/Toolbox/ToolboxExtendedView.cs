@@ -135,7 +135,7 @@ public sealed partial class ToolboxExtendedView : FlexLayout
             {
                 Bindings =
                 {
-                    new Binding(nameof(IsEnabled)),
+                    new Binding(nameof(IsEnabled), source: this),
                     new Binding
                         {
                             Source = BindingContext,
