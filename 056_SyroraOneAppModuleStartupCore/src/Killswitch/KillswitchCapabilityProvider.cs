@@ -25,6 +25,7 @@ namespace Syrora.OneApp.Module.Startup.Core.Killswitch
         private readonly IKillswitchRepository _repository;
         private readonly IAppLogger<KillswitchCapabilityProvider> _logger;
         private readonly IVersionTrackingWrapper _versionTracking;
+        private Task _wipeTask = Task.CompletedTask;
 
         public KillswitchCapabilityProvider(
             ICapabilityClient<KillswitchCapabilityDto> capabilityClient,
@@ -50,7 +51,7 @@ namespace Syrora.OneApp.Module.Startup.Core.Killswitch
         {
             if (_versionTracking.IsFirstEverLaunchForCurrentVersion)
             {
-                _repository.Wipe();
+                _wipeTask = _repository.Wipe();
             }
         }
 
@@ -74,8 +75,22 @@ namespace Syrora.OneApp.Module.Startup.Core.Killswitch
                 .FromAsync(DownloadAndSaveKillSwitchCapabilityAsync)
                 .Catch(networkRetrialTrigger.Retry());
             // WithValue drops a missing cache entry, so subscribers with no cache see only the
-            // server result.
-            return Observable.FromAsync(() => _repository.GetKillswitchAsync())
+            // server result. A failed wipe is logged and skips the cache, so the server call
+            // still follows.
+            return Observable.FromAsync(async () =>
+                {
+                    try
+                    {
+                        await _wipeTask;
+                    }
+                    catch (Exception e)
+                    {
+                        _logger.LogOperationFailed("Could not wipe killswitch capability.", e);
+                        return null;
+                    }
+
+                    return await _repository.GetKillswitchAsync();
+                })
                 .WithValue()
                 .Concat(serverCapabilityCall);
         }
