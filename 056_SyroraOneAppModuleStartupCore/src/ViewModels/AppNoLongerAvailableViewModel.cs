@@ -35,9 +35,9 @@ public class AppNoLongerAvailableViewModel : ReactiveObject, INavigationAware<st
         _webBrowser = webBrowser;
         _logger = logger;
         // Sets the session to terminated as soon as the view model is built. Nothing observes the
-        // result.
+        // result; failures are logged.
         Observable.FromAsync(async () => await sessionManager.SetSessionModeAsync(new TerminatedSessionMode()))
-            .Subscribe();
+            .Subscribe(_ => { }, ex => _logger.LogOperationFailed("Failed to terminate session", ex));
     }
 
     private async Task OpenLinkAsync()
