@@ -98,11 +98,10 @@ namespace Syrora.OneApp.Module.WatchIntegration.Core.Program
                        new List<WatchProgramInfo>())) ?? 
                     (other?.AvailablePrograms == null);
                 
-                // SelectedProgramOptions is used without a null check, so a state built with null
-                // options throws here. SelectedProgram, by contrast, is null-safe.
+                // SelectedProgram and SelectedProgramOptions are both compared null-safely.
                 equal =  statesEqual &&
                         (SelectedProgram?.Equals(other.SelectedProgram) ?? other.SelectedProgram == null) &&
-                        SelectedProgramOptions.Equals(other.SelectedProgramOptions);
+                        (SelectedProgramOptions?.Equals(other.SelectedProgramOptions) ?? other.SelectedProgramOptions == null);
             }
 
             return equal;
