@@ -113,7 +113,7 @@ public static class ToWatchStateConverters
             remoteMic?.RemoteMicEnabled ?? false);
 
         // AvailablePrograms may hold null entries from the tracker mapping; ToWatchProgramList
-        // does not filter them.
+        // skips them.
         return new WatchProgramsState(program?.AvailablePrograms.ToWatchProgramList(), selectedProgram, options);
     }
 
@@ -205,7 +205,7 @@ public static class ToWatchStateConverters
 
     private static IEnumerable<WatchProgramInfo> ToWatchProgramList(this IEnumerable<WatchHearingAidProgram> programs)
     {
-        return programs.Select(program => new WatchProgramInfo(program.Id.ToString(), program.Name, GetWatchProgramType(program)));
+        return programs.OfType<WatchHearingAidProgram>().Select(program => new WatchProgramInfo(program.Id.ToString(), program.Name, GetWatchProgramType(program)));
     }
 
     /// <summary>
