@@ -90,23 +90,35 @@ public sealed class UpdateInProgressViewModel : ReactiveObject, INavigationAware
         RemainingTimeLeft = 10;
         // This runs as fire and forget. The subscription is not kept, so leaving the screen does
         // not stop the update.
-        Observable.FromAsync(RunWfuProcessAsync).Subscribe();
+        Observable.FromAsync(RunWfuProcessAsync).Subscribe(
+            _ => { },
+            ex => _logger.Debug($"Update process failed: {ex}")
+        );
     }
 
 
     private async Task RunWfuProcessAsync()
     {
         // One package is built for each side that has data, and the packages are built in
-        // parallel.
-        var fwUpdateData = await Task.WhenAll(
-            _updateContent.ToEnumerable().Select(data =>
-                _firmwareUpdatePackageBuilder.CreateFirmwareUpdatePackageAsync(data)
-            )
-        );
+        // parallel. A build that throws counts as a package that failed to build.
+        FirmwareUpdatePackage?[]? fwUpdateData;
+        try
+        {
+            fwUpdateData = await Task.WhenAll(
+                _updateContent.ToEnumerable().Select(data =>
+                    _firmwareUpdatePackageBuilder.CreateFirmwareUpdatePackageAsync(data)
+                )
+            );
+        }
+        catch (Exception ex)
+        {
+            _logger.Debug($"Update package building failed: {ex}");
+            fwUpdateData = null;
+        }
 
         // If any package failed to build, nothing has been sent to the instruments yet, so the
         // result is FailedBeforeApply and no observers are attached.
-        if (Array.Exists(fwUpdateData, data => data is null))
+        if (fwUpdateData is null || Array.Exists(fwUpdateData, data => data is null))
         {
             await NavigateOnFinished(UpdateResult.FailedBeforeApply);
             return;
@@ -117,7 +129,20 @@ public sealed class UpdateInProgressViewModel : ReactiveObject, INavigationAware
         SubscribeToEvents();
         try
         {
-            var updateResults = await TryUpdateHearingInstrumentsAsync(fwUpdateData!);
+            UpdateResults updateResults;
+            try
+            {
+                updateResults = await TryUpdateHearingInstrumentsAsync(fwUpdateData!);
+            }
+            catch (Exception ex)
+            {
+                // The firmware may be partly written, so a thrown update counts as failed during
+                // apply on both sides.
+                _logger.Debug($"Update failed: {ex}");
+                await NavigateOnFinished(UpdateResult.AllFailedDuringApply);
+                return;
+            }
+
             // The session is reset from the results before navigation, so the next screen sees a
             // cleaned session.
             _updateSessionCleaner.ResetUpdateSession(updateResults);
