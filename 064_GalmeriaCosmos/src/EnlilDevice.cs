@@ -49,8 +49,8 @@ namespace Galmeria.Cosmos
     #endregion
 
     /// <summary>
-    /// Only the components that MEF actually supplied are notified; the developer component is
-    /// notified twice, and the OBLE master is not notified.
+    /// Only the components that MEF actually supplied are notified; each is notified once. The
+    /// OBLE master reads the device's current protocol on every call and is not notified.
     /// </summary>
     protected override void ReconnectNotification()
     {
@@ -69,10 +69,6 @@ namespace Galmeria.Cosmos
       if (m_Settings != null)
       {
         m_Settings.ReconnectNotification();
-      }
-      if (m_Developer != null)
-      {
-        m_Developer.ReconnectNotification();
       }
     }
 
