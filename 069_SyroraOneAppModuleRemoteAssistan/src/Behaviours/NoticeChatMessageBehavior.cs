@@ -22,6 +22,7 @@ public class NoticeChatMessageBehavior : Microsoft.Maui.Controls.Behavior<Notice
     private readonly uint _animationDuration;
     private readonly bool _animate;
     private IObservable<long>? _displayedTimer;
+    private IDisposable? _displayedTimerSubscription;
     private readonly IScheduler _displayedTimerScheduler;
 
     /// <summary>
@@ -98,10 +99,11 @@ public class NoticeChatMessageBehavior : Microsoft.Maui.Controls.Behavior<Notice
             _chatNotice.Opacity = 1;
         }
 
-        // Each text change starts another timer and earlier ones are not cancelled, so an older
-        // timer can hide a newer message early.
+        // Each text change cancels the earlier timer and starts another, so only the newest
+        // message's timer hides the notice.
+        _displayedTimerSubscription?.Dispose();
         _displayedTimer = Observable.Timer(TimeSpan.FromMilliseconds(DisplayedDuration), _displayedTimerScheduler);
-        _displayedTimer.Subscribe(OnDisplayedTimerOnElapsed);
+        _displayedTimerSubscription = _displayedTimer.Subscribe(OnDisplayedTimerOnElapsed);
     }
 
     protected override void OnDetachingFrom(Notice bindable)
