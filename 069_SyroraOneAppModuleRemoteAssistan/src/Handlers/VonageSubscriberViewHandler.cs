@@ -70,7 +70,11 @@ public class VonageSubscriberViewHandler : ViewHandler<VonageSubscriberView, Con
                 VirtualView.IsVideoViewRunning = view != null;
             })
             .WithValue()
-            .Subscribe(PlatformView.AddView!);
+            .Subscribe(view =>
+            {
+                (view.Parent as ViewGroup)?.RemoveView(view);
+                PlatformView.AddView(view);
+            });
     }
 
     protected override void DisconnectHandler(ConstraintLayout platformView)
