@@ -60,6 +60,10 @@ public partial class VisitPage : ReactiveContentPage<VisitViewModel>, INavigatio
         hcpView.IsVideoOff = hasVideoDisabled;
         if (hasVideoDisabled)
         {
+          if (_previousLoadingSpinnerOpacity != null)
+          {
+            _previousLoadingSpinnerOpacity = 0;
+          }
           loadingSpinner.FadeTo(0, 250);
         }
       });
@@ -70,6 +74,10 @@ public partial class VisitPage : ReactiveContentPage<VisitViewModel>, INavigatio
       .Where(x => x)
       .Subscribe(hasVideo =>
       {
+        if (_previousLoadingSpinnerOpacity != null)
+        {
+          _previousLoadingSpinnerOpacity = 0;
+        }
         loadingSpinner.FadeTo(0, 250);
       });
 
