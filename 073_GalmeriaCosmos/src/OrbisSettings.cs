@@ -421,6 +421,7 @@ namespace Galmeria.Cosmos
                                 if (Status != (byte)Protocol.RESPONSE_STATUS.STATUS_OK)
                                 {
                                     Error("ReadCollectionSize failed - status failed");
+                                    m_DeviceProtocol.SettingsInterfaceClose(TargetInstance.m_iKey, out Status);
                                     return false;
                                 }
 
@@ -475,6 +476,7 @@ namespace Galmeria.Cosmos
                                 else
                                 {
                                     Error("Unable to estimate if settings are initialized in Target-collection with keys '" + TargetInstance.m_iKey + " - " + CollectionInstance.m_iKey + " '");
+                                    m_DeviceProtocol.SettingsInterfaceClose(TargetInstance.m_iKey, out Status);
                                     return false;
                                 }
                             }
@@ -670,9 +672,10 @@ namespace Galmeria.Cosmos
 
                             if (Status != (byte)Protocol.RESPONSE_STATUS.STATUS_OK)
                             {
-                                // A status error on an array read leaves the value empty but does
-                                // not clear bRes, unlike the single-value branch.
+                                // A status error on an array read leaves the value empty and
+                                // clears bRes, like the single-value branch.
                                 Error("Protocol status failed");
+                                bRes = false;
                             }
                             else
                             {
@@ -681,6 +684,7 @@ namespace Galmeria.Cosmos
                                 if (settingKey.GetCount() > Data.Length)
                                 {
                                     Error("Arrays larger than nautilus command buffer not supported");
+                                    bRes = false;
                                 }
                                 else
                                 {
