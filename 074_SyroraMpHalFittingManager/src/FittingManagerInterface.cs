@@ -89,9 +89,13 @@ namespace Syrora.MpHal.FittingManager
     [DataContract]
     public enum SetDeviceDataPersistanceOption
     {
+        [EnumMember]
         AudibleAndBackgroundPersist,
+        [EnumMember]
         AudibleAndInstantlyPersist,
+        [EnumMember]
         AudibleOnly,
+        [EnumMember]
         PersistOnly,
         None,
         DefaultIsi,
