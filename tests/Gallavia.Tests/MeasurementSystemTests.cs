@@ -120,10 +120,12 @@ namespace Gallavia.Tests
             Assert.Empty(scanner.getServerList());
         }
 
-        [Fact]
-        public void LegacyEquipmentGetsPlainCommandsAndNoMaxTmsplChoices()
+        [Theory]
+        [InlineData("3.1.0")]
+        [InlineData("2.5.0")]
+        public void LegacyEquipmentGetsPlainCommandsAndNoMaxTmsplChoices(string version)
         {
-            using var legacy = new EquipmentServer.EquipmentServer(equipment.Address, 0, -1, "vf2", "3.1.0");
+            using var legacy = new EquipmentServer.EquipmentServer(equipment.Address, 0, -1, "vf2", version);
             legacy.Start();
 
             var fittingSystem = Connect(equipment.Address, legacy.CommandPort);

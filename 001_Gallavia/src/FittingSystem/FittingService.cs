@@ -97,10 +97,8 @@ namespace Gallavia.FittingSystem
                     _networkServer = new Equipment(equipmentDesc, version, serialNumber, _transceiver.getIPEndPoint().Address);
                 }
 
-                // Majors of 4 or more with minor 0 or 1 also land in the empty-prefix branch,
-                // because both parts are tested separately. For example, 4.1 counts as legacy
-                // here.
-                if (new Version(_networkServer.serverversion).Major <= 3 && new Version(_networkServer.serverversion).Minor <= 1)
+                // Versions up to and including 3.1, such as 2.5, get no prefix.
+                if (new Version(_networkServer.serverversion).Major < 3 || (new Version(_networkServer.serverversion).Major == 3 && new Version(_networkServer.serverversion).Minor <= 1))
                     _VerifitLink_VersionPrepend = String.Empty;
                 else
                 {
