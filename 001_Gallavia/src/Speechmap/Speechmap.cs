@@ -38,7 +38,7 @@ namespace Gallavia.Speechmap
             _binauralAssistedEQ = binauralAssistedEQ;
 
             // Same prefix rule as ProbeGUIDE: servers up to 3.1 take plain commands.
-            if (_ServerVersion.Major <= 3 && _ServerVersion.Minor <= 1)
+            if (_ServerVersion.Major < 3 || (_ServerVersion.Major == 3 && _ServerVersion.Minor <= 1))
                 _VerifitLink_VersionPrepend = String.Empty;
             else
                 _VerifitLink_VersionPrepend = String.Format("{0} ", "VerifitLink3");
