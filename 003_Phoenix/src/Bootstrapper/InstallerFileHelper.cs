@@ -72,7 +72,7 @@ namespace Phoenix.Bootstrapper
         {
             if (Document != null)
             {
-                Logger.LogStandard($"Pre-installed Customer: {Customer}, Market: {MarketName}, Language: {SelectedLanguage}, Media: {MediaType}");
+                Logger?.LogStandard($"Pre-installed Customer: {Customer}, Market: {MarketName}, Language: {SelectedLanguage}, Media: {MediaType}");
             }
         }
 
