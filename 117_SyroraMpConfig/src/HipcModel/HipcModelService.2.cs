@@ -88,10 +88,11 @@ namespace Syrora.MpConfig.HipcModel
 
                 void InsertPropertyUidIfPresentInInstrument(HearingDeviceConfiguration instrument, string propertyName)
                 {
-                    // Both the property name and its value must be keys in hipcProperties; the
-                    // indexer throws KeyNotFoundException if the value is missing.
-                    if (instrument.TryGetPropertyValue(propertyName, out string propertyValue) && hipcProperties.TryGetValue(propertyName, out uint epdsUid))
-                        epdsUids.Add(epdsUid, hipcProperties[propertyValue]);
+                    // Both the property name and its value must be keys in hipcProperties; a
+                    // property whose value is missing there is skipped.
+                    if (instrument.TryGetPropertyValue(propertyName, out string propertyValue) && hipcProperties.TryGetValue(propertyName, out uint epdsUid)
+                        && hipcProperties.TryGetValue(propertyValue, out uint valueUid))
+                        epdsUids.Add(epdsUid, valueUid);
                 }
             }
         }
