@@ -638,11 +638,11 @@ namespace Syrora.MpConfig.VariabilityModel
                 var key = string.Format(CultureInfo.InvariantCulture, $"{line[0]}.{line[1]}");
                 var value = line[2];
                 // A term about the variation being resolved checks the list built so far instead
-                // of recursing, which avoids infinite self-reference. The '!' prefix is ignored on
-                // this path.
+                // of recursing, which avoids infinite self-reference. The '!' prefix is applied on
+                // this path as on the others.
                 if (key == variation)
                 {
-                    return variantsToReturn.Contains(value);
+                    return shouldMatch == variantsToReturn.Contains(value);
                 }
 
                 switch (key.Parts(0))
