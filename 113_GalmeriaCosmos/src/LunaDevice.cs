@@ -79,7 +79,6 @@ namespace Galmeria.Cosmos
             if(m_Aurora != null) m_Aurora.ReconnectNotification();
             if(m_Cpld != null) m_Cpld.ReconnectNotification();
             if(m_Settings != null) m_Settings.ReconnectNotification();
-            if(m_Developer != null) m_Developer.ReconnectNotification();
         }
 
         public override bool UpdateDevicePath(string devPath)
