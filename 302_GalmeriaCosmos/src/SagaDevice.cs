@@ -76,7 +76,6 @@ namespace Galmeria.Cosmos
             m_Developer?.ReconnectNotification();
             m_FirmwareUpgrade?.ReconnectNotification();
             m_Settings?.ReconnectNotification();
-            m_Developer?.ReconnectNotification();
         }
 
         public override bool UpdateDevicePath(string devPath)
