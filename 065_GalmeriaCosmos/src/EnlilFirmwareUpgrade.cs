@@ -1074,6 +1074,7 @@ namespace Galmeria.Cosmos
                                 if (status != 1)
                                 {
                                     LogError("Settings Write:Collection:ReadCollectionSize failed - status failed. Target=" + settingInstance.m_iTarget + " Collection=" + settingInstance.m_iCollection + " ");
+                                    m_DeviceProtocol.SettingsInterfaceClose(targetInstance.m_iKey, out status);
                                     return false;
                                 }
                                 SettingsDefinitionFile.CSettingsDefinitionCollection collectionDef
@@ -1120,6 +1121,7 @@ namespace Galmeria.Cosmos
                                 else
                                 {
                                     LogError("Unable to estimate if settings are initialized in Target-collection with keys '" + targetInstance.m_iKey + " - " + collectionInstance.m_iKey + " '");
+                                    m_DeviceProtocol.SettingsInterfaceClose(targetInstance.m_iKey, out status);
                                     return false;
                                 }
                             }
