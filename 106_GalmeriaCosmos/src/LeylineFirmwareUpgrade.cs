@@ -914,6 +914,7 @@ namespace Galmeria.Cosmos
                                 if (status != LeylineProtocol.SLAVEPROTOCOLSTATUS_OK)
                                 {
                                     LogError("Could not read collection size from target " + settingsFile.m_SettingInstanceList[targetInstance.m_iKey] + " - Protocol status failed");
+                                    m_DeviceProtocol.SettingsInterfaceClose(targetInstance.m_iKey, out status);
                                     return false;
                                 }
 
@@ -962,6 +963,7 @@ namespace Galmeria.Cosmos
                                 {
                                     LogError("Unable to estimate if settings are initialized in Target-collection with keys '" +
                                         targetInstance.m_iKey + " - " + collectionInstance.m_iKey + " '");
+                                    m_DeviceProtocol.SettingsInterfaceClose(targetInstance.m_iKey, out status);
                                     return false;
                                 }
 
