@@ -1727,6 +1727,7 @@ namespace Galmeria.Cosmos
                                 if (status != 0x01)
                                 {
                                     LogError("ReadCollectionSize failed - status failed");
+                                    m_Device.GetOlympusProtocol().SettingsInterfaceClose(ti.m_iKey, out status);
                                     return false;
                                 }
 
@@ -1757,6 +1758,7 @@ namespace Galmeria.Cosmos
                                 if (iImplicitSettingsSize == iNeedsImplicitSettingsSize)
                                     break; //added exactly as many as needed - its perfect !
                                 LogError("Unable to estimate if settings are initialized in Target-collection with keys '" + ti.m_iKey + " - " + ci.m_iKey + " '");
+                                m_Device.GetOlympusProtocol().SettingsInterfaceClose(ti.m_iKey, out status);
                                 return false;
                             }
                         }
