@@ -1120,6 +1120,7 @@ namespace Galmeria.Cosmos
                                 if (status != 1)
                                 {
                                     LogError("ReadCollectionSize failed - status failed");
+                                    m_DeviceProtocol.SettingsInterfaceClose(targetInstance.m_iKey, out status);
                                     return false;
                                 }
 
@@ -1166,6 +1167,7 @@ namespace Galmeria.Cosmos
                                 {
                                     LogError("Unable to estimate if settings are initialized in " +
                                         "Target-collection with keys '" + targetInstance.m_iKey + " - " + collInst.m_iKey + " '");
+                                    m_DeviceProtocol.SettingsInterfaceClose(targetInstance.m_iKey, out status);
                                     return false;
                                 }
 
