@@ -41,9 +41,10 @@ public sealed class RequestCacheMigrationWorker : IMigrationWorker
             // false.
             var requestIds = JsonSerializer.Deserialize<string>(requestIdsJson)!;
             var requestIdEnumerable = SplitRequestIds(requestIds);
+            ITransaction transaction = null;
             try
             {
-                var transaction = await _transactionFactory.BeginTransactionAsync();
+                transaction = await _transactionFactory.BeginTransactionAsync();
                 foreach (var requestId in requestIdEnumerable)
                 {
                     var jsonString = await _dataManager.ReadFromLegacyStorage(requestId);
@@ -72,6 +73,11 @@ public sealed class RequestCacheMigrationWorker : IMigrationWorker
             catch (Exception e)
             {
                 _logger.LogOperationFailed(e);
+                if (transaction is not null)
+                {
+                    await transaction.RollbackAsync();
+                }
+
                 return false;
             }
         }
