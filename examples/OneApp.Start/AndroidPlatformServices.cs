@@ -45,7 +45,7 @@ internal static class AndroidPlatformServices
             ifAlreadyRegistered: replace);
         container.Register<IKeyboardTracker, EmptyKeyboardTracker>(Reuse.Singleton, ifAlreadyRegistered: replace);
         container.Register<INativeServiceProvider, NativeServiceProvider>(ifAlreadyRegistered: replace);
-        container.Register<ContextValue>(ifAlreadyRegistered: replace);
+        container.Register<ContextValue>(Reuse.Singleton, ifAlreadyRegistered: replace);
         container.RegisterMapping<IAppContextProvider, ContextValue>(ifAlreadyRegistered: replace);
         container.RegisterMapping<IContextValueSetter, ContextValue>(ifAlreadyRegistered: replace);
         container.RegisterDelegate(r => r.Resolve<IAppContextProvider>().AppContext, ifAlreadyRegistered: replace);
