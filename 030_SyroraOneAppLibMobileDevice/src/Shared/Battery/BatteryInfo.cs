@@ -17,9 +17,9 @@ public sealed class BatteryInfo : IBatteryInfo
                 ev => Microsoft.Maui.Devices.Battery.BatteryInfoChanged -= ev)
             .Select(x => CurrentChargeState);
 
-        _chargeState = rawStateObservable
-            .DistinctUntilChanged()
-            .StartWith(CurrentChargeState)
+        _chargeState = Observable.Defer(() => rawStateObservable
+                .DistinctUntilChanged()
+                .StartWith(CurrentChargeState))
             .Replay(1)
             .AutoConnect();
     }
