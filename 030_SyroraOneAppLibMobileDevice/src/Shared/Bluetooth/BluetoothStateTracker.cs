@@ -22,9 +22,9 @@ public sealed class BluetoothStateTracker : IBluetoothStateTracker, IAppMessageS
         // Replay(1) with AutoConnect shares one adapter subscription and gives late subscribers
         // the latest state. The current IsActive is seeded first. WithValue is assumed to drop
         // null, which covers an unknown initial state.
-        BluetoothStateObservable = _bluetoothAdapter.BluetoothStatesObservable
-            .Select(b => (bool?)b)
-            .StartWith(_bluetoothAdapter.IsActive)
+        BluetoothStateObservable = Observable.Defer(() => _bluetoothAdapter.BluetoothStatesObservable
+                .Select(b => (bool?)b)
+                .StartWith(_bluetoothAdapter.IsActive))
             .DistinctUntilChanged()
             .WithValue()
             .Do(LogBluetoothOn)
