@@ -12,8 +12,8 @@ public class IsOnFindMyHearingAidsToTextIosConverter : IValueConverter, IMarkupE
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
         return value is LocationRequestSource source && source == LocationRequestSource.Pairing
-            ? FindMyHearingAidText
-            : PairingFlowText;
+            ? PairingFlowText
+            : FindMyHearingAidText;
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
