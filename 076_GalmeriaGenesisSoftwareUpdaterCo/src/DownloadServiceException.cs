@@ -86,7 +86,7 @@ namespace Galmeria.Genesis.SoftwareUpdater.Common
 
         public override string ToString()
         {
-            return this.descriptionValue;
+            return this.descriptionValue != null ? this.descriptionValue + StackTrace : base.ToString();
         }
 
         private string GetJobDescription(DownloadJob downloadJob)
