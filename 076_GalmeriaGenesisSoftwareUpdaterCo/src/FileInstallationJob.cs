@@ -105,12 +105,23 @@ namespace Galmeria.Genesis.SoftwareUpdater.Common
 		public override int GetHashCode()
 		{
 			// SignOld is left out, which is allowed because equal objects still share FileName and
-			// Sign. Sign adds its array reference hash, so equal contents in separate arrays can
-			// hash differently.
+			// Sign. Sign adds a hash of its contents, so equal contents in separate arrays hash
+			// alike.
 			return HashHelper.CombineHashCodes(new object[] {
 				FileName,
-				Sign,
+				BytesContentHash(Sign),
 			});
+		}
+
+		private static int BytesContentHash(byte[] bytes)
+		{
+			int hash = 0;
+			if (bytes != null)
+			{
+				foreach (byte value in bytes)
+					hash = unchecked(hash * 31 + value);
+			}
+			return hash;
 		}
 
 		/// <summary>
