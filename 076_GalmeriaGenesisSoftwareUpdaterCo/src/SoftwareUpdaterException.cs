@@ -143,8 +143,8 @@ namespace Galmeria.Genesis.SoftwareUpdater.Common
 		public override string ToString()
 		{
 			// Returns the text built at construction, which already starts with the base ToString
-			// output.
-			return description;
+			// output, followed by the stack trace once the exception has been thrown.
+			return description + StackTrace;
 		}
 
 		#region methods
