@@ -365,9 +365,9 @@ namespace Galmeria.Genesis.SoftwareUpdater.Common
                     // ones.
                     manifest.IsNew = false;
                     // An empty Descriptions list becomes null after loading, so callers must
-                    // handle a null list; this throws if Descriptions is null after
-                    // deserialization.
-                    if (manifest.Descriptions.Count == 0)
+                    // handle a null list; a Descriptions list already null after
+                    // deserialization stays null.
+                    if (manifest.Descriptions != null && manifest.Descriptions.Count == 0)
                         manifest.Descriptions = null;
 
                     return manifest;
