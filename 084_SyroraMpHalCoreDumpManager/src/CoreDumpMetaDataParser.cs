@@ -128,8 +128,8 @@ namespace Syrora.MpHal.CoreDumpManager
         /// </summary>
         public uint CalculateCrc32(byte[] data)
         {
-            // Starts at all ones and returns without a final inversion, so the result is the
-            // register value itself.
+            // Starts at all ones and inverts the register before returning, so the result is the
+            // complement of the register value.
             uint crc = 0xFFFFFFFF;
             // Each byte is widened to uint, so the xor below takes only its low 8 bits.
             foreach (uint dataByte in data)
@@ -139,7 +139,7 @@ namespace Syrora.MpHal.CoreDumpManager
                 // byte, most significant bit first.
                 crc = ((crc << 8) & 0xFFFFFF00) ^ CrcTable[pos];
             }
-            return crc;
+            return ~crc;
         }
 
         private uint[] CreateCrcTable()

@@ -38,6 +38,24 @@ public class CoreDumpTests
     }
 
     [Fact]
+    public void Core_dump_header_carrying_its_crc_32_bzip2_is_accepted()
+    {
+        var parser = new Host().Services.GetRequiredService<CoreDumpMetaDataParser>();
+        byte[] dump =
+        [
+            0x8B, 0xAD, 0xF0, 0x0D, 1, 0, 43,
+            0, 0, 0x12, 0x34, 0, 0, 0, 7, 0x01,
+            0, 0, 0, 3, 2, 5, 1,
+            0, 0, 0, 1, 0, 0, 0, 2, 0, 0, 0, 3, 0, 0, 1, 0,
+            0xD8, 0xC1, 0x3D, 0xEB, 0xAA,
+        ];
+
+        var metaData = parser.ExtractMetaDataFromCoreDump(dump);
+
+        Assert.Equal((ApplicationType.Test, 0xD8C13DEBu), (metaData.ApplicationType, metaData.HeaderCRC));
+    }
+
+    [Fact]
     public void Core_dump_header_with_a_wrong_crc_or_application_is_refused()
     {
         var parser = new Host().Services.GetRequiredService<CoreDumpMetaDataParser>();
