@@ -105,6 +105,15 @@ public sealed class ConnectingToHearingAidsViewModel : OneAppViewModel, INavigat
             && _sessionStateTracker.CurrentState.LeftConnectionStatus == null)
         {
             _connectionTask = ConnectAsync(_cancellationTokenSource);
+            _connectionTask.ContinueWith(task =>
+            {
+                Debug.WriteLine(task.Exception);
+                RxApp.MainThreadScheduler.Schedule(() =>
+                {
+                    PairingResult = PairingResult.Failed;
+                    IsGoBackEnabled = true;
+                });
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
         else
         {
