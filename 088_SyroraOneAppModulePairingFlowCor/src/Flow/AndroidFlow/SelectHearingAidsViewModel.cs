@@ -105,7 +105,7 @@ public sealed class SelectHearingAidsViewModel : OneAppViewModel, INavigationAwa
     public void BeforeNavigatedFrom()
     {
         // When OnNavigatedTo skipped detection, _detectionTask is still null here.
-        if (!_detectionTask!.IsCompleted)
+        if (_detectionTask is { IsCompleted: false })
         {
             _cancellationTokenSource?.Cancel();
             _cancellationTokenSource?.Dispose();
