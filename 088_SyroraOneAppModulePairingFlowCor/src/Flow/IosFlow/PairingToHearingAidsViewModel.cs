@@ -142,7 +142,7 @@ public sealed class PairingToHearingAidsViewModel : ReactiveObject, INavigationA
         if (_sessionStateTracker.CurrentState.LeftConnectionStatus is null
             && _sessionStateTracker.CurrentState.RightConnectionStatus is null)
         {
-            _connectionTask = DetectAndConnectAsync(_cancellationTokenSource);
+            _connectionTask = RunDetectAndConnectAsync(_cancellationTokenSource);
         }
         else
         {
@@ -204,6 +204,33 @@ public sealed class PairingToHearingAidsViewModel : ReactiveObject, INavigationA
         });
     }
 
+    private async Task RunDetectAndConnectAsync(CancellationTokenSource cancellationTokenSource)
+    {
+        try
+        {
+            await DetectAndConnectAsync(cancellationTokenSource);
+        }
+        catch (Exception ex)
+        {
+            var isCancelled = ex is OperationCanceledException && cancellationTokenSource.IsCancellationRequested;
+            _logger.Debug($"Detection or connection ended early: {ex}");
+            if (!isCancelled)
+            {
+                SetHearingInstrumentsState(HearingAidProcessIndicatorState.Failed);
+            }
+
+            _ = RxApp.MainThreadScheduler.Schedule(() =>
+            {
+                if (!isCancelled)
+                {
+                    PairingResult = PairingResult.Failed;
+                }
+
+                IsGoBackEnabled = true;
+            });
+        }
+    }
+
     private async Task DetectAndConnectAsync(CancellationTokenSource cancellationTokenSource)
     {
         // Package updates are checked before detection, so detection and validation run against
@@ -262,7 +289,7 @@ public sealed class PairingToHearingAidsViewModel : ReactiveObject, INavigationA
         }
 
         // Back is enabled only after detection and connection end, whichever branch ran; an
-        // exception above leaves it disabled.
+        // exception above skips this line and is handled by the caller.
         _ = RxApp.MainThreadScheduler.Schedule(() => { IsGoBackEnabled = true; });
     }
 
