@@ -555,6 +555,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Dsl
 		public unsafe void SetAudiogramAC(double[][] audiogram, string audiometryUnit)
 		{
 			dsl_datacontainer_delete(audiogramAC);
+			audiogramAC = null;
 			// An empty first row clears this audiogram; a missing row or null argument throws
 			// before the old container is replaced, yet after it was deleted.
 			if (audiogram[0].Length > 0)
@@ -570,6 +571,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Dsl
 		public unsafe void SetAudiogramBC(double[][] audiogram, string audiometryUnit)
 		{
 			dsl_datacontainer_delete(audiogramBC);
+			audiogramBC = null;
 			if (audiogram[0].Length > 0)
 			{
 				audiogramBC = CreateAudiogram(audiogram, audiometryUnit);
@@ -583,6 +585,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Dsl
 		public unsafe void SetAudiogramUCL(double[][] audiogram, string audiometryUnit)
 		{
 			dsl_datacontainer_delete(audiogramUCL);
+			audiogramUCL = null;
 			if (audiogram[0].Length > 0)
 			{
 				audiogramUCL = CreateAudiogram(audiogram, audiometryUnit);
