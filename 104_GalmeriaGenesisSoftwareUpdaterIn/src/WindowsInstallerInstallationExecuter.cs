@@ -40,7 +40,7 @@ namespace Galmeria.Genesis.SoftwareUpdater.InstallationManager
 				InstallationExecuterClient.UnlockDownloadedFiles();
 				var errorMessage = new StringBuilder("Installation file error.");
 
-				switch (ex.ErrorCode)
+				switch (ex.NativeErrorCode)
 				{
 					case 2:
 						errorMessage.Append(" File not found. ErrorCode: 2");
@@ -49,7 +49,7 @@ namespace Galmeria.Genesis.SoftwareUpdater.InstallationManager
 						errorMessage.Append(" Access denied. ErrorCode: 5");
 						throw new InstallManagerException(errorMessage.ToString(), ex, manifest.InstallationJob);							
 					default:
-						InstallationExecuterClient.InstallationFail(ex.ErrorCode);
+						InstallationExecuterClient.InstallationFail(ex.NativeErrorCode);
 					 return;
 				}				
 			}
