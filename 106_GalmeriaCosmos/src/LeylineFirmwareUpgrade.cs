@@ -332,8 +332,8 @@ namespace Galmeria.Cosmos
                 }
 
                 // The loop ends when all data is sent or the device leaves DOWNLOAD mode. A failed
-                // status read or write also ends it. The zero-length write below runs on every one
-                // of these exits.
+                // status read also ends it; a failed write returns false. The zero-length write
+                // below runs on every other exit.
                 if (pos >= limit) break;
 
                 if (UploadPipeSize > 0)
@@ -359,7 +359,8 @@ namespace Galmeria.Cosmos
 
                     if (!m_DeviceProtocol.CsrDfuWrite((uint)sz, buffer, out written))
                     {
-                        break;
+                        LogError("CsrDfuWrite failed");
+                        return false;
                     }
 
                     // The position advances by the count the device says it accepted, which may be
@@ -377,7 +378,8 @@ namespace Galmeria.Cosmos
                 }
             }
 
-            // A zero-length write follows the data on every path out of the loop.
+            // A zero-length write follows the data on every path out of the loop except a failed
+            // data write.
             if (!m_DeviceProtocol.CsrDfuWrite(0, buffer, out written))
             {
                 LogError("CsrDfuWrite failed");
