@@ -173,7 +173,7 @@ namespace Galmeria.Cosmos
                     payload);
                 // The signal level is (carrier - noise) / 24. For example, carrier 480 and noise
                 // 240 give 10.0.
-                double RSSI = (carrierLevel - noiseLevel) / 24.0;
+                double RSSI = ((double)carrierLevel - (double)noiseLevel) / 24.0;
                 rxMessage = new NearlinkRx(nlPacket, RSSI);
                 status = NearlinkStatus.RADIO_NO_ERROR;
             }
