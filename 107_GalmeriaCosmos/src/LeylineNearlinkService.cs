@@ -158,7 +158,7 @@ namespace Galmeria.Cosmos
                     txMessage.Packet.DestAddress,
                     txMessage.Packet.SrcAddress,
                     payload);
-                double RSSI = (carrierLevel - noiseLevel) / 24.0;
+                double RSSI = ((double)carrierLevel - noiseLevel) / 24.0;
                 rxMessage = new NearlinkRx(nlPacket, RSSI);
                 status = NearlinkStatus.RADIO_NO_ERROR;
             }
@@ -228,7 +228,7 @@ namespace Galmeria.Cosmos
                     ToNLAddress(src),
                     ToNLAddress(dest),
                     payload);
-                double RSSI = (carrierLevel - noiseLevel) / 24.0;
+                double RSSI = ((double)carrierLevel - noiseLevel) / 24.0;
                 rxMessage = new NearlinkRx(nlPacket, RSSI);
                 status = NearlinkStatus.RADIO_NO_ERROR;
             }
@@ -284,7 +284,7 @@ namespace Galmeria.Cosmos
                     ToNLAddress(destAddress),
                     payload);
                 // For example, carrier 720 and noise 240 give 20.0.
-                double RSSI = (carrierLevel - noiseLevel) / 24.0;
+                double RSSI = ((double)carrierLevel - noiseLevel) / 24.0;
                 ExtRXMessage.RxMessage = new NearlinkRx(nlPacket, RSSI);
                 status = NearlinkStatus.RADIO_NO_ERROR;
             }
