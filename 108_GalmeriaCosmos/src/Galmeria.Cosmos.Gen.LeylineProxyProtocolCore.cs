@@ -789,7 +789,7 @@ namespace Galmeria.Cosmos
     const int LengthRecv_CsrGattClientSignedWriteWithoutResponse = 0;
     const int LengthRecv_CsrGattClientReliableWritePrepare = 0;
     const int LengthRecv_CsrGattClientReliableWriteExecute = 0;
-    const int LengthRecv_CsrGattClientGetConnections = 90;
+    const int LengthRecv_CsrGattClientGetConnections = 91;
     const int LengthRecv_CsrGattClientGetCapabilities = 2;
     const int LengthRecv_CsrGattClientReadLongCharacteristicOffset = 0;
     const int LengthRecv_CsrGattClientIsReady = 2;
@@ -2465,7 +2465,7 @@ namespace Galmeria.Cosmos
           byte __Connections_Count = 0;
           r.Get(out __Connections_Count);
           // The device sends a count byte first, and at most 90 bytes are taken. With the count
-          // byte, a full list is 91 bytes, one more than LengthRecv_CsrGattClientGetConnections.
+          // byte, a full list is 91 bytes, equal to LengthRecv_CsrGattClientGetConnections.
           r.Get(out Connections, (int)System.Math.Min((byte)__Connections_Count, (byte)90));
         }
         catch
