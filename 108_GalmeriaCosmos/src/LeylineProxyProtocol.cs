@@ -117,8 +117,8 @@ namespace Galmeria.Cosmos
         }
 
         /// <summary>
-        /// Stops forwarding and the forwarder first, then the base endpoint, then scanning if it
-        /// was on. After that it releases the wait handles.
+        /// Stops forwarding and the forwarder first, then scanning if it was on, then the base
+        /// endpoint. After that it releases the wait handles.
         /// </summary>
         public void Dispose()
         {
@@ -130,7 +130,6 @@ namespace Galmeria.Cosmos
                 disposed = true;
                 // Waits at most 1000 ms for the forwarder loop to exit, then continues regardless.
                 AdvRepForwarderStopped.WaitOne(1000);
-                base.Stop();
                 // Uses the overriding scan command, which waits for the confirmation itself. The
                 // extra wait adds up to eventTimeOut ms more.
                 if (ScanningActive)
@@ -138,6 +137,7 @@ namespace Galmeria.Cosmos
                     CsrBleConnectionScanEnable(0);
                     CfmEvent.WaitOne((int)eventTimeOut);
                 }
+                base.Stop();
                 if (cmdSemaphore != null)
                 {
                     cmdSemaphore.Dispose();
@@ -160,7 +160,7 @@ namespace Galmeria.Cosmos
             if (dongleEventThread != System.Threading.Thread.CurrentThread)
             {
                 // Use semaphore to allow a single CsrBleConnectionScanEnable command execution
-                cmdSemaphore.WaitAsync(cmdSemaphoreTimeOut);
+                cmdSemaphore.Wait(cmdSemaphoreTimeOut);
                 if (ScanningActive)
                 {
                     // Disable scanning
@@ -807,7 +807,7 @@ namespace Galmeria.Cosmos
             // clears ScanningActive and ForwardAdvReports, so no reports are forwarded while the
             // change is pending. Afterwards ScanningActive follows Enable: any nonzero value means
             // on. Forwarding is switched back on only when scanning is on.
-            cmdSemaphore.WaitAsync(5000);
+            cmdSemaphore.Wait(5000);
             ForwardAdvReports = false;
             ScanningActive = false;
             // Arms forwarding of the next confirmation to subscribers. ScanEnableCfmEvent clears
