@@ -829,12 +829,11 @@ namespace Galmeria.Cosmos
                                 {
                                     failed = true;
                                 }
+
+                                // Moves the section on for each CSR image, matching its estimates.
+                                firmwareUpgradeProgress.NextSection();
                             }
                         }
-
-                        // Moves the section on for every item, including items that aren't CSR
-                        // images.
-                        firmwareUpgradeProgress.NextSection();
                     }
 
                     if (!failed)
@@ -910,7 +909,7 @@ namespace Galmeria.Cosmos
         {
             if (ReportDeviceIntegrity != null)
             {
-                if (device.DeviceMode != EDeviceMode.Application)
+                if (device.DeviceMode == EDeviceMode.Application)
                 {
                     ReportDeviceIntegrity(this, new EventArgs<DeviceIntegrity>(DeviceIntegrity.Integrety_Good));
                 }

@@ -51,6 +51,23 @@ namespace Cosmos.Tests
             }
         }
         [Fact]
+        public void ReportsTheServiceImageAsUnsafeToUpdate()
+        {
+            var csr = new CsrDfuDevice(@"\\?\usb#vid_1a17&pid_ffff#d&44&0&0000#{f12d3cf8-b11d-457e-8641-be2af2d6d204}", "Port_#0015.Hub_#0001");
+            ICosmosDevice device = CosmosBus.Attach(csr, 0x1A17);
+            try
+            {
+                DeviceIntegrity? integrity = null;
+                device.FirmwareUpgrade.ReportDeviceIntegrity += (_, e) => integrity = e.Item;
+                device.FirmwareUpgrade.QueryDeviceIntegrity();
+                Assert.Equal(DeviceIntegrity.Integrety_Unsafe_To_Update, integrity);
+            }
+            finally
+            {
+                CosmosBus.Detach(device, csr);
+            }
+        }
+        [Fact]
         public void UpgradesCsrFirmwareByDfuAndStartsTheApplicationImage()
         {
             var csr = new CsrDfuDevice(@"\\?\usb#vid_1a17&pid_ffff#d&42&0&0000#{f12d3cf8-b11d-457e-8641-be2af2d6d204}", "Port_#0014.Hub_#0001");
