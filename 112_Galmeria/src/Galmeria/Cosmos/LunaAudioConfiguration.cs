@@ -295,7 +295,7 @@ namespace Galmeria.Cosmos
                 }
 
                 // Wait for a response
-                if (m_ResponseEvent.WaitOne() == false) return false;
+                if (m_ResponseEvent.WaitOne(m_ResponseTimeout) == false) return false;
                 // A status of 0 is failure. Any other value counts as success.
                 if (m_AuroraSettingStatus == 0)
                 {
@@ -322,7 +322,7 @@ namespace Galmeria.Cosmos
                 }
 
                 // Wait for a response
-                if (m_ResponseEvent.WaitOne() == false) return false;
+                if (m_ResponseEvent.WaitOne(m_ResponseTimeout) == false) return false;
                 if (m_AuroraSettingStatus == 0)
                 {
                     m_WriteStatus("ERROR: Failed to stop the aurora.");
@@ -372,7 +372,7 @@ namespace Galmeria.Cosmos
                 }
 
                 // Wait for a response
-                if (m_ResponseEvent.WaitOne() == false) return false;
+                if (m_ResponseEvent.WaitOne(m_ResponseTimeout) == false) return false;
                 if (m_AuroraSettingStatus == 0)
                 {
                     m_WriteStatus("ERROR: Failed to start Aurora loopback.");
@@ -395,7 +395,7 @@ namespace Galmeria.Cosmos
                 }
 
                 // Wait for a response
-                if (m_ResponseEvent.WaitOne() == false) return false;
+                if (m_ResponseEvent.WaitOne(m_ResponseTimeout) == false) return false;
                 if (m_AuroraSettingStatus == 0)
                 {
                     m_WriteStatus("ERROR: Failed to stop Aurora loopback.");
@@ -483,7 +483,7 @@ namespace Galmeria.Cosmos
                     return false;
                 }
                 // Wait for a response
-                if (m_ResponseEvent.WaitOne() == false) return false;
+                if (m_ResponseEvent.WaitOne(m_ResponseTimeout) == false) return false;
                 if (m_AuroraSettingStatus == 0)
                 {
                     m_WriteStatus("ERROR: Failed to start mic to I2s");
@@ -506,7 +506,7 @@ namespace Galmeria.Cosmos
                     return false;
                 }
                 // Wait for a response
-                if (m_ResponseEvent.WaitOne() == false) return false;
+                if (m_ResponseEvent.WaitOne(m_ResponseTimeout) == false) return false;
                 if (m_AuroraSettingStatus == 0)
                 {
                     m_WriteStatus("ERROR: Failed to stop mic to I2S.");
@@ -569,7 +569,7 @@ namespace Galmeria.Cosmos
                 FixGain = new byte[3];
                 for (int iBytes = 0; iBytes < 3; iBytes++)
                 {
-                    FixGain[iBytes] = (byte)((UInt32)0xFF & (HWGain >> 8 * (3 - iBytes)));
+                    FixGain[iBytes] = (byte)((UInt32)0xFF & (HWGain >> 8 * (2 - iBytes)));
                 }
 
                 if (!m_Device.GetProtocol().AuroraSettingsConfigureAudioSPI(MicConfig, OutputDriver, FixGain, out handle))
@@ -579,7 +579,7 @@ namespace Galmeria.Cosmos
                 }
 
                 // Wait for a response
-                if (m_ResponseEvent.WaitOne() == false) return false;
+                if (m_ResponseEvent.WaitOne(m_ResponseTimeout) == false) return false;
                 if (m_AuroraSettingStatus == 0)
                 {
                     m_WriteStatus("ERROR: Failed to configure audio Spi.");
@@ -652,7 +652,7 @@ namespace Galmeria.Cosmos
                 while ((total < Data.Length) && (TimeOut.m_bElapsed==false))
                 {
                     // Write the data to the Textstream	of either Bluetooth/DSP
-                    bool bRes = m_Device.GetProtocol().TextStreamWrite(iDevice, aiStreamWriteData.Skip(written).ToArray(), (ushort)Data.Length, out written, out status);
+                    bool bRes = m_Device.GetProtocol().TextStreamWrite(iDevice, aiStreamWriteData.Skip(total).ToArray(), (ushort)(Data.Length - total), out written, out status);
                     
                     // We write a complete array
                     total += written;
@@ -713,11 +713,12 @@ namespace Galmeria.Cosmos
                 // same leftover data.
                 while (!bDone && (TimeOut.m_bElapsed == false))
                 {
+                    byte[] aiPreviousData = null;
                     // Copy the previous remaining data back to our read bundle
                     if (m_aiRemainingReadData != null)
                     {
-                        // Copy previous remaining data to read block
-                        m_aiRemainingReadData.CopyTo(aiStreamReadData, 0);
+                        // Keep previous remaining data for the read block
+                        aiPreviousData = m_aiRemainingReadData;
 
                         // Calculate what is left
                         ToRead = (ushort)(64 - m_aiRemainingReadData.Length);
@@ -735,6 +736,12 @@ namespace Galmeria.Cosmos
                         // A failed read still hands back the text gathered so far.
                         Data = CompleteData.ToString();
                         return false;
+                    }
+                    // Put the previous remaining data in front of the new data
+                    if (aiPreviousData != null)
+                    {
+                        aiStreamReadData = aiPreviousData.Concat(aiStreamReadData.Take(read)).ToArray();
+                        read = (ushort)aiStreamReadData.Length;
                     }
                     // Did we read the whole block..
                     bDone = aiStreamReadData.Take(read).Contains((byte)NumberOfWaitForReadyRetries);
