@@ -425,10 +425,9 @@ namespace Galmeria.Cosmos
             object oHandle;
             output.WriteLine("Opening the AudioManager.");
             m_LunaDevice.GetProtocol().AudioManagerOpen(out oHandle);            
-            // WaitOne without a timeout blocks until some response handler signals; any of the six
-            // Rsp handlers sets the same event, so a reply to a different command also releases
-            // this wait.
-            if (!m_ResponseEvent.WaitOne())
+            // WaitOne gives up after m_ResponseTimeout; any of the six Rsp handlers sets the same
+            // event, so a reply to a different command also releases this wait.
+            if (!m_ResponseEvent.WaitOne(m_ResponseTimeout))
             {
                return false;
             }
@@ -443,7 +442,7 @@ namespace Galmeria.Cosmos
             m_LunaDevice.GetProtocol().AudioManagerRequest((byte)1, out oHandle);                                
             // m_ResponseEvent is auto-reset, so the open reply consumed by the previous wait does
             // not satisfy this one; a second, late reply would.
-            if (!m_ResponseEvent.WaitOne())
+            if (!m_ResponseEvent.WaitOne(m_ResponseTimeout))
             {
                 return false;
             }
@@ -488,7 +487,7 @@ namespace Galmeria.Cosmos
                     {                        
                         bSuccess = m_LunaDevice.GetProtocol().AudioManagerConfigure(
                             "MIC2 to Phone\0".ToCharArray(),
-                            (byte)LibProtocolLib.CACAMAudioSourceType.Source_Mic1,
+                            (byte)LibProtocolLib.CACAMAudioSourceType.Source_Mic2,
                             (byte)LibProtocolLib.CACAMAudioClipEntity.Entity_none,
                             (byte)LibProtocolLib.CACAMChannelOutBinding.ChannelOut_Phone,
                             "".ToCharArray(),
