@@ -168,7 +168,11 @@ namespace Galmeria.Cosmos
 
                         if (bytesRead > 0)
                         {
-                            VmTxtMsgReceived(ID_CSR, data);
+                            VmMessage handler = VmTxtMsgReceived;
+                            if (handler != null)
+                            {
+                                handler(ID_CSR, data);
+                            }
                         }
                     }
                     System.Threading.Thread.Sleep(200);
@@ -189,7 +193,11 @@ namespace Galmeria.Cosmos
         /// </summary>
         private void LunaDeveloperBluetooth_VmMsgReceived(byte stream, byte[] data)
         {
-            VmTxtMsgReceived(ID_CSR, data);
+            VmMessage handler = VmTxtMsgReceived;
+            if (handler != null)
+            {
+                handler(ID_CSR, data);
+            }
         }
 
         /// <summary>
