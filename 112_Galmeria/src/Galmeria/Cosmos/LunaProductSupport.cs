@@ -70,6 +70,7 @@ namespace Galmeria.Cosmos
                 // Start the Aurora Settings machine
                 m_Device.Aurora.GetAuroraSpi.Start();
                 // Polls the system status once a second until it reports ready.
+                var pollCancel = new CancellationTokenSource();
                 var auroraReadyTask = Task.Run(() =>
                 {
                     byte systemStatus;
@@ -78,7 +79,7 @@ namespace Galmeria.Cosmos
                         m_Device.Aurora.GetAuroraSpi.ReadSystemStatus(out systemStatus);
                         Thread.Sleep(1000);
                     }
-                    while (systemStatus != AURORA_SYSTEM_STATUS_READY);
+                    while (systemStatus != AURORA_SYSTEM_STATUS_READY && !pollCancel.IsCancellationRequested);
 
                     return;
                 });
@@ -87,6 +88,8 @@ namespace Galmeria.Cosmos
                 if (await Task.WhenAny(auroraReadyTask, Task.Delay(MAX_AURORA_BOOT_TIME_MS)) != auroraReadyTask)
                 {
                     // Time out
+                    pollCancel.Cancel();
+                    m_Device.Aurora.GetAuroraSpi.Stop();
                     return false;
                 }
 
