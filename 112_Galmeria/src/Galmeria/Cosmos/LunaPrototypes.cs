@@ -152,16 +152,20 @@ namespace Galmeria.Cosmos
             // succeeded.
             if (!AudioManagerInitialize(output) || !AudioManagerConnectHI(output))
             {
+                AudioManagerShutdown(output);
+                m_LunaDevice.GetProtocol().ServiceSetAutoPowerOff(autoPowerOffStatus);
                 CleanUp();
                 throw new Exception("Failed to initialize the aurora and connect to HI.");
             }
 
             output.WriteLine("Starting the selected audio configuration.");
             output.WriteLine("Configuring the AudioManager and starting the audio-stream.");
-            // This failure path calls CleanUp without AudioManagerShutdown and without restoring
-            // auto power off, so the device stays with auto power off disabled.
+            // This failure path shuts down the audio manager and restores auto power off before
+            // CleanUp.
             if (!AudioManagerApplyElements(output, 3))
             {
+                AudioManagerShutdown(output);
+                m_LunaDevice.GetProtocol().ServiceSetAutoPowerOff(autoPowerOffStatus);
                 CleanUp();
                 throw new Exception("Failed to open and configure the audio-manager for JACK -> OBLE Streaming.");
             }
