@@ -266,9 +266,9 @@ namespace Galmeria.Cosmos
                 // ignored
             }
 
-            // Only a missing instrument type is checked here; the later assignments also expect
-            // the category and version variables to be present.
-            if (instrumentType == null)
+            // The category, instrument type and version variables must all be present for the
+            // assignments below.
+            if (productCategory == null || instrumentType == null || relVerType == null || imgVerType == null || verStringType == null)
                 return false;
 
             // variable set values 
