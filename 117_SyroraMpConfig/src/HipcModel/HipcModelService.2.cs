@@ -69,7 +69,7 @@ namespace Syrora.MpConfig.HipcModel
 
                     //Identify the variant entry in the hw platform variation document
                     var variationsEntry =
-                            variations.Elements("Variants")
+                            variation.Elements("Variants")
                             .Elements("Variant")
                             .SingleOrDefault(x => x.Attribute("Id").Value == instrumentProperty.Value.ToString())
                         ?? throw new ArgumentException($"The variant '{instrumentProperty.Value}' is not found in the HWPC for '{instrumentProperty.Key}'", nameof(instrument));
