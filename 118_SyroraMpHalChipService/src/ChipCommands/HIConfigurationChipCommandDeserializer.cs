@@ -23,22 +23,22 @@ namespace Syrora.MpHal.ChipService.ChipCommands
 
             JsonElement hiidDataJsonElement = root.GetProperty("Arguments")[0].GetProperty("Value")
                 .GetProperty("WriteDetectInfo").GetProperty("HiidData");
-            // Every field after the first is gated on the DetectInfo input being an object, not on
-            // its own element's kind.
+            // The remaining fields, apart from the fitting-system data and checksum, are gated on the
+            // DetectInfo input being an object, not on their own element's kind.
             command.HiidData = detectInfoInputJsonElement.ValueKind == JsonValueKind.Object
                 ? halDataSerializer.Deserialize<HiidData>(hiidDataJsonElement.ToString())
                 : null;
 
             JsonElement fittingSystemDataInputJsonElement = root.GetProperty("Arguments")[0].GetProperty("Value")
                 .GetProperty("FittingSystemData").GetProperty("Input");
-            command.FittingSystemDataInfo = detectInfoInputJsonElement.ValueKind == JsonValueKind.Object
+            command.FittingSystemDataInfo = fittingSystemDataInputJsonElement.ValueKind == JsonValueKind.Object
                 ? halDataSerializer.Deserialize<System.Collections.Generic.Dictionary<string, object>>(fittingSystemDataInputJsonElement.ToString())
                 : null;
 
             JsonElement checkSumJsonElement = root.GetProperty("Arguments")[0].GetProperty("Value")
                 .GetProperty("FittingSystemData").GetProperty("Checksum");
             // GetUInt16 throws if the checksum is not a number that fits in 0 to 65535.
-            command.FittingSystemDataCheckSum = detectInfoInputJsonElement.ValueKind == JsonValueKind.Object
+            command.FittingSystemDataCheckSum = fittingSystemDataInputJsonElement.ValueKind == JsonValueKind.Object
                 ? checkSumJsonElement.GetUInt16()
                 : (ushort)0;
 
