@@ -218,9 +218,9 @@ namespace Syrora.MpHal.ChipService.CommandProcessors
             /// <exception cref="ArgumentOutOfRangeException">Unknown scope.</exception>
             private int ScopeToInt(string scope)
             {
-                // A null scope sorts before every named scope; names are matched without regard to
-                // case.
-                return scope == null ? -1 : scope.ToUpperInvariant() switch
+                // A null or blank scope sorts before every named scope; names are matched without
+                // regard to case.
+                return string.IsNullOrWhiteSpace(scope) ? -1 : scope.ToUpperInvariant() switch
                 {
                     "GENERAL" => 0,
                     "BOOT" => 1,
