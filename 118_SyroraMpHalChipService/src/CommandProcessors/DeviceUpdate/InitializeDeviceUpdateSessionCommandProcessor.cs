@@ -41,7 +41,7 @@ namespace Syrora.MpHal.ChipService.CommandProcessors.DeviceUpdate
                         {
                             await ExecuteEstablishDeviceUpdateSessionCommandAsync(commandParams, updateToken, command, bootApplication).ConfigureAwait(false);
                         }
-                        catch (NinjagoException ex) when (ex.CommunicationErrorId == Syrora.MpHal.Ninjago.ErrorId.ConnectionLost)
+                        catch (NinjagoException ex) when (ex.CommunicationErrorId == Syrora.MpHal.Ninjago.ErrorId.ConnectionLost && i < 2)
                         {
                             // Only a lost connection leads to a reboot; any other exception leaves
                             // the method unhandled.
