@@ -126,9 +126,9 @@ namespace Syrora.MpHal.ChipService.CommandProcessors
 
                 AddBackgroundOperation(context, chipCommand);
 
-                // RamAndNvram returns without waiting, so persistence may still be running when
-                // this method returns.
-                if (command.PersistanceOption == HIConfigurationPersistanceOption.RamAndBackgroundNvram || command.PersistanceOption == HIConfigurationPersistanceOption.Background)
+                // Only RamAndNvram waits here; the background options return while persistence
+                // may still be running.
+                if (command.PersistanceOption == HIConfigurationPersistanceOption.RamAndNvram)
                 {
                     // Await the opportunity to complete the NVRAM write
                     await context.CommunicationQueue.FinishBackgroundWorkAsync(context.MediumSession, context.ExecutionContext.Port, context.CommandProcessing).ConfigureAwait(false);
