@@ -307,7 +307,7 @@ namespace Syrora.MpHal.ChipService.CommandProcessors
 
             if (!readUpdateId.Equals(updateId))
             {
-                throw new ChipServiceException(ErrorId.InstrumentNotConnected, false, "Connected instrument does not match the supplied information.");
+                throw new ChipServiceException(ErrorId.InstrumentMismatch, false, "Connected instrument does not match the supplied information.");
             }
         }
 
