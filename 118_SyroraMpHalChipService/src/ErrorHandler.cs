@@ -35,25 +35,27 @@ internal class ErrorHandler
             }
 
             // Inner exceptions are checked in order: recoverable ones are skipped, the first
-            // non-recoverable one is returned, and one that maps to no event stops the loop with
-            // false.
+            // non-recoverable one is returned, and one that maps to no event is skipped.
+            StateManagerEventArgs recoverableArgs = null;
             foreach (var innerException in aggregateException.InnerExceptions)
             {
                 if (TryGetErrorEventArgs(innerException, port, out eventArgs))
                 {
                     if (eventArgs.Recoverable)
                     {
+                        recoverableArgs = eventArgs;
                         continue;
                     }
 
                     return true;
                 }
-                return false;
+                continue;
             }
 
-            // Reached when every inner error was recoverable; the args of the last one are then
-            // reported.
-            return true;
+            // Reached when no inner error was non-recoverable; the args of the last recoverable
+            // one are then reported, if any.
+            eventArgs = recoverableArgs;
+            return recoverableArgs is not null;
         }
 
         eventArgs = new StateManagerEventArgs
