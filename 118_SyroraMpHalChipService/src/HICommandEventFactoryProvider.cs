@@ -45,8 +45,8 @@ namespace Syrora.MpHal.ChipService
             get
             {
                 // The service-contract events are re-keyed by event id alone; if two services
-                // share an event id, ToDictionary throws.
-                var utlServiceContractsEvents = utlServiceContractsFactory.Events.ToDictionary(e => e.Key.eventId, e => e.Value);
+                // share an event id, the first one is kept.
+                var utlServiceContractsEvents = utlServiceContractsFactory.Events.GroupBy(e => e.Key.eventId).ToDictionary(g => g.Key, g => g.First().Value);
 
                 if (commandMapFactory?.Events?.Any() ?? false)
                 {
