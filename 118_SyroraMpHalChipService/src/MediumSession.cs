@@ -111,13 +111,13 @@ namespace Syrora.MpHal.ChipService
         /// medium is released only when its key differs. The transition mode is then decided, the
         /// state is created or swapped, and it is initialized last. A ChipServiceException is
         /// turned into a TaskCanceledException after subscribers are told. Any other exception is
-        /// only logged, and execution then goes on to the reassigned callback.
+        /// logged and rethrown, so the reassigned callback is not raised.
         /// </summary>
         public async Task AssignMediumAsync(string newMediumConnectionString, ConcurrentDictionary<MediumKey, string> mediums, CancellationToken cancellationToken)
         {
             var currentMediumConnectionString = SessionData.MediumConnectionString;
             // This is written before any validation. If DetermineTransitionMode throws because
-            // another session owns the medium, the new string stays stored anyway.
+            // another session owns the medium, the stored string is reset below.
             SessionData.MediumConnectionString = newMediumConnectionString;
 
             MediumKey newMediumKey = new MediumKey(newMediumConnectionString);
@@ -137,7 +137,16 @@ namespace Syrora.MpHal.ChipService
                 }
             }
 
-            var transitionMode = DetermineTransitionMode(mediums, newMediumKey, newMediumConnectionString, currentMediumConnectionString);
+            SessionTransitionMode? transitionMode;
+            try
+            {
+                transitionMode = DetermineTransitionMode(mediums, newMediumKey, newMediumConnectionString, currentMediumConnectionString);
+            }
+            catch (ArgumentException)
+            {
+                SessionData.MediumConnectionString = sessionState == null ? null : currentMediumConnectionString;
+                throw;
+            }
             if (transitionMode.HasValue)
             {
                 // transitionMode is always non-null on this path, so the .Value read below cannot
@@ -187,10 +196,11 @@ namespace Syrora.MpHal.ChipService
             catch (Exception exception)
             {
                 logger?.Warn($"An error occurred when trying to assign medium in {transitionMode} session transition mode to medium session: {SessionId}", exception);
+                throw;
             }
             
             // Subscribers hear about a reassignment only for Transfer and only after
-            // initialization. The non-chip failures caught above still reach this point.
+            // a successful initialization.
             if (transitionMode == SessionTransitionMode.Transfer)
             {
                 await RaiseMediumReassignedCallback(SessionId).ConfigureAwait(false);
