@@ -100,10 +100,9 @@ namespace Syrora.MpHal.ChipService.Queue
         /// <returns>True if next item can be merged with it.</returns>
         private static bool VerifyNextItemIsSameType(IList<IWorkItemNode> readyOperationItems, int index)
         {
-            // Compares only the first command names, so both items must have at least one command,
-            // or Commands[0] throws.
+            // Compares only the first command names; an item without commands has no name to match.
             return index < readyOperationItems.Count - 1 &&
-                    readyOperationItems[index].WorkItem.Commands[0].Name == readyOperationItems[index + 1].WorkItem.Commands[0].Name;
+                    readyOperationItems[index].WorkItem.Commands?.FirstOrDefault()?.Name == readyOperationItems[index + 1].WorkItem.Commands?.FirstOrDefault()?.Name;
         }
 
         private static void HandleBundling(IList<IWorkItemNode> readyItems, ILogger logger)
