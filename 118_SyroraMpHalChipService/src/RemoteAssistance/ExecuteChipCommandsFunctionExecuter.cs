@@ -31,9 +31,8 @@ internal class ExecuteChipCommandsFunctionExecuter : IFunctionExecuter<IRemoteAs
 
         var instrumentSettingsCached = false;
         // Settings are cached only when the batch holds exactly one command and it is a
-        // configuration command. SingleOrDefault yields null for an empty batch, and it throws
-        // when the batch holds more than one command.
-        if (commands.SingleOrDefault() is HIConfigurationChipCommand)
+        // configuration command. An empty batch or a batch of several commands is not cached.
+        if (commands.Length == 1 && commands[0] is HIConfigurationChipCommand)
         {
             instrumentSettingsCached = parameter.StoreSettingsForInstrument(
                 context.Port,
