@@ -20,7 +20,7 @@ public class RemoteOperationContext : IRemoteOperationContext
         }
 
         // Returns false when no provider is given. Otherwise it returns true only if the version
-        // asked for is at or above the negotiated one.
-        return this.negotiatedVersionProvider != null && version >= this.negotiatedVersionProvider.GetNegotiatedVersion();
+        // asked for is at or below the negotiated one.
+        return this.negotiatedVersionProvider != null && version <= this.negotiatedVersionProvider.GetNegotiatedVersion();
     }
 }
