@@ -58,4 +58,14 @@ public class ChipCommandTransferTests
         var copy = Assert.IsType<HIChipCommand>(((ChipCommandFunctionArgument)Assert.Single(received.Arguments)).Value);
         Assert.Equal("session.open_session", copy.CommandName);
     }
+
+    [Fact]
+    public void Command_without_fields_travels_to_a_remote_peer_and_back()
+    {
+        var serializer = new HalDataSerializer(NegotiatedVersion(new Version(24, 2)));
+
+        var received = serializer.Deserialize<HalFunctionPackage>(serializer.Serialize(Package(new ControlledStateTimeoutChipCommand())));
+
+        Assert.IsType<ControlledStateTimeoutChipCommand>(((ChipCommandFunctionArgument)Assert.Single(received.Arguments)).Value);
+    }
 }

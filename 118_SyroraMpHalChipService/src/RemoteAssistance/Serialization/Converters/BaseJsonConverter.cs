@@ -60,7 +60,7 @@ namespace Syrora.MpHal.ChipService.RemoteAssistance.Serialization.Converters
             }
             types.Add(rootType);
 
-            if (parentReader.Read() == false & parentReader.TokenType == JsonTokenType.PropertyName & parentReader.GetString() == "Value")
+            if (parentReader.Read() == false)
             {
                 throw new JsonException("Unable to read type value.");
             }
@@ -93,7 +93,7 @@ namespace Syrora.MpHal.ChipService.RemoteAssistance.Serialization.Converters
 
         private Type ReadType(ref Utf8JsonReader reader)
         {
-            if (reader.TokenType == JsonTokenType.PropertyName & reader.GetString() == "$type" & reader.Read())
+            if (reader.TokenType == JsonTokenType.PropertyName && reader.GetString() == "$type" && reader.Read())
             {
                 var typeName = reader.GetString();
                 if (Crypto.TryDecrypt(typeName, out string decrypted))
