@@ -495,6 +495,38 @@ namespace Syrora.MpHal.ChipService.RemoteAssistance.Serialization.Converters
                         typeof(ChipCommand),
                         PreventConverterCallingItSelf(options));
                     break;
+                case nameof(GetRssiChipCommand):
+                    writer.WritePropertyName("Value");
+                    JsonSerializer.Serialize(
+                        writer,
+                        ((ChipCommandFunctionArgument)value).Value as GetRssiChipCommand,
+                        typeof(ChipCommand),
+                        PreventConverterCallingItSelf(options));
+                    break;
+                case nameof(LegacyRemoteControl.ReadFromCharacteristicChipCommand):
+                    writer.WritePropertyName("Value");
+                    JsonSerializer.Serialize(
+                        writer,
+                        ((ChipCommandFunctionArgument)value).Value as LegacyRemoteControl.ReadFromCharacteristicChipCommand,
+                        typeof(ChipCommand),
+                        PreventConverterCallingItSelf(options));
+                    break;
+                case nameof(LegacyRemoteControl.CharacteristicNotificationsChipCommand):
+                    writer.WritePropertyName("Value");
+                    JsonSerializer.Serialize(
+                        writer,
+                        ((ChipCommandFunctionArgument)value).Value as LegacyRemoteControl.CharacteristicNotificationsChipCommand,
+                        typeof(ChipCommand),
+                        PreventConverterCallingItSelf(options));
+                    break;
+                case nameof(LegacyRemoteControl.WriteToCharacteristicChipCommand):
+                    writer.WritePropertyName("Value");
+                    JsonSerializer.Serialize(
+                        writer,
+                        ((ChipCommandFunctionArgument)value).Value as LegacyRemoteControl.WriteToCharacteristicChipCommand,
+                        typeof(ChipCommand),
+                        PreventConverterCallingItSelf(options));
+                    break;
                 // The start of the object has already been written when this throws, so the writer
                 // is left inside an unfinished object.
                 default:
