@@ -68,4 +68,16 @@ public class ChipCommandTransferTests
 
         Assert.IsType<ControlledStateTimeoutChipCommand>(((ChipCommandFunctionArgument)Assert.Single(received.Arguments)).Value);
     }
+
+    [Fact]
+    public void Text_list_of_an_hi_command_keeps_its_colons_on_the_way_to_a_remote_peer()
+    {
+        var serializer = new HalDataSerializer(NegotiatedVersion(new Version(24, 2)));
+        var command = new HIChipCommand(false, true) { CommandName = "session.open_session", Input = new Dictionary<string, object> { ["labels"] = new[] { "Program 1: Quiet", "-3 dB" } } };
+
+        var received = serializer.Deserialize<HalFunctionPackage>(serializer.Serialize(Package(command)));
+
+        var copy = Assert.IsType<HIChipCommand>(((ChipCommandFunctionArgument)Assert.Single(received.Arguments)).Value);
+        Assert.Equal(new[] { "Program 1: Quiet", "-3 dB" }, copy.Input["labels"]);
+    }
 }

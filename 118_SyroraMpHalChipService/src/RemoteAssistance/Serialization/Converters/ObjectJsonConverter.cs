@@ -47,6 +47,10 @@ namespace Syrora.MpHal.ChipService.RemoteAssistance.Serialization.Converters
                     {
                         return Convert.ToBoolean(typeInformation.data);
                     }
+                    else if (typeInformation.type != null && typeInformation.type.IsPrimitive && typeof(IConvertible).IsAssignableFrom(typeInformation.type))
+                    {
+                        return Convert.ChangeType(typeInformation.data, typeInformation.type, CultureInfo.InvariantCulture);
+                    }
                     else if (typeInformation.type == typeof(Version))
                     {
                         return new Version(typeInformation.data);
@@ -296,7 +300,7 @@ namespace Syrora.MpHal.ChipService.RemoteAssistance.Serialization.Converters
                     writer.WriteStartArray("$value");
                     foreach (var item in value as IEnumerable ?? new List<object>())
                     {
-                        JsonSerializer.Serialize(writer, item, item.GetType(), options);
+                        JsonSerializer.Serialize(writer, item, item?.GetType() ?? typeof(object), options);
                     }
 
                     writer.WriteEndArray();
@@ -333,6 +337,10 @@ namespace Syrora.MpHal.ChipService.RemoteAssistance.Serialization.Converters
         private T[][] ReadMatrixAs<T>(ref Utf8JsonReader reader)
         {
             var matrix = new List<T[]>();
+            if (reader.TokenType == JsonTokenType.EndArray)
+            {
+                return matrix.ToArray();
+            }
             do
             {
                 if (reader.TokenType == JsonTokenType.StartObject)
@@ -368,6 +376,10 @@ namespace Syrora.MpHal.ChipService.RemoteAssistance.Serialization.Converters
             {
                 // String elements may carry a type tag, so only the text after the last colon is
                 // converted.
+                if (typeof(T) == typeof(string))
+                {
+                    return (T)(object)reader.GetString()!;
+                }
                 var value = reader.GetString()?.Split(':').Last();
                 return (T)Convert.ChangeType(value?.Replace('−', '-'), typeof(T), CultureInfo.InvariantCulture);
             }
