@@ -71,7 +71,8 @@ namespace Syrora.MpHal.ChipService.RemoteAssistance.Serialization
         {
             var knownTypes = typeInfo
                 .GetCustomAttributes<KnownTypeAttribute>()
-                .Select(x => x.Type);
+                .Select(x => x.Type)
+                .Where(t => t != null);
 
             foreach (var type in knownTypes)
             {
