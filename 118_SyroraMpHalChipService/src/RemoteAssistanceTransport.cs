@@ -406,6 +406,7 @@ namespace Syrora.MpHal.ChipService
                         Port = package.Port,
                         ExceptionType = error.GetType().FullName,
                         CommunicationException = true,
+                        ErrorId = error.CommunicationErrorId,
                         ExceptionMessage = error.Message,
                     };
                 }

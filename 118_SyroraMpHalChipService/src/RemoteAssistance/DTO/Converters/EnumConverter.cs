@@ -531,8 +531,8 @@ namespace Syrora.MpHal.ChipService.RemoteAssistance.DTO.Converters
     #region ErrorId
 
     /// <summary>
-    /// V1 has no MediumConnectionKeyError or MediumConnectionTimeout. Raising either internally
-    /// while talking to a V1 client throws here instead of reporting the error.
+    /// V1 has no MediumConnectionKeyError or MediumConnectionTimeout; these and any id without a
+    /// transfer value are sent as Undefined.
     /// </summary>
     public static ErrorIdDTOv1 ToDtoV1(this ErrorId dataModel)
     {
@@ -553,7 +553,7 @@ namespace Syrora.MpHal.ChipService.RemoteAssistance.DTO.Converters
         ErrorId.FittingDataChecksumMismatch => ErrorIdDTOv1.FittingDataChecksumMismatch,
         ErrorId.WriteToCharacteristicError => ErrorIdDTOv1.WriteToCharacteristicError,
 
-        _ => throw new ArgumentOutOfRangeException(nameof(dataModel), dataModel, null)
+        _ => ErrorIdDTOv1.Undefined
       };
     }
 
@@ -582,7 +582,7 @@ namespace Syrora.MpHal.ChipService.RemoteAssistance.DTO.Converters
         ErrorId.MediumConnectionKeyError => ErrorIdDTOv2.MediumConnectionKeyError,
         ErrorId.MediumConnectionTimeout => ErrorIdDTOv2.MediumConnectionTimeout,
 
-        _ => throw new ArgumentOutOfRangeException(nameof(dataModel), dataModel, null)
+        _ => ErrorIdDTOv2.Undefined
       };
     }
 
