@@ -73,9 +73,9 @@ namespace Syrora.MpHal.ChipService.TransitionStrategy
                     return new UninitializedToExclusiveTransitionSopi(targetSession, instrumentDetails, connectionOptions, disconnectOptions, chipController, mediumSession, pricePointVerification, loggerProvider);
                 case (SessionType.Exclusive, false):
                     return new UninitializedToExclusiveTransitionAurora(targetSession, instrumentDetails, disconnectOptions, chipController, mediumSession, pricePointVerification, loggerProvider);
-                // Device update from the uninitialized state is built for both kinds. From the
-                // interactive and exclusive states it exists only for Wfu instruments.
-                case (SessionType.DeviceUpdate, _):
+                // Device update exists only for Wfu instruments, as from the interactive and
+                // exclusive states.
+                case (SessionType.DeviceUpdate, true):
                     return CreateUninitializedToDeviceUpdateTransition(targetSession, instrumentDetails, connectionOptions, disconnectOptions, chipController, mediumSession, loggerProvider);
             }
 
