@@ -27,9 +27,9 @@ namespace Syrora.MpHal.ChipService.TransitionStrategy
 
             var previousChipMode = ExecutionContext.ChipMode;
 
-            // Normal mode is left unchanged. Any other mode is replaced by DeviceUpdate. The
+            // Any mode other than DeviceUpdate, Normal included, is replaced by DeviceUpdate. The
             // previous mode is restored on failure.
-            if (ExecutionContext.ChipMode != ChipMode.Normal)
+            if (ExecutionContext.ChipMode != ChipMode.DeviceUpdate)
             {
                 ExecutionContext.ChipMode = ChipMode.DeviceUpdate;
             }
