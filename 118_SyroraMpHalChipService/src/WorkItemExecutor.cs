@@ -45,14 +45,13 @@ namespace Syrora.MpHal.ChipService
                 var workItem = this.communicationQueue.GetWorkItemReadyForProcessing(port);
                 if (workItem != null)
                 {
-                    // Fire-and-forget: the block moves on at once, several items may then run at
-                    // the same time, and exceptions thrown inside this task are never caught by
-                    // the handlers below.
+                    // Fire-and-forget: the block moves on at once, so items of several ports may run
+                    // at the same time; a fault of this task is logged by its continuation.
                     Task.Run(async () =>
                     {
                         var auroraChipController = this.auroraChipControllerContainer.GetOrCreate(port);
                         await workItem.ProcessItemAsync(this.mediumSession, this.communicationQueue, auroraChipController, this.logger).ConfigureAwait(continueOnCapturedContext: false);
-                    });
+                    }).ContinueWith(task => this.logger?.Fatal($"Processing task faulted", task.Exception?.Flatten()), TaskContinuationOptions.OnlyOnFaulted);
                 }
             }
             catch (AggregateException ae)
