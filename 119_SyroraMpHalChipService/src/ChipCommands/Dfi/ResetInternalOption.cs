@@ -9,9 +9,13 @@ namespace Syrora.MpHal.ChipService.ChipCommands.Dfi
     [DataContract]
     public enum ResetInternalOption
     {
+        [EnumMember]
         Backdoor = 0,
+        [EnumMember]
         BootFromRam,
+        [EnumMember]
         BootFromNvram,
+        [EnumMember]
         BootIntoProgrammingMode,
         OpenBackdoor = Backdoor,
         BootRam = BootFromRam,
