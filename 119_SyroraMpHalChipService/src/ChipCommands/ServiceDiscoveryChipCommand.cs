@@ -13,7 +13,8 @@ namespace Syrora.MpHal.ChipService.ChipCommands
 
         public override bool IsInteractiveCommand => true;
 
-        public List<(uint Uid, Version Version)> Services { get; } = new List<(uint, Version)>(20);
+        [DataMember]
+        public List<(uint Uid, Version Version)> Services { get; private set; } = new List<(uint, Version)>(20);
     }
 }
 #pragma warning restore 1591
