@@ -10,12 +10,16 @@ namespace Syrora.MpHal.ChipService.ChipCommands
         [DataMember]
         public byte[] Route { get; set; }
 
+        [DataMember]
         public int ModuleCount { get; set; }
 
+        [DataMember]
         public int ModuleSize { get; set; }
 
+        [DataMember]
         public bool FilterErasedBlocks { get; set; }
 
+        [DataMember]
         public byte FilterByteValue { get; set; }
 
         [DataMember]
