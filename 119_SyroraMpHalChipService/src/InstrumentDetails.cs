@@ -122,6 +122,8 @@ namespace Syrora.MpHal.ChipService
                 // casts below cannot fail.
                 if (x.Value?.GetType() != y.Value?.GetType())
                     return false;
+                if (x.Value == null)
+                    return true;
 
                 // Only the listed types are supported; any other value type reaches the exception
                 // below.
