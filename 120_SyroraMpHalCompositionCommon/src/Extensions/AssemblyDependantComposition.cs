@@ -152,7 +152,7 @@ namespace Syrora.MpHal.Composition.Common.Extensions
 
             // Falls back to the host's and then the plugin's dependency manifests, which can point
             // at package or runtime-specific paths.
-            var dependencyResolver = new AssemblyDependencyResolver(AppContext.BaseDirectory);
+            var dependencyResolver = new AssemblyDependencyResolver(typeof(ContainerConfiguration).Assembly.Location);
             var path = dependencyResolver.ResolveAssemblyToPath(new AssemblyName(assemblyFullName));
 
             if (path != null)
@@ -160,7 +160,7 @@ namespace Syrora.MpHal.Composition.Common.Extensions
                 return Assembly.LoadFrom(path);
             }
 
-            dependencyResolver = new AssemblyDependencyResolver(foundPluginBasePath);
+            dependencyResolver = new AssemblyDependencyResolver(Path.Combine(foundPluginBasePath, AssemblyName));
             path = dependencyResolver.ResolveAssemblyToPath(new AssemblyName(assemblyFullName));
 
             if (path != null)
