@@ -95,6 +95,22 @@ public class DeviceDataSimulationTests
     }
 
     [Fact]
+    public void Gain_curve_of_a_compression_step_with_a_single_kneepoint_takes_that_kneepoints_gain()
+    {
+        var model = Model();
+        // Step 1 gives its 20 dB as one kneepoint with one row of gains.
+        model.Constants["FDSM.compressorGainKneepoints@Effects.CompressionMap.Step1"] = new[] { Zeros };
+        model.Constants["FDSM.compressorGainValues@Effects.CompressionMap.Step1"] = new[] { Filled(20) };
+        var manager = Manager(model);
+        var tone = new Inlets { Front = new PolarSpectrum { Frequencies = Frequencies, Magnitude = Enumerable.Repeat(60.0, Frequencies.Length).ToArray() } };
+
+        var step1 = Assert.Single(manager.SimulateAcousticInputs(new[] { tone }, SpectrumSignalType.Level, "P1", Device(1, 1)));
+        var step2 = Assert.Single(manager.SimulateAcousticInputs(new[] { tone }, SpectrumSignalType.Level, "P1", Device(1, 2)));
+
+        Assert.Equal(Enumerable.Repeat(6.0, Frequencies.Length), step2.Values.Zip(step1.Values, (b, a) => Math.Round(b - a, 6)));
+    }
+
+    [Fact]
     public void MPO_curve_holds_the_output_of_loud_tones_at_the_client_MPO()
     {
         var model = Model();

@@ -252,9 +252,8 @@ namespace Syrora.MpHal.DeviceSimulationEngine.SimulationBlocks.DspGainPath
 			{
 				if (edge == 1)
 				{
-					// With a single kneepoint val[1] is read, so Values must still hold at least
-					// two rows.
-					y[freqIndex] = val[1][freqIndex];
+					// With a single kneepoint the gain is the single row of values.
+					y[freqIndex] = val[0][freqIndex];
 				}
 				else if (x[freqIndex] > knee[edge - 1][freqIndex])
 				{
