@@ -8,7 +8,7 @@ namespace Syrora.MpHal.DeviceSimulationManager
     internal class SettingsContainer
     {
         [DataMember]
-        public Settings[] Array { get; }
+        public Settings[] Array { get; private set; }
 
         /// <summary>
         /// Stores the caller's array reference without copying or a null check, so later caller
