@@ -29,6 +29,7 @@ public interface IDeviceSimulationManager
     [OperationContract]
     SpectrumWithUnit[] SimulateTinnitusForSelectedPrograms(double[] frequencies, string[] programs, DeviceData deviceData);
 
+    [OperationContract]
     SpectrumWithUnit[] SimulateTelecoil(double[][][] telecoilInputs, SpectrumSignalType signalType, string program, DeviceData deviceData);
 
     [OperationContract]
