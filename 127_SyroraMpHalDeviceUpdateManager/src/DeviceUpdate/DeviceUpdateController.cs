@@ -337,9 +337,8 @@ namespace Syrora.MpHal.DeviceUpdateManager.DeviceUpdate
             var updateData = GetUpdateData(updatePackage);
             mediator.RaiseInternalUpdateStatusChanged(DeviceUpdateStatus.UpdateInProgress);
 
-            // Checks the primary package, not the maintenance one: with no newer primary this
-            // reports finished without installing maintenance.
-            if (updateData.PrimaryUpdatePackage == null)
+            // With no newer maintenance package this reports finished without installing anything.
+            if (updateData.MaintenanceUpdatePackage == null)
             {
                 mediator.RaiseInternalUpdateStatusChanged(DeviceUpdateStatus.UpdateFinished);
                 return;
@@ -361,6 +360,7 @@ namespace Syrora.MpHal.DeviceUpdateManager.DeviceUpdate
 
         public void Dispose()
         {
+            keepAliveCancellationTokenSource?.Cancel();
             keepAliveCancellationTokenSource?.Dispose();
 
             timeoutCancellationTokenSource?.Dispose();
