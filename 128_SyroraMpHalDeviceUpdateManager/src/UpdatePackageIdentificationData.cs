@@ -63,6 +63,7 @@ public class UpdatePackageIdentificationData
     /// <summary>
     /// Get the version of the hardware platform configuration
     /// </summary>
+    [DataMember]
     public int HardwarePlatformConfigurationVersion { get; set; }
 
     /// <summary>
