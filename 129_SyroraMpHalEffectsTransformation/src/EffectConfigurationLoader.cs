@@ -59,9 +59,9 @@ namespace Syrora.MpHal.EffectsTransformationEngine
             var defaultProductionEffects = transformationModelProvider.GetDefaultProductionEffectsConfiguration(hiidProperties);
             if (defaultProductionEffects == null)
             {
-                // Returning null caches the null, so later calls for this platform fail the same
-                // way without asking the provider again.
-                return null;
+                // Returning empty selections caches them, so later calls for this platform get no
+                // selections without asking the provider again.
+                return new Tuple<IEnumerable<EffectSelectionState>, IEnumerable<EffectSelectionFormula>>(Enumerable.Empty<EffectSelectionState>(), Enumerable.Empty<EffectSelectionFormula>());
             }
 
             var effectCollection = effectCollectionFactory.Create(hiidProperties);
@@ -238,7 +238,7 @@ namespace Syrora.MpHal.EffectsTransformationEngine
         private static Complex[][] ParseComplexValueMatrix(string parameterValue, EffectParameter effectParameter)
         {
             // Spaces are stripped first, then rows are split on ";".
-            var result = parameterValue.Replace(" ", string.Empty).TrimStart('[').TrimEnd(']').Replace("]],[[", "]];[[").Split(';').Select(s => ParseComplexValueList(s, effectParameter)).ToArray();
+            var result = parameterValue.Replace(" ", string.Empty).TrimStart('[').TrimEnd(']').Replace("]],[[", "]];[[").Split(';').Select(s => s.TrimStart('[').TrimEnd(']').Split(paramSplit, StringSplitOptions.RemoveEmptyEntries).Select(ParseComplexValue).ToArray()).ToArray();
             // Checks the total element count only, e.g. dimensions [2,3] require 6 values whatever
             // the row lengths.
             if ((result.Sum(s => s.Length)) != (int)effectParameter.Dimensions.Aggregate(1, (a, b) => a * b))
