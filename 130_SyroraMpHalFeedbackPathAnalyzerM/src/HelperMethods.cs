@@ -62,12 +62,12 @@ namespace Syrora.MpHal.FeedbackPathAnalyzerManager
                 var rearMedian = new double[n];
                 for (int k = 0; k < n; k++)
                 {
-                    // A SortedSet drops duplicate values, so the median is taken over distinct
-                    // values. Example: 1, 1, 5 gives the median of {1, 5}, not 1.
-                    var set = new SortedSet<double>(frontCoeff[k]);
-                    frontMedian[k] = set.ToArray().GetMedian();
-                    set = new SortedSet<double>(rearCoeff[k]);
-                    rearMedian[k] = set.ToArray().GetMedian();
+                    // Values are sorted with duplicates kept, so the median is taken over all
+                    // measurements. Example: 1, 1, 5 gives 1.
+                    var set = frontCoeff[k].OrderBy(v => v).ToArray();
+                    frontMedian[k] = set.GetMedian();
+                    set = rearCoeff[k].OrderBy(v => v).ToArray();
+                    rearMedian[k] = set.GetMedian();
                 }
 
                 return new FirCoefficients(frontMedian, rearMedian);
