@@ -60,11 +60,11 @@ internal class BondingServiceClient : IBondingServiceClient
         try
         {
             using var cts = new CancellationTokenSource(timeout);
-            // SetException throws if the task already completed before the timeout fires, for
-            // example after a disconnect error.
+            // TrySetException does nothing if the task already completed before the timeout fires,
+            // for example after a disconnect error.
             using var _ = cts.Token.Register(() =>
             {
-                completionSource.SetException(new TimeoutException(
+                completionSource.TrySetException(new TimeoutException(
                     $"{methodName} did not complete within the configured timeout of {timeout.TotalSeconds} seconds."));
             });
 
