@@ -91,32 +91,33 @@ namespace Syrora.MpHal.HIConnectionManager
             return AddPortAsync(new AdvertiseInformation {Port = port});
         }
 
-        public Task WaitForDetectionCompletion()
+        public async Task WaitForDetectionCompletion()
         {
             if (disposed || disposing)
             {
-                return Task.CompletedTask;
+                return;
             }
 
+            var acquired = false;
             try
             {
-                // This wait is not awaited, so the semaphore may not be held when the finally
-                // block releases it.
-                detectedPortsSemaphore.WaitAsync(cancellationToken);
-                return CompletingPortAdvertisementAsync();
+                // The semaphore is released only when this wait has acquired it.
+                await detectedPortsSemaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
+                acquired = true;
             }
             catch (OperationCanceledException)
             {
-                return CompletingPortAdvertisementAsync();
             }
             finally
             {
                 // Once disposed, the semaphore cannot be released; releasing it would throw.
-                if (!disposed)
+                if (acquired && !disposed)
                 {
                     detectedPortsSemaphore.Release();
                 }
             }
+
+            await CompletingPortAdvertisementAsync().ConfigureAwait(false);
         }
 
         private async Task AddPortAsync(AdvertiseInformation advertiseInformation)
@@ -214,12 +215,12 @@ namespace Syrora.MpHal.HIConnectionManager
                         }
                     }
 
-                    // The counter is not atomic, so with a parallelism above one, concurrent
-                    // handlers can lose increments.
-                    numberOfAdvertisements++;
+                    // The counter is incremented atomically, so concurrent handlers keep every
+                    // increment.
+                    var currentNumberOfAdvertisements = Interlocked.Increment(ref numberOfAdvertisements);
                     // Example: with a limit of 3 known ports, the third finished flow completes
                     // the block, and ports already queued still run.
-                    if (stopAfterNumberOfAdvertisements > 0 && numberOfAdvertisements >= stopAfterNumberOfAdvertisements)
+                    if (stopAfterNumberOfAdvertisements > 0 && currentNumberOfAdvertisements >= stopAfterNumberOfAdvertisements)
                     {
                         logger?.Debug(() => $"The maximum number of callbacks ({stopAfterNumberOfAdvertisements}) has been reached. Stopping detection.");
                         advertisements.Complete();
