@@ -23,8 +23,16 @@ namespace Syrora.MpHal.HiidTransformationEngine
         public override HiidData Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
         {
             // Deserializing with the same options that hold this converter would call Read again,
-            // so those options must not contain it.
-            return JsonSerializer.Deserialize<HiidData>(ref reader, options);
+            // so a copy of the options without it is used.
+            var readOptions = new JsonSerializerOptions(options);
+            for (int i = readOptions.Converters.Count - 1; i >= 0; i--)
+            {
+                if (readOptions.Converters[i] is HiidDataConverter)
+                {
+                    readOptions.Converters.RemoveAt(i);
+                }
+            }
+            return JsonSerializer.Deserialize<HiidData>(ref reader, readOptions);
         }
 
         public override void Write(Utf8JsonWriter writer, HiidData value, JsonSerializerOptions options)
