@@ -154,7 +154,11 @@ internal class HiidTransformationEngine : IHiidTransformationEngine
                 var propertyName = $"HIID.{propertyGroup.Name}.{propertyValue.Name}";
 
                 var propertyDefinition = hiidDefinitionCollection.GetProperty(propertyName);
-                // An unknown property name yields a null definition here and fails on this call.
+                // An unknown property name yields a null definition here and is skipped.
+                if (propertyDefinition == null)
+                {
+                    continue;
+                }
                 var value = propertyDefinition.FromJson(propertyValue);
                 // Add throws on a duplicate key if the same group and property appear twice.
                 parameters.Add(propertyName, value);
