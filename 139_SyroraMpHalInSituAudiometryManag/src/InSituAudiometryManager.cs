@@ -58,12 +58,19 @@ namespace Syrora.MpHal.InSituAudiometryManager
                 await syncLock.WaitAsync().ConfigureAwait(false);
 
                 // The controller is registered before ActivateAsync runs on it. If activation then
-                // throws, it stays in the map: a second ActivateAsync on the same key throws
-                // "already running", and the tone and talk-over calls still find it, until
-                // DeactivateAsync removes it.
+                // throws, it is removed from the map again, so the session and port do not count
+                // as active and a later ActivateAsync on the same key can run.
                 var inSituController = this.CreateInSituController(sessionId, port);
 
-                await inSituController.ActivateAsync().ConfigureAwait(false);
+                try
+                {
+                    await inSituController.ActivateAsync().ConfigureAwait(false);
+                }
+                catch
+                {
+                    this.controllers.TryRemove(GetKey(sessionId, port), out _);
+                    throw;
+                }
             }
             catch (OperationCanceledException ex)
             {
