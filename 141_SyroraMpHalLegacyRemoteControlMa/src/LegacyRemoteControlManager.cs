@@ -85,11 +85,8 @@ public class LegacyRemoteControlManager : ILegacyRemoteControlManager, IDisposab
         // that was never activated.
         var stateChangeLock = stateChangeLocks.GetOrAdd((sessionId, port), new SemaphoreSlim(1));
         ILegacyRemoteControlEventCallbackHandler legacyRemoteControlEventCallbackHandler = new LegacyRemoteControlEventCallbackHandler(new ExternalCallbackWrapper(logger), logger);
-        // GetOrAdd keeps the handler already stored for this pair, yet the freshly created handler
-        // is the one subscribed and passed to the state below; after a repeated activation the
-        // stored handler and the active one can differ, and DeactivateAsync unsubscribes only the
-        // stored one.
-        callbacks.GetOrAdd((sessionId, port), legacyRemoteControlEventCallbackHandler);
+        // The freshly created handler is stored below once activation is permitted, replacing any
+        // handler from an earlier activation, so DeactivateAsync unsubscribes the active one.
         try
         {
             // WaitAsync sits inside the try, so Release in the finally runs even when the wait
@@ -98,6 +95,7 @@ public class LegacyRemoteControlManager : ILegacyRemoteControlManager, IDisposab
             // Checked only after the lock is held, so two concurrent activations of the same pair
             // cannot both pass this check.
             ValidateStateNotActivated(sessionId, port);
+            callbacks[(sessionId, port)] = legacyRemoteControlEventCallbackHandler;
             // Subscribing before the state transition means notifications raised while the device
             // is being activated already reach clients. If activation throws, the subscription
             // stays in place.
