@@ -51,10 +51,11 @@ namespace Syrora.MpHal.MediumService.Android.Configuration
 					return; 
 				}
 
-				// Reads the JSON flat: every property name, at any depth, becomes a key whose
-				// value is read from the next token.
+				// Reads the JSON into keys: names of nested objects are joined with the key
+				// delimiter, and a scalar value is kept as its text.
 				System.ReadOnlySpan<byte> bytes = System.Text.Encoding.UTF8.GetBytes(json);
 				var reader = new System.Text.Json.Utf8JsonReader(bytes);
+				var path = new System.Collections.Generic.Stack<string>();
 
 				while (reader.Read())
 				{
@@ -64,14 +65,31 @@ namespace Syrora.MpHal.MediumService.Android.Configuration
 
 						reader.Read();
 
-						// GetString throws for a non-string value, such as a number or an object;
-						// the catch below then stops loading, but the keys added before it are
-						// kept.
-						var value = reader.GetString();
+						if (reader.TokenType == System.Text.Json.JsonTokenType.StartObject)
+						{
+							path.Push(key);
+							continue;
+						}
+
+						if (reader.TokenType == System.Text.Json.JsonTokenType.StartArray)
+						{
+							reader.Skip();
+							continue;
+						}
+
+						// A string is unescaped, null stays null, and a number or boolean keeps
+						// its raw text.
+						var value = reader.TokenType == System.Text.Json.JsonTokenType.String ? reader.GetString()
+							: reader.TokenType == System.Text.Json.JsonTokenType.Null ? null
+							: System.Text.Encoding.UTF8.GetString(reader.ValueSpan);
 
 						// A repeated key makes Data.Add throw, which also ends the load at that
 						// point.
-						Data.Add(key, value);
+						Data.Add(ConfigurationPath.Combine(path.Reverse().Append(key)), value);
+					}
+					else if (reader.TokenType == System.Text.Json.JsonTokenType.EndObject && path.Count > 0)
+					{
+						path.Pop();
 					}
 				}
 			}
