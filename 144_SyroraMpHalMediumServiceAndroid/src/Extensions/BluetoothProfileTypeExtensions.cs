@@ -17,9 +17,9 @@ namespace Syrora.MpHal.MediumService.Android.Extensions
 					return global::Android.Bluetooth.ProfileType.Gatt;
 				case BluetoothProfileType.GattServer:
 					return global::Android.Bluetooth.ProfileType.GattServer;
-				// GattClient maps to Android's Health profile type, not to a GATT member.
+				// GattClient maps to Android's Gatt profile type; Android has no separate client member.
 				case BluetoothProfileType.GattClient:
-					return global::Android.Bluetooth.ProfileType.Health;
+					return global::Android.Bluetooth.ProfileType.Gatt;
 				case BluetoothProfileType.Headset:
 					return global::Android.Bluetooth.ProfileType.Headset;
 				case BluetoothProfileType.A2dp:
