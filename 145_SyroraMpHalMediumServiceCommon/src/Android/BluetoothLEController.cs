@@ -344,8 +344,7 @@ using Syrora.MpHal.MediumService.Protocol;
 
         private void DetectFlowOnGattErrorOccurred(object sender, DeviceGattErrorEventArgs e)
         {
-            // GattNotify is dereferenced without a null check here, unlike in the other handlers.
-            GattNotify.NotifyGattErrorOccurred(ConnectionId, e.Port, e.GattStatusCode, e.GattErrorDescription, e.ErrorId, e.Context);
+            GattNotify?.NotifyGattErrorOccurred(ConnectionId, e.Port, e.GattStatusCode, e.GattErrorDescription, e.ErrorId, e.Context);
         }
 
         private void ClearDevices()
@@ -501,7 +500,7 @@ using Syrora.MpHal.MediumService.Protocol;
                 // LocateBondedDevices pass retries it. Other exceptions are only logged, which
                 // leaves the device in Devices and stops it from being checked again.
                 Devices.TryRemove(bluetoothDevice.Address, out _);
-                GattNotify.NotifyGattErrorOccurred(ConnectionId, bluetoothDevice.Address, (int)oe.GattStatus, oe.GattStatus.ToString(), ErrorId.VerifyingGalmeriaIdFailed, operationExecutor.GetContext(bluetoothDevice.Address));
+                GattNotify?.NotifyGattErrorOccurred(ConnectionId, bluetoothDevice.Address, (int)oe.GattStatus, oe.GattStatus.ToString(), ErrorId.VerifyingGalmeriaIdFailed, operationExecutor.GetContext(bluetoothDevice.Address));
             }
             catch (Exception ex)
             {
