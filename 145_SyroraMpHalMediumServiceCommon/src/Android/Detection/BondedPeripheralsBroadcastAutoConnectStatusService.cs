@@ -205,9 +205,12 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
                 logger?.Debug(() => "Detach from IBleDevice.GattConnectionStateChange: " + device.Address, caller: nameof(Device_GattConnectionStateChange));
                 device.GattConnectionStateChange -= Device_GattConnectionStateChange;
                 logger?.Debug("Direct connect failed, try again with AutoConnect.", caller: nameof(Device_GattConnectionStateChange));
-                // Runs on the device's event thread without taking the lock, even though it
-                // changes delayedConnectTimers.
-                SetupAutoConnectOnDisconnected(device.Address, true);
+                // Runs on the device's event thread and takes the lock, because it changes
+                // delayedConnectTimers.
+                lock (locker)
+                {
+                    SetupAutoConnectOnDisconnected(device.Address, true);
+                }
             }
         }
 
