@@ -148,7 +148,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
                         logger?.Debug(() => $"Peripheral stateChange {args.DeviceAddress}: Acl-Disconnected");
                         // Cancels any pending delayed connect, since DelayedConnect only acts if
                         // the entry is still listed.
-                        delayedConnections.Remove(args.DeviceAddress);
+                        delayedConnections.RemoveAll(a => a == args.DeviceAddress);
                         HandleNewlyDisconnected(args.DeviceAddress);
                         break;
                 }
@@ -201,11 +201,11 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
         /// </summary>
         private void HandleNewlyDisconnected(string deviceAddress)
         {
-            if (portsToMonitor.Contains(deviceAddress) && connectedDevices.Contains(deviceAddress))
+            bool wasConnected = connectedDevices.Remove(deviceAddress);
+            if (portsToMonitor.Contains(deviceAddress) && wasConnected)
             {
                 logger?.Debug(() => $"Notify stateChange {deviceAddress} Disconnected");
                 BleStateChangeCallback?.BleDeviceDisconnected(deviceAddress, "");
-                connectedDevices.Remove(deviceAddress);
             }
         }
 
