@@ -110,8 +110,11 @@ namespace Syrora.MpHal.MediumService.Common.Android.Device
         /// </summary>
         internal void Reconnect(bool autoConnect)
         {
-            this.Disconnect(forceExecute: true);
-            this.Gatt.Close();
+            if (this.Gatt != null)
+            {
+                this.Disconnect(forceExecute: true);
+                this.Gatt.Close();
+            }
             this.Gatt = this.BluetoothDevice.ConnectGatt(autoConnect);
         }
 
@@ -155,6 +158,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.Device
         internal void BondCleanup()
         {
             this.BondingCleanupInitiated = true;
+            this.BondingCancellationToken?.Cancel();
             this.BondingCancellationToken = this.scheduledTaskFactory.CreateDelayTask(
                 TimeSpan.FromSeconds(this.DeviceConnectionParameters.BondReleaseTimeout), () =>
                 {
