@@ -128,9 +128,10 @@ namespace Syrora.MpHal.MediumService.Common.Android.Device.State
                 }
 
                 // Checked after adding, so the 16th entry trips it while 15 are allowed; that
-                // entry stays in the dictionary when this throws.
+                // entry is removed again before this throws.
                 if (this.IsNotificationsEnabled.Count > this.MaxCharacteristicNotifications)
                 {
+                    this.IsNotificationsEnabled.TryRemove(characteristic.Uuid, out _);
                     this.Logger?.Error($"Notification with UUID {characteristic.Uuid} cannot be enabled. Maximum characteristics notification count ({this.MaxCharacteristicNotifications}) is reached, failing");
                     throw new MaxCharacteristicNotificationException($"Maximum characteristics notification count ({this.MaxCharacteristicNotifications}) is reached");
                 }
