@@ -80,7 +80,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.OperationExecutor.CommandRes
                                     this.logger?.Debug(
                                         () => "[ScanningStateTracker] Connect command received when scanning - trying to suspend the scan.");
                                     // The awaited set is shared with the new suspended state, so
-                                    // devices discovered earlier stay awaited.
+                                    // devices awaited earlier stay awaited.
                                     var newState = a.SuspendUntilDeviceIsDetected(connectCommand.Device);
                                     // AddCommandAtHead prepends, so the connect is added first and
                                     // the stop is then put in front of it: the stop goes out
@@ -207,7 +207,7 @@ namespace Syrora.MpHal.MediumService.Common.Android.OperationExecutor.CommandRes
         private class ScannerStateActive : ScannerState
         {
             /// <summary>
-            /// Keyed by device address, so a device discovered or connected again does not add a
+            /// Keyed by device address, so a device connected again does not add a
             /// second entry.
             /// </summary>
             private readonly ConcurrentDictionary<string, IBleDevice> devicesToWaitFor;
@@ -222,7 +222,6 @@ namespace Syrora.MpHal.MediumService.Common.Android.OperationExecutor.CommandRes
 
             public override void DeviceDiscovered(IBleDevice device)
             {
-                this.devicesToWaitFor.TryAdd(device.Address, device);
             }
 
             public SuspendedScanningState SuspendUntilDeviceIsDetected(IBleDevice device)
@@ -257,7 +256,6 @@ namespace Syrora.MpHal.MediumService.Common.Android.OperationExecutor.CommandRes
 
             public override void DeviceDiscovered(IBleDevice device)
             {
-                this.devicesToWaitFor.TryAdd(device.Address, device);
             }
 
             public (Alternative<BluetoothCommand>, ScannerState) OnResponse(IBluetoothResponse response)
