@@ -61,9 +61,9 @@ namespace Syrora.MpHal.MediumService.Common.Android.OperationExecutor
         {
             var disposeCommand = new DisposeCommand();
 
-            // With an empty queue nothing can still need a reply, so the block is completed
-            // directly without a dispose round trip.
-            if (messageQueue.InputCount > 0)
+            // With an empty queue and no command in flight nothing can still need a reply, so the
+            // block is completed directly without a dispose round trip.
+            if (messageQueue.InputCount > 0 || state.Match(_ => false, _ => true, _ => false))
             {
                 // The dispose command is queued behind pending messages, so earlier commands run
                 // before the block is completed.
