@@ -177,9 +177,8 @@ public class SerialOperationExecutorsPool : ISerialOperationExecutorsPool, IBlue
 
         if (string.IsNullOrWhiteSpace(address))
         {
-            // Broadcasts reach every per-device executor but skip the default entry, so the shared
-            // executor gets no unaddressed messages.
-            this.deviceSerialOperationExecutor.Where(device => !DefaultDeviceAddress.Equals(device.Key)).ToList().ForEach(device => device.Value.Value.PostMessage(message));
+            // Broadcasts reach every executor, including the shared default entry.
+            this.deviceSerialOperationExecutor.ToList().ForEach(device => device.Value.Value.PostMessage(message));
             
             return;
         }
