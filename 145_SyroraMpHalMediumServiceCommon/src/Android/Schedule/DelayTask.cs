@@ -52,10 +52,19 @@ namespace Syrora.MpHal.MediumService.Common.Android.Schedule
                 return;
             }
 
-            tokenSource?.Dispose();
+            tokenSource?.Cancel();
             // Task.Dispose throws if the task is still running, so cancel it and let it finish
             // before disposing.
+            try
+            {
+                CompletionTask?.Wait();
+            }
+            catch (AggregateException)
+            {
+            }
+
             CompletionTask?.Dispose();
+            tokenSource?.Dispose();
             disposed = true;
         }
     }
