@@ -113,14 +113,17 @@ public sealed class ControllerSemaphore : IDisposable
             {
                 // This path runs on a repeated close. The caller does not keep the locks, so
                 // everything just taken is released and false is returned.
-                foreach (var portLock in portLocks.Values)
+                lock (portLocksSyncToken)
                 {
-                    portLock.Release();
-                }
+                    foreach (var portLock in portLocks.Values)
+                    {
+                        portLock.Release();
+                    }
 
-                if (!disposed)
-                {
-                    mediumLock.Release();
+                    if (!disposed)
+                    {
+                        mediumLock.Release();
+                    }
                 }
 
                 return false;
