@@ -35,6 +35,7 @@ namespace Syrora.MpHal.MediumService.Common
                 // If the wait throws or the connection id is missing, the result is Failure with
                 // the exception text and null characteristics.
                 portLocked = await controllerSemaphoreContainer.WaitPortAsync(connectionId, port).ConfigureAwait(false);
+                if (!portLocked) throw new InvalidOperationException($"Port {port} could not be locked for connection {connectionId}.");
                 gattCharacteristics = await mediumControllers[connectionId].ReadGattCharacteristicsAsync(port).ConfigureAwait(false);
             }
             catch (Exception ex)
@@ -70,6 +71,7 @@ namespace Syrora.MpHal.MediumService.Common
                 // The controller's own response is returned as is; only exceptions are turned into
                 // a Failure response.
                 portLocked = await controllerSemaphoreContainer.WaitPortAsync(connectionId, port).ConfigureAwait(false);
+                if (!portLocked) throw new InvalidOperationException($"Port {port} could not be locked for connection {connectionId}.");
                 return await mediumControllers[connectionId].GetGattServiceUidsAsync(port).ConfigureAwait(false);
             }
             catch (Exception ex)
