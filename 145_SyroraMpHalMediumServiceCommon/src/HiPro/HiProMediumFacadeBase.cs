@@ -145,7 +145,15 @@ namespace Syrora.MpHal.MediumService.Common.HiPro
                }
                catch (MediumException)
                {
-                  this.hiproWrapper.DoLogout();
+                  try
+                  {
+                     this.hiproWrapper.DoLogout();
+                  }
+                  finally
+                  {
+                     this.isOpen = false;
+                  }
+
                   throw;
                }
             }
