@@ -118,6 +118,10 @@ namespace Syrora.MpHal.MediumService.Common.HiPro
                         return false;
                     }
                 }
+                else
+                {
+                    return false;
+                }
             }
             catch (Exception ex) when (!(ex is MediumException))
             {
