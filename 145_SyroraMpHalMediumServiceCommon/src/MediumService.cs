@@ -508,9 +508,11 @@ namespace Syrora.MpHal.MediumService.Common
                     // Medium is reused. Reopen if not open
                     if (isReused && !await mediumController.GetIsOpenAsync().ConfigureAwait(false))
                     {
+                        var reopenProperties = LoadMediumProperties(mediumConnection);
+                        UpdateMediumPropertiesFromMediumConnection(reopenProperties, mediumConnection);
                         await InitializeMediumControllerAsync(
                             mediumController,
-                            LoadMediumProperties(mediumConnection), mediumConnection, applicationId,
+                            reopenProperties, mediumConnection, applicationId,
                             cancellationToken).ConfigureAwait(false);
                     }
                 }
@@ -636,8 +638,8 @@ namespace Syrora.MpHal.MediumService.Common
         {
             IEnumerable<KeyValuePair<string, MediumProperty>> properties;
             bool mediumIsOpen;
-            // This waits on the medium lock but releases it in the finally even when the wait
-            // failed. Everything else in the method checks mediumIsOpen before using the
+            // This waits on the medium lock and releases it in the finally only when the wait
+            // succeeded. Everything else in the method checks mediumIsOpen before using the
             // controller.
             mediumIsOpen = await controllerSemaphoreContainer.WaitMediumAsync(connectionId).ConfigureAwait(false);
             // controller exists?
@@ -660,7 +662,10 @@ namespace Syrora.MpHal.MediumService.Common
             }
             finally
             {
-                controllerSemaphoreContainer.Release(connectionId);
+                if (mediumIsOpen)
+                {
+                    controllerSemaphoreContainer.Release(connectionId);
+                }
             }
             return new ReadOnlyDictionary<string, MediumProperty>(
                     properties.ToDictionary(kv => kv.Key, kv => kv.Value)
@@ -720,10 +725,9 @@ namespace Syrora.MpHal.MediumService.Common
                     return cancellationTokenSource;
                 });
 
-            // This returns null, not a completed Task, when no detection service was injected.
-            // Awaiting the result then throws.
+            // This returns a completed Task when no detection service was injected.
             return this.mediumDetection?.DetectMediumsAsync(mediumDetectionCallbackHandler, scanMethod,
-                cancellationTokenSource, mediums);
+                cancellationTokenSource, mediums) ?? Task.CompletedTask;
         }
 
         /// <inheritdoc />
