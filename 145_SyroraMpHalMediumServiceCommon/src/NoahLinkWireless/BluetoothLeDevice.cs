@@ -137,6 +137,7 @@ namespace Syrora.MpHal.MediumService.Common.NoahLinkWireless
                     {
                         retryConnect = false;
                         logger?.Debug(() => $"Giving up on connect on Port: '{this.Port}', Exception: " + e.Message);
+                        throw;
                     }
                 }
                 while (retryConnect);
@@ -361,7 +362,7 @@ namespace Syrora.MpHal.MediumService.Common.NoahLinkWireless
                 this.logger?.Debug("DoDiscoveredServiceAsync() -> SetDeviceType(BluetoothLeDevice.fittingDongle)");
                 await this.SetDeviceType(BluetoothLeDevice.FittingDongle).ConfigureAwait(false);
             }
-            catch (InvalidOperationException ioe)
+            catch (Exception ioe) when (ioe is InvalidOperationException || ioe is KeyNotFoundException)
             {
                 this.logger?.Debug("Service or characteristic wasn't found: ", ioe.Message);
             }
@@ -384,14 +385,15 @@ namespace Syrora.MpHal.MediumService.Common.NoahLinkWireless
                     // The configured supervision timeout is used when present; otherwise 5000 is
                     // passed.
                     FittingService = mediumConfiguration != null && mediumConfiguration.SupervisionTimeout != null ? new Bluetooth.FittingService(loggerProvider, this, new CryptoProvider(), (int)mediumConfiguration.SupervisionTimeout) : new Bluetooth.FittingService(loggerProvider, this, new CryptoProvider(), 5000);
-                    // Two bytes are reserved for the opcode, for example 247 becomes 245. This
-                    // happens only when the fitting service is first created.
-                    Mtu -= 2;
-                } //Take into account that we need room for the opcode 
+                }
+
+                // Two bytes are reserved for the opcode, for example 247 becomes 245. This
+                // happens after every MTU negotiation.
+                Mtu -= 2; //Take into account that we need room for the opcode 
 
                 this.logger?.Debug("DoDiscoveredServiceAsync() -> ReadPlatformTargetUID()");
             }
-            catch (InvalidOperationException ioe)
+            catch (Exception ioe) when (ioe is InvalidOperationException || ioe is KeyNotFoundException)
             {
                 this.logger?.Debug("Service or characteristic wasn't found: ", ioe.Message);
             }
@@ -647,6 +649,7 @@ namespace Syrora.MpHal.MediumService.Common.NoahLinkWireless
             if (!this.characteristicsByServiceUuid.ContainsKey(serviceUuid))
             {
                 logger?.Warn(() => $"Trying to enable='{enable}' notifications, but service with UUID {serviceUuid} is missing.");
+                return;
             }
 
             foreach (var characteristicUuid in characteristicUuids)
