@@ -24,9 +24,9 @@ public abstract class BondingManagerBase : IBondingManager
                     return Enumerable.Empty<IDeviceIdentity>();
                 }
 
-                // Ordered by bonding time, oldest first. The query is lazy and runs after the lock
-                // is released, so callers that need a stable snapshot should materialise it.
-                return deviceIdentities.Values.OrderBy(kv => kv.Value).Select(kvp => kvp.Key);
+                // Ordered by bonding time, oldest first. The result is a snapshot taken while the
+                // lock is held.
+                return deviceIdentities.Values.OrderBy(kv => kv.Value).Select(kvp => kvp.Key).ToList();
             }
         }
     }
