@@ -424,11 +424,16 @@ namespace Syrora.MpHal.MediumService.Common.NoahLinkWireless
                     return;
                 }
 
-                // The lock is taken after the initialized check, so two opens racing past that
-                // check would each create a device under the lock in turn.
+                // The lock is taken after the initialized check, so the check is repeated under
+                // the lock and only the first of two racing opens creates a device.
                 await cpDeviceLock.WaitAsync(cancellation.Token).ConfigureAwait(false);
                 try
                 {
+                    if (IsCPDeviceInitialized)
+                    {
+                        return;
+                    }
+
                     device = await CreateDeviceAsync(mediumConnection).ConfigureAwait(false);
                     await device.InitializeAsync().ConfigureAwait(false);
                     IsCPDeviceInitialized = true;
