@@ -21,8 +21,8 @@ namespace Syrora.MpHal.MediumService.Common
             // hashed whole, whatever their length.
             using (var inputSha256 = SHA256.Create())
             {
-                // The output copy buffer has key.Length bytes.
-                var inputToHash = new byte[key.Length];
+                // The output copy buffer is as long as the longer block.
+                var inputToHash = new byte[System.Math.Max(block1.Length, block2.Length)];
                 _ = inputSha256.TransformBlock(block1, 0, block1.Length, inputToHash, 0);
                 _ = inputSha256.TransformBlock(block2, 0, block2.Length, inputToHash, 0);
                 // Hash is only readable after this final call; an empty key still completes the
