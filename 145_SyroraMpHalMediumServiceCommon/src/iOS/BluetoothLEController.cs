@@ -82,7 +82,7 @@ namespace Syrora.MpHal.MediumService.Common.iOS
                 {
                     await callback.WaitForDetectionCompletion().ConfigureAwait(false);
                     bondedPeripheralsStatusService.ResumeNotificationsAfterDetection(knownBlePorts);
-                }, token), token, logger);
+                }), token, logger);
             }
         }
 
