@@ -144,13 +144,21 @@ namespace Syrora.MpHal.MediumService.Common.iOS
             // the update goes out as a notification, so a read response that arrives after its
             // read timed out is reported as a notification.
             if (pendingCharacteristicReads.TryGetValue(args.Characterteristic.Uuid, out var reads) &&
-                reads.TryTake(out var taskWithTimeOut))
+                TryTakePendingRead(reads, out var taskWithTimeOut))
             {
                 HandleReadCharacteristicResponse(args, taskWithTimeOut);
             }
             else
             {
                 HandleNotification(args);
+            }
+        }
+
+        private static bool TryTakePendingRead(BlockingCollection<TaskWithTimeOut<byte[]>> reads, out TaskWithTimeOut<byte[]> taskWithTimeOut)
+        {
+            lock (reads)
+            {
+                return reads.TryTake(out taskWithTimeOut);
             }
         }
 
@@ -260,6 +268,7 @@ namespace Syrora.MpHal.MediumService.Common.iOS
                 // Disconnects during connect are reported through the local handlers in
                 // DoConnectAsync instead. Dispose detaches it, and removing a handler that was
                 // never attached does nothing.
+                bluetoothLEController.CentralManager.DisconnectedPeripheral -= DisconnectedPeripheral;
                 bluetoothLEController.CentralManager.DisconnectedPeripheral += DisconnectedPeripheral;
             }
             catch (Exception ex)
@@ -1012,10 +1021,13 @@ namespace Syrora.MpHal.MediumService.Common.iOS
                 // This removes the queued read when no response took it, so the capacity-1 slot is
                 // free for the next read and a late update is not matched to a read that has
                 // ended. When the response arrived, UpdatedCharacteristicValue has already taken
-                // the entry and TryTake returns false.
-                if (pendingReads.TryTake(out _))
+                // the entry and nothing is removed here.
+                lock (pendingReads)
                 {
-                    Logger?.Warn($"The read response for characteristic {characteristic.Uuid} was not handled within the allocated time");
+                    if (pendingReads.Contains(taskWithTimeOut) && pendingReads.TryTake(out _))
+                    {
+                        Logger?.Warn($"The read response for characteristic {characteristic.Uuid} was not handled within the allocated time");
+                    }
                 }
             }
 
@@ -1583,7 +1595,7 @@ namespace Syrora.MpHal.MediumService.Common.iOS
             private readonly string port;
             protected readonly string MessagePrefix;
             private readonly int timeout;
-            protected readonly TaskCompletionSource<T> source;
+            protected TaskCompletionSource<T> source;
 
             internal TaskWithTimeOut(ILogger? logger, string port, string messagePrefix, int timeout = SupervisionTimeoutInMilliseconds)
             {
@@ -1727,6 +1739,7 @@ namespace Syrora.MpHal.MediumService.Common.iOS
                     {
                         retryCount--;
                         Logger?.Warn(FormattableString.Invariant($"{MessagePrefix} failed. Retrying because {e.Message}. Remaining attempts {retryCount}."));
+                        source = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
                     }
 
                     // The delay is reached only after a caught failure, because a successful
