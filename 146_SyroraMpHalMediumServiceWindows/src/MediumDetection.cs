@@ -183,7 +183,7 @@ namespace Syrora.MpHal.MediumService.Windows
                     cts.Token,
                     TaskCreationOptions.LongRunning,
                     TaskScheduler.Current
-                ).ContinueWith(task =>
+                ).Unwrap().ContinueWith(task =>
                 {
                     if (task.IsFaulted)
                     {
@@ -388,7 +388,8 @@ namespace Syrora.MpHal.MediumService.Windows
             IMediumController controller = mediumControllerFactory.Create(connection);
             if (controller is IExtendedMediumController mediumController)
             {
-
+                try
+                {
                 var mediums = await mediumController.DetectProgrammingDeviceAsync(onlyOneOfEachDevice, cancellationToken).ConfigureAwait(false);
                 foreach (IDictionary<string, string> md in mediums)
                 {
@@ -423,9 +424,12 @@ namespace Syrora.MpHal.MediumService.Windows
                     availabilityChangedNotifications.Add(programmingMedium);
                 }
 
-                // Release is reached only when every device was processed. If cancellation is
-                // thrown inside the loop, release is skipped.
-                await mediumControllerFactory.ReleaseAsync(mediumController).ConfigureAwait(false);
+                }
+                finally
+                {
+                    // Release runs on every path, including cancellation and failure.
+                    await mediumControllerFactory.ReleaseAsync(mediumController).ConfigureAwait(false);
+                }
             }
 
             // Availability callbacks are sent only after the whole medium has been processed, and
@@ -457,17 +461,22 @@ namespace Syrora.MpHal.MediumService.Windows
                     usbEventHandler.Value.UnhookUsbEvents();
                 }
 
-                await mediumController.UpgradeMediumAsync(mediumUpgradeCallbackHandler, connectionString).ConfigureAwait(false);
-
-                if (mediumAvailabilityCallbacks.Any())
+                try
                 {
-                    usbEventHandler.Value.HookUsbEvents();
+                    await mediumController.UpgradeMediumAsync(mediumUpgradeCallbackHandler, connectionString).ConfigureAwait(false);
                 }
+                finally
+                {
+                    if (mediumAvailabilityCallbacks.Any())
+                    {
+                        usbEventHandler.Value.HookUsbEvents();
+                    }
 
-                await mediumControllerFactory.ReleaseAsync(mediumController).ConfigureAwait(false);
-                // The controller is disposed after release only here in the upgrade path. The scan
-                // paths call release only.
-                mediumController.Dispose();
+                    await mediumControllerFactory.ReleaseAsync(mediumController).ConfigureAwait(false);
+                    // The controller is disposed after release only here in the upgrade path. The scan
+                    // paths call release only.
+                    mediumController.Dispose();
+                }
             }
         }
 
@@ -587,7 +596,7 @@ namespace Syrora.MpHal.MediumService.Windows
                                     numRetries--;
 
                                     var detectTask = mediumController.DetectProgrammingDeviceAsync(false, cancellationTokenSource.Token);
-                                    await detectTask.ConfigureAwait(false);
+                                    await Task.WhenAny(detectTask).ConfigureAwait(false);
 
                                     if (detectTask.Status == TaskStatus.RanToCompletion)
                                     {
