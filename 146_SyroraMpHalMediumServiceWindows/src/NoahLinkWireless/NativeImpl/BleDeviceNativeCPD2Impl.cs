@@ -285,11 +285,11 @@ namespace Syrora.MpHal.MediumService.Windows.NoahLinkWireless.NativeImpl
             await RestoreBondAsync().ConfigureAwait(false);
         }
 
-        public Task<int> NegotiateMTUAsync()
+        public async Task<int> NegotiateMTUAsync()
         {
             try
             {
-                return this.nativeBleDevice.NegotiateMTUAsync(512);
+                return await this.nativeBleDevice.NegotiateMTUAsync(512).ConfigureAwait(false);
             }
             catch (CPDTimeoutException ex)
             {
@@ -436,13 +436,13 @@ namespace Syrora.MpHal.MediumService.Windows.NoahLinkWireless.NativeImpl
             return this.nativeBleDevice.WriteValueWithoutResponseAsync(characteristic, data);
         }
 
-        public Task WriteValueWithResponseAsync(ICharacteristicWrapper characteristicWrapper, byte[] data)
+        public async Task WriteValueWithResponseAsync(ICharacteristicWrapper characteristicWrapper, byte[] data)
         {
             var characteristic = (characteristicWrapper as CharacteristicNativeCPD2Impl)?.Characteristic;
             
             try
             {
-                return this.nativeBleDevice.WriteValueAsync(characteristic, data);
+                await this.nativeBleDevice.WriteValueAsync(characteristic, data).ConfigureAwait(false);
             }
             catch (ReSound.Nibelung.ATT.Exceptions.Response.AttErrorResponseException rewrapCustomException)
             {
