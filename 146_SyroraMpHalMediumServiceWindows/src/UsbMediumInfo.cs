@@ -36,7 +36,7 @@ namespace Syrora.MpHal.MediumService.Windows
         /// <summary>
         /// Gets the available programming mediums.
         /// </summary>
-        public static IEnumerable<ProgrammingMediumInfo> AvailableProgrammingMediums { get; } = GetKnownUsbDevices(true);
+        public static IEnumerable<ProgrammingMediumInfo> AvailableProgrammingMediums => GetKnownUsbDevices(true);
 
         /// <summary>
         /// Gets the WMI class name of a USB device.
@@ -109,7 +109,7 @@ namespace Syrora.MpHal.MediumService.Windows
         private static IEnumerable<ProgrammingMediumInfo> GetKnownUsbDevices(bool onlyOneOfEachDevice, ILogger logger = null)
         {
             // Keys join the matched PID and VID, e.g. "PID_0012VID_0C33", so one key stands for
-            // one device kind.
+            // one device kind; when every device is wanted, the device ID is the key instead.
             Dictionary<string, ProgrammingMediumInfo> foundUsbDevices = new();
             try
             {
@@ -186,7 +186,7 @@ namespace Syrora.MpHal.MediumService.Windows
                             }
 
                             foundUsbDevice.IsAvailable = true;
-                            foundUsbDevices.Add(mediumKey, foundUsbDevice);
+                            foundUsbDevices.Add(onlyOneOfEachDevice ? mediumKey : deviceId, foundUsbDevice);
                         }
                     }
                     catch (Exception ex)
