@@ -18,12 +18,12 @@ namespace Syrora.MpHal.MediumService
         }
 
         [DataMember]
-        public MediumResponseStatus Status { get; }
+        public MediumResponseStatus Status { get; private set; }
 
         [DataMember]
-        public string StatusDescription { get; }
+        public string StatusDescription { get; private set; }
 
         [DataMember]
-        public IReadOnlyDictionary<string, string> GattCharacteristics { get; }
+        public IReadOnlyDictionary<string, string> GattCharacteristics { get; private set; }
     }
 }
