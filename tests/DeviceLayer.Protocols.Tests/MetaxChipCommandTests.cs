@@ -59,4 +59,33 @@ public class MetaxChipCommandTests
         Assert.Equal("quiet", state["mode"]);
         Assert.Equal(new object[] { 1u, 2u }, (object[])state["steps"]);
     }
+
+    private const string ServiceLevelCommandMap = """
+        <contract>
+          <service serviceId="0x21">
+            <protocol name="read_status">
+              <opcode value="0x40" />
+              <output slotName="status" valueType="Int" />
+              <decoder firstStep="status">
+                <step stepName="status" action="getDataInt" targetSlot="status">
+                  <argument value="8" valueType="Int" />
+                </step>
+              </decoder>
+            </protocol>
+            <protocol name="store">
+              <opcode value="0x41">
+                <checkcode protocolTask="read_status" outlet="status" value="0" />
+              </opcode>
+            </protocol>
+          </service>
+        </contract>
+        """;
+
+    [Fact]
+    public void Command_outside_a_provider_is_linked_to_its_check_command()
+    {
+        var factory = new HICommandEventFactory(XDocument.Parse(ServiceLevelCommandMap));
+
+        Assert.NotNull(((IInternalHICommand)factory.CreateCommand("store")).CheckCommand);
+    }
 }

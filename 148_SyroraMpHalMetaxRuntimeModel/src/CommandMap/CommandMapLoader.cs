@@ -128,7 +128,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel.CommandMap
 
             // The name is rebuilt here the same way as in ParseName so it matches the stored
             // definition name.
-            var commandName = paraents.Any(string.IsNullOrEmpty) ? simpleName : string.Join(".", paraents) + "." + simpleName;
+            var commandName = string.IsNullOrEmpty(string.Join(".", paraents)) ? simpleName : string.Join(".", paraents) + "." + simpleName;
             var command = commands.Single(c => c.Name.Equals(commandName));
 
             var checkCommandName = check.ExtractStringFromAttribute("protocolTask");
