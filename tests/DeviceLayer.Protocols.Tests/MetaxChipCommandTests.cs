@@ -60,6 +60,38 @@ public class MetaxChipCommandTests
         Assert.Equal(new object[] { 1u, 2u }, (object[])state["steps"]);
     }
 
+    private const string NameCommandMap = """
+        <contract>
+          <service serviceId="0x20">
+            <provider name="info">
+              <protocol name="get_name">
+                <opcode value="0x30" />
+                <output slotName="status" valueType="Int" />
+                <output slotName="name" valueType="String" />
+                <decoder firstStep="status">
+                  <step stepName="status" action="getDataInt" targetSlot="status" nextStep="name">
+                    <argument value="8" valueType="Int" />
+                  </step>
+                  <step stepName="name" action="getDataString" targetSlot="name" />
+                </decoder>
+              </protocol>
+            </provider>
+          </service>
+        </contract>
+        """;
+
+    [Fact]
+    public void Chip_command_decodes_a_string_that_follows_the_status()
+    {
+        var factory = new HICommandEventFactory(XDocument.Parse(NameCommandMap));
+        var command = (IInternalHICommand)factory.CreateCommand("info.get_name");
+
+        command.DecodeResponse(new byte[] { 0x00, (byte)'L', (byte)'e', (byte)'f', (byte)'t', 0x00 });
+
+        Assert.Equal(0, command.GetResult<int>("status"));
+        Assert.Equal("Left", command.GetResult<string>("name"));
+    }
+
     private const string ServiceLevelCommandMap = """
         <contract>
           <service serviceId="0x21">

@@ -184,7 +184,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel.CommandMap
 
                 // If this is a negative number and it isn't already 32 bits,
                 // we expand the sign bits into the upper bits.
-                if (isNegative && numberOfBits >= 8 && numberOfBits < 32)
+                if (isNegative && numberOfBits < 32)
                 {
                     // For 8 bits, mask is 0xFF and upperBitMask is 0xFFFFFF00, so raw 0xFF becomes
                     // 0xFFFFFFFF, which is -1.
@@ -266,9 +266,8 @@ namespace Syrora.MpHal.MetaxRuntimeModel.CommandMap
                 throw new InvalidOperationException("String data was not zero terminated. Data: '" + string.Join(",", payloadBytes) + "'");
             }
 
-            // The count is the full length less one, not the bytes remaining, so this only fits
-            // when the cursor is still at zero.
-            byte[] temp = GetBytes(payloadBytes, payloadBytes.Count - 1);
+            // The count is the bytes from the cursor up to, but not including, the terminator.
+            byte[] temp = GetBytes(payloadBytes, payloadBytes.Count - 1 - position);
             string variableString = System.Text.Encoding.UTF8.GetString(temp);
 
             decoded[parameterName] = variableString;
