@@ -148,7 +148,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel.CommandMap
                 if (currentStep is StepAssignSource assignSourceStep)
                 {
                     ParameterDefinition parameterDefinition = definition.Parameters.GetParameter(currentStep.TargetSlot);
-                    parameters[parameterDefinition.Name] = assignSourceStep.SourceSlot;
+                    parameters[parameterDefinition.Name] = parameters[definition.Parameters.GetParameter(assignSourceStep.SourceSlot).Name];
                 }
 
                 if (currentStep is StepAssignValue assignValueStep)
