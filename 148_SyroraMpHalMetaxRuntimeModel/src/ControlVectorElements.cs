@@ -219,9 +219,9 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         /// <returns>The <see cref="bool"/>.</returns>
         public override bool Equals(object obj)
         {
-            // Compares against the wrapped variable, not this item, so an item equals the variable
-            // object it wraps.
-            return this.auxiliaryControlVariable.Equals(obj);
+            // Two items are equal when they wrap the same variable.
+            return obj is ControlVectorAuxiliaryItem other
+                && this.auxiliaryControlVariable.Equals(other.auxiliaryControlVariable);
         }
     }
 
@@ -556,8 +556,9 @@ namespace Syrora.MpHal.MetaxRuntimeModel
         /// <returns>The <see cref="bool"/>.</returns>
         public override bool Equals(object obj)
         {
-            // Compares against the wrapped variable, not this item.
-            return this.fillerControlVariable.Equals(obj);
+            // Two items are equal when they wrap the same variable.
+            return obj is ControlVectorFillerItem other
+                && this.fillerControlVariable.Equals(other.fillerControlVariable);
         }
     }
 
