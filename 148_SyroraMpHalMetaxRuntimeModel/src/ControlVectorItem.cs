@@ -73,7 +73,8 @@ namespace Syrora.MpHal.MetaxRuntimeModel
 
         public override bool Equals(object obj)
         {
-            return this.controlVariable.Equals(obj);
+            var item = obj as IControlVectorItem;
+            return item != null ? Equals(item) : this.controlVariable.Equals(obj);
         }
 
         public override string ToString()
