@@ -26,6 +26,7 @@ public class MetaxRuleTests
     [InlineData("-x*2+1", 4, -7)]
     [InlineData("max(x,3)<<1", 2, 6)]
     [InlineData("0x10|x&3", 7, 19)]
+    [InlineData("x>>>28", -1, 15)]
     public void Converter_formulas_follow_operator_precedence(string formula, double input, double expected)
     {
         var function = LambdaExpressionBuilder.CreateLambdaExpression(formula).Compile();

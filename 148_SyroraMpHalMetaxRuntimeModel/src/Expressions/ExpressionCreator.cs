@@ -195,7 +195,7 @@ internal class ExpressionCreator
       case Token.UnsignedRightShift:
         // Converts the left side to uint so the shift is logical, not arithmetic. A negative left
         // side is reinterpreted, and the right side stays int as required for shifts.
-        return Expression.Lambda<ExpressionMethod>(Expression.Convert(Expression.RightShift(Expression.Convert(leftExpression.Body, typeof(uint)), Expression.Convert(rightExpression.Body, typeof(int))), typeof(double)), parameterExpression);
+        return Expression.Lambda<ExpressionMethod>(Expression.Convert(Expression.RightShift(Expression.Convert(Expression.Convert(leftExpression.Body, typeof(long)), typeof(uint)), Expression.Convert(rightExpression.Body, typeof(int))), typeof(double)), parameterExpression);
       default:
         throw new ParserException("Unknown math operation");
     }
