@@ -169,6 +169,10 @@ internal class MemoryMapContainer : IInternalMemoryMapContainer, IMemoryMapConta
                 {
                     destinationVariable.SetPrimValue(value.Value, Array.Empty<int>());
                 }
+                else if (copyAll)
+                {
+                    destinationVariable.Clear(0);
+                }
             }
             else
             {
