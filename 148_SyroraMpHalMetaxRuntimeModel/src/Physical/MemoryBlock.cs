@@ -77,6 +77,8 @@ public class MemoryBlock<T> : IComparable<MemoryBlock<T>> where T : IEquatable<T
         if (data.Length != Length || mask.Length != Length)
             throw new ArgumentException("Dimensions mismatch!");
 
+        Cells = new List<PhysicalMemoryCell>(Length);
+
         for (int i = 0; i < Length; i++)
         {
             var temp = new PhysicalMemoryCell
