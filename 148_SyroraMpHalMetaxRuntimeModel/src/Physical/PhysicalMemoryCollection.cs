@@ -139,6 +139,9 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Physical {
                     for (int i = blockOffset; i < blockOffset + memoryBlock.Cells.Count; i++) {
                         var sourceCell = memoryBlock.Cells[i - blockOffset];
                         var destinationCell = mergedBlock.Cells[i];
+                        if (i < previousBlock.Cells.Count) {
+                            MergeCells(destinationCell, previousBlock.Cells[i]);
+                        }
                         MergeCells(destinationCell, sourceCell);
                     }
 
@@ -363,8 +366,9 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Physical {
                 else {
                     cell = memoryBlock.Cells[offset + i];
                 }
-                // Bits are only ORed in and never cleared here, so writing over bits that were
-                // already set does not lower them.
+                // Bits in the mask are cleared before the new bits are ORed in, so the new value
+                // replaces the old one.
+                cell.Value &= (byte)~byteMask;
                 cell.Value |= masked;
                 cell.Valid |= byteMask;
             }
