@@ -157,8 +157,15 @@ internal class RamMemoryView : IRamMemoryView, ILogicalMemoryView, IEnumerable<I
 
     public bool TrySelectVariable(string path, out IVariable variable)
     {
-        // Unlike SelectVariable, this lookup does not pass the control vectors.
-        return ((ILogicalMemoryView)memoryMapContainer).TrySelectVariable(path, out variable);
+        // Like SelectVariable, this lookup resolves through the control vectors of this view.
+        if (this.memoryMapContainer.TrySelectVariable(path, this.controlVectors.SelectMany(v => v).ToArray(), out var internalVariable))
+        {
+            variable = internalVariable;
+            return true;
+        }
+
+        variable = null;
+        return false;
     }
 
     public IEnumerator<IVariable> GetEnumerator()
