@@ -30,9 +30,9 @@ public struct RegionActivationInfo : IEquatable<RegionActivationInfo>, IGenericV
     {
         var hash = this.Key.GetHashCode();
         hash = (hash * 397) ^ this.Value;
-        // The hash ends up depending only on Path; equal values still give equal hashes, but a
-        // null Path throws.
-        hash = this.Path.GetHashCode();
+        // The hash combines key, value and path; equal values still give equal hashes, and a
+        // null Path contributes zero.
+        hash = (hash * 397) ^ (this.Path != null ? this.Path.GetHashCode() : 0);
         return hash;
     }
 
@@ -48,7 +48,7 @@ public struct RegionActivationInfo : IEquatable<RegionActivationInfo>, IGenericV
 
     public bool Equals(RegionActivationInfo other)
     {
-        // Throws when this Path is null, whereas Equals(object) accepts null paths.
-        return this.Key == other.Key && this.Value == other.Value && this.Path.Equals(other.Path);
+        // Accepts null paths, like Equals(object).
+        return this.Key == other.Key && this.Value == other.Value && this.Path == other.Path;
     }
 }
