@@ -116,7 +116,12 @@ namespace Syrora.MpHal.MetaxRuntimeModel {
             if (Length != other.Length) {
                 return Length - other.Length;
             }
-            return Value?.Select((t, i) => t - other.Value[i]).Sum() ?? 0;
+            for (int i = 0; i < Length; i++) {
+                if (Value[i] != other.Value[i]) {
+                    return Value[i].CompareTo(other.Value[i]);
+                }
+            }
+            return 0;
         }
 
         /// <summary>
