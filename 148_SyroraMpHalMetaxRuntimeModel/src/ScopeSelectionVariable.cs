@@ -334,12 +334,12 @@ namespace Syrora.MpHal.MetaxRuntimeModel {
         }
 
         /// <summary>
-        /// Fingerprints are compared only when the destination is an internal variable. Any other
-        /// destination just receives the value.
+        /// Fingerprints are compared only when the destination is an internal variable and this
+        /// variable has a storage collection. Any other destination just receives the value.
         /// </summary>
         void IVariable.MergeTo(IVariable destination) {
             if (destination is IInternalVariable internalDestination) {
-                if ((this as IInternalVariable)?.StorageCollection.Fingerprint != internalDestination.StorageCollection.Fingerprint) {
+                if ((this as IInternalVariable).StorageCollection != null && (this as IInternalVariable).StorageCollection.Fingerprint != internalDestination.StorageCollection.Fingerprint) {
                     throw new InvalidOperationException("Variables are not compatible, fingerprints from the loaded memory maps does not match. Cannot MergeTo.");
                 }
             }
