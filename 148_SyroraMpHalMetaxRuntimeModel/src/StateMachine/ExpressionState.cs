@@ -19,18 +19,24 @@ internal class ExpressionState : State
     }
 
     /// <summary>
-    /// The alternatives are tried in list order. Each attempt works on the same queue, so tokens
-    /// dequeued by a failed alternative are not restored.
+    /// The alternatives are tried in list order. Each attempt works on the same queue, and tokens
+    /// dequeued by a failed alternative are restored.
     /// </summary>
     public override StateParseResult Parse(Queue<TokenInfo> tokensQueue)
     {
         var parseResult = new StateParseResult(false);
         foreach (var nextState in nextStates)
         {
+            var snapshot = new Queue<TokenInfo>(tokensQueue);
             parseResult = LambdaExpressionBuilder.GetStateFromStateName(nextState).Parse(tokensQueue);
             if (parseResult.ParseOk)
             {
                 break;
+            }
+            tokensQueue.Clear();
+            foreach (var token in snapshot)
+            {
+                tokensQueue.Enqueue(token);
             }
         }
         return parseResult;
