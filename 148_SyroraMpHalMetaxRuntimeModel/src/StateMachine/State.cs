@@ -29,7 +29,7 @@ internal abstract class State : IState
         }
         foreach (var nextState in nextStates)
         {
-            var parseResultOfCurrentState = LambdaExpressionBuilder.GetStateFromStateName(nextState).Parse(parseResult.Output);
+            var parseResultOfCurrentState = LambdaExpressionBuilder.GetStateFromStateName(nextState).Parse(new Queue<TokenInfo>(parseResult.Output));
             if (parseResultOfCurrentState.ParseOk)
             {
                 return parseResultOfCurrentState;
