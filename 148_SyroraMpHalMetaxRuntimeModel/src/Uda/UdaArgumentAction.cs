@@ -45,9 +45,9 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Uda
             {
                 object res = null;
                 context.ExecuteAction(Action, argStack.ToArray(), (o) => res = o, stepName);
-                // A null result is an error on this path even for "opNull", and it is wrapped with
-                // the action name below.
-                if (res == null)
+                // Only "opNull", matched case-insensitively, may yield null here. Any other null
+                // result is an error, and it is wrapped with the action name below.
+                if (res == null && !String.Equals("opNull", Action, StringComparison.OrdinalIgnoreCase))
                 {
                     throw new InvalidOperationException("Uda argument did not evaluate to a value");
                 }
