@@ -605,7 +605,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Uda
                     start = 1;
                     end--;
                 }
-                else if (index == rows.Length - 1)
+                if (index == rows.Length - 1)
                 {
                     end--;
                 }
