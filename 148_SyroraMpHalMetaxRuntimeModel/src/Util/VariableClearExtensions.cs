@@ -135,7 +135,7 @@ public static class VariableClearExtensions
         foreach (var range in variablesByRange)
         {
             // A null locator means no address layout, so each variable is compared on its own. The
-            // return ends the whole method, so any ranges later in the grouping are skipped.
+            // continue moves on to the next range in the grouping.
             if (range.Key == null)
             {
                 foreach (var v in range)
@@ -143,7 +143,7 @@ public static class VariableClearExtensions
                     v.ClearMatchingValues(compareContainer, threshold);
                 }
 
-                return;
+                continue;
             }
 
             List<ClearGroup> groups = new();
