@@ -302,7 +302,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel
 
             for (var idx = 0; idx < primList.Length; idx++)
             {
-                convList[idx] = this.Converter.PrimToConv(primList[idx], () => Path);
+                convList[idx] = this.Converter != null ? this.Converter.PrimToConv(primList[idx], () => Path) : primList[idx];
             }
 
             return convList;
@@ -402,7 +402,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel
 
             for (int i = 0; i < primList.Length; i++)
             {
-                enumList[i] = this.Converter.PrimToEnum(primList[i]);
+                enumList[i] = this.Converter != null ? this.Converter.PrimToEnum(primList[i]) : primList[i].ToString(CultureInfo.InvariantCulture);
             }
 
             return enumList;
@@ -516,8 +516,11 @@ namespace Syrora.MpHal.MetaxRuntimeModel
                     if (valueFormat == ExportValueFormat.Enriched)
                     {
                         enumstring = Converter?.TryPrimToEnum(result.Value);
-                        valueStringBuilder.Append(this.ToEnumValue());
-                        attributeName = "enumValue";
+                        if (enumstring != null)
+                        {
+                            valueStringBuilder.Append(this.ToEnumValue());
+                            attributeName = "enumValue";
+                        }
                     }
 
                     if (enumstring == null)
