@@ -160,8 +160,8 @@ internal class AuroraDetectionProtocol : DetectionProtocol, IDetectionProtocol
             // or not a decimal integer. Only NinjagoException is caught below, so those errors
             // reach the caller.
             var esPlatformTargetUid = int.Parse(gattCharacteristics["com.syrora.bluetooth.characteristic.ESPlatformTargetUID"], CultureInfo.InvariantCulture);
-            var hiidMemoryMapContainer = hiidFactory.CreateHiidMemoryMapContainer(hiidVersion, esPlatformTargetUid);
-            var hiidDietEntryNames = hiidFactory.GetHiidDietEntries(hiidVersion);
+            var hiidMemoryMapContainer = hiidFactory.CreateHiidMemoryMapContainer(compatibleHiidVersion, esPlatformTargetUid);
+            var hiidDietEntryNames = hiidFactory.GetHiidDietEntries(compatibleHiidVersion);
 
             var hiidVariables = new List<IVariable>();
             var physicalMemoryCollection = new PhysicalMemoryCollection();
@@ -269,7 +269,7 @@ internal class AuroraDetectionProtocol : DetectionProtocol, IDetectionProtocol
                 esPlatformTargetUid = (int)extendedIdentificationOperation.EsPlatformTargetUid;
             }
 
-            // Unlike the Bluetooth path, the container is built from the compatible version and
+            // As in the Bluetooth path, the container is built from the compatible version and
             // not the raw one.
             var hiidContainer = hiidFactory.CreateHiidMemoryMapContainer(compatibleHiidVersion, esPlatformTargetUid);
 
