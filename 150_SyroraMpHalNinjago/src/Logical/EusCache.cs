@@ -194,10 +194,14 @@ namespace Syrora.MpHal.Ninjago.Logical
                 {
                     var otherValueDict = otherValue as Dictionary<string, object>;
                     // The first inner value decides whether this is a nested comparison. An empty
-                    // dictionary makes First() throw, and that exception propagates to the caller,
-                    // which logs and rethrows it.
-                    if (thisValue.First().Value is Dictionary<string, object>)
+                    // dictionary is compared as a flat one.
+                    if (thisValue.FirstOrDefault().Value is Dictionary<string, object>)
                     {
+                        if (thisValue.Count != otherValueDict.Count)
+                        {
+                            return false;
+                        }
+
                         foreach (KeyValuePair<string, object> kvp in thisValue)
                         {
                             if (!otherValueDict.TryGetValue(kvp.Key, out var otherVal))
