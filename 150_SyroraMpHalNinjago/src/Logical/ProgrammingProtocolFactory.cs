@@ -38,7 +38,7 @@ public class ProgrammingProtocolFactory : IProgrammingProtocolFactory
 	public ProgrammingProtocol Create(
 		ProgrammingProtocolVersions programmingProtocolVersion = ProgrammingProtocolVersions.Aurora)
 	{
-		if (programmingProtocolVersion == ProgrammingProtocolVersions.None)
+		if (programmingProtocolVersion == ProgrammingProtocolVersions.Unknown)
 			throw new InvalidOperationException("Unknown programming protocol version");
 		ITransportProtocol transportProtocol = null;
 		IUtlAdaptation utlAdaptation = null;

@@ -85,7 +85,6 @@ namespace Syrora.MpHal.Ninjago.Logical
         /// Unknown is 0 and serves as the default value.
         /// </summary>
         Unknown,
-        None = 200,
         Aurora,
         Utl,
         Ninjago1 = 3,
