@@ -263,9 +263,9 @@ namespace Syrora.MpHal.Ninjago.Logical
                     if (combinedValue is Dictionary<string, object> rows)
                     {
                         var labels = metadataParameterItems[labelsTag] as object[];
-                        // A matrix is told apart from a vector only by its first row. Calling
-                        // First on an empty rows dictionary throws.
-                        if (rows.First().Value is Dictionary<string, object>)
+                        // A matrix is told apart from a vector only by its first row. An empty
+                        // rows dictionary is taken as a vector.
+                        if (rows.FirstOrDefault().Value is Dictionary<string, object>)
                         {
                             //multiple columns
                             separatedParameter.Add(valueTag, GetSeparatedMatrix(labels, rows, (Dictionary<object, string>?)combinedMap));
@@ -550,7 +550,7 @@ namespace Syrora.MpHal.Ninjago.Logical
                     // Without metadata the shape comes from the data itself, and the column count
                     // is taken from the first row. Raw value 7 under key "x" becomes "value-x":
                     // {"value": 7}.
-                    if (noMetadataValueArray.First() is Array)
+                    if (noMetadataValueArray.FirstOrDefault() is Array)
                     {
                         object[] rows = noMetadataValueArray;
                         // Generated labels number from zero. For example, two rows of three values
