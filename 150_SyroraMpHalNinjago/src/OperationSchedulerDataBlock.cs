@@ -107,7 +107,7 @@ namespace Syrora.MpHal.Ninjago
         {
             // A small all-regular last chunk absorbs a following masked chunk when their sum fits
             // the packet and no gap separates them.
-            return lastChunk.Any() && !lastChunk.HasAnyReadModifyWrite() && gaps == 0 && lastChunk.GetWriteSize() < overhead && lastChunk.GetWriteSize() + chunk.GetWriteSize() <= packetSize && chunk.HasAnyReadModifyWrite();
+            return lastChunk.Any() && !lastChunk.HasAnyReadModifyWrite() && gaps == 0 && lastChunk.GetWriteSize() < overhead && lastChunk.GetWriteSizeAsReadModifyWrite() + chunk.GetWriteSize() <= packetSize && chunk.HasAnyReadModifyWrite();
         }
 
         /// <summary>
