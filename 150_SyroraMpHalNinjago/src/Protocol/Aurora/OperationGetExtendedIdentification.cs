@@ -61,11 +61,15 @@ namespace Syrora.MpHal.Ninjago.Protocol.Aurora
         /// <param name="payload">The payload.</param>
         public override void ExtractPayload(ByteBuffer payload)
         {
-            // The first 4 bytes are read as a uint. The position is then moved back by Length so
-            // Data rereads the same bytes. This only lines up when Length is 4, and a Length below
-            // 4 still consumes 4 bytes.
-            this.EsPlatformTargetUid = payload.GetUInt32();
-            payload.Position = payload.Position - this.Length;
+            // The first 4 bytes are read as a uint when Length covers them. The position is then
+            // restored so Data rereads the same bytes, and exactly Length bytes are consumed.
+            var start = payload.Position;
+            if (this.Length >= 4)
+            {
+                this.EsPlatformTargetUid = payload.GetUInt32();
+                payload.Position = start;
+            }
+
             this.Data = payload.GetBytes(this.Length);
         }
 
