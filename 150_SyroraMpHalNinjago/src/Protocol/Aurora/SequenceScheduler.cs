@@ -176,7 +176,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.Aurora
             
             // Or if there is a previous one and they are both combinable. If a combinable isn't added we will add a get request and 
             // freeze the state until the request is done. If we then get a nextSequenceId we can add a new sequence after the post.
-            return request.CurrentOperation!.Combinable && operation.Combinable;
+            return request.CurrentOperation?.Combinable == true && operation.Combinable;
         }
 
         private static bool Concatenate(IRequest request, IOperationAurora nextOperation)
