@@ -60,10 +60,15 @@ namespace Syrora.MpHal.Ninjago.Protocol.SWD
                     ByteBuffer responseBuffer = new ByteBuffer(mrIdentify.Data);
                     break;
 
-                // A link nack is only logged and the method goes on, so the parsing below runs on
-                // whatever data the nack came with.
+                // A link nack is logged; without a full identification reply the result is empty,
+                // so the instrument counts as not found.
                 case MediumResponseStatus.LinkNack:
                     this.logger?.Warn(() => "--> SWD response Link Nack: " + mrIdentify.StatusDescription);
+                    if (mrIdentify.Data == null || mrIdentify.Data.Length < IdentificationExtensionBytesLength)
+                    {
+                        return new Dictionary<string, int>();
+                    }
+
                     break;
 
                 case MediumResponseStatus.MediumError:
