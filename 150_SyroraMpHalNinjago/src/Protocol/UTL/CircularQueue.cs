@@ -58,6 +58,11 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
         {
             lock (@lock)
             {
+                while (values.Count < capacity && values.ContainsKey(nextIndex))
+                {
+                    nextIndex = (nextIndex + 1) % capacity;
+                }
+
                 var index = nextIndex++;
                 var key = new KeyValuePair<int, int>(index, 0);
                 validIndexes.Add(key);
@@ -84,15 +89,14 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
         public bool TryTake(out TValue value)
         {
             value = default;
-            // Count is read outside the lock, so an emptied queue can still reach the lock with
-            // nothing in it.
-            if (Count == 0)
-            {
-                return false;
-            }
-
+            // Count is read inside the lock, so a queue emptied by another thread is seen as empty.
             lock (@lock)
             {
+                if (Count == 0)
+                {
+                    return false;
+                }
+
                 // Takes the entry with the highest index rather than the earliest inserted. After
                 // wrap-around that is not the oldest item.
                 var firstItem = orderedIndexes.OrderBy(x => x.Key).LastOrDefault();
@@ -111,14 +115,15 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
         public IEnumerable<KeyValuePair<int, TValue>> Enumerate()
         {
             int[] validKeys;
+            KeyValuePair<int, TValue>[] validItems;
             lock (@lock)
             {
                 validKeys = validIndexes.OrderBy(x => x.Key).Select(p => p.Key).ToArray();
+                validItems = validKeys.Select(p => new KeyValuePair<int, TValue>(p, values[p])).ToArray();
             }
 
-            // Keys are copied under the lock, but values are looked up lazily and unlocked; an
-            // item removed before enumeration makes the indexer throw.
-            return validKeys.Select(p => new KeyValuePair<int, TValue>(p, values[p]));
+            // Keys and values are copied under the lock, so later changes do not affect the result.
+            return validItems;
         }
 
         /// <summary>
@@ -147,8 +152,12 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
 
         private bool removeByIndex(int index)
         {
-            // With no match, SingleOrDefault yields the default pair with key 0, which can remove
-            // a real entry with index 0.
+            // An index with no stored entry removes nothing.
+            if (!validIndexes.Any(x => x.Key == index))
+            {
+                return false;
+            }
+
             var keyValuePair = validIndexes.SingleOrDefault(x => x.Key == index);
             var success = validIndexes.Remove(keyValuePair);
             orderedIndexes.RemoveWhere(x => x.Key == keyValuePair.Key);
@@ -166,10 +175,13 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
                 return;
             }
 
-            // Runs without the lock, and every stored priority is 0 because Put always stores 0.
-            foreach (var key in orderedIndexes)
+            // Runs under the lock; every stored priority is 0 because Put always stores 0.
+            lock (@lock)
             {
-                updatePriority.Invoke(values[key.Key], key.Value);
+                foreach (var key in orderedIndexes)
+                {
+                    updatePriority.Invoke(values[key.Key], key.Value);
+                }
             }
         }
 
