@@ -121,6 +121,13 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
                 }
 
                 AttResponse attOpenResponse = await this.TryOpenChannelAsync().ConfigureAwait(false);
+                if (attOpenResponse == null)
+                {
+                    this.openChannelTaskCompletion.TrySetException(
+                        new InvalidOperationException("No open or closed UTL channel is available to open."));
+                    return;
+                }
+
                 // The budget counts passes, not single channels. For example, with 3 configured
                 // retries, the third failed pass sets the result to the failed response.
                 this.numberOfOpenChannelRetries--;
@@ -302,6 +309,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
             if (disposing)
             {
                 this.exponentialDelayTimer?.Stop();
+                this.openChannelTaskCompletion?.TrySetCanceled();
                 try
                 {
                     this.cancellationTokenSource?.Cancel();
