@@ -208,10 +208,10 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
         private async Task WaitForNotificationAsync(TaskCompletionSource<bool> notificationTaskCompletion)
         {
             using var authenticationNotificationTimeout = new CancellationTokenSource(this.supervisionTimeout);
-            // On timeout SetException is called on the completion source; this would throw if the
-            // notification had already completed it at the same moment.
+            // On timeout TrySetException is called on the completion source; it has no effect if
+            // the notification had already completed it at the same moment.
             using var _ = authenticationNotificationTimeout.Token.Register(
-                () => notificationTaskCompletion.SetException(
+                () => notificationTaskCompletion.TrySetException(
                     new NinjagoException(
                         ErrorId.InstrumentTimeout,
                         true,
