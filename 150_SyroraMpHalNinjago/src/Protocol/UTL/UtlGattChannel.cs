@@ -126,16 +126,19 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
                     return;
                 }
 
-                // Events are subscribed only together with a new action block. A retry after a
-                // failed open therefore subscribes again without doubling the handlers, and the
-                // cached authentication result is dropped.
+                // A new action block is built only when none is usable. Events are subscribed on
+                // every open after removing any earlier subscription, so handlers never double,
+                // and the cached authentication result is dropped.
+                this.isAuthenticated = false;
                 if (this.receiveNotificationAction == null || this.receiveNotificationAction.Completion.IsCompleted)
                 {
-                    this.isAuthenticated = false;
                     this.receiveNotificationAction = new ActionBlock<(CharacteristicValueChangedEventArgs input, LoggingScope scope)>(this.HandleNotificationReceived);
-                    this.gattMedium.CharacteristicValueChanged += this.OnNotificationReceived;
-                    this.gattMedium.ConnectionStateChanged += this.OnConnectionStateChanged;
                 }
+
+                this.gattMedium.CharacteristicValueChanged -= this.OnNotificationReceived;
+                this.gattMedium.ConnectionStateChanged -= this.OnConnectionStateChanged;
+                this.gattMedium.CharacteristicValueChanged += this.OnNotificationReceived;
+                this.gattMedium.ConnectionStateChanged += this.OnConnectionStateChanged;
 
                 // Bonding is set and control notifications are enabled before the state opens the
                 // channel, so control replies to the open are delivered.
@@ -253,7 +256,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
         public async Task<bool> AuthenticateChannelAsync()
         {
             // Only success is cached, so a false result is retried on the next call. The flag
-            // clears only when OpenChannelAsync builds a new notification block.
+            // clears whenever OpenChannelAsync opens the channel.
             if (this.isAuthenticated)
             {
                 return true;
@@ -309,7 +312,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
                         }
 
                         // Any other notification that cannot get the lock counts as a
-                        // communication failure and closes the channel in the catch below.
+                        // communication failure and is reported in the catch below.
                         throw new InvalidOperationException($"Can't handle notification: The semaphore {nameof(this.controlThreadLock)} was not released within {this.supervisionTimeout.TotalMilliseconds} ms.");
                     }
 
@@ -327,12 +330,15 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
                 }
                 catch (Exception e)
                 {
-                    // Every handler error is reported to the receiver and closes the channel,
-                    // which also clears the receiver.
+                    // Every handler error is reported to the receiver. When the lock is held, the
+                    // channel is also closed, which clears the receiver.
                     var ninjagoException = new NinjagoException(ErrorId.InstrumentCommunicationFailed, false, e.Message, e);
                     this.utlPduReceiver?.ErrorOccurred(ninjagoException);
                     logger?.Error($"CommunicationError occurred in event handler {nameof(this.HandleNotificationReceived)}", e);
-                    this.ChangeStateToClosed();
+                    if (semaphoreReleased)
+                    {
+                        this.ChangeStateToClosed();
+                    }
                 }
                 finally
                 {
