@@ -280,7 +280,11 @@ public class UtlMessageClient : IUtlMessageClient
         var result = new List<UtlMessage>();
         while (true)
         {
-            var responses = await TryReceiveAsync(communicationTimeout).ConfigureAwait(false);
+            // Once the response timeout has fired, the shared token is cancelled, so late replies
+            // are polled without it.
+            var responses = sendReceiveCancellationTokenSource!.IsCancellationRequested
+                ? (receivedData.TryTake(out var late, communicationTimeout) ? late : Array.Empty<UtlMessage>())
+                : await TryReceiveAsync(communicationTimeout).ConfigureAwait(false);
             if (responses.Any())
             {
                 result.AddRange(responses);
