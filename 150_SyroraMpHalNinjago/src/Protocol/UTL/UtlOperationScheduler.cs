@@ -546,12 +546,12 @@ internal class UtlOperationScheduler(
             int messageSize = CalculateMaxMessageSize(block.Length - offset);
             while (offset - currentStartOffset < messageSize)
             {
-                // Inside a run, a partially marked byte is only logged, not rejected. It is still
-                // added below with its full value.
+                // Inside a run, a partially marked byte is rejected in the same way as at the
+                // start of a run.
                 if (block.Cells[offset].Valid != 0xFF &&
                     block.Cells[offset].Valid != 0)
                 {
-                    logger?.Warn(() => $"RMW operation detected, although not support. Data may get overriden: {block}");
+                    throw new InvalidOperationException($"RMW operation detected, although not support. Data may get overriden: {block}");
                 }
 
                 if (block.Cells[offset].Valid == 0)
