@@ -292,6 +292,10 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL {
                 // instrument has queued.
                 await WriteRead(new PutGetOperationUnifiedTransport() { Data = data }, isFinal).ConfigureAwait(false);
             }
+            catch {
+                pausePolling = false;
+                throw;
+            }
             finally {
                 if (isFinal) {
                     pausePolling = false;
