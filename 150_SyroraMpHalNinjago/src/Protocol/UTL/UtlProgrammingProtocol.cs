@@ -830,6 +830,12 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL {
 
             // After the last failed attempt, the already-active error itself becomes firstError,
             // so it surfaces as a NinjagoException.
+            // Operations that were never scheduled carry no result and are reported as errors.
+            foreach(var unsent in result?.Where(r => r.Result == null) ?? Enumerable.Empty<IOperation>()) {
+                unsent.Result = new UtlExecutionResult(LayerCode.RemoteFunction, ErrorId.InstrumentCommunicationLost,
+                    $"The operation was not sent: {unsent.Name}.");
+            }
+
             var firstError = result?.FirstOrDefault(r => !r.Result.Success);
             if(firstError != null) {
                 await this.HandleError(commandEventFactory, result, transactionId, firstError, cancellationToken).ConfigureAwait(false);
