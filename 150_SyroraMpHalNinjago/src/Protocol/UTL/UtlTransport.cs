@@ -237,9 +237,8 @@ internal class UtlTransport : IUtlTransport
 
         public void ErrorOccurred(Exception exception)
         {
-            // Not null-safe: an error after DisconnectAsync cleared utlPduReceiver throws
-            // NullReferenceException.
-            utlTransport.utlPduReceiver.ErrorOccurred(exception);
+            // An error after DisconnectAsync cleared utlPduReceiver is not forwarded.
+            utlTransport.utlPduReceiver?.ErrorOccurred(exception);
         }
     }
 }
