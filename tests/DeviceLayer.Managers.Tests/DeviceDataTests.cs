@@ -37,6 +37,41 @@ public class DeviceDataTests
         Assert.Equal(data.BusinessData, read.BusinessData);
     }
 
+    [Fact]
+    public async Task Production_register_at_the_top_of_its_range_is_read_back_in_the_next_session()
+    {
+        var host = new Host(model: m =>
+        {
+            Model(m);
+            m.ProdRegsMap = XElement.Parse("""
+                <ProdRegsMap xmlns="http://www.hearing-vendor.example/Impact" Version="1.0" SchemaVersion="1.0">
+                  <RestrictedVariableTypes xmlns=""><VariableType Type="Int" /></RestrictedVariableTypes>
+                  <ProdRegsScopes xmlns=""><ProdRegsScope Name="General" /></ProdRegsScopes>
+                  <Units xmlns="">
+                    <Unit Name="Led" ProdRegsScope="General">
+                      <Properties><Property Name="Level" Type="Int" MinValue="0" MaxValue="8" /></Properties>
+                    </Unit>
+                  </Units>
+                  <ProdRegsProgramSlots xmlns="" /><ProgramTemplateGroups xmlns="" /><ProdRegsProgramProperties xmlns="" />
+                </ProdRegsMap>
+                """);
+        });
+        host.Device.AsNew();
+        var port = await host.ConnectAsync(ConnectionOption.Exclusive);
+        var fitting = host.Get<IFittingManager>();
+        var data = Data();
+        data.ProdRegs.Units = [new Unit("Led") { Properties = new Dictionary<string, object> { ["Level"] = 8 } }];
+
+        await fitting.SetDeviceDataAsync("session", port, data);
+        await fitting.FlushDeviceDataAsync("session", port, FlushDeviceDataPersistanceOption.None);
+        var connectionManager = host.Get<IHIConnectionManager>();
+        await connectionManager.DisconnectAsync("session", port);
+        await connectionManager.ConnectAsync("session", port, "20264711", ConnectionOption.Exclusive);
+        var read = await fitting.GetDeviceDataAsync("session", port, data.HipcConfiguration);
+
+        Assert.Equal(8, Convert.ToInt32(Assert.Single(read.ProdRegs.Units).Properties["Level"]));
+    }
+
     /// <summary>
     /// The instrument model with what the device-data write needs.
     /// </summary>

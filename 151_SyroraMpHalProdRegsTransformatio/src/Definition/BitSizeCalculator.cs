@@ -15,7 +15,8 @@ namespace Syrora.MpHal.ProdRegsTransformationEngine.Definition
                     // Scales the range by the number of decimals. For example, min 0, max 10 and
                     // precision 1 give a span of 100, which needs 7 bits.
                     var factor = Math.Pow(10, precision);
-                    var valueSpan = (maxValue - minValue) * factor;
+                    var valueSpan = Math.Round((maxValue - minValue) * factor);
+                    if (valueSpan == 0) { return 1; }
                     return BitLength(valueSpan);
                 case KindType.Boolean:
                     return 1;
@@ -50,7 +51,9 @@ namespace Syrora.MpHal.ProdRegsTransformationEngine.Definition
         internal static int BitLength(double valueSpan)
         {
             var log2 = Log2(valueSpan);
-            return (int)(1 + log2);
+            var bits = (int)(1 + log2);
+            if (Math.Pow(2, bits) <= valueSpan) { bits++; }
+            return bits;
         }
 
         /// <summary>
