@@ -102,7 +102,7 @@ internal abstract class PropertyManager<T> : IPropertyManager
             decimal sum = doubleValue + (decimal)this.minValue;
             // The result is rounded again to the stated precision, so the sum drops digits that
             // decimal arithmetic would otherwise carry back into the double.
-            double roundedSum = (double)Math.Round(sum, this.precision, MidpointRounding.AwayFromZero);
+            double roundedSum = (double)Math.Round(sum, Math.Max(this.precision, 0), MidpointRounding.AwayFromZero);
             return roundedSum;
         }
     }
@@ -132,7 +132,7 @@ internal abstract class PropertyManager<T> : IPropertyManager
         {
             // The stored value is the distance above the minimum. For example, min -5 and value 3
             // give 8, and a value below min gives a negative result.
-            return value - this.minValue;
+            return (long)value - this.minValue;
         }
 
         /// <summary>
