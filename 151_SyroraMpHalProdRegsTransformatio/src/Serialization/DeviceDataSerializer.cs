@@ -185,9 +185,9 @@ namespace Syrora.MpHal.ProdRegsTransformationEngine.Serialization
 
             var prodRegsContainer = CreateContainer(prodRegsBytes);
             var prodRegsReader = CreateReader(prodRegsContainer);
-            // Production registers are decoded against properties from the HIPC configuration
-            // alone, not the just-read selection.
-            var hiidfullData = CollectHiidData(hipcConfiguration, hiidVersion);
+            // Production registers are decoded against the full merged HIID, HIPC configuration
+            // overridden by the just-read selection, as when they were written.
+            var hiidfullData = this.CollectHiidData(container);
             container.ProdRegs = this.prodRegsSerializer.Deserialize(prodRegsReader, hiidfullData.Properties, prodRegsByteLength);
 
             // Read BusinessData
