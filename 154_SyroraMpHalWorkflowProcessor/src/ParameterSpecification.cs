@@ -97,7 +97,7 @@ public class ParameterSpecification
                 // Empty strings skip this check. Single ignores case, so two declared names that
                 // differ only in case make it throw.
                 var allowedValues = ParameterDefinitions.Single(pd => pd.Name.Equals(parameter.Key, StringComparison.OrdinalIgnoreCase)).AllowedValues;
-                if (allowedValues.Any() && !allowedValues.Any(av => av.Equals(data, StringComparison.OrdinalIgnoreCase)))
+                if (allowedValues != null && allowedValues.Any() && !allowedValues.Any(av => av.Equals(data, StringComparison.OrdinalIgnoreCase)))
                 {
                     var message = string.Format(CultureInfo.InvariantCulture, "Invalid data on parameter:'{0}'.\r\nAllowed values:\r\n {1}\r\n Actual: '{2}'.", parameter.Key, string.Join(",\r\n ", allowedValues), data);
                     throw new ArgumentException(message, nameof(specifications));
