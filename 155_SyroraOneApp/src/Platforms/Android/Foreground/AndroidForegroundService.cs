@@ -42,6 +42,7 @@ public sealed class AndroidForegroundService : Service
     private readonly IWidgetStateTracker _widgetStateTracker;
     private readonly ISessionManager _sessionManager;
     private IDisposable? _onApplicationInForegroundSubscription;
+    private IDisposable? _showNotificationRetrySubscription;
 
     private Notification? _notification;
 
@@ -137,8 +138,8 @@ public sealed class AndroidForegroundService : Service
             $"Foreground service started, NotificationId={_notificationId}, notification={_notification}",
             nameof(OnStartCommand));
 
-        // Each return to the foreground refreshes the widget off the main thread. This replaces
-        // any retry subscription ShowNotification left behind.
+        // Each return to the foreground refreshes the widget off the main thread. Any retry
+        // subscription ShowNotification left behind is kept separately.
         _onApplicationInForegroundSubscription = _appLifetimeEventsSource.WhenEnterForeground()
             .ObserveOn(RxApp.TaskpoolScheduler)
             .Subscribe(_ => _widgetDispatcher.Refresh());
@@ -182,6 +183,7 @@ public sealed class AndroidForegroundService : Service
         // Also reached directly from OnStartCommand and OnTaskRemoved, so every step must tolerate
         // running before a full start.
         _onApplicationInForegroundSubscription?.Dispose();
+        _showNotificationRetrySubscription?.Dispose();
         _widgetDispatcher.Stop();
         _foregroundServices.ForEach(item => item.Stop());
         StopForeground(StopForegroundFlags.Remove);
@@ -227,7 +229,7 @@ public sealed class AndroidForegroundService : Service
         try
         {
             // Drops any pending retry so only one foreground subscription stays active.
-            _onApplicationInForegroundSubscription?.Dispose();
+            _showNotificationRetrySubscription?.Dispose();
             if (OperatingSystem.IsAndroidVersionAtLeast(34))
             {
                 StartForegroundServiceForSdk34();
@@ -250,7 +252,7 @@ public sealed class AndroidForegroundService : Service
                 $"Exception on start Foreground Service caught, message={ex.Message}",
                 nameof(ShowNotification));
 
-            _onApplicationInForegroundSubscription = _appLifetimeEventsSource.WhenEnterForeground()
+            _showNotificationRetrySubscription = _appLifetimeEventsSource.WhenEnterForeground()
                 .Subscribe(_ => ShowNotification());
         }
     }
@@ -301,8 +303,9 @@ public sealed class AndroidForegroundService : Service
                         nameof(StartForegroundServiceForSdk34));
                 });
 
-        Observable.Start(() => StartForegroundService(
-                ForegroundService.TypeConnectedDevice))
+        StartForegroundService(
+                ForegroundService.TypeConnectedDevice);
+        Observable.Return(Unit.Default, RxApp.TaskpoolScheduler)
             .Do(_ =>
             {
                 _logger?.Debug(
