@@ -22,7 +22,7 @@ public sealed record WidgetState
     /// <summary>
     /// An empty states array always gives false.
     /// </summary>
-    public bool AnyStatusIs(params WatchConnectionState[] states) => states.Exists(state => LeftConnectionState == state || RightConnectionState == state);
+    public bool AnyStatusIs(params WatchConnectionState[] states) => System.Array.Exists(states, state => LeftConnectionState == state || RightConnectionState == state);
 
     public bool AreAllConnectedMuted()
     {
@@ -31,7 +31,9 @@ public sealed record WidgetState
         bool leftIsMuted = LeftConnectionState == WatchConnectionState.Connected && (LeftIsMuted ?? false);
         bool rightIsMuted = RightConnectionState == WatchConnectionState.Connected && (RightIsMuted ?? false);
 
-        return leftIsMuted || rightIsMuted;
+        return (leftIsMuted || rightIsMuted)
+            && (leftIsMuted || LeftConnectionState != WatchConnectionState.Connected)
+            && (rightIsMuted || RightConnectionState != WatchConnectionState.Connected);
     }
 
     /// <summary>
