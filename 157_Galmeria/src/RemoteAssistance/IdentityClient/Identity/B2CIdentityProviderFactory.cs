@@ -10,6 +10,7 @@ namespace Galmeria.RemoteAssistance.IdentityClient.Identity
         private readonly Lazy<IWindowToPlatformParametersAdapter> platformParametersProvider;
         private readonly IRemoteAssistanceCloudSessionConfiguration configuration;
         private IIdentityProvider identityProvider;
+        private string identityProviderPassword;
 
         public B2CIdentityProviderFactory(Lazy<IWindowToPlatformParametersAdapter> platformParametersProvider, IRemoteAssistanceCloudSessionConfiguration configuration)
         {
@@ -29,13 +30,14 @@ namespace Galmeria.RemoteAssistance.IdentityClient.Identity
                 return;
             }
 
-            // The same user name keeps the existing provider even if the password differs.
-            if (identityProvider?.UserName == userName)
+            // The same user name and password keep the existing provider.
+            if (identityProvider?.UserName == userName && identityProviderPassword == password)
             {
                 return;
             }
 
             identityProvider = new NonInteractiveIdentityProvider(userName, password, ToB2CConfiguration(configuration));
+            identityProviderPassword = password;
         }
 
         /// <summary>
@@ -53,6 +55,7 @@ namespace Galmeria.RemoteAssistance.IdentityClient.Identity
             if (!string.IsNullOrEmpty(configuration.UserName))
             {
                 identityProvider = new NonInteractiveIdentityProvider(configuration.UserName, configuration.UserPassword, b2cConfiguration);
+                identityProviderPassword = configuration.UserPassword;
             }
             else
             {
