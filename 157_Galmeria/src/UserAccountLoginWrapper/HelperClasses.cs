@@ -55,7 +55,7 @@ namespace Galmeria.UserAccountLoginWrapper
         {
             // Each field's hash is multiplied by 397 and XORed with the next one. Overflow wraps
             // silently in the default unchecked context.
-            return (((Email.GetHashCode() * 397 ^ Username.GetHashCode()) * 397 ^ IsHcp.GetHashCode()) * 397 ^ UserRegion.GetHashCode()) * 397 ^ UserCountry.GetHashCode();
+            return (Email.GetHashCode() * 397 ^ Username.GetHashCode()) * 397 ^ IsHcp.GetHashCode();
         }
 
         public static bool operator ==(LoggedUserDetails a, LoggedUserDetails b)
