@@ -92,14 +92,22 @@ namespace Galmeria.Cosmos
                 while(true)
                 {
                     DatagramV2 datagram = eventCollection.Take();
-                    ByteStream replyData = OnNautilusEvent(new ByteStream(datagram.DecodedDatagram));
-                    if(replyData != null)
+                    try
                     {
-                        // The cast means event replies need a ProtocolV2Endpoint; any other
-                        // endpoint type throws here and ends the dispatcher.
-                        DatagramV2 evtReply = ((UsbHid.ProtocolV2Endpoint)endpoint).Create(datagram.Id, DatagramV2.DatagramType.evtresponse);
-                        evtReply.DecodedDatagram = replyData.Buffer;
-                        endpoint.Send(evtReply);
+                        ByteStream replyData = OnNautilusEvent(new ByteStream(datagram.DecodedDatagram));
+                        if(replyData != null)
+                        {
+                            // The cast means event replies need a ProtocolV2Endpoint; any other
+                            // endpoint type throws here and that event gets no reply.
+                            DatagramV2 evtReply = ((UsbHid.ProtocolV2Endpoint)endpoint).Create(datagram.Id, DatagramV2.DatagramType.evtresponse);
+                            evtReply.DecodedDatagram = replyData.Buffer;
+                            endpoint.Send(evtReply);
+                        }
+                    }
+                    catch(Exception e)
+                    {
+                        if(e is ThreadAbortException) throw;
+                        LogError("Nautilus eventDispatcher: Unexpected exception occurred:" + Environment.NewLine + e.ToString());
                     }
                 }
             }
@@ -318,7 +326,7 @@ namespace Galmeria.Cosmos
                             fred = outstandingIds[((DatagramV2)dgram).Id];
                             outstandingIds[((DatagramV2)dgram).Id] = null;
                         }
-                        else if (outstandingIds[0] != null)
+                        else if (outstandingIds[0] != null && !(outstandingIds[0] is DatagramV2))
                         {
                             fred = outstandingIds[0];
                             outstandingIds[0] = null;
