@@ -179,10 +179,10 @@ namespace Galmeria.Cosmos
 				return false;
 			}
 
-			// With no timeout, this waits until one of the response handlers sets the event. If
-			// the device never answers, it blocks forever. The AutoResetEvent clears itself after
+			// This waits until one of the response handlers sets the event, or until the response
+			// timeout elapses. The AutoResetEvent clears itself after
 			// releasing this single waiter.
-			if (!m_ResponseEvent.WaitOne())
+			if (!m_ResponseEvent.WaitOne(m_ResponseTimeout))
 			{
 				return false;
 			}
@@ -214,7 +214,7 @@ namespace Galmeria.Cosmos
 				return false;
 			}
 
-			if (!m_ResponseEvent.WaitOne())
+			if (!m_ResponseEvent.WaitOne(m_ResponseTimeout))
 			{
 				return false;
 			}
@@ -261,7 +261,7 @@ namespace Galmeria.Cosmos
 				return false;
 			}
 
-			if (!m_ResponseEvent.WaitOne())
+			if (!m_ResponseEvent.WaitOne(m_ResponseTimeout))
 			{
 				return false;
 			}
@@ -283,7 +283,7 @@ namespace Galmeria.Cosmos
 				return false;
 			}
 
-			if (!m_ResponseEvent.WaitOne())
+			if (!m_ResponseEvent.WaitOne(m_ResponseTimeout))
 			{
 				return false;
 			}
@@ -367,7 +367,7 @@ namespace Galmeria.Cosmos
 				return false;
 			}
 
-			if (!m_ResponseEvent.WaitOne())
+			if (!m_ResponseEvent.WaitOne(m_ResponseTimeout))
 			{
 				return false;
 			}
@@ -389,7 +389,7 @@ namespace Galmeria.Cosmos
 				return false;
 			}
 
-			if (!m_ResponseEvent.WaitOne())
+			if (!m_ResponseEvent.WaitOne(m_ResponseTimeout))
 			{
 				return false;
 			}
@@ -456,7 +456,7 @@ namespace Galmeria.Cosmos
 				return false;
 			}
 
-			if (!m_ResponseEvent.WaitOne())
+			if (!m_ResponseEvent.WaitOne(m_ResponseTimeout))
 			{
 				return false;
 			}
@@ -507,9 +507,8 @@ namespace Galmeria.Cosmos
 			// millisecond.
 			while( Length < Data.Length && !Timer.m_bElapsed)
 			{
-				// The slice start is the count from the last call only, not the running total in
-				// Length.
-				bool bSucceeded = m_Device.GetOlympusProtocol ().TextStreamWrite (iDevice, sBytes.Skip (TempLength).ToArray (), (ushort)(Data.Length), out TempLength, out Status);
+				// The slice starts at the running total in Length.
+				bool bSucceeded = m_Device.GetOlympusProtocol ().TextStreamWrite (iDevice, sBytes.Skip (Length).ToArray (), (ushort)(Data.Length - Length), out TempLength, out Status);
 				Length += TempLength;
 
 				if (!bSucceeded)
@@ -537,6 +536,7 @@ namespace Galmeria.Cosmos
 			bool bWaitForReady = false;
 
 			ushort MaxReadLength;
+			byte[] aiCarriedData = null;
 			OneShotTimer Timer = new OneShotTimer (iReadTimeOut);
 			Timer.Start ();
 
@@ -545,7 +545,7 @@ namespace Galmeria.Cosmos
 				// Reamining read data from the previous read operation
 				if (m_aiRemainingReadData != null) {
 					
-					m_aiRemainingReadData.CopyTo(buffer, 0);
+					aiCarriedData = m_aiRemainingReadData;
 					// Example: with 10 carried-over bytes, at most 54 new bytes are requested, so
 					// the total stays within the 64-byte buffer.
 					MaxReadLength = (ushort)(64 - m_aiRemainingReadData.Length);
@@ -557,6 +557,12 @@ namespace Galmeria.Cosmos
 				if (!m_Device.GetOlympusProtocol ().TextStreamRead (iDevice, MaxReadLength, out buffer, out Length, out Status)) {
 					Data = tempData.ToString ();
 					return false;
+				}
+
+				if (aiCarriedData != null) {
+					buffer = aiCarriedData.Concat (buffer.Take (Length)).ToArray ();
+					Length = (ushort)buffer.Length;
+					aiCarriedData = null;
 				}
 
 				// A line ends at a byte whose value equals NumberOfWaitForReadyRetries (10). Only
