@@ -131,9 +131,7 @@ namespace Syrora.MpHal.MetaxRuntimeModel.CommandMap
 
                 if (currentStep is StepAssignSource assignSourceStep)
                 {
-                    // This stores the source slot identifier itself, not the value that slot
-                    // holds.
-                    decoded[targetParameterName] = assignSourceStep.SourceSlot;
+                    decoded[targetParameterName] = GetValue(decoded, parameters, assignSourceStep.SourceSlot);
                 }
 
                 if (currentStep is StepAssignValue assignValueStep)
