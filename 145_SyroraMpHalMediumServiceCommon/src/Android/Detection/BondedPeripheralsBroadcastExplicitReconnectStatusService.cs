@@ -332,11 +332,15 @@ namespace Syrora.MpHal.MediumService.Common.Android.Detection
                     $"Detach from IBleDevice.GattConnectionStateChange: {device.Address}");
                 device.GattConnectionStateChange -= Device_GattConnectionStateChange!;
                 // Only a failed direct connect on a still-monitored port is retried; a failed
-                // autoConnect is left to the system. portsToMonitor is read here without locker.
-                if (!device.LastAutoConnect && portsToMonitor.Contains(device.Address))
+                // autoConnect is left to the system. portsToMonitor and the timers are used under
+                // locker.
+                lock (locker)
                 {
-                    logger?.Debug("Direct connect failed, try again with AutoConnect.");
-                    SetupAutoConnectOnDisconnected(device.Address, autoConnect: true);
+                    if (!device.LastAutoConnect && portsToMonitor.Contains(device.Address))
+                    {
+                        logger?.Debug("Direct connect failed, try again with AutoConnect.");
+                        SetupAutoConnectOnDisconnected(device.Address, autoConnect: true);
+                    }
                 }
             }
         }
