@@ -87,7 +87,7 @@ namespace Galmeria.Genesis.SoftwareUpdater.Common
       return HashHelper.CombineHashCodes(
         FileName,
         Customer,
-        Sign,
+        Sign == null ? 0 : Sign.Length,
         Size);
     }
 
