@@ -456,7 +456,8 @@ namespace Galmeria.Cosmos
                     // Write numBytes to csr device
                     if (!m_DeviceProtocol.CsrDfuWrite((UInt32)copyLength, bufferToProtocol, out writtenBytes))
                     {
-                        break;
+                        LogError("CsrDfuWrite failed");
+                        return false;
                     }
 
                     // The position advances by the count the device reports as written, not by
