@@ -883,7 +883,8 @@ namespace Galmeria.Cosmos
 
                         if (!m_Device.GetOlympusProtocol().CsrDfuWrite((uint)iPacketLength, buffer, out uiDataSent))
                         {
-                            break;
+                            LogError("CsrDfuWrite failed");
+                            return false;
                         }
                         // The count advances by what the device says it accepted, which may be
                         // less than the packet length.
