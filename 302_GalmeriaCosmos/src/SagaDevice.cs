@@ -223,7 +223,7 @@ namespace Galmeria.Cosmos
                 // Ignored.
             }
 
-            if (instrumentBrand == null)
+            if (productCategory == null || instrumentBrand == null || saBundle == null || saBundleHexColor == null || saBundleHexColorNMR == null)
             {
                return false;
                
