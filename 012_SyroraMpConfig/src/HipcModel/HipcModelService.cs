@@ -2965,9 +2965,7 @@ namespace Syrora.MpConfig.HipcModel
                     var variationNode = variationNodes.SingleOrDefault(x => x.Attribute(HipcXml.IdXName).Value == instrumentProperty.Key);
                     if (variationNode != null)
                     {
-                        // Variants are searched across all the platform's variations, not only the
-                        // matching one, so variant ids must be unique within the platform.
-                        var variantNode = variationNodes.Elements(HipcXml.VariantsXName).Elements(HipcXml.VariantXName)
+                        var variantNode = variationNode.Elements(HipcXml.VariantsXName).Elements(HipcXml.VariantXName)
                             .SingleOrDefault(x => x.Attribute(HipcXml.IdXName).Value == instrumentProperty.Value.ToString());
 
                         if (variantNode == null)
