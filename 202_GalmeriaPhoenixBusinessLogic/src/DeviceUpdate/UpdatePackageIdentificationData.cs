@@ -28,10 +28,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DeviceUpdate
         [System.Runtime.Serialization.DataMember]
         public int HardwarePlatformConfiguration { get; set; }
 
-        /// <summary>
-        /// Has no DataMember attribute, so the data contract serializer leaves it out and it
-        /// arrives as 0 after a round trip.
-        /// </summary>
+        [System.Runtime.Serialization.DataMember]
         public int HardwarePlatformConfigurationVersion { get; set; }
 
         [System.Runtime.Serialization.DataMember]
