@@ -365,7 +365,7 @@ namespace Galmeria.Cosmos
                         // Empty reads are normal when the chip has nothing to say and raise no
                         // event.
                         if (bytesRead > 0)
-                            VmTxtMsgReceived( ID_CSR, data);
+                            VmTxtMsgReceived?.Invoke(ID_CSR, data);
                     }
                     System.Threading.Thread.Sleep(200);
                 }
@@ -387,7 +387,7 @@ namespace Galmeria.Cosmos
         private void LunaDeveloperBluetooth_VmMsgReceived(byte stream, byte[] data)
         {
 
-            VmTxtMsgReceived(ID_CSR, data);
+            VmTxtMsgReceived?.Invoke(ID_CSR, data);
 
 
         }
@@ -399,14 +399,14 @@ namespace Galmeria.Cosmos
             VmSendTxtMsg(ID_CSR, data);
             // Echoes the sent command to listeners so it shows up in the same log as the device's
             // replies. The other text commands below do the same.
-            VmTxtMsgReceived(ID_CSR, data);
+            VmTxtMsgReceived?.Invoke(ID_CSR, data);
         }
 
         public void DutMode()
         {
         	byte[] data = Encoding.ASCII.GetBytes("DUT\r\n");
             VmSendTxtMsg(ID_CSR, data);
-            VmTxtMsgReceived(ID_CSR, data);
+            VmTxtMsgReceived?.Invoke(ID_CSR, data);
         }
 
         public void Reset()
@@ -421,21 +421,21 @@ namespace Galmeria.Cosmos
         {
         	byte[] data = Encoding.ASCII.GetBytes("RCON_ON\r\nCONNECT\r\n");
             VmSendTxtMsg(ID_CSR, data);
-            VmTxtMsgReceived(ID_CSR, data);
+            VmTxtMsgReceived?.Invoke(ID_CSR, data);
         }
 
         public void BtOff()
         {
             byte[] data = Encoding.ASCII.GetBytes("RCON_OFF\r\nBT_OFF\r\n");
             VmSendTxtMsg(ID_CSR, data);
-            VmTxtMsgReceived(ID_CSR, data);
+            VmTxtMsgReceived?.Invoke(ID_CSR, data);
         }
 
         public void Pairing()
         {
         	byte[] data = Encoding.ASCII.GetBytes("PAIRING\r\n");
             VmSendTxtMsg(ID_CSR, data);
-            VmTxtMsgReceived(ID_CSR, data);
+            VmTxtMsgReceived?.Invoke(ID_CSR, data);
         }
 
         protected override bool CsrBcspGetLinkStatus(out byte status)
