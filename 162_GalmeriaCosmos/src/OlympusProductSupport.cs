@@ -44,17 +44,22 @@ namespace Galmeria.Cosmos
             // FW version
             m_Device.Aurora.GetAuroraSpi.Start();
 
+            CancellationTokenSource readyCts = new CancellationTokenSource();
             Task auroraReadyTask = Task.Run(() => {
                 byte Status;
                 do
                 {
                     m_Device.Aurora.GetAuroraSpi.ReadSystemStatus(out Status);
                     Thread.Sleep(1000);
-                } while (Status != AURORA_SYSTEM_STATUS_READY);
+                } while (Status != AURORA_SYSTEM_STATUS_READY && !readyCts.IsCancellationRequested);
                 });
 
             if (await Task.WhenAny(auroraReadyTask, Task.Delay(MAX_AURORA_BOOT_TIME_MS)) != auroraReadyTask)
+            {
+                readyCts.Cancel();
+                m_Device.Aurora.GetAuroraSpi.Stop();
                 return false;
+            }
 
             // Subscribe before sending the request so a fast reply is not missed, and unsubscribe
             // once the wait ends.
