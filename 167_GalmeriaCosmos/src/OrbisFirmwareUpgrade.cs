@@ -497,10 +497,11 @@ namespace Galmeria.Cosmos
                 ReportSectionProgress(85 + ((WAIT_PERCENTAGE_CSR * (dfuTransferTimeoutMs - numMsToWaitForDfuTransferComplete)) / dfuTransferTimeoutMs));
 
             } while (m_DeviceProtocol.CsrDfuGetStatus(out status, out numBytes, out mode)
-                && status == ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_DOWNLOAD);
+                && status == ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_DOWNLOAD
+                && numMsToWaitForDfuTransferComplete > 0);
 
-            // Only an explicit error status aborts here. Any other final status falls through to
-            // the closing step.
+            // An explicit error status, or still downloading when the wait ran out, aborts here.
+            // Any other final status falls through to the closing step.
             if (status == ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_SUCCESS)
             {
                 ;// Success
@@ -510,6 +511,12 @@ namespace Galmeria.Cosmos
                 LogError("ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_ERROR");
                 // The interface is closed on the error path too. The close result is ignored
                 // because the error has already been logged.
+                m_DeviceProtocol.CsrDfuClose(out csrDfuCloseStatus);
+                return false;
+            }
+            else if (status == ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_DOWNLOAD)
+            {
+                LogError("Timed out waiting for CSR DFU transfer to complete");
                 m_DeviceProtocol.CsrDfuClose(out csrDfuCloseStatus);
                 return false;
             }
