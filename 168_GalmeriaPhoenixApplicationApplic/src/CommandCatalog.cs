@@ -2,6 +2,7 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
 {
     using System;
     using System.Collections.Concurrent;
+    using System.Collections.Generic;
     using System.Linq;
 
     using Galmeria.Phoenix.ApplicationService.LoggingService;
@@ -99,11 +100,11 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
         /// <inheritdoc/>
         public void UnregisterCommand(IPhoenixCommand command)
         {
-            // The entry is removed by ID before the reference check, so a different command with
-            // the same ID is still removed, yet reported as an error.
+            // The entry is removed only when it still holds this command, so a different command
+            // with the same ID stays registered and the error is logged.
             if (!string.IsNullOrEmpty(command?.Id)
-                && this.commands.TryRemove(command.Id, out IPhoenixCommand existingCommand)
-                && ReferenceEquals(existingCommand, command))
+                && ((ICollection<KeyValuePair<string, IPhoenixCommand>>)this.commands).Remove(
+                    new KeyValuePair<string, IPhoenixCommand>(command.Id, command)))
             {
                 return;
             }

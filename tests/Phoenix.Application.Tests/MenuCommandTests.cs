@@ -41,6 +41,19 @@ public class MenuCommandTests
     }
 
     [Fact]
+    public void ACommandRegisteredAgainUnderItsIdStaysWhenTheEarlierOneIsUnregistered()
+    {
+        // A view model opened again registers its command before the closing one takes its own out.
+        var catalog = new CommandCatalog();
+        var earlier = new Galmeria.Phoenix.Application.BusinessTierFacade.StopMonitoringAvailableMediumsCommand(null);
+        var later = new Galmeria.Phoenix.Application.BusinessTierFacade.StopMonitoringAvailableMediumsCommand(null);
+        catalog.RegisterCommand(earlier);
+        catalog.RegisterCommand(later);
+        catalog.UnregisterCommand(earlier);
+        Assert.Same(later, catalog.GetCommand(later.Id));
+    }
+
+    [Fact]
     public void TheHelpCommandOpensTheHelpAtItsStart()
     {
         var container = StartComposition.Compose();
