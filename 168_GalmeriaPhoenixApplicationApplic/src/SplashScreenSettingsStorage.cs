@@ -6,6 +6,7 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
     using System.IO;
     using System.Linq;
     using System.Security;
+    using System.Xml;
     using System.Xml.Linq;
 
     using Galmeria.Phoenix.Composition;
@@ -53,7 +54,8 @@ namespace Galmeria.Phoenix.Application.ApplicationCore
                                       || e is DirectoryNotFoundException
                                       || e is SecurityException
                                       || e is ArgumentNullException
-                                      || e is FormatException)
+                                      || e is FormatException
+                                      || e is XmlException)
             {
             }
 

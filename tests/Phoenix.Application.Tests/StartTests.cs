@@ -33,6 +33,23 @@ public class StartTests
     }
 
     [Fact]
+    public void AHalfWrittenSplashScreenSettingsFileReadsAsNone()
+    {
+        var storage = new SplashScreenSettingsStorage(new SplashScreenSettingsFile());
+        var folder = System.Configuration.ConfigurationManager.AppSettings["CommonApplicationData"];
+        var path = Path.Combine(string.IsNullOrEmpty(folder) ? AppContext.BaseDirectory : folder, "SplashScreenSettings.xml");
+        try
+        {
+            File.WriteAllText(path, "<SplashScreenSettings><TimeStamps>0.25,1.5");
+            Assert.Empty(storage.Load().TimeStamps);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
     public void TheBuildCountsAsExpiredOnlyAfterItsExpiryDay()
     {
         bool IsExpired(DateTime expiryDate)
