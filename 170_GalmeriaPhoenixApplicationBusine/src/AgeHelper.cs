@@ -31,7 +31,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         private static int MonthsFromNow(DateTime date, DateTime now)
         {
             int months = now.Month - date.Month + 12 * (now.Year - date.Year);
-            if (now.Month == date.Month && date.Day > now.Day)
+            if (date.Day > now.Day)
                 --months;
             return months;
         }
