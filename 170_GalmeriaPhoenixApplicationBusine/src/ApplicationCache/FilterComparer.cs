@@ -107,8 +107,8 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade.ApplicationCache
 		}
 
 		/// <summary>
-		/// The hash depends on element order, e.g. [a,b] and [b,a] usually hash differently even
-		/// though AreEqual treats them as equal.
+		/// The hash does not depend on element order, so [a,b] and [b,a] hash alike, matching
+		/// AreEqual, which treats them as equal.
 		/// </summary>
 		private int Hash<T>(T[] input) where T : class
 		{
@@ -119,7 +119,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade.ApplicationCache
 			var hash = 1;
 			for (int i = 0; i < input.Length; i++)
 			{
-				hash = (hash * 397) ^ input[i].GetHashCode();
+				hash = unchecked(hash + input[i].GetHashCode());
 			}
 			return hash;
 		}
