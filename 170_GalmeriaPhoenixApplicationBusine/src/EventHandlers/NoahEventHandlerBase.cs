@@ -132,9 +132,14 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade.EventHandlers
         /// </summary>
         protected void OnEvent(T e)
         {
-            Event = e;
+            bool locked;
+            lock (lockObject)
+            {
+                Event = e;
+                locked = Locked;
+            }
             OnEventReceivedPreLock(e);
-            if(!Locked)
+            if(!locked)
             {
                 this.Log().Debug($"Processing {typeof(T)} event");
                 ProcessEvent(e);
