@@ -98,7 +98,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         private string GetSystemDefaultLocale()
         {
             // Allocate Unicode character arrays of locale name's maximum length.
-            IntPtr bufferMax = Marshal.AllocHGlobal(LOCALE_NAME_MAX_LENGTH);
+            IntPtr bufferMax = Marshal.AllocHGlobal(LOCALE_NAME_MAX_LENGTH * sizeof(char));
 
             // Get the system's Unicode locale, unmanaged.
             int result = GetUserDefaultLocaleName(bufferMax, LOCALE_NAME_MAX_LENGTH);
