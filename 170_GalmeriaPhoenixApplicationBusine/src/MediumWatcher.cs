@@ -59,6 +59,12 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
                     return;
                 }
 
+                if (SessionClosed)
+                {
+                    this.sessionManager.OpenSession(this.FittingSessionId);
+                    SessionClosed = false;
+                }
+
                 // Mark for started
                 this.QuickScanStarted = true;
 
@@ -97,15 +103,18 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         {
             lock (locker)
             {
-                // During a quick scan, before monitoring has started, this returns without
-                // stopping anything. The pending completion may then still start monitoring.
+                // During a quick scan, before monitoring has started, this clears the request so
+                // the pending completion does not start monitoring.
                 if (!IsStarted())
                 {
+                    ContinueMonitoring = false;
+                    QuickScanStarted = false;
                     return;
                 }
 
                 this.communicationMediumDetectionManager.StopMonitoringAvailableMediums(this.FittingSessionId);
                 this.sessionManager.CloseSession(this.FittingSessionId);
+                SessionClosed = true;
 
                 QuickScanStarted = false;
                 MonitoringStarted = false;
@@ -146,6 +155,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         private bool QuickScanStarted;
         private bool QuickScanIsRunning;
         private bool ContinueMonitoring;
+        private bool SessionClosed;
         private readonly object locker = new object();
     }
 }
