@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
@@ -104,6 +105,10 @@ namespace Galmeria.Phoenix.CommonUI
         public static readonly DependencyProperty CommitValueCommandProperty =
             DependencyProperty.Register(nameof(CommitValueCommand), typeof(UICommand), typeof(AnimatedDiscreteSlider), new PropertyMetadata(null));
 
+        private NotifyCollectionChangedEventHandler itemsCollectionChangedHandler;
+        private PropertyChangedEventHandler itemPropertyChangedHandler;
+        private readonly List<UICommand> subscribedItems = new List<UICommand>();
+
         /// <summary>
         /// Moves the CollectionChanged subscription from the old collection to the new one. The
         /// local handlers capture this slider and this call's args, so a later collection change
@@ -116,11 +121,12 @@ namespace Galmeria.Phoenix.CommonUI
             {
                 if (args.OldValue is INotifyCollectionChanged oldItems)
                 {
-                    oldItems.CollectionChanged -= Items_CollectionChanged;
+                    oldItems.CollectionChanged -= slider.itemsCollectionChangedHandler;
                 }
                 if (args.NewValue is INotifyCollectionChanged newItems)
                 {
-                    newItems.CollectionChanged += Items_CollectionChanged;
+                    slider.itemsCollectionChangedHandler = Items_CollectionChanged;
+                    newItems.CollectionChanged += slider.itemsCollectionChangedHandler;
                 }
 
                 UpdateItems(slider, args);
@@ -148,16 +154,12 @@ namespace Galmeria.Phoenix.CommonUI
                 {
                     // Only UICommand items are watched. Other item types never refresh the tooltip
                     // or CanBeModified.
-                    if (e.OldValue is ItemCollection oldCollection)
+                    foreach (var subscribedItem in slider.subscribedItems)
                     {
-                        foreach (var item in oldCollection)
-                        {
-                            if (item is UICommand iuiCommandFrom)
-                            {
-                                iuiCommandFrom.PropertyChanged -= SelectableItemPropertyChangedHandler;
-                            }
-                        }
+                        subscribedItem.PropertyChanged -= slider.itemPropertyChangedHandler;
                     }
+                    slider.subscribedItems.Clear();
+                    slider.itemPropertyChangedHandler = SelectableItemPropertyChangedHandler;
 
                     if (e.NewValue is ItemCollection newCollection)
                     {
@@ -165,7 +167,8 @@ namespace Galmeria.Phoenix.CommonUI
                         {
                             if (item is UICommand iuiCommandTo)
                             {
-                                iuiCommandTo.PropertyChanged += SelectableItemPropertyChangedHandler;
+                                iuiCommandTo.PropertyChanged += slider.itemPropertyChangedHandler;
+                                slider.subscribedItems.Add(iuiCommandTo);
                             }
                         }
                     }
@@ -483,7 +486,11 @@ namespace Galmeria.Phoenix.CommonUI
         /// <returns>True if the item can be executed.</returns>
         private bool CanExecuteSelectedItem(int index)
         {
-            // Null Items or a non-IUICommand item counts as not executable.
+            // Null Items, an index outside Items, or a non-IUICommand item counts as not executable.
+            if (Items == null || index < 0 || index >= Items.Count)
+            {
+                return false;
+            }
             return (Items?[index] as IUICommand)?.CanExecute(null) ?? false;
         }
 
