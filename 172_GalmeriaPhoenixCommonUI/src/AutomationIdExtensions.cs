@@ -254,7 +254,7 @@ namespace Galmeria.Phoenix.CommonUI
             dynamic mayBeDataContext = obj.DataContext;
             if (HasProperty(mayBeDataContext, "Id"))
             {
-                return mayBeDataContext.Id;
+                return ((object)mayBeDataContext.Id)?.ToString();
             }
 
             if (HasProperty(mayBeDataContext, "Command"))
