@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Documents;
+using System.Windows.Media;
 
 namespace Galmeria.Phoenix.CommonUI
 {
@@ -13,7 +14,7 @@ namespace Galmeria.Phoenix.CommonUI
 
         /// <summary>
         /// Changing this on the service element shows or hides the adorner. Changes made before
-        /// Loaded only take effect through the initial Collapsed state.
+        /// Loaded are applied when the adorner is created.
         /// </summary>
         public static readonly DependencyProperty AdornerVisibilityProperty =
             DependencyProperty.RegisterAttached("AdornerVisibility", typeof(Visibility), typeof(CalloutService),
@@ -35,6 +36,13 @@ namespace Galmeria.Phoenix.CommonUI
         public CalloutService()
         {
             Loaded += OnCalloutServiceLoaded;
+            Unloaded += (s, e) => RemoveCalloutAdorner();
+        }
+
+        private void RemoveCalloutAdorner()
+        {
+            if (this.calloutAdorner != null)
+                (VisualTreeHelper.GetParent(this.calloutAdorner) as AdornerLayer)?.Remove(this.calloutAdorner);
         }
 
         /// <summary>
@@ -43,13 +51,14 @@ namespace Galmeria.Phoenix.CommonUI
         /// </summary>
         private void OnCalloutServiceLoaded(object sender, RoutedEventArgs e)
         {
+            RemoveCalloutAdorner();
             this.thisElement = (FrameworkElement)sender;
             this.parentElement = (FrameworkElement)this.thisElement.Parent;
 
             this.calloutAdorner = new ContentPresenterAdorner(this.parentElement)
             {
                 Content = GetCallout(this.thisElement),
-                Visibility = Visibility.Collapsed
+                Visibility = GetAdornerVisibility(this.thisElement)
             };
             // If there is no adorner layer above the parent, the adorner is created but never
             // added, so it never shows.
@@ -67,7 +76,7 @@ namespace Galmeria.Phoenix.CommonUI
             // element, the cast throws.
             var calloutService = (CalloutService)d;
 
-            // Before Loaded there is no adorner yet, so the change is ignored.
+            // Before Loaded there is no adorner yet; the value is applied when it is created.
             if (calloutService.calloutAdorner != null)
                 calloutService.calloutAdorner.Visibility = (Visibility)e.NewValue;
         }
