@@ -84,6 +84,7 @@ namespace Galmeria.Phoenix.CommonUI
         {
             // Tick labels, hiding and title layout are all handled by the inner implementation.
             this.InternalAxis = new CategoryAxisImplementation();
+            this.SetCurrentValue(LabelsProperty, new List<string>());
         }
 
         /// <summary>
