@@ -107,7 +107,18 @@ public class ClearAwareObservableCollection<T> : INotifyCollectionChanged, INoti
             }
         }
 
-        remove => events.Remove(value);
+        remove
+        {
+            locker.EnterWriteLock();
+            try
+            {
+                events.Remove(value);
+            }
+            finally
+            {
+                locker.ExitWriteLock();
+            }
+        }
     }
 
     #endregion
@@ -132,10 +143,13 @@ public class ClearAwareObservableCollection<T> : INotifyCollectionChanged, INoti
 
     public void Add(T item)
     {
+        int index;
+
         locker.EnterWriteLock();
         try
         {
             collection.Add(item);
+            index = collection.Count - 1;
         }
         finally
         {
@@ -146,9 +160,8 @@ public class ClearAwareObservableCollection<T> : INotifyCollectionChanged, INoti
         // handler enumerates the list.
         OnCountChanged();
         OnItemsChanged();
-        // Count is read again without the lock. If another thread adds an item at the same time,
-        // the index may not be the one used for this item.
-        OnCollectionChanged(NotifyCollectionChangedAction.Add, item, collection.Count - 1);
+        // The index is read under the lock, so it is the one used for this item.
+        OnCollectionChanged(NotifyCollectionChangedAction.Add, item, index);
     }
 
     public void Clear()
@@ -457,9 +470,25 @@ public class ClearAwareObservableCollection<T> : INotifyCollectionChanged, INoti
             return;
         }
         var args = new NotifyCollectionChangedEventArgs(action);
-        foreach (var handler in events)
+        foreach (var handler in CopyHandlers())
         {
             handler.Value(handler.Key, args);
+        }
+    }
+
+    /// <summary>
+    /// Copied under the lock, so handlers may subscribe or unsubscribe while the copy is called.
+    /// </summary>
+    private List<KeyValuePair<NotifyCollectionChangedEventHandler, Action<NotifyCollectionChangedEventHandler, NotifyCollectionChangedEventArgs>>> CopyHandlers()
+    {
+        locker.EnterReadLock();
+        try
+        {
+            return events.ToList();
+        }
+        finally
+        {
+            locker.ExitReadLock();
         }
     }
 
@@ -470,7 +499,7 @@ public class ClearAwareObservableCollection<T> : INotifyCollectionChanged, INoti
             return;
         }
         var args = new NotifyCollectionChangedEventArgs(action, item, index);
-        foreach (var handler in events)
+        foreach (var handler in CopyHandlers())
         {
             handler.Value(handler.Key, args);
         }
@@ -483,7 +512,7 @@ public class ClearAwareObservableCollection<T> : INotifyCollectionChanged, INoti
             return;
         }
         var args = new NotifyCollectionChangedEventArgs(action, newItem, oldItem, index);
-        foreach (var handler in events)
+        foreach (var handler in CopyHandlers())
         {
             handler.Value(handler.Key, args);
         }
