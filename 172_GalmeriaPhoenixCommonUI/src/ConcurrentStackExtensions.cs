@@ -17,14 +17,22 @@ public static class ConcurrentStackExtensions
         {
             T result;
             var temporaryStack = new Stack<T>();
+            var found = false;
             do
             {
-                concurrentStack.TryPop(out result);
+                if (!concurrentStack.TryPop(out result))
+                {
+                    break;
+                }
                 temporaryStack.Push(result);
+                found = comparer(result, viewToRemove);
 
-            } while (!comparer(result, viewToRemove));
+            } while (!found);
 
-            temporaryStack.Pop();
+            if (found)
+            {
+                temporaryStack.Pop();
+            }
             while (temporaryStack.Count > 0)
             {
                 concurrentStack.Push(temporaryStack.Pop());
