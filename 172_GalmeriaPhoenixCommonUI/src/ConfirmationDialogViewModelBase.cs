@@ -310,14 +310,10 @@ namespace Galmeria.Phoenix.CommonUI
 
         protected virtual void Close()
         {
-            // A close command with a set DefaultKeyCommandOnClose runs that command and ends with
-            // DialogResult false; otherwise the dialog closes with true.
+            // A close with a set DefaultKeyCommandOnClose ends with DialogResult false;
+            // otherwise the dialog closes with true.
             if (!string.IsNullOrEmpty(DefaultKeyCommandOnClose))
             {
-                var command = Commands.FirstOrDefault(c => c.Id == DefaultKeyCommandOnClose);
-
-                // If no command matches DefaultKeyCommandOnClose, only DialogResult is set.
-                command?.Execute(null);
                 DialogResult = false;
             }
             else
@@ -328,9 +324,19 @@ namespace Galmeria.Phoenix.CommonUI
 
         public override bool TryClose()
         {
-            // Closing with the X button goes through the same Close path, so
-            // DefaultKeyCommandOnClose also runs here.
-            Close();
+            // Closing with the X button runs the DefaultKeyCommandOnClose command, whose
+            // registered Close action ends the dialog.
+            var command = string.IsNullOrEmpty(DefaultKeyCommandOnClose) ? null : Commands.FirstOrDefault(c => c.Id == DefaultKeyCommandOnClose);
+
+            // If no command matches DefaultKeyCommandOnClose, only DialogResult is set.
+            if (command != null)
+            {
+                command.Execute(null);
+            }
+            else
+            {
+                Close();
+            }
 
             return true;
         }
