@@ -198,8 +198,13 @@ namespace Galmeria.Phoenix.CommonUI
     {
         protected override double EvaluateExpression(double[] values)
         {
-            // No NaN filtering or empty check happens here. Enumerable.Max over an empty array,
-            // such as when every value was null or unset, throws InvalidOperationException.
+            // No NaN filtering happens here. An empty array, such as when every value was null or
+            // unset, gives NaN.
+            if (values.Length == 0)
+            {
+                return double.NaN;
+            }
+
             double result = values.Max();
 
             return result;
