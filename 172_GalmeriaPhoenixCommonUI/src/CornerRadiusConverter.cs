@@ -60,22 +60,22 @@ public class CornerRadiusConverter : IValueConverter, IMultiValueConverter
 
         // Any part that fails to parse keeps the original corner, so "0, Auto, 0, 0" zeroes all
         // corners but top-right.
-        if (!double.TryParse(pp[0], out var newTopLeft))
+        if (!double.TryParse(pp[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var newTopLeft))
         {
             newTopLeft = v.TopLeft;
         }
 
-        if (!double.TryParse(pp[1], out var newTopRight))
+        if (!double.TryParse(pp[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var newTopRight))
         {
             newTopRight = v.TopRight;
         }
 
-        if (!double.TryParse(pp[2], out var newBottomRight))
+        if (!double.TryParse(pp[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var newBottomRight))
         {
             newBottomRight = v.BottomRight;
         }
 
-        if (!double.TryParse(pp[3], out var newBottomLeft))
+        if (!double.TryParse(pp[3], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var newBottomLeft))
         {
             newBottomLeft = v.BottomLeft;
         }
