@@ -102,23 +102,26 @@ public class DeferredNotificationService : Module, IDeferredNotificationService
 		}
 	}
 
-	// Stops at the first token that has deferred entries, so the remaining tokens are neither
-	// removed nor closed.
+	// Tokens with deferred entries have them dropped unshown; the other tokens are closed as
+	// shown notifications.
 	public void CloseDeferredNotifications(params Guid[] notificationTokens)
 	{
 		if (notificationTokens == null) return;
 
+		var shownTokens = new List<Guid>();
 		foreach (var guid in notificationTokens)
 		{
 			if (deferredNotifications.Keys.Any(k => k.notificationToken == guid))
 			{
 				foreach (var key in deferredNotifications.Keys.Where(k => k.notificationToken == guid))
 					deferredNotifications.TryRemove(key, out _);
-				return;
+				continue;
 			}
+			shownTokens.Add(guid);
 		}
 
-		notificationService.Value.CloseNotifications(notificationTokens);
+		if (shownTokens.Count > 0)
+			notificationService.Value.CloseNotifications(shownTokens.ToArray());
 	}
 
 	private bool TryDeferNotification(string notificationName, Guid notificationToken, Action notificationRequest)
