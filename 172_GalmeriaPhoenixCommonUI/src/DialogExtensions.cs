@@ -76,6 +76,11 @@ namespace Galmeria.Phoenix.CommonUI
 		private static void StopTrackChildModalWindow(Window window) {
 			window.Closed -= TrackChildModalWindowClosed;
 
+			// A window without a pending result has nothing left to close, so its entry is dropped.
+			if (TrackedChildModalWindows.TryGetValue(window, out bool? pending) && !pending.HasValue) {
+				TrackedChildModalWindows.TryRemove(window, out _);
+			}
+
 			// Stopping tracking of any window triggers a sweep of all tracked windows on the same
 			// dispatcher.
 			CloseAllTrackedChildModalWindows(window.Dispatcher);
