@@ -266,12 +266,13 @@ public class DynamicToolTip : ContentControl, IDisposable
         if (contentHost == null)
         {
             InitializeContentHost();
+            OnPlacementTargetChanged(this, new DependencyPropertyChangedEventArgs(PlacementTargetProperty, null, PlacementTarget));
 
-            // Absolute placement makes the host offsets follow the values computed here instead of
-            // WPF's own placement logic.
-            if (GetEnableCustomPositioning(contentHost.UnderlyingHost))
+            // Center placement makes the host offsets count from the target's center, matching the
+            // values computed here instead of WPF's own placement logic.
+            if (GetEnableCustomPositioning(contentHost!.UnderlyingHost))
             {
-                contentHost.Placement = PlacementMode.Absolute;
+                contentHost.Placement = PlacementMode.Center;
             }
             else
             {
@@ -423,7 +424,7 @@ public class DynamicToolTip : ContentControl, IDisposable
             caret.Visibility = Visibility.Hidden;
 
         }
-        else
+        else if (initialToolTipPlacement == null)
         {
             // Runs only on the first pass, so it captures the configured placement before any flip
             // changes it.
@@ -633,7 +634,7 @@ public class DynamicToolTip : ContentControl, IDisposable
                 }
             }
 
-            if (ToolTipPlacement == Direction.Right)
+            else if (ToolTipPlacement == Direction.Right)
             {
                 if (ToolTipEnclosingElement.ActualWidth - targetCenterOnParent.X - allowedPositionChangeThreshold < 0)
                 {
