@@ -47,4 +47,17 @@ public class EnumMatchToBooleanConverter : EnumMatchToObjectConverter<bool>
             ? result
             : (bool)result ^ Inverse;
     }
+
+    public override object? ConvertBack(
+        object? value,
+        Type targetType,
+        object? parameter,
+        CultureInfo culture)
+    {
+        return base.ConvertBack(
+            value is bool flag ? flag ^ Inverse : value,
+            targetType,
+            parameter,
+            culture);
+    }
 }
