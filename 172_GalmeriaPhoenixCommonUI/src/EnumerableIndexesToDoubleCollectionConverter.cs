@@ -25,13 +25,12 @@ public class EnumerableIndexesToDoubleCollectionConverter : IValueConverter
     {
         try
         {
-            if (value == DependencyProperty.UnsetValue)
+            if (value == null || value == DependencyProperty.UnsetValue)
             {
                 return DependencyProperty.UnsetValue;
             }
 
-            // A null value throws a NullReferenceException when enumerated, which is not caught
-            // here.
+            // A null value, for example before data has loaded, is returned as unset above.
             var collection = (IEnumerable)value;
             var points = new DoubleCollection();
             var counter = 0;
