@@ -53,12 +53,12 @@ public class ExpandCollapseOnResizeBehavior : ExpandCollapseOnResizeBehaviorBase
         base.OnUnloaded(sender, eventArgs);
 
         var expandableObjects = ExpandableObjects.GetOrCreateValue(Container);
-        // Single throws if this behavior was never registered, for example when the container had
-        // not loaded in time, or if it was registered twice.
-        var obj = expandableObjects.Single(item => Equals(item.Behavior));
+        // SingleOrDefault yields null if this behavior was never registered, for example when the
+        // container had not loaded in time, and throws if it was registered twice.
+        var obj = expandableObjects.SingleOrDefault(item => Equals(item.Behavior));
         expandableObjects.Remove(obj);
 
-        if (obj.Behavior.ExpandableData is INotifyPropertyChanged expandableData)
+        if (obj?.Behavior.ExpandableData is INotifyPropertyChanged expandableData)
         {
             expandableData.PropertyChanged -= OnExpandableDataPropertyChanged;
         }
