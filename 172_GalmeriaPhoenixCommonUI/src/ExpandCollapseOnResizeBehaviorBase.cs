@@ -55,7 +55,7 @@ public abstract class ExpandCollapseOnResizeBehaviorBase : Behavior<FrameworkEle
     /// </summary>
     private void AddContainerWithExpandables()
     {
-        if (DesignerPropertiesHelper.IsInDesignMode) { return; }
+        if (DesignerPropertiesHelper.IsInDesignMode || Container == null) { return; }
 
         // A strong subscription, so it is removed again in OnUnloaded.
         Container.SizeChanged += OnContainerSizeChanged;
