@@ -46,7 +46,7 @@ namespace Galmeria.Phoenix.CommonUI
         private bool IsFeatureEnabled()
         {
             // A null configuration counts as disabled.
-            return featureTogglesConfiguration?.Value.IsEnabled(FeatureName.Value) == true;
+            return featureTogglesConfiguration?.Value?.IsEnabled(FeatureName.Value) == true;
         }
     }
 }
