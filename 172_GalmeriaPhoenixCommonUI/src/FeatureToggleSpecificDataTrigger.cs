@@ -16,6 +16,8 @@ public class FeatureToggleSpecificDataTrigger : DataTrigger
 
     private FeatureName? featureName;
 
+    private BindingBase? pendingBinding;
+
     public FeatureToggleSpecificDataTrigger()
         : this(LazyServiceLocator.GetInstance<IQueryFeatureTogglesConfiguration>())
     {
@@ -37,7 +39,11 @@ public class FeatureToggleSpecificDataTrigger : DataTrigger
         {
             featureName = value;
 
-            if (Binding == null && Value == DependencyProperty.UnsetValue)
+            if (pendingBinding != null)
+            {
+                SetBinding(pendingBinding);
+            }
+            else if (Binding == null && Value == DependencyProperty.UnsetValue)
             {
                 Binding = new Binding(nameof(DefaultBinding.IsEnabled)) { Source = new DefaultBinding(IsFeatureEnabled()) };
                 Value = true;
@@ -47,10 +53,13 @@ public class FeatureToggleSpecificDataTrigger : DataTrigger
 
     /// <summary>
     /// When the feature is off, the binding is replaced by an empty binding compared against a new
-    /// object. It never matches, so the trigger stays inactive.
+    /// object. It never matches, so the trigger stays inactive. Before FeatureName is set, the
+    /// binding is kept for it and Value is left as given.
     /// </summary>
     private void SetBinding(BindingBase value)
     {
+        pendingBinding = FeatureName.HasValue ? null : value;
+
         if (IsFeatureEnabled())
         {
             Binding = value;
@@ -58,7 +67,10 @@ public class FeatureToggleSpecificDataTrigger : DataTrigger
         else
         {
             Binding = new Binding();
-            Value = new object();
+            if (FeatureName.HasValue)
+            {
+                Value = new object();
+            }
         }
     }
 
