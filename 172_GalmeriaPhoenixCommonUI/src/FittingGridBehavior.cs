@@ -35,6 +35,8 @@ namespace Galmeria.Phoenix.CommonUI
         protected override void OnDetaching()
         {
             StopWatchingIsExpandedChanged();
+            WeakEventManager<ItemsControl, RoutedEventArgs>.RemoveHandler(AssociatedObject, nameof(FrameworkElement.Loaded), OnLoaded);
+            WeakEventManager<INotifyCollectionChanged, NotifyCollectionChangedEventArgs>.RemoveHandler((INotifyCollectionChanged)AssociatedObject.Items, nameof(INotifyCollectionChanged.CollectionChanged), OnItemsCollectionChanged);
             WeakEventManager<ItemsControl, EventArgs>.RemoveHandler(this.AssociatedObject, nameof(FrameworkElement.SizeChanged), this.OnDistributeSpaceRequired);
         }
 
@@ -322,6 +324,10 @@ namespace Galmeria.Phoenix.CommonUI
             if (sender is HeaderedMatrix matrix)
             {
                 matrix.Loaded -= OnMatrixLoaded;
+                matrix.HeaderExpandedStateChanged -= OnHeaderIsExpandedChanged;
+                matrix.HeaderExpandedStateChanged += OnHeaderIsExpandedChanged;
+                matrix.Unloaded -= OnMatrixUnloaded;
+                matrix.Unloaded += OnMatrixUnloaded;
                 UpdateToggle(matrix);
             }
         }
@@ -332,6 +338,7 @@ namespace Galmeria.Phoenix.CommonUI
             {
                 matrix.HeaderExpandedStateChanged -= OnHeaderIsExpandedChanged;
                 matrix.Loaded -= OnMatrixLoaded;
+                matrix.Loaded += OnMatrixLoaded;
                 matrix.Unloaded -= OnMatrixUnloaded;
             }
         }
