@@ -550,7 +550,7 @@ public class GapSetter : DependencyObject
             {
                 for (var i = 0; i < children.Count; i++)
                 {
-                    int column = i / numberOfRows;
+                    int column = i % (gridPanel.Columns > 0 ? gridPanel.Columns : (int) Math.Ceiling(children.Count / (double) numberOfRows));
 
                     if (!columns.ContainsKey(column))
                     {
