@@ -154,7 +154,10 @@ namespace Galmeria.Phoenix.CommonUI
 
 
         protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
-            => UpdateCurves();
+        {
+            base.OnRenderSizeChanged(sizeInfo);
+            UpdateCurves();
+        }
 
 
         /// <summary>
@@ -209,14 +212,15 @@ namespace Galmeria.Phoenix.CommonUI
 
 
         /// <summary>
-        /// Claims the whole available size, so an infinite constraint (for example inside a
-        /// ScrollViewer or auto-sized cell) would return an infinite size.
+        /// Claims the whole available size; on an axis with an infinite constraint (for example
+        /// inside a ScrollViewer or auto-sized cell) it returns the base Canvas size instead.
         /// </summary>
         protected override Size MeasureOverride(Size constraint)
         {
-            base.MeasureOverride(constraint);
+            var baseSize = base.MeasureOverride(constraint);
 
-            return constraint;
+            return new Size(double.IsInfinity(constraint.Width) ? baseSize.Width : constraint.Width,
+                            double.IsInfinity(constraint.Height) ? baseSize.Height : constraint.Height);
         }
 
 
