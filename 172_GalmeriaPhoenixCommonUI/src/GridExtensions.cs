@@ -398,9 +398,9 @@ namespace Galmeria.Phoenix.CommonUI
             switch (markupTypeName)
             {
                 case "StaticResourceExt":
-                    // StaticResourceExt is served by a DynamicResourceExtension, and its result
+                    // StaticResourceExt is served by a StaticResourceExtension, and its result
                     // goes through the same resolution and conversion as StaticResource below.
-                    markupExtension = new DynamicResourceExtension(resourceName);
+                    markupExtension = new StaticResourceExtension(resourceName);
                     break;
 
                 case "StaticResource":
@@ -574,7 +574,7 @@ namespace Galmeria.Phoenix.CommonUI
         /// <param name="value"></param>
         public static void SetGridArrangement(DependencyObject attachedGrid, string value)
         {
-            attachedGrid.SetValue(GridArrangementProperty, value);
+            attachedGrid.SetValue(GridArrangementProperty, (GridArrangement)Enum.Parse(typeof(GridArrangement), value, true));
         }
 
         /// <summary>
