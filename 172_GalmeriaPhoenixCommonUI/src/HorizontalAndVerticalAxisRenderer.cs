@@ -239,8 +239,8 @@ namespace Galmeria.Phoenix.CommonUI
 
                 string labelText = axis.FormatValue(labelValue);
 
-                // Labels are drawn in the axis TitleColor.
-                this.RenderContext.DrawMathText(labelPoint, labelText, axis.TitleColor, axis.Font, axis.FontSize, axis.FontWeight, axis.Angle, labelHorizontalAlignment, labelVerticalAlignment);
+                // Labels are drawn in the axis text colour.
+                this.RenderContext.DrawMathText(labelPoint, labelText, axis.TextColor.GetActualColor(this.Plot.TextColor), axis.Font, axis.FontSize, axis.FontWeight, axis.Angle, labelHorizontalAlignment, labelVerticalAlignment);
             }
 
             if (axis.PositionAtZeroCrossing && base.ZeroPen != null)
