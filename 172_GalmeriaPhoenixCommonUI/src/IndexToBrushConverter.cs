@@ -56,7 +56,12 @@ namespace Galmeria.Phoenix.CommonUI
 
             // The index is zero-based, so index 0 is line 1 and gets OddLineNumberBrush. Example:
             // index 3 is line 4, so EvenLineNumberBrush.
-            return ((int.Parse(values.First().ToString()) + 1) % 2 != 0) ? OddLineNumberBrush : EvenLineNumberBrush;
+            if (values.First() == null || !int.TryParse(values.First().ToString(), out var index))
+            {
+                return Brushes.Transparent;
+            }
+
+            return ((index + 1) % 2 != 0) ? OddLineNumberBrush : EvenLineNumberBrush;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
