@@ -152,7 +152,7 @@ namespace Galmeria.Phoenix.CommonUI
 
                 // Parsing uses the invariant culture, so "1.5" parses the same way under every UI
                 // locale.
-                return double.Parse(value.ToString(), CultureInfo.InvariantCulture);
+                return double.Parse(System.Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
