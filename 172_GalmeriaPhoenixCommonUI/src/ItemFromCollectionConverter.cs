@@ -32,13 +32,12 @@ namespace Galmeria.Phoenix.CommonUI
                 switch (this.CollectionOperation)
                 {
                     case CollectionOperation.First:
-                        // First and Last throw on an empty collection, and ElementAt throws when
-                        // Index is out of range; none of them returns null.
-                        return ((IEnumerable<object>)value).First();
+                        // An empty collection, or an Index out of range, yields null.
+                        return ((IEnumerable<object>)value).FirstOrDefault();
                     case CollectionOperation.Last:
-                        return ((IEnumerable<object>)value).Last();
+                        return ((IEnumerable<object>)value).LastOrDefault();
                     case CollectionOperation.ByIndex:
-                        return ((IEnumerable<object>)value).ElementAt(Index);
+                        return ((IEnumerable<object>)value).ElementAtOrDefault(Index);
                     default:
                         throw new ArgumentOutOfRangeException("value");
                 }
