@@ -78,7 +78,7 @@ namespace Galmeria.Phoenix.CommonUI
 
             // for values 2 and 3, the passed-in value may not actually be of type T, so do our 
             // best to convert it to the right type.
-            KeyExistsToObjectConverter<T> converter = new KeyExistsToObjectConverter<T>();
+            KeyExistsToObjectConverter<T> converter = new KeyExistsToObjectConverter<T>() { Prefix = this.Prefix, Suffix = this.Suffix };
 
             try
             {
