@@ -142,7 +142,7 @@ namespace Galmeria.Phoenix.CommonUI
             {
                 // Without StringFormat the expression is the bound values joined as text with no
                 // separator.
-                Lambda = values.Aggregate("", (current, value) => current + value.ToString());
+                Lambda = values.Aggregate("", (current, value) => current + value?.ToString());
             }
             else
             {
