@@ -24,7 +24,15 @@ namespace Galmeria.Phoenix.CommonUI
 		}
 
 		public static readonly DependencyProperty HighlightAllProperty =
-			DependencyProperty.Register("HighlightAll", typeof(bool), typeof(Legend), new PropertyMetadata(false));
+			DependencyProperty.Register("HighlightAll", typeof(bool), typeof(Legend), new PropertyMetadata(false, OnHighlightAllChanged));
+
+		private static void OnHighlightAllChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			if((bool)e.NewValue)
+			{
+				((Legend)d).LegendItems.ForEach(li => li.IsHighlighted = true);
+			}
+		}
 
 		public bool HighlightAll
 		{
