@@ -75,8 +75,9 @@ namespace Galmeria.Phoenix.CommonUI
                 return;
             }
 
-            // The expiry is written with "u" (universal sortable) but compared to local Now. For
-            // example, a Complex level set at 10:00 local expires when local time passes 22:00.
+            // The expiry is written in UTC with "u" (universal sortable) and read back as local
+            // time. For example, a Complex level set at 10:00 local expires when local time passes
+            // 22:00.
             if (expirationDate >= DateTime.Now)
             {
                 return;
@@ -153,7 +154,7 @@ namespace Galmeria.Phoenix.CommonUI
 
                         // Detailed logging lasts 12 hours from now, with a 10MB file size instead
                         // of 1MB; the preference is not updated here.
-                        loggingConfigurator.Value.SetSettingValue(ConfigurationSetting.ExpirationDate, DateTime.Now.AddHours(12).ToString("u"), "LogFile");
+                        loggingConfigurator.Value.SetSettingValue(ConfigurationSetting.ExpirationDate, DateTime.UtcNow.AddHours(12).ToString("u"), "LogFile");
                         loggingConfigurator.Value.SetSettingValue(ConfigurationSetting.DefaultLoggingLevel, "DEBUG", "LogFile");
                         loggingConfigurator.Value.SetSettingValue(ConfigurationSetting.LogFileSize, "10MB", "LogFile");
                     }
