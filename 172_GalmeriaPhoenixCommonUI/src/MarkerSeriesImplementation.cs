@@ -251,8 +251,8 @@ public class MarkerSeriesImplementation : LineSeriesImplementation
     private bool IsPointInAxisRange(GraphPoint point)
     {
         // The bounds are inclusive, so a point lying exactly on an axis limit is still drawn.
-        if (point.X > this.XAxis.Maximum || point.X < this.XAxis.Minimum
-            || point.Y > this.YAxis.Maximum || point.Y < this.YAxis.Minimum)
+        if (point.X > this.XAxis.ActualMaximum || point.X < this.XAxis.ActualMinimum
+            || point.Y > this.YAxis.ActualMaximum || point.Y < this.YAxis.ActualMinimum)
         {
             return false;
         }
