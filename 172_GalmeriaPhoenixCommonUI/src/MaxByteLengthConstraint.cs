@@ -31,10 +31,10 @@ namespace Galmeria.Phoenix.CommonUI
 
         private bool IsValid(string valueString)
         {
-            // Empty or null is invalid, and the limit is exclusive. With MaximumLength 10, 9 bytes
-            // pass and 10 fail.
-            return !string.IsNullOrEmpty(valueString) &&
-                Encoding.UTF8.GetByteCount(valueString) < MaximumLength;
+            // Empty or null is valid, and the limit is inclusive. With MaximumLength 10, 10 bytes
+            // pass and 11 fail.
+            return string.IsNullOrEmpty(valueString) ||
+                Encoding.UTF8.GetByteCount(valueString) <= MaximumLength;
         }
     }
 }
