@@ -260,9 +260,9 @@ namespace Galmeria.Phoenix.CommonUI
             // in .NET Framework <= 4.6.2, a ComboBox with an underlying VirtualizingStackPanel
             // as its ItemsPanel can throw a NRE when using the keyboard. Catch it, log it and move on. 
             var dotNetVersion = DotNetVersionProvider.Version;
-            // Versions below 4.6.2 include the empty Version returned when the registry value
+            // Versions up to 4.6.2 include the empty Version returned when the registry value
             // cannot be read, so the crash is logged rather than rethrown in that case too.
-            var shouldLogExceptions = dotNetVersion < new Version(4, 6, 2);
+            var shouldLogExceptions = dotNetVersion <= new Version(4, 6, 2);
             try
             {
                 base.OnIsKeyboardFocusWithinChanged(e);
