@@ -588,6 +588,9 @@ namespace Galmeria.Phoenix.CommonUI
             }
             // We could use MVVM binding, but it was causing bindings to be lost in some cases
             var counter = 0;
+            var generator = buttonsHost.ItemContainerGenerator;
+            generator.StatusChanged -= OnButtonsHostGeneratorStatusChanged;
+            var containersPending = false;
             foreach (var item in buttonsHost.Items)
             {
                 var uiCommand = item as UICommand;
@@ -597,10 +600,11 @@ namespace Galmeria.Phoenix.CommonUI
                 }
 
                 var container = buttonsHost.ItemContainerGenerator.ContainerFromItem(uiCommand);
-                // The container may not be generated yet. This handler runs again on the next
-                // collection change.
+                // The container may not be generated yet. This method runs again once the
+                // generator reports its containers as generated.
                 if (container == null)
                 {
+                    containersPending = true;
                     continue;
                 }
 
@@ -619,6 +623,22 @@ namespace Galmeria.Phoenix.CommonUI
                 // are not Grids ignore the value.
                 container.SetValue(layoutOrientationProperty, counter++);
             }
+
+            if (containersPending)
+            {
+                generator.StatusChanged += OnButtonsHostGeneratorStatusChanged;
+            }
+        }
+
+        private void OnButtonsHostGeneratorStatusChanged(object sender, EventArgs e)
+        {
+            var generator = (ItemContainerGenerator)sender;
+            if (generator.Status != GeneratorStatus.ContainersGenerated)
+            {
+                return;
+            }
+            generator.StatusChanged -= OnButtonsHostGeneratorStatusChanged;
+            AttachPanelPropertiesToButtons();
         }
 
         /// <summary>
@@ -968,6 +988,7 @@ namespace Galmeria.Phoenix.CommonUI
             {
                 buttonsHost.Loaded -= OnButtonsHostLoaded;
                 ((INotifyCollectionChanged)buttonsHost.Items).CollectionChanged -= OnButtonsHostCollectionChanged;
+                buttonsHost.ItemContainerGenerator.StatusChanged -= OnButtonsHostGeneratorStatusChanged;
                 buttonsHost = null;
             }
 
@@ -1011,7 +1032,7 @@ namespace Galmeria.Phoenix.CommonUI
 
             var focusedCommandSet = false;
             // Without a host or generated buttons, only the whole-dialog search remains.
-            if (buttonsHost == null || Commands.Count <= 0)
+            if (buttonsHost == null || Commands == null || Commands.Count <= 0)
             {
                 return TraverseTreeDownAndFocusElement(this, focusedCommandId);
             }
