@@ -95,9 +95,9 @@ namespace Galmeria.Phoenix.CommonUI
 
             window.ContentRendered -= OnWindowContentRendered;
 
-            // The dialog is sized to its minimum width and height, not its current size; these
+            // The dialog is sized to its current rendered size; these
             // values are in device-independent units until transformed below.
-            var windowRenderSize = new Size(window.MinWidth, window.MinHeight);
+            var windowRenderSize = new Size(window.ActualWidth, window.ActualHeight);
             var windowRenderLocation = new Vector(window.Left, window.Top);
 
             var gapWidth = GapWidth;
@@ -110,7 +110,7 @@ namespace Galmeria.Phoenix.CommonUI
                 var presentationSource = PresentationSource.FromVisual(mainWindow);
 
                 // Without a presentation source the main window has no device transform, so
-                // nothing is moved and the dialog keeps its minimum size at its current location.
+                // nothing is moved and the dialog keeps its rendered size at its current location.
                 if (presentationSource == null || presentationSource.CompositionTarget == null)
                     return;
 
