@@ -106,6 +106,7 @@ namespace Galmeria.Phoenix.CommonUI
             PART_Track = GetTemplateChild("PART_Track") as FrameworkElement;
             PART_Track_Wrapper = GetTemplateChild("PART_Track_Wrapper") as FrameworkElement;
             BarBackground = GetTemplateChild("BarBackground") as Border;
+            RecalculateBackgroundBrush();
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)
@@ -286,8 +287,8 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <summary>
-        /// The order here is required. BarBackground is dereferenced, so this throws unless
-        /// OnApplyTemplate has found a Border named "BarBackground" first. The fault check runs
+        /// The order here is required. BarBackground is only painted once OnApplyTemplate has
+        /// found a Border named "BarBackground". The fault check runs
         /// last and reads the same flags, so it agrees with the brushes.
         /// </summary>
         public void Recalculate()
@@ -329,6 +330,10 @@ namespace Galmeria.Phoenix.CommonUI
 
         private void RecalculateBackgroundBrush()
         {
+            if (BarBackground == null)
+            {
+                return;
+            }
             if (IsPlacementCorrect)
             {
                 BarBackground.Background = BackgroundPlacementCorrectBrush;
