@@ -33,9 +33,17 @@ namespace Galmeria.Phoenix.CommonUI
         }
 
         /// <inheritdoc/>
-        public override bool CanExecute(object parameter) => CanExecuteFunc == null || CanExecuteFunc((T)parameter);
+        public override bool CanExecute(object parameter) => CanExecuteFunc == null || (!(parameter == null && default(T) != null) && CanExecuteFunc((T)parameter));
 
         /// <inheritdoc/>
-        public override void Execute(object parameter) => ExecuteAction((T)parameter);
+        public override void Execute(object parameter)
+        {
+            if (parameter == null && default(T) != null)
+            {
+                return;
+            }
+
+            ExecuteAction((T)parameter);
+        }
     }
 }
