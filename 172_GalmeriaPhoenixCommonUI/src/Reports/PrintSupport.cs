@@ -142,27 +142,37 @@ namespace Galmeria.Phoenix.CommonUI.Reports
             }
             isPrinting = true;
 
-            var printDialog = new PrintDialog(); 
-            var resultOK = printDialog.ShowDialog();
-            if (resultOK == true)
+            try
             {
-                var doc = CreateEmptyDocument(printDialog);
+                var printDialog = new PrintDialog(); 
+                var resultOK = printDialog.ShowDialog();
+                if (resultOK == true)
+                {
+                    var doc = CreateEmptyDocument(printDialog);
 
-                IList<FrameworkElement> createdViews = FillPrintDocumentInternal(reportRequests, doc);
-                PublishSuppressEvent(true);
-                // Rendering the document in an invisible modal window makes layout and bindings
-                // finish before printing; the call returns once the window closes itself.
-                ShowDocumentOnHiddenWindow(doc);
+                    IList<FrameworkElement> createdViews = FillPrintDocumentInternal(reportRequests, doc);
+                    PublishSuppressEvent(true);
+                    try
+                    {
+                        // Rendering the document in an invisible modal window makes layout and bindings
+                        // finish before printing; the call returns once the window closes itself.
+                        ShowDocumentOnHiddenWindow(doc);
 
-                // The views are released only after printing, while cleanup suppression is still
-                // on.
-                printDialog.PrintDocument(doc.DocumentPaginator, "Prototype Report");
-
-                PublishSuppressEvent(false);
-                createdViews.ForEach(createdView => (createdView as PhoenixViewBase)?.CleanupAfterClosing());
+                        // The views are released only after printing, while cleanup suppression is still
+                        // on.
+                        printDialog.PrintDocument(doc.DocumentPaginator, "Prototype Report");
+                    }
+                    finally
+                    {
+                        PublishSuppressEvent(false);
+                        createdViews.ForEach(createdView => (createdView as PhoenixViewBase)?.CleanupAfterClosing());
+                    }
+                }
             }
-
-            isPrinting = false;
+            finally
+            {
+                isPrinting = false;
+            }
         }
 
         private void PublishSuppressEvent(bool suppress)
