@@ -10,7 +10,7 @@ namespace Galmeria.Phoenix.CommonUI
     /// </summary>
     public class ScrollToEndBehavior : Behavior<ScrollViewer>
     {
-        private bool isAutoScroll = false;
+        private bool isAutoScroll = true;
 
         protected override void OnAttached()
         {
