@@ -71,7 +71,7 @@ namespace Galmeria.Phoenix.CommonUI
             hasDeceleration = decelerationTime > 0;
             if (hasDeceleration)
             {
-                deceleration = acceleration * accelerationTime / decelerationTime;
+                deceleration = 1 / (decelerationTime * (accelerationTime / 2 + constantSpeedTime + decelerationTime / 2));
             }
 
             constantSpeedFromValue = hasAcceleration ? acceleration * accelerationTime * accelerationTime / 2 : 0;
@@ -120,7 +120,7 @@ namespace Galmeria.Phoenix.CommonUI
                 {
                     double decelerationValue = value - constantSpeedToValue;
                     double timeAfterConstantSpeedMillis = Math.Sqrt(Math.Max(0, constantSpeed * constantSpeed - 2 * deceleration * decelerationValue));
-                    double decelerationTimeMillis = (constantSpeed + timeAfterConstantSpeedMillis) / deceleration;
+                    double decelerationTimeMillis = (constantSpeed - timeAfterConstantSpeedMillis) / deceleration;
                     seekTime = TimeSpan.FromSeconds(accelerationTime + constantSpeedTime + decelerationTimeMillis);
                 }
                 else
