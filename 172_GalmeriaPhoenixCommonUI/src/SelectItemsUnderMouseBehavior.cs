@@ -29,14 +29,12 @@ namespace Galmeria.Phoenix.CommonUI
 
                 FindParent();
             }
-            else
-            {
-                // Registered weakly, and never removed, so the behavior does not keep the element
-                // alive; a later reload subscribes again through this handler.
-                WeakEventManager<FrameworkElement, RoutedEventArgs>.AddHandler(AssociatedObject,
-                                                                               nameof(FrameworkElement.Loaded),
-                                                                               OnLoaed);
-            }
+
+            // Registered weakly, and removed on detach, so the behavior does not keep the element
+            // alive; a later reload subscribes again through this handler.
+            WeakEventManager<FrameworkElement, RoutedEventArgs>.AddHandler(AssociatedObject,
+                                                                           nameof(FrameworkElement.Loaded),
+                                                                           OnLoaed);
         }
 
         private void OnLoaed(object? sender, RoutedEventArgs e)
@@ -54,6 +52,10 @@ namespace Galmeria.Phoenix.CommonUI
         protected override void OnDetaching()
         {
             base.OnDetaching();
+
+            WeakEventManager<FrameworkElement, RoutedEventArgs>.RemoveHandler(AssociatedObject,
+                                                                              nameof(FrameworkElement.Loaded),
+                                                                              OnLoaed);
 
             UnSubscribe();
 
@@ -144,9 +146,9 @@ namespace Galmeria.Phoenix.CommonUI
             }
             else
             {
-                // Sets the container rather than the data item; that only matches when the list
-                // box holds its items directly.
-                listBoxParent.SelectedItem = listBoxItem;
+                // Sets the data item behind the container, which is the container itself when the
+                // list box holds its items directly.
+                listBoxParent.SelectedItem = listBoxParent.ItemContainerGenerator.ItemFromContainer(listBoxItem);
             }
         }
     }
