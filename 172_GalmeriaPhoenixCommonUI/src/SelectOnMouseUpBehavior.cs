@@ -34,12 +34,10 @@ namespace Galmeria.Phoenix.CommonUI
             {
                 Hook();
             }
-            else
-            {
-                WeakEventManager<FrameworkElement, RoutedEventArgs>.AddHandler(AssociatedObject,
-                                                                               nameof(FrameworkElement.Loaded),
-                                                                               OnLoaded);
-            }
+
+            WeakEventManager<FrameworkElement, RoutedEventArgs>.AddHandler(AssociatedObject,
+                                                                           nameof(FrameworkElement.Loaded),
+                                                                           OnLoaded);
         }
 
         public static void SetSelectOnMouseUp(DependencyObject element, bool value)
@@ -56,6 +54,9 @@ namespace Galmeria.Phoenix.CommonUI
         {
             base.OnDetaching();
 
+            WeakEventManager<FrameworkElement, RoutedEventArgs>.RemoveHandler(AssociatedObject,
+                                                                              nameof(FrameworkElement.Loaded),
+                                                                              OnLoaded);
             UnHook();
         }
 
