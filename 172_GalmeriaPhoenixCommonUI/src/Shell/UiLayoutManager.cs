@@ -24,7 +24,7 @@ namespace Galmeria.Phoenix.CommonUI.Shell
         private readonly Lazy<IScreenResolutionProvider> screenResolutionProvider;
         private readonly Lazy<ILogging<UiLayoutManager>> logging;
         /// <summary>
-        /// Logging is optional; when it was not supplied, the Logging.Info calls below throw.
+        /// Logging is optional; when it was not supplied, nothing is logged.
         /// </summary>
         public ILogging Logging => logging?.Value;
 
@@ -104,12 +104,12 @@ namespace Galmeria.Phoenix.CommonUI.Shell
             
             if (newLayout != null)
             {
-                Logging.Info($"New layout: {newLayout.Id}");
+                Logging?.Info($"New layout: {newLayout.Id}");
                 ExecuteSetLayout(newLayout, initialApply ? null : CurrentLayout);
             }
             else
             {
-                Logging.Info("No suitable layout found");
+                Logging?.Info("No suitable layout found");
             }
         }
 
@@ -124,12 +124,12 @@ namespace Galmeria.Phoenix.CommonUI.Shell
         /// </summary>
         private UiLayout GetLayout((int width, int height)? effectiveScreenResolution)
         {
-            Logging.Info("Getting layout based on screen resolution");
+            Logging?.Info("Getting layout based on screen resolution");
             var currentLayout = UiLayout.Default;
 
             if (!effectiveScreenResolution.HasValue)
             {
-                Logging.Info($"Layout suitable for undefined screen resolution/scale: {currentLayout}");
+                Logging?.Info($"Layout suitable for undefined screen resolution/scale: {currentLayout}");
                 return currentLayout;
             }
 
@@ -138,7 +138,7 @@ namespace Galmeria.Phoenix.CommonUI.Shell
                 currentLayout = UiLayout.Under900p;
             }
 
-            Logging.Info($"Layout suitable for screen resolution: {currentLayout}");
+            Logging?.Info($"Layout suitable for screen resolution: {currentLayout}");
             return currentLayout;
         }
 
@@ -171,19 +171,19 @@ namespace Galmeria.Phoenix.CommonUI.Shell
 
         private void OnShellLoaded(ShellLoadedEvent e)
         {
-            Logging.Info("Shell loaded, applying new layout (if applicable)");
+            Logging?.Info("Shell loaded, applying new layout (if applicable)");
             ApplyLayout(true);
         }
 
         private void OnShellLocationChanged(ShellLocationChangedEvent e)
         {
-            Logging.Info("Shell's location changed, applying new layout (if applicable)");
+            Logging?.Info("Shell's location changed, applying new layout (if applicable)");
             ApplyLayout();
         }
 
         private void OnDisplaySettingsChanged(DisplaySettingsChangedEvent e)
         {
-            Logging.Info("Screen resolution changed, applying new layout (if applicable)");
+            Logging?.Info("Screen resolution changed, applying new layout (if applicable)");
             ApplyLayout();
         }
     }
