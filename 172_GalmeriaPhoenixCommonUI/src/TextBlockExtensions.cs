@@ -552,8 +552,8 @@ namespace Galmeria.Phoenix.CommonUI
         {
             var definedSize = new Size()
             {
-                Width = (textBlock.UseLayoutRounding ? Math.Round(textBlock.ActualWidth) : textBlock.ActualWidth) - textBlock.Padding.Left - textBlock.Padding.Right,
-                Height = (textBlock.UseLayoutRounding ? Math.Round(textBlock.ActualHeight) : textBlock.ActualHeight) - textBlock.Padding.Top - textBlock.Padding.Bottom
+                Width = Math.Max(0, (textBlock.UseLayoutRounding ? Math.Round(textBlock.ActualWidth) : textBlock.ActualWidth) - textBlock.Padding.Left - textBlock.Padding.Right),
+                Height = Math.Max(0, (textBlock.UseLayoutRounding ? Math.Round(textBlock.ActualHeight) : textBlock.ActualHeight) - textBlock.Padding.Top - textBlock.Padding.Bottom)
             };
 
             // The text is measured without trimming at the available width, so it wraps the way
@@ -672,7 +672,7 @@ namespace Galmeria.Phoenix.CommonUI
             {
                 Trimming = TextTrimming.None,
                 LineHeight = textBlock.LineHeight,
-                MaxTextWidth = textBlock.ActualWidth - textBlock.Padding.Left - textBlock.Padding.Right + TrimTolerance
+                MaxTextWidth = Math.Max(0, textBlock.ActualWidth - textBlock.Padding.Left - textBlock.Padding.Right) + TrimTolerance
             };
 
             var containerSize = textBlock.UseLayoutRounding
