@@ -55,8 +55,8 @@ namespace Galmeria.Phoenix.CommonUI
                                            InputMethod.Current.ImeState == InputMethodState.On;
 
         /// <summary>
-        /// Text that Undo restores. It is updated only at load, when the text is rewritten, and
-        /// when it is cleared.
+        /// Text that Undo restores. It is updated at load, whenever proposed text passes
+        /// validation, when the text is rewritten, and when it is cleared.
         /// </summary>
         private string lastValidText = string.Empty;
         private string lastTextSetByIme;
@@ -319,6 +319,11 @@ namespace Galmeria.Phoenix.CommonUI
                     suppressUpdate--;
                 });
                 return true;
+            }
+
+            if (applyResult.IsValid)
+            {
+                lastValidText = newText;
             }
 
             return false;
