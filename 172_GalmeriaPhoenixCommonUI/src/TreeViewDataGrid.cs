@@ -496,7 +496,7 @@ namespace Galmeria.Phoenix.CommonUI
         isItemsSourceEmpty = ItemsSource.IsNullOrEmpty();
         // The placeholder is only used when columns can be resized. It keeps the headers and
         // column widths laid out while there is no real data.
-        if( isItemsSourceEmpty && CanUserResizeColumns )
+        if( expression != null && isItemsSourceEmpty && CanUserResizeColumns )
         {
           BindingOperations.ClearBinding( this, ItemsSourceProperty );
           ItemsSource = new List<object> { emptyItem };
