@@ -266,7 +266,7 @@ namespace Galmeria.Phoenix.CommonUI
 			{
 				// The first panel that is either not IContentAware or has enabled content wins.
 				// When none qualifies, the first panel is chosen anyway.
-				if (!(panel is IContentAware panelViewModel) || (panelViewModel.HasContentToShow && panelViewModel.IsEnabled))
+				if (!(panel.ViewModel is IContentAware panelViewModel) || (panelViewModel.HasContentToShow && panelViewModel.IsEnabled))
 				{
 					SelectedPanel = panel;
 					return;
