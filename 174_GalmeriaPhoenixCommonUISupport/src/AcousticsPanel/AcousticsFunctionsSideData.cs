@@ -38,7 +38,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AcousticsPanel
         private ObservableSideable<InstrumentKey> selectedInstruments;
         private Sideable<ConnectInfo> connectionInfo;
 
-        private readonly AcousticType[] acousticsPossibleToChange = { AcousticType.L1Cut, AcousticType.NormalFull, AcousticType.SpeechCue, AcousticType.CrestFactor, AcousticType.MaxPowerOutput, AcousticType.AgcIO, AcousticType.HighCompressionLimitIO };
+        private readonly AcousticType[] acousticsPossibleToChange = { AcousticType.L1Cut, AcousticType.NormalFull, AcousticType.SpeechCue, AcousticType.CrestFactor, AcousticType.MaxPowerOutput, AcousticType.AgcIO, AcousticType.HighCompressionLimitIO, AcousticType.GainDifferencing };
 
         private readonly Lazy<ILogging<AcousticsFunctionsSideData>> logging;
 
