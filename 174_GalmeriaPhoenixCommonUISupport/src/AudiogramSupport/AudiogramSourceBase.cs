@@ -187,6 +187,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.AudiogramSupport
             areAudiogramPointsUpdating = true;
             Audiogram[side][type].Reset(uiAudiogramPoints);
             areAudiogramPointsUpdating = false;
+
+            IsAudiogramChanged = !Equals(originalAudiogramSource);
         }
 
         public void CopyAudiogram(StrictSide sourceSide, AudiogramType type)
@@ -279,6 +281,10 @@ namespace Galmeria.Phoenix.CommonUI.Support.AudiogramSupport
         {
             // Compares ModuleId, Id, ModificationDate and the curve for each side and each type in
             // AudiogramTypes.
+            if (ReferenceEquals(null, other))
+            {
+                return false;
+            }
             var isEquals = ModuleId == other.ModuleId &&
                            string.Equals(Id, other.Id) &&
                            ModificationDate.Equals(other.ModificationDate);
