@@ -89,7 +89,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
             // Both sides at once on this method is refused unless the device reports support for
             // two simultaneous measurements. Activate sets both of these values, so call it first.
             if (side == Side.Both
-                && MeasurementMethod == MeasurementMethod.AcousticImmittance
+                && MeasurementMethod == MeasurementMethod.TestBox
                 && this.CanRunBothMeasurementOnTestBox == false)
             {
                 return false;
