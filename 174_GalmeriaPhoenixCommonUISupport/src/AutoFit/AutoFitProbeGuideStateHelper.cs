@@ -147,6 +147,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
 			{
 				ToSimulation(Flip(arg), storeValueToRestore: true);
 			}
+			sidesConnected = arg.ToStrictSides().ToArray();
 			// With no side connected, ToBeforeMeasurement is skipped, so the ears stay simulated.
 			if (isProbeGuideReady && arg != Side.None)
 			{
