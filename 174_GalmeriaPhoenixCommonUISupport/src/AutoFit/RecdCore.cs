@@ -29,8 +29,12 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
             }
 
             // If no module is selected after resolving, for example because the dialog was
-            // cancelled, SelectedRemModule stays null and this line throws. The module id is
+            // cancelled, SelectedRemModule stays null and no data is returned. The module id is
             // converted to an int for the lookup.
+            if (moduleResolver.Value.SelectedRemModule == null)
+            {
+                return null;
+            }
             var remData = this.officeClientManager.Value.LoadLatestRemDataByModuleId(fittingSupport.Value.ClientId, Convert.ToInt32(moduleResolver.Value.SelectedRemModule.ModuleId));
 
             // Returns null when nothing is stored.
