@@ -53,6 +53,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.ConnectDetect
         {
             if (conflicts.IsNullOrEmpty())
             {
+                HandleIncompatibleSettings(sessionId);
                 return;
             }
 
@@ -131,8 +132,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.ConnectDetect
                     }
                     else
                     {
-                        // Runs only when no user conflicts and no categories are left. With an
-                        // empty or null list, Process returns before this point and its task never
+                        // Runs only when no user conflicts and no categories are left. An empty or
+                        // null list passed to Process also reaches this point, so its task
                         // completes.
                         decisionTaskCompletionSource.SetResult(binauralDecisions.ToArray());
                         binauralDecisions.Clear();
