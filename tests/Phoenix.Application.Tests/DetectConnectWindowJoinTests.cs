@@ -60,6 +60,40 @@ public class DetectConnectWindowJoinTests
         }
     }
 
+    /// <summary>
+    /// The right instrument's smart speaker module is changed, so the handler disconnects the right side; the fitter connects it
+    /// again; then the left module is changed: only the left side is disconnected, not the reconnected right one.
+    /// </summary>
+    [Fact]
+    public void ASmartSpeakerModuleChangeDisconnectsOnlyItsSideAfterTheOtherSideWasReconnected()
+    {
+        var container = StartComposition.Compose();
+        try
+        {
+            var handler = container.Resolve<IEnumerable<IPhoenixModule>>().OfType<Galmeria.Phoenix.CommonUI.Support.ConnectDetect.SmartSpeakerModuleEventHandler>().Single();
+            handler.Initialize();
+            var sessionId = container.Resolve<IFittingSupport>().SessionId;
+            var broker = container.Resolve<Galmeria.Phoenix.BusinessLogic.EventBroker.IFittingEngineEventBroker>();
+
+            broker.SmartSpeakerModuleChanged(sessionId, StrictSide.Right);
+            Assert.True(SpinWait.SpinUntil(() => handler.DisconnectedSides.Contains(StrictSide.Right), TimeSpan.FromSeconds(10)));
+            // 179's connection module tells that the right instrument is connected again.
+            container.Resolve<IEventAggregator>().Publish(new ConnectedSidesChangedEvent
+            {
+                FittingSessionId = sessionId, OldSides = new[] { StrictSide.Left }, NewSides = new[] { StrictSide.Left, StrictSide.Right }
+            });
+            SpinWait.SpinUntil(() => !handler.DisconnectedSides.Contains(StrictSide.Right), TimeSpan.FromSeconds(5));
+            broker.SmartSpeakerModuleChanged(sessionId, StrictSide.Left);
+            Assert.True(SpinWait.SpinUntil(() => handler.DisconnectedSides.Contains(StrictSide.Left), TimeSpan.FromSeconds(10)));
+
+            Assert.Equal(new[] { StrictSide.Left }, handler.DisconnectedSides);
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+        }
+    }
+
     [Fact]
     public void ACustomInstrumentBuiltForOneEarIsOnTheWrongSideOnlyWhenFittedToTheOther()
     {

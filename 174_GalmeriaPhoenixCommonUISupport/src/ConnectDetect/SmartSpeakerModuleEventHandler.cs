@@ -148,6 +148,7 @@ public class SmartSpeakerModuleEventHandler : Module, ISmartSpeakerModuleEventHa
         foreach (var side in e.NewlyConnectedSides())
         {
             wasEventRaised.Assign(side, false);
+            DisconnectedSides = DisconnectedSides.Where(s => !s.Equals(side)).ToArray();
         }
     }
 
