@@ -178,9 +178,9 @@ public static class ConnectInfoExtensions
     /// <param name="side">The <see cref="StrictSide"/> to get the info for.</param>
     public static bool HasAnyConflict(this Sideable<ConnectInfo> info, StrictSide side)
     {
-        // The status check uses the any-side overload, so a conflict on this side counts when
-        // either side is in CommunicationFailed, not necessarily this one.
-        return  info.IsInStatus(InstrumentConnectionStatus.CommunicationFailed) &&
+        // The status check uses the per-side overload, so a conflict on this side counts only
+        // when this side is in CommunicationFailed.
+        return  info.IsInStatus(side, InstrumentConnectionStatus.CommunicationFailed) &&
                 (info?.Value(side)?.Conflicts?.Any()).GetValueOrDefault();
     }
 
