@@ -53,30 +53,51 @@ namespace Galmeria.Phoenix.CommonUI.Support.CrossCutting.ApplicationModules.Offi
 
             if (HandledOfficeErrors.Contains(e.OfficeError))
             {
-                retryCounter.Remove(e.RetryId);
+                lock (retryCounter)
+                {
+                    retryCounter.Remove(e.RetryId);
+                }
             }
         }
 
         /// <inheritdoc/>
         protected override void ExecuteHandler(OfficeError officeError, OfficeConnectionKey key, bool canRecover, string retryId, string source)
         {
-            if (!retryCounter.ContainsKey(retryId))
+            lock (retryCounter)
             {
-                retryCounter[retryId] = 0;
+                if (!retryCounter.ContainsKey(retryId))
+                {
+                    retryCounter[retryId] = 0;
+                }
             }
 
             // Runs off the calling thread so the wait does not block the UI.
             Task.Run(() =>
             {
-                if (retryCounter[retryId] == maxRetries)
+                int count;
+                lock (retryCounter)
+                {
+                    if (!retryCounter.TryGetValue(retryId, out count))
+                    {
+                        return;
+                    }
+                    if (count == maxRetries)
+                    {
+                        retryCounter.Remove(retryId);
+                    }
+                    else
+                    {
+                        retryCounter[retryId] = count + 1;
+                    }
+                }
+                if (count == maxRetries)
                 {
                     officeErrorManager.Value.Cancel(key, retryId);
-                    retryCounter.Remove(retryId);
                     return;
                 }
                 // The counter is raised after its value is read; with a count of 3 the wait is 2^3
                 // * 100 = 800 ms.
-                Thread.Sleep((int)Math.Pow(2, retryCounter[retryId]++) * baseDelayToRetry);
+                Thread.Sleep((int)Math.Pow(2, count) * baseDelayToRetry);
                 officeErrorManager.Value.Retry(key, retryId);
             });
         }
