@@ -36,8 +36,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.CrossCutting
         private NavigateToStateCommandWrapper.Factory navigateToStateCommandWrapperFactory;
 
         /// <summary>
-        /// Keys are subscriptions; the value is the event handler only for the first subscription
-        /// of a given event type, and null for later ones of that type.
+        /// Keys are subscriptions; the value is the event handler, shared by every subscription
+        /// of a given event type.
         /// </summary>
         private Dictionary<DisabledToolNavigationSubscription, object> subscriptionToEventAction =
             new Dictionary<DisabledToolNavigationSubscription, object>();
@@ -80,17 +80,18 @@ namespace Galmeria.Phoenix.CommonUI.Support.CrossCutting
             // Only one handler per event type is subscribed; later subscriptions of the same type
             // reuse it, because TriggerConditions scans every active subscription anyway.
             bool didSubscribe = true;
+            Action<TEvent> action = null;
 
             foreach (var handler in this.subscriptionToEventAction.Values)
             {
-                if (handler is Action<TEvent>)
+                if (handler is Action<TEvent> existing)
                 {
+                    action = existing;
                     didSubscribe = false;
                     break;
                 }
             }
 
-            Action<TEvent> action = null;
             if (didSubscribe)
             {
                 action = (TEvent phoenixEvent) =>
@@ -137,9 +138,9 @@ namespace Galmeria.Phoenix.CommonUI.Support.CrossCutting
                 return;
             }
 
-            // Only the subscription that holds the handler unsubscribes it; removing it leaves
-            // other subscriptions of that type with no handler.
-            if (this.subscriptionToEventAction[subscription] != null && this.subscriptionToEventAction[subscription] is Action<TEvent> action)
+            // The handler is unsubscribed only when no other subscription still shares it.
+            if (this.subscriptionToEventAction[subscription] != null && this.subscriptionToEventAction[subscription] is Action<TEvent> action &&
+                !this.subscriptionToEventAction.Any(x => x.Key != subscription && ReferenceEquals(x.Value, action)))
             {
                 this.UnsubscribeFromEvent(action);
             }
