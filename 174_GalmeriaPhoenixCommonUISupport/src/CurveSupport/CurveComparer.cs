@@ -15,9 +15,14 @@ namespace Galmeria.Phoenix.CommonUI.Support.CurveSupport
 
         public int GetHashCode(Curve curve)
         {
-            // The hash comes from the curve itself while equality uses only type, side and Z, so
-            // Distinct and Except may treat equal curves as different.
-            return curve.GetHashCode();
+            // The hash uses only type, side and Z, as equality does; Z of zero is normalised so 0 and -0 hash alike.
+            unchecked
+            {
+                int hash = curve.CurveType.GetHashCode();
+                hash = (hash * 397) ^ curve.Side.GetHashCode();
+                hash = (hash * 397) ^ (curve.Z == 0 ? 0.0 : curve.Z).GetHashCode();
+                return hash;
+            }
         }
 
         /// <summary>
