@@ -16,9 +16,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.CurveSupport
             var finalRemovedCurves = GetUniqueCurvesCombinedList(blRemovedCurves, uiRemovedCurves);
             // Removed curves are subtracted from updates.
             var finalUpdatedCurves = GetUniqueCurvesCombinedList(blUpdatedCurves, uiUpdatedCurves).Except(finalRemovedCurves, new CurveComparer());
-            // Updates are subtracted from new curves. Removed curves are not, so a curve can
-            // appear as both new and removed.
-            var finalNewCurves = GetUniqueCurvesCombinedList(blNewCurves, uiNewCurves).Except(finalUpdatedCurves, new CurveComparer());
+            // Updates and removed curves are subtracted from new curves.
+            var finalNewCurves = GetUniqueCurvesCombinedList(blNewCurves, uiNewCurves).Except(finalUpdatedCurves, new CurveComparer()).Except(finalRemovedCurves, new CurveComparer());
             return new CurvesUpdateProcessingResult(finalNewCurves, finalRemovedCurves, finalUpdatedCurves);
         }
 
