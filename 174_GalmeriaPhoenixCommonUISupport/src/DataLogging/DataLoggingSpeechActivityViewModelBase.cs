@@ -127,6 +127,10 @@ public abstract class DataLoggingSpeechActivityViewModelBase : DataLoggingBase, 
             });
             curves.Reset(curveList);
         }
+        else
+        {
+            curves.Reset(Array.Empty<Curve>());
+        }
         UpdateCategoryAxisLabels();
         UpdateYAxisMaximum();
         UpdateSessionLegends();
