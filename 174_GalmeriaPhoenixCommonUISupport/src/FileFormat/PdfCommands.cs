@@ -113,9 +113,9 @@ namespace Galmeria.Phoenix.CommonUI.Support.FileFormat
 
         private bool SavePdf(Func<byte[]> pdfGetter)
         {
-            // Stays true if an exception is handled, so a failed save still reports success to the
-            // caller; only a false from pdfFileLogic.SavePdf makes it false.
-            bool result = true;
+            // Stays false if an exception is handled, so a failed save reports failure to the
+            // caller; only pdfFileLogic.SavePdf sets the result.
+            bool result = false;
             HandleException(() =>
             {
                 // The file name is built before the wait indicator appears; only PDF generation
