@@ -92,8 +92,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.FineTuningAssistant
             };
 
             // Column index 2 is the only column checked for a nonzero output-limit change. Every
-            // combined row must therefore have at least three entries. A null side matrix would
-            // throw here.
+            // combined row must therefore have at least three entries. A side without a matrix
+            // is not enumerated.
             var isAnyMatrixDefinedForMpo = combinedMpoAndGainMatrix
                 .AsEnumerable()
                 .Any(row => row.Any(column => column[2] != 0));
@@ -413,7 +413,12 @@ namespace Galmeria.Phoenix.CommonUI.Support.FineTuningAssistant
             // so row i maps to descendingInputLevels[i - 1] and row 0 gets a tick mark of 0. "To"
             // reads crossoverFrequencies at lastNonZeroIndex + 1, so band edges are expected to
             // outnumber matrix columns by one. When every cell truncates to zero both indices stay
-            // at -1 and the lookup throws.
+            // at -1 and no range is returned, which clears the highlight.
+            if (firstNonZeroIndex == -1)
+            {
+                return null;
+            }
+
             return new PhoenixRange
             {
                 From = crossoverFrequencies[firstNonZeroIndex],
