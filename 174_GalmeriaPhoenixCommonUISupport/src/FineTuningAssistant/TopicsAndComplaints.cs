@@ -166,11 +166,11 @@ namespace Galmeria.Phoenix.CommonUI.Support.FineTuningAssistant
                 // a null list.
                 foreach (var subItem in groupItem.Complaints)
                 {
-                    // The enabled check reads subItem as it was captured when the command was
-                    // built, so a later refresh that keeps the items does not change it.
+                    // The enabled check resolves the id through the cache, so a later refresh that
+                    // keeps the items still reflects the latest enabled state.
                     var command = new UICommand(
                         () => ExecuteSelectTopicAndComplaint(groupItem, subItem.Id),
-                        () => subItem.IsEnabled,
+                        () => complaintIdsCache.TryGetValue(subItem.Id, out var latest) ? latest.IsEnabled : subItem.IsEnabled,
                         () => true
                         )
                     {
