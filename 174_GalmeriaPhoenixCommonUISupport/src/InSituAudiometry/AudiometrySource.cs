@@ -269,6 +269,11 @@ namespace Galmeria.Phoenix.CommonUI.Support.InSituAudiometry
 
         public bool Equals(AudiometrySource other)
         {
+            if (ReferenceEquals(other, null))
+            {
+                return false;
+            }
+
             // Equality covers the scalar fields plus all three types on both sides; Stimulus takes
             // no part in it.
             var equals = ModuleId == other.ModuleId && string.Equals(Id, other.Id) && ModificationDate.Equals(other.ModificationDate);
