@@ -45,7 +45,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Indicators
         {
             // The side-coupling state is passed so the manager can apply the offset to both ears;
             // SideCoupling is null unless Initialize was given coupling data.
-            SpokenNotificationManager.Value.SetOffsetLevel(FittingSupport.Value.SessionId, Side, value, SideCoupling.IsSideCouplingOn);
+            SpokenNotificationManager.Value.SetOffsetLevel(FittingSupport.Value.SessionId, Side, value, SideCoupling?.IsSideCouplingOn ?? false);
         }
 
         protected override string GetSelectedValue()
