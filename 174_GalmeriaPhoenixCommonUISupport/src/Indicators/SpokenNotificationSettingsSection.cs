@@ -139,8 +139,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.Indicators
         public void UpdateIsAvailable(bool isAvailable = true)
         {
             // The caller can only narrow availability. It can never make the section available
-            // when spoken notification is not.
-            IsAvailable = IsSpokenNotificationAvailable && isAvailable;
+            // when spoken notification is not, unless end-user settings are supported.
+            IsAvailable = (isSEUSSupported || IsSpokenNotificationAvailable) && isAvailable;
         }
 
         #endregion Methods
