@@ -262,7 +262,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.Indicators
 
         private void OnIndicatorDemoStarted(IndicatorDemoStartedEvent indicatorDemoCompletedEvent)
         {
-            if (indicatorDemoCompletedEvent.FittingSessionId != this.FittingSupport.Value.SessionId)
+            if (indicatorDemoCompletedEvent.FittingSessionId != this.FittingSupport.Value.SessionId ||
+                indicatorDemoCompletedEvent.IsVisual)
             {
                 return;
             }
