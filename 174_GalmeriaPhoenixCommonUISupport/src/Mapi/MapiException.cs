@@ -24,6 +24,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Mapi
         public MapiException(string message)
             : base(message)
         {
+            this.hasMessage = true;
         }
 
         /// <summary>
@@ -34,6 +35,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Mapi
         public MapiException(string message, Exception exception)
             : base(message, exception)
         {
+            this.hasMessage = true;
         }
 
         /// <summary>
@@ -55,6 +57,11 @@ namespace Galmeria.Phoenix.CommonUI.Support.Mapi
         public int ErrorCode { get; }
 
         /// <summary>
+        /// Whether the exception was created with a message.
+        /// </summary>
+        private readonly bool hasMessage;
+
+        /// <summary>
         /// Gets the message text.
         /// </summary>
         /// <value>
@@ -64,6 +71,11 @@ namespace Galmeria.Phoenix.CommonUI.Support.Mapi
         {
             get
             {
+                if (this.hasMessage)
+                {
+                    return base.Message;
+                }
+
                 try
                 {
                     // Casting does not check the value. A number without an enum member formats as
