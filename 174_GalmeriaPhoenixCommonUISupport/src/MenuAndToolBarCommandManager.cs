@@ -245,16 +245,16 @@ public class MenuAndToolBarCommandManager : IMenuAndToolBarCommandManager
             // its own element type.
             if (cmdConditions[0].GetType() != typeof(Blacklist))
             {
-                // Assigning a new list replaces anything set before. When a BasedOn parent calls
-                // this after the child, the parent's list of the same kind overwrites the child's
-                // list of that kind instead of merging with it.
+                // An existing list of the same kind is reused, so when a BasedOn parent calls
+                // this after the child, the parent's conditions are merged into the child's
+                // list of that kind.
                 stateList =
-                    stateDescription.CanExecuteWhitelist = new MenuAndToolBarStateList();
+                    stateDescription.CanExecuteWhitelist ??= new MenuAndToolBarStateList();
             }
             else
             {
                 stateList =
-                    stateDescription.CanExecuteBlacklist = new MenuAndToolBarStateList();
+                    stateDescription.CanExecuteBlacklist ??= new MenuAndToolBarStateList();
             }
 
             foreach (ConditionsLayout condition in cmdConditions)
@@ -274,12 +274,12 @@ public class MenuAndToolBarCommandManager : IMenuAndToolBarCommandManager
             if (cmdConditions[0].GetType() != typeof(Blacklist))
             {
                 stateList =
-                    stateDescription.AvailableWhitelist = new MenuAndToolBarStateList();
+                    stateDescription.AvailableWhitelist ??= new MenuAndToolBarStateList();
             }
             else
             {
                 stateList =
-                    stateDescription.AvailableBlacklist = new MenuAndToolBarStateList();
+                    stateDescription.AvailableBlacklist ??= new MenuAndToolBarStateList();
             }
 
             foreach (ConditionsLayout condition in cmdConditions)
@@ -420,7 +420,7 @@ public class MenuAndToolBarCommandManager : IMenuAndToolBarCommandManager
                     // A parent must appear before its child in the file. For example, a child at
                     // index 2 based on a parent at index 5 is rejected, which makes circular
                     // chains impossible.
-                    if (allCommands.IndexOf(cmd) < parentIndex)
+                    if (allCommands.IndexOf(cmd) <= parentIndex)
                     {
                         string details = string.Format(CultureInfo.InvariantCulture, "Invalid command definition. Command {0} can only derive from parents defined above in the xml file (to avoid circular references).", commandName);
                         errors.Add(new XmlException(details));
