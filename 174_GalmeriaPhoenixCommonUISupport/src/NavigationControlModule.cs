@@ -169,7 +169,11 @@ namespace Galmeria.Phoenix.CommonUI.Support
             {
                 var newOrganizerStep = this.navigationLayout?.Steps.FirstOrDefault(s => s.Id == this.OrganizerStep);
                 // The step may be missing from the new layout, leaving the looked-up step null.
-                this.PublishTasksForThisStep(newOrganizerStep);
+                if (newOrganizerStep != null)
+                {
+                    this.PublishTasksForThisStep(newOrganizerStep);
+                }
+
                 this.FireNavigationChanged();
             }
         }
