@@ -88,9 +88,14 @@ namespace Galmeria.Phoenix.CommonUI.Support.Notification
 				// command is not missed.
 				eventAggregator.Value.Subscribe<CanDeactivateActiveViewResultEvent>(new Action<CanDeactivateActiveViewResultEvent>(OnCanDeactivateActiveViewResult), EventThread.MainThread);
 				((ICommand)commandCatalog.Value.GetCommand("To_" + stateId)).Execute(null);
-				// Selects the panel right away in case navigation finished synchronously;
-				// otherwise OnNavigationChanged tries again.
-				TryEnterPanel();
+				// Completes right away in case navigation finished synchronously;
+				// otherwise OnNavigationChanged does.
+				if (IsNavigatingToState && navigationControl.Value.Task == stateId)
+				{
+					IsNavigatingToState = false;
+					onNavigationSuccessful();
+					TryEnterPanel();
+				}
 			}
 		}
 
