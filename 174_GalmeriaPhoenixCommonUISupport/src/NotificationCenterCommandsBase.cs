@@ -157,11 +157,13 @@ namespace Galmeria.Phoenix.CommonUI.Support
         /// </summary>
         private void UpdateNotification(NotificationTileCommand existingNotification, NotificationRequest notificationRequest)
         {
-            this.Logger<NotificationCenterCommandsBase>().Debug($"UpdateNotification. Id = {existingNotification.Id}, Left = {notificationRequest.Side.Left}, Right = {notificationRequest.Side.Right}");
+            var side = notificationRequest.Side ?? new Sideable<bool>();
 
-            if (existingNotification.Side.Left != notificationRequest.Side.Left || existingNotification.Side.Right != notificationRequest.Side.Right)
+            this.Logger<NotificationCenterCommandsBase>().Debug($"UpdateNotification. Id = {existingNotification.Id}, Left = {side.Left}, Right = {side.Right}");
+
+            if (existingNotification.Side.Left != side.Left || existingNotification.Side.Right != side.Right)
             {
-                existingNotification.Side = notificationRequest.Side;
+                existingNotification.Side = side;
 
                 if (this.CanOpenNotificationCenter())
                 {
@@ -414,6 +416,8 @@ namespace Galmeria.Phoenix.CommonUI.Support
             {
                 if (this.notificationCenter.Visible)
                 {
+                    // Tiles still waiting to open are shown once everything closes.
+                    this.notificationsToShowLater.AddRange(this.notificationCenter.Notifications.Where(x => x.OpeningTimer != null));
                     this.CloseNotificationCenter();
                 }
             }
@@ -460,9 +464,9 @@ namespace Galmeria.Phoenix.CommonUI.Support
 
         private void RemoveAllTimers()
         {
-            // Only tiles with a closing timer are visited, so a tile that still has just an
-            // opening timer keeps it. ToList takes a copy because the cleanup changes the tiles.
-            foreach (var notification in this.notificationCenter.Notifications.Where(x => x.ClosingTimer != null).ToList())
+            // Tiles with an opening or a closing timer are visited. ToList takes a copy because
+            // the cleanup changes the tiles.
+            foreach (var notification in this.notificationCenter.Notifications.Where(x => x.OpeningTimer != null || x.ClosingTimer != null).ToList())
             {
                 this.RemoveAndCleanupOpeningTimer(notification);
                 this.RemoveAndCleanupClosingTimer(notification);
