@@ -98,7 +98,7 @@ public class OnboardingDataProvider : IOnboardingDataProvider, ILoggable
             HeaderKey = onboardingDataConfiguration.HeaderKey,
             ContentKey = onboardingDataConfiguration.ContentKey,
             InitialWindowData = onboardingDataConfiguration.InitialWindowData != null ? new InitialWindowCoachmarkRequestData(onboardingDataConfiguration.InitialWindowData.TargetId, onboardingDataConfiguration.InitialWindowData.HeaderKey, onboardingDataConfiguration.InitialWindowData.ContentKey) : null,
-            StepsData = new List<ICoachmarkRequestData>(onboardingDataConfiguration.StepsData.Select(s => new CalloutCoachmarkRequestData(s.TargetId, s.HeaderKey, s.ContentKey))),
+            StepsData = new List<ICoachmarkRequestData>(onboardingDataConfiguration.StepsData?.Select(s => new CalloutCoachmarkRequestData(s.TargetId, s.HeaderKey, s.ContentKey)) ?? Enumerable.Empty<CalloutCoachmarkRequestData>()),
         };
     }
 
