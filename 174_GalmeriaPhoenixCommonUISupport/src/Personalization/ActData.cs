@@ -499,7 +499,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Personalization
 
       // Removal is refused when the session score still equals the audiogram's score and creation
       // date, since there is nothing entered to remove.
-      if (audiogram != null && audiogram.AudibleContrastThreshold != null && audiogram.AudibleContrastThreshold.Value == clinicalActValue.Value && audiogram.CreationDate == clinicalActTime)
+      if (audiogram != null && audiogram.AudibleContrastThreshold != null && audiogram.AudibleContrastThreshold.Value == clinicalActValue && audiogram.CreationDate == clinicalActTime)
       {
         return false;
       }
