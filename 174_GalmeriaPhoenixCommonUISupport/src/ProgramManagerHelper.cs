@@ -220,7 +220,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
             var rValue = false;
             // if left or right instrument have more than minimumPrograms programs, then there could be 
             // reason to need a p.b. accessory to change program.
-            if (config.Left.Programs.Count() >= minimumPrograms || config.Right.Programs.Count() >= minimumPrograms)
+            if ((config.Left != null && config.Left.Programs.Count() >= minimumPrograms) || (config.Right != null && config.Right.Programs.Count() >= minimumPrograms))
             {
                 var activeCriteriaPairs = selectionSupport.Value.Instruments;
                 
