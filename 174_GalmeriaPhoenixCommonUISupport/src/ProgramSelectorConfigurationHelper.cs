@@ -45,28 +45,28 @@ namespace Galmeria.Phoenix.CommonUI.Support
         {
             InitializeConfigLazilly();
 
-            return IsFunctionalityPresent(viewName, config.HasProgramSelector);
+            return IsFunctionalityPresent(viewName, config?.HasProgramSelector);
         }
 
         public bool ProgramChangeAllowed(string viewName)
         {
             InitializeConfigLazilly();
 
-            return IsFunctionalityPresent(viewName, config.ProgramChangeAllowed);
+            return IsFunctionalityPresent(viewName, config?.ProgramChangeAllowed);
         }
 
         public bool ProgramLinkingAllowed(string viewName)
         {
             InitializeConfigLazilly();
 
-            return IsFunctionalityPresent(viewName, config.ProgramLinkingAllowed);
+            return IsFunctionalityPresent(viewName, config?.ProgramLinkingAllowed);
         }
         
         public bool LinkedAppearAsUnlinked(string viewName)
         {
             InitializeConfigLazilly();
 
-            return IsFunctionalityPresent(viewName, config.LinkedAppearAsUnlinked);
+            return IsFunctionalityPresent(viewName, config?.LinkedAppearAsUnlinked);
         }
     }
 }
