@@ -135,10 +135,11 @@ namespace Galmeria.Phoenix.CommonUI.Support
 
         private void MeasuredDataCollectionChanged(AudiologicalPointCollectionChangedEventArgs e, RealEarDataOrigin origin)
         {
-            // Null or empty NewItems counts as a clear, and an emptied measured collection falls
-            // back to Predicted.
+            // Null or empty NewItems counts as a clear, and an emptied measured collection that was
+            // selected (or with no selection yet) falls back to Predicted.
             bool wasReset = e.NewItems == null || e.NewItems.Count == 0;
-            if (origin != RealEarDataOrigin.Predicted && wasReset)
+            if (origin != RealEarDataOrigin.Predicted && wasReset
+                && (SelectedRealEarDataOrigin == origin || SelectedRealEarDataOrigin == RealEarDataOrigin.Undefined))
                 SelectedRealEarDataOrigin = RealEarDataOrigin.Predicted;
             else if (!wasReset && !AreEqual(e.NewItems, e.OldItems))
                 SelectedRealEarDataOrigin = origin;
