@@ -231,7 +231,10 @@ public abstract class RemModuleLauncherViewModelBase : PhoenixViewModelBase
     {
         // The module is launched only after the session reports that it has opened, which gives a
         // two-step open and then launch sequence.
-        this.LaunchModule();
+        if (e.FittingSessionId == this.ActiveFittingSessionId)
+        {
+            this.LaunchModule();
+        }
     }
 
     private void OneStoreDataCompleted(RemStoreDataCompletedEvent e)
@@ -312,6 +315,7 @@ public abstract class RemModuleLauncherViewModelBase : PhoenixViewModelBase
             remSystemLauncher.Value.CloseRemModule(this.ActiveFittingSessionId);
             this.ShowNotSupportedDialog();
             isModuleActive = false;
+            isOpeningInProgress = false;
             StartRemModule.Refresh();
         }
     }
@@ -323,6 +327,7 @@ public abstract class RemModuleLauncherViewModelBase : PhoenixViewModelBase
             remSystemLauncher.Value.CloseRemModule(this.ActiveFittingSessionId);
             this.ShowErrorDialog();
             isModuleActive = false;
+            isOpeningInProgress = false;
             StartRemModule.Refresh();
         }
     }
