@@ -64,10 +64,10 @@ namespace Galmeria.Phoenix.CommonUI.Support
                 side.Flip().ToString(), activeProgramSlot);
             if (isOtherSideRetainSourceSwitch)
             {
-                // Like Initialize, this reads slot 1 even though the check above used the active
-                // program slot.
+                // This reads the same active program slot that the check above used.
                 isFrequencyLoweringOnOtherSide = frequencyLoweringTrimmerHelper.Value.IsFrequencyLoweringOn(
-                    this.FittingSupport.Value.SessionId, TrimmerManager.Value, side.Flip(), ProgramSlot.Slot1);
+                    this.FittingSupport.Value.SessionId, TrimmerManager.Value, side.Flip(),
+                    ProgramManager.Value.GetActiveProgram(eventData.FittingSessionId));
             }
 
         }
