@@ -230,7 +230,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
 
          var sideable = instrumentSelectionManager.Value.GetInstrumentSelectionSnapshot(fittingSupport.Value.SessionId);
          // Left wins when both sides are selected; null if nothing is selected.
-         return sideable.Left?.Family ?? sideable.Right?.Family;
+         return sideable?.Left?.Family ?? sideable?.Right?.Family;
       }
 
       public bool HasLeftInstrument => Instruments.HasLeft;
@@ -560,7 +560,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
       {
          // Reads the cached field directly, so it does nothing until Instruments has been read at
          // least once; it also needs a connected side and a client.
-         if (!instruments.HasAny || !isAnySideConnected || fittingSupport.Value.ClientId == default(OfficeClientId))
+         if (instruments == null || !instruments.HasAny || !isAnySideConnected || fittingSupport.Value.ClientId == default(OfficeClientId))
          {
             return;
          }
