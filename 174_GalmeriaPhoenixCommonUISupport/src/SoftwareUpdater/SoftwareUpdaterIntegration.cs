@@ -18,7 +18,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.SoftwareUpdater
   {
     private readonly Lazy<IAppConfiguration> appConfiguration;
     private UICommand checkForUpdateCommand;
-    private bool lastCheckSucceeded = false;
+    private volatile bool lastCheckSucceeded = false;
 
     private const string PipePostFix = "_SoftwareUpdater";
     private const string OnOpenAction = "CheckForUpdateOnOpen";
@@ -66,8 +66,8 @@ namespace Galmeria.Phoenix.CommonUI.Support.SoftwareUpdater
         if (e.IsReady)
         {
           SendAction(OnOpenAction, appConfiguration.Value.BrandName);
-          // The refresh runs right after the send is started, before the asynchronous connect has
-          // finished.
+          // The refresh runs right after the send is started; the continuation refreshes again
+          // once the connect has succeeded.
           checkForUpdateCommand.Refresh();
         }
       }
@@ -89,6 +89,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.SoftwareUpdater
           WriteString(pipeClient, action);
           // Set from the continuation thread; the flag is not reset if a later connection fails.
           lastCheckSucceeded = true;
+          checkForUpdateCommand?.Refresh();
         }
         // The client is disposed whether or not the connect succeeded.
         pipeClient.Dispose();
