@@ -117,14 +117,22 @@ namespace Galmeria.Phoenix.CommonUI.Support
 
             foreach (var element in sortingConfig.Elements())
             {
-                // Each element must carry a context attribute; a missing one throws here.
-                var context = element.Attribute("context").Value;
+                // Each element must carry a context attribute; an element without one is skipped.
+                var context = element.Attribute("context")?.Value;
+                if (context == null)
+                {
+                    continue;
+                }
 
                 // The base document never replaces a strategy already registered in code; the
                 // overrides document always does.
                 if (!strategies.ContainsKey(context) || shouldOverride)
                 {
-                    Register(context, CreateStrategy(element), shouldWarnAboutOverriding: !shouldOverride);
+                    var strategy = CreateStrategy(element);
+                    if (strategy != null)
+                    {
+                        Register(context, strategy, shouldWarnAboutOverriding: !shouldOverride);
+                    }
                 }
             }
         }
@@ -135,7 +143,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         }
 
         /// <summary>
-        /// The element name picks the strategy; an unknown name yields null, which is still
+        /// The element name picks the strategy; an unknown name yields null, which is not
         /// registered for its context.
         /// </summary>
         private static ISortingStrategy CreateStrategy(XElement sortElement)
