@@ -137,9 +137,15 @@ namespace Galmeria.Phoenix.CommonUI.Support
             foreach (var compatibleVersion in compatibleVersions)
             {
                 // Splitting is limited to two parts so arguments may themselves contain '='; an
-                // entry without '=' has no second part and makes args[1] throw.
+                // entry without '=' or with an empty argument part starts that version without
+                // arguments; an entry of only '=' is skipped.
                 var args = compatibleVersion.Split(new[] { '=' }, 2, StringSplitOptions.RemoveEmptyEntries);
-                compatibleArgumentsByVersion[args[0]] = args[1];
+                if (args.Length == 0)
+                {
+                    continue;
+                }
+
+                compatibleArgumentsByVersion[args[0]] = args.Length > 1 ? args[1] : string.Empty;
             }
 
             // Version subkeys from both hives are merged under one key, trying newest first by the
