@@ -100,15 +100,27 @@ namespace Galmeria.Phoenix.CommonUI.Support
             
             this.Log().Debug(FormattableString.Invariant($"Started temporary session Id = {newSessionId}. Data copied from session = {derivedSessionId}"));
             
-            // Data must be copied before the medium is moved, so the new session exists when it
-            // receives the connection.
-            this.sessionManager.Value.CopySessionData(derivedSessionId, newSessionId);
-
-            if (transferMediumConnection)
+            try
             {
-                // Moves the connection from the source session to the new one; closing moves it
-                // back to the current fitting session.
-                this.sessionManager.Value.TransferMediumConnection(newSessionId, derivedSessionId);
+                // Data must be copied before the medium is moved, so the new session exists when it
+                // receives the connection.
+                this.sessionManager.Value.CopySessionData(derivedSessionId, newSessionId);
+
+                if (transferMediumConnection)
+                {
+                    // Moves the connection from the source session to the new one; closing moves it
+                    // back to the current fitting session.
+                    this.sessionManager.Value.TransferMediumConnection(newSessionId, derivedSessionId);
+                }
+            }
+            catch
+            {
+                if (transferMediumConnection)
+                {
+                    Interlocked.Exchange(ref temporarySessionOwnsMedium, 0);
+                }
+
+                throw;
             }
 
             var sessionId = new TemporarySessionId(owner, newSessionId, transferMediumConnection);
@@ -142,9 +154,15 @@ namespace Galmeria.Phoenix.CommonUI.Support
                     // the session it was taken from.
                     var mediumConnectionTargetSessionId = this.fittingSupport.Value.SessionId;
 
-                    this.sessionManager.Value.TransferMediumConnection(mediumConnectionTargetSessionId, id.SessionId);
-                    // The medium flag is released only after the connection has been handed back.
-                    Interlocked.Exchange(ref this.temporarySessionOwnsMedium, 0);
+                    try
+                    {
+                        this.sessionManager.Value.TransferMediumConnection(mediumConnectionTargetSessionId, id.SessionId);
+                    }
+                    finally
+                    {
+                        // The medium flag is released once the attempt to hand the connection back has ended.
+                        Interlocked.Exchange(ref this.temporarySessionOwnsMedium, 0);
+                    }
                 }
 
                 this.sessionManager.Value.CloseSession(id.SessionId);
