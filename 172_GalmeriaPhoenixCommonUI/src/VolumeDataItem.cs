@@ -36,7 +36,7 @@ namespace Galmeria.Phoenix.CommonUI
 			set => SetBackingValue(value);
 		}
 
-		public bool IsAvailable
+		public virtual bool IsAvailable
 		{
 			get => GetBackingValue<bool>();
 			set => SetBackingValue(value);

@@ -66,7 +66,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Tinnitus
         }
 
         /// <inheritdoc />
-        public bool IsAvailable => this.isTinnitusOn && base.IsAvailable;
+        public override bool IsAvailable => this.isTinnitusOn && base.IsAvailable;
 
         /// <inheritdoc />
         public override string Path =>
