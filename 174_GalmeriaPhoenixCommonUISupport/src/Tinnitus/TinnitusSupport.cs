@@ -179,9 +179,9 @@ namespace Galmeria.Phoenix.CommonUI.Support.Tinnitus
             var trimmerPath = TrimmerPath.CreateBinaural(SystemPart.Fitting, slot, "Tinnitus", "TinnitusOnOff");
             var tinnitusOnOffPaths = this.trimmerManager.Value.QueryTrimmerPaths(sessionId, trimmerPath);
             var tinnitusOnOffTrimmer = this.trimmerManager.Value.GetTrimmers(sessionId, tinnitusOnOffPaths).FirstOrDefault();
-            // A read-only on/off trimmer counts as off even when its value is "On". A missing
-            // trimmer also counts as off.
-            return tinnitusOnOffTrimmer != null && !tinnitusOnOffTrimmer.IsReadOnly && tinnitusOnOffTrimmer.Value == "On";
+            // A read-only on/off trimmer still counts as on when its value is "On". A missing
+            // trimmer counts as off.
+            return tinnitusOnOffTrimmer != null && tinnitusOnOffTrimmer.Value == "On";
         }
 
         /// <summary>
