@@ -42,22 +42,27 @@ namespace Galmeria.Phoenix.CommonUI.Support.TransferSettings.UsageLogging
         /// </summary>
         [DataDictionary(ValidFrom = "20.2")]
         [JsonConverter(typeof(StringEnumConverter))]
-        public AdaptationModeType AdaptationMode { get; }
+        [JsonProperty]
+        public AdaptationModeType AdaptationMode { get; internal set; }
 
         /// <summary>
-        /// These properties have getters only, so the deserializer can set them only through a
-        /// constructor it is able to match.
+        /// These properties have internal setters, which the deserializer uses after the
+        /// parameterless constructor because they carry JsonProperty.
         /// </summary>
         [DataDictionary(ValidFrom = "20.2")]
-        public Sideable<InstrumentKey> SourceInstrumentKeys { get; }
+        [JsonProperty]
+        public Sideable<InstrumentKey> SourceInstrumentKeys { get; internal set; }
 
         [DataDictionary(ValidFrom = "20.2")]
-        public Sideable<InstrumentKey> TargetInstrumentKeys { get; }
+        [JsonProperty]
+        public Sideable<InstrumentKey> TargetInstrumentKeys { get; internal set; }
 
         [DataDictionary(ValidFrom = "20.2")]
-        public Sideable<ConnectInfo> TargetDeviceConnectionStatus { get; }
+        [JsonProperty]
+        public Sideable<ConnectInfo> TargetDeviceConnectionStatus { get; internal set; }
 
         [DataDictionary(ValidFrom = "20.2")]
+        [JsonProperty]
         public int NumberOfProgramsInSourceSession { get; internal set; }
     }
 }
