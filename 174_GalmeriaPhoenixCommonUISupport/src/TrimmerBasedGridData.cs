@@ -462,7 +462,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
                 var trimmerName = TrimmerPath.GetPart(matrixTrimmer.Path, TrimmerPathKey.TrimmerName);
                 // This finds the prescribed trimmer by exact path equality. When no prescribed
                 // trimmer has the same path, null is stored, and InitializeItems and
-                // UpdateViewModels then read its Value without a null check.
+                // UpdateViewModels then show the uncoerced value.
                 var prescribedMatrixTrimmer = prescribedMatrixTrimmers.FirstOrDefault(trimmer => trimmer.Path == matrixTrimmer.Path);
 
                 // Trimmers for the other ear are ignored for placement. They still count toward
@@ -544,9 +544,8 @@ namespace Galmeria.Phoenix.CommonUI.Support
         /// </summary>
         private void InitializeEnabledFrequencies()
         {
-            // This requires every configured index to have both an expanded and a collapsed
-            // trimmer. The initializers dereference Trimmers[i] and TrimmersCollapsed[i] directly
-            // and throw on a missing one.
+            // An index without an expanded or a collapsed trimmer gets no enabled flags of that
+            // kind.
             for (var i = 0; i < TrimmerNames.Length; i++)
             {
                 InitializeEnabledFrequencies(i);
@@ -1030,9 +1029,9 @@ namespace Galmeria.Phoenix.CommonUI.Support
                                 ColumnId = columnId,
 
                                 IsColumnEnabled = enabledFrequenciesForItem[columnId],
-                                Value = CoerceCellValue(valueCoercer(trimmer.Value[levelIndex][columnId], prescribedTrimmer.Value[levelIndex][columnId]), enabledFrequenciesForItem[columnId], fullTrimmerName),
+                                Value = CoerceCellValue(prescribedTrimmer?.Value != null ? valueCoercer(trimmer.Value[levelIndex][columnId], prescribedTrimmer.Value[levelIndex][columnId]) : (object)trimmer.Value[levelIndex][columnId], enabledFrequenciesForItem[columnId], fullTrimmerName),
                                 IsEnabled = !trimmer.IsReadOnly && enabledFrequenciesForItem[columnId],
-                                IsPreferred = prescribedTrimmer.Value != null && (int)trimmer.Value[levelIndex][columnId] == (int)prescribedTrimmer.Value[levelIndex][columnId],
+                                IsPreferred = prescribedTrimmer?.Value != null && (int)trimmer.Value[levelIndex][columnId] == (int)prescribedTrimmer.Value[levelIndex][columnId],
                                 ValueState = GetValueState(trimmer, fullTrimmer, levelIndex, columnId)
                             });
                         }
@@ -1048,9 +1047,9 @@ namespace Galmeria.Phoenix.CommonUI.Support
                                 ColumnId = columnId,
 
                                 IsColumnEnabled = enabledFrequenciesForCollapsedItem[columnId],
-                                Value = CoerceCellValue(valueCoercer(trimmerCollapsed.Value[levelIndex][columnId], prescribedTrimmerCollapsed.Value[levelIndex][columnId]), enabledFrequenciesForCollapsedItem[columnId], fullTrimmerName),
+                                Value = CoerceCellValue(prescribedTrimmerCollapsed?.Value != null ? valueCoercer(trimmerCollapsed.Value[levelIndex][columnId], prescribedTrimmerCollapsed.Value[levelIndex][columnId]) : (object)trimmerCollapsed.Value[levelIndex][columnId], enabledFrequenciesForCollapsedItem[columnId], fullTrimmerName),
                                 IsEnabled = !trimmerCollapsed.IsReadOnly && enabledFrequenciesForCollapsedItem[columnId],
-                                IsPreferred = prescribedTrimmerCollapsed.Value != null && (int)trimmerCollapsed.Value[levelIndex][columnId] == (int)prescribedTrimmerCollapsed.Value[levelIndex][columnId],
+                                IsPreferred = prescribedTrimmerCollapsed?.Value != null && (int)trimmerCollapsed.Value[levelIndex][columnId] == (int)prescribedTrimmerCollapsed.Value[levelIndex][columnId],
                                 ValueState = GetValueState(trimmerCollapsed, fullTrimmer, levelIndex, columnId),
                                 Subitems = new UICollection<CellViewModel>(itemsRow.Where(subItem => trimmer.Grid.Frequencies[subItem.ColumnId] >= trimmerCollapsed.Grid.BandFrequencies[index] && trimmer.Grid.Frequencies[subItem.ColumnId] < trimmerCollapsed.Grid.BandFrequencies[index + 1]))
                             });
@@ -1070,7 +1069,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         {
             // The array is sized from this trimmer's own frequency count. Indexes in
             // EnabledFrequencies therefore match the expanded columns one to one.
-            EnabledFrequencies[trimmerIndex] = new bool[Trimmers[trimmerIndex].Grid.Frequencies.Length];
+            EnabledFrequencies[trimmerIndex] = Trimmers[trimmerIndex] == null ? null : new bool[Trimmers[trimmerIndex].Grid.Frequencies.Length];
             UpdateEnabledFrequencies(trimmerIndex);
         }
 
@@ -1082,7 +1081,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
         {
             // Collapsed enabled flags have one entry per collapsed band, which matches the
             // collapsed column ids.
-            EnabledFrequenciesCollapsed[trimmerIndex] = new bool[TrimmersCollapsed[trimmerIndex].Grid.Frequencies.Length];
+            EnabledFrequenciesCollapsed[trimmerIndex] = TrimmersCollapsed[trimmerIndex] == null ? null : new bool[TrimmersCollapsed[trimmerIndex].Grid.Frequencies.Length];
             UpdateEnabledFrequenciesCollapsed(trimmerIndex);
         }
 
@@ -1119,8 +1118,9 @@ namespace Galmeria.Phoenix.CommonUI.Support
             // need 5 edges.
             var numberOfBands = TrimmersCollapsed[trimmerIndex].Grid.Frequencies.Length;
 
-            // If only one frequency, band data is invisible, and should not be checked.
-            if (TrimmersCollapsed[trimmerIndex]?.Grid?.BandFrequencies == null)
+            // If only one frequency, band data is invisible, and should not be checked. Without an
+            // expanded trimmer there are no expanded flags to check either.
+            if (TrimmersCollapsed[trimmerIndex]?.Grid?.BandFrequencies == null || Trimmers[trimmerIndex] == null)
             {
                 for (var i = 0; i < numberOfBands; i++)
                 {
@@ -1199,10 +1199,10 @@ namespace Galmeria.Phoenix.CommonUI.Support
                 if (viewModel.GroupId == trimmerIndex)
                 {
                     var levelIndex = GetLevelIndex(trimmerIndex, viewModel.RowId, trimmer.Grid.Levels);
-                    viewModel.Value = CoerceCellValue(valueCoercer(trimmer.Value[levelIndex][viewModel.ColumnId], prescribedTrimmer.Value[levelIndex][viewModel.ColumnId]), enabledFrequenciesForItem[viewModel.ColumnId], fullTrimmerName);
+                    viewModel.Value = CoerceCellValue(prescribedTrimmer?.Value != null ? valueCoercer(trimmer.Value[levelIndex][viewModel.ColumnId], prescribedTrimmer.Value[levelIndex][viewModel.ColumnId]) : (object)trimmer.Value[levelIndex][viewModel.ColumnId], enabledFrequenciesForItem[viewModel.ColumnId], fullTrimmerName);
                     viewModel.IsEnabled = !trimmer.IsReadOnly && enabledFrequenciesForItem[viewModel.ColumnId];
                     viewModel.IsColumnEnabled = enabledFrequenciesForItem[viewModel.ColumnId];
-                    viewModel.IsPreferred = prescribedTrimmer.Value != null && (int)trimmer.Value[levelIndex][viewModel.ColumnId] == (int)prescribedTrimmer.Value[levelIndex][viewModel.ColumnId];
+                    viewModel.IsPreferred = prescribedTrimmer?.Value != null && (int)trimmer.Value[levelIndex][viewModel.ColumnId] == (int)prescribedTrimmer.Value[levelIndex][viewModel.ColumnId];
                     viewModel.ValueState = GetValueState(trimmer, fullTrimmer, levelIndex, viewModel.ColumnId);
                 }
             }
