@@ -57,9 +57,9 @@ namespace Galmeria.Phoenix.CommonUI.Support
     {
       if (IsFrequencyLoweringOn(programSlot))
       {
-        // The side and program are left open here, so any RetainSource setting of Off in any
-        // program counts once lowering is on for the given slot.
-        var frequencyLoweringTrimmers = GetTrimmers(SystemPart.Indicator, null, null, "FrequencyLowering", "RetainSource");
+        // The side is left open here, so a RetainSource setting of Off on either side in the
+        // given slot counts once lowering is on for that slot.
+        var frequencyLoweringTrimmers = GetTrimmers(SystemPart.Indicator, null, programSlot, "FrequencyLowering", "RetainSource");
         if (frequencyLoweringTrimmers != null)
         {
           return frequencyLoweringTrimmers.Any(trimmer => trimmer.Value == "Off");
