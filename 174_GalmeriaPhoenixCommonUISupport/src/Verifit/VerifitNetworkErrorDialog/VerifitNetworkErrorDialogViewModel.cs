@@ -79,6 +79,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Verifit.VerifitNetworkErrorDialog
             {
                 SetBackingValue(value, nameof(ClfsIpAddress));
                 ValidateVerifitAddress();
+                if (SelectVerifitAddressTypeCommand != null) RefreshCommands();
             }
         }
 
@@ -89,6 +90,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Verifit.VerifitNetworkErrorDialog
             {
                 SetBackingValue(value, nameof(ClfsHostname));
                 ValidateVerifitAddress();
+                if (SelectVerifitAddressTypeCommand != null) RefreshCommands();
             }
         }
 
