@@ -6,7 +6,7 @@ using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.Application.BusinessTierFacade
 {
-    [Export(typeof(ConditionBase), IsSingleton = true)]
+    [Export(typeof(ICondition), IsSingleton = true)]
     internal sealed class SessionSavedCondition : ConditionBase
     {
         private readonly ISessionManager sessionManager;

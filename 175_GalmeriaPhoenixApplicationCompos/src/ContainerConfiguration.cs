@@ -682,7 +682,7 @@ namespace Galmeria.Phoenix.Application.Composition
                     Reuse.Singleton
                 )
             );
-            builder.Register(typeof(ConditionBase),
+            builder.Register(typeof(ICondition),
                 DelegateFactory.Of(
                     delegate(IResolverContext r)
                     {
