@@ -92,12 +92,12 @@ public sealed class ContainerConfiguration
         new EventAggregator(),
       Reuse.Singleton);
 
-    // The journal entry is registered as a singleton, so every resolve returns the same entry
+    // The journal entry is registered as transient, so every resolve returns a new entry
     // object.
     builder.RegisterDelegate<IRegionNavigationJournalEntry>(
       static r =>
         new RegionNavigationJournalEntry(),
-      Reuse.Singleton);
+      Reuse.Transient);
 
     builder.RegisterDelegate<IRegionViewRegistry>(
       r =>
@@ -107,7 +107,7 @@ public sealed class ContainerConfiguration
     builder.RegisterDelegate<IRegionNavigationJournal>(
       static r =>
         new RegionNavigationJournal(),
-      Reuse.Singleton);
+      Reuse.Transient);
 
     builder.RegisterDelegate<IRegionNavigationContentLoader>(
       r =>
