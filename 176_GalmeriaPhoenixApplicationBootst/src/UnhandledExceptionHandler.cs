@@ -78,7 +78,7 @@ namespace Galmeria.Phoenix.Application.Bootstrapper
                         return;
                     }
 
-                    e.Handled = true;
+                    e.Handled = this.statusController is not null;
                     this.UnhandledException("System.Windows.Application.Current", e.Exception);
                 };
             }
