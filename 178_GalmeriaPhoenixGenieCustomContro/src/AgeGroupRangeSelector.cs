@@ -215,6 +215,7 @@ namespace Galmeria.Phoenix.GenieCustomControls
         private static void OnTicksPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
         {
             ((AgeGroupRangeSelector)sender).UpdateTicks();
+            ((AgeGroupRangeSelector)sender).InitializeRangeSelector();
         }
 
         /// <summary>
@@ -225,6 +226,7 @@ namespace Galmeria.Phoenix.GenieCustomControls
         private static void OnGroupMinMaxPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
         {
             ((AgeGroupRangeSelector)sender).UpdateTicks();
+            ((AgeGroupRangeSelector)sender).InitializeRangeSelector();
         }
 
         /// <summary>
@@ -595,13 +597,13 @@ namespace Galmeria.Phoenix.GenieCustomControls
             // The five star columns split the scale at Group1Minimum, Group2Minimum, Group1Maximum
             // and Group2Maximum, so the groups must overlap in that order. With Minimum 0, groups
             // 6 to 18 and 12 to 30, and Maximum 40, the widths are 6, 6, 6, 12 and 10. A negative
-            // width throws from GridLength.
+            // width is clamped to 0.
             gridContainer.ColumnDefinitions.Clear();
-            gridContainer.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(Group1Minimum - Minimum, GridUnitType.Star) });
-            gridContainer.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(Group2Minimum - Group1Minimum, GridUnitType.Star) });
-            gridContainer.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(Group1Maximum - Group2Minimum, GridUnitType.Star) });
-            gridContainer.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(Group2Maximum - Group1Maximum, GridUnitType.Star) });
-            gridContainer.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(Maximum - Group2Maximum, GridUnitType.Star) });
+            gridContainer.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(Math.Max(0, Group1Minimum - Minimum), GridUnitType.Star) });
+            gridContainer.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(Math.Max(0, Group2Minimum - Group1Minimum), GridUnitType.Star) });
+            gridContainer.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(Math.Max(0, Group1Maximum - Group2Minimum), GridUnitType.Star) });
+            gridContainer.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(Math.Max(0, Group2Maximum - Group1Maximum), GridUnitType.Star) });
+            gridContainer.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(Math.Max(0, Maximum - Group2Maximum), GridUnitType.Star) });
 
             // Slider 1 spans columns 1 and 2, from Group1Minimum to Group1Maximum. It shares
             // column 2, the overlap, with slider 2.
@@ -624,8 +626,10 @@ namespace Galmeria.Phoenix.GenieCustomControls
             sliderGroup1.Ticks = new DoubleCollection((IEnumerable<double>)Group1Ticks ?? new double[] { 0 });
             sliderGroup2.Ticks = new DoubleCollection((IEnumerable<double>)Group2Ticks ?? new double[] { 0 });
 
-            // Each call adds another handler, so a second OnApplyTemplate on the same sliders
-            // makes every change run the sync twice.
+            // Any handler from an earlier call is removed first, so every change runs the sync
+            // once.
+            sliderGroup1.ValueChanged -= OnSliderGroup1ValueChanged;
+            sliderGroup2.ValueChanged -= OnSliderGroup2ValueChanged;
             sliderGroup1.ValueChanged += OnSliderGroup1ValueChanged;
             sliderGroup2.ValueChanged += OnSliderGroup2ValueChanged;
 
@@ -649,9 +653,9 @@ namespace Galmeria.Phoenix.GenieCustomControls
             gridTicks.ColumnDefinitions.Clear();
             gridTicks.Children.Clear();
 
-            // With two or fewer ticks no tick columns are built. The loop assumes Ticks is
-            // non-null and sorted ascending; unsorted ticks give negative widths.
-            if (Ticks.Count > 2)
+            // With no ticks or two or fewer ticks no tick columns are built. The loop assumes
+            // Ticks is sorted ascending; unsorted ticks give negative widths.
+            if (Ticks?.Count > 2)
             {
                 // Each column covers one gap between neighbouring ticks; with n ticks there are n
                 // - 1 columns and the last tick gets no marker. Ticks {0, 6, 12} give widths 6 and
@@ -685,7 +689,7 @@ namespace Galmeria.Phoenix.GenieCustomControls
             gridLabels.ColumnDefinitions.Clear();
             gridLabels.Children.Clear();
 
-            if (Ticks.Count > 2)
+            if (Ticks?.Count > 2)
             {
                 for (int i = 0; i < Ticks.Count - 1; i++)
                 {
@@ -718,8 +722,8 @@ namespace Galmeria.Phoenix.GenieCustomControls
             // slider 2 jumps to its next higher tick.
             if (e.NewValue >= sliderGroup2.Value)
             {
-                // Throws InvalidOperationException when slider 2 has no tick above the new value,
-                // for example when slider 1 reaches Group2Maximum.
+                // When slider 2 has no tick above the new value, for example when slider 1 reaches
+                // Group2Maximum, slider 2 takes the new value itself.
                 sliderGroup2.Value = GetNextTick(sliderGroup2.Ticks, e.NewValue);
             }
         }
@@ -735,7 +739,8 @@ namespace Galmeria.Phoenix.GenieCustomControls
             // stops because the new value is then lower.
             if (e.NewValue <= sliderGroup1.Value)
             {
-                // Throws InvalidOperationException when slider 1 has no tick below the new value.
+                // When slider 1 has no tick below the new value, slider 1 takes the new value
+                // itself.
                 sliderGroup1.Value = GetPreviousTick(sliderGroup1.Ticks, e.NewValue);
             }
         }
@@ -750,7 +755,7 @@ namespace Galmeria.Phoenix.GenieCustomControls
         {
             // Uses a strict comparison so a value that sits on a tick moves on to the next one.
             // Ticks {6, 12, 18} and 12 give 18.
-            return ticks.Where(t => t > currentTick).Min();
+            return ticks.Where(t => t > currentTick).DefaultIfEmpty(currentTick).Min();
         }
 
         /// <summary>
@@ -761,8 +766,8 @@ namespace Galmeria.Phoenix.GenieCustomControls
         /// <returns>The previous tick value</returns>
         private static double GetPreviousTick(DoubleCollection ticks, double currentTick)
         {
-            // Ticks {6, 12, 18} and 12 give 6; no lower tick makes Max throw.
-            return ticks.Where(t => t < currentTick).Max();
+            // Ticks {6, 12, 18} and 12 give 6; with no lower tick the current value is returned.
+            return ticks.Where(t => t < currentTick).DefaultIfEmpty(currentTick).Max();
         }
     }
 }
