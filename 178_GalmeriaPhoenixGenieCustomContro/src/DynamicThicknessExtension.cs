@@ -55,6 +55,7 @@ namespace Galmeria.Phoenix.GenieCustomControls
             public (Binding Binding, BindingProxy Proxy) Bottom { get; }
             public Binding ManualRefreshBinding { get; }
             public object ManualRefreshBindingValue { get; }
+            public string Id { get; } = Guid.NewGuid().ToString("N");
             public event PropertyChangedEventHandler PropertyChanged;
 
             public void RefreshBindings()
@@ -96,7 +97,7 @@ namespace Galmeria.Phoenix.GenieCustomControls
         {
             bool SetBinding(string id, BindingProxy newBindingProxy)
             {
-                var key = string.Format(BindingProxyKeyPrefixFormat, id);
+                var key = string.Format(BindingProxyKeyPrefixFormat, bindingsContainer.Id + "." + id);
                 var oldBindingProxy = parent.Resources[key] as BindingProxy;
                 if (!parent.Resources.Contains(key))
                 {
