@@ -12,7 +12,7 @@ namespace Galmeria.Phoenix.GenieCustomControls
                 "ItemDock",
                 typeof(SideGroup),
                 typeof(SideGroupItem),
-                new FrameworkPropertyMetadata(null)
+                new FrameworkPropertyMetadata(default(SideGroup))
             );
 
         public static readonly DependencyProperty ContentProperty = DependencyProperty.Register(
