@@ -153,9 +153,20 @@ namespace Galmeria.Phoenix.GenieCustomControls
         {
             var dockPanel = (SideGroupPanel)sender;
             var newValue = (SideGroupItem)e.NewValue;
+            var oldValue = (SideGroupItem)e.OldValue;
+
+            if (oldValue != null)
+            {
+                dockPanel.Children.Remove(oldValue);
+            }
+
+            if (newValue == null)
+            {
+                return;
+            }
 
             // The button's ParentPanel is set so Animate can toggle hit testing on it. A null new
-            // value is not handled here.
+            // value only removes the previous button.
             newValue.ParentPanel = dockPanel;
             dockPanel.NavigationRight = newValue;
             dockPanel.NavigationRight.Style = dockPanel.NavigationRightStyle;
@@ -172,6 +183,17 @@ namespace Galmeria.Phoenix.GenieCustomControls
         {
             var dockPanel = (SideGroupPanel)sender;
             var newValue = (SideGroupItem)e.NewValue;
+            var oldValue = (SideGroupItem)e.OldValue;
+
+            if (oldValue != null)
+            {
+                dockPanel.Children.Remove(oldValue);
+            }
+
+            if (newValue == null)
+            {
+                return;
+            }
 
             newValue.ParentPanel = dockPanel;
             dockPanel.NavigationLeft = newValue;
@@ -488,7 +510,7 @@ namespace Galmeria.Phoenix.GenieCustomControls
                 storyboard.Children.Add(CreateSlideAnimation(this.NavigationRight, next, durationMlSc));
                 // A non-zero slide for one button hides the opposite button quickly, at 50 ms,
                 // while the items move.
-                if (next != 0)
+                if (next != 0 && this.NavigationLeft != null)
                 {
                     var hideOpacityAnimation = this.GetOpacityAnimation(OpacityHideDuration, true);
                     Storyboard.SetTarget(hideOpacityAnimation, this.NavigationLeft);
@@ -500,7 +522,7 @@ namespace Galmeria.Phoenix.GenieCustomControls
             {
                 var next = GetEndPositionNavigationLeft(sideGroupItemToAnimate, leftItems, rightItems);
                 storyboard.Children.Add(CreateSlideAnimation(this.NavigationLeft, next, durationMlSc));
-                if (next != 0)
+                if (next != 0 && this.NavigationRight != null)
                 {
                     var hideOpacityAnimation = this.GetOpacityAnimation(OpacityHideDuration, true);
                     Storyboard.SetTarget(hideOpacityAnimation, this.NavigationRight);
