@@ -310,9 +310,9 @@ namespace Galmeria.Phoenix.GenieViews.Accessories
             if (deviceData?.BondingDevices?.Count > 0 && connectedSidesInfo.IsAnySideConnected())
             {
                 // Only bondings on a currently connected side are deleted, so bondings on a
-                // disconnected ear stay in the list until that side connects. Sides is read here
-                // without a null check, and the warning below only fires after the delete call.
-                foreach (var bleDevice in deviceData.BondingDevices.Where(d => d.Sides.Intersect(connectedSidesInfo.Value.ConnectedSides).Any()))
+                // disconnected ear stay in the list until that side connects. Entries with null
+                // Sides are skipped, and the warning below only fires after the delete call.
+                foreach (var bleDevice in deviceData.BondingDevices.Where(d => d.Sides?.Intersect(connectedSidesInfo.Value.ConnectedSides).Any() == true))
                 {
                     deviceManager.Value.DeleteBleDeviceBonding(provideFittingSession.Value.SessionId, bleDevice);
 
