@@ -142,7 +142,7 @@ namespace Galmeria.Phoenix.GenieViews.Accessories
                 // Only devices paired to at least one currently connected side are unpaired;
                 // bondings held only by a disconnected ear are left alone.
                 var devicesToUnpair = pairedAndSupportedDevices.Where(d =>
-                    d.Sides.Intersect(connectedSidesInfo.Value.ConnectedSides).Any());
+                    d.Sides?.Intersect(connectedSidesInfo.Value.ConnectedSides).Any() == true);
 
                 foreach (var device in devicesToUnpair)
                 {
