@@ -333,6 +333,8 @@ namespace Galmeria.Phoenix.GenieViews.AudioPlayer
             }
 
             if (e.Status.IsMuted != IsMuted) IsMuted = e.Status.IsMuted;
+
+            RefreshCommands();
         }
 
         private void RefreshCommands()
