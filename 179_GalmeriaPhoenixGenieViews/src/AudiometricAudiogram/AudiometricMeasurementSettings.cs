@@ -111,7 +111,10 @@ namespace Galmeria.Phoenix.GenieViews.AudiometricAudiogram
             // so the method list is locked while it is selected.
             if(this.selectedAudiometryMethod == AudiometryMethod.Assr)
             {
-                measurementMethod.IsEnabled = false;
+                synchronizationContext.Post(delegate
+                {
+                    measurementMethod.IsEnabled = false;
+                }, DispatcherPriority.Normal);
             }
 
             MeasurementSetting transducer = GetMeasurementSetting("Transducer");
@@ -186,7 +189,15 @@ namespace Galmeria.Phoenix.GenieViews.AudiometricAudiogram
 	        if (unit != this.selectedMeasurementUnit)
 	        {
 	            this.selectedMeasurementUnit = unit;
+	            AudiometryTransducer[] validTransducers = validSetups.Where(s => s.AudiometryMethod == this.selectedAudiometryMethod && s.AudiometryUnit == unit)
+	                                                                 .Select(x => x.AudiometryTransducer)
+	                                                                 .ToArray();
+	            if (validTransducers.Length > 0 && !validTransducers.Contains(this.selectedTransducer))
+	            {
+	                this.selectedTransducer = validTransducers[0];
+	            }
 	            Save();
+	            UpdateMeasurements();
 	        }
 	    }
 
