@@ -330,7 +330,7 @@ namespace Galmeria.Phoenix.GenieViews.AudiometricRecdReug
 
             // Predicted (NAL-NL2) curves are left out of the refresh here, because editing
             // measured data does not alter the predicted values for the client's age.
-            Update(side, AvailableDataOrigins.Where(c => c != RealEarDataOrigin.PredictedFromNalNl2).ToArray());
+            Update(side, RealEarDataOrigin.PredictedFromNalNl2);
 
             // Saving happens only when the data source reports a real change, so a refresh with no
             // edits neither writes data nor counts an update.
@@ -557,7 +557,7 @@ namespace Galmeria.Phoenix.GenieViews.AudiometricRecdReug
 
         private void OnRemoteAssistanceOnOffChanged(RemoteAssistanceOnOffChangedEvent e)
         {
-            IsAnyRemoteSessionEnabled = !e.IsRemoteAssistanceOff;
+            IsAnyRemoteSessionEnabled = !e.IsRemoteAssistanceOff || isTelririaProgrammerInRemote;
 
             CopyLeftCurveCommand.Refresh();
             CopyRightCurveCommand.Refresh();
