@@ -524,10 +524,10 @@ namespace Galmeria.Phoenix.GenieViews.AudiometricRecdReug
         private bool MeasurementDataDifferFromInitialOnes(StrictSide side, ClientREUGData currentState, REUGMeasurementSetup setup)
         {
             // Data counts as changed when the measured curve differs from the reduced initial
-            // snapshot or the setup on the data differs from the given one.
+            // snapshot or the initial setup differs from the given one.
             return
                 currentState.Measured.AreEqual(initialState.Value(side).Measured) == false
-                || currentState.MeasurementSetup != setup;
+                || initialState.Value(side).MeasurementSetup != setup;
         }
     }
 }
