@@ -53,7 +53,12 @@ namespace Galmeria.Phoenix.GenieViews.AudiometricRecdReug
 
     private void UpdateRealEarData()
     {
-      // Needs a non-null SelectedDataOrigin, because its Origin is read here.
+      // Writes nothing while no origin is selected, because its Origin is read here.
+      if (this.SelectedDataOrigin == null)
+      {
+        return;
+      }
+
       this.DataSet.SetRealEarDataOrigin(this.SelectedDataOrigin.Origin, true);
     }
   }
