@@ -216,12 +216,13 @@ namespace Galmeria.Phoenix.GenieViews.AudiometricRecdReug
 
         private void DataSetDataChanged(StrictSide side)
         {
-            // Equality covers both sides. The flag stored for this side therefore tells whether
-            // either side differs from the snapshot.
+            // Equality of the source covers both sides. The flag stored for this side compares
+            // only this side with the snapshot.
             var changed = !this.Equals(this.originalDataSource);
+            var sideChanged = this.originalDataSource == null || !this.RealEarData[side].Equals(this.originalDataSource.RealEarData[side]);
             // The per-side flag raises no RealEarDataChanged. Only the property set on the next
             // line does, and only on a transition.
-            this.isRealEarDataChangedForOneSide[side] = changed;
+            this.isRealEarDataChangedForOneSide[side] = sideChanged;
             this.IsRealEarDataChanged = changed;
         }
 
