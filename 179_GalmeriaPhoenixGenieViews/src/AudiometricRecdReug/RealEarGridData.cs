@@ -54,8 +54,8 @@ namespace Galmeria.Phoenix.GenieViews.AudiometricRecdReug
         protected override void SubscribeToEvents()
         {
             base.SubscribeToEvents();
-            // Only this grid listens to the on/off event; the cells are not re-enabled by row
-            // here, so non-editable rows also follow it.
+            // Only this grid listens to the on/off event; the cells are re-enabled by row
+            // here, so non-editable rows stay disabled.
             this.SubscribeToEvent<RemoteAssistanceOnOffChangedEvent>(OnRemoteAssistanceOnOffChanged, EventThread.UIThread);
         }
 
@@ -104,7 +104,8 @@ namespace Galmeria.Phoenix.GenieViews.AudiometricRecdReug
         {
             foreach (var item in Items)
             {
-                item.IsEnabled = e.IsRemoteAssistanceOff;
+                item.IsEnabled = (RealEarDataOrigin)RowHeaders[item.RowId].Value == DataOrigin && e.IsRemoteAssistanceOff
+                                                                                              && !_isTelririaProgrammerInRemote;
             }
         }
         #endregion Event handlers
