@@ -733,8 +733,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFit
             {
                 this.autoFitManager.Value.StopMeasurement(this.ActiveFittingSessionId);
             }
-
-            if (this.measurementInProgress)
+            else if (this.measurementInProgress)
             {
                 this.shouldStopMeasurement = true;
             }
@@ -746,16 +745,14 @@ namespace Galmeria.Phoenix.GenieViews.AutoFit
             {
                 switch (e.MeasurementState)
                 {
-                    // Calibrating changes nothing. Stopped only clears the flags, while Finished
-                    // and Failed also clear a pending stop request.
+                    // Calibrating changes nothing. Stopped, Finished and Failed clear the flags
+                    // and a pending stop request.
                     case RemMeasurementState.Calibrating:
                         break;
                     case RemMeasurementState.Started:
                         this.OnMeasurementStarted();
                         break;
                     case RemMeasurementState.Stopped:
-                        this.SetMeasurementInProgress(e.FittingSessionId, false);
-                        break;
                     case RemMeasurementState.Finished:
                     case RemMeasurementState.Failed:
                         this.OnMeasurementStopped();
@@ -767,7 +764,7 @@ namespace Galmeria.Phoenix.GenieViews.AutoFit
         private void OnMeasurementStarted()
         {
             // A stop requested by mute before the start was reported. The flags are not set, and
-            // the pending request stays set until Finished or Failed clears it.
+            // the pending request stays set until Stopped, Finished or Failed clears it.
             if (this.shouldStopMeasurement)
             {
                 this.autoFitManager.Value.StopMeasurement(this.ActiveFittingSessionId);
