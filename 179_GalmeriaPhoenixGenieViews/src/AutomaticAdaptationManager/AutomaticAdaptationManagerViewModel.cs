@@ -278,7 +278,7 @@ namespace Galmeria.Phoenix.GenieViews.AutomaticAdaptationManager
             isEnabledStates.Value(side)[name] = !trimmer.IsReadOnly;
             disabledSteps.Value(side)[name] = trimmer.DisabledValues?.ToList() ?? new List<string>();
 
-            IEnumerable<UICommand> commands = trimmer.PossibleValues.Select(c => new UICommand(() => SelectStartStep(side, c))
+            IEnumerable<UICommand> commands = trimmer.PossibleValues.Select(c => new UICommand(() => SelectStartStep(side, c), () => !(disabledSteps.Value(side).TryGetValue(name, out List<string> disabled) && disabled != null && disabled.Contains(c)))
             {
                 Id = GetCommandId(name, c, side),
                 GraphicKey = GetGraphicId(name, c),
@@ -324,11 +324,12 @@ namespace Galmeria.Phoenix.GenieViews.AutomaticAdaptationManager
 
         private void UpdateMode(Trimmer trimmer, string name, StrictSide side)
         {
+            isEnabledStates.Value(side)[name] = !trimmer.IsReadOnly;
             if (Sides[side].SelectAdaptationModeCommand == null)
             {
                 UICommand<bool> select =
                     new UICommand<bool>(c => SelectAdaptationMode(side, c),
-                        c => !trimmer.IsReadOnly && CanModifyAdaptationMode(side))
+                        c => IsEnabled(side, name) && CanModifyAdaptationMode(side))
                     {
                         Id = name
                     };
