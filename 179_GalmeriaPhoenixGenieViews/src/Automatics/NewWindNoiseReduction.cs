@@ -5,7 +5,7 @@ using Galmeria.Phoenix.Composition;
 
 namespace Galmeria.Phoenix.GenieViews.Automatics;
 
-[Export(typeof(TransientNoiseReduction), IsSingleton = false)]
+[Export(typeof(NewWindNoiseReduction), IsSingleton = false)]
 public class NewWindNoiseReduction : TrimmerBasedHierarchicalUIData, IAutomaticsControl
 {
     [ImportingFactory]
