@@ -119,12 +119,11 @@ namespace Galmeria.Phoenix.GenieViews.ClientList
 
                 ClientsList.SelectedItems = value;
 
-                // A null selection returns early, so the selected-clients list, the event and the
-                // command refresh below are not updated on this path.
+                // A null selection skips the per-item handling but still updates the
+                // selected-clients list, the event and the command refresh below.
                 if (value == null)
                 {
                     hasSingleClientOrSessionSelected = false;
-                    return;
                 }
                 else
                 {
@@ -139,10 +138,9 @@ namespace Galmeria.Phoenix.GenieViews.ClientList
                     }
                     else if (numberOfSelectedClients == 1)
                     {
-                        // This branch assumes the single client is the first item in the list.
-                        // With a mixed selection of one client plus sessions, the first item may
-                        // not be the client.
-                        var client = (IClientData)value[0];
+                        // The single client is taken from the selection wherever it appears, since
+                        // with a mixed selection of one client plus sessions it may not be first.
+                        var client = value.OfType<IClientData>().First();
 
                         // The client id is only filled in when none is set yet, so an existing
                         // fitting context is not replaced here.
@@ -1111,8 +1109,8 @@ namespace Galmeria.Phoenix.GenieViews.ClientList
 
             // The load continues as a chain: each summary event asks for the next batch until the
             // received count reaches the total read at start. If an event arrives with zero
-            // summaries, the same offset is asked for again.
-            if (numberOfClientsReceived < numberOfClientsInRepository)
+            // summaries, the chain stops.
+            if (numberOfClientsReceived < numberOfClientsInRepository && data.ClientSummaries.Length > 0)
             {
                 RequestSomeClients(connection, GetNextBatchCount());
             }
