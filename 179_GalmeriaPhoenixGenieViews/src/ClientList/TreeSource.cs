@@ -92,11 +92,14 @@ namespace Galmeria.Phoenix.GenieViews.ClientList
             }
             else
             {
-                // Without a sort the new rows are appended to Items directly, ignoring any active
-                // filter.
+                // Without a sort the new rows that pass any active filter are appended to Items
+                // directly.
                 foreach (var item in Flatten(source))
                 {
-                    Items.Add(item);
+                    if (filterKeywords == null || item.Contains(filterKeywords))
+                    {
+                        Items.Add(item);
+                    }
                 }
             }
         }
