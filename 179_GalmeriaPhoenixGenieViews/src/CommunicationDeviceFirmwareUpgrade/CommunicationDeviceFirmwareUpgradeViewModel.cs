@@ -54,14 +54,13 @@ namespace Galmeria.Phoenix.GenieViews.CommunicationDeviceFirmwareUpgrade
             // which is the shape the module sends.
             var states = ((IEnumerable<ProgrammingMediumDevice>, bool))state;
             isDetectionInProgress = states.Item2;
-            // Re-evaluates command states now that the detection flag is known, so Ok starts
-            // disabled during a detection.
-            RefreshOnStatusChanged();
             SetDialogTitle();
             SetDialogMessage();
-            // Called last so the commands and texts are set before the device list is filled; a
-            // null list gives an empty menu.
+            // Called after the texts are set; a null list gives an empty menu.
             SetDialogDeviceUiCommands(states.Item1);
+            // Re-evaluates command states now that the detection flag and device list are known,
+            // so Ok starts disabled during a detection.
+            RefreshOnStatusChanged();
         }
 
         private void SetDialogDeviceUiCommands(IEnumerable<ProgrammingMediumDevice> devicesToUpgrade)
@@ -115,9 +114,10 @@ namespace Galmeria.Phoenix.GenieViews.CommunicationDeviceFirmwareUpgrade
 
         private void OnDetectionCompleted(DetectionCompletedEvent e)
         {
-            // Only clears the flag; nothing here sets it again, so Ok stays enabled after the
-            // first completion.
+            // Clears the flag and refreshes the commands; nothing here sets it again, so Ok stays
+            // enabled after the first completion.
             isDetectionInProgress = false;
+            RefreshOnStatusChanged();
         }
 
         protected override void UnsubscribeFromEvents()
@@ -145,11 +145,14 @@ namespace Galmeria.Phoenix.GenieViews.CommunicationDeviceFirmwareUpgrade
 
                 if (e.AvailableCommunicationMediums is not null && e.AvailableCommunicationMediums.Any())
                 {
-                    // Devices that are already listed are added again, because nothing checks for
-                    // existing ids here.
+                    // Devices that are already listed are skipped.
                     foreach (var upgradableDevice in e.AvailableCommunicationMediums.Where(c => c.FirmwareUpgradeNeeded.HasValue && c.FirmwareUpgradeNeeded.Value))
                     {
                         var command = CreateCommandFromDevice(upgradableDevice);
+                        if (UpgradableDevices.Subcommands.Any(d => d.Id == command.Id))
+                        {
+                            continue;
+                        }
                         UpgradableDevices.Subcommands.Add(command);
                     }
                 }
@@ -269,8 +272,7 @@ namespace Galmeria.Phoenix.GenieViews.CommunicationDeviceFirmwareUpgrade
         /// </summary>
         private void RefreshOnStatusChanged()
         {
-            // Commands must already be populated, because Initialize calls this before the device
-            // list is set.
+            // Commands must already be populated when this is called.
             Commands
                 .ForEach(c => 
                     c.Refresh());
