@@ -47,8 +47,9 @@ namespace Galmeria.Phoenix.GenieViews.CommunicationError
             }
 
             // An AGC error is dropped when one instrument is still connected while the other is
-            // lost. This check assumes currentConnectInfo is not null here.
+            // lost. A null current state keeps the error.
             if (this.ErrorInfo != null && this.ErrorInfo.ErrorCode == CommunicationErrorCode.AGCDetected
+                && currentConnectInfo != null
                 && currentConnectInfo.Any(x => x.ConnectionStatus == InstrumentConnectionStatus.ConnectionLost)
                 && currentConnectInfo.Any(y => y.ConnectionStatus == InstrumentConnectionStatus.Connected))
             {
