@@ -511,7 +511,7 @@ namespace Galmeria.Phoenix.GenieViews.CommunicationMediumPreferences {
 				// choice of the same medium type. If two earlier choices share a type, the first
 				// one wins.
 				programmingMediums.Where((medium) => string.IsNullOrWhiteSpace(medium.SerialNumber)).ForEach<ProgrammingMediumDevice>((medium) => {
-					var lastChoice = this.lastChoices.FirstOrDefault((choice) => choice.Medium == medium.CommunicationMediumDescription.Medium);
+					var lastChoice = this.lastChoices?.FirstOrDefault((choice) => choice.Medium == medium.CommunicationMediumDescription.Medium);
 					if (lastChoice != null) {
 						medium.SerialNumber = lastChoice.SerialNumber;
 					}
