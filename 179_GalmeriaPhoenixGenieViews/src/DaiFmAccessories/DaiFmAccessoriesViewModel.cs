@@ -80,7 +80,11 @@ namespace Galmeria.Phoenix.GenieViews.DaiFmAccessories
         /// Set only after both binaural items are initialized, since it is derived from their
         /// state; the microphone balance items do not affect it.
         /// </summary>
-        public bool IsEnabled { get; set; }
+        public bool IsEnabled
+        {
+            get { return GetBackingValue<bool>(); }
+            set { SetBackingValue(value); }
+        }
 
         public override void Initialize()
         {
@@ -120,7 +124,12 @@ namespace Galmeria.Phoenix.GenieViews.DaiFmAccessories
 
             // Recomputed after a requery because the items' enabled state may have changed with
             // the instrument settings.
+            var wasEnabled = IsEnabled;
             IsEnabled = DAIProgramChange.IsEnabled || StartupProgram.IsEnabled;
+            if (wasEnabled != IsEnabled)
+            {
+                IsEnabledChanged(this, EventArgs.Empty);
+            }
         }
 
         protected override void AddCommands()
