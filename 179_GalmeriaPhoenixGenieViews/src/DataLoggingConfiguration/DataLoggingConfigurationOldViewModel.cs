@@ -196,6 +196,8 @@ namespace Galmeria.Phoenix.GenieViews.DataLoggingConfiguration
             // and ShowRightPrograms.
             RightPrograms = newPrograms.Right;
             LeftPrograms = newPrograms.Left;
+            RaisePropertyChanged(nameof(ShowLeftPrograms));
+            RaisePropertyChanged(nameof(ShowRightPrograms));
             UpdateProgramName();
         }
 
