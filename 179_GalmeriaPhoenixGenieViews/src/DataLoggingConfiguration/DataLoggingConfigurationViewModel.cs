@@ -191,6 +191,7 @@ namespace Galmeria.Phoenix.GenieViews.DataLoggingConfiguration
             }
 
             this.Programs = commandsPerSide.Value(this.Side);
+            RaisePropertyChanged(nameof(ShowPrograms));
 
             UpdateProgramName();
         }
