@@ -230,6 +230,7 @@ namespace Galmeria.Phoenix.GenieViews.ExternalDocuments
         private void OnUserFlowReady(UserFlowReadyEvent e)
         {
             userFlowReady = e.IsReady;
+            Invalidate();
         }
 
         private void OnNavigationChanged(NavigationChangedEvent e)
