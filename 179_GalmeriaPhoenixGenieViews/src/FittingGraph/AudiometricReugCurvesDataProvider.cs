@@ -52,11 +52,11 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
         public List<Curve> Curves { get; }
 
         /// <summary>
-        /// Curves are appended to the shared Curves list and it is never cleared, so each call adds
-        /// another copy of every curve to what earlier calls added.
+        /// The shared Curves list is cleared and refilled on each call.
         /// </summary>
         public IEnumerable<Curve> GetCurves()
         {
+            this.Curves.Clear();
             var graphPoints = new List<GraphPoint>();
 
             var measuredData = this.autoFitManager.Value.GetInitialReug(this.fittingSessionId).Value(this.side);
