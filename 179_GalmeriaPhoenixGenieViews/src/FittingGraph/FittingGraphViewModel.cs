@@ -317,6 +317,9 @@ namespace Galmeria.Phoenix.GenieViews.FittingGraph
             // Curves are built before UpdateUi so that the axes, program, title, aspect ratio and
             // signal type all read the GraphConfiguration that UpdateGraphData just created.
             // UpdateUi dereferences that configuration without a null check.
+            // The program is resolved first so that the curve providers get its Rationale.
+            GraphConfiguration = GraphConfigurationFactory.Create(Locale);
+            UpdateProgram();
             UpdateGraphData();
             UpdateUi();
             // This reads the muted state for activeSlot, so it must run after UpdateUi has called
