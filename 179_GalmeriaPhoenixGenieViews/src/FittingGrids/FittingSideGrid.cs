@@ -48,9 +48,9 @@ namespace Galmeria.Phoenix.GenieViews.FittingGrids
 
         protected override UICollection<HeaderViewModel> GetRowHeaders()
         {
-            // With one trimmer or none there is no separate gain and compression pair, so the base
+            // With two trimmers or fewer there is no separate gain and compression pair, so the base
             // row layout is used.
-            if (Trimmers.Length <= 1)
+            if (Trimmers.Length <= 2)
             {
                 return base.GetRowHeaders();
             }
