@@ -218,7 +218,7 @@ namespace Galmeria.Phoenix.GenieViews.FrequencyLowering
             // Value starts as the position of the current selection. This must run after
             // base.Initialize, which sets up Items and SelectedItem.
             Value = Items.IndexOf(SelectedItem);
-            isFrequencyLoweringEnabled = frequencyLoweringTrimmerHelper.Value.IsFrequencyLoweringEnabled(FittingSupport.Value.SessionId, TrimmerManager.Value, Side, ProgramSlot.P1);
+            isFrequencyLoweringEnabled = frequencyLoweringTrimmerHelper.Value.IsFrequencyLoweringEnabled(FittingSupport.Value.SessionId, TrimmerManager.Value, Side, ProgramManager.Value.GetActiveProgram(FittingSupport.Value.SessionId));
             RaisePropertyChanged(nameof(IsEnabled), nameof(Initialize));
         }
 
