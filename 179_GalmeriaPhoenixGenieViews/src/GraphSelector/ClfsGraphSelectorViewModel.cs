@@ -129,8 +129,7 @@ namespace Galmeria.Phoenix.GenieViews.GraphSelector
             else
             {
                 // Inserting at index 0 puts the input levels first in Options. InputLevelsCommand
-                // looks the command up in Options by id, so CanChangeLevels returns false when the
-                // command is placed under Graph Settings instead.
+                // returns the cached command, so CanChangeLevels works wherever it is placed.
                 this.Options.Insert(0, this.inputLevelsCache);
             }
         }
@@ -226,7 +225,7 @@ namespace Galmeria.Phoenix.GenieViews.GraphSelector
         /// <summary>
         /// Gets the input levels command.
         /// </summary>
-        private HierarchicalUICommand? InputLevelsCommand => this.Options.SingleOrDefault(c => c.Id == ClfsGraphSelectorViewModel.InputlevelsId) as HierarchicalUICommand;
+        private HierarchicalUICommand? InputLevelsCommand => this.inputLevelsCache;
 
         private bool CanChangeAvailableCurves(object? arg)
         {
@@ -342,10 +341,9 @@ namespace Galmeria.Phoenix.GenieViews.GraphSelector
                 return;
             }
 
-            // The levels selected in the tool are merged with the local selection, not put in its
-            // place. A level checked only here therefore stays checked. Example: tool {"65"} and
-            // local {"55","65"} give {"65","55"}.
-            this.selectedLevels = this.verifitState.Value.State.SelectedInputLevels.Select(c => c.Key).Union(this.selectedLevels).Distinct().ToArray();
+            // The levels selected in the tool replace the local selection. Example: tool {"65"} and
+            // local {"55","65"} give {"65"}.
+            this.selectedLevels = this.verifitState.Value.State.SelectedInputLevels.Select(c => c.Key).Distinct().ToArray();
 
             // Because subcommands were recreated in method 'InitializeOptions' it is necessary to synchronize IsChecked state for them from selectedLevels.
             this.UpdateInputLevelSubcommands();
