@@ -47,7 +47,7 @@ namespace Galmeria.Phoenix.GenieViews
         private readonly Lazy<IFittingSupport> fittingSupport;
         private readonly Lazy<IProgramInfoProvider> programInfoProvider;
         private readonly Lazy<IAutoFitPreferenceManager> autoFitPreferenceManager;
-        private readonly Lazy<SupportedResponseCurves> allSupportedResponseCurves;
+        private Lazy<SupportedResponseCurves> allSupportedResponseCurves;
 
         private readonly TemporarySessionOwner[] friendlyTemporarySessionOwners =
         [
@@ -155,8 +155,8 @@ namespace Galmeria.Phoenix.GenieViews
             graphConfigurationStorage = new GraphConfigurationStorage(preferenceManager);
             this.logging = logging;
 
-            // Computed once and never refreshed, so GetSupportedCurveTypes keeps the curves of the
-            // session current on first use.
+            // Computed on first use and rebuilt when session data is loaded, so GetSupportedCurveTypes
+            // follows the curves of the current session.
             allSupportedResponseCurves = new Lazy<SupportedResponseCurves>(() => this.responseManager.Value.GetSupportedResponseCurves(fittingSupport.Value.SessionId));
 
             this.Subscribe<ProgramManagerStateChangedEvent>(this.OnProgramManagerStateChanged);
@@ -1168,6 +1168,10 @@ namespace Galmeria.Phoenix.GenieViews
                     // Clearing the layouts makes the next GetGraphSelectorLayout reload them, so
                     // the auto-fit level filtering follows the new REM levels.
                     graphSelectorLayouts.Clear();
+                    selectedOptionsCache.Clear();
+                    graphSelectorOptionGroups.Clear();
+                    this.PublishEvent(new GraphConfigurationChangedEvent());
+                    this.PublishEvent(new GraphSelectionChangedEvent());
                 }
             }
         }
@@ -1194,12 +1198,13 @@ namespace Galmeria.Phoenix.GenieViews
                 layout =>
                     {
                         var persistenceId = layout.Value.PersistenceId;
-                        var showFeedback = graphConfigurationStorage.GetShowFeedback(CurveTypeGroupId, persistenceId);
+                        var showFeedback = graphConfigurationStorage.GetShowFeedback("FeedbackCurve", persistenceId);
                         // Turns the stored feedback flag on and publishes one selection change for
                         // each layout whose flag was unset or off.
                         if (!showFeedback.HasValue || !showFeedback.Value)
                         {
-                            graphConfigurationStorage.SetShowFeedback(CurveTypeGroupId, persistenceId, true);
+                            graphConfigurationStorage.SetShowFeedback("FeedbackCurve", persistenceId, true);
+                            selectedOptionsCache.Clear();
                             this.PublishEvent(new GraphSelectionChangedEvent());
                         }
                     });
@@ -1231,9 +1236,11 @@ namespace Galmeria.Phoenix.GenieViews
                 Reset(groupId, e.Context);
             }
 
-            // graphSelectorOptionGroups is not cleared here, so a reset curve type reaches the
-            // option groups only after another event clears them.
+            // Both caches are cleared, so a reset curve type reaches the option groups at once.
             selectedOptionsCache.Clear();
+            graphSelectorOptionGroups.Clear();
+            this.PublishEvent(new GraphConfigurationChangedEvent());
+            this.PublishEvent(new GraphSelectionChangedEvent());
         }
 
         private void Reset(string groupId, string persistenceId)
@@ -1322,6 +1329,7 @@ namespace Galmeria.Phoenix.GenieViews
             var firstSessionId = temporarySessionManager.Value.GetFirstActiveSession(friendlyTemporarySessionOwners);
             if (e.FittingSessionId == firstSessionId)
             {
+                allSupportedResponseCurves = new Lazy<SupportedResponseCurves>(() => responseManager.Value.GetSupportedResponseCurves(fittingSupport.Value.SessionId));
                 hasFeedbackMeasurementCache = null;
                 isBeeEnhancedHearingInstrumentCache = null;
                 selectedOptionsCache.Clear();
