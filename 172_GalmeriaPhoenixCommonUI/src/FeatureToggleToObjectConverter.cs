@@ -78,7 +78,7 @@ namespace Galmeria.Phoenix.CommonUI
                 return false;
             }
 
-            return featureTogglesConfiguration?.Value.IsEnabled(featureName) == true;
+            return featureTogglesConfiguration?.Value?.IsEnabled(featureName) == true;
         }
     }
 }
