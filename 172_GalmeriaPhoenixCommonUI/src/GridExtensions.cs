@@ -326,7 +326,7 @@ namespace Galmeria.Phoenix.CommonUI
                     width = Convert.ToDouble(lengthSpecifier.Substring(0, lengthSpecifier.Length - 1), CultureInfo.InvariantCulture);
                     gridLengthObject = new GridLength(width, GridUnitType.Star);
                 }
-                else if (double.TryParse(lengthSpecifier, out width))
+                else if (double.TryParse(lengthSpecifier, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out width))
                 {
                     gridLengthObject = new GridLength(width, GridUnitType.Pixel);
                 }
