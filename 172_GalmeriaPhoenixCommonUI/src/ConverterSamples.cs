@@ -797,13 +797,12 @@ namespace Galmeria.Phoenix.CommonUI
             }
 
             int comparisonValue;
-            // Integer text is tried first. Otherwise the double is truncated toward zero: "2.9"
-            // compares as 2. Neither parse passes a culture, so the current culture's decimal
-            // separator applies.
+            // Integer text is tried first. Otherwise the double, read with the invariant culture,
+            // is truncated toward zero: "2.9" compares as 2.
             if (!int.TryParse((string)parameter, out comparisonValue))
             {
                 double comparisonValueDouble;
-                if (!double.TryParse((string)parameter, out comparisonValueDouble))
+                if (!double.TryParse((string)parameter, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out comparisonValueDouble))
                 {
                     throw new System.ArgumentException("The value being converted must be the list of values to search", "value");
                 }
