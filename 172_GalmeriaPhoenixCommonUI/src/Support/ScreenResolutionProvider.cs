@@ -29,12 +29,12 @@ namespace Galmeria.Phoenix.CommonUI.Support
         /// </summary>
         public (int Horizontal, int Vertical)? GetScreenResolution()
         {
-            Logging.Info("Getting screen resolution");
+            Logging?.Info("Getting screen resolution");
             var window = System.Windows.Application.Current.MainWindow;
 
             if (window == null)
             {
-                Logging.Info("Current screen resolution: undefined");
+                Logging?.Info("Current screen resolution: undefined");
                 return null;
             }
 
@@ -42,14 +42,14 @@ namespace Galmeria.Phoenix.CommonUI.Support
 
             if (userCurrentScreenResolution.IsEmpty)
             {
-                Logging.Info("Current screen resolution: undefined");
+                Logging?.Info("Current screen resolution: undefined");
                 return null;
             }
 
             // The casts truncate toward zero, so any fractional size loses its fraction.
             var width = (int)userCurrentScreenResolution.Width;
             var height = (int)userCurrentScreenResolution.Height;
-            Logging.Info($"Current screen resolution: {width} x {height}");
+            Logging?.Info($"Current screen resolution: {width} x {height}");
 
             return (width, height);
         }
