@@ -261,7 +261,7 @@ namespace Galmeria.Phoenix.CommonUI.Shell
         /// </summary>
         private IReadOnlyCollection<ResourceDictionary> GetAllResourceDictionaries(bool forceLoadMainStyleResources, bool includeStringsResourceDictionaries = true, string style = null, string market = null, string locale = null, string customer = null, string brand = null)
         {
-            IPerformanceSensor loadResourceStopWatch = Logging.CreatePerformanceSensor("UIPerformance:Resources_GetAllResourceDictionaries", null);
+            IPerformanceSensor loadResourceStopWatch = Logging?.CreatePerformanceSensor("UIPerformance:Resources_GetAllResourceDictionaries", null);
             // A null argument means the current selection. Brand, customer and market go through
             // CleanId, so "default", "none" or empty turn into a qualifier that matches no file.
             if (style == null) style = styleManager.Value.CurrentStyle?.Id;
@@ -300,7 +300,7 @@ namespace Galmeria.Phoenix.CommonUI.Shell
             // allLayoutResourceDictionaries is replaced each time.
             if (FeatureTogglesConfiguration.Value.IsEnabled(FeatureName.ModernView))
             {
-                using (Logging.CreatePerformanceSensor("UIPerformance:Resources_AddLayoutResources", null))
+                using (Logging?.CreatePerformanceSensor("UIPerformance:Resources_AddLayoutResources", null))
                 {
                     AddLayoutResources(new UiResourceQualifier(FeatureTogglesConfiguration.Value.IsEnabled(FeatureName.ModernView) ? "ModernView" : style));
                 }
@@ -548,7 +548,7 @@ namespace Galmeria.Phoenix.CommonUI.Shell
 
         private void UpdateLayoutResourceDictionaries()
         {
-            using (Logging.CreatePerformanceSensor("UIPerformance:Resources_UpdateLayoutResourceDictionaries", null))
+            using (Logging?.CreatePerformanceSensor("UIPerformance:Resources_UpdateLayoutResourceDictionaries", null))
             {
                 // The old layout dictionary is removed first; if the new layout matches no files,
                 // none stays merged, but currentLayoutResourceDictionary still refers to the
@@ -565,7 +565,7 @@ namespace Galmeria.Phoenix.CommonUI.Shell
                 {
                     currentLayoutResourceDictionary = newLayoutResourceDictionary;
                     System.Windows.Application.Current.Resources.MergedDictionaries.Add(currentLayoutResourceDictionary);
-                    Logging.Info("New layout resource dictionary loaded");
+                    Logging?.Info("New layout resource dictionary loaded");
                 }
             }
         }
@@ -609,7 +609,7 @@ namespace Galmeria.Phoenix.CommonUI.Shell
             allLayoutResourceDictionaries = new List<ResourceDictionary>();
             AddLayoutResourceDictionary(allLayoutResourceDictionaries, resourceMap.GetResourceDll(resourceKey));
 
-            Logging.Info("Layout resource dictionaries " + (allLayoutResourceDictionaries.Any() ? "loaded" : "not loaded"));
+            Logging?.Info("Layout resource dictionaries " + (allLayoutResourceDictionaries.Any() ? "loaded" : "not loaded"));
         }
 
         /// <summary>
