@@ -804,10 +804,9 @@ namespace Galmeria.Phoenix.GenieViews.ImportClients
                 // The next page starts at the raw count received, not at the number of rows kept
                 // after the filter. For example, with 250 clients and a batch of 100, the requests
                 // start at 0, 100 and 200, and the third reply brings the count to 250, which ends
-                // the loop. A reply with zero summaries leaves the count unchanged and asks for
-                // the same page again.
+                // the loop. A reply with zero summaries ends the loop as well.
                 numberOfClientsReceived += data.ClientSummaries.Length;
-                if (numberOfClientsReceived < numberOfClientsInRepository)
+                if (numberOfClientsReceived < numberOfClientsInRepository && data.ClientSummaries.Length > 0)
                 {
                     RequestSomeClients();
                 }
