@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 using Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager;
 using Galmeria.Phoenix.DataDictionary;
 
@@ -32,9 +33,11 @@ namespace Galmeria.Phoenix.CommonUI.Support.TransferSettings.UsageLogging
         }
 
         [DataDictionary(ValidFrom = "20.2")]
+        [JsonProperty]
         public Sideable<InstrumentKey> SourceInstrumentKeys { get; internal set; }
 
         [DataDictionary(ValidFrom = "20.2")]
+        [JsonProperty]
         public Sideable<InstrumentKey> TargetInstrumentKeys { get; internal set; }
     }
 }
