@@ -195,6 +195,11 @@ namespace Galmeria.Phoenix.GenieViews.FittingGrids
         protected override void UpdateEnabledFrequencies(int trimmerIndex)
         {
             base.UpdateEnabledFrequencies(trimmerIndex);
+            if (Trimmers[trimmerIndex] == null)
+            {
+                return;
+            }
+
             // This runs after the base update and replaces its result with the read-only state of
             // the speech program slot.
             EnabledFrequencies[trimmerIndex] =
