@@ -84,7 +84,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.Indicators
         {
             // Sets this type as the active one. With side coupling on, the manager is told to
             // apply it to both ears.
-            this.spokenNotificationManager.Value.SetNotificationType(this.provideFittingSession.Value.SessionId, this.side, this.demoIdByType.Key, this.sideCoupling.IsSideCouplingOn);
+            this.spokenNotificationManager.Value.SetNotificationType(this.provideFittingSession.Value.SessionId, this.side, this.demoIdByType.Key, this.sideCoupling?.IsSideCouplingOn ?? false);
         }
 
         protected override bool CanExecute()
