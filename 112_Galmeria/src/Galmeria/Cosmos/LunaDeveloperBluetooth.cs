@@ -208,14 +208,14 @@ namespace Galmeria.Cosmos
         {
             byte[] message = System.Text.Encoding.ASCII.GetBytes("CLEAR\r\n");
             VmSendTxtMsg(ID_CSR, message);
-            VmTxtMsgReceived(ID_CSR, message);
+            VmTxtMsgReceived?.Invoke(ID_CSR, message);
         }
 
         public void DutMode()
         {
             byte[] message = System.Text.Encoding.ASCII.GetBytes("DUT\r\n");
             VmSendTxtMsg(ID_CSR, message);
-            VmTxtMsgReceived(ID_CSR, message);
+            VmTxtMsgReceived?.Invoke(ID_CSR, message);
         }
 
         /// <summary>
@@ -240,21 +240,21 @@ namespace Galmeria.Cosmos
         {
             byte[] message = System.Text.Encoding.ASCII.GetBytes("RCON_ON\r\nCONNECT\r\n");
             VmSendTxtMsg(ID_CSR, message);
-            VmTxtMsgReceived(ID_CSR, message);
+            VmTxtMsgReceived?.Invoke(ID_CSR, message);
         }
 
         public void BtOff()
         {
             byte[] message = System.Text.Encoding.ASCII.GetBytes("RCON_OFF\r\nBT_OFF\r\n");
             VmSendTxtMsg(ID_CSR, message);
-            VmTxtMsgReceived(ID_CSR, message);
+            VmTxtMsgReceived?.Invoke(ID_CSR, message);
         }
 
         public void Pairing()
         {
             byte[] message = System.Text.Encoding.ASCII.GetBytes("PAIRING\r\n");
             VmSendTxtMsg(ID_CSR, message);
-            VmTxtMsgReceived(ID_CSR, message);
+            VmTxtMsgReceived?.Invoke(ID_CSR, message);
         }
 
         /// <summary>
