@@ -915,14 +915,21 @@ namespace Galmeria.Cosmos
                     // elapsed it shows 90 + 25000*10/50000 = 95%.
                     ReportSectionProgress(90 + ((iMaxTimeOut - iTimeOut) * WAIT_PERCENTAGE_CSR) / iMaxTimeOut);
                 }
-                // Polling stops when the status call fails or the device leaves download mode. The
-                // mode from the last successful call is then checked for an error below.
+                // Polling stops when the status call fails, the device leaves download mode or the
+                // 50 s have passed. The mode from the last successful call is then checked for an
+                // error, or for still downloading, below.
                 while ((m_Device.GetOlympusProtocol().CsrDfuGetStatus(out uiCsrDfuMode, out iCsrDfuMaxDataTransfer, out iCsrDfuBuildStatus)) &&
-                        (uiCsrDfuMode == ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_DOWNLOAD));
+                        (uiCsrDfuMode == ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_DOWNLOAD) && (iTimeOut > 0));
 
                 if (uiCsrDfuMode == ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_ERROR)
                 {
                     LogError("ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_ERROR");
+                    m_Device.GetOlympusProtocol().CsrDfuClose(out status);
+                    return false;
+                }
+                else if (uiCsrDfuMode == ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_DOWNLOAD)
+                {
+                    LogError("Timed out waiting for CSR DFU transfer to complete");
                     m_Device.GetOlympusProtocol().CsrDfuClose(out status);
                     return false;
                 }
