@@ -18,7 +18,7 @@ namespace Galmeria.Cosmos
 
         /// <summary>
         /// Mode values returned by CsrDfuGetStatus. UpgradeCsr waits for IDLE, streams data while
-        /// the device is in DOWNLOAD, and fails only on ERROR.
+        /// the device is in DOWNLOAD, and fails on ERROR or on DOWNLOAD outlasting its final wait.
         /// </summary>
         const UInt32 ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_OFF = 0x0000;
         const UInt32 ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_IDLE = 0x0001;
@@ -393,9 +393,7 @@ namespace Galmeria.Cosmos
 
             int waitTime = expWaitTime;
 
-            // There is no fixed limit on this loop; it polls every 500 ms for as long as the
-            // device stays in DOWNLOAD mode. waitTime is clamped at 0, so progress holds at 100
-            // once 50 s have passed.
+            // Polls every 500 ms while the device stays in DOWNLOAD mode, for at most 50 s.
             do
             {
                 Thread.Sleep(500);
@@ -407,15 +405,21 @@ namespace Galmeria.Cosmos
                 // For example, after 25000 ms elapsed: 85 + 15 * 25000 / 50000 = 92.
                 ReportSectionProgress((85 + (WAIT_PERCENTAGE_CSR * (expWaitTime - waitTime)) / expWaitTime));
 
-            } while (m_DeviceProtocol.CsrDfuGetStatus(out mode, out UploadPipeSize, out ConfidencePart1) && ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_DOWNLOAD == mode);
+            } while (m_DeviceProtocol.CsrDfuGetStatus(out mode, out UploadPipeSize, out ConfidencePart1) && ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_DOWNLOAD == mode && waitTime > 0);
 
-            // Only the ERROR mode is treated as failure here. SUCCESS and any other mode go on to
-            // the final close.
+            // The ERROR mode, or DOWNLOAD still reported when the wait ran out, is treated as
+            // failure here. SUCCESS and any other mode go on to the final close.
             if (ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_SUCCESS != mode)
             {
                 if (ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_ERROR == mode)
                 {
                     LogError("ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_ERROR");
+                    m_DeviceProtocol.CsrDfuClose(out status);
+                    return false;
+                }
+                if (ENAUTILUSOUTPUT_CSRDFU_GETSTATUS_MODE_DFUMODE_DOWNLOAD == mode)
+                {
+                    LogError("Timed out waiting for CSR DFU transfer to complete");
                     m_DeviceProtocol.CsrDfuClose(out status);
                     return false;
                 }
