@@ -684,6 +684,11 @@ namespace Galmeria.Cosmos
                 } while (backupProcessed < backupSize);
                 m_Device.GetOlympusProtocol().SettingsInterfaceClose(KEY_TARGET_MCU, out status);
             }
+            else
+            {
+                LogError("Opening MCU settings for reading bonding data backup failed");
+                return;
+            }
             if (bCommError)
                 return;
 
