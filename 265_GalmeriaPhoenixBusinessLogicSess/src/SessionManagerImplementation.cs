@@ -1353,12 +1353,11 @@ internal sealed class SessionManagerImplementation : ILoggable
         }
 
         var now = this.dateTimeProvider.Now;
-        // Month arithmetic, corrected below for an unreached day in the birth month. Example: born
+        // Month arithmetic, corrected below for an unreached day of the month. Example: born
         // 15 March 2000, today 10 March 2024 gives 0 + 12 * 24 = 288, then 287 because the 15th
-        // has not come yet. Only a same-month birthday is corrected; a birthday later in the year
-        // is already counted by the month difference.
+        // has not come yet.
         int ageInMonthBasedOnBirthdate = (now.Month - birthday.Month) + (12 * (now.Year - birthday.Year));
-        if (now.Month == birthday.Month && birthday.Day > now.Day)
+        if (birthday.Day > now.Day)
         {
             ageInMonthBasedOnBirthdate -= 1;
         }
