@@ -233,11 +233,9 @@ namespace Galmeria.Phoenix.BusinessLogic.PediatricFittingModeEngine
             }
 
             // Whole months from calendar fields: born 15 March 2020, session 10 May 2021 gives 2 +
-            // 12 = 14 months.
+            // 12 = 14 months, then 13 because the 15th has not come yet.
             var ageInMonths = date.Month - birthDate.Month + (12 * (date.Year - birthDate.Year));
-            // The day correction applies only when the months are equal, so born 15 March 2020 and
-            // session 10 March 2021 gives 12 - 1 = 11; other day differences are not corrected.
-            ageInMonths = (date.Month == birthDate.Month) && (birthDate.Day > date.Day)
+            ageInMonths = (birthDate.Day > date.Day)
                 ? ageInMonths - 1
                 : ageInMonths;
             // A session dated before the birth date is mapped to 1 month rather than a negative
