@@ -71,7 +71,7 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
 
             // Use ISO3166 Country/Region code to get fixed 2-char region code
             // Allocate Unicode character arrays of nation's maximum length.
-            IntPtr bufferPtr = Marshal.AllocHGlobal(NATION_MAX_LENGTH);
+            IntPtr bufferPtr = Marshal.AllocHGlobal(NATION_MAX_LENGTH * sizeof(char));
 
             // Get the system's Unicode region name, unmanaged.
             int result = GetGeoInfo(geoId, GEO_ISO2, bufferPtr, NATION_MAX_LENGTH, selectedCultureInfo.LCID);
