@@ -999,11 +999,15 @@ namespace Galmeria.Phoenix.GenieViews.ImportClients
             numberOfClientsReceived = 0;
             var repositorySummary = await taskService.Run(() => officeClientManager.Value.LoadClientRepositorySummary(nhaConnectionKey));
             numberOfClientsInRepository = repositorySummary.NumberOfClients;
-            // An empty file sends no request at all. The status then stays LoadingClients, because
-            // only OnClientSummaryReadyEvent changes it to ReadyToImport.
+            // An empty file sends no request at all, so the status changes to ReadyToImport here
+            // instead of in OnClientSummaryReadyEvent.
             if (numberOfClientsInRepository > 0)
             {
                 RequestSomeClients();
+            }
+            else
+            {
+                Status = ImportStatus.ReadyToImport;
             }
         }
 
