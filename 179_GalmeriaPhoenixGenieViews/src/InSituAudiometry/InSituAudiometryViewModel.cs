@@ -316,7 +316,7 @@ namespace Galmeria.Phoenix.GenieViews.InSituAudiometry
             IsClosing = true;
             // The base check runs only if HandleConfirmClosing returns true. IsClosing stays true
             // only when both agree, so a cancelled close lets TryExecuteEnterInSituMode run again.
-            var closingConfirmed = HandleConfirmClosing() && base.ConfirmClosing();
+            var closingConfirmed = HandleConfirmClosing() && base.ConfirmClosing(statesToEnter);
             IsClosing = closingConfirmed;
             return closingConfirmed;
         }
