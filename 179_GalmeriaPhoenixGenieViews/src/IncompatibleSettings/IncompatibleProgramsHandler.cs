@@ -28,7 +28,7 @@ namespace Galmeria.Phoenix.GenieViews.IncompatibleSettings
             this.programInfoProvider = programInfoProvider;
         }
 
-        public Incompatibility Mode => Incompatibility.Indifferent;
+        public Incompatibility Mode => Incompatibility.CustomizeProgram;
 
         public Sideable<UIDataItem[]> IncompatibleSettings(string sessionId)
         {
