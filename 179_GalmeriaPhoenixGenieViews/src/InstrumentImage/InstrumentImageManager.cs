@@ -88,8 +88,8 @@ namespace Galmeria.Phoenix.GenieViews.InstrumentImage
                 var selectable = this.AcousticsManager.Value.GetPossibleAcoustics(instrumentConfiguration);
 
                 // Defaults are picked only if none of the earlier receiver, tip or wire is still
-                // selectable; if any one survives, all the earlier parts are carried over,
-                // including ones no longer selectable.
+                // selectable; if any one survives, the earlier parts that are still selectable
+                // are carried over.
                 if ((existingReceiver == null || !selectable.Contains(existingReceiver)) &&
                     (existingTip == null || !selectable.Contains(existingTip)) &&
                     (existingWire == null || !selectable.Contains(existingWire)))
@@ -114,17 +114,17 @@ namespace Galmeria.Phoenix.GenieViews.InstrumentImage
                 }
                 else
                 {
-                    if (existingReceiver != null)
+                    if (existingReceiver != null && selectable.Contains(existingReceiver))
                     {
                         tempAcoustics.Add(existingReceiver);
                     }
 
-                    if (existingTip != null)
+                    if (existingTip != null && selectable.Contains(existingTip))
                     {
                         tempAcoustics.Add(existingTip);
                     }
 
-                    if (existingWire != null)
+                    if (existingWire != null && selectable.Contains(existingWire))
                     {
                         tempAcoustics.Add(existingWire);
                     }
