@@ -44,7 +44,7 @@ namespace Galmeria.Phoenix.GenieViews
             // its own.
             var instrumentHeader = phoenixStringResolver.Value.GetString($"String.{key.InstrumentId.Style()}.Header", locale);
 
-            if (withFamily)
+            if (withFamily && !string.IsNullOrEmpty(key.Family?.Name))
             {
                 var nameFormat = phoenixStringResolver.Value.GetString("String.InstrumentName.Format(Family.Style)", locale);
                 var familyName = phoenixStringResolver.Value.GetString($"String.{key.Family.Name}.Header", locale);
