@@ -419,7 +419,7 @@ namespace Galmeria.Phoenix.GenieViews.InstrumentSelection
 
             PublishEvent(new NoahOfficeLockableEvent()
             {
-                NoahEventAction = NoahEventAction.Locked
+                NoahEventAction = NoahEventAction.UnLocked
             });
 
             base.CleanupAfterClosing();
