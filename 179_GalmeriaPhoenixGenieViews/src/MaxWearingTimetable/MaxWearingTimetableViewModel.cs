@@ -287,9 +287,11 @@ namespace Galmeria.Phoenix.GenieViews.MaxWearingTimetable
 
         private bool IsSideLower(StrictSide side, ColumnType columnType, Sideable<double> values)
         {
-            // Strictly lower, so a tie never picks a side here and leads to the Left fallback.
+            // Strictly lower than a qualifying other side, so a tie between two qualifying sides
+            // never picks a side here and leads to the Left fallback.
             return (columnType == ColumnType.DefaultTinnitusVolume || enabledTinnitusVolumeControl.Value(side)) &&
-                    values.Value(side) < values.Value(side.Flip());
+                    (values.Value(side) < values.Value(side.Flip()) ||
+                     (columnType == ColumnType.MaximumTinnitusVolume && !enabledTinnitusVolumeControl.Value(side.Flip())));
         }
 
         private enum ColumnType
