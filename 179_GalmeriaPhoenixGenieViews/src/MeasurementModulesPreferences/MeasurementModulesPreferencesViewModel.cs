@@ -315,6 +315,8 @@ namespace Galmeria.Phoenix.GenieViews.MeasurementModulesPreferences
             // defaults back to the preferences.
             ClfsIpAddress = ClfsIpAddressPreferenceDefault;
             ClfsHostname = ClfsHostNamePreferenceDefault;
+            ValidateAddress();
+            TestConnectionCommand.Refresh();
         }
 
         /// <summary>
