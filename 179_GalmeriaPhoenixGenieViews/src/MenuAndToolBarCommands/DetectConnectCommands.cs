@@ -296,8 +296,8 @@ namespace Galmeria.Phoenix.GenieViews.MenuAndToolBarCommands
         private void RefreshCommandState()
         {
             RefreshCommands();
-            remoteAssistanceDetectCommand.RaiseCanExecuteChanged();
-            remoteAssistanceConnectCommand.RaiseCanExecuteChanged();
+            remoteAssistanceDetectCommand?.RaiseCanExecuteChanged();
+            remoteAssistanceConnectCommand?.RaiseCanExecuteChanged();
         }
 
         /// <summary>
