@@ -297,9 +297,9 @@ namespace Galmeria.Phoenix.GenieViews.NoiseSuppressionAdvanced
         protected virtual void InitializeNoiseSuppression()
         {
             string sessionId = this.ActiveFittingSessionId;
-            // Trimmers are always queried for Program1, and availability below is also read for
+            // Trimmers are queried for the active program, while availability below is read for
             // Program1.
-            string path = NoiseSuppressionTrimmerHelper.CreateTrimmerPath(ProgramSlot.Program1);
+            string path = NoiseSuppressionTrimmerHelper.CreateTrimmerPath(this.programManager.Value.GetActiveProgram(sessionId));
             string[] trimmerPaths = this.trimmerManager.Value.QueryTrimmerPaths(sessionId, path)
                 .Where(trimmerPath => TrimmerNames.Contains(TrimmerPath.GetPart(trimmerPath, TrimmerPathKey.Name)))
                 .ToArray();
