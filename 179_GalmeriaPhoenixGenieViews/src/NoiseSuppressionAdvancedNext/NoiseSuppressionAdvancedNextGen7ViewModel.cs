@@ -294,7 +294,7 @@ public class NoiseSuppressionAdvancedNextGen7ViewModel : NoiseSuppressionAdvance
 
     private void RefreshCommands()
     {
-        this.SetToDefaultCommand.Refresh();
+        this.SetToDefaultCommand?.Refresh();
     }
 
     private void InitializeNoiseSuppressionNext()
