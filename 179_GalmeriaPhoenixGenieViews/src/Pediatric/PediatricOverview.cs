@@ -139,7 +139,7 @@ namespace Galmeria.Phoenix.GenieViews.Pediatric
 
             if (NoiseSuppressionTrimmerHelper.IsPediatricDirectionalitySupported(side, this.trimmerManager.Value, this.fittingSupport.Value.SessionId))
             {
-                string directionalityTrimmerPath = TrimmerPath.Create(SystemPart.Instrument, null, ProgramSlot.P1, "NoiseSuppression", "BeamFormerPattern");
+                string directionalityTrimmerPath = TrimmerPath.Create(SystemPart.Instrument, side, ProgramSlot.P1, "NoiseSuppression", "BeamFormerPattern");
                 string[] trimmerNoiseManagementPaths = this.trimmerManager.Value.QueryTrimmerPaths(this.fittingSupport.Value.SessionId, directionalityTrimmerPath);
                 // Takes the first trimmer found under the BeamFormerPattern query without
                 // filtering further.
