@@ -33,7 +33,7 @@ internal sealed class PersonalProfileReprescriptionHelper
 
     private readonly ICollection<ReprescriptionCause> personalizationMethodRelatedCauses = new[]
     {
-        ReprescriptionCause.PersonalActivatedAud, ReprescriptionCause.PersonalActiveListeningDeactivation, ReprescriptionCause.PersonalActiveListeningActivation
+        ReprescriptionCause.PersonalActivatedAud, ReprescriptionCause.PersonalActValueChange, ReprescriptionCause.PersonalActiveListeningDeactivation, ReprescriptionCause.PersonalActiveListeningActivation
     };
 
     public PersonalProfileReprescriptionHelper(Lazy<IReprescriptionModule> represcriptionModule, Lazy<IClinicalDataManager> clinicalDataManager)
