@@ -176,7 +176,7 @@ namespace Galmeria.Phoenix.GenieViews.PersonalProfile
 
         private BasicPersonalProfile GetSelectedBasicData()
         {
-            BasicPersonalProfile data = this.clinicalDataManager.Value.GetBasicPersonalProfile(this.fittingSupport.Value.SessionId);
+            BasicPersonalProfile data = this.clinicalDataManager.Value.GetBasicPersonalProfile(this.fittingSupport.Value.SessionId) ?? new BasicPersonalProfile();
             data.Gender = this.Genders.SelectedValue;
 
             data.Experience = new Sideable<ClientExperience>
@@ -187,7 +187,7 @@ namespace Galmeria.Phoenix.GenieViews.PersonalProfile
 
             // When a birthdate is known, the stored age is left unchanged rather than replaced by
             // the list selection.
-            if (!this.IsBirthdateSet)
+            if (!this.IsBirthdateSet && this.AgeGroupYears.SelectedItem != null)
             {
                 data.AgeInMonths = this.GetSelectedAgeInMonths();
             }
