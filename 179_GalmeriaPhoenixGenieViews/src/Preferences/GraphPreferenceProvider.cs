@@ -114,10 +114,9 @@ namespace Galmeria.Phoenix.GenieViews.Preferences
                 case nameof(SignalType):
                 case "Frequency":
                 case "ShowClassicFeedbackLimits":
-                    // The Clfs rule applies to this whole group, but GetPreference uses it only
-                    // for InputLevels, so other elements saved under Clfs go to the session scope
-                    // and are then read from the user scope.
-                    StorageScope scope = string.Equals(path.Context, "Clfs", StringComparison.Ordinal) ? StorageScope.UserSession : StorageScope.User;
+                    // The Clfs rule applies only to InputLevels, matching GetPreference; every
+                    // other element in this group is kept per user.
+                    StorageScope scope = string.Equals(path.Element, "InputLevels", StringComparison.Ordinal) && string.Equals(path.Context, "Clfs", StringComparison.Ordinal) ? StorageScope.UserSession : StorageScope.User;
                     PreferencePersister.SaveValue(path, value, scope);
                     break;
                 case nameof(GraphType):
