@@ -371,9 +371,9 @@ public class HCPPreferenceStorage : HCPPreferenceStorageBase
                     value = (T)(object)DirectionalityLevelConverter.ToDirectionalityLevel(genDependentData.DirectionalityLevel);
                     return true;
                 case "DirectionalityOpenSoundNavigator":
-                    // Returned as the raw rule state, whereas the factory default stores
-                    // ToDirectionalityType(), so loaded and default values can differ in type.
-                    value = (T)(object)genDependentData.DirectionalityOpenSoundNavigator;
+                    // Handed out as DirectionalityType, the same type that the factory default
+                    // holds; the save path applies the reverse conversion.
+                    value = (T)(object)genDependentData.DirectionalityOpenSoundNavigator.ToDirectionalityType();
                     return true;
                 case "NoiseReduction":
                     value = (T)(object)genDependentData.NoiseReduction;
@@ -437,7 +437,7 @@ public class HCPPreferenceStorage : HCPPreferenceStorageBase
                     genDependentData.DirectionalityLevel = DirectionalityLevelConverter.ToHelpRuleState((DirectionalityLevel)(object)value);
                     return true;
                 case "DirectionalityOpenSoundNavigator":
-                    genDependentData.DirectionalityOpenSoundNavigator = (DirectionalityRuleState.PossibleStates)(object)value;
+                    genDependentData.DirectionalityOpenSoundNavigator = ((DirectionalityType)(object)value).ToDirectionalityRuleState();
                     return true;
                 case "NoiseReduction":
                     genDependentData.NoiseReduction = (bool)(object)value;
