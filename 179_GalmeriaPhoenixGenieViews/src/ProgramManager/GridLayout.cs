@@ -76,8 +76,11 @@ public class GridLayout
             if (num2 < gapWidth * 3.0)
             {
                 int num3 = (int)Math.Floor((num + gapWidth * 3.0 / 2.0) / (boxWidth + gapWidth));
-                UpdateMarkerPosition(num3);
-                return num3;
+                if (num3 >= 0 && num3 <= grid.Children.Count)
+                {
+                    UpdateMarkerPosition(num3);
+                    return num3;
+                }
             }
         }
 
