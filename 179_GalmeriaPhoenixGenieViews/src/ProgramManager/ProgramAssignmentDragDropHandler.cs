@@ -300,6 +300,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
         private void DragScope_OnDrop(object sender, DragEventArgs e)
         {
             var relativeTo = e.GetPosition(slotsGrid);
+            CreateGridLayoutForDragScope(sender as UIElement);
             // A negative index means no gap near the mouse; then only the marker is removed.
             var targetIndex = gridLayout.CalculateTargetGapIndex(relativeTo);
             if (targetIndex >= 0)
