@@ -233,12 +233,14 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
 
         private void UpdateMultipleProgramsSupported()
         {
-            // Only a maximum of one or less changes the flags; with more slots the earlier flag
-            // values stay as they are.
+            // With more than one configurable slot both flags are cleared; otherwise they are set
+            // below.
             int maxConfigurableSlotCount = currentPrograms.AsEnumerable().Max(c => c.MaxSlotCount);
 
             if (maxConfigurableSlotCount > 1)
             {
+                MultipleProgramsNotSupportedOneHI = false;
+                MultipleProgramsNotSupportedTwoHIs = false;
                 return;
             }
 
