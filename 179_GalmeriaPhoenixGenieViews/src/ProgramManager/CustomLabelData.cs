@@ -116,6 +116,11 @@ public class CustomLabelData : PhoenixLanguageAwareBase
         // A slot counts as active if either side has a program at this index.
         IsSlotActive = HasProgram(currentConfiguration, StrictSide.Left, index) || HasProgram(currentConfiguration, StrictSide.Right, index);
         UpdateDefaultCustomLabel(slotDescription);
+        // Unsaved edits are kept until they are flushed.
+        if (isDirty)
+        {
+            return;
+        }
         // A default label is shown through DefaultCustomLabel instead, so CustomLabel stays null
         // unless the label was customised.
         CustomLabel = ((slotDescription != null && !slotDescription.IsLabelDefault) ? slotDescription.Label : null);

@@ -152,9 +152,12 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
 
             availablePrograms = programManager.Value.GetAvailablePrograms(fittingSupport.Value.SessionId);
 
-            // Labels are rebuilt from scratch, so UpdateCustomLabel adds one new entry per slot in
-            // index order.
-            CustomLabels.Clear();
+            // On the first initialization labels are rebuilt from scratch, so UpdateCustomLabel adds
+            // one new entry per slot in index order; a requery updates the existing entries in place.
+            if (resetToActiveProgram)
+            {
+                CustomLabels.Clear();
+            }
             AutoPhone.Initialize();
 
             Update();
