@@ -407,9 +407,9 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
             if (SlotNumber == 0 || targetData.SlotNumber == 0)
             {
                 // Slot 0 carries the rationale, so swapping it with a slot that has a different
-                // rationale changes the prescription and needs confirmation. Both sides must have
-                // SelectedRationale set, which only general programs do.
-                if (SelectedRationale.Id != targetData.SelectedRationale.Id)
+                // rationale changes the prescription and needs confirmation. Only general programs
+                // have SelectedRationale set; a slot without one counts as a different rationale.
+                if (SelectedRationale?.Id != targetData.SelectedRationale?.Id)
                 {
                     // The text always names the first program slot, because that is the slot whose
                     // rationale is affected.
@@ -703,6 +703,8 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
         private void UpdateShadowInfo(Sideable<InstrumentPrograms> currentConfiguration)
         {
             IsNonShadowedSideNotReachable = false;
+            NonShadowSide = null;
+            ShadowSideTooltip = null;
             var pciEnabled = programChangeInfoSupport.Value.ProgramChangeEnabledBinaurally();
 
             // A CROS setup takes precedence over shadow programs. The non-shadow side is the one
