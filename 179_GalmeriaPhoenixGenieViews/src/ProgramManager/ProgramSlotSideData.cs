@@ -116,8 +116,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
         }
 
         /// <summary>
-        /// A null rationale is selectable. A rationale whose IsSelectable has no value is not,
-        /// because Value on a null reason throws.
+        /// A null rationale is selectable. A rationale whose IsSelectable has no value is not.
         /// </summary>
         private ProgramData CreateCommandForRationale(ProgramTemplate programTemplate, Rationale rationale)
         {
@@ -129,7 +128,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
                 programTemplate,
                 rationale,
                 null,
-                () => rationale?.IsSelectable.Value ?? true)
+                () => rationale == null || (rationale.IsSelectable?.Value ?? false))
             {
                 Label = label,
                 DescriptionKey = GetToolTipKeyForRationale(rationale),
@@ -514,7 +513,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
             {
                 var shadowConfiguration = slotConfiguration.Value(side.Flip());
                 // This compares program names only and ignores the rationale.
-                if (shadowConfiguration != null && shadowConfiguration.ProgramValue.Name == configuration.ProgramValue.Name)
+                if (shadowConfiguration?.ProgramValue != null && shadowConfiguration.ProgramValue.Name == configuration.ProgramValue.Name)
                 {
                     sides = new[] { StrictSide.Left, StrictSide.Right };
                 }
@@ -530,7 +529,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
         private bool IsProgramShadowAble(ProgramTemplate program)
         {
             // SingleOrDefault throws if two available programs share a name.
-            var config = availablePrograms.SingleOrDefault(p => p.ProgramValue.Name == program.Name);
+            var config = availablePrograms.SingleOrDefault(p => program != null && p.ProgramValue.Name == program.Name);
             return config != null && config.IsShadowAble && config.PossibleSides.Contains(side.Flip());
         }
 
