@@ -314,7 +314,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramSelector
                 FeedbackMeasurementManager.MeasurementStatus.AwaitingIgnoreResult,
                 FeedbackMeasurementManager.MeasurementStatus.Measuring
             };
-            isNotMeasuringFeedback = measurementStatus.Contains(e.State.Status);
+            isNotMeasuringFeedback = !measurementStatus.Contains(e.State.Status);
 
             Update(fittingSessionId);
         }
