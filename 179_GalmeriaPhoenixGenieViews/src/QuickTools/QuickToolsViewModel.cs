@@ -249,7 +249,7 @@ namespace Galmeria.Phoenix.GenieViews.QuickTools
         protected override IList<PhoenixViewBase> LoadPanels()
         {
             // The battery panel is added when at least one selected instrument is rechargeable.
-            return selectionSupport.Value.Instruments.Any(InstrumentFeatures.IsRechargeable)
+            return selectionSupport.Value.Instruments?.Any(InstrumentFeatures.IsRechargeable) == true
                 ? LoadPanelsByName(tabPanelsWithBatteries)
                 : LoadPanelsByName(tabPanels);
         }
