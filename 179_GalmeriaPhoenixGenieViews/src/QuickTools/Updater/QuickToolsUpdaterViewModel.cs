@@ -94,6 +94,7 @@ namespace Galmeria.Phoenix.GenieViews.QuickTools.Updater
         private readonly Lazy<ISelectionSupport> selectionSupport;
         private readonly Lazy<IFirmwareUpgradeInformationProvider> firmwareUpgradeInformationProvider;
         private readonly Lazy<IHattoriIntegration> hattoriIntegration;
+        private readonly Lazy<IKnowConnectedSides> connectedSidesInfo;
         /// <summary>
         /// Kept as fields because GetInstrumentUpdatePossible asks the instrument navigation
         /// command whether it can execute.
@@ -104,13 +105,14 @@ namespace Galmeria.Phoenix.GenieViews.QuickTools.Updater
         #region constructors
 
         [ImportingConstructor]
-        public QuickToolsUpdaterViewModel(IViewModelSupport viewModelSupport, Lazy<IViewController> viewController, Lazy<ISelectionSupport> selectionSupport, Lazy<IFirmwareUpgradeInformationProvider> firmwareUpgradeInformationProvider, Lazy<IHattoriIntegration> hattoriIntegration)
+        public QuickToolsUpdaterViewModel(IViewModelSupport viewModelSupport, Lazy<IViewController> viewController, Lazy<ISelectionSupport> selectionSupport, Lazy<IFirmwareUpgradeInformationProvider> firmwareUpgradeInformationProvider, Lazy<IHattoriIntegration> hattoriIntegration, Lazy<IKnowConnectedSides> connectedSidesInfo)
             : base(viewModelSupport)
         {
             this.selectionSupport = selectionSupport;
             this.viewController = viewController;
             this.firmwareUpgradeInformationProvider = firmwareUpgradeInformationProvider;
             this.hattoriIntegration = hattoriIntegration;
+            this.connectedSidesInfo = connectedSidesInfo;
         }
 
         #endregion
@@ -225,13 +227,14 @@ namespace Galmeria.Phoenix.GenieViews.QuickTools.Updater
             var instruments = selectionSupport.Value.Instruments;
             UpdatesInformation = new ObservableSideable<QuickToolsUpdateInformation>();
 
-            // Only sides present at initialization get entries here, and IsConnected is left at
-            // its default until a connection event sets it.
+            // Only sides present at initialization get entries here; those already connected are
+            // marked so, since no connection event will arrive for them.
             foreach (var connectedSide in instruments.Sides)
             {
                 var firmwareReleasePackageInformation = firmwareUpgradeInformationProvider.Value.GetReleasePackageDetails(ActiveFittingSessionId, connectedSide);
                 UpdatesInformation[connectedSide] = new QuickToolsUpdateInformation
                     {
+                        IsConnected = connectedSidesInfo.Value.ConnectedSides.Contains(connectedSide),
                         UpdateAvailable = firmwareReleasePackageInformation.PackageAvailable,
                     };
             }
@@ -282,7 +285,8 @@ namespace Galmeria.Phoenix.GenieViews.QuickTools.Updater
             var canUpdate = toInstrumentUpdaterCommand.CanExecute(null) &&
                             UpdatesInformation.Any(x => x.IsConnected) &&
                             (UpdatesInformation.Where(x => x.IsConnected).All(x => x.UpdateAvailable ?? false) ||
-                             hattoriIntegration.Value.CanUpdateOnlyOneSide());
+                             (UpdatesInformation.Any(x => x.IsConnected && (x.UpdateAvailable ?? false)) &&
+                              hattoriIntegration.Value.CanUpdateOnlyOneSide()));
 
             return canUpdate;
         }
