@@ -459,7 +459,7 @@ namespace Galmeria.Phoenix.GenieViews.RemSettings
         private bool IsMicrophoneMutedOnFirstProgram(string sessionId)
         {
             return this.tinnitusSupport.Value.IsTinnitusSupported(sessionId)
-                   && this.tinnitusSupport.Value.IsMicrophoneMuted(sessionId, ProgramSlot.Program3);
+                   && this.tinnitusSupport.Value.IsMicrophoneMuted(sessionId, ProgramSlot.Program1);
         }
 
         /// <summary>
