@@ -247,9 +247,9 @@ namespace Galmeria.Phoenix.GenieViews.ReserveGain
 
         private MatrixTrimmer GetTrimmer(string sessionId, string[] changedTrimmerPaths)
         {
-            // With no paths from an event, this queries the P1 slot for this side. Paths from
+            // With no paths from an event, this queries the active program slot for this side. Paths from
             // OnTrimmerChanged are already limited to the active slot.
-            var trimmerPaths = changedTrimmerPaths ?? trimmerManager.Value.QueryTrimmerPaths(sessionId, TrimmerPath.Create(SystemPart.Program, Side, ProgramSlot.P1, "VolumeControl", "ReserveGain"));
+            var trimmerPaths = changedTrimmerPaths ?? trimmerManager.Value.QueryTrimmerPaths(sessionId, TrimmerPath.Create(SystemPart.Program, Side, programManager.Value.GetActiveProgram(sessionId), "VolumeControl", "ReserveGain"));
             var trimmers = trimmerManager.Value.GetMatrixTrimmers(sessionId, trimmerPaths);
             if (trimmers == null)
                 return null;
