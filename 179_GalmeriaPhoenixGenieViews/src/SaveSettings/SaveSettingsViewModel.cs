@@ -383,8 +383,8 @@ namespace Galmeria.Phoenix.GenieViews.SaveSettings
                 SaveIfNeeded();
                 this.Log().LogMessage(LoggerName, Level.Information, "Saving done");
 
-                // Closing waits for SessionSavedEvent; OnSessionSaved then closes with the save
-                // result.
+                // Closing waits for SessionSavedEvent unless SaveIfNeeded ran no save and closed
+                // already; OnSessionSaved then closes with the save result.
                 if (SaveInDatabase)
                 {
                     //FinishClosing() will be called when SessionSavedEvent is received
@@ -420,8 +420,8 @@ namespace Galmeria.Phoenix.GenieViews.SaveSettings
 
         private void SaveIfNeeded()
         {
-            // An empty session is never written; if the save command cannot run, no
-            // SessionSavedEvent may arrive and the dialog may stay open.
+            // An empty session is never written and closes at once; if the save command cannot
+            // run, no SessionSavedEvent arrives, so the dialog closes with a failed result.
             if (SaveInDatabase && !sessionSummary.IsEmpty)
             {
                 var saveCommand = GetCommand("SaveFittingSession");
@@ -429,6 +429,14 @@ namespace Galmeria.Phoenix.GenieViews.SaveSettings
                 {
                     saveCommand.Execute(SessionComment);
                 }
+                else
+                {
+                    FinishClosing(false);
+                }
+            }
+            else if (SaveInDatabase)
+            {
+                FinishClosing(true);
             }
         }
 
