@@ -25,6 +25,7 @@ namespace Galmeria.Phoenix.GenieViews.SelectableAcoustics {
 		private readonly Lazy<ISelectionSupport> selectionSupport;
 		private string temporarySessionId;
 		private Action onAcousticsOptionChanged;
+		private bool zentatraEnabled;
 		/// <summary>
 		/// The blocking and releasing of the acoustics view must use the same context so that they
 		/// match up.
@@ -72,6 +73,7 @@ namespace Galmeria.Phoenix.GenieViews.SelectableAcoustics {
 
 			// Replaced on every call that gets past the id check, including with null.
 			this.onAcousticsOptionChanged = onAcousticsOptionChanged;
+			this.zentatraEnabled = zentatraEnabled;
 
 			InitialAcoustics = acousticsManager.Value.GetAcousticsSetup(this.temporarySessionId);
 
@@ -121,7 +123,7 @@ namespace Galmeria.Phoenix.GenieViews.SelectableAcoustics {
 			CurrentAcoustics.Assign(e.Side, acousticsManager.Value.GetAcousticsSetup(temporarySessionId, e.Side));
 			
 			// Setup acoustics options
-			SideData[e.Side] = SetupSideData(CurrentAcoustics.Value(e.Side), e.Side);
+			SideData[e.Side] = SetupSideData(CurrentAcoustics.Value(e.Side), e.Side, zentatraEnabled);
 
 			// Releases the block set when an option change began, after the side data has been
 			// rebuilt.
