@@ -240,12 +240,13 @@ namespace Galmeria.Phoenix.GenieViews.TransientNoiseAttenuation
             get { return hasContentToShow; }
             set
             {
-                // Only the backing field changes here; no change notification is raised, so bound
-                // UI does not update when this flips after binding.
+                // The field holds the value; the backing value is kept in step so bound UI is
+                // notified when this flips after binding.
                 if (hasContentToShow != value)
                 {
                     hasContentToShow = value;
                 }
+                SetBackingValue(value);
             }
         }
 
