@@ -364,6 +364,8 @@ public class UsageLoggingViewModel : PhoenixViewModelBase, IContentAware
             Right = configuration.Value(StrictSide.Right)?.SessionId ?? 0
         });
 
+        this.loggingData.Sides.ToList().ForEach(side => this.loggingData[side] = null!);
+
         // Only the sides present in sessions are filled, so loggingData may hold one side or both.
         // Downstream code iterates loggingData.Sides or checks HasSide.
         sessions.StrictSides().ForEach(side =>
@@ -466,6 +468,11 @@ public class UsageLoggingViewModel : PhoenixViewModelBase, IContentAware
         var curves = new Sideable<Curve>();
         this.loggingData.Sides.ForEach(side =>
         {
+            if (this.loggingData[side] is null)
+            {
+                return;
+            }
+
             var curve = this.GetCurve(
                 this.loggingData[side][this.UsageTypes.SelectedValue].Values,
                 this.loggingData[side][this.UsageTypes.SelectedValue].UsageTime,
@@ -551,22 +558,21 @@ public class UsageLoggingViewModel : PhoenixViewModelBase, IContentAware
             Right = configuration.Value(StrictSide.Right)?.SessionId ?? 0
         });
 
-        // The time view's usage time is written to the same UsageTime item after the program
-        // view's, so for each side the last value written is the one shown.
+        // The accessories usage time is written to its own AccessoriesTime item for each side.
         foreach (var side in this.loggingData.Sides)
         {
-            var programUsageTime = this.loggingData[side][UsageLoggingType.Programs].UsageTime;
+            var programUsageTime = this.loggingData[side]?[UsageLoggingType.Programs].UsageTime;
             // UsageTime is set in Initialize before InitializeData, so it is never null here.
             this.SetUsageTimeStrings(this.UsageTime![side], programUsageTime);
 
             if (this.WearingTime is not null)
             {
-                var timeUsageWearingTime = this.loggingData[side][UsageLoggingType.Time].WearingTime;
+                var timeUsageWearingTime = this.loggingData[side]?[UsageLoggingType.Time].WearingTime;
                 this.SetUsageTimeStrings(this.WearingTime[side], timeUsageWearingTime);
             }
 
-            var timeUsageTime = this.loggingData[side][UsageLoggingType.Time].UsageTime;
-            this.SetUsageTimeStrings(this.UsageTime[side], timeUsageTime);
+            var accessoriesUsageTime = this.loggingData[side]?[UsageLoggingType.Accessories].UsageTime;
+            this.SetUsageTimeStrings(this.AccessoriesTime![side], accessoriesUsageTime);
         }
     }
 
