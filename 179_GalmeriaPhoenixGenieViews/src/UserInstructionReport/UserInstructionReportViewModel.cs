@@ -1230,10 +1230,10 @@ namespace Galmeria.Phoenix.GenieViews.UserInstructionReport
                 AddBatteryLowGen61AudibleIndicatorItem(dataGroup, side, "BatteryPreWarningBeepOnOff", "LowBattery", 0, locale);
             }
 
-            // Generation 7.2 or later with the toggle on reads the EndUserSettings trimmers and
-            // can show a voice icon. Other instruments use the shared audible unit and always show
-            // notes.
-            if (instrumentKeys.Value(side).IsGenerationOrLater(7, 2) && IsFeatureEnabled(FeatureName.SeusDisplayForNoGraphics))
+            // When every selected instrument is generation 7.2 or later and the toggle is on, this
+            // reads the EndUserSettings trimmers and can show a voice icon. Otherwise the shared
+            // audible unit is used and notes are always shown.
+            if (instrumentKeys.All(k => k.IsGenerationOrLater(7, 2)) && IsFeatureEnabled(FeatureName.SeusDisplayForNoGraphics))
             {
                 AddSeusAudibleIndicatorItem(dataGroup, side, "BatteryPreWarningBeepOnOff", "LowBattery", 2, locale);
                 AddSeusAudibleIndicatorItem(dataGroup, side, "BatteryFinalWarningBeepOnOff", "ChangeBattery", 3, locale);
