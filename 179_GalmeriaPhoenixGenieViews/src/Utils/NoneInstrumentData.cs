@@ -73,8 +73,8 @@ namespace Galmeria.Phoenix.GenieViews.Utils {
         /// </summary>
         /// <value>The status list.</value>
         public IEnumerable<ConnectDetectStatus> StatusList {
-            // Only the parameterless constructor fills this with an empty sequence; an instance
-            // made with a selected side starts with null here.
+            // Both constructors fill this with an empty sequence through the parameterless
+            // constructor; callers may replace it later.
             get => GetBackingValue<IEnumerable<ConnectDetectStatus>>();
             set => SetBackingValue(value);
         }
@@ -429,10 +429,10 @@ namespace Galmeria.Phoenix.GenieViews.Utils {
         }
 
         /// <summary>
-        /// This overload sets only SelectedSide; StatusList stays null here because the
-        /// parameterless constructor is not chained.
+        /// This overload sets SelectedSide; StatusList is filled by the chained
+        /// parameterless constructor.
         /// </summary>
-        public NoneInstrumentData(StrictSide selectedSide) {
+        public NoneInstrumentData(StrictSide selectedSide) : this() {
             SelectedSide = selectedSide;
         }
         public InstrumentFeatureItem FittingLevelReceiver {
