@@ -378,7 +378,7 @@ namespace Galmeria.Phoenix.GenieViews.VerifitAutomatic
 
         #region Overrides
 
-        protected override MeasurementType MeasurementType { get; }
+        protected override MeasurementType MeasurementType { get; } = MeasurementType.Automatic;
 
         protected override void OnMeasurementStarted()
         {
