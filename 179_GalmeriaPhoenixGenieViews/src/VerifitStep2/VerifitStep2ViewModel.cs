@@ -125,9 +125,9 @@ namespace Galmeria.Phoenix.GenieViews.VerifitStep2
 
         protected override void UnsubscribeFromEvents()
         {
-            // This is guarded by IsActive, and OnDeactivate runs after IsActive is already false.
-            // So deactivating skips this body and leaves the handlers subscribed.
-            if (IsActive)
+            // OnDeactivate runs after IsActive is already false, so a step that was activated
+            // also runs this body and releases its handlers.
+            if (IsActive || WasActivated)
             {
                 base.UnsubscribeFromEvents();
                 UnsubscribeFromEvent<AudiogramChangedEvent>(OnAudiogramChanged);
