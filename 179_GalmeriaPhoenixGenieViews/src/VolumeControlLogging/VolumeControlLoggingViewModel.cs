@@ -420,7 +420,7 @@ namespace Galmeria.Phoenix.GenieViews.VolumeControlLogging
                 // which volume-control entry is shown. It is -1 if no program matches that slot.
                 var programIndex = Array.FindIndex(session.Programs, program => program.ProgramSlot == sideConfiguration.ProgramSlot);
 
-                if (session.VolumeControl != null && session.VolumeControl.Any())
+                if (programIndex >= 0 && session.VolumeControl != null && session.VolumeControl.Any())
                 {
                     var volumeControl = session.VolumeControl[programIndex];
                     var sortedAverageVolumeControlSetting = sortingService.Value.Sort(
