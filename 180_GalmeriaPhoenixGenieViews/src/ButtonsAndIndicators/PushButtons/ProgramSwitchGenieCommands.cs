@@ -78,8 +78,8 @@ namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators.PushButtons
 
         private string GetLabelKey(StrictSide side)
         {
-            // A CROS side gets no label key; its text comes from the ".Cros" description key.
-            return HasCrosInstrument.Value(side) ? null : DefaultCommandLabelPrefix + Behavior;
+            // A CROS side shares the label key; the ".Cros" description key tells the two apart.
+            return DefaultCommandLabelPrefix + Behavior;
         }
 
         private string GetDescriptionKey(StrictSide side)
