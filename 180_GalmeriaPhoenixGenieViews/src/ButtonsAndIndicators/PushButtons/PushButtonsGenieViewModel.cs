@@ -350,6 +350,7 @@ public class PushButtonsGenieViewModel : PushButtonsViewModelBase, IActiveAware
         {
             ((PushButtonContextSelector)ChangePushButtonUseCaseCommand).RestoreToDefaultSelection();
         }
+        IsActiveChanged(this, EventArgs.Empty);
     }
 
     /// <summary>
