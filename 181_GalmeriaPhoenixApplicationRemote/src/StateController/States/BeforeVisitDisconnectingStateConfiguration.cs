@@ -20,7 +20,7 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance.StateController.States
                 })
                 .Transition<RemoteAssistanceDisconnectCompletedEvent>((s, e) => new BeforeConnectedState(s.SessionContext, RemoteAssistanceCloudOperationResult.Success))
                 .KeepForNextState<SessionClosedEvent>()
-                .Ignore<TurnOffCommand>()
+                .KeepForNextState<TurnOffCommand>()
                 .Ignore<DisconnectCommand>()
                 .Ignore<StartVisitCommand>()
                 .Ignore<RemoteAssistancePatientSideDetectionResultReceivedEvent>()
