@@ -82,7 +82,7 @@ public class UiFlowModule : Module
         // signal.
         this.b2CWindowCts ??= new CancellationTokenSource();
 
-        while (this.b2CWindowCts != null && !this.b2CWindowCts.IsCancellationRequested)
+        while (this.b2CWindowCts is { IsCancellationRequested: false })
         {
             windowInteroperabilityHelper.Value.BringB2CToFront();
             // The delay is not tied to the source, so stopping takes effect up to one second
