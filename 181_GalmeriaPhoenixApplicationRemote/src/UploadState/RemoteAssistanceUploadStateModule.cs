@@ -296,6 +296,8 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance.UploadState
             // in progress, because otherwise listeners would see no change.
             this.flushState = RemoteAssistanceFlushState.NotConnected();
 
+            UpdateCanExecuteUpload();
+
             if (wasInProgress)
                 PublishEvent(new RemoteAssistanceFlushStateComputedEvent());
         }
