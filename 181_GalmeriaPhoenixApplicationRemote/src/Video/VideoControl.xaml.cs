@@ -21,6 +21,7 @@ public sealed partial class VideoControl : PhoenixViewBase, IDisposable
     private readonly WebMessageJsonParser webMessageJsonParser;
     private readonly Lazy<IScriptHelper> scriptHelper;
     private readonly IPerformanceEventLogging performanceEventLogging;
+    private Task webViewInitTask;
 
     public VideoControl()
     {
@@ -58,8 +59,8 @@ public sealed partial class VideoControl : PhoenixViewBase, IDisposable
         viewModel.ToggleVideoRequested += ViewModel_ToggleVideoRequested;
         viewModel.ToggleBlurRequested += ViewModel_ToggleBlurRequested;
 
-        // This handler is added again on every non-null DataContext change and is never removed,
-        // so each change adds another call to Init per navigation.
+        // This handler is removed before being added, so only one call to Init runs per navigation.
+        PublisherWebView.NavigationCompleted -= WebView_NavigationCompleted;
         PublisherWebView.NavigationCompleted += WebView_NavigationCompleted;
 
         InitializeWebView();
@@ -127,22 +128,36 @@ public sealed partial class VideoControl : PhoenixViewBase, IDisposable
 
     /// <summary>
     /// The WebView2 environment uses the view model's user data folder, so browser profile data is
-    /// kept per that folder; this runs once per DataContext change.
+    /// kept per that folder; the environment is created only on the first DataContext change.
     /// </summary>
     private async void InitializeWebView()
     {
-        var environment = await CoreWebView2Environment.CreateAsync(null, viewModel.UserDataFolder, null);
-        await PublisherWebView.EnsureCoreWebView2Async(environment);
+        bool firstInit = webViewInitTask == null;
+        if (firstInit)
+        {
+            webViewInitTask = CreateCoreWebView2Async();
+        }
+        await webViewInitTask;
 
         // PropertyChanged is subscribed only after the core WebView exists, so SourceUrl updates
         // are never applied before initialization finishes.
+        viewModel.PropertyChanged -= ViewModel_PropertyChanged;
         viewModel.PropertyChanged += ViewModel_PropertyChanged;
 
         this.PublisherWebView.Source = this.viewModel.SourceUrl;
-        this.PublisherWebView.CoreWebView2.Settings.AreBrowserAcceleratorKeysEnabled = false;
-        this.PublisherWebView.CoreWebView2.Settings.IsStatusBarEnabled = false;
-        this.PublisherWebView.CoreWebView2.PermissionRequested += CoreWebView2_PermissionRequested;
-        this.PublisherWebView.CoreWebView2.WebMessageReceived += CoreWebView2_WebMessageReceived;
+        if (firstInit)
+        {
+            this.PublisherWebView.CoreWebView2.Settings.AreBrowserAcceleratorKeysEnabled = false;
+            this.PublisherWebView.CoreWebView2.Settings.IsStatusBarEnabled = false;
+            this.PublisherWebView.CoreWebView2.PermissionRequested += CoreWebView2_PermissionRequested;
+            this.PublisherWebView.CoreWebView2.WebMessageReceived += CoreWebView2_WebMessageReceived;
+        }
+    }
+
+    private async Task CreateCoreWebView2Async()
+    {
+        var environment = await CoreWebView2Environment.CreateAsync(null, viewModel.UserDataFolder, null);
+        await PublisherWebView.EnsureCoreWebView2Async(environment);
     }
 
     private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
