@@ -19,6 +19,7 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance.Views.AudioVideoSelectio
    public partial class AudioVideoSelectionView : PhoenixViewBase, IDisposable
    {
       private TaskCompletionSource<List<string>> availableCamerasCompletionSource;
+      private bool                               webViewInitializationStarted;
       private AudioVideoSelectionViewModel       viewModel;
       private readonly WebMessageJsonParser        webMessageJsonParser;
       private readonly Lazy<IScriptHelper>         scriptHelper;
@@ -55,6 +56,17 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance.Views.AudioVideoSelectio
 
       private async void InitializeWebView()
       {
+         if (webViewInitializationStarted)
+         {
+            // A pending initialization attaches the current view model itself once it completes.
+            if (webView.CoreWebView2 != null)
+            {
+               viewModel.PropertyChanged += ViewModel_PropertyChanged;
+               webView.Source = viewModel.SourceUrl;
+            }
+            return;
+         }
+         webViewInitializationStarted = true;
          // The browser profile lives in the view model's user data folder.
          var environment = await CoreWebView2Environment.CreateAsync(null, viewModel.UserDataFolder);
          await webView.EnsureCoreWebView2Async(environment);
@@ -105,9 +117,8 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance.Views.AudioVideoSelectio
             viewModel.UpdateInputDevices(deviceListMessage.Devices);
 
             // This completes the wait started in WebView_NavigationCompleted; it is null if no
-            // navigation is pending, and a second device list for the same navigation makes
-            // SetResult throw.
-            availableCamerasCompletionSource.SetResult(new List<string>());
+            // navigation is pending, and a second device list for the same navigation is ignored.
+            availableCamerasCompletionSource?.TrySetResult(new List<string>());
          }
       }
 
