@@ -405,8 +405,8 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance.Views.AudioVideoSelectio
 
         private void InitializeSelectedCameraIfItsAvailable()
         {
-            // The else branch also covers the case where a real camera is already selected. The
-            // selection is then replaced by a placeholder, even though cameras exist.
+            // A placeholder is set only when no camera exists; a real camera that is already
+            // selected is kept.
             if ((this.SelectedCameraDevice == null || this.SelectedCameraDevice.DeviceId == null)
                 && !this.IsCameraNotAvailable)
             {
@@ -422,7 +422,7 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance.Views.AudioVideoSelectio
                     this.SelectedCameraDevice = this.CameraDevices.First();
                 }
             }
-            else
+            else if (this.IsCameraNotAvailable)
             {
                 this.SelectedCameraDevice = new InputDevice
                 {
@@ -450,7 +450,7 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance.Views.AudioVideoSelectio
         private void InitializeSelectedMicrophoneIfItsAvailable()
         {
             // Follows the same rule as the camera: when a real microphone is already selected, it
-            // is replaced by a placeholder.
+            // is kept.
             if ((this.SelectedMicrophoneDevice == null || this.SelectedMicrophoneDevice.DeviceId == null)
                 && !this.IsMicrophoneNotAvailable)
             {
@@ -466,7 +466,7 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance.Views.AudioVideoSelectio
                     this.SelectedMicrophoneDevice = this.MicrophoneDevices.First();
                 }
             }
-            else
+            else if (this.IsMicrophoneNotAvailable)
             {
                 this.SelectedMicrophoneDevice = new InputDevice
                 {
