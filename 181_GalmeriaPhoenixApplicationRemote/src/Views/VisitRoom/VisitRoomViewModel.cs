@@ -482,6 +482,7 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance.Views.VisitRoom
         private void BlockRefreshButtonForSomeTime()
         {
             wasRefreshVideoButtonRecentlyClicked = true;
+            RefreshVideoCommand.Refresh();
             // Refresh is locked out for 10 seconds after each request, including the automatic one
             // in UpdateAfterReturn. A DispatcherTimer ticks on the dispatcher of the thread that
             // created it, so the flag is reset and the command re-evaluated on that thread. Each
