@@ -167,9 +167,9 @@ namespace Galmeria.Phoenix.Application.SplashScreenBase
                 return;
             }
 
-            // Last minus second-to-last timestamp. This needs at least two timestamps; with
-            // exactly one, First throws.
-            double zipUpDurationTimeSpanInMilliSeconds = (previousTimeStamps.Last() - previousTimeStamps.Reverse().Skip(1).First()) * ZipUpDurationFactor;
+            // Last minus second-to-last timestamp. With exactly one timestamp, the interval is
+            // measured from zero.
+            double zipUpDurationTimeSpanInMilliSeconds = (previousTimeStamps.Last() - previousTimeStamps.Reverse().Skip(1).FirstOrDefault()) * ZipUpDurationFactor;
 
             ZipUpDuration = new Duration(TimeSpan.FromMilliseconds(zipUpDurationTimeSpanInMilliSeconds));
 
