@@ -359,9 +359,17 @@ namespace Galmeria.Phoenix.Application.StateMachineEngine
 
             this.Status = StateMachineStatus.Parsing;
 
-            this.ParseStateMachineDefinition();
+            try
+            {
+                this.ParseStateMachineDefinition();
 
-            this.RegisterTransitionCommands();
+                this.RegisterTransitionCommands();
+            }
+            catch
+            {
+                this.Status = StateMachineStatus.Faulted;
+                throw;
+            }
 
             this.HasTrigger = ApplicationStateMachineEngineCore.HasTriggerTransitions(this.RootState);
 
@@ -860,7 +868,7 @@ namespace Galmeria.Phoenix.Application.StateMachineEngine
                     }
                 }
             }
-            while (subStack.Count != 0);
+            while (subStack.Count != 0 || (currentState.Substates != null && currentState.Substates.Any()));
 
             return false;
         }
@@ -1651,12 +1659,12 @@ namespace Galmeria.Phoenix.Application.StateMachineEngine
 
             
             // A request for an ancestor of the current state. From a pop-up with a non-empty
-            // stack, only the top entry is popped, and the current state stays the same.
+            // stack, the request is ignored, and the current state stays the same.
             if (targetState.IsParentFor(currentState))
             {
                 if (this.StateIndex[this.currentStateId].IsPopupState && PopupStack.Count > 0)
                 {
-                    this.PopupStack.Pop();
+                    this.Log().Debug("Request to enter parent state " + targetStateId + " from pop-up state ignored");
                     return;
                 }
                 else
@@ -1814,8 +1822,8 @@ namespace Galmeria.Phoenix.Application.StateMachineEngine
                         "Current state " + this.CurrentStateId + " is a pop-up state but the pop-up stack is empty");
                 }
 
-                // Peek leaves the entry on the stack. EnterPopup or the ancestor branch in
-                // RequestEnterStateImpl removes it once the return succeeds.
+                // Peek leaves the entry on the stack. EnterPopup removes it once the return
+                // succeeds.
                 var parentStateId = this.PopupStack.Peek();
 
                 if (this.Status != StateMachineStatus.Running)
@@ -1927,9 +1935,9 @@ namespace Galmeria.Phoenix.Application.StateMachineEngine
 
         private void FindPath(ApplicationState currentState, ApplicationState targetState, out string[] statesToLeave, out string[] statesToEnter)
         {
-            // The first index where both paths agree gives the outermost shared state. When the
-            // states are in different top-level trees, the result is null and the whole paths are
-            // used.
+            // The longest prefix on which both paths agree gives the innermost shared state. When
+            // the states are in different top-level trees, the result is null and the whole paths
+            // are used.
             var commonParendIfAny = this.FindCommonParent(currentState, targetState);
 
             var buffer = new LinkedList<string>();
@@ -2070,12 +2078,9 @@ namespace Galmeria.Phoenix.Application.StateMachineEngine
             ApplicationState parent = null;
 
             var minCount = System.Math.Min(state1.FullPath.Count, state2.FullPath.Count);
-            for (var i = 0; parent == null && i < minCount; ++i)
+            for (var i = 0; i < minCount && state1.FullPath[i] == state2.FullPath[i]; ++i)
             {
-                if (state1.FullPath[i] == state2.FullPath[i])
-                {
-                    parent = this.StateIndex[state1.FullPath[i]];
-                }
+                parent = this.StateIndex[state1.FullPath[i]];
             }
 
             return parent;

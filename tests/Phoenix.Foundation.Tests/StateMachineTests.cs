@@ -92,4 +92,49 @@ public class StateMachineTests
             SynchronizationContext.SetSynchronizationContext(previousContext);
         }
     }
+
+    [Fact]
+    public void MovingBetweenSiblingsKeepsTheirNestedParentEntered()
+    {
+        var eventAggregator = new EventAggregatorWrapper(new Lazy<Prism.Events.IEventAggregator>(() => new Prism.Events.EventAggregator()));
+        var statusController = new ApplicationStatusController(eventAggregator);
+        var commandCatalog = new CommandCatalog();
+        var executed = new List<string>();
+        foreach (var id in new[] { "EnterTool", "LeaveTool" })
+        {
+            commandCatalog.RegisterCommand(new PhoenixCommand(_ => executed.Add(id), _ => true) { Id = id });
+        }
+        var conditions = new ConditionCatalog();
+        var views = new ViewController(new ViewFactoryCatalog(), new PhoenixRegionManager(new Prism.Regions.RegionManager()), eventAggregator);
+        var core = new ApplicationStateMachineEngineCore(commandCatalog, new GuardEvaluator(conditions), statusController,
+            new Lazy<IViewController>(() => views),
+            new Lazy<INavigationFlowController>(() => new NavigationFlowController(commandCatalog, conditions, new FittingContextController(eventAggregator), eventAggregator)),
+            Log<ApplicationStateMachineEngineCore>());
+        core.Initialize(XElement.Parse(
+            """
+            <StateMachine>
+              <StateDeclaration>
+                <State id="Start" type="Initial">
+                  <Transition targetState="Fitting" auto="true" />
+                </State>
+                <State id="Fitting">
+                  <State id="Tool" default="true">
+                    <OnEnter command="EnterTool" />
+                    <OnLeave command="LeaveTool" />
+                    <State id="First" default="true" />
+                    <State id="Second" />
+                  </State>
+                </State>
+              </StateDeclaration>
+            </StateMachine>
+            """));
+        core.Start();
+        Assert.Equal("First", core.CurrentStateId);
+        executed.Clear();
+
+        core.RequestEnterState("Second");
+
+        Assert.Equal("Second", core.CurrentStateId);
+        Assert.Empty(executed);
+    }
 }
