@@ -39,14 +39,20 @@ namespace Galmeria.Phoenix.Application.StateMachineEngine
         {
             if (action != null)
             {
-                action();
-                action = null;
-
-                lock (completedEventLockObject)
+                try
                 {
-                    // Null-conditional under the lock so finishing after Dispose does not touch a
-                    // disposed handle.
-                    completedEvent?.Set();
+                    action();
+                }
+                finally
+                {
+                    action = null;
+
+                    lock (completedEventLockObject)
+                    {
+                        // Null-conditional under the lock so finishing after Dispose does not touch a
+                        // disposed handle.
+                        completedEvent?.Set();
+                    }
                 }
             }
         }
@@ -74,6 +80,7 @@ namespace Galmeria.Phoenix.Application.StateMachineEngine
     class TaskQueue : ITaskQueue
     {
         private Thread taskThread;
+        private readonly object taskThreadLockObject = new object();
         private readonly IApplicationStatusController applicationStatusController;
         private readonly ILogging logging;
 
@@ -129,7 +136,7 @@ namespace Galmeria.Phoenix.Application.StateMachineEngine
             {
                 Finish();
 
-                tasks.Dispose();
+                if (!taskThread.IsAlive) tasks.Dispose();
 
                 taskThread = null;
             }
@@ -144,10 +151,13 @@ namespace Galmeria.Phoenix.Application.StateMachineEngine
 
         private void CheckThread()
         {
-            if (taskThread == null)
+            lock (taskThreadLockObject)
             {
-                taskThread = new Thread(DoWork);
-                taskThread.Start(cancellationToken.Token);
+                if (taskThread == null)
+                {
+                    taskThread = new Thread(DoWork);
+                    taskThread.Start(cancellationToken.Token);
+                }
             }
         }
 
