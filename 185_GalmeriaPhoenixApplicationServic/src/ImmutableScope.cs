@@ -15,7 +15,7 @@ namespace Galmeria.Phoenix.ApplicationService.LoggingService
         {
             this.scope = newScope;
             // A null previous scope means this is the outermost level, so the prefix is empty.
-            this.previousScope = previous?.Scope ?? "";
+            this.previousScope = previous?.ToString() ?? "";
         }
 
         /// <summary>
