@@ -79,9 +79,20 @@ namespace Galmeria.Phoenix.ApplicationService.LoggingService
             // log4net reads the flattened scope text from this property, keyed "Context".
             LogicalThreadContext.Properties[Context] = ContexInformationSource.Value.ToString();
 
-            // Only the async-local value is restored here; the log4net property keeps the inner
-            // text until the next scope begins.
-            return new ScopeResetter(() => ContexInformationSource.Value = scope);
+            // Disposing restores both the async-local value and the log4net property to the
+            // outer scope.
+            return new ScopeResetter(() =>
+            {
+                ContexInformationSource.Value = scope;
+                if (scope == null)
+                {
+                    LogicalThreadContext.Properties.Remove(Context);
+                }
+                else
+                {
+                    LogicalThreadContext.Properties[Context] = scope.ToString();
+                }
+            });
         }
 
         private void OnConfigurationChanged(object sender, EventArgs e)
