@@ -59,10 +59,17 @@ public sealed class LogLevelCache : ILogLevelCache
                             }
 
                             // log4net spells the lowest level "ALL", which has no LogLevel name,
-                            // so it maps to Trace; other names must match a LogLevel member,
+                            // so it maps to Trace; "INFO", "WARN" and "FATAL" map to Information,
+                            // Warning and Critical; other names must match a LogLevel member,
                             // ignoring case.
                             configurationLogLevel = string.Compare(levelStr, "ALL", true) == 0
                                 ? LogLevel.Trace
+                                : string.Compare(levelStr, "INFO", true) == 0
+                                ? LogLevel.Information
+                                : string.Compare(levelStr, "WARN", true) == 0
+                                ? LogLevel.Warning
+                                : string.Compare(levelStr, "FATAL", true) == 0
+                                ? LogLevel.Critical
                                 : (LogLevel)Enum.Parse(typeof(LogLevel), levelStr, true);
                             isDirtyCache = false;
                         }

@@ -38,4 +38,31 @@ public class LoggingTests
         Assert.DoesNotContain("not sent", saved[0]);
         Directory.Delete(directory, true);
     }
+
+    private sealed class ConfigurationFile(string path) : ILoggingConfigurationProvider, ILoggingConfiguration
+    {
+        public string Log4NetConfigurationPath => path;
+        public event EventHandler ConfigurationChanged { add { } remove { } }
+        public void Dispose() { }
+    }
+
+    [Fact]
+    public void AnInfoRootLevelLeavesDebugLoggingOff()
+    {
+        var path = Path.Combine(Path.GetTempPath(), "h7-level-" + Guid.NewGuid().ToString("N") + ".log4net");
+        File.WriteAllText(path, "<configuration><log4net><root><level value=\"INFO\" /></root></log4net></configuration>");
+        try
+        {
+            var configuration = new ConfigurationFile(path);
+            var cache = new LogLevelCache(configuration, configuration);
+
+            Assert.Equal(Microsoft.Extensions.Logging.LogLevel.Information, cache.ConfigurationLogLevel);
+            Assert.False(cache.IsEnabled(Microsoft.Extensions.Logging.LogLevel.Debug));
+            Assert.True(cache.IsEnabled(Microsoft.Extensions.Logging.LogLevel.Information));
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
 }
