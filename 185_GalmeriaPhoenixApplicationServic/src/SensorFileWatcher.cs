@@ -17,9 +17,9 @@ namespace Galmeria.Phoenix.ApplicationService.LoggingService
 
             this.watcher = new FileSystemWatcher { Path = directory, Filter = fileName };
             // Creation, change and deletion of the file all raise OnChange; a rename does not.
-            this.watcher.Created += this.OnChange;
-            this.watcher.Changed += this.OnChange;
-            this.watcher.Deleted += this.OnChange;
+            this.watcher.Created += (sender, e) => this.OnChange?.Invoke(sender, e);
+            this.watcher.Changed += (sender, e) => this.OnChange?.Invoke(sender, e);
+            this.watcher.Deleted += (sender, e) => this.OnChange?.Invoke(sender, e);
             this.watcher.EnableRaisingEvents = true;
         }
 
