@@ -17,7 +17,7 @@ namespace Galmeria.Phoenix.ApplicationService.LoggingService
 
             // Exact type match: a composite's name and description are overwritten with the given
             // arguments before it serializes itself.
-            if (item.GetType() == typeof(CompositeSensor))
+            if (item?.GetType() == typeof(CompositeSensor))
             {
                 var compositeSensor = item as CompositeSensor;
                 compositeSensor.SensorName = sensorName;
