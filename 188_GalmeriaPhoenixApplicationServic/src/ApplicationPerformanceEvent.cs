@@ -75,7 +75,7 @@ namespace Galmeria.Phoenix.ApplicationService.UsageLoggingService
         DetailedSaveFittingSession = 27,
     }
 
-    [DataDictionary(Description = "Upload usage counter data to Godzilla", Purpose = DataDictionaryPurpose.Event,
+    [DataDictionary(Description = "Upload usage counter data to Godzilla", Type = DataDictionaryPurpose.Event,
         Service = ServiceType.Godzilla,
         DataSensitivity = Sensitivity.NoPII)]
     public class PerformanceStep
