@@ -43,7 +43,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
         {
             return other != null
                    && Object.Equals(this.SimulationEnvironment, other.SimulationEnvironment)
-                   && (this.ModelFrequencies?.SequenceEqual(other.ModelFrequencies) ?? other.ModelFrequencies == null)
+                   && (this.ModelFrequencies == null ? other.ModelFrequencies == null : other.ModelFrequencies != null && this.ModelFrequencies.SequenceEqual(other.ModelFrequencies))
                    && this.AgeInMonths == other.AgeInMonths
                    && this.Gender == other.Gender
                    && Object.Equals(this.RealEarData, other.RealEarData);
@@ -57,7 +57,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
             // SequenceEqual always have the same length, so the hash stays consistent with Equals.
             return unchecked(
                 ((((1911162602 * -1521134295 + this.SimulationEnvironment.GetHashCode()) * -1521134295
-                + this.ModelFrequencies.Length.GetHashCode()) * -1521134295
+                + (this.ModelFrequencies?.Length ?? 0).GetHashCode()) * -1521134295
                 + this.AgeInMonths.GetHashCode()) * -1521134295
                 + this.Gender.GetHashCode()) * -1521134295
                 + (this.RealEarData?.GetHashCode() ?? 0));
