@@ -141,11 +141,11 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
                 mainSignal2 = inletSignal.MainSource == InputSource.Microphone
                     ? inletSignal.MainSignal - otherGeneric.concreteModel.SimpleInputGain
                     : inletSignal.MainSignal - otherGeneric.concreteModel.CoilInputGain;
-                otherSignal2 = inputSignal1.OtherSignal;
+                otherSignal2 = (AcousticalSignal)inputSignal1.OtherSignal?.Copy();
             }
             else if (inletSignal.OtherSource == InputSource.Microphone || inletSignal.OtherSource == InputSource.Telecoil)
             {
-                mainSignal2 = inputSignal1.MainSignal;
+                mainSignal2 = (AcousticalSignal)inputSignal1.MainSignal?.Copy();
                 otherSignal2 = inletSignal.OtherSource == InputSource.Microphone
                     ? inletSignal.OtherSignal - otherGeneric.concreteModel.SimpleInputGain
                     : inletSignal.OtherSignal - otherGeneric.concreteModel.CoilInputGain;
@@ -410,7 +410,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
             // source is passed through unchanged. Phases are always cleared on this path.
             mainSignal = (inputSignal.MainSource == InputSource.Microphone)
                          ? inputSignal.MainSignal + concreteModel.SimpleInputGain
-                         : inputSignal.MainSignal; // no gain for mic inlet or simple coil
+                         : (AcousticalSignal)inputSignal.MainSignal?.Copy(); // no gain for mic inlet or simple coil
             if (mainSignal != null)
             {
                 mainSignal.Values.Phases = null;
@@ -419,7 +419,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
 
             AcousticalSignal otherSignal = (inputSignal.OtherSource == InputSource.Microphone)
                          ? inputSignal.OtherSignal + concreteModel.SimpleInputGain
-                         : inputSignal.OtherSignal; // no gain for mic inlet or simple coil
+                         : (AcousticalSignal)inputSignal.OtherSignal?.Copy(); // no gain for mic inlet or simple coil
             if (otherSignal != null)
             {
                 otherSignal.Values.Phases = null;
