@@ -144,16 +144,18 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
             // diameters 3 and 4, standard length 20 and length 5, the result is 5 × 2 = 10.
             double eqDiameter = Math.Sqrt(Math.Pow(physicalDiameter, 2) + Math.Pow(leakDiameter, 2)) * Math.Sqrt(standardVentLength / physicalLength);
             // The low index is the last tabulated diameter not above eqDiameter; below the first
-            // entry, or when none is larger, FindIndex gives 0 or -1 and the index clamps to 0.
-            int ventIndexLow = Math.Max(0, standardVentDiameters.ToList().FindIndex(vd => vd > eqDiameter) - 1);
+            // entry FindIndex gives 0 and the index clamps to 0, and when none is larger the
+            // last two entries are used.
+            int firstLargerIndex = standardVentDiameters.ToList().FindIndex(vd => vd > eqDiameter);
+            int ventIndexLow = firstLargerIndex < 0 ? standardVentDiameters.Length - 2 : Math.Max(0, firstLargerIndex - 1);
             int ventIndexHigh = ventIndexLow + 1;
 
             // Row i of the table belongs to diameter i, so the table needs as many rows as there
             // are diameters.
             double[] ventResponseLowDia = ventResponseTable[ventIndexLow];
             double[] ventResponseHighDia = ventResponseTable[ventIndexHigh];
-            // Each frequency is interpolated linearly between the two diameter rows; outside the
-            // tabulated range the first two rows are extrapolated.
+            // Each frequency is interpolated linearly between the two diameter rows; below the
+            // tabulated range the first two rows, and above it the last two rows, are extrapolated.
             return new Spectrum
             {
                 Frequencies = standardSpecificationFrequencies,
