@@ -294,6 +294,11 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticsManager
 			// Only affects HI but not PC. Therefore it is done separately.
 			foreach (var side in instrumentSelection.StrictSides())
 			{
+				if (newAcoustics.Value(side) != null && newAcoustics.Value(side).Acoustics == null)
+				{
+					continue;
+				}
+
 				SetAcoustics(instrumentSelection.Value(side), newAcoustics.Value(side));
 			}
 
@@ -393,8 +398,13 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticsManager
 				}
 
 				var selectedInstrumentAcoustics = instrumentKey.Value(side).InstrumentKey.GetAcousticOptions();
-				// GetAcousticOptions is not null-checked here, unlike
+				// A missing acoustic options list gives an empty result, as in
 				// GetSelectedAcoustics(HipcConfiguration).
+				if (selectedInstrumentAcoustics == null)
+				{
+					return acousticOptions.ToArray();
+				}
+
 				acousticOptions.AddRange(selectedInstrumentAcoustics.Select(Utilities.Convert));
 
 				var fittingLevel = instrumentKey.Value(side).InstrumentKey.GetAcousticOption(AcousticType.FittingLevel);
@@ -1203,10 +1213,9 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticsManager
 
 		private static IEnumerable<AcousticOption> GetAllEarpiecesOfTubing(AcousticOption currentHook, IEnumerable<OptionSetup> optionSetup)
 		{
-			// option.Hook is not null-checked, unlike option.Tubing, so a setup with a tubing but
-			// no hook throws here.
+			// Setups without a tubing or without a hook are skipped.
 			return optionSetup.Where(
-				option => option.Tubing != null && option.Hook.Equals(currentHook))
+				option => option.Tubing != null && option.Hook != null && option.Hook.Equals(currentHook))
 				.Select(option => option.Earpiece);
 		}
 		
