@@ -115,7 +115,7 @@ internal class QueuedAction : IAsyncActionResult, IQueuedAction
 
 			try
 			{
-				if (!Task.IsFaulted)
+				if (!Task.IsFaulted && !IsCanceled)
 				{
 					// Returns either when the task ends or when Cancel signals, so a cancelled
 					// action does not block the waiter.
