@@ -24,7 +24,7 @@ internal sealed class QueuedFunction<T> : QueuedAction, IAsyncFunctionResult<T>
 			Wait();
 			lock (LockObject)
 			{
-				if (IsCanceled || ResultTask == null || ResultTask.IsFaulted)
+				if (IsCanceled || ResultTask == null || ResultTask.IsFaulted || ResultTask.IsCanceled)
 				{
 					return default;
 				}
