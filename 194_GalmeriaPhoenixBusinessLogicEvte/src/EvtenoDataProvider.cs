@@ -119,12 +119,13 @@ namespace Galmeria.Phoenix.BusinessLogic.EvtenoDataProvider
                 evtenoData = GetSessionEvtenoData(evtenoData, sessionId);
                 evtenoData = GetLocalizedInformation(evtenoData, localizedInformation, sessionId);
 
-                // A language that is not supported only changes the status and logs a warning. The
-                // data is still posted afterwards.
+                // A language that is not supported changes the status, logs a warning and returns
+                // without posting.
                 if (LanguageIsNotValid(evtenoData))
                 {
                     evtenoInfo.EvtenoStatus = EvtenoStatus.DataNotSentNoahLanguageNotSupported;
                     this.Log().Warn("Evteno status {0}", evtenoInfo);
+                    return evtenoInfo;
                 }
             }
             catch (Exception ex)
