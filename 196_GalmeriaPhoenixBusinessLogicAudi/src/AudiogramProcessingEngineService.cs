@@ -724,8 +724,9 @@ namespace Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine
                                             };
                 return singleSidedMclLow;
             }
-            // A copy is used because SubtractAirBoneGap changes values in place.
-            var completedUcl = ucl.Copy();
+            // A completed copy is used because SubtractAirBoneGap pairs values by index with the
+            // full grid and changes values in place.
+            var completedUcl = MakeComplete(ucl);
             var airBoneGap = GetAirBoneGap(ac, bc);
             SubtractAirBoneGap(completedUcl, airBoneGap);
 
@@ -744,7 +745,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AudiogramProcessingEngine
                                              };
                 return singleSidedMclHigh;
             }
-            var completedUcl = ucl.Copy();
+            var completedUcl = MakeComplete(ucl);
             var airBoneGap = GetAirBoneGap(ac, bc);
             SubtractAirBoneGap(completedUcl, airBoneGap);
 
