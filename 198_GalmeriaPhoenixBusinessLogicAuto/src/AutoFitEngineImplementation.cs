@@ -66,7 +66,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
 
             if (speechmappingOutput == null || speechmappingOutput.Spectrum.IsEmpty() == true)
             {
-                Spectrum measuredReug = sessionData.ClientData.ClinicalPatient.RealEarData?.Value(side).MeasuredREUG;
+                Spectrum measuredReug = sessionData.ClientData.ClinicalPatient.RealEarData?.Value(side)?.MeasuredREUG;
                 if (measuredReug == null || measuredReug.IsEmpty())
                 {
                     this.Log().Info(nameof(GetUnaidedCurve) + ": There is no unaided curve");
