@@ -118,14 +118,13 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
             else if (curveType == CurveType.REAGMeasurement && responseType == ResponseType.GainAndFaceplate)
             {
                 // Prefers the stored insertion gain after adjustment. SingleOrDefault throws if
-                // more than one matches, and data is dereferenced directly, so a null record
-                // throws here.
-                spectrum = data.AfterAdjustment?.OfLevel(inputLevel).OfType(AutoFitSpectrumType.REAG)?.InsertionGain().SingleOrDefault()?.Spectrum;
+                // more than one matches; a null record leaves the curve null.
+                spectrum = data?.AfterAdjustment?.OfLevel(inputLevel).OfType(AutoFitSpectrumType.REAG)?.InsertionGain().SingleOrDefault()?.Spectrum;
                 if (spectrum == null)
                 {
                     // Fallback: insertion gain is aided output minus unaided gain, computed only
                     // when both are present; otherwise the curve stays null.
-                    var unaidedGain = data.REUGMeasurement;
+                    var unaidedGain = data?.REUGMeasurement;
                     var aidedSpectrum = GetMeasuredAutomaticReag(data, inputLevel);
                     if (aidedSpectrum != null && unaidedGain != null)
                     {
@@ -138,7 +137,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
             else if (curveType == CurveType.REAGManualMeasurement && responseType == ResponseType.GainAndFaceplate)
             {
                 // No fallback for manual gain; a missing entry leaves the curve empty.
-                spectrum = data.Manual?.OfLevel(inputLevel).OfType(AutoFitSpectrumType.REAG)?.InsertionGain().SingleOrDefault()?.Spectrum;
+                spectrum = data?.Manual?.OfLevel(inputLevel).OfType(AutoFitSpectrumType.REAG)?.InsertionGain().SingleOrDefault()?.Spectrum;
             }
             else
             {
