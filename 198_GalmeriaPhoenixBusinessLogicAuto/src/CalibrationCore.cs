@@ -48,6 +48,7 @@ internal class CalibrationCore : ICalibrationCore, ILoggable
         }
 
         var inputSpectrum = tubeCalibrations.TubeCalibration.FirstOrDefault(s => s.Id.SpectrumType == AutoFitSpectrumType.Input && s.Id.Side == side);
+        var spectrum = new PhaseSpectrum(outputSpectrum.Spectrum.Copy());
         if (inputSpectrum?.Spectrum != null || outputSpectrum.Spectrum.IsEmpty())
         {
             if (this.Log().IsSensorEnabled(AutoFitEngineImplementation))
@@ -55,10 +56,10 @@ internal class CalibrationCore : ICalibrationCore, ILoggable
                 this.Log().Sensor(inputSpectrum, AutoFitEngineImplementation, $"{AutoFitEngineImplementation} - {nameof(GetTubeCalibration)}: Tube calibration input spectrum from REM system side {side}");
             }
 
-            outputSpectrum.Spectrum.Subtract(inputSpectrum?.Spectrum);
+            spectrum.Subtract(inputSpectrum?.Spectrum);
             if (this.Log().IsSensorEnabled(AutoFitEngineImplementation))
             {
-                this.Log().Sensor(outputSpectrum, AutoFitEngineImplementation, $"{AutoFitEngineImplementation} - {nameof(GetTubeCalibration)}: Tube calibration spectrum (output-input) in {outputSpectrum.Spectrum.Frequencies.Length} points side {side}");
+                this.Log().Sensor(spectrum, AutoFitEngineImplementation, $"{AutoFitEngineImplementation} - {nameof(GetTubeCalibration)}: Tube calibration spectrum (output-input) in {outputSpectrum.Spectrum.Frequencies.Length} points side {side}");
             }
         }
 
@@ -66,7 +67,7 @@ internal class CalibrationCore : ICalibrationCore, ILoggable
         // post-gain mic signal, so consumers read the curve in that frame.
         var tubeCalibration = new AcousticalSignal
         {
-            Values = new PhaseSpectrum(outputSpectrum.Spectrum),
+            Values = spectrum,
             Unit = AcousticalUnit.DbFsPc,
             EnvironmentType = SimulationEnvironmentType.Coupler,
             Name = AcousticalSignalName.PostGainMicSignal,
