@@ -23,6 +23,11 @@ public class HighFrequencySafetyCheck : IHighFrequencySafetyCheck
     {
         MatrixTrimmer gainTrimmer = GetGainTrimmer(originalSession, side);
         MatrixTrimmer adjustedGainTrimmer = GetGainTrimmer(gainAdjustedSession, side);
+        if (gainTrimmer == null || adjustedGainTrimmer == null)
+        {
+            return false;
+        }
+
         return Is6KHzWarningNeeded(gainTrimmer, adjustedGainTrimmer);
     }
 
