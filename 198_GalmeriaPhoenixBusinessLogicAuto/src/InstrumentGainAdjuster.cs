@@ -44,7 +44,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
             // paired with the gain/MPO interface centre frequencies for this instrument. Both
             // arrays must therefore have the same length.
             var ventCompensationRegs = GetMatrixProdRegs(sessionData.HISystemConfiguration.HIProdRegs, side, "VentCompensation", "Full");
-            Logging.Sensor(ventCompensationRegs, InverseVirSensorName, Invariant($"{nameof(AutoFitEngine)}: VentCompensation - All Levels"));
+            Logging?.Sensor(ventCompensationRegs, InverseVirSensorName, Invariant($"{nameof(AutoFitEngine)}: VentCompensation - All Levels"));
             return new Spectrum
             {
                 Frequencies = configuration.GetConstant<double[]>("ASTHI.GainMPOInterfaceCenterFrequencies", sessionData.InstrumentSelection.Value(side).InstrumentKey.ToHearingDeviceConfiguration()),
@@ -408,14 +408,14 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
         {
             if (this.Log().IsSensorEnabled(sensorName))
             {
-                // The summary prints the first two and last two frequencies, so the spectrum needs
-                // at least two points. With exactly two or three points, some values repeat.
+                // The summary prints the first two and last two frequencies. With fewer than four
+                // points, some values repeat.
                 var freq = item.Frequencies; var numberOfElements = freq.Length;
                 this.Log().Sensor(item, sensorName,
                     Invariant($"\n\t[{nameof(InstrumentGainAdjuster)}]\n") +
                     Invariant($"\t[{description}]\n") +
-                    Invariant($"\tFrequencies = [{freq[0]}, {freq[1]}, ..., ") +
-                    Invariant($"\t{freq[numberOfElements - 2]}, {freq[numberOfElements - 1]}]\n") +
+                    Invariant($"\tFrequencies = [{freq[0]}, {freq[Math.Min(1, numberOfElements - 1)]}, ..., ") +
+                    Invariant($"\t{freq[Math.Max(numberOfElements - 2, 0)]}, {freq[numberOfElements - 1]}]\n") +
                     Invariant($"\tNumber of elements = {numberOfElements}\n  ")
                 );
             }
