@@ -49,12 +49,14 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine {
 			var xOldIndex = GetIndexForFrequency(x, xnew[lowIndex]);
 			
 			for (var index = lowIndex; index <= highIndex; index++) {
-				if (xOldIndex < x.Length && xnew[index] >= x[xOldIndex]) {
+				while (xOldIndex < x.Length && xnew[index] > x[xOldIndex]) {
 					xNewList.Add(x[xOldIndex]);
 					xOldIndex++;
-				} else {
-					xNewList.Add(xnew[index]);
 				}
+				if (xOldIndex < x.Length && xnew[index] == x[xOldIndex]) {
+					xOldIndex++;
+				}
+				xNewList.Add(xnew[index]);
 			}
 			for (; xOldIndex < x.Length; xOldIndex++) {
 				xNewList.Add(x[xOldIndex]);
@@ -94,19 +96,18 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine {
 
 			var highFreqIndex = GetIndexForFrequency(frequencies, Convert.ToInt32(data.Frequencies[data.Frequencies.Length - 1]));
 
-			// Needs highFreqIndex + smoothingFactor inside the table, so the spectrum must end at
-			// least 10 entries before 20000 Hz.
-			var frequenciesLength = Convert.ToInt32(frequencies[highFreqIndex + smoothingFactor]);
+			// The window is clamped to the end of the table, so it narrows near 20000 Hz.
+			var frequenciesLength = Convert.ToInt32(frequencies[Math.Min(highFreqIndex + smoothingFactor, frequencies.Length - 1)]);
 			
 			var lowFreq = FindLowFreq(smoothingFactor, lowFreqIndex, frequencies);
 			var yValues = new double[frequenciesLength - lowFreq];
 			var highestFrequency = FindHighestFrequency(data, frequenciesLength, lowFreq, yValues);
 			var divisor = 0.0;
 			var divisorIndex = 0;
-			// Needs lowFreqIndex > smoothingFactor; a spectrum starting near 63 Hz gives a
-			// negative index here.
-			var start = Convert.ToInt32(frequencies[(lowFreqIndex - smoothingFactor) - 1]) - lowFreq;
-			var stop = Convert.ToInt32(frequencies[(lowFreqIndex + smoothingFactor) - 1]) - lowFreq;
+			// Window bounds are clamped to the table and to lowFreq, so the window narrows near
+			// 63 Hz.
+			var start = TableOffset(frequencies, (lowFreqIndex - smoothingFactor) - 1, lowFreq);
+			var stop = TableOffset(frequencies, (lowFreqIndex + smoothingFactor) - 1, lowFreq);
 
 			// Builds the running sum for the first window; the loop below then slides it by
 			// removing one table step and adding one.
@@ -119,14 +120,14 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine {
 			for (var xIndex = lowFreqIndex; xIndex <= highFreqIndex; xIndex++) {
 				var tempStop = 0.0;
 				var tempStart = 0.0;
-				start = Convert.ToInt32(frequencies[(xIndex - smoothingFactor) - 1]) - lowFreq;
-				stop = Convert.ToInt32(frequencies[(xIndex - smoothingFactor)]) - lowFreq;
+				start = TableOffset(frequencies, (xIndex - smoothingFactor) - 1, lowFreq);
+				stop = TableOffset(frequencies, (xIndex - smoothingFactor), lowFreq);
 				for (var i = start; i < stop; i++) {
 					tempStop += yValues[i];
 					divisorIndex--;
 				}
-				start = Convert.ToInt32(frequencies[(xIndex + smoothingFactor) - 1]) - lowFreq;
-				stop = Convert.ToInt32(frequencies[(xIndex + smoothingFactor)]) - lowFreq;
+				start = TableOffset(frequencies, (xIndex + smoothingFactor) - 1, lowFreq);
+				stop = TableOffset(frequencies, (xIndex + smoothingFactor), lowFreq);
 				for (var i = start; i < stop; i++) {
 					tempStart += yValues[i];
 					divisorIndex++;
@@ -296,6 +297,10 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine {
 			var lowFreqIndex = (startIndex - smoothingFactor - 1) < 0 ? startIndex : startIndex - smoothingFactor - 1;
 
 			return Convert.ToInt32(smoothingFrequenciesTable[lowFreqIndex]);
+		}
+
+		private static int TableOffset(double[] table, int index, int lowFreq) {
+			return Math.Max(Convert.ToInt32(table[Math.Clamp(index, 0, table.Length - 1)]), lowFreq) - lowFreq;
 		}
 
 		/// <summary>
