@@ -38,6 +38,10 @@ namespace Galmeria.Phoenix.BusinessLogic.AutoFitEngine
             {
                 foreach (ProgramProdRegs prodRegs in prescribedProdRegs.Value(side).ProgramUnits)
                 {
+                    if (Array.IndexOf(prescribedPrograms, prodRegs.ProgramId.ToStandardProgramSlot()) < 0)
+                    {
+                        continue;
+                    }
                     // Programs whose represcribed registers hold no unit named "Gain" are skipped.
                     ProdRegsUnit gainUnit = Array.Find(prodRegs.ProgramUnits, unit => unit.Name == "Gain");
                     if (gainUnit != null)
