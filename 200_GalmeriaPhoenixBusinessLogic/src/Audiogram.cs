@@ -72,8 +72,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         }
 
         /// <summary>
-        /// This hashes the array reference and not its contents. Two equal audiograms with
-        /// different tag arrays can therefore hash differently.
+        /// This hashes the tag array contents, so two equal audiograms with different tag arrays
+        /// hash alike.
         /// </summary>
         public override int GetHashCode()
         {
@@ -81,7 +81,10 @@ namespace Galmeria.Phoenix.BusinessLogic
 
             if (MeasurementPointTags != null)
             {
-                result += MeasurementPointTags.GetHashCode() * 17;
+                foreach (MeasurementPointTag tag in MeasurementPointTags)
+                {
+                    result = unchecked(result * 17 + (tag == null ? 0 : tag.GetHashCode()));
+                }
             }
 
             return result;
