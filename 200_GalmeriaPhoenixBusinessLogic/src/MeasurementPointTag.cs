@@ -59,12 +59,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         }
 
         /// <summary>
-        /// The hash uses the exact Frequency, while Equals uses a tolerance. Two tags can be equal
-        /// yet hash differently when their frequencies differ slightly.
+        /// The hash leaves out Frequency, because Equals compares it with a tolerance. Two equal
+        /// tags therefore always hash the same.
         /// </summary>
         public override int GetHashCode()
         {
-            int result = Frequency.GetHashCode();
+            int result = 17;
             result = 31 * result + MeasurementTag.GetHashCode();
             return result;
         }
