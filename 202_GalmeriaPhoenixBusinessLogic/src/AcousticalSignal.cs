@@ -38,12 +38,11 @@ namespace Galmeria.Phoenix.BusinessLogic
 
         public override bool Equals(object obj)
         {
-            // The cast below assumes base.Equals has already rejected null and foreign types;
-            // otherwise it throws.
+            // Objects that are not AcousticalSignal instances never compare equal.
             bool result = base.Equals(obj);
-            AcousticalSignal other = (AcousticalSignal)obj;
+            AcousticalSignal other = obj as AcousticalSignal;
 
-            return result && Name == other.Name;
+            return result && other != null && Name == other.Name;
         }
 
         public override int GetHashCode()
@@ -102,10 +101,10 @@ namespace Galmeria.Phoenix.BusinessLogic
                     { Unit = left.Unit, Values = left.Values.Copy() } 
                     - (AcousticalCurve)right) as AcousticalTransferFunction;
             result.Name = AcousticalTransferFunctionName.Undefined;
-            // The difference is read as a transfer function from left to right, so left becomes
-            // input and right output.
-            result.InputName = left.Name;
-            result.OutputName = right.Name;
+            // The difference is read as a transfer function from right to left, so right becomes
+            // input and left output.
+            result.InputName = right.Name;
+            result.OutputName = left.Name;
 
             return result;
         }
@@ -113,8 +112,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         public static AcousticalSignal operator -(AcousticalSignal left, AcousticalTransferFunction right)
         {
             AcousticalSignal result = (left - (AcousticalCurve)right) as AcousticalSignal;
-            // Result of subtraction is an acoustical signal if input of tf and signal name are the same
-            result.Name = left.Name == right.InputName ? right.OutputName : AcousticalSignalName.Undefined;
+            // Result of subtraction is an acoustical signal if output of tf and signal name are the same
+            result.Name = left.Name == right.OutputName ? right.InputName : AcousticalSignalName.Undefined;
 
             return result;
         }
