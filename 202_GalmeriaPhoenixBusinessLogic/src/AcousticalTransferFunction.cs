@@ -45,10 +45,10 @@ namespace Galmeria.Phoenix.BusinessLogic
         public override bool Equals(object obj)
         {
             bool result = base.Equals(obj);
-            // Assumes base.Equals filtered out null and other types before this cast.
-            AcousticalTransferFunction other = (AcousticalTransferFunction)obj;
+            // Null and other types give a null reference here and compare unequal.
+            AcousticalTransferFunction other = obj as AcousticalTransferFunction;
 
-            return result && Name == other.Name && 
+            return result && other != null && Name == other.Name && 
                    InputName == other.InputName && 
                    OutputName == other.OutputName && 
                    IsLinear == other.IsLinear;
@@ -56,8 +56,16 @@ namespace Galmeria.Phoenix.BusinessLogic
 
         public override int GetHashCode()
         {
-            // Identity hash, independent of the compared fields.
-            return RuntimeHelpers.GetHashCode(this);
+            // Hash built from the compared fields, so equal objects hash alike.
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + Name.GetHashCode();
+                hash = hash * 31 + InputName.GetHashCode();
+                hash = hash * 31 + OutputName.GetHashCode();
+                hash = hash * 31 + IsLinear.GetHashCode();
+                return hash;
+            }
         }
 
         // Ensure the mandatory values are correctly set in the tf result
