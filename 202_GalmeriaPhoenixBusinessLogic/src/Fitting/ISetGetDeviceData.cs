@@ -12,12 +12,14 @@ namespace Galmeria.Phoenix.BusinessLogic.Fitting
         /// Audible change and background persist - the instrument audible change is applied immediately,
         /// while the permanent back ground instrument data update is asynchronousely planned for later.
         /// </summary>
+        [EnumMember]
         AudibleAndBackgroundPersist,
 
         /// <summary>
         /// Audible change and instant persist - the instrument setting is applied and the change is instantly persisted.
         /// Scenarios: Remote control.
         /// </summary>
+        [EnumMember]
         AudibleAndInstantlyPersist,
 
         /// <summary>
@@ -25,11 +27,13 @@ namespace Galmeria.Phoenix.BusinessLogic.Fitting
         /// setting. When should the data be actually persisted? A possible case would be that the session is finished, while
         /// there is still pending data. Assumption: this setting is to be restored when session is restored... Is this session specific setting?
         /// </summary>
+        [EnumMember]
         AudibleOnly,
 
         /// <summary>
         /// Persist only (non audible change) - Your Hear assistant scenario: write the available aggregated parameters to the instrument non-audibly.
         /// </summary>
+        [EnumMember]
         PersistOnly,
         None,
         // Options the hardware-abstraction facade maps to and from the HAL.
