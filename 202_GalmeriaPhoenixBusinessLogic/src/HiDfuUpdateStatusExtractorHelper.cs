@@ -85,9 +85,9 @@ namespace Galmeria.Phoenix.BusinessLogic
         /// <returns></returns>
         private static Guid SanitizeToken(string weirdLookingToken)
         {
-            // Strips trailing quote marks, then leading 'h' and quote marks, leaving 32 hex
-            // characters.
-            var hex = weirdLookingToken.TrimEnd('\'').TrimStart('h', '\'');
+            // Strips leading 'h' and quote marks, then drops everything from the next quote mark
+            // on, leaving 32 hex characters.
+            var hex = weirdLookingToken.TrimStart('h', '\'').Split('\'')[0];
             // Each pair of hex characters becomes one byte, and the 16 bytes go to the Guid byte
             // constructor. That constructor reads the first three groups in little-endian order,
             // so the text form is not the hex string with dashes added. A hex string of any length
