@@ -85,6 +85,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Hiid
     [System.Runtime.Serialization.KnownType(typeof(Version))]
     [System.Runtime.Serialization.KnownType(typeof(Dictionary<string, object>))]
     [System.Runtime.Serialization.KnownType(typeof(System.Collections.ObjectModel.ReadOnlyDictionary<string, object>))]
+    [System.Runtime.Serialization.KnownType(typeof(KeyValuePair<string, object>[]))]
     public class HiidData
     {
         /// <summary>
