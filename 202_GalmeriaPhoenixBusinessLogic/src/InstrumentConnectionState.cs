@@ -211,9 +211,9 @@ namespace Galmeria.Phoenix.BusinessLogic
                 // Equals, which hashing allows.
                 if (ConnectConflicts != null)
                 {
-                    foreach (ConnectConflictType conflict in ConnectConflicts)
+                    foreach (ConnectConflictType conflict in ConnectConflicts.Distinct())
                     {
-                        hashCode = (hashCode * 397) ^ (int)conflict;
+                        hashCode ^= (int)conflict;
                     }
                 }
 
