@@ -75,8 +75,13 @@ public static class InstrumentSelectionDataExtensions
 
     public static Version? GetGeneration(this InstrumentSelectionData instrumentSelectionData)
     {
-        // Null or malformed strings throw instead of returning null, so the null branch in callers
-        // only applies if a parse yields null.
+        // Missing or empty strings return null so the null branch in callers applies;
+        // malformed strings throw.
+        if (string.IsNullOrEmpty(instrumentSelectionData.InstrumentGeneration))
+        {
+            return null;
+        }
+
         return Version.TryParse(instrumentSelectionData.InstrumentGeneration, out var generation)
             ? generation 
             : throw new ArgumentException("The given generation could not be converted to a Version.");
