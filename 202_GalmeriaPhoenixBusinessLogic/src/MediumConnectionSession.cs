@@ -119,9 +119,8 @@ public class MediumConnectionSession
         if (BatteryLevel != null)
         {
             dc.BatteryLevel = new Sideable<int>();
-            // Both sides are read regardless of which are set, unlike the StrictSides loops used
-            // for the other members.
-            foreach (var side in new[] { StrictSide.Left, StrictSide.Right })
+            // Only sides present in the source are copied, as for the other members.
+            foreach (var side in BatteryLevel.StrictSides())
             {
                 dc.BatteryLevel.Assign(side, BatteryLevel.Value(side));
             }
@@ -139,8 +138,8 @@ public class MediumConnectionSession
         if (BatteryChargingState != null)
         {
             dc.BatteryChargingState = new Sideable<BatteryChargingState>();
-            // Both sides are read and copied, so each side's value must be present.
-            foreach (var side in new[] { StrictSide.Left, StrictSide.Right })
+            // Only sides present in the source are read and copied.
+            foreach (var side in BatteryChargingState.StrictSides())
             {
                 dc.BatteryChargingState.Assign(side, BatteryChargingState.Value(side).Copy());
             }

@@ -91,6 +91,27 @@ public class ConnectValuesTests
     }
 
     /// <summary>
+    /// A medium whose battery charging state is known for one side only is stored and read back with that side alone.
+    /// </summary>
+    [Fact]
+    public async Task AChargingStateKnownForOneSideIsStoredAndReadBack()
+    {
+        var host = DetectConnectTests.Compose();
+        await DetectConnectTests.DetectAsync(host);
+        Assert.True(host.Get<IMediumConnectionStorage>().TryFindMediumConnectionForWrite(SessionId, out var write));
+        using (write)
+        {
+            write.Session.BatteryChargingState = new Sideable<BatteryChargingState> { Left = new BatteryChargingState() };
+            write.Commit();
+        }
+
+        var stored = Medium(host).BatteryChargingState;
+
+        Assert.NotNull(stored.Left);
+        Assert.Null(stored.Right);
+    }
+
+    /// <summary>
     /// The detect retry (the user's "search again" while a side is not connected) detects the instrument again on the
     /// session's medium, in the standard scan mode.
     /// </summary>
