@@ -65,7 +65,7 @@ namespace Galmeria.Phoenix.BusinessLogic
             }
 
             // Reached with the other side null only when this side is also null or empty.
-            if (otherSpectrum.Phases == null)
+            if (otherSpectrum.Phases == null || Phases == null)
             {
                 return true;
             }
