@@ -37,8 +37,8 @@ namespace Galmeria.Phoenix.BusinessLogic
             ProgramId programId, string unitName, string name)
         {
             // A missing program or unit leaves GetStringProdRegs returning null, so the .Value
-            // read here throws instead of returning null.
-            return prodRegs.GetProgramProdRegsUnit(side, programId, unitName).GetStringProdRegs(name).Value;
+            // read here gives null.
+            return prodRegs.GetProgramProdRegsUnit(side, programId, unitName).GetStringProdRegs(name)?.Value;
         }
 
         /// <summary>
