@@ -48,9 +48,8 @@ namespace Galmeria.Phoenix.BusinessLogic
 
         public override int GetHashCode()
         {
-            // Hash is the array's identity, so two equal rules with different arrays can hash
-            // differently.
-            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(Values);
+            // Hash is the number of states, which equal rules always share regardless of order.
+            return Values == null ? 0 : Values.Length;
         }
 
         public override bool Equals(object obj)
