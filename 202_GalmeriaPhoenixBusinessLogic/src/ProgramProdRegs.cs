@@ -48,9 +48,8 @@ namespace Galmeria.Phoenix.BusinessLogic
 
         public override int GetHashCode()
         {
-            // The hash is taken from object identity, so two equal instances have different
-            // hashes. Hash-based collections will not find an equal copy.
-            return RuntimeHelpers.GetHashCode(this);
+            // The hash is taken from the program id, so equal instances have equal hashes.
+            return EqualityComparer<ProgramId>.Default.GetHashCode(ProgramId);
         }
 
         /// <summary> Copies the program product registers </summary>
