@@ -147,6 +147,7 @@ namespace Galmeria.Phoenix.BusinessLogic
 
             // Only strict sides are copied into a fresh Sideable, so the copy holds no entry for
             // any other side value the source might hold.
+            destination.InstrumentSelection = null;
             if (InstrumentSelection != null)
             {
                 destination.InstrumentSelection = new Sideable<InstrumentSelectionData>();
@@ -156,6 +157,7 @@ namespace Galmeria.Phoenix.BusinessLogic
                 }
             }
 
+            destination.GainsBlockedData = null;
             if (GainsBlockedData != null)
             {
                 destination.GainsBlockedData = new Sideable<GainsBlockedData>();
@@ -165,6 +167,7 @@ namespace Galmeria.Phoenix.BusinessLogic
                 }
             }
 
+            destination.EndUserSettings = null;
             if (EndUserSettings != null)
             {
                 destination.EndUserSettings = new Sideable<DictionaryProperty>();
@@ -177,6 +180,7 @@ namespace Galmeria.Phoenix.BusinessLogic
                 }
             }
 
+            destination.NonSharedEndUserSettings = null;
             if (NonSharedEndUserSettings != null)
             {
                 // Both sides are copied directly, so a null side stays null here rather than being
@@ -188,6 +192,7 @@ namespace Galmeria.Phoenix.BusinessLogic
                 };
             }
 
+            destination.MemorySessions = null;
             if (MemorySessions != null)
             {
                 // The array keeps its length and its null slots, so memory positions keep their
@@ -208,6 +213,7 @@ namespace Galmeria.Phoenix.BusinessLogic
                 }
             }
 
+            destination.PersistedFittingSoftwareVersion = null;
             if (PersistedFittingSoftwareVersion != null)
             {
                 destination.PersistedFittingSoftwareVersion = new Sideable<SoftwareVersion>();
