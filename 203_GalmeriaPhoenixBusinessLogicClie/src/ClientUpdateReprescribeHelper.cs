@@ -140,6 +140,11 @@ static class ClientUpdateReprescribeHelper
 			return programSlots.ToArray();
 		}
 
+		if (instruments == null)
+		{
+			return;
+		}
+
 		if (comparer.PatientRationaleChanged)
 		{
 			var programs = GetStandardProgramsInInstruments();
