@@ -176,8 +176,8 @@ public partial class ClinicalDataEngine : IClinicalDataEngine, ILoggable
         }
 
         // Under RationalePerHI this writes the incoming rationale into every program on every
-        // side, and marks the comparer if one exists. It is called before the patient fields are
-        // overwritten, so comparer was built from the previous state.
+        // side, and marks the comparer when a rationale changes. It is called before the patient
+        // fields are overwritten, so comparer was built from the previous state.
         SetPatientRationaleChanged(sessionData, comparer, personalProfile.FittingRationale);
 
         // This compares against the patient data as it still is, so it must stay before the field
@@ -515,17 +515,19 @@ public partial class ClinicalDataEngine : IClinicalDataEngine, ILoggable
     {
         if (variabilityModel.GetVariant(FittingRationaleAssignment) == RationalePerHI)
         {
+            var programRationaleChanged = false;
             if (sessionData.InstrumentSelection != null)
             {
                 foreach (var side in sessionData.InstrumentSelection.StrictSides())
                 {
                     foreach (var programSetup in sessionData.InstrumentSelection.Value(side).Programs.ProgramSetups)
                     {
+                        programRationaleChanged |= programSetup.RationaleName != newRationale;
                         programSetup.RationaleName = newRationale;
                     }
                 }
             }
-            if (comparer != null)
+            if (comparer != null && (programRationaleChanged || sessionData.ClientData.ClinicalPatient.FittingRationaleId != newRationale))
             {
                 comparer.PatientRationaleChanged = true;
             }
