@@ -794,9 +794,9 @@ namespace Galmeria.Phoenix.BusinessLogic.ClientManager
 
                 foreach (var side in new[] { StrictSide.Left, StrictSide.Right })
                 {
-                    // InstrumentSelection is dereferenced without a null check. A side without an
-                    // instrument passes a null key.
-                    var hiKey = session.InstrumentSelection.Value(side)?.InstrumentKey;
+                    // A missing InstrumentSelection, or a side without an
+                    // instrument, passes a null key.
+                    var hiKey = session.InstrumentSelection?.Value(side)?.InstrumentKey;
                     var ac = audiogramProcessingEngine.Value.GetNonCorrectedAC(hiKey, clinicalPatient.ToClinicalPatientData(), null, side, null);
                     var bc = audiogramProcessingEngine.Value.GetNonCorrectedBC(hiKey, clinicalPatient.ToClinicalPatientData(), null, side, null);
                     // The UCL is always estimated from thresholds here, whatever the patient's
