@@ -58,9 +58,10 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
             // shared.
             if (sessionId != mediumSessionid)
                 return;
-            // SetException throws if the task has already completed, for example after a second
-            // error or an error after the result.
-            tcs.SetException(new DetectionErrorException(infoMessage, errorId));
+            // TrySetException does nothing if the task has already completed, for example after a
+            // second error or an error after the result.
+            tcs.TrySetException(new DetectionErrorException(infoMessage, errorId));
+            instruments.CompleteAdding();
         }
 
         public void InstrumentDetected(string sessionId, DetectedInstrumentBase instrumentBase)

@@ -185,6 +185,35 @@ public class DetectConnectTests
         Assert.Equal(InstrumentConnectionStatus.MainCommunicationConnection, ConnectionStatus(host));
     }
 
+    [Fact]
+    public async Task ADetectionErrorEndsTheDetectionWithThatError()
+    {
+        // The HAL reports an error for the medium session while the detect engine reads the instruments it finds.
+        var engine = new Galmeria.Phoenix.BusinessLogic.DetectConnectEngine.DetectEngine(
+            System.Reflection.DispatchProxy.Create<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IHIConnectionManager, FailingDetection>(),
+            id => new Galmeria.Phoenix.BusinessLogic.DetectConnectEngine.AsyncDetectionCallbacks(id, null),
+            null,
+            null);
+
+        var result = await Task.Run(() => engine.DetectInstrumentsAsync("medium", ["20264711"], Galmeria.Phoenix.BusinessLogic.HIConnection.InstrumentScanMode.FullScan)).WaitAsync(TimeSpan.FromSeconds(30));
+
+        Assert.Equal("MediumLost", result.Exception?.ErrorId);
+    }
+
+    /// <summary>The HAL's detection on a medium that is lost: it reports the error and ends.</summary>
+    internal class FailingDetection : System.Reflection.DispatchProxy
+    {
+        protected override object Invoke(System.Reflection.MethodInfo targetMethod, object[] args)
+        {
+            if (targetMethod.Name == nameof(Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IHIConnectionManager.DetectAsync))
+            {
+                ((Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IDetectionCallbacks)args[1]).DetectError((string)args[0], "MediumLost", "The medium was lost.");
+            }
+
+            return Task.CompletedTask;
+        }
+    }
+
     /// <summary>
     /// The user takes the detected instrument on the side it is fitted on (left) and connects it; with coreDumpLogging the
     /// fitter's preference for reading instruments' error logs is set and the medium is queried for core dumps.
