@@ -86,11 +86,15 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
             // The debug line is logged only when closing succeeds; a fault or cancel still flows
             // to the caller through the returned task.
             return this.hiConnectionManager.Value
-                .CloseSessionAsync(mediumConnectionSession.MediumConnectionId).ContinueWith(_ =>
+                .CloseSessionAsync(mediumConnectionSession.MediumConnectionId).ContinueWith(t =>
                     {
-                        this.Log().Debug("Communication medium closed.");
-                    },
-                    TaskContinuationOptions.OnlyOnRanToCompletion);
+                        if (t.Status == TaskStatus.RanToCompletion)
+                        {
+                            this.Log().Debug("Communication medium closed.");
+                        }
+
+                        return t;
+                    }).Unwrap();
         }
 
         public bool IsAnyInstrumentConnected(MediumConnectionSession mediumConnectionSession)
