@@ -67,11 +67,11 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
             {
                 if (instrument != null)
                 {
-                    if (lookup.Contains(instrument.Serial))
+                    if (idx < lookup.Length && lookup.Contains(instrument.Serial)
+                        && !detectedInstruments.Take(idx).Any(d => d.Serial == instrument.Serial))
                     {
                         // Each matching instrument takes the next free slot. A serial reported
-                        // twice fills two slots and can trigger the abort before every distinct
-                        // serial has been seen.
+                        // twice keeps only its first slot.
                         detectedInstruments[idx] = instrument;
                         idx++;
 
