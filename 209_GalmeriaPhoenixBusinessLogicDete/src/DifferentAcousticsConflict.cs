@@ -58,7 +58,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
                 }
 
                 var instrumentAcoustic = GetInstrumentAcoustic(acousticType);
-                if ((acousticOption == null && instrumentAcoustic != null) || acousticOption.Value.Equals(instrumentAcoustic) == false)
+                if (acousticOption == null ? !string.IsNullOrEmpty(instrumentAcoustic) : acousticOption.Value.Equals(instrumentAcoustic) == false)
                 {
                     hasSameAcoustics = false;
                     break;
