@@ -52,8 +52,8 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
             if (Utils.Convert(mediumConnection, phoenixInstrument.Port) == side)
             {
                 var sessionFittingId = sessionData.FittingControlState.FittingId?.Value(side);
-                var isFittingIdEmpty = sessionFittingId == Guid.Empty;
-                if (isFittingIdEmpty == false && phoenixInstrument.FittingId == sessionData.FittingControlState.FittingId.Value(side))
+                var isFittingIdEmpty = sessionFittingId == null || sessionFittingId == Guid.Empty;
+                if (isFittingIdEmpty == false && phoenixInstrument.FittingId == sessionFittingId)
                 {
                     bo = true;
                 }
