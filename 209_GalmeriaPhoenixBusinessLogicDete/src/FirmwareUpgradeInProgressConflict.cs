@@ -19,9 +19,8 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectEngine
         {
             conflictsFound = new ConnectConflictType[] { ConnectConflictType.FirmwareUpgradeInProgress };
 
-            // Unlike the other checks, this does not guard against a missing instrument before
-            // reading it.
-            return phoenixInstrument.FirmwareUpgradeStatus.IsInstrumentInFirmwareUpdateProcess();
+            // A missing instrument is treated as having no firmware update in progress.
+            return phoenixInstrument?.FirmwareUpgradeStatus.IsInstrumentInFirmwareUpdateProcess() == true;
         }
 
         public bool ShouldProceed => false;
