@@ -44,7 +44,7 @@ internal class BondingSupport : IBondingSupport, ILoggable
             }
 
             this.Logging.Log().Info(nameof(this.DeleteBonding) + ": Deleting bonding on {0} side", currentSide);
-            this.utilityManager.DeleteBondingAsync(mediumConnectionSession.MediumConnectionId, connectionState.CommunicationPort, sideableIndex.Value(currentSide));
+            this.utilityManager.DeleteBondingAsync(mediumConnectionSession.MediumConnectionId, connectionState.CommunicationPort, sideableIndex.Value(currentSide)).GetAwaiter().GetResult();
         }
 
         this.UpdatePairedDevicesSessionListImpl(sessionData, mediumConnectionSession, sides, true);
