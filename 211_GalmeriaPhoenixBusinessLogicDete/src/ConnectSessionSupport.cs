@@ -74,8 +74,13 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 
             using(transaction)
             {
-                // Unlike CreateConnectSession, this assumes TemporaryData already exists and
-                // throws if it is null.
+                // As in CreateConnectSession, temporary data may be absent on a fresh session, so
+                // it is created here before use.
+                if(transaction.Session.TemporaryData == null)
+                {
+                    transaction.Session.TemporaryData = new GenericSystemData();
+                }
+
                 ConnectSession connectSession = (ConnectSession)transaction.Session.TemporaryData.GetBinauralValue("ConnectSession");
                 if(connectSession != null)
                 {
