@@ -110,9 +110,9 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
                     DoubleProdRegs currentStep = prodRegs.Single(e => e.Name == "CurrentStep");
 
                     // The instrument's adaptation is treated as complete once CurrentStep has
-                    // reached or passed EndStep. Only then is the finished run recorded and the
+                    // reached or passed a positive EndStep. Only then is the finished run recorded and the
                     // mode switched away from Auto.
-                    if (currentStep.Value >= endStep.Value)
+                    if (endStep.Value > 0.0 && currentStep.Value >= endStep.Value)
                     {
                         // AAM is 100% complete. Change state (5) from the specification N.N.
                         DoubleProdRegs startStep = prodRegs.Single(e => e.Name == "StartStep");
