@@ -99,7 +99,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager.Features.ConflictH
             }
 
             // The chain continues even when no TinnitusOnOff trimmer was found.
-            this.NextResolver.ResolveConflict(
+            this.NextResolver?.ResolveConflict(
                 sessionData,
                 new Sideable<Trimmer[]> { Left = filteredConflicts.Left.ToArray(), Right = filteredConflicts.Right.ToArray() },
                 resolutionSide
