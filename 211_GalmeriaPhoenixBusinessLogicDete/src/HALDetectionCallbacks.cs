@@ -360,10 +360,10 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
                 .Select(x => x.Port)
                 .ToArray();
 
-            // Null connection states are not filtered here, unlike in GetConnectionInstruments.
+            // Null connection states are skipped, as in GetConnectionInstruments.
             return partialInstrumentSerials.Any() && mediumConnectionSession.ConnectionState
                 .ValuesForSides(sessionData.InstrumentSelection.StrictSides())
-                .Any(connectionState => partialInstrumentSerials.Contains(connectionState.CommunicationPort));
+                .Any(connectionState => connectionState != null && partialInstrumentSerials.Contains(connectionState.CommunicationPort));
         }
 
         private static void ChangeDetectingWithAutoConnectStatusToDisconnected(MediumConnectionSession mediumConnectionSession)
@@ -699,7 +699,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
                             DemoFlexPossibleInternalModels = sideSelection.DemoFlexPossibleInternalModels,
                             SmartSpeakerModuleData = sideSelection.SmartSpeakerModuleData,
                             BrandedStyleName = sideSelection.BrandedInstrumentStyleName,
-                            InstrumentSupportedByCurrentFSVersion = DetectionHelper.IsInstrumentSupportedByCurrentVersionOfFittingSoftware(session.FittingSoftwareVersion, detectedInstruments.Value(side).MinimumFittingSoftwareVersion),
+                            InstrumentSupportedByCurrentFSVersion = DetectionHelper.IsInstrumentSupportedByCurrentVersionOfFittingSoftware(session.FittingSoftwareVersion, detectedInstruments.Value(side)?.MinimumFittingSoftwareVersion),
                         };
                         this.Log().Debug("{0}: HI with serial {1} reported as detected on {2}", nameof(IfBleReportAlreadyConnectedInstruments), detectInformation.SerialNumber, side);
                         callbacks.RaiseInstrumentDetected(mediumConnection.FittingSessionId, detectInformation);
