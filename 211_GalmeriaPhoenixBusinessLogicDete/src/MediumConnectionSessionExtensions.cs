@@ -150,10 +150,10 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
                     (sideConnectionState.ConnectionStatus == BusinessLogic.InstrumentConnectionStatus.InstrumentDisconnected &&
                     sideConnectionState.ConnectConflicts?.Any() == true));
 
-                if (isNotConnecting)
+                if (isNotConnecting && connectInfo.HasBoth())
                 {
-                    // connectInfo.Left and Right are read here; if sides was narrowed to one side
-                    // this can hit a missing entry.
+                    // connectInfo.Left and Right are read here; they are merged only when both
+                    // sides were extracted.
                     InstrumentPersistenceStatus leftOverallStatus = GetOverallStatus(connectInfo.Left.PersistenceStatus, connectInfo.Right.PersistenceStatus);
                     InstrumentPersistenceStatus rightOverallStatus = GetOverallStatus(connectInfo.Right.PersistenceStatus, connectInfo.Left.PersistenceStatus);
 
