@@ -146,16 +146,25 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
 
             // Instruments are disconnected before the medium is released, since release follows
             // only after they are detached.
-            if (connectionState.Any())
+            try
             {
-                await this.connectEngine.DisconnectInstruments(
-                        mediumConnectionSessionTransaction.Session,
-                        false)
+                if (connectionState.Any())
+                {
+                    await this.connectEngine.DisconnectInstruments(
+                            mediumConnectionSessionTransaction.Session,
+                            false)
+                        .ConfigureAwait(false);
+                }
+
+                await this.connectEngine.ReleaseMedium(mediumConnectionSessionTransaction.Session, this.halCallbacks)
                     .ConfigureAwait(false);
             }
-
-            await this.connectEngine.ReleaseMedium(mediumConnectionSessionTransaction.Session, this.halCallbacks)
-                .ConfigureAwait(false);
+            catch
+            {
+                mediumConnectionSessionTransaction.Rollback();
+                mediumConnectionSessionTransaction.Dispose();
+                throw;
+            }
 
             // Rollback and dispose precede the delete so the old record is not held open by this
             // transaction while it is removed.
