@@ -79,7 +79,7 @@ internal class SelectNewFittingHandler : SelectSessionSettingsBase
 
             // A detached side or a connect after an upgrade needs the configuration held before
             // the selection was updated copied into the session for this side.
-            if (mediumConnectionSession.ConnectionState.Value(side).ConnectConflicts.Contains(ConnectConflictType.SessionHasDetachedSide) ||
+            if (mediumConnectionSession.ConnectionState.Value(side).ConnectConflicts?.Contains(ConnectConflictType.SessionHasDetachedSide) == true ||
                 IsConnectAfterUpgradeScenario(sessionData))
             {
                 SelectionEngine.CopyInstrumentConfiguration(
