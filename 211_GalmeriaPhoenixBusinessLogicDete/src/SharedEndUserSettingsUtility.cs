@@ -329,9 +329,13 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager
                         return true;
                     }
 
-                    // Rows are compared only up to the left matrix's row count. A longer right
-                    // matrix with the same leading rows counts as equal, and a shorter one throws
-                    // IndexOutOfRangeException.
+                    // Matrices with different row counts are unequal. Otherwise the rows are
+                    // compared in order.
+                    if (matrixDoubleProperty.Value.Length != doubleArray.Length)
+                    {
+                        return false;
+                    }
+
                     for (int i = 0; i < matrixDoubleProperty.Value.Length; i++)
                     {
                         if (!matrixDoubleProperty.Value[i].SequenceEqual(doubleArray[i]))
