@@ -364,6 +364,7 @@ namespace Galmeria.Phoenix.BusinessLogic.EventBroker
         [OperationContract(IsOneWay = true)]
         void AutoFitProbeGuideStatus(string fittingSessionId, StrictSide? side, bool isMeasuring, bool isFaulted);
 
+        [OperationContract(IsOneWay = true)]
         void AutoFitProbeGuideValue(string fittingSessionId, double distance, bool isPlacementCorrect);
 
         #endregion AutoFit events
