@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Syrora.AudiologyService;
 // using Syrora.AudiologyService.Contracts.BusinessLogicTypes;
@@ -61,7 +62,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
         /// <summary>
         /// Returns measured insertion gain minus simulated gain, clipped per frequency to the
         /// configured limit. Only one aided curve may match the input level; SingleOrDefault throws
-        /// on several, and with none the aided gain and the result depend on the null paths below.
+        /// on several, and with none the correction is null.
         /// </summary>
         public Spectrum CalculateCorrection(SessionData session, StrictSide side, int inputLevel = 65)
         {
@@ -69,6 +70,12 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
             var afg65Curve = AutoFitEngine.GetAidedInsertionGainCurves(session,
                 new AutoFitCurveDefinition(side, new[] { (double)inputLevel }, AutoFitAidedCurveType.Response))
                 .SingleOrDefault();
+
+            if (afg65Curve == null)
+            {
+                this.Log().Warn(FormattableString.Invariant($"{SensorName} - {nameof(CalculateCorrection)}: no aided curve at input level {inputLevel} side: {side}."));
+                return null;
+            }
 
             var unaidedGainSpectrum = CalculateUnaidedGain(unaidedCurve);
             var aidedGainSpectrum = CalculateAidedGain(afg65Curve);
@@ -156,6 +163,11 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
         /// </summary>
         public bool IsCorrectionValid(Spectrum correction)
         {
+            if (correction == null)
+            {
+                return false;
+            }
+
             var limit = 0;
             if (correction.GetValue(500) <= -10)
             {
@@ -251,7 +263,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
             }
 
             var standardFrequencies = AudiologicalConstants.StandardSpecificationFrequencies;
-            var limits = configurationDocument.Element("DefaultCorrectionLimit").Value.Split(' ').Select(p => Convert.ToDouble(p));
+            var limits = configurationDocument.Element("DefaultCorrectionLimit").Value.Split(' ').Select(p => Convert.ToDouble(p, CultureInfo.InvariantCulture));
 
             // A length mismatch is only logged; the mismatched spectrum is still returned and
             // later resampled in Clip.

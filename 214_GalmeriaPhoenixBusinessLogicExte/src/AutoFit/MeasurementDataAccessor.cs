@@ -166,7 +166,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
         {
             var autoFit = GetTemporarySession<AutoFitState>(sessionData);
             sessionData.ClientData.ClinicalPatient.RealEarData.Value(side).Correction = correction;
-            autoFit.Correction.Assign(side, correction.Copy());
+            autoFit.Correction.Assign(side, correction?.Copy());
         }
 
         // Only session state changes here. The patient record gets the correction later, through
