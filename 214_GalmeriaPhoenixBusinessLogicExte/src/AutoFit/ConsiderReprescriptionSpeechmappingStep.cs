@@ -39,6 +39,7 @@ internal class ConsiderReprescriptionSpeechmappingStep : IMeasurementStep
 
     public void Perform()
     {
+        SessionData represcribedSession = null;
         SessionHelpers.CommitTransaction(
             sessionStorage, actionQueue, fittingSessionId,
             tx =>
@@ -52,13 +53,19 @@ internal class ConsiderReprescriptionSpeechmappingStep : IMeasurementStep
                 if (sidesToReprescribe.Any())
                 {
                     ReprescribeForSpeechmapping(tx.Session, sidesToReprescribe);
+                    represcribedSession = tx.Session;
                 }
             });
+
+        if (represcribedSession != null)
+        {
+            eventBroker.Value.InstrumentSettingsRequerySuggested(represcribedSession.SessionId);
+        }
     }
 
     /// <summary>
-    /// Writes each represcribed unit directly into the session's program registers, then tells the
-    /// UI to reload instrument settings.
+    /// Writes each represcribed unit directly into the session's program registers; the UI is told
+    /// to reload instrument settings once the transaction has committed.
     /// </summary>
     private void ReprescribeForSpeechmapping(SessionData sessionData,  StrictSide[] sides)
     {
@@ -68,7 +75,5 @@ internal class ConsiderReprescriptionSpeechmappingStep : IMeasurementStep
             // represcription.
             sessionData.HISystemConfiguration.HIProdRegs.Value(gainUnit.Side)[gainUnit.ProgramId].ProgramUnits[gainUnit.Index] = gainUnit.Unit;
         }
-
-        eventBroker.Value.InstrumentSettingsRequerySuggested(sessionData.SessionId);
     }
 }
