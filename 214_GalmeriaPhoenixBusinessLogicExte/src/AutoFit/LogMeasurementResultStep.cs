@@ -85,7 +85,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
                     // aided and 10 dB unaided log 20 dB.
                     var rig65Subject = rig?.RemOutput?.Values.Copy();
                     rig65Subject?.Subtract(rig.RemInput?.MainSignal.Values);
-                    rig65Subject.Subtract(rig65Stat);
+                    rig65Subject?.Subtract(rig65Stat);
 
                     this.Log().Sensor(rig65Subject,
                      "AutoFitManager",
