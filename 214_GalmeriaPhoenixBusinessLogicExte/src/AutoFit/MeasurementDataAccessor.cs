@@ -187,7 +187,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
         // each side whose REAG correction is removed.
         public ReprescriptionCases RemoveCorrections(SessionData sessionData)
         {
-            Sideable<bool> needReprescribe = new Sideable<bool> { Left = this.HasAutoFitResults(sessionData), Right = this.HasAutoFitResults(sessionData) };
+            Sideable<bool> needReprescribe = new Sideable<bool> { Left = HasAutoFitResults(sessionData, StrictSide.Left), Right = HasAutoFitResults(sessionData, StrictSide.Right) };
             ReprescriptionCases represcriptionCases = new ReprescriptionCases()
             {
                 Represcriptions = new[]
