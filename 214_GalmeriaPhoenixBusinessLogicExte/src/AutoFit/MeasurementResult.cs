@@ -21,12 +21,14 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
         /// Null until aided data has been recorded; readers must handle a null container as well as
         /// null sides.
         /// </summary>
+        [DataMember]
         public Sideable<AidedMeasuringData> AidedMeasuringData { get; set; }
 
         /// <summary>
         /// Initialised so both sides start as not measuring and the property is never null on a new
         /// instance.
         /// </summary>
+        [DataMember]
         public Sideable<bool> SidesInProgress { get; set; } = new Sideable<bool>();
 
         /// <inheritdoc />
