@@ -837,12 +837,12 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
             if (state.AutoFitInitialPrintDataSnapshot.Value(side) != null)
             {
                 // This copy holds the current values that must survive, because currentPrintData
-                // is about to point at the snapshot object.
+                // is about to point at a copy of the snapshot.
                 var currentFittingData = currentPrintData.Copy();
 
-                // The snapshot object itself is stored as the live print data, and the fields
+                // A copy of the snapshot is stored as the live print data, and the fields
                 // below are written onto it.
-                currentPrintData = initialSnapshotPrintData;
+                currentPrintData = initialSnapshotPrintData.Copy();
 
                 currentPrintData.IsManualMeasurementSelected = currentFittingData.IsManualMeasurementSelected;
                 currentPrintData.IsManualMeasurementDone = currentFittingData.IsManualMeasurementDone;
