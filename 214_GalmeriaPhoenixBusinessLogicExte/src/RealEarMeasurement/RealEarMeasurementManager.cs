@@ -245,7 +245,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.RealEarMeasu
 		private static T Deserialize<T>(string serializedObject)
 		{
 			// Missing or blank configuration gives default(T), which is null for the trimmer
-			// arrays; callers then pass null on to the helpers.
+			// arrays; the trimmer getters turn that into an empty array.
 			if (string.IsNullOrWhiteSpace(serializedObject))
 			{
 				return default;
@@ -266,7 +266,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.RealEarMeasu
 				nameof(RealEarMeasurementManager),
 				ConfigurableTrimmersKey).ToString();
 			var configurableTrimmers = Deserialize<ConfigurableRemTrimmer[]>(configurationDocument);
-			return configurableTrimmers;
+			return configurableTrimmers ?? Array.Empty<ConfigurableRemTrimmer>();
 		}
 
 		private ConstantRemTrimmer[] GetConstantTrimmers()
@@ -279,7 +279,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.RealEarMeasu
 				nameof(RealEarMeasurementManager),
 				ConstanttTrimmersKey).ToString();
 			var constantTrimmers = Deserialize<ConstantRemTrimmer[]>(configurationDocument);
-			return constantTrimmers;
+			return constantTrimmers ?? Array.Empty<ConstantRemTrimmer>();
 		}
 
 		private bool TryGetSessionForWrite(string fittingSessionId, out ISessionDataTransaction transaction)
