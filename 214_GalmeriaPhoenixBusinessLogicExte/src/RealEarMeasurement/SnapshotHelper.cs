@@ -72,6 +72,7 @@ internal class SnapshotHelper : ISnapshotHelper, ILoggable
             Data = dataToStore
         };
 
+        existingValues.RemoveAll(x => x.Name == remSnapshotTypeName);
         existingValues.Add(value);
 
         sessionData.TemporaryData.BinauralValues = existingValues.ToArray();
