@@ -148,17 +148,17 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
                 RECDMeasurementSetup.Foamtip_Closed
             };
             // Earpiece and type each remove the two setups they rule out; only when both are known
-            // does exactly one remain. Example: "earmold" leaves the two foamtip setups, then
-            // "ha2recd" leaves Foamtip_Closed.
+            // does exactly one remain. Example: "earmold" leaves the two earmold setups, then
+            // "ha2recd" leaves Earmold_Closed.
             switch (padding)
             {
                 case "earmold":
-                    recdMeasurementSetups.Remove(RECDMeasurementSetup.Earmold_Open);
-                    recdMeasurementSetups.Remove(RECDMeasurementSetup.Earmold_Closed);
-                    break;
-                case "foamtip":
                     recdMeasurementSetups.Remove(RECDMeasurementSetup.Foamtip_Open);
                     recdMeasurementSetups.Remove(RECDMeasurementSetup.Foamtip_Closed);
+                    break;
+                case "foamtip":
+                    recdMeasurementSetups.Remove(RECDMeasurementSetup.Earmold_Open);
+                    recdMeasurementSetups.Remove(RECDMeasurementSetup.Earmold_Closed);
                     break;
             }
 
@@ -266,9 +266,9 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
         {
             if (current == null && other == null)
                 return true;
-            // Reaching here with current non-null means other may still be null; only when current
-            // is null and other is not does the first test answer false.
-            if (current == null || (current.Data == null && other.Data != null) || (current.Data != null && other.Data == null))
+            // Reaching here, at most one of the two is null; when either is null the first test
+            // answers false.
+            if (current == null || other == null || (current.Data == null && other.Data != null) || (current.Data != null && other.Data == null))
             {
                 return false;
             }
