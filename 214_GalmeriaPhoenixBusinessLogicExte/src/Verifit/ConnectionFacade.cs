@@ -91,14 +91,15 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
         {
             // Iterates over a copy so callbacks that queue new mute requests do not change the
             // list being enumerated.
-            foreach (var action in pendingActionsMuteChanged[isInstrumentMuted].ToArray())
+            var actions = pendingActionsMuteChanged[isInstrumentMuted].ToArray();
+
+            // Clearing before the loop keeps callbacks a running action adds for the same state.
+            pendingActionsMuteChanged[isInstrumentMuted].Clear();
+
+            foreach (var action in actions)
             {
                 action();
             }
-
-            // Clearing after the loop also drops callbacks a running action added for the same
-            // state.
-            pendingActionsMuteChanged[isInstrumentMuted].Clear();
         }
 
         public void ConnectionStateChanged(string sessionId, string port, ConnectionState connectionState)
