@@ -165,8 +165,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
                 var avgMeasurements = GetAvg65DbMeasurements(measurementResults, configuration.Sides, false);
                 var gainAdjusterOutput = SetInstrumentGainToTarget(sessionDataContext, avgMeasurements, false);
 
-                // A pinched tube on either side stops here. Gain has already been set by the
-                // adjuster and the curves are published, but no validation measurement starts, the
+                // A pinched tube on either side stops here. The adjuster's gain change is not
+                // kept and the curves are published, but no validation measurement starts, the
                 // parameters stay in place, and no finished state is raised.
                 if (gainAdjusterOutput.PinchedTubeDetected.Left || gainAdjusterOutput.PinchedTubeDetected.Right)
                 {

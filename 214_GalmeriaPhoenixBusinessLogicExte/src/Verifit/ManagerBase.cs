@@ -138,9 +138,9 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
                 transaction.Commit();
             }
 
-            // Trimmer and response events are raised even when the transaction was not committed,
-            // so listeners may be told of changes that were rolled back.
-            if (adjustOutput.TrimmerActionResult != null)
+            // Trimmer and response events are raised only when the transaction was committed,
+            // so listeners are not told of changes that were rolled back.
+            if ((useMeasurementWithWarnings || !hasHighFrequencyIssue) && adjustOutput.TrimmerActionResult != null)
             {
                 RaiseTrimmerEvents(sessionDataContext.FittingSessionId, adjustOutput.TrimmerActionResult);
             }
