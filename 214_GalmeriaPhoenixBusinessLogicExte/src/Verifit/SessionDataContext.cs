@@ -953,7 +953,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
 
         private void RemoveMeasurementResults()
         {
-            SessionData.TemporaryData.RemoveBinauralValue("HistoricalMeasurements");
+            SessionData.TemporaryData?.RemoveBinauralValue("HistoricalMeasurements");
         }
     }
 }
