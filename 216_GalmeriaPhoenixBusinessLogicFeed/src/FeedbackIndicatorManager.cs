@@ -75,11 +75,11 @@ internal class FeedbackIndicatorManager : IFeedbackIndicatorManager, ILoggable, 
         {
             StrictSide[] strictSides = { StrictSide.Left, StrictSide.Right };
 
+            // Stopping first resets each side and unsubscribes once both are stopped, so a
+            // restart never leaves a second subscription or a stale pause flag behind.
+            strictSides.ForEach(side => StopRiskMeasurement(fittingSessionId, side));
             strictSides.ForEach(side =>
             {
-                // Stopping first resets each side and unsubscribes once both are stopped, so a
-                // restart never leaves a second subscription or a stale pause flag behind.
-                StopRiskMeasurement(fittingSessionId, side);
                 communicationState.IsPaused.Assign(side, startAsPaused);
                 communicationState.IsStopped.Assign(side, false);
             });
@@ -195,13 +195,13 @@ internal class FeedbackIndicatorManager : IFeedbackIndicatorManager, ILoggable, 
 
         // The configuration is read on every cycle, so an edited local file takes effect on the
         // next cycle.
-        var configuration = feedbackIndicatorManagerConfigurator.GetConfiguration();
+        var configuration = ReleasePermitOnError(strictSide, () => feedbackIndicatorManagerConfigurator.GetConfiguration());
         var delayMs = configuration.PostExecutionDelayMs;
             
 
         ScheduleJobBase<EventArgs> delayJob = new DelayJob(fittingSessionId, delayMs);
 
-        var parameters = indicatorExecutionParameters.GetParameters(fittingSessionId, strictSide);
+        var parameters = ReleasePermitOnError(strictSide, () => indicatorExecutionParameters.GetParameters(fittingSessionId, strictSide));
         if (parameters == null)
         {
             // got no parameters, cannot do anything
@@ -262,6 +262,19 @@ internal class FeedbackIndicatorManager : IFeedbackIndicatorManager, ILoggable, 
         };
 
         delayJob.Execute();
+    }
+
+    private T ReleasePermitOnError<T>(StrictSide side, Func<T> lookup)
+    {
+        try
+        {
+            return lookup();
+        }
+        catch
+        {
+            semaphores.Value(side).Release();
+            throw;
+        }
     }
 
     private bool CanExecuteIndicatorMeasurementJob(string fittingSessionId, StrictSide side, out bool shouldRetry)
