@@ -156,11 +156,12 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
         }
 
         /// <summary>
-        /// Leaves modifiedSessionData set, so Dispose still throws after a rollback of changed
+        /// Clears modifiedSessionData, so Dispose does not throw after a rollback of changed
         /// data.
         /// </summary>
         public void Rollback()
         {
+            modifiedSessionData = false;
             tx.Rollback();
         }
 
@@ -231,7 +232,8 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
             if (modifiedSessionData)
             {
                 // Thrown when changes were made but neither committed nor cleared; the transaction
-                // is then left undisposed.
+                // is disposed first.
+                tx.Dispose();
                 throw new Exception("There are modifications, after commiting transaction OR transaction was not commited.");
             }
 
