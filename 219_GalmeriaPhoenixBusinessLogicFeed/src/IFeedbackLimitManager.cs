@@ -60,10 +60,10 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackLimitManager
         /// WCF does not allow two operations with the same name by default, so these overloads need
         /// distinct operation names to be hosted.
         /// </summary>
-        [OperationContract(IsOneWay = true)]
+        [OperationContract(IsOneWay = true, Name = "SetRestorePointForPrograms")]
         void SetRestorePoint(string fittingSessionId, Sideable<ProgramSlot[]> programs);
 
-        [OperationContract(IsOneWay = true)]
+        [OperationContract(IsOneWay = true, Name = "RemoveRestorePointForPrograms")]
         void RemoveRestorePoint(string fittingSessionId, Sideable<ProgramSlot[]> programs);
 
         [OperationContract(IsOneWay = true)]
