@@ -167,9 +167,10 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager {
             if (useChipLock)
             {
                 // The lock check runs before the transaction's using block, so this early return
-                // does not dispose the write transaction.
+                // disposes the write transaction itself.
                 if (!this.CanAcquireLockForSides(fittingSessionId, sides))
                 {
+                    transaction.Dispose();
                     return;
                 }
             }
@@ -550,11 +551,30 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager {
         public void RemainingTimeChanged(string mediumSessionId, int remainingTime)
         {
             string fittingSessionId = this.mediumConnectionStorage.Value.FindSessionIdForMediumConnectionId(mediumSessionId);
-            // Unlike the other callbacks, this one is not queued. It writes the remaining time
-            // into data obtained for read, with no transaction and no commit.
-            SessionData sessionData = this.GetSessionForRead(fittingSessionId);
-            FeedbackMeasurementSystemData fmsd = this.GetFeedbackMeasurementSystemData(sessionData);
-            this.UpdateRemainingMeasurementTime(remainingTime, fmsd);
+            // Like the other callbacks, the remaining time is written later, inside the queued
+            // action, under a write transaction.
+            this.actionQueue.Value.QueueAction(fittingSessionId, () => this.RemainingTimeChangedAction(fittingSessionId, remainingTime), "RemainingTimeChanged");
+        }
+
+        private void RemainingTimeChangedAction(string fittingSessionId, int remainingTime)
+        {
+            ISessionDataTransaction transaction;
+            if (!this.TryGetSessionForWrite(fittingSessionId, out transaction))
+            {
+                return;
+            }
+
+            using (transaction)
+            {
+                FeedbackMeasurementSystemData fmsd = this.GetFeedbackMeasurementSystemData(transaction.Session);
+                if (fmsd == null)
+                {
+                    return;
+                }
+
+                this.UpdateRemainingMeasurementTime(remainingTime, fmsd);
+                transaction.Commit();
+            }
         }
 
         private static void ClearMeasurement(ISessionDataTransaction tx, FeedbackMeasurementSystemData fmsd, bool forceWhenAccepted)

@@ -31,6 +31,22 @@ public class FeedbackTests
     }
 
     /// <summary>
+    /// A feedback measurement asked for on a side whose chip lock another tool holds does not start, and leaves the session
+    /// free for the next change.
+    /// </summary>
+    [Fact]
+    public async Task AFeedbackMeasurementRefusedForALockedSideLeavesTheSessionWritable()
+    {
+        var host = await Composition.ConnectedFittingSessionAsync(SessionId, new Dictionary<(string, string), XElement>() { [("FeedbackMeasurementManager", "FeedbackMeasurementManager")] = ResponseTests.Shipped("FeedbackMeasurementManager", "FeedbackMeasurementManager") });
+        host.Get<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IChipLockService>().AcquireLock(SessionId, "OtherTool", StrictSide.Left);
+
+        host.Get<IFeedbackMeasurementManager>().Start(SessionId, [StrictSide.Left]);
+
+        Assert.True(host.Get<ISessionStorage>().TryGetSessionForWrite(SessionId, out var write));
+        write.Dispose();
+    }
+
+    /// <summary>
     /// A feedback path the instrument measured is converted to the critical gain limit (227's engine, as 220 converts each
     /// result) on the bands its hardware abstraction facade configuration names: per band, the gain less the peak loop gain
     /// (the soft gain simulated in the configured program plus the path); a path 10 dB weaker allows 10 dB more gain.
