@@ -89,9 +89,12 @@ namespace Galmeria.Phoenix.BusinessLogic.FeedbackMeasurementManager
             {
                 TrimmerParameter parameter = new TrimmerParameter(sessionData);
                 TrimmerLocator[] queryResult = trimmerEngine.QueryTrimmerLocator(parameter, resultQueries.ToArray());
-                // The engine's result is added unchecked here; GetTrimmers filters only null
+                // A null result from the engine counts as no match; GetTrimmers filters only null
                 // trimmers.
-                result.AddRange(queryResult);
+                if (queryResult != null)
+                {
+                    result.AddRange(queryResult);
+                }
             }
 
             return result;
