@@ -40,8 +40,11 @@ namespace Galmeria.Phoenix.BusinessLogic.FineTuningAssistant
             {
                 complaint.Solutions.RemoveAll(c => c.IsUnavailable.Value(side));
                 // Removing unavailable solutions may have removed the recommended one, so a
-                // replacement is promoted here.
-                EnsureRecommendedSolutionExist(complaint.Solutions);
+                // replacement is promoted here when any solution remains.
+                if (complaint.Solutions.Any())
+                {
+                    EnsureRecommendedSolutionExist(complaint.Solutions);
+                }
             }
         }
 
