@@ -56,6 +56,8 @@ internal class MatrixTrimmerProxy
         double[][] delta)
     {
         var possibleMatrixTrimmers = GetMatrixTrimmer(priorityTrimmerConfigurations, sessionData, sides);
+        if (possibleMatrixTrimmers is null)
+            return Enumerable.Empty<TrimmerActionResult>();
         var trimmerActionResult = ExecuteMatrixTrimmer(sessionData.SessionId, delta, fineTuningAssistantPath,
             possibleMatrixTrimmers!,
             new TrimmerParameter(sessionData));
@@ -89,8 +91,8 @@ internal class MatrixTrimmerProxy
                     return trimmers;
             }
         }
-        // Null when no set matches; Execute still passes this on to ExecuteMatrixTrimmer with the
-        // null-forgiving operator.
+        // Null when no set matches; Execute then returns no results without calling
+        // ExecuteMatrixTrimmer.
         return null;
     }
 
