@@ -57,7 +57,7 @@ namespace Galmeria.Phoenix.BusinessLogic.FineTuningAssistant
         var hashCode = TextId != null ? TextId.GetHashCode() : 0;
         // Multiply by 397 and XOR to mix the two fields. The unchecked block lets the arithmetic
         // wrap instead of throwing on overflow.
-        hashCode = (hashCode * 397) ^ (Parameters != null ? Parameters.GetHashCode() : 0);
+        hashCode = (hashCode * 397) ^ (Parameters != null ? Parameters.Aggregate(0, (h, p) => (h * 397) ^ (p != null ? p.GetHashCode() : 0)) : 0);
         return hashCode;
       }
     }
