@@ -92,9 +92,9 @@ namespace Galmeria.Phoenix.BusinessLogic.FineTuningAssistant
         hashCode = (hashCode * 397) ^ IsEnabled.GetHashCode();
         hashCode = (hashCode * 397) ^ (Type != null ? Type.GetHashCode() : 0);
         hashCode = (hashCode * 397) ^ (Priority != null ? Priority.GetHashCode() : 0);
-        hashCode = (hashCode * 397) ^ (TextIds != null ? TextIds.GetHashCode() : 0);
+        hashCode = (hashCode * 397) ^ (TextIds != null ? TextIds.Aggregate(0, (h, t) => (h * 397) ^ (t != null ? t.GetHashCode() : 0)) : 0);
         hashCode = (hashCode * 397) ^ (UndoTextId != null ? UndoTextId.GetHashCode() : 0);
-        hashCode = (hashCode * 397) ^ (UnavailableTextIds != null ? UnavailableTextIds.GetHashCode() : 0);
+        hashCode = (hashCode * 397) ^ (UnavailableTextIds != null ? UnavailableTextIds.Aggregate(0, (h, t) => (h * 397) ^ (t != null ? t.GetHashCode() : 0)) : 0);
         return hashCode;
       }
     }
