@@ -201,7 +201,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DemoFlex
                     // A missing description still gives an empty list, so callers never see a null
                     // TechLevelDetails. Logging may be null when no logger was injected.
                     if (description?.Properties == null) {
-                        Logging.Error($"Could not find technology level details for {pricePointDetail.InternalInstrumentModel}.");
+                        Logging?.Error($"Could not find technology level details for {pricePointDetail.InternalInstrumentModel}.");
                         pricePointDetail.TechLevelDetails = new List<TechLevelFeatureDetail>();
                     } else {
                         pricePointDetail.TechLevelDetails = description.Properties.Select(x => new TechLevelFeatureDetail { Name = x.Name, Description = x.Value }).ToList();
