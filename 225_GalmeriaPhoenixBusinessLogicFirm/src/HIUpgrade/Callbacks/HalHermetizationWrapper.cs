@@ -253,8 +253,8 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.Callba
             LogEntry("Initial sanity check passed");
 
             LogEntry("Starting operation");
-            // Only cancellation is observed here. A faulted operation task is not rethrown by this
-            // continuation.
+            // Cancellation is observed here. A faulted operation task passes its exception to the
+            // status source so the awaiting code does not wait forever.
             _ = operation().ContinueWith(t =>
             {
                 LogEntry("Operation continuation started.");
@@ -263,11 +263,26 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade.Callba
                     LogEntry($"Operation canceled");
                     cancelledSource.SetResult(new object());
                 }
+                else if (t.IsFaulted)
+                {
+                    LogEntry($"Operation faulted");
+                    newStatusSource.TrySetException(t.Exception.InnerExceptions);
+                }
             });
 
             // statusSource is read here rather than newStatusSource. Both are the same object
             // unless another thread replaced the field, and the final check below catches that.
-            var status = await statusSource.Task;
+            DeviceUpdateStatus status;
+            try
+            {
+                status = await statusSource.Task;
+            }
+            catch
+            {
+                Interlocked.CompareExchange(ref statusSource, null, newStatusSource);
+                Interlocked.CompareExchange(ref errorSource, null, newErrorSource);
+                throw;
+            }
             LogEntry($"Status received: {status}");
             bool result;
 
