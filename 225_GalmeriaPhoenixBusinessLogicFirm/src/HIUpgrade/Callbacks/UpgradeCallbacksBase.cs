@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Galmeria.Phoenix.ApplicationService.LoggingService;
@@ -24,12 +25,12 @@ internal abstract class UpgradeCallbacksBase : QueuedHalCallbacksBase
     /// Set on the Initial status. If Finalized arrives without it, the instrument state is left
     /// untouched.
     /// </summary>
-    private bool updateHasStarted;
+    private readonly Dictionary<StrictSide, bool> updateHasStarted = new Dictionary<StrictSide, bool>();
     /// <summary>
-    /// Starts as true so that a Finalized status arriving without an earlier Completed is not
-    /// counted as a success.
+    /// A side with no entry counts as failed, so that a Finalized status arriving without an
+    /// earlier Completed is not counted as a success.
     /// </summary>
-    private bool updateHasFailed = true;
+    private readonly Dictionary<StrictSide, bool> updateHasFailed = new Dictionary<StrictSide, bool>();
     /// <summary>
     /// One stopwatch per side, because both ears can upgrade within the same callback instance.
     /// </summary>
@@ -135,7 +136,7 @@ internal abstract class UpgradeCallbacksBase : QueuedHalCallbacksBase
             switch (upgradeStatus)
             {
                 case UpgradeStatus.Initial:
-                    updateHasStarted = true;
+                    updateHasStarted[side] = true;
                     break;
 
                 case UpgradeStatus.Started:
@@ -155,14 +156,14 @@ internal abstract class UpgradeCallbacksBase : QueuedHalCallbacksBase
                         CompletedAction(hiUpgradeSession, side);
                     }
 
-                    updateHasFailed = false;
+                    updateHasFailed[side] = false;
 
                     break;
 
                 // Finalized marks the instrument done either way. Success and the completion
                 // action require an earlier Completed, which cleared updateHasFailed.
                 case UpgradeStatus.Finalized:
-                    if (!updateHasStarted)
+                    if (!(updateHasStarted.TryGetValue(side, out bool hasStarted) && hasStarted))
                     {
                         break;
                     }
@@ -170,7 +171,7 @@ internal abstract class UpgradeCallbacksBase : QueuedHalCallbacksBase
                     instrument.IsUpgradeCompleted = true;
                     instrument.IsUpgradeStarted = false;
 
-                    if (updateHasFailed)
+                    if (!updateHasFailed.TryGetValue(side, out bool hasFailed) || hasFailed)
                     {
                         break;
                     }
