@@ -73,6 +73,32 @@ public partial class HearingAidFirmwareUpgradeTests
     }
 
     /// <summary>
+    /// The upgrade session closed by the user (the fitting session takes its programmer back; the session keeps only its id and
+    /// packages) and its hearing aid detected in it again on the wired programmer: the session has no programmer of its own
+    /// to release, so the detection opens one for it.
+    /// </summary>
+    [Fact]
+    public async Task AClosedUpgradeSessionDetectsItsHearingAidAgain()
+    {
+        using var installation = await InstallAsync();
+        var (host, server, instrument) = (installation.Host, installation.Server, installation.Instrument);
+        var upgrade = host.Get<IHiUpgradeSessionInformationProvider>().SessionId;
+        var support = host.Get<IInstrumentFirmwareUpgradeSupport>();
+        await host.Get<IHiFirmwareUpgradeManager>().StartUpgradeSessionForDetected(DetectConnectTests.SessionId, upgrade, "detect-1", UpgradeScope.FirmwareUpgrade, false, default, new Sideable<string> { Left = instrument.Serial }, false, CancellationToken.None);
+        support.StartByDetecting(UpgradeCommunicationMedium.HiproUsb);
+        await host.Get<IActionQueue>().WaitForPendingActionsAsync(upgrade);
+        var sessions = host.Get<IHiUpgradeSessionStorage>();
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => !server.Requests.IsEmpty && sessions.GetHiUpgradeSessionForRead(upgrade).Instruments.Left?.IsDetectionCompleted == true);
+
+        support.CloseUpgradeSession();
+        Assert.Null(sessions.GetHiUpgradeSessionForRead(upgrade).MediumSessionId);
+        support.StartByDetecting(UpgradeCommunicationMedium.HiproUsb);
+        await host.Get<IActionQueue>().WaitForPendingActionsAsync(upgrade);
+
+        Assert.NotNull(sessions.GetHiUpgradeSessionForRead(upgrade).MediumSessionId);
+    }
+
+    /// <summary>
     /// A wireless-capable instrument (its platform has a primary and a maintenance application) taken into an online upgrade
     /// session of its same firmware: the session asks for its package through the online data engine (810's client of the
     /// update service) and reads it as an available update. The offline engine answers from the packages kept in the

@@ -106,9 +106,11 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade
             var scope = upgradeSession.Scope;
 
             // The previous medium of this upgrade session is released before a new one is opened.
-            // MediumSessionId must not be null or empty here, or ReleaseUpgradeMediumConnection
-            // throws.
-            await ReleaseUpgradeMediumConnection(upgradeSession.MediumSessionId).ConfigureAwait(false);
+            // A session without a MediumSessionId has no previous medium to release.
+            if (!string.IsNullOrEmpty(upgradeSession.MediumSessionId))
+            {
+                await ReleaseUpgradeMediumConnection(upgradeSession.MediumSessionId).ConfigureAwait(false);
+            }
 
             var medium1 = await hiConnectionManagerProxy.Value.OpenMediumSession(upgradeSessionId, medium, applicationVersion).ConfigureAwait(false);
 
