@@ -212,8 +212,8 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager
                 return;
             }
 
-            // When the status is Success but the zip data is invalid, no notification is sent at
-            // all. Only a non-success status produces FirmwareUpgradeIsNotAvailable.
+            // When the status is Success but the zip data is invalid, or the status is not
+            // Success, FirmwareUpgradeIsNotAvailable is sent.
             if (requestResult.ResponseStatus == CloudResponseStatus.Success)
             {
                 var result = requestResult.Result;
@@ -236,6 +236,8 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager
                         }));
                     return;
                 }
+
+                NotificationCallbacksFactory(fittingSessionId, side).FirmwareUpgradeIsNotAvailable();
             }
             else
             {
