@@ -145,13 +145,17 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             var batteryChargingState = new Sideable<BatteryChargingState>();
             var anySideRead = false;
             
-            // Both sides are always visited. A side that was not requested has a null task, which
-            // is replaced by a default state, so it still counts as read.
+            // Both sides are always visited. A side that was not requested has a null task and is
+            // skipped, so it is not counted as read.
             foreach (var side in new[] { StrictSide.Left, StrictSide.Right })
             {
                 try
                 {
-                    var getBatteryChargingStateTask = getBatteryChargingStateTasks.Value(side) ?? Task.FromResult(new BatteryChargingState());
+                    var getBatteryChargingStateTask = getBatteryChargingStateTasks.Value(side);
+                    if (getBatteryChargingStateTask == null)
+                    {
+                        continue;
+                    }
                     // Only cancellation is caught here. Any other fault from one side propagates
                     // and drops the result for both sides.
                     await getBatteryChargingStateTask.ConfigureAwait(false);
@@ -224,8 +228,20 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
                 return;
             }
             
-            // This replaces the whole per-side state object, including sides that were defaulted
-            // because they were not requested.
+            // This replaces the whole per-side state object. Sides that were not read keep their
+            // stored state.
+            var storedBatteryChargingState = mediumConnectionSession.BatteryChargingState;
+            if (storedBatteryChargingState != null)
+            {
+                foreach (var side in new[] { StrictSide.Left, StrictSide.Right })
+                {
+                    if (batteryChargingState.Value(side) == null)
+                    {
+                        batteryChargingState.Assign(side, storedBatteryChargingState.Value(side));
+                    }
+                }
+            }
+
             mediumConnectionSession.BatteryChargingState = batteryChargingState;
         }
 
