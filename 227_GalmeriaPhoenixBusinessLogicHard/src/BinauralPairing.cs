@@ -133,11 +133,11 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
                     .FirstOrDefault(u => u.Name == BinauralPairingName)
             };
             // If either side lacks a BinauralPairing unit the two cannot be near-link paired, so
-            // the side that has one is reset to the unpaired state. StrictSides().First() throws
-            // when neither side has the unit.
+            // the side that has one is reset to the unpaired state. When neither side has the
+            // unit nothing is changed.
             if (!unit.HasBoth())
             {
-                return this.RemoveNearLinkPairing(sessionData,
+                return unit.StrictSides().Any() && this.RemoveNearLinkPairing(sessionData,
                     unit.StrictSides().First());
             }
 
