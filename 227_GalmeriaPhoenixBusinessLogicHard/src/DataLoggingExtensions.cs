@@ -5,6 +5,7 @@
 #pragma warning disable WOR200
 
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -240,12 +241,15 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             }
         }
 
+        private static readonly ConcurrentDictionary<Type, XmlSerializer> SerializerCache =
+            new ConcurrentDictionary<Type, XmlSerializer>();
+
         public static string SerializeObject<T>(this T toSerialize)
         {
             // Uses the runtime type rather than T, so derived types serialize with their own
             // members. The extra types let the serializer handle these property subtypes when they
-            // appear in base-typed members.
-            var xmlSerializer = new XmlSerializer(toSerialize.GetType(),
+            // appear in base-typed members. One serializer is kept per runtime type.
+            var xmlSerializer = SerializerCache.GetOrAdd(toSerialize.GetType(), type => new XmlSerializer(type,
                                                   new[]
                                                   {
                                                       typeof(StringProperty),
@@ -261,7 +265,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
                                                       typeof(VectorIntProperty),
                                                       typeof(MatrixIntProperty),
                                                       typeof(VectorStringProperty)
-                                                  }); // Intentionally didn't use the Xml-helper in Galmeria.Phoenix.Core, because we wanted to be sure to be able to deserialize
+                                                  })); // Intentionally didn't use the Xml-helper in Galmeria.Phoenix.Core, because we wanted to be sure to be able to deserialize
 
             using (var textWriter = new StringWriter())
             {
