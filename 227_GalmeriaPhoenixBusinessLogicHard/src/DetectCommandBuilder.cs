@@ -7,9 +7,9 @@ using Galmeria.Phoenix.BusinessLogic.HIConnection;
 namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 {
     /// <summary>
-    /// Singleton: one shared pending command set, so concurrent builders would mix their commands.
+    /// Not a singleton: each importer gets its own pending command set, so builders do not mix their commands.
     /// </summary>
-    [Export(typeof(IDetectCommandBuilder), IsSingleton = true)]
+    [Export(typeof(IDetectCommandBuilder), IsSingleton = false)]
     public class DetectCommandBuilder : IDetectCommandBuilder
     {        
         private readonly DetectCatalog detectCatalog;
