@@ -56,10 +56,17 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
                 // instrument after the update.
                 await deviceUpdateManager.EndUpdateSessionAsync(mediumSessionId, port, token, keepSopiSession ? TargetConnectionOption.KeepSopiSession : TargetConnectionOption.ReconnectToHi).ConfigureAwait(false);
             }
+            catch (Exception)
+            {
+                // A failed end raises no end status, so the stored wrapper is unsubscribed here.
+                wrappedDeviceUpdateCallbacks.GetOrAddHalWrappedCallback((mediumSessionId, port), null)?.UnsubscribeFromEvents(deviceUpdateManager);
+
+                throw;
+            }
             finally
             {
-                // The stored wrapper is dropped even if ending fails; its events are not
-                // unsubscribed here.
+                // The stored wrapper is dropped even if ending fails. After a successful end it
+                // unsubscribes itself once the end status has been delivered.
                 wrappedDeviceUpdateCallbacks.RemoveWrappedCallback((mediumSessionId, port));
             }
         }

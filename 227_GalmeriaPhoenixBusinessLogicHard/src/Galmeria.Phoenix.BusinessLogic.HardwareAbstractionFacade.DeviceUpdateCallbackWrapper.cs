@@ -126,10 +126,10 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         {
             if (this.mediumSessionId == e.MediumSessionId && this.port == e.Port)
             {
-                // The callback runs before unsubscribing, so the Completed status itself is still
-                // delivered. Afterwards no further events arrive.
+                // The callback runs before unsubscribing, so the Completed or TerminatingUpdate
+                // status itself is still delivered. Afterwards no further events arrive.
                 this.deviceUpdateCallbacks.UpdateStatusChanged(e.MediumSessionId, e.Port, e.Status.ToPhoenixType().Value);
-                if (e.Status == DeviceUpdateStatus.Completed)
+                if (e.Status == DeviceUpdateStatus.Completed || e.Status == DeviceUpdateStatus.TerminatingUpdate)
                 {
                     // This uses the manager stored by the last SubscribeToEvents call.
                     UnsubscribeFromEvents(this.deviceUpdateManager);
