@@ -95,7 +95,7 @@ public class ProgramConfiguration : ProgramConfigurationData
         if (base.IsGeneralProgram)
         {
             // Picks the first selectable rationale; stays null when none is selectable.
-            SelectedRationale = Rationales?.Items.FirstOrDefault((UIDataItem x) => x.Id == ProgramRationales.FirstOrDefault((Rationale y) => y.IsSelectable.Value)?.Name);
+            SelectedRationale = Rationales?.Items.FirstOrDefault((UIDataItem x) => x.Id == ProgramRationales.FirstOrDefault((Rationale y) => y.IsSelectable?.Value == true)?.Name);
         }
     }
 
@@ -152,7 +152,7 @@ public class ProgramConfiguration : ProgramConfigurationData
             hierarchicalUIData.Items.Add(new UICommand(delegate
             {
                 SelectRationale(rationale.Name);
-            }, () => rationale?.IsSelectable.Value ?? true)
+            }, () => rationale == null || (rationale.IsSelectable?.Value ?? false))
             {
                 LabelKey = "String.Common.Rationale." + rationale.Name,
                 Id = rationale.Name,
@@ -171,7 +171,7 @@ public class ProgramConfiguration : ProgramConfigurationData
     private static string GetToolTipKeyForRationale(Rationale rationale)
     {
         // A tooltip is given only for rationales blocked by the free-field 90-degree limit.
-        if (rationale == null || rationale.IsSelectable.Reason != RationaleLimitation.FreeField90Deg)
+        if (rationale == null || rationale.IsSelectable?.Reason != RationaleLimitation.FreeField90Deg)
         {
             return null;
         }
