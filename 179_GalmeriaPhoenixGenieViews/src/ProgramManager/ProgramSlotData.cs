@@ -572,7 +572,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
             foreach (var rationale in sortedRationales)
             {
                 Rationales.Items.Add(new UICommand(() => SelectRationale(rationale.Name),
-                                                   () => rationale?.IsSelectable.Value ?? true)
+                                                   () => rationale == null || (rationale.IsSelectable?.Value ?? false))
                 {
                     LabelKey = "String.Common.Rationale." + rationale.Name,
                     Id = rationale.Name,
@@ -604,7 +604,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
 
         private static string GetToolTipKeyForRationale(Rationale rationale)
         {
-            if (rationale?.IsSelectable.Reason == RationaleLimitation.NotSelectableBecauseOfFreeField90Deg)
+            if (rationale?.IsSelectable?.Reason == RationaleLimitation.NotSelectableBecauseOfFreeField90Deg)
             {
                 return "String.ProgramManager.Program.NotSelectable.FreeField90Deg.Description";
             }
