@@ -292,7 +292,9 @@ namespace Galmeria.Phoenix.GenieViews.VerifitStep3
         /// </summary>
         protected override void UnsubscribeFromEvents()
         {
-            if (this.IsActive)
+            // OnDeactivate runs after IsActive is already false, so a step that was activated
+            // also runs this body and releases its handlers.
+            if (this.IsActive || this.WasActivated)
             {
                 base.UnsubscribeFromEvents();
                 this.UnsubscribeFromEvent<AudiogramChangedEvent>(this.OnAudiogramChanged);
