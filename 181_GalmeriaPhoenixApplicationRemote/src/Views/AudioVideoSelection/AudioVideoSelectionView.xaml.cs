@@ -47,8 +47,8 @@ namespace Galmeria.Phoenix.Application.RemoteAssistance.Views.AudioVideoSelectio
          UnsubscribeFromViewModelEvents();
 
          viewModel = (AudioVideoSelectionViewModel)e.NewValue;
-         // This handler is added on every DataContext change and never removed, so each switch
-         // adds another subscription.
+         // The handler is removed before being added, so it runs once per navigation.
+         webView.NavigationCompleted -= WebView_NavigationCompleted;
          webView.NavigationCompleted += WebView_NavigationCompleted;
 
          InitializeWebView();
