@@ -331,7 +331,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
             // unchanged. Phases are dropped because the reference is magnitude only.
             mainSignal = (inputSignal.MainSource == InputSource.Microphone)
                     ? inputSignal.MainSignal + concreteModel.RemReferenceGain
-                    : inputSignal.MainSignal; // no gain for mic inlet or simple coil
+                    : (AcousticalSignal)inputSignal.MainSignal?.Copy(); // no gain for mic inlet or simple coil
             if (mainSignal != null)
             {
                 mainSignal.Values.Phases = null;
@@ -339,7 +339,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
             }
             AcousticalSignal otherSignal = (inputSignal.OtherSource == InputSource.Microphone)
                     ? inputSignal.OtherSignal + concreteModel.RemReferenceGain
-                    : inputSignal.OtherSignal; // no gain for mic inlet or simple coil
+                    : (AcousticalSignal)inputSignal.OtherSignal?.Copy(); // no gain for mic inlet or simple coil
             if (otherSignal != null)
             {
                 otherSignal.Values.Phases = null;
@@ -448,7 +448,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
             // This is the coil counterpart: only telecoil slots get CoilInputGain.
             mainSignal = (inputSignal.MainSource == InputSource.Telecoil)
                          ? inputSignal.MainSignal + concreteModel.CoilInputGain
-                         : inputSignal.MainSignal; // no gain
+                         : (AcousticalSignal)inputSignal.MainSignal?.Copy(); // no gain
             if (mainSignal != null)
             {
                 mainSignal.Values.Phases = null;
@@ -457,7 +457,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
 
             AcousticalSignal otherSignal = (inputSignal.OtherSource == InputSource.Telecoil)
                          ? inputSignal.OtherSignal + concreteModel.CoilInputGain
-                         : inputSignal.OtherSignal; // no gain
+                         : (AcousticalSignal)inputSignal.OtherSignal?.Copy(); // no gain
             if (otherSignal != null)
             {
                 otherSignal.Values.Phases = null;
