@@ -47,9 +47,8 @@ namespace Galmeria.Phoenix.BusinessLogic
 
         public override int GetHashCode()
         {
-            // Identity hash, so two objects that are Equals can hash differently; do not use them
-            // as dictionary keys by value.
-            return RuntimeHelpers.GetHashCode(this);
+            // Hash built from the compared name, so equal objects hash alike.
+            return Name.GetHashCode();
         }
 
         /// <summary>
