@@ -86,8 +86,8 @@ namespace Galmeria.Phoenix.BusinessLogic
         ///<inheritdoc/>
         public override int GetHashCode()
         {
-            // Identity hash, so equal spectra may hash differently.
-            return RuntimeHelpers.GetHashCode(this);
+            // The base hash uses only the lengths, so equal spectra hash alike.
+            return base.GetHashCode();
         }
     }
 }
