@@ -25,8 +25,9 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager
         }
 
         /// <summary>
-        /// Notifies only when the package is newer than the instrument firmware and its zip data is
-        /// valid. Otherwise nothing is cached or sent.
+        /// Notifies availability only when the package is newer than the instrument firmware and its
+        /// zip data is valid. Invalid zip data is reported as not available; an older package is
+        /// neither cached nor sent.
         /// </summary>
         protected override void HandleResponsePayload(InstrumentSelectionData instrument, FirmwareUpdatePackage responsePayload)
         {
@@ -58,6 +59,10 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager
                     SerialNumber = instrument.SerialNumber,
                     IsOfflineUpdate = false
                 }.ToXmlString());
+            }
+            else if (!update.IsValid())
+            {
+                this.NotificationCallbacks.FirmwareUpgradeIsNotAvailable();
             }
         }
    }
