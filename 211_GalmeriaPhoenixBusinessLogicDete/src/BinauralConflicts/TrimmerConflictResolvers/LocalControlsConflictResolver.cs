@@ -114,9 +114,8 @@ public class LocalControlsConflictResolver : ITrimmerConflictResolver
             TrimmerEngine.Execute(trimmerParameter, trimmerActions.ToArray());
         }
 
-        // Called without a null check, unlike the matrix overload. A null NextResolver throws
-        // here.
-        NextResolver.ResolveConflict(
+        // As in the matrix overload, a null NextResolver ends the chain here.
+        NextResolver?.ResolveConflict(
             sessionData,
             new Sideable<Trimmer[]>
             {
