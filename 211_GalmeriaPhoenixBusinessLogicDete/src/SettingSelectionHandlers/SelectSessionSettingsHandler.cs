@@ -46,7 +46,7 @@ namespace Galmeria.Phoenix.BusinessLogic.DetectConnectManager.SettingSelectionHa
             // the session's.
             foreach (var side in sides)
             {
-                if (connectionState.Value(side).ConnectConflicts.Contains(ConnectConflictType.ReleasePackageMismatch) || this.IsConnectAfterUpgradeScenario(session))
+                if (connectionState.Value(side).ConnectConflicts?.Contains(ConnectConflictType.ReleasePackageMismatch) == true || this.IsConnectAfterUpgradeScenario(session))
                 {
                     this.SelectionEngine.CopyInstrumentConfiguration(executionResult.SessionDataBeforeUpdatingSelection, session, side, false);
                 }
