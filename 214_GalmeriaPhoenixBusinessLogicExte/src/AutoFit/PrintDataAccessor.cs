@@ -889,7 +889,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.AutoFit
             {
                 var currentFittingData = currentPrintData.Copy();
 
-                currentPrintData = initialSnapshotPrintData;
+                currentPrintData = initialSnapshotPrintData.Copy();
 
                 currentPrintData.IsManualTrimmingDone = currentFittingData.IsManualTrimmingDone;
                 currentPrintData.GraphResponseType = currentFittingData.GraphResponseType;
