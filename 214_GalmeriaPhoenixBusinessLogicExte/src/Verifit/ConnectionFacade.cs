@@ -113,12 +113,13 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
             // not left waiting; the mute state itself may not have changed.
             foreach (var isMuted in pendingActionsMuteChanged.Keys)
             {
-                foreach (var action in pendingActionsMuteChanged[isMuted].ToArray())
+                var actions = pendingActionsMuteChanged[isMuted].ToArray();
+                pendingActionsMuteChanged[isMuted].Clear();
+
+                foreach (var action in actions)
                 {
                     action();
                 }
-
-                pendingActionsMuteChanged[isMuted].Clear();
             }
         }
 
