@@ -137,7 +137,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
 
         public void RemoveMeasurementParameters()
         {
-            SessionData.TemporaryData.RemoveBinauralValue("ValidationMeasurementParameters");
+            SessionData.TemporaryData?.RemoveBinauralValue("ValidationMeasurementParameters");
         }
 
         // This returns false when no parameters were ever stored, so validation is opt-in.
