@@ -87,14 +87,13 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             return fittingManager.GetProgramAsync(sessionId, port);
         }
 
-        public Task SetDeviceDataAsync(string sessionId, string port, DeviceData data, BusinessLogic.Fitting.SetDeviceDataPersistanceOption persistanceOption = BusinessLogic.Fitting.SetDeviceDataPersistanceOption.None)
+        public async Task SetDeviceDataAsync(string sessionId, string port, DeviceData data, BusinessLogic.Fitting.SetDeviceDataPersistanceOption persistanceOption = BusinessLogic.Fitting.SetDeviceDataPersistanceOption.None)
         {
             try
             {
-                // The call is returned, not awaited, so only exceptions thrown synchronously reach
-                // this handler; a chip service error raised while the task runs reaches the caller
-                // unconverted.
-                return fittingManager.SetDeviceDataAsync(sessionId, port, data?.ToHalType(), persistanceOption.ToHalType().Value);
+                // The call is awaited, so a chip service error raised while the task runs also
+                // reaches this handler.
+                await fittingManager.SetDeviceDataAsync(sessionId, port, data?.ToHalType(), persistanceOption.ToHalType().Value).ConfigureAwait(false);
             }
             catch (Syrora.MpHal.ChipService.ChipServiceException ex)
             {
