@@ -329,8 +329,8 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 
             using var mediumTransaction = this.mediumConnectionStorage.FindMediumConnectionForWrite(sessionId);
             // The session transaction commits with the medium session and both sides flagged. The
-            // returned task is not awaited, so the medium commit may run before it finishes.
-            transaction.CommitAsync(new CommitSessionDataTransactionSettings(mediumTransaction.Session, new Sideable<bool> { Left = true, Right = true }));
+            // call blocks until that commit finishes, before the medium commit runs.
+            transaction.CommitAsync(new CommitSessionDataTransactionSettings(mediumTransaction.Session, new Sideable<bool> { Left = true, Right = true })).GetAwaiter().GetResult();
             mediumTransaction.Commit();
         }
 
