@@ -68,11 +68,14 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             var genericActionResponses = new List<IGenericActionResponse>();
 
             // Responses are matched by action name, so the result array keeps the order of the
-            // actions passed in. Single throws if a name has no response or more than one, which
-            // includes passing the same action name twice.
+            // actions passed in. When the same action name is passed more than once, its responses
+            // are taken in the order they occur.
+            var occurrences = new Dictionary<string, int>();
             foreach (var action in actions)
             {
-                var actionResponse = responses.Single(r => r.ActionName == action.ActionName);
+                occurrences.TryGetValue(action.ActionName, out var seen);
+                occurrences[action.ActionName] = seen + 1;
+                var actionResponse = responses.Where(r => r.ActionName == action.ActionName).ElementAt(seen);
 
                 var response = action.CreateResponse(actionResponse.Output);
 
