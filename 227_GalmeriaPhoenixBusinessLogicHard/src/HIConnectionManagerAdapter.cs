@@ -18,7 +18,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 {
     /// <summary>
     /// Singleton shared by all sessions. The per-session token-source dictionaries are plain
-    /// Dictionary instances with no locking.
+    /// Dictionary instances, each accessed under a lock on itself.
     /// </summary>
     [Export("HalManagerAdapter", typeof(IHIConnectionManager), IsSingleton = true)]
     internal class HIConnectionManagerAdapter : IHIConnectionManager
@@ -47,7 +47,10 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 		/// </summary>
 		public Task AbortAsync(string sessionId)
 		{
-			detectHiCancellationTokenSource[sessionId].Cancel();
+			lock (detectHiCancellationTokenSource)
+			{
+				detectHiCancellationTokenSource[sessionId].Cancel();
+			}
 
             return Task.CompletedTask;
         }
@@ -64,15 +67,19 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 
 			wrappedCallbacks?.SubscribeToEvents(hiConnectionManager, sessionId);
 
+			CancellationTokenSource cts;
 			// A cancelled source cannot be reused, so it is replaced. A live one is shared, so
 			// AbortAssignMediumAsync reaches whichever call is running for the session.
-			if (!assignMediumCancellationTokenSource.TryGetValue(sessionId, out var cts) || cts.IsCancellationRequested)
+			lock (assignMediumCancellationTokenSource)
 			{
-				cts?.Dispose();
+				if (!assignMediumCancellationTokenSource.TryGetValue(sessionId, out cts) || cts.IsCancellationRequested)
+				{
+					cts?.Dispose();
 
-				cts = new CancellationTokenSource();
+					cts = new CancellationTokenSource();
 
-				assignMediumCancellationTokenSource[sessionId] = cts;
+					assignMediumCancellationTokenSource[sessionId] = cts;
+				}
 			}
 
 			try
@@ -101,7 +108,10 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// </summary>
         public Task AbortAssignMediumAsync(string sessionId)
         {
-            assignMediumCancellationTokenSource[sessionId].Cancel();
+            lock (assignMediumCancellationTokenSource)
+            {
+                assignMediumCancellationTokenSource[sessionId].Cancel();
+            }
 
             return Task.CompletedTask;
         }
@@ -157,14 +167,18 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 
 			wrappedCallbacks?.SubscribeToEvents(hiConnectionManager, sessionId);
 
+			CancellationTokenSource cts;
 			// as AbortAsync is called async, and we want only one instance of the CancellationTokenSource per session, we use dictionary to store the instance
-			if (!detectHiCancellationTokenSource.TryGetValue(sessionId, out var cts) || cts.IsCancellationRequested)
+			lock (detectHiCancellationTokenSource)
 			{
-				cts?.Dispose();
+				if (!detectHiCancellationTokenSource.TryGetValue(sessionId, out cts) || cts.IsCancellationRequested)
+				{
+					cts?.Dispose();
 
-				cts = new CancellationTokenSource();
+					cts = new CancellationTokenSource();
 
-				detectHiCancellationTokenSource[sessionId] = cts;
+					detectHiCancellationTokenSource[sessionId] = cts;
+				}
 			}
 
 			try
@@ -191,14 +205,18 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 
 			wrappedCallbacks?.SubscribeToEvents(hiConnectionManager, sessionId);
 
+			CancellationTokenSource cts;
 			// as AbortAsync is called async, and we want only one instance of the CancellationTokenSource per session, we use dictionary to store the instance
-			if (!detectHiCancellationTokenSource.TryGetValue(sessionId, out var cts) || cts.IsCancellationRequested)
+			lock (detectHiCancellationTokenSource)
 			{
-				cts?.Dispose();
+				if (!detectHiCancellationTokenSource.TryGetValue(sessionId, out cts) || cts.IsCancellationRequested)
+				{
+					cts?.Dispose();
 
-				cts = new CancellationTokenSource();
+					cts = new CancellationTokenSource();
 
-				detectHiCancellationTokenSource[sessionId] = cts;
+					detectHiCancellationTokenSource[sessionId] = cts;
+				}
 			}
 
 			try
