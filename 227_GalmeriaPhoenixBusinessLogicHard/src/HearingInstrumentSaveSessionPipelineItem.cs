@@ -115,8 +115,14 @@ public class HearingInstrumentSaveSessionPipelineItem : ISaveSessionPipelineItem
             return Task.CompletedTask; // Nothing of the exportable data is modified, and factory settings or overwritten, thus no need to push data to HI.
         }
 
-        // With both ears selected, the persistor throws if TryReuseFittingId differs between Left
-        // and Right, so the adjustments above can make that happen.
+        // With both ears selected, the persistor requires TryReuseFittingId to match between Left
+        // and Right, so when the adjustments above made them differ each ear is persisted on its own
+        // with its own flag.
+        if (persistHearigInstrumentDataSides.Count > 1 && commitSettings.TryReuseFittingId.Left != commitSettings.TryReuseFittingId.Right)
+        {
+            return Task.WhenAll(persistHearigInstrumentDataSides.Select(side => hearingInstrumentSessionPersistor.PersistSessionDataAsync(processedSessionData, [side], commitSettings)));
+        }
+
         return hearingInstrumentSessionPersistor.PersistSessionDataAsync(processedSessionData, persistHearigInstrumentDataSides.ToArray(), commitSettings);
     }
 
