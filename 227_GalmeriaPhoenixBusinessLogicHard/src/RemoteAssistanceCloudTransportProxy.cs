@@ -16,9 +16,12 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
     {
         /// <summary>
         /// Import is optional, so this may be null when no cloud transport is registered; every
-        /// method below dereferences it.
+        /// method below reaches it through <see cref="Transport"/>.
         /// </summary>
         private readonly IRemoteAssistanceCloudTransport remoteAssistanceCloudTransport;
+
+        private IRemoteAssistanceCloudTransport Transport =>
+            this.remoteAssistanceCloudTransport ?? throw new InvalidOperationException("No remote assistance cloud transport is registered.");
 
         [ImportingConstructor]
         public RemoteAssistanceCloudTransportProxy([Instance(IsOptional = true)] IRemoteAssistanceCloudTransport remoteAssistanceCloudTransport)
@@ -31,7 +34,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         {
             // A new wrapper is created per open call, so each channel gets its own adapter around
             // the caller's callback.
-            await this.remoteAssistanceCloudTransport.OpenChannelAsync(
+            await this.Transport.OpenChannelAsync(
                 remoteAssistanceId,
                 channelId,
                 new RemoteAssistanceCloudProxyCallbacksWrapper(callback)).ConfigureAwait(false);
@@ -40,7 +43,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// <inheritdoc />
         public async Task OpenChannelAsync(string remoteAssistanceId, string channelId, IRemoteAssistanceCloudProxyCallback callback, TimeSpan faultTimeout)
         {
-            await this.remoteAssistanceCloudTransport.OpenChannelAsync(
+            await this.Transport.OpenChannelAsync(
                 remoteAssistanceId,
                 channelId,
                 new RemoteAssistanceCloudProxyCallbacksWrapper(callback),
@@ -52,7 +55,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         {
             // The trailing null is passed for the transport's last parameter; the HAL request
             // carries no value for it.
-            var response = await this.remoteAssistanceCloudTransport.SendHALMessageAsync(
+            var response = await this.Transport.SendHALMessageAsync(
                 remoteAssistanceId,
                 channelId,
                 new RemoteMessage(message.PayloadType, message.Payload),
@@ -66,13 +69,13 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// <inheritdoc />
         public async Task CloseChannelAsync(string remoteAssistanceId, string channelId)
         {
-            await this.remoteAssistanceCloudTransport.CloseChannelAsync(remoteAssistanceId, channelId).ConfigureAwait(false);
+            await this.Transport.CloseChannelAsync(remoteAssistanceId, channelId).ConfigureAwait(false);
         }
 
         /// <inheritdoc />
         public async Task ClearChannelAsync(string remoteAssistanceId, string channelId, CancellationToken cancellationToken)
         {
-            await this.remoteAssistanceCloudTransport.ClearAsync(remoteAssistanceId, channelId, cancellationToken).ConfigureAwait(false);
+            await this.Transport.ClearAsync(remoteAssistanceId, channelId, cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
