@@ -44,7 +44,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
                             logging.Debug("*DATALOGGING*: Serialized DataLogging data found : " + filePath);
                         }
 
-                        using (var fileStream = new FileStream(filePath, FileMode.Open))
+                        using (var fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                         {
                             var xmlSerializer = new XmlSerializer(typeof(DataLoggingCounters));
 
