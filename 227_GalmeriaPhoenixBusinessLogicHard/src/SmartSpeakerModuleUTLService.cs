@@ -116,9 +116,8 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 		/// <param name="connectionState"></param>
 		public void ConnectionStateChanged(string mediumConnectionSessionId, string port, ConnectionState connectionState)
 		{
-			// Connected and Hello discard a pending request for the side on this port without
-			// running it, so only a request that survives until ApplicationIdle triggers a
-			// reanalyze.
+			// Connected and Hello run a pending request for the side on this port, the same way
+			// ApplicationIdle does.
 			if (connectionState == ConnectionState.Connected ||
 				connectionState == ConnectionState.Hello)
 			{
@@ -130,7 +129,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 					var sides = mediumConnectionSession.ConnectionState.SidesWhere(x => x?.CommunicationPort == port).ToArray();
 					if (sides.Length != 0)
 					{
-						this.RemoveReanalyzeRequest(mediumConnectionSessionId, sides[0]);
+						this.ReanalyzeSmartSpeakerInfo(mediumConnectionSessionId, port);
 					}
 				}
 			}
