@@ -334,9 +334,8 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade {
             foreach (var side in new[] { StrictSide.Left, StrictSide.Right }) {
                 try {
                     Task<int> levelTask = levelTasks.Value(side) ?? Task.FromResult(0);
-                    // A null lifespan in the stored result makes the projection in
-                    // UpdateMediumConnectionSessionDataForBatteryLifespan read properties of null,
-                    // unless the Sideable skips unset entries.
+                    // A null lifespan marks a side that was not read. The queued update keeps the
+                    // session's current values for such a side.
                     Task<BatteryLifespan> lifeSpanTask = lifeSpanTasks.Value(side) ?? Task.FromResult<BatteryLifespan>(null);
 
                     // Each side is awaited separately, so a cancellation on one side does not drop
@@ -374,6 +373,12 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade {
                     this.Log().Debug("UpdateBatteryLifeSpanAndLevels callback: saving session");
                     using (transaction) {
                         if (transaction.Session.MediumConnectionId == mediumConnectionSession.MediumConnectionId) {
+                            foreach (var side in new[] { StrictSide.Left, StrictSide.Right }) {
+                                if (batteryLifeSpans.Value(side) == null) {
+                                    batteryLevels.Assign(side, transaction.Session.BatteryLevel?.Value(side) ?? 0);
+                                    batteryLifeSpans.Assign(side, transaction.Session.BatteryLifespan?.Value(side));
+                                }
+                            }
                             UpdateMediumConnectionSessionDataForBatteryLevel(transaction.Session, batteryLevels);
                             UpdateMediumConnectionSessionDataForBatteryLifespan(transaction.Session, batteryLifeSpans);
                         }
