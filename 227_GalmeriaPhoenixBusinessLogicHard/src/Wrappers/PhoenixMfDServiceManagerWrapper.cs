@@ -71,6 +71,7 @@ internal class PhoenixMfDServiceManagerWrapper : NewConnectServiceWrapperBase<IM
 
         // Handlers are attached before activation is queued so that the ActivationStateChanged
         // event raised by the activation itself reaches the registered callbacks.
+        serviceCallbacks.Value(side).UnsubscribeFromEvents(Service);
         serviceCallbacks.Value(side).SubscribeToEvents(Service, sessionId, port);
 
         await RunActionAsyncWait(
@@ -254,7 +255,10 @@ internal class PhoenixMfDServiceManagerWrapper : NewConnectServiceWrapperBase<IM
             
             // Counted per context, so a feature subscribing to two events must unsubscribe twice
             // before its callback can be removed.
-            serviceCallbacks.Value(side).ListenToEvent(featureContext.Name);
+            lock (lockObj)
+            {
+                serviceCallbacks.Value(side).ListenToEvent(featureContext.Name);
+            }
         }
         catch (Exception e)
         {
@@ -273,7 +277,11 @@ internal class PhoenixMfDServiceManagerWrapper : NewConnectServiceWrapperBase<IM
             // this feature's, since no activation remains for them to share.
             if (!IsActivated(mediumConnectionSessionId, port))
             {
-                serviceCallbacks.Value(side).ClearCallbacks();
+                lock (lockObj)
+                {
+                    serviceCallbacks.Value(side).ClearCallbacks();
+                    serviceCallbacks.Value(side).UnsubscribeFromEvents(Service);
+                }
                 Logging?.Warn($"UnsubscribeAsync was called for not activated MfDService. Feature context: {featureContext.Name}, event path: {eventPath}, side: {side}.");
                 return;
             }
@@ -283,7 +291,10 @@ internal class PhoenixMfDServiceManagerWrapper : NewConnectServiceWrapperBase<IM
             
             // The listening count is decreased before DeactivateAsync so that, when it reaches
             // zero, the context is no longer treated as listening and its callback can be removed.
-            serviceCallbacks.Value(side).RemoveEvent(featureContext.Name);
+            lock (lockObj)
+            {
+                serviceCallbacks.Value(side).RemoveEvent(featureContext.Name);
+            }
 
             // to avoid memory leak
             await DeactivateAsync(mediumConnectionSessionId, port, featureContext.Name).ConfigureAwait(false);
@@ -457,6 +468,8 @@ internal class PhoenixMfDServiceManagerWrapper : NewConnectServiceWrapperBase<IM
 
         private ILogging? logging;
 
+        private readonly object callbacksLock = new object();
+
         private string sessionId;
         private string port;
 
@@ -471,60 +484,84 @@ internal class PhoenixMfDServiceManagerWrapper : NewConnectServiceWrapperBase<IM
         {
             // Dictionary.Add throws on a duplicate context, so callers check ContainsCallback
             // first.
-            contextCallbacks.Add(context, callback);
+            lock (callbacksLock)
+            {
+                contextCallbacks.Add(context, callback);
+            }
         }
 
         public void RemoveCallback(string context)
         {
-            contextCallbacks.Remove(context);
+            lock (callbacksLock)
+            {
+                contextCallbacks.Remove(context);
+            }
         }
 
         public bool ContainsCallback(string context)
         {
-            return contextCallbacks.ContainsKey(context);
+            lock (callbacksLock)
+            {
+                return contextCallbacks.ContainsKey(context);
+            }
         }
 
         public bool AnyCallback()
         {
-            return contextCallbacks.Any();
+            lock (callbacksLock)
+            {
+                return contextCallbacks.Any();
+            }
         }
 
         public void ListenToEvent(string context)
         {
-            if (isListeningToEvents.ContainsKey(context))
+            lock (callbacksLock)
             {
-                isListeningToEvents[context]++;
-            }
-            else
-            {
-                isListeningToEvents.Add(context, 1);
+                if (isListeningToEvents.ContainsKey(context))
+                {
+                    isListeningToEvents[context]++;
+                }
+                else
+                {
+                    isListeningToEvents.Add(context, 1);
+                }
             }
         }
 
         public void RemoveEvent(string context)
         {
-            if (!isListeningToEvents.ContainsKey(context))
+            lock (callbacksLock)
             {
-                logging?.Info($"Unsubscribe called for event that was not subscribed before. Feature context: {context}.");
-                return;
-            }
+                if (!isListeningToEvents.ContainsKey(context))
+                {
+                    logging?.Info($"Unsubscribe called for event that was not subscribed before. Feature context: {context}.");
+                    return;
+                }
 
-            isListeningToEvents[context]--;
-            if (isListeningToEvents[context] == 0)
-            {
-                isListeningToEvents.Remove(context);
+                isListeningToEvents[context]--;
+                if (isListeningToEvents[context] == 0)
+                {
+                    isListeningToEvents.Remove(context);
+                }
             }
         }
 
         public void ClearCallbacks()
         {
-            isListeningToEvents.Clear();
-            contextCallbacks.Clear();
+            lock (callbacksLock)
+            {
+                isListeningToEvents.Clear();
+                contextCallbacks.Clear();
+            }
         }
 
         public bool IsListeningToEvent(string context)
         {
-            return isListeningToEvents.ContainsKey(context);
+            lock (callbacksLock)
+            {
+                return isListeningToEvents.ContainsKey(context);
+            }
         }
 
         public void ActivationStateChanged(string sessionId, string port, ActivationState activationState)
@@ -562,7 +599,13 @@ internal class PhoenixMfDServiceManagerWrapper : NewConnectServiceWrapperBase<IM
         {
             if (sessionId == e.SessionId && port == e.Port)
             {
-                foreach (var contextCallback in contextCallbacks)
+                List<KeyValuePair<string, IMfDServiceCallbacks>> callbacks;
+                lock (callbacksLock)
+                {
+                    callbacks = contextCallbacks.ToList();
+                }
+
+                foreach (var contextCallback in callbacks)
                 {
                     logging?.Info($"MfDServiceManager: {nameof(ActivationStateChanged)} called for sessionId: {e.SessionId}, port: {e.Port}, activationState: {e.ActivationState}, feature context: {contextCallback.Key}");
                     contextCallback.Value.ActivationStateChanged(e.SessionId, e.Port, e.ActivationState);
@@ -572,10 +615,13 @@ internal class PhoenixMfDServiceManagerWrapper : NewConnectServiceWrapperBase<IM
                 // dropped, so features must activate again before their next use.
                 if (e.ActivationState == ActivationState.Deactivated)
                 {
-                    // The collection is cleared after the loop, because clearing while iterating
-                    // it would throw.
-                    contextCallbacks.Clear();
-                    isListeningToEvents.Clear();
+                    // The collection is cleared after the loop, once every callback has been
+                    // notified.
+                    lock (callbacksLock)
+                    {
+                        contextCallbacks.Clear();
+                        isListeningToEvents.Clear();
+                    }
                 }
             }
         }
@@ -584,7 +630,13 @@ internal class PhoenixMfDServiceManagerWrapper : NewConnectServiceWrapperBase<IM
         {
             if (sessionId == e.SessionId && port == e.Port)
             {
-                foreach (var contextCallback in contextCallbacks)
+                List<KeyValuePair<string, IMfDServiceCallbacks>> callbacks;
+                lock (callbacksLock)
+                {
+                    callbacks = contextCallbacks.ToList();
+                }
+
+                foreach (var contextCallback in callbacks)
                 {
                     logging?.Error($"MfDServiceManager: {nameof(CommunicationError)} called for sessionId {e.SessionId}, port: {e.Port}, errorId: {e.ErrorId}, infoMessage: {e.InfoMessage}, recoverable: {e.Recoverable}, feature context: {contextCallback.Key}");
                     contextCallback.Value.CommunicationError(e.SessionId, e.Port, e.ErrorId, e.InfoMessage, e.Recoverable);
@@ -596,7 +648,13 @@ internal class PhoenixMfDServiceManagerWrapper : NewConnectServiceWrapperBase<IM
         {
             if (sessionId == e.SessionId && port == e.Port)
             {
-                foreach (var contextCallback in contextCallbacks)
+                List<KeyValuePair<string, IMfDServiceCallbacks>> callbacks;
+                lock (callbacksLock)
+                {
+                    callbacks = contextCallbacks.ToList();
+                }
+
+                foreach (var contextCallback in callbacks)
                 {
                     logging?.Info($"MfDServiceManager: {nameof(EventReceived)} called for sessionId: {e.SessionId}, port: {e.Port}, eventName: {e.Notification.Name}, feature context: {contextCallback.Key}");
                     contextCallback.Value.EventReceived(e.SessionId, e.Port, e.Notification);
