@@ -13,7 +13,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// Update pairing information
         /// </summary>
         /// <param name="sessionData">Data that needs to be updated in Data Array</param>
-        [OperationContract(IsOneWay = true)]
+        [OperationContract]
         bool UpdatePairingInformation(SessionData sessionData);
 
         /// <summary>
@@ -22,7 +22,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// <param name="prodRegs">Pairing data</param>
         /// <param name="instrumentKey">Instrument hipc configuration</param>
         /// <param name="side">Right or left side of instrument that needs to be paired</param>
-        [OperationContract(IsOneWay = true)]
+        [OperationContract]
         bool SetCROSReceiverPairing(ProdRegsValue[] prodRegs, Galmeria.Phoenix.HipcConfiguration instrumentKey, Galmeria.Phoenix.StrictSide side);
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// <param name="prodRegs">Prod regs.</param>
         /// <param name="side">Hearing instrument side.</param>
         /// <returns>Is the pairing written to the instrument.</returns>
-        [OperationContract(IsOneWay = true)]
+        [OperationContract]
         bool RemoveCROSReceiverPairing(ProdRegsValue[] prodRegs, Galmeria.Phoenix.StrictSide side);
     }
 }
