@@ -105,6 +105,11 @@ namespace Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager
 
         public void UpdateError(string mediumSessionId, string port, string errorId, string infoMessage)
         {
+            if (this.mediumSessionId != mediumSessionId)
+            {
+                return;
+            }
+
             this.Log().Error($"Error updating spoken notification language pack: ID: {mediumSessionId}, PORT: {port}, ERROR: {errorId}, MESSAGE: {infoMessage}");
             // A lost connection drops the port from the run instead of marking it failed, so the
             // remaining ports can still finish and report success.
@@ -253,6 +258,10 @@ namespace Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager
                 this.fittingEngineEventBroker.SpokenNotificationLanguageUpdateEvent(this.fittingSessionId, "Failed",
                     NumberOfProgressTicks);
                 this.callbacksCleaner.UnregisterCallbacks(this.mediumSessionId);
+            }
+            else if (IsUpdateFinished)
+            {
+                OnUpdateFinished();
             }
         }
 

@@ -215,6 +215,11 @@ internal sealed class RecordingEventBroker : AbstractEventBroker
 
     internal List<(string IndicatorId, string State)> IndicatorDemos { get; } = new();
 
+    /// <summary>The spoken-notification language package updates' statuses, as the business logic reports them to the application.</summary>
+    internal System.Collections.Concurrent.ConcurrentQueue<string> LanguageUpdates { get; } = new();
+
+    public override void SpokenNotificationLanguageUpdateEvent(string fittingSessionId, string status, double progressValue) => LanguageUpdates.Enqueue(status);
+
     internal List<(StrictSide Side, string Risk)> FeedbackIndications { get; } = new();
 
     public override void FeedbackIndicatorChanged(string fittingSessionId, string riskKey, StrictSide side)

@@ -1,6 +1,7 @@
 using System.Xml.Linq;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
+using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.IndicatorDemonstrationManager;
 using Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine;
 using Microsoft.Extensions.DependencyInjection;
@@ -46,5 +47,27 @@ public class SpokenNotificationTests
 
         // Medium is the level an instrument cleared of personal data is set back to.
         Assert.Equal(new[] { "Low", "Medium", "High" }, manager.GetSupportedOffsetLevels(StrictSide.Left));
+    }
+
+    /// <summary>
+    /// A language package update of both instruments where one finishes and the other loses its connection ends, with the
+    /// finished instrument's result.
+    /// </summary>
+    [Fact]
+    public void ALanguageUpdateEndsWhenOneInstrumentFinishesAndTheOtherLosesItsConnection()
+    {
+        var broker = new RecordingEventBroker();
+        var provider = Composition.SpokenNotificationBusinessLogic(broker);
+        var update = provider.GetRequiredService<DeviceDataUpdateCallbacks.Factory>()(
+            new DeviceDataUpdateCallbacksTargetInformation("fitting", "medium", "connection", new Sideable<string> { Left = "left", Right = "right" }),
+            CommunicationMedium.Charger, true);
+
+        update.UpdateStatusChanged("medium", "left", DeviceDataUpdateStatus.Start);
+        update.UpdateStatusChanged("medium", "right", DeviceDataUpdateStatus.Start);
+        update.UpdateStatusChanged("medium", "left", DeviceDataUpdateStatus.Success);
+        update.UpdateError("medium", "right", "ConnectionLost", "The instrument is gone");
+
+        Assert.Contains("Success", broker.LanguageUpdates);
+        update.Dispose();
     }
 }
