@@ -180,7 +180,7 @@ public sealed class DefaultIsaBoundsCalculator : IIsaBoundsCalculator, ILoggable
                            {
                                EnvironmentType = SimulationEnvironmentType.Ear,
                                Name = AcousticalSignalName.Input,
-                               Unit = AcousticalUnit.Dbfs,
+                               Unit = AcousticalUnit.Dbspl,
                                Values = new PhaseSpectrum
                                         {
                                             Frequencies = frequencies,
