@@ -44,7 +44,7 @@ public interface ICROSManager
     /// <param name="fittingSessionId">ID of the fitting session</param>
     /// <param name="side">The side for check selection</param>
     /// <returns>True if CROS is selected for the specifed side, false if not</returns>
-    [OperationContract]
+    [OperationContract(Name = "GetCROSReceptionForSide")]
     [SkipQueue]
     bool GetCROSReception(string fittingSessionId, StrictSide side);
 
