@@ -22,7 +22,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
         /// Same check for a single instrument with a named receiver, since the warning depends on
         /// the source and receiver pair.
         /// </summary>
-        [OperationContract, Phoenix.SkipQueue]
+        [OperationContract(Name = "HighPowerHazardWarningForReceiver"), Phoenix.SkipQueue]
         HighPowerHazardWarning HighPowerHazardWarning(InstrumentKey instrumentKey, bool childSafetyApplicable, string receiver);
         /// <summary>
         /// hasCros is passed in because the child-safety outcome also depends on a CROS setup.
