@@ -41,7 +41,7 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager
         /// <summary>
         /// Overload that also passes the initial selection alongside the new one.
         /// </summary>
-        [OperationContract(IsOneWay = true)]
+        [OperationContract(IsOneWay = true, Name = "SelectInstrumentsWithInitialSelection")]
         void SelectInstruments(string fittingSessionId, Sideable<InstrumentKey> newSelection, Sideable<InstrumentKey> initialSelection, string requestId = null);
 
         /// <summary>
