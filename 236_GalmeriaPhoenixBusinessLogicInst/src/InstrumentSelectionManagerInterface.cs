@@ -282,14 +282,13 @@ public sealed class InstrumentKey : IEquatable<InstrumentKey>
     public override int GetHashCode()
     {
         return
-            (Family != null ? Family.GetHashCode() : 0) * 397 ^ HipcKeyCompatibleHashCode(InstrumentId) ^ SmartSpeakerCompatibleHashCode(SmartSpeakerModuleData);
+            (Family != null ? Family.GetHashCode() : 0) * 397 ^ HipcKeyCompatibleHashCode(InstrumentId);
     }
 
     /// <summary>
     /// Both configurations without properties match each other. The listed string properties must
-    /// agree exactly, and two absent values count as agreeing. The release package version,
-    /// however, must be present on the first side and equal, so two configurations that both lack
-    /// it never match.
+    /// agree exactly, and two absent values count as agreeing. The release package version must
+    /// also agree, and two absent versions count as agreeing.
     /// </summary>
     private static bool HipcKeyCompatibleEquals(HipcConfiguration hi1, HipcConfiguration hi2)
     {
@@ -308,7 +307,7 @@ public sealed class InstrumentKey : IEquatable<InstrumentKey>
 
         // ReSharper disable LoopCanBeConvertedToQuery
         return StringPropertyKeys.All(key => GetStringProperty(p1, key) == GetStringProperty(p2, key)) &&
-               (GetVersionProperty(p1, VersionPropertyKey)?.Equals(GetVersionProperty(p2, VersionPropertyKey)) ?? false);
+               Equals(GetVersionProperty(p1, VersionPropertyKey), GetVersionProperty(p2, VersionPropertyKey));
         // ReSharper restore LoopCanBeConvertedToQuery
     }
 
