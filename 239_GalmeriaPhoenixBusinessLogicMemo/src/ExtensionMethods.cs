@@ -52,9 +52,9 @@ namespace Galmeria.Phoenix.BusinessLogic.MemoryDataManager
 
         public static string ToFormattedString(this double value)
         {
-            // Invariant N4 always uses four decimals and a dot, with comma group separators, e.g.
-            // 1234.5 gives "1,234.5000". The text is pasted into DataTable expressions.
-            return string.Format(CultureInfo.InvariantCulture, "{0:N4}", value);
+            // Invariant F4 always uses four decimals and a dot, without group separators, e.g.
+            // 1234.5 gives "1234.5000". The text is pasted into DataTable expressions.
+            return string.Format(CultureInfo.InvariantCulture, "{0:F4}", value);
         }
     }
 }
