@@ -27,7 +27,7 @@ namespace Galmeria.Phoenix.BusinessLogic.MemoryDataManager
 		public Sideable<MemorySession[]> FilterSessions(Sideable<MemorySession>[] memorySessions, string fittingSessionId)
 		{
 			// A missing storage or fitting session leaves instruments null, and the filter below
-			// then dereferences it.
+			// then matches no fitted product model.
 			var instruments = sessionStorage?.GetSessionForRead(fittingSessionId)?.InstrumentSelection;
 			var filteredSessions = new Sideable<MemorySession[]>();
 			foreach(var side in new[] { StrictSide.Left, StrictSide.Right })
@@ -36,7 +36,7 @@ namespace Galmeria.Phoenix.BusinessLogic.MemoryDataManager
 
 				var sortedSessions = from memorySession in memorySessions
 									 where memorySession.Value(side) is not null
-										   && instruments.Value(side)?.InstrumentKey.ProductModel() == memorySession.Value(side).InstrumentId.ProductModel()
+										   && instruments?.Value(side)?.InstrumentKey.ProductModel() == memorySession.Value(side).InstrumentId.ProductModel()
 										   && memorySession.Value(side).Programs is not null
 										   && memorySession.Value(side).Programs.Any()
 									 orderby memorySession.Value(side).StartDate descending, memorySession.Value(side).EndDate descending
