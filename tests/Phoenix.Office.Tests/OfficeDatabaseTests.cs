@@ -74,6 +74,44 @@ public class OfficeDatabaseTests
     }
 
     [Fact]
+    public void AudiogramTakenWithInsertEarphonesLoadsAgainWithItsTransducer()
+    {
+        string databasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
+        using var provider = Compose();
+        provider.Resolve<IDbInitialization>().InitializeStandaloneDatabase(
+            new StandaloneDatabaseConfiguration { SqliteDatabasePath = databasePath }, new OfficeConfiguration());
+
+        var factory = provider.Resolve<IOasDataProviderFactory>();
+        var officeSystem = Connect(provider, databasePath);
+        IClientManager clientManager = officeSystem.DataProvider.GetClientManager();
+        IClientData client = clientManager.CreateClient();
+        client.FirstName = "Ada";
+        client.LastName = "Lovelace";
+        client = clientManager.SaveClientData(client);
+        clientManager.SetActiveClient(client.ClientId);
+
+        IFittingSession fittingSession = officeSystem.DataProvider.GetActiveClient().GetActiveFittingSession();
+        fittingSession.LoadActiveSession();
+        IAudiogramData audiogramData = factory.CreateAudiogramData();
+        IAudiograms audiograms = factory.CreateAudiograms();
+        audiograms.ACTransducer = AudiometryData.InsertEarphones;
+        audiograms.AC.Insert(1000, 40, AudiogramStatus.NoStatus);
+        audiogramData.Audiogram[StrictSide.Left] = audiograms;
+        fittingSession.ActiveSession.AudiogramData = audiogramData;
+        fittingSession.SaveActiveSession();
+        officeSystem.Disconnect();
+
+        var reconnected = Connect(provider, databasePath);
+        IClientManager reconnectedClients = reconnected.DataProvider.GetClientManager();
+        ISessionManager sessionManager = reconnectedClients.GetSessionManager(reconnectedClients.GetClientIds().Single());
+        ISessionData loaded = sessionManager.LoadSessionData(sessionManager.GetSessionIds().Single());
+        reconnected.Disconnect();
+        File.Delete(databasePath);
+
+        Assert.Equal(AudiometryData.InsertEarphones, loaded.AudiogramData.Audiogram[StrictSide.Left].ACTransducer);
+    }
+
+    [Fact]
     public void ClientExportedToAnNhaxFileIsImportedAgain()
     {
         string filePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".nhax");

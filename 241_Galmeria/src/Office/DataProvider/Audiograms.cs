@@ -117,8 +117,11 @@ namespace Galmeria.Office.DataProvider
             // The spectrum is spezialized to audiogram.Equal
             if (!audiograms.AC.Equals(AC))
             {
-                // ACTransducer is not compared, but GetHashCode includes it; two equal objects can
-                // therefore hash differently when only the transducer differs.
+                // ACTransducer is compared as well, since GetHashCode includes it.
+                return false;
+            }
+            if (audiograms.ACTransducer != ACTransducer)
+            {
                 return false;
             }
             if (!audiograms.BC.Equals(BC))
@@ -238,8 +241,8 @@ namespace Galmeria.Office.DataProvider
         /// <param name="writer">A reference to the XML document.</param>
         public void WriteXml(XmlWriter writer)
         {
-            // WriteXml always writes the AC data under the "AC" element, whatever ACTransducer
-            // holds, so a transducer read from IP or FF reads back as Headphones.
+            // WriteXml writes the AC data under the "AC", "IP" or "FF" element according to
+            // ACTransducer, matching the names ReadXml expects.
             if (writer == null)
             {
                 throw new ArgumentNullException("writer");
@@ -249,7 +252,8 @@ namespace Galmeria.Office.DataProvider
             // for them.
             if (!AC.IsEmpty())
             {
-                writer.WriteStartElement("AC");
+                writer.WriteStartElement(ACTransducer == AudiometryData.InsertEarphones ? "IP"
+                    : ACTransducer == AudiometryData.FreeField ? "FF" : "AC");
                 AC.WriteXml(writer);
                 writer.WriteEndElement();
             }
