@@ -256,10 +256,10 @@ namespace Galmeria.Office.DataProvider
             Array.ConstrainedCopy(actualBytes, 0, binaryBlockValue, position, copiedBytes);
 
             // Value is null terminated
-            for (int i = actualBytes.Length; i < bytesCount; i++)
+            for (int i = copiedBytes; i < bytesCount; i++)
             {
-                // Padding starts at the full encoded length, so any bytes left out of a trimmed
-                // character stay unchanged rather than being zeroed.
+                // Padding starts at the copied length, so any bytes left out of a trimmed
+                // character are zeroed as well.
                 binaryBlockValue[position + i] = 0;
             }
         }
