@@ -157,6 +157,7 @@ namespace Galmeria.Office.DataProvider
                     Equals(other.Address2, Address2) &&
                     Equals(other.Address3, Address3) &&
                     Equals(other.State, State) &&
+                    Equals(other.Country, Country) &&
                     Equals(other.ZipCode, ZipCode) &&
                     Equals(other.City, City) &&
                     Equals(other.HomePhone, HomePhone) &&
