@@ -304,7 +304,7 @@ namespace Galmeria.Office.DataProvider
             // The element text must exactly name an OfficeSide member, because Enum.Parse is
             // case-sensitive here. Any other text throws ArgumentException. Numeric strings are
             // also accepted.
-            InternalSide = (OfficeSide)Enum.Parse(InternalSide.GetType(), reader.ReadString());
+            InternalSide = (OfficeSide)Enum.Parse(InternalSide.GetType(), reader.ReadElementContentAsString());
             }
 
         /// <summary>
