@@ -72,10 +72,9 @@ namespace Galmeria.Office.DataProvider
             {
                 return true;
             }
-            // Non-short-circuit & evaluates every operand, so the cast to User runs even when the
-            // id or connection differs. It throws InvalidCastException for any other
-            // IPersistentData.
-            return other.Id == Id & other.ConnectionHandle == ConnectionHandle & Equals((User)other);
+            // The id and connection are compared first; only a User is then compared field by
+            // field, any other IPersistentData is not equal.
+            return other.Id == Id & other.ConnectionHandle == ConnectionHandle && other is User && Equals((User)other);
         }
 
         public override bool Equals(object obj)
