@@ -71,10 +71,10 @@ namespace Galmeria.Office.NhaFileCommonDataAccessor
 
                 if (adapterArgs.IntermediateDataItem.additionalDataItem != null)
                 {
-                    // The full encoded data is kept in the additional item before dataItem.Data is
-                    // trimmed below. The two format versions trade places, and the write path
-                    // swaps them back.
-                    adapterArgs.IntermediateDataItem.additionalDataItem.Data = dataItem.Data;
+                    // The encoded prefix up to and including the last NUL is kept in the additional
+                    // item before dataItem.Data is trimmed below. The two format versions trade places,
+                    // and the write path swaps them back.
+                    adapterArgs.IntermediateDataItem.additionalDataItem.Data = dataItem.Data.Substring(0, (Helper.HexStringToAsciiString(dataItem.Data).LastIndexOf("\0", StringComparison.Ordinal) + 1) * 2);
                     dataItem.DataFormatVersion = adapterArgs.IntermediateDataItem.additionalDataItem.DataFormatVersion;
                     adapterArgs.IntermediateDataItem.additionalDataItem.DataFormatVersion = intermediateVersion;
                 }
