@@ -133,4 +133,40 @@ public class OfficeDatabaseTests
 
         Assert.Equal(("Ada", "Lovelace"), (imported.FirstName, imported.LastName));
     }
+
+    [Fact]
+    public void ClientCopiedFromTheDatabaseAndANewClientAreBothExportedToAnNhaxFile()
+    {
+        string databasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
+        string filePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".nhax");
+        using var provider = Compose();
+        provider.Resolve<IDbInitialization>().InitializeStandaloneDatabase(
+            new StandaloneDatabaseConfiguration { SqliteDatabasePath = databasePath }, new OfficeConfiguration());
+
+        var database = Connect(provider, databasePath);
+        IClientManager databaseClients = database.DataProvider.GetClientManager();
+        IClientData stored = databaseClients.CreateClient();
+        stored.FirstName = "Ada";
+        stored.LastName = "Lovelace";
+        stored = databaseClients.SaveClientData(stored);
+
+        var export = Connect(provider, $"FilePath=\"{filePath}\" AccessMode=\"SequentialWriteOnly\"", DataProviderId.Nhax);
+        IClientManager exportClients = export.DataProvider.GetClientManager();
+        exportClients.SaveClientData(stored);
+        IClientData created = exportClients.CreateClient();
+        created.FirstName = "Charles";
+        created.LastName = "Babbage";
+        exportClients.SaveClientData(created);
+        export.Disconnect();
+        database.Disconnect();
+        File.Delete(databasePath);
+
+        var import = Connect(provider, $"FilePath=\"{filePath}\" AccessMode=\"ReadOnly\"", DataProviderId.Nhax);
+        IClientManager importClients = import.DataProvider.GetClientManager();
+        var names = importClients.GetClientIds().Select(id => importClients.LoadClientData(id).LastName).OrderBy(name => name).ToList();
+        import.Disconnect();
+        File.Delete(filePath);
+
+        Assert.Equal(new[] { "Babbage", "Lovelace" }, names);
+    }
 }

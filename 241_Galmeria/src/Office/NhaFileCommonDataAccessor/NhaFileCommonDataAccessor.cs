@@ -1046,9 +1046,9 @@ namespace Galmeria.Office.NhaFileCommonDataAccessor
 
         private int GetNewClientId()
         {
-            // Pre-increment, unlike the post-increment used in CreateClient and when reading the
-            // file's client directory, so the two paths can hand out the same id value.
-            return ++clientIdCount;
+            // Post-increment, like CreateClient and the reading of the file's client directory,
+            // so all paths share one sequence of id values.
+            return clientIdCount++;
         }
 
         private string GetNewClientNumberAsString()
