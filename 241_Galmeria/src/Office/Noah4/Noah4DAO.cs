@@ -1624,6 +1624,11 @@ namespace Galmeria.Office.Noah4
 
         public void Close()
         {
+            if (this.moduleAPI == null)
+            {
+                return;
+            }
+
             this.moduleAPI.EventReceived -= ModuleAPIOnEventReceived;
             this.moduleAPI.Dispose();
         }
@@ -2030,9 +2035,9 @@ namespace Galmeria.Office.Noah4
             }
 
             ISideable<IAction> mainAction = mapper.MainAction;
-            // Takes the first side whose main action has a non-zero id. Only that one side is
-            // cleared, even if the removed action belongs to the other side.
-            StrictSide side = StrictSide.Sides.FirstOrDefault(x => mainAction.HasSide(x) && mainAction[x].Id != 0);
+            // Takes the side whose main action is the removed action. Only that one side is
+            // cleared.
+            StrictSide side = StrictSide.Sides.FirstOrDefault(x => mainAction.HasSide(x) && mainAction[x].Id == actionIndex);
             if (side == null)
             {
                 return;
@@ -2068,10 +2073,11 @@ namespace Galmeria.Office.Noah4
             }
 
             // find session with given id
-            ISession noahSession = this.GetSessions().FirstOrDefault(s => s.Id == id);
+            ISession noahSession = this.GetSessions().FirstOrDefault(s => s.Id == id)
+                ?? this.fittingSessions.FirstOrDefault(fs => fs.NoahSession.Id == id)?.NoahSession;
 
-            // If the session is no longer returned by the server, nothing is removed from the
-            // cache.
+            // If the session is neither returned by the server nor cached, nothing is removed
+            // from the cache.
             if (noahSession == null)
             {
                 return;
@@ -2391,7 +2397,7 @@ namespace Galmeria.Office.Noah4
             {
                 // The main action is used alone if it is valid and has a FastView. Otherwise its
                 // valid referenced actions are searched in order.
-                if (IsValidModuleId(mainSessionAction.ModuleId) && mainSessionAction.GetFastView() != null)
+                if (IsValidModuleId(mainSessionAction.ModuleId) && mainSessionAction.GetFastView().Result != null)
                     return new List<IAction>() { mainSessionAction };
                 else return GetActionsList(mainSessionAction.ReferencedActions).Where(action => this.IsValidModuleId(action.ModuleId)).ToList();
             }
