@@ -191,8 +191,15 @@ namespace Galmeria.Office.Noah4DataAccessor
       this.noah4DAO.ClientUpdated -= Noah4ClientUpdated;
 
       this.noah4DAO.Dispose();
-      // currentClientData and activeSessionId are not cleared here; Init sets a new session id,
-      // and client data is rebuilt only when ClientUpdated fires.
+      lock (this.lockObj)
+      {
+        this.moduleManager?.Dispose();
+        this.moduleManager = null;
+      }
+
+      // activeSessionId is not cleared here; Init sets a new session id. Client data is rebuilt
+      // on the next LoadClientData.
+      this.currentClientData = null;
       this.noah4DAO = null;
       this.ActiveUser = null;
       this.IsInitialized = false;
