@@ -89,6 +89,8 @@ namespace Galmeria.Office.Standalone
 
             using (DbCommand command = this.connection.CreateCommand())
             {
+                command.Transaction = this.transaction;
+
                 // The ear name picks the column, e.g. Left gives FittingLEFTId. Only the enum name
                 // is formatted into the SQL; the client id is passed as a parameter.
                 command.CommandText = string.Format(
@@ -132,6 +134,8 @@ namespace Galmeria.Office.Standalone
 
             using (DbCommand command = this.connection.CreateCommand())
             {
+                command.Transaction = this.transaction;
+
                 // The match is to the minute, so seconds are ignored. Among fittings made in the
                 // same minute, the one with the highest id is chosen.
                 command.CommandText = string.Format(CultureInfo.InvariantCulture, 
