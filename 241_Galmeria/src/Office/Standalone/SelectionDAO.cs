@@ -95,6 +95,7 @@ namespace Galmeria.Office.Standalone
 				commandRetrieveSelection.AddParameter ( "@year", date.Year );
 				commandRetrieveSelection.AddParameter ( "@hour", date.Hour );
 				commandRetrieveSelection.AddParameter ( "@minute", date.Minute );
+				commandRetrieveSelection.Transaction = transaction;
 
 				using ( var dataReader = commandRetrieveSelection.ExecuteReader () )
 				{
