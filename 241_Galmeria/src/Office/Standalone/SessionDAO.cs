@@ -285,8 +285,8 @@ WHERE Client.ClientId = @client_id
 ";
 
         /// <summary>
-        /// The subquery collects each client's latest DateCreated across all clients. The ClientId
-        /// condition then keeps only rows for this client whose date matches one of those values.
+        /// Selects this client's sessions. The caller appends an ordering so that the latest
+        /// session by DateCreated comes first.
         /// </summary>
         private const string QueryGetLastSessionSummaryForClient =
 @"SELECT Client.ClientId, Client.ClientNo, Client.FirstName, Client.LastName, Client.DateBirth,        Session.SessionId, Session.DateCreated AS SessionDate, Session.ModuleId,        SelectionLeft.InstrumentName AS LeftInstrumentName, SelectionLeft.InstrumentSerialNumber AS LeftInstrumentSerialNumber,        RemoteControl.Name AS RemoteControlName, RemoteControl.SerialNumber AS RemoteControlSerialNumber,        SelectionRight.InstrumentName AS RightInstrumentName, SelectionRight.InstrumentSerialNumber AS RightInstrumentSerialNumber 
@@ -295,22 +295,24 @@ FROM   Client LEFT OUTER JOIN
        RemoteControl ON RemoteControl.RemoteControlId = Session.RemoteControlId LEFT OUTER JOIN 
        Selection AS SelectionLeft ON SelectionLeft.SelectionId = Session.SelectionLeftId LEFT OUTER JOIN 
        Selection AS SelectionRight ON SelectionRight.SelectionId = Session.SelectionRightId 
-WHERE  (Session.DateCreated IN        (SELECT MAX(DateCreated) AS LatestSessionDate FROM Session AS Session_1 GROUP BY ClientId)) 
+WHERE  (Session.DateCreated IS NOT NULL) 
         AND 
        (Session.ClientId = @client_id) ";
 
         private static Batch retrieveClientsAndLastSessionSummarySetup;
         private static Batch retrieveClientsAndLastSessionSummaryCleanup;
+        private static int retrieveClientsAndLastSessionSummaryManufacturerId;
 
         /// <summary>
-        /// Both batches are stored in static fields and built only on the first call. The module
-        /// filter text is fixed into the setup batch at that moment, from the manufacturerId passed
-        /// on that first call.
+        /// Both batches are stored in static fields. The module filter text is fixed into the
+        /// setup batch from the manufacturerId it is built for, so the setup batch is rebuilt
+        /// whenever a different manufacturerId is passed.
         /// </summary>
         private static void EnsureLastSessionSummaryBatchesAreInitialized(int manufacturerId = -1)
         {
-            if (retrieveClientsAndLastSessionSummarySetup == null)
+            if (retrieveClientsAndLastSessionSummarySetup == null || retrieveClientsAndLastSessionSummaryManufacturerId != manufacturerId)
             {
+                retrieveClientsAndLastSessionSummaryManufacturerId = manufacturerId;
                 // The setup batch builds two temp tables. ClientsWithSelectionsTemp holds each
                 // client's highest-id session that has a left or right selection, with the module
                 // filter applied when manufacturerId is 0 or more. AllClientsWithSelectionsTemp
@@ -506,13 +508,13 @@ FROM   Client LEFT OUTER JOIN
                 if (manufacturerId < 0)
                 {
                     //No OAS specific sessions need to be excluded
-                    command.CommandText = QueryGetLastSessionSummaryForClient;
+                    command.CommandText = QueryGetLastSessionSummaryForClient + " ORDER BY Session.DateCreated DESC, Session.SessionId DESC";
                 }
                 else
                 {
                     // The module fragment is appended after the ClientId condition, which works
                     // because the fragment begins with AND.
-                    command.CommandText =  QueryGetLastSessionSummaryForClient + GetModuleIdListForQuery(manufacturerId);
+                    command.CommandText =  QueryGetLastSessionSummaryForClient + GetModuleIdListForQuery(manufacturerId) + " ORDER BY Session.DateCreated DESC, Session.SessionId DESC";
                 }
             
                 command.AddParameter("@client_id", clientId);
@@ -587,6 +589,10 @@ FROM   Client LEFT OUTER JOIN
 
                     while (reader.Read())
                     {
+                        if (reader.IsDBNull(ordinalSessionId))
+                        {
+                            continue;
+                        }
                         StandaloneSessionSummary sessionSummary = new StandaloneSessionSummary();
                         sessionSummary.ClientId = reader.GetInt32(ordinalClientId);
                         sessionSummary.ModuleId = reader.GetInt32(ordinalModuleId);
@@ -650,15 +656,16 @@ FROM   Client LEFT OUTER JOIN
                         session.CreationDate = reader.GetDateTime(ordinalCreationDate);
                         session.SelectionId[StrictSide.Left] = GetNullableInt32Value(reader, "SelectionLeftId") ?? 0;
                         session.SelectionId[StrictSide.Right] = GetNullableInt32Value(reader, "SelectionRightId") ?? 0;
-                        // Each selection is loaded after the reader row has been read but while
-                        // the reader is still open. A selection id of 0 only clears that side's
-                        // fields.
-                        this.RetrieveSelection(session, session.SelectionId[StrictSide.Left], StrictSide.Left);
-                        this.RetrieveSelection(session, session.SelectionId[StrictSide.Right], StrictSide.Right);
-
                         // Keyed by ClientId. The subquery yields at most one session per client.
                         result[session.ClientId] = session;
                     }
+                }
+                // Each selection is loaded once the reader is closed. A selection id of 0 only
+                // clears that side's fields.
+                foreach (ISession fittingSession in result.Values)
+                {
+                    this.RetrieveSelection(fittingSession, fittingSession.SelectionId[StrictSide.Left], StrictSide.Left);
+                    this.RetrieveSelection(fittingSession, fittingSession.SelectionId[StrictSide.Right], StrictSide.Right);
                 }
                 return result;
             }
@@ -726,8 +733,8 @@ FROM   Client LEFT OUTER JOIN
                 this.RetrieveFitting(result, fittingLeftId, StrictSide.Left);
                 this.RetrieveFitting(result, fittingRightId, StrictSide.Right);
                 // The audiogram helper writes AudibleContrastThreshold for the whole session, not
-                // per side. Because the right side runs second, its value, or null when the right
-                // audiogram id is 0, is what remains.
+                // per side. Because the right side runs second, its value is what remains when it
+                // has an audiogram; otherwise the left side's value is kept.
                 this.RetrieveAudiogram(result, audiogramLeftId, StrictSide.Left);
                 this.RetrieveAudiogram(result, audiogramRightId, StrictSide.Right);
                 this.RetrieveSelection(result, selectionLeftId, StrictSide.Left);
@@ -824,8 +831,9 @@ FROM   Client LEFT OUTER JOIN
                     "       R.AudiogramId, R.Data, R.DateCreated, R.ModuleId, R.AudibleContrastThreshold " +
                     "FROM " +
                     "(SELECT DISTINCT AudiogramLeftId, AudiogramRightId FROM Session WHERE Session.ClientId=@clientId) AS S " +
-                    "INNER JOIN Audiogram AS L ON L.AudiogramId=S.AudiogramLeftId " +
-                    "INNER JOIN Audiogram AS R ON R.AudiogramId=S.AudiogramRightId";
+                    "LEFT OUTER JOIN Audiogram AS L ON L.AudiogramId=S.AudiogramLeftId " +
+                    "LEFT OUTER JOIN Audiogram AS R ON R.AudiogramId=S.AudiogramRightId " +
+                    "WHERE L.AudiogramId IS NOT NULL OR R.AudiogramId IS NOT NULL";
                 command.AddParameter("@clientId", clientId);
                 command.Transaction = this.transaction;
                 List<ISession> result = new List<ISession>();
@@ -837,13 +845,13 @@ FROM   Client LEFT OUTER JOIN
                         // Values are read by position. Positions 0 to 4 are the left audiogram and
                         // 5 to 9 the right, in the order of the SELECT list.
                         session.AudiogramId.Left = GetNullableInt32Value(reader, 0) ?? 0;
-                        session.AudiogramData.Left = reader.GetString(1);
-                        session.AudiogramCreationDate.Left = reader.GetDateTime(2);
-                        session.AudiogramModuleId.Left = reader.GetInt32(3);
+                        session.AudiogramData.Left = GetNullableString(reader, 1);
+                        session.AudiogramCreationDate.Left = GetNullableDateTime(reader, 2) ?? DateTime.MinValue;
+                        session.AudiogramModuleId.Left = GetNullableInt32Value(reader, 3) ?? 0;
                         session.AudiogramId.Right = GetNullableInt32Value(reader, 5) ?? 0;
-                        session.AudiogramData.Right = reader.GetString(6);
-                        session.AudiogramCreationDate.Right = reader.GetDateTime(7);
-                        session.AudiogramModuleId.Right = reader.GetInt32(8);
+                        session.AudiogramData.Right = GetNullableString(reader, 6);
+                        session.AudiogramCreationDate.Right = GetNullableDateTime(reader, 7) ?? DateTime.MinValue;
+                        session.AudiogramModuleId.Right = GetNullableInt32Value(reader, 8) ?? 0;
                         // The left audiogram's threshold is used when present, otherwise the right
                         // one's.
                         session.AudibleContrastThreshold =
@@ -1024,9 +1032,12 @@ FROM   Client LEFT OUTER JOIN
                 result.AudiogramDataFormatVersion[side] = null;
                 result.AudiogramCreationDate[side] = DateTime.MinValue;
                 result.AudiogramModuleId[side] = 0;
-                // Loading a side with no audiogram also clears the shared threshold, including a
-                // value set by the other side.
-                result.AudibleContrastThreshold = null;
+                // Loading a side with no audiogram clears the shared threshold only when the
+                // other side has no audiogram either.
+                if (result.AudiogramId[side == StrictSide.Left ? StrictSide.Right : StrictSide.Left] == 0)
+                {
+                    result.AudibleContrastThreshold = null;
+                }
             }
             result.IsAudiogramDirty[side] = false;
         }
