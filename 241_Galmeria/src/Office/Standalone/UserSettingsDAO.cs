@@ -74,7 +74,8 @@ namespace Galmeria.Office.Standalone
             
                 command.AddParameter("@UserSettingId", userSettingsId);
             
-                // This command gets no transaction, unlike the other commands in this class.
+                // This command gets the transaction, like the other commands in this class.
+                command.Transaction = this.transaction ;
                 using (DbDataReader reader = command.ExecuteReader())
                 {
                     // A missing row is reported as an invalid table rather than returning null.
