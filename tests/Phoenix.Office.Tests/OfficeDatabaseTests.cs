@@ -74,7 +74,7 @@ public class OfficeDatabaseTests
     }
 
     [Fact]
-    public void AudiogramTakenWithInsertEarphonesLoadsAgainWithItsTransducer()
+    public void ALeftAudiogramLoadsAgainWithItsTransducerAndAudibleContrastThreshold()
     {
         string databasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
         using var provider = Compose();
@@ -97,6 +97,7 @@ public class OfficeDatabaseTests
         audiograms.ACTransducer = AudiometryData.InsertEarphones;
         audiograms.AC.Insert(1000, 40, AudiogramStatus.NoStatus);
         audiogramData.Audiogram[StrictSide.Left] = audiograms;
+        audiogramData.AudibleContrastThreshold = 6.5;
         fittingSession.ActiveSession.AudiogramData = audiogramData;
         fittingSession.SaveActiveSession();
         officeSystem.Disconnect();
@@ -109,6 +110,7 @@ public class OfficeDatabaseTests
         File.Delete(databasePath);
 
         Assert.Equal(AudiometryData.InsertEarphones, loaded.AudiogramData.Audiogram[StrictSide.Left].ACTransducer);
+        Assert.Equal(6.5, loaded.AudiogramData.AudibleContrastThreshold);
     }
 
     [Fact]

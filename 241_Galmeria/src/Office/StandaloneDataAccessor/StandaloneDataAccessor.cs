@@ -311,8 +311,8 @@ namespace Galmeria.Office.StandaloneDataAccessor
 
             if (fittîngSession.AudiogramData is AudiogramData fittîngAudiogramData)
             {
-                // If the audiogram itselfs is new simply add this audiogram without any precautions
-                bool isDirty = fittîngAudiogramData.IsNew;
+                // If the audiogram itselfs is new or comes from another connection simply add this audiogram without any precautions
+                bool isDirty = fittîngAudiogramData.IsNew || this.ConnectionHandle != fittîngAudiogramData.ConnectionHandle;
 
                 // Not new: We try to load the audiogram from the Standalone DB and compare it to find out whether it should be saved
                 if (!isDirty && this.ConnectionHandle == fittîngAudiogramData.ConnectionHandle)
@@ -335,9 +335,9 @@ namespace Galmeria.Office.StandaloneDataAccessor
                 {
                     daoSession.IsAudiogramDirty.Left = true;
                     daoSession.IsAudiogramDirty.Right = true;
-                    // A rewritten audiogram clears the stored contrast threshold instead of
-                    // carrying the old value over to new thresholds.
-                    daoSession.AudibleContrastThreshold = null;
+                    // A rewritten audiogram stores the contrast threshold of the audiogram being
+                    // saved instead of carrying the old value over to new thresholds.
+                    daoSession.AudibleContrastThreshold = fittîngAudiogramData.AudibleContrastThreshold;
                 }
                 else
                 {
