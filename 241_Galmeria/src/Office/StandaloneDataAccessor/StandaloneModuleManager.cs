@@ -34,7 +34,7 @@ namespace Galmeria.Office.StandaloneDataAccessor
 						foreach( var moduleName in imcRegistryKey.GetSubKeyNames() )
 						{
 							// Subkeys are opened read-only; a module subkey missing the
-							// Executable, Name or CommandLineArgs value makes GetValue return null
+							// Executable or Name value makes GetValue return null
 							// and the ToString call throw, aborting the whole scan.
 							var iimc = imcRegistryKey.OpenSubKey( moduleName, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey );
 							var modulePath = iimc.GetValue( MODULE_PATH ).ToString();
@@ -43,7 +43,7 @@ namespace Galmeria.Office.StandaloneDataAccessor
 							if( File.Exists( modulePath ) )
 							{
 								var name = iimc.GetValue( MODULE_NAME ).ToString();
-								var arguments = iimc.GetValue( MODULE_COMMAND_LINE_ARGUMENT ).ToString();
+								var arguments = iimc.GetValue( MODULE_COMMAND_LINE_ARGUMENT, string.Empty ).ToString();
 								var module = new StandaloneModule( name, modulePath, arguments );
 								this.availableModules.Add( module );
 							}
