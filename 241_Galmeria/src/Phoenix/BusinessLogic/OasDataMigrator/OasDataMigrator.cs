@@ -612,6 +612,7 @@ namespace Galmeria.Phoenix.BusinessLogic.OasDataMigrator
                 (Exception
                     exception)
             { // catch all exceptions and let migration continue with next item
+                destinationClientData = null;
                 this.Log()
                     .Debug("got exception " + exception.Message +
                            " while migrating client " + clientId.Id);
