@@ -132,7 +132,7 @@ namespace Galmeria.Phoenix.BusinessLogic.OasDataProvider
 		}
 
 		/// <summary>
-		/// Same fold as the list overload, over the per-side lists in enumeration order.
+		/// Same fold as the list overload, over the per-side item counts in enumeration order.
 		/// </summary>
 		public static int HashCode(ISideableReadOnly<IEnumerable<IDataProviderItem>> data)
 		{
@@ -141,7 +141,7 @@ namespace Galmeria.Phoenix.BusinessLogic.OasDataProvider
 			{
 				foreach (var item in data)
 				{
-					result = result * 397 ^ (item != null ? item.GetHashCode() : 0);
+					result = result * 397 ^ (item != null ? item.Count() : 0);
 				}
 			}
 			return result;
