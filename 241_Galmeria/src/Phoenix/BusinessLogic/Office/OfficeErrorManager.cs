@@ -81,13 +81,13 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
             }
 
             /// <summary>
-            /// If the command throws, SetResult is skipped and the waiting task stays pending, so a
+            /// If the command throws, TrySetResult is skipped and the waiting task stays pending, so a
             /// later retry or cancel can still complete it.
             /// </summary>
             public override async Task RetryAsync()
             {
                 await command();
-                tcs.SetResult(true);
+                tcs.TrySetResult(true);
             }
         }
 
@@ -105,7 +105,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
             public override async Task RetryAsync()
             {
                 T result = await query();
-                tcs.SetResult(result);
+                tcs.TrySetResult(result);
             }
         }
 
@@ -188,7 +188,8 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
                     // The token is removed only after success; on failure it stays registered so
                     // it can be retried again.
                     await (token as AsyncRetryToken).RetryAsync();
-                    retryAsyncTokens.Remove(retryId);
+                    if (!retryAsyncTokens.Remove(retryId))
+                        return;
                 }
                 else
                 {
