@@ -222,7 +222,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Office
             foreach (var logEntry in logEntries)
             {
                 //remove whitespace to make parsing easier (e.g.: "Client deleted" to "Clientdeleted")
-                var action = Regex.Replace(logEntry.Action, "([a-z])( )([A-Z])", "$1$3");
+                var action = Regex.Replace(Regex.Replace(logEntry.Action, " - session id = .*$", ""), "([a-z])( )([A-Z])", "$1$3");
                 // Parsing ignores case, so "Client deleted" and "ClientDeleted" both match the
                 // same value.
                 if(!Enum.TryParse(action, true, out OfficeHipaaActivityType type))
