@@ -160,7 +160,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
                 var existingElement = existingNoahDocElements.FirstOrDefault(p => p.Name.Equals(defaultElement.Name));
                 if (existingElement != null)
                 {
-                    existingElement.Value = defaultElement.Value;
+                    existingElement.ReplaceNodes(defaultElement.Nodes());
                 }
                 else
                 {
