@@ -332,7 +332,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
                                 hipcModel.GetAvailableVents(productRegulatoryConfig.ToHearingDeviceConfiguration(),
                                     receiverOption.Value);
                             // Get none-null vent from list of option(s)
-                            var HipcStringvent2 = HipcStringVentOptions.SingleOrDefault();
+                            var HipcStringvent2 = HipcStringVentOptions.FirstOrDefault();
                             if (HipcStringvent2 != null)
                             {
                                 // None-null vent present at hipc, select the first and replace vent in AcousticsConfiguration
@@ -614,7 +614,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
                 var deviceItemResults =
                     officeSession.Data.StrictSides()
                         .SelectMany(
-                            side => officeSession.Data.Value(side).Where(data => data != null)
+                            side => (officeSession.Data.Value(side) ?? new DataItem[0]).Where(data => data != null)
                                 .Select(d => CheckVersionSupport(d, performUpgrade))).ToArray();
 
                 // ...check each device item result - check for ValidationResult.Incompatible first, then ValidationResult.NotLoadable,
