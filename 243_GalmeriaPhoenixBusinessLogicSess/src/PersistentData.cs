@@ -7,6 +7,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
   /// Abstract base class for all classes designated to have their state saved as a data item.
   /// By deriving from this class, the implementendum is agreeing to the responsibilities of maintaining versioning.
   /// </summary>
+  [DataContract]
   public abstract class PersistentData
   {
     /// <summary>Gets or sets the class version number associated with this data's current structure.</summary>
