@@ -67,7 +67,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
                 .Select(p => new
                 {
                     name = p,
-                    noahElement = originalUserData.Descendants(nameof(HcpPreferenceData)).Single().Element(p)
+                    noahElement = originalUserData.Descendants(nameof(HcpPreferenceData)).SingleOrDefault()?.Element(p)
                 })
                 .Where(a => a.noahElement != null)
                 .Select(a => a.noahElement!)
@@ -95,7 +95,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
                 
                 if (tempElement != null)
                 {
-                    tempElement.Value = defaultElement.Value;
+                    tempElement.ReplaceNodes(defaultElement.Nodes());
                 }
                 else
                 {
