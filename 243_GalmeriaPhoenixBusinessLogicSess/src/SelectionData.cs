@@ -35,7 +35,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
   {
     /// <summary>The identifier that links this selection data to client profiles</summary>
     [DataMember(Order = 20)]
-    private readonly string guid;
+    private string guid;
 
     /// <summary>Field major version value</summary>
     private const int MajorVersion = 4;
@@ -45,7 +45,8 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
 
       /// <summary>Gets the session GUID used to link Selection and ClientProfiles</summary>
     [DataMember(Order = 10)]
-    public string Guid => this.guid;
+    [XmlIgnore]
+    public string Guid { get => this.guid; private set => this.guid = value; }
 
     /// <summary>
     /// Serializers use this constructor, so the guid stays null unless the stored data supplies it;
