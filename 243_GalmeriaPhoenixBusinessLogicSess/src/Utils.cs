@@ -100,7 +100,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
             // Only the first side with a non-empty AC audiogram decides the audiometry; the other
             // side's AudiometryData is ignored. If no side qualifies, FirstOrDefault yields the
             // default side value, which is then looked up anyway.
-            var firstSideWithAC = officeAudiogramData.Audiogram.SidesWhere(p => HasData(p.ACAudiogram)).FirstOrDefault();
+            var firstSideWithAC = officeAudiogramData.Audiogram.SidesWhere(p => p.ACAudiogram != null && HasData(p.ACAudiogram)).FirstOrDefault();
             var data = officeAudiogramData.Audiogram.Value(firstSideWithAC);
             // Each recognised office audiometry kind overrides all three preference values. The
             // default case changes only the method, so transducer and unit stay as taken from
