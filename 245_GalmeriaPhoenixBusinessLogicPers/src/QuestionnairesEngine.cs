@@ -136,7 +136,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine
             // Only questionnaires that are both eligible for this client and actually present are
             // scored. The order follows GetQuestionnaireIds, but the output order below follows
             // the rules table.
-            var questionnaireIds = this.GetQuestionnaireIds(ageInMonths, experience, severity).Intersect(questionnaires.Select(q => q.Id)).ToArray();
+            var questionnaireIds = this.GetQuestionnaireIds(ageInMonths, experience, severity).Intersect(questionnaires.Where(q => q != null).Select(q => q.Id)).ToArray();
 
             Func<int, string, QuestionnaireElement[], string, PersonalizationRule> calculateBrightnessRule = CalculateBrightnessRule;
             Func<int, string, QuestionnaireElement[], string, PersonalizationRule> calculateHelpRule = (a, s, q, id) => CalculateHelpRule(a, q, id);
