@@ -173,6 +173,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PreferenceManager
                 ArrayEquals(rationaleSet1.AdultSPUPAvailableRationales, rationaleSet2.AdultSPUPAvailableRationales) &&
                 ArrayEquals(rationaleSet1.ChildAvailableRationales, rationaleSet2.ChildAvailableRationales) &&
                 rationaleSet1.AdultDefaultRationale == rationaleSet2.AdultDefaultRationale &&
+                rationaleSet1.AdultDefaultSPUPRationale == rationaleSet2.AdultDefaultSPUPRationale &&
                 rationaleSet1.ChildDefaultRationale == rationaleSet2.ChildDefaultRationale;
         }
 
