@@ -200,7 +200,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
                     Frequencies = measurementFrequencies.ToArray()
                 };
             else
-                baudiogram = InterpolateAudiogram(baudiogram, measurementFrequencies);
+                baudiogram = InterpolateAudiogram(baudiogram, measurementFrequencies, true);
 
             if (queryVariabilityModelUtility.ContainsVariation(queryVariabilityModel, instrumentId, programSetup, "PTM.AFBControl", "On"))
             {
