@@ -85,10 +85,14 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
                 return variants.Single().Split('.').Last();
             }
 
-            // Unlike the two lookups above, variants is not null-checked here, so a null result
-            // from GetVariants would throw.
+            // As with the two lookups above, a null result from GetVariants falls back to Off.
             microphoneInputMixPath = "PTM.MicPathInputGain";
             variants = queryVariabilityModel.GetVariants(hearingDeviceConfiguration, programSetup.ProgramTemplate, microphoneInputMixPath);
+
+            if (variants == null)
+            {
+                return "Off";
+            }
 
             // Minus6dB is checked before Default, so it wins when both are offered.
             if (variants.Contains(FormattableString.Invariant($"{microphoneInputMixPath}.Minus6dB")))
