@@ -267,7 +267,7 @@ internal abstract class PrescribeNoiseSuppressionBase : IPrescribeUnit
                                                                               null, preferenceData);
         // The range comes from the mapping order sorted by its integer weight, so e.g. {High:3,
         // Low:1, Medium:2} gives [Low, Medium, High].
-        string[] range = GetRange("NoiseReductionAttenuationInComplexOrder");
+        string[] range = GetRange(controlOrder);
         return GetModifiedValueByReferenceValue(instrumentId, UnitMapping, program,
                                                 prodRegsVariation, ptmVariation, modifiedValueByReferenceValue,
                                                 range);
