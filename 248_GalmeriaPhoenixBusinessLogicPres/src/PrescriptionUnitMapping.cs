@@ -27,9 +27,9 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
         {
             get
             {
-                // Every key that starts with valueKey is a candidate, so a shorter key can also
-                // match longer keys that share its prefix.
-                foreach (var m in Mapping[(variation, mapVersion)].Where(m => m.Key.StartsWith(valueKey, StringComparison.OrdinalIgnoreCase)))
+                // Every key of the form "valueKey#Options" is a candidate; longer keys that only
+                // share valueKey as a prefix are not.
+                foreach (var m in Mapping[(variation, mapVersion)].Where(m => m.Key.StartsWith(valueKey + "#", StringComparison.OrdinalIgnoreCase)))
                 {
                     if (m.Key.Contains("#"))
                     {
@@ -79,12 +79,12 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
         public Dictionary<string, TValue> GetDictionaryOfVariation<TValue>(string variation, bool keyPartOnly = false, int mapVersion = 0)
         {
             // The cast relies on ReadMappingXml building Dictionary instances. Each value is
-            // converted with the current culture, so numeric text depends on the locale.
+            // converted with the invariant culture, so numeric text does not depend on the locale.
             return (Mapping[(variation, mapVersion)] as Dictionary<string, string>)
                 .Select(m => new
                 {
                     key = keyPartOnly ? FormattableString.Invariant($"{m.Key}") : FormattableString.Invariant($"{variation}.{m.Key}"),
-                    value = (TValue)Convert.ChangeType(m.Value, typeof(TValue), CultureInfo.CurrentCulture)
+                    value = (TValue)Convert.ChangeType(m.Value, typeof(TValue), CultureInfo.InvariantCulture)
                 })
                 .ToDictionary(k => k.key, v => v.value);
         }
