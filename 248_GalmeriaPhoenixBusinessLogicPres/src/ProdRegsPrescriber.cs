@@ -98,9 +98,9 @@ public class ProdRegsPrescriber : IProdRegsPrescriber, ILoggable
                     new[] { unitName },
                     Array.Empty<string>());
 
-                // Single throws if the requested unit was not prescribed, for example when no
+                // Last throws if the requested unit was not prescribed, for example when no
                 // prescribe unit carries that name.
-                sideableResult.Assign(side, sideHaProdRegsResult.HIProdRegs.GeneralUnits.Single(gu => gu.Name == unitName));
+                sideableResult.Assign(side, sideHaProdRegsResult.HIProdRegs.GeneralUnits.Last(gu => gu.Name == unitName));
                 // Locators are rewritten here because the unit is returned detached from the
                 // system result; the null program marks a general unit.
                 sideableResult.Value(side).ProdRegs().ForEach(p => p.Locator = new HiProdRegsLocator(SystemPart.HearingInstrument, side, null, unitName, p.Name, false));
