@@ -35,8 +35,8 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 
         public override int GetHashCode()
         {
-            var hashPersonalSoftGain = ((IStructuralEquatable)this.PersonalSoftGain).GetHashCode(EqualityComparer<double>.Default);
-            var hashFoig = ((IStructuralEquatable)this.Foig).GetHashCode(EqualityComparer<double>.Default);
+            var hashPersonalSoftGain = this.PersonalSoftGain.Length;
+            var hashFoig = this.Foig.Length;
 
             return hashFoig ^ hashPersonalSoftGain;
         }
