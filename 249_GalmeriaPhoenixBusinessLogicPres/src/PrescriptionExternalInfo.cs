@@ -28,7 +28,7 @@ public class PrescriptionExternalInfo
 
     public PrescriptionExternalInfo Copy()
     {
-        return new PrescriptionExternalInfo(MeasuredFeedbackLimit!.Copy(), VolumeControlGlobal!.Copy());
+        return new PrescriptionExternalInfo(MeasuredFeedbackLimit?.Copy()!, VolumeControlGlobal?.Copy()!);
     }
 
     [DataMember]
