@@ -148,9 +148,9 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
 					sessionDataAccessor.Prescribe(data, newProgramSlot);
 				}
 
-				// Adding the fourth program (P4) turns on the program switch, unless the caller
+				// Adding the second program (P2) turns on the program switch, unless the caller
 				// asks to skip this.
-				if (!skipProgramSwitchEnabling && newProgramSlot == ProgramSlot.P4)
+				if (!skipProgramSwitchEnabling && newProgramSlot == ProgramSlot.P2)
 				{
 					trimmerAccessor.EnableProgramSwitch(data);
 				}
@@ -368,8 +368,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
 			}
 
 			SessionData sessionDataBefore = data.Copy();
-			// An InvalidOperationException from CanSwap is only logged. The swap then goes ahead
-			// as if the check had passed.
+			// An InvalidOperationException from CanSwap is logged, and the swap is refused as if
+			// the check had failed.
 			try
 			{
 				if (!programManagement.CanSwap(source, destination, data))
@@ -381,6 +381,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
 			catch (InvalidOperationException ex)
 			{
 				this.Log().LogWarn(ex.Message, data.SessionId);
+				return false;
 			}
 
 			ProgramSlot prevActiveSlot = programManagement.GetActiveProgram(data);
@@ -1234,13 +1235,13 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
 				data.FittingControlState.ActiveProgram = activeProgramId;
 			}
 
-			// When the deleted slot was the active one, P2 becomes active. This runs after the
-			// renumbering above, so it overrides that result.
+			// When the deleted slot was the active one, P2 becomes active, or P1 if P2 no longer
+			// exists. This runs after the renumbering above, so it overrides that result.
 			if (deletedSlot == prevActiveSlot)
 			{
 				// This goes through programManagement so that its own checks apply, unlike the
 				// direct state write above.
-				programManagement.SetActiveProgram(ProgramSlot.P2, data);
+				programManagement.SetActiveProgram(sessionInterpreter.CountUserPrograms(data) >= 2 ? ProgramSlot.P2 : ProgramSlot.P1, data);
 			}
 		}
 

@@ -54,4 +54,30 @@ public class ProgramManagerTests
         Assert.Equal(ProgramSlot.P1, manager.GetActiveProgram("fitting-l"));
         Assert.Equal(new[] { "Linking True" }, broker.ProgramEvents);
     }
+
+    [Fact]
+    public void DeletingTheActiveSecondOfTwoProgramsLeavesTheFirstProgramActive()
+    {
+        var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), System.Xml.Linq.XElement>(), null);
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        var fitted = FineTuningAssistantTests.Fitted("fitting-d");
+        var programs = fitted.InstrumentSelection.Left.Programs;
+        programs.ProgramSetups = programs.ProgramSetups.Append(new ProgramSetup { ProgramId = ProgramId.P2, ProgramTemplate = "PTM.Template.General", RationaleName = "FVM.FittingRationale.NALNL2" }).ToArray();
+        fitted.FittingControlState.ActiveProgram = ProgramId.P2;
+        Assert.True(storage.TryGetOrCreateSessionForWrite(fitted.SessionId, out var create));
+        using (create)
+        {
+            create.Session.SessionId = fitted.SessionId;
+            create.Session.TemporaryData = fitted.TemporaryData;
+            create.Session.FittingControlState = fitted.FittingControlState;
+            create.Session.InstrumentSelection = fitted.InstrumentSelection;
+            create.Session.HISystemConfiguration = fitted.HISystemConfiguration;
+            create.Commit();
+        }
+
+        var manager = DryIoc.Resolver.Resolve<IProgramManager>((DryIoc.IResolver)provider, "Implementation");
+
+        Assert.True(manager.Delete(fitted.SessionId, ProgramSlot.P2));
+        Assert.Equal(ProgramSlot.P1, manager.GetActiveProgram(fitted.SessionId));
+    }
 }
