@@ -23,16 +23,16 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
         public bool NotCompatibleWithHI(Sideable<SlotConfiguration> configuration, SessionData data)
         {
             var availableConfigurations = GetAvailableConfigurations(data);
-            // Only the first side's value is used for the program and rationale; the other side is
-            // assumed to hold the same setup.
-            var slotConfigSide = configuration.Value(configuration.StrictSides().First());
-            // An entry matches when its program name differs from the selected one, when no
-            // rationale is chosen, or when it offers the chosen rationale. So the first entry for
-            // any other program counts as a match, and the result depends on list order.
+            // The first side that is not a shadow gives the program and rationale; the other side
+            // is assumed to hold the same setup or its shadow.
+            var slotConfigSide = configuration.AsEnumerable().FirstOrDefault(config => !config.ProgramValue.IsShadow && config.ProgramValue.Name != ProgramManagerConstants.ShadowProgramName)
+                ?? configuration.Value(configuration.StrictSides().First());
+            // An entry matches when its program name equals the selected one and either no
+            // rationale is chosen or it offers the chosen rationale.
             var selectedProgramConfiguration =
                 availableConfigurations.FirstOrDefault(
-                    config => !config.ProgramValue.Equals(slotConfigSide.ProgramValue.Name) || slotConfigSide.RationaleValue == null
-                        || config.Rationales.Any(rationale => rationale.Name.Equals(slotConfigSide.RationaleValue.Name)));
+                    config => config.ProgramValue.Name.Equals(slotConfigSide.ProgramValue.Name) && (slotConfigSide.RationaleValue == null
+                        || config.Rationales.Any(rationale => rationale.Name.Equals(slotConfigSide.RationaleValue.Name))));
             // Not compatible when nothing matches or when the matched entry allows none of the
             // configuration's sides.
             return selectedProgramConfiguration == null || !configuration.StrictSides().Any(
@@ -235,8 +235,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
             int destinationIndex = destination.SlotToProgramNumber();
             int sourceIndex = source.SlotToIndex();
 
-            // The bound is checked only against the first side; the loop below assumes the other
-            // side has at least as many user programs.
+            // The bound is checked here only against the first side; the loop below skips a side
+            // with fewer user programs.
             if (GetInstrumentUserPrograms(data, data.InstrumentSelection.StrictSides().First()).Programs.Length <= sourceIndex)
             {
                 return instrumentPrograms;
@@ -244,7 +244,12 @@ namespace Galmeria.Phoenix.BusinessLogic.ProgramEngine
 
             foreach (var side in data.InstrumentSelection.StrictSides())
             {
-                var programToCopy = GetInstrumentUserPrograms(data, side).Programs[sourceIndex];
+                var userPrograms = GetInstrumentUserPrograms(data, side).Programs;
+                if (userPrograms.Length <= sourceIndex)
+                {
+                    continue;
+                }
+                var programToCopy = userPrograms[sourceIndex];
                 // The && binds tighter than ||, so a shadow-calculated program is always copied to
                 // that side, even when the destination number exceeds the slot count or the side
                 // cannot change programs.
