@@ -154,7 +154,7 @@ namespace Galmeria.Phoenix.BusinessLogic.RationaleEngine.Native
                 var lastZeroIdx = diff.GetColumn(col).ToList().LastIndexOf(0);
                 // Extension starts after the last flat step in the column, or from the offset row
                 // when no step is flat.
-                var row = lastZeroIdx < 0 ? offset : lastZeroIdx + offset;
+                var row = lastZeroIdx < 0 ? offset : lastZeroIdx + 1 + offset;
                 double slope = -(compressionRatio.Values[col] - 1) / compressionRatio.Values[col];
                 for (int k = row + 1; k < levels.Length; k++)
                 {
