@@ -138,7 +138,12 @@ namespace Galmeria.Phoenix.BusinessLogic.RemoteAssistanceManager
             string remoteAssistanceId,
             SendMessageResponseErrorType errorType)
         {
-            this.EventBroker.MessageWithWrongVersionReceived(remoteAssistanceId, new SendMessageResponseErrorResult(errorType).ToXmlString());
+            if (!this.RemoteAssistanceManagerStorage.TryFindFittingSessionIdByRemoteAssistanceId(remoteAssistanceId, out string? fittingSessionId) || string.IsNullOrWhiteSpace(fittingSessionId))
+            {
+                return;
+            }
+
+            this.EventBroker.MessageWithWrongVersionReceived(fittingSessionId, new SendMessageResponseErrorResult(errorType).ToXmlString());
         }
 
         // Async void: the caller does not wait, and an exception from the awaited tasks is not
