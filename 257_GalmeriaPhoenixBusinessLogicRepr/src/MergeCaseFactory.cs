@@ -69,7 +69,7 @@ internal class MergeCaseFactory : IMergeCaseFactory
                     // Instruments of a generation earlier than 5.0 keep only noise reduction
                     // attenuation. Newer ones, and missing session data, also keep adaptive
                     // directionality.
-                    var retainPrograms = sessionData?.InstrumentSelection?.AsEnumerable().FirstOrDefault().IsGenerationEarlierThan(new System.Version("5.0")) ?? false
+                    var retainPrograms = sessionData?.InstrumentSelection?.AsEnumerable().FirstOrDefault()?.IsGenerationEarlierThan(new System.Version("5.0")) ?? false
                         ? new[] { RetainProgram.NoiseReductionAttenuation }
                         : [RetainProgram.NoiseReductionAttenuation, RetainProgram.AdaptiveDirectionality];
                     return new DefaultMergeCase(null, retainPrograms, represcriptionCause, this.utilities, options);
