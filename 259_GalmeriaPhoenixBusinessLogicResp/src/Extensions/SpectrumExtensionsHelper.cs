@@ -133,18 +133,18 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine.Extensions
         private static void FindMatchingBins(double[] source, double[] target, int iter, out int targetLower, out int targetUpper)
         {
             targetUpper = Array.FindIndex(source, x => x >= target[iter + 1]) - 1;
-            if (targetUpper == -1)
+            if (targetUpper == -2)
             {
-                // If no source bin reaches the upper edge, or the first bin already does, this
-                // falls back to the edge count minus one, not the source length.
-                targetUpper = target.Count() - 1;
+                // If no source bin reaches the upper edge, the range runs to the last source bin.
+                targetUpper = source.Length - 1;
             }
 
             targetLower = Array.FindIndex(source, x => x >= target[iter]);
 
+            // A band lying wholly above the source bins takes none of them.
             if (targetLower == -1)
             {
-                targetLower = 0;
+                targetLower = source.Length;
             }
         }
 
