@@ -88,13 +88,16 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
                 }
 
                 // The edges are inserted in the order destination lower, destination upper, source
-                // lower, source upper. An insert shifts every later grid position, so an index
-                // returned earlier can point one position too low if a later insert lands before
-                // it.
-                var idxLiftFreqLower = FindAddFreqIdx(freqGrid, fLConfig.sourceDestination.destinationLowerFreq, upperPharseFreq, fLConfig.sourceDestination.destinationLowerFreqDefault);
-                var idxLiftFreqUpper = FindAddFreqIdx(freqGrid, fLConfig.sourceDestination.destinationUpperFreq, upperPharseFreq, fLConfig.sourceDestination.destinationUpperFreqDefault);
-                var idxLiftedFreqLower = FindAddFreqIdx(freqGrid, fLConfig.sourceDestination.sourceLowerFreq, upperPharseFreq, fLConfig.sourceDestination.sourceLowerFreqDefault);
-                var idxLiftedFreqUpper = FindAddFreqIdx(freqGrid, fLConfig.sourceDestination.sourceUpperFreq, upperPharseFreq, fLConfig.sourceDestination.sourceUpperFreqDefault);
+                // lower, source upper. An insert shifts every later grid position, so the indices
+                // are looked up again once all edges are in the grid.
+                var liftFreqLower = freqGrid[FindAddFreqIdx(freqGrid, fLConfig.sourceDestination.destinationLowerFreq, upperPharseFreq, fLConfig.sourceDestination.destinationLowerFreqDefault)];
+                var liftFreqUpper = freqGrid[FindAddFreqIdx(freqGrid, fLConfig.sourceDestination.destinationUpperFreq, upperPharseFreq, fLConfig.sourceDestination.destinationUpperFreqDefault)];
+                var liftedFreqLower = freqGrid[FindAddFreqIdx(freqGrid, fLConfig.sourceDestination.sourceLowerFreq, upperPharseFreq, fLConfig.sourceDestination.sourceLowerFreqDefault)];
+                var liftedFreqUpper = freqGrid[FindAddFreqIdx(freqGrid, fLConfig.sourceDestination.sourceUpperFreq, upperPharseFreq, fLConfig.sourceDestination.sourceUpperFreqDefault)];
+                var idxLiftFreqLower = freqGrid.IndexOf(liftFreqLower);
+                var idxLiftFreqUpper = freqGrid.IndexOf(liftFreqUpper);
+                var idxLiftedFreqLower = freqGrid.IndexOf(liftedFreqLower);
+                var idxLiftedFreqUpper = freqGrid.IndexOf(liftedFreqUpper);
 
                 AcousticalCurve calcResult = null;
                 var underlyingAcousticalCurve = new AcousticalCurve
