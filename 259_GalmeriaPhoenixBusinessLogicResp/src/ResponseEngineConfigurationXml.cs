@@ -975,13 +975,30 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
                                      : fcnParseIndependent(element, currentParsing);
                     }
 
-                    // Trailing declarations that never meet an element (end of input) are not
-                    // checked against MinOccurrence and get no fallback.
+                    // Trailing declarations that never meet an element (end of input) are
+                    // checked against MinOccurrence after the loop.
                     if (retVal)
                     {
                         ++parsedElements;
                     }
                 }
+            }
+
+            // Declarations left at the end of input use their fallback when below MinOccurrence.
+            while (currentParsing != null)
+            {
+                if (parsedElements < currentParsing.MinOccurrence && currentParsing.HasFallback)
+                {
+                    if (currentParsing.IsInstrumentDependent)
+                    {
+                        fcnUseDependentFallback(currentParsing);
+                    }
+                    else
+                    {
+                        fcnUseIndependentFallback(currentParsing);
+                    }
+                }
+                setNextParsing();
             }
         }
 
@@ -1383,7 +1400,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
                     }
                 }
             }
-            catch (ArgumentException error)
+            catch (Exception error) when (error is ArgumentException || error is FormatException)
             {
                 commonArgs.Logger.Warn(
                     error.Message + " -> Empty simInpLevels and/or offsetLevels!");
