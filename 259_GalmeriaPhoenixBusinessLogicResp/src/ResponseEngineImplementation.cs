@@ -324,7 +324,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
                                         s => this.Log().Sensor(output.Values, SensorName, s),
                                         sessionData.SessionId, curveData.Side, curveData.Program, "Result after smoothing");
 
-                if (configuration.CanModifyBroadBandGrid(curveData.SignalDefinitions[i].StimuliType, curveData.CurveType, curveData.ResponseMetaType))
+                if (configuration.CanModifyBroadBandGrid(curveData.SignalDefinitions[curveData.ResponseMetaType == ResponseMetaType.InputOutput ? 0 : i].StimuliType, curveData.CurveType, curveData.ResponseMetaType))
                 {
                         // The instrument key comes from the side parameter, which the public entry
                         // points set to curveData.Side.
