@@ -55,15 +55,15 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
             // Define the signal to be equal to the requested broadband signal.
             double levelDiff = definition.Stimulus - broadbandSignalPower;
 
-            // When the grid already matches the defaults, these scaled values are not used, and
-            // the unscaled configured spectrum is returned.
+            // When the grid already matches the defaults, these scaled values are returned on the
+            // configured grid.
             double[] broadbandSignal_values = pSpec_broadBand.Values.Select(n => n + levelDiff).ToArray();
+            pSpec_broadBand.Values = broadbandSignal_values;
 
             // Check if the signals have been not been set already
             if (!pSpec_broadBand.Frequencies.SequenceEqual(this.configuration.DefaultFrequencies, new DoubleComparer()))
             {
-                // Only the mismatched-grid path carries the level-shifted values onto the default
-                // frequencies.
+                // The level-shifted values are resampled onto the default frequencies.
                 pSpec_broadBand = new PhaseSpectrum(new PhaseSpectrum()
                 {
                     Frequencies = pSpec_broadBand.Frequencies,
