@@ -344,6 +344,14 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
               var findSpectrumIndexLast = Array.FindLastIndex(ipSpectrum.Frequencies, x => x >= targetCrossoverFrequencies[i]
                   && x < targetCrossoverFrequencies[i + 1]);
 
+              // No spectrum line lies in this band, so the level is read at the band frequency.
+              if (findSpectrumIndexStart < 0)
+              {
+                userInputLevelsPerBand[i] = ipSpectrum.GetValues(new[] { targetFrequencies[i] }).First();
+                i++;
+                continue;
+              }
+
               // This takes the contiguous run of spectrum values between the first and the last
               // line found in the band.
               var inputLevelSingleBand = ipSpectrum.Values.Skip(findSpectrumIndexStart).Take(
