@@ -529,6 +529,34 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseManager
                     }
                 }
             }
+
+            // Rules still pending once the XML children are exhausted get the minimum-occurrence
+            // check, fallback or exception of a missing element.
+            while (currentParsing != null)
+            {
+                if (currentParsing.MinOccurrence <= parsedElements)
+                {
+                    // occurrence satisfied -> nothing to do
+                }
+                else if (currentParsing.HasFallback)
+                {
+                    if (currentParsing.IsInstrumentDependent)
+                    {
+                        fcnUseDependentFallback(currentParsing);
+                    }
+                    else
+                    {
+                        fcnUseIndependentFallback(currentParsing);
+                    }
+                }
+                else
+                {
+                    var errorMsg = FormattableString.Invariant($"Xml element {currentParsing.ElementName.ToString()} expected but no more elements found and no fallback defined!");
+                    this.Log().Error(errorMsg);
+                    throw new ArgumentException(errorMsg);
+                }
+                fcNextParsing();
+            }
         }
 
         private Boolean ElementMatches(XElement element, HipcConfiguration instrument)
