@@ -232,7 +232,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseManager
 
                 ret = configurationFactory.Configuration.GetSupportedResponseCurves(
                             session.InstrumentSelection.Value(side).InstrumentKey,
-                            GetProgramTemplate(session.InstrumentSelection.Value(side).Programs, ProgramSlotToProgramId(program, session.FittingControlState)));
+                            program == ProgramSlot.Undefined ? null : GetProgramTemplate(session.InstrumentSelection.Value(side).Programs, ProgramSlotToProgramId(program, session.FittingControlState)));
             }
             catch (Exception ex)
             {
