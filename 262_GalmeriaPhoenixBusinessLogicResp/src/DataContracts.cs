@@ -102,14 +102,9 @@ public class ResponseCurve
         // Throws if Definition or Curve is null, although Copy allows both to be null.
         int hash = this.Definition.GetHashCode();
 
-        foreach (Point p in this.Curve)
-        {
-            // Coordinates are truncated to int before mixing, so points within 0.1 of each other
-            // can still hash differently when they straddle a whole number, e.g. 999.95 and
-            // 1000.02.
-            hash = (hash * 174) ^ (int)p.X;
-            hash = (hash * 174) ^ (int)p.Y;
-        }
+        // Only the point count is mixed in: Equals tolerates a 0.1 difference per coordinate and is
+        // not transitive, so no coordinate-based value can stay consistent with it.
+        hash = (hash * 174) ^ this.Curve.Length;
 
         return hash;
     }
