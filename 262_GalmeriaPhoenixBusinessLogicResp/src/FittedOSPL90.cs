@@ -44,7 +44,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseManager
 
         public override int GetHashCode()
         {
-            return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
+            return IsValid.GetHashCode();
         }
 
         #endregion
