@@ -1117,9 +1117,9 @@ namespace Galmeria.Phoenix.BusinessLogic.SelectionEngine
             if (unchangedSelection.Programs.ProgramSetups.Any(ps => ps.ProgramId == ProgramId.Program2))
             {
                 var unchangedProgram2 = unchangedSelection.Programs.ProgramSetups.First(ps => ps.ProgramId == ProgramId.Program2);
-                // The First call here throws if the changed side has setups but none with
+                // An empty setup is used if the changed side has no setups or none with
                 // Program2.
-                var changedProgram2 = changedSelection.Programs.ProgramSetups?.First(ps => ps.ProgramId == ProgramId.Program2) ?? new ProgramSetup();
+                var changedProgram2 = changedSelection.Programs.ProgramSetups?.FirstOrDefault(ps => ps.ProgramId == ProgramId.Program2) ?? new ProgramSetup();
 
                 if (unchangedProgram2.ProgramTemplate == "PTM.Template.AuditoriumCoil" || changedProgram2.ProgramTemplate == "PTM.Template.AuditoriumCoil")
                 {
