@@ -8,12 +8,14 @@ public enum RemDataType
     /// <summary>
     /// Selects which ear measurements LoadREMDataByType loads.
     /// </summary>
+    [EnumMember]
     Recd,
+    [EnumMember]
     Reud,
     RECD = Recd,
     [EnumMember] REURGain = 200,
-    Rtube = 2,
-    Fttgm = 3,
+    [EnumMember] Rtube = 2,
+    [EnumMember] Fttgm = 3,
     // 179's REUG screen: the real-ear unaided gain
     Reug = REURGain
 }
