@@ -15,8 +15,8 @@ public class SessionFastViewData
     }
 
     [DataMember]
-    public byte[] Data { get; }
+    public byte[] Data { get; private set; }
 
     [DataMember]
-    public SessionFastViewFormat Format { get; }
+    public SessionFastViewFormat Format { get; private set; }
 }
