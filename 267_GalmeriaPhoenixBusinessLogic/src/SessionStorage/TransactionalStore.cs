@@ -415,12 +415,17 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionStorage
             {
                 try
                 {
-                    if (!this.transactionEnded)
+                    try
                     {
-                        this.RollbackCore();
+                        if (!this.transactionEnded)
+                        {
+                            this.RollbackCore();
+                        }
                     }
-
-                    this.store.RemoveEntryTransaction(this);
+                    finally
+                    {
+                        this.store.RemoveEntryTransaction(this);
+                    }
                 }
                 catch (Exception ex)
                 {
