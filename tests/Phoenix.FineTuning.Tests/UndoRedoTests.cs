@@ -100,4 +100,31 @@ public class UndoRedoTests
         Assert.Empty(undoRedo.GetRedoActions(SessionId));
         Assert.Empty(undoRedo.GetUndoActions("unknown session"));
     }
+
+    [Fact]
+    public void ShrinkingTheUndoHistoryKeepsTheNewestSteps()
+    {
+        var provider = Composition.FittingBusinessLogic(new RecordingEventBroker());
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        var undoRedo = provider.GetRequiredService<IUndoRedoManager>();
+        Assert.True(storage.TryGetOrCreateSessionForWrite(SessionId, out var create));
+        using (create)
+        {
+            create.Session.SessionId = SessionId;
+            create.Session.HISystemConfiguration = Settings("0");
+            create.Commit();
+        }
+
+        foreach (var gain in new[] { "1", "2", "3" })
+        {
+            undoRedo.CreateUndoAction(SessionId, "Gain " + gain);
+            FineTune(storage, gain);
+        }
+
+        undoRedo.SetUndoActionsCapacity(SessionId, 2);
+        Assert.Equal(new[] { "Gain 3", "Gain 2" }, undoRedo.GetUndoActions(SessionId));
+
+        undoRedo.Undo(SessionId, 1);
+        Assert.Equal("2", Gain(storage));
+    }
 }

@@ -50,12 +50,12 @@ namespace Galmeria.Phoenix.BusinessLogic.UndoRedoStorage
             lock (syncObject)
             {
                 // Entries are trimmed only when the capacity shrinks. With Count 8 and a new
-                // capacity of 5, RemoveFirst runs three times.
+                // capacity of 5, RemoveLast runs three times.
                 if ((0 < Count) && (newCapacity < capacity))
                 {
                     for (int i = Count; i > newCapacity; i--)
                     {
-                        this.RemoveFirst();
+                        this.RemoveLast();
                     }
                 }
                 capacity = newCapacity;
@@ -90,7 +90,7 @@ namespace Galmeria.Phoenix.BusinessLogic.UndoRedoStorage
                 // Only one entry is dropped per push, so Count stays at capacity once reached. The
                 // Count check means a push onto an empty stack always succeeds, even at capacity
                 // 0.
-                if ((0 < Count) && (capacity == Count))
+                if ((0 < Count) && (capacity <= Count))
                 {
                     this.RemoveLast();
                 }
