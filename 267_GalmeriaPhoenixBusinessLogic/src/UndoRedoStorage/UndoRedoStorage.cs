@@ -43,9 +43,10 @@ namespace Galmeria.Phoenix.BusinessLogic.UndoRedoStorage
         /// <inheritdoc/>
         public void AddUndoAction(string fittingSessionId, SessionData data, string actionName)
         {
-            // Pushing a new undo step leaves the redo stack untouched; callers decide whether to
-            // clear it.
+            // Pushing a new undo step clears the redo stack, because the redo entries belong to an
+            // abandoned branch.
             this.GetUndoActions(fittingSessionId).Push(new UndoRedoAction { Name = actionName, Data = data });
+            this.GetRedoActions(fittingSessionId).Clear();
         }
 
         /// <inheritdoc/>
