@@ -19,6 +19,6 @@ public interface ISaveSessionPipeline
     /// <summary>
     /// The async form also receives the commit settings.
     /// </summary>
-    [OperationContract]
+    [OperationContract(Name = "ProcessAsync")]
     Task ProcessAsync(SessionData storedSessionData, SessionData newSessionData, CommitSessionDataTransactionSettings commitSettings);
 }
