@@ -550,7 +550,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SettingsValidationEngine
             // side has neither a push button nor wireless RF.
             var autophoneProgramIds = new[] { ProgramId.HiProg2, ProgramId.HiProg3, ProgramId.HiProg4 };
             var autophoneSide = (from p in programSetup.SidedValuesForSides(programSetup)
-                                 where p.Value.ProgramTemplate.Contains(ShadowCalculated)
+                                 where p.Value?.ProgramTemplate != null && p.Value.ProgramTemplate.Contains(ShadowCalculated)
                                  select p.Side).First();
             if (autophoneProgramIds.Contains(hasShadow.ProgramId) && !HasPushButtonOrBLE(instruments.Value(autophoneSide)))
             {
