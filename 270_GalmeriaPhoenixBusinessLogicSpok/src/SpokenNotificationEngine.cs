@@ -145,9 +145,8 @@ namespace Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine
             
             var spokenNotificationPackageInformation = SpokenNotificationTemporaryDataHandlingUtility.GetPackageInfoFromTemporaryData(sessionData, sourceLocation);
 
-            // GetPackageInfoFromTemporaryData must have returned data. Only the side is checked
-            // here, not null.
-            if (!spokenNotificationPackageInformation.HasSide(side))
+            // GetPackageInfoFromTemporaryData may return null when no data was stored.
+            if (spokenNotificationPackageInformation == null || !spokenNotificationPackageInformation.HasSide(side))
             {
                 this.Log().Error($"SPONO: {nameof(UpdateLanguagePackage)} failed - spoken notification package information not available for {side} side.");
                 return false; // No information about package version, cannot query spoken notification packages
