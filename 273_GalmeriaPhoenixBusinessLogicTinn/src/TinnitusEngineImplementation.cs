@@ -671,17 +671,17 @@ public class TinnitusEngineImplementation : ITinnitusEngine
             foreach (var programId in programsWithTinnitusSupport)
             {
                 // LegalizeBinauralStringValue copies this side's value onto the opposite side, so
-                // the change flag belongs to the flipped side. Each supported program overwrites
-                // the flag set by the previous one.
+                // the change flag belongs to the flipped side. Flags are OR-ed, so a change in any
+                // supported program is preserved.
                 result.MicrophoneInputChanged.Assign(
                     side.Flip(),
-                    LegalizeMicrophoneInput(prodRegs, side, programId));
+                    LegalizeMicrophoneInput(prodRegs, side, programId) | result.MicrophoneInputChanged.Value(side.Flip()));
                 result.NoiseTypeChanged.Assign(
                     side.Flip(),
-                    LegalizeNoiseType(prodRegs, side, programId));
+                    LegalizeNoiseType(prodRegs, side, programId) | result.NoiseTypeChanged.Value(side.Flip()));
                 result.SignalModulationChanged.Assign(
                     side.Flip(),
-                    LegalizeSignalModulation(prodRegs, side, programId));
+                    LegalizeSignalModulation(prodRegs, side, programId) | result.SignalModulationChanged.Value(side.Flip()));
             }
 
             // State is synchronized after all legalization for this side, so it sees the final
