@@ -31,6 +31,8 @@ namespace Galmeria.Phoenix.BusinessLogic.TinnitusEngine
 
         private static PhaseSpectrum mainSignalSpectrum;
 
+        private static HearingDeviceConfiguration mainSignalConfiguration;
+
         [ImportingConstructor]
         public TinnitusSimulator(IQueryConstantsModel constantsModel, IDeviceSimulationManagerFacade simulationManager, IAcousticalTransformation acousticalTransformation)
         {
@@ -101,8 +103,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TinnitusEngine
         {
             var instrument = sessionData.InstrumentSelection.Value(side);
 
-            // The instrument key picks the speech constant only on the first call, because the
-            // spectrum is cached after that.
+            // The instrument key picks the speech constant; the spectrum is cached per configuration.
             HearingInstrumentInputSignal currentInput = GetInputSignal(instrument.InstrumentKey);
 
             return simulationManager.SimulateTinnitus(sessionData, currentInput, side, program);
@@ -175,12 +176,12 @@ namespace Galmeria.Phoenix.BusinessLogic.TinnitusEngine
         /// <returns></returns>
         private PhaseSpectrum GetMainSignalSpectrum(HipcConfiguration instrument)
         {
-            // The spectrum is cached in a static field shared by all instances, so only the first
-            // caller's instrument configuration decides which speech constant is loaded; later
-            // calls reuse it for any instrument.
-            if (mainSignalSpectrum == null)
+            // The spectrum is cached in a static field shared by all instances, and is reloaded
+            // whenever the instrument configuration differs from the one it was loaded for.
+            var configuration = instrument.ToHearingDeviceConfiguration();
+            if (mainSignalSpectrum == null || !Equals(mainSignalConfiguration, configuration))
             {
-                Spectrum mainSignalSpectrumOriginal = constantsModel.GetConstant<double[][]>(NormalSpeechKey, instrument.ToHearingDeviceConfiguration()).ToSpectrum();
+                Spectrum mainSignalSpectrumOriginal = constantsModel.GetConstant<double[][]>(NormalSpeechKey, configuration).ToSpectrum();
                 double[] StandardSpecificationFrequencies = AudiologicalConstants.StandardSpecificationFrequencies;
                 mainSignalSpectrum = new PhaseSpectrum(mainSignalSpectrumOriginal.ToFrequencies(StandardSpecificationFrequencies));
 
@@ -208,6 +209,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TinnitusEngine
                     // that property hands back the spectrum's own array rather than a copy.
                     mainSignalSpectrumValues[frequencyIndex] += increaseLevelBy;
                 }
+                mainSignalConfiguration = configuration;
             }
 
             return mainSignalSpectrum;
