@@ -87,7 +87,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
         public void SetAdaptationStepToDefaultIfSourceInAutomaticMode(SessionData sourceSessionData, SessionData targetSessionData, StrictSide side, ProgramTransferInfo programScope)
         {
             var adaptationModeOnSource = this.hearingInstrumentTrimmerHelper.GetTrimmerValue(sourceSessionData, ModeQuery, side, programScope.SourceProgram);
-            if (adaptationModeOnSource != ManualModeName)
+            if (adaptationModeOnSource != null && adaptationModeOnSource != ManualModeName)
             {
                 this.hearingInstrumentTrimmerHelper.SetValueByTrimmer(targetSessionData, this.prescribedTargetStartStep, StartStepQuery, side, programScope.TargetProgram);
             }
