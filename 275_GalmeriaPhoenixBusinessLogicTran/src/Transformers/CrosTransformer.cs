@@ -55,10 +55,10 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
                 throw new ArgumentNullException(nameof(programScope));
             }
 
-            // Skips only when neither session has CROS reception on this side; one side receiving
-            // is enough to move both values.
+            // Skips unless both sessions have CROS reception on this side; both must receive
+            // to move both values.
             if (!crosEngine.GetCROSReception(sourceSessionData, side)
-                && !crosEngine.GetCROSReception(targetSessionData, side))
+                || !crosEngine.GetCROSReception(targetSessionData, side))
             {
                 return;
             }
@@ -93,7 +93,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
                 throw new ArgumentNullException(nameof(targetSessionData));
             }
 
-            // Unlike Transfer, reporting needs CROS reception in both sessions on at least one
+            // As in Transfer, reporting needs CROS reception in both sessions on at least one
             // side; otherwise the result lists no paths.
             var trimmerPaths = (sourceSessionData?.InstrumentSelection?.StrictSides().Any(side => crosEngine.GetCROSReception(sourceSessionData, side) && crosEngine.GetCROSReception(targetSessionData, side)) == true)
                 ? hearingInstrumentTrimmerHelper.GetFullTrimmerPaths(targetSessionData, CrosSourceMixingTrimmerPath)
