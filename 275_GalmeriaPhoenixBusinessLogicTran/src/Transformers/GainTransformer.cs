@@ -93,6 +93,10 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
 
             var targetGain = GetGain(targetSessionData, targetSide, targetProgramId);
             var sourceGain = GetGain(sourceSessionData, sourceSide, sourceProgramId);
+            if (targetGain == null || sourceGain == null)
+            {
+                return;
+            }
 
             double[][] interpolatedGain = BandDependentInterpolationHelper.ConvertToTargetBands(sourceFrequencies, sourceGain.Value, targetFrequencies);
             // Source gain is resampled from the source device's center frequencies onto the
@@ -163,6 +167,11 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
             if (!sourceRationale.Equals(targetRationale))
             {
                 throw new CustomExceptions.InconsistentRationaleException(sourceRationale, targetRationale);
+            }
+
+            if (GetGain(sourceSessionData, sourceSide, sourceProgramId) == null || GetGain(targetSessionData, targetSide, targetProgramId) == null)
+            {
+                return;
             }
 
             // Defaults are looked up only if some level is missing in the source. The first
