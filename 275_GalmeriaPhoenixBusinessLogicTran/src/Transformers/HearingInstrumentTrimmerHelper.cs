@@ -125,13 +125,13 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
             }
 
             // The delta is passed as given. Frequencies, levels and crossover frequencies all come
-            // from the target trimmer, and crossover frequencies reuse the trimmer's Frequencies.
+            // from the target trimmer.
             MatrixTrimmerAction action = new MatrixTrimmerAction()
             {
                 Locator = trimmer.Locator,
                 Frequencies = trimmer.Frequencies,
                 Levels = trimmer.Levels,
-                CrossoverFrequencies = trimmer.Frequencies,
+                CrossoverFrequencies = trimmer.CrossoverFrequencies,
                 Delta = delta
             };
 
