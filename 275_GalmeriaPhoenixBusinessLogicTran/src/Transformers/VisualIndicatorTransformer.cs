@@ -63,8 +63,10 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
                 throw new ArgumentNullException("sourceSessionData");
             }
 
-            // Reports target paths even when Transfer would skip them for newer generations.
-            List<string> trimmerPathsThatAreAffected = coveredTrimmerPaths.SelectMany(tp => hearingInstrumentTrimmerHelper.GetFullTrimmerPaths(targetSessionData, tp)).ToList();
+            // Reports no target paths when Transfer would skip them for newer generations.
+            List<string> trimmerPathsThatAreAffected = targetSessionData.InstrumentSelection.AsEnumerable().First().GetGeneration().Major >= 7
+                ? new List<string>()
+                : coveredTrimmerPaths.SelectMany(tp => hearingInstrumentTrimmerHelper.GetFullTrimmerPaths(targetSessionData, tp)).ToList();
 
             return SingleFeatureTransferResult.CreateSingleFeatureTransferResult(Name, trimmerPathsThatAreAffected);
         }
