@@ -147,9 +147,9 @@ namespace Galmeria.Phoenix.BusinessLogic.TransformationEngine
             var tags = audiogram.MeasurementPointTags;
             for (int i = 0; i < audiogram.Frequencies.Length; i++)
             {
-                // Convert.ToInt32 rounds here while IsStandardSpectrum truncates, so a frequency
-                // like 999.9 never reaches this method (the check fails first).
-                var index = Frequencies.IndexOf(Convert.ToInt32(audiogram.Frequencies[i]));
+                // Truncated like in IsStandardSpectrum, so a frequency like 999.9 never reaches
+                // this method (the check fails first).
+                var index = Frequencies.IndexOf((int)audiogram.Frequencies[i]);
                 allValues[index] = GetAudiogramValue(values[i]);
                 // Without tags, the tag slots stay at the not-available marker even where a value
                 // exists.
