@@ -577,6 +577,11 @@ namespace Galmeria.Phoenix.BusinessLogic.TransformationEngine
                 return;
             }
 
+            if (inSituData.Audiogram == null)
+            {
+                inSituData.Audiogram = new Sideable<Audiogram>();
+            }
+
             inSituData.Audiogram.Assign(side, blInSituData.Audiogram?.ToAudiogram());
             inSituData.UseInSituAudiogram = blInSituData.UseInSitu;
         }
