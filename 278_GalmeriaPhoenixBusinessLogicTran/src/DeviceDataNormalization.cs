@@ -103,9 +103,8 @@ public sealed class DeviceDataNormalization : IDeviceDataNormalization, ILoggabl
          return;
       }
 
-      // Properties must not be null here, because ToArray runs before the null check inside the
-      // callee.
-      unit.Properties = NormalizePropertiesWithPrecision(unit.Properties.ToArray(), hiKey, unit.Name);
+      // Properties may be null here; the callee then returns null.
+      unit.Properties = NormalizePropertiesWithPrecision(unit.Properties?.ToArray(), hiKey, unit.Name);
    }
 
    private IEnumerable<Program> NormalizePrograms(IEnumerable<Program> programs, HipcConfiguration hiKey)
@@ -115,11 +114,16 @@ public sealed class DeviceDataNormalization : IDeviceDataNormalization, ILoggabl
          return null;
       }
 
-      // A null program is sorted first like any other entry, but the loop below would then fail on
-      // it.
+      // A null program is sorted first like any other entry, and is kept but skipped by the loop
+      // below.
       Program[] orderedPrograms = programs.OrderBy(p => p?.ProgramSlot, StringComparer.Ordinal).ToArray();
       foreach (Program program in orderedPrograms)
       {
+         if (program is null)
+         {
+            continue;
+         }
+
          program.Units = NormalizeUnits(program.Units, hiKey);
       }
 
