@@ -74,6 +74,12 @@ namespace Galmeria.Phoenix.BusinessLogic.TransformationEngine
          var prodRegsData = deviceData.ProdRegs;
          var hipcKey = deviceData.HipcConfiguration;
 
+         if (prodRegsData.Units is null || prodRegsData.Programs is null)
+         {
+            this.Log().Error("ValidateProdRegs: deviceData.ProdRegs units or programs are null. There is nothing to validate");
+            return false;
+         }
+
          // Top-level units must have the scope "General" in the model. Units inside programs must
          // have the scope "Program". A unit found at the wrong level fails validation.
          foreach (Unit unit in prodRegsData.Units)
