@@ -178,7 +178,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransformationEngine
                         }
                         else
                         {
-                            intProperty.Value = (int)valueToWrite;
+                            intProperty.Value = (int)(double)valueToWrite;
                         }
                         break;
                     case StringProperty stringProperty:
@@ -326,7 +326,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransformationEngine
                 "STRING" => unit.StringValue.SingleOrDefault(stringValue => stringValue.Name == endUserSetting.ProdRegsPropertyName)?.Value,
                 "DOUBLE" => unit.DoubleValue.SingleOrDefault(doubleValue => doubleValue.Name == endUserSetting.ProdRegsPropertyName)?.Value,
                 "VECTORDOUBLE" => unit.VectorDouble.SingleOrDefault(vectorDouble => vectorDouble.Name == endUserSetting.ProdRegsPropertyName)?.Value,
-                "MATRIXDOUBLE" => unit.VectorDouble.SingleOrDefault(matrixDouble => matrixDouble.Name == endUserSetting.ProdRegsPropertyName)?.Value,
+                "MATRIXDOUBLE" => unit.ProdRegs().OfType<MatrixDoubleProdRegs>().SingleOrDefault(matrixDouble => matrixDouble.Name == endUserSetting.ProdRegsPropertyName)?.Value,
                 _ => throw new NotSupportedException($"*EndUserSettings*: Property type {endUserSetting.ProdRegsPropertyType} not supported"),
             };
         
