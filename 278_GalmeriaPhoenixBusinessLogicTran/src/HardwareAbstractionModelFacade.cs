@@ -211,6 +211,10 @@ namespace Galmeria.Phoenix.BusinessLogic.TransformationEngine
                 return true;
             }
             var map = GetProdRegConfig(hiKey);
+            if (map == null)
+            {
+                return false;
+            }
             var programTemplateGroup = map.ProgramTemplateGroups
                .FirstOrDefault(e => e.ProgramTemplates.Any(t => t.Name == programTemplate));
 
