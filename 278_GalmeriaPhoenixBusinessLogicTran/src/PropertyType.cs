@@ -95,7 +95,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransformationEngine
             var valueStringLength = value.Length;
 
             // Take a guess at how many chars will get us close
-            var curentStringLength = System.Convert.ToInt16(Math.Floor(Math.Min(this.MaxBytes / 4.0, value.Length / 4.0)));
+            var curentStringLength = System.Convert.ToInt32(Math.Floor(Math.Min(this.MaxBytes / 4.0, value.Length / 4.0)));
 
             // Grows the prefix one char at a time from the guess and keeps the last one that fits.
             // With MaxBytes 10 and ASCII text, the guess is 2 chars and the loop stops after 10.
@@ -127,7 +127,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransformationEngine
          * Takes last character of a string if it is part of UTF-16, if the length of the trailing surrogates (String is a sequence of UTF-16 chars)
          * isn't even, the last char is removed because it has no partner in the target string
          */
-        private string TruncateLastSingleSurrogateChar(string value, ref short stringLength)
+        private string TruncateLastSingleSurrogateChar(string value, ref int stringLength)
         {
             if (string.IsNullOrEmpty(value))
             {
