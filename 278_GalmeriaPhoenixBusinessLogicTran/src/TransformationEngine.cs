@@ -344,7 +344,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TransformationEngine
                                                                                      configuration.ReleasePackageVersion());
 
             var prodRegs = forwardTransformer.CreateDeviceProdRegs(blSelection, blHIProdRegs);
-            var endUserSettings = forwardTransformer.CreateEndUserSettings(configuration, blEndUserSettings, blHIProdRegs.GeneralUnits);
+            var endUserSettings = forwardTransformer.CreateEndUserSettings(configuration, blEndUserSettings, blHIProdRegs?.GeneralUnits);
 
             var deviceData = new DeviceData
             {
