@@ -145,7 +145,7 @@ internal class TrimmerActionExecutor : ILoggable, ITrimmerActionExecutor {
                         throw new ArgumentException(reason);
                     }
                     else {
-                        (this as ILoggable).Logging.Info("Changing trimmer on shadow side failed ({0}). Ignoring.", reason);
+                        (this as ILoggable).Log().Info("Changing trimmer on shadow side failed ({0}). Ignoring.", reason);
                         return returnValue;
                     }
                 }
@@ -190,10 +190,11 @@ internal class TrimmerActionExecutor : ILoggable, ITrimmerActionExecutor {
                     // For a sided change, related adjustments are looked up once per side that has
                     // changed registers; a register without a side is counted for every side. For
                     // example, changes on Left plus one unsided register give one lookup for Left,
-                    // which includes the unsided register.
+                    // which includes the unsided register; unsided registers alone give one
+                    // lookup without a side.
                     if (arguments.Locator.Side.HasValue) {
                         foreach (var side in changedProdRegValues.Select(x =>
-                            x.Locator.Side).Distinct()) {
+                            x.Locator.Side).Where(s => s.HasValue).Distinct().DefaultIfEmpty()) {
                             TrimmerLocator locator = arguments.Locator
                                 .CloneWithSide(side);
                             var tmpChangedProdRegValues = changedProdRegValues
