@@ -7,8 +7,8 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine;
 [DataContract]
 public class AffectedTemplates
 {
-    private readonly object includeTrimmerLock = new object();
-    private readonly object excludeTrimmerLock = new object();
+    private object includeTrimmerLock = new object();
+    private object excludeTrimmerLock = new object();
     /// <summary>
     /// Regex lists are built lazily on first use and then cached, so changes to the query arrays
     /// after the first match have no effect.
@@ -40,7 +40,7 @@ public class AffectedTemplates
                 {
                     this.includeTrimmer = new List<Regex>();
 
-                    if (this.IncludeTrimmerQuery is not null)
+                    if (this.IncludeTrimmerQuery is not null && this.IncludeTrimmerQuery.Any())
                     {
                         foreach (var include in this.IncludeTrimmerQuery)
                         {
@@ -145,4 +145,11 @@ public class AffectedTemplates
     /// </summary>
     private static Regex CreateRegex(string? query) =>
         new Regex(string.IsNullOrEmpty(query) ? ".*" : query.WildcardToRegex(), RegexOptions.Compiled);
+
+    [OnDeserializing]
+    private void OnDeserializing(StreamingContext context)
+    {
+        this.includeTrimmerLock = new object();
+        this.excludeTrimmerLock = new object();
+    }
 }
