@@ -279,10 +279,10 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Config
                             // A trimmer sharing no ProdReg with the change still counts as related
                             // if any of its restrictions lists one of the changed ProdRegs under
                             // InvalidateWhenProdRegsChanges. Wrapping that list in a
-                            // ProdRegDefinition reuses the same overlap check. Restrictions is
-                            // dereferenced without a null check here, so a spec that has ProdRegs
-                            // must also have a restrictions list.
-                            if (!otherTrimmerSpec.Restrictions.Any(restriction =>
+                            // ProdRegDefinition reuses the same overlap check. A spec without a
+                            // restrictions list is not related this way.
+                            if (otherTrimmerSpec.Restrictions == null ||
+                                !otherTrimmerSpec.Restrictions.Any(restriction =>
                                     restriction?.InvalidateWhenProdRegsChanges != null &&
                                     restriction.InvalidateWhenProdRegsChanges.Any() &&
                                     ConfigFacadeUtils.HasCommonElements(new[]
