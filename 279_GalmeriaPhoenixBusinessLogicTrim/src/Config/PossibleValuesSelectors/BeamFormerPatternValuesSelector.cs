@@ -181,7 +181,7 @@ internal class BeamFormerPatternValuesSelector : IPossibleStringValuesSelector
         string[] variants = queryVariabilityModel.Value.GetVariants(instrument.ToHearingDeviceConfiguration(), programTemplateOfChangedProgram, PtmVariation);
         return new StringTrimmerPossibleValues
         {
-            PossibleValues = variants.Select(ptmVariant => PtmToProdReg.Invoke(NewValuesMappings, ptmVariant)).ToArray()
+            PossibleValues = (variants ?? Array.Empty<string>()).Select(ptmVariant => PtmToProdReg.Invoke(NewValuesMappings, ptmVariant)).ToArray()
         };
     }
 
@@ -194,9 +194,9 @@ internal class BeamFormerPatternValuesSelector : IPossibleStringValuesSelector
         var deviceConfiguration = instrument.ToHearingDeviceConfiguration();
         var ptmVariation = queryVariabilityModel.Value.GetVariants(deviceConfiguration, programTemplateOfChangedProgram, PtmVariation);
 
-        var ptms = ptmVariation.Select(ValueFromVariant);
+        var ptms = (ptmVariation ?? Array.Empty<string>()).Select(ValueFromVariant);
 
-        var fvmList = queryVariabilityModel.Value.GetVariants(deviceConfiguration, FvmVariation).Select(ValueFromVariant);
+        var fvmList = (queryVariabilityModel.Value.GetVariants(deviceConfiguration, FvmVariation) ?? Array.Empty<string>()).Select(ValueFromVariant);
         var possibleFvms = OldValuesMappings.Where(m => ptms.Contains(m.Ptm)).Select(m => m.Fvm);
 
         var usableFvmList = fvmList.Intersect(possibleFvms);
