@@ -137,7 +137,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.ExecuteAccessArguments
                             queryable = queryable.Where(item => item.Side != null && item.Side.Value.Equals(side));
                         }
 
-                        if (!prodReg.Unit.Equals("*") && !string.IsNullOrEmpty(prodReg.Unit))
+                        if (!string.IsNullOrEmpty(prodReg.Unit) && !prodReg.Unit.Equals("*"))
                         {
                             queryable = queryable.Where(item => item.Unit.Equals(prodReg.Unit));
                         }
