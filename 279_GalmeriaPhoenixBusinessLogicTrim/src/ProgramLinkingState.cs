@@ -5,7 +5,7 @@ using Galmeria.Phoenix.BusinessLogic;
 [DataContract]
 public class ProgramLinkingState
 {
-    private readonly object lockObject = new object();
+    private object lockObject = new object();
     private List<ProgramSlot>? baseProgramSlots;
     private List<ProgramSlot>? affectedProgramSlots;
 
@@ -24,6 +24,12 @@ public class ProgramLinkingState
     [DataMember]
     [XmlAttribute]
     public string? State { get; set; }
+
+    [OnDeserializing]
+    private void OnDeserializing(StreamingContext context)
+    {
+        this.lockObject = new object();
+    }
 
     public IEnumerable<ProgramSlot> BaseProgramSlots
     {
