@@ -100,9 +100,9 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
                     throw new ArgumentException("Tinnitus Local VC prodRegs not found for the given program", nameof(programId));
                 }
 
-                // If tinnitus is disabled - disable the local volume control.
+                // If tinnitus is disabled or the program is not a user program - disable the local volume control.
                 // If tinnitus is enabled - use the master local volume control state from temporary data.
-                var state = isTinnitusEnabled
+                var state = isTinnitusEnabled && UserPrograms.Contains(programId)
                                 ? GetMasterLocalVolumeControlEnable(arguments.TemporaryData, side, sideProdRegs).State
                                 : "Disable";
 
