@@ -233,4 +233,44 @@ public class FeedbackTests
         // Anti-feedback off, no real-ear correction: the program's limit is the gain limit for 0 dB loop gain in every band.
         Assert.All(settings.ProgramUnits.Single().ProgramUnits.Single(u => u.Name == "AntiFeedback").VectorDouble.Single(v => v.Name == "FeedbackLimit").Value, limit => Assert.Equal(45.0, limit));
     }
+
+    /// <summary>
+    /// A program's gain is reduced to the modified measured limit through its feedback-limit action (282 ModifyTrimmer -> 279
+    /// FeedbackLimitGenericTransformation ReduceGainToModified): the gain is legalized against the modified limit, and the
+    /// program's anti-feedback limit and the instrument's gain limit for 0 dB loop gain are the earlier ones again afterwards.
+    /// </summary>
+    [Fact]
+    public void TheGainIsReducedToTheModifiedLimitAndTheEarlierLimitsStay()
+    {
+        var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>(),
+            FineTuningAssistantTests.Variants(), (FineTuningAssistantTests.Constants(), null, FineTuningAssistantTests.HipcProperties()));
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        var session = FineTuningAssistantTests.Fitted(SessionId);
+        session.TemporaryData.HiData = new Sideable<GenericHiData> { Left = new GenericHiData { GeneralValues = new[] { new GenericDataValue { Name = "FeedbackLimitHIData", Data = new FeedbackLimitHIData
+        {
+            MeasuredLimitModified = new Spectrum { Frequencies = FineTuningAssistantTests.Bands, Values = Enumerable.Repeat(15.0, FineTuningAssistantTests.Bands.Length).ToArray() },
+        } } } } };
+        Assert.True(storage.TryGetOrCreateSessionForWrite(SessionId, out var create));
+        using (create)
+        {
+            create.Session.SessionId = SessionId;
+            create.Session.TemporaryData = session.TemporaryData;
+            create.Session.FittingControlState = session.FittingControlState;
+            create.Session.InstrumentSelection = session.InstrumentSelection;
+            create.Session.HISystemConfiguration = session.HISystemConfiguration;
+            create.Commit();
+        }
+
+        provider.GetRequiredService<Galmeria.Phoenix.BusinessLogic.TrimmerManager.ITrimmerManager>().ModifyTrimmer(SessionId, new[] { new Galmeria.Phoenix.BusinessLogic.TrimmerManager.Trimmer
+        {
+            Path = new Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerLocator(SystemPart.HearingInstrument, StrictSide.Left, ProgramSlot.P1, "AntiFeedback", "LimitActionProgram").ToString(),
+            Value = "ReduceGainToModified",
+        } });
+
+        var settings = storage.GetSessionForRead(SessionId).HISystemConfiguration.HIProdRegs.Left;
+        var program = settings.ProgramUnits.Single().ProgramUnits;
+        Assert.True(program.Single(u => u.Name == "Gain").MatrixDouble.Single(m => m.Name == "Map").Value[0][0] < 20);
+        Assert.All(program.Single(u => u.Name == "AntiFeedback").VectorDouble.Single(v => v.Name == "FeedbackLimit").Value, limit => Assert.Equal(45.0, limit));
+        Assert.Equal(45.0, settings.GeneralUnits.Single(u => u.Name == "FeedbackLimit").VectorDouble.Single(v => v.Name == "GainLimitFor0dBLoopgain").Value[0]);
+    }
 }

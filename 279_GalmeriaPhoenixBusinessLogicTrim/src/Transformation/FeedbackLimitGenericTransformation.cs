@@ -88,7 +88,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
         {
             string[] possibleValues = arg.TrimmerDefinition.StringConfig.PossibleValues;
             ProgramId currentProgId = ProdRegsUtil.ProgramSlotToProgramId(arg.TrimmerDefinition.ProgramSlot ?? default);
-            if (FeedbackHelper.HasGenericDataObject<FeedbackLimitProgramData>(arg.TrimmerDefinition.TemporaryData, arg.TrimmerDefinition.Side.Value, currentProgId))
+            if (arg.TrimmerDefinition.Side != null && FeedbackHelper.HasGenericDataObject<FeedbackLimitProgramData>(arg.TrimmerDefinition.TemporaryData, arg.TrimmerDefinition.Side.Value, currentProgId))
             {
                 FeedbackLimitProgramData sessionData = FeedbackHelper.GetGenericDataObject<FeedbackLimitProgramData>(arg.TrimmerDefinition.TemporaryData, arg.TrimmerDefinition.Side.Value, currentProgId);
                 if (sessionData.IsModifying)
@@ -96,7 +96,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
                     possibleValues = ModifierStrategySelector.Select(this.strategyCatalog, sessionData.ModifierStrategy, this.Log()).CreatePossibleStateValues(sessionData);
                 }
             }
-            this.Log().Debug("[{0}] Feedback Limit Trimmer, Possible Modifier Values {1}", arg.TrimmerLocator.Side.Value, string.Join(" ", possibleValues));
+            this.Log().Debug("[{0}] Feedback Limit Trimmer, Possible Modifier Values {1}", arg.TrimmerLocator.Side, string.Join(" ", possibleValues));
             return possibleValues;
         }
 
@@ -321,7 +321,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
                         // Copied before it is overwritten, so the earlier loop-gain limit can be
                         // written back afterwards.
                         Spectrum originalTsiDataGain = FeedbackHelper.ProdRegsToSpectrum(arg.GetProdReg<VectorDoubleProdRegs>("GainLimitFor0dBLoopgain").Copy());
-                        VectorDoubleProdRegs originalFeedbackLimitData = arg.GetProdReg<VectorDoubleProdRegs>("FeedbackLimit");
+                        VectorDoubleProdRegs originalFeedbackLimitData = arg.GetProdReg<VectorDoubleProdRegs>("FeedbackLimit")?.Copy();
                         FeedbackLimitHIData hiData = FeedbackHelper.GetGenericDataObject<FeedbackLimitHIData>(arg.TrimmerDefinition.TemporaryData, arg.TrimmerDefinition.Side.Value);
                         // A null or empty modified limit means there is nothing to legalize
                         // against. In that case the gain stays untouched and false is returned.
@@ -445,7 +445,11 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
                 {
                     return false;
                 }
-                MatrixDoubleProdRegs originalGain = sessionData.GainOriginal.Copy();
+                MatrixDoubleProdRegs originalGain = sessionData.GainOriginal?.Copy();
+                if (originalGain == null)
+                {
+                    return false;
+                }
                 arg.GetProdReg<MatrixDoubleProdRegs>("Map").Value = originalGain.Value;
                 this.feedbackGainLegalizer.LegalizeVolumeControl(arg);
                 return true;
