@@ -116,9 +116,9 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation.Helpers
             arguments.TryGetProdReg<VectorDoubleProdRegs>(
                 out VectorDoubleProdRegs prescribedFeedbackLimit, "FeedbackLimit", AntiFeedbackUnitNameString, side, program);
 
-            // Configuration is read without side or program, unlike the other anti-feedback
+            // Configuration is read for the given side and program, like the other anti-feedback
             // registers in this method.
-            arguments.TryGetProdReg<StringProdRegs>(out StringProdRegs antiFeedbackConfiguration, "Configuration", AntiFeedbackUnitNameString);
+            arguments.TryGetProdReg<StringProdRegs>(out StringProdRegs antiFeedbackConfiguration, "Configuration", AntiFeedbackUnitNameString, side, program);
 
             VectorDoubleProdRegs feedbackLimitFor0DbLoopGain =
                 arguments.GetProdReg<VectorDoubleProdRegs>("GainLimitFor0dBLoopgain", side: side);
