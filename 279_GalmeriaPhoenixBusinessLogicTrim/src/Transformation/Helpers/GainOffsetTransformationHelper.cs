@@ -291,19 +291,23 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation.Helpers
         }
 
         /// <summary>
-        /// The blocked lookup treats a missing store as 0 dB. It still requires data.Side, which is
-        /// dereferenced even when no store exists.
+        /// The blocked lookup treats a missing store or a missing side as 0 dB.
         /// </summary>
         private static double CalculateOffsetToApply(ApplyGainsOffsetData data, double offset, int band, int frequencyIndex)
         {
             TrimmerDefinition trimmerDefinition = data.Arguments.TrimmerDefinition;
+            if (data.Side is null)
+            {
+                return offset;
+            }
+
             return (data.Arguments.TrimmerDefinition.GainsBlockedData?.Value(data.Side!.Value)?.GetGainsBlocked(trimmerDefinition.ProgramSlot, band, frequencyIndex) ?? 0) + offset;
         }
 
         private static void ResetGainsBlocked(ApplyGainsOffsetData data, int band, int frequencyIndex)
         {
             TrimmerDefinition trimmerDefinition = data.Arguments.TrimmerDefinition;
-            if (trimmerDefinition.GainsBlockedData is null)
+            if (trimmerDefinition.GainsBlockedData is null || data.Side is null)
             {
                 return;
             }
