@@ -286,9 +286,9 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
                 return value;
             }
 
-            // A value within 1e-7 of an exact .5 is nudged up before rounding, so halves round up
+            // A value whose multiple of the precision is within 1e-7 of an exact .5 is nudged up before rounding, so halves round up
             // instead of to even. For example, 2.5 at precision 1 becomes 3, not 2.
-            if (Math.Abs(Math.Abs(Math.Round(value) - value) - 0.5) < 1e-7)
+            if (Math.Abs(Math.Abs(Math.Round(value / precision) - value / precision) - 0.5) < 1e-7)
             {
                 value += 1e-6;
             }
