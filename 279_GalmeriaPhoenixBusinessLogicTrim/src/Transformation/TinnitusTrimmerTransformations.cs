@@ -253,6 +253,8 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
                     {
                         lowBand = band;
                     }
+                    // Reopen the upper bound so a later zero group records the end of this change.
+                    highBand = 1000;
                     for (int j = 0; j < count; ++j)
                     {
                         // Apply delta to each band
