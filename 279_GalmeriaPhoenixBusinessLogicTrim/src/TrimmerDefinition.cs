@@ -71,8 +71,9 @@ public class TrimmerDefinition
 
     /// <summary>
     /// Instrument, client, temporary and gains-blocked data are copied. MatrixConfig, Trimmer and
-    /// Metadata are shared with the original. The string and range value arrays become new arrays
-    /// of the same elements.
+    /// Metadata are shared with the original. For StringTrimmerPossibleValues and
+    /// RangeTrimmerPossibleValues configs, the value arrays become new arrays of the same elements;
+    /// other or null configs are kept as they are.
     /// </summary>
     public TrimmerDefinition Copy()
     {
@@ -86,8 +87,8 @@ public class TrimmerDefinition
                 TemporaryData = TemporaryData?.Copy(),
                 GainsBlockedData = GainsBlockedData?.ConvertTo(gainBlockedData => gainBlockedData.Copy()),
 
-            StringConfig = new StringTrimmerPossibleValues { PossibleValues = StringConfig?.PossibleValues?.Select(value => value).ToArray()},
-            RangeConfig = new RangeTrimmerPossibleValues { PossibleValues = RangeConfig?.PossibleValues?.Select(value => value).ToArray()},
+            StringConfig = StringConfig is StringTrimmerPossibleValues stringValues && stringValues.GetType() == typeof(StringTrimmerPossibleValues) ? new StringTrimmerPossibleValues { PossibleValues = stringValues.PossibleValues?.Select(value => value).ToArray()} : StringConfig,
+            RangeConfig = RangeConfig is RangeTrimmerPossibleValues rangeValues && rangeValues.GetType() == typeof(RangeTrimmerPossibleValues) ? new RangeTrimmerPossibleValues { PossibleValues = rangeValues.PossibleValues?.Select(value => value).ToArray()} : RangeConfig,
             MatrixConfig = MatrixConfig,
             Trimmer = Trimmer,
             Metadata = Metadata
