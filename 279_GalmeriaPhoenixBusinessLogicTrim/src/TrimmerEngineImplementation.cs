@@ -57,6 +57,11 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
         {
             // The query list comes from the "PossiblyInvalidTrimmers" document of the
             // "TrimmerEngine" component configuration.
+            if (componentConfiguration == null)
+            {
+                return [];
+            }
+
             PossiblyInvalidTrimmersConfig.TrimmerQueries possiblyInvalidTrimmerQueries = Serialization.FromXmlString<TrimmerQueries>(
                 componentConfiguration.GetConfigurationDocument(
                     "TrimmerEngine",
@@ -190,6 +195,11 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
                     // it is copied onto prodReg, otherwise prodReg is copied onto the twin.
                     var sourceProdRegs = secondLocator.Side == source ? secondProdRegs : prodReg;
                     var destinationProdRegs = secondLocator.Side == source ? prodReg : secondProdRegs;
+                    if (destinationProdRegs == null)
+                    {
+                        selectedRegs.Remove(prodReg);
+                        continue;
+                    }
                     // Wrapping the source in a one-element array lets OfType pick the single
                     // matching CopyProdRegsValue overload for its runtime type. A null source
                     // matches no type, so nothing is copied.
