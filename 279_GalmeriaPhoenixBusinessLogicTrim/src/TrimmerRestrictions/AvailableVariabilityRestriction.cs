@@ -33,8 +33,8 @@ public class AvailableVariabilityRestriction : TrimmerRestriction
         {
             string[] variationResults = arguments.QueryVariabilityModel.GetVariants(hearingDeviceConfiguration, VariabilityName);
             // A null variant list applies the restriction. Without RestrictedValues, a defined
-            // list never applies it. With them, any single match applies it.
-            return variationResults is null || ((RestrictedValues is not null) && variationResults.Any(val => RestrictedValues.Contains(val)));
+            // list never applies it. With them, any restricted value missing from the list applies it.
+            return variationResults is null || ((RestrictedValues is not null) && RestrictedValues.Any(val => !variationResults.Contains(val)));
         }
 
         return arguments.QueryVariabilityModel.GetVariant(hearingDeviceConfiguration, VariabilityName) is null;
