@@ -39,7 +39,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerRestrictions
             Version targetVersion = arguments.InstrumentSelection.AsEnumerable().First().GetGeneration();
             // EndTargetVersion must be set and parsable; Version.Parse throws on null or malformed
             // text.
-            return targetVersion >= Version.Parse(EndTargetVersion);
+            return targetVersion <= Version.Parse(EndTargetVersion);
         }
     }
 
