@@ -53,9 +53,10 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerRestrictions
                     continue;
 
                 var instrumentSelection = arguments.InstrumentSelection.Value(side);
-                // A program missing on this ear leaves programSetup null, and reading its
-                // ProgramTemplate below then throws.
+                // A program missing on this ear leaves programSetup null, and that ear is skipped.
                 var programSetup = instrumentSelection.Programs.ProgramSetups.FirstOrDefault(ps => ps.ProgramId == programId);
+                if (programSetup == null)
+                    continue;
 
                 // Variability that's meant for when the insturment is in flight mode or a similar state
                 var micPathInputGainVariabilityVariants =
