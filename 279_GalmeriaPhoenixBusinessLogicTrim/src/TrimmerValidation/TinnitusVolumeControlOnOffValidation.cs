@@ -79,11 +79,10 @@ internal class TinnitusVolumeControlOnOffValidation : ITrimmersValidation, ILogg
         // The change is mirrored to the other ear only when both instruments have local control.
         if (arguments.InstrumentSelectionData.AsEnumerable().All(i => i.InstrumentKey.HasLocalControl()))
         {
-            // The change action is assumed to be a TrimmerAction here; a matrix action would make
-            // this null and throw a NullReferenceException, which is not caught because this is
-            // outside the try.
+            // Only a TrimmerAction is mirrored; any other change action (such as a matrix action)
+            // is skipped here.
             var tChangeAction = arguments.ChangeAction as TrimmerAction;
-            if (tChangeAction.Locator.Side is { } side)
+            if (tChangeAction?.Locator.Side is { } side)
             {
                 var listeningSide = side.Flip();
                 vcHelper.SetTinnitusLocalVolumeControlState(arguments, listeningSide, tChangeAction.Value);
