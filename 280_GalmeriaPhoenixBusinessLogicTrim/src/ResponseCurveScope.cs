@@ -3,12 +3,14 @@ using System.Runtime.Serialization;
 namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine
 {
 	/// <summary>
-	/// Properties carry no DataMember attribute, unlike TrimmerInfo.
+	/// Properties carry DataMember attributes, like TrimmerInfo.
 	/// </summary>
 	[DataContract]
 	public struct ResponseCurveScope : System.IEquatable<ResponseCurveScope>
 	{
+		[DataMember]
 		public CurveType CurveType { get; set; }
+		[DataMember]
 		public ProgramSlot Program { get; set; }
 
 		public bool Equals(ResponseCurveScope other)
