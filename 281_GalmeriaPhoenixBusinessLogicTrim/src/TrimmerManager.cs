@@ -529,7 +529,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerManager
 					parsingFailedLocators.ToArray());
 				// Locators found by query search are appended after all the directly parsed ones,
 				// so the output order can differ from the input query order.
-				trimmerLocators.AddRange(locators);
+				trimmerLocators.AddRange(locators ?? Array.Empty<TrimmerLocator>());
 			}
 
 			return trimmerLocators;
@@ -780,9 +780,9 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerManager
 					if (gainsBlocked == null)
 					{
 						// Init gains blocked with false for all frequencies
-						tx.Session.GainsBlockedData = new Sideable<GainsBlockedData>();
-						tx.Session.GainsBlockedData.Assign(action.Locator.Side.Value, new GainsBlockedData());
-						return;
+						gainsBlocked = new GainsBlockedData();
+						tx.Session.GainsBlockedData = tx.Session.GainsBlockedData ?? new Sideable<GainsBlockedData>();
+						tx.Session.GainsBlockedData.Assign(action.Locator.Side.Value, gainsBlocked);
 					}
 
 					// Each program gets its blocked-gain entry added only once, so repeated calls
