@@ -27,7 +27,6 @@ public interface ITrimmerManager
     /// A generic operation cannot be exposed by WCF; this member only works where the contract is
     /// used in-process.
     /// </summary>
-    [OperationContract]
     [SkipQueue]
     MatrixTrimmer<T>[] GetMatrixTrimmers<T>(string fittingSessionId, string[] queries) where T : TrimmerPropertiesBase;
 
