@@ -54,9 +54,9 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerManager
 
             value.Path = Path;
             value.IsReadOnly = IsReadOnly;
-            value.Value = (double[][])Value?.Clone();
-            value.MaxLimit = (double[][])MaxLimit?.Clone();
-            value.MinLimit = (double[][])MinLimit?.Clone();
+            value.Value = Value?.Select(row => (double[])row?.Clone()).ToArray();
+            value.MaxLimit = MaxLimit?.Select(row => (double[])row?.Clone()).ToArray();
+            value.MinLimit = MinLimit?.Select(row => (double[])row?.Clone()).ToArray();
             value.Grid = Grid?.Copy();
             value.MinDelta = MinDelta;
         }
