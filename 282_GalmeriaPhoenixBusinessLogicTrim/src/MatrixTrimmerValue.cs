@@ -34,7 +34,7 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerManager
             {
                 Path= Path,
                 Grid = Grid?.Copy(),
-                Value = (double[][])Value?.Clone(),
+                Value = Value?.Select(row => (double[])row?.Clone()).ToArray(),
                 IsAbsolut = IsAbsolut,
             };
         }
