@@ -20,7 +20,7 @@ public class TrimmerMetaData
         return new TrimmerMetaData
         {
             Path = Path,
-            TrimmerMetaDataMapping = TrimmerMetaDataMapping.Select(x => x.Copy()).ToArray()
+            TrimmerMetaDataMapping = TrimmerMetaDataMapping?.Select(x => x.Copy()).ToArray()!
         };
     }
 }
