@@ -184,9 +184,10 @@ namespace Galmeria.Phoenix.BusinessLogic.UndoRedoManager
 
         private void EnsureValidProgramIsActive(SessionData modifiedSession, SessionData originalSession)
         {
-            // Without a live fitting state or a restored instrument selection there is no program
-            // to check.
+            // Without a live fitting state, a restored fitting state or a restored instrument
+            // selection there is no program to check.
             if (originalSession.FittingControlState is null ||
+                modifiedSession.FittingControlState is null ||
                 modifiedSession.InstrumentSelection is null)
             {
                 return;
@@ -324,13 +325,13 @@ namespace Galmeria.Phoenix.BusinessLogic.UndoRedoManager
                 var settings = notificationSettings.Value(stride);
                 if (settings != null)
                 {
-                    destination.TemporaryData.SetGeneralValue(settings, stride, "SpokenNotificationSettingsTemporaryDataKey");
+                    (destination.TemporaryData ??= new GenericSystemData()).SetGeneralValue(settings, stride, "SpokenNotificationSettingsTemporaryDataKey");
                 }
             }
 
             if (spokenNotificationPackages != null)
             {
-                destination.TemporaryData.SetBinauralValue(spokenNotificationPackages, "SpokenNotificationPackages");
+                (destination.TemporaryData ??= new GenericSystemData()).SetBinauralValue(spokenNotificationPackages, "SpokenNotificationPackages");
             }
         }
 

@@ -3,6 +3,7 @@ using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.EventBroker;
 using Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade;
 using Galmeria.Phoenix.BusinessLogic.SessionStorage;
+using Galmeria.Phoenix.BusinessLogic.SpokenNotificationEngine;
 using Galmeria.Phoenix.BusinessLogic.UndoRedoManager;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -126,5 +127,33 @@ public class UndoRedoTests
 
         undoRedo.Undo(SessionId, 1);
         Assert.Equal("2", Gain(storage));
+    }
+
+    [Fact]
+    public void AnUndoToAStepTakenBeforeTheTemporaryDataExistedKeepsTheSpokenNotificationPackages()
+    {
+        var provider = Composition.FittingBusinessLogic(new RecordingEventBroker());
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        var undoRedo = provider.GetRequiredService<IUndoRedoManager>();
+        Assert.True(storage.TryGetOrCreateSessionForWrite(SessionId, out var create));
+        using (create)
+        {
+            create.Session.SessionId = SessionId;
+            create.Session.HISystemConfiguration = Settings("0");
+            create.Commit();
+        }
+
+        undoRedo.CreateUndoAction(SessionId, "Gain +3");
+        using (var tx = storage.GetSessionForWrite(SessionId))
+        {
+            tx.Session.HISystemConfiguration = Settings("3");
+            tx.Session.TemporaryData = new GenericSystemData();
+            tx.Session.TemporaryData.SetBinauralValue(new SpokenNotificationPackages(), "SpokenNotificationPackages");
+            tx.Commit();
+        }
+
+        undoRedo.Undo(SessionId, 1);
+        Assert.Equal("0", Gain(storage));
+        Assert.IsType<SpokenNotificationPackages>(storage.GetSessionForRead(SessionId).TemporaryData.GetBinauralValue("SpokenNotificationPackages"));
     }
 }
