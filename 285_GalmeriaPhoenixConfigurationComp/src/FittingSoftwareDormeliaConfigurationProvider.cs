@@ -41,9 +41,10 @@ public class FittingSoftwareDormeliaConfigurationProvider : ICcsConfigurationPro
             .SingleOrDefault(e => e.Attribute("Key")!.Value.Equals(configurationKey, StringComparison.InvariantCultureIgnoreCase));
         if (environmentConfiguration == null)
         {
-            // Despite the message, no default is substituted here; the method returns null when no
-            // environment matches.
+            // When no environment matches, the "Prod" environment is used as the default.
             this.Logger?.LogWarning($"CCS> Unable to find configuration for environment '{configurationKey}' - using default configuration");
+            environmentConfiguration = ccsDefaultConfiguration.Element("Environments")!.Elements("Environment")
+                .SingleOrDefault(e => e.Attribute("Key")!.Value.Equals("Prod", StringComparison.InvariantCultureIgnoreCase));
         }
 
         return environmentConfiguration!;
