@@ -1,4 +1,5 @@
 using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
 using System;
 
 namespace Galmeria.Phoenix.Configuration.FeatureToggles.Logging
@@ -26,7 +27,7 @@ namespace Galmeria.Phoenix.Configuration.FeatureToggles.Logging
         /// <param name="categoryName">The name which is passed when a new logger is created. Should be type(T).FullName.</param>
         public ILogger CreateLogger(string categoryName)
         {
-            return new FeatureTogglesLogger(loggerFactory.CreateLogger(categoryName), knowFeatureToggleLoggingEnabled);
+            return new FeatureTogglesLogger(loggerFactory?.CreateLogger(categoryName) ?? NullLogger.Instance, knowFeatureToggleLoggingEnabled);
         }
 
         /// <summary>
