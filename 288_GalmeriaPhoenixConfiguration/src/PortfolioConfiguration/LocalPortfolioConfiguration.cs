@@ -121,9 +121,9 @@ namespace Galmeria.Phoenix.Configuration.PortfolioConfiguration
                                 // No version => Version 0
                                 if (fileData.Attribute("Version") == null)
                                 {
-                                    // The version 0 result is cached as produced, carrying Version
-                                    // 1.0. It is not passed through MigrateFromVersion1.
-                                    localDocumentCache = MigrateFromVersion0(fileData);
+                                    // The version 0 result carries Version 1.0 and is passed
+                                    // through MigrateFromVersion1 to reach version 2.0.
+                                    localDocumentCache = MigrateFromVersion1(MigrateFromVersion0(fileData));
                                 }
                                 else
                                 {
@@ -196,7 +196,7 @@ namespace Galmeria.Phoenix.Configuration.PortfolioConfiguration
                 .Where(node => sectionsToConvert.Contains(node.Name.LocalName))
                 .SelectMany(section => section.Elements("ProductModel")
                     .Select(internalInstrumentModel => new XElement(section.Name.LocalName,
-                        new XAttribute("InternalInstrumentModel", internalInstrumentModel.Attribute("Id").Value.Replace("ProductModel","InternalInstrumentModel")),
+                        new XAttribute("ProductModel", internalInstrumentModel.Attribute("Id").Value),
                         new XAttribute("Style", "All"))));
 
             // The query is lazy and runs both here and in Add. Its exceptions therefore surface
