@@ -41,9 +41,9 @@ namespace Galmeria.Phoenix
             get => this.Value.Single(eusEntry => eusEntry.Key == key).Value;
             set
             {
-                // TryGetValue uses SingleOrDefault, so a duplicated key throws here instead of
-                // adding another entry.
-                if (this.TryGetValue<PropertyBase>(key, out _))
+                // SingleOrDefault throws on a duplicated key here instead of adding another entry,
+                // and an existing entry with a null value is still found.
+                if (this.Value.SingleOrDefault(eusEntry => eusEntry.Key == key) != null)
                 {
                     // An existing entry is updated in place, so its position in the list is kept.
                     this.Value.Single(x => x.Key == key).Value = value;
