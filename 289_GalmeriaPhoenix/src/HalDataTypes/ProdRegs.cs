@@ -29,7 +29,7 @@ namespace Galmeria.Phoenix.HalDataTypes
         public IEnumerable<Program> Programs { get; set; }
 
         /// <summary>
-        /// Units and Programs become lazy sequences, so each enumeration produces fresh copies of
+        /// Units and Programs are copied into new lists, so the copy holds its own copies of
         /// the elements.
         /// </summary>
         public ProdRegs Copy()
@@ -37,8 +37,8 @@ namespace Galmeria.Phoenix.HalDataTypes
             return new ProdRegs
             {
                 Version = Version,
-                Units = Units?.Select(x => x.Copy()),
-                Programs = Programs?.Select(x => x.Copy()),
+                Units = Units?.Select(x => x.Copy()).ToList(),
+                Programs = Programs?.Select(x => x.Copy()).ToList(),
             };
         }
     }
