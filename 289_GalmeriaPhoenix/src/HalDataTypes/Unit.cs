@@ -23,9 +23,9 @@ namespace Galmeria.Phoenix.HalDataTypes {
 
         public Unit Copy()
         {
-            // Select is deferred, so each enumeration of the copy's Properties makes fresh copies.
+            // The property copies are made once, so the copy's Properties keeps the same objects.
             // Null Properties stay null.
-            return new Unit(this.Name) { Properties = this.Properties?.Select(x => x.Copy()) };
+            return new Unit(this.Name) { Properties = this.Properties?.Select(x => x.Copy()).ToList() };
         }
     }
 }
