@@ -391,7 +391,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 			}
 			Phoenix.StrictSide value = strictSide.Value;
 			string style = setupConfiguration.InstrumentStyle.Value(value);
-			double? equivalentVentDiameter = setupConfiguration.EquivalentVentDiameter.Value(value);
+			double? equivalentVentDiameter = setupConfiguration.EquivalentVentDiameter?.Value(value);
 			string earpiece = setupConfiguration.Earpiece.Value(value);
 			string earpieceType = setupConfiguration.EarpieceType.Value(value);
 			if (!DoesInstrumentSupportExtendedVent(selectedMode, deviceModel, style, earpiece, earpieceType, equivalentVentDiameter))
@@ -407,7 +407,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 			if (style != null && equivalentVentDiameter.HasValue)
 			{
 				IInstrument instrument = ToInstrument(selectedMode.instruments, style, selectedMode, deviceModel);
-				return ToVentingExtended(instrument, earpiece, earpieceType, equivalentVentDiameter) != null;
+				return instrument != null && ToVentingExtended(instrument, earpiece, earpieceType, equivalentVentDiameter) != null;
 			}
 			return false;
 		}
