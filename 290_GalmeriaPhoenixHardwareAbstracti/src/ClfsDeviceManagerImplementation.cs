@@ -375,7 +375,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
                 var session = sessionStorage.GetSession(clfsSessionId);
                 session.WasMeasurementStopped = true;
                 
-                if (session.IsMeasurementRunning.Left || session.IsMeasurementRunning.Right)
+                if (!actionQueue.IsQueueEmpty(MeasurementContext(clfsSessionId)) || session.IsMeasurementRunning.Left || session.IsMeasurementRunning.Right)
                 {
                     this.Log().Debug($"Canceling measurement actions");
                     // Cancellation goes in as a priority action in the measure context so it is
