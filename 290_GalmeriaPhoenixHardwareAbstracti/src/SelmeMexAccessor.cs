@@ -24,7 +24,8 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         private ISpeechmap speechmap;
         private ISpeechmapConfigs speechmapConfig;
         private readonly IFittingSystemFactory fittingSystemFactory;
-        private readonly Lazy<Tuple<IProbeGUIDE, ExecutionResult>> getProbeGuide;
+        private readonly Func<Tuple<IProbeGUIDE, ExecutionResult>> probeGuideFactory;
+        private Lazy<Tuple<IProbeGUIDE, ExecutionResult>> getProbeGuide;
 
         public EqualizeSetup EqualizeSetup { get; set; }
 
@@ -39,9 +40,9 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 
             // The ProbeGUIDE session is fetched at most once per accessor, on first use. The
             // lambda reads the system field then, not at construction, so it needs a connected
-            // system by that time. Its result, including a failed ExecutionResult, is cached and
-            // is not cleared by CleanState or a reconnect.
-            getProbeGuide = new Lazy<Tuple<IProbeGUIDE, ExecutionResult>>(() =>
+            // system by that time. Its result, including a failed ExecutionResult, is cached until
+            // the next Connect.
+            probeGuideFactory = () =>
             {
                 IProbeGUIDE probeGUIDE = system.getProbeGUIDE();
                 ExecutionResult executionResult;
@@ -50,7 +51,8 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
                     executionResult = action.WaitForExecutionResult();
                 }
                 return new Tuple<IProbeGUIDE, ExecutionResult>(probeGUIDE, executionResult);
-            });
+            };
+            getProbeGuide = new Lazy<Tuple<IProbeGUIDE, ExecutionResult>>(probeGuideFactory);
         }
 
         public ILogging Logging { get; set; }
@@ -61,6 +63,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
         /// </summary>
         public ExecutionResult Connect(LaunchConfiguration launchConfiguration)
         {
+            getProbeGuide = new Lazy<Tuple<IProbeGUIDE, ExecutionResult>>(probeGuideFactory);
             ExecutionResult executionResult = GetFittingSystem(launchConfiguration);
 
             if (executionResult.Value != ExecutionResultValue.Success)
@@ -69,7 +72,12 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
                 return executionResult;
             }
 
-            return GetSpeechmap();
+            executionResult = GetSpeechmap();
+            if (executionResult.Value != ExecutionResultValue.Success)
+            {
+                CleanState();
+            }
+            return executionResult;
         }
 
         /// <summary>
