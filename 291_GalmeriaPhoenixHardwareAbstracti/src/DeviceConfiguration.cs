@@ -9,10 +9,15 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
     [DataContract]
     public class DeviceConfiguration
     {
+        [DataMember]
         public MeasurementMode MeasurementMode { get; set; }
+        [DataMember]
         public RationaleId Rationale { get; set; }
+        [DataMember]
         public StimulusId StimulusId { get; set; }
+        [DataMember]
         public RECDSource RECDSource { get; set; }
+        [DataMember]
         public SetupConfiguration SetupConfiguration { get; set; }
     }
 }
