@@ -8,10 +8,15 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
     [DataContract]
     public class DeviceSetup
     {
+        [DataMember]
         public string Mode { get; set; }
+        [DataMember]
         public string MeasurementSignal { get; set; }
+        [DataMember]
         public string RemSystemRationale { get; set; }
+        [DataMember]
         public string MeasurementSystem { get; set; }
+        [DataMember]
         public Sideable<RECD> Recd { get; set; }
     }
 }
