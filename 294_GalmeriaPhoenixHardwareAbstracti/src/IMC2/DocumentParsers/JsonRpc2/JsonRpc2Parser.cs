@@ -92,8 +92,8 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2.DocumentPar
         }
 
         /// <summary>
-        /// Only JsonSerializationException and ArgumentNullException are caught, so other
-        /// exceptions, for example from a missing params.data, reach the caller.
+        /// Returns false instead of throwing, for example when params.data is missing or cannot
+        /// be deserialized to T.
         /// </summary>
         public bool TryDeserializeSlimRequest<T>(string document, out T data) where T : class
         {
@@ -113,7 +113,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2.DocumentPar
                 data = JsonConvert.DeserializeObject<T>(dataJsonString);
                 return true;
             }
-            catch (Exception e) when (e is JsonSerializationException || e is ArgumentNullException)
+            catch (Exception)
             {
                 return false;
             }
