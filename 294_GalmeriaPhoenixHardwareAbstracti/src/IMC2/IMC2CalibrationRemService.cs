@@ -106,7 +106,11 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2
             // The provider result is stopped before the stop timeout is armed below.
             this.countdownTimerProvider().Stop();
             this.activityContext.Value = IMC2ActivityContext.Stop;
-            this.activityTimeOutHandling(side, () => this.imc2Service.TubeCalibrationEnded -= this.imc2ServiceOnProgressing);
+            this.activityTimeOutHandling(side, () =>
+            {
+                this.imc2Service.Progressing -= this.imc2ServiceOnProgressing;
+                this.imc2Service.TubeCalibrationEnded -= this.imc2ServiceOnActivityEnded;
+            });
             this.remProgressDataConverter.ClearProgressData();
             this.imc2Service.StopTubeCalibration();
         }
