@@ -72,13 +72,12 @@ public sealed class IMC2RemLaunchService : IRemService, IDisposable
         {
             imc2Service.Disconnect();
             imc2Service.HeartbeatOccurred -= OnHeartbeatOccurred;
-            // The timer is detached and disposed only while it is running. If no heartbeat ever
+            // The timer is detached and stopped only while it is running. If no heartbeat ever
             // started it, the Elapsed handler stays attached.
             if (heartbeatTimer.Enabled)
             {
                 heartbeatTimer.Elapsed -= OnCheckConnection;
                 heartbeatTimer.Stop();
-                heartbeatTimer.Dispose();
             }
         }
     }
@@ -301,6 +300,8 @@ public sealed class IMC2RemLaunchService : IRemService, IDisposable
         imc2Service.Disconnected -= Imc2ServiceOnDisconnected;
         imc2Service.PrepareSystemFailed -= Imc2ServicePrepareSystemFailed;
         imc2Service.ErrorOccurred -= Imc2ServiceOnErrorOccurred;
+        heartbeatTimer.Elapsed -= OnCheckConnection;
+        heartbeatTimer.Stop();
     }
 
     private void Imc2ServiceOnExternalEvent(object? sender, IMC2DataReadyEventArgs eventArgs)
@@ -421,7 +422,7 @@ public sealed class IMC2RemLaunchService : IRemService, IDisposable
     /// <summary>
     /// The logger must also implement ISensorLogging, or the cast throws InvalidCastException.
     /// </summary>
-    private IDisposable Sensor(string name) => ((ISensorLogging)logger).CreatePerformanceSensor(PerformanceSensorName, name);
+    private IDisposable Sensor(string name) => ((ISensorLogging?)logger)?.CreatePerformanceSensor(PerformanceSensorName, name)!;
 
     public void Dispose()
     {
