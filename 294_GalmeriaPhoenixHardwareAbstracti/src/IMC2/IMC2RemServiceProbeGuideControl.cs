@@ -154,16 +154,19 @@ public sealed class IMC2RemServiceProbeGuideControl:IDisposable
         // reported as Unknown, not Inactive, before the connection is reported lost.
         if (error.Code == 401)
         {
-            valueOutOfSyncCountdownTimer.Stop();
-            IgnoreDisconnectionOrInactivity = false;
-            InUnrecoverableState = false;
-
-            if (statusData == ProbeGuideStatus.Active)
+            lock (lockObj)
             {
-                statusData = ProbeGuideStatus.Unknown;
-                SendProbeGuideStatus(statusData, null);
+                valueOutOfSyncCountdownTimer.Stop();
+                IgnoreDisconnectionOrInactivity = false;
+                InUnrecoverableState = false;
+
+                if (statusData == ProbeGuideStatus.Active)
+                {
+                    statusData = ProbeGuideStatus.Unknown;
+                    SendProbeGuideStatus(statusData, null);
+                }
+                SendConnectionLost();
             }
-            SendConnectionLost();
         }
         // Forward to RemSystemManager
         RemErrorDescriptor errorDescriptor = new()
