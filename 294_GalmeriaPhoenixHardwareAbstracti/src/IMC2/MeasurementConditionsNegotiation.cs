@@ -43,9 +43,9 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2
                 negotiatedConditions.Percentiles = deviceConditions.Percentiles;
             }
 
-            // Only for the level measurement type does the device profile's signal level and type
+            // Only for the threshold measurement type (7) does the device profile's signal level and type
             // override the requested ones; other types keep what the caller asked.
-            if (originalConditions.MeasurementIdentification == TMeasurementIdentification.MeasurementTypeLevel)
+            if (originalConditions.MeasurementIdentification == (TMeasurementIdentification)7)
             {
                 negotiatedConditions.SignalLevel = deviceConditions.SignalLevel;
                 negotiatedConditions.SignalType = deviceConditions.SignalType;
