@@ -255,6 +255,15 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemSessionStorag
                     // The failure path has already reported REM_FAILED to the callback, so
                     // returning here avoids a second report.
                     return;
+
+                case RemConnectionStatus.REM_LOST_CONNECTION:
+                case RemConnectionStatus.Lost:
+                    this.Log().Error(
+                        $"{nameof(RemSession)}.{nameof(RemSystemStatusChanged)}: Current RemConnectionStatus: {RemConnectionStatus.REM_LOST_CONNECTION}. Deactivating.");
+
+                    DeactivateIfConnectionLostOrAlreadyRunning(RemConnectionStatus.REM_LOST_CONNECTION);
+                    IsModuleActive = false;
+                    return;
             }
 
             // just log status not triggered to callback receiver
