@@ -228,7 +228,7 @@ namespace Galmeria.Office.DataProvider
             // The element text must exactly name an OfficeSide member, as WriteXml writes it.
             // Enum.Parse is case-sensitive here and throws ArgumentException for any other text.
             // It also accepts a numeric string.
-            InternalSide = (OfficeSide)Enum.Parse(InternalSide.GetType(), reader.ReadString());
+            InternalSide = (OfficeSide)Enum.Parse(InternalSide.GetType(), reader.ReadElementContentAsString());
             }
 
         /// <summary>
