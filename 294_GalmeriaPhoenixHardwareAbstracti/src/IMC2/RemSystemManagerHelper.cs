@@ -57,9 +57,8 @@ public class RemSystemManagerHelper : IRemSystemManagerHelper
                     if (moduleName == subKey!.GetValue("Name").ToString())
                     {
                         modulePath = subKey.GetValue("Executable").ToString();
-                        // A missing Executable or CommandLineArgs value throws and ends the method
-                        // with false.
-                        commandLineArgs = subKey.GetValue("CommandLineArgs").ToString();
+                        // A missing Executable value throws and ends the method with false.
+                        commandLineArgs = subKey.GetValue("CommandLineArgs", string.Empty).ToString();
                         return true;
                     }
                 }
