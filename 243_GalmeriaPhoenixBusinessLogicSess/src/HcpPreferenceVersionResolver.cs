@@ -112,7 +112,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
             // Elements that exist but are empty in the user data; these are overwritten in place
             // rather than added twice.
             var extraDefaultElementsInNoahData = defaultPropertiesThatAreNotPresentInNoahData
-                .Select(p => new { element = originalUserData.Descendants("HcpPreferenceData").Single().Element(p) })
+                .Select(p => new { element = originalUserData.Descendants("HcpPreferenceData").SingleOrDefault()?.Element(p) })
                 .Where(a => a.element != null)
                 .Select(a => a.element)
                 .ToArray();
