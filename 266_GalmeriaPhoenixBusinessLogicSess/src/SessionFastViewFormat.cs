@@ -16,5 +16,6 @@ public enum SessionFastViewFormat
     Rtf,
     [EnumMember]
     Jpg,
+    [EnumMember]
     Png = 4
 }
