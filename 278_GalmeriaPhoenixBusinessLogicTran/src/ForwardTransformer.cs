@@ -97,12 +97,12 @@ namespace Galmeria.Phoenix.BusinessLogic.TransformationEngine
             var halUnits = new List<Unit>();
             halProdRegs.Units = halUnits;
             // General units are converted with a null program template.
-            halUnits.AddRange(Convert(hipcKey, blProdRegs.GeneralUnits));
+            halUnits.AddRange(Convert(hipcKey, blProdRegs?.GeneralUnits));
 
             var halPrograms = new List<HalDataTypes.Program>();
             halProdRegs.Programs = halPrograms;
             // A null list gives Programs as an empty list, never null.
-            if (blProdRegs.ProgramUnits != null) //can be null if user did not set program units in PhoenixConfig
+            if (blProdRegs?.ProgramUnits != null) //can be null if user did not set program units in PhoenixConfig
             {
                 foreach (var blProgram in blProdRegs.ProgramUnits)
                 {
