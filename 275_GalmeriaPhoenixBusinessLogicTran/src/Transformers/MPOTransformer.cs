@@ -66,8 +66,14 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
 
             // The target values are read before they are overwritten, so the top band can be
             // restored afterwards. GetMPO returns null when the program, its Gain unit or its Mpo
-            // vector is absent, and the dereference below then throws.
+            // vector is absent, and then nothing is transferred.
             var targetMPO = this.GetMPO(targetSessionData, side, programScope.TargetProgram);
+            var sourceMPO = this.GetMPO(sourceSessionData, side, programScope.SourceProgram);
+            if (targetMPO == null || sourceMPO == null)
+            {
+                return;
+            }
+
             var lastIndex = targetMPO.Value.Length - 1;
 
             // The source has no data above its own bandwidth, so the target's top band would only
@@ -76,8 +82,6 @@ namespace Galmeria.Phoenix.BusinessLogic.TransferSettingsEngine.Transformers
             {
                 targetMaxFrequencyCenter = targetMPO.Value[lastIndex];
             }
-
-            var sourceMPO = this.GetMPO(sourceSessionData, side, programScope.SourceProgram);
 
             var sourceMPOFreqs = this.constantsModel
                 .GetConstant<double[]>(ASTHI_FittingCenterFrequencies, sourceSessionData.InstrumentSelection.Value(side).InstrumentKey.ToHearingDeviceConfiguration());
