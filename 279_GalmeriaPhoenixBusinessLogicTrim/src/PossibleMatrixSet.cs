@@ -5,7 +5,7 @@ using Syrora.MpConfig;
 [DataContract(Namespace = "")]
 public class PossibleMatrixSet
 {
-    private readonly object syncLock = new object();
+    private object syncLock = new object();
     private double[][]? minLimit;
     private double[][]? maxLimit;
     /// <summary>
@@ -232,5 +232,11 @@ public class PossibleMatrixSet
         // -1 means neither values nor indexes are defined, which tells the caller to fall back to
         // constants.
         return -1;
+    }
+
+    [OnDeserializing]
+    private void OnDeserializing(StreamingContext context)
+    {
+        this.syncLock = new object();
     }
 }
