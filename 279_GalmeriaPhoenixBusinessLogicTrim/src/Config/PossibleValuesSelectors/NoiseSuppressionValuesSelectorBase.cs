@@ -88,7 +88,7 @@ internal class NoiseSuppressionValuesSelectorBase : IPossibleStringValuesSelecto
         // template, after mapping. The config's own sets are ignored here, apart from the
         // extension set.
         var variants = VariabilityModel.Value.GetVariants(arguments.Instrument.ToHearingDeviceConfiguration(), arguments.ProgramTemplateOfChangedProgram, PtmVariationName);
-        var values = variants.Select(ptm => PtmToProdReg(ValueFromVariant(ptm)));
+        var values = (variants ?? Array.Empty<string>()).Select(ptm => PtmToProdReg(ValueFromVariant(ptm)));
 
         //load an extension set if present
         var extensionValues = GetValuesSet(config, ExtensionSet);
