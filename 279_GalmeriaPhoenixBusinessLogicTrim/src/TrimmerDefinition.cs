@@ -206,7 +206,7 @@ public class TrimmerDefinition
                                 if (hiProdRegLocBin.Side.HasValue)
                                     query = query.Where(item => item.Side.HasValue && item.Side.Value.Equals(hiProdRegLocBin.Side.Value));
 
-                                if (!prodRegDefinition.Unit.Equals("*") && !string.IsNullOrEmpty(prodRegDefinition.Unit))
+                                if (!string.IsNullOrEmpty(prodRegDefinition.Unit) && !prodRegDefinition.Unit.Equals("*"))
                                     query = query.Where(item => item.Unit.Equals(prodRegDefinition.Unit));
 
                                 if (!prodRegDefinition.Name.Equals("*") && !string.IsNullOrEmpty(prodRegDefinition.Name))
