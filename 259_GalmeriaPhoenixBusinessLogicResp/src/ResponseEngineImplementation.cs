@@ -291,13 +291,14 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine
 
                 if (output?.Values?.Frequencies == null || output.Values.Frequencies.Length == 0)
                 {
-                    // The signal definition is looked up with the same index, which assumes the
-                    // calculator returns one curve per signal definition. For input/output curves
-                    // the count differs, because there is one curve per I/O frequency.
+                    // The signal definition is looked up with the same index, as the calculator
+                    // returns one curve per signal definition; input/output curves, one per I/O
+                    // frequency, use the first.
+                    var signalDefinition = curveData.SignalDefinitions[curveData.ResponseMetaType == ResponseMetaType.InputOutput ? 0 : i];
                     Logging.Error(String.Format(CultureInfo.InvariantCulture, "Error by simulating response curve {0}/{1}/{2}/{3}/{4} -> no curve returned",
-                                                                                        curveData.SignalDefinitions[i].StimuliType,
-                                                                                        curveData.SignalDefinitions[i].FreeFieldAngle,
-                                                                                        curveData.SignalDefinitions[i].Stimulus,
+                                                                                        signalDefinition.StimuliType,
+                                                                                        signalDefinition.FreeFieldAngle,
+                                                                                        signalDefinition.Stimulus,
                                                                                         curveData.ResponseMetaType,
                                                                                         curveData.CurveType));
                     continue;
