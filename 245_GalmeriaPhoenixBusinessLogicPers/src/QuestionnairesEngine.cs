@@ -124,7 +124,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PersonalizationEngine
             // group matches, nothing is returned.
             var allowedQuestionnaireIds = rootObject.QuestionnairesVariants.Where(g => g.Id == personalizationInputTool).SelectMany(v => v.Questionnaires);
 
-            var filteredQuestionnaires = defaultQuestionnaires.Where(q => allowedQuestionnaireIds.Contains(q.Id)).ToArray();
+            var filteredQuestionnaires = defaultQuestionnaires.Where(q => q != null && allowedQuestionnaireIds.Contains(q.Id)).ToArray();
             var clientSpecificQuestionnaireIds = this.GetClientSpecificQuestionnaireIds(sessionData);
             // A questionnaire is returned only if it is allowed by the variant and also eligible
             // for this client. Copies are returned so callers can edit them.
