@@ -35,8 +35,8 @@ namespace Galmeria.Phoenix.HalDataTypes
         [DataMember]
         public IEnumerable<Unit> Units { get; set; }
         /// <summary>
-        /// Strings are shared. Units is a lazy projection, so every enumeration produces new copies
-        /// of the units.
+        /// Strings are shared. Units are copied into a new list, so the copy holds its own copies of
+        /// the units.
         /// </summary>
         public Program Copy()
         {
@@ -44,7 +44,7 @@ namespace Galmeria.Phoenix.HalDataTypes
             {
                 ProgramSlot = ProgramSlot,
                 ProgramTemplate = ProgramTemplate,
-                Units = Units?.Select(x => x.Copy()),
+                Units = Units?.Select(x => x.Copy()).ToList(),
             };
         }
     }
