@@ -131,8 +131,6 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2
             {
                 DisableHeartbeatTimer();
             }
-
-            heartbeatTimer.Dispose();
         }
 
         public void StoreData()
@@ -848,6 +846,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2
             imc2Service.ErrorOccurred -= Imc2ServiceOnErrorOccurred;
             imc2Service.ExternalEvent -= Imc2ServiceOnExternalEvent;
             this.calibrationRemService.Unsubscribe();
+            DisableHeartbeatTimer();
         }
 
         private void OnHeartbeatOccurred(object sender, IMC2DataReadyEventArgs imc2DataReadyEventArgs)
