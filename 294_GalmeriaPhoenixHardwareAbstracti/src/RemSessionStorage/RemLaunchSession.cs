@@ -230,7 +230,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemSessionStorag
         {
             RemSystemState = remSystemState;
 
-            // REM_FAILED returns early because DeactivateOnError has already reported the status.
+            // REM_FAILED and a lost connection return early because DeactivateOnError has already reported the status.
             // Any other status reaches the callback at the end of this method.
             switch (RemSystemState.RemConnectionStatus)
             {
@@ -255,6 +255,14 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.RemSessionStorag
                     this.Log().Error($"{nameof(RemSystemStatusChanged)}: Current RemConnectionStatus: {RemSystemState.RemConnectionStatus}. Deactivating.");
 
                     DeactivateOnError(RemConnectionStatus.REM_FAILED);
+
+                    return;
+
+                case RemConnectionStatus.REM_LOST_CONNECTION:
+                case RemConnectionStatus.Lost:
+                    this.Log().Error($"{nameof(RemSystemStatusChanged)}: Current RemConnectionStatus: {RemSystemState.RemConnectionStatus}. Deactivating.");
+
+                    DeactivateOnError(RemConnectionStatus.REM_LOST_CONNECTION);
 
                     return;
             }
