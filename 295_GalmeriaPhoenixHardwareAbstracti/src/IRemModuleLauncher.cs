@@ -23,9 +23,9 @@ public interface IRemModuleLauncher
     void CloseModule(string remSessionId);
     /// <summary>
     /// Overload without a launch configuration; WCF needs distinct operation names for overloads,
-    /// so give one a Name before exposing both.
+    /// so this one carries its own Name.
     /// </summary>
-    [OperationContract(IsOneWay = true)]
+    [OperationContract(IsOneWay = true, Name = "ShowModuleWithoutConfiguration")]
     void ShowModule(string remSessionId);
     [OperationContract(IsOneWay = true)]
     void SendPrescriptionDataToRem(string remSessionId, RemSetPrescriptionData prescriptionData);
