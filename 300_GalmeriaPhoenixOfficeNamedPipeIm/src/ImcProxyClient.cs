@@ -172,6 +172,7 @@ namespace Galmeria.Phoenix.Office.NamedPipeImcProxy
                 {
                     logger.LogError("ProcessOutOfReadLoopCommand: Exception: " + ex.Message + ", " + ex.StackTrace);
                     npc.OneWayCall(CommandDto.CreateExceptionResponse(command, ex));
+                    return;
                 }
                 npc.Respond(result, command.Id);
 
@@ -236,9 +237,12 @@ namespace Galmeria.Phoenix.Office.NamedPipeImcProxy
                     {
                         // OperationCanceledException is expected when cancelling the operations. we can ignore it.
                     }
-                    readLoopCancellation.Cancel();
-                    npc.Dispose();
-                    stream.Dispose();
+                    finally
+                    {
+                        readLoopCancellation.Cancel();
+                        npc.Dispose();
+                        stream.Dispose();
+                    }
                 }
 
                 disposedValue = true;
