@@ -159,15 +159,15 @@ namespace Galmeria.Phoenix.Office.NamedPipeImcProxy
             {
                 logger.LogDebug($"ProcessOutOfReadLoopCommand: processing {command.Id}");
                 this.outOfReadLoopHandlers[command.Command](command);
-                // The response goes out only after the handler returns. A rethrown exception
-                // faults the block, and commands posted after that are dropped.
+                // The response goes out only after the handler returns. A handler exception is
+                // logged and the block keeps processing commands posted after it.
                 npc.Respond(null, command.Id);
                 logger.LogDebug($"ProcessOutOfReadLoopCommand: processed {command.Id}");
             }
             catch (Exception ex)
             {
                 logger.LogError("ProcessOutOfReadLoopCommand: Communication exception: " + ex.Message + ", " + ex.StackTrace);
-                throw;
+                return;
             }
         }
 
@@ -312,6 +312,10 @@ namespace Galmeria.Phoenix.Office.NamedPipeImcProxy
                     catch (AggregateException ex) when (ex.InnerException is OperationCanceledException)
                     {
                         // OperationCanceledException is expected when cancelling the operations. we can ignore it.
+                    }
+                    catch (AggregateException ex)
+                    {
+                        logger.LogError("Dispose: out-of-read-loop queue failed: " + ex.InnerException?.Message);
                     }
                     readLoopCancellation.Cancel();
                     npc.Dispose();
