@@ -67,8 +67,10 @@ namespace Galmeria.Phoenix.Office.NamedPipeImcProxy
                     return logger.IsErrorEnabled;
                 case Microsoft.Extensions.Logging.LogLevel.Warning:
                     return logger.IsWarnEnabled;
+                case Microsoft.Extensions.Logging.LogLevel.Critical:
+                    return logger.IsFatalEnabled;
                 default:
-                    // Levels other than these four report disabled here, yet Log still writes them
+                    // Levels other than these five report disabled here, yet Log still writes them
                     // as debug.
                     return false;
             }
@@ -81,19 +83,22 @@ namespace Galmeria.Phoenix.Office.NamedPipeImcProxy
                 switch (logLevel)
                 {
                     case Microsoft.Extensions.Logging.LogLevel.Information:
-                        logger.Info(formatter(state, exception));
+                        logger.Info(formatter(state, exception), exception);
                         break;
                     case Microsoft.Extensions.Logging.LogLevel.Debug:
-                        logger.Debug(formatter(state, exception));
+                        logger.Debug(formatter(state, exception), exception);
                         break;
                     case Microsoft.Extensions.Logging.LogLevel.Error:
-                        logger.Error(formatter(state, exception));
+                        logger.Error(formatter(state, exception), exception);
                         break;
                     case Microsoft.Extensions.Logging.LogLevel.Warning:
-                        logger.Warn(formatter(state, exception));
+                        logger.Warn(formatter(state, exception), exception);
+                        break;
+                    case Microsoft.Extensions.Logging.LogLevel.Critical:
+                        logger.Fatal(formatter(state, exception), exception);
                         break;
                     default:
-                        logger.Debug(formatter(state, exception));
+                        logger.Debug(formatter(state, exception), exception);
                         break;
                 }
             }
