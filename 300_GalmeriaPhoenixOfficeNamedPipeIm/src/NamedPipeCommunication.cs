@@ -87,6 +87,8 @@ namespace Galmeria.Phoenix.Office.NamedPipeImcProxy
                     noahLog.LogDebug("StartServer: Client connected");
                     if (!server.IsConnected)
                     {
+                        objectWriter.Dispose();
+                        server.Dispose();
                         throw new TimeoutException($"Timeout waiting for connection to {pipeName}");
                     }
 
@@ -448,11 +450,18 @@ namespace Galmeria.Phoenix.Office.NamedPipeImcProxy
             messageBuffer.Position = 0;
             messageBuffer.SetLength(0);
 
-            // A single read may return fewer than 4 header bytes; only zero is treated as end of
+            // Reads until all 4 header bytes have arrived; a read of zero is treated as end of
             // stream.
-            if ((await stream.ReadAsync(buffer, 0, HeaderSize)) == 0)
+            int headerBytesRead = 0;
+            while (headerBytesRead < HeaderSize)
             {
-                return MessageReadResult.EndOfStream;
+                int readBytes = await stream.ReadAsync(buffer, headerBytesRead, HeaderSize - headerBytesRead);
+                if (readBytes == 0)
+                {
+                    return MessageReadResult.EndOfStream;
+                }
+
+                headerBytesRead += readBytes;
             }
 
             int messageSize = BitConverter.ToInt32(buffer, 0);

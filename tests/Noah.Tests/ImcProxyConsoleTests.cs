@@ -1,3 +1,4 @@
+using System.IO.Pipes;
 using System.Net.Sockets;
 using Galmeria.Phoenix.Office.NamedPipeImcProxy;
 using Himsa.Noah.IMC;
@@ -67,5 +68,19 @@ public class ImcProxyConsoleTests
         await Task.Run(() => proxy.DataReady(2L)).WaitAsync(TimeSpan.FromSeconds(10));
 
         Assert.Equal(new object[] { 1L, 2L }, application.Data);
+    }
+
+    [Fact]
+    public async Task PipeServerAcceptsAProxyThatConnectsAfterTheFirstWaitTimedOut()
+    {
+        var pipeName = "Phoenix.ImcProxy.Console.late" + Environment.ProcessId;
+        var npc = new NamedPipeCommunication(NullLogger.Instance, TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(2));
+        var serverStarted = Task.Run(() => npc.StartServer(pipeName));
+        await Task.Delay(1500);
+        using var proxy = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+        await proxy.ConnectAsync(5000);
+
+        using var server = await serverStarted.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.True(server.IsConnected);
     }
 }
