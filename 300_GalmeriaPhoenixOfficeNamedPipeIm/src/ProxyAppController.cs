@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -32,9 +33,21 @@ namespace Galmeria.Phoenix.Office.NamedPipeImcProxy
         private static void KillNamedPipeProxyProcesses()
         {
             foreach (Process p in Process.GetProcessesByName(ProxyApplicationName)
-                .Where(p => Equals(p.MainModule.FileName, proxyApplicationPath)))
+                .Where(p => Equals(GetMainModuleFileName(p), proxyApplicationPath)))
             {
                 p.Kill();
+            }
+        }
+
+        private static string GetMainModuleFileName(Process p)
+        {
+            try
+            {
+                return p.MainModule.FileName;
+            }
+            catch (Win32Exception)
+            {
+                return null;
             }
         }
 
