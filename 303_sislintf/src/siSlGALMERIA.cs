@@ -13,6 +13,7 @@ namespace si_sl_intf {
             // Delete is skipped when create returned null.
             if (siSlGalmeria != null) {
                 si_sl_intf.Module1.siSlGalmeriaDelete (siSlGalmeria);
+                siSlGalmeria = null;
             }
         }
 #endregion
