@@ -140,20 +140,22 @@ namespace Galmeria.Genesis.SoftwareUpdater.UI
             const int maximumWaitingTime = 10; //min
             try
             {
-                // Unreadable preferences are treated as startup enabled: the catch below still
-                // waits for the service.
-                var preferences = PreferenceAccess.ReadPreferencesFromFile();
+                // Unreadable preferences are treated as startup enabled: the service is still
+                // waited for, under the same handlers.
+                Preferences preferences = null;
+                try
+                {
+                    preferences = PreferenceAccess.ReadPreferencesFromFile();
+                }
+                catch (PreferencesException)
+                {
+                }
 
-                if (!preferences.WindowsStartupEnabled)
+                if (preferences != null && !preferences.WindowsStartupEnabled)
                     return false;
 
                 serviceController.WaitForStatus(ServiceControllerStatus.Running,
                     TimeSpan.FromMinutes(maximumWaitingTime));
-            }
-            catch (PreferencesException)
-            {
-                serviceController.WaitForStatus(ServiceControllerStatus.Running,
-                     TimeSpan.FromMinutes(maximumWaitingTime));
             }
             catch (System.ServiceProcess.TimeoutException ex)
             {
@@ -276,7 +278,7 @@ namespace Galmeria.Genesis.SoftwareUpdater.UI
 
         public void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
         {
-            LogHandler.Instance.AddError(LogLevel.Critical, string.Format(CultureInfo.InvariantCulture, e.Exception.Message), e.Exception);
+            LogHandler.Instance.AddError(LogLevel.Critical, e.Exception.Message, e.Exception);
             if (this.singleInstanceMutex != null)
                 this.singleInstanceMutex.Close();
             Application.Exit();

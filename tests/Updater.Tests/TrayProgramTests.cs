@@ -88,6 +88,29 @@ public class TrayProgramTests : IClassFixture<TrayFixture>
     }
 
     [Fact]
+    public void The_tray_program_starts_at_logon_with_an_unreadable_preferences_file()
+    {
+        var preferences = Path.Combine(TrayFixture.UpdaterFolder, "preferences.xml");
+        Directory.CreateDirectory(TrayFixture.UpdaterFolder);
+        File.WriteAllText(preferences, "<Preferences><AutomaticUpdateCheckInterval>Hourly</AutomaticUpdateCheckInterval></Preferences>");
+        var logged = Log.Length;
+        var tray = TrayFixture.StartTray("/autostart");
+        try
+        {
+            UpdaterFixture.WaitFor(() => Log.Substring(logged).Contains("Starting in IdleState.") || tray.HasExited, "the tray program to start");
+            System.Threading.Thread.Sleep(2000);
+
+            Assert.False(tray.HasExited);
+            Assert.DoesNotContain("needs to close", Log.Substring(logged));
+        }
+        finally
+        {
+            TrayFixture.EndGroup(tray);
+            File.Delete(preferences);
+        }
+    }
+
+    [Fact]
     public void Exit_cancels_the_download_and_deletes_the_manifest()
     {
         var manifest = Path.Combine(TrayFixture.UpdaterFolder, "InstallFiles", "updatemanifest.xml");
