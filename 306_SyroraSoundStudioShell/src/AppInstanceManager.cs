@@ -56,8 +56,7 @@ namespace Syrora.SoundStudio.Shell
             // the job of OnShutdown.
             if (!this.disposed)
             {
-                // ReSharper disable once UseNullPropagation
-                ((IDisposable)this.serviceHost).Dispose();
+                ((IDisposable)this.serviceHost)?.Dispose();
                 this.disposed = true;
             }
         }
