@@ -25,9 +25,11 @@ namespace Syrora.SoundStudio.Data.Adapters {
                 return null;
             }
 
-            // The sound is not checked for null; a scene naming a missing sound fails when its
-            // title is read below.
+            // A scene naming a sound that is no longer in the repository maps to null.
             var sound = repository.Sounds.Get(soundInScene.RefId);
+            if(sound == null) {
+                return null;
+            }
             var resourceProvider = this.resourceProvider.GetProviderForList(soundInScene.Resources);
 
             var observable = new ObservableSoundInScene(sound) {
@@ -69,13 +71,17 @@ namespace Syrora.SoundStudio.Data.Adapters {
         }
 
         /// <summary>
-        /// Clears the target first; nulls from null models are added as they are.
+        /// Clears the target first; nulls from null models are added as they are, while models
+        /// naming a missing sound are skipped.
         /// </summary>
         public void ModelsToObservable(IList<SoundInSceneModel> fromSounds, IList<ObservableSoundInScene> toSounds) {
             toSounds.Clear();
 
             foreach (var model in fromSounds) {
-                toSounds.Add(ModelToObservable(model));
+                var observable = ModelToObservable(model);
+                if(model == null || observable != null) {
+                    toSounds.Add(observable);
+                }
             }
         }
 
