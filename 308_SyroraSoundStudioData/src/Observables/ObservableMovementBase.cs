@@ -63,11 +63,11 @@ namespace Syrora.SoundStudio.Data.Observables
             // totalTime must be non-zero; the callers check this first.
             var position = timeMoment / totalTime * speed + cycleOffset;
             
-            // Raises a non-positive result by speed before the modulo; for example speed 2 and
-            // -0.5 give 1.5, then 0.5.
+            // Wraps a non-positive result into range before the modulo; for example -0.5 gives
+            // 0.5, then 0.5.
             if (position <= 0)
             {
-                position = speed + position;
+                position = position % 1 + 1;
             }
 
             return position % 1;
