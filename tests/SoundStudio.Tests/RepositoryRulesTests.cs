@@ -29,6 +29,32 @@ namespace SoundStudio.Tests
         }
 
         [Fact]
+        public void A_user_file_that_cannot_be_read_at_start_keeps_its_scenes()
+        {
+            using (var host = new SoundStudioHost())
+            {
+                var sceneId = ScenePlaybackTests.StoreScene(host, "Forest").Id;
+                using (var restarted = new SoundStudioHost(host.Root))
+                {
+                    var repository = restarted.Resolve<IUnifiedDataRepository>();
+                    using (File.Open(Path.Combine(host.UserDir, "content", "content.dat"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                    {
+                        try
+                        {
+                            repository.Scenes.GetAll();
+                        }
+                        catch (IOException)
+                        {
+                        }
+                    }
+
+                    ScenePlaybackTests.StoreScene(restarted, "Beach");
+                    Assert.NotNull(repository.Scenes.Get(sceneId));
+                }
+            }
+        }
+
+        [Fact]
         public void A_preset_scene_cannot_be_deleted_and_a_saved_change_goes_to_the_user_copy()
         {
             var root = Path.Combine(Path.GetTempPath(), "soundstudio-tests-" + Guid.NewGuid().ToString("N"));

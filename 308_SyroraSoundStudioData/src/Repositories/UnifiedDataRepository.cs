@@ -258,7 +258,8 @@ namespace Syrora.SoundStudio.Data.Repositories
 
 		/// <summary>
 		/// A part is read at most once; a corrupt file is logged and replaced by an empty model
-		/// rather than failing the load.
+		/// rather than failing the load. A file that cannot be read is left as it is and the error
+		/// is thrown, so a later load reads it again.
 		/// </summary>
 		private void LoadPackagePartData(RepositoryPartData part, bool failIfNotExists)
 		{
@@ -279,7 +280,7 @@ namespace Syrora.SoundStudio.Data.Repositories
 						}
 					}
 				}
-				catch (Exception e)
+				catch (Exception e) when (!(e is IOException || e is UnauthorizedAccessException || e.InnerException is IOException))
 				{
 					Log.LogException(e, $"Unable to read '{part.FileWithPath}'. Recreating part content.");
 					part.CachedData = Activator.CreateInstance(part.DataType);
