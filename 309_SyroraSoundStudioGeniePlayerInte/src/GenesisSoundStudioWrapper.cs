@@ -104,9 +104,12 @@ namespace Syrora.SoundStudio.Genie.PlayerIntegration
 
         private void ChangePlayerState(string stateName)
         {
-            // Enum.Parse is case-sensitive and throws on an unknown name, which propagates onto
-            // the receiver thread and ends the receive loop.
-            var state = (SoundEngineState)Enum.Parse(typeof(SoundEngineState), stateName);
+            // Parsing is case-sensitive; an unknown name is ignored rather than applied, so the
+            // receive loop keeps running.
+            if (!Enum.TryParse(stateName, out SoundEngineState state))
+            {
+                return;
+            }
 
             commandExecutor.PlayerStateChangedExecutor.ExecutePlayerStateChanged(state);
         }

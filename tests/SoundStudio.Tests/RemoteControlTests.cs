@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -9,6 +10,7 @@ using System.Threading.Tasks;
 using Autofac;
 using Syrora.SoundStudio.Communication;
 using Syrora.SoundStudio.Communication.FaultContracts;
+using Syrora.SoundStudio.Genie.PlayerIntegration;
 using Syrora.SoundStudio.Integration;
 using Syrora.SoundStudio.Logic.Contracts;
 
@@ -70,6 +72,55 @@ namespace SoundStudio.Tests
             finally
             {
                 genie.Stop();
+            }
+        }
+
+        [Fact]
+        public void A_player_state_the_player_does_not_know_leaves_the_link_to_the_older_fitting_program_open()
+        {
+            // The integrator shares one link per process, so the link is built here for this test.
+            var player = new GenieCommands();
+            var genie = new TcpListener(IPAddress.Loopback, 8331);
+            genie.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            genie.Start();
+            try
+            {
+                using (var host = new SoundStudioHost())
+                {
+                    var accepted = genie.AcceptTcpClientAsync();
+                    var link = host.Resolve<GenesisSoundStudioWrapper.Factory>()(player);
+                    Assert.True(accepted.Wait(5000), "no connection to the fitting program");
+                    using (var fromSoundStudio = accepted.Result)
+                    {
+                        using (var toSoundStudio = Connect(8332))
+                        {
+                            var commands = Encoding.ASCII.GetBytes("PlayerStateChanged#playing*VolumeChanged#40*");
+                            toSoundStudio.GetStream().Write(commands, 0, commands.Length);
+                            Assert.True(ScenePlaybackTests.WaitFor(() => player.Volumes.Contains(40)));
+                        }
+
+                        link.CloseAllConnections();
+                    }
+                }
+            }
+            finally
+            {
+                genie.Stop();
+            }
+        }
+
+        private sealed class GenieCommands : ISoundStudioCommandExecutorAccess, IChangeVolumeCommandExecutor, IChangePlayerStateCommandExecutor
+        {
+            public List<int> Volumes { get; } = new List<int>();
+
+            public IChangeVolumeCommandExecutor VolumeChangedExecutor => this;
+
+            public IChangePlayerStateCommandExecutor PlayerStateChangedExecutor => this;
+
+            public void ExecuteVolumeChanged(int volume) => Volumes.Add(volume);
+
+            public void ExecutePlayerStateChanged(SoundEngineState newState)
+            {
             }
         }
 
