@@ -259,7 +259,7 @@ namespace Syrora.SoundStudio.Player.Internal {
 
         public void Stop() {
             lock (sounds) {
-                if (!IsPlaying) {
+                if (!IsPlaying && progress == 0.0) {
                     return;
                 }
                 progress = 0.0;

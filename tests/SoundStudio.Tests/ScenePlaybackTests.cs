@@ -92,5 +92,27 @@ namespace SoundStudio.Tests
                 player.StopScene(false);
             }
         }
+
+        [Fact]
+        public void A_scene_stopped_while_paused_plays_again_from_the_start()
+        {
+            using (var host = new SoundStudioHost())
+            {
+                var scene = StoreScene(host, "Street", StoreSound(host, "Car", 3));
+                var player = host.Resolve<IPlayerRemoteControl>();
+
+                player.PlayScene(scene, false);
+                Assert.True(WaitFor(() => scene.CurrentTime > 1.0), "the scene's playback time does not advance");
+                player.PauseScene(false);
+                var pausedAt = scene.CurrentTime;
+                player.StopScene(false);
+
+                Assert.True(WaitFor(() => scene.CurrentTime < 0.05), $"the stopped scene stays at {scene.CurrentTime} s");
+                player.PlayScene(scene, false);
+                Assert.True(WaitFor(() => scene.CurrentTime > 0.05), "the scene's playback time does not advance");
+                Assert.True(scene.CurrentTime < pausedAt, $"the scene plays on from {scene.CurrentTime} s");
+                player.StopScene(false);
+            }
+        }
     }
 }
