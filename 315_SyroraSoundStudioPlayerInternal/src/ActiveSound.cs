@@ -211,13 +211,16 @@ namespace Syrora.SoundStudio.Player.Internal
         {
             // The progress event can still fire from the audio thread during disposal; this guard
             // avoids calling OnNext on a disposed subject.
-            if (IsDisposed)
+            lock (Locker)
             {
-                return;
-            }
+                if (IsDisposed)
+                {
+                    return;
+                }
 
-            progressSubject.OnNext(
-                new ProgressInfo(Source.ProgressSeconds, this.Length, this.IsPlaying));
+                progressSubject.OnNext(
+                    new ProgressInfo(Source.ProgressSeconds, this.Length, this.IsPlaying));
+            }
         }
     }
 }
