@@ -23,6 +23,7 @@ namespace Syrora.SoundStudio.Player.Internal
         private IAudioDevice currentDevice;
         private MMNotificationClient deviceNotifications;
         private ObservableCollection<IAudioDevice> devices;
+        private readonly object devicesLock = new object();
 
         public AudioDeviceService()
         {
@@ -69,7 +70,10 @@ namespace Syrora.SoundStudio.Player.Internal
         private void ChangeCurrentDevice(string id)
         {
             // currentDevice is overwritten before the check, so after the exception it is null.
-            currentDevice = this.devices.FirstOrDefault(d => d.IsActive && d.DeviceId == id);
+            lock (devicesLock)
+            {
+                currentDevice = this.devices.FirstOrDefault(d => d.IsActive && d.DeviceId == id);
+            }
             if (currentDevice == null)
             {
                 throw new InvalidOperationException($"Switching to non-existent or inactive device {id}");
@@ -102,11 +106,26 @@ namespace Syrora.SoundStudio.Player.Internal
 
         private void OnDeviceStateChanged(object sender, DeviceStateChangedEventArgs e)
         {
-            // Notifications for endpoints not already in the list are ignored here; added devices
-            // come through OnDeviceAdded.
+            // Endpoints not already in the list, such as devices that were not present at startup,
+            // are added here when they come back; new devices come through OnDeviceAdded.
             var device = this.devices.Any(d => d.DeviceId == e.DeviceId);
             if (!device)
             {
+                if (e.TryGetDevice(out MMDevice changedAudioDevice))
+                {
+                    try
+                    {
+                        if (CreateAudioDevice(changedAudioDevice) != null)
+                        {
+                            this.DevicesChanged?.Invoke(this, EventArgs.Empty);
+                        }
+                    }
+                    finally
+                    {
+                        changedAudioDevice.Dispose();
+                    }
+                }
+
                 return;
             }
 
@@ -145,7 +164,11 @@ namespace Syrora.SoundStudio.Player.Internal
                 return;
             }
 
-            var foundDevice = Devices.FirstOrDefault(d => d.DeviceId == deviceId) as AudioDevice;
+            AudioDevice foundDevice;
+            lock (devicesLock)
+            {
+                foundDevice = Devices.FirstOrDefault(d => d.DeviceId == deviceId) as AudioDevice;
+            }
             if (foundDevice != null)
             {
                 foundDevice.IsActive = (deviceState & DeviceState.Active) != 0;
@@ -154,10 +177,13 @@ namespace Syrora.SoundStudio.Player.Internal
                     var i = 0;
                     // XAudio2 2.7 addresses devices by index among active ones, so every active
                     // device is renumbered in list order and inactive ones get -1.
-                    foreach (var d in devices) // update ids in devices list
+                    lock (devicesLock)
                     {
-                        foundDevice = (AudioDevice) d;
-                        foundDevice.InternalId = foundDevice.IsActive ? i++ : -1;
+                        foreach (var d in devices) // update ids in devices list
+                        {
+                            foundDevice = (AudioDevice) d;
+                            foundDevice.InternalId = foundDevice.IsActive ? i++ : -1;
+                        }
                     }
                 }
                 else
@@ -200,7 +226,10 @@ namespace Syrora.SoundStudio.Player.Internal
                 return;
             }
 
-            this.devices.Remove(this.devices.SingleOrDefault(d => d.DeviceId == e.DeviceId));
+            lock (devicesLock)
+            {
+                this.devices.Remove(this.devices.SingleOrDefault(d => d.DeviceId == e.DeviceId));
+            }
             this.DevicesChanged?.Invoke(this, EventArgs.Empty);
         }
 
@@ -356,7 +385,11 @@ namespace Syrora.SoundStudio.Player.Internal
                 return null;
             }
 
-            this.devices.Add(audioDevice);
+            lock (devicesLock)
+            {
+                this.devices.Add(audioDevice);
+            }
+
             return audioDevice;
         }
 
