@@ -90,6 +90,7 @@ namespace Syrora.SoundStudio.Player.Internal
         }
 
         this.SourceVoice.Stop();
+        this.ClearPlaybackFinishedInterval();
         this.IsPlaying = false;
       }
 
@@ -262,6 +263,8 @@ namespace Syrora.SoundStudio.Player.Internal
 
     private void OnPlaybackFinishedInterval()
     {
+      var finished = false;
+      lock (this.Locker)
       lock (this.Source)
       {
         // The null check drops ticks that were already queued when the interval was cleared.
@@ -269,9 +272,15 @@ namespace Syrora.SoundStudio.Player.Internal
             ((this.progressSeconds + (this.stopWatch.ElapsedMilliseconds / 1000.0)) >= this.Source.LengthSeconds))
         {
           this.ClearPlaybackFinishedInterval();
-          // Reported at most once per read cycle, because the interval is cleared first.
-          this.Sound.GetProgressManager().PlaybackFinished();
+          finished = true;
         }
+      }
+
+      // Reported at most once per read cycle, because the interval is cleared first. It is
+      // reported outside the locks, as handlers stop or dispose sounds under their own locks.
+      if (finished)
+      {
+        this.Sound.GetProgressManager().PlaybackFinished();
       }
     }
   }
