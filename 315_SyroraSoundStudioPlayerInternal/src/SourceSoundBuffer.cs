@@ -64,7 +64,13 @@ namespace Syrora.SoundStudio.Player.Internal
                             count = num - offset;
                         }
                         byte[] destination = new byte[count * 4];
-                        this.source.Read(destination, 0, count * 4);
+                        int read = 0;
+                        int n;
+                        while (read < count * 4 && (n = this.source.Read(destination, read, (count * 4) - read)) > 0)
+                        {
+                            read += n;
+                        }
+                        count = read / 4;
                         // Block copy offsets are in bytes, hence targetOffset * 4 for a float
                         // array.
                         Buffer.BlockCopy(destination, 0, output, targetOffset * 4, count * 4);
