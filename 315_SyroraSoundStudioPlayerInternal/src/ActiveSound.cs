@@ -185,6 +185,11 @@ namespace Syrora.SoundStudio.Player.Internal
                 return;
             }
 
+            // Subscriptions are disposed before the voice is released so volume callbacks stop
+            // first. This happens outside the lock: an unmute tick holds the smoother's lock while
+            // UpdateDsp waits for this one, and the smoother's Dispose waits for the tick.
+            this.subscriptions.Dispose();
+
             lock (Locker)
             {
                 if (IsDisposed)
@@ -192,9 +197,6 @@ namespace Syrora.SoundStudio.Player.Internal
                     return;
                 }
 
-                // Subscriptions are disposed before the voice is released so volume callbacks stop
-                // first.
-                this.subscriptions.Dispose();
                 Source.ProgressChanged -= SoundSourceProgressChanged;
                 base.Dispose();
                 // Observers receive completion before the subject is disposed, so none of them is

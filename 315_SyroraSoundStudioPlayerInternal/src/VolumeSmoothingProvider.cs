@@ -117,16 +117,24 @@ namespace Syrora.SoundStudio.Player.Internal
 
             private void TimerCallback(long ignored)
             {
-                if (this.timerSubscription != null)
+                IObservable<long> timer = this.timer;
+                if (timer == null)
                 {
-                    this.currentValue += 0.1;
-                    // At full level the timer stops and 1.0 is emitted one last time.
-                    if (this.currentValue > 1.0)
+                    return;
+                }
+                lock (timer)
+                {
+                    if (this.timer != null && this.timerSubscription != null)
                     {
-                        this.currentValue = 1.0;
-                        this.Unsubscribe();
+                        this.currentValue += 0.1;
+                        // At full level the timer stops and 1.0 is emitted one last time.
+                        if (this.currentValue > 1.0)
+                        {
+                            this.currentValue = 1.0;
+                            this.Unsubscribe();
+                        }
+                        this.valueSubject.OnNext(this.currentValue);
                     }
-                    this.valueSubject.OnNext(this.currentValue);
                 }
             }
 
