@@ -185,7 +185,7 @@ namespace Syrora.SoundStudio.SoundStatistics
             if (powerOfTwo)
             {
                 int i = 1;
-                while (i < calcSamples)
+                while (i <= calcSamples)
                 {
                     i <<= 1;
                 }
