@@ -232,7 +232,7 @@ namespace Syrora.SoundStudio.UI.Behaviors
                 // DoDragDrop blocks until the drop completes or is cancelled. A result of None
                 // means nothing accepted the drop, and the operation counts as finished for the
                 // adorner.
-                operationFinished = (System.Windows.DragDrop.DoDragDrop(element, new DataObject(dataFormat, data), DragDropEffects.All) == DragDropEffects.None);
+                operationFinished = (System.Windows.DragDrop.DoDragDrop(element, new DataObject(dataFormat, data), dragDropEffects) == DragDropEffects.None);
                 
                 var draggedSound = data as DraggedSoundAdapter;
                 if (draggedSound != null)
