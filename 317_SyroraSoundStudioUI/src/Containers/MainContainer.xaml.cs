@@ -40,6 +40,14 @@ namespace Syrora.SoundStudio.UI.Containers
                 // ViewModel is assumed to be set by activation time. A null ViewModel here throws.
                 ViewModel.OnOpen();
 
+                // Re-attach handlers detached on a previous deactivation, without doubling them.
+                ViewModel.NavigationToPageProcessed -= OnViewModelNavigationToPageProcessed;
+                ViewModel.NavigationToPageProcessed += OnViewModelNavigationToPageProcessed;
+                SplitViewSearchTextBox.GotFocus -= OnSplitViewSearchTextBoxGotFocus;
+                SplitViewSearchTextBox.GotFocus += OnSplitViewSearchTextBoxGotFocus;
+                SplitViewSearchTextBox.GotKeyboardFocus -= OnSplitViewSearchTextBoxGotFocus;
+                SplitViewSearchTextBox.GotKeyboardFocus += OnSplitViewSearchTextBoxGotFocus;
+
                 disposables(Disposable.Create(() =>
                 {
                     // This mirrors the subscription made in the ViewModel setter, so a deactivated
