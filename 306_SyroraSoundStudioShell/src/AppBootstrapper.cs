@@ -1,6 +1,9 @@
 using System;
 using System.Globalization;
+using System.Reactive.Concurrency;
+using System.Windows.Threading;
 using Autofac;
+using ReactiveUI;
 using Splat;
 using Syrora.SoundStudio.Communication;
 using Syrora.SoundStudio.Data;
@@ -40,6 +43,9 @@ namespace Syrora.SoundStudio.Shell
             Container = builder.Build();
 
             Locator.SetLocator(new AutofacDependencyResolver(Container));
+            // The locator's registrations leave ReactiveUI's main-thread scheduler on the thread pool; the view models
+            // observe on it to reach the UI, so it is the dispatcher of this thread, the one the application runs on.
+            RxApp.MainThreadScheduler = new DispatcherScheduler(Dispatcher.CurrentDispatcher);
             TelemetryLogging.InitialiseLogging();
             ApplySavedCultures();
             Container.Resolve<IResourcesManager>();

@@ -115,9 +115,8 @@ namespace Syrora.SoundStudio.UI.Containers
 
             this.NavigateToSearchPaneCommand = ReactiveCommand<object>.Create();
             // Throttled by 10 ms so that rapid repeated invocations open or toggle the search pane
-            // only once, for the last of them; the handler then runs on the timer's thread, not
-            // the one that invoked the command.
-            this.NavigateToSearchPaneCommand.Throttle(TimeSpan.FromMilliseconds(10)).Subscribe(
+            // only once, for the last of them; the handler is then moved back to the UI thread.
+            this.NavigateToSearchPaneCommand.Throttle(TimeSpan.FromMilliseconds(10)).ObserveOn(RxApp.MainThreadScheduler).Subscribe(
                 _ =>
                 {
                     // The shared SearchPaneVm instance is passed so the search pane keeps its
@@ -337,8 +336,8 @@ namespace Syrora.SoundStudio.UI.Containers
             }
 
             // When another page is current, the new scene is opened only after the scenes page
-            // navigation succeeds; on failure nothing is edited. ContinueWith gives no scheduler,
-            // so the continuation runs on a thread-pool thread, not the UI thread.
+            // navigation succeeds; on failure nothing is edited. The continuation runs on the
+            // calling UI thread's synchronization context.
             this.navigationService.NavigateToPage<ScenesPageVm>().ContinueWith(
                 task =>
                     {
@@ -351,7 +350,8 @@ namespace Syrora.SoundStudio.UI.Containers
 
                         // Page is no longer in editor mode after saving
                         ((ScenesPageVm)task.Result.NewViewModel).IsEditor = true;
-                    });
+                    },
+                TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         /// <summary>
