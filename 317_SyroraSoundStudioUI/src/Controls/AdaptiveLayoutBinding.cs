@@ -55,7 +55,7 @@ namespace Syrora.SoundStudio.UI.Controls
             {
                 binding.ElementName = this.ElementName;
             }
-            if (this.RelativeSource != null)
+            if (this.RelativeSource != null && this.Source == null && this.ElementName == null)
             {
                 binding.RelativeSource = this.RelativeSource;
             }
