@@ -143,7 +143,7 @@ namespace Syrora.SoundStudio.UI.Controls
 
         /// <summary>
         /// Wiring runs before the base call. On Reset both OldItems and NewItems are normally null,
-        /// so the dictionary keeps entries for items that are gone.
+        /// so every item recorded in the dictionary is released instead.
         /// </summary>
         protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
         {
@@ -160,7 +160,7 @@ namespace Syrora.SoundStudio.UI.Controls
                     HandleOldItems(e.OldItems);
                     break;
                 case NotifyCollectionChangedAction.Reset:
-                    HandleOldItems(e.OldItems);
+                    HandleOldItems(new List<object>(tabItems.Keys));
                     HandleNewItems(e.NewItems);
                     break;
             }
