@@ -121,7 +121,7 @@ namespace Syrora.SoundStudio.UI.Controls
             ClearFormattedTextCache();
             EnsureFormattedTextCache();
 
-            // Missing font, size, glyph, brush or culture leaves the cache null, and the icon
+            // Missing font, size, glyph or brush leaves the cache null, and the icon
             // measures to zero.
             if (formattedTextCache == null)
             {
@@ -194,9 +194,9 @@ namespace Syrora.SoundStudio.UI.Controls
             FontWeight fontWeight = FontWeight;
             string glyph = Glyph;
             Brush foreground = Foreground;
-            CultureInfo culture = Culture;
+            CultureInfo culture = Culture ?? CultureInfo.CurrentUICulture;
 
-            // Culture has no default, so it must be set explicitly or the icon draws nothing.
+            // Culture has no default, so the current UI culture is used when it is not set.
             if (fontFamily == null ||
                 fontSize <= 0 ||
                 string.IsNullOrEmpty(glyph) ||
