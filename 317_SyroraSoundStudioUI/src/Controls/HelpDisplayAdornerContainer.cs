@@ -112,6 +112,7 @@ namespace Syrora.SoundStudio.UI.Controls
             // Unloading drops the window handlers; without this a removed container would keep
             // reacting to window-wide help events while the window holds its delegates.
             Unloaded += OnUnloaded;
+            Loaded += OnLoaded;
         }
 
         /// <summary>
@@ -285,6 +286,16 @@ namespace Syrora.SoundStudio.UI.Controls
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
             DetachFromWindow();
+        }
+
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            // A container loaded again after unloading reattaches, because its template may not be
+            // reapplied.
+            if (attachedWindow == null && Template != null)
+            {
+                AttachToWindow();
+            }
         }
 
         private void AttachToWindow()
