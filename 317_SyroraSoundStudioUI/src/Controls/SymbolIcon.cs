@@ -61,6 +61,11 @@ namespace Syrora.SoundStudio.UI.Controls
             ClearFormattedTextCache();
             EnsureFormattedTextCache();
 
+            if (formattedTextCache == null)
+            {
+                return new Size(0, 0);
+            }
+
             return new Size(Math.Min(availableSize.Width, formattedTextCache.Width),
                             Math.Min(availableSize.Height, formattedTextCache.Height));
         }
@@ -76,6 +81,11 @@ namespace Syrora.SoundStudio.UI.Controls
             }
 
             EnsureFormattedTextCache();
+
+            if (formattedTextCache == null)
+            {
+                return;
+            }
 
             double horizontalOffset = formattedTextCache.Width;
             double verticalOffset = formattedTextCache.Height;
