@@ -58,8 +58,21 @@ namespace Syrora.SoundStudio.UI.Controls
             this.InitializeComponent();
             this.CreateDrawingGeometry();
             // Unsubscribing on Unloaded keeps an observable data source from holding this control
-            // alive; a reload does not resubscribe until the data property changes again.
+            // alive; Loaded subscribes again and redraws from the current data.
             this.Unloaded += this.OnUnloaded;
+            this.Loaded += this.OnLoaded;
+        }
+
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (this.sourceData is INotifyCollectionChanged notifyCollectionChanged)
+            {
+                notifyCollectionChanged.CollectionChanged -= this.OnDataChanged;
+                notifyCollectionChanged.CollectionChanged += this.OnDataChanged;
+            }
+
+            this.CalculateTimeAmplitudeDataInConstantBins();
+            this.CreateDrawingGeometry();
         }
 
         private void OnUnloaded(object sender, RoutedEventArgs e)
