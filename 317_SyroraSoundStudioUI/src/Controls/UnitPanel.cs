@@ -23,8 +23,8 @@ namespace Syrora.SoundStudio.UI.Controls
             typeof(UnitPanel),
             new FrameworkPropertyMetadata(
             double.NaN,
-            FrameworkPropertyMetadataOptions.AffectsMeasure |
-            FrameworkPropertyMetadataOptions.AffectsArrange));
+            FrameworkPropertyMetadataOptions.AffectsParentMeasure |
+            FrameworkPropertyMetadataOptions.AffectsParentArrange));
 
         /// <summary>
         /// Size is a fraction of the smaller side per axis; Size.Empty means not set, and it is
@@ -37,8 +37,8 @@ namespace Syrora.SoundStudio.UI.Controls
                 typeof(UnitPanel),
                 new FrameworkPropertyMetadata(
                     Size.Empty,
-                    FrameworkPropertyMetadataOptions.AffectsMeasure |
-                    FrameworkPropertyMetadataOptions.AffectsArrange));
+                    FrameworkPropertyMetadataOptions.AffectsParentMeasure |
+                    FrameworkPropertyMetadataOptions.AffectsParentArrange));
 
         /// <summary>
         /// Position is the child's centre as a fraction of the smaller side, so (0.5, 0.5) is the
