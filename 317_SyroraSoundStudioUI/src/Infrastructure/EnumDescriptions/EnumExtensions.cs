@@ -37,6 +37,8 @@ namespace Syrora.SoundStudio.UI.Infrastructure.EnumDescriptions
             // A combined flags value or an undefined number has no matching field, so memberInfo
             // is null here.
             var memberInfo = value.GetType().GetField(value.ToString());
+            if (memberInfo == null)
+                return null;
 
             var attributes = memberInfo.GetCustomAttributes(typeof(LocalizedEnumDescriptionAttribute), true).Cast<LocalizedEnumDescriptionAttribute>();
             var attribute = attributes.FirstOrDefault();
