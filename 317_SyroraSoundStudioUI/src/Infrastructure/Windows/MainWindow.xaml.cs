@@ -202,8 +202,17 @@ namespace Syrora.SoundStudio.UI.Infrastructure.Windows
                             popupBmp.CopyPixels(pixels, popupBmpWidth, 0);
 
                             bmp_OverlayPopups.Lock();
-                            var sourceRect = new Int32Rect(0, 0, (int)popupElement.ActualWidth, (int)popupElement.ActualHeight);
-                            bmp_OverlayPopups.WritePixels(sourceRect, pixels, popupBmpWidth, (int)offset.X, (int)offset.Y);
+                            var destX = (int)offset.X;
+                            var destY = (int)offset.Y;
+                            var srcX = Math.Max(0, -destX);
+                            var srcY = Math.Max(0, -destY);
+                            var clipWidth = Math.Min(popupBmp.PixelWidth - srcX, bmp_OverlayPopups.PixelWidth - Math.Max(0, destX));
+                            var clipHeight = Math.Min(popupBmp.PixelHeight - srcY, bmp_OverlayPopups.PixelHeight - Math.Max(0, destY));
+                            if (clipWidth > 0 && clipHeight > 0)
+                            {
+                                var sourceRect = new Int32Rect(srcX, srcY, clipWidth, clipHeight);
+                                bmp_OverlayPopups.WritePixels(sourceRect, pixels, popupBmpWidth, Math.Max(0, destX), Math.Max(0, destY));
+                            }
                             bmp_OverlayPopups.Unlock();
                         }
 
