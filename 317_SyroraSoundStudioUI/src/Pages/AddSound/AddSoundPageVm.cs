@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Syrora.SoundStudio.Data.Observables;
 using Syrora.SoundStudio.Registration;
@@ -52,6 +53,7 @@ namespace Syrora.SoundStudio.UI.Pages.AddSound
                     h => newSoundsPartVm.OnSoundAdded += h,
                     h => newSoundsPartVm.OnSoundAdded -= h)
                 .Buffer(TimeSpan.FromMilliseconds(200))
+                .ObserveOn(SynchronizationContext.Current)
                 .Subscribe(OnSoundAdded);
 
             newSoundsPartVm.OnOpen();
