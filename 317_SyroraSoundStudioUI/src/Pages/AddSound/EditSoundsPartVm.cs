@@ -138,6 +138,7 @@ namespace Syrora.SoundStudio.UI.Pages.AddSound
 
             // Sounds are added to the current list and then sorted, so the list must be empty when
             // the page opens.
+            UserSounds.Clear();
             foreach (var sound in soundService.GetAllCustom())
             {
                 UserSounds.Add(new UserSoundVm(sound));
@@ -163,6 +164,7 @@ namespace Syrora.SoundStudio.UI.Pages.AddSound
                 player.StopSound();
             }
             playerSubscriber.Dispose();
+            playerSubscriber = null;
 
             // Deletion is deferred until close so a sound marked deleted can still be restored
             // while the page is open.
