@@ -208,6 +208,7 @@ namespace Syrora.SoundStudio.UI.Pages.AddSound
             }
 
             duration = result.Duration;
+            this.RaisePropertyChanged(nameof(Duration));
 
             // The duration is still kept, but a cancel that arrived during conversion keeps the
             // item from being marked processed, which in turn skips storing.
