@@ -100,9 +100,8 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
             if (value is Size)
             {
                 var size = (Size)value;
-                // A Size comes back with its height and width swapped, the new width scaled by
-                // maxScale and the new height by Scale alone.
-                return new Size(maxScale * size.Height, this.Scale * size.Width);
+                // A Size comes back with its width and height both scaled by maxScale.
+                return new Size(maxScale * size.Width, maxScale * size.Height);
             }
 
             // Values that are not doubles give null.
@@ -132,8 +131,8 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
             if (value is Size)
             {
                 var size = (Size)value;
-                // Height and width are swapped here too.
-                return new Size(size.Height * maxScale, size.Width * maxScale);
+                // Width and height are both scaled by the inverse factor.
+                return new Size(size.Width * maxScale, size.Height * maxScale);
             }
 
             return (value as double?) * maxScale;
