@@ -112,7 +112,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor.CustomerView
                     case BeamType.Picture:
                         // Lazy, so the full picture is loaded only when Picture content is
                         // actually shown; the created source also raises change notifications.
-                        return scenePictureSource.Value.Value;
+                        return scenePictureSource?.Value?.Value;
                     case BeamType.VibrateSensor:
                     case BeamType.DirectionalSound:
                         return SceneLocation;
@@ -280,6 +280,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor.CustomerView
                     {
                         settingsManager.SetBeamType(scene, BeamType.Picture);
                         this.RaisePropertyChanged(nameof(BeamType));
+                        this.RaisePropertyChanged(nameof(SceneLocationListenerDirectedUp));
                     }
                     // Beaming restarts even on cancel, so the previous content is shown again.
                     StartBeaming();
@@ -289,7 +290,8 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor.CustomerView
             {
                 StopBeaming();
                 settingsManager.SetBeamType(scene, beamType);
-                this.RaisePropertyChanged(nameof(ChangeBeamType));
+                this.RaisePropertyChanged(nameof(BeamType));
+                this.RaisePropertyChanged(nameof(SceneLocationListenerDirectedUp));
                 this.RaisePropertyChanged(nameof(ContentToBeam));
                 StartBeaming();
             }
