@@ -105,7 +105,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
                  */
 
                 /* Determine the distance from point 0 to point 2. */
-                var a = ((dist * dist) + (r1 * r1) - (r0 * r0)) / (2.0 * dist);
+                var a = ((dist * dist) + (r0 * r0) - (r1 * r1)) / (2.0 * dist);
 
                 // h is half the chord between the two intersection points.
                 var h = Math.Sqrt((r0 * r0) - (a * a));
