@@ -69,6 +69,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
             // Unloading drops the subscriptions so the movement does not keep this control alive
             // through its PropertyChanged handler.
             this.Unloaded += this.OnUnloaded;
+            this.Loaded += this.OnLoaded;
         }
 
         /// <summary>
@@ -183,6 +184,34 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
         }
 
         /// <summary>
+        /// Called when this control is loaded; restores the subscriptions dropped on unload.
+        /// </summary>
+        /// <param name="sender">The sender of the event.</param>
+        /// <param name="e">The event arguments for the event.</param>
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            var lineMovement = this.Movement as ObservableLineMovement;
+
+            if (lineMovement != null)
+            {
+                lineMovement.PropertyChanged -= this.OnMovementChanged;
+                lineMovement.PropertyChanged += this.OnMovementChanged;
+            }
+
+            if (this.partThumb != null)
+            {
+                this.partThumb.DragStarted -= this.OnPartThumbDragStarted;
+                this.partThumb.DragDelta -= this.OnPartThumbDragDelta;
+                this.partThumb.DragCompleted -= this.OnPartThumbDragCompleted;
+                this.partThumb.DragStarted += this.OnPartThumbDragStarted;
+                this.partThumb.DragDelta += this.OnPartThumbDragDelta;
+                this.partThumb.DragCompleted += this.OnPartThumbDragCompleted;
+            }
+
+            this.UpdateThumbLocation(lineMovement);
+        }
+
+        /// <summary>
         /// Called when this control is being unloaded.
         /// </summary>
         /// <param name="sender">The sender of the event.</param>
@@ -228,9 +257,9 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
         /// <param name="e">The event arguments for the event.</param>
         private void OnPartThumbDragStarted(object sender, DragStartedEventArgs e)
         {
-            // On drag start the offset is relative to the thumb, so it is added to the current
-            // translation to get the pointer's position in the control.
-            this.UpdateEndPointLocation(this.partThumbTranform.X + e.HorizontalOffset, this.partThumbTranform.Y + e.VerticalOffset);
+            // On drag start the end point stays at the current translation, so the pointer keeps
+            // its grab offset within the thumb during the drag.
+            this.UpdateEndPointLocation(this.partThumbTranform.X, this.partThumbTranform.Y);
         }
 
         /// <summary>
