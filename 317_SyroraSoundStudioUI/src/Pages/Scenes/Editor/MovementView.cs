@@ -74,6 +74,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
         public MovementView()
         {
             this.Unloaded += this.OnUnloaded;
+            this.Loaded += this.OnLoaded;
         }
 
         /// <summary>
@@ -277,6 +278,23 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
                                     StartPoint = new Point(start.X * arrangeBounds.Width, start.Y * arrangeBounds.Height),
                                     EndPoint = new Point(end.X * arrangeBounds.Width, end.Y * arrangeBounds.Height)
                                 };
+        }
+
+        /// <summary>
+        /// Called when this control is loaded.
+        /// </summary>
+        /// <param name="sender">The sender of the event.</param>
+        /// <param name="e">The event arguments for the event.</param>
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            var lineMovement = this.Movement as ObservableLineMovement;
+
+            if (lineMovement != null)
+            {
+                lineMovement.PropertyChanged -= this.OnLineMovementChanged;
+                lineMovement.PropertyChanged += this.OnLineMovementChanged;
+                this.InvalidateVisual();
+            }
         }
 
         /// <summary>
