@@ -112,6 +112,8 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
 
 		protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
 		{
+			base.OnRenderSizeChanged(sizeInfo);
+
 			// Height-only changes leave the column layout alone.
 			if (!sizeInfo.WidthChanged)
 				return;
