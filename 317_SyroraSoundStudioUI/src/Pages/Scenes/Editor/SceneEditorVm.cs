@@ -268,10 +268,11 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
             {
                 this.RaiseAndSetIfChanged(ref isLibraryVisible, value);
                 // The library and the sound list are mutually exclusive: showing one hides the
-                // other. The hidden one's field is cleared without a change notification.
+                // other. The hidden one's field is cleared and a change notification is raised.
                 if (value && isSoundListVisible)
                 {
                     isSoundListVisible = false;
+                    this.RaisePropertyChanged(nameof(IsSoundListVisible));
                 }
             }
         }
@@ -289,6 +290,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
                 if (value && isLibraryVisible)
                 {
                     isLibraryVisible = false;
+                    this.RaisePropertyChanged(nameof(IsLibraryVisible));
                 }
             }
         }
