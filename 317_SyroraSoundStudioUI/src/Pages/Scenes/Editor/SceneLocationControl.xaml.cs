@@ -45,9 +45,14 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
 		/// </summary>
 		protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
 		{
-			// Only an exact ListBoxItem hit counts; a click on a child element inside an item also
-			// clears the selection.
-			var mouseDownOnListItem = VisualTreeHelper.HitTest(this, e.GetPosition(this)).VisualHit.GetType() == typeof(ListBoxItem);
+			// A hit on a ListBoxItem of this control or on any child element inside one counts as a
+			// click on an item.
+			DependencyObject hit = VisualTreeHelper.HitTest(this, e.GetPosition(this)).VisualHit;
+			while (hit != null && hit != this && !(hit is ListBoxItem))
+			{
+				hit = VisualTreeHelper.GetParent(hit);
+			}
+			var mouseDownOnListItem = hit is ListBoxItem;
 			if (!mouseDownOnListItem && SoundScene.SelectedItem != null && SoundScene.SelectedItems.Count > 0)
 			{
 				SoundScene.UnselectAll();
