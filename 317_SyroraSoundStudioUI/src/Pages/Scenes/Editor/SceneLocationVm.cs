@@ -173,8 +173,8 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
         private void DropAction(DraggedSoundAdapter soundAdapter)
         {
             // Drops of sounds whose movement forbids repositioning are ignored; a null movement
-            // counts as forbidden here, unlike in CartesianLocation.
-            if (!(soundAdapter.DraggedSoundInScene.Movement?.CanReposition ?? false))
+            // counts as allowing repositioning, as in CartesianLocation.
+            if (!(soundAdapter.DraggedSoundInScene.Movement?.CanReposition ?? true))
             {
                 return;
             }
