@@ -1,8 +1,11 @@
+using System;
 using System.Globalization;
 using System.Linq;
 using Syrora.SoundStudio.Data;
+using Syrora.SoundStudio.Localization;
 using Syrora.SoundStudio.Logic;
 using Syrora.SoundStudio.Logic.Contracts;
+using Syrora.SoundStudio.UI.Pages.Scenes.Editor.SoundLibrary;
 
 namespace SoundStudio.Tests
 {
@@ -32,6 +35,22 @@ namespace SoundStudio.Tests
                     Assert.True(restarted.Resolve<IHcpSettingsManager>().IsFavorite(reloaded));
                 }
             }
+        }
+
+        [Fact]
+        public void The_sound_categories_sort_by_title_with_my_sound_files_first()
+        {
+            var mySounds = new SoundCategoryVm("My sound files".ToConstantLocalized(), true);
+            var categories = Enumerable.Range(0, 40).Select(i => new SoundCategoryVm(("Category " + (39 - i).ToString("D2")).ToConstantLocalized())).ToList();
+            categories.Insert(20, mySounds);
+            var comparer = new SoundCategoryVmComparer(StringComparer.CurrentCultureIgnoreCase);
+
+            categories.Sort(comparer);
+
+            Assert.Equal(0, comparer.Compare(mySounds, mySounds));
+            Assert.Same(mySounds, categories[0]);
+            Assert.Equal("Category 00", categories[1].Title.Value);
+            Assert.Equal("Category 39", categories[40].Title.Value);
         }
 
         [Fact]

@@ -25,9 +25,9 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor.SoundLibrary
             // If one of the categories is MySoundFiles, exclude it from normal sorting
             // and simply compare the other to it
             if (x.IsMySoundFilesCategory)
-                return -1;
-            // When both arguments are the MySoundFiles category the first check wins and -1 is
-            // returned, even for equal items.
+                return y.IsMySoundFilesCategory ? 0 : -1;
+            // When both arguments are the MySoundFiles category the first check wins and 0 is
+            // returned, as they are equal.
             if (y.IsMySoundFilesCategory)
                 return 1;
 
