@@ -95,11 +95,15 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Library
             DoUndoCommand = ReactiveCommand<object>.Create(undoableSubject);
             DoUndoCommand.Subscribe(_ =>
             {
+                var wasRemoving = IsRemoving;
                 IsRemoving = false;
                 undoableSubject.OnNext(false);
-                // IsRemoving was just set false, so this always assigns true, which re-marks the
-                // scene as favourite after an undo.
-                IsFavorite = !IsRemoving || IsFavorite;
+                // Undoing an unfavourite re-marks the scene as favourite; undoing a delete leaves
+                // the favourites as they are.
+                if (!wasRemoving)
+                {
+                    IsFavorite = true;
+                }
             });
             // Unfavouriting starts the same delayed, undoable stream as delete, minus the
             // IsRemoving flag.
