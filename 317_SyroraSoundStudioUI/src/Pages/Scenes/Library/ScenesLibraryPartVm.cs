@@ -38,6 +38,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Library
 
         private readonly Dictionary<ObservableScene, SceneTilePartVm> tileCache = new Dictionary<ObservableScene, SceneTilePartVm>();
         private readonly object tileCreationLock = new object();
+        private readonly object tokenLock = new object();
 
         public ScenesLibraryPartVm(IDispatcher dispatcher, IHcpSettingsManager settings, IUnifiedDataRepository dataRepository,
             IEditedScenesManager editedSceneManager, ICurrentCultureManager currentCultureManager,
@@ -145,11 +146,21 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Library
         public override void OnClose()
         {
             base.OnClose();
-            foreach (var cacheItem in tileCache.ToArray())
+            lock (tokenLock)
             {
-                cacheItem.Value.Dispose();
+                if (isPendingProcessing == 0)
+                {
+                    cancellationToken?.Cancel();
+                }
             }
-            tileCache.Clear();
+            lock (tileCreationLock)
+            {
+                foreach (var cacheItem in tileCache.ToArray())
+                {
+                    cacheItem.Value.Dispose();
+                }
+                tileCache.Clear();
+            }
         }
 
         private IEnumerable<ObservableScene> GetScenes()
@@ -224,11 +235,16 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Library
             }
 
             // We want to cancel current tile creation process
-            cancellationToken?.Cancel();
-            cancellationToken = new CancellationTokenSource();
+            CancellationToken token;
+            lock (tokenLock)
+            {
+                cancellationToken?.Cancel();
+                cancellationToken = new CancellationTokenSource();
+                token = cancellationToken.Token;
+            }
             // If the token is already cancelled before the task starts, Task.Run does not run the
             // delegate and the await throws.
-            await Task.Run(() => CreateTilesAsync(), cancellationToken.Token);
+            await Task.Run(() => CreateTilesAsync(), token);
         }
 
         /// <summary>
@@ -284,10 +300,13 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Library
             {
                 // Only the token this run captured is released. The field is cleared only if no
                 // newer rebuild has replaced it in the meantime.
-                currentToken?.Dispose();
-                if (currentToken == cancellationToken)
+                lock (tokenLock)
                 {
-                    cancellationToken = null;
+                    currentToken?.Dispose();
+                    if (currentToken == cancellationToken)
+                    {
+                        cancellationToken = null;
+                    }
                 }
             }
         }
@@ -383,7 +402,10 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Library
             System.Windows.Data.CollectionViewSource.GetDefaultView(SceneTiles).Refresh();
             // Removed from the cache before Dispose, so a later rebuild builds a fresh tile and
             // never reuses a disposed one.
-            tileCache.Remove(scene.Scene);
+            lock (tileCreationLock)
+            {
+                tileCache.Remove(scene.Scene);
+            }
             scene.Dispose();
         }
     }
