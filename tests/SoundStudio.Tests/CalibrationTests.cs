@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -6,6 +8,7 @@ using Syrora.SoundStudio.Data;
 using Syrora.SoundStudio.Data.Observables.Audio;
 using Syrora.SoundStudio.Logic.Contracts;
 using Syrora.SoundStudio.Model;
+using Syrora.SoundStudio.Player;
 using Syrora.SoundStudio.UI;
 using Syrora.SoundStudio.UI.Infrastructure.Dialogs;
 using Syrora.SoundStudio.UI.Pages.Settings.Calibration;
@@ -73,6 +76,45 @@ namespace SoundStudio.Tests
                     Assert.All(speakers, s => Assert.Equal(72, s.VolumeDb));
                 }
             }
+        }
+
+        [Fact]
+        public void With_no_active_audio_device_the_calibration_opens_with_no_speakers_to_choose()
+        {
+            using (var host = new SoundStudioHost(configure: b =>
+            {
+                b.RegisterModule<UIModule>();
+                b.RegisterType<AnsweringDialogService>().As<IDialogService>().SingleInstance();
+                b.RegisterInstance(new NoAudioDevices()).As<IAudioDeviceService>();
+            }))
+            {
+                var wizard = host.Resolve<CalibrationWizardVm>();
+                wizard.OnOpen();
+
+                var selector = ((DeviceSelectStepVm)wizard.CurrentStep).AudioDeviceSelector;
+                Assert.Null(selector.SelectedDevice);
+                Assert.Empty(selector.AvailableNumberOfSpeakers);
+            }
+        }
+
+        /// <summary>What the audio device service answers when every output device is unplugged.</summary>
+        private sealed class NoAudioDevices : IAudioDeviceService
+        {
+            public event EventHandler CurrentDeviceChanged { add { } remove { } }
+
+            public event EventHandler CurrentDeviceDisconnected { add { } remove { } }
+
+            public event EventHandler DevicesChanged { add { } remove { } }
+
+            public event EventHandler DefaultDeviceChanged { add { } remove { } }
+
+            public IAudioDevice CurrentDevice { get => null; set { } }
+
+            public IAudioDevice DefaultDevice => null;
+
+            public IEnumerable<IAudioDevice> Devices => Enumerable.Empty<IAudioDevice>();
+
+            public IEnumerable<IAudioDevice> ActiveDevices => Devices;
         }
     }
 }

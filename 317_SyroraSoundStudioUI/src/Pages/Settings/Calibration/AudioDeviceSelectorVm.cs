@@ -23,7 +23,7 @@ namespace Syrora.SoundStudio.UI.Pages.Settings.Calibration
         {
             this.audioDeviceService = audioDeviceService;
             // Starts with the highest speaker count, meaning all speakers of the current device.
-            SelectedNumberOfSpeakers = AvailableNumberOfSpeakers.Last();
+            SelectedNumberOfSpeakers = AvailableNumberOfSpeakers.LastOrDefault();
         }
 
         public IEnumerable<IAudioDevice> AvailableDevices => audioDeviceService.ActiveDevices;
@@ -48,7 +48,7 @@ namespace Syrora.SoundStudio.UI.Pages.Settings.Calibration
                     this.RaisePropertyChanged(nameof(AvailableNumberOfSpeakers));
                     // Changing device always resets the count to that device's maximum, since the
                     // old count may be out of range.
-                    SelectedNumberOfSpeakers = AvailableNumberOfSpeakers.Last();
+                    SelectedNumberOfSpeakers = AvailableNumberOfSpeakers.LastOrDefault();
                     this.RaisePropertyChanged();
                 }
             }
@@ -60,7 +60,7 @@ namespace Syrora.SoundStudio.UI.Pages.Settings.Calibration
             {
                 // Builds a new configuration on every read; a device with N speakers gives choices
                 // 1 to N.
-                var numberOfSpeakers = SelectedDevice.CreateConfiguration().Speakers.Count;
+                var numberOfSpeakers = SelectedDevice?.CreateConfiguration().Speakers.Count ?? 0;
                 return Enumerable.Range(1, numberOfSpeakers);
             }
         }
