@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Reactive.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using Autofac;
@@ -149,7 +150,7 @@ namespace Syrora.SoundStudio.UI.Services
                 return;
             }
             
-            // The continuation runs without the UI scheduler; the flag resets whatever the answer,
+            // The continuation runs on the UI scheduler; the flag resets whatever the answer,
             // and only Yes leads to the calibration page in settings.
             this.dialogService.ShowDialog(this.changeDeviceDialogVm).ContinueWith(async x =>
             {
@@ -162,7 +163,7 @@ namespace Syrora.SoundStudio.UI.Services
                         (navResult.NewViewModel as SettingsPageVm)?.NavigateToCalibration();
                     }
                 }
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
             
         }
 
