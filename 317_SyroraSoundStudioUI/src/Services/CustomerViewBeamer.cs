@@ -65,9 +65,9 @@ namespace Syrora.SoundStudio.UI.Services
             // leaves stale windows open.
             StopBeaming();
 
-            // Off and On both end here with no windows; only other beam types put a window on the
+            // Off ends here with no windows; every other beam type puts a window on the
             // screens.
-            if ((customerViewVm.BeamType == BeamType.Off) || (customerViewVm.BeamType == BeamType.On))
+            if (customerViewVm.BeamType == BeamType.Off)
             {
                 return;
             }
