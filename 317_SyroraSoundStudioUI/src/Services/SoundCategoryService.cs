@@ -11,8 +11,8 @@ using System.Linq;
 namespace Syrora.SoundStudio.UI.Services
 {
     /// <summary>
-    /// Single instance, so categoryMap persists across calls and every call to
-    /// GetCategorizedPresetSounds reuses the categories built by earlier calls.
+    /// Single instance, so categoryMap persists across calls; each call to
+    /// GetCategorizedPresetSounds rebuilds the categories from the current sounds.
     /// </summary>
     [Syrora.SoundStudio.Registration.Component(Syrora.SoundStudio.Registration.Lifecycle.Singleton, Syrora.SoundStudio.Registration.Ownership.Internal)]
     public sealed class SoundCategoryService : ISoundCategoryService
@@ -41,6 +41,7 @@ namespace Syrora.SoundStudio.UI.Services
         {
             // Preset sounds only; hidden sounds never show in any category.
             var presetSounds = dataRepository.Sounds.GetAll().Where(s => s.IsHidden == false && s.IsPreset == true);
+            categoryMap.Clear();
             foreach (var sound in presetSounds)
             {
                 var vm = soundItemFactory(sound);
@@ -48,8 +49,7 @@ namespace Syrora.SoundStudio.UI.Services
                 // categories; a sound with no tags appears in none.
                 foreach (var tag in sound.Tags)
                 {
-                    // Categories are never cleared here, so a second call appends the same sounds
-                    // again to the existing categories.
+                    // Categories are cleared at the start of each call, so sounds are not added twice.
                     if (!categoryMap.TryGetValue(tag.Title.InvariantValue, out var tagVm))
                     {
                         tagVm = new SoundCategoryVm(tag.Title, false);
