@@ -82,9 +82,10 @@ namespace Syrora.SoundStudio.UI.Views.Player
             else
             {
                 x = e.GetPosition(control).X / control.ActualWidth;
-                // Positions left of the control, or at or past its right edge, map to Min. Inside
-                // it, X 50 on a width of 200 gives 0.25.
-                x = x >= 0 && x < 1 ? x : Min;
+                // Positions left of the control map to Min, and at or past its right edge to its
+                // last pixel, since a seek to the full length wraps to the start. Inside it, X 50
+                // on a width of 200 gives 0.25.
+                x = System.Math.Max(Min, System.Math.Min(x, (control.ActualWidth - 1) / control.ActualWidth));
             }
 
             // With Min 0 and Max 1 this keeps Progress as the fraction x.
