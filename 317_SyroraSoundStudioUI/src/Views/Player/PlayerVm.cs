@@ -38,6 +38,7 @@ namespace Syrora.SoundStudio.UI.Views.Player
         private readonly IPlayerRemoteControl playerRemoteControl;
         private readonly ReactiveCommand<object> rewindCommand;
         private readonly SerialDisposable sceneSubscriptions = new SerialDisposable();
+        private readonly SerialDisposable commandSubscriptions = new SerialDisposable();
         private readonly IHcpSettingsManager settings;
         private readonly SerialDisposable statisticsResultSubscription = new SerialDisposable();
         private readonly IStatisticsManager statisticsManager;
@@ -284,10 +285,11 @@ namespace Syrora.SoundStudio.UI.Views.Player
 
             volumeControl.PropertyChanged += OnVolumeControlNotification;
 
-            // Commands are wired on open rather than in the constructor; each OnOpen adds another
-            // subscription.
-            rewindCommand.Subscribe(_ => { PlayFromBeginningAction(); });
-            playbackToggleCommand.Subscribe(_ => { PlayPauseAction(); });
+            // Commands are wired on open rather than in the constructor; the subscriptions are
+            // released on close.
+            commandSubscriptions.Disposable = new CompositeDisposable(
+                rewindCommand.Subscribe(_ => { PlayFromBeginningAction(); }),
+                playbackToggleCommand.Subscribe(_ => { PlayPauseAction(); }));
 
             playerRemoteControl.PropertyChanged += OnPlayerRemoteControlPropertyChanged;
 
@@ -300,6 +302,7 @@ namespace Syrora.SoundStudio.UI.Views.Player
             volumeControl.PropertyChanged -= OnVolumeControlNotification;
             sceneSubscriptions.Disposable = null;
             statisticsResultSubscription.Disposable = null;
+            commandSubscriptions.Disposable = null;
 
             base.OnClose();
         }
