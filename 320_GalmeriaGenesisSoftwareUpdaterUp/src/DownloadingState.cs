@@ -393,10 +393,12 @@ namespace Galmeria.Genesis.SoftwareUpdater.UpdateController
             {
                 this.UpdateController.LogHandler.AddInformation("Recurring download check: Download complete.");
 
-                this.UpdateController.ChangeState(this.UpdateController.InstallWaitState);
-                // Unlike DownloadCompleted, the result of the state change is not checked before
+                // As in DownloadCompleted, the result of the state change is checked before
                 // notifying.
-                this.UpdateController.NotifyInstallationReady();
+                if (this.UpdateController.ChangeState(this.UpdateController.InstallWaitState))
+                {
+                    this.UpdateController.NotifyInstallationReady();
+                }
             }
             else
             {
