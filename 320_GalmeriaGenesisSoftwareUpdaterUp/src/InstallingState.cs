@@ -90,8 +90,8 @@ namespace Galmeria.Genesis.SoftwareUpdater.UpdateController
 
             StringBuilder logMessage = new StringBuilder("CheckInitialConditions failed." + Environment.NewLine);
 
-            // Throws if the folder does not exist; this method does not check for it first.
-            if (new DirectoryInfo(Config.InstallFilesFolder).GetFiles().Length == 0)
+            // A missing folder is treated the same as an empty one.
+            if (!Directory.Exists(Config.InstallFilesFolder) || new DirectoryInfo(Config.InstallFilesFolder).GetFiles().Length == 0)
             {
                 logMessage.AppendFormat("\t\t{0}", "InstallFiles directory is empty");
                 InitialConditionsFailed(logMessage);
@@ -141,7 +141,12 @@ namespace Galmeria.Genesis.SoftwareUpdater.UpdateController
             // is running and should stay in this state
 
             bool installationAlreadyStarted = false;
-            // Throws if the manifest is null; nothing here checks that before use.
+            // Without a manifest the conditions cannot hold.
+            if (this.UpdateController.UpdateManifest == null)
+            {
+                return false;
+            }
+
             string installationFile = Path.Combine(Config.InstallFilesFolder, this.UpdateController.UpdateManifest.InstallationJob.FileName);
 
             foreach (Process processes in Process.GetProcesses())
