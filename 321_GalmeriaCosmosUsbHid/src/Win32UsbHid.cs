@@ -36,8 +36,13 @@ namespace Galmeria.Cosmos.UsbHid
         /// </summary>
         /// <param name="pData"></param>
         /// <returns></returns>
-        [DllImport("hid.dll", SetLastError = true)]
-        public static extern bool HidD_FreePreparsedData(ref IntPtr pData);
+        public static bool HidD_FreePreparsedData(ref IntPtr pData)
+        {
+            return HidD_FreePreparsedDataCore(pData);
+        }
+
+        [DllImport("hid.dll", EntryPoint = "HidD_FreePreparsedData", SetLastError = true)]
+        private static extern bool HidD_FreePreparsedDataCore(IntPtr pData);
 
         /// <summary>
         /// Retrieves a collection of highlevel capabilities 

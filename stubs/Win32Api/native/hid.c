@@ -25,10 +25,9 @@ int HidD_GetPreparsedData(intptr_t handle, void **data)
     return 1;
 }
 
-int HidD_FreePreparsedData(void **data)
+int HidD_FreePreparsedData(void *data)
 {
-    free(*data);
-    *data = 0;
+    free(data);
     return 1;
 }
 
