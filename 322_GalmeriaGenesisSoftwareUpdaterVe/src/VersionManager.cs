@@ -5,6 +5,7 @@ namespace Galmeria.Genesis.SoftwareUpdater.VersionManager
     using System.Globalization;
     using System.IO;
     using System.Net;
+    using System.Net.Sockets;
     using System.Security;
     using System.ServiceModel;
     using System.Xml;
@@ -176,10 +177,10 @@ namespace Galmeria.Genesis.SoftwareUpdater.VersionManager
             }
             catch (Exception ex)
             {
-                // Every failure is logged, but only ArgumentException and WebException become
-                // false; anything else is rethrown to the caller.
+                // Every failure is logged, but only ArgumentException, WebException and
+                // SocketException become false; anything else is rethrown to the caller.
                 LogHandler.Instance.AddError(LogLevel.Normal, "Could not resolve DNS: " + uri, ex);
-                if (ex is ArgumentException || ex is WebException)
+                if (ex is ArgumentException || ex is WebException || ex is SocketException)
                 {
                     isValid = false;
                 }

@@ -53,4 +53,20 @@ public class VersionManagerTests
             File.WriteAllText(UpdaterFixture.ManifestFile, served);
         }
     }
+
+    [Fact]
+    public void No_update_is_offered_when_the_download_server_name_does_not_resolve()
+    {
+        var served = File.ReadAllText(UpdaterFixture.ManifestFile);
+        try
+        {
+            File.WriteAllText(UpdaterFixture.ManifestFile, served.Replace(UpdaterFixture.FilesUri, "http://updates.invalid/files/update/"));
+
+            Assert.Null(UpdaterFixture.CreateVersionManager().CheckForUpdate(UpdateRequestFactory.CreateUpdateRequest(), System.Guid.NewGuid()));
+        }
+        finally
+        {
+            File.WriteAllText(UpdaterFixture.ManifestFile, served);
+        }
+    }
 }
