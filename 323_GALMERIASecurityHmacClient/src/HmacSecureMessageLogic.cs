@@ -142,7 +142,7 @@ namespace GALMERIA.Security.Hmac.Client
 
             // A retry is only warranted for a 401 when no offset existed before and the skew is at
             // least one minute; a 30 second gap does not retry.
-            return response.StatusCode == HttpStatusCode.Unauthorized && !offsetSet && _offset?.TotalMinutes >= 1;
+            return response.StatusCode == HttpStatusCode.Unauthorized && !offsetSet && _offset?.Duration().TotalMinutes >= 1;
         }
 
         /// <summary>

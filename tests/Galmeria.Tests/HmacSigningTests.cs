@@ -129,10 +129,12 @@ namespace Galmeria.Tests
             await Assert.ThrowsAsync<SecurityException>(() => client.SendAsync(Post(server.Address)));
         }
 
-        [Fact]
-        public async Task UnauthorizedForClockSkewIsRetriedOnceWithTheServersTime()
+        [Theory]
+        [InlineData(10)]
+        [InlineData(-10)]
+        public async Task UnauthorizedForClockSkewIsRetriedOnceWithTheServersTime(int serverMinutesAhead)
         {
-            var serverTime = DateTimeOffset.UtcNow.AddMinutes(10);
+            var serverTime = DateTimeOffset.UtcNow.AddMinutes(serverMinutesAhead);
             using var server = new HmacCheckingServer(AppId, AppKey)
             {
                 Respond = n => (n == 1 ? HttpStatusCode.Unauthorized : HttpStatusCode.OK, serverTime, true)
