@@ -791,11 +791,16 @@ namespace Galmeria.Nebula.Programmer
 			gotLock += (await rwLock.WaitAsync(LOCK_TIME_OUT)) ? 1 : 0;		// BLELink level access to ensure state.
 			gotLock += (await rwLock.WaitAsync(LOCK_TIME_OUT)) ? 1 : 0;		// IO level access to prevent any call to device.
 
-			// If ResetAsync throws, the slots taken above are not released, because there is no
-			// finally around this call.
-			bool retVal = await cosmosDevice.BLEMaster2.ResetAsync();
-
-			if (gotLock > 0) rwLock.Release(gotLock);
+			// The slots taken above are released in the finally, even if ResetAsync throws.
+			bool retVal;
+			try
+			{
+				retVal = await cosmosDevice.BLEMaster2.ResetAsync();
+			}
+			finally
+			{
+				if (gotLock > 0) rwLock.Release(gotLock);
+			}
 			return retVal;
 		}
 
