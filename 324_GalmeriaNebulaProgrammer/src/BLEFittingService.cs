@@ -1291,7 +1291,7 @@ namespace Galmeria.Nebula.Programmer
 				// final await below. A failure before that point is simply rethrown.
 				lock (fittingTransportLock)
 				{
-					if (receiveOp != null)
+					if (receiveOp == tcs)
 					{
 						receiveOp.TrySetException(e);
 					}
