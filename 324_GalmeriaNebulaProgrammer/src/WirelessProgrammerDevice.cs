@@ -1257,8 +1257,8 @@ namespace Galmeria.Nebula.Programmer
                                 byte haveAck = Convert.ToByte(requests[i + outstandingRequests].Packet.ExpectAcknowledge);
                                 status = nearlink.SendReceiveAsync(transmitQueueIndex, requests[i], haveAck, out asyncStatus);
                                 HandleSendReceiveStatus(status, asyncStatus);
-                                transmitQueueIndex = (byte)((transmitQueueIndex + 1) % maxOutstandingRequests);
                                 status = nearlink.SendReceiveComplete(transmitQueueIndex, out result, out errorCode);
+                                transmitQueueIndex = (byte)((transmitQueueIndex + 1) % maxOutstandingRequests);
                                 if (messagesToSnooze > 0)
                                 {
                                     messagesToSnooze--;
@@ -1334,8 +1334,8 @@ namespace Galmeria.Nebula.Programmer
                             {
                                 status = nearlink.SendReceiveAsync(transmitQueueIndex, requests[i], 1, out asyncStatus);
                                 HandleSendReceiveStatus(status, asyncStatus);
-                                transmitQueueIndex = (byte)((transmitQueueIndex + 1) % maxOutstandingRequests);
                                 status = nearlink.SendReceiveComplete(transmitQueueIndex, out result, out errorCode);
+                                transmitQueueIndex = (byte)((transmitQueueIndex + 1) % maxOutstandingRequests);
                                 if (messagesToSnooze > 0)
                                 {
                                     messagesToSnooze--;
@@ -1408,7 +1408,7 @@ namespace Galmeria.Nebula.Programmer
 
                     // The device is opened before the state check, so an early return still leaves
                     // it open.
-                    if (cosmosDevice.IsOpen == false) {
+                    if (cosmosDevice != null && cosmosDevice.IsOpen == false) {
                         try {
                             cosmosDevice.Open();
                         }

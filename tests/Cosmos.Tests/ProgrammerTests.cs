@@ -46,5 +46,19 @@ namespace Cosmos.Tests
                 DeviceBus.Unplug(hid);
             }
         }
+
+        [Fact]
+        public void ConnectWithoutAProgrammerReportsNoDeviceDetected()
+        {
+            // No device on the bus carries this serial, so the programmer is built without one.
+            WirelessProgrammerDevice programmer = null;
+            var starter = new Thread(() => programmer = new WirelessProgrammerDevice(8191));
+            starter.Start();
+            starter.Join();
+
+            var e = Assert.Throws<ALRETRALinkException>(() => programmer.Connect());
+            Assert.Equal(LinkExceptionCause.DeviceConnection, e.Cause);
+            Assert.Equal("No device detected", e.Message);
+        }
     }
 }
