@@ -97,12 +97,11 @@ namespace Galmeria.Nebula.Programmer
         {
             lock (padlock)
             {
-                // The query runs lazily after the lock is released. Enumerating it later reads
-                // genDevices without padlock and can throw if a device arrives or leaves
-                // meanwhile.
-                return from Dev in genDevices
-                       where Dev.Serial == serial
-                       select Dev.Device;
+                // ToList materialises the query inside the lock, so callers enumerate a
+                // snapshot that later arrivals or removals cannot change.
+                return (from Dev in genDevices
+                        where Dev.Serial == serial
+                        select Dev.Device).ToList();
             }
         }
 
