@@ -175,6 +175,7 @@ namespace Galmeria.Cosmos
             m_Settings = container.GetExportedValueOrDefault<ISettings>("Olympus");
             m_FirmwareUpgrade = container.GetExportedValueOrDefault<IFirmwareUpgrade>("Olympus");
             m_Developer = container.GetExportedValueOrDefault<ICosmosDeveloper>("Saga");
+            m_UsageLog = new SagaUsageLog(this);
         }
 
         public override bool GetProductCategory(out string ProductCategory)
