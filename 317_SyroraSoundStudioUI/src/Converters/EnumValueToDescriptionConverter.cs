@@ -25,8 +25,13 @@ namespace Syrora.SoundStudio.UI.Converters
             }
 
             // ToString gives the member name only for a defined member; a combined flags value or
-            // an undefined number finds no field, so the next line then throws.
+            // an undefined number finds no field and shows as ToString writes it.
             var field = type.GetField(value.ToString());
+            if (null == field)
+            {
+                return value.ToString();
+            }
+
             var attribute = field.GetCustomAttributes(typeof(DescriptionAttribute), true)
                                  .Cast<DescriptionAttribute>().FirstOrDefault();
             if (null == attribute)
