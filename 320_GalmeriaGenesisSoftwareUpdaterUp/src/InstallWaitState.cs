@@ -60,9 +60,8 @@ namespace Galmeria.Genesis.SoftwareUpdater.UpdateController
 
       var logMessage = new StringBuilder($"CheckInitialConditions failed.{Environment.NewLine}");
       var directory = new DirectoryInfo(Config.InstallFilesFolder);
-      // GetFiles throws if the folder is missing; only an existing but empty folder is reported
-      // here.
-      if (directory.GetFiles().Length == 0)
+      // A missing folder is treated the same as an empty one.
+      if (!directory.Exists || directory.GetFiles().Length == 0)
       {
         logMessage.AppendFormat("\t\t{0}", "InstallFiles directory is empty");
         InitialConditionsFailed(logMessage);
