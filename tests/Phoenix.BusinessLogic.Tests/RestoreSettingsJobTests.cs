@@ -9,7 +9,7 @@ using Syrora.AudiologyService.RestoreSettingsService;
 namespace Phoenix.BusinessLogic.Tests;
 
 /// <summary>
-/// Issue 7's last job (restore settings to a new instrument, 008-010), run here because it needs the prescription
+/// The restore-settings job (restore settings to a new instrument, 008-010), run here because it needs the prescription
 /// engine composed with the installed product models, which this project's composition provides.
 /// </summary>
 public class RestoreSettingsJobTests

@@ -35,7 +35,7 @@ internal static class Composition
     }
 
     /// <summary>
-    /// The fitting business logic of issue 9 (session storage, undo/redo, trimmer engine and manager, legalizer) with the
+    /// The fitting business logic (session storage, undo/redo, trimmer engine and manager, legalizer) with the
     /// hardware-abstraction facade (227) and its save-pipeline items over the device layer, as the program composes them;
     /// no instrument is connected (the jobs that need one use ConnectedFittingSessionAsync).
     /// </summary>
