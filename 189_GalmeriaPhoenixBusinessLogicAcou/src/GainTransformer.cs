@@ -114,45 +114,45 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
             HearingDeviceConfiguration deviceConfiguration = instrument.ToHearingDeviceConfiguration();
             // Center frequencies for this device configuration. Every spectrum is moved onto this
             // grid before any arithmetic, so the point-by-point Add and Subtract line up.
-            double[] constant = this.constantsModel.GetConstant<double[]>("ASTHI.GainMPOInterfaceCenterFrequencies", deviceConfiguration);
+            double[] centerFrequencies = this.constantsModel.GetConstant<double[]>("ASTHI.GainMPOInterfaceCenterFrequencies", deviceConfiguration);
             if (isSensorEnabled)
             {
-                this.SensorToMatlabInput(constant, "Spectrum centerFrequencies for ASTHI.GainMPOInterfaceCenterFrequencies, received from ConstModSrvc, TransformStIG2PIG(1) in AcousticalTransformationEngine");
-                ((ISensorLogging)this.Log()).Sensor<double[]>(constant, "StIG2PIG", "Spectrum centerFrequencies for ASTHI.GainMPOInterfaceCenterFrequencies, received from ConstModSrvc, TransformStIG2PIG(1) in AcousticalTransformationEngine");
+                this.SensorToMatlabInput(centerFrequencies, "Spectrum centerFrequencies for ASTHI.GainMPOInterfaceCenterFrequencies, received from ConstModSrvc, TransformStIG2PIG(1) in AcousticalTransformationEngine");
+                ((ISensorLogging)this.Log()).Sensor<double[]>(centerFrequencies, "StIG2PIG", "Spectrum centerFrequencies for ASTHI.GainMPOInterfaceCenterFrequencies, received from ConstModSrvc, TransformStIG2PIG(1) in AcousticalTransformationEngine");
             }
             // Adult open-ear gain at 0 degrees, read with the selector 840.
-            Spectrum oegAdult = SpectrumExtensions.ToFrequencies(this.queryRealEarConstants.GetConstant<double[][]>("ASTHI.OEG0Deg", 840).ToSpectrum(), constant);
-            Spectrum spectrum = SpectrumExtensions.ToFrequencies(this.realEarEngine.GetREUGD(instrument, realEarData, ageInMonths, fittingRationaleName), constant);
+            Spectrum oegAdult = SpectrumExtensions.ToFrequencies(this.queryRealEarConstants.GetConstant<double[][]>("ASTHI.OEG0Deg", 840).ToSpectrum(), centerFrequencies);
+            Spectrum reugd = SpectrumExtensions.ToFrequencies(this.realEarEngine.GetREUGD(instrument, realEarData, ageInMonths, fittingRationaleName), centerFrequencies);
             if (isSensorEnabled)
             {
                 this.SensorToMatlabInput(oegAdult, "Spectrum oegStandardAdult0Deg for ASTHI.OEG0Deg, received from ConstModSrvc, TransformStIG2PIG(1) in AcousticalTransformationEngine");
-                this.SensorToMatlabInput(spectrum, "Spectrum recdd, calculated in TransformStIG2PIG(1) by the AudiogramProcessingEngine");
+                this.SensorToMatlabInput(reugd, "Spectrum recdd, calculated in TransformStIG2PIG(1) by the AudiogramProcessingEngine");
                 ((ISensorLogging)this.Log()).Sensor<Spectrum>(oegAdult, "StIG2PIG", "Spectrum oegStandardAdult0Deg for ASTHI.OEG0Deg, received from ConstModSrvc, TransformStIG2PIG(1) in AcousticalTransformationEngine");
-                ((ISensorLogging)this.Log()).Sensor<Spectrum>(spectrum, "StIG2PIG", "Spectrum oegd, in TransformStIG2PIG(1) by the AudiogramProcessingEngine");
+                ((ISensorLogging)this.Log()).Sensor<Spectrum>(reugd, "StIG2PIG", "Spectrum oegd, in TransformStIG2PIG(1) by the AudiogramProcessingEngine");
             }
-            Spectrum spectrum2 = SpectrumExtensions.ToFrequencies(this.realEarEngine.GetCorrectedRECDD(instrument, realEarData, ageInMonths, gender, fittingRationaleName), constant);
+            Spectrum correctedRecdd = SpectrumExtensions.ToFrequencies(this.realEarEngine.GetCorrectedRECDD(instrument, realEarData, ageInMonths, gender, fittingRationaleName), centerFrequencies);
             if (isSensorEnabled)
             {
-                this.SensorToMatlabInput(spectrum2, "Spectrum CorrectedRECDD, calculated in TransformStIG2PIG(1) by the AudiogramProcessingEngine");
+                this.SensorToMatlabInput(correctedRecdd, "Spectrum CorrectedRECDD, calculated in TransformStIG2PIG(1) by the AudiogramProcessingEngine");
             }
             // Each input level is paired with the stIG at the same index.
             for (int j = 0; j < inputLevel.Length; j++)
             {
-                Spectrum spectrum3 = inputLevel[j].ToFrequencies(constant);
-                Spectrum spectrum4 = stIG[j].ToFrequencies(constant);
+                Spectrum inputLevelOnGrid = inputLevel[j].ToFrequencies(centerFrequencies);
+                Spectrum stIGOnGrid = stIG[j].ToFrequencies(centerFrequencies);
                 if (isSensorEnabled)
                 {
-                    // These log the spectra as passed in, not the resampled spectrum3 and
-                    // spectrum4.
+                    // These log the spectra as passed in, not the resampled inputLevelOnGrid and
+                    // stIGOnGrid.
                     this.SensorToMatlabInput(stIG[j], "Spectrum stIG, handed over to TransformStIG2PIG(1) in AcousticalTransformationEngine");
                     this.SensorToMatlabInput(inputLevel[j], "Spectrum inputLevel, handed over to TransformStIG2PIG(1) in AcousticalTransformationEngine");
                 }
                 // Removes input level, adult open-ear gain and REUG in turn from the in-situ
                 // output, so that only the gain at the eardrum is left.
-                Spectrum spectrum5 = this.StIG2InSituOut(instrument, spectrum4, spectrum3, oegAdult, spectrum2, ageInMonths, constant);
-                spectrum5 = spectrum5.Subtract(spectrum3);
-                spectrum5 = spectrum5.Subtract(oegAdult);
-                result[j] = spectrum5.Subtract(spectrum);
+                Spectrum inSituOutput = this.StIG2InSituOut(instrument, stIGOnGrid, inputLevelOnGrid, oegAdult, correctedRecdd, ageInMonths, centerFrequencies);
+                inSituOutput = inSituOutput.Subtract(inputLevelOnGrid);
+                inSituOutput = inSituOutput.Subtract(oegAdult);
+                result[j] = inSituOutput.Subtract(reugd);
                 if (isSensorEnabled)
                 {
                     ((ISensorLogging)this.Log()).Sensor<Spectrum>(result[j], "StIG2PIG", "Spectrum pIgSpectrum, output of TransformStIG2PIG(1) in AcousticalTransformationEngine");
@@ -166,47 +166,44 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
         // the centerFrequencies grid.
         private Spectrum StIG2InSituOut(HipcConfiguration instrument, Spectrum stIG, Spectrum inputLevel, Spectrum oegAdult, Spectrum recdd, int ageInMonths, double[] centerFrequencies)
         {
-            IQueryConstantsModel queryConstantsModel = this.constantsModel;
-            SelectionGate[] array = new SelectionGate[1];
-            int num = 0;
-            SelectionGateInt obj = new SelectionGateInt
+            SelectionGate[] selectionGates = new SelectionGate[1];
+            SelectionGateInt ageInMonthsGate = new SelectionGateInt
             {
                 Name = ASTHI_AgeInMonths,
                 Value = ageInMonths
             };
-            array[num] = obj;
-            SelectionGate[] selectionGates = array;
+            selectionGates[0] = ageInMonthsGate;
             // Vent length is chosen by device configuration, with age in months as the selection
             // gate.
-            double constant = queryConstantsModel.GetConstant<double>(ASTHI_VentLength, instrument.ToHearingDeviceConfiguration(), selectionGates);
+            double ventLength = this.constantsModel.GetConstant<double>(ASTHI_VentLength, instrument.ToHearingDeviceConfiguration(), selectionGates);
             double[] standardSpecificationFrequencies = AudiologicalConstants.StandardSpecificationFrequencies;
             // The vent responses are worked out on the standard specification frequencies, then
             // moved onto the center grid.
             Spectrum oegAdultStandardFrequencies = oegAdult.ToFrequencies(standardSpecificationFrequencies);
-            Spectrum spectrum = SpectrumExtensions.ToFrequencies(this.ventResponseCalculator.GetExternalVentResponse(instrument, oegAdultStandardFrequencies, constant, standardSpecificationFrequencies), centerFrequencies);
-            Spectrum spectrum2 = SpectrumExtensions.ToFrequencies(this.ventResponseCalculator.GetInternalVentResponse(instrument, constant, false, standardSpecificationFrequencies), centerFrequencies);
+            Spectrum externalVentResponse = SpectrumExtensions.ToFrequencies(this.ventResponseCalculator.GetExternalVentResponse(instrument, oegAdultStandardFrequencies, ventLength, standardSpecificationFrequencies), centerFrequencies);
+            Spectrum internalVentResponse = SpectrumExtensions.ToFrequencies(this.ventResponseCalculator.GetInternalVentResponse(instrument, ventLength, false, standardSpecificationFrequencies), centerFrequencies);
             bool isSensorEnabled = ((ISensorLogging)this.Log()).IsSensorEnabled("StIG2PIG");
             if (isSensorEnabled)
             {
-                this.SensorToMatlabInput(spectrum, "Spectrum externalVentResponse, received from VentResponseCalculator, StIG2InSituOut() in AcousticalTransformationEngine");
-                this.SensorToMatlabInput(spectrum2, "Spectrum internalVentResponse, received from VentResponseCalculator, StIG2InSituOut() in AcousticalTransformationEngine");
-                ((ISensorLogging)this.Log()).Sensor<Spectrum>(spectrum, "StIG2PIG", "Spectrum externalVentResponse, received from VentResponseCalculator, StIG2InSituOut() in AcousticalTransformationEngine");
-                ((ISensorLogging)this.Log()).Sensor<Spectrum>(spectrum2, "StIG2PIG", "Spectrum internalVentResponse, received from VentResponseCalculator, StIG2InSituOut() in AcousticalTransformationEngine");
+                this.SensorToMatlabInput(externalVentResponse, "Spectrum externalVentResponse, received from VentResponseCalculator, StIG2InSituOut() in AcousticalTransformationEngine");
+                this.SensorToMatlabInput(internalVentResponse, "Spectrum internalVentResponse, received from VentResponseCalculator, StIG2InSituOut() in AcousticalTransformationEngine");
+                ((ISensorLogging)this.Log()).Sensor<Spectrum>(externalVentResponse, "StIG2PIG", "Spectrum externalVentResponse, received from VentResponseCalculator, StIG2InSituOut() in AcousticalTransformationEngine");
+                ((ISensorLogging)this.Log()).Sensor<Spectrum>(internalVentResponse, "StIG2PIG", "Spectrum internalVentResponse, received from VentResponseCalculator, StIG2InSituOut() in AcousticalTransformationEngine");
             }
-            Spectrum spectrum3 = stIG.Add(oegAdult).Add(inputLevel).Add(spectrum2)
+            Spectrum devicePath = stIG.Add(oegAdult).Add(inputLevel).Add(internalVentResponse)
                 .Add(recdd);
-            Spectrum spectrum4 = inputLevel.Add(spectrum);
-            for (int i = 0; i < spectrum.Frequencies.Length; i++)
+            Spectrum ventPath = inputLevel.Add(externalVentResponse);
+            for (int i = 0; i < externalVentResponse.Frequencies.Length; i++)
             {
                 // Above 2000 Hz the vent path is set to -100 dB, so the sum there is almost
-                // exactly the device path. This assumes spectrum4 has one value per frequency in
-                // spectrum.
-                if (spectrum.Frequencies[i] > 2000.0)
+                // exactly the device path. This assumes ventPath has one value per frequency in
+                // externalVentResponse.
+                if (externalVentResponse.Frequencies[i] > 2000.0)
                 {
-                    spectrum4.Values[i] = -100.0;
+                    ventPath.Values[i] = -100.0;
                 }
             }
-            double[] values = doPowerAddition(spectrum3.Values, spectrum4.Values);
+            double[] values = doPowerAddition(devicePath.Values, ventPath.Values);
             return new Spectrum
             {
                 Values = values,
@@ -230,9 +227,9 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
             {
                 throw new ArgumentException("Dimensions must agree.", "vector1");
             }
-            double[] arg = vector1.Div(10).Pow(10);
-            double[] arg2 = vector2.Div(10).Pow(10);
-            return arg.Add(arg2).Log10().Multiply(10);
+            double[] linear1 = vector1.Div(10).Pow(10);
+            double[] linear2 = vector2.Div(10).Pow(10);
+            return linear1.Add(linear2).Log10().Multiply(10);
         }
 
         // Logs values as a space-separated bracketed list. Null or empty input, or having no

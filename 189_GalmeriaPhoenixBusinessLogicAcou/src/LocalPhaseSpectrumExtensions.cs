@@ -50,7 +50,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
             List<double> values = new List<double>();
             List<double> phases = new List<double>();
             List<double> frequencies = new List<double>();
-            bool flag = phaseSpectrum.Phases != null && phaseSpectrum.Phases.Any();
+            bool hasPhases = phaseSpectrum.Phases != null && phaseSpectrum.Phases.Any();
             // The index is not reset for each outer item, so each spectrum point is looked at only
             // once. A requested frequency with no match adds nothing, so the result can be shorter
             // than the request.
@@ -60,18 +60,18 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
                 var value = intersectFrequencies[i];
                 for (; index < phaseSpectrum.Frequencies.Count(); index++)
                 {
-                    var value2 = phaseSpectrum.Frequencies[index];
-                    int num = doubleComparer.Compare(value, value2);
-                    if (num <= 0)
+                    var spectrumFrequency = phaseSpectrum.Frequencies[index];
+                    int comparison = doubleComparer.Compare(value, spectrumFrequency);
+                    if (comparison <= 0)
                     {
                         // The spectrum has moved past the requested frequency, so leave it and try
                         // the next one.
-                        if (num < 0) { break; }
-                        frequencies.Add(value2);
+                        if (comparison < 0) { break; }
+                        frequencies.Add(spectrumFrequency);
                         values.Add(phaseSpectrum.Values[index]);
                         // Without phases, only frequency and value are collected and Phases stays
                         // null in the result.
-                        if (!flag) { break; }
+                        if (!hasPhases) { break; }
                         phases.Add(phaseSpectrum.Phases[index]);
                         break;
                     }
@@ -81,7 +81,7 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
             {
                 Frequencies = frequencies.ToArray(),
                 Values = values.ToArray(),
-                Phases = flag ? phases.ToArray() : null
+                Phases = hasPhases ? phases.ToArray() : null
             };
         }
 
@@ -92,18 +92,18 @@ namespace Galmeria.Phoenix.BusinessLogic.AcousticalTransformation
         /// </summary>
         internal static PhaseSpectrum SetValues(this PhaseSpectrum spectrum, Complex[] complexSpectrum, double[] frequencies)
         {
-            int num = complexSpectrum.Count();
-            double[] array = new double[num];
-            double[] array2 = new double[num];
-            for (int i = 0; i < num; i++)
+            int count = complexSpectrum.Count();
+            double[] values = new double[count];
+            double[] phases = new double[count];
+            for (int i = 0; i < count; i++)
             {
                 Complex complex = complexSpectrum[i];
-                array[i] = 20.0 * Math.Log10(complex.Magnitude);
-                array2[i] = complex.Phase * (180.0 / Math.PI);
+                values[i] = 20.0 * Math.Log10(complex.Magnitude);
+                phases[i] = complex.Phase * (180.0 / Math.PI);
             }
             spectrum.Frequencies = frequencies;
-            spectrum.Values = array;
-            spectrum.Phases = array2;
+            spectrum.Values = values;
+            spectrum.Phases = phases;
             return spectrum;
         }
 
