@@ -19,7 +19,7 @@ namespace Galmeria.Phoenix.BusinessLogic
             // contribute nothing still get different codes.
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             // Multiplying by 23 overflows int after a few members. The unchecked block lets the
             // value wrap instead of throwing, even when the project is built with overflow
             // checking turned on.
@@ -29,90 +29,90 @@ namespace Galmeria.Phoenix.BusinessLogic
                 // null Id turns the whole lifted sum into null, so the hash stays exactly as it
                 // was, not hash * 23. For example, with a null Id and a Value code v, the result
                 // is 17 * 23 + v = 391 + v.
-                sq__hashCode = sq__hashCode * 23 + x.Id?.GetHashCode() ?? sq__hashCode;
+                hashCode = hashCode * 23 + x.Id?.GetHashCode() ?? hashCode;
                 // Value is added without a null check, so it is read as a non-nullable value.
-                sq__hashCode = sq__hashCode * 23 + x.Value.GetHashCode();
+                hashCode = hashCode * 23 + x.Value.GetHashCode();
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this HiProdRegsLocator x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 // Scope, Side and ProgramId are added without null checks. Swapping any two of
                 // these lines changes the code for every locator.
-                sq__hashCode = sq__hashCode * 23 + x.Scope.GetHashCode();
-                sq__hashCode = sq__hashCode * 23 + x.Side.GetHashCode();
-                sq__hashCode = sq__hashCode * 23 + x.ProgramId.GetHashCode();
+                hashCode = hashCode * 23 + x.Scope.GetHashCode();
+                hashCode = hashCode * 23 + x.Side.GetHashCode();
+                hashCode = hashCode * 23 + x.ProgramId.GetHashCode();
                 // A null Unit or Name leaves the running hash unchanged, as the ?? fallback does
                 // for DataPoint. A locator with a null Unit therefore hashes the same as one where
                 // Unit is left out entirely.
-                sq__hashCode = sq__hashCode * 23 + x.Unit?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + x.Name?.GetHashCode() ?? sq__hashCode;
+                hashCode = hashCode * 23 + x.Unit?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
                 // Optional is added last, so it is the member that shifts the final value least by
                 // multiplication.
-                sq__hashCode = sq__hashCode * 23 + x.Optional.GetHashCode();
+                hashCode = hashCode * 23 + x.Optional.GetHashCode();
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IsSelectable x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
-                sq__hashCode = sq__hashCode * 23 + x.Value.GetHashCode();
-                sq__hashCode = sq__hashCode * 23 + x.Reason.GetHashCode();
+                hashCode = hashCode * 23 + x.Value.GetHashCode();
+                hashCode = hashCode * 23 + x.Reason.GetHashCode();
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this MeasurementPointTag x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 // Frequency and then MeasurementTag. Two tags with the fields swapped give
                 // different codes because each step multiplies the running value by 23.
-                sq__hashCode = sq__hashCode * 23 + x.Frequency.GetHashCode();
-                sq__hashCode = sq__hashCode * 23 + x.MeasurementTag.GetHashCode();
+                hashCode = hashCode * 23 + x.Frequency.GetHashCode();
+                hashCode = hashCode * 23 + x.MeasurementTag.GetHashCode();
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this AcousticOption x)
         {
                 if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
-                sq__hashCode = sq__hashCode * 23 + x.AcousticType.GetHashCode();
+                hashCode = hashCode * 23 + x.AcousticType.GetHashCode();
                 // A null Value leaves the hash at 17 * 23 + AcousticType's code and adds no
                 // further multiplication.
-                sq__hashCode = sq__hashCode * 23 + x.Value?.GetHashCode() ?? sq__hashCode;
+                hashCode = hashCode * 23 + x.Value?.GetHashCode() ?? hashCode;
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this AutoFitSpectrumId x)
         {
             if (x == null) { return 0; }
 
-            // Uses the same 17 and 23 as the sq__hashCode methods, written as named constants.
+            // Uses the same 17 and 23 as the other overloads here, written as named constants.
             // Results therefore match the other overloads' scheme member for member.
             unchecked
             {
@@ -135,17 +135,17 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 // Id and Key go through the null-skipping form, but IsSelected is always added. A
                 // null Id followed by IsSelected gives 17 * 23 + IsSelected's code.
-                sq__hashCode = sq__hashCode * 23 + x.Id?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + x.IsSelected.GetHashCode();
-                sq__hashCode = sq__hashCode * 23 + x.Key?.GetHashCode() ?? sq__hashCode;
+                hashCode = hashCode * 23 + x.Id?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + x.IsSelected.GetHashCode();
+                hashCode = hashCode * 23 + x.Key?.GetHashCode() ?? hashCode;
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this PhaseSpectrum x)
@@ -227,35 +227,35 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 // SerialNumber and the two version strings use the null-skipping form. A missing
                 // version therefore adds nothing instead of adding a zero term.
-                sq__hashCode = sq__hashCode * 23 + x.SerialNumber?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + x.IdOfLastCoreDumpOnHi.GetHashCode();
-                sq__hashCode = sq__hashCode * 23 + x.HIIDInterfaceVersion?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + x.ReleasePackageVersion?.GetHashCode() ?? sq__hashCode;
+                hashCode = hashCode * 23 + x.SerialNumber?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + x.IdOfLastCoreDumpOnHi.GetHashCode();
+                hashCode = hashCode * 23 + x.HIIDInterfaceVersion?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + x.ReleasePackageVersion?.GetHashCode() ?? hashCode;
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this CoreDumpReadingStatus x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
-                sq__hashCode = sq__hashCode * 23 + x.Status.GetHashCode();
-                sq__hashCode = sq__hashCode * 23 + x.StatusMessage?.GetHashCode() ?? sq__hashCode;
+                hashCode = hashCode * 23 + x.Status.GetHashCode();
+                hashCode = hashCode * 23 + x.StatusMessage?.GetHashCode() ?? hashCode;
                 // The nested instrument info adds 0 when it is null, unlike the nullable members
                 // above, which add nothing at all.
-                sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(x.CoreDumpInstrumentInfo);
+                hashCode = hashCode * 23 + GetHashCodeCore(x.CoreDumpInstrumentInfo);
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this FeedbackLimitHIData x)
@@ -302,20 +302,20 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
-                sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(x.MeasuredLimit);
+                hashCode = hashCode * 23 + GetHashCodeCore(x.MeasuredLimit);
                 // MeasurementQuality is the only nullable member here. When it is null the hash
                 // skips it, and the accepted flag and timestamp follow directly after the limit.
-                sq__hashCode = sq__hashCode * 23 + x.MeasurementQuality?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + x.MeasurementAccepted.GetHashCode();
+                hashCode = hashCode * 23 + x.MeasurementQuality?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + x.MeasurementAccepted.GetHashCode();
                 // The timestamp is part of the code, so accepting an identical measurement again
                 // at a later time changes it.
-                sq__hashCode = sq__hashCode * 23 + x.LastAcceptedMeasurementTimestamp.GetHashCode();
+                hashCode = hashCode * 23 + x.LastAcceptedMeasurementTimestamp.GetHashCode();
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this PreviousSessionData x)
@@ -499,49 +499,49 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 // Left is combined before Right, so swapping the two sides changes the code. For
                 // example, left code a and right code b give (17 * 23 + a) * 23 + b = 8993 + 23a +
                 // b.
-                sq__hashCode = sq__hashCode * 23 + x.Left.GetHashCode();
-                sq__hashCode = sq__hashCode * 23 + x.Right.GetHashCode();
+                hashCode = hashCode * 23 + x.Left.GetHashCode();
+                hashCode = hashCode * 23 + x.Right.GetHashCode();
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this Galmeria.Phoenix.Sideable<Galmeria.Phoenix.Spectrum> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 // Each side goes through the Spectrum overload, and a missing side adds 0.
-                sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(x.Left);
-                sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(x.Right);
+                hashCode = hashCode * 23 + GetHashCodeCore(x.Left);
+                hashCode = hashCode * 23 + GetHashCodeCore(x.Right);
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this SpokenNotificationSettingsData x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 // A null language or offset leaves the hash unchanged. Only IsSpokenEnabled always
                 // adds a term.
-                sq__hashCode = sq__hashCode * 23 + x.NotificationLanguage?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + x.OffsetLevel?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + x.IsSpokenEnabled.GetHashCode();
+                hashCode = hashCode * 23 + x.NotificationLanguage?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + x.OffsetLevel?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + x.IsSpokenEnabled.GetHashCode();
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this AssistanceRule x)
@@ -592,175 +592,175 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 // Every typed property hashes its Name first and then its Value. A property with a
                 // null Name hashes like its value alone on top of 17.
-                sq__hashCode = sq__hashCode * 23 + x.Name?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + x.Value.GetHashCode();
+                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + x.Value.GetHashCode();
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this Galmeria.Phoenix.DateTimeProperty x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
-                sq__hashCode = sq__hashCode * 23 + x.Name?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + x.Value.GetHashCode();
+                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + x.Value.GetHashCode();
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this Galmeria.Phoenix.DoubleProperty x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
-                sq__hashCode = sq__hashCode * 23 + x.Name?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + x.Value.GetHashCode();
+                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + x.Value.GetHashCode();
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this Galmeria.Phoenix.IntProperty x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
-                sq__hashCode = sq__hashCode * 23 + x.Name?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + x.Value.GetHashCode();
+                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + x.Value.GetHashCode();
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this Galmeria.Phoenix.MatrixDoubleProperty x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
-                sq__hashCode = sq__hashCode * 23 + x.Name?.GetHashCode() ?? sq__hashCode;
+                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
                 // Matrix, vector and spectrum values go through their own overloads, so a null
                 // value adds 0 rather than being skipped.
-                sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(x.Value);
+                hashCode = hashCode * 23 + GetHashCodeCore(x.Value);
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this Galmeria.Phoenix.MatrixIntProperty x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
-                sq__hashCode = sq__hashCode * 23 + x.Name?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(x.Value);
+                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + GetHashCodeCore(x.Value);
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this Galmeria.Phoenix.SpectrumProperty x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
-                sq__hashCode = sq__hashCode * 23 + x.Name?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(x.Value);
+                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + GetHashCodeCore(x.Value);
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this Galmeria.Phoenix.UIntProperty x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
-                sq__hashCode = sq__hashCode * 23 + x.Name?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + x.Value.GetHashCode();
+                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + x.Value.GetHashCode();
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this Galmeria.Phoenix.VectorDoubleProperty x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
-                sq__hashCode = sq__hashCode * 23 + x.Name?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(x.Value);
+                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + GetHashCodeCore(x.Value);
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this Galmeria.Phoenix.VectorIntProperty x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
-                sq__hashCode = sq__hashCode * 23 + x.Name?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(x.Value);
+                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + GetHashCodeCore(x.Value);
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this Galmeria.Phoenix.VectorStringProperty x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
-                sq__hashCode = sq__hashCode * 23 + x.Name?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(x.Value);
+                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + GetHashCodeCore(x.Value);
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this Galmeria.Phoenix.VersionProperty x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
-                sq__hashCode = sq__hashCode * 23 + x.Name?.GetHashCode() ?? sq__hashCode;
+                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
                 // Value and ValueForXml are both included. A change that shows up in only one of
                 // them is still detected.
-                sq__hashCode = sq__hashCode * 23 + x.Value?.GetHashCode() ?? sq__hashCode;
-                sq__hashCode = sq__hashCode * 23 + x.ValueForXml?.GetHashCode() ?? sq__hashCode;
+                hashCode = hashCode * 23 + x.Value?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * 23 + x.ValueForXml?.GetHashCode() ?? hashCode;
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         /// <summary>
@@ -772,155 +772,155 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
                     // Each item goes through its own overload, so a null item adds 0 and still
                     // takes part in the multiplication.
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<ProdRegsUnit> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<PediatricAgeGroup> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<GenericDataValue> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<byte> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
                     // For example, the bytes {1, 2} give (17 * 23 + 1) * 23 + 2 = 9018. The
                     // reversed sequence {2, 1} gives 9040.
-                    sq__hashCode = sq__hashCode * 23 + item.GetHashCode();
+                    hashCode = hashCode * 23 + item.GetHashCode();
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<PersonalizationRule> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<ClientConsentBase> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<QuestionnaireElement> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<BatteryReplacement> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<string> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
@@ -928,256 +928,256 @@ namespace Galmeria.Phoenix.BusinessLogic
                     // A null string leaves the running hash unchanged. Because of that, {"a",
                     // null} and {"a"} produce the same code. String hash codes are randomized per
                     // process in .NET, so these codes can only be compared within one run.
-                    sq__hashCode = sq__hashCode * 23 + item?.GetHashCode() ?? sq__hashCode;
+                    hashCode = hashCode * 23 + item?.GetHashCode() ?? hashCode;
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<BlePairedDevice> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<uint> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
                     // For a uint, GetHashCode returns the value reinterpreted as an int.
-                    sq__hashCode = sq__hashCode * 23 + item.GetHashCode();
+                    hashCode = hashCode * 23 + item.GetHashCode();
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<double> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
                     // Two doubles count as equal here only if their hash codes match. Values that
                     // differ in the last bits give different codes.
-                    sq__hashCode = sq__hashCode * 23 + item.GetHashCode();
+                    hashCode = hashCode * 23 + item.GetHashCode();
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<ProgramGainsBlocked> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<Galmeria.Phoenix.EusEntry> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<SoundEqualizerData> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<VerifitMeasurementResult> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<WorksheetNeed> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<Galmeria.Phoenix.PropertyBase> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
                     // Each PropertyBase item is passed to the GetHashCodeCore overload chosen for
                     // PropertyBase at compile time, not to the overload of its concrete type.
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<ProgramSetup> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<Galmeria.Phoenix.BusinessLogic.MemoryDataManager.LoggingProgram> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<Galmeria.Phoenix.BusinessLogic.MemoryDataManager.Summary> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<Galmeria.Phoenix.BusinessLogic.MemoryDataManager.VolumeControlLogging> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<DoubleProdRegs> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
 
         private static int GetHashCodeCore(this IEnumerable<MatrixDoubleProdRegs> x)
         {
             if (x == null) { return 0; }
 
-            int sq__hashCode = 17;
+            int hashCode = 17;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    sq__hashCode = sq__hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * 23 + GetHashCodeCore(item);
                 }
             }
 
-            return sq__hashCode;
+            return hashCode;
         }
     }
 }
