@@ -15,30 +15,30 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
       // Precedence makes this (hashCode * 23 + x.Role?.GetHashCode()) ?? hashCode. When Role is
       // null the nullable sum is null and hashCode is kept as is, without the multiply. So a null
       // text field adds nothing rather than mixing in a constant. Example: starting from 17, a
       // null Role leaves 17, and a Notes hash of h then gives 17 * 23 + h = 391 + h.
-      hashCode = hashCode * 23 + x.Role?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.Role?.GetHashCode() ?? hashCode;
 
       // String hashes in .NET 8 are randomized per process. Any hash that includes text can only
       // be compared with another taken in the same process, not stored and compared later.
-      hashCode = hashCode * 23 + x.Notes?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.Notes?.GetHashCode() ?? hashCode;
 
       // The products wrap silently in the default unchecked context. A checked context would make
       // large hashes throw OverflowException.
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.Established.GetHashCode();
 
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.Assessed.GetHashCode();
 
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.AssessedSpecified.GetHashCode();
 
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       // Nested records are hashed through their own GetHashCodeCore overloads, so a null Needs
       // adds 0 after the multiply rather than being skipped like a null string.
       hashCode += x.Needs.GetHashCodeCore();
@@ -51,9 +51,9 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode = hashCode * 23 + x.RemoteAssistanceId?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.RemoteAssistanceId?.GetHashCode() ?? hashCode;
 
       return hashCode;
     }
@@ -68,11 +68,11 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode = hashCode * 23 + x.Left?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.Left?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.Right?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.Right?.GetHashCode() ?? hashCode;
 
       return hashCode;
     }
@@ -82,11 +82,11 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
       // Adds one step over the seed. An empty configuration gives 17 * 23 + (hash of Properties),
       // and a null one gives 0.
-      return hashCode * 23 + x.Properties.GetHashCodeCore();
+      return hashCode * OffsetBase + x.Properties.GetHashCodeCore();
     }
 
     private static int GetHashCodeCore(this ProgramConfiguration x)
@@ -94,9 +94,9 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      return hashCode * 23 + x.ProgramSetups.GetHashCodeCore();
+      return hashCode * OffsetBase + x.ProgramSetups.GetHashCodeCore();
     }
 
     private static int GetHashCodeCore(this AutomaticAdaptationInfo x)
@@ -104,11 +104,11 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode = hashCode * 23 + x.StartStep.GetHashCode();
-      hashCode = hashCode * 23 + x.EndStep.GetHashCode();
-      hashCode = hashCode * 23 + x.TimePerStep.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.StartStep.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.EndStep.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.TimePerStep.GetHashCode();
 
       return hashCode;
     }
@@ -118,10 +118,10 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode = hashCode * 23 + x.TrialPeriod.GetHashCode();
-      hashCode = hashCode * 23 + x.ModificationDate.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.TrialPeriod.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.ModificationDate.GetHashCode();
 
       return hashCode;
     }
@@ -131,20 +131,20 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.PhysicalSide.GetHashCode();
 
-      hashCode = hashCode * 23 + x.FittingLevel?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.FittingLevel?.GetHashCode() ?? hashCode;
 
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.WireLength.GetHashCode();
 
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.State.GetHashCode();
 
-      hashCode = hashCode * 23 + x.SerialNumber?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.SerialNumber?.GetHashCode() ?? hashCode;
 
       return hashCode;
     }
@@ -154,22 +154,22 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
       // Every field is mixed in, including SessionId and the dates. Two sessions with equal
       // measurements but different identity or timing never count as unchanged.
-      hashCode = hashCode * 23 + x.Origin.GetHashCode();
-      hashCode = hashCode * 23 + x.SessionId.GetHashCode();
-      hashCode = hashCode * 23 + x.InstrumentId.GetHashCodeCore();
-      hashCode = hashCode * 23 + x.StartDate.GetHashCode();
-      hashCode = hashCode * 23 + x.EndDate.GetHashCode();
-      hashCode = hashCode * 23 + x.Programs.GetHashCodeCore();
-      hashCode = hashCode * 23 + x.SummaryAll.GetHashCodeCore();
-      hashCode = hashCode * 23 + x.Summaries.GetHashCodeCore();
-      hashCode = hashCode * 23 + x.Usage.GetHashCodeCore();
-      hashCode = hashCode * 23 + x.VolumeControl.GetHashCodeCore();
-      hashCode = hashCode * 23 + x.ConversationTracking.GetHashCodeCore();
-      hashCode = hashCode * 23 + x.LastSessionOnTime.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.Origin.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.SessionId.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.InstrumentId.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.StartDate.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.EndDate.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.Programs.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.SummaryAll.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Summaries.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Usage.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.VolumeControl.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.ConversationTracking.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.LastSessionOnTime.GetHashCode();
 
       return hashCode;
     }
@@ -179,17 +179,17 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
       // Each value kind of the unit is hashed in turn. A unit only counts as unchanged when all of
       // its value slots and its Name match.
-      hashCode = hashCode * 23 + x.DoubleValue.GetHashCodeCore();
-      hashCode = hashCode * 23 + x.MatrixDouble.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.DoubleValue.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.MatrixDouble.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.Name?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.StringValue.GetHashCodeCore();
-      hashCode = hashCode * 23 + x.VectorDouble.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.StringValue.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.VectorDouble.GetHashCodeCore();
 
       return hashCode;
     }
@@ -199,11 +199,11 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode = hashCode * 23 + x.GeneralUnits.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.GeneralUnits.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.ProgramUnits.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.ProgramUnits.GetHashCodeCore();
 
       return hashCode;
     }
@@ -213,31 +213,31 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
       // The age boundaries are hashed as separate steps. A group whose range moves, for example
       // from 0–12 months to 12–24 months, changes the hash even when its index stays the same.
-      hashCode = hashCode * 23 + x.AgeGroupIndex.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.AgeGroupIndex.GetHashCode();
 
-      hashCode = hashCode * 23 + x.LowerAgeBoundaryInMonths.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.LowerAgeBoundaryInMonths.GetHashCode();
 
-      hashCode = hashCode * 23 + x.UpperAgeBoundaryInMonths.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.UpperAgeBoundaryInMonths.GetHashCode();
 
-      hashCode = hashCode * 23 + x.SpatialNoiseReduction.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.SpatialNoiseReduction.GetHashCode();
 
-      hashCode = hashCode * 23 + x.OsnPreferences.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.OsnPreferences.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.DnnPreferences.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.DnnPreferences.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.VolumeControl.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.VolumeControl.GetHashCode();
 
-      hashCode = hashCode * 23 + x.ProgramSwitch.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.ProgramSwitch.GetHashCode();
 
-      hashCode = hashCode * 23 + x.MuteFunction.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.MuteFunction.GetHashCode();
 
-      hashCode = hashCode * 23 + x.Beeps.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.Beeps.GetHashCode();
 
-      hashCode = hashCode * 23 + x.VisualIndicators.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.VisualIndicators.GetHashCode();
 
       return hashCode;
     }
@@ -247,13 +247,13 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.Name?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.Path?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.Path?.GetHashCode() ?? hashCode;
 
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.Data.GetHashCodeCore();
 
       return hashCode;
@@ -264,11 +264,11 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode = hashCode * 23 + x.ProgramData.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.ProgramData.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.GeneralValues.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.GeneralValues.GetHashCodeCore();
 
       return hashCode;
     }
@@ -278,13 +278,13 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode = hashCode * 23 + x.ACAudiogram.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.ACAudiogram.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.BCAudiogram.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.BCAudiogram.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.UCLAudiogram.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.UCLAudiogram.GetHashCodeCore();
 
       return hashCode;
     }
@@ -313,7 +313,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         return ((TransientNoiseReductionRule)x).GetHashCodeCore();
       // Any rule type not listed gets the fixed value 17. All such rules then hash alike whatever
       // their contents, but still differ from a null rule (0).
-      return 17;
+      return OffsetValue;
     }
 
     private static int GetHashCodeCore(this RealEarData x)
@@ -321,33 +321,33 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
       // The modification dates are part of the hash, so re-saving a measurement with a new date
       // counts as a change even if the measured curves are the same.
-      hashCode = hashCode * 23 + x.DataOriginRECD.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.DataOriginRECD.GetHashCode();
 
-      hashCode = hashCode * 23 + x.DataOriginREUG.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.DataOriginREUG.GetHashCode();
 
-      hashCode = hashCode * 23 + x.FreeFieldAngle.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.FreeFieldAngle.GetHashCode();
 
-      hashCode = hashCode * 23 + x.MeasuredRECD.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.MeasuredRECD.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.MeasuredREUG.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.MeasuredREUG.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.ModificationDateRECD.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.ModificationDateRECD.GetHashCode();
 
-      hashCode = hashCode * 23 + x.ModificationDateREUG.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.ModificationDateREUG.GetHashCode();
 
-      hashCode = hashCode * 23 + x.RECDMeasurementSetup.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.RECDMeasurementSetup.GetHashCode();
 
-      hashCode = hashCode * 23 + x.Correction.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Correction.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGModificationDate.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.REAGModificationDate.GetHashCode();
 
-      hashCode = hashCode * 23 + x.RECDMeasurementAcousticsConfiguration.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.RECDMeasurementAcousticsConfiguration.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.VerifitMeasuredRECD.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.VerifitMeasuredRECD.GetHashCodeCore();
 
       return hashCode;
     }
@@ -357,129 +357,129 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
       // The early fields use the split form of the multiply-add; the arithmetic is the same as the
       // one-line form. The whole method is order-sensitive across its long field list, so a new
       // field belongs at the end so that the order of the existing steps is kept.
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.REAGSignalType.GetHashCode();
 
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.REAGInputLevelLow.GetHashCode();
 
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.REAGInputLevel.GetHashCode();
 
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.REAGInputLevelHigh.GetHashCode();
 
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.REAGManualInputLevelLow.GetHashCode();
 
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.REAGManualInputLevel.GetHashCode();
 
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.REAGManualInputLevelHigh.GetHashCode();
 
-      hashCode = hashCode * 23 + x.MeasurementSystem?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.MeasurementSystem?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.REAGTarget.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGTarget.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGTargetHigh.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGTargetHigh.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGTargetLow.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGTargetLow.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGMeasuredInput.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGMeasuredInput.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGMeasuredOutput.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGMeasuredOutput.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGMeasuredHighInput.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGMeasuredHighInput.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGMeasuredHighOutput.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGMeasuredHighOutput.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGMeasuredLowInput.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGMeasuredLowInput.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGMeasuredLowOutput.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGMeasuredLowOutput.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGManualMeasuredLowInput.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGManualMeasuredLowInput.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGManualMeasuredLowOutput.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGManualMeasuredLowOutput.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGManualMeasuredInput.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGManualMeasuredInput.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGManualMeasuredOutput.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGManualMeasuredOutput.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGManualMeasuredHighInput.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGManualMeasuredHighInput.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGManualMeasuredHighOutput.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGManualMeasuredHighOutput.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.IsManualMeasurementSelected.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.IsManualMeasurementSelected.GetHashCode();
 
-      hashCode = hashCode * 23 + x.IsManualMeasurementDone.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.IsManualMeasurementDone.GetHashCode();
 
-      hashCode = hashCode * 23 + x.GraphResponseType.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.GraphResponseType.GetHashCode();
 
-      hashCode = hashCode * 23 + x.REAGTargetResponse.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGTargetResponse.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGTargetResponseHigh.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGTargetResponseHigh.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REAGTargetResponseLow.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REAGTargetResponseLow.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.Rationale?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.Rationale?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.Program?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.Program?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.RemSettingAntiFeedbackSystem?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.RemSettingAntiFeedbackSystem?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.RemSettingBeamFormerPattern?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.RemSettingBeamFormerPattern?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.RemSettingNoiseReductionSimple?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.RemSettingNoiseReductionSimple?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.RemSettingNoiseReductionComplex?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.RemSettingNoiseReductionComplex?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.AutoFitRemFeatures.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.AutoFitRemFeatures.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.SerialNumber?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.SerialNumber?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.ReceiverSerialNumber?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.ReceiverSerialNumber?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.FamilyName?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.FamilyName?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.Style?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.Style?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.FittingLevel?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.FittingLevel?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.BatterySize?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.BatterySize?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.REUGMeasurement.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.REUGMeasurement.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.REUGDate.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.REUGDate.GetHashCode();
 
-      hashCode = hashCode * 23 + x.ReugSignalType?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.ReugSignalType?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.TubeCalibration.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.TubeCalibration.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.Unaided.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Unaided.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.BeforeAdjustment.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.BeforeAdjustment.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.AfterAdjustment.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.AfterAdjustment.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.Manual.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Manual.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.AcousticOptions.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.AcousticOptions.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.WireLength.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.WireLength.GetHashCode();
 
-      hashCode = hashCode * 23 + x.IsSmartSpeakerModuleSupported.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.IsSmartSpeakerModuleSupported.GetHashCode();
 
-      hashCode = hashCode * 23 + x.IsCustom.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.IsCustom.GetHashCode();
 
-      hashCode = hashCode * 23 + x.SupportedNoiseSuppression.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.SupportedNoiseSuppression.GetHashCode();
 
-      hashCode = hashCode * 23 + x.IsDemoFlexInstrument.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.IsDemoFlexInstrument.GetHashCode();
 
       return hashCode;
     }
@@ -494,11 +494,11 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode = hashCode * 23 + x.Left.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Left.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.Right.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Right.GetHashCodeCore();
 
       return hashCode;
     }
@@ -508,11 +508,11 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode = hashCode * 23 + x.Left.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Left.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.Right.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Right.GetHashCodeCore();
 
       return hashCode;
     }
@@ -522,11 +522,11 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode = hashCode * 23 + x.Left.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Left.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.Right.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Right.GetHashCodeCore();
 
       return hashCode;
     }
@@ -536,11 +536,11 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode = hashCode * 23 + x.Left.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Left.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.Right.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Right.GetHashCodeCore();
 
       return hashCode;
     }
@@ -550,11 +550,11 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode = hashCode * 23 + x.Left.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Left.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.Right.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Right.GetHashCodeCore();
 
       return hashCode;
     }
@@ -564,11 +564,11 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode = hashCode * 23 + x.Left.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Left.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.Right.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Right.GetHashCodeCore();
 
       return hashCode;
     }
@@ -578,11 +578,11 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode = hashCode * 23 + x.Left.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Left.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.Right.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Right.GetHashCodeCore();
 
       return hashCode;
     }
@@ -592,60 +592,60 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
       // As in the real-ear print data, the device description fields (serial numbers, family,
       // style, battery size) are included. A device swap shows up as a change of the print data.
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.IsManualTrimmingDone.GetHashCode();
 
-      hashCode = hashCode * 23 + x.MeasurementSystem?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.MeasurementSystem?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.GraphResponseType.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.GraphResponseType.GetHashCode();
 
-      hashCode = hashCode * 23 + x.Rationale?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.Rationale?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.Program?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.Program?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.AutoFitRemFeatures.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.AutoFitRemFeatures.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.SerialNumber?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.SerialNumber?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.ReceiverSerialNumber?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.ReceiverSerialNumber?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.FamilyName?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.FamilyName?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.Style?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.Style?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.FittingLevel?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.FittingLevel?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.BatterySize?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.BatterySize?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.AidedMeasurements.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.AidedMeasurements.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.AidedSignalType.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.AidedSignalType.GetHashCode();
 
-      hashCode = hashCode * 23 + x.AidedMeasurementDate.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.AidedMeasurementDate.GetHashCode();
 
       // ToRemove is hashed like any other field, so marking data for removal alone counts as a
       // change.
-      hashCode = hashCode * 23 + x.ToRemove.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.ToRemove.GetHashCode();
 
-      hashCode = hashCode * 23 + x.AutoFitRationale.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.AutoFitRationale.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.AcousticOptions.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.AcousticOptions.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.WireLength.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.WireLength.GetHashCode();
 
-      hashCode = hashCode * 23 + x.IsSmartSpeakerModuleSupported.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.IsSmartSpeakerModuleSupported.GetHashCode();
 
-      hashCode = hashCode * 23 + x.IsCustom.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.IsCustom.GetHashCode();
 
-      hashCode = hashCode * 23 + x.SiiMeasurements.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.SiiMeasurements.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.SupportedNoiseSuppression.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.SupportedNoiseSuppression.GetHashCode();
 
-      hashCode = hashCode * 23 + x.IsDemoFlexInstrument.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.IsDemoFlexInstrument.GetHashCode();
 
       return hashCode;
     }
@@ -659,11 +659,11 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x is ConversationActivityConsent)
         return ((ConversationActivityConsent)x).GetHashCodeCore();
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
-      hashCode = hashCode * 23 + x.ConsentGiven.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.ConsentGiven.GetHashCode();
 
-      hashCode = hashCode * 23 + x.ConsentChanged.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.ConsentChanged.GetHashCode();
 
       return hashCode;
     }
@@ -673,19 +673,19 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
       // The child Questions and Elements are hashed through their collection overloads, so a
       // change anywhere in a nested questionnaire tree reaches the top-level hash.
-      hashCode = hashCode * 23 + x.Id?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.Id?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.Key?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.Key?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.IsEnabled.GetHashCode();
+      hashCode = hashCode * OffsetBase + x.IsEnabled.GetHashCode();
 
-      hashCode = hashCode * 23 + x.Questions.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Questions.GetHashCodeCore();
 
-      hashCode = hashCode * 23 + x.Elements.GetHashCodeCore();
+      hashCode = hashCode * OffsetBase + x.Elements.GetHashCodeCore();
 
       return hashCode;
     }
@@ -695,19 +695,19 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
       // Date and Side are value fields and always take part. Only the two serial numbers may drop
       // out when null.
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.Date.GetHashCode();
 
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.Side.GetHashCode();
 
-      hashCode = hashCode * 23 + x.InstrumentSerialNumber?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.InstrumentSerialNumber?.GetHashCode() ?? hashCode;
 
-      hashCode = hashCode * 23 + x.BatterySerialNumber?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.BatterySerialNumber?.GetHashCode() ?? hashCode;
 
       return hashCode;
     }
@@ -717,19 +717,19 @@ namespace Galmeria.Phoenix.BusinessLogic
       if (x == null)
         return 0;
 
-      var hashCode = 17;
+      var hashCode = OffsetValue;
 
       // The Index is included, so the same device paired at a different index counts as a
       // different entry.
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.DeviceType.GetHashCode();
 
-      hashCode = hashCode * 23 + x.BluetoothAddress?.GetHashCode() ?? hashCode;
+      hashCode = hashCode * OffsetBase + x.BluetoothAddress?.GetHashCode() ?? hashCode;
 
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.Index.GetHashCode();
 
-      hashCode *= 23;
+      hashCode *= OffsetBase;
       hashCode += x.Side.GetHashCode();
 
       return hashCode;

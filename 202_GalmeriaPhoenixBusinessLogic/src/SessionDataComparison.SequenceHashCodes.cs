@@ -30,10 +30,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             // Seed 17 and multiplier 23 form the usual fold: for element hashes 1 and 2 the result
             // is (17*23+1)*23+2 = 9018. Products wrap silently on overflow in an unchecked
             // context.
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (StringProdRegs element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCodeCore();
             }
 
             return currentValue;
@@ -44,10 +44,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (VectorDoubleProdRegs element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCodeCore();
             }
 
             return currentValue;
@@ -58,10 +58,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (ProgramProdRegs element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCodeCore();
             }
 
             return currentValue;
@@ -72,10 +72,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (GenericProgramData element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCodeCore();
             }
 
             return currentValue;
@@ -86,10 +86,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (AutoFitRemFeature element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCodeCore();
             }
 
             return currentValue;
@@ -100,10 +100,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (AutoFitSpectrum element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCodeCore();
             }
 
             return currentValue;
@@ -114,10 +114,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (StringProperty element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCodeCore();
             }
 
             return currentValue;
@@ -128,10 +128,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (PrintRemFeature element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCodeCore();
             }
 
             return currentValue;
@@ -142,10 +142,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (VerifitSpectrum element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCodeCore();
             }
 
             return currentValue;
@@ -156,10 +156,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (SiiMeasurement element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCodeCore();
             }
 
             return currentValue;
@@ -170,10 +170,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (Question element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCodeCore();
             }
 
             return currentValue;
@@ -184,10 +184,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (DataPoint element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCodeCore();
             }
 
             return currentValue;
@@ -202,12 +202,12 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (double[] element in x)
             {
                 // The cast selects the IEnumerable<double> overload instead of recursing into this
                 // one.
-                currentValue = (currentValue * 23) + ((IEnumerable<double>)element).GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + ((IEnumerable<double>)element).GetHashCodeCore();
             }
 
             return currentValue;
@@ -222,10 +222,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (int element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCode();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCode();
             }
 
             return currentValue;
@@ -236,10 +236,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (MeasurementPointTag element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCodeCore();
             }
 
             return currentValue;
@@ -250,10 +250,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (AcousticOption element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCodeCore();
             }
 
             return currentValue;
@@ -264,10 +264,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (Answer element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCodeCore();
             }
 
             return currentValue;
@@ -278,10 +278,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (ProgramAssignmentRuleState element in x)
             {
-                currentValue = (currentValue * 23) + element.GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + element.GetHashCodeCore();
             }
 
             return currentValue;
@@ -296,10 +296,10 @@ namespace Galmeria.Phoenix.BusinessLogic
             if (x == null)
                 return 0;
 
-            int currentValue = 17;
+            int currentValue = OffsetValue;
             foreach (int[] element in x)
             {
-                currentValue = (currentValue * 23) + ((IEnumerable<int>)element).GetHashCodeCore();
+                currentValue = (currentValue * OffsetBase) + ((IEnumerable<int>)element).GetHashCodeCore();
             }
 
             return currentValue;

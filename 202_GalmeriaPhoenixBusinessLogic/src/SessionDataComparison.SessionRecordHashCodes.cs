@@ -96,33 +96,33 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
+        int hash = OffsetValue;
         // Precedence makes this (hash * 23 + x.SessionId?.GetHashCode()) ?? hash. When SessionId
         // is null, the sum is null and hash stays unchanged, so the step is skipped rather than
         // adding 0. For example, from 17 a null id leaves 17, while a value hashing to 0 gives
         // 391. All "?.GetHashCode() ?? hash" lines behave this way.
-        hash = hash * 23 + x.SessionId?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.SessionId?.GetHashCode() ?? hash;
         // Nested parts that are null contribute 0 through their own null check, but still apply
         // the multiply by 23.
-        hash = hash * 23 + GetHashCodeCore(x.ClientData);
-        hash = hash * 23 + GetHashCodeCore(x.InstrumentSelection);
-        hash = hash * 23 + GetHashCodeCore(x.MemorySessions);
-        hash = hash * 23 + GetHashCodeCore(x.HISystemConfiguration);
-        hash = hash * 23 + GetHashCodeCore(x.FittingControlState);
-        hash = hash * 23 + GetHashCodeCore(x.OfficeSession);
+        hash = hash * OffsetBase + GetHashCodeCore(x.ClientData);
+        hash = hash * OffsetBase + GetHashCodeCore(x.InstrumentSelection);
+        hash = hash * OffsetBase + GetHashCodeCore(x.MemorySessions);
+        hash = hash * OffsetBase + GetHashCodeCore(x.HISystemConfiguration);
+        hash = hash * OffsetBase + GetHashCodeCore(x.FittingControlState);
+        hash = hash * OffsetBase + GetHashCodeCore(x.OfficeSession);
         // Uses the type's own GetHashCode rather than a GetHashCodeCore overload.
-        hash = hash * 23 + x.CommunicationMediumDetectionData?.GetHashCode() ?? hash;
-        hash = hash * 23 + GetHashCodeCore(x.HcpPreferences);
-        hash = hash * 23 + GetHashCodeCore(x.FittingSoftwareVersion);
-        hash = hash * 23 + GetHashCodeCore(x.TemporaryData);
-        hash = hash * 23 + GetHashCodeCore(x.PersistedFittingSoftwareVersion);
-        hash = hash * 23 + GetHashCodeCore(x.FastView);
-        hash = hash * 23 + GetHashCodeCore(x.GainsBlockedData);
-        hash = hash * 23 + GetHashCodeCore(x.EndUserSettings);
-        hash = hash * 23 + GetHashCodeCore(x.NonSharedEndUserSettings);
+        hash = hash * OffsetBase + x.CommunicationMediumDetectionData?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + GetHashCodeCore(x.HcpPreferences);
+        hash = hash * OffsetBase + GetHashCodeCore(x.FittingSoftwareVersion);
+        hash = hash * OffsetBase + GetHashCodeCore(x.TemporaryData);
+        hash = hash * OffsetBase + GetHashCodeCore(x.PersistedFittingSoftwareVersion);
+        hash = hash * OffsetBase + GetHashCodeCore(x.FastView);
+        hash = hash * OffsetBase + GetHashCodeCore(x.GainsBlockedData);
+        hash = hash * OffsetBase + GetHashCodeCore(x.EndUserSettings);
+        hash = hash * OffsetBase + GetHashCodeCore(x.NonSharedEndUserSettings);
         // A change to IsSaved or IsCompleted alone changes the session hash.
-        hash = hash * 23 + x.IsSaved.GetHashCode();
-        hash = hash * 23 + x.IsCompleted.GetHashCode();
+        hash = hash * OffsetBase + x.IsSaved.GetHashCode();
+        hash = hash * OffsetBase + x.IsCompleted.GetHashCode();
         return hash;
     }
 
@@ -133,10 +133,10 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.ClinicalPatient);
-        hash = hash * 23 + GetHashCodeCore(x.SocialClient);
-        hash = hash * 23 + GetHashCodeCore(x.TechnicalData);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.ClinicalPatient);
+        hash = hash * OffsetBase + GetHashCodeCore(x.SocialClient);
+        hash = hash * OffsetBase + GetHashCodeCore(x.TechnicalData);
         return hash;
     }
 
@@ -148,9 +148,9 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.Left);
-        hash = hash * 23 + GetHashCodeCore(x.Right);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Left);
+        hash = hash * OffsetBase + GetHashCodeCore(x.Right);
         return hash;
     }
 
@@ -158,9 +158,9 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.BinauralUnits);
-        hash = hash * 23 + GetHashCodeCore(x.HIProdRegs);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.BinauralUnits);
+        hash = hash * OffsetBase + GetHashCodeCore(x.HIProdRegs);
         return hash;
     }
 
@@ -168,13 +168,13 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
+        int hash = OffsetValue;
         // ActiveProgram, AreProgramsLinked and FittingMode are hashed with their own GetHashCode;
         // only FittingId goes through a Core overload.
-        hash = hash * 23 + x.ActiveProgram.GetHashCode();
-        hash = hash * 23 + x.AreProgramsLinked.GetHashCode();
-        hash = hash * 23 + x.FittingMode.GetHashCode();
-        hash = hash * 23 + GetHashCodeCore(x.FittingId);
+        hash = hash * OffsetBase + x.ActiveProgram.GetHashCode();
+        hash = hash * OffsetBase + x.AreProgramsLinked.GetHashCode();
+        hash = hash * OffsetBase + x.FittingMode.GetHashCode();
+        hash = hash * OffsetBase + GetHashCodeCore(x.FittingId);
         return hash;
     }
 
@@ -182,18 +182,18 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
+        int hash = OffsetValue;
         // Each null id is skipped, not counted as 0. So a session with only OfficeSessionId set
         // can hash like one with only OfficeClientId set to the same value.
-        hash = hash * 23 + x.OfficeClientId?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.OfficeSessionId?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.ActiveAudiogram?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.IsNewAudiogram.GetHashCode();
-        hash = hash * 23 + x.IsNewPredictedRecd.GetHashCode();
-        hash = hash * 23 + x.ReevaluateMeasuredRecd.GetHashCode();
-        hash = hash * 23 + x.ChildAgeGroupChanged.GetHashCode();
-        hash = hash * 23 + x.FswAct.GetHashCode();
-        hash = hash * 23 + x.IsNewAct.GetHashCode();
+        hash = hash * OffsetBase + x.OfficeClientId?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.OfficeSessionId?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.ActiveAudiogram?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.IsNewAudiogram.GetHashCode();
+        hash = hash * OffsetBase + x.IsNewPredictedRecd.GetHashCode();
+        hash = hash * OffsetBase + x.ReevaluateMeasuredRecd.GetHashCode();
+        hash = hash * OffsetBase + x.ChildAgeGroupChanged.GetHashCode();
+        hash = hash * OffsetBase + x.FswAct.GetHashCode();
+        hash = hash * OffsetBase + x.IsNewAct.GetHashCode();
         return hash;
     }
 
@@ -205,32 +205,32 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + x.DefaultTubing?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.DefaultLanguage?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.DefaultLanguageCategory.GetHashCode();
-        hash = hash * 23 + x.AdultDefaultRationale?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.AdultDefaultSPUPRationale?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.ChildDefaultRationale?.GetHashCode() ?? hash;
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + x.DefaultTubing?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.DefaultLanguage?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.DefaultLanguageCategory.GetHashCode();
+        hash = hash * OffsetBase + x.AdultDefaultRationale?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.AdultDefaultSPUPRationale?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.ChildDefaultRationale?.GetHashCode() ?? hash;
         // A null value leaves hash untouched, like the other nullable fields.
-        hash = hash * 23 + x.CurrentPassword?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.DefaultPasswordDuration.GetHashCode();
-        hash = hash * 23 + GetHashCodeCore(x.PediatricAgeGroup);
-        hash = hash * 23 + x.DataLoggingEnabled.GetHashCode();
-        hash = hash * 23 + x.ApplicationPreference?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.DefaultTinnitusNoiseType?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.AudiometryTransducer?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.AudiometryMethod?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.MeasurementUnit?.GetHashCode() ?? hash;
-        hash = hash * 23 + GetHashCodeCore(x.ABRCorrections);
-        hash = hash * 23 + x.AssignTelecoilProgramAsP2.GetHashCode();
-        hash = hash * 23 + x.IsPediatricFittingModeAllowed.GetHashCode();
-        hash = hash * 23 + x.ShowPediatricPanelAtLeastOnce.GetHashCode();
-        hash = hash * 23 + x.ShowClassicFeedbackLimits.GetHashCode();
-        hash = hash * 23 + x.InstrumentErrorLoggingEnabled.GetHashCode();
-        hash = hash * 23 + x.RemSoftInputLevel.GetHashCode();
-        hash = hash * 23 + x.RemLoudInputLevel.GetHashCode();
-        hash = hash * 23 + x.KeepMinimizedProbeGuide.GetHashCode();
+        hash = hash * OffsetBase + x.CurrentPassword?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.DefaultPasswordDuration.GetHashCode();
+        hash = hash * OffsetBase + GetHashCodeCore(x.PediatricAgeGroup);
+        hash = hash * OffsetBase + x.DataLoggingEnabled.GetHashCode();
+        hash = hash * OffsetBase + x.ApplicationPreference?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.DefaultTinnitusNoiseType?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.AudiometryTransducer?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.AudiometryMethod?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.MeasurementUnit?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + GetHashCodeCore(x.ABRCorrections);
+        hash = hash * OffsetBase + x.AssignTelecoilProgramAsP2.GetHashCode();
+        hash = hash * OffsetBase + x.IsPediatricFittingModeAllowed.GetHashCode();
+        hash = hash * OffsetBase + x.ShowPediatricPanelAtLeastOnce.GetHashCode();
+        hash = hash * OffsetBase + x.ShowClassicFeedbackLimits.GetHashCode();
+        hash = hash * OffsetBase + x.InstrumentErrorLoggingEnabled.GetHashCode();
+        hash = hash * OffsetBase + x.RemSoftInputLevel.GetHashCode();
+        hash = hash * OffsetBase + x.RemLoudInputLevel.GetHashCode();
+        hash = hash * OffsetBase + x.KeepMinimizedProbeGuide.GetHashCode();
         return hash;
     }
 
@@ -242,11 +242,11 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + x.MajorVersion.GetHashCode();
-        hash = hash * 23 + x.MinorVersion.GetHashCode();
-        hash = hash * 23 + x.PatchVersion.GetHashCode();
-        hash = hash * 23 + x.Prerelease?.GetHashCode() ?? hash;
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + x.MajorVersion.GetHashCode();
+        hash = hash * OffsetBase + x.MinorVersion.GetHashCode();
+        hash = hash * OffsetBase + x.PatchVersion.GetHashCode();
+        hash = hash * OffsetBase + x.Prerelease?.GetHashCode() ?? hash;
         return hash;
     }
 
@@ -254,9 +254,9 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.BinauralValues);
-        hash = hash * 23 + GetHashCodeCore(x.HiData);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.BinauralValues);
+        hash = hash * OffsetBase + GetHashCodeCore(x.HiData);
         return hash;
     }
 
@@ -264,9 +264,9 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.Left);
-        hash = hash * 23 + GetHashCodeCore(x.Right);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Left);
+        hash = hash * OffsetBase + GetHashCodeCore(x.Right);
         return hash;
     }
 
@@ -274,9 +274,9 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.Data);
-        hash = hash * 23 + x.Format.GetHashCode();
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Data);
+        hash = hash * OffsetBase + x.Format.GetHashCode();
         return hash;
     }
 
@@ -284,9 +284,9 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.Left);
-        hash = hash * 23 + GetHashCodeCore(x.Right);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Left);
+        hash = hash * OffsetBase + GetHashCodeCore(x.Right);
         return hash;
     }
 
@@ -294,9 +294,9 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.Left);
-        hash = hash * 23 + GetHashCodeCore(x.Right);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Left);
+        hash = hash * OffsetBase + GetHashCodeCore(x.Right);
         return hash;
     }
 
@@ -304,9 +304,9 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.Left);
-        hash = hash * 23 + GetHashCodeCore(x.Right);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Left);
+        hash = hash * OffsetBase + GetHashCodeCore(x.Right);
         return hash;
     }
 
@@ -318,28 +318,28 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + x.AgeInMonths.GetHashCode();
-        hash = hash * 23 + GetHashCodeCore(x.Audiometry);
-        hash = hash * 23 + GetHashCodeCore(x.Experience);
-        hash = hash * 23 + x.FittingRationaleId?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.Gender.GetHashCode();
-        hash = hash * 23 + x.LanguageCategory.GetHashCode();
-        hash = hash * 23 + GetHashCodeCore(x.MeasuredAudiograms);
-        hash = hash * 23 + GetHashCodeCore(x.PersonalizationRules);
-        hash = hash * 23 + GetHashCodeCore(x.RealEarData);
-        hash = hash * 23 + GetHashCodeCore(x.AutoFitPrintData);
-        hash = hash * 23 + x.LanguageCode?.GetHashCode() ?? hash;
-        hash = hash * 23 + GetHashCodeCore(x.ABRCorrections);
-        hash = hash * 23 + GetHashCodeCore(x.InSituAudiometry);
-        hash = hash * 23 + GetHashCodeCore(x.VerifitPrintData);
-        hash = hash * 23 + GetHashCodeCore(x.HasSSD);
-        hash = hash * 23 + GetHashCodeCore(x.SpeechmappingPrintData);
-        hash = hash * 23 + x.PersonalizationProfileUpdated.GetHashCode();
-        hash = hash * 23 + GetHashCodeCore(x.IsBCAudiogramExcluded);
-        hash = hash * 23 + GetHashCodeCore(x.AudibleContrastThreshold);
-        hash = hash * 23 + x.SelectedPersonalizationMethod.GetHashCode();
-        hash = hash * 23 + GetHashCodeCore(x.ClientConsents);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + x.AgeInMonths.GetHashCode();
+        hash = hash * OffsetBase + GetHashCodeCore(x.Audiometry);
+        hash = hash * OffsetBase + GetHashCodeCore(x.Experience);
+        hash = hash * OffsetBase + x.FittingRationaleId?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.Gender.GetHashCode();
+        hash = hash * OffsetBase + x.LanguageCategory.GetHashCode();
+        hash = hash * OffsetBase + GetHashCodeCore(x.MeasuredAudiograms);
+        hash = hash * OffsetBase + GetHashCodeCore(x.PersonalizationRules);
+        hash = hash * OffsetBase + GetHashCodeCore(x.RealEarData);
+        hash = hash * OffsetBase + GetHashCodeCore(x.AutoFitPrintData);
+        hash = hash * OffsetBase + x.LanguageCode?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + GetHashCodeCore(x.ABRCorrections);
+        hash = hash * OffsetBase + GetHashCodeCore(x.InSituAudiometry);
+        hash = hash * OffsetBase + GetHashCodeCore(x.VerifitPrintData);
+        hash = hash * OffsetBase + GetHashCodeCore(x.HasSSD);
+        hash = hash * OffsetBase + GetHashCodeCore(x.SpeechmappingPrintData);
+        hash = hash * OffsetBase + x.PersonalizationProfileUpdated.GetHashCode();
+        hash = hash * OffsetBase + GetHashCodeCore(x.IsBCAudiogramExcluded);
+        hash = hash * OffsetBase + GetHashCodeCore(x.AudibleContrastThreshold);
+        hash = hash * OffsetBase + x.SelectedPersonalizationMethod.GetHashCode();
+        hash = hash * OffsetBase + GetHashCodeCore(x.ClientConsents);
         return hash;
     }
 
@@ -347,11 +347,11 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.Cosi);
-        hash = hash * 23 + GetHashCodeCore(x.Cow);
-        hash = hash * 23 + GetHashCodeCore(x.PersonalizationQuestionnaires);
-        hash = hash * 23 + GetHashCodeCore(x.RemoteAssistanceData);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Cosi);
+        hash = hash * OffsetBase + GetHashCodeCore(x.Cow);
+        hash = hash * OffsetBase + GetHashCodeCore(x.PersonalizationQuestionnaires);
+        hash = hash * OffsetBase + GetHashCodeCore(x.RemoteAssistanceData);
         return hash;
     }
 
@@ -359,10 +359,10 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.BatteryReplacementHistory);
-        hash = hash * 23 + GetHashCodeCore(x.LastConnectedSerialNumbers);
-        hash = hash * 23 + GetHashCodeCore(x.SerialNumbersOfCountedDemoHIs);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.BatteryReplacementHistory);
+        hash = hash * OffsetBase + GetHashCodeCore(x.LastConnectedSerialNumbers);
+        hash = hash * OffsetBase + GetHashCodeCore(x.SerialNumbersOfCountedDemoHIs);
         return hash;
     }
 
@@ -374,39 +374,39 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + x.AcousticsVerified.GetHashCode();
-        hash = hash * 23 + GetHashCodeCore(x.InstrumentKey);
-        hash = hash * 23 + x.PinCode?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.PinExpiryDate.GetHashCode();
-        hash = hash * 23 + GetHashCodeCore(x.Programs);
-        hash = hash * 23 + x.SerialNumber?.GetHashCode() ?? hash;
-        hash = hash * 23 + GetHashCodeCore(x.BlePairedDevices);
-        hash = hash * 23 + x.CompanionSerialNumber?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.GapDeviceName?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.GapDeviceNameLength.GetHashCode();
-        hash = hash * 23 + x.FirmwareVersion?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.FirmwareVersionProxy?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.GainReduction.GetHashCode();
-        hash = hash * 23 + x.ThisCompanionId?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.OtherCompanionId?.GetHashCode() ?? hash;
-        hash = hash * 23 + GetHashCodeCore(x.CompletedAutomaticAdaptation);
-        hash = hash * 23 + x.SoftwareRevision?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.PrimaryAppVersion?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.PrimaryAppVersionProxy?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.MaintenanceAppVersion?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.MaintenanceAppVersionProxy?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.SupportsWirelessUpgrade.GetHashCode();
-        hash = hash * 23 + x.IsInstrumentInFirmwareUpdateProcess.GetHashCode();
-        hash = hash * 23 + x.BrandedProductModelVersion.GetHashCode();
-        hash = hash * 23 + x.IsDemoFlexInstrument.GetHashCode();
-        hash = hash * 23 + GetHashCodeCore(x.DemoFlexPossibleInternalModels);
-        hash = hash * 23 + x.DemoFlexCounter.GetHashCode();
-        hash = hash * 23 + GetHashCodeCore(x.TrialPeriodData);
-        hash = hash * 23 + GetHashCodeCore(x.SmartSpeakerModuleData);
-        hash = hash * 23 + GetHashCodeCore(x.SetIdentityResolvingKey);
-        hash = hash * 23 + x.InstrumentGeneration?.GetHashCode() ?? hash;
-        hash = hash * 23 + x.BrandedInstrumentStyleName?.GetHashCode() ?? hash;
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + x.AcousticsVerified.GetHashCode();
+        hash = hash * OffsetBase + GetHashCodeCore(x.InstrumentKey);
+        hash = hash * OffsetBase + x.PinCode?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.PinExpiryDate.GetHashCode();
+        hash = hash * OffsetBase + GetHashCodeCore(x.Programs);
+        hash = hash * OffsetBase + x.SerialNumber?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + GetHashCodeCore(x.BlePairedDevices);
+        hash = hash * OffsetBase + x.CompanionSerialNumber?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.GapDeviceName?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.GapDeviceNameLength.GetHashCode();
+        hash = hash * OffsetBase + x.FirmwareVersion?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.FirmwareVersionProxy?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.GainReduction.GetHashCode();
+        hash = hash * OffsetBase + x.ThisCompanionId?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.OtherCompanionId?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + GetHashCodeCore(x.CompletedAutomaticAdaptation);
+        hash = hash * OffsetBase + x.SoftwareRevision?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.PrimaryAppVersion?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.PrimaryAppVersionProxy?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.MaintenanceAppVersion?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.MaintenanceAppVersionProxy?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.SupportsWirelessUpgrade.GetHashCode();
+        hash = hash * OffsetBase + x.IsInstrumentInFirmwareUpdateProcess.GetHashCode();
+        hash = hash * OffsetBase + x.BrandedProductModelVersion.GetHashCode();
+        hash = hash * OffsetBase + x.IsDemoFlexInstrument.GetHashCode();
+        hash = hash * OffsetBase + GetHashCodeCore(x.DemoFlexPossibleInternalModels);
+        hash = hash * OffsetBase + x.DemoFlexCounter.GetHashCode();
+        hash = hash * OffsetBase + GetHashCodeCore(x.TrialPeriodData);
+        hash = hash * OffsetBase + GetHashCodeCore(x.SmartSpeakerModuleData);
+        hash = hash * OffsetBase + GetHashCodeCore(x.SetIdentityResolvingKey);
+        hash = hash * OffsetBase + x.InstrumentGeneration?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + x.BrandedInstrumentStyleName?.GetHashCode() ?? hash;
         return hash;
     }
 
@@ -418,9 +418,9 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.Left);
-        hash = hash * 23 + GetHashCodeCore(x.Right);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Left);
+        hash = hash * OffsetBase + GetHashCodeCore(x.Right);
         return hash;
     }
 
@@ -428,9 +428,9 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.Left);
-        hash = hash * 23 + GetHashCodeCore(x.Right);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Left);
+        hash = hash * OffsetBase + GetHashCodeCore(x.Right);
         return hash;
     }
 
@@ -442,9 +442,9 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + x.Left.GetHashCode();
-        hash = hash * 23 + x.Right.GetHashCode();
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + x.Left.GetHashCode();
+        hash = hash * OffsetBase + x.Right.GetHashCode();
         return hash;
     }
 
@@ -466,9 +466,9 @@ public static partial class SessionDataComparison {
             return phase.GetHashCodeCore();
         }
         // Only plain Spectrum instances reach this point.
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.Frequencies);
-        hash = hash * 23 + GetHashCodeCore(x.Values);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Frequencies);
+        hash = hash * OffsetBase + GetHashCodeCore(x.Values);
         return hash;
     }
 
@@ -476,9 +476,9 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.Left);
-        hash = hash * 23 + GetHashCodeCore(x.Right);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Left);
+        hash = hash * OffsetBase + GetHashCodeCore(x.Right);
         return hash;
     }
 
@@ -486,8 +486,8 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.ProgramGainsBlocked);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.ProgramGainsBlocked);
         return hash;
     }
 
@@ -495,11 +495,11 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
+        int hash = OffsetValue;
         // A null Name is skipped. A property with a null Name and a given Value therefore hashes
         // as if only Value were set.
-        hash = hash * 23 + x.Name?.GetHashCode() ?? hash;
-        hash = hash * 23 + GetHashCodeCore(x.Value);
+        hash = hash * OffsetBase + x.Name?.GetHashCode() ?? hash;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Value);
         return hash;
     }
 
@@ -507,8 +507,8 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.SoundEqualizerData);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.SoundEqualizerData);
         return hash;
     }
 
@@ -516,10 +516,10 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + x.AudiometryMethod.GetHashCode();
-        hash = hash * 23 + x.AudiometryTransducer.GetHashCode();
-        hash = hash * 23 + x.AudiometryUnit.GetHashCode();
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + x.AudiometryMethod.GetHashCode();
+        hash = hash * OffsetBase + x.AudiometryTransducer.GetHashCode();
+        hash = hash * OffsetBase + x.AudiometryUnit.GetHashCode();
         return hash;
     }
     /// <summary>
@@ -529,45 +529,45 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + x.Left.GetHashCode();
-        hash = hash * 23 + x.Right.GetHashCode();
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + x.Left.GetHashCode();
+        hash = hash * OffsetBase + x.Right.GetHashCode();
         return hash;
     }
     static int GetHashCodeCore(this Sideable<AudiogramSet> x) {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.Left);
-        hash = hash * 23 + GetHashCodeCore(x.Right);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Left);
+        hash = hash * OffsetBase + GetHashCodeCore(x.Right);
         return hash;
     }
     static int GetHashCodeCore(this Sideable<RealEarData> x) {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.Left);
-        hash = hash * 23 + GetHashCodeCore(x.Right);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Left);
+        hash = hash * OffsetBase + GetHashCodeCore(x.Right);
         return hash;
     }
     static int GetHashCodeCore(this Sideable<AutoFitPrintData> x) {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.Left);
-        hash = hash * 23 + GetHashCodeCore(x.Right);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Left);
+        hash = hash * OffsetBase + GetHashCodeCore(x.Right);
         return hash;
     }
     static int GetHashCodeCore(this InSituAudiometryData x) {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.Audiogram);
-        hash = hash * 23 + x.UseInSituAudiogram.GetHashCode();
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Audiogram);
+        hash = hash * OffsetBase + x.UseInSituAudiogram.GetHashCode();
         return hash;
     }
 
@@ -575,15 +575,15 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.InstrumentData);
-        hash = hash * 23 + GetHashCodeCore(x.AcousticOptions);
-        hash = hash * 23 + GetHashCodeCore(x.RemFeatures);
-        hash = hash * 23 + GetHashCodeCore(x.MeasurementResults);
-        hash = hash * 23 + GetHashCodeCore(x.MeasurementSetups);
-        hash = hash * 23 + GetHashCodeCore(x.VerifitRECDs);
-        hash = hash * 23 + GetHashCodeCore(x.Audiograms);
-        hash = hash * 23 + x.ToRemove.GetHashCode();
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.InstrumentData);
+        hash = hash * OffsetBase + GetHashCodeCore(x.AcousticOptions);
+        hash = hash * OffsetBase + GetHashCodeCore(x.RemFeatures);
+        hash = hash * OffsetBase + GetHashCodeCore(x.MeasurementResults);
+        hash = hash * OffsetBase + GetHashCodeCore(x.MeasurementSetups);
+        hash = hash * OffsetBase + GetHashCodeCore(x.VerifitRECDs);
+        hash = hash * OffsetBase + GetHashCodeCore(x.Audiograms);
+        hash = hash * OffsetBase + x.ToRemove.GetHashCode();
         return hash;
     }
 
@@ -594,9 +594,9 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + x.Left.GetHashCode();
-        hash = hash * 23 + x.Right.GetHashCode();
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + x.Left.GetHashCode();
+        hash = hash * OffsetBase + x.Right.GetHashCode();
         return hash;
     }
 
@@ -604,9 +604,9 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + GetHashCodeCore(x.Left);
-        hash = hash * 23 + GetHashCodeCore(x.Right);
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + GetHashCodeCore(x.Left);
+        hash = hash * OffsetBase + GetHashCodeCore(x.Right);
         return hash;
     }
 
@@ -614,10 +614,10 @@ public static partial class SessionDataComparison {
         if (x == null) {
             return 0;
         }
-        int hash = 17;
-        hash = hash * 23 + x.ActValue.GetHashCode();
+        int hash = OffsetValue;
+        hash = hash * OffsetBase + x.ActValue.GetHashCode();
         // ModificationDate is part of the hash, so changing only the date counts as a change.
-        hash = hash * 23 + x.ModificationDate.GetHashCode();
+        hash = hash * OffsetBase + x.ModificationDate.GetHashCode();
         return hash;
     }
 

@@ -19,7 +19,7 @@ namespace Galmeria.Phoenix.BusinessLogic
             // contribute nothing still get different codes.
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             // Multiplying by 23 overflows int after a few members. The unchecked block lets the
             // value wrap instead of throwing, even when the project is built with overflow
             // checking turned on.
@@ -29,9 +29,9 @@ namespace Galmeria.Phoenix.BusinessLogic
                 // null Id turns the whole lifted sum into null, so the hash stays exactly as it
                 // was, not hash * 23. For example, with a null Id and a Value code v, the result
                 // is 17 * 23 + v = 391 + v.
-                hashCode = hashCode * 23 + x.Id?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.Id?.GetHashCode() ?? hashCode;
                 // Value is added without a null check, so it is read as a non-nullable value.
-                hashCode = hashCode * 23 + x.Value.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.Value.GetHashCode();
             }
 
             return hashCode;
@@ -41,22 +41,22 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 // Scope, Side and ProgramId are added without null checks. Swapping any two of
                 // these lines changes the code for every locator.
-                hashCode = hashCode * 23 + x.Scope.GetHashCode();
-                hashCode = hashCode * 23 + x.Side.GetHashCode();
-                hashCode = hashCode * 23 + x.ProgramId.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.Scope.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.Side.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.ProgramId.GetHashCode();
                 // A null Unit or Name leaves the running hash unchanged, as the ?? fallback does
                 // for DataPoint. A locator with a null Unit therefore hashes the same as one where
                 // Unit is left out entirely.
-                hashCode = hashCode * 23 + x.Unit?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.Unit?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.Name?.GetHashCode() ?? hashCode;
                 // Optional is added last, so it is the member that shifts the final value least by
                 // multiplication.
-                hashCode = hashCode * 23 + x.Optional.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.Optional.GetHashCode();
             }
 
             return hashCode;
@@ -66,11 +66,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
-                hashCode = hashCode * 23 + x.Value.GetHashCode();
-                hashCode = hashCode * 23 + x.Reason.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.Value.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.Reason.GetHashCode();
             }
 
             return hashCode;
@@ -80,13 +80,13 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 // Frequency and then MeasurementTag. Two tags with the fields swapped give
                 // different codes because each step multiplies the running value by 23.
-                hashCode = hashCode * 23 + x.Frequency.GetHashCode();
-                hashCode = hashCode * 23 + x.MeasurementTag.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.Frequency.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.MeasurementTag.GetHashCode();
             }
 
             return hashCode;
@@ -96,13 +96,13 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
                 if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
-                hashCode = hashCode * 23 + x.AcousticType.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.AcousticType.GetHashCode();
                 // A null Value leaves the hash at 17 * 23 + AcousticType's code and adds no
                 // further multiplication.
-                hashCode = hashCode * 23 + x.Value?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.Value?.GetHashCode() ?? hashCode;
             }
 
             return hashCode;
@@ -135,14 +135,14 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 // Id and Key go through the null-skipping form, but IsSelected is always added. A
                 // null Id followed by IsSelected gives 17 * 23 + IsSelected's code.
-                hashCode = hashCode * 23 + x.Id?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + x.IsSelected.GetHashCode();
-                hashCode = hashCode * 23 + x.Key?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.Id?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.IsSelected.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.Key?.GetHashCode() ?? hashCode;
             }
 
             return hashCode;
@@ -227,15 +227,15 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 // SerialNumber and the two version strings use the null-skipping form. A missing
                 // version therefore adds nothing instead of adding a zero term.
-                hashCode = hashCode * 23 + x.SerialNumber?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + x.IdOfLastCoreDumpOnHi.GetHashCode();
-                hashCode = hashCode * 23 + x.HIIDInterfaceVersion?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + x.ReleasePackageVersion?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.SerialNumber?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.IdOfLastCoreDumpOnHi.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.HIIDInterfaceVersion?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.ReleasePackageVersion?.GetHashCode() ?? hashCode;
             }
 
             return hashCode;
@@ -245,14 +245,14 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
-                hashCode = hashCode * 23 + x.Status.GetHashCode();
-                hashCode = hashCode * 23 + x.StatusMessage?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.Status.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.StatusMessage?.GetHashCode() ?? hashCode;
                 // The nested instrument info adds 0 when it is null, unlike the nullable members
                 // above, which add nothing at all.
-                hashCode = hashCode * 23 + GetHashCodeCore(x.CoreDumpInstrumentInfo);
+                hashCode = hashCode * OffsetBase + GetHashCodeCore(x.CoreDumpInstrumentInfo);
             }
 
             return hashCode;
@@ -302,17 +302,17 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
-                hashCode = hashCode * 23 + GetHashCodeCore(x.MeasuredLimit);
+                hashCode = hashCode * OffsetBase + GetHashCodeCore(x.MeasuredLimit);
                 // MeasurementQuality is the only nullable member here. When it is null the hash
                 // skips it, and the accepted flag and timestamp follow directly after the limit.
-                hashCode = hashCode * 23 + x.MeasurementQuality?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + x.MeasurementAccepted.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.MeasurementQuality?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.MeasurementAccepted.GetHashCode();
                 // The timestamp is part of the code, so accepting an identical measurement again
                 // at a later time changes it.
-                hashCode = hashCode * 23 + x.LastAcceptedMeasurementTimestamp.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.LastAcceptedMeasurementTimestamp.GetHashCode();
             }
 
             return hashCode;
@@ -499,14 +499,14 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 // Left is combined before Right, so swapping the two sides changes the code. For
                 // example, left code a and right code b give (17 * 23 + a) * 23 + b = 8993 + 23a +
                 // b.
-                hashCode = hashCode * 23 + x.Left.GetHashCode();
-                hashCode = hashCode * 23 + x.Right.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.Left.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.Right.GetHashCode();
             }
 
             return hashCode;
@@ -516,12 +516,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 // Each side goes through the Spectrum overload, and a missing side adds 0.
-                hashCode = hashCode * 23 + GetHashCodeCore(x.Left);
-                hashCode = hashCode * 23 + GetHashCodeCore(x.Right);
+                hashCode = hashCode * OffsetBase + GetHashCodeCore(x.Left);
+                hashCode = hashCode * OffsetBase + GetHashCodeCore(x.Right);
             }
 
             return hashCode;
@@ -531,14 +531,14 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 // A null language or offset leaves the hash unchanged. Only IsSpokenEnabled always
                 // adds a term.
-                hashCode = hashCode * 23 + x.NotificationLanguage?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + x.OffsetLevel?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + x.IsSpokenEnabled.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.NotificationLanguage?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.OffsetLevel?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.IsSpokenEnabled.GetHashCode();
             }
 
             return hashCode;
@@ -592,13 +592,13 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 // Every typed property hashes its Name first and then its Value. A property with a
                 // null Name hashes like its value alone on top of 17.
-                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + x.Value.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.Value.GetHashCode();
             }
 
             return hashCode;
@@ -608,11 +608,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
-                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + x.Value.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.Value.GetHashCode();
             }
 
             return hashCode;
@@ -622,11 +622,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
-                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + x.Value.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.Value.GetHashCode();
             }
 
             return hashCode;
@@ -636,11 +636,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
-                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + x.Value.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.Value.GetHashCode();
             }
 
             return hashCode;
@@ -650,13 +650,13 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
-                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.Name?.GetHashCode() ?? hashCode;
                 // Matrix, vector and spectrum values go through their own overloads, so a null
                 // value adds 0 rather than being skipped.
-                hashCode = hashCode * 23 + GetHashCodeCore(x.Value);
+                hashCode = hashCode * OffsetBase + GetHashCodeCore(x.Value);
             }
 
             return hashCode;
@@ -666,11 +666,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
-                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + GetHashCodeCore(x.Value);
+                hashCode = hashCode * OffsetBase + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + GetHashCodeCore(x.Value);
             }
 
             return hashCode;
@@ -680,11 +680,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
-                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + GetHashCodeCore(x.Value);
+                hashCode = hashCode * OffsetBase + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + GetHashCodeCore(x.Value);
             }
 
             return hashCode;
@@ -694,11 +694,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
-                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + x.Value.GetHashCode();
+                hashCode = hashCode * OffsetBase + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.Value.GetHashCode();
             }
 
             return hashCode;
@@ -708,11 +708,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
-                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + GetHashCodeCore(x.Value);
+                hashCode = hashCode * OffsetBase + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + GetHashCodeCore(x.Value);
             }
 
             return hashCode;
@@ -722,11 +722,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
-                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + GetHashCodeCore(x.Value);
+                hashCode = hashCode * OffsetBase + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + GetHashCodeCore(x.Value);
             }
 
             return hashCode;
@@ -736,11 +736,11 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
-                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + GetHashCodeCore(x.Value);
+                hashCode = hashCode * OffsetBase + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + GetHashCodeCore(x.Value);
             }
 
             return hashCode;
@@ -750,14 +750,14 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
-                hashCode = hashCode * 23 + x.Name?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.Name?.GetHashCode() ?? hashCode;
                 // Value and ValueForXml are both included. A change that shows up in only one of
                 // them is still detected.
-                hashCode = hashCode * 23 + x.Value?.GetHashCode() ?? hashCode;
-                hashCode = hashCode * 23 + x.ValueForXml?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.Value?.GetHashCode() ?? hashCode;
+                hashCode = hashCode * OffsetBase + x.ValueForXml?.GetHashCode() ?? hashCode;
             }
 
             return hashCode;
@@ -772,14 +772,14 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
                     // Each item goes through its own overload, so a null item adds 0 and still
                     // takes part in the multiplication.
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -790,12 +790,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -806,12 +806,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -822,12 +822,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -838,14 +838,14 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
                     // For example, the bytes {1, 2} give (17 * 23 + 1) * 23 + 2 = 9018. The
                     // reversed sequence {2, 1} gives 9040.
-                    hashCode = hashCode * 23 + item.GetHashCode();
+                    hashCode = hashCode * OffsetBase + item.GetHashCode();
                 }
             }
 
@@ -856,12 +856,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -872,12 +872,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -888,12 +888,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -904,12 +904,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -920,7 +920,7 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
@@ -928,7 +928,7 @@ namespace Galmeria.Phoenix.BusinessLogic
                     // A null string leaves the running hash unchanged. Because of that, {"a",
                     // null} and {"a"} produce the same code. String hash codes are randomized per
                     // process in .NET, so these codes can only be compared within one run.
-                    hashCode = hashCode * 23 + item?.GetHashCode() ?? hashCode;
+                    hashCode = hashCode * OffsetBase + item?.GetHashCode() ?? hashCode;
                 }
             }
 
@@ -939,12 +939,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -955,13 +955,13 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
                     // For a uint, GetHashCode returns the value reinterpreted as an int.
-                    hashCode = hashCode * 23 + item.GetHashCode();
+                    hashCode = hashCode * OffsetBase + item.GetHashCode();
                 }
             }
 
@@ -972,14 +972,14 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
                     // Two doubles count as equal here only if their hash codes match. Values that
                     // differ in the last bits give different codes.
-                    hashCode = hashCode * 23 + item.GetHashCode();
+                    hashCode = hashCode * OffsetBase + item.GetHashCode();
                 }
             }
 
@@ -990,12 +990,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -1006,12 +1006,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -1022,12 +1022,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -1038,12 +1038,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -1054,12 +1054,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -1070,14 +1070,14 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
                     // Each PropertyBase item is passed to the GetHashCodeCore overload chosen for
                     // PropertyBase at compile time, not to the overload of its concrete type.
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -1088,12 +1088,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -1104,12 +1104,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -1120,12 +1120,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -1136,12 +1136,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -1152,12 +1152,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
@@ -1168,12 +1168,12 @@ namespace Galmeria.Phoenix.BusinessLogic
         {
             if (x == null) { return 0; }
 
-            int hashCode = 17;
+            int hashCode = OffsetValue;
             unchecked
             {
                 foreach (var item in x)
                 {
-                    hashCode = hashCode * 23 + GetHashCodeCore(item);
+                    hashCode = hashCode * OffsetBase + GetHashCodeCore(item);
                 }
             }
 
