@@ -1658,11 +1658,11 @@ namespace Galmeria.Phoenix.BusinessLogic.ClientManager
 
         private static bool SpectrumsEqual(Spectrum spectrum, REMData remData)
         {
-            var arg = remData?.Data;
+            var remSpectrum = remData?.Data;
             // Two null spectra count as equal. Exactly one null counts as different.
-            var bothNull = spectrum == null && arg == null;
-            var bothNotNull = spectrum != null && arg != null;
-            return bothNull || bothNotNull && spectrum.Equals(arg);
+            var bothNull = spectrum == null && remSpectrum == null;
+            var bothNotNull = spectrum != null && remSpectrum != null;
+            return bothNull || bothNotNull && spectrum.Equals(remSpectrum);
         }
 
         private static Spectrum EmptySpectrum()
