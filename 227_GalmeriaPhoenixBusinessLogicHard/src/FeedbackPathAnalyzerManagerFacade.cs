@@ -92,16 +92,16 @@ public class FeedbackPathAnalyzerManagerFacade : IFeedbackPathAnalyzerManagerFac
 
 	public void FeedbackPathMeasured(string sessionId, string port, MeasurementResult result, int remainingTime)
 	{
-		string text = System.FormattableString.Invariant($"HAL callback: event->IFeedbackPathAnalyzerCallbacks.{"FeedbackPathMeasured"}, mediumConnectionId->{sessionId}, port->{port}, remainingTime->{remainingTime}");
-		this.Log().Info(text);
+		string logMessage = System.FormattableString.Invariant($"HAL callback: event->IFeedbackPathAnalyzerCallbacks.{"FeedbackPathMeasured"}, mediumConnectionId->{sessionId}, port->{port}, remainingTime->{remainingTime}");
+		this.Log().Info(logMessage);
 		// Assumes StartMeasurement ran first; before that blCallbackFacade is null.
 		blCallbackFacade.FeedbackPathMeasured(sessionId, port, result, remainingTime);
 	}
 
 	public void StatusChanged(string sessionId, MeasurementStatus status, int remainingTime)
 	{
-		string text = System.FormattableString.Invariant($"HAL callback: event->IFeedbackPathAnalyzerCallbacks.{"StatusChanged"}, mediumConnectionId->{sessionId}, status->{status}, remainingTime->{remainingTime}");
-		this.Log().Info(text);
+		string logMessage = System.FormattableString.Invariant($"HAL callback: event->IFeedbackPathAnalyzerCallbacks.{"StatusChanged"}, mediumConnectionId->{sessionId}, status->{status}, remainingTime->{remainingTime}");
+		this.Log().Info(logMessage);
 		blCallbackFacade.StatusChanged(sessionId, status, remainingTime);
 	}
 }
