@@ -352,33 +352,33 @@ public sealed partial class UnsignedDouble :
     }
 
     /// <summary>
-    /// A failed parse leaves num at 0, so result is Zero and false is returned; a negative input
+    /// A failed parse leaves parsedValue at 0, so result is Zero and false is returned; a negative input
     /// also gives Zero and false.
     /// </summary>
     public static bool TryParse(string? s, IFormatProvider? provider, out UnsignedDouble result)
     {
-        bool resultBool = double.TryParse(s, provider, out double num);
-        if (num < MinValue._value)
+        bool isParsed = double.TryParse(s, provider, out double parsedValue);
+        if (parsedValue < MinValue._value)
         {
             result = Zero;
             return false;
         }
 
-        result = new UnsignedDouble(num);
-        return resultBool;
+        result = new UnsignedDouble(parsedValue);
+        return isParsed;
     }
 
     public static bool TryParse(ReadOnlySpan<char> s, IFormatProvider? provider, out UnsignedDouble result)
     {
-        bool resultBool = double.TryParse(s, provider, out double num);
-        if (num < MinValue._value)
+        bool isParsed = double.TryParse(s, provider, out double parsedValue);
+        if (parsedValue < MinValue._value)
         {
             result = Zero;
             return false;
         }
 
-        result = new UnsignedDouble(num);
-        return resultBool;
+        result = new UnsignedDouble(parsedValue);
+        return isParsed;
     }
 
     public static bool TryParse(
@@ -387,15 +387,15 @@ public sealed partial class UnsignedDouble :
         IFormatProvider? provider,
         out UnsignedDouble result)
     {
-        bool resultBool = double.TryParse(s, style, provider, out double num);
-        if (num < MinValue._value)
+        bool isParsed = double.TryParse(s, style, provider, out double parsedValue);
+        if (parsedValue < MinValue._value)
         {
             result = MinValue;
             return false;
         }
 
-        result = new UnsignedDouble(num);
-        return resultBool;
+        result = new UnsignedDouble(parsedValue);
+        return isParsed;
     }
 
     public static bool TryParse(
@@ -404,15 +404,15 @@ public sealed partial class UnsignedDouble :
         IFormatProvider? provider,
         out UnsignedDouble result)
     {
-        bool resultBool = double.TryParse(s, style, provider, out double num);
-        if (num < MinValue._value)
+        bool isParsed = double.TryParse(s, style, provider, out double parsedValue);
+        if (parsedValue < MinValue._value)
         {
             result = MinValue;
             return false;
         }
 
-        result = new UnsignedDouble(num);
-        return resultBool;
+        result = new UnsignedDouble(parsedValue);
+        return isParsed;
     }
 
     public static bool TryConvertToChecked<TOther>(UnsignedDouble value, out TOther result) where TOther : INumberBase<TOther>
