@@ -82,7 +82,7 @@ internal sealed partial class SessionManager : ISessionManager
             // succeeds without side effects. The TerminatedSessionMode arm comes before the "any
             // mode to Terminated" arm, so once terminated, every later request returns false. Any
             // pair not listed is logged and refused.
-            bool flag = CurrentSessionMode switch
+            bool isModeChanged = CurrentSessionMode switch
             {
                 _ when sessionMode.Equals(CurrentSessionMode) => true,
                 EmptySessionMode _ when sessionMode is IdleSessionMode => await OpenLocalSession(),
@@ -107,7 +107,7 @@ internal sealed partial class SessionManager : ISessionManager
             // The mode is stored only when the handler reports success. On failure the old mode
             // stays current, even if the handler has already stopped services or disconnected
             // instruments.
-            if (flag)
+            if (isModeChanged)
             {
                 CurrentSessionMode = sessionMode;
                 _logger.LogOperationSucceeded();
@@ -116,7 +116,7 @@ internal sealed partial class SessionManager : ISessionManager
             {
                 _logger.LogOperationFailed("Failed to change state from " + CurrentSessionMode.GetType().Name + " to " + sessionMode.GetType().Name);
             }
-            return flag;
+            return isModeChanged;
         }
         finally
         {
