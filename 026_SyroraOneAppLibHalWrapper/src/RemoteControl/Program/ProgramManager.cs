@@ -130,10 +130,10 @@ public sealed class ProgramManager : IProgramManager, IRefreshProgramManager
 
     private static ActivePrograms RetrieveActivePrograms((ProgramState, IReadOnlyList<HearingAidProgram>) data)
     {
-        var current = data.Item2.FirstOrDefault(p => p.Id == data.Item1.ProgramData.Left);
-        var current2 = data.Item2.FirstOrDefault(p => p.Id == data.Item1.ProgramData.Right);
+        var leftProgram = data.Item2.FirstOrDefault(p => p.Id == data.Item1.ProgramData.Left);
+        var rightProgram = data.Item2.FirstOrDefault(p => p.Id == data.Item1.ProgramData.Right);
 
-        return new(current, current2, data.Item1.LastUpdatedSide);
+        return new(leftProgram, rightProgram, data.Item1.LastUpdatedSide);
     }
 
     private async Task RefreshCurrentProgram()

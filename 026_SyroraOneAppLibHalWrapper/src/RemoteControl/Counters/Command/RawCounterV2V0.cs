@@ -138,11 +138,11 @@ namespace Syrora.OneApp.Lib.Hal.Wrapper.RemoteControl.Counters.Command
             // program only.
             if (dictionary[key] is not IDictionary<string, object> programDictionary) return null;
 
-            var program1 = programDictionary[CountersKeys.InputLevelKeys.LevelLow] as uint?;
-            var program2 = programDictionary[CountersKeys.InputLevelKeys.LevelMedium] as uint?;
-            var program3 = programDictionary[CountersKeys.InputLevelKeys.LevelHigh] as uint?;
+            var levelLow = programDictionary[CountersKeys.InputLevelKeys.LevelLow] as uint?;
+            var levelMedium = programDictionary[CountersKeys.InputLevelKeys.LevelMedium] as uint?;
+            var levelHigh = programDictionary[CountersKeys.InputLevelKeys.LevelHigh] as uint?;
 
-            return new ProgramValue(program1, program2, program3);
+            return new ProgramValue(levelLow, levelMedium, levelHigh);
         }
 
         private StreamingUsage? GetStreamingUsage()
