@@ -438,14 +438,14 @@ namespace Syrora.MpConfig.PackageUpdates
             // Union also removes duplicates through PackageResult equality. Entries skipped as
             // already up to date are reported as Available with PackageInstalled false, after the
             // results of packages that were installed or attempted.
-            var results2 = installResults.Union(packages.Except(packagesToUpdate).Select(p => new PackageResult
+            var allResults = installResults.Union(packages.Except(packagesToUpdate).Select(p => new PackageResult
             {
                 Package = p.packageInfo.ToPackageDescription(),
                 Status = PackageAvailabilityStatus.Available,
                 PackageInstalled = false
             }));
 
-            packageInstallationResult.Result = results2.ToArray();
+            packageInstallationResult.Result = allResults.ToArray();
 
             if (packagesToUpdate.Any())
             {
