@@ -79,8 +79,8 @@ namespace Gallavia.FittingSimulator
             {
                 // Random.Next excludes the upper bound, so each level is an integer from 20 to 59;
                 // the loop runs 0..12 inclusive, giving 13 levels per ear.
-                levelsL.Add(((int)rnd.Next(min, max)).ToString(culture));
-                levelsR.Add(((int)rnd.Next(min, max)).ToString(culture));
+                levelsL.Add(rnd.Next(min, max).ToString(culture));
+                levelsR.Add(rnd.Next(min, max).ToString(culture));
             }
             List<Gallavia.Audiometry.IPoint> pointsL;
             List<Gallavia.Audiometry.IPoint> pointsR;
@@ -224,7 +224,7 @@ namespace Gallavia.FittingSimulator
             // levels fall from 40 to 59.
             for (int i = 0; i <= nFrequencies; i++)
             {
-                levels.Add(((int)rnd.Next(aRandomMinL - 10, aRandomMinL + 10)).ToString(culture));
+                levels.Add(rnd.Next(aRandomMinL - 10, aRandomMinL + 10).ToString(culture));
             }
 
             Gallavia.Audiometry.ICurve level1L = Gallavia.Audiometry.Audiogram.fromLevelStrings(levels);
@@ -237,7 +237,7 @@ namespace Gallavia.FittingSimulator
 
             for (int i = 0; i <= nFrequencies; i++)
             {
-                levels.Add(((int)rnd.Next(aRandomMinR - 10, aRandomMinR + 10)).ToString(culture));
+                levels.Add(rnd.Next(aRandomMinR - 10, aRandomMinR + 10).ToString(culture));
             }
 
             Gallavia.Audiometry.ICurve level1R = Gallavia.Audiometry.Audiogram.fromLevelStrings(levels);
@@ -252,7 +252,7 @@ namespace Gallavia.FittingSimulator
 
             for (int i = 0; i <= nFrequencies; i++)
             {
-                levels.Add(((int)rnd.Next(random2KL - 10, random2KL + 10)).ToString(culture));
+                levels.Add(rnd.Next(random2KL - 10, random2KL + 10).ToString(culture));
             }
 
             Gallavia.Audiometry.ICurve level1L2K = Gallavia.Audiometry.Audiogram.fromLevelStrings(levels);
@@ -264,7 +264,7 @@ namespace Gallavia.FittingSimulator
 
             for (int i = 0; i <= nFrequencies; i++)
             {
-                levels.Add(((int)rnd.Next(aRandomRecdMax - 10, aRandomRecdMax + 10)).ToString(culture));
+                levels.Add(rnd.Next(aRandomRecdMax - 10, aRandomRecdMax + 10).ToString(culture));
             }
 
             Gallavia.Audiometry.ICurve level1enearL = Gallavia.Audiometry.Audiogram.fromLevelStrings(levels);
@@ -276,7 +276,7 @@ namespace Gallavia.FittingSimulator
 
             for (int i = 0; i <= nFrequencies; i++)
             {
-                levels.Add(((int)rnd.Next(aRandomRecdMax - 10, aRandomRecdMax + 10)).ToString(culture));
+                levels.Add(rnd.Next(aRandomRecdMax - 10, aRandomRecdMax + 10).ToString(culture));
             }
 
             Gallavia.Audiometry.ICurve level1enearR = Gallavia.Audiometry.Audiogram.fromLevelStrings(levels);
@@ -286,7 +286,7 @@ namespace Gallavia.FittingSimulator
             levels = new List<string>();
             for (int i = 0; i <= nFrequencies; i++)
             {
-                levels.Add(((int)randomGain).ToString(culture));
+                levels.Add(randomGain.ToString(culture));
             }
 
             Gallavia.Audiometry.ICurve level1FitGain = Gallavia.Audiometry.Audiogram.fromLevelStrings(levels);
@@ -300,7 +300,7 @@ namespace Gallavia.FittingSimulator
 
             for (int i = 0; i <= nFrequencies; i++)
             {
-                levels.Add(((int)rnd.Next(random - 10, random + 10)).ToString(culture));
+                levels.Add(rnd.Next(random - 10, random + 10).ToString(culture));
             }
 
             List<Gallavia.Audiometry.IPoint> points = null;
@@ -327,7 +327,7 @@ namespace Gallavia.FittingSimulator
 
             for (int i = 0; i <= nFrequencies; i++)
             {
-                levels.Add(((int)rnd.Next(aRandomMin - 10, aRandomMin + 10)).ToString(culture));
+                levels.Add(rnd.Next(aRandomMin - 10, aRandomMin + 10).ToString(culture));
             }
 
             Gallavia.Audiometry.ICurve levelL = Gallavia.Audiometry.Audiogram.fromLevelStrings(levels);
@@ -340,7 +340,7 @@ namespace Gallavia.FittingSimulator
 
             for (int i = 0; i <= nFrequencies; i++)
             {
-                levels.Add(((int)rnd.Next(aRandomMinFitR - 10, aRandomMinFitR + 10)).ToString(culture));
+                levels.Add(rnd.Next(aRandomMinFitR - 10, aRandomMinFitR + 10).ToString(culture));
             }
 
             Gallavia.Audiometry.ICurve levelR = Gallavia.Audiometry.Audiogram.fromLevelStrings(levels);
@@ -354,7 +354,7 @@ namespace Gallavia.FittingSimulator
 
             for (int i = 0; i <= nFrequencies; i++)
             {
-                levels.Add(((int)rnd.Next(random2KFitL - 10, random2KFitL + 10)).ToString(culture));
+                levels.Add(rnd.Next(random2KFitL - 10, random2KFitL + 10).ToString(culture));
             }
 
             Gallavia.Audiometry.ICurve levelL2K = Gallavia.Audiometry.Audiogram.fromLevelStrings(levels);
@@ -366,7 +366,7 @@ namespace Gallavia.FittingSimulator
 
             for (int i = 0; i <= nFrequencies; i++)
             {
-                levels.Add(((int)rnd.Next(aRandomRecdMaxFit - 10, aRandomRecdMaxFit + 10)).ToString(culture));
+                levels.Add(rnd.Next(aRandomRecdMaxFit - 10, aRandomRecdMaxFit + 10).ToString(culture));
             }
 
             Gallavia.Audiometry.ICurve levelenearL = Gallavia.Audiometry.Audiogram.fromLevelStrings(levels);
@@ -378,7 +378,7 @@ namespace Gallavia.FittingSimulator
 
             for (int i = 0; i <= nFrequencies; i++)
             {
-                levels.Add(((int)rnd.Next(aRandomRecdMax - 10, aRandomRecdMax + 10)).ToString(culture));
+                levels.Add(rnd.Next(aRandomRecdMax - 10, aRandomRecdMax + 10).ToString(culture));
             }
 
             Gallavia.Audiometry.ICurve levelenearR = Gallavia.Audiometry.Audiogram.fromLevelStrings(levels);
@@ -390,7 +390,7 @@ namespace Gallavia.FittingSimulator
 
             for (int i = 0; i <= nFrequencies; i++)
             {
-                levels.Add(((int)randomGain).ToString(culture));
+                levels.Add(randomGain.ToString(culture));
             }
 
 
@@ -409,7 +409,7 @@ namespace Gallavia.FittingSimulator
 
             for (int i = 0; i <= nFrequencies; i++)
             {
-                levels.Add(((int)rnd.Next(aRandomRecdMax2 - 10, aRandomRecdMax2 + 10)).ToString(culture));
+                levels.Add(rnd.Next(aRandomRecdMax2 - 10, aRandomRecdMax2 + 10).ToString(culture));
             }
             List<Gallavia.Audiometry.IPoint> points2 = null;
             if (menu2.key == "wrecd")
