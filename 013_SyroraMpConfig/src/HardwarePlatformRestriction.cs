@@ -27,8 +27,7 @@ namespace Syrora.MpConfig
             var p = (HardwarePlatformRestriction)obj;
             // The comparison is order-sensitive: the same variants in a different order are not
             // equal. Both arrays must be non-null, because SequenceEqual throws on a null source.
-            var val = this.IllegalCombination.SequenceEqual(p.IllegalCombination);
-            return val;
+            return this.IllegalCombination.SequenceEqual(p.IllegalCombination);
         }
 
         /// <inheritdoc/>

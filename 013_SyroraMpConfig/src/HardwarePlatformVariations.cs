@@ -28,8 +28,7 @@ namespace Syrora.MpConfig
             var p = (HardwarePlatformVariations)obj;
             // Both arrays are compared element by element in order. Each pair of elements is
             // compared through its own Equals.
-            var val = this.AvailableVariations.SequenceEqual(p.AvailableVariations) && this.HardwarePlatformRestrictions.SequenceEqual(p.HardwarePlatformRestrictions);
-            return val;
+            return this.AvailableVariations.SequenceEqual(p.AvailableVariations) && this.HardwarePlatformRestrictions.SequenceEqual(p.HardwarePlatformRestrictions);
         }
 
         /// <inheritdoc/>
