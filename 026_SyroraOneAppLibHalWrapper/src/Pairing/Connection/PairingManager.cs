@@ -41,8 +41,7 @@ internal sealed class PairingManager(
 
     public async Task<InstrumentsGroup> DetectHearingInstrumentsAsync(CancellationToken cancellationToken)
     {
-        var result = await pairingStrategy.DetectInstrumentsAsync(cancellationToken);
-        return result;
+        return await pairingStrategy.DetectInstrumentsAsync(cancellationToken);
     }
 
     /// <summary>

@@ -52,8 +52,7 @@ public sealed class MediumProvider : IMediumProvider
             await _mediumDetectionManager.DetectMediumsAsync(_sessionStateTracker.CurrentState.SessionId,
                 DetectionScanMethod.MfD, [mediumName]);
             cancellationToken.ThrowIfCancellationRequested();
-            var result = await tcs.Task;
-            return result;
+            return await tcs.Task;
         }
         catch (OperationCanceledException)
         {
