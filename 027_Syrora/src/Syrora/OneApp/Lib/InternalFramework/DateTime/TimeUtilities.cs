@@ -63,8 +63,7 @@ public static class TimeUtilities
         // (7+0-1)%7 = 6.
         int dayOfWeekDistanceToFirstDayOfWeek = (7 + (int)date.DayOfWeek - firstDayNumber) % 7;
         // Date drops the time of day, while the original offset is kept.
-        var result = new DateTimeOffset(date.AddDays(dayOfWeekDistanceToFirstDayOfWeek * -1).Date, date.Offset);
-        return result;
+        return new DateTimeOffset(date.AddDays(dayOfWeekDistanceToFirstDayOfWeek * -1).Date, date.Offset);
     }
 
     /// <summary>
@@ -78,8 +77,7 @@ public static class TimeUtilities
         // Same formula as the DateTimeOffset overload, e.g. Sunday with Monday first steps back 6
         // days.
         int dayOfWeekDistanceToFirstDayOfWeek = (7 + (int)date.DayOfWeek - firstDayNumber) % 7;
-        DateOnly result = date.AddDays(dayOfWeekDistanceToFirstDayOfWeek * -1);
-        return result;
+        return date.AddDays(dayOfWeekDistanceToFirstDayOfWeek * -1);
     }
 
     /// <summary>The first day of the week containing <paramref name="date"/>, as the culture starts its weeks.</summary>
