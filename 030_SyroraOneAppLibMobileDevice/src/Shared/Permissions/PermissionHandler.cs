@@ -48,7 +48,6 @@ public sealed class PermissionHandler(
 
         // The system prompt is requested on the main thread, since the request needs the UI
         // thread.
-        var result = await MainThread.InvokeOnMainThreadAsync(Microsoft.Maui.ApplicationModel.Permissions.RequestAsync<T>);
-        return result;
+        return await MainThread.InvokeOnMainThreadAsync(Microsoft.Maui.ApplicationModel.Permissions.RequestAsync<T>);
     }
 }
