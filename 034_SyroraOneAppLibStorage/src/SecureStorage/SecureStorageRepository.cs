@@ -28,11 +28,10 @@ internal sealed class SecureStorageRepository(ISecureStorageWrapper secureStorag
         }
         // A missing, empty or whitespace value gives default(T) instead of a parse error. For
         // example, int gives 0 and a class gives null.
-        T result = 
+        return
             !string.IsNullOrWhiteSpace(storedValue)
             ? JsonSerializer.Deserialize<T>(storedValue, jsonSerializerOptions)
             : default;
-        return result;
     }
 
     public async Task<string> GetRawValueByKeyAsync(string key)
