@@ -63,18 +63,18 @@ namespace Galmeria.Phoenix.BusinessLogic.Legalizer
             {
                 throw new ArgumentNullException("gain");
             }
-            bool flag = true;
+            bool lowerPeaksNext = true;
             while (gain.Max() - gain.Min() > maxGainDeviation)
             {
-                if (flag)
+                if (lowerPeaksNext)
                 {
                     gain.FindAllIndexes(gain.Max()).ForEach(i => gain[i]--);
-                    flag = false;
+                    lowerPeaksNext = false;
                 }
                 else
                 {
                     gain.FindAllIndexes(gain.Min()).ForEach(i => gain[i]++);
-                    flag = true;
+                    lowerPeaksNext = true;
                 }
             }
             return gain;
@@ -86,18 +86,18 @@ namespace Galmeria.Phoenix.BusinessLogic.Legalizer
             {
                 throw new ArgumentNullException("gain");
             }
-            // array starts as the same instance as gain but is replaced by new arrays, so
+            // referenceCurve starts as the same instance as gain but is replaced by new arrays, so
             // smoothing never writes into gain.
-            double[] array = gain;
+            double[] referenceCurve = gain;
             DoubleComparer doubleComparer = new(8);
             // Smooths repeatedly until no neighbour step in the reference curve is larger than
             // DeltaGain. The reference curve only decides which band of an offending pair gets
             // moved.
             do
             {
-                array = CalculateReferenceCurve(array).ToArray();
+                referenceCurve = CalculateReferenceCurve(referenceCurve).ToArray();
             }
-            while (!ReferenceCurveLegal(array, GainLimits.DeltaGain));
+            while (!ReferenceCurveLegal(referenceCurve, GainLimits.DeltaGain));
 
             while (true)
             {
@@ -126,27 +126,27 @@ namespace Galmeria.Phoenix.BusinessLogic.Legalizer
                     Index = v.Index
                 }).ToArray().Max();
                 int index = invalidSlopes.First((ValueIndex v) => doubleComparer.Equals(v.Value, valueIndex.Value)).Index;
-                ValueIndex[] array2 = new ValueIndex[2]
+                ValueIndex[] pairOffsets = new ValueIndex[2]
                 {
                     new ValueIndex
                     {
-                        Value = gain[index] - array[index],
+                        Value = gain[index] - referenceCurve[index],
                         Index = index
                     },
                     new ValueIndex
                     {
-                        Value = gain[index + 1] - array[index + 1],
+                        Value = gain[index + 1] - referenceCurve[index + 1],
                         Index = index + 1
                     }
                 };
                 // Moves the band of the pair that sits farther from the reference curve, one dB
                 // toward it.
-                int maxIndex = array2.Max((ValueIndex v) => new ValueIndex
+                int maxIndex = pairOffsets.Max((ValueIndex v) => new ValueIndex
                 {
                     Value = Math.Abs(v.Value),
                     Index = v.Index
                 }).Index;
-                int p = Math.Sign(array2.Where((ValueIndex n) => n.Index == maxIndex).Select((ValueIndex n) => n.Value)
+                int p = Math.Sign(pairOffsets.Where((ValueIndex n) => n.Index == maxIndex).Select((ValueIndex n) => n.Value)
                     .Single());
                 gain[maxIndex] -= 1.0 * p;
                 // If the step would take that band below its minimum, it is held at the minimum
@@ -154,14 +154,14 @@ namespace Galmeria.Phoenix.BusinessLogic.Legalizer
                 if (p > 0 && gain[maxIndex] < MinimumGainLimit[maxIndex])
                 {
                     gain[maxIndex] = MinimumGainLimit[maxIndex];
-                    ValueIndex valueIndex2 = array2.Where((ValueIndex n) => n.Index != maxIndex).Single();
-                    gain[valueIndex2.Index]++;
+                    ValueIndex otherBand = pairOffsets.Where((ValueIndex n) => n.Index != maxIndex).Single();
+                    gain[otherBand.Index]++;
                 }
                 else if (p < 0 && gain[maxIndex] > MaximumGainLimit[maxIndex])
                 {
                     gain[maxIndex] = MaximumGainLimit[maxIndex];
-                    ValueIndex valueIndex3 = array2.Where((ValueIndex n) => n.Index != maxIndex).Single();
-                    gain[valueIndex3.Index]--;
+                    ValueIndex otherBand = pairOffsets.Where((ValueIndex n) => n.Index != maxIndex).Single();
+                    gain[otherBand.Index]--;
                 }
 
                 // The clamp runs after every step so no adjustment can leave the limits.
@@ -179,13 +179,13 @@ namespace Galmeria.Phoenix.BusinessLogic.Legalizer
         /// </summary>
         private static IEnumerable<double> CalculateReferenceCurve(IList<double> gain)
         {
-            List<int> list = new List<int>(Enumerable.Repeat(0, 2));
-            list.AddRange(Enumerable.Range(0, gain.Count - 4));
-            list.AddRange(Enumerable.Repeat(gain.Count - 4 - 1, 2));
+            List<int> windowStarts = new List<int>(Enumerable.Repeat(0, 2));
+            windowStarts.AddRange(Enumerable.Range(0, gain.Count - 4));
+            windowStarts.AddRange(Enumerable.Repeat(gain.Count - 4 - 1, 2));
             double[][] sinx = DoubleMatrixExtensions.Create(5, gain.Count, 0.0);
             for (int i = 0; i < 5; i++)
             {
-                sinx[i] = list.Select((int v) => gain[v + i]).ToArray();
+                sinx[i] = windowStarts.Select((int v) => gain[v + i]).ToArray();
             }
             for (int i = 0; i < sinx.ColumnCount(); i++)
             {

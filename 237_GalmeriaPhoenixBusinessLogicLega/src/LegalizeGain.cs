@@ -60,13 +60,13 @@ namespace Galmeria.Phoenix.BusinessLogic.Legalizer
             // The ratio is taken from the lower of the two levels, so the segment between them
             // uses one ratio whichever direction the pass runs.
             double compressionRatio = compressionRatios[Math.Min(level, nextLevel)];
-            double[] array = new double[Kneepoints[level].Length];
-            for (int i = 0; i < array.Length; i++)
+            double[] gainAtLevel = new double[Kneepoints[level].Length];
+            for (int i = 0; i < gainAtLevel.Length; i++)
             {
-                double num = Kneepoints[level][i] - Kneepoints[nextLevel][i];
-                array[i] = num / compressionRatio - num + gainMap[nextLevel][i];
+                double kneepointRise = Kneepoints[level][i] - Kneepoints[nextLevel][i];
+                gainAtLevel[i] = kneepointRise / compressionRatio - kneepointRise + gainMap[nextLevel][i];
             }
-            return array;
+            return gainAtLevel;
         }
 
         /// <summary>
@@ -80,10 +80,10 @@ namespace Galmeria.Phoenix.BusinessLogic.Legalizer
                 MinimumGainLimit[i + 1] = Math.Max(MinimumGainLimit[i + 1], MinimumGainLimit[i] - GainLimits.DeltaGain[i]);
                 MaximumGainLimit[i + 1] = Math.Min(MaximumGainLimit[i + 1], MaximumGainLimit[i] + GainLimits.DeltaGain[i]);
             }
-            for (int num = MinimumGainLimit.Length - 1; num > 0; num--)
+            for (int i = MinimumGainLimit.Length - 1; i > 0; i--)
             {
-                MinimumGainLimit[num - 1] = Math.Max(MinimumGainLimit[num - 1], MinimumGainLimit[num] - GainLimits.DeltaGain[num - 1]);
-                MaximumGainLimit[num - 1] = Math.Min(MaximumGainLimit[num - 1], MaximumGainLimit[num] + GainLimits.DeltaGain[num - 1]);
+                MinimumGainLimit[i - 1] = Math.Max(MinimumGainLimit[i - 1], MinimumGainLimit[i] - GainLimits.DeltaGain[i - 1]);
+                MaximumGainLimit[i - 1] = Math.Min(MaximumGainLimit[i - 1], MaximumGainLimit[i] + GainLimits.DeltaGain[i - 1]);
             }
         }
 
@@ -130,22 +130,22 @@ namespace Galmeria.Phoenix.BusinessLogic.Legalizer
                         // Soft minimum carried up to the moderate kneepoint at the maximum
                         // compression ratio, so a minimum gain at the soft level still gives a
                         // legal ratio.
-                        double[] array = distanceSoftModerate.Select((double dist, int i) => dist / GainLimits.MaximumCompressionRatio[0] - distanceSoftModerate[i] + GainLimits.MinimumGainSoft[i]).ToArray();
-                        MinimumGainLimit = array.Zip(GainLimits.MinimumGain, Math.Max).ToArray();
+                        double[] carriedMinimum = distanceSoftModerate.Select((double dist, int i) => dist / GainLimits.MaximumCompressionRatio[0] - distanceSoftModerate[i] + GainLimits.MinimumGainSoft[i]).ToArray();
+                        MinimumGainLimit = carriedMinimum.Zip(GainLimits.MinimumGain, Math.Max).ToArray();
                         break;
                     }
                 default:
                     {
-                        double[] array = new double[Kneepoints[0].Count()];
+                        double[] carriedMinimum = new double[Kneepoints[0].Count()];
                         // The same carry summed over every segment below this level; only the
                         // first band's maximum ratio is used for all of them.
                         for (int k = 0; k < level; k++)
                         {
                             double[] levelDistance = Kneepoints[k + 1].Zip(Kneepoints[k], (double lvl1, double lvl0) => lvl1 - lvl0).ToArray();
-                            array = levelDistance.Select((double dist, int i) => array[i] + (dist / GainLimits.MaximumCompressionRatio[0] - levelDistance[i])).ToArray();
+                            carriedMinimum = levelDistance.Select((double dist, int i) => carriedMinimum[i] + (dist / GainLimits.MaximumCompressionRatio[0] - levelDistance[i])).ToArray();
                         }
-                        array = array.Zip(GainLimits.MinimumGainSoft, (double d, double d1) => d + d1).ToArray();
-                        MinimumGainLimit = array.Zip(GainLimits.MinimumGain, Math.Max).ToArray();
+                        carriedMinimum = carriedMinimum.Zip(GainLimits.MinimumGainSoft, (double d, double d1) => d + d1).ToArray();
+                        MinimumGainLimit = carriedMinimum.Zip(GainLimits.MinimumGain, Math.Max).ToArray();
                         break;
                     }
             }

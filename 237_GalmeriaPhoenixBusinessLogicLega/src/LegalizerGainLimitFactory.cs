@@ -32,16 +32,16 @@ namespace Galmeria.Phoenix.BusinessLogic.Legalizer
             int nrOfInterfaceBands = legalizerConfiguration.GainMPOInterfaceCenterFrequencies.Length;
             // One array instance serves as both MinimumGain and MinimumGainSoft; the rounding in
             // LegalizeLimit replaces them with separate arrays before either is altered.
-            double[] array = GetMinimumGain(instrumentId, nrOfInterfaceBands);
+            double[] minimumGain = GetMinimumGain(instrumentId, nrOfInterfaceBands);
             LegalizerGainLimits legalizerGainLimits = new()
             {
                 MaximumGain = GetMaximumGain(instrumentId, program, useFeedbackLimitAsMaxLimit, prescribedFeedbackLimit, recdd, antiFeedbackOn, antiFeedbackMode, antiFeedbackConfiguration, feedbackLimitFor0DbLoopGain, isFeedbackLimitMeasured, legalizerConfiguration).Round(MidpointRounding.AwayFromZero),
-                MinimumGain = array,
+                MinimumGain = minimumGain,
                 DeltaGain = (instrumentId.HasOpenDomeAcoustics() || instrumentId.Earpiece().Equals("HIPC.Earpiece.None")) ? legalizerConstants.GetConstant<double[]>("DeltaGRiteDome", nrOfInterfaceBands) : legalizerConstants.GetConstant<double[]>("DeltaG", nrOfInterfaceBands),
                 MaximumCompressionRatio = legalizerConstants.GetConstant<double[]>("CR_MAX", nrOfInterfaceBands),
                 MinimumCompressionRatio = legalizerConstants.GetConstant<double[]>("CR_MIN", nrOfInterfaceBands),
                 MaximumGainRange = legalizerConstants.GetConstant<double>("MaxGainDev", nrOfInterfaceBands),
-                MinimumGainSoft = array
+                MinimumGainSoft = minimumGain
             };
             return LegalizeLimit(legalizerGainLimits);
         }
@@ -114,14 +114,14 @@ namespace Galmeria.Phoenix.BusinessLogic.Legalizer
         private double GetMinStIGSoft(HipcConfiguration instrumentId)
         {
             // A device with no type is treated as the HI type when looking up the constant.
-            string text = instrumentId.HearingDeviceType() ?? "HIPC.HearingDeviceType.HI";
+            string hearingDeviceType = instrumentId.HearingDeviceType() ?? "HIPC.HearingDeviceType.HI";
             HearingDeviceConfiguration hearingDeviceConfiguration = instrumentId.ToHearingDeviceConfiguration();
             SelectionGate[] values = new SelectionGate[1]
             {
                 new SelectionGateString
                 {
                     Name = "HIPC.HearingDeviceType",
-                    Value = text
+                    Value = hearingDeviceType
                 }
             };
             // The product-specific constant is preferred; the platform constant is used when it is
