@@ -63,9 +63,9 @@ namespace Galmeria.Phoenix.BusinessLogic.InstrumentSelectionManager.Cros
 			var session = sessionStorage.Value.GetSessionForRead(fittingSessionId);
 			// Both sides are always queried; the overload reports true when either ear has
 			// reception.
-			var val1 = crosEngine.Value.GetCROSReception(session, StrictSide.Left);
-			var val2 = crosEngine.Value.GetCROSReception(session, StrictSide.Right);
-			return val1 || val2;
+			var leftReception = crosEngine.Value.GetCROSReception(session, StrictSide.Left);
+			var rightReception = crosEngine.Value.GetCROSReception(session, StrictSide.Right);
+			return leftReception || rightReception;
 		}
 
 		/// <summary>
