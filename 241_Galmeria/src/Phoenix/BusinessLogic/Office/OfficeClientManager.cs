@@ -116,23 +116,23 @@ public class OfficeClientManager : IOfficeClientManager, ILoggable
         var list = new List<OfficeClientSummary>();
         var clientManager = oasConnectionManager.GetConnection(connection).DataProvider.GetClientManager();
         var i = 0;
-        var num = 0;
+        var loadedCount = 0;
         foreach (var oasClientId in clientManager.GetClientIds())
         {
             // A count of 0 or less returns an empty array, but the loop still walks every id
-            // because num never equals a negative count.
-            if (i >= startIndex && num < count)
+            // because loadedCount never equals a negative count.
+            if (i >= startIndex && loadedCount < count)
             {
                 var clientId = officeConvert.ToClientId(connection, oasClientId);
                 var clientSummary = clientManager.LoadClientSummary(oasClientId);
                 var summary = OfficeConvert.ToClientSummaryWithoutSessionInfo(clientId, clientSummary);
                 summary.Index = i;
-                num += 1;
+                loadedCount += 1;
                 list.Add(summary);
             }
 
             // Stops reading ids as soon as the page is full so the rest are not loaded.
-            if (num == count)
+            if (loadedCount == count)
             {
                 break;
             }
@@ -544,16 +544,16 @@ public class OfficeClientManager : IOfficeClientManager, ILoggable
             allClients = clientSummaries;
         }
 
-        var num = 0;
+        var matchIndex = 0;
         var total = 0;
         var filteredClients = new List<OfficeClientSummary>();
 
         foreach (var clientSummary in allClients.Where(comparer.Matches))
         {
             // Paging counts only clients that pass the filter.
-            if (num >= startIndex && total < count)
+            if (matchIndex >= startIndex && total < count)
             {
-                clientSummary.Index = num;
+                clientSummary.Index = matchIndex;
                 total += 1;
                 filteredClients.Add(clientSummary);
             }
@@ -563,7 +563,7 @@ public class OfficeClientManager : IOfficeClientManager, ILoggable
                 break;
             }
 
-            num += 1;
+            matchIndex += 1;
         }
 
         return filteredClients.ToArray();
