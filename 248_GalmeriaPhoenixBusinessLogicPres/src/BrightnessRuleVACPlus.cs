@@ -56,10 +56,10 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
         {
             var hasProperty = queryVariabilityModelUtility.ExistsVariation(variabilityModel, instrumentId, program, "PTM.BrightnessPrescription");
             string property = variabilityModel.GetProperty(instrumentId.ToHearingDeviceConfiguration(), program.ProgramTemplate, "PTM.BrightnessPrescription");
-            PTMProperty flag = property?.GetProperty() ?? PTMProperty.None;
+            PTMProperty brightnessProperty = property?.GetProperty() ?? PTMProperty.None;
             // A product with no PTM.BrightnessPrescription variation falls back to the patient
             // rule, as does an explicit FollowBrightnessRule.
-            if (!hasProperty || flag == PTMProperty.FollowBrightnessRule)
+            if (!hasProperty || brightnessProperty == PTMProperty.FollowBrightnessRule)
             {
                 var brightnessRuleOutput = new Dictionary<BrightnessRuleState.PossibleStates, string>
                 {
@@ -72,7 +72,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
                 // Active.
                 return brightnessRuleOutput[state];
             }
-            else if (flag == PTMProperty.FollowP1 || flag == PTMProperty.Inherit)
+            else if (brightnessProperty == PTMProperty.FollowP1 || brightnessProperty == PTMProperty.Inherit)
             {
                 // P1 is the source program, so letting it follow itself would recurse without end.
                 if (program.ProgramId == ProgramId.P1)
@@ -84,7 +84,7 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
                 // Inherit it throws at the check above.
                 return PrescribeBrightness(instrumentId, p1Program, state, null);
             }
-            else if (flag == PTMProperty.SingleValue)
+            else if (brightnessProperty == PTMProperty.SingleValue)
             {
                 var singleValueMap = new Dictionary<string, string>
                 {
