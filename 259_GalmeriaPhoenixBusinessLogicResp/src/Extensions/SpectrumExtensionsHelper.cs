@@ -155,9 +155,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseEngine.Extensions
             // is about 14.77 dB.
             var freqDependentOffsetT24toT3 = spectrum.Frequencies.Select(y => 10 * Math.Log10(y * BW24Factor)).ToArray();
 
-            double[] T24SignalInT3Grid = spectrum.Values.Zip(freqDependentOffsetT24toT3, (array1, array2) => array1 - array2).ToArray();
-
-            return T24SignalInT3Grid;
+            return spectrum.Values.Zip(freqDependentOffsetT24toT3, (level, offset) => level - offset).ToArray();
         }
     }
 }
