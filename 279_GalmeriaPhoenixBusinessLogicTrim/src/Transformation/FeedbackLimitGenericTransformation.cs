@@ -174,8 +174,8 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
             FeedbackLimitGenericTransformation.HandlerForTrimmers handler = (FeedbackLimitGenericTransformation.HandlerForTrimmers)Enum.Parse(typeof(FeedbackLimitGenericTransformation.HandlerForTrimmers), trimmerName);
             if (handler == FeedbackLimitGenericTransformation.HandlerForTrimmers.LimitModifier || handler == FeedbackLimitGenericTransformation.HandlerForTrimmers.AntiFeedbackFMSwitch)
             {
-                double[] num = FeedbackHelper.CalculateFeedbackLimit(this.gainLegalizer, arguments);
-                FeedbackHelper.SetFeedbackLimit(num, arguments);
+                double[] feedbackLimit = FeedbackHelper.CalculateFeedbackLimit(this.gainLegalizer, arguments);
+                FeedbackHelper.SetFeedbackLimit(feedbackLimit, arguments);
             }
             switch (handler)
             {

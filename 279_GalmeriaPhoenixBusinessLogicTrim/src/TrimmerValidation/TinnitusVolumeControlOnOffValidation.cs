@@ -128,7 +128,7 @@ internal class TinnitusVolumeControlOnOffValidation : ITrimmersValidation, ILogg
 
             IEnumerable<TrimmerLocator> filteredLocators = null;
 
-            var flag = false;
+            var volumeControlsDisabled = false;
             // Only the left side's programs are checked for the signal generator.
             if (SignalGeneratorOnAllPrograms(arguments.ProdRegs.HIProdRegs.Left.ProgramUnits))
             {
@@ -148,7 +148,7 @@ internal class TinnitusVolumeControlOnOffValidation : ITrimmersValidation, ILogg
                         // Kept aside and added only after control direction validation has run on
                         // the reduced locator set.
                         filteredLocators = this.volumeControlOnOffValidation.DisableTrimmers(arguments);
-                        flag = true;
+                        volumeControlsDisabled = true;
                     }
                 }
             }
@@ -164,7 +164,7 @@ internal class TinnitusVolumeControlOnOffValidation : ITrimmersValidation, ILogg
             // original locator.
             arguments.TrimmersToValidate = btvcLocators;
             arguments.ValidateVolumeControlValues();
-            if (flag)
+            if (volumeControlsDisabled)
             {
                 filteredLocatorsToDisable.AddRange(filteredLocators);
             }
