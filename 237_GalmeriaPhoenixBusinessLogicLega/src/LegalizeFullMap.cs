@@ -182,14 +182,14 @@ namespace Galmeria.Phoenix.BusinessLogic.Legalizer
             List<int> windowStarts = new List<int>(Enumerable.Repeat(0, 2));
             windowStarts.AddRange(Enumerable.Range(0, gain.Count - 4));
             windowStarts.AddRange(Enumerable.Repeat(gain.Count - 4 - 1, 2));
-            double[][] sinx = DoubleMatrixExtensions.Create(5, gain.Count, 0.0);
+            double[][] windowValues = DoubleMatrixExtensions.Create(5, gain.Count, 0.0);
             for (int i = 0; i < 5; i++)
             {
-                sinx[i] = windowStarts.Select((int v) => gain[v + i]).ToArray();
+                windowValues[i] = windowStarts.Select((int v) => gain[v + i]).ToArray();
             }
-            for (int i = 0; i < sinx.ColumnCount(); i++)
+            for (int i = 0; i < windowValues.ColumnCount(); i++)
             {
-                yield return sinx.GetColumnAverage(i);
+                yield return windowValues.GetColumnAverage(i);
             }
         }
 
