@@ -17,38 +17,36 @@ namespace Galmeria.Office.NhaFileCommonDataAccessor
         /// </summary>
         public int Compare(INoahAction x, INoahAction y)
         {
-            INoahAction item1 = x;
-            INoahAction item2 = y;
             int compareValue = 0;
 
             // The checks are independent and never conflict, because exactly one group relation
             // holds. A lower group gives -1 even when its type rank is higher.
-            if (item1.ActionGroup > item2.ActionGroup)
+            if (x.ActionGroup > y.ActionGroup)
             {
                 compareValue = 1;
             }
 
-            if (item1.ActionGroup == item2.ActionGroup &&
-                NhaFileActionDataItemConverter.ActionTypeSortMaping[item1.DataTypeCode] > NhaFileActionDataItemConverter.ActionTypeSortMaping[item2.DataTypeCode])
+            if (x.ActionGroup == y.ActionGroup &&
+                NhaFileActionDataItemConverter.ActionTypeSortMaping[x.DataTypeCode] > NhaFileActionDataItemConverter.ActionTypeSortMaping[y.DataTypeCode])
             {
                 compareValue = 1;
             }
 
             // Equal group and equal rank give 0, so actions of different types can still tie if
             // their ranks are equal.
-            if (item1.ActionGroup == item2.ActionGroup &&
-                NhaFileActionDataItemConverter.ActionTypeSortMaping[item1.DataTypeCode] == NhaFileActionDataItemConverter.ActionTypeSortMaping[item2.DataTypeCode])
+            if (x.ActionGroup == y.ActionGroup &&
+                NhaFileActionDataItemConverter.ActionTypeSortMaping[x.DataTypeCode] == NhaFileActionDataItemConverter.ActionTypeSortMaping[y.DataTypeCode])
             {
                 compareValue = 0;
             }
 
-            if (item1.ActionGroup < item2.ActionGroup)
+            if (x.ActionGroup < y.ActionGroup)
             {
                 compareValue = -1;
             }
 
-            if (item1.ActionGroup == item2.ActionGroup &&
-                NhaFileActionDataItemConverter.ActionTypeSortMaping[item1.DataTypeCode] < NhaFileActionDataItemConverter.ActionTypeSortMaping[item2.DataTypeCode])
+            if (x.ActionGroup == y.ActionGroup &&
+                NhaFileActionDataItemConverter.ActionTypeSortMaping[x.DataTypeCode] < NhaFileActionDataItemConverter.ActionTypeSortMaping[y.DataTypeCode])
             {
                 compareValue = -1;
             }
