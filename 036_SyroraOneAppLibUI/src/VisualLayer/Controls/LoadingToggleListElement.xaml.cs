@@ -42,11 +42,11 @@ namespace Syrora.OneApp.Lib.UI.VisualLayer.Controls {
            }
         }
 
-        private void OnInputTransparentNext(bool obj)
+        private void OnInputTransparentNext(bool isInputTransparent)
         {
             // The blocker may emit off the UI thread, and InputTransparent must be set on the main
             // thread.
-            MainThread.BeginInvokeOnMainThread(() => this.InputTransparent = obj);
+            MainThread.BeginInvokeOnMainThread(() => this.InputTransparent = isInputTransparent);
         }
     }
 }
