@@ -46,16 +46,16 @@ public sealed class WatchProgram
 		{
 			// Each side counts as equal when both are null or Equals holds; one null side makes
 			// the whole result false.
-			bool? flag = LeftProgram?.Equals(other.LeftProgram);
-			bool? flag2 = ((flag.HasValue) ? new bool?(!flag.GetValueOrDefault()) : ((bool?)null));
-			if ((flag2 ?? (other.LeftProgram != null)) == true)
+			bool? sideEquals = LeftProgram?.Equals(other.LeftProgram);
+			bool? leftDiffers = ((sideEquals.HasValue) ? new bool?(!sideEquals.GetValueOrDefault()) : ((bool?)null));
+			if ((leftDiffers ?? (other.LeftProgram != null)) == true)
 			{
 				return false;
 			}
 
-			flag = RightProgram?.Equals(other.RightProgram);
-			bool? flag3 = ((flag.HasValue) ? new bool?(!flag.GetValueOrDefault()) : ((bool?)null));
-			if ((flag3 ?? (other.RightProgram != null)) == true)
+			sideEquals = RightProgram?.Equals(other.RightProgram);
+			bool? rightDiffers = ((sideEquals.HasValue) ? new bool?(!sideEquals.GetValueOrDefault()) : ((bool?)null));
+			if ((rightDiffers ?? (other.RightProgram != null)) == true)
 			{
 				return false;
 			}
