@@ -74,11 +74,11 @@ internal class InSituExamStateTracker : IInSituExamStateTracker
         return OnNextHiConnectionEvent(arg.Item1);
     }
 
-    private void OnSelectedHearingInstrumentEvent(SelectedHearingInstrumentsEventData obj)
+    private void OnSelectedHearingInstrumentEvent(SelectedHearingInstrumentsEventData selectedInstrumentsEvent)
     {
         // Status events are ignored. Ports are only ever added here, never removed, so after a new
         // pair is selected, earlier ports stay tracked until CleanAfterVisit.
-        if (obj is not SelectedHearingInstrumentsInfoEventData selectedInstrumentsInfoEvent) return;
+        if (selectedInstrumentsEvent is not SelectedHearingInstrumentsInfoEventData selectedInstrumentsInfoEvent) return;
         
         var leftInstrumentPort = selectedInstrumentsInfoEvent.SelectedHearingInstrumentPair?.LeftInstrument?.Port;
         var rightInstrumentPort = selectedInstrumentsInfoEvent.SelectedHearingInstrumentPair?.RightInstrument?.Port;
@@ -94,9 +94,9 @@ internal class InSituExamStateTracker : IInSituExamStateTracker
         }
     }
 
-    private InSituExamState OnNextHiConnectionEvent(HiConnectionEventBase obj)
+    private InSituExamState OnNextHiConnectionEvent(HiConnectionEventBase connectionEvent)
     {
-        switch (obj)
+        switch (connectionEvent)
         {
             case HiConnectedEvent connectedEvent:
             {

@@ -26,9 +26,9 @@ internal class TextChatService : CloudCommunicationServiceBase, ITextChatMesseng
         textChatTracker.Subscribe(OnNext);
     }
 
-    void OnNext(TextChatEventData obj)
+    void OnNext(TextChatEventData textChatEvent)
     {
-        this.ChatHistory.Add(new ChatMessage(obj.Message, ChatMessageType.Incoming));
+        this.ChatHistory.Add(new ChatMessage(textChatEvent.Message, ChatMessageType.Incoming));
     }
     
     public string Draft { get; set; } = string.Empty;
