@@ -155,13 +155,13 @@ public sealed class AuracastViewModel : OneAppViewModel, INavigationAware<Unit>,
     private void HandleAuracastSourceAvailableEvent(AuracastSource source)
     {
         // An exact name match: a name "Gate" does not remove an entry named "Gate 2".
-        List<AuracastSource> list = AuracastSources.Where((AuracastSource x) => x.Name == source.Name).ToList();
-        if (list.Count != 0)
+        List<AuracastSource> sameNameSources = AuracastSources.Where((AuracastSource x) => x.Name == source.Name).ToList();
+        if (sameNameSources.Count != 0)
         {
-            AuracastSources.RemoveMany(list);
+            AuracastSources.RemoveMany(sameNameSources);
         }
 
-        List<AuracastSource> list2;
+        List<AuracastSource> subgroupSources;
         switch (source.Subgroups.Count)
         {
             case 0:
@@ -170,12 +170,12 @@ public sealed class AuracastViewModel : OneAppViewModel, INavigationAware<Unit>,
             // One list entry per subgroup, each a copy of the source with that subgroup selected.
             // For example, 3 subgroups give 3 entries under the same name.
             default:
-                list2 = (from grp in source.Subgroups
+                subgroupSources = (from grp in source.Subgroups
                     select source with
                     {
                         SelectedSubgroup = grp
                     }).ToList();
-                AuracastSources.AddRange(list2);
+                AuracastSources.AddRange(subgroupSources);
                 break;
         }
     }
@@ -219,9 +219,9 @@ public sealed class AuracastViewModel : OneAppViewModel, INavigationAware<Unit>,
     /// </summary>
     private static Side GetStrongestBatterySide(BatteryLevel leftBattery, BatteryLevel rightBattery)
     {
-        int? num = ((leftBattery != null) ? new int?(leftBattery.Percentage.Value) : ((int?)null));
-        int? num2 = ((rightBattery != null) ? new int?(rightBattery.Percentage.Value) : ((int?)null));
-        if (num > num2)
+        int? leftPercentage = ((leftBattery != null) ? new int?(leftBattery.Percentage.Value) : ((int?)null));
+        int? rightPercentage = ((rightBattery != null) ? new int?(rightBattery.Percentage.Value) : ((int?)null));
+        if (leftPercentage > rightPercentage)
         {
             return Side.Left;
         }
