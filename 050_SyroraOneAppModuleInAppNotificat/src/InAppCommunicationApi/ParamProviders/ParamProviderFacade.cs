@@ -67,8 +67,7 @@ public class ParamProviderFacade : IParamProvidersFacade
     public Task<string> GetUserCountryAsync()
     {
         // Wrapped in a completed task; the value itself is read synchronously.
-        string result = _userLocalizationParameterProvider.UserCountry;
-        return Task.FromResult(result);
+        return Task.FromResult(_userLocalizationParameterProvider.UserCountry);
     }
 
     /// <inheritdoc />
