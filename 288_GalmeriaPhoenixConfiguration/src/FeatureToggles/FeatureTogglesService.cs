@@ -1,52 +1,60 @@
+using Syrora.MpConfig;
 using Syrora.MpConfig.Composition;
 using Microsoft.Extensions.Logging;
 using System;
+using System.Xml.Linq;
+using Galmeria.Phoenix.Configuration.FeatureTogglesService.FsvmSource;
+using Galmeria.Phoenix.Configuration.FeatureTogglesService.HardcodedSource;
+using Galmeria.Phoenix.Configuration.FeatureTogglesService.XmlSource;
+using Galmeria.Phoenix.Configuration.FeatureToggles.Logging;
 
 namespace Galmeria.Phoenix.Configuration.FeatureToggles
 {
     /// <summary>
-    /// Tries each source in array order; the first source that defines a feature decides it, later
-    /// sources are not consulted.
+    /// Single facade wiring the source chain, cache and XML processor; sources are queried in the
+    /// order XML file, variability model, hardcoded.
     /// </summary>
-    [Export(new[] { typeof(FeatureTogglesService<>) }, IsSingleton = false)]
-    public class FeatureTogglesService<TEnum> : IFeatureTogglesService<TEnum>
-        where TEnum : struct, IConvertible
+    [Export(new[] { typeof(IQueryFeatureTogglesConfiguration), typeof(IXmlFeatureTogglesProcessor) }, IsSingleton = true)]
+    public class FeatureTogglesService : IQueryFeatureTogglesConfiguration, IXmlFeatureTogglesProcessor
     {
-        private readonly IFeatureTogglesImplementation<TEnum>[] featureTogglesImplementations;
-        private readonly ILoggerFactory loggerFactory;
-        private ILogger logger;
+        private readonly IFeatureTogglesService<FeatureName> internalFeatureToggleService;
 
-        private ILogger Logger => logger ??= loggerFactory?.CreateLogger<FeatureTogglesService<TEnum>>();
+        private readonly IXmlFeatureTogglesProcessor xmlFeatureTogglesProcessor;
 
         [ImportingConstructor]
         public FeatureTogglesService(
-            [Instance(IsOptional = true)] IFeatureTogglesImplementation<TEnum>[] featureTogglesImplementations,
+            IFsvmNameMappingSource fsvmNameMappingSource,
+            IFeatureTogglesXmlFileProvider featureTogglesXmlFileProvider,
+            IKnowFeatureToggleLoggingEnabled knowFeatureToggleLoggingEnabled,
+            Lazy<IQueryVariabilityModel> queryVariabilityModel,
             [Instance(IsOptional = true)] ILoggerFactory loggerFactory)
         {
-            this.featureTogglesImplementations = featureTogglesImplementations;
-            this.loggerFactory = loggerFactory;
-        }
+            // Sources log through this wrapper so their detailed logging can be switched off by
+            // the setting, while the outer service keeps the plain factory.
+            var internalLoggerFactory = new FeatureToggleLoggerFactory(loggerFactory, knowFeatureToggleLoggingEnabled);
 
-        public bool IsEnabled(TEnum featureName)
-        {
-            // With no sources available every feature reads as disabled.
-            if (featureTogglesImplementations == null)
-            {
-                return false;
-            }
+            var xmlImplementation = new FeatureTogglesXmlImplementation<FeatureName>(internalLoggerFactory, featureTogglesXmlFileProvider);
+            var fsvmImplementation = new FeatureToggleFsvmImplementation<FeatureName>(queryVariabilityModel, fsvmNameMappingSource, internalLoggerFactory);
+            // The hardcoded source receives this facade, so it can query other toggles; those
+            // calls pass through the cache.
+            var hardcodedImplementation = new HardcodedFeatureTogglesImplementation(internalLoggerFactory, this);
 
-            // Order matters: a feature defined in several sources takes the value of the earliest
-            // one.
-            foreach (var implementation in featureTogglesImplementations)
-            {
-                if (implementation.IsDefined(featureName))
+            internalFeatureToggleService = new FeatureTogglesService<FeatureName>(
+                new IFeatureTogglesImplementation<FeatureName>[]
                 {
-                    return implementation.IsEnabled(featureName);
-                }
-            }
+                    xmlImplementation, fsvmImplementation, hardcodedImplementation
+                },
+                loggerFactory);
 
-            // A feature no source defines is treated as disabled.
-            return false;
+            // Wrapping after construction means each feature is resolved through the chain once;
+            // the XML processor below shares the same cached answers.
+            internalFeatureToggleService = new CachingFeatureTogglesService<FeatureName>(internalFeatureToggleService);
+
+            xmlFeatureTogglesProcessor = new XmlFeatureTogglesProcessor<FeatureName>(internalFeatureToggleService, loggerFactory);
         }
+
+        public bool IsEnabled(FeatureName featureName) => internalFeatureToggleService.IsEnabled(featureName);
+
+        public XElement ProcessXmlFeatureToggles(XElement element) => xmlFeatureTogglesProcessor.ProcessXmlFeatureToggles(element);
     }
 }
