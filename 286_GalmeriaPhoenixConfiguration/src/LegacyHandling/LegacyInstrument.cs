@@ -15,14 +15,13 @@ public class LegacyInstrument
     public override string ToString()
     {
         CultureInfo invariantCulture = CultureInfo.InvariantCulture;
-        object[] obj = new object[2]
+        object[] formatArgs = new object[2]
         {
             string.IsNullOrEmpty(ProductModel) ? "ProductModel empty" : ProductModel,
             null
         };
-        string text = (string.IsNullOrEmpty(Style) ? "Style empty" : Style);
-        obj[1] = text;
-        return string.Format(invariantCulture, "{0}, {1}", obj);
+        formatArgs[1] = string.IsNullOrEmpty(Style) ? "Style empty" : Style;
+        return string.Format(invariantCulture, "{0}, {1}", formatArgs);
     }
 
     public override bool Equals(object obj)
@@ -53,10 +52,10 @@ public class LegacyInstrument
     public override int GetHashCode()
     {
         string productModel = ProductModel;
-        int num = ((productModel != null) ? new int?(productModel.GetHashCode()) : null) ?? 0;
+        int productModelHash = ((productModel != null) ? new int?(productModel.GetHashCode()) : null) ?? 0;
         string style = Style;
         // Null fields hash to 0, matching Equals treating two nulls as equal.
-        return num * 397 ^ (((style != null) ? new int?(style.GetHashCode()) : null) ?? 0);
+        return productModelHash * 397 ^ (((style != null) ? new int?(style.GetHashCode()) : null) ?? 0);
     }
 
     public static bool operator ==(LegacyInstrument left, LegacyInstrument right)
