@@ -420,14 +420,14 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 			}
 			// With one instrument missing the "no" option is always used; with both present "yes"
 			// is preferred and "no" is the fallback.
-			bool flag = leftInstrument != null && rightInstrument != null;
-			IBinaural iBinaural = targetBinaural.FirstOrDefault((IBinaural x) => x.key == "yes");
-			IBinaural iBinaural2 = targetBinaural.FirstOrDefault((IBinaural x) => x.key == "no");
-			if (!flag)
+			bool bothInstrumentsPresent = leftInstrument != null && rightInstrument != null;
+			IBinaural binauralYes = targetBinaural.FirstOrDefault((IBinaural x) => x.key == "yes");
+			IBinaural binauralNo = targetBinaural.FirstOrDefault((IBinaural x) => x.key == "no");
+			if (!bothInstrumentsPresent)
 			{
-				return iBinaural2;
+				return binauralNo;
 			}
-			return iBinaural ?? iBinaural2;
+			return binauralYes ?? binauralNo;
 		}
 
 		internal static Gallavia.Speechmap.RECD CreateFittingApplicationRecd(Spectrum recdData, string recdMeasurementSetupKey, IMode speechmapMode)
@@ -513,7 +513,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 				}
 				// In test-box mode, BTE styles map to the HA-2 coupler instrument for device
 				// models vf1 and vf2 and to the HA-1 one for every other model, null included.
-				string text = (("vf1".Equals(deviceModel) || "vf2".Equals(deviceModel)) ? "bteha2" : "bteha1");
+				string bteInstrumentKey = (("vf1".Equals(deviceModel) || "vf2".Equals(deviceModel)) ? "bteha2" : "bteha1");
 				switch (styleSuffix)
 				{
 				case "BTE675UP":
@@ -523,7 +523,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 				case "BTE13M":
 				case "MiniBTE312M":
 				case "MiniBTEMRc":
-					key = text;
+					key = bteInstrumentKey;
 					break;
 				case "MiniRite":
 				case "MiniRiteTRc":
@@ -601,19 +601,19 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 			{
 				return new List<IPoint>();
 			}
-			List<IPoint> list = new List<IPoint>();
+			List<IPoint> points = new List<IPoint>();
 			for (int i = 0; i < input.Frequencies.Length; i++)
 			{
 				// Frequencies are rounded to the nearest whole hertz before lookup, so 999.6
 				// matches 1000. Points at frequencies outside the ten supported bands are silently
 				// dropped.
-				int num = (int)Math.Round(input.Frequencies[i]);
-				if (FrequencyMapping.ContainsKey(num))
+				int roundedFrequency = (int)Math.Round(input.Frequencies[i]);
+				if (FrequencyMapping.ContainsKey(roundedFrequency))
 				{
-					list.Add(CreatePoint(num, input.Values[i]));
+					points.Add(CreatePoint(roundedFrequency, input.Values[i]));
 				}
 			}
-			return list;
+			return points;
 		}
 
 		public static IPoint CreatePoint(int frequency, double value)
@@ -721,42 +721,42 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 
 		public static Rationale[] ToRationales(this IEnumerable<ITarget> targets)
 		{
-			Rationale[] array = targets?.Select(ToRationale).ToArray();
-			if (array == null)
+			Rationale[] convertedRationales = targets?.Select(ToRationale).ToArray();
+			if (convertedRationales == null)
 			{
-				array = Array.Empty<Rationale>();
+				convertedRationales = Array.Empty<Rationale>();
 			}
-			return array;
+			return convertedRationales;
 		}
 
 		public static Stimulus[] ToStimuli(this IEnumerable<IStimulus> stimuli)
 		{
-			Stimulus[] array = stimuli?.Select(ToStimulus).ToArray();
-			if (array == null)
+			Stimulus[] convertedStimuli = stimuli?.Select(ToStimulus).ToArray();
+			if (convertedStimuli == null)
 			{
-				array = Array.Empty<Stimulus>();
+				convertedStimuli = Array.Empty<Stimulus>();
 			}
-			return array;
+			return convertedStimuli;
 		}
 
 		public static Level[] ToLevels(this IEnumerable<ILevel> levels)
 		{
-			Level[] array = levels?.Select(ToLevel).ToArray();
-			if (array == null)
+			Level[] convertedLevels = levels?.Select(ToLevel).ToArray();
+			if (convertedLevels == null)
 			{
-				array = Array.Empty<Level>();
+				convertedLevels = Array.Empty<Level>();
 			}
-			return array;
+			return convertedLevels;
 		}
 
 		public static Level ToLevel(this ILevel level)
 		{
 			// Reverse lookup by instrument key. An unknown key yields default(LevelId), so it
 			// cannot be told apart from whichever level has that default value.
-			KeyValuePair<LevelId, string>[] array = LevelsMapping.Where((KeyValuePair<LevelId, string> c) => c.Value == level.key).ToArray();
+			KeyValuePair<LevelId, string>[] matches = LevelsMapping.Where((KeyValuePair<LevelId, string> c) => c.Value == level.key).ToArray();
 			return new Level
 			{
-				Id = ((array.Length != 0) ? array[0].Key : default(LevelId)),
+				Id = ((matches.Length != 0) ? matches[0].Key : default(LevelId)),
 				Name = level.title
 			};
 		}
@@ -938,10 +938,10 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 		private static Rationale ToRationale(ITarget target)
 		{
 			// An unknown target key yields default(RationaleId) rather than an error.
-			KeyValuePair<RationaleId, string>[] array = TargetMapping.Where((KeyValuePair<RationaleId, string> c) => c.Value == target.key).ToArray();
+			KeyValuePair<RationaleId, string>[] matches = TargetMapping.Where((KeyValuePair<RationaleId, string> c) => c.Value == target.key).ToArray();
 			return new Rationale
 			{
-				Id = ((array.Length != 0) ? array[0].Key : default(RationaleId)),
+				Id = ((matches.Length != 0) ? matches[0].Key : default(RationaleId)),
 				Name = target.title
 			};
 		}
@@ -949,10 +949,10 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 		private static Stimulus ToStimulus(IStimulus stimulus)
 		{
 			// An unknown stimulus key yields default(StimulusId) rather than an error.
-			KeyValuePair<StimulusId, string>[] array = StimulusMapping.Where((KeyValuePair<StimulusId, string> c) => c.Value == stimulus.key).ToArray();
+			KeyValuePair<StimulusId, string>[] matches = StimulusMapping.Where((KeyValuePair<StimulusId, string> c) => c.Value == stimulus.key).ToArray();
 			return new Stimulus
 			{
-				Id = ((array.Length != 0) ? array[0].Key : default(StimulusId)),
+				Id = ((matches.Length != 0) ? matches[0].Key : default(StimulusId)),
 				Name = stimulus.title
 			};
 		}
@@ -1047,12 +1047,12 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 			{
 				return null;
 			}
-			string text = "none";
+			string ventingKey = "none";
 			// Power and power-plus domes always map to doubledome whatever the diameter, so the
 			// band table is never consulted for them.
 			if (earpiece == "HIPC.Earpiece.PowerDome" || earpiece == "HIPC.Earpiece.PowerPlusDome")
 			{
-				text = "doubledome";
+				ventingKey = "doubledome";
 			}
 			else
 			{
@@ -1071,14 +1071,14 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 					// maps to occluded, and on a dome anything up to 2.5 mm is closeddome.
 					if (earpieceType == tuple.ventingStyle && tuple.diameterMin < equivalentVentDiameter && equivalentVentDiameter <= tuple.diameterMax)
 					{
-						text = tuple.verifitVenting;
+						ventingKey = tuple.verifitVenting;
 						break;
 					}
 				}
 			}
 			// Returns null when the instrument offers no venting with the chosen key; ToVenting
 			// then falls back to the basic open/occluding choice.
-			return instrument.ventings.FirstOrDefault((IVenting p) => text.Equals(p.key));
+			return instrument.ventings.FirstOrDefault((IVenting p) => ventingKey.Equals(p.key));
 		}
 
 		private static class GallaviaTransducers
