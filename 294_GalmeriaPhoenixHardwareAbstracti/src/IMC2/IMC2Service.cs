@@ -372,8 +372,8 @@ namespace Galmeria.Phoenix.HardwareAbstraction.RemSystemManager.IMC2
         public IMC2RetParam SetMaxSoundLevel(SoundLevel maxSpl)
         {
             // The client takes a ref object, so the value is boxed first.
-            object obj = maxSpl;
-            return imcClient.SetMaxSoundLevel(ref obj);
+            object boxedMaxSpl = maxSpl;
+            return imcClient.SetMaxSoundLevel(ref boxedMaxSpl);
         }
 
         public IMC2RetParam StopEqualization()
