@@ -195,11 +195,11 @@ namespace Galmeria.Phoenix.Office.NamedPipeImcProxy
             {
                 CancellationToken = readLoopCancellation.Token
             });
-            var task = npc.RunReadLoop<CommandDto>(stream, ProcessResponse, logger, readLoopCancellation.Token);
+            var readLoopTask = npc.RunReadLoop<CommandDto>(stream, ProcessResponse, logger, readLoopCancellation.Token);
             // A heartbeat failure stops the proxy the same way KillNoahProxy does.
-            var task2 = npc.RunHeartBeatLoop(logger, _ => StopProxy(), readLoopCancellation.Token);
+            var heartbeatTask = npc.RunHeartBeatLoop(logger, _ => StopProxy(), readLoopCancellation.Token);
             // Running completes as soon as any one of these ends; it does not wait for the others.
-            this.Running = Task.WhenAny(task, task2, npc.ResponsesQueue.Completion, this.processOutOfReadLoopCommands.Completion);
+            this.Running = Task.WhenAny(readLoopTask, heartbeatTask, npc.ResponsesQueue.Completion, this.processOutOfReadLoopCommands.Completion);
         }
 
         protected virtual void StopProxy()
