@@ -30,13 +30,12 @@ namespace Syrora.SoundStudio.Logic
             var trimmedTitle = title.Value.Trim();
             if (titles.Any(s => stringComparer.Equals(s.Title.Value.Trim(), trimmedTitle)))
             {
-                // The trimmed value is copied into a local used by the lambda, so numbered titles
-                // never keep surrounding spaces.
-                var title1 = trimmedTitle;
+                // Numbered titles are built from the trimmed value, so they never keep surrounding
+                // spaces.
                 var newTitle = Enumerable
                     .Range(2, int.MaxValue - 1)
-                    .Select(i => $"{title1} {i}")
-                    .First(newTitle1 => titles.All(s => !stringComparer.Equals(s.Title.Value.Trim(), newTitle1)));
+                    .Select(i => $"{trimmedTitle} {i}")
+                    .First(candidate => titles.All(s => !stringComparer.Equals(s.Title.Value.Trim(), candidate)));
                 return newTitle.ToConstantLocalized().ToEditable();
             }
             return title;
