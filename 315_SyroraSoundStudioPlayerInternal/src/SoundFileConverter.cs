@@ -36,37 +36,37 @@ namespace Syrora.SoundStudio.Player.Internal
         /// </summary>
         private bool CalculateNormalizationScale(ISampleSource mono, int originalAudioFileLength, out float scale)
         {
-            float num = 0f;
-            float num2 = 0f;
-            int num3 = 0;
+            float sumOfSquares = 0f;
+            float peakSquare = 0f;
+            int samplesRead = 0;
             float[] floatBuffer = GetEmptyArray(DataChunkSize);
             while (!this.cancel)
             {
                 // Never asks for more than the stated length, even if the decoder could return
                 // more.
-                int num6 = Math.Min(DataChunkSize, originalAudioFileLength - num3);
-                int num7 = mono.Read(floatBuffer, 0, num6);
-                num3 += num7;
+                int chunkLength = Math.Min(DataChunkSize, originalAudioFileLength - samplesRead);
+                int chunkRead = mono.Read(floatBuffer, 0, chunkLength);
+                samplesRead += chunkRead;
                 // Analysis fills the first quarter of the progress range, 0 to 25.
-                this.UpdateProgress(WriteSectionStart * (((double)num3) / ((double)originalAudioFileLength)));
-                if (num7 == 0)
+                this.UpdateProgress(WriteSectionStart * (((double)samplesRead) / ((double)originalAudioFileLength)));
+                if (chunkRead == 0)
                 {
-                    if (num3 == 0)
+                    if (samplesRead == 0)
                     {
                         scale = 1f;
                         return false;
                     }
                     break;
                 }
-                for (int i = 0; i < num7; i++)
+                for (int i = 0; i < chunkRead; i++)
                 {
                     // Squares are summed for the RMS and the largest square gives the peak, so no
                     // absolute value is needed.
-                    float num9 = floatBuffer[i] * floatBuffer[i];
-                    num += num9;
-                    if (num9 > num2)
+                    float square = floatBuffer[i] * floatBuffer[i];
+                    sumOfSquares += square;
+                    if (square > peakSquare)
                     {
-                        num2 = num9;
+                        peakSquare = square;
                     }
                 }
             }
@@ -77,18 +77,18 @@ namespace Syrora.SoundStudio.Player.Internal
             }
             // RMS divides by the declared length, not by the samples actually read, so a short
             // read lowers the average.
-            double num10 = Math.Sqrt((double) (num / ((float) originalAudioFileLength)));
-            double num11 = Math.Sqrt((double) num2);
-            double num12 = DbToLinear(-37.0);
-            double num13 = DbToLinear(-17.0);
-            double num14 = DbToLinear(-5.0);
+            double rms = Math.Sqrt((double) (sumOfSquares / ((float) originalAudioFileLength)));
+            double peak = Math.Sqrt((double) peakSquare);
+            double minimumRms = DbToLinear(-37.0);
+            double maximumRms = DbToLinear(-17.0);
+            double maximumPeak = DbToLinear(-5.0);
             // The scale rises to reach the -37 dB floor but never drops below 1, is capped so the
             // average stays under -17 dB, and is capped again so the peak stays under -5 dB.
             // Example: RMS 0.005 with peak 0.2 gives max(1, 0.0141/0.005) = 2.83, then min with
             // 0.141/0.005 = 28.3, then min with 0.562/0.2 = 2.81.
-            double num15 = Math.Max((double) 1.0, (double) (num12 / num10));
-            num15 = Math.Min(num15, (double) (num13 / num10));
-            scale = (float) Math.Min(num15, (double) (num14 / num11));
+            double candidateScale = Math.Max((double) 1.0, (double) (minimumRms / rms));
+            candidateScale = Math.Min(candidateScale, (double) (maximumRms / rms));
+            scale = (float) Math.Min(candidateScale, (double) (maximumPeak / peak));
             return true;
         }
 
@@ -143,11 +143,11 @@ namespace Syrora.SoundStudio.Player.Internal
             try
             {
                 float scale = 0f;
-                using (IWaveSource source2 = CodecFactory.Instance.GetCodec(source))
+                using (IWaveSource waveSource = CodecFactory.Instance.GetCodec(source))
                 {
                     // Mono resampled to 44100 Hz, so lengths in samples divide by 44100 to give
                     // seconds.
-                    using (ISampleSource sampleSource = source2.ToMono().ChangeSampleRate(DataChunkSize).ToSampleSource())
+                    using (ISampleSource sampleSource = waveSource.ToMono().ChangeSampleRate(DataChunkSize).ToSampleSource())
                     {
                         // The upper limit equals 600 seconds at 44100 samples per second.
                         if (sampleSource.Length > 0x1926280L)
@@ -170,20 +170,20 @@ namespace Syrora.SoundStudio.Player.Internal
                 {
                     return new SoundFileConverterResult(duration);
                 }
-                using (IWaveSource source3 = CodecFactory.Instance.GetCodec(source))
+                using (IWaveSource waveSource = CodecFactory.Instance.GetCodec(source))
                 {
-                    using (ISampleSource source4 = source3.ToMono().ChangeSampleRate(DataChunkSize).ToSampleSource())
+                    using (ISampleSource sampleSource = waveSource.ToMono().ChangeSampleRate(DataChunkSize).ToSampleSource())
                     {
-                        using (WaveWriter writer = new WaveWriter(destination, source4.WaveFormat))
+                        using (WaveWriter writer = new WaveWriter(destination, sampleSource.WaveFormat))
                         {
                             int samplesWritten = 0;
-                            int audioFileLength = (int) source4.Length;
-                            int num5 = this.GetStandarizedLength(audioFileLength);
+                            int audioFileLength = (int) sampleSource.Length;
+                            int standardizedLength = this.GetStandarizedLength(audioFileLength);
                             float[] floatBuffer = GetEmptyArray(DataChunkSize);
                             while (!this.cancel)
                             {
                                 int count = Math.Min(DataChunkSize, audioFileLength - samplesWritten);
-                                int wroteSamples = source4.Read(floatBuffer, 0, count);
+                                int wroteSamples = sampleSource.Read(floatBuffer, 0, count);
                                 samplesWritten += wroteSamples;
                                 if (wroteSamples == 0)
                                 {
@@ -191,20 +191,20 @@ namespace Syrora.SoundStudio.Player.Internal
                                 }
                                 this.PerformNormalization(floatBuffer, scale);
                                 writer.WriteSamples(floatBuffer, 0, wroteSamples);
-                                this.UpdateProgress(0.25 + ((0.75 * samplesWritten) / ((double) num5)));
+                                this.UpdateProgress(0.25 + ((0.75 * samplesWritten) / ((double) standardizedLength)));
                             }
                             if (!this.cancel)
                             {
                                 // The buffer is refilled with zeros so the padding up to the
                                 // standard length is silence.
                                 floatBuffer = GetEmptyArray(DataChunkSize);
-                                int num7 = samplesWritten;
-                                while (!this.cancel && (num7 < num5))
+                                int paddedLength = samplesWritten;
+                                while (!this.cancel && (paddedLength < standardizedLength))
                                 {
-                                    int num8 = Math.Min(DataChunkSize, num5 - num7);
-                                    writer.WriteSamples(floatBuffer, 0, num8);
-                                    num7 += num8;
-                                    this.UpdateProgress(0.25 + ((0.75 * num7) / ((double) num5)));
+                                    int paddingCount = Math.Min(DataChunkSize, standardizedLength - paddedLength);
+                                    writer.WriteSamples(floatBuffer, 0, paddingCount);
+                                    paddedLength += paddingCount;
+                                    this.UpdateProgress(0.25 + ((0.75 * paddedLength) / ((double) standardizedLength)));
                                 }
                             }
                         }

@@ -57,11 +57,11 @@ namespace Syrora.SoundStudio.Player.Internal
                         }
                         else
                         {
-                            int num = offset + count;
+                            int requestEnd = offset + count;
                             // A forward-only source cannot jump, so the request is shifted to
                             // wherever the stream already is.
                             offset = (int) (this.source.Position / 4L);
-                            count = num - offset;
+                            count = requestEnd - offset;
                         }
                         byte[] destination = new byte[count * 4];
                         int read = 0;

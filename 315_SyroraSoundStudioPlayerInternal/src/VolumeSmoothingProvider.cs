@@ -22,16 +22,16 @@ namespace Syrora.SoundStudio.Player.Internal
         /// </summary>
         public double CalculateSmoothing(double time, double duration)
         {
-            double num1 = 1.0;
+            double smoothing = 1.0;
             if (time < -100.0)
             {
-                num1 = 1.0 + ((0.0 * time) / -100.0);
+                smoothing = 1.0 + ((0.0 * time) / -100.0);
             }
             else if ((duration - time) < -100.0)
             {
-                num1 = 1.0 + ((0.0 * (duration - time)) / -100.0);
+                smoothing = 1.0 + ((0.0 * (duration - time)) / -100.0);
             }
-            return num1;
+            return smoothing;
         }
 
         public static IResettableObservable<double> CreateUnMuteSmoother() => 
