@@ -79,9 +79,9 @@ namespace Syrora.SoundStudio.Player.Internal
             // read lowers the average.
             double rms = Math.Sqrt((double) (sumOfSquares / ((float) originalAudioFileLength)));
             double peak = Math.Sqrt((double) peakSquare);
-            double minimumRms = DbToLinear(-37.0);
-            double maximumRms = DbToLinear(-17.0);
-            double maximumPeak = DbToLinear(-5.0);
+            double minimumRms = DbToLinear(TargetMinAverageLevelDb);
+            double maximumRms = DbToLinear(TargetMaxAverageLevelDb);
+            double maximumPeak = DbToLinear(TargetMaxPeakLevelDb);
             // The scale rises to reach the -37 dB floor but never drops below 1, is capped so the
             // average stays under -17 dB, and is capped again so the peak stays under -5 dB.
             // Example: RMS 0.005 with peak 0.2 gives max(1, 0.0141/0.005) = 2.83, then min with
@@ -110,7 +110,7 @@ namespace Syrora.SoundStudio.Player.Internal
         /// multiple of the extended length.
         /// </summary>
         private int GetStandarizedLength(int audioFileLength) => 
-            (audioFileLength <= 0xd7b40) ? 0xd7b40 : ((((audioFileLength - 1) / 0x1adb80) + 1) * 0x1adb80);
+            (audioFileLength <= BasicLength) ? BasicLength : ((((audioFileLength - 1) / ExtendedLength) + 1) * ExtendedLength);
 
         /// <summary>
         /// The whole buffer is scaled, including any stale tail past a short read; only the counted
@@ -150,7 +150,7 @@ namespace Syrora.SoundStudio.Player.Internal
                     using (ISampleSource sampleSource = waveSource.ToMono().ChangeSampleRate(DataChunkSize).ToSampleSource())
                     {
                         // The upper limit equals 600 seconds at 44100 samples per second.
-                        if (sampleSource.Length > 0x1926280L)
+                        if (sampleSource.Length > UpperLengthLimit)
                         {
                             Log.Debug("ToWaveFormat", $"File {source} is {(sampleSource.Length / 44100.0)}s - maximum allowed is {600.0}");
                             return new SoundFileConverterResult(true, SoundsResources.Current.AddSoundPageNewSoundFileTooLongErrorText.Value);
@@ -191,7 +191,7 @@ namespace Syrora.SoundStudio.Player.Internal
                                 }
                                 this.PerformNormalization(floatBuffer, scale);
                                 writer.WriteSamples(floatBuffer, 0, wroteSamples);
-                                this.UpdateProgress(0.25 + ((0.75 * samplesWritten) / ((double) standardizedLength)));
+                                this.UpdateProgress(WriteSectionStart + ((0.75 * samplesWritten) / ((double) standardizedLength)));
                             }
                             if (!this.cancel)
                             {
@@ -204,7 +204,7 @@ namespace Syrora.SoundStudio.Player.Internal
                                     int paddingCount = Math.Min(DataChunkSize, standardizedLength - paddedLength);
                                     writer.WriteSamples(floatBuffer, 0, paddingCount);
                                     paddedLength += paddingCount;
-                                    this.UpdateProgress(0.25 + ((0.75 * paddedLength) / ((double) standardizedLength)));
+                                    this.UpdateProgress(WriteSectionStart + ((0.75 * paddedLength) / ((double) standardizedLength)));
                                 }
                             }
                         }

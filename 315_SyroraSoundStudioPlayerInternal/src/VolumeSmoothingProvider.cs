@@ -23,13 +23,13 @@ namespace Syrora.SoundStudio.Player.Internal
         public double CalculateSmoothing(double time, double duration)
         {
             double smoothing = 1.0;
-            if (time < -100.0)
+            if (time < VolumeRampUpTime)
             {
-                smoothing = 1.0 + ((0.0 * time) / -100.0);
+                smoothing = 1.0 + ((0.0 * time) / VolumeRampUpTime);
             }
-            else if ((duration - time) < -100.0)
+            else if ((duration - time) < VolumeRampDownTime)
             {
-                smoothing = 1.0 + ((0.0 * (duration - time)) / -100.0);
+                smoothing = 1.0 + ((0.0 * (duration - time)) / VolumeRampDownTime);
             }
             return smoothing;
         }
