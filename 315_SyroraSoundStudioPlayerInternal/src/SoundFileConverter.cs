@@ -86,9 +86,9 @@ namespace Syrora.SoundStudio.Player.Internal
             // average stays under -17 dB, and is capped again so the peak stays under -5 dB.
             // Example: RMS 0.005 with peak 0.2 gives max(1, 0.0141/0.005) = 2.83, then min with
             // 0.141/0.005 = 28.3, then min with 0.562/0.2 = 2.81.
-            double candidateScale = Math.Max((double) 1.0, (double) (minimumRms / rms));
-            candidateScale = Math.Min(candidateScale, (double) (maximumRms / rms));
-            scale = (float) Math.Min(candidateScale, (double) (maximumPeak / peak));
+            double candidateScale = Math.Max(1.0, minimumRms / rms);
+            candidateScale = Math.Min(candidateScale, maximumRms / rms);
+            scale = (float) Math.Min(candidateScale, maximumPeak / peak);
             return true;
         }
 
