@@ -336,25 +336,25 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 			ITransducer transducer = GetTransducer(selectedTarget, setupConfiguration.AudiometryMethod, setupConfiguration.Transducer, setupConfiguration.AudiometryUnit);
 			// The same ABR correction curve is passed to both ears.
 			ICurve curve = ((setupConfiguration.AbrCorrections != null) ? ToCurve(setupConfiguration.AbrCorrections) : null);
-			ICurve aidedAC = ToCurve(setupConfiguration.ClientAudiogram?.Left.Ac);
-			ICurve aidedBC = ToCurve(setupConfiguration.ClientAudiogram?.Left.Bc);
+			ICurve leftAidedAC = ToCurve(setupConfiguration.ClientAudiogram?.Left.Ac);
+			ICurve leftAidedBC = ToCurve(setupConfiguration.ClientAudiogram?.Left.Bc);
 			// The UCL curve fills the slot named for MCL in the speech-map audiometry.
-			ICurve aidedMcl = ToCurve(setupConfiguration.ClientAudiogram?.Left.Ucl);
-			Gallavia.Speechmap.Audiometry audiometry_left = new Gallavia.Speechmap.Audiometry(aidedAC, aidedBC, aidedMcl, recd.Left, curve, null, null);
-			ICurve aidedAC2 = ToCurve(setupConfiguration.ClientAudiogram?.Right.Ac);
-			ICurve aidedBC2 = ToCurve(setupConfiguration.ClientAudiogram?.Right.Bc);
-			ICurve aidedMcl2 = ToCurve(setupConfiguration.ClientAudiogram?.Right.Ucl);
-			Gallavia.Speechmap.Audiometry audiometry_right = new Gallavia.Speechmap.Audiometry(aidedAC2, aidedBC2, aidedMcl2, recd.Right, curve, null, null);
+			ICurve leftAidedMcl = ToCurve(setupConfiguration.ClientAudiogram?.Left.Ucl);
+			Gallavia.Speechmap.Audiometry audiometry_left = new Gallavia.Speechmap.Audiometry(leftAidedAC, leftAidedBC, leftAidedMcl, recd.Left, curve, null, null);
+			ICurve rightAidedAC = ToCurve(setupConfiguration.ClientAudiogram?.Right.Ac);
+			ICurve rightAidedBC = ToCurve(setupConfiguration.ClientAudiogram?.Right.Bc);
+			ICurve rightAidedMcl = ToCurve(setupConfiguration.ClientAudiogram?.Right.Ucl);
+			Gallavia.Speechmap.Audiometry audiometry_right = new Gallavia.Speechmap.Audiometry(rightAidedAC, rightAidedBC, rightAidedMcl, recd.Right, curve, null, null);
 			ReadOnlyCollection<ISide> sides = accessor.Sides;
 			// ToInstrument returns null for an empty style, so a side with no style gets no
 			// instrument, and ToVenting then returns null for it.
-			IInstrument instrument = ToInstrument(selectedMode.instruments, setupConfiguration.InstrumentStyle.Left, selectedMode, deviceModel);
-			IInstrument instrument2 = ToInstrument(selectedMode.instruments, setupConfiguration.InstrumentStyle.Right, selectedMode, deviceModel);
-			IVenting venting = ToVenting(instrument, selectedMode, setupConfiguration.Earpiece.Left, setupConfiguration.EarpieceType.Left, setupConfiguration.EquivalentVentDiameter?.Left);
-			IVenting venting2 = ToVenting(instrument2, selectedMode, setupConfiguration.Earpiece.Right, setupConfiguration.EarpieceType.Right, setupConfiguration.EquivalentVentDiameter?.Right);
+			IInstrument leftInstrument = ToInstrument(selectedMode.instruments, setupConfiguration.InstrumentStyle.Left, selectedMode, deviceModel);
+			IInstrument rightInstrument = ToInstrument(selectedMode.instruments, setupConfiguration.InstrumentStyle.Right, selectedMode, deviceModel);
+			IVenting leftVenting = ToVenting(leftInstrument, selectedMode, setupConfiguration.Earpiece.Left, setupConfiguration.EarpieceType.Left, setupConfiguration.EquivalentVentDiameter?.Left);
+			IVenting rightVenting = ToVenting(rightInstrument, selectedMode, setupConfiguration.Earpiece.Right, setupConfiguration.EarpieceType.Right, setupConfiguration.EquivalentVentDiameter?.Right);
 			// Binaural fitting can only be chosen when both sides have an instrument.
-			IBinaural iBinaural = ToBinaural(selectedTarget?.binaural, instrument, instrument2);
-			Gallavia.Speechmap.Fitting fitting = new Gallavia.Speechmap.Fitting(transducer, instrument, venting, instrument2, venting2, iBinaural);
+			IBinaural binaural = ToBinaural(selectedTarget?.binaural, leftInstrument, rightInstrument);
+			Gallavia.Speechmap.Fitting fitting = new Gallavia.Speechmap.Fitting(transducer, leftInstrument, leftVenting, rightInstrument, rightVenting, binaural);
 			ILanguageType language = ToLanguageType(selectedTarget, setupConfiguration.LanguageTonality);
 			Gallavia.Speechmap.Assessment assessment = Gallavia.Speechmap.Prescription.Assessment(agetype, audiometry_left, audiometry_right);
 			return new Gallavia.Speechmap.Prescription(selectedTarget, language, fitting, assessment, sides.ToList());
@@ -366,8 +366,8 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 			{
 				return null;
 			}
-			IVenting iVenting = ToVentingExtended(instrument, earpiece, earpieceType, equivalentVentDiameter);
-			return iVenting ?? ToVentingBasic(instrument, mode);
+			IVenting extendedVenting = ToVentingExtended(instrument, earpiece, earpieceType, equivalentVentDiameter);
+			return extendedVenting ?? ToVentingBasic(instrument, mode);
 		}
 
 		/// <summary>
@@ -561,10 +561,10 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 		public static ILanguageType ToLanguageType(ITarget target, string tonality)
 		{
 			string key = ToLanguageTypeKey(tonality);
-			ILanguageType iLanguageType = target?.languagetypes?.FirstOrDefault();
+			ILanguageType firstLanguageType = target?.languagetypes?.FirstOrDefault();
 			// Falls back to the target's first language type when none matches the tonality,
 			// including an empty tonality key.
-			return target?.languagetypes?.FirstOrDefault((ILanguageType c) => c.key == key) ?? iLanguageType;
+			return target?.languagetypes?.FirstOrDefault((ILanguageType c) => c.key == key) ?? firstLanguageType;
 		}
 
 		public static IRECDType ToRecdType(string recdMeasurementSetupKey, IEnumerable<IRECDType> verifitAvailableRecdTypes)
@@ -636,60 +636,60 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 			{
 				throw new InvalidOperationException("There are no supported transducers");
 			}
-			ITransducer iTransducer = null;
+			ITransducer selectedTransducer = null;
 			if (audiometryMethod == "PureToneAudiometry")
 			{
 				if (transducer == "Headphones")
 				{
-					iTransducer = target.Find("headphone");
+					selectedTransducer = target.Find("headphone");
 				}
 				else if (transducer == "FreeField")
 				{
-					iTransducer = target.Find("ls0");
+					selectedTransducer = target.Find("ls0");
 				}
 				else if (transducer == "FreeField45Degree")
 				{
-					iTransducer = target.Find("soundfield");
+					selectedTransducer = target.Find("soundfield");
 				}
 				else if (transducer == "FreeField90Degree")
 				{
-					iTransducer = target.Find("ls90");
+					selectedTransducer = target.Find("ls90");
 				}
 				else if (transducer == "InsertEarphones")
 				{
-					iTransducer = target.Find("insertfoam");
+					selectedTransducer = target.Find("insertfoam");
 				}
 				else if (transducer == "InsertEarphonesOwnMold")
 				{
-					iTransducer = target.Find("insertmold");
+					selectedTransducer = target.Find("insertmold");
 				}
 			}
 			else if (audiometryMethod == "ToneBurstABR")
 			{
 				if (unit == "DBeHL")
 				{
-					iTransducer = target.Find("abrehl");
+					selectedTransducer = target.Find("abrehl");
 				}
 				else if (unit == "DBnHL")
 				{
-					iTransducer = target.Find("abrnhl");
+					selectedTransducer = target.Find("abrnhl");
 				}
 			}
 			else if (audiometryMethod == "EvroVexAssr" || audiometryMethod == "Other")
 			{
-				iTransducer = target.Find("headphone");
+				selectedTransducer = target.Find("headphone");
 			}
 			// Whenever no transducer has been chosen yet, headphones are the fallback: for an
 			// unknown method, an unknown transducer or unit, or a missing entry in the target.
-			if (iTransducer == null)
+			if (selectedTransducer == null)
 			{
-				iTransducer = target.Find("headphone");
-				if (iTransducer == null)
+				selectedTransducer = target.Find("headphone");
+				if (selectedTransducer == null)
 				{
 					throw new InvalidOperationException("There is no supported transducer for selected target.");
 				}
 			}
-			return iTransducer;
+			return selectedTransducer;
 		}
 
 		public static string ToTargetKey(RationaleId rationaleId)
@@ -796,23 +796,23 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 
 		public static MeasurementOutput[] ToMeasurementOutput(this IMeasurementResults measurementResults, Gallavia.Speechmap.Prescription clientData, Phoenix.StrictSide[] sides, LevelId inputLevel)
 		{
-			List<MeasurementOutput> list = new List<MeasurementOutput>();
+			List<MeasurementOutput> outputs = new List<MeasurementOutput>();
 			foreach (Phoenix.StrictSide strictSide in sides)
 			{
-				list.Add(measurementResults.ToMeasurementOutput(clientData, strictSide, inputLevel));
+				outputs.Add(measurementResults.ToMeasurementOutput(clientData, strictSide, inputLevel));
 			}
-			list.RemoveAll((MeasurementOutput p) => p == null);
-			return list.ToArray();
+			outputs.RemoveAll((MeasurementOutput p) => p == null);
+			return outputs.ToArray();
 		}
 
 		public static ISide[] GetSide(this IEnumerable<ISide> sides, Side side)
 		{
 			// Sides are matched case-insensitively by enum name. Both falls back to a separate
 			// left and right entry when the instrument has no single "both" side.
-			ISide iSide = sides.FirstOrDefault((ISide s) => string.Equals(s.key, side.ToString(), StringComparison.OrdinalIgnoreCase));
-			if (iSide != null)
+			ISide matchingSide = sides.FirstOrDefault((ISide s) => string.Equals(s.key, side.ToString(), StringComparison.OrdinalIgnoreCase));
+			if (matchingSide != null)
 			{
-				return new ISide[1] { iSide };
+				return new ISide[1] { matchingSide };
 			}
 			if (Side.Both == side)
 			{
@@ -827,10 +827,10 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 
 		public static ISide GetSide(this IEnumerable<ISide> sides, Phoenix.StrictSide strictSide)
 		{
-			ISide iSide = sides.FirstOrDefault((ISide s) => string.Equals(s.key, strictSide.ToString(), StringComparison.OrdinalIgnoreCase));
-			if (iSide != null)
+			ISide matchingSide = sides.FirstOrDefault((ISide s) => string.Equals(s.key, strictSide.ToString(), StringComparison.OrdinalIgnoreCase));
+			if (matchingSide != null)
 			{
-				return iSide;
+				return matchingSide;
 			}
 			throw new ArgumentException(FormattableString.Invariant($"Method {"GetSide"} was unable to map strict side to verifit sides"));
 		}
@@ -1028,15 +1028,15 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
 
 		private static IVenting ToVentingBasic(IInstrument instrument, IMode mode)
 		{
-			IVenting iVenting = instrument.ventings.FirstOrDefault((IVenting x) => "open".Equals(x.key));
-			IVenting iVenting2 = instrument.ventings.FirstOrDefault((IVenting x) => "occluding".Equals(x.key));
+			IVenting openVenting = instrument.ventings.FirstOrDefault((IVenting x) => "open".Equals(x.key));
+			IVenting occludingVenting = instrument.ventings.FirstOrDefault((IVenting x) => "occluding".Equals(x.key));
 			// Test-box mode prefers the occluding venting and on-ear mode prefers open; each falls
 			// back to the other when it is missing.
 			if (mode.key == "srem")
 			{
-				return iVenting2 ?? iVenting;
+				return occludingVenting ?? openVenting;
 			}
-			return iVenting ?? iVenting2;
+			return openVenting ?? occludingVenting;
 		}
 
 		private static IVenting ToVentingExtended(IInstrument instrument, string earpiece, string earpieceType, double? equivalentVentDiameter)
