@@ -44,7 +44,7 @@ namespace Syrora.SoundStudio.Genie.PlayerIntegration
                 // Reads one byte at a time and decodes it as ASCII, so only single-byte characters
                 // round-trip intact.
                 var data = new byte[1];
-                var list = string.Empty;
+                var pendingMessage = string.Empty;
                 try
                 {
                     if (client != null)
@@ -70,13 +70,13 @@ namespace Syrora.SoundStudio.Genie.PlayerIntegration
                         }
                         else if (character == "*")
                         {
-                            Logger.Debug(nameof(StartReceivingTcpData), $"Message received from Genie: {list}");
-                            DataReceived?.Invoke(this, new EventArgs<string>(list));
-                            list = string.Empty;
+                            Logger.Debug(nameof(StartReceivingTcpData), $"Message received from Genie: {pendingMessage}");
+                            DataReceived?.Invoke(this, new EventArgs<string>(pendingMessage));
+                            pendingMessage = string.Empty;
                         }
                         else
                         {
-                            list += character;
+                            pendingMessage += character;
                         }
                     }
                 }
