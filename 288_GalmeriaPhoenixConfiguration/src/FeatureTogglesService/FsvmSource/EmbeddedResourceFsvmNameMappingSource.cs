@@ -17,8 +17,7 @@ namespace Galmeria.Phoenix.Configuration.FeatureTogglesService.FsvmSource
         /// </summary>
         public XElement GetMappingDefinition()
         {
-            var featureVariabilitySource = XElement.Load(typeof(EmbeddedResourceFsvmNameMappingSource).Assembly.GetManifestResourceStream(FsvmMappingResourceName));
-            return featureVariabilitySource;
+            return XElement.Load(typeof(EmbeddedResourceFsvmNameMappingSource).Assembly.GetManifestResourceStream(FsvmMappingResourceName));
         }
     }
 }
