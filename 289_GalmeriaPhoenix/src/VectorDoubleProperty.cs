@@ -31,8 +31,7 @@ namespace Galmeria.Phoenix
         {
             // ToArray gives the copy its own array, so editing one instance's elements never
             // changes the other.
-            var copy = new VectorDoubleProperty(Name, Value?.ToArray());
-            return copy;
+            return new VectorDoubleProperty(Name, Value?.ToArray());
         }
 
         public override string ToString()

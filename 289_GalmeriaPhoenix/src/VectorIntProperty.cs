@@ -31,8 +31,7 @@ namespace Galmeria.Phoenix
         {
             // ToArray gives the copy its own array, so element changes do not leak between
             // instances.
-            var copy = new VectorIntProperty(Name, Value?.ToArray());
-            return copy;
+            return new VectorIntProperty(Name, Value?.ToArray());
         }
 
         public override string ToString()

@@ -29,8 +29,7 @@ namespace Galmeria.Phoenix
 
         public override PropertyBase Copy()
         {
-            var copy = new VectorStringProperty(Name, Value?.ToArray());
-            return copy;
+            return new VectorStringProperty(Name, Value?.ToArray());
         }
 
         public override string ToString()
