@@ -696,8 +696,7 @@ namespace Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager
                 return levels;
 
             // This query is lazy and is evaluated each time it is enumerated.
-            var ls = levels.Where(l => supportedLvls.Contains(l.ToLevel().Id));
-            return ls;
+            return levels.Where(l => supportedLvls.Contains(l.ToLevel().Id));
         }
 
         protected void HandleCalculateAudiometryCurves()
