@@ -79,15 +79,13 @@ namespace Syrora.SoundStudio.Localization
 
         private string GetResourceStringValue(string key)
         {
-            var value = this.Resources.GetString(key, this.CurrentCultureInfo);
-            return value;
+            return this.Resources.GetString(key, this.CurrentCultureInfo);
         }
 
         private byte[] GetResourceBytesValue(string key)
         {
             // A missing key yields null. A resource that is not a byte array throws on the cast.
-            var value = (byte[])this.Resources.GetObject(key, this.CurrentCultureInfo);
-            return value;
+            return (byte[])this.Resources.GetObject(key, this.CurrentCultureInfo);
         }
     }
 }
