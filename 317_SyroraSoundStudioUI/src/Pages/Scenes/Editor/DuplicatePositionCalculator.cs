@@ -186,8 +186,7 @@ namespace Syrora.SoundStudio.UI.Pages.Scenes.Editor
             // The spot is the clockwise end of the blocked range that holds the preferred angle.
             var posX = placeDistance * Math.Cos(availableRange.End);
             var posY = -placeDistance * Math.Sin(availableRange.End);
-            var position = new Vector(posX, posY);
-            return position;
+            return new Vector(posX, posY);
         }
 
         /// <summary>

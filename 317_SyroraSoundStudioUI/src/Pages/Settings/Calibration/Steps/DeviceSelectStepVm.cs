@@ -305,8 +305,7 @@ namespace Syrora.SoundStudio.UI.Pages.Settings.Calibration.Steps
             // it is then unknown which channels carry a speaker.
             var totalChannels = CalibrationState.Device.NumberOfChannels;
             var activeChannels = CalibrationState.NumberOfSpeakers;
-            var needsToIdentifySpeakers = totalChannels != activeChannels;
-            return needsToIdentifySpeakers;
+            return totalChannels != activeChannels;
         }
 
         public override void ResetStep()
