@@ -16,10 +16,9 @@ public partial class ProgressBar
 
     private static void OnProgressPropertyChanged(Microsoft.Maui.Controls.BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is ProgressBar progressBar && newValue is double newValue1)
+        if (bindable is ProgressBar progressBar && newValue is double progress)
         {
-            double num = newValue1;
-            progressBar.UpdateProgress(num);
+            progressBar.UpdateProgress(progress);
         }
     }
 
@@ -46,8 +45,8 @@ public partial class ProgressBar
         // Zero or negative progress hides both boxes at once, without animating.
         if (currentProgress <= 0.0)
         {
-            ((VisualElement) this.MainBox).WidthRequest = 0.0;
-            ((VisualElement) this.ShadowBox).WidthRequest = 0.0;
+            this.MainBox.WidthRequest = 0.0;
+            this.ShadowBox.WidthRequest = 0.0;
         }
         else
         {
@@ -70,23 +69,23 @@ public partial class ProgressBar
     {
         // Shadow stays 4 wider than the bar but never narrower than 20 nor wider than the control;
         // e.g. bar 16 gives shadow 20, bar 298 on a 300 control gives 300.
-        return Math.Clamp(progressWidth + 4.0, 20.0, controlWidth);
+        return Math.Clamp(progressWidth + ProgressShadowOffset, 20.0, controlWidth);
     }
 
     private void AnimateProgress(double newWidth, double newShadowWidth)
     {
         // Cancel any running progress animation first so a fast series of changes never leaves two
         // animations writing WidthRequest at once.
-        this.AbortAnimation("ProgressAnimation");
+        this.AbortAnimation(ProgressAnimationHandle);
         // Each animation starts from the box's current laid-out Width, so a new target mid-flight
         // continues from where the bar is.
-        Microsoft.Maui.Controls.Animation animation1 = new Microsoft.Maui.Controls.Animation((Action<double>) (x => ((VisualElement) this.MainBox).WidthRequest = x), ((VisualElement) this.MainBox).Width, newWidth);
-        Microsoft.Maui.Controls.Animation animation2 = new Microsoft.Maui.Controls.Animation((Action<double>) (x => ((VisualElement) this.ShadowBox).WidthRequest = x), ((VisualElement) this.ShadowBox).Width, newShadowWidth);
-        Microsoft.Maui.Controls.Animation animation3 = new Microsoft.Maui.Controls.Animation();
-        animation3.Add(0.0, 1.0, animation1);
-        animation3.Add(0.0, 1.0, animation2);
+        Microsoft.Maui.Controls.Animation mainBoxAnimation = new Microsoft.Maui.Controls.Animation(x => this.MainBox.WidthRequest = x, this.MainBox.Width, newWidth);
+        Microsoft.Maui.Controls.Animation shadowBoxAnimation = new Microsoft.Maui.Controls.Animation(x => this.ShadowBox.WidthRequest = x, this.ShadowBox.Width, newShadowWidth);
+        Microsoft.Maui.Controls.Animation progressAnimation = new Microsoft.Maui.Controls.Animation();
+        progressAnimation.Add(0.0, 1.0, mainBoxAnimation);
+        progressAnimation.Add(0.0, 1.0, shadowBoxAnimation);
         // Runs 250 ms in 16 ms steps, keyed by ProgressAnimationHandle's text so AbortAnimation
         // can find it.
-        animation3.Commit((IAnimatable) this, "ProgressAnimation", 16U, 250U, Easing.SinOut);
+        progressAnimation.Commit(this, ProgressAnimationHandle, 16U, 250U, Easing.SinOut);
     }
 }
