@@ -12,7 +12,7 @@ public class LocationSkipButtonVisibleConverter : IValueConverter, IMarkupExtens
   public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
   {
     // Null, any other source or a value that is not a LocationRequestSource hides the button.
-    if (value is LocationRequestSource obj && obj == LocationRequestSource.FindMyHearingAids)
+    if (value is LocationRequestSource requestSource && requestSource == LocationRequestSource.FindMyHearingAids)
       return true;
     return false;
   }
@@ -44,10 +44,9 @@ public class PermissionVariantToTextAndroidConverter : IValueConverter
       LocationPermissionViewModel.PermissionVariant.Precise => PrecisePermissionText, 
       _ => null, 
     };
-    string obj = result;
     // Both an unmatched variant and a text property left unset give null here, so the binding
     // always receives a string.
-    return (obj != null) ? obj : string.Empty;
+    return (result != null) ? result : string.Empty;
   }
 
   public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) =>
