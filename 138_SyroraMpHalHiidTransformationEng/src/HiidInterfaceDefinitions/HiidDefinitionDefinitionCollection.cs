@@ -55,17 +55,17 @@ internal class HiidDefinitionDefinitionCollection : IHiidDefinitionCollection
     /// </summary>
     private ReadOnlySpan<char> ReadBetweenCharacter(ReadOnlySpan<char> text, char c)
     {
-        var flag = false;
+        var isStartFound = false;
         var start = 0;
         var end = 0;
         for (var i = 0; i < text.Length; i++)
         {
             if (text[i] == c)
             {
-                if (!flag)
+                if (!isStartFound)
                 {
                     start = i + 1;
-                    flag = true;
+                    isStartFound = true;
                 }
                 else
                 {
