@@ -87,8 +87,8 @@ namespace Syrora.MpHal.MfDServiceManager.MfdServiceState
                 .ConfigureAwait(false);
 
             // The cast assumes the chip service returns the same command type it was given.
-            ServiceDiscoveryChipCommand obj = (ServiceDiscoveryChipCommand) chipCommand;
-            mfDServiceCatalog = CreateServiceCatalog(obj.Services.ToArray());
+            ServiceDiscoveryChipCommand executedCommand = (ServiceDiscoveryChipCommand) chipCommand;
+            mfDServiceCatalog = CreateServiceCatalog(executedCommand.Services.ToArray());
         }
 
         /// <inheritdoc />
