@@ -60,7 +60,7 @@ namespace Syrora.MpHal.DeviceSimulationEngine
         {
             // Requires a public parameterless constructor on every settings type and on every
             // nested property type, or this throws.
-            var obj = Activator.CreateInstance(type); // Create instance of given type
+            var settings = Activator.CreateInstance(type); // Create instance of given type
 
             // Every public property is visited, including ones with no matching key, which fall
             // through to the dictionary or recursive branches below.
@@ -97,13 +97,13 @@ namespace Syrora.MpHal.DeviceSimulationEngine
                     }
                     // For other property types the value is assigned as is, so its runtime type
                     // must already match the property type or SetValue throws.
-                    prop.SetValue(obj, value);
+                    prop.SetValue(settings, value);
                 }
                 else if (settingName == "probeNames")
                 {
                     // This branch only runs when no "probeNames" key exists in the dictionary;
                     // nested calls pass null here.
-                    prop.SetValue(obj, probeNames);
+                    prop.SetValue(settings, probeNames);
                 }
                 // is it a dictionary?
                 else if (prop.PropertyType.IsGenericType && (prop.PropertyType.GetGenericTypeDefinition() == typeof(IDictionary<,>)))
@@ -111,7 +111,7 @@ namespace Syrora.MpHal.DeviceSimulationEngine
                     var valueType = prop.PropertyType.GetGenericArguments()[1];
                     // Every key that starts with the property name, ignoring case, becomes an
                     // entry whose key is the remainder of the name.
-                    prop.SetValue(obj, GetDictionary(valueType, dspParams, settingName));
+                    prop.SetValue(settings, GetDictionary(valueType, dspParams, settingName));
                 }
                 // call recursively for a sub-instance
                 else
@@ -119,10 +119,10 @@ namespace Syrora.MpHal.DeviceSimulationEngine
                     // A property with no direct key is treated as a nested settings class, filled
                     // from the keys prefixed by its name. A value-type or string property with no
                     // key also lands here and is created from an empty prefix match.
-                    prop.SetValue(obj, ExtractSettingValues(prop.PropertyType, GetSubDspParams(dspParams, settingName, subClassNameEnd)));
+                    prop.SetValue(settings, ExtractSettingValues(prop.PropertyType, GetSubDspParams(dspParams, settingName, subClassNameEnd)));
                 }
             }
-            return obj;
+            return settings;
         }
 
         private static Dictionary<string, object> GetSubDspParams(IDictionary<string, object> dspParams, string subClassName, string subClassNameEnd)
