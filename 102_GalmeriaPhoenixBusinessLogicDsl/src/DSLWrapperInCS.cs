@@ -126,10 +126,10 @@ namespace Galmeria.Phoenix.BusinessLogic.Dsl
 			// Builds a speech input signal; a user-defined spectrum takes precedence over the
 			// overall level whenever one is set.
 			_dsl_input_signal_t* ptr = dsl_input_signal_new(dsl_SPEECH_signal());
-			_dsl_container_t* ptr2 = inputSignalLevels;
-			if (ptr2 != null)
+			_dsl_container_t* userDefinedLevels = inputSignalLevels;
+			if (userDefinedLevels != null)
 			{
-				if (dsl_input_signal_user_define_spectra(ptr, ptr2) != 0)
+				if (dsl_input_signal_user_define_spectra(ptr, userDefinedLevels) != 0)
 				{
 					// The signal is deleted before throwing, since the caller never receives the
 					// pointer on failure.
@@ -322,12 +322,12 @@ namespace Galmeria.Phoenix.BusinessLogic.Dsl
 		public unsafe double[][] GetInputSignalSoundField()
 		{
 			_dsl_datacontainer_t* ptr = null;
-			_dsl_input_signal_t* ptr2 = null;
+			_dsl_input_signal_t* inputSignal = null;
 			double[][] result;
 			try
 			{
-				ptr2 = GenerateInputSignal();
-				ptr = dsl_input_signal_get_soundfield_levels(ptr2);
+				inputSignal = GenerateInputSignal();
+				ptr = dsl_input_signal_get_soundfield_levels(inputSignal);
 				// The data container is read as if its first field were a container pointer, which
 				// is then converted to a table.
 				double[][] result2 = ToJaggedArray(*(_dsl_container_t**)ptr);
@@ -337,7 +337,7 @@ namespace Galmeria.Phoenix.BusinessLogic.Dsl
 			finally
 			{
 				dsl_datacontainer_delete(ptr);
-				dsl_input_signal_delete(ptr2);
+				dsl_input_signal_delete(inputSignal);
 			}
 			return result;
 		}
@@ -510,13 +510,13 @@ namespace Galmeria.Phoenix.BusinessLogic.Dsl
 				// The new assessment is stored in the field before the later steps run, so if a
 				// later step throws, the field still owns it and the next Prescribe or Dispose
 				// deletes it.
-				_dsl_assessment_t* ptr2 = (assessment = DefineAssessment());
+				_dsl_assessment_t* newAssessment = (assessment = DefineAssessment());
 				if (isBahs)
 				{
 					// The custom bone-anchored device is applied before the transforms and
 					// targets, and only once SetCustomBahsDevice has been called; isBahs is never
 					// reset.
-					DefineCustomBahdDevice(ptr2);
+					DefineCustomBahdDevice(newAssessment);
 				}
 				DefineTransforms(assessment);
 				ptr = GenerateInputSignal();
@@ -857,27 +857,27 @@ namespace CrtImplementationDetails
 
 		public override string ToString()
 		{
-			string text;
+			string innerExceptionText;
 			// Missing inner or nested exceptions are shown as empty sections rather than omitted.
 			if (InnerException != null)
 			{
-				text = InnerException.ToString();
+				innerExceptionText = InnerException.ToString();
 			}
 			else
 			{
-				text = string.Empty;
+				innerExceptionText = string.Empty;
 			}
-			string text2;
+			string nestedExceptionText;
 			if (NestedException != null)
 			{
-				text2 = NestedException.ToString();
+				nestedExceptionText = NestedException.ToString();
 			}
 			else
 			{
-				text2 = string.Empty;
+				nestedExceptionText = string.Empty;
 			}
 			string message = Message ?? string.Empty;
-			string result = string.Format(formatString, GetType(), message, text ?? string.Empty, text2 ?? string.Empty);
+			string result = string.Format(formatString, GetType(), message, innerExceptionText ?? string.Empty, nestedExceptionText ?? string.Empty);
 			GC.KeepAlive(this);
 			return result;
 		}
