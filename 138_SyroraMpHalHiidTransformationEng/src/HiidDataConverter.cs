@@ -79,9 +79,8 @@ namespace Syrora.MpHal.HiidTransformationEngine
                         case string stringValue:
                             writer.WriteString(dataEntry.Name, stringValue);
                             break; 
-                        case Version value1:
+                        case Version version:
                             writer.WriteStartObject(dataEntry.Name);
-                            var version = value1;
                             // The first dimension of the definition sets how many version parts
                             // are written: 1 gives Major, 2 adds Minor, 3 adds Revision.
                             var dimension = this.definitionCollection.GetProperty(dataEntry.FullHiidKey).Dimensions[0];
