@@ -1,28 +1,59 @@
-namespace Syrora.MpHal.Ninjago.Protocol.StackLayer
+namespace Syrora.MpHal.Ninjago.Protocol
 {
     /// <summary>
-    /// Layer codes used to indicate the layer in the software or communication stack<br/>
-    /// that a message was originated from. Mostly used for error diagnostics.
+    /// Layer identity codes to be used in SequenceResult>
     /// </summary>
     public enum LayerCode
     {
-        MediumLayer = 0x01,
-        ProtocolLayer = 0x02,
-        TransportLayer = 0x03,
-        UnlockProfileLayer = 0x04,
-        BaseProfileLayer = 0x05,
-
-        InstrumentSequenceLayer = 0x0F,
+        /// <summary>
+        /// Undefined
+        /// </summary>
+        Undefined = 0,
 
         /// <summary>
-        /// 0xFF is the top value of one byte.
+        /// Operation layer
         /// </summary>
-        MetaXLayer = 0xFF,
+        Operation = 1,
 
         /// <summary>
-        /// Used to indicate an undefined or unsupplied layer, which may for example
-        /// indicate that a new response was received that is not yet supported.
+        /// Sequence layer
         /// </summary>
-        Undefined = 0x00
+        SequenceLayer = 2,
+
+        /// <summary>
+        /// Pif2 layer.
+        /// </summary>
+        Pif2Transport = 3,
+
+        /// <summary>
+        /// BLE.
+        /// </summary>
+        BleTransport = 4,
+
+        /// <summary>
+        /// Medium layer
+        /// </summary>
+        Medium = 5,
+
+        /// <summary>
+        /// Command layer (result of a check command).
+        /// </summary>
+        Command = 6,
+
+        /// <summary>
+        /// Remote function (UTL) layer.
+        /// </summary>
+        RemoteFunction = 7
+    }
+
+    /// <summary>
+    /// Status values from the medium layer. The value 1 is not defined.
+    /// </summary>
+    public enum MediumStatusCode
+    {
+        Ok = 0,
+        MediumError = 2,
+        ResponseWithCrcError = 3,
+        LinkNack = 4
     }
 }
