@@ -443,11 +443,11 @@ namespace Syrora.MpHal.UtilityManager
                 {
                     convertActivity.Input["old_" + item.Key] = item.Value;
                 }
-                var result2 = await workflowProcessor.ExecuteActionActivityAsync(sessionId, port, convertActivity).ConfigureAwait(false);
+                var conversionResult = await workflowProcessor.ExecuteActionActivityAsync(sessionId, port, convertActivity).ConfigureAwait(false);
                 // The conversion output completely replaces the working set, so any key the
                 // conversion action does not return is dropped before the next step or the
                 // restore.
-                restoreData = result2.Output;
+                restoreData = conversionResult.Output;
             }
 
             return restoreData;
