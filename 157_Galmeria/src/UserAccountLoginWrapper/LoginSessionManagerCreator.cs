@@ -8,7 +8,7 @@ namespace Galmeria.UserAccountLoginWrapper;
 /// </summary>
 public static class LoginSessionManagerCreator
 {
-    private static readonly object obj = new();
+    private static readonly object instanceLock = new();
 
     private static ILoginSessionManager Instance { get; set; }
 
@@ -18,7 +18,7 @@ public static class LoginSessionManagerCreator
         // The check is repeated under the lock so that two threads passing the first check
         // together build only one instance.
         if (Instance == null || enforceCreation)
-            lock (obj)
+            lock (instanceLock)
             {
                 // enforceCreation replaces the shared instance. Callers that already hold the
                 // previous manager keep using it.
