@@ -47,12 +47,12 @@ namespace Galmeria.Phoenix.Application.BusinessTierFacade
         /// Update evtenoSuccess 
         /// Publish an event to update Feasibility state ticket Phoenix-69545
         /// </summary>
-        /// <param name="obj">EvtenoStatusEvent object</param>
-        private void OnEvtenoStatusEvent(EvtenoStatusEvent obj)
+        /// <param name="evtenoStatusEvent">EvtenoStatusEvent object</param>
+        private void OnEvtenoStatusEvent(EvtenoStatusEvent evtenoStatusEvent)
         {
             // A bimodal ignore counts as success; every other status, including ones added later,
             // counts as failure.
-            if (obj.EvtenoInfo.EvtenoStatus == EvtenoStatus.Ok || obj.EvtenoInfo.EvtenoStatus == EvtenoStatus.IgnoredDueToBimodal)
+            if (evtenoStatusEvent.EvtenoInfo.EvtenoStatus == EvtenoStatus.Ok || evtenoStatusEvent.EvtenoInfo.EvtenoStatus == EvtenoStatus.IgnoredDueToBimodal)
             {
                 evtenoSuccess = true;
                 // The flag is set before publishing so listeners that re-evaluate the conditions
