@@ -560,7 +560,7 @@ namespace Galmeria.Phoenix.CommonUI
 
             // Determine the object being searched for, and the list to search.
 
-            object obj;
+            object searchedItem;
             System.Collections.IList list;
 
             // If no parameter is supplied, one of the two values is the object being
@@ -581,12 +581,12 @@ namespace Galmeria.Phoenix.CommonUI
                 // Exactly one of these values must be a list.
                 if (possibleList1 == null && possibleList2 != null)
                 {
-                    obj = values[0];
+                    searchedItem = values[0];
                     list = possibleList2;
                 }
                 else if (possibleList1 != null && possibleList2 == null)
                 {
-                    obj = values[1];
+                    searchedItem = values[1];
                     list = possibleList1;
                 }
                 else
@@ -602,11 +602,11 @@ namespace Galmeria.Phoenix.CommonUI
                 // With a parameter, the values array itself is the list, because object[]
                 // implements IList. Parameter "A" with values ["B", "A"] gives true. Any number of
                 // values is accepted, including none, which gives false.
-                obj = parameter;
+                searchedItem = parameter;
                 list = values;
             }
 
-            return list.Contains(obj);
+            return list.Contains(searchedItem);
         }
 
         public object[] ConvertBack(object value, System.Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)

@@ -55,10 +55,10 @@ public class ExpandCollapseOnResizeBehavior : ExpandCollapseOnResizeBehaviorBase
         var expandableObjects = ExpandableObjects.GetOrCreateValue(Container);
         // SingleOrDefault yields null if this behavior was never registered, for example when the
         // container had not loaded in time, and throws if it was registered twice.
-        var obj = expandableObjects.SingleOrDefault(item => Equals(item.Behavior));
-        expandableObjects.Remove(obj);
+        var ownExpandableObject = expandableObjects.SingleOrDefault(item => Equals(item.Behavior));
+        expandableObjects.Remove(ownExpandableObject);
 
-        if (obj?.Behavior.ExpandableData is INotifyPropertyChanged expandableData)
+        if (ownExpandableObject?.Behavior.ExpandableData is INotifyPropertyChanged expandableData)
         {
             expandableData.PropertyChanged -= OnExpandableDataPropertyChanged;
         }
