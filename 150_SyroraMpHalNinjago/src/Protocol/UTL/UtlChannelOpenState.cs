@@ -201,8 +201,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL
             await this.WaitForNotificationAsync(this.clientChallengeNotificationReceived).ConfigureAwait(false);
             await this.WaitForNotificationAsync(this.serverChallengeNotificationReceived).ConfigureAwait(false);
 
-            bool result = await this.authenticationComplete.Task.ConfigureAwait(false);
-            return result;
+            return await this.authenticationComplete.Task.ConfigureAwait(false);
         }
 
         private async Task WaitForNotificationAsync(TaskCompletionSource<bool> notificationTaskCompletion)

@@ -323,8 +323,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.UTL {
 
         /// <summary />
         public override async Task<IOperation[]> ExecuteAsync(CancellationToken cancellationToken, params IOperation[] operations) {
-            var value = await this.ExecuteAsync(cancellationToken, null, operations).ConfigureAwait(false);
-            return value;
+            return await this.ExecuteAsync(cancellationToken, null, operations).ConfigureAwait(false);
         }
 
         protected override async Task<IOperation[]> ExecuteWithRetry(IHICommandEventFactory commandEventFactory,
