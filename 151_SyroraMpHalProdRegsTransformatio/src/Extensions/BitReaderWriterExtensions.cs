@@ -125,8 +125,7 @@ namespace Syrora.MpHal.ProdRegsTransformationEngine.Extensions
         {
             var byteSize = (int)reader.ReadBitsAsLong(BitSizeOfAByte);
             var bytes = reader.ReadBitsAsBytes(BitSizeOfAByte * maxByteSize).Take(byteSize).ToArray();
-            var result = System.Text.Encoding.UTF8.GetString(bytes);
-            return result;
+            return System.Text.Encoding.UTF8.GetString(bytes);
         }
 
         /// <summary>

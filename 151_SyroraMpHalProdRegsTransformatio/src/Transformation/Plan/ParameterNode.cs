@@ -49,8 +49,7 @@ namespace Syrora.MpHal.ProdRegsTransformationEngine.Transformation.Plan
 
         public object LookUpParameterValue(IInputProvider inputProvider, IReadOnlyDictionary<string, object> functionOutputValues, ProgramSlotInfo programSlotInfo)
         {
-            var result = ParameterLookUp(inputProvider, functionOutputValues, programSlotInfo);
-            return result;
+            return ParameterLookUp(inputProvider, functionOutputValues, programSlotInfo);
         }
     }
 }
