@@ -315,7 +315,7 @@ namespace Galmeria.Cosmos
 
       for (int i = typedLength; i < length; i++)
       {
-        Put((int)0);
+        Put(0);
       }
     }
 
