@@ -39,7 +39,7 @@ namespace Galmeria.Cosmos
         private const byte KEY_COLLECTION_MCU_BONDINGDATA = 0x08;
         private const byte KEY_SETTING_MCU_BONDINGDATA_BONDINGBACKUP = 0x00;
         private const byte KEY_SETTING_MCU_BONDINGDATA_BONDINGBACKUPSIZE = 0x01;
-        private const int KEY_SETTING_TOTAL_SIZE_MCU_BONDINGDATA_BONDINGBACKUP = (int)240 + 15;
+        private const int KEY_SETTING_TOTAL_SIZE_MCU_BONDINGDATA_BONDINGBACKUP = 240 + 15;
 
         #endregion
 
