@@ -66,8 +66,7 @@ namespace Galmeria.Phoenix.CommonUI
         public static Brush GetAttentionBrush(DependencyObject element)
         {
             // Null when no brush is set on the element or its ancestors.
-            var result = (Brush)element.GetValue(AttentionBrushProperty);
-            return result;
+            return (Brush)element.GetValue(AttentionBrushProperty);
         }
 
         /// <summary>
@@ -96,8 +95,7 @@ namespace Galmeria.Phoenix.CommonUI
         public static Brush GetSuccessBrush(DependencyObject element)
         {
             // Null when no brush is set on the element or its ancestors.
-            var result = (Brush)element.GetValue(SuccessBrushProperty);
-            return result;
+            return (Brush)element.GetValue(SuccessBrushProperty);
         }
     }
 }
