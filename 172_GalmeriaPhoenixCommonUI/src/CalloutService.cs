@@ -93,7 +93,7 @@ namespace Galmeria.Phoenix.CommonUI
 
         public static object GetCallout(DependencyObject d)
         {
-            return (object)d.GetValue(CalloutProperty);
+            return d.GetValue(CalloutProperty);
         }
 
         public static void SetCallout(DependencyObject d, object value)

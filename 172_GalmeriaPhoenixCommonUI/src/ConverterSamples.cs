@@ -860,7 +860,7 @@ namespace Galmeria.Phoenix.CommonUI
         public object Convert(object value, System.Type targetType, object parameter, CultureInfo culture)
         {
             // Check have a value
-            if ((value == null) || value == (object)DependencyProperty.UnsetValue)
+            if ((value == null) || value == DependencyProperty.UnsetValue)
             {
                 // Not available
                 return DependencyProperty.UnsetValue;
@@ -975,7 +975,7 @@ namespace Galmeria.Phoenix.CommonUI
 
                 // Only UnsetValue is mapped to Unknown. Any other result that is not a location
                 // makes the cast below throw.
-                if (placeObject != (object)DependencyProperty.UnsetValue)
+                if (placeObject != DependencyProperty.UnsetValue)
                 {
                     // Create place for content
                     view.Place = (PlaceableContentLocation)placeObject;

@@ -28,7 +28,7 @@ public static class ExpanderExtensions
     /// </summary>
     public static readonly DependencyProperty HideHeaderWhenExpandedProperty = DependencyProperty.RegisterAttached(
         "HideHeaderWhenExpanded", typeof(bool), typeof(ExpanderExtensions),
-        new FrameworkPropertyMetadata((bool)false, FrameworkPropertyMetadataOptions.Inherits));
+        new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.Inherits));
 
     public static void SetHideHeaderWhenExpanded(DependencyObject element, bool value)
     {
