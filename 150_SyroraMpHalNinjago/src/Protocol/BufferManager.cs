@@ -74,8 +74,7 @@ namespace Syrora.MpHal.Ninjago.Protocol
         public bool FitsInCyclicMemory(int memoryUse)
         {
             var totalSize = CyclicMemoryUsed + memoryUse;
-            var isLargerThanCyclicBuffer = totalSize <= CyclicMemorySize;
-            return isLargerThanCyclicBuffer;
+            return totalSize <= CyclicMemorySize;
         }
 
         /// <summary>
