@@ -32,7 +32,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.Aurora
             {
                 // The 7 bytes are the static overhead of the raw NVRAM read command, and there is
                 // no dynamic overhead because this command carries no route.
-                var size = CalculateMaxBytesToRead((int)physicalMemoryBlock.Length - offset, BufferManager.MaxIngoingDataSize,
+                var size = CalculateMaxBytesToRead(physicalMemoryBlock.Length - offset, BufferManager.MaxIngoingDataSize,
                     7, 0);
                 var addressOffset = physicalMemoryBlock.Address + offset;
                 Logger?.Info(() => $"RawNvramRead offset:{addressOffset} length:{size}",
@@ -76,7 +76,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.Aurora
 
                 // The route bytes travel inside every command, so its length counts as dynamic
                 // overhead and makes each chunk smaller.
-                var size = CalculateMaxBytesToRead((int)physicalMemoryBlock.Length - offset, BufferManager.MaxIngoingDataSize,
+                var size = CalculateMaxBytesToRead(physicalMemoryBlock.Length - offset, BufferManager.MaxIngoingDataSize,
                     6, route.Length);
                 Logger?.Info(() => $"RamDmaRead Route:{BitConverter.ToString(route)} offset:{physicalMemoryBlock.Address + offset:X} length:{size}",
                     nameof(CollectRamNocOperations));
@@ -107,7 +107,7 @@ namespace Syrora.MpHal.Ninjago.Protocol.Aurora
             {
                 // The 8 bytes are the static overhead of the file read that includes the CRC
                 // check.
-                var size = CalculateMaxBytesToRead((int)physicalMemoryBlock.Length - offset, BufferManager.MaxIngoingDataSize,
+                var size = CalculateMaxBytesToRead(physicalMemoryBlock.Length - offset, BufferManager.MaxIngoingDataSize,
                     8, 0);
 
                 Logger?.Info(() =>
