@@ -310,8 +310,7 @@ namespace Galmeria.Phoenix.CommonUI.Support
             list1.Sort((point1, point2) => point1.Frequency.CompareTo(point2.Frequency));
             var list2 = other.ToList();
             list2.Sort((point1, point2) => point1.Frequency.CompareTo(point2.Frequency));
-            var result = list1.SequenceEqual(list2);
-            return result;
+            return list1.SequenceEqual(list2);
         }
 
         public event EventHandler<AudiologicalPointCollectionChangedEventArgs> CollectionChanged =

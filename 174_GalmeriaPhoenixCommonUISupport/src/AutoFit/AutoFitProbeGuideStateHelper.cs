@@ -292,8 +292,7 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
 				return;
 			}
 			ProbeGuideMeasurementData = new Sideable<ProbeGuideMeasurementData>();
-			StrictSide[] array = sidesInSession;
-			foreach (StrictSide strictSide in array)
+			foreach (StrictSide strictSide in sidesInSession)
 			{
 				ProbeGuideMeasurementData value = CreateInitialSideState(strictSide);
 				value.IsSimulated = true;

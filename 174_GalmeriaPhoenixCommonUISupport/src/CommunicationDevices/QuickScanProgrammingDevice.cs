@@ -86,14 +86,13 @@ namespace Galmeria.Phoenix.CommonUI.Support.CommunicationDevices
         private static void FillSerialNumber(CommunicationMediumData[] oldData, CommunicationMediumData[] newData)
         {
             CommunicationMediumData[] comparer = oldData.Where<CommunicationMediumData>((Func<CommunicationMediumData, bool>)(c => c.Medium != CommunicationMedium.None)).ToArray<CommunicationMediumData>();
-            foreach (CommunicationMediumData communicationMediumData in newData)
+            foreach (CommunicationMediumData medium in newData)
             {
-                CommunicationMediumData medium = communicationMediumData;
                 CommunicationMediumData[] array = comparer.Where<CommunicationMediumData>((Func<CommunicationMediumData, bool>)(m => m.Medium == medium.Medium)).ToArray<CommunicationMediumData>();
                 // Only an empty serial is filled, and only from the first saved entry of the same
                 // medium that has one; a serial the scan already reported is never overwritten.
-                if (array.Any<CommunicationMediumData>() && string.IsNullOrEmpty(medium.SerialNumber) && !string.IsNullOrEmpty(((IEnumerable<CommunicationMediumData>)array).First<CommunicationMediumData>().SerialNumber))
-                    medium.SerialNumber = ((IEnumerable<CommunicationMediumData>)array).First<CommunicationMediumData>().SerialNumber;
+                if (array.Any<CommunicationMediumData>() && string.IsNullOrEmpty(medium.SerialNumber) && !string.IsNullOrEmpty(array.First<CommunicationMediumData>().SerialNumber))
+                    medium.SerialNumber = array.First<CommunicationMediumData>().SerialNumber;
             }
         }
 

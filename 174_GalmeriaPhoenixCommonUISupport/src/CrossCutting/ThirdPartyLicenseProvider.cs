@@ -56,7 +56,6 @@ internal class ThirdPartyLicenseProvider : IThirdPartyLicenseProvider
         using var jsonFileStreamReader = new MemoryStream(Encoding.Unicode.GetBytes(jsonTextString));
 
         var ser = new DataContractJsonSerializer(typeof(JsonThirdPartyLicense[]));
-        var obj = ser.ReadObject(jsonFileStreamReader);
-        return (JsonThirdPartyLicense[])obj;
+        return (JsonThirdPartyLicense[])ser.ReadObject(jsonFileStreamReader);
     }
 }

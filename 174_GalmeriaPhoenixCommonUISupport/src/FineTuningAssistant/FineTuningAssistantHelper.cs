@@ -50,8 +50,7 @@ public static class FineTuningAssistantHelper
             {
                 if (toolSubstitution.ContainsKey((trimmerName, parameter.Parameter)))
                 {
-                    var text = toolSubstitution[(trimmerName, parameter.Parameter)];
-                    parameter.Parameter = text;
+                    parameter.Parameter = toolSubstitution[(trimmerName, parameter.Parameter)];
                 }
             }
         }
