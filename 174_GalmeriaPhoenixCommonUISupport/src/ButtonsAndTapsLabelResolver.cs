@@ -38,19 +38,19 @@ namespace Galmeria.Phoenix.CommonUI.Support
                 return string.Empty;
             }
 
-            string text;
+            string label;
             // The label names taps only when tap call control is available for the current
             // session.
             if (this.localControlsSupport.Value.HasTapCallControlAvailable(this.provideFittingSession.Value.SessionId, null))
             {
-                text = this.stringResolver.Value.GetString("String.Shell.TaskPane.Task.ZENTATRA.ButtonsAndTaps.Label");
+                label = this.stringResolver.Value.GetString("String.Shell.TaskPane.Task.ZENTATRA.ButtonsAndTaps.Label");
             }
             else
             {
-                text = this.stringResolver.Value.GetString("String.Shell.TaskPane.Task.ZENTATRA.Buttons.Label");
+                label = this.stringResolver.Value.GetString("String.Shell.TaskPane.Task.ZENTATRA.Buttons.Label");
             }
 
-            return text;
+            return label;
         }
     }
 }

@@ -37,11 +37,11 @@ namespace Galmeria.Phoenix.CommonUI.Support
 		{
 			// Strips ".xml" so callers may pass either "Name" or "Name.xml"; note that every
 			// occurrence is removed, not just a suffix.
-			string text = CleanResourceName(configurationDocumentName);
+			string resourceName = CleanResourceName(configurationDocumentName);
 			XElement xElement = null;
 			try
 			{
-				xElement = queryComponentConfiguration.Value.GetConfigurationDocument(componentName, text);
+				xElement = queryComponentConfiguration.Value.GetConfigurationDocument(componentName, resourceName);
 			}
 			catch (Exception ex)
 			{
@@ -54,16 +54,16 @@ namespace Galmeria.Phoenix.CommonUI.Support
 			}
 			if (xElement == null)
 			{
-				typeof(ConfigurationManagerSupport).Logger().Error("Unable to load the configuration file '{0}' (actual name requested: {1})", configurationDocumentName, text);
+				typeof(ConfigurationManagerSupport).Logger().Error("Unable to load the configuration file '{0}' (actual name requested: {1})", configurationDocumentName, resourceName);
 				return default(T);
 			}
-			bool flag = true;
+			bool isValid = true;
 			if (validateDelegate != null)
 			{
 				// The validator receives the name as the caller gave it, not the cleaned name.
-				flag = validateDelegate(xElement, configurationDocumentName);
+				isValid = validateDelegate(xElement, configurationDocumentName);
 			}
-			if (!flag)
+			if (!isValid)
 			{
 				return default(T);
 			}

@@ -306,11 +306,11 @@ namespace Galmeria.Phoenix.CommonUI.Support
                 return true;
             }
             
-            var list1 = this.internalData.ToList();
-            list1.Sort((point1, point2) => point1.Frequency.CompareTo(point2.Frequency));
-            var list2 = other.ToList();
-            list2.Sort((point1, point2) => point1.Frequency.CompareTo(point2.Frequency));
-            return list1.SequenceEqual(list2);
+            var ownPoints = this.internalData.ToList();
+            ownPoints.Sort((point1, point2) => point1.Frequency.CompareTo(point2.Frequency));
+            var otherPoints = other.ToList();
+            otherPoints.Sort((point1, point2) => point1.Frequency.CompareTo(point2.Frequency));
+            return ownPoints.SequenceEqual(otherPoints);
         }
 
         public event EventHandler<AudiologicalPointCollectionChangedEventArgs> CollectionChanged =

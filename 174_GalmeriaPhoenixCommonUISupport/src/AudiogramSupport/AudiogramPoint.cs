@@ -60,13 +60,13 @@ namespace Galmeria.Phoenix.CommonUI.Support.AudiogramSupport
             // The level is rounded to a whole number and a value that rounds to zero prints as 0:
             // 25.4 and 1000 give "25 dB HL @ 1000 Hz", and -0.4 gives "0 dB HL …" rather than
             // "-0".
-            var text = string.Format(CultureInfo.InvariantCulture, "{0:0;-0;0} dB HL @ {1} Hz", Value, Frequency);
+            var description = string.Format(CultureInfo.InvariantCulture, "{0:0;-0;0} dB HL @ {1} Hz", Value, Frequency);
             if (!string.IsNullOrEmpty(MeasurementPointTag))
             {
                 // A non-empty tag is added in parentheses after the text.
-                text = string.Format(CultureInfo.InvariantCulture, "{0} ({1})", text, MeasurementPointTag);
+                description = string.Format(CultureInfo.InvariantCulture, "{0} ({1})", description, MeasurementPointTag);
             }
-            return text;
+            return description;
         }
     }
 }

@@ -187,10 +187,10 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
 			{
 			case AutoFitCapabilityValue.On:
 			{
-				string @string = PhoenixStringExtension.GetString("String.AutoFit.AidedAutomatic.Instructions.OnEar.Pane2.Format(SPL)");
+				string format = PhoenixStringExtension.GetString("String.AutoFit.AidedAutomatic.Instructions.OnEar.Pane2.Format(SPL)");
 				int maxSPL = preferenceManager.Value.GetMaxSPL();
-				string string2 = PhoenixStringExtension.GetString($"String.AutoFit.AidedAutomatic.Instructions.MaxSPL.{maxSPL}");
-				return string.Format(@string, string2);
+				string maxSPLText = PhoenixStringExtension.GetString($"String.AutoFit.AidedAutomatic.Instructions.MaxSPL.{maxSPL}");
+				return string.Format(format, maxSPLText);
 			}
 			case AutoFitCapabilityValue.Off:
 				return PhoenixStringExtension.GetString("String.AutoFit.AidedAutomatic.Instructions.OnEar.Pane2");

@@ -190,10 +190,10 @@ namespace Galmeria.Phoenix.CommonUI.Support.AutoFit
 			{
 				// A side is simulated unless it is both connected and calibrated; only real sides
 				// can be measured or restored.
-				bool flag = !connectedSides.ToStrictSides().Contains(probeGuideMeasurementData.Side) || !calibratedSides.Contains(probeGuideMeasurementData.Side);
-				probeGuideMeasurementData.IsSimulated = flag;
-				probeGuideMeasurementData.CanBeMeasured = !flag;
-				if (restoreValue && !flag)
+				bool isSimulated = !connectedSides.ToStrictSides().Contains(probeGuideMeasurementData.Side) || !calibratedSides.Contains(probeGuideMeasurementData.Side);
+				probeGuideMeasurementData.IsSimulated = isSimulated;
+				probeGuideMeasurementData.CanBeMeasured = !isSimulated;
+				if (restoreValue && !isSimulated)
 				{
 					probeGuideMeasurementData.RestoreIfPossible();
 				}

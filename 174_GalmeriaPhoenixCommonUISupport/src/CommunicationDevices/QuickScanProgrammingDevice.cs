@@ -57,15 +57,15 @@ namespace Galmeria.Phoenix.CommonUI.Support.CommunicationDevices
                 if (!firstResultReceived)
                 {
                     firstResultReceived = true;
-                    CommunicationMediumData[] array1 = eventArgs.AvailableCommunicationMediums.Select((ProgrammingMediumDevice programmingDevice) => new CommunicationMediumData(programmingDevice)).ToArray();
+                    CommunicationMediumData[] scannedDevices = eventArgs.AvailableCommunicationMediums.Select((ProgrammingMediumDevice programmingDevice) => new CommunicationMediumData(programmingDevice)).ToArray();
                     CommunicationMediumData[] localDevices = LocalCommunicationDevices;
                     // From the saved list only entries with medium None survive the first scan;
                     // every real device must be reported again by this scan to stay listed.
-                    CommunicationMediumData[] array2 = localDevices.Where((CommunicationMediumData c) => c.Medium == CommunicationMedium.None).ToArray();
+                    CommunicationMediumData[] keptDevices = localDevices.Where((CommunicationMediumData c) => c.Medium == CommunicationMedium.None).ToArray();
                     // Runs before the merge so that newly scanned devices carry over a serial
                     // number saved earlier for the same medium.
-                    FillSerialNumber(localDevices, array1);
-                    MergeDevicesAndSavePreferences(array2, array1, Array.Empty<CommunicationMediumData>());
+                    FillSerialNumber(localDevices, scannedDevices);
+                    MergeDevicesAndSavePreferences(keptDevices, scannedDevices, Array.Empty<CommunicationMediumData>());
                 }
                 else
                 {
@@ -88,11 +88,11 @@ namespace Galmeria.Phoenix.CommonUI.Support.CommunicationDevices
             CommunicationMediumData[] comparer = oldData.Where<CommunicationMediumData>((Func<CommunicationMediumData, bool>)(c => c.Medium != CommunicationMedium.None)).ToArray<CommunicationMediumData>();
             foreach (CommunicationMediumData medium in newData)
             {
-                CommunicationMediumData[] array = comparer.Where<CommunicationMediumData>((Func<CommunicationMediumData, bool>)(m => m.Medium == medium.Medium)).ToArray<CommunicationMediumData>();
+                CommunicationMediumData[] sameMediumDevices = comparer.Where<CommunicationMediumData>((Func<CommunicationMediumData, bool>)(m => m.Medium == medium.Medium)).ToArray<CommunicationMediumData>();
                 // Only an empty serial is filled, and only from the first saved entry of the same
                 // medium that has one; a serial the scan already reported is never overwritten.
-                if (array.Any<CommunicationMediumData>() && string.IsNullOrEmpty(medium.SerialNumber) && !string.IsNullOrEmpty(array.First<CommunicationMediumData>().SerialNumber))
-                    medium.SerialNumber = array.First<CommunicationMediumData>().SerialNumber;
+                if (sameMediumDevices.Any<CommunicationMediumData>() && string.IsNullOrEmpty(medium.SerialNumber) && !string.IsNullOrEmpty(sameMediumDevices.First<CommunicationMediumData>().SerialNumber))
+                    medium.SerialNumber = sameMediumDevices.First<CommunicationMediumData>().SerialNumber;
             }
         }
 
@@ -100,13 +100,13 @@ namespace Galmeria.Phoenix.CommonUI.Support.CommunicationDevices
         {
             // Devices are ordered by the selection priority of their medium, so the saved order is
             // the priority order, not the scan order.
-            CommunicationMediumData[] array = sortingService.Value.Sort<CommunicationMediumData>(ProgrammingDevicePrioritySortContext, 
+            CommunicationMediumData[] sortedDevices = sortingService.Value.Sort<CommunicationMediumData>(ProgrammingDevicePrioritySortContext, 
               (IEnumerable<CommunicationMediumData>)MergeMediumData(oldData, newData, removedData), 
               (Func<CommunicationMediumData, string>)(device => device.Medium.ToString()), 
               (Func<CommunicationMediumData, string>)(device => device.Medium.ToString())).ToArray<CommunicationMediumData>();
             // Saving raises PreferenceChangedEvent, which OnPreferenceChanged turns into the
             // public device-list event; no event is published directly here.
-            preferenceManager.Value.SetPreference(AvailableMediumPath, array);
+            preferenceManager.Value.SetPreference(AvailableMediumPath, sortedDevices);
         }
 
         private void OnPreferenceChanged(PreferenceChangedEvent eventArgs)

@@ -87,8 +87,8 @@ public abstract class DataLoggingEnvironmentsViewModelBase : DataLoggingBase, IC
             var markerName = graphPoint.MarkerName;
             // The chart always has four slots. Slots past the last real session get zero-height
             // points with the same marker name, so every stacked curve has the same length.
-            var array = new GraphPoint[4];
-            for (var j = 0; j < array.Length; j++)
+            var slotPoints = new GraphPoint[4];
+            for (var j = 0; j < slotPoints.Length; j++)
             {
                 if (j < graphPoints.Length)
                 {
@@ -96,21 +96,21 @@ public abstract class DataLoggingEnvironmentsViewModelBase : DataLoggingBase, IC
                     // Single throws unless each session has exactly one point per marker name;
                     // CreateGraphPoints always yields one each of Simple, Moderate and Complex, so
                     // the lookup holds for every session.
-                    array[j] = points.Single((GraphPoint pointInSession) => pointInSession.MarkerName == markerName);
+                    slotPoints[j] = points.Single((GraphPoint pointInSession) => pointInSession.MarkerName == markerName);
                 }
                 else
                 {
-                    array[j] = new GraphPoint(0.0, 0.0)
+                    slotPoints[j] = new GraphPoint(0.0, 0.0)
                     {
                         MarkerName = markerName
                     };
                 }
             }
 
-            var stackCurve = new StackedCurve(array)
+            var stackCurve = new StackedCurve(slotPoints)
             {
                 CurveType = markerName,
-                Data = GetLabelItems(array, allAvailableSessions.Select(ms => ms.SessionId).ToArray(), toolTips).ToArray()
+                Data = GetLabelItems(slotPoints, allAvailableSessions.Select(ms => ms.SessionId).ToArray(), toolTips).ToArray()
             };
             list.Add(stackCurve);
         }

@@ -251,23 +251,23 @@ public abstract class DataLoggingSpeechActivityViewModelBase : DataLoggingBase, 
 
         var session = memorySession.SessionId;
 
-        UIDataItem item = new UIDataItem
+        UIDataItem headerItem = new UIDataItem
         {
             Id = "Header"
         };
 
         // The label is produced through a delegate, so the text is built when it is requested
         // rather than now. The captured session dates and id are fixed here.
-        item.SetResourceLabelDelegate(() => GetDatesAsString(memorySession.StartDate, memorySession.EndDate, session == latestSessionId));
+        headerItem.SetResourceLabelDelegate(() => GetDatesAsString(memorySession.StartDate, memorySession.EndDate, session == latestSessionId));
 
-        UIDataItem item2 = new UIDataItem
+        UIDataItem descriptionItem = new UIDataItem
         {
             Id = "DescriptionOfValue"
         };
 
         // The format resource receives the rounded value as its only argument.
-        item2.SetResourceLabelDelegate(() => string.Format(GraphValueDescriptionFormatKey(category).GetString(), value));
-        result.Add(sessionNumber, new UIDataItem[2] { item, item2 });
+        descriptionItem.SetResourceLabelDelegate(() => string.Format(GraphValueDescriptionFormatKey(category).GetString(), value));
+        result.Add(sessionNumber, new UIDataItem[2] { headerItem, descriptionItem });
         return result;
     }
 

@@ -82,10 +82,10 @@ namespace Galmeria.Phoenix.CommonUI.Support.HiFirmwareUpgrade
 			{
 				// Capitalises only the first character of the resolved side name, e.g. "left"
 				// becomes "Left"; an empty resolved string would make Substring throw.
-				string @string = ((Side == StrictSide.Left) ? "String.Common.SideName.Left".GetString() : "String.Common.SideName.Right".GetString());
-				string text = @string.Substring(0, 1);
-				text = text.ToUpper();
-				return text + @string.Substring(1);
+				string sideName = ((Side == StrictSide.Left) ? "String.Common.SideName.Left".GetString() : "String.Common.SideName.Right".GetString());
+				string firstLetter = sideName.Substring(0, 1);
+				firstLetter = firstLetter.ToUpper();
+				return firstLetter + sideName.Substring(1);
 			}
 		}
 
