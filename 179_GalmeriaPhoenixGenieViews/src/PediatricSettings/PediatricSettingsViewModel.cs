@@ -612,10 +612,9 @@ namespace Galmeria.Phoenix.GenieViews.PediatricSettings
             // mark the screen as changed.
             string[] paths = prescribedTrimmers.Select((Trimmer t) => t.Path).ToArray();
             Trimmer[] currentTrimmers = TrimmerManager.Value.GetTrimmers(FittingSupport.Value.SessionId, paths);
-            Trimmer[] array = prescribedTrimmers;
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < prescribedTrimmers.Length; i++)
             {
-                Trimmer prescribedTrimmer = array[i];
+                Trimmer prescribedTrimmer = prescribedTrimmers[i];
                 Trimmer trimmer = currentTrimmers.FirstOrDefault((Trimmer t) => t.Path == prescribedTrimmer.Path);
                 // Only writable trimmers count as changed. A prescribed path with no current
                 // trimmer is ignored. The first difference found sets the flag and ends the scan.

@@ -51,8 +51,7 @@ public class DragAdorner : Adorner
         double opacity = 0.5;
         if (System.Windows.Application.Current.Resources.Contains("Private.Double.Opacity.DragAndDrop.Shape"))
         {
-            object obj = System.Windows.Application.Current.Resources["Private.Double.Opacity.DragAndDrop.Shape"];
-            opacity = ((obj is double num) ? num : opacity);
+            opacity = ((System.Windows.Application.Current.Resources["Private.Double.Opacity.DragAndDrop.Shape"] is double num) ? num : opacity);
         }
 
         // Size is taken once from the element's current RenderSize; later resizing of the element

@@ -54,8 +54,7 @@ public class GridLayout
         markerWidth = gapWidth / 2.0;
         if (System.Windows.Application.Current.Resources.Contains("Private.Double.Width.DragAndDrop.InsertMarker"))
         {
-            object obj = System.Windows.Application.Current.Resources["Private.Double.Width.DragAndDrop.InsertMarker"];
-            double? num = obj as double?;
+            double? num = System.Windows.Application.Current.Resources["Private.Double.Width.DragAndDrop.InsertMarker"] as double?;
             markerWidth = (num.HasValue ? num.GetValueOrDefault() : markerWidth);
         }
     }

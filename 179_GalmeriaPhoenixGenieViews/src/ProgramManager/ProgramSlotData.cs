@@ -792,8 +792,7 @@ namespace Galmeria.Phoenix.GenieViews.ProgramManager
         private void CreateUndoRedoSnapshot(string formatKey, params string[] parameters)
         {
             var availableSides = selectionSupport.Value.AvailableSides.ToArray();
-            var text = UndoRedoActionHelper.GetUndoRedoActionName(null, formatKey, availableSides, parameters);
-            undoRedoManager.Value.CreateUndoAction(SessionId, text);
+            undoRedoManager.Value.CreateUndoAction(SessionId, UndoRedoActionHelper.GetUndoRedoActionName(null, formatKey, availableSides, parameters));
         }
 
         private bool IsTinnitusTurnedOn()

@@ -137,8 +137,7 @@ public abstract class LocalControlsOverview : LocalControlsOverviewBase
         Sideable<bool> sideable = new Sideable<bool>();
         foreach (StrictSide sidesWithInstrument in SidesWithInstrument)
         {
-            bool flag = LocalControlsSupport.Value.IsLocalControlEnabled(TrimmerName, "LocalControl", sidesWithInstrument, trimmers);
-            sideable.Assign(sidesWithInstrument, flag);
+            sideable.Assign(sidesWithInstrument, LocalControlsSupport.Value.IsLocalControlEnabled(TrimmerName, "LocalControl", sidesWithInstrument, trimmers));
             UpdateSide(sidesWithInstrument, trimmers, sideable.Value(sidesWithInstrument));
         }
 
@@ -195,12 +194,10 @@ public abstract class LocalControlsOverview : LocalControlsOverviewBase
         }
 
         List<string> list = new List<string>();
-        string[] value = DescriptionKeys[side];
-        foreach (string text in value)
+        foreach (string text in DescriptionKeys[side])
         {
             string key = $"{text}.{PushButtonVariants[side]}";
-            string obj = PhoenixStringResolver.Value.GetString(key, this[side].Locale);
-            list.Add(obj);
+            list.Add(PhoenixStringResolver.Value.GetString(key, this[side].Locale));
         }
 
         return list.ToArray();
