@@ -59,12 +59,12 @@ public abstract class FrequencyCurvesDataProvider : CurveDataProvider
 				continue;
 			}
 			IEnumerable<ResponseDefinition> definitions = CreateResponseDefinitions(item);
-			ResponseDefinition[] array = FilterResponseDefinitions(definitions);
+			ResponseDefinition[] filteredDefinitions = FilterResponseDefinitions(definitions);
 			// If every definition is filtered out, no response request is made and this factory
 			// adds no curves.
-			if (array.Any())
+			if (filteredDefinitions.Any())
 			{
-				ResponseCurve[] responseCurves = (from c in ResponseManager.GetResponse(base.FittingSessionId, array)
+				ResponseCurve[] responseCurves = (from c in ResponseManager.GetResponse(base.FittingSessionId, filteredDefinitions)
 					where c != null
 					select c).ToArray();
 				list.AddRange(item.GetCurves(responseCurves, selectedRange).ToList());
@@ -81,16 +81,16 @@ public abstract class FrequencyCurvesDataProvider : CurveDataProvider
 		UiCurveType[] originalUpdatedCurveTypes = ParseUiCurves(updatedCurves).ToArray();
 		// Curves already refreshed from base-type changes are left out here, so the UI-type pass
 		// and the non-base factories cannot update them a second time.
-		Curve[] array = curves.Except(blCurvesUpdateResult.UpdatedCurves).ToArray();
-		BlCurvesUpdateResult blCurvesUpdateResult2 = UpdateByUiCurves(array, originalUpdatedCurveTypes);
+		Curve[] remainingCurves = curves.Except(blCurvesUpdateResult.UpdatedCurves).ToArray();
+		BlCurvesUpdateResult uiCurvesUpdateResult = UpdateByUiCurves(remainingCurves, originalUpdatedCurveTypes);
 		// By default only the base-type result is returned and the UI-type result is ignored;
 		// subclasses can override this to merge the two.
-		BlCurvesUpdateResult dataUpdatedByBlCurves = ProcessUpdatingCurves(blCurvesUpdateResult, blCurvesUpdateResult2);
+		BlCurvesUpdateResult dataUpdatedByBlCurves = ProcessUpdatingCurves(blCurvesUpdateResult, uiCurvesUpdateResult);
 		// Factories with no source types take no response data, so they are rebuilt from the
 		// selected range alone.
 		foreach (UiCurvesFactory item in UiCurvesFactories.Where((UiCurvesFactory c) => originalUpdatedCurveTypes.Contains(c.UiCurveType) && (c.SourceCurveTypes == null || !c.SourceCurveTypes.Any())))
 		{
-			UpdateNonBlCurve(item, array, selectedRange);
+			UpdateNonBlCurve(item, remainingCurves, selectedRange);
 		}
 		return dataUpdatedByBlCurves;
 	}
@@ -262,10 +262,10 @@ public abstract class FrequencyCurvesDataProvider : CurveDataProvider
 	{
 		if (responseDefinitions != null)
 		{
-			ResponseDefinition[] array = FilterResponseDefinitions(responseDefinitions);
-			if (array.Any())
+			ResponseDefinition[] filteredDefinitions = FilterResponseDefinitions(responseDefinitions);
+			if (filteredDefinitions.Any())
 			{
-				ResponseCurve[] responses = ResponseManager.GetResponse(base.FittingSessionId, array);
+				ResponseCurve[] responses = ResponseManager.GetResponse(base.FittingSessionId, filteredDefinitions);
 				// A null or empty response produces no curves instead of an exception, so the
 				// graph simply shows nothing.
 				if (responses == null)
@@ -288,7 +288,7 @@ public abstract class FrequencyCurvesDataProvider : CurveDataProvider
 					select responseCurve).ToArray();
 				UICollection<Curve> curves = new UICollection<Curve>();
 				PhoenixRange selectedRange = SelectedRange;
-				foreach (UiCurvesFactory factory in FilterFactories(UiCurvesFactories, array))
+				foreach (UiCurvesFactory factory in FilterFactories(UiCurvesFactories, filteredDefinitions))
 				{
 					List<Curve> newCurves = factory.GetCurves(clearedResponses, selectedRange).ToList();
 					foreach (Curve curve in newCurves)

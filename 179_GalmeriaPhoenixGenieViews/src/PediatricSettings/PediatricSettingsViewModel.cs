@@ -842,14 +842,14 @@ namespace Galmeria.Phoenix.GenieViews.PediatricSettings
         {
             DateTime birthDate = officeClientManager.Value.LoadClientSummary(FittingSupport.Value.ClientId).BirthDate;
             DateTime today = DateTime.Today;
-            int num = today.Month - birthDate.Month;
-            int num2 = today.Year - birthDate.Year;
+            int monthDifference = today.Month - birthDate.Month;
+            int yearDifference = today.Year - birthDate.Year;
             if (today.Day < birthDate.Day)
             {
-                num--;
+                monthDifference--;
             }
 
-            return num2 * 12 + num;
+            return yearDifference * 12 + monthDifference;
         }
 
         // Text for one boundary of an age range. Ages under 6 months give the minimum text. Ages

@@ -51,7 +51,7 @@ public class DragAdorner : Adorner
         double opacity = 0.5;
         if (System.Windows.Application.Current.Resources.Contains("Private.Double.Opacity.DragAndDrop.Shape"))
         {
-            opacity = ((System.Windows.Application.Current.Resources["Private.Double.Opacity.DragAndDrop.Shape"] is double num) ? num : opacity);
+            opacity = ((System.Windows.Application.Current.Resources["Private.Double.Opacity.DragAndDrop.Shape"] is double resourceOpacity) ? resourceOpacity : opacity);
         }
 
         // Size is taken once from the element's current RenderSize; later resizing of the element
@@ -120,19 +120,19 @@ public class DragAdorner : Adorner
         Thickness result = default(Thickness);
         if (effect != null)
         {
-            double num = effect.Direction * Math.PI / 180.0;
-            result.Left = Math.Max(0.0, (0.0 - Math.Cos(num)) * effect.ShadowDepth + effect.BlurRadius);
-            result.Top = Math.Max(0.0, Math.Sin(num) * effect.ShadowDepth + effect.BlurRadius);
-            result.Right = Math.Max(0.0, Math.Cos(num) * effect.ShadowDepth + effect.BlurRadius);
-            result.Bottom = Math.Max(0.0, (0.0 - Math.Sin(num)) * effect.ShadowDepth + effect.BlurRadius);
-            double val = Math.Max(result.Bottom, result.Top);
-            double val2 = Math.Max(result.Left, result.Right);
+            double directionRadians = effect.Direction * Math.PI / 180.0;
+            result.Left = Math.Max(0.0, (0.0 - Math.Cos(directionRadians)) * effect.ShadowDepth + effect.BlurRadius);
+            result.Top = Math.Max(0.0, Math.Sin(directionRadians) * effect.ShadowDepth + effect.BlurRadius);
+            result.Right = Math.Max(0.0, Math.Cos(directionRadians) * effect.ShadowDepth + effect.BlurRadius);
+            result.Bottom = Math.Max(0.0, (0.0 - Math.Sin(directionRadians)) * effect.ShadowDepth + effect.BlurRadius);
+            double verticalMax = Math.Max(result.Bottom, result.Top);
+            double horizontalMax = Math.Max(result.Left, result.Right);
             // Each non-zero side is averaged with the larger side on its axis; a zero side gets
             // just the blur radius.
-            result.Left = ((result.Left == 0.0) ? effect.BlurRadius : ((val2 + result.Left) / 2.0));
-            result.Top = ((result.Top == 0.0) ? effect.BlurRadius : ((val + result.Top) / 2.0));
-            result.Right = ((result.Right == 0.0) ? effect.BlurRadius : ((val2 + result.Right) / 2.0));
-            result.Bottom = ((result.Bottom == 0.0) ? effect.BlurRadius : ((val + result.Bottom) / 2.0));
+            result.Left = ((result.Left == 0.0) ? effect.BlurRadius : ((horizontalMax + result.Left) / 2.0));
+            result.Top = ((result.Top == 0.0) ? effect.BlurRadius : ((verticalMax + result.Top) / 2.0));
+            result.Right = ((result.Right == 0.0) ? effect.BlurRadius : ((horizontalMax + result.Right) / 2.0));
+            result.Bottom = ((result.Bottom == 0.0) ? effect.BlurRadius : ((verticalMax + result.Bottom) / 2.0));
         }
         return result;
     }

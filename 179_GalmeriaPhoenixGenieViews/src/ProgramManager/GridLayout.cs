@@ -54,8 +54,8 @@ public class GridLayout
         markerWidth = gapWidth / 2.0;
         if (System.Windows.Application.Current.Resources.Contains("Private.Double.Width.DragAndDrop.InsertMarker"))
         {
-            double? num = System.Windows.Application.Current.Resources["Private.Double.Width.DragAndDrop.InsertMarker"] as double?;
-            markerWidth = (num.HasValue ? num.GetValueOrDefault() : markerWidth);
+            double? resourceWidth = System.Windows.Application.Current.Resources["Private.Double.Width.DragAndDrop.InsertMarker"] as double?;
+            markerWidth = (resourceWidth.HasValue ? resourceWidth.GetValueOrDefault() : markerWidth);
         }
     }
 
@@ -68,17 +68,17 @@ public class GridLayout
         double y = position.Y;
         if (boxTop <= y && y < gridHeight)
         {
-            double num = position.X + gapWidth / 2.0;
+            double shiftedX = position.X + gapWidth / 2.0;
             // The hit zone around each gap is three gaps wide, centred on the gap. Example: gap
             // 20, box 110: x from -30 to 30 hits gap 0, x from 100 to 160 hits gap 1.
-            double num2 = (num + gapWidth * 3.0 / 2.0) % (boxWidth + gapWidth);
-            if (num2 < gapWidth * 3.0)
+            double offsetInPeriod = (shiftedX + gapWidth * 3.0 / 2.0) % (boxWidth + gapWidth);
+            if (offsetInPeriod < gapWidth * 3.0)
             {
-                int num3 = (int)Math.Floor((num + gapWidth * 3.0 / 2.0) / (boxWidth + gapWidth));
-                if (num3 >= 0 && num3 <= grid.Children.Count)
+                int gapIndex = (int)Math.Floor((shiftedX + gapWidth * 3.0 / 2.0) / (boxWidth + gapWidth));
+                if (gapIndex >= 0 && gapIndex <= grid.Children.Count)
                 {
-                    UpdateMarkerPosition(num3);
-                    return num3;
+                    UpdateMarkerPosition(gapIndex);
+                    return gapIndex;
                 }
             }
         }

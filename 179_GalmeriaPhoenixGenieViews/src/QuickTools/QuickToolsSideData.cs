@@ -162,8 +162,8 @@ public class QuickToolsSideData : PhoenixLanguageAwareBase
 		{
 			// Resolved through the GetString extension, while the other formats use the injected
 			// resolver.
-			string @string = "String.QuickTools.SerialNumber.Format(SerialNumber)".GetString();
-			SerialNumberDisplayString = string.Format(CultureInfo.CurrentUICulture, @string, selectionSupport.Value.SerialNumberForDisplay(key.SerialNumber));
+			string format = "String.QuickTools.SerialNumber.Format(SerialNumber)".GetString();
+			SerialNumberDisplayString = string.Format(CultureInfo.CurrentUICulture, format, selectionSupport.Value.SerialNumberForDisplay(key.SerialNumber));
 		}
 	}
 
@@ -179,8 +179,8 @@ public class QuickToolsSideData : PhoenixLanguageAwareBase
 	{
 		if ((object)instrumentKey?.SmartSpeakerModuleData != null)
 		{
-			string @string = stringResolver.Value.GetString("String.QuickTools.SmartSpeakerModule.SerialNumber.Format(ReceiverSerialNumber)");
-			ReceiverSerialNumberDisplayString = string.Format(CultureInfo.CurrentUICulture, @string, instrumentKey.SmartSpeakerModuleData.SerialNumber);
+			string format = stringResolver.Value.GetString("String.QuickTools.SmartSpeakerModule.SerialNumber.Format(ReceiverSerialNumber)");
+			ReceiverSerialNumberDisplayString = string.Format(CultureInfo.CurrentUICulture, format, instrumentKey.SmartSpeakerModuleData.SerialNumber);
 		}
 		else
 		{
@@ -195,10 +195,10 @@ public class QuickToolsSideData : PhoenixLanguageAwareBase
 		// number is still shown.
 		if ((object)instrumentKey?.SmartSpeakerModuleData != null && instrumentKey.SmartSpeakerModuleData.WireLength != WireLength.Undefined) // the length of missing module data, as 198's print data gives it (NotFound -> Undefined)
 		{
-			string @string = stringResolver.Value.GetString("String.QuickTools.SmartSpeakerModule.WireLength.Format(WireLength)");
+			string format = stringResolver.Value.GetString("String.QuickTools.SmartSpeakerModule.WireLength.Format(WireLength)");
 			// Formatted with CurrentCulture, whereas the serial number strings use
 			// CurrentUICulture.
-			WireLengthDisplayString = string.Format(CultureInfo.CurrentCulture, @string, instrumentKey.SmartSpeakerModuleData.WireLength.ToFriendlyString());
+			WireLengthDisplayString = string.Format(CultureInfo.CurrentCulture, format, instrumentKey.SmartSpeakerModuleData.WireLength.ToFriendlyString());
 		}
 		else
 		{

@@ -194,9 +194,9 @@ public abstract class LocalControlsOverview : LocalControlsOverviewBase
         }
 
         List<string> list = new List<string>();
-        foreach (string text in DescriptionKeys[side])
+        foreach (string descriptionKey in DescriptionKeys[side])
         {
-            string key = $"{text}.{PushButtonVariants[side]}";
+            string key = $"{descriptionKey}.{PushButtonVariants[side]}";
             list.Add(PhoenixStringResolver.Value.GetString(key, this[side].Locale));
         }
 
