@@ -74,7 +74,7 @@ public abstract class DataLoggingEnvironmentsViewModelBase : DataLoggingBase, IC
 
         var graphPoints = (from session in allAvailableSessions
                            select CreateGraphPoints(session)).ToArray();
-        var list = new List<Curve>();
+        var stackedCurves = new List<Curve>();
         // Only the first session's points set the curve count and marker order. Every session is
         // built by CreateGraphPoints, so all sessions share the same three markers.
         var countOfGraphPoints = graphPoints[0]?.Count ?? 0;
@@ -112,7 +112,7 @@ public abstract class DataLoggingEnvironmentsViewModelBase : DataLoggingBase, IC
                 CurveType = markerName,
                 Data = GetLabelItems(slotPoints, allAvailableSessions.Select(ms => ms.SessionId).ToArray(), toolTips).ToArray()
             };
-            list.Add(stackCurve);
+            stackedCurves.Add(stackCurve);
         }
 
         foreach (MemorySession memorySession in allAvailableSessions)
@@ -124,14 +124,14 @@ public abstract class DataLoggingEnvironmentsViewModelBase : DataLoggingBase, IC
             ));
         }
 
-        curves.Reset(list);
+        curves.Reset(stackedCurves);
         UpdateDataLabels();
     }
 
     protected void UpdateDataLabels()
     {
         Legends.Items.Clear();
-        var list = new List<Tuple<string>>();
+        var xAxisLabels = new List<Tuple<string>>();
         // -1 marks that there is no latest session when no legends exist.
         var latestSessionId = LegendsData.Any() ? LegendsData.Last().Item1 : -1;
         var xAxisLabelFormat = GetLocalizedString(XAxisLabelFormatKey);
@@ -140,7 +140,7 @@ public abstract class DataLoggingEnvironmentsViewModelBase : DataLoggingBase, IC
         for (var xLabelValue = 0; xLabelValue < 4; xLabelValue++)
         {
             var value = xLabelValue + 1;
-            list.Add(new Tuple<string>(string.Format(xAxisLabelFormat, value)));
+            xAxisLabels.Add(new Tuple<string>(string.Format(xAxisLabelFormat, value)));
             if (xLabelValue < LegendsData.Count)
             {
                 var (sessionId, startDate, endDate) = LegendsData[xLabelValue];
@@ -155,7 +155,7 @@ public abstract class DataLoggingEnvironmentsViewModelBase : DataLoggingBase, IC
             }
         }
 
-        XAxis.LabelsSource = list;
+        XAxis.LabelsSource = xAxisLabels;
     }
 
     private double Round(double value)
@@ -168,7 +168,7 @@ public abstract class DataLoggingEnvironmentsViewModelBase : DataLoggingBase, IC
         // The three environment shares are rounded to whole numbers that sum to 100, so the
         // stacked bar fills the axis exactly. Missing tracking data passes null values to
         // ExactRounding.
-        var list = ExactRounding(new List<double?>
+        var roundedShares = ExactRounding(new List<double?>
         {
             session.ConversationTracking?.SimpleEnv,
             session.ConversationTracking?.ModerateEnv,
@@ -176,15 +176,15 @@ public abstract class DataLoggingEnvironmentsViewModelBase : DataLoggingBase, IC
         }, 100.0, 0);
         return new List<GraphPoint>
         {
-            new GraphPoint(0.0, list[0])
+            new GraphPoint(0.0, roundedShares[0])
             {
                 MarkerName = "Simple"
             },
-            new GraphPoint(0.0, list[1])
+            new GraphPoint(0.0, roundedShares[1])
             {
                 MarkerName = "Moderate"
             },
-            new GraphPoint(0.0, list[2])
+            new GraphPoint(0.0, roundedShares[2])
             {
                 MarkerName = "Complex"
             }
