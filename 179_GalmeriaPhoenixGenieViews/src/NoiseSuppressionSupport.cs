@@ -147,14 +147,14 @@ namespace Galmeria.Phoenix.GenieViews
 
         private string BuildResourceLabelKey(string resourceKeyPrefix, string trimmerName, string resourceKeySuffix)
         {
-            var list = new List<string> { resourceKeyPrefix, trimmerName };
+            var keyParts = new List<string> { resourceKeyPrefix, trimmerName };
             // A null or empty suffix is left out, so that the key does not end with a trailing
             // dot.
             if (!string.IsNullOrEmpty(resourceKeySuffix))
             {
-                list.Add(resourceKeySuffix);
+                keyParts.Add(resourceKeySuffix);
             }
-            return string.Join(".", list);
+            return string.Join(".", keyParts);
         }
 
         private bool IsVariantAvailable(NoiseSuppressionVariant variant)

@@ -38,9 +38,9 @@ public abstract class FrequencyCurvesDataProvider : CurveDataProvider
 
 	public override IEnumerable<Curve> GetCurves(string[] curveIds)
 	{
-		List<Curve> list = new List<Curve>();
+		List<Curve> foundCurves = new List<Curve>();
 		List<CurveType> matchingBlCurves = ParseCurves(curveIds).ToList();
-		list.AddRange(GetUiCurvesFromBlTypes(matchingBlCurves));
+		foundCurves.AddRange(GetUiCurvesFromBlTypes(matchingBlCurves));
 		// An id that parses as a base curve type is already covered by the step above, so only the
 		// remaining ids are treated as UI curve types.
 		IEnumerable<UiCurveType> matchingUiCurveTypes = ParseUiCurves(from id in curveIds
@@ -55,7 +55,7 @@ public abstract class FrequencyCurvesDataProvider : CurveDataProvider
 			// is given null instead of an empty array.
 			if (item.SourceCurveTypes == null || !item.SourceCurveTypes.Any())
 			{
-				list.AddRange(item.GetCurves(null, selectedRange).ToList());
+				foundCurves.AddRange(item.GetCurves(null, selectedRange).ToList());
 				continue;
 			}
 			IEnumerable<ResponseDefinition> definitions = CreateResponseDefinitions(item);
@@ -67,10 +67,10 @@ public abstract class FrequencyCurvesDataProvider : CurveDataProvider
 				ResponseCurve[] responseCurves = (from c in ResponseManager.GetResponse(base.FittingSessionId, filteredDefinitions)
 					where c != null
 					select c).ToArray();
-				list.AddRange(item.GetCurves(responseCurves, selectedRange).ToList());
+				foundCurves.AddRange(item.GetCurves(responseCurves, selectedRange).ToList());
 			}
 		}
-		return list;
+		return foundCurves;
 	}
 
 	public override CurvesUpdateResult UpdateCurves(string[] updatedCurves, Curve[] curves)

@@ -193,14 +193,14 @@ public abstract class LocalControlsOverview : LocalControlsOverviewBase
             return DescriptionKeys[side].Select((string descriptionKey) => PhoenixStringResolver.Value.GetString(descriptionKey, this[side].Locale)).ToArray();
         }
 
-        List<string> list = new List<string>();
+        List<string> descriptions = new List<string>();
         foreach (string descriptionKey in DescriptionKeys[side])
         {
             string key = $"{descriptionKey}.{PushButtonVariants[side]}";
-            list.Add(PhoenixStringResolver.Value.GetString(key, this[side].Locale));
+            descriptions.Add(PhoenixStringResolver.Value.GetString(key, this[side].Locale));
         }
 
-        return list.ToArray();
+        return descriptions.ToArray();
     }
 
     protected virtual string GetHeaderKey(LocalControlBehavior behavior, StrictSide side)
