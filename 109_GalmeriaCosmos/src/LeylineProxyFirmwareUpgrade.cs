@@ -484,7 +484,7 @@ namespace Galmeria.Cosmos
                     }
 
                     // Which end state counts as success depends on the device's attribute bits.
-                    if (dfu_functional_descriptor.bmAttributes.HasFlag(UsbDfu.DFUAttributes.DFU_ATTR_CAN_UPLOAD))
+                    if (dfu_functional_descriptor.bmAttributes.HasFlag(UsbDfu.DFUAttributes.DFU_ATTR_MANIFESTATION_TOLERANT))
                     {
                         // "device-to-host: end-of-image is reached and device views itself in error" - dfuMANIFEST-SYNC
                         // "device-to-host: device intends to return to operational mode" - dfuIDLE 

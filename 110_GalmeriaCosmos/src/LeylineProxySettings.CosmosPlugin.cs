@@ -397,11 +397,11 @@ namespace Galmeria.Cosmos
                                 {
                                     Ps ps = new Ps(bccmd);
                                     ps.Size(settings.m_iKey, Ps.Stores.Combined);
+                                    bFoundKey = true;
                                 }
                             }
                             catch
                             {
-                                bFoundKey = true;
                             }
                         }
                         else if (settings.m_eCondition == SettingsFile.CSettingItem.ECondition.ExistingOnly)

@@ -51,6 +51,48 @@ namespace Cosmos.Tests
             }
         }
         [Fact]
+        public void WritesFirmwareDependentSettingsOnlyToKeysTheDeviceHas()
+        {
+            var csr = new CsrDfuDevice(@"\\?\usb#vid_1a17&pid_ffff#d&45&0&0000#{f12d3cf8-b11d-457e-8641-be2af2d6d204}", "Port_#0017.Hub_#0001");
+            csr.PersistentStore[599] = new ushort[] { 12 };
+            ICosmosDevice device = CosmosBus.Attach(csr, 0x1A17);
+            string definition = Path.GetTempFileName(), file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(definition, @"<NEBULA>
+  <SETTINGSDEFS device=""LeylineProxy"" version=""1.0"">
+    <TARGET id=""PS"" key=""0"">
+      <COLLECTION id=""RADIO"" key=""0"">
+        <SETTING id=""TXPOWER"" key=""599"" type=""uint16"" min=""0"" max=""1000"" />
+        <SETTING id=""RXGAIN"" key=""600"" type=""uint16"" min=""0"" max=""1000"" />
+      </COLLECTION>
+    </TARGET>
+  </SETTINGSDEFS>
+</NEBULA>");
+                File.WriteAllText(file, @"<NEBULA>
+  <SETTINGS device=""LeylineProxy"" version=""1.0"">
+    <TARGET id=""PS"">
+      <COLLECTION id=""RADIO"">
+        <SETTING id=""TXPOWER"" condition=""FwDependant"">640</SETTING>
+        <SETTING id=""RXGAIN"" condition=""FwDependant"">7</SETTING>
+      </COLLECTION>
+    </TARGET>
+  </SETTINGS>
+</NEBULA>");
+                ISettings settings = device.Settings;
+                Assert.True(settings.LoadDefinition(definition, "LeylineProxy"), settings.GetLastError());
+                Assert.True(settings.WriteSettingsFile(file), settings.GetLastError());
+                Assert.Equal(new ushort[] { 640 }, csr.PersistentStore[599]);
+                Assert.False(csr.PersistentStore.ContainsKey(600));
+            }
+            finally
+            {
+                File.Delete(definition);
+                File.Delete(file);
+                CosmosBus.Detach(device, csr);
+            }
+        }
+        [Fact]
         public void ReportsTheServiceImageAsUnsafeToUpdate()
         {
             var csr = new CsrDfuDevice(@"\\?\usb#vid_1a17&pid_ffff#d&44&0&0000#{f12d3cf8-b11d-457e-8641-be2af2d6d204}", "Port_#0015.Hub_#0001");
@@ -72,6 +114,34 @@ namespace Cosmos.Tests
         {
             var csr = new CsrDfuDevice(@"\\?\usb#vid_1a17&pid_ffff#d&42&0&0000#{f12d3cf8-b11d-457e-8641-be2af2d6d204}", "Port_#0014.Hub_#0001");
             csr.ApplicationImage = new CsrBleDongle(@"\\?\hid#vid_1a17&pid_6005#d&43&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}", "Port_#0014.Hub_#0001");
+            UpgradesAndStartsTheApplicationImage(csr);
+        }
+        [Fact]
+        public void UpgradesADeviceThatCanUploadButIsNotManifestationTolerant()
+        {
+            var csr = new UploadCapableCsrDfuDevice(@"\\?\usb#vid_1a17&pid_ffff#d&46&0&0000#{f12d3cf8-b11d-457e-8641-be2af2d6d204}", "Port_#0018.Hub_#0001");
+            csr.ApplicationImage = new CsrBleDongle(@"\\?\hid#vid_1a17&pid_6005#d&47&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}", "Port_#0018.Hub_#0001");
+            UpgradesAndStartsTheApplicationImage(csr);
+        }
+
+        /// <summary>Its DFU functional descriptor also offers upload (bmAttributes 0x03).</summary>
+        private class UploadCapableCsrDfuDevice : CsrDfuDevice
+        {
+            public UploadCapableCsrDfuDevice(string devicePath, string location) : base(devicePath, location)
+            {
+            }
+
+            protected override byte[] OnIoControl(uint controlCode, byte[] input)
+            {
+                byte[] reply = base.OnIoControl(controlCode, input);
+                if (controlCode == ((0x22u << 16) | (0x801u << 2)))
+                    reply[20] = 0x03;
+                return reply;
+            }
+        }
+
+        private static void UpgradesAndStartsTheApplicationImage(CsrDfuDevice csr)
+        {
             csr.PersistentStore[0x0001] = new ushort[] { 0x0002, 0x5B01 };
             ICosmosDevice device = CosmosBus.Attach(csr, 0x1A17);
             string dir = Path.Combine(Path.GetTempPath(), "dfu" + Guid.NewGuid().ToString("N"));
