@@ -797,6 +797,9 @@ namespace Galmeria.Cosmos
                         if (wParam.ToInt32() == WM_APP_COSMOS_DEV_REL_ID)
                         {
                             Win32Helper.COPYDATASTRUCT cdata = (Win32Helper.COPYDATASTRUCT)Marshal.PtrToStructure(lParam, typeof(Win32Helper.COPYDATASTRUCT));
+                            // A buffer shorter than the message is not a release notification.
+                            if (cdata.cbData < Marshal.SizeOf(typeof(DevRelMsg)))
+                                return RetValue;
                             // cdata.lpData is valid only during SendMessage, so the message is
                             // copied out here before the handler is queued.
                             var drm = (DevRelMsg)Marshal.PtrToStructure(cdata.lpData, typeof(DevRelMsg));
