@@ -9,7 +9,7 @@ namespace Galmeria.Phoenix.UsageLogging
     /// Sideable values.
     /// </summary>
     [AutoListedUsageLoggingEvent]
-    [DataDictionary(Type = "Event", DataSensitivity = Sensitivity.None, Service = "Godzilla")]
+    [DataDictionary(Type = "Event", DataSensitivity = Sensitivity.Restricted, Service = "Godzilla")]
     public sealed class DemoFlexPricePointMismatchDetectedEvent : UsageLoggingSessionEventBase
     {
         /// <summary>
