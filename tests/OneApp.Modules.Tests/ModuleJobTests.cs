@@ -108,6 +108,36 @@ public sealed class ModuleJobTests
         Assert.Null(shown.Right);
     }
 
+    [Fact]
+    public async Task VideoInstructionsOpenedInThePhonesBrowserRunTheCallersFollowUp()
+    {
+        using var host = new AppHost();
+        host.Cloud.SetCapability("OneApp", "{\"help_and_support_links\":{\"video_instructions\":{\"en\":{\"link\":\"https://example.test/videos\"}}}}");
+        host.StartServices();
+        var browser = new PhoneBrowser();
+        host.Container.Use<Microsoft.Maui.ApplicationModel.IBrowser>(browser);
+        var followedUp = false;
+
+        await host.Resolve<Syrora.OneApp.Module.AboutTheApp.Core.HelpAndSupport.VideoInstructions.IVideoInstructionsFacade>()
+            .Open(() => Task.CompletedTask, () => Task.CompletedTask, () => { followedUp = true; return Task.CompletedTask; });
+
+        Assert.Equal(new Uri("https://example.test/videos"), Assert.Single(browser.Opened));
+        Assert.True(followedUp);
+        await host.Resolve<ICounterRepository>().GetLastCounterFor("none", SamplingType.Daily);
+    }
+
+    /// <summary>The phone's browser, which opens every link it is given.</summary>
+    private sealed class PhoneBrowser : Microsoft.Maui.ApplicationModel.IBrowser
+    {
+        public List<Uri> Opened { get; } = new();
+
+        public Task<bool> OpenAsync(Uri uri, Microsoft.Maui.ApplicationModel.BrowserLaunchOptions options)
+        {
+            Opened.Add(uri);
+            return Task.FromResult(true);
+        }
+    }
+
     private sealed class InstrumentBatteryTime(Syrora.OneApp.Lib.Hal.Session.Contracts.HiData<TimeSpan?> estimate)
         : Syrora.OneApp.Lib.Hal.RemoteControl.Contracts.Battery.IBatteryTimeTracker
     {

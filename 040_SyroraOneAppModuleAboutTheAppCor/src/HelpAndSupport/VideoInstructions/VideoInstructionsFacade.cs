@@ -87,13 +87,14 @@ public sealed class VideoInstructionsFacade : IVideoInstructionsFacade
             return;
         }
 
-        // onSuccess is accepted but not invoked on this path.
         var result = await OpenInBrowserAsync(videoInstructionsDto.Link);
         {
-            // Only a Failed result, meaning the network was unreachable, triggers the callback; a
-            // browser that reports false is ignored here.
+            // A NoInternet result triggers the no-internet callback and a Success the optional
+            // success callback; a browser that reports false is ignored here.
             if (result == OperationResult.NoInternet)
                 await onNoInternet.Invoke();
+            else if (result == OperationResult.Success && onSuccess != null)
+                await onSuccess.Invoke();
         }
     }
 
