@@ -30,8 +30,9 @@ public sealed class BatteryNotificationsLogger : IBatteryNotificationsLogger, IA
         _eventLogger = eventLogger;
 
         // Deferred query: the filter runs again on every enumeration, so each logging pass
-        // re-reads the Viabilities of the injected consents.
-        _batteryNotificationConsents = toggleConsents.Where(x => x.Viabilities.HasFlag(ToggleViabilities.Settings));
+        // re-reads the Viabilities of the injected consents. The battery screen's warnings carry
+        // Battery, the 20% one Settings.
+        _batteryNotificationConsents = toggleConsents.Where(x => x.Viabilities.HasFlag(ToggleViabilities.Settings) || x.Viabilities.HasFlag(ToggleViabilities.Battery));
     }
 
     public void Start()
