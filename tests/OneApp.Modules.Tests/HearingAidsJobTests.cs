@@ -125,4 +125,52 @@ public sealed class HearingAidsJobTests
                 mappings.TryRemove(viewModel, out _);
         }
     }
+
+    /// <summary>
+    /// The battery warnings log of the paired aid (GATT, as the first test's): as on the battery settings screen, the GATT
+    /// aid has the 10% warning and not the low-battery one, so the log reads the 10% warning from its consent and marks
+    /// the low-battery one not available.
+    /// </summary>
+    [Fact]
+    public async Task BatteryWarningsLogOfTheGattAidReadsTheTenPercentWarning()
+    {
+        using var host = new AppHost(withModuleUi: true);
+        var aids = new HearingAidsOnThePhone(host);
+        var events = new RecordedHearingAidsEvents();
+        host.Container.RegisterInstance<Syrora.OneApp.Lib.LogPoints.Contracts.Features.HearingAids.IHearingAidsEventLogger>(events, IfAlreadyRegistered.Replace);
+        Syrora.OneApp.Lib.UI.UiComposition.Configure(host.Container);
+        Syrora.OneApp.Module.ReusableBlocks.Core.ReusableBlocksCoreComposition.Configure(host.Container);
+        HearingAidsCoreComposition.Configure(host.Container);
+        Syrora.OneApp.Module.WFU.Core.Composition.WfuCoreComposition.Configure(host.Container);
+        Syrora.OneApp.Module.PairingFlow.Core.PairingFlowCoreComposition.Configure(host.Container);
+        Syrora.OneApp.Module.Troubleshooting.Core.TroubleshootingCoreComposition.Configure(host.Container);
+        host.Container.RegisterInstance<Syrora.OneApp.Lib.MobileDevice.Contracts.Location.ILocationInfo>(new PhoneLocation());
+        host.StartServices();
+        await aids.PairAndActivateAsync();
+
+        await host.Resolve<Syrora.OneApp.Module.HearingAids.Core.Battery.Logpoints.IBatteryNotificationsLogger>()
+            .LogBatteryNotificationsChangedEventAsync(Syrora.OneApp.Lib.LogPoints.Contracts.Features.HearingAids.Models.BatteryNotificationsTriggeredBy.StateChanged);
+
+        var logged = events.BatteryToggles.Last();
+        Assert.Equal("NotAvailable", logged.LowBattery);
+        Assert.Contains(logged.TenPercent, new[] { "Enabled", "Disabled" });
+    }
+
+    private sealed class RecordedHearingAidsEvents : Syrora.OneApp.Lib.LogPoints.Contracts.Features.HearingAids.IHearingAidsEventLogger
+    {
+        public List<Syrora.OneApp.Lib.LogPoints.Contracts.Features.HearingAids.Models.ToggleState> BatteryToggles { get; } = new();
+
+        public void LogBatteryNotificationEvent(Syrora.OneApp.Lib.LogPoints.Contracts.Features.HearingAids.Models.BatteryNotificationsTriggeredBy triggeredBy,
+            Syrora.OneApp.Lib.LogPoints.Contracts.Features.HearingAids.Models.ToggleState toggle)
+        {
+            lock (BatteryToggles)
+                BatteryToggles.Add(toggle);
+        }
+
+        public void LogBatteryStateChangedEvent(Syrora.OneApp.Lib.LogPoints.Contracts.Features.HearingAids.Models.BatteryStateChangedEventData batteryStateChangedEventData) { }
+
+        public void LogKeepConnectionAliveStateEvent(bool keepConnectionAliveEnabled, Syrora.OneApp.Lib.LogPoints.Contracts.Features.HearingAids.Models.KeepAliveTriggeredBy keepAliveTriggeredBy) { }
+
+        public void LogTapCallControlStateEvent(bool compatibleEndUserDevice, Syrora.OneApp.Lib.LogPoints.Contracts.Features.HearingAids.Models.TapCallControlState tapCallControlState) { }
+    }
 }

@@ -86,11 +86,11 @@ public sealed class BatteryNotificationsLogger : IBatteryNotificationsLogger, IA
             }
         }
 
-        // The CrosCommon protocol decides which threshold exists: it has no low-battery warning,
-        // any other protocol has no 10% warning.
+        // The GATT protocol decides which threshold exists, as on the settings screen: it has no
+        // low-battery warning, any other protocol has no 10% warning.
         bool isFromOtcProtocol = _sessionStateTracker.CurrentState
                                                         .SelectedHearingInstruments
-                                                        .GetHearingAidProtocol() == Lib.Hal.Session.Contracts.HearingInstrument.HearingAidProtocol.CrosCommon;
+                                                        .GetHearingAidProtocol() == Lib.Hal.Session.Contracts.HearingInstrument.HearingAidProtocol.GATT;
 
         // Written after the loop so "NotAvailable" replaces any Enabled or Disabled read from a
         // consent.
