@@ -15,6 +15,10 @@ using Syrora.OneApp.Module.HearingFitness.Core.DailyGoal;
 using Syrora.OneApp.Module.HearingFitness.Core.Features;
 using Syrora.OneApp.Module.HearingFitness.Core.Dashboard;
 using Syrora.OneApp.Module.HearingFitness.Core.Metrics;
+using Syrora.OneApp.Module.HearingFitness.Core.Models;
+using Syrora.OneApp.Module.HearingFitness.Core.Notifications.Consents;
+using Syrora.OneApp.Lib.User.Contracts.Consent.Toggle;
+using System.Reactive.Linq;
 using Syrora.OneApp.Module.HearingFitness.Core.WearingTime;
 using Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter;
 
@@ -104,6 +108,32 @@ public sealed class HearingFitnessJobTests
             await Run(dashboard.GoBackCommand);
 
             Assert.Null(host.CurrentViewModel);
+        }
+        finally
+        {
+            foreach (var viewModel in mappings.Where(m => m.Value.Assembly == typeof(HearingFitnessComposition).Assembly).Select(m => m.Key).ToList())
+                mappings.TryRemove(viewModel, out _);
+        }
+    }
+
+    /// <summary>The features tracker evaluates the paired aid's session: the support it keeps names the aid's serial number.</summary>
+    [Fact(Timeout = 60000)]
+    public async Task FeaturesTrackerEvaluatesThePairedAidsSession()
+    {
+        using var host = new AppHost();
+        var aids = new HearingAidsOnThePhone(host);
+        HearingFitnessComposition.Configure(host.Container);
+        host.StartServices();
+        var mappings = (ConcurrentDictionary<Type, Type>)typeof(RegistratorViewExtensions)
+            .GetField("ViewViewModelMappings", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
+        try
+        {
+            var evaluated = host.Resolve<IHearingFitnessFeaturesTracker>().FirstAsync(f => f.LeftSerialNumber != null).ToTask();
+            await aids.PairAndActivateAsync();
+
+            var features = await evaluated.WaitAsync(TimeSpan.FromSeconds(20));
+            var session = host.Resolve<Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.ISessionStateTracker>().CurrentState;
+            Assert.Equal(session.SelectedHearingInstruments.Left!.IdentificationData.SerialNumber, features.LeftSerialNumber);
         }
         finally
         {

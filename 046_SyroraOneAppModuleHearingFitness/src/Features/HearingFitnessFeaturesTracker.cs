@@ -55,8 +55,8 @@ internal sealed class HearingFitnessFeaturesTracker : IAppStartService, IHearing
     private IConnectableObservable<HearingFitnessSupportedFeatures> CreateFeaturesObservable()
     {
         // Replay(1) lets the pairwise stream and the main stream share one upstream subscription,
-        // and it hands the latest state to both.
-        var sharedSessionStateObservable = _sessionStateTracker.AsObservable().Replay(1);
+        // and it hands the latest state to both; RefCount connects it with its first subscriber.
+        var sharedSessionStateObservable = _sessionStateTracker.AsObservable().Replay(1).RefCount();
         var sateChanges = sharedSessionStateObservable.Pairwise();
 
         async Task<HearingFitnessSupportedFeatures> FeaturesFactory(ISessionState? state)
