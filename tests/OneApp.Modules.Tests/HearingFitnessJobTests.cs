@@ -142,6 +142,28 @@ public sealed class HearingFitnessJobTests
         }
     }
 
+    /// <summary>
+    /// The progress summary toggle grants its consent on its first construction; a withdrawal stays when it is made again.
+    /// </summary>
+    [Fact(Timeout = 30000)]
+    public async Task ProgressSummaryConsentIsGrantedOnceAndAWithdrawalStays()
+    {
+        using var host = new AppHost();
+        host.StartServices();
+        HearingFitnessCoreComposition.Configure(host.Container);
+        HfProgressSummaryToggleConsent Toggle() => host.Container.ResolveMany<IToggleConsent>().OfType<HfProgressSummaryToggleConsent>().Single();
+
+        var toggle = Toggle();
+        for (var wait = 0; wait < 100 && await toggle.IsGrantedAsync() != true; wait++)
+            await Task.Delay(50);
+        Assert.True(await toggle.IsGrantedAsync());
+        await toggle.StartWithdrawFlowAsync();
+
+        var again = Toggle();
+        await Task.Delay(500);
+        Assert.False(await again.IsGrantedAsync());
+    }
+
     private static Task Run(System.Windows.Input.ICommand command) =>
         ((ReactiveUI.ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit>)command).Execute().ToTask();
 

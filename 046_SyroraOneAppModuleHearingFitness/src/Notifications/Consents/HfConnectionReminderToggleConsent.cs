@@ -59,10 +59,10 @@ namespace Syrora.OneApp.Module.HearingFitness.Core.Notifications.Consents
 
         private void InitializeToggleGranted(ILocalSettingConsentDefinition consentDefinitionProvider)
         {
-             // Only Unknown is replaced with Granted, so a choice the user already made is never
-             // overwritten. Every new instance repeats this check.
+             // Only a status never stored (NotShowed) is replaced with Granted, so a choice the user
+             // already made is never overwritten. Every new instance repeats this check.
              Observable.FromAsync(() => _consentStorage.IsGrantedAsync(consentDefinitionProvider))
-                .Where(status => status == ConsentStatus.Unknown)
+                .Where(status => status == ConsentStatus.NotShowed)
                 .DoAsync(_ => _consentStorage.GrantAsync(consentDefinitionProvider))
                 .Subscribe();
         }

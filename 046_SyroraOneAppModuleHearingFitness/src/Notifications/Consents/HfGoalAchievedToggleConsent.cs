@@ -59,10 +59,10 @@ namespace Syrora.OneApp.Module.HearingFitness.Core.Notifications.Consents
 
         private void InitializeToggleRejected(ILocalSettingConsentDefinition consentDefinitionProvider)
         {
-            // Only Unknown is replaced with a rejection, so a grant the user already gave is never
-            // undone. Every new instance repeats this check.
+            // Only a status never stored (NotShowed) is replaced with a rejection, so a grant the
+            // user already gave is never undone. Every new instance repeats this check.
             Observable.FromAsync(() => _consentStorage.IsGrantedAsync(consentDefinitionProvider))
-                .Where(status => status == ConsentStatus.Unknown)
+                .Where(status => status == ConsentStatus.NotShowed)
                 .DoAsync(_ => _consentStorage.RejectAsync(consentDefinitionProvider))
                 .Subscribe();
         }

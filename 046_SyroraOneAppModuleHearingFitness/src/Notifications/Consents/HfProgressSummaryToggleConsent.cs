@@ -59,11 +59,11 @@ public class HfProgressSummaryToggleConsent : IToggleConsent
     
     private void InitializeToggleGranted(ILocalSettingConsentDefinition consentDefinitionProvider)
     {
-        // Grants only when the stored status is Unknown; any other status is left as it is. The
-        // subscription is not kept, so it cannot be cancelled.
+        // Grants only when no status is stored yet (NotShowed); any other status is left as it is.
+        // The subscription is not kept, so it cannot be cancelled.
         Observable
             .FromAsync(() => _consentStorage.IsGrantedAsync(consentDefinitionProvider))
-            .Where(status => status == ConsentStatus.Unknown)
+            .Where(status => status == ConsentStatus.NotShowed)
             .DoAsync(_ => _consentStorage.GrantAsync(consentDefinitionProvider))
             .Subscribe();
     }
