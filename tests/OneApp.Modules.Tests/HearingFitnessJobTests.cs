@@ -164,6 +164,26 @@ public sealed class HearingFitnessJobTests
         Assert.False(await again.IsGrantedAsync());
     }
 
+    /// <summary>The daily goal picker given fewer hours than before shows and selects among only the new hours' points.</summary>
+    [Fact]
+    public void DailyGoalPickerGivenFewerItemsKeepsOnlyTheirPoints()
+    {
+        using var host = new AppHost();
+        var (before, after) = AppHost.OnMainThread(() =>
+        {
+            var picker = new Syrora.OneApp.Module.HearingFitness.UI.DailyGoal.RoundedPicker.RoundedPicker
+            {
+                Items = new[] { 4D, 6, 8, 10, 12 }.Select(h => new RoundedPickerItem(h.AsUnsignedSaturating())).ToList()
+            };
+            var withFive = picker.Children.Count;
+            picker.Items = new[] { 4D, 6, 8 }.Select(h => new RoundedPickerItem(h.AsUnsignedSaturating())).ToList();
+            return (withFive, picker.Children.Count);
+        });
+
+        // A point and a label for each hour.
+        Assert.Equal(before - 4, after);
+    }
+
     private static Task Run(System.Windows.Input.ICommand command) =>
         ((ReactiveUI.ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit>)command).Execute().ToTask();
 

@@ -63,6 +63,12 @@ namespace Syrora.OneApp.Module.HearingFitness.UI.DailyGoal.RoundedPicker
             this._pickerPoint.AutomationId ??= "HearingFitness_DailyGoalView_RoundedPicker_Item" + this._pickerLabel.Text;
         }
 
+        public void RemoveFrom(AbsoluteLayout parent)
+        {
+            parent.Children.Remove(_pickerPoint);
+            parent.Children.Remove(_pickerLabel);
+        }
+
         public void SetVisualState(string visualState)
         {
             this._pickerPoint.SetVisualState(visualState);

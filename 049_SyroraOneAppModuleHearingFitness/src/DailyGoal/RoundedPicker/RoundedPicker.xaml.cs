@@ -168,6 +168,14 @@ public partial class RoundedPicker : AbsoluteLayout
             newPickerControl.Set(Items[i], percent, point, _centerPoint, Thickness);
         }
 
+        // Handlers left from a longer former list leave the layout and the list, so Select meets
+        // only the current items.
+        for (int i = _points.Count - 1; i >= Items.Count; i--)
+        {
+            _points[i].RemoveFrom(this);
+            _points.RemoveAt(i);
+        }
+
         BatchCommit();
     }
 
