@@ -16,5 +16,7 @@ public sealed partial class HearingAidsTapControlView : OneAppContentPage
   {
     // Loads the layout from the markup file named in XamlFilePath.
     InitializeComponent();
+    // As in the parameterless constructor: the bindings need the named elements made above.
+    ApplyTapControlBindings();
   }
 }
