@@ -21,6 +21,8 @@ using Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState;
 using Syrora.OneApp.Lib.InternalFramework;
 using Syrora.OneApp.Lib.UI.Navigation.Extensions;
 using Syrora.OneApp.Module.RemoteAssistance.Core.Flows;
+using Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.Contracts.ConnectionEvents;
+using Syrora.OneApp.Module.RemoteAssistance.Core.Services.Shared.Cloud.StateExtensions;
 using Syrora.OneApp.Module.RemoteAssistance.Core.ViewModels;
 using Syrora.OneApp.Module.RemoteAssistance.UI;
 using VonageVideoStandIn;
@@ -115,6 +117,22 @@ public sealed class RemoteAssistanceJobTests
         await Until(() => messages.HasMessageWithId(AppMessageId.HcpNetworkDisconnected));
         Assert.True(messages.HasMessageWithId(AppMessageId.HcpNetworkDisconnected));
     });
+
+    /// <summary>
+    /// The cloud tells the app that the negotiation failed, with the versions both sides offered: the app reports the
+    /// failed negotiation, not a version mismatch (which would send the wearer to update the app).
+    /// </summary>
+    [Fact]
+    public void FailedNegotiationIsReportedAsNegotiationFailed()
+    {
+        var negotiated = new RemoteAssistanceNegotiatedVersion
+        {
+            Action = VersionNegotiationAction.NegotiationFailed,
+            SupportedVersions = new SupportedVersions { HcpHasGreaterVersions = true },
+        };
+
+        Assert.IsType<NegotiationFailed>(negotiated.ToModel("session"));
+    }
 
     /// <summary>
     /// The app started, the professional in the session: the wearer opens the waiting room, the remote session is set

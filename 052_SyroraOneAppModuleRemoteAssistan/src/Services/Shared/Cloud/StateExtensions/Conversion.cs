@@ -30,8 +30,8 @@ public static class Conversion
     [Pure]
     public static CloudConnectionEventData ToModel(this RemoteAssistanceNegotiatedVersion negotiatedVersion, string sessionId)
     {
-        // Both the VersionMismatch and NegotiationFailed actions produce a VersionMismatch event.
-        // Only an unlisted action produces NegotiationFailed. A null SupportedVersions counts as
+        // The VersionMismatch action produces a VersionMismatch event; the NegotiationFailed action
+        // and any unlisted action produce NegotiationFailed. A null SupportedVersions counts as
         // the HCP not having greater versions.
         return negotiatedVersion switch
         {
@@ -40,7 +40,7 @@ public static class Conversion
             { Action: VersionNegotiationAction.VersionMismatch } =>
                 new VersionMismatch(new RemoteSessionId(sessionId), negotiatedVersion.SupportedVersions?.HcpHasGreaterVersions == true),
             { Action : VersionNegotiationAction.NegotiationFailed } =>
-                new VersionMismatch(new RemoteSessionId(sessionId), negotiatedVersion.SupportedVersions?.HcpHasGreaterVersions == true),
+                new NegotiationFailed(new RemoteSessionId(sessionId)),
             _ =>
                 new NegotiationFailed(new RemoteSessionId(sessionId))
         };
