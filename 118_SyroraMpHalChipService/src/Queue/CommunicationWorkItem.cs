@@ -130,15 +130,15 @@ namespace Syrora.MpHal.ChipService.Queue
                             // continuations do not run while the port lock is held. Each item in
                             // workItems receives the same result array.
                             queue.ExitLockBoundary(port, completeLockEntered);
+
+                            // Children are completed from the merged result before the parent
+                            // items, and their commands are removed from the parent's package
+                            // before the parent sees it.
+                            CompleteBundledCommands(currentWorkItemNode, chipCommands, logger);
                             foreach (WorkItem workItem in workItems)
                             {
                                 workItem.SetCompleted(chipCommands);
                             }
-
-                            // Children are completed from the merged result after the parent
-                            // items, and their commands are then removed from the parent's
-                            // package.
-                            CompleteBundledCommands(currentWorkItemNode, chipCommands, logger);
                             logger?.Debug(
                                 () => FormattableString.Invariant($"Cleaned up processed commands: '{commandNames}', workItem: '{currentWorkItemNode}'"));
                         }
