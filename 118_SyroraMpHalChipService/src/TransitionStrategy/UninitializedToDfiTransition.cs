@@ -23,18 +23,15 @@ namespace Syrora.MpHal.ChipService.TransitionStrategy
         {
             await ExecutionContext.ChipChannel.ConnectMediumConnectionAsync().ConfigureAwait(false);
 
-            // The mode is set before the Hiid check. A missing Hiid therefore throws with the mode
-            // already switched to Dfi.
-            ExecutionContext.ChipMode = ChipMode.Dfi;
-
             // The Hiid from connection options takes precedence over the detected Hiid. Throws
-            // when neither is present.
+            // when neither is present, before the mode is touched.
             var hiid = ConnectionOptions?.TargetHiid ?? InstrumentDetails?.HiidData ??
                        throw new ChipServiceException($"No instrument detected on port {ExecutionContext.Port}, and no {nameof(ConnectionOptions.TargetHiid)} supplied with {nameof(ConnectionOptions)}");
 
-            // Captured after the mode has been set to Dfi, so the catch block below restores Dfi
-            // rather than the mode from before the transition.
+            // Captured before the mode is set to Dfi, so the catch block below restores the mode
+            // from before the transition.
             var previousChipMode = ExecutionContext.ChipMode;
+            ExecutionContext.ChipMode = ChipMode.Dfi;
 
             try
             {
