@@ -71,14 +71,14 @@ namespace Syrora.MpHal.DeviceUpdateManager.DeviceUpdate
             // resource without error.
             using (IDisposable scope = this.logger?.SetScopedContext(new LoggingScope(nameof(IDeviceUpdateManager) + "." + nameof(IDeviceUpdateManager.BeginUpdateSessionAsync), port)))
             {
-                // This is the only entry point that creates a controller. Every other operation
-                // requires a controller that was created here.
-                IDeviceUpdateController controller = this.GetOrCreateDeviceUpdateController(mediumSessionId, port);
-
                 try
                 {
-                    // If beginning fails, the controller is removed so that a later call to begin
-                    // creates a fresh one rather than reusing a half-initialised one.
+                    // This is the only entry point that creates a controller. Every other operation
+                    // requires a controller that was created here.
+                    IDeviceUpdateController controller = this.GetOrCreateDeviceUpdateController(mediumSessionId, port);
+
+                    // If creating or beginning fails, the controller is removed so that a later
+                    // call to begin creates a fresh one rather than reusing a failed one.
                     await controller.BeginUpdateSessionAsync(token, serialNumber).ConfigureAwait(false);
                 }
                 catch (Exception)
