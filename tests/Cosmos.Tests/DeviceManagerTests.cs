@@ -17,7 +17,6 @@ namespace Cosmos.Tests
         public void DetectsLeylineDeviceAndLoadsItsPlugins()
         {
             var first = new NautilusHidDevice(@"\\?\hid#vid_1a17&pid_6004#7&1a&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}", "Port_#0001.Hub_#0001");
-            DeviceBus.Plug(first);
             var manager = CosmosDeviceManager.Instance;
             var arrived = new ManualResetEventSlim();
             var removed = new ManualResetEventSlim();
@@ -26,15 +25,13 @@ namespace Cosmos.Tests
             try
             {
                 Assert.True(manager.SetDeviceAcceptanceFilter(new ushort[] { 0x1A17 }, CompanyKey, null, null));
-                // The manager's message pump is a BackgroundWorker; started off the test's
-                // synchronization context, it is not counted as an operation the test waits for.
-                var starter = new Thread(manager.StartDetecting);
-                starter.Start();
-                starter.Join();
-
-                ICosmosDevice device = Assert.Single(manager.GetAttachedDevices());
-                Assert.Equal("LeylineDevice", device.GetType().Name);
+                // Attach waits until every earlier arrival listener (another test's programmer
+                // manager opens and closes new devices) is done. Listing the attached devices
+                // raises their arrival again, so the device is opened after that.
+                ICosmosDevice device = CosmosBus.Attach(first, 0x1A17);
+                Assert.Same(device, Assert.Single(manager.GetAttachedDevices()));
                 device.Open();
+                Assert.Equal("LeylineDevice", device.GetType().Name);
                 Assert.NotNull(device.Fitting);
                 Assert.NotNull(device.FirmwareUpgrade);
                 Assert.True(device.GetDeviceMode(out EDeviceMode mode));
