@@ -1,14 +1,13 @@
 namespace Syrora.MpHal.MetaxRuntimeModel
 {
     /// <summary>
-    /// Locator for core dump metadata content; its Kind is CoreDumpMeta, the same as
-    /// CoreDumpMetaLocator.
+    /// Locator for core dump metadata content, keyed by CoreDumpMetaDataKey.
     /// </summary>
     public class CoreDumpMetaDataLocator : Locator
     {
         public CoreDumpMetaDataLocator()
         {
-            Kind = LocatorType.CoreDumpMeta;
+            Kind = LocatorType.CoreDumpMetaData;
         }
 
         /// <summary>

@@ -13,7 +13,8 @@ namespace Galmeria.Phoenix.CommonUI
     public class LineSeriesImplementation : OxyPlot.Series.LineSeries, IDataPointProvider
     {
         /// <summary>
-        /// Lazily built cache. Null means it must be rebuilt, and UpdateData resets it to null.
+        /// Lazily built cache. Null means it must be rebuilt, and UpdateData and Render reset it to
+        /// null.
         /// </summary>
         private List<OxyPlot.DataPoint> snappedPoints;
 
@@ -120,6 +121,10 @@ namespace Galmeria.Phoenix.CommonUI
 
         public override void Render(OxyPlot.IRenderContext rc) // OxyPlot 2.0 form
         {
+            // A zoom or pan renders with new axis transforms and ticks without updating the data,
+            // so the snapped points are rebuilt for the grid now shown.
+            snappedPoints = null;
+
             base.Render(rc);
 
             // Drawn after the base line so the selected range sits on top. Nothing is drawn for an

@@ -186,9 +186,9 @@ namespace Galmeria.Phoenix.CommonUI
             set => SetValue(IsLagDetectedProperty, value);
         }
 
-        public bool Threshold
+        public double Threshold
         {
-            get => (bool)GetValue(ThresholdProperty);
+            get => (double)GetValue(ThresholdProperty);
             set => SetValue(ThresholdProperty, value);
         }
 

@@ -59,7 +59,7 @@ namespace Galmeria.Phoenix.GenieViews
 
     /// <inheritDoc/>
     public override string Path => this.Side.HasValue
-      ? TrimmerPath.Create(SystemPart.InSitu, this.Side.Value, "AuxDetection", "AutoPhoneProgram")
+      ? TrimmerPath.Create(SystemPart.Unit, this.Side.Value, "AuxDetection", "AutoPhoneProgram")
       : throw new InvalidOperationException("This is sideable trimmer and it requires a Side to be defined.");
 
     /// <inheritDoc/>

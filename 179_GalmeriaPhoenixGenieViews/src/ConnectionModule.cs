@@ -1436,17 +1436,18 @@ namespace Galmeria.Phoenix.GenieViews
         {
             this.Log().Debug($"Collect - in async call");
 
+            // The task is taken before the detection wait and ResolveConflicts because a cancel
+            // may arrive during the wait and a decision may arrive synchronously.
+            // TrySetConflictsCompletionResult then nulls the field, but the captured task still
+            // carries the result.
+            var conflictsTask = this.conflictsCompletionSource.Task;
+
             // Conflicts are resolved only after a running detection finishes, so FindDetectInfo
             // sees the final detected list.
             if (this.detectionCompletionSource != null)
             {
                 await this.detectionCompletionSource.Task.ConfigureAwait(false);
             }
-
-            // The task is taken before ResolveConflicts because a decision may arrive
-            // synchronously. TrySetConflictsCompletionResult then nulls the field, but the
-            // captured task still carries the result.
-            var conflictsTask = this.conflictsCompletionSource.Task;
 
             this.ResolveConflicts(fittingSessionId, conflicts);
 

@@ -103,8 +103,8 @@ namespace Galmeria.Phoenix.GenieViews
 			// this state meanwhile.
 			this.shownDialog = config.CanCancel ? ShownDialog.Cancellable : ShownDialog.NonCancellable;
 
-			// Closing is allowed only while the dialog is open; finally restores it even if the
-			// dialog throws.
+			// Closing is allowed only while the dialog is open; finally restores it and the dialog
+			// state even if the dialog throws.
 			this.allowClosingOneWindowEntertainmentStep.Value.AllowClosing();
 			try
 			{
@@ -113,11 +113,8 @@ namespace Galmeria.Phoenix.GenieViews
 			finally
 			{
 				this.allowClosingOneWindowEntertainmentStep.Value.DisallowClosing();
+				this.shownDialog = ShownDialog.None;
 			}
-
-			// Not in the finally block, so after an exception the state stays non-None and later
-			// requests are only queued.
-			this.shownDialog = ShownDialog.None;
 		}
 
 		void HandleEnqueued()

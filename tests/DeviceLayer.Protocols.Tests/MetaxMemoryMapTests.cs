@@ -58,4 +58,14 @@ public class MetaxMemoryMapTests
         Assert.Equal(-246, gain.ToPrimValue());
         Assert.Equal(-123, gain.ToConvValue());
     }
+
+    [Fact]
+    public void Core_dump_metadata_content_locator_is_not_a_core_dump_meta_locator()
+    {
+        Locator metaData = new CoreDumpMetaDataLocator { CoreDumpMetaDataKey = 1 };
+        Locator meta = new CoreDumpMetaLocator { CoreDumpMetaKey = 1 };
+
+        Assert.Equal(LocatorType.CoreDumpMetaData, metaData.Kind);
+        Assert.False(metaData == meta);
+    }
 }

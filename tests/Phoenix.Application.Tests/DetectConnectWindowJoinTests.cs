@@ -94,6 +94,65 @@ public class DetectConnectWindowJoinTests
         }
     }
 
+    /// <summary>
+    /// The connection module (179) keeps the previous selection in a temporary session; that session is closed elsewhere, the
+    /// fitting session is loaded again, and the next update starts a new previous-selection session.
+    /// </summary>
+    [Fact]
+    public void APreviousSelectionSessionClosedElsewhereIsStartedAgainAfterTheFittingSessionIsLoaded()
+    {
+        var container = StartComposition.Compose();
+        try
+        {
+            var connection = new OfficeConnectionKey { ConnectionData = "standalone" };
+            container.Resolve<Galmeria.Phoenix.BusinessLogic.SessionManager.ISessionManager>().StartFittingSession("fitting", connection.ToString(), "1.0.0");
+            container.Resolve<IFittingContextController>().SetNewContext(new FittingContext(connection, null, "fitting"));
+            var sourceSessions = container.Resolve<Galmeria.Phoenix.CommonUI.Support.TransferSettings.ITransferSettingsSourceSessionManager>();
+            var temporarySessions = container.Resolve<ITemporarySessionManager>();
+            bool IsPreviousSelection(TemporarySessionId id) => id.Owner == TemporarySessionOwner.CommonOwners.PreviousSelection;
+
+            sourceSessions.UpdateTemporarySessionsStoringPreviousSelection();
+            temporarySessions.CloseTemporarySession(temporarySessions.ActiveTemporarySessions.Single(IsPreviousSelection));
+            container.Resolve<IEventAggregator>().Publish(new SessionDataLoadedEvent { FittingSessionId = "fitting" });
+            sourceSessions.UpdateTemporarySessionsStoringPreviousSelection();
+
+            Assert.Single(temporarySessions.ActiveTemporarySessions, IsPreviousSelection);
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+        }
+    }
+
+    /// <summary>
+    /// The connection module (179) is asked for the conflict decision while a detection runs; the conflict step is aborted
+    /// before the detection ends, so the collection ends with the abort of both sides.
+    /// </summary>
+    [Fact]
+    public async Task AConflictCollectionAbortedWhileTheDetectionRunsEndsWithTheAbort()
+    {
+        StartComposition.UseProgramSettings();
+        var container = StartComposition.Compose();
+        try
+        {
+            var module = container.Resolve<IEnumerable<IPhoenixModule>>().OfType<Galmeria.Phoenix.GenieViews.ConnectionModule>().Single();
+            module.Initialize();
+            var events = container.Resolve<IEventAggregator>();
+
+            events.Publish(new DetectionStartedEvent { FittingSessionId = "other" });
+            var collect = module.Collect("other", new Galmeria.Phoenix.BusinessLogic.DetectConnectManager.ConnectionConflicts { ConnectInfo = new Sideable<Galmeria.Phoenix.BusinessLogic.DetectConnectManager.ConnectInfo>() });
+            events.Publish(new ConnectionConflictsAbortRequestedEvent());
+            events.Publish(new DetectionCompletedEvent { FittingSessionId = "other" });
+
+            var decision = await collect.WaitAsync(TimeSpan.FromSeconds(10));
+            Assert.True(decision.SideDecisions.Left.IsAborted && decision.SideDecisions.Right.IsAborted);
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+        }
+    }
+
     [Fact]
     public void ACustomInstrumentBuiltForOneEarIsOnTheWrongSideOnlyWhenFittedToTheOther()
     {

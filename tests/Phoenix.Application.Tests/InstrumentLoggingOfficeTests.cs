@@ -28,9 +28,12 @@ public class InstrumentLoggingOfficeTests
             container.Resolve<ISessionManager>().StartFittingSession("fitting", connection.ToString(), "1.0.0");
             // Opening the client: the application gives the client its own fitting session (170's conditions, on the UI thread).
             var context = container.Resolve<IFittingContextController>();
+            int refreshes = 0;
+            container.Resolve<IEventAggregator>().Subscribe<ApplicationStateTransitionsRefreshSuggestedEvent>(_ => Interlocked.Increment(ref refreshes), EventThread.CurrentThread, true);
             context.SetNewContext(new FittingContext(connection, client.Summary.ClientId, "fitting"));
             var deadline = DateTime.UtcNow.AddSeconds(20);
-            while (context.GetCurrentContext().FittingSessionId == "fitting" && DateTime.UtcNow < deadline)
+            // Each of the conditions' two passes (the client's context, then its own session's) ends with a refresh.
+            while (Volatile.Read(ref refreshes) < 2 && DateTime.UtcNow < deadline)
             {
                 await Task.Delay(20);
             }

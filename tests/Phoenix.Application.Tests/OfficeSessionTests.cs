@@ -217,9 +217,12 @@ public class OfficeSessionTests
             // Opening the client (170's conditions give it its own fitting session, on the UI thread), then the state machine's
             // load of the client's data.
             var context = container.Resolve<IFittingContextController>();
+            int refreshes = 0;
+            container.Resolve<IEventAggregator>().Subscribe<ApplicationStateTransitionsRefreshSuggestedEvent>(_ => Interlocked.Increment(ref refreshes), EventThread.CurrentThread, true);
             context.SetNewContext(new FittingContext(connection, client.Summary.ClientId, "fitting"));
             var deadline = DateTime.UtcNow.AddSeconds(20);
-            while (context.GetCurrentContext().FittingSessionId == "fitting" && DateTime.UtcNow < deadline)
+            // Each of the conditions' two passes (the client's context, then its own session's) ends with a refresh.
+            while (Volatile.Read(ref refreshes) < 2 && DateTime.UtcNow < deadline)
             {
                 await Task.Delay(20);
             }

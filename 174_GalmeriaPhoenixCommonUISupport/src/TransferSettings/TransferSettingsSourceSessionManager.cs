@@ -234,13 +234,14 @@ namespace Galmeria.Phoenix.CommonUI.Support.TransferSettings
         {
             if (temporarySession == null) return;
 
-            // The id is cleared only while the session is still active. An inactive id stays set,
-            // still counts as existing, and is not recreated.
+            // Only a session still active is closed. The id is cleared either way, so the next update
+            // recreates the session.
             if (temporarySessionManager.Value.IsActiveSession(temporarySession))
             {
                 temporarySessionManager.Value.CloseTemporarySession(temporarySession);
-                temporarySession = null;
             }
+
+            temporarySession = null;
         }
 
         private void OnSessionDataLoaded(SessionDataLoadedEvent e)

@@ -270,12 +270,10 @@ namespace Galmeria.Phoenix.GenieViews.TechnicalMeasurements
             technicalSettingsManager.Value.SetSetting(fittingSupport.Value.SessionId, side, setting);
         }
 
-        // Programming is allowed only when the selected mode differs from the persisted one.
-        // SelectedSetting being null compares as different, so it enables the command, and
-        // ExecuteProgramSetting would then dereference null.
+        // Programming is allowed only when a mode is selected and it differs from the persisted one.
         private bool CanExecuteProgramSetting(StrictSide side)
         {
-            return isConnected[side] && !IsAnySideBusyWithWrite && (Sides[side].SelectedSetting?.Id != currentPersistedSettings[side].ToModeName());
+            return isConnected[side] && !IsAnySideBusyWithWrite && Sides[side].SelectedSetting != null && (Sides[side].SelectedSetting.Id != currentPersistedSettings[side].ToModeName());
         }
 
         // The side is marked busy before the write so that every command greys out until the

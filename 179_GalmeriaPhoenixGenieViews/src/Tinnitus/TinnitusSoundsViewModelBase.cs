@@ -257,9 +257,9 @@ namespace Galmeria.Phoenix.GenieViews.Tinnitus
         }
 
         /// <summary>
-        /// Reacts only to trimmer paths in the "Tinnitus" channel of the active program slot. The
-        /// cached flags are updated from the event itself, so UpdateState runs without a full
-        /// requery.
+        /// Reacts only to trimmer paths in the "Tinnitus" channel of the active program slot or of
+        /// ProgramSlot.FlatNA, where the noise type trimmer lives. The cached flags are updated from
+        /// the event itself, so UpdateState runs without a full requery.
         /// </summary>
         private void OnTrimmerChanged(TrimmerChangedEvent e)
         {
@@ -277,7 +277,7 @@ namespace Galmeria.Phoenix.GenieViews.Tinnitus
                 var slot = TrimmerPath.GetPart(path, TrimmerPathKey.ProgramSlot);
 
                 // The slot is matched by comparing the path part against the slot name the locators write.
-                if (part == "Tinnitus" && slot == activeSlot.ToLocatorName())
+                if (part == "Tinnitus" && (slot == activeSlot.ToLocatorName() || slot == ProgramSlot.FlatNA.ToLocatorName()))
                 {
                     if (name == "TinnitusOnOff")
                     {

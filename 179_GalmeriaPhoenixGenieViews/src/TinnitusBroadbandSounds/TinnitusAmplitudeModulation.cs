@@ -31,10 +31,10 @@ public class TinnitusAmplitudeModulation : TrimmerBasedHierarchicalUIData
     #endregion Constructor
     #region Overriden properties
     /// <summary>
-    /// Binaural path to the amplitude modulation trimmer in program slot two of the hearing
+    /// Binaural path to the amplitude modulation trimmer in the active program of the hearing
     /// instrument, so left and right share one setting.
     /// </summary>
-    public override string Path => TrimmerPath.CreateBinaural(BusinessLogic.SystemPart.HearingInstrument, BusinessLogic.ProgramSlot.Two, "Tinnitus", "AmplitudeModulation");
+    public override string Path => TrimmerPath.CreateBinaural(BusinessLogic.SystemPart.HearingInstrument, ProgramManager.Value.GetActiveProgram(FittingSupport.Value.SessionId), "Tinnitus", "AmplitudeModulation");
 
     /// <summary>
     /// Follows the tinnitus side-coupling rules, so a change may apply to both sides.

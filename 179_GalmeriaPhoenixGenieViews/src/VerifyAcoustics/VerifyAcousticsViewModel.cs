@@ -148,8 +148,8 @@ public class VerifyAcousticsViewModel : PhoenixViewModelBase
         var isFeatureEnabled = IsFeatureEnabled(FeatureName.InSituAudiometry);
         temporarySession = temporarySessionManager.Value.StartTemporarySession(GenieTemporarySessionOwner.VerifyAcoustics, false);
         SelectableAcousticsData.InitializeAcoustics(temporarySession.SessionId, null, isFeatureEnabled);
-        // Both collections are replaced rather than cleared, so views bound to the properties see
-        // fresh objects.
+        // Both collections are replaced rather than cleared; their change is raised once they are
+        // filled, so views bound to the properties see the fresh objects.
         SelectedAcoustics = new();
         AcousticsPreview = new();
         if (isFeatureEnabled)
@@ -170,5 +170,8 @@ public class VerifyAcousticsViewModel : PhoenixViewModelBase
                 SelectedAcoustics.Assign(side, AcousticsPreviewHelper.PrepareSelectedAcousticOptions(SelectableAcousticsData.CurrentAcoustics.Value(side), resourceString => resourceString));
             }
         }
+
+        RaisePropertyChanged(nameof(SelectedAcoustics));
+        RaisePropertyChanged(nameof(AcousticsPreview));
     }
 }

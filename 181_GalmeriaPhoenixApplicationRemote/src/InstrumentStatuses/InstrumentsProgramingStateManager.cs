@@ -234,7 +234,7 @@ public class InstrumentsProgramingStateManager : IKnowRemoteAssistanceHiStatuses
         // Finished successfully
 
         //#2 Syncing  BEGIN
-        if (IfAnyHearingInstrumentInStateStopTimerAndSetBothState(HiProgrammingState.Synced, InstrumentsProgrammingNotification.Syncing))
+        if (IfAnyHearingInstrumentInStateStopTimerAndSetBothState(HiProgrammingState.Syncing, InstrumentsProgrammingNotification.Syncing))
         {
             return;
         }

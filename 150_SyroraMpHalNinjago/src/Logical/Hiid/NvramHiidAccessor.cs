@@ -103,9 +103,9 @@ namespace Syrora.MpHal.Ninjago.Logical.Hiid
                 return;
             }
 
-            // Assigned before the read, so if the read fails the empty table stays cached and is
-            // never loaded again.
-            this.deviceEntryTable = new Dictionary<int, DeviceInfoEntry>();
+            // Assigned only after the whole table was read, so a failed read is retried on the next
+            // call.
+            var deviceEntryTable = new Dictionary<int, DeviceInfoEntry>();
 
             // For example, 3 entries give 3 × 6 = 18 bytes read from offset 56.
             var buffer = await this.ReadFileAsync(this.nvramFileNumber, DeviceInfoTableOffset, this.numberOfDeviceInfoEntries * 6).ConfigureAwait(false);
@@ -124,9 +124,11 @@ namespace Syrora.MpHal.Ninjago.Logical.Hiid
                     FileSize = buffer.GetUInt16(),
                 };
 
-                // A repeated key makes Add throw, leaving a partly filled table cached.
-                this.deviceEntryTable.Add(deviceInfoEntry.Key, deviceInfoEntry);
+                // A repeated key makes Add throw, and no table is cached.
+                deviceEntryTable.Add(deviceInfoEntry.Key, deviceInfoEntry);
             }
+
+            this.deviceEntryTable = deviceEntryTable;
         }
 
         /// <inheritdoc />

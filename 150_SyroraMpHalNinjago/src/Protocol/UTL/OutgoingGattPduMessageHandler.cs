@@ -94,9 +94,8 @@ internal sealed class OutgoingGattPduMessageHandler : IDisposable
                 writeDataLockedByThis = true;
 
                 // Returns every client credit consumed so far, topping the store back up to the
-                // maximum. Example: max 10, available 4 gives 6 returned.
+                // maximum once the send completes. Example: max 10, available 4 gives 6 returned.
                 var creditsToReturn = configurationProvider.MaxClientCredits - bleCreditStore.AvailableClientCredits;
-                bleCreditStore.AddAvailableClientCredits(creditsToReturn);
                 // The count is cast to a byte, so it must stay within 0..255.
                 var controlPayload = new byte[] {0x01, (byte) creditsToReturn};
 
@@ -109,6 +108,7 @@ internal sealed class OutgoingGattPduMessageHandler : IDisposable
                     () =>
                         $@"Writing data on input characteristic for channel {activeChannel}. Request Data -> 0x{BitConverter.ToString(gattAdaptationData).Replace(@"-", @", 0x")}");
                 await SendAsync(gattAdaptationData).ConfigureAwait(false);
+                bleCreditStore.AddAvailableClientCredits(creditsToReturn);
             }
             finally
             {

@@ -60,10 +60,11 @@ namespace Galmeria.Phoenix.GenieViews.ButtonsAndIndicators.PushButtons
          // before the commands re-query availability and can-execute in Refresh.
          UpdateSide(StrictSide.Left, trimmers);
          UpdateSide(StrictSide.Right, trimmers);
-         UpdateBinauralMute(trimmers);
 
-         // Must run before Refresh, because IsBinauralCoordinationAvailable reads isRechargeable.
+         // Must run before UpdateBinauralMute and Refresh, because IsBinauralCoordinationAvailable
+         // reads isRechargeable.
          UpdateIsRechargeable();
+         UpdateBinauralMute(trimmers);
 
          Left.Refresh();
          Right.Refresh();

@@ -232,10 +232,11 @@ public class SelectedInstrumentsConflictStepViewModel : PhoenixViewModelBase, IS
         detectConnectUsageLogger.LogButtonClicked("Detect");
         PublishEvent(new ConnectionConflictsAbortRequestedEvent());
         knowDetectedInstruments.Value.ClearDetectedInstruments();
-        detectConnectCommandWrapper.Value.ExecuteRetry();
         // Detect Again clears the detected instruments before retrying, so the next pass does not
-        // reuse stale detections; the flag then keeps cleanup from disconnecting.
+        // reuse stale detections; the flag is set before the retry so that a close triggered by
+        // the retry does not abort and disconnect.
         detectAgainExecuted = true;
+        detectConnectCommandWrapper.Value.ExecuteRetry();
     }
 
     private bool CanExecuteDetectAgain()

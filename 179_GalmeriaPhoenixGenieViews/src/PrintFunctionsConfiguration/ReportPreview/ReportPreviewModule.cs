@@ -106,9 +106,10 @@ namespace Galmeria.Phoenix.GenieViews.PrintFunctionsConfiguration.ReportPreview
                 return;
             }
 
+            // The view-model initializer reads the usage data too, so it is computed before ActivateView.
+            this.usageLoggerReportData = this.parameters.GenerationTask.LogReportGeneration(this.uiResourceManager);
             this.viewController.Value.ActivateView("ReportPreviewView");
 
-            this.usageLoggerReportData = this.parameters.GenerationTask.LogReportGeneration(this.uiResourceManager);
             if (this.parameters.SingleReportMode)
             {
                 // Single-report mode logs only the first entry, which assumes LogReportGeneration
