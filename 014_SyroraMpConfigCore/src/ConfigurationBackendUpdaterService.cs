@@ -238,28 +238,28 @@ public sealed class ConfigurationBackendUpdaterService : IConfigurationBackendUp
     {
         try
         {
-            // An existing package returns AlreadyExists before BeginPackage, so nothing is
-            // written. AddSinglePackage treats that as non-success and aborts its transaction.
-            if (PackageExists(archiveInformation))
-            {
-                return new AddPackageResult {Status = AddPackageStatus.AlreadyExists};
-            }
-
-            // A false result returns before anything is written, so no RollbackPackage is issued
-            // here.
-            if (!DataAccessor.BeginPackage(archiveInformation.PackageName, archiveInformation.PackageCategory, archiveInformation.PackageVersion))
-            {
-                return new AddPackageResult
-                {
-                    Status = AddPackageStatus.Error,
-                    Message = $"Failed to invoke {nameof(IConfigurationDataAccessorWriter.BeginPackage)} for the package with name: '{archiveInformation.PackageName}', category: '{archiveInformation.PackageCategory}' and version: '{archiveInformation.PackageVersion}'"
-                };
-            }
-
             // The archive is disposed when this block exits, including on every early return.
             // After DoAddPackage the ArchiveInformation's archive can no longer be read.
             using (archiveInformation.Archive)
             {
+                // An existing package returns AlreadyExists before BeginPackage, so nothing is
+                // written. AddSinglePackage treats that as non-success and aborts its transaction.
+                if (PackageExists(archiveInformation))
+                {
+                    return new AddPackageResult {Status = AddPackageStatus.AlreadyExists};
+                }
+
+                // A false result returns before anything is written, so no RollbackPackage is issued
+                // here.
+                if (!DataAccessor.BeginPackage(archiveInformation.PackageName, archiveInformation.PackageCategory, archiveInformation.PackageVersion))
+                {
+                    return new AddPackageResult
+                    {
+                        Status = AddPackageStatus.Error,
+                        Message = $"Failed to invoke {nameof(IConfigurationDataAccessorWriter.BeginPackage)} for the package with name: '{archiveInformation.PackageName}', category: '{archiveInformation.PackageCategory}' and version: '{archiveInformation.PackageVersion}'"
+                    };
+                }
+
                 foreach (XElement indexElement in archiveInformation.Index.Element("ReferencedDocuments")!.Elements())
                 {
                     string id = indexElement.Attribute("Id")!.Value;

@@ -77,9 +77,9 @@ namespace Galmeria.Phoenix.BusinessLogic
 
         /// <summary>
         /// the token we need to use for the HcpUpgrade from DFU is of the following type:
-        /// "h6f123f9d712346f087063180845e9593. While the actual token is:
-        /// 6f123f9d-7123-46f0-8706-3180845e9593"
-        /// "h6f123f9d712346f087063180845e9593'sss" should also become 6f123f9d-7123-46f0-8706-3180845e9593
+        /// "h6f123f9d712346f087063180845e9593": the 16 bytes the device layer wrote from the
+        /// token's ToByteArray(), so the token is the Guid those bytes give back, 9d3f126f-2371-f046-8706-3180845e9593.
+        /// "h6f123f9d712346f087063180845e9593'sss" gives the same token.
         /// </summary>
         /// <param name="weirdLookingToken"></param>
         /// <returns></returns>

@@ -33,8 +33,9 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             if (!nativeCallback.IsSubscribed)
                 nativeCallback.SubscribeToEvents(deviceDataUpdateManager, mediumSessionId);
 
-            // Packages from this path are always sent with the External category.
-            await deviceDataUpdateManager.ApplyDeviceDataUpdatePackageAsync(mediumSessionId, port, updateToken, package.ToHalType(), PackageCategory.External);
+            // Packages from this path are always sent with the SpokenNotifications category, the
+            // one GetCurrentDeviceDataUpdatePackageAsync reads them back by.
+            await deviceDataUpdateManager.ApplyDeviceDataUpdatePackageAsync(mediumSessionId, port, updateToken, package.ToHalType(), PackageCategory.SpokenNotifications);
         }
 
         public Task<int> GetKeyIdAsync(string mediumSessionId, string port)

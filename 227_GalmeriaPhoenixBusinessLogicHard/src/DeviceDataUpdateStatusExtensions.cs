@@ -61,13 +61,17 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         }
 
         /// <summary>
-        /// DeviceData is the only package category handled; any other category throws.
+        /// SpokenNotifications and DeviceData are the package categories handled; any other
+        /// category throws.
         /// </summary>
         internal static PackageCategory ToHalType(
             this Galmeria.Phoenix.BusinessLogic.DeviceDataUpdate.PackageCategory packageCategory)
         {
             switch (packageCategory)
             {
+                case global::Galmeria.Phoenix.BusinessLogic.DeviceDataUpdate.PackageCategory.SpokenNotifications:
+                    return global::Syrora.MpHal.DeviceUpdateManager.PackageCategory.SpokenNotifications;
+
                 case global::Galmeria.Phoenix.BusinessLogic.DeviceDataUpdate.PackageCategory.DeviceData:
                     return global::Syrora.MpHal.DeviceUpdateManager.PackageCategory.DeviceData;
 

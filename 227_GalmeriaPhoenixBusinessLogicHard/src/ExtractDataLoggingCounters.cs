@@ -76,9 +76,10 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
             var durationCounters = new UsageDuration
             {
                 Duration = GetFittingSessionCounters("usage-duration", DataLoggingExtensions.ToVector<ulong, DurationIds>, lastSessionCounters, currentRamCounters)
+                    ?? new ulong[DataLoggingCounterIds.UsageDurationKeys.Length]
             };
-            // Also reached when the counter is missing, since All would then be called on a null
-            // array and throw rather than patch.
+            // Also reached when the counter is missing, since the durations then start as all
+            // zeros and are patched from on-time.
             if (durationCounters.Duration.All(duration => duration == 0))
             {
                 this.Log().Debug("*DATALOGGING* No duration data found. Patching with on-time");

@@ -28,6 +28,10 @@ internal static class DeviceDataRetrievalOptionExtensions
         this HalDataTypes.DeviceDataRetrievalOption deviceDataRetrievalOption) =>
         deviceDataRetrievalOption switch
         {
+            HalDataTypes.DeviceDataRetrievalOption.All or HalDataTypes.DeviceDataRetrievalOption.None =>
+                Syrora.MpHal.FittingManager.DeviceDataRetrievalOption.All,
+            HalDataTypes.DeviceDataRetrievalOption.EndUserSettingsOnly =>
+                Syrora.MpHal.FittingManager.DeviceDataRetrievalOption.EndUserSettingsOnly,
             HalDataTypes.DeviceDataRetrievalOption.Cached =>
                 Syrora.MpHal.FittingManager.DeviceDataRetrievalOption.Cached,
             HalDataTypes.DeviceDataRetrievalOption.FromDevice =>

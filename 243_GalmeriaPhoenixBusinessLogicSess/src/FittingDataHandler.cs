@@ -146,8 +146,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
             var fittingData = GetFittingData(item);
             if (fittingData == null) { return false; }
             if (!ValidateTinnitusFsvm(fittingData)) { return false; }
-            // Must run after validation: CorrectBatteryFinal dereferences HiProdRegs and its
-            // GeneralUnits, which a null or incomplete record would fail on.
+            // A record without prod regs or general units is upgraded without a beep correction.
             CorrectBatteryFinal(fittingData);
 
             // Stamps the latest class version before serializing, so the rewritten XML is not
@@ -202,8 +201,8 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionManager
 
         private void CorrectBatteryFinal(FittingData fittingData)
         {
-            // Missing indicator unit or beep entry leaves the data unchanged.
-            var beepCorrection = fittingData.HiProdRegs.GeneralUnits.FirstOrDefault(u => u.Name == "Indicator")
+            // Missing prod regs, general units, indicator unit or beep entry leave the data unchanged.
+            var beepCorrection = fittingData.HiProdRegs?.GeneralUnits?.FirstOrDefault(u => u.Name == "Indicator")
                 ?.StringValue.FirstOrDefault(pr => pr.Name == "BatteryFinalWarningBeep");
             if (beepCorrection != null)
             {

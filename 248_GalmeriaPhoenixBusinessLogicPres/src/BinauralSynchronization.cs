@@ -74,13 +74,15 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 				throw new ArgumentException("Different programs ids n left and right side", "prodRegs");
 			}
 
-			PrescribeBinauralVolumeControl(prodRegs, instrumentSelectionData);
-
 			// Each pair is processed independently: the local enable is harmonised first, then the
 			// matching binaural flag is set from the local values read before that harmonisation.
 			UpdateLocalAndBinauralControl(prodRegs, instrumentSelectionData, "LocalVolumeControlEnable", "BinauralVolumeControl");
 			UpdateLocalAndBinauralControl(prodRegs, instrumentSelectionData, "LocalMuteEnable", "BinauralMuteControl");
 			UpdateLocalAndBinauralControl(prodRegs, instrumentSelectionData, "LocalProgramChangeEnable", "BinauralProgramSelection");
+
+			// Runs after the binaural flags are set, so its Disable of binaural volume is not
+			// raised to Enable again by the local volume control it is based on.
+			PrescribeBinauralVolumeControl(prodRegs, instrumentSelectionData);
 
 			PrescribeControlDirection(prodRegs, instrumentSelectionData);
 		}
@@ -573,9 +575,8 @@ namespace Galmeria.Phoenix.BusinessLogic.PrescriptionEngine
 				}
 				else
 				{
-					// Volume control is only ever raised to "Enable" here, never forced off, so a
-					// setting from PrescribeBinauralVolumeControl survives; mute and program
-					// selection are disabled outright.
+					// Volume control is only ever raised to "Enable" here, never forced off, so the
+					// prescribed setting survives; mute and program selection are disabled outright.
 					if (binauralControl == "BinauralVolumeControl")
 					{
 						string leftValue = GetGeneralStringValue(prodRegs, StrictSide.Left, "BinauralCoordination", binauralControl);

@@ -17,8 +17,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseManager
                                                                           {
                                                                               new ComparisionOperator { Symbol = "~", Operator = (v, p) => Regex.IsMatch(v, p), },
                                                                               new ComparisionOperator { Symbol = "!~", Operator = (v, p) => !Regex.IsMatch(v, p), },
-                                                                              new ComparisionOperator { Symbol = "=", Operator = (v, p) => v == p, },
                                                                               new ComparisionOperator { Symbol = "==", Operator = (v, p) => v == p, },
+                                                                              new ComparisionOperator { Symbol = "=", Operator = (v, p) => v == p, },
                                                                               new ComparisionOperator { Symbol = "!=", Operator = (v, p) => v != p, }
                                                                           };
 
@@ -180,9 +180,8 @@ namespace Galmeria.Phoenix.BusinessLogic.ResponseManager
         /// <returns>The operator.</returns>
         private Func<string, string, bool> Operator(ParsingData data)
         {
-            // List order decides ties: "!~" is checked before "!=", and "=" is matched before
-            // "==", so "==" is read as "=" followed by a pattern starting with '='. That pattern
-            // then fails the quote check unless whitespace rules let it pass.
+            // List order decides ties: "!~" is checked before "!=", and "==" is matched before
+            // "=", so "==" is not read as "=" followed by a pattern starting with '='.
             foreach (var op in this.compOperators)
             {
                 if (data.ContinuesWith(op.Symbol))

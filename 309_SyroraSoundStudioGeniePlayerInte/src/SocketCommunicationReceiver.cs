@@ -39,14 +39,14 @@ namespace Syrora.SoundStudio.Genie.PlayerIntegration
             // Runs on a dedicated thread because AcceptTcpClient and Receive block.
             var thr = new Thread(() =>
             {
-                isConnectionActive = TryCreateServer();
-
                 // Reads one byte at a time and decodes it as ASCII, so only single-byte characters
                 // round-trip intact.
                 var data = new byte[1];
                 var pendingMessage = string.Empty;
                 try
                 {
+                    isConnectionActive = TryCreateServer();
+
                     if (client != null)
                     {
                         // Milliseconds; 50 s without data throws, which ends the loop and reports
@@ -86,8 +86,8 @@ namespace Syrora.SoundStudio.Genie.PlayerIntegration
                 }
                 finally
                 {
-                    // Always runs, so every end of the loop, including a failed accept, raises
-                    // Disconnected.
+                    // Always runs, so every end of the loop, including a failed start or accept,
+                    // raises Disconnected.
                     NotifyDisconnectedAndStopReceiving();
                 }
             });
@@ -118,8 +118,8 @@ namespace Syrora.SoundStudio.Genie.PlayerIntegration
             var ipEnd = new IPEndPoint(address, Port);
 
             tcpServer = new TcpListener(ipEnd);
-            // Start throws if the port is already in use; that exception is outside the try,
-            // escapes the thread and skips the finally.
+            // Start throws if the port is already in use; the worker's catch logs it and its
+            // finally raises Disconnected.
             tcpServer.Start();
 
             try

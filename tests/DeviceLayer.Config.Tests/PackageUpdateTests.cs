@@ -150,6 +150,16 @@ public sealed class PackageUpdateTests : IDisposable
         Assert.StartsWith(server.BaseAddress.ToString(), result.AdditionalInformation.QueryUrl.ToString());
     }
 
+    [Fact]
+    public void Adding_an_installed_package_again_reports_it_exists_and_releases_the_package_stream()
+    {
+        var updater = NewStore().Get<IConfigurationBackendUpdaterService>("MpConfig");
+        var again = new MemoryStream(ConfigurationStore.Package("HearingSystemConfiguration", "1.0", ("FullPortfolio", "", new XElement("FullPortfolio"))));
+
+        Assert.Equal(AddPackageStatus.AlreadyExists, updater.AddPackage(new ZipArchive(again)).Status);
+        Assert.False(again.CanRead);
+    }
+
     public void Dispose()
     {
         stores.ForEach(s => s.Dispose());

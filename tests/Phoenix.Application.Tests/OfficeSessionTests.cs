@@ -302,6 +302,28 @@ public class OfficeSessionTests
         }
     }
 
+    /// <summary>
+    /// A fitting saved in the first format (class version 0) without prod regs: loading it validates and upgrades it
+    /// (SessionManagerImplementation's Validate with upgrade) to the current format.
+    /// </summary>
+    [Fact]
+    public void AVersion0FittingWithoutProdRegsIsUpgradedWhenItsSessionIsLoaded()
+    {
+        var container = StartComposition.Compose();
+        try
+        {
+            var item = new DataItem { DataType = DataItemType.FittingData, Data = "<FittingData><ClassVersion><MajorVersion>0</MajorVersion><MinorVersion>0</MinorVersion></ClassVersion><Side>Left</Side></FittingData>" };
+            var result = container.Resolve<IOfficePersister>().Validate(new OfficeSessionData { Data = new Sideable<DataItem[]> { Left = new[] { item } } }, true);
+
+            Assert.Equal(ValidationResult.Current, result.Result);
+            Assert.Contains("<MajorVersion>1</MajorVersion>", item.Data);
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+        }
+    }
+
     /// <summary>As OfficeSetup.InitializeOffice: the standalone database prepared, then the office connected to it.</summary>
     internal static OfficeConnectionKey ConnectStandalone(IContainer container, string databasePath, int moduleId)
     {

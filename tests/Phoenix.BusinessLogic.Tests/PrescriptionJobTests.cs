@@ -153,4 +153,42 @@ public class PrescriptionJobTests
             Assert.Equal(expected, coordination.Single(v => v.Name == "BinauralMasterControl").Value);
         }
     }
+
+    /// <summary>
+    /// A wireless pair whose instruments have a control wheel with stop points and no push button: their local volume
+    /// control is on, so binaural volume control is prescribed off.
+    /// </summary>
+    [Fact]
+    public void BinauralVolumeControlIsOffForAWirelessPairWithStopPointWheelsOnly()
+    {
+        var prodRegsMap = XElement.Parse(
+            "<ProdRegs><Units><Unit Name='BinauralCoordination' ProdRegsScope='General'><Properties>" +
+            string.Concat(new[] { "MasterControl", "VolumeControl", "ProgramSelection", "MuteControl" }.Select(name => $"<Property Name='Binaural{name}' Type='String'/>")) +
+            "</Properties></Unit><Unit Name='LocalControl' ProdRegsScope='General'><Properties><Property Name='LocalVolumeControlEnable' Type='String'/></Properties></Unit></Units><ProgramTemplateGroups/></ProdRegs>");
+        using var provider = PrescriptionComposition.Compose(prodRegsMap, new Dictionary<string, string[]>
+        {
+            ["FVM.UserProgramTemplates"] = new[] { "PTM.Template.General" },
+            ["PTM.ProgramSlot"] = new[] { "PTM.ProgramSlot.Slot1" },
+        });
+        var client = FirstFitJobTests.Client();
+        client.MeasuredAudiograms.Right = client.MeasuredAudiograms.Left;
+        InstrumentSelectionData Instrument()
+        {
+            var instrument = FirstFitJobTests.LeftInstrument().Left;
+            instrument.InstrumentKey.Properties = instrument.InstrumentKey.Properties.Concat(new PropertyBase[]
+            {
+                new StringProperty { Name = "HIPC.WirelessRF", Value = "HIPC.WirelessRF.Yes" },
+                new StringProperty { Name = "HIPC.PushButton", Value = "HIPC.PushButton.None" },
+                new StringProperty { Name = "HIPC.ControlWheel", Value = "HIPC.ControlWheel.DigitalWithStopPoints" },
+            }).ToArray();
+            return instrument;
+        }
+
+        var prodRegs = provider.GetRequiredService<IPrescriptionEngine>().PrescribeProdRegs(client,
+            new Sideable<InstrumentSelectionData> { Left = Instrument(), Right = Instrument() }, new PreferenceData { AdultDefaultRationale = "FVM.FittingRationale.NALNL2" });
+
+        Assert.All(prodRegs.HIProdRegs.AsEnumerable(), side => Assert.Equal(("Enable", "Disable"),
+            (side.GeneralUnits.Single(u => u.Name == "LocalControl").StringValue.Single(v => v.Name == "LocalVolumeControlEnable").Value,
+             side.GeneralUnits.Single(u => u.Name == "BinauralCoordination").StringValue.Single(v => v.Name == "BinauralVolumeControl").Value)));
+    }
 }

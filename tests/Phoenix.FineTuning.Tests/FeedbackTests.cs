@@ -273,4 +273,87 @@ public class FeedbackTests
         Assert.All(program.Single(u => u.Name == "AntiFeedback").VectorDouble.Single(v => v.Name == "FeedbackLimit").Value, limit => Assert.Equal(45.0, limit));
         Assert.Equal(45.0, settings.GeneralUnits.Single(u => u.Name == "FeedbackLimit").VectorDouble.Single(v => v.Name == "GainLimitFor0dBLoopgain").Value[0]);
     }
+
+    /// <summary>Both instruments fitted as FineTuningAssistantTests.Fitted's left one, each side given its own feedback-limit data and settings.</summary>
+    private static (IServiceProvider Provider, ISessionStorage Storage) StoreBinaural(Func<StrictSide, GenericHiData> hiData, Action<HIProdRegs> settings)
+    {
+        var provider = Composition.TransferSettingsBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>(),
+            FineTuningAssistantTests.Variants(), (FineTuningAssistantTests.Constants(), null, FineTuningAssistantTests.HipcProperties()));
+        var storage = provider.GetRequiredService<ISessionStorage>();
+        var session = FineTuningAssistantTests.Fitted(SessionId);
+        var right = FineTuningAssistantTests.Fitted(SessionId);
+        session.InstrumentSelection.Right = right.InstrumentSelection.Left;
+        session.HISystemConfiguration.HIProdRegs.Right = right.HISystemConfiguration.HIProdRegs.Left;
+        session.HISystemConfiguration.GenerateLocators();
+        settings(session.HISystemConfiguration.HIProdRegs.Left);
+        settings(session.HISystemConfiguration.HIProdRegs.Right);
+        session.TemporaryData.HiData = new Sideable<GenericHiData> { Left = hiData(StrictSide.Left), Right = hiData(StrictSide.Right) };
+        Assert.True(storage.TryGetOrCreateSessionForWrite(SessionId, out var create));
+        using (create)
+        {
+            create.Session.SessionId = SessionId;
+            create.Session.TemporaryData = session.TemporaryData;
+            create.Session.FittingControlState = session.FittingControlState;
+            create.Session.InstrumentSelection = session.InstrumentSelection;
+            create.Session.HISystemConfiguration = session.HISystemConfiguration;
+            create.Commit();
+        }
+
+        return (provider, storage);
+    }
+
+    private static Galmeria.Phoenix.BusinessLogic.TrimmerManager.Trimmer AntiFeedback(StrictSide side, string name, string value) => new()
+    {
+        Path = new Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerLocator(SystemPart.HearingInstrument, side, ProgramSlot.P1, "AntiFeedback", name).ToString(),
+        Value = value,
+    };
+
+    private static Spectrum Limit(double value) => new Spectrum { Frequencies = FineTuningAssistantTests.Bands, Values = Enumerable.Repeat(value, FineTuningAssistantTests.Bands.Length).ToArray() };
+
+    /// <summary>
+    /// The measured limit is set on both instruments where only the right one has a feedback measurement (282 ModifyTrimmer
+    /// -> 279 FeedbackLimitActionHITransformation SetMeasurement): the right source is Measured, the left one stays Predicted.
+    /// </summary>
+    [Fact]
+    public void SettingTheMeasuredLimitLeavesTheSourcePredictedOnTheInstrumentWithoutAMeasurement()
+    {
+        var (provider, storage) = StoreBinaural(side => new GenericHiData { GeneralValues = new[] { new GenericDataValue { Name = "FeedbackLimitHIData", Data = new FeedbackLimitHIData { PredictedLimit = Limit(45) } } }
+            .Concat(side == StrictSide.Right ? new[] { new GenericDataValue { Name = "FeedbackMeasurementHiData", Data = new FeedbackMeasurementHIData { MeasuredLimit = Limit(55) } } } : []).ToArray() }, _ => { });
+
+        provider.GetRequiredService<Galmeria.Phoenix.BusinessLogic.TrimmerManager.ITrimmerManager>().ModifyTrimmer(SessionId,
+            new[] { AntiFeedback(StrictSide.Left, "LimitActionHi", "SetMeasurement"), AntiFeedback(StrictSide.Right, "LimitActionHi", "SetMeasurement") });
+
+        var settings = storage.GetSessionForRead(SessionId).HISystemConfiguration.HIProdRegs;
+        string Source(HIProdRegs hi) => hi.GeneralUnits.Single(u => u.Name == "FeedbackLimit").StringValue.Single(v => v.Name == "LimitHasBeenMeasured").Value;
+        Assert.Equal("True", Source(settings.Right));
+        Assert.Equal("False", Source(settings.Left));
+    }
+
+    /// <summary>
+    /// A program's gain is reduced to the measured limit for modification (282 ModifyTrimmer -> 279
+    /// FeedbackLimitGenericTransformation StartModify) and the modifier is set, in the same call, to the state the modification
+    /// starts in (279 ModifierStrategyReduceGainCanTrimToOriginalGainImpl): the reduced gain stays.
+    /// </summary>
+    [Fact]
+    public void SettingTheModifierToItsCurrentStateKeepsTheReducedGain()
+    {
+        var measured = Limit(15);
+        var (provider, storage) = StoreBinaural(_ => new GenericHiData
+        {
+            GeneralValues = new[] { new GenericDataValue { Name = "FeedbackLimitHIData", Data = new FeedbackLimitHIData { MeasuredLimitOriginal = measured } } },
+            ProgramData = new[] { new GenericProgramData { ProgramId = ProgramId.P1, ProgramValues = new[] { new GenericDataValue { Name = "FeedbackLimitProgramData",
+                Data = new FeedbackLimitProgramData { ModifierStrategy = FeedbackLimitProgramData.ModifierStrategies.ReduceGainCanTrimToOriginalGain } } } } },
+        }, hi =>
+        {
+            var feedbackLimit = hi.GeneralUnits.Single(u => u.Name == "FeedbackLimit");
+            feedbackLimit.StringValue[0].Value = "True";
+            feedbackLimit.VectorDouble[0].Value = measured.Values.ToArray();
+            hi.ProgramUnits.Single().ProgramUnits.Single(u => u.Name == "AntiFeedback").VectorDouble[0].Value = measured.Values.ToArray();
+        });
+        provider.GetRequiredService<Galmeria.Phoenix.BusinessLogic.TrimmerManager.ITrimmerManager>().ModifyTrimmer(SessionId,
+            new[] { AntiFeedback(StrictSide.Left, "LimitActionProgram", "StartModify"), AntiFeedback(StrictSide.Left, "LimitModifier", "0") });
+
+        var gain = storage.GetSessionForRead(SessionId).HISystemConfiguration.HIProdRegs.Left.ProgramUnits.Single().ProgramUnits.Single(u => u.Name == "Gain");
+        Assert.True(gain.MatrixDouble.Single(m => m.Name == "Map").Value[0][0] < 20);
+    }
 }

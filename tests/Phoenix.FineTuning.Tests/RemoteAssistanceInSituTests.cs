@@ -63,4 +63,25 @@ public class RemoteAssistanceInSituTests
         Assert.Equal(new[] { session.SessionId }, broker.InSituUseCleared);
         Assert.False(host.Get<ISessionStorage>().GetSessionForRead(session.SessionId).ClientData.ClinicalPatient.InSituAudiometry.UseInSituAudiogram);
     }
+
+    /// <summary>
+    /// With two fitting sessions in remote assistance (255 stores each cloud session with its fitting session and the brands
+    /// the cloud negotiated), the brands the detection of a fitting session's remote medium checks (211) are its own.
+    /// </summary>
+    [Fact]
+    public void TheRemoteAssistanceSessionOfAFittingSessionIsFoundAmongOthers()
+    {
+        var storage = Composition.DeviceBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), System.Xml.Linq.XElement>()).Get<IRemoteAssistanceStorage>();
+        foreach (var (fitting, brand) in new[] { ("fitting-1", "1"), ("fitting-2", "2") })
+        {
+            Assert.True(storage.TryGetOrCreateRemoteAssistanceSessionForWrite("ra-" + fitting, fitting, out var transaction));
+            using (transaction)
+            {
+                transaction.Session.HearingInstrumentBrands = [brand];
+                transaction.Commit();
+            }
+        }
+
+        Assert.Equal(new[] { "2" }, storage.FindAnyRemoteAssistanceSessionForRead("fitting-2").HearingInstrumentBrands);
+    }
 }

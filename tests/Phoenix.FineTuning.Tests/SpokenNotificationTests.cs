@@ -70,4 +70,21 @@ public class SpokenNotificationTests
         Assert.Contains("Success", broker.LanguageUpdates);
         update.Dispose();
     }
+
+    /// <summary>A language package handed to the device-data update manager the engine writes with is installed in the connected instrument.</summary>
+    [Fact]
+    public async Task ALanguagePackageIsWrittenToTheConnectedInstrument()
+    {
+        var host = Composition.DeviceBusinessLogic(new RecordingEventBroker(), new Dictionary<(string, string), XElement>());
+        var port = await host.ConnectAsync(Syrora.MpHal.HIConnectionManager.ConnectionOption.Exclusive);
+        var manager = DryIoc.Resolver.Resolve<IDeviceDataUpdateManager>((DryIoc.IResolver)host.Services, "HalAccessFacade");
+        using var update = host.Get<DeviceDataUpdateCallbacks.Factory>()(
+            new DeviceDataUpdateCallbacksTargetInformation("fitting", "session", "connection", new Sideable<string> { Left = port }), CommunicationMedium.Charger, true);
+        byte[] data = [1, 2, 3];
+        var json = System.Text.Json.JsonSerializer.Serialize(new { packageManifest = Convert.ToBase64String(System.Security.Cryptography.SHA256.HashData(data)), packageData = Convert.ToBase64String(data) });
+
+        await manager.ApplyDeviceDataUpdatePackageAsync("session", port, Guid.NewGuid(), new Galmeria.Phoenix.BusinessLogic.DeviceDataUpdate.DeviceDataUpdatePackage { UpdatePackageJson = json }, update);
+
+        Assert.Equal(data, host.Device.InstalledDeviceDataPackage);
+    }
 }

@@ -52,6 +52,26 @@ public class ConnectValuesTests
     }
 
     /// <summary>
+    /// A read of a fitted instrument that gives no retrieval option reads the full device data through 227's adapter.
+    /// </summary>
+    [Fact]
+    public async Task AFittedInstrumentIsReadWithTheDefaultRetrievalOption()
+    {
+        var host = DetectConnectTests.Compose();
+        await DetectConnectTests.FitAsync(host);
+        await DetectConnectTests.ConnectAsync(host, await DetectConnectTests.DetectAsync(host));
+        var (session, port) = (Medium(host).MediumConnectionId, "Left");
+        var chip = host.Get<Syrora.MpHal.ChipService.IChipService>();
+        await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => chip.GetSessionData(session).DetectedInstruments[port].GetFittingState() == "Completed");
+        var fitting = host.Get<IFittingManager>();
+        var hipc = DetectConnectTests.FittedHipcConfiguration();
+
+        var data = await fitting.GetDeviceDataAsync(session, port, hipc);
+
+        Assert.Equal((await fitting.GetDeviceDataAsync(session, port, hipc, null, DeviceDataRetrievalOption.ForceFromHi)).FittingId, data.FittingId);
+    }
+
+    /// <summary>
     /// The connect flow reads a factory-new instrument from the device (as every side) through 227's adapter: the read the
     /// fitting manager allows an instrument not fitted yet, its end-user settings.
     /// </summary>

@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
 using Syrora.SoundStudio.Communication;
@@ -106,6 +107,30 @@ namespace SoundStudio.Tests
             finally
             {
                 genie.Stop();
+            }
+        }
+
+        [Fact]
+        public void A_receiver_started_while_its_port_is_taken_reports_a_disconnect()
+        {
+            var taken = new TcpListener(IPAddress.Loopback, 8332);
+            taken.Start();
+            try
+            {
+                using (var host = new SoundStudioHost())
+                {
+                    var receiver = host.Resolve<ISocketCommunicationReceiver>();
+                    var disconnected = new ManualResetEventSlim();
+                    receiver.Disconnected += (s, e) => disconnected.Set();
+
+                    receiver.StartReceivingTcpData();
+
+                    Assert.True(disconnected.Wait(5000));
+                }
+            }
+            finally
+            {
+                taken.Stop();
             }
         }
 

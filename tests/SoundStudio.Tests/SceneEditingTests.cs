@@ -37,6 +37,17 @@ namespace SoundStudio.Tests
         }
 
         [Fact]
+        public void Editing_the_title_of_a_cloned_tag_leaves_the_source_tag_unchanged()
+        {
+            var tag = new ObservableTag { Title = "Nature".ToConstantLocalized().ToEditable() };
+            var clone = (ObservableTag)tag.CloneDeep();
+
+            clone.Title.Value = "Outdoor";
+
+            Assert.Equal("Nature", tag.Title.Value);
+        }
+
+        [Fact]
         public void A_sound_moving_in_a_circle_changes_its_place_with_playback_time_and_keeps_its_distance()
         {
             var sound = new ObservableSoundInScene(null) { StartingCoordinates = new PolarHCPCoordinates2D(3, 0) };

@@ -11,9 +11,11 @@ namespace Syrora.MpHal.DeviceUpdateManager.DeviceDataUpdate
     {
         public static ChipService.PackageCategory Convert(this Syrora.MpHal.DeviceUpdateManager.PackageCategory packageCategory)
         {
-            // Only Nda is mapped, so any other category raises ArgumentOutOfRangeException.
+            // Only the chip service's categories are mapped, so any other category raises ArgumentOutOfRangeException.
             switch (packageCategory)
             {
+                case DeviceUpdateManager.PackageCategory.SpokenNotifications:
+                    return ChipService.PackageCategory.SpokenNotifications;
                 case DeviceUpdateManager.PackageCategory.Nda:
                     return ChipService.PackageCategory.Nda;
                 default:

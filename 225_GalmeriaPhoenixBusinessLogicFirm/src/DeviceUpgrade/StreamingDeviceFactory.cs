@@ -114,7 +114,9 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.DeviceUpgrade
 		}
 
 		/// <summary>
-		/// Writes nothing if the folder already exists, and nothing if files is null.
+		/// Writes nothing if the folder already exists, and nothing if files is null. The files are
+		/// written to a temporary folder that is moved into place once every file is written, so an
+		/// existing package folder always holds the whole package.
 		/// </summary>
 		private string SaveFirmware(string packageId, IEnumerable<FirmwareFile> files)
 		{
@@ -124,11 +126,18 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.DeviceUpgrade
 			{
 				if (files != null)
 				{
-					Directory.CreateDirectory(folder);
+					var partialFolder = folder + ".partial";
+
+					if (Directory.Exists(partialFolder))
+					{
+						Directory.Delete(partialFolder, true);
+					}
+
+					Directory.CreateDirectory(partialFolder);
 
 					foreach (var firmware in files)
 					{
-						var fileName = EnsureWithinFolder(folder, Path.Combine(folder, firmware.FileName));
+						var fileName = EnsureWithinFolder(partialFolder, Path.Combine(partialFolder, firmware.FileName));
 						var directory = Path.GetDirectoryName(fileName);
 
 						if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
@@ -138,6 +147,8 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.DeviceUpgrade
 
 						CreateFwFile(fileName, firmware.File);
 					}
+
+					Directory.Move(partialFolder, folder);
 				}
 			}
 

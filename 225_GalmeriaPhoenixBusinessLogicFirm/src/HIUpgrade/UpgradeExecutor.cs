@@ -75,12 +75,19 @@ namespace Galmeria.Phoenix.BusinessLogic.FirmwareUpgradeManager.HIUpgrade
         public virtual void RunUpgrade(HiUpgradeSession upgradeSession, string detectId, IReadOnlyCollection<StrictSide> sidesToUpdate)
         {
             // Parallel.ForEach does not await async lambdas, so this returns once each side's work
-            // has been started, not when the upgrades finish; exceptions from RunUpgradeForSide
-            // are not observed here.
+            // has been started, not when the upgrades finish; an exception from RunUpgradeForSide
+            // is reported to the UI as that side's upgrade error.
             Parallel.ForEach(
                 sidesToUpdate, async (side) =>
                 {
-                    await Task.Run(() => RunUpgradeForSide(upgradeSession, detectId, side));
+                    try
+                    {
+                        await Task.Run(() => RunUpgradeForSide(upgradeSession, detectId, side));
+                    }
+                    catch (Exception)
+                    {
+                        this.uiCallbacks.Value.RaiseInstrumentUpgradeError(upgradeSession.HiUpgradeSessionId, detectId, side, upgradeSession.Instruments.Value(side)?.DetectedInstrument?.Serial, UpgradeError.Unexpected);
+                    }
                 });
         }
 

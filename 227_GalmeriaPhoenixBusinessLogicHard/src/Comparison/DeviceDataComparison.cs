@@ -31,28 +31,33 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.Comparison
             var actualKey = y.FittingId;
             var expectedEndUserSettingsCopy = x.EndUserSettings?.Copy() as DictionaryProperty;
             var actualEndUserSettingsCopy = y.EndUserSettings?.Copy() as DictionaryProperty;
-            // Blanking both ids makes the FittingId check in AreEqualCore always pass, so
-            // differing ids never affect the result.
-            x.FittingId = Guid.Empty;
-            y.FittingId = Guid.Empty;
-            if (x.EndUserSettings != null)
+            try
             {
-                x.EndUserSettings.Value = FilterSharedEndUserSettings(x.EndUserSettings, sharedEndUserSettingNamesUsedByDevice);
+                // Blanking both ids makes the FittingId check in AreEqualCore always pass, so
+                // differing ids never affect the result.
+                x.FittingId = Guid.Empty;
+                y.FittingId = Guid.Empty;
+                if (x.EndUserSettings != null)
+                {
+                    x.EndUserSettings.Value = FilterSharedEndUserSettings(x.EndUserSettings, sharedEndUserSettingNamesUsedByDevice);
+                }
+                if (y.EndUserSettings != null)
+                {
+                    y.EndUserSettings.Value = FilterSharedEndUserSettings(y.EndUserSettings, sharedEndUserSettingNamesUsedByDevice);
+                }
+                return AreEqualCore(x, y);
             }
-            if (y.EndUserSettings != null)
+            finally
             {
-                y.EndUserSettings.Value = FilterSharedEndUserSettings(y.EndUserSettings, sharedEndUserSettingNamesUsedByDevice);
+                // The ids and settings are put back even when the filtering or the comparison
+                // throws.
+                x.FittingId = expectedKey;
+                y.FittingId = actualKey;
+                // The settings are restored by assigning the copies, so afterwards each device holds a
+                // new DictionaryProperty instance rather than the one it had before the call.
+                x.EndUserSettings = expectedEndUserSettingsCopy;
+                y.EndUserSettings = actualEndUserSettingsCopy;
             }
-            // If anything here throws, the ids and settings are not restored and both arguments
-            // stay modified.
-            bool result = AreEqualCore(x, y);
-            x.FittingId = expectedKey;
-            y.FittingId = actualKey;
-            // The settings are restored by assigning the copies, so afterwards each device holds a
-            // new DictionaryProperty instance rather than the one it had before the call.
-            x.EndUserSettings = expectedEndUserSettingsCopy;
-            y.EndUserSettings = actualEndUserSettingsCopy;
-            return result;
         }
 
         /// <summary>

@@ -763,7 +763,7 @@ namespace Galmeria.Phoenix.BusinessLogic.SessionStorage
 
         public RemoteAssistanceSession FindAnyRemoteAssistanceSessionForRead(string fittingSessionId)
         {
-            return this.remoteAssistanceManagerStore.FindSingle(ras => ras.FittingSessionId == fittingSessionId || !string.IsNullOrWhiteSpace(ras.RemoteAssistanceId));
+            return this.remoteAssistanceManagerStore.FindSingle(ras => ras.FittingSessionId == fittingSessionId && !string.IsNullOrWhiteSpace(ras.RemoteAssistanceId));
         }
 
         public bool TryFindRemoteAssistanceSessionForRead(string fittingSessionId, out RemoteAssistanceSession remoteAssistanceSession)

@@ -268,13 +268,13 @@ internal class FeedbackLimitActionHITransformation : MatrixTrimmerTransformation
         var change = false;
         try
         {
-            // The source is switched before the measurement is fetched, so if the fetch then
-            // throws, the source stays measured while the gain limit is not updated.
-            change |= FeedbackHelper.ChangeFeedbackSource(FeedbackConstants.Source.Measured, arg);
-
+            // The measurement is fetched before the source is switched, so a missing measurement
+            // leaves the source unchanged.
             var measurementData =
                 FeedbackHelper.GetGenericDataObjectFQN<FeedbackMeasurementHIData>(
                     arg.TrimmerDefinition.TemporaryData, "FeedbackMeasurementHiData", arg.TrimmerDefinition.Side.Value);
+
+            change |= FeedbackHelper.ChangeFeedbackSource(FeedbackConstants.Source.Measured, arg);
 
             change |= FeedbackHelper.SetGainLimitFor0dBLoopgain(measurementData.MeasuredLimit, arg);
 

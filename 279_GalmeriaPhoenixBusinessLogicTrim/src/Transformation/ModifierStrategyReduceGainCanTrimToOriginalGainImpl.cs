@@ -93,12 +93,6 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
             var programId = ProdRegsUtil.ProgramSlotToProgramId(arg.TrimmerDefinition.ProgramSlot.GetValueOrDefault());
             var feedbackTrimmer = FeedbackHelper.GetGenericDataObject<FeedbackLimitProgramData>(arg.TrimmerDefinition.TemporaryData, arg.TrimmerDefinition.Side.Value, programId);
 
-            // The map is reset to the original gain before any check, so even the unchanged-state
-            // early return leaves the map at the original gain.
-            var modifiedGain = feedbackTrimmer.GainOriginal.Copy();
-            // update the matrix here
-            arg.GetProdReg<MatrixDoubleProdRegs>("Map").Value = modifiedGain.Value;
-
             int wishedState = int.Parse(arg.TrimmerChangeAction.Value, CultureInfo.InvariantCulture);
 
             var sideInfo = arg?.TrimmerChangeAction?.Locator?.Side.ToString();
@@ -115,6 +109,12 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
                 this.Log().Debug("[{0}] ModifierSate trimming state already set, No Action", sideInfo);
                 return false;
             }
+
+            // The map is reset to the original gain only once the state really changes, so the
+            // unchanged-state early return leaves the map as it is.
+            var modifiedGain = feedbackTrimmer.GainOriginal.Copy();
+            // update the matrix here
+            arg.GetProdReg<MatrixDoubleProdRegs>("Map").Value = modifiedGain.Value;
 
             if (wishedState > feedbackTrimmer.ModifierStateMax)
             {

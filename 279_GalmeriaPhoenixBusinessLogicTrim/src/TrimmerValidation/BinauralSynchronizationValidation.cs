@@ -22,10 +22,9 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.TrimmerValidation
             {
                 try
                 {
-                    // Both lookups pass a null name, so the register returned depends only on the
-                    // side.
-                    var binauralVolCtrlL = ProdRegsUtil.GetProdReg<StringProdRegs>(arguments.AccessibleProdRegs, null, null, StrictSide.Left);
-                    var binauralVolCtrlR = ProdRegsUtil.GetProdReg<StringProdRegs>(arguments.AccessibleProdRegs, null, null, StrictSide.Right);
+                    // Both lookups name the binaural volume control register of their side.
+                    var binauralVolCtrlL = ProdRegsUtil.GetProdReg<StringProdRegs>(arguments.AccessibleProdRegs, nameof(LocalControl.BinauralVolumeControl), null, StrictSide.Left);
+                    var binauralVolCtrlR = ProdRegsUtil.GetProdReg<StringProdRegs>(arguments.AccessibleProdRegs, nameof(LocalControl.BinauralVolumeControl), null, StrictSide.Right);
 
                     // A missing side is logged and gives an empty result, just like the exceptions
                     // caught below.

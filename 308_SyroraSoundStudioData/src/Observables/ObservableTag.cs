@@ -41,13 +41,14 @@ namespace Syrora.SoundStudio.Data.Observables
 
         /// <summary>
         /// Keeps the same id, so the clone equals the source. Fields are set directly, so the clone
-        /// starts clean.
+        /// starts clean. The title is wrapped in a new editable value, so editing the clone's title
+        /// leaves the source's title unchanged.
         /// </summary>
         public IDataRepositoryObject CloneDeep()
         {
             return new ObservableTag(id)
             {
-                title = title,
+                title = title?.ToEditable(),
                 @class = @class,
             };
         }
