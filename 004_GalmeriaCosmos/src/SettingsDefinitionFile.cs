@@ -937,11 +937,11 @@ namespace Galmeria.Cosmos
             if (EleEncoding != null)
             {
                 sEncoding = EleEncoding.Value;
-                // For this device, a selected version whose digits form a number up to 102 (for
-                // example "1.02" gives 102) drops the encoding, so values are handled as plain
-                // numbers. A version with other non-digit characters makes Convert.ToInt32 throw
-                // out of the load.
-                if (!string.IsNullOrEmpty(m_sVersion) && string.Compare(this.m_sDevice, "Enlil") == 0 && System.Convert.ToInt32(m_sVersion.Replace(".", "")) <= 102)
+                // For this device, a selected version up to 1.02 (compared part by part, so "1.02"
+                // and "1.0.2" qualify and "2.0" does not) drops the encoding, so values are handled
+                // as plain numbers. A version that does not parse as a version keeps the encoding.
+                System.Version selectedVersion;
+                if (!string.IsNullOrEmpty(m_sVersion) && string.Compare(this.m_sDevice, "Enlil") == 0 && System.Version.TryParse(m_sVersion, out selectedVersion) && selectedVersion <= new System.Version(1, 2))
                     sEncoding = string.Empty;
             }
 

@@ -72,8 +72,8 @@ namespace CosmosTranslators
         {
             Deframer.Reset();
             Decoder.Reset();
-            // After Reset, datagrams print as "No protocol" until a new Protocol is assigned.
-            Protocol = null;
+            // Only received state is cleared; the Protocol stays, so later datagrams still decode
+            // against it.
         }
     }
 }

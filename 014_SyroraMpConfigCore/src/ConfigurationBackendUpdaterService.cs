@@ -147,16 +147,27 @@ public sealed class ConfigurationBackendUpdaterService : IConfigurationBackendUp
                 RelatedException = result.PackageResult.Exception
             })).ToArray();
 
-        // Valid packages come first, grouped by container, with invalid ones appended. The output
-        // is therefore not in the order of packageLocations. The ArchiveInformation constructor
-        // runs here outside any try, so a missing or duplicate index.xml throws out of
-        // AddPackages.
-        return packages
+        // The ArchiveInformation constructor throws on a missing or duplicate index.xml. Such a
+        // package gets an Error result and its archive is disposed; the others are still added.
+        var archives = packages
             .Where(result => !result.PackageResult.Throttled && result.PackageResult.Archive != null)
-            .Select(result => (
-                item1: result.PackageLocation,
-                item2: new ArchiveInformation(result.PackageResult.Archive!),
-                item3: result.PackageResult.HasEncodedContants))
+            .Select(result =>
+            {
+                try
+                {
+                    return (item1: result.PackageLocation, item2: new ArchiveInformation(result.PackageResult.Archive!), item3: result.PackageResult.HasEncodedContants, error: (AddPackageResult?)null);
+                }
+                catch (Exception ex)
+                {
+                    result.PackageResult.Archive!.Dispose();
+                    return (item1: result.PackageLocation, item2: null!, item3: false, error: new AddPackageResult {Status = AddPackageStatus.Error, RelatedException = ex});
+                }
+            }).ToArray();
+
+        // Valid packages come first, grouped by container, with invalid ones and those with an
+        // unreadable index appended. The output is therefore not in the order of packageLocations.
+        return archives
+            .Where(result => result.error == null)
             .GroupBy(result => result.Item2.ContainerId)
             .SelectMany(group =>
             {
@@ -164,7 +175,7 @@ public sealed class ConfigurationBackendUpdaterService : IConfigurationBackendUp
                 using ITransactionScope? transactionScope = DataAccessor.BeginTransaction(group.Key);
                 // Each package runs DoAddPackage, which rolls back its own artifacts on failure.
                 // The shared transaction is not aborted for a single failed package.
-                foreach ((Uri item1, ArchiveInformation? archiveInformation, bool item3) in group)
+                foreach ((Uri item1, ArchiveInformation? archiveInformation, bool item3, _) in group)
                 {
                     var addResult = DoAddPackage(archiveInformation, item3);
                     results.Add((item1, addResult));
@@ -176,7 +187,9 @@ public sealed class ConfigurationBackendUpdaterService : IConfigurationBackendUp
 
                 return results;
             })
-            .Concat(invalidPackages).ToArray();
+            .Concat(invalidPackages)
+            .Concat(archives.Where(result => result.error != null).Select(result => (result.item1, result.error!)))
+            .ToArray();
     }
 
     public async Task<AddPackageResult> AddPackage(Uri packageUri)

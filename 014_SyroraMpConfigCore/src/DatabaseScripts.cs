@@ -42,6 +42,7 @@ public static class DatabaseScripts
     public const string InsertBinaryQuery = "insert into Binaries (BinaryId, Version, Binary, pkg_id) values (@binaryId, @version, @binary, @pkg_id)";
 
     public const string PackageIdQuery = "select pkg_id from Packages where PackageName=@packageName and Version=@version";
+    public const string PackageIdQueryWithoutVersion = "select pkg_id from Packages where PackageName=@packageName and Version is null";
     public const string InsertPackageEntry = "insert into Packages(PackageName, Version) values (@packageName, @version)";
 
     /// <summary>

@@ -94,9 +94,10 @@ public abstract class SqLiteDataAccessorBase : IConfigurationDataAccessor
 
     protected static long? GetPackageId(IConnectionState connectionState, string packageName, Version? version)
     {
-        // A null version is sent as DBNull, but "Version=@version" never matches null, so
-        // unversioned packages are not found.
-        return ExecuteScalar(connectionState, DatabaseScripts.PackageIdQuery, ("@packageName", packageName), ("@version", (object?)version?.ToString(2) ?? DBNull.Value)); 
+        // "Version=@version" never matches null, so a null version looks for "Version is null".
+        return version != null
+            ? ExecuteScalar(connectionState, DatabaseScripts.PackageIdQuery, ("@packageName", packageName), ("@version", version.ToString(2)))
+            : ExecuteScalar(connectionState, DatabaseScripts.PackageIdQueryWithoutVersion, ("@packageName", packageName));
     }
 
     protected XElement[] ExecuteXElementQuery(IConnectionState connectionState, string query, params (string name, object value)[] args)

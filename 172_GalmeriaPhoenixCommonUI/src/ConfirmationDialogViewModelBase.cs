@@ -177,6 +177,25 @@ namespace Galmeria.Phoenix.CommonUI
 
         public void MapCommandsWithUserDefinedActions(IDictionary<string, System.Action> actionsMapping, IDictionary<string, Action<object>> objectActionsMapping = null, IDictionary<string, Func<bool>> canExecutes = null)
         {
+            if (objectActionsMapping != null)
+            {
+                foreach (var action in objectActionsMapping)
+                {
+                    if (Commands.SingleOrDefault(c => c.Id == action.Key) is UICommand command)
+                    {
+                        command.RegisterAction(new RelayCommand<object>(action.Value), ExecutionOrder.After);
+                    }
+                    else
+                    {
+                        Commands.Add(new UICommand<object>(action.Value)
+                        {
+                            LabelKey = string.Format(System.Globalization.CultureInfo.InvariantCulture, "String.Common.Command.{0}.Label", action.Key),
+                            Id = action.Key
+                        });
+                    }
+                }
+            }
+
             MapCommandsWithUserDefinedActionsInternal(actionsMapping, closeDialogOnEachCommand: true, canExecutes: canExecutes);
         }
 

@@ -25,8 +25,8 @@ public static class ProgramSlotExtensions
     }
 
     /// <summary>
-    /// Resolves Userprogram to the given active program; DAIAndMic and DAI are not handled here and
-    /// throw, unlike the overload without an active program.
+    /// Resolves Userprogram to the given active program; the other slots map as in the overload
+    /// without an active program.
     /// </summary>
     public static ProgramId ToProgramId(this ProgramSlot programSlot, ProgramId activeProgram)
     {
@@ -38,6 +38,8 @@ public static class ProgramSlotExtensions
             ProgramSlot.P4 => ProgramId.P4,
             ProgramSlot.TV => ProgramId.TV,
             ProgramSlot.RemoteMic => ProgramId.RemoteMic1,
+            ProgramSlot.DAIAndMic => ProgramId.DAIAndMic,
+            ProgramSlot.DAI => ProgramId.DAI,
             ProgramSlot.Userprogram => activeProgram,
             _ => throw new ArgumentOutOfRangeException(nameof(programSlot), programSlot, null)
         };

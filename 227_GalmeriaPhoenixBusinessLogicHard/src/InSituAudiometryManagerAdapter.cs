@@ -44,7 +44,8 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 		/// <summary>
 		/// Events are detached only after deactivation finishes, so events raised during
 		/// deactivation still arrive. A null wrapper is passed to fetch an existing one; when none
-		/// is stored, nothing is unsubscribed.
+		/// is stored, nothing is unsubscribed. The entry is then removed, so a later activation
+		/// wraps its own callbacks.
 		/// </summary>
 		public async Task DeactivateAsync(string sessionId, string port)
 		{
@@ -53,6 +54,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 			var wrappedCallbacks = wrappedInSituAudiometryCallbacks.GetOrAddHalWrappedCallback((sessionId, port), null);
 
 			wrappedCallbacks?.UnsubscribeFromEvents(inSituAudiometryManager);
+			wrappedInSituAudiometryCallbacks.RemoveWrappedCallback((sessionId, port));
 		}
 
 		public Task<double> GetBackgroundNoiseLevelAsync(string sessionId, string port)

@@ -85,7 +85,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
         /// <summary>
         /// Monitoring stops before the handlers are detached. The wrapper is fetched by session
         /// with a null factory value, so a session that never started monitoring unsubscribes
-        /// nothing.
+        /// nothing. The entry is then removed, so a later start wraps its own callbacks.
         /// </summary>
         public void StopMonitoringAvailableMediums(string sessionId)
         {
@@ -96,6 +96,7 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade
 		        : null;
 
 	        wrappedCallbacks?.UnsubscribeFromEvents(mediumDetectionManager);
+	        wrappedMediumAvailabilityCallbacks.RemoveWrappedCallback(sessionId);
         }
 
         /// <summary>

@@ -317,6 +317,10 @@ namespace Galmeria.Phoenix.BusinessLogic.ReprescribeEngine
             // is the fine-tuning that is carried over.
             currentSessionData = this.ReprescribeInternal(
                     currentSessionData, ReprescriptionCause.Initial, sidesToReprescribe, programSlotUnified, new ReprescriptionOptions()).ReprescribedSession;
+            if (currentSessionData == null)
+            {
+                return Array.Empty<StrictSide>();
+            }
 
             var transferArguments = CreateTransferArguments(programSlots, programSlotUnified, sidesToReprescribe).ToArray();
             foreach (var transferArgument in transferArguments)

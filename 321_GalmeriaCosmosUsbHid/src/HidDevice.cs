@@ -208,10 +208,10 @@ namespace Galmeria.Cosmos.UsbHid
                     {
                         // End of stream: the device file is gone, handled like ERROR_DEVICE_NOT_CONNECTED.
                         ReadThreadRunning = false;
-                        OnReportReceived(null);
+                        OnReportReceived?.Invoke(null);
                         continue;
                     }
-                    OnReportReceived(report);
+                    OnReportReceived?.Invoke(report);
 
                     lock (DebugLogger)
                     {
@@ -240,7 +240,7 @@ namespace Galmeria.Cosmos.UsbHid
 
                     // A null report tells the handler the read failed; the transport uses it to
                     // check whether the device is gone.
-                    OnReportReceived(null);
+                    OnReportReceived?.Invoke(null);
                 }
             }
 

@@ -79,5 +79,34 @@ namespace Cosmos.Tests
                 CosmosBus.Detach(device, hid);
             }
         }
+
+        [Fact]
+        public void KeepsEncodingForNewerOrLabelledSelectedVersion()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(file, @"<NEBULA>
+  <SETTINGSDEFS device=""Enlil"" version=""2.0"">
+    <TARGET id=""FILE"" key=""0"">
+      <COLLECTION id=""AUDIO"" key=""3"">
+        <SETTING id=""NAME"" key=""9"" type=""uint16"" min=""0"" max=""65535"" count=""4"" encoding=""CSR_STRING"" />
+      </COLLECTION>
+    </TARGET>
+  </SETTINGSDEFS>
+</NEBULA>");
+                foreach (string version in new[] { "2.0", "2.0-rc1" })
+                {
+                    var definition = new SettingsDefinitionFile();
+                    definition.SetVersion(version);
+                    Assert.True(definition.LoadSettingsDefFile(file));
+                    Assert.Equal("CSR_STRING", definition.GetSettingsMap().GetSetting("FILE.AUDIO.NAME").GetEncoding());
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
     }
 }

@@ -53,7 +53,9 @@ namespace Cosmos.Tests
             byte crc = Crc8(Crc8(0xFF, header), payload);
             byte[] frame = new byte[] { 0x55, 0xBE, 0xEF }.Concat(header).Concat(payload).Concat(new[] { crc }).ToArray();
 
-            var translator = new Nautilus2DatagramTranslator(null, protocol);
+            var translator = new Nautilus2DatagramTranslator(new PassThroughDeframer(), protocol);
+            // Reset clears only received state; the datagram still decodes against the protocol.
+            translator.Reset();
             // Split in two chunks, as traffic arrives.
             translator.Receive(frame.Take(6).ToArray());
             translator.Receive(frame.Skip(6).ToArray());
@@ -88,6 +90,12 @@ namespace Cosmos.Tests
             Assert.Contains("(005)", text);
             Assert.Contains("task = 2", text);
             Assert.Contains("build = 258", text);
+        }
+
+        private class PassThroughDeframer : IDeframer
+        {
+            public byte[] Deframe(byte[] Data) => Data;
+            public void Reset() { }
         }
     }
 }

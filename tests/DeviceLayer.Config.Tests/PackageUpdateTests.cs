@@ -160,6 +160,35 @@ public sealed class PackageUpdateTests : IDisposable
         Assert.False(again.CanRead);
     }
 
+    [Fact]
+    public async Task A_package_without_an_index_fails_alone_in_a_batch()
+    {
+        var good = server.Publish("releasepackageconfigurations", "GM1", "1.2.3", ConfigurationStore.Package("GM1", "1.2.3", ("HardwareValues", null, new XElement("HardwareValues"))));
+        var noIndex = new MemoryStream();
+        using (var zip = new ZipArchive(noIndex, ZipArchiveMode.Create)) zip.CreateEntry("HardwareValues.xml");
+        var bad = server.Publish("releasepackageconfigurations", "Broken", "1.0", noIndex.ToArray());
+        var updater = NewStore().Get<IConfigurationBackendUpdaterService>("MpConfig");
+
+        var results = await updater.AddPackages(new[] { bad, good });
+
+        Assert.Equal(AddPackageStatus.Success, results.Single(r => r.Item1 == good).Item2.Status);
+        Assert.Equal(AddPackageStatus.Error, results.Single(r => r.Item1 == bad).Item2.Status);
+    }
+
+    [Fact]
+    public void An_unversioned_package_in_the_database_is_found()
+    {
+        var store = NewStore();
+        using (var connection = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={Path.Combine(store.Folder, "HearingSystemConfiguration.sqlite3")};Pooling=false;"))
+        {
+            connection.Open();
+            using var command = new Microsoft.Data.Sqlite.SqliteCommand("insert into Packages(PackageName, Version) values ('HearingSystemConfiguration', null)", connection);
+            command.ExecuteNonQuery();
+        }
+
+        Assert.True(store.Get<IConfigurationBackendUpdaterService>("MpConfig").HasPackage("HearingSystemConfiguration", null, null));
+    }
+
     public void Dispose()
     {
         stores.ForEach(s => s.Dispose());

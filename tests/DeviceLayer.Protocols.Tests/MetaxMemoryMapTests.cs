@@ -68,4 +68,13 @@ public class MetaxMemoryMapTests
         Assert.Equal(LocatorType.CoreDumpMetaData, metaData.Kind);
         Assert.False(metaData == meta);
     }
+
+    [Fact]
+    public void Word_block_with_invalid_cells_interleaves_a_short_last_group_of_masks_and_data()
+    {
+        var block = new PhysicalMemoryBlock(new Locator(), 0, 6, 4);
+        block.InitializeDataBuffer(new byte[] { 1, 2, 3, 4, 5, 6 }, new byte[] { 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0x0F });
+
+        Assert.Equal(new byte[] { 0xFF, 0xFF, 0xFF, 0xFF, 1, 2, 3, 4, 0xFF, 0x0F, 5, 6 }, block.GetWriteData(0, 6, 4));
+    }
 }

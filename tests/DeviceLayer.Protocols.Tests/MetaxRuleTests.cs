@@ -1,6 +1,8 @@
 using Syrora.MpHal.MetaxRuntimeModel.Cbor;
 using Syrora.MpHal.MetaxRuntimeModel.Exceptions;
 using Syrora.MpHal.MetaxRuntimeModel.Expressions;
+using Syrora.MpHal.MetaxRuntimeModel.Uda;
+using Syrora.MpHal.MetaxRuntimeModel.Uda.Xml;
 
 namespace DeviceLayer.Protocols.Tests;
 
@@ -39,5 +41,20 @@ public class MetaxRuleTests
     {
         Assert.Throws<ParserException>(() => LambdaExpressionBuilder.CreateLambdaExpression("x*(2+"));
         Assert.Throws<ParserException>(() => LambdaExpressionBuilder.CreateLambdaExpression("x $ 2"));
+    }
+
+    [Fact]
+    public void Workflow_version_and_date_time_slot_values_are_parsed_to_their_kinds()
+    {
+        var builder = new UdaWorkflowBuilderFactory().Create();
+        builder.AddHeaderInfo(new UdaXmlRoot { FirstStep = "end" });
+        builder.AddReturn(new StepXmlNode { Name = "end" });
+
+        builder.AddInput(new InputXmlNode { Name = "v", Kind = KindType.Version, Value = "1.2.3" });
+        builder.AddLocal(new LocalXmlNode { Name = "d", Kind = KindType.DateTime, Value = "2020-01-02T03:04:05" });
+
+        var parameters = builder.BuildOutput().GetParameters().ToList();
+        Assert.Equal(new Version(1, 2, 3), parameters[0].Value);
+        Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), parameters[1].Value);
     }
 }

@@ -142,6 +142,23 @@ public sealed class HearingFitnessJobTests
         }
     }
 
+    /// <summary>Without a session and with no support stored yet, the features tracker publishes no wear time support.</summary>
+    [Fact(Timeout = 30000)]
+    public async Task FeaturesTrackerWithoutSessionOrStoredSupportPublishesNoWearTime()
+    {
+        using var host = new AppHost();
+        host.StartServices();
+        HearingFitnessCoreComposition.Configure(host.Container);
+        host.Container.RegisterInstance<Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.ISessionStateTracker>(new NoSession(), IfAlreadyRegistered.Replace);
+        var tracker = host.Resolve<IHearingFitnessFeaturesTracker>();
+        var published = tracker.FirstAsync().ToTask();
+
+        ((Syrora.OneApp.Lib.InternalFramework.AppLifecycleServices.IAppStartService)tracker).Start();
+
+        Assert.False((await published.WaitAsync(TimeSpan.FromSeconds(10))).IsWearingTimeSupported);
+        await host.Resolve<ICounterRepository>().GetLastCounterFor("none", SamplingType.Daily);
+    }
+
     /// <summary>
     /// The progress summary toggle grants its consent on its first construction; a withdrawal stays when it is made again.
     /// </summary>
@@ -191,4 +208,13 @@ public sealed class HearingFitnessJobTests
         Guid.NewGuid(), "SN-L", sessionEnd, SamplingType.Session, sessionId, TimeSpan.Zero, TimeSpan.Zero, 0, onTime,
         TimeSpan.Zero, null, null, null, null, null, null, null, null, null, null, onTime, null, sessionEnd, null,
         TimeSpan.Zero, TimeSpan.Zero, null, false, false);
+
+    /// <summary>The session state tracker before any session: its state is null.</summary>
+    private sealed class NoSession : Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.ISessionStateTracker
+    {
+        public Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.ISessionState CurrentState => null!;
+
+        public IDisposable Subscribe(IObserver<Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.ISessionState> observer) =>
+            Observable.Return<Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.ISessionState>(null!).Concat(Observable.Never<Syrora.OneApp.Lib.Hal.Session.Contracts.SessionState.ISessionState>()).Subscribe(observer);
+    }
 }

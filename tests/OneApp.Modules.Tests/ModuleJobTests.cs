@@ -3,6 +3,7 @@ using DryIoc;
 using System.Reactive.Linq;
 using ICSharpCode.SharpZipLib.Zip;
 using Syrora.OneApp.Lib.Diagnostics.Contracts;
+using Syrora.OneApp.Lib.User.Contracts.Consent;
 using Syrora.OneApp.Module.Contracts.ReusableBlocks;
 using Syrora.OneApp.Module.HearingFitness.Storage.Contracts.Counter;
 using Syrora.OneApp.Module.ReusableBlocks.Core.ConsumerSupport;
@@ -126,6 +127,29 @@ public sealed class ModuleJobTests
         await host.Resolve<ICounterRepository>().GetLastCounterFor("none", SamplingType.Daily);
     }
 
+    /// <summary>The notification settings logged at app ready take each notification from its own consent: a rejected goal-achieved
+    /// consent leaves the withdrawn progress summary and connection reminder off.</summary>
+    [Fact(Timeout = 30000)]
+    public async Task NotificationSettingsAreLoggedFromEachNotificationsOwnConsent()
+    {
+        using var host = new AppHost();
+        host.StartServices();
+        var consents = host.Resolve<IConsentDefinitionProvider>();
+        var storage = host.Resolve<IConsentStorage>();
+        await storage.RejectAsync(consents.HfGoalAchievedNotificationConsent);
+        await storage.WithdrawAsync(consents.HfProgressSummaryNotificationConsent);
+        await storage.WithdrawAsync(consents.HfConnectionReminderNotificationConsent);
+        var events = new NotificationSettingsEvents();
+
+        using var logger = new Syrora.OneApp.Module.AboutTheApp.Core.Notifications.NotificationSettingsEventLogger(events, consents, storage);
+        logger.Start();
+
+        var (_, progressSummary, connectionReminder) = await events.Logged.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.False(progressSummary);
+        Assert.False(connectionReminder);
+        await host.Resolve<ICounterRepository>().GetLastCounterFor("none", SamplingType.Daily);
+    }
+
     /// <summary>The phone's browser, which opens every link it is given.</summary>
     private sealed class PhoneBrowser : Microsoft.Maui.ApplicationModel.IBrowser
     {
@@ -136,6 +160,21 @@ public sealed class ModuleJobTests
             Opened.Add(uri);
             return Task.FromResult(true);
         }
+    }
+
+    /// <summary>The in-app notification event logger, keeping the notification settings it is given.</summary>
+    private sealed class NotificationSettingsEvents : Syrora.OneApp.Lib.LogPoints.Contracts.Features.InAppNotification.IInAppNotificationEventLogger
+    {
+        public TaskCompletionSource<(bool GoalAchieved, bool ProgressSummary, bool ConnectionReminder)> Logged { get; } = new();
+
+        public void LogInAppNotificationReceivedEvent(Guid notificationId) { }
+
+        public void LogInAppNotificationDisplayedEvent(Guid notificationId) { }
+
+        public void LogLinkFromNotificationClickedEvent(Guid notificationId) { }
+
+        public void LogNotificationSettingsEvent(bool goalAchieved, bool progressSummaryEnabled, bool connectionReminderEnabled) =>
+            Logged.TrySetResult((goalAchieved, progressSummaryEnabled, connectionReminderEnabled));
     }
 
     private sealed class InstrumentBatteryTime(Syrora.OneApp.Lib.Hal.Session.Contracts.HiData<TimeSpan?> estimate)

@@ -64,4 +64,26 @@ public class ConfirmationDialogTests
             ServiceLocator.SetLocatorProvider(null);
         }
     }
+
+    [Fact]
+    public void APayloadCommandMappedOntoAConfirmationRunsWithItsPayload()
+    {
+        var container = StartComposition.Compose();
+        try
+        {
+            // The confirmation service hands payload commands to the dialog's view model through the mapper.
+            var received = new List<object>();
+            var viewModel = new ConfirmationDialogViewModelBase();
+            ((ICommandsMapper)viewModel).MapCommandsWithUserDefinedActions(null, new Dictionary<string, Action<object>> { { "Ok", received.Add } });
+
+            viewModel.Commands.Single(command => command.Id == "Ok").Execute("chosen");
+
+            Assert.Equal(new object[] { "chosen" }, received);
+            Assert.NotNull(viewModel.DialogResult);
+        }
+        finally
+        {
+            ServiceLocator.SetLocatorProvider(null);
+        }
+    }
 }

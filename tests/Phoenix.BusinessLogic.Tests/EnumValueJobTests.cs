@@ -61,6 +61,14 @@ public class EnumValueJobTests
         Assert.Equal(ProgramSlot.P1, manager.GetActiveProgram("session-p"));
     }
 
+    /// <summary>The audio input slots name their own programs also where a user program slot would name the active one.</summary>
+    [Fact]
+    public void TheAudioInputSlotsGiveTheirOwnProgramsBesideAnActiveProgram()
+    {
+        Assert.Equal(ProgramId.DAIAndMic, ProgramSlot.DAIAndMic.ToProgramId(ProgramId.P2));
+        Assert.Equal(ProgramId.DAI, ProgramSlot.DAI.ToProgramId(ProgramId.P2));
+    }
+
     /// <summary>A session of the tests' client with the tests' instrument chosen for the left ear.</summary>
     internal static void CreateSessionWithLeftInstrument(DryIoc.IContainer provider, string sessionId)
     {

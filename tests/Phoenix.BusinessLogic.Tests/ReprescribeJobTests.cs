@@ -150,6 +150,27 @@ public class ReprescribeJobTests
         Assert.Equal(14, Adaptation(represcribed, "AdaptationTimePerStep").Value);
     }
 
+    /// <summary>
+    /// Carrying program 1's fine-tuning over to another program (a represcription based on P1) of an instrument that holds no
+    /// fitting to represcribe changes nothing and reports no represcription.
+    /// </summary>
+    [Fact]
+    public void ReprescriptionBasedOnProgramOneWithoutAFittingReportsNothing()
+    {
+        var broker = new ReprescriptionBroker();
+        using var provider = ComposeFittedSession(broker);
+        using (var transaction = provider.GetRequiredService<ISessionStorage>().GetSessionForWrite("session-1"))
+        {
+            transaction.Session.HISystemConfiguration.HIProdRegs = new Sideable<HIProdRegs>();
+            transaction.Commit();
+        }
+
+        provider.GetRequiredService<IReprescribeManager>().ReprescribeGainForProgramSlots("session-1", new[] { StrictSide.Left },
+            new Sideable<ProgramSlot[]> { Left = new[] { ProgramSlot.Program2 } }, null, true);
+
+        Assert.Empty(broker.Completed);
+    }
+
     /// <summary>A session whose left instrument's program 1 was fitted and fine-tuned to 0 dB gain before a change.</summary>
     private static DryIoc.IContainer ComposeFittedSession(ReprescriptionBroker broker, XElement prodRegsMap = null)
     {

@@ -161,6 +161,32 @@ public partial class ExternalMeasurementTests
     }
 
     /// <summary>
+    /// A continued measurement of both sides at the preferred average level that brought an output for the left side only (a
+    /// partial run): the right side's initial curve, not measured again, is kept.
+    /// </summary>
+    [Fact]
+    public void A_continued_measurement_of_one_side_keeps_the_other_sides_initial_curve()
+    {
+        var engineType = typeof(MeasurementContext).Assembly.GetType("Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit.GraphEngine", true)!;
+        var engine = Activator.CreateInstance(engineType, new object[] { null });
+        var curve = new Spectrum { Frequencies = [1000.0], Values = [60.0] };
+        VerifitMeasurementResult Measured(StrictSide side) => new()
+        {
+            Side = side, InputLevelKey = "Avg65", Measurements = [new VerifitSpectrum { SpectrumType = VerifitSpectrumType.InitialMeasurement, Spectrum = curve }],
+        };
+        var context = new MeasurementContext
+        {
+            Sides = [StrictSide.Left, StrictSide.Right], Type = MeasurementType.Continue, PreferredLevels = [LevelId.Avg65],
+            PreviousResults = [Measured(StrictSide.Left), Measured(StrictSide.Right)],
+        };
+        var outputs = new[] { new Galmeria.Phoenix.HardwareAbstraction.ClfsDeviceManager.MeasurementOutput { Side = StrictSide.Left, InputLevel = LevelId.Avg65, Ltass = curve } };
+
+        var data = (MeasurementData)engineType.GetMethod("ConstructMeasurementData", [outputs.GetType(), typeof(MeasurementContext)])!.Invoke(engine, [outputs, context]);
+
+        Assert.Contains(data.MeasurementResults, r => r.Side == StrictSide.Right && r.Measurements.Any(m => m.SpectrumType == VerifitSpectrumType.InitialMeasurement));
+    }
+
+    /// <summary>
     /// The start's registrations (as the program's container builder runs them) of the common services, the configuration, the
     /// business logic, the hardware abstraction and the device layer, the business logic reporting to the listener; a fitting
     /// session of a client with a fitted left instrument.

@@ -356,4 +356,32 @@ public class FeedbackTests
         var gain = storage.GetSessionForRead(SessionId).HISystemConfiguration.HIProdRegs.Left.ProgramUnits.Single().ProgramUnits.Single(u => u.Name == "Gain");
         Assert.True(gain.MatrixDouble.Single(m => m.Name == "Map").Value[0][0] < 20);
     }
+
+    /// <summary>
+    /// A program whose gain map holds no numbers (every cell NaN) is reduced for modification (282 ModifyTrimmer -> 279
+    /// FeedbackLimitGenericTransformation StartModify -> ModifierStrategyReduceGainCanTrimToOriginalGainImpl): with no gain
+    /// deltas the modifier starts with the single state 0.
+    /// </summary>
+    [Fact]
+    public void AGainMapWithoutNumbersStartsTheModifierWithTheSingleState0()
+    {
+        var measured = Limit(15);
+        var (provider, _) = StoreBinaural(_ => new GenericHiData
+        {
+            GeneralValues = new[] { new GenericDataValue { Name = "FeedbackLimitHIData", Data = new FeedbackLimitHIData { MeasuredLimitOriginal = measured } } },
+            ProgramData = new[] { new GenericProgramData { ProgramId = ProgramId.P1, ProgramValues = new[] { new GenericDataValue { Name = "FeedbackLimitProgramData",
+                Data = new FeedbackLimitProgramData { ModifierStrategy = FeedbackLimitProgramData.ModifierStrategies.ReduceGainCanTrimToOriginalGain } } } } },
+        }, hi =>
+        {
+            var map = hi.ProgramUnits.Single().ProgramUnits.Single(u => u.Name == "Gain").MatrixDouble.Single(m => m.Name == "Map");
+            map.Value = map.Value.Select(row => row.Select(_ => double.NaN).ToArray()).ToArray();
+        });
+        var trimmers = provider.GetRequiredService<Galmeria.Phoenix.BusinessLogic.TrimmerManager.ITrimmerManager>();
+
+        trimmers.ModifyTrimmer(SessionId, new[] { AntiFeedback(StrictSide.Left, "LimitActionProgram", "StartModify") });
+
+        var modifier = Assert.Single(trimmers.GetTrimmers(SessionId, new[] { AntiFeedback(StrictSide.Left, "LimitModifier", "0").Path }));
+        Assert.False(modifier.IsReadOnly);
+        Assert.Equal(new[] { "0" }, modifier.PossibleValues);
+    }
 }

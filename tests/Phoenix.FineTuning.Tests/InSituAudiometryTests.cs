@@ -1,5 +1,6 @@
 using System.Xml.Linq;
 using DeviceLayer.Managers.Tests;
+using DryIoc;
 using Galmeria.Phoenix;
 using Galmeria.Phoenix.BusinessLogic;
 using Galmeria.Phoenix.BusinessLogic.ClientManager;
@@ -44,6 +45,25 @@ public class InSituAudiometryTests
     }
 
     /// <summary>
+    /// In-situ audiometry activated again on the instrument after a deactivation, through 227's adapter, reports its status
+    /// to the callbacks given with the new activation.
+    /// </summary>
+    [Fact]
+    public async Task AReactivationReportsToItsOwnCallbacks()
+    {
+        var host = await Composition.ConnectedFittingSessionAsync(SessionId, new Dictionary<(string, string), XElement>());
+        var adapter = ((IResolver)host.Services).Resolve<Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IInSituAudiometryManager>("HalManagerAdapter");
+        var (first, second) = (new StatusRecorder(), new StatusRecorder());
+
+        await adapter.ActivateAsync("session", "Left", first);
+        await adapter.DeactivateAsync("session", "Left");
+        await adapter.ActivateAsync("session", "Left", second);
+        await Host.WaitUntilAsync(() => !second.Statuses.IsEmpty);
+
+        Assert.NotEmpty(second.Statuses);
+    }
+
+    /// <summary>
     /// The in-situ screens ask whether the instruments have in-situ audiometry (an instrument model whose variability model
     /// offers it) and for the level no tone exceeds, as the program's in-situ configuration gives them.
     /// </summary>
@@ -68,5 +88,12 @@ public class InSituAudiometryTests
         var inSitu = host.Get<IInSituAudiometryManager>();
         Assert.True(inSitu.AreInstrumentsSupported(SessionId).OrThrow().Left);
         Assert.Equal(100, inSitu.GetSoundLevelSafetyLimit().OrThrow());
+    }
+
+    private sealed class StatusRecorder : Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.IInSituAudiometryCallbacks
+    {
+        internal System.Collections.Concurrent.ConcurrentQueue<Galmeria.Phoenix.BusinessLogic.InSituAudiometry.MeasurementStatus> Statuses { get; } = new();
+
+        public void StatusChanged(string sessionId, string port, Galmeria.Phoenix.BusinessLogic.InSituAudiometry.MeasurementStatus status) => Statuses.Enqueue(status);
     }
 }

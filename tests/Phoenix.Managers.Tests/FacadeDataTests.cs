@@ -27,6 +27,23 @@ public class FacadeDataTests
     }
 
     /// <summary>
+    /// A comparison on one shared setting leaves the settings object a device held, which others may hold too, with all its
+    /// settings.
+    /// </summary>
+    [Fact]
+    public void AComparisonLeavesTheEndUserSettingsWhole()
+    {
+        DeviceData Device() => new() { EndUserSettings = new DictionaryProperty("eus", [new EusEntry("global", new DictionaryProperty("global",
+            [new EusEntry("a", new DictionaryProperty("a", [new EusEntry("value", new IntProperty("value", 1))])), new EusEntry("b", new IntProperty("b", 2))]))]) };
+        var (x, y) = (Device(), Device());
+        var settings = x.EndUserSettings;
+
+        Assert.True(DeviceDataComparison.AreDeviceDataEqualWithoutFittingIdAndVolatileEndUserSettings(x, y, ["a"]));
+
+        Assert.Equal(["a", "b"], ((DictionaryProperty)settings["global"]).Value.Select(entry => entry.Key));
+    }
+
+    /// <summary>
     /// Counters without usage durations are patched from the on-time: 10000 s since the last session is 2 to 4 hours.
     /// </summary>
     [Fact]

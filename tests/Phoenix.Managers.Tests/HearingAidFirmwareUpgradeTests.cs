@@ -67,6 +67,8 @@ public partial class HearingAidFirmwareUpgradeTests
         await DeviceLayer.Managers.Tests.Host.WaitUntilAsync(() => !broker.Upgrades.IsEmpty && server.Requests.Count == 3);
         Assert.Empty(broker.BondingListBackupFailures);
         Assert.Equal((StrictSide.Left, "2.0.0 NoBondingList"), Assert.Single(broker.Upgrades));
+        // The upgrade session records the side's own restore status.
+        Assert.Equal("NoBondingList", sessions.GetHiUpgradeSessionForRead(upgrade).Instruments.Left.IdentificationData.BondingListRestoreStatus);
         Assert.Equal(new[] { ("package", instrument.Serial), ("updatestarted", instrument.Serial), ("updateended", instrument.Serial) }, server.Requests);
         // The image in the instrument's flash (its raw NVRAM).
         Assert.Equal(Image[18..], host.Device.ReadNvramFile(0, 18, Image.Length - 18));

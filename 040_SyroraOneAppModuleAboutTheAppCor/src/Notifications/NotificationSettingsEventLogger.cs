@@ -54,11 +54,9 @@ public sealed class NotificationSettingsEventLogger : IAppReadyService, IDisposa
 
         bool hasOnlyUsageReminder = hfGoalAchievedConsentStatus is ConsentStatus.Granted or ConsentStatus.Rejected;
 
-        bool hasProgressSummary = hfProgressSummaryConsentStatus == ConsentStatus.Granted ||
-                                  hfGoalAchievedConsentStatus == ConsentStatus.Rejected;
+        bool hasProgressSummary = hfProgressSummaryConsentStatus == ConsentStatus.Granted;
 
-        bool hasGoalReached = hfConnectionReminderConsentStatus == ConsentStatus.Granted ||
-                              hfGoalAchievedConsentStatus == ConsentStatus.Rejected;
+        bool hasGoalReached = hfConnectionReminderConsentStatus == ConsentStatus.Granted;
 
         _eventLogger.LogNotificationSettingsEvent(hasOnlyUsageReminder, hasProgressSummary, hasGoalReached);
     }

@@ -106,10 +106,10 @@ internal sealed class HearingFitnessFeaturesTracker : IAppStartService, IHearing
             rightSerialNumber);
     }
 
-    private void LogSupportedFeatures(HearingFitnessSupportedFeatures f)
+    private void LogSupportedFeatures(HearingFitnessSupportedFeatures? f)
     {
         var callSource = nameof(CreateFeaturesObservable);
-        _logger.Information("Supported Hearing Fitness features - WearTime: {IsWearingTimeSupported}", new object[] { f.IsWearingTimeSupported }, callSource);
+        _logger.Information("Supported Hearing Fitness features - WearTime: {IsWearingTimeSupported}", new object[] { f?.IsWearingTimeSupported ?? false }, callSource);
     }
 
     private Task<HearingFitnessSupportedFeatures?> GetFeaturesFromStorage() => _repository.GetAsync(HearingFitnessSupportedFeatures.Id);

@@ -114,7 +114,8 @@ public class MemoryBlock<T> : IComparable<MemoryBlock<T>> where T : IEquatable<T
         {
             // Masks and data alternate in groups. Width 4 uses groups of 4 masks then 4 data
             // bytes; any other width uses 1 mask then 1 data byte. For example, with width 4 and 8
-            // bytes the layout is M0-M3 D0-D3 M4-M7 D4-D7.
+            // bytes the layout is M0-M3 D0-D3 M4-M7 D4-D7. A shorter last group keeps the same
+            // order, so 6 bytes give M0-M3 D0-D3 M4-M5 D4-D5.
             int interleavingSize = blockWidth == 4 ? 8 : 2;
 
             int halfInterleavingSize = interleavingSize / 2;
@@ -123,7 +124,8 @@ public class MemoryBlock<T> : IComparable<MemoryBlock<T>> where T : IEquatable<T
 
             for (int i = 0, k = 0, m = 0; i < validsValues.Length; i++)
             {
-                if (i % interleavingSize < halfInterleavingSize)
+                int groupStart = i - i % interleavingSize;
+                if (i - groupStart < Math.Min(halfInterleavingSize, (validsValues.Length - groupStart) / 2))
                 {
                     validsValues[i] = valids[k++];
                 }

@@ -540,8 +540,8 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Uda
 
             switch (kind)
             {
-                // Only the kinds listed in these cases are handled; kinds such as Struct, Version
-                // or DateTime reach the default and throw.
+                // Only the kinds listed in these cases are handled; the struct kinds reach the
+                // default and throw.
                 case KindType.String:
                 case KindType.Item:
                     return value is string ? value : value.ToString();
@@ -581,6 +581,10 @@ namespace Syrora.MpHal.MetaxRuntimeModel.Uda
                     return value.GetType() == typeof(byte[]) ? value : BinaryVector(value.ToString().AsSpan());
                 case KindType.VectorBinary:
                     return value.GetType() == typeof(byte[][]) ? value : BinaryMatrix(value);
+                case KindType.Version:
+                    return value is Version ? value : Version.Parse(value.ToString());
+                case KindType.DateTime:
+                    return value is DateTime ? value : DateTime.Parse(value.ToString(), CultureInfo.InvariantCulture);
                 default:
                     throw new ArgumentOutOfRangeException(nameof(kind));
             }

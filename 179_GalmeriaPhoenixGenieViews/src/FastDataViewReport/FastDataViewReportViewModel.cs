@@ -308,9 +308,10 @@ namespace Galmeria.Phoenix.GenieViews.FastDataViewReport
             var clientSummary = clientId is not null ? this.clientManager.Value.LoadClientSummary(clientId) : null;
             var sessionSummary = clientId is not null ? this.sessionManager.Value.LoadClientSessionSummary(clientId) : null;
             var sessionId = sessionSummary?.ActiveSessionId;
+            OfficeSessionSummary activeSession = null;
             if (sessionId is not null)
             {
-                this.sessionManager.Value.LoadSessionSummary(sessionId);
+                activeSession = this.sessionManager.Value.LoadSessionSummary(sessionId);
             }
 
             this.ClientInformation = new HierarchicalUIData
@@ -332,7 +333,8 @@ namespace Galmeria.Phoenix.GenieViews.FastDataViewReport
             this.programHeaders.Right.Add(hearingCareProfessional);
             this.clientInformationGrouped.Right.Items.Add(hearingCareProfessional);
 
-            var sessionDate = DateTime.Now;
+            // With no active session, the report shows the current date as the session date.
+            var sessionDate = activeSession?.CreationDate ?? DateTime.Now;
             var selectedSessionDate = new UIDataItem
                 {
                     LabelKey = "String.FastDataViewReport.ClientInformation.SessionDate.Label",

@@ -84,7 +84,7 @@ namespace Galmeria.Phoenix.BusinessLogic.ExternalMeasurementManager.Verifit
                         // now, on this side, loses its initial curves. Levels are matched by their
                         // name, as stored in InputLevelKey.
                         if (context.PreferredLevels.Any(c => c.ToLevelName() == previousResult.InputLevelKey)
-                            && outputs.Any(o => o.InputLevel.ToLevelName() == previousResult.InputLevelKey)
+                            && outputs.Any(o => o.InputLevel.ToLevelName() == previousResult.InputLevelKey && o.Side == side)
                             && previousResult.Side == side
                         )
                         {

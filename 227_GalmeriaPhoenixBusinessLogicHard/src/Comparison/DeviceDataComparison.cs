@@ -25,18 +25,21 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.Comparison
             {
                 return false;
             }
-            // Save the fitting ids and deep copies of the settings first, because the filtering
-            // below overwrites the settings' contents and the restore needs the state before it.
+            // Save the fitting ids and the settings objects first; the filtering below overwrites
+            // the contents of the settings it works on, so it is given deep copies and the
+            // original settings objects, which others may also hold, stay untouched.
             var expectedKey = x.FittingId;
             var actualKey = y.FittingId;
-            var expectedEndUserSettingsCopy = x.EndUserSettings?.Copy() as DictionaryProperty;
-            var actualEndUserSettingsCopy = y.EndUserSettings?.Copy() as DictionaryProperty;
+            var expectedEndUserSettings = x.EndUserSettings;
+            var actualEndUserSettings = y.EndUserSettings;
             try
             {
                 // Blanking both ids makes the FittingId check in AreEqualCore always pass, so
                 // differing ids never affect the result.
                 x.FittingId = Guid.Empty;
                 y.FittingId = Guid.Empty;
+                x.EndUserSettings = expectedEndUserSettings?.Copy() as DictionaryProperty;
+                y.EndUserSettings = actualEndUserSettings?.Copy() as DictionaryProperty;
                 if (x.EndUserSettings != null)
                 {
                     x.EndUserSettings.Value = FilterSharedEndUserSettings(x.EndUserSettings, sharedEndUserSettingNamesUsedByDevice);
@@ -53,10 +56,9 @@ namespace Galmeria.Phoenix.BusinessLogic.HardwareAbstractionFacade.Comparison
                 // throws.
                 x.FittingId = expectedKey;
                 y.FittingId = actualKey;
-                // The settings are restored by assigning the copies, so afterwards each device holds a
-                // new DictionaryProperty instance rather than the one it had before the call.
-                x.EndUserSettings = expectedEndUserSettingsCopy;
-                y.EndUserSettings = actualEndUserSettingsCopy;
+                // Each device gets back the settings object it had before the call.
+                x.EndUserSettings = expectedEndUserSettings;
+                y.EndUserSettings = actualEndUserSettings;
             }
         }
 

@@ -52,10 +52,11 @@ namespace Galmeria.Phoenix.BusinessLogic.TrimmerEngine.Transformation
                 }
             }
             // Max throws on an empty matrix, so GainOriginal needs at least one row and column.
-            // Example: largest delta 5.2 dB rounds up to a maximum state of 6.
+            // Example: largest delta 5.2 dB rounds up to a maximum state of 6. Max is NaN only when
+            // every delta is NaN; that gives a maximum state of -1, so the state list defaults to 0.
             var val = deltaMatrix.Cast<double>().Max();
             var maxRounded = Math.Ceiling(val);
-            session.ModifierStateMax = Convert.ToInt32(maxRounded);
+            session.ModifierStateMax = double.IsNaN(maxRounded) ? -1 : Convert.ToInt32(maxRounded);
             // Every recalculation resets the current state to 0, the fully reduced end of the
             // range.
             session.ModifierStateMin = 0;

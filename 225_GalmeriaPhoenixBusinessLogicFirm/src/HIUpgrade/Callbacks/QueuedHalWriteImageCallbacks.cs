@@ -165,7 +165,7 @@ internal class QueuedHalWriteImageCallbacks : UpgradeCallbacksBase, IWriteImageC
         foreach (var side in bondingListRestoreStatus.StrictSides())
         {
             InstrumentData instrument = hiUpgradeSession.Instruments.Value(side);
-            instrument.IdentificationData.BondingListRestoreStatus = bondingListRestoreStatus.ToString();
+            instrument.IdentificationData.BondingListRestoreStatus = bondingListRestoreStatus.Value(side).ToString();
 
             dataProvider.RegisterUpgradeEnded(
                 hiUpgradeSessionTransaction.HiUpgradeSessionId,
